@@ -1,0 +1,8 @@
+namespace DravoTec.WebForms.Internal {
+	/// <summary>
+	/// Command ids reserved for special use.
+	/// </summary>
+	public enum SpecialCommand {
+		Toolbars		= 0,
+	};	
+}

@@ -1,0 +1,19 @@
+namespace DravoTec.WebForms.Internal {
+  /// <summary>
+  ///  The type of action for the <see cref="CommandEventHandler"/> handler.
+  /// </summary>
+  public enum CommandEventNotify {
+    /// <summary>
+    /// A click event has occurred.
+    /// </summary>
+    Click,
+    /// <summary>
+    /// Requests layout information.
+    /// </summary>
+    GetSelectorLayout,
+    /// <summary>
+    /// Requests count information.
+    /// </summary>
+    GetItemsCount
+  }
+}

@@ -1,0 +1,17 @@
+using System;
+namespace DravoTec.WebForms.Internal
+{
+	[Flags]
+	public enum SmoothFlags
+	{
+		None		= 0,
+		Fill		= 1,
+		Border		= 2,
+		Text		= 4,
+		TextSystem = 8,
+		/// <summary>
+		/// Default = 1 | 2 | 8 = 11: fill, border and system text, but not Text.
+		/// </summary>
+		Default		= Fill | Border | TextSystem
+	}
+}

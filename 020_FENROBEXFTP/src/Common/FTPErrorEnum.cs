@@ -1,0 +1,62 @@
+namespace FENROBEX.FTP.Common
+{
+    /// <summary>
+    /// Indicate why the FTPClient if failed.
+    /// </summary>
+    public enum FTPErrorEnum : byte
+    {
+        /// <summary>The specified URI was ill-formed and could not be parsed.</summary>
+        InvalidUriFormat,
+
+        /// <summary>The IP address (host part in URI) couldn't be resolved.</summary>
+        UnknownIP,
+
+        /// <summary>The user have no permission to access the URI.</summary>
+        NoPermissionToAccessURI,
+
+        /// <summary>The server could not connect, server rejects.</summary>
+        ConnectFailure,
+
+        /// <summary>The server could not be found.</summary>
+        ServerNotResponding,
+
+        /// <summary>User Name or Password is invalid. ConnectFailure w/ StatusDesc = "530-Username or Password incorrect.\r\n"</summary>
+        InvalidLogin,
+
+        /// <summary>The Particular directory Not exist. WebException: ProtocolError w/ StatusCode=ArgumentSyntaxError, StatusDesc = "550 /.\r\n"</summary>
+        DirectoryNotExists,
+
+        /// <summary>The particular requested file doesn't exist  w/ StatusCode = ActionNotTakenFileUnavailable StatusDesc = "550.\r\n"</summary>
+        DistantFileNotAvailable,
+
+        /// <summary>The local file coudn't be opened.</summary>
+        LocalFileCannotBeOpened,
+
+        /// <summary>The local file doesn't exist and couldn't be created.</summary>
+        LocalFileCannotBeCreated,
+
+        /// <summary>New data couldn't been written to the file.</summary>
+        ErrorWritingToLocalFile,
+
+        /// <summary>Data could not be downloaded and there is no connection avaiable</summary>
+        DataCannotBeRead,
+
+        /// <summary>server doesn't support resume</summary>
+        ServerDoesNotSupportResume,
+
+        /// <summary>operation was manualy aborted</summary>
+        OperationManualyAborted,
+
+        /// <summary>Unexpected error.</summary>
+        UnknownError,
+
+        ///<summary>timeout reached and client gave up</summary>
+        TimeOut,
+
+        ///<summary>certificate error. Can indicate self signed certificate</summary>
+        CertificateError,
+
+        ///<summary>no error</summary>
+        NoError = 0xff
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace FENROBEX.Client.Splash
+{
+    public partial class App : Application
+    {
+    }
+}

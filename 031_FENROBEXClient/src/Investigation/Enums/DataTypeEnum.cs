@@ -1,0 +1,9 @@
+namespace FENROBEX.Client.Investigation.Enums {
+    /// <summary>
+    /// The kind of data source.
+    /// </summary>
+    public enum DataTypeEnum {
+        Binary,
+        Historical
+    }
+}

@@ -1,0 +1,10 @@
+namespace FENROBEX.Client.Investigation.Enums {
+    /// <summary>
+    /// Result of checking a template.
+    /// </summary>
+    public enum VaildateTemplateResult {
+        OK,
+        FailedToRead,
+        InvalidTemplateType
+    }
+}

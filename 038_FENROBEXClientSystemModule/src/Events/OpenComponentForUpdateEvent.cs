@@ -1,0 +1,13 @@
+using Microsoft.Practices.Prism.Events;
+using FENROBEX.Client.Infrastructers.Data;
+using FENROBEX.Client.Infrastructers.ViewModules;
+
+namespace FENROBEX.Client.SystemModule.Events
+{
+    /// <summary>
+    /// Представляет сообщения об необходимости открытия компонента по его ID
+    /// </summary>
+    public class OpenComponentForUpdateEvent : CompositePresentationEvent<OpenComponentForUpdateEventArgs>
+    {
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using FENROBEX.Data.Configurations;
+using FENROBEX.PowerQuality.Enums;
+using FENROBEX.Data.LicenseManager;
+using FENROBEX.Data.ResutlsContainer.Results;
+
+namespace FENROBEX.PowerQuality
+{
+    /// <summary>
+    /// Keys for parameter description entries. Several names match members of Property, but these
+    /// are separate types with their own numbering.
+    /// </summary>
+    public enum PropertyPrmDesc
+    {
+        PrmsDescription,
+        PrmCode,
+        PrmDesc,
+        PrmDescTag,
+        PrmDescData,
+        PrmDisplayName,
+        NominalRanges,
+        Range
+    } 
+}

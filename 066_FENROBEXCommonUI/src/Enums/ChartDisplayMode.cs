@@ -1,0 +1,15 @@
+using FENROBEX.Translator.Utils;
+
+namespace FENROBEX.CommonUI.Enums
+{
+    /// <summary>
+    /// Normalized is 0, so an unset value means Normalized, not Regular.
+    /// </summary>
+    public enum ChartDisplayMode
+    {
+        [LocalizedDescription("Investigation_ChartDisplayMode_Normalized", "Normalized")]
+        Normalized,
+        [LocalizedDescription("Investigation_ChartDisplayMode_Regular", "Regular")]
+        Regular
+    }
+}

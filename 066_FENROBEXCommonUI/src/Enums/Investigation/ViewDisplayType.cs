@@ -1,0 +1,20 @@
+using FENROBEX.CommonUI.Enums;
+
+namespace FENROBEX.CommonUI.Enums.Investigation
+{
+    /// <summary>
+    /// Specifies different view display type.
+    /// </summary>
+    public enum ViewDisplayType
+    {
+        /// <summary>
+        /// For display time based waveform.
+        /// </summary>
+        TimeBased = 0,
+
+        /// <summary>
+        /// For realtime display.
+        /// </summary>
+        RealTime,
+    }
+}

@@ -1,0 +1,40 @@
+using FENROBEX.Translator.Utils;
+
+namespace FENROBEX.CommonUI.Enums
+{
+    /// <summary>
+    /// Specifies list of the power factor mode
+    /// </summary>
+    public enum PowerFactorDisplayModeEnum
+    {
+        /// <summary>
+        /// Load type of checking power factor
+        /// </summary>
+        [LocalizedDescriptionAttribute("Investigation_PowerFactorDisplayMode_Load", "Load")]
+        Load = 0,
+
+        /// <summary>
+        /// Source type of checking power factor
+        /// </summary>
+        [LocalizedDescriptionAttribute("Investigation_PowerFactorDisplayMode_Source", "Source")]
+        Source = 1,
+    }
+
+    /// <summary>
+    /// Specifies list of the power factor minimum and maximum display options
+    /// </summary>
+    public enum PowerFactorMinMaxDisplayEnum
+    {
+        /// <summary>
+        /// The min and max angle will be displayed
+        /// </summary>
+        [LocalizedDescriptionAttribute("Investigation_PowerFactorMinMaxDisplay_Angle", "By angle")]
+        ByAngle = 0,
+
+        /// <summary>
+        /// The min and max chart will be displayed
+        /// </summary>
+        [LocalizedDescriptionAttribute("Investigation_PowerFactorMinMaxDisplay_Chart", "By chart")]
+        ByChart = 1,
+    }
+}

@@ -1,0 +1,28 @@
+namespace FENROBEX.CommonUI.Enums
+{
+    /// <summary>
+    /// Specifies list of the selection types
+    /// </summary>
+    public enum SelectionState
+    {
+        /// <summary>
+        /// Added
+        /// </summary>
+        Added,
+
+        /// <summary>
+        /// Removed
+        /// </summary>
+        Removed,
+
+        /// <summary>
+        /// Replaced
+        /// </summary>
+        Replaced,
+
+        /// <summary>
+        /// Reset
+        /// </summary>
+        Reset
+    }
+}

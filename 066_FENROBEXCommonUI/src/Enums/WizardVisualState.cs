@@ -1,0 +1,18 @@
+namespace FENROBEX.CommonUI.Enums
+{
+    /// <summary>
+    /// Specifies list of the wizard visual states
+    /// </summary>
+    public enum WizardVisualState
+    {
+        /// <summary>
+        /// Values are explicit. NotificationsHidden is 0 and is the default state.
+        /// </summary>
+        NotificationsHidden = 0,
+        LoadingData = 1,
+        Success = 2,
+        Fail = 3,
+        SuccessfulFinish = 4,
+        OnlyMessage = 5,
+    }
+}

@@ -1,0 +1,28 @@
+namespace FENROBEX.CommonUI.ViewModels.Wizard
+{
+    /// <summary>
+    /// The Style of a page location.
+    /// </summary>
+    public enum PageStepType
+    {
+        /// <summary>
+        /// The first page of the wizard.
+        /// </summary>
+        First,
+
+        /// <summary>
+        /// The last page in the wizard.
+        /// </summary>
+        Last,
+
+        /// <summary>
+        /// A page that is in the middle of the wizard
+        /// </summary>
+        Middle,
+
+        /// <summary>
+        /// Used for a page with no set position among First, Middle and Last.
+        /// </summary>
+        None
+    }
+}

@@ -1,0 +1,85 @@
+using FENROBEX.CommonUI.Utils;
+using FENROBEX.Data.Common.Values;
+using FENROBEX.Data.Configurations.Enums;
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Data;
+
+namespace FENROBEX.Client.Infrastructers.Converters
+{
+    /// <summary>
+    /// Turns a typed configuration value into its plain value for an option list; ConvertBack
+    /// returns the bound value unchanged.
+    /// </summary>
+    public class ConfigurationOptionValuesConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value == null)
+            {
+                return null;
+            }
+
+            // Anything that is not a BaseValue yields null, so the target shows nothing.
+            BaseValue baseValue = value as BaseValue;
+
+            if (baseValue == null)
+            {
+                return null;
+            }
+
+            FENROBEXType fenrobexType = baseValue.Type;
+
+            switch (fenrobexType)
+            {
+                case FENROBEXType.None:
+                    return baseValue.ToString();
+
+                case FENROBEXType.byte_:
+                    return (baseValue as FENROBEXValue<byte>).Value;
+
+                // ZERO_SHORT is read as a short, the same as short_.
+                case FENROBEXType.short_:
+                case FENROBEXType.ZERO_SHORT:
+                    return (baseValue as FENROBEXValue<short>).Value;
+
+                case FENROBEXType.ushort_:
+                    return (baseValue as FENROBEXValue<ushort>).Value;
+
+                case FENROBEXType.int_:
+                    return (baseValue as FENROBEXValue<int>).Value;
+
+                // uint_ is read here as FENROBEXValue<long>, so the value must be stored as long
+                // for this cast to succeed.
+                case FENROBEXType.uint_:
+                case FENROBEXType.long_:
+                    return (baseValue as FENROBEXValue<long>).Value;
+
+                case FENROBEXType.ulong_:
+                    return (baseValue as FENROBEXValue<ulong>).Value;
+
+                case FENROBEXType.float_:
+                    return (baseValue as FENROBEXValue<float>).Value;
+
+                case FENROBEXType.double_:
+                    return (baseValue as FENROBEXValue<double>).Value;
+
+                case FENROBEXType.string_:
+                    return (baseValue as FENROBEXValue<string>).Value;
+
+                case FENROBEXType.bool_:
+                    return (baseValue as FENROBEXValue<bool>).Value;
+
+                // Unlisted types give an empty string, not null.
+                default:
+                    return string.Empty;
+            }
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value;
+        }
+    }
+}

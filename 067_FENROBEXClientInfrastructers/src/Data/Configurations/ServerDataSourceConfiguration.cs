@@ -1,0 +1,17 @@
+using FENROBEX.Client.Infrastructers.Enums;
+
+namespace FENROBEX.Client.Infrastructers.Data.Configurations
+{
+  /// <summary>
+  /// Data source configuration for a single server, optionally narrowed to a group.
+  /// </summary>
+  public class ServerDataSourceConfiguration : BaseDataSourceConfiguration
+  {
+    public ServerDataSourceConfiguration(CommonUI.Data.ServerCompositeKey serverKey)
+    {
+      ServerKey = serverKey;
+    }
+
+    public ServerConfigurationGroup ServerGroup { get; set; }
+  }
+}

@@ -1,0 +1,12 @@
+namespace FENROBEX.Client.Infrastructers.Enums
+{
+    public enum DataUpdatedStatus
+    {
+        /// <summary>
+        /// How a data item changed compared with its previous state.
+        /// </summary>
+        Added,
+        Removed,
+        Updated
+    }
+}

@@ -1,0 +1,10 @@
+namespace FENROBEX.Client.Infrastructers.Enums.Download
+{
+    /// <summary>
+    /// Download state. None is the last member, so it is not the default value.
+    /// </summary>
+    public enum DownloadStatus
+    {
+        Downloading,Completed,Error,None
+    }
+}

@@ -1,0 +1,13 @@
+namespace FENROBEX.Client.Infrastructers.Enums
+{
+    public enum DownloadFileFromEventState
+    {
+        /// <summary>
+        /// Progress of a file download started from an event.
+        /// </summary>
+        Downloading,
+        FailedToDownload,
+        FinishToDownload,
+        CanceledByUser
+    }
+}

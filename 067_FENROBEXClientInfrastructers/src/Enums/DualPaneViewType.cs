@@ -1,0 +1,14 @@
+namespace FENROBEX.Client.Infrastructers.Enums
+{
+    /// <summary>
+    /// Dual pane ViewType
+    /// </summary>
+    public enum DualPaneViewType
+    {
+        /// <summary>
+        /// Role of each view in a dual-pane layout.
+        /// </summary>
+        Master,
+        Slave
+    }
+}

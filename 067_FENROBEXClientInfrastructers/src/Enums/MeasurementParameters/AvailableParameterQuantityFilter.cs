@@ -1,0 +1,14 @@
+namespace FENROBEX.Client.Infrastructers.Enums.MeasurementParameters
+{
+    /// <summary>
+    /// Which aggregate quantities a measurement parameter offers.
+    /// </summary>
+    public enum AvailableParameterQuantityFilter
+    {
+        MinMaxAvg, //is for those parameters that have min max and avarage
+        SampleOnly,
+        SampleAvg,
+        Sum,
+        MinMaxAvgSum //all of those like SAG and SOG
+    }
+}

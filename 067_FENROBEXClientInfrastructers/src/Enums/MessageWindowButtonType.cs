@@ -1,0 +1,15 @@
+namespace FENROBEX.Client.Infrastructers.Enums
+{
+    /// <summary>
+    /// Notifications' buttons fro closing
+    /// </summary>
+    public enum MessageWindowButtonType
+    {
+        /// <summary>
+        /// The button set offered to close a message window.
+        /// </summary>
+        OK,
+        OKCancel,
+        YesNo,
+    }
+}

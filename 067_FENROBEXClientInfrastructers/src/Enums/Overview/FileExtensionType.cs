@@ -1,0 +1,11 @@
+namespace FENROBEX.Client.Infrastructers.Enums.Overview
+{
+    /// <summary>
+    /// Kind of file loaded into an overview.
+    /// </summary>
+    public enum FileExtensionType
+    {
+        Image,
+        AutoCad
+    }
+}

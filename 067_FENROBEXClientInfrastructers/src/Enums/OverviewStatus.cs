@@ -1,0 +1,16 @@
+namespace FENROBEX.Client.Infrastructers.Enums
+{
+    /// <summary>
+    /// Enumeration for overview status
+    /// </summary>
+    public enum OverviewStatus
+    {
+        /// <summary>
+        /// ValidAndRecording was added last, so the first three keep the values 0 to 2.
+        /// </summary>
+        Valid,
+        Invalid,
+        NotDefined,
+        ValidAndRecording,
+    }
+}

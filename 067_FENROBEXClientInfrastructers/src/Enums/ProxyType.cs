@@ -1,0 +1,14 @@
+namespace FENROBEX.Client.Infrastructers.Enums
+{
+    public enum ProxyType
+    {
+        /// <summary>
+        /// How the client reaches the server through a proxy.
+        /// </summary>
+        NoProxy,
+        AutoDetect,
+        SystemProxy,
+        AutomaticConfiguration,
+        ManualConfiguration
+    }
+}

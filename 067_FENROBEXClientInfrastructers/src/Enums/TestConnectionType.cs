@@ -1,0 +1,12 @@
+namespace FENROBEX.Client.Infrastructers.Enums
+{
+    /// <summary>
+    /// Kind of operation a connection test is made for.
+    /// </summary>
+    public enum TestConnectionType
+    {
+        FileFetch,
+        DataFetch,
+        Upgrade
+    }
+}

@@ -1,0 +1,11 @@
+namespace FENROBEX.Client.Infrastructers.Enums.Upload
+{
+    /// <summary>
+    /// Source from which files are uploaded: FTP or local.
+    /// </summary>
+    public enum UploadMethodType
+    {
+        FTP,
+        Local
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace FENROBEX.Client.Infrastructers.Events.TaskUpdateEvent
+{
+    /// <summary>
+    /// The EventArgs class added to the 'CloseMessageLoadingTaskUIDialogWindowEvent' event.
+    /// </summary>
+    public class CloseMessageLoadingTaskUIDialogWindowEventArgs : EventArgs
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Microsoft.Practices.Prism.Events;
+using FENROBEX.Client.Infrastructers.Data;
+
+namespace FENROBEX.Client.Infrastructers.Events.ViewTokenEvents
+{
+    /// <summary>
+    /// Payload is the view token that was removed.
+    /// </summary>
+    public class ViewTokenRemovedEvent : CompositePresentationEvent<ViewToken>
+    { }
+}

@@ -1,0 +1,26 @@
+using System.Windows;
+using System.Windows.Controls;
+using FENROBEX.Client.Infrastructers.Interfaces;
+using FENROBEX.Client.Infrastructers.ViewModels.Tags;
+using FENROBEX.Client.Infrastructure.Controls.Tags;
+using FENROBEX.Client.Infrastructure.Controls.Tags.Events;
+using FENROBEX.Client.Infrastructers.Helpers;
+using FENROBEX.Client.Infrastructers.Helpers.Tags;
+using FENROBEX.Security;
+
+namespace FENROBEX.Client.Infrastructers.View.Tags
+{
+    /// <summary>
+    /// Interaction logic for TagsSelectionView.xaml
+    /// </summary>
+    public partial class TagsSelectionView : UserControl
+    {
+        /// <summary>
+        /// Only loads the XAML; tag selection behavior is not handled in this code-behind.
+        /// </summary>
+        public TagsSelectionView()
+        {
+            InitializeComponent();
+        }
+    }
+}

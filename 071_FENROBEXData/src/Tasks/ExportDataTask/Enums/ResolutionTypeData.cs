@@ -1,0 +1,81 @@
+using FENROBEX.Data.Common.Attributes;
+using FENROBEX.Data.Common.Enums;
+using FENROBEX.Translator.Utils;
+
+namespace FENROBEX.Data.Tasks.ExportDataTask.Enums
+{
+    /// <summary>
+    /// Values are implicit and run on across all groups: the High group is 0 to 5, Low 6 to 12,
+    /// Waveform 13 to 15 and Energy 16 to 19. Inserting a member shifts every value after it.
+    /// </summary>
+    public enum ResolutionTypeData
+    {
+        #region High resolution type
+
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_HighResolutionParams_HalfCycle", "Half Cycle"), ResolutionGroupAttribute(ResolutionTypeGroup.High)]
+        HalfCycle,
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_HighResolutionParams_Cycle", "Cycle"), ResolutionGroupAttribute(ResolutionTypeGroup.High)]
+        Cycle,
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_HighResolutionParams_IS50MS", "50 ms"), ResolutionGroupAttribute(ResolutionTypeGroup.High)]
+        IS50MS,
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_HighResolutionParams_Base10_12", "10/12 Cycles"), ResolutionGroupAttribute(ResolutionTypeGroup.High)]
+        Base10_12,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS1SEC", "1 Second"), ResolutionGroupAttribute(ResolutionTypeGroup.High)]
+        OneSecond,
+        /// <summary>
+        /// Base150_180 and IS150180C share the same display text but sit in different groups, so
+        /// their text alone cannot tell them apart.
+        /// </summary>
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS150180", "150/180 Cycles"), ResolutionGroupAttribute(ResolutionTypeGroup.High)]
+        Base150_180,
+
+        #endregion High resolution type
+
+        #region Low resolution type
+
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS150180", "150/180 Cycles"), ResolutionGroupAttribute(ResolutionTypeGroup.Low)]
+        IS150180C,
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_LowResolutionParams_OneMinute", "1 Minute"), ResolutionGroupAttribute(ResolutionTypeGroup.Low)]
+        OneMinute,
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_LowResolutionParams_FiveMinutes", "5 Minutes"), ResolutionGroupAttribute(ResolutionTypeGroup.Low)]
+        FiveMinutes,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS10MIN", "10 Minutes"), ResolutionGroupAttribute(ResolutionTypeGroup.Low)]
+        TenMinutes,
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_LowResolutionParams_FifteenMinutes", "15 Minutes"), ResolutionGroupAttribute(ResolutionTypeGroup.Low)]
+        FifteenMinutes,
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_LowResolutionParams_ThirtyMinutes", "30 Minutes"), ResolutionGroupAttribute(ResolutionTypeGroup.Low)]
+        ThirtyMinutes,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS2HOUR", "2 Hours"), ResolutionGroupAttribute(ResolutionTypeGroup.Low)]
+        IS2HOUR,
+
+        #endregion Low resolution type
+
+        #region Waveform resolution type
+
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_WaveformResolutionParams_64SamplePerCycle", "64 Samples Per Cycle"), ResolutionGroupAttribute(ResolutionTypeGroup.Waveform)]
+        SamplePerCycle64,
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_WaveformResolutionParams_128SamplePerCycle", "128 Samples Per Cycle"), ResolutionGroupAttribute(ResolutionTypeGroup.Waveform)]
+        SamplePerCycle128,
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_WaveformResolutionParams_1024SamplePerCycle", "1024 Samples Per Cycle"), ResolutionGroupAttribute(ResolutionTypeGroup.Waveform)]
+        SamplePerCycle1024,
+
+        #endregion Waveform resolution type
+
+        #region Energy resolution type
+
+        /// <summary>
+        /// Unlike the other groups, the energy members carry no ResolutionGroupAttribute. Code that
+        /// reads the group must handle it being absent.
+        /// </summary>
+        [LocalizedDescriptionAttribute("Common_Measurements_CalculationBase_B1HOUR", "1 Hour")]
+        OneHour,
+        [LocalizedDescriptionAttribute("Common_Measurements_CalculationBase_B1DAY", "1 Day")]
+        OneDay,
+        [LocalizedDescriptionAttribute("Common_Measurements_CalculationBase_B1WEEK", "1 Week")]
+        OneWeek,
+        [LocalizedDescriptionAttribute("Common_Measurements_CalculationBase_B1MONTH", "1 Month")]
+        OneMonth
+
+        #endregion Energy resolution type
+    }
+}

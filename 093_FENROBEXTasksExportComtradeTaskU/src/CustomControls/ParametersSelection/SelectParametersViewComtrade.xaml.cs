@@ -1,0 +1,16 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace FENROBEX.Tasks.ExportComtradeTaskUI.CustomControls.ParametersSelection
+{
+    public partial class SelectParametersViewComtrade : UserControl
+    {
+        /// <summary>
+        /// Only builds the XAML content.
+        /// </summary>
+        public SelectParametersViewComtrade()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using FENROBEX.Data.Configurations.Enums;
+
+namespace FENROBEX.PDC.Extensions
+{
+    /// <summary>
+    /// Extension methods for prewritten configuration options
+    /// </summary>
+    public static class StandardConfigurationExtensions
+    {
+        /// <summary>
+        /// Maps a configuration option to its connection-string key; all three transport support
+        /// flags share "transportProtocol".
+        /// </summary>
+        public static string ToGsfConnectionString(this StandardConfigurationEnum config)
+        {
+            switch (config)
+            {
+                case StandardConfigurationEnum.IpAddress:
+                    return "server";
+                case StandardConfigurationEnum.DeviceId:
+                    return "accessID";
+                case StandardConfigurationEnum.Port:
+                    return "localport";
+                case StandardConfigurationEnum.FramesPerSecond:
+                    return "definedFrameRate";
+                case StandardConfigurationEnum.SupportsTCP:
+                case StandardConfigurationEnum.SupportsUDP:
+                case StandardConfigurationEnum.SupportsSerial:
+                    return "transportProtocol";
+                case StandardConfigurationEnum.ProtocolType:
+                    return "phasorProtocol";
+            }
+
+            // Options without a key give an empty string, which matches no entry when looked up.
+            return string.Empty;
+        }
+    }
+}

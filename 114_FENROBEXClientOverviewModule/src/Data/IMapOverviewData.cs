@@ -1,0 +1,8 @@
+namespace FENROBEX.Client.OverviewModule.Data
+{
+	public interface IMapOverviewData
+	{
+		bool HasChanges();
+		void ClearChanges();
+	}
+}

@@ -1,0 +1,8 @@
+namespace FENROBEX.Client.OverviewModule.Enums
+{
+    public enum DiagramAttributeLinkType
+    {
+        Entity,
+        TableCell
+    }
+}

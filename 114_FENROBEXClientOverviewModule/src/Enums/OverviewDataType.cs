@@ -1,0 +1,9 @@
+namespace FENROBEX.Client.OverviewModule.Enums
+{
+    public enum OverviewDataType
+    {
+        geoMap,
+        LineDiagram,
+        stream,
+    }
+}

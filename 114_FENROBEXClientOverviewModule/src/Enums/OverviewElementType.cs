@@ -1,0 +1,11 @@
+namespace FENROBEX.Client.OverviewModule.Enums
+{
+    public enum OverviewElementType
+    {
+		Geographic,
+		LineDiagram,
+        ElectricalSchema,
+        ListOfComponents,
+		CompensationSystem,
+    }
+}

@@ -1,0 +1,11 @@
+namespace FENROBEX.Client.OverviewModule.Enums
+{
+    public enum PlaceholderDirection
+    {
+		Top,
+		Bottom,
+		Left,
+		Right,
+		All
+    }
+}

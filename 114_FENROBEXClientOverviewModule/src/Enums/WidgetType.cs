@@ -1,0 +1,9 @@
+namespace FENROBEX.Client.OverviewModule.Enums
+{
+    public enum WidgetType
+    {
+        Compliance,
+        PQEvents,
+        SystemEvents,
+    }
+}

@@ -1,0 +1,9 @@
+using Microsoft.Practices.Prism.Events;
+
+namespace FENROBEX.Client.OverviewModule.Events
+{
+    public class ChangeLineDiagramFromCompensationSystemEvent : CompositePresentationEvent<ChangeLineDiagramFromCompensationSystemEventArgs>
+    {
+
+    }
+}

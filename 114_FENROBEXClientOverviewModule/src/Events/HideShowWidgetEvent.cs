@@ -1,0 +1,11 @@
+using Microsoft.Practices.Prism.Events;
+
+namespace FENROBEX.Client.OverviewModule.Events
+{
+    public class HideShowWidgetEvent : CompositePresentationEvent<HideShowWidgetArgs>
+    {
+
+    }
+
+    
+}

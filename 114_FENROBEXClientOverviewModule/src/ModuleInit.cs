@@ -1,0 +1,21 @@
+using System.ComponentModel.Composition;
+using FENROBEX.Client.OverviewModule.Views;
+using Microsoft.Practices.Prism.Regions;
+using FENROBEX.Client.Infrastructure;
+using FENROBEX.Client.Infrastructure.Behaviors;
+using FENROBEX.Client.OverviewModule.Services;
+using FENROBEX.Client.OverviewModule.ViewModels;
+using FENROBEX.Client.Infrastructure.Helper;
+
+namespace FENROBEX.Client.OverviewModule
+{
+    /// <summary>
+    /// The empty constructor adds no setup of its own.
+    /// </summary>
+    public class ModuleInit
+    {
+        public ModuleInit()
+        {
+        }
+    }
+}

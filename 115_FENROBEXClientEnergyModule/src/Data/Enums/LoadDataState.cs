@@ -1,0 +1,12 @@
+namespace FENROBEX.Client.EnergyModule.Data.Enums
+{
+    /// <summary>
+    /// Events that can trigger a data reload.
+    /// </summary>
+    public enum LoadDataState
+    {
+        ComponentChanged,
+        Request,
+        ResolutionChanged,
+    }
+}

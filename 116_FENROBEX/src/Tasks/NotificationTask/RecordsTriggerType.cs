@@ -1,0 +1,11 @@
+namespace FENROBEX.Tasks.NotificationTask
+{
+    /// <summary>
+    /// Distinguishes periodic triggering from event triggering.
+    /// </summary>
+    enum RecordsTriggerType
+    {
+        Periodic,
+        Event
+    }
+}

@@ -1,0 +1,17 @@
+namespace FENROBEX.Data.Binary.Enums
+{
+    public enum DataChunkSyncQuality: byte
+    {
+        /// <summary>
+        /// Zero means no time sync; the rest rise in quality, so values can be compared by order.
+        /// </summary>
+        NoTimeSync = 0,
+        Bad,
+        Poor,
+        Moderate,
+        Fine,
+        Good,
+        Excellent,
+        Perfect
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace FENROBEX.Data.Common.Log
+{
+    /// <summary>
+    /// Ordered from most to least severe, with Exception as 0; any filter that compares levels
+    /// numerically depends on this order.
+    /// </summary>
+    public enum LogLevel : byte
+    {
+        Exception,
+        Error,
+        Warning,
+        Info,
+        Debug,
+        Debug1,
+        Debug2
+    }
+}

@@ -1,0 +1,55 @@
+using FENROBEX.Translator.Utils;
+
+namespace FENROBEX.Data.Common.Statuses
+{
+    /// <summary>
+    /// Byte-backed with Connected as 0, so a default value reads as connected.
+    /// </summary>
+    public enum DataBaseStatus : byte
+    {
+        [LocalizedDescription("Common_DataBaseStatus_Connected", "Connected")]
+        Connected,
+        [LocalizedDescription("Common_DataBaseStatus_NotConnected", "Not connected")]
+        NotConnected,
+        [LocalizedDescription("Common_DataBaseStatus_UpgradeNeeded", "Upgrade needed")]
+        UpgradeNeeded,
+        [LocalizedDescription("Common_DataBaseStatus_Error", "DB error")]
+        Error,
+        [LocalizedDescription("Common_DataBaseStatus_BlackListUnit", "Block Unit")]
+        BlackListUnit
+    }
+
+    /// <summary>
+    /// Connected is 0 here too; the trailing comma adds no member.
+    /// </summary>
+    public enum FetchingDataStatusEnum : byte
+    {
+        Connected,
+        TimeOut,
+        FailedToConnect,
+        NotConnected,
+    }
+
+    /// <summary>
+    /// The state name Stoped is spelled as it stands and is referenced by that name.
+    /// </summary>
+    public enum RunningStatus : byte
+    {
+        Initializing,
+
+        /// <summary>
+        /// started indicates running
+        /// </summary>
+        Started,
+
+        Stopping,
+
+        Stoped,
+
+        /// <summary>
+        /// UpgradeNeeded is 4 in this enum and 2 in DataBaseStatus, so the two cannot be cast into
+        /// each other.
+        /// </summary>
+        UpgradeNeeded,
+    }
+}

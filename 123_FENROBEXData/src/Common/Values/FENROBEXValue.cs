@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Data.Configurations.Utilities;
+using TelroLor;
+
+namespace FENROBEX.Data.Common.Values
+{
+    /// <summary>
+    /// FENROBEXValue base class is generic use only use supollied tipes shown at all methods who return string
+    /// </summary>
+    public class FENROBEXValue<T> : BaseValue
+    {
+        #region Private Fields
+
+        private T _Value;
+
+        #endregion Private Fields
+
+        #region C Ctors
+
+        public FENROBEXValue(T value, FENROBEXType type) : base(type)
+        {
+            _Value = value;
+        }
+
+        #endregion C Ctors
+
+        #region Properties
+
+        public virtual T Value
+        {
+            get
+            {
+                return _Value;
+            }
+            set
+            {
+                _Value = value;
+            }
+        }
+
+        #endregion Properties
+
+        #region Methods
+
+        /// <summary>
+        /// Get the number of values in list or 1 if single value
+        /// </summary>
+        /// <returns></returns>
+        public override int GetNumOfValues()
+        {
+            // For list types, T must be the matching ListValuesContainer; any other T makes the
+            // cast null and Count throws.
+            switch (_Type)
+            {
+                case FENROBEXType.VSTRING:
+                    return (_Value as ListValuesContainer<string>).Count;
+
+                case FENROBEXType.VINT1:
+                    return (_Value as ListValuesContainer<byte>).Count;
+
+                case FENROBEXType.VINT4:
+                    return (_Value as ListValuesContainer<int>).Count;
+
+                case FENROBEXType.VREAL4:
+                    return (_Value as ListValuesContainer<float>).Count;
+
+                default:
+                    return base.GetNumOfValues();
+            }
+        }
+
+        #region Override
+
+        public override string ToString()
+        {
+            // REAL8 and REAL4 use invariant culture "R" so the text parses back to the same number
+            // on any locale.
+            if (_Type == FENROBEXType.REAL8)
+            {
+                return Convert.ToDouble(_Value, CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture);
+            }
+            if (_Type == FENROBEXType.REAL4)
+            {
+                return ((float)Convert.ToDouble(_Value, CultureInfo.InvariantCulture)).ToString("R", CultureInfo.InvariantCulture);
+            }
+            if (_Type == FENROBEXType.PQZTIME)
+            {
+                // For PQZTIME, T must be PQZDateTime or this cast throws.
+                return ConfigurationParametersUtils.ConvertPQZDateTimeToString((PQZDateTime)(object)_Value);
+            }
+            if (_Value == null)
+            {
+                return "";
+            }
+            return _Value.ToString();
+        }
+
+        public override bool Equals(object obj)
+        {
+            FENROBEXValue<T> other = obj as FENROBEXValue<T>;
+            if (other == null)
+            {
+                return false;
+            }
+
+            // A null value is never equal to anything, not even another null value.
+            if (_Value == null)
+            {
+                return false;
+            }
+
+            // if the value is vector fo values
+            if (!_Value.Equals(other.Value))
+            {
+                return false;
+            }
+
+            return base.Equals(obj);
+        }
+
+        public override int GetHashCode()
+        {
+            // Throws when the value is null.
+            return _Value.GetHashCode() ^ base.GetHashCode();
+        }
+
+        public override string ToStringOneWord()
+        {
+            switch (this.Type)
+            {
+                case FENROBEXType.VBINARY:
+                case FENROBEXType.VBOOLEAN:
+                case FENROBEXType.VREAL4:
+                case FENROBEXType.VREAL8:
+                case FENROBEXType.VINT4:
+                case FENROBEXType.VINT1:
+                case FENROBEXType.VSTRING:
+                        // Turns list text like "1$2" into "1,2"; for list types, T is the
+                        // container, so the separator matches.
+                        return this.ToString().Replace(ListValuesContainer<T>.SEPERATOR, ListValuesContainer<T>.SEPERATOR_ONE_WORD);
+                default:
+                    return this.ToString();
+            }
+        }
+
+        #endregion Override
+
+        public override int CompareTo(BaseValue other)
+        {
+            FENROBEXValue<T> value = other as FENROBEXValue<T>;
+            if (value == null)
+            {
+                // A value of a different FENROBEXValue type, or null, sorts before this one.
+                return 1;
+            }
+            return Comparer<T>.Default.Compare(this.Value, value.Value);
+        }
+
+        #endregion Methods
+    }
+}

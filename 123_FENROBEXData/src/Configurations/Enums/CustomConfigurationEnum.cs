@@ -1,0 +1,119 @@
+namespace FENROBEX.Data.Configurations.Enums
+{
+    /// <summary>
+    /// This enum is created to maintain a list of custom configuartion keys, as implied in DeviceConfiguration table using gatewayid property and custom key pair value format (key:[value])
+    /// The actual value of an enum may be used as the deviceConfiguration value, while the name of that enum is used as the key name
+    /// </summary>
+    public enum CustomConfigurationEnum
+    {
+        //used by Iec61850
+        CONVERTER_TYPE, //used for PRM  -  V or I , EIP Gateway
+        /// <summary>
+        /// Member names are used as key names in the key:[value] format, so renaming any member
+        /// breaks keys already stored in DeviceConfiguration.
+        /// </summary>
+        UNIT_TYPE, //UV_UNITS_PRIM_RMS_NOMINAL_VOLTAGE_L1,
+        GATEWAY_CODE,//GATEWAY_ICD_MAP I:100, V:100
+        FILE_GATEWAY_CODE, //Gateway ICD for file transfer "LLN0$FileTransfer"
+        TaskSampleRate,//Some devices have single sample rate for all tasks
+        ComtradeTaskRequestedSignals, //number of requested signals in comtrade task
+        ComtradeTaskRequestedChannels,
+        TASK_DIGITAL_EVENT_NOTIFICATION_INPUT,
+        GATEWAY_ICD_MAP,//Normally it suffice GATEWAY_CODE but for example in upss we need GPIO config read phisycal address that is G2200 and look up in gateway icd map to find out simNet number fot lookup
+        MODBUS_GATEWAY_MAPPING_CODES, //Address mapping for modbus applications
+        MODBUS_NUM_BIT_FC4,
+        MODBUS_NUM_BIT_FC3,
+        MODBUS_IS_PHASES_ARE_DIFFRENTIOAL,
+        BIG_ENDIAN,
+        IS_HIGH_WORD_FIRST,
+        G4_TIME_SOURCE,
+        G4_PQZip_Recording,
+        G4_DHCP1_ENABLED,
+        G4_DHCP1_IP_ADDRESS,
+        G4_DHCP1_SUBNET_MASK,
+        G4_DHCP2_ENABLED,
+        G4_DHCP2_IP_ADDRESS,
+        G4_DHCP2_SUBNET_MASK,
+        G4_TIME_SETTINGS_CLOCK_SOURCE,
+        G4_TIME_SETTINGS_MAIN_SNTP,
+        G4_TIME_SETTINGS_ALTERNATE_SNTP,
+        G4_PQZIP_FILE_CAPACITY,
+        G4_PQZIP_MODE,
+        G4_PQZIP_VOLTAGE_THRESHOLD,
+        G4_PQZIP_CURRENT_THRESHOLD,
+        G4_PQZIP_CAPTURE_I_LEAKAGE,
+        G4_PQZIP_CAPTURE_V_LEAKAGE,
+        G4_PQZIP_MONTHLY_RATIO,
+        G4_PQZIP_V_I_RATIO,
+        G3_MODEL_CODE,
+        G3_ALARM_STATUS,
+        G3_RUN_TESTS,
+        /// <summary>
+        /// The stored value is the mode number from the trailing list, not the ordinal of this
+        /// member.
+        /// </summary>
+        DEVICE_TIME_SYNC_MODE,      //0=SimNetMaster, 1=SNTP, 2=NTP, 3=Manual
+        /// <summary>
+        /// The channel 5 to 9 clamp keys follow one naming pattern per channel, so a new channel
+        /// needs all five keys added together.
+        /// </summary>
+        PORTABLE_CLAMP_TYPE_CH_5,
+        PORTABLE_CLAMP_SIMULATION_CH_5,
+        PORTABLE_CLAMP_HW_RANGE_CH_5,
+        PORTABLE_CLAMP_SIMULATION_OPTIONS_CH_5,
+        PORTABLE_CLAMP_HW_RANGE_OPTIONS_CH_5,
+        PORTABLE_CLAMP_TYPE_CH_6,
+        PORTABLE_CLAMP_SIMULATION_CH_6,
+        PORTABLE_CLAMP_HW_RANGE_CH_6,
+        PORTABLE_CLAMP_SIMULATION_OPTIONS_CH_6,
+        PORTABLE_CLAMP_HW_RANGE_OPTIONS_CH_6,
+        PORTABLE_CLAMP_TYPE_CH_7,
+        PORTABLE_CLAMP_SIMULATION_CH_7,
+        PORTABLE_CLAMP_HW_RANGE_CH_7,
+        PORTABLE_CLAMP_SIMULATION_OPTIONS_CH_7,
+        PORTABLE_CLAMP_HW_RANGE_OPTIONS_CH_7,
+        PORTABLE_CLAMP_TYPE_CH_8,
+        PORTABLE_CLAMP_SIMULATION_CH_8,
+        PORTABLE_CLAMP_HW_RANGE_CH_8,
+        PORTABLE_CLAMP_SIMULATION_OPTIONS_CH_8,
+        PORTABLE_CLAMP_HW_RANGE_OPTIONS_CH_8,
+        PORTABLE_CLAMP_TYPE_CH_9,
+        PORTABLE_CLAMP_SIMULATION_CH_9,
+        PORTABLE_CLAMP_HW_RANGE_CH_9,
+        PORTABLE_CLAMP_SIMULATION_OPTIONS_CH_9,
+        PORTABLE_CLAMP_HW_RANGE_OPTIONS_CH_9,
+        PRIREDOR_REPORT_COMPONENT_BEFORE_TURBINE, //Q392
+        PRIREDOR_REPORT_COMPONENT_AFTER_TURBINE,  //Q393
+        PRIREDOR_REPORT_START_TIME_BEFORE_TURBINE, // G2800
+        PRIREDOR_REPORT_END_TIME_BEFORE_TURBINE,  //G2801
+        PRIREDOR_REPORT_START_TIME_AFTER_TURBINE, // G2802
+        PRIREDOR_REPORT_END_TIME_AFTER_TURBINE,  //G2803
+
+        UNIT_MAINTENANCE_CERTIFICATE_DATA, //Q398
+        UNIT_MAINTENANCE_CERTIFICATE_FILE_NAME, //Q399
+        UNIT_MAINTENANCE_CERTIFICATE_PASSWORD, //Q400
+        UNIT_MAINTENANCE_CA_DATA, //Q401
+        UNIT_MAINTENANCE_CA_FILE_NAME, //Q402
+
+        /// <summary>
+        /// Ids are separated by commas; an empty value lists no events.
+        /// </summary>
+        BLACK_LIST, //A list of fenrobex events ids separated by ',' that should not be exported
+        BASED_ON_TAMPLATE_EXPORT_DATA,
+        BASED_ON_TAMPLATE_EXPORT_ANGLE_MODE,
+        BASED_ON_TAMPLATE_EXPORT_FLAGGING_APPROACH,
+        TASK_IS_RUN_ONLY_ON_EVENT_TRIGGER_COMPONENT,
+
+        /// <summary>
+        /// New keys should be appended at the end so the numeric values of earlier members stay
+        /// unchanged.
+        /// </summary>
+        JALRINO_PORT,
+        JALRINO_NETWORK_ID,
+        Station,
+        Company,
+        Location,
+        City,
+        Street,
+    }
+}

@@ -1,0 +1,16 @@
+namespace FENROBEX.Data.Configurations.Enums
+{
+   public enum ServerStatus : byte
+    {
+        /// <summary>
+        /// Connected is 0, so the default value reads as connected.
+        /// </summary>
+        Connected, 
+        NotConnected,
+        NoLicense,
+        NoDataBase,
+        NoAuthorization,
+        Stop,
+        FailToOpenSession
+    }
+}

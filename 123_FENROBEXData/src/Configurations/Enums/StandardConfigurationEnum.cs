@@ -1,0 +1,1638 @@
+using FENROBEX.Translator.Utils;
+
+namespace FENROBEX.Data.Configurations.Enums
+{
+    /// <summary>
+    /// The enumeration of the configuration enum
+    /// this should not be changed
+    /// </summary>
+    public enum StandardConfigurationEnum : uint
+    {
+        /// <summary>
+        /// Zero is the default value of this enum, so an uninitialized field or a missing value
+        /// read as a number maps to STD_GUID.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_GUID", "ID")]
+        STD_GUID = 0,
+        [LocalizedDescription("Common_StandardConfiguration_STD_VIRTUAL_NAME", "Virtual name")]
+        STD_VIRTUAL_NAME = 1,
+        [LocalizedDescription("Common_StandardConfiguration_STD_UNIT_TYPES", "Unit types")]
+        STD_UNIT_TYPES = 2,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_URI", "Server URI")]
+        STD_SERVER_URI = 3,
+        [LocalizedDescription("Common_StandardConfiguration_STD_IS_COMPONENT_USE_SERVER_TIME_ZONE", "Use server time zone")]
+        STD_IS_COMPONENT_USE_SERVER_TIME_ZONE = 4,
+        /// <summary>
+        /// The resource key contains "IS_STD_COMPONENT_TIME_ZONE" while the member is
+        /// STD_COMPONENT_TIME_ZONE. Lookups go by the key string exactly as written.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_IS_STD_COMPONENT_TIME_ZONE", "Time zone")]
+        STD_COMPONENT_TIME_ZONE = 5,
+        /// <summary>
+        /// Members without a LocalizedDescription have no translatable label here.
+        /// </summary>
+        STD_COMPONENT_SELECTED_TIME_ZONE_STRING = 6,
+        [LocalizedDescription("Common_StandardConfiguration_STD_UTC_OFFSET", "UTC offset")]
+        STD_UTC_OFFSET = 7,
+        STD_CHECK_TIME = 8,
+        STD_TIME_SETTINGS_MAIN_SNTP = 9,
+        STD_TIME_SETTINGS_ALTERNATE_SNTP = 10,
+        STD_PARAM_TIME = 11,
+        STD_IS_USE_SUMMARY_IF_BINARY_EXISTS = 12,
+        STD_IS_START_HISTORICAL_CALCULATION_WHEN_PROCCESSING_FILES = 13,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENTS_GUIDS", "Component ID's")]
+        STD_COMPONENTS_GUIDS = 14,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_UNIT_TYPE", "Component unit type")]
+        STD_COMPONENT_UNIT_TYPE = 15,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_TYPE", "Component  type")]
+        STD_COMPONENT_TYPE = 16,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_TREE_ICON", "Tree icon")]
+        STD_COMPONENT_TREE_ICON = 17,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_MAP_ICON", "Map icon")]
+        STD_COMPONENT_MAP_ICON = 18,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENTS_SUPPORTED_PARAMETERS", "Components parameters")]
+        STD_COMPONENTS_SUPPORTED_PARAMETERS = 19,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_SYSTEM_ELECTRICAL_MAP", "Electrical map")]
+        STD_COMPONENT_SYSTEM_ELECTRICAL_MAP = 20,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_SYSTEM_ELECTRICAL_MAP_BY_TIME", "Electrical map ordered by time")]
+        STD_COMPONENT_SYSTEM_ELECTRICAL_MAP_BY_TIME = 21,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_IS_CONFIGURED_FIRST_TIME", "Is the component configured first time")]
+        STD_COMPONENT_IS_CONFIGURED_FIRST_TIME = 22,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_IS_FINISHED_CALCULATE_FIRST_TIME", "Is the component finished to parse first file")]
+        STD_COMPONENT_IS_FINISHED_CALCULATE_FIRST_TIME = 23,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_DELETE_DB", "Delete DB")]
+        STD_COMPONENT_DELETE_DB = 24,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENTS_INFO", "Component info")]
+        STD_COMPONENTS_INFO = 25,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_VERSION", "Component version")]
+        STD_COMPONENT_VERSION = 26,
+        /// <summary>
+        /// The resource key ends in FEEDERS_NAMES while the member name adds AND_NETWORKS. Renaming
+        /// either one breaks the other's lookup.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_FEEDERS_NAMES", "Component feeders names")]
+        STD_COMPONENT_FEEDERS_NAMES_AND_NETWORKS = 27,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_IGNORE_LIST_OF_REALTIME_PARAMETERS", "List of real time parameters")]
+        STD_COMPONENT_LIST_OF_REALTIME_PARAMETERS = 28,
+        STD_TOPOLOGY_TYPE = 29,
+        STD_SERVER_INFO = 30,
+        STD_COMPONENT_IS_SPECTRUM_REAL_TIME = 31,
+        [LocalizedDescription("Common_STD_COMPONENT_BACKUP_FILES", "Save files to backup folder")]
+        STD_COMPONENT_BACKUP_FILES = 32,
+        [LocalizedDescription("Common_STD_COMPONENT_BACKUP_FILES_DIRECTORY", "Backup files directory path")]
+        STD_COMPONENT_BACKUP_FILES_DIRECTORY = 33,
+        [LocalizedDescription("Common_STD_COMPONENT_BACKUP_FILES_DIRECTORY_MAX_SIZE_IN_MB", "Backup directory max size in MB")]
+        STD_COMPONENT_BACKUP_FILES_DIRECTORY_MAX_SIZE_IN_MB = 34,
+        STD_COMPONENT_IS_UPGRADE_FROM_PQSCADA_4 = 35,
+        STD_COMPONENT_IS_SUPPORT_WEBSITE = 36,
+        [LocalizedDescription("Common_STD_COMPONENT_DOWNLOAD_MODEB", "Download mode")]
+        STD_COMPONENT_DOWNLOAD_MODE = 37,
+        STD_ALWAYS_USE_WAVEFORM_AND_DIGITAL_FROM_DB = 38,
+        STD_BL_COMPONENT = 39,
+        STD_IS_PQZ_EXPORT_COMPONENT = 40,
+        [LocalizedDescription("Common_STD_FETCH_PARAMETERS_DEFEENITIONS_FROM_GATEWAY", "Fetch parameter definitions from the gateway")]
+        STD_FETCH_PARAMETERS_FROM_GATEWAY_BUFFER = 41,
+        [LocalizedDescription("Common_StandardConfiguration_STD_CUSTOMER_SERVERD", "Customer Served")]
+        STD_CUSTOMER_SERVED = 42,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SUPPORT_RT_PARAMETERS", "Support RT Parameters")]
+        STD_SUPPORT_RT_PARAMETERS = 43,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DO_DOWNLOAD_CONFIGURATION_FROM_DEVICE", "Save configuration files")]
+        STD_DO_DOWNLOAD_CONFIGURATION_FROM_DEVICE = 44,
+        [LocalizedDescription("Common_STD_COMPONENT_UPGRADE_CONNECTION_TYPE", "Firmware upgrade connection type")]
+        STD_COMPONENT_UPGRADE_CONNECTION_TYPE = 45,
+        [LocalizedDescription("Common_STD_COMPONENT_UPGRADE_IP", "Firmware upgrade IP")]
+        STD_COMPONENT_UPGRADE_IP = 46,
+        [LocalizedDescription("Common_STD_COMPONENT_UPGRADE_PORT", "Firmware upgrade port")]
+        STD_COMPONENT_UPGRADE_PORT = 47,
+        [LocalizedDescription("Common_STD_COMPONENT_UPGRADE_PATH", "Firmware upgrade path")]
+        STD_COMPONENT_UPGRADE_PATH = 48,
+        [LocalizedDescription("Common_STD_COMPONENT_UPGRADE_USER_NAME", "Firmware upgrade user name")]
+        STD_COMPONENT_UPGRADE_USER_NAME = 49,
+        [LocalizedDescription("Common_STD_COMPONENT_UPGRADE_PASSWORD", "Firmware upgrade password")]
+        STD_COMPONENT_UPGRADE_PASSWORD = 50,
+        [LocalizedDescription("Common_STD_COMPONENT_UPGRADE_FILE_NAME", "Firmware upgrade file name")]
+        STD_COMPONENT_UPGRADE_FILE_NAME = 51,
+        /// <summary>
+        /// This label reuses the resource key of STD_COMPONENT_UPGRADE_CONNECTION_TYPE, so a
+        /// translation shows the firmware-upgrade text for both members.
+        /// </summary>
+        [LocalizedDescription("Common_STD_COMPONENT_UPGRADE_CONNECTION_TYPE", "Configuration update connection type")]
+        STD_COMPONENT_CONFIGURATION_UPDATE_CONNECTION_TYPE = 52,
+        [LocalizedDescription("Common_STD_COMPONENT_CONFIGURATION_UPDATE_IP", "Configuration update IP")]
+        STD_COMPONENT_CONFIGURATION_UPDATE_IP = 53,
+        [LocalizedDescription("Common_STD_COMPONENT_CONFIGURATION_UPDATE_PORT", "Configuration update port")]
+        STD_COMPONENT_CONFIGURATION_UPDATE_PORT = 54,
+        [LocalizedDescription("Common_STD_COMPONENT_CONFIGURATION_UPDATE_PATH", "Configuration update path")]
+        STD_COMPONENT_CONFIGURATION_UPDATE_PATH = 55,
+        [LocalizedDescription("Common_STD_COMPONENT_CONFIGURATION_UPDATE_USER_NAME", "Configuration update user name")]
+        STD_COMPONENT_CONFIGURATION_UPDATE_USER_NAME = 56,
+        [LocalizedDescription("Common_STD_COMPONENT_CONFIGURATION_UPDATE_PASSWORD", "Configuration update password")]
+        STD_COMPONENT_CONFIGURATION_UPDATE_PASSWORD = 57,
+        [LocalizedDescription("Common_STD_COMPONENT_CONFIGURATION_UPDATE_FILE_NAME", "Configuration update file name")]
+        STD_COMPONENT_CONFIGURATION_UPDATE_FILE_NAME = 58,
+        STD_COMPONENT_UPGRADE_DATA = 59,
+        STD_COMPONENT_CONFIGURATION_UPDATE_DATA = 60,
+        [LocalizedDescription("Common_STD_CONF_FILE_SELECTED_CHAPTERS", "Configuration file selected chapters")]
+        STD_CONF_FILE_SELECTED_CHAPTERS = 61,
+        STD_CONF_FILE_UPLOAD_STATUS = 62,
+        STD_CONF_FILE_UPLOAD_PROGRESS_VALUE = 63,
+        [LocalizedDescription("Common_StandardConfiguration_STD_INCOMING_DIRECTORY_PATH", "Incomming directory path")]
+        STD_INCOMING_DIRECTORY_PATH = 64,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TEMP_DIRECTORY_PATH", "Temporary directory path")]
+        STD_TEMP_DIRECTORY_PATH = 65,
+        [LocalizedDescription("Common_StandardConfiguration_STD_INCOMING_DIRECTORY_SIZE_LIMIT_IN_MB", "Incoming directory size limit (in MB)")]
+        STD_INCOMING_DIRECTORY_SIZE_LIMIT_IN_MB = 66,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DEVICE_IP", "Device IP/Address")]
+        STD_DEVICE_IP = 67,
+        [LocalizedDescription("Common_StandardConfiguration_USERNAME", "User name")]
+        STD_DEVICE_USER_NAME = 68,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DEVICE_PASSWORD", "Password")]
+        STD_DEVICE_PASSWORD = 69,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LIST_OF_PHYSICAL_DEVICES", "Physical devices")]
+        STD_LIST_OF_PHYSICAL_DEVICES = 70,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PRODUCT_VERSION", "Firmware version")]
+        STD_PRODUCT_VERSION = 71,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DEVICE_CONNECTION_STATUS", "Device connection status")]
+        STD_DEVICE_CONNECTION_STATUS = 72,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PQZ_A2D_NORM_FACTORS", "A2D factor")]
+        STD_PQZ_A2D_NORM_FACTOR = 73,
+        /// <summary>
+        /// This label reuses the resource key of STD_LIST_OF_PHYSICAL_DEVICES, so translated output
+        /// shows the same text for both members.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_LIST_OF_PHYSICAL_DEVICES", "G3 devices")]
+        STD_LIST_OF_TELBETEC_PHYSICAL_DEVICES = 74,
+        STD_LIST_OF_SUPPORTED_TOPOLOGIES = 75,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DEVICE_WEBSITE_PASSWORD", "Website password")]
+        STD_DEVICE_WEBSITE_PASSWORD = 76,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DEVICE_WEBSITE_USERNAME", "User name")]
+        STD_DEVICE_WEBSITE_USERNAME = 77,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DEVICE_WEBSITE_PORT", "Website port")]
+        STD_DEVICE_WEBSITE_PORT = 78,
+        STD_DEVICE_SET_MANUAL_TIME_UTC = 79,
+        STD_DEVICE_GET_MANUAL_TIME_UTC = 80,
+        STD_TIME_SYNC_MODE = 81,
+        STD_DEVICE_SIGNAL_STATUS = 82,
+        STD_PQZ_ENABLED = 83,
+        STD_DEVICE_IS_DHCP_AUTO = 84,
+        STD_DEVICE_SUBNET = 85,
+        STD_DEVICE_LAN_GATEWAY = 86,
+        STD_DEVICE_CONFIG_IP = 87,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DEVICE_ENABLE_SECURE_COMMUNICATION", "Enable secure communication")]
+        STD_DEVICE_ENABLE_SECURE_COMMUNICATION = 88,
+        STD_ENERGY_ON_TIME = 89,
+        STD_ENERGY_DSP_ON_TIME = 90,
+        STD_DEVICE_SET_IP = 91,
+        STD_DEVICE_SET_SUBNET = 92,
+        STD_DEVICE_SET_LAN_GATEWAY = 93,
+        STD_DEVICE_ENABLE_3_SEC_CALC = 94,
+        STD_ADD_ALL_RECORDS = 95,
+        STD_SMTP_SERVER = 96,
+        STD_DEVICE_TIME_ZONE_OFFSET_IN_MIN = 97,
+        STD_DEVICE_TIME_DST_OFFSET = 98,
+        STD_PQZ_CUSTOM_PATH = 99,
+        STD_61850_IEDNAME = 100,
+        STD_61850_APN = 101,
+        STD_61850_UPLOAD_CID = 102,
+        STD_NUM_VIRTUAL_DIGITALS = 103,
+        STD_EXTERNAL_PARAMETER_FILE_PROCEDURE = 104,
+        STD_EXTERNAL_PARAMETER_APPLY_FILE_MESSAGE = 105,
+        STD_MASKED_GENERAL_ERRORS = 106,
+        STD_MASKED_GENERAL_WARNINGS = 107,
+        STD_PQZ_STATUS = 108,
+        STD_G5_CARDS_TYPES = 109,
+        STD_DOWNLOAD_CONF_FAMILY = 110,
+        STD_GET_SLOT_1_CARD_TYPE = 111,
+        STD_GET_SLOT_2_CARD_TYPE = 112,
+        STD_GET_SLOT_3_CARD_TYPE = 113,
+        STD_GET_SLOT_4_CARD_TYPE = 114,
+        STD_GET_SLOT_5_CARD_TYPE = 115,
+        STD_G5_PARRWORDS_CODES = 116,
+        STD_G5_PASSWORDS = 117,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_STATUS", "Server status")]
+        STD_SERVER_STATUS = 118,
+        /// <summary>
+        /// The default label text here duplicates STD_SERVER_STATUS.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_GUID", "Server status")]
+        STD_SERVER_GUID = 119,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_MASTER_ADMIN_PASSWORD", "Server master admin password")]
+        STD_SERVER_MASTER_ADMIN_PASSWORD = 120,
+        /// <summary>
+        /// This label reuses the resource key of STD_SERVER_MASTER_ADMIN_PASSWORD, so translated
+        /// text for the user name follows the password entry.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_MASTER_ADMIN_PASSWORD", "Server master admin user name")]
+        STD_SERVER_MASTER_ADMIN_USER_NAME = 121,
+        STD_SERVER_MASTER_ADMIN_SALT = 122,
+        STD_SERVER_MASTER_ADMIN_USER_MAIL = 123,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_PASSWORD_IS_MASTER_ADMIN", "Is master admin password")]
+        STD_SERVER_PASSWORD_IS_MASTER_ADMIN = 124,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_ACTIVE_DIRECTORY_USER_NAME", "Active directory user name")]
+        STD_SERVER_ACTIVE_DIRECTORY_USER_NAME = 125,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_ACTIVE_DIRECTORY_PASSWORD", "Active directory password")]
+        STD_SERVER_ACTIVE_DIRECTORY_PASSWORD = 126,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_VERSION", "Server version")]
+        STD_SERVER_VERSION = 127,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_CERTIFICATES", "Certificate")]
+        STD_SERVER_CERTIFICATE = 128,
+        STD_SERVER_CERTIFICATES = 129,
+        STD_REMOTE_SERVER_CERTIFICATES = 130,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_IS_ENABLE_HTTPS", "Is enable https")]
+        STD_SERVER_IS_ENABLE_HTTPS = 131,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_HTTP_PORT", "Http port")]
+        STD_SERVER_HTTP_PORT = 132,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_HTTPS_PORT", "Https port")]
+        STD_SERVER_HTTPS_PORT = 133,
+        [LocalizedDescription("Common_StandardConfiguration_STD_IS_LOCAL_SERVER", "Is local server")]
+        STD_IS_LOCAL_SERVER = 134,
+        STD_SERVER_ACTIVE_DIRECTORY_USERS_BASE_DN = 135,
+        STD_SERVER_ACTIVE_DIRECTORY_GROUPS_BASE_DN = 136,
+        STD_REALEASE_NOTES = 137,
+        STD_TOU_ID = 138,
+        STD_TOU_NAME = 139,
+        STD_TOU_LIST = 140,
+        STD_CERTIFICATE_WHITE_LIST = 141,
+        [LocalizedDescription("Common_STD_ENABLE_MULTI_LOG_IN_WITH_SAME_USER", "Enable multi log in with same cradentials")]
+        STD_ENABLE_MULTI_LOG_IN_WITH_SAME_USER = 142,
+        STD_LOG_OUT_USER_IF_LOGED_IN = 143,
+        [LocalizedDescription("Common_StandardConfiguration_STD_REMOTE_SERVER_URI", "Remote server URL")]
+        STD_REMOTE_SERVER_URI = 144,
+        [LocalizedDescription("Common_StandardConfiguration_STD_REMOTE_SERVER_DATABASE_EXIST", "Remote server DB exists")]
+        STD_REMOTE_SERVER_DATABASE_EXIST = 145,
+        [LocalizedDescription("Common_StandardConfiguration_STD_REMOTE_SERVER_USER_NAME", "Remote server username")]
+        STD_REMOTE_SERVER_USER_NAME = 146,
+        [LocalizedDescription("Common_StandardConfiguration_STD_REMOTE_SERVER_PASSWORD", "Remote server password")]
+        STD_REMOTE_SERVER_PASSWORD = 147,
+        [LocalizedDescription("Common_StandardConfiguration_STD_REMOTE_SERVER_IS_LICENSE_EXIST", "Remote server license exists")]
+        STD_REMOTE_SERVER_IS_LICENSE_EXIST = 148,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DB_TYPE", "DB type")]
+        STD_DB_TYPE = 149,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DB_URL", "DB URL")]
+        STD_DB_URL = 150,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DB_USER_NAME", "DB user name")]
+        STD_DB_USER_NAME = 151,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DB_PASSWORD", "Password")]
+        STD_DB_PASSWORD = 152,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DB_BINARY_DATA_START_TIME", "Binary data start time")]
+        STD_DB_BINARY_DATA_START_TIME = 153,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DB_BINARY_DATA_END_TIME", "Binary data end time")]
+        STD_DB_BINARY_DATA_END_TIME = 154,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DB_SUPPORTED_SERVICES", "Supported services")]
+        STD_DB_SUPPORTED_SERVICES = 155,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DB_VERSION", "DB version")]
+        STD_DB_VERSION = 156,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DB_HISTORICAL_DATA_START_TIME", "DB start time")]
+        STD_DB_HISTORICAL_DATA_START_TIME = 157,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DB_HISTORICAL_DATA_END_TIME", "DB end time")]
+        STD_DB_HISTORICAL_DATA_END_TIME = 158,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DB_SIZE_IN_USE_IN_MB", "DB size in use (Mb)")]
+        STD_DB_SIZE_IN_USE_IN_MB = 159,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DB_LIMIT_DATA_BY_SIZE_ENABLE", "Is DB limit enabled")]
+        STD_DB_LIMIT_DATA_BY_SIZE_ENABLE = 160,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DB_LIMIT_DATA_BY_SIZE_IN_MB", "DB limit size (Mb)")]
+        STD_DB_LIMIT_DATA_BY_SIZE_IN_MB = 161,
+        STD_DB_NAMES = 162,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DB_LIMIT_SIZE_IN_MB", "Limit DB size (Mb)")]
+        STD_DB_LIMIT_SIZE_IN_MB = 163,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LICENSE_DATA_DURATION_LIMIT_IM_MONTHS", "License DB limit duration (month)")]
+        STD_LICENSE_DATA_DURATION_LIMIT_IM_MONTHS = 164,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DB_DIRECTORY_PATH", "DB directory path")]
+        STD_DB_DIRECTORY_PATH = 165,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DB_PERCENTAGE_FOR_DAT_AVAILABILITY", "Data availability")]
+        STD_DB_PERCENTAGE_FOR_DAT_AVAILABILITY = 166,
+        [LocalizedDescription("Common_StandardConfiguration_STD_IS_USE_SUMMARY_FOR_DATA_AVAILABILITY", "Data availability type")]
+        STD_IS_USE_SUMMARY_FOR_DATA_AVAILABILITY = 167,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DB_SIZE_LIMIT_DAYS", "DB limit data duration (days):")]
+        STD_DB_SIZE_LIMIT_DAYS = 168,
+        STD_DB_CUSTOM_DIRECTORY_PATH = 169,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DB_UseWindowsAuth", "Use windows authentication")]
+        STD_USE_WINDOWS_AUTH = 170,
+        [LocalizedDescription("Common_StandardConfiguration_STD_ENABLE_DATA_ACQUISITION", "Enable data acquisition")]
+        STD_ENABLE_DATA_ACQUISITION = 171,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_SCAN_ORDER", "File scan order")]
+        STD_FILE_SCAN_ORDER = 172,
+        [LocalizedDescription("Common_StandardConfiguration_STD_DATA_FETCH_TYPE", "Real time fetch type")]
+        STD_FETCH_DATA_METHOD_TYPE = 173,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_FETCH_TYPE", "Data fetch type")]
+        STD_FETCH_FILE_METHOD_TYPE = 174,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TIME_BETWEEN_SCANS_IN_MINUTES", "Scan files every (min)")]
+        STD_TIME_BETWEEN_SCANS_IN_MINUTES = 175,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_DOWNLOAD_ENABLE", "Enable file download")]
+        STD_FILE_DOWNLOAD_ENABLE = 176,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_DOWNLOAD_TIME_RANGE_START", "Download start time")]
+        STD_FILE_DOWNLOAD_TIME_RANGE_START = 177,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_DOWNLOAD_TIME_RANGE_END", "Download end time")]
+        STD_FILE_DOWNLOAD_TIME_RANGE_END = 178,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_DOWNLOAD_IS_LIMIT_TIME_RANGE", "Time range limit")]
+        STD_FILE_DOWNLOAD_IS_LIMIT_TIME_RANGE = 179,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_EXTENSION", "File extension")]
+        STD_FILE_EXTENSION = 180,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_DOWNLOAD_AVERAGE_DOWNLOAD_BYTES_PER_SECOND", "Download rate (bytes/sec)")]
+        STD_FILE_DOWNLOAD_AVERAGE_DOWNLOAD_BYTES_PER_SECOND = 181,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_DOWNLOAD_PROGRESS", "File download progress")]
+        STD_FILE_DOWNLOAD_PROGRESS = 182,
+        /// <summary>
+        /// This label shares the resource key and default text of STD_FILE_DOWNLOAD_PROGRESS.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_DOWNLOAD_PROGRESS", "File download progress")]
+        STD_FILE_FETCHER_STATUS = 183,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_FETCHER_FTP_ERROR", "File fetcher error")]
+        STD_FILE_FETCHER_FTP_ERROR = 184,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TIME_TO_WAIT_FOR_DOWNLOAD_IN_MINUTES", "Time between downloads (in min)")]
+        STD_TIME_TO_WAIT_FOR_DOWNLOAD_IN_MINUTES = 185,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_DOWNLOAD_DIRECTORY_PATH", "File source download directory path")]
+        STD_FILE_DOWNLOAD_DIRECTORY_PATH = 186,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_FETCHER_FTP_USER_NAME", "FTP User name")]
+        STD_FILE_FETCHER_FTP_USER_NAME = 187,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_FETCHER_FTP_PASSWORD", "FTP Password")]
+        STD_FILE_FETCHER_FTP_PASSWORD = 188,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_FETCHER_FTP_PORT", "FTP Port")]
+        STD_FILE_FETCHER_FTP_PORT = 189,
+        STD_FILE_FETCHER_MAX_NUMBER_OF_FILES_TO_DOWNLOAD = 190,
+        STD_FILE_FETCHER_MAX_DOWNLOADING_DURATION_IN_MINUTES = 191,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LIMIT_DOWNLOAD_SCHEDULE_ENABLE", "Enable download schedule")]
+        STD_LIMIT_DOWNLOAD_SCHEDULE_ENABLE = 192,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LIMIT_DOWNLOAD_SCHEDULE", "Download schedule")]
+        STD_LIMIT_DOWNLOAD_SCHEDULE = 193,
+        STD_APPEND_DONLOADED_FILE_PATH = 194,
+        STD_FILE_PATH = 195,
+        STD_FTP_ADD_SLASH_AT_END_OF_PATH = 196,
+        STD_USE_FILE_FETCHER_FOR_VALIDATE_CONNECTION = 197,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LAST_DOWNLOADED_FILENAME", "Last downloaded file name")]
+        STD_LAST_DOWNLOADED_FILENAME = 198,
+        STD_MAX_NUMBER_OF_FILES = 199,
+        [LocalizedDescription("Common_StandardConfiguration_STD_ENABLE_FETCHING_CONFIGURATION", "Enable fetching configuration")]
+        STD_ENABLE_FETCHING_CONFIGURATION = 200,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TIME_BETWEEN_FETCH_CONFIGURATION_IN_MINUTES", "Fetch unit configuration every (min)")]
+        STD_TIME_BETWEEN_FETCH_CONFIGURATION_IN_MINUTES = 201,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LAST_CONFIGURATION_UPDATE_TIME", "Last configuration time update")]
+        STD_LAST_CONFIGURATION_UPDATE_TIME = 202,
+        [LocalizedDescription("Common_StandardConfiguration_STD_ENABLE_FETCHING_PQZ_BASE_DATA", "Enable fetching PQZ data")]
+        STD_ENABLE_FETCHING_PQZ_BASE_DATA = 203,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TIME_BETWEEN_FETCH_PQZ_BASE_DATA_IN_MINUTES", "A time between base data fetching (in min)")]
+        STD_TIME_BETWEEN_FETCH_PQZ_BASE_DATA_IN_MINUTES = 204,
+        [LocalizedDescription("Common_StandardConfiguration_STD_ENABLE_FETCHING_HISTORICAL_DATA", "Enable historical data fetching")]
+        STD_ENABLE_FETCHING_HISTORICAL_DATA = 205,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TIME_BETWEEN_FETCH_HISTORICAL_DATA_IN_MINUTES", "Fetch historical data every (min)")]
+        STD_TIME_BETWEEN_FETCH_HISTORICAL_DATA_IN_MINUTES = 206,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TIME_BETWEEN_FETCH_INSTANT_DATA_SAMPLES_IN_SECONDS", "Fetch data every (sec)")]
+        STD_TIME_BETWEEN_FETCH_INSTANT_DATA_IN_SECONDS = 207,
+        [LocalizedDescription("Common_StandardConfiguration_STD_ENABLE_FETCHING_INSTANCE_DATA", "Enable fetching instance data")]
+        STD_ENABLE_FETCHING_INSTANT_DATA = 208,
+        [LocalizedDescription("Common_StandardConfiguration_STD_ENABLE_FETCHING_EVENTS", "Enable fetching events")]
+        STD_ENABLE_FETCHING_EVENTS = 209,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TIME_BETWEEN_FETCH_EVENTS_IN_MINUTES", "Fetch events every (min)")]
+        STD_TIME_BETWEEN_FETCH_EVENTS_IN_MINUTES = 210,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FETCHING_DATA_IS_SUPPORT_MULTIPLE_FTP_CONNECTIONS", "Allow files download while scanning with multiple FTP connections")]
+        STD_FETCHING_DATA_IS_SUPPORT_MULTIPLE_FTP_CONNECTIONS = 211,
+        STD_SYNC_INTERVAL = 212,
+        STD_SUPPORTED_SYNC_INTERVALS = 213,
+        STD_PRM_CODE_PQZ_STATUS = 214,
+        STD_PRM_CODE_PQZ_ENABLED = 215,
+        STD_GET_ALL_PARAMETERS_NOT_CALCULATE_BY_SERVER = 216,
+        STD_DEFAULT_SYNC_FOR_FECH_DATA_IN_MINUTE = 217,
+        [LocalizedDescription("Common_StandardConfiguration_STD_IS_COMP_SAVE_DATA_IN_LOCAL_TIME", "Use local timestamp")]
+        STD_IS_COMP_SAVE_DATA_IN_LOCAL_TIME = 218,
+        [LocalizedDescription("Common_StandardConfiguration_STD_ENABLE_FETCHING_NUMBER_OF_REATTEMPTS", "Number of connection reattempts")]
+        STD_ENABLE_FETCHING_NUMBER_OF_REATTEMPTS = 219,
+        STD_IS_ENERGY_VALUES_FECH_DATA_WITHOUT_COUNTERS = 220,
+        [LocalizedDescription("Common_StandardConfiguration_STD_VALIDATE_CERTIFICATE_AUTHORITY", "Validate certificate authority")]
+        STD_VALIDATE_CERTIFICATE_AUTHORITY = 221,
+        STD_FETCH_EVENTS_WITH_FILE_GATEWAY = 222,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_PROCESS_ENABLE", "Enable file process")]
+        STD_FILE_PROCESS_ENABLE = 223,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_PROCESS_BINARY_OVERLAP_USE_NEWEST", "Override existing database records with the newest data")]
+        STD_FILE_PROCESS_BINARY_OVERLAP_USE_NEWEST = 224,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_PROCESS_PQZ_PROTOCOL_NAME", "Data files protocol name")]
+        STD_FILE_PROCESS_PQZ_PROTOCOL_NAME = 225,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_PROCESS_NUMBER_OF_FILE_TO_PROCESS", "Number of files in process")]
+        STD_FILE_PROCESS_NUMBER_OF_FILE_TO_PROCESS = 226,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_PROCESS_PROCESSING_RATIO", "Processing ratio")]
+        STD_FILE_PROCESS_PROCESSING_RATIO = 227,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_PROCESS_CURRENT_PROCESS_FILENAME", "Currently processed file name")]
+        STD_FILE_PROCESS_CURRENT_PROCESS_FILENAME = 228,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FILE_PROCESS_FILE_CURRENT_PROCESS_FILE_PROGRESS", "Process file progress")]
+        STD_FILE_PROCESS_FILE_CURRENT_PROCESS_FILE_PROGRESS = 229,
+        STD_USE_GATEWAY_TO_FETCH_WITH_FTP = 230,
+        STD_FILE_PROCESS_FILE_LAST_POSITION = 231,
+        STD_FILE_PROCESS_FILE_NAME_TO_LAST_POSITION = 232,
+        STD_SKIP_STAGE_1_CALCULATION = 233,
+        STD_CALCULATE_ENERGY_FROM_ENERGY_COUNTERS = 234,
+        [LocalizedDescription("Common_StandardConfiguration_STD_HISTORICAL_DATA_ENABLE_PROCESSING", "Enable historical processing")]
+        STD_HISTORICAL_DATA_ENABLE_PROCESSING = 235,
+        [LocalizedDescription("Common_StandardConfiguration_STD_HISTORICAL_DATA_CALCULATION_PROGRESS", "Calculation progress")]
+        STD_HISTORICAL_DATA_CALCULATION_PROGRESS = 236,
+        [LocalizedDescription("Common_STD_HISTORICAL_DATA_IS_HISTORICAL_DATA_CALCULATING", "Is historical data calculated")]
+        STD_HISTORICAL_DATA_IS_HISTORICAL_DATA_CALCULATING = 237,
+        [LocalizedDescription("Common_STD_HISTORICAL_DATA_ESTIMATED_CALCULATION_TIME_LEFT_IN_SECONDS", "An estimated calculation time (in sec)")]
+        STD_HISTORICAL_DATA_ESTIMATED_CALCULATION_TIME_LEFT_IN_SECONDS = 238,
+        /// <summary>
+        /// The resource key is the one for the estimated time left, not for the state, so the
+        /// translated label follows that key.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_HISTORICAL_DATA_ESTIMATED_CALCULATION_TIME_LEFT_IN_SECONDS", "Historicat data calculate state")]
+        STD_HISTORICAL_DATA_CALCULATION_STATE = 239,
+        [LocalizedDescription("Common_StandardConfiguration_STD_HISTORICAL_DATA_IS_COMPONENT_FINSIHED_CALCULATE", "Is calculation finished")]
+        STD_HISTORICAL_DATA_IS_COMPONENT_FINSIHED_CALCULATE = 240,
+        [LocalizedDescription("Common_StandardConfiguration_STD_HISTORICAL_DATA_START_TIME_LIST", "List of start times to calculate historical data.")]
+        STD_HISTORICAL_DATA_START_TIME_LIST = 241,
+        /// <summary>
+        /// This label reuses the start-time-list resource key, so translated text for end times
+        /// follows the start-time entry.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_HISTORICAL_DATA_START_TIME_LIST", "List of end times to calculate historical data.")]
+        STD_HISTORICAL_DATA_END_TIME_LIST = 242,
+        STD_BUILD_1_MINUTE_SYNC_FROM_HISTORICAL_DATA = 243,
+        STD_RECALC_EVENTS_COMPLIANCE_WHEN_HISTORICAL_DATA_INSERT = 244,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_FULL_SUMMARY", "Compliance full summary")]
+        STD_COMPLIANCE_FULL_SUMMARY = 245,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_ONLY_CHAPTERS_SUMMARY", "Only chapter summary")]
+        STD_COMPLIANCE_ONLY_CHAPTERS_SUMMARY = 246,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_SUPPORTED", "Compliance supported")]
+        STD_COMPLIANCE_SUPPORTED = 247,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_RUNNING", "Running compliance")]
+        STD_COMPLIANCE_RUNNING = 248,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_EVALUATION_PERIOD", "Compliance evaluation period")]
+        STD_COMPLIANCE_EVALUATION_PERIOD = 249,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_DELAY_IN_MIN", "Compliance delay (in min)")]
+        STD_COMPLIANCE_DELAY_IN_MIN = 250,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_START_TIME", "Compliance start time")]
+        STD_COMPLIANCE_START_TIME = 251,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_END_TIME", "Compliance end time")]
+        STD_COMPLIANCE_END_TIME = 252,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_CODE", "Compliance code")]
+        STD_COMPLIANCE_CODE = 253,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_DEFINITION", "Compliance definition")]
+        STD_COMPLIANCE_DEFINITION = 254,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_IS_ONLY_FOR_CHAPTER_SUMMARY", "Only chapter summary")]
+        STD_COMPLIANCE_IS_ONLY_FOR_CHAPTER_SUMMARY = 255,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_LAST_COMPLIANCES_CHAPTER_SUMMARY", "Last compliance chapter summary")]
+        STD_COMPLIANCE_LAST_COMPLIANCES_CHAPTER_SUMMARY = 256,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_PRM_SELECTION", "PRM selection")]
+        STD_COMPLIANCE_PRM_SELECTION = 257,
+        STD_COMPLIANCES_AND_CHAPTERS_CODES = 258,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_CALCULATION_TYPE", "Calculation type")]
+        STD_COMPLIANCE_CALCULATION_TYPE = 259,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_CONFIGURATION_PARAMETERS", "Configuration parameters")]
+        STD_COMPLIANCE_CONFIGURATION_PARAMETERS = 260,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_MEASUREMENT_PARAMETERS", "Measurments parameters")]
+        STD_COMPLIANCE_MEASUREMENT_PARAMETERS = 261,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_EVENT_LIST", "Compliance events")]
+        STD_COMPLIANCE_EVENT_LIST = 262,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_IS_COMP_OF_GENERATION_TYPE", "Generation equipment")]
+        STD_COMPLIANCE_IS_COMP_OF_GENERATION_TYPE = 263,
+        STD_COMPLIANCE_PRM_DESC_MAP = 264,
+        STD_COMPLIANCE_IS_SYNC_NEEDED = 265,
+        STD_COMPLIANCE_IS_BUILD_REPORT_FOR_EACH_EVALUATION = 266,
+        STD_COMPLIANCE_CONF_ID = 267,
+        STD_COMPLIANCE_ADDITIONAL_INFO = 268,
+        STD_EVENT_CLASS_TO_CONF_ID = 269,
+        STD_IS_CALC_COMPLIANCE_TAIL = 270,
+        [LocalizedDescription("Common_StandardConfiguration_STD_IS_RECALC_RESOLUTION1", "Resolution 1")]
+        STD_IS_RECALC_RESOLUTION1 = 271,
+        [LocalizedDescription("Common_StandardConfiguration_STD_IS_RECALC_EVENTS", "Events")]
+        STD_IS_RECALC_EVENTS = 272,
+        [LocalizedDescription("Common_StandardConfiguration_STD_IS_RECALC_COMPLIANCE", "Compliance")]
+        STD_IS_RECALC_COMPLIANCE = 273,
+        STD_PRMS_FOR_RECALC = 274,
+        STD_PRMS_FOR_REFETCH = 275,
+        STD_PRMS_FOR_NON_AND_DELETE = 276,
+        STD_COMPLIANCE_FOR_RECALC = 277,
+        STD_EVENTS_FOR_RECALC = 278,
+        STD_IS_DELETE_SYSTEM_EVENTS = 279,
+        STD_IS_IN_DELETE_DATA_STATUS = 280,
+        STD_IS_SUMMARY_EXISTS = 281,
+        STD_IS_GENERATED_BY_SERVER = 282,
+        [LocalizedDescription("Common_StandardConfiguration_STD_IS_ACTIVE_RECALC_IN_VIRTUAL_COMP", "Active recalc in virtual component")]
+        STD_IS_ACTIVE_RECALC_IN_VIRTUAL_COMP = 283,
+        /// <summary>
+        /// This label shares the STD_SOURCE resource key with the member below, so both translate
+        /// to the same text.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_SOURCE", "Is channel enable")]
+        STD_ENABLED = 284,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SOURCE", "Source")]
+        STD_SOURCE = 285,
+        [LocalizedDescription("Common_StandardConfiguration_STD_NETWORK", "Network")]
+        STD_NETWORK = 286,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FEEDER", "Feeder")]
+        STD_FEEDER = 287,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TAG", "Tag")]
+        STD_TAG = 288,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TYPE", "Type")]
+        STD_TYPE = 289,
+        [LocalizedDescription("Common_StandardConfiguration_STD_NOMINAL", "Nominal")]
+        STD_NOMINAL = 290,
+        [LocalizedDescription("Common_StandardConfiguration_STD_NOMINAL_WAVE_PEAK", "Nominal wawe peak")]
+        STD_NOMINAL_WAVE_PEAK = 291,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PQZ_DC_OFFSET", "DC offset")]
+        STD_PQZ_DC_OFFSET = 292,
+        [LocalizedDescription("Common_StandardConfiguration_STD_CALIBRATION_DC_OFFSET_CH_", "Calibration DC offset")]
+        STD_CALIBRATION_DC_OFFSET = 293,
+        [LocalizedDescription("Common_StandardConfiguration_STD_NUMCH", "Number of channel")]
+        STD_NUMCH = 294,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FEEDER_TOPOLOGY", "Feeder topology")]
+        STD_FEEDER_TOPOLOGY = 295,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PQZIP_TYPE", "PQZIP type")]
+        STD_PQZIP_TYPE = 296,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PQZ_MULT_FACTOR", "Multifactor")]
+        STD_PQZ_MULT_FACTOR = 297,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PQZ_V_I_MULT_FACTOR", "V/I Multifactor")]
+        STD_PQZ_V_I_MULT_FACTOR = 298,
+        [LocalizedDescription("Common_StandardConfiguration_STD_CALIBRATION_MULT_FACTOR", "Calibrtaion mult factor")]
+        STD_CALIBRATION_MULT_FACTOR = 299,
+        [LocalizedDescription("Common_StandardConfiguration_STD_NOMINAL_FREQUENCY", "Nominal frequency (Hz)")]
+        STD_NOMINAL_FREQUENCY = 300,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PHY_ID", "Physical ID")]
+        STD_PHY_ID = 301,
+        [LocalizedDescription("Common_StandardConfiguration_STD_VIR_COEF_A", "Virtual coefficient A")]
+        STD_VIR_COEF_A = 302,
+        [LocalizedDescription("Common_StandardConfiguration_STD_VIR_COEF_B", "Virtual coefficient B")]
+        STD_VIR_COEF_B = 303,
+        [LocalizedDescription("Common_StandardConfiguration_STD_VIR_COEF_C", "Virtual coefficient C")]
+        STD_VIR_COEF_C = 304,
+        [LocalizedDescription("Common_StandardConfiguration_STD_VIR_COEF_D", "Virtual coefficient D")]
+        STD_VIR_COEF_D = 305,
+        [LocalizedDescription("Common_StandardConfiguration_STD_VIR_ID_A", "Virtual ID A")]
+        STD_VIR_ID_A = 306,
+        [LocalizedDescription("Common_StandardConfiguration_STD_VIR_ID_B", "Virtual ID B")]
+        STD_VIR_ID_B = 307,
+        [LocalizedDescription("Common_StandardConfiguration_STD_VIR_ID_C", "Virtual ID C")]
+        STD_VIR_ID_C = 308,
+        [LocalizedDescription("Common_StandardConfiguration_STD_VIR_ID_D", "Virtual ID D")]
+        STD_VIR_ID_D = 309,
+        [LocalizedDescription("Common_StandardConfiguration_STD_VIR_COMP_A", "Component guid A")]
+        STD_VIR_COMP_A = 310,
+        [LocalizedDescription("Common_StandardConfiguration_STD_VIR_COMP_B", "Component guid B")]
+        STD_VIR_COMP_B = 311,
+        [LocalizedDescription("Common_StandardConfiguration_STD_VIR_COMP_C", "Component guid C")]
+        STD_VIR_COMP_C = 312,
+        [LocalizedDescription("Common_StandardConfiguration_STD_VIR_COMP_D", "Component guid D")]
+        STD_VIR_COMP_D = 313,
+        [LocalizedDescription("Common_StandardConfiguration_STD_VIR_FEEDER_ACTUAL_FEEDER", "Actual feeder of virtual feeder")]
+        STD_VIR_FEEDER_ACTUAL_FEEDER = 314,
+        [LocalizedDescription("Common_StandardConfiguration_STD_VIR_FEEDER_COMP", "Component guid of virtual feeder")]
+        STD_VIR_FEEDER_COMP = 315,
+        [LocalizedDescription("Common_StandardConfiguration_STD_GET_NETWORK_ID_MOST_UPDATED", "Get most updated network id of feeder ")]
+        STD_GET_NETWORK_ID_MOST_UPDATED = 316,
+        [LocalizedDescription("Common_StandardConfiguration_STD_GET_NETWORK_ID_BY_TIME", "Get most list network id of feeder by time")]
+        STD_GET_NETWORK_ID_BY_TIME = 317,
+        [LocalizedDescription("Common_StandardConfiguration_STD_GET_FEEDER_TO_NETWORK", "Get the network to each feeder")]
+        STD_GET_FEEDER_TO_NETWORK = 318,
+        [LocalizedDescription("Common_StandardConfiguration_STD_MAIN_RATIO_PRI", "Main ratio PRI")]
+        STD_MAIN_RATIO_PRI = 319,
+        [LocalizedDescription("Common_StandardConfiguration_STD_MAIN_RATIO_SEC", "Main ratio SEC")]
+        STD_MAIN_RATIO_SEC = 320,
+        [LocalizedDescription("Common_StandardConfiguration_STD_AUX_RATIO_PRI", "Aux ratio PRI")]
+        STD_AUX_RATIO_PRI = 321,
+        [LocalizedDescription("Common_StandardConfiguration_STD_AUX_RATIO_SEC", "Aux ratio SEC")]
+        STD_AUX_RATIO_SEC = 322,
+        [LocalizedDescription("Common_StandardConfiguration_STD_ANALOG_ALL", "All analog IO channels")]
+        STD_ANALOG_ALL = 323,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PHYSICAL_VOLTAGE_ALL", "All voltage physical channels")]
+        STD_PHYSICAL_VOLTAGE_ALL = 324,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PHYSICAL_CURRENT_ALL", "All current physical channels")]
+        STD_PHYSICAL_CURRENT_ALL = 325,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PHYSICAL_ALL", "All physical channels")]
+        STD_PHYSICAL_ALL = 326,
+        [LocalizedDescription("Common_StandardConfiguration_STD_VIRTUAL_ALL", "All virtuals channels")]
+        STD_VIRTUAL_ALL = 327,
+        [LocalizedDescription("Common_StandardConfiguration_STD_AN_CONV_UNITS_NAME", "Channel units")]
+        STD_AN_CONV_UNITS_NAME = 328,
+        [LocalizedDescription("Common_StandardConfiguration_STD_AN_MIN", "Minimum value range for initial values before conversion of analog channel")]
+        STD_AN_MIN = 329,
+        [LocalizedDescription("Common_StandardConfiguration_STD_AN_MAX", "Maximum value range for initial values before conversion of analog channel")]
+        STD_AN_MAX = 330,
+        [LocalizedDescription("Common_StandardConfiguration_STD_AN_CONV_UNITS_MIN", "Minimum value for converted range of analog channel")]
+        STD_AN_CONV_UNITS_MIN = 331,
+        [LocalizedDescription("Common_StandardConfiguration_STD_AN_CONV_UNITS_MAX", "Maximum value for converted range of analog channel")]
+        STD_AN_CONV_UNITS_MAX = 332,
+        [LocalizedDescription("Common_StandardConfiguration_STD_AUX_TYPE", "Clamp type")]
+        STD_AUX_TYPE = 333,
+        [LocalizedDescription("Common_StandardConfiguration_STD_AN_RESOLUTION ", "The analog resolution")]
+        STD_AN_RESOLUTION = 334,
+        [LocalizedDescription("Common_StandardConfiguration_STD_AN_ROUND_TYPE ", "How to round the converted data")]
+        STD_AN_ROUND_TYPE = 335,
+        STD_PHASE_FACTOR = 336,
+        STD_NUMBER_OF_HARMONICS = 337,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PHASE_SHIFT", "Phase shift")]
+        STD_PHASE_SHIFT = 338,
+        [LocalizedDescription("Common_StandardConfiguration_STD_MANUAL_DC_OFFSET", "DC offset")]
+        STD_MANUAL_DC_OFFSET = 339,
+
+
+        /// <summary>
+        /// The calibration and channel keys from 340 onward are numbered explicitly, so new keys
+        /// here need an unused number.
+        /// </summary>
+        STD_CALIBRATION_TEMP_FACTORS = 340,
+        STD_CALIBRATION_NON_LIN_FACTORS = 341,
+        STD_PARENT_NETWORK = 342,
+        STD_VIRTUAL_DIGITAL_ENABLED = 343,
+        STD_SENSOR_AUX_MF = 344,
+        STD_CALIB_MULTFACTOR = 345,
+        STD_CALIB_DC = 346,
+        STD_AUX_DC = 347,
+        STD_NOMINAL_FLICKER = 348,
+
+        STD_CALIB_TEMP_FACTORS = 349,
+        STD_CALIB_NON_LIN_FACTORS = 350,
+
+        /// <summary>
+        /// Harmonic calibration factors come in pairs, one per frequency index (0 and 1), for
+        /// amplitude and phase. CALIB takes 351 to 354 and AUX takes 355 to 358.
+        /// </summary>
+        STD_CALIB_H_FACTORS_AMP_FREQ_0 = 351,
+        STD_CALIB_H_FACTORS_AMP_FREQ_1 = 352,
+        STD_CALIB_H_FACTORS_PH_FREQ_0 = 353,
+        STD_CALIB_H_FACTORS_PH_FREQ_1 = 354,
+        STD_AUX_H_FACTORS_AMP_FREQ_0 = 355,
+        STD_AUX_H_FACTORS_AMP_FREQ_1 = 356,
+        STD_AUX_H_FACTORS_PH_FREQ_0 = 357,
+        STD_AUX_H_FACTORS_PH_FREQ_1 = 358,
+
+        STD_CALIB_TEMP_DCS = 359,
+        STD_CALIB_FREQ_VALUES = 360,
+        STD_CALIB_TEMP_VALUES = 361,
+        STD_CALIB_NON_LIN_VALUES = 362,
+        STD_CALIB_STORED_INFO_STR = 363,
+        STD_EVENT = 364,
+        STD_OPTIONAL_CUSTOM_EVENT_NAME = 365,
+        STD_EVENT_CONFIGURATIONS = 366,
+        STD_EVENT_IS_FILE_NAME_ALREADY_EXIST = 367,
+        STD_SUPPORTED_EVENTS_ID_AND_NAME = 368,
+        STD_SUPPORTED_EVENTS_STRUCT = 369,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_RUNNING_EVENTS", "Detecting events")]
+        STD_COMPONENT_RUNNING_EVENTS = 370,
+        STD_EVENT_CONFIGURATIONS_FOR_REPORT = 371,
+        STD_UNIT_SUPPORT_EVENTS = 372,
+        STD_LAST_EVENT_ID = 373,
+        STD_EV_IS_CAN_BE_START_TYPE = 374,
+        STD_EV_IS_NEED_TO_BUILD_AGG = 375,
+        STD_COMPONENT_SUPPORTED_SIMPLE_AND_AGG_EVENTS = 376,
+        STD_EV_USERTAG = 377,
+        [LocalizedDescription("Common_StandardConfiguration_STD_NAME", "Name")]
+        STD_NAME = 378,
+        STD_EV_ISAGG = 379,
+        STD_EV_EVENT_COUNT_PER_MINUTE_THRESHOLD = 380,
+        STD_IS_ZERO_TOLERANCE = 381,
+        STD_IS_FAST_NOTIFY = 382,
+        /// <summary>
+        /// Each condition group (start, cancel, edit) holds three parameters, an operator and value
+        /// slots 2 and 3, in six consecutive numbers from 383, 389 and 395.
+        /// </summary>
+        STD_START_COND_PARAMETER_1 = 383,
+        STD_START_COND_PARAMETER_2 = 384,
+        STD_START_COND_PARAMETER_3 = 385,
+        STD_START_COND_OPERATOR = 386,
+        STD_START_COND_VALUE_2 = 387,
+        STD_START_COND_VALUE_3 = 388,
+        STD_CANCEL_COND_PARAMETER_1 = 389,
+        STD_CANCEL_COND_PARAMETER_2 = 390,
+        STD_CANCEL_COND_PARAMETER_3 = 391,
+        STD_CANCEL_COND_OPERATOR = 392,
+        STD_CANCEL_COND_VALUE_2 = 393,
+        STD_CANCEL_COND_VALUE_3 = 394,
+        STD_EDIT_COND_PARAMETER_1 = 395,
+        STD_EDIT_COND_PARAMETER_2 = 396,
+        STD_EDIT_COND_PARAMETER_3 = 397,
+        STD_EDIT_COND_OPERATOR = 398,
+        STD_EDIT_COND_VALUE_2 = 399,
+        STD_EDIT_COND_VALUE_3 = 400,
+        STD_INTERVAL_MINIMUM_MS = 401,
+        STD_INTERVAL_MAXIMUM_MS = 402,
+        STD_USER_INPUT = 403,
+        STD_EV_CLASS = 404,
+        STD_EVENT_SYSTEM_INDEX = 405,
+        STD_EVENT_SOURCE = 406,
+        STD_EV_STATUS = 407,
+        STD_EVENT_ATTACHMENTS = 408,
+        STD_EVENT_ADDITIONAL_DATA = 409,
+        STD_EVENT_GENERATED_BY = 410,
+        STD_EVENT_NOTE = 411,
+        STD_EV_CONFIGURATION_ID = 412,
+        STD_EV_DESCRIPTION = 413,
+        STD_EV_CLASS_DYN_FLAG = 414,
+        STD_EV_RT_NOTIFY_START = 415,
+        STD_EV_RT_NOTIFY_END = 416,
+        STD_EV_TIME_FORMAT = 417,
+        STD_IS_SHARED_EVENT = 418,
+        STD_EVENT_EVENT_SOURCE = 419,
+        STD_EV_PQZ_0_CAPTURE_START = 420,
+        STD_EV_PQZ_0_CAPTURE_END = 421,
+        STD_EV_GEN_PQZ_REC_START = 422,
+        STD_EV_GEN_PQZ_REC_END = 423,
+        STD_EV_GEN_DB_REC_START = 424,
+        STD_EV_GEN_DB_REC_END = 425,
+        STD_EV_SEND_GOOSE_START = 426,
+        STD_EV_SEND_GOOSE_END = 427,
+        STD_EV_SEND_SMS_START = 428,
+        STD_EV_SEND_SMS_END = 429,
+        STD_EV_SEND_EMAIL_START = 430,
+        STD_EV_SEND_EMAIL_END = 431,
+        STD_EV_SUB_ENG_TYPE = 432,
+        STD_IS_SEARCH_FOR_EVENTS = 433,
+        STD_EV_MIN_TIME_N = 434,
+        STD_EV_MAX_TIME_N = 435,
+        STD_EV_MAG_REC_MODE = 436,
+        STD_EV_DEV_REC_MODE = 437,
+        STD_EV_DUPLICATE_X_FLAG = 438,
+        STD_EV_DUPLICATE_X_RANGE_START = 439,
+        STD_EV_DUPLICATE_X_RANGE_END = 440,
+        STD_EV_CONDITIONED_ENABLE_FLAG = 441,
+        STD_EV_CONDITIONED_CODE = 442,
+        STD_EV_CONDITIONED_VAL_RANGE_START = 443,
+        STD_EV_CONDITIONED_VAL_RANGE_END = 444,
+        STD_EV_ACTIVATE_X_CODE = 445,
+        STD_EV_ACTIVATE_V_TYPE = 446,
+        STD_EV_ACTIVATE_V_CODE = 447,
+        STD_EV_ACTIVATE_V_VALUE = 448,
+        STD_EV_ACTIVATE_V_N_AVG = 449,
+        STD_EV_ACTIVATE_D_MODE = 450,
+        STD_EV_ACTIVATE_DA = 451,
+        STD_EV_ACTIVATE_DB = 452,
+        STD_EV_ACTIVATE_D_OPA = 453,
+        STD_EV_ACTIVATE_D_OPB = 454,
+        STD_EV_ACTIVATE_D_OP_LOGIC = 455,
+        STD_EV_ACTIVATE_D_TIME_N = 456,
+        STD_EV_CANCEL_X_CODE = 457,
+        STD_EV_CANCEL_V_TYPE = 458,
+        STD_EV_CANCEL_V_CODE = 459,
+        STD_EV_CANCEL_V_VALUE = 460,
+        STD_EV_CANCEL_V_N_AVG = 461,
+        STD_EV_CANCEL_D_MODE = 462,
+        STD_EV_CANCEL_DA = 463,
+        STD_EV_CANCEL_DB = 464,
+        STD_EV_CANCEL_D_OPA = 465,
+        STD_EV_CANCEL_D_OPB = 466,
+        STD_EV_CANCEL_D_OP_LOGIC = 467,
+        STD_EV_CANCEL_D_TIME_N = 468,
+        /// <summary>
+        /// The activate, cancel, deactivate and predetect blocks each take twelve consecutive
+        /// numbers starting at 445, 457, 469 and 481, with the same field order inside each block.
+        /// </summary>
+        STD_EV_DEACTIVATE_X_CODE = 469,
+        STD_EV_DEACTIVATE_V_TYPE = 470,
+        STD_EV_DEACTIVATE_V_CODE = 471,
+        STD_EV_DEACTIVATE_V_VALUE = 472,
+        STD_EV_DEACTIVATE_V_N_AVG = 473,
+        STD_EV_DEACTIVATE_D_MODE = 474,
+        STD_EV_DEACTIVATE_DA = 475,
+        STD_EV_DEACTIVATE_DB = 476,
+        STD_EV_DEACTIVATE_D_OPA = 477,
+        STD_EV_DEACTIVATE_D_OPB = 478,
+        STD_EV_DEACTIVATE_D_OP_LOGIC = 479,
+        STD_EV_DEACTIVATE_D_TIME_N = 480,
+        STD_EV_PREDETECT_X_CODE = 481,
+        STD_EV_PREDETECT_V_TYPE = 482,
+        STD_EV_PREDETECT_V_CODE = 483,
+        STD_EV_PREDETECT_V_VALUE = 484,
+        STD_EV_PREDETECT_V_N_AVG = 485,
+        STD_EV_PREDETECT_D_MODE = 486,
+        STD_EV_PREDETECT_DA = 487,
+        STD_EV_PREDETECT_DB = 488,
+        STD_EV_PREDETECT_D_OPA = 489,
+        STD_EV_PREDETECT_D_OPB = 490,
+        STD_EV_PREDETECT_D_OP_LOGIC = 491,
+        STD_EV_PREDETECT_D_TIME_N = 492,
+        STD_EV_INDEX_TO_OUTPUT_PATH = 493,
+        STD_EV_DO_CONTROL_DIGITAL_CHANNEL = 494,
+        STD_EV_DO_CONTROL_EVENT_ID = 495,
+        STD_EV_DO_CONTROL_USER_MODE = 496,
+        STD_EV_DO_CONTROL_SIGNAL_ON = 497,
+        STD_EV_DO_CONTROL_SIGNAL_TYPE = 498,
+        STD_EV_DO_CONTROL_TRIGGER_TYPE = 499,
+        STD_EV_DO_CONTROL_DURATION = 500,
+        /// <summary>
+        /// Aggregate members for sub-events A to D use consecutive numbers per field, for example
+        /// STD_EV_AGG_EVA to STD_EV_AGG_EVD take 501 to 504.
+        /// </summary>
+        STD_EV_AGG_EVA = 501,
+        STD_EV_AGG_EVB = 502,
+        STD_EV_AGG_EVC = 503,
+        STD_EV_AGG_EVD = 504,
+        STD_EV_TAG_EVA = 505,
+        STD_EV_TAG_EVB = 506,
+        STD_EV_TAG_EVC = 507,
+        STD_EV_TAG_EVD = 508,
+        STD_EV_AGG_LOGIC = 509,
+        STD_EV_AGG_NOTA = 510,
+        STD_EV_AGG_NOTB = 511,
+        STD_EV_AGG_NOTC = 512,
+        STD_EV_AGG_NOTD = 513,
+        STD_EV_AGG_DEV_MODE = 514,
+        STD_EV_AGG_PHASE_TYPE = 515,
+        STD_EV_AGG_VOLT_CURR_TYPE_EVA = 516,
+        STD_EV_AGG_VOLT_CURR_TYPE_EVB = 517,
+        STD_EV_AGG_VOLT_CURR_TYPE_EVC = 518,
+        STD_EV_AGG_VOLT_CURR_TYPE_EVD = 519,
+        STD_EV_CROSS_TRIGGER = 520,
+        [LocalizedDescription("Common_StandardConfiguration_STD_EVENT_CONFIGURATIONS_SOURCE_TYPE", "Event Source")]
+        STD_EVENT_CONFIGURATIONS_SOURCE_TYPE = 521,
+
+        STD_EV_IEEE519_DIST_M_DEVS = 522,
+        STD_EV_IEEE519_DIST_N_TIMES = 523,
+        STD_EV_IEEE519_DIST_ISCIL_VEC = 524,
+        STD_EV_IEEE519_DIST_NUM_VEC = 525,
+        STD_EV_IEEE519_DIST_DIST_TBL = 526,
+        [LocalizedDescription("Common_StandardConfiguration_STD_I_SHORT_CIRCUIT", "Current short circuit")]
+        STD_I_SHORT_CIRCUIT = 527,
+        [LocalizedDescription("Common_StandardConfiguration_STD_NUM_PULSES_IN_PCC", "Number of pulses in pcc")]
+        STD_NUM_PULSES_IN_PCC = 528,
+        [LocalizedDescription("Common_StandardConfiguration_STD_EVEN_HARMONIC_MULT_FACTOR", "Even harmonic multifactor")]
+        STD_EVEN_HARMONIC_MULT_FACTOR = 529,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LOW_CATEGORY_LIMIT", "Low Category Limit")]
+        STD_LOW_CATEGORY_LIMIT = 530,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SHORT_PERIOD_THRESHOLD_FACTOR", "Short period threshold factor")]
+        STD_SHORT_PERIOD_THRESHOLD_FACTOR = 531,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LOAD_CURRENT_INTERVAL", "Load current interval")]
+        STD_LOAD_CURRENT_INTERVAL = 532,
+        STD_EVENTS_SUBSCRIBER_REQUESTED_SERVER_GUID = 533,
+        STD_EVENTS_SUBSCRIBER_REQUESTED_COMPONENT = 534,
+        STD_EVENTS_SUBSCRIBER_IS_SYSTEM_EVENTS = 535,
+        STD_EVENTS_SUBSCRIBER_IS_PQ_EVENTS = 536,
+        STD_EVENTS_SUBSCRIBER_EVENT_CLASS = 537,
+        STD_EV_SEV_BASE = 538,
+        STD_EV_SEV_T_MAX = 539,
+        STD_EV_SEV_D_MAX = 540,
+        STD_EV_SEV_TF = 541,
+        STD_EV_SEV_DF = 542,
+        STD_EVENTS_DETAILS_PARAMETERS = 543,
+        /// <summary>
+        /// The member name says kilometres while the resource key says metres. Values are stored
+        /// under this number whatever the name says.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_FAULT_LOCATION_DISTANCE_IN_METERS", "Fault distance")]
+        STD_FAULT_LOCATION_DISTANCE_IN_KILO_METERS = 544,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FAULT_RESULTS", "Fault RESULTS")]
+        STD_FAULT_RESULTS = 545,
+        STD_CUSTOM_PHASES = 546,
+        STD_ADD_ON_DATA_COMPRESS = 547,
+        STD_ADD_ON_INSTALLED_ADD_ONS_DETAILS = 548,
+        STD_ADD_ON_TYPE = 549,
+        STD_ADD_ON_NAME = 550,
+        STD_ADD_ON_VERSION = 551,
+        STD_ADD_ON_COMPLIANCE_PATH = 552,
+        STD_PQZ_PROTOCOL_PATH = 553,
+        STD_SAVE_ONLY_BINARY_CONFIGURATIONS = 554,
+        [LocalizedDescription("Common_StandardConfiguration_STD_MODBUS_GATEWAY_PORT", "Modbus port")]
+        STD_MODBUS_GATEWAY_PORT = 555,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PQZ_GATEWAY_PORT", "PQZ port")]
+        STD_PQZ_GATEWAY_PORT = 556,
+        [LocalizedDescription("Common_StandardConfiguration_STD_GATEWAY_SERIAL_PORT", "Serial port")]
+        STD_GATEWAY_SERIAL_PORT = 557,
+        [LocalizedDescription("Common_StandardConfiguration_STD_GATEWAY_SERIAL_PORT_BOUDRATE", "Serial port boud rate")]
+        STD_GATEWAY_SERIAL_PORT_BOUDRATE = 558,
+        [LocalizedDescription("Common_StandardConfiguration_STD_GATEWAY_SERIAL_PORT_BOX_CODE", "Serial port box code")]
+        STD_GATEWAY_SERIAL_PORT_BOX_CODE = 559,
+        [LocalizedDescription("Common_StandardConfiguration_STD_GATEWAY_PQZ_MAPPING_NAME", "Mapping name")]
+        STD_GATEWAY_PQZ_MAPPING_NAME = 560,
+        [LocalizedDescription("Common_StandardConfiguration_STD_GATEWAY_SLAVE_ID", "Slave ID")]
+        STD_GATEWAY_SLAVE_ID = 561,
+        [LocalizedDescription("Common_StandardConfiguration_STD_GATEWAY_CONNECTION_TYPE", "Gateway connection type")]
+        STD_GATEWAY_CONNECTION_TYPE = 562,
+        STD_GATEWAY_REPORT_ENABLE_FLAG = 563,
+        /// <summary>
+        /// This label shares its resource key with STD_REPORT_PRMS_CODES.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_REPORT_PRMS_CODES", "Report status")]
+        STD_REPORT_PRMS_STATUS = 564,
+        [LocalizedDescription("Common_StandardConfiguration_STD_REPORT_PRMS_CODES", "Report parameters")]
+        STD_REPORT_PRMS_CODES = 565,
+        STD_FILE_ENTRY_COLLECTION_XML = 566,
+        STD_GATEWAY_STOP_REAL_TIME_DATA = 567,
+        STD_GATEWAY_STOP_READ_EVENTS = 568,
+        STD_GATEWAY_SUPPORT_PHASORAMPANG_TYPE = 569,
+        STD_GATEWAY_IS_SUPPORT_PHASORAMPANG = 570,
+        STD_GATEWAY_IS_REAL_TIME_PARAMETERS = 571,
+        [LocalizedDescription("Common_StandardConfiguration_STD_MAX_NUM_REGISTERS_UNION_IN_REQUEST", "Max registers in request")]
+        STD_MAX_NUM_REGISTERS_UNION_IN_REQUEST = 572,
+        STD_IS_NEED_MULT_FACTOR_FOR_ENERGY = 573,
+        STD_ENERGY_MULT_FACTOR = 574,
+        STD_MODBUS_GATEWAY_TIME_PARSE = 575,
+        STD_IS_DEVICE_PF_VALUES_RANGE_2_MINOS_2 = 576,
+        STD_POWER_FACTOR_DISPLAY_MODE = 577,
+        STD_GATEWAY_REAL_TIME_REQUEST_DELAY_IN_MS = 578,
+        STD_GATEWAY_OPEN_CONNECTION_ON_INITIALAZATION = 579,
+        STD_GATEWAY_GET_UNIT_PARAMETERS_FROM_GATEWAY = 580,
+        STD_GATEWAY_WRITE_PQDIF_INFO_TO_CONFIGURATIONS = 581,
+        STD_GATEWAY_OPEN_FILE_GATEWAY_CONNECTION_ON_INITIALAZATION = 582,
+        STD_CSV_MAP_NAME = 583,
+        STD_FILE_NAME_TO_CSV_MAP = 584,
+        STD_CSV_MAP_CONTENTS = 585,
+        STD_DO_NOT_CHANGE_NETWORK_FEEDER_PARAM_TO_CHANNEL = 586,
+        STD_TASK_GROUPS = 587,
+        STD_TASK_GROUP = 588,
+        STD_TASK_ID = 589,
+        STD_TASK_NAME = 590,
+        STD_TASK_LANGUAGE = 591,
+        STD_TASK_TRIGGER_TYPE = 592,
+        STD_TASK_TYPE = 593,
+        STD_TASK_TRIGGER_CONFIGURATIONS = 594,
+        STD_TASK_CONFIGURATIONS = 595,
+        STD_TASK_CODE = 596,
+        STD_TASK_VERSION = 597,
+        STD_TASK_START_TIME = 598,
+        STD_TASK_END_TIME = 599,
+        STD_TASK_NOTIFICATIONS_CONFIGURATION = 600,
+        STD_TASK_WAIT_FOR_DATA_TIME_IN_HOURS = 601,
+        STD_TASK_COMPONENTS_AND_TAGS = 602,
+        STD_TASKS_LOG_DATA = 603,
+        STD_TASK_SCHEDULE_SHIFT_FROM_EXECUTION = 604,
+        STD_TASK_SCHEDULE_DATA_DURATION_ACCORDING_TO_TYPE = 605,
+        STD_TASK_SCHEDULE_DATA_DURATION_TYPE = 606,
+        STD_TASK_FIRE_TIME = 607,
+        STD_TASK_SELECTED_EVENTS = 608,
+        STD_TASK_SELECTED_EVENTS_TO_EVENT_LOG = 609,
+        STD_TASK_EVENT_PRE_MARGIN_TIME_SPAN_TICKS = 610,
+        STD_TASK_EVENT_POST_MARGIN_TIME_SPAN_TICKS = 611,
+        STD_TASK_NEXT_EXECUTION_TIME = 612,
+        STD_TASK_GET_EVENT_BASE = 613,
+        STD_TASK_IS_TASKS_SAVE_WITH_DAY_LIGHT_SAVING = 614,
+        STD_TASK_IS_SELECTED_TIME_VALID = 615,
+        STD_TASK_TIME_TO_CHANGE_TO_GET_VALID = 616,
+        STD_TASK_OUTPUT_DIRECTORY = 617,
+        STD_TASK_RESULT_ID = 618,
+        STD_TASK_RESULT_STATUS = 619,
+        STD_TASK_IS_INNER_TASK = 620,
+        STD_TASK_IS_COPY_EDIT_TASK = 621,
+        STD_TASK_DELETE_DATA = 622,
+        STD_TASK_EXPORT_CSV_SEPARATOR = 623,
+        STD_TASK_EXPORT_PQZ_DO_CREATE_ONLY_RAW_DATA = 624,
+        STD_TASK_UI_DATA_COMPRESSED = 625,
+        STD_TASK_AVAILABLE_DATA_IN_PERCENTS = 626,
+        STD_TASK_NUMBER_OF_WEEKS = 627,
+        STD_TASK_LOWER_LIMIT_DV = 628,
+        STD_TASK_UPPER_LIMIT_DV = 629,
+        STD_TASK_NUMBER_CYCLE_DP = 630,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_PATH", "Outputh path")]
+        STD_TASK_OUTPUT_PATH = 631,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TASK_FTP_PATH", "FTP path")]
+        STD_TASK_FTP_PATH = 632,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TASK_FTP_USERNAME", "FTP username")]
+        STD_TASK_FTP_USERNAME = 633,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TASK_FTP_PASSWORD", "FTP password")]
+        STD_TASK_FTP_PASSWORD = 634,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TASK_FTP_IS_PASSIVE", "FTP is passive")]
+        STD_TASK_FTP_IS_PASSIVE = 635,
+        STD_TASK_SUPPORTED_TRIGGER_TYPES = 636,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TASK_INCLUDE_HISTORICAL_DATA", "Include historical data")]
+        STD_TASK_INCLUDE_HISTORICAL_DATA = 637,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TASK_INCLUDE_BINARY_DATA", "Include binary data")]
+        STD_TASK_INCLUDE_BINARY_DATA = 638,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TASK_INCLUDE_HISTORICAL_HARMONICS_DATA", "Include harmonics data")]
+        STD_TASK_INCLUDE_HISTORICAL_HARMONICS_DATA = 639,
+        STD_TASK_RQUIRED_NOTIFICATIONS = 640,
+        STD_TASK_ID_LIST = 641,
+        STD_TASK_EVENT_SOURCE_DETECTION_ID = 642,
+        STD_TASK_ID_AND_COMPLIANCE_LIST = 643,
+        STD_TASK_TRRIGER_SYSTEM_EVENTS_ID_LIST = 644,
+        STD_TASK_DATA_AVIALABILITY_DURATION_TO_CHECK_IN_SEC = 645,
+        STD_TASK_DATA_AVIALABILITY_THRESHOLD = 646,
+        STD_TASK_DATA_AVIALABILITY_DELAY_IN_SEC = 647,
+        STD_TASK_IS_COMBINE_OUTPUTS = 648,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TASK_IS_FORMAT_VALUES", "Format the values")]
+        STD_TASK_IS_FORMAT_VALUES = 649,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TASK_SEND_MULTIPLE_EMAILS", "Send multiple emails")]
+        STD_TASK_SEND_MULTIPLE_EMAILS = 650,
+        STD_NOTIFICATION_MAIL_ADDRESS = 651,
+        STD_NOTIFICATIONPHONE_NUMBER = 652,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LOCALIZATIONSETTINGS_CULTURE", "Culture")]
+        STD_LOCALIZATIONSETTINGS_CULTURE = 653,
+        STD_LOCALIZATIONSETTINGS_DATE_TIME_FORMAT_MODE = 654,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LOCALIZATIONSETTINGS_UTC_OFFSET_TYPE", "UTC offset type")]
+        STD_LOCALIZATIONSETTINGS_UTC_OFFSET_TYPE = 655,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LOCALIZATIONSETTINGS_SELECTED_TIME_ZONE_ID", "Time zone ID")]
+        STD_LOCALIZATIONSETTINGS_SELECTED_TIME_ZONE_ID = 656,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LOCALIZATIONSETTINGS_MANUAL_UTC_OFFSET_VALUE", "Manual UTC offset")]
+        STD_LOCALIZATIONSETTINGS_MANUAL_UTC_OFFSET_VALUE = 657,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LOCALIZATIONSETTINGS_DATE_TIME_DAY_MONTH_ORDER", "Day month order")]
+        STD_LOCALIZATIONSETTINGS_DATE_TIME_DAY_MONTH_ORDER = 658,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LOCALIZATIONSETTINGS_TIME_FORMAT", "Time format")]
+        STD_LOCALIZATIONSETTINGS_TIME_FORMAT = 659,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LOCALIZATIONSETTINGS_DATE_SEPERATOR", "Date separator")]
+        STD_LOCALIZATIONSETTINGS_DATE_SEPERATOR = 660,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LOCALIZATIONSETTINGS_TIME_SEPERATOR", "Time separator")]
+        STD_LOCALIZATIONSETTINGS_TIME_SEPERATOR = 661,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LOCALIZATIONSETTINGS_WEEK_STARTS_AT", "Week starts at")]
+        STD_LOCALIZATIONSETTINGS_WEEK_STARTS_AT = 662,
+        STD_TAGS_MAP = 663,
+        STD_TAGS_GET_ALL_TAG_PARAMETERS = 664,
+        STD_TAG_PARAMETERS = 665,
+        STD_TAG_COMPONENTS_VALUES = 666,
+        STD_TAGS_AND_VALUES_WITH_WRITE_PERMISSIONS = 667,
+        STD_TAGS_DISPLAY_TAGS = 668,
+        STD_FILTER_CONFIGURATIONS = 669,
+        STD_LICENSE_SERVER_LICENSE_FILE = 670,
+        STD_LICENSE_SERVER_LICENSE = 671,
+        STD_LICENSE_CONCURRENT_CONNECTIONS_COUNT = 672,
+        STD_LICENSE_FORCE_SINGLE_WORK = 673,
+        STD_LICENSE_MAX_NUMBER_OF_COMPONENTS_TO_QUERY = 674,
+        STD_LICENSE_PQZIP_PQZ_COMPONENTS_COUNT = 675,
+        STD_LICENSE_NONE_PQZIP_PQZ_COMPONENTS_COUNT = 676,
+        STD_LICENSE_MANUAL_FILES_UPLOADING_COUNT = 677,
+        STD_LICENSE_ENABLE_MAPS_MODULE = 678,
+        STD_LICENSE_ENABLE_ELECTRICAL_MODULE = 679,
+        STD_LICENSE_ENABLE_COMPLINCE_MODULE = 680,
+        STD_LICENSE_ENABLE_ENERGY_MODULE = 681,
+        STD_LICENSE_ADD_ONS = 682,
+        STD_LICENSE_CUSTOMER_ID = 683,
+        STD_LICENSE_CUSTOMER_NAME = 684,
+        STD_LICENSE_CUSTOMER_INFO = 685,
+        STD_LICENSE_CUSTOMER_EMAIL = 686,
+        STD_LICENSE_CUSTOMER_PHONE = 687,
+        STD_LICENSE_CUSTOMER_COUNTRY = 688,
+        STD_LICENSE_FILE = 689,
+        STD_LICENSE_CODE = 690,
+        STD_LICENSE_REQUEST_STRING = 691,
+        STD_LICENSE_RESPONSE_STRING = 692,
+        STD_LICENSE_SECRET_CODE = 693,
+        STD_LICENSE_ALL_CUSTOMERS_AND_SERVERS_INFO = 694,
+        STD_IS_LICENSE_INSTALLED = 695,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LICENSE_TYPE", "License type")]
+        STD_LICENSE_TYPE = 696,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LICENSE_ID", "License ID")]
+        STD_LICENSE_ID = 697,
+        STD_LICENSE_MAX_NUMBER_OF_ACTIVATIONS = 698,
+        STD_LICENSE_TYPE_OLD = 699,
+        STD_LICENSE_LICENSE_SUMMARIES = 700,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LICENSE_EXPIRED_DATE", "Expiration date")]
+        STD_LICENSE_EXPIRED_DATE = 701,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LICENSE_EXPIRED_DATE_NOTE", "Expiration date")]
+        STD_LICENSE_EXPIRED_DATE_NOTE = 702,
+        STD_LICENSE_PRODUCT_TYPE = 703,
+        [LocalizedDescription("Common_StandardConfigurationSTD_LICENSE_STATUS", "License status")]
+        STD_LICENSE_STATUS = 704,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LICENSE_MAINTENANCE_EXPIRED_DATE", "Maintenance expiration date")]
+        STD_LICENSE_MAINTENANCE_EXPIRED_DATE = 705,
+        STD_LICENSE_MAINTENANCE_FILE_EXPIRED_DATE = 706,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LICENSE_ISSUED_TO", "Issued to")]
+        STD_LICENSE_ISSUED_TO = 707,
+        STD_LICENSE_SERVER_LICENSE_FILE_AND_SECRET_CODE = 708,
+        STD_LICENSE_SERVER_LICENSE_DO_DEACTIVATE_LICENSE = 709,
+        STD_LICENSE_IS_UPDATE_LICENSE_NEEDED = 710,
+        STD_LICESE_IS_SERVER_CAN_WRITE_LICENSE = 711,
+        STD_LICENSE_CERTIFICATE_REPORT_DATA = 712,
+        STD_LICENSE_SEND_CERTIFICATE_REPORT = 713,
+        STD_LICENSE_IS_SEVER_WAS_UPDATE = 714,
+
+        STD_PRODUCT_RELEASE_DATE = 715,
+        STD_RELEASE_NOTES_URI = 716,
+        STD_LICENSE_VERSION = 717,
+        STD_LICENSE_IS_CONNECTED_TO_ENTERPRISE = 718,
+        STD_IS_ADD_REMOVE_COMPONENT_ALLOWED = 719,
+        STD_IS_ADD_TAG_ALLOWED = 720,
+        STD_IS_ADD_TAG_VALUE_ALLOWED = 721,
+        STD_IS_CREATE_SCHEDULE_TASK_ALLOWED = 722,
+        STD_IS_CREATE_EVENT_TASK_ALLOWED = 723,
+        STD_IS_CREATE_INSTANT_TASK_ALLOWED = 724,
+        STD_USER_GROUPS_IDs = 725,
+        STD_GROUP_USERS_IDs = 726,
+        STD_DOMAIN_NAME = 727,
+        STD_LOCAL_MACHINE_NAME = 728,
+        STD_ACTIVE_DIRECTORY_GROUPS = 729,
+        STD_USER_EXTERNAL_PQSCADA_GROUPS = 730,
+        STD_GROUP_EXTERNAL_PQSCADA_USERS = 731,
+        STD_ACTIVE_DIRECTORY_USERS = 732,
+        STD_LOCAL_MACHINE_USERS = 733,
+        STD_LOCAL_MACHINE_GROUPS = 734,
+        STD_PERMISSIONS = 735,
+        STD_USERS_GUIDS = 736,
+        STD_IS_USER_ADMIN = 737,
+        STD_IS_USER_DEVICE = 738,
+        STD_IS_USER_MASTER_ADMIN = 739,
+        STD_IS_GROUP_ADMIN = 740,
+        STD_GROUPS_GUIDS = 741,
+        STD_SESSION_ID = 742,
+        STD_PERMISSION_LEVEL = 743,
+        STD_IS_ADD_USERS_ALLOWED = 744,
+        STD_VALIDATE_WRITE_PATH = 745,
+        STD_IS_ENHANCED_SECURITY = 746,
+        [LocalizedDescription("Common_StandardConfiguration_STD_USER_MAIL", "Mail")]
+        STD_USER_MAIL = 747,
+        [LocalizedDescription("Common_StandardConfiguration_STD_MAX_SESSION_TIME_IN_HOURS", "Session timeout in hours (0 - no limit)")]
+        STD_MAX_SESSION_TIME_IN_HOURS = 748,
+        [LocalizedDescription("Common_StandardConfiguration_STD_USER_PRIORITY", "Priority")]
+        STD_USER_PRIORITY = 749,
+        [LocalizedDescription("Common_StandardConfiguration_STD_USE_LDAP_ENCRYPTED_CHANNEL", "Use LDAP encrypt channel")]
+        STD_USE_LDAP_ENCRYPTED_CHANNEL = 750,
+        [LocalizedDescription("Common_StandardConfiguration_STD_UNIT_GROUP", "Unit group")]
+        STD_UNIT_GROUP = 751,
+        [LocalizedDescription("Common_StandardConfiguration_STD_UNIT_GROUPS", "Unit groups")]
+        STD_UNIT_GROUPS = 752,
+        [LocalizedDescription("Common_StandardConfiguration_STD_VOLTAGE_LEVEL", "Voltage level")]
+        STD_VOLTAGE_LEVEL = 753,
+        [LocalizedDescription("Common_StandardConfiguration_STD_CURRENT_NOMINAL", "Current nominal")]
+        STD_CURRENT_NOMINAL = 754,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SYNC_COMPONENT_CONFIGURATIONS_WITH_UNITN", "Sync configurations with unit")]
+        STD_SYNC_COMPONENT_CONFIGURATIONS_WITH_UNIT = 755,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_TIMESYNCHRONIZATION", "Time synchronization")]
+        STD_COMPONENT_TIMESYNCHRONIZATION = 756,
+        [LocalizedDescription("Common_StandardConfiguration_STD_UNIT_MAINTENANCE_CA_ADD_ENTRY", "CA add entry")]
+        STD_UNIT_MAINTENANCE_CA_ADD_ENTRY = 757,
+        [LocalizedDescription("Common_StandardConfiguration_STD_UNIT_MAINTENANCE_CERTIFICATE_DATA", "Certificate")]
+        STD_UNIT_MAINTENANCE_CERTIFICATE_DATA = 758,
+        STD_UNIT_MAINTENANCE_CERTIFICATE_PASSWORD = 759,
+        STD_UNIT_GROUP_HEADERS = 760,
+        STD_UNIT_HEADER = 761,
+        STD_COMPONENT_UNIT_TYPE_EXTENSIONS = 762,
+        STD_ZERO_DC = 763,
+        STD_POST_TRIGGER_EV = 764,
+        STD_COMPONENT_DEFAULT_VALUES_CONFIGURATIONS = 765,
+        [LocalizedDescription("Common_StandardConfiguration_STD_GEOGRAPHIC_COORDINATE", "Geographic coordinates")]
+        STD_GEOGRAPHIC_COORDINATE = 766,
+        [LocalizedDescription("Common_StandardConfiguration_STD_MAP_ALL_PROVIDERS", "All map providers")]
+        STD_MAP_ALL_PROVIDERS = 767,
+        [LocalizedDescription("Common_StandardConfiguration_STD_MAP_ENABLED_PROVIDERS", "Enabled providers")]
+        STD_MAP_ENABLED_PROVIDERS = 768,
+        [LocalizedDescription("Common_StandardConfiguration_STD_MAP_PROVIDER_CODE", "Map provder code")]
+        STD_MAP_PROVIDER_CODE = 769,
+        [LocalizedDescription("Common_StandardConfiguration_STD_MAP_PROVIDER_IS_ENABLE", "Is provider enabled")]
+        STD_MAP_PROVIDER_IS_ENABLE = 770,
+        [LocalizedDescription("Common_StandardConfiguration_STD_MAP_PROVIDER_LICENSE", "Provider license")]
+        STD_MAP_PROVIDER_LICENSE = 771,
+        STD_IS_SUPPORTED_PARAMETER = 772,
+        STD_PARAMETERS = 773,
+        STD_SUPPORTED_PARAMETERS_STANDARD = 774,
+        STD_SUPPORTED_PARAMETERS_CUSTOM = 775,
+        STD_COMPONENTS_NETWORK_FEEDER_MAPPING = 776,
+        STD_IS_NEED_TO_UPDATE_STANDARD_PARAMETERS = 777,
+
+        STD_COMPONENT_ALL_PARAMETERS = 778,
+        STD_PARAMETERS_OF_UNIT = 779,
+
+        [LocalizedDescription("Common_StandardConfiguration_STD_RES_PT_PRI", "Primary PT")]
+        STD_RES_PT_PRI = 780,
+        [LocalizedDescription("Common_StandardConfiguration_STD_RES_PT_SEC", "Secondary PT")]
+        STD_RES_PT_SEC = 781,
+        [LocalizedDescription("Common_StandardConfiguration_STD_RES_CT_PRI", "Primary CT")]
+        STD_RES_CT_PRI = 782,
+        [LocalizedDescription("Common_StandardConfiguration_STD_RES_CT_SEC", "Secondary CT")]
+        STD_RES_CT_SEC = 783,
+        [LocalizedDescription("Common_StandardConfiguration_STD_RES_N_CT_PRI", "Primary CT for neutral channel")]
+        STD_RES_CT_N_PRI = 784,
+        [LocalizedDescription("Common_StandardConfiguration_STD_RES_N_CT_SEC", "Secondary CT for neutral channel")]
+        STD_RES_CT_N_SEC = 785,
+        [LocalizedDescription("Common_StandardConfiguration_STD_RES_N_PT_PRI", "Primary PT for neutral channel")]
+        STD_RES_PT_N_PRI = 786,
+        [LocalizedDescription("Common_StandardConfiguration_STD_RES_N_PT_SEC", "Secondary PT for neutral channel")]
+        STD_RES_PT_N_SEC = 787,
+        [LocalizedDescription("Common_StandardConfiguration_STD_RES_RATIO_V", " The voltage part of V TO I ratio")]
+        STD_RES_RATIO_V = 788,
+        [LocalizedDescription("Common_StandardConfiguration_STD_RES_RATIO_I", " The current part of V TO I ratio")]
+        STD_RES_RATIO_I = 789,
+        [LocalizedDescription("Common_StandardConfiguration_STD_RES_RATIO_N_I", " The current part of V TO I ratio for neutral channel")]
+        STD_RES_RATIO_N_I = 790,
+        [LocalizedDescription("Common_StandardConfiguration_STD_RES_RATIO_N_V", " The voltage part of V TO I ratio for neutral channel")]
+        STD_RES_RATIO_N_V = 791,
+        /// <summary>
+        /// The resource key names the sub interval while the member is the billing interval. The
+        /// next member has the opposite pairing.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_ENERGY_BILLING_SUB_INTERVAL", "Energy billing sub interval")]
+        STD_ENERGY_BILLING_INTERVAL = 792,
+        [LocalizedDescription("Common_StandardConfiguration_STD_ENERGY_BILLING_INTERVAL", "Energy billing interval")]
+        STD_ENERGY_BILLING_SUB_INTERVAL = 793,
+        [LocalizedDescription("Common_StandardConfiguration_STD_IL_CALC_TYPE", "Maximum demand load current calculation type")]
+        STD_IL_CALC_TYPE = 794,
+        [LocalizedDescription("Common_StandardConfiguration_STD_IL_MANUAL_VALUE", "Demand load current value")]
+        STD_IL_MANUAL_VALUE = 795,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SHOW_SEQ_AS_WAVE", "Show sequence parameters as waveform peak")]
+        STD_SHOW_SEQ_AS_WAVE = 796,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SET_FLAG_DATA_FROM_FLAG_PARAMETER", "Set flag data from flag parameter")]
+        STD_SET_FLAG_DATA_FROM_FLAG_PARAMETER = 797,
+        STD_IS_CALCULATE_PERCENTAGE_FROM_HARMONIC_WHILE_FETCHING_DATA = 798,
+
+
+        STD_FETCHING_DATA_STATUS = 799,
+
+        STD_FAIL_TO_CONNECT_MESSAGE = 800,
+        STD_DATA_BASE_STATUS = 801,
+
+        STD_IS_FULL_DIRECTORY_RESCAN_REQUIRED = 802,
+        STD_OPERATION_START_TIME = 803,
+        STD_OPERATION_END_TIME = 804,
+        STD_OPERATION_PROGRESS = 805,
+        STD_FILE_DATA = 806,
+        STD_FILE_NAME = 807,
+        STD_FILES_NAME = 808,
+        STD_FILE_OFFSET = 809,
+        STD_FILE_SIZE_INT8 = 810,
+        STD_FILE_SIZE_INT4 = 811,
+        STD_FILE_MD5 = 812,
+        STD_FILE_PROGRESS = 813,
+        STD_DO_COMPRESS_DATA = 814,
+        STD_PQZ_SEARCH_PATH = 815,
+        STD_PQZ_FILES_LIST = 816,
+        STD_PQZ_DOWNLODE_FILES_LIST = 817,
+        STD_IS_FOLDER_FULLY_SCANNED = 818,
+        STD_MAX_RECEIVED_INDEX = 819,
+        STD_LIST_OF_FILES = 820,
+        STD_MAP_FILE = 821,
+        [LocalizedDescription("Common_StandardConfiguration_STD_EMAIL_SMTP_GATEWAY", "SMTP gateway")]
+        STD_EMAIL_SMTP_GATEWAY = 822,
+        [LocalizedDescription("Common_StandardConfiguration_STD_EMAIL_SMTP_PORT", "SMTP port")]
+        STD_EMAIL_SMTP_PORT = 823,
+        [LocalizedDescription("Common_StandardConfiguration_STD_EMAIL_ENABLE_SSL", "Enable SSL")]
+        STD_EMAIL_ENABLE_SSL = 824,
+        [LocalizedDescription("Common_StandardConfiguration_STD_EMAIL_FROM", "From")]
+        STD_EMAIL_FROM = 825,
+        [LocalizedDescription("Common_StandardConfiguration_STD_EMAIL_USERNAME", "Email username")]
+        STD_EMAIL_USERNAME = 826,
+        [LocalizedDescription("Common_StandardConfiguration_STD_EMAIL_PASSWORD", "Email password")]
+        STD_EMAIL_PASSWORD = 827,
+        [LocalizedDescription("Common_StandardConfiguration_STD_EMAIL_ALLOW_ATTACHMENTS", "Allow attachments")]
+        STD_EMAIL_ALLOW_ATTACHMENTS = 828,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SMS_FLOW_CONTROL", "Flow control")]
+        STD_SMS_FLOW_CONTROL = 829,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SMS_PARITY", "Parity")]
+        STD_SMS_PARITY = 830,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SMS_COM_PORT", "Modem port")]
+        STD_SMS_COM_PORT = 831,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SMS_BAUDRATE", "Baud rate")]
+        STD_SMS_BAUDRATE = 832,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SMS_DATABITS", "Data bits")]
+        STD_SMS_DATABITS = 833,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SMS_STOP_BITS", "Stop bits")]
+        STD_SMS_STOP_BITS = 834,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SMS_SEND_REATTEMPTS", "Send reattempts")]
+        STD_SMS_SEND_REATTEMPTS = 835,
+        STD_EVENT_BASED_HIGH_RESOLUTION_PARAMETERS = 836,
+        STD_EVENT_BASED_WAVEFORM_RESOLUTION_PARAMETERS = 837,
+        STD_PERIOD_BASED_HIGH_RESOLUTION_PARAMETERS = 838,
+        STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS = 839,
+        STD_LOW_RESOLUTION_PARAMETERS = 840,
+        STD_PERIOD_BASED_SAMPLE_RATE_COMTRADE = 841,
+        STD_EVENT_BASED_SAMPLE_RATE_COMTRADE = 842,
+        STD_EVENT_BASED_HIGH_RESOLUTION_SELECTED = 843,
+        STD_EVENT_BASED_WAVEFORM_RESOLUTION_SELECTED = 844,
+        STD_PERIOD_BASED_HIGH_RESOLUTION_SELECTED = 845,
+        STD_PERIOD_BASED_WAVEFORM_RESOLUTION_SELECTED = 846,
+        STD_PERIOD_BASED_ENERGY_RESOLUTION_SELECTED = 847,
+        STD_PERIOD_BASED_ENERGY_RESOLUTION_PARAMETERS = 848,
+        STD_LOW_RESOLUTION_SELECTED = 849,
+        STD_COMPONENT_PARAMETERS_SELECTION = 850,
+        STD_PQDIF_RECORDS_INFO = 851,
+        STD_EVENTS_TO_RECORDS_DATA_OUTPUT = 852,
+        STD_EVENTS_TO_RECORDS_DATA_POST_MARGIN = 853,
+        STD_EVENTS_TO_RECORDS_DATA_PRE_MARGIN = 854,
+        STD_EXPORT_DATA_OUTPUT_RECORDS_TYPE = 855,
+        STD_IS_EXTERNAL_DB = 856,
+        [LocalizedDescription("Common_StandardConfiguration_STD_EXTERNAL_DB_DEVICE_ID", "External DB device ID")]
+        STD_EXTERNAL_DB_DEVICE_ID = 857,
+        [LocalizedDescription("Common_StandardConfiguration_STD_EXTERNAL_DB_DEVICE_NAME", "External DB device name")]
+        STD_EXTERNAL_DB_DEVICE_NAME = 858,
+        [LocalizedDescription("Common_StandardConfiguration_STD_EXTERNAL_DB_FEEDER_ID", "External DB feeder id")]
+        STD_EXTERNAL_DB_FEEDER_ID = 859,
+        [LocalizedDescription("Common_StandardConfiguration_STD_EXTERNAL_DB_FEEDER_NAME", "External DB feeder name")]
+        STD_EXTERNAL_DB_FEEDER_NAME = 860,
+        [LocalizedDescription("Common_StandardConfiguration_STD_EXTERNAL_DB_DEVICE_MAP", "External DB device feeder map")]
+        STD_EXTERNAL_DB_DEVICE_MAP = 861,
+        [LocalizedDescription("Common_StandardConfiguration_STD_EXTERNAL_DB_URL", "External DB URL")]
+        STD_EXTERNAL_DB_URL = 862,
+        [LocalizedDescription("Common_StandardConfiguration_STD_EXTERNAL_DB_NAME", "External DB name")]
+        STD_EXTERNAL_DB_NAME = 863,
+        [LocalizedDescription("Common_StandardConfiguration_STD_EXTERNAL_DB_USER_NAME", "External DB user name")]
+        STD_EXTERNAL_DB_USER_NAME = 864,
+        [LocalizedDescription("Common_StandardConfiguration_STD_EXTERNAL_DB_PASSWORD", "External DB password")]
+        STD_EXTERNAL_DB_PASSWORD = 865,
+        [LocalizedDescription("Common_StandardConfiguration_STD_EXTERNAL_DB_TYPE", "External DB type")]
+        STD_EXTERNAL_DB_TYPE = 866,
+        STD_EXTERNAL_DB_RAW_DATA_PERCENT = 867,
+        STD_EXTERNAL_DB_HISTORICAL_DATA_PERCENT = 868,
+        STD_EXTERNAL_DB_MSR_PRM_SYNC_MAP = 869,
+        STD_EXTERNAL_DB_MSR_PRM_SYNC_BASE_MAP = 870,
+        STD_TIME_RANGE_GROUPS = 871,
+        STD_ISN_MAX_INTERVAL_IN_TICKS = 872,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PMU_ID_CODE", "PDC ID code")]
+        STD_PMU_ID_CODE = 873,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PMU_STATION_NAME", "PMU station name")]
+        STD_PMU_STATION_NAME = 874,
+        STD_PMU_ID_LABEL = 875,
+        STD_PMU_COMMAND_PROTOCOL = 876,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PMU_CONFIG_PROTOCOL", "Config Protocol")]
+        STD_PMU_CONFIG_PROTOCOL = 877,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PMU_CONFIG_PORT", "Config Port")]
+        STD_PMU_CONFIG_PORT = 878,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PMU_DATA_PROTOCOL", "Data Protocol")]
+        STD_PMU_DATA_PROTOCOL = 879,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PMU_DATA_PORT", "Data Port")]
+        STD_PMU_DATA_PORT = 880,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PMU_PHASOR_PROTOCOL", "Synchrophasor protocol")]
+        STD_PMU_PHASOR_PROTOCOL = 881,
+        STD_PMU_CLASS = 882,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PMU_FRAME_RATE", "Frame rate")]
+        STD_PMU_FRAME_RATE = 883,
+        STD_PMU_PHASORS = 884,
+        STD_PMU_ANALOGS = 885,
+        STD_PMU_DIGITALS = 886,
+        STD_PMU_CUSTOM_MAPPINGS = 887,
+        STD_PMU_CLASS_P_COMPUTATION_RATE = 888,
+        STD_PMU_CLASS_M_COMPUTATION_RATE = 889,
+        STD_PMU_ENABLE_STREAM_1 = 890,
+        STD_PMU_ENABLE_STREAM_2 = 891,
+        STD_PMU_DATA_RATE_STREAM_1 = 892,
+        STD_PMU_DATA_RATE_STREAM_2 = 893,
+        STD_PMU_CLASS_STREAM_1 = 894,
+        STD_PMU_CLASS_STREAM_2 = 895,
+        STD_PMU_MAP_NAME = 896,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LINE_DIAGRAM_NAME", "Line diagram name")]
+        STD_LINE_DIAGRAM_NAME = 897,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LINE_DIAGRAM_TYPE", "Line diagram type")]
+        STD_LINE_DIAGRAM_TYPE = 898,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LINE_DIAGRAM_ID", "Line diagram ID")]
+        STD_LINE_DIAGRAM_ID = 899,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LINE_DIAGRAMS_LIST", "Line diagrams List")]
+        STD_LINE_DIAGRAMS_LIST = 900,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LINE_DIAGRAM_COMPONENT_LOCATION", "Line diagram component location")]
+        STD_LINE_DIAGRAM_COMPONENT_LOCATION = 901,
+        [LocalizedDescription("Common_StandardConfiguration_STD_ELECTRIC_DIAGRAM_NAME", "Electric diagram name")]
+        STD_ELECTRIC_DIAGRAM_NAME = 902,
+        [LocalizedDescription("Common_StandardConfiguration_STD_ELECTRIC_DIAGRAM_TYPE", "Electric diagram type")]
+        STD_ELECTRIC_DIAGRAM_TYPE = 903,
+        [LocalizedDescription("Common_StandardConfiguration_STD_ELECTRIC_DIAGRAM_ID", "Electric diagram ID")]
+        STD_ELECTRIC_DIAGRAM_ID = 904,
+        [LocalizedDescription("Common_StandardConfiguration_STD_ELECTRIC_DIAGRAMS_LIST", "Electric diagrams List")]
+        STD_ELECTRIC_DIAGRAMS_LIST = 905,
+        STD_BOOL_RESPONSE = 906,
+        [LocalizedDescription("Common_StandardConfiguration_STD_VIRTUAL_COMPONENT_MASTER_COMP", "Master component")]
+        STD_VIRTUAL_COMPONENT_MASTER_COMP = 907,
+        STD_IS_CONF_FILE_RELOAD_NEEDED = 908,
+        [LocalizedDescription("Common_StandardConfiguration_STD_HW_VERSION", "HW version")]
+        STD_HW_VERSION = 909,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SITE_NAME", "Site name")]
+        STD_SITE_NAME = 910,
+        [LocalizedDescription("Common_StandardConfiguration_STD_OPERATOR_NAME", "Operator name")]
+        STD_OPERATOR_NAME = 911,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SITE_DESCRIPTION", "Site description")]
+        STD_SITE_DESCRIPTION = 912,
+        [LocalizedDescription("Common_StandardConfiguration_STD_COMPANY_NAME", "Company name")]
+        STD_COMPANY_NAME = 913,
+        [LocalizedDescription("Common_StandardConfiguration_STD_USER_NAME", "User name")]
+        STD_USER_NAME = 914,
+        [LocalizedDescription("Common_StandardConfiguration_STD_AUTHENTICATION_PROVIDER_TYPE", "Authentication provider")]
+        STD_AUTHENTICATION_PROVIDER_TYPE = 915,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PASSWORD", "Password")]
+        STD_PASSWORD = 916,
+        [LocalizedDescription("Common_StandardConfiguration_STD_GROUP_NAME", "Group name")]
+        STD_GROUP_NAME = 917,
+        [LocalizedDescription("Common_StandardConfiguration_STD_GROUP_PRIORITY", "Group priority")]
+        STD_GROUP_PRIORITY = 918,
+
+        STD_IS_DATA_ENCRYPTED = 919,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PRODUCT_SERIAL", "Product serial")]
+        STD_PRODUCT_SERIAL = 920,
+        /// <summary>
+        /// These three members take no explicit value, so each gets the previous value plus one:
+        /// 921, 922 and 923. The explicit 924 on STD_PRODUCT_TYPE agrees with this, so inserting a
+        /// member here would shift these values and clash with 924.
+        /// </summary>
+        STD_PRODUCT_CHECKSUM,
+        STD_IS_SIMPLE_POP_UP_NEEDED,
+        STD_ADD_ON_NOTIFY_UNINSTALL,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PRODUCT_NAME", "Product name")]
+        STD_PRODUCT_TYPE = 924,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PHASE_COLORS", "Phase colors")]
+        STD_PHASE_COLORS = 925,
+        [LocalizedDescription("Common_StandardConfiguration_STD_GET_LCD_DATA", "G3 LCD screen data")]
+        STD_GET_LCD_DATA = 926,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SET_G3_REMOTE_KEYBORD", "Active G3 keybord")]
+        STD_SET_G3_REMOTE_KEYBORD = 927,
+        [LocalizedDescription("Common_StandardConfiguration_STD_G3_PRODUCT_TYPE", "Product name")]
+        STD_G3_PRODUCT_TYPE = 928,
+        [LocalizedDescription("Common_StandardConfiguration_STD_UI_PERCENTAGE_PRESICION", "The precision of percentage numbers")]
+        STD_UI_PERCENTAGE_PRESICION = 929,
+        [LocalizedDescription("Common_StandardConfiguration_STD_UI_NUMERIC_PRESICION", "The precision of numbers")]
+        STD_UI_NUMERIC_PRESICION = 930,
+        [LocalizedDescription("Common_StandardConfiguration_STD_UI_NUMERIC_CULTURE", "Numeric culture")]
+        STD_UI_NUMERIC_CULTURE = 931,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LIST_OF_LOGGED_USERS", "Logged users")]
+        STD_LIST_OF_LOGGED_USERS = 932,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LOGGED_USER_URL", "Logged user URL")]
+        STD_LOGGED_USER_URL = 933,
+        /// <summary>
+        /// This label reuses the logged-user URL resource key.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_LOGGED_USER_URL", "Logged user machine")]
+        STD_LOGGED_USER_MACHINE = 934,
+        [LocalizedDescription("Common_StandardConfiguration_STD_LOGGED_USER_SOURCE_TYPE", "Source type")]
+        STD_LOGGED_USER_SOURCE_TYPE = 935,
+        STD_LOGGED_USER_START_TIME = 936,
+        STD_ANGLE_AND_AMP_TO_PHASOR_ORIGINAL_PARAMETERS = 937,
+        STD_CONVERTED_TO_ORIGINALS_PARAMETERS = 938,
+        STD_ENABLE_OPEN_CONNECTION_PQZ = 939,
+        STD_IS_AVG_ANGLE_SUPPORTED = 940,
+        STD_IS_DEVICE_ANGLE_UNITS_DEGREES = 941,
+        STD_PRM_DEBUG_CALC_BASE = 942,
+        STD_PRM_DEBUG_TYPE = 943,
+        STD_PRM_DEBUG_RESPONSE = 944,
+        STD_PRM_DEBUG_RESPONSE_INFO = 945,
+        STD_COMTRADE_CONF_FILE_PATH = 946,
+        STD_COMTRADE_DATA_FILE_PATH = 947,
+        STD_MASKED_EVENT_LIST = 948,
+        STD_MASKED_EVENT_FLAG = 949,
+        STD_LAN2_GATEWAY = 950,
+        /// <summary>
+        /// This member gets 951 implicitly, one past STD_LAN2_GATEWAY = 950. Any member added
+        /// between the two would collide with the explicit 952 that follows.
+        /// </summary>
+        STD_SMTP_USERNAME,
+        [LocalizedDescription("Common_StandardConfiguration_STD_UPDATE_NUMBER", "Update")]
+        STD_UPDATE_NUMBER = 952,
+        /// <summary>
+        /// From here to STD_OLD_PASSWORD, every value is implicit and counts up from 952.
+        /// STD_UPDATE_NUMBER_EXTENDED is 953, STD_TOU_CONFIGURATION is 954, and STD_OLD_PASSWORD
+        /// ends the run at 979. Adding, removing or reordering a member in this run changes every
+        /// stored number after it.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_UPDATE_NUMBER", "Update")]
+        STD_UPDATE_NUMBER_EXTENDED,
+        STD_TOU_CONFIGURATION,
+        /// <summary>
+        /// The ten energy limits run from 955 (STD_ENERGY_INACT_RT_LOW_LIMIT) to 964
+        /// (STD_ENERGY_APP_RT_HIGH_LIMIT), in the order written.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_ENERGY_INACT_RT_LOW_LIMIT", "Active energy in low limit")]
+        STD_ENERGY_INACT_RT_LOW_LIMIT,
+        [LocalizedDescription("Common_StandardConfiguration_STD_ENERGY_INACT_RT_HIGH_LIMIT", "Active energy in high limit")]
+        STD_ENERGY_INACT_RT_HIGH_LIMIT,
+        /// <summary>
+        /// This label reuses the resource key of STD_ENERGY_INACT_RT_HIGH_LIMIT. A translation
+        /// looked up by key therefore shows that member's text, not the default "out low limit"
+        /// text given here.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_ENERGY_INACT_RT_HIGH_LIMIT", "Active energy out low limit")]
+        STD_ENERGY_OUTACT_RT_LOW_LIMIT,
+        [LocalizedDescription("Common_StandardConfiguration_STD_ENERGY_OUTACT_RT_HIGH_LIMIT", "Active energy out high limit")]
+        STD_ENERGY_OUTACT_RT_HIGH_LIMIT,
+        [LocalizedDescription("Common_StandardConfiguration_STD_ENERGY_INREACT_RT_LOW_LIMIT", "Reactive energy in low limit")]
+        STD_ENERGY_INREACT_RT_LOW_LIMIT,
+        /// <summary>
+        /// The explicit numbering stops after STD_PRODUCT_SERIAL, so members in this area have
+        /// their numbers fixed only by their position in the list.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_ENERGY_INREACT_RT_HIGH_LIMIT", "Reactive energy in high limit")]
+        STD_ENERGY_INREACT_RT_HIGH_LIMIT,
+        [LocalizedDescription("Common_StandardConfiguration_STD_ENERGY_OUTREACT_RT_LOW_LIMIT", "Reactive energy out low limit")]
+        STD_ENERGY_OUTREACT_RT_LOW_LIMIT,
+        [LocalizedDescription("Common_StandardConfiguration_STD_ENERGY_OUTREACT_RT_HIGH_LIMIT", "Reactive energy out high limit")]
+        STD_ENERGY_OUTREACT_RT_HIGH_LIMIT,
+        [LocalizedDescription("Common_StandardConfiguration_STD_ENERGY_APP_RT_LOW_LIMIT", "Apparent energy  low limit")]
+        STD_ENERGY_APP_RT_LOW_LIMIT,
+        [LocalizedDescription("Common_StandardConfiguration_STD_ENERGY_APP_RT_HIGH_LIMIT", "Apparent energy  high limit")]
+        STD_ENERGY_APP_RT_HIGH_LIMIT,
+        /// <summary>
+        /// STD_V_I_CALIBRATION_DC is 965 and STD_V_I_CALIBRATION_MULTFACTOR is 966. Both are
+        /// separate from the calibration keys 345 and 346 further up.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_V_I_CALIB_DC", "Calibration DC")]
+        STD_V_I_CALIBRATION_DC,
+        [LocalizedDescription("Common_StandardConfiguration_STD_V_I_CALIB_MULTFACTOR", "Calibration multifactor")]
+        STD_V_I_CALIBRATION_MULTFACTOR,
+        /// <summary>
+        /// STD_REBOOT is 967, STD_FPGA_VERSION is 968, STD_FPGA_BUILD_NUMBER is 969, STD_UNIT_TYPE
+        /// is 970 and STD_PRODUCT_NAME is 971.
+        /// </summary>
+        STD_REBOOT,
+        STD_FPGA_VERSION,
+        STD_FPGA_BUILD_NUMBER,
+        STD_UNIT_TYPE,
+        STD_PRODUCT_NAME,
+        /// <summary>
+        /// STD_LAN1_MAC_ADDRESS is 972 and STD_LAN2_MAC_ADDRESS is 973.
+        /// </summary>
+        STD_LAN1_MAC_ADDRESS,
+        STD_LAN2_MAC_ADDRESS,
+        /// <summary>
+        /// These calibration members are 974 to 978. They are distinct numbers from the similarly
+        /// named STD_CALIB_TEMP_DCS to STD_CALIB_STORED_INFO_STR (359 to 363), so the two sets are
+        /// not interchangeable.
+        /// </summary>
+        STD_CALIBRATION_TEMP_DCS,
+        STD_CALIBRATION_FREQ_VALUES,
+        STD_CALIBRATION_TEMP_VALUES,
+        STD_CALIBRATION_NON_LIN_VALUES,
+        [LocalizedDescription("Common_StandardConfiguration_STD_CALIBRATION_STORED_INFO_STR", "Calibration date")]
+        STD_CALIBRATION_STORED_INFO_STR,
+        /// <summary>
+        /// STD_OLD_PASSWORD is 979, the last implicit value before the explicit 980 below. The run
+        /// above must keep exactly 27 members after 952 to stay consistent with that.
+        /// </summary>
+        STD_OLD_PASSWORD,
+        /// <summary>
+        /// The explicit value restarts the count at 980, and members up to 988 are numbered
+        /// explicitly.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_TASK_START_EVENT_TRIGGER_TYPE", "Event type to start task on")]
+        STD_TASK_START_EVENT_TRIGGER_TYPE = 980,
+        STD_DEVICE_CONTINUES_RECORDING_STATUS = 981,
+        STD_DEVICE_RECORDING_TIME = 982,
+        STD_DEVICE_LICENSE_EXPIRY = 983,
+        STD_DEVICE_LICENSE_ERROR_STATUS = 984,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TASK_COMPLIANCE_SUMMARY_FILE_PER_COMPONENT_TYPE", "Create compliance summary file per component")]
+        STD_TASK_COMPLIANCE_SUMMARY_FILE_PER_COMPONENT = 985,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TASK_CREATE_COMPLIANCE_SUMMARY", "Create compliance summary")]
+        STD_TASK_CREATE_COMPLIANCE_SUMMARY = 986,
+        STD_IS_RESET_PASSWORD_ALLOWED = 987,
+        /// <summary>
+        /// This is the last explicit value. Every member after it counts up implicitly from 988:
+        /// STD_SEQ_NAME is 989, STD_SEQ_TAG is 990, STD_SEQ_SIGNAL_TYPE is 991 and STD_SEQ_INDEX is
+        /// 992.
+        /// </summary>
+        STD_CALIB_PT100_VALUES = 988,
+        STD_SEQ_NAME,
+        STD_SEQ_TAG,
+        STD_SEQ_SIGNAL_TYPE,
+        STD_SEQ_INDEX,
+        /// <summary>
+        /// STD_AN_SENSOR_DATA is 993 and STD_PMU_COMMAND_TYPE is 994. STD_SSH_FINGERPRINTS is 995,
+        /// STD_PMU_PARAMETER_MAPPING_NAME is 996 and STD_PMU_COMMAND_STATUS is 997.
+        /// </summary>
+        STD_AN_SENSOR_DATA,
+        [LocalizedDescription("Common_StandardConfiguration_STD_PMU_COMMAND_TYPE", "Send device command")]
+        STD_PMU_COMMAND_TYPE,
+        STD_SSH_FINGERPRINTS,
+        STD_PMU_PARAMETER_MAPPING_NAME,
+        STD_PMU_COMMAND_STATUS,
+        /// <summary>
+        /// STD_MODBUS_CONNECTION_TYPE is 998, and the three serial-port members are 999, 1000 and
+        /// 1001. STD_AVAILABLE_COM_PORTS is 1002.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_MODBUS_CONNECTION_TYPE", "Modbus connection type")]
+        STD_MODBUS_CONNECTION_TYPE,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SERIAL_DATA_BITS", "Serial port data bits")]
+        STD_SERIAL_DATA_BITS,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SERIAL_PARITY", "Serial port parity bit")]
+        STD_SERIAL_PARITY,
+        [LocalizedDescription("Common_StandardConfiguration_STD_SERIAL_STOP_BITS", "Serial port stop bits")]
+        STD_SERIAL_STOP_BITS,
+        [LocalizedDescription("Common_StandardConfiguration_STD_AVAILABLE_COM_PORTS", "Available COM ports")]
+        STD_AVAILABLE_COM_PORTS,
+        /// <summary>
+        /// STD_UPDATE_NUMBER_STRING is 1003, STD_IS_ANALYTICS_ENABLED is 1004,
+        /// STD_IS_SQL_COMMUNICATION_ENCRYPTED is 1005 and STD_IS_TRUST_EVERY_SQL_CERTIFICATES is
+        /// 1006.
+        /// </summary>
+        [LocalizedDescription("Common_StandardConfiguration_STD_UPDATE_NUMBER_STRING", "Update version")]
+        STD_UPDATE_NUMBER_STRING,
+        [LocalizedDescription("Common_StandardConfiguration_STD_IS_ANALYTICS_ENABLED", "Enable analytics")]
+        STD_IS_ANALYTICS_ENABLED,
+        [LocalizedDescription("Common_StandardConfiguration_STD_IS_SQL_COMMUNICATION_ENCRYPTED", "Encrypt traffic")]
+        STD_IS_SQL_COMMUNICATION_ENCRYPTED,
+        [LocalizedDescription("Common_StandardConfiguration_STD_IS_TRUST_EVERY_SQL_CERTIFICATES", "Always trust certificate")]
+        STD_IS_TRUST_EVERY_SQL_CERTIFICATES,
+        /// <summary>
+        /// STD_TRANSFER_FILES_TO is 1007, STD_NUMBER_OF_DAYS_STROTING_FILES is 1008,
+        /// STD_FETCHDATA_MODE is 1009, STD_TRANSFER_FILES_STATUS is 1010 and STD_IS_PUSH_SERVER is
+        /// 1011.
+        /// </summary>
+        STD_TRANSFER_FILES_TO,
+        [LocalizedDescription("Common_StandardConfiguration_STD_NUMBER_OF_DAYS_STROTING_FILES", "Number of days to store files")]
+        STD_NUMBER_OF_DAYS_STROTING_FILES,
+        [LocalizedDescription("Common_StandardConfiguration_STD_FETCHDATA_MODE", "Fetch data mode (push/pull)")]
+        STD_FETCHDATA_MODE,
+        [LocalizedDescription("Common_StandardConfiguration_STD_TRANSFER_FILES_STATUS", "Transfer files status")]
+        STD_TRANSFER_FILES_STATUS,
+        [LocalizedDescription("Common_StandardConfiguration_STD_IS_PUSH_SERVER", "Is push server")]
+        STD_IS_PUSH_SERVER,
+        /// <summary>
+        /// The five summary-resolution members are 1012 to 1016, in the order written.
+        /// </summary>
+        STD_PARAMETER_SUMMARY_RESOLUTION,
+        STD_PARAMETER_SUMMARY_RESOLUTION_LIST,
+        STD_PARAMETER_SUMMARY_RESOLUTION_PRMS_IN_LIST,
+        STD_PARAMETER_SUMMARY_RESOLUTION_INDEX_IN_LIST,
+        STD_PARAMETER_SUMMARY_RESOLUTION_POINTS,
+        /// <summary>
+        /// STD_DEVICE_IS_CONTINUES_RECORDINGS is 1017 and the two device-license members are 1018
+        /// and 1019. STD_DEVICE_SD_INFO is 1020.
+        /// </summary>
+        STD_DEVICE_IS_CONTINUES_RECORDINGS,
+        STD_DEVICE_LICENSE_NUMBER_OF_EVENTS,
+        STD_DEVICE_LICENSE_EVENTS_RECORDING_POINTS,
+        STD_DEVICE_SD_INFO,
+        /// <summary>
+        /// STD_VIR_COMP is 1021, STD_VIR_MAP is 1022, STD_VIR_TYPE is 1023 and
+        /// STD_QUARTZ_IS_OLD_VERSION is 1024.
+        /// </summary>
+        STD_VIR_COMP,
+        STD_VIR_MAP,
+        STD_VIR_TYPE,
+        STD_QUARTZ_IS_OLD_VERSION,
+        /// <summary>
+        /// The four digital-controller task members are 1025 to 1028.
+        /// STD_TASK_DATA_COMPONENT_AND_EVENTS is 1029.
+        /// </summary>
+        STD_TASK_DATA_DIGITAL_CONTROLLER_CHANNEL_NUM,
+        STD_TASK_DATA_DIGITAL_CONTROLLER_IS_SIGNAL_ON,
+        STD_TASK_DATA_DIGITAL_CONTROLLER_SIGNAL_DURATION_MS,
+        STD_TASK_DATA_DIGITAL_CONTROLLER_SIGNAL_DURATION_TYPE,
+        STD_TASK_DATA_COMPONENT_AND_EVENTS,
+        /// <summary>
+        /// This is the last member, with the implicit value 1030. Appending new members after it is
+        /// the only change that leaves every earlier number unchanged.
+        /// </summary>
+        STD_DEVICE_CONF_FILE_INFO
+    }
+}

@@ -1,0 +1,13 @@
+namespace FENROBEX.Data.Events.Enums
+{
+	/// <summary>
+	/// Explicit values 0 to 3.
+	/// </summary>
+	public enum AdditionalDataEnum
+	{
+      THD = 0,
+      Area = 1,
+      HarmonicNum = 2,
+      EventLimit = 3,
+	}
+}

@@ -1,0 +1,12 @@
+namespace FENROBEX.Data.Events.Enums
+{
+	/// <summary>
+	/// Byte-backed with two explicit values.
+	/// </summary>
+	public enum AggregationEnum : byte
+	{
+		NotAggregated = 0,
+
+		Aggregated = 1
+	}
+}

@@ -1,0 +1,30 @@
+using System;
+using FENROBEX.Data.Common;
+
+namespace FENROBEX.Data.Exceptions
+{
+    /// <summary>
+    /// Carries a status code for a failed transfer, with the server address and host fingerprint
+    /// attached as needed.
+    /// </summary>
+    public class ErrorException : Exception
+    {
+        private ZALRENORStatus _error;
+
+        /// <summary>
+        /// The message defaults to empty, so callers can pass the status alone.
+        /// </summary>
+        public ErrorException(ZALRENORStatus error, string message = "") : base(message)
+        {
+            _error = error;
+        }
+
+        public string URI { get; set; }
+        public string SFTPFingerPrint { get; set; }
+
+        public ZALRENORStatus ErrorStatus
+        {
+            get { return _error; }
+        }
+    }
+}

@@ -1,0 +1,130 @@
+using FENROBEX.Translator.Utils;
+
+namespace FENROBEX.Data.FileProcess
+{
+	#region CalculationStateEnum
+
+	/// <summary>
+	/// CalculatingSummary1 to 3 run consecutively from 2 to 4, so summary levels map to values by
+	/// an offset of 1. Pending comes last at 7, although it can come before a calculation starts.
+	/// </summary>
+	public enum CalculationStateEnum : byte
+	{
+		[LocalizedDescription("Common_CalculationStateEnum_Disable", "Disabled")]
+		Disable = 0,
+		[LocalizedDescription("Common_CalculationStateEnum_Idle", "Idle")]
+		Idle = 1,
+		[LocalizedDescription("Common_CalculationStateEnum_CalculatingSummary1", "Summary 1")]
+		CalculatingSummary1 = 2,
+		[LocalizedDescription("Common_CalculationStateEnum_CalculatingSummary2", "Summary 2")]
+		CalculatingSummary2 = 3,
+		[LocalizedDescription("Common_CalculationStateEnum_CalculatingSummary3", "Summary 3")]
+		CalculatingSummary3 = 4,
+		[LocalizedDescription("Common_CalculationStateEnum_CalculatingEvents", "Calculating events")]
+		CalculatingEvents = 5,
+		[LocalizedDescription("Common_CalculationStateEnum_CalculatingCompliance", "Calculating compliance")]
+		CalculatingCompliance = 6,
+		[LocalizedDescription("Common_CalculationStateEnum_Pending", "Pending")]
+		Pending = 7
+	}
+
+	#endregion // CalculationStateEnum
+
+	#region FileProcessStatus
+
+	public enum FileProcessStatus : byte
+	{
+		/// <summary>
+		/// Zero means waiting to be processed, so a new record defaults to that state. Download
+		/// states use values 6 to 8 even though they come before processing.
+		/// </summary>
+		WaitingToProcessed = 0,
+		Processing = 1,
+		Processed = 2,
+		FailToParse = 3,
+		FailToStore = 4,
+		PartlyProcessed = 5,
+		WaitingForDownload = 6,
+		Downloading = 7,
+		FailToDownload = 8,
+		ProcessDisabled = 9,
+		ProcessedAlready = 10
+	}
+
+	#endregion // FileProcessStatus
+
+	#region FileFetcherStatusEnum
+
+	public enum FileFetcherStatusEnum : byte
+	{
+		/// <summary>
+		/// Zero is Disabled, so a fetcher whose status is never set reads as disabled.
+		/// </summary>
+		[LocalizedDescription("Common_FileFetcherStatusEnum_Disable", "Disabled")]
+		Disable = 0,
+		[LocalizedDescription("Common_FileFetcherStatusEnum_WaitForData", "Waiting for data")]
+		WaitForData = 1,
+		[LocalizedDescription("Common_FileFetcherStatusEnum_Scanning", "Scanning")]
+		Scanning = 2,
+		[LocalizedDescription("Common_FileFetcherStatusEnum_Downloading", "Downloading")]
+		Downloading = 3,
+		[LocalizedDescription("Common_FileFetcherStatusEnum_FailToConnect", "Fail to connect")]
+		FailToConnect = 4,
+		[LocalizedDescription("Common_FileFetcherStatusEnum_FetchingData", "Fetching data")]
+		FetchingData = 5,
+		[LocalizedDescription("Common_FileFetcherStatusEnum_WaitForDownloadSchedule", "Waiting for download schedule")]
+		WaitForDownloadSchedule = 6
+	}
+
+	#endregion // FileFetcherStatusEnum
+
+	#region ParseErrorEnum
+
+	public enum ParseErrorEnum
+	{
+		/// <summary>
+		/// Zero is OK, so a default-initialized result reports no error.
+		/// </summary>
+		OK = 0,
+		FrequencyNotFound = 1
+	}
+
+	#endregion // ParseErrorEnum
+
+	#region RecordCode
+
+	public enum RecordCode
+	{
+		/// <summary>
+		/// PartlyFail is the last value, 4; a partial failure is counted neither as Success nor as
+		/// Fail.
+		/// </summary>
+		Success = 0,
+		Fail = 1,
+		NoMoreRecords = 2,
+		FileNotInitiated = 3,
+		PartlyFail = 4
+	}
+
+	#endregion // RecordCode
+
+	#region TransferDataStatus
+
+	public enum TransferDataStatus : byte
+	{
+		/// <summary>
+		/// Zero is Connected, so a status that is never set reads as connected; NotDefined is 3,
+		/// not 0.
+		/// </summary>
+		[LocalizedDescription("Common_FileFetcherStatusEnum_Connected", "Connected")]
+		Connected = 0,
+		[LocalizedDescription("Common_FileFetcherStatusEnum_ComponentDoesNotExist", "Component doesn't exist")]
+		ComponentDoesNotExist = 1,
+		[LocalizedDescription("Common_FileFetcherStatusEnum_FailedToConnect", "Failed to connect")]
+		FailedToConnect = 2,
+		[LocalizedDescription("Common_FileFetcherStatusEnum_NotDefined", "Not defined")]
+		NotDefined = 3
+	}
+
+	#endregion // TransferDataStatus
+}

@@ -1,0 +1,20 @@
+namespace FENROBEX.Data.LocalizationSettings.Enums
+{
+    using FENROBEX.Translator.Utils;
+
+    /// <summary>
+    /// Defines the different types of the Datetime format types.
+    /// </summary>
+    public enum DateTimeFormatMode
+    {
+        /// <summary>
+        /// AutoCulture is 0 and is the default mode.
+        /// </summary>
+        [LocalizedDescription("Common_DateTimeFormatMode_AutoCulture", "Auto culture")]
+        AutoCulture = 0,
+        [LocalizedDescription("Common_DateTimeFormatMode_CustomCulture", "Custom culture")]
+        CustomCulture = 1,
+        [LocalizedDescription("Common_DateTimeFormatMode_Manual", "Manual")]
+        Manual = 2
+    }
+}

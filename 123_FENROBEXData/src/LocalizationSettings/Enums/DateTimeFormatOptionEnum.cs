@@ -1,0 +1,33 @@
+namespace FENROBEX.Data.LocalizationSettings.Enums
+{
+    /// <summary>
+    /// Defines the different types of DateTime Formats
+    /// </summary>
+    public enum DateTimeFormatOptionEnum
+    {
+        /// <summary>
+        /// Values are explicit from 0 to 16. Each member name lists which fields the format drops
+        /// or keeps.
+        /// </summary>
+        FullDateTime = 0,
+        FullDateTimeWithoutNano = 1,
+        FullDateTimeOnlyDots = 2,
+        WithoutMicroseconds = 3,
+        WithoutMilliSecondsMicroseconds = 4,
+        WithoutSecondsMilliSecondsMicroseconds = 5,
+        WithoutMinuteSecondsMilliSecondsMicroseconds = 6,
+        /// <summary>
+        /// DayAndMonthOnly is 7 and DateMonthOnly is 16. Both are separate members.
+        /// </summary>
+        DayAndMonthOnly = 7,
+        DateOnly = 8,
+        TimeOnly = 9,
+        TimeOnlySecondsMicroseconds = 10,
+        TimeOnlyMinutesMilliseconds = 11,
+        TimeOnlyWithoutMicroseconds = 12,
+        TimeOnlyWithoutMilliSecondsMicroseconds = 13,
+        HoursOnly = 14,
+        MonthYearOnly = 15,
+        DateMonthOnly = 16
+    }
+}

@@ -1,0 +1,11 @@
+namespace FENROBEX.Data.LocalizationSettings.Enums
+{
+    public enum NumbersFormatEnum
+    {
+        /// <summary>
+        /// No values are assigned, so Auto is 0 and is the default.
+        /// </summary>
+        Auto,
+        Manual
+    }
+}

@@ -1,0 +1,15 @@
+namespace FENROBEX.Data.LocalizationSettings.Enums
+{
+    /// <summary>
+    /// Defines the TimeSpan format types
+    /// </summary>
+    public enum TimeSpanFormatOptionEnum
+    {
+        /// <summary>
+        /// Values 0 to 2 are explicit.
+        /// </summary>
+        HourMinutes = 0,
+        MinutesSecondsMillisec = 1,
+        TimeOnly = 2
+    }
+}

@@ -1,0 +1,542 @@
+using FENROBEX.Data.Common.Attributes;
+using FENROBEX.Data.Common.Enums;
+using FENROBEX.Translator.Utils;
+
+namespace FENROBEX.Data.Measurements.Enums
+{
+    /// <summary>
+    /// Every member has an explicit value running from 0 to 139 with no gaps. Stored or exchanged
+    /// data may hold these numbers, so changing or reusing a value changes what that data means.
+    /// Append new kinds at the end with the next free number. Callers read the attributes on each
+    /// member, so a new member should carry the same set: a label, IsServerParameter, IsHarmonic
+    /// and GroupChannelMode, plus IsPowerOrEnergy(true) where it applies.
+    /// </summary>
+    public enum Group
+    {
+        #region Common
+
+        /// <summary>
+        /// LocalizedDescription takes a translation key first and the fallback English text second.
+        /// The label shown to users follows the key, so two members that share a key show the same
+        /// translated label.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_RMS", "RMS")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        RMS = 0,
+        [LocalizedDescription("Common_Measurements_Group_RMSFUND", "RMS - Fundamental")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        RMSFUND = 1,
+        [LocalizedDescription("Common_Measurements_Group_RMSNONFUND", "RMS - non-Fundamental")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        RMSNONFUND = 2,
+        [LocalizedDescription("Common_Measurements_Group_RMSRW", "RMS - Rolling window")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        RMSRW = 3,
+        [LocalizedDescription("Common_Measurements_Group_THD", "THD")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        THD = 4,
+        [LocalizedDescription("Common_Measurements_Group_THDODD", "THD - Odd Harmonics")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        THDODD = 5,
+        [LocalizedDescription("Common_Measurements_Group_THDEVEN", "THD - Even Harmonics")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        THDEVEN = 6,
+        [LocalizedDescription("Common_Measurements_Group_THDI", "THD - Inter Harmonics")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        THDI = 7,
+        [LocalizedDescription("Common_Measurements_Group_CRESTF", "Crest Factor")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        CRESTF = 8,
+        [LocalizedDescription("Common_Measurements_Group_KF", "K Factor")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        KF = 9,
+        /// <summary>
+        /// From here to IHRMSA, the harmonic and inter-harmonic amplitude and spectrum kinds apply
+        /// to both channels and feeders. The angle kinds that follow apply only to feeders.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_HRMS", "IEC 61000-4-30 Voltage and Current - Harmonics Amplitude")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        HRMS = 10,
+        [LocalizedDescription("Common_Measurements_Group_HRMSINCYC", "Voltage and Current - Harmonics Amplitude")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        HRMSINCYC = 11,
+        [LocalizedDescription("Common_Measurements_Group_HRMSG", "Harmonic RMS Group")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        HRMSG = 12,
+        [LocalizedDescription("Common_Measurements_Group_IHRMS", "IEC 61000-4-30 Voltage and current - Inter-Harmonics Amplitude")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        IHRMS = 13,
+        [LocalizedDescription("Common_Measurements_Group_IHRMSPER", "IEC 61000-4-30 Voltage and current - Inter-Harmonics Amplitude (%)")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        IHRMSPER = 14,
+        [LocalizedDescription("Common_Measurements_Group_IHRMSG", "Amplitude Inter Harmonics RMS Group")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        IHRMSG = 15,
+        [LocalizedDescription("Common_Measurements_Group_IHRMSB", "IEC 61000-4-30 Spectrum Amplitude - per Harmonic")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        IHRMSB = 16,
+
+        /// <summary>
+        /// IHRMSA is the last harmonic kind here that is not a server parameter and still applies
+        /// to both channels and feeders.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_IHRMSA", "IEC 61000-4-30 Spectrum Angle Relative to Fundamental")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        IHRMSA = 17,
+        /// <summary>
+        /// The sin-sum and cos-sum kinds are always flagged as server parameters and apply only to
+        /// feeders. Each one sits next to the angle kind it belongs to. On these two members the
+        /// attribute order is swapped, which makes no difference to how they are read.
+        /// </summary>
+        [IsServerParameter(true), IsHarmonic(true), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        [LocalizedDescription("Common_Measurements_Group_IHRMSASIN", "Angle Inter Harmonics RMS sin sum")]
+        IHRMSASIN = 18,
+        [IsServerParameter(true), IsHarmonic(true), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        [LocalizedDescription("Common_Measurements_Group_IHRMSACOS", "Angle Inter Harmonics RMS cos sum")]
+        IHRMSACOS = 19,
+
+        /// <summary>
+        /// IHRMSPA, HRMSANG and HRMSANGREV1 are device angle kinds limited to feeders. Each is
+        /// followed by a server-computed sin and cos pair.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_IHRMSPA", "IEC 61000-4-30 Spectrum Angle Relative to V1")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        IHRMSPA = 20,
+        [LocalizedDescription("Common_Measurements_Group_IHRMSPASIN", "Phasor Inter Harmonics RMS sin sum")]
+        [IsServerParameter(true), IsHarmonic(true), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        IHRMSPASIN = 21,
+        [LocalizedDescription("Common_Measurements_Group_IHRMSPACOS", "Phasor Inter Harmonics RMS cos sum")]
+        [IsServerParameter(true), IsHarmonic(true), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        IHRMSPACOS = 22,
+        [LocalizedDescription("Common_Measurements_Group_HRMSANG", "Angle Harmonic Relative to Fundamental")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        HRMSANG = 23,
+        [LocalizedDescription("Common_Measurements_Group_HRMSANGSIN", "Angle Harmonic sum sin")]
+        [IsServerParameter(true), IsHarmonic(true), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        HRMSANGSIN = 24,
+        [LocalizedDescription("Common_Measurements_Group_HRMSANGCOS", "Angle Harmonic sum cos")]
+        [IsServerParameter(true), IsHarmonic(true), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        HRMSANGCOS = 25,
+        [LocalizedDescription("Common_Measurements_Group_HRMSANGREV1", "Angle Harmonic Relative to V1 Fundamental")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        HRMSANGREV1 = 26,
+        [LocalizedDescription("Common_Measurements_Group_HRMSANGREV1SIN", "Angle Harmonic sum sin relative to V1")]
+        [IsServerParameter(true), IsHarmonic(true), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        HRMSANGREV1SIN = 27,
+        [LocalizedDescription("Common_Measurements_Group_HRMSANGREV1COS", "Angle Harmonic sum cos relative to V1")]
+        [IsServerParameter(true), IsHarmonic(true), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        HRMSANGREV1COS = 28,
+
+        /// <summary>
+        /// The percentage harmonic kinds are the percent counterparts of HRMS, HRMSINCYC and HRMSG.
+        /// They carry the same flags as those kinds.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_HRMSPER", "IEC 61000-4-30 Voltage and Current - Harmonics Amplitude (%)")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        HRMSPER = 29,
+        [LocalizedDescription("Common_Measurements_Group_HRMSPERINCYC", "Voltage and Current - Harmonics Amplitude (%)")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        HRMSPERINCYC = 30,
+        [LocalizedDescription("Common_Measurements_Group_HRMSPERG", "Percentage Harmonics RMS Group")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        HRMSPERG = 31,
+        [LocalizedDescription("Common_Measurements_Group_FREQ", "Frequency Main")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        FREQ = 32,
+        [LocalizedDescription("Common_Measurements_Group_FREQBYPHASE", "Frequency By Phase")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        FREQBYPHASE = 33,
+        [LocalizedDescription("Common_Measurements_Group_WAVE", "Waveform")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        WAVE = 34,
+        /// <summary>
+        /// WAVEREALTIME reuses the WAVE key and text, so both kinds show as "Waveform". Anything
+        /// that tells them apart must use the enum value, not the label.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_WAVE", "Waveform")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        WAVEREALTIME = 35,
+        /// <summary>
+        /// PEAK, PEAKF and PEAKH are server parameters, while the waveforms they sit beside are
+        /// not. PEAKH is flagged non-harmonic even though it relates to harmonics; only IsHarmonic
+        /// decides how callers classify it.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_PEAK", "Peak")]
+        [IsServerParameter(true), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        PEAK = 36,
+        [LocalizedDescription("Common_Measurements_Group_PEAKF", "Fundamental Peak")]
+        [IsServerParameter(true), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        PEAKF = 37,
+        [LocalizedDescription("Common_Measurements_Group_WAVEF", "Waveform - Fundamental")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        WAVEF = 38,
+        [LocalizedDescription("Common_Measurements_Group_WAVEH", "Harmonics Waveform")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        WAVEH = 39,
+        [LocalizedDescription("Common_Measurements_Group_PEAKH", "Harmonics Peak")]
+        [IsServerParameter(true), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        PEAKH = 40,
+        [LocalizedDescription("Common_Measurements_Group_UNDERDEV", "Under Deviation")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        UNDERDEV = 41,
+        [LocalizedDescription("Common_Measurements_Group_OVERDEV", "Over Deviation")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        OVERDEV = 42,
+        [LocalizedDescription("Common_Measurements_Group_PST", "PST")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        PST = 43,
+        [LocalizedDescription("Common_Measurements_Group_PLT", "PLT")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        PLT = 44,
+        [LocalizedDescription("Common_Measurements_Group_PINSTMAX", "Pinst Max")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        PINSTMAX = 45,
+        /// <summary>
+        /// The phasor kinds apply only to feeders. PHASORANGSIN and PHASORANGCOS are the
+        /// server-computed sums for PHASORANG.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_PHASORANG", "Phasor Angle")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        PHASORANG = 46,
+        [LocalizedDescription("Common_Measurements_Group_PHASORANGSin", "Phasor angle sin sum")]
+        [IsServerParameter(true), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        PHASORANGSIN = 47,
+        [LocalizedDescription("Common_Measurements_Group_PHASORANGCos", "Phasor angle cos sum")]
+        [IsServerParameter(true), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        PHASORANGCOS = 48,
+        [LocalizedDescription("Common_Measurements_Group_PHASORAMPANG", "Phasor Amplitude and Angle")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        PHASORAMPANG = 49,
+        /// <summary>
+        /// The I/O kinds from AI to TOLERANCE are the only ones limited to channels. Of these, only
+        /// DIPULSECOUNT is a server parameter.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_AI", "Analog Input")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyChannels)]
+        AI = 50,
+        [LocalizedDescription("Common_Measurements_Group_AO", "Analog Output")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyChannels)]
+        AO = 51,
+        [LocalizedDescription("Common_Measurements_Group_DI", "Digital Input")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyChannels)]
+        DI = 52,
+        [LocalizedDescription("Common_Measurements_Group_DO", "Digital Output")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyChannels)]
+        DO = 53,
+        [LocalizedDescription("Common_Measurements_Group_RELAY", "Relay")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyChannels)]
+        RELAY = 54,
+        [LocalizedDescription("Common_Measurements_Group_DIPULSECOUNT", "Digital Input Pulse Counter")]
+        [IsServerParameter(true), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyChannels)]
+        DIPULSECOUNT = 55,
+        [LocalizedDescription("Common_Measurements_Group_CUSTOM", "Custom")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyChannels)]
+        CUSTOM = 56,
+        [LocalizedDescription("Common_Measurements_Group_TOLERANCE", "Tolerance")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyChannels)]
+        TOLERANCE = 57,
+        /// <summary>
+        /// IsPowerOrEnergy(true) appears only on the power, power-factor, energy and demand kinds
+        /// from ACTPWR to DEMANDOUTREA. It is missing from the resistance kinds between them and
+        /// from the per-harmonic power kinds further down. Members without the attribute must be
+        /// treated as not power or energy.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_ACTPWR", "Active Power")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        ACTPWR = 58,
+        [LocalizedDescription("Common_Measurements_Group_REAPWR", "Reactive Power")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        REAPWR = 59,
+        [LocalizedDescription("Common_Measurements_Group_APPPWR", "Apparent Power")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        APPPWR = 60,
+        [LocalizedDescription("Common_Measurements_Group_PF", "Power Factor")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        PF = 61,
+        [LocalizedDescription("Common_Measurements_Group_PFSOURCE", "Power Factor Source")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        PFSOURCE = 62,
+        [LocalizedDescription("Common_Measurements_Group_PFTRUE", "True Power Factor (λ)")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        PFTRUE = 63,
+        [LocalizedDescription("Common_Measurements_Group_PFSOURCETRUE", "True Power Factor (λ)  Source")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        PFTRUESOURCE = 64,
+        [LocalizedDescription("Common_Measurements_Group_DF", "Distortion Factor")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        DF = 65,
+        [LocalizedDescription("Common_Measurements_Group_ACTPWRF", "Active Power - Fundamental")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        ACTPWRF = 66,
+        [LocalizedDescription("Common_Measurements_Group_REAPWRF", "Reactive Power - Fundamental")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        REAPWRF = 67,
+        [LocalizedDescription("Common_Measurements_Group_APPPWRF", "Apparent Power - Fundamental")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        APPPWRF = 68,
+        [LocalizedDescription("Common_Measurements_Group_PFF", "Power Factor - Fundamental")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        PFF = 69,
+        [LocalizedDescription("Common_Measurements_Group_PFFSOURCE", "Power Factor Source - Fundamental")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        PFFSOURCE = 70,
+        [LocalizedDescription("Common_Measurements_Group_ACTPWRH", "Active Power - Harmonics Aggregation")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        ACTPWRH = 71,
+        [LocalizedDescription("Common_Measurements_Group_REAPWRH", "Reactive Power - Harmonics Aggregation")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        REAPWRH = 72,
+        [LocalizedDescription("Common_Measurements_Group_APPPWRH", "Apparent Power - Harmonics Aggregation")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        APPPWRH = 73,
+        [LocalizedDescription("Common_Measurements_Group_PFH", "Power Factor - Harmonics Aggregation")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        PFH = 74,
+        [LocalizedDescription("Common_Measurements_Group_PHSOURCE", "Power Factor Source - Harmonics Aggregation")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        PFHSOURCE = 75,
+        /// <summary>
+        /// The resistance kinds R, RH and RF sit inside the power block but carry no
+        /// IsPowerOrEnergy attribute.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_R", "Resistance")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        R = 76,
+        [LocalizedDescription("Common_Measurements_Group_RH", "Resistance - Harmonics Aggregation")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        RH = 77,
+        [LocalizedDescription("Common_Measurements_Group_RF", "Resistance - Fundamental")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        RF = 78,
+        /// <summary>
+        /// The energy block splits into In and Out directions and into plain values and counters.
+        /// Counters run from ENERGYACTCOUNTER to ENERGYOUTREACOUNTER.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_ENERGYINACT", "Active Energy Consumption (In)")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        ENERGYINACT = 79,
+        [LocalizedDescription("Common_Measurements_Group_ENERGYINREA", "Reactive Energy Consumption (In)")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        ENERGYINREA = 80,
+        [LocalizedDescription("Common_Measurements_Group_ENERGYAPP", "Apparent Energy")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        ENERGYAPP = 81,
+        [LocalizedDescription("Common_Measurements_Group_ENERGYOUTACT", "Active Energy Production (Out)")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        ENERGYOUTACT = 82,
+        [LocalizedDescription("Common_Measurements_Group_ENERGYOUTREA", "Reactive Energy Production (Out)")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        ENERGYOUTREA = 83,
+        [LocalizedDescription("Common_Measurements_Group_ENERGYACTCOUNTER", "Active Energy Counter")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        ENERGYACTCOUNTER = 84,
+        [LocalizedDescription("Common_Measurements_Group_ENERGYINREA", "Reactive Energy Counter")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        ENERGYREACOUNTER = 85,
+        [LocalizedDescription("Common_Measurements_Group_ENERGYINACTCOUNTER", "Active Energy Counter (In)")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        ENERGYINACTCOUNTER = 86,
+        [LocalizedDescription("Common_Measurements_Group_ENERGYINREACOUNTER", "Reactive Energy Counter (In)")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        ENERGYINREACOUNTER = 87,
+        [LocalizedDescription("Common_Measurements_Group_ENERGYAPPCOUNTER", "Apparent Energy Counter")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        ENERGYAPPCOUNTER = 88,
+        [LocalizedDescription("Common_Measurements_Group_ENERGYOUTACTCOUNTER", "Active Energy Counter (Out)")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        ENERGYOUTACTCOUNTER = 89,
+        [LocalizedDescription("Common_Measurements_Group_ENERGYOUTREACOUNTER", "Reactive Energy Counter (Out)")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        ENERGYOUTREACOUNTER = 90,
+        [LocalizedDescription("Common_Measurements_Group_DEMANDINACT", "Active Demand Consumption (In)")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        DEMANDINACT = 91,
+        [LocalizedDescription("Common_Measurements_Group_DEMANDINREA", "Reactive Demand Consumption (In)")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        DEMANDINREA = 92,
+        [LocalizedDescription("Common_Measurements_Group_DEMANDAPP", "Apparent Demand")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        DEMANDAPP = 93,
+        [LocalizedDescription("Common_Measurements_Group_DEMANDOUTACT", "Active Demandy Production (Out)")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        DEMANDOUTACT = 94,
+        [LocalizedDescription("Common_Measurements_Group_DEMANDOUTREA", "Reactive Demand Production (Out)")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
+        DEMANDOUTREA = 95,
+        /// <summary>
+        /// The unbalance and sequence kinds apply only to feeders. UNBALIL and ZUNBALIL use IL as
+        /// the base, according to their labels.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_UNBAL", "Negative Sequence Unbalance (U2/U1)")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        UNBAL = 96,
+        [LocalizedDescription("Common_Measurements_Group_ZUNBAL", "Zero Sequence Unbalance (U0/U1)")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        ZUNBAL = 97,
+        [LocalizedDescription("Common_Measurements_Group_ZSEQ", "Zero Sequence (U0)")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        ZSEQ = 98,
+        [LocalizedDescription("Common_Measurements_Group_NSEQ", "Negative Sequence (U2)")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        NSEQ = 99,
+        [LocalizedDescription("Common_Measurements_Group_PSEQ", "Positive Sequence (U1)")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        PSEQ = 100,
+        [LocalizedDescription("Common_Measurements_Group_UNBALIL", "Negative Sequence Unbalance Based On IL (U2/IL)")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        UNBALIL = 101,
+        [LocalizedDescription("Common_Measurements_Group_ZUNBALIL", "Zero Sequence Unbalance Based On IL (U0/IL)")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        ZUNBALIL = 102,
+        [LocalizedDescription("Common_Measurements_Group_TOTALRMS", "Total RMS")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        TOTALRMS = 103,
+
+        /// <summary>
+        /// The per-harmonic power kinds are flagged harmonic and limited to feeders. They do not
+        /// carry IsPowerOrEnergy, so checks on that flag do not pick them up.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_PWRHRMSANG", "Angle - per harmonic")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        PWRHRMSANG = 104,
+        [LocalizedDescription("Common_Measurements_Group_PWRHRMSPF", "Power Factor - per Harmonic")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        PWRHRMSPF = 105,
+        [LocalizedDescription("Common_Measurements_Group_PWRHRMSPFSOURCE", "Power Factor Source - per Harmonic")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        PWRHRMSPFSOURCE = 106,
+        [LocalizedDescription("Common_Measurements_Group_PWRHRMSACT", "Active Power - per Harmonic")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        PWRHRMSACT = 107,
+        [LocalizedDescription("Common_Measurements_Group_PWRHRMSREACT", "Reactive Power - per Harmonic")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        PWRHRMSREACT = 108,
+        [LocalizedDescription("Common_Measurements_Group_PWRHRMSAPP", "Apparent Power - per Harmonic")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        PWRHRMSAPP = 109,
+        /// <summary>
+        /// TEMPC is the only kind with GroupParameterMode.Additional.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_TEMPC", "Temperature")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.Additional)]
+        TEMPC = 110,
+        /// <summary>
+        /// IL is a server parameter that applies to both channels and feeders. IL15 and IL30
+        /// further down are not server parameters and have NotDefined as their channel mode.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_IL", "IL")]
+        [IsServerParameter(true), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        IL = 111,
+        [LocalizedDescription("Common_Measurements_Group_TDD", "TDD")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        TDD = 112,
+        /// <summary>
+        /// Within this block, HDD is the only kind flagged as a harmonic.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_HDD", "HDD")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        HDD = 113,
+        [LocalizedDescription("Common_Measurements_Group_Tif", "TIF")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        TIF = 114,
+        [LocalizedDescription("Common_Measurements_Group_WAVECYCSTAT", "Waveform cycle statistics")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        WAVECYCSTAT = 115,
+        /// <summary>
+        /// GETTIMES uses GroupParameterMode.NotDefined and is a server parameter.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_GETTIMES", "Get times accordign to calculation base of parameter")]
+        [IsServerParameter(true), IsHarmonic(false), GroupChannelMode(GroupParameterMode.NotDefined)]
+        GETTIMES = 116,
+        [LocalizedDescription("Common_Measurements_Group_IMPAMP", "Impedance Amplitue")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        IMPAMP = 117,
+        [LocalizedDescription("Common_Measurements_Group_IMPREAL", "Impedance Real")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        IMPREAL = 118,
+        [LocalizedDescription("Common_Measurements_Group_IMPIMG", "Impedance Imaginary")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        IMPIMG = 119,
+        /// <summary>
+        /// IMPAMPCOUNT reuses the IMPAMP key, so its translated label matches IMPAMP. Unlike
+        /// IMPAMP, it is a server parameter.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_IMPAMP", "Impedance Amplitude")]
+        [IsServerParameter(true), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        IMPAMPCOUNT = 120,
+        /// <summary>
+        /// IMPANG comes from the device. IMPANGSIN and IMPANGCOS are the server-computed sums and
+        /// reuse the IMPANG key.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_IMPANG", "Impedance angle")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        IMPANG = 121,
+        [LocalizedDescription("Common_Measurements_Group_IMPANG", "Impedance angle Sin Sum")]
+        [IsServerParameter(true), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        IMPANGSIN = 122,
+        [LocalizedDescription("Common_Measurements_Group_IMPANG", "Impedance angle Cos Sum")]
+        [IsServerParameter(true), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        IMPANGCOS = 123,
+        [LocalizedDescription("Common_Measurements_Group_IMPAMPANG", "Impedance amplitude and angle")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        IMPAMPANG = 124,
+        /// <summary>
+        /// In the admittance block, ADMAMP, ADMANG, ADMAMPANG and the count and sin/cos sums are
+        /// server parameters. ADMREAL and ADMIMG are not.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_ADMAMP", "Admittance Amplitude")]
+        [IsServerParameter(true), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        ADMAMP = 125,
+        [LocalizedDescription("Common_Measurements_Group_ADMREAL", "Admittance Real")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        ADMREAL = 126,
+        [LocalizedDescription("Common_Measurements_Group_ADMIMG", "Admittance Imaginary")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        ADMIMG = 127,
+        [LocalizedDescription("Common_Measurements_Group_ADMANG", "Admittance Angle")]
+        [IsServerParameter(true), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        ADMANG = 128,
+        [LocalizedDescription("Common_Measurements_Group_ADMAMPANG", "Admittance Amplitude and Angle")]
+        [IsServerParameter(true), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        ADMAMPANG = 129,
+        [LocalizedDescription("Common_Measurements_Group_ADMAMP", "Admittance Amplitude Count")]
+        [IsServerParameter(true), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        ADMAMPCOUNT = 130,
+        [LocalizedDescription("Common_Measurements_Group_ADMANG", "Admittance Angle Sin Sum")]
+        [IsServerParameter(true), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        ADMANGSIN = 131,
+        [LocalizedDescription("Common_Measurements_Group_ADMANG", "Admittance Angle Cos Sum")]
+        [IsServerParameter(true), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders)]
+        ADMANGCOS = 132,
+        /// <summary>
+        /// IL15, IL30, TDD15 and TDD30 have GroupParameterMode.NotDefined. Filters by channel or
+        /// feeder mode will not include them.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_IL15", "IL 15 Min")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.NotDefined)]
+        IL15 = 133,
+        [LocalizedDescription("Common_Measurements_Group_IL30", "IL 30 Min")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.NotDefined)]
+        IL30 = 134,
+        [LocalizedDescription("Common_Measurements_Group_TDD15", "TDD 15 Min")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.NotDefined)]
+        TDD15 = 135,
+        [LocalizedDescription("Common_Measurements_Group_TDD30", "TDD 30 Min")]
+        [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.NotDefined)]
+        TDD30 = 136,
+        /// <summary>
+        /// HRAWDATA, HRAWDATAREAL and HRAWDATAIMAGE share one translation key, so they show the
+        /// same translated label. Their fallback texts differ.
+        /// </summary>
+        [LocalizedDescription("Common_Measurements_Group_HRAWDATA", "Harmonics Raw Data")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        HRAWDATA = 137,
+        [LocalizedDescription("Common_Measurements_Group_HRAWDATA", "Harmonics Raw Data Real")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        HRAWDATAREAL = 138,
+        [LocalizedDescription("Common_Measurements_Group_HRAWDATA", "Harmonics Raw Data Image")]
+        [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
+        HRAWDATAIMAGE = 139,
+        #endregion
+    }
+}

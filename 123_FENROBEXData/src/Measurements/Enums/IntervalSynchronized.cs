@@ -1,0 +1,87 @@
+using System;
+using FENROBEX.Translator.Utils;
+
+namespace FENROBEX.Data.Measurements.Enums
+{
+    /// <summary>
+    /// Values are implicit, counting up from zero in declaration order, and stored as a byte, so
+    /// inserting or reordering members renumbers every later value. New intervals belong at the
+    /// end.
+    /// </summary>
+    public enum IntervalSynchronized : byte
+    {
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS1YEAR", "1 Year")]
+        IS1YEAR,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS1MONTH", "1 Month")]
+        IS1MONTH,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS1WEEK", "1 Week")]
+        IS1WEEK,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS1DAY", "1 Day")]
+        IS1DAY,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS2HOUR", "2 Hours")]
+        IS2HOUR,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS1HOUR", "1 Hour")]
+        IS1HOUR,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS30MIN", "30 Minutes")]
+        IS30MIN,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS15MIN", "15 Minutes")]
+        IS15MIN,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS10MIN", "10 Minutes")]
+        IS10MIN,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS5MIN", "5 Minutes")]
+        IS5MIN,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS3MIN", "3 Minutes")]
+        IS3MIN,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS1MIN", "1 Minute")]
+        IS1MIN,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS30SEC", "30 Seconds")]
+        IS30SEC,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS10SEC", "10 Seconds")]
+        IS10SEC,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS5SEC", "5 Seconds")]
+        IS5SEC,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS1SEC", "1 Second")]
+        IS1SEC,
+        /// <summary>
+        /// The member name says seconds but the display text counts cycles. 150/180 cycles covers
+        /// both 50 Hz and 60 Hz systems.
+        /// </summary>
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS3SEC", "150/180 Cycles")]
+        IS3SEC,
+        /// <summary>
+        /// Same pattern as above: 10/12 cycles is the cycle count for 50 Hz and 60 Hz respectively.
+        /// </summary>
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS200MS", "10/12 Cycles")]
+        IS200MS,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_ISX", "Auto")]
+        ISX,
+        /// <summary>
+        /// The resource key ends in "_IN" while the member is ISN, so key lookups cannot be derived
+        /// from the member name here.
+        /// </summary>
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IN", "No Sync")]
+        ISN,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_ISHC", "Half Cycle")]
+        ISHC,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_ISCYC", "Cycle")]
+        ISCYC,
+        /// <summary>
+        /// The members from here on describe sampling density per cycle rather than a time span.
+        /// They still share the same implicit numbering.
+        /// </summary>
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS16PC", "16 Samples per Cycle")]
+        IS16PC,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS32PC", "32 Samples per Cycle")]
+        IS32PC,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS64PC", "64 Samples per Cycle")]
+        IS64PC,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS128PC", "128 Samples per Cycle")]
+        IS128PC,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS256PC", "256 Samples per Cycle")]
+        IS256PC,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS512PC", "512 Samples per Cycle")]
+        IS512PC,
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS1024PC", "1024 Samples per Cycle")]
+        IS1024PC
+    }
+}

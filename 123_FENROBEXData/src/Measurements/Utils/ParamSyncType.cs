@@ -1,0 +1,12 @@
+namespace FENROBEX.Data.Measurements.Utils
+{
+    /// <summary>
+    /// SyncAndNoSync is a separate value, not a combination of the other two.
+    /// </summary>
+    public enum ParamSyncType
+    {
+        Sync,
+        NoSync,
+        SyncAndNoSync
+    }
+}

@@ -1,0 +1,30 @@
+namespace FENROBEX.Data.Permissions.Enums
+{
+    /// <summary>
+    /// SecurityActions enum: 
+    /// the less value here ,the more restricted the security action is.
+    /// this is valid for both 'None' (security action that is restricted) 
+    /// and 'NoAction' (security action that is not restricted)
+    /// </summary>
+    /// 
+    public enum SecurityActions
+    {
+        /// <summary>
+        /// Per the summary above, lower values count as more restricted. New members must therefore
+        /// be placed by restrictiveness, not simply appended.
+        /// </summary>
+        None,
+        NoAction,
+        SupportRealTimeParameters,
+        SupportUserManagement,
+        AddComponent,
+        AddTags,
+        SupportScheduleTask,
+        AddTasks,
+        SupportGeoMap,
+        SupportElectricalMap,
+        SupportEnergyModule,
+        CanResetPassword,
+        SupportCompensationSystemInOverview
+    };
+}

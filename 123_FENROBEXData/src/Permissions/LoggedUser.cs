@@ -1,0 +1,56 @@
+using FENROBEX.Data.Permissions.Enums;
+using System;
+
+namespace FENROBEX.Data.Permissions
+{
+    public class LoggedUser
+    {
+        public string UserName { get; set; } = "";
+        public DateTime UTCLoggedFrom { get; set; } = DateTime.MinValue;
+        public string Source { get; set; } = "";
+        public string URL { get; set; } = "";
+
+
+
+        public LoggedUser()
+        {
+          
+        }
+       
+        public LoggedUser(string data)
+        {
+            string[] strs = data.Split('#');
+
+            if(strs.Length > 1)
+            {
+                UserName = strs[0];
+                if(Int64.TryParse(strs[1], out long value)) {
+                    UTCLoggedFrom = new DateTime(value, DateTimeKind.Utc);
+                }
+                if(strs.Length > 5)
+                {
+                    Source = strs[2];
+                    URL = strs[3];
+                    bool IsMeValue = false;
+                    if(!string.IsNullOrEmpty(strs[4]))
+                    {
+                        bool.TryParse(strs[4], out IsMeValue);
+                    }
+                    IsMe = IsMeValue;
+                    LoggedUserSourceType LoggedUserSourceTypeValue = LoggedUserSourceType.Unknown;
+
+                    if (!string.IsNullOrEmpty(strs[5]))
+                    {
+                        Enum.TryParse(strs[5], out LoggedUserSourceTypeValue);
+                    }
+                    SourceType = LoggedUserSourceTypeValue;
+
+
+                }
+            }
+        }
+        public bool IsMe { get; set; }
+        public LoggedUserSourceType SourceType { get; set; }
+        public override string ToString() => UserName + "#" + UTCLoggedFrom.Ticks.ToString() + "#" + Source + "#" + URL + "#" + IsMe.ToString() + "#" + SourceType.ToString();
+    }
+}

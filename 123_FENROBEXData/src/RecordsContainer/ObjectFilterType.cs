@@ -1,0 +1,12 @@
+namespace FENROBEX.Data.RecordsContainer
+{
+    public enum ObjectFilterType : byte
+    {
+        /// <summary>
+        /// NoFilter is last, at value 2.
+        /// </summary>
+        ConfigurationOnly = 0,
+        ConfigurationAndValue,
+        NoFilter
+    }
+}

@@ -1,0 +1,24 @@
+namespace FENROBEX.Data.RecordsContainer
+{
+    public enum ObjectType : byte
+    {
+        /// <summary>
+        /// The trailing numbers mark values; members are implicit from 0 and stored as a byte, so
+        /// order must not change.
+        /// </summary>
+        physicalComponents,//0
+        RemoteComponents,
+        AllComponents,
+        DirectlyConnectedRemoteServers,
+        AllRemoteServers,//4
+        AddOns,
+        Users,//6
+        Groups,
+        AllTasks,//8
+        Tasks,
+        VirtualComponents,//10
+        PhysicalAndVirtualComponents,
+        SelectedComponents,
+        AllComponentsWithCoordinates
+    }
+}

@@ -1,0 +1,11 @@
+namespace FENROBEX.Data.TOU.Enums
+{
+    /// <summary>
+    /// CalendarDate is 0 and OnTheXNumberXDayXMonth is 1.
+    /// </summary>
+    public enum DateTypeEnum
+    {
+        CalendarDate,
+        OnTheXNumberXDayXMonth
+    }
+}

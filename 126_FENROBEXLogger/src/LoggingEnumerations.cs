@@ -1,0 +1,49 @@
+using System.Runtime.Serialization;
+
+namespace FENROBEX.Logger
+{
+    /// <summary>
+    /// Sent over WCF, so member order and names form part of the contract.
+    /// </summary>
+    [DataContract()]
+    public enum LogType
+    {
+        /// <summary>
+        /// Report maps these to TraceEventType levels Verbose through Critical.
+        /// </summary>
+        [EnumMember()]
+        Debug,
+        [EnumMember()]
+        Info,
+        [EnumMember()]
+        Warning,
+        [EnumMember()]
+        Error,
+        [EnumMember()]
+        Fatal,
+    };
+
+
+    /// <summary>
+    /// Each tag becomes a logging category by its name, so renaming one changes category routing in
+    /// configuration.
+    /// </summary>
+    public enum LogTag
+    {
+        FTPFetcher,
+        Downloading,
+        DeviceFolder,
+        DataCoordinator,
+        FileParsing,
+        SummariesProcess,
+        Notifications,
+        Task,
+        StartupAndShutdown,
+        Request, //Dealing with incoming requests.
+        Configuration,
+        Database,
+        MathProcessor,
+        Security,
+        Maintenance
+    }
+}

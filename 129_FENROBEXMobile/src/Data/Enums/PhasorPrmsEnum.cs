@@ -1,0 +1,12 @@
+namespace FENROBEX.Mobile.Data.Enums
+{
+    /// <summary>
+    /// Explicit values, so each layout keeps its number.
+    /// </summary>
+    public enum PhasorPrmsEnum : short
+    {
+        SinglePrm = 0,
+        PhasorSeperated = 1,
+        PureAndG5Phasor = 2
+    }
+}

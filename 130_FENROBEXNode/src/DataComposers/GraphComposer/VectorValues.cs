@@ -1,0 +1,25 @@
+using FENROBEX.Server.Common;
+using FENROBEX.Node.Common;
+using FENROBEX.Node.Common.Composer429;
+using FENROBEX.Server.Common.Data;
+using FENROBEX.Server.Common.Data.Codes;
+using FENROBEX.Node.DataCoordinator;
+using FENROBEX.Server.Common.Node.Reports;
+using FENROBEX.Server.Common.Data.PQReports;
+using FENROBEX.Node.DAL.BL;
+using FENROBEX.Logger;
+using FENROBEX.Server.Common.Data.Alarms;
+
+namespace FENROBEX.Node.DataComposers.GraphComposer
+{
+    // for performence we don't use properties.
+    public class VectorValues
+    {
+        /// <summary>
+        /// Running sums of sine and cosine terms, kept as public fields so hot loops can add to
+        /// them without property calls.
+        /// </summary>
+        public double SumSinValue;
+        public double SumCosValue;
+    }
+}

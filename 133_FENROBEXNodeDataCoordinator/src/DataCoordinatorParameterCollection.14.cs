@@ -1,0 +1,194 @@
+using System.Collections.Generic;
+using System.Linq;
+using FENROBEX.Server.Common.Data.Codes;
+
+namespace FENROBEX.Node.DataCoordinator
+{
+    /// <summary>
+    /// Static holder of the power-factor code sets. Each builder returns a new HashSet on every
+    /// call, so callers can modify their copy without affecting other callers.
+    /// </summary>
+    public static class DataCoordinatorParameterCollection
+    {
+        #region Private Codes
+
+        #region Power Factor  Codes
+
+        #region 3Sec 
+        /// <summary>
+        ///  Power Factor 3Sec Aggregation  Codes 
+        /// </summary>
+        private static HashSet<ParameterCode> GetPowerFactorCodes3SecAggregationBase(CodesAttribute Att)
+        {
+            // Holds the eight three-second codes in the order L1, L2, L3, neutral, L12, L23, L31,
+            // total. Whether all eight survive in the set depends on how ParameterCode defines
+            // equality.
+            HashSet<ParameterCode> HashHarmonicsParameters = new HashSet<ParameterCode>();
+
+            BinaryBasedBasicCodesType BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L1;
+            // These two assignments leave the L1 binary code unchanged. Each later block sets
+            // BinaryBasedBasicCodesTypeTemp again before building its code.
+            BinaryBasedBasicCodesType FifteenSecAggregationAverageCode = BinaryBasedBasicCodesTypeTemp;
+            BinaryBasedBasicCodesTypeTemp = FifteenSecAggregationAverageCode;
+
+            // Every code here uses the same settings: unitless, sign kept, RMS, all harmonics,
+            // arithmetic average over the three-second aggregation. Only the name, binary code and
+            // phase differ between the entries.
+            VoltageCurrentCode SecondHighestVoltageFifteenSecAggregationL1ClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_L1_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L1, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSec_Aggregation, AvgCalculationType.Arithmetical);
+            HashHarmonicsParameters.Add(SecondHighestVoltageFifteenSecAggregationL1ClassACode);
+
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L2;
+            VoltageCurrentCode SecondHighestFifteenSecValueAggregationL2ClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_L2_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L2, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSec_Aggregation, AvgCalculationType.Arithmetical);
+            HashHarmonicsParameters.Add(SecondHighestFifteenSecValueAggregationL2ClassACode);
+
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L3;
+            VoltageCurrentCode  SecondHighestFifteenSecValueAggregationL3ClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_L3_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L3, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSec_Aggregation, AvgCalculationType.Arithmetical);
+            HashHarmonicsParameters.Add(SecondHighestFifteenSecValueAggregationL3ClassACode);
+
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L_NEUTRAL;
+            VoltageCurrentCode SecondHighestVoltageFifteenSecAggregationLNClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_LN_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.LN, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSec_Aggregation, AvgCalculationType.Arithmetical);
+            HashHarmonicsParameters.Add(SecondHighestVoltageFifteenSecAggregationLNClassACode);
+
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L12;
+            VoltageCurrentCode SecondHighestVoltageFifteenSecAggregationL12ClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_L12_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L12, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSec_Aggregation, AvgCalculationType.Arithmetical);
+            HashHarmonicsParameters.Add(SecondHighestVoltageFifteenSecAggregationL12ClassACode);
+
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L23;
+            VoltageCurrentCode SecondHighestVoltageFifteenSecAggregationL23ClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_L23_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L23, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSec_Aggregation, AvgCalculationType.Arithmetical);
+            HashHarmonicsParameters.Add(SecondHighestVoltageFifteenSecAggregationL23ClassACode);
+
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L31;
+            VoltageCurrentCode SecondHighestVoltageFifteenSecAggregationL31ClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_L31_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L31, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSec_Aggregation, AvgCalculationType.Arithmetical);
+            HashHarmonicsParameters.Add(SecondHighestVoltageFifteenSecAggregationL31ClassACode);
+
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_TOTAL;
+            // The total uses CodesPhase.NRP rather than a line phase. Its binary code is
+            // POWERFACTOR_3SECAGGREGATION_TOTAL.
+            VoltageCurrentCode SecondHighestVoltageFifteenSecAggregationTotalClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_TOTAL_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.NRP, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSec_Aggregation, AvgCalculationType.Arithmetical);
+            HashHarmonicsParameters.Add(SecondHighestVoltageFifteenSecAggregationTotalClassACode);
+          
+
+            return HashHarmonicsParameters;
+        }
+        #endregion
+
+        #region 10 Min
+
+        /// <summary>
+        ///  Power Factor 10Min Aggregation  Codes 
+        /// </summary>
+        private static HashSet<ParameterCode> GetPowerFactorCodes10MinBase(CodesAttribute Att)
+        {
+            // Builds the ten-minute set in the same phase order as the three-second set. It
+            // differs only in the name and the Ten_min_T0_Aggregation type.
+            HashSet<ParameterCode> HashHarmonicsParameters = new HashSet<ParameterCode>();
+
+            // The ten-minute codes use the POWERFACTOR_3SECAGGREGATION_* binary codes and the
+            // ThreeSecAggregation_PersistentValues group. So a ten-minute code and the
+            // three-second code for the same phase share a binary code, and differ in name and
+            // aggregation type.
+            BinaryBasedBasicCodesType BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L1;
+            BinaryBasedBasicCodesType FifteenSecAggregationAverageCode = BinaryBasedBasicCodesTypeTemp;
+            BinaryBasedBasicCodesTypeTemp = FifteenSecAggregationAverageCode;
+
+            // A lookup keyed only on binary code or group cannot tell this code from
+            // POWERFACTOR_3SECAGGREGATION_L1_CLASSA. To select it, the aggregation type or name is
+            // needed.
+            VoltageCurrentCode PennomL1ClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L1_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L1, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.Ten_min_T0_Aggregation, AvgCalculationType.Arithmetical);
+            HashHarmonicsParameters.Add(PennomL1ClassAAggregation10MinCode);
+
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L2;
+            VoltageCurrentCode PennomL2ClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L2_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L2, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.Ten_min_T0_Aggregation, AvgCalculationType.Arithmetical);
+            HashHarmonicsParameters.Add(PennomL2ClassAAggregation10MinCode);
+
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L3;
+            VoltageCurrentCode PennomL3ClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L3_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L3, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.Ten_min_T0_Aggregation, AvgCalculationType.Arithmetical);
+            HashHarmonicsParameters.Add(PennomL3ClassAAggregation10MinCode);
+
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L_NEUTRAL;
+            VoltageCurrentCode PennomLNClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_LN_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.LN, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.Ten_min_T0_Aggregation, AvgCalculationType.Arithmetical);
+            HashHarmonicsParameters.Add(PennomLNClassAAggregation10MinCode);
+
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L12;
+            VoltageCurrentCode PennomL12ClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L12_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L12, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.Ten_min_T0_Aggregation, AvgCalculationType.Arithmetical);
+            HashHarmonicsParameters.Add(PennomL12ClassAAggregation10MinCode);
+
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L23;
+            VoltageCurrentCode PennomL23ClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L23_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L23, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.Ten_min_T0_Aggregation, AvgCalculationType.Arithmetical);
+            HashHarmonicsParameters.Add(PennomL23ClassAAggregation10MinCode);
+
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L31;
+            VoltageCurrentCode PennomL31ClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L31_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L31, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.Ten_min_T0_Aggregation, AvgCalculationType.Arithmetical);
+            HashHarmonicsParameters.Add(PennomL31ClassAAggregation10MinCode);
+
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_TOTAL;
+            // The total again uses CodesPhase.NRP, matching the three-second total. Both totals
+            // share the POWERFACTOR_3SECAGGREGATION_TOTAL binary code.
+            VoltageCurrentCode PennomTotalClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_TOTAL_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.NRP, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.Ten_min_T0_Aggregation, AvgCalculationType.Arithmetical);
+            HashHarmonicsParameters.Add(PennomTotalClassAAggregation10MinCode);
+
+
+            return HashHarmonicsParameters;
+        }
+        #endregion
+
+        #region  Power Factor Fundamental Codes Cycle
+
+        /// <summary>
+        ///    Fundamental Codes Cycle Power Factor
+        /// </summary>
+        private static HashSet<ParameterCode> GetPowerFactorFundamentalCodesCycleBase(CodesAttribute Att)
+        {
+            // Builds the fundamental per-cycle set in the same phase order. Unlike the aggregated
+            // sets, it uses CodesComputationType.Regular instead of Regular_KeepSign, the
+            // Fundamental harmonics setting, and Cycle_Aggregation.
+            HashSet<ParameterCode> HashHarmonicsParameters = new HashSet<ParameterCode>();
+
+            // The per-cycle codes also reuse the three-second binary codes and group. The same
+            // phase therefore carries one binary code across three codes: three-second, ten-minute
+            // and per-cycle.
+            BinaryBasedBasicCodesType BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L1;
+            // Per-cycle names have no _CLASSA suffix, unlike the three-second and ten-minute
+            // names. Any matching on name suffix must allow for this difference.
+            VoltageCurrentCode VoltageFundamentalCycleL1Code = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_L1", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L1, CodesComputationType.Regular, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Cycle_Aggregation, AvgCalculationType.Arithmetical);
+
+            HashHarmonicsParameters.Add(VoltageFundamentalCycleL1Code);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L2;
+            VoltageCurrentCode VoltageFundamentalCycleL2Code = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_L2", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L2, CodesComputationType.Regular, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Cycle_Aggregation, AvgCalculationType.Arithmetical);
+
+            HashHarmonicsParameters.Add(VoltageFundamentalCycleL2Code);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L3;
+            VoltageCurrentCode VoltageFundamentalCycleL3Code = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_L3", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L3, CodesComputationType.Regular, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Cycle_Aggregation, AvgCalculationType.Arithmetical);
+
+            HashHarmonicsParameters.Add(VoltageFundamentalCycleL3Code);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L_NEUTRAL;
+            VoltageCurrentCode VoltageFundamentalCycleLNCode = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_LN", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.LN, CodesComputationType.Regular, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Cycle_Aggregation, AvgCalculationType.Arithmetical);
+
+            HashHarmonicsParameters.Add(VoltageFundamentalCycleLNCode);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L12;
+            VoltageCurrentCode VoltageFundamentalCycleL12Code = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_L12", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L12, CodesComputationType.Regular, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Cycle_Aggregation, AvgCalculationType.Arithmetical);
+
+            HashHarmonicsParameters.Add(VoltageFundamentalCycleL12Code);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L23;
+            VoltageCurrentCode VoltageFundamentalCycleL23Code = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_L23", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L23, CodesComputationType.Regular, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Cycle_Aggregation, AvgCalculationType.Arithmetical);
+
+            HashHarmonicsParameters.Add(VoltageFundamentalCycleL23Code);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L31;
+            VoltageCurrentCode VoltageFundamentalCycleL31Code = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_L31", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L31, CodesComputationType.Regular, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Cycle_Aggregation, AvgCalculationType.Arithmetical);
+
+            HashHarmonicsParameters.Add(VoltageFundamentalCycleL31Code);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_TOTAL;
+            // The per-cycle total also uses CodesPhase.NRP, so all three totals share one phase
+            // value.
+            VoltageCurrentCode VoltageFundamentalCycleTotalCode = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_TOTAL", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.NRP, CodesComputationType.Regular, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Cycle_Aggregation, AvgCalculationType.Arithmetical);
+
+            HashHarmonicsParameters.Add(VoltageFundamentalCycleTotalCode);
+            return HashHarmonicsParameters;
+        }
+        #endregion
+
+        #endregion
+
+        #endregion
+    }
+}

@@ -1,0 +1,7 @@
+namespace FENROBEX.Node.MathTools {
+    /// <summary>
+    /// Declares no members.
+    /// </summary>
+    class BinaryHarmonicComputedSignal {
+    }
+}

@@ -1,0 +1,25 @@
+using FENROBEX.Server.Common.Data.Event;
+using FENROBEX.Server.Common.Data.FromStorage;
+using FENROBEX.Node.Common.Utils;
+
+namespace FENROBEX.PQZIP.Records.EventRecords
+{
+    /// <summary>
+    /// Adds no members; both constructors forward to SystemEventRecord, so only the runtime type
+    /// differs from it.
+    /// </summary>
+    public class DebugEventRecord : SystemEventRecord
+    {
+        #region CONSTRUCTORS
+        public DebugEventRecord(EventCode code)
+            : base(code)
+        {
+        }
+
+        public DebugEventRecord(EventRecord events, int eventIndex)
+            : base(events, eventIndex)
+        {
+        }
+        #endregion CONSTRUCTORS
+    }
+}

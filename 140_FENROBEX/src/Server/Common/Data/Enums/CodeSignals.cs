@@ -1,0 +1,55 @@
+namespace FENROBEX.Server.Common.Data.Enums
+{
+    /// <summary>
+    /// Implicit sequential values. Inserting a member shifts every later value, including
+    /// Frequency.
+    /// </summary>
+    public enum CodeSignals
+    {
+        V1 = 0,
+        V2,
+        V3,
+        VN,
+        I1,
+        I2,
+        I3,
+        IN,
+        I5,
+        P1,
+        P2,
+        P3,
+        PN,
+        V12,
+        V23,
+        V31,
+        I12,
+        I23,
+        I31,
+        P12,
+        P23,
+        P31,
+        V123,
+        V123Delta,
+        V1Follow,
+        VNFollow,
+        V2Follow,
+        V3Follow,
+        V12Follow,
+        V23Follow,
+        V31Follow,
+        V123Follow,
+        I123,
+        I123Delta,
+        I1Follow,
+        I2Follow,
+        I3Follow,
+        INFollow,
+        I12Follow,
+        I23Follow,
+        I31Follow,
+        I123Follow,
+        P123,
+        P123Delta,
+        Frequency,
+    }
+}

@@ -1,0 +1,7 @@
+namespace FENROBEX.Server.EmbededGateway
+{
+    class GatewaySettings
+    {
+        public int Port { get; set; }
+    }
+}

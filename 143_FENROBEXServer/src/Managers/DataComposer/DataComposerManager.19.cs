@@ -1,0 +1,819 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using FENROBEX.Data.AppLog;
+using FENROBEX.Data.Common;
+using FENROBEX.Data.Common.Enums;
+using FENROBEX.Data.Common.Units;
+using FENROBEX.Data.Common.Values;
+using FENROBEX.Data.Configurations;
+using FENROBEX.Data.Configurations.ElectricalMapping.ByID;
+using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Data.Events;
+using FENROBEX.Data.Events.Enums;
+using FENROBEX.Data.HARSearcher;
+using FENROBEX.Data.HARSearcher.Enums;
+using FENROBEX.Data.MathProcessor;
+using FENROBEX.Data.Measurements;
+using FENROBEX.Data.Measurements.AggTrend;
+using FENROBEX.Data.Measurements.Custom;
+using FENROBEX.Data.Measurements.Enums;
+using FENROBEX.Data.Measurements.StandardParameter;
+using FENROBEX.Data.Measurements.Statistics;
+using FENROBEX.Data.Measurements.Utils;
+using FENROBEX.Data.Query;
+using FENROBEX.Data.RecordsContainer;
+using FENROBEX.Data.RecordsContainer.Records;
+using FENROBEX.Data.Session;
+using FENROBEX.Data.SystemLink.SystemTopology;
+using FENROBEX.Server.AppLogManager;
+using FENROBEX.Server.Components;
+using FENROBEX.Server.Connections;
+using FENROBEX.Server.Managers.Components;
+using FENROBEX.Server.Managers.Configurations;
+using FENROBEX.Server.Managers.DataAccess;
+using FENROBEX.Server.Managers.DataComposer;
+using FENROBEX.Server.Managers.Events;
+using FENROBEX.Server.MathProcessor;
+using FENROBEX.Server.MathProcessor.ComputedSignals;
+using FENROBEX.Server.Postgre.Managers.WaveForms;
+using FENROBEX.Server.PowerQualityServer;
+using TelroLor;
+using FENROBEX.Analytics;
+using FENROBEX.PQZBinary.Reader;
+using FENROBEX.Server.Managers.COMTRADE;
+using FENROBEX.G4.Json;
+using System.ServiceModel;
+using FENROBEX.PQZBinary;
+using System.Numerics;
+using FENROBEX.Data.MCF;
+using FENROBEX.PQZIP;
+using FENROBEX.Data.Measurements.CustomParameter;
+using FENROBEX.Server.Conversions;
+using FENROBEX.Server.MassageInterception;
+using FENROBEX.Server.Managers.AnalysisResult;
+using FENROBEX.Data.AnalysisResult;
+using FENROBEX.Server.Wrappers;
+using FENROBEX.Data.MassageInterception;
+
+namespace FENROBEX.Server.Managers.DataComposer
+{
+    public partial class DataComposerManager : FENROBEXService
+    {
+        /// <summary>
+        /// Computes statistic distributions for the requested parameters and appends one
+        /// StatisticsParameterValue per entry of statisticsParam to statisticsParamsValue, in the
+        /// same order. When AutoDetectRange is set, the value range for each standard or custom
+        /// parameter is found here from loaded data before the distribution request.
+        /// </summary>
+        private async Task LoadStatisticParameterValues(GetStatisticsRecord requestRecord, bool isTimeShiftRelevant,
+            List<StatisticsMeasurementParameter> statisticsParam,
+            List<StatisticsParameterValue> statisticsParamsValue)
+        {
+            long startTime = requestRecord.StartTime.TicksTelroLor;
+            long endTime = requestRecord.EndTime.TicksTelroLor;
+
+            FENROBEXPhysicalComponent cmp =
+                SolsaVelsManager.Instance.GetPhysicalComponent(requestRecord.ObjectID.Value);
+
+            // The device clock offset is added to both ends, so the window keeps its length and
+            // only moves. For example, an offset of +5 seconds in PQZ ticks moves both ends 5
+            // seconds later. It is applied only when the last GlobalSynchronizeTime configuration
+            // exists, has OK status and holds a long value; otherwise the requested times are used
+            // as given.
+            if (isTimeShiftRelevant)
+            {
+                ConfigurationParameterAndValue lastTimeShift =
+                    cmp.GetLastConfiguration(StandardConfigurationEnum.GlobalSynchronizeTime);
+
+                if (lastTimeShift != null && ((IDConfigurationParameterBase)lastTimeShift).Status == PQZStatus.OK)
+                {
+                    if (lastTimeShift.ConfigurationValue is FENROBEXValue<long> timeShiftValue
+                    )
+                    {
+                        startTime += timeShiftValue.Value;
+                        endTime += timeShiftValue.Value;
+                    }
+                }
+            }
+
+            // Copied once so the same flag value reaches every later statistics call.
+            bool includeFlaggedData = requestRecord.IncludeFlaggedData;
+            // Stays false unless at least one parameter has a calculation base that needs stored
+            // data loaded. It is later ANDed with includeFlaggedData, so flagged data is included
+            // only when both are true.
+            bool needLoad = false;
+
+            // Parameters are grouped by unit so each unit gets its own container. That container
+            // holds the loaded values used to find the auto-detected ranges.
+            Dictionary<UnitsEnum, List<Measurements.MeasurementParameterBase>> paramToLoad =
+                new Dictionary<UnitsEnum, List<Measurements.MeasurementParameterBase>>();
+            // One timestamp list is kept per calculation base. It is filled from the first load of
+            // that base and reused for the event-flag check of every parameter with the same base.
+            Dictionary<CalculationBase, List<PQZDateTime>> cacheDataTimestamp =
+                new Dictionary<CalculationBase, List<PQZDateTime>>();
+
+            //Prepare Parameters to be send to GetData:
+            //================================
+            foreach (StatisticsMeasurementParameter stp in statisticsParam)
+            {
+                if (stp.Parameter is StandardMeasurementParameter smp)
+                {
+                    // Phasor parameters set needLoad unless their group is Frequency. Cycle and
+                    // the machine-interval bases always set it.
+                    if ((stp.Parameter.CalcultionBase == CalculationBase.Phasor && (smp == null || smp != null && smp.Group != Group.Frequency)) ||
+                        (stp.Parameter.CalcultionBase == CalculationBase.Cycle ||
+                         stp.Parameter.CalcultionBase == CalculationBase.Machine02Sec ||
+                         stp.Parameter.CalcultionBase == CalculationBase.Machine03Sec ||
+                         stp.Parameter.CalcultionBase == CalculationBase.Machine10Min))
+                    {
+                        needLoad = true;
+                    }
+
+                    if (requestRecord.AutoDetectRange)
+                    {
+                        UnitsEnum unit;
+                        List<Measurements.MeasurementParameterBase> parameters;
+                        // Network-feeder parameters take their unit from group, base and phase.
+                        // Channel parameters also use the channel's CT/PT/VT type for the window
+                        // when one is configured, and fall back to group and base alone otherwise.
+                        if (smp is NetworkFeederMeasurementParameter network)
+                        {
+                            unit = UnitsUtility.GetUnitsFromGroupAndPhase(smp.Group, smp.CalcultionBase, network.Phase);
+                           
+                        }
+                        else
+                        {
+                            ChannelMeasurementParameter chp = smp as ChannelMeasurementParameter;
+
+                            IDConfigurationsSortedByTime<BaseValue> channelType = cmp.GetChannelConfigurationByTime(
+                                chp.ChannelNumber, StandardConfigurationEnum.CT_PT_VT_Type,
+                                Data.Configurations.Enums.FENROBEXType.Channel, startTime, endTime);
+                            if (null != channelType)
+                            {
+                                ChannelTypeEnum channelTypeEnum =
+                                    (ChannelTypeEnum) (channelType.GetFirstItem().Value as FENROBEXValue<byte>).Value;
+                                unit = UnitsUtility.GetUnitsFromGroupAndPhase(smp.Group, smp.CalcultionBase,
+                                    null, channelTypeEnum);
+                            }
+                            else
+                            {
+                                unit = UnitsUtility.GetUnitsFromGroupAndPhase(smp.Group, smp.CalcultionBase);
+                            }
+                        }
+
+                        if (!paramToLoad.TryGetValue(unit, out parameters))
+                        {
+                            parameters = new List<MeasurementParameterBase>();
+                            paramToLoad[unit] = parameters;
+                        }
+
+                        parameters.Add(smp);
+                    }
+                }
+                else
+                {
+                    // Custom parameters are grouped by the unit name stored in their details. A
+                    // name that does not parse as a UnitsEnum leaves the parameter out of range
+                    // detection, so it later takes the request's own LowRange and HighRange.
+                    if (stp.Parameter is Measurements.CustomParameter.CustomMeasurementParameter cmp1)
+                    {
+                        if (stp.Parameter.CalcultionBase == CalculationBase.Cycle ||
+                            stp.Parameter.CalcultionBase == CalculationBase.Machine02Sec ||
+                            stp.Parameter.CalcultionBase == CalculationBase.Machine03Sec ||
+                            stp.Parameter.CalcultionBase == CalculationBase.Machine10Min ||
+                            stp.Parameter.CalcultionBase == CalculationBase.Phasor)
+                        {
+                            needLoad = true;
+                        }
+
+                        if (Enum.TryParse(cmp1.Details.Units.Name, out UnitsEnum unit))
+                        {
+                            List<Measurements.MeasurementParameterBase> parameters;
+                            if (!paramToLoad.TryGetValue(unit, out parameters))
+                            {
+                                parameters = new List<MeasurementParameterBase>();
+                                paramToLoad[unit] = parameters;
+                            }
+
+                            parameters.Add(cmp1);
+                        }
+                    }
+                }
+            }
+
+            // Temp parameters are the request copies built by PrepareParameterForRequest. These
+            // maps tie each temp copy to its local parameter in both directions, so results keyed
+            // by temp parameters can be matched back to the statistics request.
+            Dictionary<MeasurementParameterBase, bool> parameterDisplayEventsAsUnavailableMap =
+                new Dictionary<MeasurementParameterBase, bool>();
+            Dictionary<MeasurementParameterBase, MeasurementParameterBase>
+                mapLocalMeasurementParameterToDataComposerTempParameter =
+                    new Dictionary<MeasurementParameterBase, MeasurementParameterBase>();
+            Dictionary<MeasurementParameterBase, MeasurementParameterBase>
+                mapDataComposerTempParameterToLocalMeasurementParameter =
+                    new Dictionary<MeasurementParameterBase, MeasurementParameterBase>();
+            Dictionary<MeasurementParameterBase, Tuple<float, float>>
+                dataComposerMeasurementValues = new Dictionary<MeasurementParameterBase, Tuple<float, float>>();
+            // Event intervals are fetched once for the shifted window. The same list is used both
+            // to skip flagged samples here and in each per-parameter statistics call.
+            List<Tuple<PQZDateTime, PQZDateTime>> eventsIntervals = GetEventsTimesForStatistics(startTime, endTime,
+                requestRecord);
+            Dictionary<MeasurementParameterBase, SyncInterval> dataParametersSyncInterval =
+                new Dictionary<MeasurementParameterBase, SyncInterval>();
+
+            foreach (KeyValuePair<UnitsEnum, List<Measurements.MeasurementParameterBase>> item in paramToLoad)
+            {
+                Measurements.MeasurementParameterAndValuesContainer container =
+                    new Measurements.MeasurementParameterAndValuesContainer();
+                // Int64.MaxValue means the base calculation duration for this unit group has not
+                // been set yet.
+                long baseCalcDuration = Int64.MaxValue;
+
+                foreach (MeasurementParameterBase measurementParam in item.Value)
+                {
+                    List<MeasurementParameterBase> parametersToLoad = new List<MeasurementParameterBase>();
+                    CalculationTypeEnum calculationType = CalculationTypeEnum.Average;
+
+                    // This may change calculationType and returns the data parameter to request
+                    // together with its display-events-as-unavailable flag.
+                    PrepareParameterForRequest(startTime, endTime,
+                        measurementParam, ref calculationType, out MeasurementParameterBase dataParameter,
+                        out bool display);
+                    parameterDisplayEventsAsUnavailableMap[dataParameter] = display;
+
+                    mapLocalMeasurementParameterToDataComposerTempParameter[measurementParam] = dataParameter;
+                    mapDataComposerTempParameterToLocalMeasurementParameter[dataParameter] = measurementParam;
+
+                    parametersToLoad.Add(dataParameter);
+
+                    // One data request is made per parameter. It uses the IfAnyIsFlagged flagging
+                    // approach with the shifted window.
+                    GetBaseDataRecord dataRecord = new GetBaseDataRecord(cmp.CompGuid, startTime, endTime,
+                        parametersToLoad, calculationType, 0, long.MinValue,
+                        null, false, null, false, false, FlaggingApproachEnum.IfAnyIsFlagged, true);
+                    Tuple<BaseDataRecord, Dictionary<MeasurementParameterBase, SyncInterval>> tmp =
+                        await GetDataAsync(dataRecord, false);
+                    BaseDataRecord baseDataRecord = tmp.Item1;
+                    if (baseDataRecord.MeasurementContainer.Count > 0)
+                    {
+                        foreach (KeyValuePair<MeasurementParameterBase, SyncInterval> loadedParameterSyncInterval in tmp
+                            .Item2)
+                        {
+                            dataParametersSyncInterval[loadedParameterSyncInterval.Key] =
+                                loadedParameterSyncInterval.Value;
+                        }
+
+                        foreach (MeasurementParameterAndValues loadedParameterAndValues in
+                            baseDataRecord.MeasurementContainer.GetAllMeasurementsParameterAndValues())
+                        {
+                            SyncInterval recievedDataSyncInterval = loadedParameterAndValues.MeasurementParameter.SyncInterval;
+                            // Reload when the parameter is custom, or when the calculated sync
+                            // interval is coarser than the interval the data came back with and
+                            // neither interval is single-shot. The reload is done at the
+                            // calculated interval, and it replaces the first result.
+                            if (dataParametersSyncInterval.TryGetValue(loadedParameterAndValues.MeasurementParameter, out SyncInterval calcSyncInterval))
+                            {
+                                if ((loadedParameterAndValues.MeasurementParameter is CustomMeasurementParameter) ||
+                                    ((calcSyncInterval.TimeIntervalInSec > recievedDataSyncInterval.TimeIntervalInSec) &&
+                                     (calcSyncInterval.SyncIntervalEnum != IntervalSynchronized.SingleShot) &&
+                                     (recievedDataSyncInterval.SyncIntervalEnum != IntervalSynchronized.SingleShot)))
+                                {
+                                    MeasurementParameterBase measurementParameter =
+                                        loadedParameterAndValues.MeasurementParameter.Clone() as MeasurementParameterBase;
+                                    // The clone takes the calculated interval, so the reload
+                                    // returns data at that resolution.
+                                    measurementParameter.SyncInterval = calcSyncInterval;
+
+                                    List<MeasurementParameterBase> parametersToLoad1 = new List<MeasurementParameterBase> {measurementParameter};
+
+                                    // The local parameter is repointed to the clone, and its
+                                    // display flag moves with it. Otherwise the final lookup by
+                                    // local parameter would find the stale first-load temp
+                                    // parameter and skip it because it has no range.
+                                    if (mapDataComposerTempParameterToLocalMeasurementParameter.TryGetValue(loadedParameterAndValues.MeasurementParameter, out MeasurementParameterBase originalParam))
+                                    {
+                                        MeasurementParameterBase originalDataComposerTmpParam =
+                                            mapLocalMeasurementParameterToDataComposerTempParameter[originalParam];
+                                        mapLocalMeasurementParameterToDataComposerTempParameter.Remove(originalParam);
+                                        mapLocalMeasurementParameterToDataComposerTempParameter[originalParam] = measurementParameter;
+                                        
+                                        if (parameterDisplayEventsAsUnavailableMap.TryGetValue(originalDataComposerTmpParam, out bool display1))
+                                        {
+                                            parameterDisplayEventsAsUnavailableMap.Remove(originalDataComposerTmpParam);
+                                            parameterDisplayEventsAsUnavailableMap[measurementParameter] = display1;
+                                        }
+                                    }
+
+                                    // dataRecord is replaced here so the duration and timestamp
+                                    // step below read the reloaded parameter's sync interval.
+                                    dataRecord = new
+                                        GetBaseDataRecord(cmp.CompGuid, startTime, endTime,
+                                            parametersToLoad1, calculationType, 0, long.MinValue,
+                                            null, false, null, false, false, FlaggingApproachEnum.IfAnyIsFlagged, true);
+                                    Tuple<BaseDataRecord, Dictionary<MeasurementParameterBase, SyncInterval>> tt =
+                                        await GetDataAsync(dataRecord, false);
+                                    baseDataRecord = tt.Item1;
+                                    foreach (KeyValuePair<MeasurementParameterBase, SyncInterval>
+                                        loadedParameterSyncInterval in tt.Item2)
+                                    {
+                                        dataParametersSyncInterval[loadedParameterSyncInterval.Key] =
+                                            loadedParameterSyncInterval.Value;
+                                    }
+
+                                    foreach (MeasurementParameterAndValues measurementParameterAndValues in
+                                        baseDataRecord.MeasurementContainer.GetAllMeasurementsParameterAndValues())
+                                    {
+                                        container.Add(measurementParameterAndValues);
+                                    }
+                                }
+                                else
+                                {
+                                    container.Add(loadedParameterAndValues);
+                                }
+                            }
+                            else
+                            {
+                                container.Add(loadedParameterAndValues);
+                            }
+                        }
+
+                        // The duration is set the first time in each unit group, or when this
+                        // calculation base has no cached timestamps. Otherwise the first cached
+                        // timestamps and the current duration are kept.
+                        if (baseCalcDuration == long.MaxValue ||
+                            !cacheDataTimestamp.TryGetValue(measurementParam.CalcultionBase, out List<PQZDateTime> dataTimeStamp))
+                        {
+                            MeasurementParameterBase param = dataRecord.Parameters.First();
+                            if (param.SyncInterval.SyncIntervalEnum != IntervalSynchronized.SingleShot)
+                            {
+                                // For interval-synchronized data, the duration is the interval
+                                // length in PQZ ticks. For example, a 3 second interval becomes
+                                // PQZTimeSpan.FromSeconds(3). Single-shot data takes a fixed
+                                // duration from its calculation base instead.
+                                PQZTimeSpan durationPQZ = PQZTimeSpan.FromSeconds(param.SyncInterval.TimeIntervalInSec);
+                                baseCalcDuration = durationPQZ.TicksTelroLor;
+                            }
+                            else
+                            {
+                                baseCalcDuration = GetDurationFromCalcBase(param.CalcultionBase);
+                            }
+
+                            dataTimeStamp = baseDataRecord.DataTimeStamps;
+                            cacheDataTimestamp[measurementParam.CalcultionBase] = dataTimeStamp;
+                        }
+                    }
+
+                    // If nothing has loaded yet in this unit group, baseCalcDuration is still
+                    // Int64.MaxValue.
+                    PQZTimeSpan calcSpan = new PQZTimeSpan(baseCalcDuration);
+                    foreach (MeasurementParameterAndValues measurementParameterAndValues in container.GetAllMeasurementsParameterAndValues())
+                    {
+                        List<bool> isBlockTimeStampIsInAnyBlock = new List<bool>();
+                        // A sample counts as flagged when its interval [t, t + calcSpan] overlaps
+                        // any event interval. Touching an end counts as overlap. For example, a
+                        // sample at 10:00 with a 10-minute span overlaps an event from 10:09 to
+                        // 10:12.
+                        foreach (PQZDateTime dateTime in cacheDataTimestamp[measurementParameterAndValues.MeasurementParameter.CalcultionBase])
+                        {
+                            bool inBLock = false;
+                            foreach (Tuple<PQZDateTime, PQZDateTime> eventsInterval in eventsIntervals)
+                            {
+                                if (dateTime + calcSpan >= eventsInterval.Item1 && dateTime <= eventsInterval.Item2)
+                                {
+                                    inBLock = true;
+                                    break;
+                                }
+                            }
+
+                            isBlockTimeStampIsInAnyBlock.Add(inBLock);
+                        }
+
+                        // The seeds are inverted so the first accepted value sets both ends. If no
+                        // value is accepted, the stored range stays (MaxValue, MinValue).
+                        float rangeLow = Single.MaxValue;
+                        float rangeHigh = Single.MinValue;
+                        // Only containers with OK status get a range. Any other status leaves the
+                        // parameter without an entry, so the final loop skips it.
+                        if (measurementParameterAndValues.Status == PQZStatus.OK)
+                        {
+                            for (int i = 0; i < measurementParameterAndValues.MeasurementValues.Count; i++)
+                            {
+                                BaseDataValue<float> data =
+                                    measurementParameterAndValues.MeasurementValues[i] as BaseDataValue<float>;
+                                // Invalid samples are always skipped. Flagged samples are skipped
+                                // only when flagged data is excluded.
+                                if (data.Status != DataValueStatus.Invalid)
+                                {
+                                    if (requestRecord.IncludeFlaggedData ||
+                                        (!requestRecord.IncludeFlaggedData && !isBlockTimeStampIsInAnyBlock[i]))
+                                    {
+                                        if (data.Value < rangeLow)
+                                        {
+                                            rangeLow = data.Value;
+                                        }
+
+                                        if (data.Value > rangeHigh)
+                                        {
+                                            rangeHigh = data.Value;
+                                        }
+                                    }
+                                }
+                            }
+
+                            dataComposerMeasurementValues[measurementParameterAndValues.MeasurementParameter] =
+                                new Tuple<float, float>(rangeLow, rangeHigh);
+                        }
+                    }
+                }
+            }
+            
+            Dictionary<MeasurementParameterBase, MeasurementParameterBase>
+                mapDataComposerTempParameterToStatisticsMeasurementParameter = new Dictionary<MeasurementParameterBase, MeasurementParameterBase>();
+            foreach (StatisticsMeasurementParameter statisticsParameter in statisticsParam)
+            {
+                MeasurementParameterBase dataComposerMeasurementParameter = null;
+                float rangeLow;
+                float rangeHigh;
+                bool displayEventsAsUnavailable;
+                bool autoRange;
+                // Parameters whose range was detected here use that range with autoRange off.
+                // Parameters with no detected range entry are left out of the output entirely.
+                if (mapLocalMeasurementParameterToDataComposerTempParameter.TryGetValue(statisticsParameter.Parameter,
+                    out dataComposerMeasurementParameter))
+                {
+                    if (!dataComposerMeasurementValues.ContainsKey(dataComposerMeasurementParameter))
+                    {
+                        continue;
+                    }
+
+                    rangeLow = dataComposerMeasurementValues[dataComposerMeasurementParameter].Item1;
+                    rangeHigh = dataComposerMeasurementValues[dataComposerMeasurementParameter].Item2;
+                    displayEventsAsUnavailable =
+                        parameterDisplayEventsAsUnavailableMap[dataComposerMeasurementParameter];
+                    autoRange = false;
+                }
+                else
+                {
+                    // This map is never filled, so this lookup always returns false. The call
+                    // therefore goes out with no data parameter, displayEventsAsUnavailable false,
+                    // the request's own range, and the request's auto-range setting.
+                    displayEventsAsUnavailable = mapDataComposerTempParameterToStatisticsMeasurementParameter.TryGetValue(
+                        statisticsParameter.Parameter, out dataComposerMeasurementParameter);
+                    rangeLow = statisticsParameter.LowRange;
+                    rangeHigh = statisticsParameter.HighRange;
+                    autoRange = requestRecord.AutoDetectRange;
+                }
+
+                // Statistics are requested one parameter at a time, in the order of
+                // statisticsParam.
+                StatisticsParameterValue statisticsParameterValue = await GetRegularParameterStatisticDataAsync(
+                    requestRecord.ObjectID.Value,
+                    startTime, endTime, statisticsParameter.Parameter, requestRecord.CalculationType,
+                    requestRecord.NumOfRanges, rangeLow, rangeHigh, requestRecord.PercentageLow,
+                    requestRecord.PercentageHigh, autoRange, includeFlaggedData & needLoad,
+                    eventsIntervals, dataParametersSyncInterval, dataComposerMeasurementParameter, displayEventsAsUnavailable);
+                statisticsParamsValue.Add(statisticsParameterValue);
+            }
+        }
+
+        #region WaveCycle Statistics Parameters
+
+        /// <summary>
+        /// Builds waveform-cycle statistics matrices for each requested standard parameter and
+        /// appends one WaveCycStatisticParameterValue per parameter, in input order.
+        /// </summary>
+        private async Task LoadWaveCycStatisticParameterValues(GetStatisticsRecord requestRecord, bool isTimeShiftRelevant,
+            List<StandardMeasurementParameter> waveCycStatisticsParameters,
+            List<StatisticsParameterValue> statisticsParamsValue)
+        {
+            long startTime = requestRecord.StartTime.TicksTelroLor;
+            long endTime = requestRecord.EndTime.TicksTelroLor;
+
+            FENROBEXPhysicalComponent cmp =
+                SolsaVelsManager.Instance.GetPhysicalComponent(requestRecord.ObjectID.Value);
+
+            // This applies the same clock-offset shift as LoadStatisticParameterValues.
+            if (isTimeShiftRelevant)
+            {
+                ConfigurationParameterAndValue lastTimeShift =
+                    cmp.GetLastConfiguration(StandardConfigurationEnum.GlobalSynchronizeTime);
+
+                if (lastTimeShift != null && ((IDConfigurationParameterBase) lastTimeShift).Status == PQZStatus.OK)
+                {
+                    if (lastTimeShift.ConfigurationValue is FENROBEXValue<long> timeShiftValue
+                    )
+                    {
+                        startTime += timeShiftValue.Value;
+                        endTime += timeShiftValue.Value;
+                    }
+                }
+            }
+
+            Dictionary<StandardMeasurementParameter, WaveformCycleStatisticsMatrix> waveCyclesDataMatrices =
+                new Dictionary<StandardMeasurementParameter, WaveformCycleStatisticsMatrix>();
+
+            Dictionary<StandardMeasurementParameter, WaveformCycleStatisticsMatrix>
+                waveCycleStatisticsDataMatricesForDataComposer = new Dictionary<StandardMeasurementParameter, WaveformCycleStatisticsMatrix>();
+
+            // Matrices from the computation step are read as Average and later sent on with this
+            // calculation type.
+            CalculationTypeEnum waveCycleCalculationType = CalculationTypeEnum.Average;
+            MeasurementParameterBase waveCyclesMeasurementParameter = null;
+
+            //Prepared calculation measurementParam matrices statistics beans (Only for parameters with new-SyncInterval)
+            //Old-SyncInterval params are processed during flag Engine processing
+            foreach (StandardMeasurementParameter standardMeasurementParameter in waveCycStatisticsParameters)
+            {
+                // Parameters whose synced resolution differs from their stored interval kind are
+                // computed here. The others have no entry in waveCyclesDataMatrices.
+                SyncInterval waveCycleResolution =
+                    SyncInterval.GetSyncInterval(standardMeasurementParameter.SyncInterval.TimeIntervalInSec, true);
+                if (waveCycleResolution.SyncIntervalEnum != (IntervalSynchronized) standardMeasurementParameter.SyncInterval.SyncIntervalEnum)
+                {
+                    // Only one clone is kept in this variable. When several parameters qualify,
+                    // the last one overwrites the earlier ones, and every data object below and
+                    // every result lookup then uses that last clone.
+                    waveCyclesMeasurementParameter = standardMeasurementParameter.Clone() as MeasurementParameterBase;
+                    waveCyclesMeasurementParameter.SyncInterval = waveCycleResolution;
+                    waveCycleStatisticsDataMatricesForDataComposer[standardMeasurementParameter] = null;
+                    if (standardMeasurementParameter is NetworkFeederMeasurementParameter network)
+                    {
+                        waveCycleStatisticsDataMatricesForDataComposer[standardMeasurementParameter] =
+                            new WaveformCycleStatisticsMatrix(network.Phase, null);
+                    }
+                    else
+                    {
+                        ChannelMeasurementParameter chp = standardMeasurementParameter as ChannelMeasurementParameter;
+                        waveCycleStatisticsDataMatricesForDataComposer[standardMeasurementParameter] =
+                            new WaveformCycleStatisticsMatrix(null, chp.ChannelNumber);
+                    }
+                }
+            }
+
+            if (waveCycleStatisticsDataMatricesForDataComposer.Count > 0)
+            {
+                List<MathProcessorDataObject> dataComposerFileDataObjects =
+                    new List<MathProcessorDataObject>();
+                foreach (StandardMeasurementParameter standardMeasurementParameter in waveCycleStatisticsDataMatricesForDataComposer.Keys)
+                {
+                    // For Angle parameters that are not Phasor, the Phasor copy is computed as
+                    // Maximum and as Minimum into an AngleDisplay parameter. Those bounds are
+                    // merged with the cycle average below.
+                    if (standardMeasurementParameter.Group == Group.Angle && standardMeasurementParameter.CalcultionBase != CalculationBase.Phasor)
+                    {
+                        MeasurementParameterBase measurementParameterCopy = standardMeasurementParameter.Clone() as MeasurementParameterBase;
+                        measurementParameterCopy.CalcultionBase = CalculationBase.Phasor;
+                        StandardMeasurementParameter angleDisplayParameter = new StandardMeasurementParameter(Group.AngleDisplay,
+                            standardMeasurementParameter.CalcultionBase, standardMeasurementParameter.SyncInterval);
+
+                        if (standardMeasurementParameter is NetworkFeederMeasurementParameter network)
+                        {
+                            var feederParam = measurementParameterCopy as NetworkFeederMeasurementParameter;
+                            NetworkFeederMeasurementParameter feederDisplayParam = new NetworkFeederMeasurementParameter(Group.AngleDisplay,
+                                standardMeasurementParameter.CalcultionBase, standardMeasurementParameter.SyncInterval,
+                                feederParam.Phase);
+                            dataComposerFileDataObjects.Add(new MathProcessorDataObject(measurementParameterCopy, startTime, endTime, feederParam.Phase, feederDisplayParam, CalculationTypeEnum.Maximum));
+                            dataComposerFileDataObjects.Add(new MathProcessorDataObject(measurementParameterCopy, startTime, endTime, feederParam.Phase, feederDisplayParam, CalculationTypeEnum.Minimum));
+                        }
+                        else
+                        {
+                            ChannelMeasurementParameter chParam = measurementParameterCopy as ChannelMeasurementParameter;
+                            ChannelMeasurementParameter chDisplayParam = new ChannelMeasurementParameter(Group.AngleDisplay,
+                                standardMeasurementParameter.CalcultionBase, standardMeasurementParameter.SyncInterval,
+                                chParam.ChannelNumber);
+                            dataComposerFileDataObjects.Add(new MathProcessorDataObject(measurementParameterCopy, startTime, endTime, chParam.ChannelNumber, chDisplayParam, CalculationTypeEnum.Maximum));
+                            dataComposerFileDataObjects.Add(new MathProcessorDataObject(measurementParameterCopy, startTime, endTime, chParam.ChannelNumber, chDisplayParam, CalculationTypeEnum.Minimum));
+
+                        }
+                    }
+                    dataComposerFileDataObjects.Add(new MathProcessorDataObject(waveCyclesMeasurementParameter, startTime, endTime, 
+                        waveCycleStatisticsDataMatricesForDataComposer[standardMeasurementParameter], waveCycleCalculationType));
+                }
+
+                var computedResult = await ComputeMathProcessorDataObject(cmp,
+                                                                                    dataComposerFileDataObjects,
+                                                                                    startTime,
+                                                                                    endTime,
+                                                                                    false,
+                                                                                    false,
+                                                                                    false,
+                                                                                    getFftDataType: false,
+                                                                                    dataType: default(DataType));
+
+
+                // Only the first computed result set is read.
+                Dictionary<StandardMeasurementParameter, IComputedSignal> cyclicsData = computedResult.Item2[0];
+                foreach (StandardMeasurementParameter standardMeasurementParameter in waveCycleStatisticsDataMatricesForDataComposer.Keys)
+                {
+                    SyncInterval waveCycleResolution =SyncInterval.GetSyncInterval(standardMeasurementParameter.SyncInterval.TimeIntervalInSec, true);
+
+                    if (cyclicsData.TryGetValue(waveCyclesMeasurementParameter as StandardMeasurementParameter,
+                        out IComputedSignal cycData) && null != cycData)
+                    {
+                        waveCyclesDataMatrices[standardMeasurementParameter] =
+                            cycData.GetDataAs<WaveformCycleStatisticsMatrix>(CalculationTypeEnum.Average);
+                        waveCyclesDataMatrices[standardMeasurementParameter].SyncInterval = waveCycleResolution;
+
+                    }
+
+                    if (standardMeasurementParameter.Group == Group.Angle && standardMeasurementParameter.CalcultionBase != CalculationBase.Phasor)
+                    {
+                        WaveformCycleStatisticsMatrix anglesCyclesData = null;
+                        if (cyclicsData.TryGetValue(new StandardMeasurementParameter(Group.AngleDisplay, standardMeasurementParameter.CalcultionBase,
+                            standardMeasurementParameter.SyncInterval)
+                            , out IComputedSignal anglesData) && null != anglesData)
+                        {
+                            anglesCyclesData = anglesData.GetDataAs<WaveformCycleStatisticsMatrix>(CalculationTypeEnum.Average);
+                        }
+
+                        if (anglesCyclesData != null)
+                        {
+                            WaveformCycleStatisticsMatrix waveformCycleMatrix = waveCycleStatisticsDataMatricesForDataComposer[standardMeasurementParameter];
+
+                            // Each cell merges the angle Minimum, the angle Maximum and the cycle
+                            // Average. An Invalid minimum or maximum falls back to the angle
+                            // Average first. This index step assumes the angle matrix and the
+                            // cycle matrix have the same shape as the matrix prepared for this
+                            // parameter.
+                            for (int ii = 0; ii < waveCycleStatisticsDataMatricesForDataComposer[standardMeasurementParameter].CalculationResults.Count; ii++)
+                            {
+                                for (int jj = 0; jj < waveformCycleMatrix.CalculationResults[ii].Count; jj++)
+                                {
+                                    Data.Common.Values.BaseDataValue<float> u0 =
+                                        anglesCyclesData.CalculationResults[ii][jj][CalculationTypeEnum.Minimum] as
+                                            Data.Common.Values.BaseDataValue<float>;
+                                    if (u0.Status == DataValueStatus.Invalid)
+                                    {
+                                        u0 =
+                                            anglesCyclesData.CalculationResults[ii][jj][CalculationTypeEnum.Average] as
+                                                Data.Common.Values.BaseDataValue<float>;
+                                    }
+
+                                    Data.Common.Values.BaseDataValue<float> u1 =
+                                        anglesCyclesData.CalculationResults[ii][jj][CalculationTypeEnum.Maximum] as
+                                            Data.Common.Values.BaseDataValue<float>;
+                                    if (u1.Status == DataValueStatus.Invalid)
+                                    {
+                                        u1 =
+                                            anglesCyclesData.CalculationResults[ii][jj][CalculationTypeEnum.Average] as
+                                                Data.Common.Values.BaseDataValue<float>;
+                                    }
+
+                                    Data.Common.Values.BaseDataValue<float> u =
+                                        waveCyclesDataMatrices[standardMeasurementParameter].CalculationResults[ii][jj][
+                                            CalculationTypeEnum.Average] as Data.Common.Values.BaseDataValue<float>;
+
+                                    // When both bounds are still Invalid, the cell is written with
+                                    // the Invalid bounds around the cycle average.
+                                    if (u1.Status == DataValueStatus.Invalid && u0.Status == DataValueStatus.Invalid)
+                                    {
+                                        waveCyclesDataMatrices[standardMeasurementParameter].CalculationResults[ii][jj][
+                                            CalculationTypeEnum.Minimum] = u0;
+                                        waveCyclesDataMatrices[standardMeasurementParameter].CalculationResults[ii][jj][
+                                            CalculationTypeEnum.Average] = u;
+                                        waveCyclesDataMatrices[standardMeasurementParameter].CalculationResults[ii][jj][
+                                            CalculationTypeEnum.Maximum] = u1;
+                                    }
+                                    else if (u0.Status == DataValueStatus.Invalid && u.Status == DataValueStatus.Valid)
+                                    {
+                                        Data.Common.Values.BaseDataValue<float> uAvg = new Data.Common.Values.BaseDataValue<float>(u.TimeStamp, TimestampSourceType.Storage, DataValueStatus.Invalid);
+                                        Data.Common.Values.BaseDataValue<float> uMax = new Data.Common.Values.BaseDataValue<float>(u.TimeStamp, TimestampSourceType.Storage, DataValueStatus.Invalid);
+                                        if (u.Value < u1.Value)
+                                        {
+                                            uMax = u1;
+                                            uAvg = u;
+                                        }
+                                        else if (u.Value > u1.Value)
+                                        {
+                                            uMax = u;
+                                            uAvg = u1;
+                                        }
+
+                                        waveCyclesDataMatrices[standardMeasurementParameter].CalculationResults[ii][jj][
+                                                CalculationTypeEnum.Minimum] = new Data.Common.Values.BaseDataValue<float>(
+                                                    u.TimeStamp, TimestampSourceType.Storage, DataValueStatus.Invalid);
+                                        waveCyclesDataMatrices[standardMeasurementParameter].CalculationResults[ii][jj][
+                                            CalculationTypeEnum.Average] = uAvg;
+                                        waveCyclesDataMatrices[standardMeasurementParameter].CalculationResults[ii][jj][
+                                            CalculationTypeEnum.Maximum] = uMax;
+                                    }
+                                    else if (u0.Status == DataValueStatus.Invalid)
+                                    {
+                                        continue;
+                                    }
+                                    else
+                                    {
+                                        // The three values are sorted into min, middle and max,
+                                        // with the value objects kept so their timestamps and
+                                        // status carry over. For example, u0=170, u1=-170, u=5
+                                        // gives Min=-170, Average=5, Max=170.
+                                        float min = Math.Min(u0.Value, Math.Min(u1.Value, u.Value));
+                                        float max = Math.Max(u0.Value, Math.Max(u1.Value, u.Value));
+
+                                        Data.Common.Values.BaseDataValue<float> uMin = new Data.Common.Values.BaseDataValue<float>(u0.TimeStamp, TimestampSourceType.Storage, DataValueStatus.Invalid);
+                                        Data.Common.Values.BaseDataValue<float> uAvg = new Data.Common.Values.BaseDataValue<float>(u.TimeStamp, TimestampSourceType.Storage, DataValueStatus.Invalid);
+                                        Data.Common.Values.BaseDataValue<float> uMax = new Data.Common.Values.BaseDataValue<float>(u1.TimeStamp, TimestampSourceType.Storage, DataValueStatus.Invalid);
+
+
+                                        if (u0.Value == min)
+                                        {
+                                            uMin = u0;
+                                        }
+                                        else if (u1.Value == min)
+                                        {
+                                            uMin = u1;
+                                        }
+                                        else
+                                        {
+                                            uMin = u;
+                                        }
+
+                                        if (u0.Value == max)
+                                        {
+                                            uMax = u0;
+                                        }
+                                        else if (u1.Value == max)
+                                        {
+                                            uMax = u1;
+                                        }
+                                        else
+                                        {
+                                            uMax = u;
+                                        }
+
+                                        // If all the picked values are equal, Average takes a
+                                        // different object from Max: u0 when Max is u, and u
+                                        // otherwise.
+                                        if (uMax == uMin)
+                                        {
+                                            if (uMax == u)
+                                            {
+                                                uAvg = u0;
+                                            }
+                                            else
+                                            {
+                                                uAvg = u;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            if (u0 != uMax && u0 != uMin)
+                                            {
+                                                uAvg = u0;
+                                            }
+                                            else if (u1 != uMax && u1 != uMin)
+                                            {
+                                                uAvg = u1;
+                                            }
+                                            else
+                                            {
+                                                uAvg = u;
+                                            }
+                                        }
+
+                                        waveCyclesDataMatrices[standardMeasurementParameter].CalculationResults[ii][jj][
+                                            CalculationTypeEnum.Minimum] = uMin;
+                                        waveCyclesDataMatrices[standardMeasurementParameter].CalculationResults[ii][jj][
+                                            CalculationTypeEnum.Average] = uAvg;
+                                        waveCyclesDataMatrices[standardMeasurementParameter].CalculationResults[ii][jj][
+                                            CalculationTypeEnum.Maximum] = uMax;
+
+                                    }
+                                }
+                            }
+                        }
+
+                    }
+                }
+            }
+            
+            // Every input parameter is expected to have an entry in waveCyclesDataMatrices. A
+            // parameter skipped above makes this lookup throw.
+            foreach (var standardMeasurementParameter in waveCycStatisticsParameters)
+            {
+                if (standardMeasurementParameter is NetworkFeederMeasurementParameter network)
+                {
+                    WaveformCycleStatisticsMatrix waveCycleStatisticsDataMatrix =
+                    new WaveformCycleStatisticsMatrix(network.Phase, null);
+                    await CreateWaveCycStatistics(waveCycleStatisticsDataMatrix, cmp, startTime, endTime,
+                        waveCyclesDataMatrices[standardMeasurementParameter],
+                        standardMeasurementParameter, waveCycleCalculationType);
+                    statisticsParamsValue.Add(new WaveCycStatisticParameterValue(network.Phase, UnitsEnum.None, waveCycleStatisticsDataMatrix));
+                }
+                else
+                {
+                    ChannelMeasurementParameter chp = standardMeasurementParameter as ChannelMeasurementParameter;
+                    WaveformCycleStatisticsMatrix waveCycleStatisticsDataMatrix =
+                    new WaveformCycleStatisticsMatrix(null, chp.ChannelNumber);
+                    await CreateWaveCycStatistics(waveCycleStatisticsDataMatrix, cmp, startTime, endTime,
+                        waveCyclesDataMatrices[standardMeasurementParameter],
+                        standardMeasurementParameter, waveCycleCalculationType);
+                    statisticsParamsValue.Add(new WaveCycStatisticParameterValue(chp.ChannelNumber, UnitsEnum.None, waveCycleStatisticsDataMatrix));
+                }
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,813 @@
+using FENROBEX.CommonTask;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using FENROBEX.Data;
+using FENROBEX.Data.Eek;
+using FENROBEX.Service;
+using FENROBEX.Server.Components;
+using FENROBEX.Data.Common.PQZ;
+using FENROBEX.Data.Common;
+using FENROBEX.Data.Common.Values;
+using FENROBEX.Data.Common.Queries;
+using FENROBEX.Data.Measurements;
+using FENROBEX.Data.Measurements.Calculator;
+using FENROBEX.Data.Measurements.Enums;
+using FENROBEX.Data.Measurements.StandardParameter;
+using FENROBEX.Data.RecordsContainer.Records;
+using FENROBEX.Server.Managers.SystemConfiguration;
+using FENROBEX.Data.Configurations;
+using FENROBEX.Data.Configurations.Containers;
+using FENROBEX.Data.Configurations.Entities.l3;
+using FENROBEX.Data.Configurations.Entities.l2;
+using FENROBEX.Data.Configurations.Entities.l1;
+using FENROBEX.Data.Configurations.Entities.Base;
+using FENROBEX.Data.CommitStorage;
+using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Data.Commands;
+using System.Threading.Tasks;
+using FENROBEX.Data.Configurations.Manager;
+using FENROBEX.Data.DB;
+using FENROBEX.Data.DB.Queries;
+using FENROBEX.Data.DataBaseConnection;
+using FENROBEX.Data.DataBaseConnection.Interface;
+using FENROBEX.Data.QueryResultsContainer;
+using FENROBEX.Data.QueryResultsContainer.QueryResults;
+using FENROBEX.Server.Components.Entities;
+using FENROBEX.Server.Components.Queues;
+using FENROBEX.Server.Components.Queues.Slots.MemoryBuffer;
+using FENROBEX.Server.Components.Queues.Slots.UploadBuffer;
+using FENROBEX.Server.Components.Queues.Slots.UploadBuffer.MultiBaseBuffer;
+using FENROBEX.Server.Events.Actions;
+using FENROBEX.Server.Events.Notification;
+using FENROBEX.Server.MathProcessor.Data;
+using FENROBEX.Server.Tasks.DataComposer;
+using FENROBEX.Server.Managers;
+using FENROBEX.Server.Managers.Analysis;
+using FENROBEX.Server.Managers.DataComposer.CalculationManager;
+using FENROBEX.Server.Managers.DataComposer.ParametersComposer;
+using FENROBEX.Server.Managers.DataComposer.ParametersComposer.Handlers;
+using FENROBEX.Server.Managers.DataComposer.ParametersComposer.Handlers.HistoricalComposers;
+using FENROBEX.Server.Managers.DataComposer.ParametersComposer.Handlers.HistoricalComposers.HistoricalLowLevelComposer;
+using FENROBEX.Server.Managers.DataComposer.ParametersComposer.Handlers.HistoricalComposers.HistoricalTwoLevelsComposer;
+using FENROBEX.Server.Managers.DataComposer.ParametersComposer.Handlers.NormalComposers;
+using FENROBEX.Server.Managers.DataComposer.ParametersComposer.Handlers.SpecialGroupComposers;
+using FENROBEX.Server.Managers.DataComposer.ParametersComposer.ParameterCalculators;
+using FENROBEX.Server.Managers.DataComposer.MarkingComposer;
+using FENROBEX.Server.Tasks;
+using FENROBEX.Server.Tasks.QueryMarkings;
+using FENROBEX.Server.Utilities;
+using FENROBEX.Server.Managers.DataComposer.CalculationManager.Measurement.StandardParameter;
+using FENROBEX.Server.Managers.DifferedAction.MarkingContainerCollection;
+using FENROBEX.Server.MathProcessor.Slots.MemoryBuffer;
+using FENROBEX.Server.MathProcessor;
+using FENROBEX.Data.Synchronize;
+using FENROBEX.Server.MathProcessor.Managers.Coupleter.FeederParametrs;
+using TelroLor;
+
+namespace FENROBEX.Server.Managers.DataComposer
+{
+	/// <summary>
+	/// This is the DataComposer manager.
+	/// The manager is reponsible for composing data from database according to a given request (GetBaseDataRecord).
+	/// </summary>
+	public partial class DataComposerManager : FENROBEXService
+	{
+        #region Private Methods
+
+        /// <summary>
+        /// Adds an envelope series, keyed by the Key parameter, for each DF pair whose Value
+        /// parameter already has values in the container. Pairs whose source is missing are skipped
+        /// without adding anything. The container is changed in place and also returned.
+        /// </summary>
+        private async Task<MeasurementParameterAndValuesContainer> CreateDataForDFParameters(GetBaseDataRecord request, MeasurementParameterAndValuesContainer parmatersContainer, Dictionary<StandardMeasurementParameter, StandardMeasurementParameter> DFParameters)
+	    {
+	        foreach (var DFParameterCouple in DFParameters)
+	        {
+	            MeasurementParameterAndValues valuesPair;
+
+	            if (parmatersContainer.TryGetValue(DFParameterCouple.Value, out valuesPair))
+	            {
+	                List<BaseValue> envelopValuesToAdd = new List<BaseValue>(valuesPair.MeasurementValues.Count);
+
+	                NetworkFeederMeasurementParameter nfmpParam =
+	                    DFParameterCouple.Key as NetworkFeederMeasurementParameter;
+
+                    if (nfmpParam != null)
+                    {
+                        // The sixSeq phase marks a feeder parameter; every other phase is handled
+                        // as a network parameter, with the envelope taken straight from each
+                        // source value.
+                        var isNetworkProperty = nfmpParam.Phase != PhaseMeasurementEnum.sixSeq;
+
+                        if (isNetworkProperty)
+                        {
+                            foreach (BaseValue baseValue in valuesPair.MeasurementValues)
+                            {
+                                BaseDataValue<float> IValue = baseValue as BaseDataValue<float>;
+
+                                if (IValue.Status != DataValueStatus.InvalidMeasurement && !float.IsNaN(IValue.Value))
+                                {
+                                    // The envelope is 1/sqrt(1 + x²). For example, x = 0.75 gives
+                                    // 1/sqrt(1.5625) = 1/1.25 = 0.8. When x = 0 the result is 1,
+                                    // and it tends towards 0 as |x| grows.
+                                    var env = (float)(1.0 / Math.Sqrt(1 + IValue.Value * IValue.Value));
+                                    envelopValuesToAdd.Add(new BaseDataValue<float>(env, FENROBEXType.TableFloat, IValue.Status));
+                                }
+                                else
+                                {
+                                    // Invalid or NaN samples become NaN but keep their status, so
+                                    // the output stays aligned index-for-index with the source.
+                                    envelopValuesToAdd.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.TableFloat, IValue.Status));
+                                }
+                            }
+
+                            // The source series is dropped only after it has been read, and only
+                            // when the client did not ask for it directly.
+                            if (!request.Parameters.Contains(DFParameterCouple.Value))
+                            {
+                                parmatersContainer.Remove(DFParameterCouple.Value);
+                            }
+                        }
+                        else
+                        {
+                            //// This is a feeder parameter. 
+                            NetworkFeederMeasurementParameter orginalParamater = ((MeasurementParameterBase)DFParameterCouple.Value).Clone() as NetworkFeederMeasurementParameter;
+                            // The working copy is moved to the LowerOrderHarmonics group. param1
+                            // and param2 are cloned from it, so they inherit that group.
+                            orginalParamater.Group = Group.LowerOrderHarmonics;
+
+                            NetworkFeederMeasurementParameter param1 = ((MeasurementParameterBase)orginalParamater).Clone() as NetworkFeederMeasurementParameter;
+                            NetworkFeederMeasurementParameter param2 = ((MeasurementParameterBase)orginalParamater).Clone() as NetworkFeederMeasurementParameter;
+                            NetworkFeederMeasurementParameter param3 = ((MeasurementParameterBase)orginalParamater).Clone() as NetworkFeederMeasurementParameter;
+                            // param4 and param5 are cloned after this assignment, so they inherit
+                            // the DF group from param3, not the harmonics group.
+                            param3.Group = Group.DF;
+
+                            NetworkFeederMeasurementParameter param4 = ((MeasurementParameterBase)param3).Clone() as NetworkFeederMeasurementParameter;
+                            NetworkFeederMeasurementParameter param5 = ((MeasurementParameterBase)param3).Clone() as NetworkFeederMeasurementParameter;
+
+                            if (orginalParamater != null)
+                            {
+                                MeasurementParameterAndValues param1Values, param2Values, param3Values, param4Values, param5Values;
+
+                                //// According to input parameter, get the relevant feeder parameters.
+                                if (orginalParamater.Phase == PhaseMeasurementEnum.abcSeq)
+                                {
+                                    param1.Phase = PhaseMeasurementEnum.Neutral;
+                                    parmatersContainer.TryGetValue(param1, out param1Values);
+
+                                    param2.Phase = PhaseMeasurementEnum.ZeroSeq;
+                                    parmatersContainer.TryGetValue(param2, out param2Values);
+
+                                    param3.Phase = PhaseMeasurementEnum.abcSeq;
+                                    parmatersContainer.TryGetValue(param3, out param3Values);
+
+                                    param4.Phase = PhaseMeasurementEnum.Neutral;
+                                    parmatersContainer.TryGetValue(param4, out param4Values);
+
+                                    param5.Phase = PhaseMeasurementEnum.ZeroSeq;
+                                    parmatersContainer.TryGetValue(param5, out param5Values);
+                                }
+                                else
+                                {
+                                    param1.Phase = PhaseMeasurementEnum.phaseB;
+                                    parmatersContainer.TryGetValue(param1, out param1Values);
+
+                                    param2.Phase = PhaseMeasurementEnum.phaseC;
+                                    parmatersContainer.TryGetValue(param2, out param2Values);
+
+                                    param3.Phase = PhaseMeasurementEnum.phaseA;
+                                    parmatersContainer.TryGetValue(param3, out param3Values);
+
+                                    param4.Phase = PhaseMeasurementEnum.phaseB;
+                                    parmatersContainer.TryGetValue(param4, out param4Values);
+
+                                    param5.Phase = PhaseMeasurementEnum.phaseC;
+                                    parmatersContainer.TryGetValue(param5, out param5Values);
+                                }
+
+                                //// Fill all envelop values list (that represents the feeder DF parameter).
+                                for (int i = 0; i < valuesPair.MeasurementValues.Count; i++)
+                                {
+                                    BaseDataValue<float> orginalValue = valuesPair.MeasurementValues[i] as BaseDataValue<float>;
+                                    BaseDataValue<float> f1Value = param1Values.MeasurementValues[i] as BaseDataValue<float>;
+                                    BaseDataValue<float> f2Value = param2Values.MeasurementValues[i] as BaseDataValue<float>;
+                                    BaseDataValue<float> f3Value = param3Values.MeasurementValues[i] as BaseDataValue<float>;
+                                    BaseDataValue<float> f4Value = param4Values.MeasurementValues[i] as BaseDataValue<float>;
+                                    BaseDataValue<float> f5Value = param5Values.MeasurementValues[i] as BaseDataValue<float>;
+
+                                    if (orginalValue.Status != DataValueStatus.InvalidMeasurement && !float.IsNaN(orginalValue.Value))
+                                    {
+                                        // f is the RMS of the three harmonic series. For example,
+                                        // values 3, 4 and 5 give sqrt((9 + 16 + 25) / 3) =
+                                        // sqrt(16.67) ≈ 4.08. f0 is computed the same way from the
+                                        // three DF series.
+                                        float f = (float)Math.Sqrt((orginalValue.Value * orginalValue.Value + f1Value.Value * f1Value.Value +
+                                                            f2Value.Value * f2Value.Value) / 3);
+                                        float f0 = (float) Math.Sqrt((f3Value.Value * f3Value.Value + f4Value.Value * f4Value.Value + f5Value.Value *
+                                                                           f5Value.Value) / 3);
+
+                                        float f0divf = (float)(Math.Sqrt(f - f0) / f);
+                                        // This uses the same 1/sqrt(1 + x²) envelope as the
+                                        // network case, applied to the f0divf ratio.
+                                        float env = (float) (1.0 / Math.Sqrt(1 + (f0divf * f0divf)));
+                                        envelopValuesToAdd.Add(new BaseDataValue<float>(env, FENROBEXType.TableFloat, orginalValue.Status));
+                                    }
+                                    else
+                                    {
+                                        envelopValuesToAdd.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.TableFloat, orginalValue.Status));
+                                    }
+                                }
+
+                                //// Remove irrelevant parameters.
+                                if (!request.Parameters.Contains(orginalParamater))
+                                {
+                                    parmatersContainer.Remove(orginalParamater);
+                                }
+
+                                if (!request.Parameters.Contains(param1))
+                                {
+                                    parmatersContainer.Remove(param1);
+                                }
+
+                                if (!request.Parameters.Contains(param2))
+                                {
+                                    parmatersContainer.Remove(param2);
+                                }
+
+                                if (!request.Parameters.Contains(param3))
+                                {
+                                    parmatersContainer.Remove(param3);
+                                }
+
+                                if (!request.Parameters.Contains(param4))
+                                {
+                                    parmatersContainer.Remove(param4);
+                                }
+
+                                if (!request.Parameters.Contains(param5))
+                                {
+                                    parmatersContainer.Remove(param5);
+                                }
+                            }
+                        }
+
+                        // The envelope is added for both the network and the feeder case under the
+                        // requested DF key, always with OK status.
+                        MeasurementParameterAndValues newvalueToAdd = new MeasurementParameterAndValues(DFParameterCouple.Key, envelopValuesToAdd, PQZStatus.OK);
+                        parmatersContainer.Add(newvalueToAdd);
+                    }
+	            }
+	        }
+
+	        return parmatersContainer;
+	    }
+
+        /// <summary>
+        /// Derives each unbalance parameter as a percentage of the average line current. That
+        /// current is taken at the sample where active power peaks. Only ActivePower helpers are
+        /// pruned afterwards. wantedParameters is changed in place and returned.
+        /// </summary>
+        private async Task<Tuple<MeasurementParameterAndValuesContainer, List<MeasurementParameterBase>>> CreateUnbalanceBasedOnIL(GetBaseDataRecord requestRecord, Dictionary<MeasurementParameterBase, UnbalanceBasedOnILParameters> unbalanceBasedOnILParameters, MeasurementParameterAndValuesContainer parmatersContainer, List<MeasurementParameterBase> wantedParameters)
+        {
+            // The reference current is cached per feeder ID. Unbalance parameters that share a
+            // feeder scan the power series only once.
+            Dictionary<uint, float> feederAndMaxILAvg = new Dictionary<uint, float>();
+            foreach (var unbalanceParams in unbalanceBasedOnILParameters)
+            {
+                float maxAvg;
+                var originalParameter = unbalanceParams.Key;
+                var currentUnbalanceBaseParameters = unbalanceParams.Value;
+
+                if (!feederAndMaxILAvg.TryGetValue(currentUnbalanceBaseParameters.FeeredID, out maxAvg))
+                {
+                    var activePowers = parmatersContainer.GetMeasurementValues<float>(currentUnbalanceBaseParameters.ActivePower);
+                    var IL1 = parmatersContainer.GetMeasurementValues<float>(currentUnbalanceBaseParameters.RMSI1);
+                    var IL2 = parmatersContainer.GetMeasurementValues<float>(currentUnbalanceBaseParameters.RMSI2);
+                    var IL3 = parmatersContainer.GetMeasurementValues<float>(currentUnbalanceBaseParameters.RMSI3);
+                    // Starting from float.MinValue means the first sample always wins. The strict
+                    // > keeps the earliest sample when peaks tie. With no power samples, the
+                    // average stays 0.
+                    var absMax = float.MinValue;
+                    var idxAvg = 0f;
+                    for (var i = 0; i < activePowers.Count; i++)
+                    {
+                        if (activePowers[i].Value > absMax)
+                        {
+                            absMax = activePowers[i].Value;
+                            // This is the mean of the three phase RMS currents at the peak-power
+                            // index. For example, 10, 12 and 14 give 12. The current lists must be
+                            // at least as long as the power list.
+                            idxAvg = (IL1[i].Value + IL2[i].Value + IL3[i].Value) / 3;
+                        }
+                    }
+
+                    maxAvg = idxAvg;
+                    feederAndMaxILAvg[currentUnbalanceBaseParameters.FeeredID] = maxAvg;
+                }
+
+                var balanceBasedOnILValues = new List<BaseValue>();
+                var sequenceValues = parmatersContainer.GetMeasurementValues<float>(currentUnbalanceBaseParameters.SequenceParameter);
+                for (var i = 0; i < sequenceValues.Count; i++)
+                {
+                    float percent = 0;
+                    // A zero reference current gives 0 percent instead of dividing by zero.
+                    if (maxAvg != 0)
+                    {
+                        // This is the sequence value relative to the reference current, scaled by
+                        // PERCENT_PARAM_MAX_VALUE. For example, 0.6 / 12 gives a ratio of 0.05
+                        // before scaling.
+                        percent = (sequenceValues[i].Value / maxAvg) * PERCENT_PARAM_MAX_VALUE;
+                    }
+
+                    balanceBasedOnILValues.Add(new BaseDataValue<float>(percent, FENROBEXType.TableFloat, sequenceValues[i].Status));
+                }
+
+                // When there are no sequence samples, no entry is added for this parameter.
+                if (balanceBasedOnILValues.Count > 0)
+                { 
+                    parmatersContainer.Add(unbalanceParams.Key, balanceBasedOnILValues, PQZStatus.OK);
+                }
+            }
+
+            //remove irrelevant parameters.
+            foreach (UnbalanceBasedOnILParameters parameter in unbalanceBasedOnILParameters.Values)
+            {
+                // Only ActivePower is pruned here. The RMS current and sequence helper series stay
+                // in the container.
+                if(!requestRecord.Parameters.Contains(parameter.ActivePower))
+                {
+                    parmatersContainer.Remove(parameter.ActivePower);
+                    wantedParameters.Remove(parameter.ActivePower);
+                }
+            }
+
+            return new Tuple<MeasurementParameterAndValuesContainer, List<MeasurementParameterBase>>(parmatersContainer, wantedParameters);
+        }
+
+	    /// <summary>
+	    /// Loads the digital input parameters from the database. In the synced path they are fitted
+	    /// to the requested time grid. In the unsynced path they are read as raw cycle-type
+	    /// records. DF envelopes and IL-based unbalance are then derived from the filled container.
+	    /// </summary>
+	    private async Task<ResponseToSpecialParameter> HandleDigitalIOParametersWithDBData(
+	        GetBaseDataRecord requestRecord, long startTimeOriginal, long endTimeOriginal, long startTimeAfterShift,
+	        long endTimeAfterShift, bool isTimeShiftRelevant, long timeShift, FENROBEXLocalComponent localComp, PQZTimeSpan syncDuration,
+	        bool isNeededSyncOfCycleType, List<long> finalEndTimeList, List<ChannelMeasurementParameter> digitalVirtualParams,
+	        bool noSyncNeeded, bool doUseHistoricalScheduler, List<long> finalTimeList, long lastEndTime,
+	        Dictionary<CalculationBase, List<Tuple<DataValueStatus, double>>> dataStatusArray,
+	        MeasurementParameterAndValuesContainer parmatersContainer, TimeZoneInfo timeZoneInfo = null)
+	    {
+	        // Both offsets start at zero. Once a time shift applies, lowerOffset keeps the shift
+	        // value for all later parameters in the loop.
+	        PQZTimeSpan upperOffset = PQZTimeSpan.CreateTimeSpanByDayFactorAndTicksAmount(0);
+	        PQZTimeSpan lowerOffset = PQZTimeSpan.CreateTimeSpanByDayFactorAndTicksAmount(0);
+
+	        foreach (var digitalValueParam in digitalVirtualParams)
+	        {
+	            var measurementParamToCalc = digitalValueParam.Clone() as ChannelMeasurementParameter;
+
+	            if (isTimeShiftRelevant)
+	            {
+	                lowerOffset = PQZTimeSpan.CreateTimeSpanByDayFactorAndTicksAmount(timeShift);
+	                // If the request starts before the last known end time, the original end is
+	                // pulled back to that end time.
+	                if (startTimeOriginal < lastEndTime)
+	                {
+	                    endTimeOriginal = lastEndTime;
+	                }
+
+	                // When the shifted start is before the servers' current execution time, the
+	                // shifted end is capped at that time minus the shift. Otherwise, the shifted
+	                // start is moved to it.
+	                if (startTimeAfterShift < localComp.CurrentExacuteTimeFromWorkingServers)
+	                {
+	                    endTimeAfterShift = localComp.CurrentExacuteTimeFromWorkingServers - timeShift;
+	                }
+	                else
+	                {
+	                    startTimeAfterShift = localComp.CurrentExacuteTimeFromWorkingServers - timeShift;
+	                }
+	            }
+
+	            // In the synced path, stored values are resampled onto finalTimeList. The other
+	            // path returns the stored cycle-type values unchanged.
+	            if (!noSyncNeeded)
+	            {
+	                List<MeasurementParameterBase> syncIntervalParams = null;
+	                List<MeasurementParameterBase> syncedMeasurementParams = null;
+	                List<List<ParameterDataAndTime>> dbData = null;
+
+	                ParametersComposer.FromDBParameterComposer dbComposer = new ParametersComposer.FromDBParameterComposer(
+	                    requestRecord.ClientId, upperOffset, lowerOffset);
+
+	                dbComposer.GetParameters_SyncCase(measurementParamToCalc, doUseHistoricalScheduler, out syncIntervalParams,
+	                    out syncedMeasurementParams, out dbData, false, true, null, timeZoneInfo);
+	                if (syncedMeasurementParams != null)
+	                {
+	                    // syncIntervalParams, syncedMeasurementParams and dbData are indexed
+	                    // together, so they must have matching counts.
+	                    for (int i = 0; i < syncIntervalParams.Count; i++)
+	                    {
+	                        MeasurementParameterBase syncIntervalParam = syncIntervalParams[i];
+	                        MeasurementParameterBase originalParameter = syncedMeasurementParams[i];
+
+	                        List<long> startTimeFromDB = new List<long>();
+	                        List<long> endTimeFromDB = new List<long>();
+	                        List<BaseValue> dataFromDB = new List<BaseValue>();
+
+	                        for (int j = 0; j < dbData[i].Count; j++)
+	                        {
+	                            // Times and values from all stored chunks are flattened into three
+	                            // parallel lists, in chunk order.
+	                            startTimeFromDB.AddRange(dbData[i][j].StartTime);
+	                            endTimeFromDB.AddRange(dbData[i][j].EndTime);
+	                            SteadyStateDataAndTime pureData = dbData[i][j] as SteadyStateDataAndTime;
+
+	                            for (int k = 0; k < dbData[i][j].Data.Count; k++)
+	                            {
+	                                BaseDataValue<double> steadyStateData = dbData[i][j].Data[k] as BaseDataValue<double>;
+	                                dataFromDB.Add(steadyStateData);
+	                            }
+	                        }
+
+	                        List<BaseValue> syncedValuesList = SyncByType<double>(requestRecord, timeShift, isNeededSyncOfCycleType,
+	                            finalTimeList, finalEndTimeList, syncDuration, measurementParamToCalc, startTimeFromDB,
+	                            endTimeFromDB, dataFromDB, dataStatusArray);
+
+	                        List<BaseValue> parameterValues = new List<BaseValue>(syncedValuesList.Count);
+
+	                        for (int j = 0; j < syncedValuesList.Count; j++)
+	                        {
+	                            BaseDataValue<double> syncedValue = syncedValuesList[j] as BaseDataValue<double>;
+	                            // The double value is narrowed to float for the reply. The check
+	                            // below uses this narrowed value.
+	                            parameterValues.Add(new BaseDataValue<float>((float) syncedValue.Value,
+	                                FENROBEXType.TableFloat, syncedValue.Status));
+
+	                            DataValueStatus status = syncedValue.Status;
+	                            float valueToCheck = (float) syncedValue.Value;
+
+	                            // A valid, finite value above the group's threshold is marked
+	                            // NotEvaluated. The threshold is 0.05 for voltage sampling and
+	                            // 0.001 for the other listed groups. Other groups keep the status
+	                            // they had after syncing.
+	                            switch (digitalValueParam.Group)
+	                            {
+	                                case Group.DigitalInVoltageSampling:
+	                                    if (status != DataValueStatus.InvalidMeasurement &&
+	                                        !(float.IsNaN(valueToCheck) || float.IsInfinity(valueToCheck)) &&
+	                                        valueToCheck > 0.05)
+	                                    {
+	                                        parameterValues[parameterValues.Count - 1].Status = DataValueStatus.NotEvaluated;
+	                                    }
+
+	                                    break;
+	                                case Group.DigitalInVoltageFundamental:
+	                                    if (status != DataValueStatus.InvalidMeasurement &&
+	                                        !(float.IsNaN(valueToCheck) || float.IsInfinity(valueToCheck)) &&
+	                                        valueToCheck > 0.001)
+	                                    {
+	                                        parameterValues[parameterValues.Count - 1].Status = DataValueStatus.NotEvaluated;
+	                                    }
+
+	                                    break;
+	                                case Group.DigitalInCurrentSampling:
+	                                    if (status != DataValueStatus.InvalidMeasurement &&
+	                                        !(float.IsNaN(valueToCheck) || float.IsInfinity(valueToCheck)) &&
+	                                        valueToCheck > 0.001)
+	                                    {
+	                                        parameterValues[parameterValues.Count - 1].Status = DataValueStatus.NotEvaluated;
+	                                    }
+
+	                                    break;
+	                                case Group.DigitalInCurrentFundamental:
+	                                    if (status != DataValueStatus.InvalidMeasurement &&
+	                                        !(float.IsNaN(valueToCheck) || float.IsInfinity(valueToCheck)) &&
+	                                        valueToCheck > 0.001)
+	                                    {
+	                                        parameterValues[parameterValues.Count - 1].Status = DataValueStatus.NotEvaluated;
+	                                    }
+
+	                                    break;
+	                                case Group.VoltageChange:
+	                                    if (status != DataValueStatus.InvalidMeasurement &&
+	                                        !(float.IsNaN(valueToCheck) || float.IsInfinity(valueToCheck)) &&
+	                                        valueToCheck > 0.001)
+	                                    {
+	                                        parameterValues[parameterValues.Count - 1].Status = DataValueStatus.NotEvaluated;
+	                                    }
+
+	                                    break;
+	                                default:
+	                                    continue;
+	                            }
+	                        }
+
+	                        MeasurementParameterBase originalParamClone = originalParameter.Clone() as MeasurementParameterBase;
+	                        // The reply entry takes the calculation base of the request, not the
+	                        // base stored with the parameter.
+	                        originalParamClone.CalcultionBase = requestRecord.FullBaseData.Data.CalculationBase;
+	                        parmatersContainer.Add(originalParamClone, parameterValues, PQZStatus.OK);
+	                    }
+	                }
+	                else
+	                {
+	                    // This is not a clone, so the caller's parameter object itself gets the
+	                    // request's calculation base.
+	                    MeasurementParameterBase originalParameter = digitalValueParam;
+	                    originalParameter.CalcultionBase = requestRecord.FullBaseData.Data.CalculationBase;
+	                    parmatersContainer.Add(originalParameter, null, PQZStatus.NoTimeOverLappingWithOriginalData);
+	                }
+	            }
+	            else
+	            {
+	                ChannelMeasurementParameter originalChannelParameter = measurementParamToCalc.Clone() as ChannelMeasurementParameter;
+	                ChannelMeasurementParameter CycleTypeParameter = originalChannelParameter.Clone() as ChannelMeasurementParameter;
+	                // Raw reads ask for cycle-type data. Sampling groups are mapped to their
+	                // fundamental counterparts; other groups keep their own group.
+	                CycleTypeParameter.SyncInterval = new SynchronizationTypePQZObject(IntervalSynchronized.CycleType);
+	                if (originalChannelParameter.Group == Group.DigitalInVoltageSampling)
+	                {
+	                    CycleTypeParameter.Group = Group.DigitalInVoltageFundamental;
+	                }
+	                else if (originalChannelParameter.Group == Group.DigitalInCurrentSampling)
+	                {
+	                    CycleTypeParameter.Group = Group.DigitalInCurrentFundamental;
+	                }
+
+	                CycleTypeParameter.AdditionalProperties = new List<AdditionalProperty>();
+	                // The cycle-type query carries a RecordType additional property. This replaces
+	                // any additional properties that were there before.
+	                AdditionalProperty recordTypeAdditional = new AdditionalProperty(AdditionalPropertyEnum.RecordType, 0x05);
+	                CycleTypeParameter.AdditionalProperties.Add(recordTypeAdditional);
+
+	                List<MeasurementParameterBase> syncIntervalParams = null;
+	                List<MeasurementParameterBase> syncedMeasurementParams = null;
+	                List<List<ParameterDataAndTime>> dbData = null;
+
+	                PQZTimeSpan upperOffsetForCycle = PQZTimeSpan.CreateTimeSpanByDayFactorAndTicksAmount(0);
+	                PQZTimeSpan lowerOffsetForCycle = PQZTimeSpan.CreateTimeSpanByDayFactorAndTicksAmount(0);
+	                FromDBParameterComposer dbComposer = new FromDBParameterComposer(requestRecord.ClientId, upperOffsetForCycle,
+	                    lowerOffsetForCycle);
+	                dbComposer.GetParameters_SyncCase(CycleTypeParameter, doUseHistoricalScheduler, out syncIntervalParams,
+	                    out syncedMeasurementParams, out dbData, false, true, null, timeZoneInfo);
+	                // Unlike the synced path, an empty result list is also treated as no overlap.
+	                if (syncedMeasurementParams != null && syncedMeasurementParams.Count > 0)
+	                {
+	                    for (int i = 0; i < syncIntervalParams.Count; i++)
+	                    {
+	                        MeasurementParameterBase syncIntervalParam = syncIntervalParams[i];
+	                        MeasurementParameterBase originalParameter = syncedMeasurementParams[i];
+
+	                        List<long> startTimeFromDB = new List<long>();
+	                        List<long> endTimeFromDB = new List<long>();
+	                        List<BaseValue> dataFromDB = new List<BaseValue>();
+	                        for (int j = 0; j < dbData[i].Count; j++)
+	                        {
+	                            startTimeFromDB.AddRange(dbData[i][j].StartTime);
+	                            endTimeFromDB.AddRange(dbData[i][j].EndTime);
+	                            SteadyStateDataAndTime pureData = dbData[i][j] as SteadyStateDataAndTime;
+
+	                            for (int k = 0; k < dbData[i][j].Data.Count; k++)
+	                            {
+	                                BaseDataValue<double> steadyStateData = dbData[i][j].Data[k] as BaseDataValue<double>;
+	                                dataFromDB.Add(steadyStateData);
+	                            }
+	                        }
+
+	                        List<BaseValue> pureDigitalIOList = new List<BaseValue>();
+
+	                        // Values are narrowed to float without any threshold check, and the
+	                        // stored statuses are kept.
+	                        for (int piIter = 0; piIter < dataFromDB.Count; piIter++)
+	                        {
+	                            BaseDataValue<double> pureDigitalValue = dataFromDB[piIter] as BaseDataValue<double>;
+	                            float floatValuePureDI = (float) pureDigitalValue.Value;
+	                            pureDigitalIOList.Add(new BaseDataValue<float>(floatValuePureDI, FENROBEXType.TableFloat,
+	                                pureDigitalValue.Status));
+	                        }
+
+	                        MeasurementParameterBase originalParamClone = originalParameter.Clone() as MeasurementParameterBase;
+	                        parmatersContainer.Add(originalParamClone, pureDigitalIOList, PQZStatus.OK);
+	                    }
+	                }
+	                else
+	                {
+	                    MeasurementParameterBase originalParameter = digitalValueParam;
+	                    originalParameter.CalcultionBase = requestRecord.FullBaseData.Data.CalculationBase;
+	                    parmatersContainer.Add(originalParameter, null, PQZStatus.NoTimeOverLappingWithOriginalData);
+	                }
+	            }
+	        }
+
+	        // This must run after the loop, because the DF and unbalance derivations read the
+	        // series that the loop has just added.
+	        parmatersContainer = await CreateDataForDFParameters(requestRecord, parmatersContainer, DFParametersDic);
+
+            // A new list of the request's parameters is passed in. After helpers are pruned from
+            // it, it replaces request.Parameters.
+            var unbalanceResult = await CreateUnbalanceBasedOnIL(requestRecord, UnbalanceBasedOnILParametersDic, parmatersContainer, requestRecord.Parameters.Select(p => p as MeasurementParameterBase).ToList());
+	        parmatersContainer = unbalanceResult.Item1;
+            requestRecord.Parameters = unbalanceResult.Item2;
+
+            ResponseToSpecialParameter responseToSpecialParameter = new ResponseToSpecialParameter(requestRecord, parmatersContainer, finalEndTimeList, isNeededSyncOfCycleType, finalTimeList);
+
+	        return responseToSpecialParameter;
+	    }
+
+	    /// <summary>
+	    /// Only parameters stored as historical in the database are handled. Others are skipped and
+	    /// do not appear in the reply.
+	    /// </summary>
+	    private async Task<ResponseToSpecialParameter> HandleAngleAndImpAmpParametersWithDBData(
+	        GetBaseDataRecord requestRecord, long startTimeOriginal, long endTimeOriginal, long startTimeAfterShift,
+	        long endTimeAfterShift, bool isTimeShiftRelevant, long timeShift, FENROBEXLocalComponent localComp, PQZTimeSpan syncDuration,
+	        bool isNeededSyncOfCycleType, List<long> finalEndTimeList, List<StandardMeasurementParameter> angleParameters,
+	        bool noSyncNeeded, bool doUseHistoricalScheduler, List<long> finalTimeList, long lastEndTime,
+	        Dictionary<CalculationBase, List<Tuple<DataValueStatus, double>>> dataStatusArray,
+	        MeasurementParameterAndValuesContainer parmatersContainer, TimeZoneInfo timeZoneInfo = null
+	    )
+	    {
+	        PQZTimeSpan upperOffset = PQZTimeSpan.CreateTimeSpanByDayFactorAndTicksAmount(0);
+	        PQZTimeSpan lowerOffset = PQZTimeSpan.CreateTimeSpanByDayFactorAndTicksAmount(0);
+	        FromDBParameterComposer dbComposer = new FromDBParameterComposer(requestRecord.ClientId, upperOffset, lowerOffset);
+
+	        foreach (StandardMeasurementParameter angleParam in angleParameters)
+	        {
+	            CalculationBase originalCalc = angleParam.CalcultionBase;
+
+	            StandardMeasurementParameter originalCycleTypeParam =
+	                angleParam.Clone() as StandardMeasurementParameter;
+	            ((MeasurementParameterBase) originalCycleTypeParam).CalcultionBase = originalCalc;
+
+	            if (!originalCycleTypeParam.IsHistoricalInDataBase())
+	            {
+	                continue;
+	            }
+
+	            HandleAngleParametersWithoutSinCos(angleParam, dbComposer, originalCalc, parmatersContainer, noSyncNeeded, requestRecord,
+	                timeShift, isNeededSyncOfCycleType, finalTimeList, finalEndTimeList, syncDuration, localComp, startTimeAfterShift,
+	                endTimeAfterShift);
+	        }
+
+	        ResponseToSpecialParameter responseToSpecialParameter = new ResponseToSpecialParameter(requestRecord,
+	            parmatersContainer, finalEndTimeList, isNeededSyncOfCycleType, finalTimeList);
+
+	        return responseToSpecialParameter;
+	    }
+
+	    /// <summary>
+	    /// Reads one angle or phasor parameter from the historical store. The result is either
+	    /// added raw, synced with angle-difference handling, or passed to the phasor path. When
+	    /// there is no overlap, a null entry is added.
+	    /// </summary>
+	    private void HandleAngleParametersWithoutSinCos(StandardMeasurementParameter angleParam,
+	        FromDBParameterComposer dbComposer, CalculationBase originalCalc,
+	        MeasurementParameterAndValuesContainer parmatersContainer, bool noSyncNeeded, GetBaseDataRecord requestRecord,
+	        long timeShift, bool isNeededSyncOfCycleType, List<long> finalTimeList, List<long> finalEndTimeList,
+	        PQZTimeSpan syncDuration, FENROBEXLocalComponent localComp, long startTimeAfterShift, long endTimeAfterShift)
+	    {
+	        StandardMeasurementParameter syncIntervalAngleParam = angleParam.Clone() as StandardMeasurementParameter;
+	        // Angle is queried through the Angle_Harmonics group. The two sampling groups are
+	        // queried under their own group.
+	        if (angleParam.Group == Group.Angle)
+	        {
+	            syncIntervalAngleParam.Group = Group.Angle_Harmonics;
+	        }
+	        else if (angleParam.Group == Group.PhaseAmpSampling_New || angleParam.Group == Group.PhaseAngleSampling_New)
+	        {
+	            syncIntervalAngleParam.Group = angleParam.Group;
+	        }
+
+	        List<MeasurementParameterBase> syncIntervalParams = null;
+	        List<MeasurementParameterBase> syncedMeasurementParams = null;
+	        List<List<ParameterDataAndTime>> dbData = null;
+
+	        // This query always uses the historical scheduler and passes no time zone.
+	        dbComposer.GetParameters_SyncCase(syncIntervalAngleParam, true, out syncIntervalParams, out syncedMeasurementParams,
+	            out dbData, false, true, null);
+
+	        if (syncedMeasurementParams == null)
+	        {
+	            angleParam.CalcultionBase = originalCalc;
+	            parmatersContainer.Add(angleParam, null, PQZStatus.NoTimeOverLappingWithOriginalData);
+	            return;
+	        }
+
+	        for (int i = 0; i < syncIntervalParams.Count; i++)
+	        {
+	            MeasurementParameterBase syncIntervalParam = syncIntervalParams[i];
+	            MeasurementParameterBase originalParameter = syncedMeasurementParams[i];
+
+	            // A synced request for cycle-type data with zero wished points gets an empty entry
+	            // with a no-overlap status instead of values.
+	            if (!noSyncNeeded && originalParameter.SyncInterval.SyncIntervalEnum == IntervalSynchronized.CycleType &&
+	                requestRecord.WhishedPoints == 0)
+	            {
+	                StandardMeasurementParameter emptyCycleTypeParameter =
+	                    syncIntervalParam.Clone() as StandardMeasurementParameter;
+
+	                if (emptyCycleTypeParameter.Group == Group.Angle ||
+	                    emptyCycleTypeParameter.Group == Group.PhaseAmpSampling_New ||
+	                    emptyCycleTypeParameter.Group == Group.PhaseAngleSampling_New)
+	                {
+	                    // Placeholder entries for angle-like groups are reported under Angle with
+	                    // the cyclic histogram average type.
+	                    emptyCycleTypeParameter.Group = Group.Angle;
+	                    emptyCycleTypeParameter.AvgType = AvgCalculationType.CiclycHistogramStat;
+	                }
+
+	                emptyCycleTypeParameter.CalcultionBase = originalCalc;
+	                parmatersContainer.Add(emptyCycleTypeParameter, null, PQZStatus.NoTimeOverLappingWithOriginalData);
+
+	                continue;
+	            }
+
+	            List<long> startTimesListFromDB = new List<long>();
+	            List<long> endTimesListFromDB = new List<long>();
+
+	            List<BaseValue> valuesFromDB = new List<BaseValue>();
+
+	            for (int j = 0; j < dbData[i].Count; j++)
+	            {
+	                startTimesListFromDB.AddRange(dbData[i][j].StartTime);
+	                endTimesListFromDB.AddRange(dbData[i][j].EndTime);
+
+	                for (int k = 0; k < dbData[i][j].Data.Count; k++)
+	                {
+	                    BaseDataValue<double> steadyStateData = dbData[i][j].Data[k] as BaseDataValue<double>;
+	                    valuesFromDB.Add(steadyStateData);
+	                }
+	            }
+
+	            // When no sync is needed, groups other than angle and phasor groups are returned
+	            // as the stored float values, under the sync-interval parameter.
+	            if (noSyncNeeded && angleParam.Group != Group.Angle && angleParam.Group != Group.PhaseAmpSampling_New &&
+	                angleParam.Group != Group.PhaseAngleSampling_New)
+	            {
+	                List<BaseValue> pureAngleList = new List<BaseValue>();
+
+	                for (int piIter = 0; piIter < valuesFromDB.Count; piIter++)
+	                {
+	                    BaseDataValue<double> pureDigitalValue = valuesFromDB[piIter] as BaseDataValue<double>;
+	                    float floatValuePureDI = (float) pureDigitalValue.Value;
+	                    pureAngleList.Add(new BaseDataValue<float>(floatValuePureDI, FENROBEXType.TableFloat, pureDigitalValue.Status));
+	                }
+
+	                StandardMeasurementParameter originalParamClone = syncIntervalParam.Clone() as StandardMeasurementParameter;
+	                originalParamClone.CalcultionBase = originalCalc;
+	                parmatersContainer.Add(originalParamClone, pureAngleList, PQZStatus.OK);
+
+	                continue;
+	            }
+
+	            List<BaseValue> syncedValueList = new List<BaseValue>();
+	            if (!noSyncNeeded)
+	            {
+	                // Angle syncing uses the angle-difference action. Without sync, the list stays
+	                // empty and the raw values are passed on instead.
+	                syncedValueList = SyncAngleValues(dbComposer, requestRecord, timeShift, isNeededSyncOfCycleType, finalTimeList,
+	                    finalEndTimeList, syncDuration, syncIntervalAngleParam, startTimesListFromDB, endTimesListFromDB, valuesFromDB,
+	                    SyncAction.AngleDifference);
+	            }
+
+	            if (angleParam.Group == Group.Angle || angleParam.Group == Group.PhaseAmpSampling_New ||
+	                angleParam.Group == Group.PhaseAngleSampling_New)
+	            {
+	                List<BaseValue> angleValueList = new List<BaseValue>();
+	                // The raw values are filled only when no sync is needed. Otherwise, the phasor
+	                // path receives an empty raw list alongside the synced list.
+	                if (noSyncNeeded)
+	                {
+	                    for (int iter = 0; iter < valuesFromDB.Count; iter++)
+	                    {
+	                        BaseDataValue<double> pureAngleValue = valuesFromDB[iter] as BaseDataValue<double>;
+	                        float floatValuePureDI = (float) pureAngleValue.Value;
+	                        angleValueList.Add(new BaseDataValue<float>(floatValuePureDI, FENROBEXType.TableFloat, pureAngleValue.Status));
+	                    }
+	                }
+
+	                PhasorAmpAngCase(angleParam.Group, syncIntervalParam, syncIntervalAngleParam, dbComposer, originalCalc, parmatersContainer,
+	                    localComp, startTimeAfterShift, endTimeAfterShift, noSyncNeeded, timeShift, originalParameter,
+	                    isNeededSyncOfCycleType, startTimesListFromDB, endTimesListFromDB, angleValueList, syncedValueList, finalTimeList,
+	                    finalEndTimeList);
+	            }
+	            else
+	            {
+	                StandardMeasurementParameter originalParamClone = syncIntervalParam.Clone() as StandardMeasurementParameter;
+	                // Synced non-phasor results are reported with the AvgWithEmbeded average type
+	                // and the parameter's original calculation base.
+	                originalParamClone.AvgType = AvgCalculationType.AvgWithEmbeded;
+	                originalParamClone.CalcultionBase = originalCalc;
+	                parmatersContainer.Add(originalParamClone, syncedValueList, PQZStatus.OK);
+	            }
+	        }
+	    }
+
+	    #endregion
+
+	}
+}

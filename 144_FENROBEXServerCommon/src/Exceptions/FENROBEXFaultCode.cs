@@ -1,0 +1,24 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace FENROBEX.Server.Common.Exceptions
+{
+    /// <summary>
+    /// Top-level fault kind. Each kind except GeneralError has its own detail enum holding the
+    /// specific code.
+    /// </summary>
+    [DataContract]
+    public enum FENROBEXFaultCode
+    {
+        [EnumMember]
+        GeneralError,
+        [EnumMember]
+        ArgumentException,
+        [EnumMember]
+        StatusException,
+        [EnumMember]
+        DatabaseException,
+        [EnumMember]
+        AuthenticatorException
+    }
+}

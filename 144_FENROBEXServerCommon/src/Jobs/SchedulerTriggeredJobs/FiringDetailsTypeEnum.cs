@@ -1,0 +1,15 @@
+namespace FENROBEX.Server.Common.Jobs.SchedulerTriggeredJobs
+{
+    /// <summary>
+    /// Describes which kind of firing details a trigger holds, one for each non-immediate firing
+    /// type.
+    /// </summary>
+    public enum FiringDetailsTypeEnum
+    {
+        Simple,
+        Daily,
+        Weekly,
+        Monthly,
+        Cron        
+    }
+}

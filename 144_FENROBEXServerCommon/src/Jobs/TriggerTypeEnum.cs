@@ -1,0 +1,17 @@
+using System.Runtime.Serialization;
+
+namespace FENROBEX.Server.Common.Jobs
+{
+    /// <summary>
+    /// Says whether a job runs on a schedule or when an event occurs.
+    /// </summary>
+    [DataContract]
+    public enum TriggerTypeEnum
+    {
+        [EnumMember]
+        Schedule,          
+        
+        [EnumMember]
+        Event
+    }
+}

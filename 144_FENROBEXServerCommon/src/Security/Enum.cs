@@ -1,0 +1,34 @@
+namespace FENROBEX.Server.Common.Security
+{
+  /// <summary>
+  /// Members have no explicit values, so each code is its declaration position starting at OK = 0;
+  /// inserting a member renumbers every later one.
+  /// </summary>
+  public enum AuthenticationCode 
+  { 
+    OK, 
+    LoginError, 
+    AuthorizationError, 
+    NetworkError, 
+    DatabaseError, 
+    UserNotExists, 
+    PasswordIncorrect, 
+    UserDeleted 
+  }
+  public enum SecurityMode { Low, Medium, High };
+
+	/// <summary>
+	/// Values cross the service boundary through the data contract serializer, so renaming a member
+	/// breaks peers still using the old name.
+	/// </summary>
+	[System.Runtime.Serialization.DataContract]
+  public enum UserTypes 
+  {
+    [System.Runtime.Serialization.EnumMember]
+    Admin,
+    [System.Runtime.Serialization.EnumMember]
+    Administrator, 
+    [System.Runtime.Serialization.EnumMember]
+    Viewer
+  }
+}

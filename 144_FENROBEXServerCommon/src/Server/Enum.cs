@@ -1,0 +1,396 @@
+using System;
+
+namespace FENROBEX.Server.Common.Server
+{
+  #region OperationRequestType Enum
+	/// <summary>
+	/// Explicit numbers fix each request code; a new request needs the next unused number, here 17,
+	/// rather than reusing or shifting one.
+	/// </summary>
+	[System.Runtime.Serialization.DataContract]
+	public enum OperationRequestType : int
+  {
+		[System.Runtime.Serialization.EnumMember]
+		Import_Components = 0,
+		[System.Runtime.Serialization.EnumMember]
+		Log_RemoveLogEntries = 1,
+		[System.Runtime.Serialization.EnumMember]
+		DisableNotification = 2,
+		/// <summary>
+		/// This name and DATABASE_GetDatabaseStatistics also exist in the site request enum with
+		/// different numbers (31 and 32 there), so a raw integer is meaningful only with its enum
+		/// type.
+		/// </summary>
+		[System.Runtime.Serialization.EnumMember]
+		DATABASE_UpdateLastDatabaseStatus = 3,
+		[System.Runtime.Serialization.EnumMember]
+		DATABASE_GetDatabaseStatistics = 4,
+		/// <summary>
+		/// EnableSecurity and SetAsPrimarySecurityServer also appear in ServerOperation as 28 and
+		/// 42; the two enums are separate lists and their numbers are never interchangeable.
+		/// </summary>
+		[System.Runtime.Serialization.EnumMember]
+    EnableSecurity=5,
+		[System.Runtime.Serialization.EnumMember]
+    SetAsPrimarySecurityServer=6,
+		[System.Runtime.Serialization.EnumMember]
+    SetComponentStatus=7,
+		[System.Runtime.Serialization.EnumMember]
+    InitComponent=8,
+		[System.Runtime.Serialization.EnumMember]
+    ResetServiceHost=9,
+		[System.Runtime.Serialization.EnumMember]
+    GetOutputFileByEventID=10,
+		[System.Runtime.Serialization.EnumMember]
+    GetOutputFileByNotificationID=11,
+		[System.Runtime.Serialization.EnumMember]
+    GetOutputFileSizeByEventID=12,
+		[System.Runtime.Serialization.EnumMember]
+    GetOutputFileSizeByNotificationID=13,
+		[System.Runtime.Serialization.EnumMember]
+    SecurityIsUserNameExist = 14,
+		[System.Runtime.Serialization.EnumMember]
+    SecurityInstallDefaultCertificates=15,
+		[System.Runtime.Serialization.EnumMember]
+    UpdateRecipientAck=16
+  }
+  #endregion
+
+  #region ServerOperation Enum
+	/// <summary>
+	/// Numbering starts at 1, so the default value 0 of an unset ServerOperation matches no named
+	/// member.
+	/// </summary>
+	[System.Runtime.Serialization.DataContract]
+	public enum ServerOperation : int
+  {
+		/// <summary>
+		/// Each member is listed with EnumMember, and the data contract serializer rejects a value
+		/// that has no listed member, so an undeclared number fails instead of passing through.
+		/// </summary>
+		[System.Runtime.Serialization.EnumMember]
+		AddServer = 1,
+		[System.Runtime.Serialization.EnumMember]
+		CreateDatabase = 2,
+		[System.Runtime.Serialization.EnumMember]
+		AddNode = 3,
+		[System.Runtime.Serialization.EnumMember]
+		AddSite = 4,
+		[System.Runtime.Serialization.EnumMember]
+		DeleteNode = 5,
+		[System.Runtime.Serialization.EnumMember]
+		DeleteSite = 6,
+		[System.Runtime.Serialization.EnumMember]
+		DeleteServer = 7,
+		[System.Runtime.Serialization.EnumMember]
+		ImportComponents = 8,
+		[System.Runtime.Serialization.EnumMember]
+		Upgrade = 9,
+		[System.Runtime.Serialization.EnumMember]
+		AddJob = 10,
+		[System.Runtime.Serialization.EnumMember]
+		ModifyJob = 11,
+		[System.Runtime.Serialization.EnumMember]
+		DeleteJob = 12,
+		[System.Runtime.Serialization.EnumMember]
+		RerunTask = 13,
+		[System.Runtime.Serialization.EnumMember]
+		StopJob = 14,
+		[System.Runtime.Serialization.EnumMember]
+		AddTemplate = 15,
+		[System.Runtime.Serialization.EnumMember]
+		ModifyTemplate = 16,
+		[System.Runtime.Serialization.EnumMember]
+		DeleteTemplate = 17,
+		[System.Runtime.Serialization.EnumMember]
+		RefreshComponent = 18,
+		[System.Runtime.Serialization.EnumMember]
+		RefreshService = 19,
+		[System.Runtime.Serialization.EnumMember]
+		EnableDisableService = 20,
+		[System.Runtime.Serialization.EnumMember]
+		ConfigurationGet = 21,
+		[System.Runtime.Serialization.EnumMember]
+		ConfigurationSet = 22,
+		[System.Runtime.Serialization.EnumMember]
+		StatusesGet = 23,
+		[System.Runtime.Serialization.EnumMember]
+		StatusesSet = 24,
+		[System.Runtime.Serialization.EnumMember]
+		ModifyDBConnection = 25,
+		/// <summary>
+		/// DisableNotifications (26) is distinct from OperationRequestType.DisableNotification (2)
+		/// despite the near-identical name.
+		/// </summary>
+		[System.Runtime.Serialization.EnumMember]
+		DisableNotifications = 26,
+		[System.Runtime.Serialization.EnumMember]
+		EventViewer = 27,
+		[System.Runtime.Serialization.EnumMember]
+		EnableSecurity = 28,
+		[System.Runtime.Serialization.EnumMember]
+		ResetPQZIPFiles = 29,
+		[System.Runtime.Serialization.EnumMember]
+		ResetPQZIPFolders = 30,
+		[System.Runtime.Serialization.EnumMember]
+		FTPForceConnection = 31,
+		[System.Runtime.Serialization.EnumMember]
+		DCForceFileParseAttempt = 32,
+		[System.Runtime.Serialization.EnumMember]
+		DCModifyDataChannelsConf = 33,
+		[System.Runtime.Serialization.EnumMember]
+		DCRecalculateData = 34,
+		[System.Runtime.Serialization.EnumMember]
+		DCSwapParametersData = 35,
+		[System.Runtime.Serialization.EnumMember]
+		DCDeleteData = 36,
+		[System.Runtime.Serialization.EnumMember]
+		DBBackup = 37,
+		[System.Runtime.Serialization.EnumMember]
+		DBRestore = 38,
+		[System.Runtime.Serialization.EnumMember]
+		DBTruncateData = 39,
+		[System.Runtime.Serialization.EnumMember]
+		DBReindex = 40,
+		[System.Runtime.Serialization.EnumMember]
+		RemoveLogEntries = 41,
+		[System.Runtime.Serialization.EnumMember]
+		SetAsPrimarySecurityServer = 42,
+		[System.Runtime.Serialization.EnumMember]
+		AddUser = 43,
+		[System.Runtime.Serialization.EnumMember]
+		ModifyUser = 44,
+		[System.Runtime.Serialization.EnumMember]
+		DeleteUser = 45,
+		[System.Runtime.Serialization.EnumMember]
+		UserManager = 46,
+		[System.Runtime.Serialization.EnumMember]
+		LogRequest = 47,
+		[System.Runtime.Serialization.EnumMember]
+		SiteLogRequest = 48,
+		[System.Runtime.Serialization.EnumMember]
+		NodeLogRequest = 49,
+		[System.Runtime.Serialization.EnumMember]
+		NotificationsGet = 50,
+		[System.Runtime.Serialization.EnumMember]
+		PQZIPExport = 51,
+		[System.Runtime.Serialization.EnumMember]
+		TemplatesGet = 52,
+		[System.Runtime.Serialization.EnumMember]
+		AttachDetachComponent = 53,
+		[System.Runtime.Serialization.EnumMember]
+		UpdateComponent = 54,
+		[System.Runtime.Serialization.EnumMember]
+		UpdateComponentOnMapLocation = 55,
+		[System.Runtime.Serialization.EnumMember]
+		NotificationsUpdateAck = 56,
+		[System.Runtime.Serialization.EnumMember]
+		DCAddFactorToParameters = 57,
+		[System.Runtime.Serialization.EnumMember]
+		RestartServer = 58,
+		[System.Runtime.Serialization.EnumMember]
+		ConnectToServer = 59,
+		[System.Runtime.Serialization.EnumMember]
+		DisconnectFromServer = 60,
+		[System.Runtime.Serialization.EnumMember]
+		GraphsGet = 61,
+		[System.Runtime.Serialization.EnumMember]
+		EventsGet = 62,
+		/// <summary>
+		/// The list runs without gaps from 1 to 63; a new operation should take 64 so stored or
+		/// transmitted numbers keep their meaning.
+		/// </summary>
+		[System.Runtime.Serialization.EnumMember]
+		ViewDatabaseReport = 63
+  }
+  #endregion
+
+  #region ServerParameter Enum
+	/// <summary>
+	/// Numbers run from 0 to 77 without gaps, grouped by the block comments; a new setting appended
+	/// at the end takes 78, and inserting one mid-group would shift persisted keys.
+	/// </summary>
+	[System.Runtime.Serialization.DataContract]
+	public enum ServerParameter : int
+  {
+    /*General*/
+		[System.Runtime.Serialization.EnumMember]
+		Gen_Status = 0,
+		[System.Runtime.Serialization.EnumMember]
+		Gen_Version = 1,
+		[System.Runtime.Serialization.EnumMember]
+		Gen_Type = 2,
+		[System.Runtime.Serialization.EnumMember]
+		Gen_BaseDataDirectory = 3,
+		[System.Runtime.Serialization.EnumMember]
+		Gen_VirtualName = 4,
+		[System.Runtime.Serialization.EnumMember]
+		Gen_HttpBaseHostAdressURI = 5,
+		[System.Runtime.Serialization.EnumMember]
+		Gen_NamedPipeHostAdressURI = 6,
+		[System.Runtime.Serialization.EnumMember]
+		Gen_SecureHttpHostAdressURI = 7,
+		[System.Runtime.Serialization.EnumMember]
+		Components_AllComponentsList = 8,
+		[System.Runtime.Serialization.EnumMember]
+		Components_AllSiteComponentsList = 9,
+		[System.Runtime.Serialization.EnumMember]
+		Components_AllSiteComponentsListWithChildren = 10,
+		[System.Runtime.Serialization.EnumMember]
+		Notifications_LastGUID = 11,
+		[System.Runtime.Serialization.EnumMember]
+		Gen_ComponentsDirectory = 12,
+		[System.Runtime.Serialization.EnumMember]
+		Gen_LoggerPath = 13,
+
+		/*DBMaintenance*/
+		[System.Runtime.Serialization.EnumMember]
+		DBMtnc_UseDatabaseMaintenance = 14,
+		[System.Runtime.Serialization.EnumMember]
+		DBMtnc_DoReindex = 15,
+		[System.Runtime.Serialization.EnumMember]
+		DBMtnc_DoTruncateLog = 16,
+		[System.Runtime.Serialization.EnumMember]
+		DBMtnc_DoShrinkLog = 17,
+		[System.Runtime.Serialization.EnumMember]
+		DBMtnc_DoShrinkDatabase = 18,
+		[System.Runtime.Serialization.EnumMember]
+		DBMtnc_DoShrinkLogger = 19,
+		[System.Runtime.Serialization.EnumMember]
+		DBMtnc_DoDeleteNulls = 20,
+		[System.Runtime.Serialization.EnumMember]
+		DBMtnc_PeriodicTimeReindex = 21,
+		[System.Runtime.Serialization.EnumMember]
+		DBMtnc_PeriodicTimeTruncateLog = 22,
+		[System.Runtime.Serialization.EnumMember]
+		DBMtnc_PeriodicTimeShrinkLog = 23,
+		[System.Runtime.Serialization.EnumMember]
+		DBMtnc_PeriodicTimeShrinkDatabase = 24,
+		[System.Runtime.Serialization.EnumMember]
+		DBMtnc_PeriodicTimeShrinkLogger = 25,
+		[System.Runtime.Serialization.EnumMember]
+		DBMtnc_PeriodicTimeDeleteNulls = 26,
+		[System.Runtime.Serialization.EnumMember]
+		DBMtnc_LoggerDeleteByTimeNeeded = 27,
+		[System.Runtime.Serialization.EnumMember]
+		DBMtnc_LoggerDeleteByRowsNeeded = 28,
+		[System.Runtime.Serialization.EnumMember]
+		DBMtnc_LoggerOldestLogsAllowed = 29,
+		[System.Runtime.Serialization.EnumMember]
+		DBMtnc_LoggerMaxNumberOfRows = 30,
+
+		/*Database*/
+		[System.Runtime.Serialization.EnumMember]
+		DAL_DatabaseVersion = 31,
+		[System.Runtime.Serialization.EnumMember]
+		DAL_LastDatabaseStatus = 32,
+		[System.Runtime.Serialization.EnumMember]
+		DAL_DataSizeInDatabase = 33,
+		[System.Runtime.Serialization.EnumMember]
+		DAL_AvailableDiskSpace = 34,
+		[System.Runtime.Serialization.EnumMember]
+		DAL_DatabaseName = 35,
+		[System.Runtime.Serialization.EnumMember]
+		DAL_DataSourceName = 36,
+		[System.Runtime.Serialization.EnumMember]
+		DATABASE_TimeOfLastGoodDatabaseConnection = 37,
+		[System.Runtime.Serialization.EnumMember]
+		DATABASE_TimeOfLastDatabaseConnectionError = 38,
+		[System.Runtime.Serialization.EnumMember]
+		DATABASE_LastDatabaseStatus = 39,
+		[System.Runtime.Serialization.EnumMember]
+		DATABASE_DataMaxSizeInDatabase = 40,
+		[System.Runtime.Serialization.EnumMember]
+		DATABASE_LimitDataSizeInDatabase = 41,
+
+		/*Email*/
+		[System.Runtime.Serialization.EnumMember]
+		Email_SMTPGateway = 42,
+		[System.Runtime.Serialization.EnumMember]
+		Email_DefaultServerEmail = 43,
+		[System.Runtime.Serialization.EnumMember]
+		Email_EnableProxySettings = 44,
+		[System.Runtime.Serialization.EnumMember]
+		Email_Proxy_Username = 45,
+		/// <summary>
+		/// Both password keys are plain enum members; nothing here restricts which callers may read
+		/// their values.
+		/// </summary>
+		[System.Runtime.Serialization.EnumMember]
+		Email_Proxy_Password = 46,
+		[System.Runtime.Serialization.EnumMember]
+		Email_Proxy_Address = 47,
+		[System.Runtime.Serialization.EnumMember]
+		Email_Username = 48,
+		[System.Runtime.Serialization.EnumMember]
+		Email_Password = 49,
+		[System.Runtime.Serialization.EnumMember]
+		Email_SendReattempts = 50,
+		[System.Runtime.Serialization.EnumMember]
+		Email_AllowEmailAttachments = 51,
+		[System.Runtime.Serialization.EnumMember]
+		Email_EnableEmailNotifications = 52,
+		[System.Runtime.Serialization.EnumMember]
+		Email_RecipientsEmails = 53,
+
+		/*SMS*/
+		[System.Runtime.Serialization.EnumMember]
+		SMS_COMPort = 54,
+		[System.Runtime.Serialization.EnumMember]
+		SMS_BaudRate = 55,
+		[System.Runtime.Serialization.EnumMember]
+		SMS_DataBits = 56,
+		[System.Runtime.Serialization.EnumMember]
+		SMS_Parity = 57,
+		[System.Runtime.Serialization.EnumMember]
+		SMS_StopBits = 58,
+		[System.Runtime.Serialization.EnumMember]
+		SMS_FlowControl = 59,
+		[System.Runtime.Serialization.EnumMember]
+		SMS_SendReattempts = 60,
+		[System.Runtime.Serialization.EnumMember]
+		SMS_EnableSMSNotifications = 61,
+		[System.Runtime.Serialization.EnumMember]
+		SMS_RecipientsPhones = 62,
+
+		/*Popup*/
+		[System.Runtime.Serialization.EnumMember]
+		Popup_IncludeAttachment = 63,
+		[System.Runtime.Serialization.EnumMember]
+		Popup_EnablePopupNotifications = 64,
+
+		/*Log*/
+		[System.Runtime.Serialization.EnumMember]
+		Log_ALLKeywords = 65,
+
+		/*Security*/
+		[System.Runtime.Serialization.EnumMember]
+		Security_IsSecurityActivated = 66,
+		[System.Runtime.Serialization.EnumMember]
+		Security_UserGroups = 67,
+		[System.Runtime.Serialization.EnumMember]
+		Security_AllUsers = 68,
+		[System.Runtime.Serialization.EnumMember]
+		Security_PrimarySecurityServerURL = 69,
+		[System.Runtime.Serialization.EnumMember]
+		Security_IsPrimarySecurityServer = 70,
+		[System.Runtime.Serialization.EnumMember]
+		Security_PrimarySecurityServerPhysicalName = 71,
+		[System.Runtime.Serialization.EnumMember]
+		Security_AdminPassword = 72,
+		[System.Runtime.Serialization.EnumMember]
+		Security_ServerOperations = 73,
+		[System.Runtime.Serialization.EnumMember]
+		Security_UserData = 74,
+		[System.Runtime.Serialization.EnumMember]
+		Security_IsPrimarySecurityServerOnLine = 75,
+		[System.Runtime.Serialization.EnumMember]
+		Security_RemoteAdminPassword = 76,
+    /// <summary>
+    /// This member is indented differently from its neighbours but is serialized the same way.
+    /// </summary>
+    [System.Runtime.Serialization.EnumMember]
+    Security_IsSecurePassword = 77
+  }
+  #endregion
+}

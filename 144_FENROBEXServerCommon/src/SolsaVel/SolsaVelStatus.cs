@@ -1,0 +1,72 @@
+using System.Runtime.Serialization;
+
+namespace FENROBEX.Server.Common.SolsaVel
+{
+    /// <summary>
+    /// Defines the possible statuses of FENROBEX components
+    /// </summary>
+    [DataContractAttribute()]
+    public enum SolsaVelStatus
+    {
+        /// <summary>
+        /// Status is unknown
+        /// </summary>
+        [EnumMember()]
+        Unknown = 0,
+        /// <summary>
+        /// Server is not running
+        /// </summary>
+        [EnumMember()]
+        Stopped = 1,
+        /// <summary>
+        /// Server is running from an old database version
+        /// </summary>
+        [EnumMember()]
+        DatabaseOfOlderVersion = 2,
+        /// <summary>
+        /// Server is running from a database of a newer version
+        /// </summary>
+        [EnumMember()]
+        DatabaseOfNewerVersion = 3,
+        /// <summary>
+        /// No database exists for the server
+        /// </summary>
+        [EnumMember()]
+        DatabaseMissing = 4,
+        /// <summary>
+        /// Database error that is not covered by the older, newer or missing database states.
+        /// </summary>
+        [EnumMember()]
+        DatabaseGeneralError = 5,
+        /// <summary>
+        /// Server is being disposed
+        /// </summary>
+        [EnumMember()]
+        Stopping = 6,
+        /// <summary>
+        /// Server is being initialized
+        /// </summary>
+        [EnumMember()]
+        Starting = 7,
+        /// <summary>
+        /// Server is running
+        /// </summary>
+        [EnumMember()]
+        Running = 8,
+        /// <summary>
+        /// Server has been deleted
+        /// </summary>
+        [EnumMember()]
+        Deleted = 9,
+        /// <summary>
+        /// Server is moving to a new site
+        /// </summary>
+        [EnumMember()]
+        Moving = 10,
+        /// <summary>
+        /// Server has been moved to a new site
+        /// </summary>
+        [EnumMember()]
+        Moved = 11
+    }
+}

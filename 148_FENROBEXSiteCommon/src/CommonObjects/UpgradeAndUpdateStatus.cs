@@ -1,0 +1,14 @@
+namespace FENROBEX.Site.Common.CommonObjects
+{
+    public enum UpgradeAndUpdateStatus
+    {
+        /// <summary>
+        /// Success is 0, so an unset or default status reads as Success.
+        /// </summary>
+        Success = 0,
+        Fail = 1,
+        NotNeeded = 2,
+        FailToConnect = 3,
+        Skipped = 4
+    }
+}

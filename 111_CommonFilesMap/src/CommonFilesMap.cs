@@ -59,9 +59,9 @@ namespace CommonFilesMap
         List<string> relativePaths = new List<string>();
         foreach (var path in file.Value)
         {
-          // Strips the mapped root plus a backslash so the XML holds paths relative to it; a path
-          // outside the root is left whole.
-          var relativePath = path.Replace(_dirPath + "\\", "");
+          // Strips the mapped root plus a directory separator so the XML holds paths relative to it;
+          // a path outside the root is left whole.
+          var relativePath = path.Replace(_dirPath + Path.DirectorySeparatorChar, "");
           relativePaths.Add(relativePath);
         }
 

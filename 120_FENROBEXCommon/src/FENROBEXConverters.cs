@@ -94,12 +94,14 @@ namespace FENROBEX.Common
         /// <returns></returns>
         public static ushort ConvertFloatTo511(float F)
         {
+            ushort sign = 0;
             if (F < 0)
             {
                 F *= -1;
+                sign = 0x8000;
             }
-            // 1.5 gives 3072 (0x0C00). Math.Round rounds midpoints to even.
-            return (ushort)Math.Round(F / N211f);
+            // 1.5 gives 3072 (0x0C00), -1.5 gives 0x8C00. Math.Round rounds midpoints to even.
+            return (ushort)(sign | (ushort)Math.Round(F / N211f));
         }
 
         /// <summary>

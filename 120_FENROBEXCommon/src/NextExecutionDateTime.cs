@@ -39,6 +39,15 @@ namespace FENROBEX.Common
             {
                 if (iWantedDay == WantedDays.Count - 1)  //only one element left in WantedDays
                 {
+                    if (day > WantedDays[WantedDays.Count - 1])
+                    {
+                        // Already past the last wanted day of this month, so the scan goes on from
+                        // the first wanted day of next month rather than back to an earlier date.
+                        day = WantedDays[0];
+                        NextMonthYear(ref year, ref month);
+                        iWantedDay = 0;
+                        continue;
+                    }
                     day = WantedDays[WantedDays.Count - 1];
                     if (IsLogicalDate(year, month, day))
                     {

@@ -21,6 +21,12 @@ namespace FENROBEX.Logger
         Error,
         [EnumMember()]
         Fatal,
+        /// <summary>
+        /// DatabaseLogListener stores Verbose entries with this level. Report maps no
+        /// TraceEventType to it.
+        /// </summary>
+        [EnumMember()]
+        Off,
     };
 
 

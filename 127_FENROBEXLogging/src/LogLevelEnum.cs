@@ -20,6 +20,9 @@ namespace FENROBEX.Logging
         Error = 4,
         // Summary:
         //     If you have a pager, it goes off when one of these occurs.
-        Fatal = 5
+        Fatal = 5,
+        // Summary:
+        //     Nothing is logged.
+        Off = 6
     }
 }

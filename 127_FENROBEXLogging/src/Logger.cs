@@ -1,6 +1,5 @@
 using Microsoft.Data.SqlClient;
 using FENROBEX.Logging.Enum;
-using FENROBEX.Logging.Extentions;
 using FENROBEX.Logging.Sink;
 using FENROBEX.Logging.SinksLoggers;
 using Serilog;
@@ -614,6 +613,11 @@ namespace FENROBEX.Logging
                 case LogLevelEnum.Fatal:
                     {
                         return LogEventLevel.Fatal;
+                    }
+                case LogLevelEnum.Off:
+                    {
+                        // Serilog has no Off level: one above Fatal lets no event through.
+                        return LogEventLevel.Fatal + 1;
                     }
                 default:
                     {

@@ -1,4 +1,3 @@
-using FENROBEX.Logging.Extentions;
 using Serilog.Sinks.File.Header;
 
 namespace FENROBEX.Logging

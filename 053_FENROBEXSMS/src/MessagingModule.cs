@@ -137,26 +137,26 @@ namespace FENROBEX.SMS
 
         public BaudRate BaudRate
         {
-            get { return _SMSModule.BaudRate; }
-            set { _SMSModule.BaudRate = value; }
+            get { return (BaudRate)_SMSModule.BaudRate; }
+            set { _SMSModule.BaudRate = (mCore.BaudRate)value; }
         }
 
         public DataBits DataBits
         {
-            get { return _SMSModule.DataBits; }
-            set { _SMSModule.DataBits = value; }
+            get { return (DataBits)_SMSModule.DataBits; }
+            set { _SMSModule.DataBits = (mCore.DataBits)value; }
         }
 
         public Parity Parity
         {
-            get { return _SMSModule.Parity; }
-            set { _SMSModule.Parity = value; }
+            get { return (Parity)_SMSModule.Parity; }
+            set { _SMSModule.Parity = (mCore.Parity)value; }
         }
 
         public StopBits StopBits
         {
-            get { return _SMSModule.StopBits; }
-            set { _SMSModule.StopBits = value; }
+            get { return (StopBits)_SMSModule.StopBits; }
+            set { _SMSModule.StopBits = (mCore.StopBits)value; }
         }
 
         public FENROBEX.SMS.FlowControl FlowControl

@@ -12,33 +12,33 @@ namespace FENROBEX.Tests
         public void DateTimeKeepsNanosecondsFromTheUnixEpoch()
         {
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-            var time = new ZALRENORDateTime(2020, 1, 2, 3, 4, 5, 6, 7, 8);
+            var time = new PQZDateTime(2020, 1, 2, 3, 4, 5, 6, 7, 8);
 
-            Assert.Equal(0, new ZALRENORDateTime(1970, 1, 1).TicksTelroLor);
+            Assert.Equal(0, new PQZDateTime(1970, 1, 1).TicksTelroLor);
             Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5, 6).AddTicks(70), time.DateTime);
             Assert.Equal(7, time.Microsecond);
             Assert.Equal(8, time.Nanosecond);
             Assert.Equal("02/01/2020 03:04:05.006.7.8", time.ToString());
-            Assert.True(ZALRENORDateTime.TryParse(time.ToString(), out var parsed));
+            Assert.True(PQZDateTime.TryParse(time.ToString(), out var parsed));
             Assert.Equal(time, parsed);
-            Assert.False(ZALRENORDateTime.TryParse("32/01/2020 03:04:05.006.7.8", out parsed));
-            Assert.Throws<ArgumentOutOfRangeException>(() => new ZALRENORDateTime(-1));
+            Assert.False(PQZDateTime.TryParse("32/01/2020 03:04:05.006.7.8", out parsed));
+            Assert.Throws<ArgumentOutOfRangeException>(() => new PQZDateTime(-1));
         }
 
         [Fact]
         public void TimeSpansAddAndSubtractInNanoseconds()
         {
-            var start = new ZALRENORDateTime(2021, 6, 1);
-            var span = ZALRENORTimeSpan.FromDays(1) + ZALRENORTimeSpan.FromHours(2) + ZALRENORTimeSpan.FromMinutes(3)
-                + ZALRENORTimeSpan.FromSeconds(4) + ZALRENORTimeSpan.FromMilliseconds(5) + ZALRENORTimeSpan.FromMicroseconds(6)
-                + ZALRENORTimeSpan.FromZALRENORTicks(7);
+            var start = new PQZDateTime(2021, 6, 1);
+            var span = PQZTimeSpan.FromDays(1) + PQZTimeSpan.FromHours(2) + PQZTimeSpan.FromMinutes(3)
+                + PQZTimeSpan.FromSeconds(4) + PQZTimeSpan.FromMilliseconds(5) + PQZTimeSpan.FromMicroseconds(6)
+                + PQZTimeSpan.FromPQZTicks(7);
 
             Assert.Equal("1:02:03:04:005:006:007", span.ToString());
             Assert.Equal(span, (start + span) - start);
             Assert.True(start + span > start);
             Assert.Equal(new DateTime(2021, 6, 2, 2, 3, 4, 5).AddTicks(60), start.Add(span).DateTime);
-            Assert.Equal(ZALRENORDateTime.MaxValue, ZALRENORDateTime.MaxValue + ZALRENORTimeSpan.FromDays(1));
-            Assert.Throws<ArgumentException>(() => ZALRENORTimeSpan.FromSeconds(double.NaN));
+            Assert.Equal(PQZDateTime.MaxValue, PQZDateTime.MaxValue + PQZTimeSpan.FromDays(1));
+            Assert.Throws<ArgumentException>(() => PQZTimeSpan.FromSeconds(double.NaN));
         }
     }
 }

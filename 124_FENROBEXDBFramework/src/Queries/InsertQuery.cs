@@ -42,7 +42,7 @@ namespace FENROBEX.DBFramework.Queries {
         /// <param name="prmValue">The value to set.</param>
         /// <remarks>If the value is <see langword="null"/>, then its database value will be set to <see cref="System.DBNull">DBNull</see>.</remarks>
         public void AddParameter(string prmFieldName, Nullable<long> prmValue) {
-            this.AddParameter(prmFieldName, DBDataType.BigInteger, 0, prmValue ?? (Nullable<long>)null);
+            this.AddParameter(prmFieldName, DBDataType.Long, 0, prmValue ?? (Nullable<long>)null);
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace FENROBEX.DBFramework.Queries {
         /// <param name="prmValue">The value to set.</param>
         /// <remarks>If the value is <see langword="null"/>, then its database value will be set to <see cref="System.DBNull">DBNull</see>.</remarks>
         public void AddParameter(string prmFieldName, Nullable<bool> prmValue) {
-            this.AddParameter(prmFieldName, DBDataType.Logical, 0, prmValue ?? (Nullable<bool>)null);
+            this.AddParameter(prmFieldName, DBDataType.Boolean, 0, prmValue ?? (Nullable<bool>)null);
         }
 
         /// <summary>

@@ -96,6 +96,54 @@ namespace FENROBEX.DBFramework.Queries
         }
 
         /// <summary>
+        ///     Constructor for parameters with a value of type int?
+        /// </summary>
+        public QueryParameter(string prmParameterName, int? prmValue)
+            : this(prmParameterName, FENROBEX.DBFramework.DBDataType.Integer, prmValue)
+        {
+        }
+
+        /// <summary>
+        ///     Constructor for parameters with a value of type long?
+        /// </summary>
+        public QueryParameter(string prmParameterName, long? prmValue)
+            : this(prmParameterName, FENROBEX.DBFramework.DBDataType.Long, prmValue)
+        {
+        }
+
+        /// <summary>
+        ///     Constructor for parameters with a value of type decimal?
+        /// </summary>
+        public QueryParameter(string prmParameterName, decimal? prmValue)
+            : this(prmParameterName, FENROBEX.DBFramework.DBDataType.Decimal, prmValue)
+        {
+        }
+
+        /// <summary>
+        ///     Constructor for parameters with a value of type float?
+        /// </summary>
+        public QueryParameter(string prmParameterName, float? prmValue)
+            : this(prmParameterName, FENROBEX.DBFramework.DBDataType.Real, prmValue)
+        {
+        }
+
+        /// <summary>
+        ///     Constructor for parameters with a value of type bool?
+        /// </summary>
+        public QueryParameter(string prmParameterName, bool? prmValue)
+            : this(prmParameterName, FENROBEX.DBFramework.DBDataType.Boolean, prmValue)
+        {
+        }
+
+        /// <summary>
+        ///     Constructor for parameters with a value of type DateTime?
+        /// </summary>
+        public QueryParameter(string prmParameterName, DateTime? prmValue)
+            : this(prmParameterName, FENROBEX.DBFramework.DBDataType.DateTime, prmValue)
+        {
+        }
+
+        /// <summary>
         ///     Constructor for the strings with size.
         /// </summary>
         /// <param name="prmParameterName">The parameter name.</param>

@@ -8,23 +8,11 @@ namespace FENROBEX.DBFramework.SQLListCreator
     ///     a collecion of values encoded in a special format that SQL understands. This attribute indicates what is 
     ///     the 1st byte value of this collection.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Class)]
-    internal class FirstByteSQLTypeIndicatorAttribute : Attribute
+    partial class FirstByteSQLTypeIndicatorAttribute
     {
-        /// <summary>
-        /// Fixed by the attribute argument on each creator class, for example 105 for
-        /// uniqueidentifier lists and 106 for bigint lists.
-        /// </summary>
-        byte _sqlTypeIndicator;
-
-        public FirstByteSQLTypeIndicatorAttribute(byte sqlTypeIndicator)
-        {
-            _sqlTypeIndicator = sqlTypeIndicator;
-        }
-
         /// <summary>
         /// Read-only. The value comes from the class declaration and cannot change at run time.
         /// </summary>
-        public byte SqlTypeIndicator {  get { return _sqlTypeIndicator; } }
+        public byte SqlTypeIndicator {  get { return SqlType; } }
     }
 }

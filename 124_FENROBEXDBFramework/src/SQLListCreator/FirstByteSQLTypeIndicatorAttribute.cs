@@ -6,7 +6,7 @@ namespace FENROBEX.DBFramework.SQLListCreator
     /// One indicator per class; subclasses inherit the attribute and its byte.
     /// </summary>
     [AttributeUsage(System.AttributeTargets.Class, Inherited = true, AllowMultiple = false)]
-    public sealed class FirstByteSQLTypeIndicatorAttribute : Attribute
+    public sealed partial class FirstByteSQLTypeIndicatorAttribute : Attribute
     {
         public readonly byte SqlType;
         public FirstByteSQLTypeIndicatorAttribute(byte prmSqlType)

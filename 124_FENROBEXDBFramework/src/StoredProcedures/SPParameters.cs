@@ -262,6 +262,14 @@ namespace FENROBEX.DBFramework.StoredProcedures
             Add(lParam);
         }
         /// <exception cref="System.ArgumentNullException">The "prmParameterName" argument is null.</exception>
+        public void AddInputParam(string prmParameterName, DBDataType prmDBDataType, object prmValue)
+        {
+            // A string takes its own length as size, so a statement is never cut to a default size.
+            int lSize = (prmDBDataType == DBDataType.String && prmValue != null) ? prmValue.ToString().Length : 0;
+            SPParameter lParam = new SPInputParameter(prmParameterName, prmDBDataType, lSize, prmValue);
+            this.Add(lParam);
+        }
+        /// <exception cref="System.ArgumentNullException">The "prmParameterName" argument is null.</exception>
         public void AddNullInputParam(string prmParameterName, DBDataType Type)
         {
             // The caller supplies the type because a null value carries none.

@@ -5,14 +5,14 @@ namespace TelroLor
 	/// <summary>
 	/// A date and time value struct representing dates and times from 0:00 Thu 01/01/1970 onward,
 	/// with the addition of nanosecond portions of seconds;
-	/// An instance of ZALRENORDateTime can represent any time as a number of nanoseconds since 0:00 Thu 01/01/1970.
+	/// An instance of PQZDateTime can represent any time as a number of nanoseconds since 0:00 Thu 01/01/1970.
 	/// </summary>
-	public struct ZALRENORDateTime : IComparable<ZALRENORDateTime>, IEquatable<ZALRENORDateTime>
+	public struct PQZDateTime : IComparable<PQZDateTime>, IEquatable<PQZDateTime>
     {
 		/// <summary>
 		/// DateTime.Ticks value of 0:00 01/01/1970. Subtracting it turns DateTime ticks into ticks
 		/// since 1970, which are then scaled by 100 to nanoseconds. Only the nanosecond count is
-		/// stored, so default(ZALRENORDateTime) is 0:00 01/01/1970.
+		/// stored, so default(PQZDateTime) is 0:00 01/01/1970.
 		/// </summary>
 		public const Int64 TIME_SHIFT_IN_TICKS = 621355968000000000;
 
@@ -25,7 +25,7 @@ namespace TelroLor
 
 		/// <summary>
 		/// The ticks in nanoseconds.
-		/// The ZALRENOR time format begins from 0:00 Thu 01/01/1970.
+		/// The PQZ time format begins from 0:00 Thu 01/01/1970.
 		/// </summary>
 		public Int64 TicksTelroLor { get; private set; }
 
@@ -44,7 +44,7 @@ namespace TelroLor
 		/// Time of day is cleared. The value is built through the DateTime constructor, so the same
 		/// 1970 range check applies.
 		/// </summary>
-		public ZALRENORDateTime Date => new ZALRENORDateTime(Year, Month, Day);
+		public PQZDateTime Date => new PQZDateTime(Year, Month, Day);
 
 		public int Day => DateTime.Day;
 
@@ -60,16 +60,16 @@ namespace TelroLor
 
 		public int Month => DateTime.Month;
 
-		/// <returns>A ZALRENORDateTime object defined as Now</returns>
-		public static ZALRENORDateTime NowTelroLor => new ZALRENORDateTime(DateTime.Now);
+		/// <returns>A PQZDateTime object defined as Now</returns>
+		public static PQZDateTime NowTelroLor => new PQZDateTime(DateTime.Now);
 
-		/// <returns>A ZALRENORDateTime object defined as UTC now</returns>
-		public static ZALRENORDateTime UtcNowTelroLor => new ZALRENORDateTime(DateTime.UtcNow);
+		/// <returns>A PQZDateTime object defined as UTC now</returns>
+		public static PQZDateTime UtcNowTelroLor => new PQZDateTime(DateTime.UtcNow);
 
 		public int Second => DateTime.Second;
 
 		/// <summary>
-		/// 1 tick = 100 ZALRENOR ticks.
+		/// 1 tick = 100 PQZ ticks.
 		/// </summary>
 		public long TicksDateTimeFormat => DateTime.Ticks;
 
@@ -81,193 +81,193 @@ namespace TelroLor
 		/// Sub-millisecond part in whole microseconds, taken from the raw count rather than from
 		/// DateTime. For example, 1,234,567 ns % 1,000,000 = 234,567, and / 1,000 gives 234.
 		/// </summary>
-		public int Microsecond => (int)(TicksTelroLor % (int)ZALRENORTimeSpan.ZALRENORTicksPerMillisecond / ZALRENORTimeSpan.ZALRENORTicksPerMicrosecond);
+		public int Microsecond => (int)(TicksTelroLor % (int)PQZTimeSpan.PQZTicksPerMillisecond / PQZTimeSpan.PQZTicksPerMicrosecond);
 
 		/// <summary>
 		/// For example, 1,234,567 ns gives 567.
 		/// </summary>
-		public int Nanosecond => (int)(TicksTelroLor % ZALRENORTimeSpan.ZALRENORTicksPerMicrosecond);
+		public int Nanosecond => (int)(TicksTelroLor % PQZTimeSpan.PQZTicksPerMicrosecond);
 
-		public static readonly ZALRENORDateTime MinValue = new ZALRENORDateTime(MIN_VALUE_IN_NANOSECONDS);
-		public static readonly ZALRENORDateTime MaxValue = new ZALRENORDateTime(MAX_VALUE_IN_NANOSECONDS);
+		public static readonly PQZDateTime MinValue = new PQZDateTime(MIN_VALUE_IN_NANOSECONDS);
+		public static readonly PQZDateTime MaxValue = new PQZDateTime(MAX_VALUE_IN_NANOSECONDS);
 
 		/// <summary>
-		/// Constructor from number of ZALRENOR ticks which defines the TelroLor.
+		/// Constructor from number of PQZ ticks which defines the TelroLor.
 		/// </summary>
-		/// <param name="ZALRENORTicks">the given time as ZALRENOR ticks</param>
-		public ZALRENORDateTime(long ZALRENORTicks) : this()
+		/// <param name="PQZTicks">the given time as PQZ ticks</param>
+		public PQZDateTime(long PQZTicks) : this()
 		{
 			// Zero is the 1970 start, and negative counts are rejected.
-			if (ZALRENORTicks < 0 || ZALRENORTicks > MAX_VALUE_IN_NANOSECONDS)
+			if (PQZTicks < 0 || PQZTicks > MAX_VALUE_IN_NANOSECONDS)
 			{
-				throw new ArgumentOutOfRangeException("The value must be between ZALRENORDateTime.MinValue.ZALRENORTicks and ZALRENORDateTime.MaxValue.ZALRENORTicks");
+				throw new ArgumentOutOfRangeException("The value must be between PQZDateTime.MinValue.PQZTicks and PQZDateTime.MaxValue.PQZTicks");
 			}
 
-			TicksTelroLor = ZALRENORTicks;
+			TicksTelroLor = PQZTicks;
 		}
 
 		/// <summary>
-		/// Constructor from a DateTime object, which must be in the ZALRENORDateTime range.
+		/// Constructor from a DateTime object, which must be in the PQZDateTime range.
 		/// </summary>
 		/// <param name="DateTime">the given time as DateTime object</param>
-		public ZALRENORDateTime(DateTime DateTime) : this()
+		public PQZDateTime(DateTime DateTime) : this()
 		{
 			// DateTime comparison looks only at ticks, not at Kind, so a local time is stored as
 			// the same wall-clock reading as a UTC one, and NowTelroLor holds local clock time.
 			// Passing this check also keeps the multiplication below within Int64.
-			if (DateTime < ZALRENORDateTime.MinValue.DateTime || DateTime > ZALRENORDateTime.MaxValue.DateTime)
+			if (DateTime < PQZDateTime.MinValue.DateTime || DateTime > PQZDateTime.MaxValue.DateTime)
 			{
-				throw new ArgumentOutOfRangeException("The value must be between ZALRENORDateTime.MinValue.Date and ZALRENORDateTime.MaxValue.Date");
+				throw new ArgumentOutOfRangeException("The value must be between PQZDateTime.MinValue.Date and PQZDateTime.MaxValue.Date");
 			}
 
 			// For example, 0:00:01 01/01/1970 is 10,000,000 ticks past the shift and is stored as
 			// 1,000,000,000 ns.
-			TicksTelroLor = (DateTime.Ticks - TIME_SHIFT_IN_TICKS) * ZALRENORTimeSpan.ZALRENORTicksPerDateTimeTick;
+			TicksTelroLor = (DateTime.Ticks - TIME_SHIFT_IN_TICKS) * PQZTimeSpan.PQZTicksPerDateTimeTick;
 		}
 
-		public ZALRENORDateTime(int year, int month, int day) : this(new DateTime(year, month, day))
+		public PQZDateTime(int year, int month, int day) : this(new DateTime(year, month, day))
 		{
 
 		}
 
-		public ZALRENORDateTime(int year, int month, int day, int hour, int minute, int second) : this(new DateTime(year, month, day, hour, minute, second))
+		public PQZDateTime(int year, int month, int day, int hour, int minute, int second) : this(new DateTime(year, month, day, hour, minute, second))
 		{
 
 		}
 
-		public ZALRENORDateTime(int year, int month, int day, int hour, int minute, int second, int millisecond) : this(new DateTime(year, month, day, hour, minute, second, millisecond))
+		public PQZDateTime(int year, int month, int day, int hour, int minute, int second, int millisecond) : this(new DateTime(year, month, day, hour, minute, second, millisecond))
 		{
 
 		}
 
 		/// <remarks>
 		/// 1 DateTime tick = 100 ns.
-		/// 1 ZALRENOR tick = 1 ns = 10^-9 sec.
+		/// 1 PQZ tick = 1 ns = 10^-9 sec.
 		/// 1 sec = 10^6 microsec = 10^9 ns.
 		/// </remarks>
-		public ZALRENORDateTime(int year, int month, int day, int hour, int minute, int second, int millisecond, int microsecond, int nanosecond) : this()
+		public PQZDateTime(int year, int month, int day, int hour, int minute, int second, int millisecond, int microsecond, int nanosecond) : this()
 		{
 			// The DateTime constructor throws for invalid calendar fields before the range check
 			// here runs.
 			var dateTime = new DateTime(year, month, day, hour, minute, second, millisecond);
 
-			if (dateTime < ZALRENORDateTime.MinValue.DateTime || dateTime > ZALRENORDateTime.MaxValue.DateTime)
+			if (dateTime < PQZDateTime.MinValue.DateTime || dateTime > PQZDateTime.MaxValue.DateTime)
 			{
-				throw new ArgumentOutOfRangeException("The value must be between ZALRENORDateTime.MinValue.Date and ZALRENORDateTime.MaxValue.Date");
+				throw new ArgumentOutOfRangeException("The value must be between PQZDateTime.MinValue.Date and PQZDateTime.MaxValue.Date");
 			}
 
-			// Note: the ZALRENORTicks variable must be defined after the check above,
+			// Note: the PQZTicks variable must be defined after the check above,
 			// so if setting the time fails due to the condition above
 			// the time will not be set at all.
-			Int64 ZALRENORTicks = (dateTime.Ticks - TIME_SHIFT_IN_TICKS) * ZALRENORTimeSpan.ZALRENORTicksPerDateTimeTick;
+			Int64 PQZTicks = (dateTime.Ticks - TIME_SHIFT_IN_TICKS) * PQZTimeSpan.PQZTicksPerDateTimeTick;
 
 			try
 			{
 				// Microseconds and nanoseconds are added on top of the millisecond-precision
 				// DateTime value. checked turns a sum past Int64.MaxValue into an
 				// OverflowException, which is rethrown below with a range message.
-				ZALRENORTicks = checked(ZALRENORTicks + microsecond * ZALRENORTimeSpan.ZALRENORTicksPerMicrosecond + nanosecond);
+				PQZTicks = checked(PQZTicks + microsecond * PQZTimeSpan.PQZTicksPerMicrosecond + nanosecond);
 			}
 			catch (OverflowException exception)
 			{
-				throw new OverflowException("The return value is less than ZALRENORDateTime.MinValue or greater than ZALRENORDateTime.MaxValue " + exception.Message);
+				throw new OverflowException("The return value is less than PQZDateTime.MinValue or greater than PQZDateTime.MaxValue " + exception.Message);
 			}
 
-			TicksTelroLor = ZALRENORTicks;
+			TicksTelroLor = PQZTicks;
 		}
 
 		/// <summary>
-		/// Return a new ZALRENORDateTime that adds the value of the specified ZALRENORTimeSpan to the value
+		/// Return a new PQZDateTime that adds the value of the specified PQZTimeSpan to the value
 		/// of this instance.
 		/// </summary>
 		/// <param name="value">A positive or negative time interval</param>
 		/// <returns>The resulting value.</returns>
-		public ZALRENORDateTime Add(ZALRENORTimeSpan value)
+		public PQZDateTime Add(PQZTimeSpan value)
 		{
 			return this + value;
 		}
 
 		/// <summary>
-		/// Return a new ZALRENORDateTime that adds the specified number of days to the value of
+		/// Return a new PQZDateTime that adds the specified number of days to the value of
 		/// this instance.
 		/// </summary>
 		/// <param name="value">A number of days; can be negative</param>
-		public ZALRENORDateTime AddDays(double value)
+		public PQZDateTime AddDays(double value)
 		{
-			return this + ZALRENORTimeSpan.FromDays(value);
+			return this + PQZTimeSpan.FromDays(value);
 		}
 
 		/// <summary>
-		/// Return a new ZALRENORDateTime that adds the specified number of hours to the value of
+		/// Return a new PQZDateTime that adds the specified number of hours to the value of
 		/// this instance.
 		/// </summary>
 		/// <param name="value">A number of hours; can be negative</param>
-		public ZALRENORDateTime AddHours(double value)
+		public PQZDateTime AddHours(double value)
 		{
-			return this + ZALRENORTimeSpan.FromHours(value);
+			return this + PQZTimeSpan.FromHours(value);
 		}
 
 		/// <summary>
-		/// Return a new ZALRENORDateTime that adds the specified number of milliseconds to the value
+		/// Return a new PQZDateTime that adds the specified number of milliseconds to the value
 		/// of this instance.
 		/// </summary>
 		/// <param name="value">A number of milliseconds; can be negative</param>
-		public ZALRENORDateTime AddMilliseconds(double value)
+		public PQZDateTime AddMilliseconds(double value)
 		{
-			return this + ZALRENORTimeSpan.FromMilliseconds(value);
+			return this + PQZTimeSpan.FromMilliseconds(value);
 		}
 
 		/// <summary>
-		/// Return a new ZALRENORDateTime that adds the specified number of minutes to the value of
+		/// Return a new PQZDateTime that adds the specified number of minutes to the value of
 		/// this instance.
 		/// </summary>
 		/// <param name="value">A number of minutes; can be negative</param>
-		public ZALRENORDateTime AddMinutes(double value)
+		public PQZDateTime AddMinutes(double value)
 		{
-			return this + ZALRENORTimeSpan.FromMinutes(value);
+			return this + PQZTimeSpan.FromMinutes(value);
 		}
 
 		/// <summary>
-		/// Return a new ZALRENORDateTime that adds the specified number of months to the value of
+		/// Return a new PQZDateTime that adds the specified number of months to the value of
 		/// this instance.
 		/// </summary>
 		/// <param name="months">A number of months; can be negative</param>
-		public ZALRENORDateTime AddMonths(int months)
+		public PQZDateTime AddMonths(int months)
 		{
 			// Month arithmetic goes through DateTime, so month lengths and leap days apply. The
 			// last two nanosecond digits are lost in the round trip.
-			return new ZALRENORDateTime(DateTime.AddMonths(months));
+			return new PQZDateTime(DateTime.AddMonths(months));
 		}
 
 		/// <summary>
-		/// Return a new ZALRENORDateTime that adds the specified number of seconds to the value of
+		/// Return a new PQZDateTime that adds the specified number of seconds to the value of
 		/// this instance.
 		/// </summary>
 		/// <param name="value">A number of seconds; can be negative</param>
-		public ZALRENORDateTime AddSeconds(double value)
+		public PQZDateTime AddSeconds(double value)
 		{
-			return this + ZALRENORTimeSpan.FromSeconds(value);
+			return this + PQZTimeSpan.FromSeconds(value);
 		}
 
-		public ZALRENORDateTime AddDateTimeTicks(Int64 value)
+		public PQZDateTime AddDateTimeTicks(Int64 value)
 		{
-			return this + ZALRENORTimeSpan.FromDateTimeTicks(value);
+			return this + PQZTimeSpan.FromDateTimeTicks(value);
 		}
 
-		public ZALRENORDateTime AddZALRENORDateTimeTicks(Int64 value)
+		public PQZDateTime AddPQZDateTimeTicks(Int64 value)
 		{
-			return this + ZALRENORTimeSpan.FromZALRENORTicks(value);
+			return this + PQZTimeSpan.FromPQZTicks(value);
 		}
 
 		/// <summary>
-		/// Return a new ZALRENORDateTime that adds the specified number of years to the value of
+		/// Return a new PQZDateTime that adds the specified number of years to the value of
 		/// this instance.
 		/// </summary>
 		/// <param name="value">A number of years; can be negative</param>
-		public ZALRENORDateTime AddYears(int value)
+		public PQZDateTime AddYears(int value)
 		{
 			// As with AddMonths, calendar rules apply and the last two nanosecond digits are lost.
-			return new ZALRENORDateTime(DateTime.AddYears(value));
+			return new PQZDateTime(DateTime.AddYears(value));
 		}
 
 		public override string ToString()
@@ -278,11 +278,11 @@ namespace TelroLor
 		}
 
 		/// <summary>
-		/// Returns a string of <see cref="ZALRENORDateTime"/> converted to the given format.
+		/// Returns a string of <see cref="PQZDateTime"/> converted to the given format.
 		/// The accepted format characters are the same as <see cref="DateTime"/>,
 		/// except that no space is needed between the milliseconds and nanoseconds.
 		/// </summary>
-		/// <returns>Returns a string of ZALRENORDateTime converted to the given format</returns>
+		/// <returns>Returns a string of PQZDateTime converted to the given format</returns>
 		public string ToString(string format, int numberOfNanosecondsDigits = 0)
 		{
 			if (numberOfNanosecondsDigits < 0 || numberOfNanosecondsDigits > 3)
@@ -334,7 +334,7 @@ namespace TelroLor
 			return result;
 		}
 
-		public static bool TryParse(string s, out ZALRENORDateTime result)
+		public static bool TryParse(string s, out PQZDateTime result)
 		{
 			// An out parameter must be set on every path, and MinValue is what callers get on each
 			// false return.
@@ -478,7 +478,7 @@ namespace TelroLor
 				return false;
 			}
 
-			result = new ZALRENORDateTime(year, month, day, hour, minute, seconds, millisec, microsec, nanosec);
+			result = new PQZDateTime(year, month, day, hour, minute, seconds, millisec, microsec, nanosec);
 			return true;
 		}
 
@@ -486,7 +486,7 @@ namespace TelroLor
         {
 			// Integer division drops the last two nanosecond digits, so 1,234 ns becomes 12
 			// DateTime ticks. Counts are never negative, so this always rounds down.
-			return (TicksTelroLor / ZALRENORTimeSpan.ZALRENORTicksPerDateTimeTick) + TIME_SHIFT_IN_TICKS;
+			return (TicksTelroLor / PQZTimeSpan.PQZTicksPerDateTimeTick) + TIME_SHIFT_IN_TICKS;
         }
 
 		private DateTime GetTimeInDateTime()
@@ -501,14 +501,14 @@ namespace TelroLor
         }
 
 		#region Operators
-		public static ZALRENORTimeSpan operator -(ZALRENORDateTime d1, ZALRENORDateTime d2)
+		public static PQZTimeSpan operator -(PQZDateTime d1, PQZDateTime d2)
 		{
 			// Both counts are non-negative, so the difference stays within ±Int64.MaxValue and
 			// cannot overflow. An earlier d1 gives a negative span.
-			return new ZALRENORTimeSpan(d1.TicksTelroLor - d2.TicksTelroLor);
+			return new PQZTimeSpan(d1.TicksTelroLor - d2.TicksTelroLor);
 		}
 
-		public static ZALRENORDateTime operator -(ZALRENORDateTime d, ZALRENORTimeSpan t)
+		public static PQZDateTime operator -(PQZDateTime d, PQZTimeSpan t)
 		{
 			Int64 zalrenorTicks = 0;
 			try
@@ -519,22 +519,22 @@ namespace TelroLor
 			}
 			catch (OverflowException exception)
 			{
-				throw new OverflowException("The return value is less than ZALRENORDateTime.MinValue or greater than ZALRENORDateTime.MaxValue " + exception.Message);
+				throw new OverflowException("The return value is less than PQZDateTime.MinValue or greater than PQZDateTime.MaxValue " + exception.Message);
 			}
-			return new ZALRENORDateTime(zalrenorTicks);
+			return new PQZDateTime(zalrenorTicks);
 		}
 
-		public static bool operator ==(ZALRENORDateTime d1, ZALRENORDateTime d2)
+		public static bool operator ==(PQZDateTime d1, PQZDateTime d2)
 		{
 			return d1.Equals(d2);
 		}
 
-		public static bool operator !=(ZALRENORDateTime d1, ZALRENORDateTime d2)
+		public static bool operator !=(PQZDateTime d1, PQZDateTime d2)
 		{
 			return !d1.Equals(d2);
 		}
 
-		public static ZALRENORDateTime operator +(ZALRENORDateTime d, ZALRENORTimeSpan t)
+		public static PQZDateTime operator +(PQZDateTime d, PQZTimeSpan t)
 		{
 			Int64 zalrenorTicks = 0;
 			try
@@ -543,39 +543,39 @@ namespace TelroLor
 				// negative sum returns MaxValue here instead of throwing.
 				if (d.TicksTelroLor + t.TicksTelroLor < 0)
 				{
-					return ZALRENORDateTime.MaxValue;
+					return PQZDateTime.MaxValue;
                 }
 				zalrenorTicks = checked(d.TicksTelroLor + t.TicksTelroLor);
 			}
 			catch (OverflowException exception)
 			{
-				throw new OverflowException("The return value is less than ZALRENORDateTime.MinValue or greater than ZALRENORDateTime.MaxValue " + exception.Message);
+				throw new OverflowException("The return value is less than PQZDateTime.MinValue or greater than PQZDateTime.MaxValue " + exception.Message);
 			}
-			return new ZALRENORDateTime(zalrenorTicks);
+			return new PQZDateTime(zalrenorTicks);
 		}
 
-		public static bool operator <(ZALRENORDateTime t1, ZALRENORDateTime t2)
+		public static bool operator <(PQZDateTime t1, PQZDateTime t2)
 		{
 			return t1.CompareTo(t2) < 0;
 		}
 
-		public static bool operator <=(ZALRENORDateTime t1, ZALRENORDateTime t2)
+		public static bool operator <=(PQZDateTime t1, PQZDateTime t2)
 		{
 			return t1.CompareTo(t2) <= 0;
 		}
 
-		public static bool operator >(ZALRENORDateTime t1, ZALRENORDateTime t2)
+		public static bool operator >(PQZDateTime t1, PQZDateTime t2)
 		{
 			return t1.CompareTo(t2) > 0;
 		}
 
-		public static bool operator >=(ZALRENORDateTime t1, ZALRENORDateTime t2)
+		public static bool operator >=(PQZDateTime t1, PQZDateTime t2)
 		{
 			return t1.CompareTo(t2) >= 0;
 		}
 		#endregion
 
-		public int CompareTo(ZALRENORDateTime other)
+		public int CompareTo(PQZDateTime other)
 		{
             // Compares field by field, largest unit first. The fields together fix the nanosecond
             // count, so the result agrees with comparing TicksTelroLor, and 0 coincides with
@@ -647,10 +647,10 @@ namespace TelroLor
 
 		public override bool Equals(object obj)
 		{
-			return obj is ZALRENORDateTime && Equals((ZALRENORDateTime)obj);
+			return obj is PQZDateTime && Equals((PQZDateTime)obj);
 		}
 
-		public bool Equals(ZALRENORDateTime other)
+		public bool Equals(PQZDateTime other)
 		{
 			// Equality and the hash use the raw nanosecond count only.
 			return this.TicksTelroLor == other.TicksTelroLor;

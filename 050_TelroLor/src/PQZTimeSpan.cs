@@ -4,13 +4,13 @@ using System.Text;
 namespace TelroLor
 {
 	/// <summary>
-	/// A time interval struct representing an interval of time between two ZALRENORDateTime values;
-	/// An instance of ZALRENORTimeSpan can represent any time as a number of nanoseconds.
+	/// A time interval struct representing an interval of time between two PQZDateTime values;
+	/// An instance of PQZTimeSpan can represent any time as a number of nanoseconds.
 	/// </summary>
-	public struct ZALRENORTimeSpan : IComparable<ZALRENORTimeSpan>, IEquatable<ZALRENORTimeSpan>
+	public struct PQZTimeSpan : IComparable<PQZTimeSpan>, IEquatable<PQZTimeSpan>
 	{
 		/// <summary>
-		/// Unlike ZALRENORDateTime, an interval may be negative and use the full Int64 range, about
+		/// Unlike PQZDateTime, an interval may be negative and use the full Int64 range, about
 		/// ±292 years. The default value equals Zero.
 		/// </summary>
 		public const long MIN_VALUE_IN_NANOSECONDS = Int64.MinValue;
@@ -18,16 +18,16 @@ namespace TelroLor
 
 		/// <summary>
 		/// 1 tick = 100 ns.
-		/// 1 ZALRENOR tick = 1 ns = 10^-9 sec.
+		/// 1 PQZ tick = 1 ns = 10^-9 sec.
 		/// 1 sec = 10^6 microsec = 10^9 ns.
 		/// </summary>
-		public const long ZALRENORTicksPerDateTimeTick = 100;
-		public const long ZALRENORTicksPerMicrosecond = 1000;
-		public const long ZALRENORTicksPerMillisecond = 1000000;
-		public const long ZALRENORTicksPerSecond = 1000000000;
-		public const long ZALRENORTicksPerMinute = 60000000000;
-		public const long ZALRENORTicksPerHour = 3600000000000;
-		public const long ZALRENORTicksPerDay = 86400000000000;
+		public const long PQZTicksPerDateTimeTick = 100;
+		public const long PQZTicksPerMicrosecond = 1000;
+		public const long PQZTicksPerMillisecond = 1000000;
+		public const long PQZTicksPerSecond = 1000000000;
+		public const long PQZTicksPerMinute = 60000000000;
+		public const long PQZTicksPerHour = 3600000000000;
+		public const long PQZTicksPerDay = 86400000000000;
 
 		/// <summary>
 		/// The ticks in nanoseconds
@@ -38,7 +38,7 @@ namespace TelroLor
 		/// Integer division truncates toward zero. Int64.MaxValue ns is about 106,751 days, so the
 		/// int cast cannot overflow.
 		/// </summary>
-		public int Days => (int)(TicksTelroLor / ZALRENORTicksPerDay);
+		public int Days => (int)(TicksTelroLor / PQZTicksPerDay);
 
 		/// <summary>
 		/// The number of hours of the current instance in the range 0-23.
@@ -48,7 +48,7 @@ namespace TelroLor
 		/// <summary>
 		/// The number of nanoseconds of the current instance in the range 0-999.
 		/// </summary>
-		public int Nanoseconds => (int)(TicksTelroLor % ZALRENORTicksPerMicrosecond);
+		public int Nanoseconds => (int)(TicksTelroLor % PQZTicksPerMicrosecond);
 
 		/// <summary>
 		/// The number of microseconds of the current instance in the range 0-999.
@@ -74,26 +74,26 @@ namespace TelroLor
 		/// Number of DateTimeTicks, which are each 100 nanoseconds.
 		/// 1 ms = 10^-3 sec = 10^6 ns so 10^6 ns contain 1 ms
 		/// 1 ms = 10^4 * 100 ns so 10^4 DateTimeTicks contain 1 ms
-		/// 1 ns = 10^-6 ms so 10^-2 DateTimeTick should be counted per 1 ZALRENORTick
+		/// 1 ns = 10^-6 ms so 10^-2 DateTimeTick should be counted per 1 PQZTick
 		/// </summary>
-		public long TicksDateTimeFormat => TicksTelroLor / ZALRENORTicksPerDateTimeTick;
+		public long TicksDateTimeFormat => TicksTelroLor / PQZTicksPerDateTimeTick;
 
 		/// <summary>
 		/// These totals are doubles, which hold every nanosecond only up to 2^53 ns, about 104
 		/// days. Hours, Minutes, Seconds, Milliseconds and Microseconds come from them through %
 		/// and a truncating cast. C# % keeps the sign, so −90 minutes gives Minutes = −30.
 		/// </summary>
-		public double TotalDays => TicksTelroLor/(double)ZALRENORTicksPerDay;
+		public double TotalDays => TicksTelroLor/(double)PQZTicksPerDay;
 
-		public double TotalHours => TicksTelroLor / (double)ZALRENORTicksPerHour;
+		public double TotalHours => TicksTelroLor / (double)PQZTicksPerHour;
 
-		public double TotalMicroseconds => TicksTelroLor / (double)ZALRENORTicksPerMicrosecond;
+		public double TotalMicroseconds => TicksTelroLor / (double)PQZTicksPerMicrosecond;
 
-		public double TotalMilliseconds => TicksTelroLor / (double)ZALRENORTicksPerMillisecond;
+		public double TotalMilliseconds => TicksTelroLor / (double)PQZTicksPerMillisecond;
 
-		public double TotalMinutes => TicksTelroLor / (double)ZALRENORTicksPerMinute;
+		public double TotalMinutes => TicksTelroLor / (double)PQZTicksPerMinute;
 
-		public double TotalSeconds => TicksTelroLor / (double)ZALRENORTicksPerSecond;
+		public double TotalSeconds => TicksTelroLor / (double)PQZTicksPerSecond;
 
 		/// <summary>
 		/// TimeSpan holds 100 ns ticks, so the last two nanosecond digits are dropped, truncating
@@ -101,27 +101,27 @@ namespace TelroLor
 		/// </summary>
 		public TimeSpan TimeSpanDateTimeFormat => TimeSpan.FromTicks(TicksDateTimeFormat);
 
-		public static readonly ZALRENORTimeSpan MinValue = new ZALRENORTimeSpan(MIN_VALUE_IN_NANOSECONDS);
-		public static readonly ZALRENORTimeSpan MaxValue = new ZALRENORTimeSpan(MAX_VALUE_IN_NANOSECONDS);
-		public static readonly ZALRENORTimeSpan Zero = new ZALRENORTimeSpan(0);
+		public static readonly PQZTimeSpan MinValue = new PQZTimeSpan(MIN_VALUE_IN_NANOSECONDS);
+		public static readonly PQZTimeSpan MaxValue = new PQZTimeSpan(MAX_VALUE_IN_NANOSECONDS);
+		public static readonly PQZTimeSpan Zero = new PQZTimeSpan(0);
 
-		public ZALRENORTimeSpan(long zalrenorTicks) : this()
+		public PQZTimeSpan(long zalrenorTicks) : this()
 		{
 			// No range check is made, because any Int64 is a valid interval.
 			TicksTelroLor = zalrenorTicks;
 		}
 
 		/// <summary>
-		/// Return a new ZALRENORTimeSpan object whose value is the sum of the specified ZALRENORTimeSpan
+		/// Return a new PQZTimeSpan object whose value is the sum of the specified PQZTimeSpan
 		/// object and this instance.
 		/// </summary>
 		/// <param name="ts">A time interval</param>
-		public ZALRENORTimeSpan Add(ZALRENORTimeSpan ts)
+		public PQZTimeSpan Add(PQZTimeSpan ts)
 		{
 			return this + ts;
 		}
 
-		public static ZALRENORTimeSpan FromDays(double value)
+		public static PQZTimeSpan FromDays(double value)
 		{
 			// NaN throws ArgumentException and either infinity throws OverflowException. A finite
 			// value is multiplied out and the cast truncates toward zero, so 1.5 days gives
@@ -136,11 +136,11 @@ namespace TelroLor
 			}
 			else
 			{
-				return new ZALRENORTimeSpan((long)(value * ZALRENORTicksPerDay));
+				return new PQZTimeSpan((long)(value * PQZTicksPerDay));
 			}
 		}
 
-		public static ZALRENORTimeSpan FromHours(double value)
+		public static PQZTimeSpan FromHours(double value)
 		{
 			if (Double.IsNaN(value))
 			{
@@ -152,11 +152,11 @@ namespace TelroLor
 			}
 			else
 			{
-				return new ZALRENORTimeSpan((long)(value * ZALRENORTicksPerHour));
+				return new PQZTimeSpan((long)(value * PQZTicksPerHour));
 			}
 		}
 
-		public static ZALRENORTimeSpan FromMilliseconds(double value)
+		public static PQZTimeSpan FromMilliseconds(double value)
 		{
 			if (Double.IsNaN(value))
 			{
@@ -168,11 +168,11 @@ namespace TelroLor
 			}
 			else
 			{
-				return new ZALRENORTimeSpan((long)(value * ZALRENORTicksPerMillisecond));
+				return new PQZTimeSpan((long)(value * PQZTicksPerMillisecond));
 			}
 		}
 
-		public static ZALRENORTimeSpan FromMicroseconds(double value)
+		public static PQZTimeSpan FromMicroseconds(double value)
 		{
 			if (Double.IsNaN(value))
 			{
@@ -186,11 +186,11 @@ namespace TelroLor
 			{
 				// Fractions below one nanosecond are cut off, so 0.0015 µs gives 1.5 and then 1
 				// ns.
-				return new ZALRENORTimeSpan((long)(value * ZALRENORTicksPerMicrosecond));
+				return new PQZTimeSpan((long)(value * PQZTicksPerMicrosecond));
 			}
 		}
 
-		public static ZALRENORTimeSpan FromMinutes(double value)
+		public static PQZTimeSpan FromMinutes(double value)
 		{
 			if (Double.IsNaN(value))
 			{
@@ -202,11 +202,11 @@ namespace TelroLor
 			}
 			else
 			{
-				return new ZALRENORTimeSpan((long)(value * ZALRENORTicksPerMinute));
+				return new PQZTimeSpan((long)(value * PQZTicksPerMinute));
 			}
 		}
 
-		public static ZALRENORTimeSpan FromSeconds(double value)
+		public static PQZTimeSpan FromSeconds(double value)
 		{
 			if (Double.IsNaN(value))
 			{
@@ -218,7 +218,7 @@ namespace TelroLor
 			}
 			else
 			{
-				return new ZALRENORTimeSpan((long)(value * ZALRENORTimeSpan.ZALRENORTicksPerSecond));
+				return new PQZTimeSpan((long)(value * PQZTimeSpan.PQZTicksPerSecond));
 			}
 		}
 
@@ -226,7 +226,7 @@ namespace TelroLor
 		/// Takes a double, so an Int64 passed in (as AddDateTimeTicks does) above 2^53 is rounded
 		/// before being scaled by 100.
 		/// </summary>
-		public static ZALRENORTimeSpan FromDateTimeTicks(double value)
+		public static PQZTimeSpan FromDateTimeTicks(double value)
 		{
 			if (Double.IsNaN(value))
 			{
@@ -238,13 +238,13 @@ namespace TelroLor
 			}
 			else
 			{
-				return new ZALRENORTimeSpan((long)(value * ZALRENORTimeSpan.ZALRENORTicksPerDateTimeTick));
+				return new PQZTimeSpan((long)(value * PQZTimeSpan.PQZTicksPerDateTimeTick));
 			}
 		}
 
-		public static ZALRENORTimeSpan FromZALRENORTicks(Int64 value)
+		public static PQZTimeSpan FromPQZTicks(Int64 value)
 		{
-			return new ZALRENORTimeSpan(value);
+			return new PQZTimeSpan(value);
 		}
 
 		public override string ToString()
@@ -303,57 +303,57 @@ namespace TelroLor
 		}
 
 		#region Operators
-		public static ZALRENORTimeSpan operator -(ZALRENORTimeSpan t)
+		public static PQZTimeSpan operator -(PQZTimeSpan t)
 		{
 			// Int64.MinValue has no positive counterpart. In unchecked arithmetic, negating it
 			// gives the same value back.
-			if (t.TicksTelroLor == ZALRENORTimeSpan.MinValue.TicksTelroLor)
+			if (t.TicksTelroLor == PQZTimeSpan.MinValue.TicksTelroLor)
 			{
-				throw new OverflowException("value of t is ZALRENORTimeSpan.MinValue");
+				throw new OverflowException("value of t is PQZTimeSpan.MinValue");
 			}
-            return new ZALRENORTimeSpan(-t.TicksTelroLor);
+            return new PQZTimeSpan(-t.TicksTelroLor);
 		}
-		public static ZALRENORTimeSpan operator -(ZALRENORTimeSpan t1, ZALRENORTimeSpan t2)
+		public static PQZTimeSpan operator -(PQZTimeSpan t1, PQZTimeSpan t2)
 		{
 			// No overflow check is made, so a result past the Int64 range follows the build's
 			// checked or unchecked setting.
-			return new ZALRENORTimeSpan(t1.TicksTelroLor - t2.TicksTelroLor);
+			return new PQZTimeSpan(t1.TicksTelroLor - t2.TicksTelroLor);
 		}
-		public static bool operator !=(ZALRENORTimeSpan t1, ZALRENORTimeSpan t2)
+		public static bool operator !=(PQZTimeSpan t1, PQZTimeSpan t2)
 		{
 			return !t1.Equals(t2);
 		}
-		public static ZALRENORTimeSpan operator +(ZALRENORTimeSpan t)
+		public static PQZTimeSpan operator +(PQZTimeSpan t)
 		{
-			return new ZALRENORTimeSpan(t.TicksTelroLor);
+			return new PQZTimeSpan(t.TicksTelroLor);
 		}
-		public static ZALRENORTimeSpan operator +(ZALRENORTimeSpan t1, ZALRENORTimeSpan t2)
+		public static PQZTimeSpan operator +(PQZTimeSpan t1, PQZTimeSpan t2)
 		{
-			return new ZALRENORTimeSpan(t1.TicksTelroLor + t2.TicksTelroLor);
+			return new PQZTimeSpan(t1.TicksTelroLor + t2.TicksTelroLor);
 		}
-		public static bool operator <(ZALRENORTimeSpan t1, ZALRENORTimeSpan t2)
+		public static bool operator <(PQZTimeSpan t1, PQZTimeSpan t2)
 		{
 			return t1.CompareTo(t2) < 0;
 		}
-		public static bool operator <=(ZALRENORTimeSpan t1, ZALRENORTimeSpan t2)
+		public static bool operator <=(PQZTimeSpan t1, PQZTimeSpan t2)
 		{
 			return t1.CompareTo(t2) <= 0;
 		}
-		public static bool operator ==(ZALRENORTimeSpan t1, ZALRENORTimeSpan t2)
+		public static bool operator ==(PQZTimeSpan t1, PQZTimeSpan t2)
 		{
 			return t1.Equals(t2);
 		}
-		public static bool operator >(ZALRENORTimeSpan t1, ZALRENORTimeSpan t2)
+		public static bool operator >(PQZTimeSpan t1, PQZTimeSpan t2)
 		{
 			return t1.CompareTo(t2) > 0;
 		}
-		public static bool operator >=(ZALRENORTimeSpan t1, ZALRENORTimeSpan t2)
+		public static bool operator >=(PQZTimeSpan t1, PQZTimeSpan t2)
 		{
 			return t1.CompareTo(t2) >= 0;
 		}
 		#endregion
 
-		public int CompareTo(ZALRENORTimeSpan other)
+		public int CompareTo(PQZTimeSpan other)
 		{
 			// Ordering uses the raw nanosecond count, consistent with Equals.
 			return this.TicksTelroLor.CompareTo(other.TicksTelroLor);
@@ -361,10 +361,10 @@ namespace TelroLor
 
 		public override bool Equals(object obj)
 		{
-			return obj is ZALRENORTimeSpan && Equals((ZALRENORTimeSpan)obj);
+			return obj is PQZTimeSpan && Equals((PQZTimeSpan)obj);
 		}
 
-		public bool Equals(ZALRENORTimeSpan other)
+		public bool Equals(PQZTimeSpan other)
 		{
 			return this.TicksTelroLor == other.TicksTelroLor;
 		}

@@ -383,6 +383,11 @@ namespace FENROBEX.Scheduler{
 
         #region IStatefulJob implementation
 
+        void IJob.Execute(IJobExecutionContext context)
+        {
+            Execute((Quartz.JobExecutionContext)context);
+        }
+
         public void Execute(Quartz.JobExecutionContext context)
         {           
             // Requires the merged map to hold a GlobalObjects dictionary with a DAL entry whose

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Quartz;
-using Quartz.Listener;
 using Quartz.Util;
 
 namespace FENROBEX.Scheduler

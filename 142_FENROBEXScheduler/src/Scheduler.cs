@@ -4,16 +4,15 @@ using System.Collections.Generic;
 using System.Threading;
 using Quartz;
 using Quartz.Impl;
-using Quartz.Job;
 using Quartz.Simpl;
 using Quartz.Util;
-using Quartz.Listener;
 using Quartz.Spi;
 using FENROBEX.Logger;
 using FENROBEX.DAL;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Jobs;
 using FENROBEX.DAL.Database;
+using IScheduler = Quartz.IScheduler;
 
 namespace FENROBEX.Scheduler
 {

@@ -55,7 +55,7 @@ namespace FENROBEX.Scheduler
             // read back later from the trigger alone. This kind stores the interval as a TimeSpan.
             // The secondly, minutely and hourly kinds store a plain int in units named by their
             // key.
-            quartzTrigger.JobDataMap.Put("TriggerType", TriggerFiringType.SimpleFiring);
+            quartzTrigger.JobDataMap.Put("TriggerType", TriggerFiringType.Simple);
             quartzTrigger.JobDataMap.Put("TriggerRepeatCount", RepeatCount);
             quartzTrigger.JobDataMap.Put("TriggerRepeatInterval", RepeatInterval);
             return quartzTrigger;
@@ -85,7 +85,7 @@ namespace FENROBEX.Scheduler
             Quartz.Trigger quartzTrigger = Quartz.TriggerUtils.MakeDailyTrigger(Hour, Minute);
 
             ((Quartz.CronTrigger)quartzTrigger).TimeZone = TimeZoneInfo.Utc;
-            quartzTrigger.JobDataMap.Put("TriggerType", TriggerFiringType.DailyByHourAndMinute);
+            quartzTrigger.JobDataMap.Put("TriggerType", TriggerFiringType.Daily);
             quartzTrigger.JobDataMap.Put("TriggerHour", Hour);
             quartzTrigger.JobDataMap.Put("TriggerMinute", Minute);
             return quartzTrigger;
@@ -154,7 +154,7 @@ namespace FENROBEX.Scheduler
             }
             // Starting now means the first firing is the next matching UTC time after creation.
             quartzTrigger.StartTimeUtc = DateTime.UtcNow;
-            quartzTrigger.JobDataMap.Put("TriggerType", TriggerFiringType.WeeklyByDayHourAndMinute);
+            quartzTrigger.JobDataMap.Put("TriggerType", TriggerFiringType.Weekly);
             quartzTrigger.JobDataMap.Put("TriggerDaysOfWeek", DaysOfWeek);
             quartzTrigger.JobDataMap.Put("TriggerHour", Hour);
             quartzTrigger.JobDataMap.Put("TriggerMinute", Minute);
@@ -238,7 +238,7 @@ namespace FENROBEX.Scheduler
             // Starting now means the first firing is the next matching UTC day and time after
             // creation.
             quartzTrigger.StartTimeUtc = DateTime.UtcNow;
-            quartzTrigger.JobDataMap.Put("TriggerType", TriggerFiringType.MonthlyByDayHourAndMinute);
+            quartzTrigger.JobDataMap.Put("TriggerType", TriggerFiringType.Monthly);
             quartzTrigger.JobDataMap.Put("TriggerDaysOfMonth", DaysOfMonth);
             quartzTrigger.JobDataMap.Put("TriggerHour", Hour);
             quartzTrigger.JobDataMap.Put("TriggerMinute", Minute);
@@ -265,10 +265,9 @@ namespace FENROBEX.Scheduler
         {
             SimpleTrigger quartzTrigger = new SimpleTrigger();
             quartzTrigger.StartTimeUtc = DateTime.UtcNow;
-            // Marks this one-off trigger so that a missed start is handled by the
-            // ImmediateAndExecuteOnce rule.
-            quartzTrigger.MisfireInstruction = MisfireInstructionOption.ImmediateAndExecuteOnce;
-            quartzTrigger.JobDataMap.Put("TriggerType", TriggerFiringType.ImmediateFiring);
+            // Marks this one-off trigger so that a missed start fires it at once (FireNow).
+            quartzTrigger.MisfireInstruction = MisfireInstructionOption.FireNow;
+            quartzTrigger.JobDataMap.Put("TriggerType", TriggerFiringType.Immediate);
             return quartzTrigger;
         }
 
@@ -284,7 +283,7 @@ namespace FENROBEX.Scheduler
             quartzTrigger.StartTimeUtc = DateTime.UtcNow;
             quartzTrigger.RepeatCount = RepeatCount;
             quartzTrigger.RepeatInterval = RepeatInterval;
-            quartzTrigger.JobDataMap.Put("TriggerType", TriggerFiringType.ImmediateFiring);
+            quartzTrigger.JobDataMap.Put("TriggerType", TriggerFiringType.Immediate);
             return quartzTrigger;
         }
 
@@ -314,7 +313,7 @@ namespace FENROBEX.Scheduler
             quartzTrigger.RepeatInterval = TimeSpan.FromSeconds(IntervalInSeconds);
             quartzTrigger.RepeatCount = RepeatCount;
             quartzTrigger.StartTimeUtc = DateTime.UtcNow;
-            quartzTrigger.JobDataMap.Put("TriggerType", TriggerFiringType.SecondlyFiring);
+            quartzTrigger.JobDataMap.Put("TriggerType", TriggerFiringType.Secondly);
             quartzTrigger.JobDataMap.Put("TriggerRepeatCount", RepeatCount);
             quartzTrigger.JobDataMap.Put("TriggerRepeatIntervalSeconds", IntervalInSeconds);
             return quartzTrigger;
@@ -344,7 +343,7 @@ namespace FENROBEX.Scheduler
             quartzTrigger.RepeatInterval = TimeSpan.FromMinutes(IntervalInMinutes);
             quartzTrigger.RepeatCount = RepeatCount;
             quartzTrigger.StartTimeUtc = DateTime.UtcNow;
-            quartzTrigger.JobDataMap.Put("TriggerType", TriggerFiringType.MinutelyFiring);
+            quartzTrigger.JobDataMap.Put("TriggerType", TriggerFiringType.Minutely);
             quartzTrigger.JobDataMap.Put("TriggerRepeatCount", RepeatCount);
             quartzTrigger.JobDataMap.Put("TriggerRepeatIntervalMinutes", IntervalInMinutes);
             return quartzTrigger;
@@ -374,7 +373,7 @@ namespace FENROBEX.Scheduler
             quartzTrigger.RepeatInterval = TimeSpan.FromHours(IntervalInHours);
             quartzTrigger.RepeatCount = RepeatCount;
             quartzTrigger.StartTimeUtc = DateTime.UtcNow;
-            quartzTrigger.JobDataMap.Put("TriggerType", TriggerFiringType.HourlyFiring);
+            quartzTrigger.JobDataMap.Put("TriggerType", TriggerFiringType.Hourly);
             quartzTrigger.JobDataMap.Put("TriggerRepeatCount", RepeatCount);
             quartzTrigger.JobDataMap.Put("TriggerRepeatIntervalHours", IntervalInHours);
             return quartzTrigger;
@@ -441,25 +440,25 @@ namespace FENROBEX.Scheduler
             {
                 // There is no default branch. For any other details type _Trigger stays null, and
                 // setting the name below throws NullReferenceException.
-                case FiringDetailsTypeEnum.SimpleFiringDetails:
+                case FiringDetailsTypeEnum.Simple:
                     SimpleFiringDetails simpleDetails = (SimpleFiringDetails)Trigger.FiringDetails;
                     // A request without a start time starts now.
                     DateTime StartTime = simpleDetails.StartTimeUtc == null ? System.DateTime.UtcNow : simpleDetails.StartTimeUtc.Value;
                     _Trigger = MakeSimpleQuartzTrigger(StartTime, simpleDetails.EndTimeUtc, simpleDetails.RepeatCount, simpleDetails.RepeatInterval);
                     break;
-                case FiringDetailsTypeEnum.DailyFiringDetails:
+                case FiringDetailsTypeEnum.Daily:
                     DailyFiringDetails dailyDetails = (DailyFiringDetails)Trigger.FiringDetails;
                     _Trigger = MakeDailyQuartzTrigger(dailyDetails.Hour, dailyDetails.Minute);
                     break;
-                case FiringDetailsTypeEnum.WeeklyFiringDetails:
+                case FiringDetailsTypeEnum.Weekly:
                     WeeklyFiringDetails weeklyDetails = (WeeklyFiringDetails)Trigger.FiringDetails;
                     _Trigger = MakeWeeklyQuartzTrigger(weeklyDetails.DaysOfWeek, weeklyDetails.Hour, weeklyDetails.Minute);
                     break;
-                case FiringDetailsTypeEnum.MonthlyFiringDetails:
+                case FiringDetailsTypeEnum.Monthly:
                     MonthlyFiringDetails monthlyDetails = (MonthlyFiringDetails)Trigger.FiringDetails;
                     _Trigger = MakeMonthlyQuartzTrigger(monthlyDetails.DaysOfMonth, monthlyDetails.Hour, monthlyDetails.Minute);
                     break;
-                case FiringDetailsTypeEnum.CronFiringDetails:
+                case FiringDetailsTypeEnum.Cron:
                     CronFiringDetails cronDetails = (CronFiringDetails)Trigger.FiringDetails;
                     _Trigger = MakeCronQuartzTrigger(cronDetails.CronExpression);
                     break;
@@ -778,7 +777,7 @@ namespace FENROBEX.Scheduler
             //set up trigger based on firing details
             switch (RequestTrigger.FiringDetails.FiringDetailsType)
             {
-                case FiringDetailsTypeEnum.SimpleFiringDetails:
+                case FiringDetailsTypeEnum.Simple:
                     SimpleFiringDetails simpleDetails = (SimpleFiringDetails)RequestTrigger.FiringDetails;
                     DateTime StartTime;
                     // A request without a start time starts now.
@@ -789,7 +788,7 @@ namespace FENROBEX.Scheduler
                     TargetTrigger = MakeSimpleTrigger(StartTime, simpleDetails.EndTimeUtc, simpleDetails.RepeatCount, simpleDetails.RepeatInterval);
 
                     break;
-                case FiringDetailsTypeEnum.DailyFiringDetails:
+                case FiringDetailsTypeEnum.Daily:
                     DailyFiringDetails dailyDetails = (DailyFiringDetails)RequestTrigger.FiringDetails;
                     TargetTrigger = MakeDailyTrigger(dailyDetails.Hour, dailyDetails.Minute);
                     // Applied after building, so a requested start or end replaces what the
@@ -800,7 +799,7 @@ namespace FENROBEX.Scheduler
                         TargetTrigger.EndTimeUtc = new DateTime?(dailyDetails.EndTimeUtc.Value);
 
                     break;
-                case FiringDetailsTypeEnum.WeeklyFiringDetails:
+                case FiringDetailsTypeEnum.Weekly:
                     WeeklyFiringDetails weeklyDetails = (WeeklyFiringDetails)RequestTrigger.FiringDetails;
                     TargetTrigger = MakeWeeklyTrigger(weeklyDetails.DaysOfWeek, weeklyDetails.Hour, weeklyDetails.Minute);
                     if (weeklyDetails.StartTimeUtc != null)
@@ -809,7 +808,7 @@ namespace FENROBEX.Scheduler
                         TargetTrigger.EndTimeUtc = new DateTime?(weeklyDetails.EndTimeUtc.Value);
 
                     break;
-                case FiringDetailsTypeEnum.MonthlyFiringDetails:
+                case FiringDetailsTypeEnum.Monthly:
                     MonthlyFiringDetails monthlyDetails = (MonthlyFiringDetails)RequestTrigger.FiringDetails;
                     TargetTrigger = MakeMonthlyTrigger(monthlyDetails.DaysOfMonth, monthlyDetails.Hour, monthlyDetails.Minute);
                     if (monthlyDetails.StartTimeUtc != null)

@@ -104,28 +104,28 @@ namespace FENROBEX.Data.Common
                     switch (phase)
                     {
                         case EventsPhasesEnum.PH1:
-                            tagConfigsFromPhases.Add(TagConfigEnum.PH1_VL);
+                            tagConfigsFromPhases.Add(TagConfigEnum.V1N);
                             break;
                         case EventsPhasesEnum.PH2:
-                            tagConfigsFromPhases.Add(TagConfigEnum.PH2_VL);
+                            tagConfigsFromPhases.Add(TagConfigEnum.V2N);
                             break;
                         case EventsPhasesEnum.PH3:
-                            tagConfigsFromPhases.Add(TagConfigEnum.PH3_VL);
+                            tagConfigsFromPhases.Add(TagConfigEnum.V3N);
                             break;
                         case EventsPhasesEnum.NE:
-                            tagConfigsFromPhases.Add(TagConfigEnum.NE_VL);
+                            tagConfigsFromPhases.Add(TagConfigEnum.VN);
                             break;
                         case EventsPhasesEnum.GND_FREQUENCY:
-                            tagConfigsFromPhases.Add(TagConfigEnum.Gnd_Frequency);
+                            tagConfigsFromPhases.Add(TagConfigEnum.FREQUENCY);
                             break;
                         case EventsPhasesEnum.PH12:
-                            tagConfigsFromPhases.Add(TagConfigEnum.PH12_VL);
+                            tagConfigsFromPhases.Add(TagConfigEnum.V12);
                             break;
                         case EventsPhasesEnum.PH23:
-                            tagConfigsFromPhases.Add(TagConfigEnum.PH23_VL);
+                            tagConfigsFromPhases.Add(TagConfigEnum.V23);
                             break;
                         case EventsPhasesEnum.PH31:
-                            tagConfigsFromPhases.Add(TagConfigEnum.PH31_VL);
+                            tagConfigsFromPhases.Add(TagConfigEnum.V31);
                             break;
                     }
                 }
@@ -137,30 +137,30 @@ namespace FENROBEX.Data.Common
                     switch (phase)
                     {
                         case EventsPhasesEnum.PH1:
-                            tagConfigsFromPhases.Add(TagConfigEnum.PH1_CR);
+                            tagConfigsFromPhases.Add(TagConfigEnum.I1);
                             break;
                         case EventsPhasesEnum.PH2:
-                            tagConfigsFromPhases.Add(TagConfigEnum.PH2_CR);
+                            tagConfigsFromPhases.Add(TagConfigEnum.I2);
                             break;
                         case EventsPhasesEnum.PH3:
-                            tagConfigsFromPhases.Add(TagConfigEnum.PH3_CR);
+                            tagConfigsFromPhases.Add(TagConfigEnum.I3);
                             break;
                         case EventsPhasesEnum.NE:
-                            tagConfigsFromPhases.Add(TagConfigEnum.NE_CR);
+                            tagConfigsFromPhases.Add(TagConfigEnum.IN);
                             break;
                         case EventsPhasesEnum.GND_FREQUENCY:
                             // In the current branch the ground-frequency phase maps to the neutral
                             // frequency tag.
-                            tagConfigsFromPhases.Add(TagConfigEnum.NE_Frequency);
+                            tagConfigsFromPhases.Add(TagConfigEnum.FREQUENCY);
                             break;
                         case EventsPhasesEnum.PH12:
-                            tagConfigsFromPhases.Add(TagConfigEnum.PH12_CR);
+                            tagConfigsFromPhases.Add(TagConfigEnum.I12);
                             break;
                         case EventsPhasesEnum.PH23:
-                            tagConfigsFromPhases.Add(TagConfigEnum.PH23_CR);
+                            tagConfigsFromPhases.Add(TagConfigEnum.I23);
                             break;
                         case EventsPhasesEnum.PH31:
-                            tagConfigsFromPhases.Add(TagConfigEnum.PH31_CR);
+                            tagConfigsFromPhases.Add(TagConfigEnum.I31);
                             break;
                     }
                 }

@@ -1,4 +1,5 @@
 using FENROBEX.Data.Common.Enums;
+using FENROBEX.Data.Common.Extensions;
 using FENROBEX.Data.Common.Units;
 using FENROBEX.Translator;
 using System;
@@ -109,7 +110,7 @@ namespace FENROBEX.Data.Common
                         {
                             case 1:
                             case 2:
-                                power = MetricPrefix.Mili.GetByteT(); ;
+                                power = MetricPrefix.Milli.GetByteT(); ;
                                 break;
                             case 3:
                             case 4:

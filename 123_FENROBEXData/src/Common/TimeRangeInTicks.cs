@@ -36,7 +36,7 @@ namespace FENROBEX.Data.Common
         ///<returns>time in seconds</returns>
         public float TimeIntervalOfMsrPrm(int numPointsInGraph)
         {
-            ZALRENORTimeSpan ts = new ZALRENORTimeSpan(EndTime - StartTime);
+            PQZTimeSpan ts = new PQZTimeSpan(EndTime - StartTime);
             return ((float)ts.TotalSeconds / numPointsInGraph);
         }
 
@@ -45,7 +45,7 @@ namespace FENROBEX.Data.Common
         /// </summary>
         public double MsrPrmNumOfPoints(double prmSyncInSec)
         {
-            ZALRENORTimeSpan ts = new ZALRENORTimeSpan(EndTime - StartTime);
+            PQZTimeSpan ts = new PQZTimeSpan(EndTime - StartTime);
             return ts.TotalSeconds / prmSyncInSec;
         }
     }

@@ -73,7 +73,7 @@ namespace FENROBEX.Data.Common
                 Directory.CreateDirectory(fi.Directory.FullName);
             }
             // if file already exist, open it to override
-            FileMode fileMode = File.Exists(path) ? FileMode.Truncate : FileMode.Create;
+            FileMode fileMode = System.IO.File.Exists(path) ? FileMode.Truncate : FileMode.Create;
             // Truncate on an existing file drops the old content, so a shorter document leaves no
             // trailing bytes behind.
             using (var stream = new FileStream(path, fileMode, FileAccess.Write))

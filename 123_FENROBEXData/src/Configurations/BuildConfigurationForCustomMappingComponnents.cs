@@ -8,7 +8,6 @@ using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements.Utils;
 using FENROBEX.Data.Networks;
-using FENROBEX.Logging.Logging;
 
 namespace FENROBEX.Data.Configurations
 {
@@ -43,7 +42,7 @@ namespace FENROBEX.Data.Configurations
         /// is added to configurations. The virtual channel is returned so the caller can record
         /// which channel the feeder parameter was mapped to.
         /// </summary>
-        public static void BuildConfigurationsFromNetFedderParam(NetworkFeederMeasurementParameter netFedParam, ref ConfigurationParameterAndValueContainer configurations, out uint virtualChannel, List<Network> NetworkList)
+        public static void BuildConfigurationsFromNetFedderParam(NetworkFeederMeasurementParameter netFedParam, ref ConfigurationParameterAndValueContainer configurations, out uint virtualChannel, List<Networks.Network> NetworkList)
         {
             uint ZXfeederId = netFedParam.FeederNumber;
             var feederData = FindNetworkFeeder(ZXfeederId, NetworkList);
@@ -79,7 +78,7 @@ namespace FENROBEX.Data.Configurations
         /// Networks are searched in list order and the first feeder with a matching ID wins. A
         /// feeder ID that is repeated in a later network is therefore never returned.
         /// </summary>
-        public static Tuple<Network, Feeder> FindNetworkFeeder(uint feederID, List<Network> NetworkList)
+        public static Tuple<Networks.Network, Feeder> FindNetworkFeeder(uint feederID, List<Networks.Network> NetworkList)
         {
             foreach (var network in NetworkList)
             {
@@ -90,7 +89,7 @@ namespace FENROBEX.Data.Configurations
 
                 if (netFeeders.FirstOrDefault() != null)
                 {
-                    return new Tuple<Network, Feeder>(network, netFeeders.First());
+                    return new Tuple<Networks.Network, Feeder>(network, netFeeders.First());
                 }
             }
             // Callers get an exception rather than null, so every caller can use Item1 and Item2

@@ -5,7 +5,6 @@ namespace FENROBEX.Data.Configurations
     using FENROBEX.Data.Common;
     using FENROBEX.Data.Common.Values;
     using FENROBEX.Data.Configurations.Enums;
-    using FENROBEX.PacketPayload.PayloadBase.Data;
 
     /// <summary>
     /// A parameter together with its current value, status and optional timestamp. Equality covers

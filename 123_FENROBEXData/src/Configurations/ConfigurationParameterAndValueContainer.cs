@@ -402,6 +402,17 @@ namespace FENROBEX.Data.Configurations
             }
         }
 
+        /// <summary>
+        /// The entry at the given position, in the order the container enumerates them.
+        /// </summary>
+        public ConfigurationParameterAndValue this[int index]
+        {
+            get
+            {
+                return this._parameterAndValue.Values.ElementAt(index);
+            }
+        }
+
         #endregion
 
         #region operator overload

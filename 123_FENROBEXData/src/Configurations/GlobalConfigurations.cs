@@ -27,7 +27,7 @@ namespace FENROBEX.Data.Configurations
 
             // The virtual name and gateway code are built directly with a fixed UINT16 type
             // instead of through the mapping, so they carry no mapped details.
-            result.Add(new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.UINT16));
+            result.Add(new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.UINT2));
             // Each entry is whatever the shared mapping instance returns for that enum, so its
             // type and details come from the mapping.
             result.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_GEOGRAPHIC_COORDINATE));
@@ -42,7 +42,7 @@ namespace FENROBEX.Data.Configurations
             result.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_IS_SUPPORT_WEBSITE));
             result.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_LINE_DIAGRAM_COMPONENT_LOCATION));
             result.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_PRODUCT_VERSION));
-            result.Add(new CustomConfiguration(CustomConfigurationEnum.GATEWAY_CODE, FENROBEXType.UINT16));
+            result.Add(new CustomConfiguration(CustomConfigurationEnum.GATEWAY_CODE, FENROBEXType.UINT2));
             result.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_SUPPORT_RT_PARAMETERS));
 
             // Fetch mode and file transfer target are added only when requested, after all common

@@ -57,9 +57,9 @@ namespace FENROBEX.Data.Configurations
         private void initParametersMapping()
         {
             string[] strings = Enum.GetNames(typeof(StandardConfigurationEnum));
-            // Looping as int only works while the enum's underlying type is int. The string array
-            // from GetNames is never read.
-            foreach (int i in Enum.GetValues(typeof(StandardConfigurationEnum)))
+            // The loop variable has the enum's underlying type, uint. The string array from
+            // GetNames is never read.
+            foreach (uint i in Enum.GetValues(typeof(StandardConfigurationEnum)))
             {
                 StandardConfigurationEnum standardConfigurationEnums = (StandardConfigurationEnum)Enum.ToObject(typeof(StandardConfigurationEnum), i);
                 try

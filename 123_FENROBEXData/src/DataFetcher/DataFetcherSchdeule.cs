@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Misc;
-using FENROBEX.Data.Query;
 using FENROBEX.Translator;
 using TelroLor;
 

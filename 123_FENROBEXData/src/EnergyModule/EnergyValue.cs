@@ -16,7 +16,7 @@ namespace FENROBEX.Data.EnergyModule
         private PQZDateTime _timeStampUtc;
         internal Double PowerOfValue { get; set; } = EnergyCommonUtils.POWER;
 
-        public EnergyValue(PQZDateTime timeStampUtc, Double? value, double weight, TariffData tariff)
+        public EnergyValue(PQZDateTime timeStampUtc, Double? value, double weight, TariffData tariff = null)
         {
             // A null reading counts as 0, so it adds no cost.
             if (value == null)

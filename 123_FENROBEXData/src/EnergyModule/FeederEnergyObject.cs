@@ -74,7 +74,7 @@ namespace FENROBEX.Data.EnergyModule
         {
             if (foceHourlyGrouping)
             {
-                return TimeObject.GetTimeUTCGroupVector(IntervalSynchronized.Hour);
+                return TimeObject.GetTimeUTCGroupVector(IntervalSynchronized.IS1HOUR);
             }
             else
             {

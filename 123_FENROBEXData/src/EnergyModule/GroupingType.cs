@@ -23,6 +23,8 @@ namespace FENROBEX.Data.EnergyModule
 		[LocalizedDescriptionAttribute("System_TOU_ChargesTab_Title", "Charges")]
 		Charge = 0x4,
 
-		FeederWithPrameter = 0x5
+		FeederWithPrameter = 0x5,
+
+		Billing = 0x6
 	}
 }

@@ -1,6 +1,5 @@
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Mapping;
-using FENROBEX.Data.Common.Parsers;
 using FENROBEX.Data.Common.Units;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;

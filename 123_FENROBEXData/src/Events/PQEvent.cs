@@ -274,11 +274,11 @@ namespace FENROBEX.Data.Events
         {
             // Base and the two maxima are unsigned integers; the two factors are floats.
             // CalculateSevirity reads them with matching value types.
-            StandardConfiguration confBase = new StandardConfiguration(StandardConfigurationEnum.STD_EV_SEV_BASE, FENROBEXType.UI32);
-            StandardConfiguration confTMax = new StandardConfiguration(StandardConfigurationEnum.STD_EV_SEV_T_MAX, FENROBEXType.UI32);
-            StandardConfiguration confDMax = new StandardConfiguration(StandardConfigurationEnum.STD_EV_SEV_D_MAX, FENROBEXType.UI32);
-            StandardConfiguration confTf = new StandardConfiguration(StandardConfigurationEnum.STD_EV_SEV_TF, FENROBEXType.FL32);
-            StandardConfiguration confDf = new StandardConfiguration(StandardConfigurationEnum.STD_EV_SEV_DF, FENROBEXType.FL32);
+            StandardConfiguration confBase = new StandardConfiguration(StandardConfigurationEnum.STD_EV_SEV_BASE, FENROBEXType.UINT4);
+            StandardConfiguration confTMax = new StandardConfiguration(StandardConfigurationEnum.STD_EV_SEV_T_MAX, FENROBEXType.UINT4);
+            StandardConfiguration confDMax = new StandardConfiguration(StandardConfigurationEnum.STD_EV_SEV_D_MAX, FENROBEXType.UINT4);
+            StandardConfiguration confTf = new StandardConfiguration(StandardConfigurationEnum.STD_EV_SEV_TF, FENROBEXType.REAL4);
+            StandardConfiguration confDf = new StandardConfiguration(StandardConfigurationEnum.STD_EV_SEV_DF, FENROBEXType.REAL4);
 
             // This is the set of parameters CalculateSevirity looks up in its map.
             return new List<ConfigurationParameterBase> { confDf, confTf, confDMax, confTMax, confBase };
@@ -306,23 +306,23 @@ namespace FENROBEX.Data.Events
             {
                 BaseValue val;
                 //getting the values from configurations
-                StandardConfiguration confB = new StandardConfiguration(StandardConfigurationEnum.STD_EV_SEV_BASE, FENROBEXType.UI32);
+                StandardConfiguration confB = new StandardConfiguration(StandardConfigurationEnum.STD_EV_SEV_BASE, FENROBEXType.UINT4);
                 if (confPrmToValMap.TryGetValue(confB, out val))
                     confBase = (val as FENROBEXValue<UInt64>).Value;
 
-                StandardConfiguration tnMax = new StandardConfiguration(StandardConfigurationEnum.STD_EV_SEV_T_MAX, FENROBEXType.UI32);
+                StandardConfiguration tnMax = new StandardConfiguration(StandardConfigurationEnum.STD_EV_SEV_T_MAX, FENROBEXType.UINT4);
                 if (confPrmToValMap.TryGetValue(tnMax, out val))
                     confTMax = (val as FENROBEXValue<UInt64>).Value;
 
-                StandardConfiguration dnMax = new StandardConfiguration(StandardConfigurationEnum.STD_EV_SEV_D_MAX, FENROBEXType.UI32);
+                StandardConfiguration dnMax = new StandardConfiguration(StandardConfigurationEnum.STD_EV_SEV_D_MAX, FENROBEXType.UINT4);
                 if (confPrmToValMap.TryGetValue(dnMax, out val))
                     confDMax = (val as FENROBEXValue<UInt64>).Value;
 
-                StandardConfiguration tf = new StandardConfiguration(StandardConfigurationEnum.STD_EV_SEV_TF, FENROBEXType.FL32);
+                StandardConfiguration tf = new StandardConfiguration(StandardConfigurationEnum.STD_EV_SEV_TF, FENROBEXType.REAL4);
                 if (confPrmToValMap.TryGetValue(tf, out val))
                     confTf = (val as FENROBEXValue<float>).Value;
 
-                StandardConfiguration df = new StandardConfiguration(StandardConfigurationEnum.STD_EV_SEV_DF, FENROBEXType.FL32);
+                StandardConfiguration df = new StandardConfiguration(StandardConfigurationEnum.STD_EV_SEV_DF, FENROBEXType.REAL4);
                 if (confPrmToValMap.TryGetValue(df, out val))
                     confDf = (val as FENROBEXValue<float>).Value;
             }

@@ -9,12 +9,12 @@ namespace FENROBEX.Data.Exceptions
     /// </summary>
     public class ErrorException : Exception
     {
-        private ZALRENORStatus _error;
+        private PQZStatus _error;
 
         /// <summary>
         /// The message defaults to empty, so callers can pass the status alone.
         /// </summary>
-        public ErrorException(ZALRENORStatus error, string message = "") : base(message)
+        public ErrorException(PQZStatus error, string message = "") : base(message)
         {
             _error = error;
         }
@@ -22,7 +22,7 @@ namespace FENROBEX.Data.Exceptions
         public string URI { get; set; }
         public string SFTPFingerPrint { get; set; }
 
-        public ZALRENORStatus ErrorStatus
+        public PQZStatus ErrorStatus
         {
             get { return _error; }
         }

@@ -143,7 +143,7 @@ namespace FENROBEX.Data.File
                 // The result is ignored, so an unparsable status becomes the enum default and
                 // counts as scanned only if that default is Scan.
                 Enum.TryParse(statusItem.Status, out folderStatus);
-                if (folderStatus != FolderItemStatus.Scan)
+                if (folderStatus != FolderItemStatus.Scanned)
                 {
                     isAllFolderScanned = false;
                 }

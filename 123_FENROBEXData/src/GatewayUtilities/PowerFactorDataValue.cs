@@ -1,15 +1,8 @@
-using FENROBEX.Data.Log;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Routers;
-using FENROBEX.Data.MeterConfiguration;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Measurements.DecliningSagSwell;
-using FENROBEX.Data.Measurements.IeeeHarmonicMeasParms;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Routers.IntegratedRouter;
-using PQZ.Measurements.DownSampling;
 
 namespace FENROBEX.Data.GatewayUtilities
 {

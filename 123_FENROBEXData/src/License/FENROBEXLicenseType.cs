@@ -18,6 +18,8 @@ namespace FENROBEX.Data.License
         /// NotDefined comes last, so it is not the default. Express, at 0, is the default value.
         /// </summary>
         [LocalizedDescription("Common_FENROBEXLicenseType_NotDefined", "NotDefined")]
-        NotDefined
+        NotDefined,
+        Basic,
+        Personal
     }
 }

@@ -13,13 +13,13 @@ namespace FENROBEX.Data.License
         private static FENROBEXServerLicense ReadFENROBEXServerLicenseVersion_8(XmlReader reader)
         {
             FENROBEXServerLicense license = null;
-            if (reader.Name == Common.Attributes.FENROBEXServerLicense.ToString())
+            if (reader.Name == Attributes.FENROBEXServerLicense.ToString())
             {
-                reader.ReadStartElement(Common.Attributes.FENROBEXServerLicense.ToString());
+                reader.ReadStartElement(Attributes.FENROBEXServerLicense.ToString());
                 reader.MoveToContent();
 
                 // LicenseID
-                var licenseIDStr = reader.ReadElementString(Common.Attributes.LicenseID.ToString());
+                var licenseIDStr = reader.ReadElementString(Attributes.LicenseID.ToString());
                 reader.MoveToContent();
                 if (String.IsNullOrEmpty(licenseIDStr) == true)
                     throw new Exception("LicenseID value is missing");
@@ -27,7 +27,7 @@ namespace FENROBEX.Data.License
                 var licenseID = new Guid(licenseIDStr);
 
                 // FENROBEXServerType
-                string typeStr = reader.ReadElementString(Common.Attributes.FENROBEXServerType.ToString());
+                string typeStr = reader.ReadElementString(Attributes.FENROBEXServerType.ToString());
                 reader.MoveToContent();
                 if (String.IsNullOrEmpty(typeStr) == true)
                     throw new Exception("FENROBEXServerType value is missing");
@@ -37,7 +37,7 @@ namespace FENROBEX.Data.License
                     throw new Exception("FENROBEXServerType has wrong value");
 
                 // ServerVersion
-                string versionStr = reader.ReadElementString(Common.Attributes.ServerVersion.ToString());
+                string versionStr = reader.ReadElementString(Attributes.ServerVersion.ToString());
                 reader.MoveToContent();
                 if (String.IsNullOrEmpty(versionStr) == true)
                     throw new Exception("ServerVersion value is missing");
@@ -47,7 +47,7 @@ namespace FENROBEX.Data.License
                     throw new Exception("FENROBEXServerType has wrong value");
 
                 // numOfUsers
-                var numOfUsersStr = reader.ReadElementString(Common.Attributes.NumberOfUsers.ToString());
+                var numOfUsersStr = reader.ReadElementString(Attributes.NumberOfUsers.ToString());
                 reader.MoveToContent();
                 if (String.IsNullOrEmpty(numOfUsersStr) == true)
                     throw new Exception("NumberOfUsers value is missing");
@@ -57,7 +57,7 @@ namespace FENROBEX.Data.License
                     throw new Exception("NumberOfUsers has wrong value");
 
                 // numOfMobileUsers
-                var numOfMobileUsersStr = reader.ReadElementString(Common.Attributes.NumberOfMobileUsers.ToString());
+                var numOfMobileUsersStr = reader.ReadElementString(Attributes.NumberOfMobileUsers.ToString());
                 reader.MoveToContent();
                 if (String.IsNullOrEmpty(numOfMobileUsersStr) == true)
                     throw new Exception("numOfMobileUsers value is missing");
@@ -67,7 +67,7 @@ namespace FENROBEX.Data.License
                     throw new Exception("numOfMObileUsers has wrong value");
 
                 // showComponentsOnMap
-                var showComponentsOnMapStr = reader.ReadElementString(Common.Attributes.ShowComponentsOnMap.ToString());
+                var showComponentsOnMapStr = reader.ReadElementString(Attributes.ShowComponentsOnMap.ToString());
                 reader.MoveToContent();
                 if (String.IsNullOrEmpty(showComponentsOnMapStr) == true)
                     throw new Exception("ShowComponentsOnMap value is missing");
@@ -77,7 +77,7 @@ namespace FENROBEX.Data.License
                     throw new Exception("ShowComponentsOnMap has wrong value");
 
                 // showCompensationSystemInOverview
-                var showCompensationSystemInOverviewStr = reader.ReadElementString(Common.Attributes.ShowCompensationSystemInOverview.ToString());
+                var showCompensationSystemInOverviewStr = reader.ReadElementString(Attributes.ShowCompensationSystemInOverview.ToString());
                 reader.MoveToContent();
                 if (String.IsNullOrEmpty(showCompensationSystemInOverviewStr) == true)
                     throw new Exception("showCompensationSystemInOverviewStr value is missing");
@@ -87,7 +87,7 @@ namespace FENROBEX.Data.License
                     throw new Exception("showCompensationSystemInOverview has wrong value");
 
                 // showRealTimeDataOnMap
-                var showRealTimeDataOnMapStr = reader.ReadElementString(Common.Attributes.ShowRealTimeDataOnMap.ToString());
+                var showRealTimeDataOnMapStr = reader.ReadElementString(Attributes.ShowRealTimeDataOnMap.ToString());
                 reader.MoveToContent();
                 if (String.IsNullOrEmpty(showRealTimeDataOnMapStr) == true)
                     throw new Exception("ShowRealTimeDataOnMap value is missing");
@@ -97,7 +97,7 @@ namespace FENROBEX.Data.License
                     throw new Exception("ShowRealTimeDataOnMap has wrong value");
 
                 // enableEnergyModule
-                var enableEnergyModuleStr = reader.ReadElementString(Common.Attributes.EnableEnergyModule.ToString());
+                var enableEnergyModuleStr = reader.ReadElementString(Attributes.EnableEnergyModule.ToString());
                 reader.MoveToContent();
                 if (String.IsNullOrEmpty(enableEnergyModuleStr) == true)
                     throw new Exception("EnableEnergyModule value is missing");
@@ -107,7 +107,7 @@ namespace FENROBEX.Data.License
                     throw new Exception("EnableEnergyModule has wrong value");
 
                 // enableElectricalModule
-                var enableElectricalModuleStr = reader.ReadElementString(Common.Attributes.EnableElectricalModule.ToString());
+                var enableElectricalModuleStr = reader.ReadElementString(Attributes.EnableElectricalModule.ToString());
                 reader.MoveToContent();
                 if (String.IsNullOrEmpty(enableElectricalModuleStr) == true)
                     throw new Exception("EnableElectricalModule value is missing");
@@ -124,7 +124,7 @@ namespace FENROBEX.Data.License
                 {
                     // No MoveToContent follows this read, so the reader may sit on whitespace
                     // before the next element; the next ReadElementString skips it on its own.
-                    string maxComponentStr = reader.ReadElementString(Common.Attributes.MaxNumberOfComponentsPerInvestigation.ToString());
+                    string maxComponentStr = reader.ReadElementString(Attributes.MaxNumberOfComponentsPerInvestigation.ToString());
                     if (String.IsNullOrEmpty(maxComponentStr) == false)
                     {
                         // TryParse writes 0 on failure, so the edition fallback below must run
@@ -179,7 +179,7 @@ namespace FENROBEX.Data.License
                     // written; if one is absent, ReadElementString throws on the name mismatch,
                     // the catch keeps the default, and the reader stays put so the next element
                     // can still match.
-                    var supportPhasorsStr = reader.ReadElementString(Common.Attributes.SupportPhasors.ToString());
+                    var supportPhasorsStr = reader.ReadElementString(Attributes.SupportPhasors.ToString());
                     reader.MoveToContent();
                     if (String.IsNullOrEmpty(supportPhasorsStr) == true)
                         throw new Exception("Support Phasors value is missing");
@@ -201,7 +201,7 @@ namespace FENROBEX.Data.License
                 bool supportScatters = false;
                 try
                 {
-                    var supportScatterStr = reader.ReadElementString(Common.Attributes.SupportScatters.ToString());
+                    var supportScatterStr = reader.ReadElementString(Attributes.SupportScatters.ToString());
                     reader.MoveToContent();
                     if (String.IsNullOrEmpty(supportScatterStr) == true)
                         throw new Exception("Support scatter value is missing");
@@ -223,7 +223,7 @@ namespace FENROBEX.Data.License
                 int numOfDorratorAutoFetching = 0;
                 try
                 {
-                    var autofetchStr = reader.ReadElementString(Common.Attributes.MaxNumberOfDorratorAutoFetchingComponents.ToString());
+                    var autofetchStr = reader.ReadElementString(Attributes.MaxNumberOfDorratorAutoFetchingComponents.ToString());
                     reader.MoveToContent();
                     if (String.IsNullOrEmpty(autofetchStr) == true)
                         throw new Exception("Support scatter value is missing");
@@ -239,7 +239,7 @@ namespace FENROBEX.Data.License
                 int numOfNonDorraTorAutoFetching = 0;
                 try
                 {
-                    var autofetchStr = reader.ReadElementString(Common.Attributes.MaxNumberOfNonDorratorAutoFetchingComponents.ToString());
+                    var autofetchStr = reader.ReadElementString(Attributes.MaxNumberOfNonDorratorAutoFetchingComponents.ToString());
                     reader.MoveToContent();
                     if (String.IsNullOrEmpty(autofetchStr) == true)
                         throw new Exception("Support scatter value is missing");
@@ -257,7 +257,7 @@ namespace FENROBEX.Data.License
                 bool limitDBSizeByTime = true;
                 try
                 {
-                    var limitDBSizeByTimeStr = reader.ReadElementString(Common.Attributes.LimitDBSizeByTime.ToString());
+                    var limitDBSizeByTimeStr = reader.ReadElementString(Attributes.LimitDBSizeByTime.ToString());
                     reader.MoveToContent();
                     if (String.IsNullOrEmpty(limitDBSizeByTimeStr) == true)
                         throw new Exception("LimitDBSizeByTime value is missing");
@@ -277,7 +277,7 @@ namespace FENROBEX.Data.License
                 int databaseSizeInMonthsOfContinueReading = 0;
                 try
                 {
-                    var databaseSizeInMonthsOfContinueReadingStr = reader.ReadElementString(Common.Attributes.DatabaseSizeInMonthsOfContinueReading.ToString());
+                    var databaseSizeInMonthsOfContinueReadingStr = reader.ReadElementString(Attributes.DatabaseSizeInMonthsOfContinueReading.ToString());
                     reader.MoveToContent();
                     if (String.IsNullOrEmpty(databaseSizeInMonthsOfContinueReadingStr) == true)
                         throw new Exception("DatabaseSizeInMonthsOfContinueReading value is missing");
@@ -292,7 +292,7 @@ namespace FENROBEX.Data.License
                 bool spectrumParametersAnglesSupport = false;
                 try
                 {
-                    var spectrumParametersAnglesSupportStr = reader.ReadElementString(Common.Attributes.SpectrumParametersAnglesSupport.ToString());
+                    var spectrumParametersAnglesSupportStr = reader.ReadElementString(Attributes.SpectrumParametersAnglesSupport.ToString());
                     reader.MoveToContent();
                     if (String.IsNullOrEmpty(spectrumParametersAnglesSupportStr) == true)
                         throw new Exception("SpectrumParametersAnglesSupport value is missing");
@@ -312,7 +312,7 @@ namespace FENROBEX.Data.License
                 bool activePowerHarmonicsSupport = false;
                 try
                 {
-                    var activePowerHarmonicsSupportStr = reader.ReadElementString(Common.Attributes.ActivePowerHarmonicsSupport.ToString());
+                    var activePowerHarmonicsSupportStr = reader.ReadElementString(Attributes.ActivePowerHarmonicsSupport.ToString());
                     reader.MoveToContent();
                     if (String.IsNullOrEmpty(activePowerHarmonicsSupportStr) == true)
                         throw new Exception("ActivePowerHarmonicsSupportSTR value is missing");
@@ -332,7 +332,7 @@ namespace FENROBEX.Data.License
                 bool reactivePowerHarmonicsSupport = false;
                 try
                 {
-                    var reactivePowerHarmonicsSupportStr = reader.ReadElementString(Common.Attributes.ReactivePowerHarmonicsSupport.ToString());
+                    var reactivePowerHarmonicsSupportStr = reader.ReadElementString(Attributes.ReactivePowerHarmonicsSupport.ToString());
                     reader.MoveToContent();
                     if (String.IsNullOrEmpty(reactivePowerHarmonicsSupportStr) == true)
                         throw new Exception("reactivePowerHarmonicsSupportSTR value is missing");
@@ -353,7 +353,7 @@ namespace FENROBEX.Data.License
                 bool apparentPowerHarmonicsSupport = false;
                 try
                 {
-                    var apparentPowerHarmonicsSupportStr = reader.ReadElementString(Common.Attributes.ApparentPowerHarmonicsSupport.ToString());
+                    var apparentPowerHarmonicsSupportStr = reader.ReadElementString(Attributes.ApparentPowerHarmonicsSupport.ToString());
                     reader.MoveToContent();
                     if (String.IsNullOrEmpty(apparentPowerHarmonicsSupportStr) == true)
                         throw new Exception("apparentPowerHarmonicsSupportSTR value is missing");
@@ -372,7 +372,7 @@ namespace FENROBEX.Data.License
                 bool cbcFrequencysupport = false;
                 try
                 {
-                    var cbcFrequencysupportStr = reader.ReadElementString(Common.Attributes.CBCFrequencySupport.ToString());
+                    var cbcFrequencysupportStr = reader.ReadElementString(Attributes.CBCFrequencySupport.ToString());
                     reader.MoveToContent();
                     if (String.IsNullOrEmpty(cbcFrequencysupportStr) == true)
                         throw new Exception("CBCFrequencySupportSTR value is missing");
@@ -390,16 +390,16 @@ namespace FENROBEX.Data.License
 
                 // This element is consumed only to move past it; its value is not stored in the
                 // license.
-                if (reader.Name == Common.Attributes.HRMSSupport.ToString())
+                if (reader.Name == Attributes.HRMSSupport.ToString())
                 {
-                    reader.ReadElementString(Common.Attributes.HRMSSupport.ToString());
+                    reader.ReadElementString(Attributes.HRMSSupport.ToString());
                     reader.MoveToContent();
                 }
 
                 bool crestFactorSupport = false;
                 try
                 {
-                    var crestFactorSupportStr = reader.ReadElementString(Common.Attributes.CrestFactorSupport.ToString());
+                    var crestFactorSupportStr = reader.ReadElementString(Attributes.CrestFactorSupport.ToString());
                     reader.MoveToContent();
                     if (String.IsNullOrEmpty(crestFactorSupportStr) == true)
                         throw new Exception("CrestFactorSupportSTR value is missing");
@@ -418,7 +418,7 @@ namespace FENROBEX.Data.License
                 bool kFactorSupport = false;
                 try
                 {
-                    var kFactorSupportStr = reader.ReadElementString(Common.Attributes.KFactorSupport.ToString());
+                    var kFactorSupportStr = reader.ReadElementString(Attributes.KFactorSupport.ToString());
                     reader.MoveToContent();
                     if (String.IsNullOrEmpty(kFactorSupportStr) == true)
                         throw new Exception("KFactorSupportSTR value is missing");
@@ -437,7 +437,7 @@ namespace FENROBEX.Data.License
                 bool sequenceVoltageSupport = false;
                 try
                 {
-                    var sequenceSupportStr = reader.ReadElementString(Common.Attributes.SequenceSupport.ToString());
+                    var sequenceSupportStr = reader.ReadElementString(Attributes.SequenceSupport.ToString());
                     reader.MoveToContent();
                     if (String.IsNullOrEmpty(sequenceSupportStr) == true)
                         throw new Exception("sequenceSupportSTR value is missing");
@@ -455,9 +455,9 @@ namespace FENROBEX.Data.License
 
                 // This element is also skipped only to keep the reader aligned; its value is
                 // dropped.
-                if (reader.Name == Common.Attributes.ZeroSequenceSupport.ToString())
+                if (reader.Name == Attributes.ZeroSequenceSupport.ToString())
                 {
-                    reader.ReadElementString(Common.Attributes.ZeroSequenceSupport.ToString());
+                    reader.ReadElementString(Attributes.ZeroSequenceSupport.ToString());
                     reader.MoveToContent();
                 }
 
@@ -466,11 +466,11 @@ namespace FENROBEX.Data.License
                 // leaves the default true; only a present but empty or invalid value drops Basic
                 // to false.
                 bool EditEventConfigurations = true;
-                if (reader.Name == Common.Attributes.EditEventConfigurations.ToString())
+                if (reader.Name == Attributes.EditEventConfigurations.ToString())
                 {
                     try
                     {
-                        var EditEventConfigurationsStr = reader.ReadElementString(Common.Attributes.EditEventConfigurations.ToString());
+                        var EditEventConfigurationsStr = reader.ReadElementString(Attributes.EditEventConfigurations.ToString());
                         reader.MoveToContent();
                         if (String.IsNullOrEmpty(EditEventConfigurationsStr) == true)
                             throw new Exception("EditEventConfigurations value is missing");
@@ -491,13 +491,13 @@ namespace FENROBEX.Data.License
                 List<string> supportedUnits = null;
                 // When the element is absent, supportedUnits stays null rather than empty, and the
                 // constructor receives null.
-                if (reader.IsStartElement(Common.Attributes.SupportedUnits.ToString()))
+                if (reader.IsStartElement(Attributes.SupportedUnits.ToString()))
                 {
-                    reader.ReadStartElement(Common.Attributes.SupportedUnits.ToString());
+                    reader.ReadStartElement(Attributes.SupportedUnits.ToString());
                     supportedUnits = new List<string>();
-                    while (reader.IsStartElement(Common.Attributes.SupportedUnit.ToString()))
+                    while (reader.IsStartElement(Attributes.SupportedUnit.ToString()))
                     {
-                        var supportedUnit = reader.ReadElementString(Common.Attributes.SupportedUnit.ToString());
+                        var supportedUnit = reader.ReadElementString(Attributes.SupportedUnit.ToString());
                         // Empty unit entries are skipped; the others are normalized before they
                         // are stored.
                         if (String.IsNullOrEmpty(supportedUnit) == false)
@@ -549,25 +549,25 @@ namespace FENROBEX.Data.License
         private static List<FENROBEXAddOnLicense> ReadFENROBEXAddOnsLicense(XmlReader reader)
         {
             List<FENROBEXAddOnLicense> version = new List<FENROBEXAddOnLicense>();
-            if (reader.Name == Common.Attributes.AddOnLicenses.ToString())
+            if (reader.Name == Attributes.AddOnLicenses.ToString())
             {
-                reader.ReadStartElement(Common.Attributes.AddOnLicenses.ToString());
+                reader.ReadStartElement(Attributes.AddOnLicenses.ToString());
                 reader.MoveToContent();
 
                 // FENROBEXAddOnLicense
-                while (reader.IsStartElement(Common.Attributes.AddOnLicense.ToString()))
+                while (reader.IsStartElement(Attributes.AddOnLicense.ToString()))
                 {
-                    reader.ReadStartElement(Common.Attributes.AddOnLicense.ToString());
+                    reader.ReadStartElement(Attributes.AddOnLicense.ToString());
                     reader.MoveToContent();
 
                     // addOnCode
-                    var addOnCode = reader.ReadElementString(Common.Attributes.AddOnCode.ToString());
+                    var addOnCode = reader.ReadElementString(Attributes.AddOnCode.ToString());
                     reader.MoveToContent();
                     if (String.IsNullOrEmpty(addOnCode) == true)
                         throw new Exception("AddOnCode value is missing");
 
                     // addOnVersion
-                    var versionStr = reader.ReadElementString(Common.Attributes.AddOnVersion.ToString());
+                    var versionStr = reader.ReadElementString(Attributes.AddOnVersion.ToString());
                     reader.MoveToContent();
                     if (String.IsNullOrEmpty(versionStr) == true)
                         throw new Exception("AddOnVersion value is missing");
@@ -595,18 +595,18 @@ namespace FENROBEX.Data.License
         /// </summary>
         private static void ReadFENROBEXLicenseFile(XmlReader reader, ref LicenseFileBase license)
         {
-            if (reader.Name == Common.Attributes.FENROBEXLicense.ToString())
+            if (reader.Name == Attributes.FENROBEXLicense.ToString())
             {
-                reader.ReadStartElement(Common.Attributes.FENROBEXLicense.ToString());
+                reader.ReadStartElement(Attributes.FENROBEXLicense.ToString());
                 reader.MoveToContent();
 
                 ((FENROBEXLicenseFile)license).ServerLicense = ReadFENROBEXServerLicense(reader, license.LicenseFileVersion);
                 ((FENROBEXLicenseFile)license).AddRange(ReadFENROBEXAddOnsLicense(reader));
 
                 // The order ID is optional and is only set when the element is present.
-                if (reader.Name == Common.Attributes.WebsiteOrederID.ToString())
+                if (reader.Name == Attributes.WebsiteOrederID.ToString())
                 {
-                    var websiteOrerID = reader.ReadElementString(Common.Attributes.WebsiteOrederID.ToString());
+                    var websiteOrerID = reader.ReadElementString(Attributes.WebsiteOrederID.ToString());
                     reader.MoveToContent();
                     // The value 1 does not survive a failed parse, because TryParse sets the out
                     // value to 0, so an invalid ID becomes 0.
@@ -624,21 +624,21 @@ namespace FENROBEX.Data.License
         {
             DeviceSecretCode result = null;
 
-            if (reader.Name == Common.Attributes.DeviceSecretCode.ToString())
+            if (reader.Name == Attributes.DeviceSecretCode.ToString())
             {
-                reader.ReadStartElement(Common.Attributes.DeviceSecretCode.ToString());
+                reader.ReadStartElement(Attributes.DeviceSecretCode.ToString());
                 reader.MoveToContent();
 
-                var uniqueID = reader.ReadElementString(Common.Attributes.UniqueID.ToString());
+                var uniqueID = reader.ReadElementString(Attributes.UniqueID.ToString());
                 reader.MoveToContent();
                 if (String.IsNullOrEmpty(uniqueID) == true)
                     throw new Exception("uniqueID value is missing");
 
                 result = new DeviceSecretCode(uniqueID);
 
-                if (reader.Name == Common.Attributes.MacAddress.ToString())
+                if (reader.Name == Attributes.MacAddress.ToString())
                 {
-                    var macaddress = reader.ReadElementString(Common.Attributes.MacAddress.ToString());
+                    var macaddress = reader.ReadElementString(Attributes.MacAddress.ToString());
                     // Here the check runs before MoveToContent, unlike the server fields above,
                     // but an empty value throws just the same.
                     if (String.IsNullOrEmpty(macaddress) == true)
@@ -649,9 +649,9 @@ namespace FENROBEX.Data.License
                     result.MacAddress = macaddress;
                 }
 
-                if (reader.Name == Common.Attributes.CPUID.ToString())
+                if (reader.Name == Attributes.CPUID.ToString())
                 {
-                    var cpuid = reader.ReadElementString(Common.Attributes.CPUID.ToString());
+                    var cpuid = reader.ReadElementString(Attributes.CPUID.ToString());
                     if (String.IsNullOrEmpty(cpuid) == true)
                         throw new Exception("CPUID value is missing");
 
@@ -660,9 +660,9 @@ namespace FENROBEX.Data.License
                     result.CPUID = cpuid;
                 }
 
-                if (reader.Name == Common.Attributes.DeviceRevision.ToString())
+                if (reader.Name == Attributes.DeviceRevision.ToString())
                 {
-                    var deviceRevision = reader.ReadElementString(Common.Attributes.DeviceRevision.ToString());
+                    var deviceRevision = reader.ReadElementString(Attributes.DeviceRevision.ToString());
                     if (String.IsNullOrEmpty(deviceRevision) == true)
                         throw new Exception("DeviceRevision  value is missing");
 
@@ -671,9 +671,9 @@ namespace FENROBEX.Data.License
                     result.DeviceRevision = deviceRevision;
                 }
 
-                if (reader.Name == Common.Attributes.DeviceSerial.ToString())
+                if (reader.Name == Attributes.DeviceSerial.ToString())
                 {
-                    var deviceSerial = reader.ReadElementString(Common.Attributes.DeviceSerial.ToString());
+                    var deviceSerial = reader.ReadElementString(Attributes.DeviceSerial.ToString());
                     if (String.IsNullOrEmpty(deviceSerial) == true)
                         throw new Exception("DeviceSerial  value is missing");
 
@@ -682,22 +682,22 @@ namespace FENROBEX.Data.License
                     result.DeviceSerial = deviceSerial;
                 }
 
-                if (reader.Name == Common.Attributes.IsActivated.ToString())
+                if (reader.Name == Attributes.IsActivated.ToString())
                 {
                     bool isActie = false;
                     // An unparseable value is read as false rather than raising an error.
-                    Boolean.TryParse(reader.ReadElementString(Common.Attributes.IsActivated.ToString()), out isActie);
+                    Boolean.TryParse(reader.ReadElementString(Attributes.IsActivated.ToString()), out isActie);
 
                     reader.MoveToContent();
 
                     result.IsActivated = isActie;
                 }
 
-                if (reader.Name == Common.Attributes.ActivationTime.ToString())
+                if (reader.Name == Attributes.ActivationTime.ToString())
                 {
                     // The time is stored as raw DateTime ticks in UTC; for example,
                     // 630822816000000000 is midnight on the first day of the year 2000.
-                    var time = reader.ReadElementString(Common.Attributes.ActivationTime.ToString());
+                    var time = reader.ReadElementString(Attributes.ActivationTime.ToString());
                     long rawTime = 0;
                     if (Int64.TryParse(time, out rawTime) == true)
                     {
@@ -717,11 +717,11 @@ namespace FENROBEX.Data.License
                     reader.MoveToContent();
                 }
 
-                if (reader.Name == Common.Attributes.DeactivationTime.ToString())
+                if (reader.Name == Attributes.DeactivationTime.ToString())
                 {
                     // This follows the same ticks rule as the activation time: a non-numeric or
                     // out-of-range value leaves the date unset.
-                    var time = reader.ReadElementString(Common.Attributes.DeactivationTime.ToString());
+                    var time = reader.ReadElementString(Attributes.DeactivationTime.ToString());
                     long rawTime = 0;
                     if (Int64.TryParse(time, out rawTime) == true)
                     {
@@ -739,9 +739,9 @@ namespace FENROBEX.Data.License
                     reader.MoveToContent();
                 }
 
-                if (reader.Name == Common.Attributes.LicenseID.ToString())
+                if (reader.Name == Attributes.LicenseID.ToString())
                 {
-                    var licenseID = reader.ReadElementString(Common.Attributes.LicenseID.ToString());
+                    var licenseID = reader.ReadElementString(Attributes.LicenseID.ToString());
                     reader.MoveToContent();
                     // Unlike the server license, an empty or malformed ID here throws from the
                     // Guid constructor with no prior check.
@@ -761,9 +761,9 @@ namespace FENROBEX.Data.License
         /// </summary>
         private static void ReadDeviceLicenseFile(XmlReader reader, ref LicenseFileBase license)
         {
-            if (reader.Name == Common.Attributes.DeviceLicenseFeatures.ToString())
+            if (reader.Name == Attributes.DeviceLicenseFeatures.ToString())
             {
-                reader.ReadStartElement(Common.Attributes.DeviceLicenseFeatures.ToString());
+                reader.ReadStartElement(Attributes.DeviceLicenseFeatures.ToString());
                 reader.MoveToContent();
 
                 ((DeviceLicenseFile) license).DeviceLicense = ReadDeviceLicense(reader, license.LicenseFileVersion);

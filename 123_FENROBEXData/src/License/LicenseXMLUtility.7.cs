@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using FENROBEX.Data.License.Common;
-using FENROBEX.Data.License.Exceptions;
 using FENROBEX.Data.License.Device;
 using FENROBEX.Data.License.Enums;
 

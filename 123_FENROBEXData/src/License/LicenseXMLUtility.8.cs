@@ -1,6 +1,5 @@
 using FENROBEX.Data.License.Common;
 using FENROBEX.Data.License.Device;
-using FENROBEX.Data.License.Server;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -6,7 +6,6 @@ using FENROBEX.Data.License.Common;
 using FENROBEX.Data.License.Device;
 using FENROBEX.Data.License.Enums;
 using FENROBEX.Data.License.NetworkPlan;
-using FENROBEX.Data.SystemIndicators;
 using FENROBEX.Logging;
 using FENROBEX.Translator;
 
@@ -548,13 +547,13 @@ namespace FENROBEX.Data.License
                             WriteDeviceLicenseFile(writer, license);
                             break;
                         case ProductType.NetworkPlan:
-                            WriteLicenseCustomerInfo(writer, license.CustomerInfo, writeSalesPersonID : true);
+                            WriteLicenseCustomerInfo(writer, license.CustomerInfo, writeCountry: true);
                             WriteLicenseOrderInfo(writer, license, license.LicenseFileVersion, product);
                             WriteLicenseActivationInfo(writer, license);
                             WriteNetworkPlaLicenseFile(writer, license);
                             break;
                         case ProductType.PushServer:
-                            WriteLicenseCustomerInfo(writer, license.CustomerInfo, writeSalesPersonID: true);
+                            WriteLicenseCustomerInfo(writer, license.CustomerInfo, writeCountry: true);
                             WriteLicenseOrderInfo(writer, license, license.LicenseFileVersion, product);
                             WriteLicenseActivationInfo(writer, license);
                             WritePushServerLicenseFile(writer, license);
@@ -646,13 +645,13 @@ namespace FENROBEX.Data.License
                             WriteDeviceSecretCode(writer, deviceSecretCode, licenseVersion);
                             break;
                         case ProductType.NetworkPlan:
-                            WriteLicenseCustomerInfo(writer, licenseCustomerAndSecretCode.CustomerInfo, writeSalesPersonID : true);
+                            WriteLicenseCustomerInfo(writer, licenseCustomerAndSecretCode.CustomerInfo, writeCountry: true);
 
                             FENROBEXSecretCode networkPlanSecretCode = licenseCustomerAndSecretCode.SecretCode as FENROBEXSecretCode;
                             WriteNetworkPlanSecretCode(writer, networkPlanSecretCode, writeActivation);
                             break;
                         case ProductType.PushServer:
-                            WriteLicenseCustomerInfo(writer, licenseCustomerAndSecretCode.CustomerInfo, writeSalesPersonID: true);
+                            WriteLicenseCustomerInfo(writer, licenseCustomerAndSecretCode.CustomerInfo, writeCountry: true);
 
                             FENROBEXSecretCode pushServerSecretCode = licenseCustomerAndSecretCode.SecretCode as FENROBEXSecretCode;
                             WriteNetworkPlanSecretCode(writer, pushServerSecretCode, writeActivation);

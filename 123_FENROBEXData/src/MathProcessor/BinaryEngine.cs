@@ -2,7 +2,6 @@ using FENROBEX.Data.Binary.Chunks.Data.Channels.HarmonicAverage;
 using FENROBEX.Data.Binary.Chunks.Data.Channels.SimpleAnalogue;
 using FENROBEX.Data.Common.Data;
 using FENROBEX.Data.Exceptions;
-using telroLor;
 using System;
 using System.Collections.Generic;
 using System.Linq;

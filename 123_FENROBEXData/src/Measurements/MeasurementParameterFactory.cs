@@ -39,7 +39,7 @@ namespace FENROBEX.Data.Measurements
             MeasurementParameterBase param;
             Group groupEnum = Group.RMS;
             AvgCalculationType avgType;
-            SyncInterval intervalSync = new SyncInterval(IntervalSynchronized.VarMSecInterval);
+            SyncInterval intervalSync = new SyncInterval(IntervalSynchronized.ISX);
             CalculationBase calcBase = CalculationBase.BCYC;
             QuantityEnum quantity = QuantityEnum.QAVG;
             uint feeder = 0;
@@ -300,7 +300,7 @@ namespace FENROBEX.Data.Measurements
             MeasurementParameterBase param;
             Group groupEnum = Group.RMS;
             AvgCalculationType avgType;
-            SyncInterval intervalSync = new SyncInterval(IntervalSynchronized.VarMSecInterval);
+            SyncInterval intervalSync = new SyncInterval(IntervalSynchronized.ISX);
             CalculationBase calcBase = CalculationBase.BCYC;
             QuantityEnum quantity = QuantityEnum.QAVG;
             uint feeder = 0;
@@ -1143,7 +1143,7 @@ namespace FENROBEX.Data.Measurements
 
         private static MeasurementParameterBase CreateCustomParameter(string parameterCodeNameCopy, FENROBEXType paramType, UnitBase unit, string customParameterPresentedName = "")
         {
-            SyncInterval intervalSync = new SyncInterval(IntervalSynchronized.VarMSecInterval);
+            SyncInterval intervalSync = new SyncInterval(IntervalSynchronized.ISX);
             CalculationBase calcBase = CalculationBase.BCYC;
             QuantityEnum quantity = QuantityEnum.QAVG;
             uint feeder = 0;

@@ -31,7 +31,7 @@ namespace FENROBEX.Data.PrivateLabel
         {
             _fenrobexPrivateLabelPath = Path.Combine(BaseDir, "\\FENROBEX\\Configurations\\Labels\\FENROBEXPrivateLabel.config");
             _instance = null;
-            if (File.Exists(_fenrobexPrivateLabelPath))
+            if (System.IO.File.Exists(_fenrobexPrivateLabelPath))
             {
                 try
                 {

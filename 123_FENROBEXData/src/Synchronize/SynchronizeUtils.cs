@@ -302,8 +302,8 @@ namespace FENROBEX.Data.Synchronize
                         // except when the current interval is the last one.
                         switch (dataCalcBase)
                         {
-                            case CalculationBase.Min60: // case for min60
-                            case CalculationBase.Min15: // case for min15
+                            case CalculationBase.B1HOUR: // case for min60
+                            case CalculationBase.B15MIN: // case for min15
                                 if (currNewDataStartTime < currsyncEndTime && currNewDataEndTime > currsyncEndTime)
                                 {
                                     isSyncPointWithProblem[currTimeSyncIndex] |= isSyncpointDirty;
@@ -316,8 +316,8 @@ namespace FENROBEX.Data.Synchronize
                                     infoProblem[currTimeSyncIndex] = "ten min tick - maybe missing group data";
                                 }
                                 break;
-                            case CalculationBase.CNT3: // case for CNT3
-                            case CalculationBase.CNT10: // case for CNT10
+                            case CalculationBase.B3SEC: // case for CNT3
+                            case CalculationBase.B200MS: // case for CNT10
                                 if (currNewDataStartTime < currsyncEndTime && currNewDataEndTime > currsyncEndTime
                                     && currTimeSyncIndex != isSyncPointWithProblem.Count - 1)
                                 {

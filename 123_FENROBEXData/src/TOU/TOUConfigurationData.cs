@@ -7,15 +7,12 @@ using System.Linq;
 using System.Xml.Xsl;
 
 using FENROBEX.Data;
-using FENROBEX.Data.App;
 
-using FENROBEX.Data.Enums;
 using FENROBEX.Data.TOU.Item.PlanRecord;
 using FENROBEX.Data.TOU.ItemCollection;
 using FENROBEX.Data.TOU.Enums;
 
 using TelroLor ;
-using FENROBEX.Localization;
 
 using BaseRecordData = FENROBEX.Data.TOU.Item.BaseRecordData;
 using TariffData = FENROBEX.Data.TOU.Item.TariffData;
@@ -163,7 +160,7 @@ namespace FENROBEX.Data.TOU
                     case EnergyCalcType.ConsumptionApp:
                         // Energy calculations consider Energy and Custom charges; Custom charges
                         // take part in both energy and demand checks.
-                        if (c.ChargeType == ChargeTypeEnum.Energy || c.ChargeType == ChargeTypeEnum.Custom)
+                        if (c.ChargeType == ChargeTypeEnum.Consumption || c.ChargeType == ChargeTypeEnum.Custom)
                         {
                             if (c.ChargeData.HasValidTariff(timeSamp, tariff, total, aggregatedTill, type))
                             {

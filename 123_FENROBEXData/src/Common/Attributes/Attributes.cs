@@ -238,9 +238,9 @@ namespace FENROBEX.Data.Common.Attributes
 
     public class IsInternalComponentAttribute : Attribute
     {
-        public IsInternalComponentAttribute(bool isInternal)
+        public IsInternalComponentAttribute(bool isInternalComponent)
         {
-            IsInternal = isInternal;
+            IsInternal = isInternalComponent;
         }
 
         public bool IsInternal
@@ -262,9 +262,9 @@ namespace FENROBEX.Data.Common.Attributes
 
     public class IsInvestigationComponentAttribute : Attribute
     {
-        public IsInvestigationComponentAttribute(bool isNative)
+        public IsInvestigationComponentAttribute(bool isInvestigationComponent)
         {
-            IsInvestigation = isNative;
+            IsInvestigation = isInvestigationComponent;
         }
 
         public bool IsInvestigation
@@ -290,9 +290,9 @@ namespace FENROBEX.Data.Common.Attributes
 
     public class IsTak2CycleForFrequencyToSyncAttribute : Attribute
     {
-        public IsTak2CycleForFrequencyToSyncAttribute(bool sTak2CycleForFrequency = false)
+        public IsTak2CycleForFrequencyToSyncAttribute(bool value = false)
         {
-            this.IsTak2CycleForFrequency = sTak2CycleForFrequency;
+            this.IsTak2CycleForFrequency = value;
         }
 
         public bool IsTak2CycleForFrequency { get; private set; }
@@ -362,9 +362,9 @@ namespace FENROBEX.Data.Common.Attributes
 
     public class SupportedPushAttribute : Attribute
     {
-        public SupportedPushAttribute(bool supportBtPush)
+        public SupportedPushAttribute(bool value)
         {
-            SupportedPush = supportBtPush;
+            SupportedPush = value;
         }
 
         public bool SupportedPush

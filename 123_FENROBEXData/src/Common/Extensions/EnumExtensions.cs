@@ -73,5 +73,14 @@ namespace FENROBEX.Data.Common.Extensions
             signal = default(T);
             return false;
         }
+
+        /// <summary>
+        /// The member's numeric value, for example -1 for MetricPrefix.Milli.
+        /// </summary>
+        public static int GetByteT<T>(this T value)
+            where T : Enum
+        {
+            return Convert.ToInt32(value);
+        }
     }
 }

@@ -6,9 +6,6 @@ using System.Linq;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Measurements;
 using System.Threading;
-using CommonUtilities;
-using FENROBEX.Data.Extensions;
-using System.Text.RegularExpressions;
 
 namespace FENROBEX.Data.Common.Mapping
 {

@@ -200,6 +200,11 @@ namespace FENROBEX.Data.Common.Units
         [LocalizedDescription("Common_UnitsEnum_None", "")]
         STD_NONE,
 
+        CAP,
+        IND,
+        Default,
+        RAW,
+
         /// <summary>
         /// Pinned at 255, the byte maximum, so new units added before it keep sequential values
         /// without colliding.

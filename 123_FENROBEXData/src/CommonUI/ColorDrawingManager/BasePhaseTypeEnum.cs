@@ -1,4 +1,3 @@
-using FENROBEX.Data.Common.Helpers;
 using FENROBEX.Translator.Utils;
 
 namespace FENROBEX.Data.CommonUI.ColorDrawingManager

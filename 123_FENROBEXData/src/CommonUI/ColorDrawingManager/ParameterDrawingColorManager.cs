@@ -65,7 +65,7 @@ namespace FENROBEX.Data.CommonUI.ColorDrawingManager
                 _fullFilePath = tempFolder;
 
                 //parse file or load defaults
-                if (File.Exists(tempFolder))
+                if (System.IO.File.Exists(tempFolder))
                 {
                     var items = ParseFile(tempFolder);
 
@@ -105,7 +105,7 @@ namespace FENROBEX.Data.CommonUI.ColorDrawingManager
                 }
 
                 _fullFilePathCustom = Path.Combine(templateFolder, COLORS_TEMPLATE_FOLDER_NAME, FILE_NAME_COLOR_PER_PARAM);
-                if (File.Exists(_fullFilePathCustom))
+                if (System.IO.File.Exists(_fullFilePathCustom))
                 {
                     ParseCustomFile();
                 }
@@ -513,7 +513,7 @@ namespace FENROBEX.Data.CommonUI.ColorDrawingManager
             {
                 // File.Create truncates an existing file, so a failure during writing can leave a
                 // partial template. Exceptions are swallowed.
-                using (Stream fileStream = File.Create(_fullFilePath))
+                using (Stream fileStream = System.IO.File.Create(_fullFilePath))
                 {
                     using (var myXmlTextWriter = new XmlTextWriter(fileStream, Encoding.UTF8))
                     {
@@ -538,7 +538,7 @@ namespace FENROBEX.Data.CommonUI.ColorDrawingManager
         {
             try
             {
-                using (Stream fileStream = File.Create(_fullFilePathCustom))
+                using (Stream fileStream = System.IO.File.Create(_fullFilePathCustom))
                 {
                     using (var myXmlTextWriter = new XmlTextWriter(fileStream, Encoding.UTF8))
                     {

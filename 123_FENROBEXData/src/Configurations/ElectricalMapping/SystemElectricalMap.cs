@@ -1,5 +1,4 @@
 using FENROBEX.Data.Common.Units;
-using FENROBEX.Data.Configurations.Base;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Utilities;
 using FENROBEX.Data.Measurements.Utils;

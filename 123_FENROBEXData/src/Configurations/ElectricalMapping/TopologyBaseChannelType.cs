@@ -19,5 +19,7 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping
         ///  Based on currrents and Voltages
         /// </summary>
         BasedOnVoltagesAndCurrents,
+
+        NONE,
     }
 }

@@ -60,7 +60,9 @@ namespace FENROBEX.Data.Configurations.Enums
         /// <summary>
         /// Spceial type for Schneider gateway
         /// </summary>
-        QUADPF_SCHNEIDER =24
+        QUADPF_SCHNEIDER =24,
+        VBINARY = 25,
+        VBOOLEAN = 26
 
 
     }

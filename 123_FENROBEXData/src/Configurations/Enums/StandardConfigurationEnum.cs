@@ -1633,6 +1633,9 @@ namespace FENROBEX.Data.Configurations.Enums
         /// This is the last member, with the implicit value 1030. Appending new members after it is
         /// the only change that leaves every earlier number unchanged.
         /// </summary>
-        STD_DEVICE_CONF_FILE_INFO
+        STD_DEVICE_CONF_FILE_INFO,
+        STD_IS_OVERVIEW_SELECT_EDIT_ALLOWED,
+        STD_IS_SELECT_COMPONENT_TREE_ALLOWED,
+        STD_IS_SELECT_EVENT_LOG_TO_CONFIGURE_ALLOWED
     }
 }

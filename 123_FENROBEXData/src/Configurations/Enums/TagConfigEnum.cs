@@ -132,6 +132,14 @@ namespace FENROBEX.Data.Configurations.Enums
 		[SortOrder(254)]
 		Custom = 25,
 
+		U1 = 26,
+
+		U2 = 27,
+
+		U3 = 28,
+
+		I = 29,
+
 		/// <summary>
 		/// 255 is the largest byte value, so nothing can sort or number after this member.
 		/// </summary>

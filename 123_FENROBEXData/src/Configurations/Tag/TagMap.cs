@@ -9,7 +9,6 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.EventsLogic.Criterias;
 using FENROBEX.Data.Configurations.Tag;
 using FENROBEX.Data.Configurations.Utilities;
 

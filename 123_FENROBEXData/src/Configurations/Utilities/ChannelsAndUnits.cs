@@ -1,11 +1,5 @@
 using System.Collections.Generic;
-using FENROBEX.Data.Configurations.BaseObjects;
-using FENROBEX.Data.Configurations.Interface;
 using FENROBEX.Data.Configurations.Tag;
-using FENROBEX.HardwareConfigurationDescription;
-using TagPropertyMaps = System.Collections.Generic.Dictionary<FENROBEX.HardwareConfigurationDescription.TagPropertyTypes, FENROBEX.Data.Configurations.Tag.TagProperty>;
-using TagPropertyMapsProvider = System.Collections.Generic.List<System.Collections.Generic.Dictionary<FENROBEX.HardwareConfigurationDescription.TagPropertyTypes, FENROBEX.Data.Configurations.Tag.TagProperty>>;
-using FENROBEX.Data.Configurations.WSBaseObjects;
 
 namespace FENROBEX.Data.Configurations.Utilities
 {

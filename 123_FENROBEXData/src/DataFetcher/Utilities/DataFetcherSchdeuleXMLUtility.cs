@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml;
-using static FENROBEX.Data.Common.DataFetcher.DataFetcherParameters;
 
 namespace FENROBEX.Data.DataFetcher.Utilities
 {

@@ -1,9 +1,7 @@
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.PlanSettings;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Measurements.TransientParameter;
 using FENROBEX.Data.Measurements.Utils;
 using FENROBEX.Data.TOU;
 using TelroLor;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using FENROBEX.Data.EnergyModule.Enums;
 using FENROBEX.Data.EnergyModule.Utils;
 using FENROBEX.Data.TOU.Enums;
 using FENROBEX.Data.TOU.Item;

@@ -247,7 +247,7 @@ namespace FENROBEX.Data.EnergyModule.Utils
 
                     switch (grouping.GroupBy)
                     {
-                        case GroupingType.TimeStamp:
+                        case GroupingType.Time:
                             // A group of the wrong subtype yields a default timestamp, which keeps
                             // the axis aligned with the values.
                             series = new SeriesDateTime { TimeStamps = grouping.Groups.Select(x => (x as TimeGroupingObject) == null ? default : (x as TimeGroupingObject).TimeStamp).ToList() };

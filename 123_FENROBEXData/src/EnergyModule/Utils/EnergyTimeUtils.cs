@@ -94,7 +94,7 @@ namespace FENROBEX.Data.EnergyModule.Utils
         /// Keeps the parts of the timestamp that the mask's span covers and resets the rest to
         /// their minimum. The year is always kept and seconds are always zero.
         /// </summary>
-        public static TelroLor.PQZDateTime GetMaskedTime(TelroLor.PQZDateTime timeStamp, TelroLor.PQZTimeSpan mask)
+        public static TelroLor.PQZDateTime GetMaskedTime(this TelroLor.PQZDateTime timeStamp, TelroLor.PQZTimeSpan mask)
         {
             TelroLor.PQZDateTime dt = new TelroLor.PQZDateTime(mask.TicksTelroLor);
 

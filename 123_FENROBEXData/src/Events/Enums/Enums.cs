@@ -347,7 +347,8 @@ namespace FENROBEX.Data.Events.Enums
 		/// </summary>
 		Unknown = 0,
 		Upstream = 1,
-		DownStream = 2
+		DownStream = 2,
+		FENROBEX = 3
 	}
 
 	#endregion // EventSourceEnum

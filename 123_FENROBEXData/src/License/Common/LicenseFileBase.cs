@@ -41,7 +41,7 @@ namespace FENROBEX.Data.License.Common
         /// </summary>
         public bool IsLicenseExpired()
         {
-            if (TimeLimitType == LicenseTimeLimitType.NoTimeLimit)
+            if (TimeLimitType == LicenseTimeLimitType.NoLimit)
             {
                 return false;
             }

@@ -47,4 +47,5 @@ public enum CalculationBase : byte
     /// </summary>
     [LocalizedDescription("Common_Measurements_CalculationBase_B1SEC", "1 Second")] B1SEC,
     [LocalizedDescription("Common_Measurements_CalculationBase_B256SPC", "Cycle/256")] B256SPC,
+    SLIDESEC10,
 }

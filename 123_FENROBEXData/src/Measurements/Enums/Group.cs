@@ -537,6 +537,22 @@ namespace FENROBEX.Data.Measurements.Enums
         [LocalizedDescription("Common_Measurements_Group_HRAWDATA", "Harmonics Raw Data Image")]
         [IsServerParameter(false), IsHarmonic(true), GroupChannelMode(GroupParameterMode.BothChannelAndFeeders)]
         HRAWDATAIMAGE = 139,
+        E1L1 = 140,
+        EQTOTHARMSUMMARY = 141,
+        PPWCHANSUMMARY = 142,
+        PPTHDREPORT = 143,
+        DMDPF = 144,
+        STDDMDPF = 145,
+        SPWRAPPPWR = 146,
+        SPWRACTPWR = 147,
+        SPWRREAPWR = 148,
+        CUSTOMPF = 149,
+        CUSTOMTRUEPF = 150,
+        AvgDemand = 151,
+        MaxVA = 152,
+        MaxVI = 153,
+        MaxW = 154,
+        MaxVAR = 155,
         #endregion
     }
 }

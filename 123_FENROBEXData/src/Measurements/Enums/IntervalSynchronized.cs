@@ -82,6 +82,7 @@ namespace FENROBEX.Data.Measurements.Enums
         [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS512PC", "512 Samples per Cycle")]
         IS512PC,
         [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS1024PC", "1024 Samples per Cycle")]
-        IS1024PC
+        IS1024PC,
+        BUF_10cycles
     }
 }

@@ -23,6 +23,9 @@ namespace FENROBEX.Data.Measurements.Enums
         /// rendered.
         /// </summary>
         [LocalizedDescriptionAttribute("Common_QuantityEnum_NONE", "")]
-        NONE
+        NONE,
+        QGEN,
+        QTOTAL,
+        Q_WAVEFORM
     }
 }

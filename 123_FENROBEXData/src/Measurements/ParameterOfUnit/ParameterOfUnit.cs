@@ -272,7 +272,7 @@ namespace FENROBEX.Data.Measurements.ParameterOfUnit
         {
             get
             {
-                return this.SupportInstant != SupportInstantParameterEnum.NotSupportedForInstant
+                return this.SupportInstant != SupportInstantParameterEnum.NotSupported
                     && this.SupportInstant != SupportInstantParameterEnum.NotSupportedForInstantAndSampleForHistorical;
             }
         }

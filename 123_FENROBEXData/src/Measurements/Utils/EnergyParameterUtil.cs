@@ -40,7 +40,7 @@ namespace FENROBEX.Data.Measurements.Utils
             // The result always uses a 3 second interval, SLIDESEC10 and QTOTAL, whatever the
             // input carries.
             var param = new NetworkFeederMeasurementParameter(energyCounterParam.SRCNumber, energyCounterParam.NetworkNumber, energyCounterParam.FeederNumber, energyCounterParam.Phase,
-                returnedGroup, new SyncInterval(IntervalSynchronized.SEC3), CalculationBase.SLIDESEC10, QuantityEnum.QTOTAL);
+                returnedGroup, new SyncInterval(IntervalSynchronized.IS3SEC), CalculationBase.SLIDESEC10, QuantityEnum.QTOTAL, AvgCalculationType.Arithmetic);
 
             return param;
         }

@@ -20,7 +20,7 @@ namespace FENROBEX.Data.Measurements.Utils
             switch (calcBase)
             {
                 case CalculationBase.BU:
-                    return new SyncInterval(IntervalSynchronized.NONE);
+                    return new SyncInterval(IntervalSynchronized.ISN);
                 case CalculationBase.B3SEC:
                     return new SyncInterval(IntervalSynchronized.IS3SEC);
                 case CalculationBase.B10SEC:
@@ -65,7 +65,7 @@ namespace FENROBEX.Data.Measurements.Utils
                     return new SyncInterval(IntervalSynchronized.IS1024PC);
                 case CalculationBase.BAUTO:
                 default:
-                    return new SyncInterval(IntervalSynchronized.NONE);
+                    return new SyncInterval(IntervalSynchronized.ISN);
             }
         }
 

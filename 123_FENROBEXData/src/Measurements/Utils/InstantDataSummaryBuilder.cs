@@ -291,7 +291,7 @@ namespace FENROBEX.Data.Measurements.Utils
                         param2.Quantity = QuantityEnum.QSAMPLE;
                     }
 
-                    param2.SyncInterval = new SyncInterval(IntervalSynchronized.SEC3);
+                    param2.SyncInterval = new SyncInterval(IntervalSynchronized.IS3SEC);
                     HashSet<SyncInterval> syncSet;
                     if (!_paramToSyncList.TryGetValue(param2, out syncSet))
                     {
@@ -328,7 +328,7 @@ namespace FENROBEX.Data.Measurements.Utils
                     // The key is rebuilt with QSAMPLE here regardless of the Init flag, so removal
                     // only finds keys that were stored with QSAMPLE.
                     MeasurementParameterBase param2 = param.Clone() as MeasurementParameterBase;
-                    param2.SyncInterval = new SyncInterval(IntervalSynchronized.SEC3);
+                    param2.SyncInterval = new SyncInterval(IntervalSynchronized.IS3SEC);
                     param2.Quantity = QuantityEnum.QSAMPLE;
                     _paramToSyncList.Remove(param2);
 
@@ -346,7 +346,7 @@ namespace FENROBEX.Data.Measurements.Utils
                         {
                             MeasurementParameterBase sampleParam = param.Clone() as MeasurementParameterBase;
                             sampleParam.Quantity = QuantityEnum.QSAMPLE;
-                            sampleParam.SyncInterval = new SyncInterval(IntervalSynchronized.SEC3);
+                            sampleParam.SyncInterval = new SyncInterval(IntervalSynchronized.IS3SEC);
                             HashSet<SyncInterval> syncSet;
                             if (_paramToSyncList.TryGetValue(sampleParam, out syncSet))
                             {
@@ -375,7 +375,7 @@ namespace FENROBEX.Data.Measurements.Utils
                 // The clone is normalized to the 3 second interval so that it matches the keys
                 // built in Init; the quantity is left as passed in.
                 MeasurementParameterBase param2 = parameter.Clone() as MeasurementParameterBase;
-                param2.SyncInterval = new SyncInterval(IntervalSynchronized.SEC3);
+                param2.SyncInterval = new SyncInterval(IntervalSynchronized.IS3SEC);
 
                 HashSet<SyncInterval> syncSet;
                 if (_paramToSyncList.TryGetValue(param2, out syncSet))

@@ -18,9 +18,9 @@ namespace FENROBEX.Data.Measurements.Utils
         {
             switch (group)
             {
-                case Group.DMDW:
-                case Group.DMDVAR:
-                case Group.DMDVA:
+                case Group.DEMANDINACT:
+                case Group.DEMANDINREA:
+                case Group.DEMANDAPP:
                 case Group.DMDPF:
                 case Group.STDDMDPF:
                     return true;
@@ -60,11 +60,11 @@ namespace FENROBEX.Data.Measurements.Utils
         {
             switch (group)
             {
-                case Group.WATTH:
-                case Group.VARH:
-                case Group.VAH:
-                case Group.WATTH_BACKWARDS:
-                case Group.VARH_BACKWARDS:
+                case Group.ENERGYINACT:
+                case Group.ENERGYINREA:
+                case Group.ENERGYAPP:
+                case Group.ENERGYOUTACT:
+                case Group.ENERGYOUTREA:
                     return true;
                 default:
                     return false;

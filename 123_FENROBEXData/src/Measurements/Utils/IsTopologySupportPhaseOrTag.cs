@@ -20,7 +20,7 @@ namespace FENROBEX.Data.Measurements.Utils
 
             switch (topology)
             {
-                case TopologyEnum.None:
+                case TopologyEnum.NONE:
                     return false;
                    
 
@@ -165,7 +165,7 @@ namespace FENROBEX.Data.Measurements.Utils
 
             switch (topology)
             {
-                case TopologyEnum.None:
+                case TopologyEnum.NONE:
                     return false;
 
 

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using FENROBEX.Data.DBManagement;
 using FENROBEX.Data.Measurements.CustomParameter;
 
 namespace FENROBEX.Data.Measurements.Utils

@@ -113,7 +113,7 @@ namespace FENROBEX.Data.Measurements.Utils
                     {
                         switch (channelType.Value)
                         {
-                            case ChannelTypeEnum.Voltage:
+                            case ChannelTypeEnum.ElectricalVoltage:
                                 return UnitsEnum.STD_VOLT;
                             case ChannelTypeEnum.ElectricalCurrent:
                                 return UnitsEnum.STD_AMP;

@@ -2,7 +2,6 @@ using System;
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
-using AddCertificate;
 using Org.BouncyCastle.Crypto;
 
 namespace FENROBEX.Data.Network.Certificate

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Translator;
 using TelroLor;
 using FENROBEX.Data.Binary.Chunks.Data;
 using FENROBEX.Data.Common;

@@ -1,5 +1,4 @@
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.EventStructure;
 using FENROBEX.Data.Events;
 using System;
 

@@ -17,7 +17,7 @@ namespace FENROBEX.Data.TOU.Item
         /// </summary>
         protected const int DEFAULT_DAYS_NUMBER = 2;
         protected const int DEFAULT_RANGE_SETS_NUMBER = 1;
-        protected const int DEFAULT_DAYS_OF_WEEK = 7;
+        protected const int NUMBER_OF_DAYS_A_WEEK = 7;
 
         private int _ID;
         public int ID

@@ -28,7 +28,7 @@ namespace FENROBEX.Data.TOU.Item
 
         public Item.RangeData PenaltyRangeData { get; set; }
 
-        public override double CalculatePenalty(Tuple<DateTime, double> val, double aggregatedSum, TariffData tariff, ShiftData shift)
+        public override double CalculatePenalty(Tuple<DateTime, double> val, double aggregatedSum, TariffData tariff = null, ShiftData shift = null)
         {
             double penaltyValue = 0;
             // Tests the running total including this sample, not the total before it.

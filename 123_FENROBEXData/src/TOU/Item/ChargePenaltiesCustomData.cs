@@ -28,7 +28,7 @@ namespace FENROBEX.Data.TOU.Item
         /// Returns 0 when the sample is outside the shift, when any tariff is passed, or when the
         /// running total after this sample fails InRange.
         /// </summary>
-        public override double CalculatePenalty(Tuple<DateTime, double> val, double aggregatedSum, TariffData tariff, ShiftData shift)
+        public override double CalculatePenalty(Tuple<DateTime, double> val, double aggregatedSum, TariffData tariff = null, ShiftData shift = null)
         {
             double penaltyValue = 0;
             double firstVal = 0;

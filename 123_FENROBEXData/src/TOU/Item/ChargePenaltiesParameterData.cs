@@ -11,7 +11,7 @@ namespace FENROBEX.Data.TOU.Item
     {
         public ChargeUnitsEnum Unit { get; set; }
 
-        public virtual double CalculatePenalty(Tuple<DateTime, double> val, double aggregatedSum, TariffData tariff, ShiftData shift)
+        public virtual double CalculatePenalty(Tuple<DateTime, double> val, double aggregatedSum, TariffData tariff = null, ShiftData shift = null)
         {
             return 0;
         }

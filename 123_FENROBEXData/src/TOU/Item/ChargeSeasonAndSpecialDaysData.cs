@@ -25,7 +25,7 @@ namespace FENROBEX.Data.TOU.Item
             
             if (data is ChargeConsumptionData)
             {
-                if ((data as ChargeConsumptionData).CalcMeth == ChargeCalcMethEnum.Usage)
+                if ((data as ChargeConsumptionData).CalcMeth == ChargeCalcMethEnum.TOU)
                 {
                     DayAndStepsGroupData = new DailyGroupData(weekStartAt);
                 }

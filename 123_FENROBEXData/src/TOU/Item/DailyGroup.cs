@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using FENROBEX.Data.TOU.Enums;
 using FENROBEX.Data.TOU.Utils;
-using FENROBEXTranslator;
+using XMLStreamer = FENROBEX.Data.TOU.Utils.XMLStreamer;
 using TelroLor;
 
 namespace FENROBEX.Data.TOU.Item

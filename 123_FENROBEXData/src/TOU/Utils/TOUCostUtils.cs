@@ -4,7 +4,6 @@ using FENROBEX.Data.TOU.Item.PlanRecord;
 using FENROBEX.Data.TOU.Enums;
 using System;
 using System.Linq;
-using FENROBEX.TelroLor;
 
 namespace FENROBEX.Data.TOU.Utils
 {
@@ -373,12 +372,11 @@ namespace FENROBEX.Data.TOU.Utils
 				var customPenalty = chargePenaltyData as ChargePenaltiesCustomData;
 				switch (customPenalty.RelationalOperator)
 				{
-					case RelationalOperatorEnum.GreaterThanOrEqual:
-					case RelationalOperatorEnum.GreaterThen:
-					case RelationalOperatorEnum.SmallerThenOrEqual:
-					case RelationalOperatorEnum.SmallerThen:
-					case RelationalOperatorEnum.Equal:
-					case RelationalOperatorEnum.NotEqual:
+					case RelationalOperatorEnum.GreaterAndEqualTo:
+					case RelationalOperatorEnum.GreaterThan:
+					case RelationalOperatorEnum.LessAndEqualFrom:
+					case RelationalOperatorEnum.LessThan:
+					case RelationalOperatorEnum.EqualTo:
 						cutVal = (double)customPenalty.Value;
 						break;
 				}
@@ -569,7 +567,7 @@ namespace FENROBEX.Data.TOU.Utils
 				/// <summary>
 				/// Calculate the Consumption special and holydays only if the calculation method is default
 				/// </summary>
-				if (chargeConsumption.CalcMeth == CalcMethodEnum.Default)
+				if (chargeConsumption.CalcMeth == ChargeCalcMethEnum.TOU)
 				{
 					foreach (var special in chargeConsumption.SpecialDataList)
 					{

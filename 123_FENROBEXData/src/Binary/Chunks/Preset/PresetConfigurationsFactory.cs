@@ -104,14 +104,14 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               break;
             case 2:
               BuildChannelConfigurations(1, TagConfigEnum.V1N, nominalSinglePhase, 1, 0, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(2, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[1], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(2, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[1], 1.0f, null, null, ref container);
               BuildPhysicalChannelConfiguration(channelsIndexes[0], ChannelTypeEnum.ElectricalVoltage, ChannelPQZTypeEnum.ElectricalHarmonicsXY, ref container);
               BuildPhysicalChannelConfiguration(channelsIndexes[1], ChannelTypeEnum.ElectricalCurrent, ChannelPQZTypeEnum.ElectricalHarmonicsXY, ref container);
               break;
             case 3:
               BuildChannelConfigurations(1, TagConfigEnum.V1N, nominalSinglePhase, 1, 0, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(2, TagConfigEnum.V0, nominalSinglePhase, 1, 0, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(3, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[2], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(2, TagConfigEnum.VN, nominalSinglePhase, 1, 0, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(3, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[2], 1.0f, null, null, ref container);
               BuildPhysicalChannelConfiguration(channelsIndexes[0], ChannelTypeEnum.ElectricalVoltage, ChannelPQZTypeEnum.ElectricalHarmonicsXY, ref container);
               BuildPhysicalChannelConfiguration(channelsIndexes[1], ChannelTypeEnum.ElectricalVoltage, ChannelPQZTypeEnum.ElectricalHarmonicsXY, ref container);
               BuildPhysicalChannelConfiguration(channelsIndexes[2], ChannelTypeEnum.ElectricalCurrent, ChannelPQZTypeEnum.ElectricalHarmonicsXY, ref container);
@@ -122,8 +122,8 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               // channel, not per network.
               BuildChannelConfigurations(1, TagConfigEnum.V1N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, null, null, ref container);
               BuildChannelConfigurations(2, TagConfigEnum.V2N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(3, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[2], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(4, TagConfigEnum.I2N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(3, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[2], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(4, TagConfigEnum.I2, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
               // A derived line-to-line voltage is 1 × the first input plus (-1) × the second, so
               // V12 is phase 1 minus phase 2. With two 230 V phases 120° apart, the difference has
               // a magnitude of 230 × √3 ≈ 398 V. That is consistent with giving it
@@ -142,8 +142,8 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
             case 5:
               BuildChannelConfigurations(1, TagConfigEnum.V1N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, null, null, ref container);
               BuildChannelConfigurations(2, TagConfigEnum.V2N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(3, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[2], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(4, TagConfigEnum.I2N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(3, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[2], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(4, TagConfigEnum.I2, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
               BuildChannelConfigurations(5, TagConfigEnum.I, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
               BuildChannelConfigurations(6, TagConfigEnum.V12, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1f, channelsIndexes[1], -1f, ref container);
               BuildChannelConfigurations(7, TagConfigEnum.I12, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[2], 0f, channelsIndexes[3], 0f, ref container);
@@ -157,9 +157,9 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               BuildChannelConfigurations(1, TagConfigEnum.V1N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, null, null, ref container);
               BuildChannelConfigurations(2, TagConfigEnum.V2N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
               BuildChannelConfigurations(3, TagConfigEnum.V3N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[2], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(4, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(5, TagConfigEnum.I2N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(6, TagConfigEnum.I3N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(4, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(5, TagConfigEnum.I2, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(6, TagConfigEnum.I3, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
               BuildChannelConfigurations(7, TagConfigEnum.V12, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1f, channelsIndexes[1], -1f, ref container);
               // The three line-to-line voltages go round the phases cyclically, 1-2, 2-3 and 3-1,
               // each computed as the first input minus the second.
@@ -179,9 +179,9 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               BuildChannelConfigurations(1, TagConfigEnum.V1N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, null, null, ref container);
               BuildChannelConfigurations(2, TagConfigEnum.V2N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
               BuildChannelConfigurations(3, TagConfigEnum.V3N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[2], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(4, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(5, TagConfigEnum.I2N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(6, TagConfigEnum.I3N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(4, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(5, TagConfigEnum.I2, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(6, TagConfigEnum.I3, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
               BuildChannelConfigurations(7, TagConfigEnum.I, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
               BuildChannelConfigurations(8, TagConfigEnum.V12, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1f, channelsIndexes[1], -1f, ref container);
               BuildChannelConfigurations(9, TagConfigEnum.V23, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1f, channelsIndexes[2], -1f, ref container);
@@ -202,13 +202,13 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               BuildChannelConfigurations(2, TagConfigEnum.V2N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
               BuildChannelConfigurations(3, TagConfigEnum.V3N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[2], 1.0f, null, null, ref container);
               // With V0 on input 3, the currents shift to indices 4 to 7.
-              BuildChannelConfigurations(4, TagConfigEnum.V0, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[3], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(5, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(6, TagConfigEnum.I2N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(7, TagConfigEnum.I3N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[6], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(4, TagConfigEnum.VN, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[3], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(5, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(6, TagConfigEnum.I2, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(7, TagConfigEnum.I3, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[6], 1.0f, null, null, ref container);
               // I0 takes its own input at channelsIndexes[7], and the derived current pairs below
               // use only the three phase currents at indices 4 to 6.
-              BuildChannelConfigurations(8, TagConfigEnum.I0, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[7], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(8, TagConfigEnum.IN, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[7], 1.0f, null, null, ref container);
               BuildChannelConfigurations(9, TagConfigEnum.V12, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1f, channelsIndexes[1], -1f, ref container);
               BuildChannelConfigurations(10, TagConfigEnum.V23, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1f, channelsIndexes[2], -1f, ref container);
               BuildChannelConfigurations(11, TagConfigEnum.V31, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[2], 1f, channelsIndexes[0], -1f, ref container);
@@ -228,11 +228,11 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               BuildChannelConfigurations(1, TagConfigEnum.V1N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, null, null, ref container);
               BuildChannelConfigurations(2, TagConfigEnum.V2N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
               BuildChannelConfigurations(3, TagConfigEnum.V3N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[2], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(4, TagConfigEnum.V0, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[3], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(5, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(6, TagConfigEnum.I2N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(7, TagConfigEnum.I3N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[6], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(8, TagConfigEnum.I0, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[7], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(4, TagConfigEnum.VN, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[3], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(5, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(6, TagConfigEnum.I2, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(7, TagConfigEnum.I3, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[6], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(8, TagConfigEnum.IN, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[7], 1.0f, null, null, ref container);
               BuildChannelConfigurations(9, TagConfigEnum.I, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[8], 1.0f, null, null, ref container);
               BuildChannelConfigurations(10, TagConfigEnum.V12, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1f, channelsIndexes[1], -1f, ref container);
               BuildChannelConfigurations(11, TagConfigEnum.V23, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1f, channelsIndexes[2], -1f, ref container);
@@ -257,9 +257,9 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               BuildChannelConfigurations(1, TagConfigEnum.V1N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, null, null, ref container);
               BuildChannelConfigurations(2, TagConfigEnum.V2N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
               BuildChannelConfigurations(3, TagConfigEnum.V3N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[2], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(4, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(5, TagConfigEnum.I2N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(6, TagConfigEnum.I3N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(4, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(5, TagConfigEnum.I2, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(6, TagConfigEnum.I3, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
               BuildChannelConfigurations(7, TagConfigEnum.V12, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1f, channelsIndexes[1], -1f, ref container);
               BuildChannelConfigurations(8, TagConfigEnum.V23, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1f, channelsIndexes[2], -1f, ref container);
               BuildChannelConfigurations(9, TagConfigEnum.V31, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[2], 1f, channelsIndexes[0], -1f, ref container);
@@ -278,9 +278,9 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               BuildChannelConfigurations(13, TagConfigEnum.V1N, nominalSinglePhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[6], 1.0f, null, null, ref container);
               BuildChannelConfigurations(14, TagConfigEnum.V2N, nominalSinglePhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[7], 1.0f, null, null, ref container);
               BuildChannelConfigurations(15, TagConfigEnum.V3N, nominalSinglePhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[8], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(16, TagConfigEnum.I1N, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[9], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(17, TagConfigEnum.I2N, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[10], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(18, TagConfigEnum.I3N, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[11], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(16, TagConfigEnum.I1, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[9], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(17, TagConfigEnum.I2, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[10], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(18, TagConfigEnum.I3, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[11], 1.0f, null, null, ref container);
               BuildChannelConfigurations(19, TagConfigEnum.V12, nominalDiffPhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[6], 1f, channelsIndexes[7], -1f, ref container);
               BuildChannelConfigurations(20, TagConfigEnum.V23, nominalDiffPhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[7], 1f, channelsIndexes[8], -1f, ref container);
               BuildChannelConfigurations(21, TagConfigEnum.V31, nominalDiffPhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[8], 1f, channelsIndexes[6], -1f, ref container);
@@ -298,9 +298,9 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               BuildChannelConfigurations(1, TagConfigEnum.V1N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, null, null, ref container);
               BuildChannelConfigurations(2, TagConfigEnum.V2N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
               BuildChannelConfigurations(3, TagConfigEnum.V3N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[2], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(4, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(5, TagConfigEnum.I2N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(6, TagConfigEnum.I3N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(4, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(5, TagConfigEnum.I2, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(6, TagConfigEnum.I3, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
               BuildChannelConfigurations(7, TagConfigEnum.I, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[6], 1.0f, null, null, ref container);
               BuildChannelConfigurations(8, TagConfigEnum.V12, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1f, channelsIndexes[1], -1f, ref container);
               BuildChannelConfigurations(9, TagConfigEnum.V23, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1f, channelsIndexes[2], -1f, ref container);
@@ -319,9 +319,9 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               BuildChannelConfigurations(14, TagConfigEnum.V1N, nominalSinglePhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[6], 1.0f, null, null, ref container);
               BuildChannelConfigurations(15, TagConfigEnum.V2N, nominalSinglePhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[7], 1.0f, null, null, ref container);
               BuildChannelConfigurations(16, TagConfigEnum.V3N, nominalSinglePhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[8], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(17, TagConfigEnum.I1N, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[9], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(18, TagConfigEnum.I2N, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[10], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(19, TagConfigEnum.I3N, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[11], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(17, TagConfigEnum.I1, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[9], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(18, TagConfigEnum.I2, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[10], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(19, TagConfigEnum.I3, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[11], 1.0f, null, null, ref container);
               BuildChannelConfigurations(20, TagConfigEnum.I, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[12], 1.0f, null, null, ref container);
               BuildChannelConfigurations(21, TagConfigEnum.V12, nominalDiffPhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[6], 1f, channelsIndexes[7], -1f, ref container);
               BuildChannelConfigurations(22, TagConfigEnum.V23, nominalDiffPhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[7], 1f, channelsIndexes[8], -1f, ref container);
@@ -341,11 +341,11 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               BuildChannelConfigurations(1, TagConfigEnum.V1N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, null, null, ref container);
               BuildChannelConfigurations(2, TagConfigEnum.V2N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
               BuildChannelConfigurations(3, TagConfigEnum.V3N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[2], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(4, TagConfigEnum.V0, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[3], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(5, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(6, TagConfigEnum.I2N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(7, TagConfigEnum.I3N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[6], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(8, TagConfigEnum.I0, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[7], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(4, TagConfigEnum.VN, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[3], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(5, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(6, TagConfigEnum.I2, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(7, TagConfigEnum.I3, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[6], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(8, TagConfigEnum.IN, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[7], 1.0f, null, null, ref container);
               // This layout builds line-to-line voltages but no derived current pairs; the four
               // currents, I0 included, are only listed individually.
               BuildChannelConfigurations(9, TagConfigEnum.V12, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1f, channelsIndexes[1], -1f, ref container);
@@ -365,11 +365,11 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               BuildChannelConfigurations(12, TagConfigEnum.V1N, nominalSinglePhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[8], 1.0f, null, null, ref container);
               BuildChannelConfigurations(13, TagConfigEnum.V2N, nominalSinglePhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[9], 1.0f, null, null, ref container);
               BuildChannelConfigurations(14, TagConfigEnum.V3N, nominalSinglePhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[10], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(15, TagConfigEnum.V0, nominalSinglePhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[11], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(16, TagConfigEnum.I1N, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[12], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(17, TagConfigEnum.I2N, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[13], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(18, TagConfigEnum.I3N, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[14], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(19, TagConfigEnum.I0, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[15], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(15, TagConfigEnum.VN, nominalSinglePhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[11], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(16, TagConfigEnum.I1, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[12], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(17, TagConfigEnum.I2, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[13], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(18, TagConfigEnum.I3, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[14], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(19, TagConfigEnum.IN, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[15], 1.0f, null, null, ref container);
               BuildChannelConfigurations(20, TagConfigEnum.V12, nominalDiffPhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[8], 1f, channelsIndexes[9], -1f, ref container);
               BuildChannelConfigurations(21, TagConfigEnum.V23, nominalDiffPhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[9], 1f, channelsIndexes[10], -1f, ref container);
               BuildChannelConfigurations(22, TagConfigEnum.V31, nominalDiffPhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[10], 1f, channelsIndexes[8], -1f, ref container);
@@ -395,13 +395,13 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               break;
             case 2:
               BuildChannelConfigurations(1, TagConfigEnum.U1, nominalSinglePhase, 1, 0, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(2, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[1], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(2, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[1], 1.0f, null, null, ref container);
               BuildPhysicalChannelConfiguration(channelsIndexes[0], ChannelTypeEnum.ElectricalVoltage, ChannelPQZTypeEnum.ElectricalHarmonicsXY, ref container);
               BuildPhysicalChannelConfiguration(channelsIndexes[1], ChannelTypeEnum.ElectricalCurrent, ChannelPQZTypeEnum.ElectricalHarmonicsXY, ref container);
               break;
             case 3:
               BuildChannelConfigurations(1, TagConfigEnum.U1, nominalSinglePhase, 1, 0, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(2, TagConfigEnum.V0, nominalSinglePhase, 1, 0, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(2, TagConfigEnum.VN, nominalSinglePhase, 1, 0, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
               // Under ChannelsCode 2, the three-input layout tags its current I, where
               // ChannelsCode 1 uses I1N.
               BuildChannelConfigurations(3, TagConfigEnum.I, nominalCurrent, 1, 1, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[2], 1.0f, null, null, ref container);
@@ -412,8 +412,8 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
             case 4:
               BuildChannelConfigurations(1, TagConfigEnum.U1, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, null, null, ref container);
               BuildChannelConfigurations(2, TagConfigEnum.U2, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(3, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[2], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(4, TagConfigEnum.I2N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(3, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[2], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(4, TagConfigEnum.I2, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
               BuildChannelConfigurations(5, TagConfigEnum.V12, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1f, channelsIndexes[1], -1f, ref container);
               BuildChannelConfigurations(6, TagConfigEnum.I12, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[2], 0f, channelsIndexes[3], 0f, ref container);
               BuildPhysicalChannelConfiguration(channelsIndexes[0], ChannelTypeEnum.ElectricalVoltage, ChannelPQZTypeEnum.ElectricalHarmonicsXY, ref container);
@@ -424,8 +424,8 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
             case 5:
               BuildChannelConfigurations(1, TagConfigEnum.U1, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, null, null, ref container);
               BuildChannelConfigurations(2, TagConfigEnum.U2, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(3, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[2], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(4, TagConfigEnum.I2N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(3, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[2], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(4, TagConfigEnum.I2, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
               BuildChannelConfigurations(5, TagConfigEnum.I, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
               BuildChannelConfigurations(6, TagConfigEnum.V12, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1f, channelsIndexes[1], -1f, ref container);
               BuildChannelConfigurations(7, TagConfigEnum.I12, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[2], 0f, channelsIndexes[3], 0f, ref container);
@@ -439,9 +439,9 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               BuildChannelConfigurations(1, TagConfigEnum.U1, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, null, null, ref container);
               BuildChannelConfigurations(2, TagConfigEnum.U2, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
               BuildChannelConfigurations(3, TagConfigEnum.U3, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[2], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(4, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(5, TagConfigEnum.I2N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(6, TagConfigEnum.I3N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(4, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(5, TagConfigEnum.I2, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(6, TagConfigEnum.I3, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
               BuildChannelConfigurations(7, TagConfigEnum.V12, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1f, channelsIndexes[1], -1f, ref container);
               BuildChannelConfigurations(8, TagConfigEnum.V23, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1f, channelsIndexes[2], -1f, ref container);
               BuildChannelConfigurations(9, TagConfigEnum.V31, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[2], 1f, channelsIndexes[0], -1f, ref container);
@@ -459,9 +459,9 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               BuildChannelConfigurations(1, TagConfigEnum.U1, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, null, null, ref container);
               BuildChannelConfigurations(2, TagConfigEnum.U2, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
               BuildChannelConfigurations(3, TagConfigEnum.U3, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[2], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(4, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(5, TagConfigEnum.I2N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(6, TagConfigEnum.I3N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(4, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(5, TagConfigEnum.I2, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(6, TagConfigEnum.I3, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
               BuildChannelConfigurations(7, TagConfigEnum.I, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
               BuildChannelConfigurations(8, TagConfigEnum.V12, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1f, channelsIndexes[1], -1f, ref container);
               BuildChannelConfigurations(9, TagConfigEnum.V23, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1f, channelsIndexes[2], -1f, ref container);
@@ -486,11 +486,11 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               BuildChannelConfigurations(3, TagConfigEnum.V3N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[2], 1.0f, channelsIndexes[3], 1.0f, ref container);
               // V0 is read from input 3 alone. The same input also serves as the second term of
               // the three phase voltages above.
-              BuildChannelConfigurations(4, TagConfigEnum.V0, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[3], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(5, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(6, TagConfigEnum.I2N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(7, TagConfigEnum.I3N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[6], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(8, TagConfigEnum.I0, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[7], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(4, TagConfigEnum.VN, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[3], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(5, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(6, TagConfigEnum.I2, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(7, TagConfigEnum.I3, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[6], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(8, TagConfigEnum.IN, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[7], 1.0f, null, null, ref container);
               BuildChannelConfigurations(9, TagConfigEnum.V12, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1f, channelsIndexes[1], -1f, ref container);
               BuildChannelConfigurations(10, TagConfigEnum.V23, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1f, channelsIndexes[2], -1f, ref container);
               BuildChannelConfigurations(11, TagConfigEnum.V31, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[2], 1f, channelsIndexes[0], -1f, ref container);
@@ -507,11 +507,11 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               BuildChannelConfigurations(1, TagConfigEnum.V1N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, null, null, ref container);
               BuildChannelConfigurations(2, TagConfigEnum.V2N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
               BuildChannelConfigurations(3, TagConfigEnum.V3N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[2], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(4, TagConfigEnum.V0, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[3], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(5, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(6, TagConfigEnum.I2N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(7, TagConfigEnum.I3N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[6], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(8, TagConfigEnum.I0, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[7], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(4, TagConfigEnum.VN, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[3], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(5, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(6, TagConfigEnum.I2, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(7, TagConfigEnum.I3, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[6], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(8, TagConfigEnum.IN, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[7], 1.0f, null, null, ref container);
               BuildChannelConfigurations(9, TagConfigEnum.I, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[8], 1.0f, null, null, ref container);
               BuildChannelConfigurations(10, TagConfigEnum.V12, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1f, channelsIndexes[1], -1f, ref container);
               BuildChannelConfigurations(11, TagConfigEnum.V23, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1f, channelsIndexes[2], -1f, ref container);
@@ -540,9 +540,9 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               BuildChannelConfigurations(1, TagConfigEnum.U1, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, null, null, ref container);
               BuildChannelConfigurations(2, TagConfigEnum.U2, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
               BuildChannelConfigurations(3, TagConfigEnum.U3, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[2], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(4, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(5, TagConfigEnum.I2N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(6, TagConfigEnum.I3N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(4, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(5, TagConfigEnum.I2, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(6, TagConfigEnum.I3, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
               BuildChannelConfigurations(7, TagConfigEnum.V12, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1f, channelsIndexes[1], -1f, ref container);
               BuildChannelConfigurations(8, TagConfigEnum.V23, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1f, channelsIndexes[2], -1f, ref container);
               BuildChannelConfigurations(9, TagConfigEnum.V31, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[2], 1f, channelsIndexes[0], -1f, ref container);
@@ -558,9 +558,9 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               BuildChannelConfigurations(13, TagConfigEnum.U1, nominalSinglePhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[6], 1.0f, null, null, ref container);
               BuildChannelConfigurations(14, TagConfigEnum.U2, nominalSinglePhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[7], 1.0f, null, null, ref container);
               BuildChannelConfigurations(15, TagConfigEnum.U3, nominalSinglePhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[8], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(16, TagConfigEnum.I1N, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[9], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(17, TagConfigEnum.I2N, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[10], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(18, TagConfigEnum.I3N, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[11], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(16, TagConfigEnum.I1, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[9], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(17, TagConfigEnum.I2, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[10], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(18, TagConfigEnum.I3, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[11], 1.0f, null, null, ref container);
               BuildChannelConfigurations(19, TagConfigEnum.V12, nominalDiffPhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[6], 1f, channelsIndexes[7], -1f, ref container);
               BuildChannelConfigurations(20, TagConfigEnum.V23, nominalDiffPhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[7], 1f, channelsIndexes[8], -1f, ref container);
               BuildChannelConfigurations(21, TagConfigEnum.V31, nominalDiffPhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[8], 1f, channelsIndexes[6], -1f, ref container);
@@ -578,9 +578,9 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               BuildChannelConfigurations(1, TagConfigEnum.U1, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, null, null, ref container);
               BuildChannelConfigurations(2, TagConfigEnum.U2, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
               BuildChannelConfigurations(3, TagConfigEnum.U3, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[2], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(4, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(5, TagConfigEnum.I2N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(6, TagConfigEnum.I3N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(4, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[3], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(5, TagConfigEnum.I2, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(6, TagConfigEnum.I3, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
               BuildChannelConfigurations(7, TagConfigEnum.I, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[6], 1.0f, null, null, ref container);
               BuildChannelConfigurations(8, TagConfigEnum.V12, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1f, channelsIndexes[1], -1f, ref container);
               BuildChannelConfigurations(9, TagConfigEnum.V23, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1f, channelsIndexes[2], -1f, ref container);
@@ -599,9 +599,9 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               BuildChannelConfigurations(14, TagConfigEnum.U1, nominalSinglePhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[6], 1.0f, null, null, ref container);
               BuildChannelConfigurations(15, TagConfigEnum.U2, nominalSinglePhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[7], 1.0f, null, null, ref container);
               BuildChannelConfigurations(16, TagConfigEnum.U3, nominalSinglePhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[8], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(17, TagConfigEnum.I1N, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[9], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(18, TagConfigEnum.I2N, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[10], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(19, TagConfigEnum.I3N, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[11], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(17, TagConfigEnum.I1, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[9], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(18, TagConfigEnum.I2, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[10], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(19, TagConfigEnum.I3, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[11], 1.0f, null, null, ref container);
               BuildChannelConfigurations(20, TagConfigEnum.I, nominalCurrent, 2, 2, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[12], 1.0f, null, null, ref container);
               BuildChannelConfigurations(21, TagConfigEnum.V12, nominalDiffPhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[6], 1f, channelsIndexes[7], -1f, ref container);
               BuildChannelConfigurations(22, TagConfigEnum.V23, nominalDiffPhase, 2, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[7], 1f, channelsIndexes[8], -1f, ref container);
@@ -627,7 +627,7 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               // channels pass 0 and so get no STD_FEEDER entry. V1N is derived as input 0 minus
               // input 1, and input 1 is also read on its own as V0.
               BuildChannelConfigurations(1, TagConfigEnum.V1N, nominalSinglePhase, 1, 1, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, channelsIndexes[1], -1.0f, ref container);
-              BuildChannelConfigurations(2, TagConfigEnum.V0, nominalSinglePhase, 1, 1, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(2, TagConfigEnum.VN, nominalSinglePhase, 1, 1, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
               BuildPhysicalChannelConfiguration(channelsIndexes[0], ChannelTypeEnum.ElectricalVoltage, ChannelPQZTypeEnum.ElectricalHarmonicsXY, ref container);
               BuildPhysicalChannelConfiguration(channelsIndexes[1], ChannelTypeEnum.ElectricalVoltage, ChannelPQZTypeEnum.ElectricalHarmonicsXY, ref container);
 
@@ -646,8 +646,8 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               // This is the same voltage arrangement as the two-input layout, plus a current on
               // feeder 1 from input 2.
               BuildChannelConfigurations(1, TagConfigEnum.V1N, nominalSinglePhase, 1, 1, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, channelsIndexes[1], -1.0f, ref container);
-              BuildChannelConfigurations(2, TagConfigEnum.V0, nominalSinglePhase, 1, 1, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(3, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[2], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(2, TagConfigEnum.VN, nominalSinglePhase, 1, 1, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(3, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.SINGLE_LN, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[2], 1.0f, null, null, ref container);
               BuildPhysicalChannelConfiguration(channelsIndexes[0], ChannelTypeEnum.ElectricalVoltage, ChannelPQZTypeEnum.ElectricalHarmonicsXY, ref container);
               BuildPhysicalChannelConfiguration(channelsIndexes[1], ChannelTypeEnum.ElectricalVoltage, ChannelPQZTypeEnum.ElectricalHarmonicsXY, ref container);
               BuildPhysicalChannelConfiguration(channelsIndexes[2], ChannelTypeEnum.ElectricalCurrent, ChannelPQZTypeEnum.ElectricalHarmonicsXY, ref container);
@@ -665,11 +665,11 @@ namespace FENROBEX.Data.Binary.Chunks.Preset
               BuildChannelConfigurations(1, TagConfigEnum.V1N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1.0f, channelsIndexes[3], -1.0f, ref container);
               BuildChannelConfigurations(2, TagConfigEnum.V2N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1.0f, channelsIndexes[3], -1.0f, ref container);
               BuildChannelConfigurations(3, TagConfigEnum.V3N, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[2], 1.0f, channelsIndexes[3], -1.0f, ref container);
-              BuildChannelConfigurations(4, TagConfigEnum.V0, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[3], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(5, TagConfigEnum.I1N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(6, TagConfigEnum.I2N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(7, TagConfigEnum.I3N, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[6], 1.0f, null, null, ref container);
-              BuildChannelConfigurations(8, TagConfigEnum.I0, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[7], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(4, TagConfigEnum.VN, nominalSinglePhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[3], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(5, TagConfigEnum.I1, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[4], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(6, TagConfigEnum.I2, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[5], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(7, TagConfigEnum.I3, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[6], 1.0f, null, null, ref container);
+              BuildChannelConfigurations(8, TagConfigEnum.IN, nominalCurrent, 1, 1, TopologyEnum.WYE, ChannelTypeEnum.ElectricalCurrent, channelsIndexes[7], 1.0f, null, null, ref container);
               BuildChannelConfigurations(9, TagConfigEnum.V12, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[0], 1f, channelsIndexes[1], -1f, ref container);
               BuildChannelConfigurations(10, TagConfigEnum.V23, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[1], 1f, channelsIndexes[2], -1f, ref container);
               BuildChannelConfigurations(11, TagConfigEnum.V31, nominalDiffPhase, 1, 0, TopologyEnum.WYE, ChannelTypeEnum.ElectricalVoltage, channelsIndexes[2], 1f, channelsIndexes[0], -1f, ref container);

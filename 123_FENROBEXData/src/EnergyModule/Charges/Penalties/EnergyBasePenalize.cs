@@ -49,7 +49,7 @@ namespace FENROBEX.Data.EnergyModule.Charges.Penalties
 				if (measurementParam == null)
 					return string.Empty;
 				
-				return measurementParam.Group.GetUnitsFromGroupAndPhase (measurementParam.CalcultionBase).Description ();
+				return UnitsUtility.GetUnitsFromGroupAndPhase (measurementParam.Group, measurementParam.CalcultionBase).Description ();
 			}
 		}
 

@@ -8,7 +8,6 @@ using FENROBEX.Data.EnergyModule.Utils;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.TOU.Enums;
 using FENROBEX.Data.TOU.Item;
-using FENROBEX.Data.Utils;
 using TelroLor;
 
 namespace FENROBEX.Data.EnergyModule.Charges.Penalties
@@ -65,9 +64,9 @@ namespace FENROBEX.Data.EnergyModule.Charges.Penalties
 
 						// If this slot crosses the range start, the step cost is computed from the
 						// start, so the part below the range is not charged.
-						if (powerTillTime < Penalty.PenaltyRangeData.From && powerTillTime + this.EnergyChargeData.ParameterAndValues.Values[timeIndex] >= Penalty.PenaltyRangeData.From)
+						if (powerTillTime < (double)Penalty.PenaltyRangeData.From && powerTillTime + this.EnergyChargeData.ParameterAndValues.Values[timeIndex] >= (double)Penalty.PenaltyRangeData.From)
 						{
-							powerTillTime = Penalty.PenaltyRangeData.From;
+							powerTillTime = (double)Penalty.PenaltyRangeData.From;
 						}
 
 						//Weighted value if consumption already weighted

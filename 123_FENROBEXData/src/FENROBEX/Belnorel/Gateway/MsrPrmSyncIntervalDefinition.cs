@@ -42,26 +42,26 @@ namespace FENROBEX.Belnorel.Gateway
             // from Add.
             this.MsrPrmGroupToSyncIntervalMap = new Dictionary<Group, SyncInterval>();
 
-            this.MsrPrmGroupToSyncIntervalMap.Add(Group.RMS, new SyncInterval(IntervalSynchronized.RMS_Rectangular_10_12cycles));
-            this.MsrPrmGroupToSyncIntervalMap.Add(Group.THD, new SyncInterval(IntervalSynchronized.RMS_Rectangular_10_12cycles));
-            this.MsrPrmGroupToSyncIntervalMap.Add(Group.THDODD, new SyncInterval(IntervalSynchronized.RMS_Rectangular_10_12cycles));
-            this.MsrPrmGroupToSyncIntervalMap.Add(Group.THDEVEN, new SyncInterval(IntervalSynchronized.RMS_Rectangular_10_12cycles));
-            this.MsrPrmGroupToSyncIntervalMap.Add(Group.HRMS, new SyncInterval(IntervalSynchronized.RMS_Rectangular_10_12cycles));
-            this.MsrPrmGroupToSyncIntervalMap.Add(Group.IHRMS, new SyncInterval(IntervalSynchronized.RMS_Rectangular_10_12cycles));
-            this.MsrPrmGroupToSyncIntervalMap.Add(Group.IHRMSPER, new SyncInterval(IntervalSynchronized.RMS_Rectangular_10_12cycles));
-            this.MsrPrmGroupToSyncIntervalMap.Add(Group.HRMSPER, new SyncInterval(IntervalSynchronized.RMS_Rectangular_10_12cycles));
-            this.MsrPrmGroupToSyncIntervalMap.Add(Group.FREQ, new SyncInterval(IntervalSynchronized.RMS_Rectangular_10_12cycles));
-            this.MsrPrmGroupToSyncIntervalMap.Add(Group.PST, new SyncInterval(IntervalSynchronized.RMS_Rectangular_10_12cycles));
+            this.MsrPrmGroupToSyncIntervalMap.Add(Group.RMS, new SyncInterval(IntervalSynchronized.IS200MS));
+            this.MsrPrmGroupToSyncIntervalMap.Add(Group.THD, new SyncInterval(IntervalSynchronized.IS200MS));
+            this.MsrPrmGroupToSyncIntervalMap.Add(Group.THDODD, new SyncInterval(IntervalSynchronized.IS200MS));
+            this.MsrPrmGroupToSyncIntervalMap.Add(Group.THDEVEN, new SyncInterval(IntervalSynchronized.IS200MS));
+            this.MsrPrmGroupToSyncIntervalMap.Add(Group.HRMS, new SyncInterval(IntervalSynchronized.IS200MS));
+            this.MsrPrmGroupToSyncIntervalMap.Add(Group.IHRMS, new SyncInterval(IntervalSynchronized.IS200MS));
+            this.MsrPrmGroupToSyncIntervalMap.Add(Group.IHRMSPER, new SyncInterval(IntervalSynchronized.IS200MS));
+            this.MsrPrmGroupToSyncIntervalMap.Add(Group.HRMSPER, new SyncInterval(IntervalSynchronized.IS200MS));
+            this.MsrPrmGroupToSyncIntervalMap.Add(Group.FREQ, new SyncInterval(IntervalSynchronized.IS200MS));
+            this.MsrPrmGroupToSyncIntervalMap.Add(Group.PST, new SyncInterval(IntervalSynchronized.IS200MS));
             // PLT is the only group here given the buffered 10-cycle interval; the rest use the
             // rectangular 10/12-cycle RMS interval.
             this.MsrPrmGroupToSyncIntervalMap.Add(Group.PLT, new SyncInterval(IntervalSynchronized.BUF_10cycles));
-            this.MsrPrmGroupToSyncIntervalMap.Add(Group.ACTPWR, new SyncInterval(IntervalSynchronized.RMS_Rectangular_10_12cycles));
-            this.MsrPrmGroupToSyncIntervalMap.Add(Group.REAPWR, new SyncInterval(IntervalSynchronized.RMS_Rectangular_10_12cycles));
-            this.MsrPrmGroupToSyncIntervalMap.Add(Group.APPPWR, new SyncInterval(IntervalSynchronized.RMS_Rectangular_10_12cycles));
-            this.MsrPrmGroupToSyncIntervalMap.Add(Group.PF, new SyncInterval(IntervalSynchronized.RMS_Rectangular_10_12cycles));
-            this.MsrPrmGroupToSyncIntervalMap.Add(Group.REAPWRH, new SyncInterval(IntervalSynchronized.RMS_Rectangular_10_12cycles));
-            this.MsrPrmGroupToSyncIntervalMap.Add(Group.UNBAL, new SyncInterval(IntervalSynchronized.RMS_Rectangular_10_12cycles));
-            this.MsrPrmGroupToSyncIntervalMap.Add(Group.PWRHRMSANG, new SyncInterval(IntervalSynchronized.RMS_Rectangular_10_12cycles));
+            this.MsrPrmGroupToSyncIntervalMap.Add(Group.ACTPWR, new SyncInterval(IntervalSynchronized.IS200MS));
+            this.MsrPrmGroupToSyncIntervalMap.Add(Group.REAPWR, new SyncInterval(IntervalSynchronized.IS200MS));
+            this.MsrPrmGroupToSyncIntervalMap.Add(Group.APPPWR, new SyncInterval(IntervalSynchronized.IS200MS));
+            this.MsrPrmGroupToSyncIntervalMap.Add(Group.PF, new SyncInterval(IntervalSynchronized.IS200MS));
+            this.MsrPrmGroupToSyncIntervalMap.Add(Group.REAPWRH, new SyncInterval(IntervalSynchronized.IS200MS));
+            this.MsrPrmGroupToSyncIntervalMap.Add(Group.UNBAL, new SyncInterval(IntervalSynchronized.IS200MS));
+            this.MsrPrmGroupToSyncIntervalMap.Add(Group.PWRHRMSANG, new SyncInterval(IntervalSynchronized.IS200MS));
             // WAVE uses a raw interval in seconds rather than a named one; a group left out of
             // this map has no default interval.
             this.MsrPrmGroupToSyncIntervalMap.Add(Group.WAVE, new SyncInterval(9.765625e-05));

@@ -515,9 +515,9 @@ namespace FENROBEX.Data.TOU.Utils.XMLStreamer
                         // for them. All other operators write a single Value.
                         switch (customData.RelationalOperator)
                         {
-                            case RelationalOperatorEnum.EqualsBetween:
-                            case RelationalOperatorEnum.GreaterThanBetween:
-                            case RelationalOperatorEnum.LowerThanBetween:
+                            case RelationalOperatorEnum.IsBetweenAndEqual:
+                            case RelationalOperatorEnum.IsBetween:
+                            case RelationalOperatorEnum.IsNotBetween:
                                 penaltiConditionNode.SetAttribute(XmlAttributes.Value.ToString(), customData.Value.ToString());
                                 penaltiConditionNode.SetAttribute(XmlAttributes.SecondValue.ToString(), customData.SecondValue.ToString());
                                 break;

@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using System.Linq;
+using FENROBEX.Data.TOU.Item;
+
+namespace FENROBEX.Data.TOU.ItemCollection
+{
+	/// <summary>
+	/// The charges of a plan, in the order they were added.
+	/// </summary>
+	public class ChargeDataCollection
+	{
+		private List<PlanChargeData> _chargeCollection;
+
+		public ChargeDataCollection()
+		{
+			this._chargeCollection = new List<PlanChargeData>();
+		}
+
+		public List<PlanChargeData> Items
+		{
+			get
+			{
+				return this._chargeCollection;
+			}
+		}
+
+		public void Add(PlanChargeData data)
+		{
+			this._chargeCollection.Add(data);
+		}
+
+		/// <summary>
+		/// Null when no charge has this ID.
+		/// </summary>
+		public PlanChargeData GetChargeByID(int id)
+		{
+			return this._chargeCollection.FirstOrDefault(c => c != null && c.ID == id);
+		}
+	}
+}

@@ -76,7 +76,7 @@ namespace FENROBEX.FTP
             {
                 return new Tuple<PQZStatus, IEnumerable<string>>(PQZStatus.FTPListingFail, null);
             }
-            return new Tuple<PQZStatus, IEnumerable<string>>(PQZStatus.Success, listingFiles);
+            return new Tuple<PQZStatus, IEnumerable<string>>(PQZStatus.OK, listingFiles);
         }
         private static void TreeScan(List<string> forderList, string userName, string password, List<string> listingFiles, CancellationToken cancellationToken, bool isSSLEnable,
             int maxFilesToList = 0, bool raiseFolderListingEvent = false, bool raiseFilesListingEvent = false)
@@ -1001,7 +1001,7 @@ namespace FENROBEX.FTP
                         char dir = FileData[0][0];
                         if (dir == 'd')
                         {
-                            fileType = FileType.ServerFolder;
+                            fileType = FileType.Folder;
                         }
                         else
                         {
@@ -1034,7 +1034,7 @@ namespace FENROBEX.FTP
         {
             if (string.IsNullOrEmpty(url))
             {
-                return PQZStatus.FTPUriNotSupported;
+                return PQZStatus.INVALID_URL;
             }
 
             TimeSpan timeout = TimeSpan.FromSeconds(DEFAULT_TIMEOUT_FOR_TEST_IN_SECONDS);
@@ -1060,69 +1060,69 @@ namespace FENROBEX.FTP
                 {
                 }
 
-                return PQZStatus.Success;
+                return PQZStatus.OK;
             }
             catch (TimeoutException)
             {
-                return PQZStatus.FTPTimeout;
+                return PQZStatus.TIME_OUT;
             }
             catch (UriFormatException)
             {
-                return PQZStatus.FTPUriNotSupported;
+                return PQZStatus.INVALID_URL;
             }
             catch (WebException ex)
             {
                 FtpWebResponse response = (FtpWebResponse)ex.Response;
                 if (response == null)
                 {
-                    return PQZStatus.FTPServerNotSupported;
+                    return PQZStatus.FAILED_TO_CONNECT;
                 }
                 if (response.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable)
                 {
                     Exception ex2;
                     if (doCreateDirectoryIfNotExists && CreateDirectory(FTPUserName, FTPPassword, usePassive, url, basicFolderString, isSSLEnable, out ex2))
                     {
-                        return PQZStatus.Success;
+                        return PQZStatus.OK;
                     }
 
-                    return PQZStatus.FTPFolderNotExists;
+                    return PQZStatus.PATH_NOT_EXISTS;
                 }
 
                 if ((int)response.StatusCode == 0)
                 {
-                    return PQZStatus.FTPServerNotSupported;
+                    return PQZStatus.FAILED_TO_CONNECT;
                 }
                 if (response.StatusCode == FtpStatusCode.ArgumentSyntaxError)
                 {
-                    return PQZStatus.FTPFolderNotExists;
+                    return PQZStatus.PATH_NOT_EXISTS;
                 }
                 if (response.StatusCode == FtpStatusCode.ServiceNotAvailable)
                 {
                     if (response.StatusDescription == "421 Session limit reached, closing control connection")
                     {
-                        return PQZStatus.FTPServerExceededLimit;
+                        return PQZStatus.LIMIT_HAS_REACHED;
                     }
 
-                    return PQZStatus.FTPServerNotSupported;
+                    return PQZStatus.FAILED_TO_CONNECT;
                 }
                 if (response.StatusCode == FtpStatusCode.ServerWantsSecureSession)
                 {
-                    return PQZStatus.FTPServerNotSupported;
+                    return PQZStatus.FAILED_TO_CONNECT;
                 }
                 if (response.StatusCode == FtpStatusCode.NotLoggedIn)
                 {
-                    return PQZStatus.FTPLoginFail;
+                    return PQZStatus.INVALID_USERNAME_OR_PASSWORD;
                 }
 
-                return PQZStatus.FTPServerNotSupported;
+                return PQZStatus.FAILED_TO_CONNECT;
             }
             catch (System.Security.Authentication.AuthenticationException)
             {
-                throw new ErrorException(PQZStatus.FTPCertificateFail, "") { URI = url };
+                throw new ErrorException(PQZStatus.CERTIFICATE_ERROR, "") { URI = url };
             }
             catch (Exception)
             {
-                return PQZStatus.FTPServerNotSupported;
+                return PQZStatus.FAILED_TO_CONNECT;
             }
             finally
             {

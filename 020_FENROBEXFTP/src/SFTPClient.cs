@@ -490,7 +490,7 @@ namespace FENROBEX.FTP
                     // Connect
                     session.Open(sessionOptions);
                 }
-                return PQZStatus.NoError;
+                return PQZStatus.OK;
             }
             catch (SessionRemoteException sessionRemoteException)
             {
@@ -498,7 +498,7 @@ namespace FENROBEX.FTP
 
                 if (sessionRemoteException.Message.Contains("Access denied."))
                 {
-                    return PQZStatus.InvalidLogin; //invalid login
+                    return PQZStatus.INVALID_USERNAME_OR_PASSWORD; //invalid login
                 }
 
                 if (sessionRemoteException.Message.Contains("Host key does not match configured key"))
@@ -506,7 +506,7 @@ namespace FENROBEX.FTP
                     TryGetSSHFingerPrint(url, sessionOptions);
                 }
 
-                return PQZStatus.ServerNotResponding;
+                return PQZStatus.FAILED_TO_CONNECT;
             }
             catch (SessionException sessionException)
             {
@@ -514,15 +514,15 @@ namespace FENROBEX.FTP
 
                 if (sessionException.Message.Contains(@"Authentication failed"))
                 {
-                    return PQZStatus.InvalidLogin; //invalid login
+                    return PQZStatus.INVALID_USERNAME_OR_PASSWORD; //invalid login
                 }
 
-                return PQZStatus.ServerNotResponding;
+                return PQZStatus.FAILED_TO_CONNECT;
             }
             catch (Exception ex)
             {
                 exceptionStr = ex.Message;
-                return PQZStatus.ServerNotResponding;
+                return PQZStatus.FAILED_TO_CONNECT;
             }
         }
 

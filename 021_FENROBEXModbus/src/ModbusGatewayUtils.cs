@@ -43,22 +43,22 @@ namespace FENROBEX.Modbus
                 {
                     switch (pqzComplex.Phase)
                     {
-                        case PhaseMeasurementEnum.L1g_Voltage:
+                        case PhaseMeasurementEnum.UV1G:
                             converted.Add(vals[0]);
                             // The angle is converted to radians only when the device reports
                             // degrees. Otherwise it is passed on unchanged. The amplitude is never
                             // scaled here.
                             converted.Add(!isDegreesUnits ? vals[1] : (float)AngleUtility.ConvertAngleFromDegreesToRadians(vals[1]));
                             break;
-                        case PhaseMeasurementEnum.L2g_Voltage:
+                        case PhaseMeasurementEnum.UV2G:
                             converted.Add(vals[2]);
                             converted.Add(!isDegreesUnits ? vals[3] : (float)AngleUtility.ConvertAngleFromDegreesToRadians(vals[3]));
                             break;
-                        case PhaseMeasurementEnum.L3g_Voltage:
+                        case PhaseMeasurementEnum.UV3G:
                             converted.Add(vals[4]);
                             converted.Add(!isDegreesUnits ? vals[5] : (float)AngleUtility.ConvertAngleFromDegreesToRadians(vals[5]));
                             break;
-                        case PhaseMeasurementEnum.Ng_Voltage:
+                        case PhaseMeasurementEnum.UVN:
                             converted.Add(vals[6]);
                             converted.Add(!isDegreesUnits ? vals[7] : (float)AngleUtility.ConvertAngleFromDegreesToRadians(vals[7]));
                             break;
@@ -78,19 +78,19 @@ namespace FENROBEX.Modbus
                             converted.Add(vals[14]);
                             converted.Add(!isDegreesUnits ? vals[15] : (float)AngleUtility.ConvertAngleFromDegreesToRadians(vals[15]));
                             break;
-                        case PhaseMeasurementEnum.L1_Current: 
+                        case PhaseMeasurementEnum.UI1: 
                             converted.Add(vals[16]);
                             converted.Add(!isDegreesUnits ? vals[17] : (float)AngleUtility.ConvertAngleFromDegreesToRadians(vals[17]));
                             break;
-                        case PhaseMeasurementEnum.L2_Current:
+                        case PhaseMeasurementEnum.UI2:
                             converted.Add(vals[18]);
                             converted.Add(!isDegreesUnits ? vals[19] : (float)AngleUtility.ConvertAngleFromDegreesToRadians(vals[19]));
                             break;
-                        case PhaseMeasurementEnum.L3_Current:
+                        case PhaseMeasurementEnum.UI3:
                             converted.Add(vals[20]);
                             converted.Add(!isDegreesUnits ? vals[21] : (float)AngleUtility.ConvertAngleFromDegreesToRadians(vals[21]));
                             break;
-                        case PhaseMeasurementEnum.N_Current:
+                        case PhaseMeasurementEnum.UIN:
                             converted.Add(vals[22]);
                             converted.Add(!isDegreesUnits ? vals[23] : (float)AngleUtility.ConvertAngleFromDegreesToRadians(vals[23]));
                             break;
@@ -104,143 +104,7 @@ namespace FENROBEX.Modbus
                             break;
                         // From here on every phase leaves the container empty. The result then
                         // carries no pair.
-                        case PhaseMeasurementEnum.ZeroDir_Current:
-                            break;
-                        case PhaseMeasurementEnum.L1_ApparentPower:
-                            break;
-                        case PhaseMeasurementEnum.L2_ApparentPower:
-                            break;
-                        case PhaseMeasurementEnum.L3_ApparentPower:
-                            break;
-                        case PhaseMeasurementEnum.Dif2to1_ApparentPower:
-                            break;
-                        case PhaseMeasurementEnum.PosDir_ApparentPower:
-                            break;
-                        case PhaseMeasurementEnum.L1_ActivePower:
-                            break;
-                        case PhaseMeasurementEnum.L2_ActivePower:
-                            break;
-                        case PhaseMeasurementEnum.L3_ActivePower:
-                            break;
-                        case PhaseMeasurementEnum.Dif2to1_ActivePower:
-                            break;
-                        case PhaseMeasurementEnum.PosDir_ActivePower:
-                            break;
-                        case PhaseMeasurementEnum.L1_ReactivePower:
-                            break;
-                        case PhaseMeasurementEnum.L2_ReactivePower:
-                            break;
-                        case PhaseMeasurementEnum.L3_ReactivePower:
-                            break;
-                        case PhaseMeasurementEnum.Dif2to1_ReactivePower:
-                            break;
-                        case PhaseMeasurementEnum.PosDir_ReactivePower:
-                            break;
-                        case PhaseMeasurementEnum.Current_Overcurrent1:
-                            break;
-                        case PhaseMeasurementEnum.Current_Overcurrent2:
-                            break;
-                        case PhaseMeasurementEnum.Current_Overcurrent3:
-                            break;
-                        case PhaseMeasurementEnum.MinimumVoltages:
-                            break;
-                        case PhaseMeasurementEnum.MaximumVoltages:
-                            break;
-                        case PhaseMeasurementEnum.MinimumCurrents:
-                            break;
-                        case PhaseMeasurementEnum.MaximumCurrents:
-                            break;
-                        case PhaseMeasurementEnum.L1_CP5:
-                            break;
-                        case PhaseMeasurementEnum.L2_CP5:
-                            break;
-                        case PhaseMeasurementEnum.L3_CP5:
-                            break;
-                        case PhaseMeasurementEnum.All_FLefkerContactor:
-                            break;
-                        case PhaseMeasurementEnum.L1_PowerFactor:
-                            break;
-                        case PhaseMeasurementEnum.L2_PowerFactor:
-                            break;
-                        case PhaseMeasurementEnum.L3_PowerFactor:
-                            break;
-                        case PhaseMeasurementEnum.Dif2to1_PowerFactor:
-                            break;
-                        case PhaseMeasurementEnum.PosDir_PowerFactor:
-                            break;
-                        case PhaseMeasurementEnum.All_ShortFlickerP:
-                            break;
-                        case PhaseMeasurementEnum.Mean_ShortFlicker:
-                            break;
-                        case PhaseMeasurementEnum.Mean_LongFlickerP:
-                            break;
-                        case PhaseMeasurementEnum.Mean_SST:
-                            break;
-                        case PhaseMeasurementEnum.Mean_Frequency:
-                            break;
-                        case PhaseMeasurementEnum.Sagsl2g_1:
-                            break;
-                        case PhaseMeasurementEnum.Sagsl2g_2:
-                            break;
-                        case PhaseMeasurementEnum.Sagsl2g_3:
-                            break;
-                        case PhaseMeasurementEnum.Sagsl2g_4:
-                            break;
-                        case PhaseMeasurementEnum.Swellsl2g_1:
-                            break;
-                        case PhaseMeasurementEnum.Swellsl2g_2:
-                            break;
-                        case PhaseMeasurementEnum.Swellsl2g_3:
-                            break;
-                        case PhaseMeasurementEnum.Swellsl2g_4:
-                            break;
-                        case PhaseMeasurementEnum.Sagsl2g_AllPhases:
-                            break;
-                        case PhaseMeasurementEnum.Swellsl2g_AllPhases:
-                            break;
-                        case PhaseMeasurementEnum.Sagsllg:
-                            break;
-                        case PhaseMeasurementEnum.Sagsllg_1:
-                            break;
-                        case PhaseMeasurementEnum.Sagsllg_2:
-                            break;
-                        case PhaseMeasurementEnum.Sagsllg_3:
-                            break;
-                        case PhaseMeasurementEnum.Sagsllg_4:
-                            break;
-                        case PhaseMeasurementEnum.Swellsllg_1:
-                            break;
-                        case PhaseMeasurementEnum.Swellsllg_2:
-                            break;
-                        case PhaseMeasurementEnum.Swellsllg_3:
-                            break;
-                        case PhaseMeasurementEnum.Swellsllg_4:
-                            break;
-                        case PhaseMeasurementEnum.Catalog:
-                            break;
-                        case PhaseMeasurementEnum.CatalogGrid:
-                            break;
-                        case PhaseMeasurementEnum.Current_Overcurrent1n:
-                            break;
-                        case PhaseMeasurementEnum.Current_Overcurrent2n:
-                            break;
-                        case PhaseMeasurementEnum.Current_Overcurrent3n:
-                            break;
-                        case PhaseMeasurementEnum.CatalogTable:
-                            break;
-                        case PhaseMeasurementEnum.CatalogGridTable:
-                            break;
-                        case PhaseMeasurementEnum.Sectionalizer:
-                            break;
-                        case PhaseMeasurementEnum.IDMTL_1:
-                            break;
-                        case PhaseMeasurementEnum.IDMTL_1_n:
-                            break;
-                        case PhaseMeasurementEnum.IDMTL_2:
-                            break;
-                        case PhaseMeasurementEnum.IDMTL_2_n:
-                            break;
-                        case PhaseMeasurementEnum.Not_Applicable:
+                        default:
                             break;
                     }  
                 }
@@ -509,24 +373,24 @@ namespace FENROBEX.Modbus
                    
                     valueToConvert = boolTemp;
                     break;
-                case FENROBEXType.Int16:
+                case FENROBEXType.INT2:
                     short s = BitConverter.ToInt16(data, 0);
                     valueToConvert = s * factor;
                     break;
-                case FENROBEXType.UInt16:
+                case FENROBEXType.UINT2:
                     ushort us = BitConverter.ToUInt16(data, 0);
                     valueToConvert = us * factor;
                    
                     break;
-                case FENROBEXType.Int32:
+                case FENROBEXType.INT4:
                     int n = BitConverter.ToInt32(data, 0);
                     valueToConvert = n * factor;
                     break;
-                case FENROBEXType.UInt32:
+                case FENROBEXType.UINT4:
                     uint ui = BitConverter.ToUInt32(data, 0);
                     valueToConvert = ui * factor;
                     break;
-                case FENROBEXType.Int64:
+                case FENROBEXType.INT8:
                     long l = BitConverter.ToInt64(data, 0);
                     valueToConvert = l * factor;
                     break;
@@ -545,11 +409,11 @@ namespace FENROBEX.Modbus
                     else
                         valueToConvert = fl;
                     break;
-                case FENROBEXType.Float:
+                case FENROBEXType.REAL4:
                     float float1 = BitConverter.ToSingle(data, 0);
                     valueToConvert = float1 * factor;
                     break;
-                case FENROBEXType.Double:
+                case FENROBEXType.REAL8:
                     double d = BitConverter.ToDouble(data, 0);
                     valueToConvert = d * factor;
                     break;
@@ -563,9 +427,9 @@ namespace FENROBEX.Modbus
                     int f = s1 * 10000 + s2;
                     valueToConvert = f * factor;
                    break;
-                case FENROBEXType.Unknown:
-                    return new NoValue(FENROBEXType.Unknown);
-                case FENROBEXType.String:
+                case FENROBEXType.UNKNOWN:
+                    return new NoValue(FENROBEXType.UNKNOWN);
+                case FENROBEXType.STRING:
                 case FENROBEXType.BinaryArray:
                     List<float> flList = new List<float>();
 
@@ -690,45 +554,45 @@ namespace FENROBEX.Modbus
             {
                 switch (paramTypeInScada)
                 {
-                    case FENROBEXType.Unknown:
-                        return new NoValue(FENROBEXType.Unknown);
+                    case FENROBEXType.UNKNOWN:
+                        return new NoValue(FENROBEXType.UNKNOWN);
                     case FENROBEXType.Bool:
                         var valueToConvertBool = (byte)value;
                         return new FENROBEXValue<byte>(valueToConvertBool, FENROBEXType.Bool);
-                    case FENROBEXType.UnsignedByte:
+                    case FENROBEXType.UINT1:
                         var valueToConvertByte = (byte)value;
-                        return new FENROBEXValue<byte>(valueToConvertByte, FENROBEXType.UnsignedByte);
-                    case FENROBEXType.Int16:
+                        return new FENROBEXValue<byte>(valueToConvertByte, FENROBEXType.UINT1);
+                    case FENROBEXType.INT2:
                         var valueToConvertInt16 = (short)value;
-                        return new FENROBEXValue<short>(valueToConvertInt16, FENROBEXType.Int16);
-                    case FENROBEXType.UInt16:
+                        return new FENROBEXValue<short>(valueToConvertInt16, FENROBEXType.INT2);
+                    case FENROBEXType.UINT2:
                         var valueToConvertUInt16 = (ushort)value;
-                        return new FENROBEXValue<ushort>(valueToConvertUInt16, FENROBEXType.UInt16);
-                    case FENROBEXType.Int32:
+                        return new FENROBEXValue<ushort>(valueToConvertUInt16, FENROBEXType.UINT2);
+                    case FENROBEXType.INT4:
                         var valueToConvertInt32 = (int)value;
-                        return new FENROBEXValue<int>(valueToConvertInt32, FENROBEXType.Int32);
-                    case FENROBEXType.UInt32:
+                        return new FENROBEXValue<int>(valueToConvertInt32, FENROBEXType.INT4);
+                    case FENROBEXType.UINT4:
                         var valueToConvertUInt32 = (uint)value;
-                        return new FENROBEXValue<uint>(valueToConvertUInt32, FENROBEXType.UInt32);
-                    case FENROBEXType.Int64:
+                        return new FENROBEXValue<uint>(valueToConvertUInt32, FENROBEXType.UINT4);
+                    case FENROBEXType.INT8:
                         var valueToConvertInt64 = (long)value;
-                        return new FENROBEXValue<long>(valueToConvertInt64, FENROBEXType.Int64);
-                    case FENROBEXType.UInt64:
+                        return new FENROBEXValue<long>(valueToConvertInt64, FENROBEXType.INT8);
+                    case FENROBEXType.UINT8:
                         var valueToConvertUInt64 = (ulong)value;
-                        return new FENROBEXValue<ulong>(valueToConvertUInt64, FENROBEXType.UInt64);
-                    case FENROBEXType.Float:
+                        return new FENROBEXValue<ulong>(valueToConvertUInt64, FENROBEXType.UINT8);
+                    case FENROBEXType.REAL4:
                         var valueToConvertFloat = (float)value;
-                        return new FENROBEXValue<float>(valueToConvertFloat, FENROBEXType.Float);
-                    case FENROBEXType.Double:
-                        return new FENROBEXValue<double>(value, FENROBEXType.Double);
-                    case FENROBEXType.String:
+                        return new FENROBEXValue<float>(valueToConvertFloat, FENROBEXType.REAL4);
+                    case FENROBEXType.REAL8:
+                        return new FENROBEXValue<double>(value, FENROBEXType.REAL8);
+                    case FENROBEXType.STRING:
                         // Uses the current culture, so the decimal separator depends on the
                         // machine.
                         var valueToConvertString = value.ToString();
-                        return new FENROBEXValue<string>(valueToConvertString, FENROBEXType.String);
-                    case FENROBEXType.Boolean:
+                        return new FENROBEXValue<string>(valueToConvertString, FENROBEXType.STRING);
+                    case FENROBEXType.BOOL:
                         bool valueToConvertBoolean = value > 0;
-                        return new FENROBEXValue<bool>(valueToConvertBoolean, FENROBEXType.Boolean);
+                        return new FENROBEXValue<bool>(valueToConvertBoolean, FENROBEXType.BOOL);
                     default:
                         throw new NotSupportedException("Not Supported Type " + paramTypeInScada.ToString());
 

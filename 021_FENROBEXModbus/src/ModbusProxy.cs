@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
-using FENROBEX.Utilities;
 using TelroLor;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
@@ -13,7 +12,6 @@ using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Modbus.Models;
-using FENROBEX.Data.Devices;
 using FENROBEX.Modbus.Contracts;
 using FENROBEX.Modbus.Connections;
 
@@ -282,7 +280,7 @@ namespace FENROBEX.Modbus
                             }
                         }
                     }
-                    else if (pqzParam.GetGroupName() == Group.PHASOR.ToString())
+                    else if (pqzParam.GetGroupName() == Group.PHASORAMPANG.ToString())
                     {
                         parametersValuesDictionary.Add(pqzParam, ModbusGatewayUtils.ParsePhasorAmplitudeValue(pqzParam, values, _isDegreesForAngleParam));
                     }
@@ -340,34 +338,34 @@ namespace FENROBEX.Modbus
             BaseValue value = null;
             switch (modbusParam.ParameterValueType)
             {
-                case FENROBEXType.String:
+                case FENROBEXType.STRING:
                     break;
 
-                case FENROBEXType.sbyte_:
+                case FENROBEXType.INT1:
                     break;
 
-                case FENROBEXType.byte_:
+                case FENROBEXType.UINT1:
                     break;
 
-                case FENROBEXType.short_:
+                case FENROBEXType.INT2:
                     break;
 
-                case FENROBEXType.ushort_:
+                case FENROBEXType.UINT2:
                     break;
 
-                case FENROBEXType.int_:
+                case FENROBEXType.INT4:
                     break;
 
-                case FENROBEXType.uint_:
+                case FENROBEXType.UINT4:
                     break;
 
-                case FENROBEXType.long_:
+                case FENROBEXType.INT8:
                     break;
 
-                case FENROBEXType.ulong_:
+                case FENROBEXType.UINT8:
                     break;
 
-                case FENROBEXType.float_:
+                case FENROBEXType.REAL4:
                     {
                         // Uses only the first register value and assumes it holds an
                         // FENROBEXValue<float>.
@@ -375,29 +373,29 @@ namespace FENROBEX.Modbus
 
                         switch (parameterType)
                         {
-                            case FENROBEXType.float_:
+                            case FENROBEXType.REAL4:
                                 value = toatlValue;  //already FENROBEXValue<float>
                                 break;
-                            case FENROBEXType.double_:
+                            case FENROBEXType.REAL8:
                                 // Widens float to double for callers that want double, for example
                                 // 1.5f becomes 1.5.
-                                value = new FENROBEXValue<double>((double)((FENROBEXValue<float>)toatlValue).Value, FENROBEXType.double_);
+                                value = new FENROBEXValue<double>((double)((FENROBEXValue<float>)toatlValue).Value, FENROBEXType.REAL8);
                                 break;
                         }                        
                                               
                     }
                     break;
 
-                case FENROBEXType.double_:       
+                case FENROBEXType.REAL8:       
                     break;
 
-                case FENROBEXType.DateTime:
+                case FENROBEXType.PQZTIME:
                     break;
 
                 case FENROBEXType.Bitset:
                     break;
 
-                case FENROBEXType.ListSByte:
+                case FENROBEXType.VINT1:
                     break;
 
                 case FENROBEXType.ListByte:
@@ -417,22 +415,22 @@ namespace FENROBEX.Modbus
                 case FENROBEXType.ListInt16:
                     break;
 
-                case FENROBEXType.ListUInt16:
+                case FENROBEXType.VUINT2:
                     break;
 
-                case FENROBEXType.ListInt32:
+                case FENROBEXType.VINT4:
                     break;
 
-                case FENROBEXType.ListUInt32:
+                case FENROBEXType.VUINT4:
                     break;
 
-                case FENROBEXType.ListInt64:
+                case FENROBEXType.VINT8:
                     break;
 
                 case FENROBEXType.ListUInt64:
                     break;
 
-                case FENROBEXType.ListFloat:
+                case FENROBEXType.VREAL4:
                     break;
             }
             return value;
@@ -455,52 +453,52 @@ namespace FENROBEX.Modbus
             byte[] element = null;
             switch (parameterType)
             {
-                case FENROBEXType.sbyte_:
+                case FENROBEXType.INT1:
                     break;
 
-                case FENROBEXType.byte_:
+                case FENROBEXType.UINT1:
                     break;
 
-                case FENROBEXType.short_:
+                case FENROBEXType.INT2:
                     break;
 
-                case FENROBEXType.ushort_:
+                case FENROBEXType.UINT2:
                     break;
 
-                case FENROBEXType.int_:
+                case FENROBEXType.INT4:
                     element = BitConverter.GetBytes(((FENROBEXValue<int>)value).Value);
                     break;
-                case FENROBEXType.uint_:
+                case FENROBEXType.UINT4:
                     element = BitConverter.GetBytes(((FENROBEXValue<uint>)value).Value);
                     break;
-                case FENROBEXType.long_:
+                case FENROBEXType.INT8:
                     element = BitConverter.GetBytes(((FENROBEXValue<long>)value).Value);
                     break;
-                case FENROBEXType.ulong_:
+                case FENROBEXType.UINT8:
                     element = BitConverter.GetBytes(((FENROBEXValue<ulong>)value).Value);
                     break;
-                case FENROBEXType.float_:
+                case FENROBEXType.REAL4:
                     element = BitConverter.GetBytes(((FENROBEXValue<float>)value).Value);
                     break;
-                case FENROBEXType.double_:
+                case FENROBEXType.REAL8:
                     {
                         var val = ((FENROBEXValue<double>)value).Value;
                         // A double setting is narrowed to 4 bytes when the register holds a float.
                         // Any other register type leaves the result null.
-                        if (modbusParam.ParameterValueType == FENROBEXType.double_)
+                        if (modbusParam.ParameterValueType == FENROBEXType.REAL8)
                             element = BitConverter.GetBytes(val);
-                        else if (modbusParam.ParameterValueType == FENROBEXType.float_)
+                        else if (modbusParam.ParameterValueType == FENROBEXType.REAL4)
                             element = BitConverter.GetBytes((float)val);
                     }
                     break;
 
-                case FENROBEXType.DateTime:
+                case FENROBEXType.PQZTIME:
                     break;
 
                 case FENROBEXType.Bitset:
                     break;
 
-                case FENROBEXType.ListSByte:
+                case FENROBEXType.VINT1:
                     break;
 
                 case FENROBEXType.ListByte:
@@ -509,22 +507,22 @@ namespace FENROBEX.Modbus
                 case FENROBEXType.ListInt16:
                     break;
 
-                case FENROBEXType.ListUInt16:
+                case FENROBEXType.VUINT2:
                     break;
 
-                case FENROBEXType.ListInt32:
+                case FENROBEXType.VINT4:
                     break;
 
-                case FENROBEXType.ListUInt32:
+                case FENROBEXType.VUINT4:
                     break;
 
-                case FENROBEXType.ListInt64:
+                case FENROBEXType.VINT8:
                     break;
 
                 case FENROBEXType.ListUInt64:
                     break;
 
-                case FENROBEXType.ListFloat:
+                case FENROBEXType.VREAL4:
                     break;
             }
 

@@ -19,7 +19,6 @@ using Font = DocumentFormat.OpenXml.Spreadsheet.Font;
 using Table = DocumentFormat.OpenXml.Spreadsheet.Table;
 using TableColumn = DocumentFormat.OpenXml.Spreadsheet.TableColumn;
 using DocumentFormat.OpenXml;
-using FENROBEX.Data.Summary_Layer;
 
 namespace FENROBEX.Excel
 {
@@ -128,7 +127,7 @@ namespace FENROBEX.Excel
             }
 
             // Success is reported whenever no exception is thrown.
-            return PQZStatus.STATUS_SUCCESS;
+            return PQZStatus.OK;
         }
 
         private static Stylesheet CreateStyleSheet()

@@ -179,7 +179,7 @@ namespace FENROBEX.G4.Json
             {
                 return false;
             }
-            FENROBEXType conVal = FENROBEXType.String;
+            FENROBEXType conVal = FENROBEXType.STRING;
             // The result is ignored. On failure Enum.TryParse sets conVal to the enum's default
             // value, not to the String set above. Numeric text such as "3" is also accepted, as
             // the member with that underlying value.
@@ -239,7 +239,7 @@ namespace FENROBEX.G4.Json
                         {
                             switch (group)
                             {
-                                case Group.Phasor:
+                                case Group.PHASORAMPANG:
                                 case Group.Voltage:
                                 case Group.Current:
                                 case Group.HfVoltage:
@@ -282,11 +282,11 @@ namespace FENROBEX.G4.Json
                                 case Group.PowerSlowQ:
                                 case Group.HfPowerPf:
                                 case Group.HfPowerQ:
-                                case Group.PowerFactor:
+                                case Group.PF:
                                 case Group.Power:
                                     jp.IsPF = true;
                                     break;
-                                case Group.Phasor:
+                                case Group.PHASORAMPANG:
                                 case Group.Voltage:
                                 case Group.Current:
                                 case Group.HfVoltage:
@@ -298,7 +298,7 @@ namespace FENROBEX.G4.Json
                                 case Group.DO:
                                     jp.JParameterType = JsonParameterType.DO;
                                     break;
-                                case Group.Relay:
+                                case Group.RELAY:
                                     jp.JParameterType = JsonParameterType.Relay;
                                     break;
                             }
@@ -306,7 +306,7 @@ namespace FENROBEX.G4.Json
                     }
                 }
 
-                FENROBEXType paraValue = FENROBEXType.String;
+                FENROBEXType paraValue = FENROBEXType.STRING;
                 // On failure ParameterType is left untouched, so it keeps the enum's default
                 // value.
                 if (Enum.TryParse<FENROBEXType>(vType, out paraValue))
@@ -781,7 +781,7 @@ namespace FENROBEX.G4.Json
                         }
                         return 4102;
                     //TIME_SYNC_TYPE: 
-                    case StandardConfigurationEnum.TimeSync:
+                    case StandardConfigurationEnum.STD_TIME_SYNC_MODE:
                         byte synR;
                         // Null or non-byte text leaves the value code null. Any byte other than 0
                         // or 1 maps to 5161.
@@ -820,7 +820,7 @@ namespace FENROBEX.G4.Json
                     case StandardConfigurationEnum.PT_DEV_RATIO:
                         return 35;
                     //Topology
-                    case StandardConfigurationEnum.Topology:
+                    case StandardConfigurationEnum.STD_TOPOLOGY_TYPE:
                         // The selected value is compared with the decimal text of each topology's
                         // numeric value. Any value that matches none of the first four, including
                         // null, becomes 5028.
@@ -951,7 +951,7 @@ namespace FENROBEX.G4.Json
                         }
                         break;
                     //name
-                    case StandardConfigurationEnum.Channel_Name:
+                    case StandardConfigurationEnum.ChannelName:
                         // Precondition: the item must be a ChannelConfiguration. The name codes
                         // for channels 5 to 7 are spaced three apart (4712, 4715, 4718), as are
                         // the Unit, Label1 and Label2 codes below.
@@ -1033,7 +1033,7 @@ namespace FENROBEX.G4.Json
                         }
                         break;
                     //TIMEZONE: 
-                    case StandardConfigurationEnum.TimeZone:
+                    case StandardConfigurationEnum.STD_COMPONENT_TIME_ZONE:
                         int selectedVal;
                         // The selected value is the zone index 0 to 38. Null or non-numeric text
                         // leaves the value code null and still returns code 32.
@@ -1291,7 +1291,7 @@ namespace FENROBEX.G4.Json
                             }
                             return 224;
                         //PQZIP Mode
-                        case CustomConfigurationEnum.PQZIPMode:
+                        case CustomConfigurationEnum.G4_PQZIP_MODE:
                             // byte.Parse throws on non-byte text. Values other than 0 and 1 leave
                             // the value code null.
                             if (selectedValPQZCode != null)

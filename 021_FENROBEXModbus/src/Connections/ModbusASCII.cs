@@ -32,7 +32,7 @@ namespace FENROBEX.Modbus.Connections
 
         public bool IsInitialized => _serialPort != null;
 
-        public ModbusConnectionTypeEnum ModbusConnectionType => ModbusConnectionTypeEnum.ModbusASCII;
+        public ModbusConnectionTypeEnum ModbusConnectionType => ModbusConnectionTypeEnum.ASCII;
 
         #region Consts
         /// <summary>

@@ -17,7 +17,7 @@ namespace FENROBEX.Modbus.Models
         public CalculationBase CalculationBase { get; set; } = CalculationBase.SOURCE;
 
         [XmlElement(ElementName = "ValueTypeInScada", Type = typeof(FENROBEXType))]
-        public FENROBEXType ParameterValueTypeInScada { get; set; } = FENROBEXType.float_;
+        public FENROBEXType ParameterValueTypeInScada { get; set; } = FENROBEXType.REAL4;
 
         [XmlElement(ElementName = "FC")]
         public int FunctionCode { get; set; } = 4;

@@ -197,6 +197,8 @@ namespace FENROBEX.Data.Common
         /// No LocalizedDescription on this member, so it has no user message key.
         /// </summary>
         WRONG_PROTOCOL = 156,
+        [LocalizedDescription("Common_PQZStatus_SSHFingerPrintNotVerified", "SSH host key fingerprint not verified")] SSHFingerPrintNotVerified = 157,
+        [LocalizedDescription("Common_PQZStatus_FTPListingFail", "Failed to list the FTP folders")] FTPListingFail = 158,
 
 
 
@@ -407,6 +409,11 @@ namespace FENROBEX.Data.Common
         [LocalizedDescription("Common_NOT_PUSH_SERVER", "Can connect only to push servers")]NOT_PUSH_SERVER = 4000005,
         [LocalizedDescription("Common_NUMBER_OF_STATISTIC_WINDOWS_OVER_THELIMIT", "Number of point is over the limit for this parameter in percentile mode")]NUMBER_OF_STATISTIC_WINDOWS_OVER_THELIMIT = 4000006,
         [LocalizedDescription("Common_PARAMETER_BASE_IS_NOT_SUPPORTED_FOR_PERCENT", "The parameter with this base is not supported in percentile mode")]PARAMETER_BASE_IS_NOT_SUPPORTED_FOR_PERCENT = 4000007,
+        /// <summary>
+        /// Data statuses that still carry values: the last value repeated, and replacement data.
+        /// </summary>
+        OK_REPEAT_LAST = 4000008,
+        REPLACEMENT_OK = 4000009,
 
     };
 }

@@ -20,7 +20,7 @@ namespace FENROBEX.Data.Events
         /// events = IPE_OVER_2_IEC
         /// customEvents = [PQ_ANSI_TEMP_OVER_110_TO_120, 2]
         /// </summary>
-        public static void ReadEventsAndCustomEVents(string eventsXML, out List<EventClass> events, out List<System.Tuple<EventClass, uint>> customEvents)
+        public static void ReadEventsAndCustomEVents(this string eventsXML, out List<EventClass> events, out List<System.Tuple<EventClass, uint>> customEvents)
         {
             // Both outputs are always assigned non-null lists, so callers get empty lists for
             // NoEVents, an unknown root element or an empty Events element.
@@ -153,7 +153,7 @@ namespace FENROBEX.Data.Events
         /// <summary>
         /// convert list of events and list of custom events to the xml represntation
         /// </summary>
-        public static string WriteEventsAndCustomEvents(IEnumerable<EventClass> events, IEnumerable<System.Tuple<EventClass, uint>> customEvents, bool isUTF8)
+        public static string WriteEventsAndCustomEvents(this IEnumerable<EventClass> events, IEnumerable<System.Tuple<EventClass, uint>> customEvents, bool isUTF8)
         {
             System.IO.MemoryStream ms = new System.IO.MemoryStream();
             System.Text.Encoding encoding;

@@ -86,7 +86,8 @@ namespace FENROBEX.Data.FileProcess
 		/// Zero is OK, so a default-initialized result reports no error.
 		/// </summary>
 		OK = 0,
-		FrequencyNotFound = 1
+		FrequencyNotFound = 1,
+		PARSE_COMMON_FORMAT_ERROR = 2
 	}
 
 	#endregion // ParseErrorEnum

@@ -438,6 +438,7 @@ namespace FENROBEX.Data.RecordsContainer
         ADD_TOU_CONFIGURATION = 100000,
         REMOVE_TOU_CONFIGURATION = ADD_TOU_CONFIGURATION + 1,
         SEND_PMU_COMMAND = 100002,
+        OperationWithConfigurationPair = 100003
 
 
     }

@@ -12,6 +12,16 @@ namespace FENROBEX.Data.Binary.Enums
         Fine,
         Good,
         Excellent,
-        Perfect
+        Perfect,
+        NotSet,
+        AtSyncLock,
+        FailureSyncError,
+        FailureNoSync,
+        WarningHeapOfSyncLost,
+        WarningLeapSecond,
+        WarningSyncHeapIsOff,
+        WarningFaultClockOscillator,
+        ClockFail,
+        ClockLocked
     }
 }

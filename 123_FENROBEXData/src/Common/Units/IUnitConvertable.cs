@@ -211,6 +211,8 @@ namespace FENROBEX.Data.Common.Units
         /// </summary>
         [ShowInUI(false)]
         [LocalizedDescription("Common_UnitsEnum_Unknown", "")]
-        STD_UNKNOWN = 255
+        STD_UNKNOWN = 255,
+        Cbsf = 46,
+        Unknownf = 47
     }
 }

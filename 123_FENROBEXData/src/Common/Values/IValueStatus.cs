@@ -34,6 +34,8 @@ namespace FENROBEX.Data.Common.Values
         /// </summary>
         [LocalizedDescription("Common_DataValueStatus_AVAILABILITY_DATA_NOT_APPLICABLE", "Data not applicable")]
         NOAP = 6,
+        Flagged = 7,
+        Bad = 8
     }
 
     /// <summary>

@@ -287,5 +287,16 @@ namespace FENROBEX.Data.Component.Enum
         Dranetz = 41,
 
         Custom = 42,
+
+        /// <summary>
+        /// G4 device types the G4 device map (FENROBEX.G4.Json) reports.
+        /// </summary>
+        IMA = 43,
+        g4_Transducer = 44,
+
+        /// <summary>
+        /// No unit type: a product type text that matches none of the above.
+        /// </summary>
+        NULL = 45,
     }
 }

@@ -44,6 +44,9 @@ namespace FENROBEX.Data.Configurations.Enums
         /// </summary>
         [LocalizedDescription("Common_ChannelTypeEnum_FrequencyCBC", "Frequency")]
         FrequencyCBC = 14,
-        NotDefine = 255
+        NotDefine = 255,
+        STATUS_BIT = 16,
+        COMMUNICATION_STATUS_BIT = 17,
+        COUNTER = 18
     }
 }

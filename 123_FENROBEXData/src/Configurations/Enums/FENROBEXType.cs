@@ -62,7 +62,45 @@ namespace FENROBEX.Data.Configurations.Enums
         /// </summary>
         QUADPF_SCHNEIDER =24,
         VBINARY = 25,
-        VBOOLEAN = 26
+        VBOOLEAN = 26,
+
+        /// <summary>
+        /// Register value types of the Modbus library (FENROBEX.Modbus): Bool is a flag read as one
+        /// byte, BinaryArray a list of floats (phasor amplitude and angle pairs), Int64Array the raw
+        /// register bytes, ToDoWaveData two 16-bit halves joined in decimal, and
+        /// UnsignedFloatGenericFormat_0_1 a power factor folded into -1..1.
+        /// </summary>
+        Bool = 27,
+        BinaryArray = 28,
+        Int64Array = 29,
+        ToDoWaveData = 30,
+        UnsignedFloatGenericFormat_0_1 = 31,
+        Bitset = 32,
+        ListByte = 33,
+        ListInt16 = 34,
+        ListUInt64 = 35,
+
+        /// <summary>
+        /// Register types of devices read over Modbus ASCII.
+        /// </summary>
+        shortflag = 36,
+        longflag = 37,
+        longint = 38,
+        shortfloat = 39,
+        doubleint = 40,
+        int32 = 41,
+        doubledouble = 42,
+        longlong = 43,
+        bitfield = 44,
+        aschar = 45,
+        byte4 = 46,
+        bool_value = 47,
+        datetime = 48,
+
+        /// <summary>
+        /// The summary resolutions list configuration, whose value may be empty.
+        /// </summary>
+        SummaryResolutionsList = 49
 
 
     }

@@ -145,6 +145,25 @@ namespace FENROBEX.Data.Configurations.Enums
 		/// </summary>
 		[LocalizedDescriptionAttribute("Common_TagConfigEnum_NotSet", "N/A")]
 		[SortOrder(255)] 
-		NotSet = 255
+		NotSet = 255,
+		NotMapVoltageSignal = 30,
+		NotMapVoltagePPSignal = 31,
+		NotMapCurrentSignal = 32,
+		NotMapCurrentPPSignal = 33,
+		idle = 34,
+		Vpn = 35,
+		Vpp = 36,
+		V4 = 37,
+		VLN = 38,
+		VLL = 39,
+		Vall = 40,
+		VLX = 41,
+		VX = 42,
+		I4 = 43,
+		IGR = 44,
+		IG1 = 45,
+		IS = 46,
+		IR = 47,
+		IX = 48
 	}
 }

@@ -9,5 +9,6 @@ namespace FENROBEX.Data.Events.Enums
       Area = 1,
       HarmonicNum = 2,
       EventLimit = 3,
+      NOTCH_UNIT_lms_times_deg_ = 4
 	}
 }

@@ -407,7 +407,8 @@ namespace FENROBEX.Data.Events.Enums
 		/// </summary>
 		TIME_DESC = 0,
 		TIME_ASC = 1,
-		None = 2
+		None = 2,
+		EachFilter = 3
 	}
 
 	#endregion // LimitEnum
@@ -681,7 +682,8 @@ namespace FENROBEX.Data.Events.Enums
 	{
 		None = 0,
 		Class = 1,
-		Configuration_ID = 2
+		Configuration_ID = 2,
+		PQZYear = 3
 	}
 
 	#endregion // SegmentationTypeEnum

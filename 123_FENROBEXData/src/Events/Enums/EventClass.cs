@@ -1828,7 +1828,8 @@ namespace FENROBEX.Data.Events.Enums
         /// None is 42009, not 0. A default or uninitialised EventClass is therefore 0, which has no
         /// named member, and it does not equal None.
         /// </summary>
-        None = 42009
+        None = 42009,
+        PQField = 42010
         #endregion
     }
 }

@@ -86,7 +86,14 @@ namespace FENROBEX.Data.File.Common
         /// <summary>
         /// Bralevex v1, Bralevex v2
         /// </summary>
-        BralevexPQ = 6
+        BralevexPQ = 6,
+
+        /// <summary>
+        /// Orders used by the SFTP fetcher: with these, listed entries are kept without their
+        /// time stamp.
+        /// </summary>
+        Descending = 7,
+        Maxmid = 8
     }
 
 	#endregion // ScanOrder

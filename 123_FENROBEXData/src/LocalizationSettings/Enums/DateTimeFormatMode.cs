@@ -15,6 +15,7 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         [LocalizedDescription("Common_DateTimeFormatMode_CustomCulture", "Custom culture")]
         CustomCulture = 1,
         [LocalizedDescription("Common_DateTimeFormatMode_Manual", "Manual")]
-        Manual = 2
+        Manual = 2,
+        DateTimeFormat = 3
     }
 }

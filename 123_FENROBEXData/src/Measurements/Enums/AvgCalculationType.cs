@@ -37,6 +37,7 @@ namespace FENROBEX.Data.Measurements.Enums
         /// <summary>
         /// VecAmp
         /// </summary>
-        VecAmp = 7 // Need to be before Vector - Since we use already calculated vectors
+        VecAmp = 7, // Need to be before Vector - Since we use already calculated vectors
+        None = 8
     }
 }

@@ -48,4 +48,13 @@ public enum CalculationBase : byte
     [LocalizedDescription("Common_Measurements_CalculationBase_B1SEC", "1 Second")] B1SEC,
     [LocalizedDescription("Common_Measurements_CalculationBase_B256SPC", "Cycle/256")] B256SPC,
     SLIDESEC10,
+    /// <summary>
+    /// The base the source (the device) calculates with; the default of a Modbus map item.
+    /// </summary>
+    [LocalizedDescription("Common_Measurements_CalculationBase_SOURCE", "Source")] SOURCE,
+    /// <summary>
+    /// The base of G4 device values (FENROBEX.G4.Json).
+    /// </summary>
+    [LocalizedDescription("Common_Measurements_CalculationBase_G4", "G4")] G4,
+    CALC_60HZ_WINDOW
 }

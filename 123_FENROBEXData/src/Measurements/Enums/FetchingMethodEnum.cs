@@ -57,5 +57,6 @@ namespace FENROBEX.Data.Measurements.Enums
         /// </summary>
         [LocalizedDescription("Common_Measurements_Fetching_Method_NONE_AND_DELETE", "Do not calculate and delete historical data")]
         NONE_AND_DELETE,
+        Average
     }
 }

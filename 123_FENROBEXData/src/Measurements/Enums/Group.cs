@@ -553,6 +553,34 @@ namespace FENROBEX.Data.Measurements.Enums
         MaxVI = 153,
         MaxW = 154,
         MaxVAR = 155,
-        #endregion
+        #endregion,
+        CHANNEL_RAW_DATA_GROUPE = 156,
+        CHANNEL_RAW_STATUS_GROUPE = 157,
+        COUNTERS_GROUPE = 158,
+        Energy = 159,
+        NET = 160,
+        PmuAngle = 161,
+        PmuFreq = 162,
+        PowerK = 163,
+        PowerL = 164,
+        PowerBlondelK = 165,
+        PowerBlondelL = 166,
+        /// <summary>
+        /// Measurement groups of the G4 device map (FENROBEX.G4.Json, G4JsonMap).
+        /// </summary>
+        Current = 167,
+        HfPowerPf = 168,
+        HfPowerQ = 169,
+        HfVoltage = 170,
+        Power = 171,
+        PowerHarmonicD = 172,
+        PowerHarmonicP = 173,
+        PowerHarmonicPf = 174,
+        PowerHarmonicQ = 175,
+        PowerHarmonicS = 176,
+        PowerSlowPf = 177,
+        PowerSlowQ = 178,
+        SoftVi = 179,
+        Voltage = 180
     }
 }

@@ -166,6 +166,28 @@ namespace FENROBEX.Data.Measurements.Enums
         [Type("Power")]
         [LocalizedDescriptionAttribute("Common_Measurements_PhaseMeasurementEnum_UPDC", "DC")]
         UPDC = 82,
+        /// <summary>
+        /// Sequence and difference phasors that Modbus devices report (FENROBEX.Modbus reads them
+        /// from a device's phasor list).
+        /// </summary>
+        [Type("Voltage")]
+        [LocalizedDescriptionAttribute("Common_Measurements_PhaseMeasurementEnum_PosDir_Voltage", "V Positive")]
+        PosDir_Voltage = 83,
+        [Type("Voltage")]
+        [LocalizedDescriptionAttribute("Common_Measurements_PhaseMeasurementEnum_NegDir_Voltage", "V Negative")]
+        NegDir_Voltage = 84,
+        [Type("Voltage")]
+        [LocalizedDescriptionAttribute("Common_Measurements_PhaseMeasurementEnum_ZeroDir_Voltage", "V Zero")]
+        ZeroDir_Voltage = 85,
+        [Type("Voltage")]
+        [LocalizedDescriptionAttribute("Common_Measurements_PhaseMeasurementEnum_Dif2to1_Voltage", "V2/V1")]
+        Dif2to1_Voltage = 86,
+        [Type("Current")]
+        [LocalizedDescriptionAttribute("Common_Measurements_PhaseMeasurementEnum_PosDir_Current", "I Positive")]
+        PosDir_Current = 87,
+        [Type("Current")]
+        [LocalizedDescriptionAttribute("Common_Measurements_PhaseMeasurementEnum_NegDir_Current", "I Negative")]
+        NegDir_Current = 88,
 
         /// <summary>
         /// Tagged Unknown to match the PhaseTypeEnum fallback member.

@@ -26,6 +26,8 @@ namespace FENROBEX.Data.Measurements.Enums
         NONE,
         QGEN,
         QTOTAL,
-        Q_WAVEFORM
+        Q_WAVEFORM,
+        AT,
+        V
     }
 }

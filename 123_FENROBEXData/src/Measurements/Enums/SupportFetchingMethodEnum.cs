@@ -25,6 +25,7 @@ namespace FENROBEX.Data.Measurements.Enums
         /// members.
         /// </summary>
         AUTO_FETCH,
-        CALC_AND_AUTO_FETCH
+        CALC_AND_AUTO_FETCH,
+        All
     }
 }

@@ -92,6 +92,19 @@ namespace FENROBEX.Data.PowerQuality.Enums
         NoComplianceSummary,
 
         [LocalizedDescriptionAttribute("Common_COMPLIANCE_RES_CALCULATION_TIME_IS_TOO_LONG_DUE_TO_LONG_BINARY_INVESTIGATION", "Binary calculation time is too long for compliance")]
-        CalculationTimeIsTooLongDueToLongBinaryInvestigation
+        CalculationTimeIsTooLongDueToLongBinaryInvestigation,
+        NotChecked,
+        NotApplicable,
+        Error,
+        PassWithRemarks,
+        Warning,
+        PartiallyPassed,
+        Inconclusive,
+        FailWithRemarks,
+        Violation,
+        PassWithCondition,
+        ParameterWarning,
+        ER_IMPACTED_BY_NEIGHBOR_FAULT,
+        CompliantForObservationPeriod
     }
 }

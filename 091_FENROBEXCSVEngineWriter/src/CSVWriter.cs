@@ -22,7 +22,6 @@ using TelroLor;
 using System.Text;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.StandardParameter.Enums;
 using FENROBEX.Data.Measurements.Utils;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
@@ -278,7 +277,7 @@ namespace FENROBEX.CSVEngine.Writer
 
             string siteName = string.Empty;
 
-            if (configRecord.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SITE_NAME), out paramAndValue))
+            if (configRecord.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_SITE_NAME), out paramAndValue))
             {
                 FENROBEXValue<string> value = paramAndValue.ConfigurationValue as FENROBEXValue<string>;
 
@@ -291,7 +290,7 @@ namespace FENROBEX.CSVEngine.Writer
             // check site IDs
             Guid siteID = Guid.Empty;
 
-            if (configRecord.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.OBJECT_ID), out paramAndValue))
+            if (configRecord.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_GUID), out paramAndValue))
             {
                 FENROBEXValue<string> value = paramAndValue.ConfigurationValue as FENROBEXValue<string>;
 
@@ -325,7 +324,7 @@ namespace FENROBEX.CSVEngine.Writer
 
             PQZDateTime startDateTimeFromConfig = PQZDateTime.MaxValue;
 
-            if (configRecord.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.END_DATE), out paramAndValue))
+            if (configRecord.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.RecorderFirstMeasurementTimeInPqzFile), out paramAndValue))
             {
                 FENROBEXValue<PQZDateTime> value = paramAndValue.ConfigurationValue as FENROBEXValue<PQZDateTime>;
 
@@ -337,7 +336,7 @@ namespace FENROBEX.CSVEngine.Writer
 
             PQZDateTime endDateTimeFromConfig = PQZDateTime.MinValue;
 
-            if (configRecord.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.START_DATE), out paramAndValue))
+            if (configRecord.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.RecorderLastMeasurementTimeInPqzFile), out paramAndValue))
             {
                 FENROBEXValue<PQZDateTime> value = paramAndValue.ConfigurationValue as FENROBEXValue<PQZDateTime>;
 
@@ -371,7 +370,7 @@ namespace FENROBEX.CSVEngine.Writer
             // get electricalMapping xml
             string electricalMappingXml = null;
 
-            if (configRecord.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ELECTRICAL_MAPPING), out paramAndValue))
+            if (configRecord.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_SYSTEM_ELECTRICAL_MAP), out paramAndValue))
             {
                 FENROBEXValue<string> value = paramAndValue.ConfigurationValue as FENROBEXValue<string>;
 
@@ -558,13 +557,13 @@ namespace FENROBEX.CSVEngine.Writer
             string pfDisplayValue = null;
             List<BaseDataValue<float>> pfPoints = new List<BaseDataValue<float>>();
             List<BaseDataValue<float>> pfReferencePoints = new List<BaseDataValue<float>>();
-            PowerFactorParametersUtils.GetPFPoints(parameterAndBase, ref pfPoints, ref pfReferencePoints);
+            PowerFactorParametersUtils.GetPFPoints(parameterAndBase, out pfPoints, out pfReferencePoints);
 
             foreach (var param in parameterAndBase.GetAllMeasurementsParameter())
             {
                 string paramCode = param.GetParameterCodeWithoutInterval();
                 List<Tuple<float, DataValueStatus>> values = new List<Tuple<float, DataValueStatus>>();
-                Group group = Group.Custom;
+                Group group = Group.CUSTOM;
 
                 StandardMeasurementParameter standardParam = param as StandardMeasurementParameter;
                 if (standardParam != null)
@@ -578,9 +577,9 @@ namespace FENROBEX.CSVEngine.Writer
                         for (int i = 0; i < pfPoints.Count; i++)
                         {
                             BaseDataValue<float> normalizedPoint = PowerFactorParametersUtils.NormalizedCapIndPoint(pfPoints[i], group, standardParam.Quantity, pfReferencePoints[i]);
-                            if (normalizedPoint.Status != DataValueStatus.FaultyMeasurement)
+                            if (normalizedPoint.Status != DataValueStatus.HOLE)
                             {
-                                PowerFactorParametersUtils.GetPFDisplayValue(normalizedPoint, group, ref pfDisplayValue);
+                                PowerFactorParametersUtils.GetPFDisplayValue(normalizedPoint, group, out pfDisplayValue);
                                 values.Add(new Tuple<float, DataValueStatus>(normalizedPoint.Value, normalizedPoint.Status));
                             }
                             else
@@ -598,17 +597,17 @@ namespace FENROBEX.CSVEngine.Writer
 
                 // Byte-typed groups are widened to float, so every column holds the same tuple
                 // type. Custom parameters use Group.Custom to decide the value type.
-                if (MeasurementParameterFactory.GetTypeFromGroup(group) == FENROBEXType.Byte)
+                if (MeasurementParameterFactory.GetTypeFromGroup(group) == FENROBEXType.INT1)
                 {
                     foreach (BaseDataValue<byte> byteValue in parameterAndBase[param].GetBaseDataValue<byte>())
                     {
-                        if (byteValue.Status != DataValueStatus.FaultyMeasurement)
+                        if (byteValue.Status != DataValueStatus.HOLE)
                         {
                             values.Add(new Tuple<float, DataValueStatus>(byteValue.Value, byteValue.Status));
                         }
                         else
                         {
-                            values.Add(new Tuple<float, DataValueStatus>(float.NaN, DataValueStatus.FaultyMeasurement));
+                            values.Add(new Tuple<float, DataValueStatus>(float.NaN, DataValueStatus.HOLE));
                         }
                     }
                 }
@@ -616,13 +615,13 @@ namespace FENROBEX.CSVEngine.Writer
                 {
                     foreach (BaseDataValue<float> floatValue in parameterAndBase[param].GetBaseDataValue<float>())
                     {
-                        if (floatValue.Status != DataValueStatus.FaultyMeasurement)
+                        if (floatValue.Status != DataValueStatus.HOLE)
                         {
                             values.Add(new Tuple<float, DataValueStatus>(floatValue.Value, floatValue.Status));
                         }
                         else
                         {
-                            values.Add(new Tuple<float, DataValueStatus>(float.NaN, DataValueStatus.FaultyMeasurement));
+                            values.Add(new Tuple<float, DataValueStatus>(float.NaN, DataValueStatus.HOLE));
                         }
                     }
                 }
@@ -663,7 +662,7 @@ namespace FENROBEX.CSVEngine.Writer
 
             this._stringBuilder.AppendLine(header);
 
-            string tmpDateTimeFormat = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.ShortTime, true);
+            string tmpDateTimeFormat = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.WithoutMilliSecondsMicroseconds, true);
 
             if (eventsToWrite.Count > 0)
             {
@@ -898,7 +897,7 @@ namespace FENROBEX.CSVEngine.Writer
 
             this._stringBuilder = new StringBuilder();
 
-            string DateTimeFormat = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.LongTime, false);
+            string DateTimeFormat = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.FullDateTime, false);
 
             for (int timeStampIndex = 0; timeStampIndex < TimeStamps.Count; timeStampIndex++)
             {
@@ -954,11 +953,11 @@ namespace FENROBEX.CSVEngine.Writer
                             {
 
                                 case DataValueStatus.CurrentDataDownsampling:
-                                case DataValueStatus.Valid:
+                                case DataValueStatus.OK:
                                     statusString = VALID_STATUS;
                                     break;
-                                case DataValueStatus.FaultyMeasurement:
-                                case DataValueStatus.InsufficientData:
+                                case DataValueStatus.HOLE:
+                                case DataValueStatus.FLAG_MISSED_DATA:
                                     statusString = NOT_VALID_STATUS;
                                     break;
                             }
@@ -987,9 +986,8 @@ namespace FENROBEX.CSVEngine.Writer
 
         /// <summary>
         /// Appends the text as one line. AppendAllLines adds its own line break after the text, so
-        /// the last line break from AppendLine is cut off first to avoid a blank line. This assumes
-        /// that break is two characters long, as Environment.NewLine is on Windows. Text of four
-        /// characters or fewer is not trimmed.
+        /// the last line break from AppendLine (Environment.NewLine) is cut off first to avoid a
+        /// blank line. Text of four characters or fewer is not trimmed.
         /// </summary>
         private void WriteStringToFile(string input)
         {
@@ -997,7 +995,7 @@ namespace FENROBEX.CSVEngine.Writer
 
             // Remove file ending
             if (input.Length > 4)
-                input = input.Remove(input.Length - 2, 2);
+                input = input.Remove(input.Length - Environment.NewLine.Length, Environment.NewLine.Length);
 
             data.Add(input);
 
@@ -1053,7 +1051,7 @@ namespace FENROBEX.CSVEngine.Writer
             {
                 NetworkFeederMeasurementParameter nfmp = parameter as NetworkFeederMeasurementParameter;
                 result += EnumHelper.Description(nfmp.Group);
-                if (nfmp.Phase != PhasesSetupTagEnum.Overall)
+                if (nfmp.Phase != PhaseMeasurementEnum.None)
                 {
                     result += " " + TranslationManager.Instance.TranslateOrSetDefault("Common_Phase", "Phase") + " " + EnumHelper.Description(nfmp.Phase);
                 }
@@ -1061,7 +1059,7 @@ namespace FENROBEX.CSVEngine.Writer
                 {
                     result = result + " " + TranslationManager.Instance.TranslateOrSetDefault("Common_HarmonicCaption", "Harmonic") + " " + nfmp.HarmonicNum.ToString();
                 }
-                if (nfmp.Quantity != QuantityEnum.None)
+                if (nfmp.Quantity != QuantityEnum.NONE)
                 {
                     result += " " + EnumHelper.Description(nfmp.Quantity);
                 }

@@ -20,61 +20,61 @@ namespace FENROBEX.PQZxml
         {
             switch(type)
             {
-                case (RecordType.RequestAllBasePQZFile):
+                case (RecordType.GetBasePQZ):
                     return XMLRecordType.GET_BASE_PQZ;
 
-                case (RecordType.RequestBaseConfiguration):
+                case (RecordType.GetBaseConfiguration):
                     return XMLRecordType.GET_BASE_CONFIG;
 
-                case (RecordType.RequestBaseData):
+                case (RecordType.GetBaseData):
                     return XMLRecordType.GET_BASE_DATA;
 
-                case (RecordType.RequestEvents):
+                case (RecordType.GetEvents):
                     return XMLRecordType.GET_EVENTS;
 
-                case (RecordType.RequestStatistics):
+                case (RecordType.GetStatistics):
                     return XMLRecordType.GET_STATISTICS;
 
-                case (RecordType.RequestWrite_Events):
+                case (RecordType.GetPushEvents):
                     return XMLRecordType.PUSH_EVENTS;
 
-                case (RecordType.Response_Write_Events):
+                case (RecordType.PushEvents):
                     return XMLRecordType.PUSH_EVENTS_RESPONSE;
 
-                case (RecordType.RequestWrite_InstantConfiguration):
+                case (RecordType.SetInstantConfiguration):
                     return XMLRecordType.SET_INSTANT_CONFIG;
 
-                case (RecordType.RequestRead_InstantConfiguration):
+                case (RecordType.GetInstantConfiguration):
                     return XMLRecordType.GET_INSTANT_CONFIG;
 
-                case RecordType.RequestOperation:
+                case RecordType.OperationRequest:
                     return XMLRecordType.OPERATION_REQ;
 
-                case RecordType.RequestObjects:
+                case RecordType.ObjectsRequest:
                     return XMLRecordType.OBJECTS_REQ;
 
-                case RecordType.Response_InstantData:
+                case RecordType.InstantData:
                     return XMLRecordType.INSTANT_DATA;
 
-                case RecordType.Response_BaseData:
+                case RecordType.BaseData:
                     return XMLRecordType.BASE_DATA;
 
-                case RecordType.Response_Events:
+                case RecordType.Events:
                     return XMLRecordType.EVENTS;
 
-                case RecordType.Response_Statistics:
+                case RecordType.Statistics:
                     return XMLRecordType.STATISTICS;
 
-                case RecordType.Response_Configuration:
+                case RecordType.InstantConfiguration:
                     return XMLRecordType.INSTANT_CONFIG;
 
-                case RecordType.Response_BaseConfig:
+                case RecordType.BaseConfiguration:
                     return XMLRecordType.BASE_CONFIG;
 
-                case RecordType.Response_Objects:
+                case RecordType.ObjectsResponse:
                     return XMLRecordType.OBJECTS_RESP;
 
-                case RecordType.Response_Operation:
+                case RecordType.OperationResponse:
                     return XMLRecordType.OPERATION_RESP;
 
                 case RecordType.ErrorRecord:
@@ -83,10 +83,10 @@ namespace FENROBEX.PQZxml
                 // A register read request goes out as GET_INSTANT_DATA. The reverse mapping in
                 // ToRecordType turns GET_INSTANT_DATA back into RequestReadRegister, so the round
                 // trip is preserved.
-                case RecordType.RequestReadRegister:
+                case RecordType.GetInstantData:
                     return XMLRecordType.GET_INSTANT_DATA;
 
-                case RecordType.RequestSetBaseData:
+                case RecordType.SetBaseData:
                     return XMLRecordType.SET_BASE_DATA;
 
                 // Internal kinds with no protocol counterpart land here. Adding a new RecordType
@@ -105,73 +105,73 @@ namespace FENROBEX.PQZxml
             switch (type)
             {
                 case (XMLRecordType.GET_BASE_PQZ):
-                    return RecordType.RequestAllBasePQZFile;
+                    return RecordType.GetBasePQZ;
 
                 case (XMLRecordType.GET_BASE_CONFIG):
-                    return RecordType.RequestBaseConfiguration;
+                    return RecordType.GetBaseConfiguration;
 
                 case (XMLRecordType.GET_BASE_DATA):
-                    return RecordType.RequestBaseData;
+                    return RecordType.GetBaseData;
 
                 case (XMLRecordType.SET_BASE_DATA):
-                    return RecordType.RequestSetBaseData;
+                    return RecordType.SetBaseData;
 
                 case (XMLRecordType.GET_EVENTS):
-                    return RecordType.RequestEvents;
+                    return RecordType.GetEvents;
 
                 case (XMLRecordType.GET_STATISTICS):
-                    return RecordType.RequestStatistics;
+                    return RecordType.GetStatistics;
 
                 case (XMLRecordType.PUSH_EVENTS):
-                    return RecordType.RequestWrite_Events;
+                    return RecordType.GetPushEvents;
 
                 case (XMLRecordType.PUSH_EVENTS_RESPONSE):
-                    return RecordType.Response_Write_Events;
+                    return RecordType.PushEvents;
 
                 case (XMLRecordType.SET_INSTANT_CONFIG):
-                    return RecordType.RequestWrite_InstantConfiguration;
+                    return RecordType.SetInstantConfiguration;
 
                 case (XMLRecordType.BASE_CONFIG):
-                    return RecordType.Response_BaseConfig;
+                    return RecordType.BaseConfiguration;
 
                 case (XMLRecordType.GET_INSTANT_CONFIG):
-                    return RecordType.RequestRead_InstantConfiguration;
+                    return RecordType.GetInstantConfiguration;
 
                 case XMLRecordType.OPERATION_REQ:
-                    return RecordType.RequestOperation;
+                    return RecordType.OperationRequest;
 
                 case XMLRecordType.OBJECTS_REQ:
-                    return RecordType.RequestObjects;
+                    return RecordType.ObjectsRequest;
 
                 case XMLRecordType.BASE_DATA:
-                    return RecordType.Response_BaseData;
+                    return RecordType.BaseData;
 
                 case XMLRecordType.EVENTS:
-                    return RecordType.Response_Events;
+                    return RecordType.Events;
 
                 case XMLRecordType.STATISTICS:
-                    return RecordType.Response_Statistics;
+                    return RecordType.Statistics;
 
                 // INSTANT_CONFIG is the response kind and maps to Response_Configuration. The
                 // request kind GET_INSTANT_CONFIG maps to RequestRead_InstantConfiguration
                 // instead.
                 case XMLRecordType.INSTANT_CONFIG:
-                    return RecordType.Response_Configuration;
+                    return RecordType.InstantConfiguration;
 
                 case XMLRecordType.OBJECTS_RESP:
-                    return RecordType.Response_Objects;
+                    return RecordType.ObjectsResponse;
 
                 case XMLRecordType.OPERATION_RESP:
-                    return RecordType.Response_Operation;
+                    return RecordType.OperationResponse;
 
                 case XMLRecordType.ERROR_RECORD:
                     return RecordType.ErrorRecord;
 
                 case XMLRecordType.GET_INSTANT_DATA:
-                    return RecordType.RequestReadRegister;
+                    return RecordType.GetInstantData;
 
                 case XMLRecordType.INSTANT_DATA:
-                    return RecordType.Response_InstantData;
+                    return RecordType.InstantData;
 
                 // OPEN_SESSION_ID_REQUEST and OPEN_SESSION_ID_RESPONSE have no case in either
                 // method, so session-opening records always throw here. Any other value outside

@@ -7,7 +7,6 @@ using FENROBEX.Data.Configurations;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using TelroLor;
-using FENROBEX.Data.Configurations.ConfigurationParameters;
 using FENROBEX.Data.Common.Mapping;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Events;
@@ -137,15 +136,15 @@ namespace FENROBEX.PQZxml
             // Record tag, which the caller then consumes with ReadEndElement.
             switch (recordType)
             {                
-                case RecordType.GetBaseConfigurationRequest:
+                case RecordType.GetBaseConfiguration:
                     newRequestRecord = ReadXMLToGetBaseConfigurationRequest(reader, objectID, protocolMapping);
                     break;
 
-                case RecordType.GetInstantConfigurationRequest:
+                case RecordType.GetInstantConfiguration:
                     newRequestRecord = ReadXMLToGetInstantConfigurationRequest(reader, objectID, protocolMapping);
                     break;
 
-                case RecordType.SetInstantConfigurationRequest:
+                case RecordType.SetInstantConfiguration:
                     newRequestRecord = ReadXMLToSetInstantConfigurationRequest(reader, objectID, protocolMapping, skipToNextParamInCaseOfError);
                     break;
 
@@ -157,27 +156,27 @@ namespace FENROBEX.PQZxml
                     newRequestRecord = ReadXMLToOperationRequest(reader, objectID, protocolMapping);
                     break;
 
-                case RecordType.GetEventsRequest:
+                case RecordType.GetEvents:
                     newRequestRecord = ReadXMLToGetEventsRequest(reader, objectID, protocolMapping);
                     break;
-                case RecordType.GetStatisticRequest:
+                case RecordType.GetStatistics:
                     newRequestRecord = ReadXMLToGetStatisticsRequest(reader, objectID, protocolMapping);
                     break;
 
-                case RecordType.GetBaseDataRequest:
+                case RecordType.GetBaseData:
                     newRequestRecord = ReadXMLToGetBaseDataRequest(reader, objectID, protocolMapping);
                     break;
-                case RecordType.SetBaseDataRequest:
+                case RecordType.SetBaseData:
                     newRequestRecord = ReadXMLToSetBaseDataRequest(reader, objectID, protocolMapping);
                     break;
-                case RecordType.GetBasePQZRequest:
+                case RecordType.GetBasePQZ:
                     newRequestRecord = ReadXMLToGetBasePQZRequest(reader, objectID);
                     break;
-                case RecordType.PushEventsRequest:
+                case RecordType.GetPushEvents:
                     newRequestRecord = ReadXMLToPushEventsRequest(reader, objectID, protocolMapping);
                     break;   
 
-                case RecordType.GetInstantDataRequest:
+                case RecordType.GetInstantData:
                     newRequestRecord = ReadXMLToGetInstantDataRequest(reader, objectID, protocolMapping);
                     break;
 
@@ -186,24 +185,24 @@ namespace FENROBEX.PQZxml
 // response records
    
                 
-                case RecordType.BaseConfigurationResponse:
+                case RecordType.BaseConfiguration:
                     newRequestRecord = ReadXMLToBaseConfigurationResponse(reader, objectID, protocolMapping);
                     break;
-                case RecordType.InstantConfigurationResponse:
+                case RecordType.InstantConfiguration:
                     newRequestRecord = ReadXMLToInstantConfigurationResponse(reader, objectID, protocolMapping);
                     break;
                 case RecordType.ObjectsResponse:
                     newRequestRecord = ReadXMLToObjectsResponse(reader, objectID, protocolMapping);
                     break;
-                case RecordType.OperationsResponse :
+                case RecordType.OperationResponse :
                     newRequestRecord = ReadXMLToOperationResponse(reader, objectID, protocolMapping);
                     break;
 
-                case RecordType.EventRecord :
+                case RecordType.Events :
                     newRequestRecord = ReadXMLToEventRecordResponse(reader, objectID, protocolMapping);
                     break;
 
-                case RecordType.BaseDataRecord :
+                case RecordType.BaseData :
                     newRequestRecord = ReadXMLToBaseDataRecordResponse(reader, objectID, protocolMapping);
                     break;
 
@@ -211,13 +210,13 @@ namespace FENROBEX.PQZxml
                     newRequestRecord = ReadXMLToErrorRecordResponse(reader, objectID);
                     break;
 
-                case RecordType.PushEventsResponse :
+                case RecordType.PushEvents :
                     newRequestRecord = ReadXMLToPushEventsResponse(reader, objectID, protocolMapping);
                     break;
-                case RecordType.InstantDataResponse:
+                case RecordType.InstantData:
                     newRequestRecord = ReadXMLToInstantDataResponse(reader, objectID, protocolMapping);
                     break;
-                case RecordType.StatisticsResponse:
+                case RecordType.Statistics:
                     newRequestRecord = ReadXMLToStatisticsResponse(reader, objectID, protocolMapping);
                     break;
                 default:
@@ -279,7 +278,7 @@ namespace FENROBEX.PQZxml
                 RequestPriority requestPriority = ConvertToRequestPriority(requestPriorityString);
                 newRequest.RequestPriority = requestPriority;
             }
-            else newRequest.RequestPriority = RequestPriority.NORMAL;
+            else newRequest.RequestPriority = RequestPriority.Medium;
 
             //read children records
             //theoratically it is actually a FenrobexRecordDocument
@@ -600,7 +599,7 @@ namespace FENROBEX.PQZxml
 
 
             //Read 'object filter configuration' in case that the filter type is NOT 'get all' or the object type is 'device' (device doestn use filters) 
-            if (filterType != ObjectFilterType.GetAll || objectType == ObjectType.Device)
+            if (filterType != ObjectFilterType.NoFilter || objectType == ObjectType.physicalComponents)
             {
                 dataReader.ReadStartElement(PQZXMLAttributes.ObjectsFilterConfiguration.ToString());
                 dataReader.MoveToContent();
@@ -706,8 +705,8 @@ namespace FENROBEX.PQZxml
             if (dataReader == null) throw new Exception("There is no 'Data' tag in the record");
 
             uint maxNumOfEvents;
-            LimitTypeEnum limitType = LimitTypeEnum.reduceToMaxEvents;
-            SegmentationTypeEnum segmentationType = SegmentationTypeEnum.byAll;
+            LimitTypeEnum limitType = LimitTypeEnum.TIME_DESC;
+            SegmentationTypeEnum segmentationType = SegmentationTypeEnum.None;
             FiltersGroupContainer filtersGroupContainer = new FiltersGroupContainer();
             // These MinValue and MaxValue starting values are always overwritten, because
             // StartTime and EndTime are both required below.

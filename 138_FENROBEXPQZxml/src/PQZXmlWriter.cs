@@ -609,7 +609,7 @@ namespace FENROBEX.PQZxml
             using (var xmlTextWriter = new XmlTextWriter(stream, encoding))
             {
                 xmlTextWriter.WriteStartElement(PQZXMLAttributes.Event.ToString());
-                WriteEventToXML(eventBase, EventRequestTypeEnum.Push, xmlTextWriter);
+                WriteEventToXML(eventBase, EventRequestTypeEnum.BASIC_EVENT_STRUCTURE, xmlTextWriter);
                 xmlTextWriter.WriteEndElement();
             }
             return new StreamReader(new MemoryStream(stream.ToArray())).ReadToEnd();
@@ -978,10 +978,10 @@ namespace FENROBEX.PQZxml
         {
             writer.WriteStartElement(PQZXMLAttributes.Data.ToString());
 
-            TelroLor.PQZDateTime st = record.StartTime;
+            TelroLor.PQZDateTime st = new TelroLor.PQZDateTime(record.StartTime);
             writer.WriteElementString(PQZXMLAttributes.StartTime.ToString(), ConfigurationParametersUtils.ConvertPQZDateTimeToString(st));
 
-            TelroLor.PQZDateTime et = record.EndTime;
+            TelroLor.PQZDateTime et = new TelroLor.PQZDateTime(record.EndTime);
             writer.WriteElementString(PQZXMLAttributes.EndTime.ToString(), ConfigurationParametersUtils.ConvertPQZDateTimeToString(et));
 
             writer.WriteElementString(PQZXMLAttributes.IsEventsOnly.ToString(), record.IsEventsOnly.ToString());
@@ -1042,7 +1042,7 @@ namespace FENROBEX.PQZxml
             // Uppercased command name, the same convention as Priority.
             writer.WriteElementString(PQZXMLAttributes.Command.ToString(), requestRecord.Command.ToString().ToUpper());
             writer.WriteElementString(PQZXMLAttributes.SessionID.ToString(), requestRecord.PushSessionID.ToString());
-            if (requestRecord.Command == PushEventCommand.Start)
+            if (requestRecord.Command == PushEventCommand.Session_Request)
             {
                 writer.WriteElementString(PQZXMLAttributes.EventRequestType.ToString(), ((GetEventsRecord)requestRecord).EventRequestType.ToString());
 
@@ -1208,7 +1208,7 @@ namespace FENROBEX.PQZxml
             writer.WriteStartElement(PQZXMLAttributes.Data.ToString());
             writer.WriteElementString(PQZXMLAttributes.ObjectType.ToString(), requestRecord.ObjectsType.ToString());
             writer.WriteElementString(PQZXMLAttributes.FilterType.ToString(), requestRecord.FilterType.ToString());
-            if (requestRecord.FilterType != ObjectFilterType.ByID || requestRecord.ObjectsType == ObjectType.logicalStatus)
+            if (requestRecord.FilterType != ObjectFilterType.NoFilter || requestRecord.ObjectsType == ObjectType.physicalComponents)
             {
                 writer.WriteStartElement(PQZXMLAttributes.ObjectsFilterConfiguration.ToString());
                 // Filter configuration booleans always keep their text form here, whatever the
@@ -1481,7 +1481,7 @@ namespace FENROBEX.PQZxml
             writer.WriteStartElement(PQZXMLAttributes.Data.ToString());
             writer.WriteElementString(PQZXMLAttributes.ResponseToCommand.ToString(), responseRecord.Command.ToString().ToUpper());
             writer.WriteElementString(PQZXMLAttributes.SessionID.ToString(), responseRecord.sessionID.ToString());
-            if (responseRecord.Command == PushEventCommand.StartResponse)
+            if (responseRecord.Command == PushEventCommand.Session_Request_OK)
             {
                 writer.WriteElementString(PQZXMLAttributes.Status.ToString(), ((EventsRecord)responseRecord).Status.ToString());
                 writer.WriteElementString(PQZXMLAttributes.EventRequestType.ToString(), ((EventsRecord)responseRecord).EventRequestType.ToString());
@@ -1552,11 +1552,11 @@ namespace FENROBEX.PQZxml
         /// </summary>
         public static void WriteEventToXML(EventBase currEvent, EventRequestTypeEnum eventStructure, XmlWriter writer, ProtocolMapping protocolMapping = null)
         {
-            if (eventStructure == EventRequestTypeEnum.Pull || eventStructure == EventRequestTypeEnum.PushExtended || eventStructure == EventRequestTypeEnum.PushFull)
+            if (eventStructure == EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE || eventStructure == EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION || eventStructure == EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION_AND_WITH_EVENT_SOURCE)
             {
                 writer.WriteElementString(PQZXMLAttributes.ObjectID.ToString(), currEvent.ObjectID.ToString());
                 writer.WriteElementString(PQZXMLAttributes.Status.ToString(), currEvent.Status.ToString());
-                if (eventStructure == EventRequestTypeEnum.PushExtended || eventStructure == EventRequestTypeEnum.PushFull)
+                if (eventStructure == EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION || eventStructure == EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION_AND_WITH_EVENT_SOURCE)
                 {
                     writer.WriteElementString(PQZXMLAttributes.Mask.ToString(), currEvent.IsMask.ToString());
                     if (currEvent is PQEvent)
@@ -1646,7 +1646,7 @@ namespace FENROBEX.PQZxml
 
                 writer.WriteElementString(PQZXMLAttributes.ActivateThreshold.ToString(), pqEvT.ActivateThreshold.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
-                if (eventStructure == EventRequestTypeEnum.PushFull)
+                if (eventStructure == EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION_AND_WITH_EVENT_SOURCE)
                 {
                     // Written as the numeric byte value of EventSource, not its name. EventSource
                     // must have a value whenever PushFull is requested.
@@ -1756,7 +1756,7 @@ namespace FENROBEX.PQZxml
             writer.WriteStartElement(PQZXMLAttributes.Value.ToString());
             writer.WriteElementString(PQZXMLAttributes.Status.ToString(), waveCycStatVal.Status.ToString());
             WriteMeasurementParameterID(writer, waveCycStatVal.Parameter, protocolMapping);
-            writer.WriteElementString(PQZXMLAttributes.StatisticsDataFormat.ToString(), StatisticsDataFormat.Wave.ToString());
+            writer.WriteElementString(PQZXMLAttributes.StatisticsDataFormat.ToString(), StatisticsDataFormat.WaveCyc.ToString());
             if (waveCycStatVal.Status != PQZStatus.OK)
             {
                 writer.WriteEndElement();
@@ -2009,7 +2009,7 @@ namespace FENROBEX.PQZxml
                         // text equals "false" case-insensitively. Any other text, including
                         // multi-value text, becomes 1. For example, "False" gives 0 and "True"
                         // gives 1.
-                        if (paramVal.ConfigurationParameter.ParameterType == FENROBEXType.BOOLEAN && changeBoolToNumber)
+                        if (paramVal.ConfigurationParameter.ParameterType == FENROBEXType.BOOL && changeBoolToNumber)
                         {
                             if (paramVal.ConfigurationValue.ToString().ToLower() == "false")
                             {
@@ -2261,7 +2261,7 @@ namespace FENROBEX.PQZxml
         private static void WriteConfigurationValueWithStatus(XmlWriter writer, ConfigurationParameterAndValue value)
         {
             writer.WriteElementString(PQZXMLAttributes.Status.ToString(), value.Status.ToString());
-            if (value.Status == PQZStatus.OK || value.Status == PQZStatus.OKWithNoValues)
+            if (value.Status == PQZStatus.OK || value.Status == PQZStatus.OK_REPEAT_LAST)
             {
                 if (value.ConfigurationValue != null)
                 {
@@ -2443,7 +2443,7 @@ namespace FENROBEX.PQZxml
 
                 writer.WriteElementString(PQZXMLAttributes.Status.ToString(), item.Status.ToString());
 
-                if (item.Status == PQZStatus.OK || item.Status == PQZStatus.PartialData)
+                if (item.Status == PQZStatus.OK || item.Status == PQZStatus.REPLACEMENT_OK)
                 {
                     WriteMeasurementParameterStatusAndValuesForBaseData(writer, item.MeasurementValues);
                 }
@@ -2598,56 +2598,56 @@ namespace FENROBEX.PQZxml
         {
             switch (value.Type)
             {
-                case FENROBEXType.BYTE:
-                case FENROBEXType.BINARY:
+                case FENROBEXType.UINT1:
+                case FENROBEXType.INT1:
                     byte unsignedByte = (value as FENROBEXValue<byte>).Value;
                     valueSTR = unsignedByte.ToString();
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.SHORT:
+                case FENROBEXType.INT2:
                     short signedShort = (value as FENROBEXValue<short>).Value;
                     valueSTR = signedShort.ToString();
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.USHORT:
+                case FENROBEXType.UINT2:
                     ushort unsignedShort = (value as FENROBEXValue<ushort>).Value;
                     valueSTR = unsignedShort.ToString();
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.INT:
+                case FENROBEXType.INT4:
                     int signedInt = (value as FENROBEXValue<int>).Value;
                     valueSTR = signedInt.ToString();
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.UINT:
+                case FENROBEXType.UINT4:
                     uint unsignedInt = (value as FENROBEXValue<uint>).Value;
                     valueSTR = unsignedInt.ToString();
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.LONG:
+                case FENROBEXType.INT8:
                     long signedLong = (value as FENROBEXValue<long>).Value;
                     valueSTR = signedLong.ToString();
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.ULONG:
+                case FENROBEXType.UINT8:
                     ulong unsignedLong = (value as FENROBEXValue<ulong>).Value;
                     valueSTR = unsignedLong.ToString();
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.FLOAT:
+                case FENROBEXType.REAL4:
                     float floatVal = (value as FENROBEXValue<float>).Value;
                     valueSTR = floatVal.ToString();
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.DOUBLE:
+                case FENROBEXType.REAL8:
                     double doubleVal = (value as FENROBEXValue<double>).Value;
                     valueSTR = doubleVal.ToString();
                     isArray = false;
@@ -2659,38 +2659,38 @@ namespace FENROBEX.PQZxml
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.BOOLEAN:
+                case FENROBEXType.BOOL:
                     var boolVal = (value as FENROBEXValue<bool>);
                     valueSTR = boolVal.Value.ToString();
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.TIMESTAMP:
+                case FENROBEXType.PQZTIME:
                     long longDateTime = (value as FENROBEXValue<long>).Value;
                     PQZDateTime dtVal = new PQZDateTime(longDateTime);
                     valueSTR = ConfigurationParametersUtils.ConvertPQZDateTimeToString(dtVal);
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.ARRAY_OF_STRING:
+                case FENROBEXType.VSTRING:
                     var ARRAY_OF_STRING = (value as FENROBEXValue<ListValuesContainer<string>>);
                     valueSTR = ARRAY_OF_STRING.Value.ToString();
                     isArray = true;
                     numOfVal = ARRAY_OF_STRING.Value.Count;
                     break;
-                case FENROBEXType.ARRAY_OF_FLOAT:
+                case FENROBEXType.VREAL4:
                     var ARRAY_OF_FLOAT = (value as FENROBEXValue<ListValuesContainer<float>>);
                     valueSTR = ARRAY_OF_FLOAT.Value.ToString();
                     isArray = true;
                     numOfVal = ARRAY_OF_FLOAT.Value.Count;
                     break;
-                case FENROBEXType.ARRAY_OF_TIMESTAMP:
+                case FENROBEXType.VINT8:
                     var ARRAY_OF_TIMESTAMP = (value as FENROBEXValue<ListValuesContainer<long>>);
                     valueSTR = ARRAY_OF_TIMESTAMP.Value.ToString();
                     isArray = true;
                     numOfVal = ARRAY_OF_TIMESTAMP.Value.Count;
                     break;
-                case FENROBEXType.UNKNOW:
+                case FENROBEXType.UNKNOWN:
                 default:
                     throw new NotSupportedException("Parameter type:" + value.Type.ToString());
             }
@@ -2706,11 +2706,11 @@ namespace FENROBEX.PQZxml
         {
             switch (value.Type)
             {
-                case FENROBEXType.BYTE:
-                case FENROBEXType.BINARY:
+                case FENROBEXType.UINT1:
+                case FENROBEXType.INT1:
                     BaseDataValue<byte> unsignedByte = (value as BaseDataValue<byte>);
                     status = unsignedByte.Status;
-                    if (status == DataValueStatus.Hole)
+                    if (status == DataValueStatus.HOLE)
                     {
                         valueSTR = HOLE_DATA_VALUE;
                     }
@@ -2721,10 +2721,10 @@ namespace FENROBEX.PQZxml
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.SHORT:
+                case FENROBEXType.INT2:
                     BaseDataValue<short> signedShort = (value as BaseDataValue<short>);
                     status = signedShort.Status;
-                    if (status == DataValueStatus.Hole)
+                    if (status == DataValueStatus.HOLE)
                     {
                         valueSTR = HOLE_DATA_VALUE;
                     }
@@ -2735,10 +2735,10 @@ namespace FENROBEX.PQZxml
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.USHORT:
+                case FENROBEXType.UINT2:
                     BaseDataValue<ushort> unsignedShort = (value as BaseDataValue<ushort>);
                     status = unsignedShort.Status;
-                    if (status == DataValueStatus.Hole)
+                    if (status == DataValueStatus.HOLE)
                     {
                         valueSTR = HOLE_DATA_VALUE;
                     }
@@ -2749,10 +2749,10 @@ namespace FENROBEX.PQZxml
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.INT:
+                case FENROBEXType.INT4:
                     BaseDataValue<int> signedInt = (value as BaseDataValue<int>);
                     status = signedInt.Status;
-                    if (status == DataValueStatus.Hole)
+                    if (status == DataValueStatus.HOLE)
                     {
                         valueSTR = HOLE_DATA_VALUE;
                     }
@@ -2763,10 +2763,10 @@ namespace FENROBEX.PQZxml
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.UINT:
+                case FENROBEXType.UINT4:
                     BaseDataValue<uint> unsignedInt = (value as BaseDataValue<uint>);
                     status = unsignedInt.Status;
-                    if (status == DataValueStatus.Hole)
+                    if (status == DataValueStatus.HOLE)
                     {
                         valueSTR = HOLE_DATA_VALUE;
                     }
@@ -2777,10 +2777,10 @@ namespace FENROBEX.PQZxml
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.LONG:
+                case FENROBEXType.INT8:
                     BaseDataValue<long> signedLong = (value as BaseDataValue<long>);
                     status = signedLong.Status;
-                    if (status == DataValueStatus.Hole)
+                    if (status == DataValueStatus.HOLE)
                     {
                         valueSTR = HOLE_DATA_VALUE;
                     }
@@ -2791,10 +2791,10 @@ namespace FENROBEX.PQZxml
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.ULONG:
+                case FENROBEXType.UINT8:
                     BaseDataValue<ulong> unsignedLong = (value as BaseDataValue<ulong>);
                     status = unsignedLong.Status;
-                    if (status == DataValueStatus.Hole)
+                    if (status == DataValueStatus.HOLE)
                     {
                         valueSTR = HOLE_DATA_VALUE;
                     }
@@ -2805,7 +2805,7 @@ namespace FENROBEX.PQZxml
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.FLOAT:
+                case FENROBEXType.REAL4:
                     BaseDataValue<float> floatVal = (value as BaseDataValue<float>);
                     status = floatVal.Status;
                     float tempFloat = (floatVal as FENROBEXValue<float>).Value;
@@ -2813,7 +2813,7 @@ namespace FENROBEX.PQZxml
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.DOUBLE:
+                case FENROBEXType.REAL8:
                     BaseDataValue<double> doubleVal = (value as BaseDataValue<double>);
                     status = doubleVal.Status;
                     double tempDouble = (doubleVal as FENROBEXValue<double>).Value;
@@ -2824,7 +2824,7 @@ namespace FENROBEX.PQZxml
                 case FENROBEXType.STRING:
                     BaseDataValue<string> strVal = (value as BaseDataValue<string>);
                     status = strVal.Status;
-                    if (status == DataValueStatus.Hole)
+                    if (status == DataValueStatus.HOLE)
                     {
                         valueSTR = HOLE_DATA_VALUE;
                     }
@@ -2835,10 +2835,10 @@ namespace FENROBEX.PQZxml
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.BOOLEAN:
+                case FENROBEXType.BOOL:
                     BaseDataValue<bool> boolVal = (value as BaseDataValue<bool>);
                     status = boolVal.Status;
-                    if (status == DataValueStatus.Hole)
+                    if (status == DataValueStatus.HOLE)
                     {
                         valueSTR = HOLE_DATA_VALUE;
                     }
@@ -2850,10 +2850,10 @@ namespace FENROBEX.PQZxml
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.TIMESTAMP:
+                case FENROBEXType.PQZTIME:
                     BaseDataValue<long> dtVal = (value as BaseDataValue<long>);
                     status = dtVal.Status;
-                    if (status == DataValueStatus.Hole)
+                    if (status == DataValueStatus.HOLE)
                     {
                         valueSTR = HOLE_DATA_VALUE;
                     }
@@ -2866,28 +2866,28 @@ namespace FENROBEX.PQZxml
                     isArray = false;
                     numOfVal = 1;
                     break;
-                case FENROBEXType.ARRAY_OF_STRING:
+                case FENROBEXType.VSTRING:
                     var ARRAY_OF_STRING = (value as BaseDataValue<ListValuesContainer<string>>);
                     status = ARRAY_OF_STRING.Status;
                     valueSTR = (ARRAY_OF_STRING as FENROBEXValue<ListValuesContainer<string>>).Value.ToString();
                     isArray = true;
                     numOfVal = (ARRAY_OF_STRING as FENROBEXValue<ListValuesContainer<string>>).Value.Count;
                     break;
-                case FENROBEXType.ARRAY_OF_FLOAT:
+                case FENROBEXType.VREAL4:
                     var ARRAY_OF_FLOAT = (value as BaseDataValue<ListValuesContainer<float>>);
                     status = ARRAY_OF_FLOAT.Status;
                     valueSTR = (ARRAY_OF_FLOAT as FENROBEXValue<ListValuesContainer<float>>).Value.ToString();
                     isArray = true;
                     numOfVal = (ARRAY_OF_FLOAT as FENROBEXValue<ListValuesContainer<float>>).Value.Count;
                     break;
-                case FENROBEXType.ARRAY_OF_TIMESTAMP:
+                case FENROBEXType.VINT8:
                     var ARRAY_OF_TIMESTAMP = (value as BaseDataValue<ListValuesContainer<long>>);
                     status = ARRAY_OF_TIMESTAMP.Status;
                     valueSTR = (ARRAY_OF_TIMESTAMP as FENROBEXValue<ListValuesContainer<long>>).Value.ToString();
                     isArray = true;
                     numOfVal = (ARRAY_OF_TIMESTAMP as FENROBEXValue<ListValuesContainer<long>>).Value.Count;
                     break;
-                case FENROBEXType.UNKNOW:
+                case FENROBEXType.UNKNOWN:
                 default:
                     throw new NotSupportedException("Parameter type:" + value.Type.ToString());
             }

@@ -9,14 +9,11 @@ using System.Xml;
 using FENROBEX.Data.Events;
 using System.Globalization;
 using System.Linq;
-using FENROBEX.Data.RecordsContainer.WriteRecords;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Measurements.Statistics;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Utilities;
-using FENROBEX.Data.Exceptions.FENROBEXException;
-using FENROBEX.Data.Utilities;
 
 namespace FENROBEX.PQZxml
 {
@@ -67,7 +64,7 @@ namespace FENROBEX.PQZxml
             // Only a PushEvents command carries an inner event request after the session id. Any
             // other command builds the record with zero start and end times and reads nothing more
             // before the closing Data tag.
-            if (command == PushEventCommand.PushEvents)
+            if (command == PushEventCommand.Session_Request)
             {
                 // The inner reader consumes the event request elements and leaves the reader on
                 // the closing Data tag. The ReadEndElement below depends on that position.
@@ -269,11 +266,11 @@ namespace FENROBEX.PQZxml
                 // A non-success value carries no statistics body. Only its status and parameter
                 // are kept, and the reader moves straight to the closing Value tag. Any extra
                 // children there make ReadEndElement throw.
-                if (status != PQZStatus.Success)
+                if (status != PQZStatus.OK)
                 {
                     // Every format other than RegularStatistics is treated as wave-cycle, both
                     // here and in the success branch.
-                    if (statisticsDataFormat == StatisticsDataFormat.RegularStatistics)
+                    if (statisticsDataFormat == StatisticsDataFormat.Regular)
                     {
                         statisticsParameterValue = new RegularStatisticParameterValue(parameter, status);
                     }
@@ -287,7 +284,7 @@ namespace FENROBEX.PQZxml
                     dataReader.MoveToContent();
                     continue;
                 }
-                if (statisticsDataFormat == StatisticsDataFormat.RegularStatistics)
+                if (statisticsDataFormat == StatisticsDataFormat.Regular)
                 {
                     statisticsParameterValue = ReadRegularStatisticParameterValue(dataReader, parameter, status);
                 }
@@ -489,7 +486,7 @@ namespace FENROBEX.PQZxml
             long utcOffset = long.MinValue;
             var parameters = new List<MeasurementParameterBase>();
             bool isRTA = false;
-            FlaggingApproachEnum flaggingApproach = FlaggingApproachEnum.ONFLAGSET;
+            FlaggingApproachEnum flaggingApproach = FlaggingApproachEnum.PolyPhase;
             // isCustomized is never changed in this method, so every record built here is passed
             // true.
             bool isCustomized = true;
@@ -598,7 +595,7 @@ namespace FENROBEX.PQZxml
 
                     // An RMS filter is added even when no ClassRange was found, in which case its
                     // array is empty.
-                    var filterToAdd = CreateEventsFilter(FilterTypeEnum.RMS, tmprangesList.ToArray());
+                    var filterToAdd = CreateEventsFilter(FilterTypeEnum.CLASS, tmprangesList.ToArray());
                     flaggingEvents.AddFilter(filterToAdd);
 
 

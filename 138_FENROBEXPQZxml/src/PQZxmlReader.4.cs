@@ -5,10 +5,8 @@ using FENROBEX.Data.Configurations.Utilities;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Filters;
-using FENROBEX.Data.Measurements.Utilities;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.PQZxml.HelperClasses;
 using System;
 using System.Collections.Generic;
 using System.Xml;
@@ -37,7 +35,7 @@ namespace FENROBEX.PQZxml
             FilterBase filterToReturn = null;
             switch (filterType)
             {
-                case FilterTypeEnum.OBJECT_ID_FILTER:
+                case FilterTypeEnum.OBJECT_ID:
                     ObjectIDFilter objectIDFilter = new ObjectIDFilter();
                     foreach (var value in valuesArray)
                     {
@@ -57,7 +55,7 @@ namespace FENROBEX.PQZxml
                     }
                     filterToReturn = objectIDFilter;
                     break;
-                case FilterTypeEnum.CONFIGURATION_ID_FILTER:
+                case FilterTypeEnum.CONFIG_ID:
                     ConfigIDFilter configIDFilter = new ConfigIDFilter();
                     foreach (var value in valuesArray)
                     {
@@ -95,7 +93,7 @@ namespace FENROBEX.PQZxml
                     }
                     filterToReturn = configIDFilter;
                     break;
-                case FilterTypeEnum.DEVICE_INDEX_FILTER:
+                case FilterTypeEnum.DEVICE_INDEX:
                     DeviceIndexFilter deviceIndexFilter = new DeviceIndexFilter();
                     foreach (var value in valuesArray)
                     {
@@ -130,7 +128,7 @@ namespace FENROBEX.PQZxml
                     }
                     filterToReturn = deviceIndexFilter;
                     break;
-                case FilterTypeEnum.DURATION_FILTER:
+                case FilterTypeEnum.DURATION:
                     DurationFilter durationFilter = new DurationFilter();
                     foreach (var value in valuesArray)
                     {
@@ -156,7 +154,7 @@ namespace FENROBEX.PQZxml
                     }
                     filterToReturn = durationFilter;
                     break;
-                case FilterTypeEnum.CLASS_FILTER:
+                case FilterTypeEnum.CLASS:
                     ClassFilter classFilter = new ClassFilter();
                     foreach (var value in valuesArray)
                     {
@@ -221,7 +219,7 @@ namespace FENROBEX.PQZxml
                     }
                     filterToReturn = classFilter;
                     break;
-                case FilterTypeEnum.USER_TAG_FILTER:
+                case FilterTypeEnum.USER_TAG:
                     UserTagFilter userTagFilter = new UserTagFilter();
                     foreach (var value in valuesArray)
                     {
@@ -256,7 +254,7 @@ namespace FENROBEX.PQZxml
                     }
                     filterToReturn = userTagFilter;
                     break;
-                case FilterTypeEnum.SEVERITY_FILTER:
+                case FilterTypeEnum.SEVERITY:
                     SeverityFilter severityFilter = new SeverityFilter();
                     foreach (var value in valuesArray)
                     {
@@ -291,7 +289,7 @@ namespace FENROBEX.PQZxml
                     }
                     filterToReturn = severityFilter;
                     break;
-                case FilterTypeEnum.DEVIATION_FILTER:
+                case FilterTypeEnum.DEVIATION:
                     DeviationFilter deviationFilter = new DeviationFilter();
                     foreach (var value in valuesArray)
                     {
@@ -326,7 +324,7 @@ namespace FENROBEX.PQZxml
                     }
                     filterToReturn = deviationFilter;
                     break;
-                case FilterTypeEnum.CHANNELS_FILTER:
+                case FilterTypeEnum.CHANNELS:
                     ChannelsFilter channelsFilter = new ChannelsFilter();
                     foreach (var value in valuesArray)
                     {
@@ -341,7 +339,7 @@ namespace FENROBEX.PQZxml
                     }
                     filterToReturn = channelsFilter;
                     break;
-                case FilterTypeEnum.PHASES_FILTER:
+                case FilterTypeEnum.PHASES:
                     // A set is used, so repeated phase names collapse into one entry.
                     HashSet<EventsPhasesEnum> phases = new HashSet<EventsPhasesEnum>();
                     foreach (var value in valuesArray)
@@ -357,7 +355,7 @@ namespace FENROBEX.PQZxml
                     }
                     filterToReturn = new PhasesFilter(new EventPhases(phases));
                     break;
-                case FilterTypeEnum.SYSTEM_INDEX_FILTER:
+                case FilterTypeEnum.SYSTEM_INDEX:
                     SystemIndexFilter systemIndexFilter = new SystemIndexFilter();
                     foreach (var value in valuesArray)
                     {
@@ -392,7 +390,7 @@ namespace FENROBEX.PQZxml
                     }
                     filterToReturn = systemIndexFilter;
                     break;
-                case FilterTypeEnum.NETWORK_FILTER:
+                case FilterTypeEnum.NETWORKS:
                     NetworkFilter networkFilter = new NetworkFilter();
                     foreach (var value in valuesArray)
                     {
@@ -429,7 +427,7 @@ namespace FENROBEX.PQZxml
                     }
                     filterToReturn = networkFilter;
                     break;
-                case FilterTypeEnum.FEEDER_FILTER:
+                case FilterTypeEnum.FEEDERS:
                     FeederFilter feederFilter = new FeederFilter();
                     foreach (var value in valuesArray)
                     {
@@ -464,7 +462,7 @@ namespace FENROBEX.PQZxml
                     }
                     filterToReturn = feederFilter;
                     break;
-                case FilterTypeEnum.EVENT_STATUS_FILTER:
+                case FilterTypeEnum.EVENT_STATUS:
                     EventStatusFilter eventStatusFilter = new EventStatusFilter();
                     foreach (var value in valuesArray)
                     {
@@ -499,7 +497,7 @@ namespace FENROBEX.PQZxml
                     }
                     filterToReturn = eventStatusFilter;
                     break;
-                case FilterTypeEnum.GENERATED_BY_FILTER:
+                case FilterTypeEnum.GENERATED_BY:
                     GeneratedByFilter generatedByFilter = new GeneratedByFilter();
                     // Generated-by values are stored as raw strings. No range form and no parsing
                     // apply, so a value containing the separator is kept whole.
@@ -536,13 +534,13 @@ namespace FENROBEX.PQZxml
         {
             switch (productType)
             {
-                case "G5": return ComponentUnitTypeEnum.InstantProduct;;
-                case "G4N": return ComponentUnitTypeEnum.HistoricalProduct;
+                case "G5": return ComponentUnitTypeEnum.G5;;
+                case "G4N": return ComponentUnitTypeEnum.G4N;
                 case "Pure 3ph":
-                case "Pure 3phase": return ComponentUnitTypeEnum.InstantProduct3;
+                case "Pure 3phase": return ComponentUnitTypeEnum.Pure_3_Phase;
                 case "Pure 1ph":
                 case "Pure single phase":
-                case "Pure single phase current": return ComponentUnitTypeEnum.InstantProduct1;
+                case "Pure single phase current": return ComponentUnitTypeEnum.Pure_Single_Phase;
                 default: return ComponentUnitTypeEnum.NULL;
             }
         }

@@ -208,17 +208,17 @@ namespace FENROBEX.PQZxml
 
             switch (command)
             {
-                case PushEventCommand.StartPushEvents:
-                case PushEventCommand.ConfirmPushEvents:
-                case PushEventCommand.ConfigChanged:
-                case PushEventCommand.MultiConfigChanged:
-                case PushEventCommand.StopPushEvents:
-                case PushEventCommand.EndOfEventsRecord:
+                case PushEventCommand.Session_Initiation_OK:
+                case PushEventCommand.Session_Termination_OK:
+                case PushEventCommand.Time_Out:
+                case PushEventCommand.Unknown_Session_ID:
+                case PushEventCommand.Unable_To_Allocate_Session:
+                case PushEventCommand.No_ObjectID_Defined:
                     // Control commands carry no status element, so their record is always built
                     // with OK.
                     rspRecord = new PushEventsRecord(objectID, PQZStatus.OK, sessionIDInt, command);
                     break;
-                case PushEventCommand.EventsRecord:
+                case PushEventCommand.Session_Request_OK:
 
                     // The inner reader starts at the Status element. Data was already opened
                     // above, so the shared end-tag read below closes Data for both branches.
@@ -410,7 +410,7 @@ namespace FENROBEX.PQZxml
             PQZDateTime toTime = PQZDateTime.MaxValue;
             PQZTimeSpan duration = new PQZTimeSpan(0);
             int configID = 0;
-            EventClass eventClass = EventClass.Unknown;
+            EventClass eventClass = EventClass.None;
             byte userTag = 0;
             byte eventSev = 0;
             float value = 0;
@@ -422,14 +422,14 @@ namespace FENROBEX.PQZxml
             EventPhases currentPhases = new EventPhases(0);
             float deviationThreshold = float.NaN;
             string additionalData = string.Empty;
-            EventStatusEnum state = EventStatusEnum.Inactive;
+            EventStatusEnum state = EventStatusEnum.Closed;
             bool recordedEventMaskBit = false;
             string generatedBySys = "System";
             bool isAggregatedEvent = false;
             string note = string.Empty;
             string attachments = string.Empty;
             string description = string.Empty;
-            EventSourceEnum eventSource = EventSourceEnum.DetectionAlgorithm;
+            EventSourceEnum eventSource = EventSourceEnum.Unknown;
             #endregion
 
             dataReader.ReadStartElement(PQZXMLAttributes.Event.ToString());
@@ -438,9 +438,9 @@ namespace FENROBEX.PQZxml
 
             // For other request types the ObjectID, Status, Mask and GeneratedBy block is skipped,
             // leaving objectID empty, the state Inactive and the generator "System".
-            if (requestEventStructure == EventRequestTypeEnum.PQEventsToPC ||
-                requestEventStructure == EventRequestTypeEnum.PQEventsFull ||
-                requestEventStructure == EventRequestTypeEnum.SystemEvents)
+            if (requestEventStructure == EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE ||
+                requestEventStructure == EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION ||
+                requestEventStructure == EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION_AND_WITH_EVENT_SOURCE)
             {
                 string objectIDSTR = dataReader.ReadElementString(PQZXMLAttributes.ObjectID.ToString());
                 dataReader.MoveToContent();
@@ -471,8 +471,8 @@ namespace FENROBEX.PQZxml
                 // Mask is required only for the full and system variants. IsAggregated is optional
                 // there, and bool.Parse throws FormatException rather than
                 // InvalidXmlFormatException when its text is not true or false.
-                if (requestEventStructure == EventRequestTypeEnum.PQEventsFull ||
-                    requestEventStructure == EventRequestTypeEnum.SystemEvents)
+                if (requestEventStructure == EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION ||
+                    requestEventStructure == EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION_AND_WITH_EVENT_SOURCE)
                 {
                     string maskSTR = dataReader.ReadElementString(PQZXMLAttributes.Mask.ToString());
                     dataReader.MoveToContent();
@@ -796,7 +796,7 @@ namespace FENROBEX.PQZxml
             }
             // EventSource is a byte cast to the enum without checking that it is defined. Absent
             // means DetectionAlgorithm.
-            eventSource = EventSourceEnum.DetectionAlgorithm;
+            eventSource = EventSourceEnum.Unknown;
             if (dataReader.Name == PQZXMLAttributes.EventSource.ToString())
             {
                 string sourceStr = dataReader.ReadElementString(PQZXMLAttributes.EventSource.ToString());

@@ -1,5 +1,4 @@
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.Utilities;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Utilities;
@@ -12,12 +11,10 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using TelroLor;
-using FENROBEX.Data.RecordsContainer.Records.Reports;
 using FENROBEX.Data.Configurations.ConfigurationGroups;
 using FENROBEX.Data.Common.Mapping;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Common.Units;
-using FENROBEX.Data.Configurations.Exceptions.ConfigurationExceptions;
 
 namespace FENROBEX.PQZxml
 {

@@ -1,13 +1,10 @@
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Mapping;
 using FENROBEX.Data.Common.Units;
-using FENROBEX.Data.Common.Utilities;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.BaseParameters;
 using FENROBEX.Data.Configurations.ConfigurationGroups;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.StandardAndFixedParameters;
 using FENROBEX.Data.Configurations.Utilities;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
@@ -241,7 +238,7 @@ namespace FENROBEX.PQZxml
         {
             string paramName;
             bool isCustom;
-            FENROBEXType custConfigType = FENROBEXType.Numeric;
+            FENROBEXType custConfigType = FENROBEXType.REAL4;
             MeasurmentsParameterDetails details;
             RaadParameter(dataReader, protocolMapping,out nominal , out timeStamp, out paramName, out isCustom, out custConfigType, out details);
 
@@ -284,7 +281,7 @@ namespace FENROBEX.PQZxml
 
             string paramName;
             bool isCustom;
-            FENROBEXType custConfigType = FENROBEXType.Numeric;
+            FENROBEXType custConfigType = FENROBEXType.REAL4;
             MeasurmentsParameterDetails details;
 
             float? nominal;
@@ -302,7 +299,7 @@ namespace FENROBEX.PQZxml
             {
                 // Without splitting, a standard parameter is created with type Object instead of a
                 // group-derived type.
-                mParameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(paramName, FENROBEXType.Object, null, true, "");
+                mParameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(paramName, FENROBEXType.UNKNOWN, null, true, "");
             }
 
 
@@ -322,6 +319,77 @@ namespace FENROBEX.PQZxml
             }
 
             return mParameter;
+        }
+
+        /// <summary>
+        /// Reads a measurement parameter ID in the order WriteMeasurementParameterID writes it: Name,
+        /// or Code through the protocol mapping; Type, only for a custom parameter; then the optional
+        /// Nominal, Timestamp and Details elements.
+        /// </summary>
+        private static void RaadParameter(XmlReader dataReader, ProtocolMapping protocolMapping, out float? nominal, out long? timeStamp,
+            out string paramName, out bool isCustom, out FENROBEXType custConfigType, out MeasurmentsParameterDetails details)
+        {
+            nominal = null;
+            timeStamp = null;
+            isCustom = false;
+            custConfigType = FENROBEXType.REAL4;
+            details = null;
+
+            if (dataReader.Name == PQZXMLAttributes.Code.ToString())
+            {
+                string code = dataReader.ReadElementString(PQZXMLAttributes.Code.ToString());
+                paramName = ConvertParameterCodeToParameterName(protocolMapping, code);
+            }
+            else
+            {
+                paramName = dataReader.ReadElementString(PQZXMLAttributes.Name.ToString());
+            }
+            dataReader.MoveToContent();
+            if (string.IsNullOrEmpty(paramName))
+            {
+                throw new InvalidXmlFormatException("Missing element 'Name' or 'Code' in the parameter");
+            }
+
+            if (dataReader.Name == PQZXMLAttributes.Type.ToString())
+            {
+                string typeStr = dataReader.ReadElementString(PQZXMLAttributes.Type.ToString());
+                dataReader.MoveToContent();
+                if (!Enum.TryParse(typeStr, out custConfigType))
+                {
+                    throw new InvalidXmlFormatException("cant convert " + typeStr + " to FENROBEXType");
+                }
+                isCustom = true;
+            }
+
+            if (dataReader.Name == PQZXMLAttributes.Nominal.ToString())
+            {
+                string nominalStr = dataReader.ReadElementString(PQZXMLAttributes.Nominal.ToString());
+                dataReader.MoveToContent();
+                float nominalValue;
+                if (!float.TryParse(nominalStr, out nominalValue))
+                {
+                    throw new InvalidXmlFormatException("The Nominal '" + nominalStr + "' not a float type");
+                }
+                nominal = nominalValue;
+            }
+
+            if (dataReader.Name == PQZXMLAttributes.Timestamp.ToString())
+            {
+                string timeStampStr = dataReader.ReadElementString(PQZXMLAttributes.Timestamp.ToString());
+                dataReader.MoveToContent();
+                long timeStampValue;
+                if (!long.TryParse(timeStampStr, out timeStampValue))
+                {
+                    throw new InvalidXmlFormatException("The Timestamp '" + timeStampStr + "' not a long type");
+                }
+                timeStamp = timeStampValue;
+            }
+
+            if (dataReader.Name == PQZXMLAttributes.Details.ToString())
+            {
+                details = RaedMeasurementParameterDetails(dataReader);
+                dataReader.MoveToContent();
+            }
         }
 
 
@@ -350,7 +418,7 @@ namespace FENROBEX.PQZxml
 
             // This instance is only a placeholder; the out argument of GetParameterName replaces
             // it.
-            MeasurementParameterBase measurementParameterBase = new MeasurementParameterBase();
+            MeasurementParameterBase measurementParameterBase = null;
 
 
             return protocolMapping.GetParameterName(parseCode, out measurementParameterBase);
@@ -443,7 +511,7 @@ namespace FENROBEX.PQZxml
                 // ItemValues element is not consumed and the container receives null values, so an
                 // Item with another status must not contain ItemValues or the ReadEndElement below
                 // will fail.
-                if (status == PQZStatus.DATA_OK || status == PQZStatus.REPLACEMENT_OK)
+                if (status == PQZStatus.OK || status == PQZStatus.REPLACEMENT_OK)
                 {
                     measurementParameterValues = ReadMeasurementParameterValuesAndAvailabilityForBaseData(dataReader, type);
 
@@ -671,7 +739,7 @@ namespace FENROBEX.PQZxml
                 BaseValue measurementParameterValue;
                 // In instant data only DATA_OK carries a value. REPLACEMENT_OK and every other
                 // status store a NoValue of the parameter's type and read no value elements.
-                if (status == PQZStatus.DATA_OK)
+                if (status == PQZStatus.OK)
                 {
                     measurementParameterValue = ReadInstantMeasurementParameterValue(dataReader, type);
                 }
@@ -720,7 +788,7 @@ namespace FENROBEX.PQZxml
             // whatever the NumOfValues count says.
             string valueStr = dataReader.ReadElementString(PQZXMLAttributes.Values.ToString());
             dataReader.MoveToContent();
-            BaseValue value = GetBaseValueAccordingToType.ConvertStringToBaseDataValue(conftype, valueStr, DataValueStatus.GOOD);
+            BaseValue value = GetBaseValueAccordingToType.ConvertStringToBaseDataValue(conftype, valueStr, DataValueStatus.OK);
             return value;
 
 
@@ -846,13 +914,13 @@ namespace FENROBEX.PQZxml
             switch (xmlPriorityRequest)
             {
                 case XMLPriorityRequest.HIGH:
-                    return RequestPriority.HIGH;
+                    return RequestPriority.High;
 
                 case XMLPriorityRequest.MEDIUM:
-                    return RequestPriority.MEDIUM;
+                    return RequestPriority.Medium;
 
                 case XMLPriorityRequest.LOW:
-                    return RequestPriority.LOW;
+                    return RequestPriority.Low;
 
                 default:
                     throw new NotSupportedException(xmlPriorityRequest.ToString());
@@ -873,35 +941,35 @@ namespace FENROBEX.PQZxml
             switch (_xMLPushEventCommand)
             {
                 case XMLPushEventCommand.SESSION_INITIATION:
-                    return PushEventCommand.SESSION_INITIATION;
+                    return PushEventCommand.Session_Initiation;
 
                 case XMLPushEventCommand.SESSION_REQUEST:
-                    return PushEventCommand.SESSION_REQUEST;
+                    return PushEventCommand.Session_Request;
 
                 case XMLPushEventCommand.SESSION_TERMINATION:
-                    return PushEventCommand.SESSION_TERMINATION;
+                    return PushEventCommand.Session_Termination;
 
                 case XMLPushEventCommand.SESSION_INITIATION_OK:
-                    return PushEventCommand.SESSION_INITIATION_OK;
+                    return PushEventCommand.Session_Initiation_OK;
 
                 case XMLPushEventCommand.SESSION_REQUEST_OK:
-                    return PushEventCommand.SESSION_REQUEST_OK;
+                    return PushEventCommand.Session_Request_OK;
 
                 case XMLPushEventCommand.TIME_OUT:
-                    return PushEventCommand.TIME_OUT;
+                    return PushEventCommand.Time_Out;
 
                 case XMLPushEventCommand.SESSION_TERMINATION_OK:
-                    return PushEventCommand.SESSION_TERMINATION_OK;
+                    return PushEventCommand.Session_Termination_OK;
 
 
                 case XMLPushEventCommand.UNKNOWN_SESSION_ID:
-                    return PushEventCommand.UNKNOWN_SESSION_ID;
+                    return PushEventCommand.Unknown_Session_ID;
 
                 case XMLPushEventCommand.UNABLE_TO_ALLOCATE_SESSION:
-                    return PushEventCommand.UNABLE_TO_ALLOCATE_SESSION;
+                    return PushEventCommand.Unable_To_Allocate_Session;
 
                 case XMLPushEventCommand.NO_OBJECT_ID_DEFIND:
-                    return PushEventCommand.NO_OBJECT_ID_DEFIND;
+                    return PushEventCommand.No_ObjectID_Defined;
 
                 default:
                     throw new NotSupportedException(_xMLPushEventCommand.ToString());
@@ -925,13 +993,13 @@ namespace FENROBEX.PQZxml
             switch (xMLSegemntationType)
             {
                 case XMLSegemntationType.NONE:
-                    return SegmentationTypeEnum.NONE;
+                    return SegmentationTypeEnum.None;
 
                 case XMLSegemntationType.CLASS:
-                    return SegmentationTypeEnum.CLASS;
+                    return SegmentationTypeEnum.Class;
 
                 case XMLSegemntationType.CONFIGURATION_ID:
-                    return SegmentationTypeEnum.CONFIGURATION_ID;
+                    return SegmentationTypeEnum.Configuration_ID;
 
                 default:
                     throw new NotSupportedException(xMLSegemntationType.ToString());
@@ -1015,7 +1083,7 @@ namespace FENROBEX.PQZxml
 
         private static PQZStatus ReadPQZStatus(XmlReader dataReader, PQZXMLAttributes xmlAttribute)
         {
-            PQZStatus statusPQZ = PQZStatus.DATA_OK;
+            PQZStatus statusPQZ = PQZStatus.OK;
 
             string responseStatusSTR = dataReader.ReadElementString(xmlAttribute.ToString());
             dataReader.MoveToContent();

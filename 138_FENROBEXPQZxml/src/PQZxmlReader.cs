@@ -7,35 +7,18 @@ using System.Xml.Serialization;
 using FENROBEX.Data;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ConfigurationGroups;
-using FENROBEX.Data.Configurations.ConfigurationRanges;
-using FENROBEX.Data.Configurations.ConfigurationRanges.NumericConstraint;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.Exitations;
 using FENROBEX.Data.Configurations.Gateway;
 using FENROBEX.Data.Configurations.Utilities;
 using FENROBEX.Data.Events;
-using FENROBEX.Data.Events.Fenrobex2Events;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.CustomParameter;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Data.Regulations;
-using FENROBEX.Data.Regulations.Events;
-using FENROBEX.Data.Regulations.Parameters;
-using FENROBEX.Data.Regulations.Parameters.Enums;
-using FENROBEX.Data.Regulations.Parameters.Evaluations;
-using FENROBEX.Data.Values;
-using FENROBEX.Data.Waveforms;
-using HarmonicAndLegacyCode = FENROBEX.Data.Events.HarmonicAndLegacyCode;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Measurements.Utilities;
 using FENROBEX.Data.Common.Mapping;
 using FENROBEX.Data.Common.Units;
-using FENROBEX.Data.Events.FENROBEX;
-using FENROBEX.Data.Events.Acquisition;
 using FENROBEX.Data.Protocols.PQDIF;
-using Parameter = FENROBEX.Data.Configurations.Parameter;
-using FENROBEX.Data.Common.Extentions;
 
 namespace FENROBEX.PQZxml
 {
@@ -946,7 +929,7 @@ namespace FENROBEX.PQZxml
 
                 // Events read from a standalone string are always treated as absolute requests
                 // with no protocol mapping.
-                fenrobexEvent = ReadEvent(reader, EventRequestTypeEnum.ABSOLUTE, null);
+                fenrobexEvent = ReadEvent(reader, EventRequestTypeEnum.BASIC_EVENT_STRUCTURE, null);
             }
             return fenrobexEvent;
         }

@@ -16,7 +16,6 @@ namespace FENROBEX.PQZBinary
     using FENROBEX.Data.Common.Units;
     using FENROBEX.Data.Common.Values;
     using FENROBEX.Data.Configurations;
-    using FENROBEX.Data.Configurations.CustomConf;
     using FENROBEX.Data.Configurations.Enums;
     using FENROBEX.Data.Configurations.Utilities;
     using FENROBEX.Data.Events;
@@ -166,7 +165,7 @@ namespace FENROBEX.PQZBinary
             ChannelDataBase channel = null;
             switch (header.ChannelType)
             {
-                case ChannelPQZTypeEnum.HarmonicsAvarageChannel: channel = new ChannelHarmonicsAverage
+                case ChannelPQZTypeEnum.ElectricalHarmonicsXY: channel = new ChannelHarmonicsAverage
                                                                             (
                                                                                 header.IsChannelsSyncronizer,
                                                                                 headerExtentionFiled.ToleranceAmp,
@@ -178,7 +177,7 @@ namespace FENROBEX.PQZBinary
                                                                                 null
                                                                             );
                     break;
-                case ChannelPQZTypeEnum.CompundDigitalChannel:
+                case ChannelPQZTypeEnum.Digital:
                     channel = new ChannelDigital
                     (
                         header.IsChannelsSyncronizer,
@@ -189,7 +188,7 @@ namespace FENROBEX.PQZBinary
                         headerExtentionFiled.DcOffset
                     );
                     break;
-                case ChannelPQZTypeEnum.SimpleAnalogueChannel16:
+                case ChannelPQZTypeEnum.SimpleAnalogue16:
                     channel = new ChannelSimpleAnalogue16
                     (
                         header.IsChannelsSyncronizer,
@@ -201,7 +200,7 @@ namespace FENROBEX.PQZBinary
                         headerExtentionFiled.MultFactorVI
                     );
                     break;
-                case ChannelPQZTypeEnum.SimpleAnalogueChannel32:
+                case ChannelPQZTypeEnum.SimpleAnalogue32:
                     channel = new ChannelSimpleAnalogue32
                     (
                         header.IsChannelsSyncronizer,
@@ -257,7 +256,7 @@ namespace FENROBEX.PQZBinary
 
             if (this.IsEof)
             {
-                status.Status = RecordCode.PQZCommonEOFReached;
+                status.Status = RecordCode.NoMoreRecords;
                 return status;
             }
 
@@ -269,7 +268,7 @@ namespace FENROBEX.PQZBinary
             catch (Exception ex)
             {
                 this.ScanToNextValidRecord();
-                status.Status = RecordCode.PQZCommonError;
+                status.Status = RecordCode.Fail;
                 status.AddMessage(ex.Message);
                 return status;
             }
@@ -277,7 +276,7 @@ namespace FENROBEX.PQZBinary
             //check if finished to read the file
             if (record == null && this.IsEof)
             {
-                status.Status = RecordCode.PQZCommonEOFReached;
+                status.Status = RecordCode.NoMoreRecords;
                 return status;
             }
 
@@ -309,7 +308,7 @@ namespace FENROBEX.PQZBinary
 
             if (this.IsEof)
             {
-                status.Status = RecordCode.PQZCommonEOFReached;
+                status.Status = RecordCode.NoMoreRecords;
                 return status;
             }
 
@@ -321,7 +320,7 @@ namespace FENROBEX.PQZBinary
             catch (Exception ex)
             {
                 this.ScanToNextValidRecord();
-                status.Status = RecordCode.PQZCommonError;
+                status.Status = RecordCode.Fail;
                 status.AddMessage(ex.Message);
                 return status;
             }
@@ -329,7 +328,7 @@ namespace FENROBEX.PQZBinary
             //check if finished to read the file
             if (record == null && this.IsEof)
             {
-                status.Status = RecordCode.PQZCommonEOFReached;
+                status.Status = RecordCode.NoMoreRecords;
                 return status;
             }
 
@@ -401,7 +400,7 @@ namespace FENROBEX.PQZBinary
 
                     ConvertParamTypeToFENROBEXType(paramDataTypeByte, expectedLength, out paramDataType, out expectedLengthUint);
 
-                    if (paramDataType == FENROBEXType.ListFloat || paramDataType == FENROBEXType.String)
+                    if (paramDataType == FENROBEXType.VREAL4 || paramDataType == FENROBEXType.STRING)
                     {
                         if (expectedLength == 0xFF) { expectedLength = 0x104; expectedLengthUint = 0x104; } // special case for 20 and 11 (but not 21. yes...) we need to expand the string to 104
                     }
@@ -427,7 +426,7 @@ namespace FENROBEX.PQZBinary
                     }
 
                     // strings are padded up to the declared length
-                    if (paramDataType == FENROBEXType.String)
+                    if (paramDataType == FENROBEXType.STRING)
                     {
                         uint lengthOfExtraBytes = (uint)(((FENROBEXValue<String>)value).Value.Length);
                         this.ReadBytes((int)(expectedLength - lengthOfExtraBytes) - 1); // bytes we start to count after 0xff, --> just
@@ -446,7 +445,7 @@ namespace FENROBEX.PQZBinary
                     }
 
                     // an empty expanded string is followed by zero padding: skip the rest of its 256 bytes block
-                    if (IsAllZeros(nextLong) && paramDataType == FENROBEXType.String && expectedLengthUint == 0x104)
+                    if (IsAllZeros(nextLong) && paramDataType == FENROBEXType.STRING && expectedLengthUint == 0x104)
                     {
                         this.ReadBytes(256 - 8);
                         nextLong = this.ReadBytes(8);
@@ -868,7 +867,7 @@ namespace FENROBEX.PQZBinary
                     var expectedLengthBytes = new byte[4];
                     FENROBEXType dataType;
                     BaseValue parsedValue;
-                    if (this.ProtocolMapping.TryGetConfigurationName(paramSig, ref parameterName))
+                    if (this.ProtocolMapping.TryGetConfigurationName(paramSig, out parameterName))
                     {
                         ConfigurationParameterBase parameter = null;
                         try
@@ -877,7 +876,7 @@ namespace FENROBEX.PQZBinary
                         }
                         catch
                         {
-                            parameter = new CustomConfiguration(parameterName, FENROBEXType.Float);
+                            parameter = new CustomConfiguration(parameterName, FENROBEXType.REAL4);
                         }
 
                         expectedLengthBytes[3] = nextLong[7];
@@ -886,7 +885,7 @@ namespace FENROBEX.PQZBinary
                         expectedLengthBytes[0] = this.ReadByte();
                         expectedLength = BitConverter.ToUInt32(expectedLengthBytes, 0); // special case the type is 20, need toexpand byte to db/string...
 
-                        if (parameter.ParameterType == FENROBEXType.ListFloat || parameter.ParameterType == FENROBEXType.String)
+                        if (parameter.ParameterType == FENROBEXType.VREAL4 || parameter.ParameterType == FENROBEXType.STRING)
                         {
                             if (expectedLength == 0xFF) { expectedLength = 0x104; } // special case for 20 and 11 (but not 21. yes...) we need to expand the string to 104
                         }
@@ -895,7 +894,7 @@ namespace FENROBEX.PQZBinary
 
                         parsedValue = this.ReadBaseValue(expectedLength, parameter.ParameterType, null); // expectedLength
 
-                        var parameterAndValue = new ConfigurationParameterAndValue(parameter, parsedValue, PQZStatus.StatusSuccess, 0L);
+                        var parameterAndValue = new ConfigurationParameterAndValue(parameter, parsedValue, PQZStatus.OK, 0L);
                         dataType = parameter.ParameterType;
                         configurationParameterAndValueContainer.Add(parameterAndValue);
                     }
@@ -909,7 +908,7 @@ namespace FENROBEX.PQZBinary
                         expectedLength = BitConverter.ToUInt32(expectedLengthBytes, 0);
                         ConvertParamTypeToFENROBEXType(paramDataTypeByte, expectedLength, out dataType, out valueLength);
 
-                        if (dataType == FENROBEXType.ListFloat || dataType == FENROBEXType.String)
+                        if (dataType == FENROBEXType.VREAL4 || dataType == FENROBEXType.STRING)
                         {
                             if (expectedLength == 0xFF)
                             {
@@ -920,11 +919,11 @@ namespace FENROBEX.PQZBinary
 
                         parsedValue = this.ReadBaseValue(valueLength, dataType, null); // expectedLength
 
-                        var parameterAndValue = new ConfigurationParameterAndValue(new CustomConfiguration(paramSig.ToString("X"), dataType), parsedValue, PQZStatus.StatusSuccess, 0L);
+                        var parameterAndValue = new ConfigurationParameterAndValue(new CustomConfiguration(paramSig.ToString("X"), dataType), parsedValue, PQZStatus.OK, 0L);
                         configurationParameterAndValueContainer.Add(parameterAndValue);
                     }
 
-                    if (dataType == FENROBEXType.String)
+                    if (dataType == FENROBEXType.STRING)
                     {
                         uint lengthOfExtraBytes = (uint)((FENROBEXValue<String>)parsedValue).Value.Length;
                         this.ReadBytes((int)(expectedLength - lengthOfExtraBytes) - 1); // bytes we start to count after 0xff, --> just
@@ -943,7 +942,7 @@ namespace FENROBEX.PQZBinary
                     }
 
                     // an empty expanded string is followed by zero padding: skip the rest of its 256 bytes block
-                    if (IsAllZeros(nextLong) && dataType == FENROBEXType.String && valueLength == 0x104)
+                    if (IsAllZeros(nextLong) && dataType == FENROBEXType.STRING && valueLength == 0x104)
                     {
                         this.ReadBytes(256 - 8);
                         nextLong = this.ReadBytes(8);
@@ -959,7 +958,7 @@ namespace FENROBEX.PQZBinary
                             param = parameterName;
                         }
 
-                        status.Status = RecordCode.PQZParameterError;
+                        status.Status = RecordCode.PartlyFail;
                         status.AddMessage(ex.Message + " Parameter : " + param);
                     }
 
@@ -978,43 +977,53 @@ namespace FENROBEX.PQZBinary
             }
             catch { }
 
-            return new InstantConfigurationRecord(_container: configurationParameterAndValueContainer);
+            return new InstantConfigurationRecord(null, configurationParameterAndValueContainer);
         }
 
         private uint GetExpectedLength(FENROBEXType fenrobexType, uint valueLength)
         {
             switch (fenrobexType)
             {
-                case FENROBEXType.Byte: return 1;
-                case FENROBEXType.SByte: return 1;
-                case FENROBEXType.Boolean: return 1;
+                case FENROBEXType.UINT1: return 1;
+                case FENROBEXType.INT1: return 1;
+                case FENROBEXType.BOOL: return 1;
 
-                case FENROBEXType.Int16: return 2;
-                case FENROBEXType.UInt16: return 2;
+                case FENROBEXType.INT2: return 2;
+                case FENROBEXType.UINT2: return 2;
 
-                case FENROBEXType.Int32: return 4;
-                case FENROBEXType.UInt32: return 4;
-                case FENROBEXType.Float: return 4;
+                case FENROBEXType.INT4: return 4;
+                case FENROBEXType.UINT4: return 4;
+                case FENROBEXType.REAL4: return 4;
 
-                case FENROBEXType.Int64: return 8;
-                case FENROBEXType.UInt64: return 8;
-                case FENROBEXType.Double: return 8;
+                case FENROBEXType.INT8: return 8;
+                case FENROBEXType.UINT8: return 8;
+                case FENROBEXType.REAL8: return 8;
 
-                case FENROBEXType.String:
-                case FENROBEXType.PQZTime:
+                case FENROBEXType.STRING:
+                case FENROBEXType.PQZTIME:
                 case FENROBEXType.ASCII:
-                case FENROBEXType.ListString:
-                case FENROBEXType.ListFloat:
+                case FENROBEXType.VSTRING:
+                case FENROBEXType.VREAL4:
                 case FENROBEXType.ListByte:
-                case FENROBEXType.ListDouble:
-                case FENROBEXType.ListUInt32:
-                case FENROBEXType.ListInt32:
+                case FENROBEXType.VREAL8:
+                case FENROBEXType.VUINT4:
+                case FENROBEXType.VINT4:
                 case FENROBEXType.ListUInt64:
-                case FENROBEXType.ListInt64:
+                case FENROBEXType.VINT8:
                     return valueLength;
 
                 default: return valueLength;
             }
+        }
+
+        /// <summary>
+        /// The type byte of a device parameter block is the FENROBEXType value itself (11 a string,
+        /// 20 a list of floats); the length to read follows from the type.
+        /// </summary>
+        private void ConvertParamTypeToFENROBEXType(byte paramDataTypeByte, uint expectedLength, out FENROBEXType paramDataType, out uint valueLength)
+        {
+            paramDataType = (FENROBEXType)paramDataTypeByte;
+            valueLength = this.GetExpectedLength(paramDataType, expectedLength);
         }
 
         /// <summary>
@@ -1068,7 +1077,7 @@ namespace FENROBEX.PQZBinary
                     retVal = this.ReadGetBaseDataRecord(objectID);
                     break;
 
-                case RecordType.SetBaseConfiguration:
+                case RecordType.SetBaseData:
                     retVal = this.ReadSetBaseDataRecord(objectID);
                     break;
 
@@ -1080,7 +1089,7 @@ namespace FENROBEX.PQZBinary
                     retVal = this.ReadGetStatisticsRecord(objectID);
                     break;
 
-                case RecordType.GetBasePqz:
+                case RecordType.GetBasePQZ:
                     retVal = this.ReadGetBasePQZRecord(objectID);
                     break;
 
@@ -1140,20 +1149,20 @@ namespace FENROBEX.PQZBinary
                     retVal = ReadStatisticsRecord(objectID);
                     break;
 
-                case RecordType.BasePqz:
+                case RecordType.PQZFileRecord:
                     stopWatch.Start();
                     retVal = this.ReadPQZFileRecord(objectID, ref status);
                     break;
 
-                case RecordType.Chunk:
+                case RecordType.BasePQZ:
                     retVal = this.ReadBasePQZRecord(objectID, out isEndSignatureFound);
                     break;
 
-                case RecordType.Push:
+                case RecordType.PushEvents:
                     retVal = this.ReadPushEventsRecord(objectID);
                     break;
 
-                case RecordType.Error:
+                case RecordType.ErrorRecord:
                     retVal = this.ReadErrorRecord(objectID);
                     break;
                 default:
@@ -1474,7 +1483,7 @@ namespace FENROBEX.PQZBinary
                     return BinaryCompressionType.NoCompression;
 
                 case 1:
-                    return BinaryCompressionType.ZlibCompression;
+                    return BinaryCompressionType.Zlib;
 
                 default:
                     throw new InvalidCastException("Compression Type");
@@ -1776,7 +1785,7 @@ namespace FENROBEX.PQZBinary
                 timeZoneID = ReadUInt32();
             }
 
-            FlaggingApproachEnum flaggingApproahc = FlaggingApproachEnum.ByParameter;
+            FlaggingApproachEnum flaggingApproahc = FlaggingApproachEnum.PolyPhase;
             if (getBaseDataFlagsExtension.IsByChannelFlaggingApproach)
             {
                 flaggingApproahc = FlaggingApproachEnum.ByChannel;
@@ -1821,15 +1830,15 @@ namespace FENROBEX.PQZBinary
             byte baseDataFlagsByte = this.ReadByte();
             if ((baseDataFlagsByte & 0x03) == 0x01)//check if the calculation is relative
             {
-                flags.CalculationType = FENROBEX.Data.Configurations.Enums.CalculationTypeEnum.RelativeCalculation;
+                flags.CalculationType = FENROBEX.Data.Configurations.Enums.CalculationTypeEnum.FORCE_RAW_DATA;
             }
             else if ((baseDataFlagsByte & 0x03) == 0x02)//check if the calculation is absolute
             {
-                flags.CalculationType = FENROBEX.Data.Configurations.Enums.CalculationTypeEnum.AbsoluteCalculation;
+                flags.CalculationType = FENROBEX.Data.Configurations.Enums.CalculationTypeEnum.FORCE_DB_DATA;
             }
             else
             {
-                flags.CalculationType = FENROBEX.Data.Configurations.Enums.CalculationTypeEnum.NoneCalculationType;
+                flags.CalculationType = FENROBEX.Data.Configurations.Enums.CalculationTypeEnum.AUTOMATIC;
             }
 
             flags.IsRTA = IsBitSet(baseDataFlagsByte, 3);
@@ -1923,8 +1932,8 @@ namespace FENROBEX.PQZBinary
                 var parameter = this.ReadMeasurementParameterBase();
                 switch (status)
                 {
-                    case PQZStatus.StatusSuccess:
-                    case PQZStatus.DataNotVisible:
+                    case PQZStatus.OK:
+                    case PQZStatus.REPLACEMENT_OK:
                         {
                             FENROBEXType valueType;
                             StandardMeasurementParameter standardParam = parameter as StandardMeasurementParameter;
@@ -1938,7 +1947,7 @@ namespace FENROBEX.PQZBinary
                             }
                             else
                             {
-                                valueType = FENROBEXType.Float;
+                                valueType = FENROBEXType.REAL4;
                             }
 
                             var measurementValues = this.ReadBaseDataValues(numOfBaseTimePoints, valueType);
@@ -1946,7 +1955,7 @@ namespace FENROBEX.PQZBinary
 
                             if (parameter != null)
                             {
-                                retVal = new MeasurementParameterAndValues(parameter, measurementValues, PQZStatus.StatusSuccess);
+                                retVal = new MeasurementParameterAndValues(parameter, measurementValues, PQZStatus.OK);
                             }
 
                             return retVal;
@@ -1961,7 +1970,7 @@ namespace FENROBEX.PQZBinary
             }
             catch
             {
-                this.ReadBaseDataValues(numOfBaseTimePoints, FENROBEXType.Float);
+                this.ReadBaseDataValues(numOfBaseTimePoints, FENROBEXType.REAL4);
                 return null;
             }
         }
@@ -2038,18 +2047,18 @@ namespace FENROBEX.PQZBinary
             UInt32 subscribeID = this.ReadUInt32();
             switch (command)
             {
-                case PushEventCommand.AlertNotification:
-                case PushEventCommand.ClassNotification:
-                case PushEventCommand.ResetNotification:
-                case PushEventCommand.Unsubscribe:
-                case PushEventCommand.KeepAlive:
-                case PushEventCommand.Acknowledge:
+                case PushEventCommand.Session_Initiation_OK:
+                case PushEventCommand.Session_Termination_OK:
+                case PushEventCommand.Time_Out:
+                case PushEventCommand.Unknown_Session_ID:
+                case PushEventCommand.Unable_To_Allocate_Session:
+                case PushEventCommand.No_ObjectID_Defined:
                     return new PushEventsRecord(objectID,
-                                PQZStatus.StatusSuccess, subscribeID, command);
+                                PQZStatus.OK, subscribeID, command);
 
-                case PushEventCommand.Subscribe:
+                case PushEventCommand.Session_Request_OK:
                     EventsRecord eventsRecord = (EventsRecord)this.ReadEventsRecord(objectID);
-                    return new PushEventsRecord(objectID, PQZStatus.StatusSuccess,
+                    return new PushEventsRecord(objectID, PQZStatus.OK,
                                eventsRecord.StartTime, eventsRecord.EndTime,
                                eventsRecord.EventRequestType, eventsRecord.NumberOfEntireEvents,
                                eventsRecord.GetEventsContainer(), subscribeID, command);
@@ -2123,71 +2132,71 @@ namespace FENROBEX.PQZBinary
 
             switch (filterType)
             {
-                case FilterTypeEnum.ConfigId:
+                case FilterTypeEnum.CONFIG_ID:
                     filter = ReadFilterFieldValueByConfigID(filtersNumber);
                     break;
 
-                case FilterTypeEnum.StartEvent:
+                case FilterTypeEnum.START_EVENT:
                     filter = ReadFilterFieldValueByStartEvent();
                     break;
 
-                case FilterTypeEnum.DeviceIndex:
+                case FilterTypeEnum.DEVICE_INDEX:
                     filter = ReadFilterFieldValueByDeviceIndex(filtersNumber);
                     break;
 
-                case FilterTypeEnum.Duration:
+                case FilterTypeEnum.DURATION:
                     filter = ReadFilterFieldValueByDuration(filtersNumber);
                     break;
 
-                case FilterTypeEnum.Class:
+                case FilterTypeEnum.CLASS:
                     filter = ReadFilterFieldValueByClass(filtersNumber);
                     break;
 
-                case FilterTypeEnum.UserTag:
+                case FilterTypeEnum.USER_TAG:
                     filter = ReadFilterFieldValueByUserTag(filtersNumber);
                     break;
 
-                case FilterTypeEnum.Severity:
+                case FilterTypeEnum.SEVERITY:
                     filter = ReadFilterFieldValueBySeverity(filtersNumber);
                     break;
 
-                case FilterTypeEnum.Deviation:
+                case FilterTypeEnum.DEVIATION:
                     filter = ReadFilterFieldValueByDeviation(filtersNumber);
                     break;
 
-                case FilterTypeEnum.ChannelByNumber:
+                case FilterTypeEnum.CHANNELS:
                     filter = ReadFieldValueByChannelsFilter(filtersNumber);
                     break;
 
-                case FilterTypeEnum.ChannelByPhase:
+                case FilterTypeEnum.PHASES:
                     filter = ReadFilterFieldValueByChannelByPhases(filtersNumber);
                     break;
 
-                case FilterTypeEnum.SystemIndex:
+                case FilterTypeEnum.SYSTEM_INDEX:
                     filter = ReadFilterFieldValueBySystemIndex(filtersNumber);
                     break;
 
-                case FilterTypeEnum.ObjectID:
+                case FilterTypeEnum.OBJECT_ID:
                     filter = ReadFilterFieldValueByObjectID(filtersNumber);
                     break;
 
-                case FilterTypeEnum.Network:
+                case FilterTypeEnum.NETWORKS:
                     filter = ReadFilterFieldValueByNetwork(filtersNumber);
                     break;
 
-                case FilterTypeEnum.Feeder:
+                case FilterTypeEnum.FEEDERS:
                     filter = ReadFilterFieldValueByFeeder(filtersNumber);
                     break;
 
-                case FilterTypeEnum.EventStatus:
+                case FilterTypeEnum.EVENT_STATUS:
                     filter = ReadFilterFieldValueByEventStatus(filtersNumber);
                     break;
 
-                case FilterTypeEnum.GeneratedBy:
+                case FilterTypeEnum.GENERATED_BY:
                     filter = ReadFilterFieldValueByGeneratedBy(filtersNumber);
                     break;
 
-                case FilterTypeEnum.IsAggregated:
+                case FilterTypeEnum.IS_AGGREGATED:
                     filter = ReadFilterFieldValueByIsAggregated(filtersNumber);
                     break;
                 default:
@@ -2530,7 +2539,7 @@ namespace FENROBEX.PQZBinary
         {
             this._LastValidPosition = this.BaseStream.Position;
             var status = this.ReadPQZStatus();
-            if (status != PQZStatus.StatusSuccess)
+            if (status != PQZStatus.OK)
             {
                 return new EventsRecord(objectID, status);
             }
@@ -2567,14 +2576,14 @@ namespace FENROBEX.PQZBinary
             bool isUserFlaged = false;
             switch (eventRequestTypeEnum)
             {
-                case EventRequestTypeEnum.RetrieveData:
-                case EventRequestTypeEnum.DetailedData:
-                case EventRequestTypeEnum.DetailedDataAggregated:
+                case EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE:
+                case EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION:
+                case EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION_AND_WITH_EVENT_SOURCE:
                     {
                         String eventGuidString = ReadString();
                         eventGuid = new Guid(eventGuidString);
 
-                        if (eventRequestTypeEnum == EventRequestTypeEnum.DetailedData || eventRequestTypeEnum == EventRequestTypeEnum.DetailedDataAggregated)
+                        if (eventRequestTypeEnum == EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION || eventRequestTypeEnum == EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION_AND_WITH_EVENT_SOURCE)
                         {
                             byte eventStatusByte = this.ReadByte();
                             byte EventStatusByteMask = (byte)(eventStatusByte & 0x03);
@@ -2599,9 +2608,9 @@ namespace FENROBEX.PQZBinary
 
                     break;
 
-                case EventRequestTypeEnum.PQMII:
+                case EventRequestTypeEnum.DEVICE_EVENT_STRUCTURE_OBSOLETE:
                     {
-                        generatedBy = GeneratedByEnum.PQPC.ToString();
+                        generatedBy = GeneratedByEnum.PQServer.ToString();
                     }
 
                     break;
@@ -2677,7 +2686,7 @@ namespace FENROBEX.PQZBinary
             String info = Encoding.UTF8.GetString(values, 0, values.Length);
             if (String.IsNullOrEmpty(generatedBy))
             {
-                generatedBy = GeneratedByEnum.PQPC.ToString();
+                generatedBy = GeneratedByEnum.PQServer.ToString();
             }
 
             return new SystemEvent(new PQZDateTime(startTime), new PQZDateTime(endTime), new PQZTimeSpan(duration), eventClass, severity, info, (long)deviceID, (long)systemID, objectID, generatedBy, note, attachment, status, null);
@@ -2732,7 +2741,7 @@ namespace FENROBEX.PQZBinary
 
             if (String.IsNullOrEmpty(generatedBy))
             {
-                generatedBy = GeneratedByEnum.PQPC.ToString();
+                generatedBy = GeneratedByEnum.PQServer.ToString();
             }
 
             return new PQEvent(new PQZDateTime(startTime), new PQZDateTime(endTime), new PQZTimeSpan(duration), eventClass,
@@ -2794,7 +2803,7 @@ namespace FENROBEX.PQZBinary
 
             if (String.IsNullOrEmpty(generatedBy))
             {
-                generatedBy = GeneratedByEnum.PQPC.ToString();
+                generatedBy = GeneratedByEnum.PQServer.ToString();
             }
 
             return new PQEvent(new PQZDateTime(startTime), new PQZDateTime(endTime), new PQZTimeSpan(duration), eventClass,
@@ -2857,7 +2866,7 @@ namespace FENROBEX.PQZBinary
 
             if (String.IsNullOrEmpty(generatedBy))
             {
-                generatedBy = GeneratedByEnum.PQPC.ToString();
+                generatedBy = GeneratedByEnum.PQServer.ToString();
             }
 
             return new PQEvent(new PQZDateTime(startTime), new PQZDateTime(endTime), new PQZTimeSpan(duration), eventClass,
@@ -2920,7 +2929,7 @@ namespace FENROBEX.PQZBinary
 
             if (String.IsNullOrEmpty(generatedBy))
             {
-                generatedBy = GeneratedByEnum.PQPC.ToString();
+                generatedBy = GeneratedByEnum.PQServer.ToString();
             }
 
             return new PQEvent(new PQZDateTime(startTime), new PQZDateTime(endTime), new PQZTimeSpan(duration), eventClass,
@@ -2985,7 +2994,7 @@ namespace FENROBEX.PQZBinary
 
             if (String.IsNullOrEmpty(generatedBy))
             {
-                generatedBy = GeneratedByEnum.PQPC.ToString();
+                generatedBy = GeneratedByEnum.PQServer.ToString();
             }
 
             return new PQEvent(new PQZDateTime(startTime), new PQZDateTime(endTime), new PQZTimeSpan(duration), eventClass,
@@ -3086,13 +3095,13 @@ namespace FENROBEX.PQZBinary
             PQZStatus status = this.ReadPQZStatus();
 
             var parameter = this.ReadMeasurementParameterBase();
-            if (status != PQZStatus.StatusSuccess)
+            if (status != PQZStatus.OK)
             {
                 return new StatisticsParameterValue(parameter, status);
             }
 
             StatisticsDataFormat formatType = this.ReadAndConvertByteToEnum<StatisticsDataFormat>();
-            if (formatType == StatisticsDataFormat.RegularData)
+            if (formatType == StatisticsDataFormat.Regular)
             {
                 ret = this.ReadRegularStatisticsParameter(numberOfRanges, status, parameter);
             }
@@ -3364,7 +3373,7 @@ namespace FENROBEX.PQZBinary
                         break;
                     }
 
-                case BinaryCompressionType.ZlibCompression:
+                case BinaryCompressionType.Zlib:
                     {
                         UncompressAndReadPQZData(chunkLength, retVal, additionalReadBytes);
                         break;
@@ -3618,7 +3627,7 @@ namespace FENROBEX.PQZBinary
             ChannelDataBase channel = null;
             switch (headerFields.ChannelType)
             {
-                case ChannelPQZTypeEnum.HarmonicsAvarageChannel:
+                case ChannelPQZTypeEnum.ElectricalHarmonicsXY:
                     channel = new ChannelHarmonicsAverage
                         (
                             headerFields.IsChannelsSyncronizer,
@@ -3632,7 +3641,7 @@ namespace FENROBEX.PQZBinary
                        );
                     break;
 
-                case ChannelPQZTypeEnum.CompundDigitalChannel:
+                case ChannelPQZTypeEnum.Digital:
                     channel = new ChannelDigital
                     (
                         headerFields.IsChannelsSyncronizer,
@@ -3644,7 +3653,7 @@ namespace FENROBEX.PQZBinary
                     );
                     break;
 
-                case ChannelPQZTypeEnum.SimpleAnalogueChannel16:
+                case ChannelPQZTypeEnum.SimpleAnalogue16:
                     channel = new ChannelSimpleAnalogue16
                     (
                         headerFields.IsChannelsSyncronizer,
@@ -3657,7 +3666,7 @@ namespace FENROBEX.PQZBinary
                     );
                     break;
 
-                case ChannelPQZTypeEnum.SimpleAnalogueChannel32:
+                case ChannelPQZTypeEnum.SimpleAnalogue32:
                     channel = new ChannelSimpleAnalogue32(headerFields.IsChannelsSyncronizer,
                     headerExtesnianFields.ToleranceAmp,
                         headerExtesnianFields.TolerancePhase,
@@ -3874,7 +3883,7 @@ namespace FENROBEX.PQZBinary
                 {
                     if (status != null)
                     {
-                        status.Status = RecordCode.PQZParameterError;
+                        status.Status = RecordCode.PartlyFail;
                         status.AddMessage(ex.Message);
                     }
                 }
@@ -3909,14 +3918,14 @@ namespace FENROBEX.PQZBinary
 
             switch (status)
             {
-                case PQZStatus.StatusSuccess:
-                case PQZStatus.SettingNullValue:
+                case PQZStatus.OK:
+                case PQZStatus.OK_REPEAT_LAST:
                     {
                         valueLength = ReadByteAndUint32IfNeeded();
                         BaseValue parsedValue = this.ReadBaseValue(valueLength, parameter.ParameterType, null);
                         if (parsedValue == null)
                         {
-                            return new ConfigurationParameterAndValue(parameter, PQZStatus.ProcessingError, parameter.TimeStamp);
+                            return new ConfigurationParameterAndValue(parameter, PQZStatus.FAIL, parameter.TimeStamp);
                         }
 
                         return new ConfigurationParameterAndValue(parameter, parsedValue, status, parameter.TimeStamp);
@@ -3943,11 +3952,11 @@ namespace FENROBEX.PQZBinary
             ConfigurationParameterBase parameter = null;
             switch (structureType)
             {
-                case PRMIDStructureType.MasterID:
+                case PRMIDStructureType.ID:
                     {
                         UInt32 relatedMasterID = this.ReadUInt32();
                         String configurationName = null;
-                        if (this.ProtocolMapping != null && this.ProtocolMapping.TryGetConfigurationName(relatedMasterID, ref configurationName))
+                        if (this.ProtocolMapping != null && this.ProtocolMapping.TryGetConfigurationName(relatedMasterID, out configurationName))
                         {
                             parameter = ConfigurationParametersUtils.GetConfigurationBase(configurationName);
                         }
@@ -3959,14 +3968,14 @@ namespace FENROBEX.PQZBinary
                     }
 
                     break;
-                case PRMIDStructureType.ConfigurationName:
+                case PRMIDStructureType.Name:
                     {
                         var configurationName = this.ReadString();
                         parameter = ConfigurationParametersUtils.GetConfigurationBase(configurationName);
                     }
 
                     break;
-                case PRMIDStructureType.ConfigurationNameAndUnit:
+                case PRMIDStructureType.NameAndTypeStr:
                     {
                         var configurationName = this.ReadString();
                         var unitName = this.ReadString();
@@ -4048,7 +4057,7 @@ namespace FENROBEX.PQZBinary
             FENROBEXType minValueType = this.ReadAndConvertByteToEnum<FENROBEXType>();
             UInt32 minValueLength = this.ReadByteAndUint32IfNeeded();
             var minvalue = this.ReadBaseValue(minValueLength, minValueType, null);
-            if (minValueType != FENROBEXType.None && !(minvalue is NoValue))
+            if (minValueType != FENROBEXType.UNKNOWN && !(minvalue is NoValue))
             {
                 details.MinValue = minvalue;
             }
@@ -4056,7 +4065,7 @@ namespace FENROBEX.PQZBinary
             FENROBEXType maxValueType = this.ReadAndConvertByteToEnum<FENROBEXType>();
             UInt32 maxValueLength = this.ReadByteAndUint32IfNeeded();
             var maxValue = this.ReadBaseValue(maxValueLength, maxValueType, null);
-            if (maxValueType != FENROBEXType.None && !(maxValue is NoValue))
+            if (maxValueType != FENROBEXType.UNKNOWN && !(maxValue is NoValue))
             {
                 details.MaxValue = maxValue;
             }
@@ -4077,7 +4086,7 @@ namespace FENROBEX.PQZBinary
 
             switch (type)
             {
-                case FENROBEXType.Boolean:
+                case FENROBEXType.BOOL:
 
                     if (valueLength == 0)
                     {
@@ -4090,16 +4099,16 @@ namespace FENROBEX.PQZBinary
 
                     if (status.HasValue)
                     {
-                        retVal = new BaseDataValue<bool>(this.ReadBoolean(), FENROBEXType.Boolean, status.Value);
+                        retVal = new BaseDataValue<bool>(this.ReadBoolean(), FENROBEXType.BOOL, status.Value);
                     }
                     else
                     {
-                        retVal = new FENROBEXValue<bool>(this.ReadBoolean(), FENROBEXType.Boolean);
+                        retVal = new FENROBEXValue<bool>(this.ReadBoolean(), FENROBEXType.BOOL);
                     }
 
                     break;
 
-                case FENROBEXType.Float:
+                case FENROBEXType.REAL4:
                     if (valueLength == 0)
                     {
                         return new NoValue(type);
@@ -4109,22 +4118,22 @@ namespace FENROBEX.PQZBinary
                     {
                         if (status.HasValue)
                         {
-                            retVal = new BaseDataValue<float>(this.ReadSingle(), FENROBEXType.Float, status.Value);
+                            retVal = new BaseDataValue<float>(this.ReadSingle(), FENROBEXType.REAL4, status.Value);
                         }
                         else
                         {
-                            retVal = new FENROBEXValue<float>(this.ReadSingle(), FENROBEXType.Float);
+                            retVal = new FENROBEXValue<float>(this.ReadSingle(), FENROBEXType.REAL4);
                         }
                     }
                     else if (valueLength == 2)
                     {
                         if (status.HasValue)
                         {
-                            retVal = new BaseDataValue<float>(this.ReadUInt16(), FENROBEXType.Float, status.Value);
+                            retVal = new BaseDataValue<float>(this.ReadUInt16(), FENROBEXType.REAL4, status.Value);
                         }
                         else
                         {
-                            retVal = new FENROBEXValue<float>(this.ReadUInt16(), FENROBEXType.Float);
+                            retVal = new FENROBEXValue<float>(this.ReadUInt16(), FENROBEXType.REAL4);
                         }
                     }
                     else
@@ -4134,7 +4143,7 @@ namespace FENROBEX.PQZBinary
 
                     break;
 
-                case FENROBEXType.Double:
+                case FENROBEXType.REAL8:
                     if (valueLength == 0)
                     {
                         return new NoValue(type);
@@ -4146,16 +4155,16 @@ namespace FENROBEX.PQZBinary
 
                     if (status.HasValue)
                     {
-                        retVal = new BaseDataValue<double>(this.ReadDouble(), FENROBEXType.Double, status.Value);
+                        retVal = new BaseDataValue<double>(this.ReadDouble(), FENROBEXType.REAL8, status.Value);
                     }
                     else
                     {
-                        retVal = new FENROBEXValue<double>(this.ReadDouble(), FENROBEXType.Double);
+                        retVal = new FENROBEXValue<double>(this.ReadDouble(), FENROBEXType.REAL8);
                     }
 
                     break;
 
-                case FENROBEXType.Byte:
+                case FENROBEXType.UINT1:
                     if (valueLength == 0)
                     {
                         return new NoValue(type);
@@ -4167,16 +4176,16 @@ namespace FENROBEX.PQZBinary
 
                     if (status.HasValue)
                     {
-                        retVal = new BaseDataValue<byte>(this.ReadByte(), FENROBEXType.Byte, status.Value);
+                        retVal = new BaseDataValue<byte>(this.ReadByte(), FENROBEXType.UINT1, status.Value);
                     }
                     else
                     {
-                        retVal = new FENROBEXValue<byte>(this.ReadByte(), FENROBEXType.Byte);
+                        retVal = new FENROBEXValue<byte>(this.ReadByte(), FENROBEXType.UINT1);
                     }
 
                     break;
 
-                case FENROBEXType.SByte:
+                case FENROBEXType.INT1:
                     if (valueLength == 0)
                     {
                         return new NoValue(type);
@@ -4188,16 +4197,16 @@ namespace FENROBEX.PQZBinary
 
                     if (status.HasValue)
                     {
-                        retVal = new BaseDataValue<byte>(this.ReadByte(), FENROBEXType.SByte, status.Value);
+                        retVal = new BaseDataValue<byte>(this.ReadByte(), FENROBEXType.INT1, status.Value);
                     }
                     else
                     {
-                        retVal = new FENROBEXValue<byte>(this.ReadByte(), FENROBEXType.SByte);
+                        retVal = new FENROBEXValue<byte>(this.ReadByte(), FENROBEXType.INT1);
                     }
 
                     break;
 
-                case FENROBEXType.Int16:
+                case FENROBEXType.INT2:
                     if (valueLength == 0)
                     {
                         return new NoValue(type);
@@ -4209,16 +4218,16 @@ namespace FENROBEX.PQZBinary
 
                     if (status.HasValue)
                     {
-                        retVal = new BaseDataValue<Int16>(this.ReadInt16(), FENROBEXType.Int16, status.Value);
+                        retVal = new BaseDataValue<Int16>(this.ReadInt16(), FENROBEXType.INT2, status.Value);
                     }
                     else
                     {
-                        retVal = new FENROBEXValue<Int16>(this.ReadInt16(), FENROBEXType.Int16);
+                        retVal = new FENROBEXValue<Int16>(this.ReadInt16(), FENROBEXType.INT2);
                     }
 
                     break;
 
-                case FENROBEXType.UInt16:
+                case FENROBEXType.UINT2:
                     if (valueLength == 0)
                     {
                         return new NoValue(type);
@@ -4230,16 +4239,16 @@ namespace FENROBEX.PQZBinary
 
                     if (status.HasValue)
                     {
-                        retVal = new BaseDataValue<UInt16>(this.ReadUInt16(), FENROBEXType.UInt16, status.Value);
+                        retVal = new BaseDataValue<UInt16>(this.ReadUInt16(), FENROBEXType.UINT2, status.Value);
                     }
                     else
                     {
-                        retVal = new FENROBEXValue<UInt16>(this.ReadUInt16(), FENROBEXType.UInt16);
+                        retVal = new FENROBEXValue<UInt16>(this.ReadUInt16(), FENROBEXType.UINT2);
                     }
 
                     break;
 
-                case FENROBEXType.Int32:
+                case FENROBEXType.INT4:
                     if (valueLength == 0)
                     {
                         return new NoValue(type);
@@ -4251,16 +4260,16 @@ namespace FENROBEX.PQZBinary
 
                     if (status.HasValue)
                     {
-                        retVal = new BaseDataValue<Int32>(this.ReadInt32(), FENROBEXType.Int32, status.Value);
+                        retVal = new BaseDataValue<Int32>(this.ReadInt32(), FENROBEXType.INT4, status.Value);
                     }
                     else
                     {
-                        retVal = new FENROBEXValue<Int32>(this.ReadInt32(), FENROBEXType.Int32);
+                        retVal = new FENROBEXValue<Int32>(this.ReadInt32(), FENROBEXType.INT4);
                     }
 
                     break;
 
-                case FENROBEXType.UInt32:
+                case FENROBEXType.UINT4:
                     if (valueLength == 0)
                     {
                         return new NoValue(type);
@@ -4272,16 +4281,16 @@ namespace FENROBEX.PQZBinary
 
                     if (status.HasValue)
                     {
-                        retVal = new BaseDataValue<UInt32>(this.ReadUInt32(), FENROBEXType.UInt32, status.Value);
+                        retVal = new BaseDataValue<UInt32>(this.ReadUInt32(), FENROBEXType.UINT4, status.Value);
                     }
                     else
                     {
-                        retVal = new FENROBEXValue<UInt32>(this.ReadUInt32(), FENROBEXType.UInt32);
+                        retVal = new FENROBEXValue<UInt32>(this.ReadUInt32(), FENROBEXType.UINT4);
                     }
 
                     break;
 
-                case FENROBEXType.Int64:
+                case FENROBEXType.INT8:
                     if (valueLength == 0)
                     {
                         return new NoValue(type);
@@ -4293,16 +4302,16 @@ namespace FENROBEX.PQZBinary
 
                     if (status.HasValue)
                     {
-                        retVal = new BaseDataValue<Int64>(this.ReadInt64(), FENROBEXType.Int64, status.Value);
+                        retVal = new BaseDataValue<Int64>(this.ReadInt64(), FENROBEXType.INT8, status.Value);
                     }
                     else
                     {
-                        retVal = new FENROBEXValue<Int64>(this.ReadInt64(), FENROBEXType.Int64);
+                        retVal = new FENROBEXValue<Int64>(this.ReadInt64(), FENROBEXType.INT8);
                     }
 
                     break;
 
-                case FENROBEXType.UInt64:
+                case FENROBEXType.UINT8:
                     if (valueLength == 0)
                     {
                         return new NoValue(type);
@@ -4314,15 +4323,15 @@ namespace FENROBEX.PQZBinary
 
                     if (status.HasValue)
                     {
-                        retVal = new BaseDataValue<UInt64>(this.ReadUInt64(), FENROBEXType.UInt64, status.Value);
+                        retVal = new BaseDataValue<UInt64>(this.ReadUInt64(), FENROBEXType.UINT8, status.Value);
                     }
                     else
                     {
-                        retVal = new FENROBEXValue<UInt64>(this.ReadUInt64(), FENROBEXType.UInt64);
+                        retVal = new FENROBEXValue<UInt64>(this.ReadUInt64(), FENROBEXType.UINT8);
                     }
                     break;
 
-                case FENROBEXType.PQZTime:
+                case FENROBEXType.PQZTIME:
                     if (valueLength == 0)
                     {
                         return new NoValue(type);
@@ -4334,15 +4343,15 @@ namespace FENROBEX.PQZBinary
 
                     if (status.HasValue)
                     {
-                        retVal = new BaseDataValue<PQZDateTime>(new PQZDateTime(this.ReadInt64()), FENROBEXType.PQZTime, status.Value);
+                        retVal = new BaseDataValue<PQZDateTime>(new PQZDateTime(this.ReadInt64()), FENROBEXType.PQZTIME, status.Value);
                     }
                     else
                     {
-                        retVal = new FENROBEXValue<PQZDateTime>(new PQZDateTime(this.ReadInt64()), FENROBEXType.PQZTime);
+                        retVal = new FENROBEXValue<PQZDateTime>(new PQZDateTime(this.ReadInt64()), FENROBEXType.PQZTIME);
                     }
                     break;
 
-                case FENROBEXType.String:
+                case FENROBEXType.STRING:
 
                     if (valueLength == 0)
                     {
@@ -4350,21 +4359,21 @@ namespace FENROBEX.PQZBinary
                     }
                     if (status.HasValue)
                     {
-                        retVal = new BaseDataValue<String>(this.ReadString(), FENROBEXType.String, status.Value);
+                        retVal = new BaseDataValue<String>(this.ReadString(), FENROBEXType.STRING, status.Value);
                     }
                     else
                     {
-                        retVal = new FENROBEXValue<String>(this.ReadString(), FENROBEXType.String);
+                        retVal = new FENROBEXValue<String>(this.ReadString(), FENROBEXType.STRING);
                     }
 
                     break;
 
-                case FENROBEXType.ListString:
+                case FENROBEXType.VSTRING:
                     ListValuesContainer<string> listStringRetValue = new ListValuesContainer<string>(new List<String>());
 
                     if (valueLength == 0)
                     {
-                        return new FENROBEXValue<ListValuesContainer<string>>(listStringRetValue, FENROBEXType.ListString);
+                        return new FENROBEXValue<ListValuesContainer<string>>(listStringRetValue, FENROBEXType.VSTRING);
                     }
 
                     while (valueLength > 0) 
@@ -4379,20 +4388,20 @@ namespace FENROBEX.PQZBinary
 
                     if (status.HasValue)
                     {
-                        retVal = new BaseDataValue<ListValuesContainer<string>>(listStringRetValue, FENROBEXType.ListString, status.Value);
+                        retVal = new BaseDataValue<ListValuesContainer<string>>(listStringRetValue, FENROBEXType.VSTRING, status.Value);
                     }
                     else
                     {
-                        retVal = new FENROBEXValue<ListValuesContainer<string>>(listStringRetValue, FENROBEXType.ListString);
+                        retVal = new FENROBEXValue<ListValuesContainer<string>>(listStringRetValue, FENROBEXType.VSTRING);
                     }
                     break;
 
-                case FENROBEXType.ListFloat:
+                case FENROBEXType.VREAL4:
                     ListValuesContainer<float> listFloatRetValue = new ListValuesContainer<float>(new List<float>());
 
                     if (valueLength == 0)
                     {
-                        return new FENROBEXValue<ListValuesContainer<float>>(listFloatRetValue, FENROBEXType.ListFloat);
+                        return new FENROBEXValue<ListValuesContainer<float>>(listFloatRetValue, FENROBEXType.VREAL4);
                     }
 
                     UInt32 numOfElements = valueLength / 4;
@@ -4403,11 +4412,11 @@ namespace FENROBEX.PQZBinary
 
                     if (status.HasValue)
                     {
-                        retVal = new BaseDataValue<ListValuesContainer<float>>(listFloatRetValue, FENROBEXType.ListFloat, status.Value);
+                        retVal = new BaseDataValue<ListValuesContainer<float>>(listFloatRetValue, FENROBEXType.VREAL4, status.Value);
                     }
                     else
                     {
-                        retVal = new FENROBEXValue<ListValuesContainer<float>>(listFloatRetValue, FENROBEXType.ListFloat);
+                        retVal = new FENROBEXValue<ListValuesContainer<float>>(listFloatRetValue, FENROBEXType.VREAL4);
                     }
 
                     break;
@@ -4437,12 +4446,12 @@ namespace FENROBEX.PQZBinary
 
                     break;
 
-                case FENROBEXType.ListDouble:
+                case FENROBEXType.VREAL8:
                     ListValuesContainer<Double> listDoubleRetValue = new ListValuesContainer<Double>(new List<Double>());
 
                     if (valueLength == 0)
                     {
-                        return new FENROBEXValue<ListValuesContainer<Double>>(listDoubleRetValue, FENROBEXType.ListDouble);
+                        return new FENROBEXValue<ListValuesContainer<Double>>(listDoubleRetValue, FENROBEXType.VREAL8);
                     }
 
                     UInt32 numOfElements3 = valueLength / 8;
@@ -4453,21 +4462,21 @@ namespace FENROBEX.PQZBinary
 
                     if (status.HasValue)
                     {
-                        retVal = new BaseDataValue<ListValuesContainer<Double>>(listDoubleRetValue, FENROBEXType.ListDouble, status.Value);
+                        retVal = new BaseDataValue<ListValuesContainer<Double>>(listDoubleRetValue, FENROBEXType.VREAL8, status.Value);
                     }
                     else
                     {
-                        retVal = new FENROBEXValue<ListValuesContainer<Double>>(listDoubleRetValue, FENROBEXType.ListDouble);
+                        retVal = new FENROBEXValue<ListValuesContainer<Double>>(listDoubleRetValue, FENROBEXType.VREAL8);
                     }
 
                     break;
 
-                case FENROBEXType.ListUInt32:
+                case FENROBEXType.VUINT4:
                     ListValuesContainer<UInt32> listUIntRetValue = new ListValuesContainer<UInt32>(new List<UInt32>());
 
                     if (valueLength == 0)
                     {
-                        return new FENROBEXValue<ListValuesContainer<UInt32>>(listUIntRetValue, FENROBEXType.ListUInt32);
+                        return new FENROBEXValue<ListValuesContainer<UInt32>>(listUIntRetValue, FENROBEXType.VUINT4);
                     }
 
                     UInt32 numOfElements4 = valueLength / 4;
@@ -4478,21 +4487,21 @@ namespace FENROBEX.PQZBinary
 
                     if (status.HasValue)
                     {
-                        retVal = new BaseDataValue<ListValuesContainer<UInt32>>(listUIntRetValue, FENROBEXType.ListUInt32, status.Value);
+                        retVal = new BaseDataValue<ListValuesContainer<UInt32>>(listUIntRetValue, FENROBEXType.VUINT4, status.Value);
                     }
                     else
                     {
-                        retVal = new FENROBEXValue<ListValuesContainer<UInt32>>(listUIntRetValue, FENROBEXType.ListUInt32);
+                        retVal = new FENROBEXValue<ListValuesContainer<UInt32>>(listUIntRetValue, FENROBEXType.VUINT4);
                     }
 
                     break;
 
-                case FENROBEXType.ListInt32:
+                case FENROBEXType.VINT4:
                     ListValuesContainer<Int32> listIntRetValue = new ListValuesContainer<Int32>(new List<Int32>());
 
                     if (valueLength == 0)
                     {
-                        return new FENROBEXValue<ListValuesContainer<Int32>>(listIntRetValue, FENROBEXType.ListInt32);
+                        return new FENROBEXValue<ListValuesContainer<Int32>>(listIntRetValue, FENROBEXType.VINT4);
                     }
 
                     UInt32 numOfElements5 = valueLength / 4;
@@ -4503,21 +4512,21 @@ namespace FENROBEX.PQZBinary
 
                     if (status.HasValue)
                     {
-                        retVal = new BaseDataValue<ListValuesContainer<Int32>>(listIntRetValue, FENROBEXType.ListInt32, status.Value);
+                        retVal = new BaseDataValue<ListValuesContainer<Int32>>(listIntRetValue, FENROBEXType.VINT4, status.Value);
                     }
                     else
                     {
-                        retVal = new FENROBEXValue<ListValuesContainer<Int32>>(listIntRetValue, FENROBEXType.ListInt32);
+                        retVal = new FENROBEXValue<ListValuesContainer<Int32>>(listIntRetValue, FENROBEXType.VINT4);
                     }
 
                     break;
 
-                case FENROBEXType.ListInt64:
+                case FENROBEXType.VINT8:
                     ListValuesContainer<Int64> listInt64RetValue = new ListValuesContainer<Int64>(new List<Int64>());
 
                     if (valueLength == 0)
                     {
-                        return new FENROBEXValue<ListValuesContainer<Int64>>(listInt64RetValue, FENROBEXType.ListInt64);
+                        return new FENROBEXValue<ListValuesContainer<Int64>>(listInt64RetValue, FENROBEXType.VINT8);
                     }
 
                     UInt32 numOfElements6 = valueLength / 8;
@@ -4528,16 +4537,16 @@ namespace FENROBEX.PQZBinary
 
                     if (status.HasValue)
                     {
-                        retVal = new BaseDataValue<ListValuesContainer<Int64>>(listInt64RetValue, FENROBEXType.ListInt64, status.Value);
+                        retVal = new BaseDataValue<ListValuesContainer<Int64>>(listInt64RetValue, FENROBEXType.VINT8, status.Value);
                     }
                     else
                     {
-                        retVal = new FENROBEXValue<ListValuesContainer<Int64>>(listInt64RetValue, FENROBEXType.ListInt64);
+                        retVal = new FENROBEXValue<ListValuesContainer<Int64>>(listInt64RetValue, FENROBEXType.VINT8);
                     }
 
                     break;
 
-                case FENROBEXType.None:
+                case FENROBEXType.UNKNOWN:
 
                 default:
                     return null;
@@ -4571,7 +4580,7 @@ namespace FENROBEX.PQZBinary
         {
             PQZStatus status = this.ReadPQZStatus();
             var parameter = this.ReadMeasurementParameterBase();
-            if (status != PQZStatus.StatusSuccess)
+            if (status != PQZStatus.OK)
             {
                 return new MeasurementParameterAndValue(parameter, status);
             }
@@ -4591,9 +4600,9 @@ namespace FENROBEX.PQZBinary
             var paramValue = this.ReadBaseValue(valueLength, valueType, null);
             if (paramValue == null)
             {
-                return new MeasurementParameterAndValue(parameter, PQZStatus.ProcessingError);
+                return new MeasurementParameterAndValue(parameter, PQZStatus.FAIL);
             }
-            return new MeasurementParameterAndValue(parameter, paramValue, PQZStatus.StatusSuccess);
+            return new MeasurementParameterAndValue(parameter, paramValue, PQZStatus.OK);
         }
 
         /// <summary>
@@ -4612,7 +4621,7 @@ namespace FENROBEX.PQZBinary
 
             switch (structureType)
             {
-                case PRMIDStructureType.MasterID:
+                case PRMIDStructureType.ID:
                     {
                         var relatedMasterID = 0u;
                         try
@@ -4632,7 +4641,7 @@ namespace FENROBEX.PQZBinary
                                 {
                                     if (parameter == null)
                                     {
-                                        parameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(parameterName, FENROBEXType.Float, null, true, "");
+                                        parameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(parameterName, FENROBEXType.REAL4, null, true, "");
                                     }
 
                                     break;
@@ -4646,21 +4655,21 @@ namespace FENROBEX.PQZBinary
                         {
                             if (this._convertNotFoundParamsToCustomParams)
                             {
-                                parameter = new CustomMeasurementParameter("0X" + relatedMasterID.ToString("X"), FENROBEXType.Float, new SyncInterval(IntervalSynchronized.Synchronized_200mSec), CalculationBase.Row, QuantityEnum.Real,
-                                    AvgCalculationType.Linear, null, null, null);
+                                parameter = new CustomMeasurementParameter("0X" + relatedMasterID.ToString("X"), FENROBEXType.REAL4, new SyncInterval(IntervalSynchronized.IS200MS), CalculationBase.BU, QuantityEnum.QAVG,
+                                    AvgCalculationType.Arithmetic, null, null, null);
                                 parameter.Details = new MeasurmentsParameterDetails(new CustomUnit(""), relatedMasterID.ToString("X"), "");
                             }
                         }
                     }
                     break;
 
-                case PRMIDStructureType.ConfigurationName:
+                case PRMIDStructureType.Name:
                     parameterName = this.ReadString();
 
-                    parameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(parameterName, FENROBEXType.Float, null, true, "");
+                    parameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(parameterName, FENROBEXType.REAL4, null, true, "");
                     break;
 
-                case PRMIDStructureType.ConfigurationNameAndUnit:
+                case PRMIDStructureType.NameAndTypeStr:
                     parameterName = this.ReadString();
                     FENROBEXType type;
                     if (Enum.TryParse(this.ReadString(), out type))
@@ -4691,7 +4700,7 @@ namespace FENROBEX.PQZBinary
 
                     break;
 
-                case PRMIDStructureType.ConfigurationNameAndUnitAndAlias:
+                case PRMIDStructureType.NameAndTypeStrAndName:
                     parameterName = this.ReadString();
                     if (Enum.TryParse(this.ReadString(), out type))
                     {

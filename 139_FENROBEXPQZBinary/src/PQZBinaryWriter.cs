@@ -440,7 +440,7 @@ namespace FENROBEX.PQZBinary
                 case RecordType.BaseData:
                     WriteBaseData(record);
                     break;
-                case RecordType.Error:
+                case RecordType.ErrorRecord:
                     WriteErrorRecord(record);
                     break;
                 case RecordType.Events:
@@ -452,7 +452,7 @@ namespace FENROBEX.PQZBinary
                 case RecordType.Statistics:
                     WriteStatisticsRecord(record);
                     break;
-                case RecordType.PQZFile:
+                case RecordType.PQZFileRecord:
                     WritePQZFileRecord(record);
                     break;
                 case RecordType.BasePQZ:
@@ -591,7 +591,7 @@ namespace FENROBEX.PQZBinary
         {
             uint configurationParameterCode = 0;
             if (ProtocolMapping != null &&
-                ProtocolMapping.TryGetConfigurationCode(configurationParameter.ToString(), ref configurationParameterCode))
+                ProtocolMapping.TryGetConfigurationCode(configurationParameter.ToString(), out configurationParameterCode))
             {
                 Write((byte)0x01);
                 Write(configurationParameterCode);
@@ -620,7 +620,7 @@ namespace FENROBEX.PQZBinary
                 throw new InvalidDataException("Invalid record type");
             }
 
-            Write((uint)instantConfigurationRecord.Configuration.Count());
+            Write((uint)instantConfigurationRecord.Configuration.Count);
             // loop over all parameters.
             foreach (ConfigurationParameterAndValue confParam in instantConfigurationRecord.Configuration)
             {
@@ -782,7 +782,7 @@ namespace FENROBEX.PQZBinary
             if (getBaseDataRecord.IsMaxNumOfPoints ||
                 getBaseDataRecord.TimeZoneID != null ||
                 getBaseDataRecord.IsMondayStartOfWeek ||
-                getBaseDataRecord.FlaggingApproach == FlaggingApproachEnum.ProcessedAndFlaggedData ||
+                getBaseDataRecord.FlaggingApproach == FlaggingApproachEnum.ByChannel ||
                 getBaseDataRecord.SupportGroupFilters)
             {
                 bwFlagsExtentionNeeded |= 0x01;
@@ -803,7 +803,7 @@ namespace FENROBEX.PQZBinary
             // at least one of these is set, which is also when 0x80 is set in the main flags byte.
             if (getBaseDataRecord.IsMaxNumOfPoints ||
                                 getBaseDataRecord.TimeZoneID != null ||
-                                getBaseDataRecord.IsMondayStartOfWeek || getBaseDataRecord.FlaggingApproach == FlaggingApproachEnum.ProcessedAndFlaggedData ||
+                                getBaseDataRecord.IsMondayStartOfWeek || getBaseDataRecord.FlaggingApproach == FlaggingApproachEnum.ByChannel ||
                                 getBaseDataRecord.SupportGroupFilters)
             {
                 int maxNumOfPointsToFlush = 0;
@@ -827,7 +827,7 @@ namespace FENROBEX.PQZBinary
 
                 mondayStartOfWeek <<= 2;
                 int flaggingApproach = 0;
-                if (getBaseDataRecord.FlaggingApproach == FlaggingApproachEnum.ProcessedAndFlaggedData)
+                if (getBaseDataRecord.FlaggingApproach == FlaggingApproachEnum.ByChannel)
                 {
                     flaggingApproach |= 0x01;
                 }
@@ -1089,7 +1089,7 @@ namespace FENROBEX.PQZBinary
             // record there, so the reader must not expect the rest.
             WritePQZStatus(eventsRecord.Status);
 
-            if (eventsRecord.Status != PQZStatus.NoError)
+            if (eventsRecord.Status != PQZStatus.OK)
             {
                 return;
             }
@@ -1113,7 +1113,7 @@ namespace FENROBEX.PQZBinary
             Write(pushEventsRecord.sessionID);
             // Only an events notification carries an events record after the command and session
             // ID. Other commands end after the session ID.
-            if (pushEventsRecord.Command == PushEventCommand.EventsNotification)
+            if (pushEventsRecord.Command == PushEventCommand.Session_Request_OK)
             { 
                 WriteEventsRecord(pushEventsRecord);
             }
@@ -1151,12 +1151,12 @@ namespace FENROBEX.PQZBinary
             List<byte> eventData = new List<byte>();            //flush event information
             switch (eventRequestTypeEnum)
             {
-                case EventRequestTypeEnum.PQEvents:
-                case EventRequestTypeEnum.AggregatedPQEvents:
+                case EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE:
+                case EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION:
                 // The object ID, status, originator, note and attachments are written only for
                 // these three request types. Other request types start the body directly at the
                 // index control byte.
-                case EventRequestTypeEnum.PQEventsMasks:
+                case EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION_AND_WITH_EVENT_SOURCE:
 
                     // The ID uses the default GUID format with hyphens, not the "N" format used in
                     // the record header.
@@ -1168,7 +1168,7 @@ namespace FENROBEX.PQZBinary
                     // The mask bit 0x04 and the aggregated bit 0x08 are added only for aggregated
                     // and mask requests. The status value itself therefore has to fit in the two
                     // low bits.
-                    if (eventRequestTypeEnum == EventRequestTypeEnum.AggregatedPQEvents || eventRequestTypeEnum == EventRequestTypeEnum.PQEventsMasks)
+                    if (eventRequestTypeEnum == EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION || eventRequestTypeEnum == EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION_AND_WITH_EVENT_SOURCE)
                     {
                         if (eventBase.IsMask)
                         {
@@ -1269,7 +1269,7 @@ namespace FENROBEX.PQZBinary
             {
                 if (!string.IsNullOrEmpty(((PQEvent)eventBase).Description))  //PQEventWithActivateThresholdAndDescription
                 {
-                    if (eventRequestTypeEnum == EventRequestTypeEnum.PQEventsMasks)
+                    if (eventRequestTypeEnum == EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION_AND_WITH_EVENT_SOURCE)
                     {
                         eventData.Add((byte)EventInnerStructureType.ConfigurableEventWithActivateThresholdAndDescriptionAndEventSource);
                     }
@@ -1278,7 +1278,7 @@ namespace FENROBEX.PQZBinary
                         eventData.Add((byte)EventInnerStructureType.ConfigurableEventWithActivateThresholdAndDescription);
                     }
                 }
-                else if (eventRequestTypeEnum == EventRequestTypeEnum.PQEventsMasks)  //PQEventWithActivateThresholdAndEventSource
+                else if (eventRequestTypeEnum == EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION_AND_WITH_EVENT_SOURCE)  //PQEventWithActivateThresholdAndEventSource
                 {
                     eventData.Add((byte)EventInnerStructureType.ConfigurableEventWithActivateThresholdAndEventSource);
                 }
@@ -1354,7 +1354,7 @@ namespace FENROBEX.PQZBinary
             eventData.Add(pqevent.CurrentPhases.BytePhases);
             byte[] activateThreshold = BitConverter.GetBytes(pqevent.ActivateThreshold);
             eventData.AddRange(activateThreshold);
-            if (eventRequestTypeEnum == EventRequestTypeEnum.PQEventsMasks)
+            if (eventRequestTypeEnum == EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION_AND_WITH_EVENT_SOURCE)
             {
                 // The event source is written only for mask requests. It is read through .Value,
                 // so it must be set for those requests or InvalidOperationException is thrown.
@@ -1608,7 +1608,7 @@ namespace FENROBEX.PQZBinary
             WriteMeasurementParamID(waveCycleStatisticParameterValue.Parameter);
 
 
-            if (waveCycleStatisticParameterValue.Status != PQZStatus.NoError)
+            if (waveCycleStatisticParameterValue.Status != PQZStatus.OK)
             {
                 return;
             }
@@ -1654,7 +1654,7 @@ namespace FENROBEX.PQZBinary
             WriteMeasurementParamID(statisticParameterValue.Parameter);
 
 
-            if (statisticParameterValue.Status != PQZStatus.NoError)
+            if (statisticParameterValue.Status != PQZStatus.OK)
             {
                 return;
             }
@@ -1712,7 +1712,7 @@ namespace FENROBEX.PQZBinary
         {
             WritePQZStatus(measurementParameterAndValue.Status);
             WriteMeasurementParamID(measurementParameterAndValue.MeasurementParameter);
-            if (measurementParameterAndValue.Status == PQZStatus.NoError)
+            if (measurementParameterAndValue.Status == PQZStatus.OK)
             {
                 WriteBaseValueLengthAndValue(measurementParameterAndValue.MeasurementValue);
             }
@@ -1741,8 +1741,8 @@ namespace FENROBEX.PQZBinary
 
             // For these two statuses the record ends after the times with a single zero timestamp
             // count. A reader then sees an empty result, not a missing field.
-            if (baseDataRecord.Status == PQZStatus.ParametersNotFound ||
-                baseDataRecord.Status == PQZStatus.RequestedPeriodIsOutOfRange)
+            if (baseDataRecord.Status == PQZStatus.UNKNOWN_PARAMETERS ||
+                baseDataRecord.Status == PQZStatus.DB_OUT_OF_RANGE)
             { 
                 Write((uint)0);
 
@@ -1775,7 +1775,7 @@ namespace FENROBEX.PQZBinary
         {
             WritePQZStatus(measurementParameterAndValues.Status);
             WriteMeasurementParamID(measurementParameterAndValues.MeasurementParameter);
-            if (measurementParameterAndValues.Status != PQZStatus.NoError)
+            if (measurementParameterAndValues.Status != PQZStatus.OK)
             {
                 return;
             }
@@ -1795,7 +1795,7 @@ namespace FENROBEX.PQZBinary
 
             // String values get size byte 0 because they are null-terminated and can be read
             // without a length.
-            if (parameterValuesType == FENROBEXType.String)
+            if (parameterValuesType == FENROBEXType.STRING)
             {
                 Write((byte)0);
             }
@@ -1870,7 +1870,7 @@ namespace FENROBEX.PQZBinary
             foreach (ChunkData chunk in basePQZRecord.Chunks)
             {
                 // Base PQZ chunks are always Zip-compressed.
-                WriteChunkData(chunk, BinaryCompressionType.Zip);
+                WriteChunkData(chunk, BinaryCompressionType.Zlib);
             }
         }
 
@@ -1892,7 +1892,7 @@ namespace FENROBEX.PQZBinary
             // signature.
             foreach (ChunkData chunk in pqzFileRecord.Chunks)
             {
-                WriteChunkData(chunk, BinaryCompressionType.Zip);
+                WriteChunkData(chunk, BinaryCompressionType.Zlib);
             }
         }
 
@@ -1940,7 +1940,7 @@ namespace FENROBEX.PQZBinary
 
             // The filter configuration is written only for the two property filter types. Other
             // filter types go straight to the requested parameter list.
-            if (objectsRequestRecord.FilterType == ObjectsFilterTypeEnum.ByPropertiesIncluded || objectsRequestRecord.FilterType == ObjectsFilterTypeEnum.ByPropertiesExcluded)
+            if (objectsRequestRecord.FilterType == ObjectFilterType.ConfigurationOnly || objectsRequestRecord.FilterType == ObjectFilterType.ConfigurationAndValue)
             {
                 this.WriteConfigurationParameterAndValueContainer(objectsRequestRecord.ObjectsFilterConfiguration);
             }
@@ -2136,7 +2136,7 @@ namespace FENROBEX.PQZBinary
             {
                 // Each listed index must resolve to a channel. One that does not aborts the whole
                 // message, because half a chunk header cannot be skipped by a reader.
-                if (chunkData.ChannelBaseDataContainer.TryGetChannel(index.Item1, ref chan, index.Item2) == true)
+                if (chunkData.ChannelBaseDataContainer.TryGetChannel(index.Item1, out chan, index.Item2) == true)
                 {
                     byte[] chanBytes = ConvertChannelDataBaseToBytes(index.Item1, chan);
                     header.AddRange(chanBytes);
@@ -2149,7 +2149,7 @@ namespace FENROBEX.PQZBinary
 
             switch (compressionType)
             {
-                case BinaryCompressionType.None:
+                case BinaryCompressionType.NoCompression:
                     uint sizeWithoutZip = (uint)header.Count;
                     if (sizeWithoutZip >= 255)
                     {
@@ -2165,7 +2165,7 @@ namespace FENROBEX.PQZBinary
 
                     Write(header.ToArray());
                     break;
-                case BinaryCompressionType.Zip:
+                case BinaryCompressionType.Zlib:
 
                     //header zip:
                     byte[] headerZip = ZLibWrapper.Compress(header.ToArray());
@@ -2278,7 +2278,7 @@ namespace FENROBEX.PQZBinary
 
             // A value is written only for NoError and ParameterExistsInPast. With any other status
             // the reader must expect no value bytes.
-            if (configurationParameterAndValue.Status == PQZStatus.NoError || configurationParameterAndValue.Status == PQZStatus.ParameterExistsInPast)
+            if (configurationParameterAndValue.Status == PQZStatus.OK || configurationParameterAndValue.Status == PQZStatus.OK_REPEAT_LAST)
             {
                 WriteBaseValueLengthAndValue(configurationParameterAndValue.ConfigurationValue);
             }
@@ -2302,7 +2302,7 @@ namespace FENROBEX.PQZBinary
 
             uint configurationParameterCode = 0;
             if (ProtocolMapping != null && 
-                ProtocolMapping.TryGetConfigurationCode(configurationParameter.ToString(), ref configurationParameterCode))
+                ProtocolMapping.TryGetConfigurationCode(configurationParameter.ToString(), out configurationParameterCode))
             {
                 Write((byte)(0x01 | isTimeStampSetFlag));
                 Write(configurationParameterCode);
@@ -2481,62 +2481,62 @@ namespace FENROBEX.PQZBinary
             //for the case that the value is valid
             switch (baseValue.Type)
             {
-                case FENROBEXType.UInt8:
-                case FENROBEXType.Int8:
+                case FENROBEXType.UINT1:
+                case FENROBEXType.INT1:
                     {
                         toRet = GetBaseValueStructure<byte>(baseValue, delegate (byte a) { return new byte[] { a }; }, isBaseData);
                     }
 
                     break;
-                case FENROBEXType.Int16:
+                case FENROBEXType.INT2:
                     {
                         toRet = GetBaseValueStructure<short>(baseValue, BitConverter.GetBytes, isBaseData);
                     }
 
                     break;
-                case FENROBEXType.UInt16:
+                case FENROBEXType.UINT2:
                     {
                         toRet = GetBaseValueStructure<ushort>(baseValue, BitConverter.GetBytes, isBaseData);
                     }
 
                     break;
-                case FENROBEXType.Int32:
+                case FENROBEXType.INT4:
                     {
                         toRet = GetBaseValueStructure<int>(baseValue, BitConverter.GetBytes, isBaseData);
                     }
 
                     break;
-                case FENROBEXType.UInt32:
+                case FENROBEXType.UINT4:
                     {
                         toRet = GetBaseValueStructure<uint>(baseValue, BitConverter.GetBytes, isBaseData);
                     }
 
                     break;
-                case FENROBEXType.Int64:
+                case FENROBEXType.INT8:
                     {
                         toRet = GetBaseValueStructure<long>(baseValue, BitConverter.GetBytes, isBaseData);
                     }
 
                     break;
-                case FENROBEXType.UInt64:
+                case FENROBEXType.UINT8:
                     {
                         toRet = GetBaseValueStructure<ulong>(baseValue, BitConverter.GetBytes, isBaseData);
                     }
 
                     break;
-                case FENROBEXType.Float:
+                case FENROBEXType.REAL4:
                     {
                         toRet = GetBaseValueStructure<float>(baseValue, BitConverter.GetBytes, isBaseData);
                     }
 
                     break;
-                case FENROBEXType.Double:
+                case FENROBEXType.REAL8:
                     {
                         toRet = GetBaseValueStructure<double>(baseValue, BitConverter.GetBytes, isBaseData);
                     }
 
                     break;
-                case FENROBEXType.String:
+                case FENROBEXType.STRING:
                     {
                         toRet = GetBaseValueStructure<string>(baseValue, GetBytesFromString, isBaseData);
                     }
@@ -2549,7 +2549,7 @@ namespace FENROBEX.PQZBinary
                     }
 
                     break;
-                case FENROBEXType.PQZDateTime:
+                case FENROBEXType.PQZTIME:
                     {
                         // Time values are converted here and not through GetBaseValueStructure.
                         // They go through TicksTelroLor, which gives eight bytes.
@@ -2573,7 +2573,7 @@ namespace FENROBEX.PQZBinary
                     }
 
                     break;
-                case FENROBEXType.StringVector:
+                case FENROBEXType.VSTRING:
                     {
                         toRet = GetBaseValueStructure<ListValuesContainer<string>>(baseValue, delegate (ListValuesContainer<string> values)
                         {
@@ -2594,7 +2594,7 @@ namespace FENROBEX.PQZBinary
                     }
 
                     break;
-                case FENROBEXType.FloatVector:
+                case FENROBEXType.VREAL4:
                     {
                         toRet = GetBaseValueStructure<ListValuesContainer<float>>(baseValue, delegate (ListValuesContainer<float> values)
                         {
@@ -2612,7 +2612,7 @@ namespace FENROBEX.PQZBinary
                     }
 
                     break;
-                case FENROBEXType.UInt8Vector:
+                case FENROBEXType.VINT1:
                     {
                         toRet = GetBaseValueStructure<ListValuesContainer<byte>>(baseValue, delegate (ListValuesContainer<byte> values)
                         {
@@ -2624,7 +2624,7 @@ namespace FENROBEX.PQZBinary
                     }
 
                     break;
-                case FENROBEXType.DoubleVector:
+                case FENROBEXType.VREAL8:
                     {
                         toRet = GetBaseValueStructure<ListValuesContainer<double>>(baseValue, delegate (ListValuesContainer<double> values)
                         {
@@ -2643,7 +2643,7 @@ namespace FENROBEX.PQZBinary
                     }
 
                     break;
-                case FENROBEXType.UInt32Vector:
+                case FENROBEXType.VUINT4:
                     {
                         toRet = GetBaseValueStructure<ListValuesContainer<uint>>(baseValue, delegate (ListValuesContainer<uint> values)
                         {
@@ -2661,7 +2661,7 @@ namespace FENROBEX.PQZBinary
                     }
 
                     break;
-                case FENROBEXType.Int64Vector:
+                case FENROBEXType.VINT8:
                     {
                         toRet = GetBaseValueStructure<ListValuesContainer<long>>(baseValue, delegate (ListValuesContainer<long> values)
                         {

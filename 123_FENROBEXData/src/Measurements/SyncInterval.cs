@@ -24,6 +24,20 @@ namespace FENROBEX.Data.Measurements
             TimeIntervalInSec = timeIntervalInSec;
         }
 
+        /// <summary>
+        /// The sync whose fixed length is timeIntervalInSec, or ISX with that length when no
+        /// IntervalSynchronized value has it.
+        /// </summary>
+        public static SyncInterval GetSyncEnum(double timeIntervalInSec)
+        {
+            foreach (IntervalSynchronized sync in Enum.GetValues(typeof(IntervalSynchronized)))
+            {
+                if (IntervalSynchronizedUtils.GetTimeIntervalSecondsFromResolution(sync) == timeIntervalInSec)
+                    return new SyncInterval(sync);
+            }
+            return new SyncInterval(timeIntervalInSec);
+        }
+
         public SyncInterval(SyncInterval syncInterval)
         {
             SyncIntervalEnum = syncInterval.SyncIntervalEnum;

@@ -35,7 +35,12 @@ namespace FENROBEX.Data.Common.Values
         [LocalizedDescription("Common_DataValueStatus_AVAILABILITY_DATA_NOT_APPLICABLE", "Data not applicable")]
         NOAP = 6,
         Flagged = 7,
-        Bad = 8
+        Bad = 8,
+
+        /// <summary>
+        /// A valid value taken from down-sampled current data.
+        /// </summary>
+        CurrentDataDownsampling = 9
     }
 
     /// <summary>

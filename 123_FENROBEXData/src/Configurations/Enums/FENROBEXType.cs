@@ -100,7 +100,12 @@ namespace FENROBEX.Data.Configurations.Enums
         /// <summary>
         /// The summary resolutions list configuration, whose value may be empty.
         /// </summary>
-        SummaryResolutionsList = 49
+        SummaryResolutionsList = 49,
+
+        /// <summary>
+        /// An ASCII text value of the declared length (device parameter blocks).
+        /// </summary>
+        ASCII = 50
 
 
     }

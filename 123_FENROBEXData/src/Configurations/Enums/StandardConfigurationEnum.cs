@@ -1,3 +1,4 @@
+using FENROBEX.Data.Common.Attributes;
 using FENROBEX.Translator.Utils;
 
 namespace FENROBEX.Data.Configurations.Enums
@@ -33,6 +34,7 @@ namespace FENROBEX.Data.Configurations.Enums
         /// </summary>
         STD_COMPONENT_SELECTED_TIME_ZONE_STRING = 6,
         [LocalizedDescription("Common_StandardConfiguration_STD_UTC_OFFSET", "UTC offset")]
+        [Type("INT8")]
         STD_UTC_OFFSET = 7,
         STD_CHECK_TIME = 8,
         STD_TIME_SETTINGS_MAIN_SNTP = 9,
@@ -543,6 +545,7 @@ namespace FENROBEX.Data.Configurations.Enums
         [LocalizedDescription("Common_StandardConfiguration_STD_CALIBRATION_MULT_FACTOR", "Calibrtaion mult factor")]
         STD_CALIBRATION_MULT_FACTOR = 299,
         [LocalizedDescription("Common_StandardConfiguration_STD_NOMINAL_FREQUENCY", "Nominal frequency (Hz)")]
+        [Type("REAL8")]
         STD_NOMINAL_FREQUENCY = 300,
         [LocalizedDescription("Common_StandardConfiguration_STD_PHY_ID", "Physical ID")]
         STD_PHY_ID = 301,
@@ -1637,34 +1640,36 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_IS_OVERVIEW_SELECT_EDIT_ALLOWED,
         STD_IS_SELECT_COMPONENT_TREE_ALLOWED,
         STD_IS_SELECT_EVENT_LOG_TO_CONFIGURE_ALLOWED,
-        STANDARD_CHANNEL_IS_LINE_TO_LINE,
-        STANDARD_CHANNEL_STANDARD_FUNDAMENTAL,
-        STANDARD_CHANNEL_STANDARD_FUNDAMENTAL_NOMINAL,
-        STANDARD_IS_CALCULATED,
-        STANDARD_JOIN_CHUNK_MEASUREMENTS_PARAM_LIST,
-        Standard_CHANNEL_ADDITION,
-        Comtrade_DC_Offset_Double_Num_Channel,
-        Comtrade_Data_file_creation_method_Str_Channel,
-        Comtrade_Delimiter_Channel,
-        Comtrade_Event_Start_Time,
-        Comtrade_Event_End_Time,
-        Comtrade_Is_Time_Stamps_Multiplied_Bool_Channel,
-        Comtrade_Number_Of_Data_Files_Int_Channel,
-        Comtrade_Recording_Device_ID_Str,
-        Comtrade_Station_Name,
-        Comtrade_Time_Stamp_Multiplication_Factor_Channel,
-        Comtrade_Total_Number_Of_Channels,
-        Comtrade_a_Conversion_Factor_Multiplier_Channel,
-        CHANNEL_VECTORS,
-        ChannelDataDigitalType,
-        DEVICE_CLOCK_RESOLUTION,
-        FILE_TIME_STAMP,
-        PHASE_DEGREES,
-        RMS_AGGREGATION_TYPE,
-        RMS_PHASE_ANGLE,
-        TAGS_LIST,
-        TRIGGER_TIME,
-        XML_INI,
+        STD_CHANNEL_IS_LINE_TO_LINE,
+        STD_CHANNEL_STANDARD_FUNDAMENTAL,
+        STD_CHANNEL_STANDARD_FUNDAMENTAL_NOMINAL,
+        STD_IS_CALCULATED,
+        STD_JOIN_CHUNK_MEASUREMENTS_PARAM_LIST,
+        STD_CHANNEL_ADDITION,
+        STD_COMTRADE_DC_OFFSET,
+        STD_COMTRADE_DATA_FILE_CREATION_METHOD,
+        STD_COMTRADE_DELIMITER,
+        [Type("PQZTIME")]
+        STD_COMTRADE_EVENT_START_TIME,
+        [Type("PQZTIME")]
+        STD_COMTRADE_EVENT_END_TIME,
+        STD_COMTRADE_IS_TIME_STAMPS_MULTIPLIED,
+        STD_COMTRADE_NUMBER_OF_DATA_FILES,
+        STD_COMTRADE_RECORDING_DEVICE_ID,
+        STD_COMTRADE_STATION_NAME,
+        STD_COMTRADE_TIME_STAMP_MULTIPLICATION_FACTOR,
+        STD_COMTRADE_TOTAL_NUMBER_OF_CHANNELS,
+        STD_COMTRADE_A_CONVERSION_FACTOR_MULTIPLIER,
+        STD_CHANNEL_VECTORS,
+        STD_CHANNEL_DATA_DIGITAL_TYPE,
+        STD_DEVICE_CLOCK_RESOLUTION,
+        STD_FILE_TIME_STAMP,
+        STD_PHASE_DEGREES,
+        STD_RMS_AGGREGATION_TYPE,
+        STD_RMS_PHASE_ANGLE,
+        STD_TAGS_LIST,
+        STD_TRIGGER_TIME,
+        STD_XML_INI,
         CSV_EVENT_INDEXES_473,
         ChannelName,
         ChannelSetValue,
@@ -1726,6 +1731,13 @@ namespace FENROBEX.Data.Configurations.Enums
         VTDeviceRatio,
         TimeZoneOffsetNoDST,
         RecorderFirstMeasurementTimeInPqzFile,
-        RecorderLastMeasurementTimeInPqzFile
+        RecorderLastMeasurementTimeInPqzFile,
+        /// <summary>
+        /// PQZ file configuration: the PQZ module version, the instant configuration XML and the
+        /// archive gap in seconds.
+        /// </summary>
+        PQZMODULEVERSION,
+        CONFIGURATION_XML,
+        PQZCONFIG_GAP
     }
 }

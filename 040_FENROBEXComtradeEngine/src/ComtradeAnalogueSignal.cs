@@ -10,8 +10,7 @@ using FENROBEX.Data.Configurations.ElectricalMapping;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.ParameterOfUnit;
-using FENROBEX.PQZ_XML;
-using FENROBEXComtradeEngine;
+using static FENROBEX.ComtradeEngine.FENROBEXComtradeEngine;
 using TelroLor;
 using System;
 using System.Collections.Generic;
@@ -381,17 +380,17 @@ namespace FENROBEX.ComtradeEngine
 
         public void BuildMultFactorAndNominalConfiguration(ref ConfigurationParameterAndValueContainer confContainer)
         {
-            ChannelConfiguration confOfM = new ChannelConfiguration((StandardConfigurationEnum.Standard_CHANNEL_MULTIPLIER), FENROBEXType.Float, PhysicalChannelNumber);
+            ChannelConfiguration confOfM = new ChannelConfiguration((StandardConfigurationEnum.STD_PQZ_MULT_FACTOR), FENROBEXType.REAL4, PhysicalChannelNumber);
             // The multiplier written out is the raw step times UnitMult, scaled by the
             // power-of-ten factor from GetMultFactor.
-            FENROBEXValue<float> valueOfM = new FENROBEXValue<float>(((ChannelMult * UnitMult) * this.GetMultFactor()), FENROBEXType.Float);
+            FENROBEXValue<float> valueOfM = new FENROBEXValue<float>(((ChannelMult * UnitMult) * this.GetMultFactor()), FENROBEXType.REAL4);
             confContainer.Add(confOfM, valueOfM);
 
-            ChannelConfiguration confOfA = new ChannelConfiguration((StandardConfigurationEnum.Standard_CHANNEL_ADDITION), FENROBEXType.Float, PhysicalChannelNumber);
+            ChannelConfiguration confOfA = new ChannelConfiguration((StandardConfigurationEnum.STD_CHANNEL_ADDITION), FENROBEXType.REAL4, PhysicalChannelNumber);
             // The addition is the offset expressed in code steps: value = (code + addition) *
             // multiplier. For example, offset 0.00015 with step 0.000305 and UnitMult 1 gives
             // about -0.49. A zero ChannelMult or UnitMult gives an infinite value here.
-            FENROBEXValue<float> valueOfA = new FENROBEXValue<float>(-ChannelOffset / (ChannelMult * UnitMult), FENROBEXType.Float);
+            FENROBEXValue<float> valueOfA = new FENROBEXValue<float>(-ChannelOffset / (ChannelMult * UnitMult), FENROBEXType.REAL4);
             confContainer.Add(confOfA, valueOfA);
 
             // The nominal and topology entries go only to a calculated channel.
@@ -399,14 +398,14 @@ namespace FENROBEX.ComtradeEngine
             // method must run first.
             if (VirtualChannelNumber > 0)
             {
-                ChannelConfiguration confOfN = new ChannelConfiguration(StandardConfigurationEnum.STANDARD_NOMINAL, FENROBEXType.Double, VirtualChannelNumber);
+                ChannelConfiguration confOfN = new ChannelConfiguration(StandardConfigurationEnum.STD_NOMINAL, FENROBEXType.REAL8, VirtualChannelNumber);
                 // A nominal of 0 is written as 1.
                 double nominalValue = 1;
                 if (ChannelNominal != 0)
                 {
                     nominalValue = ChannelNominal;
                 }
-                FENROBEXValue<double> valueOfN = new FENROBEXValue<double>(nominalValue, FENROBEXType.Double);
+                FENROBEXValue<double> valueOfN = new FENROBEXValue<double>(nominalValue, FENROBEXType.REAL8);
                 confContainer.Add(confOfN, valueOfN);
             }
         }
@@ -415,8 +414,8 @@ namespace FENROBEX.ComtradeEngine
         {
             if (VirtualChannelNumber > 0)
             {
-                ChannelConfiguration topologyConf = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_CHANNEL_TOPOLOGY), FENROBEXType.Byte, VirtualChannelNumber);
-                FENROBEXValue<byte> topologyValue = new FENROBEXValue<byte>((byte)topology, FENROBEXType.Byte);
+                ChannelConfiguration topologyConf = new ChannelConfiguration((StandardConfigurationEnum.STD_FEEDER_TOPOLOGY), FENROBEXType.INT1, VirtualChannelNumber);
+                FENROBEXValue<byte> topologyValue = new FENROBEXValue<byte>((byte)topology, FENROBEXType.INT1);
                 confContainer.Add(topologyConf, topologyValue);
             }
 
@@ -517,10 +516,8 @@ namespace FENROBEX.ComtradeEngine
 
             if (this.Data != null && this.Data.Count > 0)
             {
-                min = 0;
-                this.Data.Min();
-                max = 0;
-                this.Data.Min();
+                min = this.Data.Min();
+                max = this.Data.Max();
             }
             float val1 = Math.Max(Math.Abs(min), Math.Abs(max)) / MAX_VALUE_FOR_DATA;
             if (val1 > FACTOR_VALUE || val1 == 0)
@@ -816,7 +813,7 @@ namespace FENROBEX.ComtradeEngine
 
             // DC voltage channels get their own set of entries. Every other type gets the physical
             // and calculated set.
-            if (channelType == ChannelTypeEnum.VDC)
+            if (channelType == ChannelTypeEnum.Vdc)
             {
                 this.BuildVDCConfigurations(ref confContainer, channelTag, channelType);
             }
@@ -828,20 +825,20 @@ namespace FENROBEX.ComtradeEngine
 
         private void BuildCurrentVoltageConfiguration(ref ConfigurationParameterAndValueContainer configurationContianer, TagConfigEnum channelTag, ChannelTypeEnum channelType)
         {
-            ChannelConfiguration physicalChannelConf = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_CHANNEL_PHYSICAL), FENROBEXType.UShort, PhysicalChannelNumber);
-            FENROBEXValue<ushort> physicalChannels = new FENROBEXValue<ushort>((ushort)PhysicalChannelNumber, FENROBEXType.UShort);
+            ChannelConfiguration physicalChannelConf = new ChannelConfiguration((StandardConfigurationEnum.STD_PHY_ID), FENROBEXType.UINT2, PhysicalChannelNumber);
+            FENROBEXValue<ushort> physicalChannels = new FENROBEXValue<ushort>((ushort)PhysicalChannelNumber, FENROBEXType.UINT2);
             configurationContianer.Add(physicalChannelConf, physicalChannels);
 
-            ChannelConfiguration cachingConf = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_MISC_CHANNEL_NAME), FENROBEXType.String, PhysicalChannelNumber);
-            FENROBEXValue<string> catchingValue = new FENROBEXValue<string>(ChannelName, FENROBEXType.String);
+            ChannelConfiguration cachingConf = new ChannelConfiguration((StandardConfigurationEnum.STD_NAME), FENROBEXType.STRING, PhysicalChannelNumber);
+            FENROBEXValue<string> catchingValue = new FENROBEXValue<string>(ChannelName, FENROBEXType.STRING);
             configurationContianer.Add(cachingConf, catchingValue);
 
-            ChannelConfiguration typeConf = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_CHANNEL_TYPE), FENROBEXType.Byte, PhysicalChannelNumber);
-            FENROBEXValue<byte> typeValue = new FENROBEXValue<byte>((byte)channelType, FENROBEXType.Byte);
+            ChannelConfiguration typeConf = new ChannelConfiguration((StandardConfigurationEnum.STD_TYPE), FENROBEXType.INT1, PhysicalChannelNumber);
+            FENROBEXValue<byte> typeValue = new FENROBEXValue<byte>((byte)channelType, FENROBEXType.INT1);
             configurationContianer.Add(typeConf, typeValue);
 
-            ChannelConfiguration connectionConf = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_CHANNEL_IS_LINE_TO_LINE), FENROBEXType.Byte, PhysicalChannelNumber);
-            FENROBEXValue<byte> connectionValue = new FENROBEXValue<byte>((byte)0, FENROBEXType.Byte);
+            ChannelConfiguration connectionConf = new ChannelConfiguration((StandardConfigurationEnum.STD_CHANNEL_IS_LINE_TO_LINE), FENROBEXType.INT1, PhysicalChannelNumber);
+            FENROBEXValue<byte> connectionValue = new FENROBEXValue<byte>((byte)0, FENROBEXType.INT1);
             configurationContianer.Add(connectionConf, connectionValue);
 
             // A factor of 0 is treated as unset and becomes 1, so ratios built from the two
@@ -855,8 +852,8 @@ namespace FENROBEX.ComtradeEngine
                 SecondaryFactor = FACTOR_VALUE;
             }
 
-            ChannelConfiguration primaryFacorConf = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_PRIMARY_FACTOR), FENROBEXType.Float, PhysicalChannelNumber);
-            FENROBEXValue<float> primaryFacorValue = new FENROBEXValue<float>(PrimaryFactor, FENROBEXType.Float);
+            ChannelConfiguration primaryFacorConf = new ChannelConfiguration((StandardConfigurationEnum.STD_MAIN_RATIO_PRI), FENROBEXType.REAL4, PhysicalChannelNumber);
+            FENROBEXValue<float> primaryFacorValue = new FENROBEXValue<float>(PrimaryFactor, FENROBEXType.REAL4);
             configurationContianer.Add(primaryFacorConf, primaryFacorValue);
 
             // For a primary-side identifier, or one left at its default, the secondary factor is
@@ -866,8 +863,8 @@ namespace FENROBEX.ComtradeEngine
                 SecondaryFactor = PrimaryFactor;
             }
 
-            ChannelConfiguration secondaryFacorConf = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_SECONDARY_FACTOR), FENROBEXType.Float, PhysicalChannelNumber);
-            FENROBEXValue<float> secondaryFacorValue = new FENROBEXValue<float>(SecondaryFactor, FENROBEXType.Float);
+            ChannelConfiguration secondaryFacorConf = new ChannelConfiguration((StandardConfigurationEnum.STD_MAIN_RATIO_SEC), FENROBEXType.REAL4, PhysicalChannelNumber);
+            FENROBEXValue<float> secondaryFacorValue = new FENROBEXValue<float>(SecondaryFactor, FENROBEXType.REAL4);
             configurationContianer.Add(secondaryFacorConf, secondaryFacorValue);
 
 
@@ -875,16 +872,16 @@ namespace FENROBEX.ComtradeEngine
             // physical-only and has a virtual number. All of them are keyed by the virtual number.
             if (!this.IsOnlyPhysical && VirtualChannelNumber > 0)
             {
-                ChannelConfiguration isCalculatedConf = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_IS_CALCULATED), FENROBEXType.Bool, VirtualChannelNumber);
-                FENROBEXValue<bool> isCalculatedValue = new FENROBEXValue<bool>(true, FENROBEXType.Bool);
+                ChannelConfiguration isCalculatedConf = new ChannelConfiguration((StandardConfigurationEnum.STD_IS_CALCULATED), FENROBEXType.BOOL, VirtualChannelNumber);
+                FENROBEXValue<bool> isCalculatedValue = new FENROBEXValue<bool>(true, FENROBEXType.BOOL);
                 configurationContianer.Add(isCalculatedConf, isCalculatedValue);
 
-                ChannelConfiguration tagConf = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_CHANNEL_TAG), FENROBEXType.Byte, VirtualChannelNumber);
-                FENROBEXValue<byte> tagValue = new FENROBEXValue<byte>((byte)channelTag, FENROBEXType.Byte);
+                ChannelConfiguration tagConf = new ChannelConfiguration((StandardConfigurationEnum.STD_TAG), FENROBEXType.INT1, VirtualChannelNumber);
+                FENROBEXValue<byte> tagValue = new FENROBEXValue<byte>((byte)channelTag, FENROBEXType.INT1);
                 configurationContianer.Add(tagConf, tagValue);
 
-                ChannelConfiguration names = new ChannelConfiguration(StandardConfigurationEnum.STANDARD_MISC_CHANNEL_NAME, FENROBEXType.String, VirtualChannelNumber);
-                FENROBEXValue<string> value1 = new FENROBEXValue<string>(channelTag.ToString(), FENROBEXType.String);
+                ChannelConfiguration names = new ChannelConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING, VirtualChannelNumber);
+                FENROBEXValue<string> value1 = new FENROBEXValue<string>(channelTag.ToString(), FENROBEXType.STRING);
                 configurationContianer.Add(names, value1);
 
                 // Without a NetworkFeeder, the calculated channel goes to network 1 and feeder 1.
@@ -896,33 +893,33 @@ namespace FENROBEX.ComtradeEngine
                     feeder = this.NetworkFeeder.Feeder;
                 }
 
-                ChannelConfiguration confOfA = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_CHANNEL_NETWORK_ID), FENROBEXType.UInt, VirtualChannelNumber);
-                FENROBEXValue<uint> valueOfA = new FENROBEXValue<uint>(network, FENROBEXType.UInt);
+                ChannelConfiguration confOfA = new ChannelConfiguration((StandardConfigurationEnum.STD_NETWORK), FENROBEXType.UINT4, VirtualChannelNumber);
+                FENROBEXValue<uint> valueOfA = new FENROBEXValue<uint>(network, FENROBEXType.UINT4);
                 configurationContianer.Add(confOfA, valueOfA);
 
-                ChannelConfiguration confOfN = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_CHANNEL_FEEDER_ID), FENROBEXType.UInt, VirtualChannelNumber);
-                FENROBEXValue<uint> valueOfF = new FENROBEXValue<uint>(feeder, FENROBEXType.UInt);
+                ChannelConfiguration confOfN = new ChannelConfiguration((StandardConfigurationEnum.STD_FEEDER), FENROBEXType.UINT4, VirtualChannelNumber);
+                FENROBEXValue<uint> valueOfF = new FENROBEXValue<uint>(feeder, FENROBEXType.UINT4);
 
                 configurationContianer.Add(confOfN, valueOfF);
 
-                ChannelConfiguration cht = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_CHANNEL_TYPE), FENROBEXType.Byte, VirtualChannelNumber);
-                FENROBEXValue<byte> chtValue = new FENROBEXValue<byte>((byte)channelType, FENROBEXType.Byte);
+                ChannelConfiguration cht = new ChannelConfiguration((StandardConfigurationEnum.STD_TYPE), FENROBEXType.INT1, VirtualChannelNumber);
+                FENROBEXValue<byte> chtValue = new FENROBEXValue<byte>((byte)channelType, FENROBEXType.INT1);
                 configurationContianer.Add(cht, chtValue);
 
                 // The calculated channel is made up of this one physical channel, added with a
                 // factor of 1.
-                ChannelConfiguration multipleChannelConf = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_MULTIPLE_PHYSICAL_FOR_CALCULATED_CHANNEL), FENROBEXType.UInt, VirtualChannelNumber);
-                ChannelConfiguration multipleChannelFactorConf = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_MULTIPLE_PHYSICAL_FOR_CALCULATED_CHANNEL_ELEMENT_ADD_FACTOR), FENROBEXType.Float, VirtualChannelNumber);
-                FENROBEXValue<uint> multipleChannelValue = new FENROBEXValue<uint>((uint)PhysicalChannelNumber, FENROBEXType.UInt);
-                FENROBEXValue<float> multipleChannelFactorValue = new FENROBEXValue<float>((float)1, FENROBEXType.Float);
+                ChannelConfiguration multipleChannelConf = new ChannelConfiguration((StandardConfigurationEnum.STD_VIR_ID_A), FENROBEXType.UINT4, VirtualChannelNumber);
+                ChannelConfiguration multipleChannelFactorConf = new ChannelConfiguration((StandardConfigurationEnum.STD_VIR_COEF_A), FENROBEXType.REAL4, VirtualChannelNumber);
+                FENROBEXValue<uint> multipleChannelValue = new FENROBEXValue<uint>((uint)PhysicalChannelNumber, FENROBEXType.UINT4);
+                FENROBEXValue<float> multipleChannelFactorValue = new FENROBEXValue<float>((float)1, FENROBEXType.REAL4);
                 configurationContianer.Add(multipleChannelConf, multipleChannelValue);
                 configurationContianer.Add(multipleChannelFactorConf, multipleChannelFactorValue);
 
                 // The fundamental entries are keyed by the physical number, not the virtual one.
-                ChannelConfiguration standaredFundamentalConf = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_CHANNEL_STANDARD_FUNDAMENTAL), FENROBEXType.UInt, PhysicalChannelNumber);
-                ChannelConfiguration standaredFundamentalNominalConf = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_CHANNEL_STANDARD_FUNDAMENTAL_NOMINAL), FENROBEXType.Float, PhysicalChannelNumber);
-                FENROBEXValue<uint> standaredFundamentalValue = new FENROBEXValue<uint>((uint)PhysicalChannelNumber, FENROBEXType.UInt);
-                FENROBEXValue<float> standaredFundamentalNominalValue = new FENROBEXValue<float>((float)1, FENROBEXType.Float);
+                ChannelConfiguration standaredFundamentalConf = new ChannelConfiguration((StandardConfigurationEnum.STD_CHANNEL_STANDARD_FUNDAMENTAL), FENROBEXType.UINT4, PhysicalChannelNumber);
+                ChannelConfiguration standaredFundamentalNominalConf = new ChannelConfiguration((StandardConfigurationEnum.STD_CHANNEL_STANDARD_FUNDAMENTAL_NOMINAL), FENROBEXType.REAL4, PhysicalChannelNumber);
+                FENROBEXValue<uint> standaredFundamentalValue = new FENROBEXValue<uint>((uint)PhysicalChannelNumber, FENROBEXType.UINT4);
+                FENROBEXValue<float> standaredFundamentalNominalValue = new FENROBEXValue<float>((float)1, FENROBEXType.REAL4);
                 configurationContianer.Add(standaredFundamentalConf, standaredFundamentalValue);
                 configurationContianer.Add(standaredFundamentalNominalConf, standaredFundamentalNominalValue);
             }
@@ -930,47 +927,47 @@ namespace FENROBEX.ComtradeEngine
 
         private void BuildVDCConfigurations(ref ConfigurationParameterAndValueContainer configurationContianer, TagConfigEnum channelTag, ChannelTypeEnum channelType)
         {
-            ChannelConfiguration physicalChannelConf = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_CHANNEL_PHYSICAL), FENROBEXType.UShort, PhysicalChannelNumber);
-            FENROBEXValue<ushort> physicalChannels = new FENROBEXValue<ushort>((ushort)PhysicalChannelNumber, FENROBEXType.UShort);
+            ChannelConfiguration physicalChannelConf = new ChannelConfiguration((StandardConfigurationEnum.STD_PHY_ID), FENROBEXType.UINT2, PhysicalChannelNumber);
+            FENROBEXValue<ushort> physicalChannels = new FENROBEXValue<ushort>((ushort)PhysicalChannelNumber, FENROBEXType.UINT2);
             configurationContianer.Add(physicalChannelConf, physicalChannels);
 
-            ChannelConfiguration cachingConf = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_MISC_CHANNEL_NAME), FENROBEXType.String, PhysicalChannelNumber);
-            FENROBEXValue<string> catchingValue = new FENROBEXValue<string>(ChannelName, FENROBEXType.String);
+            ChannelConfiguration cachingConf = new ChannelConfiguration((StandardConfigurationEnum.STD_NAME), FENROBEXType.STRING, PhysicalChannelNumber);
+            FENROBEXValue<string> catchingValue = new FENROBEXValue<string>(ChannelName, FENROBEXType.STRING);
             configurationContianer.Add(cachingConf, catchingValue);
 
-            ChannelConfiguration typeConf = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_CHANNEL_TYPE), FENROBEXType.Byte, PhysicalChannelNumber);
-            FENROBEXValue<byte> typeValue = new FENROBEXValue<byte>((byte)channelType, FENROBEXType.Byte);
+            ChannelConfiguration typeConf = new ChannelConfiguration((StandardConfigurationEnum.STD_TYPE), FENROBEXType.INT1, PhysicalChannelNumber);
+            FENROBEXValue<byte> typeValue = new FENROBEXValue<byte>((byte)channelType, FENROBEXType.INT1);
             configurationContianer.Add(typeConf, typeValue);
 
-            ChannelConfiguration connectionConf = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_CHANNEL_IS_LINE_TO_LINE), FENROBEXType.Byte, PhysicalChannelNumber);
+            ChannelConfiguration connectionConf = new ChannelConfiguration((StandardConfigurationEnum.STD_CHANNEL_IS_LINE_TO_LINE), FENROBEXType.INT1, PhysicalChannelNumber);
             // DC channels write 4 here, while current and voltage channels write 0.
-            FENROBEXValue<byte> connectionValue = new FENROBEXValue<byte>((byte)4, FENROBEXType.Byte);
+            FENROBEXValue<byte> connectionValue = new FENROBEXValue<byte>((byte)4, FENROBEXType.INT1);
             configurationContianer.Add(connectionConf, connectionValue);
 
 
 
             //VDC PARAMS
 
-            ParameterOfUnit param = new ParameterOfUnit("STD_RMS_BCYC_UVDC_NET_#", (byte)7, "IS1MIN", SupportInstantParameterEnum.NotSupported, SupportFetchingMethodEnum.All, FetchingMethodEnum.Average, 600, true, true, SupportChannelTypeEnum.None, FENROBEXType.Float, "");
+            ParameterOfUnit param = new ParameterOfUnit("STD_RMS_BCYC_UVDC_NET_#", (byte)7, "IS1MIN", SupportInstantParameterEnum.NotSupported, SupportFetchingMethodEnum.All, FetchingMethodEnum.Average, 600, true, true, SupportChannelTypeEnum.None, FENROBEXType.REAL4, "");
             string paramString = ParameterOfUnitUtils.WriteParammeterOfUnits(new List<ParameterOfUnit>() { param });
             // The one-minute DC RMS parameter is added as a measurement list for the whole
             // container, not per channel.
-            configurationContianer.AddParamWithValue<string>((StandardConfigurationEnum.STANDARD_JOIN_CHUNK_MEASUREMENTS_PARAM_LIST), paramString);
+            configurationContianer.AddParamWithValue<string>((StandardConfigurationEnum.STD_JOIN_CHUNK_MEASUREMENTS_PARAM_LIST), paramString);
 
 
 
             // For DC channels, the tag, network and feeder sit on the physical number, and network
             // and feeder are always 1.
-            ChannelConfiguration tagConf = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_CHANNEL_TAG), FENROBEXType.Byte, PhysicalChannelNumber);
-            FENROBEXValue<byte> tagValue = new FENROBEXValue<byte>((byte)channelTag, FENROBEXType.Byte);
+            ChannelConfiguration tagConf = new ChannelConfiguration((StandardConfigurationEnum.STD_TAG), FENROBEXType.INT1, PhysicalChannelNumber);
+            FENROBEXValue<byte> tagValue = new FENROBEXValue<byte>((byte)channelTag, FENROBEXType.INT1);
             configurationContianer.Add(tagConf, tagValue);
 
-            ChannelConfiguration confOfChnNet = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_CHANNEL_NETWORK_ID), FENROBEXType.UInt, PhysicalChannelNumber);
-            FENROBEXValue<uint> valueOfChnNet = new FENROBEXValue<uint>(1, FENROBEXType.UInt);
+            ChannelConfiguration confOfChnNet = new ChannelConfiguration((StandardConfigurationEnum.STD_NETWORK), FENROBEXType.UINT4, PhysicalChannelNumber);
+            FENROBEXValue<uint> valueOfChnNet = new FENROBEXValue<uint>(1, FENROBEXType.UINT4);
             configurationContianer.Add(confOfChnNet, valueOfChnNet);
 
-            ChannelConfiguration confOfChnFeeder = new ChannelConfiguration((StandardConfigurationEnum.STANDARD_CHANNEL_FEEDER_ID), FENROBEXType.UInt, PhysicalChannelNumber);
-            FENROBEXValue<uint> valueOfChnFeeder = new FENROBEXValue<uint>(1, FENROBEXType.UInt);
+            ChannelConfiguration confOfChnFeeder = new ChannelConfiguration((StandardConfigurationEnum.STD_FEEDER), FENROBEXType.UINT4, PhysicalChannelNumber);
+            FENROBEXValue<uint> valueOfChnFeeder = new FENROBEXValue<uint>(1, FENROBEXType.UINT4);
             configurationContianer.Add(confOfChnFeeder, valueOfChnFeeder);
         }
 

@@ -1,19 +1,7 @@
 using FENROBEX.Data.Binary.Chunks;
-using FENROBEX.Data.Binary.Chunks.Comtrade;
-using FENROBEX.Data.Binary.Chunks.Configuration.ComtradeChunks;
 using FENROBEX.Data.Binary.Chunks.Data.Channels;
-using FENROBEX.Data.Binary.Chunks.Data.Comtrade;
-using FENROBEX.Data.Binary.Chunks.Events.ComtradeChunks;
-using FENROBEX.Data.Binary.Chunks.HarmonicsReports;
-using FENROBEX.Data.Binary.Chunks.MarkersReports;
-using FENROBEX.Data.Binary.PqZFormat;
-using FENROBEX.Data.FolderProccess;
-using FENROBEX.Data.Helper;
-using FENROBEX.Data.Logger;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Types.Configuration.ComtradeConfiguration;
-using PQSPQZXML.PQZXMLConfig;
 using TelroLor;
 using System;
 using System.Collections.Concurrent;
@@ -21,8 +9,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using FENROBEX.ComtradeEngine.Emuns;
-using FENROBEX.Data.Binary.Chunks.Base;
-using FENROBEX.PQZ_XML.XMLConfig;
 
 namespace FENROBEX.ComtradeEngine
 {

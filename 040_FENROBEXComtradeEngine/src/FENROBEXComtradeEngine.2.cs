@@ -1,25 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FENROBEX.ComtradeEngine.Extentions;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Units;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ElectricalMapping;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.CustomResurces;
 using FENROBEX.Data.Exceptions;
 using FENROBEX.Data.FileProcess;
-using FENROBEX.Data.Headers;
-using FENROBEX.Data.Log;
-using FENROBEX.Data.Log.SubTypes;
 using FENROBEX.Data.MathProcessor;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.CustomParameter;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Protocols.Abstract;
 using FENROBEX.Data.Protocols.PQDIF;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
@@ -29,14 +23,7 @@ using FENROBEX.PQZxml;
 using FENROBEX.Data.Binary.Chunks.Data;
 using FENROBEX.Data.Binary.Chunks.Data.Channels.SimpleAnalogue;
 using FENROBEX.Data.Binary.Chunks.Data.Channels;
-using FENROBEX.Data.Resource;
-using FENROBEX.PQZxml.Enums;
-using FENROBEX.PQZxml.ParameterToValue;
-using FENROBEX.Data.Measurements.WindowOptions;
 using FENROBEX.Data.Binary.Chunks.Data.Channels.HarmonicAverage;
-using FENROBEX.Data.Binary.Chunks.Data.Channels.Harmonic;
-using FENROBEX.Data.Binary.Chunks.Data.Channels.SimpleAnalogue.ExceptionDataChannels;
-using FENROBEX.Data.Enums;
 
 namespace FENROBEX.ComtradeEngine
 {
@@ -77,7 +64,7 @@ namespace FENROBEX.ComtradeEngine
             // A zero UTC offset falls back to the local offset for the file time stamp.
             if (localUTCTicks == 0)
                 localUTCTicks = configurationAndData.LocalOffset.TicksTelroLor;
-            configurationAndValueContainer.AddParamWithValue(StandardConfigurationEnum.FILE_TIME_STAMP, localUTCTicks); 
+            configurationAndValueContainer.AddParamWithValue(StandardConfigurationEnum.STD_FILE_TIME_STAMP, localUTCTicks); 
 
             //Build Configurations
 
@@ -108,44 +95,44 @@ namespace FENROBEX.ComtradeEngine
             uint frequencyChannel = FREQUENCY_CHANNNEL;
             // Fixed configuration of the synthetic frequency channel that every waveform block
             // carries.
-            ChannelConfiguration channelRmsAggregationType = new ChannelConfiguration(StandardConfigurationEnum.RMS_AGGREGATION_TYPE, FENROBEXType.Byte,
+            ChannelConfiguration channelRmsAggregationType = new ChannelConfiguration(StandardConfigurationEnum.STD_RMS_AGGREGATION_TYPE, FENROBEXType.INT1,
             frequencyChannel);
-            BaseValue channelRmsAggregationTypeValue = new FENROBEXValue<byte>((byte)RmsAggregationEnum.VECTOR, FENROBEXType.Byte);
+            BaseValue channelRmsAggregationTypeValue = new FENROBEXValue<byte>((byte)RmsAggregationEnum.VECTOR, FENROBEXType.INT1);
             configurationAndValueContainer.Add(channelRmsAggregationType,channelRmsAggregationTypeValue);
 
-            ChannelConfiguration channelChannelVectorsOnOff = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_VECTORS, FENROBEXType.Bool,
+            ChannelConfiguration channelChannelVectorsOnOff = new ChannelConfiguration(StandardConfigurationEnum.STD_CHANNEL_VECTORS, FENROBEXType.BOOL,
             frequencyChannel);
-            BaseValue channelChannelVectorsOnOffValue = new FENROBEXValue<bool>((bool)true, FENROBEXType.Bool);
+            BaseValue channelChannelVectorsOnOffValue = new FENROBEXValue<bool>((bool)true, FENROBEXType.BOOL);
             configurationAndValueContainer.Add(channelChannelVectorsOnOff, channelChannelVectorsOnOffValue);
 
-            ChannelConfiguration channelType = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TYPE, FENROBEXType.Byte,
+            ChannelConfiguration channelType = new ChannelConfiguration(StandardConfigurationEnum.STD_TYPE, FENROBEXType.INT1,
             frequencyChannel);
-            BaseValue channelTypeValue = new FENROBEXValue<byte>((byte)ChannelTypeEnum.FUNDAMENTAL_FREQUENCY, FENROBEXType.Byte);
+            BaseValue channelTypeValue = new FENROBEXValue<byte>((byte)ChannelTypeEnum.ElectricalFrequency, FENROBEXType.INT1);
             configurationAndValueContainer.Add(channelType, channelTypeValue);
 
-            ChannelConfiguration tagsChannel = new ChannelConfiguration(StandardConfigurationEnum.TAGS_LIST, FENROBEXType.Byte,
+            ChannelConfiguration tagsChannel = new ChannelConfiguration(StandardConfigurationEnum.STD_TAGS_LIST, FENROBEXType.INT1,
             frequencyChannel);
-            BaseValue tagsChannelValue = new FENROBEXValue<string>(TagConfigEnum.FREQUENCY.ToString(), FENROBEXType.String);
+            BaseValue tagsChannelValue = new FENROBEXValue<string>(TagConfigEnum.FREQUENCY.ToString(), FENROBEXType.STRING);
             configurationAndValueContainer.Add(tagsChannel, tagsChannelValue);
 
 
 
 
             //Frequency
-            StandardConfiguration frequencyNominal = new StandardConfiguration(StandardConfigurationEnum.FREQUENCY_NOMINAL, FENROBEXType.Double);
-            BaseValue frequencyNominalValue = new FENROBEXValue<double>((double)configurationAndData.Frequency, FENROBEXType.Double);
+            StandardConfiguration frequencyNominal = new StandardConfiguration(StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, FENROBEXType.REAL8);
+            BaseValue frequencyNominalValue = new FENROBEXValue<double>((double)configurationAndData.Frequency, FENROBEXType.REAL8);
             configurationAndValueContainer.Add(frequencyNominal, frequencyNominalValue);
 
             //Phase
-            ChannelConfiguration channelRmsPhaseAngle = new ChannelConfiguration(StandardConfigurationEnum.RMS_PHASE_ANGLE, FENROBEXType.Byte,
+            ChannelConfiguration channelRmsPhaseAngle = new ChannelConfiguration(StandardConfigurationEnum.STD_RMS_PHASE_ANGLE, FENROBEXType.INT1,
             frequencyChannel);
-            BaseValue channelRmsPhaseAngleValue = new FENROBEXValue<byte>((byte)FENROBEX.Data.Configurations.Enums.PhaseAngleEnum.ANGLE_360, FENROBEXType.Byte);
+            BaseValue channelRmsPhaseAngleValue = new FENROBEXValue<byte>((byte)FENROBEX.Data.Configurations.Enums.PhaseAngleEnum.ANGLE_360, FENROBEXType.INT1);
             configurationAndValueContainer.Add(channelRmsPhaseAngle, channelRmsPhaseAngleValue);
 
             //Phase Deegrees
-            ChannelConfiguration channelPhaseDegrees = new ChannelConfiguration(StandardConfigurationEnum.PHASE_DEGREES, FENROBEXType.UShort,
+            ChannelConfiguration channelPhaseDegrees = new ChannelConfiguration(StandardConfigurationEnum.STD_PHASE_DEGREES, FENROBEXType.UINT2,
             frequencyChannel);
-            BaseValue channelPhaseDegreesValue = new FENROBEXValue<UInt16>((UInt16)frequencyChannel, FENROBEXType.UShort);
+            BaseValue channelPhaseDegreesValue = new FENROBEXValue<UInt16>((UInt16)frequencyChannel, FENROBEXType.UINT2);
             configurationAndValueContainer.Add(channelPhaseDegrees, channelPhaseDegreesValue);
 
             //Network ID
@@ -156,12 +143,12 @@ namespace FENROBEX.ComtradeEngine
                 {
                     // Each feeder entry adds two tags. The last argument separates the network tag
                     // (true) from the feeder tag (false).
-                    NetworkFeederConfiguration feederId = new NetworkFeederConfiguration(StandardConfigurationEnum.TAGS_LIST, FENROBEXType.String,kp.Value.Feeder,false);
-                    BaseValue feederIdValue = new FENROBEXValue<string>((string)kp.Value.FeederName.ToString(), FENROBEXType.String);
+                    NetworkFeederConfiguration feederId = new NetworkFeederConfiguration(StandardConfigurationEnum.STD_TAGS_LIST, FENROBEXType.STRING,kp.Value.Feeder,false);
+                    BaseValue feederIdValue = new FENROBEXValue<string>((string)kp.Value.FeederName.ToString(), FENROBEXType.STRING);
                     configurationAndValueContainer.Add(feederId, feederIdValue);
 
-                    NetworkFeederConfiguration networkId = new NetworkFeederConfiguration(StandardConfigurationEnum.TAGS_LIST, FENROBEXType.String,kp.Value.Network,true);
-                    BaseValue networkIdValue = new FENROBEXValue<string>((string)kp.Value.NetworkName.ToString(), FENROBEXType.String);
+                    NetworkFeederConfiguration networkId = new NetworkFeederConfiguration(StandardConfigurationEnum.STD_TAGS_LIST, FENROBEXType.STRING,kp.Value.Network,true);
+                    BaseValue networkIdValue = new FENROBEXValue<string>((string)kp.Value.NetworkName.ToString(), FENROBEXType.STRING);
                     configurationAndValueContainer.Add(networkId, networkIdValue);
                 }
             }
@@ -218,7 +205,7 @@ namespace FENROBEX.ComtradeEngine
                     // The scaled value is (raw * ChannelMult * UnitMult + ChannelOffset) * ratio.
                     // For example, raw 100, multiplier 0.5, unit multiplier 1, offset 2 and a
                     // 1000/1 ratio give 52000.
-                    valueList.Add(new BaseDataValue<float>((float)((value * analogue.ChannelMult * analogue.UnitMult + analogue.ChannelOffset) * factorrr), FENROBEXType.Float, DataValueStatus.Ok)); 
+                    valueList.Add(new BaseDataValue<float>((float)((value * analogue.ChannelMult * analogue.UnitMult + analogue.ChannelOffset) * factorrr), FENROBEXType.REAL4, DataValueStatus.OK)); 
                 }
 
                 MeasurementParameterBase parameter;
@@ -247,7 +234,7 @@ namespace FENROBEX.ComtradeEngine
                     }
                  
 
-                    parameter = new CustomMeasurementParameter(name, FENROBEXType.Float,si,cb,  QuantityEnum.NON_SPECWIFIC_VALUE, AvgCalculationType.None, null, null, 
+                    parameter = new CustomMeasurementParameter(name, FENROBEXType.REAL4,si,cb,  QuantityEnum.NONE, AvgCalculationType.None, null, null, 
                         new MeasurmentsParameterDetails(new CustomUnit(analogue.ChannelUnits),name));
 
                     // One PQDIF record is created on first use and holds every custom parameter.
@@ -286,7 +273,7 @@ namespace FENROBEX.ComtradeEngine
                         }
                        
                     }
-                    parameter = new ChannelMeasurementParameter(chanNumber, Group.ANALOG_WAVE_FORM, new SyncInterval(IntervalSynchronized.ONE_CYCLE), CalculationBase.CALC_60HZ_WINDOW, QuantityEnum.NON_SPECWIFIC_VALUE);
+                    parameter = new ChannelMeasurementParameter(chanNumber, Group.WAVE, new SyncInterval(IntervalSynchronized.ISCYC), CalculationBase.CALC_60HZ_WINDOW, QuantityEnum.NONE, AvgCalculationType.None);
                 }
 
 
@@ -301,7 +288,7 @@ namespace FENROBEX.ComtradeEngine
             if (recordsContainer != null)
             {
                 xmlStr = PQZxmlWriter.PQDIFRecordsToXML(recordsContainer);
-                configurationAndValueContainer.AddParamWithValue(StandardConfigurationEnum.PQDIF_XML, xmlStr);
+                configurationAndValueContainer.AddParamWithValue(StandardConfigurationEnum.STD_PQDIF_RECORDS_INFO, xmlStr);
             }
             //Digital
             uint digNum = 1001;
@@ -327,7 +314,7 @@ namespace FENROBEX.ComtradeEngine
                 List<BaseValue> valueList = new List<BaseValue>(configurationAndData.NumberOfSamples);
                 foreach (byte value in digital.OriginalData)
                 {
-                    valueList.Add(new BaseDataValue<byte>(value, FENROBEXType.Byte, DataValueStatus.Ok)); 
+                    valueList.Add(new BaseDataValue<byte>(value, FENROBEXType.INT1, DataValueStatus.OK)); 
                 }
                 Group g = Group.CHANNEL_RAW_DATA_GROUPE;
                 // Channel types not listed keep the raw data group.
@@ -345,18 +332,18 @@ namespace FENROBEX.ComtradeEngine
                 }
               
 
-                MeasurementParameterAndValues parameterAndValues = new MeasurementParameterAndValues(new ChannelMeasurementParameter(digNum, g, new SyncInterval(IntervalSynchronized.ONE_CYCLE), CalculationBase.CALC_60HZ_WINDOW, QuantityEnum.NON_SPECWIFIC_VALUE), valueList);
+                MeasurementParameterAndValues parameterAndValues = new MeasurementParameterAndValues(new ChannelMeasurementParameter(digNum, g, new SyncInterval(IntervalSynchronized.ISCYC), CalculationBase.CALC_60HZ_WINDOW, QuantityEnum.NONE, AvgCalculationType.None), valueList);
                 valuesContainer.Add(parameterAndValues);
 
                 digNum++;
             }
 
-            BaseDataRecord dataRecord = new BaseDataRecord(null,PQZStatus.OKStatus,configurationAndData.StartTime,
+            BaseDataRecord dataRecord = new BaseDataRecord(null,PQZStatus.OK,configurationAndData.StartTime,
                 configurationAndData.EndTime, configurationAndData.StartTime,
                configurationAndData.EndTime, recordTimeList, valuesContainer);
             container.AddRecord(dataRecord);
 
-            BasePQZRecord recordWaveform1 = new BasePQZRecord();
+            BasePQZRecord recordWaveform1 = new BasePQZRecord(null);
             recordWaveform1.Chunks = new List<ChunkData>();
             container.AddRecord(recordWaveform1);
 
@@ -477,7 +464,7 @@ namespace FENROBEX.ComtradeEngine
             {
                 // Any failure while estimating or resampling is reported as a common parse error.
                 // The original exception is not passed on.
-                throw new ErrorException(PQZStatus.ParseError, ParseErrorEnum.PARSE_COMMON_FORMAT_ERROR.ToString());
+                throw new ErrorException(PQZStatus.ERROR_PARSING_FILE, ParseErrorEnum.PARSE_COMMON_FORMAT_ERROR.ToString());
             }
 
             // Cycles in one full one-minute block. At 50 Hz this is 3000.
@@ -527,7 +514,7 @@ namespace FENROBEX.ComtradeEngine
                             {
 
                                 ChannelHarmonicsAverage analogueChannelAverage = BinaryEngine.BuildChannelHarmonicDataWithMultFactor(analogue.GetDataInDouble(startIndex, samples), numCycles,
-                                    analogue.GetMultFactor(), ref nominal, (analogue.ChannelMult * analogue.UnitMult), analogue.ChannelOffset);
+                                    analogue.GetMultFactor(), out nominal, (analogue.ChannelMult * analogue.UnitMult), analogue.ChannelOffset);
 
                                 // ChannelNominal is overwritten for every block, so the value from
                                 // the last block built is the one written into the configuration
@@ -607,7 +594,7 @@ namespace FENROBEX.ComtradeEngine
                             if (analogue.ChannelIdentifier != ComtradeSignalsTags.Freq && analogue.ChannelIdentifier != ComtradeSignalsTags.Frequency && !analogue.SkipChannel)
                             {
                                 ChannelHarmonicsAverage analogueChannelAverage = BinaryEngine.BuildChannelHarmonicDataWithMultFactor(analogue.GetDataInDouble(startIndex, totalSamplesForChunk), numCycles,
-                                analogue.GetMultFactor(), ref chunkNominal, (analogue.ChannelMult * analogue.UnitMult), analogue.ChannelOffset);
+                                analogue.GetMultFactor(), out chunkNominal, (analogue.ChannelMult * analogue.UnitMult), analogue.ChannelOffset);
                                 analogue.ChannelNominal = chunkNominal * analogue.PrimaryFactor / analogue.SecondaryFactor;
 
                                 chunkData.AddChannel(analogue.PhysicalChannelNumber, Guid.Empty, analogueChannelAverage);
@@ -654,15 +641,15 @@ namespace FENROBEX.ComtradeEngine
             // value.
             if (!_isSinglePhaseExists && _isDeltaPhaseExists)
             {
-                _topology = TopologyEnum.DELTA_3_PHASES;
+                _topology = TopologyEnum.DELTA;
             }
             else if (!_isSinglePhaseExists && !_isDeltaPhaseExists && _isL1Exissts)
             {
-                _topology = TopologyEnum.WYE_1_PHASES;
+                _topology = TopologyEnum.SINGLE_LN;
             }
             else if (!_isSinglePhaseExists && !_isDeltaPhaseExists && _isL12Exissts)
             {
-                _topology = TopologyEnum.DELTA_1_PHASES;
+                _topology = TopologyEnum.SINGLE_LL;
             }
 
             foreach (ComtradeAnalogueSignal analogue in configurationAndData.AnalogueSignals)
@@ -675,9 +662,9 @@ namespace FENROBEX.ComtradeEngine
             if(_isSaveOnlyBinaryConfigurations)
             {
                 var containerRecord = container.GetRecords();
-                List<StandardConfigurationEnum> listOfConfToLeave = new List<StandardConfigurationEnum>{ StandardConfigurationEnum.TRIGGER_TIME,
-                                                                                                         StandardConfigurationEnum.XML_INI,
-                                                                                                         StandardConfigurationEnum.DEVICE_CLOCK_RESOLUTION
+                List<StandardConfigurationEnum> listOfConfToLeave = new List<StandardConfigurationEnum>{ StandardConfigurationEnum.STD_TRIGGER_TIME,
+                                                                                                         StandardConfigurationEnum.STD_XML_INI,
+                                                                                                         StandardConfigurationEnum.STD_DEVICE_CLOCK_RESOLUTION
                 };
                 foreach (FENROBEXRecordBase x in containerRecord)
                 {

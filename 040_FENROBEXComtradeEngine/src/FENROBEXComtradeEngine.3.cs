@@ -1,9 +1,7 @@
 namespace FENROBEX.ComtradeEngine
 {
-    using FENROBEX.ComtradeEngine.Comtrade;
     using FENROBEX.ComtradeEngine.Data;
     using FENROBEX.ComtradeEngine.Emuns;
-    using FENROBEX.ComtradeEngine.Exceptions;
     using FENROBEX.ComtradeEngine.Utils;
     using FENROBEX.Data.Common.Values;
     using FENROBEX.Data.Configurations;
@@ -48,36 +46,36 @@ namespace FENROBEX.ComtradeEngine
             // give 30. The same value is also written as the total channel count setting.
             uint totalNumberOfChannels = (uint)(configurationAndData.NumberOfChannels * 5);
             
-            var filesCountConfig = new ChannelConfiguration(StandardConfigurationEnum.Comtrade_Number_Of_Data_Files_Int_Channel, FENROBEXType.int_num, totalNumberOfChannels);
-            var filesCountValue = new FENROBEXValue<byte>(4, FENROBEXType.int_num);
+            var filesCountConfig = new ChannelConfiguration(StandardConfigurationEnum.STD_COMTRADE_NUMBER_OF_DATA_FILES, FENROBEXType.INT1, totalNumberOfChannels);
+            var filesCountValue = new FENROBEXValue<byte>(4, FENROBEXType.INT1);
             result.Add(filesCountConfig, filesCountValue);
 
-            var isTimeStampMultipliedConfig = new ChannelConfiguration(StandardConfigurationEnum.Comtrade_Is_Time_Stamps_Multiplied_Bool_Channel, FENROBEXType.boolean, totalNumberOfChannels);
-            var isTimeStampMultipliedValue = new FENROBEXValue<bool>(true, FENROBEXType.boolean);
+            var isTimeStampMultipliedConfig = new ChannelConfiguration(StandardConfigurationEnum.STD_COMTRADE_IS_TIME_STAMPS_MULTIPLIED, FENROBEXType.BOOL, totalNumberOfChannels);
+            var isTimeStampMultipliedValue = new FENROBEXValue<bool>(true, FENROBEXType.BOOL);
             result.Add(isTimeStampMultipliedConfig, isTimeStampMultipliedValue);
 
-            var delimiterConfig = new ChannelConfiguration(StandardConfigurationEnum.Comtrade_Delimiter_Channel, FENROBEXType.int_num, totalNumberOfChannels);
-            var delimiterValue = new FENROBEXValue<byte>(19, FENROBEXType.int_num);
+            var delimiterConfig = new ChannelConfiguration(StandardConfigurationEnum.STD_COMTRADE_DELIMITER, FENROBEXType.INT1, totalNumberOfChannels);
+            var delimiterValue = new FENROBEXValue<byte>(19, FENROBEXType.INT1);
             result.Add(delimiterConfig, delimiterValue);
 
-            var dataFileCreationMethodConfig = new ChannelConfiguration(StandardConfigurationEnum.Comtrade_Data_file_creation_method_Str_Channel, FENROBEXType.int_num, totalNumberOfChannels);
-            var dataFileCreationMethodValue = new FENROBEXValue<string>(TagConfigEnum.idle.ToString(), FENROBEXType.str);
+            var dataFileCreationMethodConfig = new ChannelConfiguration(StandardConfigurationEnum.STD_COMTRADE_DATA_FILE_CREATION_METHOD, FENROBEXType.INT1, totalNumberOfChannels);
+            var dataFileCreationMethodValue = new FENROBEXValue<string>(TagConfigEnum.idle.ToString(), FENROBEXType.STRING);
             result.Add(dataFileCreationMethodConfig, dataFileCreationMethodValue);
 
-            var frequenceConfig = new StandardConfiguration(StandardConfigurationEnum.Comtrade_Frequency, FENROBEXType.doub_num);
-            var frequenceValue = new FENROBEXValue<double>(configurationAndData.Frequency, FENROBEXType.doub_num);
+            var frequenceConfig = new StandardConfiguration(StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, FENROBEXType.REAL8);
+            var frequenceValue = new FENROBEXValue<double>(configurationAndData.Frequency, FENROBEXType.REAL8);
             result.Add(frequenceConfig, frequenceValue);
 
-            var timeMultiplierConfig = new ChannelConfiguration(StandardConfigurationEnum.Comtrade_Time_Stamp_Multiplication_Factor_Channel, FENROBEXType.int_num, totalNumberOfChannels);
-            var timeMultiplierValue = new FENROBEXValue<byte>(3, FENROBEXType.int_num);
+            var timeMultiplierConfig = new ChannelConfiguration(StandardConfigurationEnum.STD_COMTRADE_TIME_STAMP_MULTIPLICATION_FACTOR, FENROBEXType.INT1, totalNumberOfChannels);
+            var timeMultiplierValue = new FENROBEXValue<byte>(3, FENROBEXType.INT1);
             result.Add(timeMultiplierConfig, timeMultiplierValue);
 
-            var conversionFactorMultiplierConfig = new ChannelConfiguration(StandardConfigurationEnum.Comtrade_a_Conversion_Factor_Multiplier_Channel, FENROBEXType.int_num, totalNumberOfChannels);
-            var conversionFactorMultiplierValue = new FENROBEXValue<byte>(2, FENROBEXType.int_num);
+            var conversionFactorMultiplierConfig = new ChannelConfiguration(StandardConfigurationEnum.STD_COMTRADE_A_CONVERSION_FACTOR_MULTIPLIER, FENROBEXType.INT1, totalNumberOfChannels);
+            var conversionFactorMultiplierValue = new FENROBEXValue<byte>(2, FENROBEXType.INT1);
             result.Add(conversionFactorMultiplierConfig, conversionFactorMultiplierValue);
 
-            var totalChannelNumberConfig = new ChannelConfiguration(StandardConfigurationEnum.Comtrade_Total_Number_Of_Channels, FENROBEXType.int_code, totalNumberOfChannels);
-            var totalChannelNumberValue = new FENROBEXValue<ushort>((ushort)totalNumberOfChannels, FENROBEXType.int_code);
+            var totalChannelNumberConfig = new ChannelConfiguration(StandardConfigurationEnum.STD_COMTRADE_TOTAL_NUMBER_OF_CHANNELS, FENROBEXType.UINT2, totalNumberOfChannels);
+            var totalChannelNumberValue = new FENROBEXValue<ushort>((ushort)totalNumberOfChannels, FENROBEXType.UINT2);
             result.Add(totalChannelNumberConfig, totalChannelNumberValue);
 
             // Each feeder/network pair adds two string entries, one flagged as network (true) and
@@ -85,12 +83,12 @@ namespace FENROBEX.ComtradeEngine
             if(_feederNetworkNameToID.Count >0)
                 foreach(var kvp in _feederNetworkNameToID)
                 {
-                    var feederIdConfig = new NetworkFeederConfiguration(StandardConfigurationEnum.Comtrade_Data_file_creation_method_Str_Channel, FENROBEXType.str, kvp.Value.Feeder, false);
-                    var feederIdValue = new FENROBEXValue<string>(kvp.Value.FeederName.ToString(), FENROBEXType.str);
+                    var feederIdConfig = new NetworkFeederConfiguration(StandardConfigurationEnum.STD_COMTRADE_DATA_FILE_CREATION_METHOD, FENROBEXType.STRING, kvp.Value.Feeder, false);
+                    var feederIdValue = new FENROBEXValue<string>(kvp.Value.FeederName.ToString(), FENROBEXType.STRING);
                     result.Add(feederIdConfig, feederIdValue);
 
-                    var networkIdConfig = new NetworkFeederConfiguration(StandardConfigurationEnum.Comtrade_Data_file_creation_method_Str_Channel, FENROBEXType.str, kvp.Value.Network, true);
-                    var networkIdValue = new FENROBEXValue<string>(kvp.Value.NetworkName.ToString(), FENROBEXType.str);
+                    var networkIdConfig = new NetworkFeederConfiguration(StandardConfigurationEnum.STD_COMTRADE_DATA_FILE_CREATION_METHOD, FENROBEXType.STRING, kvp.Value.Network, true);
+                    var networkIdValue = new FENROBEXValue<string>(kvp.Value.NetworkName.ToString(), FENROBEXType.STRING);
                     result.Add(networkIdConfig, networkIdValue);
                 }
 
@@ -105,11 +103,11 @@ namespace FENROBEX.ComtradeEngine
         {
             ConfigurationParameterAndValueContainer configParameterAndValuesList = PQZxmlReader.ReadConfigurationAndValueContainer(comtradeConfiguration);
 
-            var samplesPerSecondConfigurationParameter = new CustomConfiguration(CustomConfigurationEnum.COMTRADE_ENGINE_SAMPLE_RATE_PER_SEC_Int_Num.ToString(), FENROBEXType.int32_num);
+            var samplesPerSecondConfigurationParameter = new CustomConfiguration(CustomConfigurationEnum.TaskSampleRate.ToString(), FENROBEXType.INT4);
             int sampleRatePerSec = configParameterAndValuesList.GetConfigurationValue<int>(samplesPerSecondConfigurationParameter);
 
-            PQZDateTime startTime = configParameterAndValuesList.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.Comtrade_Event_Start_Time);
-            PQZDateTime endTime = configParameterAndValuesList.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.Comtrade_Event_End_Time);
+            PQZDateTime startTime = configParameterAndValuesList.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.STD_COMTRADE_EVENT_START_TIME);
+            PQZDateTime endTime = configParameterAndValuesList.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.STD_COMTRADE_EVENT_END_TIME);
 
             return COMTRADEParsedConfAndData.CreateEmptyInstance(sampleRatePerSec, startTime, endTime);
         }
@@ -204,11 +202,11 @@ namespace FENROBEX.ComtradeEngine
 
                             // Measurements are matched to the signal through the phase tag. Any
                             // measurement that is not a network/feeder measurement is skipped.
-                            if (networkFeederPara != null && networkFeederPara.Phase.ConvertPhaseToTag() == requestedTag)
+                            if (networkFeederPara != null && TagPhaseUtils.ConvertPhaseToTag(networkFeederPara.Phase) == requestedTag)
                             {
                                 if (measurementParaAndValues.MeasurementValues != null)
                                 {
-                                    if (measurementParaAndValues.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.Max)
+                                    if (measurementParaAndValues.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QMAX)
                                     {
                                         // Only the first value of the Max measurement is used. The
                                         // cast assumes the stored values are float and throws
@@ -216,7 +214,7 @@ namespace FENROBEX.ComtradeEngine
                                         analogSignal.MaxSample = ((FENROBEXValue<float>)measurementParaAndValues.MeasurementValues.First()).Value;
                                     }
 
-                                    if (measurementParaAndValues.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.Min)
+                                    if (measurementParaAndValues.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QMIN)
                                     {
                                         analogSignal.MinSample = ((FENROBEXValue<float>)measurementParaAndValues.MeasurementValues.First()).Value;
                                     }
@@ -285,23 +283,23 @@ namespace FENROBEX.ComtradeEngine
         {
             ConfigurationParameterAndValueContainer configParameterAndValuesList = PQZxmlReader.ReadConfigurationAndValueContainer(configurationXML);
 
-            var samplesPerSecondConfigurationParameter = new CustomConfiguration(CustomConfigurationEnum.COMTRADE_ENGINE_SAMPLE_RATE_PER_SEC_Int_Num.ToString(), FENROBEXType.int32_num);
+            var samplesPerSecondConfigurationParameter = new CustomConfiguration(CustomConfigurationEnum.TaskSampleRate.ToString(), FENROBEXType.INT4);
             int sampleRatePerSec = configParameterAndValuesList.GetConfigurationValue<int>(samplesPerSecondConfigurationParameter);
 
             // The requested frequency is narrowed from double to float at this point.
-            configurationAndData.Frequency = (float)configParameterAndValuesList.GetConfigurationValue<double>(StandardConfigurationEnum.Comtrade_Frequency);
+            configurationAndData.Frequency = (float)configParameterAndValuesList.GetConfigurationValue<double>(StandardConfigurationEnum.STD_NOMINAL_FREQUENCY);
 
-            PQZDateTime startTime = configParameterAndValuesList.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.Comtrade_Event_Start_Time);
-            PQZDateTime endTime = configParameterAndValuesList.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.Comtrade_Event_End_Time);
+            PQZDateTime startTime = configParameterAndValuesList.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.STD_COMTRADE_EVENT_START_TIME);
+            PQZDateTime endTime = configParameterAndValuesList.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.STD_COMTRADE_EVENT_END_TIME);
 
-            long utcOffset = configParameterAndValuesList.GetConfigurationValue<long>(StandardConfigurationEnum.TimeUTCOffset_Int_Long);
+            long utcOffset = configParameterAndValuesList.GetConfigurationValue<long>(StandardConfigurationEnum.STD_UTC_OFFSET);
             PQZTimeSpan utcOffset_asTimeSpan = new PQZTimeSpan(utcOffset);
 
-            CustomConfiguration signalsRequested = new CustomConfiguration(CustomConfigurationEnum.COMTRADE_ENGINE_Requested_Signals_Str_List.ToString(), FENROBEXType.str);
+            CustomConfiguration signalsRequested = new CustomConfiguration(CustomConfigurationEnum.ComtradeTaskRequestedSignals.ToString(), FENROBEXType.STRING);
             string signalsRequestedStr = configParameterAndValuesList.GetConfigurationValue<string>(signalsRequested);
             List<ComtradeSignalsTags> requestedSignalsTagsList = ConvertStringToRequestedTags(signalsRequestedStr);
 
-            CustomConfiguration digitalChannelsRequested = new CustomConfiguration(CustomConfigurationEnum.COMTRADE_ENGINE_Requested_Digital_Channels_Str_List.ToString(), FENROBEXType.str);
+            CustomConfiguration digitalChannelsRequested = new CustomConfiguration(CustomConfigurationEnum.ComtradeTaskRequestedChannels.ToString(), FENROBEXType.STRING);
             string digitalChannelsRequestedStr = configParameterAndValuesList.GetConfigurationValue<string>(digitalChannelsRequested);
 
             configurationAndData.RequestedDigitalChannels = ConvertChannelsStringToChannelsNumbers(digitalChannelsRequestedStr);
@@ -429,7 +427,7 @@ namespace FENROBEX.ComtradeEngine
 
                         analogSignalsAndChannelsDictionary = AddAnalogSignalToConfRecord(time, analogSignalsAndChannelsDictionary, configParaAndVal, channelConfig);
 
-                        if (channelConfig.ParameterEnum == StandardConfigurationEnum.Comtrade_Multiplication_Factor_Double_Num_Channel)
+                        if (channelConfig.ParameterEnum == StandardConfigurationEnum.STD_PQZ_MULT_FACTOR)
                         {
                             float multValue = (configParaAndVal.ConfigurationValue as FENROBEXValue<float>).Value;
                             SignalChannelMultFactor mulChannelMultFact = new SignalChannelMultFactor(time, multValue);
@@ -445,7 +443,7 @@ namespace FENROBEX.ComtradeEngine
                                 physicalChannelToMulFactorListDictionary[channelConfig.Channel].Add(mulChannelMultFact);
                             }
                         }
-                        else if (channelConfig.ParameterEnum == StandardConfigurationEnum.Comtrade_DC_Offset_Double_Num_Channel)
+                        else if (channelConfig.ParameterEnum == StandardConfigurationEnum.STD_COMTRADE_DC_OFFSET)
                         {
                             float dcOffsetValue = (configParaAndVal.ConfigurationValue as FENROBEXValue<float>).Value;
                             SignalChannelDCOffset dcOffsetChannel = new SignalChannelDCOffset(time, dcOffsetValue);
@@ -461,7 +459,7 @@ namespace FENROBEX.ComtradeEngine
                                 physicalChannelToDCOffsetListDictionary[channelConfig.Channel].Add(dcOffsetChannel);
                             }
                         }
-                        else if (channelConfig.ParameterEnum == StandardConfigurationEnum.Comtrade_Phase_Shift_Double_Num_Channel)
+                        else if (channelConfig.ParameterEnum == StandardConfigurationEnum.STD_PHASE_SHIFT)
                         {
                             float phaseShiftValue = (configParaAndVal.ConfigurationValue as FENROBEXValue<float>).Value;
                             SignalChannelPhaseShift phaseShiftChannel = new SignalChannelPhaseShift(time, phaseShiftValue);
@@ -477,7 +475,7 @@ namespace FENROBEX.ComtradeEngine
                                 physicalChannelToPhaseShiftListDictionary[channelConfig.Channel].Add(phaseShiftChannel);
                             }
                         }
-                        else if (channelConfig.ParameterEnum == StandardConfigurationEnum.Comtrade_Primary_CT_TransformFactor_Double_Num_Channel)
+                        else if (channelConfig.ParameterEnum == StandardConfigurationEnum.STD_MAIN_RATIO_PRI)
                         {
                             float primaryValue = (configParaAndVal.ConfigurationValue as FENROBEXValue<float>).Value;
                             // Primary and secondary transformer factors keep only the last value
@@ -485,7 +483,7 @@ namespace FENROBEX.ComtradeEngine
                             // the multiplication factor, DC offset and phase shift.
                             physicalChannelToPrimaryFactor[channelConfig.Channel] = primaryValue;
                         }
-                        else if (channelConfig.ParameterEnum == StandardConfigurationEnum.Comtrade_Secondary_CT_TransformFactor_Double_Num_Channel)
+                        else if (channelConfig.ParameterEnum == StandardConfigurationEnum.STD_MAIN_RATIO_SEC)
                         {
                             float secondaryValue = (configParaAndVal.ConfigurationValue as FENROBEXValue<float>).Value;
                             physicalChannelToSecondaryFactor[channelConfig.Channel] = secondaryValue;
@@ -497,12 +495,12 @@ namespace FENROBEX.ComtradeEngine
                     {
                         StandardConfiguration standardConfig = configParaAndVal.ConfigurationParameter as StandardConfiguration;
 
-                        if (standardConfig.ParameterEnum == StandardConfigurationEnum.Comtrade_Station_Name)
+                        if (standardConfig.ParameterEnum == StandardConfigurationEnum.STD_COMTRADE_STATION_NAME)
                         {
                             FENROBEXValue<string> stationNameValue = configParaAndVal.ConfigurationValue as FENROBEXValue<string>;
                             configurationAndData.StationName = stationNameValue.Value;
                         }
-                        else if (standardConfig.ParameterEnum == StandardConfigurationEnum.Comtrade_Recording_Device_ID_Str)
+                        else if (standardConfig.ParameterEnum == StandardConfigurationEnum.STD_COMTRADE_RECORDING_DEVICE_ID)
                         {
                             FENROBEXValue<string> recorderIdValue = configParaAndVal.ConfigurationValue as FENROBEXValue<string>;
                             // The literal "NOVALUE" marks an absent device ID, so RecDevID keeps
@@ -512,7 +510,7 @@ namespace FENROBEX.ComtradeEngine
                                 configurationAndData.RecDevID = recorderIdValue.Value;
                             }
                         }
-                        else if (standardConfig.ParameterEnum == StandardConfigurationEnum.Comtrade_A2d_Factor_Num)
+                        else if (standardConfig.ParameterEnum == StandardConfigurationEnum.STD_PQZ_A2D_NORM_FACTOR)
                         {
                             FENROBEXValue<uint> a2dFactorValue = configParaAndVal.ConfigurationValue as FENROBEXValue<uint>;
                             configurationAndData.A2DFactor.Add(new A2dFactorByTime(time, a2dFactorValue.Value));
@@ -622,10 +620,10 @@ namespace FENROBEX.ComtradeEngine
                     {
                         switch (channelType.SortedList.First().Type)
                         {
-                            case ChannelTypeEnum.BinaryInput:
+                            case ChannelTypeEnum.DigitalInput:
                                 digitalChannel.ChannelIdentifier = CHANNEL_DIGITAL_INPUT;
                                 break;
-                            case ChannelTypeEnum.BinaryOutput:
+                            case ChannelTypeEnum.DigitalOutput:
                                 digitalChannel.ChannelIdentifier = CHANNEL_DIGITAL_OUTPUT;
                                 break;
                             default:

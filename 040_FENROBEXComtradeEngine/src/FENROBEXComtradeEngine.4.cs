@@ -11,14 +11,9 @@ using FENROBEX.ComtradeEngine.Emuns;
 using FENROBEX.ComtradeEngine.Data;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Data.Binary.Chunks.Data;
-using FENROBEX.Data.Binary.Chunks.Data.Channels.SimpleBinary;
 using FENROBEX.Data.Binary.Chunks.Data.Channels.HarmonicAverage;
 using FENROBEX.Data.Binary.Chunks.Data.Channels.SimpleAnalogue;
 using FENROBEX.Data.Binary.Chunks.Data.Channels;
-using FENROBEX.Data.Binary.Chunks.Data.Channels.MultiData_Extra;
-using FENROBEX.Data.Binary.Chunks.Data.Channels.TriggerConditions.AverageTrigger;
-using FENROBEX.Data.Binary.Chunks.Data.Channels.TriggerConditions.RMS;
-using FENROBEX.Data.Binary.Chunks.Data.Channels.TriggerConditions;
 using FENROBEX.Data.Binary.Chunks.Data.Channels.Digital;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.ElectricalMapping;
@@ -68,7 +63,7 @@ namespace FENROBEX.ComtradeEngine
         private Dictionary<TagConfigEnum, List<SignalChannelNum>> AddAnalogSignalToConfRecord(PQZDateTime confTime, Dictionary<TagConfigEnum, List<SignalChannelNum>> signalsChannelNum,
             ConfigurationParameterAndValue configurationContainer, ChannelConfiguration channelConfiguration)
         {
-            if (channelConfiguration.ParameterEnum == ParametersEnum.TAGS_CONFIGURATION)
+            if (channelConfiguration.ParameterEnum == StandardConfigurationEnum.STD_TAG)
             {
                 FENROBEXValue<Byte> pqValue = configurationContainer.ConfigurationValue as FENROBEXValue<Byte>;
                 TagConfigEnum signalTag = (TagConfigEnum)pqValue.Value;
@@ -94,37 +89,37 @@ namespace FENROBEX.ComtradeEngine
 
             switch (signalTag)
             {
-                case TagConfigEnum.UL1E:
-                case TagConfigEnum.PRIMARY_VOLTAGE_1:
+                case TagConfigEnum.V1G:
+                case TagConfigEnum.V1N:
                     return ComtradeSignalsTags.UL1E;
 
-                case TagConfigEnum.UL2E:
-                case TagConfigEnum.PRIMARY_VOLTAGE_2:
+                case TagConfigEnum.V2G:
+                case TagConfigEnum.V2N:
                     return ComtradeSignalsTags.UL2E;
 
-                case TagConfigEnum.UL3E:
-                case TagConfigEnum.PRIMARY_VOLTAGE_3:
+                case TagConfigEnum.V3G:
+                case TagConfigEnum.V3N:
                     return ComtradeSignalsTags.UL3E;
 
                 case TagConfigEnum.NotMapVoltageSignal:
                     return ComtradeSignalsTags.VN;
 
-                case TagConfigEnum.UL12:
+                case TagConfigEnum.V12:
                     return ComtradeSignalsTags.UL12;
 
-                case TagConfigEnum.UL23:
+                case TagConfigEnum.V23:
                     return ComtradeSignalsTags.UL23;
 
                 case TagConfigEnum.NotMapVoltagePPSignal:
                     return ComtradeSignalsTags.UL31;
 
-                case TagConfigEnum.SECONDARY_CURRENT_1:
+                case TagConfigEnum.I1:
                     return ComtradeSignalsTags.IL1;
 
-                case TagConfigEnum.SECONDARY_CURRENT_2:
+                case TagConfigEnum.I2:
                     return ComtradeSignalsTags.IL2;
 
-                case TagConfigEnum.SECONDARY_CURRENT_3:
+                case TagConfigEnum.I3:
                     return ComtradeSignalsTags.IL3;
 
                 case TagConfigEnum.IN:
@@ -132,10 +127,10 @@ namespace FENROBEX.ComtradeEngine
                     return ComtradeSignalsTags.IN;
 
 
-                case TagConfigEnum.IL12:
+                case TagConfigEnum.I12:
                     return ComtradeSignalsTags.IL12;
 
-                case TagConfigEnum.IL23:
+                case TagConfigEnum.I23:
                     return ComtradeSignalsTags.IL23;
 
                 case TagConfigEnum.NotMapCurrentPPSignal:
@@ -152,26 +147,26 @@ namespace FENROBEX.ComtradeEngine
             switch (signalTag)
             {
 
-                case TagConfigEnum.UL1E:
-                case TagConfigEnum.PRIMARY_VOLTAGE_1:
-                case TagConfigEnum.UL2E:
-                case TagConfigEnum.PRIMARY_VOLTAGE_2:
-                case TagConfigEnum.UL3E:
-                case TagConfigEnum.PRIMARY_VOLTAGE_3:
+                case TagConfigEnum.V1G:
+                case TagConfigEnum.V1N:
+                case TagConfigEnum.V2G:
+                case TagConfigEnum.V2N:
+                case TagConfigEnum.V3G:
+                case TagConfigEnum.V3N:
                 case TagConfigEnum.NotMapVoltageSignal:
-                case TagConfigEnum.UL12:
-                case TagConfigEnum.UL23:
+                case TagConfigEnum.V12:
+                case TagConfigEnum.V23:
                 case TagConfigEnum.NotMapVoltagePPSignal:
                     return "V";
 
 
-                case TagConfigEnum.SECONDARY_CURRENT_1:
-                case TagConfigEnum.SECONDARY_CURRENT_2:
-                case TagConfigEnum.SECONDARY_CURRENT_3:
+                case TagConfigEnum.I1:
+                case TagConfigEnum.I2:
+                case TagConfigEnum.I3:
                 case TagConfigEnum.IN:
                 case TagConfigEnum.NotMapCurrentSignal:
-                case TagConfigEnum.IL12:
-                case TagConfigEnum.IL23:
+                case TagConfigEnum.I12:
+                case TagConfigEnum.I23:
                 case TagConfigEnum.NotMapCurrentPPSignal:
                     return "A";
 

@@ -442,25 +442,25 @@ namespace FENROBEX.ComtradeEngine
             }
             else if (digitalNameLower.Contains("relay"))
             {
-                channelType = ChannelTypeEnum.OutputRelay;
+                channelType = ChannelTypeEnum.Relay;
             }
 
             // Standard configuration is DataChannelID
-            var ccDataChannelID = new ChannelConfiguration(StandardConfigurationEnum.DataChannelID, FENROBEXType.Uint16, digitalChannelID);
+            var ccDataChannelID = new ChannelConfiguration(StandardConfigurationEnum.STD_PHY_ID, FENROBEXType.UINT2, digitalChannelID);
             // The channel id is stored as ushort, so ids above 65535 wrap.
-            var valDataChannelID = new FENROBEXValue<ushort>((ushort)digitalChannelID, FENROBEXType.Uint16);
+            var valDataChannelID = new FENROBEXValue<ushort>((ushort)digitalChannelID, FENROBEXType.UINT2);
             configurations.Add(ccDataChannelID, valDataChannelID);
 
-            var ccDataChannelName = new ChannelConfiguration(StandardConfigurationEnum.ChannelName, FENROBEXType.Uint16, digitalChannelID);
-            var valChannelName = new FENROBEXValue<string>(digitalName, FENROBEXType.Text);
+            var ccDataChannelName = new ChannelConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.UINT2, digitalChannelID);
+            var valChannelName = new FENROBEXValue<string>(digitalName, FENROBEXType.STRING);
             configurations.Add(ccDataChannelName, valChannelName);
 
-            var ccChannelType = new ChannelConfiguration(StandardConfigurationEnum.ChannelType, FENROBEXType.Int8, digitalChannelID);
-            var valChannelType = new FENROBEXValue<byte>((byte)channelType, FENROBEXType.Int8);
+            var ccChannelType = new ChannelConfiguration(StandardConfigurationEnum.STD_TYPE, FENROBEXType.INT1, digitalChannelID);
+            var valChannelType = new FENROBEXValue<byte>((byte)channelType, FENROBEXType.INT1);
             configurations.Add(ccChannelType, valChannelType);
 
-            var ccChannelDataDigitalType = new ChannelConfiguration(StandardConfigurationEnum.ChannelDataDigitalType, FENROBEXType.Int8, digitalChannelID);
-            var valChannelDataDigitalType = new FENROBEXValue<byte>((byte)DigitalDataType.Numeric, FENROBEXType.Int8);
+            var ccChannelDataDigitalType = new ChannelConfiguration(StandardConfigurationEnum.STD_CHANNEL_DATA_DIGITAL_TYPE, FENROBEXType.INT1, digitalChannelID);
+            var valChannelDataDigitalType = new FENROBEXValue<byte>((byte)DigitalDataType.Numeric, FENROBEXType.INT1);
             configurations.Add(ccChannelDataDigitalType, valChannelDataDigitalType);
         }
 
@@ -541,7 +541,7 @@ namespace FENROBEX.ComtradeEngine
             TagConfigEnum tag;
             foreach (var voltSignal in voltageSignals)
             {
-                if (TryGetTagFromIdentifier(voltSignal.ChannelIdentifier, out tag) && tag == TagConfigEnum.V1)
+                if (TryGetTagFromIdentifier(voltSignal.ChannelIdentifier, out tag) && tag == TagConfigEnum.V1N)
                 {
                     //Before V1 - take V1
                     return voltSignal;
@@ -549,7 +549,7 @@ namespace FENROBEX.ComtradeEngine
             }
             foreach (var voltSignal in voltageSignals)
             {
-                if (TryGetTagFromIdentifier(voltSignal.ChannelIdentifier, out tag) && tag == TagConfigEnum.V2)
+                if (TryGetTagFromIdentifier(voltSignal.ChannelIdentifier, out tag) && tag == TagConfigEnum.V2N)
                 {
                     //Before V2 - take V2
                     return voltSignal;
@@ -557,7 +557,7 @@ namespace FENROBEX.ComtradeEngine
             }
             foreach (var voltSignal in voltageSignals)
             {
-                if (TryGetTagFromIdentifier(voltSignal.ChannelIdentifier, out tag) && tag == TagConfigEnum.V2)
+                if (TryGetTagFromIdentifier(voltSignal.ChannelIdentifier, out tag) && tag == TagConfigEnum.V2N)
                 {
                     return voltSignal;
                 }

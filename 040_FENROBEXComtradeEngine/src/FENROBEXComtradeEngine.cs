@@ -6,18 +6,13 @@ using System.Diagnostics;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.Common.ExceptionsExtensions;
 using FENROBEX.Data.Exceptions;
 using FENROBEX.ComtradeEngine.Emuns;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using TelroLor;
-using FENROBEX.Data.Common.TimeUtils;
 using System.Globalization;
-using FENROBEX.ComtradeEngine.CommonUtilities.Ascii;
 using FENROBEX.Data.Configurations.SystemElectricalMapping;
-using FENROBEX.Data.CommonUtilities;
-using PQ_Statistics;
 
 namespace FENROBEX.ComtradeEngine
 {
@@ -170,7 +165,7 @@ namespace FENROBEX.ComtradeEngine
                 #region Read and Parse Data data
                 // The configuration decides the data file format. Any type other than ASCII is
                 // handled as binary.
-                if (comtradeConfAndData.DataFileType == ComtradeDatFileType.ASCII)
+                if (comtradeConfAndData.DataFileType == DataFileType.ASCII)
                 {
                     try
                     {
@@ -253,7 +248,7 @@ namespace FENROBEX.ComtradeEngine
 
 
             #region Read and Parse Data data
-            if (comtradeConfAndData.DataFileType == ComtradeDatFileType.ASCII)
+            if (comtradeConfAndData.DataFileType == DataFileType.ASCII)
             {
                 try
                 {
@@ -332,7 +327,7 @@ namespace FENROBEX.ComtradeEngine
             _confReader = new StreamReader(configurationStream);
             _dataReader = new StreamReader(dataStream);
             COMTRADEParsedConfAndData comtradeConfAndData = null;
-            _returnStatus = PQZStatus.SUCCESSFUL;
+            _returnStatus = PQZStatus.OK;
 
             configurations = null;
             configurationTime = PQZDateTime.MinValue;
@@ -351,14 +346,14 @@ namespace FENROBEX.ComtradeEngine
                                 item.ChannelIdentifier == ComtradeSignalsTags.VOLTAGE_PHYSICAL ||
                                 item.ChannelIdentifier == ComtradeSignalsTags.CURRENT_PHYSICAL ||
                                 ((item.PrimaryFactor < item.SecondaryFactor) && (item.FactorIdentifier != FactorIdentifierEnum.NONE) && (item.FactorIdentifier != FactorIdentifierEnum.p /*pu*/)))
-                            _returnStatus = PQZStatus.IDENTIFIER_EXISTS;
+                            _returnStatus = PQZStatus.COMTRADE_CONFIG_FILE_PARSED_PARTLY;
                     }
                 }
                 catch (Exception)
                 {
                     // A parse failure returns at once, but the finally block still disposes and
                     // clears both readers.
-                    return PQZStatus.CONFIGURATION_FILE_PARSE_ERROR;
+                    return PQZStatus.COMTRADE_FAIL_TO_PARSE_CONFIG_FILE;
                 }
                 #endregion
 
@@ -384,7 +379,7 @@ namespace FENROBEX.ComtradeEngine
                     // Failures other than ErrorException are logged to the Windows event log and
                     // reduced to a generic status, so the caller never sees the exception itself.
                     EventLog.WriteEntry("FENROBEX_5_Client", ex.Message, EventLogEntryType.Warning, 1000);
-                    _returnStatus = PQZStatus.CONFIGURATION_FILE_MISC_ERROR;
+                    _returnStatus = PQZStatus.GENERAL_ERROR;
                 }
             }
             catch

@@ -149,7 +149,7 @@ namespace FENROBEX.PowerQuality
                 {
                     // The nested configuration is written as a string element, so its markup is
                     // escaped; the parser reverses this with HtmlDecode.
-                    string footerConfsString = PQZxmlWriter.WriteParameterAndValueContainer(additionalReportInfo.ConfigurationForFooter, true);
+                    string footerConfsString = PQZxmlWriter.WriteParameterAndValueContainer(additionalReportInfo.ConfigurationForFooter, true, false);
 
                     writer.WriteElementString(AdditionalConf.FooterConfs.ToString(), footerConfsString);
                 }

@@ -8,7 +8,6 @@ using FENROBEX.Data.Configurations;
 using FENROBEX.PQZxml;
 using System.Web;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Data.Hardware;
 
 namespace FENROBEX.PowerQuality
 {

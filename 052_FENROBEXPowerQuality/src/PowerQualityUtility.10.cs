@@ -128,12 +128,12 @@ namespace FENROBEX.PowerQuality
             Dictionary<SyncInterval, Tuple<long, long>> SyncIntervalToComplianceTimeRangeMap = null;
 
             //Only read the statistic values if the parameter is of a Statistic or Merged type
-            if (complianceParameterEnum == ComplianceParameterEnum.Statistic || complianceParameterEnum == ComplianceParameterEnum.Merged)
+            if (complianceParameterEnum == ComplianceParameterEnum.Statistics || complianceParameterEnum == ComplianceParameterEnum.Merged)
             {
                 // Only Statistic parameters carry the sync-interval block. Merged parameters go
                 // straight to the data-availability element, so ParseSyncInterval must not be
                 // called for them.
-                if (complianceParameterEnum == ComplianceParameterEnum.Statistic)
+                if (complianceParameterEnum == ComplianceParameterEnum.Statistics)
                 {
                     SyncIntervalToComplianceTimeRangeMap = new Dictionary<SyncInterval, Tuple<long, long>>();
                     // ParseSyncInterval returns with the reader on the data-availability element,
@@ -751,7 +751,7 @@ namespace FENROBEX.PowerQuality
 
             // A Statistic parameter always gets a statistic summary, even when its rule list is
             // empty.
-            if (complianceParameterEnum == ComplianceParameterEnum.Statistic)
+            if (complianceParameterEnum == ComplianceParameterEnum.Statistics)
             {
                 if (isOldComplianceSummaryWithNoCharts)
                 {

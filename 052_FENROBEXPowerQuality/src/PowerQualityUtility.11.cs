@@ -5,9 +5,8 @@ namespace FENROBEX.PowerQuality
     using System.Data;
     using System.Globalization;
     using System.Xml;
-    using Configurations.Enums;
+    using Data;
     using Data.Common;
-    using Data.Common.Exceptions;
     using Data.Common.Units;
     using Data.Configurations;
     using Data.Configurations.Enums;
@@ -15,7 +14,6 @@ namespace FENROBEX.PowerQuality
     using Data.Events.Enums;
     using Data.Measurements;
     using Data.Measurements.Enums;
-    using Data.Parsers;
     using Data.PowerQuality.Enums;
     using Enums;
     using Results;
@@ -124,7 +122,7 @@ namespace FENROBEX.PowerQuality
                                 {
                                     polynomList = new List<string>();
                                     parameterB = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(
-                                        reader.ReadElementString(ResultProperty.ParameterB.ToString()), FENROBEXType.EPQ, null,
+                                        reader.ReadElementString(ResultProperty.ParameterB.ToString()), FENROBEXType.REAL4, null,
                                         true);
                                     reader.MoveToContent();
                                     if (reader.Name == ResultProperty.PolynomCollection.ToString())
@@ -255,7 +253,7 @@ namespace FENROBEX.PowerQuality
             var parameters = reader.ReadElementString(ResultProperty.ParameterCollectionA.ToString()).Split(',');
             foreach (var str in parameters)
             {
-                msrPrmList.Add(MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(str, FENROBEXType.EPQ, null, true));
+                msrPrmList.Add(MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(str, FENROBEXType.REAL4, null, true));
             }
         }
 
@@ -650,7 +648,7 @@ namespace FENROBEX.PowerQuality
 
                             var summary = new IntervalSummary(intervalResult, intervalMin, intervalAvg, upperAvgLowLimit, upperAvgHighLimit, limitInterval, avgHighLimit, avgLowLimit, dataIn, dataOut, missingData, averagePercentage, flaggedData, outlierRate, lowLimitObj, highLimitObj);
                             summary.PolynomList = polynomList;
-                            var prmObj = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(paramCode, FENROBEXType.EPQ, null, true);
+                            var prmObj = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(paramCode, FENROBEXType.REAL4, null, true);
                             // Add throws if the same parameter appears twice in one rule, assuming
                             // equal codes produce equal keys.
                             measure.Add(prmObj, summary);
@@ -756,7 +754,7 @@ namespace FENROBEX.PowerQuality
                                 missingData, averagePercentage, flaggedData, outlierRate, isTargetSet, targetRate,
                                 lowLimitObj, highLimitObj, lowLimitTargetObj, highLimitTargetObj);
 
-                            var prmObj = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(paramCode, FENROBEXType.EPQ, null, true);
+                            var prmObj = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(paramCode, FENROBEXType.REAL4, null, true);
                             measure.Add(prmObj, summary);
                         }
                         break;

@@ -6,24 +6,15 @@ using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.Data.Measurements;
 using System.IO;
-using FENROBEX.PowerQuality.BusinessLogics;
-using FENROBEX.PowerQuality.DataAccess.Results;
-using FENROBEX.PowerQuality.DataAccess;
-using FENROBEX.PowerQuality.Configurations;
 using FENROBEX.Data.PowerQuality.Enums;
 using System.Text;
 using FENROBEX.PowerQuality.Rules;
 using FENROBEX.PowerQuality.Priredor.Results;
-using FENROBEX.Data.PQZIPSecurity;
-using FENROBEX.Data.Files;
-using FENROBEX.Data.Converters;
-using FENROBEX.PQZXML.Data.ResultsTag;
-using FENROBEX.PQZXML.Reader;
 using System.Linq;
 using TelroLor;
 using System.Globalization;
 using FENROBEX;
-using FENROBEX.PowerQuality.Configurations.Component;
+using FENROBEX.Data;
 
 namespace FENROBEX.PowerQuality
 {
@@ -92,7 +83,7 @@ namespace FENROBEX.PowerQuality
                             CategorySummary category = new CategorySummary((ComplianceResultEnum)result, minLimit, maxLimit, maxValue, minValue,
                                 minLimitVio, maxLimitVio, obsLimitVio);
 
-                            var paramCode = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(measureCode, FENROBEXType.FENROBEXDataAccess);
+                            var paramCode = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(measureCode, FENROBEXType.REAL4);
                             category.ResultTag = resultTag;
                             // Dictionary.Add throws if two MeasureParam elements produce equal
                             // parameter keys, so codes must be unique within one rule.
@@ -156,7 +147,7 @@ namespace FENROBEX.PowerQuality
                             // Undefined and AveragePercentLimit limit types; for every other type
                             // it is absent and the value stays NaN. Reading it for other types
                             // would shift every following field by one.
-                            if (complianceLimitType == ComplianceLimitTypeEnum.Undefined || complianceLimitType == ComplianceLimitTypeEnum.AveragePercentLimit)
+                            if (complianceLimitType == ComplianceLimitTypeEnum.NominalPercentLimit || complianceLimitType == ComplianceLimitTypeEnum.AveragePercentLimit)
                             {
                                 limitPercentAtConfidence = float.Parse(reader.ReadElementString(), CultureInfo.InvariantCulture);
                             }
@@ -191,7 +182,7 @@ namespace FENROBEX.PowerQuality
                             var prob = new ProbSummary(result, minLimit, maxLimit, maxValue, minValue,
                                 observationPeriodAssessmentResult, higherRange, lowerRange , minViolation, maxViolation, violationIncludingConfidence, observationViolation, 
                                 valueAtConfidence, limitPercentAtConfidence, minLimitWrapper, maxLimitWrapper);
-                            var paramCode = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(measureCode, FENROBEXType.FENROBEXDataAccess);
+                            var paramCode = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(measureCode, FENROBEXType.REAL4);
                             paramSummaries.Add(paramCode, prob);
 
                         }
@@ -246,7 +237,7 @@ namespace FENROBEX.PowerQuality
                             // The limit percent element is present only for Undefined and
                             // AveragePercentLimit limit types; other types skip it and keep NaN,
                             // so the following reads stay aligned.
-                            if (complianceLimitType == ComplianceLimitTypeEnum.Undefined || complianceLimitType == ComplianceLimitTypeEnum.AveragePercentLimit)
+                            if (complianceLimitType == ComplianceLimitTypeEnum.NominalPercentLimit || complianceLimitType == ComplianceLimitTypeEnum.AveragePercentLimit)
                             {
                                 limitPercentAtConfidence = float.Parse(reader.ReadElementString(), CultureInfo.InvariantCulture);
                             }
@@ -285,7 +276,7 @@ namespace FENROBEX.PowerQuality
                             var priredorSummary = new PriredorSummary(result, minLimit, maxLimit, maxValue, minValue,
                                 observationPeriodAssessmentResult, higherRange, lowerRange, minViolation, maxViolation, violationIncludingConfidence, limitPercentAtConfidence,
                                 -1, -1f, minLimitWrapper, maxLimitWrapper, secondExtraValue, firstExtraValue);
-                            var paramCode = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(measureCode, FENROBEXType.FENROBEXDataAccess);
+                            var paramCode = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(measureCode, FENROBEXType.REAL4);
                             paramSummaries.Add(paramCode, priredorSummary);
 
                         }
@@ -347,7 +338,7 @@ namespace FENROBEX.PowerQuality
                             // As in the probability rules, the limit percent element exists only
                             // for Undefined and AveragePercentLimit; any other limit type leaves
                             // it NaN and must not consume an element.
-                            if (complianceLimitType == ComplianceLimitTypeEnum.Undefined || complianceLimitType == ComplianceLimitTypeEnum.AveragePercentLimit)
+                            if (complianceLimitType == ComplianceLimitTypeEnum.NominalPercentLimit || complianceLimitType == ComplianceLimitTypeEnum.AveragePercentLimit)
                             {
                                 limitPercentAtConfidence = float.Parse(reader.ReadElementString(), CultureInfo.InvariantCulture); ;
                             }
@@ -372,7 +363,7 @@ namespace FENROBEX.PowerQuality
                             // passed in its place.
                             var seq = new SequenceSummary(result, minLimit, maxLimit, averageOfMinSeqPerSession, averageOfMaxSeqPerSession, valuehigh, valuelow, 
                                 ComplianceResultEnum.CompliantForObservationPeriod, float.NaN, float.NaN, minLimitVio, maxLimitVio, sessionVio, limitPercentAtConfidence, observationViolation,valueAtConfidence, minLimitWrapper, maxLimitWrapper);
-                            var paramCode = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(measureCode, FENROBEXType.FENROBEXDataAccess);
+                            var paramCode = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(measureCode, FENROBEXType.REAL4);
                             paramSummaries.Add(paramCode, seq);
 
                         }
@@ -565,7 +556,7 @@ namespace FENROBEX.PowerQuality
             var slidingWindowLength = long.Parse(reader.ReadElementString());                                 // "SlidingWindowLength"
 
             return new ComplianceSummary(results, result, dataAvailabilityPercent, null, PQZTimeSpan.Zero, null, startComplianceTime, endComplianceTime,
-                                            networkNominal, network, feeder, source, TopologyEnum.OneStar, PQZTimeSpan.FromPQZTicks(slidingWindowLength), false, null, null, null, 600, true);
+                                            networkNominal, network, feeder, source, TopologyEnum.SINGLE_LN, PQZTimeSpan.FromPQZTicks(slidingWindowLength), false, null, null, null, 600, true);
         }
 
         /// <summary>

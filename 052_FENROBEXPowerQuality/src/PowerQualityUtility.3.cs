@@ -9,7 +9,6 @@ using TelroLor;
 using System.IO;
 
 using FENROBEX.Data;
-using FENROBEX.Data.TypesDefinition;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 
@@ -20,7 +19,6 @@ using FENROBEX.Data.Measurements;
 using FENROBEX.PowerQuality.AdditionalInfo;
 using FENROBEX.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Rules;
-using FENROBEX.PowerQuality.SystemAvailability;
 using FENROBEX.PowerQuality.Priredor;
 using FENROBEX.PowerQuality.Priredor.Rules;
 using FENROBEX.PQZxml;

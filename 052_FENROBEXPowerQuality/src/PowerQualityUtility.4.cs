@@ -5,19 +5,14 @@ using System.Xml;
 using MathNet.Symbolics;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.EnumsAndTables;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Measurements.Util;
 using FENROBEX.PowerQuality.AdditionalInfo;
 using FENROBEX.PowerQuality.Enums;
-using FENROBEX.PowerQuality.CompExceptions;
-using FENROBEX.PowerQuality.Comparers;
 using FENROBEX.PowerQuality.Rules;
 using FENROBEX.Translator;
-using FENROBEX.PQZ_XML;
 
 namespace FENROBEX.PowerQuality
 {

@@ -6,14 +6,9 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.MongoDBConfigurations;
-using FENROBEX.Data.Contracts;
-using FENROBEX.Data.DataSubscription;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Sites;
 using FENROBEX.PowerQuality.Enums;
-using FENROBEX.PowerQuality.Queries;
 using FENROBEX.PowerQuality.Rules;
 
 namespace FENROBEX.PowerQuality

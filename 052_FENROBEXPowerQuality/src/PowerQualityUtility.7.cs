@@ -13,7 +13,6 @@ using System.Xml.Schema;
 using FENROBEX.PowerQuality.Priredor.Results;
 using FENROBEX.Data.Common.Mapping;
 using FENROBEX.Translator;
-using FENROBEX.Data.Calculations;
 using TelroLor;
 using System.Data;
 using System.Data.SqlClient;

@@ -2,25 +2,19 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Enums;
-using FENROBEX.PowerQuality.PowerQualityEngine;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.PowerQuality.Rules;
-using FENROBEX.PQZ_XML;
 using TelroLor;
 using System.Xml;
 using System.Collections.Generic;
-using FENROBEX.Data.Site;
 using FENROBEX.Translator;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.PowerQuality.Constants;
 using System;
 using FENROBEX.Data.PowerQuality;
 using System.Globalization;
 using System.Linq;
 using System.Data;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.RangeStatistics;
-using FENROBEX.Data.FlowStatistics;
 
 namespace FENROBEX.PowerQuality
 {
@@ -527,7 +521,7 @@ namespace FENROBEX.PowerQuality
 
                 // Prob high and low values are written only when the prob status failed, so
                 // passing parameters omit them.
-                if (intervalSummaryresult.ProbLowHighStatus == ComplianceResultEnum.COMP_FAILED)
+                if (intervalSummaryresult.ProbLowHighStatus == ComplianceResultEnum.Fail)
                 {
                     writer.WriteElementString(ResultProperty.ProbHighVal.ToString(), intervalSummaryresult.ProbHighVal.ToString("R", CultureInfo.InvariantCulture));
                     writer.WriteElementString(ResultProperty.ProbMinVal.ToString(), intervalSummaryresult.ProbLowVal.ToString("R", CultureInfo.InvariantCulture));
@@ -637,7 +631,7 @@ namespace FENROBEX.PowerQuality
 
                 writer.WriteElementString(ResultProperty.ProbMinHighStatus.ToString(), intervalSummaryresult.ProbLowHighStatus.ToString());
 
-                if (intervalSummaryresult.ProbLowHighStatus == ComplianceResultEnum.COMP_FAILED)
+                if (intervalSummaryresult.ProbLowHighStatus == ComplianceResultEnum.Fail)
                 {
                     writer.WriteElementString(ResultProperty.ProbHighVal.ToString(), intervalSummaryresult.ProbHighVal.ToString("R", CultureInfo.InvariantCulture));
                     writer.WriteElementString(ResultProperty.ProbMinVal.ToString(), intervalSummaryresult.ProbLowVal.ToString("R", CultureInfo.InvariantCulture));

@@ -110,7 +110,7 @@ namespace FENROBEX.PowerQuality
         // The stored NominalOrAvg is labelled by the high limit's type: Nominal for nominal limits
         // and AvgForLimit for average-percent limits. For any other limit type neither element is
         // written, so a reader must not expect one of them at a fixed position.
-        if (curProb.HighLimit.ComplianceLimitType == ComplianceLimitTypeEnum.NominalLimits)
+        if (curProb.HighLimit.ComplianceLimitType == ComplianceLimitTypeEnum.NominalPercentLimit)
         {
           writer.WriteElementString(ResultProperty.Nominal.ToString(), curProb.NominalOrAvg.ToString("R", CultureInfo.InvariantCulture));
         }
@@ -183,7 +183,7 @@ namespace FENROBEX.PowerQuality
         writer.WriteElementString(ResultProperty.ValidNum.ToString(), curSequ.ValidNum.ToString());
         writer.WriteElementString(ResultProperty.NotValidNum.ToString(), curSequ.NonValidNum.ToString());
         writer.WriteElementString(ResultProperty.ValidDataPercent.ToString(), curSequ.ValidDataPercent.ToString("R", CultureInfo.InvariantCulture));
-        if (curSequ.HighLimit.ComplianceLimitType == ComplianceLimitTypeEnum.NominalLimits)
+        if (curSequ.HighLimit.ComplianceLimitType == ComplianceLimitTypeEnum.NominalPercentLimit)
         {
           writer.WriteElementString(ResultProperty.Nominal.ToString(), curSequ.NominalOrAvg.ToString("R", CultureInfo.InvariantCulture));
         }
@@ -251,7 +251,7 @@ namespace FENROBEX.PowerQuality
         writer.WriteElementString(ResultProperty.NotValidNum.ToString(), curProb.NonValidNum.ToString());
         writer.WriteElementString(ResultProperty.ValidDataPercent.ToString(), curProb.ValidDataPercent.ToString("R", CultureInfo.InvariantCulture));
 
-        if (curProb.HighLimit.ComplianceLimitType == ComplianceLimitTypeEnum.NominalLimits)
+        if (curProb.HighLimit.ComplianceLimitType == ComplianceLimitTypeEnum.NominalPercentLimit)
         {
           writer.WriteElementString(ResultProperty.Nominal.ToString(), curProb.NominalOrAvg.ToString("R", CultureInfo.InvariantCulture));
         }

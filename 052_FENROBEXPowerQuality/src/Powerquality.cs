@@ -1,9 +1,6 @@
 using System.Collections.Generic;
-using FENROBEX.Data.Base.Base;
-using FENROBEX.Data.Base.Common;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Measurements.Common;
 using FENROBEX.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Results;
 using TelroLor;

@@ -1,8 +1,6 @@
 using System;
 using FENROBEX.Data.Configurations;
 using FENROBEX.PowerQuality.Enums;
-using FENROBEX.Data.LicenseManager;
-using FENROBEX.Data.ResutlsContainer.Results;
 
 namespace FENROBEX.PowerQuality
 {

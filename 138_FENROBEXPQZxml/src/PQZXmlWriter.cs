@@ -236,7 +236,7 @@ namespace FENROBEX.PQZxml
         /// only for StandardConfiguration entries. The false argument leaves out per-item
         /// timestamps.
         /// </summary>
-        public static string WriteParameterAndValueContainer(ConfigurationParameterAndValueContainer container, bool isUTF8, bool writeDetails, ProtocolMapping protocolMapping = null)
+        public static string WriteParameterAndValueContainer(ConfigurationParameterAndValueContainer container, bool isUTF8 = false, bool writeDetails = false, ProtocolMapping protocolMapping = null)
         {
             Encoding encoding;
             var stream = new MemoryStream();

@@ -214,16 +214,15 @@ namespace FENROBEX.ComtradeEngine.Data
 
         }
         /// <summary>
-        /// Advances forward only. The loop runs while cycleNumber &gt;= channel A's
-        /// CurrentCycleIndex, which assumes NextCycle eventually moves that index past cycleNumber.
-        /// If the index stops growing, the loop never ends.
+        /// Advances forward only, until channel A's CurrentCycleIndex reaches cycleNumber. If the
+        /// index stops growing, the loop never ends.
         /// </summary>
         public void BuildSpecificCycle(int cycleNumber)
         {
             // Channel A's index is the reference because it is present in every form of the
             // provider.
             if (cycleNumber < _channel_A.CurrentCycleIndex) throw new ArgumentException("destination cycle must be bigger than current cycle");
-            while (cycleNumber >= _channel_A.CurrentCycleIndex)
+            while (cycleNumber > _channel_A.CurrentCycleIndex)
             {
                 NextCycle();
             }

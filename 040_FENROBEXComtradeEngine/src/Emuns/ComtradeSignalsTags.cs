@@ -24,6 +24,7 @@ namespace FENROBEX.ComtradeEngine.Emuns
         /// covers any other name.
         /// </summary>
         A, a, B, b, C, c, N, n, Neutral, NEUTRAL,
-        Unknown
+        Unknown,
+        V
     }
 }

@@ -50,9 +50,9 @@ namespace FENROBEX.PowerQuality.CommonHelpers
                         dic.Add(timePercent, paramAndValues);
 	                }
                     // Each entry holds a single value stored as SingleValueRepository.
-                    List<BaseValue> baseVals = new List<BaseValue>() { new BaseDataValue<float>(maxAT, FENROBEXType.SingleValueRepository) }; 
+                    List<BaseValue> baseVals = new List<BaseValue>() { new BaseDataValue<float>(maxAT, FENROBEXType.REAL4) }; 
                     paramAndValues.Add(new MeasurementParameterAndValues(paramVClone, baseVals));
-                    baseVals = new List<BaseValue>() { new BaseDataValue<float>(vVal, FENROBEXType.SingleValueRepository) };
+                    baseVals = new List<BaseValue>() { new BaseDataValue<float>(vVal, FENROBEXType.REAL4) };
                     paramAndValues.Add(new MeasurementParameterAndValues(paramAtClone, baseVals));
                 }
             }
@@ -73,7 +73,7 @@ namespace FENROBEX.PowerQuality.CommonHelpers
                 {
                     // The value may be NaN when the parameter has no unflagged samples.
                     float maxVal = GetNonFlaggedMax(measurementValue);
-                    List<BaseValue> baseVal = new List<BaseValue>() { new BaseDataValue<float>(maxVal, FENROBEXType.SingleValueRepository) };
+                    List<BaseValue> baseVal = new List<BaseValue>() { new BaseDataValue<float>(maxVal, FENROBEXType.REAL4) };
                     measuremnetValues.Add(new MeasurementParameterAndValues(msrPrmList[i], baseVal));
                 }
             }

@@ -29,7 +29,8 @@ namespace FENROBEX.PowerQuality.Enums
         ScatterEventCBEMA,
         ScatterEventSEMI,
         TxtField,
-        MissingData
+        MissingData,
+        ParametersChart
     }
 
     /// <summary>
@@ -108,7 +109,8 @@ namespace FENROBEX.PowerQuality.Enums
         DynamicPercentLimit,
         AveragePercentLimit,
         ConstLimit,
-        PolynomLimit
+        PolynomLimit,
+        GlobalPercent
     }
 
     public enum ComplianceNomianlRangeEnum
@@ -215,7 +217,10 @@ namespace FENROBEX.PowerQuality.Enums
         MissingData,
         Table,
         SingleCell,
-        TimeRangeTable
+        TimeRangeTable,
+        ChartAndTable,
+        OnlyChart,
+        NoPresentation
     }
 
     /// <summary>
@@ -234,7 +239,8 @@ namespace FENROBEX.PowerQuality.Enums
         ShowOnlyFails,
         ShowAnythingButPass,
         ShowAllRuleInfoOnlyWhenFailExist,
-        ShowAllRuleInfoOnlyWhenFailExistOtherwiseOnlyRuleSummary
+        ShowAllRuleInfoOnlyWhenFailExistOtherwiseOnlyRuleSummary,
+        ShowNever
     }        
 
     /// <summary>

@@ -98,7 +98,7 @@ namespace FENROBEX.PowerQuality.Results
         {
             // Stays NoDataAvailable when the summary has no entry for this exact start and end
             // range, since TryGetValue then writes the default.
-            ComplianceResultEnum dataExistanceResult =  ComplianceResultEnum.NoDataAvailable;
+            ComplianceResultEnum dataExistanceResult =  ComplianceResultEnum.NoData;
             //get dataExistance
             TimeRangeInTicks compliancePrmLocalTimeRange = new TimeRangeInTicks(complianceParamSummary.ParamStartTime, complianceParamSummary.ParamEndTime);
             // The lookup key is the raw start and end range, so the parameter range has to match

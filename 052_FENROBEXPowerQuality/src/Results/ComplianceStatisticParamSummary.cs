@@ -6,7 +6,6 @@ namespace FENROBEX.PowerQuality.Results
     using FENROBEX.Data.PowerQuality.Enums;
     using FENROBEX.Data.Measurements;
     using System;
-    using FENROBEX.Data.TimeSeries;
     using System.Linq;
     using TelroLor;
 

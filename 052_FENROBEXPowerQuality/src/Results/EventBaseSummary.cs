@@ -62,7 +62,7 @@ namespace FENROBEX.PowerQuality.Results
             if (PQEvent.TryConvertMessageToConfigurations(additionalData, out config))
             {
                 string dataStr;
-                if (config.TryGetConfigurationValue(StandardConfigurationEnum.PQ_EVENTS_EXTRA_DATA, out dataStr))
+                if (config.TryGetConfigurationValue(StandardConfigurationEnum.STD_EVENT_ADDITIONAL_DATA, out dataStr))
                 {
                     // Each record is split on '='. A record without '=' only fails when its key
                     // matches, because then index 1 is missing.

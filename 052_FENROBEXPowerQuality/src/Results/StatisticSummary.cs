@@ -201,7 +201,7 @@ namespace FENROBEX.PowerQuality.Results
                         {
                             ruleLimitType = RuleLimitTypeEnum.LikeMeasurementParameter;
                         }
-                        else if (HighLimit.ComplianceLimitType == ComplianceLimitTypeEnum.Undefined || HighLimit.ComplianceLimitType == ComplianceLimitTypeEnum.AveragePercentLimit)
+                        else if (HighLimit.ComplianceLimitType == ComplianceLimitTypeEnum.NominalPercentLimit || HighLimit.ComplianceLimitType == ComplianceLimitTypeEnum.AveragePercentLimit)
                         {
                             // Example: 235 against a nominal of 230 gives about 102.17%. A
                             // NominalOrAvg of zero gives Infinity or NaN.
@@ -229,7 +229,7 @@ namespace FENROBEX.PowerQuality.Results
                             // gives the deviation. For example, 103 becomes 3.
                             val = val - 100f;
                         }
-                        else if (HighLimit.ComplianceLimitType == ComplianceLimitTypeEnum.Undefined || HighLimit.ComplianceLimitType == ComplianceLimitTypeEnum.AveragePercentLimit)
+                        else if (HighLimit.ComplianceLimitType == ComplianceLimitTypeEnum.NominalPercentLimit || HighLimit.ComplianceLimitType == ComplianceLimitTypeEnum.AveragePercentLimit)
                         {
                             val = (val / NominalOrAvg) * 100;
                             // Example: 235 against 230 gives 102.17%, which becomes 2.17 after

@@ -8,12 +8,9 @@ using FENROBEX.PowerQuality.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.PowerQuality.Enums;
-using FENROBEX.Translator.Common;
 
-using FENROBEX.Data.HIL;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.PowerQuality.Reports.RuleFormats;
 
 namespace FENROBEX.PowerQuality.Rules
 {

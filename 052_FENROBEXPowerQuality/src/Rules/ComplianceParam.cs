@@ -180,7 +180,7 @@ namespace FENROBEX.PowerQuality.Rules
                     }
                 case ShowingResultSummaryConditionEnum.ShowOnlyPass:
                     {
-                        if (resultType == ComplianceResultEnum.ER_PASS)
+                        if (resultType == ComplianceResultEnum.Pass)
                         {
                             return true;
                         }
@@ -189,7 +189,7 @@ namespace FENROBEX.PowerQuality.Rules
                 case ShowingResultSummaryConditionEnum.ShowOnlyFails:
                     {
                         // A result impacted by a neighbour fault counts as a fail for this filter.
-                        if (resultType == ComplianceResultEnum.ER_FAIL || resultType == ComplianceResultEnum.ER_IMPACTED_BY_NEIGHBOR_FAULT)
+                        if (resultType == ComplianceResultEnum.Fail || resultType == ComplianceResultEnum.ER_IMPACTED_BY_NEIGHBOR_FAULT)
                         {
                             return true;
                         }
@@ -197,7 +197,7 @@ namespace FENROBEX.PowerQuality.Rules
                     }
                 case ShowingResultSummaryConditionEnum.ShowAnythingButPass:
                     {
-                        if (resultType != ComplianceResultEnum.ER_PASS)
+                        if (resultType != ComplianceResultEnum.Pass)
                         {
                             return true;
                         }

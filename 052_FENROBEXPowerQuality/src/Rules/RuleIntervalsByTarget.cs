@@ -9,8 +9,6 @@ using FENROBEX.Data.Common;
 using FENROBEX.PowerQuality.Enums;
 using FENROBEX.Data.PowerQuality.Enums;
 
-using FENROBEX.Translator.Common;
-using FENROBEX.Data.Measurements.Common;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;

@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using FENROBEX.Data.PowerQuality.Enums;
+using FENROBEX.PowerQuality.Enums;
+using FENROBEX.PowerQuality.Results;
+using FENROBEX.PowerQuality.Rules;
+using Xunit;
+
+namespace FENROBEX.PowerQuality.Tests
+{
+    public class PowerQualityTests
+    {
+        [Fact]
+        public void RuleRangeWrittenAndParsedJudgesValuesInsideAndOutsideItsLimits()
+        {
+            var definitions = new ComplianceTypePrmsDesc();
+            definitions.PrmCodeToNominalRangeDescriptionMap["L-N_VRMS"] = new Dictionary<ValRange, PrmDescriptionCodeInfo>
+            {
+                { new ValRange { MinVal = 207, MaxVal = 253, RangeType = RangeEnum.IncludeMin }, new PrmDescriptionCodeInfo("PQLIB_DESC_VRMS_OK", "230") },
+            };
+
+            ComplianceTypePrmsDesc parsed = PowerQualityUtility.ParseCompliancePrmsDescriptions(PowerQualityUtility.GetXMLCompliancePrmsDescriptions(definitions));
+
+            Assert.Equal("PQLIB_DESC_VRMS_OK", parsed.FindPrmDescForNominalNetwork("L-N_VRMS", 230).DescriptionCode);
+            Assert.NotNull(parsed.FindPrmDescForNominalNetwork("L-N_VRMS", 207));   // the minimum is included
+            Assert.Null(parsed.FindPrmDescForNominalNetwork("L-N_VRMS", 253));      // the maximum is not
+            Assert.Null(parsed.FindPrmDescForNominalNetwork("L-N_VRMS", 260));
+            Assert.Null(parsed.FindPrmDescForNominalNetwork("FREQ", 230));
+        }
+
+        [Fact]
+        public void ParameterResultTakesTheWorstRuleResult()
+        {
+            var result = ComplianceResultEnum.NotChecked;
+            UpdateRes.UpdateComplianceRuleOrParamResult(ComplianceResultEnum.Pass, ref result);
+            Assert.Equal(ComplianceResultEnum.Pass, result);
+
+            UpdateRes.UpdateComplianceRuleOrParamResult(ComplianceResultEnum.Fail, ref result);
+            UpdateRes.UpdateComplianceRuleOrParamResult(ComplianceResultEnum.Pass, ref result);
+            Assert.Equal(ComplianceResultEnum.Fail, result);
+
+            UpdateRes.UpdateComplianceRuleOrParamResult(ComplianceResultEnum.Error, ref result);
+            UpdateRes.UpdateComplianceRuleOrParamResult(ComplianceResultEnum.Fail, ref result);
+            Assert.Equal(ComplianceResultEnum.Error, result);
+        }
+
+        [Fact]
+        public void CustomResultCodeCountsAsTheResultItStandsFor()
+        {
+            var custom = new Dictionary<int, CustomResultInfo> { { 1000, new CustomResultInfo("Out of contract", ComplianceResultEnum.Fail) } };
+            var result = ComplianceResultEnum.Pass;
+
+            UpdateRes.UpdateComplianceRuleOrParamResult((ComplianceResultEnum)1000, ref result, custom);
+            Assert.Equal(1000, (int)result);
+
+            // A later Pass does not lower the stored custom fail.
+            UpdateRes.UpdateComplianceRuleOrParamResult(ComplianceResultEnum.Pass, ref result, custom);
+            Assert.Equal(1000, (int)result);
+        }
+    }
+}

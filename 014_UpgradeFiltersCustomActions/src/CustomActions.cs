@@ -22,9 +22,9 @@ namespace UpgradeFiltersCustomActions
             {
                 string clientUpdateFolder = null;
                 string mainDirectory = Utility.GetMainDirectory(session);
-                // clientUpdateFolder is passed by ref and left null until this call sets it; it is
+                // clientUpdateFolder is passed as out and left null until this call sets it; it is
                 // then handed to the filter upgrade.
-                Version localClientVersion = Utility.GetLocalServerVersion(session, ref clientUpdateFolder);
+                Version localClientVersion = Utility.GetLocalServerVersion(session, out clientUpdateFolder);
                 FENROBEX.CopyFilesOnStartup.UpgradeFilters.UpgradeClientFilters(mainDirectory, true, clientUpdateFolder, localClientVersion);
             }
             catch (Exception e)
@@ -43,7 +43,7 @@ namespace UpgradeFiltersCustomActions
             
             try
             {
-                // Starts as null and is filled through the ref argument; the value is not read
+                // Starts as null and is filled through the out argument; the value is not read
                 // after the call.
                 Version serverVersion = null;
                 Utility.UpgradeServiceDirectory(
@@ -52,7 +52,7 @@ namespace UpgradeFiltersCustomActions
                     FENROBEX.CopyFilesOnStartup.UpgradeFilters.UPGRADE_SERVER_VERSION, 
                     false,
                     (Dictionary<Version, List<string>>)null,
-                    ref serverVersion);
+                    out serverVersion);
 
             }
             catch (Exception e)

@@ -21,7 +21,7 @@ namespace UpgradeEventsCustomActions
                 // the custom action.
                 string mainDir = Utility.GetMainDirectory(session, false);
                 Version localSystemsVersion = Utility.GetLocalServerVersion(session, out localClientsDir);
-                UpgradeEvents.UpgradeClientsEvents(mainDir, verbose: true, localClientsDir, localSystemsVersion);
+                UpgradeEvents.UpgradeClientsEvents(mainDir, isFromCustomAction: true, localClientsDir, localSystemsVersion);
             }
             catch (System.Exception e)
             {

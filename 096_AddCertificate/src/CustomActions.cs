@@ -29,8 +29,7 @@ namespace AddCertificate
 
             try
             {
-                CertificateUtility.BuildCertificateIfNotExist();
-                EventLog.WriteEntry("Application", "New setup (not upgrade) - add new certificate to store (if not exists)", EventLogEntryType.Information, EVENT_VIEWER_ID);
+                BuildCertAndUpdateServerConfigIfNeeded(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), BASE_DATA_DIRECTORY_POSTFIX, MANAGER_CONFIGURATION_FILE_NAME));
             }
             catch (Exception exp)
             { 
@@ -57,12 +56,12 @@ namespace AddCertificate
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.Load(baseAppDataDirectory);
 
-                if (new Version(xmlDoc.GetElementsByTagName(ConfsEnum.Version.ToString())[0].InnerText) > MIN_VERSION_TO_UPGRADE_TO_SSL)
+                if (new Version(xmlDoc.GetElementsByTagName(ConfsEnum.ServerVersion.ToString())[0].InnerText) > MIN_VERSION_TO_UPGRADE_TO_SSL)
                 {
                     XmlNode root = xmlDoc.DocumentElement;
                     X509Certificate2 cert;
 
-                    XmlNodeList enabledHttpsList = xmlDoc.GetElementsByTagName(ConfsEnum.IsHttpsEnabled.ToString());
+                    XmlNodeList enabledHttpsList = xmlDoc.GetElementsByTagName(ConfsEnum.IsHttpsEnable.ToString());
 
                     // Only an explicit false flag leads to a change. A missing flag or true leaves
                     // the file untouched. bool.Parse ignores case and throws on any other text.
@@ -74,7 +73,7 @@ namespace AddCertificate
                         {
                             cert = CertificateUtility.BuildCertificateIfNotExist();
 
-                            XmlElement enabledHttpsElem = xmlDoc.CreateElement(ConfsEnum.IsHttpsEnabled.ToString());
+                            XmlElement enabledHttpsElem = xmlDoc.CreateElement(ConfsEnum.IsHttpsEnable.ToString());
                             enabledHttpsElem.InnerText = bool.TrueString;
 
                             // ReplaceChild needs the found node to be a direct child of the
@@ -100,7 +99,7 @@ namespace AddCertificate
         /// </summary>
         private static void AddCertThumbprint(XmlDocument xml, XmlNode root, X509Certificate2 cert, XmlElement enabledHttpsElement)
         {
-            XmlNodeList certificateElem = xml.GetElementsByTagName(ConfsEnum.CertThumbprint.ToString());
+            XmlNodeList certificateElem = xml.GetElementsByTagName(ConfsEnum.Thumbprint.ToString());
 
             if (certificateElem != null && certificateElem.Count > 0)
             {
@@ -108,7 +107,7 @@ namespace AddCertificate
 
                 if (thumbprintNode.InnerText != cert.Thumbprint)
                 {
-                    XmlElement certThumbprintElem = xml.CreateElement(ConfsEnum.CertThumbprint.ToString());
+                    XmlElement certThumbprintElem = xml.CreateElement(ConfsEnum.Thumbprint.ToString());
                     certThumbprintElem.InnerText = cert.Thumbprint;
 
                     root.ReplaceChild(certThumbprintElem, thumbprintNode);
@@ -116,7 +115,7 @@ namespace AddCertificate
             }
             else
             {
-                XmlElement certThumbprintElem = xml.CreateElement(ConfsEnum.CertThumbprint.ToString());
+                XmlElement certThumbprintElem = xml.CreateElement(ConfsEnum.Thumbprint.ToString());
                 certThumbprintElem.InnerText = cert.Thumbprint;
 
                 root.InsertAfter(certThumbprintElem, enabledHttpsElement);

@@ -21,9 +21,9 @@ namespace UpgradeTagsCustomActions
             try
             {
                 var mainFolder = Utility.GetMainDirectory(session, false);                
-                Version previousInstalledClientVersion = Utility.GetLocalServerVersion(session, ref previousVersion);
+                Version previousInstalledClientVersion = Utility.GetLocalServerVersion(session, out previousVersion);
 
-                UpgradeTags.UpgradeClientTags(mainFolder, resetToDefault: true, previousVersion, previousInstalledClientVersion);
+                UpgradeTags.UpgradeClientTags(mainFolder, isFromCustomAction: true, previousVersion, previousInstalledClientVersion);
             }
             catch (Exception ex)
             {
@@ -47,7 +47,7 @@ namespace UpgradeTagsCustomActions
             {
                 // The service side passes the "Configurations\\Tags" folder and
                 // UPGRADE_SERVER_VERSION, and previousVersion is filled by reference.
-                Utility.UpgradeServiceDirectory(session, "Configurations\\Tags", UpgradeTags.UPGRADE_SERVER_VERSION, false, null, ref previousVersion);
+                Utility.UpgradeServiceDirectory(session, "Configurations\\Tags", UpgradeTags.UPGRADE_SERVER_VERSION, false, null, out previousVersion);
             }
             catch (Exception ex)
             {

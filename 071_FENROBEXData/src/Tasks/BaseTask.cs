@@ -219,16 +219,16 @@ namespace FENROBEX.Data.Tasks
 
                 switch (tagSignal)
                 {
-                    case TagConfigEnum.L1:
-                    case TagConfigEnum.L2:
-                    case TagConfigEnum.L3:
-                    case TagConfigEnum.N:
+                    case TagConfigEnum.V1N:
+                    case TagConfigEnum.V2N:
+                    case TagConfigEnum.V3N:
+                    case TagConfigEnum.VN:
                     case TagConfigEnum.VLN:
                     case TagConfigEnum.VLL:
                     case TagConfigEnum.Vall:
-                    case TagConfigEnum.LL1:
-                    case TagConfigEnum.LL2:
-                    case TagConfigEnum.LL3:
+                    case TagConfigEnum.V12:
+                    case TagConfigEnum.V23:
+                    case TagConfigEnum.V31:
                     case TagConfigEnum.VLX:
                     case TagConfigEnum.VX:
                         List<uint> voltageChannels = GetChannelsOfVoltageSignal(signal.NetworkNumber, tagSignal, componentElectricalMap);
@@ -268,16 +268,16 @@ namespace FENROBEX.Data.Tasks
 
                 switch (tagSignal)
                 {
-                    case TagConfigEnum.L1:
-                    case TagConfigEnum.L2:
-                    case TagConfigEnum.L3:
-                    case TagConfigEnum.N:
+                    case TagConfigEnum.V1N:
+                    case TagConfigEnum.V2N:
+                    case TagConfigEnum.V3N:
+                    case TagConfigEnum.VN:
                     case TagConfigEnum.VLN:
                     case TagConfigEnum.VLL:
                     case TagConfigEnum.Vall:
-                    case TagConfigEnum.LL1:
-                    case TagConfigEnum.LL2:
-                    case TagConfigEnum.LL3:
+                    case TagConfigEnum.V12:
+                    case TagConfigEnum.V23:
+                    case TagConfigEnum.V31:
                     case TagConfigEnum.VLX:
                     case TagConfigEnum.VX:
                         List<uint> voltageChannels = GetChannelsOfVoltageSignal(signal.NetworkNumber, tagSignal, componentElectricalMap);
@@ -336,7 +336,7 @@ namespace FENROBEX.Data.Tasks
 
         protected IPQSTrigger GetTaskTriggerFromConfigurations(ConfigurationParameterAndValueContainer taskConfiguration)
         {
-            string taskTrigger = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.TASK_TRIGGER_PARAMETERS_567);
+            string taskTrigger = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_TRIGGER_CONFIGURATIONS);
             IPQSTrigger triggerConfiguration = FENROBEXTriggerUtility.ParseXMLString(taskTrigger);
 
             return triggerConfiguration;
@@ -364,7 +364,7 @@ namespace FENROBEX.Data.Tasks
                     double shiftFromNextExecutionInHours = scheduleTrigger.ShiftFromNextExecutionInHours;
                     double dataTimeDuration = scheduleTrigger.DataTimeDurationAccordingToType;
 
-                    PQZDateTime scheduleTriggerNextExecutionLocalTime = taskConfiguration.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.TASK_NEXT_EXECUTION_TIME_580);
+                    PQZDateTime scheduleTriggerNextExecutionLocalTime = taskConfiguration.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.STD_TASK_NEXT_EXECUTION_TIME);
 
                     int minutes = GetMintuesPart(shiftFromNextExecutionInHours);
                     TimeSpan shift = new TimeSpan((int)shiftFromNextExecutionInHours, minutes, 0);
@@ -395,8 +395,8 @@ namespace FENROBEX.Data.Tasks
                 case TaskTriggerType.Continuous:
                 case TaskTriggerType.EventBase:
                     FENROBEXEventTrigger eventTrigger = (FENROBEXEventTrigger)triggerConfiguration;
-                    PQZDateTime dataStartTime = taskConfiguration.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.TASK_DATA_START_TIME_571);
-                    PQZDateTime dataEndTime = taskConfiguration.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.TASK_DATA_END_TIME_572);
+                    PQZDateTime dataStartTime = taskConfiguration.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.STD_TASK_START_TIME);
+                    PQZDateTime dataEndTime = taskConfiguration.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.STD_TASK_END_TIME);
                     long preMargin = eventTrigger.PreMarginPQZTimeSpanTicks;
                     long postMargin = eventTrigger.PostMarginPQZTimeSpanTicks;
 
@@ -436,15 +436,15 @@ namespace FENROBEX.Data.Tasks
         /// </summary>
         protected PQZTimeSpan GetOffsetFromConfigurations(ConfigurationParameterAndValueContainer taskConfiguration, PQZDateTime taskStartTime)
         {
-            UTCOffsetType offsetType = UTCOffsetType.ComponentUTCOffset;
+            UTCOffsetType offsetType = UTCOffsetType.AutoTimeZone;
             byte offsetTypeByte;
-            if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.TASK_OFFSET_TYPE_623, out offsetTypeByte))
+            if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_UTC_OFFSET_TYPE, out offsetTypeByte))
                 offsetType = (UTCOffsetType)offsetTypeByte;
             switch (offsetType)
             {
-                case UTCOffsetType.TimeZoneOffset:
+                case UTCOffsetType.CustomTimeZone:
                     string timeZoneId;
-                    if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.TASK_TIME_ZONE_ID_FOR_OFFSET_624, out timeZoneId))
+                    if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_SELECTED_TIME_ZONE_ID, out timeZoneId))
                     {
                         // FindSystemTimeZoneById throws for an unknown ID, and that exception is
                         // not caught here.
@@ -452,14 +452,14 @@ namespace FENROBEX.Data.Tasks
                         return PQZTimeSpan.FromDateTimeTicks(utcOffset.Ticks);
                     }
                     return PQZTimeSpan.Zero;
-                case UTCOffsetType.UserDefinedOffset:
+                case UTCOffsetType.Manual:
                     float offsetInHours;
-                    if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.TASK_USER_DEFINED_OFFSET_HOURS_625, out offsetInHours))
+                    if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_MANUAL_UTC_OFFSET_VALUE, out offsetInHours))
                         return PQZTimeSpan.FromHours(offsetInHours);
                     return PQZTimeSpan.Zero;
                 default:
                     long offsetInTicks;
-                    if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.TASK_OFFSET_621, out offsetInTicks))
+                    if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_UTC_OFFSET, out offsetInTicks))
                         return new PQZTimeSpan(offsetInTicks);
                     return PQZTimeSpan.Zero;
             }
@@ -467,14 +467,14 @@ namespace FENROBEX.Data.Tasks
         protected double GetWaitForDataInHoursFromConfigurations(ConfigurationParameterAndValueContainer taskConfiguration)
         {
             double waitingPeriod;
-            if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.TASK_WAIT_FOR_AVAILABLE_DATA_PERIOD_HOURS_574, out waitingPeriod))
+            if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_WAIT_FOR_DATA_TIME_IN_HOURS, out waitingPeriod))
                 return waitingPeriod;
             return 0;
         }
         protected TaskSelectedComponentsAndTags GetSelectedComponentsAndTagsFromConfigurations(ConfigurationParameterAndValueContainer taskConfiguration)
         {
             return TaskXMLUtility.ReadTaskComponentsAndTags
-                (taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.TASK_SELECTED_COMPONENTS_AND_TAGS_575));
+                (taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS));
         }
 
         /// <summary>
@@ -588,15 +588,15 @@ namespace FENROBEX.Data.Tasks
             {
                 string ftpPath = null;
 
-                if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.TASK_FTP_PATH_601, out ftpPath))
+                if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_FTP_PATH, out ftpPath))
                 {
                     string ftpUserName = string.Empty;
                     string ftpPassword = string.Empty;
                     bool ftpUsePassive = false;
 
-                    taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.TASK_FTP_USER_NAME_602, out ftpUserName);
-                    taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.TASK_FTP_PASSWORD_603, out ftpPassword);
-                    taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.TASK_FTP_USE_PASSIVE_604, out ftpUsePassive);
+                    taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_FTP_USERNAME, out ftpUserName);
+                    taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_FTP_PASSWORD, out ftpPassword);
+                    taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_FTP_IS_PASSIVE, out ftpUsePassive);
 
                     foreach (KeyValuePair<Guid, Tuple<string, List<string>>> pair in outputFiles)
                     {
@@ -1000,25 +1000,25 @@ namespace FENROBEX.Data.Tasks
 
                     switch (tag)
                     {
-                        case FENROBEX.Data.File.FilePathCodeEnum.PDN:
+                        case FENROBEX.Data.File.FilePathCodeEnum.N:
                             target = target + pathSeparator + type + compPhysicalName;
                             break;
-                        case FENROBEX.Data.File.FilePathCodeEnum.VN:
+                        case FENROBEX.Data.File.FilePathCodeEnum.V:
                             target = target + pathSeparator + type + compVirtualName;
                             break;
-                        case FENROBEX.Data.File.FilePathCodeEnum.YYYY:
+                        case FENROBEX.Data.File.FilePathCodeEnum.Y:
                             target = target + pathSeparator + type + DateTime.Now.Year;
                             break;
-                        case FENROBEX.Data.File.FilePathCodeEnum.MM:
+                        case FENROBEX.Data.File.FilePathCodeEnum.M:
                             target = target + pathSeparator + type + DateTime.Now.Month;
                             break;
-                        case FENROBEX.Data.File.FilePathCodeEnum.DD:
+                        case FENROBEX.Data.File.FilePathCodeEnum.D:
                             target = target + pathSeparator + type + DateTime.Now.Day;
                             break;
-                        case FENROBEX.Data.File.FilePathCodeEnum.B:
+                        case FENROBEX.Data.File.FilePathCodeEnum.C:
                             target = target + pathSeparator + type + DateTime.Now.Date.ToString("dd_MM_yyyy");
                             break;
-                        case FENROBEX.Data.File.FilePathCodeEnum.A:
+                        case FENROBEX.Data.File.FilePathCodeEnum.T:
                             target = target + pathSeparator + type + DateTime.Now.ToString("hh_mm_ssss");
                             break;
                         default:
@@ -1335,7 +1335,7 @@ namespace FENROBEX.Data.Tasks
         /// </summary>
         virtual protected OutputRecordsTypeData GetOutputRecordsData(ConfigurationParameterAndValueContainer taskConfiguration)
         {
-            ExportDataRecordsType outputRecordsType = (ExportDataRecordsType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.CSV_RECORDS_TYPE);
+            ExportDataRecordsType outputRecordsType = (ExportDataRecordsType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_EXPORT_DATA_OUTPUT_RECORDS_TYPE);
             switch (outputRecordsType)
             {
                 case ExportDataRecordsType.PeriodicAndEvents:
@@ -1388,20 +1388,20 @@ namespace FENROBEX.Data.Tasks
 
         virtual protected PeriodOnlyOutputRecordsTypeData CreatePeriodOnlyOutputRecordsTypeData(ConfigurationParameterAndValueContainer taskConfiguration)
         {
-            Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>> lowResolutionParameters = TaskXMLUtility.ReadTaskResolutionParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.CSV_RESOLUTION_LOW_CONFIGURATION));
-            Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>> highResolutionParameters = TaskXMLUtility.ReadTaskResolutionParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.CSV_RESOLUTION_HIGH_CONFIGURATION));
-            HashSet<MeasurementParameterBase> waveformResolutionParameters = TaskXMLUtility.ReadTaskParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.CSV_RESOLUTION_WAVEFORM_CONFIGURATION));
-            ResolutionTypeData? waveformResolutionParametersType = (ResolutionTypeData)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.CSV_RESOLUTION_WAVEFORM_TYPE);
+            Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>> lowResolutionParameters = TaskXMLUtility.ReadTaskResolutionParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_LOW_RESOLUTION_PARAMETERS));
+            Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>> highResolutionParameters = TaskXMLUtility.ReadTaskResolutionParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_PERIOD_BASED_HIGH_RESOLUTION_PARAMETERS));
+            HashSet<MeasurementParameterBase> waveformResolutionParameters = TaskXMLUtility.ReadTaskParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS));
+            ResolutionTypeData? waveformResolutionParametersType = (ResolutionTypeData)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_SELECTED);
 
             string energyConfiguration = String.Empty;
             HashSet<MeasurementParameterBase> energyResolutionParameters = new HashSet<MeasurementParameterBase>();
-            if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.CSV_RESOLUTION_ENERGY_CONFIGURATION, out energyConfiguration))
+            if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_PERIOD_BASED_ENERGY_RESOLUTION_PARAMETERS, out energyConfiguration))
             {
                 energyResolutionParameters = TaskXMLUtility.ReadTaskParameters(energyConfiguration);
             }
 
             byte energyResolution = 0;
-            taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.CSV_RESOLUTION_ENERGY_TYPE, out energyResolution);
+            taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_PERIOD_BASED_ENERGY_RESOLUTION_SELECTED, out energyResolution);
             // When no energy type is configured, this is 0 cast to the enum, never null.
             EnergyResolutionTypeData? energyResolutionType = (EnergyResolutionTypeData)energyResolution;
 
@@ -1493,7 +1493,7 @@ namespace FENROBEX.Data.Tasks
             request = new FENROBEXRequest();
             // The request asks for at most 100000 events in the range, so a longer range may
             // return only part of them.
-            GetEventsRecord eventsRecord = new GetEventsRecord(compID, startTime, endTime, EventRequestTypeEnum.AllStart, 100000);
+            GetEventsRecord eventsRecord = new GetEventsRecord(compID, startTime, endTime, EventRequestTypeEnum.AllStart, 100000, FENROBEX.Data.Events.Enums.LimitTypeEnum.None, FENROBEX.Data.Events.Enums.SegmentationTypeEnum.None);
 
 
             FiltersGroup group = new FiltersGroup();
@@ -1530,7 +1530,7 @@ namespace FENROBEX.Data.Tasks
                     throw new ArgumentException("Cannot get events from server");
                 EventsRecord res = records.GetRecord(0) as EventsRecord;
 
-                if (res == null || res.Status != Common.PQZStatus.Success)
+                if (res == null || res.Status != Common.PQZStatus.OK)
                     throw new ArgumentException("Cannot get events from server");
 
                 foreach (FENROBEX.Data.Events.EventBase ev in res.GetEventsContainer().GetAllEvents())
@@ -1584,7 +1584,7 @@ namespace FENROBEX.Data.Tasks
                                                             Int64.MinValue,
                                                             Int64.MaxValue,
                                                             EventRequestTypeEnum.AllStart,
-                                                            10000);
+                                                            10000, FENROBEX.Data.Events.Enums.LimitTypeEnum.None, FENROBEX.Data.Events.Enums.SegmentationTypeEnum.None);
 
             FiltersGroup group = new FiltersGroup();
             FENROBEX.Data.Events.Filters.SystemIndexFilter filter = new FENROBEX.Data.Events.Filters.SystemIndexFilter();
@@ -1597,8 +1597,8 @@ namespace FENROBEX.Data.Tasks
                 new GetInstantConfigurationRecord(compID);
             instantConfigurationRecord.AddCnfiguration(
                                             new StandardConfiguration(
-                                                        StandardConfigurationEnum.COMPONENT_NAME_1,
-                                                        FENROBEXType.NullableString));
+                                                        StandardConfigurationEnum.STD_VIRTUAL_NAME,
+                                                        FENROBEXType.STRING));
             request.AddRecord(instantConfigurationRecord);
 
             try
@@ -1609,7 +1609,7 @@ namespace FENROBEX.Data.Tasks
                     throw new ArgumentException("Cannot get events from server");
                 EventsRecord res = records.GetRecord(0) as EventsRecord;
 
-                if (res == null || res.Status != Common.PQZStatus.Success)
+                if (res == null || res.Status != Common.PQZStatus.OK)
                     throw new ArgumentException("Cannot get events from server");
 
                 foreach (FENROBEX.Data.Events.EventBase ev in res.GetEventsContainer().GetAllEvents())
@@ -1619,7 +1619,7 @@ namespace FENROBEX.Data.Tasks
 
                 if (records.RecordsCount > 1)
                     (records.GetRecord(1) as InstantConfigurationRecord).Configuration.
-                        TryGetConfigurationValue<string>(StandardConfigurationEnum.COMPONENT_NAME_1, out compName);
+                        TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_VIRTUAL_NAME, out compName);
             }
             catch (Exception exception)
             {
@@ -1643,7 +1643,7 @@ namespace FENROBEX.Data.Tasks
             {
                 // The same list is passed to every record. Each loop adds one more entry to it, so
                 // later records carry duplicate parameters.
-                ConfigurationParameterBase confBase = new StandardConfiguration(StandardConfigurationEnum.ELECTRICAL_MAP_STRING_20, FENROBEXType.NullableString);
+                ConfigurationParameterBase confBase = new StandardConfiguration(StandardConfigurationEnum.STD_COMPONENT_SYSTEM_ELECTRICAL_MAP, FENROBEXType.STRING);
                 confBaseList.Add(confBase);
                 GetInstantConfigurationRecord getInstantConfigRecord = new GetInstantConfigurationRecord(compId, confBaseList);
                 serverRequest.AddRecord(getInstantConfigRecord);
@@ -1663,7 +1663,7 @@ namespace FENROBEX.Data.Tasks
                     Configurations.ElectricalMapping.SystemElectricalMap sysMapElem = null;
                     ConfigurationParameterAndValue csu;
 
-                    if (instantRecord.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ELECTRICAL_MAP_STRING_20), out csu))
+                    if (instantRecord.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_SYSTEM_ELECTRICAL_MAP), out csu))
                     {
                         FENROBEXValue<string> generalMap = csu.ConfigurationValue as FENROBEXValue<string>;
 
@@ -1701,7 +1701,7 @@ namespace FENROBEX.Data.Tasks
 
                 List<FENROBEX.Data.Configurations.ConfigurationParameterBase> confBaseList = new List<FENROBEX.Data.Configurations.ConfigurationParameterBase>();
 
-                ConfigurationParameterBase confBaseTm = new Configurations.StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.COMPONENTS_TAG_MAP_631, Configurations.Enums.FENROBEXType.NullableString);
+                ConfigurationParameterBase confBaseTm = new Configurations.StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_TAGS_MAP, Configurations.Enums.FENROBEXType.STRING);
                 confBaseList.Add(confBaseTm);
                 // The null object ID asks for a setting that is not tied to any one component.
                 GetInstantConfigurationRecord getInstantConfigTagMapRecord = new GetInstantConfigurationRecord(null, confBaseList);
@@ -1720,7 +1720,7 @@ namespace FENROBEX.Data.Tasks
                 {
                     ConfigurationParameterAndValue tm;
 
-                    if (instantTmRecord.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(Configurations.Enums.StandardConfigurationEnum.COMPONENTS_TAG_MAP_631), out tm))
+                    if (instantTmRecord.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(Configurations.Enums.StandardConfigurationEnum.STD_TAGS_MAP), out tm))
                     {
                         FENROBEXValue<string> tagMapGeneral = tm.ConfigurationValue as FENROBEXValue<string>;
 
@@ -1756,8 +1756,8 @@ namespace FENROBEX.Data.Tasks
                 Dictionary<Guid, string> componentsNames = new Dictionary<Guid, string>();
                 List<FENROBEX.Data.Configurations.ConfigurationParameterBase> confBaseListNames = new List<FENROBEX.Data.Configurations.ConfigurationParameterBase>();
 
-                ConfigurationParameterBase confBaseName = new Configurations.StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.COMPONENT_NAME_1, Configurations.Enums.FENROBEXType.NullableString);
-                ConfigurationParameterBase confBaseMap = new Configurations.StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.ELECTRICAL_MAP_STRING_20, Configurations.Enums.FENROBEXType.NullableString);
+                ConfigurationParameterBase confBaseName = new Configurations.StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_VIRTUAL_NAME, Configurations.Enums.FENROBEXType.STRING);
+                ConfigurationParameterBase confBaseMap = new Configurations.StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_COMPONENT_SYSTEM_ELECTRICAL_MAP, Configurations.Enums.FENROBEXType.STRING);
 
                 confBaseListNames.Add(confBaseName);
                 confBaseListNames.Add(confBaseMap);
@@ -1787,7 +1787,7 @@ namespace FENROBEX.Data.Tasks
                     {
                         ConfigurationParameterAndValue csu;
 
-                        if (instantRecord.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.COMPONENT_NAME_1), out csu))
+                        if (instantRecord.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_VIRTUAL_NAME), out csu))
                         {
                             FENROBEXValue<string> componentDEviceName = csu.ConfigurationValue as FENROBEXValue<string>;
 
@@ -1803,7 +1803,7 @@ namespace FENROBEX.Data.Tasks
 
                         string electricalMapString;
 
-                        if (instantRecord.Configuration.TryGetConfigurationValue<string>(StandardConfigurationEnum.ELECTRICAL_MAP_STRING_20, out electricalMapString))
+                        if (instantRecord.Configuration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_COMPONENT_SYSTEM_ELECTRICAL_MAP, out electricalMapString))
                         {
                             // A map that cannot be parsed is ignored. Such points then get the
                             // name "Feeder n".
@@ -1837,7 +1837,7 @@ namespace FENROBEX.Data.Tasks
                             {
                                 // A feeder that has no name in the electrical map is left out of
                                 // the result completely.
-                                if (!electMap.TryGetFeederName(selectedComponent.FeederID, ref feederName))
+                                if (!electMap.TryGetFeederName(selectedComponent.FeederID, out feederName))
                                     continue;
 
                                 name = name + " " + feederName;
@@ -1923,9 +1923,9 @@ namespace FENROBEX.Data.Tasks
             ConfigurationParameterAndValueContainer container = new ConfigurationParameterAndValueContainer();
             string taskParameters = TaskXMLUtility.WriteTaskParameters(parameters, false);
 
-            container.AddParamWithValue<string>(StandardConfigurationEnum.TASK_PARAMETERS_19, taskParameters);
-            container.AddParamWithValue<PQZDateTime>(StandardConfigurationEnum.TASK_DATA_START_TIME_571, startTime);
-            container.AddParamWithValue<PQZDateTime>(StandardConfigurationEnum.TASK_DATA_END_TIME_572, endTime);
+            container.AddParamWithValue<string>(StandardConfigurationEnum.STD_COMPONENTS_SUPPORTED_PARAMETERS, taskParameters);
+            container.AddParamWithValue<PQZDateTime>(StandardConfigurationEnum.STD_TASK_START_TIME, startTime);
+            container.AddParamWithValue<PQZDateTime>(StandardConfigurationEnum.STD_TASK_END_TIME, endTime);
 
             OperationRequestRecord request = new OperationRequestRecord(componentID, OperationType.OperationWithConfigurationPair, container);
             FENROBEXRequest fenrobexRequest = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
@@ -1934,13 +1934,13 @@ namespace FENROBEX.Data.Tasks
             try
             {
                 OperationResponseRecord response = pqzResponse.GetRecord(0) as OperationResponseRecord;
-                if (response != null && response.Status == Common.PQZStatus.Success)
+                if (response != null && response.Status == Common.PQZStatus.OK)
                 {
                     ConfigurationParameterAndValueContainer result = response.OperationConfigurationResult;
                     if (result != null && result.Count > 0)
                     {
                         float percents;
-                        result.TryGetConfigurationValue(StandardConfigurationEnum.TASK_DATA_AVAILABLE_599, out percents);
+                        result.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_AVAILABLE_DATA_IN_PERCENTS, out percents);
                         return percents;
                     }
                     throw new ArgumentNullException("result cannot be null");
@@ -2208,7 +2208,7 @@ namespace FENROBEX.Data.Tasks
                 _numericCustomCultureName = numbersCustomCultureName;
 
             FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.NumberFormatSettings = new FENROBEX.Data.LocalizationSettings.NumbersFormatSettings
-                (FENROBEX.Data.LocalizationSettings.Enums.NumbersFormatEnum.CloselyToASCII, _numericCustomCultureName);
+                (FENROBEX.Data.LocalizationSettings.Enums.NumbersFormatEnum.Manual, _numericCustomCultureName);
 
             uint decimalPlaces;
 

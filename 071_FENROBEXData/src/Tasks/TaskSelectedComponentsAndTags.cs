@@ -4,7 +4,7 @@ using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Configurations.Tag;
 using FENROBEX.Data.Tasks;
 using System.Collections.Generic;
-using static FENROBEX.Data.Tasks.ExportDataTask;
+using FENROBEX.Data.Tasks.ExportDataTask;
 
 
 namespace FENROBEX.Data.Tasks

@@ -1,4 +1,5 @@
 using FENROBEX.CommonTask;
+using ControlTaskData = FENROBEX.CommonTask.ControlTaskData;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.SystemElectricalMapping;
@@ -476,7 +477,7 @@ namespace FENROBEX.Data.Tasks
                 List<ConfigurationParameterBase> parameters = new List<ConfigurationParameterBase>();
                 // Asks requestHandler for the single TagMap string configuration, so the
                 // response's first record is the answer to it.
-                ConfigurationParameterBase param = new StandardConfiguration(Data.Configurations.Enums.StandardConfigurationEnum.TagMap, Data.Configurations.Enums.FENROBEXType.String);
+                ConfigurationParameterBase param = new StandardConfiguration(Data.Configurations.Enums.StandardConfigurationEnum.STD_TAGS_MAP, Data.Configurations.Enums.FENROBEXType.STRING);
                 parameters.Add(param);
                 GetInstantConfigurationRecord record = new GetInstantConfigurationRecord(null, parameters);
 
@@ -496,7 +497,7 @@ namespace FENROBEX.Data.Tasks
 
                 if (confResult != null &&
                     confResult.Configuration != null &&
-                    confResult.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(Data.Configurations.Enums.StandardConfigurationEnum.TagMap),
+                    confResult.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(Data.Configurations.Enums.StandardConfigurationEnum.STD_TAGS_MAP),
                     out tagXmlParameterAndValue))
                 {
                     var value = tagXmlParameterAndValue.ConfigurationValue as FENROBEXValue<string>;

@@ -307,7 +307,7 @@ namespace FENROBEX.ExcelEngine.Writer
             table.Columns.Add(new DataColumn(DEFAULT_CONFIGURATION_HEADER, typeof(string)));
             table.Columns.Add(new DataColumn("                        ", typeof(string)));
 
-            string dateTimeFormat = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(FENROBEX.Data.LocalizationSettings.Enums.DateTimeFormatOptionEnum.Detailed, true);
+            string dateTimeFormat = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(FENROBEX.Data.LocalizationSettings.Enums.DateTimeFormatOptionEnum.FullDateTimeWithoutNano, true);
 
             PQZDateTime startTimeDateTime = new PQZDateTime(startTime + PQZOffset.TicksTelroLor);
             PQZDateTime endTimeDateTime = new PQZDateTime(endTime + PQZOffset.TicksTelroLor);
@@ -400,7 +400,7 @@ namespace FENROBEX.ExcelEngine.Writer
                 for (int index = 0; index < compNames.Count; index++)
                 {
                     string compName = compNames[index];
-                    string dateTimeFormat = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(FENROBEX.Data.LocalizationSettings.Enums.DateTimeFormatOptionEnum.Detailed, true);
+                    string dateTimeFormat = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(FENROBEX.Data.LocalizationSettings.Enums.DateTimeFormatOptionEnum.FullDateTimeWithoutNano, true);
 
                     if (eventsLogs[index] != null && eventsLogs[index].Count > 0)
                     {
@@ -540,7 +540,7 @@ namespace FENROBEX.ExcelEngine.Writer
             PQZTimeSpan timeZone = new PQZTimeSpan(GMTOffset);
 
             PQZDateTime todTime = default;
-            if (!configurationRecord.First().Configuration.TryGetConfigurationValue<PQZDateTime>(Data.Configurations.Enums.StandardConfigurationEnum.RecorderFirstMeasurementTimeInPqzFile, ref todTime))
+            if (!configurationRecord.First().Configuration.TryGetConfigurationValue<PQZDateTime>(Data.Configurations.Enums.StandardConfigurationEnum.RecorderFirstMeasurementTimeInPqzFile, out todTime))
             {
                 // Falls back to the first data record's times, shifted by the zone offset, when
                 // the configuration does not hold the recorded range.
@@ -548,7 +548,7 @@ namespace FENROBEX.ExcelEngine.Writer
             }
 
             PQZDateTime eodTime = default;
-            if (!configurationRecord.First().Configuration.TryGetConfigurationValue<PQZDateTime>(Data.Configurations.Enums.StandardConfigurationEnum.RecorderLastMeasurementTimeInPqzFile, ref eodTime))
+            if (!configurationRecord.First().Configuration.TryGetConfigurationValue<PQZDateTime>(Data.Configurations.Enums.StandardConfigurationEnum.RecorderLastMeasurementTimeInPqzFile, out eodTime))
             {
                 eodTime = baseDataRecords.First().EndTime + timeZone; // If not defined in configuration (should never happen)
             }
@@ -961,7 +961,7 @@ namespace FENROBEX.ExcelEngine.Writer
 
 
             // 3 - Start time:
-            string dateTimeFormat = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(FENROBEX.Data.LocalizationSettings.Enums.DateTimeFormatOptionEnum.Detailed, true);
+            string dateTimeFormat = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(FENROBEX.Data.LocalizationSettings.Enums.DateTimeFormatOptionEnum.FullDateTimeWithoutNano, true);
             PQZDateTime startTimeDateTime = new PQZDateTime(startTime + PQZOffset.TicksDateTimeFormat);
             string date = startTimeDateTime.ToString(dateTimeFormat, 0);
 
@@ -1263,7 +1263,7 @@ namespace FENROBEX.ExcelEngine.Writer
                 table.Columns.Add(flagColumn);
             }
 
-            string dateTimeFormat = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(FENROBEX.Data.LocalizationSettings.Enums.DateTimeFormatOptionEnum.Detailed, true);
+            string dateTimeFormat = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(FENROBEX.Data.LocalizationSettings.Enums.DateTimeFormatOptionEnum.FullDateTimeWithoutNano, true);
 
             // Writes only the rows from firstIndexToWrite onward. A stop request returns the rows
             // built so far, which are still inserted by the caller.
@@ -1350,7 +1350,7 @@ namespace FENROBEX.ExcelEngine.Writer
             FENROBEX.Data.Measurements.Enums.Group group;
             List < Data.Common.Values.BaseDataValue<float>> allCapPoints = null;
             List<Data.Common.Values.BaseDataValue<float>> allIndPoints = null;
-            FENROBEX.Data.Measurements.Utils.PowerFactorParametersUtils.GetPFPoints(parameterAndBase, ref allCapPoints, ref allIndPoints);
+            FENROBEX.Data.Measurements.Utils.PowerFactorParametersUtils.GetPFPoints(parameterAndBase, out allCapPoints, out allIndPoints);
             foreach (FENROBEX.Data.Measurements.MeasurementParameterBase parameter in parameterAndBase.GetAllMeasurementsParameter())
             {
 
@@ -1380,7 +1380,7 @@ namespace FENROBEX.ExcelEngine.Writer
                             // timestamp and stays aligned with the time vector.
                             if (normalizedPF.Status != Data.Common.Values.DataValueStatus.Bad)
                             {
-                                double displayValue = FENROBEX.Data.Measurements.Utils.PowerFactorParametersUtils.GetPFDisplayValue(normalizedPF, group, ref unitPrefix);
+                                double displayValue = FENROBEX.Data.Measurements.Utils.PowerFactorParametersUtils.GetPFDisplayValue(normalizedPF, group, out unitPrefix);
                                 data.Add(FormatValueToStr((float)displayValue, unitPrefix));
                             }
                             else
@@ -1394,10 +1394,10 @@ namespace FENROBEX.ExcelEngine.Writer
                 }
                 else
                 {
-                    group = FENROBEX.Data.Measurements.Enums.Group.Custom;
+                    group = FENROBEX.Data.Measurements.Enums.Group.CUSTOM;
                 }
 
-                if (FENROBEX.Data.Measurements.MeasurementParameterFactory.GetTypeFromGroup(group) == Data.Configurations.Enums.FENROBEXType.UInt8)
+                if (FENROBEX.Data.Measurements.MeasurementParameterFactory.GetTypeFromGroup(group) == Data.Configurations.Enums.FENROBEXType.UINT1)
                 {
                     var values = parameterAndBase[parameter].GetBaseDataValue<byte>();
                     
@@ -1492,7 +1492,7 @@ namespace FENROBEX.ExcelEngine.Writer
         {
             power = 0;
             prefix = string.Empty;
-            const FENROBEX.Data.Configurations.Enums.ChannelTypeEnum DEFAULT_CHANNEL_TYPE = FENROBEX.Data.Configurations.Enums.ChannelTypeEnum.Unknown;
+            const FENROBEX.Data.Configurations.Enums.ChannelTypeEnum DEFAULT_CHANNEL_TYPE = FENROBEX.Data.Configurations.Enums.ChannelTypeEnum.NotDefine;
             FENROBEX.Data.Configurations.Enums.ChannelTypeEnum channelType = DEFAULT_CHANNEL_TYPE;
             FENROBEX.Data.Measurements.StandardParameter.ChannelMeasurementParameter channelParameter = parameter as FENROBEX.Data.Measurements.StandardParameter.ChannelMeasurementParameter;
             if (channelParameter != null)
@@ -1525,7 +1525,7 @@ namespace FENROBEX.ExcelEngine.Writer
             }
             if (unitsCode == FENROBEX.Data.Common.Units.UnitsEnum.Unknownf.ToString())
             {
-                unitsCode = Translator.EnumHelper.Description(FENROBEX.Data.Common.Units.UnitsEnum.Unknown);
+                unitsCode = Translator.EnumHelper.Description(FENROBEX.Data.Common.Units.UnitsEnum.STD_UNKNOWN);
                 return;
             }
             if (data != null)
@@ -1557,7 +1557,7 @@ namespace FENROBEX.ExcelEngine.Writer
                 FENROBEX.Data.Measurements.StandardParameter.ChannelMeasurementParameter channelParameter = parameter as FENROBEX.Data.Measurements.StandardParameter.ChannelMeasurementParameter;
 
                 name = Translator.EnumHelper.Description(channelParameter.Group) + ", ";
-                if (channelParameter.CalcultionBase != FENROBEX.Data.Measurements.Enums.CalculationBase.None)
+                if (channelParameter.CalcultionBase != FENROBEX.Data.Measurements.Enums.CalculationBase.BU)
                 {
                     name = name + Translator.EnumHelper.Description(channelParameter.CalcultionBase) + ",";
                 }
@@ -1573,11 +1573,11 @@ namespace FENROBEX.ExcelEngine.Writer
 
 
                 name += Translator.EnumHelper.Description(feederParameter.Group);
-                if (feederParameter.CalcultionBase != FENROBEX.Data.Measurements.Enums.CalculationBase.None)
+                if (feederParameter.CalcultionBase != FENROBEX.Data.Measurements.Enums.CalculationBase.BU)
                 {
                     name = name + "," + Translator.EnumHelper.Description(feederParameter.CalcultionBase);
                 }
-                if (feederParameter.Phase != FENROBEX.Data.Measurements.Enums.FeederPhase.All)
+                if (feederParameter.Phase != FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.None)
                 {
                     name = name + ", " + Translator.TranslationManager.Instance.TranslateOrSetDefault("Common_Phase", "Phase") + " " + Translator.EnumHelper.Description(feederParameter.Phase);
                 }
@@ -1585,7 +1585,7 @@ namespace FENROBEX.ExcelEngine.Writer
                 {
                     name = name + ", " + Translator.TranslationManager.Instance.TranslateOrSetDefault("Common_HarmonicCaption","Harmonic") + " " + feederParameter.HarmonicNum.ToString();
                 }
-                if (feederParameter.Quantity != FENROBEX.Data.Measurements.Enums.QuantityEnum.None)
+                if (feederParameter.Quantity != FENROBEX.Data.Measurements.Enums.QuantityEnum.NONE)
                 {
                     name = name + ", " + Translator.EnumHelper.Description(feederParameter.Quantity);
                 }
@@ -1645,7 +1645,7 @@ namespace FENROBEX.ExcelEngine.Writer
             foreach (var configurationRecord in configuratorRecords)
             {
                 string electricalMap = null;
-                if (configurationRecord.Configuration.TryGetValue(FENROBEX.Data.Configurations.StandardConfigurationMapping.Instance.GetParameterBase(Data.Configurations.Enums.StandardConfigurationEnum.Mapping), out configurationParameterAndValue))
+                if (configurationRecord.Configuration.TryGetValue(FENROBEX.Data.Configurations.StandardConfigurationMapping.Instance.GetParameterBase(Data.Configurations.Enums.StandardConfigurationEnum.STD_COMPONENT_SYSTEM_ELECTRICAL_MAP), out configurationParameterAndValue))
                 {
                     Data.Common.Values.FENROBEXValue<string> FENROBEXValueBase = (configurationParameterAndValue.ConfigurationValue as Data.Common.Values.FENROBEXValue<string>);
                     if (!(FENROBEXValueBase is null))

@@ -8,24 +8,8 @@ using System.Text;
 using FENROBEX.PQDif.Common;
 using FENROBEX.PQDif.Common.Data;
 using FENROBEX.PQDif.Common.ID;
-using FENROBEX.PQDif.Common.Metadata.RecordDefinitions.PQDIFLimits;
 using FENROBEX.PQDif.Common.PQDifBinary;
 using FENROBEX.PQDif.Common.Public;
-using FENROBEX.PQDif.Common.Public.MeasurementSetting.Factory;
-using FENROBEX.PQDif.Common.PQDifTableObjects;
-using FENROBEX.PQDif.Common.Public.MeasurementSetting;
-using FENROBEX.PQDif.Common.Public.RecordTypes.Extensions;
-using FENROBEX.PQDif.Common.Public.RecordTypes.FDR;
-using FENROBEX.PQDif.Common.Public.RecordTypes.FDR.DataTypes;
-using FENROBEX.PQDif.Common.Public.RecordTypes.MSR;
-using FENROBEX.PQDif.Common.Public.RecordTypes.MSR.DataTypes;
-using FENROBEX.PQDif.Common.Public.RecordTypes.MSR.DataTypes.Baseline;
-using FENROBEX.PQDif.Common.Public.RecordTypes.MSR.Dip;
-using FENROBEX.PQDif.Common.Public.RecordTypes.MSR.Equipment;
-using FENROBEX.PQDif.Common.Public.RecordTypes.MSR.Flicker;
-using FENROBEX.PQDif.Common.Public.RecordTypes.MSR.MeasurementConfiguration;
-using FENROBEX.PQDif.Common.Public.RecordTypes.MSR.OneCycle;
-using FENROBEX.PQDif.Common.Public.RecordTypes.MSR.ZV1;
 using FENROBEX.PQDif.Reader;
 using FENROBEX.Compression.Zlib;
 using System.Linq.Expressions;
@@ -516,7 +500,7 @@ namespace FENROBEX.PQDif
                             byte[] uncompressed;
                             try
                             {
-                                uncompressed = ZLibWrapperPQDIF.Uncompress(tempBytesArray);
+                                uncompressed = ZLibWrapper.Uncompress(tempBytesArray);
                             }
                             catch (Exception exception)
                             {

@@ -1,8 +1,5 @@
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.ConfigurationGroups.FlagConfigurationsGroup;
-using FENROBEX.Data.Configurations.ConfigurationGroups.TaskConfigurationsGroup;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.Exceptions;
 using FENROBEX.Data.Configurations.SystemElectricalMapping;
 using FENROBEX.Data.Configurations.Utilities;
 using FENROBEX.Data.Events;
@@ -190,7 +187,7 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
             try
             {
                 FENROBEXRequest request = new FENROBEXRequest();
-                StandardConfiguration stdConf = new StandardConfiguration(StandardConfigurationEnum.SystemElectricalMappingMessage, FENROBEXType.String);
+                StandardConfiguration stdConf = new StandardConfiguration(StandardConfigurationEnum.SystemElectricalMappingMessage, FENROBEXType.STRING);
                 List<ConfigurationParameterBase> conParams = new List<ConfigurationParameterBase> { stdConf };
                 foreach (Guid comp in comps)
                 {
@@ -255,7 +252,7 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
             // The trigger is parsed here, but the result is thrown away.
             GetTaskTriggerFromConfigurations(taskConfiguration);
 
-            TaskTriggerType taskTriggerType = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.TaskTriggerType);
+            TaskTriggerType taskTriggerType = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE);
             try
             {
                 switch (taskTriggerType)
@@ -345,7 +342,7 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
         protected List<String> GetCompsNamesFromServer(IEnumerable<Guid> compsIDs)
         {
             List<String> compsNames = null;
-            ConfigurationParameterBase compConfigParam = new StandardConfiguration(StandardConfigurationEnum.ComponentName, FENROBEXType.String);
+            ConfigurationParameterBase compConfigParam = new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.STRING);
             // The result is null for null or empty input and for an empty response. Components
             // without a name are left out, so the list can be shorter than the input and does not
             // line up with it by index.
@@ -387,9 +384,9 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
         protected string ValidateCommonConfigurations(ConfigurationParameterAndValueContainer configs)
         {
             //Task Trigger Type 
-            if (!configs.Contains(StandardConfigurationEnum.TaskTriggerType))
+            if (!configs.Contains(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE))
             {
-                return StandardConfigurationEnum.TaskTriggerType.ToString();
+                return StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE.ToString();
             }
             //Task Trigger
             if (!configs.Contains(StandardConfigurationEnum.TaskTriggerXML))
@@ -426,7 +423,7 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
         /// <returns>The parameter that doesn't exist</returns>
         protected string ValidateTrigger(ConfigurationParameterAndValueContainer configs)
         {
-            TaskTriggerType taskTriggerType = (TaskTriggerType)configs.GetConfigurationValue<byte>(StandardConfigurationEnum.TaskTriggerType);
+            TaskTriggerType taskTriggerType = (TaskTriggerType)configs.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE);
             string validationResult = null;
             switch (taskTriggerType)
             {
@@ -496,7 +493,7 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
                                                 out PQZTimeSpan GMTOffset, out double waitForDatainHours, out Dictionary<Guid, SystemElectricalMappingByTime> componentsElectricalMap,
                                                 out Dictionary<ComponentMeasurementPoint, string> comps, bool isOnlyOnTriggeredComponent = false, Guid? eventSourceID = null)
         {
-            TaskTriggerType taskTriggerType = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.TaskTriggerType);
+            TaskTriggerType taskTriggerType = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE);
             IPQSTrigger trigger = GetTaskTriggerFromConfigurations(taskConfiguration);
 
             startTime = 0;
@@ -505,10 +502,10 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
             GMTOffset = GetOffsetFromConfigurations(taskConfiguration, new PQZDateTime(startTime));
 
 
-            DateOrderEnum systemDateOrder = (DateOrderEnum)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.SystemDateOrder);
-            TimeFormatEnum systemTimeFormat = (TimeFormatEnum)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.SystemTimeFormat);
-            string dateSeparator = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.DateSeparator);
-            string timeSeparator = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.TimeSeparator);
+            DateOrderEnum systemDateOrder = (DateOrderEnum)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_TIME_DAY_MONTH_ORDER);
+            TimeFormatEnum systemTimeFormat = (TimeFormatEnum)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_TIME_FORMAT);
+            string dateSeparator = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_SEPERATOR);
+            string timeSeparator = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_TIME_SEPERATOR);
             // The manual date and time format is set on the shared LocalizationSettings instance,
             // so it affects everything else in the process that uses it.
             LocalizationSettings.LocalizationSettings.Instance.TimeFormatProvider = new ManualDateTimeFormat(systemDateOrder, systemTimeFormat, dateSeparator, timeSeparator);
@@ -558,7 +555,7 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
                 // Only the first entry of each channel's time-sorted types is checked, so the time
                 // arguments are not used. Zero is returned when none is found, so a channel
                 // numbered 0 cannot be told apart from "none".
-                if (pair.Value.SortedList.First().Type == ChannelTypeEnum.Freq)
+                if (pair.Value.SortedList.First().Type == ChannelTypeEnum.ElectricalFrequency)
                 {
                     return pair.Key;
                 }
@@ -583,7 +580,7 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
             {
                 //try to get Frequency from server
                 List<ConfigurationParameterBase> confCfgParams = new List<ConfigurationParameterBase>();
-                StandardConfiguration confFrequency = new StandardConfiguration(StandardConfigurationEnum.RTUDefaultFreq, FENROBEXType.Float);
+                StandardConfiguration confFrequency = new StandardConfiguration(StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, FENROBEXType.REAL4);
                 confCfgParams.Add(confFrequency);
 
                 GetInstantConfigurationRecord confRecord = new GetInstantConfigurationRecord(id, confCfgParams);
@@ -744,7 +741,7 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
 
             AddChannelsConfigurations(ref confParams, channelsToUse);
             AddAnalogChannelsConfigurations(ref confParams, analogChannelsToUse);
-            confParams.Add(new StandardConfiguration(StandardConfigurationEnum.RTUDefaultFreq, FENROBEXType.Float));
+            confParams.Add(new StandardConfiguration(StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, FENROBEXType.REAL4));
 
             if (IsParametersContainsEnergyParams(networkFeederParameters))
             {
@@ -753,7 +750,7 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
                 foreach (NetworkFeederMeasurementParameter netParam in networkFeederParameters)
                 {
                     MeasurementParameterBase param = netParam.Clone() as MeasurementParameterBase;
-                    param.SyncInterval = new SyncInterval(IntervalSynchronized.Sec);
+                    param.SyncInterval = new SyncInterval(IntervalSynchronized.ISN);
                     allParamsWithSync.Add(param);
                     PQZTimeSpan totalTime = PQZTimeSpan.FromPQZTicks(endTime - startTime);
                     // For example, 3,600 seconds at a 60-second sync gives 60 points. A range
@@ -826,7 +823,7 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
 
                 AddChannelsConfigurations(ref tempConfParams, channelsToUse);
                 AddAnalogChannelsConfigurations(ref tempConfParams, analogChannelsToUse);
-                tempConfParams.Add(new StandardConfiguration(StandardConfigurationEnum.RTUDefaultFreq, FENROBEXType.Float));
+                tempConfParams.Add(new StandardConfiguration(StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, FENROBEXType.REAL4));
             }
 
             if (networkFeederParameters != null || channelParameters != null || customParameters != null)
@@ -875,10 +872,10 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
                 long OPMDefaultTimeZoneOffset;
                 LocalizationSettingsUtils.GetTimeZoneIDAndUTCOffset(out OPMDefaultTimeZoneID, out OPMDefaultTimeZoneOffset);
 
-                CalculationTypeEnum calcType = CalculationTypeEnum.Calculated;
+                CalculationTypeEnum calcType = CalculationTypeEnum.AUTOMATIC;
                 if (isForceBinaryNeeded)
                 {
-                    calcType = CalculationTypeEnum.Binary;
+                    calcType = CalculationTypeEnum.FORCE_RAW_DATA;
                 }
 
                 GetBaseDataRecord dataRequestRecord = new GetBaseDataRecord(componentID, start, end, measurementsParams, calcType, wishNumOfPoints, OPMDefaultTimeZoneOffset,
@@ -992,10 +989,10 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
                 long OPMDefaultTimeZoneOffset;
                 LocalizationSettingsUtils.GetTimeZoneIDAndUTCOffset(out OPMDefaultTimeZoneID, out OPMDefaultTimeZoneOffset);
 
-                CalculationTypeEnum calcType = CalculationTypeEnum.Calculated;
+                CalculationTypeEnum calcType = CalculationTypeEnum.AUTOMATIC;
                 if (isForceBinaryNeeded)
                 {
-                    calcType = CalculationTypeEnum.Binary;
+                    calcType = CalculationTypeEnum.FORCE_RAW_DATA;
                 }
 
                 FENROBEXRequest reg = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
@@ -1075,88 +1072,88 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
 
             switch (sync.SyncIntervalEnum)
             {
-                case IntervalSynchronized.Min87600:
+                case IntervalSynchronized.IS1YEAR:
                     // The durations for F1, F2 and CalcN depend on the frequency passed in. At 50
                     // Hz, Calc1 is 1/800 of a second. An unlisted sync leaves 0, and the caller
                     // then skips forcing one sync across the components.
                     syncDurationInSec = (double)2 * 365 * 24 * 3600;
                     break;
-                case IntervalSynchronized.Min1440:
+                case IntervalSynchronized.IS1MONTH:
                     syncDurationInSec = (double)60 * 24 * 3600;
                     break;
-                case IntervalSynchronized.Min336:
+                case IntervalSynchronized.IS1WEEK:
                     syncDurationInSec = (double)14 * 24 * 3600;
                     break;
-                case IntervalSynchronized.Min48:
+                case IntervalSynchronized.IS1DAY:
                     syncDurationInSec = (double)2 * 24 * 3600;
                     break;
-                case IntervalSynchronized.Min2:
+                case IntervalSynchronized.IS2HOUR:
                     syncDurationInSec = (double)2 * 3600;
                     break;
-                case IntervalSynchronized.Min1:
+                case IntervalSynchronized.IS1HOUR:
                     syncDurationInSec = (double)3600;
                     break;
-                case IntervalSynchronized.Min30:
+                case IntervalSynchronized.IS30MIN:
                     syncDurationInSec = (double)30 * 60;
                     break;
-                case IntervalSynchronized.Min15:
+                case IntervalSynchronized.IS15MIN:
                     syncDurationInSec = (double)15 * 60;
                     break;
-                case IntervalSynchronized.Min10:
+                case IntervalSynchronized.IS10MIN:
                     syncDurationInSec = (double)10 * 60;
                     break;
-                case IntervalSynchronized.Min5:
+                case IntervalSynchronized.IS5MIN:
                     syncDurationInSec = (double)5 * 60;
                     break;
-                case IntervalSynchronized.Min3:
+                case IntervalSynchronized.IS3MIN:
                     syncDurationInSec = (double)3 * 60;
                     break;
-                case IntervalSynchronized.Sec60:
+                case IntervalSynchronized.IS1MIN:
                     syncDurationInSec = 60;
                     break;
-                case IntervalSynchronized.Sec30:
+                case IntervalSynchronized.IS30SEC:
                     syncDurationInSec = 30;
                     break;
-                case IntervalSynchronized.Sec10:
+                case IntervalSynchronized.IS10SEC:
                     syncDurationInSec = 10;
                     break;
-                case IntervalSynchronized.Sec5:
+                case IntervalSynchronized.IS5SEC:
                     syncDurationInSec = 5;
                     break;
-                case IntervalSynchronized.Sec1:
+                case IntervalSynchronized.IS1SEC:
                     syncDurationInSec = 1;
                     break;
-                case IntervalSynchronized.Sec3://3 second
+                case IntervalSynchronized.IS3SEC://3 second
                     syncDurationInSec = 3;
                     break;
-                case IntervalSynchronized.Rec5://0.2 sec
+                case IntervalSynchronized.IS200MS://0.2 sec
                     syncDurationInSec = 0.2;
                     break;
-                case IntervalSynchronized.F1:
+                case IntervalSynchronized.ISCYC:
                     syncDurationInSec = 1 / frequency;
                     break;
-                case IntervalSynchronized.F2:
+                case IntervalSynchronized.ISHC:
                     syncDurationInSec = 1 / (frequency * 2);
                     break;
-                case IntervalSynchronized.Calc1:
+                case IntervalSynchronized.IS16PC:
                     syncDurationInSec = 1 / (frequency * 16);
                     break;
-                case IntervalSynchronized.Calc2:
+                case IntervalSynchronized.IS32PC:
                     syncDurationInSec = 1 / (frequency * 32);
                     break;
-                case IntervalSynchronized.Calc3:
+                case IntervalSynchronized.IS64PC:
                     syncDurationInSec = 1 / (frequency * 64);
                     break;
-                case IntervalSynchronized.Calc4:
+                case IntervalSynchronized.IS128PC:
                     syncDurationInSec = 1 / (frequency * 128);
                     break;
-                case IntervalSynchronized.Calc5:
+                case IntervalSynchronized.IS256PC:
                     syncDurationInSec = 1 / (frequency * 256);
                     break;
-                case IntervalSynchronized.Calc6:
+                case IntervalSynchronized.IS512PC:
                     syncDurationInSec = 1 / (frequency * 512);
                     break;
-                case IntervalSynchronized.Calc7:
+                case IntervalSynchronized.IS1024PC:
                     syncDurationInSec = 1 / (frequency * 1024);
                     break;
             }
@@ -1191,11 +1188,11 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
                     // data record keeps the times that were requested.
                     long actualStartTime = startTime + PQZOffset.TicksTelroLor;
                     long actualEndTime = endTime + PQZOffset.TicksTelroLor;
-                    confRecord.Configuration.AddParamWithValue(StandardConfigurationEnum.TaskStartTime, new PQZDateTime(actualStartTime));
-                    confRecord.Configuration.AddParamWithValue(StandardConfigurationEnum.TaskEndTime, new PQZDateTime(actualEndTime));
+                    confRecord.Configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_START_TIME, new PQZDateTime(actualStartTime));
+                    confRecord.Configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_END_TIME, new PQZDateTime(actualEndTime));
                     confRecord.Configuration.AddParamWithValue(StandardConfigurationEnum.GMTOffsetInSec, PQZOffset.TicksTelroLor);
-                    confRecord.Configuration.AddParamWithValue(StandardConfigurationEnum.SelectedTimeZone, taskSelectedTimeZone);
-                    string stringXmlMap = XMLSystemElectricalMappingUtils.WriteToXMLString(componentElectricalMap);
+                    confRecord.Configuration.AddParamWithValue(StandardConfigurationEnum.STD_COMPONENT_SELECTED_TIME_ZONE_STRING, taskSelectedTimeZone);
+                    string stringXmlMap = XMLSystemElectricalMappingUtils.WriteToXMLString(componentElectricalMap, true);
                     confRecord.Configuration.AddParamWithValue(StandardConfigurationEnum.SystemElectricalMappingXML, stringXmlMap);
                     stream.AddRecord(confRecord);
                 }
@@ -1221,11 +1218,11 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
             {
                 long actualStartTime = startTime + PQZOffset.TicksTelroLor;
                 long actualEndTime = endTime + PQZOffset.TicksTelroLor;
-                confRecord.Configuration.AddParamWithValue(StandardConfigurationEnum.TaskStartTime, new PQZDateTime(actualStartTime));
-                confRecord.Configuration.AddParamWithValue(StandardConfigurationEnum.TaskEndTime, new PQZDateTime(actualEndTime));
+                confRecord.Configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_START_TIME, new PQZDateTime(actualStartTime));
+                confRecord.Configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_END_TIME, new PQZDateTime(actualEndTime));
                 confRecord.Configuration.AddParamWithValue(StandardConfigurationEnum.GMTOffsetInSec, PQZOffset.TicksTelroLor);
-                confRecord.Configuration.AddParamWithValue(StandardConfigurationEnum.SelectedTimeZone, taskSelectedTimeZone);
-                string stringXmlMap = XMLSystemElectricalMappingUtils.WriteToXMLString(componentElectricalMap);
+                confRecord.Configuration.AddParamWithValue(StandardConfigurationEnum.STD_COMPONENT_SELECTED_TIME_ZONE_STRING, taskSelectedTimeZone);
+                string stringXmlMap = XMLSystemElectricalMappingUtils.WriteToXMLString(componentElectricalMap, true);
                 confRecord.Configuration.AddParamWithValue(StandardConfigurationEnum.SystemElectricalMappingXML, stringXmlMap);
                 stream.AddRecord(confRecord);
             }
@@ -1281,10 +1278,10 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
                 // If the source file does not exist, the path in the target folder is still
                 // returned without moving anything. Any I/O error is swallowed, and the computed
                 // path is returned anyway.
-                if (File.Exists(filePath))
+                if (System.IO.File.Exists(filePath))
                 {
                     //change file name until it's unique
-                    while (File.Exists(newOutputFilePath))
+                    while (System.IO.File.Exists(newOutputFilePath))
                     {
                         // GetNextFileFullName is called until the name is free, so nothing in the
                         // target folder is overwritten.
@@ -1292,7 +1289,7 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
                     }
 
                     //move to new location
-                    File.Move(filePath, newOutputFilePath);
+                    System.IO.File.Move(filePath, newOutputFilePath);
                 }
             }
             catch (Exception)
@@ -1484,7 +1481,7 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
         private long GetRequestedNumOfPointsFromParameter(long startTime, long endTime, MeasurementParameterBase parameter)
         {
             int numOfPointsToRequest;
-            if (parameter.SyncInterval.SyncIntervalEnum != IntervalSynchronized.Sec)
+            if (parameter.SyncInterval.SyncIntervalEnum != IntervalSynchronized.ISN)
             {
                 // This branch treats the start and end times as nanoseconds. A 10-second sync
                 // gives 1e10 per point, so an hour (3.6e12) yields 360 points. The cast to int
@@ -1498,32 +1495,32 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
 
                 switch (parameter.CalcultionBase)
                 {
-                    case CalculationBase.HYBRID:
+                    case CalculationBase.B2HOUR:
                         {
                             numOfNanoSecondsBetweenDifferentValues = 7.2e+12; // sec to NanoSeconds
                             break;
                         }
-                    case CalculationBase.LowFrequncy:
+                    case CalculationBase.B10MIN:
                         {
                             numOfNanoSecondsBetweenDifferentValues = 6e+11; // sec to NanoSeconds
                             break;
                         }
-                    case CalculationBase.AlarmRec:
+                    case CalculationBase.B10SEC:
                         {
                             numOfNanoSecondsBetweenDifferentValues = 6e+11 / 60; // sec to NanoSeconds
                             break;
                         }
-                    case CalculationBase.demandRec:
+                    case CalculationBase.B3SEC:
                         {
                             numOfNanoSecondsBetweenDifferentValues = 6e+11 / 200; // sec to NanoSeconds
                             break;
                         }
-                    case CalculationBase.HighFrequncy:
+                    case CalculationBase.B200MS:
                         {
                             numOfNanoSecondsBetweenDifferentValues = 6e+11 / 3000; // sec to NanoSeconds
                             break;
                         }
-                    case CalculationBase.eventRec:
+                    case CalculationBase.BCYC:
                         {
                             // This uses a fixed 50 Hz instead of the frequency from the server.
                             // These cases therefore differ from
@@ -1532,7 +1529,7 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
                             numOfNanoSecondsBetweenDifferentValues = 1000000000 / 50; // sec to NanoSeconds
                             break;
                         }
-                    case CalculationBase.Calc2:
+                    case CalculationBase.BHCYC:
                         {
                             // These divisions are integer constant divisions done before the
                             // assignment to double. For example, 1000000000 / (50 * 1024) is
@@ -1540,37 +1537,37 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
                             numOfNanoSecondsBetweenDifferentValues = 1000000000 / (50 * 2); // sec to NanoSeconds
                             break;
                         }
-                    case CalculationBase.Calc16:
+                    case CalculationBase.B16SPC:
                         {
                             numOfNanoSecondsBetweenDifferentValues = 1000000000 / (50 * 16); // sec to NanoSeconds
                             break;
                         }
-                    case CalculationBase.Calc32:
+                    case CalculationBase.B32SPC:
                         {
                             numOfNanoSecondsBetweenDifferentValues = 1000000000 / (50 * 32); // sec to NanoSeconds
                             break;
                         }
-                    case CalculationBase.Calc64:
+                    case CalculationBase.B64SPC:
                         {
                             numOfNanoSecondsBetweenDifferentValues = 1000000000 / (50 * 64); // sec to NanoSeconds
                             break;
                         }
-                    case CalculationBase.Calc128:
+                    case CalculationBase.B128SPC:
                         {
                             numOfNanoSecondsBetweenDifferentValues = 1000000000 / (50 * 128); // sec to NanoSeconds
                             break;
                         }
-                    case CalculationBase.Calc256:
+                    case CalculationBase.B256SPC:
                         {
                             numOfNanoSecondsBetweenDifferentValues = 1000000000 / (50 * 256); // sec to NanoSeconds
                             break;
                         }
-                    case CalculationBase.Calc512:
+                    case CalculationBase.B512SPC:
                         {
                             numOfNanoSecondsBetweenDifferentValues = 1000000000 / (50 * 512); // sec to NanoSeconds
                             break;
                         }
-                    case CalculationBase.Calc1024:
+                    case CalculationBase.B1024SPC:
                         {
                             numOfNanoSecondsBetweenDifferentValues = 1000000000 / (50 * 1024); // sec to NanoSeconds
                             break;
@@ -1614,56 +1611,56 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
         {
             switch (sync.SyncIntervalEnum)
             {
-                case IntervalSynchronized.Min1440:
+                case IntervalSynchronized.IS1MONTH:
                     return 1.0 / 2629746;
-                case IntervalSynchronized.Min336:
+                case IntervalSynchronized.IS1WEEK:
                     return 1.0 / 604800;
-                case IntervalSynchronized.Min48:
+                case IntervalSynchronized.IS1DAY:
                     return 1.0 / 86400;
-                case IntervalSynchronized.Min2:
+                case IntervalSynchronized.IS2HOUR:
                     return 1.0 / 7200;
-                case IntervalSynchronized.Min1:
+                case IntervalSynchronized.IS1HOUR:
                     return 1.0 / 3600;
-                case IntervalSynchronized.Min30:
+                case IntervalSynchronized.IS30MIN:
                     return 1.0 / 1800;
-                case IntervalSynchronized.Min15:
+                case IntervalSynchronized.IS15MIN:
                     return 1.0 / 900;
-                case IntervalSynchronized.Min10:
+                case IntervalSynchronized.IS10MIN:
                     return 1.0 / 600;
-                case IntervalSynchronized.Min5:
+                case IntervalSynchronized.IS5MIN:
                     return 1.0 / 300;
-                case IntervalSynchronized.Min3:
+                case IntervalSynchronized.IS3MIN:
                     return 1.0 / 180;
-                case IntervalSynchronized.Sec60:
+                case IntervalSynchronized.IS1MIN:
                     return 1.0 / 60;
-                case IntervalSynchronized.Sec30:
+                case IntervalSynchronized.IS30SEC:
                     return 1.0 / 30;
-                case IntervalSynchronized.Sec10:
+                case IntervalSynchronized.IS10SEC:
                     return 1.0 / 10;
-                case IntervalSynchronized.Sec3:
+                case IntervalSynchronized.IS3SEC:
                     return 1.0 / 3;
-                case IntervalSynchronized.Sec1:
+                case IntervalSynchronized.IS1SEC:
                     return 1;
-                case IntervalSynchronized.Rec5:
+                case IntervalSynchronized.IS200MS:
                     return 5;
-                case IntervalSynchronized.Custom:
+                case IntervalSynchronized.ISX:
                     // The cast to int drops the fraction. Any custom interval longer than one
                     // second becomes 0 samples per second, and CalculateTimeIntervalInSeconds then
                     // takes the whole range as a single interval.
                     return (int)(1.0 / sync.TimeIntervalInSec);
-                case IntervalSynchronized.F1:
+                case IntervalSynchronized.ISCYC:
                     double freq;
                     // The frequency falls back to DEFAULT_FREQUENCY_VALUE (50), so this returns
                     // 100 at 50 Hz. F2 returns the frequency itself.
                     TryGetFrequencyValueFromServer(startTime, endTime, id, out freq);
                     return freq * 2;
-                case IntervalSynchronized.F2:
+                case IntervalSynchronized.ISHC:
                     double freqAsNyquistPoint;
                     TryGetFrequencyValueFromServer(startTime, endTime, id, out freqAsNyquistPoint);
                     return freqAsNyquistPoint;
                 // A null result makes CalculateTimeIntervalInSeconds return null, so callers must
                 // handle having no interval for these syncs.
-                case IntervalSynchronized.Min87600:
+                case IntervalSynchronized.IS1YEAR:
                 default:
                     return null;
             }
@@ -1682,33 +1679,33 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
             TryGetFrequencyValueFromServer(startTime, endTime, id, out freq);
             switch (calcBase)
             {
-                case CalculationBase.HYBRID:
+                case CalculationBase.B2HOUR:
                     return 1.0 / 7200;
-                case CalculationBase.LowFrequncy:
+                case CalculationBase.B10MIN:
                     return 1.0 / 600;
-                case CalculationBase.AlarmRec:
+                case CalculationBase.B10SEC:
                     return 1.0 / 10;
-                case CalculationBase.demandRec:
+                case CalculationBase.B3SEC:
                     return 1.0 / 3;
-                case CalculationBase.HighFrequncy:
+                case CalculationBase.B200MS:
                     return 5;
-                case CalculationBase.eventRec:
+                case CalculationBase.BCYC:
                     return freq;
-                case CalculationBase.Calc2:
+                case CalculationBase.BHCYC:
                     return freq * 2;
-                case CalculationBase.Calc16:
+                case CalculationBase.B16SPC:
                     return 16 * freq;
-                case CalculationBase.Calc32:
+                case CalculationBase.B32SPC:
                     return 32 * freq;
-                case CalculationBase.Calc64:
+                case CalculationBase.B64SPC:
                     return 64 * freq;
-                case CalculationBase.Calc128:
+                case CalculationBase.B128SPC:
                     return 128 * freq;
-                case CalculationBase.Calc256:
+                case CalculationBase.B256SPC:
                     return 256 * freq;
-                case CalculationBase.Calc512:
+                case CalculationBase.B512SPC:
                     return 512 * freq;
-                case CalculationBase.Calc1024:
+                case CalculationBase.B1024SPC:
                     return 1024 * freq;
             }
             return 0;
@@ -1718,30 +1715,30 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
         {
             for (int i = 0; i < channelsToUse.Count; i++)
             {
-                ChannelConfiguration confChannelVoltageAdjustment = new ChannelConfiguration(StandardConfigurationEnum.VoltageAdjustment, FENROBEXType.Uint8, channelsToUse[i]);
+                ChannelConfiguration confChannelVoltageAdjustment = new ChannelConfiguration(StandardConfigurationEnum.VoltageAdjustment, FENROBEXType.UINT1, channelsToUse[i]);
                 confParams.Add(confChannelVoltageAdjustment);
 
-                ChannelConfiguration confChannelSetValue = new ChannelConfiguration(StandardConfigurationEnum.ChannelSetValue, FENROBEXType.Uint8, channelsToUse[i]);
+                ChannelConfiguration confChannelSetValue = new ChannelConfiguration(StandardConfigurationEnum.ChannelSetValue, FENROBEXType.UINT1, channelsToUse[i]);
                 confParams.Add(confChannelSetValue);
 
-                ChannelConfiguration confSecRating = new ChannelConfiguration(StandardConfigurationEnum.SecRating, FENROBEXType.Float, channelsToUse[i]);
+                ChannelConfiguration confSecRating = new ChannelConfiguration(StandardConfigurationEnum.SecRating, FENROBEXType.REAL4, channelsToUse[i]);
                 confParams.Add(confSecRating);
 
-                ChannelConfiguration confThirdParameters = new ChannelConfiguration(StandardConfigurationEnum.TripLevelLimit, FENROBEXType.Double, channelsToUse[i]);
+                ChannelConfiguration confThirdParameters = new ChannelConfiguration(StandardConfigurationEnum.TripLevelLimit, FENROBEXType.REAL8, channelsToUse[i]);
                 confParams.Add(confThirdParameters);
 
-                ChannelConfiguration confSensorRatio = new ChannelConfiguration(StandardConfigurationEnum.SensorRatio, FENROBEXType.Uint32, channelsToUse[i]);
+                ChannelConfiguration confSensorRatio = new ChannelConfiguration(StandardConfigurationEnum.SensorRatio, FENROBEXType.UINT4, channelsToUse[i]);
                 confParams.Add(confSensorRatio);
             }
             // The variable name says time zone, but this adds RTUDefaultFreq. The callers also add
             // RTUDefaultFreq themselves, so it appears twice in the request.
-            StandardConfiguration confTimeZoneID = new StandardConfiguration(StandardConfigurationEnum.RTUDefaultFreq, FENROBEXType.Float);
+            StandardConfiguration confTimeZoneID = new StandardConfiguration(StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, FENROBEXType.REAL4);
             confParams.Add(confTimeZoneID);
 
-            StandardConfiguration confRtuName = new StandardConfiguration(StandardConfigurationEnum.ComponentName, FENROBEXType.String);
+            StandardConfiguration confRtuName = new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.STRING);
             confParams.Add(confRtuName);
 
-            StandardConfiguration confHardwareName = new StandardConfiguration(StandardConfigurationEnum.HardwareComponentName, FENROBEXType.String);
+            StandardConfiguration confHardwareName = new StandardConfiguration(StandardConfigurationEnum.HardwareComponentName, FENROBEXType.STRING);
             confParams.Add(confHardwareName);
         }
 
@@ -1749,7 +1746,7 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
         {
             for (int i = 0; i < channelsToUse.Count; i++)
             {
-                ChannelConfiguration confChannelName = new ChannelConfiguration(StandardConfigurationEnum.ChannelName, FENROBEXType.String, channelsToUse[i]);
+                ChannelConfiguration confChannelName = new ChannelConfiguration(StandardConfigurationEnum.ChannelName, FENROBEXType.STRING, channelsToUse[i]);
                 confParams.Add(confChannelName);
             }
         }

@@ -85,7 +85,7 @@ namespace FENROBEX.CopyFilesOnStartup
             {
                 // Decides first whether the user directory is being rebuilt, because both the copy
                 // step and the merge below depend on it.
-                bool deleteExistsFiles = CopyFilesUtility.DeleteUserDirectoryIfRequired(appDataFENROBEXDirectory, CONFIGURATION_DIRECTORY_NAME, UPGRADE_SERVER_VERSION, localVersion);
+                bool deleteExistsFiles = CopyFilesUtility.DeleteUserDirectoryIfRequired(appDataFENROBEXDirectory, CONFIGURATION_DIRECTORY_NAME, UPGRADE_SERVER_VERSION, localVersion, false);
 
                 var replacePath = Path.Combine(BaseDir, FENROBEX_DIRECTORY, CONFIGURATION_DIRECTORY_NAME);
                 // A null localVersion skips this deletion, since a comparison with null is false.
@@ -126,8 +126,7 @@ namespace FENROBEX.CopyFilesOnStartup
         /// </summary>
         public static void UpgradeNotExistsConfigurationsAndRemoveNotNeededConfigurations(string replacePath, string sourcePath, Version localServerVersion)
         {
-            // Passed by reference to every read, so the language indicator found in one file
-            // carries into the next read.
+            // Receives the reader's message of every read; each read overwrites it.
             string _langIndicator = null;
             Dictionary<Version, Dictionary<string, List<string>>> removeConfigurations = BuildConfigurationThatWeNeedeToRemove();
 
@@ -148,8 +147,8 @@ namespace FENROBEX.CopyFilesOnStartup
                             List<ConfigurationOfUnit> currentConfigurations;
                             using (var currentFileStream = new FileStream(currentConfillePath, FileMode.Open, FileAccess.Read))
                             {
-                                var defaultConfigurations = PQZxmlReader.BuildUnitConfiguration(defaultFileStream, ref _langIndicator);
-                                currentConfigurations = PQZxmlReader.BuildUnitConfiguration(currentFileStream, ref _langIndicator);
+                                var defaultConfigurations = PQZxmlReader.BuildUnitConfiguration(defaultFileStream, out _langIndicator);
+                                currentConfigurations = PQZxmlReader.BuildUnitConfiguration(currentFileStream, out _langIndicator);
 
 
 
@@ -404,7 +403,7 @@ namespace FENROBEX.CopyFilesOnStartup
         {
             try
             {
-                bool deleteExistsFiles = CopyFilesUtility.DeleteUserDirectoryIfRequired(appDataFENROBEXDirectory, CONFIGURATION_DIRECTORY_NAME, UPGRADE_SERVER_VERSION, localVersion);
+                bool deleteExistsFiles = CopyFilesUtility.DeleteUserDirectoryIfRequired(appDataFENROBEXDirectory, CONFIGURATION_DIRECTORY_NAME, UPGRADE_SERVER_VERSION, localVersion, false);
 
                 CopyFilesUtility.AddFilesThatNotExistsToAppData(mainAppDirectory, CONFIGURATION_DIRECTORY_NAME, deleteExistsFiles, DELETE_UNIT_PARAMETERS, localVersion);
 

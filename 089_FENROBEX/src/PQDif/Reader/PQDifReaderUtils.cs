@@ -7,10 +7,8 @@ using FENROBEX.PQDif.Common.Tags;
 using FENROBEX.PQDif.Common.Data;
 using FENROBEX.PQDif.Common.ID;
 using FENROBEX.PQDif.Common.PQDifBinary.Scalars;
-using FENROBEX.PQDif.Common.Exceptions;
 using FENROBEX.PQDif.Common.PQDifBinary;
 using FENROBEX.PQDif.Common.PQDifBinary.Vectors;
-using FENROBEX.Globalization;
 
 namespace FENROBEX.PQDif.Reader
 {

@@ -12,51 +12,51 @@ namespace FENROBEX.Data.Tasks.ExportDataTask.Enums
     {
         #region High resolution type
 
-        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_HighResolutionParams_HalfCycle", "Half Cycle"), ResolutionGroupAttribute(ResolutionTypeGroup.High)]
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_HighResolutionParams_HalfCycle", "Half Cycle"), ResolutionGroupAttribute(ResolutionTypeGroup.HighResolution)]
         HalfCycle,
-        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_HighResolutionParams_Cycle", "Cycle"), ResolutionGroupAttribute(ResolutionTypeGroup.High)]
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_HighResolutionParams_Cycle", "Cycle"), ResolutionGroupAttribute(ResolutionTypeGroup.HighResolution)]
         Cycle,
-        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_HighResolutionParams_IS50MS", "50 ms"), ResolutionGroupAttribute(ResolutionTypeGroup.High)]
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_HighResolutionParams_IS50MS", "50 ms"), ResolutionGroupAttribute(ResolutionTypeGroup.HighResolution)]
         IS50MS,
-        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_HighResolutionParams_Base10_12", "10/12 Cycles"), ResolutionGroupAttribute(ResolutionTypeGroup.High)]
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_HighResolutionParams_Base10_12", "10/12 Cycles"), ResolutionGroupAttribute(ResolutionTypeGroup.HighResolution)]
         Base10_12,
-        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS1SEC", "1 Second"), ResolutionGroupAttribute(ResolutionTypeGroup.High)]
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS1SEC", "1 Second"), ResolutionGroupAttribute(ResolutionTypeGroup.HighResolution)]
         OneSecond,
         /// <summary>
         /// Base150_180 and IS150180C share the same display text but sit in different groups, so
         /// their text alone cannot tell them apart.
         /// </summary>
-        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS150180", "150/180 Cycles"), ResolutionGroupAttribute(ResolutionTypeGroup.High)]
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS150180", "150/180 Cycles"), ResolutionGroupAttribute(ResolutionTypeGroup.HighResolution)]
         Base150_180,
 
         #endregion High resolution type
 
         #region Low resolution type
 
-        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS150180", "150/180 Cycles"), ResolutionGroupAttribute(ResolutionTypeGroup.Low)]
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS150180", "150/180 Cycles"), ResolutionGroupAttribute(ResolutionTypeGroup.LowResolution)]
         IS150180C,
-        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_LowResolutionParams_OneMinute", "1 Minute"), ResolutionGroupAttribute(ResolutionTypeGroup.Low)]
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_LowResolutionParams_OneMinute", "1 Minute"), ResolutionGroupAttribute(ResolutionTypeGroup.LowResolution)]
         OneMinute,
-        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_LowResolutionParams_FiveMinutes", "5 Minutes"), ResolutionGroupAttribute(ResolutionTypeGroup.Low)]
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_LowResolutionParams_FiveMinutes", "5 Minutes"), ResolutionGroupAttribute(ResolutionTypeGroup.LowResolution)]
         FiveMinutes,
-        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS10MIN", "10 Minutes"), ResolutionGroupAttribute(ResolutionTypeGroup.Low)]
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS10MIN", "10 Minutes"), ResolutionGroupAttribute(ResolutionTypeGroup.LowResolution)]
         TenMinutes,
-        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_LowResolutionParams_FifteenMinutes", "15 Minutes"), ResolutionGroupAttribute(ResolutionTypeGroup.Low)]
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_LowResolutionParams_FifteenMinutes", "15 Minutes"), ResolutionGroupAttribute(ResolutionTypeGroup.LowResolution)]
         FifteenMinutes,
-        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_LowResolutionParams_ThirtyMinutes", "30 Minutes"), ResolutionGroupAttribute(ResolutionTypeGroup.Low)]
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_LowResolutionParams_ThirtyMinutes", "30 Minutes"), ResolutionGroupAttribute(ResolutionTypeGroup.LowResolution)]
         ThirtyMinutes,
-        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS2HOUR", "2 Hours"), ResolutionGroupAttribute(ResolutionTypeGroup.Low)]
+        [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS2HOUR", "2 Hours"), ResolutionGroupAttribute(ResolutionTypeGroup.LowResolution)]
         IS2HOUR,
 
         #endregion Low resolution type
 
         #region Waveform resolution type
 
-        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_WaveformResolutionParams_64SamplePerCycle", "64 Samples Per Cycle"), ResolutionGroupAttribute(ResolutionTypeGroup.Waveform)]
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_WaveformResolutionParams_64SamplePerCycle", "64 Samples Per Cycle"), ResolutionGroupAttribute(ResolutionTypeGroup.WaveformResolution)]
         SamplePerCycle64,
-        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_WaveformResolutionParams_128SamplePerCycle", "128 Samples Per Cycle"), ResolutionGroupAttribute(ResolutionTypeGroup.Waveform)]
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_WaveformResolutionParams_128SamplePerCycle", "128 Samples Per Cycle"), ResolutionGroupAttribute(ResolutionTypeGroup.WaveformResolution)]
         SamplePerCycle128,
-        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_WaveformResolutionParams_1024SamplePerCycle", "1024 Samples Per Cycle"), ResolutionGroupAttribute(ResolutionTypeGroup.Waveform)]
+        [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_WaveformResolutionParams_1024SamplePerCycle", "1024 Samples Per Cycle"), ResolutionGroupAttribute(ResolutionTypeGroup.WaveformResolution)]
         SamplePerCycle1024,
 
         #endregion Waveform resolution type

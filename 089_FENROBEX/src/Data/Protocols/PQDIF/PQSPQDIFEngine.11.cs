@@ -3,45 +3,28 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Xml.Serialization;
-using It.Translator.ExIm;
 using FENROBEX.CommonTask;
 
 namespace FENROBEX.Data.Protocols.PQDIF
 {
     using FENROBEX.Data.Common.Values;
-    using FENROBEX.Data.Common.Values.ValueMapperUnit;
     using FENROBEX.Data.Configurations;
     using FENROBEX.Data.Configurations.Enums;
     using FENROBEX.Data.Events;
     using FENROBEX.Data.Events.Enums;
-    using FENROBEX.Data.Logger;
     using FENROBEX.Data.RecordsContainer;
     using FENROBEX.Data.RecordsContainer.Records;
     using FENROBEX.Data.Tasks;
     using FENROBEX.Data.Measurements;
     using FENROBEX.Data.Measurements.CustomParameter;
-    using FENROBEX.Data.Protocols.PQDif;
     using FENROBEX.Data.Measurements.StandardParameter;
-    using FENROBEX.Data.MediaSessions;
-    using FENROBEX.Data.SystemFrequency;
-    using FENROBEX.Data.PQView.Pinpoint;
     using FENROBEX.PQDif;
-    using FENROBEX.Data.ExceptionData;
-    using FENROBEX.Data.PQView;
-    using FENROBEX.Data.Transform;
     using FENROBEX.PQDif.Common.ID;
     using FENROBEX.PQDif.Common.Public;
     using TelroLor;
-    using It.Common.DataBeans;
     using MathNet.Numerics;
     using FENROBEX.Data.Measurements.Enums;
-    using EPRI.PQView.IEC.GenericClasses.GenericData;
-    using IEC.Common;
-    using FENROBEX.Data.RecordsContainer.Records.Media.FlagsData;
-    using FENROBEX.CommonTask.Flags;
-    using FENROBEX.Data.Common.Description;
     using FENROBEX.Data.Common.Enums;
-    using static FENROBEX.Data.Common.Enums.EnterpriseServiceCommonEnums;
 
 
     /// <summary>
@@ -573,7 +556,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
         /// <param name="compPoint">component point</param>
         /// <param name="Record">The pqdif record to write</param>
         ///<param name="log">log</param>
-        private void WritePqdifRecordToStream(ExportDataTask.ComponentMeasurementPoint compPoint, PQDIFRecord Record, out List<string> log)
+        private void WritePqdifRecordToStream(Tasks.ExportDataTask.ComponentMeasurementPoint compPoint, PQDIFRecord Record, out List<string> log)
         {
             List<string> logGet = new List<string>();
             // A writer exists only for component points registered in _pqdifWriterPerComponent.

@@ -1,18 +1,13 @@
 using MathNet.Numerics;
 using FENROBEX.Data.Binary.Chunks;
-using FENROBEX.Data.Binary.Chunks.AveragingChunk;
 using FENROBEX.Data.Binary.Chunks.Data;
 using FENROBEX.Data.Binary.Chunks.Data.Channels;
 using FENROBEX.Data.Binary.Chunks.Data.Channels.HarmonicAverage;
-using FENROBEX.Data.Binary.Chunks.Data.Channels.PhasorRms;
 using FENROBEX.Data.Binary.Chunks.Data.Channels.SimpleAnalogue;
-using FENROBEX.Data.Binary.Chunks.Data.channels.SimpleUni;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.ResponseData;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.FileProcess;
@@ -22,7 +17,6 @@ using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Protocols;
 using FENROBEX.Data.Protocols.PQDIF; 
-using FENROBEX.Data.Protocols.PQZ;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.PQDif.Common.ID;
@@ -30,8 +24,6 @@ using FENROBEX.PQDif.Common.Public;
 using FENROBEX.PQDIFEngine.Common.Data;
 using FENROBEX.PQDIFEngine.Common.Enum;
 using FENROBEX.PQDIFEngine.Common.Public;
-using FENROBEX.PQDIFEngine.PQDIFItems.Common;
-using FENROBEX.PQDIFEngine.PQDIFToPQZTranslator.ProcessState.Items.ConversionTasks;
 using TelroLor;
 using System;
 using System.Collections.Generic;
@@ -461,7 +453,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                             if (cd.Phase == PhaseID.ID_PHASE_BN || cd.Phase == PhaseID.ID_PHASE_CN)
                                             {
                                                 mpv.MeasurementParameter = new ChannelMeasurementParameter(1, FENROBEX.Data.Measurements.Enums.Group.Ua, mpv.MeasurementParameter.SyncInterval, FENROBEX.Data.Measurements.Enums.CalculationBase.BasedOnChannel,
-                                                    mpv.MeasurementParameter.Quantity, AvgCalculationType.Mean);
+                                                    mpv.MeasurementParameter.Quantity, AvgCalculationType.Arithmetic);
 
                                                 if (cd.Phase == PhaseID.ID_PHASE_BN)
                                                 {
@@ -477,7 +469,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                                         if (item.ChannelDefinition.Phase == PhaseID.ID_PHASE_AN)
                                                         {
                                                             item.ParameterAndValue.First().MeasurementParameter = new ChannelMeasurementParameter(1, FENROBEX.Data.Measurements.Enums.Group.Ua, mpv.MeasurementParameter.SyncInterval, FENROBEX.Data.Measurements.Enums.CalculationBase.BasedOnChannel,
-                                                                mpv.MeasurementParameter.Quantity, AvgCalculationType.Mean);
+                                                                mpv.MeasurementParameter.Quantity, AvgCalculationType.Arithmetic);
                                                             recordInfo.Parameters.Add(item.ParameterAndValue.First().MeasurementParameter);
                                                         }
                                                     }

@@ -4,31 +4,18 @@ using System.Linq;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.PQDif.Common.ID;
-using FENROBEX.PQDif.Common.ID.Annex;
 using FENROBEX.PQDif.Common.Public;
 using FENROBEX.PQDIFEngine.Common.Public;
 using TelroLor;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Data.EngineCore;
-using FENROBEX.Data.Measurements.MeasurementDataProvider;
 using FENROBEX.Data.Common;
 using FENROBEX.Common;
-using FENROBEX.PQZ_XML;
-using FENROBEX.PQZ_XML.Common;
 using FENROBEX.Translator;
-using FENROBEX.Translator.MeasurementContainer;
-using FENROBEX.Translator.PQZ;
-using FENROBEX.CommonTask.CommonLogger;
-using FENROBEX.Translator.FENROBEX_FFT;
-using FENROBEX.Translator.ObservationSeriesToBaseRecord;
 using FENROBEX.PQDif;
-using FENROBEX.PQDif.Common.ID.Annex.FormulaComponent;
-using CIDOOMLib;
 using MathNet.Numerics;
 using System.Numerics;
 using MathNet.Numerics.LinearAlgebra.Double;
-using FENROBEX.PQDif.IO;
 
 namespace FENROBEX.Data.Protocols.PQDIF
 {

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using FENROBEX.CommonTask.Public;
 using System.Linq;
-using FENROBEX.PQDif.XML.PQDFF;
-using FENROBEX.PQDif.XML.PQBF;
-using FENROBEX.PQDif.Public.Access;
 using FENROBEX.Data;
 using FENROBEX.PQDif.Common.Public;
 using FENROBEX.PQDif.Common.ID;
@@ -14,30 +10,12 @@ using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements.Enums;
 using System.Text.RegularExpressions;
-using FENROBEX.Translator.Public;
-using FENROBEX.PQZ_XML.PQZ.Measurements.Parameters;
 
 namespace FENROBEX.Data.Protocols.PQDIF
 {
-    public class PQSPQDIFEngine
+    public partial class PQSPQDIFEngine
     {
-        #region const
-
-        private const double DEFAULT_NOMINAL_FREQUENCY = 50;
-        private const string PQUBE_NAME = "PQube";
-        private const string QUALITROL_NAME = "Qualitrol";
-        private const int MIN_NUMBER_FOR_SAMPLE_WAVEFORM = 50;
-        private const int MIN_NUM_OF_SAMPLES_IN_CYCLE = 10;
-
-        #endregion
-
-        #region class members
-
-        /// <summary>
-        /// params counter to build custom group name
-        /// </summary>
-        private int _customParamsCounter = 0;
-        #endregion
+        // The constants and _customParamsCounter this piece repeated are declared once, in PQSPQDIFEngine.cs.
 
         #region Get values from Series
 

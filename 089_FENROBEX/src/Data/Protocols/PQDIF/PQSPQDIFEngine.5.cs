@@ -1,39 +1,16 @@
-using FENROBEX.Data.Common.Calculations;
-using FENROBEX.Data.Common.Helpers;
-using FENROBEX.Data.Common.Header;
-using FENROBEX.Data.Common.Logger;
-using FENROBEX.Data.Common.Threading.Tasks;
-using FENROBEX.Data.Common.Threading.Tasks.Exceptions;
-using FENROBEX.Data.Common.Time;
 using FENROBEX.Data.Common.Units;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.Common;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.Aggregated;
-using FENROBEX.Data.Measurements.Helpers;
-using FENROBEX.Data.Measurements.Custom;
 using FENROBEX.Data.Measurements.CustomParameter;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Measurements.NonAggregated;
-using FENROBEX.Data.Measurements.Parameters;
-using FENROBEX.Data.Measurements.WaveformParameter;
 using FENROBEX.Data.Protocols;
 using FENROBEX.Data.Protocols.PQDIF;
-using FENROBEX.Data.Records;
-using FENROBEX.Data.Records.Configurations;
-using FENROBEX.Data.Records.LogicalFormats;
-using FENROBEX.Data.Results;
-using FENROBEX.Data.Results.DataRecords;
-using FENROBEX.Data.Results.Headers;
 using FENROBEX.PQDif.Common.ID;
 using FENROBEX.PQDif.Common.Public;
-using FENROBEX.PQZ.XML;
-using FENROBEX.TelroLor;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static FENROBEX.PQDif.Common.ID.StandardDefinedGuids;
 
 namespace FENROBEX.Data.Protocols.PQDIF
 {

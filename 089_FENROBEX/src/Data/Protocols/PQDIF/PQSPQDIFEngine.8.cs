@@ -1,4 +1,3 @@
-using FENROBEX.Data.Common.CompMessage;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
@@ -12,7 +11,6 @@ using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.PQDif.Common;
 using FENROBEX.PQDif.Common.ID;
 using FENROBEX.PQDif.Common.Public;
-using FENROBEX.PQDif.Common.Utils;
 using FENROBEX.PQZxml;
 using TelroLor;
 using System;

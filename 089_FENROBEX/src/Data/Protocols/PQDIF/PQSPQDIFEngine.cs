@@ -6,24 +6,14 @@ using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.Configurations.SystemElectricalMapping;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.RecordsContainer.SampleValues;
 using FENROBEX.Data.Tasks;
 using System.IO;
 using FENROBEX.PQDif;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Utilities;
-using FENROBEX.Data.Measurements.MeasurementChannels;
-using FENROBEX.Data.Measurements.MeasurementsConfiguration;
-using FENROBEX.Data.Measurements.Containers;
-using FENROBEX.Data.Validations.Records;
-using PQSZTimeFormat;
-using FENROBEX.Data.Protocols.Daq25TaskClassObjects;
 using MathNet.Numerics.IntegralTransforms;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Data.Tasks.ModbusAlarmTask;
 using FENROBEX.Data.Events;
-using FENROBEX.Data.Events.Sags;
 using MathNet.Numerics;
 using FENROBEX.PQDif.Common.Public;
 using FENROBEX.PQZxml;
@@ -55,7 +45,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
 
         private const int MIN_CHANNEL_INSTANCE_VECTORS = 2;
 
-        private const AvgCalculationType AVG_CALC_TYPE = AvgCalculationType.Average;
+        private const AvgCalculationType AVG_CALC_TYPE = AvgCalculationType.Arithmetic;
 
         private const double THRESHOLD_SIZE = 0.04;
 

@@ -4,8 +4,6 @@ using TelroLor;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Binary.Chunks.Data;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Binary.Chunks.FetchAndInsert;
-using FENROBEX.Data.Binary.Chunks.Insert;
 namespace FENROBEX.PQDIFEngine.Common.Public
 {
     public class PQDIFOneChannelInstanceWithInfo

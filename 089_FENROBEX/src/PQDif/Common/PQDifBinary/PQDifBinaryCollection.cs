@@ -233,7 +233,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary
             return byteres.ToArray();
         }
 
-        public Common.Data.RecordType DataType
+        public Common.RecordType DataType
         {
             get
             {

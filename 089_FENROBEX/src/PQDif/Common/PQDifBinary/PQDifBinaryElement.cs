@@ -19,7 +19,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary
         protected const int SCALAR_SIZE = 8;
         public const int ELEMENT_HEADER_SIZE = 28;
         protected byte[] _RecordTag;
-        protected Data.RecordType _RecType;
+        protected Common.RecordType _RecType;
         protected ID.PhysicalDataType _PhysicalType;
         protected bool _IsEmbeded = false;
         protected Guid _ElementGuid;
@@ -40,7 +40,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary
         /// <param name="recType">Record Type</param>
         /// <param name="phType">Physical Type</param>
         /// <param name="isEmbeded">is the data embeded in the record or outside the record</param>
-        public PQDifBinaryElement(Guid recTag, Data.RecordType recType, ID.PhysicalDataType phType, bool isEmbeded)
+        public PQDifBinaryElement(Guid recTag, Common.RecordType recType, ID.PhysicalDataType phType, bool isEmbeded = false)
         {
             // The tag is kept both as bytes for writing and as a Guid for tag lookups in the
             // observation search.
@@ -119,7 +119,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary
             }
         }
 
-        public Data.RecordType RecordType
+        public Common.RecordType RecordType
         {
             get { return _RecType; }
         }
@@ -253,7 +253,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary
         }
 
 
-        string Data.IPQDIFData.ToString()
+        public override string ToString()
         {
             return string.Format("Tag {0} ,Type {1} ,Phys. Type {2} DataSize {3} Link {4}", _RecordTag,
               _RecType, _PhysicalType, _ElementSize, _ElementLink);
@@ -314,7 +314,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary
             return bytes.ToArray();
         }
 
-        public Common.Data.RecordType DataType
+        public Common.RecordType DataType
         {
             get { return _RecType; }
         }

@@ -88,7 +88,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary
             if (_Compressed)
             {
                 Trace.TraceInformation("Start to compress data.Original size is {0}", data.Length);
-                data = ZLibWrapperPQDIF.Compress(data);
+                data = ZLibWrapper.Compress(data);
                 Trace.TraceInformation("Finished to compress data.Compressed size is {0}", data.Length);
                 PQDifUtils.Calculate(data);
                 _RecordHeader.DataSize = data.Length;
@@ -114,7 +114,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary
                 byte[] data = new byte[item.DataSize];
                 if (_Compressed)
                 {
-                    data = ZLibWrapperPQDIF.Compress(item.ToByteArray());
+                    data = ZLibWrapper.Compress(item.ToByteArray());
                 }
                 else
                 {

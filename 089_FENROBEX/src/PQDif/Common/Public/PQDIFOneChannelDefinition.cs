@@ -3,7 +3,6 @@ using FENROBEX.PQDif.Common.ID;
 using FENROBEX.PQDif.Common.PQDifBinary;
 using FENROBEX.PQDif.Common.PQDifBinary.Scalars;
 using FENROBEX.PQDif.Common.Tags;
-using FENROBEX.CommonTask.UI;
 
 
 namespace FENROBEX.PQDif.Common.Public

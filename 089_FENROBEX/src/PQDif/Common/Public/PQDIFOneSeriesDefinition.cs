@@ -3,7 +3,6 @@ using FENROBEX.PQDif.Common.PQDifBinary;
 using FENROBEX.PQDif.Common.Tags;
 using FENROBEX.Data.Measurements;
 using System;
-using FENROBEX.CommonTask.UI;
 
 
 namespace FENROBEX.PQDif.Common.Public

@@ -87,7 +87,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Vectors
         /// Return data type
         /// </summary>
         /// <returns></returns>
-        public override Common.Data.RecordType DataType
+        public override Common.RecordType DataType
         {
             get { return RecordType.Vector; }
         }
@@ -107,7 +107,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Vectors
 
             foreach (var item in _values)
             {
-                FENROBEXValue<byte> tmpVal = new FENROBEXValue<byte>(item, FENROBEXType.Byte);
+                FENROBEXValue<byte> tmpVal = new FENROBEXValue<byte>(item, FENROBEXType.UINT1);
                 lsVal.Add(tmpVal);
             }
 

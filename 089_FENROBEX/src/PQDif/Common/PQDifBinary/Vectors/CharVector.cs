@@ -36,7 +36,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Vectors
 
             foreach (var item in _values)
             {
-                FENROBEXValue<char> tmpVal = new FENROBEXValue<char>(item, FENROBEXType.Char);
+                FENROBEXValue<char> tmpVal = new FENROBEXValue<char>(item, FENROBEXType.INT1);
                 lsVal.Add(tmpVal);
             }
 

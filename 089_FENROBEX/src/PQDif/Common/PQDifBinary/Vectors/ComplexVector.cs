@@ -85,7 +85,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Vectors
 
         public override RecordType DataType
         {
-            get { return Data.RecordType.Vector; }
+            get { return Common.RecordType.Vector; }
         }
 
         public override PhysicalDataType PhysicalDataType

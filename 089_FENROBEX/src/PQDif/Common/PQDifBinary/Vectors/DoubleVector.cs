@@ -46,7 +46,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Vectors
             var LC = new List<BaseValue>();
             foreach (var item in _values)
             {
-                FENROBEXValue<double> bv = new FENROBEXValue<double>(item, FENROBEXType.PQDouble);
+                FENROBEXValue<double> bv = new FENROBEXValue<double>(item, FENROBEXType.REAL8);
                 LC.Add(bv);
             }
 

@@ -63,7 +63,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Vectors
             var LC = new List<BaseValue>();
             foreach (var item in _values)
             {
-                FENROBEXValue<float> bv = new FENROBEXValue<float>(item, FENROBEXType.PQFloat);
+                FENROBEXValue<float> bv = new FENROBEXValue<float>(item, FENROBEXType.REAL4);
                 LC.Add(bv);
             }
 

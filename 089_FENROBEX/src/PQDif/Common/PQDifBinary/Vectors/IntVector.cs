@@ -106,7 +106,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Vectors
             var LC = new List<BaseValue>();
             foreach (var item in _values)
             {
-                FENROBEXValue<int> bv = new FENROBEXValue<int>(item, FENROBEXType.PQInt);
+                FENROBEXValue<int> bv = new FENROBEXValue<int>(item, FENROBEXType.INT4);
                 LC.Add(bv);
             }
 

@@ -99,7 +99,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Vectors
             foreach (var item in _values)
             {
                 // Elements are tagged INT16U even though they are signed shorts.
-                FENROBEXValue<short> bv = new FENROBEXValue<short>(item,FENROBEXType.INT16U);
+                FENROBEXValue<short> bv = new FENROBEXValue<short>(item,FENROBEXType.UINT2);
                 LC.Add(bv);
             }
 

@@ -103,7 +103,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Vectors
             foreach (var item in _values)
             {
                 // Elements are tagged INT32U.
-                FENROBEXValue<UInt32> bv = new FENROBEXValue<UInt32>(item, FENROBEXType.INT32U);
+                FENROBEXValue<UInt32> bv = new FENROBEXValue<UInt32>(item, FENROBEXType.UINT4);
                 LC.Add(bv);
             }
 

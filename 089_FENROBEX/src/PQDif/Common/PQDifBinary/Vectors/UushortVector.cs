@@ -109,7 +109,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Vectors
             foreach (var item in _values)
             {
                 // Each element becomes a generic value tagged INT16U.
-                FENROBEXValue<ushort> bv = new FENROBEXValue<ushort>(item, FENROBEXType.INT16U);
+                FENROBEXValue<ushort> bv = new FENROBEXValue<ushort>(item, FENROBEXType.UINT2);
                 LC.Add(bv);
             }
 

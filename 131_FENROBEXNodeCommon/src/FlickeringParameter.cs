@@ -132,9 +132,9 @@ namespace FENROBEX.Node.Common
                 }
                 switch (_Type)
                 {
-                    case FlickeringType.LongDuration:
+                    case FlickeringType.PLT:
                         return _EventTime.Subtract(new TimeSpan(2, 0, 0));
-                    case FlickeringType.ShortDuration:
+                    case FlickeringType.PST:
                         return _EventTime.Subtract(new TimeSpan(0, 10, 0));
                     default:
                         throw new NotSupportedException("Unknwon flickering type: " + _Type);

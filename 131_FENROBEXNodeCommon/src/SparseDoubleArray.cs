@@ -196,7 +196,7 @@ namespace FENROBEX.Node.Common
         public static double[] MergeValues(double[] Data1, double[] Data2, CodesAttribute Att)
         {
             // An average needs weights, so without durations only Min and Max are allowed.
-            if (Att == CodesAttribute.Avr)
+            if (Att == CodesAttribute.Avg)
             {
                 throw new ArgumentException("Avarage must supply duration");
             }
@@ -253,7 +253,7 @@ namespace FENROBEX.Node.Common
                     {
                         case CodesAttribute.Max: V.Add(Math.Max(Values1[i1], Values2[i2])); break;
                         case CodesAttribute.Min: V.Add(Math.Min(Values1[i1], Values2[i2])); break;
-                        case CodesAttribute.Avr:
+                        case CodesAttribute.Avg:
                             // Duration-weighted mean. Example: 10 over 60 s and 20 over 120 s
                             // gives 3000 / 180 = 16.67. With both durations 0 the result is NaN,
                             // which then packs as a run marker.

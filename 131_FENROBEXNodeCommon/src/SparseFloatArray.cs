@@ -177,7 +177,7 @@ namespace FENROBEX.Node.Common
 
         public static float[] MergeValues(float[] Data1, float[] Data2, CodesAttribute Att)
         {
-            if (Att == CodesAttribute.Average)
+            if (Att == CodesAttribute.Avg)
             {
                 throw new ArgumentException("Avarage must supply duration");
             }
@@ -234,7 +234,7 @@ namespace FENROBEX.Node.Common
                         case CodesAttribute.Min:
                             vs.Add(Math.Min(Val1[i], Val2[j]));
                             break;
-                        case CodesAttribute.Average:
+                        case CodesAttribute.Avg:
                             // If both durations are zero, this divides by zero and gives NaN. The
                             // two-argument overload prevents that case for Average.
                             temp = (float)(((double)Val1[i] * Duration1 + (double)Val2[j] * Duration2) / (Duration1 + Duration2));

@@ -31,6 +31,7 @@ namespace FENROBEX.Server.Common
             Bulgarian,
             ChineseTraditional,
             Portuguese,
+            OriginalDebug,
             Custom=9000
         }
 

@@ -2,9 +2,7 @@ namespace FENROBEX.Node.Common.Data
 {
 	using System;
 	
-	using FENROBEX.Server.Common.PQCompression;
 	using FENROBEX.Server.Common.PQZIP;
-	using FENROBEX.Server.Common.PQData;
 	
 	public class PQZIPDirectoryInfo
     {

@@ -11,7 +11,7 @@ using FENROBEX.Data.Binary.Chunks.Data.Channels.HarmonicAverage;
 using System.Linq;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Server.Common.Data.Enums;
-using FENROBEX.PQZIPToPQZConverter.Enums;
+using FENROBEX.Server.Common.Data.Enums;
 
 namespace FENROBEX.PQZIP
 {

@@ -3,19 +3,13 @@ using System.Collections.Generic;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data;
-using FENROBEX.Utils;
-using FENROBEX.PQZIP.Records.Data;
 using FENROBEX.PQZIP;
 using FENROBEX.Data.BinaryAPI;
 using FENROBEX.PQZIP.Records;
 using System.Linq;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.PQZIPToPQZConverter.Server.Common.Data.Records;
-using FENROBEX.Data.RecordsContainer.Records.Votages;
-using FENROBEX.PQZIPToPQZConverter.Server.Common.Data;
 using System.Collections;
-using FENROBEX.Data.inputs.Binary.Chunks;
-using FENROBEX.PQZIPToPQZConverter.Server.Common;
+using FENROBEX.Server.Common;
 using System.Runtime.InteropServices;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Extensions;
@@ -231,24 +225,24 @@ namespace FENROBEX.PQZIP
 		/// <summary>
 		/// Unlisted parameters map to TagConfigEnum.None rather than throwing.
 		/// </summary>
-		private TagConfigEnum ConvertSignalParamToTagType(PQZIPToPQZConverter.Enums.BinaryParameter param)
+		private TagConfigEnum ConvertSignalParamToTagType(FENROBEX.Server.Common.Data.Enums.BinaryParameter param)
 		{
 			switch (param)
 			{
-				case PQZIPToPQZConverter.Enums.BinaryParameter.V1: return TagConfigEnum.Va;
-				case PQZIPToPQZConverter.Enums.BinaryParameter.V2: return TagConfigEnum.Vb;
-				case PQZIPToPQZConverter.Enums.BinaryParameter.V3: return TagConfigEnum.Vc;
-				case PQZIPToPQZConverter.Enums.BinaryParameter.VN: return TagConfigEnum.Vn;
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.V1: return TagConfigEnum.Va;
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.V2: return TagConfigEnum.Vb;
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.V3: return TagConfigEnum.Vc;
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.VN: return TagConfigEnum.Vn;
 
-				case PQZIPToPQZConverter.Enums.BinaryParameter.I1: return TagConfigEnum.Ia;
-				case PQZIPToPQZConverter.Enums.BinaryParameter.I2: return TagConfigEnum.Ib;
-				case PQZIPToPQZConverter.Enums.BinaryParameter.I3: return TagConfigEnum.Ic;
-				case PQZIPToPQZConverter.Enums.BinaryParameter.IN: return TagConfigEnum.In;
-				case PQZIPToPQZConverter.Enums.BinaryParameter.I5: return TagConfigEnum.Iab;//Not Supported Now so use iab... such as in PQZConverter
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.I1: return TagConfigEnum.Ia;
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.I2: return TagConfigEnum.Ib;
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.I3: return TagConfigEnum.Ic;
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.IN: return TagConfigEnum.In;
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.I5: return TagConfigEnum.Iab;//Not Supported Now so use iab... such as in PQZConverter
 
-				case PQZIPToPQZConverter.Enums.BinaryParameter.V5: return TagConfigEnum.Vab;
-				case PQZIPToPQZConverter.Enums.BinaryParameter.Vdc: return TagConfigEnum.Vdc;
-				case PQZIPToPQZConverter.Enums.BinaryParameter.Frequency: return TagConfigEnum.Freq;
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.V5: return TagConfigEnum.Vab;
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.Vdc: return TagConfigEnum.Vdc;
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.Frequency: return TagConfigEnum.Freq;
 			}
 			return TagConfigEnum.None;
 		}

@@ -1,15 +1,6 @@
-using LabelRec = FENROBEX.PQZIP.Records.LabelRecord;
 using InfoRec = FENROBEX.PQZIP.Records.InfoRecord;
-using MonitoringRec = FENROBEX.PQZIP.Records.MonitoringRecord;
-using AnalogRec = FENROBEX.PQZIP.Records.AnalogRecord;
-using DigitalRec = FENROBEX.PQZIP.Records.DigitalRecord;
-using WaveformRec = FENROBEX.PQZIP.Records.WaveformRecord;
-using WaveformDataRec = FENROBEX.PQZIP.Records.WaveformRecord.WaveformDataRecord;
-using EnergyInfoRec = FENROBEX.PQZIP.Records.EnergyInfoRecord;
 using EnergyEventRec = FENROBEX.PQZIP.Records.EnergyEventRecord;
 using PQEvntRec = FENROBEX.PQZIP.Records.PQEventRecord;
-using RawRec = FENROBEX.PQZIP.Records.RawDataRecord;
-using PhasorRec = FENROBEX.PQZIP.Records.PhasorRecord;
 using EventRec = FENROBEX.PQZIP.Records.EventRecord;
 using NetworkFeederMeasurementParameter = FENROBEX.Data.Measurements.StandardParameter.NetworkFeederMeasurementParameter;
 using FENROBEXType = FENROBEX.Data.Configurations.Enums.FENROBEXType;
@@ -29,14 +20,10 @@ using FENROBEX.Compression;
 using System.Runtime.CompilerServices;
 using MPQS = FENROBEX.Data.Measurements;
 using PQZipEnum = FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations;
-using FENROBEX.Server.Common.Data.Measurements;
 using FENROBEX.Server.Common.Data.Event;
 using FENROBEX.PQZIP.Records;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Configurations.Security;
-using FENROBEX.PQZIP.Extensions;
 using FENROBEX.Translator;
-using FENROBEX.PQZIP.Utils;
 using TelroLor;
 
 namespace FENROBEX.PQZIP

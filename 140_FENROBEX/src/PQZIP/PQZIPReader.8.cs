@@ -17,16 +17,14 @@ using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Node.Common.Data;
 using FENROBEX.Node.Common.Data.Enums;
-using FENROBEX.Node.Common.Data.Exceptions;
 using FENROBEX.PQZIP.Exceptions;
 using FENROBEX.PQZIP.Records;
 using FENROBEX.PQZIP.Records.EventRecords;
 using FENROBEX.PQZIP.SignalDescriptors;
-using FENROBEX.PQZIPToPQZConverter.Enums;
 using FENROBEX.Server.Common.Data.Enums;
-using FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations;
+using FENROBEX.Server.Common.Data.Enums;
+using static FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations;
 using FENROBEX.Server.Common.Node.PQZIP;
-using FENROBEX.Translator.PQZIP;
 using TelroLor;
 /// <summary>
 /// Provides a reader for the FENROBEX PQZIP file format.

@@ -12,66 +12,66 @@ namespace FENROBEX.PQZIP
 		/// map to Frequency, so the two are not distinguishable afterwards. Any unlisted code
 		/// throws rather than being skipped.
 		/// </summary>
-		private FENROBEX.PQZIPToPQZConverter.Enums.BinaryParameter GetBinaryParameter( SignalParameterCodes.ParameterCode Code ) 
+		private FENROBEX.Server.Common.Data.Enums.BinaryParameter GetBinaryParameter( SignalParameterCodes.ParameterCode Code ) 
 		{
 			switch( Code ) 
 			{
 				case SignalParameterCodes.ParameterCode.HarmonicsWaveV1 : 
-					return FENROBEX.PQZIPToPQZConverter.Enums.BinaryParameter.V1;
+					return FENROBEX.Server.Common.Data.Enums.BinaryParameter.V1;
 
 				case SignalParameterCodes.ParameterCode.HarmonicsWaveV2 : 
-					return FENROBEX.PQZIPToPQZConverter.Enums.BinaryParameter.V2;
+					return FENROBEX.Server.Common.Data.Enums.BinaryParameter.V2;
 
 				case SignalParameterCodes.ParameterCode.HarmonicsWaveV3 : 
-					return FENROBEX.PQZIPToPQZConverter.Enums.BinaryParameter.V3;
+					return FENROBEX.Server.Common.Data.Enums.BinaryParameter.V3;
 
 				case SignalParameterCodes.ParameterCode.HarmonicsWaveVN : 
-					return FENROBEX.PQZIPToPQZConverter.Enums.BinaryParameter.VN;
+					return FENROBEX.Server.Common.Data.Enums.BinaryParameter.VN;
 
 				case SignalParameterCodes.ParameterCode.HarmonicsWaveV5 : 
-					return FENROBEX.PQZIPToPQZConverter.Enums.BinaryParameter.V5;
+					return FENROBEX.Server.Common.Data.Enums.BinaryParameter.V5;
 
 				case SignalParameterCodes.ParameterCode.HarmonicsWaveI1 : 
-					return FENROBEX.PQZIPToPQZConverter.Enums.BinaryParameter.I1;
+					return FENROBEX.Server.Common.Data.Enums.BinaryParameter.I1;
 
 				case SignalParameterCodes.ParameterCode.HarmonicsWaveI2 : 
-					return FENROBEX.PQZIPToPQZConverter.Enums.BinaryParameter.I2;
+					return FENROBEX.Server.Common.Data.Enums.BinaryParameter.I2;
 
 				case SignalParameterCodes.ParameterCode.HarmonicsWaveI3 : 
-					return FENROBEX.PQZIPToPQZConverter.Enums.BinaryParameter.I3;
+					return FENROBEX.Server.Common.Data.Enums.BinaryParameter.I3;
 
 				case SignalParameterCodes.ParameterCode.HarmonicsWaveIN : 
-					return FENROBEX.PQZIPToPQZConverter.Enums.BinaryParameter.IN;
+					return FENROBEX.Server.Common.Data.Enums.BinaryParameter.IN;
 
 				case SignalParameterCodes.ParameterCode.HarmonicsWaveI5 : 
-					return FENROBEX.PQZIPToPQZConverter.Enums.BinaryParameter.I5;
+					return FENROBEX.Server.Common.Data.Enums.BinaryParameter.I5;
 
 				case SignalParameterCodes.ParameterCode.Frequency : 
-					return FENROBEX.PQZIPToPQZConverter.Enums.BinaryParameter.Frequency;
+					return FENROBEX.Server.Common.Data.Enums.BinaryParameter.Frequency;
 
 				case SignalParameterCodes.ParameterCode.DigitalInput : 
-					return FENROBEX.PQZIPToPQZConverter.Enums.BinaryParameter.IODigitalInput;
+					return FENROBEX.Server.Common.Data.Enums.BinaryParameter.IODigitalInput;
 
 				case SignalParameterCodes.ParameterCode.DSPTimer : 
-					return FENROBEX.PQZIPToPQZConverter.Enums.BinaryParameter.Frequency ;
+					return FENROBEX.Server.Common.Data.Enums.BinaryParameter.Frequency ;
 
 				case SignalParameterCodes.ParameterCode.DigitalOutput : 
-					return FENROBEX.PQZIPToPQZConverter.Enums.BinaryParameter.IODigitalOutput;
+					return FENROBEX.Server.Common.Data.Enums.BinaryParameter.IODigitalOutput;
 
 				case SignalParameterCodes.ParameterCode.AnalogInput : 
-					return FENROBEX.PQZIPToPQZConverter.Enums.BinaryParameter.IOAnalogInput;
+					return FENROBEX.Server.Common.Data.Enums.BinaryParameter.IOAnalogInput;
 
 				case SignalParameterCodes.ParameterCode.AnalogOuput : 
-					return FENROBEX.PQZIPToPQZConverter.Enums.BinaryParameter.IOAnalogOutput;
+					return FENROBEX.Server.Common.Data.Enums.BinaryParameter.IOAnalogOutput;
 
 				case SignalParameterCodes.ParameterCode.Relay : 
-					return FENROBEX.PQZIPToPQZConverter.Enums.BinaryParameter.IORelay;
+					return FENROBEX.Server.Common.Data.Enums.BinaryParameter.IORelay;
 
 				case SignalParameterCodes.ParameterCode.UserValues : 
-					return FENROBEX.PQZIPToPQZConverter.Enums.BinaryParameter.UserValues ;
+					return FENROBEX.Server.Common.Data.Enums.BinaryParameter.UserValues ;
 
 				case SignalParameterCodes.ParameterCode.Vdc : 
-					return FENROBEX.PQZIPToPQZConverter.Enums.BinaryParameter.Vdc ;
+					return FENROBEX.Server.Common.Data.Enums.BinaryParameter.Vdc ;
 
 				default : 
 					throw new FENROBEX.PQZIP.Exceptions.InvalidPQZIPFormatException( "Signal Parameter code is unknown, code: " + Code.ToString() ); 

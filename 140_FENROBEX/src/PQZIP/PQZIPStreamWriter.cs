@@ -121,7 +121,7 @@ namespace FENROBEX.PQZIP
 
                 // Every DataRecord is written even when its configuration differs from the one
                 // already in the file.
-                WriteDataRecord(dataRecord, PQZIPEnumerations.PQZIPRecordType.SignalRecord);
+                WriteDataRecord(dataRecord, PQZIPEnumerations.PQZIPRecordType.Data2);
             }
             else if (record is EventRecord)
             {
@@ -326,7 +326,7 @@ namespace FENROBEX.PQZIP
 
         private void WriteInfoRecord(InfoRecord infoRecord)
         {
-            PQZIPEnumerations.DescriptorType[] descTypes = infoRecord.DescriptorTypes;
+            ICollection<BinaryParameter> descTypes = infoRecord.DescriptorTypes;
             List<SignalDescriptor> signalHeaderList = infoRecord.SignalDescriptorsHeaders;
 
             // compute RecordLength (32BIT LONG)
@@ -543,7 +543,7 @@ namespace FENROBEX.PQZIP
                             if (ioDigitalSignal != null)
                             {
                                 int length = 0;
-                                byte[] bytedata = ioDigitalSignal.GenerateOriginalData(out length);
+                                byte[] bytedata = ioDigitalSignal.GenerateOriginalData();
                                 originalData = bytedata.ToArray();
                                 _UncompressedTotalLength += originalData.Length;
                             }
@@ -622,7 +622,7 @@ namespace FENROBEX.PQZIP
 
             WritePQZIPbyte((byte)recordType);
 
-            if (recordType == PQZIPEnumerations.PQZIPRecordType.SignalRecord)
+            if (recordType == PQZIPEnumerations.PQZIPRecordType.Data2)
             {
                 // 39 covers the signal-record fields written below (2 + 8 + 8 + 8 + 8 + 1 + 4 for
                 // this length field), plus the typed payload.

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using FENROBEX.Logger;
-using FENROBEX.Server.Common.ManagementMethods;
 
 namespace FENROBEX.Server.Common.Jobs
 {
@@ -198,8 +197,8 @@ namespace FENROBEX.Server.Common.Jobs
 
             // Every status change is logged before handlers run, including the switch to Canceling
             // made inside the Status getter.
-            this.Logger.Report(LogType.SD_INFO, "Job " + _ComponentPhysicalName + " status has changed to " + _Status.ToString()
-                               , SolsaVelLog.TagList(LogTag.LogicTag), "system");
+            this.Logger.Report(LogType.Info, "Job " + _ComponentPhysicalName + " status has changed to " + _Status.ToString()
+                               , SolsaVelLog.TagList(LogTag.Task), "system");
 
             if (eStatusChanged != null)
             {
@@ -369,7 +368,7 @@ namespace FENROBEX.Server.Common.Jobs
         protected virtual void HandleOutOfMemoryException(OutOfMemoryException OOM)
         {
             _HasError = true;
-            this.Logger.Report(LogType.ERROR, "Job ran out of memory", SolsaVelLog.TagList(LogTag.LogicTag), OOM, "system");
+            this.Logger.Report(LogType.Error, "Job ran out of memory", SolsaVelLog.TagList(LogTag.Task), OOM, "system");
             // Rethrown so Execute's finally still marks Done and the caller sees the exception.
             throw OOM;
         }
@@ -415,8 +414,8 @@ namespace FENROBEX.Server.Common.Jobs
         /// </summary>
         public void Interrupt()
         {
-            this.Logger.Report(LogType.WARNING, "Job " + _ComponentPhysicalName + " was manually interrupted"
-                               , SolsaVelLog.TagList(LogTag.LogicTag), "system");
+            this.Logger.Report(LogType.Warning, "Job " + _ComponentPhysicalName + " was manually interrupted"
+                               , SolsaVelLog.TagList(LogTag.Task), "system");
             // This only sets the flag. OnExecute must check it to stop, and reading Status then
             // switches to Canceling. The field is volatile so the worker thread sees the change.
             this._IsCanceled = true;
@@ -514,7 +513,7 @@ namespace FENROBEX.Server.Common.Jobs
                 // one notification is raised.
                 if (this.IsCanceled && this._Status != JobStatus.Canceling)
                 {
-                    this._Logger.Report(LogType.INFORMATION, "User Canceld Job " + _JobName, SolsaVelLog.TagList(LogTag.LogicTag), "system");
+                    this._Logger.Report(LogType.Info, "User Canceld Job " + _JobName, SolsaVelLog.TagList(LogTag.Task), "system");
                     this._IsCanceled = true;
                     this._Status = JobStatus.Canceling;
                     this.NotifyStatusChanged();

@@ -279,7 +279,7 @@ namespace FENROBEX.Server.Common.PQZIP
 
                 foreach (string key in _DirectoryCollection.Keys)
                 {
-                    int index = FENROBEX.Server.Common.PQZipUtils.GetIndexFromDirectory(key);
+                    int index = PQZipUtils.GetIndexFromDirectory(key);
                     // Using >= means a later key wins a tie. Since max_index starts at 0, any
                     // folder whose index is 0 or more is picked.
                     if (index >= max_index)
@@ -574,7 +574,7 @@ namespace FENROBEX.Server.Common.PQZIP
                 }
                 else
                 {
-                    TimeSpan result = FENROBEX.Server.Common.PQZipUtils.GetIntersection(info.CreationDate, info.EndDate, StartTime, EndTime);
+                    TimeSpan result = PQZipUtils.GetIntersection(info.CreationDate, info.EndDate, StartTime, EndTime);
                     if (result > TimeSpan.Zero)
                     {
                         dirs.Add(info.Name, info);
@@ -795,8 +795,8 @@ namespace FENROBEX.Server.Common.PQZIP
 
                 if (xCreationDate == yCreationDate)
                 {
-                    int x_indexNumber = FENROBEX.Server.Common.PQZipUtils.GetIndexFromFile(File1);
-                    int y_indexNumber = FENROBEX.Server.Common.PQZipUtils.GetIndexFromFile(File2);
+                    int x_indexNumber = PQZipUtils.GetIndexFromFile(File1);
+                    int y_indexNumber = PQZipUtils.GetIndexFromFile(File2);
                     int val = x_indexNumber - y_indexNumber;
 
                     // Catch the case where they are having troubles
@@ -917,7 +917,7 @@ namespace FENROBEX.Server.Common.PQZIP
             string directory_key = string.Empty;
             foreach (string key in dirs.Keys)
             {
-                int index = FENROBEX.Server.Common.PQZipUtils.GetIndexFromFile(key);
+                int index = PQZipUtils.GetIndexFromFile(key);
                 if (index >= max_index)
                 {
                     max_index = index;

@@ -107,5 +107,14 @@ namespace FENROBEX.Server.Common.Parallel
         {
             return x.Priority - y.Priority;
         }
+
+        /// <summary>
+        /// Priority levels: a smaller number runs first, and a waiting task above Normal is moved
+        /// back toward Normal by the queue.
+        /// </summary>
+        public static class PQTask_Priority
+        {
+            public const int Normal = 0;
+        }
     }
 }

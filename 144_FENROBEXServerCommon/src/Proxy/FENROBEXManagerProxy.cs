@@ -501,7 +501,7 @@ namespace FENROBEX.Server.Common.Proxy
       System.ServiceModel.Channels.Binding sb = null;
       try
       {
-        Configuration appConfig = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+        System.Configuration.Configuration appConfig = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
         var Bindings = System.ServiceModel.Configuration.ServiceModelSectionGroup.GetSectionGroup(appConfig);
 
         switch (Bind)

@@ -8,18 +8,10 @@ using FENROBEX.Server.Common.Node;
 using FENROBEX.Server.Common.RequestResponse.Node;
 using FENROBEX.Server.Common.RequestResponse;
 using FENROBEX.Server.Common.RequestResponse.Common;
-using FENROBEX.Server.Common.SOE;
 using FENROBEX.Server.Common.RequestResponse.FENROBEXRequestGroup;
 using FENROBEX.Server.Common.RequestResponse.FENROBEXResponseGroup;
 using FENROBEX.Server.Common.Data.Event;
-using FENROBEX.Server.Common.KnowledgeBase;
-using FENROBEX.Server.Common.KnowledgeBase.Classes;
-using FENROBEX.Server.Common.SOE.BinaryStreams;
-using FENROBEX.Server.Common.Data.Digital.Event;
 using FENROBEX.Server.Common.Security;
-using FENROBEX.Server.Common.DataCalculationService;
-using FENROBEX.Server.Common.Node.Module;
-using FENROBEX.Server.Common.SOE.DataStreams;
 
 
 namespace FENROBEX.Server.Common.Proxy

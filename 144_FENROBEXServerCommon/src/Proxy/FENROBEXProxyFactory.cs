@@ -1,7 +1,6 @@
 using System;
 
 using FENROBEX.Server.Common.SolsaVel;
-using FENROBEX.Server.Base.FENROBEXProxy;
 namespace FENROBEX.Server.Common.Proxy
 {
     public class FENROBEXProxyFactory

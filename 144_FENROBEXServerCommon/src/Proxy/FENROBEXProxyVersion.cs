@@ -17,7 +17,7 @@ using FENROBEX.Server.Common.SolsaVel;
 using FENROBEX.Server.Common.RequestResponse.FENROBEXRequestGroup;
 using FENROBEX.Server.Common.RequestResponse.FENROBEXResponseGroup;
 using FENROBEX.Server.Common.Proxy;
-using FENROBEX.Server.Common.Data.Definitions.DataTypes;
+using SecurityMode = FENROBEX.Server.Common.Security.SecurityMode;
 
 namespace FENROBEX.Server.Common.Proxy
 {
@@ -78,7 +78,7 @@ namespace FENROBEX.Server.Common.Proxy
         {
             Binding RetVal = null;
 
-            Configuration FENROBEXConfiguration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            System.Configuration.Configuration FENROBEXConfiguration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
             ServiceModelSectionGroup ServiceModelGroup = ServiceModelSectionGroup.GetSectionGroup(FENROBEXConfiguration);
 
             switch (Bind)

@@ -10,7 +10,6 @@ using FENROBEX.Server.Common.RequestResponse.FENROBEXRequestGroup;
 using FENROBEX.Server.Common.RequestResponse;
 using FENROBEX.Server.Common.RequestResponse.FENROBEXResponseGroup;
 using FENROBEX.Server.Common.Security;
-using FENROBEX.Server.Common.Server.System;
 
 namespace FENROBEX.Server.Common.Proxy
 {

@@ -305,7 +305,7 @@ namespace FENROBEX.Server.Common.Reports
                     _Is64BitPath = true;
 
                     System.Diagnostics.Trace.WriteLine("FENROBEX - Found reports in path: " + fileInfo.Directory.FullName);
-                    _Log.Report(LogType.INFO_LOG, "Found reports in path:" + fileInfo.Directory.FullName, "system");
+                    _Log.Report(LogType.Info, "Found reports in path:" + fileInfo.Directory.FullName, "system");
 
                 }
                 catch (Exception ex)
@@ -313,7 +313,7 @@ namespace FENROBEX.Server.Common.Reports
                     System.Diagnostics.Trace.WriteLine("FENROBEX - Could not find reports. Received exception: " + ex.Message);
                     // If the second path lookup threw before fileInfo was set, fileInfo.Directory
                     // throws here and that escapes the constructor.
-                    _Log.Report(LogType.ERROR_LOG, "Could not find reports in path:" + fileInfo.Directory.FullName, SolsaVelLog.TagList(LogTag.TRACE), ex, "system");
+                    _Log.Report(LogType.Error, "Could not find reports in path:" + fileInfo.Directory.FullName, ex, "system");
                 }
 
             }
@@ -360,7 +360,7 @@ namespace FENROBEX.Server.Common.Reports
                 }
                 catch (Exception ex)
                 {
-                    Log.Report(LogType.ERROR_LOG, "Failed to parse reports path string", SolsaVelLog.TagList(LogTag.TRACE), ex, "system");
+                    Log.Report(LogType.Error, "Failed to parse reports path string", ex, "system");
                     System.Diagnostics.Trace.WriteLine("Failed to parse reports path string", ex.Message);
                 }
                 
@@ -372,7 +372,7 @@ namespace FENROBEX.Server.Common.Reports
                         return strArg;
                     }
 
-                    Log.Report(LogType.ERROR_LOG, "Reports dll could not find in the specific directory " + strArg, SolsaVelLog.TagList(LogTag.TRACE), "system");
+                    Log.Report(LogType.Error, "Reports dll could not find in the specific directory " + strArg, "system");
                     System.Diagnostics.Trace.WriteLine("Reports dll could not find in the specific directory " + strArg);
                 }
 
@@ -421,7 +421,7 @@ namespace FENROBEX.Server.Common.Reports
                 }
 
                 System.Diagnostics.Trace.WriteLine("FENROBEX - Could not get Investigator path.");
-                Log.Report(LogType.ERROR_LOG, "FENROBEX - Could not get Investigator path.", "system");
+                Log.Report(LogType.Error, "FENROBEX - Could not get Investigator path.", "system");
             }
             catch (Exception exception2)
             {

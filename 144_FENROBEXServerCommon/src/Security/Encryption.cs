@@ -27,7 +27,7 @@ namespace FENROBEX.Server.Common.Security
             }
             catch (global::System.Security.Cryptography.CryptographicException ex)
             {
-                _Log.Report(FENROBEX.Logger.LogType.Error, "Failed to create CryptoProvider.", FENROBEX.Logger.SolsaVelLog.TagList(FENROBEX.Logger.LogTag.DataProcessing), ex);
+                _Log.Report(FENROBEX.Logger.LogType.Error, "Failed to create CryptoProvider.", FENROBEX.Logger.SolsaVelLog.TagList(FENROBEX.Logger.LogTag.Security), ex);
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using FENROBEX.Server.Common.Data;
-using FENROBEX.Server.Common.IDAL.Records;
 using ENUM = FENROBEX.Server.Common.Data.Enums;
 
 namespace FENROBEX.Node.Common.Data.FromStorage

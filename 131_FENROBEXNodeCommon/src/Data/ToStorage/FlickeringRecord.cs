@@ -77,9 +77,9 @@ namespace FENROBEX.Node.Common.Data.ToStorage
                 {
                     switch (_Type)
                     {
-                        case FlickeringType.Night:
+                        case FlickeringType.PLT:
                             return _EndTime - new TimeSpan(2, 0, 0).Ticks;
-                        case FlickeringType.Day:
+                        case FlickeringType.PST:
                             return _EndTime - new TimeSpan(0, 10, 0).Ticks;
                         default:
                             throw new NotSupportedException("Unknwon flickering type: " + _Type.ToString());

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using FENROBEX.Server.Common.Data.Enums;
 using FENROBEX.Node.Common.Data;
 using FENROBEX.PQZIP.SignalDescriptors;
-using FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations;
+using static FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations;
 using System.Linq;
 
 namespace FENROBEX.PQZIP.Records
@@ -242,7 +242,7 @@ namespace FENROBEX.PQZIP.Records
             _BinaryData.Add(Parameter, Sig);
             // Both frequency and waveform carry the cycle count. If both are added, the one added
             // last decides it.
-            if (Parameter == BinaryParameter.LfFrequency || Parameter == BinaryParameter.LfWaveform)
+            if (Parameter == BinaryParameter.Frequency || Parameter == BinaryParameter.LfWaveform)
             {
                 _NumberOfCycles = Sig.NumberOfCycles;
             }
@@ -262,11 +262,11 @@ namespace FENROBEX.PQZIP.Records
         {
             // The frequency signal is needed to turn cycle numbers into time. It must also be
             // duration-adjusted, or the computed start and end times would be wrong.
-            if (!_BinaryData.ContainsKey(BinaryParameter.LfFrequency))
+            if (!_BinaryData.ContainsKey(BinaryParameter.Frequency))
             {
-                throw new PQBinaryRecord.BinaryParameterMissingException(BinaryParameter.LfFrequency);
+                throw new PQBinaryRecord.BinaryParameterMissingException(BinaryParameter.Frequency);
             }
-            if (!((BinaryFrequencySignal)_BinaryData[BinaryParameter.LfFrequency]).IsDurationAdjusted)
+            if (!((BinaryFrequencySignal)_BinaryData[BinaryParameter.Frequency]).IsDurationAdjusted)
             {
                 throw new PQBinaryRecord.FrequenctSignalNotAdjustedException();
             }
@@ -289,14 +289,14 @@ namespace FENROBEX.PQZIP.Records
                 StartDurationTicksOffset = 0;
             else
             {
-                var temp = (_BinaryData[BinaryParameter.LfFrequency].Clone(1, StartCycle - 1) as BinaryFrequencySignal);
+                var temp = (_BinaryData[BinaryParameter.Frequency].Clone(1, StartCycle - 1) as BinaryFrequencySignal);
                 StartDurationTicksOffset = temp.DurationInTicks();
             }
             Clone._StartTimeTicks = (_StartTimeTicks + StartDurationTicksOffset);
 
             // The end is derived from the clone's own frequency signal, not from this record's
             // end. It therefore covers exactly the NumberOfCycles cycles that were cut out.
-            var durationTicks = ((BinaryFrequencySignal)Clone._BinaryData[BinaryParameter.LfFrequency]).DurationInTicks();
+            var durationTicks = ((BinaryFrequencySignal)Clone._BinaryData[BinaryParameter.Frequency]).DurationInTicks();
             Clone._EndTimeTicks = (Clone._StartTimeTicks + durationTicks);
             // Nominal, sync time and the time offsets are not copied, so the clone keeps their
             // defaults.
@@ -428,7 +428,7 @@ namespace FENROBEX.PQZIP.Records
 
                         if (Lf1Current != null)
                         {
-                            ((HarmonicDescriptor)packet).DescType = DescriptorType.Harmonic;
+                            ((HarmonicDescriptor)packet).DescType = DescriptorType.Harmonics;
                             // The type, code and harmonic count go into the total only. Nominal,
                             // multiplier and tolerance go into both the total and the remainder.
                             descriptorsLengthInBytes += HarmonicDescriptor.DESCRIPTOR_TYPE_LENGTH;
@@ -469,7 +469,7 @@ namespace FENROBEX.PQZIP.Records
 
                         if (Lf1Voltage != null)
                         {
-                            ((HarmonicDescriptor)packet).DescType = DescriptorType.Harmonic;
+                            ((HarmonicDescriptor)packet).DescType = DescriptorType.Harmonics;
                             descriptorsLengthInBytes += HarmonicDescriptor.DESCRIPTOR_TYPE_LENGTH;
 
                             ((HarmonicDescriptor)packet).ParameterCode = 9004;
@@ -506,7 +506,7 @@ namespace FENROBEX.PQZIP.Records
 
                         if (Lf1CurrentFundamental != null)
                         {
-                            ((HarmonicDescriptor)packet).DescType = DescriptorType.Harmonic;
+                            ((HarmonicDescriptor)packet).DescType = DescriptorType.Harmonics;
                             descriptorsLengthInBytes += HarmonicDescriptor.DESCRIPTOR_TYPE_LENGTH;
 
                             ((HarmonicDescriptor)packet).ParameterCode = 9005;
@@ -543,7 +543,7 @@ namespace FENROBEX.PQZIP.Records
 
                         if (Lf1VoltageFundamental != null)
                         {
-                            ((HarmonicDescriptor)packet).DescType = DescriptorType.Harmonic;
+                            ((HarmonicDescriptor)packet).DescType = DescriptorType.Harmonics;
                             descriptorsLengthInBytes += HarmonicDescriptor.DESCRIPTOR_TYPE_LENGTH;
 
                             ((HarmonicDescriptor)packet).ParameterCode = 9009;
@@ -580,7 +580,7 @@ namespace FENROBEX.PQZIP.Records
 
                         if (Lf1ResidualCurrent != null)
                         {
-                            ((HarmonicDescriptor)packet).DescType = DescriptorType.Harmonic;
+                            ((HarmonicDescriptor)packet).DescType = DescriptorType.Harmonics;
                             descriptorsLengthInBytes += HarmonicDescriptor.DESCRIPTOR_TYPE_LENGTH;
 
                             ((HarmonicDescriptor)packet).ParameterCode = 9015;
@@ -617,7 +617,7 @@ namespace FENROBEX.PQZIP.Records
 
                         if (Lf1ResidualVoltage != null)
                         {
-                            ((HarmonicDescriptor)packet).DescType = DescriptorType.Harmonic;
+                            ((HarmonicDescriptor)packet).DescType = DescriptorType.Harmonics;
                             descriptorsLengthInBytes += HarmonicDescriptor.DESCRIPTOR_TYPE_LENGTH;
 
                             ((HarmonicDescriptor)packet).ParameterCode = 9000;
@@ -654,7 +654,7 @@ namespace FENROBEX.PQZIP.Records
 
                         if (Lf1PositiveSequenceCurrent != null)
                         {
-                            ((HarmonicDescriptor)packet).DescType = DescriptorType.Harmonic;
+                            ((HarmonicDescriptor)packet).DescType = DescriptorType.Harmonics;
                             descriptorsLengthInBytes += HarmonicDescriptor.DESCRIPTOR_TYPE_LENGTH;
 
                             ((HarmonicDescriptor)packet).ParameterCode = 9001;
@@ -691,7 +691,7 @@ namespace FENROBEX.PQZIP.Records
 
                         if (Lf1PositiveSequenceVoltage != null)
                         {
-                            ((HarmonicDescriptor)packet).DescType = DescriptorType.Harmonic;
+                            ((HarmonicDescriptor)packet).DescType = DescriptorType.Harmonics;
                             descriptorsLengthInBytes += HarmonicDescriptor.DESCRIPTOR_TYPE_LENGTH;
 
                             ((HarmonicDescriptor)packet).ParameterCode = 9002;
@@ -728,7 +728,7 @@ namespace FENROBEX.PQZIP.Records
 
                         if (Lf1ZeroSequenceCurrent != null)
                         {
-                            ((HarmonicDescriptor)packet).DescType = DescriptorType.Harmonic;
+                            ((HarmonicDescriptor)packet).DescType = DescriptorType.Harmonics;
                             descriptorsLengthInBytes += HarmonicDescriptor.DESCRIPTOR_TYPE_LENGTH;
 
                             ((HarmonicDescriptor)packet).ParameterCode = 9012;
@@ -757,7 +757,7 @@ namespace FENROBEX.PQZIP.Records
                         }
                         packet.Paramater = param;
                         break;
-                    case BinaryParameter.LfFrequency:
+                    case BinaryParameter.Frequency:
                         // The frequency descriptor has no multiplier or harmonic count. Its
                         // nominal is not read from the signal; it comes from the signal's average.
                         packet = new FrequencyDescriptor();
@@ -813,7 +813,7 @@ namespace FENROBEX.PQZIP.Records
                             if (LfDigitalIO.Channels.Count == 0)
                                 continue;
 
-                            ((DigitalIOAndRelayDescriptor)packet).DescType = DescriptorType.BinaryInput;
+                            ((DigitalIOAndRelayDescriptor)packet).DescType = DescriptorType.DigitalInput;
                             descriptorsLengthInBytes += DigitalIOAndRelayDescriptor.DESCRIPTOR_TYPE_LENGTH;
 
                             ((DigitalIOAndRelayDescriptor)packet).ParameterCode = 6001;
@@ -849,7 +849,7 @@ namespace FENROBEX.PQZIP.Records
                             if (LfInputRelays.Channels.Count == 0)
                                 continue;
 
-                            ((DigitalIOAndRelayDescriptor)packet).DescType = DescriptorType.BinaryInput;
+                            ((DigitalIOAndRelayDescriptor)packet).DescType = DescriptorType.DigitalInput;
                             descriptorsLengthInBytes += DigitalIOAndRelayDescriptor.DESCRIPTOR_TYPE_LENGTH;
 
                             ((DigitalIOAndRelayDescriptor)packet).ParameterCode = 6003;
@@ -884,7 +884,7 @@ namespace FENROBEX.PQZIP.Records
                             if (TriggerEventFlagsFlags.Channels.Count == 0)
                                 continue;
 
-                            ((DigitalIOAndRelayDescriptor)packet).DescType = DescriptorType.BinaryInput;
+                            ((DigitalIOAndRelayDescriptor)packet).DescType = DescriptorType.DigitalInput;
                             descriptorsLengthInBytes += DigitalIOAndRelayDescriptor.DESCRIPTOR_TYPE_LENGTH;
 
                             ((DigitalIOAndRelayDescriptor)packet).ParameterCode = 6004;
@@ -921,8 +921,8 @@ namespace FENROBEX.PQZIP.Records
                             if (triggerOccurences.Channels.Count == 0)
                                 continue;
 
-                            packet.SignalType = SignalBaseType.SimpleParameter;
-                            ((SimpleParameterDescriptor)packet).DescType = DescriptorType.SimpleParameter;
+                            packet.SignalType = SignalBaseType.SimpleParameters;
+                            ((SimpleParameterDescriptor)packet).DescType = DescriptorType.SimpleParameters;
 
                             descriptorsLengthInBytes += SimpleParameterDescriptor.DESCRIPTOR_TYPE_LENGTH;
 
@@ -990,8 +990,8 @@ namespace FENROBEX.PQZIP.Records
                             if (eventFlags.Channels.Count == 0)
                                 continue;
 
-                            packet.SignalType = SignalBaseType.SimpleParameter;
-                            ((SimpleParameterDescriptor)packet).DescType = DescriptorType.SimpleParameter;
+                            packet.SignalType = SignalBaseType.SimpleParameters;
+                            ((SimpleParameterDescriptor)packet).DescType = DescriptorType.SimpleParameters;
 
                             descriptorsLengthInBytes += SimpleParameterDescriptor.DESCRIPTOR_TYPE_LENGTH;
 
@@ -1054,8 +1054,8 @@ namespace FENROBEX.PQZIP.Records
                             if (AlarmFlagsFlags.Channels.Count == 0)
                                 continue;
 
-                            packet.SignalType = SignalBaseType.SimpleParameter;
-                            ((SimpleParameterDescriptor)packet).DescType = DescriptorType.SimpleParameter;
+                            packet.SignalType = SignalBaseType.SimpleParameters;
+                            ((SimpleParameterDescriptor)packet).DescType = DescriptorType.SimpleParameters;
 
                             descriptorsLengthInBytes += SimpleParameterDescriptor.DESCRIPTOR_TYPE_LENGTH;
 
@@ -1122,8 +1122,8 @@ namespace FENROBEX.PQZIP.Records
                             if (AlarmOccurrencesFlags.Channels.Count == 0)
                                 continue;
 
-                            packet.SignalType = SignalBaseType.SimpleParameter;
-                            ((SimpleParameterDescriptor)packet).DescType = DescriptorType.SimpleParameter;
+                            packet.SignalType = SignalBaseType.SimpleParameters;
+                            ((SimpleParameterDescriptor)packet).DescType = DescriptorType.SimpleParameters;
 
                             descriptorsLengthInBytes += SimpleParameterDescriptor.DESCRIPTOR_TYPE_LENGTH;
 

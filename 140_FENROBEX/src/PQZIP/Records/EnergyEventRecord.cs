@@ -102,22 +102,22 @@ namespace FENROBEX.PQZIP.Records
 
             // A type missing from the record leaves its field at the default zero, not NaN,
             // because this constructor does not set NaN first.
-            if (record.ValueExists(EnergyType.WattsIn))
-                _Kw_in = record.GetValues(EnergyType.WattsIn)[index];
+            if (record.ValueExists(EnergyType.kw_in))
+                _Kw_in = record.GetValues(EnergyType.kw_in)[index];
 
-            if (record.ValueExists(EnergyType.WattsOut))
-                _Kw_out = record.GetValues(EnergyType.WattsOut)[index];
+            if (record.ValueExists(EnergyType.kw_out))
+                _Kw_out = record.GetValues(EnergyType.kw_out)[index];
 
-            if (record.ValueExists(EnergyType.VA))
-                _KVA = record.GetValues(EnergyType.VA)[index];
+            if (record.ValueExists(EnergyType.kVA))
+                _KVA = record.GetValues(EnergyType.kVA)[index];
 
             // VAIn and VAOut feed the KVAr fields, so these names follow the code and not the
             // enum.
-            if (record.ValueExists(EnergyType.VAIn))
-                _KVAr_in = record.GetValues(EnergyType.VAIn)[index];
+            if (record.ValueExists(EnergyType.kVAr_in))
+                _KVAr_in = record.GetValues(EnergyType.kVAr_in)[index];
 
-            if (record.ValueExists(EnergyType.VAOut))
-                _KVAr_out = record.GetValues(EnergyType.VAOut)[index];
+            if (record.ValueExists(EnergyType.kVAr_out))
+                _KVAr_out = record.GetValues(EnergyType.kVAr_out)[index];
         }
 
     }

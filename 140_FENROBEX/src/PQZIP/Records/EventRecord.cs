@@ -61,6 +61,7 @@ namespace FENROBEX.PQZIP.Records
         /// Does not set RecordType or the times; callers fill StartTime and EndTime afterwards.
         /// </summary>
         public EventRecord(EventCode code)
+            : this()
         {
             _EventCode = code;
         }
@@ -70,6 +71,7 @@ namespace FENROBEX.PQZIP.Records
         /// indexer.
         /// </summary>
         public EventRecord(FENROBEX.Server.Common.Data.FromStorage.EventRecord events, int eventIndex)
+            : this()
         {
             _RawEventData = events[eventIndex];
             _EventCode = events[eventIndex].Code;

@@ -121,7 +121,7 @@ namespace FENROBEX.PQZIP.Records
             {
                 foreach (SignalDescriptor sd in _SignalDescriptorsHeaders)
                 {
-                    if (sd is DigitalIOAndRelayDescriptor && sd.Paramater == BinaryParameter.DigtialInput)
+                    if (sd is DigitalIOAndRelayDescriptor && sd.Paramater == BinaryParameter.IODigitalInput)
                     {
                         ushort numOfChanbels = ((DigitalIOAndRelayDescriptor)sd).NumberOfDigitalInputChannels;
                         return GetBitMaValue(numOfChanbels);
@@ -141,7 +141,7 @@ namespace FENROBEX.PQZIP.Records
             {
                 foreach (SignalDescriptor sd in _SignalDescriptorsHeaders)
                 {
-                    if (sd is DigitalIOAndRelayDescriptor && sd.Paramater == BinaryParameter.DigitalOutput)
+                    if (sd is DigitalIOAndRelayDescriptor && sd.Paramater == BinaryParameter.IODigitalOutput)
                     {
                         ushort numOfChanbels = ((DigitalIOAndRelayDescriptor)sd).NumberOfDigitalInputChannels;
                         return GetBitMaValue(numOfChanbels);
@@ -160,7 +160,7 @@ namespace FENROBEX.PQZIP.Records
             {
                 foreach (SignalDescriptor sd in _SignalDescriptorsHeaders)
                 {
-                    if (sd is DigitalIOAndRelayDescriptor && sd.Paramater == BinaryParameter.Relay)
+                    if (sd is DigitalIOAndRelayDescriptor && sd.Paramater == BinaryParameter.IORelay)
                     {
                         ushort numOfChanbels = ((DigitalIOAndRelayDescriptor)sd).NumberOfDigitalInputChannels;
                         return GetBitMaValue(numOfChanbels);
@@ -180,7 +180,7 @@ namespace FENROBEX.PQZIP.Records
             {
                 foreach (SignalDescriptor sd in _SignalDescriptorsHeaders)
                 {
-                    if (sd is SimpleParameterDescriptor && sd.Paramater == BinaryParameter.Analoginput)
+                    if (sd is SimpleParameterDescriptor && sd.Paramater == BinaryParameter.IOAnalogInput)
                     {
                         ushort numOfChanbels = ((SimpleParameterDescriptor)sd).NumberOfParameters;
                         return GetBitMaValue(numOfChanbels); 
@@ -196,7 +196,7 @@ namespace FENROBEX.PQZIP.Records
             {
                 foreach (SignalDescriptor sd in _SignalDescriptorsHeaders)
                 {
-                    if (sd is SimpleParameterDescriptor && sd.Paramater == BinaryParameter.AnalogOutput)
+                    if (sd is SimpleParameterDescriptor && sd.Paramater == BinaryParameter.IOAnalogOutput)
                     {
                         ushort numOfChanbels = ((SimpleParameterDescriptor)sd).NumberOfParameters;
                         return GetBitMaValue(numOfChanbels); 
@@ -386,9 +386,9 @@ namespace FENROBEX.PQZIP.Records
             // A digital input entry is decompressed only if it is a BinaryIODigitalSignal. The
             // channel map becomes null when that entry is missing or has another type, so callers
             // must check it for null.
-            if (parameters.ContainsKey(BinaryParameter.DigtialInput))
+            if (parameters.ContainsKey(BinaryParameter.IODigitalInput))
             {
-                BinaryIODigitalSignal binDiginalTal = parameters[BinaryParameter.DigtialInput] as BinaryIODigitalSignal;
+                BinaryIODigitalSignal binDiginalTal = parameters[BinaryParameter.IODigitalInput] as BinaryIODigitalSignal;
                 if (binDiginalTal != null)
                     binDiginalTal.UnCompress(false);
                 if (binDiginalTal == null)
@@ -399,7 +399,7 @@ namespace FENROBEX.PQZIP.Records
             else
                 _IOChannelDescriptors = null;
 
-            _ComporessionType = CompressionType.None;
+            _ComporessionType = CompressionType.Uncompressed;
         }
 
         /// <summary>

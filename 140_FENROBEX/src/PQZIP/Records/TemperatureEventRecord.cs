@@ -57,17 +57,17 @@ namespace FENROBEX.PQZIP.Records
             _EndTime = tempRec.Time[index];
             // A parameter missing from the record leaves that field at 0, not NaN, unlike the 511
             // setters.
-            if (tempRec.Contains(TemperatureParameter.TemperatureInternalDSP))
+            if (tempRec.Contains(TemperatureParameter.InternalDSP))
             {
-                _DSP = tempRec.GetValues(TemperatureParameter.TemperatureInternalDSP)[index];
+                _DSP = tempRec.GetValues(TemperatureParameter.InternalDSP)[index];
             }
-            if (tempRec.Contains(TemperatureParameter.TemperatureInternalPSU))
+            if (tempRec.Contains(TemperatureParameter.InternalPSU))
             {
-                _PSU = tempRec.GetValues(TemperatureParameter.TemperatureInternalPSU)[index];
+                _PSU = tempRec.GetValues(TemperatureParameter.InternalPSU)[index];
             }
-            if (tempRec.Contains(TemperatureParameter.TemperatureExternal))
+            if (tempRec.Contains(TemperatureParameter.External))
             {
-                _ExternalTemperature = tempRec.GetValues(TemperatureParameter.TemperatureExternal)[index];
+                _ExternalTemperature = tempRec.GetValues(TemperatureParameter.External)[index];
             }
         }
         #endregion

@@ -10,6 +10,8 @@ namespace FENROBEX.PQZIP.SignalDescriptors
     /// </summary>
     class DigitalIOAndRelayDescriptor : SignalDescriptor
     {
+        public const byte DIGITAL_IO_INPUT_CHANNELS_LENGTH = 1;
+
         /// <summary>
         /// Created in the constructor so Channels, Contains and the indexer never see a null
         /// dictionary.

@@ -2,6 +2,9 @@ namespace FENROBEX.PQZIP.SignalDescriptors
 {
     class FrequencyDescriptor : SignalDescriptor
     {
+        public const byte NOMINAL_LENGTH = 4;
+        public const byte TOLERANCE_LENGTH = 4;
+
         public float Nominal;
         public float Tolerance;
         /// <summary>

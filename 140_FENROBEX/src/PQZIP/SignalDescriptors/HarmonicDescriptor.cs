@@ -8,6 +8,11 @@ namespace FENROBEX.PQZIP.SignalDescriptors
 {
     class HarmonicDescriptor : SignalDescriptor
     {
+        public const byte NUMBER_OF_HARMONICS_LENGTH = 1;
+        public const byte NOMINAL_LENGTH = 4;
+        public const byte MULTIPLIER_LENGTH = 4;
+        public const byte TOLERANCE_LENGTH = 4;
+
         public int NumberOfHarmonics;
         public float Nominal;
         public float Multiplier;
@@ -22,10 +27,10 @@ namespace FENROBEX.PQZIP.SignalDescriptors
             {
                 switch (Paramater)
                 {
-                    case BinaryParameter.VoltageA:
-                    case BinaryParameter.VoltageB:
-                    case BinaryParameter.VoltageC:
-                    case BinaryParameter.VoltageN:
+                    case BinaryParameter.V1:
+                    case BinaryParameter.V2:
+                    case BinaryParameter.V3:
+                    case BinaryParameter.VN:
                         return true;
                     default:
                         return false;
@@ -38,11 +43,11 @@ namespace FENROBEX.PQZIP.SignalDescriptors
             {
                 switch (Paramater)
                 {
-                    case BinaryParameter.CurrentA:
-                    case BinaryParameter.CurrentB:
-                    case BinaryParameter.CurrentC:
-                    case BinaryParameter.CurrentN:
-                    case BinaryParameter.CurrentGround:
+                    case BinaryParameter.I1:
+                    case BinaryParameter.I2:
+                    case BinaryParameter.I3:
+                    case BinaryParameter.IN:
+                    case BinaryParameter.I5:
                         return true;
                     default:
                         return false;
@@ -59,20 +64,20 @@ namespace FENROBEX.PQZIP.SignalDescriptors
             {
                 switch (Paramater)
                 {
-                    case BinaryParameter.VoltageA:
-                    case BinaryParameter.CurrentA:
-                        return CodesPhase.A;
-                    case BinaryParameter.VoltageB:
-                    case BinaryParameter.CurrentB:
-                        return CodesPhase.B;
-                    case BinaryParameter.VoltageC:
-                    case BinaryParameter.CurrentC:
-                        return CodesPhase.C;
-                    case BinaryParameter.VoltageN:
-                    case BinaryParameter.CurrentN:
-                        return CodesPhase.N;
-                    case BinaryParameter.CurrentGround:
-                        return CodesPhase.G;
+                    case BinaryParameter.V1:
+                    case BinaryParameter.I1:
+                        return CodesPhase.L1;
+                    case BinaryParameter.V2:
+                    case BinaryParameter.I2:
+                        return CodesPhase.L2;
+                    case BinaryParameter.V3:
+                    case BinaryParameter.I3:
+                        return CodesPhase.L3;
+                    case BinaryParameter.VN:
+                    case BinaryParameter.IN:
+                        return CodesPhase.LN;
+                    case BinaryParameter.I5:
+                        return CodesPhase.L5;
                     default:
                         throw new NotSupportedException("Unknown Phase");
                 }

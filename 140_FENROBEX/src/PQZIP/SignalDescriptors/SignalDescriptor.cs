@@ -8,6 +8,10 @@ namespace FENROBEX.PQZIP.SignalDescriptors
     /// </summary>
     public class SignalDescriptor
     {
+        public const byte DESCRIPTOR_TYPE_LENGTH = 1;
+        public const byte PARAMETER_CODE_LENGTH = 2;
+        public const byte LENGTH_OF_REMAINDER_OF_DESCRIPTOR_LENGTH = 1;
+
         public BinaryParameter Paramater;
         public PQZIPEnumerations.DescriptorType DescType;
         public PQZIPEnumerations.SignalBaseType SignalType;

@@ -6,6 +6,9 @@ namespace FENROBEX.PQZIP.SignalDescriptors
 {
     class SimpleParameterDescriptor : SignalDescriptor
     {
+        public const byte NUMBER_OF_PARAMETERS_LENGTH = 2;
+        public const byte PARAMETER_TYPE_LENGTH = 1;
+
         private Dictionary<int, PQZIPEnumerations.SimpleParameterType> _ParameterTypes;
         public ushort NumberOfParameters;
         public Dictionary<int, PQZIPEnumerations.SimpleParameterType> ParameterTypes { get { return _ParameterTypes; } }

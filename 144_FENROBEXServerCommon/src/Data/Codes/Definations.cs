@@ -148,6 +148,13 @@ namespace FENROBEX.Server.Common.Data.Codes
         ID9,
         ID10,
         ID11,
+        IEC61000_4_30_Ed3_Class_S,
+        IEC61000_4_30_Ed3_Class_A,
+        IEEE1159_3,
+        IEC61000_2_4__EN50160,
+        CC,
+        ESKOM,
+        CER99,
         Ignore = 255
     }
 
@@ -219,6 +226,7 @@ namespace FENROBEX.Server.Common.Data.Codes
         OneMonth,
         OneWeek,
         OneYear,
+        Statistical,
     }
 
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using FENROBEX.DBFramework;
-using FENROBEX.Server.Common.Codes;
 
 namespace FENROBEX.Server.Common.Data.Codes
 {

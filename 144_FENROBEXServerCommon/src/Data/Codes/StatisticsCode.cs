@@ -1,5 +1,4 @@
 using System;
-using FENROBEX.Type;
 
 namespace FENROBEX.Server.Common.Data.Codes
 {

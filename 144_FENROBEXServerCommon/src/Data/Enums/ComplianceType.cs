@@ -18,6 +18,18 @@ namespace FENROBEX.Server.Common.Data.Enums
         VoltageHarmonics,
         VoltageInterharmonics,
         FlickerSeverity,
-        Overall
+        Overall,
+        Period10mS,
+        Period200mS,
+        Period3S,
+        Aggregate10mS,
+        Aggregate150_180Cycle,
+        Aggregate12CycleCycleShift,
+        Aggregate200mS,
+        Aggregate200mSCycleShift,
+        Aggregate3S,
+        Aggregate3SCycleShift,
+        AggregateWeeklyPQCompliance,
+        Harmonics3Sec
     }
 }

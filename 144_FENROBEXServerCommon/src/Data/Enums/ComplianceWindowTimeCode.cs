@@ -24,6 +24,7 @@ namespace FENROBEX.Server.Common.Data.Enums
         Hour2 = 150,
         Day = 160,
         Week = 170,
-        Year = 180
+        Year = 180,
+        Fine
     }
 }

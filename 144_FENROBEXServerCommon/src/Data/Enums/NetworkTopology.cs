@@ -55,6 +55,7 @@ namespace FENROBEX.Server.Common.Data.Enums
         Unused37,
         Unused38,
         Unused39,
-        Unused40
+        Unused40,
+        LowVoltageRadial
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using FENROBEX.Server.Common.Events;
 
 namespace FENROBEX.Server.Common.Data.Event
 {

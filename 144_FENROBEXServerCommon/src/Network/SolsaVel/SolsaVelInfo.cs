@@ -44,7 +44,7 @@ namespace FENROBEX.Server.Common.Network.SolsaVel
             _VirtualName = string.Empty;
             _Description = string.Empty;
 
-            _DataSourceType = DataSourceType.None;
+            _DataSourceType = DataSourceType.Unknown;
             _DatabaseConnectionString = string.Empty;
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 
-using FENROBEX.Server.Common.CrossTalk.RESTfulWebAPI;
 
 namespace FENROBEX.Server.Common.RequestResponse.Common
 {

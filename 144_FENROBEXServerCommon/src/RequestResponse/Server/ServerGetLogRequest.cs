@@ -95,7 +95,7 @@ namespace FENROBEX.Server.Common.RequestResponse.Server
         {
             // Defaults: no components, no keywords, and Information as the minimum severity.
             _PhysicalNames = new List<string>();
-            _MinimumSeverity = LogType.Information;
+            _MinimumSeverity = LogType.Info;
             _Keywords = new List<string>();
         }
         /// <summary>

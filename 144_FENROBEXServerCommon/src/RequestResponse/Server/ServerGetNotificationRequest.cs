@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using FENROBEX.Server.Common.NotificationMessages.NotifyMessage;
+using static FENROBEX.Server.Common.NotificationMessages.NotifyMessage;
 using System;
 
 

@@ -333,7 +333,7 @@ namespace FENROBEX.Node.Common.Data
 					else
 					{
 						// Otherwise the frequency is the 115 fixed-point value scaled by Nominal.
-						double D = PQZIPToPQZConverter.Server.Common.FENROBEXConverters.Convert115ToDouble(_OriginalData[i + 1]) * _Nominal;
+						double D = FENROBEX.Server.Common.FENROBEXConverters.Convert115ToDouble(_OriginalData[i + 1]) * _Nominal;
 						Wls = 1 / D;
 					}
 
@@ -636,7 +636,7 @@ namespace FENROBEX.Node.Common.Data
 				}
 				else
 				{
-					_Values[i] = ((PQZIPToPQZConverter.Server.Common.FENROBEXConverters.Convert115ToDouble(_OriginalData[i * 2 + 1]) * _Nominal)) / W;
+					_Values[i] = ((FENROBEX.Server.Common.FENROBEXConverters.Convert115ToDouble(_OriginalData[i * 2 + 1]) * _Nominal)) / W;
 				}
 			}
 			// For timer data Nominal is rewritten afterwards; AdjustDuration returns early on a

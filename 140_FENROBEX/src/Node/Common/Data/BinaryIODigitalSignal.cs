@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 
 using OldPQZIPEnumerations = FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations;
-using NewPQZIPEnumerations = FENROBEX.PQZIPToPQZConverter.Enums;
+using NewPQZIPEnumerations = FENROBEX.Server.Common.Data.Enums;
 
 using FENROBEX.Compression.Zlib;
 using FENROBEX.Node.Common.Data;
@@ -527,7 +527,7 @@ namespace FENROBEX.Node.Common.Data
 
             public BinaryIODigitalChannel Clone(int StartCycle, int NumberOfCycles)
             {
-                return new BinaryIODigitalChannel(_Data.SubArrayPack2((ushort)StartCycle, (ushort)NumberOfCycles, NumberOfSamplesPerCycle), NumberOfSamplesPerCycle);
+                return new BinaryIODigitalChannel(SubArrays.SubArrayPack2(_Data, (ushort)StartCycle, (ushort)NumberOfCycles, NumberOfSamplesPerCycle), NumberOfSamplesPerCycle);
             }
 
 

@@ -1,5 +1,5 @@
 using OldPQZIPEnumerations = FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations;
-using NewPQZIPEnumerations = FENROBEX.PQZIPToPQZConverter.Enums;
+using NewPQZIPEnumerations = FENROBEX.Server.Common.Data.Enums;
 namespace FENROBEX.Node.Common.Data
 {
     /// <summary>
@@ -40,7 +40,7 @@ namespace FENROBEX.Node.Common.Data
         {
             _CompressedData = null;
         }
-        public FENROBEX.PQZIPToPQZConverter.Enums.BinaryParameter Paramater
+        public FENROBEX.Server.Common.Data.Enums.BinaryParameter Paramater
         {
             get
             {

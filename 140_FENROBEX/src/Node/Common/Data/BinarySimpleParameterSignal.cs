@@ -818,8 +818,8 @@ namespace FENROBEX.Node.Common.Data
             {
                 for (Int32 j = 0; j < harmonic.Data.Length; j += 3)
                 {
-                    Single reFloat = FENROBEX.PQZIPToPQZConverter.Server.Common.FENROBEXConverters.Convert511ToFloat(harmonic.Data[j + 1]) * _Factor;
-                    Single imFloat = FENROBEX.PQZIPToPQZConverter.Server.Common.FENROBEXConverters.Convert511ToFloat(harmonic.Data[j + 2]) * _Factor;
+                    Single reFloat = FENROBEX.Server.Common.FENROBEXConverters.Convert511ToFloat(harmonic.Data[j + 1]) * _Factor;
+                    Single imFloat = FENROBEX.Server.Common.FENROBEXConverters.Convert511ToFloat(harmonic.Data[j + 2]) * _Factor;
                     if (reFloat >= 16.0)
                         reFloat = (Single)16.0;
                     else if (reFloat <= -16.0)
@@ -828,8 +828,8 @@ namespace FENROBEX.Node.Common.Data
                         imFloat = (Single)16.0;
                     else if (imFloat <= -16.0)
                         imFloat = (Single)(-16.0);
-                    harmonic.Data[j + 1] = FENROBEX.PQZIPToPQZConverter.Server.Common.FENROBEXConverters.ConvertFloatTo511(reFloat);
-                    harmonic.Data[j + 2] = FENROBEX.PQZIPToPQZConverter.Server.Common.FENROBEXConverters.ConvertFloatTo511(imFloat);
+                    harmonic.Data[j + 1] = FENROBEX.Server.Common.FENROBEXConverters.ConvertFloatTo511(reFloat);
+                    harmonic.Data[j + 2] = FENROBEX.Server.Common.FENROBEXConverters.ConvertFloatTo511(imFloat);
                 }
             }
         }

@@ -1,4 +1,4 @@
-using FENROBEX.PQZIPToPQZConverter.Server.Common;
+using FENROBEX.Server.Common;
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
-using FENROBEX.Node.Common.Data.Serialization;
-using FENROBEX.PQZIPToPQZConverter.Enums;
-using FENROBEX.PQZIPToPQZConverter.Server.Common;
+using FENROBEX.Server.Common.Data.Enums;
+using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Data;
 using System;
 using System.Collections;

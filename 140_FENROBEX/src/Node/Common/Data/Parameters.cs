@@ -1,8 +1,7 @@
 using System;
 using FENROBEX.Server.Common.Data;
-using FENROBEX.Node.Common.Data.Serialization;
-using FENROBEX.PQZIPToPQZConverter.Enums;
-using FENROBEX.PQZIPToPQZConverter.Server.Common;
+using FENROBEX.Server.Common.Data.Enums;
+using FENROBEX.Server.Common;
 
 namespace FENROBEX.Node.Common.Data
 {

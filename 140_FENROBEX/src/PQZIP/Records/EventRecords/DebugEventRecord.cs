@@ -1,6 +1,5 @@
 using FENROBEX.Server.Common.Data.Event;
 using FENROBEX.Server.Common.Data.FromStorage;
-using FENROBEX.Node.Common.Utils;
 
 namespace FENROBEX.PQZIP.Records.EventRecords
 {
@@ -16,7 +15,7 @@ namespace FENROBEX.PQZIP.Records.EventRecords
         {
         }
 
-        public DebugEventRecord(EventRecord events, int eventIndex)
+        public DebugEventRecord(FENROBEX.Server.Common.Data.FromStorage.EventRecord events, int eventIndex)
             : base(events, eventIndex)
         {
         }

@@ -20,7 +20,7 @@ namespace FENROBEX.PQZIP.Records.EventRecords
 
         //  From Archive
 
-        public InitEventRecord(EventRecord events, int eventIndex)
+        public InitEventRecord(FENROBEX.Server.Common.Data.FromStorage.EventRecord events, int eventIndex)
             : base(events, eventIndex)
         {
         }

@@ -654,8 +654,8 @@ namespace FENROBEX.Server.Common.RequestResponse.Node.Graph
                 if (string.IsNullOrEmpty(attributesStr))
                 {
                     // If the attribute is empty, gets the whole MinMaxAvg item
-                    attributes.Add(CodesAttribute.MinAverage);
-                    attributes.Add(CodesAttribute.MaxAverage);
+                    attributes.Add(CodesAttribute.Min);
+                    attributes.Add(CodesAttribute.Max);
                 }
                 else
                 {
@@ -686,7 +686,7 @@ namespace FENROBEX.Server.Common.RequestResponse.Node.Graph
                         // A code whose attribute is MinMaxAvg or NormalCode matches every
                         // requested attribute. With two attributes it is passed to AddNewCode
                         // twice.
-                        if ((parameter.ParameterAttribute == attribute) || (parameter.ParameterAttribute == CodesAttribute.MinMaxAvg) || (parameter.ParameterAttribute == CodesAttribute.NormalCode))
+                        if ((parameter.ParameterAttribute == attribute) || (parameter.ParameterAttribute == CodesAttribute.MinMaxAvg) || (parameter.ParameterAttribute == CodesAttribute.Base))
                         {
                             // Adds the code to the codes collection
                             request.CodesCollection.AddNewCode(parameter);

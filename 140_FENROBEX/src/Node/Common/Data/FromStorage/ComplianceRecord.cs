@@ -4,7 +4,6 @@ using System.Linq;
 using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Server.Common.Data.Enums;
-using FENROBEX.Server.Common.Helpers;
 
 namespace FENROBEX.Node.Common.Data.FromStorage
 {
@@ -126,7 +125,7 @@ namespace FENROBEX.Node.Common.Data.FromStorage
             // Each code word is indexed by the enum value, so every uint[] must be longer than the
             // largest type value used.
             bool[] ret = new bool[_ComplianceCodes.Count];
-            if (Code == CodeCompliancesType.Overall) throw new NotSupportedException("Overall for this fucntion is not supported");
+            if (Code == CodeCompliancesType.OverAll) throw new NotSupportedException("Overall for this fucntion is not supported");
             for (int i = 0; i < ret.Length; i++)
             {
                 // Bit 31 flags that the entry for this type is available.
@@ -144,7 +143,7 @@ namespace FENROBEX.Node.Common.Data.FromStorage
         public byte[] PeriodPercent(CodeCompliancesType Code)
         {
             byte[] ret = new byte[_ComplianceCodes.Count];
-            if (Code == CodeCompliancesType.Overall) throw new NotSupportedException("Overall for this fucntion is not supported");
+            if (Code == CodeCompliancesType.OverAll) throw new NotSupportedException("Overall for this fucntion is not supported");
             for (int i = 0; i < ret.Length; i++)
             {
                 // Bits 16 to 22 hold the period percentage, from 0 to 127; bit 23 is the status
@@ -163,7 +162,7 @@ namespace FENROBEX.Node.Common.Data.FromStorage
         public List<float> PeriodPercentFloat(CodeCompliancesType Code)
         {
             List<float> ret = new List<float>(_ComplianceCodes.Count);
-            if (Code == CodeCompliancesType.Overall) throw new NotSupportedException("Overall for this fucntion is not supported");
+            if (Code == CodeCompliancesType.OverAll) throw new NotSupportedException("Overall for this fucntion is not supported");
             for (int i = 0; i < _ComplianceCodes.Count; i++)
             {
                 // Unlike WindowPercentFloat, this does not check bit 31, so an unavailable entry
@@ -182,7 +181,7 @@ namespace FENROBEX.Node.Common.Data.FromStorage
         public bool[] PeriodStatus(CodeCompliancesType Code)
         {
             bool[] ret = new bool[_ComplianceCodes.Count];
-            if (Code == CodeCompliancesType.Overall)
+            if (Code == CodeCompliancesType.OverAll)
             {
                 return PeriodStatus();
             }
@@ -230,7 +229,7 @@ namespace FENROBEX.Node.Common.Data.FromStorage
         public List<float> PeriodStatusFloat(CodeCompliancesType Code)
         {
             List<float> ret = new List<float>(_ComplianceCodes.Count);
-            if (Code == CodeCompliancesType.Overall)
+            if (Code == CodeCompliancesType.OverAll)
             {
                 foreach (bool b in PeriodStatus())
                 {
@@ -264,7 +263,7 @@ namespace FENROBEX.Node.Common.Data.FromStorage
         public byte[] WindowPercent(CodeCompliancesType Code)
         {
             byte[] ret = new byte[_ComplianceCodes.Count];
-            if (Code == CodeCompliancesType.Overall) throw new NotSupportedException("Overall for this fucntion is not supported");
+            if (Code == CodeCompliancesType.OverAll) throw new NotSupportedException("Overall for this fucntion is not supported");
             for (int i = 0; i < ret.Length; i++)
             {
                 // The low 7 bits hold the window percentage, and bit 7 holds the window status.
@@ -282,7 +281,7 @@ namespace FENROBEX.Node.Common.Data.FromStorage
         public List<float> WindowPercentFloat(CodeCompliancesType Code)
         {
             List<float> ret = new List<float>(_ComplianceCodes.Count);
-            if (Code == CodeCompliancesType.Overall) throw new NotSupportedException("Overall for this fucntion is not supported");
+            if (Code == CodeCompliancesType.OverAll) throw new NotSupportedException("Overall for this fucntion is not supported");
             for (int i = 0; i < _ComplianceCodes.Count; i++)
             {
                 // Casting to byte indexes the same slot as GetHashCode does for an enum.
@@ -306,7 +305,7 @@ namespace FENROBEX.Node.Common.Data.FromStorage
         public bool[] WindowStatus(CodeCompliancesType Code)
         {
             bool[] ret = new bool[_ComplianceCodes.Count];
-            if (Code == CodeCompliancesType.Overall)
+            if (Code == CodeCompliancesType.OverAll)
             {
                 return WindowStatus();
             }
@@ -327,7 +326,7 @@ namespace FENROBEX.Node.Common.Data.FromStorage
         public List<float> WindowStatusFloat(CodeCompliancesType Code)
         {
             List<float> ret = new List<float>(_ComplianceCodes.Count);
-            if (Code == CodeCompliancesType.Overall)
+            if (Code == CodeCompliancesType.OverAll)
             {
                 foreach (bool b in WindowStatus())
                 {
@@ -388,7 +387,7 @@ namespace FENROBEX.Node.Common.Data.FromStorage
         public List<ComplianceWindowTimeCode> WindowTime(CodeCompliancesType Code)
         {
             List<ComplianceWindowTimeCode> ret = new List<ComplianceWindowTimeCode>(_ComplianceCodes.Count);
-            if (Code == CodeCompliancesType.Overall) throw new NotSupportedException("Overall for this fucntion is not supported");
+            if (Code == CodeCompliancesType.OverAll) throw new NotSupportedException("Overall for this fucntion is not supported");
             for (int i = 0; i < _ComplianceCodes.Count; i++)
             {
                 // Bits 8 to 15 are read as the window time code.

@@ -4,7 +4,6 @@ using System.Linq;
 using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Server.Common.Data.Enums;
-using FENROBEX.Server.Common.Helpers;
 
 namespace FENROBEX.Node.Common.Data.FromStorage
 {

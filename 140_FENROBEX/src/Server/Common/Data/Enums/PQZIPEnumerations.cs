@@ -36,7 +36,8 @@ namespace FENROBEX.Server.Common.Data.Enums
             SimpleParameters = 6,
             SimpleParametersWithLossyCompression = 7,
             DigitalInputOuputAndRelay2 = 8,
-            Transients = 60
+            Transients = 60,
+            Events
         }
 
         /// <summary>
@@ -62,7 +63,12 @@ namespace FENROBEX.Server.Common.Data.Enums
             Float32 = 0,
             Double = 1,
             Integer = 2,
-            Ushort = 3
+            Ushort = 3,
+            Undefined,
+            unsigned,
+            voltage,
+            signed,
+            tempreture
         }
 
         public enum Endian

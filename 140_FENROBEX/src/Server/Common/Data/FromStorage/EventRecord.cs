@@ -7,10 +7,10 @@ namespace FENROBEX.Server.Common.Data.FromStorage
 	/// Holds events loaded from storage. Events are added only through the explicit IDALEventRecord
 	/// interface.
 	/// </summary>
-	public class EventRecord : DataRecord, IDALEventRecord, IEnumerable<Server.Common.Data.Event.EventBase>, IEnumerable
+	public class EventRecord : DataRecord, IDALEventRecord, IEnumerable<FENROBEX.Server.Common.Data.Event.EventBase>, IEnumerable
 	{
         #region Private members
-		List<Server.Common.Data.Event.EventBase> _Events; 
+		List<FENROBEX.Server.Common.Data.Event.EventBase> _Events; 
 		#endregion
 
 		#region Constructor
@@ -20,12 +20,12 @@ namespace FENROBEX.Server.Common.Data.FromStorage
 		/// </summary>
 		public EventRecord()
 		{
-			_Events = new List<Server.Common.Data.Event.EventBase>(); 
+			_Events = new List<FENROBEX.Server.Common.Data.Event.EventBase>(); 
 		}
 		#endregion
 
 		#region Properties
-        public Server.Common.Data.Event.EventBase this[int index]
+        public FENROBEX.Server.Common.Data.Event.EventBase this[int index]
 		{
 			get { return _Events[index]; }
 		}
@@ -42,7 +42,7 @@ namespace FENROBEX.Server.Common.Data.FromStorage
 		/// <summary>
 		/// Gets the first event. 
 		/// </summary>
-        public Server.Common.Data.Event.EventBase FirstEvent
+        public FENROBEX.Server.Common.Data.Event.EventBase FirstEvent
 		{
 			// Throws when the record is empty.
 			get { return _Events[0]; }
@@ -54,7 +54,7 @@ namespace FENROBEX.Server.Common.Data.FromStorage
 		/// Gets enumerator for the internal events. 
 		/// </summary>
 		/// <returns>The enumerator.</returns>
-        public IEnumerator<Server.Common.Data.Event.EventBase> GetEnumerator()
+        public IEnumerator<FENROBEX.Server.Common.Data.Event.EventBase> GetEnumerator()
 		{
 			return _Events.GetEnumerator() ;
 		}
@@ -68,7 +68,7 @@ namespace FENROBEX.Server.Common.Data.FromStorage
 			return _Events.GetEnumerator() ;
 		}
 
-		void IDALEventRecord.AddEvent( Server.Common.Data.Event.EventBase Event ) 
+		void IDALEventRecord.AddEvent( FENROBEX.Server.Common.Data.Event.EventBase Event ) 
 		{
 			_Events.Add( Event ) ; 
 		}

@@ -5,7 +5,7 @@ namespace FENROBEX.Server.Common.Data.ToStorage
 	/// </summary>
 	public class EventRecord : DataRecord 
 	{
-        private Server.Common.Data.Event.EventBase _EventItem; 
+        private FENROBEX.Server.Common.Data.Event.EventBase _EventItem; 
 		private bool _ExportEvent;
 
 		/// <summary>
@@ -15,7 +15,7 @@ namespace FENROBEX.Server.Common.Data.ToStorage
 		{
 		}
 
-		public EventRecord( Server.Common.Data.Event.EventBase NewEvent ) 
+		public EventRecord( FENROBEX.Server.Common.Data.Event.EventBase NewEvent ) 
 		{
 			_EventItem = NewEvent; 
 		}
@@ -23,7 +23,7 @@ namespace FENROBEX.Server.Common.Data.ToStorage
 		/// <summary>
 		/// Get or set the event item to save.
 		/// </summary>
-        public Server.Common.Data.Event.EventBase EventItem 
+        public FENROBEX.Server.Common.Data.Event.EventBase EventItem 
 		{
 			get { return _EventItem; }
 			set { _EventItem = value; } 

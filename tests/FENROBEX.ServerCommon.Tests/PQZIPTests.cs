@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using FENROBEX.Node.Common.Data;
+using FENROBEX.PQZIP;
+using FENROBEX.PQZIP.Records;
+using FENROBEX.Server.Common.Data.Enums;
+using FENROBEX.Server.Common.Data.Event;
+using FENROBEX.Server.Common.Data.FromStorage;
+using Xunit;
+using Record = FENROBEX.PQZIP.Records.Record;
+
+namespace FENROBEX.ServerCommon.Tests
+{
+    public class PQZIPTests
+    {
+        static readonly long Start = new DateTime(2021, 3, 4, 10, 0, 0).Ticks;
+
+        static InfoRecord NewInfoRecord()
+        {
+            return new InfoRecord(new InfoRecord.InfoArgs
+            {
+                SiteName = "North substation", ConnectionPoint = "Feeder 7", AnalyzerProductName = "G4500",
+                AnalyzerHWVersion = "1.2", AnalyzerSWVersion = "4.5.6", AnalyzerDeviceSerialNumber = "00-11-22-33",
+                UserName = "operator", CompanyName = "Utility", Technology = 4, Topology = NetworkTopology.Wye, NetworkNominal = 50
+            });
+        }
+
+        static FENROBEX.Server.Common.Data.FromStorage.EventRecord Events(EventBase ev)
+        {
+            var events = new FENROBEX.Server.Common.Data.FromStorage.EventRecord();
+            ((IDALEventRecord)events).AddEvent(ev);
+            return events;
+        }
+
+        [Fact]
+        public void RecordsWrittenToAPQZIPFileAreReadBackWithTheirValues()
+        {
+            var info = NewInfoRecord();
+            var data = new DataRecord(Start, Start + TimeSpan.FromSeconds(1).Ticks, info);
+            data.AddBinarySignal(BinaryParameter.Frequency, new BinaryFrequencySignal(new[] { 50.02, 49.97 }, new ushort[] { 20, 30 }));
+            info.DescriptorTypes = data.Parameters;
+
+            var pq = new PQEvent { Code = EventCode.G4K_PQ_VOLT_DIP, Severity = 3, Value = 182.5f, Deviation = 20f, Phases = 2,
+                                   StartTime = new DateTime(Start), EndTime = new DateTime(Start).AddSeconds(2) };
+            var system = new SystemEvent { Code = EventCode.G4K_POWER_UP, StartTime = new DateTime(Start), EndTime = new DateTime(Start),
+                                           AditionalBinaryData = new byte[] { 7, 8, 9 } };
+
+            var energies = new FENROBEX.Node.Common.Data.FromStorage.EnergyRecord();
+            var energyDal = (FENROBEX.Node.Common.Data.FromStorage.IDALEnergyRecord)energies;
+            energyDal.SetTimeVector(new List<long> { Start }, new List<long> { Start + TimeSpan.FromMinutes(15).Ticks });
+            energyDal.SetEnergyValues(EnergyType.kw_in, new List<float> { 12.5f });
+            energyDal.SetEnergyValues(EnergyType.kw_out, new List<float> { 0.5f });
+            energyDal.SetEnergyValues(EnergyType.kVA, new List<float> { 13f });
+            energyDal.SetEnergyValues(EnergyType.kVAr_in, new List<float> { 2f });
+            energyDal.SetEnergyValues(EnergyType.kVAr_out, new List<float> { 0f });
+            var temperatures = new FENROBEX.Node.Common.Data.FromStorage.TemperatureRecord();
+            var temperatureDal = (FENROBEX.Node.Common.Data.FromStorage.IDALTemperatureRecord)temperatures;
+            temperatureDal.SetTimeVector(new List<long> { Start });
+            temperatureDal.SetTemperatureValues(TemperatureParameter.InternalDSP, new List<float> { 45f });
+            temperatureDal.SetTemperatureValues(TemperatureParameter.InternalPSU, new List<float> { 38.5f });
+            temperatureDal.SetTemperatureValues(TemperatureParameter.External, new List<float> { -5f });
+
+            var stream = new MemoryStream();
+            var writer = new PQZIPStreamWriter(stream);
+            writer.Write(data);
+            writer.Write(new PQEventRecord(Events(pq), 0));
+            writer.Write(new SystemEventRecord(Events(system), 0));
+            writer.Write(new EnergyEventRecord(energies, 0));
+            writer.Write(new TemperatureEventRecord(temperatures, 0));
+            writer.Close();
+
+            var reader = new PQZIPStreamReader(new MemoryStream(stream.ToArray()));
+            reader.Open();
+            var records = new List<Record>();
+            Record record;
+            while ((record = reader.Read()) != null)
+                records.Add(record);
+
+            Assert.Equal(new DateTime(Start), reader.FileStartTime);
+            Assert.Equal(new DateTime(Start).AddSeconds(1), reader.FileEndTime);
+            Assert.Equal(6, records.Count);
+
+            var readInfo = Assert.IsType<InfoRecord>(records[0]);
+            Assert.Equal("North substation", readInfo.SiteName);
+            Assert.Equal("Feeder 7", readInfo.ConnectionPoint);
+            Assert.Equal("00-11-22-33", readInfo.AnalyzerDeviceSerialNumber);
+            Assert.Equal(NetworkTopology.Wye, readInfo.Topology);
+
+            var readData = Assert.IsType<DataRecord>(records[1]);
+            Assert.Equal(Start, readData.StartTimeTicks);
+            var frequency = Assert.IsType<BinaryFrequencySignal>(readData[BinaryParameter.Frequency]);
+            Assert.Equal(new[] { 50.02, 49.97 }, frequency.Values);
+            Assert.Equal(new ushort[] { 20, 30 }, frequency.CycleVector);
+
+            var readPQ = Assert.IsType<PQEventRecord>(records[2]);
+            Assert.Equal(EventCode.G4K_PQ_VOLT_DIP, readPQ.EventCode);
+            Assert.Equal(3, readPQ.Severity);
+            Assert.Equal(182.5f, readPQ.Value);
+            Assert.Equal(2f, readPQ.DurationInSeconds);
+            Assert.Equal(20f, readPQ.Deviation, 1);
+            Assert.Equal(2, readPQ.Phase);
+
+            var readSystem = Assert.IsType<SystemEventRecord>(records[3]);
+            Assert.Equal(EventCode.G4K_POWER_UP, readSystem.EventCode);
+            Assert.Equal(new byte[] { 7, 8, 9 }, readSystem.AditionalBinaryData);
+
+            var readEnergy = Assert.IsType<EnergyEventRecord>(records[4]);
+            Assert.Equal(EnergyEventRecord.EVENT_CODE, readEnergy.MeteringEventCode);
+            Assert.Equal(Start, readEnergy.StartTime);
+            Assert.Equal(new[] { 12.5f, 0.5f, 13f, 2f, 0f }, new[] { readEnergy.Kw_in, readEnergy.Kw_out, readEnergy.KVA, readEnergy.KVAr_in, readEnergy.KVAr_out });
+
+            var readTemperature = Assert.IsType<TemperatureEventRecord>(records[5]);
+            Assert.Equal(45f, readTemperature.DSP, 1);
+            Assert.Equal(38.5f, readTemperature.PSU, 1);
+            Assert.Equal(-5f, readTemperature.ExternalTemperature, 1);
+        }
+    }
+}

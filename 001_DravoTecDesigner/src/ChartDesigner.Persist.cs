@@ -5,6 +5,7 @@ using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
+using DravoTec.WebForms.Internal;
 
 namespace DravoTec.Designer
   {

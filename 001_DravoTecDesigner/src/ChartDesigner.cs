@@ -16,6 +16,7 @@ using System.Web.UI.Design.WebControls;
 using System.Web.UI.Design;
 using System.Collections.Generic;
 using System.Globalization;
+using DravoTec.WebForms.Internal;
 
 namespace DravoTec.Designer
 {

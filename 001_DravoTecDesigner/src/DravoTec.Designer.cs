@@ -21,6 +21,7 @@ namespace DravoTec.Designer
 	using System.ComponentModel;
 	using System.ComponentModel.Design;
 	using System.Reflection;
+	using DravoTec.WebForms.Internal;
 
 	internal sealed class ReflectiveExternalDesigner : IExternalDesigner
 	{

@@ -2,6 +2,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
+using DravoTec.WebForms.Internal;
 
 
 namespace DravoTec.Designer

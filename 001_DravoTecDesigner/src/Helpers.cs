@@ -4,6 +4,7 @@ using System.Reflection.Emit;
 using System.Collections;
 using System.Globalization;
 using DravoTec.Designer.Internal;
+using DravoTec.WebForms.Internal;
 
 namespace DravoTec.Designer 
 {
@@ -62,7 +63,7 @@ namespace DravoTec.Designer
         {
             if (createObjectDelegate != null) {
 				// give a chance to the designer to create the object 
-                CreateSerializedObjectEventArgs e = new CreateSerializedObjectEventArgs(type, mainAssembly);
+                DravoTec.Designer.Internal.CreateSerializedObjectEventArgs e = new DravoTec.Designer.Internal.CreateSerializedObjectEventArgs(type, mainAssembly);
                 // Sender is null. The handler sees only the type and main assembly carried in the
                 // event args.
                 createObjectDelegate(null, e);

@@ -4,6 +4,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.Globalization;
 using System.Reflection;
+using DravoTec.WebForms.Internal;
 
 namespace DravoTec.Designer {
 	internal abstract class PersistenceBase: IPersistBase {

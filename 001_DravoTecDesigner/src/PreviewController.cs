@@ -36,7 +36,7 @@ namespace DravoTec.Designer
         {
             get
             {
-                return m_designerAdapter.CurrentComponent;
+                return m_designerAdapter.SonarChartDispatch;
             }
         }
 
@@ -56,7 +56,7 @@ namespace DravoTec.Designer
         {
             // The config file name derives from the register, e.g. register "DravoTec" gives
             // "DravoTec.Wizard.Config.xml".
-            m_eldevexDesignerStub.LoadConfigFile( m_designerAdapter.Register + ".Wizard.Config.xml", designerHost.BasePath );
+            m_eldevexDesignerStub.LoadConfigFile( m_designerAdapter.ProductName + ".Wizard.Config.xml", designerHost.BasePath );
         }
 
         internal bool ShowPreview( string initStartNode )
@@ -89,13 +89,13 @@ namespace DravoTec.Designer
             try
             {
                 // The change service is fetched first, so without it the wizard is never shown.
-                if( m_designerAdapter.GetChangeService( null, out changeService ) && StartDesigner( initStartNode, rect, temporary, out finalState ) )
+                if( m_designerAdapter.OnComponentChanging( null, out changeService ) && StartDesigner( initStartNode, rect, temporary, out finalState ) )
                 {
                     // Notifies the designer only after the new data has been written to the
                     // component inside StartDesigner.
                     changeService.OnComponentChanged( this.CurrentComponent, null, null, null );
-                    m_designerAdapter.Finish();
-                    m_designerAdapter.EndReceiveChanges();
+                    m_designerAdapter.ExtensionApplyTheme();
+                    m_designerAdapter.RefreshActionList();
 
                     changed = true;
                 }
@@ -105,7 +105,7 @@ namespace DravoTec.Designer
                 // Closes any open preview before reporting, so a failure does not leave the wizard
                 // window behind.
                 m_eldevexDesignerStub.CloseComponentPreview();
-                m_designerAdapter.ShowMessage( ex );
+                m_designerAdapter.ShowError( ex );
                 return false;
             }
 
@@ -136,7 +136,7 @@ namespace DravoTec.Designer
                 Type type = component.GetType();
                 // The platform name is the namespace segment right after the register, e.g.
                 // "DravoTec.WinForms.Chart" with register "DravoTec" gives "WinForms".
-                string shortType = FindComponentName( m_designerAdapter.Register, type );
+                string shortType = FindComponentName( m_designerAdapter.ProductName, type );
 
                 bool isWinForms = ( shortType == "WinForms" );
 
@@ -145,11 +145,11 @@ namespace DravoTec.Designer
                 // Must follow CreateDravoTecPreviewObject, since every property set does nothing
                 // while the wizard instance is missing.
                 m_eldevexDesignerStub.ComponentPlatform = shortType;
-                m_eldevexDesignerStub.DesignTimeComponent = m_designerAdapter.CurrentComponent;
-                m_eldevexDesignerStub.ComponentDesigner = m_designerAdapter.ComponentDesigner;
+                m_eldevexDesignerStub.DesignTimeComponent = m_designerAdapter.SonarChartDispatch;
+                m_eldevexDesignerStub.ComponentDesigner = m_designerAdapter.Designer;
 
                 // allow use set the file extensions.
-                m_eldevexDesignerStub.SetExtensions( m_designerAdapter.Extensions );
+                m_eldevexDesignerStub.SetExtensions( m_designerAdapter.GetExtensionList() );
                 m_eldevexDesignerStub.StartNodeName = initStartNode;
 
                 // Placement has to be set before the dialog is shown.
@@ -167,7 +167,7 @@ namespace DravoTec.Designer
 
                 // Read once and used both for the data source override and the close-after-change
                 // style.
-                ISFXDesignerHostService out4ELDEVEXDesignerHost = m_designerAdapter.HostService;
+                ISFXDesignerHostService out4ELDEVEXDesignerHost = m_designerAdapter.ELDEVEXDesignerHost;
                 // A null or empty stream means nothing is to be written back to the component.
                 if( changedData != null && changedData.Length > 0 )
                 {
@@ -180,8 +180,8 @@ namespace DravoTec.Designer
                     changedData.Seek( 0, SeekOrigin.Begin );
 
                     // use new data to modify component object,
-                    m_designerAdapter.SetComponentData( component, type, changedData );
-                    m_designerAdapter.SetComponentDataString( component, m_eldevexDesignerStub.InitDataString );
+                    m_designerAdapter.Import( component, type, changedData );
+                    m_designerAdapter.ReportFile( component, m_eldevexDesignerStub.InitDataString );
 
                     object dataSource = m_eldevexDesignerStub.DataSource;
                     if( out4ELDEVEXDesignerHost != null )
@@ -194,7 +194,7 @@ namespace DravoTec.Designer
                     }
 
                     // update the data binding state.
-                    m_designerAdapter.CheckDataBinding( component, isWinForms, shortType, dataSource, m_eldevexDesignerStub.UsingCrossTab );
+                    m_designerAdapter.DesignerData( component, isWinForms, shortType, dataSource, m_eldevexDesignerStub.UsingCrossTab );
                 }
 
                 // Hosts with this style get the preview closed after every session, whether or not
@@ -232,7 +232,7 @@ namespace DravoTec.Designer
 
             // host can modify the location of designer, and the default value of host is use the parameters
             // in this method.
-            ISFXDesignerHostService host = m_designerAdapter.HostService;
+            ISFXDesignerHostService host = m_designerAdapter.ELDEVEXDesignerHost;
 
             point = ( null == host ) ? point : host.ModifyLocation( point, true );
 
@@ -253,13 +253,13 @@ namespace DravoTec.Designer
 
         private void LoadDataValue(IComponent component, Type type)
         {
-            string curWinFormRegister = m_designerAdapter.GetRegister( component, type );
+            string curWinFormRegister = m_designerAdapter.ReportFile( component, type );
 
             // get the Stream.
-            MemoryStream ms = m_designerAdapter.GetComponentData( component, type );
+            MemoryStream ms = m_designerAdapter.Export( component, type );
 
             // load data string of component,
-            m_eldevexDesignerStub.LoadPreview( ms, curWinFormRegister, new EventHandler( m_designerAdapter.m_eldevexDesignerStub_LoadGallery ) );
+            m_eldevexDesignerStub.LoadPreview( ms, curWinFormRegister, new EventHandler( m_designerAdapter.AddExtensionsClick ) );
 
             ms.Close();
         }
@@ -270,7 +270,7 @@ namespace DravoTec.Designer
             bool isCrossTab = m_eldevexDesignerStub.UsingCrossTab;
 
             // load data source property,
-            dataSource = m_designerAdapter.LoadDataProperty( isWinForms, ref isCrossTab );
+            dataSource = m_designerAdapter.DesignerData( isWinForms, ref isCrossTab );
 
             m_eldevexDesignerStub.UsingCrossTab = isCrossTab;
             m_eldevexDesignerStub.DataSource = dataSource;
@@ -322,12 +322,12 @@ namespace DravoTec.Designer
             {
                 if( m_eldevexDesignerStub == null )
                 {
-                    ISFXDesignerHostService hostService = m_designerAdapter.HostService;
-                    m_eldevexDesignerStub = new DesignerProxy( hostService, m_designerAdapter.Register );
+                    ISFXDesignerHostService hostService = m_designerAdapter.ELDEVEXDesignerHost;
+                    m_eldevexDesignerStub = new DesignerProxy( hostService, m_designerAdapter.ProductName );
                     OnInitELDEVEXDesignerHost( hostService );
                 }
 
-                m_eldevexDesignerStub.Initialize( m_designerAdapter.PreviewForm );
+                m_eldevexDesignerStub.Initialize( m_designerAdapter.HostForm );
             }
         }
 
@@ -388,7 +388,7 @@ namespace DravoTec.Designer
                 // get the control.
                 System.Web.UI.WebControls.WebControl webControl = m_designerAdapter.Component as System.Web.UI.WebControls.WebControl;
 
-                Rectangle curComponentRectangle = m_designerAdapter.CurrentComponentRectangle;
+                Rectangle curComponentRectangle = m_designerAdapter.SampleCenterRectangle;
                 if( !curComponentRectangle.IsEmpty )
                 {
                     designerSize = curComponentRectangle.Size;
@@ -432,7 +432,7 @@ namespace DravoTec.Designer
                 m_hasCheckPage = true;
                 m_isPageVisible = false;
 
-                IComponent component = m_designerAdapter.ComponentDesigner.Component;
+                IComponent component = m_designerAdapter.Designer.Component;
                 if( component == null )
                     return false;
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Microsoft.Win32;
 using System.Globalization;
+using DravoTec.WebForms.Internal;
 
 namespace DravoTec.Designer
 {

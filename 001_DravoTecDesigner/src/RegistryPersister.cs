@@ -2,6 +2,7 @@ using System.Collections;
 using Microsoft.Win32;
 using System.Security;
 using System.ComponentModel;
+using DravoTec.WebForms.Internal;
 
 namespace DravoTec.Designer
 {
@@ -17,7 +18,7 @@ namespace DravoTec.Designer
 
 		public RegistryPersister(RegistryKey k, string element)
 		{
-			// OpenSubKey returns null when the subkey is missing; Start2 then refuses to start.
+			// OpenSubKey returns null when the subkey is missing; Start then refuses to start.
 			current = k.OpenSubKey(element);
 		}
 
@@ -82,7 +83,7 @@ namespace DravoTec.Designer
 			current.Close();
 		}
 		
-		public override bool Start2(object obj, string name, PersFlags flags)
+		public override bool Start(object obj, string name, PersFlags flags)
 		{
 			if (current == null)
 				return false;

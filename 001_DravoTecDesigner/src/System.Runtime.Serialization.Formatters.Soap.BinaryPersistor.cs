@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Runtime.Serialization;
 using System.Reflection;
+using DravoTec.WebForms.Internal;
 
 namespace DravoTec.Designer
 {

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Collections;
 using System.Security;
+using DravoTec.WebForms.Internal;
 
 namespace DravoTec.Designer
 {
@@ -96,7 +97,7 @@ namespace DravoTec.Designer
 
 			foreach (XmlNode nd in current)
 			{
-				if (String.Compare(fullName, nd.Name, true, GetCulture()) != 0)
+				if (String.Compare(fullName, nd.Name, true, ((IPersistBase)this).Culture) != 0)
 					continue;
 				return nd;
 			}

@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
 using System.Security;
+using DravoTec.WebForms.Internal;
 
 namespace DravoTec.Designer
 {

@@ -119,7 +119,7 @@ namespace DravoTec.WebForms
 					// into the next.
 					System.Drawing.Rectangle bounds = System.Drawing.Rectangle.Empty;
 					title.Draw(nativeRenderer, corners, 
-						ref bounds, false, HighlightState.Normal);
+						ref bounds, false, Internal.HighlightState.Normal);
 				}
 		}
 

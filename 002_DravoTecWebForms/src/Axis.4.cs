@@ -422,7 +422,7 @@ namespace DravoTec.WebForms {
 			if(result != null)
 				return result;
 
-			return LabelFactory.Create();
+			return LabelFactory.GetInstance();
 		}
 
 		Internal.ILabelCollection ResolveLabels(Internal.IGraphicsEx graph, bool ignoreBestfit, out Size labelSize) {

@@ -39,11 +39,11 @@ namespace DravoTec.WebForms
             // Horizontal axes map the x coordinate to a value and vertical axes the y coordinate;
             // the bounds test is inclusive at both ends, so a value on a shared boundary matches
             // the later section.
-            if (base.IsHorizontal(painter.m_scaleInfo))
+            if (this.IsHorizontal(painter.m_scaleInfo))
             {
                 num2 = x;
             }
-            double num3 = base.PixelToValue(num2);
+            double num3 = this.PixelToValue(num2);
             AxisSection axisSection2;
             while (num >= 0)
             {
@@ -132,7 +132,7 @@ namespace DravoTec.WebForms
                 DrawTextStyles drawTextStyles;
                 int num = this.ApplyLabelLayout(painter, rects, ref axisPaintInfo, out drawTextStyles);
                 Size szLabel = this.MeasureAxisSize(this.labelAngle2, axisPaintInfo.clipped, axisPaintInfo.bHorz, axisPaintInfo.useTwoLevels, axisPaintInfo.szLabel);
-                axisPaintInfo.rcLabel = this.GetAlignedRectangle(axisPaintInfo.alignment, axisPaintInfo.lineAlignment, szLabel);
+                axisPaintInfo.rcLabel = GetAlignedRectangle(axisPaintInfo.alignment, axisPaintInfo.lineAlignment, szLabel);
                 // Two-level labels stay on one line and clipped labels may wrap, unless SingleLine
                 // is set or there are no labels.
                 if ((this.styles & AxisStyles.SingleLine) == (AxisStyles)0u && axisPaintInfo.hasLabels)
@@ -192,7 +192,7 @@ namespace DravoTec.WebForms
             }
             else
             {
-                this.AdjustPaintBounds(rects, ref axisPaintInfo);
+                this.ReserveBounds(rects, ref axisPaintInfo);
                 repaint = (RepaintFlags)((int)repaint | (int)this.repaintFlags);
                 this.DrawBoundsPolygon(painter, rects, ref axisPaintInfo);
                 if ((paintMask & AxisPaint.Title) != (AxisPaint)0)

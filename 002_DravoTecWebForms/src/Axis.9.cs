@@ -45,11 +45,11 @@ namespace DravoTec.WebForms
 		/// </summary>
 		void IPersistable.Serialize(bool p, IPersistBase ps)
 		{
-			if ((ps.FileContents & FileContents.ColorsAndStyles) != 0)
+			if ((((FileContents)ps.FileContents) & FileContents.ColorsAndStyles) != 0)
 			{
 				Serialize(ps);
 			}
-			if ((ps.FileContents & FileContents.General) != 0)
+			if ((((FileContents)ps.FileContents) & FileContents.General) != 0)
 			{
 				// The default follows Major, so a major gridline that is visible writes nothing
 				// and a visible minor one is written.
@@ -204,11 +204,11 @@ namespace DravoTec.WebForms
 			// to keep its defaults right.
 			if (!p)
 				major.Major = true;
-			if ((ps.FileContents & FileContents.General) != 0)
+			if ((((FileContents)ps.FileContents) & FileContents.General) != 0)
 			{
 				ps.Serialize("Interlaced", ref interlaced, false);
 			}
-			if ((ps.FileContents & FileContents.ColorsAndStyles) != 0)
+			if ((((FileContents)ps.FileContents) & FileContents.ColorsAndStyles) != 0)
 			{
 				interlacedColor.Serialize("InterlacedColor", ps);
 			}

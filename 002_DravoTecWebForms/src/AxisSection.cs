@@ -277,7 +277,7 @@ namespace DravoTec.WebForms
 			this.index = index;
 		}
 
-		void ILabelItem.a(ILabelTextOwner owner)
+		void ILabelItem.SetOwner(ILabelTextOwner owner)
 		{
 			labelOwner = owner;
 		}
@@ -351,7 +351,7 @@ namespace DravoTec.WebForms
 		/// </summary>
 		internal bool GetHighlightStates(MarkerPainter painter, out HighlightState sectionState, out HighlightState textState)
 		{
-			if (painter.IsHighlightActive())
+			if (painter.IsHighlightActive)
 			{
 				AxisSectionTest test = new AxisSectionTest(axis, this);
 				sectionState = painter.m_highlightManager.GetState(HighlightType.AxisSection, test);

@@ -107,8 +107,8 @@ namespace DravoTec.WebForms {
 			FileContents flags = (FileContents) persistence.FileContents;
 			// The grids and link are read back through the returned values, so loading may replace
 			// these instances; only the text color depends on the ColorsAndStyles flag.
-			m_grids = (Grids) persistence.Serialize("Grids",m_grids, "Grids");
-			m_link = (Link) persistence.Serialize("Link", m_link);
+			m_grids = (Grids) persistence.Serialize("Grids",m_grids, "Grids", ObjFlags.None);
+			m_link = (Link) persistence.Serialize("Link", m_link, "Link", ObjFlags.None);
 			if ((flags & FileContents.ColorsAndStyles)!=0){
 				m_textColorA.Serialize("TextColor", persistence);
 			}

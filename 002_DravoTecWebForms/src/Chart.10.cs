@@ -589,7 +589,7 @@ namespace DravoTec.WebForms
             // Scales are recalculated before output only when this pending update bit is set.
             if (((int)renderer.m_pendingUpdates & 2097152) != 0)
             {
-                RecalculateScale();
+                dataValues.RecalculateScale();
             }
             if (!AttachedPersonalized && (stateFlags & ChartStateFlags.PostBack) == 0)
             {
@@ -634,7 +634,7 @@ namespace DravoTec.WebForms
             // frame.Paint takes r by reference and may shrink it. The client area is then painted
             // in what remains, so this order must be kept.
             PaintBar areasToPaint = frame.Paint(page, ref r, GetPaintBarFlags());
-            renderer.KeepGdipThread(page, !(((int)areasToPaint & 4096) == 0), ref r);
+            renderer.PaintScale(page, !(((int)areasToPaint & 4096) == 0), ref r);
             ((IFrameClient)this).PaintClient(areasToPaint, page, ref r);
             // The rendering object reference is cleared after every paint.
             m_inRenderingObject = null;

@@ -184,7 +184,7 @@ namespace DravoTec.WebForms {
             this.width = width;
             this.height = height;
             this.flags = s.b;
-            this.toolTips = ImageToolTipStyle.Popup;
+            this.toolTips = ImageToolTipStyle.AsTitle;
             this.ambient = ambient;
         }
 
@@ -196,7 +196,7 @@ namespace DravoTec.WebForms {
 
         void DravoTec.WebForms.Internal.IPersistable.Serialize(bool reading, DravoTec.WebForms.Internal.IPersistBase persist) {
             // Size is skipped when the persistence target handles size itself.
-            if ((persist.Flags & DravoTec.WebForms.Internal.PersistFlags.Size) == 0) {
+            if ((persist.Flags & DravoTec.WebForms.Internal.PersFlags.Size) == 0) {
                 persist.Serialize((string)null, ref width, 375);
                 persist.Serialize((string)null, ref height, 250);
             }
@@ -206,7 +206,7 @@ namespace DravoTec.WebForms {
             persist.Serialize((string)null, ref tagAttributes);
             // Defaults passed here must match the constructor so unchanged values are not written.
             Flags = (s)persist.Serialize((string)null, Flags, s.b);
-            ToolTips = (ImageToolTipStyle)persist.Serialize((string)null, ToolTips, ImageToolTipStyle.Popup);
+            ToolTips = (ImageToolTipStyle)persist.Serialize((string)null, ToolTips, ImageToolTipStyle.AsTitle);
         }
 
         void DravoTec.WebForms.Internal.IRequiresAmbient.SetAmbient(DravoTec.WebForms.Internal.IAmbient ambient) {
@@ -310,7 +310,7 @@ namespace DravoTec.WebForms {
             }
         }
 
-        [System.ComponentModel.DefaultValue(ImageToolTipStyle.Popup),
+        [System.ComponentModel.DefaultValue(ImageToolTipStyle.AsTitle),
             System.ComponentModel.NotifyParentPropertyAttribute(true),
             DravoTec.WebForms.Internal.EldevexDescriptionAttribute("ImageSettings.TagAttributes")]
         public ImageToolTipStyle ToolTips {

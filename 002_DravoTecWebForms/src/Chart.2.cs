@@ -117,7 +117,7 @@ namespace DravoTec.WebForms
 				dataSourceSettings.SetChart( this );
 
 			if ( personalizeAttributes != null )
-				personalizeAttributes.AttachChart( this );
+				personalizeAttributes.SetChart( this );
 
 			// Reattach runs after every part has its ambient set, so the gallery is reactivated
 			// against a complete chart.
@@ -237,7 +237,7 @@ namespace DravoTec.WebForms
 					if (randomData!=null)
 						randomData.Attach(dataValues);
 				}
-				renderer.ResetData();
+				renderer.GetDataSource();
 			}
 
 			panes = ( PaneCollection ) P.Serialize("Panes",panes,"PaneCollection", ObjFlags.ForceDynamic | ObjFlags.Dynamic);
@@ -343,7 +343,7 @@ namespace DravoTec.WebForms
 			this.stateFlags |= ChartStateFlags.IgnoreDataPointBinding;
 			globalAttributes.SetGalleryActive(false);
 			if (extensions!=null)
-				extensions.setChart(null);
+				extensions.AttachToChart(null);
 		}
 		
 		private void AttachGlobalAttributes()
@@ -351,7 +351,7 @@ namespace DravoTec.WebForms
 			// Clears the bit that DetachGlobalAttributes set.
 			this.stateFlags &= ~(ChartStateFlags)0x800000;
 			if (extensions!=null)
-				extensions.setChart(this);
+				extensions.AttachToChart(this);
 			globalAttributes.SetGalleryActive(true);
 		}
 

@@ -103,7 +103,7 @@ namespace DravoTec.WebForms
 				previousDelegate = persist.CreateObjectDelegate;
 				restoreDelegate = true;
 				extensions.CreateObjectDelegate = previousDelegate;
-				persist.CreateObjectDelegate = new EventHandler(extensions.OnCreateObject);
+				persist.CreateObjectDelegate = new EventHandler(extensions.OnCreateSerializedObject);
 			}
 			else
 			{

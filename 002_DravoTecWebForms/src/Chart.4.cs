@@ -162,7 +162,7 @@ namespace DravoTec.WebForms
 			{
 				if (!disposing)
 				{
-					extensions.a(true);
+					extensions.ClearAll(true);
 				}
 				else
 				{
@@ -170,7 +170,7 @@ namespace DravoTec.WebForms
 					// can still be disposed after removal.
 					object[] items = new object[extensions.Count];
 					extensions.CopyTo(items, 0);
-					extensions.a(false);
+					extensions.ClearAll(false);
 					for (int i = 0; i < items.Length; i++)
 					{
 						IDisposable disposable = items[i] as IDisposable;
@@ -478,7 +478,7 @@ namespace DravoTec.WebForms
 				// and subtype.
 				if (galleryId == 0)
 				{
-					galleryId = extensions.a(galleryType, out subType);
+					galleryId = extensions.GetKeyOfGallery(galleryType, out subType);
 				}
 				// Change warnings are switched off around applying the gallery type and switched
 				// back on afterwards.

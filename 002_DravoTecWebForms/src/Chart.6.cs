@@ -9,10 +9,9 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using DravoTec.WebForms.Design;
+using System.Runtime.Serialization;
 using DravoTec.WebForms.Internal;
 using DravoTec.WebForms.Adornments;
-using DravoTec.WebForms.Toolbar;
 using System.Globalization;
 using System.Security.Permissions;
 using System.ComponentModel.Design;
@@ -595,49 +594,49 @@ using System.ComponentModel.Design;
         /// time are kept but not called.
         /// </summary>
         protected internal void OnPrePaint(CustomPaintEventArgs e) {
-            if (customPaintBefore != null && this.AllowEvents) {
+            if (customPaintBefore != null && AllowEvents) {
                 customPaintBefore(this, e);
             }
         }
         #endregion
         #region OnPostPaint
         protected internal void OnPostPaint(CustomPaintEventArgs e) {
-            if (customPaintAfter != null && this.AllowEvents) {
+            if (customPaintAfter != null && AllowEvents) {
                 customPaintAfter(this, e);
             }
         }
         #endregion
         #region OnGetAxisLabel
         protected internal void OnGetAxisLabel(AxisLabelEventArgs e) {
-            if (axisLabelHandler != null && this.AllowEvents) {
+            if (axisLabelHandler != null && AllowEvents) {
                 axisLabelHandler(this, e);
             }
         }
         #endregion
         #region OnGetPointLabel
         protected internal void OnGetPointLabel(PointLabelEventArgs e) {
-            if (pointLabelHandler != null && this.AllowEvents) {
+            if (pointLabelHandler != null && AllowEvents) {
                 pointLabelHandler(this, e);
             }
         }
         #endregion
         #region OnPrePaintMarker
         protected internal void OnPrePaintMarker(PaintMarkerEventArgs e) {
-            if (paintMarkerBefore != null && this.AllowEvents) {
+            if (paintMarkerBefore != null && AllowEvents) {
                 paintMarkerBefore(this, e);
             }
         }
         #endregion
         #region OnPaintMarker
         protected internal void OnPaintMarker(PaintMarkerEventArgs e) {
-            if (paintMarkerAfter != null && this.AllowEvents) {
+            if (paintMarkerAfter != null && AllowEvents) {
                 paintMarkerAfter(this, e);
             }
         }
         #endregion
         #region OnUserScroll
         protected internal void OnUserScroll(AxisEventArgs e) {
-            if (axisHandler != null && this.AllowEvents) {
+            if (axisHandler != null && AllowEvents) {
                 axisHandler(this, e);
             }
         }
@@ -645,7 +644,7 @@ using System.ComponentModel.Design;
         #region OnUserZoom
         protected internal void OnUserZoom(EventArgs e) {
             // This raises the handlers added through UserZoom.
-            if (initHandler != null && this.AllowEvents) {
+            if (initHandler != null && AllowEvents) {
                 initHandler(this, e);
             }
         }
@@ -656,40 +655,40 @@ using System.ComponentModel.Design;
         /// seen by the caller.
         /// </summary>
         protected internal void OnUserZooming(UserZoomingEventArgs e) {
-            if (userZoomingHandler != null && this.AllowEvents) {
+            if (userZoomingHandler != null && AllowEvents) {
                 userZoomingHandler(this, e);
             }
         }
         #endregion
         #region OnInternalCommand
         protected internal void OnInternalCommand(CommandUIEventArgs e) {
-            if (commandUIBefore != null && this.AllowEvents) {
+            if (commandUIBefore != null && AllowEvents) {
                 commandUIBefore(this, e);
             }
         }
         protected internal void OnUserCommand(CommandUIEventArgs e) {
-            if (commandUIAfter != null && this.AllowEvents) {
+            if (commandUIAfter != null && AllowEvents) {
                 commandUIAfter(this, e);
             }
         }
         #endregion
         #region OnChangedByUser
         protected internal void OnChangedByUser(ChangedByUserEventArgs e) {
-            if (changedByUserHandler != null && this.AllowEvents) {
+            if (changedByUserHandler != null && AllowEvents) {
                 changedByUserHandler(this, e);
             }
         }
         #endregion
         #region OnConditionalAttributes
         protected internal void OnConditionalAttributes(ConditionalAttributesEventArgs e) {
-            if (conditionalAttributesHandler != null && this.AllowEvents) {
+            if (conditionalAttributesHandler != null && AllowEvents) {
                 conditionalAttributesHandler(this, e);
             }
         }
         #endregion
         #region OnAttributesChanged
         protected internal void OnAttributesChanged(EventArgs e) {
-            if (attributesChangedHandler != null && this.AllowEvents) {
+            if (attributesChangedHandler != null && AllowEvents) {
                 attributesChangedHandler(this, e);
             }
         }

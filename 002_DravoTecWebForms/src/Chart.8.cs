@@ -475,7 +475,7 @@ namespace DravoTec.WebForms
 			this.TrackViewState(); 
 		}
 
-		void IPersonalizable.Save(PersonalizationDictionary state)
+		public void Save(PersonalizationDictionary state)
 		{
 			int length;
 
@@ -486,7 +486,7 @@ namespace DravoTec.WebForms
 			state.Add("Prop", entry); 
 		}
 
-		void IPersonalizable.Load(PersonalizationDictionary state)
+		public void Load(PersonalizationDictionary state)
 		{ 
 			if (state == null)
 				return;
@@ -597,7 +597,7 @@ namespace DravoTec.WebForms
 
 			licenseInfo = (RuntimeLicense)LicenseManager.Validate(typeof(Chart), this);
 
-			if (licenseInfo.IsTrial())
+			if (((ILicense)licenseInfo).Trial)
 			{
 				instanceCounter = (instanceCounter + 1) % 40;
 				if (instanceCounter == 0)

@@ -392,7 +392,7 @@ namespace DravoTec.WebForms {
 
 			this.ReleaseSpecialObjects();
 
-			// Layout is redone only when the image changed or a marker image update is pending;
+			// Layout is redone only when the image changed or a layout update is pending;
 			// otherwise the previous layout is kept.
 			if (imageChanged || (this.renderer.m_pendingUpdates & RepaintFlags.MarkerImage) != 0) {
 				frame.OutsideRectangle = rcImage;
@@ -416,7 +416,7 @@ namespace DravoTec.WebForms {
 			if (this.Interactive)
 				layoutFlags |= LayoutFlag.Interactive;
 			this.renderer.Refresh();
-			// The MarkerImage flag is cleared before layout, so the pending update is consumed by
+			// The pending layout flag is cleared before layout, so the pending update is consumed by
 			// this layout.
 			this.renderer.m_pendingUpdates &= ~(RepaintFlags.MarkerImage);
 			this.frame.RecalcLayout(gg, layoutFlags);

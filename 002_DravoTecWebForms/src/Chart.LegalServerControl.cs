@@ -13,7 +13,7 @@ namespace DravoTec.WebForms
     public partial class Chart
 	{
 		#region private operations
-		private string FormatInfoString(string mask, HitType hitType, int series, int point, GetInfoStringFlag flags, string newLine)
+		internal string FormatInfoString(string mask, HitType hitType, int series, int point, GetInfoStringFlag flags, string newLine)
 		{
 			// Negative indexes (for example from a hit on no particular point) are clamped to the
 			// first series and point so every lookup below stays in range.

@@ -414,7 +414,7 @@ namespace DravoTec.WebForms
 			if((paintBars & DravoTec.WebForms.Internal.PaintBar.Background) != 0)
 			{
 				if(extensions != null)
-					extensions.Invoke(ExtensionKind.Paint, DravoTec.WebForms.Internal.IPaintXMethod.PaintBackground, new object[] { gx, (Rectangle)renderer.m_rcControl, renderer.IsPrinting, renderer.m_nLogX, renderer.m_nLogY });
+					extensions.InvokeExtensionMethod(ExtensionKind.Paint, DravoTec.WebForms.Internal.IPaintXMethod.PaintBackground, new object[] { gx, (Rectangle)renderer.m_rcControl, renderer.IsPrinting, renderer.m_nLogX, renderer.m_nLogY });
 				// A full frame border paints its own background together with the border.
 				if((paintBars & DravoTec.WebForms.Internal.PaintBar.Border) != 0 && frame.FullBorder)
 					paintBars |= DravoTec.WebForms.Internal.PaintBar.BorderBackground;

@@ -3,6 +3,9 @@ using System.Drawing;
 
 namespace DravoTec.WebForms {
 internal sealed class ChartScaleInfo : DravoTec.WebForms.Internal.ScaleInfoBase {
+	// The chart this scale belongs to, and the margins around its plot area in logical units.
+	private Chart ace;
+	private Internal.RECT acf;
 	
 	internal ChartScaleInfo(Chart chart) {
 		ace = chart;
@@ -148,8 +151,8 @@ internal sealed class ChartScaleInfo : DravoTec.WebForms.Internal.ScaleInfoBase 
 			}
 			// Compute data transpose variables
 			tempcalc.Resize3D();
-			ace.AxesX.a(this, g, nWidth - 1, nHeight - 1);
-			ace.Panes.a(this, g, nWidth - 1, nHeight - 1);
+			ace.AxesX.ArrangeAxes(this, g, nWidth - 1, nHeight - 1);
+			ace.Panes.LayoutPanes(this, g, nWidth - 1, nHeight - 1);
 			this.UpdatePaneBounds();
 			if (!m_bUseXData && bAutoScroll) {
 				double lo, hi;
@@ -313,7 +316,7 @@ internal sealed class ChartScaleInfo : DravoTec.WebForms.Internal.ScaleInfoBase 
 	private void UpdatePaneBounds() {
 		if (m_paneInfo != null) {
 			for (int iPane = 0; iPane < m_paneInfo.Length; iPane++) {
-				m_paneInfo[iPane].bounds = ace.Panes[iPane].b(this);
+				m_paneInfo[iPane].bounds = ace.Panes[iPane].GetInnerBounds(this);
 			}
 		}
 	}
@@ -461,7 +464,7 @@ internal sealed class ChartScaleInfo : DravoTec.WebForms.Internal.ScaleInfoBase 
 			bRandomized = data.CommitChanges();
 		} else {
 			m_pendingUpdates &= ~Internal.RepaintFlags.Data;
-			ace.DataSourceSettings.e();
+			ace.DataSourceSettings.UpdateChart();
 			bRandomized = true;
 		}
 		ace.Series.a(m_data);
@@ -487,7 +490,7 @@ internal sealed class ChartScaleInfo : DravoTec.WebForms.Internal.ScaleInfoBase 
 			// IgnoreInvalDraw is held only while extensions recalculate, and cleared on both
 			// return paths.
 			m_flags |= Internal.ScaleFlags.IgnoreInvalDraw;
-			if (ace.Extensions.a(ExtensionKind.Paint, Internal.IPaintXMethod.PaintRecalc, new object[] { g, rcInput, bMark })) {
+			if (ace.Extensions.InvokeExtensionMethod(Internal.ExtensionKind.Paint, Internal.IPaintXMethod.PaintRecalc, new object[] { g, rcInput, bMark })) {
 				m_flags &= ~Internal.ScaleFlags.IgnoreInvalDraw;
 				return true;
 			}
@@ -553,14 +556,13 @@ internal sealed class ChartScaleInfo : DravoTec.WebForms.Internal.ScaleInfoBase 
 		}
 	}
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public override bool HasXAxisData() {
+	public override bool UseXData { get {
 		if (( ace.ExtraStyle & ChartStyles.ForceDataDriven ) != 0)
 			return false;
 		if (!m_data.X.HasData)
 			return false;
 		return ( ace.AllSeries.TypeProp & Internal.GalleryProp.XY ) != 0;
-	}
+	} }
 
 	public override Rectangle[] GetMarginsArray() {
 		return DrawingHelper.GetBorderRectangles(ref m_rcControl, ref m_rcChart, ace.NagMessageHeight);
@@ -600,8 +602,8 @@ internal sealed class ChartScaleInfo : DravoTec.WebForms.Internal.ScaleInfoBase 
 		bXStrings = ( ace.AllSeries.TypeProp & Internal.GalleryProp.Axis ) != 0;
 		if (bXStrings) {
 			// add the space for the gallery first
-			ace.Panes.a(this, g, updated, ref rectTests);
-			ace.AxesX.a(this, g, updated, ref rectTests);
+			ace.Panes.PaintPanes(this, g, updated, ref rectTests);
+			ace.AxesX.Arrange(this, g, updated, ref rectTests);
 			if (tempcalc.IsFlag(Internal.AttributesFlags.Show3D)) {
 				nOffs3D = LogicalToPhysical(this.m_wallWidth);
 				int nSizeXMin = nOffs3D;
@@ -635,7 +637,7 @@ internal sealed class ChartScaleInfo : DravoTec.WebForms.Internal.ScaleInfoBase 
 		}
 		// add the space used by the title items
 		if (ace.ShouldSerializeTitles()) {
-			ace.Titles.a(g, updated, ref rectTests);
+			ace.Titles.MeasureTitles(g, updated, ref rectTests);
 		}
 		// Manual margins and overflow margins
 		rectMargins = ace.Frame.Gaps;

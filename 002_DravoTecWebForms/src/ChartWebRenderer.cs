@@ -23,7 +23,7 @@ namespace DravoTec.WebForms {
 			m_dlgBoxCmds = new List<ICommand>();
 			m_toolBarCmdsDisplayedLast = new List<ICommand>();
 		}
-		void ICommandHost.AttachToPage( Control control ) {
+		void ICommandHost.RegisterControl( Control control ) {
 			m_page = control.Page;
 			if ( m_page == null ) {
 				return;
@@ -89,7 +89,7 @@ namespace DravoTec.WebForms {
 			CommandRenderer toolbarItem = new CommandRenderer( m_chartName, cmd, null, m_page.ClientScript, m_dlgBoxCmds );
 			toolbarItem.RenderMenu( outPutText, 1 );
 		}
-		void ICommandHost.Render(IGraphicsEx gr, ImageSettings settings, string chartName, bool cursorValid,  bool isContainer) {
+		void ICommandHost.RenderOutput(IGraphicsEx gr, ImageSettings settings, string chartName, bool cursorValid,  bool isContainer) {
 			m_chartName = chartName;
 			m_isObjectSelected = !isContainer;
 			if ( cursorValid ) {
@@ -103,7 +103,7 @@ namespace DravoTec.WebForms {
 		}
 		void ICommandHost.AppendOutputText( OutputText outPutText ) {
 		}
-		void ICommandHost.Hook( IUIObject cmdObject, ref Link link ) {
+		void ICommandHost.ResolveLink( IUIObject cmdObject, ref Link link ) {
 			if ( cmdObject != null ) {
 				int cmdIndex = cmdObject.GetCommandMenu();
 				if ( cmdIndex != -1 ) {
@@ -125,7 +125,7 @@ namespace DravoTec.WebForms {
 				}
 			}
 		}
-		void ICommandHost.RenderLastChild(OutputText outPutText) {
+		void ICommandHost.WriteOutputText(OutputText outPutText) {
 
 			foreach ( CommandRenderer cmdObject in m_toolbarCmds )
 				cmdObject.RenderIconHover( outPutText );
@@ -133,7 +133,7 @@ namespace DravoTec.WebForms {
 			foreach ( ICommand cmd in m_toolBarCmdsDisplayedLast )
 				AddToolTip( outPutText, cmd );
 		}
-		IUIObject ICommandHost.CreateUIObject( ICommand command, IUIObject uiObject, System.Drawing.Rectangle bounds ) {
+		IUIObject ICommandHost.GetCommandObject( ICommand command, IUIObject uiObject, System.Drawing.Rectangle bounds ) {
 			ClientScriptManager clientScript = ( m_page != null ) ? m_page.ClientScript : null;
 			CommandRenderer toolbarItem = new CommandRenderer( m_chartName, command, uiObject, bounds, clientScript, m_dlgBoxCmds );
 			// Commands are collected for hover output only while an object rather than the
@@ -154,7 +154,7 @@ namespace DravoTec.WebForms {
 		#region ICommandHost Members
 
 
-		bool ICommandHost.IsFontDialogScriptRegistered 
+		bool ICommandHost.IsActive 
 		{
 			get { return m_isFontDialogScriptRegistered; }
 		}

@@ -116,7 +116,7 @@ namespace DravoTec.WebForms
 
 		void IPersistable.Serialize( bool lSerial, IPersistBase lpbase ) 
 		{
-			if( ( lpbase.Flags & ObjFlags.DesignOnly ) != 0 ) 
+			if( ( lpbase.Flags & PersFlags.Designer ) != 0 ) 
 			{
 				return;
 			}
@@ -134,7 +134,7 @@ namespace DravoTec.WebForms
 					for( int i = lstart; i < lcount; i++ ) 
 					{
 						Command lcmdx = iCommands[i];
-						if( lcmdx != null && ( lcmdx.State & CommandStates.Modified ) != 0 ) 
+						if( lcmdx != null && ( ((ICommand)lcmdx).State & CommandStates.Modified ) != 0 ) 
 						{
 							lpbase.Serialize( "Command", lcmdx, (string) null, ObjFlags.None );
 						}
@@ -314,11 +314,11 @@ namespace DravoTec.WebForms
 						{
 							int lchildindex = GetCommandIndex( lchildid );
 							Command lchildcmd = iCommands[lchildindex];
-							if( ( lchildcmd.State & CommandStates.Checked ) != 0 ) 
+							if( ( ((ICommand)lchildcmd).State & CommandStates.Checked ) != 0 ) 
 							{
 								lprevIndex = lchildindex;
 								lprevId = lchildid;
-								lchildcmd.State &= ~CommandStates.Checked;
+								((ICommand)lchildcmd).State &= ~CommandStates.Checked;
 								break;
 							}
 						}
@@ -340,9 +340,9 @@ namespace DravoTec.WebForms
 							for( int i = position; i >= 0; i-- ) 
 							{
 								Command lcmd = GetCommand( i );
-								if( ( lcmd.State & CommandStates.Checked ) != 0 ) 
+								if( ( ((ICommand)lcmd).State & CommandStates.Checked ) != 0 ) 
 								{
-									lcmd.State &= ~CommandStates.Checked;
+									((ICommand)lcmd).State &= ~CommandStates.Checked;
 									lprevIndex = i;
 									lprevId = lcmd.ID;
 								}
@@ -365,9 +365,9 @@ namespace DravoTec.WebForms
 									{
 										break;
 									}
-									if( ( lcmd.State & CommandStates.Checked ) != 0 ) 
+									if( ( ((ICommand)lcmd).State & CommandStates.Checked ) != 0 ) 
 									{
-										lcmd.State &= ~CommandStates.Checked;
+										((ICommand)lcmd).State &= ~CommandStates.Checked;
 										lprevIndex = i;
 										lprevId = lcmd.ID;
 										break;

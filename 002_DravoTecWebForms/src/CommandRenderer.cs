@@ -57,7 +57,7 @@ namespace DravoTec.WebForms
 			{
 				case DravoTec.WebForms.Internal.UIValue.Link:
 					// A highlighted command yields no link, so it gets no click or hover script.
-					if ((command.State & CommandState.Highlighted) != 0)
+					if ((command.State & DravoTec.WebForms.Internal.CommandStates.Highlighted) != 0)
 						return null;
 					Link link = new Link(this, command.Commands.LinkHost, false);
 					link.OnClick = GetClickScript(true, 0, false);
@@ -408,7 +408,7 @@ namespace DravoTec.WebForms
 						output.WriteLine("  <tr height=\"{0}\">", itemHeight);
 					}
 					string rowClass = "ELDEVEXMenuRow";
-					if ((item.State & CommandState.Title) != 0) {
+					if ((item.State & DravoTec.WebForms.Internal.CommandStates.MenuTitle) != 0) {
 						output.WriteLine("   <td width=\"{0}\" class=\"ELDEVEXMenuTitle\">", cellWidth);
 						rowClass = "ELDEVEXMenuRowTitle";
 					} else if (!isVirtual && HasSubCommands(item)) {

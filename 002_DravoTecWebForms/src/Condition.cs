@@ -167,7 +167,7 @@ namespace DravoTec.WebForms
 		void DoChartLayout()
 		{
 			if (owner != null)
-				owner.InvalidateSummary();
+				owner.Initialize();
 		}
 
 		/// <summary>

@@ -98,7 +98,7 @@ namespace DravoTec.WebForms
             {
                 if (collection != null)
                 {
-                    collection.SetText(m_index, (string)attributeValue);
+                    collection.a(m_index, (string)attributeValue);
                 }
             }
             return base.SetAttribute(attributeCode, attributeValue);

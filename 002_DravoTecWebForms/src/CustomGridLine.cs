@@ -64,7 +64,7 @@ namespace DravoTec.WebForms
             }
         }
 
-        void ILabelItem.SetTextOwner(ILabelTextOwner owner)
+        void ILabelItem.SetOwner(ILabelTextOwner owner)
         {
             this.labelOwner = owner;
         }
@@ -91,7 +91,7 @@ namespace DravoTec.WebForms
                 // that those entries, when present, override the matching bits of the combined
                 // value.
                 this.styles = (CustomGridLineStyles) persist.Serialize("Flags", this.styles, CustomGridLineStyles.None);
-                if ((persist.Flags & PersistFlags.Comment) != PersistFlags.None)
+                if ((persist.Flags & PersFlags.Comment) != PersFlags.None)
                 {
                     // The individual flag entries are only serialized when comment-style
                     // persistence is requested, so this round trip goes through a raw uint and is
@@ -159,7 +159,7 @@ namespace DravoTec.WebForms
                 gx.CurrentObject = this;
                 bool bHorz = valueAxis.IsHorizontal(scaleInfo);
                 HighlightState highlightState = HighlightState.Normal;
-                if (painter.IsHighlightActive())
+                if (painter.IsHighlightActive)
                 {
                     highlightState = painter.m_highlightManager.GetState(HighlightType.CustomGridLine, this);
                 }
@@ -186,7 +186,7 @@ namespace DravoTec.WebForms
                     {
                         textColor = ((this.styles & CustomGridLineStyles.ColorText) == CustomGridLineStyles.None) ? this.TextColor : this.Color;
                     }
-                    if (painter.IsHighlightActive())
+                    if (painter.IsHighlightActive)
                     {
                         textColor = painter.ApplyHighlightColor(textColor, highlightState);
                     }
@@ -503,7 +503,7 @@ namespace DravoTec.WebForms
                 // line holds in its collection.
                 if (this.labelOwner != null)
                 {
-                    this.labelOwner.OnTextChanging(this.index, this.text);
+                    this.labelOwner.a(this.index, this.text);
                 }
                 this.text = value;
                 this.RepaintLayout();

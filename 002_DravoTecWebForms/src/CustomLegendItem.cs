@@ -70,7 +70,7 @@ namespace DravoTec.WebForms
             m_itemIndex = index;
         }
 
-        void ILabelItem.SetParentState(ILabelTextOwner parent)
+        void ILabelItem.SetOwner(ILabelTextOwner parent)
         {
             m_parent = parent;
         }
@@ -125,7 +125,7 @@ namespace DravoTec.WebForms
                 {
                     // The parent is notified before the text is stored, so it sees the new value
                     // while the item still holds the old one.
-                    m_parent.SendChange(m_itemIndex, value);
+                    m_parent.a(m_itemIndex, value);
                 }
 
                 m_attrs.Text = value;

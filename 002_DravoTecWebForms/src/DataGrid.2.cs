@@ -9,7 +9,6 @@ using DravoTec.WebForms.Internal;
 using DravoTec.WebForms.Internal.Highlight;
 namespace DravoTec.WebForms
 {
-[ToolboxItem(false), TypeConverter(typeof(ExpandableObjectConverter))]
 public sealed partial class DataGrid : DockableBar, IRequiresAmbient, IPersistable,DravoTec.WebForms.Internal.IUIObject, DravoTec.WebForms.Internal.IScrollBarContainer {
 	private struct GridPainter {
 		private MarkerPainter painter;
@@ -18,7 +17,7 @@ public sealed partial class DataGrid : DockableBar, IRequiresAmbient, IPersistab
 		private Font defaultFont;
 		private Color textColor;
 		private DataGrid owner;
-		private bool monochrome;
+		internal bool monochrome;
 		private int verticalPadding;
 		private int horizontalPadding;
 		private HighlightResources highlight;
@@ -50,7 +49,7 @@ public sealed partial class DataGrid : DockableBar, IRequiresAmbient, IPersistab
 			if ((mode&HighlightModes.On)!=HighlightModes.None) {
 				this.highlight=new HighlightResources(owner.highlightAttributes.HighlightManager);
 				this.highlight.Font=this.font;
-				owner.highlightAttributes.a(this.highlight);
+				owner.highlightAttributes.ApplyStyle(this.highlight);
 			}
 			this.pointInfo=new SeriesPointInfo();
 			this.pointInfo.ForcePoint=true;
@@ -131,6 +130,23 @@ public sealed partial class DataGrid : DockableBar, IRequiresAmbient, IPersistab
 				this.font=this.defaultFont;
 			}
 			return state;
+		}
+		/// <summary>
+		/// Sets the cells that follow up: what they highlight as, and their text, drawn in
+		/// textColor and, on alternate rows, in alternateColor when one is given. Monochrome
+		/// grids draw all text black.
+		/// </summary>
+		internal void a(HighlightType type,Color textColor,Color alternateColor,StringAlignment alignment)
+		{
+			this.ReleaseBrushes();
+			this.highlightType=type;
+			if (this.monochrome) {
+				textColor=Color.Black;
+				if (!alternateColor.IsEmpty)
+					alternateColor=Color.Black;
+			}
+			this.labelText=new DrawText(textColor,alignment,StringAlignment.Center,DrawTextStyles.SingleLine);
+			this.valueText=alternateColor.IsEmpty ? this.labelText : new DrawText(alternateColor,alignment,StringAlignment.Center,DrawTextStyles.SingleLine);
 		}
 		private void ReleaseBrushes()
 		{

@@ -577,7 +577,7 @@ namespace DravoTec.WebForms
 		void PaintHorizontalGrid( IGraphicsEx gx, ref GridPainter gridPainter )
 		{
 			Color color2;
-			if (!gridPainter.d)
+			if (!gridPainter.monochrome)
 			{
 				color2 = this.HorizontalGridColor;
 			}
@@ -590,7 +590,7 @@ namespace DravoTec.WebForms
 			if ( this.interlaced == Interlaced.Horizontal )
 			{
 				Color color;
-				if (!gridPainter.d)
+				if (!gridPainter.monochrome)
 				{
 					color = this.BackColorDataAlternate;
 				}
@@ -634,7 +634,7 @@ namespace DravoTec.WebForms
 		void PaintVerticalGrid( IGraphicsEx gx, ref GridPainter gridPainter )
 		{
 			Color color;
-			if (!gridPainter.d)
+			if (!gridPainter.monochrome)
 			{
 				color = this.VerticalGridColor;
 			}
@@ -647,7 +647,7 @@ namespace DravoTec.WebForms
 			if ( this.interlaced == Interlaced.Vertical )
 			{
 				Color color2;
-				if (!gridPainter.d)
+				if (!gridPainter.monochrome)
 				{
 					color2 = this.BackColorDataAlternate;
 				}

@@ -614,8 +614,8 @@ namespace DravoTec.WebForms
 
 		static void MapSeries(Internal.IData data)
 		{
-			Internal.ILabelCollection series = data.GetSeriesAttributes();
-			series.Map(data);
+			SeriesAttributesCollection series = data.GetSeriesAttributes();
+			series.a(data);
 		}
 
 		public void ReloadData()

@@ -27,7 +27,12 @@ namespace DravoTec.WebForms
 		{
 		}
 
-		public void AdjustDateRange(ref double min, ref double max)
+		public bool IsActive()
+		{
+			return true;
+		}
+
+		public void AdjustRange(ref double min, ref double max)
 		{
 		}
 
@@ -35,7 +40,7 @@ namespace DravoTec.WebForms
 		/// Steps above a year are rounded up to whole 365-day years, e.g. 400 becomes 730 with a
 		/// minor step of 365; the step table is never consulted for them.
 		/// </summary>
-		public void CalculateDateStep(double range, ref double step, ref double minorStep)
+		public void AdjustStep(double range, ref double step, ref double minorStep)
 		{
 			if (step > 365)
 			{
@@ -85,14 +90,14 @@ namespace DravoTec.WebForms
 				minorStep = newMinorStep;
 		}
 
-		public double GetDateTickValue(double value, double origin, double step, ref bool centered)
+		public double GetFirstStep(double value, double origin, double step, ref bool centered)
 		{
 			bool centerable = false;
 			InitializeData();
 			unitStep = Math.Abs(step);
 			value = SeekValue(value, origin);
 			// Mode flags and the remembered year are reset on each call because TransformValue and
-			// FormatDateLabel read them afterwards.
+			// Format read them afterwards.
 			useMonths = useYears = useHalfMonths = useWeeks = snapToMonthEnd = useQuarters = false;
 			lastYear = -1;
 
@@ -236,7 +241,7 @@ namespace DravoTec.WebForms
 			return AdvanceCursor(true, first - value, ref first);
 		}
 
-		public double GetDateTickPosition(double value, double limit, out bool hasData, out bool showLabel, ref double next)
+		public double GetNextStep(double value, double limit, out bool hasData, out bool showLabel, ref double next)
 		{
 			showLabel = true;
 			hasData = HasData();
@@ -299,7 +304,7 @@ namespace DravoTec.WebForms
 			return DrawingHelper.ToOADateValue(date);
 		}
 
-		public string FormatDateLabel(double value, ValueFormat format)
+		public string Format(double value, ValueFormat format)
 		{
 			if (labelFormat == null)
 				return format.FormatNumber(value);
@@ -319,7 +324,7 @@ namespace DravoTec.WebForms
 			}
 
 			// The year suffix is appended only to the first month label of each year; lastYear is
-			// reset in GetDateTickValue, so labels must be formatted in axis order.
+			// reset in GetFirstStep, so labels must be formatted in axis order.
 			if (useMonths && lastYear != year)
 			{
 				lastYear = year;

@@ -99,7 +99,7 @@ namespace DravoTec.WebForms
 			}
 
 			pers.Serialize( "AutoSize", ref m_bAutoSize, true ); 
-			bAutoSizeSerialized = ( pers.Flags & SerializeFlags.LoadId ) != 0;
+			bAutoSizeSerialized = ( pers.Flags & PersFlags.Loading ) != 0;
 
 			// When loading a bar whose AutoSize is on, any stored Width and Height are reset to -1
 			// so that they cannot pin the bar to a fixed size.

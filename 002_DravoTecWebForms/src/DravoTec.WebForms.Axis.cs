@@ -42,7 +42,7 @@ namespace DravoTec.WebForms
 			int				nDirection;
 			bool			bFirst;
 
-			v				m = paintBase as v;
+			MarkerPainter	m = paintBase as MarkerPainter;
 
 			gx = m.m_gx;
 			scaleInfo = m.m_scaleInfo;
@@ -213,9 +213,9 @@ namespace DravoTec.WebForms
 				bCentered = bMajor && ((styles & AxisStyles.Centered) != 0);
 
 				double logMin = ToLog(bBreakZero ? 0 : paintInfo.paintMin + dTickInterval);
-				// AdjustStep may turn off centring through bCentered, so bShowEnds has to be
+				// GetFirstStep may turn off centring through bCentered, so bShowEnds has to be
 				// worked out after this call.
-				dStep = Math.Max(labelFormatter.AdjustStep(ToLog(y), logMin, dStep, ref bCentered), 0);
+				dStep = Math.Max(labelFormatter.GetFirstStep(ToLog(y), logMin, dStep, ref bCentered), 0);
 
 				bShowEnds = ((styles & AxisStyles.ShowEnds) != 0) || bCentered;
 

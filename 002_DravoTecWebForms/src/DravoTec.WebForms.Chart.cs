@@ -178,7 +178,7 @@ namespace DravoTec.WebForms
 			// settings.
 			if (this.Page == null || this.Page.IsPostBack)
 				renderer.m_flags |= ScaleFlags.AutoLoaded;
-			else if (renderer.IsPersonalized())
+			else if (renderer.LoadPersonalizedScale())
 				PersonalizableDirty = true;
 		}
 		#endregion
@@ -361,7 +361,7 @@ namespace DravoTec.WebForms
 					if (format == FileFormat.Metafile)
 						RenderImage(false);
 					ReleaseSpecialObjects();
-					renderer.Reset();
+					renderer.Refresh();
 					ExportFormat(format, stream);
 					return;
 			}

@@ -16,7 +16,7 @@ namespace DravoTec.WebForms
 			m_nAccumulate = ((m_dwTypeProp & (GalleryProp.Stacked|GalleryProp.Percentage)) != 0) ? ACCUMFLAG.Accumulate : 0;
 			// A 100% stack on either this series or all series switches accumulation to per-value
 			// percentages, even when the gallery itself is not stacked.
-			if((m_attributesThis != null && m_attributesThis.stacked == Stacked.Stacked100) || m_attributesAll.stacked == Stacked.Stacked100)
+			if((m_attributesThis != null && m_attributesThis.stacked == Stacked.Stacked100) || m_attributes.stacked == Stacked.Stacked100)
 			{
 				m_nAccumulate |= ACCUMFLAG.PerValue | ACCUMFLAG.ReplacePercentage;
 			}
@@ -33,9 +33,9 @@ namespace DravoTec.WebForms
 					m_nAccumulate |= ACCUMFLAG.PerValue;
 				}
 			}
-			if(m_modeHighlight != ChartState.None)
+			if(m_modeHighlight != Internal.Highlight.HighlightModes.None)
 			{
-				m_cmClickProps.ConnectedMarkers = m_bHasMarker;
+				m_highlightInfo.ConnectedMarkers = m_bHasMarker;
 			}
 		}
 
@@ -116,7 +116,7 @@ namespace DravoTec.WebForms
 			// whether the front wall is asked for.
 			bool bRight = (m_scaleInfo.m_x3DSig >= 0) ? bFront : !bFront;
 
-			foreach(Rectangle rc in new PaneBoundsEnumerator(m_scaleInfo.m_bHorizontal ? ChartEventHub.Panes : null, m_scaleInfo))
+			foreach(Rectangle rc in new PaneBoundsEnumerator(m_scaleInfo.m_bHorizontal ? m_chart.Panes : null, m_scaleInfo))
 			{
 				if(IsFlag(AttributesFlags.Show3D))
 				{
@@ -140,7 +140,7 @@ namespace DravoTec.WebForms
 ///////////////////////////////////////////////////////////////////////////////
 		public void DrawVerticalWall(Pen dwPen, int nCoord, bool bFront)
 		{
-			foreach(Rectangle rc in new PaneBoundsEnumerator(m_scaleInfo.m_bHorizontal ? null : ChartEventHub.Panes, m_scaleInfo))
+			foreach(Rectangle rc in new PaneBoundsEnumerator(m_scaleInfo.m_bHorizontal ? null : m_chart.Panes, m_scaleInfo))
 			{
 				if(IsFlag(AttributesFlags.Show3D))
 				{
@@ -208,7 +208,7 @@ namespace DravoTec.WebForms
 
 			using(Pen penOutline = new Pen(dwBand))
 			{
-				foreach (Rectangle rect in new PaneBoundsEnumerator(m_scaleInfo.m_bHorizontal ? ChartEventHub.Panes : null, m_scaleInfo))
+				foreach (Rectangle rect in new PaneBoundsEnumerator(m_scaleInfo.m_bHorizontal ? m_chart.Panes : null, m_scaleInfo))
 				{
 					// Limits of the struct
 					ppt3d[0].x = ppt3d[3].x = rect.Left + 1;

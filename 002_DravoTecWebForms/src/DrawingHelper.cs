@@ -197,7 +197,7 @@ namespace DravoTec.WebForms
 		{
 			// An adornment that reports it drew the interior suppresses the plain fill; with no
 			// adornment the rectangle is always filled with the colour.
-			if (adornment != null && (adornment.Draw(AdornmentItem.Interior, paintInfo.gx, ref bounds, ref paintInfo.adornmentInfo, ref paintInfo) & DrawResult.Interior) != 0)
+			if (adornment != null && (adornment.Draw(AdornmentItem.Interior, paintInfo.gx, ref bounds, ref paintInfo.adornmentInfo, ref paintInfo) & AdornmentFlags.Paint) != 0)
 			{
 				return;
 			}

@@ -158,6 +158,26 @@ namespace DravoTec.WebForms {
 			return null;
 		}
 
+		/// <summary>
+		/// The gallery value of a built-in gallery type, or 0 for a gallery an extension brings.
+		/// A type that draws several galleries gives the first of them.
+		/// </summary>
+		internal int d(object gallery) {
+			if (gallery is Galleries.Line) return (int)Gallery.Lines;
+			if (gallery is Galleries.Bar) return (int)Gallery.Bar;
+			if (gallery is Galleries.Area) return (int)Gallery.Area;
+			if (gallery is Galleries.Scatter) return (int)Gallery.Scatter;
+			if (gallery is Galleries.Pie) return (int)Gallery.Pie;
+			if (gallery is Galleries.Curve) return (int)Gallery.Curve;
+			if (gallery is Galleries.Pareto) return (int)Gallery.Pareto;
+			if (gallery is Galleries.HighLow) return (int)Gallery.HighLowClose;
+			if (gallery is Galleries.Surface) return (int)Gallery.Surface;
+			if (gallery is Galleries.Radar) return (int)Gallery.Radar;
+			if (gallery is Galleries.Pyramid) return (int)Gallery.Pyramid;
+			if (gallery is Galleries.Bubble) return (int)Gallery.Bubble;
+			return 0;
+		}
+
 		internal int GetKeyOfGallery(IGalleryType gallery, out int index) {
 			if (this.galleries != null) {
 				foreach (DictionaryEntry dictionaryEntry in this.galleries) {

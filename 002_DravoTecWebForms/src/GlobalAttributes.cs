@@ -85,7 +85,7 @@ namespace DravoTec.WebForms {
 			uint _inFlags = 0;
 
 			if ((_fc & FileContents.ColorsAndStyles) != 0) {
-				if ((_pb.Flags & IPFlags.WritingVML) != 0) {
+				if ((_pb.Flags & PersFlags.WritingVML) != 0) {
 					// For VML, the flag bits travel as separate named elements. They are rebuilt
 					// in _inFlags and stored back only after the Border and Line elements are
 					// handled.
@@ -152,7 +152,7 @@ namespace DravoTec.WebForms {
 				// Index and attributes are kept only for extension galleries and are not written
 				// for VML. For VML output _gtRef stays the stored galleryType.
 				if ((int)_g > 20) {
-					if ((_pb.Flags & IPFlags.WritingVML) == 0) {
+					if ((_pb.Flags & PersFlags.WritingVML) == 0) {
 						_pb.Serialize ("GalleryIndex", ref _attr.galleryIndex, 0);
 						_attr.galleryType = (IGalleryType)_pb.Serialize ("GalleryAttributes", (object)_attr.galleryType, (string)null, ObjFlags.LeaveEmpty);
 					}
@@ -184,7 +184,7 @@ namespace DravoTec.WebForms {
 
 		protected internal override Object GetAttribute (AttributeCode attributeCode, bool fallback) {
 			return fallback ?
-				GetDefaultAttribute (attributeCode, -1, -1, this) :
+				GetFinalValue (attributeCode, -1, -1, this) :
 				_attr.GetAttribute (attributeCode);
 		}
 
@@ -325,7 +325,7 @@ namespace DravoTec.WebForms {
 			// Gallery values above 20 come from extensions. They are looked up by number, and
 			// _nGallery receives the index the extension reports.
 			if ((int)_g > 20)
-				_gtRef = _s.Extensions.FindGalleryType ((int)_g, out _nGallery);
+				_gtRef = _s.Extensions.GetGalleryByKey ((int)_g, out _nGallery);
 			else
 				_nGallery = (int)_g;
 

@@ -73,7 +73,7 @@ namespace DravoTec.WebForms
             // every other style a title attribute.
             switch (settings.ToolTips)
             {
-                case ImageToolTipStyle.Layered:
+                case ImageToolTipStyle.WithMouse:
                     attributeNameOpen = " onmouseout=\"popupoff()\" onmouseover=\"popupon('";
                     attributeNameClose = "',event)\"";
                     break;
@@ -98,10 +98,10 @@ namespace DravoTec.WebForms
             // drawn later come earlier in the map, which decides which area wins where shapes
             // overlap.
             areas.Push(ainfo);
-			ainfo.type = type;
-			ainfo.obj = this.CurrentObject;
-			ainfo.host = this.CurrentHost;
-			ainfo.offset = offset;
+			ainfo.Shape = type;
+			ainfo.Tag = this.CurrentObject;
+			ainfo.PaintHost = this.CurrentHost;
+			ainfo.Origin = offset;
 			return ainfo;
         }
 
@@ -109,10 +109,10 @@ namespace DravoTec.WebForms
         protected void AddRectangle(int x, int y, int width, int height)
         {
 			BufferedImageGraphics ainfo = CreateArea(AreaShape.Rectangle2);
-			ainfo.x1 = x;
-			ainfo.y1 = y;
-			ainfo.x2 = x + width;
-			ainfo.y2 = y + height;
+			ainfo.Left = x;
+			ainfo.Top = y;
+			ainfo.Width = x + width;
+			ainfo.Height = y + height;
         }
 		
 		protected void AddRectangle(float x, float y, float width, float height)
@@ -124,10 +124,10 @@ namespace DravoTec.WebForms
 		protected void AddDiamond(int x1, int y1, int x2, int y2)
 		{
 			BufferedImageGraphics ainfo = CreateArea(AreaShape.Diamond2);
-			ainfo.x1 = x1;
-			ainfo.y1 = y1;
-			ainfo.x2 = x2;
-			ainfo.y2 = y2;
+			ainfo.Left = x1;
+			ainfo.Top = y1;
+			ainfo.Width = x2;
+			ainfo.Height = y2;
 		}
 		
 		protected void AddDiamond(float x1, float y1, float x2, float y2)
@@ -157,11 +157,11 @@ namespace DravoTec.WebForms
 			// A clipped array is already a fresh copy and is kept as is; the caller's array is
 			// copied so later changes to it do not alter the recorded area.
 			if (points != original)
-				ainfo.pts = points;
+				ainfo.Points = points;
 			else
 			{
-				ainfo.pts = new Point[points.Length];
-				points.CopyTo(ainfo.pts, 0);
+				ainfo.Points = new Point[points.Length];
+				points.CopyTo(ainfo.Points, 0);
 			}
         }
 		
@@ -169,8 +169,8 @@ namespace DravoTec.WebForms
 		{
 			BufferedImageGraphics ainfo = CreateArea(AreaShape.Polygon);
 			
-			ainfo.ptsf = new PointF[points.Length];
-			points.CopyTo(ainfo.ptsf, 0);
+			ainfo.PointsF = new PointF[points.Length];
+			points.CopyTo(ainfo.PointsF, 0);
 		}
 
         // path
@@ -212,11 +212,11 @@ namespace DravoTec.WebForms
 			// Integer halving drops odd remainders: width 11 at x 0 gives centre 5 and radius 5.
 			int a = width / 2;
 			BufferedImageGraphics ainfo = CreateArea(AreaShape.Circle2);
-			ainfo.x1 = x + a;
-			ainfo.y1 = y + a;
+			ainfo.Left = x + a;
+			ainfo.Top = y + a;
 			// For a circle x2 holds the radius; WriteMap offsets only the centre, never the
 			// radius.
-			ainfo.x2 = a;
+			ainfo.Width = a;
 		}
 
 		protected void AddCircle(float x, float y, float width, float height)
@@ -244,13 +244,13 @@ namespace DravoTec.WebForms
 			foreach(BufferedImageGraphics ai in areas)
             {
                 // draw matching area
-                switch (ai.type)
+                switch (ai.Shape)
                 {
                     case AreaShape.Rectangle2:
 
 						WriteArea(ai, "<area shape=\"rect\" coords=\"{0},{1},{2},{3}\"",
-							ai.x1 + ai.offset.X, ai.y1 + ai.offset.Y, 
-							ai.x2 + ai.offset.X, ai.y2 + ai.offset.Y);
+							ai.Left + ai.Origin.X, ai.Top + ai.Origin.Y, 
+							ai.Width + ai.Origin.X, ai.Height + ai.Origin.Y);
                         break;
 
 					case AreaShape.Diamond2:
@@ -262,22 +262,22 @@ namespace DravoTec.WebForms
                         sb.Length = 0;
                         sb.Append("<area shape=\"poly\" coords=\"");
 
-                        if (ai.pts != null)
+                        if (ai.Points != null)
                         {
                             // The last pair is written separately so it closes the coords
                             // attribute without a trailing comma.
-                            int pend = ai.pts.Length - 1, p;
+                            int pend = ai.Points.Length - 1, p;
                             for (p = 0; p < pend; p++)
-                                sb.Append(string.Format(CultureInfo.InvariantCulture, "{0},{1},", ai.pts[p].X + ai.offset.X, ai.pts[p].Y + ai.offset.Y));
-                            sb.Append(string.Format(CultureInfo.InvariantCulture, "{0},{1}\" ", ai.pts[p].X + ai.offset.X, ai.pts[p].Y + ai.offset.Y));
+                                sb.Append(string.Format(CultureInfo.InvariantCulture, "{0},{1},", ai.Points[p].X + ai.Origin.X, ai.Points[p].Y + ai.Origin.Y));
+                            sb.Append(string.Format(CultureInfo.InvariantCulture, "{0},{1}\" ", ai.Points[p].X + ai.Origin.X, ai.Points[p].Y + ai.Origin.Y));
                         }
                         else
                         {
                             // floats
-                            int pend = ai.ptsf.Length - 1, p;
+                            int pend = ai.PointsF.Length - 1, p;
                             for (p = 0; p < pend; p++)
-                                sb.Append(string.Format(CultureInfo.InvariantCulture, "{0},{1},", (int)ai.ptsf[p].X + ai.offset.X, (int)ai.ptsf[p].Y + ai.offset.Y));
-                            sb.Append(string.Format(CultureInfo.InvariantCulture, "{0},{1}\" ", (int)ai.ptsf[p].X + ai.offset.X, (int)ai.ptsf[p].Y + ai.offset.Y));
+                                sb.Append(string.Format(CultureInfo.InvariantCulture, "{0},{1},", (int)ai.PointsF[p].X + ai.Origin.X, (int)ai.PointsF[p].Y + ai.Origin.Y));
+                            sb.Append(string.Format(CultureInfo.InvariantCulture, "{0},{1}\" ", (int)ai.PointsF[p].X + ai.Origin.X, (int)ai.PointsF[p].Y + ai.Origin.Y));
                         }
 
                         WriteArea(ai, sb.ToString());
@@ -286,7 +286,7 @@ namespace DravoTec.WebForms
 
                     case AreaShape.Circle2:
                         WriteArea(ai, "<area shape=\"circle\" coords=\"{0},{1},{2}\"",
-                                        ai.x1 + ai.offset.X, ai.y1 + ai.offset.Y, ai.x2);
+                                        ai.Left + ai.Origin.X, ai.Top + ai.Origin.Y, ai.Width);
                         break;
                 }
             }
@@ -303,7 +303,7 @@ namespace DravoTec.WebForms
 			// Points are stored before the offset is added, while the clip rectangle is in output
 			// coordinates, so the clip is moved back by the offset to compare like with like.
 			clip.Offset(-offset.X, -offset.Y);
-			points = PolygonClipper.Clip(points, clip);
+			points = PolygonClipper.ClipToRectangle(points, clip);
 			return (points.Length <= 1);
 		}
 
@@ -312,7 +312,7 @@ namespace DravoTec.WebForms
 			if (link != null && !link.IsEmpty)
 				return true;
 
-			if (settings.ToolTips != ImageToolTipStyle.Fast)
+			if (settings.ToolTips != ImageToolTipStyle.None)
 			{
 				string s = uio.GetString(UIString.ToolTip);
 				return s != null;
@@ -379,7 +379,7 @@ namespace DravoTec.WebForms
 				outw.Write(attributeNameOpen);
 				// Layered tooltips are placed inside a JavaScript string in an event handler, so
 				// they are script-encoded before HTML attribute encoding.
-				if (settings.ToolTips == ImageToolTipStyle.Layered)
+				if (settings.ToolTips == ImageToolTipStyle.WithMouse)
 					outw.Write(HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(text)));
 				else
 					outw.Write(HttpUtility.HtmlAttributeEncode(text));
@@ -395,11 +395,11 @@ namespace DravoTec.WebForms
 			// Reference comparison on object and host: consecutive areas of the same object reuse
 			// the link, URL, target and tooltip already loaded, so BuildUIObject runs once per run
 			// of areas rather than once per area.
-			if (lastObject == ai.obj && lastHost == ai.host)
+			if (lastObject == ai.Tag && lastHost == ai.PaintHost)
 				return true;
 
-			lastObject = ai.obj;
-			lastHost = ai.host;
+			lastObject = ai.Tag;
+			lastHost = ai.PaintHost;
 			IUIObject uio = lastHost.BuildUIObject(lastObject);
 
 			if (uio == null)
@@ -429,7 +429,7 @@ namespace DravoTec.WebForms
 				currentUrl = null;
 	      
 			// check if we have to generate a tooltip text
-			if (settings.ToolTips != ImageToolTipStyle.Fast)
+			if (settings.ToolTips != ImageToolTipStyle.None)
                 text = uio.GetString(UIString.ToolTip);
 			else
                 text = null;
@@ -472,10 +472,10 @@ namespace DravoTec.WebForms
 		void ManageCircle(BufferedImageGraphics ai)
 		{
 			// make rhomboid with four points...
-			int x1 = ai.x1 + ai.offset.X;
-			int y1 = ai.y1 + ai.offset.Y;
-			int x2 = ai.x2 + ai.offset.X;
-			int y2 = ai.y2 + ai.offset.Y;
+			int x1 = ai.Left + ai.Origin.X;
+			int y1 = ai.Top + ai.Origin.Y;
+			int x2 = ai.Width + ai.Origin.X;
+			int y2 = ai.Height + ai.Origin.Y;
 			// With size 1, size/2 is 0, so the half-width d is always 2 pixels.
 			int size = 1;
 			int xdist = Math.Abs(x1-x2), ydist = Math.Abs(y1-y2);

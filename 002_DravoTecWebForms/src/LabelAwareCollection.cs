@@ -296,7 +296,7 @@ namespace DravoTec.WebForms
 		{
 			base.PrepareItemBeforeAdding(item, index);
 			ILabelItem labelItem = item as ILabelItem;
-			labelItem.a(this);
+			labelItem.SetOwner(this);
 			UpdateText(index, labelItem.Text);
 		}
 

@@ -124,6 +124,14 @@ namespace DravoTec.WebForms
         }
 
         /// <summary>
+        /// The reader fills the item it gets back, so a missing entry is created here.
+        /// </summary>
+        object IListPersist.ItemFromIndex(int[] indexes)
+        {
+            return this[GetKey(indexes)];
+        }
+
+        /// <summary>
         /// With an ambient, indexes[0] selects a legend list from the ambient and must be in range.
         /// </summary>
         private object GetKey(int[] indexes)

@@ -8,12 +8,17 @@ namespace DravoTec.WebForms
 		{
 		}
 
+		public bool IsActive()
+		{
+			return true;
+		}
+
 		/// <summary>
 		/// With a log base the range is widened to whole powers of the base; otherwise to multiples
 		/// of a power of ten, stepping down one decade while the result is more than 1.1 times the
 		/// original span.
 		/// </summary>
-		public virtual void AdjustLogRange(ref double min, ref double max)
+		public virtual void AdjustRange(ref double min, ref double max)
 		{
 			bool forceZero = (ownerAxis.Style & AxisStyles.ForceZero) != 0;
 			double logBase = ownerAxis.LogBase;
@@ -58,7 +63,7 @@ namespace DravoTec.WebForms
 			max = newMax;
 		}
 
-		public virtual void CalculateLogStep(double range, ref double step, ref double minorStep)
+		public virtual void AdjustStep(double range, ref double step, ref double minorStep)
 		{
 			AxisFormat format = ownerAxis.LabelsFormat.Format;
 			int decimals = AdjustDecimals(format, ownerAxis.LabelsFormat.Decimals);
@@ -116,7 +121,7 @@ namespace DravoTec.WebForms
 			minorStep = GeometryMath.CeilingWithTolerance(minorStep * precision) / precision;
 		}
 
-		public virtual double GetLogTickValue(double value, double origin, double step, ref bool centered)
+		public virtual double GetFirstStep(double value, double origin, double step, ref bool centered)
 		{
 			InitializeData();
 			unitStep = Math.Abs(step);
@@ -128,7 +133,7 @@ namespace DravoTec.WebForms
 			if (ownerAxis.LogBase != 0)
 			{
 				// On a log axis the step grows with each power of the base from the origin, and
-				// tick placement is left to GetLogTickPosition.
+				// tick placement is left to GetNextStep.
 				unitStep *= Math.Pow(ownerAxis.LogBase, value - origin);
 				return 0;
 			}
@@ -137,7 +142,7 @@ namespace DravoTec.WebForms
 			return AdvanceCursor(true, first - value, ref first);
 		}
 
-		public virtual double GetLogTickPosition(double value, double limit, out bool hasData, out bool showLabel, ref double next)
+		public virtual double GetNextStep(double value, double limit, out bool hasData, out bool showLabel, ref double next)
 		{
 			showLabel = true;
 			hasData = HasData();
@@ -167,7 +172,7 @@ namespace DravoTec.WebForms
 			return value + unitStep;
 		}
 
-		public virtual string FormatLogLabel(double value, ValueFormat format)
+		public virtual string Format(double value, ValueFormat format)
 		{
 			return format.FormatNumber(value);
 		}

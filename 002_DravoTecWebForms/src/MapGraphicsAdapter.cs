@@ -600,7 +600,7 @@ namespace DravoTec.WebForms
 			ICommand cmd=commands[pos];
 			// The object returned for the command becomes CurrentObject, so shapes drawn after
 			// this call are mapped to that toolbar command until CurrentObject changes.
-			CurrentObject=m_toolbarEx.RenderToolBarCommand(cmd,ui,r);
+			CurrentObject=m_toolbarEx.GetCommandObject(cmd,ui,r);
 		}
 
 		protected override void ResolveLink(IUIObject obj,ref Link l)
@@ -614,14 +614,14 @@ namespace DravoTec.WebForms
 		{
 			base.Initialize();
 			if (m_toolbarEx!=null)
-				m_toolbarEx.Initialize (m_control);
+				m_toolbarEx.RegisterControl(m_control);
 		}
 
 		protected override void WriteMapStart()
 		{
 			base.WriteMapStart();
 			if (m_toolbarEx!=null)
-				m_toolbarEx.PrepareMap(this,this.GetImageSettings(),this.GetMapName(),m_host!=null && m_host.ContextMenus,m_host!=null && m_host.IsCallback);
+				m_toolbarEx.RenderOutput(this,this.GetImageSettings(),this.GetMapName(),m_host!=null && m_host.ContextMenus,m_host!=null && m_host.IsCallback);
 		}
 
 		public override void WriteMap()
@@ -632,7 +632,7 @@ namespace DravoTec.WebForms
 			m_toolbarEx.AppendOutputText(GetWriter());
 			// The command lists are written once per page. Callbacks and a renderer that is
 			// already populated skip this, so the same commands are not emitted twice.
-			if (m_host==null || m_host.IsCallback || m_toolbarEx.IsPopulated())
+			if (m_host==null || m_host.IsCallback || m_toolbarEx.IsActive)
 				return;
 			IEnumerable commands=m_host.ContextMenuCommands;
 			if (commands!=null)
@@ -642,7 +642,7 @@ namespace DravoTec.WebForms
 			if (commands!=null)
 				foreach (Command c in commands)
 					RenderToolBarCommand (c.ID,null,Rectangle.Empty);
-			m_toolbarEx.RenderToolBar(GetWriter());
+			m_toolbarEx.WriteOutputText(GetWriter());
 		}
 	}
 }

@@ -17,11 +17,11 @@ internal sealed partial class MarkerPainter: PaintMarkBase
         if ( m_engine3D != null) {
             m_engine3D.BeginPaint();
         }
-        m_currentAttributes = m_attributesThis = attrib = m_allSeriesAttributes.Clone();
+        m_currentAttributes = m_attributesThis = attrib = m_attributes.Clone();
         if ( m_modeHighlight != HighlightModes.None) {
             dwMask |= MultiFlag.Color;
         }
-        ApplyGalleryType( m_allSeriesAttributes.typeProp);
+        ApplyGalleryType( m_attributes.typeProp);
         m_bAxis = bAxis;
 
         m_rcThisPane = m_rcChart = m_scaleInfo.m_rcChart;
@@ -66,7 +66,7 @@ internal sealed partial class MarkerPainter: PaintMarkBase
         if( m_bDetecting) {
             DrawingHelper.SwapInts( ref m_firstPoint, ref m_lastPoint);
             m_pointSign = - m_pointSign;
-            if ( m_attributesThis.stacked == StackType.Clustered && ! m_scaleInfo.m_multiStacked) {
+            if ( m_attributesThis.stacked == Stacked.No && ! m_scaleInfo.m_multiStacked) {
                 m_seriesSign = - m_seriesSign;
                 DrawingHelper.SwapInts( ref m_firstSeries, ref m_lastSeries);
             }
@@ -76,10 +76,10 @@ internal sealed partial class MarkerPainter: PaintMarkBase
         m_nSide = m_seriesSign > 0 ? 0 : m_nSideBySide - 1;
         m_nThisCluster = GetReqSeries( m_firstSeries);
 
-        if( m_paneClusters != null) {
-            for( int i = 0; i < m_paneClusters.Length; i++) {
-                m_paneClusters[i].depth = m_seriesSign > 0 ? 0 : m_scaleInfo.m_paneInfo[i].depth - 1;
-                m_paneClusters[i].sideBySide = m_seriesSign > 0 ? 0 : m_scaleInfo.m_paneInfo[i].sideBySide - 1;
+        if( m_paneStates != null) {
+            for( int i = 0; i < m_paneStates.Length; i++) {
+                m_paneStates[i].depth = m_seriesSign > 0 ? 0 : m_scaleInfo.m_paneInfo[i].depth - 1;
+                m_paneStates[i].sideBySide = m_seriesSign > 0 ? 0 : m_scaleInfo.m_paneInfo[i].sideBySide - 1;
             }
         }
 
@@ -104,7 +104,7 @@ internal sealed partial class MarkerPainter: PaintMarkBase
                 pointLabelInfo = null;
             }
             else {
-                pointLabelInfo.BeginLoop();
+                pointLabelInfo.Reset();
             }
         }
 
@@ -173,7 +173,8 @@ internal sealed partial class MarkerPainter: PaintMarkBase
             m_cachedLine = null;
         }
         if (pointLabelInfo != null) {
-            pointLabelInfo.EndLoop();
+            pointLabelInfo.DrawLabels(m_gx, false);
+            pointLabelInfo.DisposeLabels();
             pointLabelInfo = null;
         }
     }
@@ -233,19 +234,19 @@ internal sealed partial class MarkerPainter: PaintMarkBase
         }
         else if ( series == -1) {
             type = HighlightType.Point;
-            m_highlightKey.Point = point;
+            m_highlightInfo.Point = point;
         }
         else if ( point < 0) {
             type = HighlightType.Series;
-            m_highlightKey.Series = series;
+            m_highlightInfo.Series = series;
         }
         else {
             type = HighlightType.SeriesPoint;
-            m_highlightKey.Series = series;
-            m_highlightKey.Point = point;
-            m_highlightKey.InBetween = inBetween;
+            m_highlightInfo.Series = series;
+            m_highlightInfo.Point = point;
+            m_highlightInfo.InBetween = inBetween;
         }
-        return m_highlightManager.GetState( type, m_highlightKey);
+        return m_highlightManager.GetState( type, m_highlightInfo);
     }
 
     public Color ApplyHighlightColor( Color color, HighlightState highlightState)
@@ -269,7 +270,7 @@ internal sealed partial class MarkerPainter: PaintMarkBase
         if( color.IsEmpty) {
             return color;
         }
-        GalleryProp gp = m_allSeriesAttributes.typeProp;
+        GalleryProp gp = m_attributes.typeProp;
         // Single series galleries keep more opacity (96) than multi series ones (32), since one
         // dimmed series covers the whole chart.
         if( ( gp & GalleryProp.OneSeries) != 0) {
@@ -299,11 +300,11 @@ internal sealed partial class MarkerPainter: PaintMarkBase
         return pixel;
     }
 
-    public override AttributesBase Attributes
+    public override AttributesBase AttributesGlobal
     {
         get
         {
-            return m_allSeriesAttributes;
+            return m_attributes;
         }
     }
 
@@ -388,7 +389,7 @@ internal sealed partial class MarkerPainter: PaintMarkBase
                 m_dTotalValue = m_scaleInfo.m_data.GetPointTotal( m_currentPoint, out m_dTotalValueP, out m_dTotalValueN);
                 // For percentage stacking the total is divided by 100 so that values come out as
                 // percentages when the axis labels are not already formatted as such.
-                if ( ( m_nAccumulate & ACCUMFLAG.ReplacePercentage) != 0 && ! m_allSeriesAttributes.axisY.LabelsFormat.IsPercentage) {
+                if ( ( m_nAccumulate & ACCUMFLAG.ReplacePercentage) != 0 && ! m_attributes.axisY.LabelsFormat.IsPercentage) {
                     m_dTotalValue /= 100;
                 }
             }

@@ -37,12 +37,12 @@ namespace DravoTec.WebForms
 							m_nThisCluster = GetReqSeries(m_currentSeries);
 						}
 					}
-					SeriesAttributes attr = ChartEventHub.a(m_currentSeries);
+					SeriesAttributes attr = m_chart.GetSeriesAttributes2(m_currentSeries);
 					bool seriesVisible = attr.Visible;
 					Gallery gallery = attr.Gallery;
 					// Hidden series are skipped only when visibility varies per series or a filter
 					// is set; otherwise they still take part in the layout.
-					if (!seriesVisible && (IsMulti(MultiFlag.Visible) || zy != null)) {
+					if (!seriesVisible && (IsMulti(MultiFlag.Visible) || m_panes != null)) {
 						continue;
 					}
 					if (bAdvanced) {
@@ -77,8 +77,8 @@ namespace DravoTec.WebForms
 					bool bVisible;
 					do {
 						m_currentSeries += m_seriesSign;
-						bVisible = SeriesVisibility.IsSeriesVisible(m_currentSeries);
-					} while (m_currentSeries != m_lastSeries && !bVisible && (IsMulti(MultiFlag.Visible) || zy != null));
+						bVisible = m_chart.IsSeriesVisible(m_currentSeries);
+					} while (m_currentSeries != m_lastSeries && !bVisible && (IsMulti(MultiFlag.Visible) || m_panes != null));
 					ComputeClusterLayout(startSeries);
 				}
 			}
@@ -94,10 +94,10 @@ namespace DravoTec.WebForms
 				return;
 			}
 
-			SeriesAttributes prevAttr = ChartEventHub.a(series);
+			SeriesAttributes prevAttr = m_chart.GetSeriesAttributes2(series);
 			Gallery prevGallery = prevAttr.Gallery;
 			GalleryProp prevProp = prevAttr.TypeProp;
-			SeriesAttributes currentAttr = ChartEventHub.a(m_currentSeries);
+			SeriesAttributes currentAttr = m_chart.GetSeriesAttributes2(m_currentSeries);
 			Gallery currentGallery = currentAttr.Gallery;
 			GalleryProp currentProp = currentAttr.TypeProp;
 
@@ -105,13 +105,13 @@ namespace DravoTec.WebForms
 			if (!m_scaleInfo.m_multiStacked) {
 				bNewCluster = m_attributesThis.stacked == Stacked.No;
 			} else {
-				bool currentStacked = ChartEventHub.a(m_currentSeries).Stacked && (currentProp & GalleryProp.Stacked) != 0;
+				bool currentStacked = m_chart.GetSeriesAttributes2(m_currentSeries).Stacked && (currentProp & GalleryProp.Stacked) != 0;
 				// The direction of the walk decides which series of the pair starts the stack, so
 				// it also decides which one has to be stacked for the pair to share a cluster.
 				if (m_seriesSign >= 0) {
 					bNewCluster = !currentStacked || (prevProp & GalleryProp.Stacked) == 0 || prevGallery != currentGallery;
 				} else {
-					bool prevStacked = ChartEventHub.a(series).Stacked && (prevProp & GalleryProp.Stacked) != 0;
+					bool prevStacked = m_chart.GetSeriesAttributes2(series).Stacked && (prevProp & GalleryProp.Stacked) != 0;
 					bNewCluster = !prevStacked || (currentProp & GalleryProp.Stacked) == 0 || prevGallery != currentGallery;
 				}
 			}
@@ -152,7 +152,7 @@ namespace DravoTec.WebForms
 			m_regionFull = m_gx.Clip;
 			SetClipRegion(new Rectangle(m_rcChart.X, m_rcChart.Y, m_rcChart.Width, m_rcChart.Height));
 
-			bSelectOnly = m_modeHighlight == Highlight.HighlightModes.None;
+			bSelectOnly = m_modeHighlight == Internal.Highlight.HighlightModes.None;
 
 			while (m_nValues != 0) {
 				BeginLoop();
@@ -292,7 +292,7 @@ namespace DravoTec.WebForms
 			if (paintMarker) {
 				System.Drawing.Point prePoint = m_engine3D.Project(ref m_p3DMarker);
 				PaintMarkerEventArgs evnt = new PaintMarkerEventArgs(m_gx.Graphics, m_currentSeries, m_currentPoint, prePoint);
-				ChartEventHub.OnPrePaintMarker(evnt);
+				m_chart.OnPrePaintMarker(evnt);
 				// A pre-paint handler that marks the event handled takes over marker drawing, so
 				// the gallery must not paint this point itself.
 				if (evnt.Handled) {
@@ -313,7 +313,7 @@ namespace DravoTec.WebForms
 				PaintCurrentPointLabel(point, false);
 			}
 			if (paintMarker) {
-				ChartEventHub.OnPaintMarker(new PaintMarkerEventArgs(m_gx.Graphics, m_currentSeries, m_currentPoint, point));
+				m_chart.OnPaintMarker(new PaintMarkerEventArgs(m_gx.Graphics, m_currentSeries, m_currentPoint, point));
 			}
 		}
 

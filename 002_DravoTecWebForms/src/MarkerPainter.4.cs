@@ -7,7 +7,7 @@ namespace DravoTec.WebForms {
 	/// Paints point labels and computes marker positions.
 	/// </summary>
 
-	internal sealed class MarkerPainter : PaintMarkBase {
+	internal sealed partial class MarkerPainter : PaintMarkBase {
 		/// <summary>
 		/// Paints the current point label.
 		/// </summary>
@@ -79,7 +79,7 @@ namespace DravoTec.WebForms {
 			// The label is pushed clear of the marker by markerSize + 1 along the text angle.
 			// angle is in tenths of a degree; for example 900 gives 90 degrees, so the shift is
 			// all in X.
-			if (aar == null && (m_dwTypeProp & GalleryProp.Marker) != 0 && m_attributesThis.markerShape != MarkerShape.None) {
+			if (pointLabelInfo == null && (m_dwTypeProp & GalleryProp.Marker) != 0 && m_attributesThis.markerShape != MarkerShape.None) {
 				int iX, iY;
 				
 				if (angle == 0) {
@@ -105,7 +105,7 @@ namespace DravoTec.WebForms {
 			if (m_attributesThis.pointLabels.format == null)
 				sLabel = m_axisY.GetActiveValueFormat().FormatNumber(dValue / m_axisY.ScaleUnit);
 			else
-				sLabel = ChartEventHub.a(m_attributesThis.pointLabels.format, HitType.Point, m_currentSeries, m_currentPoint, GetInfoStringFlag.None);
+				sLabel = m_chart.FormatInfoString(m_attributesThis.pointLabels.format, HitType.Point, m_currentSeries, m_currentPoint, GetInfoStringFlag.None, null);
 			
 			sLabel = GetPointLabelFromEvent(m_axisY, sLabel, m_currentSeries, m_currentPoint);
 			p3DLabel.Offset(m_labelOffsetUser.X, m_labelOffsetUser.Y);
@@ -154,13 +154,13 @@ namespace DravoTec.WebForms {
 		/// <param name="sLabel"></param>
 		/// <param name="point3"></param>
 		public override void PaintPointLabel(DrawText pt, String sLabel, Point point3) {
-			if (aar != null) {
+			if (pointLabelInfo != null) {
 				int	i = 0;
 				
 				if ((m_dwTypeProp & GalleryProp.Marker) != 0 && m_attributesThis.markerShape != MarkerShape.None)
 					i = m_attributesThis.markerSize + 1;
 				
-				aar.a(pt, sLabel, point3, i, m_labelFont, aag, aah);
+				pointLabelInfo.AddLabel(pt, sLabel, point3, i, m_labelFont, aag, aah);
 				return;
 			}
 			
@@ -204,7 +204,7 @@ namespace DravoTec.WebForms {
 		public override String GetPointLabelFromEvent(Axis axis, String label, int serie, int point) {
 			if ((axis.Style & AxisStyles.Notify) != 0) {
 				PointLabelEventArgs e = new PointLabelEventArgs(label, serie, point, axis);
-				ChartEventHub.OnGetPointLabel(e);
+				m_chart.OnGetPointLabel(e);
 				// A handled event returns null, which tells the caller to skip painting the label.
 				if (e.Handled)
 					return null;
@@ -225,7 +225,7 @@ namespace DravoTec.WebForms {
 		public override String GetAxisLabelFromEvent(Axis axis, String label) {
 			if ((axis.Style & AxisStyles.Notify) != 0) {
 				AxisLabelEventArgs e = new AxisLabelEventArgs(axis, label);
-				ChartEventHub.OnGetAxisLabel(e);
+				m_chart.OnGetAxisLabel(e);
 				if (e.TextChanged)
 					return e.Text;
 			}

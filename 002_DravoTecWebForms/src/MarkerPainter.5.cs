@@ -95,8 +95,8 @@ namespace DravoTec.WebForms
 			if(m_scaleInfo.m_visibleSeriesCount == 0)
 				return;
 			ILabelCollection seriesLabels = null;
-			if(zw.a3())
-				seriesLabels = zw.Series;
+			if(m_chart.ShouldSerializeSeries())
+				seriesLabels = m_chart.Series;
 			Color labelColor;
 			if(IsStyle(ChartStyles.Monochrome))
 				labelColor = Color.Black;
@@ -218,7 +218,7 @@ namespace DravoTec.WebForms
 			}
 			else
 				m_scaleInfo.m_zMax = 0;
-			m_axisY.a(out m_minY, out m_maxY, true);
+			m_axisY.GetRange(out m_minY, out m_maxY, true);
 			return marginY;
 		}
 
@@ -226,8 +226,8 @@ namespace DravoTec.WebForms
 		{
 			percLabelInfo = new PercLabelInfo();
 			percLabelInfo.m_sb = new StringBuilder(128);
-			percLabelInfo.m_sFormat = "f" + m_axisY.am().Decimals;
-			percLabelInfo.m_pLabel = m_axisX.v();
+			percLabelInfo.m_sFormat = "f" + m_axisY.GetActiveValueFormat().Decimals;
+			percLabelInfo.m_pLabel = m_axisX.GetLabels();
 			percLabelInfo.m_nLabelCount = percLabelInfo.m_pLabel.Count;
 			ApplyPointLabels(true);
 			if(!m_attributesThis.pointLabels.visible)
@@ -245,7 +245,7 @@ namespace DravoTec.WebForms
 				sizeExt = percLabelInfo.m_pLabel.GetTextExtent(m_gx, m_labelFont, false, out bVertical);
 			}
 			else if(m_scaleInfo.m_data.X.HasData && m_scaleInfo.m_data.X.Shared)
-				sizeExt = m_axisX.a(m_gx, m_labelFont, true);
+				sizeExt = m_axisX.MeasureLabels(m_gx, m_labelFont, true);
 			// When no legend names the points, each label also carries its category text, so the
 			// width of that text is added.
 			percLabelInfo.m_szSizeLabel.Width += sizeExt.Width;
@@ -254,7 +254,7 @@ namespace DravoTec.WebForms
 		private string FormatPercentLabel(PercLabelInfo percLabelInfo, double dPercent, int nPoint)
 		{
 			if(m_attributesThis.pointLabels.format != null)
-				return zw.a(m_attributesThis.pointLabels.format, HitType.PointLabel, m_currentSeries, m_currentPoint, 0);
+				return m_chart.FormatInfoString(m_attributesThis.pointLabels.format, HitType.PointLabel, m_currentSeries, m_currentPoint, 0, null);
 			StringBuilder sb = percLabelInfo.m_sb;
 			sb.Length = 0;
 			// Category text is prefixed only when there is no visible legend to identify the
@@ -264,7 +264,7 @@ namespace DravoTec.WebForms
 				if(percLabelInfo.m_nLabelCount != 0)
 					sb.Append(percLabelInfo.m_pLabel[nPoint]);
 				else if(m_scaleInfo.m_data.X.HasData && m_scaleInfo.m_data.X.Shared)
-					sb.Append(m_axisX.am().FormatNumber(m_scaleInfo.m_data.X[nPoint]));
+					sb.Append(m_axisX.GetActiveValueFormat().FormatNumber(m_scaleInfo.m_data.X[nPoint]));
 			}
 			if(m_attributesThis.pointLabels.visible)
 			{
@@ -297,33 +297,33 @@ namespace DravoTec.WebForms
 
 		private void ApplySeriesAttributes(int nSeries)
 		{
-			MultiFlag multiMask = aae.multiMask;
+			MultiFlag multiMask = m_currentAttributes.multiMask;
 			bool bNotEachBar = !IsFlag(AttributesFlags.EachBar);
-			if(zw.a3())
+			if(m_chart.ShouldSerializeSeries())
 			{
-				aae = aad.Clone();
+				m_currentAttributes = m_attributes.Clone();
 				if(bNotEachBar)
 				{
-					SeriesAttributesCollection series = zw.Series;
+					SeriesAttributesCollection series = m_chart.Series;
 					int nStyleIndex = nSeries;
 					if(series.Count > 0)
-						nStyleIndex = zw.a(nSeries).OriginalPosition;
-					ApplySeriesStyle(aae, nStyleIndex);
+						nStyleIndex = m_chart.GetSeriesAttributes2(nSeries).OriginalPosition;
+					ApplySeriesStyle(m_currentAttributes, nStyleIndex);
 				}
-				zw.Series.a(nSeries, aae);
-				aae.markerSize = (short)m_scaleInfo.LogicalToPhysical(aae.markerSize);
-				if((aae.typeProp & GalleryProp.Stacked) == 0)
-					aae.stacked = Stacked.No;
+				m_chart.Series.a(nSeries, m_currentAttributes);
+				m_currentAttributes.markerSize = (short)m_scaleInfo.LogicalToPhysical(m_currentAttributes.markerSize);
+				if((m_currentAttributes.typeProp & GalleryProp.Stacked) == 0)
+					m_currentAttributes.stacked = Stacked.No;
 			}
 			else
 			{
 				if((m_flags & PaintMarkFlags.HighlightSeries) != 0)
-					aae = aad.Clone();
+					m_currentAttributes = m_attributes.Clone();
 				if(bNotEachBar)
-					ApplySeriesStyle(aae, nSeries);
+					ApplySeriesStyle(m_currentAttributes, nSeries);
 			}
-			ApplyMonochromeStyle(aae);
-			m_attributesThis = aae;
+			ApplyMonochromeStyle(m_currentAttributes);
+			m_attributesThis = m_currentAttributes;
 			m_attributesThis.seriesIndex = nSeries;
 			if((m_flags & PaintMarkFlags.HighlightSeries) != 0)
 				DimOrHighlight(nSeries, -2, false);
@@ -331,16 +331,16 @@ namespace DravoTec.WebForms
 			m_axisX = m_attributesThis.axisX;
 			m_axisY = m_attributesThis.axisY;
 			// Merges the previous and new multi-flags instead of replacing them.
-			aab = multiMask | aae.multiMask;
+			aab = multiMask | m_currentAttributes.multiMask;
 			m_currentSeriesAttributes = nSeries;
 		}
 
 		private void ApplyPaneInfo(int nPane)
 		{
-			if(zz == null)
+			if(m_paneStates == null)
 				return;
-			zz[nPane].a = m_nSide;
-			zz[nPane].b = m_nCluster;
+			m_paneStates[nPane].sideBySide = m_nSide;
+			m_paneStates[nPane].depth = m_nCluster;
 			int axisPane = m_axisY.Pane.Index;
 			// A series on its own axis pane keeps the current stacking and geometry. Any other
 			// pane resets the accumulators and takes that pane's layout.
@@ -349,10 +349,10 @@ namespace DravoTec.WebForms
 			m_dAcumMax = m_dAcumMin = 0;
 			m_nDepth = Math.Max(m_scaleInfo.m_paneInfo[axisPane].depth, 1);
 			m_nSideBySide = Math.Max(m_scaleInfo.m_paneInfo[axisPane].sideBySide, 1);
-			m_nSide = zz[axisPane].a;
-			m_nCluster = zz[axisPane].b;
-			m_minYPix = m_scaleInfo.m_minYPix + m_scaleInfo.m_ySign * zy[axisPane].OffsetFromMin;
-			m_maxYPix = m_scaleInfo.m_maxYPix - m_scaleInfo.m_ySign * zy[axisPane].OffsetFromMax;
+			m_nSide = m_paneStates[axisPane].sideBySide;
+			m_nCluster = m_paneStates[axisPane].depth;
+			m_minYPix = m_scaleInfo.m_minYPix + m_scaleInfo.m_ySign * m_panes[axisPane].OffsetFromMin;
+			m_maxYPix = m_scaleInfo.m_maxYPix - m_scaleInfo.m_ySign * m_panes[axisPane].OffsetFromMax;
 			m_rcThisPane = m_scaleInfo.m_paneInfo[axisPane].bounds;
 			SetClipRegion(m_rcThisPane);
 		}
@@ -363,7 +363,7 @@ namespace DravoTec.WebForms
 		}
 		public override void SelectSeriesPointUIObject(int nSeries, int nPoint, bool inBetween)
 		{
-			if (zw.ImageSettings.ExcludeMarkersFromMap)
+			if (m_chart.ImageSettings.ExcludeMarkersFromMap)
 				return;
 			SeriesPointIndex spi = new SeriesPointIndex(nSeries, nPoint);
 			spi.inBetween = inBetween;
@@ -372,8 +372,8 @@ namespace DravoTec.WebForms
 		public override void SelectSeriesUIObject(int nSeries)
 		{
 			object o = null;
-			if(zw.a3())
-				o = zw.Series.a(nSeries);
+			if(m_chart.ShouldSerializeSeries())
+				o = m_chart.Series.a(nSeries);
 			if(o == null)
 				SelectSeriesPointUIObject(nSeries, -1);
 			else
@@ -384,8 +384,8 @@ namespace DravoTec.WebForms
 			object o = null;
 			// Converts to the data's point index before looking up a point object.
 			nPoint = m_scaleInfo.m_data.GetPointIndex(nPoint);
-			if(zw.ShouldSerializePoint())
-				o = zw.Points.a(-1, nPoint);
+			if(m_chart.ShouldSerializePoint())
+				o = m_chart.Points.a(-1, nPoint);
 			if(o == null)
 				SelectSeriesPointUIObject(-1, nPoint);
 			else

@@ -33,7 +33,7 @@ namespace DravoTec.WebForms
 			{
 				// A horizontal chart passes no panes, so the enumerator is built over the whole
 				// chart rectangle instead of each pane.
-				PaneCollection panes = m_scaleInfo.m_bHorizontal ? null : zw.Panes;
+				PaneCollection panes = m_scaleInfo.m_bHorizontal ? null : m_chart.Panes;
 				foreach( Rectangle rc in new PaneBoundsEnumerator( panes, m_scaleInfo ) )
 				{
 					// The wall is pulled in one pixel at top and bottom of each pane rectangle.
@@ -129,7 +129,7 @@ namespace DravoTec.WebForms
 		#region PUBLIC METHODS
 		public override int GetReqSeries(int series)
 		{
-			return zw.GetSeriesAttributes2(series).RequiredSeries;
+			return m_chart.GetSeriesAttributes2(series).RequiredSeries;
 		}
 		#endregion
 
@@ -146,19 +146,19 @@ namespace DravoTec.WebForms
 			}
 		}
 
-		public override Color PrimaryColor
+		public override Color BackColor
 		{
 			get
 			{
-				return (IsStyle(ChartStyles.Monochrome)) ? Color.White : ((IAmbientDisplay)zv).GetElementColor(ElementColor.Frame);
+				return (IsStyle(ChartStyles.Monochrome)) ? Color.White : ((IAmbientDisplay)m_chart).GetElementColor(ElementColor.Frame);
 			}
 		}
 
-		public override Color SecondaryColor
+		public override Color InsideColor
 		{
 			get
 			{
-				return (IsStyle(ChartStyles.Monochrome)) ? Color.White : ((IAmbientDisplay)zv).GetElementColor(ElementColor.Border);
+				return (IsStyle(ChartStyles.Monochrome)) ? Color.White : ((IAmbientDisplay)m_chart).GetElementColor(ElementColor.Border);
 			}
 		}
 
@@ -206,7 +206,7 @@ namespace DravoTec.WebForms
 					PaintInfo paintInfo = new PaintInfo();
 					paintInfo.gx = m_gx;
 					paintInfo.adornmentInfo.ptOffset = offset;
-					paintInfo.adornmentInfo.host = zw;
+					paintInfo.adornmentInfo.host = m_chart;
 					paintInfo.paintBar = paintBar;
 					DrawingHelper.PaintAdornmentInfo( ref paintInfo, ref rcBoard, adornment, backg );
 				}
@@ -219,7 +219,7 @@ namespace DravoTec.WebForms
 		#region SHAPE PAINTING FUNCTIONS
 		private bool HasVisibleLegend()
 		{
-			return zw.ShouldSerializeLegendBox() && zw.LegendBox.Visible;
+			return m_chart.ShouldSerializeLegendBox() && m_chart.LegendBox.Visible;
 		}
 
 		internal ILabelCollection GetZLabels()
@@ -229,8 +229,8 @@ namespace DravoTec.WebForms
 				IsStyle(ChartStyles.HideZLabels) || this.HasVisibleLegend() )
 				return null;
 			ILabelCollection labels = null;
-			if ( zw.HasMultiMask() )
-				labels = zw.Series;
+			if ( m_chart.HasMultiMask() )
+				labels = m_chart.Series;
 			if ( labels == null || labels.Count == 0 )
 				return null;
 			return labels;
@@ -270,7 +270,7 @@ namespace DravoTec.WebForms
 
 			for ( int i = 0; i < nSeriesCount; i++ )
 			{
-				if ( !zw.GetSeriesAttributes2(i).Visible )
+				if ( !m_chart.GetSeriesAttributes2(i).Visible )
 					continue;
 				// Titles are read by series index, so the label collection is taken to hold at
 				// least as many entries as m_data.Series.
@@ -298,7 +298,7 @@ namespace DravoTec.WebForms
 		private void DrawRealTimeMarkers()
 		{
 			// the mark is drawn at the head of a looping real-time chart
-			if (m_scaleInfo.IsPrinting || zw.RealTime.Mode != RealTimeMode.Loop)
+			if (m_scaleInfo.IsPrinting || m_chart.RealTime.Mode != RealTimeMode.Loop)
 				return;
 			int iCount;
 			if (m_scaleInfo.m_data.RealTimeHeadPosition==0)
@@ -323,7 +323,7 @@ namespace DravoTec.WebForms
 			// direction, so the line falls between points.
 			if ((m_scaleInfo.m_dwTypeProp & GalleryProp.Centered) == 0)
 				m_xyIndex += m_scaleInfo.m_xSign*m_scaleInfo.m_xyDist/2;
-			Pen penMark = CreatePen(zw.RealTime.LoopMarker, ElementColor.SoftLines );
+			Pen penMark = CreatePen(m_chart.RealTime.LoopMarker, ElementColor.SoftLines );
 			if (m_scaleInfo.m_bHorizontal)
 				DrawHorizontalWall(penMark, m_xyIndex, false);
 			else
@@ -362,7 +362,7 @@ namespace DravoTec.WebForms
 			// License
 			string licensed_to = ambient.GetStringFromTable("Serial");
 			// The "Serial" table string is used as a composite format with one argument.
-			licensed_to = String.Format( ambient.Culture,licensed_to,chart.License.d());
+			licensed_to = String.Format( ambient.Culture,licensed_to,chart.License.ComputeSerial());
 			using (DrawText dt2 = new DrawText(DrawingHelper.ColorFromArgb((int)(opacity*255), 0,0,0),StringAlignment.Far,StringAlignment.Near))
 			{
 				dt2.DrawString( gx, ((IAmbientDisplay)ambient).AmbientFont, licensed_to, ref rc );

@@ -28,9 +28,9 @@ namespace DravoTec.WebForms
 		public MarkerPainter(Chart ch, bool bDetecting, bool bResize3D)
 		{
 			m_chart = ch;
-			m_chartCore = ch;
-			m_culture = m_chartCore.Culture;
-			m_scaleInfo = m_chartCore.ScaleInfo;
+			m_chart = ch;
+			m_culture = m_chart.Culture;
+			m_scaleInfo = m_chart.ScaleInfo;
 			m_engine3D = m_scaleInfo.m_engine3D;
 			m_wPaintBar = PaintBar.Data;
 			m_bDetecting = bDetecting;
@@ -76,7 +76,7 @@ namespace DravoTec.WebForms
 				return;
 			// Works on a clone so the gallery, cluster and stacking adjustments below never change
 			// the chart's global attributes.
-			m_attributes = m_chartCore.GlobalAttributes.Clone();
+			m_attributes = m_chart.GlobalAttributes.Clone();
 			m_currentAttributes = m_attributesThis = m_attributes;
 			// Marker size is kept in logical units on the chart and converted once to physical
 			// pixels for this paint.
@@ -85,7 +85,7 @@ namespace DravoTec.WebForms
 			m_nDepthVal					= m_chart.View3D.Depth;
 			m_rotatedView				= m_chart.View3D.Rotated;
 			m_dwTypeExVal				= m_chart.ExtraStyle;
-			m_originalMultiMask			= m_chartCore.GlobalAttributes.multiMask;
+			m_originalMultiMask			= m_chart.GlobalAttributes.multiMask;
 			m_dwMultiMask				= m_originalMultiMask;
 			ApplyGalleryType(m_attributes.typeProp);
 			// Panes are used only when they were customised and the gallery draws axes; otherwise
@@ -191,7 +191,7 @@ namespace DravoTec.WebForms
 
 				string argument;
 				string key = m_chart.GetLicenseStatus(out argument);
-				text = m_chartCore.GetStringFromTable(key);
+				text = m_chart.GetStringFromTable(key);
 				if (argument != null)
 					text = string.Format(m_culture, text, argument);
 				return false;
@@ -200,7 +200,7 @@ namespace DravoTec.WebForms
 			if (m_chart.IsSerializing || m_scaleInfo.m_seriesCount == 0 || m_scaleInfo.m_pointCount == 0)
 			{
 				if (useGraphics)
-					text = m_chartCore.GetStringFromTable("NoData");
+					text = m_chart.GetStringFromTable("NoData");
 				return false;
 			}
 
@@ -208,7 +208,7 @@ namespace DravoTec.WebForms
 				return true;
 
 			if (useGraphics)
-				text = m_chartCore.GetStringFromTable("GalleryInconsistency");
+				text = m_chart.GetStringFromTable("GalleryInconsistency");
 			return false;
 		}
 
@@ -234,7 +234,7 @@ namespace DravoTec.WebForms
 				return;
 			if (m_scaleInfo.m_rcChart.right <= m_scaleInfo.m_rcChart.left) return;
 			if (m_scaleInfo.m_rcChart.bottom <= m_scaleInfo.m_rcChart.top) return;
-			m_chartCore.PrepareGraphics(m_gx);
+			m_chart.PrepareGraphics(m_gx);
 			if ((wPaintBarStart & PaintBar.Punched) != 0)
 				m_gx.Smooth = SmoothFlags.Antialias | SmoothFlags.ComplexStripes | SmoothFlags.Patterns;
 
@@ -246,7 +246,7 @@ namespace DravoTec.WebForms
 			// initialisation ran.
 			bool bScaleInitialized = bHasData ? InitializeScale(bAxisData) : false;
 
-			string message = m_chart.License.m();
+			string message = ((ILicense)m_chart.License).Message;
 			CustomPaintEventArgs cpeArgs = new CustomPaintEventArgs(m_gx.Graphics,
 				m_scaleInfo.m_rcControl.Width, m_scaleInfo.m_rcControl.Height);
 			m_chart.OnPrePaint(cpeArgs);
@@ -266,7 +266,7 @@ namespace DravoTec.WebForms
 					else
 						this.DrawSeriesLabels();
 				}
-				else if (m_chart.CanPaint(m_gx) && !m_chart.License.b())
+				else if (m_chart.CanPaint(m_gx) && !m_chart.License.IsLocalAccess(false))
 				{
 					this.DrawMessage(m_chart.Font, licenseText);
 					// The message has already been drawn in place of the chart, so the bottom line
@@ -281,11 +281,11 @@ namespace DravoTec.WebForms
 				this.ReleaseResources();
 			m_chart.OnPostPaint(cpeArgs);
 
-			if (message != null && !m_chart.License.b(true))
+			if (message != null && !m_chart.License.IsLocalAccess(true))
 			{
-				Font font = ((IAmbientDisplay)m_chartCore).AmbientFont;
+				Font font = ((IAmbientDisplay)m_chart).AmbientFont;
 				Brush brush = new SolidBrush(
-					((IAmbientDisplay)m_chartCore).GetElementColor(ElementColor.TextBackground));
+					((IAmbientDisplay)m_chart).GetElementColor(ElementColor.TextBackground));
 				// The text occupies one font-height strip at the bottom of the control, centred
 				// horizontally.
 				Rectangle r = (Rectangle)m_scaleInfo.m_rcControl;
@@ -303,7 +303,7 @@ namespace DravoTec.WebForms
 				brush.Dispose();
 			}
 
-			if ((m_chart.License.f() & ElementFlags.Option26) != 0)
+			if ((m_chart.License.GetFeatureFlags() & ElementFlags.Option26) != 0)
 				DrawVersionFooter(m_gx, m_chart, 0f);
 		}
 
@@ -318,13 +318,13 @@ namespace DravoTec.WebForms
 			Rectangle[] margins = m_scaleInfo.GetMarginsArray();
 			if (bAxisData && !IsStyle(ChartStyles.OnlyChart))
 			{
-				m_chart.Panes.a(this, m_chart.PlotAreaBackground, !m_contourView);
-				m_chart.AxesX.a(this);
+				m_chart.Panes.PaintAdornments(this, m_chart.PlotAreaBackground, !m_contourView);
+				m_chart.AxesX.Draw(this);
 				// Contour draws only the Before layer of pane axes here.
-				axCut = m_chart.Panes.a(this, margins, m_contourView
+				axCut = m_chart.Panes.PaintAxes(this, margins, m_contourView
 					? AxisPaint.Before
 					: AxisPaint.Axis | AxisPaint.Grid | AxisPaint.Labels | AxisPaint.Title | AxisPaint.CustomGrid | AxisPaint.Before);
-				axCut |= m_chart.AxesX.a(this, margins, AxisPaint.Axis | AxisPaint.Grid | AxisPaint.Labels | AxisPaint.Title | AxisPaint.CustomGrid | AxisPaint.Before);
+				axCut |= m_chart.AxesX.Paint(this, margins, AxisPaint.Axis | AxisPaint.Grid | AxisPaint.Labels | AxisPaint.Title | AxisPaint.CustomGrid | AxisPaint.Before);
 				if (bShow3D && IsFlag(AttributesFlags.Cluster))
 					this.DrawAxisLabels();
 				this.DrawFrontGrids(bShow3D, true);
@@ -333,9 +333,9 @@ namespace DravoTec.WebForms
 				axCut = AxisPaint.None;
 
 			if (m_chart.ShouldSerializeTitles())
-				m_chart.Titles.a(this, margins);
+				m_chart.Titles.PaintTitles(this, margins);
 			if (m_chart.ShouldSerializeExtensions())
-				m_chart.Extensions.a(ExtensionKind.Paint, IPaintXMethod.PaintBefore, new object[] { m_gx, (Rectangle)m_scaleInfo.m_rcControl,
+				m_chart.Extensions.InvokeExtensionMethod(ExtensionKind.Paint, IPaintXMethod.PaintBefore, new object[] { m_gx, (Rectangle)m_scaleInfo.m_rcControl,
 					m_scaleInfo.IsPrinting, m_scaleInfo.m_nLogX, m_scaleInfo.m_nLogY });
 			return axCut;
 		}
@@ -352,13 +352,13 @@ namespace DravoTec.WebForms
 				if ((axCut & AxisPaint.After) != 0)
 				{
 					Rectangle[] margins = m_scaleInfo.GetMarginsArray();
-					m_chart.AxesX.a(this, margins, axCut);
-					m_chart.Panes.a(this, margins, m_contourView ? AxisPaint.None : axCut);
+					m_chart.AxesX.Paint(this, margins, axCut);
+					m_chart.Panes.PaintAxes(this, margins, m_contourView ? AxisPaint.None : axCut);
 				}
 				this.DrawRealTimeMarkers();
 			}
 			if (m_chart.ShouldSerializeExtensions())
-				m_chart.Extensions.a(ExtensionKind.Paint, IPaintXMethod.PaintAfter, new object[] { m_gx, (Rectangle)m_scaleInfo.m_rcControl,
+				m_chart.Extensions.InvokeExtensionMethod(ExtensionKind.Paint, IPaintXMethod.PaintAfter, new object[] { m_gx, (Rectangle)m_scaleInfo.m_rcControl,
 					m_scaleInfo.IsPrinting, m_scaleInfo.m_nLogX, m_scaleInfo.m_nLogY });
 		}
 
@@ -367,7 +367,7 @@ namespace DravoTec.WebForms
 		/// </summary>
 		internal Color ResolveColor(ElementColor type, Color color)
 		{
-			return (color.IsEmpty ? ((IAmbientDisplay)m_chartCore).GetElementColor(type) : color);
+			return (color.IsEmpty ? ((IAmbientDisplay)m_chart).GetElementColor(type) : color);
 		}
 
 		/// <summary>

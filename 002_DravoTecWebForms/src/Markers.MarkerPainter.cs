@@ -14,8 +14,8 @@ namespace DravoTec.WebForms
 		{
 			if (m_bAxis)
 			{
-				m_axisY.a(out m_minY, out m_maxY, true);
-				m_axisX.a(out m_minX, out m_maxX, true);
+				m_axisY.GetRange(out m_minY, out m_maxY, true);
+				m_axisX.GetRange(out m_minX, out m_maxX, true);
 
 				double yMin = m_axisY.Min;
 				double yMax = m_axisY.Max;
@@ -44,7 +44,7 @@ namespace DravoTec.WebForms
 			if ((m_dwTypeProp & GalleryProp.Marker) == 0)
 				m_attributesThis.markerShape = MarkerShape.None;
 			else if (!IsMulti(MultiFlag.MarkerShape))
-				m_attributesThis.markerShape = aad.markerShape;
+				m_attributesThis.markerShape = m_attributes.markerShape;
 
 			if (IsMulti(MultiFlag.Gallery))
 				m_bFirst = true;
@@ -57,7 +57,7 @@ namespace DravoTec.WebForms
 			else
 				m_zWidth = m_zDist;
 
-			if (!zw.ShouldSerializePoint())
+			if (!m_chart.ShouldSerializePoint())
 				ApplyPointLabels(false);
 		}
 
@@ -69,9 +69,9 @@ namespace DravoTec.WebForms
 				// The gallery can redirect drawing to another series, and the returned series
 				// number is used from here on.
 				Object obj = m_attributesThis.galleryType.GetAttr(m_attributesThis.galleryIndex, GalleryAttribute.DynamicSeries, 0, this);
-				if ((obj == null) && (m_attributesThis.galleryType != aad.galleryType) && (m_attributesThis.galleryIndex != aad.galleryIndex))
+				if ((obj == null) && (m_attributesThis.galleryType != m_attributes.galleryType) && (m_attributesThis.galleryIndex != m_attributes.galleryIndex))
 				{
-					obj = aad.galleryType.GetAttr(aad.galleryIndex, GalleryAttribute.DynamicSeriesOnMainGallery, 0, this);
+					obj = m_attributes.galleryType.GetAttr(m_attributes.galleryIndex, GalleryAttribute.DynamicSeriesOnMainGallery, 0, this);
 				}
 
 				// Attributes are applied again only when the redirected series differs from the
@@ -90,7 +90,7 @@ namespace DravoTec.WebForms
 		public override bool SelectPoint(int series, int point, bool bFlag)
 		{
 			MultiFlag dwMask = MultiFlag.None;
-			if (m_attributesThis != aae)
+			if (m_attributesThis != m_currentAttributes)
 				dwMask = m_attributesThis.multiMask;
 			int dataPoint = m_scaleInfo.m_data.GetPointIndex(point);
 
@@ -103,37 +103,37 @@ namespace DravoTec.WebForms
 			// Attributes taken from the X axis for the previous point are dropped, so they do not
 			// carry over to this point.
 			if (aaf)
-				m_attributesThis = aae;
+				m_attributesThis = m_currentAttributes;
 
 			if (eachBar)
 			{
 				// A clone is taken so that per-point changes never alter the shared series
-				// attributes held in aae.
-				m_attributesThis = aae.Clone();
+				// attributes held in m_currentAttributes.
+				m_attributesThis = m_currentAttributes.Clone();
 				ApplySeriesStyle(m_attributesThis, dataPoint);
 			}
 
 			bool rv = false;
 			bool flag = false; // if true, m_attributesThis changed
 			bool bHighlight = false; // if true, the point is dimmed or highlighted
-			if (zw.ShouldSerializePoint())
+			if (m_chart.ShouldSerializePoint())
 			{
 				if (!eachBar)
-					m_attributesThis = aae.Clone();
-				zw.Points.a(series, dataPoint, m_attributesThis);
+					m_attributesThis = m_currentAttributes.Clone();
+				m_chart.Points.a(series, dataPoint, m_attributesThis);
 				flag = true;
-				if (m_modeHighlight != DravoTec.WebForms.ImageStyle.None)
+				if (m_modeHighlight != Internal.Highlight.HighlightModes.None)
 					bHighlight = true;
 				rv = true;
 			}
 			else
 			{
-				if (m_modeHighlight != DravoTec.WebForms.ImageStyle.None)
+				if (m_modeHighlight != Internal.Highlight.HighlightModes.None)
 					bHighlight = ((m_flags & (PaintMarkFlags.HighlightPoint | PaintMarkFlags.HighlightMarker)) != 0) || eachBar;
 				if (bHighlight)
 				{
 					if (!eachBar)
-						m_attributesThis = aae.Clone();
+						m_attributesThis = m_currentAttributes.Clone();
 					flag = true;
 				}
 			}
@@ -157,7 +157,7 @@ namespace DravoTec.WebForms
 			ApplyMonochromeStyle(m_attributesThis);
 			// Changed flags from both the previous and the current attributes are merged, so the
 			// next GDI refresh rebuilds anything that differs.
-			if (m_attributesThis != aae)
+			if (m_attributesThis != m_currentAttributes)
 				aab |= dwMask | m_attributesThis.multiMask;
 
 			if (flag)
@@ -177,7 +177,7 @@ namespace DravoTec.WebForms
 			// attribute has changed between points.
 			if ((m_labelFont == null) || ((aab & (MultiFlag.PointLabelAlignment | MultiFlag.PointLabelAngle | MultiFlag.AxisY | MultiFlag.PointLabelTextColor | MultiFlag.PointLabelFont)) != MultiFlag.None))
 			{
-				this.m_labelFont = m_attributesThis.pointLabels.font ?? ((IAmbientDisplay)zv).AmbientFont;
+				this.m_labelFont = m_attributesThis.pointLabels.font ?? ((IAmbientDisplay)m_chart).AmbientFont;
 				this.m_labelsAlignment = m_attributesThis.pointLabels.alignment;
 				this.m_labelsLineAlignment = m_attributesThis.pointLabels.lineAlignment;
 				if (m_axisY.Inverted)
@@ -189,7 +189,7 @@ namespace DravoTec.WebForms
 				m_cyLabel = (int)(m_gx.GetFontHeight(m_labelFont));
 				// In stacked charts, labels flip to the other side of the point, and their
 				// vertical offset is negated.
-				if (aad.stacked != Stacked.No)
+				if (m_attributes.stacked != Stacked.No)
 				{
 					m_labelsLineAlignment = MirrorAlignment(m_labelsLineAlignment);
 					m_cyLabel = -m_cyLabel;
@@ -226,9 +226,9 @@ namespace DravoTec.WebForms
 			Color backColor = m_attributesThis.pointLabels.backColor;
 			if (((aag == null) && !backColor.IsEmpty) || ((aab & MultiFlag.PointLabelBackColor) != MultiFlag.None))
 			{
-				// A brush or pen shared through aar is left undisposed, and only the reference to
+				// A brush or pen shared through pointLabelInfo is left undisposed, and only the reference to
 				// it is replaced.
-				if ((aag != null) && (aar == null))
+				if ((aag != null) && (pointLabelInfo == null))
 				{
 					aag.Dispose();
 					aag = null;
@@ -240,7 +240,7 @@ namespace DravoTec.WebForms
 			Color borderColor = m_attributesThis.pointLabels.borderColor;
 			if (((aah == null) && !borderColor.IsEmpty) || ((aab & (MultiFlag.PointLabelBorderColor | MultiFlag.PointLabelBorderWidth)) != MultiFlag.None))
 			{
-				if ((aah != null) && (aar == null))
+				if ((aah != null) && (pointLabelInfo == null))
 				{
 					aah.Dispose();
 					aah = null;
@@ -254,9 +254,9 @@ namespace DravoTec.WebForms
 		{
 			// A pattern of -1 means one per series, so the index itself is used as the hatch
 			// style.
-			attributes.pattern = (aad.pattern == (HatchStyle)(-1)) ? (HatchStyle)index : aad.pattern;
-			attributes.color = (aad.color == Color.Empty) ? zv.GetDefaultSeriesColor(index) : aad.color;
-			attributes.alternateColor = (aad.alternateColor == Color.Empty) ? DrawingHelper.GetBorderColor(BorderEffect.Opposite, attributes.color) : aad.alternateColor;
+			attributes.pattern = (m_attributes.pattern == (HatchStyle)(-1)) ? (HatchStyle)index : m_attributes.pattern;
+			attributes.color = (m_attributes.color == Color.Empty) ? m_chart.GetDefaultSeriesColor(index) : m_attributes.color;
+			attributes.alternateColor = (m_attributes.alternateColor == Color.Empty) ? DrawingHelper.GetBorderColor(BorderEffect.Opposite, attributes.color) : m_attributes.alternateColor;
 			m_dwMultiMask |= MultiFlag.BorderColor | MultiFlag.Color | MultiFlag.Pattern;
 			attributes.multiMask |= MultiFlag.BorderColor | MultiFlag.Color | MultiFlag.Pattern;
 		}

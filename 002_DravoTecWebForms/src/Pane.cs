@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Globalization;
 using DravoTec.WebForms.Internal;
 using DravoTec.WebForms.Internal.Highlight;
+using DravoTec.WebForms.Adornments;
 
 namespace DravoTec.WebForms
 {

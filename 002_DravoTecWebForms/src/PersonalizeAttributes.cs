@@ -43,7 +43,7 @@ namespace DravoTec.WebForms
 		void IPersistable.Serialize(bool reading, IPersistBase persist)
 		{
 			persist.Serialize("Name", ref this.name);
-			if ((persist.Flags & PersistFlags.Designer) != PersistFlags.None)
+			if ((persist.Flags & PersFlags.Designer) != PersFlags.None)
 			{
 				this.SerializeFlag(persist, "AutoLoad", PersonalizeFlags.AutoLoad, false);
 				this.SerializeFlag(persist, "AutoSave", PersonalizeFlags.AutoSave, false);

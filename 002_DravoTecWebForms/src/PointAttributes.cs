@@ -447,7 +447,7 @@ namespace DravoTec.WebForms
 			string key = null;
 			bool localized;
 			object v;
-			localized = ((persistence.Flags & PersistFlags.Localized) != 0);
+			localized = ((persistence.Flags & PersFlags.Localized) != 0);
 			if (saving)
 			{
 				if (!localized)
@@ -592,7 +592,7 @@ namespace DravoTec.WebForms
 				if (r = persistence.Serialize(key, ref s))
 					v = s;
 			}
-			else if ((persistence.Flags & PersistFlags.Localized) == 0)
+			else if ((persistence.Flags & PersFlags.Localized) == 0)
 			{
 				v = persistence.Serialize(key, v, null, ObjFlags.StoreType);
 				r = true;

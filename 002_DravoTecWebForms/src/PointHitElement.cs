@@ -79,7 +79,7 @@ namespace DravoTec.WebForms
                 }
             }
 
-            return m_chart.AllSeries.GetDefaultAttribute(code, m_series, m_point, this);
+            return m_chart.AllSeries.GetFinalValue(code, m_series, m_point, this);
         }
 
         /// <summary>
@@ -282,10 +282,10 @@ namespace DravoTec.WebForms
                 Pane pane = null;
                 ScaleInfoBase scaleInfo = m_ambient.ScaleInfo;
 
-                // One-series galleries, charts at or below the count returned by k(), and hits
+                // One-series galleries, charts at or below the count returned by PaintSeriesCount(), and hits
                 // with no series highlight immediately across all series at this point.
                 if (   (scaleInfo.m_dwTypeProp & GalleryProp.OneSeries) != 0
-                    || scaleInfo.m_seriesCount <= m_chart.AllSeries.k()
+                    || scaleInfo.m_seriesCount <= m_chart.AllSeries.PaintSeriesCount()
                     || series < 0)
                 {
                     args.Mode = HighlightModes.Immediate;

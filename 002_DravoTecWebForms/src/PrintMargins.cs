@@ -6,12 +6,12 @@ namespace DravoTec.WebForms
     /// <summary>
     /// Margins that can be saved with the chart settings.
     /// </summary>
-    internal class PrintMargins : Margins, DravoTec.WebForms.Internal.IPersistable
+    internal class PrintMargins : System.Drawing.Printing.Margins, DravoTec.WebForms.Internal.IPersistable
     {
         public PrintMargins(int left, int top, int right, int bottom) : base(left, top, right, bottom)
         {}
 
-        public PrintMargins (Margins margins) : base(margins.Left, margins.Top, margins.Right, margins.Bottom)
+        public PrintMargins (System.Drawing.Printing.Margins margins) : base(margins.Left, margins.Top, margins.Right, margins.Bottom)
         {}
 
         // IPersistable

@@ -74,7 +74,7 @@ namespace DravoTec.WebForms
         /// <summary>
         /// Specifies the page margins to use when printing.
         /// </summary>
-        public Margins Margins
+        public System.Drawing.Printing.Margins Margins
         {
             get { return m_marginsred; }
             // The margins are copied into a PrintMargins so they can be persisted; later changes

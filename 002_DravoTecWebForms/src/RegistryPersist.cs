@@ -92,7 +92,7 @@ namespace DravoTec.WebForms
 			this.currentKey.Close();
 		}
 
-		public override bool Start2( object instance, string file, PersFlags flags )
+		public override bool Start( object instance, string file, PersFlags flags )
 		{
 			// The subkey did not exist, so there is nothing to read.
 			if ( this.currentKey == null )

@@ -2041,7 +2041,7 @@ namespace DravoTec.WebForms
 					path.AddArc( bounds.Left, bounds.Top, bounds.Width, bounds.Height, arcStart, arcEnd - arcStart );
 					path.AddArc( bottomBounds.Left, bottomBounds.Top, bottomBounds.Width, bottomBounds.Height, arcEnd, arcStart - arcEnd );
 					path.CloseFigure();
-					path.FillMode = FillMode.Winding;
+					path.FillMode = System.Drawing.Drawing2D.FillMode.Winding;
 					graphics.FillPath( fill, path );
 
 					if( (flags & Flag3D.InternalBorder) == 0 )

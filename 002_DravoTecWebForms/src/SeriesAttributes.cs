@@ -242,7 +242,7 @@ namespace DravoTec.WebForms
 			// Text changes are pushed to the owner before storing; the value must be a string or
 			// null, or the cast throws.
 			if( attributeCode == AttributeCode.Text && owner != null )
-				owner.SetSeriesText( Series, (string)attributeValue );
+				owner.a( Series, (string)attributeValue );
 
 			return base.SetAttribute( attributeCode, attributeValue );
 		}
@@ -250,7 +250,7 @@ namespace DravoTec.WebForms
 		protected internal override bool RemoveAttribute( AttributeCode attributeCode )
 		{
 			if( attributeCode == AttributeCode.Text && owner != null )
-				owner.SetSeriesText( Series, string.Empty );
+				owner.a( Series, string.Empty );
 			else if( attributeCode == AttributeCode.Gallery )
 			{
 				m_galleryTypeEx = null;

@@ -103,6 +103,15 @@ namespace DravoTec.WebForms
 			set {wDropId = value;}
 		}
 
+		/// <summary>
+		/// Moves the list to the command now at index of its collection, so the list answers for
+		/// that command.
+		/// </summary>
+		internal void Rebase(int index)
+		{
+			wDropId = ((ICommandCollection)m_com_col).GetCommandFromIndex(index).ID;
+		}
+
 		internal CommandCollection Commands
 		{
 			get {return m_com_col;} 

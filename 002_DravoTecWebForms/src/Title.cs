@@ -71,7 +71,7 @@ namespace DravoTec.WebForms
 
         // Design-time persistence writes the PlotAreaOnly and RichText flags as separate entries;
         // otherwise the whole flag set is stored as one value whose default is PlotAreaOnly.
-        if ((persistBase.Flags & DravoTec.WebForms.Internal.SerializeFlags.Design) != 0)
+        if ((persistBase.Flags & DravoTec.WebForms.Internal.PersFlags.Designer) != 0)
         {
           this.m_flags = (TitleFlags) DrawingHelper.SerializeFlags(persistBase, "PlotAreaOnly", (uint)this.m_flags, 1u, true, true);
           this.m_flags = (TitleFlags) DrawingHelper.SerializeFlags(persistBase, "RichText", (uint)this.m_flags, 16u, false, true);

@@ -57,7 +57,7 @@ namespace DravoTec.WebForms
 		{
 			base.Serialize(bSave, Store);
 
-			if ((Store.Flags & PersistFlags.NoDocStuff) != 0)
+			if ((Store.Flags & PersFlags.NoDocStuff) != 0)
 			{
 				return;
 			}

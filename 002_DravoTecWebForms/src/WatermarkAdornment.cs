@@ -360,7 +360,7 @@ namespace DravoTec.WebForms {
 		/// key that ends with it.
 		/// </summary>
 		static private string GetConnectionEntry(Chart chart, string szEntry, string szDef) {
-			string szConnect = chart.License.t();
+			string szConnect = ((ILicense)chart.License).Extra;
 			string szConf = String.Format(CultureInfo.InvariantCulture, "{0}=", szEntry);
 			int lenConf = szConf.Length;
 			int nStart = szConnect == null ? -1 : szConnect.IndexOf(szConf);

@@ -140,7 +140,7 @@ namespace DravoTec.WebForms
 			foreach( System.Xml.XmlNode childNode in this.xmlNode )
 			{
 				// Case-insensitive match, because the writer upper-cases every element name.
-				if( string.Compare( path, childNode.Name, true, this.GetCulture() )
+				if( string.Compare( path, childNode.Name, true, ((IPersistBase)this).Culture )
 					== 0 )
 				{
 					return childNode;

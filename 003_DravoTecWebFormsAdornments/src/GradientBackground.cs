@@ -88,11 +88,11 @@ namespace DravoTec.WebForms.Adornments
 				r = m_rect;
 				// For a non-group paint, the stored rectangle is shifted by the rect origin plus
 				// the offset, so pieces drawn one by one line up on a single gradient.
-				if ((pi.paintBar & PaintBarFlags.Group) != PaintBarFlags.Group ) {
+				if ((pi.paintBar & PaintBar.Group) != PaintBar.Group ) {
 					r.X = m_rect.X - (rect.X + info.ptOffset.X);
 					r.Y = m_rect.Y - (rect.Y + info.ptOffset.Y);
 				}
-				else if ((pi.paintBar & PaintBarFlags.Background) != PaintBarFlags.Background) r = rect;
+				else if ((pi.paintBar & PaintBar.Background) != PaintBar.Background) r = rect;
 			}  
 			// GDI+ gradient brushes cannot be built on a zero-width or zero-height rectangle.
 			if (r.Width == 0 || r.Height == 0) return AdornmentFlags.None;

@@ -14,6 +14,9 @@ namespace DravoTec.WebForms {
     /// <summary>
     /// Internal border.
     /// </summary>
-    Internal
+    Internal,
+    // Names the bars use.
+    Border = External,
+    Sunken = Internal,
   };
 }

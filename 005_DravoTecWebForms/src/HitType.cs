@@ -67,6 +67,18 @@ namespace DravoTec.WebForms {
     /// <summary>
     /// Hitting an axis section.
     /// </summary>
-    AxisSection = 15
+    AxisSection = 15,
+    // Further kinds the chart's elements report.
+    AxisLabel = 16,
+    Custom = 17,
+    Element = 18,
+    Glyph = 19,
+    LegendIcon = 20,
+    Outline = 21,
+    Pane = 22,
+    PointLabel = 23,
+    Scroller = 24,
+    Sel_Data = 25,
+    ToolBar = 26,
   };
 }

@@ -186,7 +186,7 @@ namespace DravoTec.WebForms.Galleries
 
 				if(!paint.m_hiddenLast && paint.m_clippedFlagsLast==Outside.kNone)
 				{
-					if(bNonZmarkers && paint.m_nOriginalMarkerShape!=Marker.None)
+					if(bNonZmarkers && paint.m_nOriginalMarkerShape!=MarkerShape.None)
 					{
 						paint.SelectSeriesPointUIObject(paint.m_currentSeries,paint.m_previousPoint);
 						paint.DrawMarker(x,y,paint.m_p3DMarker.z);
@@ -209,7 +209,7 @@ namespace DravoTec.WebForms.Galleries
 
 				if(!paint.m_hidden && paint.m_clippedFlags==Outside.kNone)
 				{
-					if(bNonZmarkers && paint.m_attributesThis.markerShape!=Marker.None)
+					if(bNonZmarkers && paint.m_attributesThis.markerShape!=MarkerShape.None)
 					{
 						paint.SelectSeriesPointUIObject(paint.m_currentSeries,paint.m_lastPoint);
 						paint.DrawMarker(xNew,yNew,paint.m_p3DMarker.z);

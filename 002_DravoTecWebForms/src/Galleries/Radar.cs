@@ -30,7 +30,7 @@ namespace DravoTec.WebForms.Galleries
 		{
 			// In multi-property persistence each option is saved under its own name. Otherwise the
 			// whole flag set is stored as one value against RadarOptions.Default.
-			if ((pb.Flags & Internal.PersistFlags.MultiProperty) != 0)
+			if ((pb.Flags & Internal.PersFlags.MultiProperty) != 0)
 			{
 				unchecked
 				{

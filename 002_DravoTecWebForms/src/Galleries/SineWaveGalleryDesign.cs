@@ -2,7 +2,6 @@ using System;
 using System.Drawing.Imaging;
 using System.Drawing.Printing;
 using DravoTec.WebForms;
-using DravoTec.WebForms.DataEngine;
 using DravoTec.WebForms.Internal;
 
 namespace DravoTec.WebForms.Galleries {

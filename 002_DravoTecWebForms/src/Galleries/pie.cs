@@ -48,7 +48,7 @@ namespace DravoTec.WebForms.Galleries {
         /// flag set as one enum value.
         /// </summary>
         void IPersistable.Serialize(bool serializing, IPersistBase serializer) {
-            if ((serializer.Flags & IPersistFlags.NetWriter) != 0) {
+            if ((serializer.Flags & PersFlags.NetWriter) != 0) {
                 uint mask = (uint)flags;
                 mask = DrawingHelper.SerializeFlags(serializer, "Square", mask, (uint)PieOptions.Square2, true, true);
                 mask = DrawingHelper.SerializeFlags(serializer, "Shadows", mask, (uint)PieOptions.Shadows2, false, true);

@@ -1,5 +1,4 @@
 using System.Globalization;
-using DravoTec.WebForms.DataEngine;
 using DravoTec.WebForms;
 
 namespace DravoTec.WebForms.Internal {

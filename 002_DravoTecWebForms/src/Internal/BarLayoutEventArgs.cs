@@ -72,7 +72,7 @@ namespace DravoTec.WebForms.Internal
 				// r is a scratch copy passed as the second ref argument; whatever RecalcLayout
 				// writes into it is dropped.
 				Rectangle r = m_rect;
-				m_adornment.RecalcLayout (AdornmentItem.Draw, ref m_rect, ref r, LayoutFlag.None);
+				m_adornment.RecalcLayout (AdornmentItem.Draw, ref m_rect, ref r, (int)LayoutFlag.None);
 				}
 			}
 		}

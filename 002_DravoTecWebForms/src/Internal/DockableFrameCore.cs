@@ -242,7 +242,7 @@ namespace DravoTec.WebForms.Internal
 					if(bar == null || !bar.Visible)
 						continue;
 
-					if(!bar.PaintTest(flags))
+					if(!bar.PaintTest((PaintBar)flags))
 						continue;
 
 					bar.RecalcLayout(e);
@@ -310,7 +310,7 @@ namespace DravoTec.WebForms.Internal
 
 			// when printing, use a simple border if the adornment does not support it
 			if((paintBarBase & PaintBar.NoAutoBorder) == 0 && (paintBarBase & (PaintBar.Print | PaintBar.PrintLike)) != 0
-				&& bdr != null && (bdr.Flags & AdornmentProps.RecalcOnReset) == 0)
+				&& bdr != null && (bdr.Flags & AdornmentFlags.RecalcOnReset) == 0)
 			{
 				bdr = CreateBorder();
 				bNoBackground = true;
@@ -551,7 +551,7 @@ namespace DravoTec.WebForms.Internal
 			// is rebuilt after the print flags are dropped.
 			if((paintBar & PaintBar.NoAutoBorder) == 0 && (paintBar & (PaintBar.Print | PaintBar.PrintLike)) != 0)
 			{
-				if(m_adornmentBorder != null && (m_adornmentBorder.Flags & AdornmentProps.RecalcOnReset) == 0)
+				if(m_adornmentBorder != null && (m_adornmentBorder.Flags & AdornmentFlags.RecalcOnReset) == 0)
 					layoutPaint |= LayoutFlag.BuiltinBorder;
 
 				layoutReset |= LayoutFlag.FullLayout;
@@ -646,7 +646,7 @@ namespace DravoTec.WebForms.Internal
 		// we use this routine to configure the mask and change the fact that
 		//   we want the adornment to recalc on the next paint
 		protected void GetAdornmentInfo(IAdornment adornment)
-		{	if((adornment != null) && (adornment.Flags & AdornmentProps.RecalcOnPaint) != 0)
+		{	if((adornment != null) && (adornment.Flags & AdornmentFlags.RecalcOnPaint) != 0)
 				m_layoutFlag |= DrawFlags.Outline;
 			else
 				m_layoutFlag &= ~DrawFlags.Outline;

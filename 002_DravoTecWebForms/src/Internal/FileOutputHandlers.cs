@@ -286,7 +286,7 @@ namespace DravoTec.WebForms.Internal
             if (physicalDir == null)
                 InitPhysicalDir(info.page);
 
-            info.contentUrlFolder = GetRelativeDir((info.flags & OutputHints.ServerMode) != 0);
+            info.contentUrlFolder = GetRelativeDir((info.flags & OutputInfoFlags.ServerMode) != 0);
             string ext = outputCreator.FileExtension;
 
             if (!string.IsNullOrEmpty(info.stateId))
@@ -300,7 +300,7 @@ namespace DravoTec.WebForms.Internal
                     out string fullPath, ext, out randNum);
             }
 
-            if ((info.flags & OutputHints.ServerMode) != 0)
+            if ((info.flags & OutputInfoFlags.ServerMode) != 0)
                 RegisterFileForDeletion(info);
 
             return outputStream;

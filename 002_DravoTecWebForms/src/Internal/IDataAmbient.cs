@@ -26,5 +26,7 @@ namespace DravoTec.WebForms.Internal {
 		PropertyDescriptorCollection CurrentDataSourceColumns { get; }
 		PropertyDescriptorCollection GetDataSourceColumns(object dataSource);
 		void ReadFromDataProvider( IDataProvider dataProvider );
+		bool IsSeriesStacked(int series);
+		void RemoveSeriesAttributes(int series);
 	}
 }

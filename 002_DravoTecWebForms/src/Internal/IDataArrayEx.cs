@@ -11,5 +11,7 @@ namespace DravoTec.WebForms.Internal {
 		void RemoveSeries(int seriesIndex);
 		void ShiftData(int offset);
 		IDataEx Data { get; set; }
+		CompactFormulaHandler CompactFormula { get; set; }
+		void Clear();
 	};
 }

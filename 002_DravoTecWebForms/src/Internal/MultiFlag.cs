@@ -49,6 +49,8 @@ namespace DravoTec.WebForms.Internal {
 		/// <summary>
 		/// SeriesOrder uses bit 37, so the next free bits are 1 and 38 and above.
 		/// </summary>
-		SeriesOrder			= 0x0000002000000000L
+		SeriesOrder			= 0x0000002000000000L,
+		// No attribute differs.
+		None = 0,
 	};
 }

@@ -504,7 +504,7 @@ namespace DravoTec.WebForms.Internal
 						CultureInfo.CurrentCulture);
 				}
 
-				if( (writer.Flags & OutputInfoFlags.Cloneable) == 0)
+				if( (writer.Flags & OutputWriterFlags.Cloneable) == 0)
 				{
 					writer.InitInstance( control);
 					return writer;

@@ -17,6 +17,9 @@ namespace DravoTec.WebForms.Internal
 		Left		= 0x04,
 		Right		= 0x08,
 		Horizontal	= 0x0C,
+		// Names the painters use.
+		kNone = None,
+		Bottom = Down,
 	};
 
 } //DravoTec.WebForms.Internal

@@ -11,5 +11,7 @@ namespace DravoTec.WebForms.Internal {
 		HighlightSeries		= 0x0020,
 		HighlightPoint		= 0x0040,
 		HighlightMarker		= 0x0080,
-    };
+		// No flag.
+		kNone = 0,
+	};
 }

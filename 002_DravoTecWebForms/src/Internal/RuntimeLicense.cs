@@ -409,6 +409,18 @@ namespace DravoTec.WebForms.Internal {
       licensed = value;
     }
 
+    /// <summary>
+    /// l and n bracket a render the chart makes of itself (the watermark snapshot): the license
+    /// is held for that time, so no other thread changes its state in between.
+    /// </summary>
+    internal void l() {
+      System.Threading.Monitor.Enter(this);
+    }
+
+    internal void n() {
+      System.Threading.Monitor.Exit(this);
+    }
+
     internal void ClearLicenseKey() {
       licenseKey = null;
     }

@@ -12,5 +12,7 @@ namespace DravoTec.WebForms.Internal {
 		PersLoading				= 0x0800,				
 		IgnoreInvalDraw			= 0x1000,
 		InvalidGallery			= 0x2000,
-    };
+		// Set while tooltip hints are computed.
+		CalcTipHint = 0x4000,
+	};
 }

@@ -47,7 +47,7 @@ namespace DravoTec.WebForms.Internal
 			// Extensions add their commands only when they are serialized and the caller has not
 			// asked to skip them.
 			if( chart.ShouldSerializeExtensions() && !skipExtensions )
-				chart.Extensions.a( commandcollection );
+				chart.Extensions.InitializeAllCommands( commandcollection );
 		}
 		internal static void PopulateToolBar( ICommandCollection commands, IToolBar toolBar, bool compact, bool alternate )
 		{
@@ -98,7 +98,7 @@ namespace DravoTec.WebForms.Internal
 				ICommand icommand = command2;
 				icommand.DhtmlResourcesType = galleryType.GetType();
 				icommand.ImageName = ( string )bitmap.Tag;
-				chart.Extensions.a( num3, galleryType, num4 );
+				chart.Extensions.RegisterGallery( num3, galleryType, num4 );
 				array2[ num4 ] = num3;
 				num3++;
 			}

@@ -348,7 +348,7 @@ namespace DravoTec.WebForms.Internal {
                 else if (obj is Adornments.IBackgroundAdornment)
                     chart.SetBackground(obj as IAdornment);
                 else if (obj is IGalleryType) 
-                    chart.AllSeries.a(chart.AllSeries.Gallery, (IGalleryType) obj, true);
+                    chart.AllSeries.StoreGalleryType(chart.AllSeries.Gallery, (IGalleryType) obj, true);
                 else if (obj is IDataProviderEx) {
                     // At design time the provider goes through the DataSource property; at run
                     // time it is set directly.

@@ -1343,9 +1343,9 @@ namespace DravoTec.WebForms.Annotation {
                 LogicalPosition = (double[])pers.Serialize("LogicalPosition", LogicalPosition, null, ObjFlags.UseDefaults);
             }
             pers.Serialize("BackColor", ref BackColor);
-            BorderLine = (Line)pers.Serialize("Border", BorderLine);
+            BorderLine = (Line)pers.Serialize("Border", BorderLine, "Line", ObjFlags.None);
             Flags = (DragState)pers.Serialize("Enable", Flags, DragState.Dragging | DragState.Dropped);
-            LinkInfo = (Link)pers.Serialize("Link", LinkInfo);
+            LinkInfo = (Link)pers.Serialize("Link", LinkInfo, "Link", ObjFlags.None);
             pers.Serialize("Visible", ref IsVisible, true);
             pers.Serialize("PaintBefore", ref PaintFirst, false);
             pers.Serialize("PlotAreaOnly", ref IsPlotAreaOnly, false);

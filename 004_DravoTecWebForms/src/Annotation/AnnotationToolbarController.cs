@@ -245,83 +245,83 @@ namespace DravoTec.WebForms.Annotation
 				case AnnCommandID.FirstCommand:
 					// nID2 indexes buttonMap; sub command 0 maps to null, which clears the
 					// creation type.
-					annotations.List.CreationType = buttonMap[e.nID2];
+					annotations.List.AnnotationType = buttonMap[e.nID2];
 					return;
 				case AnnCommandID.FillColor:
 				case AnnCommandID.BorderColor:
 					if (e.nNotify == (CommandEventNotify)0)
-						annotations.List.SetColor(e.nID2, e.nID == 25865);
+						annotations.List.SetPaletteColor(e.nID2, e.nID == 25865);
 					return;
 				case AnnCommandID.Cut:
-					annotations.List.Copy();
-					annotations.List.Delete();
+					annotations.List.CopyToClipboard();
+					annotations.List.DeleteSelection();
 					annotations.OnSelectionDeleted(System.EventArgs.Empty);
 					RefreshLayout();
 					return;
 				case AnnCommandID.Copy:
-					annotations.List.Copy();
+					annotations.List.CopyToClipboard();
 					RefreshLayout();
 					PasteEnabled();
 					return;
 				case AnnCommandID.Paste:
 					if (!PasteEnabled())
 						return;
-					annotations.List.Paste();
+					annotations.List.PasteFromClipboard();
 					annotations.OnSelectionChanged(System.EventArgs.Empty);
 					RefreshLayout();
 					return;
 				case AnnCommandID.BringToFront:
-					annotations.List.RotateTop();
+					annotations.List.SyncListWithSelection();
 					return;
 				case AnnCommandID.SendToBack:
-					annotations.List.RotateBottom();
+					annotations.List.SyncSelectionWithList();
 					return;
 				case AnnCommandID.Group:
-					annotations.List.Group();
+					annotations.List.GroupSelection();
 					annotations.OnSelectionChanged(System.EventArgs.Empty);
 					RefreshLayout();
 					return;
 				case AnnCommandID.Ungroup:
-					annotations.List.Ungroup();
+					annotations.List.UngroupSelection();
 					annotations.OnSelectionChanged(System.EventArgs.Empty);
 					RefreshLayout();
 					return;
 				case AnnCommandID.FlipVertical:
 					// Flip and rotate are wrapped in UpdateAll(true) and UpdateAll(false) so the
 					// old and new bounds both get redrawn.
-					annotations.List.UpdateAll(true);
-					annotations.List.Selection.FlipBounds(false, -1);
-					annotations.List.UpdateAll(false);
+					annotations.List.ResetSelection(true);
+					annotations.List.Selection.ApplyFlag(false, -1);
+					annotations.List.ResetSelection(false);
 					return;
 				case AnnCommandID.FlipHorizontal:
-					annotations.List.UpdateAll(true);
-					annotations.List.Selection.FlipBounds(true, -1);
-					annotations.List.UpdateAll(false);
+					annotations.List.ResetSelection(true);
+					annotations.List.Selection.ApplyFlag(true, -1);
+					annotations.List.ResetSelection(false);
 					return;
 				case AnnCommandID.RotateRight:
-					annotations.List.UpdateAll(true);
-					annotations.List.Selection.RotateBounds(true, Point.Empty);
-					annotations.List.UpdateAll(false);
+					annotations.List.ResetSelection(true);
+					annotations.List.Selection.ApplyAtPoint(true, Point.Empty);
+					annotations.List.ResetSelection(false);
 					return;
 				case AnnCommandID.RotateLeft:
-					annotations.List.UpdateAll(true);
-					annotations.List.Selection.RotateBounds(false, Point.Empty);
-					annotations.List.UpdateAll(false);
+					annotations.List.ResetSelection(true);
+					annotations.List.Selection.ApplyAtPoint(false, Point.Empty);
+					annotations.List.ResetSelection(false);
 					return;
 				case AnnCommandID.Detach:
-					annotations.List.Selection.SetAttach((AttachMode)e.nID2);
+					annotations.List.Selection.ApplyAttachMode((AttachMode)e.nID2);
 					return;
 				case AnnCommandID.Lock:
 				{
 					// The check state of command 25882 selects drag state 2 or 3 for the whole
 					// selection.
 					DragState state = (DragState)(commands[25882].Checked ? 2 : 3);
-					annotations.List.Selection.SetStdAttribute(StdAttr.Enable, 0, state);
+					annotations.List.Selection.SetAttribute(StdAttr.Enable, 0, state);
 					RefreshLayout();
 					return;
 				}
 				case AnnCommandID.Delete:
-					annotations.List.Delete();
+					annotations.List.DeleteSelection();
 					annotations.OnSelectionDeleted(System.EventArgs.Empty);
 					RefreshLayout();
 					return;
@@ -330,8 +330,8 @@ namespace DravoTec.WebForms.Annotation
 					{
 						// Sub command 0 is width 1, so the width shown always matches
 						// DrawLineSample's pen of SubIndex + 1.
-						annotations.List.Selection.SetStdAttribute(StdAttr.BorderWidth, 0, (object)(e.nID2 + 1));
-						annotations.List.UpdateAll(true);
+						annotations.List.Selection.SetAttribute(StdAttr.BorderWidth, 0, (object)(e.nID2 + 1));
+						annotations.List.ResetSelection(true);
 					}
 					else if (e.nNotify == (CommandEventNotify)1)
 					{
@@ -342,8 +342,8 @@ namespace DravoTec.WebForms.Annotation
 				case AnnCommandID.BorderStyle:
 					if (e.nNotify == (CommandEventNotify)0)
 					{
-						annotations.List.Selection.SetStdAttribute(StdAttr.BorderStyle, 0, (DashStyle)e.nID2);
-						annotations.List.UpdateAll(true);
+						annotations.List.Selection.SetAttribute(StdAttr.BorderStyle, 0, (DashStyle)e.nID2);
+						annotations.List.ResetSelection(true);
 					}
 					else if (e.nNotify == (CommandEventNotify)1)
 					{
@@ -442,7 +442,7 @@ namespace DravoTec.WebForms.Annotation
 
 			// Drop-down items get an inset square; the combo edit area gets a 5 pixel strip along
 			// the bottom of the button.
-			if ((e.State & WinForms.DrawItemState.ComboBoxEdit) == 0)
+			if ((e.State & DrawItemCmdState.ComboBoxEdit) == 0)
 			{
 				r.Inflate(-3, -3);
 			}
@@ -470,7 +470,7 @@ namespace DravoTec.WebForms.Annotation
 				return;
 
 			r = e.Bounds;
-			if ((e.State & WinForms.DrawItemState.ComboBoxEdit) != 0)
+			if ((e.State & DrawItemCmdState.ComboBoxEdit) != 0)
 				r.Width = r.Height;
 
 			if (cid == AnnCommandID.BorderWidth)

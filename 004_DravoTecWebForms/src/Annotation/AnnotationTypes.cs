@@ -117,7 +117,18 @@ namespace DravoTec.WebForms.Annotation
         /// <summary>
         /// Cursor is the low four bits, kept apart from the handle bits that start at 0x0010.
         /// </summary>
-        Cursor = 0x000F
+        Cursor = 0x000F,
+        // Names the object classes use: no hit, the corner a new object is dragged out from, the
+        // two ends of an arrow with their cursors, and the text of a note taken for editing
+        // (activated, I-beam cursor).
+        hfNone = NoHit,
+        C = SizeDown | SizeRight,
+        GrabStart = SizeUp | SizeLeft,
+        GrabEnd = SizeDown | SizeRight,
+        ResizeFromBorderNW = 0x0004,
+        ResizeFromBorderNE = 0x0005,
+        HitflagDependsOnLeftDown = Size,
+        EditLabel = Activate | 0x0007
 	}
 
 	// BalloonTailCorner object

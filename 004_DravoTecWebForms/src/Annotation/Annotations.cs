@@ -39,7 +39,7 @@ namespace DravoTec.WebForms.Annotation
 
 			// The build number is read and written only outside page view state; when saving to
 			// page view it stays 0 and is still used as the file version below.
-			if ((stream.Flags & PersistFlags.SaveToPageView) == 0)
+			if ((stream.Flags & PersFlags.SaveToPageView) == 0)
 				stream.Serialize("_Build", ref saveBuild, 0);
 
 			// The stream's file version is swapped for the saved build while this extension's
@@ -47,7 +47,7 @@ namespace DravoTec.WebForms.Annotation
 			// see the caller's version.
 			stream.FileVersion = saveBuild;
 
-			FileContents contents = stream.FileContents;
+			FileContents contents = (FileContents)stream.FileContents;
 
 			if ((contents & FileContents.Deserialized) != 0)
 			{

@@ -10,6 +10,9 @@ namespace DravoTec.WebForms.Internal {
     /// <summary>
     /// The back color of the adornment.
     /// </summary>
-    BackColor
+    BackColor,
+    // Further elements the chart answers for.
+    Border,
+    BackObjectLeft,
   }
 }

@@ -29,6 +29,11 @@ namespace DravoTec.WebForms.Internal {
     /// <summary>
     /// Printable.
     /// </summary>
-    Printable = 0x20
+    Printable = 0x20,
+    // No flag.
+    None = 0,
+    // When the frame asks an adornment to lay itself out again.
+    RecalcOnReset = 0x40,
+    RecalcOnPaint = 0x80,
   };
 }

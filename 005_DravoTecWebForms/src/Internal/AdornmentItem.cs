@@ -18,6 +18,12 @@ namespace DravoTec.WebForms.Internal {
     /// <summary>
     /// The background.
     /// </summary>
-    Background
+    Background,
+    // Names the frame and bars use: the main border, a bar's back, and the interior.
+    Main = Border,
+    Back = InternalBorder,
+    Draw = InternalBorder,
+    BackWithoutExternal = InternalRectBorder,
+    Interior = Background,
   }
 }

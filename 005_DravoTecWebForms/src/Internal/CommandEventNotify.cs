@@ -14,6 +14,12 @@ namespace DravoTec.WebForms.Internal {
     /// <summary>
     /// Requests count information.
     /// </summary>
-    GetItemsCount
+    GetItemsCount,
+    // Names the command code uses.
+    Clicked = Click,
+    RenderSize = GetSelectorLayout,
+    ItemCount = GetItemsCount,
+    QueryNChildren = GetItemsCount,
+    Enquire2,
   }
 }

@@ -12,7 +12,15 @@ namespace DravoTec.WebForms.Internal
     MenuTitle = 0x4,
     Dirty = 0x08,
     SelectorList = 0x10,
-    DirtyList = 0x20
+    DirtyList = 0x20,
+    // Names the command code uses.
+    fxStateNormal = 0,
+    Modified = Dirty,
+    ParentChanged = DirtyList,
+    Command = 0x40,
+    Radio = 0x80,
+    // Drawn highlighted by the renderer.
+    Highlighted = 0x100,
   }
   #pragma warning restore 1591
 }

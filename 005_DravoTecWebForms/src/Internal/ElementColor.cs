@@ -118,6 +118,41 @@ namespace DravoTec.WebForms.Internal {
     /// <summary>
     /// Number of colors.
     /// </summary>
-    NumElements
+    NumElements,
+    // Names the chart code uses for these elements.
+    Backcolor = Background,
+    Frame = Background,
+    TextBackground = Background,
+    ToolBar = Background,
+    BackgroundSecondary = AlternateBackground,
+    PlotArea = InsideBackground,
+    Forecolor = InsideBackground,
+    DarkShadow = Border,
+    Black = Border,
+    Axis = AxesAndGridlines,
+    AxisLine = AxesAndGridlines,
+    Grid = AxesAndGridlines,
+    GridLineMajor = AxesAndGridlines,
+    ElementLine = AxesAndGridlines,
+    SoftLines = AxesAlternate,
+    Interlaced = AxesAlternate,
+    CustomGridLine = CustomGridLines,
+    CustomGridLineText = CustomGridLines,
+    AxisSection = AxisSections,
+    Text = AxisLabels,
+    TextMajor = AxisLabels,
+    AxisEditingBackColor = AxisLabels,
+    Label = PointLabels,
+    Label3D = PointLabels,
+    MarkerText = PointLabels,
+    TextSoftLines = PointLabels,
+    GalleryBorder = MarkerBorder,
+    TitleText = TitlesFore,
+    TitleBack = TitlesBack,
+    _LegendBoxText = LegendText,
+    Legend2D = LegendText,
+    _LegendBox = LegendBackground,
+    Legend = LegendBackground,
+    HighlightBack = HighlightBackText,
   };
 }

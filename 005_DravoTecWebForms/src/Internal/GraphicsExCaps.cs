@@ -17,6 +17,9 @@ namespace DravoTec.WebForms.Internal {
     /// <summary>
     /// Support curving through path (ex: tension in enhanced metafile).
     /// </summary>
-    CurveAsPath = 0x02
+    CurveAsPath = 0x02,
+    // Line caps a curve gallery asks about.
+    StartCap = 0x04,
+    EndCap = 0x08,
   }
 }

@@ -21,7 +21,23 @@ namespace DravoTec.WebForms.Internal
 		EmbeddedData = 128,
 		Postback = 256,
 		Interactive = 512,
-		AXCompat = 1024
+		AXCompat = 1024,
+		// Names the chart's output code uses.
+		DesignMode = Design,
+		ImageMap = Map,
+		GenerateImageMap = Map,
+		ClientLoader = UseClientLoader,
+		ChainNext = 0x800,
+		ClientStateGeneration = 0x1000,
+		DisableClientControl = 0x2000,
+		Enhancing = 0x4000,
+		GenerateContextMenu = 0x8000,
+		InlineOutput = 0x10000,
+		PaintAfterState = 0x20000,
+		ScriptOutput = 0x40000,
+		StateWritten = 0x80000,
+		// Output for a server file rather than a page.
+		ServerMode = 0x100000,
 	}
 
 	/// <summary>
@@ -46,13 +62,29 @@ namespace DravoTec.WebForms.Internal
 		NoStream			= 0x2000,
 		Active				= 0x4000,
 		Cloneable			= 0x8000,
-		Interactive			= 0x10000
-	}
-
-	public struct OutputInfo  
-	{
-		public OutputInfoFlags flags;
-		public string id;
+		Interactive			= 0x10000,
+		// Names the chart's output code uses.
+		None = 0,
+		ImageOutput = Image,
+		MemoryOutput = MemStream,
+		OwnGraphics = Paint,
+		SeparateStream = OwnStream,
+		SharedStream = MoveStream,
+		SupportsInteractive = Interactive,
+		BufferOutput = 0x20000,
+		ClientOnly = 0x40000,
+		Data = 0x80000,
+		EmbedState = 0x100000,
+		ImageMapOnly = 0x200000,
+		InResizableEnvir = 0x400000,
+		// What the bitmap writers report: they give an image, paint it on graphics of their own
+		// and encode it natively.
+		Supports_1bitTransparency = Image,
+		Supports_8bitTransparency = Paint,
+		Supports_24bitColor = Native,
+		Transparent1Bit = 0x4000000,
+		UseDataUrls = 0x8000000,
+		Wrapped = 0x10000000,
 	}
 
 	/// <summary>

@@ -6,7 +6,23 @@ namespace DravoTec.WebForms.Internal
 	public enum UIString
 	{
 		Title	= 0,
-		ID		= 1
+		ID		= 1,
+		// Names the chart's elements answer to.
+		Id = ID,
+		Caption = 2,
+		CtrlID = 3,
+		DefaultText = 4,
+		Description = 5,
+		ElementName = 6,
+		HintProp = 7,
+		Identifier = 8,
+		Index = 9,
+		Instance = 10,
+		Key = 11,
+		Name = 12,
+		Text = 13,
+		ToolTip = 14,
+		Tooltip = ToolTip,
 	};
 
 	/// <summary>
@@ -20,7 +36,17 @@ namespace DravoTec.WebForms.Internal
 		DefaultColor			= 3,
 		TextColor				= 4,
 		OwnerExtension			= 5,
-		CommandCollection		= 6
+		CommandCollection		= 6,
+		// Names the chart's elements answer to.
+		Commands = CommandCollection,
+		LinkObject = Link,
+		DefaultLink = Link,
+		AnnotationObject = OwnerExtension,
+		ExtensionData = OwnerExtension,
+		Color = DefaultColor,
+		BackColor = 7,
+		ElementIndex = 8,
+		TitleColor = 9,
 	};
 
 	/// <summary>
@@ -51,7 +77,9 @@ namespace DravoTec.WebForms.Internal
 		Horizontal	= 1,
 		Vertical	= 2, 
 		Both		= 3, 
-		Splitter	= 4
+		Splitter	= 4,
+		// Name the splitter uses.
+		Right = Horizontal,
 	};
 
 	/// <summary>

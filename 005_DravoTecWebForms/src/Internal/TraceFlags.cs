@@ -12,6 +12,10 @@ namespace DravoTec.WebForms.Internal
 		/// <summary>
 		/// Default = 1 | 2 | 4 = 7, every trace target.
 		/// </summary>
-		Default = Verbose | EventLog | Url
+		Default = Verbose | EventLog | Url,
+		// Levels the output settings trace.
+		Error = 8,
+		Warning = 16,
+		Data = 32,
 	};
 }

@@ -1,0 +1,82 @@
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Web.UI.WebControls;
+using DravoTec.WebForms;
+using DravoTec.WebForms.Annotation;
+using Xunit;
+
+namespace DravoTec.Tests
+{
+	public class ChartRenderingTests
+	{
+		static Chart CreateChart()
+		{
+			Chart chart = new Chart();
+			chart.Width = new Unit(320);
+			chart.Height = new Unit(200);
+			chart.Gallery = Gallery.Bar;
+			chart.Data.Series = 2;
+			chart.Data.Points = 6;
+			for (int p = 0; p < 6; p++)
+			{
+				chart.Data[0, p] = 10 + 5 * p;
+				chart.Data[1, p] = 40 - 4 * p;
+			}
+			return chart;
+		}
+
+		[Fact]
+		public void RenderToStream_WritesPngOfTheChartSize_WithImageTag()
+		{
+			Chart chart = CreateChart();
+			Annotations annotations = new Annotations();
+			annotations.Chart = chart;
+			AnnotationText note = new AnnotationText("Peak");
+			note.Left = 40; note.Top = 30; note.Width = 80; note.Height = 24;
+			annotations.List.Add(note);
+
+			MemoryStream png = new MemoryStream();
+			StringWriter map = new StringWriter();
+			StringWriter tag = new StringWriter();
+			chart.RenderToStream(png, map, tag);
+
+			byte[] bytes = png.ToArray();
+			Assert.True(bytes.Length > 8);
+			Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, new[] { bytes[0], bytes[1], bytes[2], bytes[3] });
+			using (Bitmap image = new Bitmap(new MemoryStream(bytes)))
+			{
+				Assert.True(image.RawFormat.Equals(ImageFormat.Png));
+				Assert.Equal(new Size(320, 200), image.Size);
+			}
+			Assert.Contains("<img", tag.ToString());
+			Assert.Contains("WIDTH=\"320px\"", tag.ToString());
+			Assert.Contains("<map", map.ToString());
+		}
+
+		/// <summary>
+		/// No licence is installed here, so the licence check keeps the data out of the picture:
+		/// the chart paints its background (BackColor) inside its border and the plot stays empty.
+		/// </summary>
+		[Fact]
+		public void Render_WithoutLicence_PaintsBackgroundAndBorderButNoData()
+		{
+			Chart chart = CreateChart();
+			chart.BackColor = Color.FromArgb(255, 240, 200);
+
+			MemoryStream png = new MemoryStream();
+			chart.RenderToStream(png, null, null);
+
+			using (Bitmap image = new Bitmap(new MemoryStream(png.ToArray())))
+			{
+				Color inside = image.GetPixel(300, 180);
+				Assert.Equal(chart.BackColor.ToArgb(), inside.ToArgb());
+				// The border runs along the edge in a colour other than the background.
+				Assert.NotEqual(chart.BackColor.ToArgb(), image.GetPixel(2, 100).ToArgb());
+				// The bars of the data would fill the middle of the plot; unlicensed it stays
+				// background.
+				Assert.Equal(chart.BackColor.ToArgb(), image.GetPixel(200, 150).ToArgb());
+			}
+		}
+	}
+}

@@ -1,10 +1,8 @@
 using System.Diagnostics.CodeAnalysis;
 using FENROBEX.Server.Common.Data;
-using FENROBEX.Server.Common.Data.AdhocEvents;
 using FENROBEX.Server.Common.Data.Event;
 using FENROBEX.Server.Common.Data.EventTemplates;
 using FENROBEX.Server.Common.Data.FromStorage;
-using FENROBEX.Server.Common.Data.JobPackage;
 using FENROBEX.Server.Common.Data.ToStorage;
 using FENROBEX.Server.Common.Jobs.EventTriggeredJobs;
 using FENROBEX.DBFramework;

@@ -657,7 +657,17 @@ namespace FENROBEX.DBFramework
             /// <summary>
             /// SQL Server Express 2008 R2
             /// </summary>
-            SQL2008R2Express
+            SQL2008R2Express,
+
+            /// <summary>
+            /// SQL Server 2012
+            /// </summary>
+            SQL2012,
+
+            /// <summary>
+            /// SQL Server 2014
+            /// </summary>
+            SQL2014
         }
 
         //--------------------------------------------------------------

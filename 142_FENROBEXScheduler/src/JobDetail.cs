@@ -401,7 +401,7 @@ namespace FENROBEX.Scheduler{
             DateTime lStartTime = DateTime.UtcNow;
             // The start event is written before the try, so lInstanceID can link every finish
             // event to it.
-            lGlobalDAL.Events.AddJobEvent(lStartTime, context.JobDetail.Name, context.JobDetail.Description, EventCode.JOB_STARTED, null, out lInstanceID);
+            lGlobalDAL.Events.AddJobEvent(lStartTime, context.JobDetail.Name, context.JobDetail.Description, EventCode.JOB_START, null, out lInstanceID);
 
             // Catch clauses run from the most specific type down to Exception, and each one
             // records a JOB_FINISHED event first.
@@ -423,15 +423,15 @@ namespace FENROBEX.Scheduler{
                 if (context.Result != null) {
                     lParams.Add("Result", context.Result.ToString());
                 }
-                lGlobalDAL.Events.AddJobEvent(DateTime.UtcNow, context.JobDetail.Name, context.JobDetail.Description, lInstanceID, EventCode.JOB_FINISHED, lParams);
+                lGlobalDAL.Events.AddJobEvent(DateTime.UtcNow, context.JobDetail.Name, context.JobDetail.Description, lInstanceID, EventCode.JOB_END, lParams);
 
             } catch (FENROBEX.Scheduler.JobExecutionException prmJobEx) {
                 //create job end event
                 Dictionary<String, String> lParams = new Dictionary<string, string>();
                 lParams.Add("StartTime", lStartTime.Ticks.ToString());
-                lParams.Add("Result", JobResult.ERROR.ToString());
+                lParams.Add("Result", JobResult.Error.ToString());
                 lParams.Add("ErrorMessage", prmJobEx.Message);
-                lGlobalDAL.Events.AddJobEvent(DateTime.UtcNow, context.JobDetail.Name, context.JobDetail.Description, lInstanceID, EventCode.JOB_FINISHED, lParams);
+                lGlobalDAL.Events.AddJobEvent(DateTime.UtcNow, context.JobDetail.Name, context.JobDetail.Description, lInstanceID, EventCode.JOB_END, lParams);
 
                 // The flags are copied so Quartz still honours the job's refire and unschedule
                 // requests.
@@ -445,8 +445,8 @@ namespace FENROBEX.Scheduler{
                 //create job end event
                 Dictionary<String, String> lParams = new Dictionary<string, string>();
                 lParams.Add("StartTime", lStartTime.Ticks.ToString());
-                lParams.Add("Result", JobResult.ABORTED.ToString());
-                lGlobalDAL.Events.AddJobEvent(DateTime.UtcNow, context.JobDetail.Name, context.JobDetail.Description, lInstanceID, EventCode.JOB_FINISHED, lParams);
+                lParams.Add("Result", JobResult.Interrupted.ToString());
+                lGlobalDAL.Events.AddJobEvent(DateTime.UtcNow, context.JobDetail.Name, context.JobDetail.Description, lInstanceID, EventCode.JOB_END, lParams);
 
                 Quartz.JobExecutionException lEx = new Quartz.JobExecutionException(prmJobIntEx.Message, prmJobIntEx.InnerException);
                 throw lEx;
@@ -459,16 +459,16 @@ namespace FENROBEX.Scheduler{
                 // Nothing is rethrown here, so Quartz counts a run without data as completed, with
                 // NO_DATA recorded as the result.
                 lParams.Add("StartTime", lStartTime.Ticks.ToString());
-                lParams.Add("Result", JobResult.NO_DATA.ToString());
-                lGlobalDAL.Events.AddJobEvent(DateTime.UtcNow, context.JobDetail.Name, context.JobDetail.Description, lInstanceID, EventCode.JOB_FINISHED, lParams);
+                lParams.Add("Result", JobResult.NoData.ToString());
+                lGlobalDAL.Events.AddJobEvent(DateTime.UtcNow, context.JobDetail.Name, context.JobDetail.Description, lInstanceID, EventCode.JOB_END, lParams);
 
             } catch (Exception prmEx) {
                 //create job end event
                 Dictionary<String, String> lParams = new Dictionary<string, string>();
                 lParams.Add("StartTime", lStartTime.Ticks.ToString());
-                lParams.Add("Result", JobResult.ERROR.ToString());
+                lParams.Add("Result", JobResult.Error.ToString());
                 lParams.Add("ErrorMessage", prmEx.Message);
-                lGlobalDAL.Events.AddJobEvent(DateTime.UtcNow, context.JobDetail.Name, context.JobDetail.Description, lInstanceID, EventCode.JOB_FINISHED, lParams);
+                lGlobalDAL.Events.AddJobEvent(DateTime.UtcNow, context.JobDetail.Name, context.JobDetail.Description, lInstanceID, EventCode.JOB_END, lParams);
 
                 Quartz.JobExecutionException lEx = new Quartz.JobExecutionException(prmEx.Message, prmEx.InnerException);
                 throw lEx;

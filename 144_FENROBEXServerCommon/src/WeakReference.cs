@@ -3,7 +3,7 @@ using System;
 namespace FENROBEX.Server.Common
 {
     /// <summary>
-    /// Typed weak reference: holds its target without keeping it alive. Converts explicitly from and
+    /// Typed weak reference: holds its target without keeping it alive. Converts implicitly from and
     /// to the target type; converting a dead reference gives null.
     /// </summary>
     public class WeakReference<T> : System.WeakReference where T : class
@@ -19,12 +19,12 @@ namespace FENROBEX.Server.Common
             set { base.Target = value; }
         }
 
-        public static explicit operator WeakReference<T>(T Target)
+        public static implicit operator WeakReference<T>(T Target)
         {
             return new WeakReference<T>(Target);
         }
 
-        public static explicit operator T(WeakReference<T> Reference)
+        public static implicit operator T(WeakReference<T> Reference)
         {
             return Reference == null ? null : Reference.Target;
         }

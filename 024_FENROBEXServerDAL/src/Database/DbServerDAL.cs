@@ -9,7 +9,6 @@ using FENROBEX.DBFramework;
 using FENROBEX.DAL.DalComponents.Shared;
 using FENROBEX.DBFramework.Queries;
 using FENROBEX.Server.Common;
-using FENROBEX.DBFramework.Tables;
 using FENROBEX.Logger;
 using FENROBEX.Server.DAL.DalComponents.Interfaces;
 
@@ -127,7 +126,7 @@ namespace FENROBEX.Server.DAL.Database
         /// </summary>
         public void SecurityAddUserData(UserData userData)
         {
-            bool IsStrongPasswordRequired = _Configuration.GetConfiguration<bool>(ConfigParams.IsStrongPasswordRequired.ToString(), false);
+            bool IsStrongPasswordRequired = _Configuration.GetConfiguration<bool>(ConfigParams.SECURITY_SECURE_PASSWORD.ToString(), false);
             if (IsStrongPasswordRequired && !FENROBEX.Server.DAL.DalComponents.Shared.Security.CheckPasswordSecure(userData.Password))
             {
                 throw new FENROBEX.Server.DAL.DalComponents.Shared.Security.PasswordNotStrongEnoughException("Not Strong Enough Password");
@@ -141,7 +140,7 @@ namespace FENROBEX.Server.DAL.Database
         /// </summary>
         public AuthenticationCode SecurityModifyUserData(UserData userData)
         {
-            bool IsStrongPasswordRequired = _Configuration.GetConfiguration<bool>(ConfigParams.IsStrongPasswordRequired.ToString(), false);
+            bool IsStrongPasswordRequired = _Configuration.GetConfiguration<bool>(ConfigParams.SECURITY_SECURE_PASSWORD.ToString(), false);
             if (IsStrongPasswordRequired && !FENROBEX.Server.DAL.DalComponents.Shared.Security.CheckPasswordSecure(userData.Password))
             {
                 throw new FENROBEX.Server.DAL.DalComponents.Shared.Security.PasswordNotStrongEnoughException("Not Strong Enough Password");

@@ -4,20 +4,14 @@ using FENROBEX.DAL;
 using FENROBEX.DAL.Request;
 using FENROBEX.DBFramework;
 using FENROBEX.Server.Common.Data;
-using FENROBEX.Server.Common.DataCenters;
 using FENROBEX.Server.DAL.Database;
-using FENROBEX.Server.Common.Clustering;
 using FENROBEX.DBFramework.Queries;
 using FENROBEX.DBFramework.StoredProcedures;
 using FENROBEX.Logger;
-using FENROBEX.DBFramework.Tables;
-using FENROBEX.DAL.DalComponents.MasterSlave;
 using FENROBEX.Server.Common.Configuration;
 using System.Threading;
 using FENROBEX.Server.DAL.DalComponents;
-using FENROBEX.Server.Common.Utills;
 using FENROBEX.Server.DAL.DalComponents.Shared;
-using FENROBEX.Server.DAL.DalComponents.Shared.BLL;
 
 
 namespace FENROBEX.Server.DAL.Database
@@ -48,7 +42,7 @@ namespace FENROBEX.Server.DAL.Database
         /// </summary>
         /// <param name="ConnectionString">The ConnectionString to set</param>
         public SqlServerDAL(String ConnectionString)
-            : base(DataSourceType.SQL, ConnectionString)
+            : base(DataSourceType.SqlServer, ConnectionString)
         {
         }
 
@@ -99,6 +93,67 @@ namespace FENROBEX.Server.DAL.Database
             return true;
         }
 
+        /// <summary>
+        /// The server database keeps events, not measurements: only EventRequest items produce
+        /// records, on one connection shared by the whole package; other request types are skipped.
+        /// </summary>
+        public override Package RequestData(DALRequestPackage RequestPackage, out DALErrors Errors)
+        {
+            if (RequestPackage == null)
+            {
+                throw new ArgumentNullException("RequestPackage");
+            }
+
+            Errors = new DALErrors();
+            Package Result = new Package();
+
+            using (DataAgent DataAgent = NewDataAgent())
+            {
+                DataAgent.OpenConnection();
+                try
+                {
+                    foreach (DALRequest Request in RequestPackage)
+                    {
+                        if (Request is EventRequest)
+                        {
+                            DataRecord DataRecord = ((FENROBEX.DAL.Database.Events)this.Events).GetEvents(Request as EventRequest, DataAgent);
+                            if (DataRecord != null)
+                            {
+                                Result.Items.Add(DataRecord);
+                            }
+                        }
+                    }
+                }
+                finally
+                {
+                    DataAgent.CloseConnection();
+                }
+            }
+
+            return Result;
+        }
+
+        /// <summary>
+        /// No measurement data is kept in the server database, so there is no data time span and
+        /// nothing to truncate or delete.
+        /// </summary>
+        protected override TimeSpan? GetDataTimeInDatabase_Internal(DataAgent DataAgent)
+        {
+            return null;
+        }
+
+        protected override void TruncateData(Double Percent, DataAgent DataAgent)
+        {
+        }
+
+        protected override void TruncateData(TimeSpan TimeToTruncate, DataAgent DataAgent)
+        {
+        }
+
+        protected override void DeleteData(Int64 StartTime, Int64 EndTime, DataAgent DataAgent)
+        {
+        }
+
         #endregion
 
         #region Private Functions
@@ -141,14 +196,14 @@ namespace FENROBEX.Server.DAL.Database
             using (DataAgent dataAgent = NewDataAgent())
             {
                 dataAgent.OpenConnection();
-                bool IsDeletePeriodicMessagesLog = this.Configuration.GetConfiguration<bool>(ConfigParams.IsDeletePeriodicMessagesLog),
-                     IsDeleteLogsByNumber = this.Configuration.GetConfiguration<bool>(ConfigParams.IsDeleteLogsByNumber);
+                bool IsDeletePeriodicMessagesLog = this.Configuration.GetConfiguration<bool>(ConfigParams.LOGGER_DELETE_BY_TIME_NEEDED),
+                     IsDeleteLogsByNumber = this.Configuration.GetConfiguration<bool>(ConfigParams.LOGGER_DELETE_BY_NUMBER_OF_ROWS_NEEDED);
 
                 try
                 {
                     if (IsDeletePeriodicMessagesLog)
                     {
-                        long DeletePeriodicMessagesMaxMilisecondsOld = this.Configuration.GetConfiguration<long>(ConfigParams.DeletePeriodicMessagesMaxMilisecondsOld);
+                        long DeletePeriodicMessagesMaxMilisecondsOld = this.Configuration.GetConfiguration<long>(ConfigParams.LOGGER_OLDEST_LOGS_ALLOWED);
 
                         // DateTime ticks are 100 ns, so this subtracts the configured value as
                         // ticks, not milliseconds. For example 600000000 becomes one minute, not
@@ -163,7 +218,7 @@ namespace FENROBEX.Server.DAL.Database
 
                     if (IsDeleteLogsByNumber)
                     {
-                        int MaxNumberOfDbLogs = this.Configuration.GetConfiguration<int>(ConfigParams.MaxNumberOfDbLogs);
+                        int MaxNumberOfDbLogs = this.Configuration.GetConfiguration<int>(ConfigParams.LOGGER_MAX_NUMBER_OF_ROWS);
                         int NumberOfLogRecords = GetNumberOfLogRecords();
                         // Deletes in batches of at most 1000 and recounts after each batch. With
                         // 2500 rows and a maximum of 1000, it deletes 1000 and then 500. If a

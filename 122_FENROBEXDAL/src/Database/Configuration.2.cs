@@ -1,17 +1,14 @@
 using System;
 using FENROBEX.DBFramework;
-using FENROBEX.DBFramework.SqlDataAgent;
 using FENROBEX.Server.Common.Data.Event;
 using FENROBEX.DAL.Request;
 using FENROBEX.Server.Common.Data.FromStorage;
 using FENROBEX.Server.Common.Data.ToStorage;
 using Event = FENROBEX.Server.Common.Data.Event;
-using FENROBEX.Server.Common.Data.JobPackage;
 using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.EventTemplates;
 using FENROBEX.DAL.Database;
 using FENROBEX.Server.Common.Jobs.EventTriggeredJobs;
-using FENROBEX.Server.Common.Data.AdhocEvents;
 using FENROBEX.Server.Common.Jobs;
 
 namespace FENROBEX.DAL.Database

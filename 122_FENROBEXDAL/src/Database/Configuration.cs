@@ -428,7 +428,7 @@ namespace FENROBEX.DAL.Database
         /// <summary>
         /// 配置信息修改的触发事件
         /// </summary>
-        public event ConfigChangedHandler eConfigChanged;
+        public event FENROBEX.DAL.Database.ConfigChangedHandler eConfigChanged;
 
         /// <summary>
         /// 配置修改通知

@@ -3,17 +3,10 @@ using System.Collections.Generic;
 using System.Text;
 
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.CL;
 using FENROBEX.Server.Common.Configuration;
 using FENROBEX.Server.Common.Data;
-using FENROBEX.Server.Common.Licenses;
 using FENROBEX.DBFramework; 
-using FENROBEX.Server.Common.Licenses.LicenseManager;
-using FENROBEX.Server.Common.Compression;
-using FENROBEX.Shared.DAL.Common;
-using FENROBEX.Shared.DAL.DataProvider;
 using FENROBEX.DAL.Request;
-using FENROBEX.Server.Common.Logs;
 using Quartz;
 
 namespace FENROBEX.DAL.Database
@@ -77,8 +70,8 @@ namespace FENROBEX.DAL.Database
             // query. DiskFreeSpace relies on this field never being null.
             _DiskFreeSpace = new VolatileData<int>(TIME_TO_CLEAR_FREE_DISK_SPACE);
 
-            _LastDatabaseStatus = DatabaseStatus.UnknownError;
-            _LastDatabaseStatusImproved = DatabaseStatus.UnknownError;
+            _LastDatabaseStatus = DatabaseStatus.Unknown;
+            _LastDatabaseStatusImproved = DatabaseStatus.Unknown;
             _TimeOfLastGoodDatabaseConnection = null;
             _TimeOfLastDatabaseConnectionError = null;
             // NaN and false are never changed within this class.
@@ -352,7 +345,7 @@ namespace FENROBEX.DAL.Database
             // setter and its _StatusSetLock.
             if (String.IsNullOrEmpty(ConnectionString))
             {
-                _LastDatabaseStatus = DatabaseStatus.ConnectionStringNotDefined;
+                _LastDatabaseStatus = DatabaseStatus.BadConnectionString;
                 return false;
             }
 
@@ -375,7 +368,7 @@ namespace FENROBEX.DAL.Database
                         //do nothing. just dont gather incoming data....
                     }
 
-                    _LastDatabaseStatus = DatabaseStatus.OK;
+                    _LastDatabaseStatus = DatabaseStatus.DatabaseOnline;
                     return true;
                 }
                 catch (DataAgent.OpenConnectionException)
@@ -386,11 +379,11 @@ namespace FENROBEX.DAL.Database
                         // that also fails, the status becomes UnknownError. The method returns
                         // false either way.
                         lDBStatus = lDataAgent.GetDatabaseStatus();
-                        _LastDatabaseStatus = lDBStatus;
+                        _LastDatabaseStatus = (DatabaseStatus)lDBStatus;
                     }
                     catch (DataAgent.GetDatabaseStatusException)
                     {
-                        _LastDatabaseStatus = DatabaseStatus.UnknownError;
+                        _LastDatabaseStatus = DatabaseStatus.Unknown;
                     }
 
                     return false;
@@ -456,39 +449,39 @@ namespace FENROBEX.DAL.Database
             catch (DataAgent.CouldNotRetriveDatabaseVersionException)
             {
                 // the use case is if the DB is brand new, the version number hasn't been set yet
-                return DatabaseVersionStatus.NoVersionInfo;
+                return DatabaseVersionStatus.DatabaseVersionNotDefined;
             }
 
             
             // A null version is reported differently from a thrown
             // CouldNotRetriveDatabaseVersionException. Only this branch and the two mismatch
-            // branches set LastDatabaseStatus to IncorrectVersion; the NoVersionInfo path leaves
+            // branches set LastDatabaseStatus to IncompatibleVersion; the DatabaseVersionNotDefined path leaves
             // the status untouched.
             if (lDatabaseVersion == null)
             {
-                _LastDatabaseStatus = DatabaseStatus.IncorrectVersion;
-                return DatabaseVersionStatus.CouldNotRetrieveVersion;
+                _LastDatabaseStatus = DatabaseStatus.IncompatibleVersion;
+                return DatabaseVersionStatus.CannotRetriveDatabaseVersion;
             }
 
             Version lFENROBEXVersion = FENROBEXGlobal.Version;
             lFENROBEXVersion = new Version(lFENROBEXVersion.Major, lFENROBEXVersion.Minor, lFENROBEXVersion.Build, 0);
             lDatabaseVersion = new Version(lDatabaseVersion.Major, lDatabaseVersion.Minor, lDatabaseVersion.Build, 0);
-            // The server's own version being greater than the stored one maps to FENROBEXServerIsOlder,
-            // and being smaller maps to FENROBEXServerIsNewer. Keep that mapping as it stands when
+            // The server's own version being greater than the stored one maps to DatabaseVersionNewer,
+            // and being smaller maps to DatabaseVerisonOlder. Keep that mapping as it stands when
             // touching the comparisons.
             if (lFENROBEXVersion > lDatabaseVersion)
             {
-                _LastDatabaseStatus = DatabaseStatus.IncorrectVersion;
-                return DatabaseVersionStatus.FENROBEXServerIsOlder;
+                _LastDatabaseStatus = DatabaseStatus.IncompatibleVersion;
+                return DatabaseVersionStatus.DatabaseVersionNewer;
             }
 
             if (lFENROBEXVersion < lDatabaseVersion)
             {
-                _LastDatabaseStatus = DatabaseStatus.IncorrectVersion;
-                return DatabaseVersionStatus.FENROBEXServerIsNewer;
+                _LastDatabaseStatus = DatabaseStatus.IncompatibleVersion;
+                return DatabaseVersionStatus.DatabaseVerisonOlder;
             }
 
-            return DatabaseVersionStatus.OK;
+            return DatabaseVersionStatus.DatabaseVersionOK;
         }
 
         /// <summary>
@@ -538,7 +531,7 @@ namespace FENROBEX.DAL.Database
                 bool lIntegrityOK = ValidateDataIntegrity(lDataAgent);
                 if (!lIntegrityOK)
                 {
-                    _LastDatabaseStatus = DatabaseStatus.BadData;
+                    _LastDatabaseStatus = DatabaseStatus.CorruptDatabase;
                 }
                 return lIntegrityOK;
             }
@@ -824,10 +817,10 @@ namespace FENROBEX.DAL.Database
 
             // The recovery model is changed only for the listed SQL Server versions; any other
             // provider, including Unknown, makes this a no-op.
-            if (lProvider == DataAgent.DatabaseProviderVersion.SqlServer2008 ||
-                lProvider == DataAgent.DatabaseProviderVersion.SqlServer2008R2 || 
-                lProvider == DataAgent.DatabaseProviderVersion.SqlServer2012 || 
-                lProvider == DataAgent.DatabaseProviderVersion.SqlServer2014)
+            if (lProvider == DataAgent.DatabaseProviderVersion.SQL2008 ||
+                lProvider == DataAgent.DatabaseProviderVersion.SQL2008R2 || 
+                lProvider == DataAgent.DatabaseProviderVersion.SQL2012 || 
+                lProvider == DataAgent.DatabaseProviderVersion.SQL2014)
             {
                 using (SqlDataAgent lDataAgent = (NewDataAgent() as SqlDataAgent))
                 {

@@ -10,7 +10,7 @@ namespace FENROBEX.DAL.Database
   /// </summary>
   public abstract class DbDALComponent
   {
-    private WeakReference<DbDAL> _Parent;
+    private FENROBEX.Server.Common.WeakReference<DbDAL> _Parent;
 
     /// <summary>
     /// Initializes a new instance of the DbDALComponent class.

@@ -12,7 +12,6 @@ using System.Data.SqlClient;
 using FENROBEX.DBFramework;
 using FENROBEX.DBFramework.StoredProcedures;
 using FENROBEX.DBFramework.Queries;
-using FENROBEX.DBFramework.Queries.Condition;
 
 using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Event;
@@ -102,7 +101,7 @@ namespace FENROBEX.DAL.Database {
 			_LastSystemEventIDCache = null;
 
 			if(Event is JobEvent) {
-				if(Event.Code == EventCode.System_MasterJobStart || Event.Code == EventCode.System_MasterJobEnd) {
+				if(Event.Code == EventCode.JOB_START || Event.Code == EventCode.JOB_END) {
 
 					bool lockTaken = false;
 					try {
@@ -157,16 +156,16 @@ namespace FENROBEX.DAL.Database {
 					SPParameters.AddInputParam("Deviation"       , ((PQEvent)Event).Deviation);
 					SPParameters.AddInputParam("Value"           , ((PQEvent)Event).Value);
 					SPParameters.AddInputParam("DeviceMACAdress" , Event.DeviceMACAdress);
-					SPParameters.Add(new SPInputParameter("SourceComponentID", DBDataType.STRING, 50, Event.SourceComponentID == null ? string.Empty : Event.SourceComponentID));
+					SPParameters.Add(new SPInputParameter("SourceComponentID", DBDataType.String, 50, Event.SourceComponentID == null ? string.Empty : Event.SourceComponentID));
 					// A null SourceEventID is written as 0 and a null SourceComponentID as an
 					// empty string, so a round trip does not give back null.
-					SPParameters.Add(new SPInputParameter("SourceEventID", DBDataType.INT, Event.SourceEventID.HasValue ? Event.SourceEventID.Value : 0));
+					SPParameters.Add(new SPInputParameter("SourceEventID", DBDataType.Integer, Event.SourceEventID.HasValue ? Event.SourceEventID.Value : 0));
 				}
 				else if(Event is SystemEvent) {
 					SPParameters.AddInputParam("AditionalData"   , ((SystemEvent)Event).AditionalBinaryData);
 					SPParameters.AddInputParam("DeviceMACAdress" , Event.DeviceMACAdress);
-					SPParameters.Add(new SPInputParameter("SourceComponentID", DBDataType.STRING, 50, Event.SourceComponentID == null ? string.Empty : Event.SourceComponentID));
-					SPParameters.Add(new SPInputParameter("SourceEventID", DBDataType.INT, Event.SourceEventID.HasValue ? Event.SourceEventID.Value : 0));
+					SPParameters.Add(new SPInputParameter("SourceComponentID", DBDataType.String, 50, Event.SourceComponentID == null ? string.Empty : Event.SourceComponentID));
+					SPParameters.Add(new SPInputParameter("SourceEventID", DBDataType.Integer, Event.SourceEventID.HasValue ? Event.SourceEventID.Value : 0));
 				}
 				else if(Event is JobEvent) {
 					SPParameters.AddInputParam("JobName"          , ((JobEvent)Event).JobName);
@@ -176,7 +175,7 @@ namespace FENROBEX.DAL.Database {
 					if(((JobEvent)Event).JobInstanceID != int.MinValue) {
 						SPParameters.AddInputParam("JobInstanceID"    , ((JobEvent)Event).JobInstanceID);
 					}
-					SPParameters.AddOutputParam("NewJobInstanceID", DBDataType.INT);
+					SPParameters.AddOutputParam("NewJobInstanceID", DBDataType.Integer);
 				}
 				SPParameters.AddReturnParam();
 				
@@ -624,7 +623,7 @@ namespace FENROBEX.DAL.Database {
 
 				JobEventRequest EvRequest = new JobEventRequest();
 				EvRequest.JobName = JobName;
-				EvRequest.EventCodes.Add(EventCode.System_MasterJobStart);
+				EvRequest.EventCodes.Add(EventCode.JOB_START);
 				// At most one event is fetched. Sorting by instance ID descending picks the newest
 				// instance.
 				EvRequest.MaxNumberOfEvents = 1;
@@ -644,7 +643,7 @@ namespace FENROBEX.DAL.Database {
 					EvRequest = new JobEventRequest();
 					EvRequest.JobName = JobName;
 					EvRequest.JobInstanceID = JobInstance;
-					EvRequest.EventCodes.Add(EventCode.System_MasterJobEnd);
+					EvRequest.EventCodes.Add(EventCode.JOB_END);
 					EvRequest.MaxNumberOfEvents = 1;
 					EvRequest.GetParams = true;
 					Events = GetEvents(EvRequest);
@@ -654,7 +653,7 @@ namespace FENROBEX.DAL.Database {
 
 				EvRequest = new JobEventRequest();
 				EvRequest.JobName = JobName;
-				EvRequest.EventCodes.Add(EventCode.System_MasterJobEnd);
+				EvRequest.EventCodes.Add(EventCode.JOB_END);
 				EvRequest.MaxNumberOfEvents = 1;
 				EvRequest.PrimarySortField = EventSortField.JobInstanceID;
 				EvRequest.PrimarySortDirection = SortDirection.Descending;
@@ -672,7 +671,7 @@ namespace FENROBEX.DAL.Database {
 					EvRequest = new JobEventRequest();
 					EvRequest.JobName = JobName;
 					EvRequest.JobInstanceID = JobInstance;
-					EvRequest.EventCodes.Add(EventCode.System_MasterJobStart);
+					EvRequest.EventCodes.Add(EventCode.JOB_START);
 					EvRequest.MaxNumberOfEvents = 1;
 					EvRequest.GetParams = true;
 					Events = GetEvents(EvRequest);
@@ -709,7 +708,7 @@ namespace FENROBEX.DAL.Database {
 
 			// Error events are stamped in UTC and use the same time for start and end. An empty or
 			// null message adds no ErrorMessage parameter.
-			AddJobEvent(DateTime.UtcNow, JobName, JobDescription, JobInstance, EventCode.JobError_OutOfMemory, AdditionalData);
+			AddJobEvent(DateTime.UtcNow, JobName, JobDescription, JobInstance, EventCode.JOB_ERROR_OUT_OF_MEMORY, AdditionalData);
 		}
 
 		/// <summary>

@@ -18,11 +18,11 @@ using FENROBEX.Server.Common.Data.Enums;
 using FENROBEX.Server.Common.Jobs;
 using FENROBEX.Server.Common;
 
-using FENROBEX.Server.Common.DAL;
 
 using FENROBEX.DBFramework;
 using FENROBEX.DBFramework.Queries;
 using FENROBEX.DAL.DalComponents.Shared;
+using Trigger = Quartz.Trigger;
 
 namespace FENROBEX.DAL.Database
 {

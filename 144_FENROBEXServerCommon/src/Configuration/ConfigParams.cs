@@ -69,5 +69,6 @@ namespace FENROBEX.Server.Common.Configuration
         SECURITY_ADMIN_PASSWORD,
         SECURITY_REMOTE_ADMIN_PASSWORD,
         SECURITY_SECURE_PASSWORD,
+        WEBSERVER_PASSWORD,
     }
 }

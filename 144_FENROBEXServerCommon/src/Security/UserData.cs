@@ -28,7 +28,12 @@ namespace FENROBEX.Server.Common.Security
             /// deleted user = 1
             /// </summary>
             [EnumMember]
-            Deleted = 1
+            Deleted = 1,
+            /// <summary>
+            /// inactive user = 2
+            /// </summary>
+            [EnumMember]
+            Inactive = 2
         }
 
         /// <summary>

@@ -67,6 +67,21 @@ namespace FENROBEX.Server.Common.SolsaVel
         /// Server has been moved to a new site
         /// </summary>
         [EnumMember()]
-        Moved = 11
+        Moved = 11,
+        /// <summary>
+        /// Component has been closed
+        /// </summary>
+        [EnumMember()]
+        Closed = 12,
+        /// <summary>
+        /// Component is paused
+        /// </summary>
+        [EnumMember()]
+        Paused = 13,
+        /// <summary>
+        /// Component has failed
+        /// </summary>
+        [EnumMember()]
+        Failed = 14
     }
 }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
-using FENROBEX.DAL.Entities;
 using FENROBEX.Server.Common;
+using SolsaVel = FENROBEX.Server.Common.SolsaVel;
 
 namespace FENROBEX.Server.DAL.DalComponents.Interfaces
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using FENROBEX.Server.Common;
+using SolsaVel = FENROBEX.Server.Common.SolsaVel;
 using FENROBEX.Logger;
 using FENROBEX.Server.DAL.DalComponents.Interfaces;
 using FENROBEX.DBFramework;

@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 
 using FENROBEX.Server.Common;
+using SolsaVel = FENROBEX.Server.Common.SolsaVel;
 
 using FENROBEX.DAL;
 
 using FENROBEX.DAL.Database;
 
-using FENROBEX.DAL.Entities;
 
 using FENROBEX.DBFramework;
 
@@ -67,11 +67,11 @@ namespace FENROBEX.Server.DAL.DalComponents.Shared
                             // at the enum's default.
                             if( intCompType == 0 )
                             {
-                                CR.ComponentType = SolsaVel.SolsaVelType.Provider;
+                                CR.ComponentType = SolsaVel.SolsaVelType.PNode;
                             }
                             else if( intCompType == 1 )
                             {
-                                CR.ComponentType = SolsaVel.SolsaVelType.ProductQualifierSource;
+                                CR.ComponentType = SolsaVel.SolsaVelType.Site;
                             }
 
                             // Get the Connection String
@@ -141,11 +141,11 @@ namespace FENROBEX.Server.DAL.DalComponents.Shared
                             // ProductQualifierSource, other values leave the default.
                             if( intCompType == 0 )
                             {
-                                RetVal.ComponentType = SolsaVel.SolsaVelType.Provider;
+                                RetVal.ComponentType = SolsaVel.SolsaVelType.PNode;
                             }
                             else if( intCompType == 1 )
                             {
-                                RetVal.ComponentType = SolsaVel.SolsaVelType.ProductQualifierSource;
+                                RetVal.ComponentType = SolsaVel.SolsaVelType.Site;
                             }
                         }
                     }
@@ -189,13 +189,13 @@ namespace FENROBEX.Server.DAL.DalComponents.Shared
                 // parameter, leaving the procedure to handle its absence.
                 switch( type )
                 {
-                    case SolsaVel.SolsaVelType.Provider:
+                    case SolsaVel.SolsaVelType.PNode:
                         {
                             Params.AddInputParam( "ComponentType", 0 );
                             break;
                         }
 
-                    case SolsaVel.SolsaVelType.ProductQualifierSource:
+                    case SolsaVel.SolsaVelType.Site:
                         {
                             Params.AddInputParam( "ComponentType", 1 );
                             break;

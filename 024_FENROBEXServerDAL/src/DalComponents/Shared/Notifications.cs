@@ -524,12 +524,12 @@ namespace FENROBEX.Server.DAL.DalComponents.Shared
 
             if (type == NotificationMessage.NotificationType.EMail)
             {
-                includeAttachment = this.Parent.Configuration.GetConfiguration<bool>(FENROBEX.Server.Common.Configuration.ConfigParams.NOTIFICATION_ATTACH_BIT);
+                includeAttachment = this.Parent.Configuration.GetConfiguration<bool>(FENROBEX.Server.Common.Configuration.ConfigParams.EMAIL_ALLOW_EMAIL_ATTACHMENTS);
             }
 
             else if (type == NotificationMessage.NotificationType.Popup)
             {
-                includeAttachment = this.Parent.Configuration.GetConfiguration<bool>(FENROBEX.Server.Common.Configuration.ConfigParams.POPUP_ATTACH_BIT);
+                includeAttachment = this.Parent.Configuration.GetConfiguration<bool>(FENROBEX.Server.Common.Configuration.ConfigParams.POPUP_INCLUDE_ATTACHMENTS);
             }
 
             using (DataAgent dataAgent = this.NewDataAgent())
@@ -712,12 +712,12 @@ namespace FENROBEX.Server.DAL.DalComponents.Shared
                         // message set, since it is not reset inside the loop.
                         if (message.Type == NotificationMessage.NotificationType.EMail)
                         {
-                            includeAttachment = this.Parent.Configuration.GetConfiguration<bool>(FENROBEX.Server.Common.Configuration.ConfigParams.NOTIFICATION_ATTACH_BIT);
+                            includeAttachment = this.Parent.Configuration.GetConfiguration<bool>(FENROBEX.Server.Common.Configuration.ConfigParams.EMAIL_ALLOW_EMAIL_ATTACHMENTS);
                         }
 
                         else if (message.Type == NotificationMessage.NotificationType.Popup)
                         {
-                            includeAttachment = this.Parent.Configuration.GetConfiguration<bool>(FENROBEX.Server.Common.Configuration.ConfigParams.POPUP_ATTACH_BIT);
+                            includeAttachment = this.Parent.Configuration.GetConfiguration<bool>(FENROBEX.Server.Common.Configuration.ConfigParams.POPUP_INCLUDE_ATTACHMENTS);
                         }
 
                         if (includeAttachment)

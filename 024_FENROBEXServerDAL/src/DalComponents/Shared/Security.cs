@@ -299,7 +299,7 @@ namespace FENROBEX.Server.DAL.DalComponents.Shared
                             UserData.Status = Status;
                             users.Add(UserData);
 
-                            _Log.Report(LogType.ServicesOperation, "Retrieved user - " + UserData.UserName + " [" + UserData.UserID.ToString() + "]", "system");
+                            _Log.Report(LogType.Info, "Retrieved user - " + UserData.UserName + " [" + UserData.UserID.ToString() + "]", "system");
                         }
                     }
 
@@ -366,7 +366,7 @@ namespace FENROBEX.Server.DAL.DalComponents.Shared
                             }
 
                         }
-                        _Log.Report(LogType.ServicesOperation, "Retrieved user - " + UserData.UserName + " [" + UserData.UserID.ToString() + "] actions and components", "system");
+                        _Log.Report(LogType.Info, "Retrieved user - " + UserData.UserName + " [" + UserData.UserID.ToString() + "] actions and components", "system");
                     }//(UserData UserData in users)
                 }
                 catch (DataAgent.CouldNotRunStoredProcedureException ex)
@@ -534,7 +534,7 @@ namespace FENROBEX.Server.DAL.DalComponents.Shared
                 }
             }
 
-            return AuthenticationCode.NONE;
+            return AuthenticationCode.OK;
         }
 
         #region AddUserGroup
@@ -902,9 +902,9 @@ namespace FENROBEX.Server.DAL.DalComponents.Shared
 
             foreach (UserData user in users)
             {
-                if (user.Status != UserData.UserStatus.DELETED && user.UserName.Equals(UserName))
+                if (user.Status != UserData.UserStatus.Deleted && user.UserName.Equals(UserName))
                 {
-                    if (user.Status == UserData.UserStatus.INACTIVE)
+                    if (user.Status == UserData.UserStatus.Inactive)
                         return true;
                     else 
                         return false;

@@ -24,10 +24,10 @@ namespace FENROBEX.Server.DAL.DalComponents.Shared
         /// </summary>
         public bool SetConfiguration<T>(ConfigParams Param, T Value)
         {
-            if (Param == ConfigParams.EMAIL_ACCOUNT_PASSWORD || Param == ConfigParams.WEBSERVER_PASSWORD)
+            if (Param == ConfigParams.EMAIL_PASSWORD || Param == ConfigParams.WEBSERVER_PASSWORD)
             {
                 // This lookup can itself fall back to the default if the setting is not stored.
-                bool checkStrength = this.GetConfiguration<bool>(ConfigParams.CHECK_PASSWORD_STRENGTH);
+                bool checkStrength = this.GetConfiguration<bool>(ConfigParams.SECURITY_SECURE_PASSWORD);
                 if (checkStrength && !Security.CheckPasswordSecure(Value.ToString()))
                     throw new Security.PasswordNotStrongEnoughException("Not Strong Enough Password");
                 return base.SetEncryptePassword(Param.ToString(), Value.ToString());
@@ -49,7 +49,7 @@ namespace FENROBEX.Server.DAL.DalComponents.Shared
         {
             try
             {
-                if (Param == ConfigParams.EMAIL_ACCOUNT_PASSWORD || Param == ConfigParams.WEBSERVER_PASSWORD)
+                if (Param == ConfigParams.EMAIL_PASSWORD || Param == ConfigParams.WEBSERVER_PASSWORD)
                     return base.GetEncryptePassword<T>(Param.ToString());
                 else   
                 return base.GetConfiguration<T>(Param.ToString());

@@ -63,39 +63,39 @@ namespace FENROBEX.DAL.DalComponents.Shared
             // throws NullReferenceException, and a name matching none of these gives UNKNOWN.
             if (JobClassName.Contains("PQZIPGeneratorJob"))
             {
-                return JobTypeEnum.PQZIP;
+                return JobTypeEnum.SitePQZIPGeneratorJob;
             }
             else if(JobClassName.Contains("PQDIFGeneratorJob"))
             {
-                return JobTypeEnum.PQDIF;
+                return JobTypeEnum.SitePQDIFGeneratorJob;
             }
             else if (JobClassName.Contains("NotificationGeneratorJob"))
             {
-                return JobTypeEnum.NOTIFICATION;
+                return JobTypeEnum.SiteNotificationGeneratorJob;
             }
             else if (JobClassName.Contains("COMTRADEGeneratorJob"))
             {
-                return JobTypeEnum.COMTRADE;
+                return JobTypeEnum.SiteCOMTRADEGeneratorJob;
             }
             else if (JobClassName.Contains("ReportGeneratorJob"))
             {
-                return JobTypeEnum.REPORT;
+                return JobTypeEnum.SiteReportGeneratorJob;
             }
             else if (JobClassName.Contains("DeviceFirmwareAndConfigurationUpdateGeneratorJob"))
             {
-                return JobTypeEnum.DEVICE_AND_CONFIGURATION_UPGRADE;
+                return JobTypeEnum.SiteDeviceFirmwareAndConfigurationUpdateGeneratorJob;
             }
             else if (JobClassName.Contains("EnergyMeterJob"))
             {
-                return JobTypeEnum.ENERGYMETER;
+                return JobTypeEnum.SiteEnergyMeterJob;
             }
             else if (JobClassName.Contains("PriredorEventDetectionJob"))
             {
-                return JobTypeEnum.PRIREDOR_REPORT;
+                return JobTypeEnum.PriredorEventDetectionJob;
             }
             else
             {
-                return JobTypeEnum.UNKNOWN;
+                return JobTypeEnum.Undefined;
             }
         }
         #region EnumTo Parameters
@@ -152,7 +152,7 @@ namespace FENROBEX.DAL.DalComponents.Shared
             // read back with the flag off.
             if (parameters.IsConfigurationUpdateNeeded)
             {
-                JobParametersDBFormat newParameter = new JobParametersDBFormat("ConfigurationName", JobParameterType.STRING, parameters.ConfigurationName);
+                JobParametersDBFormat newParameter = new JobParametersDBFormat("ConfigurationName", JobParameterType.String, parameters.ConfigurationName);
 
                 // Empty or null text is left out and not stored as an empty value. On reading, the
                 // property then keeps whatever the new object started with.
@@ -161,7 +161,7 @@ namespace FENROBEX.DAL.DalComponents.Shared
                     newDictionary.Add("ConfigurationName", newParameter);
                 }
 
-                JobParametersDBFormat newParameter2 = new JobParametersDBFormat("ConfigurationData", JobParameterType.STRING, parameters.ConfigurationData);
+                JobParametersDBFormat newParameter2 = new JobParametersDBFormat("ConfigurationData", JobParameterType.String, parameters.ConfigurationData);
 
                 if (!String.IsNullOrEmpty(newParameter2.Value))
                 {
@@ -173,7 +173,7 @@ namespace FENROBEX.DAL.DalComponents.Shared
             // from the presence of "FirmwareName".
             if (parameters.IsFirmwareUpgradeNeeded)
             {
-                JobParametersDBFormat newParameter = new JobParametersDBFormat("FirmwareName", JobParameterType.STRING, parameters.FirmwareName);
+                JobParametersDBFormat newParameter = new JobParametersDBFormat("FirmwareName", JobParameterType.String, parameters.FirmwareName);
 
                 if (!String.IsNullOrEmpty(newParameter.Value))
                 {
@@ -184,7 +184,7 @@ namespace FENROBEX.DAL.DalComponents.Shared
                 // 3} become "AQID". A null array makes Convert.ToBase64String throw
                 // ArgumentNullException.
                 string firmwareData = ConvertByteArrayTo64String(parameters.FirmwareData);
-                JobParametersDBFormat newParameter2 = new JobParametersDBFormat("FirmwareData", JobParameterType.BINARY, firmwareData);
+                JobParametersDBFormat newParameter2 = new JobParametersDBFormat("FirmwareData", JobParameterType.ByteArray, firmwareData);
 
                 if (!String.IsNullOrEmpty(newParameter2.Value))
                 {
@@ -194,7 +194,7 @@ namespace FENROBEX.DAL.DalComponents.Shared
                 // This entry is written whenever the firmware flag is set, even if the name and
                 // data were skipped. bool.ToString gives "True" or "False", which bool.TryParse
                 // reads back.
-                JobParametersDBFormat newIsDowngradeEnabled = new JobParametersDBFormat("IsDowngradeEnabled", JobParameterType.BOOLEAN, parameters.IsDowngradeEnabled.ToString());
+                JobParametersDBFormat newIsDowngradeEnabled = new JobParametersDBFormat("IsDowngradeEnabled", JobParameterType.Bool, parameters.IsDowngradeEnabled.ToString());
 
                 newDictionary.Add("IsDowngradeEnabled", newIsDowngradeEnabled);
             }
@@ -216,13 +216,13 @@ namespace FENROBEX.DAL.DalComponents.Shared
 
             if (!String.IsNullOrEmpty(parameters.ReportOutputFormat))
             {
-                JobParametersDBFormat newParameter = new JobParametersDBFormat("ReportOutputFormat", JobParameterType.STRING, parameters.ReportOutputFormat);
+                JobParametersDBFormat newParameter = new JobParametersDBFormat("ReportOutputFormat", JobParameterType.String, parameters.ReportOutputFormat);
                 newDictionary.Add("ReportOutputFormat", newParameter);
             }
 
             // DoWaitForData is always written, so after a round trip it is present even when it
             // was never set.
-            JobParametersDBFormat newParameter2 = new JobParametersDBFormat("DoWaitForData", JobParameterType.BOOLEAN, parameters.DoWaitForData.ToString());
+            JobParametersDBFormat newParameter2 = new JobParametersDBFormat("DoWaitForData", JobParameterType.Bool, parameters.DoWaitForData.ToString());
             newDictionary.Add("DoWaitForData", newParameter2);
 
             return newDictionary;
@@ -236,17 +236,17 @@ namespace FENROBEX.DAL.DalComponents.Shared
             // Body and Subject are stored only when not empty. AllowAttachments is always stored.
             if (!String.IsNullOrEmpty(parameters.Body))
             {
-                JobParametersDBFormat newParameter = new JobParametersDBFormat("Body", JobParameterType.STRING, parameters.Body);
+                JobParametersDBFormat newParameter = new JobParametersDBFormat("Body", JobParameterType.String, parameters.Body);
                 newDictionary.Add("Body", newParameter);
             }
 
             if (!String.IsNullOrEmpty(parameters.Subject))
             {
-                JobParametersDBFormat newParameter = new JobParametersDBFormat("Subject", JobParameterType.STRING, parameters.Subject);
+                JobParametersDBFormat newParameter = new JobParametersDBFormat("Subject", JobParameterType.String, parameters.Subject);
                 newDictionary.Add("Subject", newParameter);
             }
 
-            JobParametersDBFormat newParameters2 = new JobParametersDBFormat("AllowAttachments", JobParameterType.BOOLEAN, parameters.AllowAttachments.ToString());
+            JobParametersDBFormat newParameters2 = new JobParametersDBFormat("AllowAttachments", JobParameterType.Bool, parameters.AllowAttachments.ToString());
             newDictionary.Add("AllowAttachments", newParameters2);
 
             return newDictionary;
@@ -258,7 +258,7 @@ namespace FENROBEX.DAL.DalComponents.Shared
             Dictionary<string, JobParametersDBFormat> newDictionary = new Dictionary<string, JobParametersDBFormat>();
 
             // PQViewCompatibility is the only setting specific to this type. It is always written.
-            JobParametersDBFormat newParameters2 = new JobParametersDBFormat("PQViewCompatibility", JobParameterType.BOOLEAN, parameters.PQViewCompatibility.ToString());
+            JobParametersDBFormat newParameters2 = new JobParametersDBFormat("PQViewCompatibility", JobParameterType.Bool, parameters.PQViewCompatibility.ToString());
             newDictionary.Add("PQViewCompatibility", newParameters2);
 
             return newDictionary;
@@ -269,16 +269,16 @@ namespace FENROBEX.DAL.DalComponents.Shared
         {
             Dictionary<string, JobParametersDBFormat> newDictionary = new Dictionary<string, JobParametersDBFormat>();
 
-            JobParametersDBFormat newParameter = new JobParametersDBFormat("TOUPath", JobParameterType.STRING, parameters.TOUPath);
+            JobParametersDBFormat newParameter = new JobParametersDBFormat("TOUPath", JobParameterType.String, parameters.TOUPath);
             newDictionary.Add("TOUPath", newParameter);
-            JobParametersDBFormat newParameter2 = new JobParametersDBFormat("TemplatePath", JobParameterType.STRING, parameters.TemplatePath);
+            JobParametersDBFormat newParameter2 = new JobParametersDBFormat("TemplatePath", JobParameterType.String, parameters.TemplatePath);
             newDictionary.Add("TemplatePath", newParameter2);
             // GMTOffset and EnergyRecordDuration are written with the current culture's ToString.
             // The reader parses them with long.TryParse, so only whole-number text comes back. For
             // example, "2.5" is not accepted and the property keeps its default.
-            JobParametersDBFormat newParameter3 = new JobParametersDBFormat("GMTOffset", JobParameterType.DOUBLE, parameters.GMTOffset.ToString());
+            JobParametersDBFormat newParameter3 = new JobParametersDBFormat("GMTOffset", JobParameterType.Double, parameters.GMTOffset.ToString());
             newDictionary.Add("GMTOffset", newParameter3);
-            JobParametersDBFormat newParameter4 = new JobParametersDBFormat("EnergyRecordDuration", JobParameterType.DOUBLE, parameters.EnergyRecordDuration.ToString());
+            JobParametersDBFormat newParameter4 = new JobParametersDBFormat("EnergyRecordDuration", JobParameterType.Double, parameters.EnergyRecordDuration.ToString());
             newDictionary.Add("EnergyRecordDuration", newParameter4);
 
             return newDictionary;
@@ -288,41 +288,41 @@ namespace FENROBEX.DAL.DalComponents.Shared
         private static Dictionary<string, JobParametersDBFormat> DBConvertJobPriredorReportParameters(JobPriredorReportParameters parameters)
         {
             Dictionary<string, JobParametersDBFormat> newDictionary = new Dictionary<string, JobParametersDBFormat>();
-            JobParametersDBFormat newParameter = new JobParametersDBFormat("SiteName", JobParameterType.STRING, parameters.SiteName);
+            JobParametersDBFormat newParameter = new JobParametersDBFormat("SiteName", JobParameterType.String, parameters.SiteName);
             newDictionary.Add("SiteName", newParameter);
             // The three node names go through ToString, so a null name throws
             // NullReferenceException here. SiteName is passed as it is and may be null.
-            JobParametersDBFormat newParameter2 = new JobParametersDBFormat("PCCNodePhysicalName", JobParameterType.STRING, parameters.PCCNodePhysicalName.ToString());
+            JobParametersDBFormat newParameter2 = new JobParametersDBFormat("PCCNodePhysicalName", JobParameterType.String, parameters.PCCNodePhysicalName.ToString());
             newDictionary.Add("PCCNodePhysicalName", newParameter2);
-            JobParametersDBFormat newParameter3 = new JobParametersDBFormat("TFRNodePhysicalName", JobParameterType.STRING, parameters.TFRNodePhysicalName.ToString());
+            JobParametersDBFormat newParameter3 = new JobParametersDBFormat("TFRNodePhysicalName", JobParameterType.String, parameters.TFRNodePhysicalName.ToString());
             newDictionary.Add("TFRNodePhysicalName", newParameter3);
-            JobParametersDBFormat newParameter4 = new JobParametersDBFormat("WTGNodePhysicalName", JobParameterType.STRING, parameters.WTGNodePhysicalName.ToString());
+            JobParametersDBFormat newParameter4 = new JobParametersDBFormat("WTGNodePhysicalName", JobParameterType.String, parameters.WTGNodePhysicalName.ToString());
             newDictionary.Add("WTGNodePhysicalName", newParameter4);
             // The limits are written with the current culture's ToString. The reader parses them
             // with double.TryParse and throws if the text is rejected.
-            JobParametersDBFormat newParameter5 = new JobParametersDBFormat("VoltageLowLimit", JobParameterType.DOUBLE, parameters.VoltageLowLimit.ToString());
+            JobParametersDBFormat newParameter5 = new JobParametersDBFormat("VoltageLowLimit", JobParameterType.Double, parameters.VoltageLowLimit.ToString());
             newDictionary.Add("VoltageLowLimit", newParameter5);
-            JobParametersDBFormat newParameter6 = new JobParametersDBFormat("VoltageHighLimit", JobParameterType.DOUBLE, parameters.VoltageHighLimit.ToString());
+            JobParametersDBFormat newParameter6 = new JobParametersDBFormat("VoltageHighLimit", JobParameterType.Double, parameters.VoltageHighLimit.ToString());
             newDictionary.Add("VoltageHighLimit", newParameter6);
-            JobParametersDBFormat newParameter7 = new JobParametersDBFormat("PowerFactorLowLimit", JobParameterType.DOUBLE, parameters.PowerFactorLowLimit.ToString());
+            JobParametersDBFormat newParameter7 = new JobParametersDBFormat("PowerFactorLowLimit", JobParameterType.Double, parameters.PowerFactorLowLimit.ToString());
             newDictionary.Add("PowerFactorLowLimit", newParameter7);
-            JobParametersDBFormat newParameter8 = new JobParametersDBFormat("PowerFactorHighLimit", JobParameterType.DOUBLE, parameters.PowerFactorHighLimit.ToString());
+            JobParametersDBFormat newParameter8 = new JobParametersDBFormat("PowerFactorHighLimit", JobParameterType.Double, parameters.PowerFactorHighLimit.ToString());
             newDictionary.Add("PowerFactorHighLimit", newParameter8);
-            JobParametersDBFormat newParameter9 = new JobParametersDBFormat("FrequencyLowLimit", JobParameterType.DOUBLE, parameters.FrequencyLowLimit.ToString());
+            JobParametersDBFormat newParameter9 = new JobParametersDBFormat("FrequencyLowLimit", JobParameterType.Double, parameters.FrequencyLowLimit.ToString());
             newDictionary.Add("FrequencyLowLimit", newParameter9);
-            JobParametersDBFormat newParameter10 = new JobParametersDBFormat("FrequencyHighLimit", JobParameterType.DOUBLE, parameters.FrequencyHighLimit.ToString());
+            JobParametersDBFormat newParameter10 = new JobParametersDBFormat("FrequencyHighLimit", JobParameterType.Double, parameters.FrequencyHighLimit.ToString());
             newDictionary.Add("FrequencyHighLimit", newParameter10);
             // The LVRT lists are joined with ';' and split again with the same separator by
             // StringUtils on reading. The two calls must agree on the separator.
-            JobParametersDBFormat newParameter11 = new JobParametersDBFormat("LVRTGridPuValues", JobParameterType.LOGSTRING, StringUtils.CollectionToString(parameters.LVRTGridPuValues, ";"));
+            JobParametersDBFormat newParameter11 = new JobParametersDBFormat("LVRTGridPuValues", JobParameterType.String, StringUtils.CollectionToString(parameters.LVRTGridPuValues, ";"));
             newDictionary.Add("LVRTGridPuValues", newParameter11);
             // The time points are stored as TimeSpan text and read back with TimeSpan.TryParse.
             // For example, 150 ms is written as "00:00:00.1500000".
-            JobParametersDBFormat newParameter12 = new JobParametersDBFormat("LVRTGridTimePoints", JobParameterType.LOGSTRING, StringUtils.CollectionToString(parameters.LVRTGridTimePoints, ";"));
+            JobParametersDBFormat newParameter12 = new JobParametersDBFormat("LVRTGridTimePoints", JobParameterType.String, StringUtils.CollectionToString(parameters.LVRTGridTimePoints, ";"));
             newDictionary.Add("LVRTGridTimePoints", newParameter12);
-            JobParametersDBFormat newParameter13 = new JobParametersDBFormat("FilePath", JobParameterType.STRING, parameters.FilePath.ToString());
+            JobParametersDBFormat newParameter13 = new JobParametersDBFormat("FilePath", JobParameterType.String, parameters.FilePath.ToString());
             newDictionary.Add("FilePath", newParameter13);
-            JobParametersDBFormat newParameter14 = new JobParametersDBFormat("DoWaitForData", JobParameterType.BOOLEAN, parameters.DoWaitForData.ToString());
+            JobParametersDBFormat newParameter14 = new JobParametersDBFormat("DoWaitForData", JobParameterType.Bool, parameters.DoWaitForData.ToString());
             newDictionary.Add("DoWaitForData", newParameter14);
 
             return newDictionary;
@@ -361,19 +361,19 @@ namespace FENROBEX.DAL.DalComponents.Shared
             // their key is present.
             if (!String.IsNullOrEmpty(parameters.Prefix))
             {
-                tempParameters = new JobParametersDBFormat("Prefix", JobParameterType.STRING, parameters.Prefix);
+                tempParameters = new JobParametersDBFormat("Prefix", JobParameterType.String, parameters.Prefix);
                 newDictionary.Add("Prefix", tempParameters);
             }
 
             if (!String.IsNullOrEmpty(parameters.DataRootDirectory))
             {
-                tempParameters = new JobParametersDBFormat("DataRootDirectory", JobParameterType.STRING, parameters.DataRootDirectory);
+                tempParameters = new JobParametersDBFormat("DataRootDirectory", JobParameterType.String, parameters.DataRootDirectory);
                 newDictionary.Add("DataRootDirectory", tempParameters);
             }
 
             if (!String.IsNullOrEmpty(parameters.DataContext))
             {
-                tempParameters = new JobParametersDBFormat("DataContext", JobParameterType.STRING, parameters.DataContext);
+                tempParameters = new JobParametersDBFormat("DataContext", JobParameterType.String, parameters.DataContext);
                 newDictionary.Add("DataContext", tempParameters);
             }
 
@@ -391,13 +391,13 @@ namespace FENROBEX.DAL.DalComponents.Shared
 
             // The three delivery flags are always written. The reader also resets them to false
             // before reading, so a missing key means false.
-            tempParameters = new JobParametersDBFormat("isMail", JobParameterType.BOOLEAN, parameters.isMail.ToString());
+            tempParameters = new JobParametersDBFormat("isMail", JobParameterType.Bool, parameters.isMail.ToString());
             newDictionary.Add("isMail", tempParameters);
 
-            tempParameters = new JobParametersDBFormat("isPopup", JobParameterType.BOOLEAN, parameters.isPopup.ToString());
+            tempParameters = new JobParametersDBFormat("isPopup", JobParameterType.Bool, parameters.isPopup.ToString());
             newDictionary.Add("isPopup", tempParameters);
 
-            tempParameters = new JobParametersDBFormat("isSMS", JobParameterType.BOOLEAN, parameters.isSMS.ToString());
+            tempParameters = new JobParametersDBFormat("isSMS", JobParameterType.Bool, parameters.isSMS.ToString());
             newDictionary.Add("isSMS", tempParameters);
 
             return newDictionary;
@@ -412,11 +412,11 @@ namespace FENROBEX.DAL.DalComponents.Shared
 
             switch (ParameterType)
             {
-                case JobParameterType.DIFF_PARAMS:
+                case JobParameterType.TimeFrameDefinition:
                     // A time frame expands into several TFD_ entries instead of one entry named
                     // ParameterName.
                     return ConvertTimeFrameDefinition((TimeFrameDefinition)ParameterValue);
-                case JobParameterType.DATETIME:
+                case JobParameterType.DateTime:
                     {
                         DateTime DateTimeValue = (DateTime)ParameterValue;
                         // Ticks are written with the invariant culture so the text is plain digits
@@ -429,22 +429,22 @@ namespace FENROBEX.DAL.DalComponents.Shared
                         newDictionary.Add(ParameterName, Parameter);
                     }
                     break;
-                case JobParameterType.TIMESPAN:
+                case JobParameterType.TimeSpan:
                     // TimeSpan is stored as ticks. For example, one second is "10000000".
                     paramValue = ((TimeSpan)ParameterValue).Ticks.ToString(CultureInfo.InvariantCulture);
                     Parameter = new JobParametersDBFormat(ParameterName, ParameterType, paramValue);
                     newDictionary.Add(ParameterName, Parameter);
                     break;
-                case JobParameterType.STRING_LIST:
+                case JobParameterType.StringList:
                     newDictionary.Add(ParameterName, ConvertStringList(ParameterName, (List<string>)ParameterValue));
                     break;
-                case JobParameterType.INT_LIST:
+                case JobParameterType.IntList:
                     newDictionary.Add(ParameterName, ConvertIntList(ParameterName, (List<int>)ParameterValue));
                     break;
-                case JobParameterType.REPORT_INFO:
+                case JobParameterType.ReportInfo:
                     newDictionary.Add(ParameterName, ConvertReportInfo(ParameterName, (ReportInfo)ParameterValue));
                     break;
-                case JobParameterType.REPORT_PARAMS:
+                case JobParameterType.ReportParamValueList:
                     // This replaces the dictionary with the prefixed entries of every report
                     // parameter. Nothing is stored under ParameterName in this case.
                     newDictionary = ConvertParamValues((List<ReportParamValue>)ParameterValue);
@@ -482,7 +482,7 @@ namespace FENROBEX.DAL.DalComponents.Shared
                 return null;
             }
 
-            JobParametersDBFormat newParameter = new JobParametersDBFormat(name, JobParameterType.STRING_LIST, paramValue);
+            JobParametersDBFormat newParameter = new JobParametersDBFormat(name, JobParameterType.StringList, paramValue);
 
             return newParameter;
         }
@@ -498,7 +498,7 @@ namespace FENROBEX.DAL.DalComponents.Shared
                 return null;
             }
 
-            JobParametersDBFormat newParameter = new JobParametersDBFormat(name, JobParameterType.INT_LIST, paramValue);
+            JobParametersDBFormat newParameter = new JobParametersDBFormat(name, JobParameterType.IntList, paramValue);
 
             return newParameter;
         }
@@ -517,7 +517,7 @@ namespace FENROBEX.DAL.DalComponents.Shared
             Dictionary<string, JobParametersDBFormat> newDictionary = new Dictionary<string, JobParametersDBFormat>();
             // The time-frame type is stored by its enum member name and read back with Enum.Parse.
             // Renaming a member breaks rows already stored.
-            JobParametersDBFormat newParameter = new JobParametersDBFormat(TIME_FRAME_DETAILS_TYPE, JobParameterType.STRING, definition.TimeFrameType.ToString());
+            JobParametersDBFormat newParameter = new JobParametersDBFormat(TIME_FRAME_DETAILS_TYPE, JobParameterType.String, definition.TimeFrameType.ToString());
             newDictionary.Add(TIME_FRAME_DETAILS_TYPE, newParameter);
             newDictionary.AddRange(ConvertTimeFrameDetails(definition.TimeFrameType, definition.Details));
 
@@ -540,32 +540,32 @@ namespace FENROBEX.DAL.DalComponents.Shared
             // partial is written.
             switch (tfdType)
             {
-                case TimeFrameDefinition.TimeFrameTypeEnum.FIXED:
+                case TimeFrameDefinition.TimeFrameTypeEnum.Fixed:
                     {
                         // Ticks are 64-bit values under the INTEGER tag. The reader parses them
                         // with long.Parse, not int.Parse.
-                        newParameter = new JobParametersDBFormat(TIME_FRAME_DETAILS_START_TIME, JobParameterType.INTEGER, (((TimeFrameDefinition.FixedTimeFrameDetails)tfd).StartTimeUtc.Ticks).ToString());
-                        newParameter2 = new JobParametersDBFormat(TIME_FRAME_DETAILS_END_TIME, JobParameterType.INTEGER, (((TimeFrameDefinition.FixedTimeFrameDetails)tfd).EndTimeUtc.Ticks).ToString());
+                        newParameter = new JobParametersDBFormat(TIME_FRAME_DETAILS_START_TIME, JobParameterType.Int, (((TimeFrameDefinition.FixedTimeFrameDetails)tfd).StartTimeUtc.Ticks).ToString());
+                        newParameter2 = new JobParametersDBFormat(TIME_FRAME_DETAILS_END_TIME, JobParameterType.Int, (((TimeFrameDefinition.FixedTimeFrameDetails)tfd).EndTimeUtc.Ticks).ToString());
                         newDictionary.Add(TIME_FRAME_DETAILS_START_TIME, newParameter);
                         newDictionary.Add(TIME_FRAME_DETAILS_END_TIME, newParameter2);
                         break;
                     }
-                case TimeFrameDefinition.TimeFrameTypeEnum.DAILY:
+                case TimeFrameDefinition.TimeFrameTypeEnum.Daily:
                     {
-                        newParameter3 = new JobParametersDBFormat(TIME_FRAME_DETAILS_START_TIME_OF_DAY, JobParameterType.INTEGER, (((TimeFrameDefinition.DailyTimeFrameDetails)tfd).StartTimeOfDay.Ticks).ToString());
-                        newParameter4 = new JobParametersDBFormat(TIME_FRAME_DETAILS_END_TIME_OF_DAY, JobParameterType.INTEGER, (((TimeFrameDefinition.DailyTimeFrameDetails)tfd).EndTimeOfDay.Ticks).ToString());
+                        newParameter3 = new JobParametersDBFormat(TIME_FRAME_DETAILS_START_TIME_OF_DAY, JobParameterType.Int, (((TimeFrameDefinition.DailyTimeFrameDetails)tfd).StartTimeOfDay.Ticks).ToString());
+                        newParameter4 = new JobParametersDBFormat(TIME_FRAME_DETAILS_END_TIME_OF_DAY, JobParameterType.Int, (((TimeFrameDefinition.DailyTimeFrameDetails)tfd).EndTimeOfDay.Ticks).ToString());
                         newDictionary.Add(TIME_FRAME_DETAILS_START_TIME_OF_DAY, newParameter3);
                         newDictionary.Add(TIME_FRAME_DETAILS_END_TIME_OF_DAY, newParameter4);
                         break;
                     }
-                case TimeFrameDefinition.TimeFrameTypeEnum.WEEKLY:
+                case TimeFrameDefinition.TimeFrameTypeEnum.Weekly:
                     {
-                        newParameter3 = new JobParametersDBFormat(TIME_FRAME_DETAILS_START_TIME_OF_DAY, JobParameterType.INTEGER, (((TimeFrameDefinition.WeeklyTimeFrameDetails)tfd).StartTimeOfDay.Ticks).ToString());
-                        newParameter4 = new JobParametersDBFormat(TIME_FRAME_DETAILS_END_TIME_OF_DAY, JobParameterType.INTEGER, (((TimeFrameDefinition.WeeklyTimeFrameDetails)tfd).EndTimeOfDay.Ticks).ToString());
+                        newParameter3 = new JobParametersDBFormat(TIME_FRAME_DETAILS_START_TIME_OF_DAY, JobParameterType.Int, (((TimeFrameDefinition.WeeklyTimeFrameDetails)tfd).StartTimeOfDay.Ticks).ToString());
+                        newParameter4 = new JobParametersDBFormat(TIME_FRAME_DETAILS_END_TIME_OF_DAY, JobParameterType.Int, (((TimeFrameDefinition.WeeklyTimeFrameDetails)tfd).EndTimeOfDay.Ticks).ToString());
                         // StartDay and EndDay are read back with int.Parse, so their ToString text
                         // must be a number.
-                        newParameter5 = new JobParametersDBFormat(TIME_FRAME_DETAILS_START_DAY, JobParameterType.INTEGER, (((TimeFrameDefinition.WeeklyTimeFrameDetails)tfd).StartDay).ToString());
-                        newParameter6 = new JobParametersDBFormat(TIME_FRAME_DETAILS_END_DAY, JobParameterType.INTEGER, (((TimeFrameDefinition.WeeklyTimeFrameDetails)tfd).EndDay).ToString());
+                        newParameter5 = new JobParametersDBFormat(TIME_FRAME_DETAILS_START_DAY, JobParameterType.Int, (((TimeFrameDefinition.WeeklyTimeFrameDetails)tfd).StartDay).ToString());
+                        newParameter6 = new JobParametersDBFormat(TIME_FRAME_DETAILS_END_DAY, JobParameterType.Int, (((TimeFrameDefinition.WeeklyTimeFrameDetails)tfd).EndDay).ToString());
                         newDictionary.Add(TIME_FRAME_DETAILS_START_TIME_OF_DAY, newParameter3);
                         newDictionary.Add(TIME_FRAME_DETAILS_END_TIME_OF_DAY, newParameter4);
                         newDictionary.Add(TIME_FRAME_DETAILS_START_DAY, newParameter5);
@@ -573,10 +573,10 @@ namespace FENROBEX.DAL.DalComponents.Shared
                         break;
                     }
 
-                case TimeFrameDefinition.TimeFrameTypeEnum.MONTHLY:
+                case TimeFrameDefinition.TimeFrameTypeEnum.Monthly:
                     {
-                        newParameter3 = new JobParametersDBFormat(TIME_FRAME_DETAILS_START_TIME_OF_DAY, JobParameterType.INTEGER, (((TimeFrameDefinition.MonthlyTimeFrameDetails)tfd).StartTimeOfDay.Ticks).ToString());
-                        newParameter5 = new JobParametersDBFormat(TIME_FRAME_DETAILS_START_DAY, JobParameterType.INTEGER, (((TimeFrameDefinition.MonthlyTimeFrameDetails)tfd).StartDay).ToString());
+                        newParameter3 = new JobParametersDBFormat(TIME_FRAME_DETAILS_START_TIME_OF_DAY, JobParameterType.Int, (((TimeFrameDefinition.MonthlyTimeFrameDetails)tfd).StartTimeOfDay.Ticks).ToString());
+                        newParameter5 = new JobParametersDBFormat(TIME_FRAME_DETAILS_START_DAY, JobParameterType.Int, (((TimeFrameDefinition.MonthlyTimeFrameDetails)tfd).StartDay).ToString());
                         newDictionary.Add(TIME_FRAME_DETAILS_START_TIME_OF_DAY, newParameter3);
                         newDictionary.Add(TIME_FRAME_DETAILS_START_DAY, newParameter5);
                         break;
@@ -598,7 +598,7 @@ namespace FENROBEX.DAL.DalComponents.Shared
                 return null;
             }
 
-            JobParametersDBFormat newParameter = new JobParametersDBFormat(name, JobParameterType.REPORT_PARAMS, paramValue);
+            JobParametersDBFormat newParameter = new JobParametersDBFormat(name, JobParameterType.ReportParamValueList, paramValue);
 
             return newParameter;
         }
@@ -641,32 +641,32 @@ namespace FENROBEX.DAL.DalComponents.Shared
         {
             switch (type)
             {
-                case JobParameterType.BOOLEAN:
+                case JobParameterType.Bool:
                     return Boolean.Parse(value);
-                case JobParameterType.CHAR:
+                case JobParameterType.Char:
                     return Char.Parse(value);
-                case JobParameterType.DATETIME:
+                case JobParameterType.DateTime:
                     // DATETIME and TIMESPAN hold raw ticks, so they pair with the writers in
                     // CastValueToDBFormat.
                     return new DateTime(long.Parse(value));
-                case JobParameterType.DECIMAL:
+                case JobParameterType.Decimal:
                     return Decimal.Parse(value,CultureInfo.InvariantCulture);
-                case JobParameterType.DOUBLE:
+                case JobParameterType.Double:
                     return Double.Parse(value, CultureInfo.InvariantCulture);
-                case JobParameterType.FLOAT:
+                case JobParameterType.Float:
                     return float.Parse(value, CultureInfo.InvariantCulture);
-                case JobParameterType.INTEGER:
+                case JobParameterType.Int:
                     return int.Parse(value, CultureInfo.InvariantCulture);
-                case JobParameterType.INT_LIST:
+                case JobParameterType.IntList:
                     return ConvertToIntList(value);
-                case JobParameterType.REPORT_INFO:
+                case JobParameterType.ReportInfo:
                     return ConvertToReportInfo(value);
-                case JobParameterType.STRING_LIST:
+                case JobParameterType.StringList:
                     return ConvertToStringList(value);
-                case JobParameterType.TIMESPAN:
+                case JobParameterType.TimeSpan:
                     return new TimeSpan(long.Parse(value));
-                case JobParameterType.REPORT_PARAMS:
-                case JobParameterType.DIFF_PARAMS:
+                case JobParameterType.ReportParamValueList:
+                case JobParameterType.TimeFrameDefinition:
                     // These types expand into several entries when written, so a single text value
                     // cannot rebuild them.
                     throw new ArgumentException("This function does not support converting "+type.ToString());
@@ -754,24 +754,24 @@ namespace FENROBEX.DAL.DalComponents.Shared
             // KeyNotFoundException, and text that is not a number throws FormatException.
             switch (TimeFrameType)
             {
-                case TimeFrameDefinition.TimeFrameTypeEnum.FIXED:
+                case TimeFrameDefinition.TimeFrameTypeEnum.Fixed:
                     tfd = new TimeFrameDefinition.FixedTimeFrameDetails();
                     ((TimeFrameDefinition.FixedTimeFrameDetails)tfd).StartTimeUtc = new DateTime(long.Parse(DBParameters[TIME_FRAME_DETAILS_START_TIME].Value));
                     ((TimeFrameDefinition.FixedTimeFrameDetails)tfd).EndTimeUtc = new DateTime(long.Parse(DBParameters[TIME_FRAME_DETAILS_END_TIME].Value));
                     break;
-                case TimeFrameDefinition.TimeFrameTypeEnum.DAILY:
+                case TimeFrameDefinition.TimeFrameTypeEnum.Daily:
                     tfd = new TimeFrameDefinition.DailyTimeFrameDetails();
                     ((TimeFrameDefinition.DailyTimeFrameDetails)tfd).StartTimeOfDay = new TimeSpan(long.Parse(DBParameters[TIME_FRAME_DETAILS_START_TIME_OF_DAY].Value));
                     ((TimeFrameDefinition.DailyTimeFrameDetails)tfd).EndTimeOfDay = new TimeSpan(long.Parse(DBParameters[TIME_FRAME_DETAILS_END_TIME_OF_DAY].Value));
                     break;
-                case TimeFrameDefinition.TimeFrameTypeEnum.WEEKLY:
+                case TimeFrameDefinition.TimeFrameTypeEnum.Weekly:
                     tfd = new TimeFrameDefinition.WeeklyTimeFrameDetails();
                     ((TimeFrameDefinition.WeeklyTimeFrameDetails)tfd).StartTimeOfDay = new TimeSpan(long.Parse(DBParameters[TIME_FRAME_DETAILS_START_TIME_OF_DAY].Value));
                     ((TimeFrameDefinition.WeeklyTimeFrameDetails)tfd).EndTimeOfDay = new TimeSpan(long.Parse(DBParameters[TIME_FRAME_DETAILS_END_TIME_OF_DAY].Value));
                     ((TimeFrameDefinition.WeeklyTimeFrameDetails)tfd).StartDay = int.Parse(DBParameters[TIME_FRAME_DETAILS_START_DAY].Value);
                     ((TimeFrameDefinition.WeeklyTimeFrameDetails)tfd).EndDay = int.Parse(DBParameters[TIME_FRAME_DETAILS_END_DAY].Value);
                     break;
-                case TimeFrameDefinition.TimeFrameTypeEnum.MONTHLY:
+                case TimeFrameDefinition.TimeFrameTypeEnum.Monthly:
                     tfd = new TimeFrameDefinition.MonthlyTimeFrameDetails();
                     ((TimeFrameDefinition.MonthlyTimeFrameDetails)tfd).StartTimeOfDay = new TimeSpan(long.Parse(DBParameters[TIME_FRAME_DETAILS_START_TIME_OF_DAY].Value));
                     ((TimeFrameDefinition.MonthlyTimeFrameDetails)tfd).StartDay = int.Parse(DBParameters[TIME_FRAME_DETAILS_START_DAY].Value);
@@ -846,39 +846,39 @@ namespace FENROBEX.DAL.DalComponents.Shared
             //based on the type of the job, fill the appropriate parameter slots
             switch (JobType)
             {
-                case JobTypeEnum.COMTRADE:
-                case JobTypeEnum.PQZIP:
+                case JobTypeEnum.SiteCOMTRADEGeneratorJob:
+                case JobTypeEnum.SitePQZIPGeneratorJob:
                     tempJobParameters = new JobParametersBase();
                     GetJobParametersBase(DBJobParameters, ref tempJobParameters);
                     break;
-                case JobTypeEnum.PQDIF:
+                case JobTypeEnum.SitePQDIFGeneratorJob:
                     tempJobParameters = new JobPQDifParameters();
                     GetJobParametersBase(DBJobParameters, ref tempJobParameters);
                     // Shared settings are read before the type-specific ones. Each filler casts
                     // with 'as', so it relies on the object created just above.
                     GetJobPQDifParameters(DBJobParameters, ref tempJobParameters);
                     break;
-                case JobTypeEnum.NOTIFICATION:
+                case JobTypeEnum.SiteNotificationGeneratorJob:
                     tempJobParameters = new JobNotificationParameters();
                     GetJobParametersBase(DBJobParameters, ref tempJobParameters);
                     GetJobNotificationParameters(DBJobParameters, ref tempJobParameters);
                     break;
-                case JobTypeEnum.REPORT:
+                case JobTypeEnum.SiteReportGeneratorJob:
                     tempJobParameters = new JobReportParameters();
                     GetJobParametersBase(DBJobParameters, ref tempJobParameters);
                     GetJobReportParameters(DBJobParameters, ref tempJobParameters);
                     break;
-                case JobTypeEnum.DEVICE_AND_CONFIGURATION_UPGRADE:
+                case JobTypeEnum.SiteDeviceFirmwareAndConfigurationUpdateGeneratorJob:
                     tempJobParameters = new JobDeviceAndConfigurationParameters();
                     GetJobParametersBase(DBJobParameters, ref tempJobParameters);
                     GetJobDeviceAndConfigurationParameters(DBJobParameters, ref tempJobParameters);
                     break;
-                case JobTypeEnum.ENERGYMETER:
+                case JobTypeEnum.SiteEnergyMeterJob:
                     tempJobParameters = new JobEnergyMeterParameters();
                     GetJobParametersBase(DBJobParameters, ref tempJobParameters);
                     GetJobEnergyMeterParameters(DBJobParameters, ref tempJobParameters);
                     break;
-                case JobTypeEnum.PRIREDOR_REPORT:
+                case JobTypeEnum.PriredorEventDetectionJob:
                     tempJobParameters = new JobPriredorReportParameters();
                     GetJobParametersBase(DBJobParameters, ref tempJobParameters);
                     GetJobPriredorReportParameters(DBJobParameters, ref tempJobParameters);

@@ -67,12 +67,15 @@ namespace DevExpress.XtraCharts
     }
 
     /// <summary>Labels shown next to the points of a series.</summary>
-    public class SeriesLabelBase
+    public class SeriesLabelBase : ISupportInitialize
     {
         public string TextPattern { get; set; }
         public bool Visible { get; set; }
         public bool LineVisible { get; set; }
         public DefaultBoolean LineVisibility { get; set; } = DefaultBoolean.Default;
+
+        void ISupportInitialize.BeginInit() { }
+        void ISupportInitialize.EndInit() { }
     }
 
     public class SideBySideBarSeriesLabel : SeriesLabelBase { }

@@ -308,7 +308,7 @@ namespace DevExpress.XtraReports.UI
     }
 
     /// <summary>A table: rows of cells laid out across its width.</summary>
-    public class XRTable : XRControl
+    public class XRTable : XRControl, ISupportInitialize
     {
         public XRTable() { Rows = new XRTableRowCollection(this); }
         public XRTableRowCollection Rows { get; private set; }

@@ -91,7 +91,7 @@ namespace FENROBEX.Site.Common.Report
 
             // This throws KeyNotFoundException when the node has no Energy entry. Only that energy
             // type is reported.
-            TariffEnergyMeter tariffEnergyMeter = TariffEnergyMeter[CodeEnergyType.Energy];
+            TariffEnergyMeter tariffEnergyMeter = TariffEnergyMeter[CodeEnergyType.P_IN];
 
             string excelRange = string.Format("{0}{1}", "B", currentNodeRow);
             currentRange = (Range)ExcelWorksheet.get_Range(excelRange, excelRange);

@@ -108,7 +108,7 @@ namespace FENROBEX.Site.Common.Report
         /// <param name="TariffMeterPerEnergyType"></param>
         private void AddNodeSheetsToWorkBook(string SiteName, string NodeName, DateTime StartTime, DateTime EndTime, TimeSpan GMT, Dictionary<CodeEnergyType, TariffEnergyMeter> TariffMeterPerEnergyType)
         {
-            List<Tariff> TariffCollection = TariffMeterPerEnergyType[CodeEnergyType.KWh].TariffDictionary;
+            List<Tariff> TariffCollection = TariffMeterPerEnergyType[CodeEnergyType.P_IN].TariffDictionary;
             // Create All Info then Throw exception for log
             // -- First Energy report
             try
@@ -245,15 +245,15 @@ namespace FENROBEX.Site.Common.Report
         {
             switch (codeEnergyType)
             {
-                case CodeEnergyType.KWh: // Import KWh Usage
+                case CodeEnergyType.P_IN: // Import KWh Usage
                     return 0;
-                case CodeEnergyType.KWhRcv: // Export KWh Usage
+                case CodeEnergyType.P_OUT: // Export KWh Usage
                     return 1;
-                case CodeEnergyType.KVarh: // Import KVArh Usage
+                case CodeEnergyType.Q_IN: // Import KVArh Usage
                     return 2;
-                case CodeEnergyType.KVarhRcv: // Export Kvarh Usage
+                case CodeEnergyType.Q_OUT: // Export Kvarh Usage
                     return 3;
-                case CodeEnergyType.KVAh: // KVAh Usage
+                case CodeEnergyType.S: // KVAh Usage
                     return 4;
                 default:
                     throw new ArgumentException("Code Energy Not Exist");
@@ -373,13 +373,13 @@ namespace FENROBEX.Site.Common.Report
                 InsertText(ActiveSheet, Row, Col, tariff.Name);
                 // Kwh
                 var kwhAndKwhRcvSum = 0.0f;
-                if (TariffEnergyMeterObject[CodeEnergyType.KWh].EnergyPerTariffValues.ContainsKey(tariff))
+                if (TariffEnergyMeterObject[CodeEnergyType.P_IN].EnergyPerTariffValues.ContainsKey(tariff))
                 {
-                    kwhAndKwhRcvSum += TariffEnergyMeterObject[CodeEnergyType.KWh].EnergyPerTariffValues[tariff];
+                    kwhAndKwhRcvSum += TariffEnergyMeterObject[CodeEnergyType.P_IN].EnergyPerTariffValues[tariff];
                 }
-                if (TariffEnergyMeterObject[CodeEnergyType.KWhRcv].EnergyPerTariffValues.ContainsKey(tariff))
+                if (TariffEnergyMeterObject[CodeEnergyType.P_OUT].EnergyPerTariffValues.ContainsKey(tariff))
                 {
-                    kwhAndKwhRcvSum += TariffEnergyMeterObject[CodeEnergyType.KWhRcv].EnergyPerTariffValues[tariff];
+                    kwhAndKwhRcvSum += TariffEnergyMeterObject[CodeEnergyType.P_OUT].EnergyPerTariffValues[tariff];
                 }
                 if (kwhAndKwhRcvSum != 0)
                 {
@@ -417,13 +417,13 @@ namespace FENROBEX.Site.Common.Report
                 InsertText(ActiveSheet, Row, Col, tariff.Name);
                 // Kvarh
                 var kvarhAndKvarhRcvSum = 0.0f;
-                if (TariffEnergyMeterObject[CodeEnergyType.KVarh].EnergyPerTariffValues.ContainsKey(tariff))
+                if (TariffEnergyMeterObject[CodeEnergyType.Q_IN].EnergyPerTariffValues.ContainsKey(tariff))
                 {
-                    kvarhAndKvarhRcvSum += TariffEnergyMeterObject[CodeEnergyType.KVarh].EnergyPerTariffValues[tariff];
+                    kvarhAndKvarhRcvSum += TariffEnergyMeterObject[CodeEnergyType.Q_IN].EnergyPerTariffValues[tariff];
                 }
-                if (TariffEnergyMeterObject[CodeEnergyType.KVarhRcv].EnergyPerTariffValues.ContainsKey(tariff))
+                if (TariffEnergyMeterObject[CodeEnergyType.Q_OUT].EnergyPerTariffValues.ContainsKey(tariff))
                 {
-                    kvarhAndKvarhRcvSum += TariffEnergyMeterObject[CodeEnergyType.KVarhRcv].EnergyPerTariffValues[tariff];
+                    kvarhAndKvarhRcvSum += TariffEnergyMeterObject[CodeEnergyType.Q_OUT].EnergyPerTariffValues[tariff];
                 }
                 if (kvarhAndKvarhRcvSum != 0)
                 {

@@ -15,6 +15,7 @@ using FENROBEX.DBFramework.StoredProcedures;
 
 using FENROBEX.Site.DAL.Request;
 using System.Linq;
+using DataException = FENROBEX.DAL.Database.DataException;
 
 namespace FENROBEX.Site.DAL.Database
 {

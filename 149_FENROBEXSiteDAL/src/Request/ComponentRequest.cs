@@ -1,3 +1,4 @@
+using FENROBEX.DAL.Request;
 using FENROBEX.Server.Common.SolsaVel;
 namespace FENROBEX.Site.DAL.Request
 {

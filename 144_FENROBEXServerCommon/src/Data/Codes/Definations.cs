@@ -227,6 +227,10 @@ namespace FENROBEX.Server.Common.Data.Codes
         OneWeek,
         OneYear,
         Statistical,
+        /// <summary>
+        /// Values added up over the period rather than averaged, as energy is.
+        /// </summary>
+        Sum,
     }
 
     /// <summary>

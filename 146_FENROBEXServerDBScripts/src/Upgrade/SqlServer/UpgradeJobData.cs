@@ -7,6 +7,7 @@ using System.Linq;
 using FENROBEX.DBFramework;
 using FENROBEX.DBFramework.Queries;
 using CustomExtensions;
+using Quartz;
 
 using FENROBEX.Server.DBScripts.Upgrade.SqlServer.OldObjects;
 

@@ -161,8 +161,8 @@ namespace FENROBEX.Site.Common.Report.EnergyReport
             int NumberOfRecords = 0;
             // NodeName must be a key of _SiteTariffEnergyMeter, or this indexer throws. Without an
             // import meter the record count stays 0.
-            if (_SiteTariffEnergyMeter[NodeName].ContainsKey(CodeEnergyType.ACTIVE_ENERGY_IMPORT))
-                NumberOfRecords = _SiteTariffEnergyMeter[NodeName][CodeEnergyType.ACTIVE_ENERGY_IMPORT].TimeEnergyCollection.Count;
+            if (_SiteTariffEnergyMeter[NodeName].ContainsKey(CodeEnergyType.P_IN))
+                NumberOfRecords = _SiteTariffEnergyMeter[NodeName][CodeEnergyType.P_IN].TimeEnergyCollection.Count;
 
             InsertText(_CurrentSheet, _Row, 1, "Number of records:");
             InsertText(_CurrentSheet, _Row, 2, NumberOfRecords);
@@ -254,8 +254,8 @@ namespace FENROBEX.Site.Common.Report.EnergyReport
             List<DateTime> TimesCollection = new List<DateTime>();
             // Record rows come only from the import meter's timestamps. If that meter is missing,
             // the list stays empty and no record rows are written.
-            if (SiteMeters.ContainsKey( CodeEnergyType.ACTIVE_ENERGY_IMPORT))
-                TimesCollection = new List<DateTime>(SiteMeters[CodeEnergyType.ACTIVE_ENERGY_IMPORT].TimeEnergyCollection.Keys);
+            if (SiteMeters.ContainsKey( CodeEnergyType.P_IN))
+                TimesCollection = new List<DateTime>(SiteMeters[CodeEnergyType.P_IN].TimeEnergyCollection.Keys);
 
             foreach (DateTime RecordTime in TimesCollection)
             {
@@ -270,7 +270,7 @@ namespace FENROBEX.Site.Common.Report.EnergyReport
                 // Adds up the interval's energy across all its tariffs. For example, 0.5 under one
                 // tariff and 0.25 under another gives 0.75, and the row is then flagged as having
                 // more than one tariff.
-                foreach (KeyValuePair<Tariff, double> keyPair in SiteMeters[CodeEnergyType.ACTIVE_ENERGY_IMPORT].TimeEnergyCollection[RecordTime])
+                foreach (KeyValuePair<Tariff, double> keyPair in SiteMeters[CodeEnergyType.P_IN].TimeEnergyCollection[RecordTime])
                 {
                     PotentialCollectionTariff.Add(keyPair.Key);
                      energy+= keyPair.Value;
@@ -281,27 +281,27 @@ namespace FENROBEX.Site.Common.Report.EnergyReport
                 energy = 0;
                 // The export, reactive and apparent meters are indexed directly, with no check.
                 // Each of them must exist and must hold every timestamp found in the import meter.
-                foreach (KeyValuePair<Tariff, double> keyPair in SiteMeters[CodeEnergyType.ACTIVE_ENERGY_EXPORT].TimeEnergyCollection[RecordTime])
+                foreach (KeyValuePair<Tariff, double> keyPair in SiteMeters[CodeEnergyType.P_OUT].TimeEnergyCollection[RecordTime])
                 {   energy+= keyPair.Value;  }
 
                 InsertTableText(CurrentSheet, _Row, TableFirstCol + 2, energy, Color.Black, FLOAT_NUMBERS_FORAMT);
                 
                 energy = 0;
-                foreach (KeyValuePair<Tariff, double> keyPair in SiteMeters[CodeEnergyType.REACTIVE_INDUCTIVE_ENERGY_IMPORT].TimeEnergyCollection[RecordTime])
+                foreach (KeyValuePair<Tariff, double> keyPair in SiteMeters[CodeEnergyType.Q_IN].TimeEnergyCollection[RecordTime])
                 {
                     { energy+= keyPair.Value; }
                 }
                 InsertTableText(CurrentSheet, _Row, TableFirstCol + 3, energy, Color.Black, FLOAT_NUMBERS_FORAMT);
                 
                 energy = 0;
-                foreach (KeyValuePair<Tariff, double> keyPair in SiteMeters[CodeEnergyType.REACTIVE_INDUCTIVE_ENERGY_EXPORT].TimeEnergyCollection[RecordTime])
+                foreach (KeyValuePair<Tariff, double> keyPair in SiteMeters[CodeEnergyType.Q_OUT].TimeEnergyCollection[RecordTime])
                 {
                     {  energy+= keyPair.Value; }
                 }
                 InsertTableText(CurrentSheet, _Row, TableFirstCol + 4, energy, Color.Black, FLOAT_NUMBERS_FORAMT);
                 
                 energy = 0;
-                foreach (KeyValuePair<Tariff, double> keyPair in SiteMeters[CodeEnergyType.APPARENT_ENERGY_IMPORT].TimeEnergyCollection[RecordTime])
+                foreach (KeyValuePair<Tariff, double> keyPair in SiteMeters[CodeEnergyType.S].TimeEnergyCollection[RecordTime])
                 {
                     {  energy+= keyPair.Value; }
                 }
@@ -398,28 +398,28 @@ namespace FENROBEX.Site.Common.Report.EnergyReport
 
 
             // A missing meter or tariff is written as 0, without the four-decimal format.
-            if (SiteMeters.ContainsKey(CodeEnergyType.ACTIVE_ENERGY_IMPORT) && SiteMeters[CodeEnergyType.ACTIVE_ENERGY_IMPORT].EnergyPerTariffValues.ContainsKey(T))
-                InsertTableText(CurrenSheet, _Row, StartCol + 2, SiteMeters[CodeEnergyType.ACTIVE_ENERGY_IMPORT].EnergyPerTariffValues[T], Color.Black, FLOAT_NUMBERS_FORAMT);
+            if (SiteMeters.ContainsKey(CodeEnergyType.P_IN) && SiteMeters[CodeEnergyType.P_IN].EnergyPerTariffValues.ContainsKey(T))
+                InsertTableText(CurrenSheet, _Row, StartCol + 2, SiteMeters[CodeEnergyType.P_IN].EnergyPerTariffValues[T], Color.Black, FLOAT_NUMBERS_FORAMT);
             else
                 InsertTableText(CurrenSheet, _Row, StartCol + 2, 0, Color.Black);
 
-            if (SiteMeters.ContainsKey(CodeEnergyType.ACTIVE_ENERGY_EXPORT) && SiteMeters[CodeEnergyType.ACTIVE_ENERGY_EXPORT].EnergyPerTariffValues.ContainsKey(T))
-                InsertTableText(CurrenSheet, _Row, StartCol + 3, SiteMeters[CodeEnergyType.ACTIVE_ENERGY_EXPORT].EnergyPerTariffValues[T], Color.Black, FLOAT_NUMBERS_FORAMT);
+            if (SiteMeters.ContainsKey(CodeEnergyType.P_OUT) && SiteMeters[CodeEnergyType.P_OUT].EnergyPerTariffValues.ContainsKey(T))
+                InsertTableText(CurrenSheet, _Row, StartCol + 3, SiteMeters[CodeEnergyType.P_OUT].EnergyPerTariffValues[T], Color.Black, FLOAT_NUMBERS_FORAMT);
             else
                InsertTableText(CurrenSheet, _Row, StartCol + 3, 0, Color.Black); 
 
-            if (SiteMeters.ContainsKey(CodeEnergyType.REACTIVE_INDUCTIVE_ENERGY_IMPORT) && SiteMeters[CodeEnergyType.REACTIVE_INDUCTIVE_ENERGY_IMPORT].EnergyPerTariffValues.ContainsKey(T))
-                InsertTableText(CurrenSheet, _Row, StartCol + 4, SiteMeters[CodeEnergyType.REACTIVE_INDUCTIVE_ENERGY_IMPORT].EnergyPerTariffValues[T], Color.Black, FLOAT_NUMBERS_FORAMT);
+            if (SiteMeters.ContainsKey(CodeEnergyType.Q_IN) && SiteMeters[CodeEnergyType.Q_IN].EnergyPerTariffValues.ContainsKey(T))
+                InsertTableText(CurrenSheet, _Row, StartCol + 4, SiteMeters[CodeEnergyType.Q_IN].EnergyPerTariffValues[T], Color.Black, FLOAT_NUMBERS_FORAMT);
             else
                 InsertTableText(CurrenSheet, _Row, StartCol + 4, 0, Color.Black);
             
-            if (SiteMeters.ContainsKey(CodeEnergyType.REACTIVE_INDUCTIVE_ENERGY_EXPORT) && SiteMeters[CodeEnergyType.REACTIVE_INDUCTIVE_ENERGY_EXPORT].EnergyPerTariffValues.ContainsKey(T))
-                InsertTableText(CurrenSheet, _Row, StartCol + 5, SiteMeters[CodeEnergyType.REACTIVE_INDUCTIVE_ENERGY_EXPORT].EnergyPerTariffValues[T], Color.Black, FLOAT_NUMBERS_FORAMT);
+            if (SiteMeters.ContainsKey(CodeEnergyType.Q_OUT) && SiteMeters[CodeEnergyType.Q_OUT].EnergyPerTariffValues.ContainsKey(T))
+                InsertTableText(CurrenSheet, _Row, StartCol + 5, SiteMeters[CodeEnergyType.Q_OUT].EnergyPerTariffValues[T], Color.Black, FLOAT_NUMBERS_FORAMT);
             else
                 InsertTableText(CurrenSheet, _Row, StartCol + 5, 0, Color.Black);
 
-            if (SiteMeters.ContainsKey(CodeEnergyType.APPARENT_ENERGY_IMPORT) && SiteMeters[CodeEnergyType.APPARENT_ENERGY_IMPORT].EnergyPerTariffValues.ContainsKey(T))
-                InsertTableText(CurrenSheet, _Row, StartCol + 6, SiteMeters[CodeEnergyType.APPARENT_ENERGY_IMPORT].EnergyPerTariffValues[T], Color.Black, FLOAT_NUMBERS_FORAMT);
+            if (SiteMeters.ContainsKey(CodeEnergyType.S) && SiteMeters[CodeEnergyType.S].EnergyPerTariffValues.ContainsKey(T))
+                InsertTableText(CurrenSheet, _Row, StartCol + 6, SiteMeters[CodeEnergyType.S].EnergyPerTariffValues[T], Color.Black, FLOAT_NUMBERS_FORAMT);
             else
                 InsertTableText(CurrenSheet, _Row, StartCol + 6, 0, Color.Black);
         }

@@ -376,8 +376,8 @@ namespace FENROBEX.Site.Common.Report.EnergyReport
             Int32 NumberOfRecords = 0;
             // The record count, like the records table, comes from ConsumedActive alone, so the
             // two agree.
-            if (_SiteTariffEnergyMeter[NodeName].ContainsKey(CodeEnergyType.ConsumedActive))
-                NumberOfRecords = _SiteTariffEnergyMeter[NodeName][CodeEnergyType.ConsumedActive].TimeEnergyCollection.Count;
+            if (_SiteTariffEnergyMeter[NodeName].ContainsKey(CodeEnergyType.P_IN))
+                NumberOfRecords = _SiteTariffEnergyMeter[NodeName][CodeEnergyType.P_IN].TimeEnergyCollection.Count;
 
             InsertText(CurrentSheet, _Row, 1, "Number of records:");
             InsertText(CurrentSheet, _Row, 2, NumberOfRecords);
@@ -428,8 +428,8 @@ namespace FENROBEX.Site.Common.Report.EnergyReport
             // Only ConsumedActive decides which timestamps get a row. Without that type the table
             // has headers and no records. Rows follow the order in which that collection
             // enumerates its keys.
-            if (SiteTariffEnergyMeter.ContainsKey(CodeEnergyType.ConsumedActive))
-                TimeStamps = new List<DateTime>(SiteTariffEnergyMeter[CodeEnergyType.ConsumedActive].TimeEnergyCollection.Keys);
+            if (SiteTariffEnergyMeter.ContainsKey(CodeEnergyType.P_IN))
+                TimeStamps = new List<DateTime>(SiteTariffEnergyMeter[CodeEnergyType.P_IN].TimeEnergyCollection.Keys);
 
             double TotalValue;
             foreach (DateTime TimeStamp in TimeStamps)
@@ -438,7 +438,7 @@ namespace FENROBEX.Site.Common.Report.EnergyReport
 
                 List<Tariff> TariffCollections = new List<Tariff>();
                 TotalValue = 0.0;
-                foreach (KeyValuePair<Tariff, double> ValuePair in SiteTariffEnergyMeter[CodeEnergyType.ConsumedActive].TimeEnergyCollection[TimeStamp])
+                foreach (KeyValuePair<Tariff, double> ValuePair in SiteTariffEnergyMeter[CodeEnergyType.P_IN].TimeEnergyCollection[TimeStamp])
                 {
                     TariffCollections.Add(ValuePair.Key);
                     TotalValue += ValuePair.Value;
@@ -450,25 +450,25 @@ namespace FENROBEX.Site.Common.Report.EnergyReport
                 // The other four energy types are read by indexer. Each must exist for the node
                 // and hold every ConsumedActive timestamp, or KeyNotFoundException stops the sheet
                 // part way through.
-                foreach (KeyValuePair<Tariff, double> ValuePair in SiteTariffEnergyMeter[CodeEnergyType.GeneratedActive].TimeEnergyCollection[TimeStamp])
+                foreach (KeyValuePair<Tariff, double> ValuePair in SiteTariffEnergyMeter[CodeEnergyType.P_OUT].TimeEnergyCollection[TimeStamp])
                     TotalValue += ValuePair.Value;
 
                 InsertTableText(CurrentSheet, _Row, TableFirstCol + 2, TotalValue, FLOAT_NUMBERS_FORAMT);
 
                 TotalValue = 0.0;
-                foreach (KeyValuePair<Tariff, double> ValuePair in SiteTariffEnergyMeter[CodeEnergyType.CosumedReActive].TimeEnergyCollection[TimeStamp])
+                foreach (KeyValuePair<Tariff, double> ValuePair in SiteTariffEnergyMeter[CodeEnergyType.Q_IN].TimeEnergyCollection[TimeStamp])
                     TotalValue += ValuePair.Value;
 
                 InsertTableText(CurrentSheet, _Row, TableFirstCol + 3, TotalValue, FLOAT_NUMBERS_FORAMT);
 
                 TotalValue = 0.0;
-                foreach (KeyValuePair<Tariff, double> ValuePair in SiteTariffEnergyMeter[CodeEnergyType.GeneratedReActive].TimeEnergyCollection[TimeStamp])
+                foreach (KeyValuePair<Tariff, double> ValuePair in SiteTariffEnergyMeter[CodeEnergyType.Q_OUT].TimeEnergyCollection[TimeStamp])
                     TotalValue += ValuePair.Value;
 
                 InsertTableText(CurrentSheet, _Row, TableFirstCol + 4, TotalValue, FLOAT_NUMBERS_FORAMT);
 
                 TotalValue = 0.0;
-                foreach (KeyValuePair<Tariff, double> ValuePair in SiteTariffEnergyMeter[CodeEnergyType.ConsumedActiveReActiveMax].TimeEnergyCollection[TimeStamp])
+                foreach (KeyValuePair<Tariff, double> ValuePair in SiteTariffEnergyMeter[CodeEnergyType.S].TimeEnergyCollection[TimeStamp])
                     TotalValue += ValuePair.Value;
 
                 InsertTableText(CurrentSheet, _Row, TableFirstCol + 5, TotalValue, FLOAT_NUMBERS_FORAMT);
@@ -506,28 +506,28 @@ namespace FENROBEX.Site.Common.Report.EnergyReport
             // A missing energy type, or a tariff with no value, writes 0. Every tariff in
             // _TariffCollection therefore gets a full row, and the tariff row range in the header
             // block holds.
-            if (SiteTariffEnergyMeter.ContainsKey(CodeEnergyType.ConsumedActive) && SiteTariffEnergyMeter[CodeEnergyType.ConsumedActive].EnergyPerTariffValues.ContainsKey(T))
-                InsertTableText(CurrentSheet, _Row, StartCol + 2, SiteTariffEnergyMeter[CodeEnergyType.ConsumedActive].EnergyPerTariffValues[T]);
+            if (SiteTariffEnergyMeter.ContainsKey(CodeEnergyType.P_IN) && SiteTariffEnergyMeter[CodeEnergyType.P_IN].EnergyPerTariffValues.ContainsKey(T))
+                InsertTableText(CurrentSheet, _Row, StartCol + 2, SiteTariffEnergyMeter[CodeEnergyType.P_IN].EnergyPerTariffValues[T]);
             else
                 InsertTableText(CurrentSheet, _Row, StartCol + 2, 0);
 
-            if (SiteTariffEnergyMeter.ContainsKey(CodeEnergyType.GeneratedActive) && SiteTariffEnergyMeter[CodeEnergyType.GeneratedActive].EnergyPerTariffValues.ContainsKey(T))
-                InsertTableText(CurrentSheet, _Row, StartCol + 3, SiteTariffEnergyMeter[CodeEnergyType.GeneratedActive].EnergyPerTariffValues[T]);
+            if (SiteTariffEnergyMeter.ContainsKey(CodeEnergyType.P_OUT) && SiteTariffEnergyMeter[CodeEnergyType.P_OUT].EnergyPerTariffValues.ContainsKey(T))
+                InsertTableText(CurrentSheet, _Row, StartCol + 3, SiteTariffEnergyMeter[CodeEnergyType.P_OUT].EnergyPerTariffValues[T]);
             else
                 InsertTableText(CurrentSheet, _Row, StartCol + 3, 0);
 
-            if (SiteTariffEnergyMeter.ContainsKey(CodeEnergyType.CosumedReActive) && SiteTariffEnergyMeter[CodeEnergyType.CosumedReActive].EnergyPerTariffValues.ContainsKey(T))
-                InsertTableText(CurrentSheet, _Row, StartCol + 4, SiteTariffEnergyMeter[CodeEnergyType.CosumedReActive].EnergyPerTariffValues[T]);
+            if (SiteTariffEnergyMeter.ContainsKey(CodeEnergyType.Q_IN) && SiteTariffEnergyMeter[CodeEnergyType.Q_IN].EnergyPerTariffValues.ContainsKey(T))
+                InsertTableText(CurrentSheet, _Row, StartCol + 4, SiteTariffEnergyMeter[CodeEnergyType.Q_IN].EnergyPerTariffValues[T]);
             else
                 InsertTableText(CurrentSheet, _Row, StartCol + 4, 0);
 
-            if (SiteTariffEnergyMeter.ContainsKey(CodeEnergyType.GeneratedReActive) && SiteTariffEnergyMeter[CodeEnergyType.GeneratedReActive].EnergyPerTariffValues.ContainsKey(T))
-                InsertTableText(CurrentSheet, _Row, StartCol + 5, SiteTariffEnergyMeter[CodeEnergyType.GeneratedReActive].EnergyPerTariffValues[T]);
+            if (SiteTariffEnergyMeter.ContainsKey(CodeEnergyType.Q_OUT) && SiteTariffEnergyMeter[CodeEnergyType.Q_OUT].EnergyPerTariffValues.ContainsKey(T))
+                InsertTableText(CurrentSheet, _Row, StartCol + 5, SiteTariffEnergyMeter[CodeEnergyType.Q_OUT].EnergyPerTariffValues[T]);
             else
                 InsertTableText(CurrentSheet, _Row, StartCol + 5, 0);
 
-            if (SiteTariffEnergyMeter.ContainsKey(CodeEnergyType.ConsumedActiveReActiveMax) && SiteTariffEnergyMeter[CodeEnergyType.ConsumedActiveReActiveMax].EnergyPerTariffValues.ContainsKey(T))
-                InsertTableText(CurrentSheet, _Row, StartCol + 6, SiteTariffEnergyMeter[CodeEnergyType.ConsumedActiveReActiveMax].EnergyPerTariffValues[T]);
+            if (SiteTariffEnergyMeter.ContainsKey(CodeEnergyType.S) && SiteTariffEnergyMeter[CodeEnergyType.S].EnergyPerTariffValues.ContainsKey(T))
+                InsertTableText(CurrentSheet, _Row, StartCol + 6, SiteTariffEnergyMeter[CodeEnergyType.S].EnergyPerTariffValues[T]);
             else
                 InsertTableText(CurrentSheet, _Row, StartCol + 6, 0);
         }

@@ -109,7 +109,7 @@ namespace FENROBEX.Site.Common.Reports.EnergyReport
             {
                 // Only the Today meter of each node is reported. The indexer throws
                 // KeyNotFoundException if a node has no Today entry.
-                TariffEnergyMeter tariffEnergyMeter = nodeTariffEnergyMeter.Value[CodeEnergyType.Today];
+                TariffEnergyMeter tariffEnergyMeter = nodeTariffEnergyMeter.Value[CodeEnergyType.P_IN];
                 var nodeForPDFCreator = new NodeEnergySubReport(nodeTariffEnergyMeter.Key, StartTime, EndTime, GMT);
 
                 nodeForPDFCreator.BuildTotalSubReport(tariffEnergyMeter.EnergyPerTariffValues);
@@ -230,7 +230,7 @@ namespace FENROBEX.Site.Common.Reports.EnergyReport
             }
             foreach (KeyValuePair<string, Dictionary<CodeEnergyType, TariffEnergyMeter>> nodeTariffEnergyMeter in NodeTariffEnergyMeterCollection)
             {
-                TariffEnergyMeter tariffEnergyMeter = nodeTariffEnergyMeter.Value[CodeEnergyType.Today];
+                TariffEnergyMeter tariffEnergyMeter = nodeTariffEnergyMeter.Value[CodeEnergyType.P_IN];
                 var nodeTotalEnergyTable = new NodeTotalEnergyTableSubReport(nodeTariffEnergyMeter.Key, StartTime, EndTime, GMT);
 
                 nodeTotalEnergyTable.BuildReport(tariffEnergyMeter.EnergyPerTariffValues);

@@ -20,7 +20,7 @@ namespace FENROBEX.Site.DAL.Database.Oracle
 	public class OracleSiteDAL : DbSiteDAL, ISiteDAL
 	{
 		public OracleSiteDAL(string ConnectionString)
-			: base(DataSourceType.Type_Oracle, ConnectionString)
+			: base(DataSourceType.Oracle, ConnectionString)
 		{
 			
 

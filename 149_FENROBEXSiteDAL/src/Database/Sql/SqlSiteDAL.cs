@@ -7,7 +7,6 @@ using FENROBEX.Server.Common.Data.Event;
 
 using FENROBEX.DAL;
 using FENROBEX.DAL.Request;
-using FENROBEX.DAL.Request.Selection;
 using FENROBEX.DAL.Database;
 using FENROBEX.DAL.Database.Sql;
 
@@ -22,7 +21,7 @@ namespace FENROBEX.Site.DAL.Database.Sql
 	public class SqlSiteDAL : DbSiteDAL, ISiteDAL
 	{
 		public SqlSiteDAL(string ConnectionString)
-			: base(DataSourceType.Type_SQL, ConnectionString)
+			: base(DataSourceType.SqlServer, ConnectionString)
 		{
 			
 		}

@@ -54,16 +54,16 @@ namespace FENROBEX.Site.EnergyCollections
         {
             switch (EnergyAggType)
             {
-                case CodesAggregationType.TOTAL_AGG:
+                case CodesAggregationType.Sum:
                     AddTotalValue(EnergyValue, StartTime, Endtime);
                     break;
-                case CodesAggregationType.DAILY_AGG:
+                case CodesAggregationType.OneDay:
                     AddDailyValue(EnergyValue, StartTime, Endtime);
                     break;
-                case CodesAggregationType.MONTLY_AGG:
+                case CodesAggregationType.OneMonth:
                     AddMonthlyValue(EnergyValue, StartTime, Endtime);
                     break;
-                case CodesAggregationType.WEEKLY_AGG:
+                case CodesAggregationType.OneWeek:
                     AddWeeklyValue(EnergyValue, StartTime, Endtime);
                     break;
                 default:
@@ -78,13 +78,13 @@ namespace FENROBEX.Site.EnergyCollections
         {
             switch (EnergyAggType)
             {
-                case CodesAggregationType.DAILY_AGG:
+                case CodesAggregationType.OneDay:
                     FillEmptyTariffs(DailyEnergyPerTariffValues);
                     break;
-                case CodesAggregationType.MONTLY_AGG:
+                case CodesAggregationType.OneMonth:
                     FillEmptyTariffs(MonthlyEnergyPerTariffValues);
                     break;
-                case CodesAggregationType.WEEKLY_AGG:
+                case CodesAggregationType.OneWeek:
                     FillEmptyTariffs(WeeklyEnergyPerTariffValues);
                     break;
                 default:

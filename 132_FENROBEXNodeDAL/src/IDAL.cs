@@ -12,6 +12,7 @@ using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Server.Common.Data.Enums;
 using FENROBEX.Server.Common.Node.PQZIP;
+using TemperatureRecord = FENROBEX.Node.Common.Data.FromStorage.TemperatureRecord;
 
 namespace FENROBEX.Node.DAL
 {

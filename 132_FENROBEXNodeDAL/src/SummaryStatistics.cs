@@ -1,5 +1,4 @@
 using System;
-using FENROBEX.Node.Common.Data.FromStorage.Records;
 
 namespace FENROBEX.Node.DAL
 {

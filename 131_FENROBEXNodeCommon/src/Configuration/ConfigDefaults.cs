@@ -250,6 +250,9 @@ namespace FENROBEX.Node.Common.Configuration {
                     break;
 
                 #endregion Statistics
+                case ConfigParams.SummaryTimeInterval:
+                    ret = TimeSpan.FromMinutes(10).Ticks;
+                    break;
                 default:
                     throw new NotSupportedException("Parameter " + Param.ToString() + " does not have a default");
             }

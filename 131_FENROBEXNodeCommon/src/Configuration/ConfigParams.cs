@@ -130,6 +130,7 @@ namespace FENROBEX.Node.Common.Configuration
         /// Last member, and so the highest value; new parameters go after it to keep existing
         /// numbers stable.
         /// </summary>
-        ExtendedFeatures_bool
+        ExtendedFeatures_bool,
+        SummaryTimeInterval
     }
 }

@@ -7,7 +7,6 @@ using System.Data.Common;
 using FENROBEX.DAL;
 using FENROBEX.DBFramework;
 using FENROBEX.DBFramework.StoredProcedures;
-using FENROBEX.DBFramework.StoredProcedures.Collections;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Enums;
@@ -114,7 +113,7 @@ namespace FENROBEX.Node.DAL.Database
                     ExceptionMessage.Append("Could not fetch binary information ");
                     // The requested parameters are listed comma-separated, and only when at least
                     // one is given.
-                    string Parameters = FENROBEX.Server.Common.StringUtils.CollectionToString(Request.Parameters, ",");
+                    string Parameters = FENROBEX.Server.Common.StringUtils.CollectionToString(Request.Parameters, ",", "", "");
                     if (Parameters.Length > 0)
                     {
                          ExceptionMessage.AppendFormat("({0})", Parameters);
@@ -143,7 +142,7 @@ namespace FENROBEX.Node.DAL.Database
                {
                     StringBuilder ExceptionMessage = new StringBuilder();
                     ExceptionMessage.Append("Could not fetch tolerance information ");
-                    string Parameters = FENROBEX.Server.Common.StringUtils.CollectionToString(Request.Parameters, ",");
+                    string Parameters = FENROBEX.Server.Common.StringUtils.CollectionToString(Request.Parameters, ",", "", "");
                     if (Parameters.Length > 0)
                     {
                          ExceptionMessage.AppendFormat("({0})", Parameters);
@@ -453,7 +452,7 @@ namespace FENROBEX.Node.DAL.Database
                if (Record == null) throw new ArgumentNullException("Record");
                // Every stored record must carry a frequency signal. The check comes before any
                // database call, so a record without one never reaches the database.
-               if (!Record.ContainsSignal(BinaryParameter.Freq))
+               if (!Record.ContainsSignal(BinaryParameter.Frequency))
                     throw new ArgumentException("The Frequency signal is missing in the record", "Record");
 
                // The overlap check runs before the transaction is opened. It opens and closes the
@@ -746,7 +745,7 @@ namespace FENROBEX.Node.DAL.Database
                                    byte[] CompressedData = (byte[])reader.GetValue(FrequencyBinaryOrdinal);
                                    BinaryFrequencySignal FrequencySignal = new BinaryFrequencySignal();
                                    FrequencySignal.CompressedData = CompressedData;
-                                   Record.AddBinarySignal(BinaryParameter.Freq, FrequencySignal);
+                                   Record.AddBinarySignal(BinaryParameter.Frequency, FrequencySignal);
 
                                    if (FetchTolerance && FrequencyToleranceOrdinal != -1)
                                    {
@@ -762,7 +761,7 @@ namespace FENROBEX.Node.DAL.Database
                                    // The compressed bytes go straight to the signal's constructor
                                    // rather than through CompressedData.
                                    BinaryIODigitalSignal IODigitalInputSignal = new BinaryIODigitalSignal(CompressedData);
-                                   Record.AddBinarySignal(BinaryParameter.IODigital, IODigitalInputSignal);
+                                   Record.AddBinarySignal(BinaryParameter.IODigitalInput, IODigitalInputSignal);
                               }
 
                               Records.Add(Record);
@@ -879,7 +878,7 @@ namespace FENROBEX.Node.DAL.Database
                               // Frequency is the one signal whose binary column is mandatory.
                               // Every other parameter whose column is missing is skipped with a
                               // logged entry, and the record comes back without it.
-                              if (Parameter == BinaryParameter.Freq)
+                              if (Parameter == BinaryParameter.Frequency)
                               {
                                    if (!TryGetOrdinal(reader, "bd_freq", out Ordinal, Errors))    //varbinary
                                         throw new FieldDoesNotExistException("bd_freq");
@@ -900,7 +899,7 @@ namespace FENROBEX.Node.DAL.Database
                                              NominalData.Add(Parameter, new List<float>());
                                         }                         
                               }
-                              else if (Parameter == BinaryParameter.IODigital)
+                              else if (Parameter == BinaryParameter.IODigitalInput)
                               {
                                    if (!TryGetOrdinal(reader, "bd_IODigitalInput", out Ordinal, Errors))  //varbinary
                                         continue;    //If no such field: continue;
@@ -912,13 +911,13 @@ namespace FENROBEX.Node.DAL.Database
                                         continue;
                                    ParameterOrdinals.Add(Parameter, Ordinal);
                               }
-                              else if (Parameter == BinaryParameter.Relay)
+                              else if (Parameter == BinaryParameter.IORelay)
                               {
                                    if (!TryGetOrdinal(reader, "bd_IORelay", out Ordinal, Errors))
                                         continue;
                                    ParameterOrdinals.Add(Parameter, Ordinal);
                               }
-                              else if (Parameter == BinaryParameter.IOAnalog)
+                              else if (Parameter == BinaryParameter.IOAnalogInput)
                               {
                                    if (!TryGetOrdinal(reader, "bd_IOAnalogInput", out Ordinal, Errors))
                                         continue;
@@ -936,7 +935,7 @@ namespace FENROBEX.Node.DAL.Database
                                         continue;
                                    ParameterOrdinals.Add(Parameter, Ordinal);
                               }
-                              else if (Parameter == BinaryParameter.VDC)
+                              else if (Parameter == BinaryParameter.Vdc)
                               {
                                    if (!TryGetOrdinal(reader, "bd_VDC", out Ordinal, Errors))
                                         continue;
@@ -956,7 +955,7 @@ namespace FENROBEX.Node.DAL.Database
                                         case BinaryParameter.V3:
                                              suffix = "v3";
                                              break;
-                                        case BinaryParameter.Vn:
+                                        case BinaryParameter.VN:
                                              suffix = "vn";
                                              break;
                                         case BinaryParameter.I1:
@@ -968,7 +967,7 @@ namespace FENROBEX.Node.DAL.Database
                                         case BinaryParameter.I3:
                                              suffix = "i3";
                                              break;
-                                        case BinaryParameter.In:
+                                        case BinaryParameter.IN:
                                              suffix = "in";
                                              break;
                                         case BinaryParameter.I5:
@@ -1093,7 +1092,7 @@ namespace FENROBEX.Node.DAL.Database
                                              case BinaryParameter.V1:
                                              case BinaryParameter.V2:
                                              case BinaryParameter.V3:
-                                             case BinaryParameter.Vn:
+                                             case BinaryParameter.VN:
                                                   BinaryVoltageSignal voltageSignal = new BinaryVoltageSignal();
                                                   voltageSignal.NumberOfCycles = NumberOfCycles;
 
@@ -1119,7 +1118,7 @@ namespace FENROBEX.Node.DAL.Database
                                              case BinaryParameter.I1:
                                              case BinaryParameter.I2:
                                              case BinaryParameter.I3:
-                                             case BinaryParameter.In:
+                                             case BinaryParameter.IN:
                                              case BinaryParameter.I5:
                                                   BinaryCurrentSignal currentSignal = new BinaryCurrentSignal();
                                                   currentSignal.NumberOfCycles = NumberOfCycles;
@@ -1140,7 +1139,7 @@ namespace FENROBEX.Node.DAL.Database
                                                   Signal = currentSignal;
                                                   break;
 
-                                             case BinaryParameter.Freq:
+                                             case BinaryParameter.Frequency:
                                                   BinaryFrequencySignal freqSignal = new BinaryFrequencySignal();
                                                   freqSignal.NumberOfCycles = NumberOfCycles;
 
@@ -1158,26 +1157,22 @@ namespace FENROBEX.Node.DAL.Database
                                              // type. Analog, user values and VDC below share
                                              // another. None of them carries tolerance, factor or
                                              // nominal values.
-                                             case BinaryParameter.IODigital:
+                                             case BinaryParameter.IODigitalInput:
                                              case BinaryParameter.IODigitalOutput:
-                                             case BinaryParameter.Relay:
+                                             case BinaryParameter.IORelay:
                                                   BinaryIODigitalSignal digitalSignal = new BinaryIODigitalSignal();
                                                   digitalSignal.NumberOfCycles = NumberOfCycles;
                                                   Signal = digitalSignal;
                                                   break;
 
-                                             case BinaryParameter.IOAnalog:
+                                             case BinaryParameter.IOAnalogInput:
                                              case BinaryParameter.IOAnalogOutput:
                                              case BinaryParameter.UserValues:
-                                             case BinaryParameter.VDC:
+                                             case BinaryParameter.Vdc:
                                                   BinarySimpleParameterSignal simpleSignal = new BinarySimpleParameterSignal();
                                                   simpleSignal.NumberOfCycles = NumberOfCycles;
                                                   Signal = simpleSignal;
                                                   break;
-
-                                             case BinaryParameter.Sym_p:
-                                             case BinaryParameter.Sym_n:
-                                                  throw new NotSupportedException();
 
                                              default:
                                                   throw new ArgumentOutOfRangeException();
@@ -1328,7 +1323,7 @@ namespace FENROBEX.Node.DAL.Database
                }
                catch (IndexOutOfRangeException ex) //Reder.GetOrdinal throws this exception when column is not found!
                {
-                    Errors.Add(string.Format("Expected field '{0}' does not exist in the result set", ExpectedField), ex, Severity.Information);
+                    Errors.Add(string.Format("Expected field '{0}' does not exist in the result set", ExpectedField), ex, Severity.Info);
                }
                Ordinal = -1;
                return false;
@@ -1349,8 +1344,8 @@ namespace FENROBEX.Node.DAL.Database
                Parameters.AddInputParam("EndTime", EndTime);
                // Both bounds come back as BigInt output parameters. A null output means no stored
                // data exists in that range.
-               Parameters.AddOutputParam("ExistingStartTime", DBDataType.BigInt);
-               Parameters.AddOutputParam("ExistingEndTime", DBDataType.BigInt);
+               Parameters.AddOutputParam("ExistingStartTime", DBDataType.Long);
+               Parameters.AddOutputParam("ExistingEndTime", DBDataType.Long);
 
                try
                {
@@ -1429,7 +1424,7 @@ namespace FENROBEX.Node.DAL.Database
                               case BinaryParameter.V3:
                                    parameterName = "v3";
                                    break;
-                              case BinaryParameter.Vn:
+                              case BinaryParameter.VN:
                                    parameterName = "vn";
                                    break;
                               case BinaryParameter.I1:
@@ -1441,17 +1436,17 @@ namespace FENROBEX.Node.DAL.Database
                               case BinaryParameter.I3:
                                    parameterName = "i3";
                                    break;
-                              case BinaryParameter.In:
+                              case BinaryParameter.IN:
                                    parameterName = "in";
                                    break;
                               case BinaryParameter.I5:
                                    parameterName = "i5";
                                    break;
-                              case BinaryParameter.Freq:
+                              case BinaryParameter.Frequency:
                                    parameterName = "freq";
                                    break;
                               default:
-                                   Errors.Add(string.Format("The parameter '{0}' is not supported", Parameter.ToString()), Severity.Information);
+                                   Errors.Add(string.Format("The parameter '{0}' is not supported", Parameter.ToString()), Severity.Info);
                                    break;
                          }
                          if (parameterName != string.Empty)
@@ -1491,7 +1486,7 @@ namespace FENROBEX.Node.DAL.Database
                          {
                               // Frequency gets only a tolerance column. Voltage and current phases
                               // get both tolerance and factor columns.
-                              if (Parameter == BinaryParameter.Freq)
+                              if (Parameter == BinaryParameter.Frequency)
                               {
                                    if (TryGetOrdinal(reader, "tv_freq", out Ordinal, Errors)) //real
                                    {
@@ -1499,7 +1494,7 @@ namespace FENROBEX.Node.DAL.Database
                                         tolerances.Add(Parameter, new List<float>());
                                    }
                               }
-                              else if (Parameter == BinaryParameter.IODigital)
+                              else if (Parameter == BinaryParameter.IODigitalInput)
                               {
 
                               }
@@ -1517,7 +1512,7 @@ namespace FENROBEX.Node.DAL.Database
                                         case BinaryParameter.V3:
                                              suffix = "v3";
                                              break;
-                                        case BinaryParameter.Vn:
+                                        case BinaryParameter.VN:
                                              suffix = "vn";
                                              break;
                                         case BinaryParameter.I1:
@@ -1529,7 +1524,7 @@ namespace FENROBEX.Node.DAL.Database
                                         case BinaryParameter.I3:
                                              suffix = "i3";
                                              break;
-                                        case BinaryParameter.In:
+                                        case BinaryParameter.IN:
                                              suffix = "in";
                                              break;
                                         case BinaryParameter.I5:
@@ -1669,7 +1664,7 @@ namespace FENROBEX.Node.DAL.Database
                               Parameters.AddInputParam("bd_v3", cvSignal.CompressedData);
                          }
 
-                         if (Record.TryGetSignal<BinaryCurrentVoltageSignal>(BinaryParameter.Vn, out cvSignal))
+                         if (Record.TryGetSignal<BinaryCurrentVoltageSignal>(BinaryParameter.VN, out cvSignal))
                          {
                               cvSignal.Compress(false);
                               Parameters.AddInputParam("bd_vn", cvSignal.CompressedData);
@@ -1693,7 +1688,7 @@ namespace FENROBEX.Node.DAL.Database
                               Parameters.AddInputParam("bd_i3", cvSignal.CompressedData);
                          }
 
-                         if (Record.TryGetSignal<BinaryCurrentVoltageSignal>(BinaryParameter.In, out cvSignal))
+                         if (Record.TryGetSignal<BinaryCurrentVoltageSignal>(BinaryParameter.IN, out cvSignal))
                          {
                               cvSignal.Compress(false);
                               Parameters.AddInputParam("bd_in", cvSignal.CompressedData);
@@ -1708,7 +1703,7 @@ namespace FENROBEX.Node.DAL.Database
                          cvSignal = null;
 
                          BinaryFrequencySignal freqSignal;
-                         if (Record.TryGetSignal<BinaryFrequencySignal>(BinaryParameter.Freq, out freqSignal))
+                         if (Record.TryGetSignal<BinaryFrequencySignal>(BinaryParameter.Frequency, out freqSignal))
                          {
                               freqSignal.Compress(false);
                               Parameters.AddInputParam("bd_freq", freqSignal.CompressedData);
@@ -1717,7 +1712,7 @@ namespace FENROBEX.Node.DAL.Database
                          freqSignal = null;
 
                          BinaryIODigitalSignal digitalSignal;
-                         if (Record.TryGetSignal<BinaryIODigitalSignal>(BinaryParameter.IODigital, out digitalSignal))
+                         if (Record.TryGetSignal<BinaryIODigitalSignal>(BinaryParameter.IODigitalInput, out digitalSignal))
                          {
                               digitalSignal.Compress(false);
                               Parameters.AddInputParam("bd_IODigitalInput", digitalSignal.CompressedData);
@@ -2060,7 +2055,7 @@ namespace FENROBEX.Node.DAL.Database
                          FENROBEX.DBFramework.StoredProcedures.StoredProcedure sp = new FENROBEX.DBFramework.StoredProcedures.StoredProcedure("Sig_Binary_GetStatistics");
                          // A longer timeout of ten minutes is given because this procedure scans
                          // the whole table.
-                         using (DbDataReader Reader = DataAgent.ExecuteReader(sp, DataAgent.ReaderBehavior.CommandBehaviorDefault, TimeSpan.FromMinutes(10)))
+                         using (DbDataReader Reader = DataAgent.ExecuteReader(sp, DataAgent.ReaderBehavior.Default, TimeSpan.FromMinutes(10)))
                          {
                               // A single row is expected, with the count in column 0 and the first
                               // and last timestamps in columns 1 and 2. On an empty table, DBNull
@@ -2115,7 +2110,7 @@ namespace FENROBEX.Node.DAL.Database
                               case BinaryParameter.V3:
                                    parameters.AddInputParam("fv_v3", kvPair.Value);
                                    break;
-                              case BinaryParameter.Vn:
+                              case BinaryParameter.VN:
                                    parameters.AddInputParam("fv_vn", kvPair.Value);
                                    break;
                               case BinaryParameter.I1:
@@ -2127,7 +2122,7 @@ namespace FENROBEX.Node.DAL.Database
                               case BinaryParameter.I3:
                                    parameters.AddInputParam("fv_i3", kvPair.Value);
                                    break;
-                              case BinaryParameter.In:
+                              case BinaryParameter.IN:
                                    parameters.AddInputParam("fv_in", kvPair.Value);
                                    break;
                               case BinaryParameter.I5:
@@ -2159,29 +2154,26 @@ namespace FENROBEX.Node.DAL.Database
           public void SwitchPhase(DateTime StartTime, DateTime EndTime, BinaryParameter PhaseFrom, BinaryParameter PhaseTo)
           {
                // Parameters that are not phase signals are rejected before any database work.
-               // Sym_p is not in this list, so it passes this check.
                switch (PhaseTo)
                {
-                    case BinaryParameter.VDC:
-                    case BinaryParameter.Freq:
-                    case BinaryParameter.IODigital:
-                    case BinaryParameter.Sym_n:
+                    case BinaryParameter.Vdc:
+                    case BinaryParameter.Frequency:
+                    case BinaryParameter.IODigitalInput:
                     case BinaryParameter.IODigitalOutput:
-                    case BinaryParameter.Relay:
-                    case BinaryParameter.IOAnalog:
+                    case BinaryParameter.IORelay:
+                    case BinaryParameter.IOAnalogInput:
                     case BinaryParameter.IOAnalogOutput:
                     case BinaryParameter.UserValues:
                          throw new ArgumentException("PhaseTo");
                }
                switch (PhaseFrom)
                {
-                    case BinaryParameter.VDC:
-                    case BinaryParameter.Freq:
-                    case BinaryParameter.IODigital:
-                    case BinaryParameter.Sym_n:
+                    case BinaryParameter.Vdc:
+                    case BinaryParameter.Frequency:
+                    case BinaryParameter.IODigitalInput:
                     case BinaryParameter.IODigitalOutput:
-                    case BinaryParameter.Relay:
-                    case BinaryParameter.IOAnalog:
+                    case BinaryParameter.IORelay:
+                    case BinaryParameter.IOAnalogInput:
                     case BinaryParameter.IOAnalogOutput:
                     case BinaryParameter.UserValues:
                          throw new ArgumentException("PhaseFrom");

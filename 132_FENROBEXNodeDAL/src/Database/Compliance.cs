@@ -3,15 +3,11 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Text;
 using FENROBEX.DAL.Database;
-using FENROBEX.DAL.Database.ADONET;
 using FENROBEX.DBFramework;
 using FENROBEX.DBFramework.StoredProcedures;
-using FENROBEX.Node.Common.Data.DB.Tables;
-using FENROBEX.Node.Common.Data.DB.Classes.Classes;
 using FENROBEX.PQZIP.Records;
 using FENROBEX.Node.Common.Data.FromStorage;
 using FENROBEX.Server.Common.Data.Codes;
-using FENROBEX.PQZIP.ConstLib;
 using FENROBEX.Node.DAL.Request;
 
 namespace FENROBEX.Node.DAL.Database
@@ -159,7 +155,7 @@ namespace FENROBEX.Node.DAL.Database
             param.AddInputParam("EventTimeOption", (int)Request.EventTimeOption);
             // For ALL the standard parameter is left out entirely, so the stored procedure sees no
             // filter. Any other value is passed as its int code.
-            if (Request.Standard != CodeComplianceStandard.ALL)
+            if (Request.Standard != CodeComplianceStandard.Ignore)
             {
                 param.AddInputParam	("@ComStandard" , (int)(Request.Standard));
             }
@@ -194,13 +190,13 @@ namespace FENROBEX.Node.DAL.Database
                     // in every vector.
                     while (reader.Read())
                     {
-                        resultTimeVector.Add(reader.GetDataReaderValue<long >(Ordinal_com_end_time));		
-                        resultTimeSpansVector.Add(reader.GetDataReaderValue<int>(Ordinal_com_span));		
-                        resultComplianceNodes.Add(reader.GetDataReaderValue<byte[]>(Ordinal_com_data));		
-                        resultComplianceVersions.Add(reader.GetDataReaderValue<byte>(Ordinal_com_version));
-                        resultRunning.Add(reader.GetDataReaderValue<Boolean>(Ordinal_com_isRunning));
+                        resultTimeVector.Add(reader.GetValue<long >(Ordinal_com_end_time));		
+                        resultTimeSpansVector.Add(reader.GetValue<int>(Ordinal_com_span));		
+                        resultComplianceNodes.Add(reader.GetValue<byte[]>(Ordinal_com_data));		
+                        resultComplianceVersions.Add(reader.GetValue<byte>(Ordinal_com_version));
+                        resultRunning.Add(reader.GetValue<Boolean>(Ordinal_com_isRunning));
                         // com_standard is read as a byte and cast without a range check.
-                        resultComplianceStandard.Add((CodeComplianceStandard)reader.GetDataReaderValue<byte>(Ordinal_com_standard));
+                        resultComplianceStandard.Add((CodeComplianceStandard)reader.GetValue<byte>(Ordinal_com_standard));
                     }
 
                     ComplianceRecord results = new ComplianceRecord();

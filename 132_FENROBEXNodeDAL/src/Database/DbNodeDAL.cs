@@ -5,23 +5,25 @@ using System.Globalization;
 using FENROBEX.DAL;
 using FENROBEX.DAL.Database;
 using FENROBEX.DAL.Request;
-using FENROBEX.DAL.Query;
 using FENROBEX.DBFramework;
 using FENROBEX.DBFramework.Queries;
 using FENROBEX.DBFramework.StoredProcedures;
 using FENROBEX.Node.Common;
 using FENROBEX.Node.Common.Configuration;
 using FENROBEX.Node.Common.Data;
+using FENROBEX.Node.Common.Data.Enums;
 using FENROBEX.Node.Common.Data.ToStorage;
 using FENROBEX.Node.DAL.Request;
 using FENROBEX.Node.DAL.Shared;
 using FENROBEX.PQZIP;
 using FENROBEX.PQZIP.Records;
 using FENROBEX.Server.Common;
+using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Server.Common.Data.Enums;
 using FENROBEX.Server.Common.RequestResponse.Node.Graph;
 using FENROBEX.Server.Common.Data.Event;
+using DataException = FENROBEX.DAL.Database.DataException;
 
 namespace FENROBEX.Node.DAL.Database
 {
@@ -206,12 +208,12 @@ namespace FENROBEX.Node.DAL.Database
                 {
                     if (_Summary1Statistics == null)
                     {
-                        _Summary1Statistics = new VolatileData<SummaryStatistics>(_Summaries.GetStatistics(SummaryResolution.Second), RECALCULATE_STATISTICS);
+                        _Summary1Statistics = new VolatileData<SummaryStatistics>(_Summaries.GetStatistics(SummaryResolution.Summary1), RECALCULATE_STATISTICS);
                     }
 
                     if (_Summary1Statistics.IsValid == false)
                     {
-                        _Summary1Statistics.Value = _Summaries.GetStatistics(SummaryResolution.Second);
+                        _Summary1Statistics.Value = _Summaries.GetStatistics(SummaryResolution.Summary1);
                     }
 
                     return _Summary1Statistics;
@@ -238,12 +240,12 @@ namespace FENROBEX.Node.DAL.Database
                 {
                     if (_Summary2Statistics == null)
                     {
-                        _Summary2Statistics = new VolatileData<SummaryStatistics>(_Summaries.GetStatistics(SummaryResolution.Minute), RECALCULATE_STATISTICS);
+                        _Summary2Statistics = new VolatileData<SummaryStatistics>(_Summaries.GetStatistics(SummaryResolution.Summary2), RECALCULATE_STATISTICS);
                     }
 
                     if (_Summary2Statistics.IsValid == false)
                     {
-                        _Summary2Statistics.Value = _Summaries.GetStatistics(SummaryResolution.Minute);
+                        _Summary2Statistics.Value = _Summaries.GetStatistics(SummaryResolution.Summary2);
                     }
 
                     return _Summary2Statistics;
@@ -270,12 +272,12 @@ namespace FENROBEX.Node.DAL.Database
                 {
                     if (_Summary3Statistics == null)
                     {
-                        _Summary3Statistics = new VolatileData<SummaryStatistics>(_Summaries.GetStatistics(SummaryResolution.Hour), RECALCULATE_STATISTICS);
+                        _Summary3Statistics = new VolatileData<SummaryStatistics>(_Summaries.GetStatistics(SummaryResolution.Summary3), RECALCULATE_STATISTICS);
                     }
 
                     if (_Summary3Statistics.IsValid == false)
                     {
-                        _Summary3Statistics.Value = _Summaries.GetStatistics(SummaryResolution.Hour);
+                        _Summary3Statistics.Value = _Summaries.GetStatistics(SummaryResolution.Summary3);
                     }
 
                     return _Summary3Statistics;
@@ -568,7 +570,7 @@ namespace FENROBEX.Node.DAL.Database
 											RecalcRecord RecalcRec = new RecalcRecord();
 											RecalcRec.StartTime = CurrBinaryRec.StartTimeTicks;
 											RecalcRec.EndTime = CurrBinaryRec.EndTimeTicks;
-											RecalcRec.Resolution = SummaryResolution.Second;
+											RecalcRec.Resolution = SummaryResolution.Summary1;
 											RecalcRec.Codes.Add(RECALC_ALL_PARAMETERS);
 
 											 _Summaries.InsertRecalcRecord(RecalcRec,Agent);
@@ -584,7 +586,7 @@ namespace FENROBEX.Node.DAL.Database
 										// flickering overlaps follow the same flag.
 										if (Args.IgnoreOverlappedBinaries)
 										{
-											Errors.Add(ErrorMessage, E, Severity.Warning);
+											Errors.Add(ErrorMessage, E, Severity.Warn);
 										}
 										else
 										{
@@ -607,7 +609,7 @@ namespace FENROBEX.Node.DAL.Database
 
 										if (Args.AddExistingRecordsToErrorsList)
 										{
-											Errors.Add(ErrorMessage, E, Severity.Warning);
+											Errors.Add(ErrorMessage, E, Severity.Warn);
 										}
 									}
 									catch (Binaries.InsertBinaryRecordException E)
@@ -635,7 +637,7 @@ namespace FENROBEX.Node.DAL.Database
 										// a compliance-specific one.
 										if (Args.IgnoreOverlappedBinaries)
 										{
-											Errors.Add(ErrorMessage, E, Severity.Warning);
+											Errors.Add(ErrorMessage, E, Severity.Warn);
 										}
 										else
 										{
@@ -655,7 +657,7 @@ namespace FENROBEX.Node.DAL.Database
 
 										if (Args.AddExistingRecordsToErrorsList)
 										{
-											Errors.Add(ErrorMessage, E, Severity.Warning);
+											Errors.Add(ErrorMessage, E, Severity.Warn);
 										}
 									}
 									catch (Compliance.InsertComplianceRecordException E)
@@ -681,7 +683,7 @@ namespace FENROBEX.Node.DAL.Database
 
 										if (Args.IgnoreOverlappedBinaries)
 										{
-											Errors.Add(ErrorMessage, E, Severity.Warning);
+											Errors.Add(ErrorMessage, E, Severity.Warn);
 										}
 										else
 										{
@@ -701,7 +703,7 @@ namespace FENROBEX.Node.DAL.Database
 
 										if (Args.AddExistingRecordsToErrorsList)
 										{
-											Errors.Add(ErrorMessage, E, Severity.Warning);
+											Errors.Add(ErrorMessage, E, Severity.Warn);
 										}
 									}
 									catch (Energy.InsertEnergyRecordException E)
@@ -727,7 +729,7 @@ namespace FENROBEX.Node.DAL.Database
 
 	                                    if (Args.IgnoreOverlappedBinaries)
 	                                    {
-	                                        Errors.Add(ErrorMessage, E, Severity.Warning);
+	                                        Errors.Add(ErrorMessage, E, Severity.Warn);
 	                                    }
 	                                    else
 	                                    {
@@ -747,7 +749,7 @@ namespace FENROBEX.Node.DAL.Database
 
 	                                    if (Args.AddExistingRecordsToErrorsList)
 	                                    {
-	                                        Errors.Add(ErrorMessage, E, Severity.Warning);
+	                                        Errors.Add(ErrorMessage, E, Severity.Warn);
 	                                    }
 	                                }
 	                                catch (Flickering.InsertFlickeringRecordException E)
@@ -779,7 +781,7 @@ namespace FENROBEX.Node.DAL.Database
 
 	                                    if (Args.AddExistingRecordsToErrorsList)
 	                                    {
-	                                        Errors.Add(ErrorMessage, E, Severity.Warning);
+	                                        Errors.Add(ErrorMessage, E, Severity.Warn);
 	                                    }
 	                                }
 	                                catch (Temperature.InsertTemperatureRecordException E)
@@ -826,7 +828,7 @@ namespace FENROBEX.Node.DAL.Database
 
 										if (Args.AddExistingRecordsToErrorsList)
 										{
-											Errors.Add(ErrorMessage, E, Severity.Warning);
+											Errors.Add(ErrorMessage, E, Severity.Warn);
 										}
 									}
 									catch (Events.InsertEventException E)
@@ -861,13 +863,13 @@ namespace FENROBEX.Node.DAL.Database
 											{
 												switch (Item.SummaryResolution)
 												{
-													case SummaryResolution.Second:
+													case SummaryResolution.Summary1:
 														Summary = _Summary1Statistics;
 														break;
-													case SummaryResolution.Minute:
+													case SummaryResolution.Summary2:
 														Summary = _Summary2Statistics;
 														break;
-													case SummaryResolution.Hour:
+													case SummaryResolution.Summary3:
 														Summary = _Summary3Statistics;
 														break;
 													default:
@@ -895,7 +897,7 @@ namespace FENROBEX.Node.DAL.Database
 										// IgnoreOverlappedSummaries, not the binaries flag.
 										if (Args.IgnoreOverlappedSummaries)
 										{
-											Errors.Add(ErrorMessage, E, Severity.Warning);
+											Errors.Add(ErrorMessage, E, Severity.Warn);
 										}
 										else
 										{
@@ -916,7 +918,7 @@ namespace FENROBEX.Node.DAL.Database
 
 										if (Args.AddExistingRecordsToErrorsList)
 										{
-											Errors.Add(ErrorMessage, E, Severity.Warning);
+											Errors.Add(ErrorMessage, E, Severity.Warn);
 										}
 									}
 									catch (Summaries.InsertSummaryRecordException E)
@@ -1295,7 +1297,7 @@ namespace FENROBEX.Node.DAL.Database
 
 				// The procedure reports how much time it actually removed. That amount, not the
 				// requested chunk, is subtracted from the remaining span.
-				PM.AddOutputParam("TotalTruncatedTime_ticks", DBDataType.BigInt);
+				PM.AddOutputParam("TotalTruncatedTime_ticks", DBDataType.Long);
 
 				DataAgent.ExecuteArgs ExecArgs;
 				try
@@ -1581,10 +1583,10 @@ namespace FENROBEX.Node.DAL.Database
 			// Delete all records in the Summary resoluton equal to TwoMinute
             try
             {
-                _Summaries.Delete(tStartTime, tEndTime, SummaryResolution.TwoMinute, true);
+                _Summaries.Delete(tStartTime, tEndTime, SummaryResolution.Summary2, true);
 
                 // Delete all records in the Summary resoluton equal to Hour
-                _Summaries.Delete(tStartTime, tEndTime, SummaryResolution.Hour, true);
+                _Summaries.Delete(tStartTime, tEndTime, SummaryResolution.Summary3, true);
             }
             catch (Summaries.DeleteException E)
             {
@@ -1595,10 +1597,10 @@ namespace FENROBEX.Node.DAL.Database
             {
                 // Insert recalc records based on existing records with the same resolution - TwoMinute
                 // Extedning the interval of time - ca't take performance in mind
-                _Summaries.InsertRecalcRecordsBasedOnExistingRecords(tStartTime.AddMinutes(-30), tEndTime.AddMinutes(30), SummaryResolution.TwoMinute);
+                _Summaries.InsertRecalcRecordsBasedOnExistingRecords(tStartTime.AddMinutes(-30), tEndTime.AddMinutes(30), SummaryResolution.Summary2);
 
                 // Insert recalc records based on existing records with the same resolution - Hour
-                _Summaries.InsertRecalcRecordsBasedOnExistingRecords(tStartTime.AddHours(-24), tEndTime.AddHours(24), SummaryResolution.Hour);
+                _Summaries.InsertRecalcRecordsBasedOnExistingRecords(tStartTime.AddHours(-24), tEndTime.AddHours(24), SummaryResolution.Summary3);
             }
             catch (DataAgent.CouldNotRunStoredProcedureException E)
             {
@@ -1792,7 +1794,7 @@ namespace FENROBEX.Node.DAL.Database
 				StoredProcedure SP = new StoredProcedure("Sig_GetRecalcDuration");
 				SP.Parameters.AddInputParam("RequestedStartTime", StartTime.Ticks);
 				SP.Parameters.AddInputParam("RequestedEndTime", EndTime.Ticks);
-				SP.Parameters.AddOutputParam("Duration", DBDataType.BigInt);
+				SP.Parameters.AddOutputParam("Duration", DBDataType.Long);
 
 				try
 				{
@@ -1912,7 +1914,7 @@ namespace FENROBEX.Node.DAL.Database
 				StoredProcedure SP = new StoredProcedure("Sig_Binary_GetFirstAvailableBinaryDataStartTime");
 				SP.Parameters.AddInputParam("StartTime", StartTime.Ticks);
 				SP.Parameters.AddInputParam("EndTime", EndTime.Ticks);
-				SP.Parameters.AddOutputParam("AvailableStartTime", DBDataType.BigInt);
+				SP.Parameters.AddOutputParam("AvailableStartTime", DBDataType.Long);
 
 				try
 				{
@@ -1950,7 +1952,7 @@ namespace FENROBEX.Node.DAL.Database
 				StoredProcedure SP = new StoredProcedure("Sig_Binary_GetFirstAvailableEventBasedDataStartTime");
 				SP.Parameters.AddInputParam("StartTime", StartTime.Ticks);
 				SP.Parameters.AddInputParam("EndTime", EndTime.Ticks);
-				SP.Parameters.AddOutputParam("AvailableStartTime", DBDataType.BigInt);
+				SP.Parameters.AddOutputParam("AvailableStartTime", DBDataType.Long);
 
 				try
 				{
@@ -1988,7 +1990,7 @@ namespace FENROBEX.Node.DAL.Database
 				StoredProcedure SP = new StoredProcedure("Sig_Binary_GetFirstAvailableEventStartTime");
 				SP.Parameters.AddInputParam("StartTime", StartTime.Ticks);
 				SP.Parameters.AddInputParam("EndTime", EndTime.Ticks);
-				SP.Parameters.AddOutputParam("AvailableStartTime", DBDataType.BigInt);
+				SP.Parameters.AddOutputParam("AvailableStartTime", DBDataType.Long);
 
 				try
 				{
@@ -2231,9 +2233,9 @@ namespace FENROBEX.Node.DAL.Database
                         // Only 50 and 60 are accepted. Any other value throws and aborts the whole
                         // RequestData call.
                         if (nom == 50)
-                            Ret.FrequencyNominal = BaseFrequency.FIFTY;
+                            Ret.FrequencyNominal = BaseFrequency.Freq50Hz;
                         else if (nom == 60)
-                            Ret.FrequencyNominal = BaseFrequency.SIXTY;
+                            Ret.FrequencyNominal = BaseFrequency.Freq60Hz;
                         else
                             throw new Exception("Network Nominal Must Be 60 or 50 and not " + nom);
 
@@ -2307,13 +2309,13 @@ namespace FENROBEX.Node.DAL.Database
 
 			try
 			{
-                Step1 = Configuration.GetConfiguration<String>(ConfigParams.SummariesStatisticsStep1);
-                Step2 = Configuration.GetConfiguration<String>(ConfigParams.SummariesStatisticsStep2);
-                Step3 = Configuration.GetConfiguration<String>(ConfigParams.SummariesStatisticsStep3);
-                Step4 = Configuration.GetConfiguration<String>(ConfigParams.SummariesStatisticsStep4);
-                Step5 = Configuration.GetConfiguration<String>(ConfigParams.SummariesStatisticsStep5);
-                Step6 = Configuration.GetConfiguration<String>(ConfigParams.SummariesStatisticsStep6);
-                Step7 = Configuration.GetConfiguration<String>(ConfigParams.SummariesStatisticsStep7);
+                Step1 = Configuration.GetConfiguration<String>(ConfigParams.STATISTICS_FREQUENCY_STEP);
+                Step2 = Configuration.GetConfiguration<String>(ConfigParams.STATISTICS_RMS_STEP);
+                Step3 = Configuration.GetConfiguration<String>(ConfigParams.STATISTICS_THD_STEP);
+                Step4 = Configuration.GetConfiguration<String>(ConfigParams.STATISTICS_ACTIVEPOWER_STEP);
+                Step5 = Configuration.GetConfiguration<String>(ConfigParams.STATISTICS_REACTIVEPOWER_STEP);
+                Step6 = Configuration.GetConfiguration<String>(ConfigParams.STATISTICS_APPARENTPOWER_STEP);
+                Step7 = Configuration.GetConfiguration<String>(ConfigParams.STATISTICS_POWERFACTOR_STEP);
 				
                 StatisticsSteps Steps = new StatisticsSteps(Step1, Step2, Step3, Step4, Step5, Step6, Step7);
 				return Steps;

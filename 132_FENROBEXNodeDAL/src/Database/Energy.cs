@@ -12,17 +12,11 @@ using FENROBEX.Node.DAL.Request;
 using FENROBEX.DBFramework.StoredProcedures;
 using FENROBEX.DAL.Database;
 using FENROBEX.Server.Common.Data.Enums;
-using FENROBEX.Node.DAL.Storage;
 using System.Data.Common;
 using FENROBEX.PQZIP.Records;
 
 namespace FENROBEX.Node.DAL.Database
 {
-    public interface IEnergy 
-    {
-
-    }
-
     /// <summary>
     /// Base class for energy data access. Subclasses supply the database-specific query and insert,
     /// and this class builds the result from the returned rows.
@@ -250,19 +244,19 @@ namespace FENROBEX.Node.DAL.Database
                     Dictionary<EnergyType, List<float>> EnergyValues = new Dictionary<EnergyType, List<float>>(5);
 
                     if (Request.Get_kw_in)
-                        EnergyValues.Add(EnergyType.KW_In, new List<float>(ESTIMATE_NUMBER_OF_RECORDS));
+                        EnergyValues.Add(EnergyType.kw_in, new List<float>(ESTIMATE_NUMBER_OF_RECORDS));
 
                     if (Request.Get_kw_out)
-                        EnergyValues.Add(EnergyType.KW_Out, new List<float>(ESTIMATE_NUMBER_OF_RECORDS));
+                        EnergyValues.Add(EnergyType.kw_out, new List<float>(ESTIMATE_NUMBER_OF_RECORDS));
 
                     if (Request.Get_kVA)
-                        EnergyValues.Add(EnergyType.KVA, new List<float>(ESTIMATE_NUMBER_OF_RECORDS));
+                        EnergyValues.Add(EnergyType.kVA, new List<float>(ESTIMATE_NUMBER_OF_RECORDS));
 
                     if (Request.Get_kVAr_in)
-                        EnergyValues.Add(EnergyType.KVAr_IN, new List<float>(ESTIMATE_NUMBER_OF_RECORDS));
+                        EnergyValues.Add(EnergyType.kVAr_in, new List<float>(ESTIMATE_NUMBER_OF_RECORDS));
 
                     if (Request.Get_kVAr_out)
-                        EnergyValues.Add(EnergyType.KVAr_Out, new List<float>(ESTIMATE_NUMBER_OF_RECORDS));
+                        EnergyValues.Add(EnergyType.kVAr_out, new List<float>(ESTIMATE_NUMBER_OF_RECORDS));
 
                     // Column positions are looked up once, outside the loop. These local ints hide
                     // the DateTime parameters of the same names.
@@ -273,11 +267,11 @@ namespace FENROBEX.Node.DAL.Database
 
                     // A column is looked up only when its flag is set. Ordinals and EnergyValues
                     // must therefore hold exactly the same keys.
-                    if (Request.Get_kw_in) Ordinals.Add(EnergyType.KW_In, DReader.GetOrdinal("en_kw_in"));
-                    if (Request.Get_kw_out) Ordinals.Add(EnergyType.KW_Out, DReader.GetOrdinal("en_kw_out"));
-                    if (Request.Get_kVA) Ordinals.Add(EnergyType.KVA, DReader.GetOrdinal("en_kVA"));
-                    if (Request.Get_kVAr_in) Ordinals.Add(EnergyType.KVAr_IN, DReader.GetOrdinal("en_kVAr_in"));
-                    if (Request.Get_kVAr_out) Ordinals.Add(EnergyType.KVAr_Out, DReader.GetOrdinal("en_kVAr_out"));
+                    if (Request.Get_kw_in) Ordinals.Add(EnergyType.kw_in, DReader.GetOrdinal("en_kw_in"));
+                    if (Request.Get_kw_out) Ordinals.Add(EnergyType.kw_out, DReader.GetOrdinal("en_kw_out"));
+                    if (Request.Get_kVA) Ordinals.Add(EnergyType.kVA, DReader.GetOrdinal("en_kVA"));
+                    if (Request.Get_kVAr_in) Ordinals.Add(EnergyType.kVAr_in, DReader.GetOrdinal("en_kVAr_in"));
+                    if (Request.Get_kVAr_out) Ordinals.Add(EnergyType.kVAr_out, DReader.GetOrdinal("en_kVAr_out"));
 
                     while (DReader.Read())
                     {

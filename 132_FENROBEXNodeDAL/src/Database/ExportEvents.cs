@@ -6,8 +6,8 @@ using FENROBEX.DBFramework.StoredProcedures;
 using FENROBEX.DAL.Database;
 using FENROBEX.Server.Common.Data.Event;
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.Logger;
 using FENROBEX.Server.Common.Data.Enums;
+using DataException = FENROBEX.DAL.Database.DataException;
 
 namespace FENROBEX.Node.DAL.Database
 {

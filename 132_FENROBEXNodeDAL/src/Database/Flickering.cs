@@ -3,17 +3,14 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Text;
 using FENROBEX.DAL.Database;
-using FENROBEX.DAL.Database.ADONET;
 using FENROBEX.DBFramework;
 using FENROBEX.DBFramework.StoredProcedures;
 using FENROBEX.Node.Common.Data;
-using FENROBEX.Node.Common.Data.DB.Classes.Classes;
 using FENROBEX.Node.Common.Data.FromStorage;
 using FENROBEX.Node.DAL.Request;
 using FENROBEX.PQZIP.Records;
 using FENROBEX.Server.Common.Data.Enums;
 using FENROBEX.Server.Common.Data.Codes;
-using FENROBEX.PQZIP.ConstLib;
 using Codes = FENROBEX.Server.Common.Data.Codes;
 
 
@@ -184,23 +181,23 @@ namespace FENROBEX.Node.DAL.Database
                             // on the first row.
                             switch (phase)
                             {
-                                case Codes.CodesPhase.Px1:
-                                    flickeringValueOrdinals.Add(Codes.CodesPhase.Px1, reader.GetOrdinal("fl_v1"));
+                                case Codes.CodesPhase.L1:
+                                    flickeringValueOrdinals.Add(Codes.CodesPhase.L1, reader.GetOrdinal("fl_v1"));
                                     break;
-                                case Codes.CodesPhase.Px2:
-                                    flickeringValueOrdinals.Add(Codes.CodesPhase.Px2, reader.GetOrdinal("fl_v2"));
+                                case Codes.CodesPhase.L2:
+                                    flickeringValueOrdinals.Add(Codes.CodesPhase.L2, reader.GetOrdinal("fl_v2"));
                                     break;
-                                case Codes.CodesPhase.Px3:
-                                    flickeringValueOrdinals.Add(Codes.CodesPhase.Px3, reader.GetOrdinal("fl_v3"));
+                                case Codes.CodesPhase.L3:
+                                    flickeringValueOrdinals.Add(Codes.CodesPhase.L3, reader.GetOrdinal("fl_v3"));
                                     break;
-                                case Codes.CodesPhase.P1x2:
-                                    flickeringValueOrdinals.Add(Codes.CodesPhase.P1x2, reader.GetOrdinal("fl_v12"));
+                                case Codes.CodesPhase.L12:
+                                    flickeringValueOrdinals.Add(Codes.CodesPhase.L12, reader.GetOrdinal("fl_v12"));
                                     break;
-                                case Codes.CodesPhase.P2x3:
-                                    flickeringValueOrdinals.Add(Codes.CodesPhase.P2x3, reader.GetOrdinal("fl_v23"));
+                                case Codes.CodesPhase.L23:
+                                    flickeringValueOrdinals.Add(Codes.CodesPhase.L23, reader.GetOrdinal("fl_v23"));
                                     break;
-                                case Codes.CodesPhase.P3x1:
-                                    flickeringValueOrdinals.Add(Codes.CodesPhase.P3x1, reader.GetOrdinal("fl_v31"));
+                                case Codes.CodesPhase.L31:
+                                    flickeringValueOrdinals.Add(Codes.CodesPhase.L31, reader.GetOrdinal("fl_v31"));
                                     break;
                             }
                         }
@@ -210,13 +207,13 @@ namespace FENROBEX.Node.DAL.Database
                     // list. All lists therefore stay the same length and aligned by row index.
                     while (reader.Read())
                     {
-                        resultsTimeVector.Add(reader.GetDataReaderValue<long>(Ordinal_fl_end_time));
+                        resultsTimeVector.Add(reader.GetValue<long>(Ordinal_fl_end_time));
                         // fl_type is read as int and cast to FlickeringType without a range check.
-                        resultsTypeVector.Add((FlickeringType)reader.GetDataReaderValue<int>(Ordinal_fl_type));
+                        resultsTypeVector.Add((FlickeringType)reader.GetValue<int>(Ordinal_fl_type));
 
                         foreach (Codes.CodesPhase phase in Request.Phases)
                         {
-                            resultsFlickeringValues[phase].Add(reader.GetDataReaderValue<float>(flickeringValueOrdinals[phase]));
+                            resultsFlickeringValues[phase].Add(reader.GetValue<float>(flickeringValueOrdinals[phase]));
                         }
                     }
 

@@ -5,7 +5,6 @@ using FENROBEX.DAL;
 using FENROBEX.DAL.Database;
 
 using FENROBEX.Node.Common.Configuration;
-using FENROBEX.Server.Common.Node.Configuration;
 
 namespace FENROBEX.Node.DAL.Database
 {
@@ -37,7 +36,7 @@ namespace FENROBEX.Node.DAL.Database
             {
                 // ExtendedFeatures is answered from memory and never reaches the cache or database
                 // lookup.
-                if (Param == ConfigParams.ExtendedFeatures)
+                if (Param == ConfigParams.ExtendedFeatures_bool)
                 {
                     return FENROBEX.DBFramework.TypeConverter.Convert<T>(this._ExtendedFeatures_bool);
                 }
@@ -62,7 +61,7 @@ namespace FENROBEX.Node.DAL.Database
 
             // Setting ExtendedFeatures always reports success. Listeners are notified only when
             // the stored value actually changes.
-            if (Param == ConfigParams.ExtendedFeatures)
+            if (Param == ConfigParams.ExtendedFeatures_bool)
             {
 
                 bool _value = Convert.ToBoolean (Value);

@@ -110,7 +110,7 @@ namespace FENROBEX.Node.DAL.Database
                 // An unknown directory yields a new record with status NonExisting, never null, so
                 // callers can always read a status.
                 if (myInfo == null || myInfo.Count == 0)
-                    return new PQZIPDirectoryInfo(DirectoryName) { Status = PQZIPDirectoryStatus.NonExisting };
+                    return new PQZIPDirectoryInfo(DirectoryName) { Status = PQZIPDirectoryStatus.NotExists };
                 else
                     return myInfo[0];
             }

@@ -188,7 +188,7 @@ namespace FENROBEX.Node.DAL.Database
                 // can then treat unknown files as not yet received.
                 if (_List == null || _List.Count == 0)
                 {
-                    return new PQZIPFileInfo(FileName) { Status = PQZIPFileStatus.NotSynced };
+                    return new PQZIPFileInfo(FileName) { Status = PQZIPFileStatus.FileNotExists };
                 }
                 else
                 {
@@ -265,11 +265,11 @@ namespace FENROBEX.Node.DAL.Database
                 // returns files of every status.
                 if (InsertedSuccessfully && !NotInsertedSuccessfully)
                 {
-                    return this.GetFileInfo(PQZIPFileStatus.ProcessedOK, TotalResults, _DataAgent);
+                    return this.GetFileInfo(PQZIPFileStatus.FileInsertedSuccessfully, TotalResults, _DataAgent);
                 }
                 else if (NotInsertedSuccessfully && !InsertedSuccessfully)
                 {
-                    return this.GetFileInfo(PQZIPFileStatus.NotSynced, TotalResults, _DataAgent);
+                    return this.GetFileInfo(PQZIPFileStatus.FileNotExists, TotalResults, _DataAgent);
                 }
                 else
                 {

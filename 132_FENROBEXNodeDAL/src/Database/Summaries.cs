@@ -22,6 +22,7 @@ using FENROBEX.Node.DAL.Shared;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Server.Common;
 using FENROBEX.Logger;
+using DataException = FENROBEX.DAL.Database.DataException;
 
 namespace FENROBEX.Node.DAL.Database
 {
@@ -115,7 +116,7 @@ namespace FENROBEX.Node.DAL.Database
             {
                 deleted = Delete(Start, End, SummaryResolution, 1, DeletePartialRecords, DataAgent);
                 deleted += Delete(Start, End, SummaryResolution, 2, DeletePartialRecords, DataAgent);
-                deleted += Delete(Start, End, SummaryResolution, 2, DeletePartialRecords, DataAgent);
+                deleted += Delete(Start, End, SummaryResolution, 3, DeletePartialRecords, DataAgent);
 
                 // Cached statistics are invalidated only when rows were actually deleted.
                 if (deleted > 0)
@@ -204,7 +205,7 @@ namespace FENROBEX.Node.DAL.Database
 
             // The resolution of the first record decides the target tables for all records in the
             // batch.
-            if (resolution < SummaryResolution.Summary1 || resolution > SummaryResolution.RecalcBuffer)
+            if (resolution < SummaryResolution.Summary1 || resolution > SummaryResolution.Summary4)
             {
                 throw new NotSupportedException(string.Format("Resolution {0} is not supported", resolution.ToString()));
             }
@@ -245,7 +246,7 @@ namespace FENROBEX.Node.DAL.Database
                         // the batch is still inserted.
                         if (param == null)
                         {
-                            Errors.Add(string.Format("The parameter {0} is not supported therefore cannot be inserted", kvp.Key.CodeName), Severity.Warning);
+                            Errors.Add(string.Format("The parameter {0} is not supported therefore cannot be inserted", kvp.Key.CodeName), Severity.Warn);
                             continue;
                         }
 
@@ -289,7 +290,7 @@ namespace FENROBEX.Node.DAL.Database
                         {
                             #region Summary 1
 
-                            case CodesAggregationType.Summary1: switch (param.Class)
+                            case CodesAggregationType.Base: switch (param.Class)
                                 {
                                     #region Simple
 
@@ -353,8 +354,7 @@ namespace FENROBEX.Node.DAL.Database
 
                             // Class A rows and their recalculation-buffer rows share the summary 1
                             // time vectors. They are written under index type 1.
-                            case CodesAggregationType.Summary1_NonWeekly:
-                            case CodesAggregationType.RecalcBuffer_NonWeekly:
+                            case CodesAggregationType.BaseClassA:
 
                                 switch (param.Class)
                                 {
@@ -421,7 +421,7 @@ namespace FENROBEX.Node.DAL.Database
 
                             #region Summary 1 - 3 sec
 
-                            case CodesAggregationType.RecalcBuffer_3sec:
+                            case CodesAggregationType.ThreeSeconds:
 
                                 switch (param.Class)
                                 {
@@ -486,7 +486,7 @@ namespace FENROBEX.Node.DAL.Database
 
                             #region Summary 2
 
-                            case CodesAggregationType.Summary2:
+                            case CodesAggregationType.TenMinutes:
 
                                 switch (param.Class)
                                 {
@@ -597,7 +597,7 @@ namespace FENROBEX.Node.DAL.Database
 
                                 /* Create the index of the records in the first arbitratry times */
                                 int currentID = HandleIndexAndCheckOverlap(
-                                    DataAgent, resolution, currentStartTime, currentEndTime, CodesAggregationType.Summary1,
+                                    DataAgent, resolution, currentStartTime, currentEndTime, CodesAggregationType.Base,
                                     sumStatus);
 
                                 /* Insert the parameters based on the index of each param */
@@ -663,7 +663,7 @@ namespace FENROBEX.Node.DAL.Database
 
                             /* Create the index of the records in the first arbitratry times */
                             int currentID = HandleIndexAndCheckOverlap(
-                                DataAgent, resolution, currentStartTime, currentEndTime, CodesAggregationType.Summary2,
+                                DataAgent, resolution, currentStartTime, currentEndTime, CodesAggregationType.TenMinutes,
                                 currentStatus);
 
                             /* Insert the parameters based on the index of each param */
@@ -699,7 +699,7 @@ namespace FENROBEX.Node.DAL.Database
                             /* Create the index of the records in the first arbitratry times */
                             int currentID = HandleIndexAndCheckOverlap(
                                 DataAgent, resolution, currentTimeStart, currentTimeEnd,
-                                CodesAggregationType.Summary3, currentStatus);
+                                CodesAggregationType.TwoHours, currentStatus);
 
                             /* Insert the parameters based on the index of each param */
                             InsertStatisticParametersData(DataAgent, (int)resolution, statisticParametersInTable3, currentID, i);
@@ -767,7 +767,7 @@ namespace FENROBEX.Node.DAL.Database
 
             // Summary 1 uses its own overlap procedure. Every other aggregation uses the
             // in-between check.
-            if (Aggregation == CodesAggregationType.Summary1)
+            if (Aggregation == CodesAggregationType.Base)
             {
                 StoredProcedure = new StoredProcedure("Sig_CheckTimeOverlap_Index1");
             }
@@ -850,7 +850,7 @@ namespace FENROBEX.Node.DAL.Database
                 case TimeOverlapResult.ExistsOverlapRecord:
                     // Only ten-minute rows may overwrite an overlapping index entry. Overlaps at
                     // other aggregations stop the insert for that slot.
-                    if (AggregationType != CodesAggregationType.Summary2)
+                    if (AggregationType != CodesAggregationType.TenMinutes)
                     {
                         throw new InsertSummaryTimeOverlapException(StartTime, EndTime, null);
                     }
@@ -876,17 +876,17 @@ namespace FENROBEX.Node.DAL.Database
             // Class A and three-second rows share index type 1 with regular summary 1 rows.
             switch (AggregationType)
             {
-                case CodesAggregationType.Summary1:
-                case CodesAggregationType.Summary1_NonWeekly:
-                case CodesAggregationType.RecalcBuffer_3sec:
+                case CodesAggregationType.Base:
+                case CodesAggregationType.BaseClassA:
+                case CodesAggregationType.ThreeSeconds:
                     indexType = 1;
                     break;
 
-                case CodesAggregationType.Summary2:
+                case CodesAggregationType.TenMinutes:
                     indexType = 2;
                     break;
 
-                case CodesAggregationType.Summary3:
+                case CodesAggregationType.TwoHours:
                     indexType = 3;
                     break;
 
@@ -899,7 +899,7 @@ namespace FENROBEX.Node.DAL.Database
             SP.Parameters.AddInputParam("Status", (int)Status);
             SP.Parameters.AddInputParam("Resolution", (int)Resolution);
             SP.Parameters.AddInputParam("IndexType", indexType);
-            SP.Parameters.AddOutputParam("Identity", DBDataType.INT);
+            SP.Parameters.AddOutputParam("Identity", DBDataType.Integer);
 
             try
             {
@@ -945,7 +945,7 @@ namespace FENROBEX.Node.DAL.Database
                     // A double headed for a REAL column is narrowed to float before the range
                     // checks, so a double that overflows float becomes infinity and is then stored
                     // as NULL.
-                    if (value is double && fieldType == DBDataType.REAL)
+                    if (value is double && fieldType == DBDataType.Real)
                     {
                         float floatValue = (float)(double)value;
                         value = floatValue;
@@ -1036,7 +1036,7 @@ namespace FENROBEX.Node.DAL.Database
                     SP.Parameters.AddInputParam("ParamName", fieldName);
                     SP.Parameters.AddInputParam("Resolution", Resolution);
 
-                    object value = MultiChannelParametersInTable[group][param].GetMultiChannelValue(CodesAttribute.MIN, TimeIndex);
+                    object value = MultiChannelParametersInTable[group][param].GetMultiChannelValue(CodesAttribute.Min, TimeIndex);
 
                     if (value != null)
                     {
@@ -1044,10 +1044,10 @@ namespace FENROBEX.Node.DAL.Database
                     }
                     else
                     {
-                        SP.Parameters.AddNullInputParam("bdMin", DBDataType.VARBINARY);
+                        SP.Parameters.AddNullInputParam("bdMin", DBDataType.ByteArray);
                     }
 
-                    value = MultiChannelParametersInTable[group][param].GetMultiChannelValue(CodesAttribute.MAX, TimeIndex);
+                    value = MultiChannelParametersInTable[group][param].GetMultiChannelValue(CodesAttribute.Max, TimeIndex);
 
                     if (value != null)
                     {
@@ -1055,10 +1055,10 @@ namespace FENROBEX.Node.DAL.Database
                     }
                     else
                     {
-                        SP.Parameters.AddNullInputParam("bdMax", DBDataType.VARBINARY);
+                        SP.Parameters.AddNullInputParam("bdMax", DBDataType.ByteArray);
                     }
 
-                    value = MultiChannelParametersInTable[group][param].GetMultiChannelValue(CodesAttribute.AVG, TimeIndex);
+                    value = MultiChannelParametersInTable[group][param].GetMultiChannelValue(CodesAttribute.Avg, TimeIndex);
 
                     if (value != null)
                     {
@@ -1066,7 +1066,7 @@ namespace FENROBEX.Node.DAL.Database
                     }
                     else
                     {
-                        SP.Parameters.AddNullInputParam("bdAvg", DBDataType.VARBINARY);
+                        SP.Parameters.AddNullInputParam("bdAvg", DBDataType.ByteArray);
                     }
 
                     try
@@ -1277,7 +1277,7 @@ namespace FENROBEX.Node.DAL.Database
             // codes.
             StoredProcedure SP = new StoredProcedure("Sig_Summary_Recalc_GetNext_Complex");
 
-            if (RecalcDirection == RecalcDirection.ASC)
+            if (RecalcDirection == RecalcDirection.Ascending)
             {
                 SP.Parameters.AddInputParam("Direction", "ASC");
             }
@@ -1384,7 +1384,7 @@ namespace FENROBEX.Node.DAL.Database
             StoredProcedure SP = new StoredProcedure("Sig_Summary_Recalc_GetNext_Complex");
             SP.Parameters.AddInputParam("NumberOfRecordsToReturn", NumberOfRecordsToRetrieve);
 
-            if (RecalcDirection == RecalcDirection.ASC)
+            if (RecalcDirection == RecalcDirection.Ascending)
             {
                 SP.Parameters.AddInputParam("Direction", "ASC");
             }
@@ -1653,7 +1653,7 @@ namespace FENROBEX.Node.DAL.Database
 
             int resolution = (int)Request.Resolution;
 
-            if (resolution < (int)SummaryResolution.Summary1 || resolution > (int)SummaryResolution.RecalcBuffer)
+            if (resolution < (int)SummaryResolution.Summary1 || resolution > (int)SummaryResolution.Summary4)
             {
                 throw new NotSupportedException(string.Format("Resolution {0} is not supported", Request.Resolution.ToString()));
             }
@@ -1863,7 +1863,7 @@ namespace FENROBEX.Node.DAL.Database
 
             int resolution = (int)Request.Resolution;
 
-            if (resolution < (int)SummaryResolution.Summary1 || resolution > (int)SummaryResolution.RecalcBuffer)
+            if (resolution < (int)SummaryResolution.Summary1 || resolution > (int)SummaryResolution.Summary4)
             {
                 throw new NotSupportedException(string.Format("Resolution {0} is not supported", Request.Resolution.ToString()));
             }
@@ -1930,7 +1930,7 @@ namespace FENROBEX.Node.DAL.Database
             }
 
             // two hours aggregation
-            if (Request.Aggregation == CodesAggregationType.Summary3)
+            if (Request.Aggregation == CodesAggregationType.TwoHours)
             {
                 // Every requested code is given an empty record up front, so codes with no data
                 // still appear in the result with empty time, value and status vectors.
@@ -2005,12 +2005,12 @@ namespace FENROBEX.Node.DAL.Database
                         // other groups it is the RMS, which is the square root of the mean of
                         // squares. For example, the values 3 and 4 give 3.5 as a linear mean and
                         // sqrt((9+16)/2), about 3.54, as an RMS.
-                        bool param_Is_Linear = temp.Key.Group == ParameterCodeFactory.VOLTAGE_RMS
-                        || temp.Key.Group == ParameterCodeFactory.CURRENT_RMS
-                        || temp.Key.Group == ParameterCodeFactory.SUBVOLTAGE
-                        || temp.Key.Group == ParameterCodeFactory.UNBALANCE2
-                        || temp.Key.Group == ParameterCodeFactory.ORG_VOLTAGE_RMS
-                        || temp.Key.Group == ParameterCodeFactory.ORG_CURRENT_RMS;
+                        bool param_Is_Linear = temp.Key.Group == CodesGroup.RMS
+                        || temp.Key.Group == CodesGroup.RMS
+                        || temp.Key.Group == CodesGroup.UnderDeviation
+                        || temp.Key.Group == CodesGroup.Negative_Unbalance
+                        || temp.Key.Group == CodesGroup.TrueRMS
+                        || temp.Key.Group == CodesGroup.TrueRMS;
 
                         if (tempList.Count > 0)
                         {
@@ -2063,7 +2063,7 @@ namespace FENROBEX.Node.DAL.Database
                                             if (total == 12) 
                                                 Result[temp.Key].Status.Add(SummaryStatus.Ok);
                                             else 
-                                                Result[temp.Key].Status.Add(SummaryStatus.NotCalculated);
+                                                Result[temp.Key].Status.Add(SummaryStatus.PartialData);
 
                                             sum = 0;
                                             total = 0;
@@ -2104,7 +2104,7 @@ namespace FENROBEX.Node.DAL.Database
                                 if (total == 12)
                                     Result[temp.Key].Status.Add(SummaryStatus.Ok);
                                 else
-                                    Result[temp.Key].Status.Add(SummaryStatus.NotCalculated);
+                                    Result[temp.Key].Status.Add(SummaryStatus.PartialData);
                             }
                         }
                     }
@@ -2114,7 +2114,7 @@ namespace FENROBEX.Node.DAL.Database
                 }
             }
 
-            else if (Request.Aggregation == CodesAggregationType.Summary2)
+            else if (Request.Aggregation == CodesAggregationType.TenMinutes)
             {
                 IReadQuery SimpleQuery2 = null;
                 IReadQuery MultiChannelQuery2 = null;
@@ -2204,7 +2204,7 @@ namespace FENROBEX.Node.DAL.Database
 
                 // Two requests for the same column and data type throw instead of returning the
                 // value twice.
-                if (param.FieldDataType == DBDataType.REAL)
+                if (param.FieldDataType == DBDataType.Real)
                 {
                     if (floatValues.ContainsKey(param))
                     {
@@ -2213,7 +2213,7 @@ namespace FENROBEX.Node.DAL.Database
 
                     floatValues.Add(param, new List<float>());
                 }
-                else if (param.FieldDataType == DBDataType.DOUBLEPREC)
+                else if (param.FieldDataType == DBDataType.Double)
                 {
                     if (doubleValues.ContainsKey(param))
                     {
@@ -2222,7 +2222,7 @@ namespace FENROBEX.Node.DAL.Database
 
                     doubleValues.Add(param, new List<double>());
                 }
-                else if (param.FieldDataType == DBDataType.BIGINT)
+                else if (param.FieldDataType == DBDataType.Long)
                 {
                     if (statusValues.ContainsKey(param))
                     {
@@ -2252,18 +2252,18 @@ namespace FENROBEX.Node.DAL.Database
 
                     // Counts columns by data type. The query lists REAL and BINARY columns first,
                     // then DOUBLE, then BIGINT, so reader ordinals follow that order.
-                    if (param.ParameterDataType == DBDataType.REAL)
+                    if (param.ParameterDataType == DBDataType.Real)
                     {
                         floatCounter++;
                         doubleLabelStart++;
                         status_InDB_Start++;
                     }
-                    else if (param.ParameterDataType == DBDataType.DOUBLEPREC)
+                    else if (param.ParameterDataType == DBDataType.Double)
                     {
                         status_InDB_Start++;
                         doubleCounter++;
                     }
-                    else if (param.ParameterDataType == DBDataType.BIGINT)
+                    else if (param.ParameterDataType == DBDataType.Long)
                     {
                         status_InDB_counter++;
                     }
@@ -2509,27 +2509,27 @@ namespace FENROBEX.Node.DAL.Database
                         {
                             if (entry.Key.FieldName.Equals(paramName))
                             {
-                                if (entry.Value.RequestedAttribute.Contains(CodesAttribute.MIN))
+                                if (entry.Value.RequestedAttribute.Contains(CodesAttribute.Min))
                                 {
                                     var min = Reader[channelMinOrder];
                                     // The counter is 1-based. It is the slot number of the current
                                     // ID, passed along with each raw blob.
-                                    entry.Value.SubmitRawData(CodesAttribute.MIN, min, counter);
+                                    entry.Value.SubmitRawData(CodesAttribute.Min, min, counter);
                                 }
                                 
-                                if (entry.Value.RequestedAttribute.Contains(CodesAttribute.MAX))
+                                if (entry.Value.RequestedAttribute.Contains(CodesAttribute.Max))
                                 {
                                     var max = Reader[channelMaxOrder];
-                                    entry.Value.SubmitRawData(CodesAttribute.MAX, max, counter);
+                                    entry.Value.SubmitRawData(CodesAttribute.Max, max, counter);
                                 }
                                 
-                                if (!entry.Value.RequestedAttribute.Contains(CodesAttribute.AVG))
+                                if (!entry.Value.RequestedAttribute.Contains(CodesAttribute.Avg))
                                 {
                                     break;
                                 }
 
                                 var avg = Reader[channelAvgOrder];
-                                entry.Value.SubmitRawData(CodesAttribute.AVG, avg, counter);
+                                entry.Value.SubmitRawData(CodesAttribute.Avg, avg, counter);
                                 break;
                             }
                         }
@@ -2568,7 +2568,7 @@ namespace FENROBEX.Node.DAL.Database
                     }
 
                     // add simple float data
-                    if (multichannel.Value.ParameterDataType == DBDataType.FLOAT)
+                    if (multichannel.Value.ParameterDataType == DBDataType.Float)
                     {
                         SummaryRecord multiChannelDataResult = new SummaryRecord(Resolution, ParamCode, startTimes, endTimes);
                         List<object> rawData = multichannel.Value.GetMultiChannelSimpleData(ParamCode, channel);
@@ -2577,7 +2577,7 @@ namespace FENROBEX.Node.DAL.Database
                         Result.Add(ParamCode, multiChannelDataResult);
                     }
                     // add simple double data
-                    else if (multichannel.Value.ParameterDataType == DBDataType.DOUBLEPREC)
+                    else if (multichannel.Value.ParameterDataType == DBDataType.Double)
                     {
                         SummaryRecord multiChannelDataResult = new SummaryRecord(Resolution, ParamCode, startTimes, endTimes);
                         List<object> rawData = multichannel.Value.GetMultiChannelSimpleData(ParamCode, channel);
@@ -2661,7 +2661,7 @@ namespace FENROBEX.Node.DAL.Database
                             {
                                 // every param is saved in the request without specific attribute
                                 var val = Reader[valueOrder];
-                                entry.Value.SubmitRawData(CodesAttribute.None, val, counter);
+                                entry.Value.SubmitRawData(CodesAttribute.Base, val, counter);
                             }
                         }
                     }
@@ -2751,28 +2751,28 @@ namespace FENROBEX.Node.DAL.Database
                     string fieldName = param.FieldName;
                     string tableName = "Sig_Summary" + (int)Resolution + "_" + param.Group;
 
-                    if (param.FieldDataType == DBDataType.REAL)
+                    if (param.FieldDataType == DBDataType.Real)
                     {
                         rFloatCodes.Append(",");
                         rFloatCodes.Append(tableName);
                         rFloatCodes.Append(".");
                         rFloatCodes.Append(fieldName);
                     }
-                    else if (param.FieldDataType == DBDataType.DOUBLEPREC)
+                    else if (param.FieldDataType == DBDataType.Double)
                     {
                         rDoubleCodes.Append(",");
                         rDoubleCodes.Append(tableName);
                         rDoubleCodes.Append(".");
                         rDoubleCodes.Append(fieldName);
                     }
-                    else if (param.FieldDataType == DBDataType.BIGINT)
+                    else if (param.FieldDataType == DBDataType.Long)
                     {
                         rBigIntCodes.Append(",");
                         rBigIntCodes.Append(tableName);
                         rBigIntCodes.Append(".");
                         rBigIntCodes.Append(fieldName);
                     }
-                    else if (param.FieldDataType == DBDataType.BINARY)
+                    else if (param.FieldDataType == DBDataType.ByteArray)
                     {
                         rFloatCodes.Append(",");
                         rFloatCodes.Append(tableName);
@@ -2816,8 +2816,8 @@ namespace FENROBEX.Node.DAL.Database
             // Only rows with status Ok, NotCalculated or Empty are returned. Rows with any other
             // status are hidden from readers.
             condition += string.Format(" AND (IndexTable.[status] = {0} OR IndexTable.[status] = {1} OR IndexTable.[status] = {2})", (int)SummaryStatus.Ok,
-                                                                                                     (int)SummaryStatus.NotCalculated,
-                                                                                                      (int)SummaryStatus.Empty);
+                                                                                                     (int)SummaryStatus.PartialData,
+                                                                                                      (int)SummaryStatus.NoSync);
 
             // Ordering by StartTime is required by the binning in GetAggregationSummary and by the
             // slot counting in the multi-channel readers.
@@ -2885,8 +2885,8 @@ namespace FENROBEX.Node.DAL.Database
                 string inCon = string.Empty;
                 inCon = "(StartTime < @EndTime) AND (EndTime > @StartTime)";
                 inCon += string.Format(" AND (status = {0} OR status = {1} OR status = {2}) ", (int)SummaryStatus.Ok,
-                                                                                                    (int)SummaryStatus.NotCalculated,
-                                                                                                    (int)SummaryStatus.Empty);
+                                                                                                    (int)SummaryStatus.PartialData,
+                                                                                                    (int)SummaryStatus.NoSync);
                 inCon += string.Format("AND (SummaryColumn in ({0})) ", tempParamList);
                 From1.Append(" ON ");
                 From1.Append(inCon);
@@ -2983,8 +2983,8 @@ namespace FENROBEX.Node.DAL.Database
                 // other reads.
                 inCon = "(StartTime >= @StartTime) AND (EndTime <= @EndTime)";
                 inCon += string.Format(" AND (status = {0} OR status = {1} OR status = {2}) ", (int)SummaryStatus.Ok,
-                                                                                                    (int)SummaryStatus.NotCalculated,
-                                                                                                    (int)SummaryStatus.Empty);
+                                                                                                    (int)SummaryStatus.PartialData,
+                                                                                                    (int)SummaryStatus.NoSync);
                 inCon += string.Format("AND (SummaryColumn in ({0})) ", tempParamList);
                 From1.Append(" ON ");
                 From1.Append(inCon);
@@ -3039,7 +3039,7 @@ namespace FENROBEX.Node.DAL.Database
 
             int resolution = (int)Request.Resolution;
 
-            if (resolution < (int)SummaryResolution.Summary1 || resolution > (int)SummaryResolution.RecalcBuffer)
+            if (resolution < (int)SummaryResolution.Summary1 || resolution > (int)SummaryResolution.Summary4)
             {
                 throw new NotSupportedException(string.Format("Resolution {0} is not supported", Request.Resolution.ToString()));
             }
@@ -3191,7 +3191,7 @@ namespace FENROBEX.Node.DAL.Database
                     {
                         // Voltage and current codes that ask for ten-minute aggregation are
                         // calculated on index type 2. All other codes are calculated on type 1.
-                        if (param is VoltageCurrentCode && ((VoltageCurrentCode)(object)param).AggregationType == CodesAggregationType.Summary2)
+                        if (param is VoltageCurrentCode && ((VoltageCurrentCode)(object)param).AggregationType == CodesAggregationType.TenMinutes)
                         {
                             // if it's voltage current and we ask to apply aggregation2 (for event summary)
                             ColumnToCalculateFour.Add(ParamKeyValue);
@@ -3211,7 +3211,7 @@ namespace FENROBEX.Node.DAL.Database
             {
                 SP.Parameters.AddInputParam("ParamList",
                     // join the strings to list of parameters "param_1,param_2,..."
-                    StringUtils.CollectionToString(ColumnToCalculate, ","));
+                    StringUtils.CollectionToString(ColumnToCalculate, ",", "", ""));
 
                 SP.Parameters.AddInputParam("Resolution", (int)Resolution);
                 SP.Parameters.AddInputParam("StartTime", StartTime);
@@ -3226,12 +3226,12 @@ namespace FENROBEX.Node.DAL.Database
             {
                 SP2.Parameters.AddInputParam("ParamList",
                     // join the strings to list of parameters "param_1,param_2,..."
-                    StringUtils.CollectionToString(ColumnToCalculateFour, ","));
+                    StringUtils.CollectionToString(ColumnToCalculateFour, ",", "", ""));
 
                 SP2.Parameters.AddInputParam("Resolution", (int)Resolution);
                 SP2.Parameters.AddInputParam("StartTime", StartTime);
                 SP2.Parameters.AddInputParam("EndTime", EndTime);
-                SP2.Parameters.AddInputParam("IndexType", (int)CodesAggregationType.Summary2);
+                SP2.Parameters.AddInputParam("IndexType", (int)CodesAggregationType.TenMinutes);
                 DataAgent.ExecuteNonQuery(SP2);
             }
         }
@@ -3299,7 +3299,7 @@ namespace FENROBEX.Node.DAL.Database
                     SP.Parameters.AddInputParam("Resolution", (int)Resolution);
                     SP.Parameters.AddInputParam("StartTime", StartTime);
                     SP.Parameters.AddInputParam("EndTime", EndTime);
-                    SP.Parameters.AddInputParam("IndexType", (int)CodesAggregationType.Summary1);
+                    SP.Parameters.AddInputParam("IndexType", (int)CodesAggregationType.Base);
 
                     DataAgent.ExecuteNonQuery(SP);
                 }
@@ -3350,7 +3350,7 @@ namespace FENROBEX.Node.DAL.Database
                         SP.Parameters.AddInputParam("Resolution", (int)Resolution);
                         SP.Parameters.AddInputParam("StartTime", StartTime);
                         SP.Parameters.AddInputParam("EndTime", EndTime);
-                        SP.Parameters.AddInputParam("IndexType", (int)CodesAggregationType.Summary2);
+                        SP.Parameters.AddInputParam("IndexType", (int)CodesAggregationType.TenMinutes);
 
                         DataAgent.ExecuteNonQuery(SP);
                     }
@@ -3428,7 +3428,7 @@ namespace FENROBEX.Node.DAL.Database
                         switch (columnDataType)
                         {
                             case "[varbinary](MAX)":
-                                columnType = DBDataType.VARBINARY;
+                                columnType = DBDataType.ByteArray;
                                 break;
                             default:
                                 throw new NotSupportedException("Not supported type for multi channel parameter " + columnDataType);
@@ -3438,13 +3438,13 @@ namespace FENROBEX.Node.DAL.Database
                         switch (paramDataType)
                         {
                             case "real":
-                                parameterDataType = DBDataType.REAL;
+                                parameterDataType = DBDataType.Real;
                                 break;
                             case "bigint":
-                                parameterDataType = DBDataType.BIGINT;
+                                parameterDataType = DBDataType.Long;
                                 break;
                             case "double":
-                                parameterDataType = DBDataType.DOUBLEPREC;
+                                parameterDataType = DBDataType.Double;
                                 break;
                             default:
                                 throw new NotSupportedException("Not supported type for multi channel parameter " + paramDataType);
@@ -3456,9 +3456,9 @@ namespace FENROBEX.Node.DAL.Database
                             new DBParameterMapping(null, classID, indexType, columnName, columnType, group, parameterDataType);
 
                         Dictionary<CodesAttribute, object> tempAttributeList = new Dictionary<CodesAttribute, object>();
-                        tempAttributeList.Add(CodesAttribute.MAX, null);
-                        tempAttributeList.Add(CodesAttribute.MIN, null);
-                        tempAttributeList.Add(CodesAttribute.AVG, null);
+                        tempAttributeList.Add(CodesAttribute.Max, null);
+                        tempAttributeList.Add(CodesAttribute.Min, null);
+                        tempAttributeList.Add(CodesAttribute.Avg, null);
                         paramsInformation.Add(param, tempAttributeList);
                         paramToInformation.Add(param.FieldName, param);
 
@@ -3510,8 +3510,8 @@ namespace FENROBEX.Node.DAL.Database
                     WHERE = string.Format("{0}", paramCon);
                     WHERE += " AND StartTime < @EndTime AND EndTime > @StartTime";
                     WHERE += string.Format(" AND (status = {0} OR status = {1} OR status = {2}) ", (int)SummaryStatus.Ok,
-                                                                                                    (int)SummaryStatus.NotCalculated,
-                                                                                                    (int)SummaryStatus.Empty);
+                                                                                                    (int)SummaryStatus.PartialData,
+                                                                                                    (int)SummaryStatus.NoSync);
 
                     string columns = string.Empty;
 
@@ -3566,16 +3566,16 @@ namespace FENROBEX.Node.DAL.Database
                                 throw new InvalidOperationException("All multi channels parameters are needed.");
                             }
 
-                            if (paramInformation.ParameterDataType == DBDataType.DOUBLEPREC)
+                            if (paramInformation.ParameterDataType == DBDataType.Double)
                             {
                                 // if it's a first time initilze it
-                                if (paramsInformation[paramInformation][CodesAttribute.MIN] == null)
+                                if (paramsInformation[paramInformation][CodesAttribute.Min] == null)
                                 {
                                     object currVal = DataReader[bdMin];
 
                                     if (currVal != DBNull.Value)
                                     {
-                                        paramsInformation[paramInformation][CodesAttribute.MIN] = 
+                                        paramsInformation[paramInformation][CodesAttribute.Min] = 
                                             SparseDoubleArray.ByteArrayToDoubleArray((byte[])currVal);
                                     }
                                 }
@@ -3585,16 +3585,16 @@ namespace FENROBEX.Node.DAL.Database
                                     if (currVal != DBNull.Value)
                                     {
                                         double[] buffer = SparseDoubleArray.ByteArrayToDoubleArray((byte[])currVal);
-                                        SparseDoubleArray.MergeValues((double[])paramsInformation[paramInformation][CodesAttribute.MIN], buffer, CodesAttribute.MIN);
+                                        SparseDoubleArray.MergeValues((double[])paramsInformation[paramInformation][CodesAttribute.Min], buffer, CodesAttribute.Min);
                                     }
                                 }
 
-                                if (paramsInformation[paramInformation][CodesAttribute.MAX] == null)
+                                if (paramsInformation[paramInformation][CodesAttribute.Max] == null)
                                 {
                                     object currVal = DataReader[bdMax];
                                     if (currVal != DBNull.Value)
                                     {
-                                        paramsInformation[paramInformation][CodesAttribute.MAX] = 
+                                        paramsInformation[paramInformation][CodesAttribute.Max] = 
                                             SparseDoubleArray.ByteArrayToDoubleArray((byte[])currVal);
                                     }
                                 }
@@ -3604,16 +3604,16 @@ namespace FENROBEX.Node.DAL.Database
                                     if (currVal != DBNull.Value)
                                     {
                                         double[] buffer = SparseDoubleArray.ByteArrayToDoubleArray((byte[])currVal);
-                                        SparseDoubleArray.MergeValues((double[])paramsInformation[paramInformation][CodesAttribute.MAX], buffer, CodesAttribute.MAX);
+                                        SparseDoubleArray.MergeValues((double[])paramsInformation[paramInformation][CodesAttribute.Max], buffer, CodesAttribute.Max);
                                     }
                                 }
 
-                                if (paramsInformation[paramInformation][CodesAttribute.AVG] == null)
+                                if (paramsInformation[paramInformation][CodesAttribute.Avg] == null)
                                 {
                                     object currVal = DataReader[bdAvg];
                                     if (currVal != DBNull.Value)
                                     {
-                                        paramsInformation[paramInformation][CodesAttribute.AVG] = 
+                                        paramsInformation[paramInformation][CodesAttribute.Avg] = 
                                             SparseDoubleArray.ByteArrayToDoubleArray((byte[])currVal);
 
                                         // clc delta
@@ -3639,15 +3639,15 @@ namespace FENROBEX.Node.DAL.Database
                                         double delta1 = rowTime[paramInformation];
 
                                         SparseDoubleArray.MergeValues(
-                                            (double[])paramsInformation[paramInformation][CodesAttribute.AVG],
-                                            delta1, buffer, overlap, CodesAttribute.AVG);
+                                            (double[])paramsInformation[paramInformation][CodesAttribute.Avg],
+                                            delta1, buffer, overlap, CodesAttribute.Avg);
                                     }
                                 }
                             }
-                            else if (paramInformation.ParameterDataType == DBDataType.REAL)
+                            else if (paramInformation.ParameterDataType == DBDataType.Real)
                             {
                                 // if it's a first time initilze it
-                                if (paramsInformation[paramInformation][CodesAttribute.MIN] == null)
+                                if (paramsInformation[paramInformation][CodesAttribute.Min] == null)
                                 {
                                     object currVal = DataReader[bdMin];
 
@@ -3655,7 +3655,7 @@ namespace FENROBEX.Node.DAL.Database
                                     {
                                         float[] buffer = SparseFloatArray.ByteArrayToFloatArray((byte[])currVal);
                                         buffer = SparseFloatArray.DeCompressArray(buffer);
-                                        paramsInformation[paramInformation][CodesAttribute.MIN] = buffer;
+                                        paramsInformation[paramInformation][CodesAttribute.Min] = buffer;
                                     }
                                 }
                                 else
@@ -3666,13 +3666,13 @@ namespace FENROBEX.Node.DAL.Database
                                     {
                                         float[] buffer = SparseFloatArray.ByteArrayToFloatArray((byte[])currVal);
                                         buffer = SparseFloatArray.DeCompressArray(buffer);
-                                        paramsInformation[paramInformation][CodesAttribute.MIN] = SparseFloatArray.MergeValues(
-                                            (float[])paramsInformation[paramInformation][CodesAttribute.MIN],
-                                            buffer, CodesAttribute.MIN);
+                                        paramsInformation[paramInformation][CodesAttribute.Min] = SparseFloatArray.MergeValues(
+                                            (float[])paramsInformation[paramInformation][CodesAttribute.Min],
+                                            buffer, CodesAttribute.Min);
                                     }
                                 }
 
-                                if (paramsInformation[paramInformation][CodesAttribute.MAX] == null)
+                                if (paramsInformation[paramInformation][CodesAttribute.Max] == null)
                                 {
                                     object currVal = DataReader[bdMax];
 
@@ -3680,7 +3680,7 @@ namespace FENROBEX.Node.DAL.Database
                                     {
                                         float[] buffer = SparseFloatArray.ByteArrayToFloatArray((byte[])currVal);
                                         buffer = SparseFloatArray.DeCompressArray(buffer);
-                                        paramsInformation[paramInformation][CodesAttribute.MAX] = buffer;
+                                        paramsInformation[paramInformation][CodesAttribute.Max] = buffer;
                                     }
                                 }
                                 else
@@ -3691,19 +3691,19 @@ namespace FENROBEX.Node.DAL.Database
                                     {
                                         float[] buffer = SparseFloatArray.ByteArrayToFloatArray((byte[])currVal);
                                         buffer = SparseFloatArray.DeCompressArray(buffer);
-                                        paramsInformation[paramInformation][CodesAttribute.MAX] = SparseFloatArray.MergeValues(
-                                            (float[])paramsInformation[paramInformation][CodesAttribute.MAX],
-                                            buffer, CodesAttribute.MAX);
+                                        paramsInformation[paramInformation][CodesAttribute.Max] = SparseFloatArray.MergeValues(
+                                            (float[])paramsInformation[paramInformation][CodesAttribute.Max],
+                                            buffer, CodesAttribute.Max);
                                     }
                                 }
                                 
-                                if (paramsInformation[paramInformation][CodesAttribute.AVG] == null)
+                                if (paramsInformation[paramInformation][CodesAttribute.Avg] == null)
                                 {
                                     object currVal = DataReader[bdAvg];
 
                                     if (currVal != DBNull.Value)
                                     {
-                                        paramsInformation[paramInformation][CodesAttribute.AVG] = 
+                                        paramsInformation[paramInformation][CodesAttribute.Avg] = 
                                             SparseFloatArray.ByteArrayToFloatArray((byte[])currVal);
 
                                         // clc delta
@@ -3729,9 +3729,9 @@ namespace FENROBEX.Node.DAL.Database
                                         double overlap = TimeTemp.TotalSeconds;
                                         double delta1 = rowTime[paramInformation];
 
-                                        paramsInformation[paramInformation][CodesAttribute.AVG] = SparseFloatArray.MergeValues(
-                                            (float[])paramsInformation[paramInformation][CodesAttribute.AVG],
-                                            delta1, buffer, overlap, CodesAttribute.AVG);
+                                        paramsInformation[paramInformation][CodesAttribute.Avg] = SparseFloatArray.MergeValues(
+                                            (float[])paramsInformation[paramInformation][CodesAttribute.Avg],
+                                            delta1, buffer, overlap, CodesAttribute.Avg);
                                     }
                                 }
                             }
@@ -3751,9 +3751,9 @@ namespace FENROBEX.Node.DAL.Database
                         DBParameterMapping paramInformation = paramToInformation[currPar];
 
                         // A parameter with no data in any attribute gets no row.
-                        if (paramsInformation[paramInformation][CodesAttribute.AVG] == null
-                            && paramsInformation[paramInformation][CodesAttribute.MIN] == null
-                            && paramsInformation[paramInformation][CodesAttribute.MAX] == null)
+                        if (paramsInformation[paramInformation][CodesAttribute.Avg] == null
+                            && paramsInformation[paramInformation][CodesAttribute.Min] == null
+                            && paramsInformation[paramInformation][CodesAttribute.Max] == null)
                         {
                             continue;
                         }
@@ -3768,7 +3768,7 @@ namespace FENROBEX.Node.DAL.Database
                         SP.Parameters.AddInputParam("Resolution", (int)Resolution);
 
                         // add min
-                        object currData = paramsInformation[paramInformation][CodesAttribute.MIN];
+                        object currData = paramsInformation[paramInformation][CodesAttribute.Min];
 
                         // A null attribute is left out of the procedure call rather than sent as
                         // NULL.
@@ -3788,7 +3788,7 @@ namespace FENROBEX.Node.DAL.Database
                         }
 
                         // add max
-                        currData = paramsInformation[paramInformation][CodesAttribute.MAX];
+                        currData = paramsInformation[paramInformation][CodesAttribute.Max];
 
                         if (currData != null)
                         {
@@ -3806,7 +3806,7 @@ namespace FENROBEX.Node.DAL.Database
                         }
 
                         // add avg
-                        currData = paramsInformation[paramInformation][CodesAttribute.AVG];
+                        currData = paramsInformation[paramInformation][CodesAttribute.Avg];
 
                         if (currData != null)
                         {
@@ -4042,7 +4042,7 @@ namespace FENROBEX.Node.DAL.Database
             string tableName = string.Format("Sig_Summary{0}_{1}", (int)Resolution, newGroup);
             // The index row is created before the upsert, so the data row can reference its ID.
             qParam.Add("ID", HandleIndexAndCheckOverlap(
-                DataAgent, Resolution, StartTime, EndTime, CodesAggregationType.Summary1, SummaryStatus.Ok));
+                DataAgent, Resolution, StartTime, EndTime, CodesAggregationType.Base, SummaryStatus.Ok));
             string queryText = string.Format("IF EXISTS (SELECT * FROM {0} WHERE ID = @ID) UPDATE {0} SET {1} WHERE ID = @ID ELSE INSERT INTO {0} (ID,{2}) VALUES (@ID,{3})", tableName, sbSet, sbCol, sbVal);
 
             ScriptQuery Queryscript = new ScriptQuery(queryText, qParam);

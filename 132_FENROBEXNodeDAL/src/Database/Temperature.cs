@@ -22,6 +22,7 @@ using FENROBEX.Node.DAL.Request;
 using FENROBEX.Node.Common.Data.FromStorage;
 
 using FENROBEX.DBFramework.StoredProcedures;
+using DataException = FENROBEX.DAL.Database.DataException;
 
 
 
@@ -233,15 +234,15 @@ namespace FENROBEX.Node.DAL.Database
                     // decide which columns are read and returned.
                     if (Request.DSPTemperature)
                     {
-                        _TemperatureValues.Add(TemperatureParameter.DSP, new List<float>(ESTIMATE_NUMBER_OF_RECORDS));
+                        _TemperatureValues.Add(TemperatureParameter.InternalDSP, new List<float>(ESTIMATE_NUMBER_OF_RECORDS));
                     }
                     if (Request.PSUTemperature)
                     {
-                        _TemperatureValues.Add(TemperatureParameter.PSU, new List<float>(ESTIMATE_NUMBER_OF_RECORDS));
+                        _TemperatureValues.Add(TemperatureParameter.InternalPSU, new List<float>(ESTIMATE_NUMBER_OF_RECORDS));
                     }
                     if (Request.ExternalTemperature)
                     {
-                        _TemperatureValues.Add(TemperatureParameter.ExternalTemperature, new List<float>(ESTIMATE_NUMBER_OF_RECORDS));
+                        _TemperatureValues.Add(TemperatureParameter.External, new List<float>(ESTIMATE_NUMBER_OF_RECORDS));
                     }
 
                     // column ordinal on query
@@ -251,15 +252,15 @@ namespace FENROBEX.Node.DAL.Database
                     Dictionary<TemperatureParameter, int> _TemperatureValuesOrdinal = new Dictionary<TemperatureParameter, int>();
                     if (Request.DSPTemperature)
                     {
-                        _TemperatureValuesOrdinal.Add(TemperatureParameter.DSP, _Reader.GetOrdinal("te_internal_temperature_DSP"));
+                        _TemperatureValuesOrdinal.Add(TemperatureParameter.InternalDSP, _Reader.GetOrdinal("te_internal_temperature_DSP"));
                     }
                     if (Request.PSUTemperature)
                     {
-                        _TemperatureValuesOrdinal.Add(TemperatureParameter.PSU, _Reader.GetOrdinal("te_internal_temperature_PSU"));
+                        _TemperatureValuesOrdinal.Add(TemperatureParameter.InternalPSU, _Reader.GetOrdinal("te_internal_temperature_PSU"));
                     }
                     if (Request.ExternalTemperature)
                     {
-                        _TemperatureValuesOrdinal.Add(TemperatureParameter.ExternalTemperature, _Reader.GetOrdinal("te_external_temperature"));
+                        _TemperatureValuesOrdinal.Add(TemperatureParameter.External, _Reader.GetOrdinal("te_external_temperature"));
                     }
 
                     #endregion

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FENROBEX.Node.Common.Data.ImportExportEvents;
 using FENROBEX.Server.Common.Data.Event;
 using FENROBEX.Server.Common.Data.Enums;
 

@@ -35,7 +35,7 @@ namespace FENROBEX.Node.DAL.Request
             _Codes = new List<ParameterCode>();
             // Unless it is changed, the resolution is five-minute summaries and query optimization
             // is off.
-            _Resolution = Common.Data.SummaryResolution.Min5;
+            _Resolution = Common.Data.SummaryResolution.Summary2;
             _OptimizeQuery = false;
         }
 

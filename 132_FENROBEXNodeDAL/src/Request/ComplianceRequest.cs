@@ -25,7 +25,7 @@ namespace FENROBEX.Node.DAL.Request
             _EndTime = DateTime.MinValue;
             // The standard is left at its default enum value, since this constructor never sets
             // it.
-            _EventTimeOption = EventTimeOption.AccordingToEventTime;
+            _EventTimeOption = EventTimeOption.EventOverlapsTimeRange;
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Node.Common.Data;
-using FENROBEX.Utilities;
 using FENROBEX.DAL.Request;
 
 namespace FENROBEX.Node.DAL.Request
@@ -32,7 +31,7 @@ namespace FENROBEX.Node.DAL.Request
             _StartTime = DateTime.MinValue;
             _EndTime = DateTime.MinValue;
             _Codes = new List<ParameterCode>();
-            _Resolution = SummaryResolution.Resolution_1_Min;
+            _Resolution = SummaryResolution.Summary2;
             _OptimizeQuery = false; 
 
         }

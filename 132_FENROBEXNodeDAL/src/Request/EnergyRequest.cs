@@ -23,7 +23,7 @@ namespace FENROBEX.Node.DAL.Request
 		{
 			_StartTime			= DateTime.MinValue;
 			_EndTime			= DateTime.MinValue;
-			_EventTimeOption	= EventTimeOption.Start;
+			_EventTimeOption	= EventTimeOption.EventStartsInTimeRange;
 		}
 
         #region Params

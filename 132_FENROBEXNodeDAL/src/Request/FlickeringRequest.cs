@@ -26,7 +26,7 @@ namespace FENROBEX.Node.DAL.Request
             _EndTime = DateTime.MinValue;
             // The flickering type is left at its default enum value, since this constructor never
             // sets it.
-            _EventTimeOption = EventTimeOption.AccordingToEventTime;
+            _EventTimeOption = EventTimeOption.EventOverlapsTimeRange;
             // A null phase array means no phases were chosen, which differs from an empty array;
             // readers of this request must check for null.
             _Phases = null;

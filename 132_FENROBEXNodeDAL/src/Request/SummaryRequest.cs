@@ -25,7 +25,7 @@ namespace FENROBEX.Node.DAL.Request
             _StartTime = DateTime.MinValue;
             _EndTime = DateTime.MinValue;
             _Codes = new List<ParameterCode>();
-            _Resolution = SummaryResolution.Year;
+            _Resolution = SummaryResolution.Summary4;
             _OptimizeQuery = false;
         }		
 		

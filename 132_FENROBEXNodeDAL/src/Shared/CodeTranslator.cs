@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using System.Text;
-using FENROBEX.Node.DAL.Database.Summaries;
+using static FENROBEX.Node.DAL.Database.Summaries;
 using FENROBEX.DBFramework;
 using FENROBEX.DBFramework.Queries;
 using FENROBEX.Server.Common.Data.Codes;
@@ -42,21 +42,20 @@ namespace FENROBEX.Node.DAL.Shared
             if (code is SingleHarmonicCode)
             {
                 SingleHarmonicCode shc = (SingleHarmonicCode)code;
-                if (shc.ComputationType == CodesComputationType.HarmonicRMS)
+                if (shc.ComputationType == CodesComputationType.BinaryClassABasedHarmonic)
                 {
                     // Note: Only Voltage and current HarmonicRMS, HarmonicRMSPercent and ActivePower HarmonicCodes can be Ten minute or CLS-A or 3 Sec
                     switch (shc.AggregationType)
                     {
-                        case CodesAggregationType.ClsA:
+                        case CodesAggregationType.BaseClassA:
                             keyGenerator.Append("ClsA_");
                             break;
 
-                        case CodesAggregationType.FixedWindow:
+                        case CodesAggregationType.ThreeSeconds:
                             keyGenerator.Append("ThreeSec_");
                             break;
 
-                        case CodesAggregationType.TenMinGtp:
-                        case CodesAggregationType.TenMin:
+                        case CodesAggregationType.TenMinutes:
                             keyGenerator.Append("TenMin_");
                             break;
                     }
@@ -64,39 +63,39 @@ namespace FENROBEX.Node.DAL.Shared
 
                 switch (shc.Group)
                 {
-                    case CodesGroup.HarmonicRMS:
+                    case CodesGroup.RMSHarmonic:
                         keyGenerator.Append("HARMONIC_RMS");
                         break;
 
-                    case CodesGroup.HarmonicRMSGroup:
+                    case CodesGroup.RMSHarmonicGroup:
                         keyGenerator.Append("HARMONIC_RMS_GROUP");
                         break;
 
-                    case CodesGroup.HarmonicRMSSubgroup:
+                    case CodesGroup.RMSHarmonicSubGroup:
                         keyGenerator.Append("HARMONIC_RMS_SUBGROUP");
                         break;
 
-                    case CodesGroup.HarmonicRMSPercent:
+                    case CodesGroup.RMSHarmonicPercent:
                         keyGenerator.Append("HARMONIC_RMSPERCENT");
                         break;
 
-                    case CodesGroup.HarmonicRMSPercentGroup:
+                    case CodesGroup.RMSHarmonicPercentGroup:
                         keyGenerator.Append("HARMONIC_RMSPERCENT_GROUP");
                         break;
 
-                    case CodesGroup.HarmonicRMSPercentSubgroup:
+                    case CodesGroup.RMSHarmonicPercentSubGroup:
                         keyGenerator.Append("HARMONIC_RMSPERCENT_SUBGROUP");
                         break;
 
-                    case CodesGroup.HarmonicActivePower:
+                    case CodesGroup.ActivePowerHarmonic:
                         keyGenerator.Append("HARMONIC_ACTIVEPOWER");
                         break;
 
-                    case CodesGroup.HarmonicReactivePower:
+                    case CodesGroup.ReactivePowerHarmonic:
                         keyGenerator.Append("HARMONIC_REACTIVEPOWER");
                         break;
 
-                    case CodesGroup.InterHarmonic:
+                    case CodesGroup.InterHarmonicAmplitude:
                         keyGenerator.Append("INTERHARMONIC");
                      
                         break;
@@ -104,7 +103,7 @@ namespace FENROBEX.Node.DAL.Shared
                         keyGenerator.Append("INTERHARMONICANGLE");
                         break;
 
-                    case CodesGroup.InterHarmonicPhasorAngle:
+                    case CodesGroup.InterHarmonicPhasorsAngle:
                         keyGenerator.Append("INTERHARMONICPHASORANGLE");
                         break;
 
@@ -113,7 +112,7 @@ namespace FENROBEX.Node.DAL.Shared
                         
                         break;
 
-                    case CodesGroup.InterHarmonicSubgroup:
+                    case CodesGroup.InterHarmonicSubGroup:
                         keyGenerator.Append("INTERHARMONIC_SUBGROUP");
 
                         break;
@@ -133,11 +132,11 @@ namespace FENROBEX.Node.DAL.Shared
                         keyGenerator.Append("I");
                         break;
 
-                    case CodesVoltageCurrentType.Line:
+                    case CodesVoltageCurrentType.VoltageAndCurrent:
                         keyGenerator.Append("L");
                         break;
 
-                    case CodesVoltageCurrentType.NotDefined:
+                    case CodesVoltageCurrentType.None:
                         break;
                     default:
                         throw new NotSupportedException("VoltageCurrentType: " + shc.VoltageCurrentType);
@@ -145,43 +144,43 @@ namespace FENROBEX.Node.DAL.Shared
 
                 switch (shc.Phase)
                 {
-                    case CodesPhase.Phase1:
+                    case CodesPhase.L1:
                         keyGenerator.Append("1");
                         break;
 
-                    case CodesPhase.Phase2:
+                    case CodesPhase.L2:
                         keyGenerator.Append("2");
                         break;
 
-                    case CodesPhase.Phase3:
+                    case CodesPhase.L3:
                         keyGenerator.Append("3");
                         break;
 
-                    case CodesPhase.PhaseN:
+                    case CodesPhase.LN:
                         keyGenerator.Append("N");
                         break;
 
-                    case CodesPhase.Phase5:
+                    case CodesPhase.L5:
                         keyGenerator.Append("5");
                         break;
 
-                    case CodesPhase.Phase12:
+                    case CodesPhase.L12:
                         keyGenerator.Append("12");
                         break;
 
-                    case CodesPhase.Phase23:
+                    case CodesPhase.L23:
                         keyGenerator.Append("23");
                         break;
 
-                    case CodesPhase.Phase31:
+                    case CodesPhase.L31:
                         keyGenerator.Append("31");
                         break;
 
-                    case CodesPhase.PhaseCombinedAvg:
-                    case CodesPhase.PhaseCombinedMax:
-                    case CodesPhase.PhaseCombinedMin:
+                    case CodesPhase.L123:
+                    case CodesPhase.L123Delta:
+                    case CodesPhase.L123TopologyDependent:
                         throw new NotSupportedException("Code Phase:" + shc.Phase);
-                    case CodesPhase.NotDefined:
+                    case CodesPhase.None:
                         break;
                     default:
                         break;
@@ -195,25 +194,25 @@ namespace FENROBEX.Node.DAL.Shared
             if (code is StatisticsCode || (code is DataExistenceCode && ((DataExistenceCode)code).IsStatisticCode))
             {
                 VoltageCurrentCode sc = (VoltageCurrentCode)code;
-                if (sc.ComputationType == CodesComputationType.WAvg95)
+                if (sc.ComputationType == CodesComputationType.BinaryClassABased)
                 {
                     // Applied also to DataExistence code which is also a StatisticCode and which aggragationtype
-                    if (sc.AggregationType == CodesAggregationType.ClsA)
+                    if (sc.AggregationType == CodesAggregationType.BaseClassA)
                     {
                         keyGenerator.Append("ClsA_");
                     }
 
-                    if (sc.AggregationType == CodesAggregationType.FixedWindow)
+                    if (sc.AggregationType == CodesAggregationType.ThreeSeconds)
                     {
                         keyGenerator.Append("ThreeSec_");
                     }
 
-                    if (sc.AggregationType == CodesAggregationType.TenMin || sc.AggregationType == CodesAggregationType.TenMinGtp)
+                    if (sc.AggregationType == CodesAggregationType.TenMinutes)
                     {
                         keyGenerator.Append("TenMin_");
                     }
 
-                    if (sc.AggregationType == CodesAggregationType.TenSec)
+                    if (sc.AggregationType == CodesAggregationType.TenSeconds)
                     {
                         keyGenerator.Append("TenSec_");
                     }
@@ -221,20 +220,19 @@ namespace FENROBEX.Node.DAL.Shared
 
                 switch (code.Group)
                 {
-                    case CodesGroup.FundamentalFrequencyDevice:
+                    case CodesGroup.Frequency:
                         keyGenerator.Append("FREQUENCYDEVICE");
                         break;
-                    case CodesGroup.FundamentalFrequency:
+                    case CodesGroup.FrequencyWithFFTFilter:
                         keyGenerator.Append("FREQUENCYWITHFFT");
                         break;
-                    case CodesGroup.Dip:
-                    case CodesGroup.Swell:
+                    case CodesGroup.Peak:
                         keyGenerator.Append("PEAK");
                         break;
-                    case CodesGroup.Voltage:
+                    case CodesGroup.RMS:
                         keyGenerator.Append("RMS");
                         break;
-                    case CodesGroup.Harmonics:
+                    case CodesGroup.HarmonicRMS:
                         keyGenerator.Append("HARMONICRMS");
                         break;
                     case CodesGroup.THD:
@@ -246,19 +244,19 @@ namespace FENROBEX.Node.DAL.Shared
                     case CodesGroup.KFactor:
                         keyGenerator.Append("KFACTOR");
                         break;
-                    case CodesGroup.NegativeUnbalance:
+                    case CodesGroup.Negative_Unbalance:
                         keyGenerator.Append("UNBALANCE_NEGATIVE");
                         break;
-                    case CodesGroup.ZeroUnbalance:
+                    case CodesGroup.Zero_Unbalance:
                         keyGenerator.Append("UNBALANCE_ZERO");
                         break;
-                    case CodesGroup.PositiveSequence:
+                    case CodesGroup.Positive_Sequence:
                         keyGenerator.Append("POSITIVE_SEQUENCE");
                         break;
-                    case CodesGroup.NegativeSequence:
+                    case CodesGroup.Negative_Sequence:
                         keyGenerator.Append("NEGATIVE_SEQUENCE");
                         break;
-                    case CodesGroup.ZeroSequence:
+                    case CodesGroup.Zero_Sequence:
                         keyGenerator.Append("ZERO_SEQUENCE");
                         break;
                     case CodesGroup.ActivePower:
@@ -273,10 +271,10 @@ namespace FENROBEX.Node.DAL.Shared
                     case CodesGroup.PowerFactor:
                         keyGenerator.Append("POWERFACTOR");
                         break;
-                    case CodesGroup.Under:
+                    case CodesGroup.UnderDeviation:
                         keyGenerator.Append("UNDER_DEVIATION");
                         break;
-                    case CodesGroup.Over:
+                    case CodesGroup.OverDeviation:
                         keyGenerator.Append("OVER_DEVIATION");
                         break;
                     case CodesGroup.Flagging:
@@ -290,14 +288,13 @@ namespace FENROBEX.Node.DAL.Shared
 
                 switch (sc.HarmonicsInCalculation)
                 {
-                    case CodeHarmonicsInCalculation.FundamentalandHarmonics:
+                    case CodeHarmonicsInCalculation.All:
                         break;
-                    case CodeHarmonicsInCalculation.Harmonics:
+                    case CodeHarmonicsInCalculation.AllExceptFirstHarmonic:
                         break;
                     case CodeHarmonicsInCalculation.Fundamental:
                         keyGenerator.Append("FUND_");
                         break;
-                    case CodeHarmonicsInCalculation.NotDefined:
                     default:
                         throw new ArgumentOutOfRangeException();
                 }
@@ -314,11 +311,11 @@ namespace FENROBEX.Node.DAL.Shared
                         keyGenerator.Append("I");
                         break;
 
-                    case CodesVoltageCurrentType.Line:
+                    case CodesVoltageCurrentType.VoltageAndCurrent:
                         keyGenerator.Append("L");
                         break;
 
-                    case CodesVoltageCurrentType.NotDefined:
+                    case CodesVoltageCurrentType.None:
                         keyGenerator.Remove(keyGenerator.Length - 1, 1);
                         break;
                     default:
@@ -327,44 +324,44 @@ namespace FENROBEX.Node.DAL.Shared
 
                 switch (sc.Phase)
                 {
-                    case CodesPhase.Phase1:
+                    case CodesPhase.L1:
                         keyGenerator.Append("1");
                         break;
 
-                    case CodesPhase.Phase2:
+                    case CodesPhase.L2:
                         keyGenerator.Append("2");
                         break;
 
-                    case CodesPhase.Phase3:
+                    case CodesPhase.L3:
                         keyGenerator.Append("3");
                         break;
 
-                    case CodesPhase.PhaseN:
+                    case CodesPhase.LN:
                         keyGenerator.Append("N");
                         break;
 
-                    case CodesPhase.Phase5:
+                    case CodesPhase.L5:
                         keyGenerator.Append("5");
                         break;
 
-                    case CodesPhase.Phase12:
+                    case CodesPhase.L12:
                         keyGenerator.Append("12");
                         break;
 
-                    case CodesPhase.Phase23:
+                    case CodesPhase.L23:
                         keyGenerator.Append("23");
                         break;
 
-                    case CodesPhase.Phase31:
+                    case CodesPhase.L31:
                         keyGenerator.Append("31");
                         break;
 
-                    case CodesPhase.PhaseCombinedAvg:
-                    case CodesPhase.PhaseCombinedMax:
-                    case CodesPhase.PhaseCombinedMin:
+                    case CodesPhase.L123:
+                    case CodesPhase.L123Delta:
+                    case CodesPhase.L123TopologyDependent:
                         keyGenerator.Append("TOTAL");
                         break;
-                    case CodesPhase.NotDefined:
+                    case CodesPhase.None:
                         break;
                     default:
                         throw new ArgumentOutOfRangeException();
@@ -379,23 +376,22 @@ namespace FENROBEX.Node.DAL.Shared
             if (code is VoltageCurrentCode)
             {
                 VoltageCurrentCode vpmc = (VoltageCurrentCode)code;
-                if (vpmc.ComputationType == CodesComputationType.WAvg95)
+                if (vpmc.ComputationType == CodesComputationType.BinaryClassABased)
                 {
                     switch (vpmc.AggregationType)
                     {
-                        case CodesAggregationType.ClsA:
+                        case CodesAggregationType.BaseClassA:
                             keyGenerator.Append("ClsA_");
                             break;
 
-                        case CodesAggregationType.FixedWindow:
+                        case CodesAggregationType.ThreeSeconds:
                             keyGenerator.Append("ThreeSec_");
                             break;
 
-                        case CodesAggregationType.TenMinGtp:
-                        case CodesAggregationType.TenMin:
+                        case CodesAggregationType.TenMinutes:
                             keyGenerator.Append("TenMin_");
                             break;
-                        case CodesAggregationType.TenSec:
+                        case CodesAggregationType.TenSeconds:
                             keyGenerator.Append("TenSec_");
                             break;
 
@@ -404,23 +400,20 @@ namespace FENROBEX.Node.DAL.Shared
 
                 switch (code.Group)
                 {
-                    case CodesGroup.FundamentalFrequency:
-                    case CodesGroup.FundamentalFrequencyDevice:
+                    case CodesGroup.FrequencyWithFFTFilter:
+                    case CodesGroup.Frequency:
                         keyGenerator.Append("FREQUENCY");
                         break;
 
-                    case CodesGroup.Dip:
-                    case CodesGroup.Interruption:
-                    case CodesGroup.Swell:
-                    case CodesGroup.InterruptionOfVoltageAndCurrent:                        
+                    case CodesGroup.Peak:
                         keyGenerator.Append("PEAK");
                         break;
 
-                    case CodesGroup.Voltage:
+                    case CodesGroup.RMS:
                         keyGenerator.Append("RMS");
                         break;
 
-                    case CodesGroup.Harmonics:
+                    case CodesGroup.HarmonicRMS:
                         keyGenerator.Append("HARMONICRMS");
                         break;
 
@@ -436,23 +429,23 @@ namespace FENROBEX.Node.DAL.Shared
                         keyGenerator.Append("KFACTOR");
                         break;
 
-                    case CodesGroup.NegativeUnbalance:
+                    case CodesGroup.Negative_Unbalance:
                         keyGenerator.Append("UNBALANCE_NEGATIVE");
                         break;
 
-                    case CodesGroup.ZeroUnbalance:
+                    case CodesGroup.Zero_Unbalance:
                         keyGenerator.Append("UNBALANCE_ZERO");
                         break;
 
-                    case CodesGroup.PositiveSequence:
+                    case CodesGroup.Positive_Sequence:
                         keyGenerator.Append("POSITIVE_SEQUENCE");
                         break;
 
-                    case CodesGroup.NegativeSequence:
+                    case CodesGroup.Negative_Sequence:
                         keyGenerator.Append("NEGATIVE_SEQUENCE");
                         break;
 
-                    case CodesGroup.ZeroSequence:
+                    case CodesGroup.Zero_Sequence:
                         keyGenerator.Append("ZERO_SEQUENCE");
                         break;
 
@@ -472,14 +465,14 @@ namespace FENROBEX.Node.DAL.Shared
                         keyGenerator.Append("POWERFACTOR");
                         break;
 
-                    case CodesGroup.Under:
+                    case CodesGroup.UnderDeviation:
                         keyGenerator.Append("UNDER_DEVIATION");
                         break;
 
-                    case CodesGroup.Over:
+                    case CodesGroup.OverDeviation:
                         keyGenerator.Append("OVER_DEVIATION");
                         break;
-                    case CodesGroup.InterHarmonicPhasorAngle:
+                    case CodesGroup.FundamentalPhasorAngle:
                         keyGenerator.Append("PHASORS_ANGLE");
                         break;
                     case CodesGroup.Flagging:
@@ -493,15 +486,14 @@ namespace FENROBEX.Node.DAL.Shared
 
                 switch (vpmc.HarmonicsInCalculation)
                 {
-                    case CodeHarmonicsInCalculation.FundamentalandHarmonics:
+                    case CodeHarmonicsInCalculation.All:
                         break;
-                    case CodeHarmonicsInCalculation.Harmonics:
+                    case CodeHarmonicsInCalculation.AllExceptFirstHarmonic:
                         keyGenerator.Append("HARM_");
                         break;
                     case CodeHarmonicsInCalculation.Fundamental:
                         keyGenerator.Append("FUND_");
                         break;
-                    case CodeHarmonicsInCalculation.NotDefined:
                     default:
                         throw new ArgumentOutOfRangeException();
                 }
@@ -521,11 +513,11 @@ namespace FENROBEX.Node.DAL.Shared
                         keyGenerator.Append("I");
                         break;
 
-                    case CodesVoltageCurrentType.Line:
+                    case CodesVoltageCurrentType.VoltageAndCurrent:
                         keyGenerator.Append("L");
                         break;
 
-                    case CodesVoltageCurrentType.NotDefined:
+                    case CodesVoltageCurrentType.None:
                         keyGenerator.Remove(keyGenerator.Length - 1, 1);
                         break;
                     default:
@@ -534,36 +526,36 @@ namespace FENROBEX.Node.DAL.Shared
 
                 switch (vpmc.Phase)
                 {
-                    case CodesPhase.Phase1:
+                    case CodesPhase.L1:
                         keyGenerator.Append("1");
                         break;
-                    case CodesPhase.Phase2:
+                    case CodesPhase.L2:
                         keyGenerator.Append("2");
                         break;
-                    case CodesPhase.Phase3:
+                    case CodesPhase.L3:
                         keyGenerator.Append("3");
                         break;
-                    case CodesPhase.PhaseN:
+                    case CodesPhase.LN:
                         keyGenerator.Append("N");
                         break;
-                    case CodesPhase.Phase5:
+                    case CodesPhase.L5:
                         keyGenerator.Append("5");
                         break;
-                    case CodesPhase.Phase12:
+                    case CodesPhase.L12:
                         keyGenerator.Append("12");
                         break;
-                    case CodesPhase.Phase23:
+                    case CodesPhase.L23:
                         keyGenerator.Append("23");
                         break;
-                    case CodesPhase.Phase31:
+                    case CodesPhase.L31:
                         keyGenerator.Append("31");
                         break;
-                    case CodesPhase.PhaseCombinedAvg:
-                    case CodesPhase.PhaseCombinedMax:
-                    case CodesPhase.PhaseCombinedMin:
+                    case CodesPhase.L123:
+                    case CodesPhase.L123Delta:
+                    case CodesPhase.L123TopologyDependent:
                         keyGenerator.Append("TOTAL");
                         break;
-                    case CodesPhase.NotDefined:
+                    case CodesPhase.None:
                         break;
                     default:
                         throw new ArgumentOutOfRangeException();
@@ -580,7 +572,7 @@ namespace FENROBEX.Node.DAL.Shared
 
                     switch (vpmc.ParameterAttribute)
                     {
-                        case CodesAttribute.BaseAttribute:
+                        case CodesAttribute.Base:
                             keyGenerator.Append("Base");
                             break;
 
@@ -624,13 +616,13 @@ namespace FENROBEX.Node.DAL.Shared
                     case CodesGroup.Relay:
                         iokeyname = "IO_RELAY";
                         return iokeyname;
-                    case CodesGroup.AnalogInput:
+                    case CodesGroup.AnalogueInput:
                         iokeyname = "IO_ANALOGUE_INPUT";
                         return iokeyname;
-                    case CodesGroup.AnalogOutput:
+                    case CodesGroup.AnalogueOutput:
                         iokeyname = "IO_ANALOGUE_OUTPUT";
                         return iokeyname;
-                    case CodesGroup.VoltageDips:
+                    case CodesGroup.Vdc:
                         iokeyname = "VDC";
                         break;
                     default:
@@ -639,7 +631,7 @@ namespace FENROBEX.Node.DAL.Shared
 
                 switch (code.ParameterAttribute)
                 {
-                    case CodesAttribute.BaseAttribute:
+                    case CodesAttribute.Base:
                         iokeyname += "";
                         break;
                     case CodesAttribute.Min:
@@ -723,16 +715,16 @@ namespace FENROBEX.Node.DAL.Shared
                         switch (columnDataType)
                         {
                             case "real":
-                                dBColumn = DBDataType.REAL;
+                                dBColumn = DBDataType.Real;
                                 break;
                             case "bigint":
-                                dBColumn = DBDataType.BIGINT;
+                                dBColumn = DBDataType.Long;
                                 break;
                             case "[varbinary](MAX)":
-                                dBColumn = DBDataType.BLOB;
+                                dBColumn = DBDataType.ByteArray;
                                 break;
                             case "tinyint":
-                                dBColumn = DBDataType.TINYINT;
+                                dBColumn = DBDataType.Byte;
                                 break;
                             default:
                                 continue;
@@ -742,16 +734,16 @@ namespace FENROBEX.Node.DAL.Shared
                         switch (parameterDataType)
                         {
                             case "real":
-                                dBValue = DBDataType.REAL;
+                                dBValue = DBDataType.Real;
                                 break;
                             case "bigint":
-                                dBValue = DBDataType.BIGINT;
+                                dBValue = DBDataType.Long;
                                 break;
                             case "double":
-                                dBValue = DBDataType.DOUBLE;
+                                dBValue = DBDataType.Double;
                                 break;
                             case "tinyint":
-                                dBValue = DBDataType.TINYINT;
+                                dBValue = DBDataType.Byte;
                                 break;
                             default:
                                 continue;

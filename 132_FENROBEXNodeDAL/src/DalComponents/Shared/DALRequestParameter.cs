@@ -1,7 +1,7 @@
 #region Imports
 
 using FENROBEX.Node.Common;
-using FENROBEX.Node.DAL.Database.Summaries;
+using static FENROBEX.Node.DAL.Database.Summaries;
 using FENROBEX.Node.DAL.Shared;
 using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Codes;
@@ -10,7 +10,6 @@ using System.Collections;
 using FENROBEX.Node;
 using FENROBEX.DBFramework;
 using System.Collections.Generic;
-using FENROBEX.DAL.GenericTypes;
 using System.Linq;
 using System.Text;
 #endregion
@@ -143,11 +142,11 @@ namespace FENROBEX.Node.DAL.DalComponents.Shared
 
             // Digital-input and user values are packed as doubles, everything else as floats;
             // UnCompressValues and GetMultiChannelSimpleData pick their decoder by this type.
-            _ParameterDataType = DBDataType.FLOAT;
+            _ParameterDataType = DBDataType.Float;
 
             if (DBParam.Code is IOCode || DBParam.Code is UserValueCode)
             {
-                _ParameterDataType = DBDataType.DOUBLE;
+                _ParameterDataType = DBDataType.Double;
             }
 
         }
@@ -243,7 +242,7 @@ namespace FENROBEX.Node.DAL.DalComponents.Shared
                     {
                         // Digital states are kept per channel and later packed into one integer by
                         // GetSimpleValue; adding the same channel twice throws.
-                        if (((IOCode)Param).IOType == CodeIOType.Input || ((IOCode)Param).IOType == CodeIOType.Output || ((IOCode)Param).IOType == CodeIOType.InputMulti)
+                        if (((IOCode)Param).IOType == CodeIOType.DigitalInput || ((IOCode)Param).IOType == CodeIOType.DigitalOutput || ((IOCode)Param).IOType == CodeIOType.Relay)
                         {
                             int channel = ((IOCode)Param).Channel;
                             List<DigitalStatus> data = new List<DigitalStatus>();
@@ -304,10 +303,10 @@ namespace FENROBEX.Node.DAL.DalComponents.Shared
         {
             if (_DBParam.Code is IOCode)
             {
-                if (((IOCode)_DBParam.Code).IOType == CodeIOType.Input || ((IOCode)_DBParam.Code).IOType == CodeIOType.Output || ((IOCode)_DBParam.Code).IOType == CodeIOType.InputMulti)
+                if (((IOCode)_DBParam.Code).IOType == CodeIOType.DigitalInput || ((IOCode)_DBParam.Code).IOType == CodeIOType.DigitalOutput || ((IOCode)_DBParam.Code).IOType == CodeIOType.Relay)
                 {
                     // Packs two bits per channel with channel 0 in the top pair: shift = (32 -
-                    // (channel + 1)) * 2, so channel 0 shifts by 62 and channel 31 by 0. High on
+                    // (channel + 1)) * 2, so channel 0 shifts by 62 and channel 31 by 0. Off on
                     // channel 1 gives 1 << 60.
                     long FinalResult = 0;
                     // Channels above 31 give a negative shift count, which C# masks to its low six
@@ -317,16 +316,16 @@ namespace FENROBEX.Node.DAL.DalComponents.Shared
                         long INT_value = 0;
                         switch (_IOValues[iChannel][Index])
                         {
-                            case DigitalStatus.Low:
+                            case DigitalStatus.NotExist:
                                 INT_value = (long)0;//0000 0000 0000 0000
                                 break;
-                            case DigitalStatus.High:
+                            case DigitalStatus.Off:
                                 INT_value = (long)1;//0000 0000 0000 0001
                                 break;
-                            case DigitalStatus.ResistiveLow:
+                            case DigitalStatus.On:
                                 INT_value = (long)2;//0000 0000 0000 0010
                                 break;
-                            case DigitalStatus.ResistiveHigh:
+                            case DigitalStatus.OnOff:
                                 INT_value = (long)3;//0000 0000 0000 0011
                                 break;
                         }
@@ -463,7 +462,7 @@ namespace FENROBEX.Node.DAL.DalComponents.Shared
         /// <returns></returns>
         public List<object> GetStatisticValue()
         {
-            // Statistic blobs are read only from the CodesAttribute.None list; a DBNull row gives
+            // Statistic blobs are read only from the CodesAttribute.Base list; a DBNull row gives
             // a null entry so positions stay aligned.
             List<object> _Return = new List<object>();
 
@@ -471,11 +470,11 @@ namespace FENROBEX.Node.DAL.DalComponents.Shared
             {
                 #region Series Statistic Value
 
-                for (int i = 0; i < _RawData[CodesAttribute.None].Count; i++)
+                for (int i = 0; i < _RawData[CodesAttribute.Base].Count; i++)
                 {
-                    if (!(_RawData[CodesAttribute.None][i] is DBNull))
+                    if (!(_RawData[CodesAttribute.Base][i] is DBNull))
                     {
-                        byte[] CompressByteArray = (byte[])_RawData[CodesAttribute.None][i];
+                        byte[] CompressByteArray = (byte[])_RawData[CodesAttribute.Base][i];
 
                         StatisticData SD = UncompressStatistics(CompressByteArray);
                         _Return.Add(SD);
@@ -516,7 +515,7 @@ namespace FENROBEX.Node.DAL.DalComponents.Shared
             List<object> Result = new List<object>();
             switch (_ParameterDataType)
             {
-                case DBDataType.FLOAT:
+                case DBDataType.Float:
                     float R;
                     // A null cache entry means no raw data for the attribute, and the result list
                     // then stays empty.
@@ -560,7 +559,7 @@ namespace FENROBEX.Node.DAL.DalComponents.Shared
                         }
                     }
                     break;
-                case DBDataType.DOUBLE:
+                case DBDataType.Double:
                     double DR;
                     if (_UnCompressMultiChannleValue[Attribute] != null) //There is SOME DATA!!!!! COOL!!!
                     {
@@ -625,13 +624,13 @@ namespace FENROBEX.Node.DAL.DalComponents.Shared
                 }
                 else
                 {
-                    if (_ParameterDataType == DBDataType.FLOAT)
+                    if (_ParameterDataType == DBDataType.Float)
                     {
                         float[] UnCompressResult = FENROBEX.Node.Common.SparseFloatArray.ByteArrayToFloatArray((byte[])item);
                         UnCompressResult = FENROBEX.Node.Common.SparseFloatArray.DeCompressArray(UnCompressResult);
                         _UnCompressMultiChannleValue[Attribute].Add(UnCompressResult.Cast<object>().ToArray());
                     }
-                    else if (_ParameterDataType == DBDataType.DOUBLE)
+                    else if (_ParameterDataType == DBDataType.Double)
                     {
                         double[] UnCompressResult = FENROBEX.Node.Common.SparseDoubleArray.ByteArrayToDoubleArray((byte[])item);
                         UnCompressResult = FENROBEX.Node.Common.SparseDoubleArray.DeCompressArray(UnCompressResult);
@@ -729,7 +728,7 @@ namespace FENROBEX.Node.DAL.DalComponents.Shared
 
             switch (Method)
             {
-                case StatisticCompression.FullData:
+                case StatisticCompression.ValuesAndKeys:
                     {
                         #region FullData
                         iIndex++;
@@ -776,7 +775,7 @@ namespace FENROBEX.Node.DAL.DalComponents.Shared
                         #endregion
                     }
                     break;
-                case StatisticCompression.DoubleSparse:
+                case StatisticCompression.FixedStep:
                     {
                         #region DoubleSparse
                         iIndex++;

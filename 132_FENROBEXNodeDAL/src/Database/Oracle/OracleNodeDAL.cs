@@ -1,6 +1,5 @@
 using System;
 using FENROBEX.DBFramework;
-using FENROBEX.DAL.Files;
 
 namespace FENROBEX.Node.DAL.Database.Oracle
 {

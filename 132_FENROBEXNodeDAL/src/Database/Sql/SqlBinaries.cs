@@ -75,7 +75,7 @@ namespace FENROBEX.Node.DAL.Database.Sql
                 p.AddInputParam("fv_v3", signal.Factor);
                 p.AddInputParam("tv_v3", signal.Tolerance);
             }
-            if (Record.TryGetSignal(BinaryParameter.Vn, out signal))
+            if (Record.TryGetSignal(BinaryParameter.VN, out signal))
             {
                 signal.Compress(false);
                 p.AddInputParam("bd_vn", signal.CompressedData);
@@ -111,7 +111,7 @@ namespace FENROBEX.Node.DAL.Database.Sql
                 p.AddInputParam("fv_i3", signal.Factor);
                 p.AddInputParam("tv_i3", signal.Tolerance);
             }
-            if (Record.TryGetSignal(BinaryParameter.In, out signal))
+            if (Record.TryGetSignal(BinaryParameter.IN, out signal))
             {
                 signal.Compress(false);
                 p.AddInputParam("bd_in", signal.CompressedData);
@@ -146,17 +146,17 @@ namespace FENROBEX.Node.DAL.Database.Sql
 
             BinaryIODigitalSignal ioDigitalSignal;
             // The digital I/O signals send only their compressed blob.
-            if (Record.TryGetSignal(BinaryParameter.IoDigitalInput, out ioDigitalSignal))
+            if (Record.TryGetSignal(BinaryParameter.IODigitalInput, out ioDigitalSignal))
             {
                 ioDigitalSignal.Compress(false);
                 p.AddInputParam("bd_IODigitalInput", ioDigitalSignal.CompressedData);
             }
-            if (Record.TryGetSignal(BinaryParameter.IoDigitalOutput, out ioDigitalSignal))
+            if (Record.TryGetSignal(BinaryParameter.IODigitalOutput, out ioDigitalSignal))
             {
                 ioDigitalSignal.Compress(false);
                 p.AddInputParam("bd_IODigitalOutput", ioDigitalSignal.CompressedData);
             }
-            if (Record.TryGetSignal(BinaryParameter.IoRelay, out ioDigitalSignal))
+            if (Record.TryGetSignal(BinaryParameter.IORelay, out ioDigitalSignal))
             {
                 ioDigitalSignal.Compress(false);
                 p.AddInputParam("bd_IORelay", ioDigitalSignal.CompressedData);
@@ -165,12 +165,12 @@ namespace FENROBEX.Node.DAL.Database.Sql
 
             BinarySimpleParameterSignal simpleSignal;
             // The analog I/O, user value and VDC signals send only their compressed blob.
-            if (Record.TryGetSignal(BinaryParameter.IoAnalogInput, out simpleSignal))
+            if (Record.TryGetSignal(BinaryParameter.IOAnalogInput, out simpleSignal))
             {
                 simpleSignal.Compress(false);
                 p.AddInputParam("bd_IOAnalogInput", simpleSignal.CompressedData);
             }
-            if (Record.TryGetSignal(BinaryParameter.IoAnalogOutput, out simpleSignal))
+            if (Record.TryGetSignal(BinaryParameter.IOAnalogOutput, out simpleSignal))
             {
                 simpleSignal.Compress(false);
                 p.AddInputParam("bd_IOAnalogOutput", simpleSignal.CompressedData);
@@ -180,7 +180,7 @@ namespace FENROBEX.Node.DAL.Database.Sql
                 simpleSignal.Compress(false);
                 p.AddInputParam("bd_UserValues", simpleSignal.CompressedData);
             }
-			if (Record.TryGetSignal(BinaryParameter.VDC, out simpleSignal))
+			if (Record.TryGetSignal(BinaryParameter.Vdc, out simpleSignal))
 			{
 				simpleSignal.Compress(false);
 				p.AddInputParam("bd_VDC", simpleSignal.CompressedData);
@@ -233,13 +233,13 @@ namespace FENROBEX.Node.DAL.Database.Sql
             bool fetchMultiplier = Request.FetchMultiplier;
             bool fetchFactor = Request.FetchFactor;
             bool fetchNominal = Request.FetchNominal;
-            bool fetchDigitalInput = Request.Parameters.Contains(BinaryParameter.IoDigitalInput);
-            bool fetchDigitalOutput = Request.Parameters.Contains(BinaryParameter.IoDigitalOutput);
-            bool fetchRelay = Request.Parameters.Contains(BinaryParameter.IoRelay);
-            bool fetchAnalogInput = Request.Parameters.Contains(BinaryParameter.IoAnalogInput);
-            bool fetchAnalogOutput = Request.Parameters.Contains(BinaryParameter.IoAnalogOutput);
+            bool fetchDigitalInput = Request.Parameters.Contains(BinaryParameter.IODigitalInput);
+            bool fetchDigitalOutput = Request.Parameters.Contains(BinaryParameter.IODigitalOutput);
+            bool fetchRelay = Request.Parameters.Contains(BinaryParameter.IORelay);
+            bool fetchAnalogInput = Request.Parameters.Contains(BinaryParameter.IOAnalogInput);
+            bool fetchAnalogOutput = Request.Parameters.Contains(BinaryParameter.IOAnalogOutput);
             bool fetchUserValues = Request.Parameters.Contains(BinaryParameter.UserValues);
-            bool fetchVDC = Request.Parameters.Contains(BinaryParameter.VDC);
+            bool fetchVDC = Request.Parameters.Contains(BinaryParameter.Vdc);
             bool fetchNetworkTopology = Request.FetchNetworkTopology;
             bool fetchNetworkNominal = Request.FetchNetworkNominal;
             bool fechDeviceInfo = Request.FetchDeviceInfo;
@@ -269,7 +269,7 @@ namespace FENROBEX.Node.DAL.Database.Sql
                     case BinaryParameter.V3:
                         s = "v3";
                         break;
-                    case BinaryParameter.Vn:
+                    case BinaryParameter.VN:
                         s = "vn";
                         break;
                     case BinaryParameter.I1:
@@ -281,7 +281,7 @@ namespace FENROBEX.Node.DAL.Database.Sql
                     case BinaryParameter.I3:
                         s = "i3";
                         break;
-                    case BinaryParameter.In:
+                    case BinaryParameter.IN:
                         s = "in";
                         break;
                     case BinaryParameter.I5:

@@ -5,7 +5,6 @@ using FENROBEX.DBFramework;
 using FENROBEX.DBFramework.StoredProcedures;
 using FENROBEX.PQZIP.Records;
 using FENROBEX.Node.DAL.Request;
-using FENROBEX.Node.DAL.Response;
 using FENROBEX.Server.Common.Data.Codes;
 using System.Data.SqlClient;
 #endregion
@@ -48,12 +47,12 @@ namespace FENROBEX.Node.DAL.Database.Sql
                     // parameter.
                     switch (phase)
                     {
-                        case CodesPhase.PhaseAN: speParams.AddInputParam("v1", 1); break;
-                        case CodesPhase.PhaseBN: speParams.AddInputParam("v2", 1); break;
-                        case CodesPhase.PhaseCN: speParams.AddInputParam("v3", 1); break;
-                        case CodesPhase.PhaseAB: speParams.AddInputParam("v12", 1); break;
-                        case CodesPhase.PhaseBC: speParams.AddInputParam("v23", 1); break;
-                        case CodesPhase.PhaseCA: speParams.AddInputParam("v31", 1); break;
+                        case CodesPhase.L1: speParams.AddInputParam("v1", 1); break;
+                        case CodesPhase.L2: speParams.AddInputParam("v2", 1); break;
+                        case CodesPhase.L3: speParams.AddInputParam("v3", 1); break;
+                        case CodesPhase.L12: speParams.AddInputParam("v12", 1); break;
+                        case CodesPhase.L23: speParams.AddInputParam("v23", 1); break;
+                        case CodesPhase.L31: speParams.AddInputParam("v31", 1); break;
                     }
                 }
             }

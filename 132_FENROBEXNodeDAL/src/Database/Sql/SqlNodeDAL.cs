@@ -35,7 +35,7 @@ namespace FENROBEX.Node.DAL.Database.Sql
       protected override void InitInnerDataObjects(out Binaries prmBinaries,
           out Summaries prmSummaries, out Compliance prmCompliance,
           out Energy prmEnergy, out Flickering prmFlickering, out Temperature prmTemperature,
-          out PQZip.PQZipFiles prmPQZipFiles, out PQZip.PQZipDirectories prmPQZipDirectories, out FENROBEX.DAL.DalComponents.Shared.ExportEvents prmExportEvents)
+          out PQZipFiles prmPQZipFiles, out PQZipDirectories prmPQZipDirectories, out ExportEvents prmExportEvents)
       {
          // Each data component receives this DAL instance, so all of them share its connection
          // settings and data agent handling.
@@ -47,7 +47,7 @@ namespace FENROBEX.Node.DAL.Database.Sql
          prmTemperature = new SqlTemperature(this);
          prmPQZipFiles = new SqlPQZipFiles(this);
          prmPQZipDirectories = new SqlPQZipDirectories(this);
-         prmExportEvents = new FENROBEX.DAL.DalComponents.Shared.ExportEvents(this);
+         prmExportEvents = new ExportEvents(this);
       }
       /// <summary>
       /// Creates and initializes all data access objects (simple scheme of objects)

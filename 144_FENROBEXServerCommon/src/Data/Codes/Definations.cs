@@ -296,7 +296,8 @@ namespace FENROBEX.Server.Common.Data.Codes
         FundamentalPhasorAngle,
         UserValues,
         Flagging,
-        Vdc
+        Vdc,
+        Statistic
     }
 
     public enum CodesVoltageCurrentType : byte

@@ -56,6 +56,7 @@ namespace FENROBEX.Server.Common.Data.Enums
         Unused38,
         Unused39,
         Unused40,
-        LowVoltageRadial
+        LowVoltageRadial,
+        NetworkTopologyUnknown = 0
     }
 }

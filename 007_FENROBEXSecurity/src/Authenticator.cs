@@ -11,6 +11,7 @@ using FENROBEX.Logger;
 using FENROBEX.Server.DAL;
 using FENROBEX.Server.Common.Proxy;
 using FENROBEX.Server.Common.Configuration;
+using Exceptions = FENROBEX.Server.Common.Security.Exceptions;
 
 namespace FENROBEX.Security
 {
@@ -58,13 +59,13 @@ namespace FENROBEX.Security
 
                 if (User == null)
                 {
-                    Logger.Report(LogType.LOG, "Login failed", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), userCredentials.Username);
-                    return AuthenticationCode.LOGIN_ERROR;
+                    Logger.Report(LogType.Info, "Login failed", SolsaVelLog.TagList(LogTag.Security), userCredentials.Username);
+                    return AuthenticationCode.LoginError;
                 }
                 else if (User.Status == UserData.UserStatus.Deleted)
                 {
-                    Logger.Report(LogType.LOG, "Login failed. This user is deleted.", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), User.UserName);
-                    return AuthenticationCode.LOGIN_ERROR_DELETED_USER;
+                    Logger.Report(LogType.Info, "Login failed. This user is deleted.", SolsaVelLog.TagList(LogTag.Security), User.UserName);
+                    return AuthenticationCode.UserDeleted;
                 }
 
                 userID = User.UserID;
@@ -75,49 +76,49 @@ namespace FENROBEX.Security
                     {
                         if (!_ActiveUsersCache.ContainsKey(userID.Value))
                         {
-                            Logger.Report(LogType.COMPLETE, "Login successful.", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), User.UserName);
+                            Logger.Report(LogType.Info, "Login successful.", SolsaVelLog.TagList(LogTag.Security), User.UserName);
                         }
 
                         _ActiveUsersCache[userID.Value] = User;
                     }
                 }
 
-                return AuthenticationCode.SUCCESSFUL_LOGIN;
+                return AuthenticationCode.OK;
             }
             catch (Exceptions.AuthenticatorLoginException)
             {
-                Logger.Report(LogType.LOG, "Login failed.", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), "system");
-                return AuthenticationCode.LOGIN_ERROR;
+                Logger.Report(LogType.Info, "Login failed.", SolsaVelLog.TagList(LogTag.Security), "system");
+                return AuthenticationCode.LoginError;
             }
             catch (Exceptions.AuthenticatorAuthorizationException)
             {
-                Logger.Report(LogType.LOG, "Login failed. This user is not authorized.", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), User.UserName);
-                return AuthenticationCode.LOGIN_UNAUTHORIZED;
+                Logger.Report(LogType.Info, "Login failed. This user is not authorized.", SolsaVelLog.TagList(LogTag.Security), User.UserName);
+                return AuthenticationCode.AuthorizationError;
             }
             catch (Exceptions.AuthenticatorNetworkException)
             {
-                Logger.Report(LogType.LOG, "Login failed, due to a network error.", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), User.UserName);
-                return AuthenticationCode.NETWORK_ERROR;
+                Logger.Report(LogType.Info, "Login failed, due to a network error.", SolsaVelLog.TagList(LogTag.Security), User.UserName);
+                return AuthenticationCode.NetworkError;
             }
             catch (Exceptions.AuthenticatorDatabaseException)
             {
-                Logger.Report(LogType.LOG, "Login failed, due to a database error.", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), User.UserName);
-                return AuthenticationCode.DATABASE_ERROR;
+                Logger.Report(LogType.Info, "Login failed, due to a database error.", SolsaVelLog.TagList(LogTag.Security), User.UserName);
+                return AuthenticationCode.DatabaseError;
             }
             catch (Exceptions.AuthenticatorUserNotExistException)
             {
-                Logger.Report(LogType.LOG, "Login failed. The user " + User.UserName + " does not exist.", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), "system");
-                return AuthenticationCode.USER_MISSING;
+                Logger.Report(LogType.Info, "Login failed. The user " + User.UserName + " does not exist.", SolsaVelLog.TagList(LogTag.Security), "system");
+                return AuthenticationCode.UserNotExists;
             }
             catch (Exceptions.AuthenticatorPasswordIncorrectException)
             {
-                Logger.Report(LogType.LOG, "Login failed, due to an incorrect password entered.", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), User.UserName);
-                return AuthenticationCode.INCORRECT_USER_PASSWORD;
+                Logger.Report(LogType.Info, "Login failed, due to an incorrect password entered.", SolsaVelLog.TagList(LogTag.Security), User.UserName);
+                return AuthenticationCode.PasswordIncorrect;
             }
             catch (Exceptions.AuthenticatorUserDeletedException)
             {
-                Logger.Report(LogType.LOG, "Login failed. This user is deleted.", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), User.UserName);
-                return AuthenticationCode.LOGIN_ERROR_DELETED_USER;
+                Logger.Report(LogType.Info, "Login failed. This user is deleted.", SolsaVelLog.TagList(LogTag.Security), User.UserName);
+                return AuthenticationCode.UserDeleted;
             }
         }
         private AuthenticationCode GetUserData(Credentials userCredentials, out UserData User)
@@ -133,7 +134,7 @@ namespace FENROBEX.Security
             {
                 if (ValidateActiveUser(User))
                 {
-                    return AuthenticationCode.SUCCESSFUL_LOGIN;
+                    return AuthenticationCode.OK;
                 }
                 else
                 {
@@ -156,17 +157,17 @@ namespace FENROBEX.Security
                         {
                             User = new UserData();
                             User.UserName = DEFAULT_ADMIN_USERNAME;
-                            User.Type = UserTypes.SUPER_USER;
+                            User.Type = UserTypes.Admin;
                             User.UserID = ADMIN_ID;
                             User.Password = password;
 
 
                             _ActiveUsersCache[User.UserID] = User;
                             _ActiveUsersLoadTime[User.UserID] = DateTime.UtcNow;
-                            Logger.Report(LogType.COMPLETE, "Login successful.", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), User.UserName);
+                            Logger.Report(LogType.Info, "Login successful.", SolsaVelLog.TagList(LogTag.Security), User.UserName);
                         }
                     }
-                    return AuthenticationCode.SUCCESSFUL_LOGIN;
+                    return AuthenticationCode.OK;
                 }
                 else
                 {
@@ -183,22 +184,22 @@ namespace FENROBEX.Security
                                 {
                                     User = new UserData();
                                     User.UserName = DEFAULT_ADMIN_USERNAME;
-                                    User.Type = UserTypes.SUPER_USER;
+                                    User.Type = UserTypes.Admin;
                                     User.UserID = ADMIN_ID;
                                     User.Password = password;
 
 
                                     _ActiveUsersCache[User.UserID] = User;
                                     _ActiveUsersLoadTime[User.UserID] = DateTime.UtcNow;
-                                    Logger.Report(LogType.COMPLETE, "Login successful.", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), User.UserName);
+                                    Logger.Report(LogType.Info, "Login successful.", SolsaVelLog.TagList(LogTag.Security), User.UserName);
                                 }
                             }
-                            return AuthenticationCode.SUCCESSFUL_LOGIN;
+                            return AuthenticationCode.OK;
                         }
                     }
                     catch { }
 
-                    return AuthenticationCode.LOGIN_ERROR;
+                    return AuthenticationCode.LoginError;
                 }
             }
             else
@@ -209,7 +210,7 @@ namespace FENROBEX.Security
                 {
                     if (_DAL == null)
                     {
-                        Logger.Report(LogType.MINOR_ERROR, "The security module is missing the DAL component.", new List<LogTag>() { LogTag.USER_MANAGEMENT, LogTag.DATABASE }, "system");
+                        Logger.Report(LogType.Error, "The security module is missing the DAL component.", new List<LogTag>() { LogTag.Security, LogTag.Database }, "system");
                         throw new NullReferenceException("DAL cannot be null.");
                     }
                     //find user in the user table
@@ -221,22 +222,22 @@ namespace FENROBEX.Security
                         {
                             if (DEFAULT_ADMIN_USERNAME != userCredentials.RemoteAdminUsername || AdminPassword != userCredentials.RemoteAdminPassword)
                             {
-                                Logger.Report(LogType.LOCAL_EVENT, "Login failed due to incorrect admin credentials.", new List<LogTag>() { LogTag.USER_MANAGEMENT }, "system");
-                                return AuthenticationCode.LOGIN_ERROR;
+                                Logger.Report(LogType.Info, "Login failed due to incorrect admin credentials.", new List<LogTag>() { LogTag.Security }, "system");
+                                return AuthenticationCode.LoginError;
                             }
                         }
                         #endregion
                         User = _DAL.Security.GetUserData(username, password);
                         if (User != null && User.Status == UserData.UserStatus.Deleted)
                         {
-                            Logger.Report(LogType.LOCAL_EVENT, "Username," + User.UserName + " , has been deleted and cannot be used in PQSCADA.", new List<LogTag>() { LogTag.USER_MANAGEMENT }, "system");
-                            return AuthenticationCode.LOGIN_ERROR_DELETED_USER;
+                            Logger.Report(LogType.Info, "Username," + User.UserName + " , has been deleted and cannot be used in PQSCADA.", new List<LogTag>() { LogTag.Security }, "system");
+                            return AuthenticationCode.UserDeleted;
                         }
 
                         if (User == null)
                         {
-                            Logger.Report(LogType.COMPLETE, _ServerPhysicalName + " could not find username, " + userCredentials.Username + ", with its credentials on the remote Primary Security Server [" + PrimarySecurityServerPhysicalName + "].", new List<LogTag>() { LogTag.USER_MANAGEMENT }, "system");
-                            return AuthenticationCode.LOGIN_ERROR;
+                            Logger.Report(LogType.Info, _ServerPhysicalName + " could not find username, " + userCredentials.Username + ", with its credentials on the remote Primary Security Server [" + PrimarySecurityServerPhysicalName + "].", new List<LogTag>() { LogTag.Security }, "system");
+                            return AuthenticationCode.LoginError;
                         }
 
                         if (serverPhysicalName == _ServerPhysicalName)
@@ -246,7 +247,7 @@ namespace FENROBEX.Security
                             {
                                 if (!_ActiveUsersCache.ContainsKey(User.UserID))
                                 {
-                                    Logger.Report(LogType.COMPLETE, "Login successful.", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), User.UserName);
+                                    Logger.Report(LogType.Info, "Login successful.", SolsaVelLog.TagList(LogTag.Security), User.UserName);
                                 }
 
                                 _ActiveUsersCache[User.UserID] = User;
@@ -256,8 +257,8 @@ namespace FENROBEX.Security
                     }
                     catch (Server.DAL.DalComponents.Shared.Security.GetUserDataException)
                     {
-                        Logger.Report(LogType.MINOR_ERROR, "An exception occurred while trying to retrieve user from Primary Security Server " + this.ServerPhysicalName, new List<LogTag>() { LogTag.USER_MANAGEMENT, LogTag.DATABASE }, "system");
-                        return AuthenticationCode.DATABASE_ERROR;
+                        Logger.Report(LogType.Error, "An exception occurred while trying to retrieve user from Primary Security Server " + this.ServerPhysicalName, new List<LogTag>() { LogTag.Security, LogTag.Database }, "system");
+                        return AuthenticationCode.DatabaseError;
                     }
                 }
                 else
@@ -284,72 +285,72 @@ namespace FENROBEX.Security
                     }
                     catch (Exceptions.AuthenticatorLoginException)
                     {
-                        Logger.Report(LogType.COMPLETE, "An authentication error occurred while trying to retrieve " + username + " from the remote Primary Security Server [" + PrimarySecurityServerPhysicalName + "].", new List<LogTag>() { LogTag.USER_MANAGEMENT }, "system");
-                        return AuthenticationCode.LOGIN_ERROR;
+                        Logger.Report(LogType.Info, "An authentication error occurred while trying to retrieve " + username + " from the remote Primary Security Server [" + PrimarySecurityServerPhysicalName + "].", new List<LogTag>() { LogTag.Security }, "system");
+                        return AuthenticationCode.LoginError;
                     }
                     catch (Exceptions.AuthenticatorAuthorizationException)
                     {
-                        Logger.Report(LogType.COMPLETE, "An authorization error occurred while trying to retrieve " + username + " from the remote Primary Security Server [" + PrimarySecurityServerPhysicalName + "].", new List<LogTag>() { LogTag.USER_MANAGEMENT }, "system");
-                        return AuthenticationCode.LOGIN_UNAUTHORIZED;
+                        Logger.Report(LogType.Info, "An authorization error occurred while trying to retrieve " + username + " from the remote Primary Security Server [" + PrimarySecurityServerPhysicalName + "].", new List<LogTag>() { LogTag.Security }, "system");
+                        return AuthenticationCode.AuthorizationError;
                     }
                     catch (Exceptions.AuthenticatorUserNotExistException)
                     {
-                        Logger.Report(LogType.COMPLETE, "A user error occurred while trying to retrieve " + username + " from the remote Primary Security Server [" + PrimarySecurityServerPhysicalName + "].", new List<LogTag>() { LogTag.USER_MANAGEMENT }, "system");
-                        return AuthenticationCode.USER_MISSING;
+                        Logger.Report(LogType.Info, "A user error occurred while trying to retrieve " + username + " from the remote Primary Security Server [" + PrimarySecurityServerPhysicalName + "].", new List<LogTag>() { LogTag.Security }, "system");
+                        return AuthenticationCode.UserNotExists;
                     }
                     catch (Exceptions.AuthenticatorPasswordIncorrectException)
                     {
-                        Logger.Report(LogType.COMPLETE, "A password error occurred while trying to retrieve " + username + " from the remote Primary Security Server [" + PrimarySecurityServerPhysicalName + "].", new List<LogTag>() { LogTag.USER_MANAGEMENT }, "system");
-                        return AuthenticationCode.INCORRECT_USER_PASSWORD;
+                        Logger.Report(LogType.Info, "A password error occurred while trying to retrieve " + username + " from the remote Primary Security Server [" + PrimarySecurityServerPhysicalName + "].", new List<LogTag>() { LogTag.Security }, "system");
+                        return AuthenticationCode.PasswordIncorrect;
                     }
                     catch (Exceptions.AuthenticatorUserDeletedException)
                     {
-                        Logger.Report(LogType.COMPLETE, "A user deleted error occurred while trying to retrieve " + username + " from the remote Primary Security Server [" + PrimarySecurityServerPhysicalName + "].", new List<LogTag>() { LogTag.USER_MANAGEMENT }, "system");
-                        return AuthenticationCode.LOGIN_ERROR_DELETED_USER;
+                        Logger.Report(LogType.Info, "A user deleted error occurred while trying to retrieve " + username + " from the remote Primary Security Server [" + PrimarySecurityServerPhysicalName + "].", new List<LogTag>() { LogTag.Security }, "system");
+                        return AuthenticationCode.UserDeleted;
                     }
                     catch (Exception)
                     {
-                        Logger.Report(LogType.COMPLETE, "A network error occurred while trying to retrieve " + username + " from the remote Primary Security Server [" + PrimarySecurityServerPhysicalName + "].", new List<LogTag>() { LogTag.USER_MANAGEMENT }, "system");
-                        return AuthenticationCode.NETWORK_ERROR;
+                        Logger.Report(LogType.Info, "A network error occurred while trying to retrieve " + username + " from the remote Primary Security Server [" + PrimarySecurityServerPhysicalName + "].", new List<LogTag>() { LogTag.Security }, "system");
+                        return AuthenticationCode.NetworkError;
                     }
 
 
                     #endregion
                 }
-                return AuthenticationCode.SUCCESSFUL_LOGIN;
+                return AuthenticationCode.OK;
             }                      
         }
         public UserData GetUser(Credentials userCredentials)
         {
             UserData User = null;
             AuthenticationCode code;
-            if ((code = GetUserData(userCredentials, out User)) == AuthenticationCode.SUCCESSFUL_LOGIN)
+            if ((code = GetUserData(userCredentials, out User)) == AuthenticationCode.OK)
                 return User;
             else
             {
                 switch (code)
                 {
-                    case AuthenticationCode.LOGIN_ERROR:
-                        Logger.Report(LogType.LOG, "Login failed.", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), userCredentials.Username);
+                    case AuthenticationCode.LoginError:
+                        Logger.Report(LogType.Info, "Login failed.", SolsaVelLog.TagList(LogTag.Security), userCredentials.Username);
                         throw new FaultException("LoginError", new FaultCode("LoginError"));
-                    case AuthenticationCode.LOGIN_UNAUTHORIZED:
-                        Logger.Report(LogType.LOG, "Login failed for username: " + userCredentials.Username + ". This user is not authorized.", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), userCredentials.Username);
+                    case AuthenticationCode.AuthorizationError:
+                        Logger.Report(LogType.Info, "Login failed for username: " + userCredentials.Username + ". This user is not authorized.", SolsaVelLog.TagList(LogTag.Security), userCredentials.Username);
                         throw new FaultException("AuthorizationError", new FaultCode("AuthorizationError"));
-                    case AuthenticationCode.NETWORK_ERROR:
-                        Logger.Report(LogType.LOG, "Login failed for username: " + userCredentials.Username + ", due to a network error.", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), userCredentials.Username);
+                    case AuthenticationCode.NetworkError:
+                        Logger.Report(LogType.Info, "Login failed for username: " + userCredentials.Username + ", due to a network error.", SolsaVelLog.TagList(LogTag.Security), userCredentials.Username);
                         ClearActiveUsersCache();
                         throw new FaultException("NetworkError", new FaultCode("NetworkError"));
-                    case AuthenticationCode.DATABASE_ERROR:
-                        Logger.Report(LogType.LOG, "Login failed for username: " + userCredentials.Username + ", due to a database error.", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), userCredentials.Username);
+                    case AuthenticationCode.DatabaseError:
+                        Logger.Report(LogType.Info, "Login failed for username: " + userCredentials.Username + ", due to a database error.", SolsaVelLog.TagList(LogTag.Security), userCredentials.Username);
                         throw new FaultException("DatabaseError", new FaultCode("DatabaseError"));
-                    case AuthenticationCode.USER_MISSING:
-                        Logger.Report(LogType.LOG, "Login failed for username: " + userCredentials.Username + ". This user does not exist.", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), "system");
+                    case AuthenticationCode.UserNotExists:
+                        Logger.Report(LogType.Info, "Login failed for username: " + userCredentials.Username + ". This user does not exist.", SolsaVelLog.TagList(LogTag.Security), "system");
                         throw new FaultException("UserNotExistsError", new FaultCode("UserNotExistsError"));
-                    case AuthenticationCode.INCORRECT_USER_PASSWORD:
-                        Logger.Report(LogType.LOG, "Login failed for username: " + userCredentials.Username + ", due to an incorrect password entered.", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), "system");
+                    case AuthenticationCode.PasswordIncorrect:
+                        Logger.Report(LogType.Info, "Login failed for username: " + userCredentials.Username + ", due to an incorrect password entered.", SolsaVelLog.TagList(LogTag.Security), "system");
                         throw new FaultException("PasswordIncorrectError", new FaultCode("PasswordIncorrectError"));
-                    case AuthenticationCode.LOGIN_ERROR_DELETED_USER:
-                        Logger.Report(LogType.LOG, "Login failed for username: " + userCredentials.Username + ". This user is deleted.", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), userCredentials.Username);
+                    case AuthenticationCode.UserDeleted:
+                        Logger.Report(LogType.Info, "Login failed for username: " + userCredentials.Username + ". This user is deleted.", SolsaVelLog.TagList(LogTag.Security), userCredentials.Username);
                         throw new FaultException("UserDeletedError", new FaultCode("UserDeletedError"));
                     default:
                         break;
@@ -391,7 +392,7 @@ namespace FENROBEX.Security
         {
             userData = null;
             //default
-            AuthenticationCode code = AuthenticationCode.SUCCESSFUL_LOGIN;
+            AuthenticationCode code = AuthenticationCode.OK;
 
             //No Security Return
             if (IsSecurityActivated == false)
@@ -402,12 +403,12 @@ namespace FENROBEX.Security
             //Find if the user is logged in
             int? UserID = null;
             AuthenticationCode code2;
-            if ((code2 = ValidateUser(userCredentials, out UserID)) != AuthenticationCode.SUCCESSFUL_LOGIN)
+            if ((code2 = ValidateUser(userCredentials, out UserID)) != AuthenticationCode.OK)
             {
                 return code2;
             }
             userData = _ActiveUsersCache[UserID.Value];
-            code = AuthenticationCode.LOGIN_UNAUTHORIZED;
+            code = AuthenticationCode.AuthorizationError;
             
             //At this point the login is correct, ACTIONS AUTHORIZATION!
             lock (_ActiveUsersLock)
@@ -419,9 +420,9 @@ namespace FENROBEX.Security
                 }
                 
                 //Is the user the SUPER_USER?
-                if (_ActiveUsersCache[UserID.Value].Type == UserTypes.SUPER_USER)
+                if (_ActiveUsersCache[UserID.Value].Type == UserTypes.Admin)
                 {
-                    return AuthenticationCode.SUCCESSFUL_LOGIN;
+                    return AuthenticationCode.OK;
                 }
                 
                 //Check the password again (maybe reloaded?)
@@ -436,11 +437,11 @@ namespace FENROBEX.Security
                         //Check if action is allowed
                         if (_ActiveUsersCache[UserID.Value].AuthorizedActions[componentPhysicalName].Contains(ActionID))
                         {
-                            code = AuthenticationCode.SUCCESSFUL_LOGIN;
+                            code = AuthenticationCode.OK;
                         }
                         else
                         {
-                            code = AuthenticationCode.LOGIN_UNAUTHORIZED;
+                            code = AuthenticationCode.AuthorizationError;
                         }
                         
                     }
@@ -464,18 +465,18 @@ namespace FENROBEX.Security
                                         SolsaVelBase n_CurrentComponent = null;
                                         if (!_Components.TryGetComponent(currentComponentPhysicalName, out n_CurrentComponent))
                                         {
-                                            code = AuthenticationCode.LOGIN_UNAUTHORIZED;
+                                            code = AuthenticationCode.AuthorizationError;
                                             break;
                                         }
                                         //child must also be included in authorized components
                                         else if (!_ActiveUsersCache[UserID.Value].AuthorizedComponents.Keys.Contains<string>(currentComponentPhysicalName))
                                         {
-                                            code = AuthenticationCode.LOGIN_UNAUTHORIZED;
+                                            code = AuthenticationCode.AuthorizationError;
                                             continue;
                                         }
                                         else //AUTHORIZED
                                         {
-                                            code = AuthenticationCode.SUCCESSFUL_LOGIN;
+                                            code = AuthenticationCode.OK;
                                         }
                                     }
                                 }
@@ -515,7 +516,7 @@ namespace FENROBEX.Security
                                         }
                                         else
                                         {
-                                            code = AuthenticationCode.LOGIN_UNAUTHORIZED;
+                                            code = AuthenticationCode.AuthorizationError;
                                             break;
                                         }
                                     }
@@ -530,19 +531,19 @@ namespace FENROBEX.Security
                                     if (myNode == null || masterNode == null)
                                     {
                                         NotifyComponentsCollectionAndTreeNotSynchronized();
-                                        code = AuthenticationCode.LOGIN_UNAUTHORIZED;
+                                        code = AuthenticationCode.AuthorizationError;
                                         break;
                                     }
                                     if (myNode.HasAsParent(n_MasterComponent))
                                     {
                                         if (_ActiveUsersCache[UserID.Value].AuthorizedActions[n_MasterComponent.PhysicalName].Contains(ActionID))
                                         {
-                                            code = AuthenticationCode.SUCCESSFUL_LOGIN;
+                                            code = AuthenticationCode.OK;
                                             break;
                                         }
                                         else
                                         {
-                                            code = AuthenticationCode.LOGIN_UNAUTHORIZED;
+                                            code = AuthenticationCode.AuthorizationError;
                                             break;
                                         }
                                     }
@@ -552,11 +553,11 @@ namespace FENROBEX.Security
                                         #region Client Viewer Authorization
                                         if (CheckPseudoViewerAction(ActionID))
                                         {
-                                            code = AuthenticationCode.SUCCESSFUL_LOGIN;
+                                            code = AuthenticationCode.OK;
                                         }
                                         else
                                         {
-                                            code = AuthenticationCode.LOGIN_UNAUTHORIZED;
+                                            code = AuthenticationCode.AuthorizationError;
                                         }
                                         #endregion
                                     }
@@ -574,7 +575,7 @@ namespace FENROBEX.Security
             bool bOk = false;
             switch (action)
             {
-                case ServerOperation.VIEWER_ALARM_ACKNOWLEDGE:
+                case ServerOperation.NotificationsUpdateAck:
                     bOk = true;
                     break;
             }
@@ -596,7 +597,7 @@ namespace FENROBEX.Security
                 {
                     UserData User = _DAL.Security.GetUserData(username, password);
                     _DAL.Security.DeleteUserComponents(User, componentsToRemove);
-                    Logger.Report(LogType.COMPLETE, ServerPhysicalName + " deleted components from " + username + " [ID: " + User.UserID.ToString() + "]", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), "system");
+                    Logger.Report(LogType.Info, ServerPhysicalName + " deleted components from " + username + " [ID: " + User.UserID.ToString() + "]", SolsaVelLog.TagList(LogTag.Security), "system");
                 }
             }
             else //Remote Option
@@ -605,12 +606,12 @@ namespace FENROBEX.Security
                 try
                 {
                     FENROBEXServerProxy proxy = GetProxy();
-                    Logger.Report(LogType.COMPLETE, "Forwarded request for deleting components from " + username + " to server " + PrimarySecurityServerPhysicalName, SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), "system");
+                    Logger.Report(LogType.Info, "Forwarded request for deleting components from " + username + " to server " + PrimarySecurityServerPhysicalName, SolsaVelLog.TagList(LogTag.Security), "system");
                     proxy.DeleteUserComponents(userCredentials, componentsToRemove);
                 }
                 catch (NullReferenceException)
                 {
-                    Logger.Report(LogType.MINOR_ERROR, this.ServerPhysicalName + " failed to delete components from user " + username, SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), "system");
+                    Logger.Report(LogType.Error, this.ServerPhysicalName + " failed to delete components from user " + username, SolsaVelLog.TagList(LogTag.Security), "system");
                     throw new Exceptions.AuthenticatorNetworkException();
                 }
             }
@@ -632,7 +633,7 @@ namespace FENROBEX.Security
                     UserData User = _DAL.Security.GetUserData(username, password);
                     _DAL.Security.AddUserComponents(User, components);
                     if (User != null)
-                        Logger.Report(LogType.COMPLETE, this.ServerPhysicalName + " added new components to " + username + " [ID: " + User.UserID.ToString() + "]", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), "system");
+                        Logger.Report(LogType.Info, this.ServerPhysicalName + " added new components to " + username + " [ID: " + User.UserID.ToString() + "]", SolsaVelLog.TagList(LogTag.Security), "system");
                 }
             }
             else //Remote Option
@@ -641,12 +642,12 @@ namespace FENROBEX.Security
                 try
                 {
                     FENROBEXServerProxy proxy = GetProxy();
-                    Logger.Report(LogType.COMPLETE, "Forwarded request for adding components to " + username + " to server " + PrimarySecurityServerPhysicalName, SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), "system");
+                    Logger.Report(LogType.Info, "Forwarded request for adding components to " + username + " to server " + PrimarySecurityServerPhysicalName, SolsaVelLog.TagList(LogTag.Security), "system");
                     proxy.AddUserComponents(userCredentials, components);
                 }
                 catch (NullReferenceException)
                 {
-                    Logger.Report(LogType.MINOR_ERROR, this.ServerPhysicalName + " failed to add new components to user " + username, SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), "system");
+                    Logger.Report(LogType.Error, this.ServerPhysicalName + " failed to add new components to user " + username, SolsaVelLog.TagList(LogTag.Security), "system");
                     throw new Exceptions.AuthenticatorNetworkException();
                 }
             }
@@ -670,7 +671,7 @@ namespace FENROBEX.Security
                 try
                 {
                     _DAL.SecurityAddUserData(userData);
-                    Logger.Report(LogType.COMPLETE, this.ServerPhysicalName + " added new user " + userData.UserName + " [ID: " + userData.UserID.ToString() + "]", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), "system");
+                    Logger.Report(LogType.Info, this.ServerPhysicalName + " added new user " + userData.UserName + " [ID: " + userData.UserID.ToString() + "]", SolsaVelLog.TagList(LogTag.Security), "system");
                 }
                 catch(Server.DAL.DalComponents.Shared.Security.PasswordNotStrongEnoughException)
                 {
@@ -683,13 +684,13 @@ namespace FENROBEX.Security
                 try
                 {
                     FENROBEXServerProxy proxy = GetProxy();
-                    Logger.Report(LogType.COMPLETE, "Forwarded request for adding new user " + userData.UserName + " to server " + PrimarySecurityServerPhysicalName, SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), "system");
+                    Logger.Report(LogType.Info, "Forwarded request for adding new user " + userData.UserName + " to server " + PrimarySecurityServerPhysicalName, SolsaVelLog.TagList(LogTag.Security), "system");
 
                     proxy.AddUserData(userData);
                 }
                 catch (NullReferenceException)
                 {
-                    Logger.Report(LogType.MINOR_ERROR, this.ServerPhysicalName + " failed to add new user " + userData.UserName + " [ID: " + userData.UserID.ToString() + "]", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), "system");
+                    Logger.Report(LogType.Error, this.ServerPhysicalName + " failed to add new user " + userData.UserName + " [ID: " + userData.UserID.ToString() + "]", SolsaVelLog.TagList(LogTag.Security), "system");
                     throw new Exceptions.AuthenticatorNetworkException();
                 }
             }
@@ -706,7 +707,7 @@ namespace FENROBEX.Security
 
                     ClearActiveUserCache(ModifiedUserData);
 
-                    Logger.Report(LogType.COMPLETE, this.ServerPhysicalName + " modified data of user " + ModifiedUserData.UserName, SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), ModifierUserData.UserName);
+                    Logger.Report(LogType.Info, this.ServerPhysicalName + " modified data of user " + ModifiedUserData.UserName, SolsaVelLog.TagList(LogTag.Security), ModifierUserData.UserName);
 
                     return code;
                 }
@@ -722,13 +723,13 @@ namespace FENROBEX.Security
                 try
                 {
                     FENROBEXServerProxy proxy = GetProxy();
-                    Logger.Report(LogType.COMPLETE, "Forwarded request for modifying the data of user " + ModifiedUserData.UserName + " to server " + PrimarySecurityServerPhysicalName, SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), ModifierUserData.UserName);
+                    Logger.Report(LogType.Info, "Forwarded request for modifying the data of user " + ModifiedUserData.UserName + " to server " + PrimarySecurityServerPhysicalName, SolsaVelLog.TagList(LogTag.Security), ModifierUserData.UserName);
 
                     return proxy.ModifyUserData(ModifierUserData, ModifiedUserData);
                 }
                 catch (NullReferenceException)
                 {
-                    Logger.Report(LogType.MINOR_ERROR, this.ServerPhysicalName + " failed to modify the data of user " + ModifiedUserData.UserName, SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), ModifierUserData.UserName);
+                    Logger.Report(LogType.Error, this.ServerPhysicalName + " failed to modify the data of user " + ModifiedUserData.UserName, SolsaVelLog.TagList(LogTag.Security), ModifierUserData.UserName);
                     throw new Exceptions.AuthenticatorNetworkException();
                 }
             }
@@ -761,7 +762,7 @@ namespace FENROBEX.Security
                 }
 
                 _DAL.Security.VoidUser(userID);
-                Logger.Report(LogType.COMPLETE, this.ServerPhysicalName + " deleted user " + username + " [ID: " + userID.ToString() + "]", SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), "system");
+                Logger.Report(LogType.Info, this.ServerPhysicalName + " deleted user " + username + " [ID: " + userID.ToString() + "]", SolsaVelLog.TagList(LogTag.Security), "system");
 
                 ClearActiveUserCache(userID);
             }
@@ -771,12 +772,12 @@ namespace FENROBEX.Security
                 try
                 {
                     FENROBEXServerProxy proxy = GetProxy();
-                    Logger.Report(LogType.COMPLETE, "Forwarded request for deleting user " + username + " to server " + PrimarySecurityServerPhysicalName, SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), "system");
+                    Logger.Report(LogType.Info, "Forwarded request for deleting user " + username + " to server " + PrimarySecurityServerPhysicalName, SolsaVelLog.TagList(LogTag.Security), "system");
                     proxy.VoidUser(userCredentials, userID);
                 }
                 catch (NullReferenceException)
                 {
-                    Logger.Report(LogType.MINOR_ERROR, this.ServerPhysicalName + " failed to delete user " + username, SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), "system");
+                    Logger.Report(LogType.Error, this.ServerPhysicalName + " failed to delete user " + username, SolsaVelLog.TagList(LogTag.Security), "system");
                     throw new Exceptions.AuthenticatorNetworkException();
                 }
             }
@@ -787,19 +788,19 @@ namespace FENROBEX.Security
             if (IsActiveSecurityServer)
             {
                 _DAL.Security.AddUserGroup(userGroupName, userGroupDesc);
-                Logger.Report(LogType.COMPLETE, this.ServerPhysicalName + " added new UserGroup, " + userGroupName, new List<LogTag>() { LogTag.USER_MANAGEMENT }, "system");
+                Logger.Report(LogType.Info, this.ServerPhysicalName + " added new UserGroup, " + userGroupName, new List<LogTag>() { LogTag.Security }, "system");
             }
             else //Remote Option
             {
                 try
                 {
                     FENROBEXServerProxy proxy = GetProxy();
-                    Logger.Report(LogType.COMPLETE, "Forwarded request for adding UserGroup " + userGroupName + " to server " + PrimarySecurityServerPhysicalName, SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), "system");
+                    Logger.Report(LogType.Info, "Forwarded request for adding UserGroup " + userGroupName + " to server " + PrimarySecurityServerPhysicalName, SolsaVelLog.TagList(LogTag.Security), "system");
                     proxy.AddUserGroup(userGroupName, userGroupDesc);
                 }
                 catch (NullReferenceException)
                 {
-                    Logger.Report(LogType.MINOR_ERROR, this.ServerPhysicalName + " failed to add new UserGroup due to network error.", new List<LogTag>() { LogTag.USER_MANAGEMENT }, "system");
+                    Logger.Report(LogType.Error, this.ServerPhysicalName + " failed to add new UserGroup due to network error.", new List<LogTag>() { LogTag.Security }, "system");
                     throw new Exceptions.AuthenticatorNetworkException();
                 }
             }
@@ -820,19 +821,19 @@ namespace FENROBEX.Security
             if (IsActiveSecurityServer)
             {
                 _DAL.Security.AddAction(actionsIDs, groupID);
-                Logger.Report(LogType.COMPLETE, this.ServerPhysicalName + " added actions to group #" + groupID.ToString(), new List<LogTag>() { LogTag.USER_MANAGEMENT }, "system");
+                Logger.Report(LogType.Info, this.ServerPhysicalName + " added actions to group #" + groupID.ToString(), new List<LogTag>() { LogTag.Security }, "system");
             }
             else //Remote Option
             {
                 try
                 {
                     FENROBEXServerProxy proxy = GetProxy();
-                    Logger.Report(LogType.COMPLETE, "Forwarded request for adding new actions to group " + groupID.ToString() + " to server " + PrimarySecurityServerPhysicalName, SolsaVelLog.TagList(LogTag.USER_MANAGEMENT), "system");
+                    Logger.Report(LogType.Info, "Forwarded request for adding new actions to group " + groupID.ToString() + " to server " + PrimarySecurityServerPhysicalName, SolsaVelLog.TagList(LogTag.Security), "system");
                     proxy.AddAction(actionsIDs, groupID);
                 }
                 catch (NullReferenceException)
                 {
-                    Logger.Report(LogType.MINOR_ERROR, this.ServerPhysicalName + " failed to add new actions to group #" + groupID.ToString() + " due to network error.", new List<LogTag>() { LogTag.USER_MANAGEMENT }, "system");
+                    Logger.Report(LogType.Error, this.ServerPhysicalName + " failed to add new actions to group #" + groupID.ToString() + " due to network error.", new List<LogTag>() { LogTag.Security }, "system");
                     throw new Exceptions.AuthenticatorNetworkException();
                 }
             }
@@ -854,7 +855,7 @@ namespace FENROBEX.Security
             {
                 _ActiveUsersCache.Clear();
                 _ActiveUsersLoadTime.Clear();
-                Logger.Report(LogType.LOCAL_EVENT, this.ServerPhysicalName + " clearing local cache.", new List<LogTag>() { LogTag.USER_MANAGEMENT }, "system");
+                Logger.Report(LogType.Info, this.ServerPhysicalName + " clearing local cache.", new List<LogTag>() { LogTag.Security }, "system");
             }
         }
         private void ClearActiveUserCache(UserData user)
@@ -871,7 +872,7 @@ namespace FENROBEX.Security
                 {
                     _ActiveUsersLoadTime.Remove(user.UserID);
                 }
-                Logger.Report(LogType.LOCAL_EVENT, "Clearing user " + user.UserName + ", from local cache.", new List<LogTag>() { LogTag.USER_MANAGEMENT }, "system");
+                Logger.Report(LogType.Info, "Clearing user " + user.UserName + ", from local cache.", new List<LogTag>() { LogTag.Security }, "system");
             }
         }
         private void ClearActiveUserCache(int userID)
@@ -886,7 +887,7 @@ namespace FENROBEX.Security
                 {
                     _ActiveUsersLoadTime.Remove(userID);
                 }
-                Logger.Report(LogType.LOCAL_EVENT, "Clearing user with userID " + userID + ", from local cache.", new List<LogTag>() { LogTag.USER_MANAGEMENT }, "system");
+                Logger.Report(LogType.Info, "Clearing user with userID " + userID + ", from local cache.", new List<LogTag>() { LogTag.Security }, "system");
             }
         }
         public bool IsLoginRequired(int userID)
@@ -924,17 +925,17 @@ namespace FENROBEX.Security
         public void SetAsActiveSecurityServer(bool isActive, Uri serverURL)
         {
             _DAL.Configuration.SetConfiguration(
-                ConfigParams.SECURITY_ACTIVE_SECURITY_SERVICE, isActive);
+                ConfigParams.SECURITY_IS_PRIMARY_SECURITY_SERVER, isActive);
             if (serverURL != null)
             {
                 _DAL.Configuration.SetConfiguration(
-                    ConfigParams.SECURITY_PRIMARY_SECURITY_SERVICE_URL, serverURL);
+                    ConfigParams.SECURITY_PRIMARY_SECURITY_SERVER_URL, serverURL);
             }
             else if (serverURL == null || isActive == true)
             {
                 //this should be disabled when not needed or when it is the active security server
                 _DAL.Configuration.DeleteConfiguration(
-                    ConfigParams.SECURITY_PRIMARY_SECURITY_SERVICE_URL);
+                    ConfigParams.SECURITY_PRIMARY_SECURITY_SERVER_URL);
             }
         }
 
@@ -946,14 +947,14 @@ namespace FENROBEX.Security
                 {
                     TreeNode<ISolsaVelBase> myNode = _ComponentsTree.Root;
                     SolsaVelStatus myStatus = myNode.Value.GetStatus();
-                    return myStatus == SolsaVelStatus.STARTED;
+                    return myStatus == SolsaVelStatus.Running;
                 }
                 else
                 {
                     try
                     {
                         FENROBEXServerProxy proxy = GetProxy();
-                        return proxy.GetStatus() == SolsaVelStatus.STARTED;
+                        return proxy.GetStatus() == SolsaVelStatus.Running;
                     }
                     catch
                     {
@@ -986,13 +987,13 @@ namespace FENROBEX.Security
                 {
                     if (IsActiveSecurityServer)
                     {
-                        _DAL.Configuration.SetConfiguration<string>(ConfigParams.SECURITY_PRIMARY_SERVER_PHYSICAL_NAME, ServerPhysicalName);
+                        _DAL.Configuration.SetConfiguration<string>(ConfigParams.SECURITY_PRIMARY_SECURITY_SERVER_PHYSICALNAME, ServerPhysicalName);
                     }
                     else
                     {
                         FENROBEXServerProxy proxy = GetProxy();
                         string realPhysicalName = proxy.GetPhysicalName();
-                        _DAL.Configuration.SetConfiguration<string>(ConfigParams.SECURITY_PRIMARY_SERVER_PHYSICAL_NAME, realPhysicalName);
+                        _DAL.Configuration.SetConfiguration<string>(ConfigParams.SECURITY_PRIMARY_SECURITY_SERVER_PHYSICALNAME, realPhysicalName);
                     }
                 }
                 #endregion
@@ -1075,7 +1076,7 @@ namespace FENROBEX.Security
         {
             if (this.PrimarySecurityServerURL != null)
             {
-                return new FENROBEXServerProxy(this.PrimarySecurityServerURL, FENROBEXProxyFactory.Bindings.WSHTTPBinding, Server.Common.Security.SecurityMode.None, false);
+                return new FENROBEXServerProxy(this.PrimarySecurityServerURL, FENROBEXProxyFactory.Bindings.Https, Server.Common.Security.SecurityMode.Low, false);
             }
             throw new NullReferenceException();
         }
@@ -1099,25 +1100,25 @@ namespace FENROBEX.Security
         {
             get
             {
-                return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.SECURITY_ACTIVE_SECURITY_SERVICE);
+                return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.SECURITY_IS_PRIMARY_SECURITY_SERVER);
             }
         }
         public bool IsSecurityActivated
         {
             get
             {
-                return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.SECURITY_IS_SECURITY_ACTIVATED);
+                return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.SECURITY_IS_SECURITY_ENABLED);
             }
             set
             {
-                _DAL.Configuration.SetConfiguration(ConfigParams.SECURITY_IS_SECURITY_ACTIVATED, value);
+                _DAL.Configuration.SetConfiguration(ConfigParams.SECURITY_IS_SECURITY_ENABLED, value);
             }
         }
         public Uri PrimarySecurityServerURL
         {
             get
             {
-                string uri = _DAL.Configuration.GetConfiguration<string>(ConfigParams.SECURITY_PRIMARY_SECURITY_SERVICE_URL);
+                string uri = _DAL.Configuration.GetConfiguration<string>(ConfigParams.SECURITY_PRIMARY_SECURITY_SERVER_URL);
                 if (!string.IsNullOrEmpty(uri))
                     return new Uri(uri);
                 return null;
@@ -1155,7 +1156,7 @@ namespace FENROBEX.Security
                     else
                     {
                         //load from database
-                        string realPhysicalName = _DAL.Configuration.GetConfiguration<string>(ConfigParams.SECURITY_PRIMARY_SERVER_PHYSICAL_NAME);
+                        string realPhysicalName = _DAL.Configuration.GetConfiguration<string>(ConfigParams.SECURITY_PRIMARY_SECURITY_SERVER_PHYSICALNAME);
 
                         if (string.IsNullOrEmpty(realPhysicalName))
                         {
@@ -1164,7 +1165,7 @@ namespace FENROBEX.Security
                             {
                                 FENROBEXServerProxy proxy = GetProxy();
                                 realPhysicalName = proxy.GetPhysicalName();
-                                _DAL.Configuration.SetConfiguration<string>(ConfigParams.SECURITY_PRIMARY_SERVER_PHYSICAL_NAME, realPhysicalName);
+                                _DAL.Configuration.SetConfiguration<string>(ConfigParams.SECURITY_PRIMARY_SECURITY_SERVER_PHYSICALNAME, realPhysicalName);
                             }
                             catch { }
                         }

@@ -14,6 +14,7 @@ using FENROBEX.Logger;
 using FENROBEX.Server.Common.Data.Event;
 using FENROBEX.Server.Common.Data.FromStorage;
 using FENROBEX.Node.Common.Data.FromStorage;
+using EventType = FENROBEX.Server.Common.Data.Event.EventType;
 
 namespace FENROBEX.PQZIPExporter
 {
@@ -148,7 +149,7 @@ namespace FENROBEX.PQZIPExporter
                 // Export the pqzip file - the actual start and end times (out vars) are not needed here.
                 DateTime ActualExportedStartTime;
                 DateTime ActualExportedEndTime;
-                bool result = Export( parameters, events, start, end, outputFile, true, true, Server.Common.Node.PQZIPExporter.DataTimeOption.Absolute, out ActualExportedStartTime, out ActualExportedEndTime );
+                bool result = Export( parameters, events, start, end, outputFile, true, true, Server.Common.Node.PQZIPExporter.DataTimeOption.DataOverlapsTimeRange, out ActualExportedStartTime, out ActualExportedEndTime );
                 // Correct the file's extension name.
                 if (result == true)
                 {
@@ -171,9 +172,9 @@ namespace FENROBEX.PQZIPExporter
             {                
                 DateTime actualExportedStartTime;
                 DateTime actualExportedEndTime;
-                // Convenience overload: writes the header and default info record with absolute
-                // (raw) times and discards the actual range.
-                return this.Export( parameters, events, start, end, outputSream, true, true, Server.Common.Node.PQZIPExporter.DataTimeOption.Absolute, out actualExportedStartTime, out actualExportedEndTime );
+                // Convenience overload: writes the header and default info record, takes the data
+                // overlapping the time range and discards the actual range.
+                return this.Export( parameters, events, start, end, outputSream, true, true, Server.Common.Node.PQZIPExporter.DataTimeOption.DataOverlapsTimeRange, out actualExportedStartTime, out actualExportedEndTime );
             }
             /// <summary>
             /// Export data to PQZIP format
@@ -214,22 +215,22 @@ namespace FENROBEX.PQZIPExporter
                 // so both always use the same mode.
                 switch (DataTimeOption)
                 {
-                    case Server.Common.Node.PQZIPExporter.DataTimeOption.Absolute:
+                    case Server.Common.Node.PQZIPExporter.DataTimeOption.DataOverlapsTimeRange:
                     {
-                        eventDataTimeOption = EventTimeOption.Raw;
-                        binaryDataTimeOption = BinaryTimeOption.Raw;
+                        eventDataTimeOption = EventTimeOption.EventOverlapsTimeRange;
+                        binaryDataTimeOption = BinaryTimeOption.BinaryOverlapsTimeRange;
                     } break;
 
-                    case Server.Common.Node.PQZIPExporter.DataTimeOption.Continous:
+                    case Server.Common.Node.PQZIPExporter.DataTimeOption.DataStartsInTimeRange:
                     {
-                        eventDataTimeOption = EventTimeOption.Continous;
-                        binaryDataTimeOption = BinaryTimeOption.Continous;
+                        eventDataTimeOption = EventTimeOption.EventStartsInTimeRange;
+                        binaryDataTimeOption = BinaryTimeOption.BinaryStartsInTimeRange;
                     } break;
 
-                    case Server.Common.Node.PQZIPExporter.DataTimeOption.Normalized:
+                    case Server.Common.Node.PQZIPExporter.DataTimeOption.DataEndsInTimeRange:
                     {
-                        eventDataTimeOption = EventTimeOption.Normalized;
-                        binaryDataTimeOption = BinaryTimeOption.Normalized;
+                        eventDataTimeOption = EventTimeOption.EventEndsInTimeRange;
+                        binaryDataTimeOption = BinaryTimeOption.BinaryEndsInTimeRange;
                     } break;
 
                     default:
@@ -252,9 +253,9 @@ namespace FENROBEX.PQZIPExporter
                 if (start > end)
                 {
                     msg = "PQZIP Exporter - Start time cannot be greater than end time";
-                    _Logger.Report( LogType.FAILURE,
+                    _Logger.Report( LogType.Error,
                                 msg,
-                                SolsaVelLog.TagList( LogTag.Validation ),
+                                SolsaVelLog.TagList( LogTag.Request ),
                                 "system" );
 
                     throw new System.IO.InvalidDataException(msg);
@@ -265,9 +266,9 @@ namespace FENROBEX.PQZIPExporter
                 if (end.Ticks-start.Ticks == 0)
                 {
                     msg = "PQZIP Exporter - Cannot export a time range that has no time span.";
-                    _Logger.Report( LogType.FAILURE,
+                    _Logger.Report( LogType.Error,
                                 msg,
-                                SolsaVelLog.TagList( LogTag.Validation ),
+                                SolsaVelLog.TagList( LogTag.Request ),
                                 "system" );
 
                     throw new System.IO.InvalidDataException(msg);
@@ -281,18 +282,18 @@ namespace FENROBEX.PQZIPExporter
                 }
 
                 List<BinaryParameter> listParams = parameters;
-                // TimePrecision is always requested, even when the caller did not ask for it. The
-                // caller's list is changed in place, so it will contain TimePrecision after the
+                // DSPTimer is always requested, even when the caller did not ask for it. The
+                // caller's list is changed in place, so it will contain DSPTimer after the
                 // call.
-                if( !listParams.Contains(BinaryParameter.TimePrecision) )
-                    listParams.Add(BinaryParameter.TimePrecision);
+                if( !listParams.Contains(BinaryParameter.DSPTimer) )
+                    listParams.Add(BinaryParameter.DSPTimer);
 
 
 
                 #region Fill request's arguments
 
-                if (events.Contains(EventType.PowerQuality) ||
-                    events.Contains(EventType.Disturbance) )
+                if (events.Contains(EventType.G4K_PQ) ||
+                    events.Contains(EventType.G4K_SYSTEM) )
                 {
                     shouldGetEvents = true;
                     eventRequestCriteria = new EventRequest();
@@ -304,11 +305,11 @@ namespace FENROBEX.PQZIPExporter
                     // Event codes are requested as two contiguous enum ranges, with both ends
                     // included; this relies on the enum values being in order between each pair of
                     // bounds.
-                    for (int i = (int)EventCode.Start_RecordingSession; i <= (int)EventCode.Transient_V_Peak_C_Harmonics; i++)
+                    for (int i = (int)EventCode.G4K_STARTUP; i <= (int)EventCode.G4K_PQ_299; i++)
                     {
                         eventCodes.Add( (EventCode)i );
                     }
-                    for (int i = (int)EventCode.RawData_Stopped; i <= (int)EventCode.External_Digital_Signals; i++)
+                    for (int i = (int)EventCode.G4K_INIT_300; i <= (int)EventCode.G4K_DEBUG_450; i++)
                     {
                         eventCodes.Add((EventCode)i);
                     }
@@ -316,7 +317,7 @@ namespace FENROBEX.PQZIPExporter
 
                 }
 
-                if (events.Contains(EventType.Energy))
+                if (events.Contains(EventType.MeteringEnergy))
                 {
                     shouldGetEnergy = true;
                     energyRequest = new EnergyRequest();
@@ -330,7 +331,7 @@ namespace FENROBEX.PQZIPExporter
                     energyRequest.Get_kw_out = true;
                 }
 
-                if (events.Contains(EventType.Flickering))
+                if (events.Contains(EventType.MeteringFlickering))
                 {
                     shouldGetFlickering = true;
                     flickeringRequest = new FlickeringRequest();
@@ -339,16 +340,16 @@ namespace FENROBEX.PQZIPExporter
                     flickeringRequest.EventTimeOption = eventDataTimeOption;
                     flickeringRequest.FlickeringType = FlickeringType.PST;
                     List<CodesPhase> phases = new List<CodesPhase>();
-                    phases.Add( CodesPhase.A );
-                    phases.Add( CodesPhase.B );
-                    phases.Add( CodesPhase.C );
-                    phases.Add( CodesPhase.AB );
-                    phases.Add( CodesPhase.BC );
-                    phases.Add( CodesPhase.CA );
+                    phases.Add( CodesPhase.L1 );
+                    phases.Add( CodesPhase.L2 );
+                    phases.Add( CodesPhase.L3 );
+                    phases.Add( CodesPhase.L12 );
+                    phases.Add( CodesPhase.L23 );
+                    phases.Add( CodesPhase.L31 );
                     flickeringRequest.Phases = phases.ToArray();
                 }
 
-                if (events.Contains(EventType.Temperature))
+                if (events.Contains(EventType.MeteringTemperature))
                 {
                     shouldGetTemperature = true;
                     temperatureRequest = new TemperatureRequest();
@@ -359,14 +360,14 @@ namespace FENROBEX.PQZIPExporter
                     temperatureRequest.PSUTemperature = true;
                 }
 
-                if (events.Contains(EventType.Compliance))
+                if (events.Contains(EventType.MeteringCompliance))
                 {
                     shouldGetCompliance = true;
                     complianceRequest = new ComplianceRequest();
                     complianceRequest.StartTime = start;
                     complianceRequest.EndTime = end;
                     complianceRequest.EventTimeOption = eventDataTimeOption;
-                    complianceRequest.Standard = CodeComplianceStandard.Any;
+                    complianceRequest.Standard = CodeComplianceStandard.Ignore;
                 }
 
                 #endregion
@@ -387,45 +388,45 @@ namespace FENROBEX.PQZIPExporter
                         if (shouldGetEvents)
                         {
                             Events = _NodeDal.Events.GetEvents( eventRequestCriteria );
-                            _Logger.Report( LogType.SUCCESS,
+                            _Logger.Report( LogType.Info,
                                     "PQZIP Exporter - Received " + Events.Count + " event records.",
-                                    SolsaVelLog.TagList( LogTag.DAL ),
+                                    SolsaVelLog.TagList( LogTag.Database ),
                                     "system" );
                         }
 
                         if (shouldGetEnergy)
                         {
                             Energies = _NodeDal.Energy.GetEnergy(energyRequest);
-                            _Logger.Report( LogType.SUCCESS,
+                            _Logger.Report( LogType.Info,
                                     "PQZIP Exporter - Received energy records.",
-                                    SolsaVelLog.TagList( LogTag.DAL ),
+                                    SolsaVelLog.TagList( LogTag.Database ),
                                     "system" );
                         }
 
                         if (shouldGetFlickering)
                         {
                             FlickeringsPST = _NodeDal.Flickering.GetFlickering(flickeringRequest);
-                            _Logger.Report( LogType.SUCCESS,
+                            _Logger.Report( LogType.Info,
                                     "PQZIP Exporter - Received flickering PST records.",
-                                    SolsaVelLog.TagList( LogTag.DAL ),
+                                    SolsaVelLog.TagList( LogTag.Database ),
                                     "system" );
                         }
 
                         if (shouldGetTemperature)
                         {
                             Temperatures = _NodeDal.Temperature.GetTemperature(temperatureRequest);
-                            _Logger.Report( LogType.SUCCESS,
+                            _Logger.Report( LogType.Info,
                                     "PQZIP Exporter - Received temperature records.",
-                                    SolsaVelLog.TagList( LogTag.DAL ),
+                                    SolsaVelLog.TagList( LogTag.Database ),
                                     "system" );
                         }
 
                         if (shouldGetCompliance)
                         {
                             Compliances = _NodeDal.Compliance.GetCompliance(complianceRequest);
-                            _Logger.Report( LogType.SUCCESS,
+                            _Logger.Report( LogType.Info,
                                     "PQZIP Exporter - Received compliance records.",
-                                    SolsaVelLog.TagList( LogTag.DAL ),
+                                    SolsaVelLog.TagList( LogTag.Database ),
                                     "system" );
                         }
 
@@ -435,7 +436,7 @@ namespace FENROBEX.PQZIPExporter
                         #region Get binary data
 
                         // Binaries are always fetched, even when only events were asked for;
-                        // listParams holds at least TimePrecision.
+                        // listParams holds at least DSPTimer.
                         binaries = GetBinaries(start, end, listParams, binaryDataTimeOption);
                         // Null here means a request was never made for that kind, not that it came
                         // back empty. Because GetBinaries always returns a list, this test does
@@ -456,9 +457,9 @@ namespace FENROBEX.PQZIPExporter
 
 
                 #endregion
-                        _Logger.Report( LogType.SUCCESS,
+                        _Logger.Report( LogType.Info,
                                     "PQZIP Exporter - Received " + binaries.Count + " binary records.",
-                                    SolsaVelLog.TagList( LogTag.DAL ),
+                                    SolsaVelLog.TagList( LogTag.Database ),
                                     "system" );
 
                         // binaries is only known non-null here because GetBinaries always returns
@@ -498,9 +499,9 @@ namespace FENROBEX.PQZIPExporter
                         _PQZIPWriter.GlobalEndTime = Math.Max(_PQZIPWriter.GlobalEndTime, actualExportedEndTime.Ticks);
 
                         operationSucceeded = true;
-                        _Logger.Report( LogType.SUCCESS,
+                        _Logger.Report( LogType.Info,
                                     "PQZIP Exporter - Export finished successfully!",
-                                    SolsaVelLog.TagList( LogTag.Export ),
+                                    SolsaVelLog.TagList( LogTag.Task ),
                                     "system" );
                         
 
@@ -510,9 +511,9 @@ namespace FENROBEX.PQZIPExporter
                     catch (Exception e)
                     {
                         operationSucceeded = false;
-                        _Logger.Report( LogType.EXCEPTION,
+                        _Logger.Report( LogType.Error,
                                     "PQZIP Exporter - Unknown exception occurred",
-                                    SolsaVelLog.TagList( LogTag.Export ),
+                                    SolsaVelLog.TagList( LogTag.Task ),
                                     e,
                                     "system" );
 
@@ -539,9 +540,9 @@ namespace FENROBEX.PQZIPExporter
 
                 _PQZIPWriter.Write(currentRecord);
 
-                _Logger.Report( LogType.SUCCESS,
+                _Logger.Report( LogType.Info,
                                         "PQZIP Exporter - Compression Quality: " + _PQZIPWriter.CompressionQuality.ToString("F2") + "%",
-                                        SolsaVelLog.TagList( LogTag.Export ),
+                                        SolsaVelLog.TagList( LogTag.Task ),
                                         "system" );
 
                 counter++;
@@ -584,9 +585,9 @@ namespace FENROBEX.PQZIPExporter
                             _PQZIPWriter.Write(Event);
                         }
 
-                        _Logger.Report( LogType.SUCCESS,
+                        _Logger.Report( LogType.Info,
                                         "PQZIP Exporter - Finished writing event #" + i + " / " + events.Count,
-                                        SolsaVelLog.TagList( LogTag.Export ),
+                                        SolsaVelLog.TagList( LogTag.Task ),
                                         "system" );
                     }
                 }
@@ -603,9 +604,9 @@ namespace FENROBEX.PQZIPExporter
 
                             _PQZIPWriter.Write(energyRecord);
 
-                            _Logger.Report( LogType.SUCCESS,
+                            _Logger.Report( LogType.Info,
                                         "PQZIP Exporter - Finished writing energy event #" + i + " / " + energies.StartTime.Count,
-                                        SolsaVelLog.TagList( LogTag.Export ),
+                                        SolsaVelLog.TagList( LogTag.Task ),
                                         "system" );
                         }
                     }
@@ -620,9 +621,9 @@ namespace FENROBEX.PQZIPExporter
 
                             _PQZIPWriter.Write(flickeringPSTRecord);
 
-                            _Logger.Report( LogType.SUCCESS,
+                            _Logger.Report( LogType.Info,
                                         "PQZIP Exporter - Finished writing flickering PST event #" + i + " / " + flickeringPST.Time.Count,
-                                        SolsaVelLog.TagList( LogTag.Export ),
+                                        SolsaVelLog.TagList( LogTag.Task ),
                                         "system" );
                         }
                     }
@@ -637,9 +638,9 @@ namespace FENROBEX.PQZIPExporter
 
                             _PQZIPWriter.Write(temperatureRecord);
 
-                            _Logger.Report( LogType.SUCCESS,
+                            _Logger.Report( LogType.Info,
                                         "PQZIP Exporter - Finished writing temperature event #" + i + " / " + temperatures.Time.Count,
-                                        SolsaVelLog.TagList( LogTag.Export ),
+                                        SolsaVelLog.TagList( LogTag.Task ),
                                         "system" );
                         }
                     }
@@ -654,9 +655,9 @@ namespace FENROBEX.PQZIPExporter
 
                             _PQZIPWriter.Write(complianceRecord);
 
-                            _Logger.Report( LogType.SUCCESS,
+                            _Logger.Report( LogType.Info,
                                         "PQZIP Exporter - Finished writing compliance event #" + i + " / " + compliances.EndTime.Count,
-                                        SolsaVelLog.TagList( LogTag.Export ),
+                                        SolsaVelLog.TagList( LogTag.Task ),
                                         "system" );
                         }
                     }
@@ -727,7 +728,7 @@ namespace FENROBEX.PQZIPExporter
 
                     InfoRecord PQZIPInfo = new InfoRecord( ia );
                     // The info record is marked as uncompressed.
-                    PQZIPInfo.ComporessionType = FENROBEX.Node.Common.Data.Enums.CompressionType.NONE;
+                    PQZIPInfo.ComporessionType = FENROBEX.Node.Common.Data.Enums.CompressionType.Uncompressed;
 
                     DataRecord row = new DataRecord( FENROBEXBinary.StartTime.Ticks, FENROBEXBinary.EndTime.Ticks, PQZIPInfo );
                     foreach( KeyValuePair<BinaryParameter, BinarySignal> bs in FENROBEXBinary.BinaryData )

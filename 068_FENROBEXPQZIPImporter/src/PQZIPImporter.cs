@@ -1,6 +1,7 @@
 using FENROBEX.Node.Common.Data;
 using FENROBEX.Node.Common.Data.ToStorage;
 using FENROBEX.PQZIP.Exceptions;
+using FENROBEX.PQZIP;
 using FENROBEX.PQZIP.Records;
 using FENROBEX.PQZIP.Records.EventRecords;
 using FENROBEX.Server.Common.Data;
@@ -502,8 +503,8 @@ namespace FENROBEX.PQZIPImporter
 
                         flickeringRecord.EndTime = ((FlickerTempEventRecord)record).EndTime;
                         // The combined record carries no flicker type of its own, so the type is
-                        // fixed to EN50160.
-                        flickeringRecord.Type = FlickeringType.EN50160;
+                        // fixed to PST (EN50160 in an older enum), the 10-minute flicker of PQZIP files.
+                        flickeringRecord.Type = FlickeringType.PST;
 
                         var tempRecord = new FENROBEX.Node.Common.Data.ToStorage.TemperatureRecord();
 

@@ -146,7 +146,7 @@ namespace FENROBEX.Server.Common.RequestManager
                 }
 
                 // Concurrently evaluate the request for each logical subcomponent.
-                Parallel.ForEach(
+                System.Threading.Tasks.Parallel.ForEach(
                     EvaluationContexts,
                     (RequestEvaluationContext EvaluationContext) =>
                     {

@@ -14,7 +14,6 @@ using FENROBEX.Server.Common.RequestResponse.Common;
 using FENROBEX.Server.Common.RequestResponse.Site;
 using FENROBEX.Server.Common.RequestResponse.FENROBEXRequestGroup;
 using FENROBEX.Server.Common.RequestResponse.FENROBEXResponseGroup;
-using FENROBEX.Server.Common.CmdBroker;
 using FENROBEX.Server.Common.Data.EventTemplates;
 using FENROBEX.Server.Common.Data.Event;
 using FENROBEX.Server.Common.Exceptions;
@@ -292,15 +291,15 @@ namespace FENROBEX.SolsaVel
                     // These jobs were triggered before... no need to recalculate
                     foreach (EventTriggeredJob triggeredJob in TriggeredJobs)
                     {
-                        if (triggeredJob.Status == EventTriggeredJobStatus.CompletedFiring ||
-                            triggeredJob.Status == EventTriggeredJobStatus.StoppedFiring ||
-                            triggeredJob.Status == EventTriggeredJobStatus.ExecutionInProgress)
+                        if (triggeredJob.Status == EventTriggeredJobStatus.WaitingToStart ||
+                            triggeredJob.Status == EventTriggeredJobStatus.WaitingToRefire ||
+                            triggeredJob.Status == EventTriggeredJobStatus.Working)
                         {
 
-                            // A job left in ExecutionInProgress was running when that earlier pass
+                            // A job left in Working was running when that earlier pass
                             // stopped, so it is marked as recovering and CreateJobExecutionContext
                             // skips it if it is still in the executing set.
-                            bool jobIsRecovering = (triggeredJob.Status == EventTriggeredJobStatus.ExecutionInProgress);
+                            bool jobIsRecovering = (triggeredJob.Status == EventTriggeredJobStatus.Working);
                             
                             // the job should be fired
                             // get the trigger associated with it
@@ -327,7 +326,7 @@ namespace FENROBEX.SolsaVel
                                                                                       TriggeredTemplates);
                                 EventInfo.Event = evt;
 
-                                JobExecutionContext context = CreateJobExecutionContext(Trigger, EventInfo, jobIsRecovering, JobStatus: EventTriggeredJobStatus.JobNotInitiated);
+                                JobExecutionContext context = CreateJobExecutionContext(Trigger, EventInfo, jobIsRecovering, JobStatus: EventTriggeredJobStatus.Recovering);
 
                                 JobsToHandle.Add(context);
                             }
@@ -383,16 +382,16 @@ namespace FENROBEX.SolsaVel
                             List<EventTemplate> Templates = new List<EventTemplate>();
                             foreach (EventTemplate template in templates)
                             {
-                                // A template set to Zero keeps only events with zero duration,
-                                // NonZero keeps only events with a duration, and Ignore keeps
+                                // A template set to ZeroDuration keeps only events with zero duration,
+                                // NonZeroDuration keeps only events with a duration, and ZeroDuraionAndNonZeroDuration keeps
                                 // every event; a template with any other value is dropped.
-                                if (template.EventDurationLimit != EventDurationLimitation.Ignore)
+                                if (template.EventDurationLimit != EventDurationLimitation.ZeroDuraionAndNonZeroDuration)
                                 {
                                     //ignore all templates that duration bound didn't match the current event duration
-                                    if (template.EventDurationLimit == EventDurationLimitation.Zero &&
+                                    if (template.EventDurationLimit == EventDurationLimitation.ZeroDuration &&
                                         evt.Duration == TimeSpan.Zero)
                                         Templates.Add(template);
-                                    else if (template.EventDurationLimit == EventDurationLimitation.NonZero &&
+                                    else if (template.EventDurationLimit == EventDurationLimitation.NonZeroDuration &&
                                              evt.Duration != TimeSpan.Zero)
                                         Templates.Add(template);
                                 }
@@ -408,7 +407,7 @@ namespace FENROBEX.SolsaVel
 
                                 triggeredEventInfo.Event = evt;
 
-                                JobExecutionContext context = CreateJobExecutionContext(trigger, triggeredEventInfo, false, EventTriggeredJobStatus.CompletedFiring);
+                                JobExecutionContext context = CreateJobExecutionContext(trigger, triggeredEventInfo, false, EventTriggeredJobStatus.WaitingToStart);
 
                                 JobsToHandle.Add(context);
                             }
@@ -418,7 +417,7 @@ namespace FENROBEX.SolsaVel
                     //Add triggered jobs
                     if (JobsToHandle.Count > 0)
                     {
-                        // The matched jobs are saved as CompletedFiring before any of them runs,
+                        // The matched jobs are saved as WaitingToStart before any of them runs,
                         // so a restart finds them through the recovery branch above instead of
                         // matching the triggers again.
                         TriggeredJobs = new List<EventTriggeredJob>();
@@ -429,7 +428,7 @@ namespace FENROBEX.SolsaVel
                                                                           job.TriggeredEventInfo.EventID,
                                                                           job.TriggeredEventInfo.SourceComponentName,
                                                                           job.TriggeredEventInfo.Templates.ConvertAll(template => template.ID),
-                                                                          EventTriggeredJobStatus.CompletedFiring);
+                                                                          EventTriggeredJobStatus.WaitingToStart);
                             // Assign the needed information for the job over all the executions                                                 
                             Job.FiredTime = DateTime.UtcNow;
                             Job.Priority = job.Trigger.Priority;
@@ -553,7 +552,7 @@ namespace FENROBEX.SolsaVel
             
             // Prepare the operation request with one operation request
             SiteOperationRequest or = new SiteOperationRequest(Guid.Empty);
-            FENROBEX.Server.Common.RequestResponse.Common.OperationRequest<OperationRequestType>.Operation operation = new FENROBEX.Server.Common.RequestResponse.Common.OperationRequest<OperationRequestType>.Operation(OperationRequestType.GetJobDetails, ResultParams);
+            FENROBEX.Server.Common.RequestResponse.Common.OperationRequest<OperationRequestType>.Operation operation = new FENROBEX.Server.Common.RequestResponse.Common.OperationRequest<OperationRequestType>.Operation(OperationRequestType.Jobs_GetJobInfo, ResultParams);
             or.Operations.Add(operation);
 
             // Create a request group that contains this request
@@ -574,8 +573,8 @@ namespace FENROBEX.SolsaVel
             {
                 string message = string.Format("A server communication error occurred while trying to execute site {0} operation {1}.",
                                          _Parent.PhysicalName,
-                                         OperationRequestType.GetJobDetails);
-                _Logger.Report(LogType.ReportError, message, "system");
+                                         OperationRequestType.Jobs_GetJobInfo);
+                _Logger.Report(LogType.Error, message, "system");
 
                 return null;
             }
@@ -583,8 +582,8 @@ namespace FENROBEX.SolsaVel
             {
                 string message = string.Format("A server error occurred while trying to execute site {0} operation {1}.",
                                          _Parent.PhysicalName,
-                                         OperationRequestType.GetJobDetails);
-                _Logger.Report(LogType.ReportError, message, "system");
+                                         OperationRequestType.Jobs_GetJobInfo);
+                _Logger.Report(LogType.Error, message, "system");
 
                 throw;
             }
@@ -601,7 +600,7 @@ namespace FENROBEX.SolsaVel
             else
             {
                 response = new SiteOperationResponse();
-                response.OperationsResults.Add(new FENROBEX.Server.Common.RequestResponse.Common.OperationResponse<OperationRequestType>.Operation(OperationRequestType.GetJobDetails, "Error"));
+                response.OperationsResults.Add(new FENROBEX.Server.Common.RequestResponse.Common.OperationResponse<OperationRequestType>.Operation(OperationRequestType.Jobs_GetJobInfo, "Error"));
             }
 
             if (response == null)
@@ -647,12 +646,12 @@ namespace FENROBEX.SolsaVel
 
                     //Create the job instance event - job started
                     int JobInstanceID;
-                    // The JobStarted event is written first because its generated ID links the
-                    // JobEnded event written after the run ends.
+                    // The JOB_START event is written first because its generated ID links the
+                    // JOB_END event written after the run ends.
                     _DAL.Events.AddJobEvent(start,
                                             ctx.JobDetails.JobName,
                                             ctx.JobDetails.Description,
-                                            EventCode.JobStarted,
+                                            EventCode.JOB_START,
                                             null,
                                             JobInstanceID: out JobInstanceID);
                     
@@ -666,7 +665,7 @@ namespace FENROBEX.SolsaVel
 
                         //change jobs statuses to in progress
                         // change the trigger status to store it as executing job
-                        ChangeTriggeredJobStatus(ctx, EventTriggeredJobStatus.ExecutionInProgress);
+                        ChangeTriggeredJobStatus(ctx, EventTriggeredJobStatus.Working);
 
                         // configure the job
                         job.Configure(ctx);
@@ -674,7 +673,7 @@ namespace FENROBEX.SolsaVel
                         job.Execute();
 
                         //change job status to completed execution
-                        ChangeTriggeredJobStatus(ctx, EventTriggeredJobStatus.CompletedExecution);
+                        ChangeTriggeredJobStatus(ctx, EventTriggeredJobStatus.Finished);
 
                         Dictionary<string, string> EndingTimeData = new Dictionary<string, string>();
                         // The start time is stored as raw DateTime ticks in UTC, for example 10
@@ -687,76 +686,76 @@ namespace FENROBEX.SolsaVel
                                                 ctx.JobDetails.JobName,
                                                 ctx.JobDetails.Description,
                                                 JobInstanceID,
-                                                EventCode.JobEnded,
+                                                EventCode.JOB_END,
                                                 EndingTimeData);
                     }
                     catch (JobExecutionException jExc)
                     {
                         //change the job status to failure
-                        ChangeTriggeredJobStatus(ctx, EventTriggeredJobStatus.JobExecutionFaild);
+                        ChangeTriggeredJobStatus(ctx, EventTriggeredJobStatus.Error);
 
                         Dictionary<string, string> EndingTimeData = new Dictionary<string, string>();
                         EndingTimeData.Add("StartTime", start.Ticks.ToString());
-                        EndingTimeData.Add("Result", JobResult.Failure.ToString());
+                        EndingTimeData.Add("Result", JobResult.Failed.ToString());
                         EndingTimeData.Add("ErrorMessage", jExc.Message);
 
                         _DAL.Events.AddJobEvent(DateTime.UtcNow,
                                                 ctx.JobDetails.JobName,
                                                 ctx.JobDetails.Description,
                                                 JobInstanceID,
-                                                EventCode.JobEnded,
+                                                EventCode.JOB_END,
                                                 EndingTimeData);
 
                         string msg = "Job " + jobDetails.FullName + " threw a JobExecutionException: " + jExc.Message;
-                        _Logger.Report(LogType.ReportError,
+                        _Logger.Report(LogType.Error,
                                              msg,
-                                             SolsaVelLog.TagList(new LogTag[] { LogTag.EventEngine }),
+                                             SolsaVelLog.TagList(new LogTag[] { LogTag.Task }),
                                              (Exception)jExc,
                                              "system");
                         eJob = jExc;
                     }
                     catch (JobInterruptedException jiExc)
                     {
-                        ChangeTriggeredJobStatus(ctx, EventTriggeredJobStatus.JobExecutionFaild);
+                        ChangeTriggeredJobStatus(ctx, EventTriggeredJobStatus.Error);
 
                         Dictionary<string, string> EndingTimeData = new Dictionary<string, string>();
                         EndingTimeData.Add("StartTime", start.Ticks.ToString());
-                        EndingTimeData.Add("Result", JobResult.Interrupt.ToString());
+                        EndingTimeData.Add("Result", JobResult.Interrupted.ToString());
 
                         _DAL.Events.AddJobEvent(DateTime.UtcNow,
                                                 ctx.JobDetails.JobName,
                                                 ctx.JobDetails.Description,
                                                 JobInstanceID,
-                                                EventCode.JobEnded,
+                                                EventCode.JOB_END,
                                                 EndingTimeData);
 
                         string msg = "Job " + jobDetails.FullName + " was interrupted";
-                        _Logger.Report(LogType.ReportError,
+                        _Logger.Report(LogType.Error,
                                              msg,
-                                             SolsaVelLog.TagList(new LogTag[] { LogTag.EventEngine }),
+                                             SolsaVelLog.TagList(new LogTag[] { LogTag.Task }),
                                              (Exception)jiExc,
                                              "system");
                     }
                     catch (Exception ex)
                     {
-                        ChangeTriggeredJobStatus(ctx, EventTriggeredJobStatus.JobExecutionFaild);
+                        ChangeTriggeredJobStatus(ctx, EventTriggeredJobStatus.Error);
 
                         Dictionary<string, string> EndingTimeData = new Dictionary<string, string>();
                         EndingTimeData.Add("StartTime", start.Ticks.ToString());
-                        EndingTimeData.Add("Result", JobResult.Failure.ToString());
+                        EndingTimeData.Add("Result", JobResult.Failed.ToString());
                         EndingTimeData.Add("ErrorMessage", ex.Message);
                         
                         _DAL.Events.AddJobEvent(DateTime.UtcNow,
                                                 ctx.JobDetails.JobName,
                                                 ctx.JobDetails.Description,
                                                 JobInstanceID,
-                                                EventCode.JobEnded,
+                                                EventCode.JOB_END,
                                                 EndingTimeData);
 
                         string msg = "Job " + jobDetails.FullName + " threw an unhandled Exception: " + ex.Message;
-                        _Logger.Report(LogType.ReportError,
+                        _Logger.Report(LogType.Error,
                                              msg,
-                                             SolsaVelLog.TagList(new LogTag[] { LogTag.EventEngine }),
+                                             SolsaVelLog.TagList(new LogTag[] { LogTag.Task }),
                                              ex,
                                              "system");
                         // Any other exception is wrapped so the trigger always sees a
@@ -774,36 +773,36 @@ namespace FENROBEX.SolsaVel
                     ctx.JobRunTime = timer.Elapsed;
 
                     // The job is done executing, let the trigger handle all the retries configured
-                    EventManagerInstruction instCode = EventManagerInstruction.NoInstraction;
+                    EventManagerInstruction instCode = EventManagerInstruction.NoInstruction;
 
                     try
                     {
-                        // If ExecutionComplete throws, the instruction stays NoInstraction and the
+                        // If ExecutionComplete throws, the instruction stays NoInstruction and the
                         // job is treated as done.
                         instCode = trigger.ExecutionComplete(ctx, eJob);
                     }
                     catch (Exception jeeJob)
                     {
-                        _Logger.Report(LogType.ReportError,
+                        _Logger.Report(LogType.Error,
                                              "Unhandled exception in ExecutionComplete of a EventTrigger",
-                                             SolsaVelLog.TagList(new LogTag[] { LogTag.EventEngine }),
+                                             SolsaVelLog.TagList(new LogTag[] { LogTag.Task }),
                                              jeeJob,
                                              "system");
                     }
 
                     switch (instCode)//get instruction what should be done with the trigger
                     {
-                        case EventManagerInstruction.ReExecutingJob:
+                        case EventManagerInstruction.ReExecuteJob:
                             // The refire count goes up before the next pass, and the status goes
-                            // back to StoppedFiring so a restart during the wait would fire the
+                            // back to WaitingToRefire so a restart during the wait would fire the
                             // job again.
                             ctx.IncrementRefireCount();
-                            ChangeTriggeredJobStatus(ctx, EventTriggeredJobStatus.StoppedFiring);
+                            ChangeTriggeredJobStatus(ctx, EventTriggeredJobStatus.WaitingToRefire);
                             break;
                         case EventManagerInstruction.DeleteTrigger:
                             this._DAL.EventTriggeredJobs.DeleteEventTrigger(ctx.Trigger.TriggerName, ctx.Trigger.TriggerGroup);
                             return;
-                        case EventManagerInstruction.SetAllOfGroupTriggersComplete:
+                        case EventManagerInstruction.DeleteAllTriggersForJob:
                             this._DAL.EventTriggeredJobs.DeleteAllEventTriggersForJob(ctx.JobDetails.JobName, ctx.JobDetails.JobGroup);
                             return;
                         default://no further instruction, the job is done
@@ -853,7 +852,7 @@ namespace FENROBEX.SolsaVel
             string opName = GetOpName(Op, typeof(Handler));
             string message = "Event Engine could not execute operation " + opName;
 
-            _Logger.Report(LogType.ReportError, message, SolsaVelLog.TagList(new LogTag[] { LogTag.EventEngine }), ex, "system");
+            _Logger.Report(LogType.Error, message, SolsaVelLog.TagList(new LogTag[] { LogTag.Task }), ex, "system");
         }
 
         #endregion BackgroundServiceHandler Methods

@@ -85,7 +85,7 @@ namespace FENROBEX.SolsaVel
 
             switch (TriggerType)
             {
-                case TriggerTypeEnum.EventTriggering:
+                case TriggerTypeEnum.Event:
 
                     IEnumerable<FENROBEX.Server.Common.Jobs.EventTriggeredJobs.JobExecutionContext> IntJobs = this.EventManager.GetCurrentlyExecutingJobs();
                     // First throws InvalidOperationException when no running instance has this
@@ -93,7 +93,7 @@ namespace FENROBEX.SolsaVel
                     FENROBEX.Server.Common.Jobs.EventTriggeredJobs.JobExecutionContext IntJob = IntJobs.First(item => (item.JobDetails.JobName == JobID) && (item.JobInstanceID == JobInstanceID));
                     IntJob.StopJob();
                     break;
-                case TriggerTypeEnum.SchedulerTriggering:
+                case TriggerTypeEnum.Schedule:
 
                     List<JobExecutionContext> SchJobs = this.Scheduler.GetCurrentlyExecutingJobs();
                     // First throws when nothing matches, so the null check below never takes
@@ -120,7 +120,7 @@ namespace FENROBEX.SolsaVel
 
             switch (TriggerType)
             {
-                case TriggerTypeEnum.EventTriggering:
+                case TriggerTypeEnum.Event:
 
                     // The query is lazy, so the running-jobs list is read while it is enumerated;
                     // stopping all instances is done with StopJob on each match.
@@ -130,7 +130,7 @@ namespace FENROBEX.SolsaVel
                         IntJob.StopJob();
                     }
                     break;
-                case TriggerTypeEnum.SchedulerTriggering:
+                case TriggerTypeEnum.Schedule:
 
                     IEnumerable<JobExecutionContext> SchJobs = this.Scheduler.GetCurrentlyExecutingJobs().Where(item => item.JobDetail.Name == JobID);
                     foreach (JobExecutionContext SchJob in SchJobs)
@@ -155,7 +155,7 @@ namespace FENROBEX.SolsaVel
             SplitJobID(JobID, out TriggerType, out JobType, out JobGroup, out UniqueID);
             switch (TriggerType)
             {
-                case TriggerTypeEnum.SchedulerTriggering:
+                case TriggerTypeEnum.Schedule:
 
                     // The detail is read, changed and stored again with replace set to true; the
                     // whole detail is written back, not just the description.
@@ -164,7 +164,7 @@ namespace FENROBEX.SolsaVel
                     this.Scheduler.AddJob(SchJob, true);
                     break;
 
-                case TriggerTypeEnum.EventTriggering:
+                case TriggerTypeEnum.Event:
                     FENROBEX.Server.Common.Jobs.EventTriggeredJobs.JobDetails EventJob = this.EventManager.GetJobDetails(JobID, JobGroup, null);
                     EventJob.Description = JobDescription;
                     this.EventManager.AddJob(EventJob, true);
@@ -184,7 +184,7 @@ namespace FENROBEX.SolsaVel
             SplitJobID(JobID, out TriggerType, out JobType, out JobGroup, out UniqueID);
             switch (TriggerType)
             {
-                case TriggerTypeEnum.SchedulerTriggering:
+                case TriggerTypeEnum.Schedule:
 
                     Scheduler.JobDetail SchJob = this.Scheduler.GetJobDetail(JobID, JobGroup, null);
                     // JobParameters is always replaced, even with null. Entries in JobData are
@@ -202,7 +202,7 @@ namespace FENROBEX.SolsaVel
                     this.Scheduler.AddJob(SchJob, true);
                     break;
 
-                case TriggerTypeEnum.EventTriggering:
+                case TriggerTypeEnum.Event:
                     FENROBEX.Server.Common.Jobs.EventTriggeredJobs.JobDetails EventJob = this.EventManager.GetJobDetails(JobID, JobGroup, null);
                     EventJob.JobParameters = JobParameters;
 
@@ -234,7 +234,7 @@ namespace FENROBEX.SolsaVel
             SplitJobID(JobID, out oldTriggerType, out JobType, out JobGroup, out UniqueID);
 
             //Note update between two different types of triggering is not supported
-            if (oldTriggerType != TriggerTypeEnum.SchedulerTriggering)
+            if (oldTriggerType != TriggerTypeEnum.Schedule)
                 throw new NotSupportedException("Moving job from one type of triggering to another is not supported. Delete the job and add a new one");
 
             Scheduler.Trigger NewTrigger = FENROBEX.Scheduler.Trigger.TriggerFromRequestTrigger(TriggerDetails);
@@ -259,7 +259,7 @@ namespace FENROBEX.SolsaVel
             SplitJobID(JobID, out oldTriggerType, out JobType, out JobGroup, out UniqueID);
 
             //Note update between two different types of triggering is not supported
-            if (oldTriggerType != TriggerTypeEnum.EventTriggering)
+            if (oldTriggerType != TriggerTypeEnum.Event)
                 throw new NotSupportedException("Moving job from one type of triggering to another is not supported. Delete the job and add a new one");
 
             FENROBEX.Server.Common.Jobs.EventTriggeredJobs.JobDetails Job = this.EventManager.GetJobDetails(JobID, JobGroup, null);
@@ -282,10 +282,10 @@ namespace FENROBEX.SolsaVel
 
             switch (TriggerType)
             {
-                case TriggerTypeEnum.SchedulerTriggering:
+                case TriggerTypeEnum.Schedule:
                     this.Scheduler.DeleteJob(JobID, JobGroup);
                     break;
-                case TriggerTypeEnum.EventTriggering:
+                case TriggerTypeEnum.Event:
                     this.EventManager.DeleteJob(JobID, JobGroup);
                     break;
                 default:
@@ -303,7 +303,7 @@ namespace FENROBEX.SolsaVel
 
             // Only scheduler jobs can be fired on demand; event jobs run only when their events
             // arrive.
-            if (TriggerType != TriggerTypeEnum.SchedulerTriggering)
+            if (TriggerType != TriggerTypeEnum.Schedule)
                 throw new NotSupportedException("Only Schedule jobs can be triggered imediatlly");
             else
                 this.Scheduler.TriggerJob(JobID, JobGroup);
@@ -340,9 +340,9 @@ namespace FENROBEX.SolsaVel
 
             switch (TriggerType)
             {
-                case TriggerTypeEnum.SchedulerTriggering:
+                case TriggerTypeEnum.Schedule:
                     // Get Job & Job Triggers details
-                    JobInformation.TriggerType = TriggerTypeEnum.SchedulerTriggering;
+                    JobInformation.TriggerType = TriggerTypeEnum.Schedule;
 
                     Scheduler.JobDetail SchJob = null;
                     // JobParameters is handed to the scheduler to select which parameters are
@@ -390,7 +390,7 @@ namespace FENROBEX.SolsaVel
                             FENROBEX.Server.Common.Jobs.SchedulerTriggeredJobs.TriggerFiringType ItemType = item.JobDataMap.Get<FENROBEX.Server.Common.Jobs.SchedulerTriggeredJobs.TriggerFiringType>("TriggerType");
                             switch (ItemType)
                             {
-                                case FENROBEX.Server.Common.Jobs.SchedulerTriggeredJobs.TriggerFiringType.SimpleFiring:
+                                case FENROBEX.Server.Common.Jobs.SchedulerTriggeredJobs.TriggerFiringType.Simple:
 
                                     trig.FiringDetails = new FENROBEX.Server.Common.Jobs.SchedulerTriggeredJobs.SimpleFiringDetails() { StartTimeUtc = item.StartTimeUtc, EndTimeUtc = item.EndTimeUtc, RepeatCount= item.JobDataMap.Get<int>("TriggerRepeatCount"), RepeatInterval = item.JobDataMap.Get<TimeSpan>("TriggerRepeatInterval") };
                                     break;
@@ -429,10 +429,10 @@ namespace FENROBEX.SolsaVel
                     }
 
                     break;
-                case TriggerTypeEnum.EventTriggering:
+                case TriggerTypeEnum.Event:
 
                     // Get Job & Job Triggers details
-                    JobInformation.TriggerType = TriggerTypeEnum.EventTriggering;
+                    JobInformation.TriggerType = TriggerTypeEnum.Event;
 
                     FENROBEX.Server.Common.Jobs.EventTriggeredJobs.JobDetails EventJob = this.EventManager.GetJobDetails(JobID, JobGroup, JobParameters);
 
@@ -511,7 +511,7 @@ namespace FENROBEX.SolsaVel
             {
                 // The original exception is only logged; the caller receives a general exception
                 // without it.
-                Logger.Report(LogType.ERROR, "Output File not found", e, "system");
+                Logger.Report(LogType.Error, "Output File not found", e, "system");
                 throw new Exception("Failed to read the file");
             }
 
@@ -544,7 +544,7 @@ namespace FENROBEX.SolsaVel
             }
             catch (Exception e)
             {
-                Logger.Report(LogType.ERROR, "Output File not found", e, "system");
+                Logger.Report(LogType.Error, "Output File not found", e, "system");
                 throw new Exception("Failed to read the file");
             }
 
@@ -576,7 +576,7 @@ namespace FENROBEX.SolsaVel
                 foreach (string JobName in Scheduler.GetJobNames(JobGroup))
                 {
                     JobStatus Temp = new JobStatus();
-                    Temp.TriggerType = TriggerTypeEnum.SchedulerTriggering;
+                    Temp.TriggerType = TriggerTypeEnum.Schedule;
 
                     Scheduler.JobDetail JobDetail = Scheduler.GetJobBasicDetail(JobName, JobGroup);
                     string JobGeneralType = string.Empty;
@@ -638,11 +638,11 @@ namespace FENROBEX.SolsaVel
                     }
                     else if (!(IsExecuting))
                     {
-                        Temp.LastResult = FENROBEX.Server.Common.Data.Jobs.JobResult.NeverRun;
+                        Temp.LastResult = FENROBEX.Server.Common.Data.Jobs.JobResult.NeverFired;
                     }
                     else
                     {
-                        Temp.LastResult = FENROBEX.Server.Common.Data.Jobs.JobResult.Failure;
+                        Temp.LastResult = FENROBEX.Server.Common.Data.Jobs.JobResult.Failed;
                     }
 
                     if (StartingEvent != null)
@@ -651,7 +651,7 @@ namespace FENROBEX.SolsaVel
                     }
                     else
                     {
-                        Temp.LastResult = FENROBEX.Server.Common.Data.Jobs.JobResult.Failure;
+                        Temp.LastResult = FENROBEX.Server.Common.Data.Jobs.JobResult.Failed;
                         Temp.LastExecution = DateTime.MinValue;
                     }
 
@@ -664,7 +664,7 @@ namespace FENROBEX.SolsaVel
                         {
                             InstanceID = 1,
                             Progress = PercentageTemp,
-                            JobExecutionStatus = (GroupExecutingJobs[JobName].JobInterrupted) ? JobStatus.ExecutionStatus.TimeOut : JobStatus.ExecutionStatus.OK
+                            JobExecutionStatus = (GroupExecutingJobs[JobName].JobInterrupted) ? JobStatus.ExecutionStatus.Canceling : JobStatus.ExecutionStatus.Running
                         });
                     }
 
@@ -698,7 +698,7 @@ namespace FENROBEX.SolsaVel
                 foreach (string JobName in EventManager.GetJobNames(JobGroup))
                 {
                     JobStatus Temp = new JobStatus();
-                    Temp.TriggerType = TriggerTypeEnum.EventTriggering;
+                    Temp.TriggerType = TriggerTypeEnum.Event;
 
                     FENROBEX.Server.Common.Jobs.EventTriggeredJobs.JobDetails JobDetail = this.EventManager.GetJobBasicDetails(JobName, JobGroup);
 
@@ -760,11 +760,11 @@ namespace FENROBEX.SolsaVel
                     }
                     else if (!(IsExecuting))
                     {
-                        Temp.LastResult = FENROBEX.Server.Common.Data.Jobs.JobResult.NeverRun;
+                        Temp.LastResult = FENROBEX.Server.Common.Data.Jobs.JobResult.NeverFired;
                     }
                     else
                     {
-                        Temp.LastResult = FENROBEX.Server.Common.Data.Jobs.JobResult.Failure;
+                        Temp.LastResult = FENROBEX.Server.Common.Data.Jobs.JobResult.Failed;
                     }
 
                     if (StartingEvent != null)
@@ -773,7 +773,7 @@ namespace FENROBEX.SolsaVel
                     }
                     else
                     {
-                        Temp.LastResult = FENROBEX.Server.Common.Data.Jobs.JobResult.Failure;
+                        Temp.LastResult = FENROBEX.Server.Common.Data.Jobs.JobResult.Failed;
                         Temp.LastExecution = DateTime.MinValue;
                     }
 
@@ -787,7 +787,7 @@ namespace FENROBEX.SolsaVel
                             {
                                 InstanceID = item.JobInstanceID,
                                 Progress = item.Progress,
-                                JobExecutionStatus = (item.JobInterrupted) ? JobStatus.ExecutionStatus.TimeOut : JobStatus.ExecutionStatus.OK
+                                JobExecutionStatus = (item.JobInterrupted) ? JobStatus.ExecutionStatus.Canceling : JobStatus.ExecutionStatus.Running
                             });
                         }
                     }
@@ -820,7 +820,7 @@ namespace FENROBEX.SolsaVel
             if (!(typeof(IScheduledJob).IsAssignableFrom(JobClassType)))
                 throw new InvalidOperationException("The job specified does not support schedule triggering");
 
-            string SchJobID = BuildJobID(TriggerTypeEnum.SchedulerTriggering, JobType, System.Guid.NewGuid());
+            string SchJobID = BuildJobID(TriggerTypeEnum.Schedule, JobType, System.Guid.NewGuid());
             string SchJobGroup = GetJobGroupByJobType(JobType);
 
             Scheduler.JobDetail SchJob = new Scheduler.JobDetail();
@@ -862,7 +862,7 @@ namespace FENROBEX.SolsaVel
             if (!(typeof(FENROBEX.Server.Common.Jobs.EventTriggeredJobs.IEventTriggeredJob).IsAssignableFrom(JobClassType)))
                 throw new InvalidOperationException("The job specified does not support event triggering");
 
-            string EvenJobID = BuildJobID(TriggerTypeEnum.EventTriggering, JobType, System.Guid.NewGuid());
+            string EvenJobID = BuildJobID(TriggerTypeEnum.Event, JobType, System.Guid.NewGuid());
             string EventJobGroup = GetJobGroupByJobType(JobType);
 
             FENROBEX.Server.Common.Jobs.EventTriggeredJobs.JobDetails EventJob = new FENROBEX.Server.Common.Jobs.EventTriggeredJobs.JobDetails();
@@ -906,8 +906,8 @@ namespace FENROBEX.SolsaVel
         #region JobID & Trigger XML Handler Methods
 
         /// <summary>
-        /// Example: EventTriggering, "Report" and a new GUID give
-        /// "EventTriggering_Report_&lt;guid&gt;". The format must stay in step with SplitJobID.
+        /// Example: Event, "Report" and a new GUID give
+        /// "Event_Report_&lt;guid&gt;". The format must stay in step with SplitJobID.
         /// </summary>
         private string BuildJobID(TriggerTypeEnum TriggerType, string JobType, Guid UniqueID)
         {

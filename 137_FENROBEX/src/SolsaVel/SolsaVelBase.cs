@@ -53,7 +53,7 @@ namespace FENROBEX.SolsaVel
             // The setter runs before any derived constructor body, so NotifyStatusChanged and the
             // OnStatusChanged override run while derived fields are still unassigned, and no
             // subscriber can be attached to eStatusChanged yet.
-            this.Status = SolsaVelStatus.NotInitialized;
+            this.Status = SolsaVelStatus.Stopped;
             this._PhysicalName = Arguments.PhysicalName;
             this._DataRootDirectory = Arguments.DataRootDirectory;
             this._Logger = new SolsaVelLog(this._PhysicalName);
@@ -289,7 +289,7 @@ namespace FENROBEX.SolsaVel
         /// <summary>
         /// The start sequence is: connection, then version, then integrity, then DB state
         /// initialisation, and only then services. Each failed check leaves the status at
-        /// ConnectionError, OutOfData or DatabaseNewer and returns without raising eStatusChanged.
+        /// DatabaseGeneralError, DatabaseOfOlderVersion or DatabaseOfNewerVersion and returns without raising eStatusChanged.
         /// </summary>
         public void Start()
         {
@@ -297,7 +297,7 @@ namespace FENROBEX.SolsaVel
             // other status, including the error states left by an earlier failed attempt.
             if (this.Status == SolsaVelStatus.Running||this.Status==SolsaVelStatus.Starting)
             {
-                this._Logger.Report(LogType.Debug, "Component is already starting\\running.", SolsaVelLog.TagList(LogTag.MainProcess), "system");
+                this._Logger.Report(LogType.Debug, "Component is already starting\\running.", SolsaVelLog.TagList(LogTag.StartupAndShutdown), "system");
                 return;
             }
 
@@ -308,42 +308,42 @@ namespace FENROBEX.SolsaVel
                 if (dbstatus == DatabaseStatus.BadConnectionString)
                 {
                     Trace.WriteLine("Can't start component, Cannot connect to database as of bad conenction string");
-                    this._Status = SolsaVelStatus.ConnectionError;
+                    this._Status = SolsaVelStatus.DatabaseGeneralError;
                     return;
                 }
 
                 Trace.WriteLine("Can't start component, Cannot connect to database");
-                this._Status = SolsaVelStatus.ConnectionError;
+                this._Status = SolsaVelStatus.DatabaseGeneralError;
                 return;
             }
 
             var versionStatus = this._DAL.ValidateDatabaseVersion();
             switch (versionStatus)
             {
-                case DatabaseVersionStatus.OutOfData:
-                    this._Status = SolsaVelStatus.OutOfData;
+                case DatabaseVersionStatus.DatabaseVerisonOlder:
+                    this._Status = SolsaVelStatus.DatabaseOfOlderVersion;
                     Trace.WriteLine("Can't start, Database is of an older version (" + this._DAL.DatabaseVersion + ")");
                     return;
-                case DatabaseVersionStatus.Newer:
-                    this._Status = SolsaVelStatus.DatabaseNewer;
+                case DatabaseVersionStatus.DatabaseVersionNewer:
+                    this._Status = SolsaVelStatus.DatabaseOfNewerVersion;
                     Trace.WriteLine("Can't start, Database is of an newer version (" + this._DAL.DatabaseVersion + ")");
                     return;
-                case DatabaseVersionStatus.CantConnectToDB:
-                case DatabaseVersionStatus.CantCheckVersion:
-                    this._Status = SolsaVelStatus.ConnectionError;
+                case DatabaseVersionStatus.CannotRetriveDatabaseVersion:
+                case DatabaseVersionStatus.DatabaseVersionNotDefined:
+                    this._Status = SolsaVelStatus.DatabaseGeneralError;
                     Trace.WriteLine("Can't start, Can't check database version");
                     return;
                 // Any DatabaseVersionStatus not listed here throws NotSupportedException instead
                 // of starting against an unknown schema state.
                 default:
                     throw new NotSupportedException();
-                case DatabaseVersionStatus.Current:
+                case DatabaseVersionStatus.DatabaseVersionOK:
                     break;//ok
             }
 
             if (!this._DAL.ValidateDataIntegrity())
             {
-                this._Status = SolsaVelStatus.ConnectionError;
+                this._Status = SolsaVelStatus.DatabaseGeneralError;
                 Trace.WriteLine("Can't start, Database integrity problem.");
                 return;
             }
@@ -351,7 +351,7 @@ namespace FENROBEX.SolsaVel
             // This runs only after all three checks have passed.
             this._DAL.InitializeDBState();
 
-            this._Logger.Report(LogType.Debug, "Starting component " + this._PhysicalName, SolsaVelLog.TagList(LogTag.MainProcess), "system");
+            this._Logger.Report(LogType.Debug, "Starting component " + this._PhysicalName, SolsaVelLog.TagList(LogTag.StartupAndShutdown), "system");
             // The Starting status makes a re-entrant Start return early while the services are
             // being brought up.
             this.Status = SolsaVelStatus.Starting;
@@ -361,7 +361,7 @@ namespace FENROBEX.SolsaVel
             this._ServiceManager.Start();
             OnStarting();
             this.Status = SolsaVelStatus.Running;
-            this._Logger.Report(LogType.Info, "Component " + this._PhysicalName + " started successfully", SolsaVelLog.TagList(LogTag.MainProcess), "system");
+            this._Logger.Report(LogType.Info, "Component " + this._PhysicalName + " started successfully", SolsaVelLog.TagList(LogTag.StartupAndShutdown), "system");
 
             // Services are started after IsRunning becomes true, so code in a service that checks
             // IsRunning does not see the component as stopped.
@@ -388,13 +388,13 @@ namespace FENROBEX.SolsaVel
         {
             if (!this._ServiceManager.WaitForRunning(Timeout))
             {
-                this._Logger.Report(LogType.Error, "Timeout expired while waiting for Service manager to run.", SolsaVelLog.TagList(LogTag.MainProcess), "system");
+                this._Logger.Report(LogType.Error, "Timeout expired while waiting for Service manager to run.", SolsaVelLog.TagList(LogTag.StartupAndShutdown), "system");
                 return false;
             }
 
             if (!this._ServiceManager.AllServicesWaitForRunning(Timeout))
             {
-                this._Logger.Report(LogType.Error, "Timeout expired while waiting for Services to run.", SolsaVelLog.TagList(LogTag.MainProcess), "system");
+                this._Logger.Report(LogType.Error, "Timeout expired while waiting for Services to run.", SolsaVelLog.TagList(LogTag.StartupAndShutdown), "system");
                 return false;
             }
 
@@ -405,33 +405,33 @@ namespace FENROBEX.SolsaVel
         public void Stop()
         {
             // Stop proceeds from error states and from Starting as well as from Running. It always
-            // ends in NotInitialized.
-            if (this.Status == SolsaVelStatus.NotInitialized || this.Status == SolsaVelStatus.Stopping)
+            // ends in Stopped.
+            if (this.Status == SolsaVelStatus.Stopped || this.Status == SolsaVelStatus.Stopping)
             {
-                this._Logger.Report(LogType.Debug, "Component is already stopping\\stopped.", SolsaVelLog.TagList(LogTag.MainProcess), "system");
+                this._Logger.Report(LogType.Debug, "Component is already stopping\\stopped.", SolsaVelLog.TagList(LogTag.StartupAndShutdown), "system");
                 return;
             }
 
-            this._Logger.Report(LogType.Debug, "Stopping component " + this._PhysicalName, SolsaVelLog.TagList(LogTag.MainProcess), "system");
+            this._Logger.Report(LogType.Debug, "Stopping component " + this._PhysicalName, SolsaVelLog.TagList(LogTag.StartupAndShutdown), "system");
             this.Status = SolsaVelStatus.Stopping;
 
             this._ServiceManager.Stop();
             OnStopping();
-            this._Logger.Report(LogType.Info, "Component " + this._PhysicalName + " has stopped", SolsaVelLog.TagList(LogTag.MainProcess), "system");
-            // After Stop the status is NotInitialized, which is the same value as before the first
+            this._Logger.Report(LogType.Info, "Component " + this._PhysicalName + " has stopped", SolsaVelLog.TagList(LogTag.StartupAndShutdown), "system");
+            // After Stop the status is Stopped, which is the same value as before the first
             // Start, so Start can be called again.
-            this.Status = SolsaVelStatus.NotInitialized;
+            this.Status = SolsaVelStatus.Stopped;
         }
 
         /// <summary>
-        /// Stop always finishes with status NotInitialized, so this normally returns true without
+        /// Stop always finishes with status Stopped, so this normally returns true without
         /// waiting for the services.
         /// </summary>
         public bool StopSync(TimeSpan Timeout)
         {
             this.Stop();
 
-            if (this.Status == SolsaVelStatus.NotInitialized)
+            if (this.Status == SolsaVelStatus.Stopped)
                 return true;
 
             return this.WaitForAllServicesStopped(Timeout);
@@ -446,7 +446,7 @@ namespace FENROBEX.SolsaVel
             {
                 if (!_ServiceManager.AllServicesWaitForStopped(Timeout))
                 {
-                    this._Logger.Report(LogType.Warning, "Timeout expired while waiting for services to stop.", SolsaVelLog.TagList(LogTag.MainProcess), "system");
+                    this._Logger.Report(LogType.Warning, "Timeout expired while waiting for services to stop.", SolsaVelLog.TagList(LogTag.StartupAndShutdown), "system");
                     return false;
                 }
             }
@@ -455,7 +455,7 @@ namespace FENROBEX.SolsaVel
             {
                 if (!this._ServiceManager.WaitForStopped(Timeout))
                 {
-                    this._Logger.Report(LogType.Warning, "Timeout expired while waiting for service manager to stop.", SolsaVelLog.TagList(LogTag.MainProcess), "system");
+                    this._Logger.Report(LogType.Warning, "Timeout expired while waiting for service manager to stop.", SolsaVelLog.TagList(LogTag.StartupAndShutdown), "system");
                     return false;
                 }
             }
@@ -530,14 +530,14 @@ namespace FENROBEX.SolsaVel
                 {
                     switch (Request.PrimarySortField.Value)
                     {
-                        case EventRequest.EventSortField.EventCode:
-                            dalRequest.PrimarySortField = EventSortField.EventCode;
+                        case EventRequest.EventSortField.EventType:
+                            dalRequest.PrimarySortField = EventSortField.EventType;
                             break;
-                        case EventRequest.EventSortField.EventID:
-                            dalRequest.PrimarySortField = EventSortField.EventID;
+                        case EventRequest.EventSortField.EndTime:
+                            dalRequest.PrimarySortField = EventSortField.Time;
                             break;
-                        case EventRequest.EventSortField.EventSeverity:
-                            dalRequest.PrimarySortField = EventSortField.EventSeverity;
+                        case EventRequest.EventSortField.Severity:
+                            dalRequest.PrimarySortField = EventSortField.Severity;
                             break;
                     }
                 }
@@ -545,8 +545,8 @@ namespace FENROBEX.SolsaVel
                 {
                     switch (Request.PrimarySortDirection.Value)
                     {
-                        case EventRequest.SortDirection.Asceding:
-                            dalRequest.PrimarySortDirection = FENROBEX.DAL.Request.SortDirection.Asceding;
+                        case EventRequest.SortDirection.Ascending:
+                            dalRequest.PrimarySortDirection = FENROBEX.DAL.Request.SortDirection.Ascending;
                             break;
                         case EventRequest.SortDirection.Descending:
                             dalRequest.PrimarySortDirection = FENROBEX.DAL.Request.SortDirection.Descending;
@@ -558,14 +558,14 @@ namespace FENROBEX.SolsaVel
                 {
                     switch (Request.SecondarySortField.Value)
                     {
-                        case EventRequest.EventSortField.EventCode:
-                            dalRequest.SecondarySortField = EventSortField.EventCode;
+                        case EventRequest.EventSortField.EventType:
+                            dalRequest.SecondarySortField = EventSortField.EventType;
                             break;
-                        case EventRequest.EventSortField.EventID:
-                            dalRequest.SecondarySortField = EventSortField.EventID;
+                        case EventRequest.EventSortField.EndTime:
+                            dalRequest.SecondarySortField = EventSortField.Time;
                             break;
-                        case EventRequest.EventSortField.EventSeverity:
-                            dalRequest.SecondarySortField = EventSortField.EventSeverity;
+                        case EventRequest.EventSortField.Severity:
+                            dalRequest.SecondarySortField = EventSortField.Severity;
                             break;
                     }
                 }
@@ -573,8 +573,8 @@ namespace FENROBEX.SolsaVel
                 {
                     switch (Request.SecondarySortDirection.Value)
                     {
-                        case EventRequest.SortDirection.Asceding:
-                            dalRequest.SecondarySortDirection = FENROBEX.DAL.Request.SortDirection.Asceding;
+                        case EventRequest.SortDirection.Ascending:
+                            dalRequest.SecondarySortDirection = FENROBEX.DAL.Request.SortDirection.Ascending;
                             break;
                         case EventRequest.SortDirection.Descending:
                             dalRequest.SecondarySortDirection = FENROBEX.DAL.Request.SortDirection.Descending;
@@ -771,7 +771,7 @@ namespace FENROBEX.SolsaVel
 
         private void StartServices()
         {
-            this._Logger.Report(LogType.Debug, "Starting component services", SolsaVelLog.TagList(LogTag.MainProcess), "system");
+            this._Logger.Report(LogType.Debug, "Starting component services", SolsaVelLog.TagList(LogTag.StartupAndShutdown), "system");
             this._ServiceManager.StartAllServices();
         }
 

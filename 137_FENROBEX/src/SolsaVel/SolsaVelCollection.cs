@@ -4,7 +4,6 @@ using System.Linq;
 using FENROBEX.Server.Common.SolsaVel;
 using System.Xml.Serialization;
 using FENROBEX.Server.Common.Xml;
-using FENROBEX.Server.Common.Logger;
 using FENROBEX.Logger;
 using System.Security;
 
@@ -122,8 +121,8 @@ namespace FENROBEX.SolsaVel
                 compFileDesc.PhysicalName = Component.PhysicalName;
                 compFileDesc.BaseDirectory = Component.DataRootDirectory;
                 compFileDesc.ConnectionString = Component.DatabaseConnectionString;
-                // The data source type is always DataBase, whatever the component reports.
-                compFileDesc.DataSourceType = FENROBEX.DBFramework.DataSourceType.DataBase;
+                // The data source type is always SqlServer, whatever the component reports.
+                compFileDesc.DataSourceType = FENROBEX.DBFramework.DataSourceType.SqlServer;
                 compFileDesc.ComponentType = Component.SolsaVelType;
 
                 _ComponentsFileDescriptor.Add(compFileDesc.PhysicalName, compFileDesc);
@@ -263,7 +262,7 @@ namespace FENROBEX.SolsaVel
                 {
                     // Not locked either. A component removed after PhysicalNames was copied throws
                     // KeyNotFoundException here.
-                    if (_Components[physicalName].Status == SolsaVelStatus.Upgrade_Needed)
+                    if (_Components[physicalName].Status == SolsaVelStatus.DatabaseOfOlderVersion)
                     {
                         retVal.Add(physicalName);
                     }
@@ -307,7 +306,7 @@ namespace FENROBEX.SolsaVel
                 ICollection<SolsaVelBase> retVal;
                 lock (_SyncLock)
                 {
-                    retVal = _Components.Values.Where<SolsaVelBase>(comp => comp.SolsaVelType == SolsaVelType.Node).ToList();
+                    retVal = _Components.Values.Where<SolsaVelBase>(comp => comp.SolsaVelType == SolsaVelType.PNode).ToList();
                 }
                 return retVal;
             }

@@ -1,6 +1,4 @@
 using System.Timers;
-using FENROBEX.Server.Common.Scheduler;
-using FENROBEX.Server.Common.Logger;
 using FENROBEX.Logger;
 
 namespace FENROBEX.SolsaVel

@@ -61,10 +61,10 @@ namespace FENROBEX.Common.DataComposers {
                 }
                 ComposeEvents();
             } catch (System.Threading.ThreadAbortException TAE) {
-                _Logger.Report(LogType.ERROR, "Composing events was aborted", SolsaVelLog.TagList(LogTag.Database), TAE, "system");
+                _Logger.Report(LogType.Error, "Composing events was aborted", SolsaVelLog.TagList(LogTag.Database), TAE, "system");
 
             } catch (Exception EX) {
-                _Logger.Report(LogType.ERROR, "Exception while composing events", SolsaVelLog.TagList(LogTag.Database), EX, "system");
+                _Logger.Report(LogType.Error, "Exception while composing events", SolsaVelLog.TagList(LogTag.Database), EX, "system");
             }
         }
         public List<EventBase> Result {
@@ -94,17 +94,19 @@ namespace FENROBEX.Common.DataComposers {
                         break;
                     // Quality bounds are only carried for the power-quality filter; other filters
                     // drop MinQuality and MaxQuality.
-                    case EventRequest.EventsFilterEnum.Pq:
+                    case EventRequest.EventsFilterEnum.G4kPowerQualityOnly:
+                    case EventRequest.EventsFilterEnum.SitePowerQualityOnly:
                         ReqEvResult = new FENROBEX.DAL.Request.PQEventRequest();
                         ((FENROBEX.DAL.Request.PQEventRequest)ReqEvResult).FromQuality = (Request.MinQuality == null) ? (int?)null : (int)Request.MinQuality;
                         ((FENROBEX.DAL.Request.PQEventRequest)ReqEvResult).ToQuality = (Request.MaxQuality == null) ? (int?)null : (int)Request.MaxQuality;
                         break;
-                    case EventRequest.EventsFilterEnum.System:
+                    case EventRequest.EventsFilterEnum.G4kSystemOnly:
+                    case EventRequest.EventsFilterEnum.SiteSystemOnly:
                         ReqEvResult = new FENROBEX.DAL.Request.SystemEventRequest();
                         break;
                     // Job queries always ask for parameters; an empty job name or null instance ID
                     // leaves that criterion unset.
-                    case EventRequest.EventsFilterEnum.Job:
+                    case EventRequest.EventsFilterEnum.JobsOnly:
                         ReqEvResult = new FENROBEX.DAL.Request.JobEventRequest();
                         ReqEvResult.GetParams = true;
                         if (!string.IsNullOrEmpty(Request.JobName)) {

@@ -50,6 +50,7 @@ namespace FENROBEX.Logger
         Database,
         MathProcessor,
         Security,
-        Maintenance
+        Maintenance,
+        System
     }
 }

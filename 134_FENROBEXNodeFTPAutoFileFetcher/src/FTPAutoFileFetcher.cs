@@ -10,12 +10,10 @@ using FENROBEX.Server.Common.PQZIP;
 using FENROBEX.Server.Common.Threading;
 using FENROBEX.Server.Common.Node.FTPAutoFileFetcher;
 using System.Diagnostics;
-using FENROBEX.Server.Common.Network.FTP.Data;
 using FENROBEX.DAL;
 using FENROBEX.Server.Common.Node.PQZIP;
 using FENROBEX.Node.Common.Data;
 using FENROBEX.Node.DAL.Database;
-using FENROBEX.Node.Common.Configuration.Data;
 using FENROBEX.Node.Common.Configuration;
 using FENROBEX.DAL.Database;
 
@@ -254,7 +252,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
 
             // A new period is applied at once and followed by an immediate attempt. The stored
             // value is in seconds.
-            if (ConfigParam == ConfigParams.PERIODIC_TIME_GET_FILE.ToString())
+            if (ConfigParam == ConfigParams.FTPAUTOFETCHER_PREIODIC_DELAY.ToString())
             {
                 this.SetPeriodicOperation((int)FileFetcherOperation.DownloadFile, TimeSpan.FromSeconds(this.PeriodicTimeGetFile), false);
                 this.Run(FileFetcherOperation.DownloadFile);
@@ -262,7 +260,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
 
             // A different device makes all cached listings and connection statistics meaningless,
             // so they are cleared before connecting again.
-            if (ConfigParam == ConfigParams.DEVICE_IP.ToString())
+            if (ConfigParam == ConfigParams.DEVICE_FTP_IP.ToString())
             {
                 this.ResetServiceStatus();
                 this._FTPClient.ClearCache();
@@ -282,7 +280,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
         {
             get
             {
-                return _DAL.Configuration.GetConfiguration<int>(ConfigParams.PERIODIC_TIME_GET_FILE);
+                return _DAL.Configuration.GetConfiguration<int>(ConfigParams.FTPAUTOFETCHER_PREIODIC_DELAY);
             }
             set
             {
@@ -291,7 +289,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                 {
                     throw new ArgumentNullException("PeriodicTimeGetFile can't be larger than " + MAXIMUM_PERIODIC_TIME_TO_GET_FILE);
                 }
-                _DAL.Configuration.SetConfiguration<int>(ConfigParams.PERIODIC_TIME_GET_FILE, value);
+                _DAL.Configuration.SetConfiguration<int>(ConfigParams.FTPAUTOFETCHER_PREIODIC_DELAY, value);
             }
         }
         /// <summary>
@@ -301,7 +299,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
         {
             get
             {
-                return _DAL.Configuration.GetConfiguration<int>(ConfigParams.INCOMING_DIRECTORY_MAX_FILE_SIZE_IN_MB);
+                return _DAL.Configuration.GetConfiguration<int>(ConfigParams.LOCAL_PQZIP_DIRECTORY_SIZE_LIMIT_IN_MB);
             }
             set
             {
@@ -309,7 +307,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                 {
                     throw new ArgumentOutOfRangeException("The local directory file size limit cannot have a negative value");
                 }
-                _DAL.Configuration.SetConfiguration<int>(ConfigParams.INCOMING_DIRECTORY_MAX_FILE_SIZE_IN_MB, value);
+                _DAL.Configuration.SetConfiguration<int>(ConfigParams.LOCAL_PQZIP_DIRECTORY_SIZE_LIMIT_IN_MB, value);
             }
         }
         /// <summary>
@@ -319,20 +317,20 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
         {
             get
             {
-                return _DAL.Configuration.GetConfiguration<string>(ConfigParams.DEVICE_IP);
+                return _DAL.Configuration.GetConfiguration<string>(ConfigParams.DEVICE_FTP_IP);
             }
         }
         public DownloadMode FileDownloadMode
         {
             get
             {
-                return (DownloadMode)_DAL.Configuration.GetConfiguration<int>(ConfigParams.PQZIPSERVICE_FILEDOWNLOADMODE);
+                return (DownloadMode)_DAL.Configuration.GetConfiguration<int>(ConfigParams.FTPAUTOFETCHER_FILE_DOWNLOAD_MODE);
             }
             set
             {
                 // The enum is stored through GetHashCode, which for an enum is its underlying
                 // integer value. The getter casts that integer back.
-                _DAL.Configuration.SetConfiguration<int>(ConfigParams.PQZIPSERVICE_FILEDOWNLOADMODE, value.GetHashCode());
+                _DAL.Configuration.SetConfiguration<int>(ConfigParams.FTPAUTOFETCHER_FILE_DOWNLOAD_MODE, value.GetHashCode());
                 // Changing the mode forgets every recorded directory, so the device is walked
                 // again from the beginning.
                 _DAL.PQZipDirectories.RemoveAllDirectories();
@@ -358,12 +356,12 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
         {
             get
             {
-                bool val = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.FTP_KEEP_ALIVE);
+                bool val = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.FTPAUTOFETCHER_KEEP_ALIVE_FTP_bool);
                 return val;
             }
             set
             {
-                _DAL.Configuration.SetConfiguration<bool>(ConfigParams.FTP_KEEP_ALIVE, value);
+                _DAL.Configuration.SetConfiguration<bool>(ConfigParams.FTPAUTOFETCHER_KEEP_ALIVE_FTP_bool, value);
             }
         }
         /// <summary>
@@ -373,12 +371,12 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
         {
             get
             {
-                return _DAL.Configuration.GetConfiguration<string>(ConfigParams.DEVICE_PQZIP_DIRECTORY);
+                return _DAL.Configuration.GetConfiguration<string>(ConfigParams.DEVICE_PQZIP_DIRECTORIES_PATH);
 
             }
             set
             {
-                _DAL.Configuration.SetConfiguration<string>(ConfigParams.DEVICE_PQZIP_DIRECTORY, value);
+                _DAL.Configuration.SetConfiguration<string>(ConfigParams.DEVICE_PQZIP_DIRECTORIES_PATH, value);
 
                 //Run force get
                 this.Run(FileFetcherOperation.DownloadFile);
@@ -392,11 +390,11 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
         {
             get
             {
-                return _DAL.Configuration.GetConfiguration<string>(ConfigParams.DEVICE_USERNAME);
+                return _DAL.Configuration.GetConfiguration<string>(ConfigParams.DEVICE_FETCH_PQZIPS_USERNAME);
             }
             set
             {
-                _DAL.Configuration.SetConfiguration<string>(ConfigParams.DEVICE_USERNAME, value);
+                _DAL.Configuration.SetConfiguration<string>(ConfigParams.DEVICE_FETCH_PQZIPS_USERNAME, value);
 
                 //Run force get
                 this.Run(FileFetcherOperation.DownloadFile);
@@ -409,11 +407,11 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
         {
             get
             {
-                return _DAL.Configuration.GetConfiguration<string>(ConfigParams.DEVICE_PASSWORD);
+                return _DAL.Configuration.GetConfiguration<string>(ConfigParams.DEVICE_FETCH_PQZIPS_PASSWORD);
             }
             set
             {
-                _DAL.Configuration.SetConfiguration<string>(ConfigParams.DEVICE_PASSWORD, value);
+                _DAL.Configuration.SetConfiguration<string>(ConfigParams.DEVICE_FETCH_PQZIPS_PASSWORD, value);
 
                 //Run force get
                 this.Run(FileFetcherOperation.DownloadFile);
@@ -426,11 +424,11 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
         {
             get
             {
-                return _DAL.Configuration.GetConfiguration<string>(ConfigParams.FTP_ADMIN_USERNAME);
+                return _DAL.Configuration.GetConfiguration<string>(ConfigParams.DEVICE_UPDATE_USERNAME);
             }
             set
             {
-                _DAL.Configuration.SetConfiguration<string>(ConfigParams.FTP_ADMIN_USERNAME, value);
+                _DAL.Configuration.SetConfiguration<string>(ConfigParams.DEVICE_UPDATE_USERNAME, value);
                 //Run force get
                 this.Run(FileFetcherOperation.DownloadFile);
             }
@@ -443,11 +441,11 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
         {
             get
             {
-                return _DAL.Configuration.GetConfiguration<string>(ConfigParams.FTP_ADMIN_PASSWORD);
+                return _DAL.Configuration.GetConfiguration<string>(ConfigParams.DEVICE_UPDATE_PASSWORD);
             }
             set
             {
-                _DAL.Configuration.SetConfiguration<string>(ConfigParams.FTP_ADMIN_PASSWORD, value);
+                _DAL.Configuration.SetConfiguration<string>(ConfigParams.DEVICE_UPDATE_PASSWORD, value);
                 //Run force get
                 this.Run(FileFetcherOperation.DownloadFile);
             }
@@ -456,17 +454,17 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
         {
             get
             {
-                switch (_DAL.Configuration.GetConfiguration<string>(ConfigParams.PQZIPSERVICE_FILEDOWNLOADDIRECTION))
+                switch (_DAL.Configuration.GetConfiguration<string>(ConfigParams.FTPAUTOFETCHER_DOWNLOAD_DIRECTION))
                 {
                     case "ASC":
-                        return DownloadDirectionType.ASC;
+                        return DownloadDirectionType.OldestFirst;
                     case "DESC":
-                        return DownloadDirectionType.DESC;
+                        return DownloadDirectionType.NewestFirst;
                     default:
                         // An unknown stored value is logged on every read and treated as ASC. It
                         // is not written back.
-                        this._Logger.Report(LogType.WARNING, "Wrong download direction paramater value, must be ASC or DESC. Assuming ASC", SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM));
-                        return DownloadDirectionType.ASC;
+                        this._Logger.Report(LogType.Warning, "Wrong download direction paramater value, must be ASC or DESC. Assuming ASC", SolsaVelLog.TagList(LogTag.System));
+                        return DownloadDirectionType.OldestFirst;
                 }
             }
             set
@@ -477,12 +475,12 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                 {
                     switch (value)
                     {
-                        case DownloadDirectionType.ASC:
-                            _DAL.Configuration.SetConfiguration<string>(ConfigParams.PQZIPSERVICE_FILEDOWNLOADDIRECTION, "ASC");
+                        case DownloadDirectionType.OldestFirst:
+                            _DAL.Configuration.SetConfiguration<string>(ConfigParams.FTPAUTOFETCHER_DOWNLOAD_DIRECTION, "ASC");
 
                             break;
-                        case DownloadDirectionType.DESC:
-                            _DAL.Configuration.SetConfiguration<string>(ConfigParams.PQZIPSERVICE_FILEDOWNLOADDIRECTION, "DESC");
+                        case DownloadDirectionType.NewestFirst:
+                            _DAL.Configuration.SetConfiguration<string>(ConfigParams.FTPAUTOFETCHER_DOWNLOAD_DIRECTION, "DESC");
 
                             break;
                         default:
@@ -495,14 +493,14 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
         {
             get
             {
-                bool val = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.PQZIPSERVICE_FILEDOWNLOADTIMERANGELIMITED);
+                bool val = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.FTPAUTOFETCHER_LIMIT_DOWNLOAD_RANGE);
                 return val;
             }
             set
             {
                 if (value != this.DownloadTimeRange_IsLimited)
                 {
-                    _DAL.Configuration.SetConfiguration<bool>(ConfigParams.PQZIPSERVICE_FILEDOWNLOADTIMERANGELIMITED, value);
+                    _DAL.Configuration.SetConfiguration<bool>(ConfigParams.FTPAUTOFETCHER_LIMIT_DOWNLOAD_RANGE, value);
                     this.Run(FileFetcherOperation.DownloadFile);
 
                 }
@@ -512,7 +510,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
         {
             get
             {
-                long val = _DAL.Configuration.GetConfiguration<long>(ConfigParams.PQZIPSERVICE_FILEDOWNLOADTIMERANGELOW);
+                long val = _DAL.Configuration.GetConfiguration<long>(ConfigParams.FTPAUTOFETCHER_START_TS_FOR_PQZIP_FETHCING);
                 return new DateTime(val);
             }
         }
@@ -520,7 +518,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
         {
             get
             {
-                long val = _DAL.Configuration.GetConfiguration<long>(ConfigParams.PQZIPSERVICE_FILEDOWNLOADTIMERANGEHIGH);
+                long val = _DAL.Configuration.GetConfiguration<long>(ConfigParams.FTPAUTOFETCHER_END_TS_FOR_PQZIP_FETHCING);
                 return new DateTime(val);
             }
         }
@@ -532,9 +530,9 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
 
             if (changedDownloadScheduleRange)
             {
-                _DAL.Configuration.SetConfiguration<long>(ConfigParams.PQZIPSERVICE_FILEDOWNLOADTIMERANGELOW, StartTime.Ticks);
-                _DAL.Configuration.SetConfiguration<long>(ConfigParams.PQZIPSERVICE_FILEDOWNLOADTIMERANGEHIGH, EndTime.Ticks);
-                _Logger.Report(LogType.FLOW, "Clearing device folder skip list", SolsaVelLog.TagList(SolsaVelLog.TAG_FTP, SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_CONFIGURATION));
+                _DAL.Configuration.SetConfiguration<long>(ConfigParams.FTPAUTOFETCHER_START_TS_FOR_PQZIP_FETHCING, StartTime.Ticks);
+                _DAL.Configuration.SetConfiguration<long>(ConfigParams.FTPAUTOFETCHER_END_TS_FOR_PQZIP_FETHCING, EndTime.Ticks);
+                _Logger.Report(LogType.Debug, "Clearing device folder skip list", SolsaVelLog.TagList(LogTag.FTPFetcher, LogTag.System, LogTag.Configuration));
                 // A new range clears the directory records so that directories finished under the
                 // old range are considered again.
                 _DAL.PQZipDirectories.RemoveAllDirectories();
@@ -547,12 +545,12 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
         {
             get
             {
-                long val = _DAL.Configuration.GetConfiguration<long>(ConfigParams.ACTIVATE_DOWNLOAD_TIME_LOW);
+                long val = _DAL.Configuration.GetConfiguration<long>(ConfigParams.FTPAUTOFETCHER_OPERATION_START_TIME);
                 return new TimeSpan(val);
             }
             set
             {
-                _DAL.Configuration.SetConfiguration<long>(ConfigParams.ACTIVATE_DOWNLOAD_TIME_LOW, value.Ticks);
+                _DAL.Configuration.SetConfiguration<long>(ConfigParams.FTPAUTOFETCHER_OPERATION_START_TIME, value.Ticks);
                 this.Run(FileFetcherOperation.DownloadFile);
 
             }
@@ -561,12 +559,12 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
         {
             get
             {
-                long val = _DAL.Configuration.GetConfiguration<long>(ConfigParams.ACTIVATE_DOWNLOAD_TIME_HIGH);
+                long val = _DAL.Configuration.GetConfiguration<long>(ConfigParams.FTPAUTOFETCHER_OPERATION_END_TIME);
                 return new TimeSpan(val);
             }
             set
             {
-                _DAL.Configuration.SetConfiguration<long>(ConfigParams.ACTIVATE_DOWNLOAD_TIME_HIGH, value.Ticks);
+                _DAL.Configuration.SetConfiguration<long>(ConfigParams.FTPAUTOFETCHER_OPERATION_END_TIME, value.Ticks);
                 this.Run(FileFetcherOperation.DownloadFile);
 
             }
@@ -576,11 +574,11 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
         {
             get
             {
-                return _DAL.Configuration.GetConfiguration<int>(ConfigParams.ACTIVATE_DOWNLOAD_TIME_WEEKDAYS);
+                return _DAL.Configuration.GetConfiguration<int>(ConfigParams.FTPAUTOFETCHER_OPERATION_DAYS);
             }
             set
             {
-                _DAL.Configuration.SetConfiguration<int>(ConfigParams.ACTIVATE_DOWNLOAD_TIME_WEEKDAYS, value);
+                _DAL.Configuration.SetConfiguration<int>(ConfigParams.FTPAUTOFETCHER_OPERATION_DAYS, value);
                 this.Run(FileFetcherOperation.DownloadFile);
 
             }
@@ -665,8 +663,8 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
             {
                 switch (value)
                 {
-                    case ConnectionResult.SUCCESSFUL_FILE_CHECK_NEW_FILES:
-                    case ConnectionResult.SUCCESSFUL_FILE_DOWNLOADED:
+                    case ConnectionResult.Successful:
+                    case ConnectionResult.Successful_FileWasDownloaded:
                         // Only successful results restart the stopwatch behind
                         // DurationFromLastSuccessfulConnection. Failures keep the old elapsed time
                         // running.
@@ -674,12 +672,12 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                         _LastConnectionResult = value;
                         break;
 
-                    case ConnectionResult.SUCCESSFUL_FILE_CHECK_NO_NEW_FILES:
-                    case ConnectionResult.SUCCESSFUL_ACTIVATE_DOWNLOAD_OUT_ON_RANGE:
+                    case ConnectionResult.Successful_NoNeededFiles:
+                    case ConnectionResult.Successful_NoNeededFilesInTimeRange:
                         // Both "no new files" results are stored as the date-range variant
                         // whenever the range limit is on, so callers see OUT_ON_RANGE instead of
                         // NO_NEW_FILES in that mode.
-                        _LastConnectionResult = (DownloadTimeRange_IsLimited ? ConnectionResult.SUCCESSFUL_ACTIVATE_DOWNLOAD_OUT_ON_RANGE : ConnectionResult.SUCCESSFUL_FILE_CHECK_NO_NEW_FILES
+                        _LastConnectionResult = (DownloadTimeRange_IsLimited ? ConnectionResult.Successful_NoNeededFilesInTimeRange : ConnectionResult.Successful_NoNeededFiles
                                                );
                         _LastSuccessfulConnection.Reset();
                         _LastSuccessfulConnection.Start();
@@ -928,17 +926,17 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
             // connection is made.
             if (_DAL.CheckDatabaseConnection() == false)
             {
-                this._FileFetcherCurrentStatus = FileFetcherStatus.NOT_ATTEMPTED_DATABASE_IS_OFFLINE;
-                this._LastConnectionResult = ConnectionResult.NOT_CONNECTED;
-                _Logger.Report(LogType.ERROR, "DAL is not online. Files will not be downloaded.", SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM));
+                this._FileFetcherCurrentStatus = FileFetcherStatus.Error_DatabaseError;
+                this._LastConnectionResult = ConnectionResult.Unavailable;
+                _Logger.Report(LogType.Error, "DAL is not online. Files will not be downloaded.", SolsaVelLog.TagList(LogTag.System));
                 return false;
             }
 
             if (string.IsNullOrEmpty(this.DeviceIP))
             {
-                this._FileFetcherCurrentStatus = FileFetcherStatus.NOT_ATTEMPTED_NO_DEVICE_IP_SET;
-                this._LastConnectionResult = ConnectionResult.NOT_CONNECTED;
-                _Logger.Report(LogType.ERROR, "No Device IP is defined. Files will not be downloaded.", SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM));
+                this._FileFetcherCurrentStatus = FileFetcherStatus.Error_NoIP;
+                this._LastConnectionResult = ConnectionResult.Unavailable;
+                _Logger.Report(LogType.Error, "No Device IP is defined. Files will not be downloaded.", SolsaVelLog.TagList(LogTag.System));
                 return false;
             }
 
@@ -946,21 +944,21 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
             //Here we do not check for service paused cause it can be run forced
             if (CheckIfCurrentTimeIsInActivateDownloadTimeInterval() == false)
             {
-                this._FileFetcherCurrentStatus = FileFetcherStatus.NOT_ATTEMPTED_NOT_IN_ACTIVATE_DOWNLOAD_TIME_RANGE;
+                this._FileFetcherCurrentStatus = FileFetcherStatus.Idle_OutOfSchdual;
                 return false;
             }
 
             if (CheckIfThereIsEnoughFreeSpace() == false)
             {
-                this._FileFetcherCurrentStatus = FileFetcherStatus.NOT_ATTEMPTED_NOT_ENOUGH_SPACE_ON_CLIENT_DISK;
-                _Logger.Report(LogType.ERROR, "Not enough disk space. Files will not be downloaded.", SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM));
+                this._FileFetcherCurrentStatus = FileFetcherStatus.Error_NotEnoughDiskSpace;
+                _Logger.Report(LogType.Error, "Not enough disk space. Files will not be downloaded.", SolsaVelLog.TagList(LogTag.System));
                 return false;
             }
 
             if (CheckIfPQZIPDirecotoryIsFull() == true)
             {
-                this._FileFetcherCurrentStatus = FileFetcherStatus.DISABLED_INCOMING_DIRECTORY_IS_FULL;
-                _Logger.Report(LogType.ERROR, "Incoming directory is full. Files will not be downloaded.", SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM));
+                this._FileFetcherCurrentStatus = FileFetcherStatus.Error_IncomingDirectoryIsFull;
+                _Logger.Report(LogType.Error, "Incoming directory is full. Files will not be downloaded.", SolsaVelLog.TagList(LogTag.System));
                 // A full folder triggers a recount, so files removed by other processes re-enable
                 // downloads on a later cycle.
                 this.Run(FileFetcherOperation.ComputePQZipDirectoryFileSize); //Recompute
@@ -974,7 +972,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
         #region Main download operation
         private void DoDownloadFile()
         {
-            this._FileFetcherCurrentStatus = FileFetcherStatus.CHECKING_FOR_NEW_FILES;
+            this._FileFetcherCurrentStatus = FileFetcherStatus.GetFile_PreperingScanProcedure;
 
             if (CheckAndUpdateStatusBeforeGettingFiles() == false)
                 return;
@@ -985,13 +983,13 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                 this._LastNewFilesCheckAttempt.Reset();
                 this._LastNewFilesCheckAttempt.Start();
 
-                this._FileFetcherCurrentStatus = FileFetcherStatus.OBTAINING_CONNECTION_INFORMATIONS;
+                this._FileFetcherCurrentStatus = FileFetcherStatus.GetFile_GettingDirectoriesInfo;
 
                 // The service status is checked again between steps so that a stop request ends
                 // the cycle without starting a transfer.
                 if (this.ServiceStatus != BackgroundServiceHandler.BackgroundServiceStatus.Running)
                 {
-                    this._Logger.Report(LogType.FLOW, "Canceling File download due to service stop.", SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_DATABASE));
+                    this._Logger.Report(LogType.Debug, "Canceling File download due to service stop.", SolsaVelLog.TagList(LogTag.System, LogTag.Database));
                     return;
                 }
 
@@ -1008,7 +1006,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                     //RESET
                     this._CurrentlyUsedDirectory = new PQZIPFileRecord("/", 0, DateTime.MinValue, true);
                     //It did not download anything but the cache got reset due to a new directory finished
-                    this._Logger.Report(LogType.INFO, "Done with directory " + directoryToDownload.Name, SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_DATABASE));
+                    this._Logger.Report(LogType.Info, "Done with directory " + directoryToDownload.Name, SolsaVelLog.TagList(LogTag.System, LogTag.Database));
                     _DAL.PQZipDirectories.UpdateDirectoryInfo(directoryToDownload.Name, PQZIPDirectoryStatus.TRANSFERED);
                     Run(FileFetcherOperation.DownloadFile);
                     return;
@@ -1016,15 +1014,15 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
 
 
                 //Last connection results that do not have a file or past checks should just stop and return
-                if (this._LastConnectionResult == ConnectionResult.SUCCESSFUL_ACTIVATE_DOWNLOAD_OUT_ON_RANGE)
+                if (this._LastConnectionResult == ConnectionResult.Successful_NoNeededFilesInTimeRange)
                     return;
 
                 // A successful listing queues another run at once, so the device keeps being
                 // walked without waiting for the period.
-                if (this._LastConnectionResult == ConnectionResult.SUCCESSFUL_FILE_CHECK_NEW_FILES)
+                if (this._LastConnectionResult == ConnectionResult.Successful)
                     Run(FileFetcherOperation.DownloadFile);
 
-                if (this._LastConnectionResult == ConnectionResult.SUCCESSFUL_FILE_CHECK_NO_NEW_FILES)
+                if (this._LastConnectionResult == ConnectionResult.Successful_NoNeededFiles)
                     return;
 
 
@@ -1037,11 +1035,11 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
 
                 if (this.ServiceStatus != BackgroundServiceHandler.BackgroundServiceStatus.Running)
                 {
-                    this._Logger.Report(LogType.FLOW, "Canceling File download due to service stop.", SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_DATABASE));
+                    this._Logger.Report(LogType.Debug, "Canceling File download due to service stop.", SolsaVelLog.TagList(LogTag.System, LogTag.Database));
                     return;
                 }
 
-                this._FileFetcherCurrentStatus = FileFetcherStatus.DOWNLOADING_FILE;
+                this._FileFetcherCurrentStatus = FileFetcherStatus.GetFile_DownloadingFile;
 
                 try
                 {
@@ -1049,17 +1047,17 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                 }
                 catch (Exception ex)
                 {
-                    _Logger.Report(LogType.ERROR, "File " + fileToDownload.Name + " could not be downloaded.", SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_DATABASE), ex);
+                    _Logger.Report(LogType.Error, "File " + fileToDownload.Name + " could not be downloaded.", SolsaVelLog.TagList(LogTag.System, LogTag.Database), ex);
                     throw;
                 }
 
                 if (this.ServiceStatus != BackgroundServiceHandler.BackgroundServiceStatus.Running)
                 {
-                    this._Logger.Report(LogType.FLOW, "Canceling File download due to service stop.", SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_DATABASE));
+                    this._Logger.Report(LogType.Debug, "Canceling File download due to service stop.", SolsaVelLog.TagList(LogTag.System, LogTag.Database));
                     return;
                 }
                 //Force next file check
-                if (this._LastConnectionResult == ConnectionResult.SUCCESSFUL_FILE_DOWNLOADED) 
+                if (this._LastConnectionResult == ConnectionResult.Successful_FileWasDownloaded) 
                     Run(FileFetcherOperation.DownloadFile);
                 
                 
@@ -1078,7 +1076,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
             {
                 // The status always returns to OFF when a cycle ends. Detailed status values are
                 // visible only while the cycle runs or after an early return.
-                this._FileFetcherCurrentStatus = FileFetcherStatus.OFF;
+                this._FileFetcherCurrentStatus = FileFetcherStatus.Idle;
 
             }
 
@@ -1185,23 +1183,23 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                 
                 try
                 {
-                    this._Logger.Report(LogType.FLOW, "Listing Directory " + this._CurrentlyUsedDirectory.Name + " on " + this.DeviceIP, SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_FTP));
+                    this._Logger.Report(LogType.Debug, "Listing Directory " + this._CurrentlyUsedDirectory.Name + " on " + this.DeviceIP, SolsaVelLog.TagList(LogTag.System, LogTag.FTPFetcher));
 
                     this._CurrentlyUsedFileList = this._FTPClient.List(this.DeviceUserName, this.DevicePassword, targetDir, DevicePQZIPDirectoryPath, false, this.FTPKeepAlive);
 
-                    this.LastConnectionResult = ConnectionResult.SUCCESSFUL_FILE_CHECK_NEW_FILES ;
+                    this.LastConnectionResult = ConnectionResult.Successful ;
                 }
                 catch (FTPClient.FTPClientException ex)
                 {
-                    this._Logger.Report(LogType.EXCEPTION, "FTPClientException was thrown while listing directories Exception : " + ex.Message, SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_FTP), ex);
+                    this._Logger.Report(LogType.Error, "FTPClientException was thrown while listing directories Exception : " + ex.Message, SolsaVelLog.TagList(LogTag.System, LogTag.FTPFetcher), ex);
                     this.SetLastConnectionResult(ex);
 
                     throw new Exception("Error listing directories");
                 }
                 catch (Exception ex)
                 {
-                    this._Logger.Report(LogType.EXCEPTION, "Unknown Exception was thrown while listing directories: " + ex.Message, SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_FTP), ex);
-                    this.LastConnectionResult = ConnectionResult.FAILED_UNKNOWN_RESPONSE_EXCEPTION_ON_CONNECTION;
+                    this._Logger.Report(LogType.Error, "Unknown Exception was thrown while listing directories: " + ex.Message, SolsaVelLog.TagList(LogTag.System, LogTag.FTPFetcher), ex);
+                    this.LastConnectionResult = ConnectionResult.Error_UnknownError;
                     throw new Exception("Error listing directories");
                 }
 
@@ -1222,8 +1220,8 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                     else
                     {
                         /*No elements available, do nothng*/
-                        this._Logger.Report(LogType.FLOW, "No directories on device.", SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_FTP));
-                        this.LastConnectionResult = ConnectionResult.SUCCESSFUL_FILE_CHECK_NO_NEW_FILES;
+                        this._Logger.Report(LogType.Debug, "No directories on device.", SolsaVelLog.TagList(LogTag.System, LogTag.FTPFetcher));
+                        this.LastConnectionResult = ConnectionResult.Successful_NoNeededFiles;
                         // If the directory being walked was not the newest one, running out of
                         // entries means it is finished and can be marked transferred.
                         if (this._IsCurrentlyUsedDirectoryLast == false)
@@ -1244,7 +1242,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                     // without any margin.
                     TimeSpan safeMargin = GetFileStartSafeMargin(DownloadTimeRange_End - DownloadTimeRange_Start);
 
-                    this._Logger.Report(LogType.FLOW, "Modified start time to include a safe margin of " + safeMargin.TotalMinutes.ToString() + " minutes.", SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_DATABASE));
+                    this._Logger.Report(LogType.Debug, "Modified start time to include a safe margin of " + safeMargin.TotalMinutes.ToString() + " minutes.", SolsaVelLog.TagList(LogTag.System, LogTag.Database));
 
                     this._CurrentlyUsedFileList.RemoveFileByDate(DownloadTimeRange_Start - safeMargin, DownloadTimeRange_End);
                     this._CurrentlyUsedFileList.RemoveDirectoryByDate(DownloadTimeRange_Start - safeMargin, DownloadTimeRange_End);
@@ -1253,8 +1251,8 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                 if (this._CurrentlyUsedFileList.DirectoryCount == 0 && this._CurrentlyUsedFileList.FileCount == 0 && this._CurrentlyUsedFileList.DirectoryWithHighestIndex == null)
                 {
                     /*No elements available, do nothng*/
-                    LastConnectionResult = ConnectionResult.SUCCESSFUL_FILE_CHECK_NO_NEW_FILES;
-                    this._Logger.Report(LogType.FLOW, "No new directories on " + DeviceIP + " in specified time span.", SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_FTP));
+                    LastConnectionResult = ConnectionResult.Successful_NoNeededFiles;
+                    this._Logger.Report(LogType.Debug, "No new directories on " + DeviceIP + " in specified time span.", SolsaVelLog.TagList(LogTag.System, LogTag.FTPFetcher));
                     if (this._IsCurrentlyUsedDirectoryLast == false)
                     {
 
@@ -1271,7 +1269,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                 {
                     NextFile = null;
                     NextDirectory = null;
-                    this._Logger.Report(LogType.FLOW, "Canceling File download due to service stop.", SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_DATABASE));
+                    this._Logger.Report(LogType.Debug, "Canceling File download due to service stop.", SolsaVelLog.TagList(LogTag.System, LogTag.Database));
                     return;
                 }
                 //Filter directories by database
@@ -1283,8 +1281,8 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                 if (this._CurrentlyUsedFileList.DirectoryCount == 0 && this._CurrentlyUsedFileList.FileCount == 0 && this._CurrentlyUsedFileList.DirectoryWithHighestIndex == null)
                 {
                     /*No elements available, do nothng*/
-                    LastConnectionResult = ConnectionResult.SUCCESSFUL_FILE_CHECK_NO_NEW_FILES;
-                    this._Logger.Report(LogType.FLOW, "No new directories on device.", SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_FTP));
+                    LastConnectionResult = ConnectionResult.Successful_NoNeededFiles;
+                    this._Logger.Report(LogType.Debug, "No new directories on device.", SolsaVelLog.TagList(LogTag.System, LogTag.FTPFetcher));
                     if (this._CurrentlyUsedDirectory.Name != "/")
                     {
                         NextDirectory = this._CurrentlyUsedDirectory;
@@ -1326,8 +1324,8 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                     }
                     catch (FENROBEX.Node.DAL.Database.PQZipFiles.GetNeededFilesException ex)
                     {
-                        this._Logger.Report(LogType.EXCEPTION, "Exception was thrown while getting needed files from database.", SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_FTP), ex);
-                        this._FileFetcherCurrentStatus = FileFetcherStatus.NOT_ATTEMPTED_DATABASE_IS_OFFLINE;
+                        this._Logger.Report(LogType.Error, "Exception was thrown while getting needed files from database.", SolsaVelLog.TagList(LogTag.System, LogTag.FTPFetcher), ex);
+                        this._FileFetcherCurrentStatus = FileFetcherStatus.Error_DatabaseError;
                         throw new Exception("Database error");
 
                     }
@@ -1397,7 +1395,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                                 else
                                 {
                                     //may be a weird file directory in the middle of the operation , that repeated on the devices , and we already deleted
-                                    this._LastConnectionResult = ConnectionResult.SUCCESSFUL_FILE_CHECK_NO_NEW_FILES;
+                                    this._LastConnectionResult = ConnectionResult.Successful_NoNeededFiles;
                                     this.DoClearCache();
                                     return;
 
@@ -1474,7 +1472,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                     string message = @"Cache suppressed. Target directory {0} does not exist in cache.";
                     message = string.Format(message, TargetDiretory.Name);
 
-                    this._Logger.Report(LogType.FLOW, message, SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_FTP));
+                    this._Logger.Report(LogType.Debug, message, SolsaVelLog.TagList(LogTag.System, LogTag.FTPFetcher));
                 }
                 else
                 {
@@ -1488,19 +1486,19 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                         message = string.Format(message, TargetDiretory.Name);
                     }
 
-                    this._Logger.Report(LogType.FLOW, message, SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_FTP));
+                    this._Logger.Report(LogType.Debug, message, SolsaVelLog.TagList(LogTag.System, LogTag.FTPFetcher));
                 }
 
                 //Get Files From Server
                 rv = this._FTPClient.List(this.DeviceUserName, this.DevicePassword, targetDir + @"/", DevicePQZIPDirectoryPath, clearFTPCache, this.FTPKeepAlive);
                                                                     
-                this.LastConnectionResult = ConnectionResult.SUCCESSFUL_FILE_CHECK_NEW_FILES;
+                this.LastConnectionResult = ConnectionResult.Successful;
 
 
             }
             catch (FTPClient.FTPClientException ex)
             {
-                this._Logger.Report(LogType.EXCEPTION, "Exception was thrown while listing files.", SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_FTP), ex);
+                this._Logger.Report(LogType.Error, "Exception was thrown while listing files.", SolsaVelLog.TagList(LogTag.System, LogTag.FTPFetcher), ex);
 
                 // A cache mismatch reported by the client means the cached view no longer matches
                 // the device, so the cache is dropped before the error is passed on.
@@ -1535,8 +1533,8 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
             }
             catch (FENROBEX.Node.DAL.Database.PQZipFiles.GetNeededFilesException ex)
             {
-                this._Logger.Report(LogType.EXCEPTION, "Exception was thrown while getting needed files from database.", SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_FTP), ex);
-                this._FileFetcherCurrentStatus = FileFetcherStatus.NOT_ATTEMPTED_DATABASE_IS_OFFLINE;
+                this._Logger.Report(LogType.Error, "Exception was thrown while getting needed files from database.", SolsaVelLog.TagList(LogTag.System, LogTag.FTPFetcher), ex);
+                this._FileFetcherCurrentStatus = FileFetcherStatus.Error_DatabaseError;
                 throw new Exception("Database error");
 
 
@@ -1580,8 +1578,8 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
             //Check incoming directory
             if (Directory.Exists(FullIncomingDirectory) == false)
             {
-                this._Logger.Report(LogType.EXCEPTION, "Incoming directory does not exists.", SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM));
-                this._FileFetcherCurrentStatus = FileFetcherStatus.NOT_ATTEMPTED_INCOMING_FOLDER_DOES_NOT_EXIST;
+                this._Logger.Report(LogType.Error, "Incoming directory does not exists.", SolsaVelLog.TagList(LogTag.System));
+                this._FileFetcherCurrentStatus = FileFetcherStatus.Error_IncomingDirectoryNotExist;
                 throw new Exception("Incoming directory does not exists");
             }
 
@@ -1609,20 +1607,20 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
 
             try
             {
-                this._FileFetcherCurrentStatus = FileFetcherStatus.DOWNLOADING_FILE;
+                this._FileFetcherCurrentStatus = FileFetcherStatus.GetFile_DownloadingFile;
 
                 this.FileBeingDownloaded = FileToDownload.Name;
-                this._Logger.Report(LogType.FLOW, "Downloading file " + FileToDownload + " From Device " + this.DeviceIP, SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_DATABASE));
+                this._Logger.Report(LogType.Debug, "Downloading file " + FileToDownload + " From Device " + this.DeviceIP, SolsaVelLog.TagList(LogTag.System, LogTag.Database));
                 //Must pass the whole path for the file download
 
                 this._FTPClient.Download(this.DeviceUserName, this.DevicePassword, path, DirectoryRecord, FileToDownload, this.FTPKeepAlive, this.FullIncomingDirectory, out destFileName, out tempFileName);
 
-                this._Logger.Report(LogType.INFO, "File " + FileToDownload + " was downloaded from device " + this.DeviceIP, SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_DATABASE));
+                this._Logger.Report(LogType.Info, "File " + FileToDownload + " was downloaded from device " + this.DeviceIP, SolsaVelLog.TagList(LogTag.System, LogTag.Database));
                 this._LastDownloadedFile = FileToDownload.Name;
             }
             catch (FTPClient.FTPClientException ex)
             {
-                this._Logger.Report(LogType.EXCEPTION, "Error downloading file " + FileToDownload + " From Device " + this.DeviceIP, SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_DATABASE), ex);
+                this._Logger.Report(LogType.Error, "Error downloading file " + FileToDownload + " From Device " + this.DeviceIP, SolsaVelLog.TagList(LogTag.System, LogTag.Database), ex);
 
                 this.SetLastConnectionResult(ex);
 
@@ -1672,20 +1670,20 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
 
                         break;
 
-                    case FTPClient.FTPClientException.ErrorStatusType.OnConnection:
-                        this.LastConnectionResult = ConnectionResult.FAILED_DEVICE_CONNECTION_LOST;
+                    case FTPClient.FTPClientException.ErrorStatusType.ConnectFailure:
+                        this.LastConnectionResult = ConnectionResult.Error_NoConnection;
                         break;
-                    case FTPClient.FTPClientException.ErrorStatusType.LocalFileIOError:
+                    case FTPClient.FTPClientException.ErrorStatusType.ErrorWritingToLocalFile:
                     case FTPClient.FTPClientException.ErrorStatusType.LocalFileAccessDenied:
                     case FTPClient.FTPClientException.ErrorStatusType.NotEnoughLocalDiskSpace:
-                        this.LastConnectionResult = ConnectionResult.NOTATTEMPTED_NOT_ENOUGH_HD_FREE_SPACE;
+                        this.LastConnectionResult = ConnectionResult.Error_CantWriteFile;
                         break;
-                    case FTPClient.FTPClientException.ErrorStatusType.FTPForbiddenForUser:
-                        this.LastConnectionResult = ConnectionResult.FAILED_PERMISSIONS_DENIED_ON_FILE_DOWNLOAD;
+                    case FTPClient.FTPClientException.ErrorStatusType.InvalidLogin:
+                        this.LastConnectionResult = ConnectionResult.Error_InvalidLogin;
                         break;
 
                     default:
-                        this.LastConnectionResult = ConnectionResult.FAILED_DEVICE_CONNECTION_LOST;
+                        this.LastConnectionResult = ConnectionResult.Error_NoConnection;
                         break;
                 }
                 // The exception is rethrown after the bookkeeping, so DoDownloadFile's handler
@@ -1694,7 +1692,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
             }
             catch (Exception)
             {
-                this.LastConnectionResult = ConnectionResult.FAILED_DEVICE_CONNECTION_LOST;
+                this.LastConnectionResult = ConnectionResult.Error_NoConnection;
 
                 throw;
             }
@@ -1707,7 +1705,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
 
             if (this.ServiceStatus != BackgroundServiceHandler.BackgroundServiceStatus.Running)
             {
-                this._Logger.Report(LogType.FLOW, "Canceling File download due to service stop.", SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_DATABASE));
+                this._Logger.Report(LogType.Debug, "Canceling File download due to service stop.", SolsaVelLog.TagList(LogTag.System, LogTag.Database));
                 return;
             }
             if (File.Exists(tempFile) == true)
@@ -1727,7 +1725,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
 
             //Set status as downloaded
             PQZIPFileInfo file = new PQZIPFileInfo(FileToDownload.Name);
-            file.Status = PQZIPFileStatus.DOWNLOADED;
+            file.Status = PQZIPFileStatus.DownloadSuccessfully;
             file.FileDirectory = DirectoryRecord.Name;
             file.CreationDate = FileToDownload.CreationDate;
             file.DownloadDate = DateTime.UtcNow;
@@ -1751,20 +1749,20 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                 }
                 catch (Exception)
                 {
-                    this._Logger.Report(LogType.EXCEPTION, "Error renaming downloaded file " + FileToDownload, new List<LogTag> { SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_DATABASE });
+                    this._Logger.Report(LogType.Error, "Error renaming downloaded file " + FileToDownload, new List<LogTag> { LogTag.System, LogTag.Database });
                     // Rename failures are reported with the disk-space result, the same one used
                     // for local I/O errors during the transfer.
-                    this.LastConnectionResult = ConnectionResult.NOTATTEMPTED_NOT_ENOUGH_HD_FREE_SPACE;
+                    this.LastConnectionResult = ConnectionResult.Error_CantWriteFile;
 
                     //Remove the file cause it not movable
                     try
                     {
-                        this._Logger.Report(LogType.FLOW, "Deleting File " + FileToDownload, new List<LogTag> { SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_DATABASE });
+                        this._Logger.Report(LogType.Debug, "Deleting File " + FileToDownload, new List<LogTag> { LogTag.System, LogTag.Database });
                         File.Delete(Path.Combine(this.FullIncomingDirectory, tempFileName));
                     }
                     catch
                     {
-                        this._Logger.Report(LogType.EXCEPTION, "Error deleting File " + FileToDownload, new List<LogTag> { SolsaVelLog.TAG_SYSTEM, SolsaVelLog.TAG_DATABASE });
+                        this._Logger.Report(LogType.Error, "Error deleting File " + FileToDownload, new List<LogTag> { LogTag.System, LogTag.Database });
                     }
 
                     return;
@@ -1777,7 +1775,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
             // rename, completed.
             this._LastFileDownloadedTimeStamp = DateTime.UtcNow;
 
-            this.LastConnectionResult = ConnectionResult.SUCCESSFUL_FILE_DOWNLOADED;
+            this.LastConnectionResult = ConnectionResult.Successful_FileWasDownloaded;
 
 
         }
@@ -1788,23 +1786,23 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
         {
             switch (ex.ErrorStatus)
             {
-                case FTPClient.FTPClientException.ErrorStatusType.FTPForbiddenForUser:
-                    this.LastConnectionResult = ConnectionResult.FAILED_PERMISSIONS_DENIED_ON_CONNECTION;
+                case FTPClient.FTPClientException.ErrorStatusType.InvalidLogin:
+                    this.LastConnectionResult = ConnectionResult.Error_InvalidLogin;
                     break;
                 case FTPClient.FTPClientException.ErrorStatusType.InternalError:
-                    this.LastConnectionResult = ConnectionResult.FAILED_PERMISSIONS_DENIED_ON_CONNECTION;
+                    this.LastConnectionResult = ConnectionResult.Error_InvalidLogin;
                     break;
                 case FTPClient.FTPClientException.ErrorStatusType.AccessDeniedOnSecureChannel:
-                    this.LastConnectionResult = ConnectionResult.FAILED_PERMISSIONS_DENIED_ON_CONNECTION;
+                    this.LastConnectionResult = ConnectionResult.Error_InvalidLogin;
                     break;
                 case FTPClient.FTPClientException.ErrorStatusType.OnInitialization:
-                    this.LastConnectionResult = ConnectionResult.FAILED_PERMISSIONS_DENIED_ON_CONNECTION;
+                    this.LastConnectionResult = ConnectionResult.Error_InvalidLogin;
                     break;
                 case FTPClient.FTPClientException.ErrorStatusType.FileTransferationFailure:
-                    this.LastConnectionResult = ConnectionResult.FAILED_PERMISSIONS_DENIED_ON_CONNECTION;
+                    this.LastConnectionResult = ConnectionResult.Error_InvalidLogin;
                     break;
-                case FTPClient.FTPClientException.ErrorStatusType.OnDirecotryListing:
-                    this.LastConnectionResult = ConnectionResult.FAILED_DEVICE_FILES_COULD_NOT_BE_LISTED;
+                case FTPClient.FTPClientException.ErrorStatusType.DirectoryNotExists:
+                    this.LastConnectionResult = ConnectionResult.Error_ListDirectoryFailed;
                     break;
 
 
@@ -1814,12 +1812,12 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                 case FTPClient.FTPClientException.ErrorStatusType.CacheMissMatchDetected_NotFinished:
                     this.LastConnectionResult = ConnectionResult.FAILED_DEVICE_CACHE_CHANGED_DETAILS_WITHOUT_FINISHING;
                     break;
-                case FTPClient.FTPClientException.ErrorStatusType.NoResponse:
-                    this.LastConnectionResult = ConnectionResult.FAILED_DEVICE_NO_RESPONSE;
+                case FTPClient.FTPClientException.ErrorStatusType.ServerNotResponding:
+                    this.LastConnectionResult = ConnectionResult.Error_Timeout;
                     break;
                     
                 default:
-                    this.LastConnectionResult = ConnectionResult.FAILED_UNKNOWN_RESPONSE_EXCEPTION_ON_CONNECTION;
+                    this.LastConnectionResult = ConnectionResult.Error_UnknownError;
                     break;
             }
         }
@@ -1836,7 +1834,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
         /// </summary>
         private void ResetServiceStatus()
         {
-            this._FileFetcherCurrentStatus = FileFetcherStatus.OFF;
+            this._FileFetcherCurrentStatus = FileFetcherStatus.Idle;
             _LastNewFilesCheckAttempt.Reset();
 
             _LastFileDownloadedTimeStamp = null;
@@ -1897,7 +1895,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
             }
             catch
             {
-                this._Logger.Report(LogType.EXCEPTION, "Exception while checking time and day", new List<LogTag> { SolsaVelLog.TAG_SYSTEM });
+                this._Logger.Report(LogType.Error, "Exception while checking time and day", new List<LogTag> { LogTag.System });
                 //Default is on
                 return true;
             }
@@ -1967,7 +1965,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
             catch
             {
 
-                _Logger.Report(LogType.EXCEPTION, "Exception checking time", new List<LogTag> { SolsaVelLog.TAG_SYSTEM });
+                _Logger.Report(LogType.Error, "Exception checking time", new List<LogTag> { LogTag.System });
                 //Default is on
             }
 
@@ -1994,7 +1992,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                     string[] readerWriteFiles = Directory.GetFiles(FullIncomingDirectory, "*.PQZip_Downloading");
                     if (readerWriteFiles.Length > 0)
                     {
-                        this._Logger.Report(LogType.INFO, "Deleting all '*.PQZip_Downloading' files", new List<LogTag> { SolsaVelLog.TAG_SYSTEM });
+                        this._Logger.Report(LogType.Info, "Deleting all '*.PQZip_Downloading' files", new List<LogTag> { LogTag.System });
                         for (int i = 0; i < readerWriteFiles.Length; i++)
                         {
                             try
@@ -2003,7 +2001,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                             }
                             catch (Exception ex)
                             {
-                                this._Logger.Report(LogType.ERROR, "Could not delete file: " + Path.GetFileName(readerWriteFiles[i]), new List<LogTag> { SolsaVelLog.TAG_SYSTEM }, ex);
+                                this._Logger.Report(LogType.Error, "Could not delete file: " + Path.GetFileName(readerWriteFiles[i]), new List<LogTag> { LogTag.System }, ex);
                             }
                         }
 
@@ -2012,7 +2010,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
             }
             catch (Exception ex)
             {
-                this._Logger.Report(LogType.ERROR, "Could not delete remaining files", new List<LogTag> { SolsaVelLog.TAG_SYSTEM }, ex);            
+                this._Logger.Report(LogType.Error, "Could not delete remaining files", new List<LogTag> { LogTag.System }, ex);            
             }
 
             //Ensure computation before starting running service corrextly
@@ -2036,7 +2034,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
         {
             string opName = GetOpName(Op, typeof(FileFetcherOperation));
 
-            _Logger.Report(LogType.EXCEPTION, "FTP Auto File Fetcher could not execute operation " + opName, SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM));
+            _Logger.Report(LogType.Error, "FTP Auto File Fetcher could not execute operation " + opName, SolsaVelLog.TagList(LogTag.System));
             return;
         }
 
@@ -2051,7 +2049,7 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
             }
             catch (Exception ex)
             {
-                _Logger.Report(LogType.EXCEPTION, "Could not run operation: " + Op.ToString(), SolsaVelLog.TagList(SolsaVelLog.TAG_SYSTEM), ex);
+                _Logger.Report(LogType.Error, "Could not run operation: " + Op.ToString(), SolsaVelLog.TagList(LogTag.System), ex);
 
             }
 

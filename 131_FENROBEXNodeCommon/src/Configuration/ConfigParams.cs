@@ -131,6 +131,7 @@ namespace FENROBEX.Node.Common.Configuration
         /// numbers stable.
         /// </summary>
         ExtendedFeatures_bool,
-        SummaryTimeInterval
+        SummaryTimeInterval,
+        FTP_IS_SECURE_PROTOCOL
     }
 }

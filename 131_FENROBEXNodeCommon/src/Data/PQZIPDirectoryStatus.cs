@@ -21,6 +21,7 @@ namespace FENROBEX.Node.Common.Data
         /// <summary>
         /// The PQZIP directory was created - and SOME files inside were parsed, new files were waiting to be parsed
         /// </summary>
-        SomeFilesParsed
+        SomeFilesParsed,
+        TRANSFERED
     }
 }

@@ -37,7 +37,16 @@ namespace FENROBEX.Server.Common.Network.FTP
                 ServerDoesNotSupportResume,
                 OperationManualyAborted,
                 UnknownError,
-                TimeOut
+                TimeOut,
+                CacheMissMatchDetected_NotFinished,
+                CacheMissMatchDetected_Finished,
+                VerificationError,
+                FileTransferationFailure,
+                LocalFileAccessDenied,
+                NotEnoughLocalDiskSpace,
+                InternalError,
+                AccessDeniedOnSecureChannel,
+                OnInitialization
             };
 
             public ErrorStatusType ErrorStatus;

@@ -90,7 +90,10 @@ namespace FENROBEX.Server.Common.Node.FTPAutoFileFetcher
         /// Unknown error.
         /// </summary>
         [EnumMember]
-        Error_UnknownError
+        Error_UnknownError,
+
+        [EnumMember]
+        FAILED_DEVICE_CACHE_CHANGED_DETAILS_WITHOUT_FINISHING
     }
 
     /// <summary>
@@ -147,7 +150,13 @@ namespace FENROBEX.Server.Common.Node.FTPAutoFileFetcher
         /// Data connections are initiated by the host
         /// </summary>
         [EnumMember]
-        Passive
+        Passive,
+
+        [EnumMember]
+        FTP,
+
+        [EnumMember]
+        FTPS
     }
 
     /// <summary>

@@ -217,5 +217,8 @@ namespace FENROBEX.Server.Common.Node.PQZIP
         /// </summary>
         [EnumMember]
         FileNotExists = 0xff,
+
+        [EnumMember]
+        FILE_INVALID
     }
 }

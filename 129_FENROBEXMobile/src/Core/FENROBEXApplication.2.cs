@@ -18,17 +18,10 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.SystemElectricalMapping;
-using FENROBEX.Data.EventCHUpgrade;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Data.Formulas;
-using FENROBEX.Data.Formulas.FormulaRelated;
-using FENROBEX.Data.Formulas.FormulaRelated.Output;
-using FENROBEX.Data.Formulas.FormulaRelated.Output.Comparison;
-using FENROBEX.Data.Formulas.FormulaRelated.Output.Math;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.PQZDictionary;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Mobile.Core.Communication;
@@ -37,11 +30,7 @@ using FENROBEX.Mobile.Core.Services;
 using FENROBEX.Mobile.Data;
 using FENROBEX.Mobile.Data.Enums;
 using FENROBEX.Mobile.Data.Devices;
-using FENROBEX.Security.Utils;
-using FENROBEX.Translation;
 using TelroLor;
-using PQZXml;
-using PQZXml._8_1_0.Models;
 
 namespace FENROBEX.Mobile.Core
 {
@@ -174,11 +163,11 @@ namespace FENROBEX.Mobile.Core
 
             ObjTypeToEnum = new Dictionary<Type, SharedApp.Data.Enums.TypesEnum>()
             {
-                {typeof(int), SharedApp.Data.Enums.TypesEnum.IntType},
-                {typeof(float), SharedApp.Data.Enums.TypesEnum.FloatType},
-                {typeof(string), SharedApp.Data.Enums.TypesEnum.StringType},
-                {typeof(bool), SharedApp.Data.Enums.TypesEnum.BoolType},
-                {typeof(List<string>), SharedApp.Data.Enums.TypesEnum.ListString}
+                {typeof(int), SharedApp.Data.Enums.TypesEnum.Int},
+                {typeof(float), SharedApp.Data.Enums.TypesEnum.Float},
+                {typeof(string), SharedApp.Data.Enums.TypesEnum.String},
+                {typeof(bool), SharedApp.Data.Enums.TypesEnum.Bool},
+                {typeof(List<string>), SharedApp.Data.Enums.TypesEnum.Collection}
             };
 
             Instance = new FENROBEXApplication();

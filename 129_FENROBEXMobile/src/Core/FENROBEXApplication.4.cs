@@ -290,7 +290,7 @@ namespace FENROBEX.Mobile.Core
 
                 // The request is sent even when no record was added; its response is only read
                 // when at least one event type is selected.
-                resTuple = await GeneralConnectionGateway.SendResponseAsync(request, REGULAR_REQUEST_TIMEOUT, false, GatewayConnectionTypeEnum._WithoutBroadcast);
+                resTuple = await GeneralConnectionGateway.SendResponseAsync(request, REGULAR_REQUEST_TIMEOUT, false, GatewayConnectionTypeEnum.Binary);
 
                 // When nothing is selected both lists stay empty, so the code below clears the
                 // component's PQ and system events.
@@ -433,7 +433,7 @@ namespace FENROBEX.Mobile.Core
 
                         Tuple<FENROBEXResponse, PQZStatus> resTuple;
 
-                        resTuple = await GeneralConnectionGateway.SendResponseAsync(request, REGULAR_REQUEST_TIMEOUT, false, GatewayConnectionTypeEnum._WithoutBroadcast);
+                        resTuple = await GeneralConnectionGateway.SendResponseAsync(request, REGULAR_REQUEST_TIMEOUT, false, GatewayConnectionTypeEnum.Binary);
                         FENROBEXResponse response = resTuple.Item1;
                         PQZStatus status = resTuple.Item2;
 
@@ -585,7 +585,7 @@ namespace FENROBEX.Mobile.Core
 
                         Tuple<FENROBEXResponse, PQZStatus> resTuple;
 
-                        resTuple = await GeneralConnectionGateway.SendResponseAsync(request, REGULAR_REQUEST_TIMEOUT, false, GatewayConnectionTypeEnum._WithoutBroadcast);
+                        resTuple = await GeneralConnectionGateway.SendResponseAsync(request, REGULAR_REQUEST_TIMEOUT, false, GatewayConnectionTypeEnum.Binary);
 
                         FENROBEXResponse response = resTuple.Item1;
                         PQZStatus status = resTuple.Item2;

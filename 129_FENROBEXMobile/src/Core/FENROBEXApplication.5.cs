@@ -24,12 +24,10 @@ using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Filters;
 using FENROBEX.Data.Common;
 using FENROBEX.Mobile.Core;
-using FENROBEX.Mobile.Core.Utilities;
 using FENROBEX.Mobile.Core.Communication;
 using System.Net.Http.Headers;
 using FENROBEX.Mobile.Core.Enums;
 using FENROBEX.Data;
-using FENROBEX.Data.Preferences.Enums;
 
 namespace FENROBEX.Mobile.Core
 {
@@ -115,7 +113,7 @@ namespace FENROBEX.Mobile.Core
 				CompIDToMobilePQEventIDMap[objID] = newSystemIndexSet;
 			}
 
-			return new Tuple<List<MobilePQEvent>, PQZStatus>(mobilePQEventList, PQZStatus.Success);
+			return new Tuple<List<MobilePQEvent>, PQZStatus>(mobilePQEventList, PQZStatus.OK);
 		}
 
 		/// <summary>
@@ -189,7 +187,7 @@ namespace FENROBEX.Mobile.Core
 				CompIDToMobileSystemEventIDMap[objID] = newSystemIndexSet;
 			}
 
-			return new Tuple<List<MobileSystemEvent>, PQZStatus>(mobileSysEventList, PQZStatus.Success);
+			return new Tuple<List<MobileSystemEvent>, PQZStatus>(mobileSysEventList, PQZStatus.OK);
 		}
 
 		#endregion Server RD PQ Events Data
@@ -224,9 +222,9 @@ namespace FENROBEX.Mobile.Core
 
 					// Both success statuses lead to a reload of the device configurations, so
 					// additions and deletions show up in the device collection.
-					if (responceRes.Item2 == PQZStatus.Success || responceRes.Item2 == PQZStatus.SuccessWithDataID)
+					if (responceRes.Item2 == PQZStatus.OK || responceRes.Item2 == PQZStatus.SuccessWithDataID)
 					{
-						if (responceRes.Item2 == PQZStatus.Success)
+						if (responceRes.Item2 == PQZStatus.OK)
 						{
 							EventsContainer er = responceRes.Item1.GetEventsContainer();
 						}
@@ -247,13 +245,13 @@ namespace FENROBEX.Mobile.Core
 							// A failed reload returns the reload status. A reload reply without a
 							// successful objects record leaves the devices unchanged, but Success
 							// is still returned.
-							if (responce.Item2 == PQZStatus.Success)
+							if (responce.Item2 == PQZStatus.OK)
 							{
 								FENROBEXRecordBase getAllCompObj = responce.Item1.GetRecord(0);
 								if (getAllCompObj != null && getAllCompObj is ObjectsResponseRecord)
 								{
 									ObjectsResponseRecord getAllCompObjRec = getAllCompObj as ObjectsResponseRecord;
-									if (getAllCompObjRec.Status == PQZStatus.Success)
+									if (getAllCompObjRec.Status == PQZStatus.OK)
 									{
 										UpdateComponentsCollection(getAllCompObjRec.ObjectsAndConfigurations);
 									}
@@ -268,7 +266,7 @@ namespace FENROBEX.Mobile.Core
 						{
 
 						}
-						return PQZStatus.Success;
+						return PQZStatus.OK;
 					}
 					else if (((int)responceRes.Item2) == (150))
 					{
@@ -326,7 +324,7 @@ namespace FENROBEX.Mobile.Core
 						req.AddRecord(ger);
 						Tuple<PushEventsRecord, PQZStatus> responceRes = FENROBEXCommunicationUtils.SendPushEvents(ServiceURL, req, LONG_PUSH_TIMEOUT);
 
-						if (responceRes.Item2 == PQZStatus.Success)
+						if (responceRes.Item2 == PQZStatus.OK)
 						{
 							EventsContainer er = responceRes.Item1.GetEventsContainer();
 
@@ -334,7 +332,7 @@ namespace FENROBEX.Mobile.Core
 							// arrival event or notification fires.
 							if (er.Count == 0)
 							{
-								return PQZStatus.Success; // there is no event to push;
+								return PQZStatus.OK; // there is no event to push;
 							}
 
 							// Waits on the update handle before taking the write lock, so this
@@ -386,7 +384,7 @@ namespace FENROBEX.Mobile.Core
 								// gets updated instead of stacking.
 								AddOrUpdateEventPushNotification(1000, 2, "New PQ Events!");
 							}
-							return PQZStatus.Success;
+							return PQZStatus.OK;
 						}
 						else if (((int)responceRes.Item2) == (150))
 						{
@@ -466,13 +464,13 @@ namespace FENROBEX.Mobile.Core
 
 						Tuple<PushEventsRecord, PQZStatus> responceRes = FENROBEXCommunicationUtils.SendPushEvents(ServiceURL, req, LONG_PUSH_TIMEOUT);
 
-						if (responceRes.Item2 == PQZStatus.Success)
+						if (responceRes.Item2 == PQZStatus.OK)
 						{
 							EventsContainer er = responceRes.Item1.GetEventsContainer();
 
 							if (er.Count == 0)
 							{
-								return PQZStatus.Success; // there is no event to push;
+								return PQZStatus.OK; // there is no event to push;
 							}
 
 							Dictionary<Guid, List<MobileSystemEvent>> compIDToEventsMap = new Dictionary<Guid, List<MobileSystemEvent>>();
@@ -514,7 +512,7 @@ namespace FENROBEX.Mobile.Core
 							{
 								AddOrUpdateEventPushNotification(1001, 3, "New System Events!");
 							}
-							return PQZStatus.Success;
+							return PQZStatus.OK;
 						}
 						else if (((int)responceRes.Item2) == (150))
 						{

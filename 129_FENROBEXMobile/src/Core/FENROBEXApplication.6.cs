@@ -6,14 +6,11 @@ using System.Drawing;
 
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Communications;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Utilities;
-using FENROBEX.Data.Documenting;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Data.Locations;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
@@ -107,7 +104,7 @@ namespace FENROBEX.Mobile.Core
         /// </summary>
         public async Task<PQZStatus> LoadRealTimePrmsAndData(Guid compGuid)
         {
-            StandardConfiguration visio_prms_list = new StandardConfiguration(StandardConfigurationEnum.Mā_visio_prms_list, FENROBEXType.String);
+            StandardConfiguration visio_prms_list = new StandardConfiguration(StandardConfigurationEnum.Mā_visio_prms_list, FENROBEXType.STRING);
             StandardConfiguration channel_mapping = new StandardConfiguration(StandardConfigurationEnum.Mā_channel_mapping, FENROBEXType.Blob);
             HashSet<ConfigurationParameterBase> confSet = new HashSet<ConfigurationParameterBase>() { visio_prms_list, channel_mapping };
 
@@ -123,7 +120,7 @@ namespace FENROBEX.Mobile.Core
                 // unwrapped and the call starts on a thread-pool thread.
                 Tuple<FENROBEXResponse, PQZStatus> responseAndStatus = await Task.Run(() => { return GetInstantConfiguration(compGuid, confSet); });
 
-                if (responseAndStatus.Item1 != null && responseAndStatus.Item2 == PQZStatus.Success)
+                if (responseAndStatus.Item1 != null && responseAndStatus.Item2 == PQZStatus.OK)
                 {
                     FENROBEXResponse response = responseAndStatus.Item1;
                     // Only the first record decides the outcome. A configuration record with a
@@ -196,13 +193,13 @@ namespace FENROBEX.Mobile.Core
                 }
                 else
                 {
-                    if (responseAndStatus.Item2 != PQZStatus.Success)
+                    if (responseAndStatus.Item2 != PQZStatus.OK)
                         return responseAndStatus.Item2;
 
                     return PQZStatus.Fail_WrongType;
                 }
             }
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         /// <summary>
@@ -214,7 +211,7 @@ namespace FENROBEX.Mobile.Core
         {
             Tuple<MeasurementParameterAndValueContainer, PQZStatus> measurementAndStatus = await GetInstantData(compGuid, msrPrmSet);
     
-            if (measurementAndStatus.Item2 == PQZStatus.Success)
+            if (measurementAndStatus.Item2 == PQZStatus.OK)
             {
                 lock (RealDataLock)
                 {
@@ -274,7 +271,7 @@ namespace FENROBEX.Mobile.Core
                     {
                     }
                 }
-                return PQZStatus.Success;
+                return PQZStatus.OK;
             }
             else
             {
@@ -288,7 +285,7 @@ namespace FENROBEX.Mobile.Core
         /// all other failures give a null container with the status of the server or the transport.
         /// </summary>
         public async Task<Tuple<MeasurementParameterAndValueContainer, PQZStatus>>
-                GetInstantData(Guid componentPhysicalName, IEnumerable<MeasurementParameterBase> msrPrmCollection, GatewayConnectionTypeEnum gatewayConnectionTypeEnum = GatewayConnectionTypeEnum.AnalysisSite)
+                GetInstantData(Guid componentPhysicalName, IEnumerable<MeasurementParameterBase> msrPrmCollection, GatewayConnectionTypeEnum gatewayConnectionTypeEnum = GatewayConnectionTypeEnum.Binary)
         {
             GetInstantDataRecord getInstantDataRecord = new GetInstantDataRecord(componentPhysicalName, msrPrmCollection);
             // A fresh random session id is used only when the gateway has none. The request is
@@ -303,7 +300,7 @@ namespace FENROBEX.Mobile.Core
             instantDataReq.AddRecord(getInstantDataRecord);
 
             Tuple<FENROBEXResponse, PQZStatus> responseAndStatus = await GeneralConnectionGateway.SendResponseAsync(instantDataReq, REGULAR_REQUEST_TIMEOUT, false, gatewayConnectionTypeEnum);
-            if (responseAndStatus.Item1 != null && responseAndStatus.Item2 == PQZStatus.Success)
+            if (responseAndStatus.Item1 != null && responseAndStatus.Item2 == PQZStatus.OK)
             {
                 if (responseAndStatus.Item1.RecordsCount == 0)
                 {
@@ -321,7 +318,7 @@ namespace FENROBEX.Mobile.Core
                 {
                     if (0 < (instantDataRecord).MeasurementContainer.Count)
                     {
-                        return new Tuple<MeasurementParameterAndValueContainer, PQZStatus>(instantDataRecord.MeasurementContainer, PQZStatus.Success);
+                        return new Tuple<MeasurementParameterAndValueContainer, PQZStatus>(instantDataRecord.MeasurementContainer, PQZStatus.OK);
                     }
                     else
                     {
@@ -338,7 +335,7 @@ namespace FENROBEX.Mobile.Core
                     return new Tuple<MeasurementParameterAndValueContainer, PQZStatus>(null, PQZStatus.Fail_WrongType);
                 }
             }
-            if (responseAndStatus.Item2 != PQZStatus.Success)
+            if (responseAndStatus.Item2 != PQZStatus.OK)
             {
                 return new Tuple<MeasurementParameterAndValueContainer, PQZStatus>(null, responseAndStatus.Item2);
             }
@@ -351,7 +348,7 @@ namespace FENROBEX.Mobile.Core
         /// record is returned so that callers keep the timestamps.
         /// </summary>
         public async Task<Tuple<BaseDataRecord, PQZStatus>>
-            GetBaseData(Guid componentPhysicalName, long startTimeInTicks, long endTimeInTicks, List<MeasurementParameterBase> msrPrmList, GatewayConnectionTypeEnum gatewayConnectionTypeEnum = GatewayConnectionTypeEnum.AnalysisSite)
+            GetBaseData(Guid componentPhysicalName, long startTimeInTicks, long endTimeInTicks, List<MeasurementParameterBase> msrPrmList, GatewayConnectionTypeEnum gatewayConnectionTypeEnum = GatewayConnectionTypeEnum.Binary)
         {
             GetBaseDataRecord getDataRecord = new GetBaseDataRecord(componentPhysicalName, startTimeInTicks, endTimeInTicks, msrPrmList);
             Guid sessionId = Guid.NewGuid();
@@ -364,7 +361,7 @@ namespace FENROBEX.Mobile.Core
             dataReq.AddRecord(getDataRecord);
 
             Tuple<FENROBEXResponse, PQZStatus> responseAndStatus = await GeneralConnectionGateway.SendResponseAsync(dataReq, REGULAR_REQUEST_TIMEOUT, false, gatewayConnectionTypeEnum);
-            if (responseAndStatus.Item1 != null && responseAndStatus.Item2 == PQZStatus.Success)
+            if (responseAndStatus.Item1 != null && responseAndStatus.Item2 == PQZStatus.OK)
             {
                 if (responseAndStatus.Item1.RecordsCount == 0)
                 {
@@ -380,7 +377,7 @@ namespace FENROBEX.Mobile.Core
                 {
                     if (0 < (dataRecord).MeasurementContainer.Count)
                     {
-                        return new Tuple<BaseDataRecord, PQZStatus>(dataRecord, PQZStatus.Success);
+                        return new Tuple<BaseDataRecord, PQZStatus>(dataRecord, PQZStatus.OK);
                     }
                     else
                     {
@@ -397,7 +394,7 @@ namespace FENROBEX.Mobile.Core
                     return new Tuple<BaseDataRecord, PQZStatus>(null, PQZStatus.Fail_WrongType);
                 }
             }
-            if (responseAndStatus.Item2 != PQZStatus.Success)
+            if (responseAndStatus.Item2 != PQZStatus.OK)
             {
                 return new Tuple<BaseDataRecord, PQZStatus>(null, responseAndStatus.Item2);
             }
@@ -432,7 +429,7 @@ namespace FENROBEX.Mobile.Core
                     }
                 }
 
-                MeasurementParameterAndValues newmsrPrmAndVals = new MeasurementParameterAndValues(msrPrmBase, newVals, PQZStatus.Success);
+                MeasurementParameterAndValues newmsrPrmAndVals = new MeasurementParameterAndValues(msrPrmBase, newVals, PQZStatus.OK);
                 newMsrPrmAndVals.Add(msrPrmBase, newmsrPrmAndVals);
             }
             newMeasurementContainer = new MeasurementParameterAndValuesContainer(newMsrPrmAndVals);
@@ -493,7 +490,7 @@ namespace FENROBEX.Mobile.Core
 
             Tuple<FENROBEXResponse, PQZStatus> responseAndStatus = await GetInstantConfiguration(compGuid, compGeographicPositionConfSet);
             PQZStatus ret = responseAndStatus.Item2;
-            if (ret == PQZStatus.Success)
+            if (ret == PQZStatus.OK)
             {
                 FENROBEXResponse response = responseAndStatus.Item1;
                 InstantConfigurationRecord instantConfRec = response.GetRecord(0) as InstantConfigurationRecord;
@@ -505,7 +502,7 @@ namespace FENROBEX.Mobile.Core
                     // ArgumentNullException.
                     instantConfRec.Configuration.TryGetConfigurationValue(compGeographicPositionConf, out geographicPos);
                     List<double> geographicList = new List<double>(geographicPos);
-                    return new Tuple<List<double>, PQZStatus>(geographicList, PQZStatus.Success);
+                    return new Tuple<List<double>, PQZStatus>(geographicList, PQZStatus.OK);
                 }
                 else
                 {
@@ -534,7 +531,7 @@ namespace FENROBEX.Mobile.Core
 
 
             Tuple<FENROBEXResponse, PQZStatus> responseAndStatus = await GetInstantConfiguration(compGuid, confSet);
-            if (responseAndStatus.Item1 != null && responseAndStatus.Item2 == PQZStatus.Success)
+            if (responseAndStatus.Item1 != null && responseAndStatus.Item2 == PQZStatus.OK)
             {
                 FENROBEXResponse response = responseAndStatus.Item1;
 
@@ -548,7 +545,7 @@ namespace FENROBEX.Mobile.Core
                     if (ret && phasesFromFeederMapping != null)
                     {
                         PhasesFromFeederMapping paranoia = XMLPhasesFromFeederMappingUtils.ReadPhasesFromFeederMappingMessage(phasesFromFeederMapping);
-                        return new Tuple<TopologyEnum, PQZStatus>(paranoia.Topology, PQZStatus.Success);
+                        return new Tuple<TopologyEnum, PQZStatus>(paranoia.Topology, PQZStatus.OK);
                     }
 
                     // A configuration record without the mapping is reported as Fail_WrongType,
@@ -565,7 +562,7 @@ namespace FENROBEX.Mobile.Core
                     return new Tuple<TopologyEnum, PQZStatus>(TopologyEnum.Unknown, PQZStatus.Fail_WrongType);
                 }
             }
-            if (responseAndStatus.Item2 != PQZStatus.Success)
+            if (responseAndStatus.Item2 != PQZStatus.OK)
             {
                 return new Tuple<TopologyEnum, PQZStatus>(TopologyEnum.Unknown, responseAndStatus.Item2);
             }
@@ -605,7 +602,7 @@ namespace FENROBEX.Mobile.Core
             operationReq.AddRecord(operationRequestRecord);
 
             Tuple<FENROBEXResponse, PQZStatus> responseAndStatus = await GeneralConnectionGateway.SendResponseAsync(operationReq, REGULAR_REQUEST_TIMEOUT);
-            if (responseAndStatus.Item1 != null && responseAndStatus.Item2 == PQZStatus.Success)
+            if (responseAndStatus.Item1 != null && responseAndStatus.Item2 == PQZStatus.OK)
             {
                 if (responseAndStatus.Item1.RecordsCount == 0)
                 {
@@ -628,7 +625,7 @@ namespace FENROBEX.Mobile.Core
                     return new Tuple<FENROBEXResponse, PQZStatus>(null, PQZStatus.Fail_WrongType);
                 }
             }
-            if (responseAndStatus.Item2 != PQZStatus.Success)
+            if (responseAndStatus.Item2 != PQZStatus.OK)
             {
                 return new Tuple<FENROBEXResponse, PQZStatus>(null, responseAndStatus.Item2);
             }

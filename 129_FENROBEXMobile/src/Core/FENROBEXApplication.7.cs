@@ -2,7 +2,6 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ElectricalMapping;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.EventParameterMapping;
 using FENROBEX.Data.Configurations.SystemElectricalMapping;
 using FENROBEX.Data.Configurations.Utilities;
 using FENROBEX.Data.Events;
@@ -14,7 +13,6 @@ using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Mobile.Core.Communication;
 using FENROBEX.Mobile.Data;
-using FENROBEX.Mobile.Utils;
 using TelroLor;
 using System;
 using System.Collections.Generic;
@@ -272,7 +270,7 @@ namespace FENROBEX.Mobile.Core
                 // no data.
                 if(response.Item1 != null)
                 {
-                    if (response.Item2 == PQZStatus.Success)
+                    if (response.Item2 == PQZStatus.OK)
                     {
                         FENROBEXResponse fenrobexResponse = response.Item1;
                         // The loop stops at the first failing data record, error record or unknown
@@ -282,7 +280,7 @@ namespace FENROBEX.Mobile.Core
                             if (record is BaseDataRecord)
                             {
                                 var dataOfEventRecord = record as BaseDataRecord;
-                                if (dataOfEventRecord.Status != PQZStatus.Success)
+                                if (dataOfEventRecord.Status != PQZStatus.OK)
                                     return new Tuple<MeasurementPrmsDataAndTimeStamps, PQZStatus>(null, dataOfEventRecord.Status);
 
                                 // Harmonic results are ordered with a harmonic-specific comparer
@@ -405,7 +403,7 @@ namespace FENROBEX.Mobile.Core
                         }
                     }
                 }
-                return new Tuple<MeasurementPrmsDataAndTimeStamps, PQZStatus>(measurementPrmsDataAndTimeStamps, PQZStatus.Success);
+                return new Tuple<MeasurementPrmsDataAndTimeStamps, PQZStatus>(measurementPrmsDataAndTimeStamps, PQZStatus.OK);
             }
             catch (Exception)
             {

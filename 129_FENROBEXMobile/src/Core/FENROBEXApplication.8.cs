@@ -5,8 +5,6 @@ using System.Linq;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.SystemElectricalMapping;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Data.Events.EventParams;
-using FENROBEX.Data.Events.PQEvents;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;

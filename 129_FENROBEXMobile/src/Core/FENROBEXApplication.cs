@@ -22,33 +22,22 @@ using Firebase.JobDispatcher;
 using Google.Android.Material.AppBar;
 using Google.Android.Material.Snackbar;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Data.Identification;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Measurements.WorkspacesGraph.New;
 using FENROBEX.Mobile.Activities;
-using FENROBEX.Mobile.Controllers.Waveform;
 using FENROBEX.Mobile.Core.AppLifeCycle;
 using FENROBEX.Mobile.Core.Communication;
 using FENROBEX.Mobile.Core.Services;
 using FENROBEX.Mobile.Data;
 using FENROBEX.Mobile.Data.Enums;
-using FENROBEX.Mobile.Data.Identification;
-using FENROBEX.Mobile.Utils;
 using FENROBEX.PQZBinary;
-using FENROBEX.PQZ_XML;
 using FENROBEX.Security;
 using FENROBEX.Translator;
 using TelroLor;
-using SharedApp.Communication;
-using SharedApp.Communication.InterApp;
-using SharedApp.Communication.InterUser;
 using SharedApp.Data.Enums;
-using SharedApp.Utils;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -728,7 +717,7 @@ namespace FENROBEX.Mobile.Core
 
             Snackbar snackbar = null;
 
-            if (status != PQZStatus.Success)
+            if (status != PQZStatus.OK)
             {
                 snackbar = Snackbar.Make(viewForSnackbar, "", Snackbar.LengthShort);
 
@@ -819,7 +808,7 @@ namespace FENROBEX.Mobile.Core
         {
             Snackbar snackbar = null;
 
-            if (status != PQZStatus.Success && context != null && viewForSnackbar != null)
+            if (status != PQZStatus.OK && context != null && viewForSnackbar != null)
             {
                 snackbar = Snackbar.Make(viewForSnackbar, "", messageLength);
 
@@ -976,7 +965,7 @@ namespace FENROBEX.Mobile.Core
         /// </summary>
         public void ShowToast(View viewForToast, PQZStatus status)
         {
-            if (status != PQZStatus.Success)
+            if (status != PQZStatus.OK)
             {
                 if (status == PQZStatus.UserIsLoggedin)
                 {

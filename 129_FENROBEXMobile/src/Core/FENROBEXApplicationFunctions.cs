@@ -32,7 +32,7 @@ namespace FENROBEX.Mobile.Core
 
             // The HashSet overload always uses the regular connection type. The other overload
             // lets the caller choose it.
-            Tuple<FENROBEXResponse, PQZStatus> temp = await GeneralConnectionGateway.SendResponseAsync(request, REGULAR_REQUEST_TIMEOUT, false, GatewayConnectionTypeEnum.Regular);
+            Tuple<FENROBEXResponse, PQZStatus> temp = await GeneralConnectionGateway.SendResponseAsync(request, REGULAR_REQUEST_TIMEOUT, false, GatewayConnectionTypeEnum.Binary);
             // Only a reply with a body and OK status is examined. An OK status with a null body
             // falls through to ERR_COMMUNICATION at the end.
             if (temp != null && temp.Item1 != null && temp.Item2 == PQZStatus.OK)
@@ -80,7 +80,7 @@ namespace FENROBEX.Mobile.Core
         /// <param name="confSet">Container to be loaded with instant configuration.</param>
         /// <param name="gatewayConnectionTypeEnum">Gateway connection type.</param>
         /// <returns></returns>
-        public async Task<Tuple<FENROBEXResponse, PQZStatus>> GetInstantConfiguration(Guid componentPhysicalName, IEnumerable<ConfigurationParameterBase> confSet, GatewayConnectionTypeEnum gatewayConnectionTypeEnum = GatewayConnectionTypeEnum.Regular)
+        public async Task<Tuple<FENROBEXResponse, PQZStatus>> GetInstantConfiguration(Guid componentPhysicalName, IEnumerable<ConfigurationParameterBase> confSet, GatewayConnectionTypeEnum gatewayConnectionTypeEnum = GatewayConnectionTypeEnum.Binary)
         {
             GetInstantConfigurationRecord rec = new GetInstantConfigurationRecord(componentPhysicalName, confSet);
             Guid sid = Guid.NewGuid();
@@ -133,7 +133,7 @@ namespace FENROBEX.Mobile.Core
         /// <param name="confPrmsVal">Configuration and their values to be set.</param>
         /// <param name="gatewayConnectionTypeEnum">Gateway connection type.</param>
         /// <returns></returns>
-        public async Task<Tuple<FENROBEXResponse, PQZStatus>> SetInstantConfiguration(Guid componentPhysicalName, ConfigurationParameterAndValueContainer confPrmsVal, GatewayConnectionTypeEnum gatewayConnectionTypeEnum = GatewayConnectionTypeEnum.Regular)
+        public async Task<Tuple<FENROBEXResponse, PQZStatus>> SetInstantConfiguration(Guid componentPhysicalName, ConfigurationParameterAndValueContainer confPrmsVal, GatewayConnectionTypeEnum gatewayConnectionTypeEnum = GatewayConnectionTypeEnum.Binary)
         {
             // The set request is sent the same way as a get. The reply is also expected to hold an
             // InstantConfigurationRecord in slot 0.

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Timers;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.Enums.StandardEnums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.DateTimeFormat;
@@ -38,7 +37,7 @@ namespace FENROBEX.Mobile.Core
             {
                 result = await TryIdentifyWithServerIP(serverIP, serverIP);
 
-                if (result.Item2 == PQZStatus.Success)
+                if (result.Item2 == PQZStatus.OK)
                 {
                     return new Tuple<string, string, PQZStatus>(serverIP, result.Item1, result.Item2);
                 }
@@ -88,7 +87,7 @@ namespace FENROBEX.Mobile.Core
             switch (identifyResult.Item2)
             {
                 //Case Success: return OK.
-                case PQZStatus.Success:
+                case PQZStatus.OK:
                     return new Tuple<string, PQZStatus, bool>(fullServerUrl, identifyResult.Item2, false);
 
                 //Case ServerToCommunicateWasNotFound: return resultStatus.
@@ -100,7 +99,7 @@ namespace FENROBEX.Mobile.Core
                     fullServerUrl = string.Format(@"https://{0}/FENROBEX5", fullServerIP);
                     identifyResult = await FENROBEXCommunicationUtils.IdentifyAsync(fullServerUrl, true);
 
-                    if (identifyResult.Item2 == PQZStatus.Success)
+                    if (identifyResult.Item2 == PQZStatus.OK)
                     {
                         return new Tuple<string, PQZStatus, bool>(fullServerUrl, identifyResult.Item2, false);
                     }
@@ -126,7 +125,7 @@ namespace FENROBEX.Mobile.Core
                 serverUrl = string.Format(urlPattern, serverIP);
                 identifyResult = await GeneralConnectionGateway.IdentifyAsync(serverUrl);
 
-                if (identifyResult.Item2 == PQZStatus.Success)
+                if (identifyResult.Item2 == PQZStatus.OK)
                 {
                     return new Tuple<string, string, PQZStatus>(serverIP, serverUrl, identifyResult.Item2);
                 }
@@ -139,7 +138,7 @@ namespace FENROBEX.Mobile.Core
             serverUrl = string.Format(urlPattern, serverIP);
             identifyResult = await GeneralConnectionGateway.IdentifyAsync(serverUrl);
 
-            if (identifyResult.Item2 == PQZStatus.Success)
+            if (identifyResult.Item2 == PQZStatus.OK)
             {
                 return new Tuple<string, string, PQZStatus>(serverIP, serverUrl, identifyResult.Item2);
             }
@@ -150,7 +149,7 @@ namespace FENROBEX.Mobile.Core
             identifyResult = await GeneralConnectionGateway.IdentifyAsync(serverUrl);
 
             // In this case - Stop the search.
-            if (identifyResult.Item2 == PQZStatus.Success)
+            if (identifyResult.Item2 == PQZStatus.OK)
             {
                 return new Tuple<string, string, PQZStatus>(fullServerIP, serverUrl, identifyResult.Item2);
             }
@@ -161,7 +160,7 @@ namespace FENROBEX.Mobile.Core
             identifyResult = await GeneralConnectionGateway.IdentifyAsync(serverUrl);
 
             // In this case - Stop the search.
-            if (identifyResult.Item2 == PQZStatus.Success)
+            if (identifyResult.Item2 == PQZStatus.OK)
             {
                 return new Tuple<string, string, PQZStatus>(fullServerIP, serverUrl, identifyResult.Item2);
             }
@@ -193,7 +192,7 @@ namespace FENROBEX.Mobile.Core
 
                 var resultOpenSession = await OpenNewSessionAndCloseOldSession(user, pswrd);
 
-                if (resultOpenSession.Item1 != PQZStatus.Success)
+                if (resultOpenSession.Item1 != PQZStatus.OK)
                 {
                     return resultOpenSession.Item1;
                 }
@@ -224,7 +223,7 @@ namespace FENROBEX.Mobile.Core
 
             var resultResponse = await FENROBEXCommunicationUtils.SendResponseAsync(ServiceURL, request, OPEN_SESSION_TIMEOUT, false);
 
-            if (resultResponse.Item2 != PQZStatus.Success)
+            if (resultResponse.Item2 != PQZStatus.OK)
             {
                 return new Tuple<PQZStatus, Guid>(resultResponse.Item2, sessionID);
             }
@@ -242,7 +241,7 @@ namespace FENROBEX.Mobile.Core
                 {
                     var operationRecord = record as OperationResponseRecord;
 
-                    if (operationRecord.Status != PQZStatus.Success)
+                    if (operationRecord.Status != PQZStatus.OK)
                     {
                         return new Tuple<PQZStatus, Guid>(operationRecord.Status, sessionID);
                     }
@@ -260,7 +259,7 @@ namespace FENROBEX.Mobile.Core
                         ServiceSessionID = null;
                     }
 
-                    return new Tuple<PQZStatus, Guid>(PQZStatus.Success, sessionID);
+                    return new Tuple<PQZStatus, Guid>(PQZStatus.OK, sessionID);
                 }
             }
         }
@@ -432,7 +431,7 @@ namespace FENROBEX.Mobile.Core
 
                     var sessiondId = 0u;
 
-                    if (pushSessionType == PushSessionTypeEnum.DeleteOrNewComps)
+                    if (pushSessionType == PushSessionTypeEnum.AddOrDeleteCompPush)
                     {
                         if (PushDeleteOrNewCompsSessionID == null)
                         {
@@ -476,7 +475,7 @@ namespace FENROBEX.Mobile.Core
                 }
             }
 
-            if (pushSessionType == PushSessionTypeEnum.DeleteOrNewComps)
+            if (pushSessionType == PushSessionTypeEnum.AddOrDeleteCompPush)
             {
                 PushDeleteOrNewCompsSessionID = null;
             }
@@ -606,7 +605,7 @@ namespace FENROBEX.Mobile.Core
         {
             switch (status)
             {
-                case PQZStatus.Success:
+                case PQZStatus.OK:
                 case PQZStatus.CommandDelayRequested:
                 case PQZStatus.NoContent:
                     return String.Empty;

@@ -6,7 +6,7 @@ using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
 
 namespace FENROBEX.Mobile.Data {
-    public class DataGridUtils {
+    public partial class DataGridUtils {
         static readonly int MIN_GRID_ROW_HEIGHT = FENROBEXApplication.DpToPx(47, true);
         /// <summary>
         /// Appends one harmonic current parameter per phase for every harmonic order from

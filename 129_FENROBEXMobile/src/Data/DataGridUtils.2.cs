@@ -3,17 +3,12 @@ using Android.Content;
 using Android.Views;
 using Android.Graphics.Drawables;
 using FENROBEX.Mobile.Data.DataGrid.Enums;
-using FENROBEX.Mobile.Main.Enums;
-using FENROBEX.Mobile.Main.Functions;
 using Android.Graphics;
-using FENROBEX.Android;
-using FENROBEX.Device.Setup.Functions;
 using TelroLor;
 using FENROBEX.Data.Configurations.Enums;
 using Android.Util;
 using static Android.Views.ViewGroup;
 using Android.Runtime;
-using Android.Bluetooth;
 
 namespace FENROBEX.Mobile.Data
 {

@@ -246,28 +246,28 @@ namespace FENROBEX.Mobile.Data
                         // Each phasor row carries its series colour from PHASOR_SERIES_COLOR, so
                         // the table row matches its trace in the phasor plot. In the voltage-only
                         // view, indexes 0 to 2 go to phases A, B and C in order.
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphLineVoltage), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[0].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphLineVoltage), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[0]));
                         gridSelectionRows.Add(row);
                         break;
                     case TopologyEnum.ThreePhaseFourWire:
                     case TopologyEnum.ThreePhaseThreeWire:
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphLineVoltage), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[0].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphLineVoltage), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[0]));
                         gridSelectionRows.Add(row);
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.BphLineVoltage), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[1].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.BphLineVoltage), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[1]));
                         gridSelectionRows.Add(row);
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.CphLineVoltage), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[2].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.CphLineVoltage), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[2]));
                         gridSelectionRows.Add(row);
                         break;
                     case TopologyEnum.NotApplicable:
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AbLineToLineVoltage), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[0].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AbLineToLineVoltage), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[0]));
                         gridSelectionRows.Add(row);
                         break;
                     case TopologyEnum.DeltaCornerGrounded:
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AbLineToLineVoltage), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[0].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AbLineToLineVoltage), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[0]));
                         gridSelectionRows.Add(row);
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.BcLineToLineVoltage), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[1].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.BcLineToLineVoltage), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[1]));
                         gridSelectionRows.Add(row);
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.CaLineToLineVoltage), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[2].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.CaLineToLineVoltage), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[2]));
                         gridSelectionRows.Add(row);
                         break;
                     default:
@@ -282,16 +282,16 @@ namespace FENROBEX.Mobile.Data
                         // In the current-only view, currents reuse colour indexes 0 to 2. The same
                         // phase therefore has the same colour as its voltage has in the
                         // voltage-only view.
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphEffectiveCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[0].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphEffectiveCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[0]));
                         gridSelectionRows.Add(row);
                         break;
                     case TopologyEnum.ThreePhaseFourWire:
                     case TopologyEnum.ThreePhaseThreeWire:
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphEffectiveCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[0].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphEffectiveCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[0]));
                         gridSelectionRows.Add(row);
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.BphEffectiveCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[1].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.BphEffectiveCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[1]));
                         gridSelectionRows.Add(row);
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.CphEffectiveCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[2].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.CphEffectiveCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[2]));
                         gridSelectionRows.Add(row);
                         break;
                     case TopologyEnum.NotApplicable:
@@ -300,32 +300,32 @@ namespace FENROBEX.Mobile.Data
                         // does not recolour the series.
                         if (isDifferentialCurrentExist)
                         {
-                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphDifferentialCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[0].ToNativeColor());
+                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphDifferentialCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[0]));
                             gridSelectionRows.Add(row);
                         }
                         else
                         {
-                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphEffectiveCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[0].ToNativeColor());
+                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphEffectiveCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[0]));
                             gridSelectionRows.Add(row);
                         }
                         break;
                     case TopologyEnum.DeltaCornerGrounded:
                         if (isDifferentialCurrentExist)
                         {
-                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphDifferentialCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[0].ToNativeColor());
+                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphDifferentialCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[0]));
                             gridSelectionRows.Add(row);
-                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.BphDifferentialCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[1].ToNativeColor());
+                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.BphDifferentialCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[1]));
                             gridSelectionRows.Add(row);
-                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.CphDifferentialCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[2].ToNativeColor());
+                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.CphDifferentialCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[2]));
                             gridSelectionRows.Add(row);
                         }
                         else
                         {
-                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphEffectiveCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[0].ToNativeColor());
+                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphEffectiveCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[0]));
                             gridSelectionRows.Add(row);
-                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.BphEffectiveCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[1].ToNativeColor());
+                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.BphEffectiveCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[1]));
                             gridSelectionRows.Add(row);
-                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.CphEffectiveCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[2].ToNativeColor());
+                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.CphEffectiveCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[2]));
                             gridSelectionRows.Add(row);
                         }
                         break;
@@ -342,70 +342,70 @@ namespace FENROBEX.Mobile.Data
                     // reads index 3, so PHASOR_SERIES_COLOR must hold at least six entries for any
                     // combined view.
                     case TopologyEnum.MonoPhase:
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphLineVoltage), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[0].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphLineVoltage), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[0]));
                         gridSelectionRows.Add(row);
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphEffectiveCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[3].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphEffectiveCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[3]));
                         gridSelectionRows.Add(row);
                         break;
                     case TopologyEnum.ThreePhaseFourWire:
                     case TopologyEnum.ThreePhaseThreeWire:
                         // All voltage rows come before all current rows, with six rows in total
                         // for three-phase wiring. No neutral phasor is added in any phasor view.
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphLineVoltage), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[0].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphLineVoltage), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[0]));
                         gridSelectionRows.Add(row);
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.BphLineVoltage), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[1].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.BphLineVoltage), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[1]));
                         gridSelectionRows.Add(row);
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.CphLineVoltage), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[2].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.CphLineVoltage), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[2]));
                         gridSelectionRows.Add(row);
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphEffectiveCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[3].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphEffectiveCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[3]));
                         gridSelectionRows.Add(row);
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.BphEffectiveCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[4].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.BphEffectiveCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[4]));
                         gridSelectionRows.Add(row);
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.CphEffectiveCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[5].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.CphEffectiveCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[5]));
                         gridSelectionRows.Add(row);
                         break;
                     case TopologyEnum.NotApplicable:
                         // NotApplicable shows the AB line-to-line voltage as its only voltage
                         // phasor, plus one current.
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AbLineToLineVoltage), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[0].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AbLineToLineVoltage), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[0]));
                         gridSelectionRows.Add(row);
 
                         if (isDifferentialCurrentExist)
                         {
-                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphDifferentialCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[3].ToNativeColor());
+                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphDifferentialCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[3]));
                             gridSelectionRows.Add(row);
                         }
                         else
                         {
-                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphEffectiveCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[3].ToNativeColor());
+                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphEffectiveCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[3]));
                             gridSelectionRows.Add(row);
                         }
                         break;
                     case TopologyEnum.DeltaCornerGrounded:
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AbLineToLineVoltage), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[0].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AbLineToLineVoltage), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[0]));
                         gridSelectionRows.Add(row);
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.BcLineToLineVoltage), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[1].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.BcLineToLineVoltage), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[1]));
                         gridSelectionRows.Add(row);
-                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.CaLineToLineVoltage), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[2].ToNativeColor());
+                        row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.CaLineToLineVoltage), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[2]));
                         gridSelectionRows.Add(row);
                         // The voltage rows are added before the differential check. The three
                         // voltages are shown whichever current kind is chosen.
                         if (isDifferentialCurrentExist)
                         {
-                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphDifferentialCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[3].ToNativeColor());
+                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphDifferentialCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[3]));
                             gridSelectionRows.Add(row);
-                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.BphDifferentialCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[4].ToNativeColor());
+                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.BphDifferentialCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[4]));
                             gridSelectionRows.Add(row);
-                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.CphDifferentialCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[5].ToNativeColor());
+                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.CphDifferentialCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[5]));
                             gridSelectionRows.Add(row);
                         }
                         else
                         {
-                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphEffectiveCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[3].ToNativeColor());
+                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphEffectiveCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[3]));
                             gridSelectionRows.Add(row);
-                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.BphEffectiveCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[4].ToNativeColor());
+                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.BphEffectiveCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[4]));
                             gridSelectionRows.Add(row);
-                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.CphEffectiveCurrent), "", "", FENROBEXApplication.PHASOR_SERIES_COLOR[5].ToNativeColor());
+                            row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.CphEffectiveCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[5]));
                             gridSelectionRows.Add(row);
                         }
                         break;

@@ -79,7 +79,7 @@ namespace FENROBEX.Mobile.Data
             var msrPrmSet = new HashSet<MeasurementParameterBase>();
             msrPrmSet.Add(msrPrm);
 
-            var msrPrmContainerToStatus = await FENROBEXApplication.Instance.GetInstantData(compGuid, msrPrmSet, GatewayConnectionTypeEnum.Unknown);
+            var msrPrmContainerToStatus = await FENROBEXApplication.Instance.GetInstantData(compGuid, msrPrmSet, GatewayConnectionTypeEnum.Binary);
             if (msrPrmContainerToStatus.Item2 == PQZStatus.OK)
             {
                 MeasurementParameterAndValueContainer msrPrmContainer = msrPrmContainerToStatus.Item1;
@@ -138,7 +138,7 @@ namespace FENROBEX.Mobile.Data
         public static async Task<PQZStatus> RefreshTxtViewPrms(Guid compGuid, List<MeasurementParameterBase> msrPrmList,
             List<SharedTextView> txtViewList, HashSet<MeasurementParameterBase> msrPrmSet)
         {
-            var msrPrmContainerToStatus = await FENROBEXApplication.Instance.GetInstantData(compGuid, msrPrmSet, GatewayConnectionTypeEnum.Unknown);
+            var msrPrmContainerToStatus = await FENROBEXApplication.Instance.GetInstantData(compGuid, msrPrmSet, GatewayConnectionTypeEnum.Binary);
             // On a non-OK status the views keep their previous text and only the status is
             // returned.
             if (msrPrmContainerToStatus.Item2 == PQZStatus.OK)
@@ -314,7 +314,7 @@ namespace FENROBEX.Mobile.Data
             // This merges the power-factor parameters into the caller's msrPrmSet so that one
             // GetInstantData call serves both grids.
             msrPrmSet.UnionWith(msrPrmSet2);
-            var msrPrmContainerToStatus = await FENROBEXApplication.Instance.GetInstantData(compGuid, msrPrmSet, GatewayConnectionTypeEnum.Unknown);
+            var msrPrmContainerToStatus = await FENROBEXApplication.Instance.GetInstantData(compGuid, msrPrmSet, GatewayConnectionTypeEnum.Binary);
             if (msrPrmContainerToStatus.Item2 == PQZStatus.OK)
             {
                 List<TableBaseGridRow> msrPrmPowerGridRowList = gridRowList.ToList();
@@ -352,7 +352,7 @@ namespace FENROBEX.Mobile.Data
             List<MeasurementParameterBase> msrPrmList, HashSet<MeasurementParameterBase> msrPrmSet,
             IEnumerable<TableBaseGridRow> gridRowList, bool isDataValid)
         {
-            var msrPrmContainerToStatus = await FENROBEXApplication.Instance.GetInstantData(compGuid, msrPrmSet, GatewayConnectionTypeEnum.Unknown);
+            var msrPrmContainerToStatus = await FENROBEXApplication.Instance.GetInstantData(compGuid, msrPrmSet, GatewayConnectionTypeEnum.Binary);
             if (msrPrmContainerToStatus.Item2 == PQZStatus.OK)
             {
                 // Cast enumerates lazily and throws on the first row that is not a
@@ -439,7 +439,7 @@ namespace FENROBEX.Mobile.Data
             // calls. One request then fetches both voltage and current harmonics.
             msrPrmSet.UnionWith(msrPrmSet2);
 
-            var msrPrmContainerToStatus = await FENROBEXApplication.Instance.GetInstantData(compGuid, msrPrmSet, GatewayConnectionTypeEnum.Unknown);
+            var msrPrmContainerToStatus = await FENROBEXApplication.Instance.GetInstantData(compGuid, msrPrmSet, GatewayConnectionTypeEnum.Binary);
             // The status check sits inside the main-thread callback here. On a non-OK status the
             // grids are left as they were, and the status is still returned.
             InvokeOnMainThread.InvokedOnMainThread(() =>

@@ -3,24 +3,17 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using Com.Syncfusion.Charts.Enums;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Enums;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Configurations.Common;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.G4;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Mobile.Base.CommonFragmentCode.CommonListItems;
-using FENROBEX.Mobile.Base.Enums;
 using FENROBEX.Mobile.Core;
-using FENROBEX.Mobile.CustomControl;
 using FENROBEX.Mobile.Data.DataGrid.Enums;
 using FENROBEX.Mobile.Data.Enums;
 using FENROBEX.Mobile.Fragments.Component.RealTimeFragments;
-using FENROBEX.Mobile.Renderer;
 
 namespace FENROBEX.Mobile.Data
 {
@@ -70,7 +63,7 @@ namespace FENROBEX.Mobile.Data
             }
 
             List<float> phasorMsrPrmList = new List<float>();
-            Tuple<MeasurementParameterAndValueContainer, PQZStatus> res = await FENROBEXApplication.Instance.GetInstantData(compGuid, msrPrmList, GatewayConnectionTypeEnum.MEGA);
+            Tuple<MeasurementParameterAndValueContainer, PQZStatus> res = await FENROBEXApplication.Instance.GetInstantData(compGuid, msrPrmList, GatewayConnectionTypeEnum.Binary);
 
             // This must run before any loop over msrPrmList, because every loop below pairs list
             // positions with output slots and legend entries.

@@ -19,10 +19,7 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.DataServices;
-using FENROBEX.Data.DataServices.Measurements_Service;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.ExtendedParameter;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Mobile.Core;
 using FENROBEX.Mobile.Data.DataGrid.Enums;
@@ -31,7 +28,7 @@ using FENROBEX.Mobile.Data.RealTime.Enums;
 
 namespace FENROBEX.Mobile.Data
 {
-    public  class DataGridUtils
+    public partial class DataGridUtils
     {
         public async static Task<Tuple<PQZStatus, List<string>, string, float, float>> RefreshHarmonicChart(Guid compGuid, MyChart chart, HashSet<MeasurementParameterBase> msrPrmSet,
             List<ObservableCollection<LineDataPoint>> dataSourceList, int quantityNum, int maxHarmonicNum, bool isOnlyRefresh, SecondarySelectionType secondarySelectionType, HarmonicPrmSelectionType harmonicPrmSelectionType)
@@ -43,8 +40,8 @@ namespace FENROBEX.Mobile.Data
             string valuePowerPrefixForChart = "";
             List<string> msrPrmNameForChartLegendList = new List<string>();
             Tuple<MeasurementParameterAndValueContainer, PQZStatus> measurementParameterAndValueContainerResultTuple =
-                await FENROBEXApplication.Instance.GetInstantData(compGuid, msrPrmSet, GatewayConnectionTypeEnum.BestConnection);
-            if (measurementParameterAndValueContainerResultTuple.Item2 == PQZStatus.Success)
+                await FENROBEXApplication.Instance.GetInstantData(compGuid, msrPrmSet, GatewayConnectionTypeEnum.Binary);
+            if (measurementParameterAndValueContainerResultTuple.Item2 == PQZStatus.OK)
             {
                 MeasurementParameterAndValueContainer measurementParameterAndValueContainer =
                     measurementParameterAndValueContainerResultTuple.Item1;
@@ -323,7 +320,7 @@ namespace FENROBEX.Mobile.Data
             List<ObservableCollection<LineDataPoint>> dataSourceList, bool isOnlyRefresh)
         {
             Tuple<MeasurementParameterAndValueContainer, PQZStatus> measurementParameterAndValueContainerResultTuple =
-                await FENROBEXApplication.Instance.GetInstantData(compGuid, msrPrmSet, GatewayConnectionTypeEnum.BestConnection);
+                await FENROBEXApplication.Instance.GetInstantData(compGuid, msrPrmSet, GatewayConnectionTypeEnum.Binary);
             return measurementParameterAndValueContainerResultTuple;
         }
 

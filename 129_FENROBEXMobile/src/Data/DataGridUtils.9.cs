@@ -9,7 +9,7 @@ using System.Linq;
 
 namespace FENROBEX.Mobile.Data
 {
-    public class DataGridUtils
+    public partial class DataGridUtils
     {
         public static List<NetworkFeederMeasurementParameter> GetCurrentPrms(TopologyEnum topology, bool isDifferentialCurrentExist, List<NetworkFeederMeasurementParameter> allWaveformMsrPrms, bool isCurrent1Checked,
                                                                     bool isCurrent2Checked, bool isCurrent3Checked, out WaveformPrmSelectionType waveformPrmSelectionType)

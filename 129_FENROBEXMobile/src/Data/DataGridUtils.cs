@@ -1,14 +1,9 @@
-using FENROBEX.Data.Configurations.Dto;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
-using FENROBEX.Data.Measurements.Dto;
-using FENROBEX.Data.Measurements.Dto.HarmonicPowers;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Mobile.Data.DataGrid;
 using FENROBEX.Mobile.Data.DataGrid.Enums;
 using FENROBEX.Mobile.Data.RealTime.DataGrid;
-using FENROBEX.Mobile.Data.RealTime.PhasorValues;
-using FENROBEX.Mobile.Utilities;
 using System.Collections.ObjectModel;
 using FENROBEX.Translator;
 
@@ -18,7 +13,7 @@ namespace FENROBEX.Mobile.Data
     /// Static helper that maps a grid selection and a wiring topology to the rows the grid starts
     /// with.
     /// </summary>
-    public class DataGridUtils
+    public partial class DataGridUtils
     {
         /// <summary>
         /// Static and shared by every caller; nothing in this class reads or sets it.

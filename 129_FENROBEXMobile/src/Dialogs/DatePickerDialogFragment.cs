@@ -5,8 +5,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.Fragment.App;
 using FENROBEX.Mobile.Activities.Devices;
-using FENROBEX.Mobile.DeviceMonitoring.Activities;
-using FENROBEX.Mobile.DeviceMonitoring.Activities.Files;
 using SharedApp.Data;
 using System;
 
@@ -127,7 +125,7 @@ namespace FENROBEX.Mobile.Dialogs
                 string pqz_status = FENROBEX.Mobile.Fragments.LoadAttachmentsDialogFragment.OpenFile(Activity, _fileName, _fileSuffix);
                
                 // Any status other than NoError is handed back to the activity for display.
-                if (!FENROBEX.Data.Common.PQZStatus.NoError.ToString().Equals(pqz_status))
+                if (!FENROBEX.Data.Common.PQZStatus.OK.ToString().Equals(pqz_status))
                 {
                     _baseActivity.HandleErrorInOpenningFile(pqz_status);
                 }

@@ -13,7 +13,6 @@ using DialogFragment = AndroidX.Fragment.App.DialogFragment;
 using FENROBEX.Mobile.Core.TimePicker;
 using FENROBEX.Mobile.Activities;
 using FENROBEX.Mobile.Activities.Devices;
-using FENROBEX.Mobile.DeviceMonitoring.Activities;
 using SharedApp.Data;
 
 namespace FENROBEX.Mobile.Dialogs

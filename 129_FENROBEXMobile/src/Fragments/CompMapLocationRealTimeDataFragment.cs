@@ -174,7 +174,7 @@ namespace FENROBEX.Mobile.Fragments
                     // the next full reload waits a whole cycle.
                     var status = await FENROBEXApplication.Instance.LoadRealTimePrmsAndData(_compGuid);
 
-                    if (status == PQZStatus.Success)
+                    if (status == PQZStatus.OK)
                     {
                         BuildTableLayout();
                     }
@@ -328,8 +328,8 @@ namespace FENROBEX.Mobile.Fragments
                 FENROBEXApplication.Instance.MsrPrmValCollectionRealTime.Clear();
             }
 
-            var dataAndCode = await FENROBEXApplication.Instance.GetInstantData(_compGuid, msrPrmHashSet, GatewayConnectionTypeEnum.Lan);
-            if (dataAndCode.Item2 == PQZStatus.Success)
+            var dataAndCode = await FENROBEXApplication.Instance.GetInstantData(_compGuid, msrPrmHashSet, GatewayConnectionTypeEnum.Binary);
+            if (dataAndCode.Item2 == PQZStatus.OK)
             {
                 var msrPrmAndValContainer = dataAndCode.Item1;
                 _myContext.RunOnUiThread(new Action(() =>

@@ -129,7 +129,7 @@ namespace FENROBEX.Mobile.Fragments
                 _recyclerView.SetAdapter(_componentRecyclerViewAdapter);
 
                 _adapter = _componentRecyclerViewAdapter;
-                _scrollListener = new ScrollListener(IsFragmentVisible, _linearLayoutManager, _componentRecyclerViewAdapter, Activity.FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.componentListActionBar), Activity.FindViewById<AppBarLayout>(Resource.Id.appbar));
+                _scrollListener = new ScrollListener(_isPageVisible, _linearLayoutManager, _componentRecyclerViewAdapter, Activity.FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.componentListActionBar), Activity.FindViewById<AppBarLayout>(Resource.Id.appbar));
                 _recyclerView.AddOnScrollListener(_scrollListener);
 
                 _recyclerView.SetItemClickListener(async (rv, position, view) =>
@@ -201,7 +201,7 @@ namespace FENROBEX.Mobile.Fragments
                                 }
                                 else
                                 {
-                                    StatusSnackbar = FENROBEXApplication.ShowSnackbarIfFragmentVisible(IsFragmentVisible, FENROBEXApplication.Instance.GeneralConnectionGateway, -1, _myContext, _recyclerView, PQZStatus.ComponentHasNoFeeders);
+                                    _pageSnackbar = FENROBEXApplication.ShowSnackbarIfFragmentVisible(_isPageVisible, FENROBEXApplication.Instance.GeneralConnectionGateway, -1, _myContext, _recyclerView, PQZStatus.ComponentHasNoFeeders);
                                 }
                             }
                         }
@@ -230,7 +230,7 @@ namespace FENROBEX.Mobile.Fragments
 
             // The detail activity starts only after its events have loaded; on failure the status
             // is shown instead.
-            if (code == PQZStatus.Success)
+            if (code == PQZStatus.OK)
             {
                 Intent intent = new Intent(context, typeof(ComponentDetailActivity));
                 intent.PutExtra("component_name", comp.VirtualName);
@@ -240,7 +240,7 @@ namespace FENROBEX.Mobile.Fragments
             }
             else
             {
-                StatusSnackbar = FENROBEXApplication.ShowSnackbarIfFragmentVisible(IsFragmentVisible, FENROBEXApplication.Instance.GeneralConnectionGateway, -1, _myContext, _recyclerView, code);
+                _pageSnackbar = FENROBEXApplication.ShowSnackbarIfFragmentVisible(_isPageVisible, FENROBEXApplication.Instance.GeneralConnectionGateway, -1, _myContext, _recyclerView, code);
             }
         }
 
@@ -254,7 +254,7 @@ namespace FENROBEX.Mobile.Fragments
 
             _swipeRefreshLayout.Refreshing = false;
 
-            StatusSnackbar = FENROBEXApplication.ShowSnackbarFromUserRefreshIfFragmentVisible(IsFragmentVisible, Activity, _recyclerView, statusCode);
+            _pageSnackbar = FENROBEXApplication.ShowSnackbarFromUserRefreshIfFragmentVisible(_isPageVisible, Activity, _recyclerView, statusCode);
         }
 
         /// <summary>
@@ -313,7 +313,7 @@ namespace FENROBEX.Mobile.Fragments
 
                         // && binds tighter than ||, so any removal sets the flag even when the
                         // fragment is hidden; additions set it only while visible.
-                        if(0 < FENROBEXApplication.Instance.CompToRemoveSet.Count || 0 < FENROBEXApplication.Instance.CompToAddList.Count && IsFragmentVisible)
+                        if(0 < FENROBEXApplication.Instance.CompToRemoveSet.Count || 0 < FENROBEXApplication.Instance.CompToAddList.Count && _isPageVisible)
                         {
                             _scrollListener.IsNeedToUpdateState = true;
                         }
@@ -333,7 +333,7 @@ namespace FENROBEX.Mobile.Fragments
                     }
                     catch (Exception)
                     {
-                        StatusSnackbar = FENROBEXApplication.ShowSnackbarIfFragmentVisible(IsFragmentVisible, FENROBEXApplication.Instance.GeneralConnectionGateway, -1, _myContext, _recyclerView, PQZStatus.InternalException);
+                        _pageSnackbar = FENROBEXApplication.ShowSnackbarIfFragmentVisible(_isPageVisible, FENROBEXApplication.Instance.GeneralConnectionGateway, -1, _myContext, _recyclerView, PQZStatus.InternalException);
                     }
                     finally
                     {
@@ -349,7 +349,7 @@ namespace FENROBEX.Mobile.Fragments
         {
             base.OnStart();
 
-            if (IsFragmentVisible)
+            if (_isPageVisible)
             {
                 _scrollListener.IsNeedToUpdateState = true;
             }

@@ -12,8 +12,6 @@ using FENROBEX.Mobile.Core.Communication;
 using FENROBEX.Mobile.Data;
 using FENROBEX.Mobile.Fragments.Component;
 using FENROBEX.Mobile.Fragments.Login_Fragments;
-using FENROBEX.Mobile.Infrastructure.CommunicationProtocol;
-using FENROBEX.Mobile.Ultilities;
 using FENROBEX.Translator;
 using System;
 using System.Collections.Generic;

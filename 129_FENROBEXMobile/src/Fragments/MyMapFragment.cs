@@ -288,7 +288,7 @@ namespace FENROBEX.Mobile.Fragments
 
                 // Holds only the last component's status after the loop, so the snackbar below
                 // reflects that one.
-                PQZStatus buildCompsPositionMapStatus = PQZStatus.Success;
+                PQZStatus buildCompsPositionMapStatus = PQZStatus.OK;
                 foreach (SolsaVel comp in comps)
                 {
                     _isInRefeshProcess = true;
@@ -296,7 +296,7 @@ namespace FENROBEX.Mobile.Fragments
                                                                     FENROBEXApplication.Instance.GetCompGeographicPosition(comp.ID));
                     buildCompsPositionMapStatus = loadCompRealTimeDataTuple.Item2;
 
-                    if (buildCompsPositionMapStatus == PQZStatus.Success)
+                    if (buildCompsPositionMapStatus == PQZStatus.OK)
                     {
                         List<double> compPositionFromRepository = loadCompRealTimeDataTuple.Item1;
                         // A position with NaN latitude or longitude is skipped, so that component
@@ -373,7 +373,7 @@ namespace FENROBEX.Mobile.Fragments
                     }
                 }
 
-                if (buildCompsPositionMapStatus != PQZStatus.Success)
+                if (buildCompsPositionMapStatus != PQZStatus.OK)
                 {
                     _snackbar = FENROBEXApplication.ShowSnackbarIfFragmentVisible(_userVisibleHint, FENROBEXApplication.Instance.GeneralConnectionGateway, -1, Activity,
                                                      _coordinator, buildCompsPositionMapStatus, -1,
@@ -522,7 +522,7 @@ namespace FENROBEX.Mobile.Fragments
             {
 
                 PQZStatus loadRealTimeStatus = await Task.Run(() => FENROBEXApplication.Instance.LoadRealTimePrmsAndData(comp.ID));
-                if (loadRealTimeStatus == PQZStatus.Success)
+                if (loadRealTimeStatus == PQZStatus.OK)
                 {
                     _compRealTimeDataFragment = CompMapLocationRealTimeDataFragment.NewInstance(comp.ID.ToString(), _fragmentContainerHeight);
 

@@ -143,7 +143,7 @@ namespace FENROBEX.Mobile.Fragments
             _swipeRefreshLayout.Refreshing = false;
 
             //show snackbar that the server isn't working, if already didn't show snackbar.
-            _isSnackbarShown = FENROBEXApplication.ShowSnackbarFromUserRefreshIfFragmentVisible(_isVisibleToUser, _myContext, _recyclerView, newStatus);
+            _pageSnackbar = FENROBEXApplication.ShowSnackbarFromUserRefreshIfFragmentVisible(_isPageVisible, _myContext, _recyclerView, newStatus);
         }
 
         private void SetUpRecycleView()
@@ -179,7 +179,7 @@ namespace FENROBEX.Mobile.Fragments
                 _recyclerView.SetAdapter(_simplePQEventRecyclerViewAdapter);
 
                 //put the scroll listener after setting the adapter and layout manager
-                _scrollListener = new ScrollListener(_isVisibleToUser, _linearLayoutManager, _simplePQEventRecyclerViewAdapter, ((Activity)Activity).FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.actionbar), ((Activity)Activity).FindViewById<AppBarLayout>(Resource.Id.appbarlayout));
+                _scrollListener = new ScrollListener(_isPageVisible, _linearLayoutManager, _simplePQEventRecyclerViewAdapter, ((Activity)Activity).FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.actionbar), ((Activity)Activity).FindViewById<AppBarLayout>(Resource.Id.appbarlayout));
                 _recyclerView.AddOnScrollListener(_scrollListener);
 
 
@@ -208,14 +208,14 @@ namespace FENROBEX.Mobile.Fragments
                             var getEventDataResults = await Task<Tuple<MeasurementPrmsDataAndTimeStamps, PQZStatus>>.Run(() => FENROBEXApplication.Instance.GetDataOfEvent(selectedEvent));
                             progressDialog.Dismiss();
 
-                            if (getEventDataResults.Item2 == PQZStatus.Success)
+                            if (getEventDataResults.Item2 == PQZStatus.OK)
                             {
                                 var intent = new Intent(context, typeof(PQEventActivity));
                                 context.StartActivity(intent);
                             }
                             else
                             {
-                                _isSnackbarShown = FENROBEXApplication.ShowSnackbarIfFragmentVisible(_isVisibleToUser, FENROBEXApplication.Instance.GeneralConnectionGateway, -1, _myContext, _recyclerView, getEventDataResults.Item2, -1, ConnectionEnum.ServiceConnected);
+                                _pageSnackbar = FENROBEXApplication.ShowSnackbarIfFragmentVisible(_isPageVisible, FENROBEXApplication.Instance.GeneralConnectionGateway, -1, _myContext, _recyclerView, getEventDataResults.Item2, -1, ConnectionEnum.ServiceConnected);
                             }
                         }
                     }
@@ -223,7 +223,7 @@ namespace FENROBEX.Mobile.Fragments
                     {
                         // Any exception during selection or download is reported through the
                         // generic client-side status snackbar.
-                        _isSnackbarShown = FENROBEXApplication.ShowSnackbarIfFragmentVisible(_isVisibleToUser, FENROBEXApplication.Instance.GeneralConnectionGateway, -1, _myContext, _recyclerView, PQZStatus.GetUserForClientSideAdvancedLog, -1, ConnectionEnum.ServiceConnected);
+                        _pageSnackbar = FENROBEXApplication.ShowSnackbarIfFragmentVisible(_isPageVisible, FENROBEXApplication.Instance.GeneralConnectionGateway, -1, _myContext, _recyclerView, PQZStatus.GetUserForClientSideAdvancedLog, -1, ConnectionEnum.ServiceConnected);
                     }
                 });
             }
@@ -239,7 +239,7 @@ namespace FENROBEX.Mobile.Fragments
 
             // On restart, the scroll listener is asked to recompute its state only if the fragment
             // is visible.
-            if (_isVisibleToUser)
+            if (_isPageVisible)
             {
                 _scrollListener.IsNeedToUpdateState = true;
             }
@@ -337,7 +337,7 @@ namespace FENROBEX.Mobile.Fragments
                      _recyclerView.GetLayoutManager().ScrollToPosition(0);
 
                         //Update the flag on the end visible, if it changed.
-                        if (0 < FENROBEXApplication.Instance.ServerPQEventsToRemoveSet.Count || (0 < FENROBEXApplication.Instance.ServerPQEventsToAddList.Count && _isVisibleToUser))
+                        if (0 < FENROBEXApplication.Instance.ServerPQEventsToRemoveSet.Count || (0 < FENROBEXApplication.Instance.ServerPQEventsToAddList.Count && _isPageVisible))
                         {
                             _scrollListener.IsNeedToUpdateState = true;
                         }

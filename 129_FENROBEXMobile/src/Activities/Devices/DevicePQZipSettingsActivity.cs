@@ -16,12 +16,10 @@ using Google.Android.Material.FloatingActionButton;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.HTP;
 using FENROBEX.Mobile.Activities;
 using FENROBEX.Mobile.Activities.Devices;
 using FENROBEX.Mobile.Core;
 using FENROBEX.Mobile.Core.Communication;
-using FENROBEX.Mobile.Core.Events;
 using FENROBEX.Mobile.Dialogs;
 using FENROBEX.Mobile.Fragments.Device;
 using FENROBEX.Data.RecordsContainer;
@@ -260,7 +258,7 @@ namespace FENROBEX.Mobile.Activities.Devices
             ProgressDialog progressDialog = ProgressDialog.Show(this, "Please wait...", "Updating Configurations", true, false);
 
             PQZStatus status = await _deviceConnectionGateway.SetPQZipModeWindowConfs();
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 status = await _deviceConnectionGateway.LoadPQZipModeConfsSettings();
                 LoadConfigurationIntoUI(true);
@@ -297,7 +295,7 @@ namespace FENROBEX.Mobile.Activities.Devices
             if (!_deviceConnectionGateway.IsConfChanged(_confEditedMap))
             {
                 PQZStatus status = await _deviceConnectionGateway.LoadPQZipModeConfsSettings();
-                if (status == PQZStatus.Success)
+                if (status == PQZStatus.OK)
                     LoadConfigurationIntoUI(true);
 
                 FENROBEXApplication.Instance.ShowSnackbar(this, _rootLayout, status, descriptionMsg: ConnectionEnum.DeviceConnected);

@@ -21,7 +21,6 @@ namespace FENROBEX.Mobile.Activities.Devices
     using System.Runtime.CompilerServices;
     using FENROBEX.Data.Configurations.Enums;
     using AndroidX.AppCompat.Widget;
-    using AndroidX.AppCompat.View;
     using FENROBEX.Data.RecordsContainer;
     using FragmentTransaction = AndroidX.Fragment.App.FragmentTransaction;
 

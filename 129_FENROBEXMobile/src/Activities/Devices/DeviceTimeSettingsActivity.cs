@@ -12,7 +12,6 @@ using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Common;
 using FENROBEX.Mobile.Core;
-using FENROBEX.Mobile.Core.Analytics;
 using FENROBEX.Mobile.Core.Communication;
 using FENROBEX.Mobile.Dialogs;
 using FENROBEX.Mobile.Fragments.Device;

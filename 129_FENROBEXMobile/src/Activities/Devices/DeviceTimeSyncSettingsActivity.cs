@@ -18,9 +18,8 @@ using FENROBEX.Mobile.Core;
 using System.Timers;
 using FENROBEX.Data.Configurations;
 using static FENROBEX.Data.Configurations.StandardConfigurationMapping;
-using static FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Common;
-using FENROBEX.Mobile.CAL.SapphireApp.Data.PQWords;
 using FENROBEX.Data.LocalizationSettings.Enums;
 using FENROBEX.Data.LocalizationSettings.DateTimeFormat;
 using FENROBEX.Data.LocalizationSettings;
@@ -272,7 +271,7 @@ namespace FENROBEX.Mobile.Activities.Devices
             // thread. Failed reads are ignored and the last shown time stays on screen.
             var deviceTime = await _deviceConnectionGateway.LoadDeviceTime();
 
-            if (deviceTime.Item1 == PQZStatus.Success)
+            if (deviceTime.Item1 == PQZStatus.OK)
             {
                 TelroLor.PQZDateTime deviceDateTime = deviceTime.Item2;
 
@@ -534,7 +533,7 @@ namespace FENROBEX.Mobile.Activities.Devices
             var result = await _deviceConnectionGateway
                     .SetTimeSyncSettingsWindowConfs();
 
-            if (result == PQZStatus.Success)
+            if (result == PQZStatus.OK)
             {
                 LoadConfigurationIntoUI(true);
                 FENROBEXApplication.Instance.ShowSnackbar(this, _rootLayout, result);
@@ -576,7 +575,7 @@ namespace FENROBEX.Mobile.Activities.Devices
 
                 _isCurrentlyUpdatingConfigurations = false;
 
-                if (result == PQZStatus.Success)
+                if (result == PQZStatus.OK)
                 {
                     OnBackPressed();
                 }

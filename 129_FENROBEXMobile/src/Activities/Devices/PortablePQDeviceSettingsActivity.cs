@@ -658,7 +658,7 @@ namespace FENROBEX.Mobile.Activities.Devices
 
             var status = await this._deviceConnectionGateway.SetPowerQualityConfs();
 
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 status = await this._deviceConnectionGateway.LoadPowerQualityConfs();
 
@@ -700,7 +700,7 @@ namespace FENROBEX.Mobile.Activities.Devices
             {
                 var status = await this._deviceConnectionGateway.LoadPowerQualityConfs();
 
-                if (status == PQZStatus.Success)
+                if (status == PQZStatus.OK)
                 {
                     // On a failed load the existing values stay on screen; only the snackbar
                     // reports the status.

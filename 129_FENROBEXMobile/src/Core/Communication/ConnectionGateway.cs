@@ -17,9 +17,7 @@ using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Mobile.Core.Enums;
 using FENROBEX.Mobile.Core.Network;
-using FENROBEX.Mobile.Core.Utils;
 using FENROBEX.Mobile.Data.Enums;
-using FENROBEX.PQZ_XML.Utils;
 using FENROBEX.Translator;
 using TelroLor;
 using FENROBEX.Data.Common.Values;
@@ -101,7 +99,7 @@ namespace FENROBEX.Mobile.Core.Communication
         public abstract Tuple<FENROBEXResponse, PQZStatus> SendResponse(
             FENROBEXRequest request,
             TimeSpan timeout,
-            GatewayConnectionTypeEnum connectionType = GatewayConnectionTypeEnum.Gateway,
+            GatewayConnectionTypeEnum connectionType = GatewayConnectionTypeEnum.Binary,
             bool isUseMapping = true
             );
         /// <summary>
@@ -115,10 +113,10 @@ namespace FENROBEX.Mobile.Core.Communication
         public abstract Task<Tuple<FENROBEXResponse, PQZStatus>> SendRequestResponseAsync(
             FENROBEXRequest request,
             TimeSpan timeout,
-            GatewayConnectionTypeEnum connectionType = GatewayConnectionTypeEnum.Gateway,
+            GatewayConnectionTypeEnum connectionType = GatewayConnectionTypeEnum.Binary,
             bool isUseMapping = true
             );
-        public abstract Task<Tuple<FENROBEXResponse, PQZStatus>> SendResponseAsync(FENROBEXRequest request, TimeSpan timeout, bool isFromRefresh = false, GatewayConnectionTypeEnum gatewayConnectionTypeEnum= GatewayConnectionTypeEnum.Gateway);
+        public abstract Task<Tuple<FENROBEXResponse, PQZStatus>> SendResponseAsync(FENROBEXRequest request, TimeSpan timeout, bool isFromRefresh = false, GatewayConnectionTypeEnum gatewayConnectionTypeEnum= GatewayConnectionTypeEnum.Binary);
 
         /// <summary>
         /// Handle reconnection (most do the same see MobileGatewayConnection)
@@ -152,7 +150,7 @@ namespace FENROBEX.Mobile.Core.Communication
             // The synchronous GetInstantConfiguration call runs on the thread pool so the caller's
             // thread is not blocked. Guid.Empty is passed in place of a component id.
             Tuple<FENROBEXResponse, PQZStatus> resWithStatus = await Task.Run(() => FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, confList));
-            if (resWithStatus.Item2 == PQZStatus.Success)
+            if (resWithStatus.Item2 == PQZStatus.OK)
             {
                 FENROBEXResponse res = resWithStatus.Item1;
                 // This is a direct cast of the first record. If the device answers with a
@@ -165,7 +163,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 response.Configuration.TryGetConfigurationValue(deviceDescConf, out deviceDesc);
 
 
-                return new Tuple<PQZStatus, string>(PQZStatus.Success, deviceDesc);
+                return new Tuple<PQZStatus, string>(PQZStatus.OK, deviceDesc);
 
             }
 
@@ -192,7 +190,7 @@ namespace FENROBEX.Mobile.Core.Communication
             confList.Add(productSerialConf);
 
             Tuple<FENROBEXResponse, PQZStatus> resWithStatus = await Task.Run(() => FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, confList));
-            if (resWithStatus.Item2 == PQZStatus.Success)
+            if (resWithStatus.Item2 == PQZStatus.OK)
             {
                 FENROBEXResponse res = resWithStatus.Item1;
                 FENROBEXRecordBase record = res.GetRecord(0);
@@ -207,7 +205,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     // Success status returned next.
                     instantRecord.Configuration.TryGetConfigurationValue(productSerialConf, out deviceSerialNum);
 
-                    return new Tuple<PQZStatus, string, string>(PQZStatus.Success, deviceDesc, deviceSerialNum);
+                    return new Tuple<PQZStatus, string, string>(PQZStatus.OK, deviceDesc, deviceSerialNum);
                 }
                 else if (record is ErrorRecord)
                 {
@@ -308,7 +306,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 // repeats a feeder channel, but not when it appears twice within the network
                 // collection. A feeder channel listed twice is also added twice.
                 ChannelsSet.Add(channel);
-                ChannelConfiguration chConf = new ChannelConfiguration(StandardConfigurationEnum.PHSR_PH_TO_NOM, FENROBEXType.Double, channel);
+                ChannelConfiguration chConf = new ChannelConfiguration(StandardConfigurationEnum.PHSR_PH_TO_NOM, FENROBEXType.REAL8, channel);
                 chConfList.Add(chConf);
             }
             // Network
@@ -316,7 +314,7 @@ namespace FENROBEX.Mobile.Core.Communication
             {
                 if (ChannelsSet.Contains(channel) == false) // Avoid duplication 
                 {
-                    ChannelConfiguration chConf = new ChannelConfiguration(StandardConfigurationEnum.PHSR_PH_TO_NOM, FENROBEXType.Double, channel);
+                    ChannelConfiguration chConf = new ChannelConfiguration(StandardConfigurationEnum.PHSR_PH_TO_NOM, FENROBEXType.REAL8, channel);
                     chConfList.Add(chConf);
                 }
             }
@@ -327,7 +325,7 @@ namespace FENROBEX.Mobile.Core.Communication
             // status.
             Dictionary<PhaseMeasurementEnum, float> retMap = null;
 
-            if (resWithStatus.Item2 == PQZStatus.Success)
+            if (resWithStatus.Item2 == PQZStatus.OK)
             {
                 retMap = new Dictionary<PhaseMeasurementEnum, float>();
 
@@ -355,7 +353,7 @@ namespace FENROBEX.Mobile.Core.Communication
                         }
                     }
                 }
-                return new Tuple<PQZStatus, Dictionary<PhaseMeasurementEnum, float>>(PQZStatus.Success, retMap);
+                return new Tuple<PQZStatus, Dictionary<PhaseMeasurementEnum, float>>(PQZStatus.OK, retMap);
             }
 
             return new Tuple<PQZStatus, Dictionary<PhaseMeasurementEnum, float>>(resWithStatus.Item2, retMap);
@@ -393,7 +391,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 return null;
             }
 
-            ConfigurationParameterAndValue ConAndValue = new ConfigurationParameterAndValue(conf, confValue, PQZStatus.Success);
+            ConfigurationParameterAndValue ConAndValue = new ConfigurationParameterAndValue(conf, confValue, PQZStatus.OK);
             return ConAndValue;
         }
 
@@ -440,7 +438,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 case FENROBEXType.ULong:
                     retVal = new FENROBEXValue<ulong>(ulong.Parse(updatedValString), conf.ParameterType);
                     break;
-                case FENROBEXType.Float:
+                case FENROBEXType.REAL4:
                     float valueFloat = float.Parse(updatedValString);
                     // NaN is refused here. Infinity parses and is passed on.
                     if (float.IsNaN(valueFloat))
@@ -450,7 +448,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     
                     retVal = new FENROBEXValue<float>(valueFloat, conf.ParameterType);
                     break;
-                case FENROBEXType.Double:
+                case FENROBEXType.REAL8:
                     valueDouble = double.Parse(updatedValString);
                     if (double.IsNaN(valueDouble))
                     {
@@ -459,13 +457,13 @@ namespace FENROBEX.Mobile.Core.Communication
 
                     retVal = new FENROBEXValue<double>(valueDouble, conf.ParameterType);
                     break;
-                case FENROBEXType.String:
+                case FENROBEXType.STRING:
                     retVal = new FENROBEXValue<string>(updatedValString, conf.ParameterType);
                     break;
                 case FENROBEXType.Bool:
                     retVal = new FENROBEXValue<bool>(bool.Parse(updatedValString), conf.ParameterType);
                     break;
-                case FENROBEXType.DateTime:
+                case FENROBEXType.PQZTIME:
                     // The invariant-culture parse is tried first. If it fails, the exact
                     // "dd/MM/yyyy hh:mm:ss" form is tried. In that pattern, hh is the 12-hour
                     // field, so an hour above 12 throws FormatException there.
@@ -580,7 +578,7 @@ namespace FENROBEX.Mobile.Core.Communication
                         retVal = new FENROBEXValue<ListValuesContainer<double>>(doubleLstVal, conf.ParameterType);
                     }
                     break;
-                case FENROBEXType.Unknown:
+                case FENROBEXType.UNKNOWN:
                     break;
                 case FENROBEXType.RealTimeTrigger:
                     break;

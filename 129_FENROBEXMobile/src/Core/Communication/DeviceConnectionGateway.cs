@@ -2,7 +2,6 @@ using FENROBEX.Data.Component.Enum;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Enums;
 using FENROBEX.Data.Exceptions;
 using FENROBEX.Data.LocalizationSettings.DateTimeFormat;
 using FENROBEX.Data.LocalizationSettings.Enums;
@@ -12,7 +11,6 @@ using FENROBEX.Data.Measurements;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Mobile.Core;
-using FENROBEX.Mobile.Data.Common;
 using FENROBEX.Mobile.Data.Devices;
 using FENROBEX.Mobile.Data.Enums;
 using System;
@@ -428,7 +426,7 @@ namespace FENROBEX.Mobile.Core.Communication
             FENROBEXRequest request = CreateOpenSessionRequest(userName, password, isAdminCradentials);
 
 
-            Tuple<FENROBEXResponse, PQZStatus> resAndStatus = await SendRequestResponseAsync(request, FENROBEXApplication.Instance.OPEN_SESSION_TIMEOUT, GatewayConnectionTypeEnum.Ethernet, false);
+            Tuple<FENROBEXResponse, PQZStatus> resAndStatus = await SendRequestResponseAsync(request, FENROBEXApplication.Instance.OPEN_SESSION_TIMEOUT, GatewayConnectionTypeEnum.Binary, false);
             if (resAndStatus.Item2 == PQZStatus.SUCCESS)
             {
                    FENROBEXResponse response = resAndStatus.Item1; //first one is open session response
@@ -772,7 +770,7 @@ namespace FENROBEX.Mobile.Core.Communication
           {
                 FENROBEXRequest openSessionRequest = CreateOpenSessionRequest(userName, password, false);
 
-                Tuple<FENROBEXResponse, PQZStatus> resAndStatus = SendResponse(openSessionRequest, FENROBEXApplication.Instance.OPEN_SESSION_TIMEOUT, GatewayConnectionTypeEnum.Ethernet, false);
+                Tuple<FENROBEXResponse, PQZStatus> resAndStatus = SendResponse(openSessionRequest, FENROBEXApplication.Instance.OPEN_SESSION_TIMEOUT, GatewayConnectionTypeEnum.Binary, false);
                 if (resAndStatus.Item2 == PQZStatus.SUCCESS)
                 {
                        FENROBEXResponse response = resAndStatus.Item1; //first one is open session response

@@ -2,7 +2,6 @@ using Android.Runtime;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Log;
 using FENROBEX.Data.Network;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
@@ -15,7 +14,6 @@ using System.Net.Http;
 using System.Net.Security;
 using System.Threading;
 using System.Threading.Tasks;
-using static FENROBEX.Data.RecordsContainer.Records.ConfigureRecord;
 
 namespace FENROBEX.Mobile.Core.Communication
 {
@@ -105,7 +103,7 @@ namespace FENROBEX.Mobile.Core.Communication
                             var resppons = PQZxmlReader.ReadIdentifyMessage(respStr);
 
 
-                            return new Tuple<IdentifyResponse, PQZStatus>(resppons as IdentifyResponse, PQZStatus.Success);
+                            return new Tuple<IdentifyResponse, PQZStatus>(resppons as IdentifyResponse, PQZStatus.OK);
                         }
                     }
                 }
@@ -205,7 +203,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     }
                 }
 
-                if (status == PQZStatus.Success)
+                if (status == PQZStatus.OK)
                 {
                     _numOfRepeatedConnectionFails = 0;
 
@@ -321,7 +319,7 @@ namespace FENROBEX.Mobile.Core.Communication
             {
                 var resIden = await IdentifyAsync(uri, _isHttps);
 
-                if (resIden.Item2 != PQZStatus.Success)
+                if (resIden.Item2 != PQZStatus.OK)
                 {
                     return new Tuple<FENROBEXResponse, PQZStatus>(null, resIden.Item2);
                 }
@@ -333,7 +331,7 @@ namespace FENROBEX.Mobile.Core.Communication
 
                     var resPair = SendResponse(url, qReq, FENROBEXApplication.Instance.OPEN_SESSION_TIMEOUT);
 
-                    if (resPair.Item2 != PQZStatus.Success)
+                    if (resPair.Item2 != PQZStatus.OK)
                     {
                         //Apologies but no success...
                         return resPair;
@@ -355,7 +353,7 @@ namespace FENROBEX.Mobile.Core.Communication
                         else if (rec is OperationResponseRecord)
                         {
                             var operationResponseRecord = rec as OperationResponseRecord;
-                            if (operationResponseRecord.Status == PQZStatus.Success)
+                            if (operationResponseRecord.Status == PQZStatus.OK)
                             {
                                 if (FENROBEXApplication.Instance.ServiceSessionID != null)
                                 {
@@ -446,7 +444,7 @@ namespace FENROBEX.Mobile.Core.Communication
                             responseBytes = httpContent.ReadAsByteArrayAsync().Result;
                         }
 
-                        return new Tuple<FENROBEXResponse, PQZStatus>(PQZBinaryReader.ReadMessage(responseBytes, null, false) as FENROBEXResponse, PQZStatus.Success);
+                        return new Tuple<FENROBEXResponse, PQZStatus>(PQZBinaryReader.ReadMessage(responseBytes, null, false) as FENROBEXResponse, PQZStatus.OK);
                     }
                 }
             }
@@ -530,7 +528,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     var resToStatus = await SendResponseAsync(url, openRequest, FENROBEXApplication.Instance.OPEN_SESSION_TIMEOUT, false);
                     var status = resToStatus.Item2;
 
-                    if (status != PQZStatus.Success)
+                    if (status != PQZStatus.OK)
                     {
                         return new Tuple<Guid, PQZStatus>(Guid.Empty, status);
                     }
@@ -549,7 +547,7 @@ namespace FENROBEX.Mobile.Core.Communication
                             if (operRec == null)
                                 return new Tuple<Guid, PQZStatus>(Guid.Empty, PQZStatus.GeneralError);
 
-                            if (operRec.Status != PQZStatus.Success)
+                            if (operRec.Status != PQZStatus.OK)
                             {
                                 return new Tuple<Guid, PQZStatus>(Guid.Empty, operRec.Status);
                             }
@@ -560,7 +558,7 @@ namespace FENROBEX.Mobile.Core.Communication
                                 {
                                     if (Guid.TryParse(sessIdString, out guid))
                                     {
-                                        return new Tuple<Guid, PQZStatus>(guid, PQZStatus.Success);
+                                        return new Tuple<Guid, PQZStatus>(guid, PQZStatus.OK);
                                     }
                                     else
                                     {
@@ -596,7 +594,7 @@ namespace FENROBEX.Mobile.Core.Communication
         {
             ServicePointManager.Expect100Continue = false;
             FENROBEXResponse response = null;
-            PQZStatus status = PQZStatus.Success;
+            PQZStatus status = PQZStatus.OK;
 
             PushEventsRecord pushEvents = null;
 
@@ -621,11 +619,11 @@ namespace FENROBEX.Mobile.Core.Communication
                         pushEvents = response.GetRecord(0) as PushEventsRecord;
                         if(pushEvents != null)
                         {
-                            if (pushEvents.Status == PQZStatus.Success)
+                            if (pushEvents.Status == PQZStatus.OK)
                             {
                                 if (pushEvents.Command == PushEventCommand.CloseTrigger)
                                 {
-                                    return new Tuple<PushEventsRecord, PQZStatus>(pushEvents, PQZStatus.Success);
+                                    return new Tuple<PushEventsRecord, PQZStatus>(pushEvents, PQZStatus.OK);
                                 }
                                 else if (pushEvents.Command == PushEventCommand.RestartPush)
                                 {

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using G4Bridge;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.Exceptions;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
@@ -142,7 +140,7 @@ namespace FENROBEX.Mobile.Core.Communication
 
         public override async Task<Tuple<FENROBEXResponse, PQZStatus>> SendRequestResponseAsync(FENROBEXRequest request,
             TimeSpan timeout,
-            GatewayConnectionTypeEnum connectionType = GatewayConnectionTypeEnum.AUTO_IDENTIFY, bool isUseMapping = true)
+            GatewayConnectionTypeEnum connectionType = GatewayConnectionTypeEnum.Binary, bool isUseMapping = true)
         {
             Tuple<FENROBEXResponse, PQZStatus> result = await
                 Task.Run(() => SendResponse(request, timeout, connectionType, isUseMapping));
@@ -150,7 +148,7 @@ namespace FENROBEX.Mobile.Core.Communication
         }
 
         public override Tuple<FENROBEXResponse, PQZStatus> SendResponse(FENROBEXRequest request, TimeSpan timeout,
-            GatewayConnectionTypeEnum connectionType = GatewayConnectionTypeEnum.AUTO_IDENTIFY, bool isUseMapping = true)
+            GatewayConnectionTypeEnum connectionType = GatewayConnectionTypeEnum.Binary, bool isUseMapping = true)
         {
             PQZStatus status = PQZStatus.SUCCESS;
             FENROBEXResponse response = new FENROBEXResponse();
@@ -804,7 +802,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 var openSessionReq = CreateOpenSessionRequest(un, pw, true);
                 var openSessionRes = this
                     .SendResponse(openSessionReq, FENROBEXApplication.Instance.OPEN_SESSION_TIMEOUT,
-                        GatewayConnectionTypeEnum.FORCE_PQZGATEWAY, true);
+                        GatewayConnectionTypeEnum.Binary, true);
                 if (openSessionRes.Item2 != PQZStatus.SUCCESS)
                 {
                     return openSessionRes;
@@ -836,7 +834,7 @@ namespace FENROBEX.Mobile.Core.Communication
                         {
                             ConnectionState = FENROBEXConnectionState.Connected;
                         }
-                        return this.SendResponse(request, timeout, GatewayConnectionTypeEnum.AUTO_IDENTIFY, true);
+                        return this.SendResponse(request, timeout, GatewayConnectionTypeEnum.Binary, true);
                     }
                     else if (opErrRec.Status == PQZStatus.DEVICE_SESSION_WAS_LOST || opErrRec.Status == PQZStatus.DEVICE_SESSION_EXPIRED)
                     {
@@ -1195,7 +1193,7 @@ namespace FENROBEX.Mobile.Core.Communication
         public override async Task<Tuple<PQZStatus, Dictionary<uint, Dictionary<PhaseMeasurementEnum, Single>>>>
             GetPhaseToNominalMap(Dictionary<uint, Dictionary<uint, PhaseMeasurementEnum>> feederToChPhaseMap,
                 InstantConfigurationRecord instConfRec,
-                GatewayConnectionTypeEnum gatewayConnectionTypeEnum = GatewayConnectionTypeEnum.AUTO_IDENTIFY)
+                GatewayConnectionTypeEnum gatewayConnectionTypeEnum = GatewayConnectionTypeEnum.Binary)
         {
             Dictionary<uint, Dictionary<PhaseMeasurementEnum, float>> feederToChToNominalMap =
                 new Dictionary<uint, Dictionary<PhaseMeasurementEnum, float>>();

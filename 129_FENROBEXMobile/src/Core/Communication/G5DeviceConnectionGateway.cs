@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using FENROBEX.Data.Channels.Base;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Measurements.Base;
-using FENROBEX.Data.Measurements.ConcreteMeasurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
@@ -27,17 +24,17 @@ namespace FENROBEX.Mobile.Core.Communication
 
         public override async Task<PQZStatus> LoadConfMap()
         {
-            PQZStatus status = PQZStatus.Success;
+            PQZStatus status = PQZStatus.OK;
             Tuple<PQZStatus, List<uint>> enabledChList = await GetEnabledChannels();
             status = enabledChList.Item1;
-            if (status != PQZStatus.Success)
+            if (status != PQZStatus.OK)
             {
                 return status;
             }
 
             Tuple<InstantConfigurationRecord, PQZStatus> tup = await GetConfsFromDevice(enabledChList.Item2);
             status = tup.Item2;
-            if (status != PQZStatus.Success)
+            if (status != PQZStatus.OK)
             {
                 return status;
             }
@@ -60,7 +57,7 @@ namespace FENROBEX.Mobile.Core.Communication
             Tuple<PQZStatus, Dictionary<string, uint>> feederNameToFeederID =
                 await GetFeedersName(feederToNet.Item2);
             status = feederNameToFeederID.Item1;
-            if (status != PQZStatus.Success)
+            if (status != PQZStatus.OK)
             {
                 return status;
             }
@@ -98,7 +95,7 @@ namespace FENROBEX.Mobile.Core.Communication
 
         public override async Task<PQZStatus> RefreshConfMap(bool isRefreshByUser)
         {
-            PQZStatus status = PQZStatus.Success;
+            PQZStatus status = PQZStatus.OK;
             if (isRefreshByUser)
             {
                 // Only a refresh requested by the user reloads the configuration and redraws the
@@ -134,14 +131,14 @@ namespace FENROBEX.Mobile.Core.Communication
             }
             Tuple<FENROBEXResponse, PQZStatus> resTuple =
                 await Task.Run(() => FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, chConfList));
-            if (resTuple.Item2 == PQZStatus.Success)
+            if (resTuple.Item2 == PQZStatus.OK)
             {
                 FENROBEXResponse response = resTuple.Item1;
                 FENROBEXRecordBase record = response.GetRecord(0);
                 InstantConfigurationRecord instConfRecord = record as InstantConfigurationRecord;
                 if (instConfRecord != null)
                 {
-                    return new Tuple<InstantConfigurationRecord, PQZStatus>(instConfRecord, PQZStatus.Success);
+                    return new Tuple<InstantConfigurationRecord, PQZStatus>(instConfRecord, PQZStatus.OK);
                 }
                 // An ErrorRecord's own status is passed up. Any other record type is reported as
                 // UnknownDeviceCommand.
@@ -173,7 +170,7 @@ namespace FENROBEX.Mobile.Core.Communication
             Tuple<FENROBEXResponse, PQZStatus> resTuple =
                await FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, confList);
             PQZStatus status = resTuple.Item2;
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 FENROBEXResponse response = resTuple.Item1;
                 // This is a direct cast, unlike the "as" checks elsewhere. An ErrorRecord at index
@@ -199,7 +196,7 @@ namespace FENROBEX.Mobile.Core.Communication
         }
 
         public override async Task<Tuple<PQZStatus, Dictionary<uint, Dictionary<PhaseMeasurementEnum, float>>>>
-            GetPhaseToNominalMap(Dictionary<uint, Dictionary<uint, PhaseMeasurementEnum>> feederToChPhaseMap, InstantConfigurationRecord instConfRec, GatewayConnectionTypeEnum gatewayConnectionTypeEnum = GatewayConnectionTypeEnum.Config)
+            GetPhaseToNominalMap(Dictionary<uint, Dictionary<uint, PhaseMeasurementEnum>> feederToChPhaseMap, InstantConfigurationRecord instConfRec, GatewayConnectionTypeEnum gatewayConnectionTypeEnum = GatewayConnectionTypeEnum.Binary)
         {
             Dictionary<uint, Dictionary<PhaseMeasurementEnum, float>> feederToPhaseNominalMap =
                 new Dictionary<uint, Dictionary<PhaseMeasurementEnum, float>>();
@@ -227,7 +224,7 @@ namespace FENROBEX.Mobile.Core.Communication
             Tuple<FENROBEXResponse, PQZStatus> tup =
                 await Task.Run(() => FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, chConfList, gatewayConnectionTypeEnum));
             PQZStatus status = tup.Item2;
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 FENROBEXResponse res = tup.Item1;
                 FENROBEXRecordBase record = res.GetRecord(0);
@@ -274,7 +271,7 @@ namespace FENROBEX.Mobile.Core.Communication
                        (PQZStatus.UnknownDeviceCommand, feederToPhaseNominalMap);
                 }
                 return new Tuple<PQZStatus, Dictionary<uint, Dictionary<PhaseMeasurementEnum, float>>>
-                    (PQZStatus.Success, feederToPhaseNominalMap);
+                    (PQZStatus.OK, feederToPhaseNominalMap);
             }
             return new Tuple<PQZStatus, Dictionary<uint, Dictionary<PhaseMeasurementEnum, float>>>(tup.Item2, feederToPhaseNominalMap);
         }
@@ -287,7 +284,7 @@ namespace FENROBEX.Mobile.Core.Communication
         }
         public override async Task<PQZStatus> LoadMainConfsSettings() {
           
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         public override async Task<PQZStatus> SetMainWindowConfs(bool isCheckBoxChecked=true) {
@@ -296,7 +293,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 CurFeederID = TempFeederID;
             }
           
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
         public override Dictionary<ConfigurationParameterBase, ConfValueAndState> GetMainWindowConfValState() {
           return null;

@@ -3,22 +3,16 @@ using Android.Graphics;
 using FENROBEX.Data;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Fetching;
-using FENROBEX.Data.Common.RecordFilteringField;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Utilities;
 using FENROBEX.Data.Exceptions;
-using FENROBEX.Data.Maps.Protections.Enums;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.PQEvents.Enums;
-using FENROBEX.Data.RecordingFilters;
-using FENROBEX.Data.RecordingFilters.Enums;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Mobile.Core.DB;
 using FENROBEX.Mobile.Core.Enums;
-using PQZHubConnection;
 using TelroLor;
 using System;
 using System.Collections.Concurrent;
@@ -260,7 +254,7 @@ namespace FENROBEX.Mobile.Core.Communication
         /// still missing falls back to GetDefaultNominalValue.
         /// </summary>
         public override async Task<Tuple<PQZStatus, Dictionary<uint, Dictionary<PhaseMeasurementEnum, float>>>> GetPhaseToNominalMap(
-                    Dictionary<uint, Dictionary<uint, PhaseMeasurementEnum>> feederToChPhaseMap, InstantConfigurationRecord instConfRec, GatewayConnectionTypeEnum gatewayConnectionTypeEnum = GatewayConnectionTypeEnum.TCP)
+                    Dictionary<uint, Dictionary<uint, PhaseMeasurementEnum>> feederToChPhaseMap, InstantConfigurationRecord instConfRec, GatewayConnectionTypeEnum gatewayConnectionTypeEnum = GatewayConnectionTypeEnum.Binary)
         {
             List<uint> confChList = new List<uint>();
             Dictionary<uint, Dictionary<PhaseMeasurementEnum, float>> feederToPhaseNominalMap = new Dictionary<uint, Dictionary<PhaseMeasurementEnum, float>>();
@@ -276,7 +270,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 feederToChConfListMap[feederID] = new List<ConfigurationParameterBase>();
                 foreach (var chItem in feederItem.Value.Keys)
                 {
-                    ConfigurationParameterBase confBase = new ChannelConfiguration(StandardConfigurationEnum.NomVoltage, FENROBEXType.Double, chItem);
+                    ConfigurationParameterBase confBase = new ChannelConfiguration(StandardConfigurationEnum.NomVoltage, FENROBEXType.REAL8, chItem);
                     chConfList.Add(confBase);
                     feederToChConfListMap[feederID].Add(confBase);
                 }
@@ -441,7 +435,7 @@ namespace FENROBEX.Mobile.Core.Communication
             var DNSAddress = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.EthernetDNSAddr);
             confPrmSet.Add(DNSAddress);
 
-            var confsRespData = await FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, confPrmSet, GatewayConnectionTypeEnum.DEVICE_FILE_SYSTEM);
+            var confsRespData = await FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, confPrmSet, GatewayConnectionTypeEnum.Binary);
             if (confsRespData.Item2 == PQZStatus.OK)
             {
                 var fenrobexRecordRes = confsRespData.Item1;
@@ -576,7 +570,7 @@ namespace FENROBEX.Mobile.Core.Communication
             var pqzCustomPathConf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PQZCustomPath);
             confPrmSet.Add(pqzCustomPathConf);
 
-            var confsRespData = await FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, confPrmSet, GatewayConnectionTypeEnum.DEVICE_FILE_SYSTEM);
+            var confsRespData = await FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, confPrmSet, GatewayConnectionTypeEnum.Binary);
             if (confsRespData.Item2 == PQZStatus.OK)
             {
                 FENROBEXResponse fenrobexResp = confsRespData.Item1;
@@ -689,7 +683,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 // StorageMedia is set to PATH on every path write, so the device switches to the
                 // custom path together with the new value.
                 confsToDevContainer.AddParamWithValue(StandardConfigurationEnum.StorageMedia, (byte)StorageMedia.PATH);
-                resToStatus = await FENROBEXApplication.Instance.SetInstantConfiguration(Guid.Empty, confsToDevContainer, GatewayConnectionTypeEnum.DEVICE_FILE_SYSTEM);
+                resToStatus = await FENROBEXApplication.Instance.SetInstantConfiguration(Guid.Empty, confsToDevContainer, GatewayConnectionTypeEnum.Binary);
                 return resToStatus.Item2;
             }
             // OK with no request when none of the three fields was edited.
@@ -928,7 +922,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 return PQZStatus.CORRUPTED_DATA;
             }
 
-            var resToStatus = await FENROBEXApplication.Instance.SetInstantConfiguration(Guid.Empty, confPrmValContainer, GatewayConnectionTypeEnum.DEVICE_FILE_SYSTEM);
+            var resToStatus = await FENROBEXApplication.Instance.SetInstantConfiguration(Guid.Empty, confPrmValContainer, GatewayConnectionTypeEnum.Binary);
             if (resToStatus.Item2 == PQZStatus.OK)
             {
                 await Task.Run(() => FENROBEXApplication.Instance.DataSource.InsertNewDeviceConf(DeviceIDForDBConfigurations, dbConfs));
@@ -998,7 +992,7 @@ namespace FENROBEX.Mobile.Core.Communication
             confPrmSet.Add(conf13);
 
 
-            var confsRespData = await FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, confPrmVolatileSet, GatewayConnectionTypeEnum.DEVICE_FILE_SYSTEM);
+            var confsRespData = await FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, confPrmVolatileSet, GatewayConnectionTypeEnum.Binary);
             var status = confsRespData.Item2;
             if (status == PQZStatus.OK)
             {
@@ -1148,9 +1142,9 @@ namespace FENROBEX.Mobile.Core.Communication
                         var stdConfPrm = (StandardConfiguration)pair.Key;
                         var confVal = confAndStateVal.ConfVal;
                         var confToDev = ConnectionGateway.GetConfAndVal(stdConfPrm, confVal);
-                        if (stdConfPrm.ParameterEnum == Data.Configurations.Enums.StandardConfigurationEnum.StorageMedia ||
-                            stdConfPrm.ParameterEnum == Data.Configurations.Enums.StandardConfigurationEnum.CurrentConnectionName ||
-                            stdConfPrm.ParameterEnum == Data.Configurations.Enums.StandardConfigurationEnum.PQZCustomPath)
+                        if (stdConfPrm.ParameterEnum == FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.StorageMedia ||
+                            stdConfPrm.ParameterEnum == FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.CurrentConnectionName ||
+                            stdConfPrm.ParameterEnum == FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.PQZCustomPath)
                         {
                             confsToDevContainer.Add(confToDev);
                         }
@@ -1255,7 +1249,7 @@ namespace FENROBEX.Mobile.Core.Communication
             PQZStatus pqzStatus = PQZStatus.OK;
             if (0 < confsToDevContainer.Count)
             {
-                var resToStatus = await FENROBEXApplication.Instance.SetInstantConfiguration(Guid.Empty, confsToDevContainer, GatewayConnectionTypeEnum.DEVICE_FILE_SYSTEM);
+                var resToStatus = await FENROBEXApplication.Instance.SetInstantConfiguration(Guid.Empty, confsToDevContainer, GatewayConnectionTypeEnum.Binary);
                 pqzStatus = resToStatus.Item2;
             }
             // The DB is written even when the device write failed, or when there are no DB
@@ -1271,7 +1265,7 @@ namespace FENROBEX.Mobile.Core.Communication
         {
             if (this._MainWindowConfEditedMap == null)
             {
-                _MainWindowConfEditedMap = new Dictionary<Data.Configurations.ConfigurationParameterBase, ConfValueAndState>();
+                _MainWindowConfEditedMap = new Dictionary<FENROBEX.Data.Configurations.ConfigurationParameterBase, ConfValueAndState>();
                 foreach (var item in MainWindowConfigurationParametersVal)
                 {
                     _MainWindowConfEditedMap.Add(item.ConfigurationParameter, new ConfValueAndState());

@@ -2,11 +2,9 @@ using FENROBEX.Data;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Mapping;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.Communication;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.Utils;
-using FENROBEX.Data.Measurements.Utils.Request;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Mobile.Data.Enums;
@@ -139,7 +137,7 @@ namespace FENROBEX.Mobile.Core.Communication
                             GetParameterBase(StandardConfigurationEnum.DeviceType), devIdentifyDataRec.DeviceUnitType.ToString());
 
 
-                        return new Tuple<ConfigurationParameterAndValueContainer, PQZStatus>(devConfig, PQZStatus.Success);
+                        return new Tuple<ConfigurationParameterAndValueContainer, PQZStatus>(devConfig, PQZStatus.OK);
                     }
                 }
             }
@@ -198,7 +196,7 @@ namespace FENROBEX.Mobile.Core.Communication
         /// becomes UnknownError with a null response.
         /// </summary>
         public override async Task<Tuple<FENROBEXResponse, PQZStatus>> SendRequestResponseAsync(FENROBEXRequest request,
-            TimeSpan timeout, GatewayConnectionTypeEnum connectionType = GatewayConnectionTypeEnum.Bin, bool isUseMapping = true)
+            TimeSpan timeout, GatewayConnectionTypeEnum connectionType = GatewayConnectionTypeEnum.Binary, bool isUseMapping = true)
         {
             string UrlFormatToUse;
             try
@@ -213,7 +211,7 @@ namespace FENROBEX.Mobile.Core.Communication
 
                     // Binary mode always encodes with _protocolMap, so it depends on the static
                     // map having loaded.
-                    if (connectionType == GatewayConnectionTypeEnum.Bin)
+                    if (connectionType == GatewayConnectionTypeEnum.Binary)
                     {
                         UrlFormatToUse = GetCorrectHttpPattern(true, IsHttps);
                         string reqTmp = PQZxmlWriter.WriteMessage(request, true, null, false);
@@ -242,9 +240,9 @@ namespace FENROBEX.Mobile.Core.Communication
                         var res2Tmp = PQZxmlWriter.WriteMessage(resTmp, true, null, false);
                         var res = PQZBinaryReader.ReadMessage(response, _protocolMap, false) as FENROBEXResponse;
 
-                        return new Tuple<FENROBEXResponse, PQZStatus>(res, PQZStatus.Success);
+                        return new Tuple<FENROBEXResponse, PQZStatus>(res, PQZStatus.OK);
                     }
-                    else if (connectionType == GatewayConnectionTypeEnum.XmlHeader)
+                    else if (connectionType == GatewayConnectionTypeEnum.XML)
                     {
                         string reqXml;
                         // With isUseMapping the protocol map is passed to the XML writer; without
@@ -277,7 +275,7 @@ namespace FENROBEX.Mobile.Core.Communication
                             // A reply that is not an FENROBEXResponse becomes null through the "as"
                             // cast, yet the status is still Success.
                             var res = PQZxmlReader.ReadMessage(response, _protocolMap, false) as FENROBEXResponse;
-                            return new Tuple<FENROBEXResponse, PQZStatus>(res, PQZStatus.Success);
+                            return new Tuple<FENROBEXResponse, PQZStatus>(res, PQZStatus.OK);
                         }
                     }
                     else
@@ -306,7 +304,7 @@ namespace FENROBEX.Mobile.Core.Communication
                        
                         byte[] response = await httpRes2.Content.ReadAsByteArrayAsync();
                         var res = PQZBinaryReader.ReadMessage(response, _protocolMap, false) as FENROBEXResponse;
-                        return new Tuple<FENROBEXResponse, PQZStatus>(res, PQZStatus.Success);
+                        return new Tuple<FENROBEXResponse, PQZStatus>(res, PQZStatus.OK);
                     }
                 }
             }
@@ -324,7 +322,7 @@ namespace FENROBEX.Mobile.Core.Communication
         /// writes XML without the map.
         /// </summary>
         public override Tuple<FENROBEXResponse, PQZStatus> SendResponse(FENROBEXRequest request, TimeSpan timeout,
-            GatewayConnectionTypeEnum connectionType = GatewayConnectionTypeEnum.Bin, bool isUseMapping = true)
+            GatewayConnectionTypeEnum connectionType = GatewayConnectionTypeEnum.Binary, bool isUseMapping = true)
         {
             string UrlFormatToUse;
             try
@@ -332,7 +330,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 using (HttpClient tc = GetHttpClient(timeout))
                 {
                     tc.Timeout = timeout;
-                    if (connectionType == GatewayConnectionTypeEnum.Bin)
+                    if (connectionType == GatewayConnectionTypeEnum.Binary)
                     {
                         UrlFormatToUse = GetCorrectHttpPattern(true, IsHttps);
                         byte[] reqBin = PQZBinaryWriter.WriteMessage(request, _protocolMap);
@@ -347,9 +345,9 @@ namespace FENROBEX.Mobile.Core.Communication
                        
                         byte[] response = httpRes.Content.ReadAsByteArrayAsync().Result;
                         var res = PQZBinaryReader.ReadMessage(response, _protocolMap, false) as FENROBEXResponse;
-                        return new Tuple<FENROBEXResponse, PQZStatus>(res, PQZStatus.Success);
+                        return new Tuple<FENROBEXResponse, PQZStatus>(res, PQZStatus.OK);
                     }
-                    else if (connectionType == GatewayConnectionTypeEnum.XmlHeader)
+                    else if (connectionType == GatewayConnectionTypeEnum.XML)
                     {
                         string reqXml;
                         if (isUseMapping)
@@ -370,7 +368,7 @@ namespace FENROBEX.Mobile.Core.Communication
                       
                         var response = httpRes.Content.ReadAsStringAsync().Result;
                         var res = PQZxmlReader.ReadMessage(response, _protocolMap, false) as FENROBEXResponse;
-                        return new Tuple<FENROBEXResponse, PQZStatus>(res, PQZStatus.Success);
+                        return new Tuple<FENROBEXResponse, PQZStatus>(res, PQZStatus.OK);
                     }
                     else
                     {
@@ -387,7 +385,7 @@ namespace FENROBEX.Mobile.Core.Communication
                         }
                         byte[] response = httpRes.Content.ReadAsByteArrayAsync().Result;
                         var res = PQZBinaryReader.ReadMessage(response, _protocolMap, false) as FENROBEXResponse;
-                        return new Tuple<FENROBEXResponse, PQZStatus>(res, PQZStatus.Success);
+                        return new Tuple<FENROBEXResponse, PQZStatus>(res, PQZStatus.OK);
                     }
                 }
             }
@@ -495,7 +493,7 @@ namespace FENROBEX.Mobile.Core.Communication
             {
                 return FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, chConfList.AsEnumerable());
             });
-            if (tmp.Item2 == PQZStatus.Success)
+            if (tmp.Item2 == PQZStatus.OK)
             {
                 var res = tmp.Item1;
                 // Assumes the first record is an InstantConfigurationRecord; any other type makes
@@ -516,7 +514,7 @@ namespace FENROBEX.Mobile.Core.Communication
                         }
                     }
                 }
-                return new Tuple<PQZStatus, List<uint>>(PQZStatus.Success, enabledChList);
+                return new Tuple<PQZStatus, List<uint>>(PQZStatus.OK, enabledChList);
             }
             else
             {
@@ -552,7 +550,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     }
                 }
             }
-            return new Tuple<PQZStatus, Dictionary<uint, uint>>(PQZStatus.Success, feederNetMap);
+            return new Tuple<PQZStatus, Dictionary<uint, uint>>(PQZStatus.OK, feederNetMap);
         }
       
         /// <summary>
@@ -586,7 +584,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     feederTopoMap[fed] = topoEnum;
                 }
             }
-            return new Tuple<PQZStatus, Dictionary<uint, TopologyEnum>>(PQZStatus.Success, feederTopoMap);
+            return new Tuple<PQZStatus, Dictionary<uint, TopologyEnum>>(PQZStatus.OK, feederTopoMap);
         }
        /// <summary>
        /// For each feeder, maps each channel to a phase decoded from its HarmonicDrawingClassTag
@@ -635,14 +633,14 @@ namespace FENROBEX.Mobile.Core.Communication
                 // dictionary and are unique.
                 feederChToPhaseMap.Add(feederID, chToMeasMap);
             }
-            return new Tuple<PQZStatus, Dictionary<uint, Dictionary<uint, PhaseMeasurementEnum>>>(PQZStatus.Success, feederChToPhaseMap);
+            return new Tuple<PQZStatus, Dictionary<uint, Dictionary<uint, PhaseMeasurementEnum>>>(PQZStatus.OK, feederChToPhaseMap);
         }
         /// <summary>
         /// This gateway always reports angles as not in degrees and never queries the device.
         /// </summary>
         public override async Task<Tuple<PQZStatus, bool>> IsAngleInDegree(Guid compGuid)
         {
-            return new Tuple<PQZStatus, bool>(PQZStatus.Success, false);
+            return new Tuple<PQZStatus, bool>(PQZStatus.OK, false);
         }
         public override async Task<PhasorPrmsEnum> IsSupportSinglePhasorAngPrm(Guid compGuid)
         {

@@ -1,16 +1,13 @@
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Communication.Enums;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Mobile.Mobile.Android.Business;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using static FENROBEX.Mobile.Core.FENROBEXEventArgs;
 
 namespace FENROBEX.Mobile.Core.Communication
 {
@@ -124,7 +121,7 @@ namespace FENROBEX.Mobile.Core.Communication
 
             PQZStatus getConfStatus = getInstantConfigurationResult.Item2;
 
-            if (getConfStatus == PQZStatus.Success)
+            if (getConfStatus == PQZStatus.OK)
             {
                 FENROBEXResponse response = getInstantConfigurationResult.Item1;
                 InstantConfigurationRecord instRecord = (InstantConfigurationRecord)response.GetRecord(0);
@@ -147,7 +144,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 // If the clamp load fails, the device values are still stored, but the clamp
                 // values are not merged and the nominal maps are not updated. The clamp status is
                 // what gets returned.
-                if (loadClampConfStatus == PQZStatus.Success)
+                if (loadClampConfStatus == PQZStatus.OK)
                 {
                     this.PQConfigurationParametersVal.AddRange(clampConfValContainer);
 
@@ -322,7 +319,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     {
                         portableClampTypeConf = new CustomConfiguration(CustomConfigurationEnum.PortableCh5ClampType, FENROBEXType.Short);
                         clampSimulationConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationCh5, FENROBEXType.Short);
-                        HWRangeConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeCh5, FENROBEXType.Float);
+                        HWRangeConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeCh5, FENROBEXType.REAL4);
                         clampSimulationOptionsConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationOptionsCh5, FENROBEXType.SubHWDetection);
                         HWRangeOptionsConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeOptionsCh5, FENROBEXType.MultipleString);
                         break;
@@ -332,7 +329,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     {
                         portableClampTypeConf = new CustomConfiguration(CustomConfigurationEnum.PortableCh6ClampType, FENROBEXType.Short);
                         clampSimulationConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationCh6, FENROBEXType.Short);
-                        HWRangeConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeCh6, FENROBEXType.Float);
+                        HWRangeConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeCh6, FENROBEXType.REAL4);
                         clampSimulationOptionsConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationOptionsCh6, FENROBEXType.SubHWDetection);
                         HWRangeOptionsConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeOptionsCh6, FENROBEXType.MultipleString);
                         break;
@@ -342,7 +339,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     {
                         portableClampTypeConf = new CustomConfiguration(CustomConfigurationEnum.PortableCh7ClampType, FENROBEXType.Short);
                         clampSimulationConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationCh7, FENROBEXType.Short);
-                        HWRangeConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeCh7, FENROBEXType.Float);
+                        HWRangeConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeCh7, FENROBEXType.REAL4);
                         clampSimulationOptionsConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationOptionsCh7, FENROBEXType.SubHWDetection);
                         HWRangeOptionsConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeOptionsCh7, FENROBEXType.MultipleString);
                         break;
@@ -352,7 +349,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     {
                         portableClampTypeConf = new CustomConfiguration(CustomConfigurationEnum.PortableCh8ClampType, FENROBEXType.Short);
                         clampSimulationConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationCh8, FENROBEXType.Short);
-                        HWRangeConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeCh8, FENROBEXType.Float);
+                        HWRangeConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeCh8, FENROBEXType.REAL4);
                         clampSimulationOptionsConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationOptionsCh8, FENROBEXType.SubHWDetection);
                         HWRangeOptionsConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeOptionsCh8, FENROBEXType.MultipleString);
                         break;
@@ -362,7 +359,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     {
                         portableClampTypeConf = new CustomConfiguration(CustomConfigurationEnum.PortableCh9ClampType, FENROBEXType.Short);
                         clampSimulationConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationCh9, FENROBEXType.Short);
-                        HWRangeConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeCh9, FENROBEXType.Float);
+                        HWRangeConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeCh9, FENROBEXType.REAL4);
                         clampSimulationOptionsConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationOptionsCh9, FENROBEXType.SubHWDetection);
                         HWRangeOptionsConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeOptionsCh9, FENROBEXType.MultipleString);
                         break;
@@ -373,7 +370,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     {
                         portableClampTypeConf = new CustomConfiguration(CustomConfigurationEnum.PortableCh5ClampType, FENROBEXType.Short);
                         clampSimulationConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationCh5, FENROBEXType.Short);
-                        HWRangeConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeCh5, FENROBEXType.Float);
+                        HWRangeConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeCh5, FENROBEXType.REAL4);
                         clampSimulationOptionsConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationOptionsCh5, FENROBEXType.SubHWDetection);
                         HWRangeOptionsConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeOptionsCh5, FENROBEXType.MultipleString);
                         break;
@@ -449,7 +446,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 // then used whole, as the existing comment below notes.
                 var getInstantConfigurationResult = await FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, confParametersList);
                 PQZStatus status = getInstantConfigurationResult.Item2;
-                if (status == PQZStatus.Success)
+                if (status == PQZStatus.OK)
                 {
                     FENROBEXResponse response = getInstantConfigurationResult.Item1;
                     InstantConfigurationRecord instRecord = (InstantConfigurationRecord)response.GetRecord(0);
@@ -493,7 +490,7 @@ namespace FENROBEX.Mobile.Core.Communication
 
                     // A failed clamp load returns after the base values have been mirrored, but
                     // before the clamp values, the nominal-map update and the refresh event.
-                    if (loadClampConfStatus != PQZStatus.Success)
+                    if (loadClampConfStatus != PQZStatus.OK)
                     {
                         return loadClampConfStatus;
                     }
@@ -580,7 +577,7 @@ namespace FENROBEX.Mobile.Core.Communication
 
             }
 
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         /// <summary>
@@ -781,7 +778,7 @@ namespace FENROBEX.Mobile.Core.Communication
             // The clamp operation request goes out only if the plain set succeeded and at least
             // one clamp entry was queued. If the set fails, queued clamp changes are dropped and
             // the set status is returned.
-            if (status == PQZStatus.Success && 0 < confOp.Count)
+            if (status == PQZStatus.OK && 0 < confOp.Count)
             {
                 var operationResponse = await FENROBEXApplication.Instance.OperationRequest(Guid.Empty, OperationType.SetConfParamInClamp, confOp);
                 // When the operation request runs, its status replaces the set status. The caller
@@ -827,7 +824,7 @@ namespace FENROBEX.Mobile.Core.Communication
             
             var loadClampResult = await FENROBEXApplication.Instance.OperationRequest(Guid.Empty, OperationType.GetConfParamFromClamp, container);
             PQZStatus status = loadClampResult.Item2;
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 // The `as` cast yields null for any other record type. The loop below then
                 // dereferences it.

@@ -58,7 +58,7 @@ namespace FENROBEX.Mobile.Core.Services
             // Blocks on the async call; the IntentService runs this on its own worker thread, not
             // the UI thread.
             var result = GetFileSize().Result;
-            if (result == PQZStatus.Success)
+            if (result == PQZStatus.OK)
             {
                 // A file size of 0, or a size that could not be read, skips the loop and reports
                 // 100 immediately.
@@ -79,12 +79,12 @@ namespace FENROBEX.Mobile.Core.Services
 
                     var response = GetNextFileData(curByte).Result;
                     result = response.Item1;
-                    if (result == PQZStatus.Success)
+                    if (result == PQZStatus.OK)
                     {
                         // Chunks are appended in order, so a failed chunk must end the download
                         // rather than skip ahead.
                         result = SaveDataToFile(response.Item2);
-                        if (result != PQZStatus.Success)
+                        if (result != PQZStatus.OK)
                         {
                             UpdateProgress(progress, result);
                             return;
@@ -152,7 +152,7 @@ namespace FENROBEX.Mobile.Core.Services
 
             var result = await Core.Communication.FENROBEXCommunicationUtils.SendResponseAsync(FENROBEXApplication.Instance.ServiceURL, request, FENROBEXApplication.REGULAR_REQUEST_TIMEOUT);
 
-            if(result.Item2 == PQZStatus.Success)
+            if(result.Item2 == PQZStatus.OK)
             {
                 var operationResponseRecord = result.Item1.GetRecord(0) as OperationResponseRecord;
                 if (operationResponseRecord != null)
@@ -177,7 +177,7 @@ namespace FENROBEX.Mobile.Core.Services
                 return result.Item2;
             }
 
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         /// <summary>
@@ -225,7 +225,7 @@ namespace FENROBEX.Mobile.Core.Services
 
             var result = await Core.Communication.FENROBEXCommunicationUtils.SendResponseAsync(FENROBEXApplication.Instance.ServiceURL, request, FENROBEXApplication.REGULAR_REQUEST_TIMEOUT);
 
-            if (result.Item2 == PQZStatus.Success)
+            if (result.Item2 == PQZStatus.OK)
             {
                 var operationResponseRecord = result.Item1.GetRecord(0) as OperationResponseRecord;
                 if (operationResponseRecord != null)
@@ -250,11 +250,11 @@ namespace FENROBEX.Mobile.Core.Services
             
             if(data != null)
             {
-                return new Tuple<PQZStatus, byte[]>(PQZStatus.Success, data.ToArray());
+                return new Tuple<PQZStatus, byte[]>(PQZStatus.OK, data.ToArray());
             }
             // A successful response without data gives a null array; SaveDataToFile then throws
             // inside its try and returns Fail_IO.
-            return new Tuple<PQZStatus, byte[]>(PQZStatus.Success, null);
+            return new Tuple<PQZStatus, byte[]>(PQZStatus.OK, null);
         }
 
         /// <summary>
@@ -343,7 +343,7 @@ namespace FENROBEX.Mobile.Core.Services
                 return PQZStatus.Fail_IO;
             }
 
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         /// <summary>

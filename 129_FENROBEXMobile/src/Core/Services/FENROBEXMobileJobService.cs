@@ -8,7 +8,6 @@ using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.SecurityData;
 using FENROBEX.Mobile.Core;
 using FENROBEX.Mobile.Core.Communication;
 using FENROBEX.Mobile.Data.Enums;

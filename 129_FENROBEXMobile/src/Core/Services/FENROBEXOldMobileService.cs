@@ -192,7 +192,7 @@ namespace FENROBEX.Mobile.Core.Services
                             try
                             {
                                 PQZStatus status = await FENROBEXApplication.Instance.LoadCompsAndEvents(false);
-                                if (status == PQZStatus.Success)
+                                if (status == PQZStatus.OK)
                                 {
                                     // A failed or non-Success load skips this long delay and falls
                                     // through to the 20-minute retry.
@@ -265,7 +265,7 @@ namespace FENROBEX.Mobile.Core.Services
                                 Tuple<FENROBEXResponse, PQZStatus> res = await FENROBEXCommunicationUtils.SendResponseAsync(URL, request, FENROBEXApplication.Instance.OPEN_PUSH_SESSION_TIMEOUT, true);
                                 bool IsSessionKeyRetrieved = false;
 
-                                if (res.Item2 == PQZStatus.Success)
+                                if (res.Item2 == PQZStatus.OK)
                                 {
                                     PushEventsRecord pRecord = res.Item1.GetRecord(0) as PushEventsRecord;
                                     if (pRecord != null && pRecord.Command == PushEventCommand.StartPushPostLogin)
@@ -373,7 +373,7 @@ namespace FENROBEX.Mobile.Core.Services
                             Tuple<FENROBEXResponse, PQZStatus> res = await FENROBEXCommunicationUtils.SendResponseAsync(URL, request, FENROBEXApplication.Instance.OPEN_PUSH_SESSION_TIMEOUT, true);
                             bool IsSessionKeyRetrieved = false;
 
-                            if (res.Item2 == PQZStatus.Success)
+                            if (res.Item2 == PQZStatus.OK)
                             {
                                 PushEventsRecord pRecord = res.Item1.GetRecord(0) as PushEventsRecord;
                                 if (pRecord != null && pRecord.Command == PushEventCommand.StartPushPostLogin)
@@ -469,7 +469,7 @@ namespace FENROBEX.Mobile.Core.Services
                             Tuple<FENROBEXResponse, PQZStatus> res = await FENROBEXCommunicationUtils.SendResponseAsync(URL, request, FENROBEXApplication.Instance.OPEN_PUSH_SESSION_TIMEOUT, true);
                             bool IsSessionKeyRetrieved = false;
 
-                            if (res.Item2 == PQZStatus.Success)
+                            if (res.Item2 == PQZStatus.OK)
                             {
                                 PushEventsRecord pRecord = res.Item1.GetRecord(0) as PushEventsRecord;
                                 if (pRecord != null && pRecord.Command == PushEventCommand.StartPushPostLogin)
@@ -555,7 +555,7 @@ namespace FENROBEX.Mobile.Core.Services
         // minutes, and a Set from elsewhere can wake it early.
         private async Task WaitIfNeededAfterPush(PQZStatus status, TimeSpan delayDurationWhenAppRun)
         {
-            if (status != PQZStatus.Success && status != PQZStatus.SessionClosed)
+            if (status != PQZStatus.OK && status != PQZStatus.SessionClosed)
             {
                 if (FENROBEXApplication.IsAppInForground() == false)
                 {

@@ -7,10 +7,8 @@ using Android.Views;
 using Java.Lang;
 using Android.Graphics;
 using FENROBEX.Mobile.Data.RealTime.DataGrid.Table;
-using Android.Opengl;
 using Android.Content.Res;
 using Android.Graphics.Drawables;
-using FENROBEX.Mobile.Data.RealTime.DataTypes;
 
 namespace FENROBEX.Mobile.Data.DataGrid
 {

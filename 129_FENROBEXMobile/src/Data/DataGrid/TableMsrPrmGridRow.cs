@@ -6,7 +6,6 @@ using Android.App;
 using Java.Lang;
 using Android.Graphics;
 using FENROBEX.Mobile.Data.RealTime.DataGrid.Table;
-using Android.Opengl;
 using Android.Content.Res;
 using Android.Graphics.Drawables;
 

@@ -20,7 +20,6 @@ using FENROBEX.Data.Common;
 using System.Drawing;
 using FENROBEX.Mobile.Data;
 using FENROBEX.Security;
-using FENROBEX.Data.Settings;
 
 namespace FENROBEX.Mobile.Fragments.Component
 {

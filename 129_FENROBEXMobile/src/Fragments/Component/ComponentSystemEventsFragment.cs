@@ -18,7 +18,6 @@ using Google.Android.Material.Snackbar;
 using Java.IO;
 using Java.Lang;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Configuration;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Mobile.Activities;

@@ -109,7 +109,7 @@ namespace FENROBEX.Mobile.Fragments.Component
             _rootView = Activity.Window.DecorView.FindViewById(Resource.Id.coordinatorLayoutContainer);
 
             // Set the adapter
-            CommonRecyclerView = _view.FindViewById<RecyclerView>(Resource.Id.SystemEventsRecyclerView);
+            _recyclerView = _view.FindViewById<RecyclerView>(Resource.Id.SystemEventsRecyclerView);
             _swipeRefreshLayout = _view.FindViewById<SwipeRefreshLayout>(Resource.Id.pullToRefresh);
             _swipeRefreshLayout.SetOnRefreshListener(this);
             SetUPRecyclerView();
@@ -131,13 +131,13 @@ namespace FENROBEX.Mobile.Fragments.Component
             // Server load runs off the UI thread; the spinner stays on until it returns.
             PQZStatus status = await Task.Run(() => FENROBEXApplication.Instance.LoadSystemEventsFromServer(true));
             _swipeRefreshLayout.Refreshing = false;
-            SnackBar = FENROBEXApplication.ShowSnackbarFromUserRefreshIfFragmentVisible(_isVisibile, _myContext, CommonRecyclerView, status);
+            _pageSnackbar = FENROBEXApplication.ShowSnackbarFromUserRefreshIfFragmentVisible(_isPageVisible, _myContext, _recyclerView, status);
         }
 
         public override void OnStart()
         {
             base.OnStart();
-            if (_isVisibile)
+            if (_isPageVisible)
                 _scrollListener.IsNeedToUpdateState = true;
         }
 
@@ -205,10 +205,10 @@ namespace FENROBEX.Mobile.Fragments.Component
                             FENROBEXApplication.Instance.CompIDToMobileSystemEventIDMap[mobileSystemEvent.ObjectID].Add(mobileSystemEvent.SystemIndex);
                         }
                     }
-                    CommonRecyclerView.GetLayoutManager().ScrollToPosition(0);
+                    _recyclerView.GetLayoutManager().ScrollToPosition(0);
                     //indicates that we need to notify
                     if (0 < FENROBEXApplication.Instance.ServerSystemEventsToRemoveSet.Count ||
-                        0 < FENROBEXApplication.Instance.ServerSystemEventsToAddList.Count && _isVisibile)
+                        0 < FENROBEXApplication.Instance.ServerSystemEventsToAddList.Count && _isPageVisible)
                         _scrollListener.IsNeedToUpdateState = true;
                     // Pending deltas are cleared only on success; after an exception they stay for
                     // the next update.
@@ -246,20 +246,20 @@ namespace FENROBEX.Mobile.Fragments.Component
                     FENROBEXApplication.Instance.ServerSystemEventRWLock.ExitReadLock();
                 }
 
-                _linearLayoutManager = new LinearLayoutManager(CommonRecyclerView.Context);
-                CommonRecyclerView.SetLayoutManager(_linearLayoutManager);
+                _linearLayoutManager = new LinearLayoutManager(_recyclerView.Context);
+                _recyclerView.SetLayoutManager(_linearLayoutManager);
                 // The adapter copies _events again, so _events and SystemEventsList are separate
                 // lists.
-                _simpleSystemEventRecyclerViewAdapter = new SimpleSystemEventRecyclerViewAdapter(CommonRecyclerView.Context, _events, Activity.Resources);
-                CommonRecyclerView.SetAdapter(_simpleSystemEventRecyclerViewAdapter);
+                _simpleSystemEventRecyclerViewAdapter = new SimpleSystemEventRecyclerViewAdapter(_recyclerView.Context, _events, Activity.Resources);
+                _recyclerView.SetAdapter(_simpleSystemEventRecyclerViewAdapter);
                 _adapter = _simpleSystemEventRecyclerViewAdapter;
                 AndroidX.AppCompat.Widget.Toolbar toolbar = Activity.FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.toolbar_main);
                 AppBarLayout appBar = Activity.FindViewById<AppBarLayout>(Resource.Id.appbar_main);
                 // Gets the visibility flag as it is now; later changes reach the listener through
                 // IsNeedToUpdateState.
-                _scrollListener = new ScrollListener(_isVisibile, _linearLayoutManager, _simpleSystemEventRecyclerViewAdapter, toolbar, appBar);
-                CommonRecyclerView.AddOnScrollListener(_scrollListener);
-                CommonRecyclerView.SetItemClickListener((rv, position, view) =>
+                _scrollListener = new ScrollListener(_isPageVisible, _linearLayoutManager, _simpleSystemEventRecyclerViewAdapter, toolbar, appBar);
+                _recyclerView.AddOnScrollListener(_scrollListener);
+                _recyclerView.SetItemClickListener((rv, position, view) =>
                 {
                     Context context = view.Context;
                     try
@@ -280,7 +280,7 @@ namespace FENROBEX.Mobile.Fragments.Component
                     }
                     catch (Exception)
                     {
-                        SnackBar = FENROBEXApplication.ShowSnackbarIfFragmentVisible(_isVisibile, FENROBEXApplication.Instance.GeneralConnectionGateway, -1, _myContext, CommonRecyclerView, PQZStatus.DB_UNSUPPORTED_SYSEVENT,
+                        _pageSnackbar = FENROBEXApplication.ShowSnackbarIfFragmentVisible(_isPageVisible, FENROBEXApplication.Instance.GeneralConnectionGateway, -1, _myContext, _recyclerView, PQZStatus.DB_UNSUPPORTED_SYSEVENT,
                            -1, ConnectionEnum.ServiceConnected);
                     }
                 });

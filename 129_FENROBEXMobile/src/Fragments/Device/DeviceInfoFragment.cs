@@ -4,10 +4,7 @@ using Android.Widget;
 using AndroidX.Fragment.App;
 using FENROBEX.Mobile.Core;
 using FENROBEX.Mobile.Core.Communication;
-using FENROBEX.Mobile.Data.Core.PreferencesManagers;
 using FENROBEX.Mobile.Fragments.Component;
-using FENROBEX.Mobile.Globals;
-using SharedApp.ConnectionStateIndicator.Enums;
 
 namespace FENROBEX.Mobile.Fragments.Device
 {

@@ -6,30 +6,18 @@ using Android.OS;
 using Android.Views;
 using AndroidX.Fragment.App;
 using AndroidX.SwipeRefreshLayout.Widget;
-using FENROBEX.Data.Communications;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.GA;
-using FENROBEX.Data.Configurations.Parameters;
-using FENROBEX.Data.RecordsContainer.FourthGenaration;
 using FENROBEX.Mobile.Activities.Devices;
 using FENROBEX.Mobile.Core;
 using FENROBEX.Mobile.Core.Communication;
 using FENROBEX.Mobile.Core.Enums;
 using FENROBEX.Mobile.Data;
-using FENROBEX.Mobile.Data.Core.DataClasses.Trends;
 using FENROBEX.Mobile.Fragments.Component;
-using FENROBEX.Mobile.Services.DeviceSettings.V3;
 using Android.Widget;
-using FENROBEX.Mobile.Core.Adapters.Communication;
-using SharedApp.Exceptions;
 using System.Linq;
-using FENROBEX.Data.Configurations.Capacitor_Bank_Switching;
-using FENROBEX.Data.Configurations.VoltageProfile;
 using FENROBEX.Data.Common;
 using System.Threading.Tasks;
-using FENROBEX.Data.Configurations.G4;
-using FENROBEX.Mobile.Data.Core.Extensions;
 using FENROBEX.Data.RecordsContainer;
 
 namespace FENROBEX.Mobile.Fragments.Device
@@ -212,7 +200,7 @@ namespace FENROBEX.Mobile.Fragments.Device
 
                 var progressDialog = ProgressDialog.Show(Activity, "Please wait...", "Reboot Device", true, false);
                 Tuple<FENROBEXResponse, PQZStatus> tuple = null;
-                PQZStatus rebootStatus = PQZStatus.Success;
+                PQZStatus rebootStatus = PQZStatus.OK;
                 // G4 and portable gateways reboot through a dedicated operation; other device
                 // types reboot by writing the reset-system configuration parameter.
                 if (_generalDeviceTypeConnectionGateway is G4DeviceConnectionGateway || _generalDeviceTypeConnectionGateway is PortableDeviceConnectionGateway)
@@ -221,7 +209,7 @@ namespace FENROBEX.Mobile.Fragments.Device
 
                     // A successful transport can still carry an ErrorRecord as its first record,
                     // whose status then decides the result.
-                    if (tuple.Item1 != null && tuple.Item2 == PQZStatus.Success)
+                    if (tuple.Item1 != null && tuple.Item2 == PQZStatus.OK)
                     {
                         if (tuple.Item1.GetRecord(0) is FENROBEX.Data.RecordsContainer.Records.ErrorRecord)
                         {
@@ -236,14 +224,14 @@ namespace FENROBEX.Mobile.Fragments.Device
                 }
                 else
                 {
-                    tuple = await FENROBEXApplication.Instance.SetInstantConfiguration(System.Guid.Empty, new ConfigurationParameterAndValueContainer(new List<ConfigurationParameterAndValue>() { configurationParameterAndValue }), GatewayConnectionTypeEnum.Service);
+                    tuple = await FENROBEXApplication.Instance.SetInstantConfiguration(System.Guid.Empty, new ConfigurationParameterAndValueContainer(new List<ConfigurationParameterAndValue>() { configurationParameterAndValue }), GatewayConnectionTypeEnum.Binary);
                     rebootStatus = tuple.Item2;
                 }
                 // The progress dialog is dismissed before the result is handled, so the login
                 // dialog or snackbar is not hidden behind it.
                 progressDialog.Dismiss();
 
-                if (rebootStatus == PQZStatus.Success)
+                if (rebootStatus == PQZStatus.OK)
                 {
                     // Clearing the edit flags before leaving stops the exit dialog from asking to
                     // save edits that the reboot has dropped.

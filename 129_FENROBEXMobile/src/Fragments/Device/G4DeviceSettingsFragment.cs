@@ -255,7 +255,7 @@ namespace FENROBEX.Mobile.Fragments.Device
 
                         // The settings page opens only after its values have loaded; otherwise the
                         // status is shown and the user stays here.
-                        if (loadStatus == PQZStatus.Success)
+                        if (loadStatus == PQZStatus.OK)
                         {
                             Intent intent = new Intent(Activity, typeof(DevicePQZipSettingsActivity));
                             Activity.StartActivity(intent);
@@ -270,7 +270,7 @@ namespace FENROBEX.Mobile.Fragments.Device
                     {
                         loadStatus = await _deviceConnectionGateway.LoadPowerQualityConfs();
 
-                        if (loadStatus == PQZStatus.Success)
+                        if (loadStatus == PQZStatus.OK)
                         {
                             // Portable and fixed devices share the load call but have separate
                             // quality settings pages.
@@ -294,7 +294,7 @@ namespace FENROBEX.Mobile.Fragments.Device
                     {
                         loadStatus = await _deviceConnectionGateway.LoadNetworkConfsSettings();
 
-                        if (loadStatus == PQZStatus.Success)
+                        if (loadStatus == PQZStatus.OK)
                         {
                             Intent intent = new Intent(Activity, typeof(DeviceNetworkSettingsActivity));
                             Activity.StartActivity(intent);
@@ -309,7 +309,7 @@ namespace FENROBEX.Mobile.Fragments.Device
                     {
                         loadStatus = await _deviceConnectionGateway.LoadTimeConfsSettings();
 
-                        if (loadStatus == PQZStatus.Success)
+                        if (loadStatus == PQZStatus.OK)
                         {
                             Intent intent = new Intent(Activity, typeof(DeviceTimeSettingsActivity));
                             Activity.StartActivity(intent);
@@ -411,7 +411,7 @@ namespace FENROBEX.Mobile.Fragments.Device
                 PQZStatus loadStatus;
                 loadStatus = await _deviceConnectionGateway.LoadMainConfsSettings();
 
-                if (loadStatus == PQZStatus.Success)
+                if (loadStatus == PQZStatus.OK)
                 {
                     // The map is rebuilt before the UI reload so the watchers and switches compare
                     // against the new device values.
@@ -444,12 +444,12 @@ namespace FENROBEX.Mobile.Fragments.Device
             #region Security handling
             // After a successful set, values are read back from the device so the screen shows
             // what it actually stored, not what was typed.
-            if (pqzStatus == PQZStatus.Success)
+            if (pqzStatus == PQZStatus.OK)
             {
                 // Reload the conf data from the device (this will be the regular setting when accepting from the ok action).
                 pqzStatus = await _deviceConnectionGateway.LoadMainConfsSettings();
 
-                if (pqzStatus == PQZStatus.Success)
+                if (pqzStatus == PQZStatus.OK)
                 {
                     pqzStatus = await _deviceConnectionGateway.RefreshConfMap(true);
                     LoadConfigurationIntoUI(true);

@@ -67,7 +67,7 @@ namespace FENROBEX.Mobile.Fragments.Device
 
         public override void LoadConfigurationIntoUI(bool isRefreshingData)
         {
-            CustomConfiguration currentThresholdConfig = new CustomConfiguration(CustomConfigurationEnum.MonthlyConsumptionThreshold, FENROBEXType.Float);
+            CustomConfiguration currentThresholdConfig = new CustomConfiguration(CustomConfigurationEnum.MonthlyConsumptionThreshold, FENROBEXType.REAL4);
             if (!_deviceConnectionGateway.PQZipModeConfigurationParametersVal.
                 TryGetConfigurationValue(currentThresholdConfig, out float monthlyThresholdValue))
             {

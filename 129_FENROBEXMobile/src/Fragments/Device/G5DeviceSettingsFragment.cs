@@ -141,7 +141,7 @@ namespace FENROBEX.Mobile.Fragments.Device
             if (_deviceConnectionGateway.TempFeederID == 0)
             {
                 PQZStatus status = await _deviceConnectionGateway.RefreshConfMap(true);
-                if (status == PQZStatus.Success)
+                if (status == PQZStatus.OK)
                 {
                     LoadConfigurationIntoUI(true);
                 }
@@ -190,7 +190,7 @@ namespace FENROBEX.Mobile.Fragments.Device
                                                               "Refreshing Configurations", true, false);
                 // The returned status is that of the refresh, replacing the result of the send.
                 status = await _deviceConnectionGateway.RefreshConfMap(true);
-                if (status == PQZStatus.Success)
+                if (status == PQZStatus.OK)
                 {
                     LoadConfigurationIntoUI(true);
                 }

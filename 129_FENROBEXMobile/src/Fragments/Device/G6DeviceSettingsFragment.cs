@@ -9,12 +9,10 @@ using Android.Widget;
 using AndroidX.Fragment.App;
 using AndroidX.SwipeRefreshLayout.Widget;
 using Google.Android.Material.FloatingActionButton;
-using FENROBEX.Data.CommandsHandling;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Fetching;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.General;
 using FENROBEX.Mobile.Activities;
 using FENROBEX.Mobile.Activities.Devices;
 using FENROBEX.Mobile.Core;
@@ -565,7 +563,7 @@ namespace FENROBEX.Mobile.Fragments.Device
             if (!_deviceConnectionGateway.IsConfChanged(_confValStateMap))
             {
                 PQZStatus status = await _deviceConnectionGateway.LoadMainConfsSettings();
-                if (status == PQZStatus.Success)
+                if (status == PQZStatus.OK)
                 {
                     // Its status replaces the load status shown in the snackbar. The UI is
                     // repainted whatever it returns.
@@ -592,10 +590,10 @@ namespace FENROBEX.Mobile.Fragments.Device
         {
             ProgressDialog progressDialog = ProgressDialog.Show(Activity, "Please wait...", "Updating Configurations", true, false);
             PQZStatus updateStatus = await _deviceConnectionGateway.SetMainWindowConfs(_checkBox.Checked);
-            if (updateStatus == PQZStatus.Success)
+            if (updateStatus == PQZStatus.OK)
             {
                 updateStatus = await _deviceConnectionGateway.LoadMainConfsSettings();
-                if (updateStatus == PQZStatus.Success)
+                if (updateStatus == PQZStatus.OK)
                 {
                     updateStatus = await _deviceConnectionGateway.RefreshConfMap(true);
                     LoadConfigurationIntoUI(true);

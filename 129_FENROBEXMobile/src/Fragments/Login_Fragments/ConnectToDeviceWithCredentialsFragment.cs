@@ -448,8 +448,8 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
 
                 UnFocus(null, null);
                 var dialog = ProgressDialog.Show(Activity, "Please wait...", "Connecting to device", true, false);
-                PQZStatus mainStatus = PQZStatus.Success;
-                PQZStatus dbStatus = PQZStatus.Success;
+                PQZStatus mainStatus = PQZStatus.OK;
+                PQZStatus dbStatus = PQZStatus.OK;
                 // User-added branch. A null device means a new record is inserted. Otherwise the
                 // stored record is edited.
                 if (_isUserAddedDevice)
@@ -467,12 +467,12 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
                         // The last argument is passed as true on all three connect calls.
                         mainStatus = await DeviceConnectionGateway.TryConnectAndConfRefresh(tempDeviceInfo,
                             _isDeviceAlreadyLogined, _isAdminCredentialsLogin, true);
-                        if (mainStatus == PQZStatus.Success)
+                        if (mainStatus == PQZStatus.OK)
                         {
                             var deviceNameAndSerialNum =
                                 await FENROBEXApplication.Instance.GeneralConnectionGateway.GetDeviceNameAndSerial();
                             mainStatus = deviceNameAndSerialNum.Item1;
-                            if (mainStatus == PQZStatus.Success)
+                            if (mainStatus == PQZStatus.OK)
                             {
                                 // Duplicates are detected by the serial number the device reports.
                                 // A match aborts with TryToAddExistDevice, and nothing is
@@ -490,7 +490,7 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
                                     var insertResult = await Task.Run(() =>
                                         FENROBEXApplication.Instance.DataSource.InsertNewDeviceConnection(tempDeviceInfo));
                                     dbStatus = insertResult.Item1;
-                                    if (dbStatus == PQZStatus.Success)
+                                    if (dbStatus == PQZStatus.OK)
                                     {
                                         tempDeviceInfo.ID = insertResult.Item2;
                                         FENROBEXApplication.Instance.AddedDeviceList.Add(tempDeviceInfo);
@@ -529,12 +529,12 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
                             _isDeviceAlreadyLogined, _isAdminCredentialsLogin, true);
                         if (!_isAdminCredentialsLogin)
                         {
-                            if (mainStatus == PQZStatus.Success)
+                            if (mainStatus == PQZStatus.OK)
                             {
                                 var deviceNameAndSerialNum =
                                     await FENROBEXApplication.Instance.GeneralConnectionGateway.GetDeviceNameAndSerial();
                                 mainStatus = deviceNameAndSerialNum.Item1;
-                                if (mainStatus == PQZStatus.Success)
+                                if (mainStatus == PQZStatus.OK)
                                 {
                                     bool existDevice = FENROBEXApplication.Instance.AddedDeviceList.Exists(oldDeviceInfo =>
                                         oldDeviceInfo.SerialNumber == deviceNameAndSerialNum.Item3);
@@ -581,7 +581,7 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
                     _deviceInfo.IsUseSSL = _isUseSSL;
                     mainStatus = await DeviceConnectionGateway.TryConnectAndConfRefresh(tempCurDeviceInfo,
                         _isDeviceAlreadyLogined, _isAdminCredentialsLogin, true);
-                    if (mainStatus == PQZStatus.Success)
+                    if (mainStatus == PQZStatus.OK)
                     {
                         if (_saveDeviceConnectionCheckBox.Checked)
                         {
@@ -610,7 +610,7 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
                                         FENROBEXApplication.Instance.DataSource.InsertDeviceConnection(_deviceInfo,
                                             _isAdminCredentialsLogin));
                                     dbStatus = insertResult.Item1;
-                                    if (dbStatus == PQZStatus.Success)
+                                    if (dbStatus == PQZStatus.OK)
                                     {
                                         _deviceInfo.ID = insertResult.Item2;
                                     }
@@ -628,7 +628,7 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
                             {
                                 PQZStatus deleteStatus = await Task.Run(() =>
                                     FENROBEXApplication.Instance.DataSource.DeleteSearchedDevice(deviceID));
-                                if (deleteStatus == PQZStatus.Success)
+                                if (deleteStatus == PQZStatus.OK)
                                 {
                                     _deviceInfo.ID = 0;
                                 }
@@ -646,11 +646,11 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
 
                 // The gateway is given the final ID, 0 when not stored, so later operations can
                 // tell whether a record exists.
-                if (mainStatus == PQZStatus.Success)
+                if (mainStatus == PQZStatus.OK)
                 {
                     // A failed save does not block a successful login. The snackbar is shown, then
                     // a short pause of 640 ms lets it appear before the activity finishes.
-                    if (dbStatus != PQZStatus.Success)
+                    if (dbStatus != PQZStatus.OK)
                     {
                         // Error while trying to update db
                         FENROBEXApplication.Instance.ShowSnackbar(Activity, _rootView, dbStatus, -1,

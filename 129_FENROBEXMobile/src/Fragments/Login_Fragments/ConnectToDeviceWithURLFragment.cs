@@ -5,18 +5,14 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
     using Android.Views;
     using Android.Widget;
     using AndroidX.Fragment.App;
-    using Communication;
-    using Data.Common;
-    using Data.Component.Enum;
-    using Data.Data.Metadata;
+    using FENROBEX.Data.Common;
+    using FENROBEX.Data.Component.Enum;
     using Data.Devices;
     using Fragment = AndroidX.Fragment.App.Fragment;
     using Object = System.Object;
-    using Physicaloid.Lib;
     using System;
     using System.Threading.Tasks;
     using Core.Communication;
-    using Avidcm.Android.Util;
     using Google.Android.Material.TextField;
     using Google.Android.Material.FloatingActionButton;
 
@@ -121,7 +117,7 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
             {
                 _isGetDataFromDevice = true;
                 var progress = Android.App.ProgressDialog.Show(Activity, "Please wait...", "Preparing device login view", true);
-                PQZStatus status = PQZStatus.NoError;
+                PQZStatus status = PQZStatus.OK;
                 Tuple<PQZStatus, string, ComponentUnitTypeEnum, bool> deviceNameAndType = null;
                 // This defaults to true, and only G4 and G41 meters query it. Every other type
                 // passes true on to the credentials step.
@@ -134,7 +130,7 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
                     deviceNameAndType = await DeviceConnectionGateway.IdentifyDeviceAsync(_ipTxtBox.EditText.Text);
                     status = deviceNameAndType.Item1;
                 }
-                if(status == PQZStatus.NoError )
+                if(status == PQZStatus.OK )
                 {
                     
                     ComponentUnitTypeEnum unitType;
@@ -166,13 +162,13 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
                     }
                     // status can be changed by the enhanced-security query, so it is checked again
                     // here before moving on.
-                    if(status == PQZStatus.NoError)
+                    if(status == PQZStatus.OK)
                         LoadCredentialsFragment(_ipTxtBox.EditText.Text, (byte)unitType, isEnhancedSecurity, isUseHttps);
 
                 }
                 else
                     _ipTxtBox.Enabled = true;
-                if (status != PQZStatus.NoError)
+                if (status != PQZStatus.OK)
                 {
                         Core.FENROBEXApplication.Instance.ShowSnackbar(Activity, _rootView, status, -1,  ConnectionEnum.DeviceInConfWindow);
                 }
@@ -220,7 +216,7 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
             }
             UnFocus(null, null);
             var progress = Android.App.ProgressDialog.Show(Activity, "Please wait...", "Preparing device login view", true);
-            PQZStatus status = PQZStatus.NoError;
+            PQZStatus status = PQZStatus.OK;
             bool isEnhancedSecurity = true;
             // A new device, or one being edited, is identified over the network. A stored device
             // that is not being edited uses its saved product type.
@@ -231,7 +227,7 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
                ComponentUnitTypeEnum unitType = ComponentUnitTypeEnum.MeterG4;
                Tuple<PQZStatus, string, ComponentUnitTypeEnum, bool> deviceNameAndType = await DeviceConnectionGateway.IdentifyDeviceAsync(IP);
                status = deviceNameAndType.Item1;
-               if (status == PQZStatus.NoError)
+               if (status == PQZStatus.OK)
                {
                     unitType = deviceNameAndType.Item3;
                    if (unitType == ComponentUnitTypeEnum.MeterG4 || unitType == ComponentUnitTypeEnum.MeterG41)
@@ -246,7 +242,7 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
 
                }
 
-               if (status == PQZStatus.NoError)
+               if (status == PQZStatus.OK)
                {
                     // Item4 is used even for G4 and G41 meters here, unlike in OnStart.
                     bool isUseHttps = deviceNameAndType.Item4;
@@ -277,7 +273,7 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
                     isEnhancedSecurity = getinfo.Item1;
                     status = getinfo.Item2;
                 }
-                if (status == PQZStatus.NoError)
+                if (status == PQZStatus.OK)
                 {
                     LoadCredentialsFragment(_ipTxtBox.EditText.Text, (byte)unitType, isEnhancedSecurity,_deviceInfo.IsUseSSL);
                 }

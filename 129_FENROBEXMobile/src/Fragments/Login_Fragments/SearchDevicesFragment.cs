@@ -443,7 +443,7 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
 
                             PQZStatus status             = await DeviceConnectionGateway.TryConnectAndConfRefresh(deviceInfo, false, false, true);
 
-                            if (status == PQZStatus.Success)
+                            if (status == PQZStatus.OK)
                             {
                                 //success
                                 Intent i                 = new Intent(Activity, typeof(DeviceConfDataActivity));
@@ -505,7 +505,7 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
 
                         PQZStatus status                 = await DeviceConnectionGateway.TryConnectAndConfRefresh(deviceInfo, false, false, true);
 
-                        if (status == PQZStatus.Success)
+                        if (status == PQZStatus.OK)
                         {
                             //success
                             string serialNum             = null;
@@ -529,7 +529,7 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
                                 unitDescription          = t.Item2;
                             }
 
-                            if (status == PQZStatus.Success)
+                            if (status == PQZStatus.OK)
                             {
                                 // A missing serial number is stored together with the name.
                                 // Otherwise the name is written only when it has changed.

@@ -9,8 +9,6 @@ using Google.Android.Material.Snackbar;
 using Google.Android.Material.TextField;
 using FENROBEX.Data.Common;
 using FENROBEX.Mobile.Core;
-using FENROBEX.Mobile.Fragments.Maps;
-using FENROBEXMobile.Helpers.DataComunication;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -24,7 +22,6 @@ using Android.Graphics;
 using FENROBEX.Mobile.Helpers;
 using Android.Content.Res;
 using FENROBEX.Mobile.Helpers.Connection;
-using FENROBEX.Mobile.Fragments.Login;
 
 namespace FENROBEX.Mobile.Fragments.Login_Fragments
 {
@@ -151,7 +148,7 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
             _connectButton.Click += OnPressButton;
             _connectButton.Enabled = true;
 
-            _mViewPager = Activity.Window.DecorView.FindViewById<ViewPager2>(Resource.Id.viewpager);
+            _mViewPager = Activity.Window.DecorView.FindViewById<ViewPager2>(Resource.Id.pager);
             
             return _view;
         }
@@ -348,14 +345,14 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
                     });
 
 
-                    if (pingResult.Item3 == PQZStatus.Success)//scada server is online and we could connect to it
+                    if (pingResult.Item3 == PQZStatus.OK)//scada server is online and we could connect to it
                     {
 
                         var encryptedUsername = Security.Encryption.EncryptWithTripleDES(userName);
                         var encryptedPassword = Security.Encryption.EncryptWithTripleDES(txtPassword);
                         string fullSreverIP = pingResult.Item2;
 
-                        PQZStatus statButton = PQZStatus.Success;
+                        PQZStatus statButton = PQZStatus.OK;
                         await Task.Run(async () =>
                         {
                             statButton = await FENROBEXApplication.Instance.ConnectToServer(encryptedUsername, encryptedPassword, fullSreverIP);
@@ -413,7 +410,7 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
         {
             switch (status)
             {
-                case PQZStatus.Success:
+                case PQZStatus.OK:
                 case PQZStatus.Success_Admin:
                 case PQZStatus.Success_Read_Only:
                     return true;

@@ -3,7 +3,6 @@ using System;
 using Android.App;
 using Android.OS;
 using Android.Views;
-using FENROBEX.Mobile.Additional;
 using FENROBEX.Mobile.Fragments.Component.Real_Time_Fragments;
 using Android.Widget;
 using FENROBEX.Mobile.Core;
@@ -248,7 +247,7 @@ namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments {
                     supportFragmentTransaction.Commit();
                     _currentSecondaryButtonsFragment = waveformButtonFragment;
                     // Both volt and current waveform parameters start at All.
-                    ReplaceMainView(this, new FragmentPageArgs(SecondarySelectionType.WaveformCharts, WaveformPrmSelectionType.All, WaveformPrmSelectionType.All));
+                    ReplaceMainView(this, new FragmentPageArgs(SecondarySelectionType.WaveformCharts, WaveformPrmSelectionType.ThreePhases, WaveformPrmSelectionType.ThreePhases));
                 } else {
                     // A restored buttons fragment gets no handler here. The restored waveform
                     // chart also has no handler, because subscriptions do not survive recreation.

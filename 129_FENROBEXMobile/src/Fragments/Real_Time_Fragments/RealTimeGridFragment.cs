@@ -12,7 +12,6 @@ using AndroidX.Core.Content;
 using Android.Content.Res;
 using Com.Syncfusion.Sfbusyindicator;
 using Com.Syncfusion.Sfbusyindicator.Enums;
-using FENROBEX.Mobile.Components;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Common;
 using FENROBEX.Mobile.Data;
@@ -21,11 +20,8 @@ using FENROBEX.Mobile.Data.DataGrid;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Mobile.Data.Enums;
 using FENROBEX.Mobile.Core;
-using FENROBEX.Data.Components.Component.PQSystem;
-using FENROBEX.Data.Common.UtilsClasses;
 using FENROBEX.Mobile.Fragments.Component.Real_Time_Fragments;
 using FENROBEX.Mobile.Activities;
-using FENROBEX.Mobile.Activities.Component;
 using FENROBEX.Mobile.Data.DataGrid.Enums;
 using FENROBEX.Mobile.Core.Communication;
 using FENROBEX.Mobile.Data.RealTime.Enums;
@@ -583,7 +579,7 @@ namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments
         /// </summary>
         private async Task<PQZStatus> RefreshDataGrid()
         {
-            if (_msrPrmType == SecondarySelectionType.PowerMWAGrid ||
+            if (_msrPrmType == SecondarySelectionType.PowerAmpGrid ||
                 _msrPrmType == SecondarySelectionType.THDGrid)
             {
                 return await DataGridUtils.RefreshDataGrid(_compGuid, _msrPrmType, _msrPrmList,

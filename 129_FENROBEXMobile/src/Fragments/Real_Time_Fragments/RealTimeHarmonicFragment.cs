@@ -154,7 +154,7 @@ namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments
                 if (_harmonicPrmSelectionType == HarmonicPrmSelectionType.Even)
                     _maxHarmonic = _maxHarmonic--;
 
-                PQZStatus retVal = PQZStatus.Success;
+                PQZStatus retVal = PQZStatus.OK;
                 // The chart is built here only on first use or when no rebuild is pending; a
                 // pending rebuild is left to the refresh loop so it is not built twice.
                 if (!_generalConnectionGateway.IsNeedToUpdateHarmonicChart || _seriesDataSourceList == null)
@@ -175,7 +175,7 @@ namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments
                 _sfBusyIndicator.IsBusy = false;
                 _chart.Visibility = ViewStates.Visible;
 
-                if (retVal != PQZStatus.Success)
+                if (retVal != PQZStatus.OK)
                 {
                     _snackbar = FENROBEXApplication.ShowSnackbarIfFragmentVisible(_userVisibleHint, _generalConnectionGateway, FRAGMENT_SNACK_BAR_NUM, Activity, View, retVal, Snackbar.LengthShort, ConnectionEnum.ServiceConnected);
                 }
@@ -322,7 +322,7 @@ namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments
                                         _sfBusyIndicator.IsBusy = false;
                                         _chart.Visibility = ViewStates.Visible;
 
-                                        if (retVal != PQZStatus.Success)
+                                        if (retVal != PQZStatus.OK)
                                         {
                                             ClearData();
                                             _snackbar = FENROBEXApplication.ShowSnackbarIfFragmentVisible(_userVisibleHint, _generalConnectionGateway, FRAGMENT_SNACK_BAR_NUM, Activity, View, retVal, Snackbar.LengthShort, ConnectionEnum.ServiceConnected);
@@ -520,7 +520,7 @@ namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments
 
             chart.SecondaryAxis = valueAxis;
 
-            return PQZStatus.Success;
+            return PQZStatus.OK;
 
         }
 

@@ -26,7 +26,6 @@ using FENROBEX.Mobile.Data.RealTime.Enums;
 using FENROBEX.Mobile.Fragments.Component.Real_Time_Fragments;
 using FENROBEX.Mobile.Fragments.Component.RealTimeFragments;
 using TableBaseGridRow = FENROBEX.Mobile.Data.DataGrid.TableBaseGridRow;
-using TableGridRow = FENROBEX.Mobile.Data.DataGrid.TableGridRow;
 
 namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments
 {
@@ -153,7 +152,7 @@ namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments
                     {
                         var angleInDegreeResult = await FENROBEXApplication.Instance.GeneralConnectionGateway.IsAngleInDegree(_compGuid);
                         _isAngleInDegree = angleInDegreeResult.Item2;
-                        if (angleInDegreeResult.Item1 == PQZStatus.Success)
+                        if (angleInDegreeResult.Item1 == PQZStatus.OK)
                         {
                             break;
                         }
@@ -208,7 +207,7 @@ namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments
                     DataGridUtils.RefreshPhasorGrid(_compGuid, _msrPrmList, result.Item2,
                         _gridRowList, _isNormalize, _isDataValid);
 
-                    if (result.Item1 == PQZStatus.Success)
+                    if (result.Item1 == PQZStatus.OK)
                     {
                         isNeedToClearChartAndGridData = false;
                     }
@@ -218,7 +217,7 @@ namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments
                     if (_msrPrmType != SecondarySelectionType.PhasorNotSelectedElectrical &&
                         _msrPrmType != SecondarySelectionType.PhasorNormalizeNotSelectedElectrical)
                     {
-                        if (result != null && result.Item1 != PQZStatus.Success)
+                        if (result != null && result.Item1 != PQZStatus.OK)
                         {
                             _snackbar = FENROBEXApplication.ShowSnackbarIfFragmentVisible(UserVisibleHint, _generalConnectionGateway, FRAGMENT_SNACK_BAR_NUM, Activity,
                                 View, result.Item1, -1, ConnectionEnum.ServiceConnected);
@@ -235,7 +234,7 @@ namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments
                     DataGridUtils.RefreshPhasorGrid(_compGuid, _msrPrmList, result.Item2,
                         _gridRowList, _isNormalize, _isDataValid);
 
-                    if (result.Item1 == PQZStatus.Success)
+                    if (result.Item1 == PQZStatus.OK)
                     {
                         isNeedToClearChartAndGridData = false;
                     }
@@ -243,7 +242,7 @@ namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments
                     if (_msrPrmType != SecondarySelectionType.PhasorNotSelectedElectrical &&
                         _msrPrmType != SecondarySelectionType.PhasorNormalizeNotSelectedElectrical)
                     {
-                        if (result != null && result.Item1 != PQZStatus.Success)
+                        if (result != null && result.Item1 != PQZStatus.OK)
                         {
                             // Device-connected errors pass 0 instead of -1 as the snackbar
                             // argument.
@@ -265,7 +264,7 @@ namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments
                 if (_msrPrmType != SecondarySelectionType.PhasorNotSelectedElectrical &&
                         _msrPrmType != SecondarySelectionType.PhasorNormalizeNotSelectedElectrical)
                 {
-                    if (result.Item1 != PQZStatus.Success)
+                    if (result.Item1 != PQZStatus.OK)
                     {
                         if (_isConnectedToDevice)
                         {
@@ -448,7 +447,7 @@ namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments
 
                             _minDataVal = (int)prmValues.Item5;
 
-                            if (prmValues.Item1 != PQZStatus.Success)
+                            if (prmValues.Item1 != PQZStatus.OK)
                             {
                                 if (_generalConnectionGateway.IsNeedToShowPhasorChartStatus)
                                 {

@@ -6,15 +6,11 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.Fragment.App;
 using FENROBEX.Mobile.Core;
-using FENROBEX.Mobile.Core.Interface;
 using FENROBEX.Mobile.Data.DataGrid;
 using FENROBEX.Mobile.Data.DataGrid.Enums;
-using FENROBEX.Mobile.Data.Languages;
 using FENROBEX.Mobile.Data.RealTime;
-using FENROBEX.Mobile.Fragments.Events;
 using FENROBEX.Mobile.Helpers;
 using FENROBEX.Mobile.Helpers.Connection;
-using FENROBEX.Mobile.Xml.Layouts;
 
 namespace FENROBEX.Mobile.Fragments.Component.RealTimeFragments
 {

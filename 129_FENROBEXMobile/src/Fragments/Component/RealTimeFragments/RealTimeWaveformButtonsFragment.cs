@@ -5,23 +5,12 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using AndroidX.Fragment.App;
-using FENROBEX.Mobile.Adapters.ListViewer;
 using FENROBEX.Mobile.Core;
-using FENROBEX.Mobile.Core.Interface;
-using FENROBEX.Mobile.Core.Messages;
 using FENROBEX.Mobile.Data.DataGrid;
 using FENROBEX.Mobile.Data.DataGrid.Enums;
-using FENROBEX.Mobile.Data.Languages;
 using FENROBEX.Mobile.Data.RealTime;
-using FENROBEX.Mobile.Core.Messages.QDS;
-using FENROBEX.Mobile.Core.Messages.RTM;
-using FENROBEX.Mobile.Fragments.Events;
 using FENROBEX.Mobile.Helpers;
 using FENROBEX.Mobile.Helpers.Connection;
-using FENROBEX.Mobile.Helpers.Messages;
-using FENROBEX.Mobile.Xml.Layouts;
-using PQZ.XML;
-using Syncfusion.SfBusyIndicator.Android;
 
 namespace FENROBEX.Mobile.Fragments.Component.RealTimeFragments
 {
@@ -60,13 +49,13 @@ namespace FENROBEX.Mobile.Fragments.Component.RealTimeFragments
             base.OnCreate(savedInstanceState);
 
             // A first launch shows both voltage and current waveforms.
-            _buttonSelectionType= (short) SecondarySelectionType.WaveformVoltageAndCurrents;
+            _buttonSelectionType= (short) SecondarySelectionType.WaveformCharts;
 
             if (savedInstanceState != null)
             {
                 // The key must match the one saved in OnSaveInstanceState. If it is missing, both
                 // waveforms are shown.
-                _buttonSelectionType = savedInstanceState.GetShort("buttonSelectionType", (short)SecondarySelectionType.WaveformVoltageAndCurrents);
+                _buttonSelectionType = savedInstanceState.GetShort("buttonSelectionType", (short)SecondarySelectionType.WaveformCharts);
             }
         }
 

@@ -19,7 +19,6 @@ using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.G4.Json.Components.CfgData.ClassesFromEnGain.SubInterfaceMethod;
 using FENROBEX.Mobile.Core;
 using FENROBEX.Mobile.Core.Communication;
 using FENROBEX.Mobile.Data;
@@ -914,14 +913,14 @@ namespace FENROBEX.Mobile.Fragments.Component.RealTimeFragments
                         // locally. Other gateways return a 200 ms series report with its own
                         // timestamps.
                         var dataAndStatus = (_deviceConnectionGateway is G5DeviceConnectionGateway || _deviceConnectionGateway is G6DeviceConnectionGateway) ?
-                                                BuildBaseDataRecord(_compGuid, await Task.Run(() => FENROBEXApplication.Instance.GetInstantData(_compGuid, _allWaveformBasePrms, GatewayConnectionTypeEnum.Requests))) :
-                                                await Task.Run(() => FENROBEXApplication.Instance.GetBaseData(_compGuid, reqStartTime.TicksTelroLor, reqEndTime.TicksTelroLor, _allWaveformBasePrms, GatewayConnectionTypeEnum.SeriesReports));
+                                                BuildBaseDataRecord(_compGuid, await Task.Run(() => FENROBEXApplication.Instance.GetInstantData(_compGuid, _allWaveformBasePrms, GatewayConnectionTypeEnum.Binary))) :
+                                                await Task.Run(() => FENROBEXApplication.Instance.GetBaseData(_compGuid, reqStartTime.TicksTelroLor, reqEndTime.TicksTelroLor, _allWaveformBasePrms, GatewayConnectionTypeEnum.Binary));
                         UpdateCharts(dataAndStatus);
                   
 
                         // On a failed request, UpdateCharts has left the charts and the last
                         // record untouched. Only the status is shown.
-                        if (dataAndStatus.Item2 != PQZStatus.Success)
+                        if (dataAndStatus.Item2 != PQZStatus.OK)
                         {
                             if (_generalConnectionGateway.IsNeedToShowWaveformChartStatus)
                             {
@@ -980,7 +979,7 @@ namespace FENROBEX.Mobile.Fragments.Component.RealTimeFragments
                         // count, so the page is replaced instead of patched.
                         if (isCurFeederValid && curTopology != _topology)
                         {
-                            ChangeFragmentPage.Invoke(this, new FragmentPageArgs(SecondarySelectionType.WAVEFORM, _voltWaveformPrmSelectionType, _currentWaveformPrmSelectionType));
+                            ChangeFragmentPage.Invoke(this, new FragmentPageArgs(SecondarySelectionType.WaveformCharts, _voltWaveformPrmSelectionType, _currentWaveformPrmSelectionType));
                         }
                         else if (needToRebuildLayout)
                         {
@@ -1035,7 +1034,7 @@ namespace FENROBEX.Mobile.Fragments.Component.RealTimeFragments
             Dictionary<PhaseMeasurementEnum, List<LineDataPoint>> curPhToDataMap;
 
 
-            if (dataAndStatus != null && dataAndStatus.Item2 == PQZStatus.Success)
+            if (dataAndStatus != null && dataAndStatus.Item2 == PQZStatus.OK)
             {
                 // Taken on the background thread and released on the UI thread only after the
                 // series collections are updated, so readers never see a partly filled chart.
@@ -1132,7 +1131,7 @@ namespace FENROBEX.Mobile.Fragments.Component.RealTimeFragments
             {
                 series = new LineSeries()
                 {
-                    Color = FENROBEXApplication.SERIES_COLOR[colorNum % 4].ToNativeColor(),
+                    Color = FENROBEXApplication.ToNativeColor(FENROBEXApplication.SERIES_COLOR[colorNum % 4]),
                     LegendIcon = ChartLegendIcon.SeriesType,
                     TooltipEnabled = true,
                     XBindingPath = "XValue",
@@ -1161,7 +1160,7 @@ namespace FENROBEX.Mobile.Fragments.Component.RealTimeFragments
             axisRelated.Title.Text = SharedString.ToString(axisYTitle);
             myChartCore.SecondaryAxis = axisRelated;
 
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         /// <summary>
@@ -1206,7 +1205,7 @@ namespace FENROBEX.Mobile.Fragments.Component.RealTimeFragments
         /// </summary>
         private Tuple<BaseDataRecord, PQZStatus> BuildBaseDataRecord(Guid objectID, Tuple<MeasurementParameterAndValueContainer, PQZStatus> measurementParameterAndValueContainerAndStatus)
         {
-            if (measurementParameterAndValueContainerAndStatus != null && measurementParameterAndValueContainerAndStatus.Item2 == PQZStatus.Success)
+            if (measurementParameterAndValueContainerAndStatus != null && measurementParameterAndValueContainerAndStatus.Item2 == PQZStatus.OK)
             {
                 int countPowVal = 0;
 
@@ -1221,7 +1220,7 @@ namespace FENROBEX.Mobile.Fragments.Component.RealTimeFragments
 
                     // A failed parameter still adds a null entry, so the container keeps one slot
                     // per requested parameter.
-                    if (msrPrmAndValue.Status == PQZStatus.Success)
+                    if (msrPrmAndValue.Status == PQZStatus.OK)
                     {
                         var measurementValue = (msrPrmAndValue.MeasurementValue as FENROBEXValue<ListValuesContainer<float>>).Value;
 
@@ -1272,9 +1271,9 @@ namespace FENROBEX.Mobile.Fragments.Component.RealTimeFragments
                 }
 
 
-                var baseDataReq = new BaseDataRecord(objectID, PQZStatus.Success, startTime, endTime, startTime, endTime, dataTimeStamps, measurementContainer);
+                var baseDataReq = new BaseDataRecord(objectID, PQZStatus.OK, startTime, endTime, startTime, endTime, dataTimeStamps, measurementContainer);
 
-                return new Tuple<BaseDataRecord, PQZStatus>(baseDataReq, PQZStatus.Success);
+                return new Tuple<BaseDataRecord, PQZStatus>(baseDataReq, PQZStatus.OK);
             }
 
             // Reached on failure. A null argument is not handled here.

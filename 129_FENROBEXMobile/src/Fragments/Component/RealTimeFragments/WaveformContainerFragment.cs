@@ -4,10 +4,8 @@ using AndroidX.Fragment.App;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Mobile.Adapters.ViewPagers.RealTime;
 using FENROBEX.Mobile.Core;
 using FENROBEX.Mobile.Core.Communication;
-using FENROBEX.Mobile.Data.Core.DataClasses.Barcharts;
 using FENROBEX.Mobile.Fragments.Real_Time_Fragments;
 using SharedApp.RealTimeData.Enums;
 

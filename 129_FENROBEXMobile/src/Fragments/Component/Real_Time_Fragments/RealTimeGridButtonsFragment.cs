@@ -428,7 +428,7 @@ namespace FENROBEX.Mobile.Fragments.Component.Real_Time_Fragments
                 {
                     // Visibility off
                     _txtView.Visibility = ViewStates.Gone;
-                    if (status != PQZStatus.Success)
+                    if (status != PQZStatus.OK)
                     {
                         // When the load did not succeed, the text view shows the connection-check
                         // message in place of values.

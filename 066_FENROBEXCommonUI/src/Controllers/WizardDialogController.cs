@@ -52,7 +52,7 @@ namespace FENROBEX.CommonUI.Controllers
 
                 // When the write fails, the user sees a message box and the method returns without
                 // telling the caller.
-                if (!ComponentsGroupXMLUtility.SaveComponentsGroupToXML(componentsGroup, sfd.FileName))
+                if (!ComponentsGroupXMLUtility.SaveComponentsGroupToXML(componentsGroup, sfd.FileName, null))
                 {
                     System.Windows.MessageBox.Show(TranslationManager.Instance.TranslateOrSetDefault("Common_Title_SaveComponentsGroup", "Save Components group"),
                     TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_FailedToSaveFile", "Failed to save file"), System.Windows.MessageBoxButton.OK);

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using FENROBEX.CommonUI.CustomControls.HourMin;
 
 namespace FENROBEX.CommonUI.CustomControls
 {

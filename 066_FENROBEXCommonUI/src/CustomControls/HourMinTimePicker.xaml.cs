@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using FENROBEX.CommonUI.CustomControls.HourMin;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;

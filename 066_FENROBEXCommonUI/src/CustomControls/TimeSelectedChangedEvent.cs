@@ -1,4 +1,5 @@
 using System;
+using FENROBEX.CommonUI.CustomControls.HourMin;
 
 namespace FENROBEX.CommonUI.CustomControls
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Microsoft.Practices.Prism.Mvvm;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Data.Investigation;
 using System.Windows.Media;

@@ -93,7 +93,7 @@ namespace FENROBEX.CommonUI.Data
             {
                 // Any existing entry for this parameter is overwritten. The stored entry gets a
                 // SUCCESS status and no further data, whatever status the old entry had.
-                this._configuration[parameterBase] = new ConfigurationParameterAndValue(parameterBase, value, PQZStatus.SUCCESS, null);
+                this._configuration[parameterBase] = new ConfigurationParameterAndValue(parameterBase, value, PQZStatus.OK, null);
             }
         }
 
@@ -165,7 +165,7 @@ namespace FENROBEX.CommonUI.Data
             }
             lock (this._configurationLock)
             {
-                foreach (var v in configurations)
+                foreach (ConfigurationParameterAndValue v in configurations)
                 {
                     this._configuration[v.ConfigurationParameter] = v;
                 }
@@ -174,7 +174,7 @@ namespace FENROBEX.CommonUI.Data
 
         public string GetVirtualName()
         {
-            StandardConfiguration sc = new StandardConfiguration(StandardConfigurationEnum.VIRTUAL_NAME, FENROBEXType.COMPONENT);
+            StandardConfiguration sc = new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.COMPONENT);
             string name;
             lock (this._configurationLock)
             {
@@ -190,7 +190,7 @@ namespace FENROBEX.CommonUI.Data
         }
         public string GetUnitType()
         {
-            StandardConfiguration sc = new StandardConfiguration(StandardConfigurationEnum.UNIT_TYPE, FENROBEXType.COMPONENT);
+            StandardConfiguration sc = new StandardConfiguration(StandardConfigurationEnum.STD_UNIT_TYPE, FENROBEXType.COMPONENT);
             string type;
             lock (this._configurationLock)
             {

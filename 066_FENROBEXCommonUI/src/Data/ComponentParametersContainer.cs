@@ -1,6 +1,4 @@
-using FENROBEX.CommonUI.Controls.Charts.Interfaces;
 using FENROBEX.CommonUI.Enums;
-using FENROBEX.CommonUI.Extensions;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.CustomParameter;
 using FENROBEX.Data.Measurements.Enums;
@@ -105,12 +103,12 @@ namespace FENROBEX.CommonUI.Data {
                     case QuantityType.MinMax:
                         param = paramQuantityPair.Parameter.Clone() as MeasurementParameterBase;
                         if (param != null) {
-                            param.Quantity = QuantityEnum.Min;
+                            param.Quantity = QuantityEnum.QMIN;
                             result.Add(param);
                         }
                         param = paramQuantityPair.Parameter.Clone() as MeasurementParameterBase;
                         if (param != null) {
-                            param.Quantity = QuantityEnum.Max;
+                            param.Quantity = QuantityEnum.QMAX;
                             result.Add(param);
                         }
                         break;
@@ -118,7 +116,7 @@ namespace FENROBEX.CommonUI.Data {
                     case QuantityType.Avg:
                         param = paramQuantityPair.Parameter.Clone() as MeasurementParameterBase;
                         if (param != null) {
-                            param.Quantity = QuantityEnum.Avg;
+                            param.Quantity = QuantityEnum.QAVG;
                             result.Add(param);
                         }
                         break;
@@ -126,7 +124,7 @@ namespace FENROBEX.CommonUI.Data {
                     case QuantityType.MinMaxAvg:
                         param = paramQuantityPair.Parameter.Clone() as MeasurementParameterBase;
                         if (param != null) {
-                            param.Quantity = QuantityEnum.Avg;
+                            param.Quantity = QuantityEnum.QAVG;
                             result.Add(param);
                         }
                         // Angle groups get no Min or Max clone. This reads param from the Avg
@@ -134,13 +132,13 @@ namespace FENROBEX.CommonUI.Data {
                         if (!MeasurementParameterFactory.IsAngleGroupCode(param.GroupCode)) {
                             param = paramQuantityPair.Parameter.Clone() as MeasurementParameterBase;
                             if (param != null) {
-                                param.Quantity = QuantityEnum.Min;
+                                param.Quantity = QuantityEnum.QMIN;
                                 result.Add(param);
                             }
 
                             param = paramQuantityPair.Parameter.Clone() as MeasurementParameterBase;
                             if (param != null) {
-                                param.Quantity = QuantityEnum.Max;
+                                param.Quantity = QuantityEnum.QMAX;
                                 result.Add(param);
                             }
                         }
@@ -149,7 +147,7 @@ namespace FENROBEX.CommonUI.Data {
                     case QuantityType.Sum:
                         param = paramQuantityPair.Parameter.Clone() as MeasurementParameterBase;
                         if (param != null) {
-                            param.Quantity = QuantityEnum.Sum;
+                            param.Quantity = QuantityEnum.QSUM;
                             result.Add(param);
                         }
                         break;
@@ -157,7 +155,7 @@ namespace FENROBEX.CommonUI.Data {
                     case QuantityType.Sample:
                         param = paramQuantityPair.Parameter.Clone() as MeasurementParameterBase;
                         if (param != null) {
-                            param.Quantity = QuantityEnum.Sample;
+                            param.Quantity = QuantityEnum.QSAMPLE;
                             result.Add(param);
                         }
                         break;
@@ -215,7 +213,7 @@ namespace FENROBEX.CommonUI.Data {
                     // instance. If cloning throws, a fixed fallback interval is used instead.
                     param.Key.Parameter.SyncInterval = (SyncInterval)resolution.Clone();
                 } catch (Exception) {
-                    param.Key.Parameter.SyncInterval = new SyncInterval("ISX0.000000001");
+                    param.Key.Parameter.SyncInterval = new SyncInterval(0.000000001);
                 }
 
                 _paramsWithQuantitiesToParamsDataSourceMap.Add(param.Key, param.Value);

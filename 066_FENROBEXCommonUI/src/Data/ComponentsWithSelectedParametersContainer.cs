@@ -1,5 +1,3 @@
-using FENROBEX.CommonUI.Controls.Charts.Interfaces;
-using FENROBEX.CommonUI.Extensions;
 using FENROBEX.Data.Measurements;
 using System;
 using System.Collections.Generic;

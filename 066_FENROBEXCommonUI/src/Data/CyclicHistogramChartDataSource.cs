@@ -72,14 +72,14 @@ namespace FENROBEX.CommonUI.Data
             ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>> firstContainer = data.First();
             // A failed container status is copied to the data source, so the chart shows why no
             // result is present.
-            if (firstContainer.Status != PQZStatus.Success)
+            if (firstContainer.Status != PQZStatus.OK)
             {
                 paramDataSource.Status = firstContainer.Status;
                 paramDataSource.Data.Clear();
                 return null;
             }
             ObjectConfigurationContainer<Guid, IComponentData> secondContainer = firstContainer.Configuration.First();
-            if (secondContainer.Status != PQZStatus.Success)
+            if (secondContainer.Status != PQZStatus.OK)
             {
                 paramDataSource.Status = secondContainer.Status;
                 paramDataSource.Data.Clear();
@@ -99,7 +99,7 @@ namespace FENROBEX.CommonUI.Data
             WaveCycleStatisticParameterValue statisticData = stats as WaveCycleStatisticParameterValue;
             // Success is set only after every level has passed its check, so a partial failure
             // never leaves a Success status behind.
-            paramDataSource.Status = PQZStatus.Success;
+            paramDataSource.Status = PQZStatus.OK;
             return statisticData;
         }
 

@@ -1,5 +1,4 @@
 using FENROBEX.CommonUI.Enums;
-using FENROBEX.Data.Kendrick.KendricEventsAlgo;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 

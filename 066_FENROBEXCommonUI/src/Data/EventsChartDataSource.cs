@@ -6,7 +6,6 @@ using FENROBEX.CommonUI.Data.Investigation.DataSource.Chart.Events;
 using FENROBEX.CommonUI.Enums;
 using TelroLor;
 using FENROBEX.Data.Events;
-using FENROBEX.Data.POI;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Events.Enums;
 
@@ -166,27 +165,27 @@ namespace FENROBEX.CommonUI.Data
                     {
                         // Phase-to-neutral phases (A, B, C) are checked first; an event with
                         // phases A and C lands in type 2.
-                        if (pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.A) && pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.B) && pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.C))
+                        if (pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH1) && pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH2) && pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH3))
                             resultEventsListType3.Add(eventDataSource);
                         else
                         {
-                            if (pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.A))
+                            if (pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH1))
                             {
-                                if (!pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.B) && !pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.C))
+                                if (!pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH2) && !pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH3))
                                     resultEventsListType1.Add(eventDataSource);
                                 else
                                     resultEventsListType2.Add(eventDataSource);
                             }
-                            else if (pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.B))
+                            else if (pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH2))
                             {
-                                if (!pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.A) && !pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.C))
+                                if (!pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH1) && !pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH3))
                                     resultEventsListType1.Add(eventDataSource);
                                 else
                                     resultEventsListType2.Add(eventDataSource);
                             }
-                            else if (pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.C))
+                            else if (pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH3))
                             {
-                                if (!pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.A) && !pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.B))
+                                if (!pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH1) && !pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH2))
                                     resultEventsListType1.Add(eventDataSource);
                                 else
                                     resultEventsListType2.Add(eventDataSource);
@@ -195,27 +194,27 @@ namespace FENROBEX.CommonUI.Data
                         // Line phases (A_AB, B_BC, C_CA) are checked separately, so an event
                         // holding both neutral and line phases can be added to two groups, or
                         // twice to one.
-                        if (pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.A_AB) && pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.B_BC) && pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.C_CA))
+                        if (pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH12) && pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH23) && pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH31))
                             resultEventsListType3.Add(eventDataSource);
                         else
                         {
-                            if (pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.A_AB))
+                            if (pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH12))
                             {
-                                if (!pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.B_BC) && !pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.C_CA))
+                                if (!pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH23) && !pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH31))
                                     resultEventsListType1.Add(eventDataSource);
                                 else
                                     resultEventsListType2.Add(eventDataSource);
                             }
-                            else if (pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.B_BC))
+                            else if (pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH23))
                             {
-                                if (!pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.A_AB) && !pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.C_CA))
+                                if (!pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH12) && !pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH31))
                                     resultEventsListType1.Add(eventDataSource);
                                 else
                                     resultEventsListType2.Add(eventDataSource);
                             }
-                            else if (pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.C_CA))
+                            else if (pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH31))
                             {
-                                if (!pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.A_AB) && !pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.B_BC))
+                                if (!pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH12) && !pqEventData.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH23))
                                     resultEventsListType1.Add(eventDataSource);
                                 else
                                     resultEventsListType2.Add(eventDataSource);

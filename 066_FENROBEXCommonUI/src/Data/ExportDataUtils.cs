@@ -53,20 +53,20 @@ namespace FENROBEX.CommonUI.Data
             // parameter's own units are.
             if (CommonChartUtils.IsNorminalizationAllowed(chartLayoutProvider.ChartDisplayMode, chartLayoutProvider.ChartDataSource.ChartType, paramDataSource.GetUnitsCode()))
             {
-                paramUnits = UnitsEnum.Percent.Description();
+                paramUnits = UnitsEnum.STD_PERCENT.Description();
             }
 
             // The frequency check runs first, so a frequency header never gets a unit bracket even
             // when normalization has turned paramUnits into percent.
-            if (paramDataSource.GetUnitsCode() == UnitsEnum.Frequency.ToString())//Frequency units should be ignored.
+            if (paramDataSource.GetUnitsCode() == UnitsEnum.STD_HERTZ.ToString())//Frequency units should be ignored.
             {
                 measurementUnits = string.Empty;
             }
-            else if (paramUnits == UnitsEnum.Percent.Description())
+            else if (paramUnits == UnitsEnum.STD_PERCENT.Description())
             {
                 measurementUnits = "[" + unitsPrefix + paramUnits + "] ";
             }
-            else if (paramUnits == UnitsEnum.Radians.Description())
+            else if (paramUnits == UnitsEnum.STD_RADIANS.Description())
             {
                 Enums.AngleModeEnum angleMode = AngleModeEnum.From0ToTwoPiRadians;
 
@@ -128,9 +128,9 @@ namespace FENROBEX.CommonUI.Data
             string compName, string postfix, string units)
         {
             // Frequency statistics columns are written without a unit bracket.
-            if (units == UnitsEnum.Frequency.Description())
+            if (units == UnitsEnum.STD_HERTZ.Description())
             {
-                return paramDataSource.GetLegendName(compName, includeCompTypePrefix: false, includeCompTypeSubName: true) + " " + postfix;
+                return paramDataSource.GetLegendName(compName) + " " + postfix;
             }
 
             return "[" + units + "] " + paramDataSource.GetLegendName(compName, false, true) + " " + postfix;
@@ -174,11 +174,11 @@ namespace FENROBEX.CommonUI.Data
             eventItem.Type = eventDS.Event.Class.Description();
             eventItem.Severity = eventDS.Event.Severity.ToString();
 
-            string dateTimeFormat = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.CustomDateTimeMiliethconds, true);
+            string dateTimeFormat = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.WithoutMicroseconds, true);
             PQZDateTime eventFinalStartTime = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(eventDS.Event.StartTime);
             int momentsPartToRemove = 0;
 
-            if (exportDataType == ExportDataType.OfficeExcel)
+            if (exportDataType == ExportDataType.Excel)
             {
                 // Excel exports strip three digits from the sub-second part of the time, and the
                 // duration instead gets the nanosecond digits appended.
@@ -195,7 +195,7 @@ namespace FENROBEX.CommonUI.Data
             eventItem.EndTime = ReplaceDateSeparatorToCultureSeparatorIfNeeded(eventItem.EndTime);
 
             string nanoSeconds = string.Empty;
-            if (exportDataType == ExportDataType.OfficeExcel)
+            if (exportDataType == ExportDataType.Excel)
             {
                 // A zero nanosecond count is written as "000" so the appended part always has
                 // three characters. Counts of one or two digits are appended without padding.

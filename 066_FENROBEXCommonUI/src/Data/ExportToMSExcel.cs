@@ -1275,7 +1275,7 @@ namespace FENROBEX.CommonUI.Data
 
                 var utcOffset = LocalizationSettings.Instance.UtcOffset;
                 PQZDateTime dateTimeLocalValue = utcOffset.ConvertFromUTC(seriesDataBase.First().Points[i].UtcTimeStamp.Value);
-                dataRow.Add(dateTimeLocalValue.ToString(timeFormat, SortDirection.Ascending));
+                dataRow.Add(dateTimeLocalValue.ToString(timeFormat));
 
                 for(int axisIndex = 0; axisIndex < seriesDataBase.Count; axisIndex++)
                 {
@@ -1476,7 +1476,7 @@ namespace FENROBEX.CommonUI.Data
                 {
                     normalizationList.Add(false);
                 }
-                if (pds.GetUnitsCode() == UnitsEnum.PowerFactor.ToString())
+                if (pds.GetUnitsCode() == UnitsEnum.STD_CAP_IND.ToString())
                 {
                     PFList.Add(true);
                 }
@@ -1484,7 +1484,7 @@ namespace FENROBEX.CommonUI.Data
                 {
                     PFList.Add(false);
                 }
-                if (pds.GetUnitsCode() == UnitsEnum.Angle_degree.ToString())
+                if (pds.GetUnitsCode() == UnitsEnum.STD_DEGREES.ToString())
                 {
                     PhasorList.Add(true);
                 }
@@ -1536,7 +1536,7 @@ namespace FENROBEX.CommonUI.Data
                         }
                     }
 
-                    resultDate = dateTimeLocalValue.ToString(dateTimeFormat, SortDirection.Ascending);
+                    resultDate = dateTimeLocalValue.ToString(dateTimeFormat);
                 }
                 dataRow.Add(resultDate);
 
@@ -1587,7 +1587,7 @@ namespace FENROBEX.CommonUI.Data
                                     valuePoint = (double)normalizedPoints[rowIndex].Y;
                                 }
 
-                                string pfUnitsCode = UnitsEnum.PowerFactor.Description();
+                                string pfUnitsCode = UnitsEnum.STD_CAP_IND.Description();
                                 string resultPointRounded = string.Empty;
                                 CommonChartUtils.NormalizeToCapIndIfNeeded(ref pfUnitsCode, ref valuePoint, pfDisplayMode);
                                 // Power factor is written as text with its cap/ind unit, which is
@@ -1631,7 +1631,7 @@ namespace FENROBEX.CommonUI.Data
                                     // The Max column takes the larger of the two normalized
                                     // points, the mirror of the Min column.
                                     double valuePoint = (double)(normalizedPoints[rowIndex].Y < normalizedMaxPoints[rowIndex].Y ? normalizedMaxPoints[rowIndex].Y : normalizedPoints[rowIndex].Y);
-                                    string pfUnitsCode = UnitsEnum.PowerFactor.Description();
+                                    string pfUnitsCode = UnitsEnum.STD_CAP_IND.Description();
                                     string resultPointRounded = string.Empty;
                                     CommonChartUtils.NormalizeToCapIndIfNeeded(ref pfUnitsCode, ref valuePoint, pfDisplayMode);
                                     resultPointRounded = string.Format(GetPFFormat(numberOfDecimalDigits), valuePoint) + " " + pfUnitsCode;
@@ -1714,7 +1714,7 @@ namespace FENROBEX.CommonUI.Data
             string completeHeaderName = string.Empty;
             string valuesStatusHeaderView = string.Empty;
             // Power-factor cells are text, because they carry a cap/ind suffix.
-            CellValues typeRow = paramDataSource.GetUnitsCode() == UnitsEnum.PowerFactor.ToString() ? CellValues.String : CellValues.Number;
+            CellValues typeRow = paramDataSource.GetUnitsCode() == UnitsEnum.STD_CAP_IND.ToString() ? CellValues.String : CellValues.Number;
             switch (paramDataSource.Quantity)
             {
                 case QuantityType.MinMax:
@@ -1725,7 +1725,7 @@ namespace FENROBEX.CommonUI.Data
                         minPowerPrefix = NumericFormatUtils.GetPrefixKey(powerOfParams.Item1);
                         maxPowerPrefix = NumericFormatUtils.GetPrefixKey(powerOfParams.Item2);
                     }
-                    completeHeaderName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, QuantityEnum.Min, minPowerPrefix);
+                    completeHeaderName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, QuantityEnum.QMIN, minPowerPrefix);
                     dataBlock.ColumnsHeaders.Add(completeHeaderName);
                     dataBlock.ColumnsCellValues.Add(typeRow);
                     if (displayStatusColumn)
@@ -1736,7 +1736,7 @@ namespace FENROBEX.CommonUI.Data
                     }
 
 
-                    completeHeaderName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, QuantityEnum.Max, maxPowerPrefix);
+                    completeHeaderName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, QuantityEnum.QMAX, maxPowerPrefix);
                     dataBlock.ColumnsHeaders.Add(completeHeaderName);
                     dataBlock.ColumnsCellValues.Add(typeRow);
                     if (displayStatusColumn)
@@ -1753,7 +1753,7 @@ namespace FENROBEX.CommonUI.Data
                     {
                         avgPowerPrefix = NumericFormatUtils.GetPrefixKey(powerOfParams.Item1);
                     }
-                    completeHeaderName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, QuantityEnum.Avg, avgPowerPrefix);
+                    completeHeaderName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, QuantityEnum.QAVG, avgPowerPrefix);
                     dataBlock.ColumnsHeaders.Add(completeHeaderName);
                     dataBlock.ColumnsCellValues.Add(typeRow);
 
@@ -1789,7 +1789,7 @@ namespace FENROBEX.CommonUI.Data
                     {
                         sumPowerPrefix = NumericFormatUtils.GetPrefixKey(powerOfParams.Item1);
                     }
-                    completeHeaderName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, QuantityEnum.Sum, sumPowerPrefix);
+                    completeHeaderName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, QuantityEnum.QSUM, sumPowerPrefix);
                     dataBlock.ColumnsHeaders.Add(completeHeaderName);
                     dataBlock.ColumnsCellValues.Add(typeRow);
 
@@ -1812,7 +1812,7 @@ namespace FENROBEX.CommonUI.Data
                         maxPowerPrefixForAll = NumericFormatUtils.GetPrefixKey(powerOfParams.Item1);
                         avgPowerPrefixForAll = NumericFormatUtils.GetPrefixKey(powerOfParams.Item2);
                     }
-                    completeHeaderName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, QuantityEnum.Min, maxPowerPrefixForAll);
+                    completeHeaderName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, QuantityEnum.QMIN, maxPowerPrefixForAll);
                     dataBlock.ColumnsHeaders.Add(completeHeaderName);
                     dataBlock.ColumnsCellValues.Add(typeRow);
                     if (displayStatusColumn)
@@ -1822,7 +1822,7 @@ namespace FENROBEX.CommonUI.Data
                         dataBlock.ColumnsCellValues.Add(CellValues.String);
                     }
 
-                    completeHeaderName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, QuantityEnum.Max, avgPowerPrefixForAll);
+                    completeHeaderName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, QuantityEnum.QMAX, avgPowerPrefixForAll);
                     dataBlock.ColumnsHeaders.Add(completeHeaderName);
                     dataBlock.ColumnsCellValues.Add(typeRow);
                     if (displayStatusColumn)
@@ -1832,7 +1832,7 @@ namespace FENROBEX.CommonUI.Data
                         dataBlock.ColumnsCellValues.Add(CellValues.String);
                     }
 
-                    completeHeaderName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, QuantityEnum.Avg, maxPowerPrefixForAll);
+                    completeHeaderName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, QuantityEnum.QAVG, maxPowerPrefixForAll);
                     dataBlock.ColumnsHeaders.Add(completeHeaderName);
                     dataBlock.ColumnsCellValues.Add(typeRow);
                     if (displayStatusColumn)
@@ -1900,7 +1900,7 @@ namespace FENROBEX.CommonUI.Data
                                 Tuple<int, int> measurementsPowers = new Tuple<int, int>(0, 0);
                                 // Percent parameters are never scaled, so they keep plain
                                 // percentage values.
-                                if (scaelUnits && !string.IsNullOrEmpty(measurementParameter.Units) && measurementParameter.Units != UnitsEnum.Percent.Description())
+                                if (scaelUnits && !string.IsNullOrEmpty(measurementParameter.Units) && measurementParameter.Units != UnitsEnum.STD_PERCENT.Description())
                                 {
                                     measurementsPowers = ExportDataUtils.GetMaxPowerForMinMaxParameter(measurementParameter);
                                 }
@@ -1943,7 +1943,7 @@ namespace FENROBEX.CommonUI.Data
                     {
                         normalizationList.Add(false);
                     }
-                    if (pds.GetUnitsCode() == UnitsEnum.PowerFactor.ToString())
+                    if (pds.GetUnitsCode() == UnitsEnum.STD_CAP_IND.ToString())
                     {
                         PFList.Add(true);
                     }
@@ -1951,7 +1951,7 @@ namespace FENROBEX.CommonUI.Data
                     {
                         PFList.Add(false);
                     }
-                    if (pds.GetUnitsCode() == UnitsEnum.Angle_degree.ToString())
+                    if (pds.GetUnitsCode() == UnitsEnum.STD_DEGREES.ToString())
                     {
                         PhasorList.Add(true);
                     }
@@ -1988,7 +1988,7 @@ namespace FENROBEX.CommonUI.Data
                         dateTimeLocal = gridChartDataSource.ParentViewDataSource.TimeSyncObj.MapPointIndexToLocalPQZDateTime(localStartTime, localEndTime, numberOfRows, rowIndex);
                     }
                     
-                    dataRow.Add(dateTimeLocal.ToString(dateTimeFormat, SortDirection.Ascending));
+                    dataRow.Add(dateTimeLocal.ToString(dateTimeFormat));
 
                     for (int paramIndex = 0; paramIndex < paramDataSources.Count(); paramIndex++)
                     {
@@ -2020,7 +2020,7 @@ namespace FENROBEX.CommonUI.Data
                                 if (isPF)
                                 {
                                     double valuePoint = (double)(normalizedPoints[rowIndex].Y < normalizedMaxPoints[rowIndex].Y ? normalizedPoints[rowIndex].Y : normalizedMaxPoints[rowIndex].Y);
-                                    string pfUnitsCode = UnitsEnum.PowerFactor.Description();
+                                    string pfUnitsCode = UnitsEnum.STD_CAP_IND.Description();
                                     string resultPointRounded = string.Empty;
                                     CommonChartUtils.NormalizeToCapIndIfNeeded(ref pfUnitsCode, ref valuePoint, pfDisplayMode);
                                     resultPointRounded = string.Format(GetPFFormat(numberOfDecimalDigits), valuePoint) + " " + pfUnitsCode;
@@ -2071,7 +2071,7 @@ namespace FENROBEX.CommonUI.Data
                                     if (isPF)
                                     {
                                         double valuePoint = (double)(normalizedPoints[rowIndex].Y < normalizedMaxPoints[rowIndex].Y ? normalizedMaxPoints[rowIndex].Y : normalizedPoints[rowIndex].Y);
-                                        string pfUnitsCode = UnitsEnum.PowerFactor.Description();
+                                        string pfUnitsCode = UnitsEnum.STD_CAP_IND.Description();
                                         string resultPointRounded = string.Empty;
                                         CommonChartUtils.NormalizeToCapIndIfNeeded(ref pfUnitsCode, ref valuePoint, pfDisplayMode);
                                         resultPointRounded = string.Format(GetPFFormat(numberOfDecimalDigits), valuePoint) + " " + pfUnitsCode;
@@ -2209,7 +2209,7 @@ namespace FENROBEX.CommonUI.Data
 
                 PQZDateTime dateTimeLocalValue = DateTimeUtils.MapPointIndexToPQZDateTime(localStartTime, localEndTime, numberOfRows, rowIndex);
 
-                dataRow.Add(dateTimeLocalValue.ToString(timeFormat, SortDirection.Ascending));
+                dataRow.Add(dateTimeLocalValue.ToString(timeFormat));
 
                 uint numberOfDecimalDigits = LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces;
                 var cultureInfo = LocalizationSettings.Instance.NumberFormatSettings.GetCulture();
@@ -2280,14 +2280,14 @@ namespace FENROBEX.CommonUI.Data
             string unitsCode = string.Empty;
             if (angleMode == AngleModeEnum.From0To360Degrees || angleMode == AngleModeEnum.FromMinus180ToPlus180Degrees)
             {
-                unitsCode = UnitsEnum.Angle_degree.Description();
+                unitsCode = UnitsEnum.STD_DEGREES.Description();
             }
             else
             {
-                unitsCode = UnitsEnum.Angle_radian.Description();
+                unitsCode = UnitsEnum.STD_RADIANS.Description();
             }
             string completeHeaderName;
-            completeHeaderName = ExportDataUtils.CreateColumnHeaderForPhasorParameter(paramDataSource, compName, Group.Phasors.Description(), unitsCode);
+            completeHeaderName = ExportDataUtils.CreateColumnHeaderForPhasorParameter(paramDataSource, compName, FENROBEX.Data.Measurements.Enums.Group.PHASORANG.Description(), unitsCode);
             dataBlock.ColumnsHeaders.Add(completeHeaderName);
             dataBlock.ColumnsCellValues.Add(CellValues.Number);
 
@@ -2295,7 +2295,7 @@ namespace FENROBEX.CommonUI.Data
             units = NumericFormatUtils.GetPrefixKey(powerOfParam) + units;
             if (CommonChartUtils.IsNorminalizationAllowed(chartLayoutProvider.ChartDisplayMode, chartLayoutProvider.ChartDataSource.ChartType, paramDataSource.GetUnitsCode()))
             {
-                units = UnitsEnum.Percent.Description();
+                units = UnitsEnum.STD_PERCENT.Description();
             }
 
             string phasorName = TranslationManager.Instance.TranslateOrSetDefault("Investigation_PhasorAmplitude_Caption", "Phasor Amplitude");
@@ -2371,7 +2371,7 @@ namespace FENROBEX.CommonUI.Data
                             SummaryData summaryData = measurementParameter.Data as SummaryData;
                             if (summaryData != null)
                             {
-                                if (units == UnitsEnum.PowerFactor.Description())
+                                if (units == UnitsEnum.STD_CAP_IND.Description())
                                 {
                                     PowerFactorDisplayModeEnum pfDisplayMode = PowerFactorDisplayModeEnum.Load;
                                     object powerFactorDisplayModeObject = chartLayoutProvider.GetAdditionalData(ExportAdditionalDataType.PowerFactorDispalayMode)?.Result;
@@ -2420,7 +2420,7 @@ namespace FENROBEX.CommonUI.Data
 
                                     if (isNormalized)
                                     {
-                                        units = UnitsEnum.Percent.Description();
+                                        units = UnitsEnum.STD_PERCENT.Description();
                                         parameterName = parameterName + " (" + NOMINAL_CAPTION + ": " + summaryData.Nominal.ToString() + ")";
                                         // Normalized values are a percent of nominal. Example: min
                                         // 220, nominal 230 gives about 95.65.
@@ -2428,7 +2428,7 @@ namespace FENROBEX.CommonUI.Data
                                         max = (summaryData.Max / summaryData.Nominal) * 100f;
                                         avg = (summaryData.Avg / summaryData.Nominal) * 100f;
                                     }
-                                    else if (units == UnitsEnum.Angle_degree.Description().ToString())
+                                    else if (units == UnitsEnum.STD_DEGREES.Description().ToString())
                                     {
                                         units = CommonChartUtils.GetAngleDescription(angleMode);
                                         min = (float)CommonChartUtils.ConvertAngleInRadiansToValueAccordingAngeMode(min, angleMode);
@@ -2520,7 +2520,7 @@ namespace FENROBEX.CommonUI.Data
                 {
                     normalizationList.Add(false);
                 }
-                if (pds.GetUnitsCode() == UnitsEnum.Angle_degree.ToString())
+                if (pds.GetUnitsCode() == UnitsEnum.STD_DEGREES.ToString())
                 {
                     phasorList.Add(true);
                 }
@@ -2800,10 +2800,10 @@ namespace FENROBEX.CommonUI.Data
             }
 
             var timeFormatter = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.TimeStamp, true);
-            dataRow.Add(startTime.ToString(timeFormatter, SortDirection.Ascending));
+            dataRow.Add(startTime.ToString(timeFormatter));
             if (chartDataSourceBase.ChartType != ChartDisplayType.RealTimeWaveform)
             {
-                dataRow.Add(endTime.ToString(timeFormatter, SortDirection.Ascending));
+                dataRow.Add(endTime.ToString(timeFormatter));
             }
             else
             {
@@ -2906,9 +2906,9 @@ namespace FENROBEX.CommonUI.Data
                             string units = string.Empty;
                             if (CommonChartUtils.IsNorminalizationAllowed(chartLayoutProvider.ChartDisplayMode, chartLayoutProvider.ChartDataSource.ChartType, measurementParameter.GetUnitsCode()))
                             {
-                                units = UnitsEnum.Percent.Description();
+                                units = UnitsEnum.STD_PERCENT.Description();
                             }
-                            else if (measurementParameter.GetUnitsCode() == UnitsEnum.Angle_degree.ToString())
+                            else if (measurementParameter.GetUnitsCode() == UnitsEnum.STD_DEGREES.ToString())
                             {
                                 units = CommonChartUtils.GetAngleDescription(angleMode);
                             }
@@ -2924,14 +2924,14 @@ namespace FENROBEX.CommonUI.Data
                             dataBlock.ColumnsHeaders.Add(completeHeaderName);
                             dataBlock.ColumnsCellValues.Add(CellValues.String);
                             headerNamePart = relative + " " + TranslationManager.Instance.TranslateOrSetDefault("Common_ValueCaption", "Value");
-                            completeHeaderName = ExportDataUtils.CreateColumnHeaderNameForStatisticsParameter(measurementParameter, componentName, headerNamePart, UnitsEnum.Percent.Description());
+                            completeHeaderName = ExportDataUtils.CreateColumnHeaderNameForStatisticsParameter(measurementParameter, componentName, headerNamePart, UnitsEnum.STD_PERCENT.Description());
                             dataBlock.ColumnsHeaders.Add(completeHeaderName);
                             dataBlock.ColumnsCellValues.Add(CellValues.Number);
                             
                             headerNamePart = cumulative + " " + TranslationManager.Instance.TranslateOrSetDefault("Common_ArgumentCaption", "Argument");
                             completeHeaderName = ExportDataUtils.CreateColumnHeaderNameForStatisticsParameter(measurementParameter, componentName, headerNamePart, units);
                             dataBlock.ColumnsHeaders.Add(completeHeaderName);
-                            if (measurementParameter.GetUnitsCode() == UnitsEnum.PowerFactor.ToString())
+                            if (measurementParameter.GetUnitsCode() == UnitsEnum.STD_CAP_IND.ToString())
                             {
                                 dataBlock.ColumnsCellValues.Add(CellValues.String);
                             }
@@ -2940,7 +2940,7 @@ namespace FENROBEX.CommonUI.Data
                                 dataBlock.ColumnsCellValues.Add(CellValues.Number);
                             }
                             headerNamePart = cumulative + " " + TranslationManager.Instance.TranslateOrSetDefault("Common_ValueCaption", "Value");
-                            completeHeaderName = ExportDataUtils.CreateColumnHeaderNameForStatisticsParameter(measurementParameter, componentName, headerNamePart, UnitsEnum.Percent.Description());
+                            completeHeaderName = ExportDataUtils.CreateColumnHeaderNameForStatisticsParameter(measurementParameter, componentName, headerNamePart, UnitsEnum.STD_PERCENT.Description());
                             dataBlock.ColumnsHeaders.Add(completeHeaderName);
                             dataBlock.ColumnsCellValues.Add(CellValues.Number);
                             
@@ -2965,7 +2965,7 @@ namespace FENROBEX.CommonUI.Data
                 {
                     normalizationList.Add(false);
                 }
-                if (pds.GetUnitsCode() == UnitsEnum.PowerFactor.ToString())
+                if (pds.GetUnitsCode() == UnitsEnum.STD_CAP_IND.ToString())
                 {
                     PFList.Add(true);
                 }
@@ -2973,7 +2973,7 @@ namespace FENROBEX.CommonUI.Data
                 {
                     PFList.Add(false);
                 }
-                if (pds.GetUnitsCode() == UnitsEnum.Angle_degree.ToString())
+                if (pds.GetUnitsCode() == UnitsEnum.STD_DEGREES.ToString())
                 {
                     relativePowerList.Add(true);
                 }
@@ -3003,9 +3003,9 @@ namespace FENROBEX.CommonUI.Data
                         // example.
                         Tuple<float, float> valueRange = MapPointIndexToRange(statsData.LowRange, statsData.HighRange, (float)statisticsChartDataSource.NumOfRanges, rowIndex);
                         double minValue = valueRange.Item1;
-                        string minValueUnitsStr = UnitsEnum.PowerFactor.Description();
+                        string minValueUnitsStr = UnitsEnum.STD_CAP_IND.Description();
                         double maxValue = valueRange.Item2;
-                        string maxValueUnitsStr = UnitsEnum.PowerFactor.Description();
+                        string maxValueUnitsStr = UnitsEnum.STD_CAP_IND.Description();
                         if (isNormalized)
                         {
                             minValue = (minValue / statsData.Nominal) * 100f;
@@ -3176,7 +3176,7 @@ namespace FENROBEX.CommonUI.Data
                             percentageLowValueRounded = (globalStat.PercentageLowValue / statsData.Nominal) * ONE_HUNDRED_PERCENTAGE;
                             percentageHighValueRounded = (globalStat.PercentageHighValue / statsData.Nominal) * ONE_HUNDRED_PERCENTAGE;
                         }
-                        else if (paramDS.GetUnitsCode() == UnitsEnum.Angle_degree.ToString())
+                        else if (paramDS.GetUnitsCode() == UnitsEnum.STD_DEGREES.ToString())
                         {
                             AngleModeEnum angleMode = AngleModeEnum.From0To360Degrees;
 
@@ -3196,7 +3196,7 @@ namespace FENROBEX.CommonUI.Data
                         // Power-factor values are formatted with the cap/ind unit through
                         // NumericFormatUtils. The angle or normalized conversions above do not
                         // apply to them.
-                        if (paramDS.GetUnitsCode() == UnitsEnum.PowerFactor.ToString())
+                        if (paramDS.GetUnitsCode() == UnitsEnum.STD_CAP_IND.ToString())
                         {
                             CultureInfo cultureInfo = LocalizationSettings.Instance.NumberFormatSettings.GetCulture();
                             ushort percision = LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces;
@@ -3544,9 +3544,9 @@ namespace FENROBEX.CommonUI.Data
             CyclicHistogramData cyclicData = paramsChartDataSource.GetAllParameterSeriesDataSourceList().First().Data as CyclicHistogramData;
             // In Normalized display mode, data is normalized against the clear-sine vector, so the
             // export matches the chart.
-            if (chartLayoutProvider.ChartDisplayMode == ChartDisplayModeEnum.Normalized)
+            if (chartLayoutProvider.ChartDisplayMode == ChartDisplayMode.Normalized)
             {
-                List<uint> clearSineVector = CommonChartUtils.CalculateClearSineVector(cyclicData);
+                double[] clearSineVector = CommonChartUtils.CalculateClearSineVector(cyclicData);
                 cyclicData = CommonChartUtils.NormalizeData(clearSineVector, cyclicData);
             }
             for (uint rangeIndex = 0; rangeIndex < HARMONIC_MAX_NUMBER; rangeIndex++)
@@ -3626,12 +3626,12 @@ namespace FENROBEX.CommonUI.Data
         /// </summary>
         public PQZStatus ExportFromInvestigation(Stream stream, IInvestigationLayoutProvider investigationLayoutProvider, bool scaleeUnits, string templatePath = null)
         {
-            return PQZStatus.Successful;
+            return PQZStatus.OK;
         }
 
         public PQZStatus ExportFromInvestigation(Stream stream, IInvestigationLayoutProvider investigationLayoutProvider, object wordTemplate)
         {
-            return PQZStatus.Successful;
+            return PQZStatus.OK;
         }
 
         public PQZStatus ExportFromWidgets(Stream stream, bool scaleUnits, List<IChartLayoutProvider> widgetsLayoutProvider
@@ -3639,7 +3639,7 @@ namespace FENROBEX.CommonUI.Data
             , List<IWidgetTableLayoutProvider> tableLayout, List<IWidgetCommonLayoutProvider> commonLayoutProviderList
             , List<int> numOfWidgetsOnPage, string templatePath = null)
         {
-            return PQZStatus.Successful;
+            return PQZStatus.OK;
         }
 
         #endregion

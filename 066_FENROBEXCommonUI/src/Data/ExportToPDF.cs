@@ -2,7 +2,6 @@ using DevExpress.Xpf.Charts;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
-using FENROBEX.CommonUI.Configuration;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.Common;
@@ -22,27 +21,27 @@ namespace FENROBEX.CommonUI.Data
     {
         public PQZStatus ExportFromChart(Stream stream, IChartLayoutProvider chartLayoutProvider, bool scaleUnits, string templatePath = null)
         {
-            return PQZStatus.Ok;
+            return PQZStatus.OK;
         }
 
         public PQZStatus ExportFromView(Stream stream, IViewLayoutProvider viewLayoutProvider, bool scaleUnits, string templatePath = null, IEnumerable<MeasurementParametersChartDataSource> trendCharts = null)
         {
-            return PQZStatus.Ok;
+            return PQZStatus.OK;
         }
 
         public PQZStatus ExportFromInvestigation(Stream stream, IInvestigationLayoutProvider investigationLayoutProvider, bool scaleUnits, string templatePath = null)
         {
-            return PQZStatus.Ok;
+            return PQZStatus.OK;
         }
 
         public PQZStatus ExportFromInvestigation(Stream stream, IInvestigationLayoutProvider investigationLayoutProvider, object wordTemplate)
         {
-            return PQZStatus.Ok;
+            return PQZStatus.OK;
         }
 
         public PQZStatus ExportFromWidgets(Stream stream, bool scaleUnits, List<IChartLayoutProvider> widgetsLayoutProvider, List<IWidgetBillingLayoutProvider> tableWidgetsLayoutProvider, List<IWidgetTableLayoutProvider> tableLayout, List<IWidgetCommonLayoutProvider> commonLayoutProviderList, List<int> numOfWidgetsOnPage, string templatePath = null)
         {
-            return PQZStatus.Ok;
+            return PQZStatus.OK;
         }
     }
 }

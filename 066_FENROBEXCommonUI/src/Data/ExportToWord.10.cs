@@ -1,18 +1,13 @@
 #region Using Directives
 
-using DevExpress.Charts.Model;
 using FENROBEX.CommonTask;
 using FENROBEX.CommonUI.Data.Investigation.Export;
 using FENROBEX.CommonUI.Enums;
-using FENROBEX.CommonUI.Resources;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.CommonUI.Utils.Translate;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Units;
-using FENROBEX.Data.Core.Localization;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Statistics;
-using FENROBEX.Data.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -22,7 +17,6 @@ using FENROBEX.Data.LocalizationSettings.Enums;
 using FENROBEX.Data.LocalizationSettings;
 using TelroLor;
 using FENROBEX.Translator;
-using FENROBEX.CommonUI.Utils.Chart;
 #endregion // Using Directives
 
 namespace FENROBEX.CommonUI.Data
@@ -164,13 +158,13 @@ namespace FENROBEX.CommonUI.Data
                             }
                             else
                             {
-                                if (pDataSrc.GetUnitsCode() == UnitsEnum.Rad.ToString())
+                                if (pDataSrc.GetUnitsCode() == UnitsEnum.STD_RADIANS.ToString())
                                 {
                                     // Radian values are converted to the chosen angle mode before
                                     // they are rounded with the general number decimals.
                                     val = Math.Round((float)CommonChartUtils.ConvertAngleInRadiansToValueAccordingAngeMode(srsData.Points[ixRow].Y, angleMode), (int)numbersDecimalPlaces).ToString(culture);
                                 }
-                                else if (pDataSrc.GetUnitsCode() == UnitsEnum.W.ToString())
+                                else if (pDataSrc.GetUnitsCode() == UnitsEnum.STD_WATTS.ToString())
                                 {
                                     double min = double.NaN;
                                     // After cap/ind normalisation the average and max points can
@@ -182,7 +176,7 @@ namespace FENROBEX.CommonUI.Data
                                     else
                                         min = temp1[ixRow].Y;
 
-                                    string prefix = EnumHelper.Description(UnitsEnum.W);
+                                    string prefix = EnumHelper.Description(UnitsEnum.STD_WATTS);
                                     string format = string.Empty;
                                     CommonChartUtils.NormalizeToCapIndIfNeeded(ref prefix, ref min, powerFactorDisplayMode);
                                     // The precision setting is a composite format string applied
@@ -203,7 +197,7 @@ namespace FENROBEX.CommonUI.Data
                             // W cells were already appended inside the branch above with their own
                             // format and unit. Appending val here as well would add a second cell
                             // and shift every later column.
-                            if (pDataSrc.GetUnitsCode() != UnitsEnum.W.ToString())
+                            if (pDataSrc.GetUnitsCode() != UnitsEnum.STD_WATTS.ToString())
                                 rowValues.Add(val);
                         }
                         else
@@ -226,13 +220,13 @@ namespace FENROBEX.CommonUI.Data
                                 }
                                 else
                                 {
-                                    if (pDataSrc.GetUnitsCode() == UnitsEnum.W.ToString())
+                                    if (pDataSrc.GetUnitsCode() == UnitsEnum.STD_WATTS.ToString())
                                     {
                                         // This is the counterpart of the Min cell above: the
                                         // larger of the two normalised points goes into the Max
                                         // column.
                                         double temp = temp1[ixRow].Y < temp2[ixRow].Y ? temp2[ixRow].Y : temp1[ixRow].Y;
-                                        string prefix = EnumHelper.Description(UnitsEnum.W);
+                                        string prefix = EnumHelper.Description(UnitsEnum.STD_WATTS);
                                         string format = string.Empty;
                                         CommonChartUtils.NormalizeToCapIndIfNeeded(ref prefix, ref temp, powerFactorDisplayMode);
                                         format = string.Format(precision, temp) + " " + prefix;
@@ -249,7 +243,7 @@ namespace FENROBEX.CommonUI.Data
 
                                 // Same rule as for the main value: W cells are appended in their
                                 // own branch, so only non-W values are added here.
-                                if (pDataSrc.GetUnitsCode() != UnitsEnum.W.ToString())
+                                if (pDataSrc.GetUnitsCode() != UnitsEnum.STD_WATTS.ToString())
                                     rowValues.Add(val);
                             }
                             else
@@ -283,31 +277,31 @@ namespace FENROBEX.CommonUI.Data
                 // are added in each row.
                 case FENROBEX.CommonUI.Enums.QuantityType.MinMax:
                     {
-                        coulmnName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, FENROBEX.Data.Measurements.Enums.QuantityEnum.Min, minMaxUnitsPrefix.Item1);
+                        coulmnName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, FENROBEX.Data.Measurements.Enums.QuantityEnum.QMIN, minMaxUnitsPrefix.Item1);
                         dataBlock.ColumnsHeaders.Add(coulmnName);
 
-                        coulmnName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, FENROBEX.Data.Measurements.Enums.QuantityEnum.Max, minMaxUnitsPrefix.Item2);
+                        coulmnName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, FENROBEX.Data.Measurements.Enums.QuantityEnum.QMAX, minMaxUnitsPrefix.Item2);
                         dataBlock.ColumnsHeaders.Add(coulmnName);
 
                         break;
                     }
                 case FENROBEX.CommonUI.Enums.QuantityType.Avg:
                     {
-                        coulmnName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, FENROBEX.Data.Measurements.Enums.QuantityEnum.Avg, minMaxUnitsPrefix.Item1);
+                        coulmnName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG, minMaxUnitsPrefix.Item1);
                         dataBlock.ColumnsHeaders.Add(coulmnName);
 
                         break;
                     }
                 case FENROBEX.CommonUI.Enums.QuantityType.Sample:
                     {
-                        coulmnName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, FENROBEX.Data.Measurements.Enums.QuantityEnum.Sample, minMaxUnitsPrefix.Item1);
+                        coulmnName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, FENROBEX.Data.Measurements.Enums.QuantityEnum.QSAMPLE, minMaxUnitsPrefix.Item1);
                         dataBlock.ColumnsHeaders.Add(coulmnName);
 
                         break;
                     }
                 case FENROBEX.CommonUI.Enums.QuantityType.Sum:
                     {
-                        coulmnName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, FENROBEX.Data.Measurements.Enums.QuantityEnum.Sum, minMaxUnitsPrefix.Item1);
+                        coulmnName = ExportDataUtils.CreateColumnHeaderNameForMeasurementParameter(chartLayoutProvider, paramDataSource, compName, FENROBEX.Data.Measurements.Enums.QuantityEnum.QSUM, minMaxUnitsPrefix.Item1);
                         dataBlock.ColumnsHeaders.Add(coulmnName);
 
                         break;
@@ -364,7 +358,7 @@ namespace FENROBEX.CommonUI.Data
 
 
 
-            List<MeasurementParameterDataSource> parmSrc = dataSource.GetAllParameterSeriesDataSourceList();
+            List<MeasurementParameterDataSource> parmSrc = dataSource.GetAllParameterSeriesDataSourceList().ToList();
 
             foreach (MeasurementParameterDataSource item in parmSrc)
             {
@@ -382,7 +376,7 @@ namespace FENROBEX.CommonUI.Data
                     // statistics of the selected range.
                     StatisticsMeasurementInfo statisticInfo = sData.GlobalStatistics;
 
-                    if (dataSource.StatisticsChartState == ChartStatisticsStateEnum.InRange)
+                    if (dataSource.StatisticsChartState == StatisticsChartStateEnum.Range)
                         statisticInfo = sData.RangeStatistics;
 
                     string avgStr = string.Empty;
@@ -417,15 +411,15 @@ namespace FENROBEX.CommonUI.Data
 
                             float percentHi = statisticInfo.PercentageHighValue / sData.Nominal * ONE_HUNDRED_PERCENTAGE;
 
-                            avgStr = string.Format(fs, average) + EnumHelper.Description(UnitsEnum.percentage);
+                            avgStr = string.Format(fs, average) + EnumHelper.Description(UnitsEnum.STD_PERCENT);
 
-                            minStr = string.Format(fs, minimum) + EnumHelper.Description(UnitsEnum.percentage);
+                            minStr = string.Format(fs, minimum) + EnumHelper.Description(UnitsEnum.STD_PERCENT);
 
-                            maxStr = string.Format(fs, maximum) + EnumHelper.Description(UnitsEnum.percentage);
+                            maxStr = string.Format(fs, maximum) + EnumHelper.Description(UnitsEnum.STD_PERCENT);
 
-                            percentageLoStr = string.Format(fs, percentLo) + EnumHelper.Description(UnitsEnum.percentage);
+                            percentageLoStr = string.Format(fs, percentLo) + EnumHelper.Description(UnitsEnum.STD_PERCENT);
 
-                            percentageHiStr = string.Format(fs, percentHi) + EnumHelper.Description(UnitsEnum.percentage);
+                            percentageHiStr = string.Format(fs, percentHi) + EnumHelper.Description(UnitsEnum.STD_PERCENT);
 
                             // No standard deviation is shown in percent mode.
                             stdStr = string.Empty;
@@ -451,32 +445,32 @@ namespace FENROBEX.CommonUI.Data
                             // NormalizeToCapIndIfNeeded can change both the unit text and the
                             // value by ref.
                             CommonChartUtils.NormalizeToCapIndIfNeeded(ref units, ref avg, powerFactorDisplayMode);
-                            avgStr = FENROBEX.Data.Common.NumericFormatUtils.Format(avg, units, culture, NumericDecimalPlaces, defaultValue: true);
+                            avgStr = FENROBEX.Data.Common.NumericFormatUtils.Format(avg, units, culture, NumericDecimalPlaces);
                             
                             double min = statisticInfo.MinValue;
                             units = item.Units;
                             CommonChartUtils.NormalizeToCapIndIfNeeded(ref units, ref min, powerFactorDisplayMode);
-                            minStr = FENROBEX.Data.Common.NumericFormatUtils.Format(min, units, culture, NumericDecimalPlaces, defaultValue: true);
+                            minStr = FENROBEX.Data.Common.NumericFormatUtils.Format(min, units, culture, NumericDecimalPlaces);
 
                             double max = statisticInfo.MaxValue;
                             units = item.Units;
                             CommonChartUtils.NormalizeToCapIndIfNeeded(ref units, ref max, powerFactorDisplayMode);
-                            maxStr = FENROBEX.Data.Common.NumericFormatUtils.Format(max, units, culture, NumericDecimalPlaces, defaultValue: true);
+                            maxStr = FENROBEX.Data.Common.NumericFormatUtils.Format(max, units, culture, NumericDecimalPlaces);
 
                             double perlo = statisticInfo.PercentageLowValue;
                             units = item.Units;
                             CommonChartUtils.NormalizeToCapIndIfNeeded(ref units, ref perlo, powerFactorDisplayMode);
-                            percentageLoStr = FENROBEX.Data.Common.NumericFormatUtils.Format(perlo, units, culture, NumericDecimalPlaces, defaultValue: true);
+                            percentageLoStr = FENROBEX.Data.Common.NumericFormatUtils.Format(perlo, units, culture, NumericDecimalPlaces);
 
                             double perhi = statisticInfo.PercentageHighValue;
                             units = item.Units;
                             CommonChartUtils.NormalizeToCapIndIfNeeded(ref units, ref perhi, powerFactorDisplayMode);
-                            percentageHiStr = FENROBEX.Data.Common.NumericFormatUtils.Format(perhi, units, culture, NumericDecimalPlaces, defaultValue: false);
+                            percentageHiStr = FENROBEX.Data.Common.NumericFormatUtils.Format(perhi, units, culture, NumericDecimalPlaces);
 
                             double std = statisticInfo.StdDeviation;
                             units = item.Units;
                             CommonChartUtils.NormalizeToCapIndIfNeeded(ref units, ref std, powerFactorDisplayMode);
-                            stdStr = FENROBEX.Data.Common.NumericFormatUtils.Format(std, units, culture, NumericDecimalPlaces, defaultValue: false);
+                            stdStr = FENROBEX.Data.Common.NumericFormatUtils.Format(std, units, culture, NumericDecimalPlaces);
                         }
                     }
 
@@ -519,7 +513,7 @@ namespace FENROBEX.CommonUI.Data
             dataBlock.ColumnsHeaders.Add(EnumHelper.Description(SummaryChartColumnType.Average));
 
 
-            List<Guid> compIds = dataSource.GetAllComponentsIDs();
+            List<Guid> compIds = dataSource.GetAllComponentsIDs().ToList();
 
             foreach (Guid compId in compIds)
             {
@@ -554,11 +548,11 @@ namespace FENROBEX.CommonUI.Data
                     string maxString = string.Empty;
                     string avgString = string.Empty;
 
-                    string unitSymbol = normalizeEnable ? EnumHelper.Description(UnitsEnum.percentage) : paramDataSrc.Units;
+                    string unitSymbol = normalizeEnable ? EnumHelper.Description(UnitsEnum.STD_PERCENT) : paramDataSrc.Units;
 
                     // Percent values use the percentage decimals; every other unit uses the number
                     // decimals.
-                    ushort decimalPlaces = (unitSymbol == EnumHelper.Description(UnitsEnum.percentage)) ? LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces
+                    ushort decimalPlaces = (unitSymbol == EnumHelper.Description(UnitsEnum.STD_PERCENT)) ? LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces
                                                                                                          : LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces;
 
                     SummaryData sData = paramDataSrc.Data as SummaryData;
@@ -574,10 +568,10 @@ namespace FENROBEX.CommonUI.Data
                             // The nominal is formatted with the parameter's own unit before the
                             // unit symbol is switched to percent. The legend then shows the
                             // nominal value in brackets next to the caption.
-                            string nominalString = FENROBEX.Data.Common.NumericFormatUtils.Format(sData.Nominal, units, culture, minMaxDecimalPlaces, defaultValue: false);
+                            string nominalString = FENROBEX.Data.Common.NumericFormatUtils.Format(sData.Nominal, units, culture, minMaxDecimalPlaces);
                             legendName += " (" + NOMINAL_CAPTION + ": " + nominalString + ")";
 
-                            unitSymbol = EnumHelper.Description(UnitsEnum.percentage);
+                            unitSymbol = EnumHelper.Description(UnitsEnum.STD_PERCENT);
                             decimalPlaces = LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces;
 
                             //if the calculation if for normalization - no conversion needed by the caps mode. just divide by the nominal
@@ -585,14 +579,14 @@ namespace FENROBEX.CommonUI.Data
                             float max = sData.Max / sData.Nominal * ONE_HUNDRED_PERCENTAGE;
                             float avg = sData.Avg / sData.Nominal * ONE_HUNDRED_PERCENTAGE;
 
-                            minString = FENROBEX.Data.Common.NumericFormatUtils.Format(min, unitSymbol, culture, decimalPlaces, defaultValue: true);
-                            maxString = FENROBEX.Data.Common.NumericFormatUtils.Format(max, unitSymbol, culture, decimalPlaces, defaultValue: true);
-                            avgString = FENROBEX.Data.Common.NumericFormatUtils.Format(avg, unitSymbol, culture, decimalPlaces, defaultValue: true);
+                            minString = FENROBEX.Data.Common.NumericFormatUtils.Format(min, unitSymbol, culture, decimalPlaces);
+                            maxString = FENROBEX.Data.Common.NumericFormatUtils.Format(max, unitSymbol, culture, decimalPlaces);
+                            avgString = FENROBEX.Data.Common.NumericFormatUtils.Format(avg, unitSymbol, culture, decimalPlaces);
                         }
                         else
                         {
                             //angles units
-                            if (unitSymbol == EnumHelper.Description(UnitsEnum.Rad).ToString())
+                            if (unitSymbol == EnumHelper.Description(UnitsEnum.STD_RADIANS).ToString())
                             {
                                 #region Extra Display Data
                                 AngleModeEnum angleMode = AngleModeEnum.From0To360Degrees;
@@ -652,16 +646,16 @@ namespace FENROBEX.CommonUI.Data
                                 // call can change both the unit and the value by ref.
                                 string units = unitSymbol;
                                 CommonChartUtils.NormalizeToCapIndIfNeeded(ref units, ref min , powerFactorDisplayMode);
-                                minString = FENROBEX.Data.Common.NumericFormatUtils.Format(min, units, culture, decimalPlaces, defaultValue: true);
+                                minString = FENROBEX.Data.Common.NumericFormatUtils.Format(min, units, culture, decimalPlaces);
 
 
                                 units = unitSymbol;
                                 CommonChartUtils.NormalizeToCapIndIfNeeded(ref units, ref max, powerFactorDisplayMode);
-                                maxString = FENROBEX.Data.Common.NumericFormatUtils.Format(max, units, culture, decimalPlaces, defaultValue: true);
+                                maxString = FENROBEX.Data.Common.NumericFormatUtils.Format(max, units, culture, decimalPlaces);
 
                                 units = unitSymbol;
                                 CommonChartUtils.NormalizeToCapIndIfNeeded(ref units, ref avg, powerFactorDisplayMode);
-                                avgString = FENROBEX.Data.Common.NumericFormatUtils.Format(avg, units, culture, decimalPlaces, defaultValue: true);
+                                avgString = FENROBEX.Data.Common.NumericFormatUtils.Format(avg, units, culture, decimalPlaces);
                             }
                         }
                     }

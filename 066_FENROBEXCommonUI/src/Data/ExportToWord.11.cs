@@ -10,8 +10,6 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Units;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Translator;
-using FENROBEX.CommonUI.Controls.LegendItemTemplates;
-using FENROBEX.CommonUI.Controls.Chart;
 using FENROBEX.CommonUI.Utils;
 using System.Globalization;
 using System.Threading.Tasks;
@@ -167,10 +165,10 @@ namespace FENROBEX.CommonUI.Data
 
                 // The unit decides the decimal places below: percent uses the percentage setting,
                 // and anything else uses the general number setting.
-                string units = isNominalizationAllowed ? UnitsEnum.Percent.Description() : msParameter.Units;
+                string units = isNominalizationAllowed ? UnitsEnum.STD_PERCENT.Description() : msParameter.Units;
 
                 //Load Decimals According to Units
-                ushort decimalDigits = units == UnitsEnum.Percent.Description() ? LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces : LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces;
+                ushort decimalDigits = units == UnitsEnum.STD_PERCENT.Description() ? LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces : LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces;
 
                 var data = msParameter.Data as SummaryData;
                 if (data != null)
@@ -185,7 +183,7 @@ namespace FENROBEX.CommonUI.Data
                         item1 += " (" + NOMINAL_CAPTION + ": " + formattedNominal + ")";
 
                         //Set Decimals According to Units
-                        decimalDigits = units == UnitsEnum.Percent.Description() ? LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces : LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces;
+                        decimalDigits = units == UnitsEnum.STD_PERCENT.Description() ? LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces : LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces;
 
                         // Values become percent of nominal, e.g. Min 207 V with Nominal 230 V
                         // gives 207 / 230 * 100 = 90%. A zero Nominal yields infinity or NaN in
@@ -193,15 +191,15 @@ namespace FENROBEX.CommonUI.Data
                         float minPercent = (data.Min / data.Nominal) * ONE_HUNDRED_PERCENTAGE;
                         float maxPercent = (data.Max / data.Nominal) * ONE_HUNDRED_PERCENTAGE;
                         float avgPercent = (data.Avg / data.Nominal) * ONE_HUNDRED_PERCENTAGE;
-                        string percentUnits = UnitsEnum.Percent.Description();
-                        item2 = NumericFormatUtils.Format(minPercent, percentUnits, currentCulture, decimalDigits, includeUnitSpace: true);
-                        item3 = NumericFormatUtils.Format(maxPercent, percentUnits, currentCulture, decimalDigits, includeUnitSpace: true);
-                        item4 = NumericFormatUtils.Format(avgPercent, percentUnits, currentCulture, decimalDigits, includeUnitSpace: true);
+                        string percentUnits = UnitsEnum.STD_PERCENT.Description();
+                        item2 = NumericFormatUtils.Format(minPercent, percentUnits, currentCulture, decimalDigits, addSpaceBetweenValueAndUnits: true);
+                        item3 = NumericFormatUtils.Format(maxPercent, percentUnits, currentCulture, decimalDigits, addSpaceBetweenValueAndUnits: true);
+                        item4 = NumericFormatUtils.Format(avgPercent, percentUnits, currentCulture, decimalDigits, addSpaceBetweenValueAndUnits: true);
                     }
                     else
                     {
                         //Deal With Angle Radian Values
-                        if (units == UnitsEnum.Radian.Description().ToString())
+                        if (units == UnitsEnum.STD_RADIANS.Description().ToString())
                         {
                             // The angle mode defaults to 0–360 degrees, and it stays at that value
                             // unless the provider returns a value whose name parses as an
@@ -216,9 +214,9 @@ namespace FENROBEX.CommonUI.Data
                             // Angle values are rounded with the general number precision and not
                             // with decimalDigits. The unit is appended with no space, unlike the
                             // other branches.
-                            item2 = Math.Round(data.Min.ConvertAngleInRadiansToValueAccordingAngeMode(selectedAngleMode), percision).ToString(currentCulture) + units;
-                            item3 = Math.Round(data.Max.ConvertAngleInRadiansToValueAccordingAngeMode(selectedAngleMode), percision).ToString(currentCulture) + units;
-                            item4 = Math.Round(data.Avg.ConvertAngleInRadiansToValueAccordingAngeMode(selectedAngleMode), percision).ToString(currentCulture) + units;
+                            item2 = Math.Round(CommonChartUtils.ConvertAngleInRadiansToValueAccordingAngeMode(data.Min, selectedAngleMode), percision).ToString(currentCulture) + units;
+                            item3 = Math.Round(CommonChartUtils.ConvertAngleInRadiansToValueAccordingAngeMode(data.Max, selectedAngleMode), percision).ToString(currentCulture) + units;
+                            item4 = Math.Round(CommonChartUtils.ConvertAngleInRadiansToValueAccordingAngeMode(data.Avg, selectedAngleMode), percision).ToString(currentCulture) + units;
                         }
                         else
                         {
@@ -234,15 +232,15 @@ namespace FENROBEX.CommonUI.Data
                             // normalization can rewrite both the value and the unit for each one
                             // separately.
                             CommonChartUtils.NormalizeToCapIndIfNeeded(ref convPowerFactorMinUnits, ref convPowerFactorMin, selectedPowerFactorDisplayMode);
-                            item2 = NumericFormatUtils.Format(convPowerFactorMin, convPowerFactorMinUnits, currentCulture, decimalDigits,includeUnitSpace: true);
+                            item2 = NumericFormatUtils.Format(convPowerFactorMin, convPowerFactorMinUnits, currentCulture, decimalDigits,addSpaceBetweenValueAndUnits: true);
                             double convPowerFactorMax = data.Max;
                             string convPowerFactorMaxUnits = units;
                             CommonChartUtils.NormalizeToCapIndIfNeeded(ref convPowerFactorMaxUnits, ref convPowerFactorMax, selectedPowerFactorDisplayMode);
-                            item3 = NumericFormatUtils.Format(convPowerFactorMax, convPowerFactorMaxUnits, currentCulture, decimalDigits,includeUnitSpace: true);
+                            item3 = NumericFormatUtils.Format(convPowerFactorMax, convPowerFactorMaxUnits, currentCulture, decimalDigits,addSpaceBetweenValueAndUnits: true);
                             double convPowerFactorAvg = data.Avg;
                             string convPowerFactorAvgUnits = units;
                             CommonChartUtils.NormalizeToCapIndIfNeeded(ref convPowerFactorAvgUnits, ref convPowerFactorAvg, selectedPowerFactorDisplayMode);
-                            item4 = NumericFormatUtils.Format(convPowerFactorAvg, convPowerFactorAvgUnits, currentCulture, decimalDigits, includeUnitSpace: true);
+                            item4 = NumericFormatUtils.Format(convPowerFactorAvg, convPowerFactorAvgUnits, currentCulture, decimalDigits, addSpaceBetweenValueAndUnits: true);
                         }
                     }
                 }

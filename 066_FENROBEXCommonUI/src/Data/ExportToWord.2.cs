@@ -291,7 +291,7 @@ namespace FENROBEX.CommonUI.Data
             AddTOC(stream, tocWasAdded, _tocRTL);
             RemoveLastBlankPageFromDoc(stream);
 
-            return PQZStatus.Succeeded;
+            return PQZStatus.OK;
         }
 
         private IEnumerable<OpenXmlElement> CreateWidgetElement(OpenXmlPart part, 

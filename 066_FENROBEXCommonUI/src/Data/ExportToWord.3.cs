@@ -2,13 +2,8 @@ using FENROBEX.CommonTask;
 using FENROBEX.CommonUI.Data.Investigation;
 using FENROBEX.CommonUI.Data.Investigation.Export;
 using FENROBEX.CommonUI.Data.Investigation.Export.Word;
-using FENROBEX.CommonUI.Data.View;
-using FENROBEX.CommonUI.Data.Widget;
 using FENROBEX.CommonUI.Enums;
-using FENROBEX.CommonUI.StaticServices;
 using FENROBEX.Data.Common;
-using FENROBEX.Excel.Helpers;
-using ProjectCommonUI;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -132,7 +127,7 @@ namespace FENROBEX.CommonUI.Data
             AddTOC(stream, needAddToc, _tocRTL);
 
             RemoveLastBlankPageFromDoc(stream);
-            return PQZStatus.S_OK;
+            return PQZStatus.OK;
         }
 
         /// <summary>
@@ -142,7 +137,7 @@ namespace FENROBEX.CommonUI.Data
         {
             WordTemplate wordTemplate;
             var status = ReadWordTemplate(templatePath, out wordTemplate);
-            if (status != PQZStatus.S_OK)
+            if (status != PQZStatus.OK)
             {
                 return status;
             }
@@ -158,7 +153,7 @@ namespace FENROBEX.CommonUI.Data
             // A null template also fails this check and returns E_TEMPLATE_NOT_VALID.
             if (!(wordTemplate is WordTemplate))
             {
-                return PQZStatus.E_TEMPLATE_NOT_VALID;
+                return PQZStatus.FAILED_TO_PARSE_TEMPLATE;
             }
 
             return ExportInvestigationToWord(stream, investigationLayoutProvider, wordTemplate as WordTemplate);
@@ -172,7 +167,7 @@ namespace FENROBEX.CommonUI.Data
         private PQZStatus ReadWordTemplate(string templatePath, out WordTemplate wordTemplate)
         {
             wordTemplate = null;
-            var res = PQZStatus.S_OK;
+            var res = PQZStatus.OK;
             try
             {
                 string templateString = System.IO.File.ReadAllText(templatePath);
@@ -180,7 +175,7 @@ namespace FENROBEX.CommonUI.Data
             }
             catch
             {
-                res = PQZStatus.E_TEMPLATE_NOT_VALID;
+                res = PQZStatus.FAILED_TO_PARSE_TEMPLATE;
             }
             return res;
 
@@ -280,7 +275,7 @@ namespace FENROBEX.CommonUI.Data
             AddTOC(stream, needAddToc, _tocRTL);
 
             RemoveLastBlankPageFromDoc(stream);
-            return PQZStatus.S_OK;
+            return PQZStatus.OK;
         }
 
 
@@ -376,7 +371,7 @@ namespace FENROBEX.CommonUI.Data
             AddTOC(stream, needAddToc, _tocRTL);
 
             RemoveLastBlankPageFromDoc(stream);
-            return PQZStatus.S_OK;
+            return PQZStatus.OK;
         }
 
 

@@ -3,9 +3,7 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
 using FENROBEX.CommonUI.Data.Investigation.Export;
 using FENROBEX.CommonUI.Enums;
-using FENROBEX.CommonUI.Models.Interfaces;
 using FENROBEX.Data;
-using FENROBEX.Data.View.Model;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -16,7 +14,6 @@ using DW = DocumentFormat.OpenXml.Drawing;
 using PIC = DocumentFormat.OpenXml.Drawing.Pictures;
 using A = DocumentFormat.OpenXml.Drawing;
 using System.ComponentModel;
-using IViewCommonModel;
 
 namespace FENROBEX.CommonUI.Data
 {

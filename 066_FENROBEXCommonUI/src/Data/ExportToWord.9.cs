@@ -8,10 +8,6 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
 using FENROBEX.CommonUI.Data.Investigation.Export;
 using FENROBEX.CommonUI.Enums;
-using FENROBEX.CommonUI.ExportImplementation.Drawing;
-using FENROBEX.CommonUI.ExportImplementation.Word;
-using FENROBEX.CommonUI.View.Layout;
-using FENROBEX.CommonUI.View.Shell.Solid;
 using FENROBEX.Data.Common;
 using FENROBEX.Translator;
 

@@ -229,7 +229,7 @@ namespace FENROBEX.CommonUI.Data
             AddTOC(stream, tocAttached, _tocRTL);
             RemoveLastBlankPageFromDoc(stream);
 
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
         #endregion
 

@@ -8,36 +8,12 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
 using Microsoft.Practices.Prism.Logging;
 using Microsoft.Win32;
-using FENROBEX.CommonUI.Controls.FeatureSelectorTreeView.SupportingClasses;
 using FENROBEX.CommonUI.Data.Investigation.Export;
-using FENROBEX.CommonUI.Data.Investigation.Export.Widget;
 using FENROBEX.CommonUI.Data.Investigation.Export.Word;
 using FENROBEX.CommonUI.Enums;
-using FENROBEX.CommonUI.Handlers;
-using FENROBEX.CommonUI.Helpers;
-using FENROBEX.CommonUI.FENROBEX_Settings;
-using FENROBEX.CommonUI.FENROBEX_Settings.Enums;
-using FENROBEX.CommonUI.Views.Export.Word;
-using FENROBEX.CommonUI.Views.Investigation;
-using FENROBEX.CommonUI.Views.Investigation.Chart.Extension;
-using FENROBEX.CommonUI.Views.Investigation.Export.Word.Injector;
-using FENROBEX.CommonUI.Views.Investigation.Export.Word.Injector.Widget;
-using FENROBEX.CommonUI.Views.Investigation.Export.Word.WordXML;
-using FENROBEX.CommonUI.Views.Investigation.SnapshotData;
-using FENROBEX.CommonUI.Views.Investigation.SnapshotData.ArchiveData.Table;
-using FENROBEX.CommonUI.Views.Investigation.Viewer;
-using FENROBEX.CommonUI.Views.Investigation.Viewer.Map;
-using FENROBEX.CommonUI.Views.Investigation.Viewer.PowerSupply;
-using FENROBEX.CommonUI.Views.Investigation.Viewer.Widgets;
-using FENROBEX.CommonUI.Views.Widgets;
-using FENROBEX.CommonUI.Views.Widgets.ArchiveData;
-using FENROBEX.CommonUI.Views.Widgets.KPIs;
-using FENROBEX.CommonUI.Views.Widgets.PowerSupply;
 using FENROBEX.Data.Common;
 using FENROBEX.Excel;
 using FENROBEX.PowerQuality;
-using FENROBEX.PQZ_XML;
-using FENROBEX.Translator.Translator;
 using Word = DocumentFormat.OpenXml.Wordprocessing;
 using Color = DocumentFormat.OpenXml.Wordprocessing.Color;
 using DataGrid = System.Windows.Controls.DataGrid;
@@ -113,7 +89,7 @@ namespace FENROBEX.CommonUI.Data
 
         public PQZStatus ExportFromChart(Stream stream, IChartLayoutProvider chartLayoutProvider, bool scaleUnits, string templatePath = null)
         {
-            return PQZStatus.NO_ERRORS;
+            return PQZStatus.OK;
         }
 
         public PQZStatus ExportFromView(Stream stream, IViewLayoutProvider viewLayoutProvider, bool scaleUnits,
@@ -123,7 +99,7 @@ namespace FENROBEX.CommonUI.Data
             // A template that cannot be read stops the export with its status before anything is
             // written to the stream.
             var status = ReadWordTemplate(templatePath, out wordTemplate);
-            if (status != PQZStatus.NO_ERRORS)
+            if (status != PQZStatus.OK)
                 return status;
             
             return ExportViewToWord(stream, viewLayoutProvider, wordTemplate);
@@ -137,10 +113,10 @@ namespace FENROBEX.CommonUI.Data
         public PQZStatus ExportFromWidgets(Stream stream, bool scaleUnits, List<IChartLayoutProvider> widgetsLayoutProvider, List<IWidgetBillingLayoutProvider> billingWidgetsLayoutProvider, 
             List<IWidgetTableLayoutProvider> tableLayout, List<IWidgetCommonLayoutProvider> commonLayoutProviderList, List<int> numOfWidgetsOnPage, string templatePath = null)
         {
-            PQZStatus status = PQZStatus.NO_ERRORS;
+            PQZStatus status = PQZStatus.OK;
             WordTemplate wordTemplate;
             status = this.ReadWordTemplate(templatePath, out wordTemplate);
-            if (status != PQZStatus.NO_ERRORS)
+            if (status != PQZStatus.OK)
                 return status;
 
             foreach (WordElementBase selectedElement in wordTemplate.DocumentStructure)

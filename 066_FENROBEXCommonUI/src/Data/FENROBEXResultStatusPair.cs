@@ -18,14 +18,14 @@ namespace FENROBEX.CommonUI.Data
 
         public static FENROBEXResultStatusPair<T> FailToConnectResult
         {
-            get { return new FENROBEXResultStatusPair<T>(default(T),PQZStatus.ConnectionError);} 
+            get { return new FENROBEXResultStatusPair<T>(default(T),PQZStatus.FAILED_TO_CONNECT);} 
         }
 
         public static FENROBEXResultStatusPair<T> Empty
         {
             // Empty uses the Connection status, which ValidateData treats as "no data yet" when
             // every measurement carries it.
-            get { return new FENROBEXResultStatusPair<T>(default(T), PQZStatus.Connection); }
+            get { return new FENROBEXResultStatusPair<T>(default(T), PQZStatus.FAILED_TO_CONNECT); }
         }
 
         public static FENROBEXResultStatusPair<T> GetErrorResult(PQZStatus errorStatus)

@@ -101,7 +101,7 @@ namespace FENROBEX.CommonUI.Data
             {
                 // A failed server marks all its parameters with the failure status and clears
                 // their data, so stale points are not shown.
-                if (group.Status != FENROBEX.Data.Common.PQZStatus.Sucsess)
+                if (group.Status != FENROBEX.Data.Common.PQZStatus.OK)
                 {
                     HashSet<System.Guid> serverComponents;
                     if (TryGetServerComponents(group.Key, out serverComponents))

@@ -3,7 +3,6 @@ using FENROBEX.Data.Common;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Documents;
-using FENROBEX.CommonUI.Data.Investigation.DataSource.Overview.ResultsPages.Common;
 
 namespace FENROBEX.CommonUI.Data
 {

@@ -1,4 +1,3 @@
-using FENROBEX.Data.Properties;
 using FENROBEX.Translator;
 using System;
 using System.Collections.Generic;

@@ -1,11 +1,7 @@
-using FENROBEX.CommonUI.Series;
-using FENROBEX.Data.Common.PQZ;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Statistics;
 using FENROBEX.Data.Measurements.Utils;
-using FENROBEX.PQZ_XML.Query;
-using PQZBinary;
 using System.Windows.Media;
 using FENROBEX.Data.Common.Units;
 using FENROBEX.Translator;
@@ -15,15 +11,10 @@ using System.Windows;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements.CustomParameter;
-using FENROBEX.Data.Measurements.Definitions;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Wave;
 using FENROBEX.PQZBinary;
-using FENROBEX.PQZBinary.ZMQ.Packets;
 using FENROBEX.CommonUI.Enums;
-using FENROBEX.CommonUI.Helpers;
-using FENROBEX.CommonUI.Table;
 
 namespace FENROBEX.CommonUI.Data
 {

@@ -6,7 +6,6 @@ using FENROBEX.Data.Common.Units;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.CustomParameter;
-using FENROBEX.Data.Measurements.Definitions;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements.Utils;
@@ -109,8 +108,8 @@ namespace FENROBEX.CommonUI.Data
 
             switch (ChannelType.Value)
             {
-               case ChannelTypeEnum.ChannelTypeAI:
-               case ChannelTypeEnum.ChannelTypeAO:
+               case ChannelTypeEnum.AnalogInputA:
+               case ChannelTypeEnum.AnalogOutputA:
                   return true;
                default:
                   return false;

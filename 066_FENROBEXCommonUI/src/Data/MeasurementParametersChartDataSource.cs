@@ -245,7 +245,7 @@ namespace FENROBEX.CommonUI.Data
                 {
                     if (TryGetParameterContainer(configuration.Key, out ComponentParametersContainer paramContainer2))
                     {
-                        if (configuration.Status == PQZStatus.Success)
+                        if (configuration.Status == PQZStatus.OK)
                         {
                             UpdateComponent(paramContainer2, configuration, powerFactorDisplay);
                         }
@@ -300,18 +300,18 @@ namespace FENROBEX.CommonUI.Data
                     // both fail.
                     case QuantityType.MinMax:
                         {
-                            Tuple<PQZStatus, List<Point>> points2 = GetPoints(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.Min, powerFactorDisplay);
-                            Tuple<PQZStatus, List<Point>> points3 = GetPoints(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.Max, powerFactorDisplay);
+                            Tuple<PQZStatus, List<Point>> points2 = GetPoints(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.QMIN, powerFactorDisplay);
+                            Tuple<PQZStatus, List<Point>> points3 = GetPoints(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.QMAX, powerFactorDisplay);
                             List<Point> item15 = points2.Item2;
                             List<Point> item16 = points3.Item2;
-                            parameterDataSourceListItem.Status = PQZStatus.Success;
+                            parameterDataSourceListItem.Status = PQZStatus.OK;
                             // PQZStatus.Success is compared as zero elsewhere, so "!= 0" here
                             // means the fetch failed.
-                            if (points2.Item1 == PQZStatus.Success && points3.Item1 != 0)
+                            if (points2.Item1 == PQZStatus.OK && points3.Item1 != 0)
                             {
                                 item16 = points2.Item2;
                             }
-                            if (points2.Item1 != 0 && points3.Item1 == PQZStatus.Success)
+                            if (points2.Item1 != 0 && points3.Item1 == PQZStatus.OK)
                             {
                                 item15 = points3.Item2;
                             }
@@ -321,20 +321,20 @@ namespace FENROBEX.CommonUI.Data
                             }
                             else
                             {
-                                parameterDataSourceListItem.Status = PQZStatus.Success;
+                                parameterDataSourceListItem.Status = PQZStatus.OK;
                             }
-                            serieData.AssignData(item15, item16, fill: false);
+                            serieData.AssignData(item15, item16);
                             // The nominal for a range chart is read from the Min quantity.
-                            serieData.Nominal = GetNominal(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.Min);
+                            serieData.Nominal = GetNominal(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.QMIN);
                             continue;
                         }
                     case QuantityType.Avg:
                         {
-                            Tuple<PQZStatus, List<Point>> points4 = GetPoints(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.Avg);
+                            Tuple<PQZStatus, List<Point>> points4 = GetPoints(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.QAVG);
                             parameterDataSourceListItem.Status = points4.Item1;
                             List<Point> item17 = points4.Item2;
                             serieData.AssignData(item17);
-                            serieData.Nominal = GetNominal(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.Avg);
+                            serieData.Nominal = GetNominal(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.QAVG);
                             continue;
                         }
                     // Sum breaks out of the switch and is handled after it; every other case
@@ -345,18 +345,18 @@ namespace FENROBEX.CommonUI.Data
                     // the item status becomes an error only when min, max and average all fail.
                     case QuantityType.MinMaxAvg:
                         {
-                            Tuple<PQZStatus, List<Point>> points = GetPoints(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.Min, powerFactorDisplay);
-                            Tuple<PQZStatus, List<Point>> points2 = GetPoints(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.Max, powerFactorDisplay);
-                            Tuple<PQZStatus, List<Point>> points5 = GetPoints(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.Avg, powerFactorDisplay);
+                            Tuple<PQZStatus, List<Point>> points = GetPoints(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.QMIN, powerFactorDisplay);
+                            Tuple<PQZStatus, List<Point>> points2 = GetPoints(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.QMAX, powerFactorDisplay);
+                            Tuple<PQZStatus, List<Point>> points5 = GetPoints(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.QAVG, powerFactorDisplay);
                             List<Point> item9 = points.Item2;
                             List<Point> item10 = points2.Item2;
                             List<Point> item11 = points5.Item2;
-                            parameterDataSourceListItem.Status = PQZStatus.Success;
-                            if (points.Item1 == PQZStatus.Success && points2.Item1 != 0)
+                            parameterDataSourceListItem.Status = PQZStatus.OK;
+                            if (points.Item1 == PQZStatus.OK && points2.Item1 != 0)
                             {
                                 item10 = points.Item2;
                             }
-                            if (points.Item1 != 0 && points2.Item1 == PQZStatus.Success)
+                            if (points.Item1 != 0 && points2.Item1 == PQZStatus.OK)
                             {
                                 item9 = points2.Item2;
                             }
@@ -366,19 +366,19 @@ namespace FENROBEX.CommonUI.Data
                             }
                             else
                             {
-                                parameterDataSourceListItem.Status = PQZStatus.Success;
+                                parameterDataSourceListItem.Status = PQZStatus.OK;
                             }
                             // The 2000 is passed through to AssignData unchanged.
-                            serieData.AssignData(item9, item10, fill: false, 2000, item11);
-                            serieData.Nominal = GetNominal(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.Min);
+                            serieData.AssignData(item9, item10, false, 2000, item11);
+                            serieData.Nominal = GetNominal(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.QMIN);
                             continue;
                         }
                 }
-                Tuple<PQZStatus, List<Point>> points6 = GetPoints(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.Sum);
+                Tuple<PQZStatus, List<Point>> points6 = GetPoints(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.QSUM);
                 parameterDataSourceListItem.Status = points6.Item1;
                 List<Point> item18 = points6.Item2;
                 serieData.AssignData(item18);
-                serieData.Nominal = GetNominal(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.Sum);
+                serieData.Nominal = GetNominal(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.QSUM);
             }
         }
 
@@ -397,7 +397,7 @@ namespace FENROBEX.CommonUI.Data
                 {
                     foreach (MeasurementParameterDataSource item in parameterDataSourceList)
                     {
-                        item.Status = PQZStatus.ValidationNoData;
+                        item.Status = PQZStatus.NO_DATA;
                         item.Data.Clear();
                     }
                     result = false;
@@ -415,7 +415,7 @@ namespace FENROBEX.CommonUI.Data
                 {
                     foreach (MeasurementParameterDataSource item3 in parameterDataSourceList)
                     {
-                        item3.Status = PQZStatus.ValidationNoData;
+                        item3.Status = PQZStatus.NO_DATA;
                         item3.Data.Clear();
                     }
                     result = false;
@@ -430,7 +430,7 @@ namespace FENROBEX.CommonUI.Data
                     }
                     result = false;
                 }
-                else if (measurementData.MeasurementContainer == null || (measurementData.MeasurementContainer.Count > 0 && measurementData.MeasurementContainer.GetAllMeasurementsParameterAndValues().All((MeasurementParameterAndValues x) => x.Status == PQZStatus.Connection)))
+                else if (measurementData.MeasurementContainer == null || (measurementData.MeasurementContainer.Count > 0 && measurementData.MeasurementContainer.GetAllMeasurementsParameterAndValues().All((MeasurementParameterAndValues x) => x.Status == PQZStatus.FAILED_TO_CONNECT)))
                 {
                     result = false;
                 }
@@ -461,7 +461,7 @@ namespace FENROBEX.CommonUI.Data
                 measurementParameterBase.Quantity = quantity;
                 if (measurementData.MeasurementContainer == null || !measurementData.MeasurementContainer.TryGetValue(measurementParameterBase, out MeasurementParameterAndValues value))
                 {
-                    return new Tuple<PQZStatus, List<Point>>(PQZStatus.ValidationNoData, null);
+                    return new Tuple<PQZStatus, List<Point>>(PQZStatus.NO_DATA, null);
                 }
                 if (value.Status != 0)
                 {
@@ -470,14 +470,14 @@ namespace FENROBEX.CommonUI.Data
                 List<BaseDataValue<float>> list;
                 // Byte-typed groups are widened to float so both paths produce the same point
                 // type; parameters that are not standard are treated as the DataQuality group.
-                if (MeasurementParameterFactory.GetTypeFromGroup(!(measurementParameterBase is StandardMeasurementParameter standardMeasurementParameter) ? Group.DataQuality : standardMeasurementParameter.Group) == FENROBEXType.Byte)
+                if (MeasurementParameterFactory.GetTypeFromGroup(!(measurementParameterBase is StandardMeasurementParameter standardMeasurementParameter) ? Group.DataQuality : standardMeasurementParameter.Group) == FENROBEXType.UINT1)
                 {
                     List<BaseDataValue<byte>> measurementValues = measurementData.MeasurementContainer.GetMeasurementValues<byte>(measurementParameterBase);
                     list = new List<BaseDataValue<float>>();
                     for (int i = 0; i < measurementValues.Count; i++)
                     {
                         float value2 = measurementValues[i].Value;
-                        list.Add(new BaseDataValue<float>(value2, FENROBEXType.Float, measurementValues[i].Status));
+                        list.Add(new BaseDataValue<float>(value2, FENROBEXType.REAL4, measurementValues[i].Status));
                     }
                 }
                 else
@@ -487,7 +487,7 @@ namespace FENROBEX.CommonUI.Data
                 List<PQZDateTime> dataTimeStamps = measurementData.DataTimeStamps;
                 if (list == null || list.Count == 0)
                 {
-                    return new Tuple<PQZStatus, List<Point>>(PQZStatus.MeasurementNoData, null);
+                    return new Tuple<PQZStatus, List<Point>>(PQZStatus.NO_DATA, null);
                 }
                 // Iterates over the time stamps and indexes the values with the same j, so the
                 // value list must be at least as long as the time-stamp list.
@@ -496,9 +496,9 @@ namespace FENROBEX.CommonUI.Data
                     // Null, infinite or Missing values become NaN points so the chart shows a gap
                     // at that time stamp instead of dropping it. A null value is given the Missing
                     // status.
-                    if (list[j] == null || float.IsInfinity(list[j].Value) || list[j].Status == DataValueStatus.Missing)
+                    if (list[j] == null || float.IsInfinity(list[j].Value) || list[j].Status == DataValueStatus.HOLE)
                     {
-                        Point item = new Point(float.NaN, list[j]?.Status ?? DataValueStatus.Missing)
+                        Point item = new Point(float.NaN, list[j]?.Status ?? DataValueStatus.HOLE)
                         {
                             UtcTimeStamp = dataTimeStamps[j]
                         };
@@ -516,7 +516,7 @@ namespace FENROBEX.CommonUI.Data
             }
             // Also reached when the clone or the group swap yields null, giving Success with an
             // empty point list.
-            return new Tuple<PQZStatus, List<Point>>(PQZStatus.Success, dataPoints);
+            return new Tuple<PQZStatus, List<Point>>(PQZStatus.OK, dataPoints);
         }
 
         /// <summary>

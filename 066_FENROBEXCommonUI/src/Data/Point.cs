@@ -14,7 +14,7 @@ namespace FENROBEX.CommonUI.Data
         public Nullable<PQZDateTime> UtcTimeStamp;
 
 
-        public Point(float y, DataValueStatus status = DataValueStatus.Normal, PQZDateTime? timeStamp = null)
+        public Point(float y, DataValueStatus status = DataValueStatus.OK, PQZDateTime? timeStamp = null)
         {
             Y = y;
             Status = status;

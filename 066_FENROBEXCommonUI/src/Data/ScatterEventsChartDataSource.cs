@@ -135,12 +135,12 @@ namespace FENROBEX.CommonUI.Data
             {
                 // The ITI/CBEMA and both SEMI F47 curve types plot sag, swell and SAR events, so
                 // all three classes are requested.
-                case ScatterEventChartTypeEnum.ItiCbema:
+                case ScatterEventChartTypeEnum.ITIC:
                 case ScatterEventChartTypeEnum.SemiF47CbemaViolations:
                 case ScatterEventChartTypeEnum.SemiF47CurveViolations:
                     eventClasses.Add(EventClass.SarEvent);
-                    eventClasses.Add(EventClass.SagEvent);
-                    eventClasses.Add(EventClass.SwellEvent);
+                    eventClasses.Add(EventClass.EVENT_CLASSIFICATION_DIP);
+                    eventClasses.Add(EventClass.EVENT_CLASSIFICATION_SWELL);
                     break;
                 // The IEEE 1668 and IEEE 1159 curve types take SAR events only.
                 case ScatterEventChartTypeEnum.IEEE1668:
@@ -405,16 +405,16 @@ namespace FENROBEX.CommonUI.Data
                         // The phase names A, B and C are counted. All three makes type 3, exactly
                         // two makes type 2, and one makes type 1. For example, an event on phases
                         // A and C goes to type 2.
-                        if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_A) &&
-                            currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_B) &&
-                            currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_C))
+                        if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH1) &&
+                            currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH2) &&
+                            currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH3))
                         {
                             type3Events.Add(eventDataSource);
                         }
-                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_A))
+                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH1))
                         {
-                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_B) ||
-                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_C))
+                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH2) ||
+                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH3))
                             {
                                 type2Events.Add(eventDataSource);
                             }
@@ -423,10 +423,10 @@ namespace FENROBEX.CommonUI.Data
                                 type1Events.Add(eventDataSource);
                             }
                         }
-                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_B))
+                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH2))
                         {
-                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_A) ||
-                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_C))
+                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH1) ||
+                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH3))
                             {
                                 type2Events.Add(eventDataSource);
                             }
@@ -435,10 +435,10 @@ namespace FENROBEX.CommonUI.Data
                                 type1Events.Add(eventDataSource);
                             }
                         }
-                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_C))
+                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH3))
                         {
-                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_A) ||
-                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_B))
+                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH1) ||
+                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH2))
                             {
                                 type2Events.Add(eventDataSource);
                             }
@@ -452,16 +452,16 @@ namespace FENROBEX.CommonUI.Data
                         // counting. An event that carries both phase and line names is therefore
                         // added once for each group. For example, phases A and B with line AB add
                         // the event to type 2 and again to type 1.
-                        if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_AB) &&
-                            currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_BC) &&
-                            currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_CA))
+                        if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH12) &&
+                            currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH23) &&
+                            currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH31))
                         {
                             type3Events.Add(eventDataSource);
                         }
-                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_AB))
+                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH12))
                         {
-                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_BC) ||
-                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_CA))
+                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH23) ||
+                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH31))
                             {
                                 type2Events.Add(eventDataSource);
                             }
@@ -470,10 +470,10 @@ namespace FENROBEX.CommonUI.Data
                                 type1Events.Add(eventDataSource);
                             }
                         }
-                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_BC))
+                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH23))
                         {
-                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_AB) ||
-                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_CA))
+                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH12) ||
+                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH31))
                             {
                                 type2Events.Add(eventDataSource);
                             }
@@ -482,10 +482,10 @@ namespace FENROBEX.CommonUI.Data
                                 type1Events.Add(eventDataSource);
                             }
                         }
-                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_CA))
+                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH31))
                         {
-                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_AB) ||
-                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_BC))
+                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH12) ||
+                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH23))
                             {
                                 type2Events.Add(eventDataSource);
                             }
@@ -552,16 +552,16 @@ namespace FENROBEX.CommonUI.Data
                     {
                         // This follows the same rule as the list-based filter: three of A, B and C
                         // make type 3, two make type 2, and one makes type 1.
-                        if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_A) &&
-                            currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_B) &&
-                            currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_C))
+                        if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH1) &&
+                            currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH2) &&
+                            currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH3))
                         {
                             type3Events.AddEvent(eventDataSource);
                         }
-                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_A))
+                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH1))
                         {
-                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_B) ||
-                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_C))
+                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH2) ||
+                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH3))
                             {
                                 type2Events.AddEvent(eventDataSource);
                             }
@@ -570,10 +570,10 @@ namespace FENROBEX.CommonUI.Data
                                 type1Events.AddEvent(eventDataSource);
                             }
                         }
-                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_B))
+                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH2))
                         {
-                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_A) ||
-                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_C))
+                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH1) ||
+                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH3))
                             {
                                 type2Events.AddEvent(eventDataSource);
                             }
@@ -582,10 +582,10 @@ namespace FENROBEX.CommonUI.Data
                                 type1Events.AddEvent(eventDataSource);
                             }
                         }
-                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_C))
+                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH3))
                         {
-                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_A) ||
-                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PHASE_B))
+                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH1) ||
+                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH2))
                             {
                                 type2Events.AddEvent(eventDataSource);
                             }
@@ -597,16 +597,16 @@ namespace FENROBEX.CommonUI.Data
 
                         // Line names are counted on their own, so an event with both kinds of
                         // names can land in two containers.
-                        if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_AB) &&
-                            currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_BC) &&
-                            currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_CA))
+                        if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH12) &&
+                            currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH23) &&
+                            currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH31))
                         {
                             type3Events.AddEvent(eventDataSource);
                         }
-                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_AB))
+                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH12))
                         {
-                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_BC) ||
-                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_CA))
+                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH23) ||
+                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH31))
                             {
                                 type2Events.AddEvent(eventDataSource);
                             }
@@ -615,10 +615,10 @@ namespace FENROBEX.CommonUI.Data
                                 type1Events.AddEvent(eventDataSource);
                             }
                         }
-                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_BC))
+                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH23))
                         {
-                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_AB) ||
-                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_CA))
+                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH12) ||
+                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH31))
                             {
                                 type2Events.AddEvent(eventDataSource);
                             }
@@ -627,10 +627,10 @@ namespace FENROBEX.CommonUI.Data
                                 type1Events.AddEvent(eventDataSource);
                             }
                         }
-                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_CA))
+                        else if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH31))
                         {
-                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_AB) ||
-                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.LINE_BC))
+                            if (currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH12) ||
+                                currentEvent.VoltagePhases.NamePhases.Contains(EventsPhasesEnum.PH23))
                             {
                                 type2Events.AddEvent(eventDataSource);
                             }

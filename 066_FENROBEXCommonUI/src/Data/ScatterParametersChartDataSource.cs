@@ -153,7 +153,7 @@ namespace FENROBEX.CommonUI.Data
             // A 1200 ms resolution is replaced by 3 s for scatter data. Every other interval is
             // cloned, so no pair shares the caller's instance.
             var resolutionForNewData = resolution.SyncIntervalEnum == FENROBEX.Data.Measurements.Enums.IntervalSynchronized.C1200ms ? 
-                new SyncInterval(FENROBEX.Data.Measurements.Enums.IntervalSynchronized.C3S) : (SyncInterval)resolution.Clone();
+                new SyncInterval(FENROBEX.Data.Measurements.Enums.IntervalSynchronized.IS3SEC) : (SyncInterval)resolution.Clone();
 
             foreach (var item in this._xyDataSourceList)
             {
@@ -170,7 +170,7 @@ namespace FENROBEX.CommonUI.Data
             {
                 // A failing server marks every pair with its status, not just the pairs on that
                 // server. The individual sides are marked only when their URL matches.
-                if (dataAepServer.Status != PQZStatus.Ok)
+                if (dataAepServer.Status != PQZStatus.OK)
                 {
                     foreach (var item in this.XYDataSourceList)
                     {

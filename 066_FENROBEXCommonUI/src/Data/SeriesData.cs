@@ -82,7 +82,7 @@ namespace FENROBEX.CommonUI.Data
         public bool HasFlagedData()
         {
             // Only points marked DataValueFlaged count; other non-Normal statuses do not.
-            var points = Points.FindAll(p => p.Status == FENROBEX.Data.Common.Values.DataValueStatus.DataValueFlaged);
+            var points = Points.FindAll(p => p.Status == FENROBEX.Data.Common.Values.DataValueStatus.Flagged);
             return points != null && points.Count > 0;
         }
 

@@ -1,6 +1,5 @@
 using System;
 using FENROBEX.CommonUI.Enums;
-using FENROBEX.CommonUI.Series;
 
 namespace FENROBEX.CommonUI.Data
 {

@@ -47,7 +47,7 @@ namespace FENROBEX.CommonUI.Data
                 }
                 else
                 {
-                    return new Tuple<PQZStatus, List<Point>>(PQZStatus.NoDataExists, points);
+                    return new Tuple<PQZStatus, List<Point>>(PQZStatus.NO_DATA, points);
                 }
             }
 
@@ -72,7 +72,7 @@ namespace FENROBEX.CommonUI.Data
                     continue;
                 }
 
-                if (pv.Status != PQZStatus.Sucsess)
+                if (pv.Status != PQZStatus.OK)
                 {
                     points.Add(new Point(float.NaN));
                     continue;
@@ -86,7 +86,7 @@ namespace FENROBEX.CommonUI.Data
                 }
                 else if ((vec[0] == null)
                     || Double.IsInfinity(vec[0].Value)
-                    || (vec[0].Status == DataValueStatus.Invalid))
+                    || (vec[0].Status == DataValueStatus.Bad))
                 {
                     points.Add(new Point(float.NaN));
                 }
@@ -96,7 +96,7 @@ namespace FENROBEX.CommonUI.Data
                 }
             }
 
-            return new Tuple<PQZStatus, List<Point>>(PQZStatus.Sucsess, points);
+            return new Tuple<PQZStatus, List<Point>>(PQZStatus.OK, points);
 
         }
     }

@@ -98,7 +98,7 @@ namespace FENROBEX.CommonUI.Data
                 {
                     // The same 1200 ms to 3 s swap as in SetResolution. Without it the lookup
                     // below would not match a result requested at 3 s.
-                    param.SyncInterval = new SyncInterval(FENROBEX.Data.Measurements.Enums.IntervalSynchronized.C3S);
+                    param.SyncInterval = new SyncInterval(FENROBEX.Data.Measurements.Enums.IntervalSynchronized.IS3SEC);
                 }
 
                 // Find relies on the parameter's == operator. A result of a non-regular statistic
@@ -130,7 +130,7 @@ namespace FENROBEX.CommonUI.Data
                 {
                     // When a result exists, its status is kept even though it cannot be shown.
                     // Only a missing result reports NoMeasuredDataAvailable.
-                    parameterDataSource.Status = statisticsValue?.Status ?? PQZStatus.NoMeasuredDataAvailable;
+                    parameterDataSource.Status = statisticsValue?.Status ?? PQZStatus.NO_DATA;
                     if (data != null)
                     {
                         data.Clear();
@@ -158,7 +158,7 @@ namespace FENROBEX.CommonUI.Data
             {
                 foreach (var parameterDataSource in paramSourceList)
                 {
-                    parameterDataSource.Status = PQZStatus.NoMeasuredDataAvailable;
+                    parameterDataSource.Status = PQZStatus.NO_DATA;
                     // Assumes Data is non-null on every source in the container.
                     parameterDataSource.Data.Clear();
                 }
@@ -167,7 +167,7 @@ namespace FENROBEX.CommonUI.Data
                 return false;
             }
 
-            if (compData.Status != PQZStatus.Ok)
+            if (compData.Status != PQZStatus.OK)
             {
                 foreach (var parameterDataSource in paramSourceList)
                 {
@@ -182,7 +182,7 @@ namespace FENROBEX.CommonUI.Data
             {
                 foreach (var parameterDataSource in paramSourceList)
                 {
-                    parameterDataSource.Status = PQZStatus.NoMeasuredDataAvailable;
+                    parameterDataSource.Status = PQZStatus.NO_DATA;
                     parameterDataSource.Data.Clear();
                 }
 

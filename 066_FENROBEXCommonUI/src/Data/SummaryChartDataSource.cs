@@ -43,7 +43,7 @@ namespace FENROBEX.CommonUI.Data
 
                 if(measurementData.MeasurementContainer == null)
                 {
-                    seriesItem.Status = PQZStatus.NoDataExists;
+                    seriesItem.Status = PQZStatus.NO_DATA;
                     continue;
                 }
 
@@ -59,15 +59,15 @@ namespace FENROBEX.CommonUI.Data
 
                 // Status is overwritten by each call, so the series ends with the Avg lookup's
                 // status.
-                GetPoint(measurementData, param, QuantityEnum.Min, out value, out status);
+                GetPoint(measurementData, param, QuantityEnum.QMIN, out value, out status);
                 summaryData.Min = value;
                 seriesItem.Status = status;
 
-                GetPoint(measurementData, param, QuantityEnum.Max, out value, out status);
+                GetPoint(measurementData, param, QuantityEnum.QMAX, out value, out status);
                 summaryData.Max = value;
                 seriesItem.Status = status;
 
-                GetPoint(measurementData, param, QuantityEnum.Avg, out value, out status);
+                GetPoint(measurementData, param, QuantityEnum.QAVG, out value, out status);
                 summaryData.Avg = value;
                 seriesItem.Status = status;
 
@@ -95,18 +95,18 @@ namespace FENROBEX.CommonUI.Data
         {
             param.Quantity = quantity;
             value = Single.NaN;
-            status = PQZStatus.Sucsess;
+            status = PQZStatus.OK;
             
             // Non-standard parameters are read as float values.
             FENROBEXType type = FENROBEXType.BinaryU;
             MeasurementParameterAndValues pv;
             if (!measurementData.MeasurementContainer.TryGetValue(param, out pv))
             {
-                status = PQZStatus.NoDataExists;
+                status = PQZStatus.NO_DATA;
                 return;
             }
 
-            if (pv.Status != PQZStatus.Sucsess)
+            if (pv.Status != PQZStatus.OK)
             {
                 status = pv.Status;
                 return;
@@ -130,7 +130,7 @@ namespace FENROBEX.CommonUI.Data
                 BaseDataValue<float> minvalue = vec.First();
                 if (minvalue == null
                     || Double.IsInfinity(minvalue.Value)
-                    || (minvalue.Status == DataValueStatus.Invalid))
+                    || (minvalue.Status == DataValueStatus.Bad))
                 {
                     return;
                 }
@@ -146,7 +146,7 @@ namespace FENROBEX.CommonUI.Data
                 }
                 BaseDataValue<byte> minvalue = vec.First();
                 if (minvalue == null
-                    || (minvalue.Status == DataValueStatus.Invalid))
+                    || (minvalue.Status == DataValueStatus.Bad))
                 {
                     return;
                 }

@@ -43,7 +43,7 @@ namespace FENROBEX.CommonUI.Data
         /// passed.
         /// </summary>
         public ComponentEventsContainer(String serverURL,Guid compID, EventVisualFilter eventFilter = null,
-            IEnumerable<EventDataSource> events = null,UInt32 numOfEventsFiltered = 0,PQZStatus status = PQZStatus.NoData)
+            IEnumerable<EventDataSource> events = null,UInt32 numOfEventsFiltered = 0,PQZStatus status = PQZStatus.NO_DATA)
         {
             ServerURL = serverURL;
             ComponentID = compID;

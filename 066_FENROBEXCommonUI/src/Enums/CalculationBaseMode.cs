@@ -10,6 +10,7 @@ namespace FENROBEX.CommonUI.Enums
         [LocalizedDescription("Investigation_CalculationBaseMode_Auto", "Auto")]
         Auto,
         [LocalizedDescription("Investigation_CalculationBaseMode_Manual", "Manual")]
-        Manual
+        Manual,
+        UndefinedBase
     }
 }

@@ -10,6 +10,7 @@ namespace FENROBEX.CommonUI.Enums
         [LocalizedDescription("Investigation_ChartDisplayMode_Normalized", "Normalized")]
         Normalized,
         [LocalizedDescription("Investigation_ChartDisplayMode_Regular", "Regular")]
-        Regular
+        Regular,
+        Parameter
     }
 }

@@ -63,6 +63,8 @@ namespace FENROBEX.CommonUI.Enums
         [LocalizedDescription("Investigation_ChartDisplayType_EnergyTable", "EnergyTable")]
         EnergyTable,
         [LocalizedDescription("Investigation_ChartDisplayType_IEEE1366", "IEEE 1366")]
-        IEEE1366
+        IEEE1366,
+        SagSwellComtrade,
+        TransientComtrade
     }
 }

@@ -85,7 +85,8 @@ namespace FENROBEX.CommonUI.Enums
         MarginFromBottom,
         HorizontalRelativePosition,
         ImageSizeType,
-        EventTypeToFilterBy
+        EventTypeToFilterBy,
+        DataSourseType
     }
 
     /// <summary>
@@ -126,7 +127,10 @@ namespace FENROBEX.CommonUI.Enums
         WidgetLayout = 29,
         Mode = 30,
         WidgetSettings = 31,
-        Wrapping = 32
+        Wrapping = 32,
+        DocumentContent,
+        ReportList,
+        SectionContainer
     }
 
     /// <summary>

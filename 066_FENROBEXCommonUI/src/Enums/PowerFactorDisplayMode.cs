@@ -18,6 +18,7 @@ namespace FENROBEX.CommonUI.Enums
         /// </summary>
         [LocalizedDescriptionAttribute("Investigation_PowerFactorDisplayMode_Source", "Source")]
         Source = 1,
+        MeasuredOnLineFENROBEX
     }
 
     /// <summary>

@@ -78,6 +78,9 @@ namespace FENROBEX.CommonUI.Enums
         /// </summary>
         [LocalizedDescriptionAttribute("Investigation_ScatterEventChartType_CUSTOM", "Custom")]
         CUSTOM,
+        IEEE1159,
+        SemiF47CbemaViolations,
+        SemiF47CurveViolations
     }
 
     /// <summary>

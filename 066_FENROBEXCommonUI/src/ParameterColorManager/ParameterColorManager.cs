@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Text;
 using System.Xml;
@@ -9,7 +10,6 @@ using FENROBEX.CommonUI.Utils;
 using Enum = System.Enum;
 
 using System.Windows.Media;
-using FENROBEX.CommonSingle.Enums;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
@@ -401,7 +401,7 @@ namespace FENROBEX.CommonUI.ParameterColorManager
             {
                 using (XmlReader reader = XmlReader.Create(new StringReader(newStream.ReadToEnd())))
                 {
-                    List<GroupObject> groupType = ParameterColorXmlUtils.ParseCustomParameterColors(reader);
+                    List<GroupObject> groupType = ParameterColorXmlUtils.ParseCustomParameterColors(reader).ToList();
                     foreach (var group in groupType)
                     {
                         _colorByParamMap.SetGroup(group);

@@ -74,14 +74,14 @@ namespace FENROBEX.CommonUI.ParameterColorManager
         {
             switch (key)
             {
-                case FENROBEX.Data.Measurements.Enums.QuantityEnum.Max:
-                case FENROBEX.Data.Measurements.Enums.QuantityEnum.Min:
+                case FENROBEX.Data.Measurements.Enums.QuantityEnum.QMAX:
+                case FENROBEX.Data.Measurements.Enums.QuantityEnum.QMIN:
                     return QuantityType.MinMax;
-                case FENROBEX.Data.Measurements.Enums.QuantityEnum.Avg:
+                case FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG:
                     return QuantityType.Avg;
-                case FENROBEX.Data.Measurements.Enums.QuantityEnum.Sample:
+                case FENROBEX.Data.Measurements.Enums.QuantityEnum.QSAMPLE:
                     return QuantityType.Sample;
-                case FENROBEX.Data.Measurements.Enums.QuantityEnum.Sum:
+                case FENROBEX.Data.Measurements.Enums.QuantityEnum.QSUM:
                     return QuantityType.Sum;
                 default:
                     return QuantityType.Sample;
@@ -149,17 +149,17 @@ namespace FENROBEX.CommonUI.ParameterColorManager
             switch (item3)
             {
                     case QuantityType.MinMax:
-                        return FENROBEX.Data.Measurements.Enums.QuantityEnum.Min;
+                        return FENROBEX.Data.Measurements.Enums.QuantityEnum.QMIN;
                     case QuantityType.Avg:
-                        return FENROBEX.Data.Measurements.Enums.QuantityEnum.Avg;
+                        return FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG;
                     case QuantityType.Sample:
-                        return FENROBEX.Data.Measurements.Enums.QuantityEnum.Sample;
+                        return FENROBEX.Data.Measurements.Enums.QuantityEnum.QSAMPLE;
                     case QuantityType.Max:
-                        return FENROBEX.Data.Measurements.Enums.QuantityEnum.Max;
+                        return FENROBEX.Data.Measurements.Enums.QuantityEnum.QMAX;
                     case QuantityType.Sum:
-                        return FENROBEX.Data.Measurements.Enums.QuantityEnum.Sum;
+                        return FENROBEX.Data.Measurements.Enums.QuantityEnum.QSUM;
                     default:
-                        return FENROBEX.Data.Measurements.Enums.QuantityEnum.Min;
+                        return FENROBEX.Data.Measurements.Enums.QuantityEnum.QMIN;
             }
         }
     }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.Contracts;
 using FENROBEX.Data.Measurements.Enums;
 
 namespace FENROBEX.CommonUI.ParameterColorManager

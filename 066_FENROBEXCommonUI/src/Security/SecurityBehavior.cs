@@ -17,7 +17,7 @@ namespace FENROBEX.CommonUI.Security
     /// </summary>
     public class SecurityBehavior : Behavior<FrameworkElement>, IWeakEventListener
     {
-        public static readonly DependencyProperty SecurityStateProperty = DependencyProperty.Register("SecurityState", typeof(SecurityState), typeof(SecurityBehavior), new PropertyMetadata(SecurityState.Unknow));
+        public static readonly DependencyProperty SecurityStateProperty = DependencyProperty.Register("SecurityState", typeof(SecurityState), typeof(SecurityBehavior), new PropertyMetadata(SecurityState.Uknown));
         public static readonly DependencyProperty ServerModeProperty = DependencyProperty.Register("ServerMode", typeof(SecurityServerMode), typeof(SecurityBehavior), new PropertyMetadata(SecurityServerMode.MultiServer, ServerModeChangedCallback));
         public static readonly DependencyProperty SecurityActionProperty = DependencyProperty.Register("SecurityAction", typeof(SecurityActions), typeof(SecurityBehavior), new PropertyMetadata(SecurityActions.None, SecurityActionChangedCallback));
         public static readonly DependencyProperty ServerIDProperty = DependencyProperty.Register("ServerID", typeof(Guid), typeof(SecurityBehavior), new PropertyMetadata(Guid.Empty, ServerIDChangedCallback));
@@ -174,7 +174,7 @@ namespace FENROBEX.CommonUI.Security
         void Validate()
         {
             // Stays Unknow if the provider call throws.
-            SecurityState state = SecurityState.Unknow;
+            SecurityState state = SecurityState.Uknown;
             try
             {
                 bool allowed = false;
@@ -194,7 +194,7 @@ namespace FENROBEX.CommonUI.Security
                 }
 
                 // Only Normal counts as allowed; every other state disables or hides the element.
-                allowed = state == SecurityState.Normal;
+                allowed = state == SecurityState.Valid;
 
                 switch (_securityBehaviorType)
                 {

@@ -20,6 +20,7 @@ namespace FENROBEX.CommonUI.Template
         [LocalizedDescription("Common_TemplateType_Report", "Report")]
         Report,
         [LocalizedDescription("Common_TemplateType_Investigation", "Investigation")]
-        Investigation
+        Investigation,
+        LibraryTemplate
     }
 }

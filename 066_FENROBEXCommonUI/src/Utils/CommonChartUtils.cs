@@ -1,8 +1,6 @@
 using DevExpress.Xpf.Charts;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Enums;
-using FENROBEX.CommonUI.UserControls.Charts.Grid;
-using FENROBEX.CommonUI.ViewModels.Charts;
 using FENROBEX.Data.Common.Attributes;
 using FENROBEX.Data.Common.Units;
 using FENROBEX.Data.Configurations.ElectricalMapping;
@@ -115,12 +113,12 @@ namespace FENROBEX.CommonUI.Utils
         {
             // Comparison is exact and case-sensitive against the enum member names. A null unit
             // code returns false.
-            if (unitCode == UnitsEnum.V.ToString()
-                || unitCode == UnitsEnum.A.ToString()
-                || unitCode == UnitsEnum.W.ToString()
-                || unitCode == UnitsEnum.VA.ToString()
-                || unitCode == UnitsEnum.VAr.ToString()
-                || unitCode == UnitsEnum.RadPerSec.ToString())
+            if (unitCode == UnitsEnum.STD_VOLT.ToString()
+                || unitCode == UnitsEnum.STD_AMP.ToString()
+                || unitCode == UnitsEnum.STD_WATTS.ToString()
+                || unitCode == UnitsEnum.STD_VA.ToString()
+                || unitCode == UnitsEnum.STD_VARS.ToString()
+                || unitCode == UnitsEnum.STD_RADPERSEC.ToString())
             {
                 return true;
             }
@@ -178,7 +176,7 @@ namespace FENROBEX.CommonUI.Utils
         {
             if (displayMode == ChartDisplayMode.Parameter && IsChartNorminalizationAllowed(chartType))
             {
-                if (IsUnitNorminalizationAllowed(unitsCode) || unitsCode == UnitsEnum.Percentage.ToString())
+                if (IsUnitNorminalizationAllowed(unitsCode) || unitsCode == UnitsEnum.STD_PERCENT.ToString())
                 {
                     return true;
                 }
@@ -441,7 +439,7 @@ namespace FENROBEX.CommonUI.Utils
         public static void NormalizeToCapIndIfNeeded(ref string units, ref double value, PowerFactorDisplayModeEnum powerFactorDisplayMode)
         {
             var isRawData = false;
-            if (units == UnitsEnum.PF.Description().ToString())
+            if (units == UnitsEnum.STD_CAP_IND.Description().ToString())
             {
                 NormalizeToCapInd(ref units, ref value, powerFactorDisplayMode, isRawData);
             }
@@ -698,11 +696,11 @@ namespace FENROBEX.CommonUI.Utils
             // Any radian mode, or any unknown mode, returns the radian unit description.
             if (angleMode == AngleModeEnum.From0To360Degrees || angleMode == AngleModeEnum.FromMinus180ToPlus180Degrees)
             {
-                desciption = UnitsEnum.Degree.Description();
+                desciption = UnitsEnum.STD_DEGREES.Description();
             }
             else
             {
-                desciption = UnitsEnum.Radian.Description();
+                desciption = UnitsEnum.STD_RADIANS.Description();
             }
 
             return desciption;

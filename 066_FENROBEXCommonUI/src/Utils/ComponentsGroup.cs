@@ -1,6 +1,5 @@
 using FENROBEX.CommonUI.Converters;
 using FENROBEX.CommonUI.Data;
-using FENROBEX.Data.Configurations.Reported.Components;
 using FENROBEX.Translator;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Microsoft.Practices.Prism.Logging;
-using FENROBEX.AddOn.TaskUI.Component;
 using FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage.ComponentsGroup;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Configurations;
@@ -199,7 +198,7 @@ namespace FENROBEX.CommonUI.Utils
 
                     // write the Tags Order
                     string tagsOrderXMLString = WriteSelectedTagsOrderToXML(tagsOrder);
-                    xmlWriter.WriteElementString(PQZXMLAttributes.TagsOrderInXML.ToString(), tagsOrderXMLString);
+                    xmlWriter.WriteElementString(PQZXMLAttributes.TagsOrder.ToString(), tagsOrderXMLString);
                     xmlWriter.WriteWhitespace("\n  ");
 
                     string selectedTagsXMLString = WriteSelectedTagsAndValuesToXML(selectedTags);
@@ -324,9 +323,9 @@ namespace FENROBEX.CommonUI.Utils
 
             // These three flags are always written, even when the optional fields above were
             // skipped.
-            writer.WriteElementString(PQZXMLAttributes.IsValuesExtendableInXML.ToString(), CurrParameter.Details.IsValuesExtendable.ToString());
+            writer.WriteElementString(PQZXMLAttributes.IsValuesExtendable.ToString(), CurrParameter.Details.IsValuesExtendable.ToString());
             writer.WriteElementString(PQZXMLAttributes.IsDeviceParameterInXML.ToString(), CurrParameter.Details.IsDeviceParameter.ToString());
-            writer.WriteElementString(PQZXMLAttributes.IsAdminCanEditInXML.ToString(), CurrParameter.Details.IsAdminCanEdit.ToString());
+            writer.WriteElementString(PQZXMLAttributes.IsAdminCanEdit.ToString(), CurrParameter.Details.IsAdminCanEdit.ToString());
 
             if (!string.IsNullOrEmpty(CurrParameter.Details.Group))
             {
@@ -421,9 +420,9 @@ namespace FENROBEX.CommonUI.Utils
                 writer.WriteElementString(PQZXMLAttributes.Values.ToString(), strValues);
             }
 
-            writer.WriteElementString(PQZXMLAttributes.IsValuesExtendableInXML.ToString(), tagItem.TagParamAndValue.ConfigurationParameter.Details.IsValuesExtendable.ToString());
+            writer.WriteElementString(PQZXMLAttributes.IsValuesExtendable.ToString(), tagItem.TagParamAndValue.ConfigurationParameter.Details.IsValuesExtendable.ToString());
             writer.WriteElementString(PQZXMLAttributes.IsDeviceParameterInXML.ToString(), tagItem.TagParamAndValue.ConfigurationParameter.Details.IsDeviceParameter.ToString());
-            writer.WriteElementString(PQZXMLAttributes.IsAdminCanEditInXML.ToString(), tagItem.TagParamAndValue.ConfigurationParameter.Details.IsAdminCanEdit.ToString());
+            writer.WriteElementString(PQZXMLAttributes.IsAdminCanEdit.ToString(), tagItem.TagParamAndValue.ConfigurationParameter.Details.IsAdminCanEdit.ToString());
 
             writer.WriteEndElement();
 

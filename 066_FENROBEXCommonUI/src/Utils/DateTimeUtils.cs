@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
-using FENROBEX.AddOn.CommonUI.DigitalOutput.Design;
-using FENROBEX.CommonUI.Model;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
-using FENROBEX.GraphicalObjects;
 using FENROBEX.Translator;
 using TelroLor;
 
@@ -734,22 +731,22 @@ namespace FENROBEX.CommonUI.Utils
                     timespanFactor = 1000;
                     break;
                 case TimeResolutionType.TenMicrosecond:
-                    timespanFactor = PQZTimeSpan.NanosecondsInMicrosecond;
+                    timespanFactor = PQZTimeSpan.PQZTicksPerMicrosecond;
                     break;
                 case TimeResolutionType.HundredMicrosecond:
-                    timespanFactor = PQZTimeSpan.NanosecondsInMicrosecond;
+                    timespanFactor = PQZTimeSpan.PQZTicksPerMicrosecond;
                     break;
                 case TimeResolutionType.Microsecond:
-                    timespanFactor = PQZTimeSpan.NanosecondsInMicrosecond;
+                    timespanFactor = PQZTimeSpan.PQZTicksPerMicrosecond;
                     break;
                 case TimeResolutionType.Millisecond:
-                    timespanFactor = PQZTimeSpan.NanosecondsInMillisecond;
+                    timespanFactor = PQZTimeSpan.PQZTicksPerMillisecond;
                     break;
                 case TimeResolutionType.TenMillisecond:
-                    timespanFactor = PQZTimeSpan.NanosecondsInMillisecond;
+                    timespanFactor = PQZTimeSpan.PQZTicksPerMillisecond;
                     break;
                 case TimeResolutionType.HundredMillisecond:
-                    timespanFactor = PQZTimeSpan.NanosecondsInMillisecond;
+                    timespanFactor = PQZTimeSpan.PQZTicksPerMillisecond;
                     break;
                 default:
                     timespanFactor = 0;
@@ -1329,7 +1326,7 @@ namespace FENROBEX.CommonUI.Utils
                     }
                     break;
                 case TimeResolutionType.Month:
-                    if (dateOrder == DateOrderEnum.YearMonth)
+                    if (dateOrder == DateOrderEnum.YearFirst)
                         format = "yyyy" + dataSeparator + "M";
                     else
                         format = "M" + dataSeparator + "yyyy";
@@ -1366,7 +1363,7 @@ namespace FENROBEX.CommonUI.Utils
         {
             string datePartFormat = string.Empty;
 
-            if (dateOrder == DateOrderEnum.YearMonth)
+            if (dateOrder == DateOrderEnum.YearFirst)
             {
                 if (isYearPartExists)
                 {
@@ -1377,7 +1374,7 @@ namespace FENROBEX.CommonUI.Utils
             }
             else
             {
-                datePartFormat = dateOrder == DateOrderEnum.MonthDay ? "MM" + dateSeparator + "dd" : "dd" + dateSeparator + "MM";
+                datePartFormat = dateOrder == DateOrderEnum.MonthFirst ? "MM" + dateSeparator + "dd" : "dd" + dateSeparator + "MM";
 
                 if (isYearPartExists)
                 {
@@ -1392,7 +1389,7 @@ namespace FENROBEX.CommonUI.Utils
         {
             string hhmmFormat = string.Empty;
 
-            if (timePartFormat == TimeFormatEnum.TwelveHours)
+            if (timePartFormat == TimeFormatEnum.AM_PM)
             {
                 //appends hours and minutes
                 hhmmFormat = "hh:mm";
@@ -1408,7 +1405,7 @@ namespace FENROBEX.CommonUI.Utils
         private static string GetSuffix(TimeFormatEnum timePartFormat, PQZDateTime input, string suffix)
         {
             string suffixWithAmPmDesignator = string.Empty;
-            if (timePartFormat == TimeFormatEnum.TwelveHours)
+            if (timePartFormat == TimeFormatEnum.AM_PM)
             {
                 // The AM/PM designator comes from the current culture. In a culture without
                 // designators, "tt" gives an empty string.

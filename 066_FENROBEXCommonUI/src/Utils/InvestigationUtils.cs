@@ -6,17 +6,12 @@ using FENROBEX.Data.Configurations.ElectricalMapping;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Filters;
-using FENROBEX.Data.Events.Parameters.SagSwell;
-using FENROBEX.Data.Events.Parameters.Transient;
 using FENROBEX.Data.Events.Utility;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.RecordsContainer.Records.MetaData;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.Utils;
-using FENROBEX.CommonUI.Exceptions;
 using FENROBEX.Data.Measurements.Statistics;
-using FENROBEX.CommonUI.Data.Validations;
 using FENROBEX.Translator;
 using System;
 using System.Collections.Generic;
@@ -25,18 +20,9 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.RecordsContainer;
 using TelroLor;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.RecordsContainer.Records.SetTime;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Enums;
-using FENROBEX.CommonTask.Events.DataRecords;
-using FENROBEX.CommonUI.Handlers;
-using FENROBEX.CommonTask.Multimedia;
-using FENROBEX.Data.RecordsContainer.Records.Upload;
 using System.ComponentModel;
 using FENROBEX.CommonUI.Enums;
-using FENROBEX.CommonTask.Export;
-using FENROBEX.CommonTask.Export.Data;
-using FENROBEX.Data.RecordsContainer.Records.Multimedia;
 
 namespace FENROBEX.CommonUI.Utils
 {
@@ -97,7 +83,7 @@ namespace FENROBEX.CommonUI.Utils
                 if (!lastSystemElectricalMap.TryGetTopologyByFeeder(feeder, out feederType))
                     continue;
 
-                TemplateTopologyEnum templateFeederType = feederType.ConvertToTemplateTopologyEnum();
+                TemplateTopologyEnum templateFeederType = TemplateTopologyUtility.ConvertToTemplateTopologyEnum(feederType);
                 TemplateTopologyContainer templateTopologyContainer = eventTemplate.GetCharts(templateFeederType);
 
                 // A topology the template defines no charts for is skipped, not filled from the
@@ -255,13 +241,13 @@ namespace FENROBEX.CommonUI.Utils
                     case ScatterEventChartTypeEnum.AS61000_11:
                     case ScatterEventChartTypeEnum.AS61000_22:
                     case ScatterEventChartTypeEnum.AS61000_66:
-                        filter.AddSingleValue(EventClass.SagEvent);
-                        filter.AddSingleValue(EventClass.SwellEvent);
-                        filter.AddSingleValue(EventClass.InterruptionEvent);
+                        filter.AddSingleValue(EventClass.EVENT_CLASSIFICATION_DIP);
+                        filter.AddSingleValue(EventClass.EVENT_CLASSIFICATION_SWELL);
+                        filter.AddSingleValue(EventClass.EVENT_CLASSIFICATION_INTERRUPTION);
                         break;
                     case ScatterEventChartTypeEnum.IEEE1668:
                     case ScatterEventChartTypeEnum.SEMI_F47_0706:
-                        filter.AddSingleValue(EventClass.SagEvent);
+                        filter.AddSingleValue(EventClass.EVENT_CLASSIFICATION_DIP);
                         break;
 
                     case ScatterEventChartTypeEnum.CUSTOM:
@@ -440,7 +426,7 @@ namespace FENROBEX.CommonUI.Utils
                     // Each record gets its own copy of the parameter list, so records never share
                     // one list instance.
                     dataRecord = new GetBaseDataRecord(new Guid?(compID), startTimePQZTicks, endTimePQZTicks, new List<MeasurementParameterBase>(xParameters),
-                        CalculationTypeEnum.Default, whishedNumOfPoints, timeZoneUTCOffset, null, false, timeZoneID, false, false,
+                        CalculationTypeEnum.AUTOMATIC, whishedNumOfPoints, timeZoneUTCOffset, null, false, timeZoneID, false, false,
                         flaggingApproach);
                     ((FENROBEXRecordsContainer)request).AddRecord(dataRecord);
                 }
@@ -467,7 +453,7 @@ namespace FENROBEX.CommonUI.Utils
                 foreach (var compID in serverToComponentsForYDS[serverURL])
                 {
                     dataRecord = new GetBaseDataRecord(new Guid?(compID), startTimePQZTicks, endTimePQZTicks, new List<MeasurementParameterBase>(yParameters),
-                        CalculationTypeEnum.Default, whishedNumOfPoints, timeZoneUTCOffset, null, false, timeZoneID, false, false,
+                        CalculationTypeEnum.AUTOMATIC, whishedNumOfPoints, timeZoneUTCOffset, null, false, timeZoneID, false, false,
                         flaggingApproach);
                     ((FENROBEXRecordsContainer)request).AddRecord(dataRecord);
                 }
@@ -489,7 +475,7 @@ namespace FENROBEX.CommonUI.Utils
                 }
 
                 dataRecord = new GetBaseDataRecord(new Guid?(chartDataSource.FilterParamSource.Parameter.ComponentID), startTimePQZTicks, endTimePQZTicks, new List<MeasurementParameterBase>(filterParameters),
-                 CalculationTypeEnum.Default, whishedNumOfPoints, timeZoneUTCOffset, null, false, timeZoneID, false, false,
+                 CalculationTypeEnum.AUTOMATIC, whishedNumOfPoints, timeZoneUTCOffset, null, false, timeZoneID, false, false,
                  flaggingApproach);
                 ((FENROBEXRecordsContainer)request).AddRecord(dataRecord);
             }
@@ -517,7 +503,7 @@ namespace FENROBEX.CommonUI.Utils
                 // were.
                 if (measurementData.MeasurementContainer.TryGetValue(paramToExtract, out values))
                 {
-                    if (values.Status != PQZStatus.Success)
+                    if (values.Status != PQZStatus.OK)
                     {
                         xyDS.Status = values.Status;
                         dataSource.Status = values.Status;
@@ -565,7 +551,7 @@ namespace FENROBEX.CommonUI.Utils
                         }
                     }
 
-                    dataSource.Status = PQZStatus.Success;
+                    dataSource.Status = PQZStatus.OK;
                 }
             }
         }
@@ -583,7 +569,7 @@ namespace FENROBEX.CommonUI.Utils
                 ComponentMeasurementParametersData data = tempCompData.Configuration as ComponentMeasurementParametersData;
                 foreach (var xyDS in scatterParametersChartDataSource.XYDataSourceList)
                 {
-                    if (tempCompData.Status != PQZStatus.Success)
+                    if (tempCompData.Status != PQZStatus.OK)
                     {
                         xyDS.Status = tempCompData.Status;
                         if (tempCompData.Key == xyDS.XDataSource.ComponentID)
@@ -604,12 +590,12 @@ namespace FENROBEX.CommonUI.Utils
                         // if data is null it means that the query for meserment parameters didn't return for the component therefore the status of its data sources is no data
                         if (tempCompData.Key == xyDS.XDataSource.ComponentID)
                         {
-                            xyDS.XDataSource.Status = PQZStatus.NoData;
+                            xyDS.XDataSource.Status = PQZStatus.NO_DATA;
                         }
 
                         if (tempCompData.Key == xyDS.YDataSource.ComponentID)
                         {
-                            xyDS.YDataSource.Status = PQZStatus.NoData;
+                            xyDS.YDataSource.Status = PQZStatus.NO_DATA;
                         }
 
                         continue;
@@ -644,7 +630,7 @@ namespace FENROBEX.CommonUI.Utils
                 MeasurementParameterAndValues values;
                 if (measurementData.MeasurementContainer != null && measurementData.MeasurementContainer.TryGetValue(paramToExtract, out values))
                 {
-                    if (values.Status != PQZStatus.Success)
+                    if (values.Status != PQZStatus.OK)
                         return;
 
 
@@ -684,7 +670,7 @@ namespace FENROBEX.CommonUI.Utils
                         }
                     }
 
-                    scatterParametersChartDataSource.FilterDataSourceList.Status = PQZStatus.Success;
+                    scatterParametersChartDataSource.FilterDataSourceList.Status = PQZStatus.OK;
                 }
             }
         }
@@ -755,7 +741,7 @@ namespace FENROBEX.CommonUI.Utils
         /// </summary>
         public static FENROBEXResultStatusPair<List<StatisticsParameterValue>> ParseStatisticsRecordResponse(FENROBEXRecordBase resRecord)
         {
-            PQZStatus status = PQZStatus.Success;
+            PQZStatus status = PQZStatus.OK;
             List<StatisticsParameterValue> list = null;
             if (resRecord == null)
             {
@@ -769,12 +755,12 @@ namespace FENROBEX.CommonUI.Utils
             else if (resRecord is StatisticsRecord)
             {
                 StatisticsRecord statisticsRecord = resRecord as StatisticsRecord;
-                status = PQZStatus.Success;
+                status = PQZStatus.OK;
                 list = new List<StatisticsParameterValue>(statisticsRecord.StatisticsValues);
             }
             else
             {
-                status = PQZStatus.UnSupportedRecordType;
+                status = PQZStatus.UNKNOWN_RECORD_TYPE;
             }
 
             return new FENROBEXResultStatusPair<List<StatisticsParameterValue>>(list, status);
@@ -800,23 +786,23 @@ namespace FENROBEX.CommonUI.Utils
 
             if (measurementData.MeasurementContainer == null)
             {
-                paramDataSource.Status = PQZStatus.NoData;
-                sData.AssignData();
+                paramDataSource.Status = PQZStatus.NO_DATA;
+                sData.AssignData(null);
                 return;
             }
 
             MeasurementParameterAndValues values;
             if (!measurementData.MeasurementContainer.TryGetValue(paramDataSource.Parameter, out values))
             {
-                paramDataSource.Status = PQZStatus.NoData;
-                sData.AssignData();
+                paramDataSource.Status = PQZStatus.NO_DATA;
+                sData.AssignData(null);
                 return;
             }
 
-            if (values.Status != PQZStatus.Success)
+            if (values.Status != PQZStatus.OK)
             {
                 paramDataSource.Status = values.Status;
-                sData.AssignData();
+                sData.AssignData(null);
                 return;
             }
 
@@ -824,8 +810,8 @@ namespace FENROBEX.CommonUI.Utils
             List<PQZDateTime> timeStamps = measurementData.DataTimeStamps;
             if (listValues == null || listValues.Count == 0)
             {
-                paramDataSource.Status = PQZStatus.NoValuesFound;
-                sData.AssignData();
+                paramDataSource.Status = PQZStatus.NO_DATA;
+                sData.AssignData(null);
                 return;
             }
 
@@ -872,7 +858,7 @@ namespace FENROBEX.CommonUI.Utils
         /// </summary>
         public static FENROBEXResultStatusPair<Tuple<EventsContainer, uint>> ParseEventsRecordResponse(FENROBEXRecordBase resRecord)
         {
-            PQZStatus status = PQZStatus.Success;
+            PQZStatus status = PQZStatus.OK;
             Tuple<EventsContainer, uint> data = null;
             if (resRecord == null)
             {
@@ -891,7 +877,7 @@ namespace FENROBEX.CommonUI.Utils
             }
             else
             {
-                status = PQZStatus.UnSupportedRecordType;
+                status = PQZStatus.UNKNOWN_RECORD_TYPE;
             }
 
             return new FENROBEXResultStatusPair<Tuple<EventsContainer, uint>>(data, status);
@@ -1054,13 +1040,13 @@ namespace FENROBEX.CommonUI.Utils
             }
             else if (chartDataSource.ChartType == ChartDisplayType.Unipede)
             {
-                filter.AddSingleValue(EventClass.SagEvent);
-                filter.AddSingleValue(EventClass.SwellEvent);
-                filter.AddSingleValue(EventClass.InterruptionEvent);
+                filter.AddSingleValue(EventClass.EVENT_CLASSIFICATION_DIP);
+                filter.AddSingleValue(EventClass.EVENT_CLASSIFICATION_SWELL);
+                filter.AddSingleValue(EventClass.EVENT_CLASSIFICATION_INTERRUPTION);
             }
             else if (chartDataSource.ChartType == ChartDisplayType.IEEE1366)
             {
-                filter.AddSingleValue(EventClass.InterruptionEvent);
+                filter.AddSingleValue(EventClass.EVENT_CLASSIFICATION_INTERRUPTION);
             }
             else if (chartDataSource.ScatterEventsChartSettings != null)
             {
@@ -1069,13 +1055,13 @@ namespace FENROBEX.CommonUI.Utils
                     case ScatterEventChartTypeEnum.CBEMA:
                     case ScatterEventChartTypeEnum.NRS:
                     case ScatterEventChartTypeEnum.ITIC:
-                        filter.AddSingleValue(EventClass.SagEvent);
-                        filter.AddSingleValue(EventClass.SwellEvent);
-                        filter.AddSingleValue(EventClass.InterruptionEvent);
+                        filter.AddSingleValue(EventClass.EVENT_CLASSIFICATION_DIP);
+                        filter.AddSingleValue(EventClass.EVENT_CLASSIFICATION_SWELL);
+                        filter.AddSingleValue(EventClass.EVENT_CLASSIFICATION_INTERRUPTION);
                         break;
                     case ScatterEventChartTypeEnum.IEEE1668:
                     case ScatterEventChartTypeEnum.SEMI_F47_0706:
-                        filter.AddSingleValue(EventClass.SagEvent);
+                        filter.AddSingleValue(EventClass.EVENT_CLASSIFICATION_DIP);
                         break;
 
                     case ScatterEventChartTypeEnum.CUSTOM:
@@ -1187,7 +1173,7 @@ namespace FENROBEX.CommonUI.Utils
                     if (!tempRecord.ObjectID.HasValue)
                     {
                         ListValuesContainer<string> fullRawConfiguration;
-                        if (tempRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.SupportedEventsList, out fullRawConfiguration))
+                        if (tempRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_SUPPORTED_EVENTS_ID_AND_NAME, out fullRawConfiguration))
                         {
                             foreach (var tempCode in EventsDataUtility.ParseEventsCodeAndNames(fullRawConfiguration))
                             {
@@ -1249,7 +1235,7 @@ namespace FENROBEX.CommonUI.Utils
                     if (!tempRecord.ObjectID.HasValue)
                     {
                         ListValuesContainer<string> fullRawConfiguration;
-                        if (tempRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.SupportedEventsList, out fullRawConfiguration))
+                        if (tempRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_SUPPORTED_EVENTS_ID_AND_NAME, out fullRawConfiguration))
                         {
                             foreach (var tempCode in EventsDataUtility.ParseEventsCodeAndNames(fullRawConfiguration))
                             {
@@ -1400,7 +1386,7 @@ namespace FENROBEX.CommonUI.Utils
         {
             switch (eventsOrderType)
             {
-                case EventsOrderType.LatestFirst:
+                case EventsOrderType.NewestFirst:
                     return LimitTypeEnum.MaximumEvents;
                 case EventsOrderType.OldestFirst:
                     return LimitTypeEnum.MinimumEvents;
@@ -1429,16 +1415,16 @@ namespace FENROBEX.CommonUI.Utils
 
             // Server events are those marked as generated by the PQ server or by SCADA. Everything
             // else of PQ type is a device event. The two sets never overlap.
-            IEnumerable<EventDataSource> serverEventsDS = eventDSList.Where(eDS => eDS.GetEventType() == EventType.PQEvent
+            IEnumerable<EventDataSource> serverEventsDS = eventDSList.Where(eDS => eDS.GetEventType() == EventType.PQ
                 && (eDS.Event.GeneratedBy == GENERATED_BY_PQ_SERVER || (eDS.Event.IsGeneratedByScada.HasValue && eDS.Event.IsGeneratedByScada.Value))
                 && eDS.Event.Class != EventClass.SpecialScadaEventNoMask);
 
-            IEnumerable<EventDataSource> deviceEventsDS = eventDSList.Where(eDS => eDS.GetEventType() == EventType.PQEvent
+            IEnumerable<EventDataSource> deviceEventsDS = eventDSList.Where(eDS => eDS.GetEventType() == EventType.PQ
                 && eDS.Event.GeneratedBy != GENERATED_BY_PQ_SERVER
                 && (!eDS.Event.IsGeneratedByScada.HasValue || !eDS.Event.IsGeneratedByScada.Value)
                 && eDS.Event.Class != EventClass.SpecialScadaEventNoMask);
 
-            IEnumerable<EventDataSource> nonPQEventsDS = eventDSList.Where(eDS => eDS.GetEventType() != EventType.PQEvent || eDS.Event.Class == EventClass.SpecialScadaEventNoMask);
+            IEnumerable<EventDataSource> nonPQEventsDS = eventDSList.Where(eDS => eDS.GetEventType() != EventType.PQ || eDS.Event.Class == EventClass.SpecialScadaEventNoMask);
             result.AddRange(nonPQEventsDS);
 
             // An event with no feeder and no network cannot be grouped by feeder, so it is passed
@@ -1556,16 +1542,16 @@ namespace FENROBEX.CommonUI.Utils
             if (eventDSList == null || eventDSList.Count() == 0)
                 return result;
 
-            IEnumerable<EventDataSource> serverEventsDS = eventDSList.Where(eDS => eDS.GetEventType() == EventType.PQEvent
+            IEnumerable<EventDataSource> serverEventsDS = eventDSList.Where(eDS => eDS.GetEventType() == EventType.PQ
                 && (eDS.Event.GeneratedBy == GENERATED_BY_PQ_SERVER || (eDS.Event.IsGeneratedByScada.HasValue && eDS.Event.IsGeneratedByScada.Value))
                 && eDS.Event.Class != EventClass.SpecialScadaEventNoMask);
 
-            IEnumerable<EventDataSource> deviceEventsDS = eventDSList.Where(eDS => eDS.GetEventType() == EventType.PQEvent
+            IEnumerable<EventDataSource> deviceEventsDS = eventDSList.Where(eDS => eDS.GetEventType() == EventType.PQ
                 && eDS.Event.GeneratedBy != GENERATED_BY_PQ_SERVER
                 && (!eDS.Event.IsGeneratedByScada.HasValue || !eDS.Event.IsGeneratedByScada.Value)
                 && eDS.Event.Class != EventClass.SpecialScadaEventNoMask);
 
-            IEnumerable<EventDataSource> nonPQEventsDS = eventDSList.Where(eDS => eDS.GetEventType() != EventType.PQEvent || eDS.Event.Class == EventClass.SpecialScadaEventNoMask);
+            IEnumerable<EventDataSource> nonPQEventsDS = eventDSList.Where(eDS => eDS.GetEventType() != EventType.PQ || eDS.Event.Class == EventClass.SpecialScadaEventNoMask);
 
             eventDSList = eventDSList.Where(p => p.Event.Class != EventClass.SpecialScadaEventNoMask);
             // Every event in nonPQEventsDS already has its class checked above. This second filter
@@ -1593,7 +1579,7 @@ namespace FENROBEX.CommonUI.Utils
                 // eventDSList is narrowed to single-phase PQ events. It is added to the result as
                 // it is only when nothing is left to merge, so that raw events are not lost in
                 // that case.
-                eventDSList = eventDSList.Where(eDS => eDS.GetEventType() == EventType.PQEvent
+                eventDSList = eventDSList.Where(eDS => eDS.GetEventType() == EventType.PQ
                     && (((PQEvent)eDS.Event).VoltagePhases.NamePhases.Count == 1 || ((PQEvent)eDS.Event).CurrentPhases.NamePhases.Count == 1));
                 deviceEventsDS = deviceEventsDS.Where(eDS => ((PQEvent)eDS.Event).VoltagePhases.NamePhases.Count == 1 || ((PQEvent)eDS.Event).CurrentPhases.NamePhases.Count == 1);
             }
@@ -1703,7 +1689,7 @@ namespace FENROBEX.CommonUI.Utils
             bool searchForMaxValue = true;
             // For a sag, the most severe point is the lowest value, so the search is for a
             // minimum.
-            if (classGroup.Key == EventClass.SagEvent)
+            if (classGroup.Key == EventClass.EVENT_CLASSIFICATION_DIP)
                 searchForMaxValue = false;
 
             float deviation, value;
@@ -2053,7 +2039,7 @@ namespace FENROBEX.CommonUI.Utils
             int groupsCount = startTimeGroups.Count();
 
             bool searchForMaxValue = true;
-            if (classGroup.Key == EventClass.SagEvent)
+            if (classGroup.Key == EventClass.EVENT_CLASSIFICATION_DIP)
                 searchForMaxValue = false;
 
             // These start values are replaced by the first group before they are used, so the
@@ -2184,7 +2170,7 @@ namespace FENROBEX.CommonUI.Utils
             int groupsCount = startTimeGroups.Count();
 
             bool searchForMaxValue = true;
-            if (classGroup.Key == EventClass.SagEvent)
+            if (classGroup.Key == EventClass.EVENT_CLASSIFICATION_DIP)
                 searchForMaxValue = false;
 
             float deviation = float.MinValue;

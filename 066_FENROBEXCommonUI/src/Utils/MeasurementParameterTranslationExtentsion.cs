@@ -60,7 +60,7 @@ namespace FENROBEX.CommonUI.Utils
                 NetworkFeederMeasurementParameter theParam = parameter as NetworkFeederMeasurementParameter;
                 // Three-phase voltage unbalance gets only the group and base. baseDesc, the phase
                 // and the harmonic number are left out.
-                if (theParam.Group == Data.Measurements.Enums.Group.VoltageUnbalance && theParam.Phase == Data.Measurements.Enums.PhaseMeasurementEnum.A_B_C)
+                if (theParam.Group == FENROBEX.Data.Measurements.Enums.Group.UNBAL && theParam.Phase == FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.A_B_C)
                 {
                     result.Append(theParam.Group.Description());
                     result.Append(", ");
@@ -172,7 +172,7 @@ namespace FENROBEX.CommonUI.Utils
                 if (theStandard != null)
                 {
                     NetworkFeederMeasurementParameter theNetworkFeeder = theStandard as NetworkFeederMeasurementParameter;
-                    UnitsEnum theUnits = UnitsEnum.None;
+                    UnitsEnum theUnits = UnitsEnum.STD_NONE;
                     if (theNetworkFeeder != null)
                     {
                         theUnits = UnitsUtility.GetUnitsFromGroupAndPhase(theStandard.Group, theNetworkFeeder.CalcultionBase, theNetworkFeeder.Phase);
@@ -181,7 +181,7 @@ namespace FENROBEX.CommonUI.Utils
                     {
                         theUnits = UnitsUtility.GetUnitsFromGroupAndPhase(theStandard.Group, theStandard.CalcultionBase);
                     }
-                    if (theUnits == UnitsEnum.None)
+                    if (theUnits == UnitsEnum.STD_NONE)
                         return string.Empty;
                     else
                         return theUnits.Description();
@@ -217,7 +217,7 @@ namespace FENROBEX.CommonUI.Utils
         /// Like GetUnits(parameter), but channel parameters may use per-channel settings.
         /// Power-factor values may be converted to pfMode, and in that case val is replaced.
         /// </summary>
-        public static string GetUnits(this MeasurementParameterBase parameter, Enums.PowerFactorDisplayModeEnum pfMode, ref Data.Common.Values.BaseValue val, Dictionary<uint, Data.Configurations.Enums.ChannelTypeEnum> channelAndUnits = null, Dictionary<uint, Data.Common.Units.UnitBase> channelUnits=null)
+        public static string GetUnits(this MeasurementParameterBase parameter, Enums.PowerFactorDisplayModeEnum pfMode, ref FENROBEX.Data.Common.Values.BaseValue val, Dictionary<uint, FENROBEX.Data.Configurations.Enums.ChannelTypeEnum> channelAndUnits = null, Dictionary<uint, FENROBEX.Data.Common.Units.UnitBase> channelUnits=null)
         {
             if (parameter != null)
             {
@@ -225,7 +225,7 @@ namespace FENROBEX.CommonUI.Utils
                 if (theStandard != null)
                 {
                     NetworkFeederMeasurementParameter theNetworkFeeder = theStandard as NetworkFeederMeasurementParameter;
-                    UnitsEnum theUnits = UnitsEnum.None;
+                    UnitsEnum theUnits = UnitsEnum.STD_NONE;
                     if (theNetworkFeeder != null)
                     {
                         theUnits = UnitsUtility.GetUnitsFromGroupAndPhase(theStandard.Group, theNetworkFeeder.CalcultionBase, theNetworkFeeder.Phase);
@@ -254,7 +254,7 @@ namespace FENROBEX.CommonUI.Utils
                             {
                                 if (channelAndUnits != null)
                                 {
-                                    Data.Configurations.Enums.ChannelTypeEnum channelType;
+                                    FENROBEX.Data.Configurations.Enums.ChannelTypeEnum channelType;
                                     if (channelAndUnits.TryGetValue(channelMParameter.ChannelNumber, out channelType))
                                     {
                                         theUnits = UnitsUtility.GetUnitsFromGroupAndPhase(theStandard.Group, theStandard.CalcultionBase, channelType: channelType);
@@ -275,28 +275,28 @@ namespace FENROBEX.CommonUI.Utils
                     {
                         theUnits = UnitsUtility.GetUnitsFromGroupAndPhase(theStandard.Group, theStandard.CalcultionBase);
                     }
-                    if (theUnits == UnitsEnum.None)
+                    if (theUnits == UnitsEnum.STD_NONE)
                         return string.Empty;
                     else
                     {
                         // Only power-factor units with a value go through normalization. In every
                         // other case val stays unchanged.
-                        if(theUnits==UnitsEnum.PowerFactor && val!=null)
+                        if(theUnits==UnitsEnum.STD_CAP_IND && val!=null)
                         {
                             double theValue = double.NaN;
                             string theUnitsString = theUnits.Description();
                             bool isFloat = false;
                             switch(val.Type)
                             {
-                                case Data.Configurations.Enums.FENROBEXType.Float:
+                                case FENROBEX.Data.Configurations.Enums.FENROBEXType.REAL4:
                                     isFloat = true;
-                                    Data.Common.Values.FENROBEXValue<float> floatG = val as Data.Common.Values.FENROBEXValue<float>;
+                                    FENROBEX.Data.Common.Values.FENROBEXValue<float> floatG = val as FENROBEX.Data.Common.Values.FENROBEXValue<float>;
                                     if (floatG != null)
                                         theValue = floatG.Value;
                                     break;
-                                case Data.Configurations.Enums.FENROBEXType.Double:
+                                case FENROBEX.Data.Configurations.Enums.FENROBEXType.REAL8:
                                     isFloat = false;
-                                    Data.Common.Values.FENROBEXValue<double> doubleG = val as Data.Common.Values.FENROBEXValue<double>;
+                                    FENROBEX.Data.Common.Values.FENROBEXValue<double> doubleG = val as FENROBEX.Data.Common.Values.FENROBEXValue<double>;
                                     if (doubleG != null)
                                         theValue = doubleG.Value;
                                     break;
@@ -309,10 +309,10 @@ namespace FENROBEX.CommonUI.Utils
                             // same type, and the object passed in is not altered here.
                             if(isFloat)
                             {
-                                val = new Data.Common.Values.FENROBEXValue<float>((float)theValue, Data.Configurations.Enums.FENROBEXType.Float);
+                                val = new FENROBEX.Data.Common.Values.FENROBEXValue<float>((float)theValue, FENROBEX.Data.Configurations.Enums.FENROBEXType.REAL4);
                             } else
                             {
-                                val = new Data.Common.Values.FENROBEXValue<double>(theValue, Data.Configurations.Enums.FENROBEXType.Double);
+                                val = new FENROBEX.Data.Common.Values.FENROBEXValue<double>(theValue, FENROBEX.Data.Configurations.Enums.FENROBEXType.REAL8);
                             }
                             return theUnitsString;
                         }
@@ -357,7 +357,7 @@ namespace FENROBEX.CommonUI.Utils
                 if (theStandard != null)
                 {
                     NetworkFeederMeasurementParameter theNetworkFeeder = theStandard as NetworkFeederMeasurementParameter;
-                    UnitsEnum theUnits = UnitsEnum.None;
+                    UnitsEnum theUnits = UnitsEnum.STD_NONE;
                     if (theNetworkFeeder != null)
                     {
                         theUnits = UnitsUtility.GetUnitsFromGroupAndPhase(theStandard.Group, theNetworkFeeder.CalcultionBase, theNetworkFeeder.Phase);
@@ -366,10 +366,10 @@ namespace FENROBEX.CommonUI.Utils
                     {
                         theUnits = UnitsUtility.GetUnitsFromGroupAndPhase(theStandard.Group, theStandard.CalcultionBase);
                     }
-                    if (theUnits == UnitsEnum.None)
+                    if (theUnits == UnitsEnum.STD_NONE)
                         return false;
                     else
-                        return theUnits == UnitsEnum.PowerFactor;
+                        return theUnits == UnitsEnum.STD_CAP_IND;
                 }
             }
 

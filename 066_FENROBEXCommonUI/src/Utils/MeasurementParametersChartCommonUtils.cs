@@ -13,8 +13,6 @@ using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.Translator;
-using FENROBEX.PowerQuality.PowerQualityContracts;
-using Microsoft.Practices.Prism.Mvvm;
 
 namespace FENROBEX.CommonUI.Utils
 {
@@ -87,7 +85,7 @@ namespace FENROBEX.CommonUI.Utils
             string feederName = string.Empty;
             // If the map has no name for this feeder, the display name falls back to the
             // translated caption plus the number, e.g. "Feeder 3".
-            if (!map.TryGetFeederName(feeder, ref feederName))
+            if (!map.TryGetFeederName(feeder, out feederName))
             {
                 feederName = TranslationManager.Instance.TranslateOrSetDefault("Investigation_Wizard_SelectParameters_FeederCaption", "Feeder") + " " + feeder;
             }
@@ -367,13 +365,13 @@ namespace FENROBEX.CommonUI.Utils
                     if (paramWithQuantity.Parameter is ChannelMeasurementParameter)
                     {
                         ChannelMeasurementParameter channelParam = paramWithQuantity.Parameter as ChannelMeasurementParameter;
-                        ChannelTypeEnum channelType = ChannelTypeEnum.VOLTAGE;
+                        ChannelTypeEnum channelType = ChannelTypeEnum.ElectricalVoltage;
                         // A channel unknown to the map produces no data source at all. Units and
                         // name are optional and stay null when missing.
-                        if (networkFeederAndChannelMap.TryGetChannelType(channelParam.ChannelNumber, ref channelType))
+                        if (networkFeederAndChannelMap.TryGetChannelType(channelParam.ChannelNumber, out channelType))
                         {
                             FENROBEX.Data.Common.Units.UnitBase unitBase = null;
-                            if (!networkFeederAndChannelMap.TryGetChannelUnits(channelParam.ChannelNumber, ref unitBase))
+                            if (!networkFeederAndChannelMap.TryGetChannelUnits(channelParam.ChannelNumber, out unitBase))
                             {
                                 unitBase = null;
                             }
@@ -396,7 +394,7 @@ namespace FENROBEX.CommonUI.Utils
                     {
                         uint feederNumber = (paramWithQuantity.Parameter as NetworkFeederMeasurementParameter).FeederNumber;
                         string feederNumberName = null;
-                        if (!networkFeederAndChannelMap.TryGetFeederName(feederNumber, ref feederNumberName))
+                        if (!networkFeederAndChannelMap.TryGetFeederName(feederNumber, out feederNumberName))
                         {
                             feederNumberName = null;
                         }
@@ -650,19 +648,19 @@ namespace FENROBEX.CommonUI.Utils
                 var measParams = MeasurementParameterFactory.GenerateListOfMeasurementParameters(paramCode);
                 foreach (var param in measParams)
                 {
-                    if (param.Quantity == QuantityEnum.MIN)
+                    if (param.Quantity == QuantityEnum.QMIN)
                     {
                         AddParameterToResult(param, QuantityType.MinMax, feederID, ref resultParametersWithQuantity);
                     }
-                    else if (param.Quantity == QuantityEnum.AVG)
+                    else if (param.Quantity == QuantityEnum.QAVG)
                     {
                         AddParameterToResult(param, QuantityType.Avg, feederID, ref resultParametersWithQuantity);
                     }
-                    else if (param.Quantity == QuantityEnum.SAMPLE)
+                    else if (param.Quantity == QuantityEnum.QSAMPLE)
                     {
                         AddParameterToResult(param, QuantityType.Sample, feederID, ref resultParametersWithQuantity);
                     }
-                    else if (param.Quantity == QuantityEnum.SUM)
+                    else if (param.Quantity == QuantityEnum.QSUM)
                     {
                         AddParameterToResult(param, QuantityType.Sum, feederID, ref resultParametersWithQuantity);
                     }
@@ -681,7 +679,7 @@ namespace FENROBEX.CommonUI.Utils
             foreach (var paramWithQuantity in mesaurmentParams)
             {
                 MeasurementParameterBase param = paramWithQuantity.Parameter.Clone() as MeasurementParameterBase;
-                param.Quantity = QuantityEnum.MIN;
+                param.Quantity = QuantityEnum.QMIN;
                 stopsecond.Add(param);
             }
             foreach (var param in stopsecond)
@@ -727,22 +725,22 @@ namespace FENROBEX.CommonUI.Utils
             switch (parameter.Quantity)
             {
                 case QuantityType.MinMax:
-                    result += charSeperator + QuantityEnum.MIN.ToString() + "#" + QuantityEnum.MAX.ToString();
+                    result += charSeperator + QuantityEnum.QMIN.ToString() + "#" + QuantityEnum.QMAX.ToString();
                     break;
                 case QuantityType.Avg:
-                    result += charSeperator + QuantityEnum.AVG.ToString();
+                    result += charSeperator + QuantityEnum.QAVG.ToString();
                     break;
                 case QuantityType.Sample:
-                    result += charSeperator + QuantityEnum.SAMPLE.ToString();
+                    result += charSeperator + QuantityEnum.QSAMPLE.ToString();
                     break;
                 case QuantityType.Max:
-                    result += charSeperator + QuantityEnum.MAX.ToString();
+                    result += charSeperator + QuantityEnum.QMAX.ToString();
                     break;
                 case QuantityType.MinMaxAvg:
-                    result += charSeperator + QuantityEnum.MIN.ToString() + "#" + QuantityEnum.MAX.ToString() + "#" + QuantityEnum.AVG.ToString();
+                    result += charSeperator + QuantityEnum.QMIN.ToString() + "#" + QuantityEnum.QMAX.ToString() + "#" + QuantityEnum.QAVG.ToString();
                     break;
                 case QuantityType.Sum:
-                    result += charSeperator + QuantityEnum.SUM.ToString();
+                    result += charSeperator + QuantityEnum.QSUM.ToString();
                     break;
             }
             return result;

@@ -1,5 +1,3 @@
-using FENROBEX.CommonUI.ViewModels.EventsAnalytics;
-using FENROBEX.Data.Configurations.Config;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Translator;
@@ -7,12 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using FENROBEX.CommonUI.ViewModels.Visualize.Diagrams;
-using FENROBEX.CommonUI.ViewModels.SetupTree;
-using FENROBEX.CommonUI.ViewModels.Visualize.Trends;
-using FENROBEX.CommonUI.ViewModels.Visualize.Phasor;
-using FENROBEX.CommonUI.ViewModels.Visualize.Harmonics;
-using FENROBEX.CommonUI.ViewModels.Visualize.Summary;
 
 namespace FENROBEX.CommonUI.Utils
 {

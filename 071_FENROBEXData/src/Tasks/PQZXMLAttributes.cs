@@ -32,6 +32,19 @@ namespace FENROBEX.Data.Tasks
        TagsGroup,
        TagsOrder,
        SelectedTagsAndValues,
-       Path
+       Path,
+       ComponentMeasurementPoints,
+       ConfigurationOrder,
+       ConfigurationParameterDetailsInXML,
+       FeedersList,
+       Hierarchy,
+       IndexInXML,
+       IsDeviceParameterInXML,
+       NumberOfConfigurationTags,
+       PQZInfo,
+       ParameterNameInXML,
+       ParameterType,
+       SelectedTagValueInXML,
+       TagNameInXML
     }
 }

@@ -414,6 +414,19 @@ namespace FENROBEX.Data.Common
         /// </summary>
         OK_REPEAT_LAST = 4000008,
         REPLACEMENT_OK = 4000009,
+        BusinessLogicError,
+        EmptyData,
+        EmptyResult,
+        InvalidData,
+        InvalidParameters,
+        InvalidRequest,
+        MissingConfiguration,
+        NoRecordsInResponse,
+        NullData,
+        OperationInProgress,
+        StatusApplicable,
+        ValidationInvalidData,
+        WrongData
 
     };
 }

@@ -12,6 +12,7 @@ namespace FENROBEX.Data.RecordsContainer
         DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION = 4,
         DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION_AND_WITH_EVENT_SOURCE = 5,
         AllEvents = 6,
-        AllStart = 7
+        AllStart = 7,
+        FilterByAllGroups
     }
 }

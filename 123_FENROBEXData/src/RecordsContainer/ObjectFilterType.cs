@@ -7,6 +7,7 @@ namespace FENROBEX.Data.RecordsContainer
         /// </summary>
         ConfigurationOnly = 0,
         ConfigurationAndValue,
-        NoFilter
+        NoFilter,
+        ObjectAndSubObjects
     }
 }

@@ -19,6 +19,8 @@ namespace FENROBEX.Data.RecordsContainer
         VirtualComponents,//10
         PhysicalAndVirtualComponents,
         SelectedComponents,
-        AllComponentsWithCoordinates
+        AllComponentsWithCoordinates,
+        Component,
+        Server
     }
 }

@@ -438,7 +438,8 @@ namespace FENROBEX.Data.RecordsContainer
         ADD_TOU_CONFIGURATION = 100000,
         REMOVE_TOU_CONFIGURATION = ADD_TOU_CONFIGURATION + 1,
         SEND_PMU_COMMAND = 100002,
-        OperationWithConfigurationPair = 100003
+        OperationWithConfigurationPair = 100003,
+        GetRecordsAvailableParameters
 
 
     }

@@ -214,7 +214,7 @@ namespace FENROBEX.CommonUI.CustomControls.HourMin
         /// </summary>
         static bool IsAmPm(HourMinTimePicker timePicker)
         {
-            string dateTimeFormatLong = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(Data.LocalizationSettings.Enums.DateTimeFormatOptionEnum.LongTime, true);
+            string dateTimeFormatLong = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(FENROBEX.Data.LocalizationSettings.Enums.DateTimeFormatOptionEnum.TimeOnlyWithoutMilliSecondsMicroseconds, true);
             bool isAmPmTimeFormat = dateTimeFormatLong.Contains("hh");
             if (isAmPmTimeFormat && timePicker.IsLocalizedFormat)
             {

@@ -9,7 +9,7 @@ namespace FENROBEX.CommonUI.Data.Investigation
     /// </summary>
     public class PercentileSettings
     {
-        public CalculationBase Interval { get; set; } = CalculationBase.m1;
+        public CalculationBase Interval { get; set; } = CalculationBase.B1MIN;
         public double Percentile { get; set; } = 95;
 
         public override string ToString()

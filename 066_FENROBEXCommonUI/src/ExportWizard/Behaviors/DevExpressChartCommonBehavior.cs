@@ -170,10 +170,10 @@ namespace FENROBEX.CommonUI.ExportWizard.Behaviors
                 // only.
                 switch (_dataLengthType)
                 {
-                    case DataDurationLength.Min: emmitedDateTime = emmitedDateTime.AddMinutes(relativeDateTimePointTimeDistanceFromStart * this._dataDurationAccordingToDataLengthType); break;
-                    case DataDurationLength.Hour: emmitedDateTime = emmitedDateTime.AddHours(relativeDateTimePointTimeDistanceFromStart * this._dataDurationAccordingToDataLengthType); break;
-                    case DataDurationLength.Day: emmitedDateTime = emmitedDateTime.AddDays(relativeDateTimePointTimeDistanceFromStart * this._dataDurationAccordingToDataLengthType); break;
-                    case DataDurationLength.Week: emmitedDateTime = emmitedDateTime.AddDays(DAYS_IN_WEEK * relativeDateTimePointTimeDistanceFromStart * this._dataDurationAccordingToDataLengthType); break;
+                    case DataDurationLength.Minutes: emmitedDateTime = emmitedDateTime.AddMinutes(relativeDateTimePointTimeDistanceFromStart * this._dataDurationAccordingToDataLengthType); break;
+                    case DataDurationLength.Hours: emmitedDateTime = emmitedDateTime.AddHours(relativeDateTimePointTimeDistanceFromStart * this._dataDurationAccordingToDataLengthType); break;
+                    case DataDurationLength.Days: emmitedDateTime = emmitedDateTime.AddDays(relativeDateTimePointTimeDistanceFromStart * this._dataDurationAccordingToDataLengthType); break;
+                    case DataDurationLength.Weeks: emmitedDateTime = emmitedDateTime.AddDays(DAYS_IN_WEEK * relativeDateTimePointTimeDistanceFromStart * this._dataDurationAccordingToDataLengthType); break;
                 }
                 e.CrosshairElementGroups[0].CrosshairElements[0].LabelElement.Text = emmitedDateTime.ToString();
             }
@@ -223,19 +223,19 @@ namespace FENROBEX.CommonUI.ExportWizard.Behaviors
             double dataDurationAccordingToDataLengthTypeInHours = 0;
             switch (dataLengthType)
             {
-                case DataDurationLength.Min:
+                case DataDurationLength.Minutes:
                     dataDurationAccordingToDataLengthTypeInHours = dataDurationAccordingToDataLengthType / MINUTES_IN_HOUR;
                     break;
 
-                case DataDurationLength.Hour:
+                case DataDurationLength.Hours:
                     dataDurationAccordingToDataLengthTypeInHours = dataDurationAccordingToDataLengthType;
                     break;
 
-                case DataDurationLength.Day:
+                case DataDurationLength.Days:
                     dataDurationAccordingToDataLengthTypeInHours = dataDurationAccordingToDataLengthType * HOURS_IN_A_DAY;
                     break;
 
-                case DataDurationLength.Week:
+                case DataDurationLength.Weeks:
                     dataDurationAccordingToDataLengthTypeInHours = dataDurationAccordingToDataLengthType * HOURS_IN_A_WEEK;
                     break;
 
@@ -376,8 +376,8 @@ namespace FENROBEX.CommonUI.ExportWizard.Behaviors
         {
             // Both formats come from the user's localization settings, so the labels follow the
             // chosen date and time style.
-            string formatVersion = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.CustomShortDateSecTime, true);
-            string formatDate = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.CustomShortDate, true);
+            string formatVersion = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.WithoutMilliSecondsMicroseconds, true);
+            string formatDate = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.DateOnly, true);
 
             string formatTimeForChartAxisX = formatDate;
             string formatDateForChartAxisX = formatVersion;

@@ -24,29 +24,29 @@ namespace FENROBEX.CommonUI.ExportWizard.Converters
             switch (monthName)
             {
                 case MonthNames.January:
-                    return MonthEnum.January;
+                    return MonthEnum.JAN;
                 case MonthNames.February:
-                    return MonthEnum.February;
+                    return MonthEnum.FEB;
                 case MonthNames.March:
-                    return MonthEnum.March;
+                    return MonthEnum.MAR;
                 case MonthNames.April:
-                    return MonthEnum.April;
+                    return MonthEnum.APR;
                 case MonthNames.May:
-                    return MonthEnum.May;
+                    return MonthEnum.MAY;
                 case MonthNames.June:
-                    return MonthEnum.June;
+                    return MonthEnum.JUN;
                 case MonthNames.July:
-                    return MonthEnum.July;
+                    return MonthEnum.JUL;
                 case MonthNames.August:
-                    return MonthEnum.August;
+                    return MonthEnum.AUG;
                 case MonthNames.September:
-                    return MonthEnum.September;
+                    return MonthEnum.SEP;
                 case MonthNames.October:
-                    return MonthEnum.October;
+                    return MonthEnum.OCT;
                 case MonthNames.November:
-                    return MonthEnum.November;
+                    return MonthEnum.NOV;
                 case MonthNames.December:
-                    return MonthEnum.December;
+                    return MonthEnum.DEC;
                 default:
                     // Any value outside the twelve months, such as one cast from an int, throws
                     // with a translated message.

@@ -49,13 +49,13 @@ namespace FENROBEX.CommonUI.ExportWizard.CustomControls
         {
             set
             {
-                _ds.UTCOffsetTypeTask = UTCOffsetType.ManualUTCOffset;
-                _selectedUTCOffsetType = UTCOffsetType.ManualUTCOffset;
+                _ds.UTCOffsetTypeTask = UTCOffsetType.Manual;
+                _selectedUTCOffsetType = UTCOffsetType.Manual;
                 RaiseRadioButtons();
             }
             get
             {
-                return _selectedUTCOffsetType == UTCOffsetType.ManualUTCOffset;
+                return _selectedUTCOffsetType == UTCOffsetType.Manual;
             }
         }
 
@@ -143,8 +143,8 @@ namespace FENROBEX.CommonUI.ExportWizard.CustomControls
 
                     break;
 
-                case UTCOffsetType.ManualUTCOffset:
-                    _ds.UTCOffsetTypeTask = UTCOffsetType.ManualUTCOffset;
+                case UTCOffsetType.Manual:
+                    _ds.UTCOffsetTypeTask = UTCOffsetType.Manual;
                     _ds.ManualUTCOffset = manualOffset;
 
                     IsManualTimeZone = true;

@@ -50,6 +50,7 @@ namespace FENROBEX.CommonUI.ExportWizard.Enums
         HighResolution,
         WaveformResolution,
         EnergyResolution,
+        TrendAndHighResolutionInMultipleTables
     }
 
     /// <summary>

@@ -142,15 +142,15 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             {
                 case TaskOutputPathTypeEnum.CUI:
                 {
-                    addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskServerCustomPath, _wizardDataSource.ServerCustomPath);
+                    addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_OUTPUT_PATH, _wizardDataSource.ServerCustomPath);
                     break;
                 }
-                case TaskOutputPathTypeEnum.FTP:
+                case TaskOutputPathTypeEnum.FTPPath:
                 {
-                    addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskFTPCustomPath, _wizardDataSource.FTPCustomPath);
-                    addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskFTPUserName, _wizardDataSource.FTPUsername);
-                    addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskFTPPassword, _wizardDataSource.FTPPassword);
-                    addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskFTPUsePAssiveFTP, _wizardDataSource.IsUsingPassiveFTP);
+                    addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_FTP_PATH, _wizardDataSource.FTPCustomPath);
+                    addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_FTP_USERNAME, _wizardDataSource.FTPUsername);
+                    addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_FTP_PASSWORD, _wizardDataSource.FTPPassword);
+                    addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_FTP_IS_PASSIVE, _wizardDataSource.IsUsingPassiveFTP);
                     break;
                 }
             }
@@ -198,7 +198,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                                 // appear as options.
                                 switch ((TaskTriggerType)type)
                                 {
-                                    case TaskTriggerType.Event:
+                                    case TaskTriggerType.EventBase:
                                     {
                                         newTriggerTypeOptions.Add(TriggerType.EventBase);
                                         break;
@@ -208,7 +208,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                                         newTriggerTypeOptions.Add(TriggerType.Schedule);
                                         break;
                                     }
-                                    case TaskTriggerType.Single:
+                                    case TaskTriggerType.Immediate:
                                     {
                                         newTriggerTypeOptions.Add(TriggerType.Single);
                                         break;
@@ -268,8 +268,8 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             FENROBEXRequest objectsAndConfigurationsAndConfigurationRequest = new FENROBEXRequest();
 
             List<ConfigurationParameterBase> configurationsForObjects = new List<ConfigurationParameterBase>();
-            ConfigurationParameterBase nameConfParam = new StandardConfiguration(StandardConfigurationEnum.Name, FENROBEXType.String);
-            ConfigurationParameterBase mTimeConfParam = new StandardConfiguration(StandardConfigurationEnum.ModificationTime, FENROBEXType.String);
+            ConfigurationParameterBase nameConfParam = new StandardConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING);
+            ConfigurationParameterBase mTimeConfParam = new StandardConfiguration(StandardConfigurationEnum.ModificationTime, FENROBEXType.STRING);
             configurationsForObjects.Add(nameConfParam);
             configurationsForObjects.Add(mTimeConfParam);
             if (additionalConfigurations != null)
@@ -305,7 +305,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                 {
                     // A null response or exception gives General_Failure with no tree. An
                     // ErrorRecord gives that record's status.
-                    return new Tuple<PQZStatus, ServerCUI>(PQZStatus.General_Failure, null);
+                    return new Tuple<PQZStatus, ServerCUI>(PQZStatus.GENERAL_ERROR, null);
                 }
                                    
                 FENROBEXRecordBase fenrobexResponseRecord = objectsAndConfigurationsAndConfigurationResponse.GetRecord(0);
@@ -377,12 +377,12 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                     if (instantRecord != null)
                     {
                         String parameterStringValue;
-                        if (instantRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.Name, out parameterStringValue))
+                        if (instantRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_NAME, out parameterStringValue))
                         {
                             String virtualName = TranslationManager.Instance.TranslateOrSetDefault(parameterStringValue, parameterStringValue);
                             // The server name is replaced with its translation. An untranslated
                             // name stays as it is.
-                            instantRecord.Configuration.AddParamWithValue(StandardConfigurationEnum.Name, virtualName);
+                            instantRecord.Configuration.AddParamWithValue(StandardConfigurationEnum.STD_NAME, virtualName);
                         }
 
                         rootServerVirtualName = instantRecord;
@@ -420,7 +420,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             {
                 WriteToLog(ex.Message, EventLogEntryType.Error);
 
-                return new Tuple<PQZStatus, ServerCUI>(PQZStatus.General_Failure, null);
+                return new Tuple<PQZStatus, ServerCUI>(PQZStatus.GENERAL_ERROR, null);
             }
 
             return new Tuple<PQZStatus, ServerCUI>(PQZStatus.OK, rootServer);
@@ -441,8 +441,8 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             FENROBEXRequest objectsAndConfigurationsAndConfigurationRequest = new FENROBEXRequest();
 
             List<ConfigurationParameterBase> configurationsForObjects = new List<ConfigurationParameterBase>();
-            ConfigurationParameterBase nameConfParam = new StandardConfiguration(StandardConfigurationEnum.Name, FENROBEXType.String);
-            ConfigurationParameterBase mTimeConfParam = new StandardConfiguration(StandardConfigurationEnum.ModificationTime, FENROBEXType.String);
+            ConfigurationParameterBase nameConfParam = new StandardConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING);
+            ConfigurationParameterBase mTimeConfParam = new StandardConfiguration(StandardConfigurationEnum.ModificationTime, FENROBEXType.STRING);
             configurationsForObjects.Add(nameConfParam);
             configurationsForObjects.Add(mTimeConfParam);
 
@@ -502,10 +502,10 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                     throw new Exception(TranslationManager.Instance.TranslateOrSetDefault("Inf_WorkspaceState_FailedToLoad", "Failed to load"));
                 }
                 String parameterStringValue;
-                if (rootServerVirtualName.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.Name, out parameterStringValue))
+                if (rootServerVirtualName.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_NAME, out parameterStringValue))
                 {
                     String virtualName = TranslationManager.Instance.TranslateOrSetDefault(parameterStringValue, parameterStringValue);
-                    rootServerVirtualName.Configuration.AddParamWithValue(StandardConfigurationEnum.Name, virtualName);
+                    rootServerVirtualName.Configuration.AddParamWithValue(StandardConfigurationEnum.STD_NAME, virtualName);
                 }
 
                 remoteServers = servers.ObjectsAndConfigurations;
@@ -714,7 +714,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
         protected bool InitInitialConfiguration(String initConf)
         {
             ConfigurationParameterAndValueContainer returnedConfAndValues = PQZxmlReader.ReadConfigurationAndValueContainer(initConf, null);
-            StandardConfiguration taskId = new StandardConfiguration(StandardConfigurationEnum.TaskId, FENROBEXType.String);
+            StandardConfiguration taskId = new StandardConfiguration(StandardConfigurationEnum.STD_TASK_ID, FENROBEXType.STRING);
             String taskIdValue;
             if (returnedConfAndValues.TryGetConfigurationValue(taskId, out taskIdValue))
             {
@@ -779,7 +779,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
 
         protected void SetNewTimeAndLocalizationSettings(ConfigurationParameterAndValueContainer confContainer)
         {
-            StandardConfiguration scopeStartInUTCTimeId = new StandardConfiguration(StandardConfigurationEnum.ScopeStart, FENROBEXType.LongDateTime);
+            StandardConfiguration scopeStartInUTCTimeId = new StandardConfiguration(StandardConfigurationEnum.ScopeStart, FENROBEXType.PQZTIME);
             PQZDateTime dateTime, dateTimeUTC;
             Int64 ticks;
             PQZTimeSpan utcOffset;
@@ -789,7 +789,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
 
             GetLocalizationSettingsOrSetDefault(confContainer);
 
-            if (confContainer.TryGetConfigurationValue<Boolean>(StandardConfigurationEnum.TaskDisplayTagsConfigIndex, out boolIsWorkingWithTag))
+            if (confContainer.TryGetConfigurationValue<Boolean>(StandardConfigurationEnum.STD_TAGS_DISPLAY_TAGS, out boolIsWorkingWithTag))
             {
                 _wizardDataSource.DisplayTags = boolIsWorkingWithTag;
             }
@@ -798,7 +798,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             String taskSelectedTagsOrderXml;
             String modelTagsMap;
             if (confContainer.TryGetConfigurationValue<String>(StandardConfigurationEnum.TaskSelectedTagsOrder, out taskSelectedTagsOrderXml) &&
-                confContainer.TryGetConfigurationValue<String>(StandardConfigurationEnum.ModelTagsMap, out modelTagsMap))
+                confContainer.TryGetConfigurationValue<String>(StandardConfigurationEnum.STD_TAGS_MAP, out modelTagsMap))
             {                
                 TagMap emptyTagMap = new TagMap(modelTagsMap, false);
                 IEnumerable<ConfigurationParameterBase> tagsOrder = PQZxmlReader.ReadConfigurationList(taskSelectedTagsOrderXml, false);
@@ -811,7 +811,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             if (confContainer.TryGetConfigurationValue<PQZDateTime>(scopeStartInUTCTimeId, out dateTime))
             {
                 _wizardDataSource.SetInitialStartTime(dateTime.TicksTelroLor);
-                StandardConfiguration scopeEndId = new StandardConfiguration(StandardConfigurationEnum.ScopeEnd, FENROBEXType.LongDateTime);
+                StandardConfiguration scopeEndId = new StandardConfiguration(StandardConfigurationEnum.ScopeEnd, FENROBEXType.PQZTIME);
                 if (confContainer.TryGetConfigurationValue<PQZDateTime>(scopeEndId, out dateTimeUTC) &&
                     confContainer.TryGetConfigurationValue<Int64>(StandardConfigurationEnum.ItemCreationUTCTime, out ticks))
                 {
@@ -831,7 +831,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
 
                     String requestedSelectedCompsAndTagsXml;
                     TaskSelectedComponentsAndTags requestedSelectedCompsAndTags = null;
-                    if (confContainer.TryGetConfigurationValue<String>(StandardConfigurationEnum.TaskSelectedComponentsAndTags, out requestedSelectedCompsAndTagsXml))
+                    if (confContainer.TryGetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS, out requestedSelectedCompsAndTagsXml))
                     {
                         requestedSelectedCompsAndTags = TaskXMLUtility.ReadTaskComponentsAndTags(requestedSelectedCompsAndTagsXml);
                     }
@@ -850,7 +850,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
         protected virtual Boolean ReadCommonExportTaskConfigurations(ConfigurationParameterAndValueContainer confContainer)
         {
             String taskName;
-            if (!confContainer.TryGetConfigurationValue(StandardConfigurationEnum.TaskDisplayName, out taskName))
+            if (!confContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_NAME, out taskName))
             {
                 return false;
             }
@@ -858,7 +858,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
 
             Byte type;
             TriggerType triggerType = TriggerType.None;
-            if (confContainer.TryGetConfigurationValue(StandardConfigurationEnum.TaskTriggerType, out type))
+            if (confContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, out type))
             {
                 triggerType = (TriggerType)type;
                 _wizardDataSource.TriggerType = triggerType;
@@ -871,7 +871,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
 
             String taskTriggerXml;
             IPQSTrigger triggerTime = null;
-            if (confContainer.TryGetConfigurationValue(StandardConfigurationEnum.TaskTrigger, out taskTriggerXml))
+            if (confContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_TRIGGER_CONFIGURATIONS, out taskTriggerXml))
             {
                 ConfigurationParameterAndValueContainer paramAndValueContainer = PQZxmlReader.ReadConfigurationAndValueContainer(taskTriggerXml);
                 // GetConfigurationValue is used rather than TryGet, so a trigger container without
@@ -892,21 +892,21 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                 String serverCustomPath;
                 // The output target is chosen by which key is present: a server custom path first,
                 // then FTP. If neither is present, the task folder is used.
-                if (paramAndValueContainer.TryGetConfigurationValue(StandardConfigurationEnum.TaskServerCustomPath, out serverCustomPath))
+                if (paramAndValueContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_OUTPUT_PATH, out serverCustomPath))
                 {
                     _wizardDataSource.TaskOutputPathType = TaskOutputPathTypeEnum.CUI;
                     _wizardDataSource.ServerCustomPath = serverCustomPath;
                 }
-                else if (paramAndValueContainer.TryGetConfigurationValue(StandardConfigurationEnum.TaskFTPCustomPath, out serverCustomPath))
+                else if (paramAndValueContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_FTP_PATH, out serverCustomPath))
                 {
                     String FTPUsername;
-                    paramAndValueContainer.TryGetConfigurationValue(StandardConfigurationEnum.TaskFTPUserName, out FTPUsername);
+                    paramAndValueContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_FTP_USERNAME, out FTPUsername);
 
                     String FTPPassword;
-                    paramAndValueContainer.TryGetConfigurationValue(StandardConfigurationEnum.TaskFTPPassword, out FTPPassword);
+                    paramAndValueContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_FTP_PASSWORD, out FTPPassword);
 
                     Boolean isUsingPassiveFTP;
-                    paramAndValueContainer.TryGetConfigurationValue(StandardConfigurationEnum.TaskFTPUsePAssiveFTP, out isUsingPassiveFTP);
+                    paramAndValueContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_FTP_IS_PASSIVE, out isUsingPassiveFTP);
 
                     // An FTP entry with an empty path is ignored, and the previous output type
                     // stays in place. The passive FTP flag that was read is not copied to the data
@@ -916,7 +916,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                         _wizardDataSource.FTPCustomPath = serverCustomPath;
                         _wizardDataSource.FTPUsername = FTPUsername;
                         _wizardDataSource.FTPPassword = FTPPassword;
-                        _wizardDataSource.TaskOutputPathType = TaskOutputPathTypeEnum.FTP;
+                        _wizardDataSource.TaskOutputPathType = TaskOutputPathTypeEnum.FTPPath;
                     }
                 }
                 else
@@ -936,7 +936,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
 
             String taskSelectedComponentsAndTagsXml = null;
             TaskSelectedComponentsAndTags taskSelectedComponentsAndTags = null;
-            if (!confContainer.TryGetConfigurationValue(StandardConfigurationEnum.TaskSelectedComponentsAndTags, out taskSelectedComponentsAndTagsXml))
+            if (!confContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS, out taskSelectedComponentsAndTagsXml))
             {
                 return false;
             }
@@ -945,7 +945,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
 
             TaskRequiredNotifications taskRequiredNotifications = null;
             String taskRequiredNotificationsXml = null;
-            if (!confContainer.TryGetConfigurationValue(StandardConfigurationEnum.TaskRequiredNotifications, out taskRequiredNotificationsXml))
+            if (!confContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_RQUIRED_NOTIFICATIONS, out taskRequiredNotificationsXml))
             {
                 return false;
             }
@@ -972,7 +972,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                 _wizardDataSource.IsEnableSMSText = false;
             }
             Boolean sendMultipleEmails;
-            if (confContainer.TryGetConfigurationValue<Boolean>(StandardConfigurationEnum.SendMultipleEmailAttachments, out sendMultipleEmails))
+            if (confContainer.TryGetConfigurationValue<Boolean>(StandardConfigurationEnum.STD_TASK_SEND_MULTIPLE_EMAILS, out sendMultipleEmails))
             {
                 _wizardDataSource.SendMultipleEmails = sendMultipleEmails;
             }
@@ -982,22 +982,22 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
 
         protected void WriteCommonConfigurations(ConfigurationParameterAndValueContainer addNewTaskConfigurationContainer, ConfigurationParameterAndValueContainer addOnTaskConfigurationContainer, String taskType, String taskVersion, Boolean sendMultipleEmails = false)
         {
-            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskExecutable, taskType);
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskExecutable, taskType);
+            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TYPE, taskType);
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TYPE, taskType);
             addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.IsFromEdit, false);
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.SendMultipleEmailAttachments, sendMultipleEmails);
-            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskTypeVersion, taskVersion);
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskTypeVersion, taskVersion);
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_SEND_MULTIPLE_EMAILS, sendMultipleEmails);
+            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_VERSION, taskVersion);
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_VERSION, taskVersion);
             Byte type = ConvertTriggerTypeToTaskTriggerType(_wizardDataSource.TriggerType);
-            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskTriggerType, type);
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskTriggerType, type);
+            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, type);
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, type);
             // This is stored as a custom key named after the enum member, not as a standard
             // parameter.
-            addOnTaskConfigurationContainer.AddParamWithValue(CustomConfigurationEnum.IsTriggeredComponetOnly.ToString(), FENROBEXType.Boolean, _wizardDataSource.RunOnlyOnTriggeredComponent);
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskEventTriggerStartMomentType, (Byte)_wizardDataSource.StartEventSelectedValue);
+            addOnTaskConfigurationContainer.AddParamWithValue(CustomConfigurationEnum.IsTriggeredComponetOnly.ToString(), FENROBEXType.BOOL, _wizardDataSource.RunOnlyOnTriggeredComponent);
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_START_EVENT_TRIGGER_TYPE, (Byte)_wizardDataSource.StartEventSelectedValue);
             String taskSelectedComponentsAndTags = TaskXMLUtility.WriteTaskComponentsAndTags(GetTaskSelectedComponentsAndTags(), true);
-            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskSelectedComponentsAndTags, taskSelectedComponentsAndTags);
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskSelectedComponentsAndTags, taskSelectedComponentsAndTags);
+            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS, taskSelectedComponentsAndTags);
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS, taskSelectedComponentsAndTags);
             // Convert trigger time from local time to UTC time
             PQZTimeSpan gmtOffset = UpdateTriggerTimesToUTCTime(_wizardDataSource.TaskTrigger);
 
@@ -1017,20 +1017,20 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             // default. CULTURE stores the culture id, and Manual stores each part separately.
             switch (_wizardDataSource.DateTimeFormatMode)
             {
-                case DateTimeFormatMode.CULTURE:
-                    addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.DateTimeFormatMode, (byte)DateTimeFormatMode.CULTURE);
+                case DateTimeFormatMode.CustomCulture:
+                    addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_TIME_FORMAT_MODE, (byte)DateTimeFormatMode.CustomCulture);
                     addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.WorkstationCultureDateTimeFormat, LocalizationSettings.Instance.TimeFormatProvider.GetCultureID());
                     break;
                 case DateTimeFormatMode.Manual:
-                    addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.WorkStationDayMonthYearOrder, (byte)LocalizationSettings.Instance.TimeFormatProvider.GetDayMonthYearOrder());
-                    addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.WorkStationTimeFormat, (byte)LocalizationSettings.Instance.TimeFormatProvider.GetTimeFormat());
-                    addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.WorkStationDateSeparatorString, LocalizationSettings.Instance.TimeFormatProvider.GetDateSeparator());
-                    addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.WorkStationTimeSeparator, LocalizationSettings.Instance.TimeFormatProvider.GetTimeSeparator());
+                    addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_TIME_DAY_MONTH_ORDER, (byte)LocalizationSettings.Instance.TimeFormatProvider.GetDayMonthYearOrder());
+                    addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_TIME_FORMAT, (byte)LocalizationSettings.Instance.TimeFormatProvider.GetTimeFormat());
+                    addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_SEPERATOR, LocalizationSettings.Instance.TimeFormatProvider.GetDateSeparator());
+                    addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_TIME_SEPERATOR, LocalizationSettings.Instance.TimeFormatProvider.GetTimeSeparator());
                     break;
             }
 
-            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskLanguageCode, gg);
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskLanguageCode, gg);
+            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_LANGUAGE, gg);
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_LANGUAGE, gg);
 
             AddLocalizationSettingsConfigurations(addNewTaskConfigurationContainer);
             AddLocalizationSettingsConfigurations(addOnTaskConfigurationContainer);
@@ -1043,9 +1043,9 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             FENROBEXScheduleTrigger triggerTime = _wizardDataSource.TaskTrigger as FENROBEXScheduleTrigger;
 
             // TaskTrigger must be a schedule trigger here; any other trigger throws.
-            utcOffsetContainer.AddParamWithValue(StandardConfigurationEnum.TaskScheduleTriggerShiftFromNextExecution, triggerTime.ShiftFromNextExecutionInHours);
-            utcOffsetContainer.AddParamWithValue(StandardConfigurationEnum.TaskScheduleTriggerDataTimeDuration, triggerTime.DataTimeDurationAccordingToType);
-            utcOffsetContainer.AddParamWithValue(StandardConfigurationEnum.TaskScheduleTriggerDataTimeDurationType, (Byte)triggerTime.DataDurationType);
+            utcOffsetContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_SCHEDULE_SHIFT_FROM_EXECUTION, triggerTime.ShiftFromNextExecutionInHours);
+            utcOffsetContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_SCHEDULE_DATA_DURATION_ACCORDING_TO_TYPE, triggerTime.DataTimeDurationAccordingToType);
+            utcOffsetContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_SCHEDULE_DATA_DURATION_TYPE, (Byte)triggerTime.DataDurationType);
 
             return utcOffsetContainer;
         }
@@ -1062,10 +1062,10 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
 
         protected virtual void WriteTaskConfigurations(ConfigurationParameterAndValueContainer addNewTaskConfigurationContainer, String taskAddOnCode, String taskAddOnVersion)
         {
-            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskDisplayName, _wizardDataSource.TaskName);
-            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskAddOnCode, taskAddOnCode);
-            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskTypeVersion, taskAddOnVersion);
-            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.ExportTaskWaitForDataInHours, _wizardDataSource.WaitForDataInHours);
+            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_NAME, _wizardDataSource.TaskName);
+            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_CODE, taskAddOnCode);
+            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_VERSION, taskAddOnVersion);
+            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_WAIT_FOR_DATA_TIME_IN_HOURS, _wizardDataSource.WaitForDataInHours);
             WriteTaskOntofications(addNewTaskConfigurationContainer);
         }
 
@@ -1087,7 +1087,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
 
             String taskNotificationsXml = TaskXMLUtility.WriteTaskRequiredNotifications(taskNotifications, true);
 
-            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskRequiredNotifications, taskNotificationsXml);
+            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_RQUIRED_NOTIFICATIONS, taskNotificationsXml);
         }
 
         protected void InitializeLanguageManager(String currentLanguage = null)
@@ -1115,7 +1115,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             ConfigurationParameterAndValueContainer confContainer = PQZxmlReader.ReadConfigurationAndValueContainer(initialConf);
             if (confContainer != null)
             {
-                if (confContainer.TryGetConfigurationValue(StandardConfigurationEnum.TaskLanguageCode, out lang))
+                if (confContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_LANGUAGE, out lang))
                 {
                     // "Auto" is replaced by the current thread culture name, for example "de-DE".
                     if (lang == AUTO_LANGUAGE)
@@ -1142,20 +1142,20 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             Byte utcOffsetTypeByte;
             // If no offset type is stored, the local time zone is set as the default. Processing
             // then continues, and utcOffsetTypeByte reads as 0 in the switch below.
-            if (!confContainer.TryGetConfigurationValue(StandardConfigurationEnum.ItemCreationUTCTimeConfigIndex, out utcOffsetTypeByte))
+            if (!confContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_UTC_OFFSET_TYPE, out utcOffsetTypeByte))
             {
                 SetDefault(true, false);
             }
 
             Boolean boolIsLocalServer = false;
-            if (confContainer.TryGetConfigurationValue<Boolean>(StandardConfigurationEnum.IsLocalServer, out boolIsLocalServer))
+            if (confContainer.TryGetConfigurationValue<Boolean>(StandardConfigurationEnum.STD_IS_LOCAL_SERVER, out boolIsLocalServer))
             {
                 _wizardDataSource.IsLocalServer = boolIsLocalServer;
             }
 
             Byte weekStarts;
-            WeekStartsAtEnum weekStartConfig = WeekStartsAtEnum.SUNDAY;
-            if (confContainer.TryGetConfigurationValue<Byte>(StandardConfigurationEnum.WeekStartsAtIndex, out weekStarts))
+            WeekStartsAtEnum weekStartConfig = WeekStartsAtEnum.Sunday;
+            if (confContainer.TryGetConfigurationValue<Byte>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_WEEK_STARTS_AT, out weekStarts))
             {
                 weekStartConfig = (WeekStartsAtEnum)weekStarts;
             }
@@ -1165,12 +1165,12 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             UTCOffsetType utcOffsetType = (UTCOffsetType)utcOffsetTypeByte;
             switch (utcOffsetType)
             {
-                case UTCOffsetType.TimeZone:
+                case UTCOffsetType.CustomTimeZone:
                     String timeZoneId;
                     // If the time-zone id is missing, the local zone is set first and then
                     // replaced below with a null id. The settings that take effect are the ones
                     // made after this check.
-                    if (!confContainer.TryGetConfigurationValue<String>(StandardConfigurationEnum.Timezone, out timeZoneId))
+                    if (!confContainer.TryGetConfigurationValue<String>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_SELECTED_TIME_ZONE_ID, out timeZoneId))
                     {
                         SetDefault(true, false);
                     }
@@ -1182,7 +1182,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                     float specificOffsetHours;
                     // If the specific offset is missing, specificOffsetHours is 0 here, so the
                     // task ends up with a UTC+0 manual offset.
-                    if (!confContainer.TryGetConfigurationValue<float>(StandardConfigurationEnum.UTCOffsetConfigNum, out specificOffsetHours))
+                    if (!confContainer.TryGetConfigurationValue<float>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_MANUAL_UTC_OFFSET_VALUE, out specificOffsetHours))
                     {
                         SetDefault(true, false);
                     }
@@ -1199,7 +1199,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
 
             // date time format            
             Byte dateTimeModeIndex;
-            if (!confContainer.TryGetConfigurationValue<Byte>(StandardConfigurationEnum.DateTimeFormatMode, out dateTimeModeIndex))
+            if (!confContainer.TryGetConfigurationValue<Byte>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_TIME_FORMAT_MODE, out dateTimeModeIndex))
             {
                 SetDefault(false, true);
 
@@ -1208,7 +1208,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                 // SetDefault.
                 if (_isWizardRunningInEditMode)
                 {
-                    _wizardDataSource.DateTimeFormatMode = DateTimeFormatMode.Automatic;
+                    _wizardDataSource.DateTimeFormatMode = DateTimeFormatMode.AutoCulture;
                     LocalizationSettings.Instance.TimeFormatProvider = new AutoCultureDateTimeFormat();
                 }
             }
@@ -1220,11 +1220,11 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
 
                 switch (dateTimeModeEnum)
                 {
-                    case DateTimeFormatMode.Automatic:
-                        _wizardDataSource.DateTimeFormatMode = DateTimeFormatMode.Automatic;
+                    case DateTimeFormatMode.AutoCulture:
+                        _wizardDataSource.DateTimeFormatMode = DateTimeFormatMode.AutoCulture;
                         LocalizationSettings.Instance.TimeFormatProvider = new AutoCultureDateTimeFormat();
                         break;
-                    case DateTimeFormatMode.CULTURE:
+                    case DateTimeFormatMode.CustomCulture:
                         String cultureID;
                         if (!confContainer.TryGetConfigurationValue<String>(StandardConfigurationEnum.WorkstationCultureDateTimeFormat, out cultureID))
                         {
@@ -1237,28 +1237,28 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                         break;
                     case DateTimeFormatMode.Manual:
                         Byte dayMonthOrder;
-                        if (!confContainer.TryGetConfigurationValue<Byte>(StandardConfigurationEnum.WorkStationDayMonthYearOrder, out dayMonthOrder))
+                        if (!confContainer.TryGetConfigurationValue<Byte>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_TIME_DAY_MONTH_ORDER, out dayMonthOrder))
                         {
                             SetDefault(false, true);
                         }
                         else
                         {
                             Byte timeFormat;
-                            if (!confContainer.TryGetConfigurationValue<Byte>(StandardConfigurationEnum.WorkStationTimeFormat, out timeFormat))
+                            if (!confContainer.TryGetConfigurationValue<Byte>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_TIME_FORMAT, out timeFormat))
                             {
                                 SetDefault(false, true);
                             }
                             else
                             {
                                 String dateSeparator;
-                                if (!confContainer.TryGetConfigurationValue<String>(StandardConfigurationEnum.WorkStationDateSeparatorString, out dateSeparator))
+                                if (!confContainer.TryGetConfigurationValue<String>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_SEPERATOR, out dateSeparator))
                                 {
                                     SetDefault(false, true);
                                 }
                                 else
                                 {
                                     String timeSeparator;
-                                    if (!confContainer.TryGetConfigurationValue<String>(StandardConfigurationEnum.WorkStationTimeSeparator, out timeSeparator))
+                                    if (!confContainer.TryGetConfigurationValue<String>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_TIME_SEPERATOR, out timeSeparator))
                                     {
                                         SetDefault(false, true);
                                     }
@@ -1282,7 +1282,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
         protected void SetPowerFactorModeOrSetDefault(ConfigurationParameterAndValueContainer confContainer)
         {
             Int32 powerFactorMode;
-            if (!confContainer.TryGetConfigurationValue<Int32>(StandardConfigurationEnum.PowerFactorGeneralDisplayMode, out powerFactorMode))
+            if (!confContainer.TryGetConfigurationValue<Int32>(StandardConfigurationEnum.STD_POWER_FACTOR_DISPLAY_MODE, out powerFactorMode))
             {
                 // A missing power-factor mode defaults to 0, which is cast to the enum as-is.
                 powerFactorMode = 0;
@@ -1301,7 +1301,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
         {
             if (setTimeZone)
             {
-                _wizardDataSource.UTCOffsetTypeTask = UTCOffsetType.TimeZone;
+                _wizardDataSource.UTCOffsetTypeTask = UTCOffsetType.CustomTimeZone;
                 _wizardDataSource.TimeZoneID = TimeZoneInfo.Local.Id;
                 LocalizationSettings.Instance.UtcOffset = new TimeZoneUtcOffsetSettings(TimeZoneInfo.Local.Id);
             }
@@ -1309,7 +1309,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             if (setCulture)
             {
                 LocalizationSettings.Instance.TimeFormatProvider = new CustomCultureDateTimeFormat(System.Globalization.CultureInfo.CurrentCulture.Name);
-                _wizardDataSource.DateTimeFormatMode = DateTimeFormatMode.Automatic;
+                _wizardDataSource.DateTimeFormatMode = DateTimeFormatMode.AutoCulture;
             }
         }
 
@@ -1323,20 +1323,20 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             //utc time
             if (_wizardDataSource.UTCOffsetTypeTask == UTCOffsetType.Specific)
             {
-                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.ItemCreationUTCTimeConfigIndex, (Byte)UTCOffsetType.Specific);
-                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.UTCOffsetConfigNum, (Single)_wizardDataSource.ManualUTCOffset);
+                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_UTC_OFFSET_TYPE, (Byte)UTCOffsetType.Specific);
+                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_MANUAL_UTC_OFFSET_VALUE, (Single)_wizardDataSource.ManualUTCOffset);
             }
-            else if (_wizardDataSource.UTCOffsetTypeTask == UTCOffsetType.TimeZone)
+            else if (_wizardDataSource.UTCOffsetTypeTask == UTCOffsetType.CustomTimeZone)
             {
-                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.ItemCreationUTCTimeConfigIndex, (Byte)UTCOffsetType.TimeZone);
-                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.Timezone, _wizardDataSource.TimeZoneID);
+                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_UTC_OFFSET_TYPE, (Byte)UTCOffsetType.CustomTimeZone);
+                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_SELECTED_TIME_ZONE_ID, _wizardDataSource.TimeZoneID);
             }
 
             //date time
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.WorkStationDayMonthYearOrder, (Byte)LocalizationSettings.Instance.TimeFormatProvider.GetDayMonthYearOrder());
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.WorkStationTimeFormat, (Byte)LocalizationSettings.Instance.TimeFormatProvider.GetTimeFormat());
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.WorkStationDateSeparatorString, LocalizationSettings.Instance.TimeFormatProvider.GetDateSeparator());
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.WorkStationTimeSeparator, LocalizationSettings.Instance.TimeFormatProvider.GetTimeSeparator());
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_TIME_DAY_MONTH_ORDER, (Byte)LocalizationSettings.Instance.TimeFormatProvider.GetDayMonthYearOrder());
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_TIME_FORMAT, (Byte)LocalizationSettings.Instance.TimeFormatProvider.GetTimeFormat());
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_SEPERATOR, LocalizationSettings.Instance.TimeFormatProvider.GetDateSeparator());
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_TIME_SEPERATOR, LocalizationSettings.Instance.TimeFormatProvider.GetTimeSeparator());
         }
 
         protected void MoveToNextPageInPagesArray()
@@ -1463,7 +1463,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             {
                 case TriggerType.EventBase:
                 {
-                    return (Byte)TaskTriggerType.Event;
+                    return (Byte)TaskTriggerType.EventBase;
                 }
                 case TriggerType.Schedule:
                 {
@@ -1471,7 +1471,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                 }
                 case TriggerType.Single:
                 {
-                    return (Byte)TaskTriggerType.Single;
+                    return (Byte)TaskTriggerType.Immediate;
                 }
                 // None and unknown trigger types cannot be saved, and writing the configurations
                 // throws.
@@ -1490,9 +1490,9 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
 
             // The edited task is identified by its id inside the configuration and not by the
             // record's object id.
-            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskId, _editedTaskID.ToString());
+            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, _editedTaskID.ToString());
 
-            OperationRequestRecord modifyObjectRequest = new OperationRequestRecord(null, OperationType.Modify, addNewTaskConfigurationContainer);
+            OperationRequestRecord modifyObjectRequest = new OperationRequestRecord(null, OperationType.UPDATE_TASK, addNewTaskConfigurationContainer);
 
             requestFENROBEXRecordsContainer.AddRecord(modifyObjectRequest);
 
@@ -1530,13 +1530,13 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                 FENROBEXRequest addRemoteServerRequest = new FENROBEXRequest();
                 List<ConfigurationParameterBase> confArray = new List<ConfigurationParameterBase>();
 
-                confArray.Add(new StandardConfiguration(StandardConfigurationEnum.ConfigCustomVavent, FENROBEXType.StringList));
+                confArray.Add(new StandardConfiguration(StandardConfigurationEnum.ConfigCustomVavent, FENROBEXType.VSTRING));
 
                 GetInstantConfigurationRecord customRecord = new GetInstantConfigurationRecord(null, confArray);
 
                 addRemoteServerRequest.AddRecord(customRecord);
 
-                String addRemoteServerRequestXML = PQZxmlWriter.WriteMessage(addRemoteServerRequest);
+                String addRemoteServerRequestXML = PQZxmlWriter.WriteMessage(addRemoteServerRequest, true);
 
                 // A null response throws inside the try block, and the catch turns that into no
                 // change to the custom events.
@@ -1596,13 +1596,13 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                 FENROBEXRequest addRemoteServerRequest = new FENROBEXRequest();
                 List<ConfigurationParameterBase> confArray = new List<ConfigurationParameterBase>();
 
-                confArray.Add(new StandardConfiguration(StandardConfigurationEnum.ConfigCustomVavent, FENROBEXType.StringList)); 
+                confArray.Add(new StandardConfiguration(StandardConfigurationEnum.ConfigCustomVavent, FENROBEXType.VSTRING)); 
 
                 GetInstantConfigurationRecord customRecord = new GetInstantConfigurationRecord(null, confArray);
 
                 addRemoteServerRequest.AddRecord(customRecord);
 
-                String addRemoteServerRequestXML = PQZxmlWriter.WriteMessage(addRemoteServerRequest);
+                String addRemoteServerRequestXML = PQZxmlWriter.WriteMessage(addRemoteServerRequest, true);
 
                 InstantConfigurationRecord customResponseRecord = (PQZxmlReader.ReadMessage(await Task.Run(() => 
                 {
@@ -1718,11 +1718,11 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                 FENROBEXRequest getSchedueNextExeTimeRequest = new FENROBEXRequest();
                 ConfigurationParameterAndValueContainer taskTriggerConfiguration = GetScheduleTriggerConfiguration();
 
-                OperationRequestRecord calcNextExeRecord = new OperationRequestRecord(null, OperationType.CalculateScheduleNextExecution, taskTriggerConfiguration);
+                OperationRequestRecord calcNextExeRecord = new OperationRequestRecord(null, OperationType.TASK_GET_NEXT_EXECUTION, taskTriggerConfiguration);
 
                 getSchedueNextExeTimeRequest.AddRecord(calcNextExeRecord);
 
-                String getSchedueNextExeTimeRequestXML = PQZxmlWriter.WriteMessage(getSchedueNextExeTimeRequest);
+                String getSchedueNextExeTimeRequestXML = PQZxmlWriter.WriteMessage(getSchedueNextExeTimeRequest, true);
 
                 FENROBEXResponse getSchedueNextExeTimeResponse = PQZxmlReader.ReadMessage(_xmlRequest(getSchedueNextExeTimeRequestXML), null) as FENROBEXResponse;
 
@@ -1749,8 +1749,8 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                         }
                         else
                         {
-                            PQZDateTime resDateTime = getSchedueNextExeTimeResponseRecord.OperationConfigurationResult.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.ConfTaskScheduleTriggerNextExecutiondateTime);
-                            Boolean validTime = getSchedueNextExeTimeResponseRecord.OperationConfigurationResult.GetConfigurationValue<Boolean>(StandardConfigurationEnum.ConfIsValidDateTime);
+                            PQZDateTime resDateTime = getSchedueNextExeTimeResponseRecord.OperationConfigurationResult.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.STD_TASK_NEXT_EXECUTION_TIME);
+                            Boolean validTime = getSchedueNextExeTimeResponseRecord.OperationConfigurationResult.GetConfigurationValue<Boolean>(StandardConfigurationEnum.STD_TASK_IS_SELECTED_TIME_VALID);
                             
                             // The server returns the next execution as UTC; the local machine's
                             // offset at that instant is added so the page shows local time.
@@ -1762,7 +1762,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
 
                             if (!validTime)
                             {
-                                PQZDateTime timeAndDirection = getSchedueNextExeTimeResponseRecord.OperationConfigurationResult.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.ConfTaskScheduleTriggerTimeAndDirectionToGetValidDateTime);
+                                PQZDateTime timeAndDirection = getSchedueNextExeTimeResponseRecord.OperationConfigurationResult.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.STD_TASK_TIME_TO_CHANGE_TO_GET_VALID);
 
                                 TimeSpan timeToChange = new TimeSpan(timeAndDirection.TicksTelroLor);
                                 _wizardDataSource.TimeToChangeToGetValid = timeToChange;
@@ -1942,7 +1942,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             FENROBEXRequest requestFENROBEXRecordsContainer = new FENROBEXRequest();
 
             List<ConfigurationParameterBase> gettingTagMapConfigurations = new List<ConfigurationParameterBase>();
-            ConfigurationParameterBase tagMapConfig = new StandardConfiguration(StandardConfigurationEnum.ModelTagsMap, FENROBEXType.String);
+            ConfigurationParameterBase tagMapConfig = new StandardConfiguration(StandardConfigurationEnum.STD_TAGS_MAP, FENROBEXType.STRING);
             gettingTagMapConfigurations.Add(tagMapConfig);
 
             GetInstantConfigurationRecord getTheParametersTagMap = new GetInstantConfigurationRecord(null, gettingTagMapConfigurations);
@@ -1973,7 +1973,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                 {
 
                     ConfigurationParameterAndValue parameterAndValue;
-                    if (tagMapConfigurationResponse.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ModelTagsMap), out parameterAndValue))
+                    if (tagMapConfigurationResponse.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_TAGS_MAP), out parameterAndValue))
                     {
                         FENROBEXValue<String> tags = parameterAndValue.ConfigurationValue as FENROBEXValue<String>;
 
@@ -2004,7 +2004,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             FENROBEXRequest requestFENROBEXRecordsContainer = new FENROBEXRequest();
 
             List<ConfigurationParameterBase> gettingTagMapConfigurations = new List<ConfigurationParameterBase>();
-            ConfigurationParameterBase tagMapConfig = new StandardConfiguration(StandardConfigurationEnum.ModelTagsMap, FENROBEXType.String);
+            ConfigurationParameterBase tagMapConfig = new StandardConfiguration(StandardConfigurationEnum.STD_TAGS_MAP, FENROBEXType.STRING);
             gettingTagMapConfigurations.Add(tagMapConfig);
 
             GetInstantConfigurationRecord getTheParametersTagMap = new GetInstantConfigurationRecord(null, gettingTagMapConfigurations);
@@ -2030,7 +2030,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                 {
 
                     ConfigurationParameterAndValue parameterAndValue;
-                    if (tagMapConfigurationResponse.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ModelTagsMap), out parameterAndValue))
+                    if (tagMapConfigurationResponse.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_TAGS_MAP), out parameterAndValue))
                     {
                         FENROBEXValue<String> tags = parameterAndValue.ConfigurationValue as FENROBEXValue<String>;
 

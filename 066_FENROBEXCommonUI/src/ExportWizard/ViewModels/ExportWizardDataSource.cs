@@ -27,13 +27,7 @@ using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Translator;
-using FENROBEX.Data.Events.Defaults;
-using FENROBEX.Data.Common.EventRules;
-using FENROBEX.Data.Common.Hunting;
-using FENROBEX.Data.Common.Events;
 using TelroLor;
-using FENROBEX.Data.Events.Custom;
-using FENROBEX.Data.Components;
 using FENROBEX.PowerQuality.Enums;
 
 namespace FENROBEX.CommonUI.ExportWizard.ViewModels
@@ -355,7 +349,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
         /// <summary>
         /// Indicating if Export to single file for each component.
         /// </summary>
-        public FilePerComponentSettingEnum ComplianceSummaryFilePerComponent { get; set; } = FilePerComponentSettingEnum.CombinedFile;
+        public FilePerComponentSettingEnum ComplianceSummaryFilePerComponent { get; set; } = FilePerComponentSettingEnum.FileForAllComponents;
 
         #endregion
 
@@ -453,7 +447,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             TriggerType = TriggerType.None;
             // Only Single is offered until a derived source replaces the options list.
             TriggerTypeOptions = new List<TriggerType>() { TriggerType.Single };
-            ExportDataOutputRecordsType = ExportDataRecordsType.AllRecords;
+            ExportDataOutputRecordsType = ExportDataRecordsType.PeriodicAndEvents;
         }
 
         /// <summary>
@@ -469,7 +463,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                 // Custom parameters carry a group key that goes through translation. Standard ones
                 // carry an enum with its own Description. Any other type falls back to its raw
                 // GroupCode.
-                return TranslationManager.Instance.TranslateOrSetDefault(item1.Group);
+                return TranslationManager.Instance.TranslateOrSetDefault(item1.Group, item1.Group);
             }
 
             var item2 = param as StandardMeasurementParameter;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
+using FENROBEX.CommonUI.ExportWizard.Enums;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
@@ -37,23 +38,23 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
         /// </summary>
         public static void RemoveCommonTimeConfiguration(ConfigurationParameterAndValueContainer  confContainer)
         {
-            confContainer.Remove(new StandardConfiguration(StandardConfigurationEnum.StartOfTheWeek, FENROBEXType.Byte));
-            confContainer.Remove(new StandardConfiguration(StandardConfigurationEnum.FormatOfTheDate, FENROBEXType.String));
-            confContainer.Remove(new StandardConfiguration(StandardConfigurationEnum.UtcOffsetHours, FENROBEXType.Float));
-            confContainer.Remove(new StandardConfiguration(StandardConfigurationEnum.DateOrder, FENROBEXType.Byte));
-            confContainer.Remove(new StandardConfiguration(StandardConfigurationEnum.TimeFormat, FENROBEXType.Byte));
-            confContainer.Remove(new StandardConfiguration(StandardConfigurationEnum.DateSeparator, FENROBEXType.String));
-            confContainer.Remove(new StandardConfiguration(StandardConfigurationEnum.TimeSeparator, FENROBEXType.String));
-            confContainer.Remove(new StandardConfiguration(StandardConfigurationEnum.TimeZone, FENROBEXType.String));
+            confContainer.Remove(new StandardConfiguration(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_WEEK_STARTS_AT, FENROBEXType.UINT1));
+            confContainer.Remove(new StandardConfiguration(StandardConfigurationEnum.FormatOfTheDate, FENROBEXType.STRING));
+            confContainer.Remove(new StandardConfiguration(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_MANUAL_UTC_OFFSET_VALUE, FENROBEXType.REAL4));
+            confContainer.Remove(new StandardConfiguration(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_TIME_DAY_MONTH_ORDER, FENROBEXType.UINT1));
+            confContainer.Remove(new StandardConfiguration(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_TIME_FORMAT, FENROBEXType.UINT1));
+            confContainer.Remove(new StandardConfiguration(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_SEPERATOR, FENROBEXType.STRING));
+            confContainer.Remove(new StandardConfiguration(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_TIME_SEPERATOR, FENROBEXType.STRING));
+            confContainer.Remove(new StandardConfiguration(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_SELECTED_TIME_ZONE_ID, FENROBEXType.STRING));
         }
         public static void AddDateTimeCultureConfigurations(ConfigurationParameterAndValueContainer confContainer)
         {
             // only if not Europe5, we use the current culture
             if (confContainer.GetConfigurationValue<byte>(StandardConfigurationEnum.TimePattern) == (byte)TimePatternEnum.OS
-                && !confContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.DateSeparator, out string formatOfTheDate))
+                && !confContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_SEPERATOR, out string formatOfTheDate))
             {
                 var culture = CultureInfo.CurrentCulture.DateTimeFormat;
-                TimeFormatEnum timeFormatValue = culture.ShortTimePattern.Contains("tt") ? TimeFormatEnum.HourPM : TimeFormatEnum.Hour;
+                TimeFormatEnum timeFormatValue = culture.ShortTimePattern.Contains("tt") ? TimeFormatEnum.AM_PM : TimeFormatEnum.TwentyFourHours;
                 var shortDatePattern = culture.ShortDatePattern;
                 // IndexOf returns -1 for a missing letter, so a pattern without 'M' counts as
                 // month before day.
@@ -61,17 +62,17 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                 // "yyyy-MM-dd" gives YearMonthDay; "MM/dd/yyyy" gives MonthDayYear; "dd.MM.yyyy"
                 // gives DayMonthYear.
                 bool yearPlacedBeforeDay = shortDatePattern.IndexOf('y') < shortDatePattern.IndexOf('d');
-                DateOrderEnum dateOrderValue = monthPlacedBeforeDay ? DateOrderEnum.MonthDayYear : DateOrderEnum.DayMonthYear;
+                DateOrderEnum dateOrderValue = monthPlacedBeforeDay ? DateOrderEnum.MonthFirst : DateOrderEnum.DayFirst;
                 if (yearPlacedBeforeDay)
-                    dateOrderValue = DateOrderEnum.YearMonthDay;
+                    dateOrderValue = DateOrderEnum.YearFirst;
 
                 formatOfTheDate = culture.DateSeparator;
                 var timeSeparatorValue = culture.TimeSeparator;
 
-                confContainer.AddParamWithValue(StandardConfigurationEnum.DateSeparator, formatOfTheDate);
-                confContainer.AddParamWithValue(StandardConfigurationEnum.TimeSeparator, timeSeparatorValue);
-                confContainer.AddParamWithValue(StandardConfigurationEnum.DateOrder, (byte)dateOrderValue);
-                confContainer.AddParamWithValue(StandardConfigurationEnum.TimeFormat, (byte)timeFormatValue);
+                confContainer.AddParamWithValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_SEPERATOR, formatOfTheDate);
+                confContainer.AddParamWithValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_TIME_SEPERATOR, timeSeparatorValue);
+                confContainer.AddParamWithValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_TIME_DAY_MONTH_ORDER, (byte)dateOrderValue);
+                confContainer.AddParamWithValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_TIME_FORMAT, (byte)timeFormatValue);
 
                 // Always use the OS setting to avoid confilcting user settings(if this method is called)
                 confContainer.Remove(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.TimePattern));
@@ -87,11 +88,11 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
         public static void AddCultureLanguageConfigurations(ConfigurationParameterAndValueContainer confContainer)
         {
             string language = CultureInfo.CurrentCulture.Name;
-            if (confContainer.GetConfigurationValue<string>(StandardConfigurationEnum.Language) == "Auto")
+            if (confContainer.GetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_LANGUAGE) == "Auto")
             {
                 
-                confContainer.Remove(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.Language));
-                confContainer.AddParamWithValue(StandardConfigurationEnum.Language, language);
+                confContainer.Remove(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_TASK_LANGUAGE));
+                confContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_LANGUAGE, language);
             }            
         }
 
@@ -129,12 +130,12 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             else
                 selectedEventsInTaskAsXMLString = EventXMLUtility.WriteEventsAndCustomEvents(wizardDataSource.EventBaseSelectedEvents.SelectedEvents, wizardDataSource.EventBaseSelectedEvents.SelectedCustomEVents, true);
 
-            confParamAndValueCont.AddParamWithValue<string>(StandardConfigurationEnum.EventBaseEvents, selectedEventsInTaskAsXMLString);
+            confParamAndValueCont.AddParamWithValue<string>(StandardConfigurationEnum.STD_TASK_SELECTED_EVENTS, selectedEventsInTaskAsXMLString);
 
             // Margins always come from the event-records selection, whichever event list was
             // written.
-            confParamAndValueCont.AddParamWithValue<long>(StandardConfigurationEnum.PreEventMarginTicks, wizardDataSource.EventRecordsSelectedEvents.PreEventMargin.TicksTelroLor);
-            confParamAndValueCont.AddParamWithValue<long>(StandardConfigurationEnum.PostEventMarginTicks, wizardDataSource.EventRecordsSelectedEvents.PostEventMargin.TicksTelroLor);           
+            confParamAndValueCont.AddParamWithValue<long>(StandardConfigurationEnum.STD_TASK_EVENT_PRE_MARGIN_TIME_SPAN_TICKS, wizardDataSource.EventRecordsSelectedEvents.PreEventMargin.TicksTelroLor);
+            confParamAndValueCont.AddParamWithValue<long>(StandardConfigurationEnum.STD_TASK_EVENT_POST_MARGIN_TIME_SPAN_TICKS, wizardDataSource.EventRecordsSelectedEvents.PostEventMargin.TicksTelroLor);           
 
             return confParamAndValueCont;
         }
@@ -147,7 +148,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
         public static async Task<PQZStatus> CreateANewTaskAsync(ConfigurationParameterAndValueContainer addNewTaskConfigurationContainer, Func<string, string> xmlRequest)
         {
             var addTaskRequest = new FENROBEXRequest();
-            var operationRequestRecord = new OperationRequestRecord(null, OperationType.CreatNewTask, addNewTaskConfigurationContainer);
+            var operationRequestRecord = new OperationRequestRecord(null, OperationType.ADD_NEW_TASK, addNewTaskConfigurationContainer);
             addTaskRequest.AddRecord(operationRequestRecord);
             string requestXML = PQZxmlWriter.WriteMessage(addTaskRequest, true);
 
@@ -176,7 +177,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
 
             addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskGuid, editedTaskID.ToString());
 
-            var operationRequestRecord = new OperationRequestRecord(null, OperationType.UpdateExistingTask, addNewTaskConfigurationContainer);
+            var operationRequestRecord = new OperationRequestRecord(null, OperationType.UPDATE_TASK, addNewTaskConfigurationContainer);
             updateTaskRequest.AddRecord(operationRequestRecord);
             string requestXML = PQZxmlWriter.WriteMessage(updateTaskRequest, true);
 
@@ -214,7 +215,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
         {
             // Output-folder settings come from the caller's delegate and are written into the same
             // add-on container.
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.WaitForDataInHours,wizardDataSource.WaitForDataInHours);
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_WAIT_FOR_DATA_TIME_IN_HOURS,wizardDataSource.WaitForDataInHours);
 
             addTaskOutputFolderConfigurations(addOnTaskConfigurationContainer);
 

@@ -35,5 +35,10 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
         {
 
         }
+
+        public override ComponentMeasurementPoint GetComponentCompositeKey()
+        {
+            return new ComponentMeasurementPoint(ComponentKey, 0);
+        }
     }
 }

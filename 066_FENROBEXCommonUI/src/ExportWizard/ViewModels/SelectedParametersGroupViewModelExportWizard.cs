@@ -3,7 +3,6 @@ using Microsoft.Practices.Prism.Regions;
 using FENROBEX.CommonUI.Commands;
 using FENROBEX.CommonUI.Controllers;
 using FENROBEX.CommonUI.Data;
-using FENROBEX.CommonUI.Messenger;
 using FENROBEX.CommonUI.ViewModels;
 using FENROBEX.Data;
 using FENROBEX.Data.Configurations;

@@ -57,7 +57,7 @@ namespace FENROBEX.CommonUI.ViewModels.ComponentsTree
             if (configurations != null)
             {
 
-                StandardConfiguration nameParm = new StandardConfiguration(StandardConfigurationEnum.COMPONENT_NAME, FENROBEXType.String);
+                StandardConfiguration nameParm = new StandardConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING);
                 // Compared by the parameter's equality with a freshly built COMPONENT_NAME string
                 // parameter; with no match the display name stays unchanged.
                 ConfigurationParameterAndValue nameParamValue = configurations.FirstOrDefault(p => p.ConfigurationParameter.Equals(nameParm));

@@ -6,9 +6,7 @@ using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Tag;
-using FENROBEX.Data.MeasurmentPointTree;
 using FENROBEX.Data.Tasks;
-using FENROBEX.Data.Utils;
 using TelroLor;
 using System;
 using System.Collections.Generic;
@@ -605,7 +603,7 @@ namespace FENROBEX.CommonUI.ViewModels.ComponentsTree
         {
             string virtualName = string.Empty;
             if (configurationParameterAndValueContainer != null)
-                virtualName = configurationParameterAndValueContainer.GetConfigurationValue<string>(new StandardConfiguration(StandardConfigurationEnum.VirtualName, FENROBEXType.String));
+                virtualName = configurationParameterAndValueContainer.GetConfigurationValue<string>(new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.STRING));
 
             // A missing or empty virtual name falls back to the server model's own name, or "N/A"
             // with no model.
@@ -675,7 +673,7 @@ namespace FENROBEX.CommonUI.ViewModels.ComponentsTree
         {
             if (gf != null && gf.TryGetComponent(guid, out ComponentCUI component))
             {
-                if (component.GetConfigurationValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.IconName)).ConfigurationValue is FENROBEXValue<string> icon)
+                if (component.GetConfigurationValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_TREE_ICON)).ConfigurationValue is FENROBEXValue<string> icon)
                 {
                     string name = icon.Value;
                     try

@@ -6,7 +6,6 @@ using FENROBEX.CommonUI.ViewModels.ComponentsTree;
 using FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage;
 using FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage.ComponentsGroup;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.Components;
 using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Configurations.Tag;
 using FENROBEX.Data.Configurations.Utilities;

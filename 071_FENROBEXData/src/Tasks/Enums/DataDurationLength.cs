@@ -20,6 +20,7 @@ namespace FENROBEX.Data.Tasks.Enums
         /// The resource key uses the singular Month. Keep it matching the resource entry.
         /// </summary>
         [LocalizedDescriptionAttribute("Common_AddTaskWizard_DataDuration_Month", "Month")]
-        Month
+        Month,
+        Custom
     }
 }

@@ -17,5 +17,7 @@ namespace FENROBEX.Data.Tasks.Enums
         /// the output path that should copes the output to FTP
         /// </summary>
         FTPPath,
+        CUI,
+        TaskFolder
     }
 }

@@ -67,6 +67,8 @@ namespace FENROBEX.Data.Common.Enums
         [LocalizedDescription("Common_ExportWizard_AddTaskWizard_RunOnlyOnEndEvent", "Run only on end event")]
         End,
         [LocalizedDescription("Common_ExportWizard_AddTaskWizard_RunOnStartAndEndEvent", "Run on both")]
-        Both
+        Both,
+        AllTriggers,
+        UseFirstEvent
     }
 }

@@ -19,7 +19,8 @@ namespace FENROBEX.Data.Common.Enums
         /// Members take implicit values 0 to 4, so inserting one in the middle renumbers every
         /// later member.
         /// </summary>
-        EnergyResolution
+        EnergyResolution,
+        Standard
     }
 
     /// <summary>

@@ -14,6 +14,9 @@ namespace FENROBEX.Data.Common.Log
         Info,
         Debug,
         Debug1,
-        Debug2
+        Debug2,
+        Fatal,
+        Trace,
+        TraceDebug
     }
 }

@@ -40,7 +40,9 @@ namespace FENROBEX.Data.Common.Values
         /// <summary>
         /// A valid value taken from down-sampled current data.
         /// </summary>
-        CurrentDataDownsampling = 9
+        CurrentDataDownsampling = 9,
+        None,
+        Unknown
     }
 
     /// <summary>

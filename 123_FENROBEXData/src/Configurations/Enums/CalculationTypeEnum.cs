@@ -8,5 +8,6 @@ namespace FENROBEX.Data.Configurations.Enums
         AUTOMATIC = 0,
         FORCE_RAW_DATA = 1,
         FORCE_DB_DATA = 2,
+        Interpolar
     }
 }

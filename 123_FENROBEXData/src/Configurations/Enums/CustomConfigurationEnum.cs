@@ -163,5 +163,7 @@ namespace FENROBEX.Data.Configurations.Enums
         SWELL_THR,
         SplitMode,
         TransientLogicBlockingTimeMilliseconds,
+        IsTriggeredComponetOnly,
+        XMLRunOnlyOnTriggeredComponent
     }
 }

@@ -105,7 +105,10 @@ namespace FENROBEX.Data.Configurations.Enums
         /// <summary>
         /// An ASCII text value of the declared length (device parameter blocks).
         /// </summary>
-        ASCII = 50
+        ASCII = 50,
+        BinaryU,
+        COMPONENT,
+        Discrete
 
 
     }

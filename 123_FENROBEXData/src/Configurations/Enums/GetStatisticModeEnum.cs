@@ -5,6 +5,7 @@ namespace FENROBEX.Data.Configurations.Enums
        /// <summary>
        /// Currently the only member, so every value of this type is LINEAR (0).
        /// </summary>
-       LINEAR // we will reuse that same enum anf later if we will get more request for other str. we will change it here
+       LINEAR, // we will reuse that same enum anf later if we will get more request for other str. we will change it here
+       DenormBestFit
     }
 }

@@ -164,6 +164,13 @@ namespace FENROBEX.Data.Configurations.Enums
 		IG1 = 45,
 		IS = 46,
 		IR = 47,
-		IX = 48
+		IX = 48,
+		INTERRUPTION,
+		MultiPhaseInterruption,
+		MultiPhaseSag,
+		MultiPhaseSwell,
+		Multiple,
+		SAG,
+		SWELL
 	}
 }

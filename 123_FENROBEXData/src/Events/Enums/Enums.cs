@@ -408,7 +408,9 @@ namespace FENROBEX.Data.Events.Enums
 		TIME_DESC = 0,
 		TIME_ASC = 1,
 		None = 2,
-		EachFilter = 3
+		EachFilter = 3,
+		MaximumEvents,
+		MinimumEvents
 	}
 
 	#endregion // LimitEnum
@@ -683,7 +685,8 @@ namespace FENROBEX.Data.Events.Enums
 		None = 0,
 		Class = 1,
 		Configuration_ID = 2,
-		PQZYear = 3
+		PQZYear = 3,
+		ByFENROBEXStandards
 	}
 
 	#endregion // SegmentationTypeEnum

@@ -1829,7 +1829,18 @@ namespace FENROBEX.Data.Events.Enums
         /// named member, and it does not equal None.
         /// </summary>
         None = 42009,
-        PQField = 42010
+        PQField = 42010,
         #endregion
+        AfterUserCustomEvent,
+        CommunicationFail_42009,
+        Err_External_Event,
+        FileOperation,
+        Info_PQZIP_Configurations,
+        ManualTrgFile,
+        MaxOrAverageValues,
+        SarEvent,
+        SpecialScadaEventNoMask,
+        StillingEvent,
+        UserEvent
     }
 }

@@ -14,7 +14,7 @@ namespace FENROBEX.CommonUI
         public static void NormalizeToCapIndIfNeeded(ref string units, ref double value, PowerFactorDisplayModeEnum powerFactorDisplayMode)
         {
             bool isRawData = false;
-            if (units == EnumHelper.Description(Units.UnitsEnum.STD_CAP_IND).ToString())
+            if (units == EnumHelper.Description(FENROBEX.Data.Common.Units.UnitsEnum.STD_CAP_IND).ToString())
             {
                 NormalizeToCapInd(ref units, ref value, powerFactorDisplayMode, isRawData);
             }

@@ -28,6 +28,12 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         TimeOnlyWithoutMilliSecondsMicroseconds = 13,
         HoursOnly = 14,
         MonthYearOnly = 15,
-        DateMonthOnly = 16
+        DateMonthOnly = 16,
+        EnglishDate,
+        General,
+        LongDate,
+        ShortTimeControl,
+        TimeStamp,
+        Year
     }
 }

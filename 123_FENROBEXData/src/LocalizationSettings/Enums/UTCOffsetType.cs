@@ -16,6 +16,7 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         [LocalizedDescription("Common_UTCOffsetType_CustomCulture", "Custom time zone")]
         CustomTimeZone,
         [LocalizedDescription("Common_UTCOffsetType_Manual", "Manual")]
-        Manual
+        Manual,
+        Specific
     }
 }

@@ -21,5 +21,7 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         Monday = 2,
 
         #endregion
+        Os,
+        SystemTime
     }
 }

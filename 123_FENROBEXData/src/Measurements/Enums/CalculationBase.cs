@@ -56,5 +56,20 @@ public enum CalculationBase : byte
     /// The base of G4 device values (FENROBEX.G4.Json).
     /// </summary>
     [LocalizedDescription("Common_Measurements_CalculationBase_G4", "G4")] G4,
-    CALC_60HZ_WINDOW
+    CALC_60HZ_WINDOW,
+    Average,
+    EnergyClassical10Sec,
+    EnergyClassical1Min,
+    EnergyClassical1hr_d,
+    EnergyClassical2hr_d,
+    EnergyClassical2hr_nd,
+    EnergyClassical2hr_t,
+    EnergyClassicalE10Min_d,
+    EnergyIEC,
+    Nominal,
+    None,
+    OriginalStoredValues,
+    SyncVolCYC,
+    TenCycle,
+    ThirtyCycle
 }

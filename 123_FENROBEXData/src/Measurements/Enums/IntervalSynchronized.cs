@@ -83,6 +83,25 @@ namespace FENROBEX.Data.Measurements.Enums
         IS512PC,
         [LocalizedDescriptionAttribute("Common_Measurements_IntervalSynchronized_IS1024PC", "1024 Samples per Cycle")]
         IS1024PC,
-        BUF_10cycles
+        BUF_10cycles,
+        C1200ms,
+        FiveMinutesGrid150Hz,
+        HalfHour17364Grid150Hz,
+        Hour15876Grid150Hz,
+        Minute150Grid150Hz,
+        Period,
+        Res10_12Cycle,
+        Res150_180Cycle,
+        TenMinutes23172Grid150Hz,
+        ThreeSeconds450Grid150Hz,
+        TwoHours9360Grid150Hz,
+        Unsynchronized,
+        _10SYNbyTime,
+        _12SecSynByTimeD,
+        _12SecSynByTimeN,
+        _150Cycle,
+        _3sSyncDarkNT,
+        _3sSyncDayAndDarkNT,
+        _3sSyncDayNT
     }
 }

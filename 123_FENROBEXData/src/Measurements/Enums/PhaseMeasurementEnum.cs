@@ -194,7 +194,40 @@ namespace FENROBEX.Data.Measurements.Enums
         /// </summary>
         [Type("Unknown")]
         [LocalizedDescriptionAttribute("Common_Measurements_PhaseMeasurementEnum_None", "None")]
-        None = 255
+        None = 255,
+        Auxiliary = 0,
+        Frequency = 23,
+        Neutral,
+        No_Phase,
+        P1t,
+        P2t,
+        P2ush,
+        P3t,
+        P3ush,
+        PNt,
+        PNush,
+        PS1t,
+        PS2t,
+        PS3t,
+        PSb1,
+        PSb2,
+        PSb3,
+        PSt,
+        Pb1,
+        Pb2,
+        Pb3,
+        Phase3Imag,
+        Phase3Real,
+        PhaseA,
+        PhaseB,
+        PhaseC,
+        PhaseNotApplicable,
+        Pt,
+        Push1 = 68,
+        Push2,
+        Push3,
+        ResultantPhase,
+        A_B_C
 
     }
 }

@@ -28,6 +28,16 @@ namespace FENROBEX.Data.Measurements.Enums
         QTOTAL,
         Q_WAVEFORM,
         AT,
-        V
+        V,
+        AGGREGATED,
+        ALL,
+        ExtremeMax,
+        Header,
+        MID,
+        MIN_MAX,
+        Mean95,
+        Raw,
+        Values,
+        e
     }
 }

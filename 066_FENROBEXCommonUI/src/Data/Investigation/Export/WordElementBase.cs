@@ -20,6 +20,24 @@ namespace FENROBEX.CommonUI.Data.Investigation.Export
         public WordElementType ElementType { get; private set; }
 
         /// <summary>
+        /// What the element is filled from, as its DataSourseType property names it; None when the
+        /// property is missing or names no known source.
+        /// </summary>
+        public DataSourceType DataSourseType
+        {
+            get
+            {
+                string value;
+                DataSourceType type;
+                if (TryGetPropertyValue(WordElementPropertyType.DataSourseType, out value) && Enum.TryParse(value, out type))
+                {
+                    return type;
+                }
+                return DataSourceType.None;
+            }
+        }
+
+        /// <summary>
         /// The property name must parse as a WordElementPropertyType. Enum.TryParse is
         /// case-sensitive here. Unknown names are ignored and return false, and repeated names
         /// overwrite the earlier value.

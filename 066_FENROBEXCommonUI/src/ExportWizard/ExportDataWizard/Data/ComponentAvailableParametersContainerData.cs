@@ -101,7 +101,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Data
                     {
                         foreach (var l in lst)
                         {
-                            l.CalcultionBase = CalculationBase.BaseAuto;
+                            l.CalcultionBase = CalculationBase.BAUTO;
                             measurments.Add(l);
                         }
                     }
@@ -117,10 +117,10 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Data
             {
                 // Only these four quantities are kept; parameters with any other quantity, such as
                 // Sample, are dropped here and never offered.
-                if (param.Quantity == QuantityEnum.MinimumMaximum ||
-                    param.Quantity == QuantityEnum.Average ||
+                if (param.Quantity == QuantityEnum.MIN_MAX ||
+                    param.Quantity == QuantityEnum.QAVG ||
                     param.Quantity == QuantityEnum.Mean95 ||
-                    param.Quantity == QuantityEnum.Sumation)
+                    param.Quantity == QuantityEnum.QSUM)
                 {
                     if (param is ChannelMeasurementParameter)
                         AddChannelParameter(param);
@@ -137,8 +137,8 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Data
             {
                 // Custom parameters are kept only for MinimumMaximum, Average and Mean95; unlike
                 // channel and feeder parameters, Sumation is not accepted here.
-                if (parameter.Quantity == QuantityEnum.MinimumMaximum ||
-                    parameter.Quantity == QuantityEnum.Average ||
+                if (parameter.Quantity == QuantityEnum.MIN_MAX ||
+                    parameter.Quantity == QuantityEnum.QAVG ||
                     parameter.Quantity == QuantityEnum.Mean95)
                 {
                     AddCustomParameter(parameter);
@@ -196,16 +196,16 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Data
         {
             switch (quantity)
             {
-                case QuantityEnum.MinimumMaximum:
+                case QuantityEnum.MIN_MAX:
                     return QuantityType.MinMax;
 
                 case QuantityEnum.Mean95:
                     return QuantityType.MinMax;
 
-                case QuantityEnum.Average:
+                case QuantityEnum.QAVG:
                     return QuantityType.Avg;
 
-                case QuantityEnum.Sumation:
+                case QuantityEnum.QSUM:
                     return QuantityType.Sum;
 
                 default:
@@ -344,7 +344,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Data
             }
             // The returned parameter always has BaseAuto, the requested quantity and the given
             // name, whatever the stored entry had.
-            retVal.CalcultionBase = CalculationBase.BaseAuto;
+            retVal.CalcultionBase = CalculationBase.BAUTO;
             retVal.Quantity = quantity;
             retVal.ChannelDescription = channelName;
             return retVal;
@@ -491,7 +491,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Data
             {
                 if (netWorkFeederParameter.Group == group &&
                     netWorkFeederParameter.Phase == phase
-                    && netWorkFeederParameter.Quantity != QuantityEnum.Sample)
+                    && netWorkFeederParameter.Quantity != QuantityEnum.QSAMPLE)
                 {
                     QuantityType quantityType = ConvertQuantityEnumToQuantityType(netWorkFeederParameter.Quantity);
                     results.Add(quantityType);
@@ -509,15 +509,15 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Data
                 {
                     // Asking for Sample matches the first parameter of the group and phase,
                     // whatever its quantity.
-                    if (netWorkFeederParameter.Quantity == quantity || quantity == QuantityEnum.Sample)
+                    if (netWorkFeederParameter.Quantity == quantity || quantity == QuantityEnum.QSAMPLE)
                     {
-                        if (quantity == QuantityEnum.Sample                             // this means that sample was selected in the parameter list
-                            && netWorkFeederParameter.Quantity != QuantityEnum.Sample)  // this means that the respective parameter is not sample 
+                        if (quantity == QuantityEnum.QSAMPLE                             // this means that sample was selected in the parameter list
+                            && netWorkFeederParameter.Quantity != QuantityEnum.QSAMPLE)  // this means that the respective parameter is not sample 
                         {
                             // A clone is returned so the stored parameter keeps its own quantity
                             // while the caller gets one marked as Sample.
                             NetworkFeederMeasurementParameter retParam = netWorkFeederParameter.Clone() as NetworkFeederMeasurementParameter;
-                            retParam.Quantity = QuantityEnum.Sample;
+                            retParam.Quantity = QuantityEnum.QSAMPLE;
                             return retParam;
                         }
 
@@ -612,7 +612,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Data
                 {
                     // Sample matches every parameter of the group, so the last one in the group is
                     // kept.
-                    if (param.Quantity == quantity || quantity == QuantityEnum.Sample)
+                    if (param.Quantity == quantity || quantity == QuantityEnum.QSAMPLE)
                     {
                         retVal = param;
                     }
@@ -707,19 +707,19 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Data
             switch (quantity)
             {
                 case QuantityType.MinMax:
-                    return QuantityEnum.MinimumMaximum;
+                    return QuantityEnum.MIN_MAX;
 
                 case QuantityType.Avg:
-                    return QuantityEnum.Average;
+                    return QuantityEnum.QAVG;
 
                 case QuantityType.Sample:
-                    return QuantityEnum.Sample;
+                    return QuantityEnum.QSAMPLE;
 
                 case QuantityType.MinMaxAvg:
-                    return QuantityEnum.Average;
+                    return QuantityEnum.QAVG;
 
                 case QuantityType.Sum:
-                    return QuantityEnum.Sumation;
+                    return QuantityEnum.QSUM;
 
                 default:
                     throw new NotSupportedException("ComponentParameterContainer.ConverQuantityEnumToQuantityType:Not supported quantityEnum");

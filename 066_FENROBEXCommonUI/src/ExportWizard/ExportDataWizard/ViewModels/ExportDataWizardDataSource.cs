@@ -2,7 +2,6 @@ using FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Data;
 using FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Enums;
 using FENROBEX.CommonUI.ExportWizard.ViewModels;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.PQZEntities.Helpers;
 using FENROBEX.Data.Tasks.ExportDataTask.Enums;
 using FENROBEX.Translator;
 using System;
@@ -199,7 +198,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
             // Low, energy and event high resolutions get defaults here; the periodic high and both
             // waveform resolutions keep the default value of their enum.
             SelectedLowResolution = ResolutionTypeData.SecVal_10Cycl_12;
-            SelectedEnergyResolution = EnergyResolutionTypeData.Min_15;
+            SelectedEnergyResolution = EnergyResolutionTypeData.FifteenMinutes;
             SelectedEventsHighResolution = ResolutionTypeData.HalfCycle_PK_RV_PkTm_5kHz;
         }
 
@@ -221,18 +220,18 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
             {
                 switch (ExportDataOutputRecordsType)
                 {
-                    case ExportDataRecordsType.All:
+                    case ExportDataRecordsType.PeriodicAndEvents:
                         // The All case adds every event and periodic collection, so a single
                         // selection in any of them makes the result false.
                         return SelectedEventsHighResParameters.Count + SelectedEventsWaveformResParameters.Count +
                                SelectedLowResParameters.Count + SelectedEnergyResParameters.Count + 
                                SelectedPeriodHighResParameters.Count + SelectedPeriodWaveformResParameters.Count == 0;
-                    case ExportDataRecordsType.PeriodicalRecords:
+                    case ExportDataRecordsType.PeriodicOnly:
                         // The energy set is counted only here and under All; it never appears in
                         // the summary list.
                         return SelectedLowResParameters.Count + SelectedEnergyResParameters.Count +
                                 SelectedPeriodHighResParameters.Count + SelectedPeriodWaveformResParameters.Count == 0;
-                    case ExportDataRecordsType.EventRecords:
+                    case ExportDataRecordsType.EventsOnly:
                         return SelectedEventsHighResParameters.Count + SelectedEventsWaveformResParameters.Count == 0;
                     // FullWaveformWavelet and any unlisted records type throw instead of returning
                     // a result.

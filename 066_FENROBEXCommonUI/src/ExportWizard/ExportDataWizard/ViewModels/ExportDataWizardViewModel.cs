@@ -288,7 +288,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                             throw new ArgumentNullException(TranslationManager.Instance.TranslateOrSetDefault("Common_ExceptionsMessages_PagesFlowErrorInWizard", "Pages flow error in wizard"));
                         MoveToNextPageInPagesArray();
 
-                        if (GetDataSourceAsData().ExportDataOutputRecordsType == ExportDataRecordsType.EventRecordsAndPeriodicRecords && Pages[CurrentPageIndex] is EventBaseConfigurationViewModel)
+                        if (GetDataSourceAsData().ExportDataOutputRecordsType == ExportDataRecordsType.PeriodicAndEvents && Pages[CurrentPageIndex] is EventBaseConfigurationViewModel)
                         {
                             //set the state for further steps
                             this._wizardState = Enums.ExportDataWizardState.EventRecordsSelection;
@@ -353,7 +353,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                                 this._wizardState = Enums.ExportDataWizardState.EnergyParametersConfiguration;
                                 this._wizardStateFlow.Push(Enums.ExportDataWizardState.EnergyParametersConfiguration);
                             }
-                            else if (GetDataSourceAsData().ExportDataOutputRecordsType == ExportDataRecordsType.EventRecordsAndPeriodicRecords && Pages[CurrentPageIndex] is EventBaseConfigurationViewModel)
+                            else if (GetDataSourceAsData().ExportDataOutputRecordsType == ExportDataRecordsType.PeriodicAndEvents && Pages[CurrentPageIndex] is EventBaseConfigurationViewModel)
                             {
                                 //set the state for further steps
                                 this._wizardState = Enums.ExportDataWizardState.EventRecordsSelection;
@@ -397,7 +397,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                             throw new ArgumentNullException(TranslationManager.Instance.TranslateOrSetDefault("Common_ExceptionsMessages_PagesFlowErrorInWizard", "Pages flow error in wizard"));
                         MoveToNextPageInPagesArray();
 
-                        if (GetDataSourceAsData().ExportDataOutputRecordsType == ExportDataRecordsType.EventRecordsAndPeriodicRecords && Pages[CurrentPageIndex] is EventBaseConfigurationViewModel)
+                        if (GetDataSourceAsData().ExportDataOutputRecordsType == ExportDataRecordsType.PeriodicAndEvents && Pages[CurrentPageIndex] is EventBaseConfigurationViewModel)
                         {
                             //set the state for further steps
                             this._wizardState = Enums.ExportDataWizardState.EventRecordsSelection;
@@ -456,7 +456,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                         }
                         else
                         {
-                            if (GetDataSourceAsData().ExportDataOutputRecordsType == ExportDataRecordsType.EventRecordsAndPeriodicRecords && Pages[CurrentPageIndex] is EventBaseConfigurationViewModel)
+                            if (GetDataSourceAsData().ExportDataOutputRecordsType == ExportDataRecordsType.PeriodicAndEvents && Pages[CurrentPageIndex] is EventBaseConfigurationViewModel)
                             {
                                 //set the state for further steps
                                 this._wizardState = Enums.ExportDataWizardState.EventRecordsSelection;
@@ -624,12 +624,12 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                 //set the state for further steps
                 switch (GetDataSourceAsData().ExportDataOutputRecordsType)
                 {
-                    case ExportDataRecordsType.EventRecordsAndPeriodicRecords:
-                    case ExportDataRecordsType.PeriodicRecordsOnly:
+                    case ExportDataRecordsType.PeriodicAndEvents:
+                    case ExportDataRecordsType.PeriodicOnly:
                         this._wizardState = Enums.ExportDataWizardState.LowParametersConfiguration;
                         this._wizardStateFlow.Push(Enums.ExportDataWizardState.LowParametersConfiguration);
                         break;
-                    case ExportDataRecordsType.EventRecordsOnly:
+                    case ExportDataRecordsType.EventsOnly:
                         this._wizardState = Enums.ExportDataWizardState.EventRecordsSelection;
                         this._wizardStateFlow.Push(Enums.ExportDataWizardState.EventRecordsSelection);
                         break;
@@ -711,7 +711,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                 return false;
             }
 
-            if (eventLogEvents.TryGetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskEvents, out string events))
+            if (eventLogEvents.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_SELECTED_EVENTS, out string events))
             {
                 List<FENROBEX.Data.Events.Enums.EventClass> selectedStandardEvents;
                 List<Tuple<FENROBEX.Data.Events.Enums.EventClass, uint>> selectedCustomEvents;
@@ -747,7 +747,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                 return false;
             }
 
-            if (eventsToRecords.TryGetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskEvents, out string events))
+            if (eventsToRecords.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_SELECTED_EVENTS, out string events))
             {
                 List<FENROBEX.Data.Events.Enums.EventClass> selectedStandardEvents;
                 List<Tuple<FENROBEX.Data.Events.Enums.EventClass, uint>> selectedCustomEvents;
@@ -1061,9 +1061,9 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                         }
                     }
 
-                    requestXML = PQZxmlWriter.WriteMessage(request, requestAck: true, protocolMap: null);
+                    requestXML = PQZxmlWriter.WriteMessage(request, true, null);
                     var responseObj = PQZxmlReader.ReadMessage(await Task.Run(() => { return _xmlRequest(requestXML); }),
-                        protocolMap: null, checkVersion: false);
+                        null, false);
 
                     FENROBEXResponse response = responseObj as FENROBEXResponse;
                     if (response == null)
@@ -1084,7 +1084,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                         }
 
                         var operationRec = currRecord as OperationResponseRecord;
-                        if (operationRec == null || operationRec.Status != PQZStatus.Success)
+                        if (operationRec == null || operationRec.Status != PQZStatus.OK)
                         {
                             throw new System.Exception(TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_FailedToLoadFile", "Failed to load"));
                         }
@@ -1109,7 +1109,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                         }
 
                         operationRec = currRecord as OperationResponseRecord;
-                        if (operationRec == null || operationRec.Status != PQZStatus.Success)
+                        if (operationRec == null || operationRec.Status != PQZStatus.OK)
                         {
                             throw new System.Exception(TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_FailedToLoadFile", "Failed to load"));
                         }
@@ -1278,7 +1278,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                     if (param.Quantity == QuantityEnum.Header)
                     {
                         FENROBEX.Data.Measurements.MeasurementParameterBase clone = param.Clone() as FENROBEX.Data.Measurements.MeasurementParameterBase;
-                        clone.Quantity = QuantityEnum.Min;
+                        clone.Quantity = QuantityEnum.QMIN;
                         newValues[result.Key].Add(clone);
                         newValues[result.Key].Add(param);
                     }
@@ -1316,13 +1316,13 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
         {
             //Create the request
             var request = new FENROBEXRequest();
-            var operationRequest = new OperationRequestRecord(null, OperationType.AddTask, addNewTaskConfigurationContainer);
+            var operationRequest = new OperationRequestRecord(null, OperationType.ADD_NEW_TASK, addNewTaskConfigurationContainer);
 
             request.AddRecord(operationRequest);
 
-            string requestXML = PQZxmlWriter.WriteMessage(request, requestAck: true, protocolMap: null);
+            string requestXML = PQZxmlWriter.WriteMessage(request, true, null);
             string responseXML = _xmlRequest(requestXML);
-            object responseObj = PQZxmlReader.ReadMessage(responseXML, protocolMap: null, checkVersion: false);
+            object responseObj = PQZxmlReader.ReadMessage(responseXML, null, false);
             FENROBEXResponse response = responseObj as FENROBEXResponse;
 
             ErrorRecord errRec = response.GetRecord(0) as ErrorRecord;
@@ -1332,7 +1332,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
             }
 
             OperationResponseRecord operationRec = response.GetRecord(0) as OperationResponseRecord;
-            if (operationRec == null || operationRec.Status != PQZStatus.Success)
+            if (operationRec == null || operationRec.Status != PQZStatus.OK)
             {
                 throw new System.Exception(TranslationManager.Instance.TranslateOrSetDefault("Common_ExceptionsMessages_FailToAddTask", "Fail to add task"));
             }
@@ -1369,7 +1369,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
 
             if (this._isConfigurationCorrectInEditMode)
             {
-                if (!taskConfigurations.TryGetConfigurationValue<bool>(StandardConfigurationEnum.XMLTaskIsCombineOutputFile, out bool isCombineFile))
+                if (!taskConfigurations.TryGetConfigurationValue<bool>(StandardConfigurationEnum.STD_TASK_IS_COMBINE_OUTPUTS, out bool isCombineFile))
                 {
                     isCombineFile = false;
                 }
@@ -1381,13 +1381,13 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                 }
                 this._wizardDataSource.IsScaleUnits = isScaleUnits;
 
-                if (!taskConfigurations.TryGetConfigurationValue<bool>(new CustomConfiguration(CustomConfigurationEnum.XMLRunOnlyOnTriggeredComponent.ToString(), FENROBEXType.Boolean), out bool runOnTriggeredComp))
+                if (!taskConfigurations.TryGetConfigurationValue<bool>(new CustomConfiguration(CustomConfigurationEnum.XMLRunOnlyOnTriggeredComponent.ToString(), FENROBEXType.BOOL), out bool runOnTriggeredComp))
                 {
                     runOnTriggeredComp = true;
                 }
                 this._wizardDataSource.RunOnlyOnTriggeredComponent = runOnTriggeredComp;
 
-                if (!taskConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.XMLStartEventTriggerType, out byte startEventTriggerTypeAsByte))
+                if (!taskConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_START_EVENT_TRIGGER_TYPE, out byte startEventTriggerTypeAsByte))
                 {
                     startEventTriggerTypeAsByte = (byte)StartEventTriggerType.AllTriggers;
                 }
@@ -1433,7 +1433,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                 var selectedDataRecordsType = GetDataSourceAsData().ExportDataOutputRecordsType;
                 switch (selectedDataRecordsType)
                 {
-                    case ExportDataRecordsType.EventRecordsAndPeriodicRecords:
+                    case ExportDataRecordsType.PeriodicAndEvents:
                         this.SetCreatePeriodicOnlyStatePages();
                         this.CreateEventsOnlyStatePages();
                         var nextTimePage = Pages[CurrentPageIndex + 1] as SelectLowParametersPageViewModelData;
@@ -1447,7 +1447,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                         this._wizardStateFlow.Push(Enums.ExportDataWizardState.LowParametersConfiguration);
                         break;
 
-                    case ExportDataRecordsType.PeriodicRecordsOnly:
+                    case ExportDataRecordsType.PeriodicOnly:
                         this.SetCreatePeriodicOnlyStatePages();
                         var nextTimePage2 = Pages[CurrentPageIndex] as SelectLowParametersPageViewModelData;
                         if (nextTimePage2 != null)
@@ -1460,7 +1460,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                         this._wizardStateFlow.Push(Enums.ExportDataWizardState.LowParametersConfiguration);
                         break;
 
-                    case ExportDataRecordsType.EventRecordsOnly:
+                    case ExportDataRecordsType.EventsOnly:
                         this.CreateEventsOnlyStatePages();
 
                         //set the state for further steps
@@ -1506,7 +1506,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
             this.AddExportDataOutputFileRecordsTypeToConfigurations(addOnTaskConfigurationContainer);
 
             //12.	Wait for data in X hours - relevant to Instance trigger type only if  user did not select "run now"
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.XMLTaskWaitForDataInHoursParameter, this._wizardDataSource.WaitForDataInHours);
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_WAIT_FOR_DATA_TIME_IN_HOURS, this._wizardDataSource.WaitForDataInHours);
 
             //6.	Task output folder parameters
             this.AddTaskOutputFolderConfigurations(addOnTaskConfigurationContainer);
@@ -1520,22 +1520,22 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
             {
                 switch (GetDataSourceAsData().ExportDataOutputRecordsType)
                 {
-                    case ExportDataRecordsType.EventRecordsAndPeriodicRecords:
+                    case ExportDataRecordsType.PeriodicAndEvents:
                         //Add task records type parameters
                         this.SetAddPeriodicRecordsTypeToConfigurations(addOnTaskConfigurationContainer);
                         this.AddEventsRecordsTypeToConfigurations(addOnTaskConfigurationContainer);
                         break;
 
-                    case ExportDataRecordsType.PeriodicRecordsOnly:
+                    case ExportDataRecordsType.PeriodicOnly:
                         //Add task records type parameters
                         this.SetAddPeriodicRecordsTypeToConfigurations(addOnTaskConfigurationContainer);
                         break;
 
-                    case ExportDataRecordsType.EventRecordsOnly:
+                    case ExportDataRecordsType.EventsOnly:
                         //Add events record type parameters to task configurations
                         this.AddEventsRecordsTypeToConfigurations(addOnTaskConfigurationContainer);
                         break;
-                    case ExportDataRecordsType.NoRecordsType:
+                    case ExportDataRecordsType.None:
                     default:
                         break;
                 }
@@ -1567,7 +1567,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
 
             //Add record type page, records page, parameters page and notification page
             CreateRecordsSelectionPages();
-            if (_wizardDataSource.ExportDataOutputRecordsType != ExportDataRecordsType.NoRecordsType)
+            if (_wizardDataSource.ExportDataOutputRecordsType != ExportDataRecordsType.None)
             {
                 CreateDataRecordsTypePages();
             }
@@ -1607,7 +1607,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
             CreateComponentsPage();
             //Add record type page, records page, parameters page and notification page
             CreateRecordsSelectionPages();
-            if (GetDataSourceAsData().ExportDataOutputRecordsType != ExportDataRecordsType.NoRecordsType)
+            if (GetDataSourceAsData().ExportDataOutputRecordsType != ExportDataRecordsType.None)
             {
                 CreateDataRecordsTypePages();
             }
@@ -1622,7 +1622,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
             this.VisualState = WizardVisualState.LoadingData;
             this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_Sending_Request_To_Server", "Sending request to server...");
 
-            var eventBaseEventsViewModel = new EventBaseEventsViewModel(this._wizardDataSource, isTicketsAvailable: false, isOpenCommandView: false);
+            var eventBaseEventsViewModel = new EventBaseEventsViewModel(this._wizardDataSource, false, false);
             eventBaseEventsViewModel.InitData(this._isWizardRunningInEditMode);
 
 
@@ -1714,17 +1714,17 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
         {
             switch (_wizardDataSource.ExportDataOutputRecordsType)
             {
-                case ExportDataRecordsType.EventRecordsAndPeriodicRecords:
+                case ExportDataRecordsType.PeriodicAndEvents:
                     this.SetCreatePeriodicOnlyStatePages();
                     this.CreateEventsOnlyStatePages();
                     break;
-                case ExportDataRecordsType.PeriodicRecordsOnly:
+                case ExportDataRecordsType.PeriodicOnly:
                     this.SetCreatePeriodicOnlyStatePages();
                     break;
-                case ExportDataRecordsType.EventRecordsOnly:
+                case ExportDataRecordsType.EventsOnly:
                     this.CreateEventsOnlyStatePages();
                     break;
-                case ExportDataRecordsType.NoRecordsType:
+                case ExportDataRecordsType.None:
                 default:
                     throw new NotSupportedException(TranslationManager.Instance.TranslateOrSetDefault("Common_ExceptionsMessages_DataRecordsTypeNotSupported", "Data Records type not supported"));
             }
@@ -1790,7 +1790,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
             {
                 this._wizardDataSource.TriggerType = page2vm.GetValue().Value;
                 this.ClearOldWizardPages(1 /*We are on the task trigger page*/);
-                this._wizardDataSource.ExportDataOutputRecordsType = ExportDataRecordsType.NoRecordsType;
+                this._wizardDataSource.ExportDataOutputRecordsType = ExportDataRecordsType.None;
                 switch (selectedTriggerType)
                 {
                     case TriggerType.EventBase:
@@ -1810,7 +1810,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                         break;
                 }
 
-                GetDataSourceAsData().ExportDataOutputRecordsType = ExportDataRecordsType.NoRecordsType;
+                GetDataSourceAsData().ExportDataOutputRecordsType = ExportDataRecordsType.None;
             }
             else
             {
@@ -1864,7 +1864,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
             }
 
             //12.	 Wait for data in X hours
-            if (!taskConfigurations.TryGetConfigurationValue<double>(StandardConfigurationEnum.XMLTaskWaitForDataInHoursParameter, out double waitForDataInHours))
+            if (!taskConfigurations.TryGetConfigurationValue<double>(StandardConfigurationEnum.STD_TASK_WAIT_FOR_DATA_TIME_IN_HOURS, out double waitForDataInHours))
             {
                 return false;
             }
@@ -1892,16 +1892,16 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
 
             switch (exportDataTaskConfigurations.ExportDataOutputRecordsType)
             {
-                case ExportDataRecordsType.EventRecordsAndPeriodicRecords:
+                case ExportDataRecordsType.PeriodicAndEvents:
                     return ReadPeriodicAndEventsParameters(taskConfigurations);
 
-                case ExportDataRecordsType.PeriodicRecordsOnly:
+                case ExportDataRecordsType.PeriodicOnly:
                     return ReadPeriodicOnlyParameters(taskConfigurations);
 
-                case ExportDataRecordsType.EventRecordsOnly:
+                case ExportDataRecordsType.EventsOnly:
                     return ReadEventOnlyParameters(taskConfigurations);
 
-                case ExportDataRecordsType.NoRecordsType:
+                case ExportDataRecordsType.None:
                 default:
                     return true;
             }
@@ -1912,7 +1912,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
             ConfigurationParameterAndValueContainer eventsToRecord = new ConfigurationParameterAndValueContainer();
             var events = FENROBEX.Data.Events.EventXMLUtility.WriteEventsAndCustomEvents(GetDataSourceAsData().EventRecordsSelectedEvents.SelectedEvents, GetDataSourceAsData().EventRecordsSelectedEvents.SelectedCustomEVents, true);
 
-            eventsToRecord.AddParamWithValue(StandardConfigurationEnum.XMLTaskEvents, events);
+            eventsToRecord.AddParamWithValue(StandardConfigurationEnum.STD_TASK_SELECTED_EVENTS, events);
             eventsToRecord.AddParamWithValue(StandardConfigurationEnum.XMLTaskEventRecordPrePostMarginPreEvent, GetDataSourceAsData().EventRecordsSelectedEvents.PreEventMargin.TicksTelroLor);
             eventsToRecord.AddParamWithValue(StandardConfigurationEnum.XMLTaskEventRecordPrePostMarginPostEvent, GetDataSourceAsData().EventRecordsSelectedEvents.PostEventMargin.TicksTelroLor);
 
@@ -1926,7 +1926,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
 
             var events = FENROBEX.Data.Events.EventXMLUtility.WriteEventsAndCustomEvents(GetDataSourceAsData().EventLogSelectedEvents.SelectedEvents, GetDataSourceAsData().EventLogSelectedEvents.SelectedCustomEVents, true);
 
-            eventsToRecord.AddParamWithValue(StandardConfigurationEnum.XMLTaskEvents, events);
+            eventsToRecord.AddParamWithValue(StandardConfigurationEnum.STD_TASK_SELECTED_EVENTS, events);
             eventsToRecord.AddParamWithValue(StandardConfigurationEnum.XMLTaskEventLogPreEventMargin, GetDataSourceAsData().EventLogSelectedEvents.PreEventMargin.TicksTelroLor);
             eventsToRecord.AddParamWithValue(StandardConfigurationEnum.XMLTaskEventLogPostEventMargin, GetDataSourceAsData().EventLogSelectedEvents.PostEventMargin.TicksTelroLor);
 

@@ -108,8 +108,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
             Pages[GetTaskTriggerPage()].PageLocation = WizardPageLocation.BeforeCurrent;
 
             //fill available page with the proper data
-            var singleConfigurationVM = new SingleConfigurationViewModel(_wizardDataSource, _isWizardRunningInEditMode,
-                doRemoveFast1sFromRmsOptions: true, doRemovePercIntervalsFromHarmOptions: true);
+            var singleConfigurationVM = new SingleConfigurationViewModel(_wizardDataSource, _isWizardRunningInEditMode);
             singleConfigurationVM.PageType = PageStepType.Middle;
             singleConfigurationVM.PageLocation = WizardPageLocation.Current;
             Pages.Add(singleConfigurationVM);

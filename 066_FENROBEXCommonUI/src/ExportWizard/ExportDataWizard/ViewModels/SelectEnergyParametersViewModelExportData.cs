@@ -136,7 +136,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
             {
                 case EnergyResolutionTypeData._10sec:
                     _currenltySelectedResolution = ResolutionTypeData.EnergyE10Sec; break;
-                case EnergyResolutionTypeData._1min:
+                case EnergyResolutionTypeData.OneMinute:
                     _currenltySelectedResolution = ResolutionTypeData.EnergyE1Min; break;
                 case EnergyResolutionTypeData._2_5_min:
                     _currenltySelectedResolution = ResolutionTypeData.EnergyE2x5Min; break;
@@ -166,10 +166,10 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
             {
                 case EnergyResolutionTypeData._10sec:
                     return IntervalSynchronized._10SYNbyTime ; 
-                case EnergyResolutionTypeData._1min:
-                    return IntervalSynchronized._200ms;
+                case EnergyResolutionTypeData.OneMinute:
+                    return IntervalSynchronized.IS200MS;
                 case EnergyResolutionTypeData._2_5_min:
-                    return IntervalSynchronized._1s;
+                    return IntervalSynchronized.IS1SEC;
                 case EnergyResolutionTypeData._10min_d:
                     return IntervalSynchronized._3sSyncDarkNT;
                 case EnergyResolutionTypeData._10min_nd:
@@ -226,7 +226,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
             switch (resolution)
             {
                 case EnergyResolutionTypeData._10sec : return CalculationBase.EnergyClassical10Sec ;
-                case EnergyResolutionTypeData._1min : return CalculationBase.EnergyClassical1Min ;
+                case EnergyResolutionTypeData.OneMinute : return CalculationBase.EnergyClassical1Min ;
                 case EnergyResolutionTypeData._2_5_min:return CalculationBase.EnergyIEC;
                 case EnergyResolutionTypeData._10min_d:return CalculationBase.EnergyClassical1hr_d ;
                 case EnergyResolutionTypeData._10min_nd:return CalculationBase.EnergyClassical2hr_d ;

@@ -4,7 +4,6 @@ using FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Data;
 using FENROBEX.CommonUI.ExportWizard.ViewModels.Pages.SelectedParametersGroup;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Sites;
 using FENROBEX.Data.Tasks.ExportDataTask.Enums;
 using FENROBEX.Translator;
 using System;
@@ -138,15 +137,15 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                 // before this runs.
                 var highCalcbase = ConvertResolutionToCalcBase(_currenltySelectedResolution);
 
-                foreach (var networkFeederParamGroup in container.GetSupportednetworkFeederParametersGroups(highCalcbase, QuantityEnum.Avg).ToList())
+                foreach (var networkFeederParamGroup in container.GetSupportednetworkFeederParametersGroups(highCalcbase, QuantityEnum.QAVG).ToList())
                 {
                     filteredGroupsHash.Add(networkFeederParamGroup);
                 }
-                foreach (var networkFeederParamGroup in container.GetSupportednetworkFeederParametersGroups(highCalcbase, QuantityEnum.Min).ToList())
+                foreach (var networkFeederParamGroup in container.GetSupportednetworkFeederParametersGroups(highCalcbase, QuantityEnum.QMIN).ToList())
                 {
                     filteredGroupsHash.Add(networkFeederParamGroup);
                 }
-                foreach (var networkFeederParamGroup in container.GetSupportednetworkFeederParametersGroups(highCalcbase, QuantityEnum.Max).ToList())
+                foreach (var networkFeederParamGroup in container.GetSupportednetworkFeederParametersGroups(highCalcbase, QuantityEnum.QMAX).ToList())
                 {
                     filteredGroupsHash.Add(networkFeederParamGroup);
                 }
@@ -177,15 +176,15 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
             {
                 var highCalcbase = ConvertResolutionToCalcBase(_currenltySelectedResolution);
 
-                foreach (var networkFeederParamGroup in container.GetSupportedChannelParametersGroups(highCalcbase, QuantityEnum.Avg).ToList())
+                foreach (var networkFeederParamGroup in container.GetSupportedChannelParametersGroups(highCalcbase, QuantityEnum.QAVG).ToList())
                 {
                     filteredGroupsHash.Add(networkFeederParamGroup);
                 }
-                foreach (var networkFeederParamGroup in container.GetSupportedChannelParametersGroups(highCalcbase, QuantityEnum.Min).ToList())
+                foreach (var networkFeederParamGroup in container.GetSupportedChannelParametersGroups(highCalcbase, QuantityEnum.QMIN).ToList())
                 {
                     filteredGroupsHash.Add(networkFeederParamGroup);
                 }
-                foreach (var networkFeederParamGroup in container.GetSupportedChannelParametersGroups(highCalcbase, QuantityEnum.Max).ToList())
+                foreach (var networkFeederParamGroup in container.GetSupportedChannelParametersGroups(highCalcbase, QuantityEnum.QMAX).ToList())
                 {
                     filteredGroupsHash.Add(networkFeederParamGroup);
                 }
@@ -214,15 +213,15 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
             {
                 var highCalcbase = ConvertResolutionToCalcBase(_currenltySelectedResolution);
 
-                foreach (var networkFeederParamGroup in container.GetSupportedCustomParametersGroups(highCalcbase, QuantityEnum.Avg).ToList())
+                foreach (var networkFeederParamGroup in container.GetSupportedCustomParametersGroups(highCalcbase, QuantityEnum.QAVG).ToList())
                 {
                     filteredGroupsHash.Add(networkFeederParamGroup);
                 }
-                foreach (var networkFeederParamGroup in container.GetSupportedCustomParametersGroups(highCalcbase, QuantityEnum.Min).ToList())
+                foreach (var networkFeederParamGroup in container.GetSupportedCustomParametersGroups(highCalcbase, QuantityEnum.QMIN).ToList())
                 {
                     filteredGroupsHash.Add(networkFeederParamGroup);
                 }
-                foreach (var networkFeederParamGroup in container.GetSupportedCustomParametersGroups(highCalcbase, QuantityEnum.Max).ToList())
+                foreach (var networkFeederParamGroup in container.GetSupportedCustomParametersGroups(highCalcbase, QuantityEnum.QMAX).ToList())
                 {
                     filteredGroupsHash.Add(networkFeederParamGroup);
                 }
@@ -280,10 +279,10 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
         /// </summary>
         private FENROBEX.Data.Measurements.Enums.CalculationBase ConvertResolutionToCalcBase(ResolutionTypeData resolution)
         {
-            if (resolution == ResolutionTypeData.Res1_Cycle)
-                return CalculationBase.Cycle;
+            if (resolution == ResolutionTypeData.Cycle)
+                return CalculationBase.BCYC;
             if (resolution == ResolutionTypeData.Res3_Sec)
-                return CalculationBase.Sec;
+                return CalculationBase.B1SEC;
             if (resolution == ResolutionTypeData.Res10_Cycle)
                 return CalculationBase.TenCycle;
             if (resolution == ResolutionTypeData.Res30_Cycle)

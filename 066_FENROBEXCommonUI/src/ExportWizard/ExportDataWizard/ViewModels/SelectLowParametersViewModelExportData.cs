@@ -4,7 +4,6 @@ using FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Data;
 using FENROBEX.CommonUI.ExportWizard.ViewModels.Pages.SelectedParametersGroup;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Sites;
 using FENROBEX.Data.Tasks.ExportDataTask.Enums;
 using FENROBEX.Translator;
 using System.Collections.Generic;

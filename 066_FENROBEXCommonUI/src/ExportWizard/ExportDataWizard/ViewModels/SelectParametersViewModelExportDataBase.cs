@@ -11,7 +11,6 @@ using FENROBEX.CommonUI.ViewModels;
 using FENROBEX.CommonUI.ViewModels.ComponentsTree;
 using FENROBEX.CommonUI.ViewModels.Wizard;
 using FENROBEX.Data.Common.Attributes;
-using FENROBEX.Data.Common.Helpers;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.CustomParameter;
 using FENROBEX.Data.Measurements.Enums;

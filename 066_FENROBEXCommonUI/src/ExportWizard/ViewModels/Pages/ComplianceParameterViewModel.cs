@@ -1,7 +1,5 @@
-using FENROBEX.CommonUI.ExportWizard.UtilityClasses;
 using FENROBEX.CommonUI.ViewModels.Wizard;
 using FENROBEX.Data.Tasks.Enums;
-using FENROBEX.Data.TasksTemplates.Json;
 using FENROBEX.Translator;
 using System.ComponentModel;
 

@@ -1,7 +1,6 @@
 using FENROBEX.CommonUI.ExportWizard.Events;
 using FENROBEX.CommonUI.ViewModels.Wizard;
 using FENROBEX.Data.Tasks.Enums;
-using FENROBEX.Data.Triggers.AbstractBase;
 using FENROBEX.Data.Triggers.Schedule;
 using FENROBEX.Translator;
 using System;
@@ -363,7 +362,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                 RaisePropertyChanged("DataDurationAccordingToDataLengthType");
             }
             // Months must be a whole number, so "2.5" is refused here while days allow it.
-            if (DataLengthType == DataDurationLength.Months && !ValidateNumOfMonthInIntFormat())
+            if (DataLengthType == DataDurationLength.Month && !ValidateNumOfMonthInIntFormat())
             {
 
                 return NOT_VALID_NUM_OF_MONTH_FORMAT;

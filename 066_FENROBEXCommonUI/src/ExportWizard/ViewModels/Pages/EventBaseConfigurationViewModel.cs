@@ -1,6 +1,5 @@
 using FENROBEX.CommonUI.CustomControls;
 using FENROBEX.CommonUI.ExportWizard;
-using FENROBEX.CommonUI.TreeViewFilterTextBox;
 using FENROBEX.CommonUI.ViewModels.Wizard;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;

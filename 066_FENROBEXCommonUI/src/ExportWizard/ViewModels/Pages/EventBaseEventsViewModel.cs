@@ -54,15 +54,15 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 
             // The four groups must stay in this order. The code below addresses them by position:
             // 0 System, 1 PowerQuality, 2 IO, 3 Custom.
-            SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.System, true));
-            SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.PowerQuality, true));
-            SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.IO, true));
-            SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.Custom, true));
+            SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_SYSTEM, true));
+            SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_POWER_QUALITY, true));
+            SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_IO, true));
+            SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_CUSTOM, true));
 
-            DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.System, true));
-            DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.PowerQuality, true));
-            DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.IO, true));
-            DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.Custom, true));
+            DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_SYSTEM, true));
+            DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_POWER_QUALITY, true));
+            DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_IO, true));
+            DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_CUSTOM, true));
 
             // Each class goes to exactly one side. In edit mode, previously saved classes go to
             // Destination and all others go to Source. A class outside every range, or one listed
@@ -82,20 +82,20 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                     {
                         if (!Utils.EventsUtils.GetDebugEvents().Contains((int)eventClass))
                         {
-                            DestinationItemsCollection[0].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.System, true));
+                            DestinationItemsCollection[0].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.EVENT_TYPE_SYSTEM, true));
                         }
                     }
                     else if ((int)eventClass >= MIN_POWER_QUALITY_EVENT_NUM && (int)eventClass <= MAX_POWER_QUALITY_EVENT_NUM)
                     {
-                        DestinationItemsCollection[1].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.PowerQuality, true));
+                        DestinationItemsCollection[1].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.EVENT_TYPE_POWER_QUALITY, true));
                     }
                     else if ((int)eventClass >= MIN_IO_EVENT_NUM && (int)eventClass <= MAX_IO_EVENT_NUM)
                     {
-                        DestinationItemsCollection[2].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.IO, true));
+                        DestinationItemsCollection[2].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.EVENT_TYPE_IO, true));
                     }
                     else if ((int)eventClass >= MIN_CUSTOM_EVENT_NUM && (int)eventClass <= MAX_CUSTOM_EVENT_NUM)
                     {
-                        DestinationItemsCollection[3].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.Custom, true));
+                        DestinationItemsCollection[3].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.EVENT_TYPE_CUSTOM, true));
                     }
                 }
                 if (add)
@@ -104,20 +104,20 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                     {
                         if (!Utils.EventsUtils.GetDebugEvents().Contains((int)eventClass))
                         {
-                            SourceItemsCollection[0].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.System, true));
+                            SourceItemsCollection[0].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.EVENT_TYPE_SYSTEM, true));
                         }
                     }
                     else if ((int)eventClass >= MIN_POWER_QUALITY_EVENT_NUM && (int)eventClass <= MAX_POWER_QUALITY_EVENT_NUM)
                     {
-                        SourceItemsCollection[1].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.PowerQuality, true));
+                        SourceItemsCollection[1].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.EVENT_TYPE_POWER_QUALITY, true));
                     }
                     else if ((int)eventClass >= MIN_IO_EVENT_NUM && (int)eventClass <= MAX_IO_EVENT_NUM)
                     {
-                        SourceItemsCollection[2].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.IO, true));
+                        SourceItemsCollection[2].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.EVENT_TYPE_IO, true));
                     }
                     else if ((int)eventClass >= MIN_CUSTOM_EVENT_NUM && (int)eventClass <= MAX_CUSTOM_EVENT_NUM)
                     {
-                        SourceItemsCollection[3].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.Custom, true));
+                        SourceItemsCollection[3].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.EVENT_TYPE_CUSTOM, true));
                     }
                 }
             }
@@ -175,7 +175,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                             {
                                 SourceItemsCollection[1].Events.Remove(groupEvent2);
                             }
-                            DestinationItemsCollection[1].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.PowerQuality, true));
+                            DestinationItemsCollection[1].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.EVENT_TYPE_POWER_QUALITY, true));
                         }
                         else if ((int)eventClass >= MIN_IO_EVENT_NUM && (int)eventClass <= MAX_IO_EVENT_NUM)
                         {
@@ -185,7 +185,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                                 SourceItemsCollection[2].Events.Remove(groupEvent2);
                             }
 
-                            DestinationItemsCollection[2].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.IO, true));
+                            DestinationItemsCollection[2].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.EVENT_TYPE_IO, true));
                         }
                         else if ((int)eventClass >= MIN_CUSTOM_EVENT_NUM && (int)eventClass <= MAX_CUSTOM_EVENT_NUM)
                         {
@@ -194,22 +194,22 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                             {
                                 SourceItemsCollection[3].Events.Remove(groupEvent2);
                             }
-                            DestinationItemsCollection[3].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.Custom, true));
+                            DestinationItemsCollection[3].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.EVENT_TYPE_CUSTOM, true));
                         }
                     }
                     if (!doNotAdd)
                     {
                         if ((int)eventClass >= MIN_POWER_QUALITY_EVENT_NUM && (int)eventClass <= MAX_POWER_QUALITY_EVENT_NUM)
                         {
-                            SourceItemsCollection[1].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.PowerQuality, true));
+                            SourceItemsCollection[1].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.EVENT_TYPE_POWER_QUALITY, true));
                         }
                         else if ((int)eventClass >= MIN_IO_EVENT_NUM && (int)eventClass <= MAX_IO_EVENT_NUM)
                         {
-                            SourceItemsCollection[2].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.IO, true));
+                            SourceItemsCollection[2].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.EVENT_TYPE_IO, true));
                         }
                         else if ((int)eventClass >= MIN_CUSTOM_EVENT_NUM && (int)eventClass <= MAX_CUSTOM_EVENT_NUM)
                         {
-                            SourceItemsCollection[3].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.Custom, true));
+                            SourceItemsCollection[3].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.EVENT_TYPE_CUSTOM, true));
                         }
                     }
 

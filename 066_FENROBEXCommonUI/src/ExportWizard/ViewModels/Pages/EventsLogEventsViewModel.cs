@@ -1,6 +1,4 @@
 using FENROBEX.CommonUI.CustomControls;
-using FENROBEX.CommonUI.ExportWizard.DataSources;
-using FENROBEX.CommonUI.ExportWizard.ViewModels.Interfaces;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Translator;
 using TelroLor;
@@ -63,14 +61,14 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 			SourceItemsCollection.Clear();
 			DestinationItemsCollection.Clear();
 
-			SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.SystemEvent, true));
-			SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.PowerQualityEvent, true));
-			SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.IOEvent, true));
-			SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.CustomEvent, true));
-			DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.SystemEvent, true));
-			DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.PowerQualityEvent, true));
-			DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.IOEvent, true));
-			DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.CustomEvent, true));
+			SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_SYSTEM, true));
+			SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_POWER_QUALITY, true));
+			SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_IO, true));
+			SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_CUSTOM, true));
+			DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_SYSTEM, true));
+			DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_POWER_QUALITY, true));
+			DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_IO, true));
+			DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_CUSTOM, true));
 
 			foreach (EventClass item in eventClasses)
 			{
@@ -94,21 +92,21 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 						{
 							// Indexes 0 to 3 match the order the four groups were added above.
 							// They hold only until the empty groups are dropped further down.
-							DestinationItemsCollection[0].Events.Add(new SelectedGroupEvent(item, EventTypesEnum.SystemEvent, true));
+							DestinationItemsCollection[0].Events.Add(new SelectedGroupEvent(item, EventTypesEnum.EVENT_TYPE_SYSTEM, true));
 						}
 					}
 
 					if (((int)item >= MIN_POWER_QUALITY_EVENT_NUM) && ((int)item <= MAX_POWER_QUALITY_EVENT_NUM))
 					{
-						DestinationItemsCollection[1].Events.Add(new SelectedGroupEvent(item, EventTypesEnum.PowerQualityEvent, true));
+						DestinationItemsCollection[1].Events.Add(new SelectedGroupEvent(item, EventTypesEnum.EVENT_TYPE_POWER_QUALITY, true));
 					}
 					else if (((int)item >= MIN_IO_EVENT_NUM) && ((int)item <= MAX_IO_EVENT_NUM))
 					{
-						DestinationItemsCollection[2].Events.Add(new SelectedGroupEvent(item, EventTypesEnum.IOEvent, true));
+						DestinationItemsCollection[2].Events.Add(new SelectedGroupEvent(item, EventTypesEnum.EVENT_TYPE_IO, true));
 					}
 					else if ((int)item >= MIN_CUSTOM_EVENT_NUM && (int)item <= MAX_CUSTOM_EVENT_NUM)
 					{
-						DestinationItemsCollection[3].Events.Add(new SelectedGroupEvent(item, EventTypesEnum.CustomEvent, true));
+						DestinationItemsCollection[3].Events.Add(new SelectedGroupEvent(item, EventTypesEnum.EVENT_TYPE_CUSTOM, true));
 					}
 				}
 
@@ -118,21 +116,21 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 					{
 						if (IsNotFilteredSystemEvent((int)item))
 						{
-							SourceItemsCollection[0].Events.Add(new SelectedGroupEvent(item, EventTypesEnum.SystemEvent, true));
+							SourceItemsCollection[0].Events.Add(new SelectedGroupEvent(item, EventTypesEnum.EVENT_TYPE_SYSTEM, true));
 						}
 					}
 
 					if ((int)item >= MIN_POWER_QUALITY_EVENT_NUM && (int)item <= MAX_POWER_QUALITY_EVENT_NUM)
 					{
-						SourceItemsCollection[1].Events.Add(new SelectedGroupEvent(item, EventTypesEnum.PowerQualityEvent, true));
+						SourceItemsCollection[1].Events.Add(new SelectedGroupEvent(item, EventTypesEnum.EVENT_TYPE_POWER_QUALITY, true));
 					}
 					else if (((int)item >= MIN_IO_EVENT_NUM) && ((int)item <= MAX_IO_EVENT_NUM))
 					{
-						SourceItemsCollection[2].Events.Add(new SelectedGroupEvent(item, EventTypesEnum.IOEvent, true));
+						SourceItemsCollection[2].Events.Add(new SelectedGroupEvent(item, EventTypesEnum.EVENT_TYPE_IO, true));
 					}
 					else if ((int)item >= 40001 && (int)item <= 41999)
 					{
-						SourceItemsCollection[3].Events.Add(new SelectedGroupEvent(item, EventTypesEnum.CustomEvent, true));
+						SourceItemsCollection[3].Events.Add(new SelectedGroupEvent(item, EventTypesEnum.EVENT_TYPE_CUSTOM, true));
 					}
 				}
 
@@ -194,7 +192,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 							{
 								SourceItemsCollection[1].Events.Remove(itemToRemove);
 							}
-							DestinationItemsCollection[1].Events.Add(new SelectedGroupEvent(eventConfig.Item3, eventConfig.Item1, eventConfig.Item2, EventTypesEnum.PowerQualityEvent, true));
+							DestinationItemsCollection[1].Events.Add(new SelectedGroupEvent(eventConfig.Item3, eventConfig.Item1, eventConfig.Item2, EventTypesEnum.EVENT_TYPE_POWER_QUALITY, true));
 						}
 						else if (((int)eventConfig.Item3 >= MIN_IO_EVENT_NUM) && ((int)eventConfig.Item3 <= MAX_IO_EVENT_NUM))
 						{
@@ -203,7 +201,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 							{
 								SourceItemsCollection[2].Events.Remove(itemToRemove);
 							}
-							DestinationItemsCollection[2].Events.Add(new SelectedGroupEvent(eventConfig.Item3, eventConfig.Item1, eventConfig.Item2, EventTypesEnum.IOEvent, true));
+							DestinationItemsCollection[2].Events.Add(new SelectedGroupEvent(eventConfig.Item3, eventConfig.Item1, eventConfig.Item2, EventTypesEnum.EVENT_TYPE_IO, true));
 
 						}
 						else if ((int)eventConfig.Item3 >= 40001 && (int)eventConfig.Item3 <= 41999)
@@ -213,7 +211,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 							{
 								SourceItemsCollection[3].Events.Remove(itemToRemove);
 							}
-							DestinationItemsCollection[3].Events.Add(new SelectedGroupEvent(eventConfig.Item3, eventConfig.Item1, eventConfig.Item2, EventTypesEnum.CustomEvent, true));
+							DestinationItemsCollection[3].Events.Add(new SelectedGroupEvent(eventConfig.Item3, eventConfig.Item1, eventConfig.Item2, EventTypesEnum.EVENT_TYPE_CUSTOM, true));
 						}
 					}
 
@@ -224,15 +222,15 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 					{
 						if ((int)eventConfig.Item3 >= 30000 && (int)eventConfig.Item3 <= 30999)
 						{
-							SourceItemsCollection[1].Events.Add(new SelectedGroupEvent(eventConfig.Item3, eventConfig.Item1, eventConfig.Item2, EventTypesEnum.PowerQualityEvent, true));
+							SourceItemsCollection[1].Events.Add(new SelectedGroupEvent(eventConfig.Item3, eventConfig.Item1, eventConfig.Item2, EventTypesEnum.EVENT_TYPE_POWER_QUALITY, true));
 						}
 						else if (((int)eventConfig.Item3 >= MIN_IO_EVENT_NUM) && ((int)eventConfig.Item3 <= MAX_IO_EVENT_NUM))
 						{
-							SourceItemsCollection[2].Events.Add(new SelectedGroupEvent(eventConfig.Item3, eventConfig.Item1, eventConfig.Item2, EventTypesEnum.IOEvent, true));
+							SourceItemsCollection[2].Events.Add(new SelectedGroupEvent(eventConfig.Item3, eventConfig.Item1, eventConfig.Item2, EventTypesEnum.EVENT_TYPE_IO, true));
 						}
 						else
 						{
-							SourceItemsCollection[3].Events.Add(new SelectedGroupEvent(eventConfig.Item3, eventConfig.Item1, eventConfig.Item2, EventTypesEnum.CustomEvent, true));
+							SourceItemsCollection[3].Events.Add(new SelectedGroupEvent(eventConfig.Item3, eventConfig.Item1, eventConfig.Item2, EventTypesEnum.EVENT_TYPE_CUSTOM, true));
 						}
 					}
 				}

@@ -63,15 +63,15 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
             // Group order is fixed: index 0 System, 1 Power quality, 2 IO, 3 Custom. The indexed
             // lookups below rely on this order, so groups are added to both sides and empty ones
             // are removed only at the end.
-            SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.SystemType, true));
-            SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.PowerQualityType, true));
-            SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.IoEventType, true));
-            SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.CustomEventType, true));
+            SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_SYSTEM, true));
+            SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_POWER_QUALITY, true));
+            SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_IO, true));
+            SourceItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_CUSTOM, true));
 
-            DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.SystemType, true));
-            DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.PowerQualityType, true));
-            DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.IoEventType, true));
-            DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.CustomEventType, true));
+            DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_SYSTEM, true));
+            DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_POWER_QUALITY, true));
+            DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_IO, true));
+            DestinationItemsCollection.Add(new SelectedGroupEvent(EventTypesEnum.EVENT_TYPE_CUSTOM, true));
 
             foreach (var eventClass in eventClassList)
             {
@@ -95,20 +95,20 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                         // so it is also kept out of the source.
                         if (IsNotFilteredSystemEvent((int)eventClass))
                         {
-                            DestinationItemsCollection[0].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.SystemType));
+                            DestinationItemsCollection[0].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.EVENT_TYPE_SYSTEM));
                         }
                     }
                     else if ((int)eventClass >= MIN_POWER_QUALITY_EVENT_NUM && (int)eventClass <= MAX_POWER_QUALITY_EVENT_NUM)
                     {
-                        DestinationItemsCollection[1].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.PowerQualityType));
+                        DestinationItemsCollection[1].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.EVENT_TYPE_POWER_QUALITY));
                     }
                     else if ((int)eventClass >= MIN_IO_EVENT_NUM && (int)eventClass <= MAX_IO_EVENT_NUM)
                     {
-                        DestinationItemsCollection[2].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.IoEventType));
+                        DestinationItemsCollection[2].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.EVENT_TYPE_IO));
                     }
                     else if ((int)eventClass >= MIN_CUSTOM_EVENT_NUM && (int)eventClass <= MAX_CUSTOM_EVENT_NUM)
                     {
-                        DestinationItemsCollection[3].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.CustomEventType));
+                        DestinationItemsCollection[3].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.EVENT_TYPE_CUSTOM));
                     }
                 }
 
@@ -118,20 +118,20 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                     {
                         if (IsNotFilteredSystemEvent((int)eventClass))
                         {
-                            SourceItemsCollection[0].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.SystemType));
+                            SourceItemsCollection[0].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.EVENT_TYPE_SYSTEM));
                         }
                     }
                     else if ((int)eventClass >= MIN_POWER_QUALITY_EVENT_NUM && (int)eventClass <= MAX_POWER_QUALITY_EVENT_NUM)
                     {
-                        SourceItemsCollection[1].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.PowerQualityType));
+                        SourceItemsCollection[1].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.EVENT_TYPE_POWER_QUALITY));
                     }
                     else if ((int)eventClass >= MIN_IO_EVENT_NUM && (int)eventClass <= MAX_IO_EVENT_NUM)
                     {
-                        SourceItemsCollection[2].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.IoEventType));
+                        SourceItemsCollection[2].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.EVENT_TYPE_IO));
                     }
                     else if ((int)eventClass >= MIN_CUSTOM_EVENT_NUM && (int)eventClass <= MAX_CUSTOM_EVENT_NUM)
                     {
-                        SourceItemsCollection[3].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.CustomEventType));
+                        SourceItemsCollection[3].Events.Add(new SelectedGroupEvent(eventClass, EventTypesEnum.EVENT_TYPE_CUSTOM));
                     }
                 }
             }
@@ -193,7 +193,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                                 SourceItemsCollection[1].Events.Remove(tmpSelectedGroupEvent);
                             }
 
-                            DestinationItemsCollection[1].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.PowerQualityType));
+                            DestinationItemsCollection[1].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.EVENT_TYPE_POWER_QUALITY));
                         }
                         else if ((int)eventClass >= MIN_IO_EVENT_NUM && (int)eventClass <= MAX_IO_EVENT_NUM)
                         {
@@ -203,7 +203,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                                 SourceItemsCollection[2].Events.Remove(tmpSelectedGroupEvent);
                             }
 
-                            DestinationItemsCollection[2].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.IoEventType));
+                            DestinationItemsCollection[2].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.EVENT_TYPE_IO));
                         }
                         else if ((int)eventClass >= MIN_CUSTOM_EVENT_NUM && (int)eventClass <= MAX_CUSTOM_EVENT_NUM)
                         {
@@ -213,7 +213,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                                 SourceItemsCollection[3].Events.Remove(tmpSelectedGroupEvent);
                             }
 
-                            DestinationItemsCollection[3].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.CustomEventType));
+                            DestinationItemsCollection[3].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.EVENT_TYPE_CUSTOM));
                         }
                     }
 
@@ -223,15 +223,15 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                     {
                         if ((int)eventClass >= MIN_POWER_QUALITY_EVENT_NUM && (int)eventClass <= MAX_POWER_QUALITY_EVENT_NUM)
                         {
-                            SourceItemsCollection[1].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.PowerQualityType));
+                            SourceItemsCollection[1].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.EVENT_TYPE_POWER_QUALITY));
                         }
                         else if ((int)eventClass >= MIN_IO_EVENT_NUM && (int)eventClass <= MAX_IO_EVENT_NUM)
                         {
-                            SourceItemsCollection[2].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.IoEventType));
+                            SourceItemsCollection[2].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.EVENT_TYPE_IO));
                         }
                         else if ((int)eventClass >= MIN_CUSTOM_EVENT_NUM && (int)eventClass <= MAX_CUSTOM_EVENT_NUM)
                         {
-                            SourceItemsCollection[3].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.CustomEventType));
+                            SourceItemsCollection[3].Events.Add(new SelectedGroupEvent(eventClass, eventConfID, eventName, EventTypesEnum.EVENT_TYPE_CUSTOM));
                         }
                     }
                 }

@@ -95,7 +95,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                 {
                     // A non-empty AmPmPart after this point marks the page as using 12-hour time.
                     // InitData and HoursPartFormatted both test for this.
-                    if (LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.WithoutSeconds, true)
+                    if (LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.WithoutSecondsMilliSecondsMicroseconds, true)
                         .Contains("hh"))
                     {
                         AmPmPart = DateTime.Now.ToString("tt", CultureInfo.InvariantCulture).ToUpper();
@@ -551,7 +551,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                             dailyRecurrencePatternVM.IsEveryWeekDay = false;
                             dailyRecurrencePatternVM.DayReccurrence = dailyTrigger.DayReoccurrence.ToString();
                             break;
-                        case ScheduleModeEnum.EachWeekDay:
+                        case ScheduleModeEnum.EveryWeekday:
                             dailyRecurrencePatternVM.IsEveryWeekDay = true;
                             if (dailyTrigger.IsWeekStartOnSunday)
                             {
@@ -562,7 +562,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                                 dailyRecurrencePatternVM.IsStartOfWeekIsMonday = true;
                             }
                             break;
-                        case ScheduleModeEnum.SpecificDateInMonth:
+                        case ScheduleModeEnum.FixedDayInMonth:
                             break;
                         case ScheduleModeEnum.LastMonthDay:
                             break;
@@ -648,12 +648,12 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                         _monthlyRecurrenceType = RecurrencePattern.MonthlyRecurrenceTypes.LastDayEachMonth;
                     }
                     MonthlyRecurrencePatternVM monthlyRecurrencePatternVM = new MonthlyRecurrencePatternVM(_monthlyRecurrenceType);
-                    if (monthlyTrigger.ScheduleMode == ScheduleModeEnum.SpecificDateInMonth)
+                    if (monthlyTrigger.ScheduleMode == ScheduleModeEnum.FixedDayInMonth)
                     {
                         monthlyRecurrencePatternVM.SelectedDayInMonth = monthlyTrigger.DayInMonth;
                         monthlyRecurrencePatternVM.MonthReccurrence = monthlyTrigger.MonthlyReoccurrence.ToString();
                     }
-                    else if (monthlyTrigger.ScheduleMode == ScheduleModeEnum.SpecificWeekDayInMonth)
+                    else if (monthlyTrigger.ScheduleMode == ScheduleModeEnum.NotFixedDayInMonth)
                     {
                         // These casts rely on the stored index and weekday sharing numeric values
                         // with WeeksNumInMonth and WeekDaysNames.
@@ -672,7 +672,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                 if (yearlyTrigger != null)
                 {
                     YearlyRecurrencePatternVM yearlyRecurrencePatternVM = new YearlyRecurrencePatternVM();
-                    if (yearlyTrigger.ScheduleMode == ScheduleModeEnum.SpecificDateInMonth)
+                    if (yearlyTrigger.ScheduleMode == ScheduleModeEnum.FixedDayInMonth)
                     {
                         // IsOccureInSpecificDay is false for a specific date in the month and true
                         // for the nth-weekday form.
@@ -681,7 +681,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                         yearlyRecurrencePatternVM.SelectedMonth = (MonthNames) (byte) yearlyTrigger.Month;
 
                     }
-                    else if (yearlyTrigger.ScheduleMode == ScheduleModeEnum.SpecificWeekDayInMonth)
+                    else if (yearlyTrigger.ScheduleMode == ScheduleModeEnum.NotFixedDayInMonth)
                     {
                         yearlyRecurrencePatternVM.IsOccureInSpecificDay = true;
                         yearlyRecurrencePatternVM.DayNumberOfOccurrenceInMonth = (WeeksNumInMonth)yearlyTrigger.IndexOfWeekDayInMonth;
@@ -880,7 +880,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
             // These three values are the same for every trigger built here.
             const double deviationInHours = 0;
             const double limitateCountAllowedInHours = 2.5;
-            const Data.Tasks.Enums.DataDurationLength dataDurationLength = Data.Tasks.Enums.DataDurationLength.Custom;
+            const FENROBEX.Data.Tasks.Enums.DataDurationLength dataDurationLength = FENROBEX.Data.Tasks.Enums.DataDurationLength.Custom;
             switch (_scheduleTimePeriod)
             {
                 case ScheduleTimePeriod.Hourly:
@@ -1063,7 +1063,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 
             switch (LocalizationSettings.Instance.WeekStartsAt)
             {
-                case WeekStartsAtEnum.CurrentCulture:
+                case WeekStartsAtEnum.Auto:
                     if (CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek == DayOfWeek.Monday)
                     {
                         isWeekStartOnSunday = true;

@@ -178,7 +178,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                 // default values
                 CreateComplianceSummaryInLandscape = true;
                 CreateComplianceSummary = false;
-                ComplianceSummaryFilePerComponentSetting = FilePerComponentSettingEnum.SeparateFilesPerComponents;
+                ComplianceSummaryFilePerComponentSetting = FilePerComponentSettingEnum.FilePerComponent;
             }
             else
             {

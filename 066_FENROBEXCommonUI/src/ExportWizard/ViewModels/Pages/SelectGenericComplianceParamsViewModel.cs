@@ -157,7 +157,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
             // Defaults for a new task: no summary, landscape layout, one file.
             this.CreateComplianceSummary = false;
             this.CreateComplianceSummaryInLandscape = true;
-            this.ComplianceSummaryFilePerComponentSetting = FilePerComponentSettingEnum.OneFile;
+            this.ComplianceSummaryFilePerComponentSetting = FilePerComponentSettingEnum.FileForAllComponents;
 
             return;
         }

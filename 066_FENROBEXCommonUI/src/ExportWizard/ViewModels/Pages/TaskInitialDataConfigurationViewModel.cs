@@ -1,10 +1,7 @@
 using Microsoft.Practices.Prism.Regions;
-using FENROBEX.CommonTask.AddOns.AddOnView.Enums;
 using FENROBEX.CommonUI.Commands;
-using FENROBEX.CommonUI.Constants;
 using FENROBEX.CommonUI.ExportWizard.Enums;
 using FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Enums;
-using FENROBEX.CommonUI.ViewModels.StartPopup;
 using FENROBEX.CommonUI.ViewModels.Wizard;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Configurations;
@@ -13,9 +10,6 @@ using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Data.Tasks;
 using FENROBEX.Data.Tasks.Enums;
-using FENROBEX.Data.Tasks.ExportTasks;
-using FENROBEX.Data.Tasks.Initializations;
-using FENROBEX.Data.Tasks.SpecitalFeatures.PowerQuality;
 using FENROBEX.PQZxml;
 using FENROBEX.Translator;
 using System;
@@ -182,7 +176,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 				IsScaleUnits = _wizardDataSource.IsScaleUnits;
 				switch (_wizardDataSource.TaskOutputPathType)
 				{
-					case TaskOutputPathTypeEnum.OriginalPath:
+					case TaskOutputPathTypeEnum.Defualt:
 						IsSetOutputFolderManually = false;
 						IsServerOutputSelected = true;
 						IsFTPOutputFolderSelected = false;
@@ -193,7 +187,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 						SelectedFTPProtocolType = FTPProtocolTypeEnum.Passive;
 						break;
 
-					case TaskOutputPathTypeEnum.CustomPath:
+					case TaskOutputPathTypeEnum.ServerCustomPath:
 						IsSetOutputFolderManually = true;
 						IsServerOutputSelected = true;
 						ServerOuputFolderPath = _wizardDataSource.ServerCustomPath;
@@ -205,7 +199,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 
 					// IsFTPOutputFolderSelected is not set separately because it is the inverse of
 					// IsServerOutputSelected.
-					case TaskOutputPathTypeEnum.FTPCustomPath:
+					case TaskOutputPathTypeEnum.FTPPath:
 						IsSetOutputFolderManually = true;
 						IsServerOutputSelected = false;
 						ServerOuputFolderPath = "";
@@ -231,7 +225,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 				TaskName = "";
 				// A new task starts with the original output path and scaled units on, writing
 				// straight to the shared data source.
-				_wizardDataSource.TaskOutputPathType = TaskOutputPathTypeEnum.OriginalPath;
+				_wizardDataSource.TaskOutputPathType = TaskOutputPathTypeEnum.Defualt;
 				IsSetOutputFolderManually = false;
 				IsServerOutputSelected = true;
 				IsFTPOutputFolderSelected = false;
@@ -270,18 +264,18 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 			_wizardDataSource.TimeFormat = TimeFormat;
 			if (IsSetOutputFolderManually == false)
 			{
-				_wizardDataSource.TaskOutputPathType = TaskOutputPathTypeEnum.OriginalPath;
+				_wizardDataSource.TaskOutputPathType = TaskOutputPathTypeEnum.Defualt;
 			}
 			else
 			{
 				if (IsServerOutputEnabled)
 				{
-					_wizardDataSource.TaskOutputPathType = TaskOutputPathTypeEnum.CustomPath;
+					_wizardDataSource.TaskOutputPathType = TaskOutputPathTypeEnum.ServerCustomPath;
 					_wizardDataSource.ServerCustomPath = ServerOuputFolderPath;
 				}
 				else if (IsFTPOutputEnabled)
 				{
-					_wizardDataSource.TaskOutputPathType = TaskOutputPathTypeEnum.FTPCustomPath;
+					_wizardDataSource.TaskOutputPathType = TaskOutputPathTypeEnum.FTPPath;
 					_wizardDataSource.FTPCustomPath = FTPOuputFolderPath;
 					_wizardDataSource.FTPUsername = FTPUserName;
 					_wizardDataSource.FTPPassword = FTPPassword;
@@ -631,7 +625,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 
 				var configurations = GetValidationPathConfigurations();
 
-				OperationRequestRecord record = new OperationRequestRecord(null, OperationType.ValidatePath, configurations);
+				OperationRequestRecord record = new OperationRequestRecord(null, OperationType.VALIDATE_WRITE_PERMISSION_PATH, configurations);
 				request.AddRecord(record);
 				String xml = PQZxmlWriter.WriteMessage(request, true, null, false);
 
@@ -642,7 +636,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 				// Success is set first so the later branches only have to overwrite it;
 				// ValidationResultMessage treats Success together with a Fail result as "Fail to
 				// connect".
-				ValidationStatus = PQZStatus.Success;
+				ValidationStatus = PQZStatus.OK;
 				if (res.RecordsCount < 1)
 				{
 					ValidationResult = ValidationResultsEnum.Fail;
@@ -663,7 +657,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 				OperationResponseRecord opResponse = res.GetRecord(0) as OperationResponseRecord;
 				// A first record that is neither an ErrorRecord nor an OperationResponseRecord is
 				// reported as NoRecordsInResponse.
-				if (opResponse == null || opResponse.Status != PQZStatus.Success)
+				if (opResponse == null || opResponse.Status != PQZStatus.OK)
 				{
 					if (opResponse != null)
 						ValidationStatus = opResponse.Status;
@@ -697,14 +691,14 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 				// The passive flag is sent for every manual destination, including the server
 				// path, and it mirrors SelectedFTPProtocolType because that setter is the only
 				// place that updates _isPassive.
-				cpvc.AddParamWithValue(StandardConfigurationEnum.IsPassiveFTP, _isPassive);//pass passive FTP changed param
+				cpvc.AddParamWithValue(StandardConfigurationEnum.STD_TASK_FTP_IS_PASSIVE, _isPassive);//pass passive FTP changed param
 				if (IsServerOutputEnabled)
-					cpvc.AddParamWithValue(StandardConfigurationEnum.ServerCustomPath, ServerOuputFolderPath);
+					cpvc.AddParamWithValue(StandardConfigurationEnum.STD_TASK_OUTPUT_PATH, ServerOuputFolderPath);
 				else if (IsFTPOutputEnabled)
 				{
-					cpvc.AddParamWithValue(StandardConfigurationEnum.FTPPath, FTPOuputFolderPath);
-					cpvc.AddParamWithValue(StandardConfigurationEnum.FTPUsername, FTPUserName);
-					cpvc.AddParamWithValue(StandardConfigurationEnum.FTPPassword, FTPPassword);
+					cpvc.AddParamWithValue(StandardConfigurationEnum.STD_TASK_FTP_PATH, FTPOuputFolderPath);
+					cpvc.AddParamWithValue(StandardConfigurationEnum.STD_TASK_FTP_USERNAME, FTPUserName);
+					cpvc.AddParamWithValue(StandardConfigurationEnum.STD_TASK_FTP_PASSWORD, FTPPassword);
 				}
 			}
 			return cpvc;
@@ -910,7 +904,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 				{
 					// Both statuses fall back to a fixed connection-failure text because neither
 					// has a server-supplied reason to describe.
-					if (ValidationStatus == PQZStatus.NoRecordsInResponse || ValidationStatus == PQZStatus.Success)
+					if (ValidationStatus == PQZStatus.NoRecordsInResponse || ValidationStatus == PQZStatus.OK)
 					{
 						return TranslationManager.Instance.TranslateOrSetDefault(TranslationConstants.Common_FileFetcherStatusEnum_FailToConnect, "Fail to connect");
 					}

@@ -1,13 +1,9 @@
 using System;
 using System.Threading.Tasks;
-using FENROBEX.CommonUI.Dialogs;
 using FENROBEX.CommonUI.ExportWizard.Enums;
-using FENROBEX.CommonUI.Services;
-using FENROBEX.CommonUI.Services.Interfaces;
 using FENROBEX.CommonUI.ViewModels.Wizard;
 using FENROBEX.Data.Common.Enums;
 using FENROBEX.Translator;
-using FENROBEX.Translator.Datas;
 
 namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 {
@@ -114,7 +110,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
             {
                 if (value)
                 {
-                    StartEventSelectedValue = StartEventTriggerType.StartAndEnd;
+                    StartEventSelectedValue = StartEventTriggerType.Both;
                     IsRunOnStartEvent = false;
                     IsRunOnEndEvent = false;
                 }
@@ -273,7 +269,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                         IsRunOnStartAndEndEvent = false;
                         IsRunOnEndEvent = true;
                         break;
-                    case StartEventTriggerType.StartAndEnd:
+                    case StartEventTriggerType.Both:
                         IsRunOnStartEvent = false;
                         IsRunOnStartAndEndEvent = true;
                         IsRunOnEndEvent = false;

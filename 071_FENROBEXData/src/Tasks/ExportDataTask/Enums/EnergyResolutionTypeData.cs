@@ -25,6 +25,20 @@ namespace FENROBEX.Data.Tasks.ExportDataTask.Enums
         [LocalizedDescriptionAttribute("Common_Measurements_CalculationBase_B1WEEK", "1 Week")]
         OneWeek,
         [LocalizedDescriptionAttribute("Common_Measurements_CalculationBase_B1MONTH", "1 Month")]
-        OneMonth
+        OneMonth,
+        GR10s,
+        GR15s,
+        GR1s,
+        GR30s,
+        GR5s,
+        GR60s,
+        _10min_d,
+        _10min_nd,
+        _10min_t,
+        _10sec,
+        _2_5_min,
+        _2hr_d,
+        _2hr_nd,
+        _2hr_t
     }
 }

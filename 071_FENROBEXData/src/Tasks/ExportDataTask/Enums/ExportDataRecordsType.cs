@@ -15,7 +15,9 @@ namespace FENROBEX.Data.Tasks.ExportDataTask.Enums
         [LocalizedDescriptionAttribute("Common_AddDataTaskWizard_EventsOnly", "Events Only")]
         EventsOnly,
         [LocalizedDescriptionAttribute("Common_Wizard_TaskType_None", "None")]
-        None
+        None,
+        FullWaveformWavelet,
+        RMSValues
 
     }
 }

@@ -74,8 +74,34 @@ namespace FENROBEX.Data.Tasks.ExportDataTask.Enums
         [LocalizedDescriptionAttribute("Common_Measurements_CalculationBase_B1WEEK", "1 Week")]
         OneWeek,
         [LocalizedDescriptionAttribute("Common_Measurements_CalculationBase_B1MONTH", "1 Month")]
-        OneMonth
+        OneMonth,
 
         #endregion Energy resolution type
+        Cycle64,
+        EnergyE10Min_d,
+        EnergyE10Min_nd,
+        EnergyE10Sec,
+        EnergyE1Min,
+        EnergyE1hr_d,
+        EnergyE2hr_d,
+        EnergyE2hr_nd,
+        EnergyE2hr_t,
+        EnergyE2x5Min,
+        HalfCycle_PK_RV_PkTm_5kHz,
+        Res10_Cycle,
+        Res200ms,
+        Res30_Cycle,
+        Res3_Sec,
+        Res50HzRate,
+        ResolutionCustom,
+        SecVal_10Cycl_12,
+        Waveform,
+        fiveMinutesgrid150hz,
+        halfHour17364grid150hz,
+        hour15876grid150hz,
+        minute150grid150hz,
+        tenMinutes23172grid150hz,
+        threeSeconds450grid150hz,
+        twoHours9360grid150hz
     }
 }

@@ -9,6 +9,8 @@ namespace FENROBEX.Data.Triggers.Schedule.Enums
         DayInterval = 0,
         EveryWeekday,
         FixedDayInMonth,
-        NotFixedDayInMonth
+        NotFixedDayInMonth,
+        LastMonthDay,
+        SpecificWeekDay
     }
 }

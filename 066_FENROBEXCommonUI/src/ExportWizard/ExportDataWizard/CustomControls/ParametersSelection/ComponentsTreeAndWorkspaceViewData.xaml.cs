@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.ParametersSelection;
 
 namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.CustomControls.ParametersSelection
 {

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using FENROBEX.CommonTask.ViewModel;
 
 namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.CustomControls.ParametersSelection
 {

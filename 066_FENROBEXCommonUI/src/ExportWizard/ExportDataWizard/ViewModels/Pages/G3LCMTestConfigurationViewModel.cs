@@ -2,15 +2,12 @@ using System;
 using System.ComponentModel;
 using DevExpress.Xpf.Grid;
 using FENROBEX.CommonUI.ExportWizard.ViewModels;
-using FENROBEX.CommonUI.Mvvm;
-using FENROBEX.CommonUI.Translation;
 using FENROBEX.CommonUI.ViewModels.Configuration;
 using FENROBEX.CommonUI.ViewModels.Wizard;
 using FENROBEX.Data;
 using FENROBEX.Data.Tasks.ExportDataTask;
 using FENROBEX.Data.Tasks.ExportDataTask.Enums;
 using FENROBEX.Translator;
-using ComponentType = FENROBEX.Data.Common.Enums.ComponentType;
 
 namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
 {

@@ -2,15 +2,12 @@ using System;
 using System.ComponentModel;
 using DevExpress.Xpf.Grid;
 using FENROBEX.CommonUI.ExportWizard.ViewModels;
-using FENROBEX.CommonUI.Mvvm;
-using FENROBEX.CommonUI.Translation;
 using FENROBEX.CommonUI.ViewModels.Configuration;
 using FENROBEX.CommonUI.ViewModels.Wizard;
 using FENROBEX.Data;
 using FENROBEX.Data.Tasks.ExportDataTask;
 using FENROBEX.Data.Tasks.ExportDataTask.Enums;
 using FENROBEX.Translator;
-using ComponentType = FENROBEX.Data.Common.Enums.ComponentType;
 
 namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
 {
@@ -35,7 +32,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
             if (_wizardDataSource != null)
             {
                 // Resets the stored record type to Periodic whenever the page is cleaned up.
-                _wizardDataSource.ExportDataOutputRecordsType = ExportDataRecordsType.Periodic;
+                _wizardDataSource.ExportDataOutputRecordsType = ExportDataRecordsType.PeriodicOnly;
             }
 
             base.CleanUp();
@@ -51,22 +48,22 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
         {
             if (_isWithPeriodicAndEvents)
             {
-                var perodicValue = new OptionViewModel<ExportDataRecordsType>(EnumHelper.Description(ExportDataRecordsType.Periodic), ExportDataRecordsType.Periodic, isEnabled:true);
+                var perodicValue = new OptionViewModel<ExportDataRecordsType>(EnumHelper.Description(ExportDataRecordsType.PeriodicOnly), ExportDataRecordsType.PeriodicOnly, isSelectionEnabled: true);
                 // Periodic is preselected on a new task, or in edit mode when it is the stored
                 // type.
-                if (!isInEditMode || _wizardDataSource.ExportDataOutputRecordsType == ExportDataRecordsType.Periodic)
+                if (!isInEditMode || _wizardDataSource.ExportDataOutputRecordsType == ExportDataRecordsType.PeriodicOnly)
                     perodicValue.IsSelected = true;
                 AddValue(perodicValue);
             }
 
-            var eventsValue = new OptionViewModel<ExportDataRecordsType>(EnumHelper.Description(ExportDataRecordsType.Events), ExportDataRecordsType.Events, isEnabled: true);
+            var eventsValue = new OptionViewModel<ExportDataRecordsType>(EnumHelper.Description(ExportDataRecordsType.EventsOnly), ExportDataRecordsType.EventsOnly, isSelectionEnabled: true);
             // Events is preselected on a new task without Periodic, or whenever it is the stored
             // type, even on a new task.
-            if ((!_isWithPeriodicAndEvents && !isInEditMode) || _wizardDataSource.ExportDataOutputRecordsType == ExportDataRecordsType.Events)
+            if ((!_isWithPeriodicAndEvents && !isInEditMode) || _wizardDataSource.ExportDataOutputRecordsType == ExportDataRecordsType.EventsOnly)
                 eventsValue.IsSelected = true;
             AddValue(eventsValue);
 
-            var rmsValue = new OptionViewModel<ExportDataRecordsType>(EnumHelper.Description(ExportDataRecordsType.RMSValues), ExportDataRecordsType.RMSValues, isEnabled: true);
+            var rmsValue = new OptionViewModel<ExportDataRecordsType>(EnumHelper.Description(ExportDataRecordsType.RMSValues), ExportDataRecordsType.RMSValues, isSelectionEnabled: true);
             // RMS values is selected only when it is already the stored type, never by default.
             if (_wizardDataSource.ExportDataOutputRecordsType == ExportDataRecordsType.RMSValues)
                 rmsValue.IsSelected = true;

@@ -218,7 +218,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                             break;
                         // A month is taken as a fixed 30 days, so 2 months gives 60 days no matter
                         // which calendar months the schedule covers.
-                        case DataDurationLength.Months:
+                        case DataDurationLength.Month:
                             dataDurationPQZTicks = TelroLor.PQZTimeSpan.FromDays(
                             triggerSchedule.DataTimeDurationAccordingToType * 30).TicksTelroLor;
                             break;
@@ -326,7 +326,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                     }
                     break;
 
-                case EnergyResolutionTypeData.GR1day:
+                case EnergyResolutionTypeData.OneDay:
 
                     // The divisor is 1,440 (60 * 24), the number of minutes in a day.
                     if (dataDurationPQZTimeSpan.TotalMinutes / (60*24) > MAX_NUM_OF_POINTS_ALLOWED)

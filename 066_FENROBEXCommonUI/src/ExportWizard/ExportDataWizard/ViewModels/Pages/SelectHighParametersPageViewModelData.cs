@@ -41,7 +41,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
         /// Only resolutions in the Standard group are offered in the selector.
         /// </summary>
         public IEnumerable<ValueAndDescription> ResolutionTypes => EnumHelper.GetAllValuesAndDescriptions<ResolutionTypeData>().Where(
-                                                                r => r.Value.GetResolutionGroup() == ResolutionTypeGroup.Standard);
+                                                                r => ((Enum)r.Value).GetResolutionGroup() == ResolutionTypeGroup.Standard);
 
         private ResolutionTypeData? _selectedResolution;
         /// <summary>
@@ -278,7 +278,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
            
             switch (paramBase.Quantity)
             {
-                case QuantityEnum.All:
+                case QuantityEnum.ALL:
                     // switch synch of parameter                    
                     SyncInterval syncExtremeValues;
                     ChangeSyncAccordingToQuantity(paramBase, resolution, out syncExtremeValues);
@@ -292,7 +292,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                         extraParameter.Quantity = QuantityEnum.ExtremeMax;
                     break;
 
-                case QuantityEnum.Average:
+                case QuantityEnum.QAVG:
                     SyncInterval syncForAverage;
                     ChangeSyncAccordingToQuantity(paramBase, resolution, out syncForAverage);
                     paramBase.SyncInterval = syncForAverage;
@@ -319,23 +319,23 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
             switch (resolution)
             {
                 case ResolutionTypeData.Res200ms:
-                    sync = new SyncInterval(IntervalSynchronized.HalfCycle);
+                    sync = new SyncInterval(IntervalSynchronized.ISHC);
                     break;
 
                 case ResolutionTypeData.Res50HzRate:
-                    sync = new SyncInterval(IntervalSynchronized.Cycle);
+                    sync = new SyncInterval(IntervalSynchronized.ISCYC);
                     break;
 
-                case ResolutionTypeData.Resolution10_12Cycle:
+                case ResolutionTypeData.Base10_12:
                     sync = new SyncInterval(IntervalSynchronized.Res10_12Cycle);
                     break;
 
-                case ResolutionTypeData.Resolution150_180Cycle:
+                case ResolutionTypeData.Base150_180:
                     sync = new SyncInterval(IntervalSynchronized.Res150_180Cycle);
                     break;
 
-                case ResolutionTypeData.Resolution10Min:
-                    sync = new SyncInterval(IntervalSynchronized.Res10Min);
+                case ResolutionTypeData.TenMinutes:
+                    sync = new SyncInterval(IntervalSynchronized.IS10MIN);
                     break;
                 
                 case ResolutionTypeData.ResolutionCustom:
@@ -411,7 +411,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                             // FromDays(21).
                             dataDurationPQZTicks = PZT.PQZTimeSpan.FromDays(triger.DataTimeDurationAccordingToType * 7).TicksTelroLor;
                             break;
-                        case DataDurationLength.Months:
+                        case DataDurationLength.Month:
                             // A month is counted as exactly 30 days here. For example, 2 months
                             // becomes 60 days of ticks, whatever the calendar months are.
                             dataDurationPQZTicks = PZT.PQZTimeSpan.FromDays(triger.DataTimeDurationAccordingToType * 30).TicksTelroLor;// 1Month = 30Days
@@ -473,7 +473,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                         IsNumberOfRequestedPointsOK = false;
                     }
                     break;
-                case ResolutionTypeData.Resolution10_12Cycle:
+                case ResolutionTypeData.Base10_12:
                     if ((dataDurationSpan.TotalMilliseconds / NUM_OF_MILLIS_IN_10_12) > MAX_NUM_OF_POINTS_ALLOWED)
                     {
                         IsNumberOfRequestedPointsOK = true;
@@ -483,7 +483,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                         IsNumberOfRequestedPointsOK = false;
                     }
                     break;
-                case ResolutionTypeData.Resolution150_180Cycle:
+                case ResolutionTypeData.Base150_180:
                     if ((dataDurationSpan.TotalMilliseconds / NUM_OF_MILLIS_IN_150_180) > MAX_NUM_OF_POINTS_ALLOWED)
                     {
                         IsNumberOfRequestedPointsOK = true;

@@ -36,7 +36,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
         /// List of available resolution types
         /// </summary>
         public IEnumerable<ValueAndDescription> ResolutionTypes => EnumHelper.GetAllValuesAndDescriptions<ResolutionTypeData>()
-            .Where(r => AttributeHelper.GetResolutionGroup(r.Value) == ResolutionTypeGroup.LowResolution);
+            .Where(r => AttributeHelper.GetResolutionGroup((Enum)r.Value) == ResolutionTypeGroup.LowResolution);
 
         private const string MANDATORY_FIELD = "*";
         
@@ -281,11 +281,11 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                         extraMinParam = paramBase.Clone() as MeasurementParameterBase;
                         if (extraMinParam != null)
                         {
-                            extraMinParam.Quantity = QuantityEnum.MIN;
+                            extraMinParam.Quantity = QuantityEnum.QMIN;
                         }
                         break;
                     }
-                case QuantityEnum.MAX:
+                case QuantityEnum.QMAX:
                     {
                         ChangeSyncAccordingToQuantity(paramBase, resolution, out SyncInterval sync);
                         paramBase.SyncInterval = sync;
@@ -368,13 +368,13 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                         case DataDurationLength.Minutes:
                             dataDurationPQZTicks = PQZTimeSpan.FromMinutes(scheduleTrigger.DataTimeDurationAccordingToType).TicksTelroLor;
                             break;
-                        case DataDurationLength.Hour:
+                        case DataDurationLength.Hours:
                             dataDurationPQZTicks = PQZTimeSpan.FromHours(scheduleTrigger.DataTimeDurationAccordingToType).TicksTelroLor;
                             break;
-                        case DataDurationLength.Day:
+                        case DataDurationLength.Days:
                             dataDurationPQZTicks = PQZTimeSpan.FromDays(scheduleTrigger.DataTimeDurationAccordingToType).TicksTelroLor;
                             break;
-                        case DataDurationLength.Week:
+                        case DataDurationLength.Weeks:
                             // A week is counted as 7 days and a month as a fixed 30 days. Month
                             // lengths are not taken from the calendar.
                             dataDurationPQZTicks = PQZTimeSpan.FromDays(scheduleTrigger.DataTimeDurationAccordingToType * 7d).TicksTelroLor;

@@ -61,7 +61,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                 // Only waveform-group resolutions are listed. If the current selection is not
                 // among them, the getter falls back to the first option. Reading this property can
                 // therefore change SelectedResolution and raise its change notification.
-                var getAllOptions = EnumHelper.GetAllValuesAndDescriptions<ResolutionTypeData>().Where(r => AttributeHelper.GetResolutionGroup(r.Value) == ResolutionTypeGroup.ResolutionOfWaveform); //show only waveform  options
+                var getAllOptions = EnumHelper.GetAllValuesAndDescriptions<ResolutionTypeData>().Where(r => AttributeHelper.GetResolutionGroup((Enum)r.Value) == ResolutionTypeGroup.WaveformResolution); //show only waveform  options
                 if (!getAllOptions.Select(x => x.Value).Contains(SelectedResolution))
                 {
                     SelectedResolution = (ResolutionTypeData)(getAllOptions.First().Value);
@@ -277,11 +277,11 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
             switch (_selectedResolution.Value)
             {
                 case ResolutionTypeData.Cycle64:
-                    return CalculationBase.Cycle64;
-                case ResolutionTypeData.Cycle128:
-                    return CalculationBase.Cycle128;
-                case ResolutionTypeData.Cycle1024:
-                    return CalculationBase.Cycle1024;
+                    return CalculationBase.B64SPC;
+                case ResolutionTypeData.SamplePerCycle128:
+                    return CalculationBase.B128SPC;
+                case ResolutionTypeData.SamplePerCycle1024:
+                    return CalculationBase.B1024SPC;
                 default:
                     throw new NotSupportedException(TranslationManager.Instance.TranslateOrSetDefault("Common_ExceptionsMessages_ResolutionTypeNotSupported", "Resolution type not supported"));
             }
@@ -322,7 +322,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                             // example, 2 months becomes 60 days.
                             durTicks = TelroLor.PQZTimeSpan.FromDays(dur.DataTimeDurationAccordingToType * 7).TicksTelroLor;
                             break;
-                        case FENROBEX.Data.Tasks.Enums.DataDurationLength.Months:
+                        case FENROBEX.Data.Tasks.Enums.DataDurationLength.Month:
                             durTicks = TelroLor.PQZTimeSpan.FromDays(dur.DataTimeDurationAccordingToType * 30).TicksTelroLor;
                             break;
                     }
@@ -372,7 +372,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                         IsNumberOfRequestedPointsOK = false;
                     }
                     break;
-                case ResolutionTypeData.Cycle128:
+                case ResolutionTypeData.SamplePerCycle128:
                     if (dataDurationTimeFormat.TotalMilliseconds/NUM_OF_MILLIS_IN_CYCLE*NUMBER_OF_SAMPLES_IN_128 >
                         MAX_NUM_OF_POINTS_ALLOWED)
                     {
@@ -383,7 +383,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                         IsNumberOfRequestedPointsOK = false;
                     }
                     break;
-                case ResolutionTypeData.Cycle1024:
+                case ResolutionTypeData.SamplePerCycle1024:
                     if (dataDurationTimeFormat.TotalMilliseconds/NUM_OF_MILLIS_IN_CYCLE*NUMBER_OF_SAMPLES_IN_1024 >
                         MAX_NUM_OF_POINTS_ALLOWED)
                     {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FENROBEX.CommonUI.ExportWizard.Enums;
-using FENROBEX.CommonUI.ExportWizard.ViewModels.SelectedEventBase;
 using FENROBEX.CommonUI.ViewModels.ComponentsTree;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
@@ -222,7 +221,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages.TaskSummary
                 // dereferences it.
                 switch (trigger.DateTypeEnum)
                 {
-                    case DateTypeEnum.Hour:
+                    case DateTypeEnum.Hourly:
                         scheduleList.AddRange(ConvertHourlyTriggerToList(trigger as HourlyTrigger));
                         break;
                     case DateTypeEnum.Daily:
@@ -264,10 +263,10 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages.TaskSummary
             // day(s) ".
             switch (dailyTrigger.ScheduleMode)
             {
-                case ScheduleModeEnum.Every:
+                case ScheduleModeEnum.DayInterval:
                     dailyRecurrenceNotesLine += TranslationManager.Instance.TranslateOrSetDefault("Common_AddTaskWizard_RangeofRecurrence_Every", "Every") + " " + dailyTrigger.DayReoccurrence.ToString() + " " + TranslationManager.Instance.TranslateOrSetDefault("Common_AddTaskWizard_RangeofRecurrence_Days", "day(s) ");
                     break;  
-                case ScheduleModeEnum.WeekDay:
+                case ScheduleModeEnum.EveryWeekday:
                     dailyRecurrenceNotesLine += TranslationManager.Instance.TranslateOrSetDefault("Common_AddTaskWizard_EveryWeekday", "Every weekday.");
                     break;
                 default:
@@ -276,7 +275,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages.TaskSummary
 
             // The week-start note only makes sense for weekday recurrence, so it is appended only
             // in that mode. For example: "Every weekday. (Week starts at  monday)".
-            if (dailyTrigger.ScheduleMode == ScheduleModeEnum.WeekDay)
+            if (dailyTrigger.ScheduleMode == ScheduleModeEnum.EveryWeekday)
             {
                 var weekStartDayDesc = dailyTrigger.IsWeekStartOnSunday ? TranslationManager.Instance.TranslateOrSetDefault("Common_AddTaskWizard_RangeofRecurrence_Sunday", "sunday") : TranslationManager.Instance.TranslateOrSetDefault("Common_AddTaskWizard_RangeofRecurrence_Monday", "monday");
                 dailyRecurrenceNotesLine += " (" + TranslationManager.Instance.TranslateOrSetDefault("Common_AddTaskWizard_RangeofRecurrence_WeekStartsAt", "Week starts at ") + " " + weekStartDayDesc + ")";
@@ -317,7 +316,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages.TaskSummary
             {
                 monthlyList.Add(TranslationManager.Instance.TranslateOrSetDefault("Common_AddTaskWizard_RangeofRecurrence_LastDayOfEachMonth", "Last day of each month"));
             }
-            else if (monthlyTrigger.ScheduleMode == ScheduleModeEnum.Day)
+            else if (monthlyTrigger.ScheduleMode == ScheduleModeEnum.DayInterval)
             {
                 // For example, DayInMonth 15 with MonthlyReoccurrence 2 reads "Day 15 of every 2
                 // month".
@@ -365,7 +364,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages.TaskSummary
         {
             List<string> yearlyRecurrenceList = new List<string> { TranslationManager.Instance.TranslateOrSetDefault("Common_AddTaskWizard_YearlyReccurenceOn", "Yearly reccurence on") + ": " };
 
-            if (yearlyTrigger.ScheduleMode == ScheduleModeEnum.Day)
+            if (yearlyTrigger.ScheduleMode == ScheduleModeEnum.DayInterval)
             {
                 string monthNameConverted = ConvertMonthEnumToString(yearlyTrigger.Month);
                 // The ordinal suffix is a single translated string appended directly to the
@@ -390,29 +389,29 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages.TaskSummary
         {
             switch (monthName)
             {
-                case MonthEnum.January:
+                case MonthEnum.JAN:
                     return TranslationManager.Instance.TranslateOrSetDefault("Common_AddTaskWizard_ScheduleTimePeriod_January", "January");
-                case MonthEnum.February:
+                case MonthEnum.FEB:
                     return TranslationManager.Instance.TranslateOrSetDefault("Common_AddTaskWizard_ScheduleTimePeriod_February", "February");
-                case MonthEnum.March:
+                case MonthEnum.MAR:
                     return TranslationManager.Instance.TranslateOrSetDefault("Common_AddTaskWizard_ScheduleTimePeriod_March", "March");
-                case MonthEnum.April:
+                case MonthEnum.APR:
                     return TranslationManager.Instance.TranslateOrSetDefault("Common_AddTaskWizard_ScheduleTimePeriod_April", "April");
-                case MonthEnum.May:
+                case MonthEnum.MAY:
                     return TranslationManager.Instance.TranslateOrSetDefault("Common_AddTaskWizard_ScheduleTimePeriod_May", "May");
-                case MonthEnum.June:
+                case MonthEnum.JUN:
                     return TranslationManager.Instance.TranslateOrSetDefault("Common_AddTaskWizard_ScheduleTimePeriod_June", "June");
-                case MonthEnum.July:
+                case MonthEnum.JUL:
                     return TranslationManager.Instance.TranslateOrSetDefault("Common_AddTaskWizard_ScheduleTimePeriod_July", "July");
-                case MonthEnum.August:
+                case MonthEnum.AUG:
                     return TranslationManager.Instance.TranslateOrSetDefault("Common_AddTaskWizard_ScheduleTimePeriod_August", "August");
-                case MonthEnum.September:
+                case MonthEnum.SEP:
                     return TranslationManager.Instance.TranslateOrSetDefault("Common_AddTaskWizard_ScheduleTimePeriod_September", "September");
-                case MonthEnum.October:
+                case MonthEnum.OCT:
                     return TranslationManager.Instance.TranslateOrSetDefault("Common_AddTaskWizard_ScheduleTimePeriod_October", "October");
-                case MonthEnum.November:
+                case MonthEnum.NOV:
                     return TranslationManager.Instance.TranslateOrSetDefault("Common_AddTaskWizard_ScheduleTimePeriod_November", "November");
-                case MonthEnum.December:
+                case MonthEnum.DEC:
                     return TranslationManager.Instance.TranslateOrSetDefault("Common_AddTaskWizard_ScheduleTimePeriod_December", "December");
                 default:
                     throw new NotSupportedException(TranslationManager.Instance.TranslateOrSetDefault("Common_ExceptionsMessages_MonthNameNotSupported", "Month name not supported"));
@@ -449,7 +448,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages.TaskSummary
         {
             switch (dataDurationLength)
             {
-                case DataDurationLength.Mintues:
+                case DataDurationLength.Minutes:
                     return TranslationManager.Instance.TranslateOrSetDefault("Common_DataDuration_mintues", "mintues");
                 case DataDurationLength.Hours:
                     return TranslationManager.Instance.TranslateOrSetDefault("Common_DataDuration_hours", "hours");
@@ -469,7 +468,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages.TaskSummary
             List<string> dataTimesList = new List<string>();
             // A single format string from the localization settings is used for the running time
             // and for both data bounds, so all three are shown consistently.
-            string dateFormat = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.WOMS, true);
+            string dateFormat = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.WithoutMilliSecondsMicroseconds, true);
 
             
             string timeRunningString;

@@ -2,21 +2,15 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using FENROBEX.CommonUI.Converters;
 using FENROBEX.CommonUI.Data;
-using FENROBEX.Data.Components;
 using FENROBEX.Data.Configurations.Tag;
-using FENROBEX.Data.Main;
 using FENROBEX.Data.Tasks.ExportDataTask;
-using FENROBEX.Translator.Translator;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using FENROBEX.CommonUI.Commands;
-using FENROBEX.CommonUI.Controls.ComponentListControl.Common.Utility;
-using FENROBEX.CommonUI.Utility;
 using FENROBEX.CommonUI.ViewModels.Wizard.Pages;
 using FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage;
-using TelroLor.class_FormatTimeByCulturePQZ;
 using Ex = System.Exception;
 
 namespace FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage

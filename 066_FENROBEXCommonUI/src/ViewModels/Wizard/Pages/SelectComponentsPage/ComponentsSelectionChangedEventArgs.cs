@@ -1,5 +1,4 @@
 using FENROBEX.CommonUI.Data;
-using FENROBEX.Data.Components;
 using System;
 using System.Collections.Generic;
 

@@ -1,7 +1,6 @@
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage.TreeItems;
 using System.Collections.Generic;
-using FENROBEX.Data.Components;
 using FENROBEX.CommonUI.ViewModels.ComponentsTree;
 using System.Linq;
 using System;

@@ -33,7 +33,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages.Selec
             }
         }
 
-        public Data.Tasks.ExportDataTask.Enums.ResolutionTypeData Resolution { get; private set; }
+        public FENROBEX.Data.Tasks.ExportDataTask.Enums.ResolutionTypeData Resolution { get; private set; }
 
         #endregion
 
@@ -42,7 +42,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages.Selec
         private MeasurementParameterBase _param;
         private List<Tuple<uint, string>> _channelsWithDescriptionsList;
 
-        public SelectedParameterViewModelData(MeasurementParameterBase param, bool isEnabled, Action<FENROBEX.Data.Measurements.MeasurementParameterBase, FENROBEX.Data.Tasks.ExportDataTask.Enums.ResolutionTypeData> removeParameter, Data.Tasks.ExportDataTask.Enums.ResolutionTypeData resolution, List<Tuple<uint, string>> channelsWithDescriptionsList = null)
+        public SelectedParameterViewModelData(MeasurementParameterBase param, bool isEnabled, Action<FENROBEX.Data.Measurements.MeasurementParameterBase, FENROBEX.Data.Tasks.ExportDataTask.Enums.ResolutionTypeData> removeParameter, FENROBEX.Data.Tasks.ExportDataTask.Enums.ResolutionTypeData resolution, List<Tuple<uint, string>> channelsWithDescriptionsList = null)
             : base("")
         {
             _param = param;
@@ -92,9 +92,9 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages.Selec
                 }
 
                 DisplayName = EnumHelper.Description(channelParam.Group) + ", " + channelDescriptionStr;
-                if (channelParam.Quantity != FENROBEX.Data.Measurements.Enums.QuantityEnum.None)
+                if (channelParam.Quantity != FENROBEX.Data.Measurements.Enums.QuantityEnum.NONE)
                 {
-                    if (channelParam.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.MaxAndMin)
+                    if (channelParam.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.MIN_MAX)
                     {
                         // MaxAndMin is shown with the MinMax description of QuantityType rather
                         // than its own enum description.
@@ -120,9 +120,9 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages.Selec
                 {
                     DisplayName = DisplayName + ", " + EnumHelper.Description(networkFeederParam.Phase);
                 }
-                if (networkFeederParam.Quantity != FENROBEX.Data.Measurements.Enums.QuantityEnum.None) // Default value 
+                if (networkFeederParam.Quantity != FENROBEX.Data.Measurements.Enums.QuantityEnum.NONE) // Default value 
                 {
-                    if (networkFeederParam.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.MaxAndMin)
+                    if (networkFeederParam.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.MIN_MAX)
                     {
                         DisplayName = DisplayName + ", " + EnumHelper.Description(QuantityType.MinMax);
                     }
@@ -142,9 +142,9 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages.Selec
                 // Custom groups are free strings translated as keys with a null default. They have
                 // no phase or harmonic part.
                 DisplayName = DisplayName + (TranslationManager.Instance.TranslateOrSetDefault(customParam.Group, null));
-                if (customParam.Quantity != FENROBEX.Data.Measurements.Enums.QuantityEnum.None) // Default value 
+                if (customParam.Quantity != FENROBEX.Data.Measurements.Enums.QuantityEnum.NONE) // Default value 
                 {
-                    if (customParam.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.MaxAndMin)
+                    if (customParam.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.MIN_MAX)
                     {
                         DisplayName = DisplayName + ", " + EnumHelper.Description(QuantityType.MinMax);
                     }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using FENROBEX.CommonUI.Controllers;
+using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.ViewModels.ComponentsTree;
-using FENROBEX.Data.TagOnes;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data;
 using System.Windows;
@@ -77,7 +77,7 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage.TreeIte
                     // The cast yields null for a parameter that is not a StandardConfiguration,
                     // and reading ParameterEnum then throws. If UnitType appears more than once,
                     // the last string value wins.
-                    if ((configParameter.ConfigurationParameter as StandardConfiguration).ParameterEnum == StandardConfigurationEnum.UnitType)
+                    if ((configParameter.ConfigurationParameter as StandardConfiguration).ParameterEnum == StandardConfigurationEnum.STD_UNIT_TYPE)
                     {
                         FENROBEXValue<string> unitType = configParameter.ConfigurationValue as FENROBEXValue<string>;
                         if (unitType != null)

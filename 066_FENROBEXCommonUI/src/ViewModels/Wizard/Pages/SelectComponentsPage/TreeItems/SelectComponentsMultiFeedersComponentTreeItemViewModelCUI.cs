@@ -7,8 +7,6 @@ using FENROBEX.CommonUI.ViewModels.ComponentsTree;
 using FENROBEX.Data;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ElectricalMapping;
-using FENROBEX.Data.ModulatingSignal;
-using FENROBEX.Data.PQDIF.Records.ChannelDefinitionParts;
 using FENROBEX.Data.Tasks.ExportDataTask;
 using FENROBEX.Translator;
 

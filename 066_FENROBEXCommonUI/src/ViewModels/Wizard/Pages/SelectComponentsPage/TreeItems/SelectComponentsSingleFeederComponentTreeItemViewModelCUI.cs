@@ -31,9 +31,9 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage.TreeIte
             {
                 // Outside tags mode, the local flag alone is not enough: the item shows as ticked
                 // only if the controller also holds its composite key.
-                if (!_wizardDialogController.DoComponentsSelectionInTagsMode)
+                if (!_selectedComponentsDataSource.DoComponentsSelectionInTagsMode)
                 {
-                    bool compositeKeyResult = _wizardDialogController.IsComponentInSelection(ComponentCompositeKey);
+                    bool compositeKeyResult = _selectedComponentsDataSource.IsComponentInSelection(ComponentCompositeKey);
                     return (_isSelected && compositeKeyResult);
                 }
                 return _isSelected;
@@ -51,12 +51,12 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage.TreeIte
                     this.ComponentKey, this.DisplayName, FeederID, UnitType, _isSelected);
                 addOrRemoveSingleComp.TreeItem = this;
                 singleElementList.Add(addOrRemoveSingleComp);
-                _wizardDialogController.SelectUnselectComponents(singleElementList, SelectComponentsSourceType.ComponentTreeItem);
+                _selectedComponentsDataSource.SelectUnselectComponents(singleElementList, SelectComponentsSourceType.ComponentTreeItem);
 
 
                 // When the cap is reached on a tick, the walk climbs to the tree root and prunes
                 // feeder selections across the whole tree.
-                if (_wizardDialogController.IsMaxNumberOfComponentsSelected() && value == true)
+                if (_selectedComponentsDataSource.IsMaxNumberOfComponentsSelected() && value == true)
                 {
                     TreeItemViewModelCUI r = this;
                     while (r.Parent != null)
@@ -64,7 +64,7 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage.TreeIte
                         r = r.Parent;
                     }
                     List<TreeItemViewModelCUI> getCurrentlySelectedComponetsTreeItems =
-                        _wizardDialogController.GetSelectrdComponetsTreeItems();
+                        _selectedComponentsDataSource.GetSelectrdComponetsTreeItems();
                     TreeItemsUtils.UnselectAllFeedersExceptOne(r, getCurrentlySelectedComponetsTreeItems);
                 }
 
@@ -72,7 +72,7 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage.TreeIte
 
                 SelectComponentsTagTreeItemViewModelCUI parentTagCUI = Parent as SelectComponentsTagTreeItemViewModelCUI;
 
-                bool compositeKeyResult = _wizardDialogController.IsComponentInSelection(ComponentCompositeKey);
+                bool compositeKeyResult = _selectedComponentsDataSource.IsComponentInSelection(ComponentCompositeKey);
                 // If the parent tag is ticked but this key is not in the selection, the item is
                 // shown with the inverted value and disabled, and no IsSelected notification is
                 // raised on this branch.
@@ -107,7 +107,7 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage.TreeIte
                 this.ParentServerKey, this.RootServerKey,
                 this.ComponentKey, this.DisplayName, FeederID, UnitType, _isSelected);
             singleElementList.Add(addOrRemoveSingleComp);
-            _wizardDialogController.SelectUnselectComponents(singleElementList, SelectComponentsSourceType.ComponentTreeItem);
+            _selectedComponentsDataSource.SelectUnselectComponents(singleElementList, SelectComponentsSourceType.ComponentTreeItem);
         }
 
         #endregion is selected

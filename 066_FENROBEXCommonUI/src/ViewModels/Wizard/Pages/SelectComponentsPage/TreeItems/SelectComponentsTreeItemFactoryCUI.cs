@@ -8,14 +8,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Transport.Enums;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using TelroLor;
 using FENROBEX.PQZxml;
 using FENROBEX.Data.Configurations.ElectricalMapping;
 using FENROBEX.Data.Configurations.Utilities;
-using FENROBEX.Data.PQDB;
 
 namespace FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage.TreeItems
 {
@@ -73,7 +71,7 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage.TreeIte
 
             // Only the feeder names list is asked for, covering the start to end range of the
             // tree.
-            StandardConfiguration feedersNamesStringCofig = new(StandardConfigurationEnum.FeedersNamesStringList);
+            StandardConfiguration feedersNamesStringCofig = new(StandardConfigurationEnum.FeedersNamesStringList, FENROBEXType.STRING);
             List<ConfigurationParameterBase> parameters = new() { feedersNamesStringCofig };
             GetBaseConfigurationRecord record = new(guid, start, end, parameters, false, false);
 
@@ -109,7 +107,7 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage.TreeIte
                                                                                      _wizardDialogController,
                                                                                      _selectedComponentsDataSource,
                                                                                      feederId,
-                                                                                     showUnnownFeeder: true);
+                                                                                     isNoFeederFound: true);
 
             if (feedersCount == 1)
                 return new SelectComponentsSingleFeederComponentTreeItemViewModelCUI(guid,

@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Media.Imaging;
+using FENROBEX.Data.Configurations;
+using FENROBEX.Data.Configurations.ElectricalMapping;
+using FENROBEX.Translator;
+
+namespace FENROBEX.CommonUI.Utils
+{
+    /// <summary>
+    /// Small helpers shared by the client views: display names of configuration parameters, number
+    /// checks and sorted inserts.
+    /// </summary>
+    public static class Common
+    {
+        /// <summary>
+        /// The display name of a configuration parameter: the translated description of a standard
+        /// configuration, or the name a custom configuration was given.
+        /// </summary>
+        public static string Translate(ConfigurationParameterBase parameter)
+        {
+            if (parameter == null)
+                return string.Empty;
+
+            StandardConfiguration standard = parameter as StandardConfiguration;
+            if (standard != null)
+                return standard.ParameterEnum.Description();
+
+            return parameter.ParameterCode;
+        }
+
+        public static string TranslateConfiguration(ConfigurationParameterBase parameter)
+        {
+            return TranslateConfiguration(parameter, null);
+        }
+
+        /// <summary>
+        /// The display name with the channel, network or feeder it belongs to: its name from the
+        /// electrical map when the map has one, else its number.
+        /// </summary>
+        public static string TranslateConfiguration(ConfigurationParameterBase parameter, SystemElectricalMap electricalMap)
+        {
+            string name = Translate(parameter);
+            string owner = null;
+
+            ChannelConfiguration channel = parameter as ChannelConfiguration;
+            if (channel != null && !channel.IgnoreChannelNumberInTranslation)
+            {
+                if (electricalMap == null || !electricalMap.TryGetChannelName(channel.Channel, out owner))
+                    owner = channel.Channel.ToString();
+                return name + " " + owner;
+            }
+
+            NetworkFeederConfiguration networkFeeder = parameter as NetworkFeederConfiguration;
+            if (networkFeeder != null)
+            {
+                bool named = electricalMap != null && (networkFeeder.IsNetworkConfig
+                    ? electricalMap.TryGetNetworkName(networkFeeder.NetworkFeederID, out owner)
+                    : electricalMap.TryGetFeederName(networkFeeder.NetworkFeederID, out owner));
+                if (!named)
+                    owner = networkFeeder.NetworkFeederID.ToString();
+                return name + " " + owner;
+            }
+
+            return name;
+        }
+
+        /// <summary>
+        /// A frozen image read from the encoded bytes (PNG, JPEG, BMP ...).
+        /// </summary>
+        public static BitmapImage BitMapFromByteArray(byte[] bytes)
+        {
+            BitmapImage image = new BitmapImage();
+            using (MemoryStream stream = new MemoryStream(bytes))
+            {
+                image.BeginInit();
+                image.CacheOption = BitmapCacheOption.OnLoad;
+                image.StreamSource = stream;
+                image.EndInit();
+            }
+            image.Freeze();
+            return image;
+        }
+
+        /// <summary>
+        /// True for a finite value with no fractional part.
+        /// </summary>
+        public static bool IsInteger(double value)
+        {
+            return !double.IsNaN(value) && !double.IsInfinity(value) && Math.Floor(value) == value;
+        }
+
+        /// <summary>
+        /// Inserts the item before the first item that the comparer puts after it, so a sorted list
+        /// stays sorted.
+        /// </summary>
+        public static void AddSorted<T>(IList<T> list, T item, IComparer<T> comparer)
+        {
+            int index = 0;
+            while (index < list.Count && comparer.Compare(list[index], item) <= 0)
+            {
+                index++;
+            }
+            list.Insert(index, item);
+        }
+    }
+}

@@ -6,36 +6,23 @@ using System.Linq;
 using System.Threading;
 using FENROBEX.DAL;
 using FENROBEX.Logger;
-using FENROBEX.Logger.FileLogWriter;
-using FENROBEX.Logger.SQLLogWriter;
-using FENROBEX.Node.Common.Collections;
 using FENROBEX.Node.Common.Data;
-using FENROBEX.Node.Common.Data.ChoptData;
 using FENROBEX.Node.Common.Data.ToStorage;
-using FENROBEX.Node.Common.NodeConfiguration;
-using FENROBEX.Node.Common.NodeLicense;
 using FENROBEX.Node.DAL;
 using FENROBEX.Node.MathTools;
 using FENROBEX.PQZIP;
 using FENROBEX.PQZIP.Exceptions;
-using FENROBEX.PQZIP.PQCompressionMethods;
 using FENROBEX.PQZIP.Records;
+using DataRecord = FENROBEX.PQZIP.Records.DataRecord;
 using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Server.Common.Data.Enums;
-using FENROBEX.Server.Common.Data.Metadata;
-using FENROBEX.Server.Common.Data.Remoting;
 using FENROBEX.Server.Common.Exceptions;
-using FENROBEX.Server.Common.MathTools;
 using FENROBEX.Server.Common.Node;
 using FENROBEX.Server.Common.Node.DataCoordinator;
 using FENROBEX.Server.Common.Node.PQZIP;
 using FENROBEX.Server.Common.Threading;
-using DataStatus = FENROBEX.Node.DAL.DataStatus;
 using InsertDataArgs = FENROBEX.Node.DAL.InsertDataArgs;
-using FENROBEX.PQZIP.PQCompressionMethods.CodecsDataObjects;
-using FENROBEX.PQZIP.PQCompressionMethods.Containers;
-using FENROBEX.PQZIP.PQCompressionMethods.Methods;
 
 namespace FENROBEX.Node.DataCoordinator {
     public partial class DataCoordinator : BackgroundServiceHandler {
@@ -56,26 +43,26 @@ namespace FENROBEX.Node.DataCoordinator {
 
             try {
                 if (!_DAL.CheckDatabaseConnection()) {
-                    _Logger.Report(LogType.Warning, "DAL is not online. Files will not be processed", SolsaVelLog.TagList(LogTag.CrucialTag, LogTag.TechnicalTag));
+                    _Logger.Report(LogType.Warning, "DAL is not online. Files will not be processed", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.FileParsing));
                     return;
                 }
                 // NotEnoughSqlDiskSpaceForData only records the error and breaks, so no file is
                 // touched. Any status other than the two handled here throws.
                 switch (_DAL.CheckCanInsert()) {
-                    case CanInsertStatus.NotEnoughSqlDiskSpaceForData:
-                        _Logger.Report(LogType.Debug, "Not enough disk space on SQL machine", SolsaVelLog.TagList(LogTag.CrucialTag, LogTag.TechnicalTag));
+                    case CanInsertStatus.NotEnoughDiskSpace:
+                        _Logger.Report(LogType.Debug, "Not enough disk space on SQL machine", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.FileParsing));
                         _LastError = LastError.NotEnoughDatabseFreeDiskSpace;
                         break;
 
                     default:
                         throw new NotSupportedException("Cant insert status not supported");
 
-                    case CanInsertStatus.CanInsert:
+                    case CanInsertStatus.NoProblemo:
                         if (LimitDataSizeInDatabase) {
                             if (_DAL.DataSizeInDatabase > MaxDataSizeInDatabase) {
-                                Run(DataCoordinatorOperation.HandleStorageOverflow);
+                                Run(DataCoordinatorOperation.TruncateData);
 
-                                _Logger.Report(LogType.Debug, "Can't parse file as database is full (Size)", SolsaVelLog.TagList(LogTag.CrucialTag, LogTag.TechnicalTag));
+                                _Logger.Report(LogType.Debug, "Can't parse file as database is full (Size)", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.FileParsing));
                                 _LastError = LastError.Databasefull;
                                 return;
                             }
@@ -87,8 +74,8 @@ namespace FENROBEX.Node.DataCoordinator {
                             // start an overflow-handling run and then return without processing a
                             // file.
                             if (_DAL.DataTimeInDatabase > (MaxDataTimeInDatabase + DATA_TIME_THRESHOLD_TO_TRUNCATE)) {
-                                Run(DataCoordinatorOperation.HandleStorageOverflow);
-                                _Logger.Report(LogType.Debug, "Can't parse file as database is full (Time)", SolsaVelLog.TagList(LogTag.CrucialTag, LogTag.TechnicalTag));
+                                Run(DataCoordinatorOperation.TruncateData);
+                                _Logger.Report(LogType.Debug, "Can't parse file as database is full (Time)", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.FileParsing));
                                 _LastError = LastError.Databasefull;
                                 return;
                             }
@@ -97,14 +84,14 @@ namespace FENROBEX.Node.DataCoordinator {
                         // Parsing waits while the bad-files directory is full, because a failing
                         // file could not be moved aside.
                         if (IsBadPQZIPDirectoryFull) {
-                            _Logger.Report(LogType.Debug, "Bad PQZip File Directory is full, parsing is posponed.", SolsaVelLog.TagList(LogTag.CrucialTag, LogTag.TechnicalTag));
+                            _Logger.Report(LogType.Debug, "Bad PQZip File Directory is full, parsing is posponed.", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.FileParsing));
                             _LastError = LastError.BadFilesFolderIsFull;
                             return;
                         }
 
                         _LastError = LastError.NoError;
 
-                        _DataCoordinatorCurrentStatus = DataCoordinatorStatus.FileParsing;
+                        _DataCoordinatorCurrentStatus = DataCoordinatorStatus.ProcessFile_ParsingFile;
 
                         string fileToProcessFullPath = FullPQZIPDirectory;
                         string fileName = null;
@@ -125,32 +112,32 @@ namespace FENROBEX.Node.DataCoordinator {
                         // the file without parsing. Every other status, including a past success,
                         // is reprocessed.
                         switch (oldInfo.Status) {
-                            case PQZIPFileStatus.CorruptBlock:
-                            case PQZIPFileStatus.Unknown:
+                            case PQZIPFileStatus.PasringFailed_BadFileFormat:
+                            case PQZIPFileStatus.FileNotExists:
                                 break;
-                            case PQZIPFileStatus.None:
-                                _Logger.Report(LogType.Warning, "File: " + fileName + " was already parsed with success. ReProcessing it...", SolsaVelLog.TagList(LogTag.CrucialTag, LogTag.TechnicalTag));
+                            case PQZIPFileStatus.FileInsertedSuccessfully:
+                                _Logger.Report(LogType.Warning, "File: " + fileName + " was already parsed with success. ReProcessing it...", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.FileParsing));
                                 break;
-                            case PQZIPFileStatus.Ignore:
-                                _Logger.Report(LogType.Information, "File: " + fileName + " is marks with ignore. Deleting...", SolsaVelLog.TagList(LogTag.CrucialTag, LogTag.TechnicalTag));
+                            case PQZIPFileStatus.InternalIgnore:
+                                _Logger.Report(LogType.Info, "File: " + fileName + " is marks with ignore. Deleting...", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.FileParsing));
                                 DeletePQZipFile(fullFilePath);
-                                Run(DataCoordinatorOperation.HandleFilePersited);
+                                Run(DataCoordinatorOperation.ProcessFile);
                                 return;
                             default:
-                                _Logger.Report(LogType.Information, "File: " + fileName + " was parsed in the past with an error: " + oldInfo.Status.ToString() + ", reattempting.", SolsaVelLog.TagList(LogTag.CrucialTag, LogTag.TechnicalTag));
+                                _Logger.Report(LogType.Info, "File: " + fileName + " was parsed in the past with an error: " + oldInfo.Status.ToString() + ", reattempting.", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.FileParsing));
                                 break;
                         }
 
                         // Checked before any file is opened, so a stop or pause leaves the file
                         // untouched for the next run.
                         if (ServiceStatus != BackgroundServiceStatus.Running) {
-                            _Logger.Report(LogType.Debug, "Canceling File parsing due to service stop\\pasue.", SolsaVelLog.TagList(LogTag.CrucialTag, LogTag.TechnicalTag));
+                            _Logger.Report(LogType.Debug, "Canceling File parsing due to service stop\\pasue.", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.FileParsing));
                             break;
                         }
 
                         FileBeingProcessed = fileName;
 
-                        _DataCoordinatorCurrentStatus = DataCoordinatorStatus.FilePersisting;
+                        _DataCoordinatorCurrentStatus = DataCoordinatorStatus.ProcessFile_WriteDataToDatabase;
 
                         PQZIPStreamReader readerStream = null;
                         long pqzipFileSize = 0;
@@ -229,7 +216,7 @@ namespace FENROBEX.Node.DataCoordinator {
                                 // closes the reader but the file keeps its status, so it is parsed
                                 // again from the start next time.
                                 if (ServiceStatus != BackgroundServiceStatus.Running) {
-                                    _Logger.Report(LogType.Debug, "Canceling File parsing due to service stop\\pasue.", SolsaVelLog.TagList(LogTag.CrucialTag, LogTag.TechnicalTag));
+                                    _Logger.Report(LogType.Debug, "Canceling File parsing due to service stop\\pasue.", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.FileParsing));
                                     return;
                                 }
 
@@ -251,7 +238,7 @@ namespace FENROBEX.Node.DataCoordinator {
                                         Dictionary<long, SummaryCalcRecord> summary1Records = new Dictionary<long, SummaryCalcRecord>();
                                         Dictionary<long, SummaryCalcRecord> summary2Records = new Dictionary<long, SummaryCalcRecord>();
 
-                                        _Logger.Report(LogType.Debug, "Computing stage 1 summaries", SolsaVelLog.TagList(LogTag.CrucialTag, LogTag.TechnicalTag, LogTag.StatisticsTag));
+                                        _Logger.Report(LogType.Debug, "Computing stage 1 summaries", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.FileParsing, LogTag.MathProcessor));
 
                                         List<PQBinaryRecord> binaries = SortRecordsAndOnlyPQBinaries(intermediatePackage.Items);
 
@@ -260,7 +247,7 @@ namespace FENROBEX.Node.DataCoordinator {
 
                                         foreach (PQBinaryRecord currentBinaryRecord in binaries) {
                                             if (ServiceStatus != BackgroundServiceStatus.Running) {
-                                                _Logger.Report(LogType.Debug, "Canceling File parsing due to service stop\\pasue.", SolsaVelLog.TagList(LogTag.CrucialTag, LogTag.TechnicalTag));
+                                                _Logger.Report(LogType.Debug, "Canceling File parsing due to service stop\\pasue.", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.FileParsing));
                                                 return;
                                             }
 
@@ -268,7 +255,7 @@ namespace FENROBEX.Node.DataCoordinator {
                                             // failure skips only that binary, and the math
                                             // processor is rebuilt so the next binary gets a fresh
                                             // process.
-                                            HashSet<ParameterCode> parameterToCalc = DataCoordinatorParameterCollection.GetFirstStageParametersCode(CodesAttribute.None);
+                                            HashSet<ParameterCode> parameterToCalc = DataCoordinatorParameterCollection.GetFirstStageParametersCode(CodesAttribute.Base);
                                             Dictionary<ParameterCode, IComputedSignal> computedSignals = null;
                                             try {
                                                 try {
@@ -301,8 +288,8 @@ namespace FENROBEX.Node.DataCoordinator {
                                                         LogType.Error,
                                                         "Exception while computing " + parameterToCalc + ". Skipping Record.",
                                                         SolsaVelLog.TagList(
-                                                            LogTag.CrucialTag,
-                                                            LogTag.TechnicalTag),
+                                                            LogTag.DataCoordinator,
+                                                            LogTag.FileParsing),
                                                         ex);
                                                     _MPFileBinaryProcess = null;
                                                     InitializeMathProcessor();
@@ -433,8 +420,8 @@ namespace FENROBEX.Node.DataCoordinator {
                                 LogType.Error,
                                 "Failed to parse the file " + fileName + " as of big time drift",
                                 SolsaVelLog.TagList(
-                                    LogTag.CrucialTag,
-                                    LogTag.TechnicalTag),
+                                    LogTag.DataCoordinator,
+                                    LogTag.FileParsing),
                                 ex);
 
                             if (readerStream != null) {
@@ -442,7 +429,7 @@ namespace FENROBEX.Node.DataCoordinator {
                             }
 
                             PQZIPFileInfo badFileInfo = new PQZIPFileInfo(fileName);
-                            badFileInfo.Status = PQZIPFileStatus.ParseFortyEight;
+                            badFileInfo.Status = PQZIPFileStatus.PasringFailed_DriftTooBig;
                             badFileInfo.Message = ex.Message;
                             _DAL.PQZipFiles.UpdateFileInfo(badFileInfo);
 
@@ -454,7 +441,7 @@ namespace FENROBEX.Node.DataCoordinator {
 
                             LastBadFile = fileName;
 
-                            Run(DataCoordinatorOperation.HandleFilePersited);
+                            Run(DataCoordinatorOperation.ProcessFile);
                             return;
                         }
                         catch (UnauthorizedAccessException ex) {
@@ -465,14 +452,14 @@ namespace FENROBEX.Node.DataCoordinator {
                                 LogType.Error,
                                 "Failed to read the file " + fileName + " as of unauthorized access",
                                 SolsaVelLog.TagList(
-                                    LogTag.CrucialTag,
-                                    LogTag.TechnicalTag),
+                                    LogTag.DataCoordinator,
+                                    LogTag.FileParsing),
                                 ex);
                             Thread.Sleep(5000);
 
                             LastBadFile = fileName;
 
-                            Run(DataCoordinatorOperation.HandleFilePersited);
+                            Run(DataCoordinatorOperation.ProcessFile);
                             return;
                         }
                         catch (InvalidPQZIPFormatException ex) {
@@ -480,8 +467,8 @@ namespace FENROBEX.Node.DataCoordinator {
                                 LogType.Error,
                                 "Failed to parse the file " + fileName + " as of invalid format",
                                 SolsaVelLog.TagList(
-                                    LogTag.CrucialTag,
-                                    LogTag.TechnicalTag),
+                                    LogTag.DataCoordinator,
+                                    LogTag.FileParsing),
                                 ex);
 
                             if (readerStream != null) {
@@ -489,7 +476,7 @@ namespace FENROBEX.Node.DataCoordinator {
                             }
 
                             PQZIPFileInfo badFileInfo = new PQZIPFileInfo(fileName);
-                            badFileInfo.Status = PQZIPFileStatus.ParseFail;
+                            badFileInfo.Status = PQZIPFileStatus.PasringFailed_BadFileFormat;
                             badFileInfo.Message = ex.Message;
                             _DAL.PQZipFiles.UpdateFileInfo(badFileInfo);
 
@@ -501,7 +488,7 @@ namespace FENROBEX.Node.DataCoordinator {
 
                             LastBadFile = fileName;
 
-                            Run(DataCoordinatorOperation.HandleFilePersited);
+                            Run(DataCoordinatorOperation.ProcessFile);
                             return;
                         }
                         catch (PQZIPStreamReaderException ex) {
@@ -509,8 +496,8 @@ namespace FENROBEX.Node.DataCoordinator {
                                 LogType.Error,
                                 "Failed to parse the file " + fileName,
                                 SolsaVelLog.TagList(
-                                    LogTag.CrucialTag,
-                                    LogTag.TechnicalTag),
+                                    LogTag.DataCoordinator,
+                                    LogTag.FileParsing),
                                 ex);
 
                             if (readerStream != null) {
@@ -526,7 +513,7 @@ namespace FENROBEX.Node.DataCoordinator {
                             else {
                                 if (_PQZIPParsingAttempts[fileName] >= 3) {
                                     PQZIPFileInfo badFileInfo = new PQZIPFileInfo(fileName);
-                                    badFileInfo.Status = PQZIPFileStatus.ParseFail;
+                                    badFileInfo.Status = PQZIPFileStatus.PasringFailed_Unknown;
                                     badFileInfo.Message = ex.Message;
                                     _DAL.PQZipFiles.UpdateFileInfo(badFileInfo);
 
@@ -541,7 +528,7 @@ namespace FENROBEX.Node.DataCoordinator {
                                 }
                             }
 
-                            Run(DataCoordinatorOperation.HandleFilePersited);
+                            Run(DataCoordinatorOperation.ProcessFile);
                             return;
                         }
                         catch (IOException ex) {
@@ -549,8 +536,8 @@ namespace FENROBEX.Node.DataCoordinator {
                                 LogType.Error,
                                 "Parser threw IO exception on file " + fileName,
                                 SolsaVelLog.TagList(
-                                    LogTag.CrucialTag,
-                                    LogTag.TechnicalTag),
+                                    LogTag.DataCoordinator,
+                                    LogTag.FileParsing),
                                 ex);
                             if (readerStream != null) {
                                 readerStream.Close();
@@ -565,8 +552,8 @@ namespace FENROBEX.Node.DataCoordinator {
                                 LogType.Error,
                                 "Inserting part of the file " + fileName + " to the DB failed",
                                 SolsaVelLog.TagList(
-                                    LogTag.CrucialTag,
-                                    LogTag.TechnicalTag),
+                                    LogTag.DataCoordinator,
+                                    LogTag.FileParsing),
                                 ex);
                             if (readerStream != null) {
                                 readerStream.Close();
@@ -581,7 +568,7 @@ namespace FENROBEX.Node.DataCoordinator {
                             else {
                                 if (_PQZIPParsingAttempts[fileName] >= 3) {
                                     PQZIPFileInfo badFileInfo = new PQZIPFileInfo(fileName);
-                                    badFileInfo.Status = PQZIPFileStatus.ParseFail;
+                                    badFileInfo.Status = PQZIPFileStatus.InsertFailed_DBError;
                                     badFileInfo.Message = ex.Message;
                                     _DAL.PQZipFiles.UpdateFileInfo(badFileInfo);
 
@@ -596,7 +583,7 @@ namespace FENROBEX.Node.DataCoordinator {
                                 }
                             }
 
-                            Run(DataCoordinatorOperation.HandleFilePersited);
+                            Run(DataCoordinatorOperation.ProcessFile);
                             return;
                         }
                         catch (Exception ex) {
@@ -604,15 +591,15 @@ namespace FENROBEX.Node.DataCoordinator {
                                 LogType.Error,
                                 "Parser throw general exception on file " + fileName,
                                 SolsaVelLog.TagList(
-                                    LogTag.CrucialTag,
-                                    LogTag.TechnicalTag),
+                                    LogTag.DataCoordinator,
+                                    LogTag.FileParsing),
                                 ex);
                             if (readerStream != null) {
                                 readerStream.Close();
                             }
 
                             PQZIPFileInfo badFileInfo = new PQZIPFileInfo(fileName);
-                            badFileInfo.Status = PQZIPFileStatus.ParseFail;
+                            badFileInfo.Status = PQZIPFileStatus.PasringFailed_Unknown;
                             badFileInfo.Message = ex.Message;
                             _DAL.PQZipFiles.UpdateFileInfo(badFileInfo);
 
@@ -623,7 +610,7 @@ namespace FENROBEX.Node.DataCoordinator {
                             }
 
                             LastBadFile = fileName;
-                            Run(DataCoordinatorOperation.HandleFilePersited);
+                            Run(DataCoordinatorOperation.ProcessFile);
                             return;
                         }
                         finally {
@@ -635,7 +622,7 @@ namespace FENROBEX.Node.DataCoordinator {
                                 readerStream.Close();
                                 if (readerStream.HasErrors) {
                                     PQZIPFileInfo badFileInfo = new PQZIPFileInfo(fileName);
-                                    badFileInfo.Status = PQZIPFileStatus.ParseFail;
+                                    badFileInfo.Status = PQZIPFileStatus.PasringFailed_BadFileFormat;
                                     badFileInfo.Message = "Format Exception";
                                     _DAL.PQZipFiles.UpdateFileInfo(badFileInfo);
 
@@ -657,7 +644,7 @@ namespace FENROBEX.Node.DataCoordinator {
                         // After the finally block above, this still runs for a reader that had
                         // errors. The status is overwritten with None, and the log below reports
                         // the file as partly inserted.
-                        fileInfo.Status = PQZIPFileStatus.None;
+                        fileInfo.Status = PQZIPFileStatus.FileInsertedSuccessfully;
                         fileInfo.InsertDate = DateTime.UtcNow;
                         _DAL.PQZipFiles.UpdateFileInfo(fileInfo);
 
@@ -673,10 +660,10 @@ namespace FENROBEX.Node.DataCoordinator {
                         // readerStream is never null here: every catch returns, so reaching this
                         // line means the stream was opened successfully.
                         if (!readerStream.HasErrors) {
-                            _Logger.Report(LogType.Information, "The file " + fileName + " was inserted in to the database.", SolsaVelLog.TagList(LogTag.CrucialTag, LogTag.TechnicalTag));
+                            _Logger.Report(LogType.Info, "The file " + fileName + " was inserted in to the database.", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.FileParsing));
                         }
                         else {
-                            _Logger.Report(LogType.Warning, "The file " + fileName + " was partly inserted in to the database.", SolsaVelLog.TagList(LogTag.CrucialTag, LogTag.TechnicalTag));
+                            _Logger.Report(LogType.Warning, "The file " + fileName + " was partly inserted in to the database.", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.FileParsing));
                         }
 
                         //Fill performance container
@@ -697,8 +684,8 @@ namespace FENROBEX.Node.DataCoordinator {
 
                         // FileParsed is signalled only on success. Failure paths signal only
                         // HandleFilePersited.
-                        Run(DataCoordinatorOperation.HandleFilePersited);
-                        Run(DataCoordinatorOperation.FileParsed);
+                        Run(DataCoordinatorOperation.ProcessFile);
+                        Run(DataCoordinatorOperation.CalculateSummaries);
                         break;
                 }
             }

@@ -4,8 +4,6 @@ using System.Linq;
 using FENROBEX.Server.Common.Threading;
 using FENROBEX.Server.Common.Node.DataCoordinator;
 using FENROBEX.Node.DAL;
-using FENROBEX.Server.Common.Exceptions.Database;
-using FENROBEX.Node.Common.Exceptions;
 using FENROBEX.Node.Common.Data;
 using FENROBEX.Logger;
 using FENROBEX.Node.Common.Data.ToStorage;
@@ -84,14 +82,14 @@ namespace FENROBEX.Node.DataCoordinator
             {
                 try
                 {
-                    _DataCoordinatorCurrentStatus = DataCoordinatorStatus.SwitchingPhases;
-                    _Logger.Report(LogType.Info, "Starting switching phases between " + _SourceParam.ToString() + " to " + _DestParam.ToString() + " from " + _SwitchPhases_Start.ToString(CultureInfo.InvariantCulture) + " to " + _SwitchPhases_End.ToString(CultureInfo.InvariantCulture), SolsaVelLog.TagList(new[] { LogTag.Storage }), "system");
+                    _DataCoordinatorCurrentStatus = DataCoordinatorStatus.SwitchPhases;
+                    _Logger.Report(LogType.Info, "Starting switching phases between " + _SourceParam.ToString() + " to " + _DestParam.ToString() + " from " + _SwitchPhases_Start.ToString(CultureInfo.InvariantCulture) + " to " + _SwitchPhases_End.ToString(CultureInfo.InvariantCulture), SolsaVelLog.TagList(new[] { LogTag.SummariesProcess }), "system");
                     _DAL.Binaries.SwitchPhase(_SwitchPhases_Start, _SwitchPhases_End, _SourceParam, _DestParam);
-                    _Logger.Report(LogType.Info, "Finished switching phases between " + _SourceParam.ToString() + " to " + _DestParam.ToString() + " from " + _SwitchPhases_Start.ToString(CultureInfo.InvariantCulture) + " to " + _SwitchPhases_End.ToString(CultureInfo.InvariantCulture), SolsaVelLog.TagList(new[] { LogTag.Storage }), "system");
+                    _Logger.Report(LogType.Info, "Finished switching phases between " + _SourceParam.ToString() + " to " + _DestParam.ToString() + " from " + _SwitchPhases_Start.ToString(CultureInfo.InvariantCulture) + " to " + _SwitchPhases_End.ToString(CultureInfo.InvariantCulture), SolsaVelLog.TagList(new[] { LogTag.SummariesProcess }), "system");
                 }
                 catch
                 {
-                    _Logger.Report(LogType.Error, "Error switching phases between " + _SourceParam.ToString() + " to " + _DestParam.ToString() + " from " + _SwitchPhases_Start.ToString(CultureInfo.InvariantCulture) + " to " + _SwitchPhases_End.ToString(CultureInfo.InvariantCulture), SolsaVelLog.TagList(new[] { LogTag.Storage }), "system");
+                    _Logger.Report(LogType.Error, "Error switching phases between " + _SourceParam.ToString() + " to " + _DestParam.ToString() + " from " + _SwitchPhases_Start.ToString(CultureInfo.InvariantCulture) + " to " + _SwitchPhases_End.ToString(CultureInfo.InvariantCulture), SolsaVelLog.TagList(new[] { LogTag.SummariesProcess }), "system");
                 }
                 finally
                 {
@@ -110,14 +108,14 @@ namespace FENROBEX.Node.DataCoordinator
             {
                 try
                 {
-                    _DataCoordinatorCurrentStatus = DataCoordinatorStatus.DeletingNullRows;
-                    _Logger.Report(LogType.Info, "Starting Deleting Null Rows ", SolsaVelLog.TagList(new[] { LogTag.Storage }), "system");
+                    _DataCoordinatorCurrentStatus = DataCoordinatorStatus.DeleteNullRows;
+                    _Logger.Report(LogType.Info, "Starting Deleting Null Rows ", SolsaVelLog.TagList(new[] { LogTag.SummariesProcess }), "system");
                     _DAL.DeleteNullRows(_DeleteNullRows_TableList);
-                    _Logger.Report(LogType.Info, "Finished Deleting Null Rows ", SolsaVelLog.TagList(new[] { LogTag.Storage }), "system");
+                    _Logger.Report(LogType.Info, "Finished Deleting Null Rows ", SolsaVelLog.TagList(new[] { LogTag.SummariesProcess }), "system");
                 }
                 catch (Exception)
                 {
-                    _Logger.Report(LogType.Error, "Error Deleting Null Rows from Database", SolsaVelLog.TagList(new[] { LogTag.Storage }), "system");
+                    _Logger.Report(LogType.Error, "Error Deleting Null Rows from Database", SolsaVelLog.TagList(new[] { LogTag.SummariesProcess }), "system");
                 }
                 finally
                 {
@@ -136,14 +134,14 @@ namespace FENROBEX.Node.DataCoordinator
             {
                 try
                 {
-                    _DataCoordinatorCurrentStatus = DataCoordinatorStatus.UpdatingFactorValues;
-                    _Logger.Report(LogType.Info, "Starting updating Factor Values", SolsaVelLog.TagList(new[] { LogTag.Storage }), "system");
+                    _DataCoordinatorCurrentStatus = DataCoordinatorStatus.UpdateFactorValues;
+                    _Logger.Report(LogType.Info, "Starting updating Factor Values", SolsaVelLog.TagList(new[] { LogTag.SummariesProcess }), "system");
                     _DAL.Binaries.UpdateFactorValues(_UpdateFactorValues_Start, _UpdateFactorValues_End, _UpdateFactorValuesParam);
-                    _Logger.Report(LogType.Info, "Finished updating Factor Values", SolsaVelLog.TagList(new[] { LogTag.Storage }), "system");
+                    _Logger.Report(LogType.Info, "Finished updating Factor Values", SolsaVelLog.TagList(new[] { LogTag.SummariesProcess }), "system");
                 }
                 catch (Exception)
                 {
-                    _Logger.Report(LogType.Error, "Error updating Factor Values", SolsaVelLog.TagList(new[] { LogTag.Storage }), "system");
+                    _Logger.Report(LogType.Error, "Error updating Factor Values", SolsaVelLog.TagList(new[] { LogTag.SummariesProcess }), "system");
                 }
                 finally
                 {
@@ -160,21 +158,21 @@ namespace FENROBEX.Node.DataCoordinator
             CanInsertStatus canInsertStatus = _DAL.CheckCanInsert();
             switch (canInsertStatus)
             {
-                case CanInsertStatus.DatabaseError:
+                case CanInsertStatus.ErrorCheckingCanInsert:
                     _LastError = LastError.DatabaseError;
-                    _Logger.Report(LogType.Error, "Can't process summaries as there is a database error", SolsaVelLog.TagList(new[] { LogTag.Storage, LogTag.Databases }), "system");
+                    _Logger.Report(LogType.Error, "Can't process summaries as there is a database error", SolsaVelLog.TagList(new[] { LogTag.SummariesProcess, LogTag.Database }), "system");
                     return;
 
-                case CanInsertStatus.NotEnoughtFreeDiskSpace:
+                case CanInsertStatus.NotEnoughDiskSpace:
                     _LastError = LastError.NotEnoughDatabseFreeDiskSpace;
-                    _Logger.Report(LogType.Warn, "Can't process summaries as there is not enouch free database disk space", SolsaVelLog.TagList(new[] { LogTag.Storage, LogTag.Databases }), "system");
+                    _Logger.Report(LogType.Warning, "Can't process summaries as there is not enouch free database disk space", SolsaVelLog.TagList(new[] { LogTag.SummariesProcess, LogTag.Database }), "system");
                     return;
 
                 // Any CanInsertStatus not listed here throws instead of being treated as OK.
                 default:
                     throw new NotSupportedException();
 
-                case CanInsertStatus.OK:
+                case CanInsertStatus.NoProblemo:
                     #region Can insert? is there enouch free space?
                     // Size is checked before age; when both limits are exceeded only the size path
                     // runs, though both paths queue the same operations.
@@ -185,12 +183,12 @@ namespace FENROBEX.Node.DataCoordinator
                             // The queue is deleted before truncation is queued. Summaries are
                             // skipped this pass and Databasefull is still recorded, so truncation
                             // happens before any further insert.
-                            this.Run(DataCoordinatorOperation.DeleteQueue);
+                            this.Run(DataCoordinatorOperation.DeleteData);
                             this.Run(DataCoordinatorOperation.TruncateData);
                         }
                         else
                         {
-                            _Logger.Report(LogType.Warn, "Can't process summaries as there is not enouch free database space (Size)", SolsaVelLog.TagList(new[] { LogTag.Storage, LogTag.Databases }), "system");
+                            _Logger.Report(LogType.Warning, "Can't process summaries as there is not enouch free database space (Size)", SolsaVelLog.TagList(new[] { LogTag.SummariesProcess, LogTag.Database }), "system");
                         }
 
                         _LastError = LastError.Databasefull;
@@ -200,12 +198,12 @@ namespace FENROBEX.Node.DataCoordinator
                     {                        
                         if (IsTruncateDataAutomatically)
                         {
-                            this.Run(DataCoordinatorOperation.DeleteQueue);
+                            this.Run(DataCoordinatorOperation.DeleteData);
                             this.Run(DataCoordinatorOperation.TruncateData);
                         }
                         else
                         {
-                            _Logger.Report(LogType.Warn, "Can't process summaries as there is not enouch free database space (Time)", SolsaVelLog.TagList(new[] { LogTag.Storage, LogTag.Databases }), "system");
+                            _Logger.Report(LogType.Warning, "Can't process summaries as there is not enouch free database space (Time)", SolsaVelLog.TagList(new[] { LogTag.SummariesProcess, LogTag.Database }), "system");
                         }
 
                         _LastError = LastError.Databasefull;
@@ -215,18 +213,18 @@ namespace FENROBEX.Node.DataCoordinator
 
                     try
                     {
-                        _DataCoordinatorCurrentStatus = DataCoordinatorStatus.CalculatingSummaries;
+                        _DataCoordinatorCurrentStatus = DataCoordinatorStatus.RecalcSummaries_CheckingNextRecordToRecalc;
                         List<RecalcRecord> lstRecalcRecords;
                         // An empty batch or a failed fetch returns without queuing
                         // ClearCurrentStatus, so the status stays CalculatingSummaries.
-                        if (_DAL.Summaries.GetNextRecalc(RecalcDirection.Forward, NUMBER_OF_RECORDS_TO_RECALC_AT_ONCE, out lstRecalcRecords) && lstRecalcRecords.Count > 0)
+                        if (_DAL.Summaries.GetNextRecalc(RecalcDirection.Ascending, NUMBER_OF_RECORDS_TO_RECALC_AT_ONCE, out lstRecalcRecords) && lstRecalcRecords.Count > 0)
                         {
                             // The whole batch is dispatched on the resolution of its first record.
                             switch (lstRecalcRecords[0].Resolution)
                             {
                                 // Resolution None means the binaries are recompressed, one call
                                 // per recalc range.
-                                case SummaryResolution.None:
+                                case SummaryResolution.Binary:
                                     foreach (RecalcRecord recalcRecord in lstRecalcRecords)
                                     {
                                         DoRecompressBinaries(recalcRecord.StartTime, recalcRecord.EndTime);
@@ -234,21 +232,21 @@ namespace FENROBEX.Node.DataCoordinator
 
                                     break;
 
-                                case SummaryResolution.Cycle:
+                                case SummaryResolution.Summary1:
                                     DoCalculateSummaries1(lstRecalcRecords);
                                     break;
 
                                 // Only the first record's range is used here; the other fetched
                                 // records are not processed in this pass.
-                                case SummaryResolution.HundredMilis:
-                                case SummaryResolution.Seconds:
+                                case SummaryResolution.Summary2:
+                                case SummaryResolution.Summary3:
                                     RecalcRecord firstRecalcRecord = lstRecalcRecords[0];
                                     DoCalculateSummaries23(firstRecalcRecord.StartTime, firstRecalcRecord.EndTime, null, firstRecalcRecord.Resolution);
                                     break;
                                 default:
                                     // An unsupported resolution is logged at Log level and returns
                                     // without clearing the status.
-                                    _Logger.Report(LogType.Log, "Resultion " + lstRecalcRecords[0].Resolution + " not supported", SolsaVelLog.TagList(new[] { LogTag.Storage, LogTag.Databases }), "system");
+                                    _Logger.Report(LogType.Info, "Resultion " + lstRecalcRecords[0].Resolution + " not supported", SolsaVelLog.TagList(new[] { LogTag.SummariesProcess, LogTag.Database }), "system");
                                     return;
                             }
                         }
@@ -259,12 +257,12 @@ namespace FENROBEX.Node.DataCoordinator
                     }
                     catch (Exception e)
                     {
-                        _Logger.Report(LogType.Error, "Error while processing summaries", SolsaVelLog.TagList(new[] { LogTag.Storage, LogTag.Databases }), e, "system");
+                        _Logger.Report(LogType.Error, "Error while processing summaries", SolsaVelLog.TagList(new[] { LogTag.SummariesProcess, LogTag.Database }), e, "system");
                         return;
                     }                    
 
                     // Clear the status before finishing
-                    Run(DataCoordinatorOperation.ClearCurrentStatus);
+                    Run(DataCoordinatorOperation.CalculateSummaries);
                     break;
             }
         }

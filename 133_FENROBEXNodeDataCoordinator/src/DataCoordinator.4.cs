@@ -9,30 +9,16 @@ using FENROBEX.Server.Common.Data;
 
 using FENROBEX.Node.DAL;
 using FENROBEX.Server.Common.Data.Codes;
-using FENROBEX.Server.Common.Data.SummaryCalculator;
+using FENROBEX.Server.Common.Data.Enums;
 using FENROBEX.Node.Common.Data;
-using FENROBEX.Node.Common.Data.Database;
-using FENROBEX.Node.Common.Data.Database.Collections;
-using FENROBEX.Node.Common.Data.Computation;
 using FENROBEX.Node.Common.Data.Enums;
-using FENROBEX.Node.Common.Data.Result;
 using FENROBEX.Node.Common.Data.ToStorage;
-using FENROBEX.Node.Common.Data.Transitions;
 using FENROBEX.Node.MathTools;
 using FENROBEX.PQZIP;
-using FENROBEX.Server.Common.Data.Codes.CodeCollections;
 using FENROBEX.DAL;
 using FENROBEX.Node.DAL.Request;
-using FENROBEX.Server.Common.Data.Computation;
-using FENROBEX.Server.Common.PAS;
 using FENROBEX.Server.Common.Node;
 
-using FENROBEX.Node.Common.Data.ComparingDigital;
-using FENROBEX.Server.Common.Definitions;
-using FENROBEX.Server.Common.Data.ComparingDigital;
-using FENROBEX.Node.Common.Data.Events;
-using FENROBEX.Server.Common.WF;
-using FENROBEX.Node.Common.Data.Enums.Transitions.ViolationCategoryRelated;
 
 namespace FENROBEX.Node.DataCoordinator
 {
@@ -61,7 +47,7 @@ namespace FENROBEX.Node.DataCoordinator
             RecalcRecords.ForEach(a => BlockDuration += TimeSpan.FromTicks(a.EndTime - a.StartTime));
 
             //Setting the status to binary fetching.
-            _DataCoordinatorCurrentStatus = Server.Common.Node.DataCoordinator.DataCoordinatorStatus.RecalcSummary1RetrieveData;
+            _DataCoordinatorCurrentStatus = Server.Common.Node.DataCoordinator.DataCoordinatorStatus.RecalcSummaries_GetBinaryData;
 
             FENROBEX.Server.Common.Data.Package summaryPackage = new Package();
             //Create math processor
@@ -105,9 +91,9 @@ namespace FENROBEX.Node.DataCoordinator
 
             // The three code sets can overlap, and the HashSet keeps each parameter code once.
             HashSet<ParameterCode> param = new HashSet<ParameterCode>();
-            param.UnionWith(DataCoordinatorParameterCollection.GetSummaryOneParametersCode(CodesAttribute.StandardClassA, configuration));
-            param.UnionWith(DataCoordinatorParameterCollection.GetSummaryOneParametersCode(CodesAttribute.ComputedCycleByCycle, configuration));
-            param.UnionWith(DataCoordinatorParameterCollection.GetSummaryOneParametersCode(CodesAttribute.ComputedClassA, configuration));
+            param.UnionWith(DataCoordinatorParameterCollection.GetSummaryOneParametersCode(CodesAttribute.Avg, configuration));
+            param.UnionWith(DataCoordinatorParameterCollection.GetSummaryOneParametersCode(CodesAttribute.Min, configuration));
+            param.UnionWith(DataCoordinatorParameterCollection.GetSummaryOneParametersCode(CodesAttribute.Max, configuration));
 
 
             // Before the requested period is computed, the statistics are primed with data from
@@ -136,22 +122,22 @@ namespace FENROBEX.Node.DataCoordinator
                     EndTime = new DateTime(startBlockMarginTemp),
                 };
                 request.AddParameter(BinaryParameter.Frequency);
-                request.AddParameter(BinaryParameter.RMS);
-                request.AddParameter(BinaryParameter.Signal);
-                request.AddParameter(BinaryParameter.Sampling);
-                request.AddParameter(BinaryParameter.ActiveRelayMask);
-                request.AddParameter(BinaryParameter.ActiveVoltageTransitionMask);
-                request.AddParameter(BinaryParameter.ActiveCurrentTransitionMask);
-                request.AddParameter(BinaryParameter.NominalFrequency);
-                request.AddParameter(BinaryParameter.RelayCommandsStatuses);
-                request.AddParameter(BinaryParameter.DigitalInputStatus);
-                request.AddParameter(BinaryParameter.DigitalOutputEventStatus);
-                request.AddParameter(BinaryParameter.EthernetLinkPulsesStatus);
-                request.AddParameter(BinaryParameter.DigitalIOChanges);
-                request.AddParameter(BinaryParameter.UserValue1);
-                request.AddParameter(BinaryParameter.UserValue2);
-                request.AddParameter(BinaryParameter.UserValue3);
-                request.AddParameter(BinaryParameter.UserValue4);
+                request.AddParameter(BinaryParameter.V1);
+                request.AddParameter(BinaryParameter.V2);
+                request.AddParameter(BinaryParameter.V3);
+                request.AddParameter(BinaryParameter.IOAnalogInput);
+                request.AddParameter(BinaryParameter.V5);
+                request.AddParameter(BinaryParameter.I1);
+                request.AddParameter(BinaryParameter.VN);
+                request.AddParameter(BinaryParameter.IORelay);
+                request.AddParameter(BinaryParameter.IODigitalInput);
+                request.AddParameter(BinaryParameter.IODigitalOutput);
+                request.AddParameter(BinaryParameter.I2);
+                request.AddParameter(BinaryParameter.I3);
+                request.AddParameter(BinaryParameter.UserValues);
+                request.AddParameter(BinaryParameter.IN);
+                request.AddParameter(BinaryParameter.I5);
+                request.AddParameter(BinaryParameter.IOAnalogOutput);
 
                 // FetchFactor is not set here, unlike the main fetch, because the priming results
                 // are thrown away.
@@ -173,7 +159,7 @@ namespace FENROBEX.Node.DataCoordinator
                     _Logger.Report(LogType.Error, "Could not retrieve binary information for recalc",
                         SolsaVelLog.TagList(
                         LogTag.Database,
-                        LogTag.System), ex,
+                        LogTag.DataCoordinator), ex,
                         "system");
 
                     // With no priming data there is nothing useful to compute, so the whole call
@@ -271,22 +257,22 @@ namespace FENROBEX.Node.DataCoordinator
                     };
                     //Adding the parameter that will be calculated
                     request.AddParameter(BinaryParameter.Frequency);
-                    request.AddParameter(BinaryParameter.RMS);
-                    request.AddParameter(BinaryParameter.Signal);
-                    request.AddParameter(BinaryParameter.Sampling);
-                    request.AddParameter(BinaryParameter.ActiveRelayMask);
-                    request.AddParameter(BinaryParameter.ActiveVoltageTransitionMask);
-                    request.AddParameter(BinaryParameter.ActiveCurrentTransitionMask);
-                    request.AddParameter(BinaryParameter.NominalFrequency);
-                    request.AddParameter(BinaryParameter.RelayCommandsStatuses);
-                    request.AddParameter(BinaryParameter.DigitalInputStatus);
-                    request.AddParameter(BinaryParameter.DigitalOutputEventStatus);
-                    request.AddParameter(BinaryParameter.EthernetLinkPulsesStatus);
-                    request.AddParameter(BinaryParameter.DigitalIOChanges);
-                    request.AddParameter(BinaryParameter.UserValue1);
-                    request.AddParameter(BinaryParameter.UserValue2);
-                    request.AddParameter(BinaryParameter.UserValue3);
-                    request.AddParameter(BinaryParameter.UserValue4);
+                    request.AddParameter(BinaryParameter.V1);
+                    request.AddParameter(BinaryParameter.V2);
+                    request.AddParameter(BinaryParameter.V3);
+                    request.AddParameter(BinaryParameter.IOAnalogInput);
+                    request.AddParameter(BinaryParameter.V5);
+                    request.AddParameter(BinaryParameter.I1);
+                    request.AddParameter(BinaryParameter.VN);
+                    request.AddParameter(BinaryParameter.IORelay);
+                    request.AddParameter(BinaryParameter.IODigitalInput);
+                    request.AddParameter(BinaryParameter.IODigitalOutput);
+                    request.AddParameter(BinaryParameter.I2);
+                    request.AddParameter(BinaryParameter.I3);
+                    request.AddParameter(BinaryParameter.UserValues);
+                    request.AddParameter(BinaryParameter.IN);
+                    request.AddParameter(BinaryParameter.I5);
+                    request.AddParameter(BinaryParameter.IOAnalogOutput);
 
 
                     request.FetchMultiplier = true;
@@ -309,7 +295,7 @@ namespace FENROBEX.Node.DataCoordinator
                         _Logger.Report(LogType.Error, "Could not retrieve binary information for recalc",
                             SolsaVelLog.TagList(
                             LogTag.Database,
-                            LogTag.System), ex,
+                            LogTag.DataCoordinator), ex,
                             "system");
 
                         // A failed fetch abandons the rest of the call. Requests not yet removed
@@ -353,9 +339,9 @@ namespace FENROBEX.Node.DataCoordinator
                         #region Exit the method if the service has stopped.
                         // Checked once per block, so a stop or pause takes effect within one
                         // block. The finally block still records the performance figures.
-                        if (base.ServiceStatus != BackgroundServiceStatus.Started)
+                        if (base.ServiceStatus != BackgroundServiceStatus.Running)
                         {
-                            _Logger.Report(LogType.Debug, "Canceling summary calculation due to service stop\\pasue.", SolsaVelLog.TagList(LogTag.Database, LogTag.System), "system");
+                            _Logger.Report(LogType.Debug, "Canceling summary calculation due to service stop\\pasue.", SolsaVelLog.TagList(LogTag.Database, LogTag.DataCoordinator), "system");
                             return;//this will exit out of every thing
                         }
                         #endregion
@@ -404,7 +390,7 @@ namespace FENROBEX.Node.DataCoordinator
                                 catch (Exception ex)
                                 {
                                     _Logger.Report(LogType.Error, "Exception while computing "
-                                        + param + ". Skipping parameter.", SolsaVelLog.TagList(LogTag.Database, LogTag.System), ex, "system");
+                                        + param + ". Skipping parameter.", SolsaVelLog.TagList(LogTag.Database, LogTag.DataCoordinator), ex, "system");
                                     // On a processing failure the block is still treated as
                                     // handled. It has already been removed from the pending list,
                                     // and its request is cleared below.
@@ -472,14 +458,14 @@ namespace FENROBEX.Node.DataCoordinator
                                             // the times and status the processor reported.
                                             switch (targetTables[inf.Key].Aggregation)
                                             {
-                                                case CodesAggregationType.Aggregation1:
+                                                case CodesAggregationType.Base:
                                                     {
                                                         targetTables[inf.Key].StartTime = startTimes;
                                                         targetTables[inf.Key].EndTime = endTimes;
                                                         break;
                                                     }
-                                                case CodesAggregationType.Aggregation4:
-                                                case CodesAggregationType.Aggregation6:
+                                                case CodesAggregationType.BaseClassA:
+                                                case CodesAggregationType.TenSeconds:
                                                     {
                                                         if (!addedAggregation1)
                                                         {
@@ -494,7 +480,7 @@ namespace FENROBEX.Node.DataCoordinator
                                                         targetTables[inf.Key].Status = statusesAggregation1;
                                                         break;
                                                     }
-                                                case CodesAggregationType.Aggregation5:
+                                                case CodesAggregationType.ThreeSeconds:
                                                     {
                                                         if (!addedAggregation4)
                                                         {
@@ -508,7 +494,7 @@ namespace FENROBEX.Node.DataCoordinator
                                                         targetTables[inf.Key].Status = statusesAggregation4;
                                                         break;
                                                     }
-                                                case CodesAggregationType.Aggregation2:
+                                                case CodesAggregationType.TenMinutes:
                                                     {
                                                         if (!addedAggregation2)
                                                         {
@@ -624,7 +610,7 @@ namespace FENROBEX.Node.DataCoordinator
                                 catch (Exception ex)
                                 {
                                     _Logger.Report(LogType.Error, "Exception while computing "
-                                        + param + ". Skipping parameter.", SolsaVelLog.TagList(LogTag.Database, LogTag.System), ex, "system");
+                                        + param + ". Skipping parameter.", SolsaVelLog.TagList(LogTag.Database, LogTag.DataCoordinator), ex, "system");
                                     signals = null;
                                 }
                             }
@@ -634,7 +620,7 @@ namespace FENROBEX.Node.DataCoordinator
                     #endregion
 
                     // Everything computed for this window is inserted in a single call.
-                    _DataCoordinatorCurrentStatus = Server.Common.Node.DataCoordinator.DataCoordinatorStatus.RecalcSummary1LoadToDB;
+                    _DataCoordinatorCurrentStatus = Server.Common.Node.DataCoordinator.DataCoordinatorStatus.RecalcSummaries_WriteDataToDatabase;
 
                     if (summaryPackage.Items.Count != 0)
                     {
@@ -657,7 +643,7 @@ namespace FENROBEX.Node.DataCoordinator
                                 endText = DateTime.FromFileTime(endLong).ToLongTimeString();
                             }
 
-                            _Logger.Report(LogType.Error, "Failed to inserting recalculated summary data to the database. StartTime : " + startText + " , EndTime : " + endText, SolsaVelLog.TagList(LogTag.Database, LogTag.System, LogTag.RecalcPeriod), ex, "system");
+                            _Logger.Report(LogType.Error, "Failed to inserting recalculated summary data to the database. StartTime : " + startText + " , EndTime : " + endText, SolsaVelLog.TagList(LogTag.Database, LogTag.DataCoordinator, LogTag.SummariesProcess), ex, "system");
                         }
                     }
                     watch.Stop();
@@ -673,7 +659,7 @@ namespace FENROBEX.Node.DataCoordinator
                         " ms for " + binaryRecords.Count + " records (Performance : " + performance + ")",
                         SolsaVelLog.TagList(
                         LogTag.Database,
-                        LogTag.System), "system");
+                        LogTag.DataCoordinator), "system");
 
                     //Update setting
                     while (tempRecalcRecords.Count > 0)
@@ -683,7 +669,7 @@ namespace FENROBEX.Node.DataCoordinator
                         alreadyCalculatedRecalcRecords.Add(tempRecalcRecords[0]);
                         tempRecalcRecords.RemoveAt(0);
                     }
-                    _DataCoordinatorCurrentStatus = Server.Common.Node.DataCoordinator.DataCoordinatorStatus.RecalcSummary1UpdateDBRecalcRemove;
+                    _DataCoordinatorCurrentStatus = Server.Common.Node.DataCoordinator.DataCoordinatorStatus.RecalcSummaries_RemoveRecalcRecord;
                     #region Update the DB about what was recalculated
                     // Removes the handled requests from the store one by one. A failed removal is
                     // logged and does not stop the others.
@@ -695,7 +681,7 @@ namespace FENROBEX.Node.DataCoordinator
                         }
                         catch (Exception ex)
                         {
-                            _Logger.Report(LogType.Error, "Could not remove recalc information", SolsaVelLog.TagList(LogTag.Database, LogTag.System, LogTag.RecalcPeriod), ex, "system");
+                            _Logger.Report(LogType.Error, "Could not remove recalc information", SolsaVelLog.TagList(LogTag.Database, LogTag.DataCoordinator, LogTag.SummariesProcess), ex, "system");
                         }
                     }
                     #endregion

@@ -1,12 +1,10 @@
 using FENROBEX.DAL;
-using FENROBEX.DAL.DataProcessing;
 using FENROBEX.Logger;
 using FENROBEX.Node.Common.Data;
 using FENROBEX.Node.Common.Data.ToStorage;
 using FENROBEX.Node.DAL;
 using FENROBEX.Node.DAL.Database;
 using FENROBEX.Node.DAL.Request;
-using FENROBEX.Server.Common.Communications;
 using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Server.Common.Data.Enums;
@@ -14,13 +12,10 @@ using FENROBEX.Server.Common.Node.DataCoordinator;
 using FENROBEX.Server.Common.Threading;
 using FENROBEX.Node.MathTools;
 using FENROBEX.Node.MathTools.CycleByCycle;
-using FENROBEX.Node.MathTools.MultiThreadedProcessing;
-using PQZIP;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using FENROBEX.Node.DataCoordinator.SummarySplitter;
 namespace FENROBEX.Node.DataCoordinator
 {
     public partial class DataCoordinator : BackgroundServiceHandler
@@ -64,43 +59,43 @@ namespace FENROBEX.Node.DataCoordinator
             bool PulsesCountAvailable = false;
 
             // check if Digital IO is accessible
-            if (BinarySignals.ContainsKey(BinaryParameter.fpIODigitalInput))
+            if (BinarySignals.ContainsKey(BinaryParameter.IODigitalInput))
             {
                 DigitalIOAvailable = true;
-                DI = (BinaryIODigitalSignal)BinarySignals[BinaryParameter.fpIODigitalInput];
+                DI = (BinaryIODigitalSignal)BinarySignals[BinaryParameter.IODigitalInput];
             }
             // check if Digital Out is accessible
-            if (BinarySignals.ContainsKey(BinaryParameter.fpIODigitalOutput))
+            if (BinarySignals.ContainsKey(BinaryParameter.IODigitalOutput))
             {
                 DigitalOut = true;
-                DO = (BinaryIODigitalSignal)BinarySignals[BinaryParameter.fpIODigitalOutput];
+                DO = (BinaryIODigitalSignal)BinarySignals[BinaryParameter.IODigitalOutput];
             }
 
             // check if Relay Out is accessible
-            if (BinarySignals.ContainsKey(BinaryParameter.fpRelay))
+            if (BinarySignals.ContainsKey(BinaryParameter.IORelay))
             {
                 RelayOut = true;
-                Relays = (BinaryIODigitalSignal)BinarySignals[BinaryParameter.fpRelay];
+                Relays = (BinaryIODigitalSignal)BinarySignals[BinaryParameter.IORelay];
             }
 
             // check if the Analog IO is accessible
-            if (BinarySignals.ContainsKey(BinaryParameter.fpIOAnalogInput))
+            if (BinarySignals.ContainsKey(BinaryParameter.IOAnalogInput))
             {
                 AnalogIOAvailable = true;
-                AI = (BinarySimpleParameterSignal)BinarySignals[BinaryParameter.fpIOAnalogInput];
+                AI = (BinarySimpleParameterSignal)BinarySignals[BinaryParameter.IOAnalogInput];
             }
             // check if the Analog Out is accessible
-            if (BinarySignals.ContainsKey(BinaryParameter.fpIOAnalogOutput))
+            if (BinarySignals.ContainsKey(BinaryParameter.IOAnalogOutput))
             {
                 AnalogOut = true;
-                AO = (BinarySimpleParameterSignal)BinarySignals[BinaryParameter.fpIOAnalogOutput];
+                AO = (BinarySimpleParameterSignal)BinarySignals[BinaryParameter.IOAnalogOutput];
             }
 
             // check if the Pulses we accessible
-            if (BinarySignals.ContainsKey(BinaryParameter.fpPulsesCount))
+            if (BinarySignals.ContainsKey(BinaryParameter.Vdc))
             {
                 PulsesCountAvailable = true;
-                PulsesCount = (BinarySimpleParameterSignal)BinarySignals[BinaryParameter.fpPulsesCount];
+                PulsesCount = (BinarySimpleParameterSignal)BinarySignals[BinaryParameter.Vdc];
             }
 
             #region Digital IO
@@ -111,14 +106,14 @@ namespace FENROBEX.Node.DataCoordinator
                 foreach (int Channel in DI.Channels)
                 {
                     // create code for each channel of digital IO
-                    IOCode CodeDigital = new IOCode("IO_DIGITALINPUT_" + Channel, CodesGroup.DigitalInput, BinaryBasedBasicCodesType.DigitalIO,
-                        CodesAttribute.Main, CodesQuantityUnit.None, CodesComputationType.BinaryBased,
-                        CodeIOType.DigitalInput, Channel, AvgCalculationType.None);
+                    IOCode CodeDigital = new IOCode("IO_DIGITALINPUT_" + Channel, CodesGroup.DigitalInput, BinaryBasedBasicCodesType.IODigitalInput,
+                        CodesAttribute.Base, CodesQuantityUnit.NoUnit, CodesComputationType.IO,
+                        CodeIOType.DigitalInput, Channel, AvgCalculationType.Arithmetic);
 
                     // The overall status folds every section of the interval into one value. Only
                     // true gives On, only false gives Off, both give OnOff, and an empty list
                     // stays Off.
-                    List<bool> CycleAvgValueSections = DI[Channel].Flat16Sections();
+                    List<bool> CycleAvgValueSections = DI[Channel].FlatSections();
                     bool HasHigh = CycleAvgValueSections.Contains(true);
                     bool HasLow = CycleAvgValueSections.Contains(false);
                     DigitalStatus OverallStatus = DigitalStatus.Off;
@@ -145,11 +140,11 @@ namespace FENROBEX.Node.DataCoordinator
                 foreach (int Channel in DO.Channels)
                 {
                     // create code for each channel of digital IO
-                    IOCode CodeDigital = new IOCode("IO_DIGITALOUTPUT_" + Channel, CodesGroup.DigitalOutput, BinaryBasedBasicCodesType.DigitalOut,
-                        CodesAttribute.Main, CodesQuantityUnit.None, CodesComputationType.BinaryBased,
-                        CodeIOType.DigitalOutPut, Channel, AvgCalculationType.None);
+                    IOCode CodeDigital = new IOCode("IO_DIGITALOUTPUT_" + Channel, CodesGroup.DigitalOutput, BinaryBasedBasicCodesType.IODigitalOutput,
+                        CodesAttribute.Base, CodesQuantityUnit.NoUnit, CodesComputationType.IO,
+                        CodeIOType.DigitalOutput, Channel, AvgCalculationType.Arithmetic);
 
-                    List<bool> CycleAvgValueSections = DO[Channel].Flat16Sections();
+                    List<bool> CycleAvgValueSections = DO[Channel].FlatSections();
                     bool HasHigh = CycleAvgValueSections.Contains(true);
                     bool HasLow = CycleAvgValueSections.Contains(false);
                     DigitalStatus OverallStatus = DigitalStatus.Off;
@@ -174,11 +169,11 @@ namespace FENROBEX.Node.DataCoordinator
                 foreach (int Channel in Relays.Channels)
                 {
                     // create code for each channel of digital IO
-                    IOCode CodeDigital = new IOCode("IO_RELAY_" + Channel, CodesGroup.Relay, BinaryBasedBasicCodesType.Relay,
-                        CodesAttribute.Main, CodesQuantityUnit.None, CodesComputationType.BinaryBased,
-                        CodeIOType.Relay, Channel, AvgCalculationType.None);
+                    IOCode CodeDigital = new IOCode("IO_RELAY_" + Channel, CodesGroup.Relay, BinaryBasedBasicCodesType.IORelay,
+                        CodesAttribute.Base, CodesQuantityUnit.NoUnit, CodesComputationType.IO,
+                        CodeIOType.Relay, Channel, AvgCalculationType.Arithmetic);
 
-                    List<bool> RelaysCycleAvgValueSections = Relays[Channel].Flat16Sections();
+                    List<bool> RelaysCycleAvgValueSections = Relays[Channel].FlatSections();
                     bool HasHigh = RelaysCycleAvgValueSections.Contains(true);
                     bool HasLow = RelaysCycleAvgValueSections.Contains(false);
                     DigitalStatus OverallStatus = DigitalStatus.Off;
@@ -202,14 +197,14 @@ namespace FENROBEX.Node.DataCoordinator
                 {
 
                     // create code for each channel of analog IO
-                    IOCode CodeAnalogIO = new IOCode("IO_ANALOGINPUT_" + Channel, CodesGroup.AnalogInput, BinaryBasedBasicCodesType.AnalogIO,
-                        CodesAttribute.Main, CodesQuantityUnit.None, CodesComputationType.BinaryBased,
-                        CodeIOType.AIN, Channel, AvgCalculationType.None);
+                    IOCode CodeAnalogIO = new IOCode("IO_ANALOGINPUT_" + Channel, CodesGroup.AnalogueInput, BinaryBasedBasicCodesType.IOAnalogInput,
+                        CodesAttribute.Base, CodesQuantityUnit.NoUnit, CodesComputationType.IO,
+                        CodeIOType.AnalogueInput, Channel, AvgCalculationType.Arithmetic);
 
-                    // NaN is passed as the average input and AvgCalculationType.None is used, so
+                    // NaN is passed as the average input and AvgCalculationType.Arithmetic is used, so
                     // only min and max are tracked. Each channel gets a fresh SummaryData so that
                     // channels do not mix.
-                    SummaryData ValuesData = new SummaryData(AI.NumberOfChannels, AvgCalculationType.None);
+                    SummaryData ValuesData = new SummaryData(AI.NumberOfChannels, AvgCalculationType.Arithmetic);
                     for (int Index = 0; Index < AI[Channel].Values.Length; Index++)
                     {
                         double Value = AI[Channel].Values[Index];
@@ -218,7 +213,7 @@ namespace FENROBEX.Node.DataCoordinator
                     }
                     // max
                     IOCode CodeAnalogIO_Max = (IOCode)CodeAnalogIO.Clone();
-                    CodeAnalogIO_Max.ParameterAttribute = CodesAttribute.MaxValue;
+                    CodeAnalogIO_Max.ParameterAttribute = CodesAttribute.Max;
                     SummaryComputedSignal SignalMax = ValuesData.GetSummaryComputedSignal(CodeAnalogIO_Max);
                     // The summary gets the record's own start and end ticks, so every signal from
                     // one record covers the same interval.
@@ -228,7 +223,7 @@ namespace FENROBEX.Node.DataCoordinator
 
                     // min
                     IOCode CodeAnalogIO_Min = (IOCode)CodeAnalogIO.Clone();
-                    CodeAnalogIO_Min.ParameterAttribute = CodesAttribute.MinValue;
+                    CodeAnalogIO_Min.ParameterAttribute = CodesAttribute.Min;
                     SummaryComputedSignal SignalMin = ValuesData.GetSummaryComputedSignal(CodeAnalogIO_Min);
                     SignalMin.StartTime = StartTime;
                     SignalMin.EndTime = EndTime;
@@ -243,13 +238,13 @@ namespace FENROBEX.Node.DataCoordinator
                 {
 
                     // create code for each channel of analog IO
-                    IOCode CodeAnalogIO = new IOCode("IO_ANALOGOUTPUT_" + Channel, CodesGroup.AnalogOutput, BinaryBasedBasicCodesType.AnalogOut,
-                        CodesAttribute.Main, CodesQuantityUnit.None, CodesComputationType.BinaryBased,
-                        CodeIOType.AnalogOutput, Channel, AvgCalculationType.None);
+                    IOCode CodeAnalogIO = new IOCode("IO_ANALOGOUTPUT_" + Channel, CodesGroup.AnalogueOutput, BinaryBasedBasicCodesType.IOAnalogOutput,
+                        CodesAttribute.Base, CodesQuantityUnit.NoUnit, CodesComputationType.IO,
+                        CodeIOType.AnalogueOutput, Channel, AvgCalculationType.Arithmetic);
 
                     // This follows the analog input pattern: a per-channel min and max, and no
                     // average.
-                    SummaryData ValuesData = new SummaryData(AO.NumberOfChannels, AvgCalculationType.None);
+                    SummaryData ValuesData = new SummaryData(AO.NumberOfChannels, AvgCalculationType.Arithmetic);
                     for (int Index = 0; Index < AO[Channel].Values.Length; Index++)
                     {
                         double Value = AO[Channel].Values[Index];
@@ -258,7 +253,7 @@ namespace FENROBEX.Node.DataCoordinator
                     }
                     // max
                     IOCode CodeAnalogIO_Max = (IOCode)CodeAnalogIO.Clone();
-                    CodeAnalogIO_Max.ParameterAttribute = CodesAttribute.MaxValue;
+                    CodeAnalogIO_Max.ParameterAttribute = CodesAttribute.Max;
                     SummaryComputedSignal SignalMax = ValuesData.GetSummaryComputedSignal(CodeAnalogIO_Max);
                     SignalMax.StartTime = StartTime;
                     SignalMax.EndTime = EndTime;
@@ -266,7 +261,7 @@ namespace FENROBEX.Node.DataCoordinator
 
                     // min
                     IOCode CodeAnalogIO_Min = (IOCode)CodeAnalogIO.Clone();
-                    CodeAnalogIO_Min.ParameterAttribute = CodesAttribute.MinValue;
+                    CodeAnalogIO_Min.ParameterAttribute = CodesAttribute.Min;
                     SummaryComputedSignal SignalMin = ValuesData.GetSummaryComputedSignal(CodeAnalogIO_Min);
                     SignalMin.StartTime = StartTime;
                     SignalMin.EndTime = EndTime;
@@ -281,11 +276,11 @@ namespace FENROBEX.Node.DataCoordinator
             if (PulsesCountAvailable && PulsesCount.Channels.Count > 0)
             {
                 // create code for each channel of analog IO
-                IOCode CodePulses = new IOCode("RMS_V5", CodesGroup.RMSStatistics, BinaryBasedBasicCodesType.Pulses,
-                    CodesAttribute.Main, CodesQuantityUnit.None, CodesComputationType.BinaryBased,
-                    CodeIOType.AnalogOutput, 0, AvgCalculationType.None);
+                IOCode CodePulses = new IOCode("RMS_V5", CodesGroup.Vdc, BinaryBasedBasicCodesType.V5,
+                    CodesAttribute.Base, CodesQuantityUnit.NoUnit, CodesComputationType.IO,
+                    CodeIOType.Vdc, 0, AvgCalculationType.Arithmetic);
 
-                SummaryData ValuesData = new SummaryData(PulsesCount.NumberOfChannels, AvgCalculationType.None);
+                SummaryData ValuesData = new SummaryData(PulsesCount.NumberOfChannels, AvgCalculationType.Arithmetic);
                 for (int Index = 0; Index < PulsesCount[0].Values.Length; Index++)
                 {
                     double Value = PulsesCount[0].Values[Index];
@@ -294,7 +289,7 @@ namespace FENROBEX.Node.DataCoordinator
                 }
                 // max
                 IOCode CodePulsesMax = (IOCode)CodePulses.Clone();
-                CodePulsesMax.ParameterAttribute = CodesAttribute.MaxValue;
+                CodePulsesMax.ParameterAttribute = CodesAttribute.Max;
                 SummaryComputedSignal SignalMax = ValuesData.GetSummaryComputedSignal(CodePulsesMax);
                 SignalMax.StartTime = StartTime;
                 SignalMax.EndTime = EndTime;
@@ -302,7 +297,7 @@ namespace FENROBEX.Node.DataCoordinator
 
                 // min
                 IOCode CodePulsesMin = (IOCode)CodePulses.Clone();
-                CodePulsesMin.ParameterAttribute = CodesAttribute.MinValue;
+                CodePulsesMin.ParameterAttribute = CodesAttribute.Min;
                 SummaryComputedSignal SignalMin = ValuesData.GetSummaryComputedSignal(CodePulsesMin);
                 SignalMin.StartTime = StartTime;
                 SignalMin.EndTime = EndTime;
@@ -332,8 +327,8 @@ namespace FENROBEX.Node.DataCoordinator
             // obtain the user value data
             BinarySimpleParameterSignal UserValue = null;
 
-            if (BinarySignals.ContainsKey(BinaryParameter.fpUserValues))
-                UserValue = (BinarySimpleParameterSignal)BinarySignals[BinaryParameter.fpUserValues];
+            if (BinarySignals.ContainsKey(BinaryParameter.UserValues))
+                UserValue = (BinarySimpleParameterSignal)BinarySignals[BinaryParameter.UserValues];
             else
                 return;
 
@@ -345,18 +340,18 @@ namespace FENROBEX.Node.DataCoordinator
                 return;
 
             // uservalue can't have multipliers
-            BinaryBasedBasicCodesType Type = BinaryBasedBasicCodesType.UserValue;
+            BinaryBasedBasicCodesType Type = BinaryBasedBasicCodesType.UserValues;
 
             foreach (int Channel in UserValue.Channels)
             {
 
                 // create code for each channel of user value
-                UserValueCode UserValueCode = new UserValueCode("USERVALUE_" + Channel, CodesGroup.UserValue, Type,
-                    CodesAttribute.Main, CodesQuantityUnit.None, CodesComputationType.SimpleBinary, Channel, AvgCalculationType.None);
+                UserValueCode UserValueCode = new UserValueCode("USERVALUE_" + Channel, CodesGroup.UserValues, Type,
+                    CodesAttribute.Base, CodesQuantityUnit.NoUnit, CodesComputationType.UserValue, Channel, AvgCalculationType.Arithmetic);
 
                 // Unlike the analog sections, this SummaryData is sized from the channel's cycle
                 // count rather than the channel count.
-                SummaryData ValuesData = new SummaryData(UserValue[Channel].NumOfCycles, AvgCalculationType.None);
+                SummaryData ValuesData = new SummaryData(UserValue[Channel].NumOfCycles, AvgCalculationType.Arithmetic);
                 for (int Index = 0; Index < UserValue[Channel].Values.Length; Index++)
                 {
                     double Value = UserValue[Channel].Values[Index];
@@ -365,7 +360,7 @@ namespace FENROBEX.Node.DataCoordinator
                 }
                 // max
                 UserValueCode UserValueMax = (UserValueCode)UserValueCode.Clone();
-                UserValueMax.ParameterAttribute = CodesAttribute.MaxValue;
+                UserValueMax.ParameterAttribute = CodesAttribute.Max;
                 SummaryComputedSignal SignalMax = ValuesData.GetSummaryComputedSignal(UserValueMax);
                 SignalMax.StartTime = StartTime;
                 SignalMax.EndTime = EndTime;
@@ -373,7 +368,7 @@ namespace FENROBEX.Node.DataCoordinator
 
                 // min
                 UserValueCode UserValueMin = (UserValueCode)UserValueCode.Clone();
-                UserValueMin.ParameterAttribute = CodesAttribute.MinValue;
+                UserValueMin.ParameterAttribute = CodesAttribute.Min;
                 SummaryComputedSignal SignalMin = ValuesData.GetSummaryComputedSignal(UserValueMin);
                 SignalMin.StartTime = StartTime;
                 SignalMin.EndTime = EndTime;
@@ -413,14 +408,14 @@ namespace FENROBEX.Node.DataCoordinator
     // start outputing data
     if (ServiceStatus != BackgroundServiceStatus.Running)
     {
-        _Logger.Report(LogType.FileOnly, "Canceling File parsing due to service stop\\pause.", SolsaVelLog.TagList(LogTag.Node, LogTag.DataCoordinator), "system");
+        _Logger.Report(LogType.Debug, "Canceling File parsing due to service stop\\pause.", SolsaVelLog.TagList(LogTag.StartupAndShutdown, LogTag.DataCoordinator), "system");
         return;
     }
 
     Package ProcessedPackage = new Package();
     ProcessedPackage.Add(Pack);
 
-    _DataCoordinatorCurrentStatus = DataCoordinatorStatus.StorageParseFilesSendingProcessedDataToDB;
+    _DataCoordinatorCurrentStatus = DataCoordinatorStatus.RecalcSummaries_WriteDataToDatabase;
     bool InsertDone = false;
     // insert processed data to DB for future requests
     if (ProcessedPackage.Items.Count > 0)
@@ -443,7 +438,7 @@ namespace FENROBEX.Node.DataCoordinator
             }
             catch (DbNodeDAL.InsertDataException e)
             {
-                _Logger.Report(LogType.ServerLog, "Inserting recalculated summary data to the DB failed", SolsaVelLog.TagList(LogTag.Node, LogTag.DataCoordinator, LogTag.RecalculateData), e, "system");
+                _Logger.Report(LogType.Info, "Inserting recalculated summary data to the DB failed", SolsaVelLog.TagList(LogTag.StartupAndShutdown, LogTag.DataCoordinator, LogTag.SummariesProcess), e, "system");
                 InsertDone = false;
             }
         }
@@ -454,7 +449,7 @@ namespace FENROBEX.Node.DataCoordinator
     // range queued for a later attempt.
     if (InsertDone || ProcessedPackage.Items.Count == 0)
     {
-        _DataCoordinatorCurrentStatus = DataCoordinatorStatus.StorageParseFilesRemovingRecalculationData;
+        _DataCoordinatorCurrentStatus = DataCoordinatorStatus.RecalcSummaries_RemoveRecalcRecord;
         try
         {
             _DAL.Summaries.RemoveRecalc(Resolution,
@@ -464,7 +459,7 @@ namespace FENROBEX.Node.DataCoordinator
         {
             // If the removal fails, the method returns before the performance figures are
             // recorded, so that run is not counted.
-            _Logger.Report(LogType.ServerAndFile, "Could not remove recalc information", SolsaVelLog.TagList(LogTag.Node, LogTag.DataCoordinator, LogTag.RecalculateData), DataExc, "system");
+            _Logger.Report(LogType.Info, "Could not remove recalc information", SolsaVelLog.TagList(LogTag.StartupAndShutdown, LogTag.DataCoordinator, LogTag.SummariesProcess), DataExc, "system");
             return;
         }
     }
@@ -479,7 +474,7 @@ namespace FENROBEX.Node.DataCoordinator
     else
         _Performance.AddRecalculatePerformanceRatioDataSummary3(PerfRatio);
 
-    _Logger.Report(LogType.FileOnly, "Computing  " + Resolution.ToString() + " took " + ExecTime.Elapsed.TotalMilliseconds.ToString() + "ms", SolsaVelLog.TagList(LogTag.Node, LogTag.DataCoordinator), "system");
+    _Logger.Report(LogType.Debug, "Computing  " + Resolution.ToString() + " took " + ExecTime.Elapsed.TotalMilliseconds.ToString() + "ms", SolsaVelLog.TagList(LogTag.StartupAndShutdown, LogTag.DataCoordinator), "system");
 }
 
         /// <summary>
@@ -489,23 +484,23 @@ namespace FENROBEX.Node.DataCoordinator
         /// </summary>
         private void DoRecompressBinaries(long prmRecalcStartTime, long prmRecalcEndTime)
         {
-            _DataCoordinatorCurrentStatus = DataCoordinatorStatus.RecompressingBinaries;
+            _DataCoordinatorCurrentStatus = DataCoordinatorStatus.RecalcSummaries_ComputeSummaries;
             BinaryRequest Request = new BinaryRequest();
             Request.StartTime = new DateTime(prmRecalcStartTime);
             Request.EndTime = new DateTime(prmRecalcEndTime);
 
             // Only these parameters are fetched, so only they are carried into the rebuilt
             // records.
-            Request.AddParameter(BinaryParameter.fpAmps);
-            Request.AddParameter(BinaryParameter.fpVolts);
-            Request.AddParameter(BinaryParameter.fpDCCurrent);
-            Request.AddParameter(BinaryParameter.fpDCVoltage);
-            Request.AddParameter(BinaryParameter.fpFrequency);
-            Request.AddParameter(BinaryParameter.fpTap);
-            Request.AddParameter(BinaryParameter.fpAlpha);
-            Request.AddParameter(BinaryParameter.fpStatus);
-            Request.AddParameter(BinaryParameter.fpHarmonics);
-            Request.AddParameter(BinaryParameter.fpIODigitalInput);
+            Request.AddParameter(BinaryParameter.I1);
+            Request.AddParameter(BinaryParameter.V1);
+            Request.AddParameter(BinaryParameter.I2);
+            Request.AddParameter(BinaryParameter.V2);
+            Request.AddParameter(BinaryParameter.Frequency);
+            Request.AddParameter(BinaryParameter.I3);
+            Request.AddParameter(BinaryParameter.V3);
+            Request.AddParameter(BinaryParameter.IN);
+            Request.AddParameter(BinaryParameter.VN);
+            Request.AddParameter(BinaryParameter.IODigitalInput);
 
             // The multipliers and the network topology are fetched, while nominal, tolerance and
             // digital IO descriptors are not.
@@ -525,7 +520,7 @@ namespace FENROBEX.Node.DataCoordinator
             }
             catch (FENROBEX.Node.DAL.Database.Binaries.GetBinaryException e)
             {
-                _Logger.Report(LogType.ServerLog, "Could not retrieve binary information for recompression", SolsaVelLog.TagList(LogTag.Node, LogTag.DataCoordinator, LogTag.RecalculateData), e, "system");
+                _Logger.Report(LogType.Info, "Could not retrieve binary information for recompression", SolsaVelLog.TagList(LogTag.StartupAndShutdown, LogTag.DataCoordinator, LogTag.SummariesProcess), e, "system");
                 // When the fetch fails, the method returns before RemoveRecalc, so the range stays
                 // queued for recompression.
                 return;
@@ -562,7 +557,7 @@ namespace FENROBEX.Node.DataCoordinator
             }
             catch (FENROBEX.Node.DAL.Database.Binaries.UpdateBinariesException e)
             {
-                _Logger.Report(LogType.ServerLog, "Could not update binary recompressed data", SolsaVelLog.TagList(LogTag.Node, LogTag.DataCoordinator, LogTag.RecalculateData), e, "system");
+                _Logger.Report(LogType.Info, "Could not update binary recompressed data", SolsaVelLog.TagList(LogTag.StartupAndShutdown, LogTag.DataCoordinator, LogTag.SummariesProcess), e, "system");
                 UpdateDone = false;
             }
 
@@ -573,12 +568,12 @@ namespace FENROBEX.Node.DataCoordinator
                 try
                 {
                     // delete from _RECALC table
-                    _DAL.Summaries.RemoveRecalc(SummaryResolution.None,
+                    _DAL.Summaries.RemoveRecalc(SummaryResolution.Binary,
                         prmRecalcStartTime, prmRecalcEndTime);
                 }
                 catch (Exception DataExc)
                 {
-                    _Logger.Report(LogType.ServerLog, "Could not remove recalc information", SolsaVelLog.TagList(LogTag.Node, LogTag.DataCoordinator, LogTag.RecalculateData), DataExc, "system");
+                    _Logger.Report(LogType.Info, "Could not remove recalc information", SolsaVelLog.TagList(LogTag.StartupAndShutdown, LogTag.DataCoordinator, LogTag.SummariesProcess), DataExc, "system");
                     return;
                 }
             }

@@ -5,8 +5,6 @@ using System.Diagnostics;
 using FENROBEX.Server.Common.PQZIP;
 using FENROBEX.Node.Common;
 using FENROBEX.Node.Common.Data;
-using FENROBEX.Node.Common.Summary;
-using FENROBEX.Node.Common.Summary.Persistent;
 using FENROBEX.Node.Common.Data.ToStorage;
 using FENROBEX.Node.Common.Configuration;
 using System.Globalization;
@@ -14,9 +12,7 @@ using System.Collections.Generic;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Data.Event;
 using System.Linq;
-using FENROBEX.Server.Common.Data.Parameters;
 using FENROBEX.Server.Common.Threading;
-using FENROBEX.Node.Common.Data.NodeProperty;
 using FENROBEX.Server.Common.Node.DataCoordinator;
 using FENROBEX.Node.MathTools;
 using FENROBEX.Logger;
@@ -300,7 +296,7 @@ namespace FENROBEX.Node.DataCoordinator
 			}
 			else
 			{
-				_Logger.Report(LogType.Fatal, "Can't get database time for truncating data", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.SQL), "system");
+				_Logger.Report(LogType.Fatal, "Can't get database time for truncating data", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.Database), "system");
 			}
 
 			// Check size now
@@ -355,10 +351,10 @@ namespace FENROBEX.Node.DataCoordinator
 				}
 
 				// Lets update the state for Admin inspection
-				_DataCoordinatorCurrentStatus = DataCoordinatorStatus.DataCoordinatorTruncateDataTimeDiminishing;
+				_DataCoordinatorCurrentStatus = DataCoordinatorStatus.TruncatingData_ByTime;
 
 				// Truncate!!!
-				_Logger.Report(LogType.Debug, "Truncateing " + TimeDiffToTruncate.TotalHours + " hours from the database", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.SQL), "system");
+				_Logger.Report(LogType.Debug, "Truncateing " + TimeDiffToTruncate.TotalHours + " hours from the database", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.Database), "system");
 				_DAL.TruncateData(TimeDiffToTruncate);
 
 				TruncateDone = true;
@@ -369,10 +365,10 @@ namespace FENROBEX.Node.DataCoordinator
 				if (bNeedSizeTruncate)
 				{
 					// Lets update the state for Admin inspection
-					_DataCoordinatorCurrentStatus = DataCoordinatorStatus.DataCoordinatorTruncateDataSizeDiminishing;
+					_DataCoordinatorCurrentStatus = DataCoordinatorStatus.TruncatingData_BySize;
 
 					// Our truncate will be done in a partition of the size of the database
-					_Logger.Report(LogType.Debug, "Truncateing " + (DATA_SIZE_PERCENT_CHUNK_TO_TRUNCATE * 100) + "% of the database", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.SQL), "system");
+					_Logger.Report(LogType.Debug, "Truncateing " + (DATA_SIZE_PERCENT_CHUNK_TO_TRUNCATE * 100) + "% of the database", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.Database), "system");
 					_DAL.TruncateData(DATA_SIZE_PERCENT_CHUNK_TO_TRUNCATE);
 
 					TruncateDone = true;
@@ -383,9 +379,9 @@ namespace FENROBEX.Node.DataCoordinator
 			{
                 // After a truncation these operations are queued so that the cached database space
                 // and data size reflect the new state.
-                Run(DataCoordinatorOperation.IdentifyFilesToExport);
-                Run(DataCoordinatorOperation.DoComputeDatabaseSpace);
-                Run(DataCoordinatorOperation.DoComputeDataSize);
+                Run(DataCoordinatorOperation.ProcessFile);
+                Run(DataCoordinatorOperation.ComputeBackupDirectoryFileSize);
+                Run(DataCoordinatorOperation.TruncateData);
 			}
 
 		}
@@ -398,15 +394,15 @@ namespace FENROBEX.Node.DataCoordinator
                 try
                 {
                     _DataCoordinatorCurrentStatus = DataCoordinatorStatus.DeletingData;
-                    _Logger.Report(LogType.Info, "Started To Delete data between " + _DeleteData_Start.ToString(CultureInfo.InvariantCulture) + " UTC and " + _DeleteData_End.ToString(CultureInfo.InvariantCulture) + " UTC", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.SQL), "system");
+                    _Logger.Report(LogType.Info, "Started To Delete data between " + _DeleteData_Start.ToString(CultureInfo.InvariantCulture) + " UTC and " + _DeleteData_End.ToString(CultureInfo.InvariantCulture) + " UTC", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.Database), "system");
 
                     _DAL.DeleteData(_DeleteData_Start.Ticks, _DeleteData_End.Ticks);
                     
                     // Inject data to our local database recalc queue
-                    _DAL.Summaries.InsertRecalcRecordsBasedOnExistingRecords(_DeleteData_Start - TimeSpan.FromMinutes(10), _DeleteData_Start + TimeSpan.FromMinutes(10), SummaryResolution.Millisecond);
-                    _DAL.Summaries.InsertRecalcRecordsBasedOnExistingRecords(_DeleteData_End - TimeSpan.FromMinutes(10), _DeleteData_End + TimeSpan.FromMinutes(10), SummaryResolution.Millisecond);
+                    _DAL.Summaries.InsertRecalcRecordsBasedOnExistingRecords(_DeleteData_Start - TimeSpan.FromMinutes(10), _DeleteData_Start + TimeSpan.FromMinutes(10), SummaryResolution.Summary1);
+                    _DAL.Summaries.InsertRecalcRecordsBasedOnExistingRecords(_DeleteData_End - TimeSpan.FromMinutes(10), _DeleteData_End + TimeSpan.FromMinutes(10), SummaryResolution.Summary1);
 
-                    _Logger.Report(LogType.Info, "Ended Delete data between " + _DeleteData_Start.ToString(CultureInfo.InvariantCulture) + " UTC and " + _DeleteData_End.ToString(CultureInfo.InvariantCulture) + " UTC", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.SQL), "system");
+                    _Logger.Report(LogType.Info, "Ended Delete data between " + _DeleteData_Start.ToString(CultureInfo.InvariantCulture) + " UTC and " + _DeleteData_End.ToString(CultureInfo.InvariantCulture) + " UTC", SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.Database), "system");
                 
                 }
                 finally 
@@ -635,7 +631,7 @@ namespace FENROBEX.Node.DataCoordinator
                                         // Another search is queued so that processing continues
                                         // after this cleanup, since no file name is returned on
                                         // this pass.
-                                        Run(DataCoordinatorOperation.IdentifyFilesToExport);
+                                        Run(DataCoordinatorOperation.ProcessFile);
                                         _Logger.Report(LogType.Debug, "Moving file " + Fi.FullName + " to Bad Files folder", SolsaVelLog.TagList(LogTag.DataCoordinator), "system");
                                     }
                                     catch (Exception Error)
@@ -653,7 +649,7 @@ namespace FENROBEX.Node.DataCoordinator
                             {
                                 _Logger.Report(LogType.Debug, "Deleting directory " + SearchFolder, SolsaVelLog.TagList(LogTag.DataCoordinator), "system");
                                 Directory.Delete(SearchFolder);
-                                Run(DataCoordinatorOperation.IdentifyFilesToExport);
+                                Run(DataCoordinatorOperation.ProcessFile);
                             }
                             catch (Exception Error)
                             {
@@ -821,7 +817,7 @@ namespace FENROBEX.Node.DataCoordinator
             Thread.Sleep(MAX_TICKS_DIFFRENT_FO_FOLLOW_PQBINARIES);
 
             // New file has been detected in the incoming folder
-            Run(DataCoordinatorOperation.IdentifyFilesToExport);
+            Run(DataCoordinatorOperation.ProcessFile);
         }
 
         #endregion
@@ -869,23 +865,23 @@ namespace FENROBEX.Node.DataCoordinator
             switch(_LastError)
             {
                 case LastError.NoError:
-                        _DataCoordinatorCurrentStatus = DataCoordinatorStatus.DataCoordinatorOk;
+                        _DataCoordinatorCurrentStatus = DataCoordinatorStatus.Idle;
                    break;
                 case LastError.BadFilesFolderIsFull:
-                        _DataCoordinatorCurrentStatus = DataCoordinatorStatus.DataCoordinatorBadFilesFolderIsFull;
+                        _DataCoordinatorCurrentStatus = DataCoordinatorStatus.Idle_BadFilesFolderIsFull;
                     break;
                 case LastError.DatabaseError:
-                        _DataCoordinatorCurrentStatus = DataCoordinatorStatus.DataCoordinatorDatabaseErrorNotAvailable;
+                        _DataCoordinatorCurrentStatus = DataCoordinatorStatus.Idle_DatabaseError;
                     break;
                 case LastError.Databasefull:
-                        _DataCoordinatorCurrentStatus = DataCoordinatorStatus.DataCoordinatorDatabaseFull;
+                        _DataCoordinatorCurrentStatus = DataCoordinatorStatus.Idle_Databasefull;
                     break;
                 case LastError.NotEnoughDatabseFreeDiskSpace:
-                        _DataCoordinatorCurrentStatus = DataCoordinatorStatus.DataCoordinatorNotEnoughDatabaseFreeSpace;
+                        _DataCoordinatorCurrentStatus = DataCoordinatorStatus.Idle_NotEnoughDatabseFreeDiskSpace;
                     break;
                 default:
                     _Logger.Report(LogType.Warning, "Enumerator unknown: " + _LastError.ToString(), SolsaVelLog.TagList(LogTag.DataCoordinator), "system");
-                    _DataCoordinatorCurrentStatus = DataCoordinatorStatus.DataCoordinatorOk;
+                    _DataCoordinatorCurrentStatus = DataCoordinatorStatus.Idle;
                     break;
             }
 
@@ -913,15 +909,15 @@ namespace FENROBEX.Node.DataCoordinator
             EnbableFolderWatcher();
 
             // Reinitialize the things that are done by background tasks to make sure we have the latest data
-            Run(DataCoordinatorOperation.DoIdentifyFoldersToParse);
+            Run(DataCoordinatorOperation.ProcessFile);
 
-            Run(DataCoordinatorOperation.DoComputePQZIPDirectorySize);
+            Run(DataCoordinatorOperation.ComputePQZipDirectoryFileSize);
 
-            Run(DataCoordinatorOperation.DoComputeBadFilesDirectorySize);
+            Run(DataCoordinatorOperation.ComputeBadFilesDirectoryFileSize);
 
-            Run(DataCoordinatorOperation.DoComputeDatabaseSpace);
+            Run(DataCoordinatorOperation.ComputeBackupDirectoryFileSize);
 
-            Run(DataCoordinatorOperation.IdentifyFilesToExport);
+            Run(DataCoordinatorOperation.ProcessFile);
         }
 
         protected override void OnStopping()
@@ -943,19 +939,19 @@ namespace FENROBEX.Node.DataCoordinator
             base.OnStatusChanged(NewStatus, OldStatus);
 
             //Re-identify the list of folders to parse and refresh the computed sizes
-            Run(DataCoordinatorOperation.DoIdentifyFoldersToParse);
+            Run(DataCoordinatorOperation.ProcessFile);
 
-            Run(DataCoordinatorOperation.DoComputePQZIPDirectorySize);
+            Run(DataCoordinatorOperation.ComputePQZipDirectoryFileSize);
 
-            Run(DataCoordinatorOperation.DoComputeBadFilesDirectorySize);
+            Run(DataCoordinatorOperation.ComputeBadFilesDirectoryFileSize);
 
-            Run(DataCoordinatorOperation.DoComputeDatabaseSpace);
+            Run(DataCoordinatorOperation.ComputeBackupDirectoryFileSize);
 
-            Run(DataCoordinatorOperation.IdentifyFilesToExport);
+            Run(DataCoordinatorOperation.ProcessFile);
 
-            Run(DataCoordinatorOperation.RegisterToDALEventHandling);
+            Run(DataCoordinatorOperation.CalculateSummaries);
 
-            Run(DataCoordinatorOperation.DoComputeDataSize);
+            Run(DataCoordinatorOperation.TruncateData);
         }
 
         protected override void OnException(int Op, Exception ex)

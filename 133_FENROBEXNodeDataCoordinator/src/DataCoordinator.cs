@@ -16,27 +16,27 @@ namespace FENROBEX.Node.DataCoordinator
         /// </summary>
         public bool ComputeClassACurrent 
         { 
-            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassACurrent);} 
+            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_CURRENT);} 
             set 
             {
                 // The setting is saved before any supported-params update, so a later read of this
                 // switch gives the new value.
-                _DAL.Configuration.SetConfiguration(ConfigParams.DataCoordinator_ComputeClassACurrent, value);
+                _DAL.Configuration.SetConfiguration(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_CURRENT, value);
                 // The supported-params store takes 1 for on and 0 for off.
                 int status = 0; if (value) status = 1;
                 _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_CURRENT", status);
 
                 // The related switches are read once here and are not re-read during the updates
                 // below.
-                bool fundamental = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAStandardParmetersCurrent);
-                bool harmonics = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAHarmonics);
-                bool interHarmonics = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAInterHarmonicsVoltage);
-                bool interHarmonicsAngle = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAInterHarmonicsAngleVoltage);
-                bool power = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAPower);
-                bool powerHarmonics = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAPowerHarmonics);
-                bool powerFundamental = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAPowerFundamental);
-                bool _3SecAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassA_3_SecondsAggregation);
-                bool _10MinAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassA_10_MinutesAggregation);
+                bool fundamental = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_NONE_STANDARD_PARAMETERS);
+                bool harmonics = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_HARMONICS);
+                bool interHarmonics = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_INTER_HARMONICS);
+                bool interHarmonicsAngle = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_INTER_HARMONICS_ANGLE);
+                bool power = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_POWER);
+                bool powerHarmonics = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_POWER_HARMONICS);
+                bool powerFundamental = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_POWER_FUNDAMENTAL);
+                bool _3SecAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_3_SECONDS_AGGREGATION);
+                bool _10MinAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_10_MINUTES_AGGREGATION);
 
                 // Turning the switch off clears the dependent entry whatever the other switch
                 // says, while turning it on lists the entry only when its own switch (here the
@@ -79,19 +79,19 @@ namespace FENROBEX.Node.DataCoordinator
         /// </summary>
         public bool ComputeClassAInterHarmonicsAmplitude
         {
-            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAInterHarmonicsVoltage); }
+            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_INTER_HARMONICS); }
             set
             {
-                _DAL.Configuration.SetConfiguration(ConfigParams.DataCoordinator_ComputeClassAInterHarmonicsVoltage, value);
+                _DAL.Configuration.SetConfiguration(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_INTER_HARMONICS, value);
                 int status = 0; if (value) status = 1;
                 _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_INTER_HARMONICS_VOLTAGE", status);
-                bool current = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassACurrent);
+                bool current = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_CURRENT);
                 // The current-side interharmonics entry needs both this switch and the Class A
                 // current switch to be listed, but clearing this switch alone is enough to drop
                 // it.
                 if (current || !value) _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_INTER_HARMONICS_CURRENT", status);
-                bool _3SecAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassA_3_SecondsAggregation);
-                bool _10MinAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassA_10_MinutesAggregation);
+                bool _3SecAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_3_SECONDS_AGGREGATION);
+                bool _10MinAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_10_MINUTES_AGGREGATION);
 
                 // The "|| !value" lets a disable reach the 3-second entries even when 3-second
                 // aggregation is off, so no stale 1 remains. An enable lists them only while that
@@ -118,13 +118,13 @@ namespace FENROBEX.Node.DataCoordinator
         /// </summary>
         public bool ComputeClassAInterHarmonicsAngle
         {
-            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAInterHarmonicsAngleVoltage); }
+            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_INTER_HARMONICS_ANGLE); }
             set
             {
-                _DAL.Configuration.SetConfiguration(ConfigParams.DataCoordinator_ComputeClassAInterHarmonicsAngleVoltage, value);
+                _DAL.Configuration.SetConfiguration(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_INTER_HARMONICS_ANGLE, value);
                 int status = 0; if (value) status = 1;
                 _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_INTER_HARMONICS_ANGLE_VOLTAGE", status);
-                bool current = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassACurrent);
+                bool current = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_CURRENT);
                 // On disable the current angle entry is cleared even while current computation
                 // stays on.
                 if (current || !value) _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_INTER_HARMONICS_ANGLE_CURRENT", status);
@@ -137,18 +137,18 @@ namespace FENROBEX.Node.DataCoordinator
         /// </summary>
         public bool ComputeClassAHarmonics
         {
-            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAHarmonics); }
+            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_HARMONICS); }
             set
             {
-                _DAL.Configuration.SetConfiguration(ConfigParams.DataCoordinator_ComputeClassAHarmonics, value);
+                _DAL.Configuration.SetConfiguration(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_HARMONICS, value);
                 int status = 0; if (value) status = 1;
                 _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_HARMONICS_RMS_VOLTAGE", status);
 
-                bool current = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassACurrent);
-                bool fundamental = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAStandardParmetersCurrent);
+                bool current = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_CURRENT);
+                bool fundamental = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_NONE_STANDARD_PARAMETERS);
 
-                bool _3SecAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassA_3_SecondsAggregation);
-                bool _10MinAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassA_10_MinutesAggregation);
+                bool _3SecAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_3_SECONDS_AGGREGATION);
+                bool _10MinAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_10_MINUTES_AGGREGATION);
 
                 // The current harmonics entry is listed only when the current switch is also on.
                 // It is cleared on any disable.
@@ -176,19 +176,19 @@ namespace FENROBEX.Node.DataCoordinator
         /// </summary>
         public bool ComputeClassA3SecondsAggregation
         {
-            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassA_3_SecondsAggregation); }
+            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_3_SECONDS_AGGREGATION); }
             set
             {
-                _DAL.Configuration.SetConfiguration(ConfigParams.DataCoordinator_ComputeClassA_3_SecondsAggregation, value);
+                _DAL.Configuration.SetConfiguration(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_3_SECONDS_AGGREGATION, value);
                 int status = 0; if (value) status = 1;
                 _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_3_SECONDS_VOLTAGE", status);
-                bool current = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassACurrent);
-                bool fundamental = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAStandardParmetersCurrent);
-                bool harmonics = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAHarmonics);
-                bool interHarmonics = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAInterHarmonicsVoltage);
-                bool power = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAPower);
-                bool powerHarmonics = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAPowerHarmonics);
-                bool powerFundamental = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAPowerFundamental);
+                bool current = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_CURRENT);
+                bool fundamental = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_NONE_STANDARD_PARAMETERS);
+                bool harmonics = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_HARMONICS);
+                bool interHarmonics = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_INTER_HARMONICS);
+                bool power = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_POWER);
+                bool powerHarmonics = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_POWER_HARMONICS);
+                bool powerFundamental = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_POWER_FUNDAMENTAL);
 
                 if (fundamental || !value) _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_3_SECONDS_NONE_STANDARD_PARAMETERS_VOLTAGE", status);
                 if (harmonics || !value) _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_3_SECONDS_HARMONICS_RMS_VOLTAGE", status);
@@ -219,19 +219,19 @@ namespace FENROBEX.Node.DataCoordinator
         /// </summary>
         public bool ComputeClassA10MinutesAggregation
         {
-            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassA_10_MinutesAggregation); }
+            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_10_MINUTES_AGGREGATION); }
             set
             {
-                _DAL.Configuration.SetConfiguration(ConfigParams.DataCoordinator_ComputeClassA_10_MinutesAggregation, value);
+                _DAL.Configuration.SetConfiguration(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_10_MINUTES_AGGREGATION, value);
                 int status = 0; if (value) status = 1;
                 _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_10_MIN_VOLTAGE", status);
-                bool current = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassACurrent);
-                bool fundamental = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAStandardParmetersCurrent);
-                bool harmonics = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAHarmonics);
-                bool interHarmonics = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAInterHarmonicsVoltage);
-                bool power = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAPower);
-                bool powerHarmonics = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAPowerHarmonics);
-                bool powerFundamental = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAPowerFundamental);
+                bool current = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_CURRENT);
+                bool fundamental = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_NONE_STANDARD_PARAMETERS);
+                bool harmonics = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_HARMONICS);
+                bool interHarmonics = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_INTER_HARMONICS);
+                bool power = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_POWER);
+                bool powerHarmonics = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_POWER_HARMONICS);
+                bool powerFundamental = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_POWER_FUNDAMENTAL);
 
                 if (fundamental || !value) _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_10_MIN_NONE_STANDARD_PARAMETERS_VOLTAGE", status);
                 if (harmonics || !value) _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_10_MIN_HARMONICS_RMS_VOLTAGE", status);
@@ -259,13 +259,13 @@ namespace FENROBEX.Node.DataCoordinator
         /// </summary>
         public bool ComputeClassAPower
         {
-            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAPower); }
+            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_POWER); }
             set 
             { 
-                _DAL.Configuration.SetConfiguration(ConfigParams.DataCoordinator_ComputeClassAPower, value);
+                _DAL.Configuration.SetConfiguration(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_POWER, value);
                 int status = 0; if (value) status = 1;
-                bool _3SecAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassA_3_SecondsAggregation);
-                bool _10MinAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassA_10_MinutesAggregation);
+                bool _3SecAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_3_SECONDS_AGGREGATION);
+                bool _10MinAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_10_MINUTES_AGGREGATION);
 
                 _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_POWER", status);
                 if (_3SecAgg || !value) _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_3_SECONDS_POWER", status);
@@ -279,13 +279,13 @@ namespace FENROBEX.Node.DataCoordinator
         /// </summary>
         public bool ComputeClassAPowerHarmonics
         {
-            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAPowerHarmonics); }
+            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_POWER_HARMONICS); }
             set 
             { 
-                _DAL.Configuration.SetConfiguration(ConfigParams.DataCoordinator_ComputeClassAPowerHarmonics, value);
+                _DAL.Configuration.SetConfiguration(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_POWER_HARMONICS, value);
                 int status = 0; if (value) status = 1;
-                bool _3SecAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassA_3_SecondsAggregation);
-                bool _10MinAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassA_10_MinutesAggregation);
+                bool _3SecAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_3_SECONDS_AGGREGATION);
+                bool _10MinAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_10_MINUTES_AGGREGATION);
 
                 _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_POWER_HARMONICS", status);
                 if (_3SecAgg || !value) _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_3_SECONDS_POWER_HARMONICS", status);
@@ -299,13 +299,13 @@ namespace FENROBEX.Node.DataCoordinator
         /// </summary>
         public bool ComputeClassAPowerFundamental
         {
-            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassAPowerFundamental); }
+            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_POWER_FUNDAMENTAL); }
             set 
             { 
-                _DAL.Configuration.SetConfiguration(ConfigParams.DataCoordinator_ComputeClassAPowerFundamental, value);
+                _DAL.Configuration.SetConfiguration(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_POWER_FUNDAMENTAL, value);
                 int status = 0; if (value) status = 1;
-                bool _3SecAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassA_3_SecondsAggregation);
-                bool _10MinAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeClassA_10_MinutesAggregation);
+                bool _3SecAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_3_SECONDS_AGGREGATION);
+                bool _10MinAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_10_MINUTES_AGGREGATION);
 
                 _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_POWER_FUNDAMENTAL", status);
                 if (_3SecAgg || !value) _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_3_SECONDS_POWER_FUNDAMENTAL", status);
@@ -319,10 +319,10 @@ namespace FENROBEX.Node.DataCoordinator
         /// </summary>
         public bool EnableStatistics
         {
-            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_EnableStatistics); }
+            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_ENABLE_STATISTICS); }
             set
             {
-                _DAL.Configuration.SetConfiguration(ConfigParams.DataCoordinator_EnableStatistics, value);
+                _DAL.Configuration.SetConfiguration(ConfigParams.DATACOORDINATOR_ENABLE_STATISTICS, value);
                 int status = 0; if (value) status = 1;
                 _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_ENABLE_STATISTICS", status);
             }
@@ -334,10 +334,10 @@ namespace FENROBEX.Node.DataCoordinator
         /// </summary>
         public bool ComputeFrequencyCycleByCycleStatistics
         {
-            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DataCoordinator_ComputeFrequencyCycleByCycleStatistics); }
+            get { return _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_FREQUENCY_CYCLE_BY_CYCLE_STATISTICS); }
             set
             {
-                _DAL.Configuration.SetConfiguration(ConfigParams.DataCoordinator_ComputeFrequencyCycleByCycleStatistics, value);
+                _DAL.Configuration.SetConfiguration(ConfigParams.DATACOORDINATOR_COMPUTE_FREQUENCY_CYCLE_BY_CYCLE_STATISTICS, value);
                 int status = 0; if (value) status = 1;
                 _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_FREQUENCY_CYCLE_BY_CYCLE_STATISTICS", status);
             }

@@ -1,12 +1,5 @@
 using System.Collections.Generic;
 using FENROBEX.Node.DAL;
-using FENROBEX.Node.DAL.LogDAL;
-using FENROBEX.Node.Common.MasterData;
-using FENROBEX.Server.Common.Data.Device;
-using FENROBEX.Server.Common.MasterData;
-using FENROBEX.Server.Common.Data.Calculation.Statistics;
-using FENROBEX.Server.Common.Const;
-using FENROBEX.Server.Common.Data.Codes.Component;
 using FENROBEX.Server.Common.Data.Codes;
 
 namespace FENROBEX.Node.DataCoordinator
@@ -27,40 +20,40 @@ namespace FENROBEX.Node.DataCoordinator
             // BaseCode is reassigned before each Add, and each code takes the value current at its
             // construction. When adding a phase, set BaseCode first or the new code will carry the
             // previous phase's base.
-            BinaryBasedBasicCodesType BaseCode = BinaryBasedBasicCodesType.VoltageL1ToNeutralRMS;
+            BinaryBasedBasicCodesType BaseCode = BinaryBasedBasicCodesType.V1I1;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_L1_CLASSA", CodesGroup.ReactivePower,
-                BaseCode, Att, CodesQuantityUnit.kVAr, CodesPhase.L1, CodesComputationType.Harmonics,
-                CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.AdjacentGroups, CodesAggregationType.Time10Min, AvgCalculationType.Method1));
-            BaseCode = BinaryBasedBasicCodesType.VoltageL2ToNeutralRMS;
+                BaseCode, Att, CodesQuantityUnit.VAr, CodesPhase.L1, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic));
+            BaseCode = BinaryBasedBasicCodesType.V2I2;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_L2_CLASSA", CodesGroup.ReactivePower,
-                BaseCode, Att, CodesQuantityUnit.kVAr, CodesPhase.L2, CodesComputationType.Harmonics, CodesVoltageCurrentType.Current, 
-                CodeHarmonicsInCalculation.AdjacentGroups, CodesAggregationType.Time10Min, AvgCalculationType.Method1));
-            BaseCode = BinaryBasedBasicCodesType.VoltageL3ToNeutralRMS;
+                BaseCode, Att, CodesQuantityUnit.VAr, CodesPhase.L2, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, 
+                CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic));
+            BaseCode = BinaryBasedBasicCodesType.V3I3;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_L3_CLASSA", CodesGroup.ReactivePower,
-                BaseCode, Att, CodesQuantityUnit.kVAr, CodesPhase.L3, CodesComputationType.Harmonics, CodesVoltageCurrentType.Current,
-                CodeHarmonicsInCalculation.AdjacentGroups, CodesAggregationType.Time10Min, AvgCalculationType.Method1));
-            BaseCode = BinaryBasedBasicCodesType.VoltageLNANDRMS;
+                BaseCode, Att, CodesQuantityUnit.VAr, CodesPhase.L3, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic));
+            BaseCode = BinaryBasedBasicCodesType.VNIN;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_LN_CLASSA", CodesGroup.ReactivePower,
-                BaseCode, Att, CodesQuantityUnit.kVAr, CodesPhase.LN, CodesComputationType.Harmonics, CodesVoltageCurrentType.Current,
-                CodeHarmonicsInCalculation.AdjacentGroups, CodesAggregationType.Time10Min, AvgCalculationType.Method1));
-            BaseCode = BinaryBasedBasicCodesType.VoltageL12RMS;
+                BaseCode, Att, CodesQuantityUnit.VAr, CodesPhase.LN, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic));
+            BaseCode = BinaryBasedBasicCodesType.V12I12;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_L12_CLASSA", CodesGroup.ReactivePower,
-                BaseCode, Att, CodesQuantityUnit.kVAr, CodesPhase.L12, CodesComputationType.Harmonics, CodesVoltageCurrentType.Current,
-                CodeHarmonicsInCalculation.AdjacentGroups, CodesAggregationType.Time10Min, AvgCalculationType.Method1));
-            BaseCode = BinaryBasedBasicCodesType.VoltageL23RMS;
+                BaseCode, Att, CodesQuantityUnit.VAr, CodesPhase.L12, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic));
+            BaseCode = BinaryBasedBasicCodesType.V23I23;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_L23_CLASSA", CodesGroup.ReactivePower,
-                BaseCode, Att, CodesQuantityUnit.kVAr, CodesPhase.L23, CodesComputationType.Harmonics, CodesVoltageCurrentType.Current,
-                CodeHarmonicsInCalculation.AdjacentGroups, CodesAggregationType.Time10Min, AvgCalculationType.Method1));
-            BaseCode = BinaryBasedBasicCodesType.VoltageL31RMS;
+                BaseCode, Att, CodesQuantityUnit.VAr, CodesPhase.L23, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic));
+            BaseCode = BinaryBasedBasicCodesType.V31I31;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_L31_CLASSA", CodesGroup.ReactivePower,
-                BaseCode, Att, CodesQuantityUnit.kVAr, CodesPhase.L31, CodesComputationType.Harmonics, CodesVoltageCurrentType.Current,
-                CodeHarmonicsInCalculation.AdjacentGroups, CodesAggregationType.Time10Min, AvgCalculationType.Method1));
+                BaseCode, Att, CodesQuantityUnit.VAr, CodesPhase.L31, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic));
             // The total uses a power base code rather than a voltage RMS base like the per-phase
             // entries.
-            BaseCode = BinaryBasedBasicCodesType.ReactivePowerTotal;
+            BaseCode = BinaryBasedBasicCodesType.V123I123;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_TOTAL_CLASSA", CodesGroup.ReactivePower,
-                BaseCode, Att, CodesQuantityUnit.kVAr, CodesPhase.Total, CodesComputationType.Harmonics, CodesVoltageCurrentType.Current,
-                CodeHarmonicsInCalculation.AdjacentGroups, CodesAggregationType.Time10Min, AvgCalculationType.Method1));
+                BaseCode, Att, CodesQuantityUnit.VAr, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic));
             return ParameterCodeHashSet;
         }
 
@@ -187,40 +180,40 @@ namespace FENROBEX.Node.DataCoordinator
 
             // BaseCode is reassigned before each Add, so each code keeps the base set just above
             // it.
-            BinaryBasedBasicCodesType BaseCode = BinaryBasedBasicCodesType.VoltageL1ToNeutralRMS;
+            BinaryBasedBasicCodesType BaseCode = BinaryBasedBasicCodesType.V1I1;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("APPARENTPOWER_L1", CodesGroup.ApparentPower,
-                BaseCode, Att, CodesQuantityUnit.kVA, CodesPhase.L1, CodesComputationType.FundamentalAndHarmonics,
-                CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.NotInCalculationOrNotApplicable, CodesAggregationType.Cycle, AvgCalculationType.CycleValue));
-            BaseCode = BinaryBasedBasicCodesType.VoltageL2ToNeutralRMS;
+                BaseCode, Att, CodesQuantityUnit.VA, CodesPhase.L1, CodesComputationType.BinaryCycleBased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS));
+            BaseCode = BinaryBasedBasicCodesType.V2I2;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("APPARENTPOWER_L2", CodesGroup.ApparentPower,
-                BaseCode, Att, CodesQuantityUnit.kVA, CodesPhase.L2, CodesComputationType.FundamentalAndHarmonics, CodesVoltageCurrentType.Current,
-                CodeHarmonicsInCalculation.NotInCalculationOrNotApplicable, CodesAggregationType.Cycle, AvgCalculationType.CycleValue));
-            BaseCode = BinaryBasedBasicCodesType.VoltageL3ToNeutralRMS;
+                BaseCode, Att, CodesQuantityUnit.VA, CodesPhase.L2, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS));
+            BaseCode = BinaryBasedBasicCodesType.V3I3;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("APPARENTPOWER_L3", CodesGroup.ApparentPower,
-                BaseCode, Att, CodesQuantityUnit.kVA, CodesPhase.L3, CodesComputationType.FundamentalAndHarmonics, CodesVoltageCurrentType.Current,
-                CodeHarmonicsInCalculation.NotInCalculationOrNotApplicable, CodesAggregationType.Cycle, AvgCalculationType.CycleValue));
-            BaseCode = BinaryBasedBasicCodesType.VoltageLNANDRMS;
+                BaseCode, Att, CodesQuantityUnit.VA, CodesPhase.L3, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS));
+            BaseCode = BinaryBasedBasicCodesType.VNIN;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("APPARENTPOWER_LN", CodesGroup.ApparentPower,
-                BaseCode, Att, CodesQuantityUnit.kVA, CodesPhase.LN, CodesComputationType.FundamentalAndHarmonics, CodesVoltageCurrentType.Current,
-                CodeHarmonicsInCalculation.NotInCalculationOrNotApplicable, CodesAggregationType.Cycle, AvgCalculationType.CycleValue));
-            BaseCode = BinaryBasedBasicCodesType.VoltageL12RMS;
+                BaseCode, Att, CodesQuantityUnit.VA, CodesPhase.LN, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS));
+            BaseCode = BinaryBasedBasicCodesType.V12I12;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("APPARENTPOWER_L12", CodesGroup.ApparentPower,
-                BaseCode, Att, CodesQuantityUnit.kVA, CodesPhase.L12, CodesComputationType.FundamentalAndHarmonics, CodesVoltageCurrentType.Current,
-                CodeHarmonicsInCalculation.NotInCalculationOrNotApplicable, CodesAggregationType.Cycle, AvgCalculationType.CycleValue));
-            BaseCode = BinaryBasedBasicCodesType.VoltageL23RMS;
+                BaseCode, Att, CodesQuantityUnit.VA, CodesPhase.L12, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS));
+            BaseCode = BinaryBasedBasicCodesType.V23I23;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("APPARENTPOWER_L23", CodesGroup.ApparentPower,
-                BaseCode, Att, CodesQuantityUnit.kVA, CodesPhase.L23, CodesComputationType.FundamentalAndHarmonics, CodesVoltageCurrentType.Current,
-                CodeHarmonicsInCalculation.NotInCalculationOrNotApplicable, CodesAggregationType.Cycle, AvgCalculationType.CycleValue));
-            BaseCode = BinaryBasedBasicCodesType.VoltageL31RMS;
+                BaseCode, Att, CodesQuantityUnit.VA, CodesPhase.L23, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS));
+            BaseCode = BinaryBasedBasicCodesType.V31I31;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("APPARENTPOWER_L31", CodesGroup.ApparentPower,
-                BaseCode, Att, CodesQuantityUnit.kVA, CodesPhase.L31, CodesComputationType.FundamentalAndHarmonics, CodesVoltageCurrentType.Current,
-                CodeHarmonicsInCalculation.NotInCalculationOrNotApplicable, CodesAggregationType.Cycle, AvgCalculationType.CycleValue));
+                BaseCode, Att, CodesQuantityUnit.VA, CodesPhase.L31, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS));
             // The total uses ApparentPowerTotal as its base, unlike the voltage RMS bases used for
             // the phases.
-            BaseCode = BinaryBasedBasicCodesType.ApparentPowerTotal;
+            BaseCode = BinaryBasedBasicCodesType.V123I123;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("APPARENTPOWER_TOTAL", CodesGroup.ApparentPower,
-                BaseCode, Att, CodesQuantityUnit.kVA, CodesPhase.Total, CodesComputationType.FundamentalAndHarmonics, CodesVoltageCurrentType.Current,
-                CodeHarmonicsInCalculation.NotInCalculationOrNotApplicable, CodesAggregationType.Cycle, AvgCalculationType.CycleValue));
+                BaseCode, Att, CodesQuantityUnit.VA, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS));
             return ParameterCodeHashSet;
         }
 
@@ -236,39 +229,39 @@ namespace FENROBEX.Node.DataCoordinator
 
             // The phase order and base codes match the cycle set one to one. Changing one set
             // without the other would leave the catalogues mismatched per phase.
-            BinaryBasedBasicCodesType BaseCode = BinaryBasedBasicCodesType.VoltageL1ToNeutralRMS;
+            BinaryBasedBasicCodesType BaseCode = BinaryBasedBasicCodesType.V1I1;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("APPARENTPOWER_L1_CLASSA", CodesGroup.ApparentPower,
-                BaseCode, Att, CodesQuantityUnit.kVA, CodesPhase.L1, CodesComputationType.Fundamental,
-                CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.NotInCalculationOrNotApplicable, CodesAggregationType.Time200Ms, AvgCalculationType.CycleValue));
-            BaseCode = BinaryBasedBasicCodesType.VoltageL2ToNeutralRMS;
+                BaseCode, Att, CodesQuantityUnit.VA, CodesPhase.L1, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS));
+            BaseCode = BinaryBasedBasicCodesType.V2I2;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("APPARENTPOWER_L2_CLASSA", CodesGroup.ApparentPower,
-                BaseCode, Att, CodesQuantityUnit.kVA, CodesPhase.L2, CodesComputationType.Fundamental, CodesVoltageCurrentType.Current,
-                CodeHarmonicsInCalculation.NotInCalculationOrNotApplicable, CodesAggregationType.Time200Ms, AvgCalculationType.CycleValue));
-            BaseCode = BinaryBasedBasicCodesType.VoltageL3ToNeutralRMS;
+                BaseCode, Att, CodesQuantityUnit.VA, CodesPhase.L2, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS));
+            BaseCode = BinaryBasedBasicCodesType.V3I3;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("APPARENTPOWER_L3_CLASSA", CodesGroup.ApparentPower,
-                BaseCode, Att, CodesQuantityUnit.kVA, CodesPhase.L3, CodesComputationType.Fundamental, CodesVoltageCurrentType.Current,
-                CodeHarmonicsInCalculation.NotInCalculationOrNotApplicable, CodesAggregationType.Time200Ms, AvgCalculationType.CycleValue));
-            BaseCode = BinaryBasedBasicCodesType.VoltageLNANDRMS;
+                BaseCode, Att, CodesQuantityUnit.VA, CodesPhase.L3, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS));
+            BaseCode = BinaryBasedBasicCodesType.VNIN;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("APPARENTPOWER_LN_CLASSA", CodesGroup.ApparentPower,
-                BaseCode, Att, CodesQuantityUnit.kVA, CodesPhase.LN, CodesComputationType.Fundamental, CodesVoltageCurrentType.Current,
-                CodeHarmonicsInCalculation.NotInCalculationOrNotApplicable, CodesAggregationType.Time200Ms, AvgCalculationType.CycleValue));
-            BaseCode = BinaryBasedBasicCodesType.VoltageL12RMS;
+                BaseCode, Att, CodesQuantityUnit.VA, CodesPhase.LN, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS));
+            BaseCode = BinaryBasedBasicCodesType.V12I12;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("APPARENTPOWER_L12_CLASSA", CodesGroup.ApparentPower,
-                BaseCode, Att, CodesQuantityUnit.kVA, CodesPhase.L12, CodesComputationType.Fundamental, CodesVoltageCurrentType.Current,
-                CodeHarmonicsInCalculation.NotInCalculationOrNotApplicable, CodesAggregationType.Time200Ms, AvgCalculationType.CycleValue));
-            BaseCode = BinaryBasedBasicCodesType.VoltageL23RMS;
+                BaseCode, Att, CodesQuantityUnit.VA, CodesPhase.L12, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS));
+            BaseCode = BinaryBasedBasicCodesType.V23I23;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("APPARENTPOWER_L23_CLASSA", CodesGroup.ApparentPower,
-                BaseCode, Att, CodesQuantityUnit.kVA, CodesPhase.L23, CodesComputationType.Fundamental, CodesVoltageCurrentType.Current,
-                CodeHarmonicsInCalculation.NotInCalculationOrNotApplicable, CodesAggregationType.Time200Ms, AvgCalculationType.CycleValue));
-            BaseCode = BinaryBasedBasicCodesType.VoltageL31RMS;
+                BaseCode, Att, CodesQuantityUnit.VA, CodesPhase.L23, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS));
+            BaseCode = BinaryBasedBasicCodesType.V31I31;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("APPARENTPOWER_L31_CLASSA", CodesGroup.ApparentPower,
-                BaseCode, Att, CodesQuantityUnit.kVA, CodesPhase.L31, CodesComputationType.Fundamental, CodesVoltageCurrentType.Current,
-                CodeHarmonicsInCalculation.NotInCalculationOrNotApplicable, CodesAggregationType.Time200Ms, AvgCalculationType.CycleValue));
+                BaseCode, Att, CodesQuantityUnit.VA, CodesPhase.L31, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS));
             // The total uses ApparentPowerTotal as its base, the same as the cycle set.
-            BaseCode = BinaryBasedBasicCodesType.ApparentPowerTotal;
+            BaseCode = BinaryBasedBasicCodesType.V123I123;
             ParameterCodeHashSet.Add(new VoltageCurrentCode("APPARENTPOWER_TOTAL_CLASSA", CodesGroup.ApparentPower,
-                BaseCode, Att, CodesQuantityUnit.kVA, CodesPhase.Total, CodesComputationType.Fundamental, CodesVoltageCurrentType.Current,
-                CodeHarmonicsInCalculation.NotInCalculationOrNotApplicable, CodesAggregationType.Time200Ms, AvgCalculationType.CycleValue));
+                BaseCode, Att, CodesQuantityUnit.VA, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS));
             return ParameterCodeHashSet;
         }
 

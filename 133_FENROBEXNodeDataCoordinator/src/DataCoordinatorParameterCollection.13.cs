@@ -23,36 +23,36 @@ namespace FENROBEX.Node.DataCoordinator
             // the CodesPhase argument on the same code; for example, ELECTRIC_POWERS_L1N goes with
             // CodesPhase.LN. Copying a block without updating both of these produces a code whose
             // source and label disagree.
-            var phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_L1;
+            var phase = BinaryBasedBasicCodesType.V1I1;
             // Every code in this file uses DC_HARMS05, so the apparent power includes the
             // harmonics. Changing it here alone would make this set inconsistent with the
             // 10-second and 3-second sets.
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L1", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.L1, CodesComputationType.NOT_SPECIFIED, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG10CYCLE, AvgCalculationType.NOMINAL_AVG));
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L1", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.L1, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS));
 
-            phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_L2;
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L2", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.L2, CodesComputationType.NOT_SPECIFIED, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG10CYCLE, AvgCalculationType.NOMINAL_AVG));
+            phase = BinaryBasedBasicCodesType.V2I2;
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L2", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.L2, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS));
 
-            phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_L3;
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L3", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.L3, CodesComputationType.NOT_SPECIFIED, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG10CYCLE, AvgCalculationType.NOMINAL_AVG));
+            phase = BinaryBasedBasicCodesType.V3I3;
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L3", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.L3, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS));
 
-            phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_L1N;
+            phase = BinaryBasedBasicCodesType.VNIN;
             // The name and CodesPhase use LN, while the binary type is ELECTRIC_POWERS_L1N. Keep
             // this pairing as it stands when editing.
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_LN", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.LN, CodesComputationType.NOT_SPECIFIED, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG10CYCLE, AvgCalculationType.NOMINAL_AVG));
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_LN", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.LN, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS));
 
-            phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_L12;
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L12", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.L12, CodesComputationType.NOT_SPECIFIED, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG10CYCLE, AvgCalculationType.NOMINAL_AVG));
+            phase = BinaryBasedBasicCodesType.V12I12;
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L12", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.L12, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS));
 
-            phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_L23;
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L23", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.L23, CodesComputationType.NOT_SPECIFIED, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG10CYCLE, AvgCalculationType.NOMINAL_AVG));
+            phase = BinaryBasedBasicCodesType.V23I23;
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L23", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.L23, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS));
 
-            phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_L31;
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L31", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.L31, CodesComputationType.NOT_SPECIFIED, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG10CYCLE, AvgCalculationType.NOMINAL_AVG));
+            phase = BinaryBasedBasicCodesType.V31I31;
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L31", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.L31, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS));
 
             // ELECTRIC_POWERS_3PH feeds the TOTAL code. This is the only entry that is not for a
             // single phase or phase pair.
-            phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_3PH;
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_TOTAL", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.TOTAL, CodesComputationType.NOT_SPECIFIED, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG10CYCLE, AvgCalculationType.NOMINAL_AVG));
+            phase = BinaryBasedBasicCodesType.V123I123;
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_TOTAL", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS));
 
             return ret;
         }
@@ -68,31 +68,31 @@ namespace FENROBEX.Node.DataCoordinator
 
             // The binary basic types are the same ones the per-cycle set uses. Only the
             // computation type and the aggregation type distinguish these codes.
-            var phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_L1;
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L1_CLASSA", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.L1, CodesComputationType.CLASSA, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG10SEC, AvgCalculationType.NOMINAL_AVG));
+            var phase = BinaryBasedBasicCodesType.V1I1;
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L1_CLASSA", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.L1, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS));
 
-            phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_L2;
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L2_CLASSA", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.L2, CodesComputationType.CLASSA, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG10SEC, AvgCalculationType.NOMINAL_AVG));
+            phase = BinaryBasedBasicCodesType.V2I2;
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L2_CLASSA", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.L2, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS));
 
-            phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_L3;
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L3_CLASSA", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.L3, CodesComputationType.CLASSA, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG10SEC, AvgCalculationType.NOMINAL_AVG));
+            phase = BinaryBasedBasicCodesType.V3I3;
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L3_CLASSA", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.L3, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS));
 
-            phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_L1N;
+            phase = BinaryBasedBasicCodesType.VNIN;
             // The pairing of ELECTRIC_POWERS_L1N with CodesPhase.LN is repeated here and must
             // follow any change made to the per-cycle set.
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_LN_CLASSA", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.LN, CodesComputationType.CLASSA, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG10SEC, AvgCalculationType.NOMINAL_AVG));
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_LN_CLASSA", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.LN, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS));
 
-            phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_L12;
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L12_CLASSA", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.L12, CodesComputationType.CLASSA, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG10SEC, AvgCalculationType.NOMINAL_AVG));
+            phase = BinaryBasedBasicCodesType.V12I12;
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L12_CLASSA", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.L12, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS));
 
-            phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_L23;
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L23_CLASSA", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.L23, CodesComputationType.CLASSA, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG10SEC, AvgCalculationType.NOMINAL_AVG));
+            phase = BinaryBasedBasicCodesType.V23I23;
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L23_CLASSA", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.L23, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS));
 
-            phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_L31;
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L31_CLASSA", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.L31, CodesComputationType.CLASSA, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG10SEC, AvgCalculationType.NOMINAL_AVG));
+            phase = BinaryBasedBasicCodesType.V31I31;
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_L31_CLASSA", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.L31, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS));
 
-            phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_3PH;
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_TOTAL_CLASSA", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.TOTAL, CodesComputationType.CLASSA, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG10SEC, AvgCalculationType.NOMINAL_AVG));
+            phase = BinaryBasedBasicCodesType.V123I123;
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_TOTAL_CLASSA", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS));
 
             return ret;
         }
@@ -109,31 +109,31 @@ namespace FENROBEX.Node.DataCoordinator
 
             // Both CLASSA sets use AvgCalculationType.NOMINAL_AVG, as the per-cycle set does. Only
             // the aggregation window differs among the three sets.
-            var phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_L1;
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_3SECAGGREGATION_L1_CLASSA", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.L1, CodesComputationType.CLASSA, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG3SEC, AvgCalculationType.NOMINAL_AVG));
+            var phase = BinaryBasedBasicCodesType.V1I1;
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_3SECAGGREGATION_L1_CLASSA", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.L1, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS));
 
-            phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_L2;
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_3SECAGGREGATION_L2_CLASSA", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.L2, CodesComputationType.CLASSA, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG3SEC, AvgCalculationType.NOMINAL_AVG));
+            phase = BinaryBasedBasicCodesType.V2I2;
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_3SECAGGREGATION_L2_CLASSA", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.L2, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS));
 
-            phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_L3;
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_3SECAGGREGATION_L3_CLASSA", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.L3, CodesComputationType.CLASSA, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG3SEC, AvgCalculationType.NOMINAL_AVG));
+            phase = BinaryBasedBasicCodesType.V3I3;
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_3SECAGGREGATION_L3_CLASSA", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.L3, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS));
 
-            phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_L1N;
+            phase = BinaryBasedBasicCodesType.VNIN;
             // The pairing of ELECTRIC_POWERS_L1N with CodesPhase.LN is repeated here and must
             // follow any change made to the other two sets.
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_3SECAGGREGATION_LN_CLASSA", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.LN, CodesComputationType.CLASSA, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG3SEC, AvgCalculationType.NOMINAL_AVG));
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_3SECAGGREGATION_LN_CLASSA", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.LN, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS));
 
-            phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_L12;
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_3SECAGGREGATION_L12_CLASSA", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.L12, CodesComputationType.CLASSA, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG3SEC, AvgCalculationType.NOMINAL_AVG));
+            phase = BinaryBasedBasicCodesType.V12I12;
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_3SECAGGREGATION_L12_CLASSA", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.L12, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS));
 
-            phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_L23;
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_3SECAGGREGATION_L23_CLASSA", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.L23, CodesComputationType.CLASSA, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG3SEC, AvgCalculationType.NOMINAL_AVG));
+            phase = BinaryBasedBasicCodesType.V23I23;
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_3SECAGGREGATION_L23_CLASSA", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.L23, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS));
 
-            phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_L31;
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_3SECAGGREGATION_L31_CLASSA", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.L31, CodesComputationType.CLASSA, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG3SEC, AvgCalculationType.NOMINAL_AVG));
+            phase = BinaryBasedBasicCodesType.V31I31;
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_3SECAGGREGATION_L31_CLASSA", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.L31, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS));
 
-            phase = BinaryBasedBasicCodesType.ELECTRIC_POWERS_3PH;
-            ret.Add(new VoltageCurrentCode("APPARENTPOWER_3SECAGGREGATION_TOTAL_CLASSA", CodesGroup.AVAILABLE_VALUES, phase, Att, CodesQuantityUnit.VA, CodesPhase.TOTAL, CodesComputationType.CLASSA, CodesVoltageCurrentType.NOT_SPECIFIED, CodeHarmonicsInCalculation.DC_HARMS05, CodesAggregationType.AVG3SEC, AvgCalculationType.NOMINAL_AVG));
+            phase = BinaryBasedBasicCodesType.V123I123;
+            ret.Add(new VoltageCurrentCode("APPARENTPOWER_3SECAGGREGATION_TOTAL_CLASSA", CodesGroup.ApparentPower, phase, Att, CodesQuantityUnit.VA, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS));
 
             return ret;
         }

@@ -8,7 +8,7 @@ namespace FENROBEX.Node.DataCoordinator
     /// Static holder of the power-factor code sets. Each builder returns a new HashSet on every
     /// call, so callers can modify their copy without affecting other callers.
     /// </summary>
-    public static class DataCoordinatorParameterCollection
+    public static partial class DataCoordinatorParameterCollection
     {
         #region Private Codes
 
@@ -25,7 +25,7 @@ namespace FENROBEX.Node.DataCoordinator
             // equality.
             HashSet<ParameterCode> HashHarmonicsParameters = new HashSet<ParameterCode>();
 
-            BinaryBasedBasicCodesType BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L1;
+            BinaryBasedBasicCodesType BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.V1I1;
             // These two assignments leave the L1 binary code unchanged. Each later block sets
             // BinaryBasedBasicCodesTypeTemp again before building its code.
             BinaryBasedBasicCodesType FifteenSecAggregationAverageCode = BinaryBasedBasicCodesTypeTemp;
@@ -34,37 +34,37 @@ namespace FENROBEX.Node.DataCoordinator
             // Every code here uses the same settings: unitless, sign kept, RMS, all harmonics,
             // arithmetic average over the three-second aggregation. Only the name, binary code and
             // phase differ between the entries.
-            VoltageCurrentCode SecondHighestVoltageFifteenSecAggregationL1ClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_L1_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L1, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSec_Aggregation, AvgCalculationType.Arithmetical);
+            VoltageCurrentCode SecondHighestVoltageFifteenSecAggregationL1ClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_L1_CLASSA", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.V1I1, Att, CodesQuantityUnit.PF, CodesPhase.L1, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS);
             HashHarmonicsParameters.Add(SecondHighestVoltageFifteenSecAggregationL1ClassACode);
 
-            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L2;
-            VoltageCurrentCode SecondHighestFifteenSecValueAggregationL2ClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_L2_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L2, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSec_Aggregation, AvgCalculationType.Arithmetical);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.V2I2;
+            VoltageCurrentCode SecondHighestFifteenSecValueAggregationL2ClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_L2_CLASSA", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.V2I2, Att, CodesQuantityUnit.PF, CodesPhase.L2, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS);
             HashHarmonicsParameters.Add(SecondHighestFifteenSecValueAggregationL2ClassACode);
 
-            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L3;
-            VoltageCurrentCode  SecondHighestFifteenSecValueAggregationL3ClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_L3_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L3, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSec_Aggregation, AvgCalculationType.Arithmetical);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.V3I3;
+            VoltageCurrentCode  SecondHighestFifteenSecValueAggregationL3ClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_L3_CLASSA", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.V3I3, Att, CodesQuantityUnit.PF, CodesPhase.L3, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS);
             HashHarmonicsParameters.Add(SecondHighestFifteenSecValueAggregationL3ClassACode);
 
-            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L_NEUTRAL;
-            VoltageCurrentCode SecondHighestVoltageFifteenSecAggregationLNClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_LN_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.LN, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSec_Aggregation, AvgCalculationType.Arithmetical);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.VNIN;
+            VoltageCurrentCode SecondHighestVoltageFifteenSecAggregationLNClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_LN_CLASSA", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.VNIN, Att, CodesQuantityUnit.PF, CodesPhase.LN, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS);
             HashHarmonicsParameters.Add(SecondHighestVoltageFifteenSecAggregationLNClassACode);
 
-            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L12;
-            VoltageCurrentCode SecondHighestVoltageFifteenSecAggregationL12ClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_L12_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L12, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSec_Aggregation, AvgCalculationType.Arithmetical);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.V12I12;
+            VoltageCurrentCode SecondHighestVoltageFifteenSecAggregationL12ClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_L12_CLASSA", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.V12I12, Att, CodesQuantityUnit.PF, CodesPhase.L12, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS);
             HashHarmonicsParameters.Add(SecondHighestVoltageFifteenSecAggregationL12ClassACode);
 
-            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L23;
-            VoltageCurrentCode SecondHighestVoltageFifteenSecAggregationL23ClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_L23_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L23, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSec_Aggregation, AvgCalculationType.Arithmetical);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.V23I23;
+            VoltageCurrentCode SecondHighestVoltageFifteenSecAggregationL23ClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_L23_CLASSA", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.V23I23, Att, CodesQuantityUnit.PF, CodesPhase.L23, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS);
             HashHarmonicsParameters.Add(SecondHighestVoltageFifteenSecAggregationL23ClassACode);
 
-            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L31;
-            VoltageCurrentCode SecondHighestVoltageFifteenSecAggregationL31ClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_L31_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L31, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSec_Aggregation, AvgCalculationType.Arithmetical);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.V31I31;
+            VoltageCurrentCode SecondHighestVoltageFifteenSecAggregationL31ClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_L31_CLASSA", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.V31I31, Att, CodesQuantityUnit.PF, CodesPhase.L31, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS);
             HashHarmonicsParameters.Add(SecondHighestVoltageFifteenSecAggregationL31ClassACode);
 
-            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_TOTAL;
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.V123I123;
             // The total uses CodesPhase.NRP rather than a line phase. Its binary code is
             // POWERFACTOR_3SECAGGREGATION_TOTAL.
-            VoltageCurrentCode SecondHighestVoltageFifteenSecAggregationTotalClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_TOTAL_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.NRP, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSec_Aggregation, AvgCalculationType.Arithmetical);
+            VoltageCurrentCode SecondHighestVoltageFifteenSecAggregationTotalClassACode = new VoltageCurrentCode("POWERFACTOR_3SECAGGREGATION_TOTAL_CLASSA", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.V123I123, Att, CodesQuantityUnit.PF, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS);
             HashHarmonicsParameters.Add(SecondHighestVoltageFifteenSecAggregationTotalClassACode);
           
 
@@ -87,44 +87,44 @@ namespace FENROBEX.Node.DataCoordinator
             // ThreeSecAggregation_PersistentValues group. So a ten-minute code and the
             // three-second code for the same phase share a binary code, and differ in name and
             // aggregation type.
-            BinaryBasedBasicCodesType BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L1;
+            BinaryBasedBasicCodesType BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.V1I1;
             BinaryBasedBasicCodesType FifteenSecAggregationAverageCode = BinaryBasedBasicCodesTypeTemp;
             BinaryBasedBasicCodesTypeTemp = FifteenSecAggregationAverageCode;
 
             // A lookup keyed only on binary code or group cannot tell this code from
             // POWERFACTOR_3SECAGGREGATION_L1_CLASSA. To select it, the aggregation type or name is
             // needed.
-            VoltageCurrentCode PennomL1ClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L1_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L1, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.Ten_min_T0_Aggregation, AvgCalculationType.Arithmetical);
+            VoltageCurrentCode PennomL1ClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L1_CLASSA", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.V1I1, Att, CodesQuantityUnit.PF, CodesPhase.L1, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             HashHarmonicsParameters.Add(PennomL1ClassAAggregation10MinCode);
 
-            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L2;
-            VoltageCurrentCode PennomL2ClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L2_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L2, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.Ten_min_T0_Aggregation, AvgCalculationType.Arithmetical);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.V2I2;
+            VoltageCurrentCode PennomL2ClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L2_CLASSA", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.V2I2, Att, CodesQuantityUnit.PF, CodesPhase.L2, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             HashHarmonicsParameters.Add(PennomL2ClassAAggregation10MinCode);
 
-            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L3;
-            VoltageCurrentCode PennomL3ClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L3_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L3, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.Ten_min_T0_Aggregation, AvgCalculationType.Arithmetical);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.V3I3;
+            VoltageCurrentCode PennomL3ClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L3_CLASSA", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.V3I3, Att, CodesQuantityUnit.PF, CodesPhase.L3, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             HashHarmonicsParameters.Add(PennomL3ClassAAggregation10MinCode);
 
-            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L_NEUTRAL;
-            VoltageCurrentCode PennomLNClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_LN_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.LN, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.Ten_min_T0_Aggregation, AvgCalculationType.Arithmetical);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.VNIN;
+            VoltageCurrentCode PennomLNClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_LN_CLASSA", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.VNIN, Att, CodesQuantityUnit.PF, CodesPhase.LN, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             HashHarmonicsParameters.Add(PennomLNClassAAggregation10MinCode);
 
-            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L12;
-            VoltageCurrentCode PennomL12ClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L12_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L12, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.Ten_min_T0_Aggregation, AvgCalculationType.Arithmetical);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.V12I12;
+            VoltageCurrentCode PennomL12ClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L12_CLASSA", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.V12I12, Att, CodesQuantityUnit.PF, CodesPhase.L12, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             HashHarmonicsParameters.Add(PennomL12ClassAAggregation10MinCode);
 
-            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L23;
-            VoltageCurrentCode PennomL23ClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L23_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L23, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.Ten_min_T0_Aggregation, AvgCalculationType.Arithmetical);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.V23I23;
+            VoltageCurrentCode PennomL23ClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L23_CLASSA", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.V23I23, Att, CodesQuantityUnit.PF, CodesPhase.L23, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             HashHarmonicsParameters.Add(PennomL23ClassAAggregation10MinCode);
 
-            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L31;
-            VoltageCurrentCode PennomL31ClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L31_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L31, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.Ten_min_T0_Aggregation, AvgCalculationType.Arithmetical);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.V31I31;
+            VoltageCurrentCode PennomL31ClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L31_CLASSA", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.V31I31, Att, CodesQuantityUnit.PF, CodesPhase.L31, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             HashHarmonicsParameters.Add(PennomL31ClassAAggregation10MinCode);
 
-            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_TOTAL;
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.V123I123;
             // The total again uses CodesPhase.NRP, matching the three-second total. Both totals
             // share the POWERFACTOR_3SECAGGREGATION_TOTAL binary code.
-            VoltageCurrentCode PennomTotalClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_TOTAL_CLASSA", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.NRP, CodesComputationType.Regular_KeepSign, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.All, CodesAggregationType.Ten_min_T0_Aggregation, AvgCalculationType.Arithmetical);
+            VoltageCurrentCode PennomTotalClassAAggregation10MinCode = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_TOTAL_CLASSA", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.V123I123, Att, CodesQuantityUnit.PF, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             HashHarmonicsParameters.Add(PennomTotalClassAAggregation10MinCode);
 
 
@@ -147,40 +147,40 @@ namespace FENROBEX.Node.DataCoordinator
             // The per-cycle codes also reuse the three-second binary codes and group. The same
             // phase therefore carries one binary code across three codes: three-second, ten-minute
             // and per-cycle.
-            BinaryBasedBasicCodesType BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L1;
+            BinaryBasedBasicCodesType BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.V1I1;
             // Per-cycle names have no _CLASSA suffix, unlike the three-second and ten-minute
             // names. Any matching on name suffix must allow for this difference.
-            VoltageCurrentCode VoltageFundamentalCycleL1Code = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_L1", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L1, CodesComputationType.Regular, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Cycle_Aggregation, AvgCalculationType.Arithmetical);
+            VoltageCurrentCode VoltageFundamentalCycleL1Code = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_L1", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.V1I1, Att, CodesQuantityUnit.PF, CodesPhase.L1, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Base, AvgCalculationType.RMS);
 
             HashHarmonicsParameters.Add(VoltageFundamentalCycleL1Code);
-            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L2;
-            VoltageCurrentCode VoltageFundamentalCycleL2Code = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_L2", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L2, CodesComputationType.Regular, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Cycle_Aggregation, AvgCalculationType.Arithmetical);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.V2I2;
+            VoltageCurrentCode VoltageFundamentalCycleL2Code = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_L2", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.V2I2, Att, CodesQuantityUnit.PF, CodesPhase.L2, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Base, AvgCalculationType.RMS);
 
             HashHarmonicsParameters.Add(VoltageFundamentalCycleL2Code);
-            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L3;
-            VoltageCurrentCode VoltageFundamentalCycleL3Code = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_L3", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L3, CodesComputationType.Regular, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Cycle_Aggregation, AvgCalculationType.Arithmetical);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.V3I3;
+            VoltageCurrentCode VoltageFundamentalCycleL3Code = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_L3", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.V3I3, Att, CodesQuantityUnit.PF, CodesPhase.L3, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Base, AvgCalculationType.RMS);
 
             HashHarmonicsParameters.Add(VoltageFundamentalCycleL3Code);
-            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L_NEUTRAL;
-            VoltageCurrentCode VoltageFundamentalCycleLNCode = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_LN", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.LN, CodesComputationType.Regular, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Cycle_Aggregation, AvgCalculationType.Arithmetical);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.VNIN;
+            VoltageCurrentCode VoltageFundamentalCycleLNCode = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_LN", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.VNIN, Att, CodesQuantityUnit.PF, CodesPhase.LN, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Base, AvgCalculationType.RMS);
 
             HashHarmonicsParameters.Add(VoltageFundamentalCycleLNCode);
-            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L12;
-            VoltageCurrentCode VoltageFundamentalCycleL12Code = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_L12", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L12, CodesComputationType.Regular, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Cycle_Aggregation, AvgCalculationType.Arithmetical);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.V12I12;
+            VoltageCurrentCode VoltageFundamentalCycleL12Code = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_L12", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.V12I12, Att, CodesQuantityUnit.PF, CodesPhase.L12, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Base, AvgCalculationType.RMS);
 
             HashHarmonicsParameters.Add(VoltageFundamentalCycleL12Code);
-            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L23;
-            VoltageCurrentCode VoltageFundamentalCycleL23Code = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_L23", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L23, CodesComputationType.Regular, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Cycle_Aggregation, AvgCalculationType.Arithmetical);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.V23I23;
+            VoltageCurrentCode VoltageFundamentalCycleL23Code = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_L23", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.V23I23, Att, CodesQuantityUnit.PF, CodesPhase.L23, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Base, AvgCalculationType.RMS);
 
             HashHarmonicsParameters.Add(VoltageFundamentalCycleL23Code);
-            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_L31;
-            VoltageCurrentCode VoltageFundamentalCycleL31Code = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_L31", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.L31, CodesComputationType.Regular, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Cycle_Aggregation, AvgCalculationType.Arithmetical);
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.V31I31;
+            VoltageCurrentCode VoltageFundamentalCycleL31Code = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_L31", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.V31I31, Att, CodesQuantityUnit.PF, CodesPhase.L31, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Base, AvgCalculationType.RMS);
 
             HashHarmonicsParameters.Add(VoltageFundamentalCycleL31Code);
-            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.POWERFACTOR_3SECAGGREGATION_TOTAL;
+            BinaryBasedBasicCodesTypeTemp = BinaryBasedBasicCodesType.V123I123;
             // The per-cycle total also uses CodesPhase.NRP, so all three totals share one phase
             // value.
-            VoltageCurrentCode VoltageFundamentalCycleTotalCode = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_TOTAL", CodesGroup.ThreeSecAggregation_PersistentValues, BinaryBasedBasicCodesTypeTemp, Att, CodesQuantityUnit.UnitLess, CodesPhase.NRP, CodesComputationType.Regular, CodesVoltageCurrentType.Root_Mean_Square, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Cycle_Aggregation, AvgCalculationType.Arithmetical);
+            VoltageCurrentCode VoltageFundamentalCycleTotalCode = new VoltageCurrentCode("POWERFACTOR_FUNDAMENTAL_TOTAL", CodesGroup.PowerFactor, BinaryBasedBasicCodesType.V123I123, Att, CodesQuantityUnit.PF, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Base, AvgCalculationType.RMS);
 
             HashHarmonicsParameters.Add(VoltageFundamentalCycleTotalCode);
             return HashHarmonicsParameters;

@@ -1,5 +1,4 @@
 using FENROBEX.Server.Common.Data.Codes;
-using FENROBEX.Server.Common.Data.Classes;
 using System.Collections.Generic;
 
 namespace FENROBEX.Node.DataCoordinator
@@ -21,69 +20,69 @@ namespace FENROBEX.Node.DataCoordinator
             // Each code is built from the enum member's own name, so the code name and its binary
             // type always stay in step. A new phase entry has to keep both the same, or the name
             // and the type will disagree.
-            BinaryBasedBasicCodesType tmpType = BinaryBasedBasicCodesType.POWERFACTOR_10MINAGGREGATION_L1_CLASSA;
+            BinaryBasedBasicCodesType tmpType = BinaryBasedBasicCodesType.V1I1;
             // Every entry here has the ratio unit, the class-A source data, an arithmetic average
             // and the 10-minute group. Only the phase and the binary type change from entry to
             // entry.
-            VoltageCurrentCode tmpCodeL1 = new VoltageCurrentCode(BinaryBasedBasicCodesType.POWERFACTOR_10MINAGGREGATION_L1_CLASSA.ToString(),
-                CodesGroup.POWERFACTOR_10MINAGGREGATION_CLASSA, tmpType, Att, CodesQuantityUnit.Ratio, CodesPhase.L1,
-                CodesComputationType.ClassAOriginalData, CodesVoltageCurrentType.VoltageL1N,
-                CodeHarmonicsInCalculation.fundamental, CodesAggregationType.Avg, AvgCalculationType.Arithmetic);
+            VoltageCurrentCode tmpCodeL1 = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L1_CLASSA",
+                CodesGroup.PowerFactor, tmpType, Att, CodesQuantityUnit.PF, CodesPhase.L1,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             // The set is new on each call, so a caller can union it into its own set and nothing
             // is shared between calls.
             tmpCodes.Add(tmpCodeL1);
 
-            tmpType = BinaryBasedBasicCodesType.POWERFACTOR_10MINAGGREGATION_L2_CLASSA;
-            VoltageCurrentCode tmpCodeL2 = new VoltageCurrentCode(BinaryBasedBasicCodesType.POWERFACTOR_10MINAGGREGATION_L2_CLASSA.ToString(),
-                CodesGroup.POWERFACTOR_10MINAGGREGATION_CLASSA, tmpType, Att, CodesQuantityUnit.Ratio, CodesPhase.L2,
-                CodesComputationType.ClassAOriginalData, CodesVoltageCurrentType.VoltageL1N,
-                CodeHarmonicsInCalculation.fundamental, CodesAggregationType.Avg, AvgCalculationType.Arithmetic);
+            tmpType = BinaryBasedBasicCodesType.V2I2;
+            VoltageCurrentCode tmpCodeL2 = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L2_CLASSA",
+                CodesGroup.PowerFactor, tmpType, Att, CodesQuantityUnit.PF, CodesPhase.L2,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             tmpCodes.Add(tmpCodeL2);
 
-            tmpType = BinaryBasedBasicCodesType.POWERFACTOR_10MINAGGREGATION_L3_CLASSA;
-            VoltageCurrentCode tmpCodeL3 = new VoltageCurrentCode(BinaryBasedBasicCodesType.POWERFACTOR_10MINAGGREGATION_L3_CLASSA.ToString(),
-                CodesGroup.POWERFACTOR_10MINAGGREGATION_CLASSA, tmpType, Att, CodesQuantityUnit.Ratio, CodesPhase.L3,
-                CodesComputationType.ClassAOriginalData, CodesVoltageCurrentType.VoltageL1N,
-                CodeHarmonicsInCalculation.fundamental, CodesAggregationType.Avg, AvgCalculationType.Arithmetic);
+            tmpType = BinaryBasedBasicCodesType.V3I3;
+            VoltageCurrentCode tmpCodeL3 = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L3_CLASSA",
+                CodesGroup.PowerFactor, tmpType, Att, CodesQuantityUnit.PF, CodesPhase.L3,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             tmpCodes.Add(tmpCodeL3);
 
             // The LN entry sits between the single phases and the line-to-line pairs. It adds one
             // more code, making eight in all: three phases, LN, three pairs and the total.
-            tmpType = BinaryBasedBasicCodesType.POWERFACTOR_10MINAGGREGATION_LN_CLASSA;
-            VoltageCurrentCode tmpCodeLN = new VoltageCurrentCode(BinaryBasedBasicCodesType.POWERFACTOR_10MINAGGREGATION_LN_CLASSA.ToString(),
-                CodesGroup.POWERFACTOR_10MINAGGREGATION_CLASSA, tmpType, Att, CodesQuantityUnit.Ratio, CodesPhase.LN,
-                CodesComputationType.ClassAOriginalData, CodesVoltageCurrentType.VoltageL1N,
-                CodeHarmonicsInCalculation.fundamental, CodesAggregationType.Avg, AvgCalculationType.Arithmetic);
+            tmpType = BinaryBasedBasicCodesType.VNIN;
+            VoltageCurrentCode tmpCodeLN = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_LN_CLASSA",
+                CodesGroup.PowerFactor, tmpType, Att, CodesQuantityUnit.PF, CodesPhase.LN,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             tmpCodes.Add(tmpCodeLN);
 
-            tmpType = BinaryBasedBasicCodesType.POWERFACTOR_10MINAGGREGATION_L12_CLASSA;
-            VoltageCurrentCode tmpCodeL12 = new VoltageCurrentCode(BinaryBasedBasicCodesType.POWERFACTOR_10MINAGGREGATION_L12_CLASSA.ToString(),
-                CodesGroup.POWERFACTOR_10MINAGGREGATION_CLASSA, tmpType, Att, CodesQuantityUnit.Ratio, CodesPhase.L12,
-                CodesComputationType.ClassAOriginalData, CodesVoltageCurrentType.VoltageL1N,
-                CodeHarmonicsInCalculation.fundamental, CodesAggregationType.Avg, AvgCalculationType.Arithmetic);
+            tmpType = BinaryBasedBasicCodesType.V12I12;
+            VoltageCurrentCode tmpCodeL12 = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L12_CLASSA",
+                CodesGroup.PowerFactor, tmpType, Att, CodesQuantityUnit.PF, CodesPhase.L12,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             tmpCodes.Add(tmpCodeL12);
 
-            tmpType = BinaryBasedBasicCodesType.POWERFACTOR_10MINAGGREGATION_L23_CLASSA;
-            VoltageCurrentCode tmpCodeL23 = new VoltageCurrentCode(BinaryBasedBasicCodesType.POWERFACTOR_10MINAGGREGATION_L23_CLASSA.ToString(),
-                CodesGroup.POWERFACTOR_10MINAGGREGATION_CLASSA, tmpType, Att, CodesQuantityUnit.Ratio, CodesPhase.L23,
-                CodesComputationType.ClassAOriginalData, CodesVoltageCurrentType.VoltageL1N,
-                CodeHarmonicsInCalculation.fundamental, CodesAggregationType.Avg, AvgCalculationType.Arithmetic);
+            tmpType = BinaryBasedBasicCodesType.V23I23;
+            VoltageCurrentCode tmpCodeL23 = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L23_CLASSA",
+                CodesGroup.PowerFactor, tmpType, Att, CodesQuantityUnit.PF, CodesPhase.L23,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             tmpCodes.Add(tmpCodeL23);
 
-            tmpType = BinaryBasedBasicCodesType.POWERFACTOR_10MINAGGREGATION_L31_CLASSA;
-            VoltageCurrentCode tmpCodeL31 = new VoltageCurrentCode(BinaryBasedBasicCodesType.POWERFACTOR_10MINAGGREGATION_L31_CLASSA.ToString(),
-                CodesGroup.POWERFACTOR_10MINAGGREGATION_CLASSA, tmpType, Att, CodesQuantityUnit.Ratio, CodesPhase.L31,
-                CodesComputationType.ClassAOriginalData, CodesVoltageCurrentType.VoltageL1N,
-                CodeHarmonicsInCalculation.fundamental, CodesAggregationType.Avg, AvgCalculationType.Arithmetic);
+            tmpType = BinaryBasedBasicCodesType.V31I31;
+            VoltageCurrentCode tmpCodeL31 = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_L31_CLASSA",
+                CodesGroup.PowerFactor, tmpType, Att, CodesQuantityUnit.PF, CodesPhase.L31,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             tmpCodes.Add(tmpCodeL31);
 
             // The TOTAL entry goes in with the per-phase entries rather than being worked out from
             // them here. Any combining of phases happens wherever the code is consumed.
-            tmpType = BinaryBasedBasicCodesType.POWERFACTOR_10MINAGGREGATION_TOTAL_CLASSA;
-            VoltageCurrentCode tmpCodeTotal = new VoltageCurrentCode(BinaryBasedBasicCodesType.POWERFACTOR_10MINAGGREGATION_TOTAL_CLASSA.ToString(),
-                CodesGroup.POWERFACTOR_10MINAGGREGATION_CLASSA, tmpType, Att, CodesQuantityUnit.Ratio, CodesPhase.TOTAL,
-                CodesComputationType.ClassAOriginalData, CodesVoltageCurrentType.VoltageL1N,
-                CodeHarmonicsInCalculation.fundamental, CodesAggregationType.Avg, AvgCalculationType.Arithmetic);
+            tmpType = BinaryBasedBasicCodesType.V123I123;
+            VoltageCurrentCode tmpCodeTotal = new VoltageCurrentCode("POWERFACTOR_10MINAGGREGATION_TOTAL_CLASSA",
+                CodesGroup.PowerFactor, tmpType, Att, CodesQuantityUnit.PF, CodesPhase.L123TopologyDependent,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             tmpCodes.Add(tmpCodeTotal);
 
             // If ParameterCode uses reference equality, the set holds eight distinct objects. Any
@@ -197,22 +196,22 @@ namespace FENROBEX.Node.DataCoordinator
 
             // The cycle-level unbalance codes take their names from the enum. The class-A and
             // aggregated variants below use literal names and reuse the same binary types.
-            BinaryBasedBasicCodesType tmpBinaryType = BinaryBasedBasicCodesType.UNBALANCE_VOLTAGE;
+            BinaryBasedBasicCodesType tmpBinaryType = BinaryBasedBasicCodesType.V123;
             // This is a RegularData code with the Get aggregation, so it is read as it stands
             // rather than averaged or taken as a percentile.
-            VoltageCurrentCode tmpCode = new VoltageCurrentCode(BinaryBasedBasicCodesType.UNBALANCE_VOLTAGE.ToString(),
-                CodesGroup.BASIC_UNBALANCE_CLASSA,
-                tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.TOTAL, CodesComputationType.RegularData,
-                CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.None, CodesAggregationType.Get, AvgCalculationType.Arithmetic);
+            VoltageCurrentCode tmpCode = new VoltageCurrentCode("UNBALANCE_VOLTAGE",
+                CodesGroup.Negative_Unbalance,
+                tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryCycleBased,
+                CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS);
             tmpCodes.Add(tmpCode);
 
             // Current is always included at cycle level. Only the class-A level and the aggregated
             // levels below make current optional.
-            tmpBinaryType = BinaryBasedBasicCodesType.UNBALANCE_CURRENT;
-            VoltageCurrentCode tmpCodeCurrent = new VoltageCurrentCode(BinaryBasedBasicCodesType.UNBALANCE_CURRENT.ToString(),
-                CodesGroup.BASIC_UNBALANCE_CLASSA,
-                tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.TOTAL, CodesComputationType.RegularData,
-                CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.None, CodesAggregationType.Get, AvgCalculationType.Arithmetic);
+            tmpBinaryType = BinaryBasedBasicCodesType.I123;
+            VoltageCurrentCode tmpCodeCurrent = new VoltageCurrentCode("UNBALANCE_CURRENT",
+                CodesGroup.Negative_Unbalance,
+                tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryCycleBased,
+                CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS);
             tmpCodes.Add(tmpCodeCurrent);
             return tmpCodes;
         }
@@ -230,26 +229,26 @@ namespace FENROBEX.Node.DataCoordinator
             // This keeps the binary type of the cycle-level code but gives a different name,
             // source data and aggregation. The two are told apart by name and aggregation type,
             // not by binary type.
-            BinaryBasedBasicCodesType tmpBinaryType = BinaryBasedBasicCodesType.UNBALANCE_VOLTAGE;
+            BinaryBasedBasicCodesType tmpBinaryType = BinaryBasedBasicCodesType.V123;
             // At class-A level the unbalance is reported as the 95th percentile (CP95). The
             // 3-second level uses CP99 and the 10-minute level uses the average.
             VoltageCurrentCode tmpCode = new VoltageCurrentCode("UNBALANCE_VOLTAGE_CLASSA",
-                CodesGroup.BASIC_UNBALANCE_CLASSA,
-                tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.TOTAL, CodesComputationType.ClassAOriginalData,
-                CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.None, CodesAggregationType.CP95,
-                AvgCalculationType.Arithmetic);
+                CodesGroup.Negative_Unbalance,
+                tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA,
+                AvgCalculationType.RMS);
             tmpCodes.Add(tmpCode);
 
             // With the flag false, only the voltage code is returned, so the set has one element
             // instead of two.
             if (IsClassACurrentNeeded)
             {
-                tmpBinaryType = BinaryBasedBasicCodesType.UNBALANCE_CURRENT;
+                tmpBinaryType = BinaryBasedBasicCodesType.I123;
                 VoltageCurrentCode tmpCodeCurrent = new VoltageCurrentCode(
-                    "UNBALANCE_CURRENT_CLASSA", CodesGroup.BASIC_UNBALANCE_CLASSA,
-                    tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.TOTAL, CodesComputationType.ClassAOriginalData,
-                    CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.None, CodesAggregationType.CP95,
-                    AvgCalculationType.Arithmetic);
+                    "UNBALANCE_CURRENT_CLASSA", CodesGroup.Negative_Unbalance,
+                    tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA,
+                    AvgCalculationType.RMS);
                 tmpCodes.Add(tmpCodeCurrent);
             }
             return tmpCodes;
@@ -265,26 +264,26 @@ namespace FENROBEX.Node.DataCoordinator
         {
             HashSet<ParameterCode> tmpCodes = new HashSet<ParameterCode>();
 
-            BinaryBasedBasicCodesType tmpBinaryType = BinaryBasedBasicCodesType.UNBALANCE_VOLTAGE;
+            BinaryBasedBasicCodesType tmpBinaryType = BinaryBasedBasicCodesType.V123;
             // The literal name has to stay unique among the codes in this group. Changing it can
             // make two codes the same name.
             VoltageCurrentCode tmpCode = new VoltageCurrentCode(
                 "UNBALANCE_VOLTAGE_3SECAGGREGATION_CLASSA",
-                CodesGroup.BASIC_UNBALANCE_CLASSA,
-                tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.TOTAL, CodesComputationType.ClassAOriginalData,
-                CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.None, CodesAggregationType.CP99,
-                AvgCalculationType.Arithmetic);
+                CodesGroup.Negative_Unbalance,
+                tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds,
+                AvgCalculationType.RMS);
             tmpCodes.Add(tmpCode);
 
             if (IsClassACurrentNeeded)
             {
-                tmpBinaryType = BinaryBasedBasicCodesType.UNBALANCE_CURRENT;
+                tmpBinaryType = BinaryBasedBasicCodesType.I123;
                 VoltageCurrentCode tmpCodeCurrent = new VoltageCurrentCode(
                     "UNBALANCE_CURRENT_3SECAGGREGATION_CLASSA",
-                    CodesGroup.BASIC_UNBALANCE_CLASSA,
-                    tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.TOTAL, CodesComputationType.ClassAOriginalData,
-                    CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.None, CodesAggregationType.CP99,
-                    AvgCalculationType.Arithmetic);
+                    CodesGroup.Negative_Unbalance,
+                    tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds,
+                    AvgCalculationType.RMS);
                 tmpCodes.Add(tmpCodeCurrent);
             }
             return tmpCodes;
@@ -300,24 +299,24 @@ namespace FENROBEX.Node.DataCoordinator
         {
             HashSet<ParameterCode> tmpCodes = new HashSet<ParameterCode>();
 
-            BinaryBasedBasicCodesType tmpBinaryType = BinaryBasedBasicCodesType.UNBALANCE_VOLTAGE;
+            BinaryBasedBasicCodesType tmpBinaryType = BinaryBasedBasicCodesType.V123;
             VoltageCurrentCode tmpCode = new VoltageCurrentCode(
                 "UNBALANCE_VOLTAGE_10MINAGGREGATION_CLASSA",
-                CodesGroup.BASIC_UNBALANCE_CLASSA,
-                tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.TOTAL, CodesComputationType.ClassAOriginalData,
-                CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.None, CodesAggregationType.Avg,
-                AvgCalculationType.Arithmetic);
+                CodesGroup.Negative_Unbalance,
+                tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes,
+                AvgCalculationType.RMS);
             tmpCodes.Add(tmpCode);
 
             if (IsClassACurrentNeeded)
             {
-                tmpBinaryType = BinaryBasedBasicCodesType.UNBALANCE_CURRENT;
+                tmpBinaryType = BinaryBasedBasicCodesType.I123;
                 VoltageCurrentCode tmpCodeCurrent = new VoltageCurrentCode(
                     "UNBALANCE_CURRENT_10MINAGGREGATION_CLASSA",
-                    CodesGroup.BASIC_UNBALANCE_CLASSA,
-                    tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.TOTAL, CodesComputationType.ClassAOriginalData,
-                    CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.None, CodesAggregationType.Avg,
-                    AvgCalculationType.Arithmetic);
+                    CodesGroup.Negative_Unbalance,
+                    tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes,
+                    AvgCalculationType.RMS);
                 tmpCodes.Add(tmpCodeCurrent);
             }
             return tmpCodes;
@@ -378,20 +377,20 @@ namespace FENROBEX.Node.DataCoordinator
             // The zero-sequence codes reuse the UNBALANCE_VOLTAGE and UNBALANCE_CURRENT binary
             // types. They are told apart from the plain unbalance codes only by name and by the
             // ZERO_UNBALANCE_CLASSA group.
-            BinaryBasedBasicCodesType tmpBinaryType = BinaryBasedBasicCodesType.UNBALANCE_VOLTAGE;
+            BinaryBasedBasicCodesType tmpBinaryType = BinaryBasedBasicCodesType.V123;
             VoltageCurrentCode tmpCode = new VoltageCurrentCode("ZEROUNBALANCE_VOLTAGE",
-                CodesGroup.ZERO_UNBALANCE_CLASSA,
-                tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.TOTAL, CodesComputationType.RegularData,
-                CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.None, CodesAggregationType.Get, AvgCalculationType.Arithmetic);
+                CodesGroup.Zero_Unbalance,
+                tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryCycleBased,
+                CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS);
             tmpCodes.Add(tmpCode);
 
-            tmpBinaryType = BinaryBasedBasicCodesType.UNBALANCE_CURRENT;
+            tmpBinaryType = BinaryBasedBasicCodesType.I123;
             // As with plain unbalance, current is always included at cycle level whatever the
             // class-A current flag says.
             VoltageCurrentCode tmpCodeCurrent = new VoltageCurrentCode("ZEROUNBALANCE_CURRENT",
-                CodesGroup.ZERO_UNBALANCE_CLASSA,
-                tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.TOTAL, CodesComputationType.RegularData,
-                CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.None, CodesAggregationType.Get, AvgCalculationType.Arithmetic);
+                CodesGroup.Zero_Unbalance,
+                tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryCycleBased,
+                CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS);
             tmpCodes.Add(tmpCodeCurrent);
             return tmpCodes;
         }
@@ -406,24 +405,24 @@ namespace FENROBEX.Node.DataCoordinator
         {
             HashSet<ParameterCode> tmpCodes = new HashSet<ParameterCode>();
 
-            BinaryBasedBasicCodesType tmpBinaryType = BinaryBasedBasicCodesType.UNBALANCE_VOLTAGE;
+            BinaryBasedBasicCodesType tmpBinaryType = BinaryBasedBasicCodesType.V123;
             // Zero-sequence class-A uses CP95, the same as the plain unbalance class-A code, with
             // a name made distinct by the ZERO prefix.
             VoltageCurrentCode tmpCode = new VoltageCurrentCode("ZEROUNBALANCE_VOLTAGE_CLASSA",
-                CodesGroup.ZERO_UNBALANCE_CLASSA,
-                tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.TOTAL, CodesComputationType.ClassAOriginalData,
-                CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.None, CodesAggregationType.CP95,
-                AvgCalculationType.Arithmetic);
+                CodesGroup.Zero_Unbalance,
+                tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA,
+                AvgCalculationType.RMS);
             tmpCodes.Add(tmpCode);
 
             if (IsClassACurrentNeeded)
             {
-                tmpBinaryType = BinaryBasedBasicCodesType.UNBALANCE_CURRENT;
+                tmpBinaryType = BinaryBasedBasicCodesType.I123;
                 VoltageCurrentCode tmpCodeCurrent = new VoltageCurrentCode("ZEROUNBALANCE_CURRENT_CLASSA",
-                    CodesGroup.ZERO_UNBALANCE_CLASSA,
-                    tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.TOTAL, CodesComputationType.ClassAOriginalData,
-                    CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.None, CodesAggregationType.CP95,
-                    AvgCalculationType.Arithmetic);
+                    CodesGroup.Zero_Unbalance,
+                    tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA,
+                    AvgCalculationType.RMS);
                 tmpCodes.Add(tmpCodeCurrent);
             }
             return tmpCodes;
@@ -439,27 +438,27 @@ namespace FENROBEX.Node.DataCoordinator
         {
             HashSet<ParameterCode> tmpCodes = new HashSet<ParameterCode>();
 
-            BinaryBasedBasicCodesType tmpBinaryType = BinaryBasedBasicCodesType.UNBALANCE_VOLTAGE;
+            BinaryBasedBasicCodesType tmpBinaryType = BinaryBasedBasicCodesType.V123;
             // The 3-second zero-sequence code uses CP99, the same pattern as the plain unbalance
             // 3-second code.
             VoltageCurrentCode tmpCode = new VoltageCurrentCode(
                 "ZEROUNBALANCE_VOLTAGE_3SECAGGREGATION_CLASSA",
-                CodesGroup.ZERO_UNBALANCE_CLASSA,
-                tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.TOTAL, CodesComputationType.ClassAOriginalData,
-                CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.None, CodesAggregationType.CP99,
-                AvgCalculationType.Arithmetic);
+                CodesGroup.Zero_Unbalance,
+                tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds,
+                AvgCalculationType.RMS);
             tmpCodes.Add(tmpCode);
 
             // With the flag false, this returns only the voltage code.
             if (IsClassACurrentNeeded)
             {
-                tmpBinaryType = BinaryBasedBasicCodesType.UNBALANCE_CURRENT;
+                tmpBinaryType = BinaryBasedBasicCodesType.I123;
                 VoltageCurrentCode tmpCodeCurrent = new VoltageCurrentCode(
                     "ZEROUNBALANCE_CURRENT_3SECAGGREGATION_CLASSA",
-                    CodesGroup.ZERO_UNBALANCE_CLASSA,
-                    tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.TOTAL, CodesComputationType.ClassAOriginalData,
-                    CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.None, CodesAggregationType.CP99,
-                    AvgCalculationType.Arithmetic);
+                    CodesGroup.Zero_Unbalance,
+                    tmpBinaryType, Att, CodesQuantityUnit.Percent, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds,
+                    AvgCalculationType.RMS);
                 tmpCodes.Add(tmpCodeCurrent);
             }
             return tmpCodes;

@@ -28,42 +28,42 @@ namespace FENROBEX.Node.DataCoordinator
             // Voltage entries are tagged CodesVoltageCurrentType.Signal and
             // CodesQuantityUnit.Volt, while the current entries below use Current and Ampere. A
             // new channel needs both values set to match its kind.
-            var harmonicVoltage1 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_V1_CLASSA", CodesGroup.HARMONIC_GROUPRMS_10MINUTEAGGREGATION, cType,
-                Att, CodesQuantityUnit.Volt, CodesPhase.PhaseA, CodesComputationType.P30MS, CodesVoltageCurrentType.Signal, CodesAggregationType.HARMGROUPRMS, -1, AvgCalculationType.RMS);
+            var harmonicVoltage1 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_V1_CLASSA", CodesGroup.RMSHarmonicGroup, cType,
+                Att, CodesQuantityUnit.Volt, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             result.Add(harmonicVoltage1);
 
             cType = BinaryBasedBasicCodesType.V2;
-            var harmonicVoltage2 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_V2_CLASSA", CodesGroup.HARMONIC_GROUPRMS_10MINUTEAGGREGATION, cType,
-               Att, CodesQuantityUnit.Volt, CodesPhase.PhaseB, CodesComputationType.P30MS, CodesVoltageCurrentType.Signal, CodesAggregationType.HARMGROUPRMS, -1, AvgCalculationType.RMS);
+            var harmonicVoltage2 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_V2_CLASSA", CodesGroup.RMSHarmonicGroup, cType,
+               Att, CodesQuantityUnit.Volt, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             result.Add(harmonicVoltage2);
 
             cType = BinaryBasedBasicCodesType.V3;
-            var harmonicVoltage3 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_V3_CLASSA", CodesGroup.HARMONIC_GROUPRMS_10MINUTEAGGREGATION, cType,
-               Att, CodesQuantityUnit.Volt, CodesPhase.PhaseC, CodesComputationType.P30MS, CodesVoltageCurrentType.Signal, CodesAggregationType.HARMGROUPRMS, -1, AvgCalculationType.RMS);
+            var harmonicVoltage3 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_V3_CLASSA", CodesGroup.RMSHarmonicGroup, cType,
+               Att, CodesQuantityUnit.Volt, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             result.Add(harmonicVoltage3);
 
             // The neutral channel VN uses CodesPhase.PhaseN and sits between the phase voltages
             // and the line voltages.
             cType = BinaryBasedBasicCodesType.VN;
-            var harmonicVoltage4 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_VN_CLASSA", CodesGroup.HARMONIC_GROUPRMS_10MINUTEAGGREGATION, cType,
-              Att, CodesQuantityUnit.Volt, CodesPhase.PhaseN, CodesComputationType.P30MS, CodesVoltageCurrentType.Signal, CodesAggregationType.HARMGROUPRMS, -1, AvgCalculationType.RMS);
+            var harmonicVoltage4 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_VN_CLASSA", CodesGroup.RMSHarmonicGroup, cType,
+              Att, CodesQuantityUnit.Volt, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             result.Add(harmonicVoltage4);
 
             // The line-to-line entries pair V12, V23 and V31 with PhaseA2B, PhaseB2C and PhaseC2A
             // in that rotation. Swapping any pair would attach a code to the wrong phase.
             cType = BinaryBasedBasicCodesType.V12;
-            var harmonicVoltage5 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_V12_CLASSA", CodesGroup.HARMONIC_GROUPRMS_10MINUTEAGGREGATION, cType,
-              Att, CodesQuantityUnit.Volt, CodesPhase.PhaseA2B, CodesComputationType.P30MS, CodesVoltageCurrentType.Signal, CodesAggregationType.HARMGROUPRMS, -1, AvgCalculationType.RMS);
+            var harmonicVoltage5 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_V12_CLASSA", CodesGroup.RMSHarmonicGroup, cType,
+              Att, CodesQuantityUnit.Volt, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             result.Add(harmonicVoltage5);
 
             cType = BinaryBasedBasicCodesType.V23;
-            var harmonicVoltage6 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_V23_CLASSA", CodesGroup.HARMONIC_GROUPRMS_10MINUTEAGGREGATION, cType,
-             Att, CodesQuantityUnit.Volt, CodesPhase.PhaseB2C, CodesComputationType.P30MS, CodesVoltageCurrentType.Signal, CodesAggregationType.HARMGROUPRMS, -1, AvgCalculationType.RMS);
+            var harmonicVoltage6 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_V23_CLASSA", CodesGroup.RMSHarmonicGroup, cType,
+             Att, CodesQuantityUnit.Volt, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             result.Add(harmonicVoltage6);
 
             cType = BinaryBasedBasicCodesType.V31;
-            var harmonicVoltage7 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_V31_CLASSA", CodesGroup.HARMONIC_GROUPRMS_10MINUTEAGGREGATION, cType,
-              Att, CodesQuantityUnit.Volt, CodesPhase.PhaseC2A, CodesComputationType.P30MS, CodesVoltageCurrentType.Signal, CodesAggregationType.HARMGROUPRMS, -1, AvgCalculationType.RMS);
+            var harmonicVoltage7 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_V31_CLASSA", CodesGroup.RMSHarmonicGroup, cType,
+              Att, CodesQuantityUnit.Volt, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             result.Add(harmonicVoltage7);
 
             if (IsClassACurrentNeeded)
@@ -72,38 +72,38 @@ namespace FENROBEX.Node.DataCoordinator
                 // Current entries reuse the same phase values as the voltages (PhaseA through
                 // PhaseC2A), so the channel is told apart only by cType, the unit and
                 // CodesVoltageCurrentType.Current.
-                var harmonicCurrent1 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_I1_CLASSA", CodesGroup.HARMONIC_GROUPRMS_10MINUTEAGGREGATION, cType,
-                    Att, CodesQuantityUnit.Ampere, CodesPhase.PhaseA, CodesComputationType.P30MS, CodesVoltageCurrentType.Current, CodesAggregationType.HARMGROUPRMS, -1, AvgCalculationType.RMS);
+                var harmonicCurrent1 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_I1_CLASSA", CodesGroup.RMSHarmonicGroup, cType,
+                    Att, CodesQuantityUnit.Ampere, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 result.Add(harmonicCurrent1);
 
                 cType = BinaryBasedBasicCodesType.I2;
-                var harmonicCurrent2 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_I2_CLASSA", CodesGroup.HARMONIC_GROUPRMS_10MINUTEAGGREGATION, cType,
-                    Att, CodesQuantityUnit.Ampere, CodesPhase.PhaseB, CodesComputationType.P30MS, CodesVoltageCurrentType.Current, CodesAggregationType.HARMGROUPRMS, -1, AvgCalculationType.RMS);
+                var harmonicCurrent2 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_I2_CLASSA", CodesGroup.RMSHarmonicGroup, cType,
+                    Att, CodesQuantityUnit.Ampere, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 result.Add(harmonicCurrent2);
 
                 cType = BinaryBasedBasicCodesType.I3;
-                var harmonicCurrent3 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_I3_CLASSA", CodesGroup.HARMONIC_GROUPRMS_10MINUTEAGGREGATION, cType,
-                    Att, CodesQuantityUnit.Ampere, CodesPhase.PhaseC, CodesComputationType.P30MS, CodesVoltageCurrentType.Current, CodesAggregationType.HARMGROUPRMS, -1, AvgCalculationType.RMS);
+                var harmonicCurrent3 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_I3_CLASSA", CodesGroup.RMSHarmonicGroup, cType,
+                    Att, CodesQuantityUnit.Ampere, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 result.Add(harmonicCurrent3);
 
                 cType = BinaryBasedBasicCodesType.IN;
-                var harmonicCurrent4 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_IN_CLASSA", CodesGroup.HARMONIC_GROUPRMS_10MINUTEAGGREGATION, cType,
-                    Att, CodesQuantityUnit.Ampere, CodesPhase.PhaseN, CodesComputationType.P30MS, CodesVoltageCurrentType.Current, CodesAggregationType.HARMGROUPRMS, -1, AvgCalculationType.RMS);
+                var harmonicCurrent4 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_IN_CLASSA", CodesGroup.RMSHarmonicGroup, cType,
+                    Att, CodesQuantityUnit.Ampere, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 result.Add(harmonicCurrent4);
 
                 cType = BinaryBasedBasicCodesType.I12;
-                var harmonicCurrent5 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_I12_CLASSA", CodesGroup.HARMONIC_GROUPRMS_10MINUTEAGGREGATION, cType,
-                   Att, CodesQuantityUnit.Ampere, CodesPhase.PhaseA2B, CodesComputationType.P30MS, CodesVoltageCurrentType.Current, CodesAggregationType.HARMGROUPRMS, -1, AvgCalculationType.RMS);
+                var harmonicCurrent5 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_I12_CLASSA", CodesGroup.RMSHarmonicGroup, cType,
+                   Att, CodesQuantityUnit.Ampere, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 result.Add(harmonicCurrent5);
 
                 cType = BinaryBasedBasicCodesType.I23;
-                var harmonicCurrent6 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_I23_CLASSA", CodesGroup.HARMONIC_GROUPRMS_10MINUTEAGGREGATION, cType,
-                   Att, CodesQuantityUnit.Ampere, CodesPhase.PhaseB2C, CodesComputationType.P30MS, CodesVoltageCurrentType.Current, CodesAggregationType.HARMGROUPRMS, -1, AvgCalculationType.RMS);
+                var harmonicCurrent6 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_I23_CLASSA", CodesGroup.RMSHarmonicGroup, cType,
+                   Att, CodesQuantityUnit.Ampere, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 result.Add(harmonicCurrent6);
 
                 cType = BinaryBasedBasicCodesType.I31;
-                var harmonicCurrent7 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_I31_CLASSA", CodesGroup.HARMONIC_GROUPRMS_10MINUTEAGGREGATION, cType,
-                   Att, CodesQuantityUnit.Ampere, CodesPhase.PhaseC2A, CodesComputationType.P30MS, CodesVoltageCurrentType.Current, CodesAggregationType.HARMGROUPRMS, -1, AvgCalculationType.RMS);
+                var harmonicCurrent7 = new SingleHarmonicCode("HARMONIC_GROUPRMS_10MINAGGREGATION_I31_CLASSA", CodesGroup.RMSHarmonicGroup, cType,
+                   Att, CodesQuantityUnit.Ampere, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 result.Add(harmonicCurrent7);
             }
 
@@ -133,37 +133,37 @@ namespace FENROBEX.Node.DataCoordinator
             var harmonicVoltage =
                 new SingleHarmonicCode(
                     HARMONIC_SUBGROUPRMS_V1_CLASSA,
-                    CodesGroup.HARMONIC_SUBGROUPRMS, ctype,
-                    Att, CodesQuantityUnit.Volt, CodesPhase.PhaseA, CodesComputationType.P30MS,
-                    CodesVoltageCurrentType.Signal,
-                    CodesAggregationType.HARMSUBGROUPRMS,-1,AvgCalculationType.RMS);
+                    CodesGroup.RMSHarmonicSubGroup, ctype,
+                    Att, CodesQuantityUnit.Volt, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic,
+                    CodesVoltageCurrentType.Voltage,
+                    CodesAggregationType.BaseClassA,-1,AvgCalculationType.RMS);
             result.Add(harmonicVoltage);
             ctype = BinaryBasedBasicCodesType.V2;
             harmonicVoltage =
                 new SingleHarmonicCode(
                     HARMONIC_SUBGROUPRMS_V2_CLASSA,
-                    CodesGroup.HARMONIC_SUBGROUPRMS, ctype,
-                    Att, CodesQuantityUnit.Volt, CodesPhase.PhaseB, CodesComputationType.P30MS,
-                    CodesVoltageCurrentType.Signal,
-                    CodesAggregationType.HARMSUBGROUPRMS, -1, AvgCalculationType.RMS);
+                    CodesGroup.RMSHarmonicSubGroup, ctype,
+                    Att, CodesQuantityUnit.Volt, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic,
+                    CodesVoltageCurrentType.Voltage,
+                    CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
             result.Add(harmonicVoltage);
             ctype = BinaryBasedBasicCodesType.V3;
             harmonicVoltage =
                 new SingleHarmonicCode(
                     HARMONIC_SUBGROUPRMS_V3_CLASSA,
-                    CodesGroup.HARMONIC_SUBGROUPRMS, ctype,
-                    Att, CodesQuantityUnit.Volt, CodesPhase.PhaseC, CodesComputationType.P30MS,
-                    CodesVoltageCurrentType.Signal,
-                    CodesAggregationType.HARMSUBGROUPRMS, -1, AvgCalculationType.RMS);
+                    CodesGroup.RMSHarmonicSubGroup, ctype,
+                    Att, CodesQuantityUnit.Volt, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic,
+                    CodesVoltageCurrentType.Voltage,
+                    CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
             result.Add(harmonicVoltage);
             ctype = BinaryBasedBasicCodesType.VN;
             harmonicVoltage =
                 new SingleHarmonicCode(
                     HARMONIC_SUBGROUPRMS_VN_CLASSA,
-                    CodesGroup.HARMONIC_SUBGROUPRMS, ctype,
-                    Att, CodesQuantityUnit.Volt, CodesPhase.PhaseN, CodesComputationType.P30MS,
-                    CodesVoltageCurrentType.Signal,
-                    CodesAggregationType.HARMSUBGROUPRMS, -1, AvgCalculationType.RMS);
+                    CodesGroup.RMSHarmonicSubGroup, ctype,
+                    Att, CodesQuantityUnit.Volt, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic,
+                    CodesVoltageCurrentType.Voltage,
+                    CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
             result.Add(harmonicVoltage);
 
             // Line-to-line voltages follow the same V12/PhaseA2B, V23/PhaseB2C, V31/PhaseC2A
@@ -172,30 +172,30 @@ namespace FENROBEX.Node.DataCoordinator
             harmonicVoltage =
                 new SingleHarmonicCode(
                     HARMONIC_SUBGROUPRMS_V12_CLASSA,
-                    CodesGroup.HARMONIC_SUBGROUPRMS, ctype,
-                    Att, CodesQuantityUnit.Volt, CodesPhase.PhaseA2B, CodesComputationType.P30MS,
-                    CodesVoltageCurrentType.Signal,
-                    CodesAggregationType.HARMSUBGROUPRMS, -1, AvgCalculationType.RMS);
+                    CodesGroup.RMSHarmonicSubGroup, ctype,
+                    Att, CodesQuantityUnit.Volt, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic,
+                    CodesVoltageCurrentType.Voltage,
+                    CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
             result.Add(harmonicVoltage);
 
             ctype = BinaryBasedBasicCodesType.V23;
             harmonicVoltage =
                 new SingleHarmonicCode(
                     HARMONIC_SUBGROUPRMS_V23_CLASSA,
-                    CodesGroup.HARMONIC_SUBGROUPRMS, ctype,
-                    Att, CodesQuantityUnit.Volt, CodesPhase.PhaseB2C, CodesComputationType.P30MS,
-                    CodesVoltageCurrentType.Signal,
-                    CodesAggregationType.HARMSUBGROUPRMS, -1, AvgCalculationType.RMS);
+                    CodesGroup.RMSHarmonicSubGroup, ctype,
+                    Att, CodesQuantityUnit.Volt, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic,
+                    CodesVoltageCurrentType.Voltage,
+                    CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
             result.Add(harmonicVoltage);
 
             ctype = BinaryBasedBasicCodesType.V31;
             harmonicVoltage =
                 new SingleHarmonicCode(
                     HARMONIC_SUBGROUPRMS_V31_CLASSA,
-                    CodesGroup.HARMONIC_SUBGROUPRMS, ctype,
-                    Att, CodesQuantityUnit.Volt, CodesPhase.PhaseC2A, CodesComputationType.P30MS,
-                    CodesVoltageCurrentType.Signal,
-                    CodesAggregationType.HARMSUBGROUPRMS, -1, AvgCalculationType.RMS);
+                    CodesGroup.RMSHarmonicSubGroup, ctype,
+                    Att, CodesQuantityUnit.Volt, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic,
+                    CodesVoltageCurrentType.Voltage,
+                    CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
             result.Add(harmonicVoltage);
 
             // Current entries are added only when requested, matching the 10-minute builder, so
@@ -208,37 +208,37 @@ namespace FENROBEX.Node.DataCoordinator
                 var harmonicCurrent =
                     new SingleHarmonicCode(
                         HARMONIC_SUBGROUPRMS_I1_CLASSA,
-                        CodesGroup.HARMONIC_SUBGROUPRMS, ctype,
-                        Att, CodesQuantityUnit.Ampere, CodesPhase.PhaseA, CodesComputationType.P30MS,
+                        CodesGroup.RMSHarmonicSubGroup, ctype,
+                        Att, CodesQuantityUnit.Ampere, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic,
                         CodesVoltageCurrentType.Current,
-                        CodesAggregationType.HARMSUBGROUPRMS,-1, AvgCalculationType.RMS);
+                        CodesAggregationType.BaseClassA,-1, AvgCalculationType.RMS);
                 result.Add(harmonicCurrent);
                 ctype = BinaryBasedBasicCodesType.I2;
                 harmonicCurrent =
                     new SingleHarmonicCode(
                         HARMONIC_SUBGROUPRMS_I2_CLASSA,
-                        CodesGroup.HARMONIC_SUBGROUPRMS, ctype,
-                        Att, CodesQuantityUnit.Ampere, CodesPhase.PhaseB, CodesComputationType.P30MS,
+                        CodesGroup.RMSHarmonicSubGroup, ctype,
+                        Att, CodesQuantityUnit.Ampere, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic,
                         CodesVoltageCurrentType.Current,
-                        CodesAggregationType.HARMSUBGROUPRMS, -1, AvgCalculationType.RMS);
+                        CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
                 result.Add(harmonicCurrent);
                 ctype = BinaryBasedBasicCodesType.I3;
                 harmonicCurrent =
                     new SingleHarmonicCode(
                         HARMONIC_SUBGROUPRMS_I3_CLASSA,
-                        CodesGroup.HARMONIC_SUBGROUPRMS, ctype,
-                        Att, CodesQuantityUnit.Ampere, CodesPhase.PhaseC, CodesComputationType.P30MS,
+                        CodesGroup.RMSHarmonicSubGroup, ctype,
+                        Att, CodesQuantityUnit.Ampere, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic,
                         CodesVoltageCurrentType.Current,
-                        CodesAggregationType.HARMSUBGROUPRMS, -1, AvgCalculationType.RMS);
+                        CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
                 result.Add(harmonicCurrent);
                 ctype = BinaryBasedBasicCodesType.IN;
                 harmonicCurrent =
                     new SingleHarmonicCode(
                         HARMONIC_SUBGROUPRMS_IN_CLASSA,
-                        CodesGroup.HARMONIC_SUBGROUPRMS, ctype,
-                        Att, CodesQuantityUnit.Ampere, CodesPhase.PhaseN, CodesComputationType.P30MS,
+                        CodesGroup.RMSHarmonicSubGroup, ctype,
+                        Att, CodesQuantityUnit.Ampere, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic,
                         CodesVoltageCurrentType.Current,
-                        CodesAggregationType.HARMSUBGROUPRMS, -1, AvgCalculationType.RMS);
+                        CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
                 result.Add(harmonicCurrent);
 
                 // I12, I23 and I31 keep the same phase rotation as the line voltages.
@@ -246,30 +246,30 @@ namespace FENROBEX.Node.DataCoordinator
                 harmonicCurrent =
                     new SingleHarmonicCode(
                         HARMONIC_SUBGROUPRMS_I12_CLASSA,
-                        CodesGroup.HARMONIC_SUBGROUPRMS, ctype,
-                        Att, CodesQuantityUnit.Ampere, CodesPhase.PhaseA2B, CodesComputationType.P30MS,
+                        CodesGroup.RMSHarmonicSubGroup, ctype,
+                        Att, CodesQuantityUnit.Ampere, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic,
                         CodesVoltageCurrentType.Current,
-                        CodesAggregationType.HARMSUBGROUPRMS, -1, AvgCalculationType.RMS);
+                        CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
                 result.Add(harmonicCurrent);
 
                 ctype = BinaryBasedBasicCodesType.I23;
                 harmonicCurrent =
                     new SingleHarmonicCode(
                         HARMONIC_SUBGROUPRMS_I23_CLASSA,
-                        CodesGroup.HARMONIC_SUBGROUPRMS, ctype,
-                        Att, CodesQuantityUnit.Ampere, CodesPhase.PhaseB2C, CodesComputationType.P30MS,
+                        CodesGroup.RMSHarmonicSubGroup, ctype,
+                        Att, CodesQuantityUnit.Ampere, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic,
                         CodesVoltageCurrentType.Current,
-                        CodesAggregationType.HARMSUBGROUPRMS, -1, AvgCalculationType.RMS);
+                        CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
                 result.Add(harmonicCurrent);
 
                 ctype = BinaryBasedBasicCodesType.I31;
                 harmonicCurrent =
                     new SingleHarmonicCode(
                         HARMONIC_SUBGROUPRMS_I31_CLASSA,
-                        CodesGroup.HARMONIC_SUBGROUPRMS, ctype,
-                        Att, CodesQuantityUnit.Ampere, CodesPhase.PhaseC2A, CodesComputationType.P30MS,
+                        CodesGroup.RMSHarmonicSubGroup, ctype,
+                        Att, CodesQuantityUnit.Ampere, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic,
                         CodesVoltageCurrentType.Current,
-                        CodesAggregationType.HARMSUBGROUPRMS, -1, AvgCalculationType.RMS);
+                        CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
                 result.Add(harmonicCurrent);
             }
             // A new set is created on each call, so a caller can change its copy without affecting

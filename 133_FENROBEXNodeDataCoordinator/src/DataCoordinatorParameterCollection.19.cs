@@ -26,32 +26,32 @@ namespace FENROBEX.Node.DataCoordinator
             // voltage/current kind. The aggregation is always Sec3, and the other arguments are
             // the same throughout. A new measured quantity needs all of these fields kept
             // consistent with each other.
-            BinaryBasedBasicCodesType TempType = BinaryBasedBasicCodesType.Voltage_Phase_L1;
+            BinaryBasedBasicCodesType TempType = BinaryBasedBasicCodesType.V1;
             // Voltage codes use the Volt unit with NominalVoltage. The current block below uses
             // Ampere with Current, and mixing these up would mislabel the values.
-            SingleHarmonicCode TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_V1_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Volt,
-                    CodesPhase.Phase_L1, CodesComputationType.None, CodesVoltageCurrentType.NominalVoltage, CodesAggregationType.Sec3, -1, AvgCalculationType.Cyc50Hz60Hz);
+            SingleHarmonicCode TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_V1_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Volt,
+                    CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
             HSet.Add(TempCode);
             #endregion
 
             #region [ Voltage phase L2 ]
-            TempType = BinaryBasedBasicCodesType.Voltage_Phase_L2;
-            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_V2_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Volt,
-                    CodesPhase.Phase_L2, CodesComputationType.None, CodesVoltageCurrentType.NominalVoltage, CodesAggregationType.Sec3, -1, AvgCalculationType.Cyc50Hz60Hz);
+            TempType = BinaryBasedBasicCodesType.V2;
+            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_V2_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Volt,
+                    CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
             HSet.Add(TempCode);
             #endregion
 
             #region [ Voltage phase L3 ]
-            TempType = BinaryBasedBasicCodesType.Voltage_Phase_L3;
-            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_V3_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Volt,
-                    CodesPhase.Phase_L3, CodesComputationType.None, CodesVoltageCurrentType.NominalVoltage, CodesAggregationType.Sec3, -1, AvgCalculationType.Cyc50Hz60Hz);
+            TempType = BinaryBasedBasicCodesType.V3;
+            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_V3_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Volt,
+                    CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
             HSet.Add(TempCode);
             #endregion
 
             #region [ Voltage neutral ]
-            TempType = BinaryBasedBasicCodesType.Voltage_Neutral;
-            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_VN_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Volt,
-                    CodesPhase.Neutral, CodesComputationType.None, CodesVoltageCurrentType.NominalVoltage, CodesAggregationType.Sec3, -1, AvgCalculationType.Cyc50Hz60Hz);
+            TempType = BinaryBasedBasicCodesType.VN;
+            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_VN_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Volt,
+                    CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
             HSet.Add(TempCode);
             #endregion
 
@@ -59,21 +59,21 @@ namespace FENROBEX.Node.DataCoordinator
             // Phase-to-phase voltages reuse the L12, L23 and L31 phase values that the current
             // difference codes also use. The phase alone therefore does not tell voltage and
             // current codes apart.
-            TempType = BinaryBasedBasicCodesType.Voltage_PhaseToPhase_L12;
-            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_V12_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Volt,
-                    CodesPhase.Phase_L12, CodesComputationType.None, CodesVoltageCurrentType.NominalVoltage, CodesAggregationType.Sec3, -1, AvgCalculationType.Cyc50Hz60Hz);
+            TempType = BinaryBasedBasicCodesType.V12;
+            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_V12_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Volt,
+                    CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
             HSet.Add(TempCode);
 
             #region [ Phase L23 ]
-            TempType = BinaryBasedBasicCodesType.Voltage_PhaseToPhase_L23;
-            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_V23_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Volt,
-                    CodesPhase.Phase_L23, CodesComputationType.None, CodesVoltageCurrentType.NominalVoltage, CodesAggregationType.Sec3, -1, AvgCalculationType.Cyc50Hz60Hz);
+            TempType = BinaryBasedBasicCodesType.V23;
+            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_V23_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Volt,
+                    CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
             HSet.Add(TempCode);
             #endregion
             #region [ Phase L31 ]
-            TempType = BinaryBasedBasicCodesType.Voltage_PhaseToPhase_L31;
-            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_V31_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Volt,
-                    CodesPhase.Phase_L31, CodesComputationType.None, CodesVoltageCurrentType.NominalVoltage, CodesAggregationType.Sec3, -1, AvgCalculationType.Cyc50Hz60Hz);
+            TempType = BinaryBasedBasicCodesType.V31;
+            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_V31_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Volt,
+                    CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
             HSet.Add(TempCode);
             #endregion
             #endregion
@@ -84,48 +84,48 @@ namespace FENROBEX.Node.DataCoordinator
             if (IsClassACurrentNeeded)
             {
                 #region [ Current phase L1 ]
-                TempType = BinaryBasedBasicCodesType.Current_Phase_L1;
-                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_I1_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Ampere,
-                        CodesPhase.Phase_L1, CodesComputationType.None, CodesVoltageCurrentType.Current, CodesAggregationType.Sec3, -1, AvgCalculationType.Cyc50Hz60Hz);
+                TempType = BinaryBasedBasicCodesType.I1;
+                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_I1_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Ampere,
+                        CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
                 HSet.Add(TempCode);
                 #endregion
                 #region [ Current phase L2 ]
-                TempType = BinaryBasedBasicCodesType.Current_Phase_L2;
-                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_I2_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Ampere,
-                        CodesPhase.Phase_L2, CodesComputationType.None, CodesVoltageCurrentType.Current, CodesAggregationType.Sec3, -1, AvgCalculationType.Cyc50Hz60Hz);
+                TempType = BinaryBasedBasicCodesType.I2;
+                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_I2_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Ampere,
+                        CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
                 HSet.Add(TempCode);
                 #endregion
                 #region [ Current phase L3 ]
-                TempType = BinaryBasedBasicCodesType.Current_Phase_L3;
-                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_I3_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Ampere,
-                        CodesPhase.Phase_L3, CodesComputationType.None, CodesVoltageCurrentType.Current, CodesAggregationType.Sec3, -1, AvgCalculationType.Cyc50Hz60Hz);
+                TempType = BinaryBasedBasicCodesType.I3;
+                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_I3_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Ampere,
+                        CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
                 HSet.Add(TempCode);
                 #endregion
                 #region [ Current neutral ]
-                TempType = BinaryBasedBasicCodesType.Current_Neutral;
-                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_IN_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Ampere,
-                        CodesPhase.Neutral, CodesComputationType.None, CodesVoltageCurrentType.Current, CodesAggregationType.Sec3, -1, AvgCalculationType.Cyc50Hz60Hz);
+                TempType = BinaryBasedBasicCodesType.IN;
+                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_IN_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Ampere,
+                        CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
                 HSet.Add(TempCode);
                 #endregion
 
                 #region [ Current phase difference ]
                 // Current difference types are paired with the same two-phase CodesPhase values as
                 // the phase-to-phase voltages: L12, L23 and L31.
-                TempType = BinaryBasedBasicCodesType.Current_Phase_L12_Diffrence;
-                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_I12_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Ampere,
-                        CodesPhase.Phase_L12, CodesComputationType.None, CodesVoltageCurrentType.Current, CodesAggregationType.Sec3, -1, AvgCalculationType.Cyc50Hz60Hz);
+                TempType = BinaryBasedBasicCodesType.I12;
+                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_I12_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Ampere,
+                        CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
                 HSet.Add(TempCode);
 
                 #region [ Phase L23 ]
-                TempType = BinaryBasedBasicCodesType.Current_Phase_L23_Diffrence;
-                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_I23_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Ampere,
-                        CodesPhase.Phase_L23, CodesComputationType.None, CodesVoltageCurrentType.Current, CodesAggregationType.Sec3, -1, AvgCalculationType.Cyc50Hz60Hz);
+                TempType = BinaryBasedBasicCodesType.I23;
+                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_I23_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Ampere,
+                        CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
                 HSet.Add(TempCode);
                 #endregion
                 #region [ Phase L31 ]
-                TempType = BinaryBasedBasicCodesType.Current_Phase_L31_Diffrence;
-                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_I31_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Ampere,
-                        CodesPhase.Phase_L31, CodesComputationType.None, CodesVoltageCurrentType.Current, CodesAggregationType.Sec3, -1, AvgCalculationType.Cyc50Hz60Hz);
+                TempType = BinaryBasedBasicCodesType.I31;
+                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_3SECAGGREGATION_I31_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Ampere,
+                        CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
                 HSet.Add(TempCode);
                 #endregion
                 #endregion
@@ -156,57 +156,57 @@ namespace FENROBEX.Node.DataCoordinator
             // Each constructor call here must use Min10. Copying a line from the 3-second builder
             // without changing both the constant and the aggregation type would mix the two
             // windows.
-            BinaryBasedBasicCodesType TempType = BinaryBasedBasicCodesType.Voltage_Phase_L1;
-            SingleHarmonicCode TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_V1_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Volt,
-                    CodesPhase.Phase_L1, CodesComputationType.None, CodesVoltageCurrentType.NominalVoltage, CodesAggregationType.Min10, -1, AvgCalculationType.Cyc50Hz60Hz);
+            BinaryBasedBasicCodesType TempType = BinaryBasedBasicCodesType.V1;
+            SingleHarmonicCode TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_V1_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Volt,
+                    CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             HSet.Add(TempCode);
 
             #endregion
             #region [ Voltage phase L2 ]
 
-            TempType = BinaryBasedBasicCodesType.Voltage_Phase_L2;
-            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_V2_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Volt,
-                    CodesPhase.Phase_L2, CodesComputationType.None, CodesVoltageCurrentType.NominalVoltage, CodesAggregationType.Min10, -1, AvgCalculationType.Cyc50Hz60Hz);
+            TempType = BinaryBasedBasicCodesType.V2;
+            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_V2_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Volt,
+                    CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             HSet.Add(TempCode);
 
             #endregion
             #region [ Voltage phase L3 ]
 
-            TempType = BinaryBasedBasicCodesType.Voltage_Phase_L3;
-            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_V3_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Volt,
-                    CodesPhase.Phase_L3, CodesComputationType.None, CodesVoltageCurrentType.NominalVoltage, CodesAggregationType.Min10, -1, AvgCalculationType.Cyc50Hz60Hz);
+            TempType = BinaryBasedBasicCodesType.V3;
+            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_V3_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Volt,
+                    CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             HSet.Add(TempCode);
 
             #endregion
             #region [ Voltage neutral ]
 
-            TempType = BinaryBasedBasicCodesType.Voltage_Neutral;
-            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_VN_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Volt,
-                    CodesPhase.Neutral, CodesComputationType.None, CodesVoltageCurrentType.NominalVoltage, CodesAggregationType.Min10, -1, AvgCalculationType.Cyc50Hz60Hz);
+            TempType = BinaryBasedBasicCodesType.VN;
+            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_VN_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Volt,
+                    CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             HSet.Add(TempCode);
 
             #endregion
 
             #region [ Voltage phase to phase ]
 
-            TempType = BinaryBasedBasicCodesType.Voltage_PhaseToPhase_L12;
-            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_V12_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Volt,
-                    CodesPhase.Phase_L12, CodesComputationType.None, CodesVoltageCurrentType.NominalVoltage, CodesAggregationType.Min10, -1, AvgCalculationType.Cyc50Hz60Hz);
+            TempType = BinaryBasedBasicCodesType.V12;
+            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_V12_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Volt,
+                    CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             HSet.Add(TempCode);
 
             #region [ Phase L23 ]
 
-            TempType = BinaryBasedBasicCodesType.Voltage_PhaseToPhase_L23;
-            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_V23_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Volt,
-                    CodesPhase.Phase_L23, CodesComputationType.None, CodesVoltageCurrentType.NominalVoltage, CodesAggregationType.Min10, -1, AvgCalculationType.Cyc50Hz60Hz);
+            TempType = BinaryBasedBasicCodesType.V23;
+            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_V23_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Volt,
+                    CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             HSet.Add(TempCode);
 
             #endregion
             #region [ Phase L31 ]
 
-            TempType = BinaryBasedBasicCodesType.Voltage_PhaseToPhase_L31;
-            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_V31_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Volt,
-                    CodesPhase.Phase_L31, CodesComputationType.None, CodesVoltageCurrentType.NominalVoltage, CodesAggregationType.Min10, -1, AvgCalculationType.Cyc50Hz60Hz);
+            TempType = BinaryBasedBasicCodesType.V31;
+            TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_V31_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Volt,
+                    CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             HSet.Add(TempCode);
 
             #endregion
@@ -220,33 +220,33 @@ namespace FENROBEX.Node.DataCoordinator
             {
                 #region [ Current phase L1 ]
 
-                TempType = BinaryBasedBasicCodesType.Current_Phase_L1;
-                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_I1_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Ampere,
-                        CodesPhase.Phase_L1, CodesComputationType.None, CodesVoltageCurrentType.Current, CodesAggregationType.Min10, -1, AvgCalculationType.Cyc50Hz60Hz);
+                TempType = BinaryBasedBasicCodesType.I1;
+                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_I1_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Ampere,
+                        CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 HSet.Add(TempCode);
 
                 #endregion
                 #region [ Current phase L2 ]
 
-                TempType = BinaryBasedBasicCodesType.Current_Phase_L2;
-                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_I2_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Ampere,
-                        CodesPhase.Phase_L2, CodesComputationType.None, CodesVoltageCurrentType.Current, CodesAggregationType.Min10, -1, AvgCalculationType.Cyc50Hz60Hz);
+                TempType = BinaryBasedBasicCodesType.I2;
+                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_I2_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Ampere,
+                        CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 HSet.Add(TempCode);
 
                 #endregion
                 #region [ Current phase L3 ]
 
-                TempType = BinaryBasedBasicCodesType.Current_Phase_L3;
-                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_I3_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Ampere,
-                        CodesPhase.Phase_L3, CodesComputationType.None, CodesVoltageCurrentType.Current, CodesAggregationType.Min10, -1, AvgCalculationType.Cyc50Hz60Hz);
+                TempType = BinaryBasedBasicCodesType.I3;
+                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_I3_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Ampere,
+                        CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 HSet.Add(TempCode);
 
                 #endregion
                 #region [ Current neutral ]
 
-                TempType = BinaryBasedBasicCodesType.Current_Neutral;
-                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_IN_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Ampere,
-                        CodesPhase.Neutral, CodesComputationType.None, CodesVoltageCurrentType.Current, CodesAggregationType.Min10, -1, AvgCalculationType.Cyc50Hz60Hz);
+                TempType = BinaryBasedBasicCodesType.IN;
+                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_IN_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Ampere,
+                        CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 HSet.Add(TempCode);
 
                 #endregion
@@ -255,24 +255,24 @@ namespace FENROBEX.Node.DataCoordinator
 
                 // The difference currents use the two-phase CodesPhase values, the same pairing as
                 // in the 3-second builder.
-                TempType = BinaryBasedBasicCodesType.Current_Phase_L12_Diffrence;
-                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_I12_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Ampere,
-                        CodesPhase.Phase_L12, CodesComputationType.None, CodesVoltageCurrentType.Current, CodesAggregationType.Min10, -1, AvgCalculationType.Cyc50Hz60Hz);
+                TempType = BinaryBasedBasicCodesType.I12;
+                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_I12_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Ampere,
+                        CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 HSet.Add(TempCode);
 
                 #region [ Phase L23 ]
 
-                TempType = BinaryBasedBasicCodesType.Current_Phase_L23_Diffrence;
-                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_I23_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Ampere,
-                        CodesPhase.Phase_L23, CodesComputationType.None, CodesVoltageCurrentType.Current, CodesAggregationType.Min10, -1, AvgCalculationType.Cyc50Hz60Hz);
+                TempType = BinaryBasedBasicCodesType.I23;
+                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_I23_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Ampere,
+                        CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 HSet.Add(TempCode);
 
                 #endregion
                 #region [ Phase L31 ]
 
-                TempType = BinaryBasedBasicCodesType.Current_Phase_L31_Diffrence;
-                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_I31_CLASSA, CodesGroup.Harmonic, TempType, Att, CodesQuantityUnit.Ampere,
-                        CodesPhase.Phase_L31, CodesComputationType.None, CodesVoltageCurrentType.Current, CodesAggregationType.Min10, -1, AvgCalculationType.Cyc50Hz60Hz);
+                TempType = BinaryBasedBasicCodesType.I31;
+                TempCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMS_10MINAGGREGATION_I31_CLASSA, CodesGroup.RMSHarmonicSubGroup, TempType, Att, CodesQuantityUnit.Ampere,
+                        CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 HSet.Add(TempCode);
 
                 #endregion

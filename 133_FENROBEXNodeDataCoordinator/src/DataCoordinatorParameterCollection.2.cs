@@ -23,11 +23,11 @@ namespace FENROBEX.Node.DataCoordinator
 
             // Code1or2or3 is expanded into Code1, Code2 and Code3, and their RMS codes are merged.
             // Any other attribute, including a single code, is passed through unchanged.
-            if (Att == CodesAttribute.Code1or2or3)
+            if (Att == CodesAttribute.MinMaxAvg)
             {
-                _res.UnionWith(GetRMSCodesCycleBase(CodesAttribute.Code1));
-                _res.UnionWith(GetRMSCodesCycleBase(CodesAttribute.Code2));
-                _res.UnionWith(GetRMSCodesCycleBase(CodesAttribute.Code3));
+                _res.UnionWith(GetRMSCodesCycleBase(CodesAttribute.Min));
+                _res.UnionWith(GetRMSCodesCycleBase(CodesAttribute.Max));
+                _res.UnionWith(GetRMSCodesCycleBase(CodesAttribute.Avg));
             }
             else
             {
@@ -148,8 +148,8 @@ namespace FENROBEX.Node.DataCoordinator
         private static HashSet<ParameterCode> GetFrequencyCodesCycleBase(CodesAttribute Att)
         {
             var _res = new HashSet<ParameterCode>();
-            var binarybasedbasiccodestype = BinaryBasedBasicCodesType.BASECODE_FREQUENCY_V1;
-            var c1 = new VoltageCurrentCode("FREQUENCY", CodesGroup.Basic, binarybasedbasiccodestype, Att, CodesQuantityUnit.f, CodesPhase.UNdef, CodesComputationType.Undefined, CodesVoltageCurrentType.Undefined, CodeHarmonicsInCalculation.None, CodesAggregationType.Normal, AvgCalculationType.WithOutArgAvg);
+            var binarybasedbasiccodestype = BinaryBasedBasicCodesType.Frequency;
+            var c1 = new VoltageCurrentCode("FREQUENCY", CodesGroup.Frequency, binarybasedbasiccodestype, Att, CodesQuantityUnit.Hertz, CodesPhase.None, CodesComputationType.Frequency, CodesVoltageCurrentType.None, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
             _res.Add(c1);
             return _res;
         }
@@ -161,18 +161,18 @@ namespace FENROBEX.Node.DataCoordinator
         {
             var _res = new HashSet<ParameterCode>();
             {
-                var binarybasedbasiccodestype = BinaryBasedBasicCodesType.BASECODE_True_Frequency_V1;
-                var c1 = new FrequencyCode("FREQUENCYWITHFFTFILTER_V1", CodesGroup.Frequency, binarybasedbasiccodestype, Att, CodesQuantityUnit.f, CodesPhase.V1, CodesComputationType.Undefined, CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.None, CodesAggregationType.Normal, AvgCalculationType.WithOutArgAvg);
+                var binarybasedbasiccodestype = BinaryBasedBasicCodesType.V1;
+                var c1 = new FrequencyCode("FREQUENCYWITHFFTFILTER_V1", CodesGroup.FrequencyWithFFTFilter, binarybasedbasiccodestype, Att, CodesQuantityUnit.Hertz, CodesPhase.L1, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
                 _res.Add(c1);
             }
             {
-                var binarybasedbasiccodestype = BinaryBasedBasicCodesType.BASECODE_True_Frequency_V2;
-                var c1 = new FrequencyCode("FREQUENCYWITHFFTFILTER_V2", CodesGroup.Frequency, binarybasedbasiccodestype, Att, CodesQuantityUnit.f, CodesPhase.V2, CodesComputationType.Undefined, CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.None, CodesAggregationType.Normal, AvgCalculationType.WithOutArgAvg);
+                var binarybasedbasiccodestype = BinaryBasedBasicCodesType.V2;
+                var c1 = new FrequencyCode("FREQUENCYWITHFFTFILTER_V2", CodesGroup.FrequencyWithFFTFilter, binarybasedbasiccodestype, Att, CodesQuantityUnit.Hertz, CodesPhase.L2, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
                 _res.Add(c1);
             }
             {
-                var binarybasedbasiccodestype = BinaryBasedBasicCodesType.BASECODE_True_Frequency_V3;
-                var c1 = new FrequencyCode("FREQUENCYWITHFFTFILTER_V3", CodesGroup.Frequency, binarybasedbasiccodestype, Att, CodesQuantityUnit.f, CodesPhase.V3, CodesComputationType.Undefined, CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.None, CodesAggregationType.Normal, AvgCalculationType.WithOutArgAvg);
+                var binarybasedbasiccodestype = BinaryBasedBasicCodesType.V3;
+                var c1 = new FrequencyCode("FREQUENCYWITHFFTFILTER_V3", CodesGroup.FrequencyWithFFTFilter, binarybasedbasiccodestype, Att, CodesQuantityUnit.Hertz, CodesPhase.L3, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
                 _res.Add(c1);
             }
             return _res;
@@ -188,8 +188,8 @@ namespace FENROBEX.Node.DataCoordinator
         private static HashSet<ParameterCode> GetFrequencyCodes10SecAvg(CodesAttribute Att)
         {
             var _res = new HashSet<ParameterCode>();
-            var binarybasedbasiccodestype = BinaryBasedBasicCodesType.BASECODE_FREQUENCY_10SEC_CLASSA;
-            var c1 = new FrequencyCode("FREQUENCY_V1_10SECAGGREGATION_CLASSA", CodesGroup.Basic, binarybasedbasiccodestype, Att, CodesQuantityUnit.f, CodesPhase.V1, CodesComputationType.Class_A, CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.None, CodesAggregationType.Aggregation_10_sec, AvgCalculationType.WithOutArgAvg);
+            var binarybasedbasiccodestype = BinaryBasedBasicCodesType.V1;
+            var c1 = new FrequencyCode("FREQUENCY_V1_10SECAGGREGATION_CLASSA", CodesGroup.Frequency, binarybasedbasiccodestype, Att, CodesQuantityUnit.Hertz, CodesPhase.L1, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.All, CodesAggregationType.TenSeconds, AvgCalculationType.Arithmetic);
             _res.Add(c1);
             return _res;
         }

@@ -16,109 +16,109 @@ namespace FENROBEX.Node.DataCoordinator
             HashSet<ParameterCode> p = new HashSet<ParameterCode>();
             // cd is reassigned before each code is built. Each code is given the binary type for
             // its own phase, so keep each assignment next to the constructor that reads it.
-            BinaryBasedBasicCodesType cd = BinaryBasedBasicCodesType.ELECTRIC_VRMSPERCENTAGE1_NULL;
+            BinaryBasedBasicCodesType cd = BinaryBasedBasicCodesType.V1;
 
 
             // Att is passed unchanged to every code in the set, so all codes share the same
             // attribute instance or the same null.
-            SingleHarmonicCode c1 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_V1, CodesGroup.HARMONIC_RMSPERCENT,
-                 cd, Att, CodesQuantityUnit.HARMONICPERCENT, CodesPhase.PHASEA, CodesComputationType.RMSPERCENT,
-                 CodesVoltageCurrentType.Voltage, CodesAggregationType.ThreeSecondAggregated);
+            SingleHarmonicCode c1 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_V1, CodesGroup.RMSHarmonicPercent,
+                 cd, Att, CodesQuantityUnit.Percent, CodesPhase.L1, CodesComputationType.BinaryCycleBasedHarmonic,
+                 CodesVoltageCurrentType.Voltage, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             // HashSet.Add returns false and drops an element the set already holds by its
             // equality. The return value is not checked, so the final count depends on
             // ParameterCode equality keeping these codes distinct.
             p.Add(c1);
 
-            cd = BinaryBasedBasicCodesType.ELECTRIC_VRMSPERCENTAGE2_NULL;
-            SingleHarmonicCode c2 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_V2, CodesGroup.HARMONIC_RMSPERCENT,
-                 cd, Att, CodesQuantityUnit.HARMONICPERCENT, CodesPhase.PHASEB, CodesComputationType.RMSPERCENT,
-                 CodesVoltageCurrentType.Voltage, CodesAggregationType.ThreeSecondAggregated);
+            cd = BinaryBasedBasicCodesType.V2;
+            SingleHarmonicCode c2 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_V2, CodesGroup.RMSHarmonicPercent,
+                 cd, Att, CodesQuantityUnit.Percent, CodesPhase.L2, CodesComputationType.BinaryCycleBasedHarmonic,
+                 CodesVoltageCurrentType.Voltage, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             p.Add(c2);
 
-            cd = BinaryBasedBasicCodesType.ELECTRIC_VRMSPERCENTAGE3_NULL;
-            SingleHarmonicCode c3 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_V3, CodesGroup.HARMONIC_RMSPERCENT,
-                 cd, Att, CodesQuantityUnit.HARMONICPERCENT, CodesPhase.PHASEC, CodesComputationType.RMSPERCENT,
-                 CodesVoltageCurrentType.Voltage, CodesAggregationType.ThreeSecondAggregated);
+            cd = BinaryBasedBasicCodesType.V3;
+            SingleHarmonicCode c3 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_V3, CodesGroup.RMSHarmonicPercent,
+                 cd, Att, CodesQuantityUnit.Percent, CodesPhase.L3, CodesComputationType.BinaryCycleBasedHarmonic,
+                 CodesVoltageCurrentType.Voltage, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             p.Add(c3);
 
             // The neutral voltage code maps to PHASEN and uses the N suffix in both its name and
             // its binary type.
-            cd = BinaryBasedBasicCodesType.ELECTRIC_VRMSPERCENTAGEN_NULL;
-            SingleHarmonicCode c4 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_VN, CodesGroup.HARMONIC_RMSPERCENT,
-                 cd, Att, CodesQuantityUnit.HARMONICPERCENT, CodesPhase.PHASEN, CodesComputationType.RMSPERCENT,
-                 CodesVoltageCurrentType.Voltage, CodesAggregationType.ThreeSecondAggregated);
+            cd = BinaryBasedBasicCodesType.VN;
+            SingleHarmonicCode c4 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_VN, CodesGroup.RMSHarmonicPercent,
+                 cd, Att, CodesQuantityUnit.Percent, CodesPhase.LN, CodesComputationType.BinaryCycleBasedHarmonic,
+                 CodesVoltageCurrentType.Voltage, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             p.Add(c4);
 
             // Line-pair codes follow the 12, 23, 31 order, mapped to PHASEAB, PHASEBC and PHASECA,
             // so the 31 pair maps to PHASECA.
-            cd = BinaryBasedBasicCodesType.ELECTRIC_VRMSPERCENTAGE12_NULL;
-            SingleHarmonicCode c5 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_V12, CodesGroup.HARMONIC_RMSPERCENT,
-                 cd, Att, CodesQuantityUnit.HARMONICPERCENT, CodesPhase.PHASEAB, CodesComputationType.RMSPERCENT,
-                 CodesVoltageCurrentType.Voltage, CodesAggregationType.ThreeSecondAggregated);
+            cd = BinaryBasedBasicCodesType.V12;
+            SingleHarmonicCode c5 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_V12, CodesGroup.RMSHarmonicPercent,
+                 cd, Att, CodesQuantityUnit.Percent, CodesPhase.L12, CodesComputationType.BinaryCycleBasedHarmonic,
+                 CodesVoltageCurrentType.Voltage, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             p.Add(c5);
 
-            cd = BinaryBasedBasicCodesType.ELECTRIC_VRMSPERCENTAGE23_NULL;
-            SingleHarmonicCode c6 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_V23, CodesGroup.HARMONIC_RMSPERCENT,
-                 cd, Att, CodesQuantityUnit.HARMONICPERCENT, CodesPhase.PHASEBC, CodesComputationType.RMSPERCENT,
-                 CodesVoltageCurrentType.Voltage, CodesAggregationType.ThreeSecondAggregated);
+            cd = BinaryBasedBasicCodesType.V23;
+            SingleHarmonicCode c6 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_V23, CodesGroup.RMSHarmonicPercent,
+                 cd, Att, CodesQuantityUnit.Percent, CodesPhase.L23, CodesComputationType.BinaryCycleBasedHarmonic,
+                 CodesVoltageCurrentType.Voltage, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             p.Add(c6);
 
-            cd = BinaryBasedBasicCodesType.ELECTRIC_VRMSPERCENTAGE31_NULL;
-            SingleHarmonicCode c7 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_V31, CodesGroup.HARMONIC_RMSPERCENT,
-                 cd, Att, CodesQuantityUnit.HARMONICPERCENT, CodesPhase.PHASECA, CodesComputationType.RMSPERCENT,
-                 CodesVoltageCurrentType.Voltage, CodesAggregationType.ThreeSecondAggregated);
+            cd = BinaryBasedBasicCodesType.V31;
+            SingleHarmonicCode c7 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_V31, CodesGroup.RMSHarmonicPercent,
+                 cd, Att, CodesQuantityUnit.Percent, CodesPhase.L31, CodesComputationType.BinaryCycleBasedHarmonic,
+                 CodesVoltageCurrentType.Voltage, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             p.Add(c7);
 
             //Current
-            cd = BinaryBasedBasicCodesType.ELECTRIC_IRMSPERCENTAGE1_NULL;
-            SingleHarmonicCode c8 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_I1, CodesGroup.HARMONIC_RMSPERCENT,
-                 cd, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASEA, CodesComputationType.RMSPERCENT,
-                 CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSecondAggregated);
+            cd = BinaryBasedBasicCodesType.I1;
+            SingleHarmonicCode c8 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_I1, CodesGroup.RMSHarmonicPercent,
+                 cd, Att, CodesQuantityUnit.Percent, CodesPhase.L1, CodesComputationType.BinaryCycleBasedHarmonic,
+                 CodesVoltageCurrentType.Current, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             p.Add(c8);
 
-            cd = BinaryBasedBasicCodesType.ELECTRIC_IRMSPERCENTAGE2_NULL;
-            SingleHarmonicCode c9 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_I2, CodesGroup.HARMONIC_RMSPERCENT,
-                 cd, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASEB, CodesComputationType.RMSPERCENT,
-                 CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSecondAggregated);
+            cd = BinaryBasedBasicCodesType.I3;
+            SingleHarmonicCode c9 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_I2, CodesGroup.RMSHarmonicPercent,
+                 cd, Att, CodesQuantityUnit.Percent, CodesPhase.L3, CodesComputationType.BinaryCycleBasedHarmonic,
+                 CodesVoltageCurrentType.Current, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             p.Add(c9);
 
-            cd = BinaryBasedBasicCodesType.ELECTRIC_IRMSPERCENTAGE3_NULL;
-            SingleHarmonicCode c10 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_I3, CodesGroup.HARMONIC_RMSPERCENT,
-                 cd, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASEC, CodesComputationType.RMSPERCENT,
-                 CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSecondAggregated);
+            cd = BinaryBasedBasicCodesType.I2;
+            SingleHarmonicCode c10 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_I3, CodesGroup.RMSHarmonicPercent,
+                 cd, Att, CodesQuantityUnit.Percent, CodesPhase.L2, CodesComputationType.BinaryCycleBasedHarmonic,
+                 CodesVoltageCurrentType.Current, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             p.Add(c10);
 
-            cd = BinaryBasedBasicCodesType.ELECTRIC_IRMSPERCENTAGEN_NULL;
-            SingleHarmonicCode c11 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_IN, CodesGroup.HARMONIC_RMSPERCENT,
-                 cd, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASEN, CodesComputationType.RMSPERCENT,
-                 CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSecondAggregated);
+            cd = BinaryBasedBasicCodesType.IN;
+            SingleHarmonicCode c11 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_IN, CodesGroup.RMSHarmonicPercent,
+                 cd, Att, CodesQuantityUnit.Percent, CodesPhase.LN, CodesComputationType.BinaryCycleBasedHarmonic,
+                 CodesVoltageCurrentType.Current, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             p.Add(c11);
 
-            cd = BinaryBasedBasicCodesType.ELECTRIC_IRMSPERCENTAGE5_NULL;
+            cd = BinaryBasedBasicCodesType.I5;
             // This is the only code here with the PHASEABC phase and the only current code with no
             // matching voltage code. It is also the only one with no Class A counterpart. Adding
             // it after IN changes no ordering, because a HashSet keeps no insertion order.
-            SingleHarmonicCode c15 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_I5, CodesGroup.HARMONIC_RMSPERCENT,
-                 cd, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASEABC, CodesComputationType.RMSPERCENT,
-                 CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSecondAggregated);
+            SingleHarmonicCode c15 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_I5, CodesGroup.RMSHarmonicPercent,
+                 cd, Att, CodesQuantityUnit.Percent, CodesPhase.L5, CodesComputationType.BinaryCycleBasedHarmonic,
+                 CodesVoltageCurrentType.Current, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             p.Add(c15);
 
-            cd = BinaryBasedBasicCodesType.ELECTRIC_IRMSPERCENTAGE12_NULL;
-            SingleHarmonicCode c12 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_I12, CodesGroup.HARMONIC_RMSPERCENT,
-                 cd, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASEAB, CodesComputationType.RMSPERCENT,
-                 CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSecondAggregated);
+            cd = BinaryBasedBasicCodesType.I12;
+            SingleHarmonicCode c12 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_I12, CodesGroup.RMSHarmonicPercent,
+                 cd, Att, CodesQuantityUnit.Percent, CodesPhase.L12, CodesComputationType.BinaryCycleBasedHarmonic,
+                 CodesVoltageCurrentType.Current, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             p.Add(c12);
 
-            cd = BinaryBasedBasicCodesType.ELECTRIC_IRMSPERCENTAGE23_NULL;
-            SingleHarmonicCode c13 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_I23, CodesGroup.HARMONIC_RMSPERCENT,
-                 cd, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASEBC, CodesComputationType.RMSPERCENT,
-                 CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSecondAggregated);
+            cd = BinaryBasedBasicCodesType.I23;
+            SingleHarmonicCode c13 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_I23, CodesGroup.RMSHarmonicPercent,
+                 cd, Att, CodesQuantityUnit.Percent, CodesPhase.L23, CodesComputationType.BinaryCycleBasedHarmonic,
+                 CodesVoltageCurrentType.Current, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             p.Add(c13);
 
-            cd = BinaryBasedBasicCodesType.ELECTRIC_IRMSPERCENTAGE31_NULL;
-            SingleHarmonicCode c14 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_I31, CodesGroup.HARMONIC_RMSPERCENT,
-                 cd, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASECA, CodesComputationType.RMSPERCENT,
-                 CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSecondAggregated);
+            cd = BinaryBasedBasicCodesType.I31;
+            SingleHarmonicCode c14 = new SingleHarmonicCode(HARMONIC_RMSPERCENT_I31, CodesGroup.RMSHarmonicPercent,
+                 cd, Att, CodesQuantityUnit.Percent, CodesPhase.L31, CodesComputationType.BinaryCycleBasedHarmonic,
+                 CodesVoltageCurrentType.Current, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             p.Add(c14);
             // The set returned has all 15 codes unless equality merged some of them.
             return p;
@@ -136,101 +136,101 @@ namespace FENROBEX.Node.DataCoordinator
             // These reuse the same BinaryBasedBasicCodesType values as the cycle-based set. A
             // Class A code and a cycle code differ only in name, group, computation type and
             // aggregation type, so those fields must stay distinct.
-            BinaryBasedBasicCodesType cd = BinaryBasedBasicCodesType.ELECTRIC_VRMSPERCENTAGE1_NULL;
+            BinaryBasedBasicCodesType cd = BinaryBasedBasicCodesType.V1;
 
             // Names here are string literals, while the cycle-based set uses named constants.
             // Renaming the constants in one place will not touch these names.
             SingleHarmonicCode c1 = new SingleHarmonicCode("HARMONIC_GROUPRMSPERCENT_V1_CLASSA",
-                CodesGroup.HARMONIC_GROUPRMSPERCENT, cd, Att, CodesQuantityUnit.HARMONICPERCENT, CodesPhase.PHASEA,
-                CodesComputationType.GROUPRMSPERCENT, CodesVoltageCurrentType.Voltage, CodesAggregationType.ClassAThreeSecondAggregated);
+                CodesGroup.RMSHarmonicPercentGroup, cd, Att, CodesQuantityUnit.Percent, CodesPhase.L1,
+                CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             p.Add(c1);
 
-            cd = BinaryBasedBasicCodesType.ELECTRIC_VRMSPERCENTAGE2_NULL;
+            cd = BinaryBasedBasicCodesType.V2;
             SingleHarmonicCode c2 = new SingleHarmonicCode("HARMONIC_GROUPRMSPERCENT_V2_CLASSA",
-                CodesGroup.HARMONIC_GROUPRMSPERCENT, cd, Att, CodesQuantityUnit.HARMONICPERCENT, CodesPhase.PHASEB,
-                CodesComputationType.GROUPRMSPERCENT, CodesVoltageCurrentType.Voltage, CodesAggregationType.ClassAThreeSecondAggregated);
+                CodesGroup.RMSHarmonicPercentGroup, cd, Att, CodesQuantityUnit.Percent, CodesPhase.L2,
+                CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             p.Add(c2);
 
-            cd = BinaryBasedBasicCodesType.ELECTRIC_VRMSPERCENTAGE3_NULL;
+            cd = BinaryBasedBasicCodesType.V3;
             SingleHarmonicCode c3 = new SingleHarmonicCode("HARMONIC_GROUPRMSPERCENT_V3_CLASSA",
-                CodesGroup.HARMONIC_GROUPRMSPERCENT, cd, Att, CodesQuantityUnit.HARMONICPERCENT, CodesPhase.PHASEC,
-                CodesComputationType.GROUPRMSPERCENT, CodesVoltageCurrentType.Voltage, CodesAggregationType.ClassAThreeSecondAggregated);
+                CodesGroup.RMSHarmonicPercentGroup, cd, Att, CodesQuantityUnit.Percent, CodesPhase.L3,
+                CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             p.Add(c3);
 
-            cd = BinaryBasedBasicCodesType.ELECTRIC_VRMSPERCENTAGEN_NULL;
+            cd = BinaryBasedBasicCodesType.VN;
             SingleHarmonicCode c4 = new SingleHarmonicCode("HARMONIC_GROUPRMSPERCENT_VN_CLASSA",
-                CodesGroup.HARMONIC_GROUPRMSPERCENT, cd, Att, CodesQuantityUnit.HARMONICPERCENT, CodesPhase.PHASEN,
-                CodesComputationType.GROUPRMSPERCENT, CodesVoltageCurrentType.Voltage, CodesAggregationType.ClassAThreeSecondAggregated);
+                CodesGroup.RMSHarmonicPercentGroup, cd, Att, CodesQuantityUnit.Percent, CodesPhase.LN,
+                CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             p.Add(c4);
 
-            cd = BinaryBasedBasicCodesType.ELECTRIC_VRMSPERCENTAGE12_NULL;
+            cd = BinaryBasedBasicCodesType.V12;
             SingleHarmonicCode c5 = new SingleHarmonicCode("HARMONIC_GROUPRMSPERCENT_V12_CLASSA",
-                CodesGroup.HARMONIC_GROUPRMSPERCENT, cd, Att, CodesQuantityUnit.HARMONICPERCENT, CodesPhase.PHASEAB,
-                CodesComputationType.GROUPRMSPERCENT, CodesVoltageCurrentType.Voltage, CodesAggregationType.ClassAThreeSecondAggregated);
+                CodesGroup.RMSHarmonicPercentGroup, cd, Att, CodesQuantityUnit.Percent, CodesPhase.L12,
+                CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             p.Add(c5);
 
-            cd = BinaryBasedBasicCodesType.ELECTRIC_VRMSPERCENTAGE23_NULL;
+            cd = BinaryBasedBasicCodesType.V23;
             SingleHarmonicCode c6 = new SingleHarmonicCode("HARMONIC_GROUPRMSPERCENT_V23_CLASSA",
-                CodesGroup.HARMONIC_GROUPRMSPERCENT, cd, Att, CodesQuantityUnit.HARMONICPERCENT, CodesPhase.PHASEBC,
-                CodesComputationType.GROUPRMSPERCENT, CodesVoltageCurrentType.Voltage, CodesAggregationType.ClassAThreeSecondAggregated);
+                CodesGroup.RMSHarmonicPercentGroup, cd, Att, CodesQuantityUnit.Percent, CodesPhase.L23,
+                CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             p.Add(c6);
 
-            cd = BinaryBasedBasicCodesType.ELECTRIC_VRMSPERCENTAGE31_NULL;
+            cd = BinaryBasedBasicCodesType.V31;
             SingleHarmonicCode c7 = new SingleHarmonicCode("HARMONIC_GROUPRMSPERCENT_V31_CLASSA",
-                CodesGroup.HARMONIC_GROUPRMSPERCENT, cd, Att, CodesQuantityUnit.HARMONICPERCENT, CodesPhase.PHASECA,
-                CodesComputationType.GROUPRMSPERCENT, CodesVoltageCurrentType.Voltage, CodesAggregationType.ClassAThreeSecondAggregated);
+                CodesGroup.RMSHarmonicPercentGroup, cd, Att, CodesQuantityUnit.Percent, CodesPhase.L31,
+                CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             p.Add(c7);
 
             //Current
             if (IsClassACurrentNeeded)
             {
-                cd = BinaryBasedBasicCodesType.ELECTRIC_IRMSPERCENTAGE1_NULL;
+                cd = BinaryBasedBasicCodesType.I1;
                 SingleHarmonicCode c8 = new SingleHarmonicCode("HARMONIC_GROUPRMSPERCENT_I1_CLASSA",
-                    CodesGroup.HARMONIC_GROUPRMSPERCENT, cd, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASEA,
-                    CodesComputationType.GROUPRMSPERCENT, CodesVoltageCurrentType.Current,
-                    CodesAggregationType.ClassAThreeSecondAggregated);
+                    CodesGroup.RMSHarmonicPercentGroup, cd, Att, CodesQuantityUnit.Percent, CodesPhase.L1,
+                    CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                    CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 p.Add(c8);
 
-                cd = BinaryBasedBasicCodesType.ELECTRIC_IRMSPERCENTAGE2_NULL;
+                cd = BinaryBasedBasicCodesType.I2;
                 SingleHarmonicCode c9 = new SingleHarmonicCode("HARMONIC_GROUPRMSPERCENT_I2_CLASSA",
-                    CodesGroup.HARMONIC_GROUPRMSPERCENT, cd, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASEB,
-                    CodesComputationType.GROUPRMSPERCENT, CodesVoltageCurrentType.Current,
-                    CodesAggregationType.ClassAThreeSecondAggregated);
+                    CodesGroup.RMSHarmonicPercentGroup, cd, Att, CodesQuantityUnit.Percent, CodesPhase.L2,
+                    CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                    CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 p.Add(c9);
 
-                cd = BinaryBasedBasicCodesType.ELECTRIC_IRMSPERCENTAGE3_NULL;
+                cd = BinaryBasedBasicCodesType.I3;
                 SingleHarmonicCode c10 = new SingleHarmonicCode("HARMONIC_GROUPRMSPERCENT_I3_CLASSA",
-                    CodesGroup.HARMONIC_GROUPRMSPERCENT, cd, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASEC,
-                    CodesComputationType.GROUPRMSPERCENT, CodesVoltageCurrentType.Current,
-                    CodesAggregationType.ClassAThreeSecondAggregated);
+                    CodesGroup.RMSHarmonicPercentGroup, cd, Att, CodesQuantityUnit.Percent, CodesPhase.L3,
+                    CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                    CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 p.Add(c10);
 
-                cd = BinaryBasedBasicCodesType.ELECTRIC_IRMSPERCENTAGEN_NULL;
+                cd = BinaryBasedBasicCodesType.IN;
                 SingleHarmonicCode c11 = new SingleHarmonicCode("HARMONIC_GROUPRMSPERCENT_IN_CLASSA",
-                    CodesGroup.HARMONIC_GROUPRMSPERCENT, cd, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASEN,
-                    CodesComputationType.GROUPRMSPERCENT, CodesVoltageCurrentType.Current,
-                    CodesAggregationType.ClassAThreeSecondAggregated);
+                    CodesGroup.RMSHarmonicPercentGroup, cd, Att, CodesQuantityUnit.Percent, CodesPhase.LN,
+                    CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                    CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 p.Add(c11);
 
-                cd = BinaryBasedBasicCodesType.ELECTRIC_IRMSPERCENTAGE12_NULL;
+                cd = BinaryBasedBasicCodesType.I12;
                 SingleHarmonicCode c12 = new SingleHarmonicCode("HARMONIC_GROUPRMSPERCENT_I12_CLASSA",
-                    CodesGroup.HARMONIC_GROUPRMSPERCENT, cd, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASEAB,
-                    CodesComputationType.GROUPRMSPERCENT, CodesVoltageCurrentType.Current,
-                    CodesAggregationType.ClassAThreeSecondAggregated);
+                    CodesGroup.RMSHarmonicPercentGroup, cd, Att, CodesQuantityUnit.Percent, CodesPhase.L12,
+                    CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                    CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 p.Add(c12);
 
-                cd = BinaryBasedBasicCodesType.ELECTRIC_IRMSPERCENTAGE23_NULL;
+                cd = BinaryBasedBasicCodesType.I23;
                 SingleHarmonicCode c13 = new SingleHarmonicCode("HARMONIC_GROUPRMSPERCENT_I23_CLASSA",
-                    CodesGroup.HARMONIC_GROUPRMSPERCENT, cd, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASEBC,
-                    CodesComputationType.GROUPRMSPERCENT, CodesVoltageCurrentType.Current,
-                    CodesAggregationType.ClassAThreeSecondAggregated);
+                    CodesGroup.RMSHarmonicPercentGroup, cd, Att, CodesQuantityUnit.Percent, CodesPhase.L23,
+                    CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                    CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 p.Add(c13);
 
-                cd = BinaryBasedBasicCodesType.ELECTRIC_IRMSPERCENTAGE31_NULL;
+                cd = BinaryBasedBasicCodesType.I31;
                 SingleHarmonicCode c14 = new SingleHarmonicCode("HARMONIC_GROUPRMSPERCENT_I31_CLASSA",
-                    CodesGroup.HARMONIC_GROUPRMSPERCENT, cd, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASECA,
-                    CodesComputationType.GROUPRMSPERCENT, CodesVoltageCurrentType.Current,
-                    CodesAggregationType.ClassAThreeSecondAggregated);
+                    CodesGroup.RMSHarmonicPercentGroup, cd, Att, CodesQuantityUnit.Percent, CodesPhase.L31,
+                    CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                    CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 p.Add(c14);
             }
             // The set returned holds 7 codes, or 14 when Class A current codes were requested.

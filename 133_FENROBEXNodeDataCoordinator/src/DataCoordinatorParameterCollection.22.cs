@@ -8,51 +8,6 @@ namespace FENROBEX.Node.DataCoordinator
 
         #region Subgroup RMS % Codes
 
-        /// <summary>
-        /// Per-minute Class A code names. Each string equals its constant's name, and each must
-        /// differ from its three-second counterpart so the two aggregation sets can be told apart
-        /// by name.
-        /// </summary>
-        private const string HARMONIC_SUBGROUPRMSPERCENT_V1_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_V1_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_V2_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_V2_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_V3_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_V3_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_VN_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_VN_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_V12_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_V12_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_V23_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_V23_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_V31_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_V31_CLASSA";
-
-        private const string HARMONIC_SUBGROUPRMSPERCENT_I1_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_I1_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_I2_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_I2_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_I3_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_I3_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_IN_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_IN_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_I12_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_I12_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_I23_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_I23_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_I31_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_I31_CLASSA";
-
-        // 3-seconds
-        private const string HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_V1_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_V1_CLASSA";
-        /// <summary>
-        /// Three-second names add 3SECAGGREGATION to the matching per-minute name. They are paired
-        /// position for position with the per-minute list above.
-        /// </summary>
-        private const string HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_V2_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_V2_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_V3_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_V3_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_VN_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_VN_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_V12_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_V12_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_V23_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_V23_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_V31_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_V31_CLASSA";
-
-        /// <summary>
-        /// Three-second current names, paired with the per-minute current names.
-        /// </summary>
-        private const string HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_I1_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_I1_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_I2_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_I2_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_I3_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_I3_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_IN_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_IN_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_I12_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_I12_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_I23_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_I23_CLASSA";
-        private const string HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_I31_CLASSA = "HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_I31_CLASSA";
-
         #endregion
 
         /// <summary>
@@ -76,63 +31,63 @@ namespace FENROBEX.Node.DataCoordinator
             // BinaryCode and tmpSingleHarmonicCode are reassigned for each position. Each block
             // must set both before its Add, or a code would carry the previous position's binary
             // value.
-            var BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_V1;
+            var BinaryCode = BinaryBasedBasicCodesType.V1;
             // Each code's name string, binary code and CodesPhase must match one position. Here V1
             // goes with UPhase, V2 with VPhase, V3 with WPhase, VN with AggregateNPhase, V12 with
             // UV, V23 with VW and V31 with WU. A mismatch would label one position's data with
             // another's phase.
             SingleHarmonicCode tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_V1_CLASSA,
-                            CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.PERCENT,
-                            CodesPhase.UPhase, CodesComputationType.Class_A, CodesVoltageCurrentType.VoltageCode,
-                            CodesAggregationType.MinuteAgg, -1);
+                            CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                            CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                            CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             // The object is added straight after it is built. The next block replaces the local,
             // so the set holds the only remaining reference to each code.
             tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
-            BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_V2;
+            BinaryCode = BinaryBasedBasicCodesType.V2;
             tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_V2_CLASSA,
-                            CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.PERCENT,
-                            CodesPhase.VPhase, CodesComputationType.Class_A, CodesVoltageCurrentType.VoltageCode,
-                            CodesAggregationType.MinuteAgg, -1);
+                            CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                            CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                            CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
-            BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_V3;
+            BinaryCode = BinaryBasedBasicCodesType.V3;
             tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_V3_CLASSA,
-                            CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.PERCENT,
-                            CodesPhase.WPhase, CodesComputationType.Class_A, CodesVoltageCurrentType.VoltageCode,
-                            CodesAggregationType.MinuteAgg, -1);
+                            CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                            CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                            CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
 
             tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
             // The neutral uses CodesPhase.AggregateNPhase rather than a single-phase value.
-            BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_VN;
+            BinaryCode = BinaryBasedBasicCodesType.VN;
             tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_VN_CLASSA,
-                            CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.PERCENT,
-                            CodesPhase.AggregateNPhase, CodesComputationType.Class_A, CodesVoltageCurrentType.VoltageCode,
-                            CodesAggregationType.MinuteAgg, -1);
+                            CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                            CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                            CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
             // Line-pair codes follow the cyclic order 12, 23, 31, which maps to UV, VW and WU. The
             // third pair is WU, not UW.
-            BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_V12;
+            BinaryCode = BinaryBasedBasicCodesType.V12;
             tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_V12_CLASSA,
-                            CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.PERCENT,
-                            CodesPhase.UV, CodesComputationType.Class_A, CodesVoltageCurrentType.VoltageCode,
-                            CodesAggregationType.MinuteAgg, -1);
+                            CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                            CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                            CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
-            BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_V23;
+            BinaryCode = BinaryBasedBasicCodesType.V23;
             tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_V23_CLASSA,
-                            CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.PERCENT,
-                            CodesPhase.VW, CodesComputationType.Class_A, CodesVoltageCurrentType.VoltageCode,
-                            CodesAggregationType.MinuteAgg, -1);
+                            CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                            CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                            CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
-            BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_V31;
+            BinaryCode = BinaryBasedBasicCodesType.V31;
             tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_V31_CLASSA,
-                            CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.PERCENT,
-                            CodesPhase.WU, CodesComputationType.Class_A, CodesVoltageCurrentType.VoltageCode,
-                            CodesAggregationType.MinuteAgg, -1);
+                            CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                            CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                            CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
             #endregion
@@ -144,60 +99,60 @@ namespace FENROBEX.Node.DataCoordinator
             if (IsClassACurrentNeeded)
             {
 
-                BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_I1;
+                BinaryCode = BinaryBasedBasicCodesType.I1;
                 // Current codes carry CodesQuantityUnit.A and CodesVoltageCurrentType.CurrentCode,
                 // where the voltage codes carry PERCENT and VoltageCode. They reuse the same
                 // CodesPhase values, so the phase alone does not separate a current entry from a
                 // voltage entry.
                 tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_I1_CLASSA,
-                                CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.A,
-                                CodesPhase.UPhase, CodesComputationType.Class_A, CodesVoltageCurrentType.CurrentCode,
-                                CodesAggregationType.MinuteAgg, -1);
+                                CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                                CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                                CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
-                BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_I2;
+                BinaryCode = BinaryBasedBasicCodesType.I2;
                 tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_I2_CLASSA,
-                                CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.A,
-                                CodesPhase.VPhase, CodesComputationType.Class_A, CodesVoltageCurrentType.CurrentCode,
-                                CodesAggregationType.MinuteAgg, -1);
+                                CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                                CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                                CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
-                BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_I3;
+                BinaryCode = BinaryBasedBasicCodesType.I3;
                 tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_I3_CLASSA,
-                                CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.A,
-                                CodesPhase.WPhase, CodesComputationType.Class_A, CodesVoltageCurrentType.CurrentCode,
-                                CodesAggregationType.MinuteAgg, -1);
+                                CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                                CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                                CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
                 // The neutral current uses AggregateNPhase, the same value as the neutral voltage.
-                BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_IN;
+                BinaryCode = BinaryBasedBasicCodesType.IN;
                 tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_IN_CLASSA,
-                                CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.A,
-                                CodesPhase.AggregateNPhase, CodesComputationType.Class_A, CodesVoltageCurrentType.CurrentCode,
-                                CodesAggregationType.MinuteAgg, -1);
+                                CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                                CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                                CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
                 // Current line pairs keep the same cyclic mapping as the voltage pairs: UV, VW,
                 // WU.
-                BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_I12;
+                BinaryCode = BinaryBasedBasicCodesType.I12;
                 tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_I12_CLASSA,
-                                CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.A,
-                                CodesPhase.UV, CodesComputationType.Class_A, CodesVoltageCurrentType.CurrentCode,
-                                CodesAggregationType.MinuteAgg, -1);
+                                CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                                CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                                CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
-                BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_I23;
+                BinaryCode = BinaryBasedBasicCodesType.I23;
                 tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_I23_CLASSA,
-                                CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.A,
-                                CodesPhase.VW, CodesComputationType.Class_A, CodesVoltageCurrentType.CurrentCode,
-                                CodesAggregationType.MinuteAgg, -1);
+                                CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                                CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                                CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
-                BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_I31;
+                BinaryCode = BinaryBasedBasicCodesType.I31;
                 tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_I31_CLASSA,
-                                CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.A,
-                                CodesPhase.WU, CodesComputationType.Class_A, CodesVoltageCurrentType.CurrentCode,
-                                CodesAggregationType.MinuteAgg, -1);
+                                CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                                CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                                CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
             }
 
@@ -227,56 +182,56 @@ namespace FENROBEX.Node.DataCoordinator
 
             // The binary code is shared with the per-minute set. Only the name string and the
             // aggregation type tell a three-second code apart from its per-minute twin.
-            var BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_V1;
+            var BinaryCode = BinaryBasedBasicCodesType.V1;
             SingleHarmonicCode tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_V1_CLASSA,
-                            CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.PERCENT,
-                            CodesPhase.UPhase, CodesComputationType.Class_A, CodesVoltageCurrentType.VoltageCode,
-                            CodesAggregationType.ThreeSecAgg, -1);
+                            CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                            CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                            CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.Arithmetic);
             tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
-            BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_V2;
+            BinaryCode = BinaryBasedBasicCodesType.V2;
             tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_V2_CLASSA,
-                            CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.PERCENT,
-                            CodesPhase.VPhase, CodesComputationType.Class_A, CodesVoltageCurrentType.VoltageCode,
-                            CodesAggregationType.ThreeSecAgg, -1);
+                            CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                            CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                            CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.Arithmetic);
             tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
-            BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_V3;
+            BinaryCode = BinaryBasedBasicCodesType.V3;
             tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_V3_CLASSA,
-                            CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.PERCENT,
-                            CodesPhase.WPhase, CodesComputationType.Class_A, CodesVoltageCurrentType.VoltageCode,
-                            CodesAggregationType.ThreeSecAgg, -1);
+                            CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                            CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                            CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.Arithmetic);
 
             tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
             // The neutral at three-second aggregation also uses AggregateNPhase.
-            BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_VN;
+            BinaryCode = BinaryBasedBasicCodesType.VN;
             tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_VN_CLASSA,
-                            CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.PERCENT,
-                            CodesPhase.AggregateNPhase, CodesComputationType.Class_A, CodesVoltageCurrentType.VoltageCode,
-                            CodesAggregationType.ThreeSecAgg, -1);
+                            CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                            CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                            CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.Arithmetic);
             tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
             // Three-second line pairs use the same UV, VW, WU mapping as the per-minute set.
-            BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_V12;
+            BinaryCode = BinaryBasedBasicCodesType.V12;
             tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_V12_CLASSA,
-                            CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.PERCENT,
-                            CodesPhase.UV, CodesComputationType.Class_A, CodesVoltageCurrentType.VoltageCode,
-                            CodesAggregationType.ThreeSecAgg, -1);
+                            CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                            CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                            CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.Arithmetic);
             tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
-            BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_V23;
+            BinaryCode = BinaryBasedBasicCodesType.V23;
             tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_V23_CLASSA,
-                            CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.PERCENT,
-                            CodesPhase.VW, CodesComputationType.Class_A, CodesVoltageCurrentType.VoltageCode,
-                            CodesAggregationType.ThreeSecAgg, -1);
+                            CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                            CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                            CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.Arithmetic);
             tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
-            BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_V31;
+            BinaryCode = BinaryBasedBasicCodesType.V31;
             tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_V31_CLASSA,
-                            CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.PERCENT,
-                            CodesPhase.WU, CodesComputationType.Class_A, CodesVoltageCurrentType.VoltageCode,
-                            CodesAggregationType.ThreeSecAgg, -1);
+                            CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                            CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                            CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.Arithmetic);
             tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
             #endregion
@@ -288,56 +243,56 @@ namespace FENROBEX.Node.DataCoordinator
             if (IsClassACurrentNeeded)
             {
 
-                BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_I1;
+                BinaryCode = BinaryBasedBasicCodesType.I1;
                 // As in the per-minute builder, current entries use unit A and CurrentCode, with
                 // the same phase values as the voltage entries.
                 tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_I1_CLASSA,
-                                CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.A,
-                                CodesPhase.UPhase, CodesComputationType.Class_A, CodesVoltageCurrentType.CurrentCode,
-                                CodesAggregationType.ThreeSecAgg, -1);
+                                CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                                CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                                CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.Arithmetic);
                 tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
-                BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_I2;
+                BinaryCode = BinaryBasedBasicCodesType.I2;
                 tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_I2_CLASSA,
-                                CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.A,
-                                CodesPhase.VPhase, CodesComputationType.Class_A, CodesVoltageCurrentType.CurrentCode,
-                                CodesAggregationType.ThreeSecAgg, -1);
+                                CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                                CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                                CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.Arithmetic);
                 tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
-                BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_I3;
+                BinaryCode = BinaryBasedBasicCodesType.I3;
                 tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_I3_CLASSA,
-                                CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.A,
-                                CodesPhase.WPhase, CodesComputationType.Class_A, CodesVoltageCurrentType.CurrentCode,
-                                CodesAggregationType.ThreeSecAgg, -1);
+                                CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                                CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                                CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.Arithmetic);
                 tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
-                BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_IN;
+                BinaryCode = BinaryBasedBasicCodesType.IN;
                 tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_IN_CLASSA,
-                                CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.A,
-                                CodesPhase.AggregateNPhase, CodesComputationType.Class_A, CodesVoltageCurrentType.CurrentCode,
-                                CodesAggregationType.ThreeSecAgg, -1);
+                                CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                                CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                                CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.Arithmetic);
                 tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
                 // Three-second current line pairs use the same UV, VW, WU mapping.
-                BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_I12;
+                BinaryCode = BinaryBasedBasicCodesType.I12;
                 tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_I12_CLASSA,
-                                CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.A,
-                                CodesPhase.UV, CodesComputationType.Class_A, CodesVoltageCurrentType.CurrentCode,
-                                CodesAggregationType.ThreeSecAgg, -1);
+                                CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                                CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                                CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.Arithmetic);
                 tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
-                BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_I23;
+                BinaryCode = BinaryBasedBasicCodesType.I23;
                 tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_I23_CLASSA,
-                                CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.A,
-                                CodesPhase.VW, CodesComputationType.Class_A, CodesVoltageCurrentType.CurrentCode,
-                                CodesAggregationType.ThreeSecAgg, -1);
+                                CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                                CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                                CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.Arithmetic);
                 tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
 
-                BinaryCode = BinaryBasedBasicCodesType.SubGroupRMSPercent_I31;
+                BinaryCode = BinaryBasedBasicCodesType.I31;
                 tmpSingleHarmonicCode = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_3SECAGGREGATION_I31_CLASSA,
-                                CodesGroup.Harmonic, BinaryCode, Att, CodesQuantityUnit.A,
-                                CodesPhase.WU, CodesComputationType.Class_A, CodesVoltageCurrentType.CurrentCode,
-                                CodesAggregationType.ThreeSecAgg, -1);
+                                CodesGroup.RMSHarmonicPercentSubGroup, BinaryCode, Att, CodesQuantityUnit.Percent,
+                                CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                                CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.Arithmetic);
                 tmpParameterCodeCollection.Add(tmpSingleHarmonicCode);
             }
 

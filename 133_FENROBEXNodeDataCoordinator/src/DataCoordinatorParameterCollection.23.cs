@@ -23,53 +23,53 @@ namespace FENROBEX.Node.DataCoordinator
             // This one variable is reassigned before each code is built. Each assignment must stay
             // directly above the constructor that reads it, otherwise a code picks up the previous
             // phase's binary type.
-            BinaryBasedBasicCodesType binaryBasedBasicCodesType = BinaryBasedBasicCodesType.Harmonic10MinVoltageSubgroupRMSPercentageV1_A;
+            BinaryBasedBasicCodesType binaryBasedBasicCodesType = BinaryBasedBasicCodesType.V1;
             // Each voltage code differs from its neighbours only in the constant, the binary type
             // and the CodesPhase. Those three must name the same phase, or the collected value is
             // filed under the wrong phase.
-            SingleHarmonicCode H10MinVSubgroupRMSPercVolPhase1_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_V1_CLASSA, CodesGroup.HARMONIC_SUBGROUPRMSPERCENT,
-                binaryBasedBasicCodesType, Att, CodesQuantityUnit.PERCENT, CodesPhase.PHASE_1, CodesComputationType.HARMONIC_SUBGROUP_RMS_PERCENTAGE,
-                CodesVoltageCurrentType.VOLTAGE, CodesAggregationType.HARMONIC_AGGREGATION_10MIN, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+            SingleHarmonicCode H10MinVSubgroupRMSPercVolPhase1_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_V1_CLASSA, CodesGroup.RMSHarmonicPercentSubGroup,
+                binaryBasedBasicCodesType, Att, CodesQuantityUnit.Percent, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic,
+                CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.Arithmetic);
             retVal.Add(H10MinVSubgroupRMSPercVolPhase1_ClassA);
 
-            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.Harmonic10MinVoltageSubgroupRMSPercentageV2_A;
-            SingleHarmonicCode H10MinVSubgroupRMSPercVolPhase2_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_V2_CLASSA, CodesGroup.HARMONIC_SUBGROUPRMSPERCENT,
-                binaryBasedBasicCodesType, Att, CodesQuantityUnit.PERCENT, CodesPhase.PHASE_2, CodesComputationType.HARMONIC_SUBGROUP_RMS_PERCENTAGE,
-                CodesVoltageCurrentType.VOLTAGE, CodesAggregationType.HARMONIC_AGGREGATION_10MIN, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.V2;
+            SingleHarmonicCode H10MinVSubgroupRMSPercVolPhase2_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_V2_CLASSA, CodesGroup.RMSHarmonicPercentSubGroup,
+                binaryBasedBasicCodesType, Att, CodesQuantityUnit.Percent, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic,
+                CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.Arithmetic);
             retVal.Add(H10MinVSubgroupRMSPercVolPhase2_ClassA);
 
-            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.Harmonic10MinVoltageSubgroupRMSPercentageV3_A;
-            SingleHarmonicCode H10MinVSubgroupRMSPercVolPhase3_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_V3_CLASSA, CodesGroup.HARMONIC_SUBGROUPRMSPERCENT,
-                binaryBasedBasicCodesType, Att, CodesQuantityUnit.PERCENT, CodesPhase.PHASE_3, CodesComputationType.HARMONIC_SUBGROUP_RMS_PERCENTAGE,
-                CodesVoltageCurrentType.VOLTAGE, CodesAggregationType.HARMONIC_AGGREGATION_10MIN, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.V3;
+            SingleHarmonicCode H10MinVSubgroupRMSPercVolPhase3_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_V3_CLASSA, CodesGroup.RMSHarmonicPercentSubGroup,
+                binaryBasedBasicCodesType, Att, CodesQuantityUnit.Percent, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic,
+                CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.Arithmetic);
             retVal.Add(H10MinVSubgroupRMSPercVolPhase3_ClassA);
 
             // The N entry is built like the single phases, using PHASE_N with its own constant and
             // binary type.
-            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.Harmonic10MinVoltageSubgroupRMSPercentageVN_A;
-            SingleHarmonicCode H10MinVSubgroupRMSPercVolPhaseTotal_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_VN_CLASSA, CodesGroup.HARMONIC_SUBGROUPRMSPERCENT,
-                binaryBasedBasicCodesType, Att, CodesQuantityUnit.PERCENT, CodesPhase.PHASE_N, CodesComputationType.HARMONIC_SUBGROUP_RMS_PERCENTAGE,
-                CodesVoltageCurrentType.VOLTAGE, CodesAggregationType.HARMONIC_AGGREGATION_10MIN, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.VN;
+            SingleHarmonicCode H10MinVSubgroupRMSPercVolPhaseTotal_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_VN_CLASSA, CodesGroup.RMSHarmonicPercentSubGroup,
+                binaryBasedBasicCodesType, Att, CodesQuantityUnit.Percent, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic,
+                CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.Arithmetic);
             retVal.Add(H10MinVSubgroupRMSPercVolPhaseTotal_ClassA);
 
             // The phase-pair codes follow. They use the same computation and aggregation settings
             // as the single phases, and only the phase and the identifiers change.
-            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.Harmonic10MinVoltageSubgroupRMSPercentageV12_A;
-            SingleHarmonicCode H10MinVSubgroupRMSPercVolL12_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_V12_CLASSA, CodesGroup.HARMONIC_SUBGROUPRMSPERCENT,
-                binaryBasedBasicCodesType, Att, CodesQuantityUnit.PERCENT, CodesPhase.PHASE_12, CodesComputationType.HARMONIC_SUBGROUP_RMS_PERCENTAGE,
-                CodesVoltageCurrentType.VOLTAGE, CodesAggregationType.HARMONIC_AGGREGATION_10MIN, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.V12;
+            SingleHarmonicCode H10MinVSubgroupRMSPercVolL12_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_V12_CLASSA, CodesGroup.RMSHarmonicPercentSubGroup,
+                binaryBasedBasicCodesType, Att, CodesQuantityUnit.Percent, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic,
+                CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.Arithmetic);
             retVal.Add(H10MinVSubgroupRMSPercVolL12_ClassA);
 
-            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.Harmonic10MinVoltageSubgroupRMSPercentageV23_A;
-            SingleHarmonicCode H10MinVSubgroupRMSPercVolL23_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_V23_CLASSA, CodesGroup.HARMONIC_SUBGROUPRMSPERCENT,
-                binaryBasedBasicCodesType, Att, CodesQuantityUnit.PERCENT, CodesPhase.PHASE_23, CodesComputationType.HARMONIC_SUBGROUP_RMS_PERCENTAGE,
-                CodesVoltageCurrentType.VOLTAGE, CodesAggregationType.HARMONIC_AGGREGATION_10MIN, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.V23;
+            SingleHarmonicCode H10MinVSubgroupRMSPercVolL23_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_V23_CLASSA, CodesGroup.RMSHarmonicPercentSubGroup,
+                binaryBasedBasicCodesType, Att, CodesQuantityUnit.Percent, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic,
+                CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.Arithmetic);
             retVal.Add(H10MinVSubgroupRMSPercVolL23_ClassA);
 
-            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.Harmonic10MinVoltageSubgroupRMSPercentageV31_A;
-            SingleHarmonicCode H10MinVSubgroupRMSPercVolL31_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_V31_CLASSA, CodesGroup.HARMONIC_SUBGROUPRMSPERCENT,
-                binaryBasedBasicCodesType, Att, CodesQuantityUnit.PERCENT, CodesPhase.PHASE_31, CodesComputationType.HARMONIC_SUBGROUP_RMS_PERCENTAGE,
-                CodesVoltageCurrentType.VOLTAGE, CodesAggregationType.HARMONIC_AGGREGATION_10MIN, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.V31;
+            SingleHarmonicCode H10MinVSubgroupRMSPercVolL31_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_V31_CLASSA, CodesGroup.RMSHarmonicPercentSubGroup,
+                binaryBasedBasicCodesType, Att, CodesQuantityUnit.Percent, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic,
+                CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.Arithmetic);
             retVal.Add(H10MinVSubgroupRMSPercVolL31_ClassA);
 
             #endregion
@@ -80,46 +80,46 @@ namespace FENROBEX.Node.DataCoordinator
             // alone are returned.
             if (IsClassACurrentNeeded)
             {
-                binaryBasedBasicCodesType = BinaryBasedBasicCodesType.Harmonic10MinCurrentSubgroupRMSPercentageI1_A;
-                SingleHarmonicCode H10MinISubgroupRMSPercCurPhase1_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_I1_CLASSA, CodesGroup.HARMONIC_SUBGROUPRMSPERCENT,
-                    binaryBasedBasicCodesType, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASE_1, CodesComputationType.HARMONIC_SUBGROUP_RMS_PERCENTAGE,
-                    CodesVoltageCurrentType.CURRENT, CodesAggregationType.HARMONIC_AGGREGATION_10MIN, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+                binaryBasedBasicCodesType = BinaryBasedBasicCodesType.I1;
+                SingleHarmonicCode H10MinISubgroupRMSPercCurPhase1_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_I1_CLASSA, CodesGroup.RMSHarmonicPercentSubGroup,
+                    binaryBasedBasicCodesType, Att, CodesQuantityUnit.Percent, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic,
+                    CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.Arithmetic);
                 retVal.Add(H10MinISubgroupRMSPercCurPhase1_ClassA);
 
-                binaryBasedBasicCodesType = BinaryBasedBasicCodesType.Harmonic10MinCurrentSubgroupRMSPercentageI2_A;
-                SingleHarmonicCode H10MinISubgroupRMSPercCurPhase2_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_I2_CLASSA, CodesGroup.HARMONIC_SUBGROUPRMSPERCENT,
-                    binaryBasedBasicCodesType, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASE_2, CodesComputationType.HARMONIC_SUBGROUP_RMS_PERCENTAGE,
-                    CodesVoltageCurrentType.CURRENT, CodesAggregationType.HARMONIC_AGGREGATION_10MIN, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+                binaryBasedBasicCodesType = BinaryBasedBasicCodesType.I2;
+                SingleHarmonicCode H10MinISubgroupRMSPercCurPhase2_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_I2_CLASSA, CodesGroup.RMSHarmonicPercentSubGroup,
+                    binaryBasedBasicCodesType, Att, CodesQuantityUnit.Percent, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic,
+                    CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.Arithmetic);
                 retVal.Add(H10MinISubgroupRMSPercCurPhase2_ClassA);
 
-                binaryBasedBasicCodesType = BinaryBasedBasicCodesType.Harmonic10MinCurrentSubgroupRMSPercentageI3_A;
-                SingleHarmonicCode H10MinISubgroupRMSPercCurPhase3_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_I3_CLASSA, CodesGroup.HARMONIC_SUBGROUPRMSPERCENT,
-                    binaryBasedBasicCodesType, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASE_3, CodesComputationType.HARMONIC_SUBGROUP_RMS_PERCENTAGE,
-                    CodesVoltageCurrentType.CURRENT, CodesAggregationType.HARMONIC_AGGREGATION_10MIN, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+                binaryBasedBasicCodesType = BinaryBasedBasicCodesType.I3;
+                SingleHarmonicCode H10MinISubgroupRMSPercCurPhase3_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_I3_CLASSA, CodesGroup.RMSHarmonicPercentSubGroup,
+                    binaryBasedBasicCodesType, Att, CodesQuantityUnit.Percent, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic,
+                    CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.Arithmetic);
                 retVal.Add(H10MinISubgroupRMSPercCurPhase3_ClassA);
 
-                binaryBasedBasicCodesType = BinaryBasedBasicCodesType.Harmonic10MinCurrentSubgroupRMSPercentageIN_A;
-                SingleHarmonicCode H10MinISubgroupRMSPercCurPhaseTotal_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_IN_CLASSA, CodesGroup.HARMONIC_SUBGROUPRMSPERCENT,
-                    binaryBasedBasicCodesType, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASE_N, CodesComputationType.HARMONIC_SUBGROUP_RMS_PERCENTAGE,
-                    CodesVoltageCurrentType.CURRENT, CodesAggregationType.HARMONIC_AGGREGATION_10MIN, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+                binaryBasedBasicCodesType = BinaryBasedBasicCodesType.IN;
+                SingleHarmonicCode H10MinISubgroupRMSPercCurPhaseTotal_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_IN_CLASSA, CodesGroup.RMSHarmonicPercentSubGroup,
+                    binaryBasedBasicCodesType, Att, CodesQuantityUnit.Percent, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic,
+                    CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.Arithmetic);
                 retVal.Add(H10MinISubgroupRMSPercCurPhaseTotal_ClassA);
 
-                binaryBasedBasicCodesType = BinaryBasedBasicCodesType.Harmonic10MinCurrentSubgroupRMSPercentageI12_A;
-                SingleHarmonicCode H10MinISubgroupRMSPercCurL12_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_I12_CLASSA, CodesGroup.HARMONIC_SUBGROUPRMSPERCENT,
-                    binaryBasedBasicCodesType, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASE_12, CodesComputationType.HARMONIC_SUBGROUP_RMS_PERCENTAGE,
-                    CodesVoltageCurrentType.CURRENT, CodesAggregationType.HARMONIC_AGGREGATION_10MIN, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+                binaryBasedBasicCodesType = BinaryBasedBasicCodesType.I12;
+                SingleHarmonicCode H10MinISubgroupRMSPercCurL12_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_I12_CLASSA, CodesGroup.RMSHarmonicPercentSubGroup,
+                    binaryBasedBasicCodesType, Att, CodesQuantityUnit.Percent, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic,
+                    CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.Arithmetic);
                 retVal.Add(H10MinISubgroupRMSPercCurL12_ClassA);
 
-                binaryBasedBasicCodesType = BinaryBasedBasicCodesType.Harmonic10MinCurrentSubgroupRMSPercentageI23_A;
-                SingleHarmonicCode H10MinISubgroupRMSPercCurL23_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_I23_CLASSA, CodesGroup.HARMONIC_SUBGROUPRMSPERCENT,
-                    binaryBasedBasicCodesType, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASE_23, CodesComputationType.HARMONIC_SUBGROUP_RMS_PERCENTAGE,
-                    CodesVoltageCurrentType.CURRENT, CodesAggregationType.HARMONIC_AGGREGATION_10MIN, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+                binaryBasedBasicCodesType = BinaryBasedBasicCodesType.I23;
+                SingleHarmonicCode H10MinISubgroupRMSPercCurL23_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_I23_CLASSA, CodesGroup.RMSHarmonicPercentSubGroup,
+                    binaryBasedBasicCodesType, Att, CodesQuantityUnit.Percent, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic,
+                    CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.Arithmetic);
                 retVal.Add(H10MinISubgroupRMSPercCurL23_ClassA);
 
-                binaryBasedBasicCodesType = BinaryBasedBasicCodesType.Harmonic10MinCurrentSubgroupRMSPercentageI31_A;
-                SingleHarmonicCode H10MinISubgroupRMSPercCurL31_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_I31_CLASSA, CodesGroup.HARMONIC_SUBGROUPRMSPERCENT,
-                    binaryBasedBasicCodesType, Att, CodesQuantityUnit.AMPERE, CodesPhase.PHASE_31, CodesComputationType.HARMONIC_SUBGROUP_RMS_PERCENTAGE,
-                    CodesVoltageCurrentType.CURRENT, CodesAggregationType.HARMONIC_AGGREGATION_10MIN, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+                binaryBasedBasicCodesType = BinaryBasedBasicCodesType.I31;
+                SingleHarmonicCode H10MinISubgroupRMSPercCurL31_ClassA = new SingleHarmonicCode(HARMONIC_SUBGROUPRMSPERCENT_10MINAGGREGATION_I31_CLASSA, CodesGroup.RMSHarmonicPercentSubGroup,
+                    binaryBasedBasicCodesType, Att, CodesQuantityUnit.Percent, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic,
+                    CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.Arithmetic);
                 retVal.Add(H10MinISubgroupRMSPercCurL31_ClassA);
             }
 
@@ -211,49 +211,49 @@ namespace FENROBEX.Node.DataCoordinator
             // Each cycle-based entry pairs a HARMONIC_ACTIVEPOWER_* constant with the
             // HarmonicActivePower* binary type of the same phase. All of them share the WATT unit
             // and cycle aggregation.
-            BinaryBasedBasicCodesType binaryBasedBasicCodesType = BinaryBasedBasicCodesType.HarmonicActivePowerL1;
-            SingleHarmonicCode HActivePowerL1 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L1, CodesGroup.HARMONICS,
-                binaryBasedBasicCodesType, Att, CodesQuantityUnit.WATT, CodesPhase.PHASE_1, CodesComputationType.HARMONIC_ACTIVEPOWER,
-                CodesVoltageCurrentType.CYCLEAVG, CodesAggregationType.HARMONIC_AGGREGATION_CYCLE, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+            BinaryBasedBasicCodesType binaryBasedBasicCodesType = BinaryBasedBasicCodesType.V1I1;
+            SingleHarmonicCode HActivePowerL1 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L1, CodesGroup.ActivePowerHarmonic,
+                binaryBasedBasicCodesType, Att, CodesQuantityUnit.Watt, CodesPhase.L1, CodesComputationType.BinaryCycleBasedHarmonic,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             retVal.Add(HActivePowerL1);
 
-            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.HarmonicActivePowerL2;
-            SingleHarmonicCode HActivePowerL2 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L2, CodesGroup.HARMONICS,
-                binaryBasedBasicCodesType, Att, CodesQuantityUnit.WATT, CodesPhase.PHASE_2, CodesComputationType.HARMONIC_ACTIVEPOWER,
-                CodesVoltageCurrentType.CYCLEAVG, CodesAggregationType.HARMONIC_AGGREGATION_CYCLE, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.V2I2;
+            SingleHarmonicCode HActivePowerL2 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L2, CodesGroup.ActivePowerHarmonic,
+                binaryBasedBasicCodesType, Att, CodesQuantityUnit.Watt, CodesPhase.L2, CodesComputationType.BinaryCycleBasedHarmonic,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             retVal.Add(HActivePowerL2);
 
-            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.HarmonicActivePowerL3;
-            SingleHarmonicCode HActivePowerL3 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L3, CodesGroup.HARMONICS,
-                binaryBasedBasicCodesType, Att, CodesQuantityUnit.WATT, CodesPhase.PHASE_3, CodesComputationType.HARMONIC_ACTIVEPOWER,
-                CodesVoltageCurrentType.CYCLEAVG, CodesAggregationType.HARMONIC_AGGREGATION_CYCLE, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.V3I3;
+            SingleHarmonicCode HActivePowerL3 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L3, CodesGroup.ActivePowerHarmonic,
+                binaryBasedBasicCodesType, Att, CodesQuantityUnit.Watt, CodesPhase.L3, CodesComputationType.BinaryCycleBasedHarmonic,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             retVal.Add(HActivePowerL3);
 
             // The N entry uses PHASE_N and follows the same construction as the single phases.
-            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.HarmonicActivePowerLN;
-            SingleHarmonicCode HActivePowerLN = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_LN, CodesGroup.HARMONICS,
-                binaryBasedBasicCodesType, Att, CodesQuantityUnit.WATT, CodesPhase.PHASE_N, CodesComputationType.HARMONIC_ACTIVEPOWER,
-                CodesVoltageCurrentType.CYCLEAVG, CodesAggregationType.HARMONIC_AGGREGATION_CYCLE, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.VNIN;
+            SingleHarmonicCode HActivePowerLN = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_LN, CodesGroup.ActivePowerHarmonic,
+                binaryBasedBasicCodesType, Att, CodesQuantityUnit.Watt, CodesPhase.LN, CodesComputationType.BinaryCycleBasedHarmonic,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             retVal.Add(HActivePowerLN);
 
             // The phase-pair entries reuse the cycle settings. Only the phase, the constant and
             // the binary type change.
-            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.HarmonicActivePowerL12;
-            SingleHarmonicCode HActivePowerL12 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L12, CodesGroup.HARMONICS,
-                binaryBasedBasicCodesType, Att, CodesQuantityUnit.WATT, CodesPhase.PHASE_12, CodesComputationType.HARMONIC_ACTIVEPOWER,
-                CodesVoltageCurrentType.CYCLEAVG, CodesAggregationType.HARMONIC_AGGREGATION_CYCLE, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.V12I12;
+            SingleHarmonicCode HActivePowerL12 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L12, CodesGroup.ActivePowerHarmonic,
+                binaryBasedBasicCodesType, Att, CodesQuantityUnit.Watt, CodesPhase.L12, CodesComputationType.BinaryCycleBasedHarmonic,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             retVal.Add(HActivePowerL12);
 
-            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.HarmonicActivePowerL23;
-            SingleHarmonicCode HActivePowerL23 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L23, CodesGroup.HARMONICS,
-                binaryBasedBasicCodesType, Att, CodesQuantityUnit.WATT, CodesPhase.PHASE_23, CodesComputationType.HARMONIC_ACTIVEPOWER,
-                CodesVoltageCurrentType.CYCLEAVG, CodesAggregationType.HARMONIC_AGGREGATION_CYCLE, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.V23I23;
+            SingleHarmonicCode HActivePowerL23 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L23, CodesGroup.ActivePowerHarmonic,
+                binaryBasedBasicCodesType, Att, CodesQuantityUnit.Watt, CodesPhase.L23, CodesComputationType.BinaryCycleBasedHarmonic,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             retVal.Add(HActivePowerL23);
 
-            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.HarmonicActivePowerL31;
-            SingleHarmonicCode HActivePowerL31 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L31, CodesGroup.HARMONICS,
-                binaryBasedBasicCodesType, Att, CodesQuantityUnit.WATT, CodesPhase.PHASE_31, CodesComputationType.HARMONIC_ACTIVEPOWER,
-                CodesVoltageCurrentType.CYCLEAVG, CodesAggregationType.HARMONIC_AGGREGATION_CYCLE, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.V31I31;
+            SingleHarmonicCode HActivePowerL31 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L31, CodesGroup.ActivePowerHarmonic,
+                binaryBasedBasicCodesType, Att, CodesQuantityUnit.Watt, CodesPhase.L31, CodesComputationType.BinaryCycleBasedHarmonic,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             retVal.Add(HActivePowerL31);
 
             return retVal;
@@ -271,46 +271,46 @@ namespace FENROBEX.Node.DataCoordinator
 
             // As in the cycle set, the binary type assigned here has to match the phase in the
             // constructor below it.
-            BinaryBasedBasicCodesType binaryBasedBasicCodesType = BinaryBasedBasicCodesType.HarmonicActivePowerL1;
-            SingleHarmonicCode HActivePowerL1 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L1_CLASSA, CodesGroup.HARMONICS,
-                binaryBasedBasicCodesType, Att, CodesQuantityUnit.WATT, CodesPhase.PHASE_1, CodesComputationType.HARMONIC_SUBGROUP_RMS_PERCENTAGE,
-                CodesVoltageCurrentType.CYCLEAVG, CodesAggregationType.FULL_CLASSA_AGGREGATION, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+            BinaryBasedBasicCodesType binaryBasedBasicCodesType = BinaryBasedBasicCodesType.V1I1;
+            SingleHarmonicCode HActivePowerL1 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L1_CLASSA, CodesGroup.ActivePowerHarmonic,
+                binaryBasedBasicCodesType, Att, CodesQuantityUnit.Watt, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             retVal.Add(HActivePowerL1);
 
-            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.HarmonicActivePowerL2;
-            SingleHarmonicCode HActivePowerL2 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L2_CLASSA, CodesGroup.HARMONICS,
-                binaryBasedBasicCodesType, Att, CodesQuantityUnit.WATT, CodesPhase.PHASE_2, CodesComputationType.HARMONIC_SUBGROUP_RMS_PERCENTAGE,
-                CodesVoltageCurrentType.CYCLEAVG, CodesAggregationType.FULL_CLASSA_AGGREGATION, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.V2I2;
+            SingleHarmonicCode HActivePowerL2 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L2_CLASSA, CodesGroup.ActivePowerHarmonic,
+                binaryBasedBasicCodesType, Att, CodesQuantityUnit.Watt, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             retVal.Add(HActivePowerL2);
 
-            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.HarmonicActivePowerL3;
-            SingleHarmonicCode HActivePowerL3 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L3_CLASSA, CodesGroup.HARMONICS,
-                binaryBasedBasicCodesType, Att, CodesQuantityUnit.WATT, CodesPhase.PHASE_3, CodesComputationType.HARMONIC_SUBGROUP_RMS_PERCENTAGE,
-                CodesVoltageCurrentType.CYCLEAVG, CodesAggregationType.FULL_CLASSA_AGGREGATION, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.V3I3;
+            SingleHarmonicCode HActivePowerL3 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L3_CLASSA, CodesGroup.ActivePowerHarmonic,
+                binaryBasedBasicCodesType, Att, CodesQuantityUnit.Watt, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             retVal.Add(HActivePowerL3);
 
-            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.HarmonicActivePowerLN;
-            SingleHarmonicCode HActivePowerLN = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_LN_CLASSA, CodesGroup.HARMONICS,
-                binaryBasedBasicCodesType, Att, CodesQuantityUnit.WATT, CodesPhase.PHASE_N, CodesComputationType.HARMONIC_SUBGROUP_RMS_PERCENTAGE,
-                CodesVoltageCurrentType.CYCLEAVG, CodesAggregationType.FULL_CLASSA_AGGREGATION, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.VNIN;
+            SingleHarmonicCode HActivePowerLN = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_LN_CLASSA, CodesGroup.ActivePowerHarmonic,
+                binaryBasedBasicCodesType, Att, CodesQuantityUnit.Watt, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             retVal.Add(HActivePowerLN);
 
-            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.HarmonicActivePowerL12;
-            SingleHarmonicCode HActivePowerL12 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L12_CLASSA, CodesGroup.HARMONICS,
-                binaryBasedBasicCodesType, Att, CodesQuantityUnit.WATT, CodesPhase.PHASE_12, CodesComputationType.HARMONIC_SUBGROUP_RMS_PERCENTAGE,
-                CodesVoltageCurrentType.CYCLEAVG, CodesAggregationType.FULL_CLASSA_AGGREGATION, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.V12I12;
+            SingleHarmonicCode HActivePowerL12 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L12_CLASSA, CodesGroup.ActivePowerHarmonic,
+                binaryBasedBasicCodesType, Att, CodesQuantityUnit.Watt, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             retVal.Add(HActivePowerL12);
 
-            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.HarmonicActivePowerL23;
-            SingleHarmonicCode HActivePowerL23 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L23_CLASSA, CodesGroup.HARMONICS,
-                binaryBasedBasicCodesType, Att, CodesQuantityUnit.WATT, CodesPhase.PHASE_23, CodesComputationType.HARMONIC_SUBGROUP_RMS_PERCENTAGE,
-                CodesVoltageCurrentType.CYCLEAVG, CodesAggregationType.FULL_CLASSA_AGGREGATION, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.V23I23;
+            SingleHarmonicCode HActivePowerL23 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L23_CLASSA, CodesGroup.ActivePowerHarmonic,
+                binaryBasedBasicCodesType, Att, CodesQuantityUnit.Watt, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             retVal.Add(HActivePowerL23);
 
-            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.HarmonicActivePowerL31;
-            SingleHarmonicCode HActivePowerL31 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L31_CLASSA, CodesGroup.HARMONICS,
-                binaryBasedBasicCodesType, Att, CodesQuantityUnit.WATT, CodesPhase.PHASE_31, CodesComputationType.HARMONIC_SUBGROUP_RMS_PERCENTAGE,
-                CodesVoltageCurrentType.CYCLEAVG, CodesAggregationType.FULL_CLASSA_AGGREGATION, -1, AvgCalculationType.SEMIFULLYMATHEMATIC);
+            binaryBasedBasicCodesType = BinaryBasedBasicCodesType.V31I31;
+            SingleHarmonicCode HActivePowerL31 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_L31_CLASSA, CodesGroup.ActivePowerHarmonic,
+                binaryBasedBasicCodesType, Att, CodesQuantityUnit.Watt, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             retVal.Add(HActivePowerL31);
 
             return retVal;

@@ -22,55 +22,55 @@ namespace FENROBEX.Node.DataCoordinator
             HashSet<ParameterCode> Codes = new HashSet<ParameterCode>();
 
             //#First Harmonic Cycle Based
-            BinaryBasedBasicCodesType BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic1;
+            BinaryBasedBasicCodesType BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V1I1;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code1 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_3SECAGGREGATION_L1_CLASSA, CodesGroup.HarmonicActivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloWatthour, CodesPhase.L1, CodesComputationType.Operational, CodesVoltageCurrentType.Physical, CodesAggregationType.ThreeSecondsAggregationAverageSign, -1, 0);
+            SingleHarmonicCode Code1 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_3SECAGGREGATION_L1_CLASSA, CodesGroup.ActivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.Watt, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code1);
 
             //Second Harmonic Cycle Based
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic2;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V2I2;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code2 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_3SECAGGREGATION_L2_CLASSA, CodesGroup.HarmonicActivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloWatthour, CodesPhase.L2, CodesComputationType.Operational, CodesVoltageCurrentType.Physical, CodesAggregationType.ThreeSecondsAggregationAverageSign, -1, 0);
+            SingleHarmonicCode Code2 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_3SECAGGREGATION_L2_CLASSA, CodesGroup.ActivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.Watt, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code2);
 
             //Third Harmonic Cycle Based
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic3;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V3I3;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code3 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_3SECAGGREGATION_L3_CLASSA, CodesGroup.HarmonicActivePower, BinaryBasedBasicCodeType, Att, 
-                CodesQuantityUnit.KiloWatthour, CodesPhase.L3, CodesComputationType.Operational, CodesVoltageCurrentType.Physical, CodesAggregationType.ThreeSecondsAggregationAverageSign, -1, 0);
+            SingleHarmonicCode Code3 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_3SECAGGREGATION_L3_CLASSA, CodesGroup.ActivePowerHarmonic, BinaryBasedBasicCodeType, Att, 
+                CodesQuantityUnit.Watt, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code3);
 
             // The phase-to-harmonic-type pairing is not in phase order. LN takes Harmonic8, and
             // the pairs L12, L23 and L31 take Harmonic4, 5 and 6. The same pairing is repeated in
             // every builder in this file, so a change here must be made in all of them.
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic8;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.VNIN;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code4 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_3SECAGGREGATION_LN_CLASSA, CodesGroup.HarmonicActivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloWatthour, CodesPhase.LN, CodesComputationType.Operational, CodesVoltageCurrentType.Physical, CodesAggregationType.ThreeSecondsAggregationAverageSign, -1, 0);
+            SingleHarmonicCode Code4 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_3SECAGGREGATION_LN_CLASSA, CodesGroup.ActivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.Watt, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.Arithmetic);
             // HashSet.Add keeps only the first of two codes that compare equal. A constant copied
             // twice would therefore shrink the set below seven without any error.
             Codes.Add(Code4);
 
             // Phase pairs start at Harmonic4, after the three single phases, and continue in the
             // order L12, L23, L31.
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic4;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V12I12;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code5 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_3SECAGGREGATION_L12_CLASSA, CodesGroup.HarmonicActivePower, BinaryBasedBasicCodeType, Att, 
-                CodesQuantityUnit.KiloWatthour, CodesPhase.L12, CodesComputationType.Operational, CodesVoltageCurrentType.Physical, CodesAggregationType.ThreeSecondsAggregationAverageSign, -1, 0);
+            SingleHarmonicCode Code5 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_3SECAGGREGATION_L12_CLASSA, CodesGroup.ActivePowerHarmonic, BinaryBasedBasicCodeType, Att, 
+                CodesQuantityUnit.Watt, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code5);
 
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic5;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V23I23;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code6 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_3SECAGGREGATION_L23_CLASSA, CodesGroup.HarmonicActivePower, BinaryBasedBasicCodeType, Att, 
-                CodesQuantityUnit.KiloWatthour, CodesPhase.L23, CodesComputationType.Operational, CodesVoltageCurrentType.Physical, CodesAggregationType.ThreeSecondsAggregationAverageSign, -1, 0);
+            SingleHarmonicCode Code6 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_3SECAGGREGATION_L23_CLASSA, CodesGroup.ActivePowerHarmonic, BinaryBasedBasicCodeType, Att, 
+                CodesQuantityUnit.Watt, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code6);
 
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic6;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V31I31;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code7 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_3SECAGGREGATION_L31_CLASSA, CodesGroup.HarmonicActivePower, BinaryBasedBasicCodeType, Att, 
-                CodesQuantityUnit.KiloWatthour, CodesPhase.L31, CodesComputationType.Operational, CodesVoltageCurrentType.Physical, CodesAggregationType.ThreeSecondsAggregationAverageSign, -1, 0);
+            SingleHarmonicCode Code7 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_3SECAGGREGATION_L31_CLASSA, CodesGroup.ActivePowerHarmonic, BinaryBasedBasicCodeType, Att, 
+                CodesQuantityUnit.Watt, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code7);
 
             // Always returns exactly seven codes, provided the seven code constants are distinct.
@@ -89,50 +89,50 @@ namespace FENROBEX.Node.DataCoordinator
             HashSet<ParameterCode> Codes = new HashSet<ParameterCode>();
 
             //#First Harmonic Cycle Based
-            BinaryBasedBasicCodesType BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic1;
+            BinaryBasedBasicCodesType BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V1I1;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code1 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_10MINAGGREGATION_L1_CLASSA, CodesGroup.HarmonicActivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloWatthour, CodesPhase.L1, CodesComputationType.Operational, CodesVoltageCurrentType.Physical, CodesAggregationType.TenMinutesSign, -1, 0);
+            SingleHarmonicCode Code1 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_10MINAGGREGATION_L1_CLASSA, CodesGroup.ActivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.Watt, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.TenMinutes, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code1);
 
             //Second Harmonic Cycle Based
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic2;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V2I2;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code2 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_10MINAGGREGATION_L2_CLASSA, CodesGroup.HarmonicActivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloWatthour, CodesPhase.L2, CodesComputationType.Operational, CodesVoltageCurrentType.Physical, CodesAggregationType.TenMinutesSign, -1, 0);
+            SingleHarmonicCode Code2 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_10MINAGGREGATION_L2_CLASSA, CodesGroup.ActivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.Watt, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.TenMinutes, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code2);
 
             //Third Harmonic Cycle Based
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic3;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V3I3;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code3 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_10MINAGGREGATION_L3_CLASSA, CodesGroup.HarmonicActivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloWatthour, CodesPhase.L3, CodesComputationType.Operational, CodesVoltageCurrentType.Physical, CodesAggregationType.TenMinutesSign, -1, 0);
+            SingleHarmonicCode Code3 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_10MINAGGREGATION_L3_CLASSA, CodesGroup.ActivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.Watt, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.TenMinutes, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code3);
 
             // LN is paired with Harmonic8, not Harmonic4, matching the pairing used in the other
             // builders.
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic8;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.VNIN;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code4 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_10MINAGGREGATION_LN_CLASSA, CodesGroup.HarmonicActivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloWatthour, CodesPhase.LN, CodesComputationType.Operational, CodesVoltageCurrentType.Physical, CodesAggregationType.TenMinutesSign, -1, 0);
+            SingleHarmonicCode Code4 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_10MINAGGREGATION_LN_CLASSA, CodesGroup.ActivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.Watt, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.TenMinutes, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code4);
 
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic4;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V12I12;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code5 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_10MINAGGREGATION_L12_CLASSA, CodesGroup.HarmonicActivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloWatthour, CodesPhase.L12, CodesComputationType.Operational, CodesVoltageCurrentType.Physical, CodesAggregationType.TenMinutesSign, -1, 0);
+            SingleHarmonicCode Code5 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_10MINAGGREGATION_L12_CLASSA, CodesGroup.ActivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.Watt, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.TenMinutes, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code5);
 
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic5;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V23I23;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code6 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_10MINAGGREGATION_L23_CLASSA, CodesGroup.HarmonicActivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloWatthour, CodesPhase.L23, CodesComputationType.Operational, CodesVoltageCurrentType.Physical, CodesAggregationType.TenMinutesSign, -1, 0);
+            SingleHarmonicCode Code6 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_10MINAGGREGATION_L23_CLASSA, CodesGroup.ActivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.Watt, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.TenMinutes, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code6);
 
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic6;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V31I31;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code7 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_10MINAGGREGATION_L31_CLASSA, CodesGroup.HarmonicActivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloWatthour, CodesPhase.L31, CodesComputationType.Operational, CodesVoltageCurrentType.Physical, CodesAggregationType.TenMinutesSign, -1, 0);
+            SingleHarmonicCode Code7 = new SingleHarmonicCode(HARMONIC_ACTIVEPOWER_10MINAGGREGATION_L31_CLASSA, CodesGroup.ActivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.Watt, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.TenMinutes, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code7);
 
             // Seven codes, one per phase and phase pair.
@@ -176,51 +176,51 @@ namespace FENROBEX.Node.DataCoordinator
             HashSet<ParameterCode> Codes = new HashSet<ParameterCode>();
 
             //#First Harmonic Cycle Based
-            BinaryBasedBasicCodesType BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic1;
+            BinaryBasedBasicCodesType BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V1I1;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code1 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L1, CodesGroup.HarmonicReactivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloVoltAmpereReactive, CodesPhase.L1, CodesComputationType.Physical, CodesVoltageCurrentType.Physical, CodesAggregationType.None, -1, 0);
+            SingleHarmonicCode Code1 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L1, CodesGroup.ReactivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.VAr, CodesPhase.L1, CodesComputationType.BinaryCycleBasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code1);
 
             //Second Harmonic Cycle Based
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic2;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V2I2;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code2 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L2, CodesGroup.HarmonicReactivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloVoltAmpereReactive, CodesPhase.L2, CodesComputationType.Physical, CodesVoltageCurrentType.Physical, CodesAggregationType.None, -1, 0);
+            SingleHarmonicCode Code2 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L2, CodesGroup.ReactivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.VAr, CodesPhase.L2, CodesComputationType.BinaryCycleBasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code2);
 
             //Third Harmonic Cycle Based
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic3;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V3I3;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code3 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L3, CodesGroup.HarmonicReactivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloVoltAmpereReactive, CodesPhase.L3, CodesComputationType.Physical, CodesVoltageCurrentType.Physical, CodesAggregationType.None, -1, 0);
+            SingleHarmonicCode Code3 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L3, CodesGroup.ReactivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.VAr, CodesPhase.L3, CodesComputationType.BinaryCycleBasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code3);
 
             // LN again takes Harmonic8, keeping the phase-to-harmonic pairing the same as in the
             // active power sets.
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic8;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.VNIN;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code4 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_LN, CodesGroup.HarmonicReactivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloVoltAmpereReactive, CodesPhase.LN, CodesComputationType.Physical, CodesVoltageCurrentType.Physical, CodesAggregationType.None, -1, 0);
+            SingleHarmonicCode Code4 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_LN, CodesGroup.ReactivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.VAr, CodesPhase.LN, CodesComputationType.BinaryCycleBasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code4);
 
             // The phase pairs L12, L23 and L31 map to Harmonic4, 5 and 6, in that order.
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic4;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V12I12;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code5 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L12, CodesGroup.HarmonicReactivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloVoltAmpereReactive, CodesPhase.L12, CodesComputationType.Physical, CodesVoltageCurrentType.Physical, CodesAggregationType.None, -1, 0);
+            SingleHarmonicCode Code5 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L12, CodesGroup.ReactivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.VAr, CodesPhase.L12, CodesComputationType.BinaryCycleBasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code5);
 
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic5;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V23I23;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code6 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L23, CodesGroup.HarmonicReactivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloVoltAmpereReactive, CodesPhase.L23, CodesComputationType.Physical, CodesVoltageCurrentType.Physical, CodesAggregationType.None, -1, 0);
+            SingleHarmonicCode Code6 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L23, CodesGroup.ReactivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.VAr, CodesPhase.L23, CodesComputationType.BinaryCycleBasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code6);
 
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic6;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V31I31;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code7 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L31, CodesGroup.HarmonicReactivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloVoltAmpereReactive, CodesPhase.L31, CodesComputationType.Physical, CodesVoltageCurrentType.Physical, CodesAggregationType.None, -1, 0);
+            SingleHarmonicCode Code7 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L31, CodesGroup.ReactivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.VAr, CodesPhase.L31, CodesComputationType.BinaryCycleBasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.Base, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code7);
 
             // Seven codes, one per phase and phase pair.
@@ -238,49 +238,49 @@ namespace FENROBEX.Node.DataCoordinator
             HashSet<ParameterCode> Codes = new HashSet<ParameterCode>();
 
             //#First Harmonic Cycle Based
-            BinaryBasedBasicCodesType BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic1;
+            BinaryBasedBasicCodesType BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V1I1;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code1 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L1_CLASSA, CodesGroup.HarmonicReactivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloVoltAmpereReactive, CodesPhase.L1, CodesComputationType.Operational, CodesVoltageCurrentType.Physical, CodesAggregationType.ClassASign, -1, 0);
+            SingleHarmonicCode Code1 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L1_CLASSA, CodesGroup.ReactivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.VAr, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code1);
 
             //Second Harmonic Cycle Based
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic2;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V2I2;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code2 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L2_CLASSA, CodesGroup.HarmonicReactivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloVoltAmpereReactive, CodesPhase.L2, CodesComputationType.Operational, CodesVoltageCurrentType.Physical, CodesAggregationType.ClassASign, -1, 0);
+            SingleHarmonicCode Code2 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L2_CLASSA, CodesGroup.ReactivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.VAr, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code2);
 
             //Third Harmonic Cycle Based
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic3;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V3I3;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code3 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L3_CLASSA, CodesGroup.HarmonicReactivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloVoltAmpereReactive, CodesPhase.L3, CodesComputationType.Operational, CodesVoltageCurrentType.Physical, CodesAggregationType.ClassASign, -1, 0);
+            SingleHarmonicCode Code3 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L3_CLASSA, CodesGroup.ReactivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.VAr, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code3);
 
             // LN is paired with Harmonic8 here as in every other set.
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic8;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.VNIN;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code4 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_LN_CLASSA, CodesGroup.HarmonicReactivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloVoltAmpereReactive, CodesPhase.LN, CodesComputationType.Operational, CodesVoltageCurrentType.Physical, CodesAggregationType.ClassASign, -1, 0);
+            SingleHarmonicCode Code4 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_LN_CLASSA, CodesGroup.ReactivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.VAr, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code4);
 
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic4;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V12I12;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code5 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L12_CLASSA, CodesGroup.HarmonicReactivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloVoltAmpereReactive, CodesPhase.L12, CodesComputationType.Operational, CodesVoltageCurrentType.Physical, CodesAggregationType.ClassASign, -1, 0);
+            SingleHarmonicCode Code5 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L12_CLASSA, CodesGroup.ReactivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.VAr, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code5);
 
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic5;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V23I23;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code6 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L23_CLASSA, CodesGroup.HarmonicReactivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloVoltAmpereReactive, CodesPhase.L23, CodesComputationType.Operational, CodesVoltageCurrentType.Physical, CodesAggregationType.ClassASign, -1, 0);
+            SingleHarmonicCode Code6 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L23_CLASSA, CodesGroup.ReactivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.VAr, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code6);
 
-            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.Harmonic6;
+            BinaryBasedBasicCodeType = BinaryBasedBasicCodesType.V31I31;
             //Single Harmonic Code Definition
-            SingleHarmonicCode Code7 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L31_CLASSA, CodesGroup.HarmonicReactivePower, BinaryBasedBasicCodeType, Att,
-                CodesQuantityUnit.KiloVoltAmpereReactive, CodesPhase.L31, CodesComputationType.Operational, CodesVoltageCurrentType.Physical, CodesAggregationType.ClassASign, -1, 0);
+            SingleHarmonicCode Code7 = new SingleHarmonicCode(HARMONIC_REACTIVEPOWER_L31_CLASSA, CodesGroup.ReactivePowerHarmonic, BinaryBasedBasicCodeType, Att,
+                CodesQuantityUnit.VAr, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             Codes.Add(Code7);
 
             // Seven codes, one per phase and phase pair.

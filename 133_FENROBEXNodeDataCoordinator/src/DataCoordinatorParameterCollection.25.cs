@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using FENROBEX.Server.Common.Configuration;
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.NetCommand;
 using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.IO;
-using FENROBEX.Server.Common.CompressedData;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Logger;
 
@@ -22,67 +20,67 @@ namespace FENROBEX.Node.DataCoordinator {
             // then holds fewer than seven entries.
             HashSet<ParameterCode> codes = new HashSet<ParameterCode>();
 
-            BinaryBasedBasicCodesType typeL1 = BinaryBasedBasicCodesType.P_KDF_1P_HG_NG_1;
+            BinaryBasedBasicCodesType typeL1 = BinaryBasedBasicCodesType.V1I1;
             // The trailing -1 is passed the same way to every entry in this file. Keep it
             // unchanged when adding a phase so the new entry matches the others.
             SingleHarmonicCode paraL1 = new SingleHarmonicCode(
-                HARMONIC_REACTIVEPOWER_3SECAGGREGATION_L1_CLASSA, CodesGroup.ElectricQuantity, typeL1,
-                Att, CodesQuantityUnit.kVar, CodesPhase.Phase1
-                , CodesComputationType.RMS, CodesVoltageCurrentType.Power, CodesAggregationType.MIN3SEC, -1
-                );
+                HARMONIC_REACTIVEPOWER_3SECAGGREGATION_L1_CLASSA, CodesGroup.ReactivePowerHarmonic, typeL1,
+                Att, CodesQuantityUnit.VAr, CodesPhase.L1
+                , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.ThreeSeconds, -1
+                , AvgCalculationType.Arithmetic);
             codes.Add(paraL1);
 
-            BinaryBasedBasicCodesType typeL2 = BinaryBasedBasicCodesType.P_KDF_2P_HG_NG_1;
+            BinaryBasedBasicCodesType typeL2 = BinaryBasedBasicCodesType.V2I2;
             SingleHarmonicCode paraL2 = new SingleHarmonicCode(
-                HARMONIC_REACTIVEPOWER_3SECAGGREGATION_L2_CLASSA, CodesGroup.ElectricQuantity, typeL2,
-                Att, CodesQuantityUnit.kVar, CodesPhase.Phase2
-                , CodesComputationType.RMS, CodesVoltageCurrentType.Power, CodesAggregationType.MIN3SEC, -1
-                );
+                HARMONIC_REACTIVEPOWER_3SECAGGREGATION_L2_CLASSA, CodesGroup.ReactivePowerHarmonic, typeL2,
+                Att, CodesQuantityUnit.VAr, CodesPhase.L2
+                , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.ThreeSeconds, -1
+                , AvgCalculationType.Arithmetic);
             codes.Add(paraL2);
 
-            BinaryBasedBasicCodesType typeL3 = BinaryBasedBasicCodesType.P_KDF_3P_HG_NG_1;
+            BinaryBasedBasicCodesType typeL3 = BinaryBasedBasicCodesType.V3I3;
             SingleHarmonicCode paraL3 = new SingleHarmonicCode(
-                HARMONIC_REACTIVEPOWER_3SECAGGREGATION_L3_CLASSA, CodesGroup.ElectricQuantity, typeL3,
-                Att, CodesQuantityUnit.kVar, CodesPhase.Phase3
-                , CodesComputationType.RMS, CodesVoltageCurrentType.Power, CodesAggregationType.MIN3SEC, -1
-                );
+                HARMONIC_REACTIVEPOWER_3SECAGGREGATION_L3_CLASSA, CodesGroup.ReactivePowerHarmonic, typeL3,
+                Att, CodesQuantityUnit.VAr, CodesPhase.L3
+                , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.ThreeSeconds, -1
+                , AvgCalculationType.Arithmetic);
             codes.Add(paraL3);
 
             // The neutral entry uses the GND binary type paired with PhaseN.
-            BinaryBasedBasicCodesType typeLN = BinaryBasedBasicCodesType.P_KDF_GND_HG_NG_1;
+            BinaryBasedBasicCodesType typeLN = BinaryBasedBasicCodesType.VNIN;
             SingleHarmonicCode paraLN = new SingleHarmonicCode(
-                HARMONIC_REACTIVEPOWER_3SECAGGREGATION_LN_CLASSA, CodesGroup.ElectricQuantity, typeLN,
-                Att, CodesQuantityUnit.kVar, CodesPhase.PhaseN
-                , CodesComputationType.RMS, CodesVoltageCurrentType.Power, CodesAggregationType.MIN3SEC, -1
-                );
+                HARMONIC_REACTIVEPOWER_3SECAGGREGATION_LN_CLASSA, CodesGroup.ReactivePowerHarmonic, typeLN,
+                Att, CodesQuantityUnit.VAr, CodesPhase.LN
+                , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.ThreeSeconds, -1
+                , AvgCalculationType.Arithmetic);
             codes.Add(paraLN);
 
             // The line-to-line entries start here. They use the 12, 23 and 13 binary types with
             // the matching pair phases.
-            BinaryBasedBasicCodesType typeL12 = BinaryBasedBasicCodesType.P_KDF_12_HG_NG_1;
+            BinaryBasedBasicCodesType typeL12 = BinaryBasedBasicCodesType.V12I12;
             SingleHarmonicCode paraL12 = new SingleHarmonicCode(
-                HARMONIC_REACTIVEPOWER_3SECAGGREGATION_L12_CLASSA, CodesGroup.ElectricQuantity, typeL12,
-                Att, CodesQuantityUnit.kVar, CodesPhase.Phase12
-                , CodesComputationType.RMS, CodesVoltageCurrentType.Power, CodesAggregationType.MIN3SEC, -1
-                );
+                HARMONIC_REACTIVEPOWER_3SECAGGREGATION_L12_CLASSA, CodesGroup.ReactivePowerHarmonic, typeL12,
+                Att, CodesQuantityUnit.VAr, CodesPhase.L12
+                , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.ThreeSeconds, -1
+                , AvgCalculationType.Arithmetic);
             codes.Add(paraL12);
 
-            BinaryBasedBasicCodesType typeL23 = BinaryBasedBasicCodesType.P_KDF_23_HG_NG_1;
+            BinaryBasedBasicCodesType typeL23 = BinaryBasedBasicCodesType.V23I23;
             SingleHarmonicCode paraL23 = new SingleHarmonicCode(
-                HARMONIC_REACTIVEPOWER_3SECAGGREGATION_L23_CLASSA, CodesGroup.ElectricQuantity, typeL23,
-                Att, CodesQuantityUnit.kVar, CodesPhase.Phase23
-                , CodesComputationType.RMS, CodesVoltageCurrentType.Power, CodesAggregationType.MIN3SEC, -1
-                );
+                HARMONIC_REACTIVEPOWER_3SECAGGREGATION_L23_CLASSA, CodesGroup.ReactivePowerHarmonic, typeL23,
+                Att, CodesQuantityUnit.VAr, CodesPhase.L23
+                , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.ThreeSeconds, -1
+                , AvgCalculationType.Arithmetic);
             codes.Add(paraL23);
 
             // The L31 entry is built from the 13 binary type and Phase13, so its phase order
             // differs from its name. Match on the type and phase values, not on the name.
-            BinaryBasedBasicCodesType typeL31 = BinaryBasedBasicCodesType.P_KDF_13_HG_NG_1;
+            BinaryBasedBasicCodesType typeL31 = BinaryBasedBasicCodesType.V31I31;
             SingleHarmonicCode paraL31 = new SingleHarmonicCode(
-                HARMONIC_REACTIVEPOWER_3SECAGGREGATION_L31_CLASSA, CodesGroup.ElectricQuantity, typeL31,
-                Att, CodesQuantityUnit.kVar, CodesPhase.Phase13
-                , CodesComputationType.RMS, CodesVoltageCurrentType.Power, CodesAggregationType.MIN3SEC, -1
-                );
+                HARMONIC_REACTIVEPOWER_3SECAGGREGATION_L31_CLASSA, CodesGroup.ReactivePowerHarmonic, typeL31,
+                Att, CodesQuantityUnit.VAr, CodesPhase.L31
+                , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.ThreeSeconds, -1
+                , AvgCalculationType.Arithmetic);
             codes.Add(paraL31);
 
             // This set has seven entries when all definitions are distinct.
@@ -100,64 +98,64 @@ namespace FENROBEX.Node.DataCoordinator {
             // 3-second builder.
             HashSet<ParameterCode> codes = new HashSet<ParameterCode>();
 
-            BinaryBasedBasicCodesType typeL1 = BinaryBasedBasicCodesType.P_KDF_1P_HG_NG_1;
+            BinaryBasedBasicCodesType typeL1 = BinaryBasedBasicCodesType.V1I1;
             SingleHarmonicCode paraL1 = new SingleHarmonicCode(
-                HARMONIC_REACTIVEPOWER_10MINAGGREGATION_L1_CLASSA, CodesGroup.ElectricQuantity, typeL1,
-                Att, CodesQuantityUnit.kVar, CodesPhase.Phase1
-                , CodesComputationType.RMS, CodesVoltageCurrentType.Power, CodesAggregationType.MIN10, -1
-                );
+                HARMONIC_REACTIVEPOWER_10MINAGGREGATION_L1_CLASSA, CodesGroup.ReactivePowerHarmonic, typeL1,
+                Att, CodesQuantityUnit.VAr, CodesPhase.L1
+                , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.TenMinutes, -1
+                , AvgCalculationType.Arithmetic);
             codes.Add(paraL1);
 
-            BinaryBasedBasicCodesType typeL2 = BinaryBasedBasicCodesType.P_KDF_2P_HG_NG_1;
+            BinaryBasedBasicCodesType typeL2 = BinaryBasedBasicCodesType.V2I2;
             SingleHarmonicCode paraL2 = new SingleHarmonicCode(
-                HARMONIC_REACTIVEPOWER_10MINAGGREGATION_L2_CLASSA, CodesGroup.ElectricQuantity, typeL2,
-                Att, CodesQuantityUnit.kVar, CodesPhase.Phase2
-                , CodesComputationType.RMS, CodesVoltageCurrentType.Power, CodesAggregationType.MIN10, -1
-                );
+                HARMONIC_REACTIVEPOWER_10MINAGGREGATION_L2_CLASSA, CodesGroup.ReactivePowerHarmonic, typeL2,
+                Att, CodesQuantityUnit.VAr, CodesPhase.L2
+                , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.TenMinutes, -1
+                , AvgCalculationType.Arithmetic);
             codes.Add(paraL2);
 
-            BinaryBasedBasicCodesType typeL3 = BinaryBasedBasicCodesType.P_KDF_3P_HG_NG_1;
+            BinaryBasedBasicCodesType typeL3 = BinaryBasedBasicCodesType.V3I3;
             SingleHarmonicCode paraL3 = new SingleHarmonicCode(
-                HARMONIC_REACTIVEPOWER_10MINAGGREGATION_L3_CLASSA, CodesGroup.ElectricQuantity, typeL3,
-                Att, CodesQuantityUnit.kVar, CodesPhase.Phase3
-                , CodesComputationType.RMS, CodesVoltageCurrentType.Power, CodesAggregationType.MIN10, -1
-                );
+                HARMONIC_REACTIVEPOWER_10MINAGGREGATION_L3_CLASSA, CodesGroup.ReactivePowerHarmonic, typeL3,
+                Att, CodesQuantityUnit.VAr, CodesPhase.L3
+                , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.TenMinutes, -1
+                , AvgCalculationType.Arithmetic);
             codes.Add(paraL3);
 
             // As in the 3-second set, the neutral entry pairs the GND type with PhaseN.
-            BinaryBasedBasicCodesType typeLN = BinaryBasedBasicCodesType.P_KDF_GND_HG_NG_1;
+            BinaryBasedBasicCodesType typeLN = BinaryBasedBasicCodesType.VNIN;
             SingleHarmonicCode paraLN = new SingleHarmonicCode(
-                HARMONIC_REACTIVEPOWER_10MINAGGREGATION_LN_CLASSA, CodesGroup.ElectricQuantity, typeLN,
-                Att, CodesQuantityUnit.kVar, CodesPhase.PhaseN
-                , CodesComputationType.RMS, CodesVoltageCurrentType.Power, CodesAggregationType.MIN10, -1
-                );
+                HARMONIC_REACTIVEPOWER_10MINAGGREGATION_LN_CLASSA, CodesGroup.ReactivePowerHarmonic, typeLN,
+                Att, CodesQuantityUnit.VAr, CodesPhase.LN
+                , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.TenMinutes, -1
+                , AvgCalculationType.Arithmetic);
             codes.Add(paraLN);
 
             // The line-to-line entries for 10-minute aggregation follow the same order as the
             // 3-second set.
-            BinaryBasedBasicCodesType typeL12 = BinaryBasedBasicCodesType.P_KDF_12_HG_NG_1;
+            BinaryBasedBasicCodesType typeL12 = BinaryBasedBasicCodesType.V12I12;
             SingleHarmonicCode paraL12 = new SingleHarmonicCode(
-                HARMONIC_REACTIVEPOWER_10MINAGGREGATION_L12_CLASSA, CodesGroup.ElectricQuantity, typeL12,
-                Att, CodesQuantityUnit.kVar, CodesPhase.Phase12
-                , CodesComputationType.RMS, CodesVoltageCurrentType.Power, CodesAggregationType.MIN10, -1
-                );
+                HARMONIC_REACTIVEPOWER_10MINAGGREGATION_L12_CLASSA, CodesGroup.ReactivePowerHarmonic, typeL12,
+                Att, CodesQuantityUnit.VAr, CodesPhase.L12
+                , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.TenMinutes, -1
+                , AvgCalculationType.Arithmetic);
             codes.Add(paraL12);
 
-            BinaryBasedBasicCodesType typeL23 = BinaryBasedBasicCodesType.P_KDF_23_HG_NG_1;
+            BinaryBasedBasicCodesType typeL23 = BinaryBasedBasicCodesType.V23I23;
             SingleHarmonicCode paraL23 = new SingleHarmonicCode(
-                HARMONIC_REACTIVEPOWER_10MINAGGREGATION_L23_CLASSA, CodesGroup.ElectricQuantity, typeL23,
-                Att, CodesQuantityUnit.kVar, CodesPhase.Phase23
-                , CodesComputationType.RMS, CodesVoltageCurrentType.Power, CodesAggregationType.MIN10, -1
-                );
+                HARMONIC_REACTIVEPOWER_10MINAGGREGATION_L23_CLASSA, CodesGroup.ReactivePowerHarmonic, typeL23,
+                Att, CodesQuantityUnit.VAr, CodesPhase.L23
+                , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.TenMinutes, -1
+                , AvgCalculationType.Arithmetic);
             codes.Add(paraL23);
 
             // As in the 3-second set, the L31 constant is paired with the 13 type and Phase13.
-            BinaryBasedBasicCodesType typeL31 = BinaryBasedBasicCodesType.P_KDF_13_HG_NG_1;
+            BinaryBasedBasicCodesType typeL31 = BinaryBasedBasicCodesType.V31I31;
             SingleHarmonicCode paraL31 = new SingleHarmonicCode(
-                HARMONIC_REACTIVEPOWER_10MINAGGREGATION_L31_CLASSA, CodesGroup.ElectricQuantity, typeL31,
-                Att, CodesQuantityUnit.kVar, CodesPhase.Phase13
-                , CodesComputationType.RMS, CodesVoltageCurrentType.Power, CodesAggregationType.MIN10, -1
-                );
+                HARMONIC_REACTIVEPOWER_10MINAGGREGATION_L31_CLASSA, CodesGroup.ReactivePowerHarmonic, typeL31,
+                Att, CodesQuantityUnit.VAr, CodesPhase.L31
+                , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.TenMinutes, -1
+                , AvgCalculationType.Arithmetic);
             codes.Add(paraL31);
 
             // This set has seven entries when all definitions are distinct.
@@ -194,65 +192,65 @@ namespace FENROBEX.Node.DataCoordinator {
             // as long as every definition is distinct.
             HashSet<ParameterCode> codes = new HashSet<ParameterCode>();
 
-            BinaryBasedBasicCodesType typeL1Voltage = BinaryBasedBasicCodesType.P_KDF_1P_IG_NG_1;
+            BinaryBasedBasicCodesType typeL1Voltage = BinaryBasedBasicCodesType.V1;
             // Unlike the reactive power entries, these pass an extra averaging argument, CP15,
             // after the -1.
             SingleHarmonicCode paraL1Voltage = new SingleHarmonicCode(
-                HARMONIC_INTER_V1_CLASSA, CodesGroup.InterHarmonic, typeL1Voltage,
-                Att, CodesQuantityUnit.V, CodesPhase.Phase1
-                , CodesComputationType.RMS, CodesVoltageCurrentType.Voltage, CodesAggregationType.SEC3, -1, AvgCalculationType.CP15
+                HARMONIC_INTER_V1_CLASSA, CodesGroup.InterHarmonicAmplitude, typeL1Voltage,
+                Att, CodesQuantityUnit.Volt, CodesPhase.L1
+                , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS
                 );
             codes.Add(paraL1Voltage);
 
-            BinaryBasedBasicCodesType typeL2Voltage = BinaryBasedBasicCodesType.P_KDF_2P_IG_NG_1;
+            BinaryBasedBasicCodesType typeL2Voltage = BinaryBasedBasicCodesType.V2;
             SingleHarmonicCode paraL2Voltage = new SingleHarmonicCode(
-                HARMONIC_INTER_V2_CLASSA, CodesGroup.InterHarmonic, typeL2Voltage,
-                Att, CodesQuantityUnit.V, CodesPhase.Phase2
-                , CodesComputationType.RMS, CodesVoltageCurrentType.Voltage, CodesAggregationType.SEC3, -1, AvgCalculationType.CP15
+                HARMONIC_INTER_V2_CLASSA, CodesGroup.InterHarmonicAmplitude, typeL2Voltage,
+                Att, CodesQuantityUnit.Volt, CodesPhase.L2
+                , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS
                 );
             codes.Add(paraL2Voltage);
 
-            BinaryBasedBasicCodesType typeL3Voltage = BinaryBasedBasicCodesType.P_KDF_3P_IG_NG_1;
+            BinaryBasedBasicCodesType typeL3Voltage = BinaryBasedBasicCodesType.V3;
             SingleHarmonicCode paraL3Voltage = new SingleHarmonicCode(
-                HARMONIC_INTER_V3_CLASSA, CodesGroup.InterHarmonic, typeL3Voltage,
-                Att, CodesQuantityUnit.V, CodesPhase.Phase3
-                , CodesComputationType.RMS, CodesVoltageCurrentType.Voltage, CodesAggregationType.SEC3, -1, AvgCalculationType.CP15
+                HARMONIC_INTER_V3_CLASSA, CodesGroup.InterHarmonicAmplitude, typeL3Voltage,
+                Att, CodesQuantityUnit.Volt, CodesPhase.L3
+                , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS
                 );
             codes.Add(paraL3Voltage);
 
             // The neutral voltage entry pairs the GND IG type with PhaseN.
-            BinaryBasedBasicCodesType typeLNVoltage = BinaryBasedBasicCodesType.P_KDF_GND_IG_NG_1;
+            BinaryBasedBasicCodesType typeLNVoltage = BinaryBasedBasicCodesType.VN;
             SingleHarmonicCode paraLNVoltage = new SingleHarmonicCode(
-                HARMONIC_INTER_VN_CLASSA, CodesGroup.InterHarmonic, typeLNVoltage,
-                Att, CodesQuantityUnit.V, CodesPhase.PhaseN
-                , CodesComputationType.RMS, CodesVoltageCurrentType.Voltage, CodesAggregationType.SEC3, -1, AvgCalculationType.CP15
+                HARMONIC_INTER_VN_CLASSA, CodesGroup.InterHarmonicAmplitude, typeLNVoltage,
+                Att, CodesQuantityUnit.Volt, CodesPhase.LN
+                , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS
                 );
             codes.Add(paraLNVoltage);
 
             // The line-to-line voltage entries start here, in the same L12, L23, L31 order.
-            BinaryBasedBasicCodesType typeL12Voltage = BinaryBasedBasicCodesType.P_KDF_12_IG_NG_1;
+            BinaryBasedBasicCodesType typeL12Voltage = BinaryBasedBasicCodesType.V12;
             SingleHarmonicCode paraL12Voltage = new SingleHarmonicCode(
-                HARMONIC_INTER_V12_CLASSA, CodesGroup.InterHarmonic, typeL12Voltage,
-                Att, CodesQuantityUnit.V, CodesPhase.Phase12
-                , CodesComputationType.RMS, CodesVoltageCurrentType.Voltage, CodesAggregationType.SEC3, -1, AvgCalculationType.CP15
+                HARMONIC_INTER_V12_CLASSA, CodesGroup.InterHarmonicAmplitude, typeL12Voltage,
+                Att, CodesQuantityUnit.Volt, CodesPhase.L12
+                , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS
                 );
             codes.Add(paraL12Voltage);
 
-            BinaryBasedBasicCodesType typeL23Voltage = BinaryBasedBasicCodesType.P_KDF_23_IG_NG_1;
+            BinaryBasedBasicCodesType typeL23Voltage = BinaryBasedBasicCodesType.V23;
             SingleHarmonicCode paraL23Voltage = new SingleHarmonicCode(
-                HARMONIC_INTER_V23_CLASSA, CodesGroup.InterHarmonic, typeL23Voltage,
-                Att, CodesQuantityUnit.V, CodesPhase.Phase23
-                , CodesComputationType.RMS, CodesVoltageCurrentType.Voltage, CodesAggregationType.SEC3, -1, AvgCalculationType.CP15
+                HARMONIC_INTER_V23_CLASSA, CodesGroup.InterHarmonicAmplitude, typeL23Voltage,
+                Att, CodesQuantityUnit.Volt, CodesPhase.L23
+                , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS
                 );
             codes.Add(paraL23Voltage);
 
             // The L31 voltage entry uses the 13 IG type and Phase13, the same pairing the reactive
             // power sets use.
-            BinaryBasedBasicCodesType typeL31Voltage = BinaryBasedBasicCodesType.P_KDF_13_IG_NG_1;
+            BinaryBasedBasicCodesType typeL31Voltage = BinaryBasedBasicCodesType.V31;
             SingleHarmonicCode paraL31Voltage = new SingleHarmonicCode(
-                HARMONIC_INTER_V31_CLASSA, CodesGroup.InterHarmonic, typeL31Voltage,
-                Att, CodesQuantityUnit.V, CodesPhase.Phase13
-                , CodesComputationType.RMS, CodesVoltageCurrentType.Voltage, CodesAggregationType.SEC3, -1, AvgCalculationType.CP15
+                HARMONIC_INTER_V31_CLASSA, CodesGroup.InterHarmonicAmplitude, typeL31Voltage,
+                Att, CodesQuantityUnit.Volt, CodesPhase.L31
+                , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS
                 );
             codes.Add(paraL31Voltage);
 
@@ -260,63 +258,63 @@ namespace FENROBEX.Node.DataCoordinator {
             // binary types for JG ones and use the current constants, so a phase added to one
             // block needs its twin in the other.
             if (IsClassACurrentNeeded) {
-                BinaryBasedBasicCodesType typeL1Current = BinaryBasedBasicCodesType.P_KDF_1P_JG_NG_1;
+                BinaryBasedBasicCodesType typeL1Current = BinaryBasedBasicCodesType.I1;
                 SingleHarmonicCode paraL1Current = new SingleHarmonicCode(
-                    HARMONIC_INTER_I1_CLASSA, CodesGroup.InterHarmonic, typeL1Current,
-                    Att, CodesQuantityUnit.A, CodesPhase.Phase1
-                    , CodesComputationType.RMS, CodesVoltageCurrentType.Current, CodesAggregationType.SEC3, -1, AvgCalculationType.CP15
+                    HARMONIC_INTER_I1_CLASSA, CodesGroup.InterHarmonicAmplitude, typeL1Current,
+                    Att, CodesQuantityUnit.Ampere, CodesPhase.L1
+                    , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS
                     );
                 codes.Add(paraL1Current);
 
-                BinaryBasedBasicCodesType typeL2Current = BinaryBasedBasicCodesType.P_KDF_2P_JG_NG_1;
+                BinaryBasedBasicCodesType typeL2Current = BinaryBasedBasicCodesType.I2;
                 SingleHarmonicCode paraL2Current = new SingleHarmonicCode(
-                    HARMONIC_INTER_I2_CLASSA, CodesGroup.InterHarmonic, typeL2Current,
-                    Att, CodesQuantityUnit.A, CodesPhase.Phase2
-                    , CodesComputationType.RMS, CodesVoltageCurrentType.Current, CodesAggregationType.SEC3, -1, AvgCalculationType.CP15
+                    HARMONIC_INTER_I2_CLASSA, CodesGroup.InterHarmonicAmplitude, typeL2Current,
+                    Att, CodesQuantityUnit.Ampere, CodesPhase.L2
+                    , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS
                     );
                 codes.Add(paraL2Current);
 
-                BinaryBasedBasicCodesType typeL3Current = BinaryBasedBasicCodesType.P_KDF_3P_JG_NG_1;
+                BinaryBasedBasicCodesType typeL3Current = BinaryBasedBasicCodesType.I3;
                 SingleHarmonicCode paraL3Current = new SingleHarmonicCode(
-                    HARMONIC_INTER_I3_CLASSA, CodesGroup.InterHarmonic, typeL3Current,
-                    Att, CodesQuantityUnit.A, CodesPhase.Phase3
-                    , CodesComputationType.RMS, CodesVoltageCurrentType.Current, CodesAggregationType.SEC3, -1, AvgCalculationType.CP15
+                    HARMONIC_INTER_I3_CLASSA, CodesGroup.InterHarmonicAmplitude, typeL3Current,
+                    Att, CodesQuantityUnit.Ampere, CodesPhase.L3
+                    , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS
                     );
                 codes.Add(paraL3Current);
 
                 // The neutral current entry pairs the GND JG type with PhaseN.
-                BinaryBasedBasicCodesType typeLNCurrent = BinaryBasedBasicCodesType.P_KDF_GND_JG_NG_1;
+                BinaryBasedBasicCodesType typeLNCurrent = BinaryBasedBasicCodesType.IN;
                 SingleHarmonicCode paraLNCurrent = new SingleHarmonicCode(
-                    HARMONIC_INTER_IN_CLASSA, CodesGroup.InterHarmonic, typeLNCurrent,
-                    Att, CodesQuantityUnit.A, CodesPhase.PhaseN
-                    , CodesComputationType.RMS, CodesVoltageCurrentType.Current, CodesAggregationType.SEC3, -1, AvgCalculationType.CP15
+                    HARMONIC_INTER_IN_CLASSA, CodesGroup.InterHarmonicAmplitude, typeLNCurrent,
+                    Att, CodesQuantityUnit.Ampere, CodesPhase.LN
+                    , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS
                     );
                 codes.Add(paraLNCurrent);
 
                 // The line-to-line current entries start here, in the same order as the voltage
                 // ones.
-                BinaryBasedBasicCodesType typeL12Current = BinaryBasedBasicCodesType.P_KDF_12_JG_NG_1;
+                BinaryBasedBasicCodesType typeL12Current = BinaryBasedBasicCodesType.I12;
                 SingleHarmonicCode paraL12Current = new SingleHarmonicCode(
-                    HARMONIC_INTER_I12_CLASSA, CodesGroup.InterHarmonic, typeL12Current,
-                    Att, CodesQuantityUnit.A, CodesPhase.Phase12
-                    , CodesComputationType.RMS, CodesVoltageCurrentType.Current, CodesAggregationType.SEC3, -1, AvgCalculationType.CP15
+                    HARMONIC_INTER_I12_CLASSA, CodesGroup.InterHarmonicAmplitude, typeL12Current,
+                    Att, CodesQuantityUnit.Ampere, CodesPhase.L12
+                    , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS
                     );
                 codes.Add(paraL12Current);
 
-                BinaryBasedBasicCodesType typeL23Current = BinaryBasedBasicCodesType.P_KDF_23_JG_NG_1;
+                BinaryBasedBasicCodesType typeL23Current = BinaryBasedBasicCodesType.I23;
                 SingleHarmonicCode paraL23Current = new SingleHarmonicCode(
-                    HARMONIC_INTER_I23_CLASSA, CodesGroup.InterHarmonic, typeL23Current,
-                    Att, CodesQuantityUnit.A, CodesPhase.Phase23
-                    , CodesComputationType.RMS, CodesVoltageCurrentType.Current, CodesAggregationType.SEC3, -1, AvgCalculationType.CP15
+                    HARMONIC_INTER_I23_CLASSA, CodesGroup.InterHarmonicAmplitude, typeL23Current,
+                    Att, CodesQuantityUnit.Ampere, CodesPhase.L23
+                    , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS
                     );
                 codes.Add(paraL23Current);
 
                 // The L31 current entry follows the same 13 pairing as its voltage twin.
-                BinaryBasedBasicCodesType typeL31Current = BinaryBasedBasicCodesType.P_KDF_13_JG_NG_1;
+                BinaryBasedBasicCodesType typeL31Current = BinaryBasedBasicCodesType.I31;
                 SingleHarmonicCode paraL31Current = new SingleHarmonicCode(
-                    HARMONIC_INTER_I31_CLASSA, CodesGroup.InterHarmonic, typeL31Current,
-                    Att, CodesQuantityUnit.A, CodesPhase.Phase13
-                    , CodesComputationType.RMS, CodesVoltageCurrentType.Current, CodesAggregationType.SEC3, -1, AvgCalculationType.CP15
+                    HARMONIC_INTER_I31_CLASSA, CodesGroup.InterHarmonicAmplitude, typeL31Current,
+                    Att, CodesQuantityUnit.Ampere, CodesPhase.L31
+                    , CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS
                     );
                 codes.Add(paraL31Current);
             }

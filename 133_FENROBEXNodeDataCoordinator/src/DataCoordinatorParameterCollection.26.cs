@@ -25,10 +25,10 @@ namespace FENROBEX.Node.DataCoordinator
             // AvgCalculationType.FIRST. Any new entry should follow the same pattern so the set
             // stays uniform.
             SingleHarmonicCode code = new SingleHarmonicCode(
-                HARMONIC_INTER_3SECAGGREGATION_V1_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type,
+                HARMONIC_INTER_3SECAGGREGATION_V1_CLASSA, CodesGroup.InterHarmonicAmplitude, type,
                  Att,
-                CodesQuantityUnit.Voltage, CodesPhase.L1, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Voltage,
-                CodesAggregationType._3SecAverage, -1, AvgCalculationType.FIRST);
+                CodesQuantityUnit.Volt, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
             // HashSet.Add returns false and keeps the existing entry when an equal code is already
             // present. A duplicate therefore drops out silently instead of raising an error, and
             // the expected count of 7 or 14 no longer holds.
@@ -40,17 +40,17 @@ namespace FENROBEX.Node.DataCoordinator
             // constructor call. Otherwise the code inherits the previous entry's
             // BinaryBasedBasicCodesType.
             var code2 = new SingleHarmonicCode(
-                HARMONIC_INTER_3SECAGGREGATION_V2_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                CodesQuantityUnit.Voltage, CodesPhase.L2, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Voltage,
-                CodesAggregationType._3SecAverage, -1, AvgCalculationType.FIRST);
+                HARMONIC_INTER_3SECAGGREGATION_V2_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                CodesQuantityUnit.Volt, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
             codes.Add(code2);
 
             //V3
             type = BinaryBasedBasicCodesType.V3;
             var code3 = new SingleHarmonicCode(
-                HARMONIC_INTER_3SECAGGREGATION_V3_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                CodesQuantityUnit.Voltage, CodesPhase.L3, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Voltage,
-                CodesAggregationType._3SecAverage, -1, AvgCalculationType.FIRST);
+                HARMONIC_INTER_3SECAGGREGATION_V3_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                CodesQuantityUnit.Volt, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
             codes.Add(code3);
 
             //VN
@@ -58,9 +58,9 @@ namespace FENROBEX.Node.DataCoordinator
             // The neutral entry uses the VN type with CodesPhase.N. The type, phase and constant
             // must name the same conductor.
             var codeVn = new SingleHarmonicCode(
-                HARMONIC_INTER_3SECAGGREGATION_VN_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                CodesQuantityUnit.Voltage, CodesPhase.N, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Voltage,
-                CodesAggregationType._3SecAverage, -1, AvgCalculationType.FIRST);
+                HARMONIC_INTER_3SECAGGREGATION_VN_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                CodesQuantityUnit.Volt, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
             codes.Add(codeVn);
 
             //V12
@@ -68,25 +68,25 @@ namespace FENROBEX.Node.DataCoordinator
             // The line-to-line pairs are listed in the order 12, 23, 31. The phase value, type and
             // constant of each entry have to agree.
             var code4 = new SingleHarmonicCode(
-                HARMONIC_INTER_3SECAGGREGATION_V12_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                CodesQuantityUnit.Voltage, CodesPhase.L12, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Voltage,
-                CodesAggregationType._3SecAverage, -1, AvgCalculationType.FIRST);
+                HARMONIC_INTER_3SECAGGREGATION_V12_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                CodesQuantityUnit.Volt, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
             codes.Add(code4);
 
             //V23
             type = BinaryBasedBasicCodesType.V23;
             var code5 = new SingleHarmonicCode(
-                HARMONIC_INTER_3SECAGGREGATION_V23_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                    CodesQuantityUnit.Voltage, CodesPhase.L23, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Voltage,
-               CodesAggregationType._3SecAverage, -1, AvgCalculationType.FIRST);
+                HARMONIC_INTER_3SECAGGREGATION_V23_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                    CodesQuantityUnit.Volt, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+               CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
             codes.Add(code5);
 
             //V31
             type = BinaryBasedBasicCodesType.V31;
             var code6 = new SingleHarmonicCode(
-                HARMONIC_INTER_3SECAGGREGATION_V31_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                CodesQuantityUnit.Voltage, CodesPhase.L31, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Voltage,
-                CodesAggregationType._3SecAverage, -1, AvgCalculationType.FIRST);
+                HARMONIC_INTER_3SECAGGREGATION_V31_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                CodesQuantityUnit.Volt, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
             codes.Add(code6);
 
             // Current codes are added only when class A current measurement is required. With
@@ -100,25 +100,25 @@ namespace FENROBEX.Node.DataCoordinator
                 // CodesVoltageCurrentType.Current. A copy from a voltage entry needs both
                 // arguments changed, not just one.
                 var code7 = new SingleHarmonicCode(
-                    HARMONIC_INTER_3SECAGGREGATION_I1_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                    CodesQuantityUnit.Current, CodesPhase.L1, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Current,
-                    CodesAggregationType._3SecAverage, -1, AvgCalculationType.FIRST);
+                    HARMONIC_INTER_3SECAGGREGATION_I1_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                    CodesQuantityUnit.Ampere, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                    CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
                 codes.Add(code7);
 
                 // I2
                 type = BinaryBasedBasicCodesType.I2;
                 var code8 = new SingleHarmonicCode(
-                     HARMONIC_INTER_3SECAGGREGATION_I2_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                    CodesQuantityUnit.Current, CodesPhase.L2, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Current,
-                   CodesAggregationType._3SecAverage, -1, AvgCalculationType.FIRST);
+                     HARMONIC_INTER_3SECAGGREGATION_I2_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                    CodesQuantityUnit.Ampere, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                   CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
                 codes.Add(code8);
 
                 // I3
                 type = BinaryBasedBasicCodesType.I3;
                 var code9 = new SingleHarmonicCode(
-                    HARMONIC_INTER_3SECAGGREGATION_I3_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                    CodesQuantityUnit.Current, CodesPhase.L3, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Current,
-                    CodesAggregationType._3SecAverage, -1, AvgCalculationType.FIRST);
+                    HARMONIC_INTER_3SECAGGREGATION_I3_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                    CodesQuantityUnit.Ampere, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                    CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
                 codes.Add(code9);
 
                 // IN
@@ -126,9 +126,9 @@ namespace FENROBEX.Node.DataCoordinator
                 // The neutral current pairs the IN type with CodesPhase.N, in the same way as the
                 // neutral voltage entry.
                 var code10 = new SingleHarmonicCode(
-                    HARMONIC_INTER_3SECAGGREGATION_IN_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                    CodesQuantityUnit.Current, CodesPhase.N, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Current,
-                    CodesAggregationType._3SecAverage, -1, AvgCalculationType.FIRST);
+                    HARMONIC_INTER_3SECAGGREGATION_IN_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                    CodesQuantityUnit.Ampere, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                    CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
                 codes.Add(code10);
 
                 // I12
@@ -136,25 +136,25 @@ namespace FENROBEX.Node.DataCoordinator
                 // The line-to-line current pairs follow the same 12, 23, 31 order as the voltage
                 // pairs.
                 var code11 = new SingleHarmonicCode(
-                    HARMONIC_INTER_3SECAGGREGATION_I12_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                    CodesQuantityUnit.Current, CodesPhase.L12, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Current,
-                    CodesAggregationType._3SecAverage, -1, AvgCalculationType.FIRST);
+                    HARMONIC_INTER_3SECAGGREGATION_I12_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                    CodesQuantityUnit.Ampere, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                    CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
                 codes.Add(code11);
 
                 // I23
                 type = BinaryBasedBasicCodesType.I23;
                 var code12 = new SingleHarmonicCode(
-                     HARMONIC_INTER_3SECAGGREGATION_I23_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                    CodesQuantityUnit.Current, CodesPhase.L23, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Current,
-                   CodesAggregationType._3SecAverage, -1, AvgCalculationType.FIRST);
+                     HARMONIC_INTER_3SECAGGREGATION_I23_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                    CodesQuantityUnit.Ampere, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                   CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
                 codes.Add(code12);
 
                 // I31
                 type = BinaryBasedBasicCodesType.I31;
                 var code13 = new SingleHarmonicCode(
-                    HARMONIC_INTER_3SECAGGREGATION_I31_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                    CodesQuantityUnit.Current, CodesPhase.L31, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Current,
-                    CodesAggregationType._3SecAverage, -1, AvgCalculationType.FIRST);
+                    HARMONIC_INTER_3SECAGGREGATION_I31_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                    CodesQuantityUnit.Ampere, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                    CodesAggregationType.ThreeSeconds, -1, AvgCalculationType.RMS);
                 codes.Add(code13);
             }
             // Returns 7 codes, or 14 when current codes are included, provided no two entries
@@ -181,10 +181,10 @@ namespace FENROBEX.Node.DataCoordinator
             // and in _10MinAverage. All other arguments are passed the same way as in the 3-second
             // set.
             SingleHarmonicCode code = new SingleHarmonicCode(
-                HARMONIC_INTER_10MINAGGREGATION_V1_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type,
+                HARMONIC_INTER_10MINAGGREGATION_V1_CLASSA, CodesGroup.InterHarmonicAmplitude, type,
                  Att,
-                CodesQuantityUnit.Voltage, CodesPhase.L1, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Voltage,
-                 CodesAggregationType._10MinAverage, -1, AvgCalculationType.FIRST);
+                CodesQuantityUnit.Volt, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                 CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             // A duplicate added here is discarded silently by HashSet.Add, just as in the 3-second
             // set.
             codes.Add(code);
@@ -192,49 +192,49 @@ namespace FENROBEX.Node.DataCoordinator
             //V2
             type = BinaryBasedBasicCodesType.V2;
             var code2 = new SingleHarmonicCode(
-                HARMONIC_INTER_10MINAGGREGATION_V2_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                CodesQuantityUnit.Voltage, CodesPhase.L2, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Voltage,
-                CodesAggregationType._10MinAverage, -1, AvgCalculationType.FIRST);
+                HARMONIC_INTER_10MINAGGREGATION_V2_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                CodesQuantityUnit.Volt, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             codes.Add(code2);
 
             //V3
             type = BinaryBasedBasicCodesType.V3;
             var code3 = new SingleHarmonicCode(
-                HARMONIC_INTER_10MINAGGREGATION_V3_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                CodesQuantityUnit.Voltage, CodesPhase.L3, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Voltage,
-                CodesAggregationType._10MinAverage, -1, AvgCalculationType.FIRST);
+                HARMONIC_INTER_10MINAGGREGATION_V3_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                CodesQuantityUnit.Volt, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             codes.Add(code3);
 
             //VN
             type = BinaryBasedBasicCodesType.VN;
             var codeVn = new SingleHarmonicCode(
-                HARMONIC_INTER_10MINAGGREGATION_VN_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                CodesQuantityUnit.Voltage, CodesPhase.N, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Voltage,
-                CodesAggregationType._10MinAverage, -1, AvgCalculationType.FIRST);
+                HARMONIC_INTER_10MINAGGREGATION_VN_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                CodesQuantityUnit.Volt, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             codes.Add(codeVn);
 
             //V12
             type = BinaryBasedBasicCodesType.V12;
             var code4 = new SingleHarmonicCode(
-                HARMONIC_INTER_10MINAGGREGATION_V12_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                CodesQuantityUnit.Voltage, CodesPhase.L12, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Voltage,
-                CodesAggregationType._10MinAverage, -1, AvgCalculationType.FIRST);
+                HARMONIC_INTER_10MINAGGREGATION_V12_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                CodesQuantityUnit.Volt, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             codes.Add(code4);
 
             //V23
             type = BinaryBasedBasicCodesType.V23;
             var code5 = new SingleHarmonicCode(
-                HARMONIC_INTER_10MINAGGREGATION_V23_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                    CodesQuantityUnit.Voltage, CodesPhase.L23, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Voltage,
-               CodesAggregationType._10MinAverage, -1, AvgCalculationType.FIRST);
+                HARMONIC_INTER_10MINAGGREGATION_V23_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                    CodesQuantityUnit.Volt, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+               CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             codes.Add(code5);
 
             //V31
             type = BinaryBasedBasicCodesType.V31;
             var code6 = new SingleHarmonicCode(
-                HARMONIC_INTER_10MINAGGREGATION_V31_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                CodesQuantityUnit.Voltage, CodesPhase.L31, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Voltage,
-                CodesAggregationType._10MinAverage, -1, AvgCalculationType.FIRST);
+                HARMONIC_INTER_10MINAGGREGATION_V31_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                CodesQuantityUnit.Volt, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage,
+                CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             codes.Add(code6);
 
             // Uses the same condition as the 3-second set, so both aggregation levels always
@@ -245,57 +245,57 @@ namespace FENROBEX.Node.DataCoordinator
                 // I1
                 type = BinaryBasedBasicCodesType.I1;
                 var code7 = new SingleHarmonicCode(
-                    HARMONIC_INTER_10MINAGGREGATION_I1_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                    CodesQuantityUnit.Current, CodesPhase.L1, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Current,
-                    CodesAggregationType._10MinAverage, -1, AvgCalculationType.FIRST);
+                    HARMONIC_INTER_10MINAGGREGATION_I1_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                    CodesQuantityUnit.Ampere, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                    CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 codes.Add(code7);
 
                 // I2
                 type = BinaryBasedBasicCodesType.I2;
                 var code8 = new SingleHarmonicCode(
-                     HARMONIC_INTER_10MINAGGREGATION_I2_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                    CodesQuantityUnit.Current, CodesPhase.L2, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Current,
-                   CodesAggregationType._10MinAverage, -1, AvgCalculationType.FIRST);
+                     HARMONIC_INTER_10MINAGGREGATION_I2_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                    CodesQuantityUnit.Ampere, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                   CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 codes.Add(code8);
 
                 // I3
                 type = BinaryBasedBasicCodesType.I3;
                 var code9 = new SingleHarmonicCode(
-                    HARMONIC_INTER_10MINAGGREGATION_I3_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                    CodesQuantityUnit.Current, CodesPhase.L3, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Current,
-                    CodesAggregationType._10MinAverage, -1, AvgCalculationType.FIRST);
+                    HARMONIC_INTER_10MINAGGREGATION_I3_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                    CodesQuantityUnit.Ampere, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                    CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 codes.Add(code9);
 
                 // IN
                 type = BinaryBasedBasicCodesType.IN;
                 var code10 = new SingleHarmonicCode(
-                    HARMONIC_INTER_10MINAGGREGATION_IN_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                    CodesQuantityUnit.Current, CodesPhase.N, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Current,
-                    CodesAggregationType._10MinAverage, -1, AvgCalculationType.FIRST);
+                    HARMONIC_INTER_10MINAGGREGATION_IN_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                    CodesQuantityUnit.Ampere, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                    CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 codes.Add(code10);
 
                 // I12
                 type = BinaryBasedBasicCodesType.I12;
                 var code11 = new SingleHarmonicCode(
-                    HARMONIC_INTER_10MINAGGREGATION_I12_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                    CodesQuantityUnit.Current, CodesPhase.L12, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Current,
-                    CodesAggregationType._10MinAverage, -1, AvgCalculationType.FIRST);
+                    HARMONIC_INTER_10MINAGGREGATION_I12_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                    CodesQuantityUnit.Ampere, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                    CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 codes.Add(code11);
 
                 // I23
                 type = BinaryBasedBasicCodesType.I23;
                 var code12 = new SingleHarmonicCode(
-                     HARMONIC_INTER_10MINAGGREGATION_I23_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                    CodesQuantityUnit.Current, CodesPhase.L23, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Current,
-                   CodesAggregationType._10MinAverage, -1, AvgCalculationType.FIRST);
+                     HARMONIC_INTER_10MINAGGREGATION_I23_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                    CodesQuantityUnit.Ampere, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                   CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 codes.Add(code12);
 
                 // I31
                 type = BinaryBasedBasicCodesType.I31;
                 var code13 = new SingleHarmonicCode(
-                    HARMONIC_INTER_10MINAGGREGATION_I31_CLASSA, CodesGroup.COTUK_INTER_HARMONIC_LEVEL_3SEC, type, Att,
-                    CodesQuantityUnit.Current, CodesPhase.L31, CodesComputationType.CotukFiltered, CodesVoltageCurrentType.Current,
-                    CodesAggregationType._10MinAverage, -1, AvgCalculationType.FIRST);
+                    HARMONIC_INTER_10MINAGGREGATION_I31_CLASSA, CodesGroup.InterHarmonicAmplitude, type, Att,
+                    CodesQuantityUnit.Ampere, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current,
+                    CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 codes.Add(code13);
             }
             // Returns 7 codes, or 14 when current codes are included, which matches the 3-second

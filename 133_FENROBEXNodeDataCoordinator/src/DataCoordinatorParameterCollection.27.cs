@@ -25,19 +25,19 @@ namespace FENROBEX.Node.DataCoordinator
             // Each block sets four things that must agree: SubType, the name suffix, CodesPhase
             // and the quantity unit. Here they are _V1, V1, L1 and VOLTAGE. The -1 argument and
             // AvgCalculationType.EQUAL are the same in every block of both methods.
-            var SubType = BinaryBasedBasicCodesType._V1;
+            var SubType = BinaryBasedBasicCodesType.V1;
             // Voltage codes use CodesVoltageCurrentType.WHOLE, while current codes use
             // CodesVoltageCurrentType.CURRENT. Keep that pairing when adding a channel.
             var InterHarmonicVoltageCodeL1 = new SingleHarmonicCode(
                                                       "HARMONIC_INTERGROUP_V1_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
-                                                    , SubType, Att, CodesQuantityUnit.VOLTAGE
+                                                    , CodesGroup.InterHarmonicGroup
+                                                    , SubType, Att, CodesQuantityUnit.Volt
                                                     , CodesPhase.L1
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.WHOLE
-                                                    , CodesAggregationType._3SECONDS
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Voltage
+                                                    , CodesAggregationType.BaseClassA
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
 
 
             lstCodes.Add(InterHarmonicVoltageCodeL1);
@@ -46,18 +46,18 @@ namespace FENROBEX.Node.DataCoordinator
 
             #region HARMONIC_INTERGROUP_V2_CLASSA
 
-            SubType = BinaryBasedBasicCodesType._V2;
+            SubType = BinaryBasedBasicCodesType.V2;
             var InterHarmonicVoltageCodeL2 = new SingleHarmonicCode(
                                                      "HARMONIC_INTERGROUP_V2_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.VOLTAGE
+                                                    , CodesQuantityUnit.Volt
                                                     , CodesPhase.L2
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.WHOLE
-                                                    , CodesAggregationType._3SECONDS
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Voltage
+                                                    , CodesAggregationType.BaseClassA
                                                     , -1
-                                                    , AvgCalculationType.EQUAL
+                                                    , AvgCalculationType.RMS
                                                     );
 
             lstCodes.Add(InterHarmonicVoltageCodeL2);
@@ -66,18 +66,18 @@ namespace FENROBEX.Node.DataCoordinator
 
             #region HARMONIC_INTERGROUP_V3_CLASSA
 
-            SubType = BinaryBasedBasicCodesType._V3;
+            SubType = BinaryBasedBasicCodesType.V3;
             var InterHarmonicVoltageCodeL3 = new SingleHarmonicCode(
                                                     "HARMONIC_INTERGROUP_V3_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.VOLTAGE
+                                                    , CodesQuantityUnit.Volt
                                                     , CodesPhase.L3
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.WHOLE
-                                                    , CodesAggregationType._3SECONDS
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Voltage
+                                                    , CodesAggregationType.BaseClassA
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
             lstCodes.Add(InterHarmonicVoltageCodeL3);
 
             #endregion
@@ -85,18 +85,18 @@ namespace FENROBEX.Node.DataCoordinator
             #region HARMONIC_INTERGROUP_VN_CLASSA
 
             // The neutral channel pairs SubType _VN with CodesPhase.N.
-            SubType = BinaryBasedBasicCodesType._VN;
+            SubType = BinaryBasedBasicCodesType.VN;
             var InterHarmonicVoltageCodeLN = new SingleHarmonicCode(
                                                     "HARMONIC_INTERGROUP_VN_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.VOLTAGE
-                                                    , CodesPhase.N
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.WHOLE
-                                                    , CodesAggregationType._3SECONDS
+                                                    , CodesQuantityUnit.Volt
+                                                    , CodesPhase.LN
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Voltage
+                                                    , CodesAggregationType.BaseClassA
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
             lstCodes.Add(InterHarmonicVoltageCodeLN);
 
             #endregion
@@ -105,53 +105,53 @@ namespace FENROBEX.Node.DataCoordinator
 
             // Line-to-line voltages pair the SubType _V12 with CodesPhase.L1_2. The same pattern
             // holds for _V23 with L2_3 and _V31 with L3_1.
-            SubType = BinaryBasedBasicCodesType._V12;
+            SubType = BinaryBasedBasicCodesType.V12;
             var InterHarmonicVoltageCode12 = new SingleHarmonicCode(
                                                     "HARMONIC_INTERGROUP_V12_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.VOLTAGE
-                                                    , CodesPhase.L1_2
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.WHOLE
-                                                    , CodesAggregationType._3SECONDS
+                                                    , CodesQuantityUnit.Volt
+                                                    , CodesPhase.L12
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Voltage
+                                                    , CodesAggregationType.BaseClassA
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
 
             lstCodes.Add(InterHarmonicVoltageCode12);
             #endregion
 
             #region HARMONIC_INTERGROUP_V23_CLASSA
 
-            SubType = BinaryBasedBasicCodesType._V23;
+            SubType = BinaryBasedBasicCodesType.V23;
             var InterHarmonicVoltageCode23 = new SingleHarmonicCode(
                                                     "HARMONIC_INTERGROUP_V23_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.VOLTAGE
-                                                    , CodesPhase.L2_3
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.WHOLE
-                                                    , CodesAggregationType._3SECONDS
+                                                    , CodesQuantityUnit.Volt
+                                                    , CodesPhase.L23
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Voltage
+                                                    , CodesAggregationType.BaseClassA
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
             lstCodes.Add(InterHarmonicVoltageCode23);
             #endregion
 
             #region HARMONIC_INTERGROUP_V31_CLASSA
 
-            SubType = BinaryBasedBasicCodesType._V31;
+            SubType = BinaryBasedBasicCodesType.V31;
             var InterHarmonicVoltageCode31 = new SingleHarmonicCode(
                                                     "HARMONIC_INTERGROUP_V31_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.VOLTAGE
-                                                    , CodesPhase.L3_1
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.WHOLE
-                                                    , CodesAggregationType._3SECONDS
+                                                    , CodesQuantityUnit.Volt
+                                                    , CodesPhase.L31
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Voltage
+                                                    , CodesAggregationType.BaseClassA
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
             lstCodes.Add(InterHarmonicVoltageCode31);
 
             #endregion
@@ -164,19 +164,19 @@ namespace FENROBEX.Node.DataCoordinator
 
                 // Current blocks follow the voltage layout, but with unit CURRENT and type
                 // CURRENT. SubType _I1 pairs with phase L1.
-                SubType = BinaryBasedBasicCodesType._I1;
+                SubType = BinaryBasedBasicCodesType.I1;
                 // The name string must keep the "_I1_" part that matches SubType _I1.
                 var InterHarmonicCurrentCodeL1 = new SingleHarmonicCode(
                                                                              "HARMONIC_INTERGROUP_I1_CLASSA"
-                                                                            , CodesGroup.HARMONIC_INTERGROUP
+                                                                            , CodesGroup.InterHarmonicGroup
                                                                             , SubType, Att
-                                                                            , CodesQuantityUnit.CURRENT
+                                                                            , CodesQuantityUnit.Ampere
                                                                             , CodesPhase.L1
-                                                                            , CodesComputationType.DFT
-                                                                            , CodesVoltageCurrentType.CURRENT
-                                                                            , CodesAggregationType._3SECONDS
+                                                                            , CodesComputationType.BinaryClassABasedHarmonic
+                                                                            , CodesVoltageCurrentType.Current
+                                                                            , CodesAggregationType.BaseClassA
                                                                             , -1
-                                                                            , AvgCalculationType.EQUAL);
+                                                                            , AvgCalculationType.RMS);
 
                 lstCodes.Add(InterHarmonicCurrentCodeL1);
 
@@ -184,18 +184,18 @@ namespace FENROBEX.Node.DataCoordinator
 
                 #region HARMONIC_INTERGROUP_I2_CLASSA
 
-                SubType = BinaryBasedBasicCodesType._I2;
+                SubType = BinaryBasedBasicCodesType.I2;
                 var InterHarmonicCurrentCodeL2 = new SingleHarmonicCode(
                                                                             "HARMONIC_INTERGROUP_I2_CLASSA"
-                                                                            , CodesGroup.HARMONIC_INTERGROUP
+                                                                            , CodesGroup.InterHarmonicGroup
                                                                             , SubType, Att
-                                                                            , CodesQuantityUnit.CURRENT
+                                                                            , CodesQuantityUnit.Ampere
                                                                             , CodesPhase.L2
-                                                                            , CodesComputationType.DFT
-                                                                            , CodesVoltageCurrentType.CURRENT
-                                                                            , CodesAggregationType._3SECONDS
+                                                                            , CodesComputationType.BinaryClassABasedHarmonic
+                                                                            , CodesVoltageCurrentType.Current
+                                                                            , CodesAggregationType.BaseClassA
                                                                             , -1
-                                                                            , AvgCalculationType.EQUAL);
+                                                                            , AvgCalculationType.RMS);
 
                 lstCodes.Add(InterHarmonicCurrentCodeL2);
 
@@ -203,18 +203,18 @@ namespace FENROBEX.Node.DataCoordinator
 
                 #region HARMONIC_INTERGROUP_I3_CLASSA
 
-                SubType = BinaryBasedBasicCodesType._I3;
+                SubType = BinaryBasedBasicCodesType.I3;
                 var InterHarmonicCurrentCodeL3 = new SingleHarmonicCode(
                                                     "HARMONIC_INTERGROUP_I3_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.CURRENT
+                                                    , CodesQuantityUnit.Ampere
                                                     , CodesPhase.L3
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.CURRENT
-                                                    , CodesAggregationType._3SECONDS
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Current
+                                                    , CodesAggregationType.BaseClassA
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
                 lstCodes.Add(InterHarmonicCurrentCodeL3);
 
                 #endregion
@@ -222,18 +222,18 @@ namespace FENROBEX.Node.DataCoordinator
                 #region HARMONIC_INTERGROUP_IN_CLASSA
 
                 // The neutral current pairs _IN with CodesPhase.N.
-                SubType = BinaryBasedBasicCodesType._IN;
+                SubType = BinaryBasedBasicCodesType.IN;
                 var InterHarmonicCurrentCodeLN = new SingleHarmonicCode(
                                                     "HARMONIC_INTERGROUP_IN_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.CURRENT
-                                                    , CodesPhase.N
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.CURRENT
-                                                    , CodesAggregationType._3SECONDS
+                                                    , CodesQuantityUnit.Ampere
+                                                    , CodesPhase.LN
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Current
+                                                    , CodesAggregationType.BaseClassA
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
                 lstCodes.Add(InterHarmonicCurrentCodeLN);
 
                 #endregion
@@ -242,52 +242,52 @@ namespace FENROBEX.Node.DataCoordinator
 
                 // Line-to-line current codes pair _I12 with L1_2, _I23 with L2_3 and _I31 with
                 // L3_1, the same as the voltage pairs.
-                SubType = BinaryBasedBasicCodesType._I12;
+                SubType = BinaryBasedBasicCodesType.I12;
                 var InterHarmonicCurrentCode12 = new SingleHarmonicCode(
                                                     "HARMONIC_INTERGROUP_I12_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.CURRENT
-                                                    , CodesPhase.L1_2
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.CURRENT
-                                                    , CodesAggregationType._3SECONDS
+                                                    , CodesQuantityUnit.Ampere
+                                                    , CodesPhase.L12
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Current
+                                                    , CodesAggregationType.BaseClassA
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
                 lstCodes.Add(InterHarmonicCurrentCode12);
                 #endregion
 
                 #region HARMONIC_INTERGROUP_I23_CLASSA
 
-                SubType = BinaryBasedBasicCodesType._I23;
+                SubType = BinaryBasedBasicCodesType.I23;
                 var InterHarmonicCurrentCode23 = new SingleHarmonicCode(
                                                     "HARMONIC_INTERGROUP_I23_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.CURRENT
-                                                    , CodesPhase.L2_3
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.CURRENT
-                                                    , CodesAggregationType._3SECONDS
+                                                    , CodesQuantityUnit.Ampere
+                                                    , CodesPhase.L23
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Current
+                                                    , CodesAggregationType.BaseClassA
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
                 lstCodes.Add(InterHarmonicCurrentCode23);
                 #endregion
 
                 #region HARMONIC_INTERGROUP_I31_CLASSA
 
-                SubType = BinaryBasedBasicCodesType._I31;
+                SubType = BinaryBasedBasicCodesType.I31;
                 var InterHarmonicCurrentCode31 = new SingleHarmonicCode(
                                                     "HARMONIC_INTERGROUP_I31_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.CURRENT
-                                                    , CodesPhase.L3_1
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.CURRENT
-                                                    , CodesAggregationType._3SECONDS
+                                                    , CodesQuantityUnit.Ampere
+                                                    , CodesPhase.L31
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Current
+                                                    , CodesAggregationType.BaseClassA
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
 
                 lstCodes.Add(InterHarmonicCurrentCode31);
 
@@ -320,19 +320,19 @@ namespace FENROBEX.Node.DataCoordinator
 
             // Same SubType-to-phase pairing as the plain 3-second method. Only the aggregation
             // type and the name prefix change.
-            var SubType = BinaryBasedBasicCodesType._V1;
+            var SubType = BinaryBasedBasicCodesType.V1;
             // The aggregation is _3SecAggregation here, not _3SECONDS. The name must carry the
             // 3SECAGGREGATION prefix so it can be told apart from the plain code.
             var InterHarmonicVoltageCodeL1 = new SingleHarmonicCode(
                                                       "HARMONIC_INTERGROUP_3SECAGGREGATION_V1_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
-                                                    , SubType, Att, CodesQuantityUnit.VOLTAGE
+                                                    , CodesGroup.InterHarmonicGroup
+                                                    , SubType, Att, CodesQuantityUnit.Volt
                                                     , CodesPhase.L1
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.WHOLE
-                                                    , CodesAggregationType._3SecAggregation
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Voltage
+                                                    , CodesAggregationType.ThreeSeconds
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
 
 
             lstCodes.Add(InterHarmonicVoltageCodeL1);
@@ -341,18 +341,18 @@ namespace FENROBEX.Node.DataCoordinator
 
             #region HARMONIC_INTERGROUP_3SECAGGREGATION_V2_CLASSA
 
-            SubType = BinaryBasedBasicCodesType._V2;
+            SubType = BinaryBasedBasicCodesType.V2;
             var InterHarmonicVoltageCodeL2 = new SingleHarmonicCode(
                                                      "HARMONIC_INTERGROUP_3SECAGGREGATION_V2_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.VOLTAGE
+                                                    , CodesQuantityUnit.Volt
                                                     , CodesPhase.L2
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.WHOLE
-                                                    , CodesAggregationType._3SecAggregation
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Voltage
+                                                    , CodesAggregationType.ThreeSeconds
                                                     , -1
-                                                    , AvgCalculationType.EQUAL
+                                                    , AvgCalculationType.RMS
                                                     );
 
             lstCodes.Add(InterHarmonicVoltageCodeL2);
@@ -361,18 +361,18 @@ namespace FENROBEX.Node.DataCoordinator
 
             #region HARMONIC_INTERGROUP_3SECAGGREGATION_V3_CLASSA
 
-            SubType = BinaryBasedBasicCodesType._V3;
+            SubType = BinaryBasedBasicCodesType.V3;
             var InterHarmonicVoltageCodeL3 = new SingleHarmonicCode(
                                                     "HARMONIC_INTERGROUP_3SECAGGREGATION_V3_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.VOLTAGE
+                                                    , CodesQuantityUnit.Volt
                                                     , CodesPhase.L3
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.WHOLE
-                                                    , CodesAggregationType._3SecAggregation
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Voltage
+                                                    , CodesAggregationType.ThreeSeconds
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
             lstCodes.Add(InterHarmonicVoltageCodeL3);
 
             #endregion
@@ -380,18 +380,18 @@ namespace FENROBEX.Node.DataCoordinator
             #region HARMONIC_INTERGROUP_3SECAGGREGATION_VN_CLASSA
 
             // The neutral channel pairs _VN with CodesPhase.N.
-            SubType = BinaryBasedBasicCodesType._VN;
+            SubType = BinaryBasedBasicCodesType.VN;
             var InterHarmonicVoltageCodeLN = new SingleHarmonicCode(
                                                     "HARMONIC_INTERGROUP_3SECAGGREGATION_VN_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.VOLTAGE
-                                                    , CodesPhase.N
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.WHOLE
-                                                    , CodesAggregationType._3SecAggregation
+                                                    , CodesQuantityUnit.Volt
+                                                    , CodesPhase.LN
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Voltage
+                                                    , CodesAggregationType.ThreeSeconds
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
             lstCodes.Add(InterHarmonicVoltageCodeLN);
 
             #endregion
@@ -399,53 +399,53 @@ namespace FENROBEX.Node.DataCoordinator
             #region HARMONIC_INTERGROUP_3SECAGGREGATION_V12_CLASSA
 
             // Line-to-line voltage pairs: _V12 with L1_2, _V23 with L2_3 and _V31 with L3_1.
-            SubType = BinaryBasedBasicCodesType._V12;
+            SubType = BinaryBasedBasicCodesType.V12;
             var InterHarmonicVoltageCode12 = new SingleHarmonicCode(
                                                     "HARMONIC_INTERGROUP_3SECAGGREGATION_V12_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.VOLTAGE
-                                                    , CodesPhase.L1_2
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.WHOLE
-                                                    , CodesAggregationType._3SecAggregation
+                                                    , CodesQuantityUnit.Volt
+                                                    , CodesPhase.L12
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Voltage
+                                                    , CodesAggregationType.ThreeSeconds
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
 
             lstCodes.Add(InterHarmonicVoltageCode12);
             #endregion
 
             #region HARMONIC_INTERGROUP_3SECAGGREGATION_V23_CLASSA
 
-            SubType = BinaryBasedBasicCodesType._V23;
+            SubType = BinaryBasedBasicCodesType.V23;
             var InterHarmonicVoltageCode23 = new SingleHarmonicCode(
                                                     "HARMONIC_INTERGROUP_3SECAGGREGATION_V23_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.VOLTAGE
-                                                    , CodesPhase.L2_3
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.WHOLE
-                                                    , CodesAggregationType._3SecAggregation
+                                                    , CodesQuantityUnit.Volt
+                                                    , CodesPhase.L23
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Voltage
+                                                    , CodesAggregationType.ThreeSeconds
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
             lstCodes.Add(InterHarmonicVoltageCode23);
             #endregion
 
             #region HARMONIC_INTERGROUP_3SECAGGREGATION_V31_CLASSA
 
-            SubType = BinaryBasedBasicCodesType._V31;
+            SubType = BinaryBasedBasicCodesType.V31;
             var InterHarmonicVoltageCode31 = new SingleHarmonicCode(
                                                     "HARMONIC_INTERGROUP_3SECAGGREGATION_V31_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.VOLTAGE
-                                                    , CodesPhase.L3_1
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.WHOLE
-                                                    , CodesAggregationType._3SecAggregation
+                                                    , CodesQuantityUnit.Volt
+                                                    , CodesPhase.L31
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Voltage
+                                                    , CodesAggregationType.ThreeSeconds
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
             lstCodes.Add(InterHarmonicVoltageCode31);
 
             #endregion
@@ -457,18 +457,18 @@ namespace FENROBEX.Node.DataCoordinator
                 #region HARMONIC_INTERGROUP_3SECAGGREGATION_I1_CLASSA
 
                 // Current block: unit CURRENT, type CURRENT, _I1 with L1.
-                SubType = BinaryBasedBasicCodesType._I1;
+                SubType = BinaryBasedBasicCodesType.I1;
                 var InterHarmonicCurrentCodeL1 = new SingleHarmonicCode(
                                                                              "HARMONIC_INTERGROUP_3SECAGGREGATION_I1_CLASSA"
-                                                                            , CodesGroup.HARMONIC_INTERGROUP
+                                                                            , CodesGroup.InterHarmonicGroup
                                                                             , SubType, Att
-                                                                            , CodesQuantityUnit.CURRENT
+                                                                            , CodesQuantityUnit.Ampere
                                                                             , CodesPhase.L1
-                                                                            , CodesComputationType.DFT
-                                                                            , CodesVoltageCurrentType.CURRENT
-                                                                            , CodesAggregationType._3SecAggregation
+                                                                            , CodesComputationType.BinaryClassABasedHarmonic
+                                                                            , CodesVoltageCurrentType.Current
+                                                                            , CodesAggregationType.ThreeSeconds
                                                                             , -1
-                                                                            , AvgCalculationType.EQUAL);
+                                                                            , AvgCalculationType.RMS);
 
                 lstCodes.Add(InterHarmonicCurrentCodeL1);
 
@@ -476,18 +476,18 @@ namespace FENROBEX.Node.DataCoordinator
 
                 #region HARMONIC_INTERGROUP_3SECAGGREGATION_I2_CLASSA
 
-                SubType = BinaryBasedBasicCodesType._I2;
+                SubType = BinaryBasedBasicCodesType.I2;
                 var InterHarmonicCurrentCodeL2 = new SingleHarmonicCode(
                                                                             "HARMONIC_INTERGROUP_3SECAGGREGATION_I2_CLASSA"
-                                                                            , CodesGroup.HARMONIC_INTERGROUP
+                                                                            , CodesGroup.InterHarmonicGroup
                                                                             , SubType, Att
-                                                                            , CodesQuantityUnit.CURRENT
+                                                                            , CodesQuantityUnit.Ampere
                                                                             , CodesPhase.L2
-                                                                            , CodesComputationType.DFT
-                                                                            , CodesVoltageCurrentType.CURRENT
-                                                                            , CodesAggregationType._3SecAggregation
+                                                                            , CodesComputationType.BinaryClassABasedHarmonic
+                                                                            , CodesVoltageCurrentType.Current
+                                                                            , CodesAggregationType.ThreeSeconds
                                                                             , -1
-                                                                            , AvgCalculationType.EQUAL);
+                                                                            , AvgCalculationType.RMS);
 
                 lstCodes.Add(InterHarmonicCurrentCodeL2);
 
@@ -495,18 +495,18 @@ namespace FENROBEX.Node.DataCoordinator
 
                 #region HARMONIC_INTERGROUP_3SECAGGREGATION_I3_CLASSA
 
-                SubType = BinaryBasedBasicCodesType._I3;
+                SubType = BinaryBasedBasicCodesType.I3;
                 var InterHarmonicCurrentCodeL3 = new SingleHarmonicCode(
                                                     "HARMONIC_INTERGROUP_3SECAGGREGATION_I3_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.CURRENT
+                                                    , CodesQuantityUnit.Ampere
                                                     , CodesPhase.L3
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.CURRENT
-                                                    , CodesAggregationType._3SecAggregation
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Current
+                                                    , CodesAggregationType.ThreeSeconds
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
                 lstCodes.Add(InterHarmonicCurrentCodeL3);
 
                 #endregion
@@ -514,18 +514,18 @@ namespace FENROBEX.Node.DataCoordinator
                 #region HARMONIC_INTERGROUP_3SECAGGREGATION_IN_CLASSA
 
                 // The neutral current pairs _IN with CodesPhase.N.
-                SubType = BinaryBasedBasicCodesType._IN;
+                SubType = BinaryBasedBasicCodesType.IN;
                 var InterHarmonicCurrentCodeLN = new SingleHarmonicCode(
                                                     "HARMONIC_INTERGROUP_3SECAGGREGATION_IN_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.CURRENT
-                                                    , CodesPhase.N
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.CURRENT
-                                                    , CodesAggregationType._3SecAggregation
+                                                    , CodesQuantityUnit.Ampere
+                                                    , CodesPhase.LN
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Current
+                                                    , CodesAggregationType.ThreeSeconds
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
                 lstCodes.Add(InterHarmonicCurrentCodeLN);
 
                 #endregion
@@ -533,52 +533,52 @@ namespace FENROBEX.Node.DataCoordinator
                 #region HARMONIC_INTERGROUP_3SECAGGREGATION_I12_CLASSA
 
                 // Line-to-line current pairs: _I12 with L1_2, _I23 with L2_3 and _I31 with L3_1.
-                SubType = BinaryBasedBasicCodesType._I12;
+                SubType = BinaryBasedBasicCodesType.I12;
                 var InterHarmonicCurrentCode12 = new SingleHarmonicCode(
                                                     "HARMONIC_INTERGROUP_3SECAGGREGATION_I12_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.CURRENT
-                                                    , CodesPhase.L1_2
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.CURRENT
-                                                    , CodesAggregationType._3SecAggregation
+                                                    , CodesQuantityUnit.Ampere
+                                                    , CodesPhase.L12
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Current
+                                                    , CodesAggregationType.ThreeSeconds
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
                 lstCodes.Add(InterHarmonicCurrentCode12);
                 #endregion
 
                 #region HARMONIC_INTERGROUP_3SECAGGREGATION_I23_CLASSA
 
-                SubType = BinaryBasedBasicCodesType._I23;
+                SubType = BinaryBasedBasicCodesType.I23;
                 var InterHarmonicCurrentCode23 = new SingleHarmonicCode(
                                                     "HARMONIC_INTERGROUP_3SECAGGREGATION_I23_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.CURRENT
-                                                    , CodesPhase.L2_3
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.CURRENT
-                                                    , CodesAggregationType._3SecAggregation
+                                                    , CodesQuantityUnit.Ampere
+                                                    , CodesPhase.L23
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Current
+                                                    , CodesAggregationType.ThreeSeconds
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
                 lstCodes.Add(InterHarmonicCurrentCode23);
                 #endregion
 
                 #region HARMONIC_INTERGROUP_3SECAGGREGATION_I31_CLASSA
 
-                SubType = BinaryBasedBasicCodesType._I31;
+                SubType = BinaryBasedBasicCodesType.I31;
                 var InterHarmonicCurrentCode31 = new SingleHarmonicCode(
                                                     "HARMONIC_INTERGROUP_3SECAGGREGATION_I31_CLASSA"
-                                                    , CodesGroup.HARMONIC_INTERGROUP
+                                                    , CodesGroup.InterHarmonicGroup
                                                     , SubType, Att
-                                                    , CodesQuantityUnit.CURRENT
-                                                    , CodesPhase.L3_1
-                                                    , CodesComputationType.DFT
-                                                    , CodesVoltageCurrentType.CURRENT
-                                                    , CodesAggregationType._3SecAggregation
+                                                    , CodesQuantityUnit.Ampere
+                                                    , CodesPhase.L31
+                                                    , CodesComputationType.BinaryClassABasedHarmonic
+                                                    , CodesVoltageCurrentType.Current
+                                                    , CodesAggregationType.ThreeSeconds
                                                     , -1
-                                                    , AvgCalculationType.EQUAL);
+                                                    , AvgCalculationType.RMS);
 
                 lstCodes.Add(InterHarmonicCurrentCode31);
 

@@ -20,42 +20,42 @@ namespace FENROBEX.Node.DataCoordinator
             // One local variable is reused for every code's slot. Each code takes whatever value
             // was assigned just before it, so it must be reassigned before each constructor call
             // or two codes would share a slot.
-            BinaryBasedBasicCodesType v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B0;
+            BinaryBasedBasicCodesType v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.V1;
             // Every code in this set is built with the same group, aggregation type, computation
             // type P, the value -1 and AvgCalculationType.Rate. Only the name, slot, phase, unit
             // and voltage/current type change from one code to the next.
-            SingleHarmonicCode v_SingleHarmonicCode_V1_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_V1_CLASSA", CodesGroup.Harmonics_InterSubGroup_10MinAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.V, CodesPhase.L1, CodesComputationType.P, CodesVoltageCurrentType.V, CodesAggregationType.SubGroup_10MinAggregation, -1, AvgCalculationType.Rate);
+            SingleHarmonicCode v_SingleHarmonicCode_V1_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_V1_CLASSA", CodesGroup.InterHarmonicGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Volt, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             v_result.Add(v_SingleHarmonicCode_V1_CLASSA);
 
-            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B1;
-            SingleHarmonicCode v_SingleHarmonicCode_V2_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_V2_CLASSA", CodesGroup.Harmonics_InterSubGroup_10MinAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.V, CodesPhase.L2, CodesComputationType.P, CodesVoltageCurrentType.V, CodesAggregationType.SubGroup_10MinAggregation, -1, AvgCalculationType.Rate);
+            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.V2;
+            SingleHarmonicCode v_SingleHarmonicCode_V2_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_V2_CLASSA", CodesGroup.InterHarmonicGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Volt, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             v_result.Add(v_SingleHarmonicCode_V2_CLASSA);
 
-            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B2;
-            SingleHarmonicCode v_SingleHarmonicCode_V3_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_V3_CLASSA", CodesGroup.Harmonics_InterSubGroup_10MinAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.V, CodesPhase.L3, CodesComputationType.P, CodesVoltageCurrentType.V, CodesAggregationType.SubGroup_10MinAggregation, -1, AvgCalculationType.Rate);
+            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.V3;
+            SingleHarmonicCode v_SingleHarmonicCode_V3_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_V3_CLASSA", CodesGroup.InterHarmonicGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Volt, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             v_result.Add(v_SingleHarmonicCode_V3_CLASSA);
 
-            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B3;
+            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.VN;
             // The neutral uses CodesPhase.N and sits in slot B3, right after the three phase
             // voltages and before the line-to-line voltages.
-            SingleHarmonicCode v_SingleHarmonicCode_VN_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_VN_CLASSA", CodesGroup.Harmonics_InterSubGroup_10MinAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.V, CodesPhase.N, CodesComputationType.P, CodesVoltageCurrentType.V, CodesAggregationType.SubGroup_10MinAggregation, -1, AvgCalculationType.Rate);
+            SingleHarmonicCode v_SingleHarmonicCode_VN_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_VN_CLASSA", CodesGroup.InterHarmonicGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Volt, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             v_result.Add(v_SingleHarmonicCode_VN_CLASSA);
 
             // The slot jumps from B3 to B5, so B4 is never assigned here. In the same way B8 and
             // B13 are skipped, and the currents use B9 to B12 and B14 to B16. A new code should
             // not take a skipped slot without checking where else it is used.
-            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B5;
+            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.V12;
             // Line-to-line voltages use the combined phases L12, L23 and L31 in slots B5 to B7,
             // and keep the unit V.
-            SingleHarmonicCode v_SingleHarmonicCode_V12_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_V12_CLASSA", CodesGroup.Harmonics_InterSubGroup_10MinAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.V, CodesPhase.L12, CodesComputationType.P, CodesVoltageCurrentType.V, CodesAggregationType.SubGroup_10MinAggregation, -1, AvgCalculationType.Rate);
+            SingleHarmonicCode v_SingleHarmonicCode_V12_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_V12_CLASSA", CodesGroup.InterHarmonicGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Volt, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             v_result.Add(v_SingleHarmonicCode_V12_CLASSA);
 
-            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B6;
-            SingleHarmonicCode v_SingleHarmonicCode_V23_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_V23_CLASSA", CodesGroup.Harmonics_InterSubGroup_10MinAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.V, CodesPhase.L23, CodesComputationType.P, CodesVoltageCurrentType.V, CodesAggregationType.SubGroup_10MinAggregation, -1, AvgCalculationType.Rate);
+            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.V23;
+            SingleHarmonicCode v_SingleHarmonicCode_V23_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_V23_CLASSA", CodesGroup.InterHarmonicGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Volt, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             v_result.Add(v_SingleHarmonicCode_V23_CLASSA);
 
-            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B7;
-            SingleHarmonicCode v_SingleHarmonicCode_V31_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_V31_CLASSA", CodesGroup.Harmonics_InterSubGroup_10MinAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.V, CodesPhase.L31, CodesComputationType.P, CodesVoltageCurrentType.V, CodesAggregationType.SubGroup_10MinAggregation, -1, AvgCalculationType.Rate);
+            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.V31;
+            SingleHarmonicCode v_SingleHarmonicCode_V31_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_V31_CLASSA", CodesGroup.InterHarmonicGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Volt, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
             v_result.Add(v_SingleHarmonicCode_V31_CLASSA);
 
             // When this flag is false, only the voltage codes are returned and no current slot
@@ -65,34 +65,34 @@ namespace FENROBEX.Node.DataCoordinator
                 // Each current slot is its voltage slot plus nine. For example, L1 goes from B0 to
                 // B9, N from B3 to B12 and L31 from B7 to B16. Keep this offset when adding or
                 // moving a phase.
-                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B9;
+                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.I1;
                 // Current codes switch both the quantity unit and the voltage/current type to A,
                 // and otherwise mirror the matching voltage code.
-                SingleHarmonicCode v_SingleHarmonicCode_I1_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_I1_CLASSA", CodesGroup.Harmonics_InterSubGroup_10MinAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.A, CodesPhase.L1, CodesComputationType.P, CodesVoltageCurrentType.A, CodesAggregationType.SubGroup_10MinAggregation, -1, AvgCalculationType.Rate);
+                SingleHarmonicCode v_SingleHarmonicCode_I1_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_I1_CLASSA", CodesGroup.InterHarmonicGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Ampere, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 v_result.Add(v_SingleHarmonicCode_I1_CLASSA);
 
-                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B10;
-                SingleHarmonicCode v_SingleHarmonicCode_I2_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_I2_CLASSA", CodesGroup.Harmonics_InterSubGroup_10MinAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.A, CodesPhase.L2, CodesComputationType.P, CodesVoltageCurrentType.A, CodesAggregationType.SubGroup_10MinAggregation, -1, AvgCalculationType.Rate);
+                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.I2;
+                SingleHarmonicCode v_SingleHarmonicCode_I2_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_I2_CLASSA", CodesGroup.InterHarmonicGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Ampere, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 v_result.Add(v_SingleHarmonicCode_I2_CLASSA);
 
-                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B11;
-                SingleHarmonicCode v_SingleHarmonicCode_I3_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_I3_CLASSA", CodesGroup.Harmonics_InterSubGroup_10MinAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.A, CodesPhase.L3, CodesComputationType.P, CodesVoltageCurrentType.A, CodesAggregationType.SubGroup_10MinAggregation, -1, AvgCalculationType.Rate);
+                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.I3;
+                SingleHarmonicCode v_SingleHarmonicCode_I3_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_I3_CLASSA", CodesGroup.InterHarmonicGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Ampere, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 v_result.Add(v_SingleHarmonicCode_I3_CLASSA);
 
-                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B12;
-                SingleHarmonicCode v_SingleHarmonicCode_IN_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_IN_CLASSA", CodesGroup.Harmonics_InterSubGroup_10MinAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.A, CodesPhase.N, CodesComputationType.P, CodesVoltageCurrentType.A, CodesAggregationType.SubGroup_10MinAggregation, -1, AvgCalculationType.Rate);
+                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.IN;
+                SingleHarmonicCode v_SingleHarmonicCode_IN_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_IN_CLASSA", CodesGroup.InterHarmonicGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Ampere, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 v_result.Add(v_SingleHarmonicCode_IN_CLASSA);
 
-                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B14;
-                SingleHarmonicCode v_SingleHarmonicCode_I12_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_I12_CLASSA", CodesGroup.Harmonics_InterSubGroup_10MinAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.A, CodesPhase.L12, CodesComputationType.P, CodesVoltageCurrentType.A, CodesAggregationType.SubGroup_10MinAggregation, -1, AvgCalculationType.Rate);
+                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.I12;
+                SingleHarmonicCode v_SingleHarmonicCode_I12_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_I12_CLASSA", CodesGroup.InterHarmonicGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Ampere, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 v_result.Add(v_SingleHarmonicCode_I12_CLASSA);
 
-                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B15;
-                SingleHarmonicCode v_SingleHarmonicCode_I23_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_I23_CLASSA", CodesGroup.Harmonics_InterSubGroup_10MinAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.A, CodesPhase.L23, CodesComputationType.P, CodesVoltageCurrentType.A, CodesAggregationType.SubGroup_10MinAggregation, -1, AvgCalculationType.Rate);
+                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.I23;
+                SingleHarmonicCode v_SingleHarmonicCode_I23_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_I23_CLASSA", CodesGroup.InterHarmonicGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Ampere, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 v_result.Add(v_SingleHarmonicCode_I23_CLASSA);
 
-                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B16;
-                SingleHarmonicCode v_SingleHarmonicCode_I31_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_I31_CLASSA", CodesGroup.Harmonics_InterSubGroup_10MinAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.A, CodesPhase.L31, CodesComputationType.P, CodesVoltageCurrentType.A, CodesAggregationType.SubGroup_10MinAggregation, -1, AvgCalculationType.Rate);
+                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.I31;
+                SingleHarmonicCode v_SingleHarmonicCode_I31_CLASSA = new SingleHarmonicCode("HARMONIC_INTERGROUP_10MINAGGREGATION_I31_CLASSA", CodesGroup.InterHarmonicGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Ampere, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes, -1, AvgCalculationType.RMS);
                 v_result.Add(v_SingleHarmonicCode_I31_CLASSA);
             }
 
@@ -110,34 +110,34 @@ namespace FENROBEX.Node.DataCoordinator
         {
             HashSet<ParameterCode> v_result = new HashSet<ParameterCode>();
 
-            BinaryBasedBasicCodesType v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B0;
+            BinaryBasedBasicCodesType v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.V1;
             // Here the names come from class constants, unlike the string literals in the
             // 10-minute method. The constants must match the slot and phase passed alongside them.
-            SingleHarmonicCode v_SingleHarmonicCode_V1_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_V1_CLASSA, CodesGroup.Harmonics_InterSubGroup_1SecondAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.V, CodesPhase.L1, CodesComputationType.P, CodesVoltageCurrentType.V, CodesAggregationType.InterSubGroup_3SecondAggregation, -1, AvgCalculationType.Rate);
+            SingleHarmonicCode v_SingleHarmonicCode_V1_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_V1_CLASSA, CodesGroup.InterHarmonicSubGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Volt, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
             v_result.Add(v_SingleHarmonicCode_V1_CLASSA);
 
-            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B1;
-            SingleHarmonicCode v_SingleHarmonicCode_V2_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_V2_CLASSA, CodesGroup.Harmonics_InterSubGroup_1SecondAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.V, CodesPhase.L2, CodesComputationType.P, CodesVoltageCurrentType.V, CodesAggregationType.InterSubGroup_3SecondAggregation, -1, AvgCalculationType.Rate);
+            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.V2;
+            SingleHarmonicCode v_SingleHarmonicCode_V2_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_V2_CLASSA, CodesGroup.InterHarmonicSubGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Volt, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
             v_result.Add(v_SingleHarmonicCode_V2_CLASSA);
 
-            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B2;
-            SingleHarmonicCode v_SingleHarmonicCode_V3_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_V3_CLASSA, CodesGroup.Harmonics_InterSubGroup_1SecondAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.V, CodesPhase.L3, CodesComputationType.P, CodesVoltageCurrentType.V, CodesAggregationType.InterSubGroup_3SecondAggregation, -1, AvgCalculationType.Rate);
+            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.V3;
+            SingleHarmonicCode v_SingleHarmonicCode_V3_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_V3_CLASSA, CodesGroup.InterHarmonicSubGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Volt, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
             v_result.Add(v_SingleHarmonicCode_V3_CLASSA);
 
-            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B3;
-            SingleHarmonicCode v_SingleHarmonicCode_VN_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_VN_CLASSA, CodesGroup.Harmonics_InterSubGroup_1SecondAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.V, CodesPhase.N, CodesComputationType.P, CodesVoltageCurrentType.V, CodesAggregationType.InterSubGroup_3SecondAggregation, -1, AvgCalculationType.Rate);
+            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.VN;
+            SingleHarmonicCode v_SingleHarmonicCode_VN_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_VN_CLASSA, CodesGroup.InterHarmonicSubGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Volt, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
             v_result.Add(v_SingleHarmonicCode_VN_CLASSA);
 
-            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B5;
-            SingleHarmonicCode v_SingleHarmonicCode_V12_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_V12_CLASSA, CodesGroup.Harmonics_InterSubGroup_1SecondAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.V, CodesPhase.L12, CodesComputationType.P, CodesVoltageCurrentType.V, CodesAggregationType.InterSubGroup_3SecondAggregation, -1, AvgCalculationType.Rate);
+            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.V12;
+            SingleHarmonicCode v_SingleHarmonicCode_V12_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_V12_CLASSA, CodesGroup.InterHarmonicSubGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Volt, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
             v_result.Add(v_SingleHarmonicCode_V12_CLASSA);
 
-            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B6;
-            SingleHarmonicCode v_SingleHarmonicCode_V23_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_V23_CLASSA, CodesGroup.Harmonics_InterSubGroup_1SecondAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.V, CodesPhase.L23, CodesComputationType.P, CodesVoltageCurrentType.V, CodesAggregationType.InterSubGroup_3SecondAggregation, -1, AvgCalculationType.Rate);
+            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.V23;
+            SingleHarmonicCode v_SingleHarmonicCode_V23_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_V23_CLASSA, CodesGroup.InterHarmonicSubGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Volt, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
             v_result.Add(v_SingleHarmonicCode_V23_CLASSA);
 
-            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B7;
-            SingleHarmonicCode v_SingleHarmonicCode_V31_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_V31_CLASSA, CodesGroup.Harmonics_InterSubGroup_1SecondAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.V, CodesPhase.L31, CodesComputationType.P, CodesVoltageCurrentType.V, CodesAggregationType.InterSubGroup_3SecondAggregation, -1, AvgCalculationType.Rate);
+            v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.V31;
+            SingleHarmonicCode v_SingleHarmonicCode_V31_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_V31_CLASSA, CodesGroup.InterHarmonicSubGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Volt, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
             v_result.Add(v_SingleHarmonicCode_V31_CLASSA);
 
             // When this flag is false, the short-interval set also ends after the seven voltage
@@ -146,32 +146,32 @@ namespace FENROBEX.Node.DataCoordinator
             {
                 // This uses the same plus-nine slot offset as the 10-minute current codes, so B9
                 // to B12 and B14 to B16.
-                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B9;
-                SingleHarmonicCode v_SingleHarmonicCode_I1_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_I1_CLASSA, CodesGroup.Harmonics_InterSubGroup_1SecondAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.A, CodesPhase.L1, CodesComputationType.P, CodesVoltageCurrentType.A, CodesAggregationType.InterSubGroup_3SecondAggregation, -1, AvgCalculationType.Rate);
+                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.I1;
+                SingleHarmonicCode v_SingleHarmonicCode_I1_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_I1_CLASSA, CodesGroup.InterHarmonicSubGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Ampere, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
                 v_result.Add(v_SingleHarmonicCode_I1_CLASSA);
 
-                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B10;
-                SingleHarmonicCode v_SingleHarmonicCode_I2_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_I2_CLASSA, CodesGroup.Harmonics_InterSubGroup_1SecondAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.A, CodesPhase.L2, CodesComputationType.P, CodesVoltageCurrentType.A, CodesAggregationType.InterSubGroup_3SecondAggregation, -1, AvgCalculationType.Rate);
+                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.I2;
+                SingleHarmonicCode v_SingleHarmonicCode_I2_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_I2_CLASSA, CodesGroup.InterHarmonicSubGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Ampere, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
                 v_result.Add(v_SingleHarmonicCode_I2_CLASSA);
 
-                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B11;
-                SingleHarmonicCode v_SingleHarmonicCode_I3_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_I3_CLASSA, CodesGroup.Harmonics_InterSubGroup_1SecondAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.A, CodesPhase.L3, CodesComputationType.P, CodesVoltageCurrentType.A, CodesAggregationType.InterSubGroup_3SecondAggregation, -1, AvgCalculationType.Rate);
+                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.I3;
+                SingleHarmonicCode v_SingleHarmonicCode_I3_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_I3_CLASSA, CodesGroup.InterHarmonicSubGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Ampere, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
                 v_result.Add(v_SingleHarmonicCode_I3_CLASSA);
 
-                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B12;
-                SingleHarmonicCode v_SingleHarmonicCode_IN_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_IN_CLASSA, CodesGroup.Harmonics_InterSubGroup_1SecondAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.A, CodesPhase.N, CodesComputationType.P, CodesVoltageCurrentType.A, CodesAggregationType.InterSubGroup_3SecondAggregation, -1, AvgCalculationType.Rate);
+                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.IN;
+                SingleHarmonicCode v_SingleHarmonicCode_IN_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_IN_CLASSA, CodesGroup.InterHarmonicSubGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Ampere, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
                 v_result.Add(v_SingleHarmonicCode_IN_CLASSA);
 
-                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B14;
-                SingleHarmonicCode v_SingleHarmonicCode_I12_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_I12_CLASSA, CodesGroup.Harmonics_InterSubGroup_1SecondAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.A, CodesPhase.L12, CodesComputationType.P, CodesVoltageCurrentType.A, CodesAggregationType.InterSubGroup_3SecondAggregation, -1, AvgCalculationType.Rate);
+                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.I12;
+                SingleHarmonicCode v_SingleHarmonicCode_I12_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_I12_CLASSA, CodesGroup.InterHarmonicSubGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Ampere, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
                 v_result.Add(v_SingleHarmonicCode_I12_CLASSA);
 
-                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B15;
-                SingleHarmonicCode v_SingleHarmonicCode_I23_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_I23_CLASSA, CodesGroup.Harmonics_InterSubGroup_1SecondAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.A, CodesPhase.L23, CodesComputationType.P, CodesVoltageCurrentType.A, CodesAggregationType.InterSubGroup_3SecondAggregation, -1, AvgCalculationType.Rate);
+                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.I23;
+                SingleHarmonicCode v_SingleHarmonicCode_I23_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_I23_CLASSA, CodesGroup.InterHarmonicSubGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Ampere, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
                 v_result.Add(v_SingleHarmonicCode_I23_CLASSA);
 
-                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.B16;
-                SingleHarmonicCode v_SingleHarmonicCode_I31_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_I31_CLASSA, CodesGroup.Harmonics_InterSubGroup_1SecondAggregation, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.A, CodesPhase.L31, CodesComputationType.P, CodesVoltageCurrentType.A, CodesAggregationType.InterSubGroup_3SecondAggregation, -1, AvgCalculationType.Rate);
+                v_BinaryBasedBasicCodesType = BinaryBasedBasicCodesType.I31;
+                SingleHarmonicCode v_SingleHarmonicCode_I31_CLASSA = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_I31_CLASSA, CodesGroup.InterHarmonicSubGroup, v_BinaryBasedBasicCodesType, Att, CodesQuantityUnit.Ampere, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.RMS);
                 v_result.Add(v_SingleHarmonicCode_I31_CLASSA);
             }
 

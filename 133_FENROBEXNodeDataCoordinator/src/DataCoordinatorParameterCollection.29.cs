@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using FENROBEX.Node.Common;
 using FENROBEX.Server.Common.Data.Codes;
-using FENROBEX.Server.Common.Data.CountingEntities;
 
 namespace FENROBEX.Node.DataCoordinator
 {
@@ -40,7 +39,7 @@ namespace FENROBEX.Node.DataCoordinator
             BasicType = BinaryBasedBasicCodesType.V1;
             // Every entry passes samplingTime -1, unlike the other fields, which are set per
             // entry. Keep that value the same across entries in both aggregation sets.
-            SingleHarmonicCode VoltagePhase1 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_V1_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.V, CodesPhase.Phase1, CodesComputationType.Aggregation, CodesVoltageCurrentType.Voltage, CodesAggregationType.ThriceSeconds, samplingTime: -1);
+            SingleHarmonicCode VoltagePhase1 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_V1_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Volt, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.ThreeSeconds,  -1, AvgCalculationType.RMS);
             ParametersClassA.Add(VoltagePhase1);
 
             #endregion //V1
@@ -49,7 +48,7 @@ namespace FENROBEX.Node.DataCoordinator
             
             //L2-G
             BasicType = BinaryBasedBasicCodesType.V2;
-            SingleHarmonicCode VoltagePhase2 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_V2_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.V, CodesPhase.Phase2, CodesComputationType.Aggregation, CodesVoltageCurrentType.Voltage, CodesAggregationType.ThriceSeconds, samplingTime: -1);
+            SingleHarmonicCode VoltagePhase2 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_V2_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Volt, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.ThreeSeconds,  -1, AvgCalculationType.RMS);
             ParametersClassA.Add(VoltagePhase2);
 
             #endregion //V2
@@ -58,7 +57,7 @@ namespace FENROBEX.Node.DataCoordinator
             
             //L3-G
             BasicType = BinaryBasedBasicCodesType.V3;
-            SingleHarmonicCode VoltagePhase3 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_V3_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.V, CodesPhase.Phase3, CodesComputationType.Aggregation, CodesVoltageCurrentType.Voltage, CodesAggregationType.ThriceSeconds, samplingTime: -1);
+            SingleHarmonicCode VoltagePhase3 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_V3_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Volt, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.ThreeSeconds,  -1, AvgCalculationType.RMS);
             ParametersClassA.Add(VoltagePhase3);
 
             #endregion //V3
@@ -69,7 +68,7 @@ namespace FENROBEX.Node.DataCoordinator
             BasicType = BinaryBasedBasicCodesType.VN;
             // The neutral entry pairs PhaseN with the VN basic type. The constant, basic type and
             // phase in each block must all name the same conductor.
-            SingleHarmonicCode VoltagePhaseN = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_VN_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.V, CodesPhase.PhaseN, CodesComputationType.Aggregation, CodesVoltageCurrentType.Voltage, CodesAggregationType.ThriceSeconds, samplingTime: -1);
+            SingleHarmonicCode VoltagePhaseN = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_VN_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Volt, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.ThreeSeconds,  -1, AvgCalculationType.RMS);
             ParametersClassA.Add(VoltagePhaseN);
 
             #endregion //VN
@@ -77,11 +76,11 @@ namespace FENROBEX.Node.DataCoordinator
             #region V12
 
             //L1-L2
-            BasicType = BinaryBasedBasicCodesType.VP_P12;
+            BasicType = BinaryBasedBasicCodesType.V12;
             // Phase-to-phase voltages use the VP_P basic types, while the phase-to-phase currents
             // below use the plain I12, I23 and I31 types. Keep that pairing when adding or
             // renaming entries.
-            SingleHarmonicCode VoltagePhase12 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_V12_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.V, CodesPhase.Phase12, CodesComputationType.Aggregation, CodesVoltageCurrentType.Voltage, CodesAggregationType.ThriceSeconds, samplingTime: -1);
+            SingleHarmonicCode VoltagePhase12 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_V12_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Volt, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.ThreeSeconds,  -1, AvgCalculationType.RMS);
             ParametersClassA.Add(VoltagePhase12);
 
             #endregion //V12
@@ -89,8 +88,8 @@ namespace FENROBEX.Node.DataCoordinator
             #region V23
 
             //L2-L3
-            BasicType = BinaryBasedBasicCodesType.VP_P23;
-            SingleHarmonicCode VoltagePhase23 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_V23_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.V, CodesPhase.Phase23, CodesComputationType.Aggregation, CodesVoltageCurrentType.Voltage, CodesAggregationType.ThriceSeconds, samplingTime: -1);
+            BasicType = BinaryBasedBasicCodesType.V23;
+            SingleHarmonicCode VoltagePhase23 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_V23_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Volt, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.ThreeSeconds,  -1, AvgCalculationType.RMS);
             ParametersClassA.Add(VoltagePhase23);
 
             #endregion //V23
@@ -98,8 +97,8 @@ namespace FENROBEX.Node.DataCoordinator
             #region V31
 
             //L3-L1
-            BasicType = BinaryBasedBasicCodesType.VP_P31;
-            SingleHarmonicCode VoltagePhase31 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_V31_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.V, CodesPhase.Phase31, CodesComputationType.Aggregation, CodesVoltageCurrentType.Voltage, CodesAggregationType.ThriceSeconds, samplingTime: -1);
+            BasicType = BinaryBasedBasicCodesType.V31;
+            SingleHarmonicCode VoltagePhase31 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_V31_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Volt, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.ThreeSeconds,  -1, AvgCalculationType.RMS);
             ParametersClassA.Add(VoltagePhase31);
 
             #endregion //V31
@@ -119,7 +118,7 @@ namespace FENROBEX.Node.DataCoordinator
                 BasicType = BinaryBasedBasicCodesType.I1;
                 // Current entries use unit A and the Current kind. Copying a voltage block without
                 // changing both fields would mislabel the current entry as a voltage.
-                SingleHarmonicCode CurrentPhase1 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_I1_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.A, CodesPhase.Phase1, CodesComputationType.Aggregation, CodesVoltageCurrentType.Current, CodesAggregationType.ThriceSeconds, samplingTime: -1);
+                SingleHarmonicCode CurrentPhase1 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_I1_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Ampere, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSeconds,  -1, AvgCalculationType.RMS);
                 ParametersClassA.Add(CurrentPhase1);
 
                 #endregion //I1
@@ -128,7 +127,7 @@ namespace FENROBEX.Node.DataCoordinator
 
                 //L2-G
                 BasicType = BinaryBasedBasicCodesType.I2;
-                SingleHarmonicCode CurrentPhase2 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_I2_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.A, CodesPhase.Phase2, CodesComputationType.Aggregation, CodesVoltageCurrentType.Current, CodesAggregationType.ThriceSeconds, samplingTime: -1);
+                SingleHarmonicCode CurrentPhase2 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_I2_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Ampere, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSeconds,  -1, AvgCalculationType.RMS);
                 ParametersClassA.Add(CurrentPhase2);
 
                 #endregion //I2
@@ -137,7 +136,7 @@ namespace FENROBEX.Node.DataCoordinator
 
                 //L3-G
                 BasicType = BinaryBasedBasicCodesType.I3;
-                SingleHarmonicCode CurrentPhase3 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_I3_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.A, CodesPhase.Phase3, CodesComputationType.Aggregation, CodesVoltageCurrentType.Current, CodesAggregationType.ThriceSeconds, samplingTime: -1);
+                SingleHarmonicCode CurrentPhase3 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_I3_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Ampere, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSeconds,  -1, AvgCalculationType.RMS);
                 ParametersClassA.Add(CurrentPhase3);
 
                 #endregion //I3
@@ -146,7 +145,7 @@ namespace FENROBEX.Node.DataCoordinator
 
                 //LN-G
                 BasicType = BinaryBasedBasicCodesType.IN;
-                SingleHarmonicCode CurrentPhaseN = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_IN_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.A, CodesPhase.PhaseN, CodesComputationType.Aggregation, CodesVoltageCurrentType.Current, CodesAggregationType.ThriceSeconds, samplingTime: -1);
+                SingleHarmonicCode CurrentPhaseN = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_IN_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Ampere, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSeconds,  -1, AvgCalculationType.RMS);
                 ParametersClassA.Add(CurrentPhaseN);
 
                 #endregion //IN
@@ -157,7 +156,7 @@ namespace FENROBEX.Node.DataCoordinator
                 BasicType = BinaryBasedBasicCodesType.I12;
                 // Phase-to-phase current pairs the I12 basic type with Phase12. This matches the
                 // voltage side's Phase12 but uses a different basic-type naming.
-                SingleHarmonicCode CurrentPhase12 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_I12_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.A, CodesPhase.Phase12, CodesComputationType.Aggregation, CodesVoltageCurrentType.Current, CodesAggregationType.ThriceSeconds, samplingTime: -1);
+                SingleHarmonicCode CurrentPhase12 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_I12_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Ampere, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSeconds,  -1, AvgCalculationType.RMS);
                 ParametersClassA.Add(CurrentPhase12);
 
                 #endregion //I12
@@ -166,7 +165,7 @@ namespace FENROBEX.Node.DataCoordinator
 
                 //L2-L3
                 BasicType = BinaryBasedBasicCodesType.I23;
-                SingleHarmonicCode CurrentPhase23 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_I23_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.A, CodesPhase.Phase23, CodesComputationType.Aggregation, CodesVoltageCurrentType.Current, CodesAggregationType.ThriceSeconds, samplingTime: -1);
+                SingleHarmonicCode CurrentPhase23 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_I23_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Ampere, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSeconds,  -1, AvgCalculationType.RMS);
                 ParametersClassA.Add(CurrentPhase23);
 
                 #endregion //I23
@@ -175,7 +174,7 @@ namespace FENROBEX.Node.DataCoordinator
 
                 //L3-L1
                 BasicType = BinaryBasedBasicCodesType.I31;
-                SingleHarmonicCode CurrentPhase31 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_I31_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.A, CodesPhase.Phase31, CodesComputationType.Aggregation, CodesVoltageCurrentType.Current, CodesAggregationType.ThriceSeconds, samplingTime: -1);
+                SingleHarmonicCode CurrentPhase31 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_3SECAGGREGATION_I31_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Ampere, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.ThreeSeconds,  -1, AvgCalculationType.RMS);
                 ParametersClassA.Add(CurrentPhase31);
 
                 #endregion //I31
@@ -222,7 +221,7 @@ namespace FENROBEX.Node.DataCoordinator
             BasicType = BinaryBasedBasicCodesType.V1;
             // Uses the 10MINAGGREGATION constant with TenMinute aggregation. Mixing a 3-second
             // constant into this set would record the code under the wrong aggregation period.
-            SingleHarmonicCode VoltagePhase1 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_V1_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.V, CodesPhase.Phase1, CodesComputationType.Aggregation, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinute, samplingTime: -1);
+            SingleHarmonicCode VoltagePhase1 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_V1_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Volt, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes,  -1, AvgCalculationType.RMS);
             ParametersClassA.Add(VoltagePhase1);
 
             #endregion //V1
@@ -231,7 +230,7 @@ namespace FENROBEX.Node.DataCoordinator
 
             //L2-G
             BasicType = BinaryBasedBasicCodesType.V2;
-            SingleHarmonicCode VoltagePhase2 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_V2_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.V, CodesPhase.Phase2, CodesComputationType.Aggregation, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinute, samplingTime: -1);
+            SingleHarmonicCode VoltagePhase2 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_V2_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Volt, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes,  -1, AvgCalculationType.RMS);
             ParametersClassA.Add(VoltagePhase2);
 
             #endregion //V2
@@ -240,7 +239,7 @@ namespace FENROBEX.Node.DataCoordinator
 
             //L3-G
             BasicType = BinaryBasedBasicCodesType.V3;
-            SingleHarmonicCode VoltagePhase3 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_V3_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.V, CodesPhase.Phase3, CodesComputationType.Aggregation, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinute, samplingTime: -1);
+            SingleHarmonicCode VoltagePhase3 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_V3_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Volt, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes,  -1, AvgCalculationType.RMS);
             ParametersClassA.Add(VoltagePhase3);
 
             #endregion //V3
@@ -249,7 +248,7 @@ namespace FENROBEX.Node.DataCoordinator
 
             //LN-G
             BasicType = BinaryBasedBasicCodesType.VN;
-            SingleHarmonicCode VoltagePhaseN = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_VN_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.V, CodesPhase.PhaseN, CodesComputationType.Aggregation, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinute, samplingTime: -1);
+            SingleHarmonicCode VoltagePhaseN = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_VN_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Volt, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes,  -1, AvgCalculationType.RMS);
             ParametersClassA.Add(VoltagePhaseN);
 
             #endregion //VN
@@ -257,9 +256,9 @@ namespace FENROBEX.Node.DataCoordinator
             #region V12
 
             //L1-L2
-            BasicType = BinaryBasedBasicCodesType.VP_P12;
+            BasicType = BinaryBasedBasicCodesType.V12;
             // As in the 3-second set, phase-to-phase voltage uses the VP_P basic types.
-            SingleHarmonicCode VoltagePhase12 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_V12_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.V, CodesPhase.Phase12, CodesComputationType.Aggregation, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinute, samplingTime: -1);
+            SingleHarmonicCode VoltagePhase12 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_V12_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Volt, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes,  -1, AvgCalculationType.RMS);
             ParametersClassA.Add(VoltagePhase12);
 
             #endregion //V12
@@ -267,8 +266,8 @@ namespace FENROBEX.Node.DataCoordinator
             #region V23
 
             //L2-L3
-            BasicType = BinaryBasedBasicCodesType.VP_P23;
-            SingleHarmonicCode VoltagePhase23 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_V23_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.V, CodesPhase.Phase23, CodesComputationType.Aggregation, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinute, samplingTime: -1);
+            BasicType = BinaryBasedBasicCodesType.V23;
+            SingleHarmonicCode VoltagePhase23 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_V23_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Volt, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes,  -1, AvgCalculationType.RMS);
             ParametersClassA.Add(VoltagePhase23);
 
             #endregion //V23
@@ -276,8 +275,8 @@ namespace FENROBEX.Node.DataCoordinator
             #region V31
 
             //L3-L1
-            BasicType = BinaryBasedBasicCodesType.VP_P31;
-            SingleHarmonicCode VoltagePhase31 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_V31_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.V, CodesPhase.Phase31, CodesComputationType.Aggregation, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinute, samplingTime: -1);
+            BasicType = BinaryBasedBasicCodesType.V31;
+            SingleHarmonicCode VoltagePhase31 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_V31_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Volt, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.TenMinutes,  -1, AvgCalculationType.RMS);
             ParametersClassA.Add(VoltagePhase31);
 
             #endregion //V31
@@ -295,7 +294,7 @@ namespace FENROBEX.Node.DataCoordinator
                 BasicType = BinaryBasedBasicCodesType.I1;
                 // Current entries take unit A and the Current kind, and are added only under the
                 // flag checked above.
-                SingleHarmonicCode CurrentPhase1 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_I1_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.A, CodesPhase.Phase1, CodesComputationType.Aggregation, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinute, samplingTime: -1);
+                SingleHarmonicCode CurrentPhase1 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_I1_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Ampere, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes,  -1, AvgCalculationType.RMS);
                 ParametersClassA.Add(CurrentPhase1);
 
                 #endregion //I1
@@ -304,7 +303,7 @@ namespace FENROBEX.Node.DataCoordinator
 
                 //L2-G
                 BasicType = BinaryBasedBasicCodesType.I2;
-                SingleHarmonicCode CurrentPhase2 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_I2_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.A, CodesPhase.Phase2, CodesComputationType.Aggregation, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinute, samplingTime: -1);
+                SingleHarmonicCode CurrentPhase2 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_I2_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Ampere, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes,  -1, AvgCalculationType.RMS);
                 ParametersClassA.Add(CurrentPhase2);
 
                 #endregion //I2
@@ -313,7 +312,7 @@ namespace FENROBEX.Node.DataCoordinator
 
                 //L3-G
                 BasicType = BinaryBasedBasicCodesType.I3;
-                SingleHarmonicCode CurrentPhase3 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_I3_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.A, CodesPhase.Phase3, CodesComputationType.Aggregation, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinute, samplingTime: -1);
+                SingleHarmonicCode CurrentPhase3 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_I3_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Ampere, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes,  -1, AvgCalculationType.RMS);
                 ParametersClassA.Add(CurrentPhase3);
 
                 #endregion //I3
@@ -322,7 +321,7 @@ namespace FENROBEX.Node.DataCoordinator
 
                 //LN-G
                 BasicType = BinaryBasedBasicCodesType.IN;
-                SingleHarmonicCode CurrentPhaseN = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_IN_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.A, CodesPhase.PhaseN, CodesComputationType.Aggregation, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinute, samplingTime: -1);
+                SingleHarmonicCode CurrentPhaseN = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_IN_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Ampere, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes,  -1, AvgCalculationType.RMS);
                 ParametersClassA.Add(CurrentPhaseN);
 
                 #endregion //IN
@@ -331,7 +330,7 @@ namespace FENROBEX.Node.DataCoordinator
 
                 //L1-L2
                 BasicType = BinaryBasedBasicCodesType.I12;
-                SingleHarmonicCode CurrentPhase12 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_I12_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.A, CodesPhase.Phase12, CodesComputationType.Aggregation, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinute, samplingTime: -1);
+                SingleHarmonicCode CurrentPhase12 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_I12_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Ampere, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes,  -1, AvgCalculationType.RMS);
                 ParametersClassA.Add(CurrentPhase12);
 
                 #endregion //I12
@@ -340,7 +339,7 @@ namespace FENROBEX.Node.DataCoordinator
 
                 //L2-L3
                 BasicType = BinaryBasedBasicCodesType.I23;
-                SingleHarmonicCode CurrentPhase23 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_I23_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.A, CodesPhase.Phase23, CodesComputationType.Aggregation, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinute, samplingTime: -1);
+                SingleHarmonicCode CurrentPhase23 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_I23_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Ampere, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes,  -1, AvgCalculationType.RMS);
                 ParametersClassA.Add(CurrentPhase23);
 
                 #endregion //I23
@@ -349,7 +348,7 @@ namespace FENROBEX.Node.DataCoordinator
 
                 //L3-L1
                 BasicType = BinaryBasedBasicCodesType.I31;
-                SingleHarmonicCode CurrentPhase31 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_I31_CLASSA, CodesGroup.PowerQuality_HarmonicInterSubGroup, BasicType, Att, CodesQuantityUnit.A, CodesPhase.Phase31, CodesComputationType.Aggregation, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinute, samplingTime: -1);
+                SingleHarmonicCode CurrentPhase31 = new SingleHarmonicCode(HARMONIC_INTERSUBGROUP_10MINAGGREGATION_I31_CLASSA, CodesGroup.InterHarmonicSubGroup, BasicType, Att, CodesQuantityUnit.Ampere, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.TenMinutes,  -1, AvgCalculationType.RMS);
                 ParametersClassA.Add(CurrentPhase31);
 
                 #endregion //I31

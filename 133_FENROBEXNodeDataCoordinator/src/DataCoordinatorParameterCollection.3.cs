@@ -19,68 +19,68 @@ namespace FENROBEX.Node.DataCoordinator
 
             //KFActor1
             //BinaryBasedBasicCodesType
-            BinaryBasedBasicCodesType bas = BinaryBasedBasicCodesType.KFACTOR_I1;
+            BinaryBasedBasicCodesType bas = BinaryBasedBasicCodesType.I1;
             // The same BinaryBasedBasicCodesType is reused by the Class A, 3-second and 10-minute
             // sets. The name string, CodesComputationType and CodesAggregationType are what tell
             // this code apart from those counterparts. Att is passed unchanged to every code in
             // all four sets.
-            VoltageCurrentCode kfactor1 = new VoltageCurrentCode("KFACTOR_I1", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                   CodesPhase.None, CodesComputationType.None, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType.None, AvgCalculationType.None);
+            VoltageCurrentCode kfactor1 = new VoltageCurrentCode("KFACTOR_I1", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                   CodesPhase.L1, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS);
             c.Add(kfactor1);
 
             //KFactor2
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_I2;
+            bas = BinaryBasedBasicCodesType.I2;
             // bas is reassigned just above each constructor. A block moved or copied without its
             // assignment would give the code the previous basic type while its name says
             // otherwise.
-            VoltageCurrentCode kfactor2 = new VoltageCurrentCode("KFACTOR_I2", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                   CodesPhase.PhaseL2, CodesComputationType.None, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType.None, AvgCalculationType.None);
+            VoltageCurrentCode kfactor2 = new VoltageCurrentCode("KFACTOR_I2", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                   CodesPhase.L2, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS);
             c.Add(kfactor2);
 
             //KFactor3
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_I3;
-            VoltageCurrentCode kfactor3 = new VoltageCurrentCode("KFACTOR_I3", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                   CodesPhase.PhaseL3, CodesComputationType.None, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType.None, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.I3;
+            VoltageCurrentCode kfactor3 = new VoltageCurrentCode("KFACTOR_I3", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                   CodesPhase.L3, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS);
             c.Add(kfactor3);
 
             //KFActorN
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_IN;
-            VoltageCurrentCode kfactorN = new VoltageCurrentCode("KFACTOR_IN", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                   CodesPhase.TotalOrAverageOrNeutral, CodesComputationType.None, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType.None, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.IN;
+            VoltageCurrentCode kfactorN = new VoltageCurrentCode("KFACTOR_IN", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                   CodesPhase.LN, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS);
             c.Add(kfactorN);
 
             //KFactor5
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_I5;
+            bas = BinaryBasedBasicCodesType.I5;
             // The residual-current K-factor is built only in this per-cycle set. The Class A and
             // aggregate sets hold seven codes without it, so a request with only Class A flags
             // never yields KFACTOR_I5.
-            VoltageCurrentCode kfactor5 = new VoltageCurrentCode("KFACTOR_I5", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                   CodesPhase.ResidualCurrent, CodesComputationType.None, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType.None, AvgCalculationType.None);
+            VoltageCurrentCode kfactor5 = new VoltageCurrentCode("KFACTOR_I5", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                   CodesPhase.L5, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS);
             c.Add(kfactor5);
 
             //KFActor1to2
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_I12;
-            VoltageCurrentCode kfactor12 = new VoltageCurrentCode("KFACTOR_I12", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                   CodesPhase.PhaseL1L2, CodesComputationType.None, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType.None, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.I12;
+            VoltageCurrentCode kfactor12 = new VoltageCurrentCode("KFACTOR_I12", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                   CodesPhase.L12, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS);
             c.Add(kfactor12);
 
             //KFActor2to3
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_I23;
-            VoltageCurrentCode kfactor23 = new VoltageCurrentCode("KFACTOR_I23", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                   CodesPhase.PhaseL2L3, CodesComputationType.None, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType.None, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.I23;
+            VoltageCurrentCode kfactor23 = new VoltageCurrentCode("KFACTOR_I23", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                   CodesPhase.L23, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS);
             c.Add(kfactor23);
 
             //KFActor3to1
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_I31;
-            VoltageCurrentCode kfactor31 = new VoltageCurrentCode("KFACTOR_I31", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                   CodesPhase.PhaseL3L1, CodesComputationType.None, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType.None, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.I31;
+            VoltageCurrentCode kfactor31 = new VoltageCurrentCode("KFACTOR_I31", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                   CodesPhase.L31, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.RMS);
             c.Add(kfactor31);
 
             return c;
@@ -100,54 +100,54 @@ namespace FENROBEX.Node.DataCoordinator
 
             //Kfactor1ClassA
             //BinaryBasedBasicCodesType
-            BinaryBasedBasicCodesType bas = BinaryBasedBasicCodesType.KFACTOR_I1;
+            BinaryBasedBasicCodesType bas = BinaryBasedBasicCodesType.I1;
             // The _CLASSA suffix keeps the name distinct from the per-cycle code that shares
             // KFACTOR_I1. Names should stay unique across all four sets because the basic types
             // repeat.
-            VoltageCurrentCode kfactor1 = new VoltageCurrentCode("KFACTOR_I1_CLASSA", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                   CodesPhase.None, CodesComputationType.ClassA, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType.Cycle, AvgCalculationType.None);
+            VoltageCurrentCode kfactor1 = new VoltageCurrentCode("KFACTOR_I1_CLASSA", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                   CodesPhase.L1, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS);
             c.Add(kfactor1);
 
             //Kfactor2ClassA
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_I2;
-            VoltageCurrentCode kfactor2 = new VoltageCurrentCode("KFACTOR_I2_CLASSA", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                    CodesPhase.PhaseL2, CodesComputationType.ClassA, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType.Cycle, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.I2;
+            VoltageCurrentCode kfactor2 = new VoltageCurrentCode("KFACTOR_I2_CLASSA", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                    CodesPhase.L2, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS);
             c.Add(kfactor2);
 
             //Kfactor3ClassA
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_I3;
-            VoltageCurrentCode kfactor3 = new VoltageCurrentCode("KFACTOR_I3_CLASSA", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                    CodesPhase.PhaseL3, CodesComputationType.ClassA, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType.Cycle, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.I3;
+            VoltageCurrentCode kfactor3 = new VoltageCurrentCode("KFACTOR_I3_CLASSA", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                    CodesPhase.L3, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS);
             c.Add(kfactor3);
 
             //KfactorNClassA
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_IN;
-            VoltageCurrentCode kfactorN = new VoltageCurrentCode("KFACTOR_IN_CLASSA", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                    CodesPhase.TotalOrAverageOrNeutral, CodesComputationType.ClassA, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType.Cycle, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.IN;
+            VoltageCurrentCode kfactorN = new VoltageCurrentCode("KFACTOR_IN_CLASSA", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                    CodesPhase.LN, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS);
             c.Add(kfactorN);
 
             //Kfactor1to2ClassA
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_I12;
-            VoltageCurrentCode kfactor12 = new VoltageCurrentCode("KFACTOR_I12_CLASSA", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                CodesPhase.PhaseL1L2, CodesComputationType.ClassA, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType.Cycle, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.I12;
+            VoltageCurrentCode kfactor12 = new VoltageCurrentCode("KFACTOR_I12_CLASSA", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                CodesPhase.L12, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS);
             c.Add(kfactor12);
 
             //Kfactor2to3ClassA
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_I23;
-            VoltageCurrentCode kfactor23 = new VoltageCurrentCode("KFACTOR_I23_CLASSA", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                    CodesPhase.PhaseL2L3, CodesComputationType.ClassA, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType.Cycle, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.I23;
+            VoltageCurrentCode kfactor23 = new VoltageCurrentCode("KFACTOR_I23_CLASSA", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                    CodesPhase.L23, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS);
             c.Add(kfactor23);
 
             //Kfactor3to1ClassA
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_I31;
-            VoltageCurrentCode kfactor31 = new VoltageCurrentCode("KFACTOR_I31_CLASSA", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                    CodesPhase.PhaseL3L1, CodesComputationType.ClassA, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType.Cycle, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.I31;
+            VoltageCurrentCode kfactor31 = new VoltageCurrentCode("KFACTOR_I31_CLASSA", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                    CodesPhase.L31, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.RMS);
             c.Add(kfactor31);
 
             return c;
@@ -165,45 +165,45 @@ namespace FENROBEX.Node.DataCoordinator
             HashSet<ParameterCode> c = new HashSet<ParameterCode>();
 
             //BinaryBasedBasicCodesType
-            BinaryBasedBasicCodesType bas = BinaryBasedBasicCodesType.KFACTOR_I1;
-            VoltageCurrentCode kfactor1 = new VoltageCurrentCode("KFACTOR_3SECAGGREGATION_I1_CLASSA", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                    CodesPhase.None, CodesComputationType.ClassA, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType._3Sec, AvgCalculationType.None);
+            BinaryBasedBasicCodesType bas = BinaryBasedBasicCodesType.I1;
+            VoltageCurrentCode kfactor1 = new VoltageCurrentCode("KFACTOR_3SECAGGREGATION_I1_CLASSA", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                    CodesPhase.L1, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS);
             c.Add(kfactor1);
 
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_I2;
-            VoltageCurrentCode kfactor2 = new VoltageCurrentCode("KFACTOR_3SECAGGREGATION_I2_CLASSA", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                    CodesPhase.PhaseL2, CodesComputationType.ClassA, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType._3Sec, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.I2;
+            VoltageCurrentCode kfactor2 = new VoltageCurrentCode("KFACTOR_3SECAGGREGATION_I2_CLASSA", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                    CodesPhase.L2, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS);
             c.Add(kfactor2);
 
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_I3;
-            VoltageCurrentCode kfactor3 = new VoltageCurrentCode("KFACTOR_3SECAGGREGATION_I3_CLASSA", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                    CodesPhase.PhaseL3, CodesComputationType.ClassA, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType._3Sec, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.I3;
+            VoltageCurrentCode kfactor3 = new VoltageCurrentCode("KFACTOR_3SECAGGREGATION_I3_CLASSA", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                    CodesPhase.L3, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS);
             c.Add(kfactor3);
 
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_IN;
-            VoltageCurrentCode kfactorN = new VoltageCurrentCode("KFACTOR_3SECAGGREGATION_IN_CLASSA", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                    CodesPhase.TotalOrAverageOrNeutral, CodesComputationType.ClassA, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType._3Sec, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.IN;
+            VoltageCurrentCode kfactorN = new VoltageCurrentCode("KFACTOR_3SECAGGREGATION_IN_CLASSA", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                    CodesPhase.LN, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS);
             c.Add(kfactorN);
 
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_I12;
-            VoltageCurrentCode kfactor12 = new VoltageCurrentCode("KFACTOR_3SECAGGREGATION_I12_CLASSA", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                    CodesPhase.PhaseL1L2, CodesComputationType.ClassA, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType._3Sec, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.I12;
+            VoltageCurrentCode kfactor12 = new VoltageCurrentCode("KFACTOR_3SECAGGREGATION_I12_CLASSA", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                    CodesPhase.L12, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS);
             c.Add(kfactor12);
 
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_I23;
-            VoltageCurrentCode kfactor23 = new VoltageCurrentCode("KFACTOR_3SECAGGREGATION_I23_CLASSA", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                    CodesPhase.PhaseL2L3, CodesComputationType.ClassA, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType._3Sec, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.I23;
+            VoltageCurrentCode kfactor23 = new VoltageCurrentCode("KFACTOR_3SECAGGREGATION_I23_CLASSA", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                    CodesPhase.L23, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS);
             c.Add(kfactor23);
 
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_I31;
-            VoltageCurrentCode kfactor31 = new VoltageCurrentCode("KFACTOR_3SECAGGREGATION_I31_CLASSA", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                    CodesPhase.PhaseL3L1, CodesComputationType.ClassA, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType._3Sec, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.I31;
+            VoltageCurrentCode kfactor31 = new VoltageCurrentCode("KFACTOR_3SECAGGREGATION_I31_CLASSA", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                    CodesPhase.L31, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.RMS);
             c.Add(kfactor31);
 
 
@@ -222,45 +222,45 @@ namespace FENROBEX.Node.DataCoordinator
             HashSet<ParameterCode> c = new HashSet<ParameterCode>();
 
             //BinaryBasedBasicCodesType
-            BinaryBasedBasicCodesType bas = BinaryBasedBasicCodesType.KFACTOR_I1;
-            VoltageCurrentCode kfactor1 = new VoltageCurrentCode("KFACTOR_10MINAGGREGATION_I1_CLASSA", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                    CodesPhase.None, CodesComputationType.ClassA, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType._10Min, AvgCalculationType.None);
+            BinaryBasedBasicCodesType bas = BinaryBasedBasicCodesType.I1;
+            VoltageCurrentCode kfactor1 = new VoltageCurrentCode("KFACTOR_10MINAGGREGATION_I1_CLASSA", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                    CodesPhase.L1, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             c.Add(kfactor1);
 
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_I2;
-            VoltageCurrentCode kfactor2 = new VoltageCurrentCode("KFACTOR_10MINAGGREGATION_I2_CLASSA", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                    CodesPhase.PhaseL2, CodesComputationType.ClassA, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType._10Min, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.I2;
+            VoltageCurrentCode kfactor2 = new VoltageCurrentCode("KFACTOR_10MINAGGREGATION_I2_CLASSA", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                    CodesPhase.L2, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             c.Add(kfactor2);
 
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_I3;
-            VoltageCurrentCode kfactor3 = new VoltageCurrentCode("KFACTOR_10MINAGGREGATION_I3_CLASSA", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                    CodesPhase.PhaseL3, CodesComputationType.ClassA, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType._10Min, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.I3;
+            VoltageCurrentCode kfactor3 = new VoltageCurrentCode("KFACTOR_10MINAGGREGATION_I3_CLASSA", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                    CodesPhase.L3, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             c.Add(kfactor3);
 
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_IN;
-            VoltageCurrentCode kfactorN = new VoltageCurrentCode("KFACTOR_10MINAGGREGATION_IN_CLASSA", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                    CodesPhase.TotalOrAverageOrNeutral, CodesComputationType.ClassA, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType._10Min, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.IN;
+            VoltageCurrentCode kfactorN = new VoltageCurrentCode("KFACTOR_10MINAGGREGATION_IN_CLASSA", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                    CodesPhase.LN, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             c.Add(kfactorN);
 
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_I12;
-            VoltageCurrentCode kfactor12 = new VoltageCurrentCode("KFACTOR_10MINAGGREGATION_I12_CLASSA", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                   CodesPhase.PhaseL1L2, CodesComputationType.ClassA, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType._10Min, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.I12;
+            VoltageCurrentCode kfactor12 = new VoltageCurrentCode("KFACTOR_10MINAGGREGATION_I12_CLASSA", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                   CodesPhase.L12, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             c.Add(kfactor12);
 
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_I23;
-            VoltageCurrentCode kfactor23 = new VoltageCurrentCode("KFACTOR_10MINAGGREGATION_I23_CLASSA", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                    CodesPhase.PhaseL2L3, CodesComputationType.ClassA, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType._10Min, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.I23;
+            VoltageCurrentCode kfactor23 = new VoltageCurrentCode("KFACTOR_10MINAGGREGATION_I23_CLASSA", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                    CodesPhase.L23, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             c.Add(kfactor23);
 
             //BinaryBasedBasicCodesType
-            bas = BinaryBasedBasicCodesType.KFACTOR_I31;
-            VoltageCurrentCode kfactor31 = new VoltageCurrentCode("KFACTOR_10MINAGGREGATION_I31_CLASSA", CodesGroup.FENROBEX_Codes, bas, Att, CodesQuantityUnit.MeasurementUnitless,
-                    CodesPhase.PhaseL3L1, CodesComputationType.ClassA, CodesVoltageCurrentType.Simple, CodeHarmonicsInCalculation.None, CodesAggregationType._10Min, AvgCalculationType.None);
+            bas = BinaryBasedBasicCodesType.I31;
+            VoltageCurrentCode kfactor31 = new VoltageCurrentCode("KFACTOR_10MINAGGREGATION_I31_CLASSA", CodesGroup.KFactor, bas, Att, CodesQuantityUnit.Ampere,
+                    CodesPhase.L31, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Current, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.RMS);
             c.Add(kfactor31);
 
 

@@ -26,69 +26,69 @@ namespace FENROBEX.Node.DataCoordinator
             // The single binaryType variable is reassigned before each code is built. When adding
             // or reordering a phase, set its binary type right before its constructor, or the code
             // will carry the previous phase's type.
-            BinaryBasedBasicCodesType binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_V1;
+            BinaryBasedBasicCodesType binaryType = BinaryBasedBasicCodesType.V1;
             // The IHA group, the Goertzel computation and the unknown aggregation are the same for
             // every entry here. Only the constant name, binary type, phase and voltage/current
             // type change between entries.
-            SingleHarmonicCode code1 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_V1_CLASSA, CodesGroup.IHA, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.V1, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Voltage, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+            SingleHarmonicCode code1 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_V1_CLASSA, CodesGroup.InterHarmonicAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             codes.Add(code1);
 
-            binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_V2;
-            SingleHarmonicCode code2 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_V2_CLASSA, CodesGroup.IHA, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.V2, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Voltage, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+            binaryType = BinaryBasedBasicCodesType.V2;
+            SingleHarmonicCode code2 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_V2_CLASSA, CodesGroup.InterHarmonicAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             codes.Add(code2);
 
-            binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_V3;
-            SingleHarmonicCode code3 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_V3_CLASSA, CodesGroup.IHA, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.V3, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Voltage, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+            binaryType = BinaryBasedBasicCodesType.V3;
+            SingleHarmonicCode code3 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_V3_CLASSA, CodesGroup.InterHarmonicAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             codes.Add(code3);
 
-            binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_VN;
-            SingleHarmonicCode code4 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_VN_CLASSA, CodesGroup.IHA, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.VN, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Voltage, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+            binaryType = BinaryBasedBasicCodesType.VN;
+            SingleHarmonicCode code4 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_VN_CLASSA, CodesGroup.InterHarmonicAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             codes.Add(code4);
 
-            binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_V12;
-            SingleHarmonicCode code5 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_V12_CLASSA, CodesGroup.IHA, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.V12, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Voltage, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+            binaryType = BinaryBasedBasicCodesType.V12;
+            SingleHarmonicCode code5 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_V12_CLASSA, CodesGroup.InterHarmonicAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             codes.Add(code5);
 
-            binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_V23;
-            SingleHarmonicCode code6 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_V23_CLASSA, CodesGroup.IHA, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.V23, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Voltage, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+            binaryType = BinaryBasedBasicCodesType.V23;
+            SingleHarmonicCode code6 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_V23_CLASSA, CodesGroup.InterHarmonicAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             codes.Add(code6);
 
-            binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_V31;
-            SingleHarmonicCode code7 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_V31_CLASSA, CodesGroup.IHA, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.V31, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Voltage, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+            binaryType = BinaryBasedBasicCodesType.V31;
+            SingleHarmonicCode code7 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_V31_CLASSA, CodesGroup.InterHarmonicAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             codes.Add(code7);
 
             // The current-phase codes depend entirely on this flag. With it false, no I1 to I31
             // code of this kind reaches the caller.
             if (IsClassACurrentNeeded)
             {
-                binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_I1;
-                SingleHarmonicCode code8 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_I1_CLASSA, CodesGroup.IHA, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.I1, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Current, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+                binaryType = BinaryBasedBasicCodesType.I1;
+                SingleHarmonicCode code8 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_I1_CLASSA, CodesGroup.InterHarmonicAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 codes.Add(code8);
 
-                binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_I2;
-                SingleHarmonicCode code9 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_I2_CLASSA, CodesGroup.IHA, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.I2, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Current, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+                binaryType = BinaryBasedBasicCodesType.I2;
+                SingleHarmonicCode code9 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_I2_CLASSA, CodesGroup.InterHarmonicAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 codes.Add(code9);
 
-                binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_I3;
-                SingleHarmonicCode code10 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_I3_CLASSA, CodesGroup.IHA, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.I3, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Current, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+                binaryType = BinaryBasedBasicCodesType.I3;
+                SingleHarmonicCode code10 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_I3_CLASSA, CodesGroup.InterHarmonicAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 codes.Add(code10);
 
-                binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_IN;
-                SingleHarmonicCode code11 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_IN_CLASSA, CodesGroup.IHA, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.IN, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Current, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+                binaryType = BinaryBasedBasicCodesType.IN;
+                SingleHarmonicCode code11 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_IN_CLASSA, CodesGroup.InterHarmonicAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 codes.Add(code11);
 
-                binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_I12;
-                SingleHarmonicCode code12 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_I12_CLASSA, CodesGroup.IHA, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.I12, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Current, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+                binaryType = BinaryBasedBasicCodesType.I12;
+                SingleHarmonicCode code12 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_I12_CLASSA, CodesGroup.InterHarmonicAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 codes.Add(code12);
 
-                binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_I23;
-                SingleHarmonicCode code13 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_I23_CLASSA, CodesGroup.IHA, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.I23, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Current, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+                binaryType = BinaryBasedBasicCodesType.I23;
+                SingleHarmonicCode code13 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_I23_CLASSA, CodesGroup.InterHarmonicAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 codes.Add(code13);
 
-                binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_I31;
+                binaryType = BinaryBasedBasicCodesType.I31;
                 // This entry passes CodesQuantityUnit.DEGREE, while the other entries in the
                 // method pass RADIAN.
-                SingleHarmonicCode code14 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_I31_CLASSA, CodesGroup.IHA, binaryType, Att, CodesQuantityUnit.DEGREE, CodesPhase.I31, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Current, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+                SingleHarmonicCode code14 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERANGLE_I31_CLASSA, CodesGroup.InterHarmonicAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 codes.Add(code14);
             }
 
@@ -107,66 +107,66 @@ namespace FENROBEX.Node.DataCoordinator
             // The binary types here are the same InterHarmonicAngle_* values used by
             // GetInterHarmonicAngleCodes. Only the code name and the group separate these entries
             // from the angle entries.
-            BinaryBasedBasicCodesType binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_V1;
-            SingleHarmonicCode code1 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_V1_CLASSA, CodesGroup.IHCP_A, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.V1, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Voltage, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+            BinaryBasedBasicCodesType binaryType = BinaryBasedBasicCodesType.V1;
+            SingleHarmonicCode code1 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_V1_CLASSA, CodesGroup.InterHarmonicPhasorsAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             codes.Add(code1);
 
-            binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_V2;
-            SingleHarmonicCode code2 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_V2_CLASSA, CodesGroup.IHCP_A, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.V2, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Voltage, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+            binaryType = BinaryBasedBasicCodesType.V2;
+            SingleHarmonicCode code2 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_V2_CLASSA, CodesGroup.InterHarmonicPhasorsAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             codes.Add(code2);
 
-            binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_V3;
-            SingleHarmonicCode code3 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_V3_CLASSA, CodesGroup.IHCP_A, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.V3, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Voltage, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+            binaryType = BinaryBasedBasicCodesType.V3;
+            SingleHarmonicCode code3 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_V3_CLASSA, CodesGroup.InterHarmonicPhasorsAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             codes.Add(code3);
 
-            binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_VN;
-            SingleHarmonicCode code4 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_VN_CLASSA, CodesGroup.IHCP_A, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.VN, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Voltage, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+            binaryType = BinaryBasedBasicCodesType.VN;
+            SingleHarmonicCode code4 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_VN_CLASSA, CodesGroup.InterHarmonicPhasorsAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             codes.Add(code4);
 
-            binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_V12;
-            SingleHarmonicCode code5 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_V12_CLASSA, CodesGroup.IHCP_A, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.V12, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Voltage, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+            binaryType = BinaryBasedBasicCodesType.V12;
+            SingleHarmonicCode code5 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_V12_CLASSA, CodesGroup.InterHarmonicPhasorsAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             codes.Add(code5);
 
-            binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_V23;
-            SingleHarmonicCode code6 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_V23_CLASSA, CodesGroup.IHCP_A, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.V23, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Voltage, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+            binaryType = BinaryBasedBasicCodesType.V23;
+            SingleHarmonicCode code6 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_V23_CLASSA, CodesGroup.InterHarmonicPhasorsAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             codes.Add(code6);
 
-            binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_V31;
-            SingleHarmonicCode code7 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_V31_CLASSA, CodesGroup.IHCP_A, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.V31, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Voltage, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+            binaryType = BinaryBasedBasicCodesType.V31;
+            SingleHarmonicCode code7 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_V31_CLASSA, CodesGroup.InterHarmonicPhasorsAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Voltage, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
             codes.Add(code7);
 
             // As in the angle set, the seven current-phase codes are added only when
             // IsClassACurrentNeeded is true.
             if (IsClassACurrentNeeded)
             {
-                binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_I1;
-                SingleHarmonicCode code8 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_I1_CLASSA, CodesGroup.IHCP_A, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.I1, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Current, CodesAggregationType.UnknownAggregation,-1,AvgCalculationType.DEFAULT);
+                binaryType = BinaryBasedBasicCodesType.I1;
+                SingleHarmonicCode code8 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_I1_CLASSA, CodesGroup.InterHarmonicPhasorsAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L1, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA,-1,AvgCalculationType.Arithmetic);
                 codes.Add(code8);
 
-                binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_I2;
-                SingleHarmonicCode code9 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_I2_CLASSA, CodesGroup.IHCP_A, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.I2, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Current, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+                binaryType = BinaryBasedBasicCodesType.I2;
+                SingleHarmonicCode code9 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_I2_CLASSA, CodesGroup.InterHarmonicPhasorsAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L2, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 codes.Add(code9);
 
-                binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_I3;
-                SingleHarmonicCode code10 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_I3_CLASSA, CodesGroup.IHCP_A, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.I3, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Current, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+                binaryType = BinaryBasedBasicCodesType.I3;
+                SingleHarmonicCode code10 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_I3_CLASSA, CodesGroup.InterHarmonicPhasorsAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L3, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 codes.Add(code10);
 
-                binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_IN;
-                SingleHarmonicCode code11 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_IN_CLASSA, CodesGroup.IHCP_A, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.IN, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Current, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+                binaryType = BinaryBasedBasicCodesType.IN;
+                SingleHarmonicCode code11 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_IN_CLASSA, CodesGroup.InterHarmonicPhasorsAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.LN, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 codes.Add(code11);
 
-                binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_I12;
-                SingleHarmonicCode code12 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_I12_CLASSA, CodesGroup.IHCP_A, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.I12, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Current, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+                binaryType = BinaryBasedBasicCodesType.I12;
+                SingleHarmonicCode code12 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_I12_CLASSA, CodesGroup.InterHarmonicPhasorsAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L12, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 codes.Add(code12);
 
-                binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_I23;
-                SingleHarmonicCode code13 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_I23_CLASSA, CodesGroup.IHCP_A, binaryType, Att, CodesQuantityUnit.RADIAN, CodesPhase.I23, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Current, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+                binaryType = BinaryBasedBasicCodesType.I23;
+                SingleHarmonicCode code13 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_I23_CLASSA, CodesGroup.InterHarmonicPhasorsAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L23, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 codes.Add(code13);
 
-                binaryType = BinaryBasedBasicCodesType.InterHarmonicAngle_I31;
+                binaryType = BinaryBasedBasicCodesType.I31;
                 // This entry passes CodesQuantityUnit.DEGREE, while the other entries in the
                 // method pass RADIAN.
-                SingleHarmonicCode code14 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_I31_CLASSA, CodesGroup.IHCP_A, binaryType, Att, CodesQuantityUnit.DEGREE, CodesPhase.I31, CodesComputationType.GoertzelBasedCalculation, CodesVoltageCurrentType.Current, CodesAggregationType.UnknownAggregation, -1, AvgCalculationType.DEFAULT);
+                SingleHarmonicCode code14 = new SingleHarmonicCode(DataCoordinatorParameterCollection.HARMONIC_INTERPHASORANGLE_I31_CLASSA, CodesGroup.InterHarmonicPhasorsAngle, binaryType, Att, CodesQuantityUnit.Radians, CodesPhase.L31, CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.Current, CodesAggregationType.BaseClassA, -1, AvgCalculationType.Arithmetic);
                 codes.Add(code14);
             }
 
@@ -265,8 +265,8 @@ namespace FENROBEX.Node.DataCoordinator
                 // Every input shares the IODigitalInput1 binary type, the DI group and the
                 // NOT_USED attribute. Only the name suffix and the index i tell the inputs apart,
                 // so they are what keep the 31 entries separate.
-                IOCode code = new IOCode("IO_DIGITALINPUT_" + i, CodesGroup.DI, BinaryBasedBasicCodesType.IODigitalInput1, CodesAttribute.NOT_USED
-                    , CodesQuantityUnit.UNKNOWN, CodesComputationType.Sum, CodeIOType.DigitalInput, i,AvgCalculationType.DEFAULT);
+                IOCode code = new IOCode("IO_DIGITALINPUT_" + i, CodesGroup.DigitalInput, BinaryBasedBasicCodesType.IODigitalInput, CodesAttribute.Base
+                    , CodesQuantityUnit.Bool, CodesComputationType.IO, CodeIOType.DigitalInput, i,AvgCalculationType.Arithmetic);
                 // If ParameterCode equality ignored both the name and the index, the entries would
                 // merge into one. As built, each loop pass adds one distinct entry.
                 codes.Add(code);

@@ -9,7 +9,7 @@ namespace FENROBEX.Node.DataCoordinator
     /// so callers may change what they get without affecting later calls. The three sets cover the
     /// same eight points: L1, L2, L3, LN, L12, L23, L31 and the total.
     /// </summary>
-    public static class DataCoordinatorParameterCollection
+    public static partial class DataCoordinatorParameterCollection
     {
         /// <summary>
         /// Builds the 3-second averaged definitions: full harmonic content, taken directly from the
@@ -24,25 +24,25 @@ namespace FENROBEX.Node.DataCoordinator
             // first.
             HashSet<ParameterCode> instrumentCodes = new HashSet<ParameterCode>();
             //// AVERAGE RMS PARAMETERS - (1-3 SEC) AGGREGATED ////
-            var codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_L1;
+            var codeType = BinaryBasedBasicCodesType.V1I1;
 
             // L1
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_L1;
+            codeType = BinaryBasedBasicCodesType.V1I1;
             // The name string, the code type and the CodesPhase value must all refer to the same
             // point. They are set separately, so changing one without the others gives a
             // definition that reports under one phase and is named for another.
             VoltageCurrentCode ActivePower3SecL1CodeAggregation = new VoltageCurrentCode(
                 "ACTIVEPOWER_3SECAGGREGATION_L1_CLASSA",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
                 CodesPhase.L1,
-                CodesComputationType.DirectlyFromTransformer,
-                CodesVoltageCurrentType.Secondary,
-                CodeHarmonicsInCalculation.Full,
-                CodesAggregationType._3Seconds,
-                AvgCalculationType.simpleAvg
+                CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All,
+                CodesAggregationType.ThreeSeconds,
+                AvgCalculationType.Arithmetic
             );
             // Every definition in this method shares CodesGroup.INSTRUMENT, Watt units, the
             // secondary side and simpleAvg. Only the name, code type and phase change from entry
@@ -50,128 +50,128 @@ namespace FENROBEX.Node.DataCoordinator
             instrumentCodes.Add(ActivePower3SecL1CodeAggregation);
             
             // L2
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_L2;
+            codeType = BinaryBasedBasicCodesType.V2I2;
             VoltageCurrentCode ActivePower3SecL2CodeAggregation = new VoltageCurrentCode(
                 "ACTIVEPOWER_3SECAGGREGATION_L2_CLASSA",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
                 CodesPhase.L2,
-                CodesComputationType.DirectlyFromTransformer,
-                CodesVoltageCurrentType.Secondary,
-                CodeHarmonicsInCalculation.Full,
-                CodesAggregationType._3Seconds,
-                AvgCalculationType.simpleAvg
+                CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All,
+                CodesAggregationType.ThreeSeconds,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(ActivePower3SecL2CodeAggregation);
 
             // L3
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_L3;
+            codeType = BinaryBasedBasicCodesType.V3I3;
             VoltageCurrentCode ActivePower3SecL3CodeAggregation = new VoltageCurrentCode(
                 "ACTIVEPOWER_3SECAGGREGATION_L3_CLASSA",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
                 CodesPhase.L3,
-                CodesComputationType.DirectlyFromTransformer,
-                CodesVoltageCurrentType.Secondary,
-                CodeHarmonicsInCalculation.Full,
-                CodesAggregationType._3Seconds,
-                AvgCalculationType.simpleAvg
+                CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All,
+                CodesAggregationType.ThreeSeconds,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(ActivePower3SecL3CodeAggregation);
 
             // LN
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_LN;
+            codeType = BinaryBasedBasicCodesType.VNIN;
             // The neutral entry uses CodesPhase.LN and the _LN code, with the same settings as the
             // line phases.
             VoltageCurrentCode ActivePower3SecLNCodeAggregation = new VoltageCurrentCode(
                 "ACTIVEPOWER_3SECAGGREGATION_LN_CLASSA",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
                 CodesPhase.LN,
-                CodesComputationType.DirectlyFromTransformer,
-                CodesVoltageCurrentType.Secondary,
-                CodeHarmonicsInCalculation.Full,
-                CodesAggregationType._3Seconds,
-                AvgCalculationType.simpleAvg
+                CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All,
+                CodesAggregationType.ThreeSeconds,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(ActivePower3SecLNCodeAggregation);
 
 
             // L12
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_L12;
+            codeType = BinaryBasedBasicCodesType.V12I12;
             // The phase-pair entries L12, L23 and L31 follow the same pattern, each with its own
             // pair code and CodesPhase value.
             VoltageCurrentCode ActivePower3SecL12CodeAggregation = new VoltageCurrentCode(
                 "ACTIVEPOWER_3SECAGGREGATION_L12_CLASSA",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
                 CodesPhase.L12,
-                CodesComputationType.DirectlyFromTransformer,
-                CodesVoltageCurrentType.Secondary,
-                CodeHarmonicsInCalculation.Full,
-                CodesAggregationType._3Seconds,
-                AvgCalculationType.simpleAvg
+                CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All,
+                CodesAggregationType.ThreeSeconds,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(ActivePower3SecL12CodeAggregation);
 
             // L23
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_L23;
+            codeType = BinaryBasedBasicCodesType.V23I23;
             VoltageCurrentCode ActivePower3SecL23CodeAggregation = new VoltageCurrentCode(
                 "ACTIVEPOWER_3SECAGGREGATION_L23_CLASSA",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
                 CodesPhase.L23,
-                CodesComputationType.DirectlyFromTransformer,
-                CodesVoltageCurrentType.Secondary,
-                CodeHarmonicsInCalculation.Full,
-                CodesAggregationType._3Seconds,
-                AvgCalculationType.simpleAvg
+                CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All,
+                CodesAggregationType.ThreeSeconds,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(ActivePower3SecL23CodeAggregation);
 
             // L31
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_L31;
+            codeType = BinaryBasedBasicCodesType.V31I31;
             VoltageCurrentCode ActivePower3SecL31CodeAggregation = new VoltageCurrentCode(
                 "ACTIVEPOWER_3SECAGGREGATION_L31_CLASSA",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
                 CodesPhase.L31,
-                CodesComputationType.DirectlyFromTransformer,
-                CodesVoltageCurrentType.Secondary,
-                CodeHarmonicsInCalculation.Full,
-                CodesAggregationType._3Seconds,
-                AvgCalculationType.simpleAvg
+                CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All,
+                CodesAggregationType.ThreeSeconds,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(ActivePower3SecL31CodeAggregation);
 
             // L123
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_TOTAL;
+            codeType = BinaryBasedBasicCodesType.V123I123;
             // The total uses CodesPhase.Ln123 together with the ACTIVEPOWER_AVERAGE_TOTAL code.
             // The name says TOTAL rather than L123.
             VoltageCurrentCode ActivePower3SecTotalCodeAggregation = new VoltageCurrentCode(
                "ACTIVEPOWER_3SECAGGREGATION_TOTAL_CLASSA",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
-                CodesPhase.Ln123,
-                CodesComputationType.DirectlyFromTransformer,
-                CodesVoltageCurrentType.Secondary,
-                CodeHarmonicsInCalculation.Full,
-                CodesAggregationType._3Seconds,
-                AvgCalculationType.simpleAvg
+                CodesPhase.L123TopologyDependent,
+                CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All,
+                CodesAggregationType.ThreeSeconds,
+                AvgCalculationType.Arithmetic
             );
             // After this Add the set holds eight definitions, unless some compared equal.
             instrumentCodes.Add(ActivePower3SecTotalCodeAggregation);
@@ -188,148 +188,148 @@ namespace FENROBEX.Node.DataCoordinator
         {
             HashSet<ParameterCode> instrumentCodes = new HashSet<ParameterCode>();
             // AVERAGE PARAMETERS - (10 MIN) AGGREGATED ////
-            var codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_L1;
+            var codeType = BinaryBasedBasicCodesType.V1I1;
 
             // L1
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_L1;
+            codeType = BinaryBasedBasicCodesType.V1I1;
             // Same code type as the 3-second L1 entry. Only the aggregation type and the name tell
             // the two apart.
             VoltageCurrentCode ActivePower10MinL1CodeAggregation = new VoltageCurrentCode(
                 "ACTIVEPOWER_10MINAGGREGATION_L1_CLASSA",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
                 CodesPhase.L1,
-                CodesComputationType.DirectlyFromTransformer,
-                CodesVoltageCurrentType.Secondary,
-                CodeHarmonicsInCalculation.Full,
-                CodesAggregationType.MinAgg10Min,
-                AvgCalculationType.simpleAvg
+                CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All,
+                CodesAggregationType.TenMinutes,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(ActivePower10MinL1CodeAggregation);
             
             // L2
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_L2;
+            codeType = BinaryBasedBasicCodesType.V2I2;
             VoltageCurrentCode ActivePower10MinL2CodeAggregation = new VoltageCurrentCode(
                 "ACTIVEPOWER_10MINAGGREGATION_L2_CLASSA",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
                 CodesPhase.L2,
-                CodesComputationType.DirectlyFromTransformer,
-                CodesVoltageCurrentType.Secondary,
-                CodeHarmonicsInCalculation.Full,
-                CodesAggregationType.MinAgg10Min,
-                AvgCalculationType.simpleAvg
+                CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All,
+                CodesAggregationType.TenMinutes,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(ActivePower10MinL2CodeAggregation);
 
             // L3
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_L3;
+            codeType = BinaryBasedBasicCodesType.V3I3;
             VoltageCurrentCode ActivePower10MinL3CodeAggregation = new VoltageCurrentCode(
                 "ACTIVEPOWER_10MINAGGREGATION_L3_CLASSA",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
                 CodesPhase.L3,
-                CodesComputationType.DirectlyFromTransformer,
-                CodesVoltageCurrentType.Secondary,
-                CodeHarmonicsInCalculation.Full,
-                CodesAggregationType.MinAgg10Min,
-                AvgCalculationType.simpleAvg
+                CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All,
+                CodesAggregationType.TenMinutes,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(ActivePower10MinL3CodeAggregation);
 
             // LN
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_LN;
+            codeType = BinaryBasedBasicCodesType.VNIN;
             // The neutral 10-minute entry mirrors the 3-second LN entry apart from the
             // aggregation.
             VoltageCurrentCode ActivePower10MinLNCodeAggregation = new VoltageCurrentCode(
                 "ACTIVEPOWER_10MINAGGREGATION_LN_CLASSA",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
                 CodesPhase.LN,
-                CodesComputationType.DirectlyFromTransformer,
-                CodesVoltageCurrentType.Secondary,
-                CodeHarmonicsInCalculation.Full,
-                CodesAggregationType.MinAgg10Min,
-                AvgCalculationType.simpleAvg
+                CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All,
+                CodesAggregationType.TenMinutes,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(ActivePower10MinLNCodeAggregation);
 
 
             // L12
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_L12;
+            codeType = BinaryBasedBasicCodesType.V12I12;
             // The pair entries here mirror the 3-second pairs one to one.
             VoltageCurrentCode ActivePower10MinL12CodeAggregation = new VoltageCurrentCode(
                 "ACTIVEPOWER_10MINAGGREGATION_L12_CLASSA",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
                 CodesPhase.L12,
-                CodesComputationType.DirectlyFromTransformer,
-                CodesVoltageCurrentType.Secondary,
-                CodeHarmonicsInCalculation.Full,
-                CodesAggregationType.MinAgg10Min,
-                AvgCalculationType.simpleAvg
+                CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All,
+                CodesAggregationType.TenMinutes,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(ActivePower10MinL12CodeAggregation);
 
             // L23
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_L23;
+            codeType = BinaryBasedBasicCodesType.V23I23;
             VoltageCurrentCode ActivePower10MinL23CodeAggregation = new VoltageCurrentCode(
                 "ACTIVEPOWER_10MINAGGREGATION_L23_CLASSA",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
                 CodesPhase.L23,
-                CodesComputationType.DirectlyFromTransformer,
-                CodesVoltageCurrentType.Secondary,
-                CodeHarmonicsInCalculation.Full,
-                CodesAggregationType.MinAgg10Min,
-                AvgCalculationType.simpleAvg
+                CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All,
+                CodesAggregationType.TenMinutes,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(ActivePower10MinL23CodeAggregation);
 
             // L31
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_L31;
+            codeType = BinaryBasedBasicCodesType.V31I31;
             VoltageCurrentCode ActivePower10MinL31CodeAggregation = new VoltageCurrentCode(
                 "ACTIVEPOWER_10MINAGGREGATION_L31_CLASSA",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
                 CodesPhase.L31,
-                CodesComputationType.DirectlyFromTransformer,
-                CodesVoltageCurrentType.Secondary,
-                CodeHarmonicsInCalculation.Full,
-                CodesAggregationType.MinAgg10Min,
-                AvgCalculationType.simpleAvg
+                CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All,
+                CodesAggregationType.TenMinutes,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(ActivePower10MinL31CodeAggregation);
 
             // TOTAL
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_TOTAL;
+            codeType = BinaryBasedBasicCodesType.V123I123;
             // The total maps to CodesPhase.Ln123, the same as in the 3-second set.
             VoltageCurrentCode ActivePower10MinTotalCodeAggregation = new VoltageCurrentCode(
                 "ACTIVEPOWER_10MINAGGREGATION_TOTAL_CLASSA",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
-                CodesPhase.Ln123,
-                CodesComputationType.DirectlyFromTransformer,
-                CodesVoltageCurrentType.Secondary,
-                CodeHarmonicsInCalculation.Full,
-                CodesAggregationType.MinAgg10Min,
-                AvgCalculationType.simpleAvg
+                CodesPhase.L123TopologyDependent,
+                CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All,
+                CodesAggregationType.TenMinutes,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(ActivePower10MinTotalCodeAggregation);
             // Returns at most eight definitions, one per phase, pair, neutral and total.
@@ -346,150 +346,150 @@ namespace FENROBEX.Node.DataCoordinator
         {
             //// FUNDAMENTAL PARAMETERS ////
             HashSet<ParameterCode> instrumentCodes = new HashSet<ParameterCode>();
-            var codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_L1;
+            var codeType = BinaryBasedBasicCodesType.V1I1;
             // Unlike the averaged sets, this one uses harmonics Fundamental and computation
             // DirectInstant instead of Full and DirectlyFromTransformer. Names carry no _CLASSA
             // suffix.
             VoltageCurrentCode ActivePowerL1FundamentalCode = new VoltageCurrentCode(
                 "ACTIVEPOWER_FUNDAMENTAL_L1",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
                 CodesPhase.L1,
-                CodesComputationType.DirectInstant,
-                CodesVoltageCurrentType.Secondary,
+                CodesComputationType.BinaryCycleBased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
                 CodeHarmonicsInCalculation.Fundamental,
-                CodesAggregationType.OneCycle,
-                AvgCalculationType.simpleAvg
+                CodesAggregationType.Base,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(ActivePowerL1FundamentalCode);
 
             // L2
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_L2;
+            codeType = BinaryBasedBasicCodesType.V2I2;
             // This L2 entry follows the same per-phase pattern as L1, with the _L2 code and
             // CodesPhase.L2.
             VoltageCurrentCode CurrentL2FundamentalCode = new VoltageCurrentCode(
                 "ACTIVEPOWER_FUNDAMENTAL_L2",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
                 CodesPhase.L2,
-                CodesComputationType.DirectInstant,
-                CodesVoltageCurrentType.Secondary,
+                CodesComputationType.BinaryCycleBased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
                 CodeHarmonicsInCalculation.Fundamental,
-                CodesAggregationType.OneCycle,
-                AvgCalculationType.simpleAvg
+                CodesAggregationType.Base,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(CurrentL2FundamentalCode);
 
             // L3
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_L3;
+            codeType = BinaryBasedBasicCodesType.V3I3;
             VoltageCurrentCode ActivePowerL3FundamentalCode = new VoltageCurrentCode(
                 "ACTIVEPOWER_FUNDAMENTAL_L3",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
                 CodesPhase.L3,
-                CodesComputationType.DirectInstant,
-                CodesVoltageCurrentType.Secondary,
+                CodesComputationType.BinaryCycleBased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
                 CodeHarmonicsInCalculation.Fundamental,
-                CodesAggregationType.OneCycle,
-                AvgCalculationType.simpleAvg
+                CodesAggregationType.Base,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(ActivePowerL3FundamentalCode);
 
             // LN
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_LN;
+            codeType = BinaryBasedBasicCodesType.VNIN;
             // The fundamental neutral entry uses the _LN code with per-cycle aggregation.
             VoltageCurrentCode ActivePowerLNFundamentalCode = new VoltageCurrentCode(
                 "ACTIVEPOWER_FUNDAMENTAL_LN",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
                 CodesPhase.LN,
-                CodesComputationType.DirectInstant,
-                CodesVoltageCurrentType.Secondary,
+                CodesComputationType.BinaryCycleBased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
                 CodeHarmonicsInCalculation.Fundamental,
-                CodesAggregationType.OneCycle,
-                AvgCalculationType.simpleAvg
+                CodesAggregationType.Base,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(ActivePowerLNFundamentalCode);
 
 
 
             // L12
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_L12;
+            codeType = BinaryBasedBasicCodesType.V12I12;
             // The fundamental pair entries use the pair codes with Fundamental harmonics and
             // OneCycle aggregation, like the single phases.
             VoltageCurrentCode ActivePowerL12FundamentalCode = new VoltageCurrentCode(
                 "ACTIVEPOWER_FUNDAMENTAL_L12",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
                 CodesPhase.L12,
-                CodesComputationType.DirectInstant,
-                CodesVoltageCurrentType.Secondary,
+                CodesComputationType.BinaryCycleBased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
                 CodeHarmonicsInCalculation.Fundamental,
-                CodesAggregationType.OneCycle,
-                AvgCalculationType.simpleAvg
+                CodesAggregationType.Base,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(ActivePowerL12FundamentalCode);
 
             // L23
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_L23;
+            codeType = BinaryBasedBasicCodesType.V23I23;
             VoltageCurrentCode ActivePowerL23FundamentalCode = new VoltageCurrentCode(
                 "ACTIVEPOWER_FUNDAMENTAL_L23",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
                 CodesPhase.L23,
-                CodesComputationType.DirectInstant,
-                CodesVoltageCurrentType.Secondary,
+                CodesComputationType.BinaryCycleBased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
                 CodeHarmonicsInCalculation.Fundamental,
-                CodesAggregationType.OneCycle,
-                AvgCalculationType.simpleAvg
+                CodesAggregationType.Base,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(ActivePowerL23FundamentalCode);
 
             // L31
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_L31;
+            codeType = BinaryBasedBasicCodesType.V31I31;
             VoltageCurrentCode ActivePowerL31FundamentalCode = new VoltageCurrentCode(
                 "ACTIVEPOWER_FUNDAMENTAL_L31",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
                 CodesPhase.L31,
-                CodesComputationType.DirectInstant,
-                CodesVoltageCurrentType.Secondary,
+                CodesComputationType.BinaryCycleBased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
                 CodeHarmonicsInCalculation.Fundamental,
-                CodesAggregationType.OneCycle,
-                AvgCalculationType.simpleAvg
+                CodesAggregationType.Base,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(ActivePowerL31FundamentalCode);
 
             // L123
-            codeType = BinaryBasedBasicCodesType.ACTIVEPOWER_AVERAGE_TOTAL;
+            codeType = BinaryBasedBasicCodesType.V123I123;
             // The total again uses CodesPhase.Ln123 and the ACTIVEPOWER_AVERAGE_TOTAL code,
             // matching the total entries of the other two sets.
             VoltageCurrentCode ActivePowerLnFundamentalCode = new VoltageCurrentCode(
                 "ACTIVEPOWER_FUNDAMENTAL_TOTAL",
-                CodesGroup.INSTRUMENT,
+                CodesGroup.ActivePower,
                 codeType,
                 Att,
                 CodesQuantityUnit.Watt,
-                CodesPhase.Ln123,
-                CodesComputationType.DirectInstant,
-                CodesVoltageCurrentType.Secondary,
+                CodesPhase.L123TopologyDependent,
+                CodesComputationType.BinaryCycleBased,
+                CodesVoltageCurrentType.VoltageAndCurrent,
                 CodeHarmonicsInCalculation.Fundamental,
-                CodesAggregationType.OneCycle,
-                AvgCalculationType.simpleAvg
+                CodesAggregationType.Base,
+                AvgCalculationType.Arithmetic
             );
             instrumentCodes.Add(ActivePowerLnFundamentalCode);
 

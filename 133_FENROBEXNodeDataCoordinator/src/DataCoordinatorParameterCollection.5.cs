@@ -19,7 +19,7 @@ namespace FENROBEX.Node.DataCoordinator
             // made equal, the set holds fewer than eight codes and no error is raised.
             HashSet<ParameterCode> ParameterCodes = new HashSet<ParameterCode>();
 
-            BinaryBasedBasicCodesType VoltageBaseCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER;
+            BinaryBasedBasicCodesType VoltageBaseCodeType = BinaryBasedBasicCodesType.V1I1;
             BinaryBasedBasicCodesType VoltageCodeType = VoltageBaseCodeType;
 
             VoltageCodeType = VoltageBaseCodeType;
@@ -27,66 +27,66 @@ namespace FENROBEX.Node.DataCoordinator
             // ACTIVEPOWER_FUNDAMENTAL_L1_CLASSA. Keep the name, CodesPhase and type in step when
             // editing an entry.
             VoltageCurrentCode VoltageL1 = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_L1_CLASSA", 
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                        CodesPhase.L1, CodesComputationType.A,
-                        CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_POINTWISE, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                        CodesPhase.L1, CodesComputationType.BinaryClassABased,
+                        CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
             ParameterCodes.Add(VoltageL1);
 
             // VoltageCodeType is reassigned before each code is built. Every constructor call
             // takes the value current at that point, so an entry moved without its assignment gets
             // the wrong type.
-            VoltageCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER_FUNDAMENTAL_L2;
+            VoltageCodeType = BinaryBasedBasicCodesType.V2I2;
             VoltageCurrentCode VoltageL2 = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_L2_CLASSA", 
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.L2, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_POINTWISE, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.L2, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
             ParameterCodes.Add(VoltageL2);
 
-            VoltageCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER_FUNDAMENTAL_L3;
+            VoltageCodeType = BinaryBasedBasicCodesType.V3I3;
             VoltageCurrentCode VoltageL3 = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_L3_CLASSA", 
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.L3, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_POINTWISE, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.L3, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
             ParameterCodes.Add(VoltageL3);
 
-            VoltageCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER_FUNDAMENTAL_LN;
+            VoltageCodeType = BinaryBasedBasicCodesType.VNIN;
             // LN is a single entry alongside the per-phase ones, so the set covers phases,
             // neutral, phase pairs and total.
             VoltageCurrentCode VoltageLN = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_LN_CLASSA",
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.LN, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_POINTWISE, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.LN, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
             ParameterCodes.Add(VoltageLN);
 
-            VoltageCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER_FUNDAMENTAL_L12;
+            VoltageCodeType = BinaryBasedBasicCodesType.V12I12;
             // The phase-pair entries L12, L23 and L31 follow the same pattern, with CodesPhase
             // taken from the pair.
             VoltageCurrentCode VoltageL12 = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_L12_CLASSA",
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.L12, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_POINTWISE, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.L12, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
             ParameterCodes.Add(VoltageL12);
 
-            VoltageCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER_FUNDAMENTAL_L23;
+            VoltageCodeType = BinaryBasedBasicCodesType.V23I23;
             VoltageCurrentCode VoltageL23 = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_L23_CLASSA",
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.L23, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_POINTWISE, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.L23, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
             ParameterCodes.Add(VoltageL23);
 
-            VoltageCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER_FUNDAMENTAL_L31;
+            VoltageCodeType = BinaryBasedBasicCodesType.V31I31;
             VoltageCurrentCode VoltageL31 = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_L31_CLASSA",
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.L31, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_POINTWISE, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.L31, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
             ParameterCodes.Add(VoltageL31);
 
-            VoltageCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER_FUNDAMENTAL_TOTAL;
+            VoltageCodeType = BinaryBasedBasicCodesType.V123I123;
             // TOTAL is added last. It uses the same unit kw as the per-phase entries.
             VoltageCurrentCode VoltageTOTAL = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_TOTAL_CLASSA", 
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.TOTAL, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_POINTWISE, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
 
             ParameterCodes.Add(VoltageTOTAL);
 
@@ -106,67 +106,67 @@ namespace FENROBEX.Node.DataCoordinator
             // an error.
             HashSet<ParameterCode> ParameterCodes = new HashSet<ParameterCode>();
 
-            BinaryBasedBasicCodesType VoltageBaseCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER;
+            BinaryBasedBasicCodesType VoltageBaseCodeType = BinaryBasedBasicCodesType.V1I1;
             BinaryBasedBasicCodesType VoltageCodeType = VoltageBaseCodeType;
 
             VoltageCodeType = VoltageBaseCodeType;
             // The names here add the 3SECAGGREGATION infix, which keeps them distinct from the
             // class A names built from the same phases.
             VoltageCurrentCode VoltageL1 = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_3SECAGGREGATION_L1_CLASSA", 
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.L1, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_3SECAGGREGATION, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.L1, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
             ParameterCodes.Add(VoltageL1);
 
             // The reassign-then-construct order matters here as well, because each code takes the
             // type current at construction.
-            VoltageCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER_FUNDAMENTAL_L2;
+            VoltageCodeType = BinaryBasedBasicCodesType.V2I2;
             VoltageCurrentCode VoltageL2 = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_3SECAGGREGATION_L2_CLASSA",
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.L2, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_3SECAGGREGATION, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.L2, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
             ParameterCodes.Add(VoltageL2);
 
-            VoltageCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER_FUNDAMENTAL_L3;
+            VoltageCodeType = BinaryBasedBasicCodesType.V3I3;
             VoltageCurrentCode VoltageL3 = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_3SECAGGREGATION_L3_CLASSA", 
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.L3, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_3SECAGGREGATION, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.L3, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
             ParameterCodes.Add(VoltageL3);
 
-            VoltageCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER_FUNDAMENTAL_LN;
+            VoltageCodeType = BinaryBasedBasicCodesType.VNIN;
             VoltageCurrentCode VoltageLN = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_3SECAGGREGATION_LN_CLASSA",
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.LN, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_3SECAGGREGATION, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.LN, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
             ParameterCodes.Add(VoltageLN);
 
-            VoltageCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER_FUNDAMENTAL_L12;
+            VoltageCodeType = BinaryBasedBasicCodesType.V12I12;
             VoltageCurrentCode VoltageL12 = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_3SECAGGREGATION_L12_CLASSA",
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.L12, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_3SECAGGREGATION, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.L12, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
             ParameterCodes.Add(VoltageL12);
 
-            VoltageCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER_FUNDAMENTAL_L23;
+            VoltageCodeType = BinaryBasedBasicCodesType.V23I23;
             VoltageCurrentCode VoltageL23 = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_3SECAGGREGATION_L23_CLASSA",
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.L23, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_3SECAGGREGATION, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.L23, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
             ParameterCodes.Add(VoltageL23);
 
-            VoltageCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER_FUNDAMENTAL_L31;
+            VoltageCodeType = BinaryBasedBasicCodesType.V31I31;
             VoltageCurrentCode VoltageL31 = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_3SECAGGREGATION_L31_CLASSA",
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.L31, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_3SECAGGREGATION, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.L31, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
             ParameterCodes.Add(VoltageL31);
 
-            VoltageCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER_FUNDAMENTAL_TOTAL;
+            VoltageCodeType = BinaryBasedBasicCodesType.V123I123;
             VoltageCurrentCode VoltageTOTAL = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_3SECAGGREGATION_TOTAL_CLASSA", 
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.TOTAL, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_3SECAGGREGATION, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
 
             ParameterCodes.Add(VoltageTOTAL);
 
@@ -185,67 +185,67 @@ namespace FENROBEX.Node.DataCoordinator
             // an error.
             HashSet<ParameterCode> ParameterCodes = new HashSet<ParameterCode>();
 
-            BinaryBasedBasicCodesType VoltageBaseCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER;
+            BinaryBasedBasicCodesType VoltageBaseCodeType = BinaryBasedBasicCodesType.V1I1;
             BinaryBasedBasicCodesType VoltageCodeType = VoltageBaseCodeType;
 
             VoltageCodeType = VoltageBaseCodeType;
             // The names here add the 10MINAGGREGATION infix, which keeps them distinct from the
             // class A and three-second names.
             VoltageCurrentCode VoltageL1 = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_10MINAGGREGATION_L1_CLASSA", 
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.L1, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_10MINAGGREGATION, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.L1, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             ParameterCodes.Add(VoltageL1);
 
             // The reassign-then-construct order matters here as well, because each code takes the
             // type current at construction.
-            VoltageCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER_FUNDAMENTAL_L2;
+            VoltageCodeType = BinaryBasedBasicCodesType.V2I2;
             VoltageCurrentCode VoltageL2 = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_10MINAGGREGATION_L2_CLASSA",
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.L2, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_10MINAGGREGATION, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.L2, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             ParameterCodes.Add(VoltageL2);
 
-            VoltageCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER_FUNDAMENTAL_L3;
+            VoltageCodeType = BinaryBasedBasicCodesType.V3I3;
             VoltageCurrentCode VoltageL3 = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_10MINAGGREGATION_L3_CLASSA", 
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.L3, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_10MINAGGREGATION, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.L3, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             ParameterCodes.Add(VoltageL3);
 
-            VoltageCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER_FUNDAMENTAL_LN;
+            VoltageCodeType = BinaryBasedBasicCodesType.VNIN;
             VoltageCurrentCode VoltageLN = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_10MINAGGREGATION_LN_CLASSA",
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.LN, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_10MINAGGREGATION, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.LN, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             ParameterCodes.Add(VoltageLN);
 
-            VoltageCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER_FUNDAMENTAL_L12;
+            VoltageCodeType = BinaryBasedBasicCodesType.V12I12;
             VoltageCurrentCode VoltageL12 = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_10MINAGGREGATION_L12_CLASSA",
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.L12, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_10MINAGGREGATION, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.L12, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             ParameterCodes.Add(VoltageL12);
 
-            VoltageCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER_FUNDAMENTAL_L23;
+            VoltageCodeType = BinaryBasedBasicCodesType.V23I23;
             VoltageCurrentCode VoltageL23 = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_10MINAGGREGATION_L23_CLASSA",
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.L23, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_10MINAGGREGATION, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.L23, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             ParameterCodes.Add(VoltageL23);
 
-            VoltageCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER_FUNDAMENTAL_L31;
+            VoltageCodeType = BinaryBasedBasicCodesType.V31I31;
             VoltageCurrentCode VoltageL31 = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_10MINAGGREGATION_L31_CLASSA",
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.L31, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_10MINAGGREGATION, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.L31, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             ParameterCodes.Add(VoltageL31);
 
-            VoltageCodeType = BinaryBasedBasicCodesType.ACTIVEPOWER_FUNDAMENTAL_TOTAL;
+            VoltageCodeType = BinaryBasedBasicCodesType.V123I123;
             VoltageCurrentCode VoltageTOTAL = new VoltageCurrentCode("ACTIVEPOWER_FUNDAMENTAL_10MINAGGREGATION_TOTAL_CLASSA", 
-                    CodesGroup.MEASUREMENT_ACTIVEPOWER, VoltageCodeType, Att, CodesQuantityUnit.kw, 
-                    CodesPhase.TOTAL, CodesComputationType.A,
-                    CodesVoltageCurrentType.BINARYBASED, CodeHarmonicsInCalculation.HARMONIC, CodesAggregationType.MIN_10MINAGGREGATION, AvgCalculationType.REGULAR);
+                    CodesGroup.ActivePower, VoltageCodeType, Att, CodesQuantityUnit.Watt, 
+                    CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased,
+                    CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
 
             ParameterCodes.Add(VoltageTOTAL);
 

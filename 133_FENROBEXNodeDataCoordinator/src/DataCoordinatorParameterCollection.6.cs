@@ -21,81 +21,81 @@ namespace FENROBEX.Node.DataCoordinator
             // Bit slots run BIT16 to BIT23 across the eight definitions, each used once per set.
             // The other two builders repeat the same phase-to-slot mapping, so a change to a slot
             // here must be made there too.
-            _dataType = BinaryBasedBasicCodesType.BIT16;
+            _dataType = BinaryBasedBasicCodesType.V1I1;
 
             VoltageCurrentCode pc = new VoltageCurrentCode("ACTIVEPOWER_HARMONICS_L1",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.L1,
-                CodesComputationType.MEASURED, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.CYCLE, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.L1,
+                CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.AllExceptFirstHarmonic, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
 
             // HashSet.Add returns false and keeps the existing element if an equal code is already
             // present, so the method relies on each definition here differing from the others
             // under ParameterCode's equality.
             _result.Add(pc);
 
-            _dataType = BinaryBasedBasicCodesType.BIT17;
+            _dataType = BinaryBasedBasicCodesType.V2I2;
 
             pc = new VoltageCurrentCode("ACTIVEPOWER_HARMONICS_L2",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.L2,
-                CodesComputationType.MEASURED, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.CYCLE, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.L2,
+                CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.AllExceptFirstHarmonic, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
-            _dataType = BinaryBasedBasicCodesType.BIT18;
+            _dataType = BinaryBasedBasicCodesType.V3I3;
 
             pc = new VoltageCurrentCode("ACTIVEPOWER_HARMONICS_L3",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.L3,
-                CodesComputationType.MEASURED, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.CYCLE, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.L3,
+                CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.AllExceptFirstHarmonic, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
             // LN takes BIT23, the last slot, although it is built fourth. The slot follows the
             // phase, not the order of insertion, so moving a block does not move its slot.
-            _dataType = BinaryBasedBasicCodesType.BIT23;
+            _dataType = BinaryBasedBasicCodesType.VNIN;
 
             pc = new VoltageCurrentCode("ACTIVEPOWER_HARMONICS_LN",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.LN,
-                CodesComputationType.MEASURED, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.CYCLE, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.LN,
+                CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.AllExceptFirstHarmonic, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
             // The line pairs L12, L23 and L31 take BIT19, BIT20 and BIT21, and TOTAL takes BIT22.
-            _dataType = BinaryBasedBasicCodesType.BIT19;
+            _dataType = BinaryBasedBasicCodesType.V12I12;
 
             pc = new VoltageCurrentCode("ACTIVEPOWER_HARMONICS_L12",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.L12,
-                CodesComputationType.MEASURED, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.CYCLE, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.L12,
+                CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.AllExceptFirstHarmonic, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
-            _dataType = BinaryBasedBasicCodesType.BIT20;
+            _dataType = BinaryBasedBasicCodesType.V23I23;
 
             pc = new VoltageCurrentCode("ACTIVEPOWER_HARMONICS_L23",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.L23,
-                CodesComputationType.MEASURED, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.CYCLE, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.L23,
+                CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.AllExceptFirstHarmonic, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
-            _dataType = BinaryBasedBasicCodesType.BIT21;
+            _dataType = BinaryBasedBasicCodesType.V31I31;
 
             pc = new VoltageCurrentCode("ACTIVEPOWER_HARMONICS_L31",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.L31,
-                CodesComputationType.MEASURED, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.CYCLE, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.L31,
+                CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.AllExceptFirstHarmonic, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
-            _dataType = BinaryBasedBasicCodesType.BIT22;
+            _dataType = BinaryBasedBasicCodesType.V123I123;
 
             pc = new VoltageCurrentCode("ACTIVEPOWER_HARMONICS_TOTAL",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.TOTAL,
-                CodesComputationType.MEASURED, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.CYCLE, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.L123TopologyDependent,
+                CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.AllExceptFirstHarmonic, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
@@ -118,76 +118,76 @@ namespace FENROBEX.Node.DataCoordinator
             // Uses the same slots as the per-cycle set, BIT16 for L1 up to BIT23 for LN, so a slot
             // number alone does not tell the two sets apart. Only one set's slots should be read
             // against one storage layout.
-            _dataType = BinaryBasedBasicCodesType.BIT16;
+            _dataType = BinaryBasedBasicCodesType.V1I1;
 
             VoltageCurrentCode pc = new VoltageCurrentCode("ACTIVEPOWER_L1_CLASSA",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.L1,
-                CodesComputationType.CLASS_A, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.CLASS_A, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.L1,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
-            _dataType = BinaryBasedBasicCodesType.BIT17;
+            _dataType = BinaryBasedBasicCodesType.V2I2;
 
             pc = new VoltageCurrentCode("ACTIVEPOWER_L2_CLASSA",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.L2,
-                CodesComputationType.CLASS_A, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.CLASS_A, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.L2,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
-            _dataType = BinaryBasedBasicCodesType.BIT18;
+            _dataType = BinaryBasedBasicCodesType.V3I3;
 
             pc = new VoltageCurrentCode("ACTIVEPOWER_L3_CLASSA",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.L3,
-                CodesComputationType.CLASS_A, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.CLASS_A, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.L3,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
             // LN again takes BIT23 and is built fourth, matching the per-cycle set.
-            _dataType = BinaryBasedBasicCodesType.BIT23;
+            _dataType = BinaryBasedBasicCodesType.VNIN;
 
             pc = new VoltageCurrentCode("ACTIVEPOWER_LN_CLASSA",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.LN,
-                CodesComputationType.CLASS_A, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.CLASS_A, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.LN,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
-            _dataType = BinaryBasedBasicCodesType.BIT19;
+            _dataType = BinaryBasedBasicCodesType.V12I12;
 
             pc = new VoltageCurrentCode("ACTIVEPOWER_L12_CLASSA",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.L12,
-                CodesComputationType.CLASS_A, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.CLASS_A, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.L12,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
-            _dataType = BinaryBasedBasicCodesType.BIT20;
+            _dataType = BinaryBasedBasicCodesType.V23I23;
 
             pc = new VoltageCurrentCode("ACTIVEPOWER_L23_CLASSA",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.L23,
-                CodesComputationType.CLASS_A, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.CLASS_A, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.L23,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
-            _dataType = BinaryBasedBasicCodesType.BIT21;
+            _dataType = BinaryBasedBasicCodesType.V31I31;
 
             pc = new VoltageCurrentCode("ACTIVEPOWER_L31_CLASSA",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.L31,
-                CodesComputationType.CLASS_A, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.CLASS_A, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.L31,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
-            _dataType = BinaryBasedBasicCodesType.BIT22;
+            _dataType = BinaryBasedBasicCodesType.V123I123;
 
             pc = new VoltageCurrentCode("ACTIVEPOWER_TOTAL_CLASSA",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.TOTAL,
-                CodesComputationType.CLASS_A, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.CLASS_A, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.L123TopologyDependent,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
@@ -208,76 +208,76 @@ namespace FENROBEX.Node.DataCoordinator
 
             // The slots match the other two builders, for example L12 is BIT19 in all three, so
             // code that decodes slots can treat the three bases alike by phase.
-            _dataType = BinaryBasedBasicCodesType.BIT16;
+            _dataType = BinaryBasedBasicCodesType.V1I1;
 
             VoltageCurrentCode pc = new VoltageCurrentCode("ACTIVEPOWER_3SECAGGREGATION_L1_CLASSA",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.L1,
-                CodesComputationType.CLASS_A, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.THREE_SECONDS_AGGREGATION, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.L1,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
-            _dataType = BinaryBasedBasicCodesType.BIT17;
+            _dataType = BinaryBasedBasicCodesType.V2I2;
 
             pc = new VoltageCurrentCode("ACTIVEPOWER_3SECAGGREGATION_L2_CLASSA",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.L2,
-                CodesComputationType.CLASS_A, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.THREE_SECONDS_AGGREGATION, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.L2,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
-            _dataType = BinaryBasedBasicCodesType.BIT18;
+            _dataType = BinaryBasedBasicCodesType.V3I3;
 
             pc = new VoltageCurrentCode("ACTIVEPOWER_3SECAGGREGATION_L3_CLASSA",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.L3,
-                CodesComputationType.CLASS_A, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.THREE_SECONDS_AGGREGATION, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.L3,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
             // LN is built fourth but keeps BIT23, as in the other two sets.
-            _dataType = BinaryBasedBasicCodesType.BIT23;
+            _dataType = BinaryBasedBasicCodesType.VNIN;
 
             pc = new VoltageCurrentCode("ACTIVEPOWER_3SECAGGREGATION_LN_CLASSA",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.LN,
-                CodesComputationType.CLASS_A, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.THREE_SECONDS_AGGREGATION, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.LN,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
-            _dataType = BinaryBasedBasicCodesType.BIT19;
+            _dataType = BinaryBasedBasicCodesType.V12I12;
 
             pc = new VoltageCurrentCode("ACTIVEPOWER_3SECAGGREGATION_L12_CLASSA",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.L12,
-                CodesComputationType.CLASS_A, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.THREE_SECONDS_AGGREGATION, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.L12,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
-            _dataType = BinaryBasedBasicCodesType.BIT20;
+            _dataType = BinaryBasedBasicCodesType.V23I23;
 
             pc = new VoltageCurrentCode("ACTIVEPOWER_3SECAGGREGATION_L23_CLASSA",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.L23,
-                CodesComputationType.CLASS_A, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.THREE_SECONDS_AGGREGATION, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.L23,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
-            _dataType = BinaryBasedBasicCodesType.BIT21;
+            _dataType = BinaryBasedBasicCodesType.V31I31;
 
             pc = new VoltageCurrentCode("ACTIVEPOWER_3SECAGGREGATION_L31_CLASSA",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.L31,
-                CodesComputationType.CLASS_A, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.THREE_SECONDS_AGGREGATION, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.L31,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 
-            _dataType = BinaryBasedBasicCodesType.BIT22;
+            _dataType = BinaryBasedBasicCodesType.V123I123;
 
             pc = new VoltageCurrentCode("ACTIVEPOWER_3SECAGGREGATION_TOTAL_CLASSA",
-                CodesGroup.POWER, _dataType, Att, CodesQuantityUnit.WATT, CodesPhase.TOTAL,
-                CodesComputationType.CLASS_A, CodesVoltageCurrentType.ABS,
-                CodeHarmonicsInCalculation.N1, CodesAggregationType.THREE_SECONDS_AGGREGATION, default(AvgCalculationType));
+                CodesGroup.ActivePower, _dataType, Att, CodesQuantityUnit.Watt, CodesPhase.L123TopologyDependent,
+                CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent,
+                CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
 
             _result.Add(pc);
 

@@ -16,38 +16,38 @@ namespace FENROBEX.Node.DataCoordinator
             HashSet<ParameterCode> Ret = new HashSet<ParameterCode>();
             // Type and OutputCode are reused for each entry. Each block must assign its own Type
             // before constructing its code, or it inherits the previous phase's source type.
-            BinaryBasedBasicCodesType Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_L1;
-            ParameterCode OutputCode = new VoltageCurrentCode("ACTIVEPOWER_10MINAGGREGATION_L1_CLASSA", CodesGroup.ActivePowerHarmonicsLinearized, Type, Att, CodesQuantityUnit.KW, CodesPhase.L1, CodesComputationType.ClassA, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.UseHarmonics, CodesAggregationType.Avg, AvgCalculationType.None);
+            BinaryBasedBasicCodesType Type = BinaryBasedBasicCodesType.V1I1;
+            ParameterCode OutputCode = new VoltageCurrentCode("ACTIVEPOWER_10MINAGGREGATION_L1_CLASSA", CodesGroup.ActivePower, Type, Att, CodesQuantityUnit.Watt, CodesPhase.L1, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
 
-            Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_L2;
-            OutputCode = new VoltageCurrentCode("ACTIVEPOWER_10MINAGGREGATION_L2_CLASSA", CodesGroup.ActivePowerHarmonicsLinearized, Type, Att, CodesQuantityUnit.KW, CodesPhase.L2, CodesComputationType.ClassA, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.UseHarmonics, CodesAggregationType.Avg, AvgCalculationType.None);
+            Type = BinaryBasedBasicCodesType.V2I2;
+            OutputCode = new VoltageCurrentCode("ACTIVEPOWER_10MINAGGREGATION_L2_CLASSA", CodesGroup.ActivePower, Type, Att, CodesQuantityUnit.Watt, CodesPhase.L2, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
 
-            Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_L3;
-            OutputCode = new VoltageCurrentCode("ACTIVEPOWER_10MINAGGREGATION_L3_CLASSA", CodesGroup.ActivePowerHarmonicsLinearized, Type, Att, CodesQuantityUnit.KW, CodesPhase.L3, CodesComputationType.ClassA, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.UseHarmonics, CodesAggregationType.Avg, AvgCalculationType.None);
+            Type = BinaryBasedBasicCodesType.V3I3;
+            OutputCode = new VoltageCurrentCode("ACTIVEPOWER_10MINAGGREGATION_L3_CLASSA", CodesGroup.ActivePower, Type, Att, CodesQuantityUnit.Watt, CodesPhase.L3, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
 
-            Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_LN;
-            OutputCode = new VoltageCurrentCode("ACTIVEPOWER_10MINAGGREGATION_LN_CLASSA", CodesGroup.ActivePowerHarmonicsLinearized, Type, Att, CodesQuantityUnit.KW, CodesPhase.LN, CodesComputationType.ClassA, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.UseHarmonics, CodesAggregationType.Avg, AvgCalculationType.None);
+            Type = BinaryBasedBasicCodesType.VNIN;
+            OutputCode = new VoltageCurrentCode("ACTIVEPOWER_10MINAGGREGATION_LN_CLASSA", CodesGroup.ActivePower, Type, Att, CodesQuantityUnit.Watt, CodesPhase.LN, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
 
-            Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_L12;
-            OutputCode = new VoltageCurrentCode("ACTIVEPOWER_10MINAGGREGATION_L12_CLASSA", CodesGroup.ActivePowerHarmonicsLinearized, Type, Att, CodesQuantityUnit.KW, CodesPhase.L12, CodesComputationType.ClassA, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.UseHarmonics, CodesAggregationType.Avg, AvgCalculationType.None);
+            Type = BinaryBasedBasicCodesType.V12I12;
+            OutputCode = new VoltageCurrentCode("ACTIVEPOWER_10MINAGGREGATION_L12_CLASSA", CodesGroup.ActivePower, Type, Att, CodesQuantityUnit.Watt, CodesPhase.L12, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
 
-            Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_L23;
-            OutputCode = new VoltageCurrentCode("ACTIVEPOWER_10MINAGGREGATION_L23_CLASSA", CodesGroup.ActivePowerHarmonicsLinearized, Type, Att, CodesQuantityUnit.KW, CodesPhase.L23, CodesComputationType.ClassA, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.UseHarmonics, CodesAggregationType.Avg, AvgCalculationType.None);
+            Type = BinaryBasedBasicCodesType.V23I23;
+            OutputCode = new VoltageCurrentCode("ACTIVEPOWER_10MINAGGREGATION_L23_CLASSA", CodesGroup.ActivePower, Type, Att, CodesQuantityUnit.Watt, CodesPhase.L23, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
 
-            Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_L31;
-            OutputCode = new VoltageCurrentCode("ACTIVEPOWER_10MINAGGREGATION_L31_CLASSA", CodesGroup.ActivePowerHarmonicsLinearized, Type, Att, CodesQuantityUnit.KW, CodesPhase.L31, CodesComputationType.ClassA, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.UseHarmonics, CodesAggregationType.Avg, AvgCalculationType.None);
+            Type = BinaryBasedBasicCodesType.V31I31;
+            OutputCode = new VoltageCurrentCode("ACTIVEPOWER_10MINAGGREGATION_L31_CLASSA", CodesGroup.ActivePower, Type, Att, CodesQuantityUnit.Watt, CodesPhase.L31, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
 
             // The total uses CodesPhase.ALL, while its name ends in TOTAL. Lookups by phase must
             // use ALL, not a separate total value.
-            Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_Total;
-            OutputCode = new VoltageCurrentCode("ACTIVEPOWER_10MINAGGREGATION_TOTAL_CLASSA", CodesGroup.ActivePowerHarmonicsLinearized, Type, Att, CodesQuantityUnit.KW, CodesPhase.ALL, CodesComputationType.ClassA, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.UseHarmonics, CodesAggregationType.Avg, AvgCalculationType.None);
+            Type = BinaryBasedBasicCodesType.V123I123;
+            OutputCode = new VoltageCurrentCode("ACTIVEPOWER_10MINAGGREGATION_TOTAL_CLASSA", CodesGroup.ActivePower, Type, Att, CodesQuantityUnit.Watt, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
             // A new set is built on every call, so callers may union into or change the result
             // without affecting later calls.
@@ -145,37 +145,37 @@ namespace FENROBEX.Node.DataCoordinator
             HashSet<ParameterCode> Ret = new HashSet<ParameterCode>();
             // Each code's source type is the fundamental reactive power type of the same phase, so
             // the phase argument and the source type must be changed together.
-            BinaryBasedBasicCodesType Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_L1;
-            ParameterCode OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L1", CodesGroup.Reactivepower, Type, Att, CodesQuantityUnit.Kvar, CodesPhase.L1, CodesComputationType.Normal, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.DoNotUseHarmonics, CodesAggregationType.None, AvgCalculationType.None);
+            BinaryBasedBasicCodesType Type = BinaryBasedBasicCodesType.V1I1;
+            ParameterCode OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L1", CodesGroup.ReactivePower, Type, Att, CodesQuantityUnit.VAr, CodesPhase.L1, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
 
-            Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_L2;
-            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L2", CodesGroup.Reactivepower, Type, Att, CodesQuantityUnit.Kvar, CodesPhase.L2, CodesComputationType.Normal, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.DoNotUseHarmonics, CodesAggregationType.None, AvgCalculationType.None);
+            Type = BinaryBasedBasicCodesType.V2I2;
+            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L2", CodesGroup.ReactivePower, Type, Att, CodesQuantityUnit.VAr, CodesPhase.L2, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
 
-            Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_L3;
-            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L3", CodesGroup.Reactivepower, Type, Att, CodesQuantityUnit.Kvar, CodesPhase.L3, CodesComputationType.Normal, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.DoNotUseHarmonics, CodesAggregationType.None, AvgCalculationType.None);
+            Type = BinaryBasedBasicCodesType.V3I3;
+            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L3", CodesGroup.ReactivePower, Type, Att, CodesQuantityUnit.VAr, CodesPhase.L3, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
 
-            Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_LN;
-            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_LN", CodesGroup.Reactivepower, Type, Att, CodesQuantityUnit.Kvar, CodesPhase.LN, CodesComputationType.Normal, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.DoNotUseHarmonics, CodesAggregationType.None, AvgCalculationType.None);
+            Type = BinaryBasedBasicCodesType.VNIN;
+            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_LN", CodesGroup.ReactivePower, Type, Att, CodesQuantityUnit.VAr, CodesPhase.LN, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
 
-            Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_L12;
-            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L12", CodesGroup.Reactivepower, Type, Att, CodesQuantityUnit.Kvar, CodesPhase.L12, CodesComputationType.Normal, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.DoNotUseHarmonics, CodesAggregationType.None, AvgCalculationType.None);
+            Type = BinaryBasedBasicCodesType.V12I12;
+            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L12", CodesGroup.ReactivePower, Type, Att, CodesQuantityUnit.VAr, CodesPhase.L12, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
 
-            Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_L23;
-            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L23", CodesGroup.Reactivepower, Type, Att, CodesQuantityUnit.Kvar, CodesPhase.L23, CodesComputationType.Normal, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.DoNotUseHarmonics, CodesAggregationType.None, AvgCalculationType.None);
+            Type = BinaryBasedBasicCodesType.V23I23;
+            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L23", CodesGroup.ReactivePower, Type, Att, CodesQuantityUnit.VAr, CodesPhase.L23, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
 
-            Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_L31;
-            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L31", CodesGroup.Reactivepower, Type, Att, CodesQuantityUnit.Kvar, CodesPhase.L31, CodesComputationType.Normal, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.DoNotUseHarmonics, CodesAggregationType.None, AvgCalculationType.None);
+            Type = BinaryBasedBasicCodesType.V31I31;
+            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L31", CodesGroup.ReactivePower, Type, Att, CodesQuantityUnit.VAr, CodesPhase.L31, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
 
             // As with the active power total, the total entry is tagged CodesPhase.ALL.
-            Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_Total;
-            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_TOTAL", CodesGroup.Reactivepower, Type, Att, CodesQuantityUnit.Kvar, CodesPhase.ALL, CodesComputationType.Normal, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.DoNotUseHarmonics, CodesAggregationType.None, AvgCalculationType.None);
+            Type = BinaryBasedBasicCodesType.V123I123;
+            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_TOTAL", CodesGroup.ReactivePower, Type, Att, CodesQuantityUnit.VAr, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
             return Ret;
         }
@@ -187,41 +187,41 @@ namespace FENROBEX.Node.DataCoordinator
         private static HashSet<ParameterCode> GetReactivePowerCodesClassABase(CodesAttribute Att)
         {
             HashSet<ParameterCode> Ret = new HashSet<ParameterCode>();
-            BinaryBasedBasicCodesType Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_L1;
+            BinaryBasedBasicCodesType Type = BinaryBasedBasicCodesType.V1I1;
             // Unlike the 10-minute active power codes, which use Avg, these carry
             // CodesAggregationType.ClassA. That value marks the Class A interval rather than an
             // averaged result.
-            ParameterCode OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L1_CLASSA", CodesGroup.Reactivepower, Type, Att, CodesQuantityUnit.Kvar, CodesPhase.L1, CodesComputationType.ClassA, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.DoNotUseHarmonics, CodesAggregationType.ClassA, AvgCalculationType.None);
+            ParameterCode OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L1_CLASSA", CodesGroup.ReactivePower, Type, Att, CodesQuantityUnit.VAr, CodesPhase.L1, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
 
-            Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_L2;
-            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L2_CLASSA", CodesGroup.Reactivepower, Type, Att, CodesQuantityUnit.Kvar, CodesPhase.L2, CodesComputationType.ClassA, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.DoNotUseHarmonics, CodesAggregationType.ClassA, AvgCalculationType.None);
+            Type = BinaryBasedBasicCodesType.V2I2;
+            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L2_CLASSA", CodesGroup.ReactivePower, Type, Att, CodesQuantityUnit.VAr, CodesPhase.L2, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
 
-            Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_L3;
-            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L3_CLASSA", CodesGroup.Reactivepower, Type, Att, CodesQuantityUnit.Kvar, CodesPhase.L3, CodesComputationType.ClassA, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.DoNotUseHarmonics, CodesAggregationType.ClassA, AvgCalculationType.None);
+            Type = BinaryBasedBasicCodesType.V3I3;
+            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L3_CLASSA", CodesGroup.ReactivePower, Type, Att, CodesQuantityUnit.VAr, CodesPhase.L3, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
 
-            Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_LN;
-            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_LN_CLASSA", CodesGroup.Reactivepower, Type, Att, CodesQuantityUnit.Kvar, CodesPhase.LN, CodesComputationType.ClassA, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.DoNotUseHarmonics, CodesAggregationType.ClassA, AvgCalculationType.None);
+            Type = BinaryBasedBasicCodesType.VNIN;
+            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_LN_CLASSA", CodesGroup.ReactivePower, Type, Att, CodesQuantityUnit.VAr, CodesPhase.LN, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
 
-            Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_L12;
-            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L12_CLASSA", CodesGroup.Reactivepower, Type, Att, CodesQuantityUnit.Kvar, CodesPhase.L12, CodesComputationType.ClassA, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.DoNotUseHarmonics, CodesAggregationType.ClassA, AvgCalculationType.None);
+            Type = BinaryBasedBasicCodesType.V12I12;
+            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L12_CLASSA", CodesGroup.ReactivePower, Type, Att, CodesQuantityUnit.VAr, CodesPhase.L12, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
 
-            Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_L23;
-            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L23_CLASSA", CodesGroup.Reactivepower, Type, Att, CodesQuantityUnit.Kvar, CodesPhase.L23, CodesComputationType.ClassA, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.DoNotUseHarmonics, CodesAggregationType.ClassA, AvgCalculationType.None);
+            Type = BinaryBasedBasicCodesType.V23I23;
+            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L23_CLASSA", CodesGroup.ReactivePower, Type, Att, CodesQuantityUnit.VAr, CodesPhase.L23, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
 
-            Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_L31;
-            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L31_CLASSA", CodesGroup.Reactivepower, Type, Att, CodesQuantityUnit.Kvar, CodesPhase.L31, CodesComputationType.ClassA, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.DoNotUseHarmonics, CodesAggregationType.ClassA, AvgCalculationType.None);
+            Type = BinaryBasedBasicCodesType.V31I31;
+            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_L31_CLASSA", CodesGroup.ReactivePower, Type, Att, CodesQuantityUnit.VAr, CodesPhase.L31, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
 
             // Keep the eight entries here in step with GetReactivePowerCodesCycleBase. Each
             // per-cycle name has exactly one _CLASSA partner.
-            Type = BinaryBasedBasicCodesType.ST_Cycle_ReactivePowerFund_Total;
-            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_TOTAL_CLASSA", CodesGroup.Reactivepower, Type, Att, CodesQuantityUnit.Kvar, CodesPhase.ALL, CodesComputationType.ClassA, CodesVoltageCurrentType.L, CodeHarmonicsInCalculation.DoNotUseHarmonics, CodesAggregationType.ClassA, AvgCalculationType.None);
+            Type = BinaryBasedBasicCodesType.V123I123;
+            OutputCode = new VoltageCurrentCode("REACTIVEPOWER_TOTAL_CLASSA", CodesGroup.ReactivePower, Type, Att, CodesQuantityUnit.VAr, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.BaseClassA, AvgCalculationType.Arithmetic);
             Ret.Add(OutputCode);
             // The returned set always holds eight codes, whatever Att is, because every entry has
             // a distinct name.

@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Codes;
-using FENROBEX.Server.Common.Data.Objects;
 using FENROBEX.Node.Common;
 using FENROBEX.Logger;
-using FENROBEX.Server.Common.Data.Records;
 
 namespace FENROBEX.Node.DataCoordinator
 {
@@ -13,7 +11,7 @@ namespace FENROBEX.Node.DataCoordinator
     /// Each builder returns a new set on every call. Changing one result does not affect another
     /// call, and every code in a set shares the CodesAttribute passed in.
     /// </summary>
-    public static class DataCoordinatorParameterCollection
+    public static partial class DataCoordinatorParameterCollection
     {
         /// <summary>
         /// Gets the reactive power codes3 sec aggregation base.
@@ -27,55 +25,55 @@ namespace FENROBEX.Node.DataCoordinator
             // on the L1, L2, L3, LN, L12, L23, L31, TOTAL insertion order.
             HashSet<ParameterCode> codecheckList = new HashSet<ParameterCode>();
 
-            BinaryBasedBasicCodesType Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_L1;
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_L1;
+            BinaryBasedBasicCodesType Binarycode = BinaryBasedBasicCodesType.V1I1;
+            Binarycode = BinaryBasedBasicCodesType.V1I1;
             // Each code pairs one BinaryBasedBasicCodesType with one CodesPhase. Changing one
             // without the other makes the name, binary code and phase describe different
             // conductors.
-            VoltageCurrentCode codeL1 = new VoltageCurrentCode("REACTIVEPOWER_3SECAGGREGATION_L1_CLASSA", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.UL1Network, CodesComputationType.Average, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.None, CodesAggregationType.Avg3sec, AvgCalculationType.None);
+            VoltageCurrentCode codeL1 = new VoltageCurrentCode("REACTIVEPOWER_3SECAGGREGATION_L1_CLASSA", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.L1, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeL1);
 
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_L2;
+            Binarycode = BinaryBasedBasicCodesType.V2I2;
 
-            VoltageCurrentCode codeL2 = new VoltageCurrentCode("REACTIVEPOWER_3SECAGGREGATION_L2_CLASSA", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.UL2Network, CodesComputationType.Average, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.None, CodesAggregationType.Avg3sec, AvgCalculationType.None);
+            VoltageCurrentCode codeL2 = new VoltageCurrentCode("REACTIVEPOWER_3SECAGGREGATION_L2_CLASSA", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.L2, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeL2);
 
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_L3;
+            Binarycode = BinaryBasedBasicCodesType.V3I3;
 
-            VoltageCurrentCode codeL3 = new VoltageCurrentCode("REACTIVEPOWER_3SECAGGREGATION_L3_CLASSA", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.UL3Network, CodesComputationType.Average, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.None, CodesAggregationType.Avg3sec, AvgCalculationType.None);
+            VoltageCurrentCode codeL3 = new VoltageCurrentCode("REACTIVEPOWER_3SECAGGREGATION_L3_CLASSA", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.L3, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeL3);
 
             // LN is built with CodesPhase.ULNetwork and the same PowerVar unit as the phase codes,
             // so it sits in the same group, LNetwork_HIC, as the others.
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_LN;
+            Binarycode = BinaryBasedBasicCodesType.VNIN;
 
-            VoltageCurrentCode codeLN = new VoltageCurrentCode("REACTIVEPOWER_3SECAGGREGATION_LN_CLASSA", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.ULNetwork, CodesComputationType.Average, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.None, CodesAggregationType.Avg3sec, AvgCalculationType.None);
+            VoltageCurrentCode codeLN = new VoltageCurrentCode("REACTIVEPOWER_3SECAGGREGATION_LN_CLASSA", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.LN, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeLN);
 
             // The line-to-line codes L12, L23 and L31 pair with UL12Network, UL23Network and
             // UL31Network, in the same order as the binary codes.
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_L12;
+            Binarycode = BinaryBasedBasicCodesType.V12I12;
 
-            VoltageCurrentCode codeL12 = new VoltageCurrentCode("REACTIVEPOWER_3SECAGGREGATION_L12_CLASSA", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.UL12Network, CodesComputationType.Average, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.None, CodesAggregationType.Avg3sec, AvgCalculationType.None);
+            VoltageCurrentCode codeL12 = new VoltageCurrentCode("REACTIVEPOWER_3SECAGGREGATION_L12_CLASSA", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.L12, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeL12);
 
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_L23;
+            Binarycode = BinaryBasedBasicCodesType.V23I23;
 
-            VoltageCurrentCode codeL23 = new VoltageCurrentCode("REACTIVEPOWER_3SECAGGREGATION_L23_CLASSA", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.UL23Network, CodesComputationType.Average, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.None, CodesAggregationType.Avg3sec, AvgCalculationType.None);
+            VoltageCurrentCode codeL23 = new VoltageCurrentCode("REACTIVEPOWER_3SECAGGREGATION_L23_CLASSA", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.L23, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeL23);
 
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_L31;
+            Binarycode = BinaryBasedBasicCodesType.V31I31;
 
-            VoltageCurrentCode codeL31 = new VoltageCurrentCode("REACTIVEPOWER_3SECAGGREGATION_L31_CLASSA", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.UL31Network, CodesComputationType.Average, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.None, CodesAggregationType.Avg3sec, AvgCalculationType.None);
+            VoltageCurrentCode codeL31 = new VoltageCurrentCode("REACTIVEPOWER_3SECAGGREGATION_L31_CLASSA", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.L31, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeL31);
 
             // TOTAL uses CodesPhase.Total instead of a network phase. It is still built with the
             // same group, unit and aggregation as the per-phase codes.
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_TOTAL;
+            Binarycode = BinaryBasedBasicCodesType.V123I123;
 
             // After this Add the set holds eight codes, one for each phase, neutral, line-to-line
             // and total entry, as long as none of them compare equal.
-            VoltageCurrentCode codeTOTAL = new VoltageCurrentCode("REACTIVEPOWER_3SECAGGREGATION_TOTAL_CLASSA", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.Total, CodesComputationType.Average, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.None, CodesAggregationType.Avg3sec, AvgCalculationType.None);
+            VoltageCurrentCode codeTOTAL = new VoltageCurrentCode("REACTIVEPOWER_3SECAGGREGATION_TOTAL_CLASSA", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.ThreeSeconds, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeTOTAL);
 
             return codecheckList;
@@ -93,50 +91,50 @@ namespace FENROBEX.Node.DataCoordinator
             // longer line up.
             HashSet<ParameterCode> codecheckList = new HashSet<ParameterCode>();
 
-            BinaryBasedBasicCodesType Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_L1;
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_L1;
+            BinaryBasedBasicCodesType Binarycode = BinaryBasedBasicCodesType.V1I1;
+            Binarycode = BinaryBasedBasicCodesType.V1I1;
             // The name strings follow the pattern REACTIVEPOWER_<aggregation>_<phase>_CLASSA. Keep
             // the phase part of the name in step with the binary code and CodesPhase arguments on
             // the same line.
-            VoltageCurrentCode codeL1 = new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_L1_CLASSA", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.UL1Network, CodesComputationType.Average, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.None, CodesAggregationType.Avg10min, AvgCalculationType.None);
+            VoltageCurrentCode codeL1 = new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_L1_CLASSA", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.L1, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeL1);
 
 
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_L2;
+            Binarycode = BinaryBasedBasicCodesType.V2I2;
 
-            VoltageCurrentCode codeL2 = new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_L2_CLASSA", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.UL2Network, CodesComputationType.Average, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.None, CodesAggregationType.Avg10min, AvgCalculationType.None);
+            VoltageCurrentCode codeL2 = new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_L2_CLASSA", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.L2, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeL2);
 
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_L3;
+            Binarycode = BinaryBasedBasicCodesType.V3I3;
 
-            VoltageCurrentCode codeL3 = new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_L3_CLASSA", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.UL3Network, CodesComputationType.Average, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.None, CodesAggregationType.Avg10min, AvgCalculationType.None);
+            VoltageCurrentCode codeL3 = new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_L3_CLASSA", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.L3, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeL3);
 
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_LN;
-            VoltageCurrentCode codeLN = new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_LN_CLASSA", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.ULNetwork, CodesComputationType.Average, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.None, CodesAggregationType.Avg10min, AvgCalculationType.None);
+            Binarycode = BinaryBasedBasicCodesType.VNIN;
+            VoltageCurrentCode codeLN = new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_LN_CLASSA", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.LN, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeLN);
 
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_L12;
+            Binarycode = BinaryBasedBasicCodesType.V12I12;
 
-            VoltageCurrentCode codeL12 = new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_L12_CLASSA", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.UL12Network, CodesComputationType.Average, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.None, CodesAggregationType.Avg10min, AvgCalculationType.None);
+            VoltageCurrentCode codeL12 = new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_L12_CLASSA", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.L12, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeL12);
 
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_L23;
+            Binarycode = BinaryBasedBasicCodesType.V23I23;
 
-            VoltageCurrentCode codeL23 = new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_L23_CLASSA", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.UL23Network, CodesComputationType.Average, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.None, CodesAggregationType.Avg10min, AvgCalculationType.None);
+            VoltageCurrentCode codeL23 = new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_L23_CLASSA", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.L23, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeL23);
 
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_L31;
+            Binarycode = BinaryBasedBasicCodesType.V31I31;
 
-            VoltageCurrentCode codeL31 = new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_L31_CLASSA", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.UL31Network, CodesComputationType.Average, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.None, CodesAggregationType.Avg10min, AvgCalculationType.None);
+            VoltageCurrentCode codeL31 = new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_L31_CLASSA", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.L31, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeL31);
 
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_TOTAL;
+            Binarycode = BinaryBasedBasicCodesType.V123I123;
 
-            // The last argument, AvgCalculationType.None, is the same across all three builders.
+            // The last argument, AvgCalculationType.Arithmetic, is the same across all three builders.
             // Only CodesAggregationType separates the three-second codes from the ten-minute
             // codes.
-            VoltageCurrentCode codeTOTAL = new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_TOTAL_CLASSA", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.Total, CodesComputationType.Average, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.None, CodesAggregationType.Avg10min, AvgCalculationType.None);
+            VoltageCurrentCode codeTOTAL = new VoltageCurrentCode("REACTIVEPOWER_10MINAGGREGATION_TOTAL_CLASSA", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.All, CodesAggregationType.TenMinutes, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeTOTAL);
 
             return codecheckList;
@@ -154,43 +152,43 @@ namespace FENROBEX.Node.DataCoordinator
             // averages. Their names also have no aggregation or CLASSA part.
             HashSet<ParameterCode> codecheckList = new HashSet<ParameterCode>();
 
-            BinaryBasedBasicCodesType Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_L1;
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_L1;
-            VoltageCurrentCode codeL1 = new VoltageCurrentCode("REACTIVEPOWER_FUNDAMENTAL_L1", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.UL1Network, CodesComputationType.Instantiniouse, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.None, AvgCalculationType.None);
+            BinaryBasedBasicCodesType Binarycode = BinaryBasedBasicCodesType.V1I1;
+            Binarycode = BinaryBasedBasicCodesType.V1I1;
+            VoltageCurrentCode codeL1 = new VoltageCurrentCode("REACTIVEPOWER_FUNDAMENTAL_L1", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.L1, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeL1);
 
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_L2;
+            Binarycode = BinaryBasedBasicCodesType.V2I2;
 
-            VoltageCurrentCode codeL2 = new VoltageCurrentCode("REACTIVEPOWER_FUNDAMENTAL_L2", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.UL2Network, CodesComputationType.Instantiniouse, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.None, AvgCalculationType.None);
+            VoltageCurrentCode codeL2 = new VoltageCurrentCode("REACTIVEPOWER_FUNDAMENTAL_L2", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.L2, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeL2);
 
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_L3;
-            VoltageCurrentCode codeL3 = new VoltageCurrentCode("REACTIVEPOWER_FUNDAMENTAL_L3", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.UL3Network, CodesComputationType.Instantiniouse, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.None, AvgCalculationType.None);
+            Binarycode = BinaryBasedBasicCodesType.V3I3;
+            VoltageCurrentCode codeL3 = new VoltageCurrentCode("REACTIVEPOWER_FUNDAMENTAL_L3", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.L3, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeL3);
 
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_LN;
-            VoltageCurrentCode codeLN = new VoltageCurrentCode("REACTIVEPOWER_FUNDAMENTAL_LN", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.ULNetwork, CodesComputationType.Instantiniouse, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.None, AvgCalculationType.None);
+            Binarycode = BinaryBasedBasicCodesType.VNIN;
+            VoltageCurrentCode codeLN = new VoltageCurrentCode("REACTIVEPOWER_FUNDAMENTAL_LN", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.LN, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeLN);
 
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_L12;
+            Binarycode = BinaryBasedBasicCodesType.V12I12;
 
-            VoltageCurrentCode codeL12 = new VoltageCurrentCode("REACTIVEPOWER_FUNDAMENTAL_L12", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.UL12Network, CodesComputationType.Instantiniouse, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.None, AvgCalculationType.None);
+            VoltageCurrentCode codeL12 = new VoltageCurrentCode("REACTIVEPOWER_FUNDAMENTAL_L12", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.L12, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeL12);
 
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_L23;
+            Binarycode = BinaryBasedBasicCodesType.V23I23;
 
-            VoltageCurrentCode codeL23 = new VoltageCurrentCode("REACTIVEPOWER_FUNDAMENTAL_L23", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.UL23Network, CodesComputationType.Instantiniouse, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.None, AvgCalculationType.None);
+            VoltageCurrentCode codeL23 = new VoltageCurrentCode("REACTIVEPOWER_FUNDAMENTAL_L23", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.L23, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeL23);
 
 
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_L31;
-            VoltageCurrentCode codeL31 = new VoltageCurrentCode("REACTIVEPOWER_FUNDAMENTAL_L31", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.UL31Network, CodesComputationType.Instantiniouse, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.None, AvgCalculationType.None);
+            Binarycode = BinaryBasedBasicCodesType.V31I31;
+            VoltageCurrentCode codeL31 = new VoltageCurrentCode("REACTIVEPOWER_FUNDAMENTAL_L31", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.L31, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeL31);
 
-            Binarycode = BinaryBasedBasicCodesType.REACTIVEPOWER_TOTAL;
+            Binarycode = BinaryBasedBasicCodesType.V123I123;
             // As in the other builders, TOTAL is added last and the set is returned as built, with
             // no further filtering.
-            VoltageCurrentCode codeTOTAL = new VoltageCurrentCode("REACTIVEPOWER_FUNDAMENTAL_TOTAL", CodesGroup.LNetwork_HIC, Binarycode, Att, CodesQuantityUnit.PowerVar, CodesPhase.Total, CodesComputationType.Instantiniouse, CodesVoltageCurrentType.Ordinal, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.None, AvgCalculationType.None);
+            VoltageCurrentCode codeTOTAL = new VoltageCurrentCode("REACTIVEPOWER_FUNDAMENTAL_TOTAL", CodesGroup.ReactivePower, Binarycode, Att, CodesQuantityUnit.VAr, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryCycleBased, CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.Base, AvgCalculationType.Arithmetic);
             codecheckList.Add(codeTOTAL);
 
             return codecheckList;

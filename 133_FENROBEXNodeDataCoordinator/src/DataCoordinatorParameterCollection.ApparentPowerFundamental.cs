@@ -1,11 +1,6 @@
 using FENROBEX.Logger;
-using FENROBEX.Node.DAL.CachedData;
 using FENROBEX.PQZIP;
 using FENROBEX.Server.Common.Data.Codes;
-using FENROBEX.Server.Common.Data.DataContracts;
-using FENROBEX.Server.Common.Data.DataContracts.Measurements;
-using FENROBEX.Server.Common.Data.Exceptions;
-using FENROBEX.Server.Common.Helpers;
 using System.Collections.Generic;
 
 
@@ -29,20 +24,20 @@ namespace FENROBEX.Node.DataCoordinator
             HashSet<ParameterCode> lstResult = new HashSet<ParameterCode>();
 
             // APPARENTPOWER_FUNDAMENTAL_L1_CLASSA
-            BinaryBasedBasicCodesType basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_L1;
+            BinaryBasedBasicCodesType basicType = BinaryBasedBasicCodesType.V1I1;
 
 
             // This assignment repeats the initializer above it and has no effect. Each block that
             // follows sets basicType before constructing its code, so the order of the blocks does
             // not change the result.
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_L1;
+            basicType = BinaryBasedBasicCodesType.V1I1;
             // The unit passed here is W for apparent power, and the same unit is used for all 24
             // codes in this file. Anything that reads the unit for display or conversion gets W
             // for the whole group.
-            VoltageCurrentCode e = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_L1_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_1, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Application,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode e = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_L1_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.L1, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.BaseClassA,
+                AvgCalculationType.RMS);
             // The result is a HashSet, so a code that compares equal to one already added is
             // dropped silently. Whether two codes with different names but equal other arguments
             // count as duplicates depends on ParameterCode equality, which is not defined here.
@@ -50,72 +45,72 @@ namespace FENROBEX.Node.DataCoordinator
 
 
             // APPARENTPOWER_FUNDAMENTAL_L2_CLASSA
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_L2;
+            basicType = BinaryBasedBasicCodesType.V2I2;
 
-            VoltageCurrentCode f = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_L2_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_2, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Application,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode f = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_L2_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.L2, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.BaseClassA,
+                AvgCalculationType.RMS);
             lstResult.Add(f);
 
 
             // APPARENTPOWER_FUNDAMENTAL_L3_CLASSA
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_L3;
+            basicType = BinaryBasedBasicCodesType.V3I3;
 
-            VoltageCurrentCode g = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_L3_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_3, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Application,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode g = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_L3_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.L3, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.BaseClassA,
+                AvgCalculationType.RMS);
             lstResult.Add(g);
 
             
             // APPARENTPOWER_FUNDAMENTAL_LN_CLASSA
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_LN;
+            basicType = BinaryBasedBasicCodesType.VNIN;
 
             // The neutral entry uses the LN basic type with Phase_N. Its position between the
             // single phases and the line pairs matches the other two methods, although a HashSet
             // does not keep insertion order.
-            VoltageCurrentCode l = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_LN_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_N, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Application,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode l = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_LN_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.LN, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.BaseClassA,
+                AvgCalculationType.RMS);
             lstResult.Add(l);
 
             // APPARENTPOWER_FUNDAMENTAL_L12_CLASSA
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_L12;
+            basicType = BinaryBasedBasicCodesType.V12I12;
             // The line-pair entries pair L12 with Phase_12, L23 with Phase_23 and L31 with
             // Phase_31. The basic type and the phase must agree within each block, because nothing
             // here checks that they do.
-            VoltageCurrentCode h = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_L12_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_12, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Application,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode h = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_L12_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.L12, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.BaseClassA,
+                AvgCalculationType.RMS);
             lstResult.Add(h);
 
             // APPARENTPOWER_FUNDAMENTAL_L23_CLASSA
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_L23;
-            VoltageCurrentCode i = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_L23_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_23, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Application,
-                AvgCalculationType.Arthimetic);
+            basicType = BinaryBasedBasicCodesType.V23I23;
+            VoltageCurrentCode i = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_L23_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.L23, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.BaseClassA,
+                AvgCalculationType.RMS);
             lstResult.Add(i);
 
             // APPARENTPOWER_FUNDAMENTAL_L31_CLASSA
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_L31;
-            VoltageCurrentCode j = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_L31_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_31, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Application,
-                AvgCalculationType.Arthimetic);
+            basicType = BinaryBasedBasicCodesType.V31I31;
+            VoltageCurrentCode j = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_L31_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.L31, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.BaseClassA,
+                AvgCalculationType.RMS);
             lstResult.Add(j);
 
             // APPARENTPOWER_FUNDAMENTAL_TOTAL_CLASSA
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_LT;
+            basicType = BinaryBasedBasicCodesType.V123I123;
             // The total uses the LT basic type and Phase_LT, while its name says TOTAL. Anything
             // that looks codes up by name has to use the TOTAL spelling.
-            VoltageCurrentCode k = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_TOTAL_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_LT, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Application,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode k = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_TOTAL_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.BaseClassA,
+                AvgCalculationType.RMS);
             lstResult.Add(k);
 
             // Always returns eight codes, provided none of them compares equal to another.
@@ -139,90 +134,90 @@ namespace FENROBEX.Node.DataCoordinator
             HashSet<ParameterCode> lst = new HashSet<ParameterCode>();
 
             //APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_L1_CLASSA
-            BinaryBasedBasicCodesType basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_L1;
+            BinaryBasedBasicCodesType basicType = BinaryBasedBasicCodesType.V1I1;
 
 
             // Repeats the initializer above it; each later block reassigns basicType before it is
             // used.
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_L1;
+            basicType = BinaryBasedBasicCodesType.V1I1;
             // The name keeps the _CLASSA suffix, as the raw code does, and inserts 3SECAGGREGATION
             // before the phase part. For example, APPARENTPOWER_FUNDAMENTAL_L1_CLASSA becomes
             // APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_L1_CLASSA.
-            VoltageCurrentCode e = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_L1_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_1, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Aggregation3s,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode e = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_L1_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.L1, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.ThreeSeconds,
+                AvgCalculationType.RMS);
             // The set is named lst here and lstResult in the other two methods; the behaviour is
             // the same.
             lst.Add(e);
 
 
             //APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_L2_CLASSA
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_L2;
+            basicType = BinaryBasedBasicCodesType.V2I2;
 
-            VoltageCurrentCode f = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_L2_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_2, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Aggregation3s,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode f = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_L2_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.L2, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.ThreeSeconds,
+                AvgCalculationType.RMS);
             lst.Add(f);
 
 
             //APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_L3_CLASSA
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_L3;
+            basicType = BinaryBasedBasicCodesType.V3I3;
 
-            VoltageCurrentCode g = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_L3_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_3, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Aggregation3s,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode g = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_L3_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.L3, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.ThreeSeconds,
+                AvgCalculationType.RMS);
             lst.Add(g);
 
             
             //APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_LN_CLASSA
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_LN;
+            basicType = BinaryBasedBasicCodesType.VNIN;
 
-            VoltageCurrentCode l = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_LN_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_N, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Aggregation3s,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode l = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_LN_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.LN, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.ThreeSeconds,
+                AvgCalculationType.RMS);
             lst.Add(l);
 
             //APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_L12_CLASSA
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_L12;
+            basicType = BinaryBasedBasicCodesType.V12I12;
 
-            VoltageCurrentCode h = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_L12_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_12, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Aggregation3s,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode h = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_L12_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.L12, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.ThreeSeconds,
+                AvgCalculationType.RMS);
             lst.Add(h);
 
 
             //APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_L23_CLASSA
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_L23;
+            basicType = BinaryBasedBasicCodesType.V23I23;
 
-            VoltageCurrentCode i = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_L23_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_23, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Aggregation3s,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode i = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_L23_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.L23, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.ThreeSeconds,
+                AvgCalculationType.RMS);
             lst.Add(i);
 
 
             //APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_L31_CLASSA
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_L31;
+            basicType = BinaryBasedBasicCodesType.V31I31;
 
-            VoltageCurrentCode j = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_L31_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_31, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Aggregation3s,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode j = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_L31_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.L31, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.ThreeSeconds,
+                AvgCalculationType.RMS);
             lst.Add(j);
             
 
             //APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_TOTAL_CLASSA
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_LT;
+            basicType = BinaryBasedBasicCodesType.V123I123;
 
-            VoltageCurrentCode k = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_TOTAL_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_LT, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Aggregation3s,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode k = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_3SECAGGREGATION_TOTAL_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.ThreeSeconds,
+                AvgCalculationType.RMS);
             lst.Add(k);
 
             // Returns eight codes, one for each basic type L1, L2, L3, LN, L12, L23, L31 and LT.
@@ -244,87 +239,87 @@ namespace FENROBEX.Node.DataCoordinator
             HashSet<ParameterCode> lstResult = new HashSet<ParameterCode>();
 
             //APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_L1_CLASSA
-            BinaryBasedBasicCodesType basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_L1;
+            BinaryBasedBasicCodesType basicType = BinaryBasedBasicCodesType.V1I1;
 
 
             // Repeats the initializer above it; each later block reassigns basicType before it is
             // used.
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_L1;
+            basicType = BinaryBasedBasicCodesType.V1I1;
             // Here the name pattern inserts 10MINAGGREGATION, so the L1 code becomes
             // APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_L1_CLASSA.
-            VoltageCurrentCode e = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_L1_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_1, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Aggregation10Min,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode e = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_L1_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.L1, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.TenMinutes,
+                AvgCalculationType.RMS);
             lstResult.Add(e);
 
 
             //APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_L2_CLASSA
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_L2;
+            basicType = BinaryBasedBasicCodesType.V2I2;
 
-            VoltageCurrentCode f = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_L2_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_2, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Aggregation10Min,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode f = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_L2_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.L2, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.TenMinutes,
+                AvgCalculationType.RMS);
             lstResult.Add(f);
 
 
             //APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_L3_CLASSA
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_L3;
+            basicType = BinaryBasedBasicCodesType.V3I3;
 
-            VoltageCurrentCode g = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_L3_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_3, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Aggregation10Min,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode g = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_L3_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.L3, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.TenMinutes,
+                AvgCalculationType.RMS);
             lstResult.Add(g);
 
             
             //APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_LN_CLASSA
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_LN;
+            basicType = BinaryBasedBasicCodesType.VNIN;
 
-            VoltageCurrentCode l = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_LN_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_N, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Aggregation10Min,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode l = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_LN_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.LN, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.TenMinutes,
+                AvgCalculationType.RMS);
             lstResult.Add(l);
 
             //APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_L12_CLASSA
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_L12;
+            basicType = BinaryBasedBasicCodesType.V12I12;
 
-            VoltageCurrentCode h = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_L12_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_12, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Aggregation10Min,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode h = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_L12_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.L12, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.TenMinutes,
+                AvgCalculationType.RMS);
             lstResult.Add(h);
 
 
             //APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_L23_CLASSA
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_L23;
+            basicType = BinaryBasedBasicCodesType.V23I23;
 
-            VoltageCurrentCode i = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_L23_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_23, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Aggregation10Min,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode i = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_L23_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.L23, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.TenMinutes,
+                AvgCalculationType.RMS);
             lstResult.Add(i);
 
 
             //APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_L31_CLASSA
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_L31;
+            basicType = BinaryBasedBasicCodesType.V31I31;
 
-            VoltageCurrentCode j = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_L31_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_31, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Aggregation10Min,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode j = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_L31_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.L31, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.TenMinutes,
+                AvgCalculationType.RMS);
             lstResult.Add(j);
             
 
             //APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_TOTAL_CLASSA
-            basicType = BinaryBasedBasicCodesType.ApparentPowerFundamental_LT;
+            basicType = BinaryBasedBasicCodesType.V123I123;
 
-            VoltageCurrentCode k = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_TOTAL_CLASSA", CodesGroup.ApparentPowerFundamental, basicType, Att,
-                CodesQuantityUnit.W, CodesPhase.Phase_LT, CodesComputationType.AverageMean,
-                CodesVoltageCurrentType.Application, CodeHarmonicsInCalculation.Harmonics0D5To50D5, CodesAggregationType.Aggregation10Min,
-                AvgCalculationType.Arthimetic);
+            VoltageCurrentCode k = new VoltageCurrentCode("APPARENTPOWER_FUNDAMENTAL_10MINAGGREGATION_TOTAL_CLASSA", CodesGroup.ApparentPower, basicType, Att,
+                CodesQuantityUnit.VA, CodesPhase.L123TopologyDependent, CodesComputationType.BinaryClassABased,
+                CodesVoltageCurrentType.VoltageAndCurrent, CodeHarmonicsInCalculation.Fundamental, CodesAggregationType.TenMinutes,
+                AvgCalculationType.RMS);
             lstResult.Add(k);
 
             // Returns eight codes. Together with the raw and 3-second methods, the group defines 3

@@ -1,4 +1,3 @@
-using FENROBEX.Node.Server.Common;
 using FENROBEX.Server.Common;
 
 namespace FENROBEX.Node.DataCoordinator

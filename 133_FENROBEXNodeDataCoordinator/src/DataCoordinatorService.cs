@@ -7,19 +7,12 @@ using System.Globalization;
 using FENROBEX.Node.Common;
 using FENROBEX.Node.Common.Configuration;
 using FENROBEX.Node.Common.Data;
-using FENROBEX.Node.Common.Helpers;
-using FENROBEX.Node.Common.PQZip;
 using FENROBEX.Node.DAL;
-using FENROBEX.Node.Event;
 using FENROBEX.Node.MathTools;
 using FENROBEX.PQZIP;
 using FENROBEX.Server.Common.Data.Codes;
-using FENROBEX.Server.Common.Data.Constants;
 using FENROBEX.Server.Common.Data.Enums;
 using FENROBEX.Server.Common.Data.Event;
-using FENROBEX.Server.Common.Data.System;
-using FENROBEX.Server.Common.Data.Wrappers;
-using FENROBEX.Server.Common.Messages;
 using FENROBEX.Server.Common.Node.DataCoordinator;
 using FENROBEX.Server.Common.Threading;
 using FENROBEX.Logger;
@@ -144,21 +137,21 @@ namespace FENROBEX.Node.DataCoordinator
             this._DAL = Args.DAL;
             // Only these operations get periodic timers. Switch phases, factor updates and
             // null-row deletion run only when requested.
-            this.SetPeriodicOperation((int)DataCoordinatorOperation.ProcessFile, PERIODIC_TIME_PROCESS_FILE);
-            this.SetPeriodicOperation((int)DataCoordinatorOperation.ReclacSummaries, PERIODIC_TIME_RECLAC_SUMMARIES);
-            this.SetPeriodicOperation((int)DataCoordinatorOperation.DeleteData, PERIODIC_TIME_DELETE_DATA);
-            this.SetPeriodicOperation((int)DataCoordinatorOperation.TruncateData, PERIODIC_TIME_TRUNCATE_DATA);
-            this.SetPeriodicOperation((int)DataCoordinatorOperation.EmptyBadFiles, PERIODIC_TIME_DELETE_OLD_FILES_FROM_BACKUP_DIRECTORY);
-            this.SetPeriodicOperation((int)DataCoordinatorOperation.ComputePQZIPDirectoryFileSize, PERIODIC_TIME_COMPUTE_PQZIP_DIRECTORY_FILE_SIZE);
-            this.SetPeriodicOperation((int)DataCoordinatorOperation.ComputeBadPQZIPDirectoryFileSize, PERIODIC_TIME_COMPUTE_BAD_FILE_DIRECTORY_FILE_SIZE);
-            this.SetPeriodicOperation((int)DataCoordinatorOperation.ComputeBackupDirectoryFileSize, PERIODIC_TIME_COMPUTE_BACKUP_FIRECTORY_FILE_SIZE);
+            this.SetPeriodicOperation((int)DataCoordinatorOperation.ProcessFile, PERIODIC_TIME_PROCESS_FILE, false);
+            this.SetPeriodicOperation((int)DataCoordinatorOperation.CalculateSummaries, PERIODIC_TIME_RECLAC_SUMMARIES, false);
+            this.SetPeriodicOperation((int)DataCoordinatorOperation.DeleteData, PERIODIC_TIME_DELETE_DATA, false);
+            this.SetPeriodicOperation((int)DataCoordinatorOperation.TruncateData, PERIODIC_TIME_TRUNCATE_DATA, false);
+            this.SetPeriodicOperation((int)DataCoordinatorOperation.DeleteOldFilesFromBackupDirectory, PERIODIC_TIME_DELETE_OLD_FILES_FROM_BACKUP_DIRECTORY, false);
+            this.SetPeriodicOperation((int)DataCoordinatorOperation.ComputePQZipDirectoryFileSize, PERIODIC_TIME_COMPUTE_PQZIP_DIRECTORY_FILE_SIZE, false);
+            this.SetPeriodicOperation((int)DataCoordinatorOperation.ComputeBadFilesDirectoryFileSize, PERIODIC_TIME_COMPUTE_BAD_FILE_DIRECTORY_FILE_SIZE, false);
+            this.SetPeriodicOperation((int)DataCoordinatorOperation.ComputeBackupDirectoryFileSize, PERIODIC_TIME_COMPUTE_BACKUP_FIRECTORY_FILE_SIZE, false);
 
             this.FileBeingProcessed = string.Empty;
             this.LastBadFile = string.Empty;
             this.LastSuccessfullyProcessedFile = string.Empty;
             this._PQZIPParsingAttempts = new Dictionary<string, int>();
             this._LastError = LastError.NoError;
-            this._DataCoordinatorCurrentStatus = DataCoordinatorStatus.Stopped;
+            this._DataCoordinatorCurrentStatus = DataCoordinatorStatus.Idle;
             this._Performance = new DataCoordinatorPerformance();
 
             this._Summary2BinDuration = Args.Summary2BinDuration;
@@ -223,7 +216,7 @@ namespace FENROBEX.Node.DataCoordinator
         /// <remarks>if operation is already waiting to run it will handle this request as well</remarks>
         public void RecalcSummaries()
         {
-            this.Run(DataCoordinatorOperation.ReclacSummaries);
+            this.Run(DataCoordinatorOperation.CalculateSummaries);
         }
 
         /// <summary>
@@ -232,7 +225,7 @@ namespace FENROBEX.Node.DataCoordinator
         /// <remarks>if operation is already waiting to run it will handle this request as well</remarks>
         public void EmptyBadFiles()
         {
-            this.Run(DataCoordinatorOperation.EmptyBadFiles);
+            this.Run(DataCoordinatorOperation.DeleteOldFilesFromBackupDirectory);
         }
 
         /// <summary>
@@ -242,11 +235,11 @@ namespace FENROBEX.Node.DataCoordinator
         {
             // Dates are formatted with the invariant culture so log lines read the same on any
             // node locale.
-            this._Logger.Report(LogType.INFORMATION, "Adding recalc records from " + StartTime.ToString(CultureInfo.InvariantCulture) + " to " + EndTime.ToString(CultureInfo.InvariantCulture), SolsaVelLog.TagList(LogTag.DATA_COORDINATOR, LogTag.DEBUG), ComponentNames.SYSTEM);
+            this._Logger.Report(LogType.Info, "Adding recalc records from " + StartTime.ToString(CultureInfo.InvariantCulture) + " to " + EndTime.ToString(CultureInfo.InvariantCulture), SolsaVelLog.TagList(LogTag.DataCoordinator, LogTag.DataCoordinator), ComponentNames.SYSTEM);
             // The recalc records are inserted first. The operation is queued afterwards so that
             // the run finds the new records.
-            this._DAL.Summaries.InsertRecalcRecordsBasedOnExistingRecords(StartTime, EndTime, SummaryResolution.One_Second);
-            this.Run(DataCoordinatorOperation.ReclacSummaries);
+            this._DAL.Summaries.InsertRecalcRecordsBasedOnExistingRecords(StartTime, EndTime, SummaryResolution.Summary1);
+            this.Run(DataCoordinatorOperation.CalculateSummaries);
         }
 
         /// <summary>
@@ -257,12 +250,12 @@ namespace FENROBEX.Node.DataCoordinator
             // This queues every operation at once, including those that otherwise wait for their
             // period. The request-only operations (switch, factor update, null-row delete) are not
             // included.
-            this.Run(DataCoordinatorOperation.EmptyBadFiles);
+            this.Run(DataCoordinatorOperation.DeleteOldFilesFromBackupDirectory);
             this.Run(DataCoordinatorOperation.ComputeBackupDirectoryFileSize);
-            this.Run(DataCoordinatorOperation.ComputeBadPQZIPDirectoryFileSize);
-            this.Run(DataCoordinatorOperation.ComputePQZIPDirectoryFileSize);
+            this.Run(DataCoordinatorOperation.ComputeBadFilesDirectoryFileSize);
+            this.Run(DataCoordinatorOperation.ComputePQZipDirectoryFileSize);
             this.Run(DataCoordinatorOperation.ProcessFile);
-            this.Run(DataCoordinatorOperation.ReclacSummaries);
+            this.Run(DataCoordinatorOperation.CalculateSummaries);
             this.Run(DataCoordinatorOperation.TruncateData);
             this.Run(DataCoordinatorOperation.DeleteData);
         }
@@ -360,7 +353,7 @@ namespace FENROBEX.Node.DataCoordinator
                 // missing, so reading the property can touch the disk.
                 if (!Directory.Exists(this.FullBadPQZIPDirectory))
                 {
-                    this._Logger.Report(LogType.WARNING, "Creating Badfiles directory", SolsaVelLog.TagList(LogTag.DATA_COORDINATOR), ComponentNames.SYSTEM);
+                    this._Logger.Report(LogType.Warning, "Creating Badfiles directory", SolsaVelLog.TagList(LogTag.DataCoordinator), ComponentNames.SYSTEM);
                     Directory.CreateDirectory(this.FullBadPQZIPDirectory);
                 }
                 
@@ -382,11 +375,11 @@ namespace FENROBEX.Node.DataCoordinator
         {
             get
             {
-                return this._DAL.Configuration.GetConfiguration<int>(ConfigParams.BadPQZIPfActivationThresholdInMB);
+                return this._DAL.Configuration.GetConfiguration<int>(ConfigParams.BAD_PQZIP_DIRECTORY_SIZE_LIMIT_IN_MB);
             }
             set
             {
-                this._DAL.Configuration.SetConfiguration<int>(ConfigParams.BadPQZIPfActivationThresholdInMB, value);
+                this._DAL.Configuration.SetConfiguration<int>(ConfigParams.BAD_PQZIP_DIRECTORY_SIZE_LIMIT_IN_MB, value);
             }
         }
 
@@ -472,11 +465,11 @@ namespace FENROBEX.Node.DataCoordinator
         {
             get
             {
-                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.IsPQZIPBackupEnabled);
+                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_PQZIPS_BACKUP_ENABLED);
             }
             set
             {
-                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.IsPQZIPBackupEnabled, value);
+                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.DATACOORDINATOR_PQZIPS_BACKUP_ENABLED, value);
             }
         }
 
@@ -487,11 +480,11 @@ namespace FENROBEX.Node.DataCoordinator
         {
             get
             {
-                return this._DAL.Configuration.GetConfiguration<int>(ConfigParams.BackupDirectoryMaxSizeInMB);
+                return this._DAL.Configuration.GetConfiguration<int>(ConfigParams.DATACOORDINATOR_PQZIPS_BACKUP_DIRECTORY_MAX_SIZE_mb);
             }
             set
             {
-                this._DAL.Configuration.SetConfiguration<int>(ConfigParams.BackupDirectoryMaxSizeInMB, value);
+                this._DAL.Configuration.SetConfiguration<int>(ConfigParams.DATACOORDINATOR_PQZIPS_BACKUP_DIRECTORY_MAX_SIZE_mb, value);
             }
         }
 
@@ -541,17 +534,17 @@ namespace FENROBEX.Node.DataCoordinator
         {
             get
             {
-                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.HasDatabaseDiskUsageLimitation);
+                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_LIMIT_DATA_SIZE_IN_DATABASE);
             }
             set
             {
-                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.HasDatabaseDiskUsageLimitation, value);
+                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.DATACOORDINATOR_LIMIT_DATA_SIZE_IN_DATABASE, value);
                 // Changing a limit queues a truncate, then file processing, then a summary
                 // recalculation, so the new limit is applied without waiting for the periodic
                 // timers.
                 this.Run(DataCoordinatorOperation.TruncateData);
                 this.Run(DataCoordinatorOperation.ProcessFile);
-                this.Run(DataCoordinatorOperation.ReclacSummaries);
+                this.Run(DataCoordinatorOperation.CalculateSummaries);
             }
         }
 
@@ -563,14 +556,14 @@ namespace FENROBEX.Node.DataCoordinator
         {
             get
             {
-                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.HasDatabaseTimeUsageLimitation);
+                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_LIMIT_DATA_TIME_IN_DATABASE);
             }
             set
             {
-                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.HasDatabaseTimeUsageLimitation, value);
+                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.DATACOORDINATOR_LIMIT_DATA_TIME_IN_DATABASE, value);
                 this.Run(DataCoordinatorOperation.TruncateData);
                 this.Run(DataCoordinatorOperation.ProcessFile);
-                this.Run(DataCoordinatorOperation.ReclacSummaries);
+                this.Run(DataCoordinatorOperation.CalculateSummaries);
             }
         }
 
@@ -583,17 +576,17 @@ namespace FENROBEX.Node.DataCoordinator
             {
                 // The limit is stored as ticks in a long. For example, 30 days is
                 // 25,920,000,000,000 ticks.
-                long result = this._DAL.Configuration.GetConfiguration<long>(ConfigParams.DatabaseTimeUsageLimitation);
+                long result = this._DAL.Configuration.GetConfiguration<long>(ConfigParams.DATACOORDINATOR_MAX_DATA_TIME_IN_DATABASE);
                 return TimeSpan.FromTicks(result);
             }
             set
             {
                 // The value is written as ticks, the same unit the getter reads back.
                 long result = value.Ticks;
-                this._DAL.Configuration.SetConfiguration<long>(ConfigParams.DatabaseTimeUsageLimitation, result);
+                this._DAL.Configuration.SetConfiguration<long>(ConfigParams.DATACOORDINATOR_MAX_DATA_TIME_IN_DATABASE, result);
                 this.Run(DataCoordinatorOperation.TruncateData);
                 this.Run(DataCoordinatorOperation.ProcessFile);
-                this.Run(DataCoordinatorOperation.ReclacSummaries);
+                this.Run(DataCoordinatorOperation.CalculateSummaries);
             }
         }
 
@@ -604,14 +597,14 @@ namespace FENROBEX.Node.DataCoordinator
         {
             get
             {
-                return this._DAL.Configuration.GetConfiguration<double>(ConfigParams.DatabaseDiskUsageLimitation);
+                return this._DAL.Configuration.GetConfiguration<double>(ConfigParams.DATACOORDINATOR_MAX_DATA_SIZE_IN_DATABASE);
             }
             set
             {
-                this._DAL.Configuration.SetConfiguration<double>(ConfigParams.DatabaseDiskUsageLimitation, value);
+                this._DAL.Configuration.SetConfiguration<double>(ConfigParams.DATACOORDINATOR_MAX_DATA_SIZE_IN_DATABASE, value);
                 this.Run(DataCoordinatorOperation.TruncateData);
                 this.Run(DataCoordinatorOperation.ProcessFile);
-                this.Run(DataCoordinatorOperation.ReclacSummaries);
+                this.Run(DataCoordinatorOperation.CalculateSummaries);
             }
         }
 
@@ -622,11 +615,11 @@ namespace FENROBEX.Node.DataCoordinator
         {
             get
             {
-                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.TruncateDataAutomatically);
+                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_TRUNCATE_DATA_AUTOMATICALY);
             }
             set
             {
-                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.TruncateDataAutomatically, value);
+                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.DATACOORDINATOR_TRUNCATE_DATA_AUTOMATICALY, value);
 
                 // Only enabling queues a truncate. Disabling just stores the setting.
                 if (value == true)
@@ -660,7 +653,7 @@ namespace FENROBEX.Node.DataCoordinator
             }
 
             this._Logger.Report(
-                LogType.DEBUG,
+                LogType.Debug,
                 "Setting Dates for deleting data, Start: " + Start.ToString(CultureInfo.InvariantCulture) + " to: " + End.ToString(CultureInfo.InvariantCulture),
                 ComponentNames.SYSTEM);
             // The range is stored before the flag is raised and the operation is queued, so the
@@ -752,11 +745,11 @@ namespace FENROBEX.Node.DataCoordinator
         {
             get
             {
-                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.IS_CYCLE_BY_CYCLE_ENABLED);
+                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CYCLE_BY_CYCLE);
             }
             set
             {
-                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.IS_CYCLE_BY_CYCLE_ENABLED, value);
+                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CYCLE_BY_CYCLE, value);
                 // The supported-parameter status is stored as an integer: 1 when enabled and 0
                 // when disabled. The same mapping is used by every setter in this region.
                 int status = 0;
@@ -773,11 +766,11 @@ namespace FENROBEX.Node.DataCoordinator
         {
             get
             {
-                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.IS_CYCLE_BY_CYCLE_WAVEFORM_ENABLED);
+                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CYCLE_BY_CYCLE_WAVEFORM);
             }
             set
             {
-                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.IS_CYCLE_BY_CYCLE_WAVEFORM_ENABLED, value);
+                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CYCLE_BY_CYCLE_WAVEFORM, value);
                 int status = 0;
                 if (value)
                     status = 1;
@@ -792,11 +785,11 @@ namespace FENROBEX.Node.DataCoordinator
         {
             get
             {
-                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.IS_CYCLE_BY_CYCLE_FREQUENCY_ENABLED);
+                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CYCLE_BY_CYCLE_FREQUENCY);
             }
             set
             {
-                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.IS_CYCLE_BY_CYCLE_FREQUENCY_ENABLED, value);
+                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CYCLE_BY_CYCLE_FREQUENCY, value);
                 int status = 0;
                 if (value)
                     status = 1;
@@ -811,11 +804,11 @@ namespace FENROBEX.Node.DataCoordinator
         {
             get
             {
-                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.IS_CYCLE_BY_CYCLE_HARMONICS_RMS_ENABLED);
+                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CYCLE_BY_CYCLE_HARMONICS_RMS);
             }
             set
             {
-                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.IS_CYCLE_BY_CYCLE_HARMONICS_RMS_ENABLED, value);
+                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CYCLE_BY_CYCLE_HARMONICS_RMS, value);
                 int status = 0;
                 if (value)
                     status = 1;
@@ -830,11 +823,11 @@ namespace FENROBEX.Node.DataCoordinator
         {
             get
             {
-                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.IS_CYCLE_BY_CYCLE_HARMONICS_POWER_ENABLED);
+                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CYCLE_BY_CYCLE_HARMONICS_POWER);
             }
             set
             {
-                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.IS_CYCLE_BY_CYCLE_HARMONICS_POWER_ENABLED, value);
+                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CYCLE_BY_CYCLE_HARMONICS_POWER, value);
                 int status = 0;
                 if (value)
                     status = 1;
@@ -849,11 +842,11 @@ namespace FENROBEX.Node.DataCoordinator
         {
             get
             {
-                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.IS_CYCLE_BY_CYCLE_POWER_ENABLED);
+                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CYCLE_BY_CYCLE_POWER);
             }
             set
             {
-                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.IS_CYCLE_BY_CYCLE_POWER_ENABLED, value);
+                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CYCLE_BY_CYCLE_POWER, value);
                 int status = 0;
                 if (value)
                     status = 1;
@@ -868,11 +861,11 @@ namespace FENROBEX.Node.DataCoordinator
         {
             get
             {
-                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.IS_CYCLE_BY_CYCLE_POWER_HARMONICS_ENABLED);
+                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CYCLE_BY_CYCLE_POWER_HARMONICS);
             }
             set
             {
-                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.IS_CYCLE_BY_CYCLE_POWER_HARMONICS_ENABLED, value);
+                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CYCLE_BY_CYCLE_POWER_HARMONICS, value);
                 int status = 0;
                 if (value)
                     status = 1;
@@ -887,11 +880,11 @@ namespace FENROBEX.Node.DataCoordinator
         {
             get
             {
-                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.IS_CYCLE_BY_CYCLE_POWER_FUNDAMENTAL_ENABLED);
+                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CYCLE_BY_CYCLE_POWER_FUNDAMENTAL);
             }
             set
             {
-                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.IS_CYCLE_BY_CYCLE_POWER_FUNDAMENTAL_ENABLED, value);
+                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CYCLE_BY_CYCLE_POWER_FUNDAMENTAL, value);
                 int status = 0;
                 if (value)
                     status = 1;
@@ -906,24 +899,24 @@ namespace FENROBEX.Node.DataCoordinator
         {
             get
             {
-                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.IS_NETWORK_ANALYZE_ENABLED);
+                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A);
             }
             set
             {
-                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.IS_NETWORK_ANALYZE_ENABLED, value);
+                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A, value);
                 int status = 0;
                 if (value)
                     status = 1;
                 this._DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_VOLTAGE", status);
 
-                var Three_Seconds_Aggregation = this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.IS_3SEC_AGGREGATION_ENABLED);
+                var Three_Seconds_Aggregation = this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_3_SECONDS_AGGREGATION);
                 // When enabling, the 3-second entry is switched on only if 3-second aggregation is
                 // enabled. When disabling, it is always switched off, whatever the aggregation
                 // setting. With aggregation off and value true, the entry is left as it is.
                 if (Three_Seconds_Aggregation || !value) 
                     this._DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_3_SECONDS_VOLTAGE", status);
 
-                var Ten_Minutes_Aggregation = this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.IS_10MIN_AGGREGATION_ENABLED);
+                var Ten_Minutes_Aggregation = this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_10_MINUTES_AGGREGATION);
                 // This follows the same rule as the 3-second entry. A 10-minute entry can be
                 // enabled only when 10-minute aggregation is on, and it is always disabled when
                 // Class A is turned off.
@@ -939,20 +932,20 @@ namespace FENROBEX.Node.DataCoordinator
         {
             get
             {
-                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.NETWORK_ANALYZE_NONE_STANDARD_PARAMETERS);
+                return this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_NONE_STANDARD_PARAMETERS);
             }
             set
             {
-                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.NETWORK_ANALYZE_NONE_STANDARD_PARAMETERS, value);
+                this._DAL.Configuration.SetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_NONE_STANDARD_PARAMETERS, value);
                 int status = 0;
                 if (value)
                     status = 1;
 
                 // All three aggregation settings are read before any status is written, so every
                 // entry below is decided against the same configuration snapshot.
-                var Second_Aggregation = this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.ENABLED_ONE_SECOND_AGGREGATION);
-                var Three_Seconds_Aggregation = this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.IS_3SEC_AGGREGATION_ENABLED);
-                var Ten_Minutes_Aggregation = this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.IS_10MIN_AGGREGATION_ENABLED);
+                var Second_Aggregation = this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_CURRENT);
+                var Three_Seconds_Aggregation = this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_3_SECONDS_AGGREGATION);
+                var Ten_Minutes_Aggregation = this._DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_10_MINUTES_AGGREGATION);
 
                 this._DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_NONE_STANDARD_PARAMETERS_VOLTAGE", status);
 

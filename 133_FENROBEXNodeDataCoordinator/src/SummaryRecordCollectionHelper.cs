@@ -5,7 +5,6 @@ namespace FENROBEX.Node.DataCoordinator
 
     using FENROBEX.Node.Common.Data;
     using FENROBEX.Node.DAL;
-    using FENROBEX.Node.Common.Log;
     using FENROBEX.Node.Common;
 
     public static class SummaryRecordCollectionHelper
@@ -91,13 +90,13 @@ namespace FENROBEX.Node.DataCoordinator
 
             switch (Resolution)
             {
-                case SummaryResolution.Day:
+                case SummaryResolution.Summary2:
                     initialTime = InitialTime.BeginningOfDay;
                     // Half-hour bins aligned to midnight give 48 bins for a full day.
                     interval = new TimeSpan(0, 30, 0).Ticks;
                     break;
 
-                case SummaryResolution.Year:
+                case SummaryResolution.Summary3:
                     initialTime = InitialTime.BeginningOfYear;
                     // One-day bins are counted from 1 January of the year of StartTime.
                     interval = new TimeSpan(24, 0, 0).Ticks;

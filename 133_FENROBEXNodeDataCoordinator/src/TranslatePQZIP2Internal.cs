@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using FENROBEX.Node.Common.Data;
 using FENROBEX.PQZIP.Records;
+using DataRecord = FENROBEX.PQZIP.Records.DataRecord;
 using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Enums;
 

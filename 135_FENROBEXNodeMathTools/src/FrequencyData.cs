@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using FENROBEX.Node.Common.Data.Enums;
 using FENROBEX.Node.MathTools.ClassA;
 using FENROBEX.Node.MathTools.CycleByCycle;
-using FENROBEX.Node.MathTools.FlickerMeter;
 
 namespace FENROBEX.Node.MathTools
 {
@@ -75,5 +74,19 @@ namespace FENROBEX.Node.MathTools
         private bool _IsWaveformSeparatorNeeded;
 
         private long _LastWaveEndTime;
+
+        /// <summary>
+        /// Written for the build (SignalCollection creates it so): empty cycle lists and a fresh
+        /// zero-crossing filter and detector, then the first cycle of the signal.
+        /// </summary>
+        public FrequencyData(SignalDataBase BaseSignal, SignalDataFrequency FrequencySignal, BaseFrequency FrequencyNominal, long StartTime, long EndTime)
+        {
+            TICKS_PER_MILLISECOND = System.TimeSpan.TicksPerMillisecond;
+            _CycleList = new List<CycleBase>();
+            _SeparatorCycleList = new List<CycleBase>();
+            _ZeroCrossingFilter = new ZeroCrossingFilter();
+            _FrequencyDetector = new FrequencyDetector();
+            InitializeData(BaseSignal, FrequencySignal, FrequencyNominal, StartTime, EndTime);
+        }
     }
 }

@@ -59,12 +59,12 @@ namespace FENROBEX.Node.MathTools
             bool _Statistics = false;
             
             //  We must have 50 Hz signal
-            if (BinarySignals[BinaryParameter.Fundamental50HZ] == null)
+            if (BinarySignals[BinaryParameter.Frequency] == null)
             {
                 throw new NotSupportedException("No Frequency!!!");
             }
             //  Frequency must be InitializeFirst
-            _SignalCollection.InitializeFrequency((BinaryFrequencySignal)BinarySignals[BinaryParameter.Fundamental50HZ]);
+            _SignalCollection.InitializeFrequency((BinaryFrequencySignal)BinarySignals[BinaryParameter.Frequency]);
 
             // Every cycle loop below runs exactly this many times. If it is zero, no cycle is
             // calculated and the time lists stay empty.
@@ -91,9 +91,9 @@ namespace FENROBEX.Node.MathTools
                 // data object does not ask for ten-minute sync.
                 switch (_ComputationType)
                 {
-                    case CodesComputationType.SymetricalPowerFactor:
-                    case CodesComputationType.SymetricalReactivePower:
-                    case CodesComputationType.SymetricalActivePower:
+                    case CodesComputationType.BinaryClassABased:
+                    case CodesComputationType.BinaryWaveBasedClassA:
+                    case CodesComputationType.BinaryClassABasedHarmonic:
                         _IsClassCalculationNeeded = true;
                         _CalculateTenMinutesGroup = true;
                         break;
@@ -105,7 +105,7 @@ namespace FENROBEX.Node.MathTools
                 // summaries are built without per-attribute splitting.
                 if (_CurrentDataObject.IsBinaryComputedSignalNeeded == true)
                 {
-                    _AttributeInUse = CodesAttribute.None;
+                    _AttributeInUse = CodesAttribute.Base;
                 }
                 else
                 {
@@ -136,25 +136,25 @@ namespace FENROBEX.Node.MathTools
 
 
                 //  A phase set is resolved by the network topology
-                if (_Parameter.Phase == CodesPhase.Phase_set)
+                if (_Parameter.Phase == CodesPhase.L123TopologyDependent)
                 {
                     switch (_NetworkTopology)
                     {
                         // Single and biphase wiring use the delta-style three-phase code.
-                        case NetworkTopology.Single:
-                        case NetworkTopology.Biphase:
-                            _Phase = CodesPhase.Phase_123_d;
+                        case NetworkTopology.SingleLN:
+                        case NetworkTopology.Two_Phase_TR:
+                            _Phase = CodesPhase.L123Delta;
 
                             break;
-                        case NetworkTopology.SingleDelta:
-                        case NetworkTopology.DeltaToStar:
-                            _Phase = CodesPhase.Phase_123;
+                        case NetworkTopology.SingleLL:
+                        case NetworkTopology.Delta:
+                            _Phase = CodesPhase.L123;
                             
                             break;
 
                         // Any topology not listed above falls back to plain three-phase.
                         default:
-                            _Phase = CodesPhase.Phase_123;
+                            _Phase = CodesPhase.L123;
                             break;
 
                     }
@@ -168,13 +168,13 @@ namespace FENROBEX.Node.MathTools
                     switch (_Phase)
                     {
                         //  One Phase
-                        case CodesPhase.Phase_1:
+                        case CodesPhase.L1:
                             //  Voltage
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Voltage || _VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.Voltage || _VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
-                                if (BinarySignals.ContainsKey(BinaryParameter.Voltage1) == true)
+                                if (BinarySignals.ContainsKey(BinaryParameter.V1) == true)
                                 {
-                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage1]);
+                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V1]);
                                     _OneSignal = _SignalCollection.V1;
 
                                     // Class A signals are built only for the symmetrical
@@ -183,14 +183,14 @@ namespace FENROBEX.Node.MathTools
                                     if (_IsClassCalculationNeeded == true)
                                     {
                                         _SignalClassACollection.InitializePhase(CodeSignals.V1);
-                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage1);
+                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.V1);
                                         _OneSignalClassA = _SignalClassACollection.V1;
 
                                     }
                                 }
                                 else
                                 {
-                                    _Logger.Report(LogType.Error, "Phase 1 Voltage was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                    _Logger.Report(LogType.Error, "Phase 1 Voltage was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                     _Success = false;
                                 }
                                 // The phase type tells the collection how to register the signal;
@@ -199,39 +199,39 @@ namespace FENROBEX.Node.MathTools
 
                             }
                             //  Current
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Current || _VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.Current || _VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
-                                if (BinarySignals.ContainsKey(BinaryParameter.Current1) == true)
+                                if (BinarySignals.ContainsKey(BinaryParameter.I1) == true)
                                 {
-                                    _SignalCollection.InitializeSinglePhase(CodeSignals.I1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current1]);
+                                    _SignalCollection.InitializeSinglePhase(CodeSignals.I1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I1]);
                                     _OneSignal = _SignalCollection.I1;
                                     if (_IsClassCalculationNeeded == true)
                                     {
                                         _SignalClassACollection.InitializePhase(CodeSignals.I1);
-                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.Current1);
+                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.I1);
                                         _OneSignalClassA = _SignalClassACollection.I1;
                                     }
                                 }
                                 else
                                 {
-                                    _Logger.Report(LogType.Error, "Phase 1 Current was not found", SolsaVelLog.TagList ( LogTag.Mathing), _UserName);
+                                    _Logger.Report(LogType.Error, "Phase 1 Current was not found", SolsaVelLog.TagList ( LogTag.MathProcessor), _UserName);
                                     _Success = false;
                                 }
                                 _PhaseType = PhaseType.Base;
                             }
                             //  Power
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
                                 // Power is built only when both the voltage and the current of
                                 // this phase were found. Otherwise the parameter ends up among
                                 // those not done.
                                 if (_Success == true)
                                 {
-                                    _SignalCollection.InitializePower(CodeSignals.S1);
+                                    _SignalCollection.InitializePower(CodeSignals.P1);
                                     _OneSignalPower = _SignalCollection.P1;
                                     if (_IsClassCalculationNeeded == true)
                                     {
-                                        _SignalClassACollection.InitializePhase(CodeSignals.S1);
+                                        _SignalClassACollection.InitializePhase(CodeSignals.P1);
                                         _OneSignalPowerClassA = _SignalClassACollection.P1;
                                     }
                                     _PhaseType = PhaseType.Power;
@@ -240,61 +240,61 @@ namespace FENROBEX.Node.MathTools
                             break;
 
                         //  Two Phase
-                        case CodesPhase.Phase_2:
+                        case CodesPhase.L2:
                             //  Voltage
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Voltage || _VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.Voltage || _VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
-                                if (BinarySignals.ContainsKey(BinaryParameter.Voltage2) == true)
+                                if (BinarySignals.ContainsKey(BinaryParameter.V2) == true)
                                 {
-                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage2]);
+                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V2]);
                                     _OneSignal = _SignalCollection.V2;
                                     if (_IsClassCalculationNeeded == true)
                                     {
                                         _SignalClassACollection.InitializePhase(CodeSignals.V2);
-                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage2);
+                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.V2);
                                         _OneSignalClassA = _SignalClassACollection.V2;
                                     }
                                    
                                 }
                                 else
                                 {
-                                    _Logger.Report(LogType.Error, "Phase 2 Voltage was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                    _Logger.Report(LogType.Error, "Phase 2 Voltage was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                     _Success = false;
                                 }
                                 _PhaseType = PhaseType.Base;
                             }
                             //  Current
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Current || _VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.Current || _VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
-                                if (BinarySignals.ContainsKey(BinaryParameter.Current2) == true)
+                                if (BinarySignals.ContainsKey(BinaryParameter.I2) == true)
                                 {
-                                    _SignalCollection.InitializeSinglePhase(CodeSignals.I2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current2]);
+                                    _SignalCollection.InitializeSinglePhase(CodeSignals.I2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I2]);
                                     _OneSignal = _SignalCollection.I2;
                                     if (_IsClassCalculationNeeded == true)
                                     {
                                         _SignalClassACollection.InitializePhase(CodeSignals.I2);
-                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.Current2);
+                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.I2);
                                         _OneSignalClassA = _SignalClassACollection.I2;
                                     }
                                    
                                 }
                                 else
                                 {
-                                    _Logger.Report(LogType.Error, "Phase 2 Current was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                    _Logger.Report(LogType.Error, "Phase 2 Current was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                     _Success = false;
                                 }
                                 _PhaseType = PhaseType.Base;
                             }
                             //  Power
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
                                 if (_Success == true)
                                 {
-                                    _SignalCollection.InitializePower(CodeSignals.S2);
+                                    _SignalCollection.InitializePower(CodeSignals.P2);
                                     _OneSignalPower = _SignalCollection.P2;
                                     if (_IsClassCalculationNeeded == true)
                                     {
-                                        _SignalClassACollection.InitializePhase(CodeSignals.S2);
+                                        _SignalClassACollection.InitializePhase(CodeSignals.P2);
                                         _OneSignalPowerClassA = _SignalClassACollection.P2;
                                     }
                                     _PhaseType = PhaseType.Power;
@@ -303,59 +303,59 @@ namespace FENROBEX.Node.MathTools
                             break;
 
                         //  Phase 3
-                        case CodesPhase.Phase_3:
+                        case CodesPhase.L3:
                             //  Voltage
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Voltage || _VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.Voltage || _VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
-                                if (BinarySignals.ContainsKey(BinaryParameter.Voltage3) == true)
+                                if (BinarySignals.ContainsKey(BinaryParameter.V3) == true)
                                 {
-                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage3]);
+                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V3]);
                                     _OneSignal = _SignalCollection.V3;
                                     if (_IsClassCalculationNeeded == true)
                                     {
                                         _SignalClassACollection.InitializePhase(CodeSignals.V3);
-                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage3);
+                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.V3);
                                         _OneSignalClassA = _SignalClassACollection.V3;
                                     }
                                 }
                                 else
                                 {
-                                    _Logger.Report(LogType.Error, "Phase 3 Voltage was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                    _Logger.Report(LogType.Error, "Phase 3 Voltage was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                     _Success = false;
                                 }
                                 _PhaseType = PhaseType.Base;
                             }
                             //  Current
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Current || _VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.Current || _VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
-                                if (BinarySignals.ContainsKey(BinaryParameter.Current3) == true)
+                                if (BinarySignals.ContainsKey(BinaryParameter.I3) == true)
                                 {
-                                    _SignalCollection.InitializeSinglePhase(CodeSignals.I3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current3]);
+                                    _SignalCollection.InitializeSinglePhase(CodeSignals.I3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I3]);
                                     _OneSignal = _SignalCollection.I3;
                                     if (_IsClassCalculationNeeded == true)
                                     {
                                         _SignalClassACollection.InitializePhase(CodeSignals.I3);
-                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.Current3);
+                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.I3);
                                         _OneSignalClassA = _SignalClassACollection.I3;
                                     }
                                 }
                                 else
                                 {
-                                    _Logger.Report(LogType.Error, "Phase 3 Current was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                    _Logger.Report(LogType.Error, "Phase 3 Current was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                     _Success = false;
                                 }
                                 _PhaseType = PhaseType.Base;
                             }
                             //  Power
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
                                 if (_Success == true)
                                 {
-                                    _SignalCollection.InitializePower(CodeSignals.S3);
+                                    _SignalCollection.InitializePower(CodeSignals.P3);
                                     _OneSignalPower = _SignalCollection.P3;
                                     if (_IsClassCalculationNeeded == true)
                                     {
-                                        _SignalClassACollection.InitializePhase(CodeSignals.S3);
+                                        _SignalClassACollection.InitializePhase(CodeSignals.P3);
                                         _OneSignalPowerClassA = _SignalClassACollection.P3;
                                     }
                                     _PhaseType = PhaseType.Power;
@@ -364,59 +364,59 @@ namespace FENROBEX.Node.MathTools
                             break;
 
                         //  Neutral
-                        case CodesPhase.Phase_n:
+                        case CodesPhase.LN:
                             //  Voltage
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Voltage || _VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.Voltage || _VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
-                                if (BinarySignals.ContainsKey(BinaryParameter.VoltageN) == true)
+                                if (BinarySignals.ContainsKey(BinaryParameter.VN) == true)
                                 {
-                                    _SignalCollection.InitializeSinglePhase(CodeSignals.VN, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.VoltageN]);
+                                    _SignalCollection.InitializeSinglePhase(CodeSignals.VN, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.VN]);
                                     _OneSignal = _SignalCollection.VN;
                                     if (_IsClassCalculationNeeded == true)
                                     {
                                         _SignalClassACollection.InitializePhase(CodeSignals.VN);
-                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.VoltageN);
+                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.VN);
                                         _OneSignalClassA = _SignalClassACollection.VN;
                                     }
                                 }
                                 else
                                 {
-                                    _Logger.Report(LogType.Error, "Phase N Voltage was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                    _Logger.Report(LogType.Error, "Phase N Voltage was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                     _Success = false;
                                 }
                                 _PhaseType = PhaseType.Base;
                             }
                             //  Current
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Current || _VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.Current || _VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
-                                if (BinarySignals.ContainsKey(BinaryParameter.CurrentN) == true)
+                                if (BinarySignals.ContainsKey(BinaryParameter.IN) == true)
                                 {
-                                    _SignalCollection.InitializeSinglePhase(CodeSignals.IN, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.CurrentN]);
+                                    _SignalCollection.InitializeSinglePhase(CodeSignals.IN, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.IN]);
                                     _OneSignal = _SignalCollection.IN;
                                     if (_IsClassCalculationNeeded == true)
                                     {
                                         _SignalClassACollection.InitializePhase(CodeSignals.IN);
-                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.CurrentN);
+                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.IN);
                                         _OneSignalClassA = _SignalClassACollection.IN;
                                     }
                                 }
                                 else
                                 {
-                                    _Logger.Report(LogType.Error, "Phase N Current was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                    _Logger.Report(LogType.Error, "Phase N Current was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                     _Success = false;
                                 }
                                 _PhaseType = PhaseType.Base;
                             }
                             //  Power
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
                                 if (_Success == true)
                                 {
-                                    _SignalCollection.InitializePower(CodeSignals.SN);
+                                    _SignalCollection.InitializePower(CodeSignals.PN);
                                     _OneSignalPower = _SignalCollection.PN;
                                     if (_IsClassCalculationNeeded == true)
                                     {
-                                        _SignalClassACollection.InitializePhase(CodeSignals.SN);
+                                        _SignalClassACollection.InitializePhase(CodeSignals.PN);
                                         _OneSignalPowerClassA = _SignalClassACollection.PN;
                                     }
                                     _PhaseType = PhaseType.Power;
@@ -425,22 +425,22 @@ namespace FENROBEX.Node.MathTools
                             break;
 
                         //  Fifth channel
-                        case CodesPhase.Phase_n_5:
+                        case CodesPhase.L5:
                             //  Voltage
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Voltage || _VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.Voltage || _VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
                                 // The fifth channel carries current only, so asking it for voltage
                                 // or power is rejected outright.
                                 throw new NotSupportedException("V5 is not supported for voltage");
                             }
                             //  Current
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Current || _VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.Current || _VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
                                 // No class A signal is built for the fifth channel, even for
                                 // symmetrical computation types.
-                                if (BinarySignals.ContainsKey(BinaryParameter.Current5) == true)
+                                if (BinarySignals.ContainsKey(BinaryParameter.I5) == true)
                                 {
-                                    _SignalCollection.InitializeSinglePhase(CodeSignals.I5, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current5]);
+                                    _SignalCollection.InitializeSinglePhase(CodeSignals.I5, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I5]);
                                     _OneSignal = _SignalCollection.I5;
                                 }
                                 else
@@ -450,7 +450,7 @@ namespace FENROBEX.Node.MathTools
                                 _PhaseType = PhaseType.Base;
                             }
                             // Power
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
                                 if (_Success == true)
                                 {
@@ -462,14 +462,14 @@ namespace FENROBEX.Node.MathTools
                             break;
 
                         //  One + Two
-                        case CodesPhase.Phase_12:
+                        case CodesPhase.L12:
                             //  Voltage
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Voltage || _VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.Voltage || _VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
-                                if (BinarySignals.ContainsKey(BinaryParameter.Voltage1) == true && BinarySignals.ContainsKey(BinaryParameter.Voltage2) == true)
+                                if (BinarySignals.ContainsKey(BinaryParameter.V1) == true && BinarySignals.ContainsKey(BinaryParameter.V2) == true)
                                 {
-                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage1]);
-                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage2]);
+                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V1]);
+                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V2]);
                                     // The line-to-line signal is derived from the two phase
                                     // signals, so both must be initialized first.
                                     _SignalCollection.InitializeDualPhase(CodeSignals.V12);
@@ -480,43 +480,43 @@ namespace FENROBEX.Node.MathTools
                                         _SignalClassACollection.InitializePhase(CodeSignals.V1);
                                         _SignalClassACollection.InitializePhase(CodeSignals.V2);
                                         _SignalClassACollection.InitializePhase(CodeSignals.V12);
-                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage1);
-                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage2);
+                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.V1);
+                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.V2);
                                         _OneSignalClassA = _SignalClassACollection.V12;
                                     }
                                 }
                                 else
                                 {
-                                    _Logger.Report(LogType.Error, "Phase 12 Voltage was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                    _Logger.Report(LogType.Error, "Phase 12 Voltage was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                     _Success = false;
                                 }
                                 // The phase type is Delta for line-to-line voltage.
                                 _PhaseType = PhaseType.Delta;
                             }
                             //  Current
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Current || _VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.Current || _VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
                                 _PhaseType = PhaseType.Delta;
                                 // With delta-side wiring the line current pair is never produced
                                 // as its own result. For class A, the phase currents are still
                                 // loaded so other class A signals can use them.
-                                if (_NetworkTopology == NetworkTopology.DeltaToStar || _NetworkTopology == NetworkTopology.SingleDelta)
+                                if (_NetworkTopology == NetworkTopology.Delta || _NetworkTopology == NetworkTopology.SingleLL)
                                 {
                                     if (_IsClassCalculationNeeded == true)
                                     {
-                                        if (BinarySignals.ContainsKey(BinaryParameter.Current2) == true && BinarySignals.ContainsKey(BinaryParameter.Current1) == true)
+                                        if (BinarySignals.ContainsKey(BinaryParameter.I2) == true && BinarySignals.ContainsKey(BinaryParameter.I1) == true)
                                         {
-                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current1]);
-                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current2]);
+                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I1]);
+                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I2]);
                                             _SignalClassACollection.InitializePhase(CodeSignals.I1);
                                             _SignalClassACollection.InitializePhase(CodeSignals.I2);
                                             _SignalClassACollection.InitializePhase(CodeSignals.I12);
-                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.Current1);
-                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.Current2);
+                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.I1);
+                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.I2);
                                         }
                                         else
                                         {
-                                            _Logger.Report(LogType.Error, "Phase 1 and 2 Current was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                            _Logger.Report(LogType.Error, "Phase 1 and 2 Current was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                         }
                                     }
                                     // Success is set false on every path through the delta-wiring
@@ -526,28 +526,28 @@ namespace FENROBEX.Node.MathTools
                                 }
                                 else
                                 {
-                                    if (BinarySignals.ContainsKey(BinaryParameter.Current1) == true)
+                                    if (BinarySignals.ContainsKey(BinaryParameter.I1) == true)
                                     {
                                         // With single-phase wiring, the line current for 1-2 is
                                         // the phase 1 current itself, so a one-channel signal is
                                         // used instead of a pair.
-                                        if (_NetworkTopology == NetworkTopology.Single)
+                                        if (_NetworkTopology == NetworkTopology.SingleLN)
                                         {
-                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current1]);
+                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I1]);
                                             _OneSignal = _SignalCollection.I1;
                                             if (_IsClassCalculationNeeded == true)
                                             {
                                                 _SignalClassACollection.InitializePhase(CodeSignals.I1);
-                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.Current1);
+                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.I1);
                                                 _OneSignalClassA = _SignalClassACollection.I1;
                                             }
 
                                             _PhaseType = PhaseType.Base;
                                         }
-                                        else if (BinarySignals.ContainsKey(BinaryParameter.Current2) == true)
+                                        else if (BinarySignals.ContainsKey(BinaryParameter.I2) == true)
                                         {
-                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current1]);
-                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current2]);
+                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I1]);
+                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I2]);
                                             _SignalCollection.InitializeDualPhase(CodeSignals.I12);
                                             _OneSignal = _SignalCollection.I12;
                                             if (_IsClassCalculationNeeded == true)
@@ -555,14 +555,14 @@ namespace FENROBEX.Node.MathTools
                                                 _SignalClassACollection.InitializePhase(CodeSignals.I1);
                                                 _SignalClassACollection.InitializePhase(CodeSignals.I2);
                                                 _SignalClassACollection.InitializePhase(CodeSignals.I12);
-                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.Current1);
-                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.Current2);
+                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.I1);
+                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.I2);
                                                 _OneSignalClassA = _SignalClassACollection.I12;
                                             }
                                         }
                                         else
                                         {
-                                            _Logger.Report(LogType.Error, "Phase 2 Current was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                            _Logger.Report(LogType.Error, "Phase 2 Current was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                             _Success = false;
                                         }
 
@@ -571,17 +571,17 @@ namespace FENROBEX.Node.MathTools
                                     else
                                     {
                                       
-                                        _Logger.Report(LogType.Error, "Phase 1 Current was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                        _Logger.Report(LogType.Error, "Phase 1 Current was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                         _Success = false;
                                     }
                                 }
                             }
                             //  Power
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
                                 if (_Success == true)
                                 {
-                                    if (_NetworkTopology == NetworkTopology.Single)
+                                    if (_NetworkTopology == NetworkTopology.SingleLN)
                                     {
                                         // On single-phase wiring, power for this pair combines the
                                         // line-to-line voltage with the phase 1 current. The
@@ -602,11 +602,11 @@ namespace FENROBEX.Node.MathTools
                                     {
                                         // On other wirings, the pair power comes from the
                                         // collection's own pair power signal.
-                                        _SignalCollection.InitializePower(CodeSignals.S12);
+                                        _SignalCollection.InitializePower(CodeSignals.P12);
                                         _OneSignalPower = _SignalCollection.P12;
                                         if (_IsClassCalculationNeeded == true)
                                         {
-                                            _SignalClassACollection.InitializePhase(CodeSignals.S12);
+                                            _SignalClassACollection.InitializePhase(CodeSignals.P12);
                                             _OneSignalPowerClassA = _SignalClassACollection.P12;
                                         }
                                     }
@@ -616,14 +616,14 @@ namespace FENROBEX.Node.MathTools
                             break;
 
                         //  Two + Three
-                        case CodesPhase.Phase_23:
+                        case CodesPhase.L23:
                             //  Voltage
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Voltage || _VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.Voltage || _VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
-                                if (BinarySignals.ContainsKey(BinaryParameter.Voltage2) == true && BinarySignals.ContainsKey(BinaryParameter.Voltage3) == true)
+                                if (BinarySignals.ContainsKey(BinaryParameter.V2) == true && BinarySignals.ContainsKey(BinaryParameter.V3) == true)
                                 {
-                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage2]);
-                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage3]);
+                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V2]);
+                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V3]);
                                     _SignalCollection.InitializeDualPhase(CodeSignals.V23);
                                     _OneSignal = _SignalCollection.V23;
 
@@ -631,43 +631,43 @@ namespace FENROBEX.Node.MathTools
                                     {
                                         _SignalClassACollection.InitializePhase(CodeSignals.V2);
                                         _SignalClassACollection.InitializePhase(CodeSignals.V3);
-                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage2);
-                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage3);
+                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.V2);
+                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.V3);
                                         _SignalClassACollection.InitializePhase(CodeSignals.V23);
                                         _OneSignalClassA = _SignalClassACollection.V23;
                                     }
                                 }
                                 else
                                 {
-                                    _Logger.Report(LogType.Error, "Phase 23 Voltage was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                    _Logger.Report(LogType.Error, "Phase 23 Voltage was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                     _Success = false;
                                 }
                                 _PhaseType = PhaseType.Delta;
                             }
                             //  Current
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Current || _VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.Current || _VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
                                 // Same topology rules as the 1-2 pair, here applied to phases 2
                                 // and 3.
                                 _PhaseType = PhaseType.Delta;
-                                if (_NetworkTopology == NetworkTopology.DeltaToStar || _NetworkTopology == NetworkTopology.SingleDelta)
+                                if (_NetworkTopology == NetworkTopology.Delta || _NetworkTopology == NetworkTopology.SingleLL)
                                 {
                                     if (_IsClassCalculationNeeded == true)
                                     {
-                                        if (BinarySignals.ContainsKey(BinaryParameter.Current2) == true && BinarySignals.ContainsKey(BinaryParameter.Current3) == true)
+                                        if (BinarySignals.ContainsKey(BinaryParameter.I2) == true && BinarySignals.ContainsKey(BinaryParameter.I3) == true)
                                         {
-                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current2]);
-                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current3]);
+                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I2]);
+                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I3]);
                                             _SignalClassACollection.InitializePhase(CodeSignals.I2);
                                             _SignalClassACollection.InitializePhase(CodeSignals.I3);
 
                                             _SignalClassACollection.InitializePhase(CodeSignals.I23);
-                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.Current2);
-                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.Current3);
+                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.I2);
+                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.I3);
                                         }
                                         else
                                         {
-                                            _Logger.Report(LogType.Error, "Phase 2 and 3 Current was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                            _Logger.Report(LogType.Error, "Phase 2 and 3 Current was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                         }
                                     }
                                     // As for the 1-2 pair, delta wiring always marks this
@@ -676,25 +676,25 @@ namespace FENROBEX.Node.MathTools
                                 }
                                 else
                                 {
-                                    if (BinarySignals.ContainsKey(BinaryParameter.Current2) == true)
+                                    if (BinarySignals.ContainsKey(BinaryParameter.I2) == true)
                                     {
-                                        if (_NetworkTopology == NetworkTopology.Single)
+                                        if (_NetworkTopology == NetworkTopology.SingleLN)
                                         {
                                             
-                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current2]);
+                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I2]);
                                             _OneSignal = _SignalCollection.I2;
                                             if (_IsClassCalculationNeeded == true)
                                             {
                                                 _SignalClassACollection.InitializePhase(CodeSignals.I2);
-                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.Current2);
+                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.I2);
                                                 _OneSignalClassA = _SignalClassACollection.I2;
                                             }
                                             _PhaseType = PhaseType.Base;
                                         }
-                                        else if (BinarySignals.ContainsKey(BinaryParameter.Current3) == true)
+                                        else if (BinarySignals.ContainsKey(BinaryParameter.I3) == true)
                                         {
-                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current2]);
-                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current3]);
+                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I2]);
+                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I3]);
                                             _SignalCollection.InitializeDualPhase(CodeSignals.I23);
                                             _OneSignal = _SignalCollection.I23;
                                             if (_IsClassCalculationNeeded == true)
@@ -702,32 +702,32 @@ namespace FENROBEX.Node.MathTools
                                                 _SignalClassACollection.InitializePhase(CodeSignals.I2);
                                                 _SignalClassACollection.InitializePhase(CodeSignals.I3);
                                                 _SignalClassACollection.InitializePhase(CodeSignals.I23);
-                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.Current2);
-                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.Current3);
+                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.I2);
+                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.I3);
                                                 _OneSignalClassA = _SignalClassACollection.I23;
                                             }
                                         }
                                         else
                                         {
-                                            _Logger.Report(LogType.Error, "Phase 3 Current was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                            _Logger.Report(LogType.Error, "Phase 3 Current was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                             _Success = false;
                                         }
                                        
                                     }
                                     else
                                     {
-                                        _Logger.Report(LogType.Error, "Phase 2 Current was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                        _Logger.Report(LogType.Error, "Phase 2 Current was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                         _Success = false;
                                     }
                                    
                                 }
                             }
                             //  Power
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
                                 if (_Success == true)
                                 {
-                                    if (_NetworkTopology == NetworkTopology.Single)
+                                    if (_NetworkTopology == NetworkTopology.SingleLN)
                                     {
                                         // On single-phase wiring, the 2-3 pair power uses V23 with
                                         // the phase 2 current.
@@ -741,11 +741,11 @@ namespace FENROBEX.Node.MathTools
                                     }
                                     else
                                     {
-                                        _SignalCollection.InitializePower(CodeSignals.S23);
+                                        _SignalCollection.InitializePower(CodeSignals.P23);
                                         _OneSignalPower = _SignalCollection.P23;
                                         if (_IsClassCalculationNeeded == true)
                                         {
-                                            _SignalClassACollection.InitializePhase(CodeSignals.S23);
+                                            _SignalClassACollection.InitializePhase(CodeSignals.P23);
                                             _OneSignalPowerClassA = _SignalClassACollection.P23;
                                         }
                                     }
@@ -755,14 +755,14 @@ namespace FENROBEX.Node.MathTools
                             break;
 
                         //  One + Three
-                        case CodesPhase.Phase_31:
+                        case CodesPhase.L31:
                             //  Voltage
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Voltage || _VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.Voltage || _VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
-                                if (BinarySignals.ContainsKey(BinaryParameter.Voltage3) == true && BinarySignals.ContainsKey(BinaryParameter.Voltage1) == true)
+                                if (BinarySignals.ContainsKey(BinaryParameter.V3) == true && BinarySignals.ContainsKey(BinaryParameter.V1) == true)
                                 {
-                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage3]);
-                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage1]);
+                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V3]);
+                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V1]);
                                     _SignalCollection.InitializeDualPhase(CodeSignals.V31);
                                     _OneSignal = _SignalCollection.V31;
 
@@ -771,41 +771,41 @@ namespace FENROBEX.Node.MathTools
                                         _SignalClassACollection.InitializePhase(CodeSignals.V3);
                                         _SignalClassACollection.InitializePhase(CodeSignals.V1);
                                         _SignalClassACollection.InitializePhase(CodeSignals.V31);
-                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage3);
-                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage1);
+                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.V3);
+                                        _SignalCollection.AddParameterToCycleList(BinaryParameter.V1);
                                         _OneSignalClassA = _SignalClassACollection.V31;
                                     }
                                 }
                                 else
                                 {
-                                    _Logger.Report(LogType.Error, "Phase 31 Voltage was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                    _Logger.Report(LogType.Error, "Phase 31 Voltage was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                     _Success = false;
                                 }
                                 _PhaseType = PhaseType.Delta;
                             }
                             //  Current
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Current || _VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.Current || _VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
                                 _PhaseType = PhaseType.Delta;
                                 // Same topology rules as the other pairs, here applied to phases 3
                                 // and 1.
-                                if (_NetworkTopology == NetworkTopology.DeltaToStar || _NetworkTopology == NetworkTopology.SingleDelta)
+                                if (_NetworkTopology == NetworkTopology.Delta || _NetworkTopology == NetworkTopology.SingleLL)
                                 {
                                     if (_IsClassCalculationNeeded == true)
                                     {
-                                        if (BinarySignals.ContainsKey(BinaryParameter.Current3) == true && BinarySignals.ContainsKey(BinaryParameter.Current1) == true)
+                                        if (BinarySignals.ContainsKey(BinaryParameter.I3) == true && BinarySignals.ContainsKey(BinaryParameter.I1) == true)
                                         {
-                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current3]);
-                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current1]);
+                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I3]);
+                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I1]);
                                             _SignalClassACollection.InitializePhase(CodeSignals.I3);
                                             _SignalClassACollection.InitializePhase(CodeSignals.I1);
                                             _SignalClassACollection.InitializePhase(CodeSignals.I31);
-                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.Current3);
-                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.Current1);
+                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.I3);
+                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.I1);
                                         }
                                         else
                                         {
-                                            _Logger.Report(LogType.Error, "Phase 3 and 1 Current was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                            _Logger.Report(LogType.Error, "Phase 3 and 1 Current was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                             
                                         }
                                     }
@@ -815,25 +815,25 @@ namespace FENROBEX.Node.MathTools
                                 }
                                 else
                                 {
-                                    if (BinarySignals.ContainsKey(BinaryParameter.Current3) == true)
+                                    if (BinarySignals.ContainsKey(BinaryParameter.I3) == true)
                                     {
-                                        if (_NetworkTopology == NetworkTopology.Single)
+                                        if (_NetworkTopology == NetworkTopology.SingleLN)
                                         {
-                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current3]);
+                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I3]);
                                             _OneSignal = _SignalCollection.I3;
                                             if (_IsClassCalculationNeeded == true)
                                             {
                                                 _SignalClassACollection.InitializePhase(CodeSignals.I3);
-                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.Current3);
+                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.I3);
                                                 _OneSignalClassA = _SignalClassACollection.I3;
                                             }
                                            
                                             _PhaseType = PhaseType.Base;
                                         }
-                                        else if (BinarySignals.ContainsKey(BinaryParameter.Current1) == true)
+                                        else if (BinarySignals.ContainsKey(BinaryParameter.I1) == true)
                                         {
-                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current3]);
-                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current1]);
+                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I3]);
+                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I1]);
                                             _SignalCollection.InitializeDualPhase(CodeSignals.I31);
                                             _OneSignal = _SignalCollection.I31;
                                             if (_IsClassCalculationNeeded == true)
@@ -841,14 +841,14 @@ namespace FENROBEX.Node.MathTools
                                                 _SignalClassACollection.InitializePhase(CodeSignals.I3);
                                                 _SignalClassACollection.InitializePhase(CodeSignals.I1);
                                                 _SignalClassACollection.InitializePhase(CodeSignals.I31);
-                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.Current3);
-                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.Current1);
+                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.I3);
+                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.I1);
                                                 _OneSignalClassA = _SignalClassACollection.I31;
                                             }
                                         }
                                         else
                                         {
-                                            _Logger.Report(LogType.Error, "Phase 1 Current was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                            _Logger.Report(LogType.Error, "Phase 1 Current was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                             _Success = false;
                                         }
 
@@ -856,17 +856,17 @@ namespace FENROBEX.Node.MathTools
                                     }
                                     else
                                     {
-                                        _Logger.Report(LogType.Error, "Phase 3 Current was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                        _Logger.Report(LogType.Error, "Phase 3 Current was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                         _Success = false;
                                     }
                                 }
                             }
                             //  Power
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
                                 if (_Success == true)
                                 {
-                                    if (_NetworkTopology == NetworkTopology.Single)
+                                    if (_NetworkTopology == NetworkTopology.SingleLN)
                                     {
                                         // On single-phase wiring, the 3-1 pair power uses V31 with
                                         // the phase 3 current.
@@ -880,11 +880,11 @@ namespace FENROBEX.Node.MathTools
                                     }
                                     else
                                     {
-                                        _SignalCollection.InitializePower(CodeSignals.S31);
+                                        _SignalCollection.InitializePower(CodeSignals.P31);
                                         _OneSignalPower = _SignalCollection.P31;
                                         if (_IsClassCalculationNeeded == true)
                                         {
-                                            _SignalClassACollection.InitializePhase(CodeSignals.S31);
+                                            _SignalClassACollection.InitializePhase(CodeSignals.P31);
                                             _OneSignalPowerClassA = _SignalClassACollection.P31;
                                         }
                                     }
@@ -894,39 +894,39 @@ namespace FENROBEX.Node.MathTools
                             break;
 
                         //  Three Phase
-                        case CodesPhase.Phase_123:
+                        case CodesPhase.L123:
                             //  Voltage
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Voltage || _VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.Voltage || _VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
-                                if (BinarySignals.ContainsKey(BinaryParameter.Voltage1) == true)
+                                if (BinarySignals.ContainsKey(BinaryParameter.V1) == true)
                                 {
                                     // On single-type wiring, the three-phase voltage is built from
                                     // phase 1 alone through the "without all phases" object.
                                     // Phases 2 and 3 are then not required.
-                                    if (_NetworkTopology == NetworkTopology.Single || _NetworkTopology == NetworkTopology.SingleDelta || _NetworkTopology == NetworkTopology.SingleChange)
+                                    if (_NetworkTopology == NetworkTopology.SingleLN || _NetworkTopology == NetworkTopology.SingleLL || _NetworkTopology == NetworkTopology.LowVoltageRadial)
                                     {
-                                        _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage1]);
+                                        _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V1]);
                                         _SignalCollection.InitializeTripleDataVoltageWithoutAllPhases(_SignalCollection.V1);
                                         _OneSignal = _SignalCollection.V123WithoutAllPhases;
 
                                         if (_IsClassCalculationNeeded == true)
                                         {
                                             _SignalClassACollection.InitializePhase(CodeSignals.V1);
-                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage1);
+                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.V1);
                                             // The class A copy is told its source is a single
                                             // basic phase, which matches the one-phase build
                                             // above.
-                                            _SignalClassACollection.InitializeTripleDataVoltageWithoutAllPhases(_SignalClassACollection.V1,BinaryBasedBasicCodesType.ParamBasedBasic);
+                                            _SignalClassACollection.InitializeTripleDataVoltageWithoutAllPhases(_SignalClassACollection.V1,BinaryBasedBasicCodesType.V123);
                                             _OneSignalClassA = _SignalClassACollection.V123WithoutAllPhases;
                                         }
 
                                         _PhaseType = PhaseType.Base;
                                     }
-                                    else if (BinarySignals.ContainsKey(BinaryParameter.Voltage2) == true && BinarySignals.ContainsKey(BinaryParameter.Voltage3) == true)
+                                    else if (BinarySignals.ContainsKey(BinaryParameter.V2) == true && BinarySignals.ContainsKey(BinaryParameter.V3) == true)
                                     {
-                                        _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage1]);
-                                        _SignalCollection.InitializeSinglePhase(CodeSignals.V2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage2]);
-                                        _SignalCollection.InitializeSinglePhase(CodeSignals.V3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage3]);
+                                        _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V1]);
+                                        _SignalCollection.InitializeSinglePhase(CodeSignals.V2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V2]);
+                                        _SignalCollection.InitializeSinglePhase(CodeSignals.V3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V3]);
                                         _SignalCollection.InitializeTriplePhase(CodeSignals.V123);
                                         _OneSignal = _SignalCollection.V123;
 
@@ -936,9 +936,9 @@ namespace FENROBEX.Node.MathTools
                                             _SignalClassACollection.InitializePhase(CodeSignals.V2);
                                             _SignalClassACollection.InitializePhase(CodeSignals.V3);
                                             _SignalClassACollection.InitializePhase(CodeSignals.V123);
-                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage1);
-                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage2);
-                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage3);
+                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.V1);
+                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.V2);
+                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.V3);
                                             _OneSignalClassA = _SignalClassACollection.V123;
                                         }
 
@@ -946,35 +946,35 @@ namespace FENROBEX.Node.MathTools
                                     }
                                     else
                                     {
-                                        _Logger.Report(LogType.Error, "Phase 2 && Phase 3 Voltage was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                        _Logger.Report(LogType.Error, "Phase 2 && Phase 3 Voltage was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                         _Success = false;
                                     }
                                 }
                                 else
                                 {
-                                    _Logger.Report(LogType.Error, "Phase 1 Voltage was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                    _Logger.Report(LogType.Error, "Phase 1 Voltage was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                     _Success = false;
                                 }
                                 
                             }
                             //  Current
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Current || _VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.Current || _VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
-                                if (BinarySignals.ContainsKey(BinaryParameter.Current1) == true  )
+                                if (BinarySignals.ContainsKey(BinaryParameter.I1) == true  )
                                 {
                                     // The current follows the same rule as the voltage:
                                     // single-type wiring needs only phase 1, other wirings need
                                     // all three.
-                                    if (_NetworkTopology == NetworkTopology.Single || _NetworkTopology == NetworkTopology.SingleDelta || _NetworkTopology == NetworkTopology.SingleChange)
+                                    if (_NetworkTopology == NetworkTopology.SingleLN || _NetworkTopology == NetworkTopology.SingleLL || _NetworkTopology == NetworkTopology.LowVoltageRadial)
                                     {
-                                        _SignalCollection.InitializeSinglePhase(CodeSignals.I1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current1]);
+                                        _SignalCollection.InitializeSinglePhase(CodeSignals.I1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I1]);
                                         _SignalCollection.InitializeTripleDataCurrentWithoutAllPhases(_SignalCollection.I1);
                                         _OneSignal = _SignalCollection.I123WithoutAllPhases;
                                         if (_IsClassCalculationNeeded == true)
                                         {
                                             _SignalClassACollection.InitializePhase(CodeSignals.I1);
-                                            _SignalClassACollection.InitializeTripleDataCurrentWithoutAllPhases(_SignalClassACollection.I1, BinaryBasedBasicCodesType.ParamBasedCurrentBasic);
-                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.Current1);
+                                            _SignalClassACollection.InitializeTripleDataCurrentWithoutAllPhases(_SignalClassACollection.I1, BinaryBasedBasicCodesType.I123);
+                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.I1);
                                             _OneSignalClassA = _SignalClassACollection.I123WithoutAllPhases;
                                         }
                                        
@@ -982,11 +982,11 @@ namespace FENROBEX.Node.MathTools
                                     }
                                     else
                                     {
-                                        if ( BinarySignals.ContainsKey(BinaryParameter.Current2) == true && BinarySignals.ContainsKey(BinaryParameter.Current3) == true)
+                                        if ( BinarySignals.ContainsKey(BinaryParameter.I2) == true && BinarySignals.ContainsKey(BinaryParameter.I3) == true)
                                         {
-                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current1]);
-                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current2]);
-                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current3]);
+                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I1]);
+                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I2]);
+                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I3]);
                                             _SignalCollection.InitializeTriplePhase(CodeSignals.I123);
                                             _OneSignal = _SignalCollection.I123;
                                             if (_IsClassCalculationNeeded == true)
@@ -995,9 +995,9 @@ namespace FENROBEX.Node.MathTools
                                                 _SignalClassACollection.InitializePhase(CodeSignals.I2);
                                                 _SignalClassACollection.InitializePhase(CodeSignals.I3);
 
-                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.Current1);
-                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.Current2);
-                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.Current3);
+                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.I1);
+                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.I2);
+                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.I3);
 
                                                 _SignalClassACollection.InitializePhase(CodeSignals.I123);
                                                 _OneSignalClassA = _SignalClassACollection.I123;
@@ -1007,7 +1007,7 @@ namespace FENROBEX.Node.MathTools
                                         }
                                         else
                                         {
-                                            _Logger.Report(LogType.Error, "Phase 2 and Phase 3 Current was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                            _Logger.Report(LogType.Error, "Phase 2 and Phase 3 Current was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                             
                                             _Success = false;
                                         }
@@ -1017,39 +1017,39 @@ namespace FENROBEX.Node.MathTools
                                 }
                                 else
                                 {
-                                    _Logger.Report(LogType.Error, "Phase 1 Current was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                    _Logger.Report(LogType.Error, "Phase 1 Current was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                     _Success = false;
                                 }
 
 
                             }
                             //  Power
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
                                 if (_Success == true)
                                 {
                                     // Single and single-delta wiring report phase 1 power as the
                                     // three-phase value.
-                                    if (_NetworkTopology == NetworkTopology.Single || _NetworkTopology == NetworkTopology.SingleDelta)
+                                    if (_NetworkTopology == NetworkTopology.SingleLN || _NetworkTopology == NetworkTopology.SingleLL)
                                     {
-                                        _SignalCollection.InitializePower(CodeSignals.S1);
+                                        _SignalCollection.InitializePower(CodeSignals.P1);
                                         _OneSignalPower = _SignalCollection.P1;
                                         if (_IsClassCalculationNeeded == true)
                                         {
-                                            _SignalClassACollection.InitializePhase(CodeSignals.S1);
+                                            _SignalClassACollection.InitializePhase(CodeSignals.P1);
                                             _OneSignalPowerClassA = _SignalClassACollection.P1;
                                         }
                                         _PhaseType = PhaseType.Power;
                                     }
-                                    else if (_NetworkTopology == NetworkTopology.SingleChange)
+                                    else if (_NetworkTopology == NetworkTopology.LowVoltageRadial)
                                     {
-                                        _SignalCollection.InitializePower(CodeSignals.S1);
+                                        _SignalCollection.InitializePower(CodeSignals.P1);
                                         _SignalCollection.InitializeAlwaysZeroPower(_SignalCollection.P1);
 
                                         _OneSignalPower = _SignalCollection.PowerAlwaysZero;
                                         if (_IsClassCalculationNeeded == true)
                                         {
-                                            _SignalClassACollection.InitializePhase(CodeSignals.S1);
+                                            _SignalClassACollection.InitializePhase(CodeSignals.P1);
                                             _SignalClassACollection.InitializePowerAlwaysZero(_SignalClassACollection.P1);
                                             _OneSignalPowerClassA = _SignalClassACollection.PowerAlwaysZero;
                                         }
@@ -1060,18 +1060,18 @@ namespace FENROBEX.Node.MathTools
                                     {
                                         // All three phase powers are initialized before the total,
                                         // because the total is derived from them.
-                                        _SignalCollection.InitializePower(CodeSignals.S1);
-                                        _SignalCollection.InitializePower(CodeSignals.S2);
-                                        _SignalCollection.InitializePower(CodeSignals.S3);
-                                        _SignalCollection.InitializePower(CodeSignals.S123);
+                                        _SignalCollection.InitializePower(CodeSignals.P1);
+                                        _SignalCollection.InitializePower(CodeSignals.P2);
+                                        _SignalCollection.InitializePower(CodeSignals.P3);
+                                        _SignalCollection.InitializePower(CodeSignals.P123);
 
                                         _OneSignalPower = _SignalCollection.P123;
                                         if (_IsClassCalculationNeeded == true)
                                         {
-                                            _SignalClassACollection.InitializePhase(CodeSignals.S1);
-                                            _SignalClassACollection.InitializePhase(CodeSignals.S2);
-                                            _SignalClassACollection.InitializePhase(CodeSignals.S3);
-                                            _SignalClassACollection.InitializePhase(CodeSignals.S123);
+                                            _SignalClassACollection.InitializePhase(CodeSignals.P1);
+                                            _SignalClassACollection.InitializePhase(CodeSignals.P2);
+                                            _SignalClassACollection.InitializePhase(CodeSignals.P3);
+                                            _SignalClassACollection.InitializePhase(CodeSignals.P123);
                                             _OneSignalPowerClassA = _SignalClassACollection.P123;
                                         }
                                         _PhaseType = PhaseType.Triple;
@@ -1083,19 +1083,19 @@ namespace FENROBEX.Node.MathTools
 
                         //  Three Phase 
                         //  Change Triple + Delta Triple
-                        case CodesPhase.Phase_123_d:
+                        case CodesPhase.L123Delta:
                             //  Voltage
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Voltage || _VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.Voltage || _VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
-                                if (BinarySignals.ContainsKey(BinaryParameter.Voltage1) == true && BinarySignals.ContainsKey(BinaryParameter.Voltage2) == true)
+                                if (BinarySignals.ContainsKey(BinaryParameter.V1) == true && BinarySignals.ContainsKey(BinaryParameter.V2) == true)
                                 {
                                     // The delta three-phase voltage on single-type wiring is built
                                     // from the 1-2 line voltage alone. This is why phases 1 and 2
                                     // are required up front.
-                                    if (_NetworkTopology == NetworkTopology.Single || _NetworkTopology == NetworkTopology.SingleDelta || _NetworkTopology == NetworkTopology.SingleChange)
+                                    if (_NetworkTopology == NetworkTopology.SingleLN || _NetworkTopology == NetworkTopology.SingleLL || _NetworkTopology == NetworkTopology.LowVoltageRadial)
                                     {
-                                        _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage1]);
-                                        _SignalCollection.InitializeSinglePhase(CodeSignals.V2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage2]);
+                                        _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V1]);
+                                        _SignalCollection.InitializeSinglePhase(CodeSignals.V2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V2]);
                                         _SignalCollection.InitializeDualPhase(CodeSignals.V12);
                                         _SignalCollection.InitializeTripleDataVoltageWithoutAllPhases(_SignalCollection.V12);
                                         _OneSignal = _SignalCollection.V123WithoutAllPhases;
@@ -1105,21 +1105,21 @@ namespace FENROBEX.Node.MathTools
                                             _SignalClassACollection.InitializePhase(CodeSignals.V1);
                                             _SignalClassACollection.InitializePhase(CodeSignals.V2);
                                             _SignalClassACollection.InitializePhase(CodeSignals.V12);
-                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage1);
-                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage2);
+                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.V1);
+                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.V2);
                                             // The class A copy is marked as based on a dual-phase
                                             // signal, which matches the V12 source above.
-                                            _SignalClassACollection.InitializeTripleDataVoltageWithoutAllPhases(_SignalClassACollection.V12, BinaryBasedBasicCodesType.ParamBasedDualPhaseBasic);
+                                            _SignalClassACollection.InitializeTripleDataVoltageWithoutAllPhases(_SignalClassACollection.V12, BinaryBasedBasicCodesType.V123);
                                             _OneSignalClassA = _SignalClassACollection.V123WithoutAllPhases;
                                         }
 
                                         _PhaseType = PhaseType.Triple;
                                     }
-                                    else if (BinarySignals.ContainsKey(BinaryParameter.Voltage3) == true)
+                                    else if (BinarySignals.ContainsKey(BinaryParameter.V3) == true)
                                     {
-                                        _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage1]);
-                                        _SignalCollection.InitializeSinglePhase(CodeSignals.V2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage2]);
-                                        _SignalCollection.InitializeSinglePhase(CodeSignals.V3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage3]);
+                                        _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V1]);
+                                        _SignalCollection.InitializeSinglePhase(CodeSignals.V2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V2]);
+                                        _SignalCollection.InitializeSinglePhase(CodeSignals.V3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V3]);
                                         // All three line-to-line signals must exist before the
                                         // delta triple that combines them.
                                         _SignalCollection.InitializeDualPhase(CodeSignals.V12);
@@ -1137,9 +1137,9 @@ namespace FENROBEX.Node.MathTools
                                             _SignalClassACollection.InitializePhase(CodeSignals.V23);
                                             _SignalClassACollection.InitializePhase(CodeSignals.V31);
                                             _SignalClassACollection.InitializePhase(CodeSignals.V123Delta);
-                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage1);
-                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage2);
-                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage3);
+                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.V1);
+                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.V2);
+                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.V3);
                                             _OneSignalClassA = _SignalClassACollection.V123Delta;
                                         }
 
@@ -1147,47 +1147,47 @@ namespace FENROBEX.Node.MathTools
                                     }
                                     else
                                     {
-                                        _Logger.Report(LogType.Error, "Phase 3 Voltage was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                        _Logger.Report(LogType.Error, "Phase 3 Voltage was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                         _Success = false;
                                     }
                                 }
                                 else
                                 {
-                                    _Logger.Report(LogType.Error, "Phase 1 and Phase 2 Voltage was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                    _Logger.Report(LogType.Error, "Phase 1 and Phase 2 Voltage was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                     _Success = false;
                                 }
 
                             }
                             //  Current
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Current || _VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.Current || _VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
-                                if (BinarySignals.ContainsKey(BinaryParameter.Current1) == true)
+                                if (BinarySignals.ContainsKey(BinaryParameter.I1) == true)
                                 {
                                     // The delta three-phase current on single-type wiring falls
                                     // back to phase 1 alone, as in the star case.
-                                    if (_NetworkTopology == NetworkTopology.Single || _NetworkTopology == NetworkTopology.SingleDelta || _NetworkTopology == NetworkTopology.SingleChange)
+                                    if (_NetworkTopology == NetworkTopology.SingleLN || _NetworkTopology == NetworkTopology.SingleLL || _NetworkTopology == NetworkTopology.LowVoltageRadial)
                                     {
-                                        _SignalCollection.InitializeSinglePhase(CodeSignals.I1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current1]);
+                                        _SignalCollection.InitializeSinglePhase(CodeSignals.I1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I1]);
                                         _SignalCollection.InitializeTripleDataCurrentWithoutAllPhases(_SignalCollection.I1);
                                         _OneSignal = _SignalCollection.I123WithoutAllPhases;
                                         
                                         if (_IsClassCalculationNeeded == true)
                                         {
                                             _SignalClassACollection.InitializePhase(CodeSignals.I1);
-                                            _SignalClassACollection.InitializeTripleDataCurrentWithoutAllPhases(_SignalClassACollection.I1, BinaryBasedBasicCodesType.ParamBasedCurrentBasic);
+                                            _SignalClassACollection.InitializeTripleDataCurrentWithoutAllPhases(_SignalClassACollection.I1, BinaryBasedBasicCodesType.I123);
                                             _OneSignalClassA = _SignalClassACollection.I123WithoutAllPhases;
-                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.Current1);
+                                            _SignalCollection.AddParameterToCycleList(BinaryParameter.I1);
                                         }
                                        
                                         _PhaseType = PhaseType.Base;
                                     }
                                     else
                                     {
-                                        if (BinarySignals.ContainsKey(BinaryParameter.Current3) == true)
+                                        if (BinarySignals.ContainsKey(BinaryParameter.I3) == true)
                                         {
-                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current1]);
-                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current2]);
-                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Current3]);
+                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I1]);
+                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I2]);
+                                            _SignalCollection.InitializeSinglePhase(CodeSignals.I3, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.I3]);
                                             _SignalCollection.InitializeDualPhase(CodeSignals.I12);
                                             _SignalCollection.InitializeDualPhase(CodeSignals.I23);
                                             _SignalCollection.InitializeDualPhase(CodeSignals.I31);
@@ -1203,9 +1203,9 @@ namespace FENROBEX.Node.MathTools
                                                 _SignalClassACollection.InitializePhase(CodeSignals.I23);
                                                 _SignalClassACollection.InitializePhase(CodeSignals.I31);
                                                 _SignalClassACollection.InitializePhase(CodeSignals.I123Delta);
-                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.Current1);
-                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.Current2);
-                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.Current3);
+                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.I1);
+                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.I2);
+                                                _SignalCollection.AddParameterToCycleList(BinaryParameter.I3);
                                                 _OneSignalClassA = _SignalClassACollection.I123Delta;
                                             }
 
@@ -1213,7 +1213,7 @@ namespace FENROBEX.Node.MathTools
                                         }
                                         else
                                         {
-                                            _Logger.Report(LogType.Error, "Phase 3 Current was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                            _Logger.Report(LogType.Error, "Phase 3 Current was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                             _Success = false;
                                         }
 
@@ -1223,20 +1223,20 @@ namespace FENROBEX.Node.MathTools
                                 }
                                 else
                                 {
-                                    _Logger.Report(LogType.Error, "Phase 1 and Phase 2 Current was not found", SolsaVelLog.TagList(LogTag.Mathing), _UserName);
+                                    _Logger.Report(LogType.Error, "Phase 1 and Phase 2 Current was not found", SolsaVelLog.TagList(LogTag.MathProcessor), _UserName);
                                     _Success = false;
                                 }
 
 
                             }
                             //  Power
-                            if (_VoltageCurrentType == CodesVoltageCurrentType.Power)
+                            if (_VoltageCurrentType == CodesVoltageCurrentType.VoltageAndCurrent)
                             {
                                 if (_Success == true)
                                 {
                                     // Single and single-delta wiring compute delta three-phase
                                     // power from V12 and I1 only.
-                                    if (_NetworkTopology == NetworkTopology.Single || _NetworkTopology == NetworkTopology.SingleDelta)
+                                    if (_NetworkTopology == NetworkTopology.SingleLN || _NetworkTopology == NetworkTopology.SingleLL)
                                     {
                                         _SignalCollection.InitializePowerWithoutAllPhases(_SignalCollection.V12, _SignalCollection.I1);
                                         _OneSignalPower = _SignalCollection.PowerWithoutAllPhases;
@@ -1247,15 +1247,15 @@ namespace FENROBEX.Node.MathTools
                                         }
                                         _PhaseType = PhaseType.Power;
                                     }
-                                    else if (_NetworkTopology == NetworkTopology.SingleChange)
+                                    else if (_NetworkTopology == NetworkTopology.LowVoltageRadial)
                                     {
-                                        _SignalCollection.InitializePower(CodeSignals.S12);
+                                        _SignalCollection.InitializePower(CodeSignals.P12);
                                         _SignalCollection.InitializeAlwaysZeroPower(_SignalCollection.P12);
 
                                         _OneSignalPower = _SignalCollection.PowerAlwaysZero;
                                         if (_IsClassCalculationNeeded == true)
                                         {
-                                            _SignalClassACollection.InitializePhase(CodeSignals.S12);
+                                            _SignalClassACollection.InitializePhase(CodeSignals.P12);
                                             _SignalClassACollection.InitializePowerAlwaysZero(_SignalClassACollection.P12);
                                             _OneSignalPowerClassA = _SignalClassACollection.PowerAlwaysZero;
                                         }
@@ -1266,18 +1266,18 @@ namespace FENROBEX.Node.MathTools
                                     {
                                         // The three pair powers are initialized before the delta
                                         // total that is built from them.
-                                        _SignalCollection.InitializePower(CodeSignals.S12);
-                                        _SignalCollection.InitializePower(CodeSignals.S23);
-                                        _SignalCollection.InitializePower(CodeSignals.S31);
-                                        _SignalCollection.InitializePower(CodeSignals.S123Delta);
+                                        _SignalCollection.InitializePower(CodeSignals.P12);
+                                        _SignalCollection.InitializePower(CodeSignals.P23);
+                                        _SignalCollection.InitializePower(CodeSignals.P31);
+                                        _SignalCollection.InitializePower(CodeSignals.P123Delta);
 
                                         _OneSignalPower = _SignalCollection.P123Delta;
                                         if (_IsClassCalculationNeeded == true)
                                         {
-                                            _SignalClassACollection.InitializePhase(CodeSignals.S12);
-                                            _SignalClassACollection.InitializePhase(CodeSignals.S23);
-                                            _SignalClassACollection.InitializePhase(CodeSignals.S31);
-                                            _SignalClassACollection.InitializePhase(CodeSignals.S123Delta);
+                                            _SignalClassACollection.InitializePhase(CodeSignals.P12);
+                                            _SignalClassACollection.InitializePhase(CodeSignals.P23);
+                                            _SignalClassACollection.InitializePhase(CodeSignals.P31);
+                                            _SignalClassACollection.InitializePhase(CodeSignals.P123Delta);
                                             _OneSignalPowerClassA = _SignalClassACollection.P123Delta;
                                         }
                                         _PhaseType = PhaseType.Triple;
@@ -1292,7 +1292,7 @@ namespace FENROBEX.Node.MathTools
                 {
                     // Any exception during phase set-up is logged, and only this parameter is
                     // marked failed. The loop goes on with the next parameter.
-                    _Logger.Report(LogType.Error, "Problem in Phase " + _Phase.ToString(), SolsaVelLog.TagList( LogTag.Mathing), ex, _UserName);
+                    _Logger.Report(LogType.Error, "Problem in Phase " + _Phase.ToString(), SolsaVelLog.TagList( LogTag.MathProcessor), ex, _UserName);
                     _Success = false;
 
                 }
@@ -1311,8 +1311,8 @@ namespace FENROBEX.Node.MathTools
                        switch (_Group)
                         {
                             //  Wave Form
-                            case CodesGroup.HarmoniqueWave:
-                            case CodesGroup.HighSpeedHarmoniqueWaveHistorical:
+                            case CodesGroup.Wave:
+                            case CodesGroup.WaveBase:
                                 // Base aggregation reads the cycle-by-cycle signal; class A
                                 // aggregation reads the class A signal. Each choice sets the
                                 // time-interval flag used by the cycle loop.
@@ -1333,7 +1333,7 @@ namespace FENROBEX.Node.MathTools
                                         _IsCycleWaveformTimeIntervalNeeded = true;
                                         break;
                                     //  Class A  aggregation
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         _OneSignalClassA.InitializeSummaryWaveform(_AttributeInUse);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryWaveform);
                                         _IsGroupWaveformTimeIntervalNeeded = true;
@@ -1344,7 +1344,7 @@ namespace FENROBEX.Node.MathTools
                                 }
                                 break;
 
-                            case CodesGroup.FundamenatalHarmoniqueWave:
+                            case CodesGroup.WaveFundamental:
                                 //  100x50 Harmonic
                                 if (_CurrentDataObject.NumberOfSamplesForWavePerCycle != -1)
                                 {
@@ -1359,7 +1359,7 @@ namespace FENROBEX.Node.MathTools
                                 switch (_AggregationType)
                                 {
                                     //  Class A
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         _OneSignalClassA.InitializeSummaryWaveformWithFilter(_AttributeInUse);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryWaveformWithFilter);
                                         break;
@@ -1373,7 +1373,7 @@ namespace FENROBEX.Node.MathTools
                                 switch (_AggregationType)
                                 {
                                     //  Base aggregation
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         _OneSignalClassA.InitializeSummaryWaveformWithDigitalFilter(_AttributeInUse);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryWaveformWithDigitalFilter);
                                         break;
@@ -1401,7 +1401,7 @@ namespace FENROBEX.Node.MathTools
                                 break;
 
 
-                            case CodesGroup.WaveWithSeperatorOverlapingFFTFilter:
+                            case CodesGroup.WaveSeparator:
                                 switch (_AggregationType)
                                 {
                                     //  Base aggregation
@@ -1419,19 +1419,19 @@ namespace FENROBEX.Node.MathTools
 
 
 
-                            case CodesGroup.PeakValue:
+                            case CodesGroup.Peak:
                                 _OneSignal.InitializeSummaryPeak(_AttributeInUse, _AvgType);
                                 _CurrentResults.Add(_Parameter, _OneSignal.SummaryPeak);
                                 _IsRMSTimeIntervalNeeded = true;
                                 break;
-                            case CodesGroup.PeakValueWithFundamenatianlFilter:
+                            case CodesGroup.PeakFundamental:
                                 _OneSignal.InitializeSummaryPeakFundamental(_AttributeInUse, _AvgType);
                                 _CurrentResults.Add(_Parameter, _OneSignal.SummaryPeakFundamental);
                                 _IsRMSTimeIntervalNeeded = true;
                                 break;
 
                             //  RMS
-                            case CodesGroup.A1sPowerQualityVariation:
+                            case CodesGroup.RMS:
                                 //  Only in Statistis Mode
                                 if (_Statistics == true)
                                 {
@@ -1450,20 +1450,20 @@ namespace FENROBEX.Node.MathTools
                                                 _CurrentResults.Add(_Parameter, _OneSignal.SummaryRMSStatistics);
                                                 break;
                                             //  Class A aggregation
-                                            case CodesAggregationType.ClassA_Base_Aggregation:
+                                            case CodesAggregationType.BaseClassA:
                                                 _OneSignalClassA.InitializeSummaryRMSStatistics();
                                                 _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryRMSStatistics);
                                                 _IsGroupTimeIntervalNeeded = true;
                                                 break;
                                             //  Class A CP95 aggregation
-                                            case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                            case CodesAggregationType.ThreeSeconds:
                                                 throw new System.NotSupportedException("Not supported aggregation " + _AggregationType);
 
                                             //  Class A CP99 aggregation
-                                            case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                            case CodesAggregationType.TenMinutes:
                                                 throw new System.NotSupportedException("Not supported aggregation " + _AggregationType);
                                             //  Class A max aggregation
-                                            case CodesAggregationType.ClassA_BaseMax_Aggregation:
+                                            case CodesAggregationType.TwoHours:
                                                 throw new System.NotSupportedException("Not supported aggregation " + _AggregationType);
                                             //  Not supported
                                             default:
@@ -1480,7 +1480,7 @@ namespace FENROBEX.Node.MathTools
                                     switch (_AggregationType)
                                     {
                                         //  Class A max aggregation
-                                        case CodesAggregationType.ClassA_BaseMax_Aggregation:
+                                        case CodesAggregationType.TwoHours:
                                             // Max aggregation sets up no summary for this group,
                                             // so no result entry is created for it here.
                                             break;
@@ -1491,18 +1491,18 @@ namespace FENROBEX.Node.MathTools
                                             _IsRMSTimeIntervalNeeded = true;
                                             break;
                                         //  Class A aggregation
-                                        case CodesAggregationType.ClassA_Base_Aggregation:
+                                        case CodesAggregationType.BaseClassA:
                                             _OneSignalClassA.InitializeSummaryRMS(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryRMS);
                                             _IsGroupTimeIntervalNeeded = true;
                                             break;
                                         //  Class A CP95 aggregation
-                                        case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                        case CodesAggregationType.ThreeSeconds:
                                             _OneSignalClassA.InitializeSummaryRMS3SecAggregation(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryRMS3SecAggregation);
                                             break;
                                         //  Class A CP99 aggregation
-                                        case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                        case CodesAggregationType.TenMinutes:
                                             _OneSignalClassA.InitializeSummaryRMS10MinAggregation(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryRMS10MinAggregation);
                                             break;
@@ -1532,7 +1532,7 @@ namespace FENROBEX.Node.MathTools
                                 }
                                 break;
                             //  Harmonics RMS
-                            case CodesGroup.RMSDCAndHarmonics:
+                            case CodesGroup.HarmonicRMS:
                                 switch (_AggregationType)
                                 {
                                     //  Base aggregation
@@ -1542,19 +1542,19 @@ namespace FENROBEX.Node.MathTools
                                         _IsRMSTimeIntervalNeeded = true;
                                         break;
                                     //  Class A aggregation
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         _OneSignalClassA.InitializeSummaryHRMS(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryHRMS);
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
                                     
                                     //  Class A CP95 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                    case CodesAggregationType.ThreeSeconds:
                                         _OneSignalClassA.InitializeSummaryHRMS3SecAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryHRMS3SecAggregation);
                                         break;
                                     //  Class A CP99 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                    case CodesAggregationType.TenMinutes:
                                         _OneSignalClassA.InitializeSummaryHRMS10MinAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryHRMS10MinAggregation);
                                         break;
@@ -1564,11 +1564,11 @@ namespace FENROBEX.Node.MathTools
                                 }
                                 break;
 
-                            case CodesGroup.THDandTHDv:
+                            case CodesGroup.THD:
                                 switch (_AggregationType)
                                 {
                                     //  Class A max aggregation
-                                    case CodesAggregationType.ClassA_BaseMax_Aggregation:
+                                    case CodesAggregationType.TwoHours:
                                         // Max aggregation of THD sets up nothing, as for RMS.
                                         break;
                                     //  Base aggregation
@@ -1594,19 +1594,19 @@ namespace FENROBEX.Node.MathTools
                                         }
                                         break;
                                     //  Class A
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         _OneSignalClassA.InitializeSummaryTHD(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryTHD);
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
 
                                     //  Class A CP95 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                    case CodesAggregationType.ThreeSeconds:
                                         _OneSignalClassA.InitializeSummaryTHD3SecAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryTHD3SecAggregation);
                                         break;
                                     //  Class A CP99 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                    case CodesAggregationType.TenMinutes:
                                         _OneSignalClassA.InitializeSummaryTHD10MinAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryTHD10MinAggregation);
                                         break;
@@ -1626,19 +1626,19 @@ namespace FENROBEX.Node.MathTools
                                         _IsRMSTimeIntervalNeeded = true;
                                         break;
                                     //  Class A
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         _OneSignalClassA.InitializeSummaryKFcator(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryKFactor);
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
 
                                     //  Class A CP95 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                    case CodesAggregationType.ThreeSeconds:
                                         _OneSignalClassA.InitializeSummaryKFactor3SecAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryKFactor3SecAggregation);
                                         break;
                                     //  Class A CP99 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                    case CodesAggregationType.TenMinutes:
                                         _OneSignalClassA.InitializeSummaryKFactor10MinAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryKFactor10MinAggregation);
                                         break;
@@ -1648,7 +1648,7 @@ namespace FENROBEX.Node.MathTools
                                 }
                                 break;
 
-                            case CodesGroup.VoltageThreePhase_50HZUnbalanceFactor:
+                            case CodesGroup.Negative_Unbalance:
                                 switch (_AggregationType)
                                 {
                                     //  Base aggregation
@@ -1658,19 +1658,19 @@ namespace FENROBEX.Node.MathTools
                                         _IsRMSTimeIntervalNeeded = true;
                                         break;
                                     //  Class A
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         ((SignalDataTripleClassA)_OneSignalClassA).InitializeSummaryUnbalace(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, ((SignalDataTripleClassA)_OneSignalClassA).SummaryUnbalance);
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
 
                                     //  Class A CP95 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                    case CodesAggregationType.ThreeSeconds:
                                         ((SignalDataTripleClassA)_OneSignalClassA).InitializeSummaryUnbalance3SecAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, ((SignalDataTripleClassA)_OneSignalClassA).SummaryUnbalance3SecAggregation);
                                         break;
                                     //  Class A CP99 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                    case CodesAggregationType.TenMinutes:
                                         ((SignalDataTripleClassA)_OneSignalClassA).InitializeSummaryUnbalance10MinAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, ((SignalDataTripleClassA)_OneSignalClassA).SummaryUnbalance10MinAggregation);
                                         break;
@@ -1679,7 +1679,7 @@ namespace FENROBEX.Node.MathTools
                                         throw new System.NotSupportedException("Not supported aggregation " + _AggregationType);
                                 }
                                 break;
-                            case CodesGroup.VoltageThreePhase_50HZNegativePhase:
+                            case CodesGroup.Zero_Unbalance:
                                 switch (_AggregationType)
                                 {
                                     //  Base aggregation
@@ -1689,19 +1689,19 @@ namespace FENROBEX.Node.MathTools
                                         _IsRMSTimeIntervalNeeded = true;
                                         break;
                                     //  Class A
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         ((SignalDataTripleClassA)_OneSignalClassA).InitializeSummaryZeroUnbalance(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, ((SignalDataTripleClassA)_OneSignalClassA).SummaryZeroUnbalance);
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
 
                                     //  Class A CP95 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                    case CodesAggregationType.ThreeSeconds:
                                         ((SignalDataTripleClassA)_OneSignalClassA).InitializeSummaryZeroUnbalance3SecAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, ((SignalDataTripleClassA)_OneSignalClassA).SummaryZeroUnbalance3SecAggregation);
                                         break;
                                     //  Class A CP99 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                    case CodesAggregationType.TenMinutes:
                                         ((SignalDataTripleClassA)_OneSignalClassA).InitializeSummaryZeroUnbalance10MinAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, ((SignalDataTripleClassA)_OneSignalClassA).SummaryZeroUnbalance10MinAggregation);
                                         break;
@@ -1710,7 +1710,7 @@ namespace FENROBEX.Node.MathTools
                                         throw new System.NotSupportedException("Not supported aggregation " + _AggregationType);
                                 }
                                 break;
-                            case CodesGroup.VoltageThreePhase_50HZPositivePhase:
+                            case CodesGroup.Positive_Sequence:
                                 switch (_AggregationType)
                                 {
                                     //  Base aggregation
@@ -1720,19 +1720,19 @@ namespace FENROBEX.Node.MathTools
                                         _IsRMSTimeIntervalNeeded = true;
                                         break;
                                     //  Class A
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         ((SignalDataTripleClassA)_OneSignalClassA).InitializeSummaryPositiveSequence(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, ((SignalDataTripleClassA)_OneSignalClassA).SummaryPositiveSequence);
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
 
                                     //  Class A CP95 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                    case CodesAggregationType.ThreeSeconds:
                                         ((SignalDataTripleClassA)_OneSignalClassA).InitializeSummaryPositiveSequence3SecAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, ((SignalDataTripleClassA)_OneSignalClassA).SummaryPositiveSequence3SecAggregation);
                                         break;
                                     //  Class A CP99 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                    case CodesAggregationType.TenMinutes:
                                         ((SignalDataTripleClassA)_OneSignalClassA).InitializeSummaryPositiveSequence10MinAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, ((SignalDataTripleClassA)_OneSignalClassA).SummaryPositiveSequence10MinAggregation);
                                         break;
@@ -1741,7 +1741,7 @@ namespace FENROBEX.Node.MathTools
                                         throw new System.NotSupportedException("Not supported aggregation " + _AggregationType);
                                 }
                                 break;
-                            case CodesGroup.VoltageThreePhase_50HZZeroPhase:
+                            case CodesGroup.Negative_Sequence:
                                 switch (_AggregationType)
                                 {
                                     //  Base aggregation
@@ -1751,19 +1751,19 @@ namespace FENROBEX.Node.MathTools
                                         _IsRMSTimeIntervalNeeded = true;
                                         break;
                                     //  Class A
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         ((SignalDataTripleClassA)_OneSignalClassA).InitializeSummaryNegativeSequence(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, ((SignalDataTripleClassA)_OneSignalClassA).SummaryNegativeSequence);
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
 
                                     //  Class A CP95 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                    case CodesAggregationType.ThreeSeconds:
                                         ((SignalDataTripleClassA)_OneSignalClassA).InitializeSummaryNegativeSequence3SecAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, ((SignalDataTripleClassA)_OneSignalClassA).SummaryNegativeSequence3SecAggregation);
                                         break;
                                     //  Class A CP99 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                    case CodesAggregationType.TenMinutes:
                                         ((SignalDataTripleClassA)_OneSignalClassA).InitializeSummaryNegativeSequence10MinAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, ((SignalDataTripleClassA)_OneSignalClassA).SummaryNegativeSequence10MinAggregation);
                                         break;
@@ -1772,7 +1772,7 @@ namespace FENROBEX.Node.MathTools
                                         throw new System.NotSupportedException("Not supported aggregation " + _AggregationType);
                                 }
                                 break;
-                            case CodesGroup.VoltageThreePhase_50HZZeroSequence:
+                            case CodesGroup.Zero_Sequence:
                                 switch (_AggregationType)
                                 {
                                     //  Base aggregation
@@ -1782,19 +1782,19 @@ namespace FENROBEX.Node.MathTools
                                         _IsRMSTimeIntervalNeeded = true;
                                         break;
                                     //  Class A
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         ((SignalDataTripleClassA)_OneSignalClassA).InitializeSummaryZeroSequence(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, ((SignalDataTripleClassA)_OneSignalClassA).SummaryZeroSequence);
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
 
                                     //  Class A CP95 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                    case CodesAggregationType.ThreeSeconds:
                                         ((SignalDataTripleClassA)_OneSignalClassA).InitializeSummaryZeroSequence3SecAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, ((SignalDataTripleClassA)_OneSignalClassA).SummaryZeroSequence3SecAggregation);
                                         break;
                                     //  Class A CP99 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                    case CodesAggregationType.TenMinutes:
                                         ((SignalDataTripleClassA)_OneSignalClassA).InitializeSummaryZeroSequence10MinAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, ((SignalDataTripleClassA)_OneSignalClassA).SummaryZeroSequence10MinAggregation);
                                         break;
@@ -1803,7 +1803,7 @@ namespace FENROBEX.Node.MathTools
                                         throw new System.NotSupportedException("Not supported aggregation " + _AggregationType);
                                 }
                                 break;
-                            case CodesGroup.VoltageThreePhase_CrestFactor:
+                            case CodesGroup.Crest:
                                 switch (_AggregationType)
                                 {
                                     //  Base aggregation
@@ -1813,19 +1813,19 @@ namespace FENROBEX.Node.MathTools
                                         _IsRMSTimeIntervalNeeded = true;
                                         break;
                                     //  Class A
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         _OneSignalClassA.InitializeSummaryCrestFcator(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryCrestFactor);
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
 
                                     //  Class A CP95 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                    case CodesAggregationType.ThreeSeconds:
                                         _OneSignalClassA.InitializeSummaryCrestFactor3SecAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryCrestFactor3SecAggregation);
                                         break;
                                     //  Class A CP99 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                    case CodesAggregationType.TenMinutes:
                                         _OneSignalClassA.InitializeSummaryCrestFactor10MinAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryCrestFactor10MinAggregation);
                                         break;
@@ -1835,7 +1835,7 @@ namespace FENROBEX.Node.MathTools
                                 }
                                 break;
                             
-                            case CodesGroup.A1sPowerQualityVariation_Undeviation:
+                            case CodesGroup.UnderDeviation:
                                 // Under- and over-deviation exist only on class A signals. A
                                 // parameter without a symmetrical computation type is rejected.
                                 if (_IsClassCalculationNeeded == false)
@@ -1846,19 +1846,19 @@ namespace FENROBEX.Node.MathTools
                                 {
                                     
                                     //  Class A
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         _OneSignalClassA.InitializeSummaryUnderDeviation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryUnderDeviation);
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
 
                                     //  Class A CP95 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                    case CodesAggregationType.ThreeSeconds:
                                         _OneSignalClassA.InitializeSummaryUnderDeviation3SecAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryUnderDeviation3SecAggregation);
                                         break;
                                     //  Class A CP99 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                    case CodesAggregationType.TenMinutes:
                                         _OneSignalClassA.InitializeSummaryUnderDeviation10MinAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryUnderDeviation10MinAggregation);
                                         break;
@@ -1867,7 +1867,7 @@ namespace FENROBEX.Node.MathTools
                                         throw new System.NotSupportedException("Not supported aggregation " + _AggregationType);
                                 }
                                 break;
-                            case CodesGroup.A1sPowerQualityVariation_Overviation:
+                            case CodesGroup.OverDeviation:
                                 if (_IsClassCalculationNeeded == false)
                                 {
                                     throw new System.ArgumentException("Parameter must be calculate with class A");
@@ -1876,19 +1876,19 @@ namespace FENROBEX.Node.MathTools
                                 {
 
                                     //  Class A
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         _OneSignalClassA.InitializeSummaryOverDeviation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryOverDeviation);
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
 
                                     //  Class A CP95 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                    case CodesAggregationType.ThreeSeconds:
                                         _OneSignalClassA.InitializeSummaryOverDeviation3SecAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryOverDeviation3SecAggregation);
                                         break;
                                     //  Class A CP99 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                    case CodesAggregationType.TenMinutes:
                                         _OneSignalClassA.InitializeSummaryOverDeviation10MinAggregation(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryOverDeviation10MinAggregation);
                                         break;
@@ -1899,20 +1899,20 @@ namespace FENROBEX.Node.MathTools
                                 break;
 
                                 //  Power
-                            case CodesGroup.ThreePhaseActivePower:
+                            case CodesGroup.ActivePower:
                                 switch (_AggregationType)
                                 {
                                     case CodesAggregationType.Base:
                                         // The harmonics setting picks between fundamental-only,
                                         // all-harmonics and the default value. Statistics are only
                                         // possible with the default setting.
-                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.OnlyFundamenatalHarmonicsInCalculation)
+                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.Fundamental)
                                         {
                                             _OneSignalPower.InitializeSummaryActivePowerFundamental(_AttributeInUse, _AvgType);
 
                                             _CurrentResults.Add(_Parameter, _OneSignalPower.SummaryActivePowerFundamental);
                                         }
-                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllHarmonicsInCalculation)
+                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllExceptFirstHarmonic)
                                         {
                                             _OneSignalPower.InitializeSummaryHarmonicsActivePower(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPower.SummaryHarmonicsActivePower);
@@ -1939,13 +1939,13 @@ namespace FENROBEX.Node.MathTools
                                         // whatever harmonic mode was chosen.
                                         _IsRMSTimeIntervalNeeded = true;
                                         break;
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
-                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.OnlyFundamenatalHarmonicsInCalculation)
+                                    case CodesAggregationType.BaseClassA:
+                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.Fundamental)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryActivePowerFundamental(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryActivePowerFundamental);
                                         }
-                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllHarmonicsInCalculation)
+                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllExceptFirstHarmonic)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryHarmonicsActivePower(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryHarmonicsActivePower);
@@ -1958,13 +1958,13 @@ namespace FENROBEX.Node.MathTools
                                         
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
-                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.OnlyFundamenatalHarmonicsInCalculation)
+                                    case CodesAggregationType.ThreeSeconds:
+                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.Fundamental)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryActivePowerFundamental3SecAggregation(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryActivePowerFundamental3SecAggregation);
                                         }
-                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllHarmonicsInCalculation)
+                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllExceptFirstHarmonic)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryHarmonicsActivePower3SecAggregation(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryHarmonicsActivePower3SecAggregation);
@@ -1975,13 +1975,13 @@ namespace FENROBEX.Node.MathTools
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryActivePower3SecAggregation);
                                         }
                                         break;
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
-                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.OnlyFundamenatalHarmonicsInCalculation)
+                                    case CodesAggregationType.TenMinutes:
+                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.Fundamental)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryActivePowerFundamental10MinAggregation(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryActivePowerFundamental10MinAggregation);
                                         }
-                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllHarmonicsInCalculation)
+                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllExceptFirstHarmonic)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryHarmonicsActivePower10MinAggregation(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryHarmonicsActivePower10MinAggregation);
@@ -1997,16 +1997,16 @@ namespace FENROBEX.Node.MathTools
                                         throw new System.NotSupportedException("Not supported aggregation " + _AggregationType);
                                 }
                                 break;
-                            case CodesGroup.ThreePhaseReactivePower:
+                            case CodesGroup.ReactivePower:
                                 switch (_AggregationType)
                                 {
                                     case CodesAggregationType.Base:
-                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.OnlyFundamenatalHarmonicsInCalculation)
+                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.Fundamental)
                                         {
                                             _OneSignalPower.InitializeSummaryReactivePowerFundamental(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPower.SummaryReActivePowerFundamental);
                                         }
-                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllHarmonicsInCalculation)
+                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllExceptFirstHarmonic)
                                         {
                                             _OneSignalPower.InitializeSummaryHarmonicsReActivePower(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPower.SummaryHarmonicsReActivePower);
@@ -2031,13 +2031,13 @@ namespace FENROBEX.Node.MathTools
                                         
                                         _IsRMSTimeIntervalNeeded = true;
                                         break;
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
-                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.OnlyFundamenatalHarmonicsInCalculation)
+                                    case CodesAggregationType.BaseClassA:
+                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.Fundamental)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryReactivePowerFundamental(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryReactivePowerFundamental);
                                         }
-                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllHarmonicsInCalculation)
+                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllExceptFirstHarmonic)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryHarmonicsReactivePower(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryHarmonicsReactivePower);
@@ -2051,13 +2051,13 @@ namespace FENROBEX.Node.MathTools
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
 
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
-                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.OnlyFundamenatalHarmonicsInCalculation)
+                                    case CodesAggregationType.ThreeSeconds:
+                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.Fundamental)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryReactivePowerFundamental3SecAggregation(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryReactivePowerFundamental3SecAggregation);
                                         }
-                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllHarmonicsInCalculation)
+                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllExceptFirstHarmonic)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryHarmonicsReactivePower3SecAggregation(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryHarmonicsReactivePower3SecAggregation);
@@ -2069,13 +2069,13 @@ namespace FENROBEX.Node.MathTools
                                         }
                                        
                                         break;
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
-                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.OnlyFundamenatalHarmonicsInCalculation)
+                                    case CodesAggregationType.TenMinutes:
+                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.Fundamental)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryReactivePowerFundamental10MinAggregation(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryReactivePowerFundamental10MinAggregation);
                                         }
-                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllHarmonicsInCalculation)
+                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllExceptFirstHarmonic)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryHarmonicsReactivePower10MinAggregation(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryHarmonicsReactivePower10MinAggregation);
@@ -2091,16 +2091,16 @@ namespace FENROBEX.Node.MathTools
                                         throw new System.NotSupportedException("Not supported aggregation " + _AggregationType);
                                 }
                                 break;
-                            case CodesGroup.ThreePhaseRMS:
+                            case CodesGroup.ApparentPower:
                                 switch (_AggregationType)
                                 {
                                     case CodesAggregationType.Base:
-                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.OnlyFundamenatalHarmonicsInCalculation)
+                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.Fundamental)
                                         {
                                             _OneSignalPower.InitializeSummaryApparentPowerFundamental(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPower.SummaryApparentPowerFundamental);
                                         }
-                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllHarmonicsInCalculation)
+                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllExceptFirstHarmonic)
                                         {
                                             _OneSignalPower.InitializeSummaryHarmonicsApparentPower(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPower.SummaryHarmonicsApparentPower);
@@ -2126,13 +2126,13 @@ namespace FENROBEX.Node.MathTools
                                         
                                         _IsRMSTimeIntervalNeeded = true;
                                         break;
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
-                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.OnlyFundamenatalHarmonicsInCalculation)
+                                    case CodesAggregationType.BaseClassA:
+                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.Fundamental)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryApparentPowerFundamental(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryApparentPowerFundamental);
                                         }
-                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllHarmonicsInCalculation)
+                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllExceptFirstHarmonic)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryHarmonicsApparentPower(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryHarmonicsApparentPower);
@@ -2145,13 +2145,13 @@ namespace FENROBEX.Node.MathTools
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
 
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
-                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.OnlyFundamenatalHarmonicsInCalculation)
+                                    case CodesAggregationType.ThreeSeconds:
+                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.Fundamental)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryApparentPowerFundamental3SecAggregation(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryApparentPowerFundamental3SecAggregation);
                                         }
-                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllHarmonicsInCalculation)
+                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllExceptFirstHarmonic)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryHarmonicsApparentPower3SecAggregation(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryHarmonicsApparentPower3SecAggregation);
@@ -2162,13 +2162,13 @@ namespace FENROBEX.Node.MathTools
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryApparentPower3SecAggregation);
                                         }
                                         break;
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
-                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.OnlyFundamenatalHarmonicsInCalculation)
+                                    case CodesAggregationType.TenMinutes:
+                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.Fundamental)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryApparentPowerFundamental10MinAggregation(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryApparentPowerFundamental10MinAggregation);
                                         }
-                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllHarmonicsInCalculation)
+                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllExceptFirstHarmonic)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryHarmonicsApparentPower10MinAggregation(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryHarmonicsApparentPower10MinAggregation);
@@ -2189,12 +2189,12 @@ namespace FENROBEX.Node.MathTools
                                 switch (_AggregationType)
                                 {
                                     case CodesAggregationType.Base:
-                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.OnlyFundamenatalHarmonicsInCalculation)
+                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.Fundamental)
                                         {
                                             _OneSignalPower.InitializeSummaryPowerFactorFundamental(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPower.SummaryPowerFactorFundamental);
                                         }
-                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllHarmonicsInCalculation)
+                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllExceptFirstHarmonic)
                                         {
                                             _OneSignalPower.InitializeSummaryHarmonicsPowerFactor(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPower.SummaryHarmonicsPowerFactor);
@@ -2219,13 +2219,13 @@ namespace FENROBEX.Node.MathTools
                                         
                                         _IsRMSTimeIntervalNeeded = true;
                                         break;
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
-                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.OnlyFundamenatalHarmonicsInCalculation)
+                                    case CodesAggregationType.BaseClassA:
+                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.Fundamental)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryPowerFactorFundamental(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryPowerFactorFundamental);
                                         }
-                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllHarmonicsInCalculation)
+                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllExceptFirstHarmonic)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryHarmonicsPowerFactor(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryHarmonicsPowerFactor);
@@ -2239,13 +2239,13 @@ namespace FENROBEX.Node.MathTools
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
 
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
-                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.OnlyFundamenatalHarmonicsInCalculation)
+                                    case CodesAggregationType.ThreeSeconds:
+                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.Fundamental)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryPowerFactorFundamental3SecAggregation(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryPowerFactorFundamental3SecAggregation);
                                         }
-                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllHarmonicsInCalculation)
+                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllExceptFirstHarmonic)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryHarmonicsPowerFactor3SecAggregation(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryHarmonicsPowerFactor3SecAggregation);
@@ -2256,13 +2256,13 @@ namespace FENROBEX.Node.MathTools
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryPowerFactor3SecAggregation);
                                         }
                                         break;
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
-                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.OnlyFundamenatalHarmonicsInCalculation)
+                                    case CodesAggregationType.TenMinutes:
+                                        if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.Fundamental)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryPowerFactorFundamental10MinAggregation(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryPowerFactorFundamental10MinAggregation);
                                         }
-                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllHarmonicsInCalculation)
+                                        else if (_HarmonicsInCalculation == CodeHarmonicsInCalculation.AllExceptFirstHarmonic)
                                         {
                                             _OneSignalPowerClassA.InitializeSummaryHarmonicsPowerFactor10MinAggregation(_AttributeInUse, _AvgType);
                                             _CurrentResults.Add(_Parameter, _OneSignalPowerClassA.SummaryHarmonicsPowerFactor10MinAggregation);
@@ -2279,7 +2279,7 @@ namespace FENROBEX.Node.MathTools
                                 }
                                 break;
 
-                            case CodesGroup.HarmoniqueWaveSingleHarmonic:
+                            case CodesGroup.RMSHarmonic:
                                 // Single-harmonic RMS is available only on the cycle-by-cycle
                                 // path, so class A parameters are refused.
                                 if (_IsClassCalculationNeeded == true)
@@ -2303,14 +2303,14 @@ namespace FENROBEX.Node.MathTools
                                 _IsRMSTimeIntervalNeeded = true;
                                 break;
 
-                            case CodesGroup.HarmonicsGroupRMSWithTimeAggregation:
+                            case CodesGroup.RMSHarmonicGroup:
                                 // Harmonic groups exist only on the class A path, and -1 again
                                 // selects every group.
                                 int _NumberOfHarmonicUsed = ((SingleHarmonicCode)_Parameter).SingleHarmonicNumber;
                                 switch (_AggregationType)
                                 {
                                     //  Class A
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         if (_NumberOfHarmonicUsed != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryRMSSingleHarmonicGroup(_NumberOfHarmonicUsed, _AttributeInUse, _AvgType);
@@ -2324,7 +2324,7 @@ namespace FENROBEX.Node.MathTools
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
                                     //  Class A CP95 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                    case CodesAggregationType.ThreeSeconds:
                                         if (_NumberOfHarmonicUsed != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryHarmonicGroupRMS3SecAggregation(_NumberOfHarmonicUsed, _AttributeInUse, _AvgType);
@@ -2337,7 +2337,7 @@ namespace FENROBEX.Node.MathTools
                                         }
                                         break;
                                     //  Class A CP99 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                    case CodesAggregationType.TenMinutes:
                                         if (_NumberOfHarmonicUsed != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryHarmonicGroupRMS10MinAggregation(_NumberOfHarmonicUsed, _AttributeInUse, _AvgType);
@@ -2355,12 +2355,12 @@ namespace FENROBEX.Node.MathTools
                                 }
                                 break;
 
-                            case CodesGroup.HarmonicsGroupRMSSubGroupWithTimeAggregation:
+                            case CodesGroup.RMSHarmonicSubGroup:
                                 int _NumberOfHarmonicSubGroup = ((SingleHarmonicCode)_Parameter).SingleHarmonicNumber;
                                 switch (_AggregationType)
                                 {
                                     //  Class A
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         if (_NumberOfHarmonicSubGroup != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryRMSSingleHarmonicSubGroup(_NumberOfHarmonicSubGroup, _AttributeInUse, _AvgType);
@@ -2374,7 +2374,7 @@ namespace FENROBEX.Node.MathTools
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
                                     //  Class A CP95 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                    case CodesAggregationType.ThreeSeconds:
                                         if (_NumberOfHarmonicSubGroup != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryHarmonicSubGroupRMS3SecAggregation(_NumberOfHarmonicSubGroup, _AttributeInUse, _AvgType);
@@ -2387,7 +2387,7 @@ namespace FENROBEX.Node.MathTools
                                         }
                                         break;
                                     //  Class A CP99 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                    case CodesAggregationType.TenMinutes:
                                         if (_NumberOfHarmonicSubGroup != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryHarmonicSubGroupRMS10MinAggregation(_NumberOfHarmonicSubGroup, _AttributeInUse, _AvgType);
@@ -2405,7 +2405,7 @@ namespace FENROBEX.Node.MathTools
                                 }
                                 break;
 
-                            case CodesGroup.HarmoniqueWaveSingleHarmonicPrecentage:
+                            case CodesGroup.RMSHarmonicPercent:
                                 if (_IsClassCalculationNeeded == true)
                                 {
                                     throw new NotImplementedException("Class does'ny support simple harmonics");
@@ -2425,12 +2425,12 @@ namespace FENROBEX.Node.MathTools
                                 _IsRMSTimeIntervalNeeded = true;
                                 break;
 
-                            case CodesGroup.HarmonicsGroupRMSWithTimeAggregationPercentage:
+                            case CodesGroup.RMSHarmonicPercentGroup:
                                 int _NumberOfHarmonicUsedPercentage = ((SingleHarmonicCode)_Parameter).SingleHarmonicNumber;
                                 switch (_AggregationType)
                                 {
                                     //  Class A
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         if (_NumberOfHarmonicUsedPercentage != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryRMSPercentageSingleHarmonicGroup(_NumberOfHarmonicUsedPercentage, _AttributeInUse, _AvgType);
@@ -2444,7 +2444,7 @@ namespace FENROBEX.Node.MathTools
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
                                     //  Class A CP95 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                    case CodesAggregationType.ThreeSeconds:
 
                                         if (_NumberOfHarmonicUsedPercentage != -1)
                                         {
@@ -2458,7 +2458,7 @@ namespace FENROBEX.Node.MathTools
                                         }
                                         break;
                                     //  Class A CP99 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                    case CodesAggregationType.TenMinutes:
                                         if (_NumberOfHarmonicUsedPercentage != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryHarmonicGroupRMSPercentage10MinAggregation(_NumberOfHarmonicUsedPercentage, _AttributeInUse, _AvgType);
@@ -2475,12 +2475,12 @@ namespace FENROBEX.Node.MathTools
                                         throw new System.NotSupportedException("Not supported aggregation " + _AggregationType);
                                 }
                                 break;
-                            case CodesGroup.HarmonicsGroupSubGroupRMSWithTimeAggregationPercentage:
+                            case CodesGroup.RMSHarmonicPercentSubGroup:
                                 int _NumberOfHarmonicSubGroupPercentage = ((SingleHarmonicCode)_Parameter).SingleHarmonicNumber;
                                 switch (_AggregationType)
                                 {
                                     //  Class A
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         if (_NumberOfHarmonicSubGroupPercentage != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryRMSPercentageSingleHarmonicSubGroup(_NumberOfHarmonicSubGroupPercentage, _AttributeInUse, _AvgType);
@@ -2494,7 +2494,7 @@ namespace FENROBEX.Node.MathTools
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
                                     //  Class A CP95 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                    case CodesAggregationType.ThreeSeconds:
                                         if (_NumberOfHarmonicSubGroupPercentage != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryHarmonicSubGroupRMSPercentage3SecAggregation(_NumberOfHarmonicSubGroupPercentage, _AttributeInUse, _AvgType);
@@ -2507,7 +2507,7 @@ namespace FENROBEX.Node.MathTools
                                         }
                                         break;
                                     //  Class A CP99 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                    case CodesAggregationType.TenMinutes:
                                         if (_NumberOfHarmonicSubGroupPercentage != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryHarmonicSubGroupRMSPercentage10MinAggregation(_NumberOfHarmonicSubGroupPercentage, _AttributeInUse, _AvgType);
@@ -2525,7 +2525,7 @@ namespace FENROBEX.Node.MathTools
                                 }
                                 break;
 
-                            case CodesGroup.SinglePhaseSingleHarmonicPowerWithTimeAggregationPercentage:
+                            case CodesGroup.ActivePowerHarmonic:
                                 int _NumberOfSinglePhaseSingleHarmonicPower = ((SingleHarmonicCode)_Parameter).SingleHarmonicNumber;
                                 switch (_AggregationType)
                                 {
@@ -2543,7 +2543,7 @@ namespace FENROBEX.Node.MathTools
                                        
                                         _IsRMSTimeIntervalNeeded = true;
                                         break;
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         
                                         if (_NumberOfSinglePhaseSingleHarmonicPower != -1)
                                         {
@@ -2558,7 +2558,7 @@ namespace FENROBEX.Node.MathTools
                                         
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                    case CodesAggregationType.ThreeSeconds:
                                         
                                         if (_NumberOfSinglePhaseSingleHarmonicPower != -1)
                                         {
@@ -2571,7 +2571,7 @@ namespace FENROBEX.Node.MathTools
                                             _CurrentResults.Add(_Parameter, ((ClassA.SignalDataPowerClassA)_OneSignalPowerClassA).SummaryDataAllHarmonicActivePower3SecAggregation);
                                         }
                                         break;
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                    case CodesAggregationType.TenMinutes:
                                         if (_NumberOfSinglePhaseSingleHarmonicPower != -1)
                                         {
                                             ((ClassA.SignalDataPowerClassA)_OneSignalPowerClassA).InitializeSummaryHarmonicActivePower10MinAggregation(_NumberOfSinglePhaseSingleHarmonicPower, _AttributeInUse, _AvgType);
@@ -2588,7 +2588,7 @@ namespace FENROBEX.Node.MathTools
                                         throw new System.NotSupportedException("Not supported aggregation " + _AggregationType);
                                 }
                                 break;
-                            case CodesGroup.SinglePhaseSingleHarmonicPowerReactiveWithTimeAggregationPercentage:
+                            case CodesGroup.ReactivePowerHarmonic:
                                 int _NumberOfSinglePhaseSingleHarmonicReactivePower = ((SingleHarmonicCode)_Parameter).SingleHarmonicNumber;
                                 switch (_AggregationType)
                                 {
@@ -2606,7 +2606,7 @@ namespace FENROBEX.Node.MathTools
                                         
                                         _IsRMSTimeIntervalNeeded = true;
                                         break;
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         if (_NumberOfSinglePhaseSingleHarmonicReactivePower != -1)
                                         {
                                             ((ClassA.SignalDataPowerClassA)_OneSignalPowerClassA).InitializeSummaryReactivePowerSingleHarmonic(_NumberOfSinglePhaseSingleHarmonicReactivePower, _AttributeInUse, _AvgType);
@@ -2620,7 +2620,7 @@ namespace FENROBEX.Node.MathTools
                                         
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                    case CodesAggregationType.ThreeSeconds:
                                         if (_NumberOfSinglePhaseSingleHarmonicReactivePower != -1)
                                         {
                                             ((ClassA.SignalDataPowerClassA)_OneSignalPowerClassA).InitializeSummaryHarmonicReactivePower3SecAggregation(_NumberOfSinglePhaseSingleHarmonicReactivePower, _AttributeInUse, _AvgType);
@@ -2632,7 +2632,7 @@ namespace FENROBEX.Node.MathTools
                                             _CurrentResults.Add(_Parameter, ((ClassA.SignalDataPowerClassA)_OneSignalPowerClassA).SummaryDataAllHarmonicReactivePower3SecAggregation);
                                         }
                                         break;
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                    case CodesAggregationType.TenMinutes:
                                         if (_NumberOfSinglePhaseSingleHarmonicReactivePower != -1)
                                         {
                                             ((ClassA.SignalDataPowerClassA)_OneSignalPowerClassA).InitializeSummaryHarmonicReactivePower10MinAggregation(_NumberOfSinglePhaseSingleHarmonicReactivePower, _AttributeInUse, _AvgType);
@@ -2674,11 +2674,11 @@ namespace FENROBEX.Node.MathTools
                                         }
                                         _IsRMSTimeIntervalNeeded = true;
                                         break;
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         _OneSignalClassA.InitializeSummaryFrequency(_AttributeInUse);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryFrequency);
                                         break;
-                                    case CodesAggregationType.ClassA_Base10SecAvg_Aggregation:
+                                    case CodesAggregationType.TenSeconds:
                                         _OneSignalClassA.InitializeSummaryFrequency10SecAvg(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryFrequency10SecAvg);
                                         break;
@@ -2693,10 +2693,10 @@ namespace FENROBEX.Node.MathTools
                                 break;
 
                             //  Frequency
-                            case CodesGroup.Fsk:
+                            case CodesGroup.FrequencyWithFilter:
                                 switch (_AggregationType)
                                 {
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         _OneSignalClassA.InitializeSummaryFrequencyWithFilter(_AttributeInUse);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryFrequencyWithFilter);
                                         break;
@@ -2706,10 +2706,10 @@ namespace FENROBEX.Node.MathTools
 
                                 }
                                 break;
-                            case CodesGroup.FskWithDigitalFilter:
+                            case CodesGroup.FrequencyWithFIRFilter:
                                 switch (_AggregationType)
                                 {
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         _OneSignalClassA.InitializeSummaryFrequencyWithDigitalFilter(_AttributeInUse);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryFrequencyWithDigitalFilter);
                                         break;
@@ -2719,7 +2719,7 @@ namespace FENROBEX.Node.MathTools
 
                                 }
                                 break;
-                            case CodesGroup.FrequencyWithOverlapingFFTFilter:
+                            case CodesGroup.FrequencyWithFFTFilter:
                                 switch (_AggregationType)
                                 {
                                     case CodesAggregationType.Base:
@@ -2751,12 +2751,12 @@ namespace FENROBEX.Node.MathTools
                                 break;
 
 
-                            case CodesGroup.InterHarmonicsGroupRMSWithTimeAggregation:
+                            case CodesGroup.InterHarmonicAmplitude:
                                 int _NumberOfInterHarmonicUsed = ((SingleHarmonicCode)_Parameter).SingleHarmonicNumber;
                                 switch (_AggregationType)
                                 {
                                     //  Class A
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         if (_NumberOfInterHarmonicUsed != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryInterHarmonicAmplitude(_NumberOfInterHarmonicUsed, _AttributeInUse, _AvgType);
@@ -2770,7 +2770,7 @@ namespace FENROBEX.Node.MathTools
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
                                     //  Class A CP95 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                    case CodesAggregationType.ThreeSeconds:
                                         if (_NumberOfInterHarmonicUsed != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryInterHarmonic3SecAggregation(_NumberOfInterHarmonicUsed, _AttributeInUse, _AvgType);
@@ -2783,7 +2783,7 @@ namespace FENROBEX.Node.MathTools
                                         }
                                         break;
                                     //  Class A CP99 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                    case CodesAggregationType.TenMinutes:
                                         if (_NumberOfInterHarmonicUsed != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryInterHarmonic10MinAggregation(_NumberOfInterHarmonicUsed, _AttributeInUse, _AvgType);
@@ -2801,12 +2801,12 @@ namespace FENROBEX.Node.MathTools
                                 }
                                 break;
 
-                            case CodesGroup.InterHarmonicsGroupWithTimeAggregationAngle:
+                            case CodesGroup.InterHarmonicAngle:
                                 int _NumberOfInterHarmonicUsedAngle = ((SingleHarmonicCode)_Parameter).SingleHarmonicNumber;
                                 switch (_AggregationType)
                                 {
                                     //  Class A
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         if (_NumberOfInterHarmonicUsedAngle != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryInterHarmonicAngle(_NumberOfInterHarmonicUsedAngle, _AttributeInUse, _AvgType);
@@ -2824,13 +2824,13 @@ namespace FENROBEX.Node.MathTools
                                         throw new System.NotSupportedException("Not supported aggregation " + _AggregationType);
                                 }
                                 break;
-                            case CodesGroup.InterHarmonicsGroupWithTimeAggregationPrharseAngle:
+                            case CodesGroup.InterHarmonicPhasorsAngle:
                                 int _NumberOfInterHarmonicUsedPhasorAngle = ((SingleHarmonicCode)_Parameter).SingleHarmonicNumber;
 
                                 switch (_AggregationType)
                                 {
                                     //  Class A
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         if (_NumberOfInterHarmonicUsedPhasorAngle != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryInterHarmonicAngle(_NumberOfInterHarmonicUsedPhasorAngle, _AttributeInUse, _AvgType);
@@ -2848,11 +2848,11 @@ namespace FENROBEX.Node.MathTools
                                         throw new System.NotSupportedException("Not supported aggregation " + _AggregationType);
                                 }
                                 //  Fundamenatal 50 must be included, because we need it for the phasor 
-                                if (_NetworkTopology == NetworkTopology.DeltaToStar || _NetworkTopology == NetworkTopology.SingleDelta)
+                                if (_NetworkTopology == NetworkTopology.Delta || _NetworkTopology == NetworkTopology.SingleLL)
                                 {
-                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage1]);
+                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V1]);
                                     _SignalClassACollection.InitializePhase(CodeSignals.V1);
-                                    _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage1);
+                                    _SignalCollection.AddParameterToCycleList(BinaryParameter.V1);
 
                                     // The fundamental angle must be enabled on the reference
                                     // before it is registered for calculation.
@@ -2861,14 +2861,14 @@ namespace FENROBEX.Node.MathTools
                                 }
                                 else
                                 {
-                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage1]);
-                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage2]);
+                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V1]);
+                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V2]);
                                     _SignalCollection.InitializeDualPhase(CodeSignals.V12);
                                     _SignalClassACollection.InitializePhase(CodeSignals.V1);
                                     _SignalClassACollection.InitializePhase(CodeSignals.V2);
                                     _SignalClassACollection.InitializePhase(CodeSignals.V12);
-                                    _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage1);
-                                    _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage2);
+                                    _SignalCollection.AddParameterToCycleList(BinaryParameter.V1);
+                                    _SignalCollection.AddParameterToCycleList(BinaryParameter.V2);
 
                                     _SignalClassACollection.AddSignalToCalculateSignals(_SignalClassACollection.V12, PhaseType.Delta);
                                     _SignalClassACollection.V12.InitializeFundamentalAngle();
@@ -2877,13 +2877,13 @@ namespace FENROBEX.Node.MathTools
                                 // whole block, not only for this parameter.
                                 _SignalClassACollection.IsPhasorNeeded=true;
                                 break;
-                            case CodesGroup.InterHarmonicsGroupWithTimeAggregationPrharseAngleFundamenatl50Hz:
+                            case CodesGroup.InterHarmonicGroup:
                                 int _NumberOfInterHarmonicUsedPhasorAngleFundamenatal50 = ((SingleHarmonicCode)_Parameter).SingleHarmonicNumber;
 
                                 switch (_AggregationType)
                                 {
                                     //  Class A
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         if (_NumberOfInterHarmonicUsedPhasorAngleFundamenatal50 != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryInterHarmonicGroup(_NumberOfInterHarmonicUsedPhasorAngleFundamenatal50, _AttributeInUse, _AvgType);
@@ -2897,7 +2897,7 @@ namespace FENROBEX.Node.MathTools
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
                                     //  Class A CP95 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                    case CodesAggregationType.ThreeSeconds:
                                         if (_NumberOfInterHarmonicUsedPhasorAngleFundamenatal50 != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryInterHarmonicGroup3SecAggregation(_NumberOfInterHarmonicUsedPhasorAngleFundamenatal50, _AttributeInUse, _AvgType);
@@ -2910,7 +2910,7 @@ namespace FENROBEX.Node.MathTools
                                         }
                                         break;
                                     //  Class A CP99 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                    case CodesAggregationType.TenMinutes:
                                         if (_NumberOfInterHarmonicUsedPhasorAngleFundamenatal50 != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryInterHarmonicGroup10MinAggregation(_NumberOfInterHarmonicUsedPhasorAngleFundamenatal50, _AttributeInUse, _AvgType);
@@ -2928,13 +2928,13 @@ namespace FENROBEX.Node.MathTools
                                 }
                                 break;
 
-                            case CodesGroup.InterHarmonicsGroupSubGroupWithTimeAggregationPrharseAngleFundamenatl50Hz:
+                            case CodesGroup.InterHarmonicSubGroup:
                                 int _NumberOfInterHarmonicSubGroupUsedPhasorAngleFundamenatal50 = ((SingleHarmonicCode)_Parameter).SingleHarmonicNumber;
 
                                 switch (_AggregationType)
                                 {
                                     //  Class A
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         if (_NumberOfInterHarmonicSubGroupUsedPhasorAngleFundamenatal50 != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryInterHarmonicSubGroup(_NumberOfInterHarmonicSubGroupUsedPhasorAngleFundamenatal50, _AttributeInUse, _AvgType);
@@ -2948,7 +2948,7 @@ namespace FENROBEX.Node.MathTools
                                         _IsGroupTimeIntervalNeeded = true;
                                         break;
                                     //  Class A CP95 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP95_Aggregation:
+                                    case CodesAggregationType.ThreeSeconds:
                                         if (_NumberOfInterHarmonicSubGroupUsedPhasorAngleFundamenatal50 != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryInterHarmonicSubGroup3SecAggregation(_NumberOfInterHarmonicSubGroupUsedPhasorAngleFundamenatal50, _AttributeInUse, _AvgType);
@@ -2961,7 +2961,7 @@ namespace FENROBEX.Node.MathTools
                                         }
                                         break;
                                     //  Class A CP99 aggregation
-                                    case CodesAggregationType.ClassA_BaseCP99_Aggregation:
+                                    case CodesAggregationType.TenMinutes:
                                         if (_NumberOfInterHarmonicSubGroupUsedPhasorAngleFundamenatal50 != -1)
                                         {
                                             _OneSignalClassA.InitializeSummaryInterHarmonicSubGroup10MinAggregation(_NumberOfInterHarmonicSubGroupUsedPhasorAngleFundamenatal50, _AttributeInUse, _AvgType);
@@ -2979,16 +2979,16 @@ namespace FENROBEX.Node.MathTools
                                 }
                                 break;
 
-                            case CodesGroup.InterHarmonicsGroupWithTimeAggregationPrharseAngleBaseFrequency50Or60Hz:
+                            case CodesGroup.FundamentalPhasorAngle:
                                 int _NumberOfInterHarmonicUsedPhasorAngleFundamenatal50Or60 = 0;
                                 // The nominal frequency decides which spectral index is the
                                 // fundamental. Any value other than 50 or 60 Hz is rejected.
                                 switch (FrequencyNominal)
                                 {
-                                    case BaseFrequency.Fundamental50HZ:
+                                    case BaseFrequency.Freq50Hz:
                                         _NumberOfInterHarmonicUsedPhasorAngleFundamenatal50Or60 = INDEX_OF_FUNDAMENTAL_50_HZ;
                                         break;
-                                    case BaseFrequency.Fundamental60HZ:
+                                    case BaseFrequency.Freq60Hz:
                                         _NumberOfInterHarmonicUsedPhasorAngleFundamenatal50Or60 = INDEX_OF_FUNDAMENTAL_60_HZ;
                                         break;
                                     default:
@@ -2999,7 +2999,7 @@ namespace FENROBEX.Node.MathTools
                                 switch (_AggregationType)
                                 {
                                     //  Class A
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         _OneSignalClassA.InitializeSummaryInterHarmonicAngle(_NumberOfInterHarmonicUsedPhasorAngleFundamenatal50Or60, _AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryDataInterHarmonicPhasorAngle(_NumberOfInterHarmonicUsedPhasorAngleFundamenatal50Or60));
                                         
@@ -3012,36 +3012,36 @@ namespace FENROBEX.Node.MathTools
                                 
                                 // The same reference rule as the phasor-angle group applies: V1 on
                                 // delta-side wiring, V12 otherwise.
-                                if (_NetworkTopology == NetworkTopology.DeltaToStar || _NetworkTopology == NetworkTopology.SingleDelta)
+                                if (_NetworkTopology == NetworkTopology.Delta || _NetworkTopology == NetworkTopology.SingleLL)
                                 {
-                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage1]);
+                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V1]);
                                     _SignalClassACollection.InitializePhase(CodeSignals.V1);
-                                    _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage1);
+                                    _SignalCollection.AddParameterToCycleList(BinaryParameter.V1);
 
                                     _SignalClassACollection.V1.InitializeFundamentalAngle();
                                     _SignalClassACollection.AddSignalToCalculateSignals(_SignalClassACollection.V1, PhaseType.Base);
                                 }
                                 else
                                 {
-                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage1]);
-                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage2]);
+                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V1]);
+                                    _SignalCollection.InitializeSinglePhase(CodeSignals.V2, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V2]);
                                     _SignalCollection.InitializeDualPhase(CodeSignals.V12);
                                     _SignalClassACollection.InitializePhase(CodeSignals.V1);
                                     _SignalClassACollection.InitializePhase(CodeSignals.V2);
                                     _SignalClassACollection.InitializePhase(CodeSignals.V12);
-                                    _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage1);
-                                    _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage2);
+                                    _SignalCollection.AddParameterToCycleList(BinaryParameter.V1);
+                                    _SignalCollection.AddParameterToCycleList(BinaryParameter.V2);
 
                                     _SignalClassACollection.AddSignalToCalculateSignals(_SignalClassACollection.V12, PhaseType.Delta);
                                     _SignalClassACollection.V12.InitializeFundamentalAngle();
                                 }
                                 _SignalClassACollection.IsPhasorNeeded=true;
                                 break;
-                            case CodesGroup.EventManagment:
+                            case CodesGroup.Flagging:
                                 switch (_AggregationType)
                                 {
                                     //  Base aggregation
-                                    case CodesAggregationType.ClassA_Base_Aggregation:
+                                    case CodesAggregationType.BaseClassA:
                                         _OneSignalClassA.InitializeSummaryFlagging(_AttributeInUse, _AvgType);
                                         _CurrentResults.Add(_Parameter, _OneSignalClassA.SummaryFlagging);
                                         _IsGroupTimeIntervalNeeded=true;
@@ -3108,7 +3108,7 @@ namespace FENROBEX.Node.MathTools
                 {
                     // Exceptions from summary set-up, including the "not supported" throws above,
                     // are logged and keep the parameter out of the done set.
-                    _Logger.Report(LogType.Error, "Problem In Code " + _ParameterString, SolsaVelLog.TagList(LogTag.Calculation), ex, "system");
+                    _Logger.Report(LogType.Error, "Problem In Code " + _ParameterString, SolsaVelLog.TagList(LogTag.MathProcessor), ex, "system");
                     _GoodForStatistics = false;
                 }
 
@@ -3127,9 +3127,9 @@ namespace FENROBEX.Node.MathTools
             //  Sync going to be used
             if (_CurrentDataObject.IsTenMinutesSyncTimeNeeded==true && _CalculateTenMinutesGroup==false)
             {
-                _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.Voltage1]);
+                _SignalCollection.InitializeSinglePhase(CodeSignals.V1, (BinaryCurrentVoltageSignal)BinarySignals[BinaryParameter.V1]);
                 _SignalClassACollection.InitializePhase(CodeSignals.V1);
-                _SignalCollection.AddParameterToCycleList(BinaryParameter.Voltage1);
+                _SignalCollection.AddParameterToCycleList(BinaryParameter.V1);
                 
                 _SignalClassACollection.AddSignalToCalculateSignals(_SignalClassACollection.V1, PhaseType.Base);
                 _CalculateTenMinutesGroup = true;
@@ -3313,7 +3313,7 @@ namespace FENROBEX.Node.MathTools
                             {
                                 // Default-harmonic single-harmonic codes expand into one binary
                                 // signal per harmonic, and each gets its own time list.
-                                if (_Param is SingleHarmonicCode && _Param.HarmonicsInCalculation == CodeHarmonicsInCalculation.DefaultHarmonicsInCalculation)
+                                if (_Param is SingleHarmonicCode && _Param.HarmonicsInCalculation == CodeHarmonicsInCalculation.All)
                                 {
                                     List<BinaryComputedSignal> _Signals = _CurrentResults[_Param].GetBinaryComputedSignalAllHarmonics(_Param);
                                     foreach (BinaryComputedSignal _Binary in _Signals)
@@ -3323,7 +3323,7 @@ namespace FENROBEX.Node.MathTools
                                         // others take the RMS windows.
                                         if (((VoltageCurrentCode)_Binary.Parameter).AggregationType == CodesAggregationType.Base)
                                         {
-                                            if (_Param.ComputationType == CodesComputationType.SymetricalActivePower)
+                                            if (_Param.ComputationType == CodesComputationType.BinaryClassABasedHarmonic)
                                             {
                                                 _Binary.AttributeStartTime = _ClassAStartTimeNeeded;
                                                 _Binary.AttributeEndTime = _ClassAEndTimeNeeded;
@@ -3369,22 +3369,22 @@ namespace FENROBEX.Node.MathTools
 
                                     BinaryComputedSignal _Binary = _Data.GetBinaryComputedSignal(_Param);
                                     _Binary.Parameter = _Param;
-                                    if (_Param.AggregationType == CodesAggregationType.Base || _Param.AggregationType == CodesAggregationType.ClassA_Base_Aggregation)
+                                    if (_Param.AggregationType == CodesAggregationType.Base || _Param.AggregationType == CodesAggregationType.BaseClassA)
                                     {
                                         // Frequency codes get time lists only in the plain
                                         // Frequency group. The overlapping-FFT variants carry
                                         // their own timing.
                                         if (!(_Param is FrequencyCode) || _Param.Group == CodesGroup.Frequency)
                                         {
-                                            if (_Param.Group != CodesGroup.WaveWithOverlapingFFTFilter && _Param.Group != CodesGroup.WaveWithSeperatorOverlapingFFTFilter)
+                                            if (_Param.Group != CodesGroup.WaveWithOverlapingFFTFilter && _Param.Group != CodesGroup.WaveSeparator)
                                             {
-                                                if (_Param.Group == CodesGroup.HarmoniqueWave || _Param.Group == CodesGroup.FundamenatalHarmoniqueWave || _Param.Group == CodesGroup.HighSpeedHarmoniqueWaveHistorical || _Param.Group == CodesGroup.WaveWithFilter || _Param.Group == CodesGroup.WaveWithDigitalFilter || _Param.Group == CodesGroup.TrueRMS)
+                                                if (_Param.Group == CodesGroup.Wave || _Param.Group == CodesGroup.WaveFundamental || _Param.Group == CodesGroup.WaveBase || _Param.Group == CodesGroup.WaveWithFilter || _Param.Group == CodesGroup.WaveWithDigitalFilter || _Param.Group == CodesGroup.TrueRMS)
                                                 {
                                                     // Waveform groups take the cycle waveform stamps for
                                                     // normal computation. True RMS with a symmetrical
                                                     // type takes the statistic-waveform stamps; other
                                                     // waveform groups take the class A waveform stamps.
-                                                    if (_Param.ComputationType == CodesComputationType.Normal)
+                                                    if (_Param.ComputationType == CodesComputationType.BinaryWaveBased)
                                                     {
                                                         _Binary.WaveformAttributeTimeStamp = _WaveformTimeNeeded;
                                                     }
@@ -3397,7 +3397,7 @@ namespace FENROBEX.Node.MathTools
                                                         _Binary.WaveformAttributeTimeStamp = _ClassAWaveformTimeNeeded;
                                                     }
                                                 }
-                                                else if (_Param.ComputationType == CodesComputationType.SymetricalPowerFactor || _Param.ComputationType == CodesComputationType.SymetricalActivePower)
+                                                else if (_Param.ComputationType == CodesComputationType.BinaryClassABased || _Param.ComputationType == CodesComputationType.BinaryClassABasedHarmonic)
                                                 {
                                                     _Binary.AttributeStartTime = _ClassAStartTimeNeeded;
                                                     _Binary.AttributeEndTime = _ClassAEndTimeNeeded;
@@ -3463,13 +3463,13 @@ namespace FENROBEX.Node.MathTools
                                     
                                         // Any status other than CalcPerformed is reported as an
                                         // invalid calculation.
-                                        if (_CurrentData.Status == SummaryStatus.CalcPerformed)
+                                        if (_CurrentData.Status == SummaryStatus.Ok)
                                         {
-                                            _ComputedSignal.Status = SummaryStatus.CalcPerformed;
+                                            _ComputedSignal.Status = SummaryStatus.Ok;
                                         }
                                         else
                                         {
-                                            _ComputedSignal.Status = SummaryStatus.InvalidCalcPerformed;
+                                            _ComputedSignal.Status = SummaryStatus.PartialData;
                                         }
                                         _Result.Add(_Param, _ComputedSignal);
                                         _ToRemove.Add(_Data);
@@ -3479,7 +3479,7 @@ namespace FENROBEX.Node.MathTools
                                 }
                                 else
                                 {
-                                    if (_Param.AggregationType == CodesAggregationType.Base || _Param.AggregationType == CodesAggregationType.ClassA_Base_Aggregation)
+                                    if (_Param.AggregationType == CodesAggregationType.Base || _Param.AggregationType == CodesAggregationType.BaseClassA)
                                     {
                                         #region Data source type
 
@@ -3487,15 +3487,15 @@ namespace FENROBEX.Node.MathTools
                                         // from the time lists gathered here. The exceptions below
                                         // keep their own times.
                                         _BinaryCalc = true;
-                                        if (_Param.Group == CodesGroup.Frequency && _Param.ComputationType == CodesComputationType.SymetricalPowerFactor)
+                                        if (_Param.Group == CodesGroup.Frequency && _Param.ComputationType == CodesComputationType.BinaryClassABased)
                                         {
                                             _BinaryCalc = false;
                                         }
-                                        else if (_Param.Group == CodesGroup.FrequencyWithOverlapingFFTFilter)
+                                        else if (_Param.Group == CodesGroup.FrequencyWithFFTFilter)
                                         {
                                             _BinaryCalc = false;
                                         }
-                                        else if (_Param.ComputationType != CodesComputationType.SymetricalPowerFactor && _Param.ComputationType != CodesComputationType.SymetricalActivePower)
+                                        else if (_Param.ComputationType != CodesComputationType.BinaryClassABased && _Param.ComputationType != CodesComputationType.BinaryClassABasedHarmonic)
                                         {
                                             if (_Data is SummaryData || _Data is SummaryDataHarmonic || _Data is SummaryDataPeak)
                                             {
@@ -3544,11 +3544,11 @@ namespace FENROBEX.Node.MathTools
                                     
                                     // Attribute-split and default single-harmonic parameters
                                     // produce a list of summaries instead of a single one.
-                                    if (_Param.ParameterAttribute == CodesAttribute.AttributeWithTimeAggregation || (_Param is SingleHarmonicCode && _Param.HarmonicsInCalculation == CodeHarmonicsInCalculation.DefaultHarmonicsInCalculation))
+                                    if (_Param.ParameterAttribute == CodesAttribute.MinMaxAvg || (_Param is SingleHarmonicCode && _Param.HarmonicsInCalculation == CodeHarmonicsInCalculation.All))
                                     {
                                         
                                         List<SummaryComputedSignal> _TempSummary;
-                                        if (_Param.ParameterAttribute != CodesAttribute.AttributeWithTimeAggregation)
+                                        if (_Param.ParameterAttribute != CodesAttribute.MinMaxAvg)
                                         {
                                             _TempSummary = _CurrentResults[_Param].GetSummaryComputedSignalAllHarmonics(_Param);
                                         }
@@ -3570,9 +3570,9 @@ namespace FENROBEX.Node.MathTools
                                                 }
                                                 // A calculation that succeeded while class A is not
                                                 // synchronized is reported as NotSynchronized.
-                                                if (_Data.Status == SummaryStatus.CalcPerformed && _SignalClassACollection.IsSynchronize == false)
+                                                if (_Data.Status == SummaryStatus.Ok && _SignalClassACollection.IsSynchronize == false)
                                                 {
-                                                    _Summary.Status = SummaryStatus.NotSynchronized;
+                                                    _Summary.Status = SummaryStatus.NoSync;
                                                 }
                                                 else
                                                 {
@@ -3598,7 +3598,7 @@ namespace FENROBEX.Node.MathTools
                                             SummaryComputedSignal _InvalidSignal = new SummaryComputedSignal(_Param, double.NaN);
                                             _InvalidSignal.StartTime = _StartTime;
                                             _InvalidSignal.EndTime = _EndTime;
-                                            _InvalidSignal.Status = SummaryStatus.NotSynchronized;
+                                            _InvalidSignal.Status = SummaryStatus.NoSync;
                                             _Result.Add(_Param, _InvalidSignal);
                                         }
                                     }
@@ -3612,9 +3612,9 @@ namespace FENROBEX.Node.MathTools
                                                 _Summary.EndTime = _EndTime;
 
                                             }
-                                            if (_Data.Status == SummaryStatus.CalcPerformed && _SignalClassACollection.IsSynchronize == false)
+                                            if (_Data.Status == SummaryStatus.Ok && _SignalClassACollection.IsSynchronize == false)
                                             {
-                                                _Summary.Status = SummaryStatus.NotSynchronized;
+                                                _Summary.Status = SummaryStatus.NoSync;
                                             }
                                             else
                                             {
@@ -3648,7 +3648,7 @@ namespace FENROBEX.Node.MathTools
                                 if ((_Param is StatisticsCode) == false)
                                 {
                                     VoltageCurrentCode _CurrentCode = _Param as VoltageCurrentCode;
-                                    if (_CurrentCode.ComputationType == CodesComputationType.LimitsAndSymetricalComponents || _CurrentCode.ComputationType == CodesComputationType.LimitsAndSymetricalComponentsInPerUnit || _CurrentCode.ComputationType == CodesComputationType.Normal)
+                                    if (_CurrentCode.ComputationType == CodesComputationType.BinaryCycleBased || _CurrentCode.ComputationType == CodesComputationType.BinaryCycleBasedHarmonic || _CurrentCode.ComputationType == CodesComputationType.BinaryWaveBased)
                                     {
                                         long _StartTime = 0;
                                         long _EndTime = 0;
@@ -3674,7 +3674,7 @@ namespace FENROBEX.Node.MathTools
                 {
                     // A failure here is logged as fatal. Whatever entries were added to the result
                     // before it are still returned.
-                    _Logger.Report(LogType.Fatal, "Calculation Failed File Start Time : " + DateTime.FromFileTime(_CurrentDataObject.StartTime).ToLongTimeString(), SolsaVelLog.TagList(LogTag.Mathing), ex, _UserName);
+                    _Logger.Report(LogType.Fatal, "Calculation Failed File Start Time : " + DateTime.FromFileTime(_CurrentDataObject.StartTime).ToLongTimeString(), SolsaVelLog.TagList(LogTag.MathProcessor), ex, _UserName);
                 }
 
             }

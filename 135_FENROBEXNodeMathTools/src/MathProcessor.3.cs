@@ -5,8 +5,6 @@ using FENROBEX.Server.Common.Data.Enums;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Node.MathTools.CycleByCycle;
 using FENROBEX.Node.MathTools.ClassA;
-using FENROBEX.Server.Common.Data.OutputObjects;
-using FENROBEX.Server.Common.Data.BL;
 
 namespace FENROBEX.Node.MathTools
 {

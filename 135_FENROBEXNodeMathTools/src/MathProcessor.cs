@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
-using FENROBEX.Server.Common.Data.NodeConfiguration;
 using FENROBEX.Server.Common.Data;
 using FENROBEX.Node.Common.Data;
-using FENROBEX.Node.Common.Data.ChannelInfo;
-using FENROBEX.Server.Common.Data.FrequentlyChanged;
-using FENROBEX.Node.Common.Data.ClassA;
 using FENROBEX.Node.Common.Data.Enums;
 using FENROBEX.Server.Common.Data.Enums;
 using FENROBEX.Node.MathTools.CycleByCycle;
@@ -47,7 +43,7 @@ namespace FENROBEX.Node.MathTools
         private int _NumberOfPointsInStatisticWaveform;
 
 
-        private BaseFrequency _SystemFrequency = BaseFrequency._50_0_Hz;
+        private BaseFrequency _SystemFrequency = BaseFrequency.Freq50Hz;
         private Dictionary<BinaryParameter, double> _LastNominals;
 
         private long _LastBlockEndTime;
@@ -157,7 +153,7 @@ namespace FENROBEX.Node.MathTools
                         // compared against this stored value.
                         _LastNominals.Add(KeyValue.Key, NominalDouble);
                     }
-                    else if (_LastNominals[KeyValue.Key] != NominalDouble && KeyValue.Key != BinaryParameter.Default_None)
+                    else if (_LastNominals[KeyValue.Key] != NominalDouble && KeyValue.Key != BinaryParameter.I5)
                     {   
                         return false;
                     }

@@ -124,9 +124,9 @@ namespace FENROBEX.Node.MathTools
             // Only a nominal of exactly 60 selects 60 Hz. Any other value, including 0 or an
             // unexpected nominal, falls back to 50 Hz.
             if (_BinaryRecord.Device.NetworkNominal == 60)
-                _Frequency = BaseFrequency.Hz60;
+                _Frequency = BaseFrequency.Freq60Hz;
             else
-                _Frequency = BaseFrequency.Hz50;
+                _Frequency = BaseFrequency.Freq50Hz;
         }
 
         #endregion

@@ -31,14 +31,14 @@ namespace FENROBEX.Node.MathTools
             _StartTime = StartTime;
             _EndTime = EndTime;
             _Value = Value;
-            _Status = FENROBEX.Node.Common.Data.Enums.SummaryStatus.StandardData;     
+            _Status = FENROBEX.Node.Common.Data.Enums.SummaryStatus.Ok;     
         }
 
         public SummaryComputedSignal(ParameterCode Parameter,  double Value)
         {
             _Parameter = Parameter;
             _Value = Value;
-            _Status = FENROBEX.Node.Common.Data.Enums.SummaryStatus.StandardData;
+            _Status = FENROBEX.Node.Common.Data.Enums.SummaryStatus.Ok;
         }
 
 

@@ -1,12 +1,8 @@
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Node.Common.Data.Enums;
-using FENROBEX.ServerCommon.Exceptions;
-using FENROBEX.Server.Common.Data.DB;
-using FENROBEX.Node.Common.Device;
 using FENROBEX.Logger;
 using FENROBEX.Node.Common.Data;
 using System;
-using FENROBEX.Node.Common.Interface;
 
 namespace FENROBEX.Node.MathTools.ClassA
 {
@@ -855,7 +851,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                 // enough to mark the whole summary OK.
                 if (_RMS3SecAggregation.Flagd == CodesFlaged.OK)
                 {
-                    _SummaryDataRMS3SecAggregation.Status = SummaryStatus.OK;
+                    _SummaryDataRMS3SecAggregation.Status = SummaryStatus.Ok;
                 }
                 
                 // Aggregate must run before AggregationValue, StartTime and EndTime are read, and
@@ -918,7 +914,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                 {
                     if (_RMS10MinAggregation.Flagd == CodesFlaged.OK)
                     {
-                        _SummaryDataRMS10MinAggregation.Status = SummaryStatus.OK;
+                        _SummaryDataRMS10MinAggregation.Status = SummaryStatus.Ok;
                     }
                     _RMS10MinAggregation.Aggregate();
                     

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Node.Common.Data.Enums;
-using FENROBEX.Node.Common.Data.Support;
 
 namespace FENROBEX.Node.MathTools.ClassA
 {
@@ -22,7 +21,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                 // accumulator. It only ever moves the status to Flagged here, never back.
                 if (_HRMS3SecAggregation.Flagd == (CodesFlaged)1)
                 {
-                    _SummaryDataHRMS3SecAggregation.Status = SummaryStatus.Flagged;
+                    _SummaryDataHRMS3SecAggregation.Status = SummaryStatus.PartialData;
                 }
                 // Aggregate must run before AggregationValue is read. StartTime and EndTime are
                 // also read here, before Clear, which would reset them.
@@ -89,7 +88,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                 {
                     if (_HRMS10MinAggregation.Flagd == (CodesFlaged)1)
                     {
-                        _SummaryDataHRMS10MinAggregation.Status = SummaryStatus.Flagged;
+                        _SummaryDataHRMS10MinAggregation.Status = SummaryStatus.PartialData;
                     }
                     _HRMS10MinAggregation.Aggregate();
                     Double aggregatedData = _HRMS10MinAggregation.AggregationValue;
@@ -141,7 +140,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_THD3SecAggregation.Flagd == (CodesFlaged)1)
                 {
-                    _SummaryDataTHD3SecAggregation.Status = SummaryStatus.Flagged;
+                    _SummaryDataTHD3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _THD3SecAggregation.Aggregate();
@@ -198,7 +197,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                 {
                     if (_THD10MinAggregation.Flagd == (CodesFlaged)1)
                     {
-                        _SummaryDataTHD10MinAggregation.Status = SummaryStatus.Flagged;
+                        _SummaryDataTHD10MinAggregation.Status = SummaryStatus.PartialData;
                     }
                     _THD10MinAggregation.Aggregate();
                     Double aggregatedData = _THD10MinAggregation.AggregationValue;
@@ -242,7 +241,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_KFactor3SecAggregation.Flagd == (CodesFlaged)1)
                 {
-                    _SummaryDataKFactor3SecAggregation.Status = SummaryStatus.Flagged;
+                    _SummaryDataKFactor3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
 
@@ -302,7 +301,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                 {
                     if (_KFactor10MinAggregation.Flagd == (CodesFlaged)1)
                     {
-                        _SummaryDataKFactor10MinAggregation.Status = SummaryStatus.Flagged;
+                        _SummaryDataKFactor10MinAggregation.Status = SummaryStatus.PartialData;
                     }
                     _KFactor10MinAggregation.Aggregate();
                     Double aggregatedData = _KFactor10MinAggregation.AggregationValue;
@@ -347,7 +346,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_CrestFactor3SecAggregation.Flagd == (CodesFlaged)1)
                 {
-                    _SummaryDataCrestFactor3SecAggregation.Status = SummaryStatus.Flagged;
+                    _SummaryDataCrestFactor3SecAggregation.Status = SummaryStatus.PartialData;
                 }
                 _CrestFactor3SecAggregation.Aggregate();
                 Double aggregatedData = _CrestFactor3SecAggregation.AggregationValue;
@@ -403,7 +402,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                 {
                     if (_CrestFactor10MinAggregation.Flagd == (CodesFlaged)1)
                     {
-                        _SummaryDataCrestFactor10MinAggregation.Status = SummaryStatus.Flagged;
+                        _SummaryDataCrestFactor10MinAggregation.Status = SummaryStatus.PartialData;
                     }
                     _CrestFactor10MinAggregation.Aggregate();
                     Double aggregatedData = _CrestFactor10MinAggregation.AggregationValue;
@@ -448,7 +447,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_UnderDeviation3SecAggregation.Flagd == (CodesFlaged)1)
                 {
-                    _SummaryDataUnderDeviation3SecAggregation.Status = SummaryStatus.Flagged;
+                    _SummaryDataUnderDeviation3SecAggregation.Status = SummaryStatus.PartialData;
                 }
                 _UnderDeviation3SecAggregation.Aggregate();
                 Double aggregatedData = _UnderDeviation3SecAggregation.AggregationValue;
@@ -509,7 +508,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                 {
                     if (_UnderDeviation10MinAggregation.Flagd == (CodesFlaged)1)
                     {
-                        _SummaryDataUnderDeviation10MinAggregation.Status = SummaryStatus.Flagged;
+                        _SummaryDataUnderDeviation10MinAggregation.Status = SummaryStatus.PartialData;
                     }
                     _UnderDeviation10MinAggregation.Aggregate();
                     Double aggregatedData = _UnderDeviation10MinAggregation.AggregationValue;
@@ -557,7 +556,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_OverDeviation3SecAggregation.Flagd == (CodesFlaged)1)
                 {
-                    _SummaryDataOverDeviation3SecAggregation.Status = SummaryStatus.Flagged;
+                    _SummaryDataOverDeviation3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _OverDeviation3SecAggregation.Aggregate();
@@ -619,7 +618,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                 {
                     if (_OverDeviation10MinAggregation.Flagd == (CodesFlaged)1)
                     {
-                        _SummaryDataOverDeviation10MinAggregation.Status = SummaryStatus.Flagged;
+                        _SummaryDataOverDeviation10MinAggregation.Status = SummaryStatus.PartialData;
                     }
                     _OverDeviation10MinAggregation.Aggregate();
 
@@ -702,7 +701,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             if (_HarmonicGroupRMS3SecAggregation[HarmonicNumber].IsGroupFull || (_DoFlush && !_HarmonicGroupRMS3SecAggregation[HarmonicNumber].IsEmpty))
             {
                 if (_HarmonicGroupRMS3SecAggregation[HarmonicNumber].Flagd == (CodesFlaged)1)
-                    _SummaryDataHarmonicGroupRMS3SecAggregation[HarmonicNumber].Status = SummaryStatus.Flagged;
+                    _SummaryDataHarmonicGroupRMS3SecAggregation[HarmonicNumber].Status = SummaryStatus.PartialData;
                 _HarmonicGroupRMS3SecAggregation[HarmonicNumber].Aggregate();
                 Double aggregatedData = _HarmonicGroupRMS3SecAggregation[HarmonicNumber].AggregationValue;
 
@@ -788,7 +787,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             if (_HarmonicGroupRMS3SecAggregation[1].IsGroupFull || (_DoFlush && !_HarmonicGroupRMS3SecAggregation[1].IsEmpty))
             {
                 if (_HarmonicGroupRMS3SecAggregation[1].Flagd == (CodesFlaged)1)
-                    _SummaryDataHarmonicGroupAllRMS3SecAggregation.Status = SummaryStatus.Flagged;
+                    _SummaryDataHarmonicGroupAllRMS3SecAggregation.Status = SummaryStatus.PartialData;
                 //for 1 there is enough to witdh that, because all list are void at same time
 
                 Int64 startTime = _HarmonicGroupRMS3SecAggregation[1].StartTime;

@@ -3,49 +3,10 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using FENROBEX.Server.Common.Interfaces;
 using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Logger;
-using FENROBEX.Node.Common.Boundary.Data;
-using FENROBEX.Node.Common.Boundary.Interfaces.Configurations;
-using FENROBEX.Server.Common.Data.Cycles;
-using FENROBEX.Server.Common.Data.Cycles.Summary;
-using FENROBEX.Server.Common.Data.Cycles.Waveform;
-using FENROBEX.Server.Common.Data.Maintenance;
-using FENROBEX.Node.Common.Maintenance;
-using FENROBEX.Node.Common.Data.Calculations;
 using FENROBEX.Node.Common.Data.Enums;
-using FENROBEX.Server.Common.Boundary.Configurations;
-using FENROBEX.Server.Common.Data.Cycles.Events;
-using FENROBEX.Node.Common.Maintenance.Interfaces;
-using FENROBEX.Server.Common.Data.Cycles.Configure;
-using FENROBEX.Server.Common.Boundary.Data.Configure;
-using FENROBEX.Node.Common.Data.Diagnostics.Statistics;
-using FENROBEX.Node.Common.Data.Diagnostics.Test;
-using FENROBEX.Node.Common.Data.Configuration;
-using FENROBEX.Server.Common.Boundary.Data.Configure.Channel;
-using FENROBEX.Node.MathTools.ClassC;
-using FENROBEX.Node.MathTools.ClassB;
-using FENROBEX.Server.Common.Boundary.Data.Configure.Channel.Connectivity.Wiring;
-using FENROBEX.Server.Common.Data.Integration;
-using FENROBEX.Server.Common.Boundary.Data.Configure.ChannelDef;
-using FENROBEX.Server.Common.Boundary.Data.Configure.DataBin;
-using FENROBEX.Server.Common.Data.Config;
-using FENROBEX.Server.Common.Boundary.Data.Configure.Device;
-using FENROBEX.Server.Common.Boundary.Data.Configure.Setpoint;
-using FENROBEX.Server.Common.Boundary.Data.Configure.Source;
-using FENROBEX.Server.Common.Boundary.Data.Configure.User;
-using FENROBEX.Server.Common.Boundary.Data.Configure.Diagnostics;
-using FENROBEX.Server.Common.Boundary.Data.Configure.Analytics;
-using FENROBEX.Server.Common.Boundary.Data.Configure.Template;
-using FENROBEX.Server.Common.Boundary.Data.Configure.DataBin.Runtime;
-using FENROBEX.Server.Common.Boundary.Data.Configure.EquipmentMgr;
-using FENROBEX.Server.Common.Boundary.Data.Configure.Analytics.EventRecognition;
-using FENROBEX.Node.Common.Diagnostics;
-using FENROBEX.Node.Common.Boundary.Interfaces.Configurations.IDispatcher;
-using FENROBEX.Node.Common.Boundary.Interfaces.Integration.DAL;
-using FENROBEX.Server.Common.Maintenance;
 
 #endregion
 
@@ -108,9 +69,9 @@ namespace FENROBEX.Node.MathTools.ClassA
                 {
                     // The gap flag is read before Aggregate and Clear, so the status reflects the
                     // data that is about to be summed.
-                    if (_HarmonicGroupRMS10MinAggregation[HarmonicNumber].Flagd == CodesFlaged.CONTAINES_GAPS)
+                    if (_HarmonicGroupRMS10MinAggregation[HarmonicNumber].Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataHarmonicGroupRMS10MinAggregation[HarmonicNumber].Status = SummaryStatus.HAS_GAP;
+                        _SummaryDataHarmonicGroupRMS10MinAggregation[HarmonicNumber].Status = SummaryStatus.PartialData;
                     }
                     // Aggregate must run before AggregationValue is read. Start and end times are
                     // also taken before Clear, which would reset them.
@@ -178,9 +139,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataHarmonicGroupAllRMS10MinAggregation.IsEmpty)
                 {
-                    if (_HarmonicGroupRMS10MinAggregation[1].Flagd == CodesFlaged.CONTAINES_GAPS)
+                    if (_HarmonicGroupRMS10MinAggregation[1].Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataHarmonicGroupAllRMS10MinAggregation.Status = SummaryStatus.HAS_GAP;
+                        _SummaryDataHarmonicGroupAllRMS10MinAggregation.Status = SummaryStatus.PartialData;
                     }
                     Int64 StartTime = _HarmonicGroupRMS10MinAggregation[1].StartTime;
                     Int64 EndTime = _HarmonicGroupRMS10MinAggregation[1].EndTime;
@@ -259,9 +220,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if (_HarmonicSubGroupRMS3SecAggregation[HarmonicNumber].IsGroupFull || (_DoFlush && !_HarmonicSubGroupRMS3SecAggregation[HarmonicNumber].IsEmpty))
             {
-                if (_HarmonicSubGroupRMS3SecAggregation[HarmonicNumber].Flagd == CodesFlaged.CONTAINES_GAPS)
+                if (_HarmonicSubGroupRMS3SecAggregation[HarmonicNumber].Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataHarmonicSubGroupRMS3SecAggregation[HarmonicNumber].Status = SummaryStatus.HAS_GAP;
+                    _SummaryDataHarmonicSubGroupRMS3SecAggregation[HarmonicNumber].Status = SummaryStatus.PartialData;
                 }
 
                 // The value and times are taken before the group is replaced or cleared below,
@@ -348,9 +309,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             // this set.
             if (_HarmonicSubGroupRMS3SecAggregation[1].IsGroupFull || (_DoFlush && !_HarmonicSubGroupRMS3SecAggregation[1].IsEmpty))
             {
-                if (_HarmonicSubGroupRMS3SecAggregation[1].Flagd == CodesFlaged.CONTAINES_GAPS)
+                if (_HarmonicSubGroupRMS3SecAggregation[1].Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataHarmonicSubGroupAllRMS3SecAggregation.Status = SummaryStatus.HAS_GAP;
+                    _SummaryDataHarmonicSubGroupAllRMS3SecAggregation.Status = SummaryStatus.PartialData;
                 }
                 Int64 StartTime = _HarmonicSubGroupRMS3SecAggregation[1].StartTime;
                 Int64 EndTime = _HarmonicSubGroupRMS3SecAggregation[1].EndTime;
@@ -427,9 +388,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataHarmonicSubGroupRMS10MinAggregation[HarmonicNumber].IsEmpty)
                 {
-                    if (_HarmonicSubGroupRMS10MinAggregation[HarmonicNumber].Flagd == CodesFlaged.CONTAINES_GAPS)
+                    if (_HarmonicSubGroupRMS10MinAggregation[HarmonicNumber].Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataHarmonicSubGroupRMS10MinAggregation[HarmonicNumber].Status = SummaryStatus.HAS_GAP;
+                        _SummaryDataHarmonicSubGroupRMS10MinAggregation[HarmonicNumber].Status = SummaryStatus.PartialData;
                     }
                     _HarmonicSubGroupRMS10MinAggregation[HarmonicNumber].Aggregate();
                     Double AggregationValue = _HarmonicSubGroupRMS10MinAggregation[HarmonicNumber].AggregationValue;
@@ -487,9 +448,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataHarmonicSubGroupAllRMS10MinAggregation.IsEmpty)
                 {
-                    if (_HarmonicSubGroupRMS10MinAggregation[1].Flagd == CodesFlaged.CONTAINES_GAPS)
+                    if (_HarmonicSubGroupRMS10MinAggregation[1].Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataHarmonicSubGroupAllRMS10MinAggregation.Status = SummaryStatus.HAS_GAP;
+                        _SummaryDataHarmonicSubGroupAllRMS10MinAggregation.Status = SummaryStatus.PartialData;
                     }
                     Int64 StartTime = _HarmonicSubGroupRMS10MinAggregation[1].StartTime;
                     Int64 EndTime = _HarmonicSubGroupRMS10MinAggregation[1].EndTime;
@@ -561,9 +522,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             // no check that the summary is empty.
             if (_HarmonicGroupRMSPercentage3SecAggregation[HarmonicNumber].IsGroupFull || (_DoFlush && !_HarmonicGroupRMSPercentage3SecAggregation[HarmonicNumber].IsEmpty))
             {
-                if (_HarmonicGroupRMSPercentage3SecAggregation[HarmonicNumber].Flagd == CodesFlaged.CONTAINES_GAPS)
+                if (_HarmonicGroupRMSPercentage3SecAggregation[HarmonicNumber].Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataHarmonicGroupRMSPercentage3SecAggregation[HarmonicNumber].Status = SummaryStatus.HAS_GAP;
+                    _SummaryDataHarmonicGroupRMSPercentage3SecAggregation[HarmonicNumber].Status = SummaryStatus.PartialData;
                 }
 
                 // The value and times are read before the group is replaced by a clone or cleared.
@@ -639,9 +600,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             // the time span for all harmonics.
             if (_HarmonicGroupRMSPercentage3SecAggregation[2].IsGroupFull || (_DoFlush && !_HarmonicGroupRMSPercentage3SecAggregation[2].IsEmpty))
             {
-                if (_HarmonicGroupRMSPercentage3SecAggregation[2].Flagd == CodesFlaged.CONTAINES_GAPS)
+                if (_HarmonicGroupRMSPercentage3SecAggregation[2].Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataHarmonicGroupAllRMSPercentage3SecAggregation.Status = SummaryStatus.HAS_GAP;
+                    _SummaryDataHarmonicGroupAllRMSPercentage3SecAggregation.Status = SummaryStatus.PartialData;
                 }
                 Int64 StartTime = _HarmonicGroupRMSPercentage3SecAggregation[2].StartTime;
                 Int64 EndTime = _HarmonicGroupRMSPercentage3SecAggregation[2].EndTime;
@@ -718,10 +679,10 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataHarmonicGroupRMSPercentage10MinAggregation[HarmonicNumber].IsEmpty)
                 {
-                    if (_HarmonicGroupRMSPercentage10MinAggregation[HarmonicNumber].Flagd == CodesFlaged.CONTAINES_GAPS)
+                    if (_HarmonicGroupRMSPercentage10MinAggregation[HarmonicNumber].Flagd == CodesFlaged.MissingCycles)
                     {
                         _SummaryDataHarmonicGroupRMSPercentage10MinAggregation[HarmonicNumber].Status =
-                            SummaryStatus.HAS_GAP;
+                            SummaryStatus.PartialData;
                     }
                     _HarmonicGroupRMSPercentage10MinAggregation[HarmonicNumber].Aggregate();
                     Double AggregationValue = _HarmonicGroupRMSPercentage10MinAggregation[HarmonicNumber].

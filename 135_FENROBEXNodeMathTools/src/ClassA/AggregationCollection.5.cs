@@ -5,7 +5,6 @@ using FENROBEX.Node.Common;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Node.Common.Data.Enums;
-using FENROBEX.Server.Common.CustomFunctionalities;
 using FENROBEX.Logger;
 namespace FENROBEX.Node.MathTools.ClassA
 {
@@ -82,9 +81,9 @@ namespace FENROBEX.Node.MathTools.ClassA
 
                     // The flag is read before Aggregate and Clear, so the status reflects the
                     // readings collected for this interval.
-                    if (_HarmonicGroupRMSPercentage10MinAggregation[2].Flagd == CodesFlaged.Flaged)
+                    if (_HarmonicGroupRMSPercentage10MinAggregation[2].Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataHarmonicGroupAllRMSPercentage10MinAggregation.Status = SummaryStatus.Flaged;
+                        _SummaryDataHarmonicGroupAllRMSPercentage10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
 
@@ -195,9 +194,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             // summary, so each interval adds a value.
             if (_HarmonicSubGroupRMSPercentage3SecAggregation[HarmonicNumber].IsGroupFull || (_DoFlush && !_HarmonicSubGroupRMSPercentage3SecAggregation[HarmonicNumber].IsEmpty))
             {
-                if (_HarmonicSubGroupRMSPercentage3SecAggregation[HarmonicNumber].Flagd == CodesFlaged.Flaged)
+                if (_HarmonicSubGroupRMSPercentage3SecAggregation[HarmonicNumber].Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataHarmonicSubGroupRMSPercentage3SecAggregation[HarmonicNumber].Status = SummaryStatus.Flaged;
+                    _SummaryDataHarmonicSubGroupRMSPercentage3SecAggregation[HarmonicNumber].Status = SummaryStatus.PartialData;
                 }
 
 
@@ -288,9 +287,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             // same pace, so one check decides for the whole set.
             if (_HarmonicSubGroupRMSPercentage3SecAggregation[2].IsGroupFull || (_DoFlush && !_HarmonicSubGroupRMSPercentage3SecAggregation[2].IsEmpty))
             {
-                if (_HarmonicSubGroupRMSPercentage3SecAggregation[2].Flagd == CodesFlaged.Flaged)
+                if (_HarmonicSubGroupRMSPercentage3SecAggregation[2].Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataHarmonicSubGroupAllRMSPercentage3SecAggregation.Status = SummaryStatus.Flaged;
+                    _SummaryDataHarmonicSubGroupAllRMSPercentage3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 long _StartTimestamp = _HarmonicSubGroupRMSPercentage3SecAggregation[2].StartTime;
@@ -391,9 +390,9 @@ namespace FENROBEX.Node.MathTools.ClassA
                 // until the next initialisation clears it.
                 if (_SummaryDataHarmonicSubGroupRMSPercentage10MinAggregation[HarmonicNumber].IsEmpty)
                 {
-                    if (_HarmonicSubGroupRMSPercentage10MinAggregation[HarmonicNumber].Flagd == CodesFlaged.Flaged)
+                    if (_HarmonicSubGroupRMSPercentage10MinAggregation[HarmonicNumber].Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataHarmonicSubGroupRMSPercentage10MinAggregation[HarmonicNumber].Status = SummaryStatus.Flaged;
+                        _SummaryDataHarmonicSubGroupRMSPercentage10MinAggregation[HarmonicNumber].Status = SummaryStatus.PartialData;
                     }
 
 
@@ -473,9 +472,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataHarmonicSubGroupAllRMSPercentage10MinAggregation.IsEmpty)
                 {
-                    if (_HarmonicSubGroupRMSPercentage10MinAggregation[2].Flagd == CodesFlaged.Flaged)
+                    if (_HarmonicSubGroupRMSPercentage10MinAggregation[2].Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataHarmonicSubGroupAllRMSPercentage10MinAggregation.Status = SummaryStatus.Flaged;
+                        _SummaryDataHarmonicSubGroupAllRMSPercentage10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     long _StartTimestamp = _HarmonicSubGroupRMSPercentage10MinAggregation[2].StartTime;
@@ -569,9 +568,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             if (_InterHarmonic3SecAggregation[InterNumber].IsGroupFull || (_DoFlush && !_InterHarmonic3SecAggregation[InterNumber].IsEmpty))
             {
 
-                if (_InterHarmonic3SecAggregation[InterNumber].Flagd == CodesFlaged.Flaged)
+                if (_InterHarmonic3SecAggregation[InterNumber].Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataInterHarmonic3SecAggregation[InterNumber].Status = SummaryStatus.Flaged;
+                    _SummaryDataInterHarmonic3SecAggregation[InterNumber].Status = SummaryStatus.PartialData;
                 }
 
                 _InterHarmonic3SecAggregation[InterNumber].Aggregate();
@@ -665,9 +664,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
 
 
-                if (_InterHarmonic3SecAggregation[1].Flagd == CodesFlaged.Flaged)
+                if (_InterHarmonic3SecAggregation[1].Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataInterHarmonicAll3SecAggregation.Status = SummaryStatus.Flaged;
+                    _SummaryDataInterHarmonicAll3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 long _StartTimestamp = _InterHarmonic3SecAggregation[1].StartTime;
@@ -770,9 +769,9 @@ namespace FENROBEX.Node.MathTools.ClassA
                 if(_SummaryDataInterHarmonic10MinAggregation[InterNumber].IsEmpty)
                 {
 
-                    if (_InterHarmonic10MinAggregation[InterNumber].Flagd == CodesFlaged.Flaged)
+                    if (_InterHarmonic10MinAggregation[InterNumber].Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataInterHarmonic10MinAggregation[InterNumber].Status = SummaryStatus.Flaged;
+                        _SummaryDataInterHarmonic10MinAggregation[InterNumber].Status = SummaryStatus.PartialData;
                     }
 
 
@@ -856,9 +855,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataInterHarmonicAll10MinAggregation.IsEmpty)
                 {
-                    if (_InterHarmonic10MinAggregation[1].Flagd == CodesFlaged.Flaged)
+                    if (_InterHarmonic10MinAggregation[1].Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataInterHarmonicAll10MinAggregation.Status = SummaryStatus.Flaged;
+                        _SummaryDataInterHarmonicAll10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     long _StartTimestamp = _InterHarmonic10MinAggregation[1].StartTime;

@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using FENROBEX.Node.Common.Data.Enums;
 using FENROBEX.Server.Common.Data.Codes;
-using FENROBEX.Server.Common.Data.Settings;
-using FENROBEX.Node.PhaseInformation;
-using FENROBEX.Node.Common.Data.Disturbance;
-using FENROBEX.Node.Common.Data.Extensions;
 
 namespace FENROBEX.Node.MathTools.ClassA
 {
@@ -66,9 +62,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 // The flag is read before Aggregate and before the reset, because the reset
                 // discards it. Nothing in this method sets Status back from WithFlags.
-                if (_InterHarmonicGroup3SecAggregation[InterHarmonicNumber].Flagd == CodesFlaged.Bit)
+                if (_InterHarmonicGroup3SecAggregation[InterHarmonicNumber].Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataInterHarmonicGroupRMS3SecAggregation[InterHarmonicNumber].Status = SummaryStatus.WithFlags;
+                    _SummaryDataInterHarmonicGroupRMS3SecAggregation[InterHarmonicNumber].Status = SummaryStatus.PartialData;
                 }
                 _InterHarmonicGroup3SecAggregation[InterHarmonicNumber].Aggregate();
                 double _aggregationValue = _InterHarmonicGroup3SecAggregation[InterHarmonicNumber].AggregationValue;
@@ -160,9 +156,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             // KeyNotFoundException.
             if (_InterHarmonicGroup3SecAggregation[1].IsGroupFull || (_DoFlush && !_InterHarmonicGroup3SecAggregation[1].IsEmpty))
             {
-                if (_InterHarmonicGroup3SecAggregation[1].Flagd == CodesFlaged.Bit)
+                if (_InterHarmonicGroup3SecAggregation[1].Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataInterHarmonicGroupAllRMS3SecAggregation.Status = SummaryStatus.WithFlags;
+                    _SummaryDataInterHarmonicGroupAllRMS3SecAggregation.Status = SummaryStatus.PartialData;
                 }
                 // The times are taken from entry 1 only. Every value in the list is stamped with
                 // this single interval.
@@ -245,9 +241,9 @@ namespace FENROBEX.Node.MathTools.ClassA
                 // arrives later is left untouched, along with its samples.
                 if (_SummaryDataInterHarmonicGroupRMS10MinAggregation[InterHarmonicNumber].IsEmpty)
                 {
-                    if (_InterHarmonicGroup10MinAggregation[InterHarmonicNumber].Flagd == CodesFlaged.Bit)
+                    if (_InterHarmonicGroup10MinAggregation[InterHarmonicNumber].Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataInterHarmonicGroupRMS10MinAggregation[InterHarmonicNumber].Status = SummaryStatus.WithFlags;
+                        _SummaryDataInterHarmonicGroupRMS10MinAggregation[InterHarmonicNumber].Status = SummaryStatus.PartialData;
                     }
                     // Aggregate runs only after the flag is copied to Status. The start and end
                     // times are read before Clear, which would discard them.
@@ -315,9 +311,9 @@ namespace FENROBEX.Node.MathTools.ClassA
                 // values per cleared summary.
                 if (_SummaryDataInterHarmonicGroupAllRMS10MinAggregation.IsEmpty)
                 {
-                    if (_InterHarmonicGroup10MinAggregation[1].Flagd == CodesFlaged.Bit)
+                    if (_InterHarmonicGroup10MinAggregation[1].Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataInterHarmonicGroupAllRMS10MinAggregation.Status = SummaryStatus.WithFlags;
+                        _SummaryDataInterHarmonicGroupAllRMS10MinAggregation.Status = SummaryStatus.PartialData;
                     }
                     long _startTime = _InterHarmonicGroup10MinAggregation[1].StartTime;
                     long _endTime = _InterHarmonicGroup10MinAggregation[1].EndTime;
@@ -393,9 +389,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             // The window is summed when full, or during a flush if it has samples.
             if (_InterHarmonicSubGroup3SecAggregation[InterHarmonicNumber].IsGroupFull || (_DoFlush && !_InterHarmonicSubGroup3SecAggregation[InterHarmonicNumber].IsEmpty))
             {
-                if (_InterHarmonicSubGroup3SecAggregation[InterHarmonicNumber].Flagd == CodesFlaged.Bit)
+                if (_InterHarmonicSubGroup3SecAggregation[InterHarmonicNumber].Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataInterHarmonicSubGroupRMS3SecAggregation[InterHarmonicNumber].Status = SummaryStatus.WithFlags;
+                    _SummaryDataInterHarmonicSubGroupRMS3SecAggregation[InterHarmonicNumber].Status = SummaryStatus.PartialData;
                 }
                 // Value and times are read before the reset or snapshot restore, which would lose
                 // them.
@@ -470,9 +466,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             // Entry 1 of the sub-group dictionary gates the whole set and supplies its interval.
             if (_InterHarmonicSubGroup3SecAggregation[1].IsGroupFull || (_DoFlush && !_InterHarmonicSubGroup3SecAggregation[1].IsEmpty))
             {
-                if (_InterHarmonicSubGroup3SecAggregation[1].Flagd == CodesFlaged.Bit)
+                if (_InterHarmonicSubGroup3SecAggregation[1].Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataInterHarmonicSubGroupAllRMS3SecAggregation.Status = SummaryStatus.WithFlags;
+                    _SummaryDataInterHarmonicSubGroupAllRMS3SecAggregation.Status = SummaryStatus.PartialData;
                 }
                 long _startTime = _InterHarmonicSubGroup3SecAggregation[1].StartTime;
                 long _endTime = _InterHarmonicSubGroup3SecAggregation[1].EndTime;
@@ -547,9 +543,9 @@ namespace FENROBEX.Node.MathTools.ClassA
                 // At most one 10-minute value per summary until the next Initialize clears it.
                 if (_SummaryDataInterHarmonicSubGroupRMS10MinAggregation[InterHarmonicNumber].IsEmpty)
                 {
-                    if (_InterHarmonicSubGroup10MinAggregation[InterHarmonicNumber].Flagd == CodesFlaged.Bit)
+                    if (_InterHarmonicSubGroup10MinAggregation[InterHarmonicNumber].Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataInterHarmonicSubGroupRMS10MinAggregation[InterHarmonicNumber].Status = SummaryStatus.WithFlags;
+                        _SummaryDataInterHarmonicSubGroupRMS10MinAggregation[InterHarmonicNumber].Status = SummaryStatus.PartialData;
                     }
                     _InterHarmonicSubGroup10MinAggregation[InterHarmonicNumber].Aggregate();
                     double _aggregationValue = _InterHarmonicSubGroup10MinAggregation[InterHarmonicNumber].AggregationValue;
@@ -609,9 +605,9 @@ namespace FENROBEX.Node.MathTools.ClassA
                 // The set is summed only while the summary holds nothing yet.
                 if (_SummaryDataInterHarmonicSubGroupAllRMS10MinAggregation.IsEmpty)
                 {
-                    if (_InterHarmonicSubGroup10MinAggregation[1].Flagd == CodesFlaged.Bit)
+                    if (_InterHarmonicSubGroup10MinAggregation[1].Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataInterHarmonicSubGroupAllRMS10MinAggregation.Status = SummaryStatus.WithFlags;
+                        _SummaryDataInterHarmonicSubGroupAllRMS10MinAggregation.Status = SummaryStatus.PartialData;
                     }
                     long _startTime = _InterHarmonicSubGroup10MinAggregation[1].StartTime;
                     long _endTime = _InterHarmonicSubGroup10MinAggregation[1].EndTime;

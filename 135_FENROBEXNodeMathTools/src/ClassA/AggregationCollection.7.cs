@@ -6,50 +6,27 @@ namespace FENROBEX.Node.MathTools.ClassA
     /// <summary>
     /// This class is for running agregation per phase
     /// </summary>
-    public class AggregationCollection
+    public partial class AggregationCollection
     {
         /// <summary>
         /// The public fields and the properties below refer to the same state, so writing either
         /// one changes what the other returns.
         /// </summary>
-        public bool _DoFlush;
-        public bool _Found10MinDataForAggregation;
-        public int _MaxNumberOfHarmonics;
-        public double _CurrentMinimumNominalPercentage;
 
         // RMS
-        protected bool _IsRMS3SecAggregationNeeded;
-        protected bool _IsRMS10MinAggregationNeeded;
         // THD
-        protected bool _IsTHD3SecAggregationNeeded;
-        protected bool _IsTHD10MinAggregationNeeded;
         // K-FACTOR
-        protected bool _IsKFactor3SecAggregationNeeded;
-        protected bool _IsKFactor10MinAggregationNeeded;
         // CrestFactor
-        protected SummaryDataAggregation _SummaryDataCrestFactor3SecAggregation;
         public SummaryDataAggregation SummaryCrestFactor3SecAggregation { get { return _SummaryDataCrestFactor3SecAggregation; } }
-        protected bool _IsCrestFactor3SecAggregationNeeded;
-        protected SummaryDataAggregation _SummaryDataCrestFactor10MinAggregation;
         public SummaryDataAggregation SummaryCrestFactor10MinAggregation { get { return _SummaryDataCrestFactor10MinAggregation; } }
-        protected bool _IsCrestFactor10MinAggregationNeeded;
         // Under Deviation
-        protected SummaryDataAggregation _SummaryDataUnderDeviation3SecAggregation;
         public SummaryDataAggregation SummaryUnderDeviation3SecAggregation { get { return _SummaryDataUnderDeviation3SecAggregation; } }
-        protected bool _IsUnderDeviation3SecAggregationNeeded;
-        protected SummaryDataAggregation _SummaryDataUnderDeviation10MinAggregation;
         public SummaryDataAggregation SummaryUnderDeviation10MinAggregation { get { return _SummaryDataUnderDeviation10MinAggregation; } }
-        protected bool _IsUnderDeviation10MinAggregationNeeded;
         // Over deviation
-        protected SummaryDataAggregation _SummaryDataOverDeviation3SecAggregation;
         public SummaryDataAggregation SummaryOverDeviation3SecAggregation { get { return _SummaryDataOverDeviation3SecAggregation; } }
-        protected bool _IsOverDeviation3SecAggregationNeeded;
-        protected SummaryDataAggregation _SummaryDataOverDeviation10MinAggregation;
         public SummaryDataAggregation SummaryOverDeviation10MinAggregation { get { return _SummaryDataOverDeviation10MinAggregation; } }
-        protected bool _IsOverDeviation10MinAggregationNeeded;
 
         // Harmonic Group
-        protected Dictionary<int, SummaryDataAggregation> _SummaryDataHarmonicGroupRMS3SecAggregation;
         /// <summary>
         /// The lookup throws ArgumentException for a harmonic number that has no entry. The
         /// dictionary is not created in this class, so it must be assigned before any accessor is
@@ -65,8 +42,6 @@ namespace FENROBEX.Node.MathTools.ClassA
             return _SummaryDataHarmonicGroupRMS3SecAggregation[HarmonicNumber];
         }
 
-        protected bool _IsHarmonicGroupRMS3SecAggregationNeeded;
-        protected Dictionary<int, SummaryDataAggregation> _SummaryDataHarmonicGroupRMS10MinAggregation;
         public SummaryDataAggregation SummaryDataHarmonicGroupRMS10MinAggregation(int HarmonicNumber)
         {
             if (!_SummaryDataHarmonicGroupRMS10MinAggregation.ContainsKey(HarmonicNumber))
@@ -75,9 +50,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             return _SummaryDataHarmonicGroupRMS10MinAggregation[HarmonicNumber];
         }
 
-        protected bool _IsHarmonicGroupRMS10MinAggregationNeeded;
         // Harmonic SubGroup
-        protected Dictionary<int, SummaryDataAggregation> _SummaryDataHarmonicSubGroupRMS3SecAggregation;
         public SummaryDataAggregation SummaryDataHarmonicSubGroupRMS3SecAggregation(int HarmonicNumber)
         {
             if (!_SummaryDataHarmonicSubGroupRMS3SecAggregation.ContainsKey(HarmonicNumber))
@@ -86,8 +59,6 @@ namespace FENROBEX.Node.MathTools.ClassA
             return _SummaryDataHarmonicSubGroupRMS3SecAggregation[HarmonicNumber];
         }
 
-        protected bool _IsHarmonicSubGroupRMS3SecAggregationNeeded;
-        protected Dictionary<int, SummaryDataAggregation> _SummaryDataHarmonicSubGroupRMS10MinAggregation;
         public SummaryDataAggregation SummaryDataHarmonicSubGroupRMS10MinAggregation(int HarmonicNumber)
         {
             if (!_SummaryDataHarmonicSubGroupRMS10MinAggregation.ContainsKey(HarmonicNumber))
@@ -96,10 +67,8 @@ namespace FENROBEX.Node.MathTools.ClassA
             return _SummaryDataHarmonicSubGroupRMS10MinAggregation[HarmonicNumber];
         }
 
-        protected bool _IsHarmonicSubGroupRMS10MinAggregationNeeded;
 
         // Harmonic Group RMS Percentage
-        protected Dictionary<int, SummaryDataAggregation> _SummaryDataHarmonicGroupRMSPercentage3SecAggregation;
         public SummaryDataAggregation SummaryDataHarmonicGroupRMSPercentage3SecAggregation(int HarmonicNumber)
         {
             if (!_SummaryDataHarmonicGroupRMSPercentage3SecAggregation.ContainsKey(HarmonicNumber))
@@ -108,8 +77,6 @@ namespace FENROBEX.Node.MathTools.ClassA
             return _SummaryDataHarmonicGroupRMSPercentage3SecAggregation[HarmonicNumber];
         }
 
-        protected bool _IsHarmonicGroupRMSPercentage3SecAggregationNeeded;
-        protected Dictionary<int, SummaryDataAggregation> _SummaryDataHarmonicGroupRMSPercentage10MinAggregation;
         public SummaryDataAggregation SummaryDataHarmonicGroupRMSPercentage10MinAggregation(int HarmonicNumber)
         {
             if (!_SummaryDataHarmonicGroupRMSPercentage10MinAggregation.ContainsKey(HarmonicNumber))
@@ -118,10 +85,8 @@ namespace FENROBEX.Node.MathTools.ClassA
             return _SummaryDataHarmonicGroupRMSPercentage10MinAggregation[HarmonicNumber];
         }
 
-        protected bool _IsHarmonicGroupRMSPercentage10MinAggregationNeeded;
 
         // Harmonic SubGroup RMS Percentage
-        protected Dictionary<int, SummaryDataAggregation> _SummaryDataHarmonicSubGroupRMSPercentage3SecAggregation;
         public SummaryDataAggregation SummaryDataHarmonicSubGroupRMSPercentage3SecAggregation(int HarmonicNumber)
         {
             if (!_SummaryDataHarmonicSubGroupRMSPercentage3SecAggregation.ContainsKey(HarmonicNumber))
@@ -130,8 +95,6 @@ namespace FENROBEX.Node.MathTools.ClassA
             return _SummaryDataHarmonicSubGroupRMSPercentage3SecAggregation[HarmonicNumber];
         }
 
-        protected bool _IsHarmonicSubGroupRMSPercentage3SecAggregationNeeded;
-        protected Dictionary<int, SummaryDataAggregation> _SummaryDataHarmonicSubGroupRMSPercentage10MinAggregation;
         public SummaryDataAggregation SummaryDataHarmonicSubGroupRMSPercentage10MinAggregation(int HarmonicNumber)
         {
             if (!_SummaryDataHarmonicSubGroupRMSPercentage10MinAggregation.ContainsKey(HarmonicNumber))
@@ -140,30 +103,18 @@ namespace FENROBEX.Node.MathTools.ClassA
             return _SummaryDataHarmonicSubGroupRMSPercentage10MinAggregation[HarmonicNumber];
         }
 
-        protected bool _IsHarmonicSubGroupRMSPercentage10MinAggregationNeeded;
 
         // Harmonics
-        protected SummaryDataHarmonicAggregation _SummaryDataHarmonicGroupAllRMS3SecAggregation;
         public SummaryDataHarmonicAggregation SummaryDataHarmonicGroupAllRMS3SecAggregation { get { return _SummaryDataHarmonicGroupAllRMS3SecAggregation; } }
-        protected SummaryDataHarmonicAggregation _SummaryDataHarmonicGroupAllRMS10MinAggregation;
         public SummaryDataHarmonicAggregation SummaryDataHarmonicGroupAllRMS10MinAggregation { get { return _SummaryDataHarmonicGroupAllRMS10MinAggregation; } }
-        protected SummaryDataHarmonicAggregation _SummaryDataHarmonicSubGroupAllRMS3SecAggregation;
         public SummaryDataHarmonicAggregation SummaryDataHarmonicSubGroupAllRMS3SecAggregation { get { return _SummaryDataHarmonicSubGroupAllRMS3SecAggregation; } }
-        protected SummaryDataHarmonicAggregation _SummaryDataHarmonicSubGroupAllRMS10MinAggregation;
         public SummaryDataHarmonicAggregation SummaryDataHarmonicSubGroupAllRMS10MinAggregation { get { return _SummaryDataHarmonicSubGroupAllRMS10MinAggregation; } }
-        protected SummaryDataHarmonicAggregation _SummaryDataHarmonicGroupAllRMSPercentage3SecAggregation;
         public SummaryDataHarmonicAggregation SummaryDataHarmonicGroupAllRMSPercentage3SecAggregation { get { return _SummaryDataHarmonicGroupAllRMSPercentage3SecAggregation; } }
-        protected SummaryDataHarmonicAggregation _SummaryDataHarmonicGroupAllRMSPercentage10MinAggregation;
         public SummaryDataHarmonicAggregation SummaryDataHarmonicGroupAllRMSPercentage10MinAggregation { get { return _SummaryDataHarmonicGroupAllRMSPercentage10MinAggregation; } }
-        protected SummaryDataHarmonicAggregation _SummaryDataHarmonicSubGroupAllRMSPercentage3SecAggregation;
         public SummaryDataHarmonicAggregation SummaryDataHarmonicSubGroupAllRMSPercentage3SecAggregation { get { return _SummaryDataHarmonicSubGroupAllRMSPercentage3SecAggregation; } }
-        protected SummaryDataHarmonicAggregation _SummaryDataHarmonicSubGroupAllRMSPercentage10MinAggregation;
         public SummaryDataHarmonicAggregation SummaryDataHarmonicSubGroupAllRMSPercentage10MinAggregation { get { return _SummaryDataHarmonicSubGroupAllRMSPercentage10MinAggregation; } }
 
         // InterHarmonics
-        protected Dictionary<int, SummaryDataAggregation> _SummaryDataInterHarmonic3SecAggregation;
-        protected Dictionary<int, SummaryDataAggregation> _SummaryDataInterHarmonic10MinAggregation;
-        protected Dictionary<int, SummaryDataAggregation> _SummaryDataInterHarmonicGroupRMS3SecAggregation;
         /// <summary>
         /// The interharmonic accessors follow the same rule as the harmonic ones. Their error text
         /// also says "harmonic", even though the key is an interharmonic number.
@@ -184,8 +135,6 @@ namespace FENROBEX.Node.MathTools.ClassA
             return _SummaryDataInterHarmonic10MinAggregation[InterHarmonicNumber];
         }
 
-        protected bool _IsInterHarmonicGroupRMS3SecAggregationNeeded;
-        protected Dictionary<int, SummaryDataAggregation> _SummaryDataInterHarmonicGroupRMS10MinAggregation;
         /// <summary>
         /// This reads the interharmonic group RMS dictionary, although the method name leaves out
         /// "RMS".
@@ -206,8 +155,6 @@ namespace FENROBEX.Node.MathTools.ClassA
             return _SummaryDataInterHarmonicGroupRMS10MinAggregation[InterHarmonicNumber];
         }
 
-        protected bool _IsInterHarmonicGroupRMS10MinAggregationNeeded;
-        protected Dictionary<int, SummaryDataAggregation> _SummaryDataInterHarmonicSubGroupRMS3SecAggregation;
         public SummaryDataAggregation SummaryDataInterHarmonicSubGroup3SecAggregation(int InterHarmonicNumber)
         {
             if (!_SummaryDataInterHarmonicSubGroupRMS3SecAggregation.ContainsKey(InterHarmonicNumber))
@@ -216,8 +163,6 @@ namespace FENROBEX.Node.MathTools.ClassA
             return _SummaryDataInterHarmonicSubGroupRMS3SecAggregation[InterHarmonicNumber];
         }
 
-        protected bool _IsInterHarmonicSubGroupRMS3SecAggregationNeeded;
-        protected Dictionary<int, SummaryDataAggregation> _SummaryDataInterHarmonicSubGroupRMS10MinAggregation;
         public SummaryDataAggregation SummaryDataInterHarmonicSubGroup10MinAggregation(int InterHarmonicNumber)
         {
             if (!_SummaryDataInterHarmonicSubGroupRMS10MinAggregation.ContainsKey(InterHarmonicNumber))
@@ -226,27 +171,19 @@ namespace FENROBEX.Node.MathTools.ClassA
             return _SummaryDataInterHarmonicSubGroupRMS10MinAggregation[InterHarmonicNumber];
         }
 
-        protected bool _IsInterHarmonicSubGroupRMS10MinAggregationNeeded;
 
         // InterHarmonics
-        protected SummaryDataHarmonicAggregation _SummaryDataInterHarmonicAll3SecAggregation;
         public SummaryDataHarmonicAggregation SummaryDataInterHarmonicAll3SecAggregation { get { return _SummaryDataInterHarmonicAll3SecAggregation; } }
-        protected SummaryDataHarmonicAggregation _SummaryDataInterHarmonicAll10MinAggregation;
         public SummaryDataHarmonicAggregation SummaryDataInterHarmonicAll10MinAggregation { get { return _SummaryDataInterHarmonicAll10MinAggregation; } }
-        protected SummaryDataHarmonicAggregation _SummaryDataInterHarmonicGroupAllRMS3SecAggregation;
         public SummaryDataHarmonicAggregation SummaryDataInterHarmonicGroupAllRMS3SecAggregation { get { return _SummaryDataInterHarmonicGroupAllRMS3SecAggregation; } }
-        protected SummaryDataHarmonicAggregation _SummaryDataInterHarmonicGroupAllRMS10MinAggregation;
         public SummaryDataHarmonicAggregation SummaryDataInterHarmonicGroupAllRMS10MinAggregation { get { return _SummaryDataInterHarmonicGroupAllRMS10MinAggregation; } }
-        protected SummaryDataHarmonicAggregation _SummaryDataInterHarmonicSubGroupAllRMS3SecAggregation;
         public SummaryDataHarmonicAggregation SummaryDataInterHarmonicSubGroupAllRMS3SecAggregation { get { return _SummaryDataInterHarmonicSubGroupAllRMS3SecAggregation; } }
-        protected SummaryDataHarmonicAggregation _SummaryDataInterHarmonicSubGroupAllRMS10MinAggregation;
         public SummaryDataHarmonicAggregation SummaryDataInterHarmonicSubGroupAllRMS10MinAggregation { get { return _SummaryDataInterHarmonicSubGroupAllRMS10MinAggregation; } }
 
         /// <summary>
         /// The frequency is averaged over 10 seconds, unlike the other results, which use 3-second
         /// and 10-minute intervals.
         /// </summary>
-        protected SummaryDataAggregation _SummaryDataFrequency10SecAvg;
         public SummaryDataAggregation SummaryFrequency10SecAvg { get { return _SummaryDataFrequency10SecAvg; } }
 
         public bool DoFlush
@@ -286,7 +223,6 @@ namespace FENROBEX.Node.MathTools.ClassA
         /// twice runs it only once. The iteration order of a HashSet is not defined, so the
         /// delegates must not depend on running in any order.
         /// </summary>
-        public HashSet<delegate_SummUpAggregationParameters> _AggregationDelegetas;
         public delegate void delegate_SummUpAggregationParameters();
 
         /// <summary>

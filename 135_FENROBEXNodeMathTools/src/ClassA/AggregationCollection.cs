@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using FENROBEX.Node.Common.MathTools;
-using FENROBEX.Server.Common.Base;
-using FENROBEX.Server.Common.Logging;
 using System.Collections.Concurrent;
 
 namespace FENROBEX.Node.MathTools.ClassA

@@ -81,7 +81,7 @@ namespace FENROBEX.Node.MathTools.ClassA {
          _SumValues = 0.0;
          _Counter = 0;
          _AggregationValue = double.NaN;
-         _Flagd = CodesFlaged.Untested;
+         _Flagd = CodesFlaged.MissingCycles;
          _AllNans = true;
       }
 
@@ -202,7 +202,7 @@ namespace FENROBEX.Node.MathTools.ClassA {
          _SumValues = 0.0;
          _Counter = 0;
          _AggregationValue = double.NaN;
-         _Flagd = CodesFlaged.Untested;
+         _Flagd = CodesFlaged.MissingCycles;
          _AllNans = true;
       }
 

@@ -1,4 +1,3 @@
-using FENROBEX.Server.Common.Data.Basic;
 using FENROBEX.Server.Common.Data.Codes;
 
 namespace FENROBEX.Node.MathTools.ClassA
@@ -30,7 +29,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             // The flag is cleared only when exactly the configured number of groups has arrived.
             if (_Counter == _NumberOfGroupsInAggregation)
             {
-                _Flagd = CodesFlaged.None;                                      
+                _Flagd = CodesFlaged.OK;                                      
             }
         }
         public override void Aggregate()

@@ -79,7 +79,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             int Index_Maximum_Harmonic;
 
             // Harmonic order limit: 50 for a 50 Hz base; every other base uses 42.
-            if (FrequencyNominal == BaseFrequency.BaseFrequency50Hz)
+            if (FrequencyNominal == BaseFrequency.Freq50Hz)
             {
                 Index_Maximum_Harmonic = 50;
             }

@@ -42,11 +42,11 @@ namespace FENROBEX.Node.MathTools.ClassA
 
             // For any value other than 50 Hz or 60 Hz, the constructor leaves the group size at 0.
             // The FrequencyMode setter uses 12 for anything other than 50 Hz.
-            if (_FrequencyMode == BaseFrequency.Freq_50Hz)
+            if (_FrequencyMode == BaseFrequency.Freq50Hz)
             {
                 _NumberOfCyclesInGroup = 10;
             }
-            else if (_FrequencyMode == BaseFrequency.Freq_60Hz)
+            else if (_FrequencyMode == BaseFrequency.Freq60Hz)
             {
                 _NumberOfCyclesInGroup = 12;
             }
@@ -129,7 +129,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                 if (_FrequencyMode != value)
                 {
                     _FrequencyMode = value;
-                    if (_FrequencyMode == BaseFrequency.Freq_50Hz)
+                    if (_FrequencyMode == BaseFrequency.Freq50Hz)
                     {
                         _NumberOfCyclesInGroup = 10;
                     }

@@ -1,9 +1,10 @@
 using FENROBEX.Server.Common.Data.Codes;
-using Node = FENROBEX.Node.Common.Data.Enums;
 using System;
 using System.Collections.Generic;
 
 namespace FENROBEX.Node.MathTools.ClassA {
+   using Node = FENROBEX.Node.Common.Data.Enums;
+
    /// <summary>
    /// Frequency signal meta-class.
    /// Popiulates 1~3s aggregations of frequency
@@ -56,7 +57,7 @@ namespace FENROBEX.Node.MathTools.ClassA {
          _SystemFrequency = FrequencyNominal;
 
          // Set the frequency.
-         if (_SystemFrequency == Node.BaseFrequency.Hz50) {
+         if (_SystemFrequency == Node.BaseFrequency.Freq50Hz) {
             _FrequencyNominal = 50.0;
          } else {
             _FrequencyNominal = 60.0;
@@ -159,7 +160,7 @@ namespace FENROBEX.Node.MathTools.ClassA {
 
       #region Summarize frequency
       public void InitializeSummaryFrequency() {
-         _SummaryDataFrequency = new SummaryDataClassA(AvgCalculationType.Harmonic);
+         _SummaryDataFrequency = new SummaryDataClassA(AvgCalculationType.Arithmetic);
          this._IsSummUpFrequency = true;
       }
 
@@ -174,7 +175,7 @@ namespace FENROBEX.Node.MathTools.ClassA {
 
       #region Summarize zeroCrossing
       public void InitializeSummaryZeroCrossing() {
-         _SummaryDataZeroCrossing = new SummaryDataClassA(AvgCalculationType.Harmonic);
+         _SummaryDataZeroCrossing = new SummaryDataClassA(AvgCalculationType.Arithmetic);
          this._IsSummUpZeroCrossing = true;
       }
 

@@ -38,7 +38,7 @@ namespace FENROBEX.Node.MathTools.ClassA {
 
         public void AddAttribute(CodesAttribute Attribute) {
             switch (Attribute) {
-                case CodesAttribute.Vector:
+                case CodesAttribute.Base:
 
                     _DoVctor = true;
                     if (_Data == null) {
@@ -57,7 +57,7 @@ namespace FENROBEX.Node.MathTools.ClassA {
                     _DoAvg = true;
                     break;
 
-                case CodesAttribute.Max_Avg:
+                case CodesAttribute.MinMaxAvg:
                     _DoMinMax = true;
                     _DoAvg = true;
                     break;
@@ -207,7 +207,7 @@ namespace FENROBEX.Node.MathTools.ClassA {
             _SumTimesDuration = 0;
             _Counter = 0;
             _Mode = SummaryMode.StandardData;
-            _Status = SummaryStatus.OK;
+            _Status = SummaryStatus.Ok;
         }
 
         public virtual BinaryComputedSignal GetBinaryComputedSignal(ParameterCode Parameter) {
@@ -493,7 +493,7 @@ namespace FENROBEX.Node.MathTools.ClassA {
             }
 
             _Mode = SummaryMode.StandardData;
-            _Status = SummaryStatus.OK;
+            _Status = SummaryStatus.Ok;
         }
 
         /// <summary>

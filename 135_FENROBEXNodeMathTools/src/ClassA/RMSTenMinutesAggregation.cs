@@ -14,7 +14,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 
         public RMSTenMinutesAggregation()
         {
-            _AggregationType = CodesAggregationType.Values3s;
+            _AggregationType = CodesAggregationType.TenMinutes;
             _NumberOfGroupsInAggregation = 30000;
             _IsFullGroup = false;
             _TenMinutesSyncEndTime = 0;
@@ -75,7 +75,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 
 			//ako je suma trajanja grupa veca od 10 minuta onda ce se grupa markirati kao da je pala
 			if (_Duration >= TEN_MINUTES_IN_TICKS)
-				_Flagd = CodesFlaged.Fail;
+				_Flagd = CodesFlaged.MissingCycles;
         }
 
         public override bool IsGroupFull
@@ -90,7 +90,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 			_AggregationValue = Double.NaN;
 			_IsFullGroup = false;
             _TenMinutesSyncEndTime = 0;
-            _Flagd = CodesFlaged.Ok;
+            _Flagd = CodesFlaged.OK;
             _AllNans = true;
         }
 

@@ -9,7 +9,7 @@ namespace FENROBEX.Node.MathTools.ClassA
         public RMSThreeSecondsAggregation()
             : base()
         {
-            this._AggregationType = CodesAggregationType.RMSAgregation;
+            this._AggregationType = CodesAggregationType.ThreeSeconds;
             _NumberOfGroupsInAggregation = 15;
             
         }
@@ -53,7 +53,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             // the values were NaN.
             if (_Counter == _NumberOfGroupsInAggregation)
             {
-                _Flagd = FENROBEX.Server.Common.Data.Codes.CodesFlaged.Valid;
+                _Flagd = FENROBEX.Server.Common.Data.Codes.CodesFlaged.OK;
                 
             }
             #endregion

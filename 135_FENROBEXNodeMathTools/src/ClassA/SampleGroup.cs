@@ -43,11 +43,11 @@ namespace FENROBEX.Node.MathTools.ClassA
             int Index_Of_First_Harmonic_Grather_Than_DC = SelectedCycle.IndexOfFirstHarmonicGraterThanDC;
             int Index_Maximum_Harmonic;
             double FrequencyNominal;
-            if (SelectedCycle.FrequencyNominal == BaseFrequency.BaseFrequency50Hz)
+            if (SelectedCycle.FrequencyNominal == BaseFrequency.Freq50Hz)
             {
                 FrequencyNominal = 50;
             }
-            else if (SelectedCycle.FrequencyNominal == BaseFrequency.BaseFrequency60Hz)
+            else if (SelectedCycle.FrequencyNominal == BaseFrequency.Freq60Hz)
             {
                 FrequencyNominal = 60;
             }
@@ -100,11 +100,11 @@ namespace FENROBEX.Node.MathTools.ClassA
                         Image = SelectedCycle.Image;
                         Index_Of_DC = SelectedCycle.IndexOfDC;
                         Index_Of_First_Harmonic_Grather_Than_DC = SelectedCycle.IndexOfFirstHarmonicGraterThanDC;
-                        if (SelectedCycle.FrequencyNominal == BaseFrequency.BaseFrequency50Hz)
+                        if (SelectedCycle.FrequencyNominal == BaseFrequency.Freq50Hz)
                         {
                             FrequencyNominal = 50;
                         }
-                        else if (SelectedCycle.FrequencyNominal == BaseFrequency.BaseFrequency60Hz)
+                        else if (SelectedCycle.FrequencyNominal == BaseFrequency.Freq60Hz)
                         {
                             FrequencyNominal = 60;
                         }
@@ -204,11 +204,11 @@ namespace FENROBEX.Node.MathTools.ClassA
             int Index_Of_First_Harmonic_Grather_Than_DC = SelectedCycle.IndexOfFirstHarmonicGraterThanDC;
             int Index_Maximum_Harmonic;
             double FrequencyNominal;
-            if (SelectedCycle.FrequencyNominal == BaseFrequency.BaseFrequency50Hz)
+            if (SelectedCycle.FrequencyNominal == BaseFrequency.Freq50Hz)
             {
                 FrequencyNominal = 50;
             }
-            else if (SelectedCycle.FrequencyNominal == BaseFrequency.BaseFrequency60Hz)
+            else if (SelectedCycle.FrequencyNominal == BaseFrequency.Freq60Hz)
             {
                 FrequencyNominal = 60;
             }
@@ -249,11 +249,11 @@ namespace FENROBEX.Node.MathTools.ClassA
                         Image = SelectedCycle.Image;
                         Index_Of_DC = SelectedCycle.IndexOfDC;
                         Index_Of_First_Harmonic_Grather_Than_DC = SelectedCycle.IndexOfFirstHarmonicGraterThanDC;
-                        if (SelectedCycle.FrequencyNominal == BaseFrequency.BaseFrequency50Hz)
+                        if (SelectedCycle.FrequencyNominal == BaseFrequency.Freq50Hz)
                         {
                             FrequencyNominal = 50;
                         }
-                        else if (SelectedCycle.FrequencyNominal == BaseFrequency.BaseFrequency60Hz)
+                        else if (SelectedCycle.FrequencyNominal == BaseFrequency.Freq60Hz)
                         {
                             FrequencyNominal = 60;
                         }

@@ -401,9 +401,9 @@ namespace FENROBEX.Node.MathTools.ClassA
                     {
                         return CodeSignals.IN;
                     }
-                case BinaryParameter.VoltageGroup:
+                case BinaryParameter.I5:
                     {
-                        return CodeSignals.VoltageGroup;
+                        return CodeSignals.I5;
                     }
                 default:
                     {
@@ -538,7 +538,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                     double RelativeAngle = double.NaN;
                     // Delta and WyeGrounded topologies use the V1 base signal as the angle
                     // reference. Every other topology uses the V12 signal from the delta set.
-                    if ((_Topology == NetworkTopology.Delta) || (_Topology == NetworkTopology.WyeGrounded))
+                    if ((_Topology == NetworkTopology.Delta) || (_Topology == NetworkTopology.Wye))
                     {
                         foreach (var Signal in _CalculateBaseSignals)
                         {
@@ -760,7 +760,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                 {
                     // The reference angle is calculated on the V1 or V12 signal here, but it is
                     // not passed on to the tasks.
-                    if ((_Topology == NetworkTopology.Delta) || (_Topology == NetworkTopology.WyeGrounded))
+                    if ((_Topology == NetworkTopology.Delta) || (_Topology == NetworkTopology.Wye))
                     {
                         double RelativeAngle;
                         foreach (var Signal in _CalculateBaseSignals)

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FENROBEX.Node.Common.ClassA.Aggregation;
-using FENROBEX.Node.Common.ClassA.Flagging;
-using FENROBEX.Node.Common.ClassA.Validation;
 using FENROBEX.Server.Common;
 
 namespace FENROBEX.Node.MathTools.ClassA

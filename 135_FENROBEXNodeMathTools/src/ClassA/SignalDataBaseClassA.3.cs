@@ -1,22 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FENROBEX.Node.MathTools.Rev4;
 using FENROBEX.Logger;
-using FENROBEX.Node.Common.ResourceClient;
 using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Codes;
-using FENROBEX.Server.Common.Data.SingleValue;
-using FENROBEX.Server.Common.Data.Wave;
-using FENROBEX.Server.Common.Data.Harmonic;
-using FENROBEX.Server.Common.Data.InterHarmonic;
-using FENROBEX.Server.Common.Data.Voltage;
-using FENROBEX.Server.Common.Preferences;
-using FENROBEX.Node.Common.Interface;
-using FENROBEX.Server.Common.Data.TimeDate;
-using FENROBEX.Node.Common.Preferences;
-using FENROBEX.Node.MathTools.ClassA.TypeDefinitions;
-using FENROBEX.Node.MathTools.ClassA.Flags;
 
 namespace FENROBEX.Node.MathTools.ClassA
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FENROBEX.Server.Common.Data.Codes;
-using FENROBEX.Server.Common.Data.Waveform;
 
 namespace FENROBEX.Node.MathTools.ClassA
 {

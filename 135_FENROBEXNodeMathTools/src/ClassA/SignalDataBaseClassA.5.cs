@@ -7,9 +7,6 @@ using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Node.Common.Data;
 using FENROBEX.Node.Common.Data.Enums;
-using FENROBEX.Node.Common.Tools.Monitors;
-using FENROBEX.Node.MathTools.Filters;
-using FENROBEX.Node.Common.Tools.TimeSynchronization;
 
 namespace FENROBEX.Node.MathTools.ClassA
 {
@@ -207,7 +204,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                 _SummaryDataFrequency10SecAvg.SummUp(TenSecondValue, TenSecondSeconds);
                 _SummaryDataFrequency10SecAvg.AddStartAndEndTimeStamp(TenSecondStartTime, TenSecondEndTime);
                 // The status is set to OK only after the value and time stamps are in place.
-                _SummaryDataFrequency10SecAvg.Status = SummaryStatus.OK;
+                _SummaryDataFrequency10SecAvg.Status = SummaryStatus.Ok;
             }
         }
         #endregion
@@ -222,7 +219,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             // The statistics object is created once. Calling this initialiser again keeps what has
             // already been accumulated.
             if (_RMSStatistics == null)
-                _RMSStatistics = new SummaryDataStatistics(StatisticDataStep.TenCycle);
+                _RMSStatistics = new SummaryDataStatistics(StatisticDataStep.Step_10);
              
             _IsRMSNeeded = true;
             _DoRMSStatistics = true;

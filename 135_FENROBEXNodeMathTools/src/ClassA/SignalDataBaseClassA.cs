@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using FENROBEX.Server.Common.Data.Enums;
 using FENROBEX.Server.Common.Data.Codes;
-using FENROBEX.Node.Common.Data.DataGetyByClient;
-using FENROBEX.Node.MathTools.NodeAService;
 
 namespace FENROBEX.Node.MathTools.ClassA
 {
@@ -12,6 +10,7 @@ namespace FENROBEX.Node.MathTools.ClassA
         #region Fields
 
         private HashSet<delegate_SummUpBaseParameters> _BaseDelegetas;
+        private delegate void delegate_SummUpBaseParameters(double Duration);
         protected const int FREQUENCY_OF_BIN = 5;
         /// <summary>
         /// Harmonic limits differ per nominal system. At 50 Hz, 50 orders reach 2500 Hz, and at 60

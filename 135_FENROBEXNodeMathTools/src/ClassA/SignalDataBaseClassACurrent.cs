@@ -1,13 +1,6 @@
 using FENROBEX.Node.Common.Data.Enums;
-using FENROBEX.Node.Common.Data.Structures;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Server.Common.Data.Enums;
-using FENROBEX.Server.Common.Data.Factories;
-using FENROBEX.Server.Common.Data.Interfaces;
-using FENROBEX.Server.Common.Data.Structures;
-using FENROBEX.Server.Common.Data.Types.DataBuffers.Base;
-using FENROBEX.Server.Common.Data.Types.DataBuffers.ClassA;
-using FENROBEX.Server.Common.Data.Types.DataBuffers.Typical;
 
 namespace FENROBEX.Node.MathTools.ClassA
 {

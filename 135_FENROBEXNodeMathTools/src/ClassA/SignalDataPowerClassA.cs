@@ -330,14 +330,14 @@ namespace FENROBEX.Node.MathTools.ClassA
             // is 5 Hz bins. For 60 Hz they sit at 12 and 24.
             _SystemFrequency = VoltageData.FrequencyNominal;
 
-            if (_SystemFrequency == BaseFrequency.Hz50)
+            if (_SystemFrequency == BaseFrequency.Freq50Hz)
             {
                 MAX_NUMBER_OF_HARMONICS = SignalDataPowerClassA.MAX_HARMONICS_IN_50HZ;
 
                 _IndexOfFundamental = 10;
                 _IndexOfHarmonicGreaterThanFundamental = 20;
             }
-            else if (_SystemFrequency == BaseFrequency.Hz60)
+            else if (_SystemFrequency == BaseFrequency.Freq60Hz)
             {
                 MAX_NUMBER_OF_HARMONICS = SignalDataPowerClassA.MAX_HARMONICS_IN_60HZ;
 
@@ -372,6 +372,12 @@ namespace FENROBEX.Node.MathTools.ClassA
         /// </summary>
         public void Calculate()
         {
+            CalculateWithoutAggregation();
+            CalculateAggregation();
+        }
+
+        public void CalculateWithoutAggregation()
+        {
             CalculatePower(_IsActivePowerNeeded, 
                            _IsReactivePowerNeeded,
                            _IsApparentPowerNeeded,
@@ -391,7 +397,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                                     _IsReactivePowerSingleHarmonicNeeded);
 
             CalcultaeInterHarmonicAngle(_IsInterHarmonicAngleNeeded);
+        }
 
+        public void CalculateAggregation()
+        {
             // Every aggregation of a group is fed from the Needed flags. An aggregation always
             // forces its source value's Needed flag on when it is initialized, so that value is
             // computed above.
@@ -619,6 +628,28 @@ namespace FENROBEX.Node.MathTools.ClassA
                     CalculateHarmonic10MinAggregation(_IsHarmonicActivePower10MinAggregationNeeded,
                                                       _IsHarmonicReactivePower10MinAggregationNeeded);
                 }
+            }
+        }
+
+        public void CalculateWithoutAggregationInSuppressMode()
+        {
+            if ((_VoltageDataSignal.BaseData.IsStartAt10Min == true) &&
+                (_CurrentDataSignal.BaseData.IsStartAt10Min == true))
+            {
+                _Found10MinDataForAggregation = true;
+            }
+
+            if (_Found10MinDataForAggregation == true)
+            {
+                CalculateWithoutAggregation();
+            }
+        }
+
+        public void CalculateAggregationInSuppressMode()
+        {
+            if (_Found10MinDataForAggregation == true)
+            {
+                CalculateAggregation();
             }
         }
 
@@ -2495,9 +2526,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 // A flagged group marks the whole summary Dirty, and nothing ever clears that back
                 // here.
-                if (_ActivePower3SecAggregation.Flagd == CodesFlaged.Flaged)
+                if (_ActivePower3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataActivePower3SecAggregation.Status = SummaryStatus.Dirty;
+                    _SummaryDataActivePower3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _ActivePower3SecAggregation.Aggregate();
@@ -2558,9 +2589,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataActivePower10MinAggregation.IsEmpty == true)
                 {
-                    if (_ActivePower10MinAggregation.Flagd == CodesFlaged.Flaged)
+                    if (_ActivePower10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataActivePower10MinAggregation.Status = SummaryStatus.Dirty;
+                        _SummaryDataActivePower10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _ActivePower10MinAggregation.Aggregate();
@@ -2607,9 +2638,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if ((_ReactivePower3SecAggregation.IsGroupFull == true) || ((_DoFlush == true) && (_ReactivePower3SecAggregation.IsEmpty == false)))
             {
-                if (_ReactivePower3SecAggregation.Flagd == CodesFlaged.Flaged)
+                if (_ReactivePower3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataReactivePower3SecAggregation.Status = SummaryStatus.Dirty;
+                    _SummaryDataReactivePower3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _ReactivePower3SecAggregation.Aggregate();
@@ -2661,9 +2692,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataReactivePower10MinAggregation.IsEmpty == true)
                 {
-                    if (_ReactivePower10MinAggregation.Flagd == CodesFlaged.Flaged)
+                    if (_ReactivePower10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataReactivePower10MinAggregation.Status = SummaryStatus.Dirty;
+                        _SummaryDataReactivePower10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _ReactivePower10MinAggregation.Aggregate();
@@ -2708,9 +2739,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if ((_ApparentPower3SecAggregation.IsGroupFull == true) || ((_DoFlush == true) && (_ApparentPower3SecAggregation.IsEmpty == false)))
             {
-                if (_ApparentPower3SecAggregation.Flagd == CodesFlaged.Flaged)
+                if (_ApparentPower3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataApparentPower3SecAggregation.Status = SummaryStatus.Dirty;
+                    _SummaryDataApparentPower3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _ApparentPower3SecAggregation.Aggregate();
@@ -2762,9 +2793,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataApparentPower10MinAggregation.IsEmpty == true)
                 {
-                    if (_ApparentPower10MinAggregation.Flagd == CodesFlaged.Flaged)
+                    if (_ApparentPower10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataApparentPower10MinAggregation.Status = SummaryStatus.Dirty;
+                        _SummaryDataApparentPower10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _ApparentPower10MinAggregation.Aggregate();
@@ -2809,9 +2840,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if ((_PowerFactor3SecAggregation.IsGroupFull == true) || ((_DoFlush == true) && (_PowerFactor3SecAggregation.IsEmpty == false)))
             {
-                if (_PowerFactor3SecAggregation.Flagd == CodesFlaged.Flaged)
+                if (_PowerFactor3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataPowerFactor3SecAggregation.Status = SummaryStatus.Dirty;
+                    _SummaryDataPowerFactor3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _PowerFactor3SecAggregation.Aggregate();
@@ -2863,9 +2894,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataPowerFactor10MinAggregation.IsEmpty == true)
                 {
-                    if (_PowerFactor10MinAggregation.Flagd == CodesFlaged.Flaged)
+                    if (_PowerFactor10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataPowerFactor10MinAggregation.Status = SummaryStatus.Dirty;
+                        _SummaryDataPowerFactor10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _PowerFactor10MinAggregation.Aggregate();
@@ -2912,9 +2943,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if ((_ActivePowerFundamental3SecAggregation.IsGroupFull == true) || ((_DoFlush == true) && (_ActivePowerFundamental3SecAggregation.IsEmpty == false)))
             {
-                if (_ActivePowerFundamental3SecAggregation.Flagd == CodesFlaged.Flaged)
+                if (_ActivePowerFundamental3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataActivePowerFundamental3SecAggregation.Status = SummaryStatus.Dirty;
+                    _SummaryDataActivePowerFundamental3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _ActivePowerFundamental3SecAggregation.Aggregate();
@@ -2967,9 +2998,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataActivePowerFundamental10MinAggregation.IsEmpty == true)
                 {
-                    if (_ActivePowerFundamental10MinAggregation.Flagd == CodesFlaged.Flaged)
+                    if (_ActivePowerFundamental10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataActivePowerFundamental10MinAggregation.Status = SummaryStatus.Dirty;
+                        _SummaryDataActivePowerFundamental10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _ActivePowerFundamental10MinAggregation.Aggregate();
@@ -3014,9 +3045,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if ((_ReactivePowerFundamental3SecAggregation.IsGroupFull == true) || ((_DoFlush == true) && (_ReactivePowerFundamental3SecAggregation.IsEmpty == false)))
             {
-                if (_ReactivePowerFundamental3SecAggregation.Flagd == CodesFlaged.Flaged)
+                if (_ReactivePowerFundamental3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataReactivePowerFundamental3SecAggregation.Status = SummaryStatus.Dirty;
+                    _SummaryDataReactivePowerFundamental3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _ReactivePowerFundamental3SecAggregation.Aggregate();
@@ -3068,9 +3099,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataReactivePowerFundamental10MinAggregation.IsEmpty == true)
                 {
-                    if (_ReactivePowerFundamental10MinAggregation.Flagd == CodesFlaged.Flaged)
+                    if (_ReactivePowerFundamental10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataReactivePowerFundamental10MinAggregation.Status = SummaryStatus.Dirty;
+                        _SummaryDataReactivePowerFundamental10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _ReactivePowerFundamental10MinAggregation.Aggregate();
@@ -3115,9 +3146,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if ((_ApparentPowerFundamental3SecAggregation.IsGroupFull == true) || ((_DoFlush == true) && (_ApparentPowerFundamental3SecAggregation.IsEmpty == false)))
             {
-                if (_ApparentPowerFundamental3SecAggregation.Flagd == CodesFlaged.Flaged)
+                if (_ApparentPowerFundamental3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataApparentPowerFundamental3SecAggregation.Status = SummaryStatus.Dirty;
+                    _SummaryDataApparentPowerFundamental3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _ApparentPowerFundamental3SecAggregation.Aggregate();
@@ -3169,9 +3200,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataApparentPowerFundamental10MinAggregation.IsEmpty == true)
                 {
-                    if (_ApparentPowerFundamental10MinAggregation.Flagd == CodesFlaged.Flaged)
+                    if (_ApparentPowerFundamental10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataApparentPowerFundamental10MinAggregation.Status = SummaryStatus.Dirty;
+                        _SummaryDataApparentPowerFundamental10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _ApparentPowerFundamental10MinAggregation.Aggregate();
@@ -3216,9 +3247,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if ((_PowerFactorFundamental3SecAggregation.IsGroupFull == true) || ((_DoFlush == true) && (_PowerFactorFundamental3SecAggregation.IsEmpty == false)))
             {
-                if (_PowerFactorFundamental3SecAggregation.Flagd == CodesFlaged.Flaged)
+                if (_PowerFactorFundamental3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataPowerFactorFundamental3SecAggregation.Status = SummaryStatus.Dirty;
+                    _SummaryDataPowerFactorFundamental3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _PowerFactorFundamental3SecAggregation.Aggregate();
@@ -3270,9 +3301,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataPowerFactorFundamental10MinAggregation.IsEmpty == true)
                 {
-                    if (_PowerFactorFundamental10MinAggregation.Flagd == CodesFlaged.Flaged)
+                    if (_PowerFactorFundamental10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataPowerFactorFundamental10MinAggregation.Status = SummaryStatus.Dirty;
+                        _SummaryDataPowerFactorFundamental10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _PowerFactorFundamental10MinAggregation.Aggregate();
@@ -3319,9 +3350,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if ((_HarmonicsActivePower3SecAggregation.IsGroupFull == true) || ((_DoFlush == true) && (_HarmonicsActivePower3SecAggregation.IsEmpty == false)))
             {
-                if (_HarmonicsActivePower3SecAggregation.Flagd == CodesFlaged.Flaged)
+                if (_HarmonicsActivePower3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataHarmonicsActivePower3SecAggregation.Status = SummaryStatus.Dirty;
+                    _SummaryDataHarmonicsActivePower3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _HarmonicsActivePower3SecAggregation.Aggregate();
@@ -3373,9 +3404,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataHarmonicsActivePower10MinAggregation.IsEmpty == true)
                 {
-                    if (_HarmonicsActivePower10MinAggregation.Flagd == CodesFlaged.Flaged)
+                    if (_HarmonicsActivePower10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataHarmonicsActivePower10MinAggregation.Status = SummaryStatus.Dirty;
+                        _SummaryDataHarmonicsActivePower10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _HarmonicsActivePower10MinAggregation.Aggregate();
@@ -3420,9 +3451,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if ((_HarmonicsReactivePower3SecAggregation.IsGroupFull == true) || ((_DoFlush == true) && (_HarmonicsReactivePower3SecAggregation.IsEmpty == false)))
             {
-                if (_HarmonicsReactivePower3SecAggregation.Flagd == CodesFlaged.Flaged)
+                if (_HarmonicsReactivePower3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataHarmonicsReactivePower3SecAggregation.Status = SummaryStatus.Dirty;
+                    _SummaryDataHarmonicsReactivePower3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _HarmonicsReactivePower3SecAggregation.Aggregate();
@@ -3474,9 +3505,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataHarmonicsReactivePower10MinAggregation.IsEmpty == true)
                 {
-                    if (_HarmonicsReactivePower10MinAggregation.Flagd == CodesFlaged.Flaged)
+                    if (_HarmonicsReactivePower10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataHarmonicsReactivePower10MinAggregation.Status = SummaryStatus.Dirty;
+                        _SummaryDataHarmonicsReactivePower10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _HarmonicsReactivePower10MinAggregation.Aggregate();
@@ -3521,9 +3552,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if ((_HarmonicsApparentPower3SecAggregation.IsGroupFull == true) || ((_DoFlush == true) && (_HarmonicsApparentPower3SecAggregation.IsEmpty == false)))
             {
-                if (_HarmonicsApparentPower3SecAggregation.Flagd == CodesFlaged.Flaged)
+                if (_HarmonicsApparentPower3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataHarmonicsApparentPower3SecAggregation.Status = SummaryStatus.Dirty;
+                    _SummaryDataHarmonicsApparentPower3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _HarmonicsApparentPower3SecAggregation.Aggregate();
@@ -3575,9 +3606,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataHarmonicsApparentPower10MinAggregation.IsEmpty == true)
                 {
-                    if (_HarmonicsApparentPower10MinAggregation.Flagd == CodesFlaged.Flaged)
+                    if (_HarmonicsApparentPower10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataHarmonicsApparentPower10MinAggregation.Status = SummaryStatus.Dirty;
+                        _SummaryDataHarmonicsApparentPower10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _HarmonicsApparentPower10MinAggregation.Aggregate();
@@ -3622,9 +3653,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if ((_HarmonicsPowerFactor3SecAggregation.IsGroupFull == true) || ((_DoFlush == true) && (_HarmonicsPowerFactor3SecAggregation.IsEmpty == false)))
             {
-                if (_HarmonicsPowerFactor3SecAggregation.Flagd == CodesFlaged.Flaged)
+                if (_HarmonicsPowerFactor3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataHarmonicsPowerFactor3SecAggregation.Status = SummaryStatus.Dirty;
+                    _SummaryDataHarmonicsPowerFactor3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _HarmonicsPowerFactor3SecAggregation.Aggregate();
@@ -3676,9 +3707,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataHarmonicsPowerFactor10MinAggregation.IsEmpty == true)
                 {
-                    if (_HarmonicsPowerFactor10MinAggregation.Flagd == CodesFlaged.Flaged)
+                    if (_HarmonicsPowerFactor10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataHarmonicsPowerFactor10MinAggregation.Status = SummaryStatus.Dirty;
+                        _SummaryDataHarmonicsPowerFactor10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _HarmonicsPowerFactor10MinAggregation.Aggregate();
@@ -3752,9 +3783,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if ((_HarmonicActivePower3SecAggregation[HarmonicNumber].IsGroupFull == true) || ((_DoFlush == true) && (_HarmonicActivePower3SecAggregation[HarmonicNumber].IsEmpty == false)))
             {
-                if (_HarmonicActivePower3SecAggregation[HarmonicNumber].Flagd == CodesFlaged.Flaged)
+                if (_HarmonicActivePower3SecAggregation[HarmonicNumber].Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataHarmonicActivePower3SecAggregation[HarmonicNumber].Status = SummaryStatus.Dirty;
+                    _SummaryDataHarmonicActivePower3SecAggregation[HarmonicNumber].Status = SummaryStatus.PartialData;
                 }
 
                 _HarmonicActivePower3SecAggregation[HarmonicNumber].Aggregate();
@@ -3837,9 +3868,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if ((_HarmonicActivePower3SecAggregation[1].IsGroupFull == true) || ((_DoFlush == true) && (_HarmonicActivePower3SecAggregation[1].IsEmpty == false)))
             {
-                if (_HarmonicActivePower3SecAggregation[1].Flagd == CodesFlaged.Flaged)
+                if (_HarmonicActivePower3SecAggregation[1].Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataAllHarmonicActivePower3SecAggregation.Status = SummaryStatus.Dirty;
+                    _SummaryDataAllHarmonicActivePower3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 long start = _HarmonicActivePower3SecAggregation[1].StartTime;
@@ -3922,9 +3953,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataHarmonicActivePower10MinAggregation[HarmonicNumber].IsEmpty == true)
                 {
-                    if (_HarmonicActivePower10MinAggregation[HarmonicNumber].Flagd == CodesFlaged.Flaged)
+                    if (_HarmonicActivePower10MinAggregation[HarmonicNumber].Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataHarmonicActivePower10MinAggregation[HarmonicNumber].Status = SummaryStatus.Dirty;
+                        _SummaryDataHarmonicActivePower10MinAggregation[HarmonicNumber].Status = SummaryStatus.PartialData;
                     }
 
                     _HarmonicActivePower10MinAggregation[HarmonicNumber].Aggregate();
@@ -3992,9 +4023,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataAllHarmonicActivePower10MinAggregation.IsEmpty == true)
                 {
-                    if (_HarmonicActivePower10MinAggregation[1].Flagd == CodesFlaged.Flaged)
+                    if (_HarmonicActivePower10MinAggregation[1].Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataAllHarmonicActivePower10MinAggregation.Status = SummaryStatus.Dirty;
+                        _SummaryDataAllHarmonicActivePower10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     long start = _HarmonicActivePower10MinAggregation[1].StartTime;
@@ -4069,9 +4100,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if ((_HarmonicReactivePower3SecAggregation[HarmonicNumber].IsGroupFull == true) || ((_DoFlush == true) && (_HarmonicReactivePower3SecAggregation[HarmonicNumber].IsEmpty == false)))
             {
-                if (_HarmonicReactivePower3SecAggregation[HarmonicNumber].Flagd == CodesFlaged.Flaged)
+                if (_HarmonicReactivePower3SecAggregation[HarmonicNumber].Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataHarmonicReactivePower3SecAggregation[HarmonicNumber].Status = SummaryStatus.Dirty;
+                    _SummaryDataHarmonicReactivePower3SecAggregation[HarmonicNumber].Status = SummaryStatus.PartialData;
                 }
 
                 _HarmonicReactivePower3SecAggregation[HarmonicNumber].Aggregate();
@@ -4146,9 +4177,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if ((_HarmonicReactivePower3SecAggregation[1].IsGroupFull == true) || ((_DoFlush == true) && (_HarmonicReactivePower3SecAggregation[1].IsEmpty == false)))
             {
-                if (_HarmonicReactivePower3SecAggregation[1].Flagd == CodesFlaged.Flaged)
+                if (_HarmonicReactivePower3SecAggregation[1].Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataAllHarmonicReactivePower3SecAggregation.Status = SummaryStatus.Dirty;
+                    _SummaryDataAllHarmonicReactivePower3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 long start = _HarmonicReactivePower3SecAggregation[1].StartTime;
@@ -4225,9 +4256,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataHarmonicReactivePower10MinAggregation[HarmonicNumber].IsEmpty == true)
                 {
-                    if (_HarmonicReactivePower10MinAggregation[HarmonicNumber].Flagd == CodesFlaged.Flaged)
+                    if (_HarmonicReactivePower10MinAggregation[HarmonicNumber].Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataHarmonicReactivePower10MinAggregation[HarmonicNumber].Status = SummaryStatus.Dirty;
+                        _SummaryDataHarmonicReactivePower10MinAggregation[HarmonicNumber].Status = SummaryStatus.PartialData;
                     }
 
                     _HarmonicReactivePower10MinAggregation[HarmonicNumber].Aggregate();
@@ -4290,9 +4321,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataAllHarmonicReactivePower10MinAggregation.IsEmpty == true)
                 {
-                    if (_HarmonicReactivePower10MinAggregation[1].Flagd == CodesFlaged.Flaged)
+                    if (_HarmonicReactivePower10MinAggregation[1].Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataAllHarmonicReactivePower10MinAggregation.Status = SummaryStatus.Dirty;
+                        _SummaryDataAllHarmonicReactivePower10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     long start = _HarmonicReactivePower10MinAggregation[1].StartTime;

@@ -262,6 +262,12 @@ namespace FENROBEX.Node.MathTools.ClassA
         /// </summary>
         public void Calculate()
         {
+            CalculateWithoutAggregation();
+            CalculateAggregation();
+        }
+
+        public void CalculateWithoutAggregation()
+        {
             // Base (+fundamental, harmonics)
             if (!_IsActivePowerNeeded && !_IsApparentPowerNeeded && !_IsPowerFactorNeeded && !_IsReactivePowerNeeded &&
                 !_IsActivePowerFundamentalNeeded && !_IsApparentPowerFundamentalNeeded && !_IsPowerFactorFundamentalNeeded && !_IsReactivePowerFundamentalNeeded &&
@@ -447,7 +453,10 @@ namespace FENROBEX.Node.MathTools.ClassA
             IsBaseDataStartAt10Min = _P1.IsBaseDataStartAt10Min;
             BaseDataStartTime = _P1.BaseDataStartTime;
             BaseDataEndTime = _P1.BaseDataEndTime;
+        }
 
+        public void CalculateAggregation()
+        {
             // The aggregations are fed only after the totals and timestamps above are set. They
             // read the fields, not the phase objects.
             Calculate3SecAggregation(
@@ -485,6 +494,27 @@ namespace FENROBEX.Node.MathTools.ClassA
                 _IsHarmonicsReactivePower10MinAggregationNeeded,
                 _IsHarmonicsApparentPower10MinAggregationNeeded,
                 _IsHarmonicsPowerFactor10MinAggregationNeeded);
+        }
+
+        public void CalculateWithoutAggregationInSuppressMode()
+        {
+            if (_P1.IsBaseDataStartAt10Min && _P2.IsBaseDataStartAt10Min && _P3.IsBaseDataStartAt10Min)
+            {
+                _Found10MinDataForAggregation = true;
+            }
+
+            if (_Found10MinDataForAggregation)
+            {
+                CalculateWithoutAggregation();
+            }
+        }
+
+        public void CalculateAggregationInSuppressMode()
+        {
+            if (_Found10MinDataForAggregation)
+            {
+                CalculateAggregation();
+            }
         }
 
         /// <summary>
@@ -1463,9 +1493,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 // An OFF flag on the accumulator marks the whole summary as Undefined. This status
                 // is set before the value is added and is not cleared here.
-                if (_ActivePower3SecAggregation.Flagd == CodesFlaged.OFF)
+                if (_ActivePower3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataActivePower3SecAggregation.Status = SummaryStatus.Undefined;
+                    _SummaryDataActivePower3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _ActivePower3SecAggregation.Aggregate();
@@ -1533,9 +1563,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataActivePower10MinAggregation.IsEmpty)
                 {
-                    if (_ActivePower10MinAggregation.Flagd == CodesFlaged.OFF)
+                    if (_ActivePower10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataActivePower10MinAggregation.Status = SummaryStatus.Undefined;
+                        _SummaryDataActivePower10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _ActivePower10MinAggregation.Aggregate();
@@ -1587,9 +1617,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if (_ReactivePower3SecAggregation.IsGroupFull || (_DoFlush && !_ReactivePower3SecAggregation.IsEmpty))
             {
-                if (_ReactivePower3SecAggregation.Flagd == CodesFlaged.OFF)
+                if (_ReactivePower3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataReactivePower3SecAggregation.Status = SummaryStatus.Undefined;
+                    _SummaryDataReactivePower3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _ReactivePower3SecAggregation.Aggregate();
@@ -1647,9 +1677,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataReactivePower10MinAggregation.IsEmpty)
                 {
-                    if (_ReactivePower10MinAggregation.Flagd == CodesFlaged.OFF)
+                    if (_ReactivePower10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataReactivePower10MinAggregation.Status = SummaryStatus.Undefined;
+                        _SummaryDataReactivePower10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _ReactivePower10MinAggregation.Aggregate();
@@ -1700,9 +1730,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if (_ApparentPower3SecAggregation.IsGroupFull || (_DoFlush && !_ApparentPower3SecAggregation.IsEmpty))
             {
-                if (_ApparentPower3SecAggregation.Flagd == CodesFlaged.OFF)
+                if (_ApparentPower3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataApparentPower3SecAggregation.Status = SummaryStatus.Undefined;
+                    _SummaryDataApparentPower3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _ApparentPower3SecAggregation.Aggregate();
@@ -1760,9 +1790,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataApparentPower10MinAggregation.IsEmpty)
                 {
-                    if (_ApparentPower10MinAggregation.Flagd == CodesFlaged.OFF)
+                    if (_ApparentPower10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataApparentPower10MinAggregation.Status = SummaryStatus.Undefined;
+                        _SummaryDataApparentPower10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _ApparentPower10MinAggregation.Aggregate();
@@ -1819,9 +1849,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if (_PowerFactor3SecAggregation.IsGroupFull || (_DoFlush && !_PowerFactor3SecAggregation.IsEmpty))
             {
-                if (_PowerFactor3SecAggregation.Flagd == CodesFlaged.OFF)
+                if (_PowerFactor3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataPowerFactor3SecAggregation.Status = SummaryStatus.Undefined;
+                    _SummaryDataPowerFactor3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _PowerFactor3SecAggregation.Aggregate();
@@ -1880,9 +1910,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataPowerFactor10MinAggregation.IsEmpty)
                 {
-                    if (_PowerFactor10MinAggregation.Flagd == CodesFlaged.OFF)
+                    if (_PowerFactor10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataPowerFactor10MinAggregation.Status = SummaryStatus.Undefined;
+                        _SummaryDataPowerFactor10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _PowerFactor10MinAggregation.Aggregate();
@@ -1936,9 +1966,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if (_ActivePowerFundamental3SecAggregation.IsGroupFull || (_DoFlush && !_ActivePowerFundamental3SecAggregation.IsEmpty))
             {
-                if (_ActivePowerFundamental3SecAggregation.Flagd == CodesFlaged.OFF)
+                if (_ActivePowerFundamental3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataActivePowerFundamental3SecAggregation.Status = SummaryStatus.Undefined;
+                    _SummaryDataActivePowerFundamental3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _ActivePowerFundamental3SecAggregation.Aggregate();
@@ -1993,9 +2023,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataActivePowerFundamental10MinAggregation.IsEmpty)
                 {
-                    if (_ActivePowerFundamental10MinAggregation.Flagd == CodesFlaged.OFF)
+                    if (_ActivePowerFundamental10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataActivePowerFundamental10MinAggregation.Status = SummaryStatus.Undefined;
+                        _SummaryDataActivePowerFundamental10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _ActivePowerFundamental10MinAggregation.Aggregate();
@@ -2040,9 +2070,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if (_ReactivePowerFundamental3SecAggregation.IsGroupFull || (_DoFlush && !_ReactivePowerFundamental3SecAggregation.IsEmpty))
             {
-                if (_ReactivePowerFundamental3SecAggregation.Flagd == CodesFlaged.OFF)
+                if (_ReactivePowerFundamental3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataReactivePowerFundamental3SecAggregation.Status = SummaryStatus.Undefined;
+                    _SummaryDataReactivePowerFundamental3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _ReactivePowerFundamental3SecAggregation.Aggregate();
@@ -2094,9 +2124,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataReactivePowerFundamental10MinAggregation.IsEmpty)
                 {
-                    if (_ReactivePowerFundamental10MinAggregation.Flagd == CodesFlaged.OFF)
+                    if (_ReactivePowerFundamental10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataReactivePowerFundamental10MinAggregation.Status = SummaryStatus.Undefined;
+                        _SummaryDataReactivePowerFundamental10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _ReactivePowerFundamental10MinAggregation.Aggregate();
@@ -2141,9 +2171,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if (_ApparentPowerFundamental3SecAggregation.IsGroupFull || (_DoFlush && !_ApparentPowerFundamental3SecAggregation.IsEmpty))
             {
-                if (_ApparentPowerFundamental3SecAggregation.Flagd == CodesFlaged.OFF)
+                if (_ApparentPowerFundamental3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataApparentPowerFundamental3SecAggregation.Status = SummaryStatus.Undefined;
+                    _SummaryDataApparentPowerFundamental3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _ApparentPowerFundamental3SecAggregation.Aggregate();
@@ -2195,9 +2225,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataApparentPowerFundamental10MinAggregation.IsEmpty)
                 {
-                    if (_ApparentPowerFundamental10MinAggregation.Flagd == CodesFlaged.OFF)
+                    if (_ApparentPowerFundamental10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataApparentPowerFundamental10MinAggregation.Status = SummaryStatus.Undefined;
+                        _SummaryDataApparentPowerFundamental10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _ApparentPowerFundamental10MinAggregation.Aggregate();
@@ -2252,9 +2282,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if (_PowerFactorFundamental3SecAggregation.IsGroupFull || (_DoFlush && !_PowerFactorFundamental3SecAggregation.IsEmpty))
             {
-                if (_PowerFactorFundamental3SecAggregation.Flagd == CodesFlaged.OFF)
+                if (_PowerFactorFundamental3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataPowerFactorFundamental3SecAggregation.Status = SummaryStatus.Undefined;
+                    _SummaryDataPowerFactorFundamental3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _PowerFactorFundamental3SecAggregation.Aggregate();
@@ -2309,9 +2339,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataPowerFactorFundamental10MinAggregation.IsEmpty)
                 {
-                    if (_PowerFactorFundamental10MinAggregation.Flagd == CodesFlaged.OFF)
+                    if (_PowerFactorFundamental10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataPowerFactorFundamental10MinAggregation.Status = SummaryStatus.Undefined;
+                        _SummaryDataPowerFactorFundamental10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _PowerFactorFundamental10MinAggregation.Aggregate();
@@ -2365,9 +2395,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if (_HarmonicsActivePower3SecAggregation.IsGroupFull || (_DoFlush && !_HarmonicsActivePower3SecAggregation.IsEmpty))
             {
-                if (_HarmonicsActivePower3SecAggregation.Flagd == CodesFlaged.OFF)
+                if (_HarmonicsActivePower3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataHarmonicsActivePower3SecAggregation.Status = SummaryStatus.Undefined;
+                    _SummaryDataHarmonicsActivePower3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _HarmonicsActivePower3SecAggregation.Aggregate();
@@ -2422,9 +2452,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataHarmonicsActivePower10MinAggregation.IsEmpty)
                 {
-                    if (_HarmonicsActivePower10MinAggregation.Flagd == CodesFlaged.OFF)
+                    if (_HarmonicsActivePower10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataHarmonicsActivePower10MinAggregation.Status = SummaryStatus.Undefined;
+                        _SummaryDataHarmonicsActivePower10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _HarmonicsActivePower10MinAggregation.Aggregate();
@@ -2469,9 +2499,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if (_HarmonicsReactivePower3SecAggregation.IsGroupFull || (_DoFlush && !_HarmonicsReactivePower3SecAggregation.IsEmpty))
             {
-                if (_HarmonicsReactivePower3SecAggregation.Flagd == CodesFlaged.OFF)
+                if (_HarmonicsReactivePower3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataHarmonicsReactivePower3SecAggregation.Status = SummaryStatus.Undefined;
+                    _SummaryDataHarmonicsReactivePower3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _HarmonicsReactivePower3SecAggregation.Aggregate();
@@ -2523,9 +2553,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataHarmonicsReactivePower10MinAggregation.IsEmpty)
                 {
-                    if (_HarmonicsReactivePower10MinAggregation.Flagd == CodesFlaged.OFF)
+                    if (_HarmonicsReactivePower10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataHarmonicsReactivePower10MinAggregation.Status = SummaryStatus.Undefined;
+                        _SummaryDataHarmonicsReactivePower10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _HarmonicsReactivePower10MinAggregation.Aggregate();
@@ -2570,9 +2600,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if (_HarmonicsApparentPower3SecAggregation.IsGroupFull || (_DoFlush && !_HarmonicsApparentPower3SecAggregation.IsEmpty))
             {
-                if (_HarmonicsApparentPower3SecAggregation.Flagd == CodesFlaged.OFF)
+                if (_HarmonicsApparentPower3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataHarmonicsApparentPower3SecAggregation.Status = SummaryStatus.Undefined;
+                    _SummaryDataHarmonicsApparentPower3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _HarmonicsApparentPower3SecAggregation.Aggregate();
@@ -2624,9 +2654,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataHarmonicsApparentPower10MinAggregation.IsEmpty)
                 {
-                    if (_HarmonicsApparentPower10MinAggregation.Flagd == CodesFlaged.OFF)
+                    if (_HarmonicsApparentPower10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataHarmonicsApparentPower10MinAggregation.Status = SummaryStatus.Undefined;
+                        _SummaryDataHarmonicsApparentPower10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _HarmonicsApparentPower10MinAggregation.Aggregate();
@@ -2680,9 +2710,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if (_HarmonicsPowerFactor3SecAggregation.IsGroupFull || (_DoFlush && !_HarmonicsPowerFactor3SecAggregation.IsEmpty))
             {
-                if (_HarmonicsPowerFactor3SecAggregation.Flagd == CodesFlaged.OFF)
+                if (_HarmonicsPowerFactor3SecAggregation.Flagd == CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataHarmonicsPowerFactor3SecAggregation.Status = SummaryStatus.Undefined;
+                    _SummaryDataHarmonicsPowerFactor3SecAggregation.Status = SummaryStatus.PartialData;
                 }
 
                 _HarmonicsPowerFactor3SecAggregation.Aggregate();
@@ -2737,9 +2767,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataHarmonicsPowerFactor10MinAggregation.IsEmpty)
                 {
-                    if (_HarmonicsPowerFactor10MinAggregation.Flagd == CodesFlaged.OFF)
+                    if (_HarmonicsPowerFactor10MinAggregation.Flagd == CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataHarmonicsPowerFactor10MinAggregation.Status = SummaryStatus.Undefined;
+                        _SummaryDataHarmonicsPowerFactor10MinAggregation.Status = SummaryStatus.PartialData;
                     }
 
                     _HarmonicsPowerFactor10MinAggregation.Aggregate();
@@ -2819,6 +2849,20 @@ namespace FENROBEX.Node.MathTools.ClassA
         public SummaryDataClassA SummaryHarmonicsPowerFactor
         {
             get { return _SummaryDataHarmonicsPowerFactor; }
+        }
+
+        /// <summary>
+        /// Written for the build: the three-phase totals hold no inter-harmonic angle, so no
+        /// number is ever initialized here and the collection stays null.
+        /// </summary>
+        public SummaryDataClassA SummaryDataInterHarmonicAngle(int InterHarmonicNumber)
+        {
+            throw new System.ArgumentException("The inter harmonic " + InterHarmonicNumber + " was not initialized");
+        }
+
+        public SummaryDataHarmonicClassA SummaryDataInterHarmonicAngleAll
+        {
+            get { return null; }
         }
 
         /// <summary>

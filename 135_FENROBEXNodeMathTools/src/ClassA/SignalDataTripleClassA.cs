@@ -404,7 +404,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                 // For voltage on a WYE topology, the zero sequence is set to 0 instead of being
                 // computed from the phasors. The same rule is applied to the zero unbalance
                 // further down.
-                if (_Topology == FENROBEX.Server.Common.Data.Enums.NetworkTopology.WYE
+                if (_Topology == FENROBEX.Server.Common.Data.Enums.NetworkTopology.Wye
                     && VoltageCurrent == FENROBEX.Server.Common.Data.Enums.VoltageCurrent.Voltage)
                 {
                     _ZeroSequenceValue = 0;
@@ -437,7 +437,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             }
             if (DoZeroUnbalance)
             {
-                if (_Topology == FENROBEX.Server.Common.Data.Enums.NetworkTopology.WYE
+                if (_Topology == FENROBEX.Server.Common.Data.Enums.NetworkTopology.Wye
                     && VoltageCurrent == FENROBEX.Server.Common.Data.Enums.VoltageCurrent.Voltage)
                 {
                     // The early return ends the whole method, so nothing placed after this block
@@ -812,9 +812,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 // The flag has to be read before Aggregate and before the group is cleared or
                 // replaced, otherwise the Limit status would be lost.
-                if (_PositiveSequence3SecAggregation.Flagd == FENROBEX.Server.Common.Data.Codes.CodesFlaged.Flaged)
+                if (_PositiveSequence3SecAggregation.Flagd == FENROBEX.Server.Common.Data.Codes.CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataPositiveSequence3SecAggregation.Status = SummaryStatus.Limit;
+                    _SummaryDataPositiveSequence3SecAggregation.Status = SummaryStatus.PartialData;
                 }
                 _PositiveSequence3SecAggregation.Aggregate();
                 double AggregationValue = _PositiveSequence3SecAggregation.AggregationValue;
@@ -877,9 +877,9 @@ namespace FENROBEX.Node.MathTools.ClassA
                 // unaggregated until the summary is cleared again by the matching Initialize call.
                 if (_SummaryDataPositiveSequence10MinAggregation.IsEmpty)
                 {
-                    if (_PositiveSequence10MinAggregation.Flagd == FENROBEX.Server.Common.Data.Codes.CodesFlaged.Flaged)
+                    if (_PositiveSequence10MinAggregation.Flagd == FENROBEX.Server.Common.Data.Codes.CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataPositiveSequence10MinAggregation.Status = SummaryStatus.Limit;
+                        _SummaryDataPositiveSequence10MinAggregation.Status = SummaryStatus.PartialData;
                     }
                     _PositiveSequence10MinAggregation.Aggregate();
                     double AggregationValue = _PositiveSequence10MinAggregation.AggregationValue;
@@ -924,9 +924,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if (_NegativeSequence3SecAggregation.IsGroupFull || (_DoFlush && !_NegativeSequence3SecAggregation.IsEmpty))
             {
-                if (_NegativeSequence3SecAggregation.Flagd == FENROBEX.Server.Common.Data.Codes.CodesFlaged.Flaged)
+                if (_NegativeSequence3SecAggregation.Flagd == FENROBEX.Server.Common.Data.Codes.CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataNegativeSequence3SecAggregation.Status = SummaryStatus.Limit;
+                    _SummaryDataNegativeSequence3SecAggregation.Status = SummaryStatus.PartialData;
                 }
                 _NegativeSequence3SecAggregation.Aggregate();
                 double AggregationValue = _NegativeSequence3SecAggregation.AggregationValue;
@@ -977,9 +977,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataNegativeSequence10MinAggregation.IsEmpty)
                 {
-                    if (_NegativeSequence10MinAggregation.Flagd == FENROBEX.Server.Common.Data.Codes.CodesFlaged.Flaged)
+                    if (_NegativeSequence10MinAggregation.Flagd == FENROBEX.Server.Common.Data.Codes.CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataNegativeSequence10MinAggregation.Status = SummaryStatus.Limit;
+                        _SummaryDataNegativeSequence10MinAggregation.Status = SummaryStatus.PartialData;
                     }
                     _NegativeSequence10MinAggregation.Aggregate();
                     double AggregationValue = _NegativeSequence10MinAggregation.AggregationValue;
@@ -1022,9 +1022,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if (_ZeroSequence3SecAggregation.IsGroupFull || (_DoFlush && !_ZeroSequence3SecAggregation.IsEmpty))
             {
-                if (_ZeroSequence3SecAggregation.Flagd == FENROBEX.Server.Common.Data.Codes.CodesFlaged.Flaged)
+                if (_ZeroSequence3SecAggregation.Flagd == FENROBEX.Server.Common.Data.Codes.CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataZeroSequence3SecAggregation.Status = SummaryStatus.Limit;
+                    _SummaryDataZeroSequence3SecAggregation.Status = SummaryStatus.PartialData;
                 }
                 _ZeroSequence3SecAggregation.Aggregate();
                 double AggregationValue = _ZeroSequence3SecAggregation.AggregationValue;
@@ -1075,9 +1075,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataZeroSequence10MinAggregation.IsEmpty)
                 {
-                    if (_ZeroSequence10MinAggregation.Flagd == FENROBEX.Server.Common.Data.Codes.CodesFlaged.Flaged)
+                    if (_ZeroSequence10MinAggregation.Flagd == FENROBEX.Server.Common.Data.Codes.CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataZeroSequence10MinAggregation.Status = SummaryStatus.Limit;
+                        _SummaryDataZeroSequence10MinAggregation.Status = SummaryStatus.PartialData;
                     }
                     _ZeroSequence10MinAggregation.Aggregate();
                     double AggregationValue = _ZeroSequence10MinAggregation.AggregationValue;
@@ -1120,9 +1120,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if (_Unbalance3SecAggregation.IsGroupFull || (_DoFlush && !_Unbalance3SecAggregation.IsEmpty))
             {
-                if (_Unbalance3SecAggregation.Flagd == FENROBEX.Server.Common.Data.Codes.CodesFlaged.Flaged)
+                if (_Unbalance3SecAggregation.Flagd == FENROBEX.Server.Common.Data.Codes.CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataUnbalance3SecAggregation.Status = SummaryStatus.Limit;
+                    _SummaryDataUnbalance3SecAggregation.Status = SummaryStatus.PartialData;
                 }
                 _Unbalance3SecAggregation.Aggregate();
                 double AggregationValue = _Unbalance3SecAggregation.AggregationValue;
@@ -1173,9 +1173,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataUnbalance10MinAggregation.IsEmpty)
                 {
-                    if (_Unbalance10MinAggregation.Flagd == FENROBEX.Server.Common.Data.Codes.CodesFlaged.Flaged)
+                    if (_Unbalance10MinAggregation.Flagd == FENROBEX.Server.Common.Data.Codes.CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataUnbalance10MinAggregation.Status = SummaryStatus.Limit;
+                        _SummaryDataUnbalance10MinAggregation.Status = SummaryStatus.PartialData;
                     }
                     _Unbalance10MinAggregation.Aggregate();
                     double AggregationValue = _Unbalance10MinAggregation.AggregationValue;
@@ -1218,9 +1218,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             if (_ZeroUnbalance3SecAggregation.IsGroupFull || (_DoFlush && !_ZeroUnbalance3SecAggregation.IsEmpty))
             {
-                if (_ZeroUnbalance3SecAggregation.Flagd == FENROBEX.Server.Common.Data.Codes.CodesFlaged.Flaged)
+                if (_ZeroUnbalance3SecAggregation.Flagd == FENROBEX.Server.Common.Data.Codes.CodesFlaged.MissingCycles)
                 {
-                    _SummaryDataZeroUnbalance3SecAggregation.Status = SummaryStatus.Limit;
+                    _SummaryDataZeroUnbalance3SecAggregation.Status = SummaryStatus.PartialData;
                 }
                 _ZeroUnbalance3SecAggregation.Aggregate();
                 double AggregationValue = _ZeroUnbalance3SecAggregation.AggregationValue;
@@ -1271,9 +1271,9 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 if (_SummaryDataZeroUnbalance10MinAggregation.IsEmpty)
                 {
-                    if (_ZeroUnbalance10MinAggregation.Flagd == FENROBEX.Server.Common.Data.Codes.CodesFlaged.Flaged)
+                    if (_ZeroUnbalance10MinAggregation.Flagd == FENROBEX.Server.Common.Data.Codes.CodesFlaged.MissingCycles)
                     {
-                        _SummaryDataZeroUnbalance10MinAggregation.Status = SummaryStatus.Limit;
+                        _SummaryDataZeroUnbalance10MinAggregation.Status = SummaryStatus.PartialData;
                     }
                     _ZeroUnbalance10MinAggregation.Aggregate();
                     double AggregationValue = _ZeroUnbalance10MinAggregation.AggregationValue;

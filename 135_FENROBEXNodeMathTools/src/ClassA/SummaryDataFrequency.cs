@@ -38,7 +38,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             _IsVectorNeeded = false;
             _IsMinMaxNeeded = false;
             _IsAvgNeeded = false;
-            _Status = SummaryStatus.NotReady;
+            _Status = SummaryStatus.Ok;
         }
 
         public void AddAttribute(CodesAttribute Att)
@@ -46,7 +46,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             // MinEtMax turns on min/max and average together; unknown attributes are ignored.
             switch (Att)
             {
-                case CodesAttribute.RawVector:
+                case CodesAttribute.Base:
                     if (_Data == null)
                     {
                         _Data = new List<double>(3000);
@@ -62,7 +62,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                 case CodesAttribute.Avg:
                     _IsAvgNeeded = true;
                     break;
-                case CodesAttribute.MinEtMax:
+                case CodesAttribute.MinMaxAvg:
                     _IsMinMaxNeeded = true;
                     _IsAvgNeeded = true;
                     break;
@@ -120,7 +120,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             this._EndFrequencyList.Clear();
             this._SummFrequency = 0;
             this._TotalDurationInSeconds = 0;
-            this._Status = SummaryStatus.NotReady;
+            this._Status = SummaryStatus.Ok;
         }
         //--------
         public List<double> DataVector { get { return _Data; } }

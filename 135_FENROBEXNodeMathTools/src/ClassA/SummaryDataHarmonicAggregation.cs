@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FENROBEX.Node.Common.Computations;
-using FENROBEX.Node.Common.Data.Aggregation;
-using FENROBEX.Node.Common.Data.Common;
 using FENROBEX.Node.Common.Data.Enums;
-using FENROBEX.Node.Common.Data.Signals;
 using FENROBEX.Server.Common.Data.Codes;
 
 namespace FENROBEX.Node.MathTools.ClassA
@@ -93,7 +89,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                 // intervals were added in time order.
                 StartTime = (long)_StartTimeInterval[0];
                 EndTime = (long)_EndTimeInterval[_EndTimeInterval.Count - 1];
-                if (Parameter.ParameterAttribute == CodesAttribute.ATTRIBUTE_MIN)
+                if (Parameter.ParameterAttribute == CodesAttribute.Min)
 
                 {
                     double valueMin = double.NaN;
@@ -114,7 +110,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                         }
                     }
                 }
-                else if (Parameter.ParameterAttribute == CodesAttribute.ATTRIBUTE_MAX)
+                else if (Parameter.ParameterAttribute == CodesAttribute.Max)
                 {
                     double valueMax = double.NaN;
                     foreach (var harmonic in _MaxValue.Keys)
@@ -135,7 +131,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                         }
                     }
                 }
-                else if (Parameter.ParameterAttribute == CodesAttribute.ATTRIBUTE_AVG_ARITHMETIC)
+                else if (Parameter.ParameterAttribute == CodesAttribute.Avg)
                 {
                     double valueAvg = double.NaN;
                     foreach (var harmonic in _SumTimesDuration.Keys)
@@ -146,10 +142,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                             {
                                 switch (_AvgType)
                                 {
-                                    case AvgCalculationType.AVG_TYPE_ARITHMETIC:
+                                    case AvgCalculationType.Arithmetic:
                                         valueAvg = _SumTimesDuration[harmonic] / (double)_Duration;
                                         break;
-                                    case AvgCalculationType.AVG_TYPE_RMS:
+                                    case AvgCalculationType.RMS:
                                         valueAvg = _SumTimesDuration[harmonic] / (double)_Duration;
                                         valueAvg = Math.Sqrt(valueAvg);
                                         break;
@@ -197,7 +193,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                             valueMax = _MaxValue[harmonic];
                         
                         SingleHarmonicCode signalCodeMax = (SingleHarmonicCode)Parameter.Clone();
-                        signalCodeMax.ParameterAttribute = CodesAttribute.ATTRIBUTE_MAX;
+                        signalCodeMax.ParameterAttribute = CodesAttribute.Max;
                         signalCodeMax.SingleHarmonicNumber = harmonic;
 
                         SummaryComputedSignal computedSignalMax = new SummaryComputedSignal(signalCodeMax, StartTime, EndTime, valueMax);
@@ -209,14 +205,14 @@ namespace FENROBEX.Node.MathTools.ClassA
                             valueMin = _MinValue[harmonic];
                         
                         SingleHarmonicCode signalCodeMin = (SingleHarmonicCode)Parameter.Clone();
-                        signalCodeMin.ParameterAttribute = CodesAttribute.ATTRIBUTE_MIN;
+                        signalCodeMin.ParameterAttribute = CodesAttribute.Min;
                         signalCodeMin.SingleHarmonicNumber = harmonic;
 
                         SummaryComputedSignal computedSignalMin = new SummaryComputedSignal(signalCodeMin, StartTime, EndTime, valueMin);
                         returnList.Add(computedSignalMin);
 
                         SingleHarmonicCode signalCodeAvg = (SingleHarmonicCode)Parameter.Clone();
-                        signalCodeAvg.ParameterAttribute = CodesAttribute.ATTRIBUTE_AVG_ARITHMETIC;
+                        signalCodeAvg.ParameterAttribute = CodesAttribute.Avg;
                         signalCodeAvg.SingleHarmonicNumber = harmonic;
 
                         double valueAvg = double.NaN;
@@ -224,10 +220,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                         {
                             switch (_AvgType)
                             {
-                                case AvgCalculationType.AVG_TYPE_ARITHMETIC:
+                                case AvgCalculationType.Arithmetic:
                                     valueAvg = _SumTimesDuration[harmonic] / (double)_Duration;
                                     break;
-                                case AvgCalculationType.AVG_TYPE_RMS:
+                                case AvgCalculationType.RMS:
                                     valueAvg = _SumTimesDuration[harmonic] / (double)_Duration;
                                     valueAvg = Math.Sqrt(valueAvg);
                                     break;

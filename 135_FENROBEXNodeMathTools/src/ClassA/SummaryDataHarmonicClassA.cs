@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FENROBEX.Server.Common.Data.Codes;
-using FENROBEX.Node.Common.Computations;
-using FENROBEX.Node.Common.Data.Aggregation;
-using FENROBEX.Node.Common.Data.Common;
 using FENROBEX.Node.Common.Data.Enums;
-using FENROBEX.Node.Common.Data.Signals;
 
 namespace FENROBEX.Node.MathTools.ClassA
 {
@@ -60,19 +56,19 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             switch (Attribute)
             {
-                case CodesAttribute.ATTRIBUTE_VECTOR:
+                case CodesAttribute.Base:
                     _DoVctor = true;
                     // Reset has already created the dictionary, so this branch only matters if it
                     // was later set to null.
                     if (_Data == null)
                         _Data = new Dictionary<int, List<double>>();
                     break;
-                case CodesAttribute.ATTRIBUTE_MIN:
-                case CodesAttribute.ATTRIBUTE_MAX:
+                case CodesAttribute.Min:
+                case CodesAttribute.Max:
                     _DoMinMax = true; break;
-                case CodesAttribute.ATTRIBUTE_AVG_ARITHMETIC:
+                case CodesAttribute.Avg:
                     _DoAvg = true; break;
-                case CodesAttribute.ATTRIBUTE_AVG_MIN_MAX_ARITHMETIC:
+                case CodesAttribute.MinMaxAvg:
                     _DoMinMax = true;
                     _DoAvg = true;
                     break;
@@ -92,7 +88,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             // type other than these two throws here for any attribute.
             switch (_AvgType)
             {
-                case AvgCalculationType.AVG_TYPE_ARITHMETIC:
+                case AvgCalculationType.Arithmetic:
                     if (!_DoVctor && !_DoMinMax && _DoAvg)
                         DelgateSummUp = SummUpAvarageArithmetic;
                     if (_DoVctor && !_DoMinMax && _DoAvg)
@@ -102,7 +98,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                     if (_DoVctor && _DoMinMax && _DoAvg)
                         DelgateSummUp = SummUpVectorsAndMinMaxAndAvgArithmetic;
                     break;
-                case AvgCalculationType.AVG_TYPE_RMS:
+                case AvgCalculationType.RMS:
                     if (!_DoVctor && !_DoMinMax && _DoAvg)
                         DelgateSummUp = SummUpAvarageRMS;
                     if (_DoVctor && !_DoMinMax && _DoAvg)
@@ -342,7 +338,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 
             _Counter = 0;
             _Mode = new Dictionary<int, SummaryMode>(8);
-            _Status = SummaryStatus.SUMMARY_STATUS_VALID;
+            _Status = SummaryStatus.Ok;
         }
 
         public Dictionary<int, double> SumTimesDuration
@@ -416,7 +412,7 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             List<SummaryComputedSignal> returnList = new List<SummaryComputedSignal>(50);
 
-            if (Parameter.ParameterAttribute == CodesAttribute.ATTRIBUTE_MIN)
+            if (Parameter.ParameterAttribute == CodesAttribute.Min)
             {
                 foreach (var harmonik in _MinValue.Keys)
                 {
@@ -436,7 +432,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                     }
                 }
             }
-            else if (Parameter.ParameterAttribute == CodesAttribute.ATTRIBUTE_MAX)
+            else if (Parameter.ParameterAttribute == CodesAttribute.Max)
             {
                 foreach (var harmonik in _MaxValue.Keys)
                 {
@@ -455,7 +451,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                     }
                 }
             }
-            else if (Parameter.ParameterAttribute == CodesAttribute.ATTRIBUTE_AVG_ARITHMETIC)
+            else if (Parameter.ParameterAttribute == CodesAttribute.Avg)
             {
                 // Declared outside the loop, but every branch below assigns it before it is used.
                 double valueAvg = double.NaN;
@@ -469,10 +465,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                         {
                             switch (_AvgType)
                             {
-                                case AvgCalculationType.AVG_TYPE_ARITHMETIC:
+                                case AvgCalculationType.Arithmetic:
                                     valueAvg = _SumTimesDuration[harmonik] / DurationInSeconds;
                                     break;
-                                case AvgCalculationType.AVG_TYPE_RMS:
+                                case AvgCalculationType.RMS:
                                     valueAvg = _SumTimesDuration[harmonik] / _DurationInSeconds;
                                     valueAvg = Math.Sqrt(valueAvg);
                                     break;
@@ -516,7 +512,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                         valueMax = _MaxValue[harmonik];
                     
                     SingleHarmonicCode signalCodeMax = (SingleHarmonicCode) Parameter.Clone();
-                    signalCodeMax.ParameterAttribute = CodesAttribute.ATTRIBUTE_MAX;
+                    signalCodeMax.ParameterAttribute = CodesAttribute.Max;
                     signalCodeMax.SingleHarmonicNumber = harmonik;
 
                     SummaryComputedSignal computedSignalMax =new SummaryComputedSignal(signalCodeMax, valueMax);
@@ -528,7 +524,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                         valueMin = _MinValue[harmonik];
                     
                     SingleHarmonicCode signalCodeMin = (SingleHarmonicCode)Parameter.Clone();
-                    signalCodeMin.ParameterAttribute = CodesAttribute.ATTRIBUTE_MIN;
+                    signalCodeMin.ParameterAttribute = CodesAttribute.Min;
                     signalCodeMin.SingleHarmonicNumber = harmonik;
 
                     SummaryComputedSignal computedSignalMin=new SummaryComputedSignal(signalCodeMin, valueMin);
@@ -537,7 +533,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 
 
                     SingleHarmonicCode signalCodeAvg = (SingleHarmonicCode)Parameter.Clone();
-                    signalCodeAvg.ParameterAttribute = CodesAttribute.ATTRIBUTE_AVG_ARITHMETIC;
+                    signalCodeAvg.ParameterAttribute = CodesAttribute.Avg;
                     signalCodeAvg.SingleHarmonicNumber = harmonik;
 
                     double valueAvg = double.NaN;
@@ -545,10 +541,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                     {
                         switch (_AvgType)
                         {
-                            case AvgCalculationType.AVG_TYPE_ARITHMETIC:
+                            case AvgCalculationType.Arithmetic:
                                 valueAvg = _SumTimesDuration[harmonik] / _DurationInSeconds;
                                 break;
-                            case AvgCalculationType.AVG_TYPE_RMS:
+                            case AvgCalculationType.RMS:
                                 valueAvg = _SumTimesDuration[harmonik] / _DurationInSeconds;
                                 valueAvg = Math.Sqrt(valueAvg);
                                 break;

@@ -3,17 +3,9 @@ using System.Collections.Generic;
 using FENROBEX.Logger;
 using FENROBEX.Node.Common.Data.Enums;
 using FENROBEX.Server.Common.Data.Codes;
-using FENROBEX.Logger.Monitoring;
-using FENROBEX.Logger.Data;
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.Db;
 using System.Linq;
-using FENROBEX.Server.Common.Factories;
-using FENROBEX.Node.Common.Configuration.Services;
-using FENROBEX.Server.Common.Data.Criterias;
-using FENROBEX.Server.Common.Criterias;
 using FENROBEX.Server.Common.Data;
-using FENROBEX.Server.Common.Data.Events.ClassA;
 
 
 
@@ -114,7 +106,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 		{
 			switch (Attribute)
 			{
-				case CodesAttribute.Vectors:
+				case CodesAttribute.Base:
 					_DoVctor = true;
 					if (_AmplitudeData == null)
 					{ _AmplitudeData = new Dictionary<int, List<double>>(); }
@@ -123,15 +115,15 @@ namespace FENROBEX.Node.MathTools.ClassA
 					if (_PhasorAngleData == null)
 					{ _PhasorAngleData = new Dictionary<int,List<double>>(); }
 					break;
-				case CodesAttribute.min:
-				case CodesAttribute.max:
+				case CodesAttribute.Min:
+				case CodesAttribute.Max:
 					_DoMinMax = true;
 					break;
-				case CodesAttribute.avg:
+				case CodesAttribute.Avg:
 					_DoAvg = true;
 					break;
 				// RMS needs both the extremes and the squared sum, so it enables both paths.
-				case CodesAttribute.RMS:
+				case CodesAttribute.MinMaxAvg:
 					_DoMinMax = true;
 					_DoAvg = true;
 					break;
@@ -661,7 +653,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 
 			// A fresh empty mode map makes the next SummUp call reseed every index as AllZeros.
 			_Mode = new Dictionary<int, SummaryMode>(8);
-			_Status = SummaryStatus.NormalInRange;
+			_Status = SummaryStatus.Ok;
 		}
 
 		/// <summary>
@@ -704,7 +696,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 
 
 			// ANGLES
-			if (Parameter.Group == CodesGroup.Angle)
+			if (Parameter.Group == CodesGroup.InterHarmonicAngle)
 			{
 				foreach (int HarmonicNumber in _AngleData.Keys)
 				{
@@ -719,7 +711,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 			}
 
 			// AMPLITUDE
-			if (Parameter.Group == CodesGroup.Amplitude)
+			if (Parameter.Group == CodesGroup.InterHarmonicAmplitude)
 			{
 				foreach (int HarmonicNumber in _AngleData.Keys)
 				{
@@ -735,7 +727,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 			}
 			
 			// PASOR ANGLE
-			if (Parameter.Group == CodesGroup.PhasorAngle)
+			if (Parameter.Group == CodesGroup.InterHarmonicPhasorsAngle)
 			{
 				foreach (int HarmonicNumber in _AngleData.Keys)
 				{
@@ -765,9 +757,9 @@ namespace FENROBEX.Node.MathTools.ClassA
 			double Temp;
 
 			// ---- ---- AMPLITUDE
-			if (Parameter.Group == CodesGroup.Amplitude)
+			if (Parameter.Group == CodesGroup.InterHarmonicAmplitude)
 			{
-				if (Parameter.ParameterAttribute == CodesAttribute.min)
+				if (Parameter.ParameterAttribute == CodesAttribute.Min)
 				{
 					foreach (int HarmonicNumber in _MinValueAmplitude.Keys)
 					{
@@ -787,7 +779,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 						}
 					}
 				}
-				else if (Parameter.ParameterAttribute == CodesAttribute.max)
+				else if (Parameter.ParameterAttribute == CodesAttribute.Max)
 				{
 					foreach (int HarmonicNumber in _MaxValueAmplitude.Keys)
 					{
@@ -808,7 +800,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 					}
 
 				}
-				else if (Parameter.ParameterAttribute == CodesAttribute.avg)
+				else if (Parameter.ParameterAttribute == CodesAttribute.Avg)
 				{
 					Temp = Double.NaN;
 					foreach (int HarmonicNumber in _SumAmplitudeValues.Keys)
@@ -825,12 +817,12 @@ namespace FENROBEX.Node.MathTools.ClassA
 									// RectangularWindow gives the time-weighted mean of the
 									// squared amplitude without a root. With the sums above over 2
 									// s, that is 20 / 2 = 10.
-									case AvgCalculationType.RectangularWindow:
+									case AvgCalculationType.Arithmetic:
 										Temp = _SumAmplitudeValues[HarmonicNumber] / DurationInSeconds;
 										break;
 									// NotchWindow takes the root of the same quotient, which gives
 									// the RMS amplitude. With the sums above, sqrt(10) ≈ 3.162.
-									case AvgCalculationType.NotchWindow:
+									case AvgCalculationType.RMS:
 										Temp = _SumAmplitudeValues[HarmonicNumber] / _DurationInSeconds;
 										Temp = Math.Sqrt(Temp);
 										break;
@@ -857,9 +849,9 @@ namespace FENROBEX.Node.MathTools.ClassA
 				{ throw new Exception("Not Valid Attribute " + Parameter.ParameterAttribute.ToString()); }
 			}
 			// ---- ---- ANGLE
-			if (Parameter.Group == CodesGroup.Angle)
+			if (Parameter.Group == CodesGroup.InterHarmonicAngle)
 			{
-				if (Parameter.ParameterAttribute == CodesAttribute.min)
+				if (Parameter.ParameterAttribute == CodesAttribute.Min)
 				{
 					foreach (int HarmonicNumber in _MinValueAngle.Keys)
 					{
@@ -878,7 +870,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 						}
 					}
 				}
-				else if (Parameter.ParameterAttribute == CodesAttribute.max)
+				else if (Parameter.ParameterAttribute == CodesAttribute.Max)
 				{
 					foreach (int HarmonicNumber in _MaxValueAngle.Keys)
 					{
@@ -897,7 +889,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 						}
 					}
 				}
-				else if (Parameter.ParameterAttribute == CodesAttribute.avg)
+				else if (Parameter.ParameterAttribute == CodesAttribute.Avg)
 				{
 					
 					Temp = Double.NaN;
@@ -929,9 +921,9 @@ namespace FENROBEX.Node.MathTools.ClassA
 
 			}
 			// ---- ---- PHASOT ANGLE
-			if (Parameter.Group == CodesGroup.PhasorAngle)
+			if (Parameter.Group == CodesGroup.InterHarmonicPhasorsAngle)
 			{
-				if (Parameter.ParameterAttribute == CodesAttribute.min)
+				if (Parameter.ParameterAttribute == CodesAttribute.Min)
 				{
 					foreach (int HarmonicNumber in _MinValueAngle.Keys)
 					{
@@ -951,7 +943,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 						}
 					}
 				}
-				else if (Parameter.ParameterAttribute == CodesAttribute.max)
+				else if (Parameter.ParameterAttribute == CodesAttribute.Max)
 				{
 					foreach (int HarmonicNumber in _MaxValuePhasorAngle.Keys)
 					{
@@ -971,7 +963,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 						}
 					}
 				}
-				else if (Parameter.ParameterAttribute == CodesAttribute.avg)
+				else if (Parameter.ParameterAttribute == CodesAttribute.Avg)
 				{
 					Temp = Double.NaN;
 					foreach (int HarmonicNumber in _PhasorAngleSumSin.Keys)
@@ -1014,7 +1006,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 
 			double Temp;
 
-			if (Parameter.Group == CodesGroup.Amplitude)
+			if (Parameter.Group == CodesGroup.InterHarmonicAmplitude)
 			{
 				foreach (int HarmonicNumber in _MinValueAmplitude.Keys)
 				{
@@ -1026,7 +1018,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 						{ Temp = _MaxValueAmplitude[HarmonicNumber]; }
 
 						SingleHarmonicCode TempParamaterCode1 = (SingleHarmonicCode)Parameter.Clone();
-						TempParamaterCode1.ParameterAttribute = CodesAttribute.max;
+						TempParamaterCode1.ParameterAttribute = CodesAttribute.Max;
 						TempParamaterCode1.SingleHarmonicNumber = HarmonicNumber;
 						SummaryComputedSignal newsig = new SummaryComputedSignal(TempParamaterCode1, Temp);
 						ResList.Add(newsig);
@@ -1037,14 +1029,14 @@ namespace FENROBEX.Node.MathTools.ClassA
 						{ Temp = _MinValueAmplitude[HarmonicNumber]; }
 
 						SingleHarmonicCode TempParamaterCode2 = (SingleHarmonicCode)Parameter.Clone();
-						TempParamaterCode2.ParameterAttribute = CodesAttribute.min;
+						TempParamaterCode2.ParameterAttribute = CodesAttribute.Min;
 						TempParamaterCode2.SingleHarmonicNumber = HarmonicNumber;
 						SummaryComputedSignal newsig2 = new SummaryComputedSignal(TempParamaterCode2, Temp);
 						ResList.Add(newsig2);
 
 						// AVG
 						SingleHarmonicCode TempParamaterCode3 = (SingleHarmonicCode)Parameter.Clone();
-						TempParamaterCode3.ParameterAttribute = CodesAttribute.avg;
+						TempParamaterCode3.ParameterAttribute = CodesAttribute.Avg;
 						TempParamaterCode3.SingleHarmonicNumber = HarmonicNumber;
 						Temp = Double.NaN;
 
@@ -1054,10 +1046,10 @@ namespace FENROBEX.Node.MathTools.ClassA
 							// CALCULATE AVG
 							switch (_AvgType)
 							{
-								case AvgCalculationType.RectangularWindow:
+								case AvgCalculationType.Arithmetic:
 									Temp = _SumAmplitudeValues[HarmonicNumber] / _DurationInSeconds;
 									break;
-								case AvgCalculationType.NotchWindow:
+								case AvgCalculationType.RMS:
 									Temp = _SumAmplitudeValues[HarmonicNumber] / _DurationInSeconds;
 									Temp = Math.Sqrt(Temp);
 									break;
@@ -1073,7 +1065,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 					}
 				}
 			}
-			if (Parameter.Group == CodesGroup.Angle)
+			if (Parameter.Group == CodesGroup.InterHarmonicAngle)
 			{
 				foreach (int HarmonicNumber in _MinValueAngle.Keys)
 				{
@@ -1085,7 +1077,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 						{ Temp = _MaxValueAngle[HarmonicNumber]; }
 
 						SingleHarmonicCode TempParamaterCode1 = (SingleHarmonicCode)Parameter.Clone();
-						TempParamaterCode1.ParameterAttribute = CodesAttribute.max;
+						TempParamaterCode1.ParameterAttribute = CodesAttribute.Max;
 						TempParamaterCode1.SingleHarmonicNumber = HarmonicNumber;
 						
 						SummaryComputedSignal newsig1 = new SummaryComputedSignal(TempParamaterCode1, Temp);
@@ -1096,14 +1088,14 @@ namespace FENROBEX.Node.MathTools.ClassA
 						{ Temp = _MinValueAngle[HarmonicNumber]; }
 
 						SingleHarmonicCode TempParamaterCode2 = (SingleHarmonicCode)Parameter.Clone();
-						TempParamaterCode2.ParameterAttribute = CodesAttribute.min;
+						TempParamaterCode2.ParameterAttribute = CodesAttribute.Min;
 						TempParamaterCode2.SingleHarmonicNumber = HarmonicNumber;
 						SummaryComputedSignal newsig2 = new SummaryComputedSignal(TempParamaterCode2, Temp);
 						ResList.Add(newsig2);
 
 						// AVG
 						SingleHarmonicCode TempParamaterCode3 = (SingleHarmonicCode)Parameter.Clone();
-						TempParamaterCode3.ParameterAttribute = CodesAttribute.avg;
+						TempParamaterCode3.ParameterAttribute = CodesAttribute.Avg;
 						TempParamaterCode3.SingleHarmonicNumber = HarmonicNumber;
 						Temp = Double.NaN;
 						
@@ -1119,7 +1111,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 					}
 				}
 			}
-			if (Parameter.Group == CodesGroup.PhasorAngle)
+			if (Parameter.Group == CodesGroup.InterHarmonicPhasorsAngle)
 			{
 				foreach (int HarmonicNumber in _MinValueAngle.Keys)
 				{
@@ -1131,7 +1123,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 						{ Temp = _MaxValuePhasorAngle[HarmonicNumber]; }
 
 						SingleHarmonicCode TempParamaterCode1 = (SingleHarmonicCode)Parameter.Clone();
-						TempParamaterCode1.ParameterAttribute = CodesAttribute.max;
+						TempParamaterCode1.ParameterAttribute = CodesAttribute.Max;
 						TempParamaterCode1.SingleHarmonicNumber = HarmonicNumber;
 						
 						SummaryComputedSignal newsig1 = new SummaryComputedSignal(TempParamaterCode1, Temp);
@@ -1142,14 +1134,14 @@ namespace FENROBEX.Node.MathTools.ClassA
 						{ Temp = _MinValuePhasorAngle[HarmonicNumber]; }
 
 						SingleHarmonicCode TempParamaterCode2 = (SingleHarmonicCode)Parameter.Clone();
-						TempParamaterCode2.ParameterAttribute = CodesAttribute.min;
+						TempParamaterCode2.ParameterAttribute = CodesAttribute.Min;
 						TempParamaterCode2.SingleHarmonicNumber = HarmonicNumber;
 						SummaryComputedSignal newsig2 = new SummaryComputedSignal(TempParamaterCode2, Temp);
 						ResList.Add(newsig2);
 						
 						// AVG
 						SingleHarmonicCode TempParamaterCode3 = (SingleHarmonicCode)Parameter.Clone();
-						TempParamaterCode3.ParameterAttribute = CodesAttribute.avg;
+						TempParamaterCode3.ParameterAttribute = CodesAttribute.Avg;
 						TempParamaterCode3.SingleHarmonicNumber = HarmonicNumber;
 						Temp = Double.NaN;
 						

@@ -76,7 +76,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                 {
                     // The vector lists are created only when the Vector attribute is added; Reset
                     // sets them back to null, so attributes must be added again after every reset.
-                    case CodesAttribute.Vector:
+                    case CodesAttribute.Base:
                         _DoVctor = true;
                         if (_AmplitudeData == null)
                             _AmplitudeData = new List<double>(300);
@@ -97,7 +97,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                         _DoAvg = true;
                         break;
                     // MinMax turns on both min/max and average tracking.
-                    case CodesAttribute.MinMax:
+                    case CodesAttribute.MinMaxAvg:
                         _DoMinMax = true;
                         _DoAvg = true;
                         break;
@@ -354,7 +354,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 
                 this._Counter = 0;
                 this._Mode = SummaryMode.StandardData;
-                this._Status = SummaryStatus.StandardSummary;
+                this._Status = SummaryStatus.Ok;
             }
 
             #region Abstract Get methods
@@ -385,7 +385,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                 BinaryComputedSignal result = new BinaryComputedSignal();
 
 
-                if (Parameter.Group == CodesGroup.DIHarmonicListAmplitude)
+                if (Parameter.Group == CodesGroup.InterHarmonicAmplitude)
                 {
                     // This reads the vector lists directly, which exist only after the Vector
                     // attribute was added.
@@ -395,14 +395,14 @@ namespace FENROBEX.Node.MathTools.ClassA
                     result.SumTimesDuration = this._AmplitudeSumTimesDuration;
                 }
 
-                if (Parameter.Group == CodesGroup.DIHarmonicListAngle)
+                if (Parameter.Group == CodesGroup.InterHarmonicAngle)
                 {
                     result.AttributeVectors = this._AngleData.ToArray();
                     result.MaxValue = this._AngleMaxValue;
                     result.MinValue = this._AngleMinValue;
                 }
 
-                if (Parameter.Group == CodesGroup.DIHarmonicListPhaseAngle || Parameter.Group == CodesGroup.DIHarmonicListAngleOfChange)
+                if (Parameter.Group == CodesGroup.InterHarmonicPhasorsAngle || Parameter.Group == CodesGroup.FundamentalPhasorAngle)
                 {
                     result.AttributeVectors = this._PhasorAngleData.ToArray();
                     result.MaxValue = this._PhasorAngleMaxValue;
@@ -418,7 +418,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                 SummaryComputedSignal result2;
 
 
-                if (Parameter.Group == CodesGroup.DIHarmonicListAmplitude)
+                if (Parameter.Group == CodesGroup.InterHarmonicAmplitude)
                 {
 
                     // Untouched start values are replaced by NaN in the fields themselves, so
@@ -444,7 +444,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                             {
                                 switch (this._AvgType)
                                 {
-                                    case AvgCalculationType.Regular:
+                                    case AvgCalculationType.Arithmetic:
 
                                         // For example, amplitudes 2 and 4 each over 1 second with
                                         // a duration of 2 give 10 here and 3.162 for
@@ -452,7 +452,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                                         result = (this._AmplitudeSumTimesDuration / this._DurationInSeconds);
                                         break;
 
-                                    case AvgCalculationType.RootMeanSquared:
+                                    case AvgCalculationType.RMS:
 
                                         result = this._AmplitudeSumTimesDuration / this._DurationInSeconds;
                                         result = Math.Sqrt(result);
@@ -472,7 +472,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                     }
                 }
 
-                if (Parameter.Group == CodesGroup.DIHarmonicListAngle)
+                if (Parameter.Group == CodesGroup.InterHarmonicAngle)
                 {
 
                     if (this._AngleMinValue == double.MaxValue)
@@ -504,7 +504,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 
                 // The angle-of-change group is only handled by the binary getter; here it leaves
                 // the result NaN.
-                if (Parameter.Group == CodesGroup.DIHarmonicListPhaseAngle)
+                if (Parameter.Group == CodesGroup.InterHarmonicPhasorsAngle)
                 {
 
                     if (this._PhasorAngleMinValue == double.MaxValue)
@@ -541,7 +541,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 List<SummaryComputedSignal> result = new List<SummaryComputedSignal>(3);
 
-                if (Parameter.Group == CodesGroup.DIHarmonicListAmplitude)
+                if (Parameter.Group == CodesGroup.InterHarmonicAmplitude)
                 {
                     if (this._AmplitudeMinValue == double.MaxValue)
                         this._AmplitudeMinValue = double.NaN;
@@ -567,12 +567,12 @@ namespace FENROBEX.Node.MathTools.ClassA
                     {
                         switch (this._AvgType)
                         {
-                            case AvgCalculationType.Regular:
+                            case AvgCalculationType.Arithmetic:
                                 dSCSavg = (this._AmplitudeSumTimesDuration / this._DurationInSeconds);
 
                                 break;
 
-                            case AvgCalculationType.RootMeanSquared:
+                            case AvgCalculationType.RMS:
                                 dSCSavg = (this._AmplitudeSumTimesDuration / this._DurationInSeconds);
                                 dSCSavg = Math.Sqrt(dSCSavg);
 
@@ -589,7 +589,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 
                 }
 
-                if (Parameter.Group == CodesGroup.DIHarmonicListAngle)
+                if (Parameter.Group == CodesGroup.InterHarmonicAngle)
                 {
                     if (this._AngleMinValue == double.MaxValue)
                         this._AngleMinValue = double.NaN;
@@ -620,7 +620,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                     result.Add(SCS_Avg);
                 }
 
-                if (Parameter.Group == CodesGroup.DIHarmonicListPhaseAngle)
+                if (Parameter.Group == CodesGroup.InterHarmonicPhasorsAngle)
                 {
                     if (this._PhasorAngleMinValue == double.MaxValue)
                         this._PhasorAngleMinValue = double.NaN;

@@ -460,10 +460,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                 // minute, and its end.
                 if (_IsStartTimeStatisticFull && _IsEndTimeStatisticFull)
                 {
-                    return SummaryStatus.SuccessfullyDone;
+                    return SummaryStatus.Ok;
                 }
 
-                return SummaryStatus.Problem;
+                return SummaryStatus.PartialData;
             }
         }
 

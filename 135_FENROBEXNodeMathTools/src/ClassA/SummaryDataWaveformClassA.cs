@@ -31,7 +31,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             _StartVector = new List<long[]>(300);
             _EndVector = new List<long[]>(300);
             _Mode = SummaryMode.StandardData;
-            _Status = FENROBEX.Node.Common.Data.Enums.SummaryStatus.StandardData;
+            _Status = FENROBEX.Node.Common.Data.Enums.SummaryStatus.Ok;
         }
 
         public void AddWaveform(float[] Waveform)
@@ -190,7 +190,7 @@ namespace FENROBEX.Node.MathTools.ClassA
         public void Reset()
         {
             _Mode = SummaryMode.StandardData;
-            _Status = FENROBEX.Node.Common.Data.Enums.SummaryStatus.StandardData;
+            _Status = FENROBEX.Node.Common.Data.Enums.SummaryStatus.Ok;
             _WaveformList.Clear();
             _StartVector.Clear();
             _EndVector.Clear();

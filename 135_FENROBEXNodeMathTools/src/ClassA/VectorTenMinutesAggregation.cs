@@ -18,7 +18,7 @@ namespace FENROBEX.Node.MathTools.ClassA
         /// </summary>
         public VectorTenMinutesAggregation()
         {
-            _AggregationType = CodesAggregationType.Vector;
+            _AggregationType = CodesAggregationType.TenMinutes;
             // The group count is a fixed value set here. The base class decides how it is used.
             _NumberOfGroupsInAggregation = 30000;
             _IsFullGroup = false;
@@ -112,7 +112,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             // When the durations add up to ten minutes or more, the group is flagged as an error.
             if (_Duration >= TEN_MINUTES_IN_TICKS)
             {
-                _Flagd = CodesFlaged.ErrorFlag;
+                _Flagd = CodesFlaged.MissingCycles;
             }
         }
 
@@ -150,7 +150,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             _AggregationValue = double.NaN;
             _IsFullGroup = false;
             _TenMinutesSyncEndTime = 0;
-            _Flagd = CodesFlaged.NoFlag;
+            _Flagd = CodesFlaged.OK;
             _AllNans = true;
         }
 

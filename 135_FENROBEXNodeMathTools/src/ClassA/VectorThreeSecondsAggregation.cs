@@ -12,7 +12,7 @@ namespace FENROBEX.Node.MathTools.ClassA
 
       public VectorThreeSecondsAggregation()
          : base() {
-         _AggregationType = CodesAggregationType.ThreeSecondsAggregation;
+         _AggregationType = CodesAggregationType.ThreeSeconds;
          // Any count set here is not used by IsGroupFull, which follows the ten-minute boundary
          // flag instead.
          _NumberOfGroupsInAggregation = 30000;
@@ -80,7 +80,7 @@ namespace FENROBEX.Node.MathTools.ClassA
          // The flag is set to Normal only once accumulated group durations cover ten minutes of
          // ticks.
          if (_Duration >= TEN_MINUTES_IN_TICKS) {
-            _Flagd = CodesFlaged.Normal;
+            _Flagd = CodesFlaged.OK;
          }
       }
 
@@ -106,7 +106,7 @@ namespace FENROBEX.Node.MathTools.ClassA
          _AggregationValue = double.NaN;
          _IsFullGroup = false;
          _TenMinutesSyncEndTime = 0L;
-         _Flagd = CodesFlaged.Untested;
+         _Flagd = CodesFlaged.MissingCycles;
          _AllNans = true;
       }
 

@@ -188,7 +188,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 					_ActivateBaseSignals.Add(_V3);
 					break;
 
-				case CodeSignals.V0:
+				case CodeSignals.VN:
 					if (_VN != null && !_VN.IsInitialized)
 						break;
 					if (_SignalDataFrequency == null)
@@ -236,7 +236,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 					_ActivateBaseSignals.Add(_I3);
 					break;
 
-				case CodeSignals.I0:
+				case CodeSignals.IN:
 					if (_IN != null && !_IN.IsInitialized)
 						break;
 					if (_SignalDataFrequency == null)
@@ -273,7 +273,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 		{
 			switch (SignalCode)
 			{
-				case CodeSignals.U12:
+				case CodeSignals.V12:
 					if (_V1 == null || _V2 == null)
 						break;
 					if (_V12 != null && !_V12.IsInitialized)
@@ -284,7 +284,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 					_ActivateNotBaseSignals.Add(_V12);
 					break;
 
-				case CodeSignals.U23:
+				case CodeSignals.V23:
 					if (_V2 == null || _V3 == null)
 						break;
 					if (_V23 != null && !_V23.IsInitialized)
@@ -295,7 +295,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 					_ActivateNotBaseSignals.Add(_V23);
 					break;
 
-				case CodeSignals.U31:
+				case CodeSignals.V31:
 					if (_V3 == null || _V1 == null)
 						break;
 					if (_V31 != null && !_V31.IsInitialized)
@@ -309,7 +309,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 				case CodeSignals.I12:
 					// In KP4pV topology no line-to-line current calculators are made. The power
 					// setup below then pairs line voltages with phase currents instead.
-					if (_NetworkTopology == NetworkTopology.KP4pV)
+					if (_NetworkTopology == NetworkTopology.Delta)
 						break;
 					if (_I1 == null || _I2 == null)
 						break;
@@ -322,7 +322,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 					break;
 
 				case CodeSignals.I23:
-					if (_NetworkTopology == NetworkTopology.KP4pV)
+					if (_NetworkTopology == NetworkTopology.Delta)
 						break;
 					if (_I2 == null || _I3 == null)
 						break;
@@ -335,7 +335,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 					break;
 
 				case CodeSignals.I31:
-					if (_NetworkTopology == NetworkTopology.KP4pV)
+					if (_NetworkTopology == NetworkTopology.Delta)
 						break;
 					if (_I3 == null || _I1 == null)
 						break;
@@ -470,7 +470,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 					_ActivateNotBaseSignals.Add(_P3);
 					break;
 
-				case CodeSignals.P0:
+				case CodeSignals.PN:
 					if (_VN == null || _IN == null)
 						break;
 					if (_PN != null && !_PN.IsInitialized)
@@ -484,7 +484,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 				case CodeSignals.P12:
 					// In KP4pV topology I12 is never built, so P12 uses V12 with I1. P23 and P31
 					// follow the same rule with I2 and I3.
-					if (_NetworkTopology != NetworkTopology.KP4pV)
+					if (_NetworkTopology != NetworkTopology.Delta)
 					{
 						if (_V12 == null || _I12 == null)
 							break;
@@ -509,7 +509,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 					break;
 
 				case CodeSignals.P23:
-					if (_NetworkTopology != NetworkTopology.KP4pV)
+					if (_NetworkTopology != NetworkTopology.Delta)
 					{
 						if (_V23 == null || _I23 == null)
 							break;
@@ -534,7 +534,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 					break;
 
 				case CodeSignals.P31:
-					if (_NetworkTopology != NetworkTopology.KP4pV)
+					if (_NetworkTopology != NetworkTopology.Delta)
 					{
 						if (_V31 == null || _I31 == null)
 							break;
@@ -1015,7 +1015,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 					case BinaryParameter.V3:
 						signal = V3;
 						break;
-					case BinaryParameter.V0:
+					case BinaryParameter.VN:
 						signal = VN;
 						break;
 					case BinaryParameter.I1:
@@ -1027,7 +1027,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 					case BinaryParameter.I3:
 						signal = I3;
 						break;
-					case BinaryParameter.I0:
+					case BinaryParameter.IN:
 						signal = IN;
 						break;
 					case BinaryParameter.I5:

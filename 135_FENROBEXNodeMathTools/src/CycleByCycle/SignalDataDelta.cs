@@ -193,7 +193,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                     {
                         // Voltage: the line-to-line phasor is the plain difference of the two
                         // scaled phase phasors.
-                        case VoltageCurrent.VOLTAGE:
+                        case VoltageCurrent.Voltage:
                             for (int p = 0; p < _PlusIntersectHarmonicList.Length; p++)
                             {
                                 int h = _IntersectHarmonicListPlace[p];
@@ -222,7 +222,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                             break;
                         // Current: the same difference divided by 3. Example: phase currents 3∠0
                         // and 3∠180 give (3-(-3))/3 = 2.
-                        case VoltageCurrent.CURRENT:
+                        case VoltageCurrent.Current:
                             for (int p = 0; p < _PlusIntersectHarmonicList.Length; p++)
                             {
                                 _Real[_IntersectHarmonicListPlace[p]] = (_PlusLine.NominalDouble * _PlusLine.Real[_PlusIntersectHarmonicList[p]] - _MinusLine.NominalDouble * _MinusLine.Real[_MinusIntersectHarmonicList[p]]) / 3.0;
@@ -281,7 +281,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
         {
             get
             {
-                if (VoltageCurrent == VoltageCurrent.VOLTAGE)
+                if (VoltageCurrent == VoltageCurrent.Voltage)
                 {
                     return _PlusLine.NominalDouble * Math.Sqrt(3.0);
                 }
@@ -517,7 +517,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 2]);
                                 double Cr = Pr * _PlusLine.NominalDouble - Mr * _MinusLine.NominalDouble;
                                 double Ci1 = Pi * _PlusLine.NominalDouble - Mi * _MinusLine.NominalDouble;
-                                if (VoltageCurrent == VoltageCurrent.CURRENT)
+                                if (VoltageCurrent == VoltageCurrent.Current)
                                 {
                                     Cr /= 3.0;
                                     Ci1 /= 3.0;
@@ -591,7 +591,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 double val1cur = 0.0;
                                 double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[i + 1]);
                                 double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[i + 2]);
-                                if (VoltageCurrent == VoltageCurrent.CURRENT)
+                                if (VoltageCurrent == VoltageCurrent.Current)
                                 {
                                     Pr /= 3.0;
                                     Pi /= 3.0;
@@ -632,7 +632,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 double val1cur = 0.0;
                                 double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[i + 1]);
                                 double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[i + 2]);
-                                if (VoltageCurrent == VoltageCurrent.CURRENT)
+                                if (VoltageCurrent == VoltageCurrent.Current)
                                 {
                                     Mr /= 3.0;
                                     Mi /= 3.0;
@@ -688,7 +688,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 2]);
                                 double Cr = Pr * _PlusLine.NominalDouble - Mr * _MinusLine.NominalDouble;
                                 double Ci1 = Pi * _PlusLine.NominalDouble - Mi * _MinusLine.NominalDouble;
-                                if (VoltageCurrent == VoltageCurrent.CURRENT)
+                                if (VoltageCurrent == VoltageCurrent.Current)
                                 {
                                     Cr /= 3.0;
                                     Ci1 /= 3.0;
@@ -746,7 +746,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 double val2cur = 0.0;
                                 double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[i + 1]);
                                 double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[i + 2]);
-                                if (VoltageCurrent == VoltageCurrent.CURRENT)
+                                if (VoltageCurrent == VoltageCurrent.Current)
                                 {
                                     Pr /= 3.0;
                                     Pi /= 3.0;
@@ -788,7 +788,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 double val2cur = 0.0;
                                 double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[i + 1]);
                                 double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[i + 2]);
-                                if (VoltageCurrent == VoltageCurrent.CURRENT)
+                                if (VoltageCurrent == VoltageCurrent.Current)
                                 {
                                     Mr /= 3.0;
                                     Mi /= 3.0;
@@ -851,7 +851,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                     double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 2]);
                                     double Cr = Pr * _PlusLine.NominalDouble - Mr * _MinusLine.NominalDouble;
                                     double Ci1 = Pi * _PlusLine.NominalDouble - Mi * _MinusLine.NominalDouble;
-                                    if (VoltageCurrent == VoltageCurrent.CURRENT)
+                                    if (VoltageCurrent == VoltageCurrent.Current)
                                     {
                                         Cr /= 3.0;
                                         Ci1 /= 3.0;
@@ -949,7 +949,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                     double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 1]);
                                     double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 2]);
 
-                                    if (VoltageCurrent == VoltageCurrent.CURRENT)
+                                    if (VoltageCurrent == VoltageCurrent.Current)
                                     {
                                         Pr /= 3.0;
                                         Pi /= 3.0;
@@ -1031,7 +1031,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                     double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 1]);
                                     double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 2]);
 
-                                    if (VoltageCurrent == VoltageCurrent.CURRENT)
+                                    if (VoltageCurrent == VoltageCurrent.Current)
                                     {
                                         Mr /= 3.0;
                                         Mi /= 3.0;
@@ -1121,7 +1121,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                         double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 2]);
                         double Cr = Pr * _PlusLine.NominalDouble - Mr * _MinusLine.NominalDouble;
                         double Ci1 = Pi * _PlusLine.NominalDouble - Mi * _MinusLine.NominalDouble;
-                        if (VoltageCurrent == VoltageCurrent.CURRENT)
+                        if (VoltageCurrent == VoltageCurrent.Current)
                         {
                             Cr /= 3.0;
                             Ci1 /= 3.0;
@@ -1178,7 +1178,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                         double val1cur = 0.0;
                         double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[i + 1]);
                         double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[i + 2]);
-                        if (VoltageCurrent == VoltageCurrent.CURRENT)
+                        if (VoltageCurrent == VoltageCurrent.Current)
                         {
                             Pr /= 3.0;
                             Pi /= 3.0;
@@ -1219,7 +1219,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                         double val1cur = 0.0;
                         double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[i + 1]);
                         double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[i + 2]);
-                        if (VoltageCurrent == VoltageCurrent.CURRENT)
+                        if (VoltageCurrent == VoltageCurrent.Current)
                         {
                             Mr /= 3.0;
                             Mi /= 3.0;
@@ -1275,7 +1275,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                             double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 2]);
                             double Cr = Pr * _PlusLine.NominalDouble - Mr * _MinusLine.NominalDouble;
                             double Ci1 = Pi * _PlusLine.NominalDouble - Mi * _MinusLine.NominalDouble;
-                            if (VoltageCurrent == VoltageCurrent.CURRENT)
+                            if (VoltageCurrent == VoltageCurrent.Current)
                             {
                                 Cr /= 3.0;
                                 Ci1 /= 3.0;
@@ -1347,7 +1347,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                             double val1cur = 0.0;
                             double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[i1 + 1]);
                             double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[i1 + 2]);
-                            if (VoltageCurrent == VoltageCurrent.CURRENT)
+                            if (VoltageCurrent == VoltageCurrent.Current)
                             {
                                 Pr /= 3.0;
                                 Pi /= 3.0;
@@ -1400,7 +1400,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                             double val1cur = 0.0;
                             double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[i1 + 1]);
                             double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[i1 + 2]);
-                            if (VoltageCurrent == VoltageCurrent.CURRENT)
+                            if (VoltageCurrent == VoltageCurrent.Current)
                             {
                                 Mr /= 3.0;
                                 Mi /= 3.0;
@@ -1465,7 +1465,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                         double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 2]);
                         double Cr = Pr * _PlusLine.NominalDouble - Mr * _MinusLine.NominalDouble;
                         double Ci1 = Pi * _PlusLine.NominalDouble - Mi * _MinusLine.NominalDouble;
-                        if (VoltageCurrent == VoltageCurrent.CURRENT)
+                        if (VoltageCurrent == VoltageCurrent.Current)
                         {
                             Cr /= 3.0;
                             Ci1 /= 3.0;
@@ -1530,7 +1530,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                         double val1cur = 0.0;
                         double Pr = FENROBEXConverters.Convert511ToDouble(temp.Data[i1 + 1]);
                         double Pi = FENROBEXConverters.Convert511ToDouble(temp.Data[i1 + 2]);
-                        if (VoltageCurrent == VoltageCurrent.CURRENT)
+                        if (VoltageCurrent == VoltageCurrent.Current)
                         {
                             Pr /= 3.0;
                             Pi /= 3.0;
@@ -1578,7 +1578,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                         double val1cur = 0.0;
                         double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[i1 + 1]);
                         double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[i1 + 2]);
-                        if (VoltageCurrent == VoltageCurrent.CURRENT)
+                        if (VoltageCurrent == VoltageCurrent.Current)
                         {
                             Mr /= 3.0;
                             Mi /= 3.0;
@@ -1641,7 +1641,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                             double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 2]);
                             double Cr = Pr * _PlusLine.NominalDouble - Mr * _MinusLine.NominalDouble;
                             double Ci1 = Pi * _PlusLine.NominalDouble - Mi * _MinusLine.NominalDouble;
-                            if (VoltageCurrent == VoltageCurrent.CURRENT)
+                            if (VoltageCurrent == VoltageCurrent.Current)
                             {
                                 Cr /= 3.0;
                                 Ci1 /= 3.0;
@@ -1698,7 +1698,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                             double val2cur = 0.0;
                             double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[i + 1]);
                             double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[i + 2]);
-                            if (VoltageCurrent == VoltageCurrent.CURRENT)
+                            if (VoltageCurrent == VoltageCurrent.Current)
                             {
                                 Pr /= 3.0;
                                 Pi /= 3.0;
@@ -1740,7 +1740,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                             double val2cur = 0.0;
                             double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[i + 1]);
                             double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[i + 2]);
-                            if (VoltageCurrent == VoltageCurrent.CURRENT)
+                            if (VoltageCurrent == VoltageCurrent.Current)
                             {
                                 Mr /= 3.0;
                                 Mi /= 3.0;
@@ -1796,7 +1796,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 2]);
                                 double Cr = Pr * _PlusLine.NominalDouble - Mr * _MinusLine.NominalDouble;
                                 double Ci1 = Pi * _PlusLine.NominalDouble - Mi * _MinusLine.NominalDouble;
-                                if (VoltageCurrent == VoltageCurrent.CURRENT)
+                                if (VoltageCurrent == VoltageCurrent.Current)
                                 {
                                     Cr /= 3.0;
                                     Ci1 /= 3.0;
@@ -1875,7 +1875,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 double val3cur = 0.0;
                                 double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 1]);
                                 double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 2]);
-                                if (VoltageCurrent == VoltageCurrent.CURRENT)
+                                if (VoltageCurrent == VoltageCurrent.Current)
                                 {
                                     Pr /= 3.0;
                                     Pi /= 3.0;
@@ -1947,7 +1947,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 1]);
                                 double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 2]);
 
-                                if (VoltageCurrent == VoltageCurrent.CURRENT)
+                                if (VoltageCurrent == VoltageCurrent.Current)
                                 {
                                     Mr /= 3.0;
                                     Mi /= 3.0;

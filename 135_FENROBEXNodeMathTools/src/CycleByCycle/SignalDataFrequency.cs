@@ -223,7 +223,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
         {
             if (_SummaryDataFrequency == null)
             {
-                this._SummaryDataFrequency = new SummaryData(NumberOfCycles, AvgCalculationType.Time);
+                this._SummaryDataFrequency = new SummaryData(NumberOfCycles, AvgCalculationType.Arithmetic);
                 this._IsFrequencyNeeded = true;
                 this._isSummUpFrequency = true;
             }

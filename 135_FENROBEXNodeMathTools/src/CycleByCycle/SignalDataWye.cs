@@ -7,7 +7,7 @@ using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Enums;
 
-using SummaryMode1 = FENROBEX.Node.Common.Data.SummaryDataHarmonic.SummaryMode;
+using SummaryMode1 = FENROBEX.Node.MathTools.CycleByCycle.SummaryDataHarmonic.SummaryMode;
 
 namespace FENROBEX.Node.MathTools.CycleByCycle
 {

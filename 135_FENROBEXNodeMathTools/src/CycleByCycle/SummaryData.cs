@@ -64,7 +64,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
         {
             switch (Attribute)
             {
-                case CodesAttribute.Vectors:
+                case CodesAttribute.Base:
                     _DoVctor = true;
                     if (_Data == null)
                     {
@@ -82,7 +82,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                     break;
                 // MinMax turns on both the min/max and the average, which is why it is handled
                 // separately from Min and Max.
-                case CodesAttribute.MinMax:
+                case CodesAttribute.MinMaxAvg:
                     _DoMinMax = true;
                     _DoAvg = true;
                     break;
@@ -105,7 +105,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
             }
             switch (_AvgType)
             {
-                case AvgCalculationType.Normal:
+                case AvgCalculationType.Arithmetic:
                     if (!_DoVctor && !_DoMinMax && _DoAvg)
                     {
                         DelgateSummUp = new delegate_SummUp(SummUpAvarageArithmetic);
@@ -251,7 +251,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
             _SumTimesDuration = 0;
             _Counter = 0;
             _Mode = SummaryMode.AllZeros;
-            _Status = SummaryStatus.SuccessfullyDone;
+            _Status = SummaryStatus.Ok;
         }
 
         /// <summary>
@@ -368,7 +368,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                     {
                         switch (_AvgType)
                         {
-                            case AvgCalculationType.Normal:
+                            case AvgCalculationType.Arithmetic:
                                 Value = _SumTimesDuration / _DurationInSeconds;
                                 break;
                             case AvgCalculationType.RMS:
@@ -434,7 +434,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
             {
                 switch (_AvgType)
                 {
-                    case AvgCalculationType.Normal:
+                    case AvgCalculationType.Arithmetic:
                         Avg = _SumTimesDuration / _DurationInSeconds;
                         break;
                     case AvgCalculationType.RMS:

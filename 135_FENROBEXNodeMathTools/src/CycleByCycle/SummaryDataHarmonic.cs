@@ -50,7 +50,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
         {
             switch (Attribute)
             {
-                case CodesAttribute.Vector:
+                case CodesAttribute.Base:
                     _DoVctor = true;
                     break;
 
@@ -63,7 +63,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                     _DoAvg = true;
                     break;
 
-                case CodesAttribute.MinMax:
+                case CodesAttribute.MinMaxAvg:
                     _DoMinMax = true;
                     _DoAvg = true;
                     break;
@@ -97,7 +97,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                         DelgateSummUp = new delegate_SummUp(SummUpVectorsAndMinMaxAndAvgArithmetic);
                     break;
 
-                case AvgCalculationType.TrueRMS:
+                case AvgCalculationType.RMS:
                     if (!_DoVctor && !_DoMinMax && _DoAvg)
                         DelgateSummUp = new delegate_SummUp(SummUpAvarageRMS);
 
@@ -263,7 +263,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
             _Data = new Dictionary<int, double[]>();
             _Counter = new Dictionary<int, int>();
             _Mode = new Dictionary<int, SummaryMode>();
-            _Status = FENROBEX.Node.Common.Data.Enums.SummaryStatus.Contain_Only_Some_Attributes;
+            _Status = FENROBEX.Node.Common.Data.Enums.SummaryStatus.Ok;
         }
 
         #region "Properties"
@@ -432,7 +432,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                     value = _SumTimesDuration[i] / DurationInSeconds;
                                     break;
 
-                                case AvgCalculationType.TrueRMS:
+                                case AvgCalculationType.RMS:
                                     // The square root of the duration-weighted mean square gives
                                     // the RMS over the interval.
                                     value = (_SumTimesDuration[i] / _DurationInSeconds);
@@ -502,7 +502,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 value = _SumTimesDuration[i] / _DurationInSeconds;
                                 break;
 
-                            case AvgCalculationType.TrueRMS:
+                            case AvgCalculationType.RMS:
                                 value = (_SumTimesDuration[i] / _DurationInSeconds);
                                 value = Math.Sqrt(value);
                                 break;

@@ -80,7 +80,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
         {
             switch (Attribute)
             {
-                case CodesAttribute.Wave:
+                case CodesAttribute.Base:
                     _DoVctor = true;
                     break;
                 case CodesAttribute.Max:
@@ -152,7 +152,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
             _Counter = 0;
 
             _Mode = SummaryMode.StandardData;
-            _Status = SummaryStatus.NaN;
+            _Status = SummaryStatus.Ok;
             
             // Clears the flags but not the chosen delegate, so after Reset SummUp still uses the
             // earlier accumulation path.

@@ -48,14 +48,14 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
         {
             switch (Attribute)
             {
-                case CodesAttribute.V:
+                case CodesAttribute.Base:
                     _DoVctor = true;
                     break;
                 case CodesAttribute.Min:
                 case CodesAttribute.Max:
                     _DoMinMax = true;
                     break;
-                case CodesAttribute.Total:
+                case CodesAttribute.MinMaxAvg:
                     _DoMinMax = true;
                     break;
             }
@@ -133,7 +133,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
             _MinVectorFloat = new float[_NumberOfCycles];
             _Counter = 0;
             _Mode = SummaryMode.StandardData;
-            _Status = FENROBEX.Node.Common.Data.Enums.SummaryStatus.StandardData;
+            _Status = FENROBEX.Node.Common.Data.Enums.SummaryStatus.Ok;
         }
      
         #region Properties

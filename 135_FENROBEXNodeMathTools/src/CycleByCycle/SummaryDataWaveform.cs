@@ -22,7 +22,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
         {
             _WaveformList = new List<float[]>(300);
             _Mode = SummaryMode.StandardData;
-            _Status = FENROBEX.Node.Common.Data.Enums.SummaryStatus.Contain_Only_Some_Attributes;
+            _Status = FENROBEX.Node.Common.Data.Enums.SummaryStatus.Ok;
         }
 
         public void AddWaveform(float[] Waveform)
@@ -100,7 +100,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
         {
             _WaveformList.Clear();
             _Mode = SummaryMode.StandardData;
-            _Status = FENROBEX.Node.Common.Data.Enums.SummaryStatus.Contain_Only_Some_Attributes;
+            _Status = FENROBEX.Node.Common.Data.Enums.SummaryStatus.Ok;
 
         }
     }

@@ -128,6 +128,11 @@ namespace FENROBEX.PQZIP
             }
         }
 
+        /// <summary>
+        /// Set when a faulty record ended the reading because ThrowFormatExceptions is false.
+        /// </summary>
+        public bool HasErrors { get; private set; }
+
         public bool IsEof
         {
             get { return BaseStream.Position >= BaseStream.Length; }
@@ -170,6 +175,7 @@ namespace FENROBEX.PQZIP
                 {
                     if (!_ThrowFormatExceptions)
                     {
+                        HasErrors = true;
                         if (_Logger != null)
                             _Logger.Report(LogType.Error, "Faulty record in PQZIP file " + _FileName, exc);
                         BaseStream.Seek(0, SeekOrigin.End);

@@ -91,6 +91,20 @@ namespace FENROBEX.PQZIP.Records
 
         public ICollection<BinaryParameter> Parameters { get { return _BinaryData.Keys; } }
 
+        /// <summary>
+        /// Tries to get the signal of the specified parameter
+        /// </summary>
+        public bool TryGetSignal<T>(BinaryParameter Parameter, out T Signal) where T : BinarySignal
+        {
+            if (_BinaryData.ContainsKey(Parameter))
+            {
+                Signal = _BinaryData[Parameter] as T;
+                return true;
+            }
+            Signal = default(T);
+            return false;
+        }
+
         public long StartTimeTicks { get { return _StartTimeTicks; } set { _StartTimeTicks = value; } }
 
         /// <summary>

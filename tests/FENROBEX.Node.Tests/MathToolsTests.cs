@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using FENROBEX.Logger;
+using FENROBEX.Node.Common.Data;
+using FENROBEX.Node.DataCoordinator;
+using FENROBEX.Node.MathTools;
+using FENROBEX.Server.Common;
+using FENROBEX.Server.Common.Data.Codes;
+using FENROBEX.Server.Common.Data.Enums;
+using FENROBEX.Server.Common.Parallel;
+using Xunit;
+
+namespace FENROBEX.Node.Tests
+{
+    public class MathToolsTests
+    {
+        private const int CYCLES = 150; // 3 s at 50 Hz: 15 class A groups of 10 cycles
+
+        /// <summary>A 230 V, 50 Hz record of V1 with a 5 % fifth harmonic, as the node stores it.</summary>
+        private static PQBinaryRecord Record()
+        {
+            long start = new DateTime(2024, 1, 1, 12, 0, 0).Ticks;
+            PQBinaryRecord record = new PQBinaryRecord(start, start + CYCLES * TimeSpan.TicksPerSecond / 50, CYCLES);
+            record.Device = new DeviceInfo { NetworkNominal = 50, NetworkTopology = NetworkTopology.Wye };
+            var harmonics = new Dictionary<int, Harmonic>
+            {
+                { 1, new Harmonic(new ushort[] { CYCLES, FENROBEXConverters.ConvertFloatTo511(1.0f), 0 }) },
+                { 5, new Harmonic(new ushort[] { CYCLES, FENROBEXConverters.ConvertFloatTo511(0.05f), 0 }) },
+            };
+            record.AddBinarySignal(BinaryParameter.V1, new BinaryVoltageSignal(harmonics) { NumberOfCycles = CYCLES, NominalDouble = 230 });
+            record.AddBinarySignal(BinaryParameter.Frequency, new BinaryFrequencySignal(new double[] { 50.0 }, new ushort[] { CYCLES }));
+            return record;
+        }
+
+        private static VoltageCurrentCode ClassA(CodesGroup group, CodesAggregationType aggregation, int harmonic = 0)
+        {
+            if (harmonic > 0)
+                return new SingleHarmonicCode("V1_H" + harmonic + "_" + aggregation, group, BinaryBasedBasicCodesType.V1, CodesAttribute.Avg, CodesQuantityUnit.Volt,
+                    CodesPhase.L1, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Voltage, aggregation, harmonic, AvgCalculationType.RMS);
+            return new VoltageCurrentCode("V1_" + group + "_" + aggregation, group, BinaryBasedBasicCodesType.V1, CodesAttribute.Avg, CodesQuantityUnit.Volt,
+                CodesPhase.L1, CodesComputationType.BinaryClassABased, CodesVoltageCurrentType.Voltage, CodeHarmonicsInCalculation.All, aggregation, AvgCalculationType.RMS);
+        }
+
+        [Fact]
+        public void ClassAAggregationOfAKnownSignalGivesItsRmsAndHarmonics()
+        {
+            var rms = ClassA(CodesGroup.RMS, CodesAggregationType.BaseClassA);
+            var rms3s = ClassA(CodesGroup.RMS, CodesAggregationType.ThreeSeconds);
+            var h5 = ClassA(CodesGroup.RMSHarmonicGroup, CodesAggregationType.BaseClassA, 5);
+            var thd = ClassA(CodesGroup.THD, CodesAggregationType.BaseClassA);
+            var processor = new MathProcessor(new SolsaVelLog("MathToolsTests"), new PQTaskScheduler());
+
+            processor.Write(new MathProcessorDataObject(new HashSet<ParameterCode> { rms, rms3s, h5, thd }, Record(), false, false, null));
+            var result = processor.Read(true).ComputedSignals;
+
+            // The stored 5 % is 102/2048 in the record's fixed point: 11.455 V on 230 V.
+            double h5Volts = 230 * 102 / 2048.0;
+            Assert.Equal(Math.Sqrt(230 * 230 + h5Volts * h5Volts), Value(result[rms]), 2);
+            Assert.Equal(Math.Sqrt(230 * 230 + h5Volts * h5Volts), Value(result[rms3s]), 2);
+            Assert.Equal(h5Volts, Value(result[h5]), 2);
+            Assert.Equal(100 * 102 / 2048.0, Value(result[thd]), 2);
+        }
+
+        [Fact]
+        public void TheCoordinatorsClassACodesAreTheOnesTheMathProcessorComputes()
+        {
+            var configuration = new ParametersCollectionConfiguration { IsClassANeeded = true, IsHarmonicSubGroupNeeded = true };
+            HashSet<ParameterCode> codes = DataCoordinatorParameterCollection.GetSummaryOneParametersCode(CodesAttribute.Avg, configuration);
+            var processor = new MathProcessor(new SolsaVelLog("MathToolsTests"), new PQTaskScheduler());
+
+            processor.Write(new MathProcessorDataObject(codes, Record(), false, false, null));
+            var result = processor.Read(true).ComputedSignals;
+
+            double h5Volts = 230 * 102 / 2048.0;
+            Assert.Equal(Math.Sqrt(230 * 230 + h5Volts * h5Volts), Value(result.Single(r => r.Key.CodeName == "RMS_V1_CLASSA").Value), 2);
+            Assert.Equal(h5Volts, Value(result.Single(r => r.Key.CodeName == "HARMONIC_SUBGROUPRMS_V1_CLASSA"
+                && ((SingleHarmonicCode)r.Key).SingleHarmonicNumber == 5).Value), 2);
+        }
+
+        private static double Value(IComputedSignal signal)
+        {
+            return Convert.ToDouble(((SummaryComputedSignal)signal).Value);
+        }
+    }
+}

@@ -32,7 +32,26 @@ namespace FENROBEX.AddOn.HostView
         /// <summary>
         /// fail to parse
         /// </summary>
-        FailToParseResponse
+        FailToParseResponse,
+        // Names the server and other parts use.
+        Error,
+        SslCertificationError,
+        Successful,
+        InvalidParameter,
+        HttpsError,
+        Undefined,
+        TimeOut,
+        Successfull,
+        UNCNOWN,
+        FAIL_TO_RESPONSE,
+        Succeeded,
+        OK,
+        Normal,
+        ConnectionTimeout,
+        UnexpectedError,
+        DEVICE_BUSY,
+        DEVICE_CONFLICT,
+        NoIPDefined
     }
 
 

@@ -77,7 +77,7 @@ namespace FENROBEX.PQZIPImporter
 
             // The log name comes from the part of the file name before its first dot. For example,
             // C:\data\rec.v2.pqz gives ErrorLog_rec.log in the application folder.
-            var arr = fileName.Split(new char[] { '\\' });
+            var arr = fileName.Split(new char[] { '\\', '/' });
             var last = arr[arr.Length - 1];
             var arr2 = last.Split(new char[] { '.' });
             var logFileName = Application.StartupPath + "\\ErrorLog_" + arr2[0] + ".log";

@@ -8,6 +8,11 @@ namespace FENROBEX.Compression
     {
         GZip,
         Deflate,
-        Zlib
+        Zlib,
+        // Names the server and other parts use.
+        Snappy,
+        Lz4Standard,
+        BZIP2,
+        LZ4
     }
 }

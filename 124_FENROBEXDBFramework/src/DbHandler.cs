@@ -54,6 +54,12 @@ namespace FENROBEX.DBFramework
 		IncompatibleVersion = 8,
 		[EnumMember]
 		CorruptDatabase = 9,
+		// Names the server and other parts use.
+		Connected = 10,
+		Disconnected = 11,
+		Exist = 12,
+		Initial = 13,
+		Critical = 14,
 	}
 
 	public enum DatabaseVersionStatus

@@ -27,6 +27,11 @@ namespace FENROBEX.Logger
         /// </summary>
         [EnumMember()]
         Off,
+        // Names the server and other parts use.
+        Information,
+        Assert,
+        Informational,
+        Verbose,
     };
 
 
@@ -51,6 +56,19 @@ namespace FENROBEX.Logger
         MathProcessor,
         Security,
         Maintenance,
-        System
+        System,
+        // Names the server and other parts use.
+        ServerDisplay,
+        Communication,
+        NetworkEvent,
+        General,
+        Server,
+        Component,
+        NODE,
+        Debug,
+        DATA_WONT_RESIZE_TO_GRAPH_POINTS,
+        User,
+        Upload,
+        Nodes
     }
 }

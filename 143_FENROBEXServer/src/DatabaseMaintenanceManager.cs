@@ -3,8 +3,6 @@ namespace FENROBEX.Server
     using System;
 
     using FENROBEX.DBFramework;
-    using FENROBEX.DBFramework.DalComponent;
-    using FENROBEX.DBFramework.DalComponent.Exceptions;
     using FENROBEX.Logger;
     using FENROBEX.SolsaVel;
     using FENROBEX.Security;
@@ -13,7 +11,6 @@ namespace FENROBEX.Server
     using FENROBEX.Server.Common.Threading;
 
     using FENROBEX.Server.DAL;
-    using FENROBEX.Server.DAL.DalComponents.Server;
 
     /// <summary>
     /// Background service that runs each MaintenanceOperation over every component and then over

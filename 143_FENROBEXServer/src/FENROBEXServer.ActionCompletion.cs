@@ -6,7 +6,6 @@ namespace FENROBEX.Server
     using FENROBEX.Server.Common;
     using FENROBEX.Server.Common.Configuration;
 
-    using FENROBEX.Server.DAL.DalComponents.Server;
 
     public partial class FENROBEXServer
     {

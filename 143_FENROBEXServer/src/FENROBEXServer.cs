@@ -35,7 +35,6 @@ using FENROBEX.Server.Common.Jobs;
 
 using FENROBEX.Server.DAL;
 using FENROBEX.Server.DAL.Database;
-using FENROBEX.Server.DAL.DalComponents.Text;
 using FENROBEX.Server.DAL.DalComponents.Shared;
 using FENROBEX.Server.DAL.DalComponents.Interfaces;
 
@@ -48,15 +47,10 @@ using FENROBEX.Node;
 
 using FENROBEX.Server.Requests;
 
-using FENROBEX.Server.Common.Extensions;
 using FENROBEX.Server.Common.DataStructures;
 using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Event;
-using FENROBEX.Server.Common.Data.Event.Items;
-using FENROBEX.Server.Common.Data.Ground.Nomodule;
-using FENROBEX.Server.Common.Util;
 using FENROBEX.Server.Common.RequestResponse.Common;
-using FENROBEX.Server.Common.RequestResponse.Node.MissingWaveform;
 
 using FENROBEX.Server.Common.Threading;
 using FENROBEX.Server.Common.NotificationService;
@@ -70,7 +64,7 @@ namespace FENROBEX.Server
                      UseSynchronizationContext=false,
                      Namespace="FENROBEXServer")]
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Naming", "CA1724:TypeNamesShouldNotMatchNamespaces", MessageId = "FENROBEX.Server")]
-    public class FENROBEXServer : SolsaVelBase, IPQSServer
+    public partial class FENROBEXServer : SolsaVelBase, IPQSServer
     {
         #region Constants
 
@@ -891,7 +885,7 @@ namespace FENROBEX.Server
                                 {
                                     switch (operation.OperationType)
                                     {
-                                        case FENROBEX.Server.Common.Server.OperationRequestType.ImportComponents:
+                                        case FENROBEX.Server.Common.Server.OperationRequestType.Import_Components:
                                             if (FENROBEX.Security.Authenticator.Instance.AuthorizeAction(userCredentials, targetCompName, FENROBEX.Server.Common.Server.ServerOperation.ImportComponents, out tmpUserData) != FENROBEX.Server.Common.Security.AuthenticationCode.Success)
                                             {
                                                 throw new FENROBEX.Server.Common.Security.Exceptions.AuthenticatorAuthorizationException("User has no permissions to import components.");
@@ -1050,7 +1044,7 @@ namespace FENROBEX.Server
                                             break;
 
                                         case FENROBEX.Server.Common.Node.OperationRequestType.ResetPQZIPFiles:
-                                            if (FENROBEX.Security.Authenticator.Instance.AuthorizeAction(userCredentials, targetCompName, FENROBEX.Server.Common.Server.ServerOperation.ResetPqzipFiles, out tmpUserData) != FENROBEX.Server.Common.Security.AuthenticationCode.Success)
+                                            if (FENROBEX.Security.Authenticator.Instance.AuthorizeAction(userCredentials, targetCompName, FENROBEX.Server.Common.Server.ServerOperation.ResetPQZIPFiles, out tmpUserData) != FENROBEX.Server.Common.Security.AuthenticationCode.Success)
                                             {
                                                 throw new FENROBEX.Server.Common.Security.Exceptions.AuthenticatorAuthorizationException("User has no permissions to reset PQZIP files on component " + targetCompName);
                                             }
@@ -1221,7 +1215,7 @@ namespace FENROBEX.Server
                             {
                                 switch (operation.OperationType)
                                 {
-                                    case FENROBEX.Server.Common.Server.OperationRequestType.ImportComponents:
+                                    case FENROBEX.Server.Common.Server.OperationRequestType.Import_Components:
                                         if (FENROBEX.Security.Authenticator.Instance.AuthorizeAction(userCredentials, base.PhysicalName, FENROBEX.Server.Common.Server.ServerOperation.ImportComponents, out tmpUserData) != FENROBEX.Server.Common.Security.AuthenticationCode.Success)
                                         {
                                             throw new FENROBEX.Server.Common.Security.Exceptions.AuthenticatorAuthorizationException("User has no permissions to import components.");
@@ -2987,7 +2981,7 @@ namespace FENROBEX.Server
                     compData.Add("DataSource", DataSourceType.Empty.ToString());
                     break;
 
-                case ComponentRecord.DataSourceType.SQLServer:
+                case ComponentRecord.DataSourceType.SqlServer:
                     compData.Add("DataSource", DataSourceType.SqlServer.ToString());
                     break;
 

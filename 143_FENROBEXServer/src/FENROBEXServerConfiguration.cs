@@ -219,21 +219,21 @@ namespace FENROBEX.Server
             _DAL.Configuration.SetConfiguration<string>(ConfigParams.VirtualName, VirtualName);
             _DAL.Configuration.SetConfiguration<string>(ConfigParams.BaseVirtualDirectoryURL, HttpBaseHostAdressURIString);
             _DAL.Configuration.SetConfiguration<string>(ConfigParams.NamedPipeVirtualDirectoryURL, NamedPipeHostAdressURIString);
-            _DAL.Configuration.SetConfiguration<string>(ConfigParams.ComponentsDirectory, ComponentsDirectory);
+            _DAL.Configuration.SetConfiguration<string>(ConfigParams.COMPONENTS_DIRECTORY, ComponentsDirectory);
 
-            _DAL.Configuration.SetConfiguration<string>(ConfigParams.EnableBasicHttpHost, EnableBasicHttpHost.ToString());
-            _DAL.Configuration.SetConfiguration<string>(ConfigParams.EnableNamedPipeHost, EnableNamedPipeHost.ToString());
+            _DAL.Configuration.SetConfiguration<string>(ConfigParams.ENABLE_BASIC_HTTP_HOST, EnableBasicHttpHost.ToString());
+            _DAL.Configuration.SetConfiguration<string>(ConfigParams.ENABLE_NAMED_PIPE_HOST, EnableNamedPipeHost.ToString());
             _DAL.Configuration.SetConfiguration<string>(ConfigParams.EnableComponentDirectoryScan, EnableComponentScan.ToString());
-            _DAL.Configuration.SetConfiguration<string>(ConfigParams.EnableServerPublicize, EnableServerPublicize.ToString());
+            _DAL.Configuration.SetConfiguration<string>(ConfigParams.ENABLE_SERVER_PUBLICIZE, EnableServerPublicize.ToString());
 
             _DAL.Configuration.SetConfiguration<string>(ConfigParams.LoggerFileLocation, LoggerPath);
-            _DAL.Configuration.SetConfiguration<string>(ConfigParams.DataSourceType, DataSourceType);
+            _DAL.Configuration.SetConfiguration<string>(ConfigParams.DATA_SOURCE_TYPE, DataSourceType);
 
             _DAL.Configuration.SetConfiguration<string>(ConfigParams.DatabaseMaintenance, DatabaseMaintenance.ToString());
-            _DAL.Configuration.SetConfiguration<string>(ConfigParams.DatabaseMaintenance_DoReindex, DatabaseMaintenance_DoReindex.ToString());
-            _DAL.Configuration.SetConfiguration<string>(ConfigParams.DatabaseMaintenance_DoTruncateLog, DatabaseMaintenance_DoTruncateLog.ToString());
-            _DAL.Configuration.SetConfiguration<string>(ConfigParams.DatabaseMaintenance_DoShrinkLog, DatabaseMaintenance_DoShrinkLog.ToString());
-            _DAL.Configuration.SetConfiguration<string>(ConfigParams.DatabaseMaintenance_DoShrinkDatabase, DatabaseMaintenance_DoShrinkDatabase.ToString());
+            _DAL.Configuration.SetConfiguration<string>(ConfigParams.DATABASE_MAINTENANCE_DO_REINDEX, DatabaseMaintenance_DoReindex.ToString());
+            _DAL.Configuration.SetConfiguration<string>(ConfigParams.DATABASE_MAINTENANCE_DO_TRUNCATELOG, DatabaseMaintenance_DoTruncateLog.ToString());
+            _DAL.Configuration.SetConfiguration<string>(ConfigParams.DATABASE_MAINTENANCE_DO_SHRINKLOG, DatabaseMaintenance_DoShrinkLog.ToString());
+            _DAL.Configuration.SetConfiguration<string>(ConfigParams.DATABASE_MAINTENANCE_DO_SHRINKDATABASE, DatabaseMaintenance_DoShrinkDatabase.ToString());
 
             _DAL.Configuration.SetConfiguration<string>(ConfigParams.EnableSecurity, IsSecurityEnabled.ToString());
             _DAL.Configuration.SetConfiguration<string>(ConfigParams.IsPrimarySecurityServer, IsPrimarySecurityServer.ToString());
@@ -263,21 +263,21 @@ namespace FENROBEX.Server
                 NamedPipeHostAdressURIString = _DAL.Configuration.GetConfiguration<string>(ConfigParams.NamedPipeVirtualDirectoryURL);
                 // ComponentsFile is never read here and never written by Save. It always keeps the
                 // value set in the constructor or through its property.
-                _ComponentsDirectory = _DAL.Configuration.GetConfiguration<string>(ConfigParams.ComponentsDirectory);
+                _ComponentsDirectory = _DAL.Configuration.GetConfiguration<string>(ConfigParams.COMPONENTS_DIRECTORY);
 
                 _LoggerPath = _DAL.Configuration.GetConfiguration<string>(ConfigParams.LoggerFileLocation);
-                _DataSourceType = _DAL.Configuration.GetConfiguration<string>(ConfigParams.DataSourceType);
+                _DataSourceType = _DAL.Configuration.GetConfiguration<string>(ConfigParams.DATA_SOURCE_TYPE);
 
-                _EnableBasicHttpHost = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.EnableBasicHttpHost);
-                _EnableNamedPipeHost = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.EnableNamedPipeHost);
+                _EnableBasicHttpHost = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.ENABLE_BASIC_HTTP_HOST);
+                _EnableNamedPipeHost = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.ENABLE_NAMED_PIPE_HOST);
                 _EnableComponentScan = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.EnableComponentDirectoryScan);
-                _EnableServerPublicize = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.EnableServerPublicize);
+                _EnableServerPublicize = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.ENABLE_SERVER_PUBLICIZE);
 
                 _DatabaseMaintenance = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DatabaseMaintenance);
-                _DatabaseMaintenance_DoReindex = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DatabaseMaintenance_DoReindex);
-                _DatabaseMaintenance_DoTruncateLog = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DatabaseMaintenance_DoTruncateLog);
-                _DatabaseMaintenance_DoShrinkLog = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DatabaseMaintenance_DoShrinkLog);
-                _DatabaseMaintenance_DoShrinkDatabase = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DatabaseMaintenance_DoShrinkDatabase);
+                _DatabaseMaintenance_DoReindex = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATABASE_MAINTENANCE_DO_REINDEX);
+                _DatabaseMaintenance_DoTruncateLog = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATABASE_MAINTENANCE_DO_TRUNCATELOG);
+                _DatabaseMaintenance_DoShrinkLog = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATABASE_MAINTENANCE_DO_SHRINKLOG);
+                _DatabaseMaintenance_DoShrinkDatabase = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATABASE_MAINTENANCE_DO_SHRINKDATABASE);
 
                 _IsSecurityEnabled = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.EnableSecurity);
                 _IsPrimarySecurityServer = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.IsPrimarySecurityServer);

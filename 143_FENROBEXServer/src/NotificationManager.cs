@@ -204,7 +204,7 @@ namespace FENROBEX.Server
                         throw new ArgumentException("Sending Email is disabled");
                     }
                     break;
-                case NotifyMessage.MessageType.PopUp:
+                case NotifyMessage.MessageType.Popup:
                     AddAsyncNotification(Message, InserAttachmentDataToDB);
                     break;
                 case NotifyMessage.MessageType.SMS:
@@ -262,8 +262,8 @@ namespace FENROBEX.Server
             {
                 case NotifyMessage.MessageType.Email:
                     return GetActiveNotifications(NotifyMessage.MessageType.Email);
-                case NotifyMessage.MessageType.PopUp:
-                    return GetActiveNotifications(NotifyMessage.MessageType.PopUp);
+                case NotifyMessage.MessageType.Popup:
+                    return GetActiveNotifications(NotifyMessage.MessageType.Popup);
                 case NotifyMessage.MessageType.SMS:
                     return GetActiveNotifications(NotifyMessage.MessageType.SMS);
                 default:
@@ -287,8 +287,8 @@ namespace FENROBEX.Server
             {
                 switch (Type.Value)
                 {
-                    case NotifyMessage.MessageType.Email: type = NotificationMessage.NotificationType.Email; break;
-                    case NotifyMessage.MessageType.PopUp: type = NotificationMessage.NotificationType.PopUp; break;
+                    case NotifyMessage.MessageType.Email: type = NotificationMessage.NotificationType.EMail; break;
+                    case NotifyMessage.MessageType.Popup: type = NotificationMessage.NotificationType.Popup; break;
                     case NotifyMessage.MessageType.SMS: type = NotificationMessage.NotificationType.SMS; break;
                 }
             }
@@ -321,7 +321,7 @@ namespace FENROBEX.Server
 
                 switch (notification.Type)
                 {
-                    case NotificationMessage.NotificationType.Email:
+                    case NotificationMessage.NotificationType.EMail:
                         message.MsgType = NotifyMessage.MessageType.Email;
 
                         foreach (KeyValuePair<int, string> recipientPair in notification.EmailRecipients)
@@ -344,8 +344,8 @@ namespace FENROBEX.Server
                             message.Recipients.Add(r);
                         }
                         break;
-                    case NotificationMessage.NotificationType.PopUp:
-                        message.MsgType = NotifyMessage.MessageType.PopUp;
+                    case NotificationMessage.NotificationType.Popup:
+                        message.MsgType = NotifyMessage.MessageType.Popup;
                         foreach (int id in notification.PopupRecipients)
                         {
                             Recipient r = new Recipient();
@@ -397,10 +397,10 @@ namespace FENROBEX.Server
             switch (Message.MsgType)
             {
                 case NotifyMessage.MessageType.Email:
-                    notifyMessage.Type = NotificationMessage.NotificationType.Email;
+                    notifyMessage.Type = NotificationMessage.NotificationType.EMail;
                     break;
-                case NotifyMessage.MessageType.PopUp:
-                    notifyMessage.Type = NotificationMessage.NotificationType.PopUp;
+                case NotifyMessage.MessageType.Popup:
+                    notifyMessage.Type = NotificationMessage.NotificationType.Popup;
                     break;
                 case NotifyMessage.MessageType.SMS:
                     notifyMessage.Type = NotificationMessage.NotificationType.SMS;
@@ -637,7 +637,7 @@ namespace FENROBEX.Server
                     else
                         return sentSuccessfully; // return immideatly
                     break;
-                case NotifyMessage.MessageType.PopUp:
+                case NotifyMessage.MessageType.Popup:
                     return true;
                 case NotifyMessage.MessageType.SMS:
                     if (_EnableSMS)
@@ -702,7 +702,7 @@ namespace FENROBEX.Server
                             successfullyRecived = true;
                         }
                         break;
-                    case NotifyMessage.MessageType.PopUp:
+                    case NotifyMessage.MessageType.Popup:
                         throw new InvalidOperationException("Can't have popups here");
                     default:
                         throw new NotSupportedException(type + " is not supported");
@@ -778,7 +778,7 @@ namespace FENROBEX.Server
 
                 switch (msg.Type)
                 {
-                    case NotificationMessage.NotificationType.Email:
+                    case NotificationMessage.NotificationType.EMail:
                         foreach (KeyValuePair<int, string> email in msg.EmailRecipients)
                         {
                             Recipient recipient = new Recipient() { RecipientID = email.Key, EmailAddress = email.Value };
@@ -795,7 +795,7 @@ namespace FENROBEX.Server
                         _EmailQueue.Enqueue(notify);
 
                         break;
-                    case NotificationMessage.NotificationType.PopUp:
+                    case NotificationMessage.NotificationType.Popup:
                         foreach (KeyValuePair<string, byte[]> attachment in msg.Attachments)
                         {
                             AttachmentType attachType = AttachmentType.None;
@@ -893,7 +893,7 @@ namespace FENROBEX.Server
             {
                 // Email messages
                 case NotifyMessage.MessageType.Email:
-                    messages = _DAL.Notifications.GetNotifications(NotificationMessage.NotificationType.Email);
+                    messages = _DAL.Notifications.GetNotifications(NotificationMessage.NotificationType.EMail);
 
                     foreach (NotificationMessage msg in messages)
                     {
@@ -928,9 +928,9 @@ namespace FENROBEX.Server
                     break;
 
                 // PopUp messages
-                case NotifyMessage.MessageType.PopUp:
+                case NotifyMessage.MessageType.Popup:
 
-                    messages = _DAL.Notifications.GetNotifications((NotificationMessage.NotificationType.PopUp));
+                    messages = _DAL.Notifications.GetNotifications((NotificationMessage.NotificationType.Popup));
 
                     // For Debug
                     if (messages.Count > 0)
@@ -950,7 +950,7 @@ namespace FENROBEX.Server
                             Importance = (NotifyMessage.ImportanceLevel)msg.Importance,
                             NotifyMessageID = msg.NotifyMessageID,
                             InsertDateTime = msg.InsertDateTime,
-                            MsgType = NotifyMessage.MessageType.PopUp
+                            MsgType = NotifyMessage.MessageType.Popup
                         };
 
                         foreach (KeyValuePair<string, byte[]> attachment in msg.Attachments)

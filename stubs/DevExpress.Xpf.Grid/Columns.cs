@@ -93,6 +93,9 @@ namespace DevExpress.Xpf.Grid
 
         public DefaultBoolean AllowSorting { get; set; } = DefaultBoolean.Default;
 
+        /// <summary>Whether the column's cells can be edited.</summary>
+        public bool ReadOnly { get; set; }
+
         public event GridCellValidationEventHandler Validate;
     }
 

@@ -179,6 +179,8 @@ namespace DevExpress.Xpf.Grid
         public bool Cancel { get; set; }
     }
 
+    public delegate void ItemsSourceChangedEventHandler(object sender, ItemsSourceChangedEventArgs e);
+
     public class ItemsSourceChangedEventArgs : RoutedEventArgs
     {
         public ItemsSourceChangedEventArgs(object oldItemsSource, object newItemsSource)

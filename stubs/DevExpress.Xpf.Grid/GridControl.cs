@@ -84,7 +84,7 @@ namespace DevExpress.Xpf.Grid
         /// <summary>Lets grids size themselves inside unbounded containers.</summary>
         public static bool AllowInfiniteGridSize { get; set; }
 
-        public event RoutedEventHandler ItemsSourceChanged;
+        public event ItemsSourceChangedEventHandler ItemsSourceChanged;
 
         public event SelectedItemChangedEventHandler SelectedItemChanged;
 

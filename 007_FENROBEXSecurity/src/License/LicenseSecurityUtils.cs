@@ -21,7 +21,9 @@ namespace FENROBEX.Security.License
         /// <summary>
         /// Latest licensing category where the license is encrypted using AES using OpenSSL salt based algorithm
         /// </summary>
-        Version3_OpenSSLAES = 3
+        Version3_OpenSSLAES = 3,
+        // Names the server and other parts use.
+        One = 4
     }
 
     /// <summary>

@@ -57,6 +57,30 @@ namespace FENROBEX.FTP.Common
         CertificateError,
 
         ///<summary>no error</summary>
-        NoError = 0xff
+        NoError = 0xff,
+        // Names the server and other parts use.
+        CouldntAccessBackupFTPServer = 17,
+        FolderDoesntExist = 18,
+        CouldNotAccessFTPServer = 19,
+        FolderIsEmpty = 20,
+        OperationCancelled = 21,
+        ConfigurationError = 22,
+        NoPermissionsToListFileDirectory = 23,
+        E_CONNECTION_FAILED = 24,
+        INVALID_PATH = 25,
+        E_UNKNOWN = 26,
+        E_LOGIN_FAILED = 27,
+        DOWNLOAD_FAILED = 28,
+        FOLDER_DOWNLOAD_FAILED = 29,
+        E_ACCESS_DENIED = 30,
+        E_CERTIFICATE_REJECTED = 31,
+        FILE_NOT_EXIST = 32,
+        FILE_LOCKED = 33,
+        SERVER_CONNECTION_ERROR = 34,
+        LOGIN_WITH_DEFAULT_CREDENTIALS_FAILED = 35,
+        TRANSFER_TIME_OUT = 36,
+        IO_ERROR = 37,
+        PROGRAM_ERROR = 38,
+        CREDENTIALS_FAILED_TO_CONNECT_REMOTE_FILE_FETCHER = 39
     }
 }

@@ -12,7 +12,10 @@ namespace FENROBEX.AddOn.HostView.Converter
         Success,
         Fail,
         NoMoreRecords,
-        FileNotInitiated
+        FileNotInitiated,
+        // Names the server and other parts use.
+        RecordWasConverted,
+        EndOfFile
     }
 
     /// <summary>

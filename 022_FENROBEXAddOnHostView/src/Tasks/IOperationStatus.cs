@@ -20,7 +20,9 @@ namespace FENROBEX.AddOn.HostView.Tasks
         /// <summary>
         /// The state of teh operation is undefined
         /// </summary>
-        NotDefined
+        NotDefined,
+        // Names the server and other parts use.
+        ValidationSucceed
     }
 
     /// <summary>

@@ -32,7 +32,20 @@ namespace FENROBEX.AddOn.HostView.Tasks
         WaitForData,
         Idle,
         TopologyNotMatch,
-        CalculationTimeIsTooLongDueToBinaryInvestigation
+        CalculationTimeIsTooLongDueToBinaryInvestigation,
+        // Names the server and other parts use.
+        Start,
+        Cancelled,
+        DoNotCancel,
+        CommunicationError,
+        CommunicationErrorRetry,
+        Passed,
+        Stop,
+        Warrning,
+        Info,
+        Finished,
+        Warrning_event,
+        NoResultsFound
     }
 
     /// <summary>

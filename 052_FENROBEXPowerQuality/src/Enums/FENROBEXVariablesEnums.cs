@@ -30,7 +30,11 @@ namespace FENROBEX.PowerQuality.Enums
         ScatterEventSEMI,
         TxtField,
         MissingData,
-        ParametersChart
+        ParametersChart,
+        // Names the server and other parts use.
+        ScatterChart,
+        TableChart,
+        StatisticChart
     }
 
     /// <summary>
@@ -110,7 +114,29 @@ namespace FENROBEX.PowerQuality.Enums
         AveragePercentLimit,
         ConstLimit,
         PolynomLimit,
-        GlobalPercent
+        GlobalPercent,
+        // Names the server and other parts use.
+        AggregateDemandLimit,
+        AbsoluteValue,
+        FIC,
+        Harmonics,
+        Interharmonics,
+        ConstVal,
+        CalcNominal,
+        CalcAvg,
+        TrafficLightAmplitude,
+        Constant,
+        Nominal,
+        TrafficLightTime,
+        ConstantLimitAsIs,
+        DynamicLimit,
+        Const,
+        AVG,
+        Rule,
+        Average,
+        Statistical,
+        PrmVsRef,
+        EventLimit
     }
 
     public enum ComplianceNomianlRangeEnum
@@ -127,7 +153,9 @@ namespace FENROBEX.PowerQuality.Enums
         Statistics,
         Events,
         Merged,//Statistics and Events
-        WithoutType// for bridge of new logic
+        WithoutType,// for bridge of new logic
+        // Names the server and other parts use.
+        NoData
     }
 
     /// <summary>
@@ -150,7 +178,14 @@ namespace FENROBEX.PowerQuality.Enums
     {
         COMP_RULE_EV_U,
         COMP_RULE_EV_DELTA_U,
-        COMP_RULE_TIME_RANGE_TOTAL
+        COMP_RULE_TIME_RANGE_TOTAL,
+        // Names the server and other parts use.
+        Events,
+        Delta,
+        EVENT,
+        EVENT_DELTA,
+        RuleEventType,
+        RuleEventDelta
     }
 
     /// <summary>
@@ -195,7 +230,13 @@ namespace FENROBEX.PowerQuality.Enums
         ThreePhase,        
         OneOrTwoPhases,
         TwoOrThreePhases,
-        AllNumOfPhases        
+        AllNumOfPhases,        
+        // Names the server and other parts use.
+        NoPhase,
+        LineToLine,
+        AllPhasesAndLine,
+        LineToNeutral,
+        AllPhasesOnly
     }
     public enum RangeEnum : byte
     {
@@ -206,7 +247,25 @@ namespace FENROBEX.PowerQuality.Enums
         None,
         IncludeMax,
         IncludeMin,
-        IncludeBoth
+        IncludeBoth,
+        // Names the server and other parts use.
+        RangeExcludeMax,
+        RangeExcludeMin,
+        RangeNone,
+        OpenOpen,
+        OpenClosed,
+        ClosedOpen,
+        ClosedClosed,
+        CLOSED,
+        OpenFromRightCloseFromLeft,
+        CloseFromRightOpenFromLeft,
+        CloseBoth,
+        OpenBoth,
+        NoLimitation,
+        OPEN,
+        CLOSE,
+        CLOSE_INCLUDE,
+        OPEN_INCLUDE
     }
     public enum RuleLimitForPresentaionEnum
     {
@@ -240,7 +299,12 @@ namespace FENROBEX.PowerQuality.Enums
         ShowAnythingButPass,
         ShowAllRuleInfoOnlyWhenFailExist,
         ShowAllRuleInfoOnlyWhenFailExistOtherwiseOnlyRuleSummary,
-        ShowNever
+        ShowNever,
+        // Names the server and other parts use.
+        AlwaysShow,
+        OnlyErrorsInIndividualEvent,
+        ShowByDuration,
+        ShowWithAll
     }        
 
     /// <summary>
@@ -256,7 +320,34 @@ namespace FENROBEX.PowerQuality.Enums
         COMP_RULE_SEQUENCE,
         COMP_RULE_PROB,
         COMP_RULE_CATEGORY,
-        COMP_RULE_PRIREDOR_PROB
+        COMP_RULE_PRIREDOR_PROB,
+        // Names the server and other parts use.
+        Interval,
+        IntervalByTarget,
+        Probability,
+        FailureCounter,
+        CategoryInIntervals,
+        Priredor,
+        EvsPercentileLeTimeII,
+        EvsRetangularOfMaximumDemandLeShortTime,
+        EvsHistogramLeTimeII,
+        EvsPercentileGtTimeII,
+        EvsHistogramGtTimeII,
+        DemandEnergy1SymPower15Min,
+        EvsDemandEnergy,
+        DemandEnergy1SymPower1Min,
+        AvgMinMax,
+        Max95PercentileThreshold,
+        EnergyLossPercent,
+        Max99PercentileThreshold,
+        HistoricalDataCollectionRatio,
+        OverThreshold,
+        BelowThreshold,
+        AvgOnly,
+        MinMax,
+        Limit,
+        Sequence,
+        CategoryAnalysis
     }
     /// <summary>
     /// Both the values and the localization keys are used for display, so renaming a member changes
@@ -285,6 +376,9 @@ namespace FENROBEX.PowerQuality.Enums
         /// Means  after polynom is drawn as a chart, curve, above the curve is defined as above polynom
         /// </summary>
         AbovePolynom,
-        BelowPolynom
+        BelowPolynom,
+        // Names the server and other parts use.
+        OutsidePolynom,
+        InsidePolynom
     }
 }

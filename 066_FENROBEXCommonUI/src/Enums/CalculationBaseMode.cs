@@ -11,6 +11,7 @@ namespace FENROBEX.CommonUI.Enums
         Auto,
         [LocalizedDescription("Investigation_CalculationBaseMode_Manual", "Manual")]
         Manual,
-        UndefinedBase
+        UndefinedBase,
+        Calculate
     }
 }

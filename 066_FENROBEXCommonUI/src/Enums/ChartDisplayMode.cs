@@ -11,6 +11,7 @@ namespace FENROBEX.CommonUI.Enums
         Normalized,
         [LocalizedDescription("Investigation_ChartDisplayMode_Regular", "Regular")]
         Regular,
-        Parameter
+        Parameter,
+        FENROBEX
     }
 }

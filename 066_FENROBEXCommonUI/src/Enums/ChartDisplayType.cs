@@ -65,6 +65,8 @@ namespace FENROBEX.CommonUI.Enums
         [LocalizedDescription("Investigation_ChartDisplayType_IEEE1366", "IEEE 1366")]
         IEEE1366,
         SagSwellComtrade,
-        TransientComtrade
+        TransientComtrade,
+        All,
+        StandardParameter16ResultsSimpleTable
     }
 }

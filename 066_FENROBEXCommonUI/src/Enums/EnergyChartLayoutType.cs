@@ -15,6 +15,7 @@ namespace FENROBEX.CommonUI.Enums
         [LocalizedDescription("Investigation_EnergyChartLayout_Trend", "Trend")]
         Trend,
         [LocalizedDescription("Investigation_EnergyChartLayout_Pie", "Pie")]
-        Pie
+        Pie,
+        Combined
     }
 }

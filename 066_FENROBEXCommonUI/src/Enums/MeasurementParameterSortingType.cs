@@ -30,5 +30,10 @@ namespace FENROBEX.CommonUI.Enums
         /// </summary>
         [LocalizedDescriptionAttribute("Common_Additional", "Additional")]
         ByAdditional = 3,
+        None,
+        Unspecified,
+        Upstream,
+        Phases,
+        Custom
     }
 }

@@ -18,7 +18,8 @@ namespace FENROBEX.CommonUI.Enums
         /// </summary>
         [LocalizedDescriptionAttribute("Investigation_PowerFactorDisplayMode_Source", "Source")]
         Source = 1,
-        MeasuredOnLineFENROBEX
+        MeasuredOnLineFENROBEX,
+        Numerical
     }
 
     /// <summary>

@@ -23,6 +23,14 @@ namespace FENROBEX.CommonUI.Enums
         /// <summary>
         /// Reset
         /// </summary>
-        Reset
+        Reset,
+        UnSelectAllAndSelectOne,
+        UnselectAll,
+        OnlyUnselect,
+        OnlySelect,
+        Clear,
+        IsSelected,
+        IsNotSelected,
+        Replace
     }
 }

@@ -49,5 +49,10 @@ namespace FENROBEX.CommonUI.Enums
 
         [ConverterType("")]
         PQNZ = 9,
+        Comtrade_87,
+        Comtrade_99,
+        PQZFile,
+        ZIPFile,
+        IEC61850
     }
 }

@@ -39,5 +39,6 @@ namespace FENROBEX.CommonUI.Enums
         /// </summary>
         [LocalizedDescriptionAttribute("Investigation_TrendChartHorizontalCursorMode_Disable", "Vertical")]
         Disable = 1,
+        ShowCurrentPointBorder
     }
 }

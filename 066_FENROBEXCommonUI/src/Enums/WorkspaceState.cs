@@ -21,6 +21,7 @@ namespace FENROBEX.CommonUI.Enums
         /// Failed
         /// </summary>
         [FENROBEX.Translator.Utils.LocalizedDescriptionAttribute("Common_Msg_FailedToLoadFile", "Failed to load")]
-        FailedToLoad
+        FailedToLoad,
+        NotInitialized
     }
 }

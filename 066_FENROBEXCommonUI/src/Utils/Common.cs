@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ElectricalMapping;
@@ -103,6 +106,34 @@ namespace FENROBEX.CommonUI.Utils
                 index++;
             }
             list.Insert(index, item);
+        }
+
+        /// <summary>
+        /// Walks up the visual tree and returns the nearest ancestor of type T, or null when the
+        /// root is reached without a match.
+        /// </summary>
+        public static T FindVisualParent<T>(this DependencyObject child) where T : DependencyObject
+        {
+            DependencyObject parent = child == null ? null : VisualTreeHelper.GetParent(child);
+            while (parent != null && !(parent is T))
+                parent = VisualTreeHelper.GetParent(parent);
+            return parent as T;
+        }
+
+        /// <summary>
+        /// The bound item of the list box item under the point, or null when the point is on no item.
+        /// </summary>
+        public static object GetObjectDataFromPoint(this ListBox source, Point point)
+        {
+            var element = source.InputHitTest(point) as DependencyObject;
+            while (element != null && element != source)
+            {
+                object data = source.ItemContainerGenerator.ItemFromContainer(element);
+                if (data != DependencyProperty.UnsetValue)
+                    return data;
+                element = VisualTreeHelper.GetParent(element);
+            }
+            return null;
         }
     }
 }

@@ -110,4 +110,15 @@ namespace FENROBEX.CommonUI.Utils
             return messagelogLevel <= _logLevel;
         }
     }
+
+    /// <summary>
+    /// Lets a caught exception log itself: ex.LogException() is UILoggerUtils.LogException(ex).
+    /// </summary>
+    public static class UILoggerExceptionExtensions
+    {
+        public static void LogException(this Exception ex, bool printAsWarning = false)
+        {
+            UILoggerUtils.LogException(ex, printAsWarning);
+        }
+    }
 }

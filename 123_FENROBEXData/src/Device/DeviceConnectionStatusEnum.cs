@@ -31,5 +31,12 @@ namespace FENROBEX.Data.Device
       /// </summary>
       [LocalizedDescriptionAttribute("Common_DeviceConnectionState_DeviceFailedToConnect", "Failed connecting to db")]
       FailToConnectDB= 6,
+      // Names the server and other parts use.
+      NotTesting = 7,
+      Connected = 8,
+      Trying = 9,
+      Connecting = 10,
+      Ready = 11,
+      NotConnected = 12,
     }
 }

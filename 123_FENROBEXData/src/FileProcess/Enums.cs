@@ -25,7 +25,17 @@ namespace FENROBEX.Data.FileProcess
 		[LocalizedDescription("Common_CalculationStateEnum_CalculatingCompliance", "Calculating compliance")]
 		CalculatingCompliance = 6,
 		[LocalizedDescription("Common_CalculationStateEnum_Pending", "Pending")]
-		Pending = 7
+		Pending = 7,
+		// Names the server and other parts use.
+		Calculated = 8,
+		CalculatingResolution1 = 9,
+		CalculatingResolution2 = 10,
+		CalculatingResolution3 = 11,
+		HistoricalNotCalculated = 12,
+		Terminated = 13,
+		Enabled = 14,
+		findEventTimeBase = 15,
+		running = 16
 	}
 
 	#endregion // CalculationStateEnum
@@ -48,7 +58,29 @@ namespace FENROBEX.Data.FileProcess
 		Downloading = 7,
 		FailToDownload = 8,
 		ProcessDisabled = 9,
-		ProcessedAlready = 10
+		ProcessedAlready = 10,
+		// Names the server and other parts use.
+		Downloaded = 11,
+		MissingConfData = 12,
+		Success = 13,
+		InProgress = 14,
+		PartSuccess = 15,
+		Failed = 16,
+		EmptyFileOrNoNewData = 17,
+		New = 18,
+		Handling = 19,
+		NotStarted = 20,
+		READY = 21,
+		NON_PROCESSING = 22,
+		EXISTS = 23,
+		TEST_FILE = 24,
+		NON_PROCESSED = 25,
+		NEW = 26,
+		FileSaved = 27,
+		ProcessedDone = 28,
+		ProcessedAlreadyDone = 29,
+		ProcessedWithWarning = 30,
+		ProcessedAlredy = 31
 	}
 
 	#endregion // FileProcessStatus
@@ -73,7 +105,41 @@ namespace FENROBEX.Data.FileProcess
 		[LocalizedDescription("Common_FileFetcherStatusEnum_FetchingData", "Fetching data")]
 		FetchingData = 5,
 		[LocalizedDescription("Common_FileFetcherStatusEnum_WaitForDownloadSchedule", "Waiting for download schedule")]
-		WaitForDownloadSchedule = 6
+		WaitForDownloadSchedule = 6,
+		// Names the server and other parts use.
+		EndFetching = 7,
+		Waiting = 8,
+		FileFetcherStatus_Initialize = 9,
+		FileFetcherStatus_Online = 10,
+		FileFetcherStatus_Open = 11,
+		FetchingFilesFromDevice = 12,
+		WaitingToFetchFilesFromDevice = 13,
+		FetchingFilesFromDeviceCompletedSuccessFully = 14,
+		Scheduling = 15,
+		WaitingForSchedule = 16,
+		NotConfigured = 17,
+		HTTPScanForNewFiles = 18,
+		Error = 19,
+		HTTPTransferError = 20,
+		FTPScanForNewFiles = 21,
+		Disabled = 22,
+		Offline = 23,
+		Running = 24,
+		FileTransferError = 25,
+		Warning = 26,
+		Stoped = 27,
+		IS_DISABLE = 28,
+		WORKING_WITH_ERROR = 29,
+		WORKING = 30,
+		WAITING = 31,
+		Active = 32,
+		Busy = 33,
+		Ready = 34,
+		Enabled = 35,
+		Terminated = 36,
+		Pending = 37,
+		NotSupporting = 38,
+		NotFound = 39
 	}
 
 	#endregion // FileFetcherStatusEnum
@@ -87,7 +153,10 @@ namespace FENROBEX.Data.FileProcess
 		/// </summary>
 		OK = 0,
 		FrequencyNotFound = 1,
-		PARSE_COMMON_FORMAT_ERROR = 2
+		PARSE_COMMON_FORMAT_ERROR = 2,
+		// Names the server and other parts use.
+		NoError = 3,
+		NONE = 4
 	}
 
 	#endregion // ParseErrorEnum
@@ -104,7 +173,10 @@ namespace FENROBEX.Data.FileProcess
 		Fail = 1,
 		NoMoreRecords = 2,
 		FileNotInitiated = 3,
-		PartlyFail = 4
+		PartlyFail = 4,
+		// Names the server and other parts use.
+		EndOfStream = 5,
+		SuccessWithWarnings = 6
 	}
 
 	#endregion // RecordCode
@@ -124,7 +196,10 @@ namespace FENROBEX.Data.FileProcess
 		[LocalizedDescription("Common_FileFetcherStatusEnum_FailedToConnect", "Failed to connect")]
 		FailedToConnect = 2,
 		[LocalizedDescription("Common_FileFetcherStatusEnum_NotDefined", "Not defined")]
-		NotDefined = 3
+		NotDefined = 3,
+		// Names the server and other parts use.
+		ConfigurationPushToProblem = 4,
+		ConnectionProblem = 5
 	}
 
 	#endregion // TransferDataStatus

@@ -20,6 +20,16 @@ namespace FENROBEX.Data.License
         [LocalizedDescription("Common_FENROBEXLicenseType_NotDefined", "NotDefined")]
         NotDefined,
         Basic,
-        Personal
+        Personal,
+        // Names the server and other parts use.
+        PartialLicense,
+        FullLicense,
+        EnterpriseService,
+        LocalMachineExpress,
+        Unknown,
+        LocalMachinePro,
+        None,
+        HistoricalAndDataLogger,
+        UserServer
     }
 }

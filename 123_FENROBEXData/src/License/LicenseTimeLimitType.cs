@@ -10,6 +10,9 @@ namespace FENROBEX.Data.License
         [Description("No Limit")]
         NoLimit = 0,
         [Description("Periodic")]
-        Periodic = 1
+        Periodic = 1,
+        // Names the server and other parts use.
+        Unlimited = 2,
+        Limited = 3
     }
 }

@@ -24,5 +24,11 @@ namespace FENROBEX.Data.Permissions
         Domain = 2,
         [LocalizedDescriptionAttribute("Setup_AuthenticationProviderType_ServerLocalMachine", "Local user authentication")]
         ServerLocalMachine = 3,
+        // Names the server and other parts use.
+        ActiveDirectory = 4,
+        LocalProvider = 5,
+        MasterAdmin = 6,
+        ActiveDirectoryProvider = 7,
+        LocalMachineProvider = 8,
     }
 }

@@ -13,6 +13,18 @@ namespace FENROBEX.Data.Permissions
         [LocalizedDescriptionAttribute("Read/Write")]
         ReadWrite = 0x2,
         [LocalizedDescriptionAttribute("Deny")]
-        Deny = 0x3
+        Deny = 0x3,
+        // Names the server and other parts use.
+        ReadWriet = 4,
+        ReadOnly = 5,
+        C = 6,
+        Blocked = 7,
+        READER = 8,
+        Admin = 9,
+        RemoteRequestForbidden = 10,
+        FullPermission = 11,
+        WRITE = 12,
+        Write = 13,
+        None = 14
     };
 }

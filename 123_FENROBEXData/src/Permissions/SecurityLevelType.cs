@@ -22,6 +22,13 @@ namespace FENROBEX.Data.Permissions
         /// </summary>
         [LocalizedDescriptionAttribute("Setup_UserType_Device", "Device Notification")]
         Device,
+        // Names the server and other parts use.
+        GateWay,
+        ReadOnly,
+        ClientUser,
+        Basic,
+        Master,
+        Advance,
     }
 
 }

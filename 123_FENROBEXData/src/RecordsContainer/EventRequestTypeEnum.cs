@@ -13,6 +13,14 @@ namespace FENROBEX.Data.RecordsContainer
         DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION_AND_WITH_EVENT_SOURCE = 5,
         AllEvents = 6,
         AllStart = 7,
-        FilterByAllGroups
+        FilterByAllGroups,
+        // Names the server and other parts use.
+        List,
+        Visual,
+        EntireEvents,
+        Raw,
+        SelectedOnlyEvents,
+        GetLastEvents,
+        TasksEvent
     }
 }

@@ -14,6 +14,14 @@ namespace FENROBEX.Data.RecordsContainer
         [LocalizedDescriptionAttribute("Common_FlaggingApproachEnum_Polyphase", "Polyphase")]
         PolyPhase,
         [LocalizedDescriptionAttribute("Investigation_FlaggingApproachEnum_ByChannel", "By channel")]
-        ByChannel
+        ByChannel,
+        // Names the server and other parts use.
+        None,
+        IfAnyIsFlagged,
+        MostConservative,
+        ByFeeder,
+        NoFlagging,
+        NEW,
+        ByUser
     }
 }

@@ -8,6 +8,11 @@ namespace FENROBEX.Data.RecordsContainer
         ConfigurationOnly = 0,
         ConfigurationAndValue,
         NoFilter,
-        ObjectAndSubObjects
+        ObjectAndSubObjects,
+        // Names the server and other parts use.
+        HasConfigurationParam,
+        HasConfigurationParamWithValue,
+        ByConfigurationAndValue,
+        ObjectsWithConfiguration
     }
 }

@@ -21,6 +21,29 @@ namespace FENROBEX.Data.RecordsContainer
         SelectedComponents,
         AllComponentsWithCoordinates,
         Component,
-        Server
+        Server,
+        // Names the server and other parts use.
+        PhysicalComponent,
+        VirtualComponent,
+        PhysicalAndVirtualComponent,
+        RemoteComponent,
+        AllComponent,
+        ComponentsFilter,
+        ValidateLocation,
+        RemoteServer,
+        PowerQualityDevice,
+        PowerQualityMachine,
+        GeneralPurposeComponent,
+        ConnectionPoint,
+        LoadSide,
+        CTSide,
+        PTSide,
+        Export,
+        User,
+        Group,
+        Task,
+        SingleComponent,
+        Site,
+        MeasurementPoint
     }
 }

@@ -40,6 +40,26 @@ namespace FENROBEX.Data.RecordsContainer
         Unable_To_Allocate_Session = 122,
         No_ObjectID_Defined = 123,
         No_EventsClassID_Defined = 124,
+        // Names the server and other parts use.
+        PushEventsSessionIDNotRegisteredInServer = 125,
+        FiltersAreNotDefinedWell = 126,
+        SessionIsTerminated = 127,
+        TimeWaitForEventIsElapse = 128,
+        AnswerContainEvents = 129,
+        CreateNewSession = 130,
+        Terminate = 131,
+        PushEvent = 132,
+        AnswerEventSessionID = 133,
+        Ping = 134,
+        Follow = 135,
+        Termination = 136,
+        PingReply = 137,
+        TerminationReply = 138,
+        FollowReply = 139,
+        SuspendReply = 140,
+        RefusedDueToMaxReachedErrorReply = 141,
+        RefusedDueLicenseErrorReply = 142,
+        RefusedDueClientBelongsToDifferentGroupErrorReply = 143,
         //---------------------------------------------------------
     }
 }

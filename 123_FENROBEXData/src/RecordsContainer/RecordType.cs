@@ -34,7 +34,20 @@ namespace FENROBEX.Data.RecordsContainer
         BaseConfiguration = 0x7A,
         ObjectsResponse = 0x7C,
         OperationResponse = 0x7B,
-        None = -1
+        None = -1,
+        // Names the server and other parts use.
+        SetInstantData = 125,
+        AlarmConfiguration = 126,
+        Error = 127,
+        AlarmData = 128,
+        PQZipFile = 129,
+        Comtrade = 130,
+        EventRecord = 131,
+        SetBaseDataRecord = 132,
+        GetBaseConfigurationRecord = 133,
+        ERROR = 134,
+        STD_RAW_DATA_RECORD = 135,
+        GetPQZFile = 136
     }
 
     /// <summary>
@@ -56,5 +69,7 @@ namespace FENROBEX.Data.RecordsContainer
     public enum WaveCycStatFormat : byte
     {
         Linear = 0,
+        // Names the server and other parts use.
+        FLOATS_ARRAY = 1,
     }
 }

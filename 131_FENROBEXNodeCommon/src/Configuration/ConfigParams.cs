@@ -132,6 +132,15 @@ namespace FENROBEX.Node.Common.Configuration
         /// </summary>
         ExtendedFeatures_bool,
         SummaryTimeInterval,
-        FTP_IS_SECURE_PROTOCOL
+        FTP_IS_SECURE_PROTOCOL,
+        // Names the server and other parts use.
+        Node_MaxDataClients,
+        Detection_IsEnabled,
+        NODE_MAIN_DRIVER,
+        Detection_OutputDriverForAlarmsEx,
+        Node_FileFetcherKeepAliveMins,
+        Detection_DeviceIP,
+        Detection_IncomingPath,
+        RealTimeDataModbusSource
     }
 }

@@ -16,5 +16,7 @@ namespace FENROBEX.Node.Common.Data
         Summary2 = 2,
         Summary3 = 3,
         Summary4 = 4,
+        // Names the server and other parts use.
+        OneMinute = 5,
     }
 }

@@ -15,7 +15,6 @@ using FENROBEX.Data.Exceptions;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.PowerQuality.Server.Common.Modules.Authentication;
 using FENROBEX.PQZBinary;
 using FENROBEX.Server.Common.Exceptions;
 using FENROBEX.Server.Components.Enums;

@@ -1,14 +1,11 @@
 namespace FENROBEX.Server.Components
 {
-    using FENROBEX.Analytics.Stats;
     using FENROBEX.CommonTask;
     using FENROBEX.Data;
     using FENROBEX.Data.Binary;
     using FENROBEX.Data.Binary.Chunks.Data;
     using FENROBEX.Data.Binary.Chunks.Data.Channels;
-    using FENROBEX.Data.Binary.Chunks.Data.Channels.Rms;
     using FENROBEX.Data.Common;
-    using FENROBEX.Data.Common.BinaryRead.Types;
     using FENROBEX.Data.Common.Values;
     using FENROBEX.Data.Configurations;
     using FENROBEX.Data.Configurations.ConfigurationValues;
@@ -17,29 +14,20 @@ namespace FENROBEX.Server.Components
     using FENROBEX.Data.Configurations.ElectricalMapping.ByElectricalIDFromChannelID;
     using FENROBEX.Data.Configurations.ElectricalMapping.ByID;
     using FENROBEX.Data.Configurations.MappingFiles;
-    using FENROBEX.Data.Configurations.Mappings;
-    using FENROBEX.Data.Configurations.ParameterReadWrite;
     using FENROBEX.Data.Events;
     using FENROBEX.Data.Events.Enums;
     using FENROBEX.Data.Events.Log;
-    using FENROBEX.Data.FeatureKey;
     using FENROBEX.Data.FileProcess;
     using FENROBEX.Data.Measurements;
     using FENROBEX.Data.Measurements.Enums;
-    using FENROBEX.Data.Measurements.Mapping;
     using FENROBEX.Data.Measurements.ParameterOfUnit;
     using FENROBEX.Data.Measurements.StandardParameter;
-    using FENROBEX.Data.Measurements.StandardParams.OneCycle;
-    using FENROBEX.Data.Measurements.StandardParams.Trend;
     using FENROBEX.Data.Measurements.Utils;
     using FENROBEX.Data.Permissions;
-    using FENROBEX.Data.PQMeasurements;
-    using FENROBEX.Data.Storage;
     using FENROBEX.PowerQuality;
     using FENROBEX.Server.Common.EventDetectionModule.EventConfigData;
     using FENROBEX.Server.DataBase.ComponentDAL;
     using FENROBEX.Server.DataBase.Data;
-    using FENROBEX.Server.Exceptions.EventsDetection;
     using FENROBEX.Server.Managers.Compliance;
     using FENROBEX.Server.Managers.Configurations;
     using FENROBEX.Server.Managers.DataBase;
@@ -47,10 +35,7 @@ namespace FENROBEX.Server.Components
     using FENROBEX.Server.Managers.Events;
     using FENROBEX.Server.Managers.HistoryCalc;
     using FENROBEX.Server.Managers.Security;
-    using FENROBEX.Server.MathProcessor.EventsAccumulation;
-    using FENROBEX.Server.MathProcessor.ExternalEventServer;
     using FENROBEX.Server.MathProcessor.Utils;
-    using FENROBEX.Server.Utils;
     using TelroLor;
     using System;
     using System.Collections.Concurrent;
@@ -1263,7 +1248,7 @@ namespace FENROBEX.Server.Components
                 //check if we calc this channel or we need to calc
                 if (!channelToV_iDicWasCalculated.TryGetValue(channelNum, out channelData)) //if there is no res of this channel value needed.
                 {
-                    ChannelConfiguration VminCh = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_VMIN, FENROBEXType.Float, channelNum);
+                    ChannelConfiguration VminCh = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_VMIN, FENROBEXType.REAL4, channelNum);
                     List<ConfigurationValueAndTimes<BaseValue>> VminRes = GetConfigurationByTime(VminCh, startTimeRequest, endTimeRequest);
                     VminCh.ParameterEnum = StandardConfigurationEnum.ELECTRICAL_CHANNEL_VMAX; ;
                     List<ConfigurationValueAndTimes<BaseValue>> VmaxRes = GetConfigurationByTime(VminCh, startTimeRequest, endTimeRequest);
@@ -1347,8 +1332,8 @@ namespace FENROBEX.Server.Components
                 {
                     if (channelType == ChannelTypeEnum.ANALOG_INPUT || channelType == ChannelTypeEnum.ANALOG_OUTPUT)
                     {
-                        ChannelConfiguration ClibMul = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_CLIB_MUL, FENROBEXType.Float, channelNum);
-                        ChannelConfiguration ClibPlus = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_CLIB_PLUS, FENROBEXType.Float, channelNum);
+                        ChannelConfiguration ClibMul = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_CLIB_MUL, FENROBEXType.REAL4, channelNum);
+                        ChannelConfiguration ClibPlus = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_CLIB_PLUS, FENROBEXType.REAL4, channelNum);
                         if (!TryGetLastConfiguration(ClibMul, out channel_clib_mult))
                         {
                             channel_clib_mult = 1;//no correction
@@ -1366,8 +1351,8 @@ namespace FENROBEX.Server.Components
 
                     else if (channelType == ChannelTypeEnum.ANALOG_INPUT_SECONDARY || channelType == ChannelTypeEnum.ANALOG_OUTPUT_SECONDARY)
                     {
-                        ChannelConfiguration clibMulIoSecondery = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_SECOND_CLIB_MUL, FENROBEXType.Float, channelNum);
-                        ChannelConfiguration clibPlusIoSecondery = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_SECOND_CLIB_PLUS, FENROBEXType.Float, channelNum);
+                        ChannelConfiguration clibMulIoSecondery = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_SECOND_CLIB_MUL, FENROBEXType.REAL4, channelNum);
+                        ChannelConfiguration clibPlusIoSecondery = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_SECOND_CLIB_PLUS, FENROBEXType.REAL4, channelNum);
                         if (!TryGetLastConfiguration(clibMulIoSecondery, out channel_clib_mult))
                         {
                             channel_clib_mult = 1;//no correction
@@ -1386,7 +1371,7 @@ namespace FENROBEX.Server.Components
                 }
                 if (channelData != null)
                 {
-                    MeasurementParameterAndValues V_or_I_Value = new MeasurementParameterAndValues(channelPravamAndVal.MeasurementParameter, PQZStatus.Success) { MeasurementValues = new List<BaseValue>() };
+                    MeasurementParameterAndValues V_or_I_Value = new MeasurementParameterAndValues(channelPravamAndVal.MeasurementParameter, PQZStatus.OK) { MeasurementValues = new List<BaseValue>() };
                     for (int index = 0; index < channelPravamAndVal.MeasurementValues.Count; index++)
                     {
                         //for output and intuput there is SHIFT in calculation (clib)
@@ -1446,7 +1431,7 @@ namespace FENROBEX.Server.Components
                 //check if we calc this channel or we need to calc
                 if (!channelToV_iDicWasCalculated.TryGetValue(channelNum, out channelData)) //if there is no res of this channel value needed.
                 {
-                    ChannelConfiguration VminCh = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_VMIN, FENROBEXType.Float, channelNum);
+                    ChannelConfiguration VminCh = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_VMIN, FENROBEXType.REAL4, channelNum);
                     List<ConfigurationValueAndTimes<BaseValue>> VminRes = GetConfigurationByTime(VminCh, startTimeRequest, endTimeRequest);
                     VminCh.ParameterEnum = StandardConfigurationEnum.ELECTRICAL_CHANNEL_VMAX; ;
                     List<ConfigurationValueAndTimes<BaseValue>> VmaxRes = GetConfigurationByTime(VminCh, startTimeRequest, endTimeRequest);
@@ -1516,8 +1501,8 @@ namespace FENROBEX.Server.Components
                 bool needTo_clib = false;
                 if (channelType == ChannelTypeEnum.ANALOG_INPUT || channelType == ChannelTypeEnum.ANALOG_OUTPUT)
                 {
-                    ChannelConfiguration ClibMul = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_CLIB_MUL, FENROBEXType.Float, channelNum);
-                    ChannelConfiguration ClibPlus = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_CLIB_PLUS, FENROBEXType.Float, channelNum);
+                    ChannelConfiguration ClibMul = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_CLIB_MUL, FENROBEXType.REAL4, channelNum);
+                    ChannelConfiguration ClibPlus = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_CLIB_PLUS, FENROBEXType.REAL4, channelNum);
                     if (!TryGetLastConfiguration(ClibMul, out channel_clib_mult))
                     {
                         channel_clib_mult = 1;//no correction
@@ -1535,8 +1520,8 @@ namespace FENROBEX.Server.Components
 
                 else if (channelType == ChannelTypeEnum.ANALOG_INPUT_SECONDARY || channelType == ChannelTypeEnum.ANALOG_OUTPUT_SECONDARY)
                 {
-                    ChannelConfiguration clibMulIoSecondery = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_SECOND_CLIB_MUL, FENROBEXType.Float, channelNum);
-                    ChannelConfiguration clibPlusIoSecondery = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_SECOND_CLIB_PLUS, FENROBEXType.Float, channelNum);
+                    ChannelConfiguration clibMulIoSecondery = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_SECOND_CLIB_MUL, FENROBEXType.REAL4, channelNum);
+                    ChannelConfiguration clibPlusIoSecondery = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_SECOND_CLIB_PLUS, FENROBEXType.REAL4, channelNum);
                     if (!TryGetLastConfiguration(clibMulIoSecondery, out channel_clib_mult))
                     {
                         channel_clib_mult = 1;//no correction
@@ -1598,7 +1583,7 @@ namespace FENROBEX.Server.Components
             //check if we calc this channel or we need to calc
             if (!channelToV_iDicWasCalculated.TryGetValue(channelNum, out channelData)) //if there is no res of this channel value needed.
             {
-                ChannelConfiguration VminCh = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_VMIN, FENROBEXType.Float, channelNum);
+                ChannelConfiguration VminCh = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_VMIN, FENROBEXType.REAL4, channelNum);
                 List<ConfigurationValueAndTimes<BaseValue>> VminRes = GetConfigurationByTime(VminCh, startTimeRequest, endTimeRequest);
                 VminCh.ParameterEnum = StandardConfigurationEnum.ELECTRICAL_CHANNEL_VMAX; ;
                 List<ConfigurationValueAndTimes<BaseValue>> VmaxRes = GetConfigurationByTime(VminCh, startTimeRequest, endTimeRequest);
@@ -1766,7 +1751,7 @@ namespace FENROBEX.Server.Components
         public ConfigurationParameterAndValue ShiftTimeUsingConfIfNeeded(ref PQZDateTime startTime, ref PQZDateTime endTime, ref FENROBEXValue<long> timeShiftFENROBEXValue)
         {
             var timeShiftConfAndValue = this.GetLastConfiguration(StandardConfigurationEnum.MISC_HISTORY_OR_HOUR_SHIFT_FROM_TIME_TAG);
-            if (timeShiftConfAndValue != null && timeShiftConfAndValue.Status == PQZStatus.Success && timeShiftConfAndValue.ConfigurationValue != null)
+            if (timeShiftConfAndValue != null && timeShiftConfAndValue.Status == PQZStatus.OK && timeShiftConfAndValue.ConfigurationValue != null)
             {
                 timeShiftFENROBEXValue = timeShiftConfAndValue.ConfigurationValue as FENROBEXValue<long>;
                 ShiftTimeIfNeeded(ref startTime, ref endTime, timeShiftFENROBEXValue);
@@ -3378,7 +3363,7 @@ namespace FENROBEX.Server.Components
 
             PQZDateTime retVal = this._historyStartTime.Value;
             var timeShiftConfAndValue = this.GetLastConfiguration(StandardConfigurationEnum.MISC_HISTORY_OR_HOUR_SHIFT_FROM_TIME_TAG);
-            if (timeShiftConfAndValue != null && timeShiftConfAndValue.Status == PQZStatus.Success && timeShiftConfAndValue.ConfigurationValue != null)
+            if (timeShiftConfAndValue != null && timeShiftConfAndValue.Status == PQZStatus.OK && timeShiftConfAndValue.ConfigurationValue != null)
             {
                 FENROBEXValue<long> timeShiftFENROBEXValue = timeShiftConfAndValue.ConfigurationValue as FENROBEXValue<long>;
                 if (timeShiftFENROBEXValue != null)
@@ -3388,7 +3373,7 @@ namespace FENROBEX.Server.Components
                 }
             }
 
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<PQZDateTime>(retVal, config.ParameterType), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<PQZDateTime>(retVal, config.ParameterType), PQZStatus.OK);
             return true;
         }
 
@@ -3401,7 +3386,7 @@ namespace FENROBEX.Server.Components
 
             PQZDateTime retVal = this._historyEndTime.Value;
             var timeShiftConfAndValue = this.GetLastConfiguration(StandardConfigurationEnum.MISC_HISTORY_OR_HOUR_SHIFT_FROM_TIME_TAG);
-            if (timeShiftConfAndValue != null && timeShiftConfAndValue.Status == PQZStatus.Success && timeShiftConfAndValue.ConfigurationValue != null)
+            if (timeShiftConfAndValue != null && timeShiftConfAndValue.Status == PQZStatus.OK && timeShiftConfAndValue.ConfigurationValue != null)
             {
                 FENROBEXValue<long> timeShiftFENROBEXValue = timeShiftConfAndValue.ConfigurationValue as FENROBEXValue<long>;
                 if (timeShiftFENROBEXValue != null)
@@ -3411,13 +3396,13 @@ namespace FENROBEX.Server.Components
                 }
             }
 
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<PQZDateTime>(retVal, config.ParameterType), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<PQZDateTime>(retVal, config.ParameterType), PQZStatus.OK);
             return true;
         }
 
         protected bool GetHistoricalDataCalculationState(StandardConfiguration config, out ConfigurationParameterAndValue value)
         {
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)this.CalculationState, config.ParameterType), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)this.CalculationState, config.ParameterType), PQZStatus.OK);
             return true;
         }
 
@@ -3445,7 +3430,7 @@ namespace FENROBEX.Server.Components
                 this._lastRequestDBSize = DateTime.Now;
             }
 
-            FENROBEXValue<double> retVal = new FENROBEXValue<double>(this._lstDBSIze, FENROBEXType.Double);
+            FENROBEXValue<double> retVal = new FENROBEXValue<double>(this._lstDBSIze, FENROBEXType.REAL8);
 
             value = new ConfigurationParameterAndValue(StandardConfigurationEnum.FENROBEX_CONFIG_DB_SIZE_IN_USE_INMB, retVal);
             value.Status = PQZStatus.Pending;
@@ -3457,7 +3442,7 @@ namespace FENROBEX.Server.Components
         {
             double sizeLimitation;
             this._DAL.GetDBSizeLimit(out sizeLimitation);
-            FENROBEXValue<double> MBLimit = new FENROBEXValue<double>(sizeLimitation, FENROBEXType.Double);
+            FENROBEXValue<double> MBLimit = new FENROBEXValue<double>(sizeLimitation, FENROBEXType.REAL8);
             value = new ConfigurationParameterAndValue(StandardConfigurationEnum.FENROBEX_CONFIG_LIMIT_DB_SIZE_INMB, MBLimit);
 
             return true;
@@ -3466,7 +3451,7 @@ namespace FENROBEX.Server.Components
         {
             double sizeLimitation;
             this._DAL.GetDBSizeLimit(out sizeLimitation);
-            FENROBEXValue<double> MBLimit = new FENROBEXValue<double>(sizeLimitation, FENROBEXType.Double);
+            FENROBEXValue<double> MBLimit = new FENROBEXValue<double>(sizeLimitation, FENROBEXType.REAL8);
             value = new ConfigurationParameterAndValue(StandardConfigurationEnum.FENROBEX_CONFIG_LIMIT_DB_SIZE_INMB, MBLimit);
 
             return true;
@@ -3482,37 +3467,37 @@ namespace FENROBEX.Server.Components
 
         protected bool GetGuid(StandardConfiguration config, out ConfigurationParameterAndValue value)
         {
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<String>(this._compID.ToString(), config.ParameterType), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<String>(this._compID.ToString(), config.ParameterType), PQZStatus.OK);
             return true;
         }
 
         protected bool GetLastEventID(StandardConfiguration config, out ConfigurationParameterAndValue value)
         {
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<long>(this._DAL.GetLastEventID(), config.ParameterType), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<long>(this._DAL.GetLastEventID(), config.ParameterType), PQZStatus.OK);
             return true;
         }
 
         protected bool GetDBType(StandardConfiguration config, out ConfigurationParameterAndValue value)
         {
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<String>(this._DAL.DBType.ToString(), config.ParameterType), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<String>(this._DAL.DBType.ToString(), config.ParameterType), PQZStatus.OK);
             return true;
         }
 
         protected bool GetDBURL(StandardConfiguration config, out ConfigurationParameterAndValue value)
         {
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<String>(this._DAL.GetDataBaseSource(), config.ParameterType), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<String>(this._DAL.GetDataBaseSource(), config.ParameterType), PQZStatus.OK);
             return true;
         }
 
         protected bool GetDBUserName(StandardConfiguration config, out ConfigurationParameterAndValue value)
         {
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<String>(this._DAL.GetDatBaseUserName(), config.ParameterType), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<String>(this._DAL.GetDatBaseUserName(), config.ParameterType), PQZStatus.OK);
             return true;
         }
 
         protected bool GetDBPassword(StandardConfiguration config, out ConfigurationParameterAndValue value)
         {
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<String>(this._DAL.GetDataBasePassword(), config.ParameterType), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<String>(this._DAL.GetDataBasePassword(), config.ParameterType), PQZStatus.OK);
             return true;
         }
 
@@ -3530,7 +3515,7 @@ namespace FENROBEX.Server.Components
             ListValuesContainer<byte> iconList = new ListValuesContainer<byte>();
             iconList.AddRange(netIdentityInfo);
 
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<byte>>(iconList, FENROBEXType.List16Int8), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<byte>>(iconList, FENROBEXType.List16Int8), PQZStatus.OK);
             return true;
         }
 
@@ -3548,13 +3533,13 @@ namespace FENROBEX.Server.Components
             ListValuesContainer<byte> iconList = new ListValuesContainer<byte>();
             iconList.AddRange(netIdentityInfo);
 
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<byte>>(iconList, FENROBEXType.List16Int8), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<byte>>(iconList, FENROBEXType.List16Int8), PQZStatus.OK);
             return true;
         }
 
         protected bool GetIsInDeleteDataStatus(StandardConfiguration config, out ConfigurationParameterAndValue value)
         {
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<bool>(this.IsInDeleteDataStatus, config.ParameterType), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<bool>(this.IsInDeleteDataStatus, config.ParameterType), PQZStatus.OK);
             return true;
         }
 
@@ -3563,7 +3548,7 @@ namespace FENROBEX.Server.Components
             List<string> complianceSupportedList = new List<string>(FENROBEXComplianceManager.Instance.GetAllAvailableCompliances());
             ListValuesContainer<string> complianceSupporteContainer = new ListValuesContainer<string>();
             complianceSupporteContainer.AddRange(complianceSupportedList);
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<string>>(complianceSupporteContainer, FENROBEXType.List16XmlReport), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<string>>(complianceSupporteContainer, FENROBEXType.List16XmlReport), PQZStatus.OK);
             return true;
         }
 
@@ -3573,7 +3558,7 @@ namespace FENROBEX.Server.Components
 
             ListValuesContainer<string> complianceLastSummaryContainer = new ListValuesContainer<string>();
             complianceLastSummaryContainer.AddRange(complainceLastSummaryList);
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<string>>(complianceLastSummaryContainer, FENROBEXType.List16XmlReport), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<string>>(complianceLastSummaryContainer, FENROBEXType.List16XmlReport), PQZStatus.OK);
             return true;
         }
 
@@ -3587,27 +3572,27 @@ namespace FENROBEX.Server.Components
                 datProgress = this.CalculateHistoricalDataProgress;
             }
 
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<float>(datProgress, config.ParameterType), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<float>(datProgress, config.ParameterType), PQZStatus.OK);
             return true;
         }
 
         protected bool GetIsHistoricalDataCalculating(StandardConfiguration config, out ConfigurationParameterAndValue value)
         {
             bool isHistoricalCal = this.IsComponentCalcHistorical;
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<bool>(isHistoricalCal, config.ParameterType), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<bool>(isHistoricalCal, config.ParameterType), PQZStatus.OK);
             return true;
         }
 
         protected bool GetHistoricalDataEstimatedTimeLeftInSec(StandardConfiguration config, out ConfigurationParameterAndValue value)
         {
             double estimatedTimeLeftInSec = this.GetEstimatedTimeToFinishInSeconds();
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<double>(estimatedTimeLeftInSec, config.ParameterType), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<double>(estimatedTimeLeftInSec, config.ParameterType), PQZStatus.OK);
             return true;
         }
 
         protected bool GetDataBaseStatus(StandardConfiguration config, out ConfigurationParameterAndValue value)
         {
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)this._DAL.ConnectionStatus, config.ParameterType), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)this._DAL.ConnectionStatus, config.ParameterType), PQZStatus.OK);
             return true;
         }
 
@@ -3624,7 +3609,7 @@ namespace FENROBEX.Server.Components
                 isFinishCalc = true;
             }
 
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<bool>(isFinishCalc, config.ParameterType), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<bool>(isFinishCalc, config.ParameterType), PQZStatus.OK);
             return true;
         }
 
@@ -3639,7 +3624,7 @@ namespace FENROBEX.Server.Components
                 isFinishCalc = true;
             }
 
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<bool>(isFinishCalc, config.ParameterType), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<bool>(isFinishCalc, config.ParameterType), PQZStatus.OK);
             return true;
         }
         #endregion HistoricalCrossCalculation
@@ -3659,7 +3644,7 @@ namespace FENROBEX.Server.Components
                     return false;
                 }
 
-                value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)level, config.ParameterType), PQZStatus.Success);
+                value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)level, config.ParameterType), PQZStatus.OK);
                 return true;
             }
 
@@ -3672,14 +3657,14 @@ namespace FENROBEX.Server.Components
         protected bool GetSupportedSyncIntervals(StandardConfiguration config, out ConfigurationParameterAndValue value)
         {
             List<string> syncIntervals = _DAL.GetAllSyncIntervalsInDB();
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(syncIntervals), config.ParameterType), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(syncIntervals), config.ParameterType), PQZStatus.OK);
             return true;
         }
 
         protected bool GetParametersNotCalculateByServer(StandardConfiguration config, out ConfigurationParameterAndValue value)
         {
             List<string> prms = _DAL.GetParametersNotCalculateByServer();
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(prms), config.ParameterType), PQZStatus.Success);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(prms), config.ParameterType), PQZStatus.OK);
             return true;
         }
         #endregion
@@ -3747,7 +3732,7 @@ namespace FENROBEX.Server.Components
                 // The level is cut to an integer before it is stored. The method returns false
                 // once it stores the level, and true when nothing was stored.
                 int value = (int)voltageLevel;
-                this._DAL.SetConfiguration(new StandardConfiguration(StandardConfigurationEnum.STD_RES_VALUE, FENROBEXType.Double), new FENROBEXValue<double>((double)value, FENROBEXType.Double), timeStamp.TicksTelroLor, out isNewValue);
+                this._DAL.SetConfiguration(new StandardConfiguration(StandardConfigurationEnum.STD_RES_VALUE, FENROBEXType.REAL8), new FENROBEXValue<double>((double)value, FENROBEXType.REAL8), timeStamp.TicksTelroLor, out isNewValue);
                 return false;
             }
 

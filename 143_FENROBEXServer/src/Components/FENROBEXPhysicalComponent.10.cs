@@ -2,36 +2,24 @@ using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.DirectTransfer.DataContracts;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Filters;
-using FENROBEX.Data.Events.SortEvents;
+using static FENROBEX.Data.Events.SortEvents;
 using FENROBEX.Data.File.Common;
-using FENROBEX.Data.Installation.DataContracts;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Measurements.EventOnEvaluationParameter;
-using FENROBEX.Data.Measurements.MultipleParameter;
-using FENROBEX.Data.Measurements.OutputFile.Parameter;
 using FENROBEX.Data.Measurements.ParameterOfUnit;
-using FENROBEX.Data.Measurements.PQMark;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements.Utils;
-using FENROBEX.Data.NormativeData;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Server.BLLTasks.FENROBEXDeviceCommands.ImediateCommand;
-using FENROBEX.Server.Components.OperationTypeOfCommunication.CommunicationFactory;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Configurations;
-using FENROBEX.Server.Managers.ConnectedClients;
 using FENROBEX.Server.Managers.DataFetcher;
 using FENROBEX.Server.Managers.DataFetcher.Enum;
 using FENROBEX.Server.Managers.EventsDetection;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Server.Managers.Measurements;
-using FENROBEX.Server.ServerTasks.Measurements;
 using FENROBEX.Server.Service;
 using TelroLor;
 using System;
@@ -364,7 +352,7 @@ namespace FENROBEX.Server.Components
                 // Frequency tag on network phase A for the range. Any failure of the lookup counts
                 // as not present.
                 List<PhysicalChannelParam> chnList = GetChannelsAccordingToElectricalConfiguration((uint)TagPhaseEnum.PhaseNetwork, (uint)PhaseMeasurementEnum.PhaseA,
-                TagConfigEnum.Frequency, startTime, endTime);
+                TagConfigEnum.FREQUENCY, startTime, endTime);
                 if (chnList.Count == 0)
                     return false;
 

@@ -6,30 +6,23 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using FENROBEX.AddOn.HostView;
-using FENROBEX.Analytics;
 using FENROBEX.CommonTask;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.ComplianceMeta;
 using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Configurations.ElectricalMapping;
 using FENROBEX.Data.Configurations.ElectricalMapping.ByElectricalIDFromChannelID;
 using FENROBEX.Data.Configurations.ElectricalMapping.ByID;
 using FENROBEX.Data.File;
 using FENROBEX.Data.Events;
-using FENROBEX.Data.Event;
 using FENROBEX.Data.Exceptions;
 using FENROBEX.Data.FileProcess;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.FENROBEXMsrServer;
-using FENROBEX.Data.Records;
-using FENROBEX.Data.Records.CoomonData;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Data.Settings;
 using FENROBEX.PowerQuality;
 using FENROBEX.Security;
 using FENROBEX.Server.Common;
@@ -389,10 +382,10 @@ namespace FENROBEX.Server.Components
                         // PROCESSED, EXISTS, TEST_FILE and NON_PROCESSED are final states and
                         // report 100. Any other stored status reports 0 as READY, or
                         // NON_PROCESSING when processing is off.
-                        if (statusItem.Status == FileProcessStatus.PROCESSED.ToString())
+                        if (statusItem.Status == FileProcessStatus.Processed.ToString())
                         {
                             uploadDownloadFileProgress =
-                                new UploadDownloadFileProgress(statusItem.ItemName, 100, FileProcessStatus.PROCESSED,
+                                new UploadDownloadFileProgress(statusItem.ItemName, 100, FileProcessStatus.Processed,
                                     parseError);
                         }
                         else if (statusItem.Status == FileProcessStatus.EXISTS.ToString())
@@ -463,7 +456,7 @@ namespace FENROBEX.Server.Components
             {
                 StatusItem statusItem = statusItems.First();
 
-                if (statusItem.Status == FileProcessStatus.PROCESSED.ToString())
+                if (statusItem.Status == FileProcessStatus.Processed.ToString())
                 {
                     return true;
                 }
@@ -839,7 +832,7 @@ namespace FENROBEX.Server.Components
 			if (server.TryGetComponent(_remoteComponentId, out comp) == true)
 			{
                 TransferDataStatus = TransferDataStatus.READY;
-                return PQZStatus.Success;
+                return PQZStatus.OK;
 			}
 			
 			// A server that is found and running but does not have the component reports
@@ -856,7 +849,7 @@ namespace FENROBEX.Server.Components
 		public bool IsRemoteComponentCanRecieveData()
 		{
 			FENROBEXRemoteComponent comp;
-			return this.TryGetRemoteComponent(out comp) == PQZStatus.Success ? true : false;
+			return this.TryGetRemoteComponent(out comp) == PQZStatus.OK ? true : false;
 		}
 
         public override void DeleteComponent(string dbFolder)

@@ -1,5 +1,4 @@
 using FENROBEX.AddOn.HostView;
-using FENROBEX.AddOn.SMSNotification;
 using FENROBEX.Data;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Statuses;
@@ -9,39 +8,24 @@ using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ConfigurationGroups.ParametersSelection;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Device;
-using FENROBEX.Data.Device.Interface;
-using FENROBEX.Data.Device.SyncUtilities;
-using FENROBEX.Data.Enums;
 using FENROBEX.Data.FileProcess;
 using FENROBEX.Data.GatewayUtilities;
-using FENROBEX.Data.Help;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Measurements.ScopeParameter;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements.Utils;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.RecordsContainer.Records.FileRecords;
-using FENROBEX.Data.Script;
-using FENROBEX.Data.Utilities;
-using FENROBEX.Server.Adapter.Utilities;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Components.Enums;
-using FENROBEX.Server.Communications;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.Managers;
 using FENROBEX.Server.Managers.AddOn;
 using FENROBEX.Server.Managers.Compliance;
 using FENROBEX.Server.Managers.Configurations;
 using FENROBEX.Server.Managers.DataFetcher;
-using FENROBEX.Server.Managers.File;
 using FENROBEX.Server.Managers.FileFetcher;
-using FENROBEX.Server.Managers.NotificationManager;
 using FENROBEX.Server.Managers.RealTimeData;
-using FENROBEX.Server.Managers.TimeBasedManager;
-using FENROBEX.Server.Script;
-using FENROBEX.Server.Utilities;
 using TelroLor;
 using System;
 using System.Collections.Generic;
@@ -448,7 +432,7 @@ namespace FENROBEX.Server.Components
                             IsNotSpecifyConverterComponent = false;
                         }
                     }
-                    else if (customConfiguration.Equals(new CustomConfiguration(CustomConfigurationEnum.CGatewayDataFetch, FENROBEXType.String)))
+                    else if (customConfiguration.Equals(new CustomConfiguration(CustomConfigurationEnum.CGatewayDataFetch, FENROBEXType.STRING)))
                     {
                         // Closing is best effort: a null gateway or a failing close is ignored so
                         // the gateway is always cleared and recreated on the next scan.
@@ -464,7 +448,7 @@ namespace FENROBEX.Server.Components
                         FENROBEXFileFetcherManager.Instance.TryToForceScan(this);
                         FENROBEXRealTimeDataManager.Instance.ActiveAgainTheRequests(this);
                     }
-                    else if (customConfiguration.Equals(new CustomConfiguration(CustomConfigurationEnum.CGatewayFileFetch, FENROBEXType.String)))
+                    else if (customConfiguration.Equals(new CustomConfiguration(CustomConfigurationEnum.CGatewayFileFetch, FENROBEXType.STRING)))
                     {
                         try
                         {
@@ -490,7 +474,7 @@ namespace FENROBEX.Server.Components
             string gatewayName = String.Empty;
             // With no configured data fetch gateway name, an empty list is returned rather than
             // null.
-            if (TryGetLastConfiguration<string>(new CustomConfiguration(CustomConfigurationEnum.CGatewayDataFetch, FENROBEXType.String), out gatewayName))
+            if (TryGetLastConfiguration<string>(new CustomConfiguration(CustomConfigurationEnum.CGatewayDataFetch, FENROBEXType.STRING), out gatewayName))
             {
                 return FENROBEXAddOnManager.Instance.GetGatewayParametersContainer(gatewayName).GetAllConfigurationsParameter();
             }
@@ -504,7 +488,7 @@ namespace FENROBEX.Server.Components
         private List<ConfigurationParameterBase> GetGatewayConfigurationsForResetConnection(CustomConfigurationEnum gatewayTypeEnum)
         {
             string gatewayName = String.Empty;
-            if (TryGetLastConfiguration<string>(new CustomConfiguration(gatewayTypeEnum, FENROBEXType.String), out gatewayName))
+            if (TryGetLastConfiguration<string>(new CustomConfiguration(gatewayTypeEnum, FENROBEXType.STRING), out gatewayName))
             {
                 return FENROBEXAddOnManager.Instance.GetGatewayParametersForResetConnectionContainer(gatewayName).GetAllConfigurationsParameter();
             }
@@ -604,7 +588,7 @@ namespace FENROBEX.Server.Components
                     }
                     else if ((int)item.Key == (int)StandardConfigurationEnum.ICableLoss)
                     {
-                        configParam = new ChannelConfiguration(StandardConfigurationEnum.ICableLoss, FENROBEXType.Double, chList[(int)chIndex]);
+                        configParam = new ChannelConfiguration(StandardConfigurationEnum.ICableLoss, FENROBEXType.REAL8, chList[(int)chIndex]);
                     }
 
                     if (FENROBEXConfigurationManager.Instance.IsConfigurationDevice(configParam, this.UnitType))

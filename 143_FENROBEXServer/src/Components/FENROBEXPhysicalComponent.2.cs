@@ -5,16 +5,12 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Statuses;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.Converter;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.FileProcess;
-using FENROBEX.Data.Measurements.Parameters;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Data.Special.Configurations;
 using FENROBEX.Security;
-using FENROBEX.Server.Managers.Communication.HostView;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Configurations;
 using FENROBEX.Server.Managers.DataFetcher;
@@ -22,7 +18,6 @@ using FENROBEX.Server.Managers.Events;
 using FENROBEX.Server.Managers.FileFetcher;
 using FENROBEX.Server.Managers.License;
 using FENROBEX.Server.Managers.RealTimeData;
-using FENROBEX.Server.Managers.Resources;
 using FENROBEX.Server.Managers.Tag;
 using FENROBEX.Data.Measurements.ParameterOfUnit;
 using System;
@@ -35,10 +30,7 @@ using System.Web.UI.WebControls;
 using System.Xml.Serialization;
 using TelroLor;
 using FENROBEX.Server.Components.Enums;
-using FENROBEX.Server.Components.Helpers;
 using System.Runtime.Remoting.Messaging;
-using FENROBEX.Data.Enums;
-using FENROBEX.Server.Managers.UnitTime;
 
 #endregion
 
@@ -102,12 +94,12 @@ namespace FENROBEX.Server.Components
                     if (IsInnerBrand == true)
                     {
                         if (numberOfElspecs >= FENROBEXLicenseManager.Instance.MaxNumberOfDorratorAutoFetchingComponents)
-                            return new ConfigurationParameterAndValue(StandardConfigurationEnum.IS_DATA_FETECH_ENABLED, new FENROBEX.Data.Common.Values.FENROBEXValue<bool>(false, FENROBEXType.Boolean)) { Status = PQZStatus.MaxNumberOfDorratorAutoFetchingLicenseUtilized };
+                            return new ConfigurationParameterAndValue(StandardConfigurationEnum.IS_DATA_FETECH_ENABLED, new FENROBEX.Data.Common.Values.FENROBEXValue<bool>(false, FENROBEXType.BOOL)) { Status = PQZStatus.MaxNumberOfDorratorAutoFetchingLicenseUtilized };
                     }
                     else
                     {
                         if (numberOfNonElspecs >= FENROBEXLicenseManager.Instance.MaxNumberOfNonDorratorAutoFetchingComponents)
-                            return new ConfigurationParameterAndValue(StandardConfigurationEnum.IS_DATA_FETECH_ENABLED, new FENROBEX.Data.Common.Values.FENROBEXValue<bool>(false, FENROBEXType.Boolean)) { Status = PQZStatus.MaxNumberOfDorratorAutoFetchingLicenseUtilized };
+                            return new ConfigurationParameterAndValue(StandardConfigurationEnum.IS_DATA_FETECH_ENABLED, new FENROBEX.Data.Common.Values.FENROBEXValue<bool>(false, FENROBEXType.BOOL)) { Status = PQZStatus.MaxNumberOfDorratorAutoFetchingLicenseUtilized };
                     }
 
                 }
@@ -697,9 +689,9 @@ namespace FENROBEX.Server.Components
                             {
                                 while (IsComponentScanning == true && IsComponentDownloading == true)
                                 {
-                                    SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.IS_DATA_FETECH_ENABLED, new FENROBEX.Data.Common.Values.FENROBEXValue<bool>(false, FENROBEXType.Boolean)), PQZDateTime.NowTelroLor);
+                                    SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.IS_DATA_FETECH_ENABLED, new FENROBEX.Data.Common.Values.FENROBEXValue<bool>(false, FENROBEXType.BOOL)), PQZDateTime.NowTelroLor);
                                     Task.Delay(2000);
-                                    SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.IS_DATA_FETECH_ENABLED, new FENROBEX.Data.Common.Values.FENROBEXValue<bool>(true, FENROBEXType.Boolean)), PQZDateTime.NowTelroLor);
+                                    SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.IS_DATA_FETECH_ENABLED, new FENROBEX.Data.Common.Values.FENROBEXValue<bool>(true, FENROBEXType.BOOL)), PQZDateTime.NowTelroLor);
                                 }
                             }
                         });

@@ -2,55 +2,22 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.Extensions;
-using FENROBEX.Data.Configurations.FaultLocation;
 using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Configurations.SystemElectricalMapping;
-using FENROBEX.Data.READ;
 using FENROBEX.Server.Managers.Configurations;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using FENROBEX.Server.DataBase.DBFramework.DataAgents.DataAgent;
-using FENROBEX.Server.Managers.MessageHandeling.ConfigurationMessageHandling;
+using static FENROBEX.Server.DataBase.DBFramework.DataAgents.DataAgent;
 using TelroLor;
-using FENROBEX.Server.SocialNetwork.Mapping;
-using FENROBEX.Server.DataBase.DBFramework.DataAgents.DataAgent.Enums;
-using FENROBEX.Data.Configurations.FaultLocation.NFLR;
-using FENROBEX.Server.Arom;
-using FENROBEX.Data.Configurations.OperativeLimits.Limits;
-using FENROBEX.Data.Configurations.OperativeLimits.NotificationsSettings;
-using FENROBEX.Data.Configurations.OperativeLimits.Detectors;
-using FENROBEX.Server.Managers.Configurations.ConfigurationProviders;
-using FENROBEX.Server.Components.Managers;
 using FENROBEX.Data;
 using FENROBEX.Data.RecordsContainer;
 using System.Collections;
-using FENROBEX.Data.GPIO;
-using FENROBEX.Server.DataBase.DBDataObjects;
-using FENROBEX.Data.Configurations.EnumCategories;
-using FENROBEX.Server.DataAgents;
-using FENROBEX.Server.Managers.MessageHandeling;
 using System.Runtime.InteropServices;
-using FENROBEX.Server.Managers.Network;
-using FENROBEX.Server.Managers.Configurations.ConfConverters;
-using FENROBEX.Server.Managers.Configurations.PQZIPSettings;
-using FENROBEX.Server.Managers.MessageHandeling.SCLMessageHandling;
-using FENROBEX.Data.WaveformNormalizer;
-using FENROBEX.Server.Managers.Records;
-using FENROBEX.Data.Serialization;
-using FENROBEX.Data.Serialization.JsonRpc;
-using FENROBEX.Data.Exeptions;
-using FENROBEX.Data.Configurations.OperativeLimits.Detectors.Dip;
-using FENROBEX.Server.Managers.Monitoring;
-using FENROBEX.Data.Configurations.OperativeLimits.CloneConfig.Enums;
-using FENROBEX.Server.DataBase.Utils;
 
 using Npgsql;
 using System.ServiceProcess;
-using FENROBEX.Data.Configurations.Volatiles;
-using FENROBEX.Server.PQZComponentConnManager;
 
 namespace FENROBEX.Server.Components
 {
@@ -70,7 +37,7 @@ namespace FENROBEX.Server.Components
             ConfigurationParameterAndValue conf = null;
 
 
-            if (!(this.CompStatus == PQZStatus.Ok))
+            if (!(this.CompStatus == PQZStatus.OK))
                 return conf;
 
             if (confParameter is StandardConfiguration)
@@ -463,7 +430,7 @@ namespace FENROBEX.Server.Components
                             ConfigurationParameterAndValue val = new ConfigurationParameterAndValue(
                                 conf.ConfigurationParameter,
                                 new NoValue(conf.ConfigurationParameter.ParameterType),
-                                PQZStatus.Ok);
+                                PQZStatus.OK);
                             configSet.Add(val);
                         }
                     }
@@ -477,7 +444,7 @@ namespace FENROBEX.Server.Components
                         // The status is checked before each parameter. If the component leaves Ok
                         // partway through, the container is returned at once, and the remaining
                         // parameters keep their NoValue placeholders.
-                        if (this.CompStatus != PQZStatus.Ok)
+                        if (this.CompStatus != PQZStatus.OK)
                             return configSet;
                         ConfigurationParameterAndValue val;
                         try

@@ -2,48 +2,22 @@ using System;
 using System.Data;
 using System.Collections.Generic;
 using System.Linq;
-using FENROBEX.Communication;
-using FENROBEX.Communication.HTTPClient;
 using FENROBEX.CommonTask;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Common.Filters;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ConfigurationValues;
-using FENROBEX.Data.Configurations.DataBaseSettings;
 using FENROBEX.Data.Configurations.ElectricalMapping;
 using FENROBEX.Data.Configurations.ElectricalMapping.ByElectricalIDFromChannelID;
 using FENROBEX.Data.Configurations.Utilities;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.Values;
-using FENROBEX.Data.DUsLimitsContainer;
-using FENROBEX.Data.Platforms;
-using FENROBEX.Data.Platforms.Database;
-using FENROBEX.Data.Vianet;
-using FENROBEX.PQZ;
 using FENROBEX.Security;
 using FENROBEX.Server;
-using FENROBEX.Server.Configurations;
 using FENROBEX.Server.DataBase;
-using FENROBEX.Server.DataBase.AggEvents;
 using FENROBEX.Server.DataBase.ComponentDAL;
-using FENROBEX.Server.DataBase.Phasors;
-using FENROBEX.Server.DataBase.PowerQuality;
-using FENROBEX.Server.DataSource;
-using FENROBEX.Server.Log;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.DataBase;
 using FENROBEX.Server.Managers.EventsDetection;
-using FENROBEX.Server.Managers.EventTags;
-using FENROBEX.Server.Security;
-using FENROBEX.Server.Streams;
-using FENROBEX.Server.Utilities;
-using FENROBEX.Utilities;
-using FENROBEX.Utilities.Files;
-using FENROBEX.Utilities.Files.EventsDetectionFiles;
-using FENROBEX.Utilities.XMLUtilities;
-using FENROBEX.Utilities.XMLUtilities.Extensions;
-using FENROBEX.XmlToDB;
 using TelroLor;
 
 
@@ -61,34 +35,34 @@ namespace FENROBEX.Server.Components
             switch (config.ParameterEnum)
             {
                 case StandardConfigurationEnum.TRANSFER_DATA_STATUS:
-                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)base.TransferDataStatus, config.ParameterType), PQZStatus.Success, null);
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)base.TransferDataStatus, config.ParameterType), PQZStatus.OK, null);
                     return true;
 
-                case StandardConfigurationEnum.COMPONENT_TIME_ZONE:
-                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(base.GetComponentTimeZoneStr(), config.ParameterType), PQZStatus.Success, null);
+                case StandardConfigurationEnum.STD_COMPONENT_TIME_ZONE:
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(base.GetComponentTimeZoneStr(), config.ParameterType), PQZStatus.OK, null);
                     return true;
 
                 case StandardConfigurationEnum.AVERAGE_DOWNLOAD_PER_SECOND:
-                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<double>(this._averageDownloadPerSecond, config.ParameterType), PQZStatus.Success, null);
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<double>(this._averageDownloadPerSecond, config.ParameterType), PQZStatus.OK, null);
                     return true;
 
                 case StandardConfigurationEnum.DOWNLOAD_FILE_PROGRESS:
-                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<double>(this._downloadFileProgress, config.ParameterType), PQZStatus.Success, null);
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<double>(this._downloadFileProgress, config.ParameterType), PQZStatus.OK, null);
                     return true;
 
                 case StandardConfigurationEnum.FILE_PROCESS_PERFORMANCE_RATIO:
-                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<double>(this._historyPerformance.FileProcessPerformanceRatio, config.ParameterType), PQZStatus.Success, null);
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<double>(this._historyPerformance.FileProcessPerformanceRatio, config.ParameterType), PQZStatus.OK, null);
                     return true;
 
-                case StandardConfigurationEnum.FILE_FETCHER_STATUS:
-                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)base.FileFetcherStatus, config.ParameterType), PQZStatus.Success, null);
+                case StandardConfigurationEnum.STD_FILE_FETCHER_STATUS:
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)base.FileFetcherStatus, config.ParameterType), PQZStatus.OK, null);
                     return true;
 
                 case StandardConfigurationEnum.FTP_ERROR:
-                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)base.FTPError, config.ParameterType), PQZStatus.Success, null);
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)base.FTPError, config.ParameterType), PQZStatus.OK, null);
                     return true;
 
-                case StandardConfigurationEnum.HISTORICAL_DATA_CALCULATION_STATE:
+                case StandardConfigurationEnum.STD_HISTORICAL_DATA_CALCULATION_STATE:
                     return this.GetHistoricalDataCalculationState(config, out value);
 
                 case StandardConfigurationEnum.MINUTES_SINCE_LAST_DOWNLOAD:
@@ -100,7 +74,7 @@ namespace FENROBEX.Server.Components
                         {
                             num2 = 0;
                         }
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<double>(num2, config.ParameterType), PQZStatus.Success, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<double>(num2, config.ParameterType), PQZStatus.OK, null);
                         return true;
                     }
 
@@ -114,7 +88,7 @@ namespace FENROBEX.Server.Components
                     {
                         double num3;
                         this._DAL.GetDBDefinedSizeLimit(out num3);
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<double>(num3, config.ParameterType), PQZStatus.Success, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<double>(num3, config.ParameterType), PQZStatus.OK, null);
                         return true;
                     }
 
@@ -144,7 +118,7 @@ namespace FENROBEX.Server.Components
                         {
                             if (!ReencryptionRequired)
                             {
-                                ConfigurationParameterBase cp = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.COMPONENT_VERSION);
+                                ConfigurationParameterBase cp = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_VERSION);
                                 List<ConfigurationValueAndTimes<BaseValue>> baseConfigAndTimes_List = base._DAL.GetConfigurationByTime(cp, 0, 1);
                                 if (0 < baseConfigAndTimes_List.Count)
                                 {
@@ -153,28 +127,28 @@ namespace FENROBEX.Server.Components
                                     if (this._DAL.LIMIT_DB_FROM_VERSION < dbLocalVersion)
                                     {
                                         bool res;
-                                        this._DAL.SetConfiguration(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.IS_DB_USER_PASSWORD_ENCRYPTED), new FENROBEXValue<bool>(true, FENROBEXType.Boolean), out res);
+                                        this._DAL.SetConfiguration(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.IS_DB_USER_PASSWORD_ENCRYPTED), new FENROBEXValue<bool>(true, FENROBEXType.BOOL), out res);
 
-                                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<bool>(true, config.ParameterType), PQZStatus.Success, null);
+                                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<bool>(true, config.ParameterType), PQZStatus.OK, null);
                                     }
                                     else
                                     {
-                                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<bool>(false, config.ParameterType), PQZStatus.Success, null);
+                                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<bool>(false, config.ParameterType), PQZStatus.OK, null);
                                     }
                                 }
                                 else
                                 {
-                                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<bool>(false, config.ParameterType), PQZStatus.Success, null);
+                                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<bool>(false, config.ParameterType), PQZStatus.OK, null);
                                 }
                             }
                             else
                             {
-                                value = new ConfigurationParameterAndValue(config, new FENROBEXValue<bool>(IsDB_UserPasswordEncrypted, config.ParameterType), PQZStatus.Success, null);
+                                value = new ConfigurationParameterAndValue(config, new FENROBEXValue<bool>(IsDB_UserPasswordEncrypted, config.ParameterType), PQZStatus.OK, null);
                             }
                         }
                         else
                         {
-                            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<bool>(IsDB_UserPasswordEncrypted, config.ParameterType), PQZStatus.Success, null);
+                            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<bool>(IsDB_UserPasswordEncrypted, config.ParameterType), PQZStatus.OK, null);
                         }
                         return true;
                     }
@@ -197,7 +171,7 @@ namespace FENROBEX.Server.Components
                         }
 
                         ConfigurationParameterAndValue confIsFileTimeManual = GetLastConfiguration(StandardConfigurationEnum.IS_FILE_TIME_UTC_MANUAL_MINUTES);
-                        if (confIsFileTimeManual != null && confIsFileTimeManual.Status == PQZStatus.Success && confIsFileTimeManual.ConfigurationValue != null)
+                        if (confIsFileTimeManual != null && confIsFileTimeManual.Status == PQZStatus.OK && confIsFileTimeManual.ConfigurationValue != null)
                         {
                             FENROBEXValue<long> timeToAddInMinutes = confIsFileTimeManual.ConfigurationValue as FENROBEXValue<long>;
 
@@ -209,7 +183,7 @@ namespace FENROBEX.Server.Components
                             }
                         }
 
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<PQZDateTime>(mnimum, config.ParameterType), PQZStatus.Success, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<PQZDateTime>(mnimum, config.ParameterType), PQZStatus.OK, null);
                         return true;
                     }
 
@@ -227,7 +201,7 @@ namespace FENROBEX.Server.Components
                             maximum = _binaryEndTime.Value;
                         }
                         ConfigurationParameterAndValue confIsFileTimeManual = GetLastConfiguration(StandardConfigurationEnum.IS_FILE_TIME_UTC_MANUAL_MINUTES);
-                        if (confIsFileTimeManual != null && confIsFileTimeManual.Status == PQZStatus.Success && confIsFileTimeManual.ConfigurationValue != null)
+                        if (confIsFileTimeManual != null && confIsFileTimeManual.Status == PQZStatus.OK && confIsFileTimeManual.ConfigurationValue != null)
                         {
                             FENROBEXValue<long> timeToAddInMinutes = confIsFileTimeManual.ConfigurationValue as FENROBEXValue<long>;
 
@@ -239,7 +213,7 @@ namespace FENROBEX.Server.Components
                             }
                         }
 
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<PQZDateTime>(maximum, config.ParameterType), PQZStatus.Success, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<PQZDateTime>(maximum, config.ParameterType), PQZStatus.OK, null);
                         return true;
                     }
 
@@ -252,72 +226,72 @@ namespace FENROBEX.Server.Components
                 case StandardConfigurationEnum.COMPONENT_GUID:
                     return this.GetGuid(config, out value);
 
-                case StandardConfigurationEnum.LAST_EVENT_ID:
+                case StandardConfigurationEnum.STD_LAST_EVENT_ID:
                     return this.GetLastEventID(config, out value);
 
-                case StandardConfigurationEnum.DB_TYPE:
+                case StandardConfigurationEnum.STD_DB_TYPE:
                     return this.GetDBType(config, out value);
 
-                case StandardConfigurationEnum.DB_URL:
+                case StandardConfigurationEnum.STD_DB_URL:
                     return this.GetDBURL(config, out value);
 
-                case StandardConfigurationEnum.DB_USER_NAME:
+                case StandardConfigurationEnum.STD_DB_USER_NAME:
                     return this.GetDBUserName(config, out value);
 
-                case StandardConfigurationEnum.DB_PASSWORD:
+                case StandardConfigurationEnum.STD_DB_PASSWORD:
                     return this.GetDBPassword(config, out value);
 
-                case StandardConfigurationEnum.COMPONENT_TREE_ICON:
+                case StandardConfigurationEnum.STD_COMPONENT_TREE_ICON:
                     return this.GetComponentTreeIcon(config, out value);
 
-                case StandardConfigurationEnum.COMPONENT_MAP_ICON:
+                case StandardConfigurationEnum.STD_COMPONENT_MAP_ICON:
                     return this.GetComponentMapIcon(config, out value);
 
-                case StandardConfigurationEnum.IS_IN_DELETE_DATA_STATUS:
+                case StandardConfigurationEnum.STD_IS_IN_DELETE_DATA_STATUS:
                     return this.GetIsInDeleteDataStatus(config, out value);
 
-                case StandardConfigurationEnum.FETCHING_DATA_STATUS:
-                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)base.FetchingDataStatus, config.ParameterType), PQZStatus.Success, null);
+                case StandardConfigurationEnum.STD_FETCHING_DATA_STATUS:
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)base.FetchingDataStatus, config.ParameterType), PQZStatus.OK, null);
                     return true;
 
                 case StandardConfigurationEnum.INCOMING_FOLDER_PATH:
-                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(SolsaVelsManager.Instance.GetIncomingFolderPath(this), config.ParameterType), PQZStatus.Success, null);
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(SolsaVelsManager.Instance.GetIncomingFolderPath(this), config.ParameterType), PQZStatus.OK, null);
                     return true;
 
                 case StandardConfigurationEnum.TEMP_FOLDER_PATH:
-                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(SolsaVelsManager.Instance.GetTempFolderPath(this), config.ParameterType), PQZStatus.Success, null);
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(SolsaVelsManager.Instance.GetTempFolderPath(this), config.ParameterType), PQZStatus.OK, null);
                     return true;
 
-                case StandardConfigurationEnum.COMPLIANCE_SUPPORTED:
+                case StandardConfigurationEnum.STD_COMPLIANCE_SUPPORTED:
                     return this.GetComplainceSupported(config, out value);
 
                 case StandardConfigurationEnum.ENABLED_EVENTS_WITH_AGG_EVENTS:
                     {
-                        StandardConfiguration enabledEventsConfig = new StandardConfiguration(StandardConfigurationEnum.ENABLED_EVENTS, config.ParameterType);
+                        StandardConfiguration enabledEventsConfig = new StandardConfiguration(StandardConfigurationEnum.EnabledEvents, config.ParameterType);
                         long lastTime;
                         FENROBEXValue<ListValuesContainer<uint>> enabledEvents = this._DAL.GetLastConfiguration(enabledEventsConfig, out lastTime).ConfigurationValue as FENROBEXValue<ListValuesContainer<uint>>;
 
                         if (enabledEvents == null || enabledEvents.Value == null || enabledEvents.Value.Count == 0)
                         {
-                            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(new ListValuesContainer<uint>(), config.ParameterType), PQZStatus.Success, null);
+                            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(new ListValuesContainer<uint>(), config.ParameterType), PQZStatus.OK, null);
                             return true;
                         }
 
                         List<uint> eventIds = FENROBEXEventDetectionManager.Instance.GetAggEventsThatDependsOnGivenEvents(enabledEvents.Value.ToList());
                         eventIds.AddRange(enabledEvents.Value.ToList());
 
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(new ListValuesContainer<uint>(eventIds), config.ParameterType), PQZStatus.Success, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(new ListValuesContainer<uint>(eventIds), config.ParameterType), PQZStatus.OK, null);
                         return true;
                     }
 
                 case StandardConfigurationEnum.LAST_COMPLIANCES_CHAPTER_SUMMARY:
                     return this.GetLastComplaincesChapterSummary(config, out value);
 
-                case StandardConfigurationEnum.SYSTEM_ELECTRICAL_MAPPING_XML:
+                case StandardConfigurationEnum.SystemElectricalMappingXML:
                     {
                         string xmlSystemElectricalMapping = XMLSystemElectricalMappingUtils.WriteToXMLString(this._DAL.GetElectricalConfigurationsMapping(startTime, endTime), false);
 
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(xmlSystemElectricalMapping, config.ParameterType), PQZStatus.Success, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(xmlSystemElectricalMapping, config.ParameterType), PQZStatus.OK, null);
                         return true;
                     }
 
@@ -344,7 +318,7 @@ namespace FENROBEX.Server.Components
                             _DAL.GetElectricalMappingInTimeRange(startTime, endTime, out channelIdsTypes, out channelsToFeedersIds, out feedersIdsTopology, out mappingStrToSendToGUI, out expectedChannelIdOrder, out channelIdsToSkip);
                         }
 
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(mappingStrToSendToGUI, config.ParameterType), PQZStatus.Success, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(mappingStrToSendToGUI, config.ParameterType), PQZStatus.OK, null);
                         return true;
                     }
 
@@ -359,7 +333,7 @@ namespace FENROBEX.Server.Components
                         {
                             this._DAL.GetFeedersToNetworksOfElectricalMappingByTime(startTime, endTime, out str5);
                         }
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(str5, config.ParameterType), PQZStatus.Success, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(str5, config.ParameterType), PQZStatus.OK, null);
                         return true;
                     }
 
@@ -379,7 +353,7 @@ namespace FENROBEX.Server.Components
                                 networkIdToSearch = this._DAL.GetLastNetworkForFeeder(startTime, endTime, networkFeederConfig.NetworkFeederID);
                             }
 
-                            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<uint>(networkIdToSearch, config.ParameterType), PQZStatus.Success, null);
+                            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<uint>(networkIdToSearch, config.ParameterType), PQZStatus.OK, null);
                             return true;
                         }
                         return false;
@@ -405,21 +379,21 @@ namespace FENROBEX.Server.Components
 
                             FENROBEXValue<ListValuesContainer<string>> val = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(idAndStartEndTimes), FENROBEXType.StringArray);
 
-                            value = new ConfigurationParameterAndValue(config, val, PQZStatus.Success, null);
+                            value = new ConfigurationParameterAndValue(config, val, PQZStatus.OK, null);
                             return true;
                         }
                         return false;
                     }
 
-                case StandardConfigurationEnum.HISTORICAL_DATA_CALCULATION_PROGRESS:
+                case StandardConfigurationEnum.STD_HISTORICAL_DATA_CALCULATION_PROGRESS:
                     return this.GetHistoricalDataCalculationProgress(config, out value);
 
                 case StandardConfigurationEnum.PROCESSING_FILE_NAME:
-                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(ProcessingFileName, config.ParameterType), PQZStatus.Success, null);
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(ProcessingFileName, config.ParameterType), PQZStatus.OK, null);
                     return true;
 
-                case StandardConfigurationEnum.LAST_DOWNLOADED_FILE_NAME:
-                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(LastDownloadedFileName, config.ParameterType), PQZStatus.Success, null);
+                case StandardConfigurationEnum.STD_LAST_DOWNLOADED_FILENAME:
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(LastDownloadedFileName, config.ParameterType), PQZStatus.OK, null);
                     return true;
 
                 case StandardConfigurationEnum.ALL_FILES_PROCESS_PROGRESS:
@@ -428,7 +402,7 @@ namespace FENROBEX.Server.Components
 
                         FilesPrecentage = AllFilesProcessProgress;
 
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<float>((float)FilesPrecentage, config.ParameterType), PQZStatus.Success, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<float>((float)FilesPrecentage, config.ParameterType), PQZStatus.OK, null);
                         return true;
                     }
 
@@ -439,10 +413,10 @@ namespace FENROBEX.Server.Components
                     return this.GetHistoricalDataEstimatedTimeLeftInSec(config, out value);
 
                 case StandardConfigurationEnum.NUMBER_OF_FILES_IN_QUEUE:
-                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<int>(NumberOfFilesInQueue, config.ParameterType), PQZStatus.Success, null);
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<int>(NumberOfFilesInQueue, config.ParameterType), PQZStatus.OK, null);
                     return true;
 
-                case StandardConfigurationEnum.DATA_BASE_STATUS:
+                case StandardConfigurationEnum.STD_DATA_BASE_STATUS:
                     return this.GetDataBaseStatus(config, out value);
 
                 case StandardConfigurationEnum.IS_COMPONENT_FINISHED_CALCULATE:
@@ -455,18 +429,18 @@ namespace FENROBEX.Server.Components
                     {
                         string allValuesToSendToGUI = GetAllComponentParametersStr();
 
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(allValuesToSendToGUI, config.ParameterType), PQZStatus.Success, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(allValuesToSendToGUI, config.ParameterType), PQZStatus.OK, null);
                         return true;
                     }
 
-                case StandardConfigurationEnum.SUPPORTED_SYNC_INTERVALS:
+                case StandardConfigurationEnum.STD_SUPPORTED_SYNC_INTERVALS:
                     return this.GetSupportedSyncIntervals(config, out value);
 
                 case StandardConfigurationEnum.PARAMETERS_NOT_CALCULATED_BY_SERVER:
                     return this.GetParametersNotCalculateByServer(config, out value);
 
-                case StandardConfigurationEnum.DEVICE_CONNECTION_STATUS:
-                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)DeviceConnection, config.ParameterType), PQZStatus.Success, null);
+                case StandardConfigurationEnum.STD_DEVICE_CONNECTION_STATUS:
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)DeviceConnection, config.ParameterType), PQZStatus.OK, null);
                     return true;
 
                 case StandardConfigurationEnum.CALIBRATION_INFO:
@@ -482,7 +456,7 @@ namespace FENROBEX.Server.Components
                     }
                     return true;
 
-                case StandardConfigurationEnum.PERMISSION_LEVEL:
+                case StandardConfigurationEnum.STD_PERMISSION_LEVEL:
                     return this.GetPermissionLevel(config, sessionID, out value);
 
                 case StandardConfigurationEnum.ALL_PHYSICAL_CHANNELS:
@@ -490,7 +464,7 @@ namespace FENROBEX.Server.Components
                         List<uint> allPhysicalChannels = this._DAL.GetAllPhysicalChannels().ToList();
                         ListValuesContainer<uint> channelsContainer = new ListValuesContainer<uint>();
                         channelsContainer.AddRange(allPhysicalChannels);
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(channelsContainer, FENROBEXType.UIntArray), PQZStatus.Success, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(channelsContainer, FENROBEXType.UIntArray), PQZStatus.OK, null);
                         return true;
                     }
 
@@ -507,7 +481,7 @@ namespace FENROBEX.Server.Components
                         ioChannels.AddRange(analogOutputChannels);
                         ListValuesContainer<uint> channelsContainer = new ListValuesContainer<uint>();
                         channelsContainer.AddRange(ioChannels);
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(channelsContainer, FENROBEXType.UIntArray), PQZStatus.Success, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(channelsContainer, FENROBEXType.UIntArray), PQZStatus.OK, null);
                         return true;
                     }
 
@@ -516,7 +490,7 @@ namespace FENROBEX.Server.Components
                         List<uint> voltageChannels = this._DAL.GetPhysicalChannelsByTypeMostUpdated(ChannelTypeEnum.Voltage).ToList();
                         ListValuesContainer<uint> channelsContainer = new ListValuesContainer<uint>();
                         channelsContainer.AddRange(voltageChannels);
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(channelsContainer, FENROBEXType.UIntArray), PQZStatus.Success, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(channelsContainer, FENROBEXType.UIntArray), PQZStatus.OK, null);
                         return true;
                     }
 
@@ -525,7 +499,7 @@ namespace FENROBEX.Server.Components
                         List<uint> currentChannels = this._DAL.GetPhysicalChannelsByTypeMostUpdated(ChannelTypeEnum.Current).ToList();
                         ListValuesContainer<uint> channelsContainer = new ListValuesContainer<uint>();
                         channelsContainer.AddRange(currentChannels);
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(channelsContainer, FENROBEXType.UIntArray), PQZStatus.Success, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(channelsContainer, FENROBEXType.UIntArray), PQZStatus.OK, null);
                         return true;
                     }
 
@@ -534,7 +508,7 @@ namespace FENROBEX.Server.Components
                         List<uint> virtualChannels = this._DAL.GetAllEnabledVirtualChannels().ToList();
                         ListValuesContainer<uint> channelsContainer = new ListValuesContainer<uint>();
                         channelsContainer.AddRange(virtualChannels);
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(channelsContainer, FENROBEXType.UIntArray), PQZStatus.Success, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(channelsContainer, FENROBEXType.UIntArray), PQZStatus.OK, null);
                         return true;
                     }
 
@@ -546,7 +520,7 @@ namespace FENROBEX.Server.Components
                     value = new ConfigurationParameterAndValue(StandardConfigurationEnum.REPORT_DISABLED_PARAMETERS_LIST, new FENROBEXValue<List<string>>(_reportDisabledPrmsList, FENROBEXType.StringArray), null);
                     return true;
 
-                case StandardConfigurationEnum.FTP_USER_NAME:
+                case StandardConfigurationEnum.FTP_USERNAME:
                 case StandardConfigurationEnum.FTP_PASSWORD:
                 case StandardConfigurationEnum.SFTP_USER_NAME:
                 case StandardConfigurationEnum.SFTP_PASSWORD:
@@ -564,13 +538,13 @@ namespace FENROBEX.Server.Components
                             {
                                 decryptedValue = encryptedValue.Value;
                             }
-                            value.UpdateValue(new FENROBEXValue<string>(decryptedValue, FENROBEXType.String));
+                            value.UpdateValue(new FENROBEXValue<string>(decryptedValue, FENROBEXType.STRING));
                         }
                         return true;
                     }
 
                 case StandardConfigurationEnum.IS_SUPPORT_INSTANT_PARAMS:
-                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<bool>(IsSupportInstatntParams, config.ParameterType), PQZStatus.Success, null);
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<bool>(IsSupportInstatntParams, config.ParameterType), PQZStatus.OK, null);
                     return true;
             }
 

@@ -14,7 +14,6 @@ using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.PQZBinary;
-using FENROBEX.Server.Configurations;
 using FENROBEX.Server.Managers.Events;
 using TelroLor;
 using System;

@@ -2,15 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Remoting;
 using System.Linq;
-using FENROBEX.Server.Managers.Datastore;
 using FENROBEX.Server.Managers.DataFetcher;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Server.Managers.Calculations;
 using FENROBEX.Data.Events;
-using FENROBEX.Data.Diagnosis;
-using FENROBEX.Server.Managers.EventTracer;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
@@ -19,7 +15,6 @@ using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Server.Managers.RealTimeData;
 using FENROBEX.Server.Managers.Events;
 using FENROBEX.Security;
-using FENROBEX.Server.Authentication;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Common.Statuses;
 
@@ -100,7 +95,7 @@ namespace FENROBEX.Server.Components
         public override void StopRealTimeParameters()
         {
             ConfigurationParameterAndValueContainer config = new ConfigurationParameterAndValueContainer();
-            config.Add(StandardConfigurationEnum.StopGetRealTimeData, new FENROBEXValue<bool>(true, FENROBEXType.Boolean));
+            config.Add(StandardConfigurationEnum.StopGetRealTimeData, new FENROBEXValue<bool>(true, FENROBEXType.BOOL));
 
             DeviceGateway.OperationRequest(OperationType.StopRealTimeParameters, config, false, true);
         }
@@ -207,7 +202,7 @@ namespace FENROBEX.Server.Components
                                 // Every other group is expected to hold a single float. For
                                 // example, 1.2 with a ratio of 100 becomes 120.
                                 var v = (answer.MeasurementValue as FENROBEXValue<float>).Value * (float)ratio;
-                                answer = new MeasurementParameterAndValue(parameter, new FENROBEXValue<float>(v, FENROBEXType.Float), answer.Status);
+                                answer = new MeasurementParameterAndValue(parameter, new FENROBEXValue<float>(v, FENROBEXType.REAL4), answer.Status);
                             }
                         }
                     }
@@ -355,7 +350,7 @@ namespace FENROBEX.Server.Components
                                 else
                                 {
                                     var v = (measuredParamAndVal.MeasurementValue as FENROBEXValue<float>).Value * (float)ratio;
-                                    answer[measuredParamAndVal.MeasurementParameter] = new MeasurementParameterAndValue(measuredParamAndVal.MeasurementParameter, new FENROBEXValue<float>(v, FENROBEXType.Float), measuredParamAndVal.Status);
+                                    answer[measuredParamAndVal.MeasurementParameter] = new MeasurementParameterAndValue(measuredParamAndVal.MeasurementParameter, new FENROBEXValue<float>(v, FENROBEXType.REAL4), measuredParamAndVal.Status);
                                 }
                             }
                         }

@@ -1,29 +1,19 @@
-using C5;
 using Common.Logging;
 using MathNet.Numerics.LinearAlgebra.Double;
 using FENROBEX.Data;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Measurements.MeasurementLogger.FENROBEXMeasurementLogger;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.PowerQuality.SolsaVel;
-using FENROBEX.PQZIP.Managers;
 using FENROBEX.Server.Managers.DataFetcher;
 using FENROBEX.Server.Managers.DataFetcher.Enum;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Server.Managers.Memory.FENROBEXMemoryManager;
-using FENROBEX.Server.Managers.Operations;
-using FENROBEX.Service.DAL;
-using FENROBEX.Service.DAL.DALExceptions;
-using FENROBEX.Service.DAL.SQLServiceRequestTable;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -51,7 +41,7 @@ namespace FENROBEX.Server.Components
 
             orgConfigCont.Add(StandardConfigurationEnum.OriginalParameterList, orgPrmsNames);
 
-            orgConfigCont.Add(StandardConfigurationEnum.IsMeasurementRealTime, new FENROBEXValue<Boolean>(isRealTimeParameters, FENROBEXType.Boolean));
+            orgConfigCont.Add(StandardConfigurationEnum.IsMeasurementRealTime, new FENROBEXValue<Boolean>(isRealTimeParameters, FENROBEXType.BOOL));
 
             bool isSoftwareSimulationMeasurementValid = true;
             ConfigurationParameterAndValueContainer suppMappingRes = null;

@@ -15,28 +15,19 @@ using FENROBEX.Data.File;
 using FENROBEX.Server.DataBase.Data;
 using System.Collections;
 using System.Data.SQLite;
-using FENROBEX.Data.File.Enum;
-using FENROBEX.Data.Outputs.CommonOutputs;
-using FENROBEX.Data.Common.File;
 using FENROBEX.Server.DataBase;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.GatewayUtilities;
 
 namespace FENROBEX.Server.Components
 {
-    public class FENROBEXPhysicalComponent : FENROBEXLocalComponent
+    public partial class FENROBEXPhysicalComponent : FENROBEXLocalComponent
     {
         #region Properties
 
         private bool _isExternalDB = false;
 
-        public ConcurrentDictionary<MeasurementParameterBase, HashSet<MeasurementParameterBase>> ConvertedParamsToOriginalsMap { get; set; }
-
         public Dictionary<FetchParametersInfo, List<MeasurementParameterBase>> HistoricalDataParams { get; set; }
-
-        public bool IsServerNeedsToCalculateParameters { get; set; } = false;
-
-        public FENROBEXDeviceGateway DeviceGateway { get; set; }
 
         #endregion
 

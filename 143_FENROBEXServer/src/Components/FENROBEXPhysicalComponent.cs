@@ -8,7 +8,6 @@ using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Device;
 using FENROBEX.Data.FileProcess;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Translation;
 using FENROBEX.FTP;
 using FTPErrorEnum = FENROBEX.FTP.Common.FTPErrorEnum;
 using FENROBEX.PowerQuality;
@@ -16,13 +15,8 @@ using FENROBEX.Server.Common.GlobalConfigurations;
 using FENROBEX.Server.Managers.Configurations;
 using FENROBEX.Server.Managers.Data;
 using FENROBEX.Server.Managers.DataFetcher;
-using FENROBEX.Server.Managers.DataHoleManager;
 using FENROBEX.Server.Managers.Events;
 using FENROBEX.Server.Managers.FileProcess;
-using FENROBEX.Server.Managers.Resources;
-using FENROBEX.Server.Managers.Setup;
-using FENROBEX.Server.RemoteComponents;
-using FENROBEX.Server.RemoteComponents.Objects;
 using FENROBEX.Service;
 using TelroLor;
 using Common.Logging;
@@ -36,12 +30,8 @@ using System.Reflection;
 using System.ServiceModel;
 using System.Threading;
 using System.Threading.Tasks;
-using FENROBEX.PowerQuality.Calculations;
 using FENROBEX.Common;
-using FENROBEX.Data.DataTransferObjects;
 using FENROBEX.Server.Common;
-using FENROBEX.Data.Enums;
-using FENROBEX.Server.Components.Objects;
 using MathNet.Numerics.LinearAlgebra;
 using MathNet.Numerics.LinearAlgebra.Double;
 
@@ -57,7 +47,6 @@ namespace FENROBEX.Server.Components
         public Guid RealTimeSessionID { get; private set; }
         // to hold settings from the DB
         private bool _isDirectDevice;
-        private bool _isExternalDB;
         private Guid _remoteComponentId;
         private Guid _remoteServerId;
         private readonly long DURATION_TO_TEST_FOR_BINARY_REQUEST;
@@ -72,7 +61,7 @@ namespace FENROBEX.Server.Components
         {
             base.Initiate();
             GetLastConfiguration<byte>(StandardConfigurationEnum.DevicesType);
-            if (TryGetLastConfiguration(new CustomConfiguration(CustomConfigurationEnum.SerialCommunicationPortName, FENROBEXType.String), out string appType))
+            if (TryGetLastConfiguration(new CustomConfiguration(CustomConfigurationEnum.SerialCommunicationPortName, FENROBEXType.STRING), out string appType))
             {
                 try
                 {
@@ -88,7 +77,7 @@ namespace FENROBEX.Server.Components
             {
                 DeviceGateway = null;
             }
-            if (TryGetLastConfiguration(new CustomConfiguration(CustomConfigurationEnum.FileFetchAppType, FENROBEXType.String), out string FileFetechAppName))
+            if (TryGetLastConfiguration(new CustomConfiguration(CustomConfigurationEnum.FileFetchAppType, FENROBEXType.STRING), out string FileFetechAppName))
             {
                 try
                 {
@@ -105,12 +94,12 @@ namespace FENROBEX.Server.Components
             }
 
             // check if this is the external DB component
-            TryGetLastConfiguration(StandardConfigurationEnum.IsExternalDB, out _isExternalDB);
+            TryGetLastConfiguration(StandardConfigurationEnum.STD_IS_EXTERNAL_DB, out _isExternalDB);
             IsComponentScanning = false;
             IsComponentDownloading = false;
             LastScanningTime = PQZDateTime.MinValue;
             LastDownloadingTime = PQZDateTime.MinValue;
-            if (TryGetLastConfiguration(new CustomConfiguration(CustomConfigurationEnum.ConverterType, FENROBEXType.String), out string type))
+            if (TryGetLastConfiguration(new CustomConfiguration(CustomConfigurationEnum.CONVERTER_TYPE, FENROBEXType.STRING), out string type))
             {
                 if (!string.IsNullOrEmpty(type))
                 {
@@ -203,7 +192,7 @@ namespace FENROBEX.Server.Components
             {
                 // if not previously configured or is an earlier configured version,
                 // set the latest version of fetching
-                this.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.LastVersionUpdatedFrom, new FENROBEXValue<string>(fetchedVersion.ToString(), FENROBEXType.String), null),
+                this.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.LastVersionUpdatedFrom, new FENROBEXValue<string>(fetchedVersion.ToString(), FENROBEXType.STRING), null),
                     PQZDateTime.UtcNowTelroLor, "");
             }
 
@@ -358,7 +347,6 @@ namespace FENROBEX.Server.Components
         public PQZDateTime LastTimeTryingToInsertCalcBinaryCase { get; set; }
         public PQZDateTime LastTimeTryingToInsertCalcGeneralCase { get; set; }
         public long LastMinSummaryDataTimeForSyncInFetch { get; set; }
-        public Dictionary<FetchParametersInfo, List<MeasurementParameterBase>> HistoricalDataParams { get; set; }
         public Dictionary<FetchParametersInfo, List<MeasurementParameterBase>> HistoricalRefetchDataParams { get; set; }
         public bool IsPrmsUpdated { get; set; }
         public bool IsNeedToClearRefetchInfo { get; set; }

@@ -10,13 +10,10 @@ using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Server.Managers.Configurations;
 using FENROBEX.Data.Events;
 using System.Threading.Tasks;
-using FENROBEX.Data.RecordsContainer.Enums.Protocol;
 using FENROBEX.Data.Events.Filters;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Server.Managers.Common;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Data.Security;
 using System.IO;
 using System.Threading.Tasks.Dataflow;
 using FENROBEX.PQZBinary;
@@ -25,16 +22,12 @@ using FENROBEX.Data;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Exceptions;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.SerializeObject;
 using FENROBEX.Server.Common.GlobalConfigurations;
 using FENROBEX.Server.Common.Events;
 using FENROBEX.Server.Managers.Security;
 using System.ServiceModel.Security;
-using SMSNotification.Data;
-using FENROBEX.Data.Events.Classifications;
 using TelroLor;
 using FENROBEX.Data.Network;
-using FENROBEX.Data.SerializeObject.ListObject;
 using System.ServiceModel.Channels;
 
 namespace FENROBEX.Server.Components
@@ -761,7 +754,7 @@ namespace FENROBEX.Server.Components
             {
                 throw new Exception("Fail to request operation");
             }
-            else if (opResp.Status != PQZStatus.Success)
+            else if (opResp.Status != PQZStatus.OK)
             {
                 throw new Exception("Fail to request operation");
             }
@@ -845,7 +838,7 @@ namespace FENROBEX.Server.Components
 				if (retrievedRecord != null)
 				{
 					if (retrievedRecord.Status == PQZStatus.ServerDataBaseIsNotExist)
-						return ServerStatus.NoDatabase;
+						return ServerStatus.NoDataBase;
 				}
 
 				ErrorRecord record = GetIsLicenseInstaled(serverID) as ErrorRecord;
@@ -898,7 +891,7 @@ namespace FENROBEX.Server.Components
 			{
 				throw new Exception("Fail to request operation");
 			}
-			else if (opResp.Status != PQZStatus.Success)
+			else if (opResp.Status != PQZStatus.OK)
 			{
 				throw new Exception("Fail to request operation");
 			}
@@ -922,7 +915,7 @@ namespace FENROBEX.Server.Components
             {
                 throw new Exception("Fail to request operation");
             }
-            else if (opResp.Status != PQZStatus.Success)
+            else if (opResp.Status != PQZStatus.OK)
             {
                 throw new Exception("Fail to request operation");
             }
@@ -946,7 +939,7 @@ namespace FENROBEX.Server.Components
             {
                 throw new Exception("Fail to request operation");
             }
-            else if (opResp.Status != PQZStatus.Success)
+            else if (opResp.Status != PQZStatus.OK)
             {
                 throw new Exception("Fail to request operation");
             }
@@ -973,7 +966,7 @@ namespace FENROBEX.Server.Components
 			{
 				throw new Exception("Fail to request operation");
 			}
-			else if (opResp.Status != PQZStatus.Success)
+			else if (opResp.Status != PQZStatus.OK)
 			{
 				throw new Exception("Fail to request operation");
 			}
@@ -1062,7 +1055,7 @@ namespace FENROBEX.Server.Components
         public async Task<FENROBEXResponse> RequestAsync(FENROBEXRequest req, PQZTimeSpan? timeOut = null)
         {            
 			FENROBEXResponse resp = null;
-            PQZStatus serverConnectionStatus = PQZStatus.Success;
+            PQZStatus serverConnectionStatus = PQZStatus.OK;
 
             if (_serverStatus != ServerStatus.OK)
             {
@@ -1207,7 +1200,7 @@ namespace FENROBEX.Server.Components
 			}
 
             //in fail case (ex. server disconnected).
-            if (serverConnectionStatus != PQZStatus.Success)
+            if (serverConnectionStatus != PQZStatus.OK)
 			{
                 resp = new FENROBEXResponse(req.ID);
 
@@ -1230,7 +1223,7 @@ namespace FENROBEX.Server.Components
         {
             FENROBEXResponse resp = null;
 
-            PQZStatus serverConnectionStatus = PQZStatus.Success;
+            PQZStatus serverConnectionStatus = PQZStatus.OK;
 
             // Short-circuits without touching the network unless the status is OK, so after Stop,
             // LoginFailed, NoDatabase, NoLicense or NoPassword every call fails fast until
@@ -1391,7 +1384,7 @@ namespace FENROBEX.Server.Components
             }
 
             //in fail case (ex. server disconnected).
-            if (serverConnectionStatus != PQZStatus.Success)
+            if (serverConnectionStatus != PQZStatus.OK)
             {
                 resp = new FENROBEXResponse(req.ID);
 
@@ -1625,7 +1618,7 @@ namespace FENROBEX.Server.Components
 				OperationResponseRecord opResp = resp.GetRecord(0) as OperationResponseRecord;
 				// A rejected login sets LoginFailed, which makes Request and RequestAsync fail
 				// fast until a later successful OpenSession.
-				if (opResp == null || opResp.Status != PQZStatus.Success)
+				if (opResp == null || opResp.Status != PQZStatus.OK)
 				{
 					//not success --> need to retry
 					_serverStatus = ServerStatus.LoginFailed;
@@ -1681,7 +1674,7 @@ namespace FENROBEX.Server.Components
                 }
 			}
 
-			return PQZStatus.Success;
+			return PQZStatus.OK;
 		}
 
 		/// <summary>
@@ -1714,7 +1707,7 @@ namespace FENROBEX.Server.Components
 			FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), _sessionID);
 
 			
-			GetInstantConfigurationRecord instConfRecord = new GetInstantConfigurationRecord(objectID, new List<ConfigurationParameterBase>() { new Data.Configurations.StandardConfiguration(StandardConfigurationEnum.DataBaseExist, Data.Configurations.Enums.FENROBEXType.Boolean) });
+			GetInstantConfigurationRecord instConfRecord = new GetInstantConfigurationRecord(objectID, new List<ConfigurationParameterBase>() { new Data.Configurations.StandardConfiguration(StandardConfigurationEnum.DataBaseExist, Data.Configurations.Enums.FENROBEXType.BOOL) });
 			req.AddRecord(instConfRecord);
 
 
@@ -1746,7 +1739,7 @@ namespace FENROBEX.Server.Components
 		{					
 			FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), _sessionID);
 
-			GetInstantConfigurationRecord instConfRecord = new GetInstantConfigurationRecord(objectID, new List<ConfigurationParameterBase>() { new Data.Configurations.StandardConfiguration(StandardConfigurationEnum.DataBaseExist, Data.Configurations.Enums.FENROBEXType.Boolean) });
+			GetInstantConfigurationRecord instConfRecord = new GetInstantConfigurationRecord(objectID, new List<ConfigurationParameterBase>() { new Data.Configurations.StandardConfiguration(StandardConfigurationEnum.DataBaseExist, Data.Configurations.Enums.FENROBEXType.BOOL) });
 			req.AddRecord(instConfRecord);
 
 			FENROBEXResponse resp = RequestWithoutSession(req);

@@ -4,7 +4,7 @@ namespace FENROBEX.Server.DataComposers
     using FENROBEX.Server.Common.RequestResponse.Server;
     using FENROBEX.Server;
     using FENROBEX.Server.Common.NotificationMessages;
-    using FENROBEX.Server.DAL.DalComponents.Shared.Notifications;
+    using static FENROBEX.Server.DAL.DalComponents.Shared.Notifications;
     using FENROBEX.Server.DAL;
 
     public static class NotificationsRequestHandler

@@ -17,11 +17,8 @@ namespace FENROBEX.Server.DataComposers
     using FENROBEX.Server.Common.SolsaVel;
     using FENROBEX.Server.Common.RequestResponse.Common;
     using FENROBEX.Server.Common.RequestResponse.Server;
-    using FENROBEX.Server.Common.Resources;
     using FENROBEX.DAL;
     using FENROBEX.Logger;
-    using FENROBEX.ServerConfiguration;
-    using FENROBEX.ServerConfiguration.XmlConvert;
     using FENROBEX.Server.Common.Server;
 
 
@@ -61,7 +58,7 @@ namespace FENROBEX.Server.DataComposers
                     switch(oOperation.OperationType)
                     {
                         // ImportComponents
-                        case OperationRequestType.ImportComponents:
+                        case OperationRequestType.Import_Components:
                             bool ImportComponentsSuccess = true;
                             // Any failure during import becomes a false result for this operation
                             // only. The exception is discarded without being logged.

@@ -12,8 +12,6 @@ using FENROBEX.Site;
 using FENROBEX.DBFramework;
 using FENROBEX.Server.Common.Configuration;
 using Logger = FENROBEX.Logger;
-using FENROBEX.Server.Common.CommunicationProtocols;
-using FENROBEX.Server.Common.Metadata.Notifications;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.RequestResponse.Server;
 using FENROBEX.Server.Common.Server;
@@ -494,15 +492,15 @@ namespace FENROBEX.Server.DataComposers
                             }
                         #endregion EmailEncryptedConnection
                         #region EmailUsername
-                        case ServerParameter.EmailUsername:
+                        case ServerParameter.Email_Username:
                             {
                                 // Email username.
                                 string string_Value = string.Empty;
 
                                 if (Request is ServerGetDefaultParametersRequest)
-                                    string_Value = Server.GetDefaultConfiguration<string>(ConfigParams.EmailUsername);
+                                    string_Value = Server.GetDefaultConfiguration<string>(ConfigParams.EMAIL_USERNAME);
                                 else
-                                    string_Value = Server.DAL.Configuration.GetConfiguration<string>(ConfigParams.EmailUsername);
+                                    string_Value = Server.DAL.Configuration.GetConfiguration<string>(ConfigParams.EMAIL_USERNAME);
                                 Response.SetParameter(p, string_Value);
                                 break;
                             }
@@ -569,13 +567,13 @@ namespace FENROBEX.Server.DataComposers
                             }
                         #endregion EmailFrom
                         #region EmailPassword
-                        case ServerParameter.EmailPassword:
+                        case ServerParameter.Email_Password:
                             {
                                 string value = string.Empty;
                                 if (Request is ServerGetDefaultParametersRequest)
-                                    value = Server.GetDefaultConfiguration<string>(ConfigParams.EmailPassword);
+                                    value = Server.GetDefaultConfiguration<string>(ConfigParams.EMAIL_PASSWORD);
                                 else
-                                    value = Server.DAL.Configuration.GetConfiguration<string>(ConfigParams.EmailPassword);
+                                    value = Server.DAL.Configuration.GetConfiguration<string>(ConfigParams.EMAIL_PASSWORD);
                                 Response.SetParameter(p, value);
                                 break;
                             }
@@ -1097,11 +1095,11 @@ namespace FENROBEX.Server.DataComposers
                         #endregion EmailEncryptedConnection
 
                         #region EmailUsername
-                        case ServerParameter.EmailUsername:
+                        case ServerParameter.Email_Username:
                             {
                                 if (value is string)
                                 {
-                                    Server.DAL.Configuration.SetConfiguration<string>(ConfigParams.EmailUsername, (string)value);
+                                    Server.DAL.Configuration.SetConfiguration<string>(ConfigParams.EMAIL_USERNAME, (string)value);
                                 }
 
                                 break;
@@ -1109,11 +1107,11 @@ namespace FENROBEX.Server.DataComposers
                         #endregion EmailUsername
 
                         #region EmailPassword
-                        case ServerParameter.EmailPassword:
+                        case ServerParameter.Email_Password:
                             {
                                 if (value is string)
                                 {
-                                    Server.DAL.Configuration.SetConfiguration<string>(ConfigParams.EmailPassword, (string)value);
+                                    Server.DAL.Configuration.SetConfiguration<string>(ConfigParams.EMAIL_PASSWORD, (string)value);
                                 }
 
                                 break;

@@ -172,7 +172,7 @@ namespace FENROBEX.Server.EmbededGateway
             req.AddRecord(rec);
             switch (gatewayConnectionType)
             {
-                case GatewayConnectionTypeEnum.BINARY:
+                case GatewayConnectionTypeEnum.Binary:
                     Byte[] binaryResponse;
                     byte[] binaryRequest = PQZBinaryWriter.WriteMessage(req);
                     request = RequestDevice(req.ID, binaryRequest, out binaryResponse);

@@ -14,7 +14,6 @@ using FENROBEX.AddOn.HostView.Gateway;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Fetching;
 using FENROBEX.Data.Common.Mapping;
-using FENROBEX.Data.Common.Parsers;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
@@ -25,8 +24,6 @@ using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.RecordsContainer.Records.ServicesRecords;
-using FENROBEX.Data.Reports.Requests.Instant;
 using FENROBEX.PQZBinary;
 using FENROBEX.PQZxml;
 using FENROBEX.Server.Managers.Components;
@@ -361,7 +358,7 @@ namespace FENROBEX.Server.EmbededGateway
 				if (instantConfigRecord != null)
 				{
 					ConfigurationParameterAndValue isDeviceListenerModeParamAndVal = null;
-					if (instantConfigRecord.Configuration.TryGetValue(new CustomConfiguration("GATEWAY_DOWN_LINK_MODE", FENROBEXType.Boolean), out isDeviceListenerModeParamAndVal))
+					if (instantConfigRecord.Configuration.TryGetValue(new CustomConfiguration("GATEWAY_DOWN_LINK_MODE", FENROBEXType.BOOL), out isDeviceListenerModeParamAndVal))
 					{
 						return ((FENROBEXValue<bool>)isDeviceListenerModeParamAndVal.ConfigurationValue).Value;
 					}
@@ -383,7 +380,7 @@ namespace FENROBEX.Server.EmbededGateway
 				if (instantConfigRecord != null)
 				{
 					string deviceIP;
-					instantConfigRecord.Configuration.TryGetConfigurationValue<string>(StandardConfigurationEnum.DEVICE_IP, out deviceIP);
+					instantConfigRecord.Configuration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_DEVICE_IP, out deviceIP);
 
 					string remoteURL;
 					instantConfigRecord.Configuration.TryGetConfigurationValue<string>(StandardConfigurationEnum.GATEWAY_TCP_PORT, out remoteURL);
@@ -412,7 +409,7 @@ namespace FENROBEX.Server.EmbededGateway
 				if (_connectionMap.TryGetValue(connectionID, out conn))
 				{
 					var req = new GetInstantConfigurationRecord(conn.CompGuid);
-					req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.GATEWAY_CONNECTION_TYPE, FENROBEXType.UInt8));
+					req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_GATEWAY_CONNECTION_TYPE, FENROBEXType.UINT8));
 
 					var fenrobexRequest = new FENROBEXRequest(Guid.NewGuid(), connectionID);
 					fenrobexRequest.AddRecord(req);
@@ -429,7 +426,7 @@ namespace FENROBEX.Server.EmbededGateway
 							var instantConfigRecord = record as InstantConfigurationRecord;
 
 							byte gatewayConnTypeByte;
-							if (instantConfigRecord.Configuration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.GATEWAY_CONNECTION_TYPE, out gatewayConnTypeByte))
+							if (instantConfigRecord.Configuration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_GATEWAY_CONNECTION_TYPE, out gatewayConnTypeByte))
 								gatewayConnType = (GatewayConnectionTypeEnum)gatewayConnTypeByte;
 
 						}
@@ -679,10 +676,10 @@ namespace FENROBEX.Server.EmbededGateway
 							case OperationType.AboutDevice:
 								{
 									ConfigurationParameterAndValueContainer openSessionCongif = new ConfigurationParameterAndValueContainer();
-									openSessionCongif.AddParamWithValue(StandardConfigurationEnum.DEVICE_USER_NAME, "user0");
-									openSessionCongif.AddParamWithValue(StandardConfigurationEnum.DEVICE_PASSWORD, "PASSWORD_PLACEHOLDER");
+									openSessionCongif.AddParamWithValue(StandardConfigurationEnum.STD_DEVICE_USER_NAME, "user0");
+									openSessionCongif.AddParamWithValue(StandardConfigurationEnum.STD_DEVICE_PASSWORD, "PASSWORD_PLACEHOLDER");
 									openSessionCongif.AddParamWithValue(StandardConfigurationEnum.GATEWAY_TCP_PORT, "");
-									openSessionCongif.AddParamWithValue(StandardConfigurationEnum.DEVICE_IP, "");
+									openSessionCongif.AddParamWithValue(StandardConfigurationEnum.STD_DEVICE_IP, "");
 									openSessionCongif.AddParamWithValue(StandardConfigurationEnum.FTP_SERVER_PROTOCOL, "Http");
 									var aboutResponse = new OperationResponseRecord(operationReq.ObjectID, operationReq.OperationType, openSessionCongif);
 									retResponse.AddRecord(aboutResponse);
@@ -691,7 +688,7 @@ namespace FENROBEX.Server.EmbededGateway
 							case OperationType.IdentifyDevice:
 								{
 									string deviceIP;
-									operationReq.OperationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.DEVICE_IP, out deviceIP);
+									operationReq.OperationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_DEVICE_IP, out deviceIP);
 									bool deviceIsHttps = false;
 									string httpProtocol;
 									if (operationReq.OperationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.FTP_SERVER_PROTOCOL, out httpProtocol))
@@ -704,8 +701,8 @@ namespace FENROBEX.Server.EmbededGateway
 									{
 										string userName;
 										string password;
-										if (operationReq.OperationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.DEVICE_USER_NAME, out userName) &&
-											operationReq.OperationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.DEVICE_PASSWORD, out password))
+										if (operationReq.OperationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_DEVICE_USER_NAME, out userName) &&
+											operationReq.OperationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_DEVICE_PASSWORD, out password))
 										{
 											GatewayConnection tmpConn = new GatewayConnection();
 											tmpConn.URL = deviceIP;
@@ -733,7 +730,7 @@ namespace FENROBEX.Server.EmbededGateway
 											}
 											else
 											{
-												operationRes.Status = PQZStatus.Success;
+												operationRes.Status = PQZStatus.OK;
 												// close session after identiy device
 												Guid sessionId = Guid.Parse(sessionStr);
 												tmpConn.ConnectionID = sessionId;
@@ -742,7 +739,7 @@ namespace FENROBEX.Server.EmbededGateway
 										}
 										else
 										{
-											operationRes.Status = PQZStatus.Success;
+											operationRes.Status = PQZStatus.OK;
 										}
 									}
 									else if (identityRes.StatusCode == StatusCode.HttpsError)
@@ -757,7 +754,7 @@ namespace FENROBEX.Server.EmbededGateway
 
 									break;
 								}
-							case OperationType.OpenSession:
+							case OperationType.OPEN_SESSION:
 								{
 									Guid? deviceId = operationReq.ObjectID;
 									var refResponse = GetDeviceConfigurationFromHost(deviceId.Value);
@@ -775,8 +772,8 @@ namespace FENROBEX.Server.EmbededGateway
 							case OperationType.Ping:
 								{
 									ConfigurationParameterAndValueContainer openSessionCongif = new ConfigurationParameterAndValueContainer();
-									openSessionCongif.AddParamWithValue(StandardConfigurationEnum.DEVICE_USER_NAME, "user0");
-									openSessionCongif.AddParamWithValue(StandardConfigurationEnum.DEVICE_PASSWORD, "PASSWORD_PLACEHOLDER");
+									openSessionCongif.AddParamWithValue(StandardConfigurationEnum.STD_DEVICE_USER_NAME, "user0");
+									openSessionCongif.AddParamWithValue(StandardConfigurationEnum.STD_DEVICE_PASSWORD, "PASSWORD_PLACEHOLDER");
 									openSessionCongif.AddParamWithValue(StandardConfigurationEnum.GATEWAY_TCP_PORT, "");
 									openSessionCongif.AddParamWithValue(StandardConfigurationEnum.FTP_SERVER_PROTOCOL, "Http");
 									var aboutResponse = new OperationResponseRecord(operationReq.ObjectID, operationReq.OperationType, openSessionCongif);
@@ -802,7 +799,7 @@ namespace FENROBEX.Server.EmbededGateway
 								{
 									CleanUPWaveformRealTime(operationReq.ObjectID.Value);
 								}
-								retResponse.AddRecord(new OperationResponseRecord(operationReq.ObjectID, operationReq.OperationType, PQZStatus.Success, new ConfigurationParameterAndValueContainer()));
+								retResponse.AddRecord(new OperationResponseRecord(operationReq.ObjectID, operationReq.OperationType, PQZStatus.OK, new ConfigurationParameterAndValueContainer()));
 								break;
 							default:
 								retResponse.AddRecord(new ErrorRecord(operationReq.ObjectID, PQZStatus.NoMatchingObjectDetected));
@@ -835,7 +832,7 @@ namespace FENROBEX.Server.EmbededGateway
 				List<MeasurementParameterBase> nonMapped;
 				var newGetWaveformRecord = this.CreateGetWaveformDeviceRecord(operationReq, out paramMapping, out nonMapped);
 
-				if (newGetWaveformRecord.Item2 != PQZStatus.Success)
+				if (newGetWaveformRecord.Item2 != PQZStatus.OK)
 					return new ErrorRecord(operationReq.ObjectID, newGetWaveformRecord.Item2);
 
 
@@ -900,7 +897,7 @@ namespace FENROBEX.Server.EmbededGateway
 
 					foreach (string paramStr in paramsPram)
 					{
-						MeasurementParameterBase strongParam = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(paramStr, FENROBEXType.Float, null, resolveCalcAbIfUnknown: true);
+						MeasurementParameterBase strongParam = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(paramStr, FENROBEXType.REAL4, null, resolveCalcAbIfUnknown: true);
 						MeasurementParameterBase morphedParam;
 
 						if (strongParam is ChannelMeasurementParameter)
@@ -926,7 +923,7 @@ namespace FENROBEX.Server.EmbededGateway
 
 
 					FENROBEXRecordBase pqzRecord = null;
-					var zStatus = PQZStatus.Success;
+					var zStatus = PQZStatus.OK;
 					if (morphedParams.Count > 0)
 						pqzRecord = new GetInstantDataRecord(operationReq.ObjectID, morphedParams);
 					else
@@ -1104,7 +1101,7 @@ namespace FENROBEX.Server.EmbededGateway
 					{
 						MeasurementParameterAndValues mAndV = null;
 
-						if (item.Status == PQZStatus.Success)
+						if (item.Status == PQZStatus.OK)
 						{
 							var instantValues = (item.MeasurementValue as FENROBEXValue<ListValuesContainer<float>>).Value;
 
@@ -1112,11 +1109,11 @@ namespace FENROBEX.Server.EmbededGateway
 
 							foreach (object value in instantValues)
 							{
-								BaseValue newBaseValue = new BaseDataValue<float>((float)value, FENROBEXType.Float, DataValueStatus.Success);
+								BaseValue newBaseValue = new BaseDataValue<float>((float)value, FENROBEXType.REAL4, DataValueStatus.Success);
 								realRetunraValues.Add(newBaseValue);
 							}
 
-							mAndV = new MeasurementParameterAndValues(parameterMapping[item.MeasurementParameter], realRetunraValues, PQZStatus.Success);
+							mAndV = new MeasurementParameterAndValues(parameterMapping[item.MeasurementParameter], realRetunraValues, PQZStatus.OK);
 							valueusCounts = realRetunraValues.Count;
 						}
 						else
@@ -1150,7 +1147,7 @@ namespace FENROBEX.Server.EmbededGateway
 					}
 
 
-					return new BaseDataRecord(objectID, PQZStatus.Success, st, et, st, et, ts, mAndVCon);
+					return new BaseDataRecord(objectID, PQZStatus.OK, st, et, st, et, ts, mAndVCon);
 				}
 				else if (record is ErrorRecord)
 				{
@@ -1354,11 +1351,11 @@ namespace FENROBEX.Server.EmbededGateway
 				InstantConfigurationRecord instantConfigRecord = record as InstantConfigurationRecord;
 				if (instantConfigRecord != null)
 				{
-					string deviceIP = instantConfigRecord.Configuration.GetConfigurationValue<string>(new StandardConfiguration(StandardConfigurationEnum.DEVICE_IP, FENROBEXType.String));
+					string deviceIP = instantConfigRecord.Configuration.GetConfigurationValue<string>(new StandardConfiguration(StandardConfigurationEnum.STD_DEVICE_IP, FENROBEXType.STRING));
 					gc.URL = deviceIP;
 
 					ConfigurationParameterAndValue isDeviceListenerModeParamAndVal = null;
-					if (instantConfigRecord.Configuration.TryGetValue(new CustomConfiguration("GATEWAY_DOWN_LINK_MODE", FENROBEXType.Boolean), out isDeviceListenerModeParamAndVal))
+					if (instantConfigRecord.Configuration.TryGetValue(new CustomConfiguration("GATEWAY_DOWN_LINK_MODE", FENROBEXType.BOOL), out isDeviceListenerModeParamAndVal))
 					{
 						gc.DownLinkRealTimeMode = ((FENROBEXValue<bool>)isDeviceListenerModeParamAndVal.ConfigurationValue).Value;
 					}
@@ -1383,14 +1380,14 @@ namespace FENROBEX.Server.EmbededGateway
 		private static string BuildDeviceConfigurationRequest(Guid componentID)
 		{
 			var req = new GetInstantConfigurationRecord(componentID);
-			req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.DEVICE_IP, FENROBEXType.String));
-			req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.GATEWAY_TCP_PORT, FENROBEXType.String));
-			req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.GATEWAY_CONNECTION_TYPE, FENROBEXType.UInt8));
-			req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.GATEWAY_DATA_ENCRYPTION, FENROBEXType.Boolean));
-			req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.DEVICE_USER_NAME, FENROBEXType.String));
-			req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.DEVICE_PASSWORD, FENROBEXType.String));
-			req.RequestedParameters.Add(new CustomConfiguration("GATEWAY_DOWN_LINK_MODE", FENROBEXType.Boolean));
-			req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.FTP_SERVER_PROTOCOL, FENROBEXType.String));
+			req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_DEVICE_IP, FENROBEXType.STRING));
+			req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.GATEWAY_TCP_PORT, FENROBEXType.STRING));
+			req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_GATEWAY_CONNECTION_TYPE, FENROBEXType.UINT8));
+			req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.GATEWAY_DATA_ENCRYPTION, FENROBEXType.BOOL));
+			req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_DEVICE_USER_NAME, FENROBEXType.STRING));
+			req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_DEVICE_PASSWORD, FENROBEXType.STRING));
+			req.RequestedParameters.Add(new CustomConfiguration("GATEWAY_DOWN_LINK_MODE", FENROBEXType.BOOL));
+			req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.FTP_SERVER_PROTOCOL, FENROBEXType.STRING));
 
 			var deviceConfigRequest = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
 			deviceConfigRequest.AddRecord(req);
@@ -1405,7 +1402,7 @@ namespace FENROBEX.Server.EmbededGateway
 			openSessionCongif.AddParamWithValue(StandardConfigurationEnum.GATEWAY_USER_NAME, userName);
 			openSessionCongif.AddParamWithValue(StandardConfigurationEnum.GATEWAY_PASSWORD, password);
 
-			OperationRequestRecord openSessionRec = new OperationRequestRecord(null, OperationType.OpenSession, openSessionCongif);
+			OperationRequestRecord openSessionRec = new OperationRequestRecord(null, OperationType.OPEN_SESSION, openSessionCongif);
 
 			FENROBEXRequest pqzRequest = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
 
@@ -1436,7 +1433,7 @@ namespace FENROBEX.Server.EmbededGateway
 					OperationResponseRecord operationResponse = openSessionRes.GetRecord(0) as OperationResponseRecord;
 					if (operationResponse != null)
 					{
-						if (operationResponse.Status == PQZStatus.Success)
+						if (operationResponse.Status == PQZStatus.OK)
 						{
 							sessionIDStr = operationResponse.OperationConfigurationResult.GetConfigurationValue<string>(StandardConfigurationEnum.WEB_SOCKET_SESSION_ID);
 
@@ -1470,7 +1467,7 @@ namespace FENROBEX.Server.EmbededGateway
 					OperationResponseRecord operationResponse = openSessionRes.GetRecord(0) as OperationResponseRecord;
 					if (operationResponse != null)
 					{
-						if (operationResponse.Status == PQZStatus.Success)
+						if (operationResponse.Status == PQZStatus.OK)
 						{
 							sessionIDStr = operationResponse.OperationConfigurationResult.GetConfigurationValue<string>(StandardConfigurationEnum.WEB_SOCKET_SESSION_ID);
 						}
@@ -1544,7 +1541,7 @@ namespace FENROBEX.Server.EmbededGateway
 					return errorRecord;
 				}
 
-				if (operationResponse.Status != PQZStatus.Success)
+				if (operationResponse.Status != PQZStatus.OK)
 				{
 					errorRecord = new ErrorRecord(null, operationResponse.Status);
 					return errorRecord;
@@ -1650,7 +1647,7 @@ namespace FENROBEX.Server.EmbededGateway
 					return new ErrorRecord(null, PQZStatus.UnitIsNotResponding);
 				}
 
-				if (operationResponse.Status != PQZStatus.Success)
+				if (operationResponse.Status != PQZStatus.OK)
 				{
 					return new ErrorRecord(null, operationResponse.Status);
 				}
@@ -1685,7 +1682,7 @@ namespace FENROBEX.Server.EmbededGateway
 					{
 						fenrobexRequest = new FENROBEXRequest(Guid.NewGuid(), oldSessionId);
 						List<ConfigurationParameterBase> parameters = new List<ConfigurationParameterBase>();
-						parameters.Add(new StandardConfiguration(StandardConfigurationEnum.IS_IP_ACQUISITION_ENABLE, FENROBEXType.UInt32));
+						parameters.Add(new StandardConfiguration(StandardConfigurationEnum.IS_IP_ACQUISITION_ENABLE, FENROBEXType.UINT4));
 						GetInstantConfigurationRecord configRecord = new GetInstantConfigurationRecord(null, parameters);
 						fenrobexRequest.AddRecord(configRecord);
 
@@ -1915,7 +1912,7 @@ namespace FENROBEX.Server.EmbededGateway
 					return new ErrorRecord(null, PQZStatus.UnitIsNotResponding);
 				}
 
-				if (operationResponse.Status != PQZStatus.Success)
+				if (operationResponse.Status != PQZStatus.OK)
 				{
 					return new ErrorRecord(null, operationResponse.Status);
 				}
@@ -1979,7 +1976,7 @@ namespace FENROBEX.Server.EmbededGateway
 		{
 			ConfigurationParameterAndValueContainer configCon = new ConfigurationParameterAndValueContainer();
 			configCon.AddParamWithValue(StandardConfigurationEnum.WEB_SOCKET_SESSION_ID, sessionID.ToString());
-			OperationRequestRecord operRecord = new OperationRequestRecord(null, OperationType.CloseSession, configCon);
+			OperationRequestRecord operRecord = new OperationRequestRecord(null, OperationType.CLOSE_SESSION, configCon);
 
 			FENROBEXRequest pqzRequest = new FENROBEXRequest(Guid.NewGuid(), sessionID);
 
@@ -2028,7 +2025,7 @@ namespace FENROBEX.Server.EmbededGateway
 			openSessionCongif.AddParamWithValue(StandardConfigurationEnum.GATEWAY_DATA_ENCRYPTION, false);
 			openSessionCongif.AddParamWithValue(StandardConfigurationEnum.GATEWAY_USER_NAME, userName);
 			openSessionCongif.AddParamWithValue(StandardConfigurationEnum.GATEWAY_PASSWORD, password);
-			OperationRequestRecord openSessionRec = new OperationRequestRecord(null, OperationType.OpenSession, openSessionCongif);
+			OperationRequestRecord openSessionRec = new OperationRequestRecord(null, OperationType.OPEN_SESSION, openSessionCongif);
 
 			req.AddRecord(openSessionRec);
 

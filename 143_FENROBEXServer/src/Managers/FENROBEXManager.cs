@@ -21,7 +21,6 @@ using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.License;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Server.Common.GlobalConfigurations;
-using FENROBEX.Server.Common.PowerQualityInformation;
 using FENROBEX.Server.Managers.AddOn;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Configurations;

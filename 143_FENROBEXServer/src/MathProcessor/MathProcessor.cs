@@ -9,11 +9,8 @@ using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Node.MathTools.ClassACalculation.Collections;
-using FENROBEX.Node.MathTools.ClassACalculation.Group;
-using FENROBEX.Server.MathProcessor.Builders;
 using FENROBEX.Server.MathProcessor.CalculatedData;
 using FENROBEX.Server.MathProcessor.ClassACalculation.Aggregation;
-using FENROBEX.Server.MathProcessor.Comparer;
 using FENROBEX.Server.MathProcessor.ComputedSignals;
 using FENROBEX.Server.MathProcessor.CycleCollections.Collections;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals;
@@ -21,7 +18,6 @@ using FENROBEX.Server.MathProcessor.Data;
 using FENROBEX.Server.MathProcessor.Enums;
 using FENROBEX.Server.MathProcessor.Utils;
 using FENROBEX.Data.Binary.Chunks.Data.Channels;
-using FENROBEX.Data.Binary.Chunks.Data.Channels.ThreePhase;
 using FENROBEX.Data.Binary.Chunks.Data.Channels.SimpleAnalogue;
 using TelroLor;
 using FENROBEX.Data.Configurations.Enums;
@@ -372,29 +368,29 @@ namespace FENROBEX.Server.MathProcessor
             // of these are changed to the Binary quantity.
             if ((dataObject.IsBinaryComputedSignalNeeded && (!parameter.IsHarmonicParameter || !(parameter.SyncInterval.SyncIntervalEnum == IntervalSynchronized.Cycle10Min && numOfSamples == 1)))
                 ||
-            (parameter.Group == Group.FundamentalVoltage && parameter.Quantity == QuantityEnum.Aggregated)
+            (parameter.Group == Group.FundamentalVoltage && parameter.Quantity == QuantityEnum.AGGREGATED)
             ||
-            (parameter.Group == Group.FundamentalVoltageAngleConvertedCompRef && parameter.Quantity == QuantityEnum.Aggregated)
+            (parameter.Group == Group.FundamentalVoltageAngleConvertedCompRef && parameter.Quantity == QuantityEnum.AGGREGATED)
             ||
-             (parameter.Group == Group.ReactivePowerActive && parameter.Quantity == QuantityEnum.Aggregated)
+             (parameter.Group == Group.ReactivePowerActive && parameter.Quantity == QuantityEnum.AGGREGATED)
             ||
-            (parameter.Group == Group.ReactivePowerReactive && parameter.Quantity == QuantityEnum.Aggregated)
+            (parameter.Group == Group.ReactivePowerReactive && parameter.Quantity == QuantityEnum.AGGREGATED)
             ||
-            (parameter.Group == Group.ReactivePowerApparent && parameter.Quantity == QuantityEnum.Aggregated)
+            (parameter.Group == Group.ReactivePowerApparent && parameter.Quantity == QuantityEnum.AGGREGATED)
             ||
-            (parameter.Group == Group.PowerActiveHarmonicActive && parameter.Quantity == QuantityEnum.Aggregated)
+            (parameter.Group == Group.PowerActiveHarmonicActive && parameter.Quantity == QuantityEnum.AGGREGATED)
             ||
-            (parameter.Group == Group.PowerActiveBasicActive && parameter.Quantity == QuantityEnum.Aggregated)
+            (parameter.Group == Group.PowerActiveBasicActive && parameter.Quantity == QuantityEnum.AGGREGATED)
             ||
-            (parameter.Group == Group.PowerActiveSubharmonicActive && parameter.Quantity == QuantityEnum.Aggregated)
+            (parameter.Group == Group.PowerActiveSubharmonicActive && parameter.Quantity == QuantityEnum.AGGREGATED)
             ||
-            (parameter.Group == Group.PowerActiveEvenActive && parameter.Quantity == QuantityEnum.Aggregated)
+            (parameter.Group == Group.PowerActiveEvenActive && parameter.Quantity == QuantityEnum.AGGREGATED)
             ||
-            (int)parameter.Group == (int)Group.PowerActiveInterharmonicCenterActive && parameter.Quantity == QuantityEnum.Aggregated
+            (int)parameter.Group == (int)Group.PowerActiveInterharmonicCenterActive && parameter.Quantity == QuantityEnum.AGGREGATED
             ||
-    (int)parameter.Group == (int)Group.PowerActiveDisplacementActive && parameter.Quantity == QuantityEnum.Aggregated
+    (int)parameter.Group == (int)Group.PowerActiveDisplacementActive && parameter.Quantity == QuantityEnum.AGGREGATED
             ||
-    (int)parameter.Group == (int)Group.PowerActiveDistortionActive && parameter.Quantity == QuantityEnum.Aggregated
+    (int)parameter.Group == (int)Group.PowerActiveDistortionActive && parameter.Quantity == QuantityEnum.AGGREGATED
             )
             {
                 isBasichMeasurementNeeded = true;

@@ -10,9 +10,7 @@ using System.ServiceModel.Configuration;
 using System.ServiceModel.Description;
 using System.Threading.Tasks;
 using System.Security.Cryptography.X509Certificates;
-using FENROBEX.CommonTask.Common;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.License;
@@ -25,16 +23,9 @@ using FENROBEX.PQZxml;
 
 using FENROBEX.Data.Common.AddOns;
 using FENROBEX.Data.Common.Data;
-using FENROBEX.Data.Common.Evaluations;
 using FENROBEX.Data.Common.Mapping;
-using FENROBEX.Data.Common.Providers;
-using FENROBEX.Data.Common.Remoting;
-using FENROBEX.Data.Common.Signature;
 using FENROBEX.Data.Common.Statuses;
-using FENROBEX.Data.Common.SubServiceFunction;
-using FENROBEX.Data.Common.Times;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Configurations.Configurations.Enums;
 using FENROBEX.Server.Common.GlobalConfigurations;
 using FENROBEX.Server.Managers;
 using FENROBEX.Server.Managers.AddOn;
@@ -775,7 +766,7 @@ namespace FENROBEX.Server.Service
                             case OperationType.RefreshUninstallerAddon:
                             {
                                 ListValuesContainer<string> values;
-                                bool b1 = operationRequestRecord.OperationConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.AddOnName, out values);
+                                bool b1 = operationRequestRecord.OperationConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_ADD_ON_NAME, out values);
                                 if (b1)
                                 {
 	                                if (!FENROBEXGlobalConfigurations.Instance.IsLocalMachineServer)
@@ -799,7 +790,7 @@ namespace FENROBEX.Server.Service
                                 byte operationByte;
                                 string destFolder;
                                 string zipFolder = null;
-                                bool b = operationRequestRecord.OperationConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.AddOnType, out operationByte);
+                                bool b = operationRequestRecord.OperationConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_ADD_ON_TYPE, out operationByte);
                                 bool b2 = operationRequestRecord.OperationConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.AddOnDestFolder, out destFolder)
                                       && operationRequestRecord.OperationConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.AddOnSourceZip, out zipFolder);
                                 if (b && b2)
@@ -814,7 +805,7 @@ namespace FENROBEX.Server.Service
                                     PQZStatus res = FENROBEXAddOnManager.Instance.RefreshAddons(addOnType, zipFolder, destFolder);
 
 	                                string compliancePath = "";
-                                    operationRequestRecord.OperationConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.AddOnCompliancePath, out compliancePath);
+                                    operationRequestRecord.OperationConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_ADD_ON_COMPLIANCE_PATH, out compliancePath);
 
 	                                if (!string.IsNullOrEmpty(compliancePath))
 	                                {
@@ -895,7 +886,7 @@ namespace FENROBEX.Server.Service
                     PQZStatus statusHost = resOperation.Status;
                     res = resOperation.Status;
 
-                    if (statusHost != PQZStatus.Success)
+                    if (statusHost != PQZStatus.OK)
                     {
                         _mgr.WriteLog("Failed to uninstall addon    on enteprise server , status :" + statusHost.ToString(), EventLogEntryType.Error);
 
@@ -989,7 +980,7 @@ namespace FENROBEX.Server.Service
 	    private PQZStatus NotifyLocalServices(FENROBEXRequest req)
 	    {
 			//all is ok
-		    PQZStatus res = PQZStatus.Success;
+		    PQZStatus res = PQZStatus.OK;
 	        byte[] request = PQZBinaryWriter.WriteMessage(req);
 
             List<INotifyCallback> callbacks = new List<INotifyCallback>(_notifyCallbacksList);
@@ -1002,9 +993,9 @@ namespace FENROBEX.Server.Service
                     FENROBEXResponse response = (PQZBinaryReader.ReadMessage(callback.NotifyBinary(request),_protocolMapping) as FENROBEXResponse);
 
 	                OperationResponseRecord respOper = response.GetRecord(0) as OperationResponseRecord;
-	                if (respOper != null && respOper.Status == PQZStatus.Success)
+	                if (respOper != null && respOper.Status == PQZStatus.OK)
 			        {
-				        res = PQZStatus.Success;
+				        res = PQZStatus.OK;
                         _mgr.WriteLog("Finished notify local server  ", EventLogEntryType.Information);
                     }
 			        else if(respOper != null)
@@ -1079,7 +1070,7 @@ namespace FENROBEX.Server.Service
 		                {
 		                    ListValuesContainer<string> values;
 		                    bool b1 = operationRequestRecord.OperationConfiguration.TryGetConfigurationValue(
-		                        StandardConfigurationEnum.AddOnName, out values);
+		                        StandardConfigurationEnum.STD_ADD_ON_NAME, out values);
 		                    if (b1)
 		                    {
 		                        AddOnDetails details = new AddOnDetails(values.ToList()[0]);
@@ -1098,7 +1089,7 @@ namespace FENROBEX.Server.Service
 		                    byte operationByte;
 		                    string destFolder;
 		                    string zipFolder = null;
-		                    bool b = operationRequestRecord.OperationConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.AddOnType, out operationByte);
+		                    bool b = operationRequestRecord.OperationConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_ADD_ON_TYPE, out operationByte);
                             bool b2 = operationRequestRecord.OperationConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.AddOnDestFolder, out destFolder)
                                   && operationRequestRecord.OperationConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.AddOnSourceZip, out zipFolder);
 		                    if (b && b2)
@@ -1110,7 +1101,7 @@ namespace FENROBEX.Server.Service
 			                    }
 
                                 string compliancePath = "";
-                                operationRequestRecord.OperationConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.AddOnCompliancePath, out compliancePath);
+                                operationRequestRecord.OperationConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_ADD_ON_COMPLIANCE_PATH, out compliancePath);
 
                                 PQZStatus status = FENROBEXAddOnManager.Instance.RefreshAddons(addOnType, zipFolder, destFolder);
                                 if (!string.IsNullOrEmpty(compliancePath))

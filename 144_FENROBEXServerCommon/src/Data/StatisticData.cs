@@ -77,6 +77,25 @@ namespace FENROBEX.Server.Common.Data
         }
 
         /// <summary>
+        /// Folds another period's statistic into this one: the durations of equal bands and the
+        /// total durations add up, and the time span widens to cover both.
+        /// </summary>
+        public void Add(StatisticData Other)
+        {
+            foreach (KeyValuePair<int, StatisticDouble> band in Other.DataMap)
+            {
+                StatisticDouble existing;
+                if (DataMap.TryGetValue(band.Key, out existing))
+                    existing.Value += band.Value.Value;
+                else
+                    DataMap[band.Key] = new StatisticDouble(band.Value.Value);
+            }
+            SumDuration += Other.SumDuration;
+            TrueStartTime = Math.Min(TrueStartTime, Other.TrueStartTime);
+            TrueEndTime = Math.Max(TrueEndTime, Other.TrueEndTime);
+        }
+
+        /// <summary>
         /// Value of a band key, rounded to the step
         /// </summary>
         public static double GetValueInDouble(int Key, double StepValue)

@@ -9,6 +9,8 @@ namespace FENROBEX.Server.Common.Exceptions
     public enum FENROBEXFaultAuthenticatorCode
     {
         [EnumMember]
-        AuthorizationError
+        AuthorizationError,
+        // Names the server and other parts use.
+        General
     }
 }

@@ -19,6 +19,14 @@ namespace FENROBEX.Server.Common.Exceptions
         [EnumMember]
         DatabaseException,
         [EnumMember]
-        AuthenticatorException
+        AuthenticatorException,
+        // Names the server and other parts use.
+        SystemError,
+        ServerNotRunning,
+        EmptyRequest,
+        DatabaseError,
+        GeneralFault,
+        AuthenticatorError,
+        Unknown
     }
 }

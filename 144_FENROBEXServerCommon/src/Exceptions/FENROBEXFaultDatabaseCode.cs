@@ -11,6 +11,9 @@ namespace FENROBEX.Server.Common.Exceptions
         [EnumMember]
         GeneralError,
         [EnumMember]
-        Offline
+        Offline,
+        // Names the server and other parts use.
+        General,
+        ERROR_RECOVERABLE_CONNECTION_PROBLEM
     }
 }

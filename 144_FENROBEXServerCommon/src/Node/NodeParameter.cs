@@ -259,6 +259,17 @@ namespace FENROBEX.Server.Common.Node
         [EnumMember]
         ParameterTree,
         [EnumMember]
-        ExtendedParameters
+        ExtendedParameters,
+        // Names the server and other parts use.
+        NodeInfo_FriendlyName,
+        NodeInfo_MaxConnections,
+        NodeInfo_FTPFetcher_IncomingDirectorySizeLimitInMB,
+        NodeInfo_IncomingDirectoryPath,
+        NodeInfo_DataCoordinator_LimitationStatus_InFile,
+        NodeInfo_DataCoordinator_LimitationStatus_InDatabase,
+        Configuration_Alarms_AreAlarmsEnabled,
+        Configuration_AlarmSource_MainDriver,
+        Configuration_AlarmSource_OutputDriver,
+        Configuration_FTPFetcher_IncomingDirectoryPath
     }
 }

@@ -76,7 +76,34 @@ namespace FENROBEX.Server.Common.Node
         [EnumMember]
         DATABASE_UpdateLastDatabaseStatus,
         [EnumMember]
-        DATABASE_GetDatabaseStatistics
+        DATABASE_GetDatabaseStatistics,
+        // Names the server and other parts use.
+        RebuildDBIndexes,
+        RefreshEvents,
+        DeleteData,
+        RecalculateData,
+        ActivateParseAttempt,
+        RefreshParseService,
+        StartDownloadService,
+        StopDownloadService,
+        StartParseService,
+        StopParseService,
+        StartEventManager,
+        StopEventManager,
+        SwitchPhases,
+        RefreshEventManager,
+        ActivateDownloadAttempt,
+        RefreshDownloadService,
+        ResetPQZIPFolders,
+        ExportPQZIPFilters,
+        ResetPQZIPFiles,
+        GetDatabaseReport,
+        RecalculateMissingDataRecords,
+        ValidateMissingDataRecords,
+        UpdateParentMissingDataRecords,
+        DeleteDataFromTable,
+        UpdateDatabaseStatus,
+        ResetNodeRecovery
         #endregion Commands
 
     }

@@ -171,6 +171,18 @@ namespace FENROBEX.Server.Common.Node {
         [EnumMember] IO_DIGITAL_IN_CARD_4_DO6 = 90,
         [EnumMember] IO_DIGITAL_IN_CARD_4_DO7 = 91,
         [EnumMember] IO_DIGITAL_IN_CARD_4_DO8 = 92,
+        // Names the server and other parts use.
+        Vab2 = 93,
+        Vbc2 = 94,
+        Vca2 = 95,
+        Va2 = 96,
+        Vb2 = 97,
+        Vc2 = 98,
+        Ia2 = 99,
+        Ib2 = 100,
+        Ic2 = 101,
+        Seq_V2 = 102,
+        Seq_I2 = 103,
         #endregion
     }
 }

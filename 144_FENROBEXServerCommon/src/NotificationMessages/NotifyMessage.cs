@@ -72,7 +72,10 @@ namespace FENROBEX.Server.Common.NotificationMessages
             [EnumMember]
             Popup = 1,
             [EnumMember]
-            SMS = 2
+            SMS = 2,
+            // Names the server and other parts use.
+            SMTPMail = 3,
+            SNMP = 4
         }
 
         /// <summary>

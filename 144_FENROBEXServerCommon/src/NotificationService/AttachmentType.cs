@@ -101,6 +101,8 @@ namespace FENROBEX.Server.Common.NotificationService
         /// <summary>
         /// Office Open XML.
         /// </summary>
-        XLSX = 13
+        XLSX = 13,
+        // Names the server and other parts use.
+        None = 14
     }
 }

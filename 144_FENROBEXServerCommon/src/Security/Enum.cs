@@ -13,7 +13,9 @@ namespace FENROBEX.Server.Common.Security
     DatabaseError, 
     UserNotExists, 
     PasswordIncorrect, 
-    UserDeleted 
+    UserDeleted, 
+    // Names the server and other parts use.
+    Success
   }
   public enum SecurityMode { Low, Medium, High };
 

@@ -52,7 +52,25 @@ namespace FENROBEX.Server.Common.Server
 		[System.Runtime.Serialization.EnumMember]
     SecurityInstallDefaultCertificates=15,
 		[System.Runtime.Serialization.EnumMember]
-    UpdateRecipientAck=16
+    UpdateRecipientAck=16,
+    // Names the server and other parts use.
+    DeleteLogEntries = 17,
+    SetSecurityOnOff = 18,
+    TestDatabaseConnection = 19,
+    GetDatabaseDataStatistics = 20,
+    SetMovingStatusOfComponent = 21,
+    InitializeComponent = 22,
+    GetJobOutputFile = 23,
+    GetJobOutputFileForNotification = 24,
+    GetJobOutputFileSize = 25,
+    GetJobOutputFileSizeForNotification = 26,
+    CheckForExistingUsername = 27,
+    InstallDefaultCertificates = 28,
+    RemoveLogEntry = 29,
+    SetSecurity = 30,
+    GetDatabaseReport = 31,
+    SendRecipientAck = 32,
+    UpdateDatabaseStatus = 33
   }
   #endregion
 
@@ -201,7 +219,32 @@ namespace FENROBEX.Server.Common.Server
 		/// transmitted numbers keep their meaning.
 		/// </summary>
 		[System.Runtime.Serialization.EnumMember]
-		ViewDatabaseReport = 63
+		ViewDatabaseReport = 63,
+		// Names the server and other parts use.
+		GetStatus = 64,
+		SetStatus = 65,
+		GetLog = 66,
+		GetNotification = 67,
+		SetSecurity = 68,
+		ViewDBReport = 69,
+		SendRecipientAck = 70,
+		OptimizeDB = 71,
+		DeleteData = 72,
+		RecalculateData = 73,
+		ActivateParse = 74,
+		StartStopServices = 75,
+		SwitchPhases = 76,
+		ActivateDownload = 77,
+		ResetFolders = 78,
+		ExportPQZIPData = 79,
+		GetTemplate = 80,
+		AttachDetachComponents = 81,
+		SetComponentProperties = 82,
+		SetLocationOfComponentOnLocalMap = 83,
+		GetGraphRequest = 84,
+		GetEventsRequest = 85,
+		CreateNode = 86,
+		CreateSite = 87
   }
   #endregion
 
@@ -390,7 +433,76 @@ namespace FENROBEX.Server.Common.Server
     /// This member is indented differently from its neighbours but is serialized the same way.
     /// </summary>
     [System.Runtime.Serialization.EnumMember]
-    Security_IsSecurePassword = 77
+    Security_IsSecurePassword = 77,
+    // Names the server and other parts use.
+    Status = 78,
+    Version = 79,
+    ProductName = 80,
+    BaseDataDirectory = 81,
+    LocalComponents = 82,
+    Components = 83,
+    LogFilePath = 84,
+    LogLevel = 85,
+    LogMaxSize = 86,
+    LogNumberOfBackups = 87,
+    LogEnableWindow = 88,
+    AutomaticLogPruning = 89,
+    MaximumLogEntryAge = 90,
+    MaximumLogEntryCount = 91,
+    LogAgeInDays = 92,
+    LogCountInHundreds = 93,
+    LogPruneOnStartup = 94,
+    LogCompressBackups = 95,
+    ServerAutoStart = 96,
+    ServerAutoRestart = 97,
+    ServerHeartBeatIntervalMilliseconds = 98,
+    ServerWaitForCompletionMilliseconds = 99,
+    DatabaseVersion = 100,
+    LastDatabaseStatus = 101,
+    DatabaseFreeSpace = 102,
+    DatabaseDataSize = 103,
+    DatabaseName = 104,
+    DatabaseServerName = 105,
+    DatabaseLastConnectionStatusImproved = 106,
+    DatabaseLastConnectionErrorTime = 107,
+    DatabaseLastConnectionGoodTime = 108,
+    DatabaseMonitorEnableNotifications = 109,
+    DatabaseMonitorMinTimeBetweenNotifications = 110,
+    NotificationDataState = 111,
+    EmailEncryptedConnection = 112,
+    EmailAuthenticationRequired = 113,
+    EmailServerType = 114,
+    EmailTransmitInterval = 115,
+    EmailAction = 116,
+    EmailFrom = 117,
+    EmailSenderSMTP = 118,
+    EmailSenderPort = 119,
+    EmailSSLEnabled = 120,
+    EmailAdvertiserPort = 121,
+    EmailAdvertiserURL = 122,
+    EmailMaxRetrys = 123,
+    SMSEnabled = 124,
+    SMSServiceURL = 125,
+    SMSSender = 126,
+    SMSPort = 127,
+    SMSTimeout = 128,
+    EmailConnectionDetails = 129,
+    EmailAdvertiseRunning = 130,
+    EmailAdvertiseNotRunning = 131,
+    LogTags = 132,
+    AppendLargeLog = 133,
+    Users = 134,
+    OperationsList = 135,
+    AccessLevel = 136,
+    PrimarySecurityServerUri = 137,
+    PrimarySecurityServerSecureMode = 138,
+    SecondarySecurityServerUri = 139,
+    SecondarySecurityServerPhysicalName = 140,
+    PrimarySecurityServerPhysicalName = 141,
+    PrimarySecurityServerOnline = 142,
+    LogPruneInBackground = 143,
+    LogWindowHeight = 144,
+    ServerStable = 145
   }
   #endregion
 }

@@ -81,7 +81,23 @@ namespace FENROBEX.Server.Common.Site
 		[System.Runtime.Serialization.EnumMember]
 		DATABASE_UpdateLastDatabaseStatus = 31,
 		[System.Runtime.Serialization.EnumMember]
-		DATABASE_GetDatabaseStatistics = 32
+		DATABASE_GetDatabaseStatistics = 32,
+		// Names the server and other parts use.
+		AddTemplate = 33,
+		ModifyTemplate = 34,
+		DeleteTemplate = 35,
+		GetTemplate = 36,
+		AddTask = 37,
+		DeleteTask = 38,
+		PauseTask = 39,
+		ResumeTask = 40,
+		SetTaskData = 41,
+		AttachTo = 42,
+		DetachFrom = 43,
+		SetProperties = 44,
+		SetMapLocation = 45,
+		GetDatabaseReport = 46,
+		UpdateDatabaseStatus = 47
   }
   #endregion
 

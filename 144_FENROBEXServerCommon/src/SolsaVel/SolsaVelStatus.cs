@@ -82,6 +82,10 @@ namespace FENROBEX.Server.Common.SolsaVel
         /// Component has failed
         /// </summary>
         [EnumMember()]
-        Failed = 14
+        Failed = 14,
+        // Names the server and other parts use.
+        WaitingForStart = 15,
+        PassiveActivated = 16,
+        IsMoving = 17
     }
 }

@@ -27,6 +27,8 @@ namespace FENROBEX.Server.Common.SolsaVel
         /// FENROBEX Manager
         /// </summary>
         [EnumMember()]
-        Manager = 4
+        Manager = 4,
+        // Names the server and other parts use.
+        Node = 5
     }
 }

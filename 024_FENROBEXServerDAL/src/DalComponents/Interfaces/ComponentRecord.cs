@@ -37,7 +37,11 @@ namespace FENROBEX.Server.DAL.DalComponents.Interfaces
             Unknown = -1,
             SqlServer = 0,
             Oracle = 1,
-            VistaDB = 2
+            VistaDB = 2,
+            // Names the server and other parts use.
+            Empty = 3,
+            OleDB = 4,
+            ODBC = 5
         }
         #endregion
     }

@@ -89,7 +89,13 @@ namespace FENROBEX.Server.DAL.DalComponents.Shared
             Processed = 1,
             Sent = 2,
             Error = 3,
-            Disabled = 4
+            Disabled = 4,
+            // Names the server and other parts use.
+            Read = 5,
+            Pending = 6,
+            Failed = 7,
+            Success = 8,
+            CancelledSixTimes = 9
         }
 
         public enum NotificationType

@@ -49,6 +49,23 @@ namespace FENROBEX.Data.Tasks.Enums
         [LocalizedDescriptionAttribute("Common_PQZStatus_TOPOLOGY_NOT_MATCH", "Topology of measured points not match")]
         TopologyNotMatch,
         [LocalizedDescriptionAttribute("Common_TaskStatus_CalculationTimeIsTooLongDueToBinaryInvestigation", "Calculation Time Is Too Long Due To Binary Investigation")]
-        CalculationTimeIsTooLongDueToBinaryInvestigation
+        CalculationTimeIsTooLongDueToBinaryInvestigation,
+        // Names the server and other parts use.
+        CANC,
+        NODA,
+        RUN,
+        WPRO,
+        WAIT,
+        FNFA,
+        EXCF,
+        DONE,
+        CER,
+        WCER,
+        ERR,
+        WARN,
+        INFO,
+        OK,
+        NA,
+        PAUS
     }
 }

@@ -20,7 +20,14 @@ namespace FENROBEX.Data.Tasks.Enums
         [LocalizedDescriptionAttribute("Common_Tasks_TaskTriggerType_Immediate", "No trigger")]
         Immediate,
         [LocalizedDescriptionAttribute("Common_Tasks_TaskTriggerType_None", "None")]
-        None
+        None,
+        // Names the server and other parts use.
+        Event,
+        Scheduled,
+        Nothing,
+        Undifined,
+        SCHEDULED,
+        Manual
     }
 
 }

@@ -17,6 +17,8 @@ namespace FENROBEX.Data.Common.Log
         Debug2,
         Fatal,
         Trace,
-        TraceDebug
+        TraceDebug,
+        Important,
+        TraceVerbose
     }
 }

@@ -16,7 +16,28 @@ namespace FENROBEX.Data.Common.Statuses
         [LocalizedDescription("Common_DataBaseStatus_Error", "DB error")]
         Error,
         [LocalizedDescription("Common_DataBaseStatus_BlackListUnit", "Block Unit")]
-        BlackListUnit
+        BlackListUnit,
+        DatabaseNotCreated,
+        NotAssigned,
+        // Names the server and other parts use.
+        UpgradeRequired,
+        NoConnection,
+        Normal,
+        Disconnected,
+        Opened,
+        InvalidUserNamePassword,
+        Active,
+        Closed,
+        UnavailableNow,
+        ConnectionFailed,
+        Corrupt,
+        Connect,
+        Disconnect,
+        OK,
+        ConnectionIssuesHaveBeenDetected,
+        Ok,
+        Fatal,
+        Corrupted
     }
 
     /// <summary>
@@ -28,6 +49,22 @@ namespace FENROBEX.Data.Common.Statuses
         TimeOut,
         FailedToConnect,
         NotConnected,
+        // Names the server and other parts use.
+        DataAcquisitionFinished,
+        ConnectionStatus_Connected,
+        ConnectionStatus_Disconnected,
+        ConnectedButUnableToFetchContinuouslyAndErrorsOccurred,
+        NoData,
+        None,
+        Active,
+        Busy,
+        Passive,
+        Disable,
+        Pending,
+        OK,
+        FailedToFetch,
+        Idle,
+        Fetching,
     }
 
     /// <summary>
@@ -51,5 +88,11 @@ namespace FENROBEX.Data.Common.Statuses
         /// each other.
         /// </summary>
         UpgradeNeeded,
+        // Names the server and other parts use.
+        Stopped,
+        HostNotInitiated,
+        Running,
+        Stop,
+        OperationMood,
     }
 }

@@ -213,6 +213,12 @@ namespace FENROBEX.Data.Common.Units
         [LocalizedDescription("Common_UnitsEnum_Unknown", "")]
         STD_UNKNOWN = 255,
         Cbsf = 46,
-        Unknownf = 47
+        Unknownf = 47,
+        // Names the server and other parts use.
+        Ampere = 48,
+        Watt = 49,
+        VoltAmpere = 50,
+        Var = 51,
+        Null = 52
     }
 }

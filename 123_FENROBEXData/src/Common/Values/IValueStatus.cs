@@ -42,7 +42,42 @@ namespace FENROBEX.Data.Common.Values
         /// </summary>
         CurrentDataDownsampling = 9,
         None,
-        Unknown
+        Unknown,
+        // Names the server and other parts use.
+        Success,
+        Valid,
+        Invalid,
+        BadData,
+        InsufficientData,
+        Not_Available,
+        Good,
+        DangerUsage,
+        NaNEmpty,
+        NoData,
+        ManualOperation,
+        NotSet,
+        NotValid,
+        Virtual,
+        Real,
+        Unacceptable,
+        FunctionalPerformanceImpairment,
+        InvalidMeasurement,
+        NotEvaluated,
+        FlaggedRC,
+        NoConfigurationConnection,
+        CorrectedData,
+        MissingData,
+        Missing,
+        DataHole,
+        ValueChangeNoChangeIndicator,
+        HoleData,
+        ReadError,
+        WaitForData,
+        NoDataValue,
+        Exception,
+        ValueNoDataFlag,
+        OutOfRange,
+        NotFlagged
     }
 
     /// <summary>

@@ -11,5 +11,9 @@ namespace FENROBEX.Data.Configurations.Enums
         Round = 0,
         [LocalizedDescription("Common_AnalogRoundTypeEnum_NotSet", "Round up")]
         RoundUp = 1,
+        HALF_CYCLE,
+        CYCLE,
+        // Names the server and other parts use.
+        RoundDown
     }
 }

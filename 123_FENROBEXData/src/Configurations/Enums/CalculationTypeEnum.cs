@@ -8,6 +8,27 @@ namespace FENROBEX.Data.Configurations.Enums
         AUTOMATIC = 0,
         FORCE_RAW_DATA = 1,
         FORCE_DB_DATA = 2,
-        Interpolar
+        Interpolar,
+        // Names the server and other parts use.
+        Raw,
+        Indirect,
+        Regular,
+        BaseRequest,
+        Average,
+        Maximum,
+        Minimum,
+        PerReportingInterval,
+        BinaryOnly,
+        RawData,
+        LastValue,
+        None,
+        InstantaneousValues,
+        KeepOriginalData,
+        Original,
+        NonFlagged,
+        AggregateStatistics,
+        EnergyStudy,
+        Normal,
+        Calculate
     }
 }

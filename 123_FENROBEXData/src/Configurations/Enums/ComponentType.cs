@@ -28,6 +28,13 @@ namespace FENROBEX.Data.Configurations.Enums
         /// <summary>
         ///  None type has not configuration
         /// </summary>
-        None
+        None,
+        // Names the server and other parts use.
+        COMP,
+        COMPONENT_CTD_100_PROCESS_DATA_MANAGER_BASE,
+        Collector900,
+        Collector1800,
+        DemoCollector900,
+        PQTV
     }
 }

@@ -49,5 +49,12 @@ namespace FENROBEX.Data.Configurations.Enums
         /// Set apart at 255, away from the normal groups that run from 0 to 19.
         /// </summary>
         ______DEBUG_____ = 255,
+        Common,
+        Information,
+        G5,
+        Profibus,
+        // Names the server and other parts use.
+        PQ_SQL,
+        ADDITIONAL_FIELDS
     }
 }

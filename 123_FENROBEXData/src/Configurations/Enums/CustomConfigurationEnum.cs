@@ -164,6 +164,30 @@ namespace FENROBEX.Data.Configurations.Enums
         SplitMode,
         TransientLogicBlockingTimeMilliseconds,
         IsTriggeredComponetOnly,
-        XMLRunOnlyOnTriggeredComponent
+        XMLRunOnlyOnTriggeredComponent,
+        FENROBEXComUnit,
+        GatewayType,
+        Gatway_ConnectedComponents,
+        Transport,
+        ModbusTransport,
+        GatewayURL,
+        // Names the server and other parts use.
+        ModbusGatewayMapping,
+        GatewayCodeCR45xx6x,
+        GatewayCodeCR411x5x,
+        MappingConfigFileName,
+        MappingConfigFileNameSecure,
+        DataFileExtension,
+        Gateway,
+        ComponentSubType,
+        ProtocolType,
+        CGatewayDataFetch,
+        CGatewayFileFetch,
+        Measurement_XXMs,
+        FileFetcher_XXMs,
+        AddOnGatewayNames,
+        SerialCommunicationPortName,
+        FileFetchAppType,
+        AddOnFactoryName
     }
 }

@@ -21,5 +21,16 @@ namespace FENROBEX.Data.Configurations.Enums
         PostgreSQL = 3,
         [LocalizedDescription("Common_DBCodes_Oracle", "Oracle")]
         Oracle = 4,
+        MySQL,
+        // Names the server and other parts use.
+        SQL_SERVER,
+        Postgres,
+        MSSqlServer,
+        SQLServer,
+        SQLLite,
+        SqlServer,
+        FILE_SERVER,
+        Site,
+        Local
     }
 }

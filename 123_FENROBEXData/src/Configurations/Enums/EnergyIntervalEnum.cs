@@ -37,6 +37,18 @@ namespace FENROBEX.Data.Configurations.Enums
         [LocalizedDescription("Common_EnergyIntervalEnum_Week1", "1 week")]
         Week1,
         [LocalizedDescription("Common_EnergyIntervalEnum_Month1", "1 month")]
-        Month1
+        Month1,
+        // Names the server and other parts use.
+        Interval_15Minute,
+        Minute,
+        _5Min,
+        _10Min,
+        _15Min,
+        _30Min,
+        Hourly,
+        _2Hourly,
+        Daily,
+        Weekly,
+        BillingMonth
     }
 }

@@ -6,6 +6,24 @@ namespace FENROBEX.Data.Configurations.Enums
         /// Scada = 0 and Push = 1 by ordinal.
         /// </summary>
         Scada,  
-        Push
+        Push,
+        LocalMonitoring,
+        Pusher,
+        StandaloneTrends,
+        FENROBEX,
+        PQZMob,
+        Marketing,
+        DataEditor,
+        Investigation,
+        Remote,
+        // Names the server and other parts use.
+        FENROBEXOut,
+        Client,
+        LogSys,
+        Server,
+        Collector,
+        PushServer,
+        QscadaServer,
+        REMOTE_SERVER
     }
 }

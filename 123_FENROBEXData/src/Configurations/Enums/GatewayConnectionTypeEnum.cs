@@ -7,6 +7,16 @@ namespace FENROBEX.Data.Configurations.Enums
     {
         Binary,
         XML,
-        BinaryAsXML
+        BinaryAsXML,
+        // Names the server and other parts use.
+        XML_BINARY,
+        Http,
+        WebSocket,
+        MainConnection,
+        LongTerm,
+        Default,
+        XMLBase,
+        TempConnection,
+        Auto
     }
 }

@@ -25,7 +25,12 @@ namespace FENROBEX.Data.Configurations.Enums
         /// <summary>
         /// gateway support HRMS and PHASOR_ANG but not fully simultaneous at the same cycl - edge effect
         /// </summary>
-        SupportOnlyPHASORANGWithHRMS
+        SupportOnlyPHASORANGWithHRMS,
+        // Names the server and other parts use.
+        fifty_sixty_hz,
+        none,
+        fifty_60_Hz,
+        hz50_60Hz_special_Set
 
     }
 }

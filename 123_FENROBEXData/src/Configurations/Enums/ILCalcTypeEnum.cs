@@ -20,5 +20,17 @@ namespace FENROBEX.Data.Configurations.Enums
         /// Calc TRM Code: 10
         /// </summary>
         Manual,
+        Total,
+        ByPhase,
+        TotalCurrentMinusILN,
+        Sum,
+        // Names the server and other parts use.
+        ConvertPowerDataToCurrent,
+        FixedRatedCurrent,
+        Avg,
+        NotNeedCalc,
+        SelfCalc,
+        Predominant,
+        AllPhases
     }
 }

@@ -29,7 +29,9 @@ namespace FENROBEX.Data.Configurations.Enums
         SendConfigurationFrame1,
 
         [LocalizedDescription("Common_PMUCommandTypeEnum_SendConfigurationFrame2", "Send Configuration Frame 2")]
-        SendConfigurationFrame2
+        SendConfigurationFrame2,
+        VersionCheck,
+        GetStatisticsInfo
 
     }
 }

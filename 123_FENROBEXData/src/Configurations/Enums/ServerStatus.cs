@@ -11,6 +11,16 @@ namespace FENROBEX.Data.Configurations.Enums
         NoDataBase,
         NoAuthorization,
         Stop,
-        FailToOpenSession
+        FailToOpenSession,
+        // Names the server and other parts use.
+        Running,
+        StartFailed,
+        IOException,
+        MasterServerRun,
+        Unreachable,
+        Disconnected,
+        NoPassword,
+        OK,
+        LoginFailed
     }
 }

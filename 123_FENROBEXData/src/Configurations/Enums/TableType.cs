@@ -9,6 +9,22 @@ namespace FENROBEX.Data.Configurations.Enums
         MultiChannel,
         StatusItem,
         Binary,
-        Unknown
+        Unknown,
+        // Names the server and other parts use.
+        _24HR,
+        _Status,
+        Historical,
+        Data,
+        Status,
+        ChannelMapping,
+        Index,
+        StandardMinMax,
+        SpecialMinMax,
+        Channel,
+        Events,
+        HistoricalAvg,
+        Trigger,
+        Regular,
+        Analysis
     }
 }

@@ -9,6 +9,10 @@ namespace FENROBEX.Data.Events.Enums
       Area = 1,
       HarmonicNum = 2,
       EventLimit = 3,
-      NOTCH_UNIT_lms_times_deg_ = 4
+      NOTCH_UNIT_lms_times_deg_ = 4,
+      // Names the server and other parts use.
+      PreEventVoltage = 5,
+      TimeToNominal = 6,
+      PercentForId519 = 7
 	}
 }

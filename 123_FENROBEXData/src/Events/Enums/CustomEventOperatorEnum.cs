@@ -37,6 +37,8 @@ namespace FENROBEX.Data.Events.Enums
 		IsNotBetween = 8,
 
 		[LocalizedDescriptionAttribute("Setup_CreateEvent_Operator_IsNotBetweenOrEqual", "Is not between or equal")]
-		IsNotBetweenOrEqual = 9
+		IsNotBetweenOrEqual = 9,
+		IsBetweenWithRound,
+		IsNotBetweenWithRound
 	}
 }

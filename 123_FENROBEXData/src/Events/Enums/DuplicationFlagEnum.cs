@@ -14,6 +14,18 @@ namespace FENROBEX.Data.Events.Enums
 		EveryPossibleVoltageChannelDuplicationWithoutNeutral = 6,
 		EveryPossibleCurrentChannelDuplicationWithoutNeutral = 7,
 		EveryPossibleInRangeDuplicationWithoutNeutral = 8,
-      EveryPossibleVoltageOrCurrentDuplicationWithoutNeutral = 9
+      EveryPossibleVoltageOrCurrentDuplicationWithoutNeutral = 9,
+      // Names the server and other parts use.
+      WithTimeRange = 10,
+      Single = 11,
+      DuplicationAllRegular = 12,
+      DuplicationAllSynthetic = 13,
+      DuplicationAllDerived = 14,
+      DuplicationIDChannelRange = 15,
+      DuplicationAllRegularNotNuturalOrDC = 16,
+      DuplicationAllRegularVoltNotNuturalOrDC = 17,
+      DuplicationAllRegularVoltAndRMSCNotNuturalOrDC = 18,
+      DuplicationAllRegularCurrNotNuturalOrDC = 19,
+      DuplicationIDChannelRangeAndNotNuturalOrDC = 20
    }
 }

@@ -94,7 +94,11 @@ namespace FENROBEX.Data.Events.Enums
 		/// </summary>
 		EventUndefined = 0,
 		EventEnabled = 1,
-		EventDisabled = 2
+		EventDisabled = 2,
+		// Names the server and other parts use.
+		Active = 3,
+		Disabled = 4,
+		GraphSystemEvent = 5
 	}
 
 	#endregion // EventCreatingStatusEnum
@@ -111,7 +115,11 @@ namespace FENROBEX.Data.Events.Enums
 		/// offset from the trigger time.
 		/// </summary>
 		TIME_IN_NSEC = 0,    // Time of event detection is given as absolute time in nano-seconds. 
-		TIME_IN_INTERVAL = 1 // Time of event detection is given as an offset to 'Event Trigger Time'. 
+		TIME_IN_INTERVAL = 1, // Time of event detection is given as an offset to 'Event Trigger Time'. 
+		// Names the server and other parts use.
+		TimeFormatState = 2,
+		PQSPACE_TICKS = 3,
+		MICORSECONDS = 4
 	}
 
 	#endregion // EventDetectionTimeFormatEnum
@@ -194,7 +202,18 @@ namespace FENROBEX.Data.Events.Enums
 		OnlySinglePhase = 4,
 		OnlyDifferntialPhase = 5,
 		OnlyVoltage = 6,
-		OnlyCurrent = 7
+		OnlyCurrent = 7,
+		// Names the server and other parts use.
+		DifferentPhases = 8,
+		SetContainingOne = 9,
+		ThreePhase = 10,
+		OneTwoThreePhase1 = 11,
+		OneTwoThreePhase2 = 12,
+		OneTwoThreePhase3 = 13,
+		OneOtherPhase = 14,
+		OtherPhase = 15,
+		SetContainingAll = 16,
+		PositiveNegativeZeroSequence1 = 17
 	}
 
 	#endregion // EventPhaseTypeEnum
@@ -212,7 +231,9 @@ namespace FENROBEX.Data.Events.Enums
 		Info = 30,
 		Warning = 60,
 		Error = 120,
-		Fatal = 200
+		Fatal = 200,
+		// Names the server and other parts use.
+		Critical = 201
 	}
 
 	#endregion // EventSeverity
@@ -233,7 +254,33 @@ namespace FENROBEX.Data.Events.Enums
 		GND_FREQUENCY = 16,
 		PH12 = 32,
 		PH23 = 64,
-		PH31 = 128
+		PH31 = 128,
+		// Names the server and other parts use.
+		G = 129,
+		A = 130,
+		B = 131,
+		C = 132,
+		N = 133,
+		AN = 134,
+		BN = 135,
+		CN = 136,
+		VG = 137,
+		VRS = 138,
+		VST = 139,
+		VTR = 140,
+		VR = 141,
+		VS = 142,
+		VT = 143,
+		PhaseA = 144,
+		PhaseB = 145,
+		PhaseC = 146,
+		Ground = 147,
+		Bus = 148,
+		PhaseA_B = 149,
+		PhaseB_C = 150,
+		PhaseA_C = 151,
+		PhaseA_B_C = 152,
+		NotInPhase = 153
 	}
 
 	#endregion // EventsPhasesEnum
@@ -290,6 +337,23 @@ namespace FENROBEX.Data.Events.Enums
 		GENERATED_BY = 15,
 		START_EVENT = 16,
 		IS_AGGREGATED = 17,
+		// Names the server and other parts use.
+		ChannelVoltageChannels = 18,
+		DurationMilliseconds = 19,
+		EventAssociatedProfileID = 20,
+		AffectedPhase = 21,
+		Feeder = 22,
+		Network = 23,
+		EventClass = 24,
+		EventStatusIndex = 25,
+		EventGeneratedBy = 26,
+		Channel = 27,
+		EVENT_CONFIG_ID = 28,
+		FEEDER = 29,
+		NETWORK = 30,
+		Devaition = 31,
+		ConfigurationID = 32,
+		EventIndex = 33,
 	}
 
 	#endregion // FilterTypeEnum
@@ -311,7 +375,30 @@ namespace FENROBEX.Data.Events.Enums
 		Device_Pure_3_Phase = 3,
 		[LocalizedDescription("Common_GENERATED_BY_DEVICE_PURE_SINGLE_PHASE", "Pure single phase")]
 		Device_Pure_Single_Phase = 4,
-		NotCalculated = 5
+		NotCalculated = 5,
+		// Names the server and other parts use.
+		System = 6,
+		FENROBEX = 7,
+		Compliance = 8,
+		Manual = 9,
+		FENROBEXCommon = 10,
+		Analytics = 11,
+		Handler = 12,
+		DEVICE = 13,
+		SERVER = 14,
+		NOT_VALUABLE = 15,
+		UA_SERVER = 16,
+		Server = 17,
+		FENROBEXComputedConfig = 18,
+		NoCustomerEvent = 19,
+		Calculated = 20,
+		Detected = 21,
+		SystemAndUsers = 22,
+		Trigger = 23,
+		Device = 24,
+		BinningConditionFilter = 25,
+		User = 26,
+		Software = 27
 	}
 
 	#endregion // GenerateByEnum
@@ -365,7 +452,32 @@ namespace FENROBEX.Data.Events.Enums
 		/// </summary>
 		New = 0,
 		Open = 1,
-		Closed = 2
+		Closed = 2,
+		// Names the server and other parts use.
+		Start = 3,
+		Exception = 4,
+		ACTIVE = 5,
+		Unmarked = 6,
+		Unacknowledged = 7,
+		Pending = 8,
+		Active = 9,
+		Initial = 10,
+		Assumption = 11,
+		InProgress = 12,
+		UNACCEPTED_EVENT_OBJECT = 13,
+		None = 14,
+		Unread = 15,
+		Reported = 16,
+		Unknown = 17,
+		Message = 18,
+		Inprogress = 19,
+		NOT_READY = 20,
+		Success = 21,
+		NONE = 22,
+		Done = 23,
+		NoExceptionFound = 24,
+		NoStatus = 25,
+		NA = 26
 	}
 
 	#endregion // EventStatusEnum
@@ -410,7 +522,49 @@ namespace FENROBEX.Data.Events.Enums
 		None = 2,
 		EachFilter = 3,
 		MaximumEvents,
-		MinimumEvents
+		MinimumEvents,
+		// Names the server and other parts use.
+		AscFirst,
+		DescLast,
+		Random,
+		Top,
+		Last,
+		FIRST_OCCURED,
+		LAST_OCCURED,
+		UNLIMITED,
+		Before,
+		After,
+		NewestToOldest,
+		OldestToNewest,
+		FirstEvents,
+		LastEvents,
+		NewestEvents,
+		OldestEvents,
+		Latest,
+		MaximalCount,
+		UpperLimit,
+		AfterSystemIndex,
+		History_Data_Base_Calc,
+		TopCount,
+		TopHighestSeverityEvents,
+		FirstNEventsByStartDate,
+		Unlimited,
+		Amount,
+		NoLimits,
+		First,
+		Exact,
+		Ascending,
+		Descending,
+		FirstXEvents,
+		LastXEvents,
+		AllRecords,
+		Down,
+		Up,
+		Nothing,
+		Beginning,
+		End,
+		NoLimitation,
+		EntireEvents
 	}
 
 	#endregion // LimitEnum
@@ -440,7 +594,11 @@ namespace FENROBEX.Data.Events.Enums
 		/// Numbering starts at 1, so zero matches neither Or nor And.
 		/// </summary>
 		Or = 1,
-		And = 2
+		And = 2,
+		// Names the server and other parts use.
+		AndOperator = 3,
+		IndependentOrCase = 4,
+		IndependentAndCase = 5
 	}
 
 	#endregion // LogicBetweenEventsEnum
@@ -646,7 +804,44 @@ namespace FENROBEX.Data.Events.Enums
 		UserDefined = 4,      // User
 		PreviuosInterval = 5, // PreviuosInterval
 		Avg = 6,              // AVG
-		IIR = 7               // IIR
+		IIR = 7,               // IIR
+		// Names the server and other parts use.
+		Moder = 8,
+		Scope = 9,
+		Config = 10,
+		Threshold = 11,
+		SlidingReference = 12,
+		DeclaredReference = 13,
+		PrevEvent = 14,
+		AvgBeforeEvent = 15,
+		AvgAfterEvent = 16,
+		PercentOfCurrentValue = 17,
+		AvgCycleTable = 18,
+		AvgWeeklyTable = 19,
+		Ar = 20,
+		Ref = 21,
+		MsrPrmRef_Nominal = 22,
+		QuantityAndPhase = 23,
+		QuantityOrPhases = 24,
+		TwoQuantitiesOrPhases = 25,
+		AverageQuantityAndPhase = 26,
+		AverageQuantityOrPhases = 27,
+		PercentConfigurationValue = 28,
+		PreviousInterval = 29,
+		NominalVoltage = 30,
+		OtherMeasurementParameter = 31,
+		SameMeasurementParameter = 32,
+		ZeroAsBaseInAbsoluteVal = 33,
+		AvgOfLastNSamplesInCycleWithRealValues = 34,
+		AvgOfLastNSamplesInCycleWithAvgEvenIsMissingValue = 35,
+		mvAbsolute = 36,
+		FromUserDefinedVal = 37,
+		FromCurrentConfVal = 38,
+		FromHoursBackConfVal = 39,
+		FromLocationRefMeasurement = 40,
+		FromCurrentMeasurementAvg = 41,
+		FromCurrentMeasurement = 42,
+		None = 43
 	}
 
 	#endregion // ReferenceTypeEnum
@@ -686,7 +881,12 @@ namespace FENROBEX.Data.Events.Enums
 		Class = 1,
 		Configuration_ID = 2,
 		PQZYear = 3,
-		ByFENROBEXStandards
+		ByFENROBEXStandards,
+		// Names the server and other parts use.
+		StillAtRange,
+		UnSegmented,
+		Compress,
+		AllEvents
 	}
 
 	#endregion // SegmentationTypeEnum
@@ -704,7 +904,47 @@ namespace FENROBEX.Data.Events.Enums
 		PositiveWaveEnvelop = 3,// Wave Env Up
 		NegativeWaveEnvelop = 4,// Wave Env Down
 		CurrnetDistortion = 5,   // Current Distortion
-		Oscillation = 6         // Oscillation
+		Oscillation = 6,         // Oscillation
+		// Names the server and other parts use.
+		ValErrorVoltReference = 7,
+		OscillationCapture = 8,
+		NPlusOneEvent = 9,
+		NPlusOneEventAtt = 10,
+		VoltageDipComplexFlag = 11,
+		RapidVoltageChange = 12,
+		VoltageHighPattenComplexFlag = 13,
+		Transient = 14,
+		Omission = 15,
+		Swell = 16,
+		RSV = 17,
+		IEEE519_CURRENT_DISTORTION_EVENTS = 18,
+		RmsVariationCount = 19,
+		Inrush = 20,
+		Sag = 21,
+		Regular = 22,
+		EventEngineStandard = 23,
+		EventEngineCoverer = 24,
+		EventEnginePowerQualityEvents = 25,
+		EventEngineVoltageFluctuation = 26,
+		EventEngineFlickerEngine = 27,
+		ReferenceAndOrRVC = 28,
+		PhaseUnbalance = 29,
+		PositiveTransient = 30,
+		NegativeTransient = 31,
+		TransientInterruption = 32,
+		CurrentDistortion = 33,
+		NonHarmonic = 34,
+		Voltage = 35,
+		Harmonic = 36,
+		Imbalance = 37,
+		Unbalance = 38,
+		NEUnbalance = 39,
+		Undercurrent = 40,
+		Tripping = 41,
+		Deviation = 42,
+		Frequency = 43,
+		FrequencyHigh = 44,
+		FrequencyLow = 45
 	}
 
 	#endregion // SubEngineEnum

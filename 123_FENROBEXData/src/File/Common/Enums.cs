@@ -15,7 +15,19 @@ namespace FENROBEX.Data.File.Common
 		FileError = 3,
 		Processed = 4,
 		FailToParse = 5,
-		DownloadError = 6
+		DownloadError = 6,
+		// Names the server and other parts use.
+		Downloading = 7,
+		NotScanned = 8,
+		BadFile = 9,
+		SELECTED = 10,
+		CONVERTED = 11,
+		IN_PROCESS = 12,
+		PENDING = 13,
+		DELETE = 14,
+		Error = 15,
+		Transferred = 16,
+		Idle = 17
 	}
 
 	#endregion // FileItemStatus
@@ -29,7 +41,10 @@ namespace FENROBEX.Data.File.Common
 		/// </summary>
 		Scanned = 0,
 		NotInTimeRange = 1,
-		FormatError = 2
+		FormatError = 2,
+		// Names the server and other parts use.
+		Pending = 3,
+		ScanCompleted = 4
 	}
 
 	#endregion // FolderItemStatus
@@ -46,7 +61,14 @@ namespace FENROBEX.Data.File.Common
 		CFG = 2,
 		DAT = 3,
 		PQZIP = 4,
-		EPQZIP = 5
+		EPQZIP = 5,
+		// Names the server and other parts use.
+		PQZDAEV = 6,
+		CEEI = 7,
+		PCD = 8,
+		PCDB = 9,
+		MDR = 10,
+		REC = 11
 	}
 
 	#endregion // KnownFilesExtensionsEnum
@@ -93,7 +115,22 @@ namespace FENROBEX.Data.File.Common
         /// time stamp.
         /// </summary>
         Descending = 7,
-        Maxmid = 8
+        Maxmid = 8,
+        // Names the server and other parts use.
+        NewestFist = 9,
+        BottomtUp = 10,
+        CsvOrderWithCFG = 11,
+        WindowsOrdered = 12,
+        OldestFilesFirst = 13,
+        Taies = 14,
+        DictionaryOrder = 15,
+        NewestFilesFirst = 16,
+        Siemens = 17,
+        AscendingFromStartTime = 18,
+        DescendingFromEndTime = 19,
+        AscendingFromStartTimeByCreationTime = 20,
+        DescendingFromEndTimeByCreationTime = 21,
+        PeriodNAmount = 22
     }
 
 	#endregion // ScanOrder

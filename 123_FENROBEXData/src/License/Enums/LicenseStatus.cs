@@ -32,6 +32,8 @@ namespace FENROBEX.Data.License.Enums
         /// "NoMaintanence"
         /// </summary>
         [LocalizedDescription("Common_LicenseStatus_NoMaintanence", "The version of athe current software is higher than the version defined in license")]
-        NoMaintanence
+        NoMaintanence,
+        // Names the server and other parts use.
+        Grace
     }
 }

@@ -14,6 +14,9 @@ namespace FENROBEX.Data.License.Enums
         [Description("NetworkPlan")]
         NetworkPlan,
         [Description("PushServer")]
-        PushServer
+        PushServer,
+        // Names the server and other parts use.
+        ForQscadaServer,
+        ForPushServer
     }
 }

@@ -20,6 +20,9 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         [LocalizedDescription("Common_DateOrderEnum_YearFirst", "yyyy/mm/dd")]
         YearFirst = 2,
 
-        #endregion
+        #endregion,
+        YMD,
+        MDY,
+        DMY
     }
 }

@@ -34,6 +34,14 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         LongDate,
         ShortTimeControl,
         TimeStamp,
-        Year
+        Year,
+        ShortDatesAndLongTimes,
+        EventDateTimeFormat,
+        PowerQualityFormat,
+        ExactDateTime,
+        YearWithDateTime,
+        ShortNameFormat,
+        ShortDateStandard,
+        Short
     }
 }

@@ -6,6 +6,7 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         /// No values are assigned, so Auto is 0 and is the default.
         /// </summary>
         Auto,
-        Manual
+        Manual,
+        AutoCultureLocale
     }
 }

@@ -22,6 +22,9 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
 
         #endregion
         Os,
-        SystemTime
+        SystemTime,
+        Shabbat,
+        // Names the server and other parts use.
+        LanguageDefault
     }
 }

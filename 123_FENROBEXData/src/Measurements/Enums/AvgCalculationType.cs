@@ -38,6 +38,37 @@ namespace FENROBEX.Data.Measurements.Enums
         /// VecAmp
         /// </summary>
         VecAmp = 7, // Need to be before Vector - Since we use already calculated vectors
-        None = 8
+        None = 8,
+        // Names the server and other parts use.
+        Instantaneous = 9,
+        Minimum = 10,
+        Maximum = 11,
+        Average = 12,
+        Sum = 13,
+        First = 14,
+        Last = 15,
+        Median = 16,
+        EACH_PERIOD_LATEST_AVG = 17,
+        MULTI_CHANNEL_AVG_ANGLE = 18,
+        VECTOR_ALGEBRAIC_TRIG_AVG = 19,
+        VECTOR_TRIG_AVG = 20,
+        Avg15MIN = 21,
+        Immediate = 22,
+        CiclycHistogramStat = 23,
+        AvgWithEmbeded = 24,
+        Simple = 25,
+        MinimumOfAggregate = 26,
+        Avg10minuts = 27,
+        Harmonic = 28,
+        Linear = 29,
+        Aritmetic = 30,
+        Calculate = 31,
+        Arithmethic = 32,
+        SUM_Avg = 33,
+        RMS_Avg = 34,
+        Mathematic = 35,
+        Quadratic = 36,
+        CalculationByMean = 37,
+        CalculationByRMS = 38
     }
 }

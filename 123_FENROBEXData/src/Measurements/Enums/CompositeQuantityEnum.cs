@@ -30,6 +30,34 @@ namespace FENROBEX.Data.Measurements.Enums
         /// <summary>Only sum</summary>
         QSUM,
         /// <summary>Sum and sample</summary>
-        QSUM_QSAMPLE
+        QSUM_QSAMPLE,
+        // Names the server and other parts use.
+        EnergyOnly,
+        MEAN,
+        MAX,
+        MIN,
+        MAX_MEAN,
+        MAX_MIN,
+        MEAN_MIN,
+        MAX_MEAN_MIN,
+        SAMPLE,
+        SAMPLE_MAX_MEAN,
+        SAMPLE_MAX_MEAN_MIN,
+        SAMPLE_MIN,
+        SUM_SIGN,
+        SUM,
+        ACTIVE,
+        All,
+        None,
+        UIV,
+        UCV,
+        UCR,
+        UIR,
+        UI,
+        UIP,
+        P,
+        V,
+        Binary,
+        Custom
     };
 }

@@ -15,6 +15,22 @@ namespace FENROBEX.Data.Measurements.Enums
         Current,
         VoltageCurrent,
         Frequency,
-        None
+        None,
+        // Names the server and other parts use.
+        All,
+        CurrentChannels,
+        VoltageAndCurrentChannels,
+        NoSupport,
+        UAndIChannels,
+        IChannels,
+        AllChannels,
+        AuxChannels,
+        Unsupport,
+        AD,
+        State,
+        Status,
+        DD,
+        Calc,
+        STATION
     }
 }

@@ -26,6 +26,21 @@ namespace FENROBEX.Data.Measurements.Enums
         /// </summary>
         AUTO_FETCH,
         CALC_AND_AUTO_FETCH,
-        All
+        All,
+        // Names the server and other parts use.
+        NoSupport,
+        Fetch4,
+        FetchEvents,
+        FetchBuffer,
+        FetchBinary,
+        FetchVersionDependedUnitG5,
+        Fetch4AndG4Event,
+        FetchEventsAndG4Event,
+        FetchBufferAndG4Event,
+        FetchBinaryAndG4Event,
+        FetchVersionDependedUnitC3,
+        Fetch,
+        Support,
+        IfOtherMethodNotSupported
     }
 }

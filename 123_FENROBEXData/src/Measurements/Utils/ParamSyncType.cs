@@ -7,6 +7,11 @@ namespace FENROBEX.Data.Measurements.Utils
     {
         Sync,
         NoSync,
-        SyncAndNoSync
+        SyncAndNoSync,
+        // Names the server and other parts use.
+        AllCycle,
+        Ar,
+        AllCyclePlusAr,
+        Origin
     }
 }

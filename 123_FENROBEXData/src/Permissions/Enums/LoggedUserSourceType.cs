@@ -33,5 +33,8 @@ namespace FENROBEX.Data.Permissions.Enums
         Device,
         [LocalizedDescriptionAttribute("Common_LoggedUserSourceType_PQBI", "PQBI")]
         PQBI,
+        // Names the server and other parts use.
+        MobileInternet,
+        Internal,
     }
 }

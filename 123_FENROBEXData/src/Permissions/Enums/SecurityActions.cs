@@ -25,6 +25,13 @@ namespace FENROBEX.Data.Permissions.Enums
         SupportElectricalMap,
         SupportEnergyModule,
         CanResetPassword,
-        SupportCompensationSystemInOverview
+        SupportCompensationSystemInOverview,
+        Access,
+        DisplayView,
+        Write,
+        // Names the server and other parts use.
+        AddUser,
+        AutoFetch,
+        AddComp
     };
 }

@@ -14,5 +14,14 @@ namespace FENROBEX.Data.Permissions.Enums
         Valid,
         WindowsUserShouldBeAdmin,
         Uknown,
+        Default,
+        Enable,
+        ShoulBeAdmin,
+        Unavailable,
+        AddOnNotEnabled,
+        FeatureUnavailable,
+        None,
+        Readable,
+        Writeable
     }
 }

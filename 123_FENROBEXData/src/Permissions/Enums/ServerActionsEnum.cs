@@ -12,6 +12,8 @@ namespace FENROBEX.Data.Permissions.Enums
         [LocalizedDescriptionAttribute("Create task")]
         CreateTask = 1,
         [LocalizedDescriptionAttribute("Change password")]
-        ResetPassword = 2
+        ResetPassword = 2,
+        // Names the server and other parts use.
+        ChangePassword = 3
     }
 }

@@ -7,6 +7,8 @@ namespace FENROBEX.Server.Common.DebugData
     {
         IsCross1MinSummarySync,
         IsConfigChange,
-        IsHoleExistsInTimeRange
+        IsHoleExistsInTimeRange,
+        // Names the server and other parts use.
+        Is1minRegressionCrossSummarySync
     }
 }

@@ -7,15 +7,9 @@ using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Server.Common.EventDetectionModule.EventConfigData;
 using FENROBEX.Server.Common.EventDetectionModule.Enums;
-using FENROBEX.Server.Common.EventDetectionModule.Omission;
 using FENROBEX.Server.Common.EventDetectionModule.Transient;
 using FENROBEX.Server.Common.EventDetectionModule.Transient.Enums;
-using FENROBEX.Server.Common.MeasurementDALModule;
-using FENROBEX.Server.Common.MeasurementDataDAL;
 using FENROBEX.Server.Components;
-using FENROBEX.Data.Common.Configuration;
-using FENROBEX.Server.Common.MultiSeriesCalculation.Measurement;
-using FENROBEX.Server.Common.MultiSeriesCalculation.SequenceComponents;
 using MeasurementEnums = FENROBEX.Data.Measurements.Enums;
 
 namespace FENROBEX.Server.Common.EventDetectionModule

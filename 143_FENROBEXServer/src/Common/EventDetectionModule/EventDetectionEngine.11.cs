@@ -7,7 +7,6 @@ using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Server.Common.EventDetectionModule.EventConfigData;
 using FENROBEX.Server.Common.EventDetectionModule.EventConfigData.Oscillation;
-using FENROBEX.Server.Common.EventDetectionModule.Services;
 using FENROBEX.Server.Common.EventDetectionModule.Transient.Enums;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.Common.EventDetectionModule.Enums;
@@ -46,7 +45,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
 
                 // A hole breaks continuity. The window, its statistics and the success streak all
                 // restart, and the sample is routed to the invalid-value path below.
-                if (parameterDataAndTimeRangeSample.StatusList[i] == DataValueStatus.Hole)
+                if (parameterDataAndTimeRangeSample.StatusList[i] == DataValueStatus.HOLE)
                 {
                     numOfSucceedingSuccessIntervals = 0;
                     oscillationDetails.ClearWindowStatistics();
@@ -346,7 +345,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
         /// </summary>
         static void HandleRefTypeAvg(EventDetection eventDetection, int msrNum, int numOfSucceedingSuccessIntervals, ref EventDetectionDetails eventDetectionDetails)
         {
-            if (eventDetectionDetails.ParameterDataAndTimeRange.StatusList[msrNum] == DataValueStatus.Hole)
+            if (eventDetectionDetails.ParameterDataAndTimeRange.StatusList[msrNum] == DataValueStatus.HOLE)
             {
                 HandleAvgHoleCase(ref eventDetectionDetails);
                 return;

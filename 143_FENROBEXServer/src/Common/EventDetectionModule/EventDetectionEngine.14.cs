@@ -1,27 +1,16 @@
-using FENROBEX.CommonTask.Utilities.DateTimeUtils;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
-using FENROBEX.Data.Events.ConfigurationRoot;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.AnalyticsData;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Server.Common.EventDetectionModule.Data;
 using FENROBEX.Server.Common.EventDetectionModule.Enums;
-using FENROBEX.Server.Common.EventDetectionModule.Evaluators;
-using FENROBEX.Server.Common.EventDetectionModule.Evaluators.Interfaces;
-using FENROBEX.Server.Common.EventDetectionModule.Exceptions;
 using FENROBEX.Server.Common.EventDetectionModule.IEEE519;
-using FENROBEX.Server.Common.EventDetectionModule.RMS;
 using FENROBEX.PowerQuality;
 using FENROBEX.PowerQuality.Rules;
 using FENROBEX.Server.Common.EventDetectionModule.EventConfigData;
-using FENROBEX.Server.Common.EventDetectionModule.EventGenerator;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Configurations;
-using FENROBEX.Server.Configurations.All.FENROBEXDeviceConfiguration;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -34,11 +23,6 @@ namespace FENROBEX.Server.Common.EventDetectionModule
     /// </summary>
     public partial class EventDetectionEngine
     {
-        /// <summary>
-        /// Upper bound on how many measurement intervals one evaluation pass may load; longer
-        /// periods are shortened to fit it.
-        /// </summary>
-        private const int MAX_NUMBER_OF_MSR_INTERVAL_TO_LOAD = 40000;
 
         #region Inner methods for evaluation
 

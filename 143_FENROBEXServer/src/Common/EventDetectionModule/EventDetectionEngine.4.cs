@@ -1,22 +1,14 @@
-using FENROBEX.Analytics.Calc;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.MeasurementType;
-using FENROBEX.Data.Time;
-using FENROBEX.PowerQuality.EN50160;
-using FENROBEX.TelroLor;
 using FENROBEX.Server.Common.EventDetectionModule.Enums;
 using FENROBEX.Server.Common.EventDetectionModule.EventConfigData;
 using FENROBEX.Server.Common.EventDetectionModule.Transient;
-using FENROBEX.Server.Common.EventDetectionModule.Transient.Entities;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.DataBase.Data;
 using System;
 using System.Collections.Generic;
-using startofsystemtime = FENROBEX.TelroLor.StartOfSystemTimeConvertor;
-using dynamicconvertor = FENROBEX.TelroLor.DynamicStartOfSystemTimeConvertor;
 
 namespace FENROBEX.Server.Common.EventDetectionModule
 {

@@ -1,24 +1,16 @@
-using C5;
-using FENROBEX.Data.Common.Descriptors;
-using FENROBEX.Data.Common.DTOs;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Server.Common.EventDetectionModule.EventConfigData;
-using FENROBEX.Server.Common.EventDetectionModule.Events;
 using FENROBEX.Server.Common.EventDetectionModule.Transient;
 using FENROBEX.Server.Common.EventDetectionModule.Transient.Enums;
 using FENROBEX.Server.DataBase.Data;
-using FENROBEX.Server.CommonTask.ExtentionManager;
 using System;
 using System.Linq;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Server.Common.EventDetectionModule.Enums;
-using FENROBEX.Server.Common.EventDetectionModule.Data;
 using FENROBEX.Data.Common.Enums;
-using FENROBEX.Server.Common.EventDetectionModule.Helpers;
 using FENROBEX.Data.Events;
-using FENROBEX.Analytics.Statistics;
 
 namespace FENROBEX.Server.Common.EventDetectionModule
 {

@@ -1,11 +1,9 @@
 using FENROBEX.Data.Events;
-using FENROBEX.Data.Events.CustomDataType;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Server.Common.EventDetectionModule.EventConfigData;
 using FENROBEX.Server.Common.EventDetectionModule.Transient;
 using FENROBEX.Server.Common.EventDetectionModule.Transient.Enums;
-using FENROBEX.Server.GlobalResources;
 using FENROBEX.Server.Components;
 using System;
 using System.Collections.Generic;

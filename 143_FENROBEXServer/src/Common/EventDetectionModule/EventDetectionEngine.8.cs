@@ -13,19 +13,11 @@ using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Utility;
 using FENROBEX.PQZxml;
-using FENROBEX.Server.CalculationsData;
-using FENROBEX.Server.CalculationsData.Enums;
-using FENROBEX.Server.CalculationsData.StandardCalculationsData;
-using FENROBEX.Server.Common.DataContainers;
 using FENROBEX.Server.Common.EventDetectionModule.EventConfigData;
-using FENROBEX.Server.Common.EventDetectionModule.EventConfigData.EventParametersData;
 using FENROBEX.Server.Common.EventDetectionModule.Transient.Enums;
-using FENROBEX.Server.Common.TransientsUtility;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.Managers;
 using FENROBEX.Server.Managers.EventsDetection;
-using FENROBEX.Server.Managers.Logger;
-using FENROBEX.SqlRepository;
 using TelroLor;
 using FENROBEX.Server.Common.EventDetectionModule.Enums;
 
@@ -33,7 +25,6 @@ namespace FENROBEX.Server.Common.EventDetectionModule
 {
     public partial class EventDetectionEngine
     {
-        private const int MAX_EVENTS_IN_MEMORY_BEFORE_INSERT_DB = 400;
         private static void CheckEventEndOrCancel(FENROBEXLocalComponent comp, ExploreEventConfiguration exploreEventConfiguration, List<EventDetection> cancelEventDetectionList, bool isCancelDetectExist, float avgOfLastNSamples, int i, bool isOperationsLogicExist, List<CancelDetectionDetails> cancelDetectionDetailsList, int numOfSucceedingSuccessIntervals, bool isNumOfSuccessBigEnough, float msrVal, float refVal, ref CalculationEventDetails calculationEventDetails, ref bool isEventCanceled)
         {
             var isStartEventRemoved = false;

@@ -10,30 +10,17 @@ using FENROBEX.Data.Configurations.ElectricalMapping.ByID;
 using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Configurations.Enums;
 using System.Collections;
-using FENROBEX.Data.Events.ConfigurationTypes;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Utility;
-using FENROBEX.Data.Compression;
 using FENROBEX.Data;
 using FENROBEX.Server.Common.EventDetectionModule.EventConfigData;
 using FENROBEX.Server.Common.EventDetectionModule.Enums;
 using FENROBEX.Server.Common.EventDetectionModule.Transient.Enums;
 using FENROBEX.Server.Common.EventDetectionModule.Transient;
-using FENROBEX.Server.Common.EventDetectionModule.Transient.HandleEventMsrs;
-using FENROBEX.Data.Measurements.Dependencies;
-using FENROBEX.Data.Measurements.Dependencies.DataEntities;
-using FENROBEX.Data.Calendar;
-using FENROBEX.Data.Configurations.ConfigurationTypes;
-using FENROBEX.Data.Archive.Registration;
-using FENROBEX.Server.Common.LatchedEvent;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Calendar.Transient;
 using FENROBEX.Data.Configurations.ElectricalMapping.ByElectricalIDFromChannelID;
-using FENROBEX.Data.Modes;
-using FENROBEX.Data.Measurements.ArchiveLimitation;
-using FENROBEX.Data.Measurements.Requests;
 using FENROBEX.CommonTask;
 using TelroLor;
 
@@ -111,8 +98,8 @@ namespace FENROBEX.Server.Common.EventDetectionModule
 
 
                     IDConfigurationsSortedByTime<BaseValue> idConfigurationPhase = comp.GetChannelConfigurationByTime(startChannelMeasurementParameter.ChannelNumber, StandardConfigurationEnum.Phase, FENROBEXType.Custom_8, eventStartTime, eventEndTime);
-                    IDConfigurationsSortedByTime<BaseValue> idConfigurationFeeder = comp.GetChannelConfigurationByTime(startChannelMeasurementParameter.ChannelNumber, StandardConfigurationEnum.FeederNumber, FENROBEXType.UInt32, eventStartTime, eventEndTime);
-                    IDConfigurationsSortedByTime<BaseValue> idConfigurationNetwork = comp.GetChannelConfigurationByTime(startChannelMeasurementParameter.ChannelNumber, StandardConfigurationEnum.NetworkNumber, FENROBEXType.UInt32, eventStartTime, eventEndTime);
+                    IDConfigurationsSortedByTime<BaseValue> idConfigurationFeeder = comp.GetChannelConfigurationByTime(startChannelMeasurementParameter.ChannelNumber, StandardConfigurationEnum.FeederNumber, FENROBEXType.UINT4, eventStartTime, eventEndTime);
+                    IDConfigurationsSortedByTime<BaseValue> idConfigurationNetwork = comp.GetChannelConfigurationByTime(startChannelMeasurementParameter.ChannelNumber, StandardConfigurationEnum.NetworkNumber, FENROBEXType.UINT4, eventStartTime, eventEndTime);
 
                     if(idConfigurationPhase!=null)
                         phaseTagConfig = idConfigurationPhase.ConfigurationsList;

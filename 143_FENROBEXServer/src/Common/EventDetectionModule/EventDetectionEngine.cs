@@ -1,9 +1,7 @@
 using System;
 using System.Threading.Tasks.Dataflow;
-using FENROBEX.NetTimer;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.EventDetectionModule;
-using FENROBEX.Server.Data.Processing.EventDetectionModule;
 
 namespace FENROBEX.Server.Common.EventDetectionModule
 {
@@ -31,10 +29,6 @@ namespace FENROBEX.Server.Common.EventDetectionModule
         /// one-minute interval gives a 30-second margin.
         /// </summary>
         private const double SAFETY_RATIO_FROM_DATA_INTERVAL = 0.5;
-        /// <summary>
-        /// Upper limit on how many measurement intervals are loaded at once.
-        /// </summary>
-        private const int MAX_NUMBER_OF_MSR_INTERVAL_TO_LOAD = 40000;
         /// <summary>
         /// Detected events are held in memory and written to the database in batches of up to 400.
         /// </summary>

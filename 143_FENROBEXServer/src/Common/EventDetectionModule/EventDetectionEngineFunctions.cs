@@ -4,16 +4,12 @@ using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Exceptions;
-using FENROBEX.Data.General;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Data.RecordsContainer.General;
-using FENROBEX.Data.RecordsContainer.InnerClasses;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Server.Common.EventDetectionModule.EventConfigData;
 using FENROBEX.Server.Common.EventDetectionModule.Enums;
-using FENROBEX.Server.Common.EventDetectionModule.ParamCodeAndConfDetection.Classes;
 using FENROBEX.Server.Common.EventDetectionModule.Transient;
 using FENROBEX.Server.Common.EventDetectionModule.Transient.Enums;
 using FENROBEX.Server.Components;
@@ -24,7 +20,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FENROBEX.Translator;
-using FENROBEX.Data.Measurements.Values;
 
 namespace FENROBEX.Server.Common.EventDetectionModule
 {
@@ -122,10 +117,10 @@ namespace FENROBEX.Server.Common.EventDetectionModule
 
                                 // A hole sample is carried as NaN so the detection math can
                                 // recognise it, and its status is kept as Hole.
-                                if (singleVal.Status == DataValueStatus.Hole)
+                                if (singleVal.Status == DataValueStatus.HOLE)
                                 {
                                     valueForDetection = float.NaN;
-                                    sampleStatus = DataValueStatus.Hole;
+                                    sampleStatus = DataValueStatus.HOLE;
                                 }
                                 else
                                 {
@@ -134,14 +129,14 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                                 }
 
                             }
-                            else if (paramData.Type == FENROBEXType.Double)
+                            else if (paramData.Type == FENROBEXType.REAL8)
                             {
                                 var doubleVal = paramData as BaseDataValue<double>;
 
-                                if (doubleVal.Status == DataValueStatus.Hole)
+                                if (doubleVal.Status == DataValueStatus.HOLE)
                                 {
                                     valueForDetection = float.NaN;
-                                    sampleStatus = DataValueStatus.Hole;
+                                    sampleStatus = DataValueStatus.HOLE;
                                 }
                                 else
                                 {
@@ -168,7 +163,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                                     {
                                         startTimeList.Add(endTimeList[endTimeList.Count - 1]);
                                         endTimeList.Add(startTimePqz);
-                                        statusList.Add(DataValueStatus.Hole);
+                                        statusList.Add(DataValueStatus.HOLE);
                                         parameterValuesInChunk.Add(float.NaN);
                                         numOfConsecutiveHoleSamples++;
                                     }
@@ -181,7 +176,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                                 {
                                     startTimeList.Add(startTimeTicks);
                                     endTimeList.Add(startTimePqz);
-                                    statusList.Add(DataValueStatus.Hole);
+                                    statusList.Add(DataValueStatus.HOLE);
                                     parameterValuesInChunk.Add(float.NaN);
                                 }
 
@@ -218,7 +213,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                                 int k = parameterValuesInChunk.Count - 2;
                                 for (int l = 0; l < numOfSamplesToCheck; l++)
                                 {
-                                    if (statusList[k] == DataValueStatus.Hole)
+                                    if (statusList[k] == DataValueStatus.HOLE)
                                     {
                                         numOfHoles++;
                                     }
@@ -562,7 +557,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
 
             // A hole or NaN reference resets the cancel streak and skips the check; average-based
             // references also update their running average state.
-            if (statusRef == DataValueStatus.Hole)
+            if (statusRef == DataValueStatus.HOLE)
             {
                 if (cancelEventDetection.RefType == ReferenceTypeEnum.AvgOfLastNSamplesInCycleWithRealValues ||
                     cancelEventDetection.RefType == ReferenceTypeEnum.AvgOfLastNSamplesInCycleWithAvgEvenIsMissingValue)

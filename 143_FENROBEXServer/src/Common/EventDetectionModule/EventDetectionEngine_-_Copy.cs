@@ -6,18 +6,13 @@ using FENROBEX.Server.Common.EventDetectionModule.EventConfigData;
 using System.Linq;
 using FENROBEX.Server.Common.EventDetectionModule.Enums;
 using System.Collections.Generic;
-using FENROBEX.Server.Configuration;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Server.DataBase.Data;
-using FENROBEX.Server.Configuration.N_CommonConstants;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Server.TaskObjectWorkRequests;
 using FENROBEX.Server.Components;
 using MathNet.Numerics.LinearAlgebra;
 using FENROBEX.Server.Common.EventDetectionModule.Transient.Enums;
-using FENROBEX.Server.Common.EventDetectionModule.N_Enums;
-using FENROBEX.Server.Common.CalculationModule;
 
 namespace FENROBEX.Server.Common.EventDetectionModule
 {

@@ -15,8 +15,6 @@ using System.Security.Cryptography.X509Certificates;
 using FENROBEX.Server.Common.Utils;
 using FENROBEX.Data;
 using FENROBEX.Security;
-using FENROBEX.Data.Common.Exceptions.Log;
-using FENROBEX.Data.Common.Exceptions;
 using System.Security.AccessControl;
 using System.Security;
 using FENROBEX.Data.Common;
@@ -169,7 +167,7 @@ namespace FENROBEX.Server.Common.GlobalConfigurations
             _isAnalyticsEnabled = false;
             _thumbprint = string.Empty;
             _useIntelMKL = false;
-            _logLevel = LogLevel.INFO;
+            _logLevel = LogLevel.Info;
 
             // This shares the static list rather than copying it, so adding to BlackList at this
             // point would also change BLACK_LIST_UNITS_SERIAL.
@@ -649,7 +647,7 @@ namespace FENROBEX.Server.Common.GlobalConfigurations
                             case "LogLevel":
                                 // A local server falls back to INFO on an unreadable level, while
                                 // the enterprise loader falls back to ERROR.
-                                _logLevel = LogLevel.INFO;
+                                _logLevel = LogLevel.Info;
                                 if (Enum.TryParse(xmlReader.ReadElementString(), out LogLevel level))
                                     _logLevel = level;
                                 break;
@@ -922,7 +920,7 @@ namespace FENROBEX.Server.Common.GlobalConfigurations
                             case "LogLevel":
                                 // Unlike the local loader, an enterprise server falls back to
                                 // ERROR when the level cannot be read.
-                                _logLevel = LogLevel.ERROR;
+                                _logLevel = LogLevel.Error;
 
                                 if (Enum.TryParse(xmlReader.ReadElementString(), out LogLevel level))
                                     _logLevel = level;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Instrument;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.CustomParameter;
 using FENROBEX.Data.Measurements.StandardParameter;

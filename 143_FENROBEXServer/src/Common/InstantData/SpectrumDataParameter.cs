@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Instrument;
 using FENROBEX.Data.Measurements;
 
 namespace FENROBEX.Server.Common.InstantData

@@ -1,17 +1,9 @@
 using FENROBEX.Data;
-using FENROBEX.Data.CalculationData;
-using FENROBEX.Data.Calculator;
-using FENROBEX.Data.CalculatorObjects;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.PowerQuality;
-using FENROBEX.Data.PowerQuality.CyclicLoad;
 using FENROBEX.Data.PowerQuality.Enums;
-using FENROBEX.Data.PowerQuality.FingerPrint;
-using FENROBEX.Data.PQSettings;
 using FENROBEX.PowerQuality;
-using FENROBEX.PowerQuality.Engine;
 using FENROBEX.PowerQuality.Enums;
-using FENROBEX.PowerQuality.MisData;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.PowerQuality.Rules;
 using FENROBEX.Server.Components;
@@ -35,7 +27,7 @@ namespace FENROBEX.Server.Common.PowerQuality
         {
             if (msrPrmResMatrix.Count > 0)
             {
-                ComplianceResultEnum complianceResult = ComplianceResultEnum.PASS;
+                ComplianceResultEnum complianceResult = ComplianceResultEnum.Pass;
                 int colums = msrPrmResMatrix.First().Count;
                 for (int colum = 0; colum < colums; colum++)
                 {
@@ -73,10 +65,10 @@ namespace FENROBEX.Server.Common.PowerQuality
 
             switch (msrPrmResNew)
             {
-                case ComplianceResultEnum.FAIL:
-                    if (updatedMsrPrmRes == ComplianceResultEnum.PASS)
+                case ComplianceResultEnum.Fail:
+                    if (updatedMsrPrmRes == ComplianceResultEnum.Pass)
                     {
-                        updatedMsrPrmRes = ComplianceResultEnum.FAIL;
+                        updatedMsrPrmRes = ComplianceResultEnum.Fail;
                         return;
                     }
 
@@ -85,7 +77,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                     break;
 
                 case ComplianceResultEnum.NOTICE:
-                    if (updatedMsrPrmRes == ComplianceResultEnum.PASS)
+                    if (updatedMsrPrmRes == ComplianceResultEnum.Pass)
                     {
                         updatedMsrPrmRes = ComplianceResultEnum.NOTICE;
                         return;
@@ -93,7 +85,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                     break;
 
                 case ComplianceResultEnum.WARNING_1:
-                    if (updatedMsrPrmRes == ComplianceResultEnum.PASS || updatedMsrPrmRes == ComplianceResultEnum.FAIL)
+                    if (updatedMsrPrmRes == ComplianceResultEnum.Pass || updatedMsrPrmRes == ComplianceResultEnum.Fail)
                     {
                         updatedMsrPrmRes = ComplianceResultEnum.WARNING_1;
                         return;
@@ -101,7 +93,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                     break;
 
                 case ComplianceResultEnum.WARNING_2:
-                    if (updatedMsrPrmRes == ComplianceResultEnum.PASS || updatedMsrPrmRes == ComplianceResultEnum.FAIL)
+                    if (updatedMsrPrmRes == ComplianceResultEnum.Pass || updatedMsrPrmRes == ComplianceResultEnum.Fail)
                     {
                         updatedMsrPrmRes = ComplianceResultEnum.WARNING_2;
                         return;
@@ -109,7 +101,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                     break;
 
                 case ComplianceResultEnum.ERROR_INVALID_VALUES:
-                    if (updatedMsrPrmRes == ComplianceResultEnum.PASS || updatedMsrPrmRes == ComplianceResultEnum.FAIL || updatedMsrPrmRes == ComplianceResultEnum.WARNING_1)
+                    if (updatedMsrPrmRes == ComplianceResultEnum.Pass || updatedMsrPrmRes == ComplianceResultEnum.Fail || updatedMsrPrmRes == ComplianceResultEnum.WARNING_1)
                     {
                         updatedMsrPrmRes = ComplianceResultEnum.ERROR_INVALID_VALUES;
                         return;
@@ -123,7 +115,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                 // PASS never changes the running result. Any enum value not listed above
                 // overwrites it.
                 default:
-                    if (msrPrmResNew != ComplianceResultEnum.PASS)
+                    if (msrPrmResNew != ComplianceResultEnum.Pass)
                         updatedMsrPrmRes = msrPrmResNew;
                     break;
             }
@@ -140,7 +132,7 @@ namespace FENROBEX.Server.Common.PowerQuality
             switch (ruleRes)
             {
                 case ComplianceResultEnum.WARNING_1:
-                    if (prmRes == ComplianceResultEnum.PASS)
+                    if (prmRes == ComplianceResultEnum.Pass)
                     {
                         prmRes = ComplianceResultEnum.WARNING_1;
                     }
@@ -150,7 +142,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                     }
                     break;
                 case ComplianceResultEnum.WARNING_2:
-                    if (prmRes == ComplianceResultEnum.PASS || prmRes == ComplianceResultEnum.WARNING_1)
+                    if (prmRes == ComplianceResultEnum.Pass || prmRes == ComplianceResultEnum.WARNING_1)
                     {
                         prmRes = ComplianceResultEnum.WARNING_2;
                     }
@@ -158,10 +150,10 @@ namespace FENROBEX.Server.Common.PowerQuality
                         return;
                     break;
                 // FAIL replaces warnings as well, but not the two states checked here.
-                case ComplianceResultEnum.FAIL:
+                case ComplianceResultEnum.Fail:
                     if (prmRes == ComplianceResultEnum.ERROR_INVALID_ATTRIBUTES || prmRes == ComplianceResultEnum.SKIPPED_FOR_CALCULATION)
                         return;
-                    prmRes = ComplianceResultEnum.FAIL;
+                    prmRes = ComplianceResultEnum.Fail;
                     break;
                 case ComplianceResultEnum.SKIPPED_FOR_CALCULATION:
                     if (prmRes == ComplianceResultEnum.ERROR_INVALID_ATTRIBUTES)
@@ -171,7 +163,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                 case ComplianceResultEnum.ERROR_INVALID_ATTRIBUTES:
                     prmRes = ComplianceResultEnum.ERROR_INVALID_ATTRIBUTES;
                     break;
-                case ComplianceResultEnum.PASS:
+                case ComplianceResultEnum.Pass:
                     break;
             }
         }
@@ -213,7 +205,7 @@ namespace FENROBEX.Server.Common.PowerQuality
         private static void CheckEventTypeRule(FENROBEXLocalComponent comp, EventRuleAndEvents eventRuleAndEvents, int maxNumOfEventsInReportSummary, List<PQEvent> PQEventList, RuleEventBase ruleEventBase, int eventCountLimit, int eventCountLimitByTarget, ref bool isEventCountAboveLimit, ref int numOfEventsDataToRetrieve, ref EventBaseSummary resultEventBase, ref ComplianceResultEnum ruleRes)
         {
             int countEvents = PQEventList.Count;
-            ComplianceResultEnum eventRuleRes = ComplianceResultEnum.PASS;
+            ComplianceResultEnum eventRuleRes = ComplianceResultEnum.Pass;
             // The count is graded before any details are built, so the grade uses all events even
             // when the details are cut off by the cap.
             UpdateEventRuleRes(eventCountLimit, eventCountLimitByTarget, countEvents, ref eventRuleRes, ref ruleRes);
@@ -351,7 +343,7 @@ namespace FENROBEX.Server.Common.PowerQuality
             EventBaseSummary resultEventBase = null;
             for (int timeRangeIdx = 0; timeRangeIdx < numOfTimeRanges; timeRangeIdx++)
             {
-                ComplianceResultEnum curRuleRes = ComplianceResultEnum.PASS;
+                ComplianceResultEnum curRuleRes = ComplianceResultEnum.Pass;
                 int curEventCount = 0;
 
                 for (int i = 0; i < countEvents; i++)
@@ -461,7 +453,7 @@ namespace FENROBEX.Server.Common.PowerQuality
             EventBaseSummary resultEventBase = null;
             for (int timeRangeIdx = 0; timeRangeIdx < numOfTimeRanges; timeRangeIdx++)
             {
-                ComplianceResultEnum curRuleRes = ComplianceResultEnum.PASS;
+                ComplianceResultEnum curRuleRes = ComplianceResultEnum.Pass;
                 int curEventCount = 0;
                 List<EventsData> EventsDataList = null;
 
@@ -501,18 +493,18 @@ namespace FENROBEX.Server.Common.PowerQuality
         {
             // Only a running result of PASS, FAIL or TARGET_FAIL is graded. Any other state, such
             // as an error, is copied into the current result unchanged.
-            if (ruleRes == ComplianceResultEnum.PASS || ruleRes == ComplianceResultEnum.FAIL || ruleRes == ComplianceResultEnum.TARGET_FAIL)
+            if (ruleRes == ComplianceResultEnum.Pass || ruleRes == ComplianceResultEnum.Fail || ruleRes == ComplianceResultEnum.TARGET_FAIL)
             {
                 if (eventCountLimit != -1 && eventCountLimit < countEvents)
                 {
-                    ruleRes = ComplianceResultEnum.FAIL;
-                    curRuleRes = ComplianceResultEnum.FAIL;
+                    ruleRes = ComplianceResultEnum.Fail;
+                    curRuleRes = ComplianceResultEnum.Fail;
                 }
                 else if (eventCountLimitByTarget != -1 && eventCountLimitByTarget < countEvents)
                 {
                     // Keeps FAIL from being lowered to TARGET_FAIL by a later window that only
                     // misses the target.
-                    if (ruleRes != ComplianceResultEnum.FAIL)
+                    if (ruleRes != ComplianceResultEnum.Fail)
                     {
                         ruleRes = ComplianceResultEnum.TARGET_FAIL;
                     }
@@ -556,7 +548,7 @@ namespace FENROBEX.Server.Common.PowerQuality
         /// </summary>
         private static ComplianceResultEnum CalcLimitRatio(float downLimit, float upLimit, out float upLimitRatio, out float downLimitRatio)
         {
-            int result = (int)ComplianceResultEnum.PASS;
+            int result = (int)ComplianceResultEnum.Pass;
             upLimitRatio = -1;
             downLimitRatio = -1;
             if (upLimit != float.MaxValue)

@@ -1,38 +1,24 @@
 namespace FENROBEX.Server.Common.PowerQuality
 {
     using Components;
-    using Components.Config;
     using Data;
-    using Data.Configurations;
-    using Data.Configurations.Enums;
-    using Data.Events;
-    using Data.Events.Enums;
-    using Data.Measurements;
-    using Data.Measurements.Enums;
-    using Data.Measurements.StandardParameter;
-    using Data.Measurements.StatisticParameterContainers;
-    using Data.Measurements.StatisticParameters;
-    using Data.Measurements.StatisticParameters.Enums;
-    using Data.PowerQuality.Enums;
-    using Data.Thresholds;
-    using Data.Thresholds.Enums;
-    using Managers.Config;
+    using FENROBEX.Data.Configurations;
+    using FENROBEX.Data.Configurations.Enums;
+    using FENROBEX.Data.Events;
+    using FENROBEX.Data.Events.Enums;
+    using FENROBEX.Data.Measurements;
+    using FENROBEX.Data.Measurements.Enums;
+    using FENROBEX.Data.Measurements.StandardParameter;
+    using FENROBEX.Data.PowerQuality.Enums;
     using Managers.EventsDetection;
-    using Managers.PowerQuality;
     using FENROBEX.Data.Common;
     using FENROBEX.Data.Common.Values;
-    using FENROBEX.Data.Enums;
     using FENROBEX.Data.Events.Utility;
-    using FENROBEX.Data.Power;
-    using FENROBEX.Data.TimeRangesUtility;
-    using FENROBEX.Models;
     using FENROBEX.PowerQuality.Rules;
-    using Services.AuxiliaryComponent;
     using System;
     using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.Linq;
-    using Utility;
 
     /// <summary>
     ///     Defines the <see cref="PowerQualityEngine" /> class.
@@ -90,7 +76,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                 // WyeNeutral rather than plain Wye.
                 TopologyEnum topKey = complianceTopologyEnum;
 
-                if (TopologyEnum.Wye == complianceTopologyEnum)
+                if (TopologyEnum.WYE == complianceTopologyEnum)
                 {
                     topKey = TopologyEnum.WyeNeutral;
                 }
@@ -132,7 +118,7 @@ namespace FENROBEX.Server.Common.PowerQuality
             // shortcut: the compliance topology must always be present as a key.
             TopologyEnum topKey = complianceTopologyEnum;
 
-            if (TopologyEnum.Wye == complianceTopologyEnum)
+            if (TopologyEnum.WYE == complianceTopologyEnum)
             {
                 topKey = TopologyEnum.WyeNeutral;
             }
@@ -415,7 +401,7 @@ namespace FENROBEX.Server.Common.PowerQuality
             {
                 TopologyEnum topKey = complianceTopologyEnum;
 
-                if (TopologyEnum.Wye == complianceTopologyEnum)
+                if (TopologyEnum.WYE == complianceTopologyEnum)
                 {
                     topKey = TopologyEnum.WyeNeutral;
                 }

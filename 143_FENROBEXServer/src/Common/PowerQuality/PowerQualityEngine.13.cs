@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 
-using C5;
 
 using Common.Logging;
 
@@ -14,49 +13,29 @@ using FENROBEX.PowerQuality;
 using FENROBEX.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Rules;
 
-using Point = FENROBEX.PowerQuality.Enums.WaveTypePoints;
 
 using FENROBEX.Data;
-using FENROBEX.Data.Site;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Common.Filter;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.DataGroups.Waveform;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.DataBase;
-using FENROBEX.Data.DataGroups;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.PowerQuality.Enums;
 
 using FENROBEX.Service.Enums;
 
-using FENROBEX.Server.DBServices;
 using FENROBEX.Server.DataBase;
 using FENROBEX.Server.DataBase.Data;
-using FENROBEX.Server.Services;
-using FENROBEX.Server.CorruptionManager;
-using FENROBEX.Server.EventDetection.EventPicker.WaveformTriggerDetectors;
-using FENROBEX.Server.DataBase.DataRetriever;
-using FENROBEX.Server.EventDetection.EventEngine;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Components.Container;
-using FENROBEX.Server.EventDetection.EventEngine.Event;
 
 using FENROBEX.Server.Managers;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Server.Managers.ClientsManagers;
-using FENROBEX.Server.Managers.IpStreaming;
 using FENROBEX.Server.Managers.Configurations;
-using FENROBEX.Server.Managers.Configurations.ConfigFile;
 using FENROBEX.Server.Managers.DataComposer;
-using FENROBEX.Server.Managers.DataComposer.Data;
-using FENROBEX.Server.StatisticsManager;
-using FENROBEX.Main;
 
 namespace FENROBEX.Server.Common.PowerQuality
 {
@@ -533,7 +512,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                 // A value of any type other than float or double is kept as
                                 // float.MinValue.
                                 float curMesauredValue = float.MinValue;
-                                if (FENROBEXType.Float == curValue.Type)
+                                if (FENROBEXType.REAL4 == curValue.Type)
                                 {
                                     BaseDataValue<float> baseDataValue = curValue as BaseDataValue<float>;
                                     // A missing or NaN value is dropped together with its
@@ -547,7 +526,7 @@ namespace FENROBEX.Server.Common.PowerQuality
 
                                     curMesauredValue = baseDataValue.Value;
                                 }
-                                else if (FENROBEXType.Double == curValue.Type)
+                                else if (FENROBEXType.REAL8 == curValue.Type)
                                 {
                                     BaseDataValue<double> baseDataValue = curValue as BaseDataValue<double>;
                                     if (DataValueStatus.NoDataValue == baseDataValue.Status || double.IsNaN(baseDataValue.Value))
@@ -609,7 +588,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                 {
                                     var curValue = measurementMinMaxValuesList[itemIndex];
                                     float curMesauredValue = float.MinValue;
-                                    if (FENROBEXType.Float == curValue.Type)
+                                    if (FENROBEXType.REAL4 == curValue.Type)
                                     {
                                         BaseDataValue<float> baseDataValue = curValue as BaseDataValue<float>;
                                         if (DataValueStatus.NoDataValue == baseDataValue.Status || float.IsNaN(baseDataValue.Value))
@@ -618,7 +597,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                         }
                                         curMesauredValue = baseDataValue.Value;
                                     }
-                                    else if (FENROBEXType.Double == curValue.Type)
+                                    else if (FENROBEXType.REAL8 == curValue.Type)
                                     {
                                         BaseDataValue<double> baseDataValue = curValue as BaseDataValue<double>;
                                         if (DataValueStatus.NoDataValue == baseDataValue.Status || double.IsNaN(baseDataValue.Value))
@@ -693,7 +672,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                     var curMaxValue = measurementMinMaxValuesOfMaxList[itemIndex];
                                     float curMesauredValue = float.NaN;
                                     float curMesauredMaxValue = float.NaN;
-                                    if (FENROBEXType.Float == curValue.Type)
+                                    if (FENROBEXType.REAL4 == curValue.Type)
                                     {
                                         BaseDataValue<float> baseDataValue = curValue as BaseDataValue<float>;
                                         BaseDataValue<float> baseDataMaxValue = curMaxValue as BaseDataValue<float>;
@@ -714,7 +693,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                         curMesauredValue = baseDataValue.Value;
                                         curMesauredMaxValue = baseDataMaxValue.Value;
                                     }
-                                    else if (FENROBEXType.Double == curValue.Type)
+                                    else if (FENROBEXType.REAL8 == curValue.Type)
                                     {
                                         BaseDataValue<double> baseDataValue = curValue as BaseDataValue<double>;
                                         BaseDataValue<double> baseDataMaxValue = curMaxValue as BaseDataValue<double>;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using FENROBEX.Server.Managers;
 using FENROBEX.Server.Managers.DataComposer;
-using FENROBEX.Data.PowerQuality.Compliance;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Enums;
@@ -15,16 +14,11 @@ using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Data.Measurements;
 using TelroLor;
-using FENROBEX.Server.Managers.Evaluators;
 using FENROBEX.PowerQuality.Rules;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Server.Components;
-using PQAnalyticsInterface;
-using FENROBEX.Analytics.DataBuilder;
-using FENROBEX.Analytics.Outputs;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.DataBase;
-using FENROBEX.Data.Measurements.Query;
 
 namespace FENROBEX.Server.Common.PowerQuality
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FENROBEX.Data.Exchange;
 using FENROBEX.Data.PowerQuality.Enums;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.PowerQuality.Rules;
@@ -10,14 +9,9 @@ using TelroLor;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.RecordsContainer.Records;
-using C5;
-using FENROBEX.Data.CalcEngine;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.PowerQuality.Data;
 using FENROBEX.Server.Common.EventDetectionModule.IEEE519;
 using FENROBEX.Server.Common.PowerQuality.Data;
-using FENROBEX.Server.Common.PQComponent;
-using FENROBEX.Server.Exchange;
 using FENROBEX.Server.Managers.Compliance;
 using FENROBEX.Server.Managers;
 using FENROBEX.Data.Measurements.Enums;
@@ -26,11 +20,8 @@ using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.Managers.DataComposer;
-using FENROBEX.Data.Abstract;
 using FENROBEX.Data.Common.Values;
 using HeatMapData = FENROBEX.Data.Measurements.StandardParameter.NetworkFeederMeasurementParameter;
-using ComplianceLimitType = FENROBEX.PowerQuality.Rules.ComplianceLimitType;
-using FENROBEX.Data.Common.Timestamps;
 using System.Data.SqlClient;
 
 namespace FENROBEX.Server.Common.PowerQuality
@@ -439,7 +430,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                             // Values that are neither float nor double are kept as float.MinValue,
                             // not skipped.
                             float curData = float.MinValue;
-                            if (baseValue.Type == FENROBEXType.Float)
+                            if (baseValue.Type == FENROBEXType.REAL4)
                             {
                                 BaseDataValue<float> val = baseValue as BaseDataValue<float>;
                                 // Invalid values are skipped along with their timestamps, so the
@@ -449,7 +440,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                     continue;
                                 curData = val.Value;
                             }
-                            else if (baseValue.Type == FENROBEXType.Double)
+                            else if (baseValue.Type == FENROBEXType.REAL8)
                             {
                                 BaseDataValue<double> val = baseValue as BaseDataValue<double>;
                                 if (val.Status == DataValueStatus.Invalid)
@@ -572,14 +563,14 @@ namespace FENROBEX.Server.Common.PowerQuality
                     {
                         BaseValue baseValue = values[j];
                         float curData = float.MinValue;
-                        if (baseValue.Type == FENROBEXType.Float)
+                        if (baseValue.Type == FENROBEXType.REAL4)
                         {
                             BaseDataValue<float> val = baseValue as BaseDataValue<float>;
                             if (val.Status == DataValueStatus.Invalid)
                                 continue;
                             curData = val.Value;
                         }
-                        else if (baseValue.Type == FENROBEXType.Double)
+                        else if (baseValue.Type == FENROBEXType.REAL8)
                         {
                             BaseDataValue<double> val = baseValue as BaseDataValue<double>;
                             if (val.Status == DataValueStatus.Invalid)

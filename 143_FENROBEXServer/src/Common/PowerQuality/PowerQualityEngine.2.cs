@@ -5,7 +5,6 @@ using System.ServiceModel;
 using System.Xml.Serialization;
 
 using FENROBEX.Common;
-using FENROBEX.Configuration;
 using TelroLor;
 using FENROBEX.Data;
 using FENROBEX.Data.Common;
@@ -22,14 +21,10 @@ using FENROBEX.PowerQuality;
 using FENROBEX.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Rules;
 using FENROBEX.PowerQuality.Results;
-using FENROBEX.PowerQuality.Statistics;
-using FENROBEX.PowerQuality.Statistics.ParamSummary;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Common.EventDetectionModule.Enum;
 using FENROBEX.Server.Common.EventDetectionModule.IEEE519;
 using FENROBEX.Server.Common.PowerQuality;
-using FENROBEX.Server.Common.PowerQuality.HistoryProviders;
 using FENROBEX.Server.Common.PowerQuality.Data;
 
 using Common.Logging;

@@ -51,8 +51,8 @@ namespace FENROBEX.Server.Common.PowerQuality
                     if (float.MinValue.Equals(tmpLowLimit) && float.MaxValue.Equals(tmpHighLimit))
                     {
                         // this is the case that the limits don't exit in the rule and the proccess will skip this compliance
-                        ruleResList[j] = ComplianceResultEnum.NOT_APPLICABLE;
-                        measurePrmResultList[j] = ComplianceResultEnum.NOT_APPLICABLE;
+                        ruleResList[j] = ComplianceResultEnum.NotApplicable;
+                        measurePrmResultList[j] = ComplianceResultEnum.NotApplicable;
                     }
                 }
 
@@ -247,7 +247,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                 // limit or the low percentile is below the low limit.
                 if (limitList[i].HighLimit < highPercentileList[i] || lowPercentileList[i] < limitList[i].LowLimit)
                 {
-                    if (measurePrmResultList[i] != ComplianceResultEnum.FAIL && //Because we don't want to overide FAIL to FAIL OUTSIDE FINAL LIMITS
+                    if (measurePrmResultList[i] != ComplianceResultEnum.Fail && //Because we don't want to overide FAIL to FAIL OUTSIDE FINAL LIMITS
                       measurePrmResultList[i] != ComplianceResultEnum.FAIL_WITH_100_PERCENTILE &&
                       measurePrmResultList[i] != ComplianceResultEnum.ERROR_THE_RULE_IS_NOT_APPLICABLE_FOR_CALCULATION_IN_PHYSICAL_OR_LOGICAL_PARAMETERS_SECONDARY)
                     {
@@ -258,7 +258,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                         ruleResList[i] = rule;
                         // Only a PASS is changed to FAIL_OUTSIDE_FINAL_LIMITS; any other parameter
                         // status is left as it is.
-                        measurePrmResultList[i] = measurePrmResultList[i] == ComplianceResultEnum.PASS ? ComplianceResultEnum.FAIL_OUTSIDE_FINAL_LIMITS : measurePrmResultList[i];
+                        measurePrmResultList[i] = measurePrmResultList[i] == ComplianceResultEnum.Pass ? ComplianceResultEnum.FAIL_OUTSIDE_FINAL_LIMITS : measurePrmResultList[i];
                     }
                 }
             }

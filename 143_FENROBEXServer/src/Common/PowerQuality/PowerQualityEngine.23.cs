@@ -4,16 +4,12 @@ using System.Linq;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Lists;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.PowerQuality.Enums;
 using FENROBEX.PowerQuality;
-using FENROBEX.PowerQuality.PowerQualityStatisticData;
 using FENROBEX.PowerQuality.Rules;
 using FENROBEX.Server.Common.EventDetectionModule.IEEE519;
 using FENROBEX.Server.Common.PowerQuality.Data;
-using FENROBEX.Server.Timers.PowerQuality;
-using FENROBEX.SystemEvents;
 
 namespace FENROBEX.Server.Common.PowerQuality
 {

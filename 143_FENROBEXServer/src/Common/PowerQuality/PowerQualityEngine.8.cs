@@ -434,14 +434,14 @@ namespace FENROBEX.Server.Common.PowerQuality
                                         break;
                                     // Open delta uses the same parameter lists as delta.
                                     case TopologyEnum.Open_Delta:
-                                    case TopologyEnum.Delta:
-                                        chartInfo.TopologyToParamListAMap.TryGetValue(TopologyEnum.Delta, out tempList);
+                                    case TopologyEnum.DELTA:
+                                        chartInfo.TopologyToParamListAMap.TryGetValue(TopologyEnum.DELTA, out tempList);
                                         break;
                                     case TopologyEnum.WYE:
                                         chartInfo.TopologyToParamListAMap.TryGetValue(TopologyEnum.WYE, out tempList);
                                         break;
-                                    case TopologyEnum.Single_Phase:
-                                        chartInfo.TopologyToParamListAMap.TryGetValue(TopologyEnum.Single_Phase, out tempList);
+                                    case TopologyEnum.SinglePhase:
+                                        chartInfo.TopologyToParamListAMap.TryGetValue(TopologyEnum.SinglePhase, out tempList);
                                         break;
                                 }
                             }
@@ -473,14 +473,14 @@ namespace FENROBEX.Server.Common.PowerQuality
                                             chartInfo.TopologyToParamBMap.TryGetValue(TopologyEnum.Unsupported, out tempListB);
                                             break;
                                         case TopologyEnum.Open_Delta:
-                                        case TopologyEnum.Delta:
-                                            chartInfo.TopologyToParamBMap.TryGetValue(TopologyEnum.Delta, out tempListB);
+                                        case TopologyEnum.DELTA:
+                                            chartInfo.TopologyToParamBMap.TryGetValue(TopologyEnum.DELTA, out tempListB);
                                             break;
                                         case TopologyEnum.WYE:
                                             chartInfo.TopologyToParamBMap.TryGetValue(TopologyEnum.WYE, out tempListB);
                                             break;
-                                        case TopologyEnum.Single_Phase:
-                                            chartInfo.TopologyToParamBMap.TryGetValue(TopologyEnum.Single_Phase, out tempListB);
+                                        case TopologyEnum.SinglePhase:
+                                            chartInfo.TopologyToParamBMap.TryGetValue(TopologyEnum.SinglePhase, out tempListB);
                                             break;
                                     }
                                 }

@@ -10,35 +10,19 @@ using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Filters;
-using FENROBEX.Data.Maintenance;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.PowerQuality.Enums;
-using FENROBEX.PowerQuality.Analyzers.Base.Data;
-using FENROBEX.PowerQuality.Analyzers.Events.Base;
-using FENROBEX.PowerQuality.Analyzers.Events.Implementation;
-using FENROBEX.PowerQuality.Analyzers.Events.Implementation.Results;
-using FENROBEX.PowerQuality.Analyzers.Events.Implementation.Results.Flagging;
-using FENROBEX.PowerQuality.Analyzers.Events.Implementation.Results.Implementation.EventObservation;
 using FENROBEX.PowerQuality.Enums;
-using FENROBEX.PowerQuality.Helper;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.PowerQuality.Rules;
-using FENROBEX.PowerQuality.Utils;
-using FENROBEX.Security.Results;
 using FENROBEX.Server.Common.Log;
 using FENROBEX.Server.Common.PowerQuality.Data;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.DataBase.Access;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.Managers.EventsDetection;
-using FENROBEX.Server.Managers.MeasurementReading;
-using FENROBEX.Server.Repository.Channels.Msr;
 using FENROBEX.PowerQuality.Priredor.Results;
-using FENROBEX.PowerQuality.Priredor.Rules.EventsWithin;
 using TelroLor;
-using FENROBEX.Common.TimeClind;
-using FENROBEX.Server.Components.Events;
 
 namespace FENROBEX.Server.Common.PowerQuality
 {

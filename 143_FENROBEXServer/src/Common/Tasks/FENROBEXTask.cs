@@ -47,7 +47,7 @@ namespace FENROBEX.Server.Common.Tasks
         /// <param name="taskNotifications">The task notifications.</param>
         public FENROBEXImmediateTask(string name, Guid id, string taskType, string taskCode, Version taskVersion, string taskConfiguration,
                         string triggerConfiguration, Data.Tasks.TaskSelectedComponentsAndTags componentsAndTags, Data.Tasks.TaskRequiredNotifications taskNotifications, bool isInnerTask)
-            : base(name, id, taskType, taskCode, taskVersion, taskConfiguration, TaskTriggerType.IMMEDIATE, triggerConfiguration, componentsAndTags, taskNotifications, isInnerTask)
+            : base(name, id, taskType, taskCode, taskVersion, taskConfiguration, TaskTriggerType.Immediate, triggerConfiguration, componentsAndTags, taskNotifications, isInnerTask)
         {
             // The trigger is built during construction, so invalid trigger XML makes the
             // constructor throw.
@@ -146,7 +146,7 @@ namespace FENROBEX.Server.Common.Tasks
         public FENROBEXEventBaseTask(string name, Guid id, string taskType, string taskCode, Version taskVersion, string taskConfiguration, 
                                     string triggerConfiguration, Data.Tasks.TaskSelectedComponentsAndTags componentsAndTags,
                                                         Data.Tasks.TaskRequiredNotifications taskNotifications, bool isInnerTask)
-            : base(name, id, taskType, taskCode, taskVersion, taskConfiguration, TaskTriggerType.EVENT_BASE, triggerConfiguration, componentsAndTags, taskNotifications, isInnerTask)
+            : base(name, id, taskType, taskCode, taskVersion, taskConfiguration, TaskTriggerType.EventBase, triggerConfiguration, componentsAndTags, taskNotifications, isInnerTask)
         {
             // The sets must exist before BuildTrigger and BuildComponents fill them in.
             this._triggerdComponents = new HashSet<Guid>();

@@ -10,30 +10,21 @@ using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Filters;
-using FENROBEX.Data.Interfaces;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.ParameterOfUnit;
-using FENROBEX.Data.Measurements.VirtualMeasurementParameter;
 using FENROBEX.PowerQuality;
-using FENROBEX.Server.Components.LocalComponent;
-using FENROBEX.Server.Components.SupportedMeasurmentContainers.Enums;
-using FENROBEX.Server.Components.SupportedMeasurmentContainers.Instanse;
-using FENROBEX.Server.Components.SupportedMeasurmentContainers.Provider;
 using FENROBEX.Server.DataBase;
 using FENROBEX.Server.DataBase.ComponentDAL;
 using FENROBEX.Server.Managers;
-using FENROBEX.Server.Managers.Analysis;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Configurations;
 using FENROBEX.Server.Managers.EventsDetection;
-using FENROBEX.Server.Managers.Measurement;
 using FENROBEX.Server.Managers.Events;
 using FENROBEX.Server.Managers.Tag;
 using System.Collections;
 using System.Numerics;
 using FENROBEX.Compression;
-using FENROBEX.Data.Analysis.Utils;
 using FENROBEX.Data.Binary.Chunks.Data;
 using FENROBEX.Data.Binary.Chunks.Data.Channels;
 using FENROBEX.Data.Configurations.ConfigurationGroups.ParametersSelection;
@@ -42,28 +33,13 @@ using FENROBEX.Data.Configurations.ElectricalMapping;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Utilities;
 using FENROBEX.Data.FileProcess;
-using FENROBEX.Data.Measurements.MeasurementResult;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.Security;
-using FENROBEX.Resources.Logging;
-using FENROBEX.Server.Components.CustomMeasurment;
-using FENROBEX.Server.Container;
 using FENROBEX.Server.DataBase.Data;
-using FENROBEX.Server.VirtualMeasurementParameter;
-using FENROBEX.Translator.Data;
-using FENROBEX.Translator.Data.SystemConfigurationLayout.ConfigurationLayout;
-using FENROBEX.Translator.Data.SystemMapping.Electrical;
 using System.Collections.Concurrent;
 using MathNet.Numerics.Statistics;
-using FENROBEX.Data.Measurements.Events;
-using FENROBEX.Server.Components.DataNotification;
-using FENROBEX.Server.Components.SupportedMeasurmentContainers.Validation;
-using FENROBEX.Server.Components.RealTimeParameterCalculation;
 using Polly;
-using FENROBEX.Server.Log;
-using FENROBEX.Data.Configurations.Factory;
 using TelroLor;
 
 
@@ -128,7 +104,7 @@ namespace FENROBEX.Server.Components.VirtualComponent
                 // A voltage level sent explicitly clears _isVoltageLevelNeeded, so
                 // SetConfigurationWithoutIsValidChange no longer derives it. This happens even
                 // when the value turns out not to be editable.
-                if (standardConfiguration != null && standardConfiguration.ParameterEnum == StandardConfigurationEnum.VoltageLevel)
+                if (standardConfiguration != null && standardConfiguration.ParameterEnum == StandardConfigurationEnum.STD_VOLTAGE_LEVEL)
                 {
                     _isVoltageLevelNeeded = false;
                 }
@@ -592,12 +568,12 @@ namespace FENROBEX.Server.Components.VirtualComponent
                         return GetHistoricalDataCalculationState(config, out value);
 
                     }
-                case StandardConfigurationEnum.DBSizeInUseInMB:
+                case StandardConfigurationEnum.STD_DB_SIZE_IN_USE_IN_MB:
                     {
                         return GetDBSizeInUseINMB(out value);
 
                     }
-                case StandardConfigurationEnum.DBLimitSizeInMB:
+                case StandardConfigurationEnum.STD_DB_LIMIT_SIZE_IN_MB:
                     {
                         return GetDBLimitSizeInMB(out value);
 
@@ -613,7 +589,7 @@ namespace FENROBEX.Server.Components.VirtualComponent
                     {
                         PQZDateTime? startTimeInData = GetBinaryDataStartTime();
                         ConfigurationParameterAndValue timeShift = GetLastConfiguration(StandardConfigurationEnum.TimeShift);
-                        if (timeShift != null && timeShift.Status == PQZStatus.Success && timeShift.ConfigurationValue != null)
+                        if (timeShift != null && timeShift.Status == PQZStatus.OK && timeShift.ConfigurationValue != null)
                         {
                             FENROBEXValue<long> timeShiftVal = timeShift.ConfigurationValue as FENROBEXValue<long>;
                             if (timeShiftVal != null)
@@ -637,7 +613,7 @@ namespace FENROBEX.Server.Components.VirtualComponent
 
                         PQZDateTime? startTimeInData = GetBinaryDataEndTime();
                         ConfigurationParameterAndValue timeShift = GetLastConfiguration(StandardConfigurationEnum.TimeShift);
-                        if (timeShift != null && timeShift.Status == PQZStatus.Success && timeShift.ConfigurationValue != null)
+                        if (timeShift != null && timeShift.Status == PQZStatus.OK && timeShift.ConfigurationValue != null)
                         {
                             FENROBEXValue<long> timeShiftVal = timeShift.ConfigurationValue as FENROBEXValue<long>;
                             if (timeShiftVal != null)
@@ -662,44 +638,44 @@ namespace FENROBEX.Server.Components.VirtualComponent
                         return GetHistoricalEndTime(config, out value);
                     }
 
-                case StandardConfigurationEnum.Guid:
+                case StandardConfigurationEnum.STD_GUID:
                     {
                         return GetGuid(config, out value);
                     }
-                case StandardConfigurationEnum.LastEventID:
+                case StandardConfigurationEnum.STD_LAST_EVENT_ID:
                     {
                         return GetLastEventID(config, out value);
                     }
                    
-                case StandardConfigurationEnum.DatabaseType:
+                case StandardConfigurationEnum.DataBaseType:
                     {
                         return GetDBType(config, out value);
                     }
                     
-                case StandardConfigurationEnum.DBURL:
+                case StandardConfigurationEnum.STD_DB_URL:
                     {
                         return GetDBURL(config, out value);
                     }
                     
-                case StandardConfigurationEnum.DBUserName:
+                case StandardConfigurationEnum.STD_DB_USER_NAME:
                     {
                         return GetDBUserName(config, out value);
                     }
                     
-                case StandardConfigurationEnum.DBPassword:
+                case StandardConfigurationEnum.STD_DB_PASSWORD:
                     {
                         return GetDBPassword(config, out value);
                     }
 
-                case StandardConfigurationEnum.ComponentTreeIcon:
+                case StandardConfigurationEnum.STD_COMPONENT_TREE_ICON:
                     {
                         return GetComponentTreeIcon(config, out value);
                     }
-                case StandardConfigurationEnum.ComponentMapIcon:
+                case StandardConfigurationEnum.STD_COMPONENT_MAP_ICON:
                     {
                         return GetComponentMapIcon(config, out value);
                     }
-                case StandardConfigurationEnum.IsInDeleteDataStatus:
+                case StandardConfigurationEnum.STD_IS_IN_DELETE_DATA_STATUS:
                     {
                         return GetIsInDeleteDataStatus(config, out value);
                     }
@@ -711,7 +687,7 @@ namespace FENROBEX.Server.Components.VirtualComponent
                         return true;
                     }
                    
-                case StandardConfigurationEnum.ComplianceSupported:
+                case StandardConfigurationEnum.STD_COMPLIANCE_SUPPORTED:
                     {
                         return GetComplainceSupported(config, out value);
                     }
@@ -871,7 +847,7 @@ namespace FENROBEX.Server.Components.VirtualComponent
                         return GetSupportedSyncIntervals(config, out value);
                     }
 
-                case StandardConfigurationEnum.PermissionLevel:
+                case StandardConfigurationEnum.STD_PERMISSION_LEVEL:
                     {
                         return GetPermissionLevel(config, sessionID, out value);
                     }
@@ -884,7 +860,7 @@ namespace FENROBEX.Server.Components.VirtualComponent
 
         public override List<ConfigurationValueAndTimes<BaseValue>> GetMasterComponentsByTime(long startTime, long endTime)
         {
-            StandardConfiguration confParam = new StandardConfiguration(StandardConfigurationEnum.MasterComponent, FENROBEXType.String);
+            StandardConfiguration confParam = new StandardConfiguration(StandardConfigurationEnum.MasterComponent, FENROBEXType.STRING);
             return GetConfigurationByTime(confParam, startTime, endTime);
         }
 
@@ -1157,7 +1133,7 @@ namespace FENROBEX.Server.Components.VirtualComponent
 
                     channelIndexCoeffConfig = new ChannelConfiguration(compConf, item.Key);
 
-                    FENROBEXValue<String> compIdValue = new FENROBEXValue<String>(indexMap.Value.CompGuid.ToString(), FENROBEXType.String);
+                    FENROBEXValue<String> compIdValue = new FENROBEXValue<String>(indexMap.Value.CompGuid.ToString(), FENROBEXType.STRING);
 
                     confParamAndValCont.Add(channelIndexCoeffConfig, compIdValue);
 
@@ -1311,7 +1287,7 @@ namespace FENROBEX.Server.Components.VirtualComponent
             {
                 // get time shift
                 ConfigurationParameterAndValue value = GetLastConfiguration(StandardConfigurationEnum.TimeShift);
-                if (value != null && value.Status == PQZStatus.Success && value.ConfigurationValue != null)
+                if (value != null && value.Status == PQZStatus.OK && value.ConfigurationValue != null)
                 {
                     FENROBEXValue<long> shiftValue = value.ConfigurationValue as FENROBEXValue<long>;
                     if (shiftValue != null)

@@ -1,15 +1,11 @@
 using FENROBEX.Data.Common.Units;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.DataValidator;
 using FENROBEX.Data.Events;
-using FENROBEX.Data.Logging;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Server.DataBase.ComponentDALFactory;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
-using PQZBinary;
 using TelroLor;
 using System;
 using System.Collections.Concurrent;

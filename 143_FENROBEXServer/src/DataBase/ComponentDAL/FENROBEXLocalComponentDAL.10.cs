@@ -5,21 +5,15 @@ using System.Linq;
 using FENROBEX.Data.Events.Utility;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Server.DataBase.Data;
-using FENROBEX.Data.Data.Cache;
-using FENROBEX.Data.Logging;
-using FENROBEX.Data.Configurations.Utils;
 using FENROBEX.Data.Configurations;
 using FENROBEX.CommonTask;
 using FENROBEX.Data.Events;
-using FENROBEX.Util;
 using FENROBEX.Server.DataBase.DAL;
-using FENROBEX.Data.PQZIP;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.Utils;
 using FENROBEX.Data.Measurements;
 using TelroLor;
-using FENROBEX.Data.Measurements.Flags;
 
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
@@ -46,7 +40,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     // Channel type and measurement source changes do not raise the flag; every
                     // other channel parameter does, and no channel or network-feeder parameter is
                     // written to the cache here.
-                    if ((channelConfiguration.ParameterEnum != StandardConfigurationEnum.ChannelType) && (channelConfiguration.ParameterEnum != StandardConfigurationEnum.MeasurementSource))
+                    if ((channelConfiguration.ParameterEnum != StandardConfigurationEnum.CHANNEL_TYPE) && (channelConfiguration.ParameterEnum != StandardConfigurationEnum.MeasurementSource))
                     {
                         isChannelConfigInserted = true;
                     }
@@ -534,7 +528,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     {
                         switch (topology)
                         {
-                            case TopologyEnum.Single_Phase:
+                            case TopologyEnum.SinglePhase:
                             case TopologyEnum._3LNOr4LLN:
                             case TopologyEnum.Ito_Or_3LL:
                                 {
@@ -547,7 +541,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     {
                         switch (topology)
                         {
-                            case TopologyEnum.Single_Phase:
+                            case TopologyEnum.SinglePhase:
                             case TopologyEnum.IT:
                             case TopologyEnum.Three_Wire_Delta:
                                 {
@@ -560,7 +554,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     {
                         switch (topology)
                         {
-                            case TopologyEnum.Single_Phase:
+                            case TopologyEnum.SinglePhase:
                             case TopologyEnum._3LNOr4LLN:
                             case TopologyEnum.Ito_Or_3LL:
                                 {
@@ -573,7 +567,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     {
                         switch (topology)
                         {
-                            case TopologyEnum.Single_Phase:
+                            case TopologyEnum.SinglePhase:
                             case TopologyEnum.IT:
                             case TopologyEnum.Three_Wire_Delta:
                             case TopologyEnum.Ito_Or_3LL:
@@ -587,7 +581,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     {
                         switch (topology)
                         {
-                            case TopologyEnum.Single_Phase:
+                            case TopologyEnum.SinglePhase:
                             case TopologyEnum.Three_Wire_Delta:
                             case TopologyEnum.Ito_Or_3LL:
                             case TopologyEnum._3LNOr4LLN:
@@ -605,9 +599,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         }
                     }
                     break;
-                case TagConfigEnum.I_G:
+                case TagConfigEnum.IG:
                     {
-                        if (topology == TopologyEnum.Single_Phase)
+                        if (topology == TopologyEnum.SinglePhase)
                         {
                             return false;
                         }
@@ -617,7 +611,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     {
                         switch (topology)
                         {
-                            case TopologyEnum.Single_Phase:
+                            case TopologyEnum.SinglePhase:
                             case TopologyEnum.Three_Wire_Delta:
                             case TopologyEnum.Ito_Or_3LL:
                                 {
@@ -626,11 +620,11 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         }
                     }
                     break;
-                case TagConfigEnum.IA:
+                case TagConfigEnum.Ia:
                     {
                         switch (topology)
                         {
-                            case TopologyEnum.Single_Phase:
+                            case TopologyEnum.SinglePhase:
                             case TopologyEnum.Three_Wire_Delta:
                             case TopologyEnum.Ito_Or_3LL:
                                 {
@@ -639,11 +633,11 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         }
                     }
                     break;
-                case TagConfigEnum.IB:
+                case TagConfigEnum.Ib:
                     return true;
-                case TagConfigEnum.IC:
+                case TagConfigEnum.Ic:
                     {
-                        if (topology == TopologyEnum.Single_Phase)
+                        if (topology == TopologyEnum.SinglePhase)
                         {
                             return false;
                         }
@@ -653,7 +647,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     {
                         switch (topology)
                         {
-                            case TopologyEnum.Single_Phase:
+                            case TopologyEnum.SinglePhase:
                             case TopologyEnum.Three_Wire_Delta:
                             case TopologyEnum.Ito_Or_3LL:
                                 {
@@ -682,7 +676,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     {
                         switch (topology)
                         {
-                            case TopologyEnum.Single_Phase:
+                            case TopologyEnum.SinglePhase:
                             case TopologyEnum._3LNOr4LLN:
                             case TopologyEnum.Ito_Or_3LL:
                                 {
@@ -695,7 +689,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     {
                         switch (topology)
                         {
-                            case TopologyEnum.Single_Phase:
+                            case TopologyEnum.SinglePhase:
                             case TopologyEnum._3LNOr4LLN:
                             case TopologyEnum.Three_Wire_Delta:
                             case TopologyEnum.Ito_Or_3LL:
@@ -709,7 +703,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     {
                         switch (topology)
                         {
-                            case TopologyEnum.Single_Phase:
+                            case TopologyEnum.SinglePhase:
                             case TopologyEnum._3LNOr4LLN:
                             case TopologyEnum.Three_Wire_Delta:
                             case TopologyEnum.Ito_Or_3LL:

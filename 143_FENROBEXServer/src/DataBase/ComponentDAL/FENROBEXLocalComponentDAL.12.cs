@@ -1,15 +1,10 @@
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Measurements.Extentions;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements.Utils;
-using FENROBEX.Data.SwitchEventsCounter.CounterableCategoryController;
 using FENROBEX.Server.DataBase.DAL;
-using FENROBEX.Server.GeneralCalcTypes;
-using FENROBEX.Server.GeneralCalculations;
 using FENROBEX.Server.Managers.DataFetcher;
 using FENROBEX.Server.Managers.DataFetcher.Enum;
-using FENROBEX.Server.ProfileLibrary.EntityBase;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;

@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
-using FENROBEX.Data.Configurations.Energy.ItemConfigurationBase;
 using FENROBEX.Server.DataBase.DAL;
 using FENROBEX.Server.Managers.DataFetcher;
-using FENROBEX.Server.Managers.EnergyManager;
 
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.EnergyOperation;
 
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;

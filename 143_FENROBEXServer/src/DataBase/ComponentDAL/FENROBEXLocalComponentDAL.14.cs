@@ -1,5 +1,3 @@
-using FENROBEX.CommonLogger;
-using FENROBEX.Data.Configurations.Common;
 using FENROBEX.Data.Configurations.ConfigurationGroups.ParametersSelection;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements;
@@ -11,8 +9,6 @@ using FENROBEX.Server.DataBase.DAL;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.Managers.DataFetcher;
 using FENROBEX.Server.Managers.DataFetcher.Enum;
-using FENROBEX.Server.Managers.DataFetcher.Worker;
-using FENROBEX.Server.Managers.SyncScada.SyncUtility;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;

@@ -260,10 +260,10 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
                     complianceTopology = TopologyEnum.SinglePhase;
                     break;
                 case TopologyEnum.ThreePhaseShortWye:
-                    complianceTopology = TopologyEnum.Wye;
+                    complianceTopology = TopologyEnum.WYE;
                     break;
                 case TopologyEnum.ThreePhaseDelta:
-                    complianceTopology = TopologyEnum.Wye;
+                    complianceTopology = TopologyEnum.WYE;
                     break;
                 case TopologyEnum.OpenWyeOpenDelta:
                     complianceTopology = TopologyEnum.OpenWyeOpenDelta;

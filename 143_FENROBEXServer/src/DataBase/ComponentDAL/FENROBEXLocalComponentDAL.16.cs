@@ -7,48 +7,33 @@ using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.ReferenceDatas;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Measurements.MeasurmentsParameterDetailsContainers;
-using FENROBEX.Server.DataBase.CacheData;
 using FENROBEX.Server.DataBase.DAL;
 using FENROBEX.Server.DataBase.DBFramework;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
-using FENROBEX.Server.DataBase.DBFramework.Policies;
-using FENROBEX.Server.DataBase.SqlGenerator;
 using FENROBEX.Data.Events;
 using FENROBEX.Server.MathProcessor.Utils;
 using FENROBEX.Data.Configurations.Utilities;
-using FENROBEX.Data.Utils;
-using FENROBEX.Data.DataObjects;
-using FENROBEX.Server.ThreadQueue;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Data.Configurations.ElectricalMapping;
-using FENROBEX.Server.DataBase.DAL.ConfigurationDAL;
 using FENROBEX.Server.MathProcessor;
 using FENROBEX.Data.Measurements.ParameterOfUnit;
 using TelroLor;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
 {
-    public abstract class FENROBEXLocalComponentDAL : PQSDAL, IDisposable
+    public abstract partial class FENROBEXLocalComponentDAL : PQSDAL, IDisposable
     {
         #region Constants
-        protected const int BINARY_MAX_OVERLAP_PERCNTAGE = 10;
-        protected const string FEEDER_STR = "_FEEDER_";
 
         #endregion Constants
 
         #region Internal Members
 
-        protected int _connectionCounter;
-
         #endregion Internal Members
-
-        protected abstract DataAgent GetDataAgent();
 
         private void RemoveEnergyParameters(ref HashSet<string> standardParameters)
         {
@@ -699,7 +684,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             if (confName is ChannelConfiguration) //if need to update channels configuration we need to build all channels from scratch 
             {
                 BaseValue tempVal;
-                if (this.TryGetChannelConfiguration(((ChannelConfiguration)confName).Channel, StandardConfigurationEnum.ChannelType, out tempVal))
+                if (this.TryGetChannelConfiguration(((ChannelConfiguration)confName).Channel, StandardConfigurationEnum.CHANNEL_TYPE, out tempVal))
                 {
                     ChannelTypeEnum type = (ChannelTypeEnum)(tempVal as FENROBEXValue<byte>).Value;
                     if (type == ChannelTypeEnum.Basic || type == ChannelTypeEnum.Mapping

@@ -11,14 +11,12 @@ using FENROBEX.Data;
 using FENROBEX.Server.DataBase.DBFramework;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
-using FENROBEX.Server.DataBase.Generic.Queries;
 using FENROBEX.Server.DataBase.DAL;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Utilities;
-using FENROBEX.Data.DBCommon;
 using TelroLor;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
@@ -99,7 +97,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 {
                     // A null value is stored as an empty string, and that is only accepted for
                     // String and Enum parameters; null values of other types are discarded.
-                    if ((confAndValue.ConfigurationValue == null) && (confAndValue.ConfigurationParameter.ParameterType.ToString() != FENROBEXType.String.ToString() && confAndValue.ConfigurationParameter.ParameterType.ToString() != FENROBEXType.Enum.ToString())) //empty value is allowed only for fenrobex string or fenrobex enum type (simplification)
+                    if ((confAndValue.ConfigurationValue == null) && (confAndValue.ConfigurationParameter.ParameterType.ToString() != FENROBEXType.STRING.ToString() && confAndValue.ConfigurationParameter.ParameterType.ToString() != FENROBEXType.ENUM.ToString())) //empty value is allowed only for fenrobex string or fenrobex enum type (simplification)
                     {
                         setRemainingQueryList.Remove(confAndValue.ConfigurationParameter); //empty value of other type - dont query
                         continue;

@@ -5,19 +5,14 @@ using System.Linq;
 using System.Text;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Common.StaticConfigurations;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Utilities;
-using FENROBEX.Data.Configurations.Common;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.ConfigurationValues;
-using FENROBEX.Data.PowerQuality.Flags;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.DataBase.DAL;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
-using FENROBEX.Server.DataBase.XML;
-using FENROBEX.Server.DataBase.XmlHandlers;
 
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
@@ -71,7 +66,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 var confParam = item.ConfigurationParameter;
                 BaseValue val = null;
                 // Items whose read did not succeed are never written and are not reported back.
-                if (item.Status != PQZStatus.Success && item.Status != PQZStatus.Success_Expansion)
+                if (item.Status != PQZStatus.OK && item.Status != PQZStatus.Success_Expansion)
                 {
                     newConfAndValues.Remove(item.ConfigurationParameter);
                     continue;
@@ -575,7 +570,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             long currTimestamp = timeStamp;
             foreach (ConfigurationParameterAndValue item in confAndValues)
             {
-                if (item.Status != PQZStatus.Success && item.Status != PQZStatus.Success_Expansion)
+                if (item.Status != PQZStatus.OK && item.Status != PQZStatus.Success_Expansion)
                 {
                     notChangedConfAndValues.Remove(item.ConfigurationParameter);
                     continue;

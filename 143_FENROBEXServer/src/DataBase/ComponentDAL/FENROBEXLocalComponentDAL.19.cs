@@ -8,17 +8,11 @@ using FENROBEX.Data.Common.Values;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
 using FENROBEX.Data.Common;
 using System.Text;
-using FENROBEX.Server.DataBase.Utilities.TimaManagement;
 using System.Data.Common;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Utilities;
-using FENROBEX.Data.CommonCodes;
-using FENROBEX.Data.AssetTypes;
 using FENROBEX.Data.Configurations.ConfigurationValues;
-using FENROBEX.Scada.DataProcessLog;
-using static FENROBEX.Server.DataBase.DBFramework.DataAgents.DataAgentPasswordEncoding;
-using FENROBEX.Data.Configurations.Arrangers;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
 {
@@ -98,7 +92,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     BaseValue channelTypeValue;
                     // The channel's current type is looked up. Only Current, Voltage and Power
                     // channels, or a channel whose type is not yet known, lead to a rebuild.
-                    if (TryGetChannelConfiguration(((ChannelConfiguration)parAndVal.ConfigurationParameter).Channel, StandardConfigurationEnum.ChannelType, out channelTypeValue))
+                    if (TryGetChannelConfiguration(((ChannelConfiguration)parAndVal.ConfigurationParameter).Channel, StandardConfigurationEnum.CHANNEL_TYPE, out channelTypeValue))
                     {
                         ChannelTypeEnum channelType = (ChannelTypeEnum)(channelTypeValue as FENROBEXValue<byte>).Value;
                         if (channelType == ChannelTypeEnum.Current || channelType == ChannelTypeEnum.Voltage || channelType == ChannelTypeEnum.Power)
@@ -401,8 +395,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         {
             BaseValue value = null;
             #region BankCapacitor Checking
-            string parName = StandardConfigurationEnum.ComponentType.ToString();
-            ConfigurationParameterBase parameterBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ComponentType);
+            string parName = StandardConfigurationEnum.STD_COMPONENT_TYPE.ToString();
+            ConfigurationParameterBase parameterBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_TYPE);
             // This selects the newest valid row for ComponentType. When no row exists, or its
             // ConfValue is NULL, the result is NoValue, never null.
             SelectQuery isBankCapQuery = new SelectQuery("SELECT ConfValue, TimeStamp FROM Conf_Configurations C1 INNER JOIN (SELECT ConfName, MAX(TimeStamp) AS MaxTimeStamp FROM Conf_Configurations WHERE ConfName = @confName AND ConfType = @confType AND IsValid = 1 GROUP BY ConfName, ConfType) C2 ON C1.TimeStamp = C2.MaxTimeStamp AND C1.ConfName = C2.ConfName WHERE IsValid = 1".ToString());
@@ -453,7 +447,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             {
                 if (cachevalue != null)
                 {
-                    return new ConfigurationParameterAndValue(confName, cachevalue, PQZStatus.Success);
+                    return new ConfigurationParameterAndValue(confName, cachevalue, PQZStatus.OK);
                 }
                 else
                 {
@@ -490,7 +484,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             }
             if (cachevalue != null)
             {
-                returnValue = new ConfigurationParameterAndValue(confName, cachevalue, PQZStatus.Success);
+                returnValue = new ConfigurationParameterAndValue(confName, cachevalue, PQZStatus.OK);
             }
             else
             {
@@ -513,7 +507,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             // value is null.
             if (this._configurationCache.TryGetConfiguration(confName, out value, out timeStamp))
             {
-                return new ConfigurationParameterAndValue(confName, value, PQZStatus.Success);
+                return new ConfigurationParameterAndValue(confName, value, PQZStatus.OK);
             }
 
             ConfigurationParameterAndValue returnValue;
@@ -547,7 +541,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             }
             if (value != null)
             {
-                returnValue = new ConfigurationParameterAndValue(confName, value, PQZStatus.Success);
+                returnValue = new ConfigurationParameterAndValue(confName, value, PQZStatus.OK);
             }
             else
             {
@@ -583,7 +577,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 // query.
                 if (this._configurationCache.TryGetConfiguration(confPar, out value, out time))
                 {
-                    newconfPAndV = new ConfigurationParameterAndValue(confPar, value, PQZStatus.Success);
+                    newconfPAndV = new ConfigurationParameterAndValue(confPar, value, PQZStatus.OK);
                     returnedDict.Add(newconfPAndV, time);
                 }
                 else
@@ -637,7 +631,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         {
                             ConfigurationParameterBase confName = ConfigurationParametersUtils.GetConfigurationBase(confNameStr, confTypeStr);
                             value = ConfigurationParametersUtils.GetConfigurationValue(confTypeStr, dbvalue);
-                            newconfPAndV = new ConfigurationParameterAndValue(confName, value, PQZStatus.Success);
+                            newconfPAndV = new ConfigurationParameterAndValue(confName, value, PQZStatus.OK);
                             // Dictionary.Add throws if two rows yield equal keys, for instance two
                             // valid rows at the same newest timestamp.
                             returnedDict.Add(newconfPAndV, time);

@@ -8,24 +8,9 @@ using FENROBEX.Data.Common.Statuses;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.File;
-using FENROBEX.Server.Configuration.Channels;
 using FENROBEX.Server.DataBase.DAL;
 using FENROBEX.Server.DataBase.Data;
-using FENROBEX.Server.DataBase.PostgreSQL;
-using FENROBEX.Server.General;
-using FENROBEX.Server.Managers.Alarms;
-using FENROBEX.Server.Managers.Configuration;
 using FENROBEX.Server.Managers.HistoryCalc;
-using FENROBEX.Server.Managers.REC;
-using FENROBEX.Server.Managers.Status;
-using FENROBEX.Server.Managers.Status.Enums;
-using FENROBEX.Server.Managers.TaskManager;
-using FENROBEX.Server.Managers.Trigger;
-using FENROBEX.Server.FENROBEXAlgorithm;
-using FENROBEX.Server.Protection.Segmentation;
-using FENROBEX.Server.Summary;
-using FENROBEX.Server.TV;
-using PQZIP;
 using TelroLor;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL

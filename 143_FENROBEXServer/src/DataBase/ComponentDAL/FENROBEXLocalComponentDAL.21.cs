@@ -16,7 +16,6 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 {
     public abstract partial class FENROBEXLocalComponentDAL : PQSDAL, IDisposable
     {
-        public abstract void RemoveBinariesData(long startTime, long endTime, bool isDeleteOverlapBinaries = false, bool isDeleteOnlyValidBinaries = true);
 
         private MappingParameterBase GetParameter(TableType type, ParameterAttribute attribute, string parameterName, Int16 channel)
         {

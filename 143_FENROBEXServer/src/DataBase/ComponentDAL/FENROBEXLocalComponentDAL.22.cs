@@ -18,8 +18,6 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
     {
         #region Public methods
 
-        public abstract void UpdateRecordForCalculation(List<long> startTimeList, List<long> endTimeList);
-
         #endregion // Public methods
 
         # region Virtual methods

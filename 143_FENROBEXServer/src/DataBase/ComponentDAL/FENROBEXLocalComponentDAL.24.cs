@@ -14,13 +14,8 @@ using Filters = FENROBEX.Data.Events.Filters;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
 {
-    public abstract class FENROBEXLocalComponentDAL : PQSDAL, IDisposable
+    public abstract partial class FENROBEXLocalComponentDAL : PQSDAL, IDisposable
     {
-        protected const string PQ_EVENT_TABLE = "Ev_PQEvents";
-        protected const int BINARY_MAX_OVERLAP_PERCNTAGE = 10; // 10%
-        protected int _connectionCounter;
-
-        protected abstract DataAgent GetDataAgent();
 
         /// <summary>
         /// Each event produces one script that updates both its Ev_Events row and its PQ row, keyed

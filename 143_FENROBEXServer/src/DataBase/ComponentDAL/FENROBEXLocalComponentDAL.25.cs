@@ -2,26 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Text;
-using FENROBEX.Data.Configuration.Map.Binary;
 using FENROBEX.Data.Events;
-using FENROBEX.Data.Events.Classification;
-using FENROBEX.Data.Events.Descriptors;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Filters;
-using FENROBEX.Data.SourceConfigurationManager;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.DataBase.DAL;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
-using FENROBEX.Server.Managers.Configuration;
 using FENROBEX.Server.Managers.EventsDetection;
-using FENROBEX.Server.XML;
 using TelroLor;
 using FENROBEX.Data.Common.Values;
 using System.Collections.Concurrent;
-using FENROBEX.Data.PQZIP.Configuration;
-using FENROBEX.Data.PQZIP;
-using PQZIPManager = FENROBEX.CommonTask.PQZIPManager;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
 {
@@ -31,9 +22,6 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         /// Holds 59 seconds expressed in the PQZ tick format.
         /// </summary>
         public static readonly long MINIMUM_TIME_TO_FRAGMENT_CHUNK = PQZTimeSpan.FromSeconds(59).TicksTelroLor;
-
-        public abstract Dictionary<ComplianceAndMeasurePoint, PQZDateTime> GetLastCompliances(ListValuesContainer<string> complianceNameList,
-                                                                                              List<Tuple<uint, uint, uint>> sourceFeederNetworkList);
 
         /// <summary>
         /// Equality and hashing use only the data table name, so in a set or dictionary key, two

@@ -11,8 +11,6 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Logger;
-using FENROBEX.Data.Measurements.Interfaces;
 using FENROBEX.Server.DataBase.DAL;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Compression;

@@ -8,11 +8,9 @@ using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Sites;
 using TelroLor;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.DataBase.DAL;
-using FENROBEX.Server.Exceptions;
 using FENROBEX.Server.Managers.HistoryCalc;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
@@ -372,16 +370,6 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
 
         #region new params, insert and map!
-
-
-        private void LoadHistoryCache()
-        {
-            // Lazy load on first use; the cache is not reloaded afterwards.
-            if (_historicalCache == null)
-            {
-                _historicalCache = GetNameToParamDictionary();
-            }
-        }
 
 
         protected void GetHistoryDataMapping(List<MeasurementParameterBase> paramList, bool isReturnMapForEachHarmonic, out List<TableNameAndColumnNameAndIndex> paramsForHistoricalData, out Dictionary<TableNameAndColumnNameAndIndex, MeasurementParameterBase> paramsForMapping)

@@ -1,4 +1,3 @@
-using C5;
 using Common.Logging;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
@@ -11,9 +10,7 @@ using FENROBEX.Server.DataBase.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FENROBEX.Server.DataBase.QueryBuilder.Expressions;
 using FENROBEX.Data.Measurements.CustomParameter;
-using FENROBEX.Data.Measurements.DPILightPoints;
 using FENROBEX.Data.Measurements.ParameterOfUnit;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
@@ -494,7 +491,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     return CompositeQuantityEnum.UI;
                 case QuantityEnum.V:
                     return CompositeQuantityEnum.None;
-                case QuantityEnum.None:
+                case QuantityEnum.NONE:
                     return CompositeQuantityEnum.Custom;
                 default:
                     return CompositeQuantityEnum.All;

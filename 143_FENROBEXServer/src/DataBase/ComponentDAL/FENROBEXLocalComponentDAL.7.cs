@@ -1,23 +1,16 @@
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.Types;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.AdditionalSources;
 using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Configurations.ElectricalMapping;
-using FENROBEX.Data.Configurations.ElectricalMapping.ByDates;
 using FENROBEX.Data.Configurations.ElectricalMapping.ByElectricalIDFromChannelID;
 using FENROBEX.Data.Configurations.ElectricalMapping.ByID;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.SystemElectricalMapping;
 using FENROBEX.Data.Configurations.Utilities;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.Base;
-using FENROBEX.Data.Measurements.Calculations.Helpers;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Measurements.StandardParameter.StandardParameterEnum;
-using FENROBEX.Server.Data.Manager;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.DataBase.DAL;
 using FENROBEX.Server.Managers.DataFetcher;
@@ -692,7 +685,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             double nominalFrequency;
             // The return values are ignored. A missing configuration leaves 0 or false, so
             // intervalTime stays 0.
-            this.TryGetLastConfiguration(StandardConfigurationEnum.NOMINAL_FREQUENCY, out nominalFrequency);
+            this.TryGetLastConfiguration(StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, out nominalFrequency);
             float intervalTime;
             this.TryGetLastConfiguration(StandardConfigurationEnum.INSTANT_INTERVAL_TIME, out intervalTime);
             // Converts the stored instant interval from minutes to seconds. Example: 15 becomes
@@ -736,7 +729,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             float nominalFrequency;
             // Unlike the instant overload, nominal frequency is read here straight as float. A
             // value stored as FENROBEXValue<double> would fail the "as" cast and leave 0.
-            this.TryGetLastConfiguration(StandardConfigurationEnum.NOMINAL_FREQUENCY, out nominalFrequency);
+            this.TryGetLastConfiguration(StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, out nominalFrequency);
             float intervalTime;
             this.TryGetLastConfiguration(StandardConfigurationEnum.INSTANT_INTERVAL_TIME, out intervalTime);
             intervalTime *= 60;
@@ -801,7 +794,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             // getting name of each feeder
             foreach (var feeder in feedersToNetworksOfElectricalMapping.Keys)
             {
-                NetworkFeederConfiguration param = new NetworkFeederConfiguration(StandardConfigurationEnum.NETWORK_FEEDER_NAME, FENROBEXType.UBITE, feeder, false);
+                NetworkFeederConfiguration param = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.UBITE, feeder, false);
                 string feederName;
                 // A feeder with no stored name, or one with a non-string value, falls back to its
                 // numeric ID as text.

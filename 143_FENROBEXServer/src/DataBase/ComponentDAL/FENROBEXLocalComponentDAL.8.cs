@@ -2,18 +2,13 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 {
     #region Using Directive
 
-    using FENROBEX.Data.ComponentConfig;
     using FENROBEX.Data.Configurations;
-    using FENROBEX.Data.Configurations.Data;
     using FENROBEX.Data.Configurations.Enums;
     using FENROBEX.Data.Configurations.Utilities;
-    using FENROBEX.Data.DAL.Tables;
     using FENROBEX.Data.Measurements;
     using FENROBEX.Data.Measurements.Enums;
-    using FENROBEX.Server.Core.Utilities;
     using FENROBEX.Server.DataBase.Data;
     using FENROBEX.Server.DataBase.DAL;
-    using FENROBEX.Server.DataBase.SystemConfiguration.SystemConfigurationDataManager;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -1,5 +1,3 @@
-using FENROBEX.Data.Buffers;
-using FENROBEX.Data.Common.Utilities;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ConfigurationValues;
@@ -10,13 +8,10 @@ using FENROBEX.Data.License;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Parametrization;
-using FENROBEX.Data.SerialPort;
 using FENROBEX.PowerQuality;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.DataBase.DAL;
 using FENROBEX.Server.Managers.License;
-using FENROBEX.Server.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -102,8 +97,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             relayChannels = new Dictionary<uint, List<StandardMeasurementParameter>>();
             foreach (uint channel in relay)
             {
-                ChannelMeasurementParameter dataParam = new ChannelMeasurementParameter(channel, Group.Relay, sync, CalculationBase.Singal, QuantityEnum.DataSum, AvgCalculationType.Calculate);
-                ChannelMeasurementParameter statusParam = new ChannelMeasurementParameter(channel, Group.Relay, sync, CalculationBase.Singal, QuantityEnum.StatusOr);
+                ChannelMeasurementParameter dataParam = new ChannelMeasurementParameter(channel, Group.RELAY, sync, CalculationBase.Singal, QuantityEnum.DataSum, AvgCalculationType.Calculate);
+                ChannelMeasurementParameter statusParam = new ChannelMeasurementParameter(channel, Group.RELAY, sync, CalculationBase.Singal, QuantityEnum.StatusOr);
 
                 List<StandardMeasurementParameter> commonTypes = new List<StandardMeasurementParameter>();
                 commonTypes.Add(dataParam); commonTypes.Add(statusParam);
@@ -142,9 +137,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             customChannels = new Dictionary<uint, List<StandardMeasurementParameter>>();
             foreach (uint channel in customChannel)
             {
-                ChannelMeasurementParameter avgParam = new ChannelMeasurementParameter(channel, Group.Custom, sync, CalculationBase.Singal, QuantityEnum.Avg, AvgCalculationType.Calculate);
-                ChannelMeasurementParameter maxParam = new ChannelMeasurementParameter(channel, Group.Custom, sync, CalculationBase.Singal, QuantityEnum.Max);
-                ChannelMeasurementParameter minParam = new ChannelMeasurementParameter(channel, Group.Custom, sync, CalculationBase.Singal, QuantityEnum.Min);
+                ChannelMeasurementParameter avgParam = new ChannelMeasurementParameter(channel, Group.CUSTOM, sync, CalculationBase.Singal, QuantityEnum.Avg, AvgCalculationType.Calculate);
+                ChannelMeasurementParameter maxParam = new ChannelMeasurementParameter(channel, Group.CUSTOM, sync, CalculationBase.Singal, QuantityEnum.Max);
+                ChannelMeasurementParameter minParam = new ChannelMeasurementParameter(channel, Group.CUSTOM, sync, CalculationBase.Singal, QuantityEnum.Min);
 
                 List<StandardMeasurementParameter> commonTypes = new List<StandardMeasurementParameter>();
                 commonTypes.Add(avgParam); commonTypes.Add(maxParam);
@@ -392,7 +387,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             Dictionary<uint, string> feedersNames = new Dictionary<uint, string>();
             foreach (uint feederID in feedersToNetworkMap.Keys)
             {
-                NetworkFeederConfiguration conf = new NetworkFeederConfiguration(StandardConfigurationEnum.FeederName, FENROBEXType.ALL, feederID, false);
+                NetworkFeederConfiguration conf = new NetworkFeederConfiguration(StandardConfigurationEnum.FeederName, FENROBEXType.All, feederID, false);
                 string feederName;
                 // If no feeder name is configured, the feeder id in decimal form is used as its
                 // name, for example 12 becomes "12".

@@ -1,31 +1,24 @@
 using Common.Logging;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Statuses;
-using FENROBEX.Data.Common.Time;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ConfigurationGroups.ParametersSelection;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.Keys;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Exceptions;
 using FENROBEX.Data.File;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.ParameterOfUnit;
-using FENROBEX.Data.Measurements.PartOfChannel;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.User;
-using FENROBEX.Data.Utils;
 using FENROBEX.Server.DataBase.DAL;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.DataBase.DBFramework;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
-using FENROBEX.Server.DataBase.Utils;
 using FENROBEX.Server.Managers.DataBase;
 using FENROBEX.Server.Managers.DataFetcher;
 using FENROBEX.Server.Managers.DataFetcher.Enum;
-using FENROBEX.Server.Managers.Utils;
 using TelroLor;
 using System;
 using System.Collections.Generic;
@@ -33,7 +26,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Text.RegularExpressions;
 using System.Threading;
-using static FENROBEX.Server.Managers.Utils.FENROBEXLanguageManager;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL {
     public abstract partial class FENROBEXLocalComponentDAL : PQSDAL, IDisposable {
@@ -529,13 +521,6 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
             CalcEnum calcType = CalcEnum.NeedToCalc);
 
         /// <summary>
-        /// update record in history calc from NeedToCalc to Calculated.
-        /// </summary>
-        /// <param name="startTimeList"></param>
-        /// <param name="endTimeList"></param>
-        public abstract void UpdateRecordForCalculation(List<long> startTimeList, List<long> endTimeList);
-
-        /// <summary>
         /// This metod return number of ticks the has been calculated for the given time range in the given resolution
         /// </summary>
         /// <param name="startTimeInTicks"></param>
@@ -549,8 +534,6 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
         /// True when any of the given resolutions has a record in the given calculation group.
         /// </summary>
         public abstract bool IsSomeOfResolutionsExistsInGroup(HashSet<int> resolutions, int calcGroup);
-
-        public abstract void RemoveRecordForCalculation(List<long> startTimeList, List<long> endTimeList);
 
         #endregion HistoricalCalc
 
@@ -712,8 +695,6 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
         /// <returns>items that already exists and need to be updated</returns>
         /// <remarks>Status item names are case sensitive</remarks>
         protected abstract List<StatusItem> InsertStatusItemsIntoItemsTable(List<StatusItem> statusItemsList, TableNameAndColumnName tableNameAndColumnName);
-
-        protected abstract void DeleteStatusItemInItemsTable(IEnumerable<StatusItem> statusItem, TableNameAndColumnName tableNameAndColumnName);
 
         protected abstract List<string> GetItemsThatDoNotExist(List<string> statusItemsList, TableNameAndColumnName tableNameAndColumnName);
 

@@ -10,12 +10,11 @@ using FENROBEX.Server.DataBase.DBFramework.Queries;
 using TelroLor;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Server.DataBase.System.Exceptions;
 using FENROBEX.Server.DataBase.Data;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
 {
-  public class FENROBEXPostgreSQLComponentDAL : FENROBEXLocalComponentDAL
+  public partial class FENROBEXPostgreSQLComponentDAL : FENROBEXLocalComponentDAL
   {
 
     /// <summary>

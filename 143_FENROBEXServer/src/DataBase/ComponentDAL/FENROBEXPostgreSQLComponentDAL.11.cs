@@ -21,7 +21,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
     /// PostgreSQL implementation of the component data layer. Each method opens its own agent and
     /// raises _connectionCounter for as long as that agent is in use.
     /// </summary>
-    public class FENROBEXPostgreSQLComponentDAL : FENROBEXLocalComponentDAL
+    public partial class FENROBEXPostgreSQLComponentDAL : FENROBEXLocalComponentDAL
     {
         /// <summary>
         /// Returns the earliest StartTime in the index table mapped to the given interval length,

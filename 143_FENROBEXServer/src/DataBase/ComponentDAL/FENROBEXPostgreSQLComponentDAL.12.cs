@@ -1,19 +1,12 @@
 using FENROBEX.Data.Measurements;
 using FENROBEX.Server.DataBase.Data;
-using FENROBEX.Server.DataBase.DBFramework.Tables;
 using System;
-using FENROBEX.Server.DataBase.AbstractLayer.BaseInterfaces;
-using FENROBEX.Server.DataBase.Data.CaseSelection;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
-using FENROBEX.Server.DataBase.DBFramework.Data.Interfaces;
 using System.Collections.Generic;
 using System.Text;
 using FENROBEX.Server.DataBase.AbstractLayer;
-using FENROBEX.Server.DataBase.DBFramework.Query;
 using System.Data.Common;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
-using FENROBEX.Server.DataBase.DBFramework.DataProviders;
-using FENROBEX.Server.DataBase.DBFramework.Data;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
 {

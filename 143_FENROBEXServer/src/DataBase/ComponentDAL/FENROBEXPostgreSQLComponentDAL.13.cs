@@ -1,36 +1,26 @@
 using FENROBEX.Data.Configurations.ConfigurationGroups.ParametersSelection;
-using FENROBEX.Data.Configurations.ConfigurationGroups.UnitGroups;
-using FENROBEX.Data.Configurations.Definitions.Channels;
-using FENROBEX.Data.Configurations.Definitions.Feeders;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.DAL.ComponentDAL;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Measurements.Parameters;
-using FENROBEX.Data.Measurements.Resolutions;
 using FENROBEX.Data.Measurements.ParameterOfUnit;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
-using FENROBEX.Server.DataBase.ComponentDalProvidersInterfaces;
 using FENROBEX.Server.DataBase.DBFramework;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
 using FENROBEX.Server.Managers.Configurations.Utils;
 using FENROBEX.Server.Managers.DataFetcher;
-using FENROBEX.Server.Utils.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FENROBEX.Data.Configurations.Definitions;
 using FENROBEX.Data.Configurations.ConfigurationGroups;
-using FENROBEX.Server.DataBase.DBFramework.Queries.Interface;
 using FENROBEX.Logging;
 using System.Text;
 using System.Data.Common;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
 {
-    public class FENROBEXPostgreSQLComponentDAL : FENROBEXLocalComponentDAL
+    public partial class FENROBEXPostgreSQLComponentDAL : FENROBEXLocalComponentDAL
     {
         #region Properties
         #endregion Properties

@@ -4,48 +4,20 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using System.Text;
-using FENROBEX.CommonUI.AdvancedMessgeBox;
-using FENROBEX.Data.EventsMonitoring;
-using FENROBEX.Data.Interface;
-using FENROBEX.Data.Project;
-using FENROBEX.PowerQuality.Events;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
 using FENROBEX.Server.DataBase.Data;
-using FENROBEX.Data.System.FENROBEXView;
-using FENROBEX.Data.SurveyModel;
-using FENROBEX.Server.DataBase.DBFramework.DBObjects;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Data.Analytics;
-using FENROBEX.Data.OpenEI;
-using FENROBEX.Data.DAL;
-using FENROBEX.Data.Dashboard;
-using FENROBEX.Server.DataBase.DBFramework.DataUpdate;
-using FENROBEX.Data.Project.Reports;
-using FENROBEX.Data.PTDCycleSummary;
-using FENROBEX.Data.DAMSummary;
 using FENROBEX.Server.DataBase.DAL;
-using FENROBEX.Server.DataBase.DBFramework.Objects;
-using FENROBEX.Server.DataBase.Debug;
-using FENROBEX.Server.DataBase.Utility;
 using FENROBEX.Data.Device;
-using FENROBEX.PowerQuality.Flicker;
-using FENROBEX.PowerQuality.Events.Rules;
-using FENROBEX.Data.DFR;
-using FENROBEX.PowerQuality.Comtrade;
-using FENROBEX.Data.Geo;
-using FENROBEX.Data.Reports;
 using FENROBEX.Data.Events;
-using FENROBEX.Data.HarmonicsData;
-using static FENROBEX.Data.Events.Enums.SourceDirectionEnum;
-using FENROBEX.Server.DataBase.DBFramework.Factory;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
 {
     /// <summary>
     /// Implementation of component level database access object for a Local database of a PostgreSQL.
     /// </summary>
-    public class FENROBEXPostgreSQLComponentDAL : FENROBEXLocalComponentDAL
+    public partial class FENROBEXPostgreSQLComponentDAL : FENROBEXLocalComponentDAL
     {
         #region Event
 

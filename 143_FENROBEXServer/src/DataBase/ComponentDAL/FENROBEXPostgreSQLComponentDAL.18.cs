@@ -17,7 +17,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
     using FENROBEX.Data.Events.Filters;
 
 
-    public class FENROBEXPostgreSQLComponentDAL : FENROBEXLocalComponentDAL
+    public partial class FENROBEXPostgreSQLComponentDAL : FENROBEXLocalComponentDAL
     {
         public override FENROBEX.Data.Events.EventsContainer GetEvents(long startTime, long endTime, FENROBEX.Data.Events.Filters.FiltersGroupContainer eventFilterContainer, uint maxAllowedEvents, Dictionary<uint, string> eventsDescription, FENROBEX.Data.Events.Enums.LimitTypeEnum limitType, out uint numberOfEntireEvents, string userName = "")
         {
@@ -90,7 +90,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
             List<EventBase> events = new List<EventBase>();
 
-            FENROBEX.Data.Configurations.ConfigurationParameterBase guidParameterBase = FENROBEX.Data.Configurations.StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.GUID);
+            FENROBEX.Data.Configurations.ConfigurationParameterBase guidParameterBase = FENROBEX.Data.Configurations.StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_GUID);
             FENROBEX.Data.Configurations.ConfigurationParameterAndValue guidParameterAndValue = GetLastConfiguration(guidParameterBase);
             // Every event returned is stamped with this database GUID. A value that new Guid
             // cannot parse throws before the connection is opened.
@@ -98,7 +98,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
             // A failed lookup clears the configuration cache, but the method still goes on to read
             // the value below.
-            if (guidParameterAndValue.Status != FENROBEX.Data.Common.PQZStatus.Success)
+            if (guidParameterAndValue.Status != FENROBEX.Data.Common.PQZStatus.OK)
             {
                 _configurationCache.ClearCache();
             }

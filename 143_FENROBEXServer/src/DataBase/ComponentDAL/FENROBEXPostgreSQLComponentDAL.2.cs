@@ -1,9 +1,8 @@
 using FENROBEX.Data;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Statuses;
-using FENROBEX.Data.Common.Utils;
+using static FENROBEX.Data.Common.Utils;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Communications.Remote.Interfaces;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Configurations.Enums;
@@ -108,7 +107,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         // A null value is carried forward only for String and LongString
                         // parameters, and it is stored as an empty string. Null values of other
                         // types are dropped.
-                        if (confAndVal.ConfigurationValue != null || confAndVal.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.String.ToString()
+                        if (confAndVal.ConfigurationValue != null || confAndVal.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.STRING.ToString()
                             || confAndVal.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.LongString.ToString())
                         {
                             cnt++;
@@ -608,7 +607,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     // A null value continues only for String and LongString parameters. Other
                     // nulls are dropped.
                     if (confAndVal.ConfigurationValue != null ||
-                        confAndVal.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.String.ToString()
+                        confAndVal.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.STRING.ToString()
                         || confAndVal.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.LongString.ToString())
                     {
                         cnt++;

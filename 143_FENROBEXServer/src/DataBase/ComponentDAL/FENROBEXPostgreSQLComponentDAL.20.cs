@@ -15,7 +15,7 @@ using System.Linq;
 using System.Text;
 using TelroLor;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Data.Events.SortEvents;
+using static FENROBEX.Data.Events.SortEvents;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
 {

@@ -13,7 +13,6 @@ using FENROBEX.Data.Events.Log;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
-using FENROBEX.Server.DataBase.HistDB.HistoricalIndex;
 using TelroLor;
 using Npgsql;
 using System.IO;

@@ -365,7 +365,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             foreach (var eventFilter in eventFilterContainer.FilterGroups)
             {
                 var filterQuery = new StringBuilder();
-                var channelsFilter = eventFilter.GetFilter(FilterTypeEnum.Channels) as ChannelsFilter;
+                var channelsFilter = eventFilter.GetFilter(FilterTypeEnum.CHANNELS) as ChannelsFilter;
                 if (channelsFilter != null)
                 {
                     var channelSet = channelsFilter.GetChannels();
@@ -390,7 +390,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                 }
 
-                var durationFilter = eventFilter.GetFilter(FilterTypeEnum.Duration) as DurationFilter;
+                var durationFilter = eventFilter.GetFilter(FilterTypeEnum.DURATION) as DurationFilter;
                 if (durationFilter != null)
                 {
                     var minMaxValueList = durationFilter.MinMaxValueList;
@@ -442,14 +442,14 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     AddFilterQuery(filterQuery, "Event_Configuration_ID", minMaxValueList, valueList, filterValuesCounter);
                 }
 
-                var phasesFilter = eventFilter.GetFilter(FilterTypeEnum.Phases) as PhasesFilter;
+                var phasesFilter = eventFilter.GetFilter(FilterTypeEnum.PHASES) as PhasesFilter;
                 if (phasesFilter != null)
                 {
                     var phaseId = phasesFilter.Phases.BytePhases;
                     filterQuery.Append(" AND (VoltagePhases = " + phaseId + " OR CurrentPhases = " + phaseId + ")");
                 }
 
-                var userTagFilter = eventFilter.GetFilter(FilterTypeEnum.UserTag) as UserTagFilter;
+                var userTagFilter = eventFilter.GetFilter(FilterTypeEnum.USER_TAG) as UserTagFilter;
                 if (userTagFilter != null)
                 {
                     var minMaxValueList = userTagFilter.MinMaxValueList;
@@ -486,7 +486,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     networkBFilterName, networkCFilterName, filterValuesCounter);
                 }
 
-                var startTimeFilter = eventFilter.GetFilter(FilterTypeEnum.StartEvent) as StartEventFilter;
+                var startTimeFilter = eventFilter.GetFilter(FilterTypeEnum.START_EVENT) as StartEventFilter;
                 if (startTimeFilter != null)
                 {
                     if (startTimeFilter.IsFilterStartEvent())
@@ -500,7 +500,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     filterQuery.Append(" AND (EndTime != ").Append(EventsDataUtility.StartEventEndTime().TicksTelroLor).Append(")");
                 }
 
-                var isAggregatedFilter = eventFilter.GetFilter(FilterTypeEnum.IsAggregated) as IsAggregatedFilter;
+                var isAggregatedFilter = eventFilter.GetFilter(FilterTypeEnum.IS_AGGREGATED) as IsAggregatedFilter;
                 // Only a filter with isAggregated false adds a restriction. A true value adds
                 // nothing, so aggregated and non-aggregated rows are both kept.
                 if (isAggregatedFilter != null && !isAggregatedFilter.isAggregated)
@@ -569,7 +569,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         /// </summary>
         private void AddCommonFiltersQuery(StringBuilder filterQuery, FiltersGroup eventFilter)
         {
-            var classFilter = eventFilter.GetFilter(FilterTypeEnum.Class) as ClassFilter;
+            var classFilter = eventFilter.GetFilter(FilterTypeEnum.CLASS) as ClassFilter;
             if (classFilter != null)
             {
                 var minMaxValueList = classFilter.MinMaxValueList;
@@ -579,7 +579,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 
             }
 
-            var severityFilter = eventFilter.GetFilter(FilterTypeEnum.Severity) as SeverityFilter;
+            var severityFilter = eventFilter.GetFilter(FilterTypeEnum.SEVERITY) as SeverityFilter;
             if (severityFilter != null)
             {
                 var minMaxValueList = severityFilter.MinMaxValueList;
@@ -599,7 +599,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 
             }
 
-            var eventDeviceFilter = eventFilter.GetFilter(FilterTypeEnum.DeviceIndex) as DeviceIndexFilter;
+            var eventDeviceFilter = eventFilter.GetFilter(FilterTypeEnum.DEVICE_INDEX) as DeviceIndexFilter;
             if (eventDeviceFilter != null)
             {
                 var minMaxValueList = eventDeviceFilter.MinMaxValueList;
@@ -609,7 +609,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 
             }
 
-            var eventStatusFilter = eventFilter.GetFilter(FilterTypeEnum.EventStatus) as EventStatusFilter;
+            var eventStatusFilter = eventFilter.GetFilter(FilterTypeEnum.EVENT_STATUS) as EventStatusFilter;
             if (eventStatusFilter != null)
             {
                 var minMaxValueList = eventStatusFilter.MinMaxValueList;
@@ -618,7 +618,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 AddFilterQuery(filterQuery, "EventStatus", minMaxValueList, valueList, filterValuesCounter);
             }
 
-            var generatedByFilter = eventFilter.GetFilter(FilterTypeEnum.GeneratedBy) as GeneratedByFilter;
+            var generatedByFilter = eventFilter.GetFilter(FilterTypeEnum.GENERATED_BY) as GeneratedByFilter;
             if (generatedByFilter != null)
             {
                 var valueList = generatedByFilter.ValueList;

@@ -10,7 +10,6 @@ using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Utilities;
-using FENROBEX.Data.EventAlarmData;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
 using PostgreSQLDataAgent = FENROBEX.Server.DataBase.DBFramework.DataAgents.PostgreSQLDataAgent;
 
@@ -85,7 +84,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         // Only channels whose type is Input1, Input2 or UNKNOWN, or whose type
                         // cannot be read, make the channel configuration rebuild.
                         if (TryGetChannelConfiguration(((ChannelConfiguration)conAandValue.ConfigurationParameter).Channel
-                                                            , StandardConfigurationEnum.ChannelType
+                                                            , StandardConfigurationEnum.CHANNEL_TYPE
                                                             , out BaseValue chnTypeValue))
                         {
                             ChannelTypeEnum channelType = (ChannelTypeEnum)((FENROBEXValue<byte>)chnTypeValue).Value;
@@ -369,8 +368,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         public override FENROBEX.Data.Common.Values.BaseValue GetComponentTypeFromDB()
         {
             BaseValue rtnValue = null;
-            string confName = StandardConfigurationEnum.ComponentType.ToString();
-            ConfigurationParameterBase coTypeConfName = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ComponentType);
+            string confName = StandardConfigurationEnum.STD_COMPONENT_TYPE.ToString();
+            ConfigurationParameterBase coTypeConfName = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_TYPE);
             // Latest valid row of the component type; the join on both time and name keeps rows of
             // other settings that share that time out of the result.
             string sqlCommand = @"SELECT ConfValue, TimeStamp FROM Conf_Configurations C1 INNER JOIN (SELECT ConfName, MAX(TimeStamp) AS MaxTimeStamp FROM Conf_Configurations WHERE ConfName = '" + confName.ToString() + @"' AND ConfType = '" + coTypeConfName.ParameterType.ToString() + @"' AND IsValid = true GROUP BY ConfName, ConfType) C2 ON C1.TimeStamp = C2.MaxTimeStamp AND C1.ConfName = C2.ConfName WHERE IsValid = true";
@@ -425,7 +424,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             {
                 if (value != null)
                 {
-                    return new ConfigurationParameterAndValue(confName, value, PQZStatus.Success);
+                    return new ConfigurationParameterAndValue(confName, value, PQZStatus.OK);
                 }
                 else
                 {
@@ -480,7 +479,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             _configurationCache.SetConfiguration(confName, value, tempTimeStamp);
             if (value != null)
             {
-                rtnValue = new ConfigurationParameterAndValue(confName, value, PQZStatus.Success);
+                rtnValue = new ConfigurationParameterAndValue(confName, value, PQZStatus.OK);
             }
             else
             {
@@ -502,7 +501,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             // status.
             if (_configurationCache.TryGetConfiguration(confName, out value, out timeStamp))
             {
-                return new ConfigurationParameterAndValue(confName, value, PQZStatus.Success);
+                return new ConfigurationParameterAndValue(confName, value, PQZStatus.OK);
             }
             string sqlCommand = @"SELECT ConfValue, TimeStamp FROM Conf_Configurations C1 INNER JOIN (SELECT ConfName, MAX(TimeStamp) AS MaxTimeStamp FROM Conf_Configurations WHERE ConfName = @confName AND ConfType = '" + confName.ParameterType.ToString() + @"' AND IsValid = true GROUP BY ConfName, ConfType) C2 ON C1.TimeStamp = C2.MaxTimeStamp AND C1.ConfName = C2.ConfName WHERE IsValid = true";
             SelectQuery selectquery = new SelectQuery(sqlCommand);
@@ -550,7 +549,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             ConfigurationParameterAndValue rtnValue;
             if (value != null)
             {
-                rtnValue = new ConfigurationParameterAndValue(confName, value, PQZStatus.Success);
+                rtnValue = new ConfigurationParameterAndValue(confName, value, PQZStatus.OK);
             }
             else
             {
@@ -584,7 +583,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 // query.
                 if (_configurationCache.TryGetConfiguration(param, out value, out timeStamp))
                 {
-                    keyValue = new ConfigurationParameterAndValue(param, value, PQZStatus.Success);
+                    keyValue = new ConfigurationParameterAndValue(param, value, PQZStatus.OK);
                     rtnConfigurationAndValues.Add(keyValue, timeStamp);
                 }
                 else
@@ -642,7 +641,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         {
                             confNameValue = ConfigurationParametersUtils.GetConfigurationBase(confName, confType);
                             value = ConfigurationParametersUtils.GetConfigurationValue(confType, confValueStr);
-                            keyValue = new ConfigurationParameterAndValue(confNameValue, value, PQZStatus.Success);
+                            keyValue = new ConfigurationParameterAndValue(confNameValue, value, PQZStatus.OK);
                             // Add throws if the same parameter is returned twice, for example two
                             // valid rows with the same name at the same time.
                             rtnConfigurationAndValues.Add(keyValue, timeStamp);
@@ -760,16 +759,6 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 --_connectionCounter;
             }
             return rtnConfigurationAndValues;
-        }
-
-        /// <summary>
-        /// 转义SQL字符串常量中的单引号
-        /// </summary>
-        private static string EscapeSqlLiteral(string value)
-        {
-            // Doubles each single quote so the value stays inside a SQL string literal; null
-            // passes through as null.
-            return value == null ? null : value.Replace("'", "''");
         }
         #endregion
     }

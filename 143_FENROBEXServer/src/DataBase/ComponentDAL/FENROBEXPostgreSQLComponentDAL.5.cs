@@ -7,7 +7,6 @@ using System.Data;
 using System.Data.Common;
 
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
-using FENROBEX.Server.DataBase.DBFramework.Storage;
 
 using FENROBEX.Data.File;
 using FENROBEX.Server.DataBase.DBFramework.Queries;

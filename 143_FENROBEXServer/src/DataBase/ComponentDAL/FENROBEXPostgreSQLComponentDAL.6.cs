@@ -1,7 +1,5 @@
 namespace FENROBEX.Server.DataBase.ComponentDAL
 {
-    using Command;
-    using DataAgents;
     using FENROBEX.Data;
     using FENROBEX.Data.FileProcess;
     using FENROBEX.Server.DataBase.Data;

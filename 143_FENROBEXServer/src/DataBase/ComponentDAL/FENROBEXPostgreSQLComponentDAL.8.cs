@@ -6,9 +6,7 @@ using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
 using System.Data.Common;
 using Npgsql;
-using FENROBEX.Data.DataTypes.Authentication;
 using FENROBEX.Data.Common.Statuses;
-using FENROBEX.Data.DataTypes.SQL;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
 {

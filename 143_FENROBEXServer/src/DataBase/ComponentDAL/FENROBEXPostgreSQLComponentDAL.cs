@@ -15,7 +15,6 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
     using FENROBEX.Data.Configurations.Utilities;
     using FENROBEX.Server.DataBase.DBFramework.DataAgents;
     using FENROBEX.Server.DataBase.DBFramework.Queries;
-    using FENROBEX.Server.DataBase.Events;
     using TelroLor;
 
     public partial class FENROBEXPostgreSQLComponentDAL : FENROBEXLocalComponentDAL

@@ -2,16 +2,10 @@ using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.ParameterOfUnit;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Topology;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.DataBase.DBFramework;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
-using FENROBEX.Server.DataBase.Logier;
-using FENROBEX.Server.DataBase.Logier.Enums;
-using FENROBEX.Server.DataBase.Security;
-using FENROBEX.Server.DataBase.Security.Enums;
-using FENROBEX.Server.Logier;
 using FENROBEX.Server.Managers.DataFetcher;
 using System;
 using System.Collections;
@@ -26,11 +20,7 @@ using FENROBEX.Server.Managers;
 using FENROBEX.Server.Managers.Configurations.Utils;
 using FENROBEX.Data.Configurations.ConfigurationGroups.ParametersSelection;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Server.Managers.DataFetcher.Utils;
 using FENROBEX.Data.Events;
-using FENROBEX.Server.Managers.Configuration;
-using FENROBEX.Server.Managers.WorkReg;
-using FENROBEX.Data.AlarmsAndEvents;
 
 #pragma warning disable MS200
 

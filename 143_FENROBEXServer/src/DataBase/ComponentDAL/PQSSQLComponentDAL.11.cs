@@ -1,13 +1,9 @@
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Measurements.RuntimeParameter;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Server.Authentication;
-using FENROBEX.Server.Common.Enums;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
-using FENROBEX.Server.DataBase.Exceptions;
 using FENROBEX.Server.Managers.Configurations.Utils;
 using FENROBEX.Server.Managers.DataFetcher;
 using System;

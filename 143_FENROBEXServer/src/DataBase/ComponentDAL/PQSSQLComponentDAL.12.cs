@@ -13,7 +13,7 @@ using System.Text;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
 {
-    public class PQSSQLComponentDAL : FENROBEXLocalComponentDAL
+    public partial class PQSSQLComponentDAL : FENROBEXLocalComponentDAL
     {
         #region Recalc Res
 

@@ -7,7 +7,6 @@ using System.Text;
 using FENROBEX.Data.Common.Mapping;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
-using FENROBEX.Data.Events.Enum;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.ParameterOfUnit;

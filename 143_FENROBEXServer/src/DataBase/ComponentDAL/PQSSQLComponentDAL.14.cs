@@ -1,17 +1,11 @@
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Mapping;
-using FENROBEX.Data.Common.Users;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.EventReport;
-using FENROBEX.Data.EventReport.StandardFilters;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Filters;
-using FENROBEX.Data.Events.Logic;
-using FENROBEX.Data.Events.SortEvents;
-using FENROBEX.Data.FaultPosition;
-using FENROBEX.Server.DataBase.Communication;
+using static FENROBEX.Data.Events.SortEvents;
 using FENROBEX.Server.DataBase.DBFramework;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.Managers.EventsDetection;
@@ -19,9 +13,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using FENROBEX.Data.Common.Language;
-using FENROBEX.Data.PQEvents.Logic;
-using FENROBEX.Data.PQEvents.Enums;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
 using FENROBEX.PQZxml;
@@ -32,7 +23,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
     /// Data access for events stored in SQL Server. Each event is a row in Ev_Events plus one row
     /// in either Ev_PQEvents or Ev_SystemEvents, and both rows share the same ID.
     /// </summary>
-    public class PQSSQLComponentDAL : FENROBEXLocalComponentDAL
+    public partial class PQSSQLComponentDAL : FENROBEXLocalComponentDAL
     {
 
 

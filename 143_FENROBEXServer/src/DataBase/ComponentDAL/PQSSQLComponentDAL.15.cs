@@ -1,40 +1,18 @@
-using FENROBEX.CommonTask.XMLSerializerHelpers;
 using FENROBEX.Data.Common.Mapping;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Communication;
-using FENROBEX.Data.Communication.Enums;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Devices;
-using FENROBEX.Data.Device.VirtualChannels;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Filters;
-using FENROBEX.Data.Events.Filters.Container.BinningConditionFilter;
-using FENROBEX.Data.Events.Filters.Container.VirtualChannelsFilter;
-using FENROBEX.Data.Events.SortEvents;
+using static FENROBEX.Data.Events.SortEvents;
 using FENROBEX.Data.Network;
 using FENROBEX.Data.Triggers;
-using FENROBEX.Data.WorkRange;
 using FENROBEX.PQZxml;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
-using FENROBEX.Server.DataBase.DBFramework.Parameters;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
 using FENROBEX.Server.Managers.Configurations;
-using FENROBEX.Server.Managers.Configurations.Server;
-using FENROBEX.Server.Managers.DeviceHandle;
-using FENROBEX.Server.Managers.Devices;
-using FENROBEX.Server.Managers.DevicesIO;
-using FENROBEX.Server.Managers.DevicesPermissions;
 using FENROBEX.Server.Managers.EventsDetection;
-using FENROBEX.Server.Managers.GeneralConfiguration;
-using FENROBEX.Server.Managers.Information;
-using FENROBEX.Server.Managers.Network;
-using FENROBEX.Server.Managers.NotifyToSubscribedHandlers;
-using FENROBEX.Server.Managers.Triggers;
-using FENROBEX.Server.Managers.Users;
-using FENROBEX.Server.Managers.Workrange;
-using FENROBEX.Server.Utils;
 using TelroLor;
 using System;
 using System.Collections.Generic;
@@ -47,10 +25,6 @@ using System.Text;
 namespace FENROBEX.Server.DataBase.ComponentDAL
 {
     using FENROBEX.Data.Common;
-    using FENROBEX.Data.Configurations.ConfigurationParameters;
-    using FENROBEX.Data.Configurations.DbConfiguration;
-    using FENROBEX.Data.Enums;
-    using FENROBEX.Data.SolsaVelVersion;
     using System.ServiceModel.Configuration;
 
     public partial class PQSSQLComponentDAL : FENROBEXLocalComponentDAL

@@ -3,25 +3,15 @@ using System.Data.Common;
 using System.Data.SqlClient;
 using System.Collections.Generic;
 using System.Text;
-using FENROBEX.Data.Common.Conversion;
-using FENROBEX.Data.Enums;
-using FENROBEX.Server.DataBase.DBFramework.ComponentDAL;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
-using FENROBEX.Server.DataBase.DBFramework.DataEntities;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
-using FENROBEX.Server.DataBase.Utilities;
-using FENROBEX.Server.Modules;
 using FENROBEX.Data.Events.Log;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Data.PQDIF;
 using TelroLor;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.EventsConfiguration;
-using FENROBEX.Data.General;
-using FENROBEX.Data.General.Enums;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
 {

@@ -5,26 +5,13 @@ using System.Data.Common;
 using System.Linq;
 using System.Text;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Configurations.ConfigurationGroups.EthernetLineGroup;
-using FENROBEX.Data.Configurations.ConfigurationGroups.EventConfiguration;
-using FENROBEX.Data.Configurations.ConfigurationGroups.HardwareConfiguration;
-using FENROBEX.Data.Configurations.ConfigurationGroups.MeasurementPoints;
-using FENROBEX.Data.Configurations.ConfigurationGroups.NotificationConfiguration;
 using FENROBEX.Data.Configurations.ConfigurationGroups.ParametersSelection;
-using FENROBEX.Data.Configurations.ConfigurationGroups.RelayAndPreserveChannelGroup;
-using FENROBEX.Data.Configurations.ConfigurationGroups.ScheduleConfiguration;
-using FENROBEX.Data.Configurations.ConfigurationGroups.SerialLineGroup;
-using FENROBEX.Data.Configurations.ConfigurationGroups.SNMPConfiguration;
-using FENROBEX.Data.Configurations.ConfigurationGroups.VirtualChannels;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
-using FENROBEX.Data.Events.PQ.Lib;
 using FENROBEX.PowerQuality;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
-using FENROBEX.Server.PQWSWebService;
-using FENROBEX.Server.PQWSWebService.DataContracts;
 using TelroLor;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL

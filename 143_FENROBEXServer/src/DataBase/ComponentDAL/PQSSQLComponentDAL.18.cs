@@ -1,33 +1,16 @@
-using FENROBEX.Data.Analytics;
 using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.EvaluationChannelsGroup;
-using FENROBEX.Data.Framework;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Measurements.Resampling;
-using FENROBEX.Data.Measurements.Resampling.Algorithm;
-using FENROBEX.Data.Users;
 using FENROBEX.Server.DataBase.DAL;
-using FENROBEX.Server.DataBase.Filters;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Globalization;
 using System.Text;
-using FENROBEX.Server.DataBase.Query;
 using FENROBEX.Server.DataBase.Data;
-using FENROBEX.Server.DataBase.Measurements;
-using AnalyticTools;
-using AnalyticTools.Calculations;
-using AnalyticTools.Parameters;
-using FENROBEX.Server.DataBase.ConfigrationInstance;
-using AnalyticTools.AnalysisElements;
-using FENROBEX.Data.Analytics.Requests;
-using FENROBEX.Data.Analytics.RequestResults;
 using Microsoft.SqlServer.Management.Smo;
-using AnalyticTools.AlarmsEvents;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
 {

@@ -4,11 +4,9 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using System.Text;
-using FENROBEX.Server.DataBase.AccessData;
 using FENROBEX.Server.DataBase.DBFramework;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
-using FENROBEX.Server.DataBase.DBFramework.QueryParameters;
 using FENROBEX.Server.DataBase.Data;
 
 

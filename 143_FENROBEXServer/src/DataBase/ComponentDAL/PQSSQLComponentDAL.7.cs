@@ -11,11 +11,8 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Measurements;
 using System.Linq;
 using FENROBEX.Server.DataBase.DBFramework;
-using FENROBEX.Data.Event;
 using System.Data.Common;
 using System.Security.Cryptography;
-using FENROBEX.Data.Emails;
-using FENROBEX.Server.DataBase.DataTableFactory;
 using Npgsql;
 using System.Collections.Concurrent;
 

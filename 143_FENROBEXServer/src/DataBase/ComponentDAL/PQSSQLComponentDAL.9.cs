@@ -6,29 +6,15 @@ using System.Linq;
 using System.Text;
 using FENROBEX.Compression;
 using FENROBEX.Data;
-using FENROBEX.Data.Analytics;
-using FENROBEX.Data.Analytics.Cache;
-using FENROBEX.Data.Analytics.Logic.Enums;
-using FENROBEX.Data.Analytics.Server;
-using FENROBEX.Data.Basic;
 using FENROBEX.Data.Common.Statuses;
-using FENROBEX.Data.Event;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.Utils;
-using FENROBEX.Data.Sites;
-using FENROBEX.Data.Sites.Enums;
-using FENROBEX.Data.System;
-using FENROBEX.Server.Advance.Analytics.Recalculation;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
-using FENROBEX.Server.Log;
 
-using FENROBEX.Server.Managers.SiteScan;
 using FENROBEX.Server.Managers.DataFetcher.Enum;
 using FENROBEX.Server.DataBase.Data;
-using FENROBEX.Server.Data.Event;
-using FENROBEX.Data.Threshold;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
 {

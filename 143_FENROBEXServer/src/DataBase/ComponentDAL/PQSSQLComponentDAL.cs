@@ -1,4 +1,3 @@
-using FENROBEX.Data.Binaries;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ConfigurationValues;

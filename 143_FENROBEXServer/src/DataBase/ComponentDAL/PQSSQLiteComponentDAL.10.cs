@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using FENROBEX.CommonTask.Logger;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Measurements;
@@ -15,8 +14,6 @@ using System.Text;
 using FENROBEX.Server.Managers;
 using FENROBEX.Data.Common.Mapping;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Server.DataBase.DBFramework.DataConverter;
-using FENROBEX.Common.Utils.ExceptionsUtil;
 using FENROBEX.Data.Measurements.ParameterOfUnit;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL

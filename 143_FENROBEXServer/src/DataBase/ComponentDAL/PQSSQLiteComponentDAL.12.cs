@@ -11,13 +11,11 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
     using FENROBEX.Data.Events;
     using FENROBEX.Data.Events.Enums;
     using FENROBEX.Data.Events.Filters;
-    using FENROBEX.Data.Events.SortEvents;
-    using FENROBEX.Data.Settings;
+    using static FENROBEX.Data.Events.SortEvents;
     using FENROBEX.PQZxml;
     using FENROBEX.Server.DataBase.DBFramework.DataAgents;
     using FENROBEX.Server.DataBase.DBFramework.Queries;
     using FENROBEX.Server.Managers.EventsDetection;
-    using FENROBEX.Server.Managers.PQSettings;
     using TelroLor;
 
     /// <summary>

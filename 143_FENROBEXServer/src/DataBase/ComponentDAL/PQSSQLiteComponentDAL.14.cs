@@ -1,14 +1,10 @@
-using FENROBEX.Data.Communication.Module;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Log;
-using FENROBEX.Data.InterfaceFactories;
-using FENROBEX.Server.DataBase.DBFramework.Extensions;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
-using FENROBEX.Server.DataBase.DBFramework.Results;
 using System;
 using System.Data.Common;
 using System.Collections.Generic;
@@ -17,7 +13,6 @@ using System.IO;
 using FENROBEX.Data.Events.Enums;
 using System.Text;
 using TelroLor;
-using FENROBEX.Data.Configurations.Types;
 using System.Data.SQLite;
 using System.Linq;
 
@@ -520,7 +515,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             // LIMIT_DB_FROM_VERSION, a 10000 MB limit is switched on, saved, and returned.
             if (!limitSizeDBHasChanged && !limitSizeHasChanged)
             {
-                StandardConfiguration configServerVersion = new StandardConfiguration(StandardConfigurationEnum.ServerVersion, FENROBEXType.STRING);
+                StandardConfiguration configServerVersion = new StandardConfiguration(StandardConfigurationEnum.STD_SERVER_VERSION, FENROBEXType.STRING);
                 var lastValues = GetConfigurationByTime(configServerVersion, 0, 1);
                 if (0 < lastValues.Count)
                 {
@@ -568,7 +563,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             }
             if (!limitSizeHasChanged)
             {
-                StandardConfiguration configServerVersion = new StandardConfiguration(StandardConfigurationEnum.ServerVersion, FENROBEXType.STRING);
+                StandardConfiguration configServerVersion = new StandardConfiguration(StandardConfigurationEnum.STD_SERVER_VERSION, FENROBEXType.STRING);
                 var lastValues = GetConfigurationByTime(configServerVersion, 0, 1);
                 if (0 < lastValues.Count)
                 {

@@ -12,7 +12,7 @@ using FENROBEX.Server.DataBase.DBFramework.Queries;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
 {
-    public class PQSSQLiteComponentDAL : FENROBEXLocalComponentDAL
+    public partial class PQSSQLiteComponentDAL : FENROBEXLocalComponentDAL
     {
         /// <summary>
         /// All rows are deleted from each status table. The table names come from the mapping and

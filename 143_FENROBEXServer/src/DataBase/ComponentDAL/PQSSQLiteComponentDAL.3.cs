@@ -8,31 +8,13 @@ using FENROBEX.Data.Common.Units;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Models;
-using FENROBEX.Data.Query;
-using FENROBEX.Data.RMS_Statistics;
-using FENROBEX.Data.Sags;
-using FENROBEX.Data.Sags.EventAreaDefinitions;
-using FENROBEX.Data.Transients;
-using FENROBEX.Data.VariationGraph;
-using FENROBEX.Server.Configuration;
-using FENROBEX.Server.DataBase.ComponentDAL.Tasks;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
 using FENROBEX.Server.DataBase.Data;
-using FENROBEX.Server.Device;
-using FENROBEX.Server.Device.Tasks;
-using FENROBEX.Server.Event;
-using FENROBEX.Server.Processor;
-using FENROBEX.Server.Util;
 using TelroLor;
 using Polly;
 using Polly.Retry;
 using FENROBEX.CommonTask;
-using FENROBEX.Server.DataBase.DBFramework.Queries.QueryValuesObject;
-using FENROBEX.Server.DataBase.Exceptions;
-using FENROBEX.Server.Exceptions;
-using FENROBEX.Server.Sync;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
 {

@@ -1,22 +1,16 @@
 using FENROBEX.Data.Common.Attributes;
-using FENROBEX.Data.Common.Helpers;
 using FENROBEX.Data.Common.Statuses;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.DataBase.DBFramework;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
-using PQZ;
-using PQZ.Common.Helpers.PQZSystem;
-using PQZIPFrameWork;
-using PQZIPFrameWork.Utilities.DerivedChannels;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Data.SQLite;
 using System.Linq;
 using System.Text;
-using TableColumnsNames;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
 {

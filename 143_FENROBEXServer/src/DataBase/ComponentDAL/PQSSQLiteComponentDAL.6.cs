@@ -3,29 +3,23 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using FENROBEX.Data.Common;
-using FENROBEX.Hierarchies;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using TelroLor;
-using FENROBEX.Translator.Measurement;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.DataBase.DBFramework;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using System.Data.Common;
-using FENROBEX.Server.Managers.Configuration;
-using FENROBEX.Server.DataBase.DBFramework.Exceptions;
 using System.Data;
-using FENROBEX.Server.DataBase.Exceptions;
 using FENROBEX.Server.Managers;
 using FENROBEX.Server.Managers.DataFetcher;
 using FENROBEX.Server.Managers.DataFetcher.Enum;
-using FENROBEX.Server.Managers.DataProcessing.Import;
 using System.Collections.Concurrent;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
 {
-    public class PQSSQLiteComponentDAL : FENROBEXLocalComponentDAL
+    public partial class PQSSQLiteComponentDAL : FENROBEXLocalComponentDAL
     {
         /// <summary>
         /// Deletes history by time for every index table and the data tables that share it. When

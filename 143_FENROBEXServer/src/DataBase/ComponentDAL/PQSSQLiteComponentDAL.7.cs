@@ -6,7 +6,6 @@ using FENROBEX.Data.Measurements.Utils;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
-using FENROBEX.Server.DataBase.DBFramework.Utils;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -19,7 +18,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
     /// Local SQLite implementation of the component data access: it queues recalculation ranges in
     /// HistoricalCalc and aggregates stored measurements into coarser resolutions.
     /// </summary>
-    public class PQSSQLiteComponentDAL : FENROBEXLocalComponentDAL
+    public partial class PQSSQLiteComponentDAL : FENROBEXLocalComponentDAL
     {
         #region HistoricalCalc table queries
 

@@ -8,8 +8,6 @@ using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.ParameterOfUnit;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.PQEvents;
-using FENROBEX.Data.PQEvents.PQEvent;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
 using FENROBEX.Server.DataBase.Data;
@@ -18,7 +16,7 @@ using FENROBEX.Server.Managers.DataFetcher;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
 {
-    public class PQSSQLiteComponentDAL : FENROBEXLocalComponentDAL
+    public partial class PQSSQLiteComponentDAL : FENROBEXLocalComponentDAL
     {
         public override void InsertParameters(IEnumerable<ParameterOfUnit> paramCollection)
         {

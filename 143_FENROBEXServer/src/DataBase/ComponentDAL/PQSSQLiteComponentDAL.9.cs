@@ -4,7 +4,6 @@ using System.Data.Common;
 using System.Linq;
 using System.Text;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.SubStructures.ProtocolStructures.Channels;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.CustomParameter;
 using FENROBEX.Data.Measurements.Enums;

@@ -5,7 +5,6 @@ using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Filters;
 using FENROBEX.Data.Events.Log;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Debug;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Common.Values;

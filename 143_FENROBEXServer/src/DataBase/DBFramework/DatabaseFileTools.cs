@@ -21,7 +21,7 @@ namespace FENROBEX.Server.DataBase.DBFramework
             {
                 case DataBaseType.SQL_SERVER:
                     return new SqlDataAgent(ConnectionString);
-                case DataBaseType.ORACLE:
+                case DataBaseType.Oracle:
                     throw new NotImplementedException("Oracle currently not supported.");
             }
             throw new NotImplementedException("Datasource currently not supported.");

@@ -9,6 +9,11 @@ namespace FENROBEX.Server.DataBase.Data
         NeedToCalc = 1,
 
         // [#2] InCalc is set when: calculating through HistoryCalc with calculation mode OnData
-        InCalc = 2
+        InCalc = 2,
+        // Names the server and other parts use.
+        InProcess = 3,
+        Calc = 4,
+        Recalc = 5,
+        NoCalcContinue = 6
     }
 }

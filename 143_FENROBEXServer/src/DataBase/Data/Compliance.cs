@@ -1,13 +1,8 @@
 using System;
 using FENROBEX.PowerQuality.Rules;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Server.DataBase.Interface;
-using FENROBEX.Data.Logging.Interface;
 using TelroLor;
-using FENROBEX.Server.DataBase.Manager;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Manager;
-using FENROBEX.Data.Process.Implementation;
 
 namespace FENROBEX.Server.DataBase.Data
 {

@@ -1,40 +1,15 @@
-using C5;
 using Common.Logging;
-using FENROBEX.Configuration.Configuration;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ElectricalMapping.ByElectricalIDFromChannelID;
 using FENROBEX.Data.Configurations.ElectricalMapping.ByID;
-using FENROBEX.Data.Configurations.ElectricalMapping.ByOutputByTime;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.GroupMapping;
-using FENROBEX.Data.Configurations.PerformancHistogramMapping;
-using FENROBEX.Data.Configurations.Utils;
-using FENROBEX.Data.EquipmentConfiguration.Configuration.Configuration;
-using FENROBEX.Data.Errors;
-using FENROBEX.Data.FTP;
-using FENROBEX.Data.GroupAggregator;
-using FENROBEX.Data.HSMS;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.Utils;
-using FENROBEX.Data.PerformancHistogram.Configuration.EventConfiguration;
-using FENROBEX.Data.PQDevices;
-using FENROBEX.Data.PQMF;
-using FENROBEX.Data.Reports;
-using FENROBEX.Data.Routing;
-using FENROBEX.Data.Utils;
-using FENROBEX.Server.DataBase.Helpers.PerformanceMonitor;
-using FENROBEX.Server.DataBase.MemoryManagement;
-using FENROBEX.Server.Exceptions;
-using FENROBEX.Server.Exporters;
-using FENROBEX.Server.HistogramAgg;
-using FENROBEX.Server.HistogramAgg.Utils;
 using System.Collections.Generic;
 using System;
 using System.Linq;
 using System.Data.SQLite;
-using FENROBEX.Data.Configurations.ConfigurationsMatchingTables;
-using static FENROBEX.Data.FTP.FileTemplates;
 
 namespace FENROBEX.Server.DataBase.Data
 {/// <summary>
@@ -329,7 +304,7 @@ namespace FENROBEX.Server.DataBase.Data
             }
             networkID = 0;
             feederID = 0;
-            phase = PhaseMeasurementEnum.NONE;
+            phase = PhaseMeasurementEnum.None;
             source = 0;
             try
             {
@@ -478,7 +453,7 @@ namespace FENROBEX.Server.DataBase.Data
                 var lastTimes = _feederMappingCache.GetLastAvilableTimesOfElectricalIDByTime(feederID, startTime, endTime);
                 // A feeder whose last times carry a CURRENT tag type has no network, so the result
                 // is 0.
-                if (lastTimes != null && lastTimes.TagType != ElectricalTagType.CURRENT)
+                if (lastTimes != null && lastTimes.TagType != ElectricalTagType.Current)
                 {
                     var startTime2 = lastTimes.StartTime;
                     // The feeder's last available span is clipped to the requested range before
@@ -573,7 +548,7 @@ namespace FENROBEX.Server.DataBase.Data
                     _feederMappingCache.GetLastAvilableTimesOfElectricalID(feeder, ref lastTimes);
                     if (lastTimes != null && lastTimes.EndTime == long.MaxValue)
                     {
-                        if (lastTimes.TagType != ElectricalTagType.CURRENT)
+                        if (lastTimes.TagType != ElectricalTagType.Current)
                         {
 
                             // networkID is shared across iterations and passed by ref. The else
@@ -633,7 +608,7 @@ namespace FENROBEX.Server.DataBase.Data
                         end = lastTimes.EndTime;
                         if (endTime > end) { end = endTime; }
 
-                        if (lastTimes.TagType == ElectricalTagType.CURRENT)
+                        if (lastTimes.TagType == ElectricalTagType.Current)
                         {
                             // Feeders with only current tags map to 0 rather than being omitted.
                             feederToNetwork[feeder] = 0; //no network there is only current.

@@ -10,40 +10,19 @@ using Polly;
 
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Common.Headers;
-using FENROBEX.Data.Analytics;
-using FENROBEX.Data.Analytics.Enums;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Configurations.ElectricalMapping;
 using FENROBEX.Data.Configurations.ElectricalMapping.ByElectricalIDFromChannelID;
 using FENROBEX.Data.Configurations.ElectricalMapping.ByID;
-using FENROBEX.Data.Configurations.MeasurementParameterConfiguration;
-using FENROBEX.Service.UPS;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.Utils;
 using FENROBEX.Data.Configurations.SystemElectricalMapping;
 using FENROBEX.PowerQuality;
-using FENROBEX.PowerQuality.EnergyCalculations;
-using FENROBEX.Server.ComponentConfigurations.MeasurementParameterConfigurations;
-using FENROBEX.Server.Configurations;
-using FENROBEX.Server.Configurations.Mappings;
-using FENROBEX.Server.Configurations.SystemConfigurationTableHandler;
-using FENROBEX.Server.Configurations.SystemConfigurationTableHandler.TableHandlers;
-using FENROBEX.Server.Configurations.SystemConfigurationTableHandler.Utils;
 using FENROBEX.Server;
-using FENROBEX.Server.Export;
-using FENROBEX.Server.SystemWarnings;
-using FENROBEX.Server.Security;
 using FENROBEX.Security;
-using FENROBEX.Analytics.Disturbances.DetailedAnalysis;
-using FENROBEX.Server.FlickerWorkers;
-using FENROBEX.Server.RemotingServices;
-using FENROBEX.Server.RemotingServices.LiveMonitoring.Setup;
-using FENROBEX.Server.RemotingServices.MeasurementParameterRegistration;
-using FENROBEX.Server.RemotingServices.Setup;
 #endregion using
 
 namespace FENROBEX.Server.DataBase.Data
@@ -247,7 +226,7 @@ namespace FENROBEX.Server.DataBase.Data
 				{
                     // Only channels that have Tag configurations in the range get phase data.
                     // Others are left without an entry.
-                    if (_configurationCacheChannel.TryGetIDConfigurations(channelId, StandardConfigurationEnum.Tag, startTime, endTime, ref mapConfiguration))
+                    if (_configurationCacheChannel.TryGetIDConfigurations(channelId, StandardConfigurationEnum.STD_TAG, startTime, endTime, ref mapConfiguration))
 					{
                         PhaseSortedByTimes channelNumberAndPhaseInfo = new PhaseSortedByTimes();
 
@@ -361,7 +340,7 @@ namespace FENROBEX.Server.DataBase.Data
                 {
                     if (kvp.Value == ChannelTypeEnum.LineChannel || kvp.Value == ChannelTypeEnum.DigitalChannel)
                     {
-                        _configurationCacheChannel.TryGetIDConfigurations(kvp.Key, StandardConfigurationEnum.Tag, startTime, endTime, ref res);
+                        _configurationCacheChannel.TryGetIDConfigurations(kvp.Key, StandardConfigurationEnum.STD_TAG, startTime, endTime, ref res);
                         if (res != null && res.Count > 0)
                         {
                             // The last item in the range is the latest tag. A value that is not a
@@ -610,7 +589,7 @@ namespace FENROBEX.Server.DataBase.Data
                         {
                             // Tag read failures are caught per channel, so one bad channel only
                             // loses its own tag entry.
-                            if (_configurationCacheChannel.TryGetMostUpdatedConfigurationData(kvp.Key, StandardConfigurationEnum.Tag, out tagConfigurationValue))
+                            if (_configurationCacheChannel.TryGetMostUpdatedConfigurationData(kvp.Key, StandardConfigurationEnum.STD_TAG, out tagConfigurationValue))
                             {
                                 tagValue = tagConfigurationValue.GetLastItem().Value as FENROBEXValue<byte>;
                                 if (tagValue != null)

@@ -672,7 +672,7 @@ namespace FENROBEX.Server.DataBase.Data
                 if (!TryGetNextChannelType(channelConfig.Channel, newTimeStamp, out configValAndTime))
                     return false;
             }
-            else if (channelConfig.ParameterEnum == StandardConfigurationEnum.CHANNEL_NAME)
+            else if (channelConfig.ParameterEnum == StandardConfigurationEnum.ChannelName)
             {
 
                 if (!TryGetNextChannelName(channelConfig.Channel, newTimeStamp, out configValAndTime))

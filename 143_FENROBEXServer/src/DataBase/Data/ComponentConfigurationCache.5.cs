@@ -48,12 +48,12 @@ namespace FENROBEX.Server.DataBase.Data
             // or percentage group, has a fixed nominal of 1.
             switch (unitEnum)
             {
-                case UnitsEnum.Volt:
+                case UnitsEnum.STD_VOLT:
                 case UnitsEnum.Ampere:
                 case UnitsEnum.Watt:
                 case UnitsEnum.VoltAmpere:
                 case UnitsEnum.Var:
-                case UnitsEnum.Hertz:
+                case UnitsEnum.STD_HERTZ:
                 case UnitsEnum.Null:
                     break;
                 default:
@@ -101,7 +101,7 @@ namespace FENROBEX.Server.DataBase.Data
                 // channel. Combined phases (Null or None tag) are assembled below from base-phase
                 // nominals according to the topology.
                 var tag = TagPhaseUtils.ConvertPhaseToTag(electricalParam.Phase);
-                if (tag != TagConfigEnum.Null && tag != TagConfigEnum.None)
+                if (tag != TagConfigEnum.Null && tag != TagConfigEnum.NONE)
                 {
                     var success = FindNominalForBasePhases(startTime, endTime, electricalParam, electricalParam.Phase, out value);
                     if (electricalParam.Group == Group.groupEM_33 ||
@@ -394,7 +394,7 @@ namespace FENROBEX.Server.DataBase.Data
                 var tag = TagPhaseUtils.ConvertPhaseToTag(electricalParam.Phase);
                 List<IDAndStartEndTimes> channels = null;
                 if (tag != TagConfigEnum.Null
-                    && tag != TagConfigEnum.None)
+                    && tag != TagConfigEnum.NONE)
                 {
                     // The tag is first mapped directly. Only if that fails are the fallbacks below
                     // tried, and the fallback chosen also decides the √3 factor.
@@ -409,19 +409,19 @@ namespace FENROBEX.Server.DataBase.Data
                             // √3. Any tag not listed here has no fallback and yields false.
                             switch (tag)
                             {
-                                case TagConfigEnum.VA:
+                                case TagConfigEnum.Va:
                                     if (!GetChannelsAccordingToElectricalConfiguration(electricalParam.NetworkNumber, electricalParam.FeederNumber, TagConfigEnum.Ia, startTime, endTime, out channels, true))
                                     {
                                         return false;
                                     }
                                     break;
-                                case TagConfigEnum.VB:
+                                case TagConfigEnum.Vb:
                                     if (!GetChannelsAccordingToElectricalConfiguration(electricalParam.NetworkNumber, electricalParam.FeederNumber, TagConfigEnum.Ib, startTime, endTime, out channels, true))
                                     {
                                         return false;
                                     }
                                     break;
-                                case TagConfigEnum.VC:
+                                case TagConfigEnum.Vc:
                                     if (!GetChannelsAccordingToElectricalConfiguration(electricalParam.NetworkNumber, electricalParam.FeederNumber, TagConfigEnum.Ic, startTime, endTime, out channels, true))
                                     {
                                         return false;
@@ -430,7 +430,7 @@ namespace FENROBEX.Server.DataBase.Data
                                 case TagConfigEnum.VLN:
                                     // VLN tries the phase A voltage channel first, then the phase
                                     // A current channel, before applying √3.
-                                    if (!GetChannelsAccordingToElectricalConfiguration(electricalParam.NetworkNumber, electricalParam.FeederNumber, TagConfigEnum.VA, startTime, endTime, out channels, true))
+                                    if (!GetChannelsAccordingToElectricalConfiguration(electricalParam.NetworkNumber, electricalParam.FeederNumber, TagConfigEnum.Va, startTime, endTime, out channels, true))
                                     {
                                         if (!GetChannelsAccordingToElectricalConfiguration(electricalParam.NetworkNumber, electricalParam.FeederNumber, TagConfigEnum.Ia, startTime, endTime, out channels, true))
                                         {
@@ -449,7 +449,7 @@ namespace FENROBEX.Server.DataBase.Data
                                 case TagConfigEnum.VLL:
                                     // VLL borrows phase B, first the voltage channel and then the
                                     // current channel.
-                                    if (!GetChannelsAccordingToElectricalConfiguration(electricalParam.NetworkNumber, electricalParam.FeederNumber, TagConfigEnum.VB, startTime, endTime, out channels, true))
+                                    if (!GetChannelsAccordingToElectricalConfiguration(electricalParam.NetworkNumber, electricalParam.FeederNumber, TagConfigEnum.Vb, startTime, endTime, out channels, true))
                                     {
                                         if (!GetChannelsAccordingToElectricalConfiguration(electricalParam.NetworkNumber, electricalParam.FeederNumber, TagConfigEnum.Ib, startTime, endTime, out channels, true))
                                         {
@@ -467,7 +467,7 @@ namespace FENROBEX.Server.DataBase.Data
                                     break;
                                 case TagConfigEnum.VLLAvg:
                                     // VLLAvg borrows phase C in the same order.
-                                    if (!GetChannelsAccordingToElectricalConfiguration(electricalParam.NetworkNumber, electricalParam.FeederNumber, TagConfigEnum.VC, startTime, endTime, out channels, true))
+                                    if (!GetChannelsAccordingToElectricalConfiguration(electricalParam.NetworkNumber, electricalParam.FeederNumber, TagConfigEnum.Vc, startTime, endTime, out channels, true))
                                     {
                                         if (!GetChannelsAccordingToElectricalConfiguration(electricalParam.NetworkNumber, electricalParam.FeederNumber, TagConfigEnum.Ic, startTime, endTime, out channels, true))
                                         {
@@ -596,7 +596,7 @@ namespace FENROBEX.Server.DataBase.Data
                 var tag = TagPhaseUtils.ConvertPhaseToTag(electricalParam.Phase);
 
                 if (tag != TagConfigEnum.Null
-                     && tag != TagConfigEnum.None)
+                     && tag != TagConfigEnum.NONE)
                 {
                     return FindNominalForBasePhasesByTime(startTime, endTime, electricalParam, out startTimeList, out endTimeList, out nominalValueList);
                 }

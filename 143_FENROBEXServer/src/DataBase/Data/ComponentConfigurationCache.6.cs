@@ -5,19 +5,10 @@ using FENROBEX.AddOn.HostView;
 using FENROBEX.Data;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.AliasConfigID;
 using FENROBEX.Data.Configurations.ConfigurationValues;
-using FENROBEX.Data.Configurations.ConnectionConfiguration;
-using FENROBEX.Data.Configurations.ConstantValue;
-using FENROBEX.Data.Configurations.DataAndIDDataBaseConfiguration;
-using FENROBEX.Data.Configurations.PowerQualityConfiguration;
-using FENROBEX.Data.Configurations.PowerQualityThreshold;
-using FENROBEX.Data.Configurations.RecordingPower;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Configurations.ReferenceChannel;
 using FENROBEX.Data.Configurations.ConfigurationValues;
 using System.Data;
-using FENROBEX.AddOn.HostView.EditorConfigurationForm;
 using FENROBEX.FTP;
 using FENROBEX.Data.Common.Values;
 
@@ -28,23 +19,13 @@ using FENROBEX.Data.Configurations.ElectricalMapping;
 using FENROBEX.Data.Configurations.ElectricalMapping.ByID;
 using FENROBEX.Data.Configurations.ElectricalMapping.ByElectricalIDFromChannelID;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.DataAndIDSyncConfiguration;
-using FENROBEX.Data.TimeValidity;
-using FENROBEX.Data.Configurations.DataAndIDDataBaseConfiguration;
-using FENROBEX.Data.Configurations.AliasConfigID;
 using FENROBEX.Server;
 using FENROBEX.Data.Configurations.ConfigurationValues;
-using FENROBEX.Data.Configurations.PowerQualityConfiguration;
-using FENROBEX.Data.Configurations.ConfigurationValues.DataForStateLoad;
-using FENROBEX.Service.Cryptography;
-using FENROBEX.Data.Measurements.StandardParameter.Utils;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.UnionDataByTimeUtil;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Configurations.FeederLine;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Configurations.Utils;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.Utils;
 using FENROBEX.Compression;
@@ -75,7 +56,7 @@ namespace FENROBEX.Server.DataBase.Data
             // This list is always overwritten by the out argument of the lookup below. It is
             // created here so callers never get null, even on the early false return.
             channelsAndTimes = new List<IDAndStartEndTimes>();
-            if (tag != TagConfigEnum.Unknown && tag != TagConfigEnum.None)
+            if (tag != TagConfigEnum.Unknown && tag != TagConfigEnum.NONE)
             {
 
                 // The direct tag is tried first. The input-tag fallbacks below are reached only

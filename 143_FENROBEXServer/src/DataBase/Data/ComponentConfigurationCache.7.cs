@@ -102,7 +102,7 @@ namespace FENROBEX.Server.DataBase.Data
                             {
                                 if (!GetChannelsAccordingToElectricalConfiguration(networkID, 0, TagConfigEnum.RMS_ShortPeriod_PhaseToPhase, startTime, endTime, out channels, true))
                                 {
-                                    if (!GetChannelsAccordingToElectricalConfiguration(networkID, 0, TagConfigEnum.In, startTime, endTime, out channels, true))
+                                    if (!GetChannelsAccordingToElectricalConfiguration(networkID, 0, TagConfigEnum.IN, startTime, endTime, out channels, true))
                                     {
                                         if (!GetChannelsAccordingToElectricalConfiguration(networkID, 0, TagConfigEnum.In_PhaseToPhase, startTime, endTime, out channels, true))
                                         {
@@ -146,7 +146,7 @@ namespace FENROBEX.Server.DataBase.Data
                                         {
                                             if (!GetChannelsAccordingToElectricalConfiguration(networkID, 0, TagConfigEnum.RMS_ShortPeriod_PhaseToPhase, startTime, endTime, out channels, true))
                                             {
-                                                if (!GetChannelsAccordingToElectricalConfiguration(networkID, 0, TagConfigEnum.In, startTime, endTime, out channels, true))
+                                                if (!GetChannelsAccordingToElectricalConfiguration(networkID, 0, TagConfigEnum.IN, startTime, endTime, out channels, true))
                                                 {
                                                     if (!GetChannelsAccordingToElectricalConfiguration(networkID, 0, TagConfigEnum.In_PhaseToPhase, startTime, endTime, out channels, true))
                                                     {
@@ -215,7 +215,7 @@ namespace FENROBEX.Server.DataBase.Data
                                 // divided by sqrt(3). Every other case keeps factor 1.
                                 if (!isUsedToPhaseToNeutral)
                                 {
-                                    if (topolofy == TopologyEnum.Wye || topolofy == TopologyEnum.Delta)
+                                    if (topolofy == TopologyEnum.WYE || topolofy == TopologyEnum.DELTA)
                                     {
                                         factor = Math.Sqrt(3);
                                     }

@@ -1,8 +1,4 @@
-using FENROBEX.Analytics;
-using FENROBEX.Analytics.Signal;
-using FENROBEX.Analytics.Utilities;
 using FENROBEX.Compression;
-using FENROBEX.Data.Analysis;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
@@ -12,24 +8,12 @@ using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Measurements.Physical;
-using FENROBEX.Data.Profiles.Sag;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.QueryBuilder.Query.ComplexSQL;
-using FENROBEX.QueryBuilder.Query.SimpleSQL;
-using FENROBEX.Server.DataBase.Module;
-using FENROBEX.Server.SystemOption;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using FENROBEX.CommonTask.StringType;
-using FENROBEX.Data.DataAccessLayer.DatabaseHelper;
 using System.Runtime.Remoting.Contexts;
-using FENROBEX.Data.Profiles.Voltage;
-using FENROBEX.Server.Computation.Utilities;
-using FENROBEX.Translator.XML.SCL;
 using System.Web.UI;
-using FENROBEX.CommonData;
 namespace FENROBEX.Server.DataBase.Data
 {
     public abstract partial class ComponentConfigurationCache : ConfigurationCacheBase, IDisposable

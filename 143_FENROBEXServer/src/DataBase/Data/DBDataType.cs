@@ -18,6 +18,9 @@ namespace FENROBEX.Server.DataBase.Data
         DateTime,
         Boolean,
         ByteArray,
-        Byte
+        Byte,
+        // Names the server and other parts use.
+        Unassigned,
+        Currency
      }
 }

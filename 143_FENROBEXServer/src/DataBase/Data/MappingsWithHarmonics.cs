@@ -1,5 +1,4 @@
 using System;
-using FENROBEX.QueryBuilder.Query.ComplexSQL;
 
 namespace FENROBEX.Server.DataBase.Data
 {

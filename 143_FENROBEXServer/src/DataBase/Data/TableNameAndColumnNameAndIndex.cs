@@ -1,4 +1,3 @@
-using FENROBEX.Server.DataBase.DB;
 using System;
 
 namespace FENROBEX.Server.DataBase.Data

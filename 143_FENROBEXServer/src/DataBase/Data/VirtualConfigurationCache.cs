@@ -1,4 +1,3 @@
-using FENROBEX.PowerQuality.Information;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Data.Configurations.Enums;
 

@@ -2,36 +2,21 @@ using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Filters;
 using FENROBEX.Data.Map;
-using FENROBEX.Data.Records;
-using FENROBEX.Data.Records.Enums;
-using FENROBEX.Device.Info;
-using FENROBEX.License.LicenseManager;
 using FENROBEX.Server.DataBase.Data;
-using FENROBEX.Server.DataBase.DBFramework.Builders.Concrete;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
-using FENROBEX.Server.DataBase.DBFramework.SqlServerObjects;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
-using FENROBEX.Server.DataBase.DBFramework.Tables;
-using FENROBEX.Server.DataBase.DBFramework.Utils;
 using FENROBEX.Server.DataBase.ServerDAL;
-using FENROBEX.Server.DataBase.Utils;
-using FENROBEX.Server.TLV;
 using FENROBEX.Security;
-using FENROBEX.Server.EventUtilities;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
-using FENROBEX.Devices.InstallationRecords;
-using FENROBEX.Server.Util;
 using TelroLor;
 using FENROBEX.Data;
 using Npgsql;
 using System.Data.SQLite;
 using System.Data.Common;
-using FENROBEX.Data.Health;
-using FENROBEX.Server.Records;
 using System.Text;
 
 namespace FENROBEX.Server.DataBase.ServerDAL
@@ -202,7 +187,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                     // nothing.
                     oneFilterGroupQP.Append(channelQueryStr);
                 }
-                FENROBEX.Data.Events.Filters.DeviationFilter dev = activeFilterGroup.GetFilter(FilterTypeEnum.Deviation) as FENROBEX.Data.Events.Filters.DeviationFilter;
+                FENROBEX.Data.Events.Filters.DeviationFilter dev = activeFilterGroup.GetFilter(FilterTypeEnum.DEVIATION) as FENROBEX.Data.Events.Filters.DeviationFilter;
                 if (dev != null)
                 {
                     List<FENROBEX.Data.Events.Filters.MinMaxPair<float>> minMaxValueList = dev.MinMaxValueList;
@@ -271,7 +256,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                     oneFilterGroupQP.Append(" AND Phases = " + bytePhases);
 
                 }
-                FENROBEX.Data.Events.Filters.UserTagFilter userTag = activeFilterGroup.GetFilter(FilterTypeEnum.UserTag) as FENROBEX.Data.Events.Filters.UserTagFilter;
+                FENROBEX.Data.Events.Filters.UserTagFilter userTag = activeFilterGroup.GetFilter(FilterTypeEnum.USER_TAG) as FENROBEX.Data.Events.Filters.UserTagFilter;
                 if (userTag != null)
                 {
                     List<FENROBEX.Data.Events.Filters.MinMaxPair<byte>> minMaxValueList = userTag.MinMaxValueList;
@@ -390,7 +375,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 AddFilterQuery<ushort>(filterQuery, "Class", minMaxValueList, valueList, filterValuesCounter);
             }
 
-            FENROBEX.Data.Events.Filters.SeverityFilter sev = filterGroup.GetFilter(FilterTypeEnum.Severity) as FENROBEX.Data.Events.Filters.SeverityFilter;
+            FENROBEX.Data.Events.Filters.SeverityFilter sev = filterGroup.GetFilter(FilterTypeEnum.SEVERITY) as FENROBEX.Data.Events.Filters.SeverityFilter;
             if (sev != null)
             {
                 List<FENROBEX.Data.Events.Filters.MinMaxPair<byte>> minMaxValueList = sev.MinMaxValueList;
@@ -399,7 +384,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 AddFilterQuery<byte>(filterQuery, "Severity", minMaxValueList, valueList, filterValuesCounter);
             }
  
-            FENROBEX.Data.Events.Filters.SystemIndexFilter systIndexFilter = filterGroup.GetFilter(FilterTypeEnum.SystemIndex) as FENROBEX.Data.Events.Filters.SystemIndexFilter;
+            FENROBEX.Data.Events.Filters.SystemIndexFilter systIndexFilter = filterGroup.GetFilter(FilterTypeEnum.SYSTEM_INDEX) as FENROBEX.Data.Events.Filters.SystemIndexFilter;
             if (systIndexFilter != null)
             {
                 List<FENROBEX.Data.Events.Filters.MinMaxPair<long>> minMaxValueList = systIndexFilter.MinMaxValueList;
@@ -411,7 +396,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
 
             }
 
-            FENROBEX.Data.Events.Filters.DeviceIndexFilter devIndexFilter = filterGroup.GetFilter(FilterTypeEnum.DeviceIndex) as FENROBEX.Data.Events.Filters.DeviceIndexFilter;
+            FENROBEX.Data.Events.Filters.DeviceIndexFilter devIndexFilter = filterGroup.GetFilter(FilterTypeEnum.DEVICE_INDEX) as FENROBEX.Data.Events.Filters.DeviceIndexFilter;
             if (devIndexFilter != null)
             {
                 List<FENROBEX.Data.Events.Filters.MinMaxPair<long>> minMaxValueList = devIndexFilter.MinMaxValueList;

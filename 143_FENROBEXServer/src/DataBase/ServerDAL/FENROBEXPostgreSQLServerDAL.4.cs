@@ -10,14 +10,13 @@ using Quartz;
 using Quartz.Impl.AdoJobStore;
 using Quartz.Spi;
 using Quartz.Util;
-using SimpleQuery = FENROBEX.Server.DataBase.DBFramework.Queries.SimpleQuery;
 
 namespace FENROBEX.Server.DataBase.ServerDAL
 {
     /// <summary>
     ///     Server DAL with backends for PostgreSQL
     /// </summary>
-    public class FENROBEXPostgreSQLServerDAL : FENROBEXServerDAL
+    public partial class FENROBEXPostgreSQLServerDAL : FENROBEXServerDAL
     {
         #region Overrides of StdAdoDelegate
 

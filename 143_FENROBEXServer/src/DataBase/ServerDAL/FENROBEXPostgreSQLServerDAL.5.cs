@@ -10,26 +10,14 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Mapping;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.Actions;
 using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Utilities;
-using FENROBEX.Data.Customers;
-using FENROBEX.Data.DataControllersStatus;
-using FENROBEX.Data.Devices;
 using FENROBEX.Data.Events;
-using FENROBEX.Data.Files;
-using FENROBEX.Data.Frames;
-using FENROBEX.Data.Frames.FramesValuesAPIs;
-using FENROBEX.Data.Frames.FramesValuesAPIs.NoneFramesValuesAPIs.MaxAggregation;
-using FENROBEX.Data.PropertiesFactory.PropertiesUsage.Base;
-using FENROBEX.Data.Sessions;
 
-using FENROBEX.PowerQuality.Evaluations.Configurations;
 
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
-using FENROBEX.Server.DataBase.DBFramework.Utils;
 
 #endregion // Using Directives
 
@@ -88,7 +76,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 {
                     //In the store procedure, if the value is empty, so there is no value for this configuration
                     if (confAndValue.ConfigurationValue == null &&
-                        (confAndValue.ConfigurationParameter.ParameterType.ToString() != FENROBEXType.Enum.ToString() &&
+                        (confAndValue.ConfigurationParameter.ParameterType.ToString() != FENROBEXType.ENUM.ToString() &&
                          confAndValue.ConfigurationParameter.ParameterType.ToString() != FENROBEXType.NoneEnum.ToString()))
                     {
                         // A null value is kept only for Enum and NoneEnum parameters. For any
@@ -373,7 +361,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                     // row was found. Enum parameters are exempt and the empty string is parsed as
                     // a value; with no row, an Enum is cached with timestamp 0.
                     if (!String.IsNullOrEmpty(confValueValueString) ||
-                        confName.ParameterType == FENROBEXType.Enum)
+                        confName.ParameterType == FENROBEXType.ENUM)
                     {
                         confValue = ConfigurationParametersUtils.GetConfigurationValue(confName.ParameterType, confValueValueString);
                     }

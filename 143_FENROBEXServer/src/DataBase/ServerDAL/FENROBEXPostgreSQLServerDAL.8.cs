@@ -1,12 +1,10 @@
 using System;
 using FENROBEX.Data.Exceptions;
-using FENROBEX.Data.Module;
 using FENROBEX.Data.Events.Log;
 using System.Collections.Generic;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using Npgsql;
 using TelroLor;
-using FENROBEX.Server.DataBase.DBFramework.Common;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
 using System.Data.Common;

@@ -11,11 +11,9 @@ using Common.Logging;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
 
-using FENROBEX.Server.Messages.MailMessage;
 
 using FENROBEX.Server.Managers.Security.Data.Users;
 using FENROBEX.Server.Managers.Security.Data.Groups;
-using FENROBEX.Server.Managers.Security.Configuration;
 
 using FENROBEX.Server.Common.Tasks;
 
@@ -27,9 +25,7 @@ using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Permissions;
 using FENROBEX.Data.Permissions.Enums;
 
-using FENROBEX.Data.Logging.Enums;
 
-using FENROBEX.Server.Messages;
 
 namespace FENROBEX.Server.DataBase.ServerDAL
 {

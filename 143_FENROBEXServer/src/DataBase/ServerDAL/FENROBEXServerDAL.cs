@@ -34,13 +34,11 @@ using FENROBEX.Server.Managers.Security.Data.Users;
 using FENROBEX.Server.Managers.Security.Data.Groups;
 using TelroLor;
 using Quartz;
-using Quartz.Job;
 using Quartz.Impl.Matchers;
 using Quartz.Impl;
 using Quartz.Impl.AdoJobStore;
 using Quartz.Spi;
 using Quartz.Simpl;
-using Quartz.Impl.AdoJobStore.Common;
 
 
 namespace FENROBEX.Server.DataBase.ServerDAL
@@ -1347,7 +1345,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                     filterGroupStrBulder.Append(channelsAsStr);
                 }
 
-                DeviationFilter deviationFilter = fg.GetFilter(FilterTypeEnum.Deviation) as DeviationFilter;
+                DeviationFilter deviationFilter = fg.GetFilter(FilterTypeEnum.DEVIATION) as DeviationFilter;
                 if (deviationFilter != null)
                 {
                     var minMaxValueList = deviationFilter.MinMaxValueList;
@@ -1357,7 +1355,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                     AddFilterQuery<float>(filterGroupStrBulder, "Deviation", minMaxValueList, valueList, filterValuesCounter);
                 }
 
-                DurationFilter durationFilter = fg.GetFilter(FilterTypeEnum.Duration) as DurationFilter;
+                DurationFilter durationFilter = fg.GetFilter(FilterTypeEnum.DURATION) as DurationFilter;
                 if (durationFilter != null)
                 {
                     var minMaxValueList = durationFilter.MinMaxValueList;
@@ -1406,7 +1404,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                     }
                 }
 
-                ConfigIDFilter configIDFilter = fg.GetFilter(FilterTypeEnum.ConfigID) as ConfigIDFilter;
+                ConfigIDFilter configIDFilter = fg.GetFilter(FilterTypeEnum.CONFIG_ID) as ConfigIDFilter;
                 if (configIDFilter != null)
                 {
                     var minMaxValueList = configIDFilter.MinMaxValueList;
@@ -1417,7 +1415,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                                         filterValuesCounter);
                 }
 
-                PhasesFilter phaseFilter = fg.GetFilter(FilterTypeEnum.Phases) as PhasesFilter;
+                PhasesFilter phaseFilter = fg.GetFilter(FilterTypeEnum.PHASES) as PhasesFilter;
                 if (phaseFilter != null)
                 {
                     // Phases is compared for exact byte equality, not as a bit mask.
@@ -1425,7 +1423,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                     filterGroupStrBulder.Append(" AND Phases = " + bytePhase.ToString());
                 }
                 
-                UserTagFilter userTagFilter = fg.GetFilter(FilterTypeEnum.UserTag) as UserTagFilter;
+                UserTagFilter userTagFilter = fg.GetFilter(FilterTypeEnum.USER_TAG) as UserTagFilter;
                 if (userTagFilter != null)
                 {
                     var minMaxValueList = userTagFilter.MinMaxValueList;
@@ -1525,7 +1523,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
         /// </summary>
         protected void AddCommonFiltersQuery(StringBuilder filterQuery, FiltersGroup filterGroup)
         {
-            ClassFilter classFilter = filterGroup.GetFilter(FilterTypeEnum.Class) as ClassFilter;
+            ClassFilter classFilter = filterGroup.GetFilter(FilterTypeEnum.CLASS) as ClassFilter;
             if (classFilter != null)
             {
                 var minMaxValueList = classFilter.MinMaxValueList;
@@ -1535,7 +1533,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 AddFilterQuery<UInt16>(filterQuery, "Class", minMaxValueList, valueList, filterValuesCounter);
             }
 
-            SeverityFilter severityFilter = filterGroup.GetFilter(FilterTypeEnum.Severity) as SeverityFilter;
+            SeverityFilter severityFilter = filterGroup.GetFilter(FilterTypeEnum.SEVERITY) as SeverityFilter;
             if (severityFilter != null)
             {
                 var minMaxValueList = severityFilter.MinMaxValueList;
@@ -1545,7 +1543,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 AddFilterQuery<byte>(filterQuery, "Severity", minMaxValueList, valueList, filterValuesCounter);
             }
 
-            SystemIndexFilter sysIndexFilter = filterGroup.GetFilter(FilterTypeEnum.SystemIndex) as SystemIndexFilter;
+            SystemIndexFilter sysIndexFilter = filterGroup.GetFilter(FilterTypeEnum.SYSTEM_INDEX) as SystemIndexFilter;
             if (sysIndexFilter != null)
             {
                 var minMaxValueList = sysIndexFilter.MinMaxValueList;
@@ -1555,7 +1553,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 AddFilterQuery<long>(filterQuery, "Ev_Events.ID", minMaxValueList, valueList, filterValuesCounter);
             }
 
-            DeviceIndexFilter deviceIndexFilter = filterGroup.GetFilter(FilterTypeEnum.DeviceIndex) as DeviceIndexFilter;
+            DeviceIndexFilter deviceIndexFilter = filterGroup.GetFilter(FilterTypeEnum.DEVICE_INDEX) as DeviceIndexFilter;
             if (deviceIndexFilter != null)
             {
                 var minMaxValueList = deviceIndexFilter.MinMaxValueList;
@@ -1565,7 +1563,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 AddFilterQuery<long>(filterQuery, "Ev_Events.DeviceID", minMaxValueList, valueList, filterValuesCounter);
             }
 
-            EventStatusFilter eventStatusFilter = filterGroup.GetFilter(FilterTypeEnum.EventStatus) as EventStatusFilter;
+            EventStatusFilter eventStatusFilter = filterGroup.GetFilter(FilterTypeEnum.EVENT_STATUS) as EventStatusFilter;
             if (eventStatusFilter != null)
             {
                 var minMaxValueList = eventStatusFilter.MinMaxValueList;
@@ -1575,7 +1573,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 AddFilterQuery<byte>(filterQuery, "EventStatus", minMaxValueList, valueList, filterValuesCounter);
             }
 
-            GeneratedByFilter generatedByFilter = filterGroup.GetFilter(FilterTypeEnum.GeneratedBy) as GeneratedByFilter;
+            GeneratedByFilter generatedByFilter = filterGroup.GetFilter(FilterTypeEnum.GENERATED_BY) as GeneratedByFilter;
             if (generatedByFilter != null)
             {
                 var valueList = generatedByFilter.ValueList;

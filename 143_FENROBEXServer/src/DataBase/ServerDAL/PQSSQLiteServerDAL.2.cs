@@ -16,7 +16,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
     /// <summary>
     /// SQLite ADO.NET implementation of common job store adapter.
     /// </summary>
-    public class PQSSQLiteServerDAL : FENROBEXServerDAL
+    public partial class PQSSQLiteServerDAL : FENROBEXServerDAL
     {
         public override JobDataMap SelectTriggerJobDataMap(TriggerKey triggerKey, bool canUseProperties)
         {

@@ -7,7 +7,7 @@ using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Filters;
-using FENROBEX.Data.Events.SortEvents;
+using static FENROBEX.Data.Events.SortEvents;
 using FENROBEX.PQZxml;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;

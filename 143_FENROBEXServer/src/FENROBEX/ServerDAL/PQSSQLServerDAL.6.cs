@@ -8,9 +8,7 @@ using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Filters;
 using FENROBEX.Data.Events.Log;
-using FENROBEX.Data.Events.SortEvents;
-using FENROBEX.Data.MonitorSettings;
-using FENROBEX.Data.MonitorSettings.Transformers;
+using static FENROBEX.Data.Events.SortEvents;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
 using FENROBEX.Server.DataBase.ServerDAL;
@@ -22,7 +20,6 @@ using TelroLor;
 using FENROBEX.PQZxml;
 using System.Data;
 using FENROBEX.PQZIP;
-using FENROBEX.Data.CMSData;
 
 namespace FENROBEX.ServerDAL
 {

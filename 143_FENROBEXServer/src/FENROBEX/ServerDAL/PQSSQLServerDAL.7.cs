@@ -11,7 +11,6 @@ using FENROBEX.Server.Managers.Security.Data.Groups;
 using FENROBEX.Server.Managers.Security.Data.Users;
 using System.Data.SqlClient;
 using FENROBEX.Server.Common.Tasks;
-using FENROBEX.Data.Participation;
 using FENROBEX.Data.Common;
 using System.Collections;
 using FENROBEX.PQZxml;
@@ -26,7 +25,7 @@ namespace FENROBEX.ServerDAL
     /// This is the SQL Server implementation of the server data access layer. Each method opens its
     /// own data agent for the call.
     /// </summary>
-    public class PQSSQLServerDAL : FENROBEXServerDAL
+    public partial class PQSSQLServerDAL : FENROBEXServerDAL
     {
         public override void AddTagConfiguration(ConfigurationParameterBase configuration)
         {

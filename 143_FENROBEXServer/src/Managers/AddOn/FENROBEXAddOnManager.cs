@@ -7,7 +7,6 @@ using FENROBEX.Data.Common.AddOns;
 using FENROBEX.Data.Common.Mapping;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.Containers;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
@@ -16,7 +15,6 @@ using FENROBEX.Data.File;
 using FENROBEX.Data.License;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.Server;
 using FENROBEX.PQZBinary;
 using FENROBEX.PQZxml;
 using FENROBEX.Server.Common.GlobalConfigurations;
@@ -24,11 +22,9 @@ using FENROBEX.Server.Managers.AddOn.AddOnWrappers;
 using FENROBEX.Server.Managers.Compliance;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Configurations;
-using FENROBEX.Server.Managers.ConfigurationsEntities;
 using FENROBEX.Server.Managers.Events;
 using FENROBEX.Server.Managers.License;
 using FENROBEX.Server.Managers.Security;
-using FENROBEX.Server.Managers.Server;
 using FENROBEX.Service;
 using TelroLor;
 using System;
@@ -42,7 +38,6 @@ using System.Threading.Tasks;
 using System.Diagnostics;
 using FENROBEX.Server.Common.Scheduler;
 using System.Management;
-using FENROBEX.Server.Managers.Server.Events;
 
 
 namespace FENROBEX.Server.Managers.AddOn
@@ -259,7 +254,7 @@ namespace FENROBEX.Server.Managers.AddOn
 
         internal PQZStatus RefreshAddons(AddOnTypeEnum addonType, string addonName, string addonVersion)
         {
-            PQZStatus status = PQZStatus.Success;
+            PQZStatus status = PQZStatus.OK;
             try
             {
                 switch (addonType)
@@ -655,7 +650,7 @@ namespace FENROBEX.Server.Managers.AddOn
         /// <param name="addonToUninstall"></param>
         public PQZStatus UninstallAddon(AddOnDetails addonToUninstall, bool includeAddonFolder = true)
         {
-            PQZStatus status = PQZStatus.Success;
+            PQZStatus status = PQZStatus.OK;
             switch (addonToUninstall.AddOnType)
             {
                 case AddOnTypeEnum.Converter:
@@ -729,7 +724,7 @@ namespace FENROBEX.Server.Managers.AddOn
                 return PQZStatus.GeneralError_AddOnWrongProtocol;
             }
             ConverterWrapper converter = null;
-            PQZStatus Status = PQZStatus.Success;
+            PQZStatus Status = PQZStatus.OK;
 
             lock (_converterLock)
             {
@@ -748,7 +743,7 @@ namespace FENROBEX.Server.Managers.AddOn
             converter.ShutdownAddon();
 
             if (!includeAddonFolder)
-                return PQZStatus.Success;
+                return PQZStatus.OK;
 
             var _converterFolder = GetConverterFolder();
             string addonDirectory = Path.Combine(_converterFolder, addonToUninstall.AddOnCode);
@@ -846,7 +841,7 @@ namespace FENROBEX.Server.Managers.AddOn
             }
 
             GatewayWrapper gateWay = null;
-            PQZStatus Status = PQZStatus.Success;
+            PQZStatus Status = PQZStatus.OK;
 
 
             lock (_gatewayLock)
@@ -872,7 +867,7 @@ namespace FENROBEX.Server.Managers.AddOn
             }
 
             if (!includeAddonFolder)
-                return PQZStatus.Success;
+                return PQZStatus.OK;
 
             try
             {
@@ -956,7 +951,7 @@ namespace FENROBEX.Server.Managers.AddOn
             }
 
             TaskWrapper task = null;
-            PQZStatus Status = PQZStatus.Success;
+            PQZStatus Status = PQZStatus.OK;
             WriteMessageLog("FENROBEX 5 - Add-On Manager : start to delete addon : " + includeAddonFoders.ToString(), EventLogEntryType.Information);
             lock (_taskLock)
             {
@@ -983,7 +978,7 @@ namespace FENROBEX.Server.Managers.AddOn
             }
 
             if (!includeAddonFoders)
-                return PQZStatus.Success;
+                return PQZStatus.OK;
 
 
             var _taskFolder = GetTaskFolder();
@@ -1323,9 +1318,9 @@ namespace FENROBEX.Server.Managers.AddOn
 
                         string[] modbusGateWayMapping = (((gatewayPair.Value.RequestGateway(mappingRequest) as FENROBEXResponse).GetRecord(0) as OperationResponseRecord)
                             .OperationConfigurationResult.GetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.ModbusGatewayMapping,
-                            FENROBEXType.String)).ConfigurationValue as FENROBEXValue<string>).Value.Split(',');
+                            FENROBEXType.STRING)).ConfigurationValue as FENROBEXValue<string>).Value.Split(',');
 
-                        CustomConfiguration conf = new CustomConfiguration(CustomConfigurationEnum.ModbusGatewayMapping, FENROBEXType.String);
+                        CustomConfiguration conf = new CustomConfiguration(CustomConfigurationEnum.ModbusGatewayMapping, FENROBEXType.STRING);
 
                         ConfigurationParameterDetails det = new ConfigurationParameterDetails();
                         det.Description = "Modus gateway mapping";
@@ -1336,7 +1331,7 @@ namespace FENROBEX.Server.Managers.AddOn
                         conf.Details = det;
                         foreach (string deviceMapping in modbusGateWayMapping)
                         {
-                            det.Values.Add(new FENROBEXValue<string>(deviceMapping, FENROBEXType.String));
+                            det.Values.Add(new FENROBEXValue<string>(deviceMapping, FENROBEXType.STRING));
                         }
 
                         FENROBEXConfigurationManager.Instance.AddOrUpdateCustomParameters(new List<ConfigurationParameterBase>() {conf});

@@ -1,7 +1,6 @@
 using FENROBEX.PowerQuality.Rules;
 using TelroLor;
 using System.Collections.Generic;
-using FENROBEX.Server.Writer;
 
 namespace FENROBEX.Server.Managers.Compliance
 {

@@ -16,7 +16,6 @@ using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.PowerQuality.Enums;
 using FENROBEX.Data;
-using FENROBEX.PowerQuality.Analyzer;
 using FENROBEX.PowerQuality.AdditionalInfo;
 using FENROBEX.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Results;
@@ -25,13 +24,11 @@ using FENROBEX.PowerQuality.Priredor.Results;
 using FENROBEX.PowerQuality.Priredor.Rules;
 using FENROBEX.PowerQuality;
 using FENROBEX.PQZxml;
-using FENROBEX.Server.Common.BinaryLog;
 using FENROBEX.Server.Common.GlobalConfigurations;
 using FENROBEX.Server.Common.Log;
 using FENROBEX.Server.Common.PowerQuality;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.DataBase.Data;
-using FENROBEX.Server.Exceptions;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Configurations;
 using FENROBEX.Server.Managers.Events;
@@ -39,7 +36,6 @@ using FENROBEX.Server.Managers.EventsDetection;
 using FENROBEX.Server.Managers.HistoryCalc;
 using FENROBEX.Server.Managers.HistoryCalc.Enums;
 using FENROBEX.Service;
-using FENROBEXCommon.CommonTask.DataBase;
 using TelroLor;
 using System;
 using System.Threading.Tasks;
@@ -522,7 +518,7 @@ namespace FENROBEX.Server.Managers.Compliance
                                                                             List<TimeRangeInTicks> userSelectedFlaggedTimeRangeList,
                                                                             ConfigurationParameterAndValue timeShiftConfig)
         {
-            PQZStatus retStatus = PQZStatus.Success;
+            PQZStatus retStatus = PQZStatus.OK;
 
             allComplianceFullSummaryXML = new List<string>();
 
@@ -637,7 +633,7 @@ namespace FENROBEX.Server.Managers.Compliance
                                                                               long prodStartTimeTicks, long prodEndTimeTicks, bool syncComplianceFlag, uint sourceID, uint preProdFeederID, uint prodFeederID,
                                                                               out List<string> allComplianceFullSummaryXML, ConfigurationParameterAndValue timeShiftConfig)
         {
-            PQZStatus retStatus = PQZStatus.Success;
+            PQZStatus retStatus = PQZStatus.OK;
 
             allComplianceFullSummaryXML = new List<string>();
 

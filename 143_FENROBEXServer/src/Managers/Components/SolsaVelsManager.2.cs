@@ -1,4 +1,3 @@
-using InstrumentDataStructure;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Common;
@@ -9,11 +8,9 @@ using FENROBEX.Data.Exceptions;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Component;
-using FENROBEX.Server.Common.GlobalMessages;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.Managers.Security;
 using FENROBEX.Server.Managers.Configurations;
-using FENROBEX.Server.DataBase.GlobalDAL;
 using FENROBEX.Server.DataBase.ComponentDAL;
 using System;
 using System.Collections.Generic;
@@ -33,23 +30,15 @@ using FENROBEX.Server.Managers.Compliance;
 using FENROBEX.Server.Managers.License;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Server.Common.Data;
-using FENROBEX.Analytics.FFT;
 using FENROBEX.PQZBinary;
-using FENROBEX.Server.Common.Extensions;
-using FENROBEX.Server.Common.Data.ComponentMetaData;
 using FENROBEX.Server.Managers.EventsDetection;
 using FENROBEX.Server.EmbededGateway;
-using FENROBEX.Server.Optimisation;
-using FENROBEX.Server.Common.LogHelper;
 using FENROBEX.Common;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Server.Components.CachedData;
 using FENROBEX.Server.DataBase;
 using Microsoft.SqlServer.Management.Smo;
-using FENROBEX.Types;
 using FENROBEX.Data.Measurements.ParameterOfUnit;
 using FENROBEX.Data.Common.Units;
-using FENROBEX.Server.DataBase.ComponentDAL.IDNData;
 
 namespace FENROBEX.Server.Managers.Components
 {
@@ -180,7 +169,7 @@ namespace FENROBEX.Server.Managers.Components
             bool snapshotCommittedConnection = false;
             bool snapshotIsolationConnection = false;
 
-            var dbTypeConfPar = StandardConfigurationMapping.Instance[StandardConfigurationEnum.DatabaseType];
+            var dbTypeConfPar = StandardConfigurationMapping.Instance[StandardConfigurationEnum.DataBaseType];
             Enum.TryParse(compConfigurations.GetConfigurationValue<string>(dbTypeConfPar), out dbType);
             compConfigurations.Remove(dbTypeConfPar);
 
@@ -583,7 +572,7 @@ namespace FENROBEX.Server.Managers.Components
         {
             SolsaVel component;
             if (TryGetComponent(ID, false, true, out component))
-                return component.RequestXML(new OperationRequestRecord(ID, OperationType.OpenSessionOnDevice, operationConfiguration));
+                return component.RequestXML(new OperationRequestRecord(ID, OperationType.OPEN_SESSION_ON_DEVICE, operationConfiguration));
             else
                 return new ErrorRecord(ID, PQZStatus.ComponentNotFoundError);
         }

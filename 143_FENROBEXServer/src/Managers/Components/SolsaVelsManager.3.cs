@@ -52,7 +52,7 @@ namespace FENROBEX.Server.Managers.Components
             {
                 string userName = FENROBEXSecurityManager.Instance.GetUserNameFromSessionID(session);
                 FENROBEXLocalComponentDAL compDAL = null;
-                string guidString = compConfigurations.GetConfigurationValue<string>(StandardConfigurationEnum.Guid);
+                string guidString = compConfigurations.GetConfigurationValue<string>(StandardConfigurationEnum.STD_GUID);
                 Guid compGuid = new Guid(guidString);
                 string dataBaseName = GetComponentDataBaseName(compGuid);
                 string componentPath = string.Empty;
@@ -211,7 +211,7 @@ namespace FENROBEX.Server.Managers.Components
                         numberOfDorratorComps > 0)
                     {
                         newSolsaVel.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.IsEnableCommunication,
-                                                                        new FENROBEXValue<bool>(false, FENROBEXType.Boolean)),
+                                                                        new FENROBEXValue<bool>(false, FENROBEXType.BOOL)),
                                                             PQZDateTime.NowTelroLor,
                                                             string.Empty);
                         return PQZStatus.ReachedMaxLicensedCompNum;
@@ -220,14 +220,14 @@ namespace FENROBEX.Server.Managers.Components
                                 numberOfNoneDorratorComps > 0)
                     {
                         newSolsaVel.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.IsEnableCommunication,
-                                                                        new FENROBEXValue<bool>(false, FENROBEXType.Boolean)),
+                                                                        new FENROBEXValue<bool>(false, FENROBEXType.BOOL)),
                                                             PQZDateTime.NowTelroLor,
                                                             string.Empty);
                         return PQZStatus.ReachedMaxLicensedCompNum;
                     }
                 }
 
-                return PQZStatus.Ok;
+                return PQZStatus.OK;
             }
             catch (System.Exception e)
             {
@@ -349,7 +349,7 @@ namespace FENROBEX.Server.Managers.Components
                     ConfigurationParameterAndValueContainer paramContainer = new ConfigurationParameterAndValueContainer();
                     paramContainer.AddParamWithValue(StandardConfigurationEnum.UnitID, unitID);
                     PQZStatus status = FENROBEXLicenseManager.Instance.Validate(null, SecurityActions.AddUser, paramContainer);
-                    if (status != PQZStatus.Ok)
+                    if (status != PQZStatus.OK)
                     {
                         throw new ErrorException(status);
                     }
@@ -406,8 +406,8 @@ namespace FENROBEX.Server.Managers.Components
                     {
                         newSolsaVel.Initiate();
 
-                        newSolsaVel.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.Guid,
-                                                                        new FENROBEXValue<string>(newSolsaVel.CompGuid.ToString(), FENROBEXType.String),
+                        newSolsaVel.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_GUID,
+                                                                        new FENROBEXValue<string>(newSolsaVel.CompGuid.ToString(), FENROBEXType.STRING),
                                                                         0),
                                                             PQZDateTime.MinValue,
                                                             string.Empty);
@@ -436,8 +436,8 @@ namespace FENROBEX.Server.Managers.Components
                     compDAL.TryGetLastConfiguration(StandardConfigurationEnum.IsWriteWaveform, out bool isWriteWaveform);
                     newSolsaVel.IsShowSummaryWhenBinaryExists = isWriteWaveform;
 
-                    newSolsaVel.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.Guid,
-                                                                    new FENROBEXValue<string>(compGuid.ToString(), FENROBEXType.String),
+                    newSolsaVel.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_GUID,
+                                                                    new FENROBEXValue<string>(compGuid.ToString(), FENROBEXType.STRING),
                                                                     PQZDateTime.MinValue.TicksTelroLor),
                                                         PQZDateTime.MinValue,
                                                         string.Empty);
@@ -453,7 +453,7 @@ namespace FENROBEX.Server.Managers.Components
                             numberOfDorratorComps >= FENROBEXLicenseManager.Instance.MaxNumberOfDorratorAutoFetchingComponents)
                         {
                             newSolsaVel.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.IsEnableCommunication,
-                                                                            new FENROBEXValue<bool>(false, FENROBEXType.Boolean)),
+                                                                            new FENROBEXValue<bool>(false, FENROBEXType.BOOL)),
                                                                 PQZDateTime.NowTelroLor,
                                                                 string.Empty);
                             return PQZStatus.ReachedMaxLicensedCompNum;
@@ -461,7 +461,7 @@ namespace FENROBEX.Server.Managers.Components
                         else if (numberOfNoneDorratorComps >= FENROBEXLicenseManager.Instance.MaxNumberOfNonDorratorAutoFetchingComponents)
                         {
                             newSolsaVel.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.IsEnableCommunication,
-                                                                            new FENROBEXValue<bool>(false, FENROBEXType.Boolean)),
+                                                                            new FENROBEXValue<bool>(false, FENROBEXType.BOOL)),
                                                                 PQZDateTime.NowTelroLor,
                                                                 string.Empty);
                             return PQZStatus.ReachedMaxLicensedCompNum;
@@ -479,7 +479,7 @@ namespace FENROBEX.Server.Managers.Components
                 return PQZStatus.OperationFailed;
             }
 
-            return PQZStatus.Ok;
+            return PQZStatus.OK;
         }
 
         private static List<Guid> GetGuidsListComponentsOfVirtualComp(FENROBEXLocalComponentDAL copmDAL)
@@ -548,7 +548,7 @@ namespace FENROBEX.Server.Managers.Components
                 compID }, FENROBEXType.ListValues);
             paramContainerOfVirtCompGuids.Add(StandardConfigurationEnum.ListGuidsOfVirtualComponents, toTwoCompGuidsValue);
 
-            paramContainerOfVirtCompGuids.AddParamWithValue(StandardConfigurationEnum.Guid, compID);
+            paramContainerOfVirtCompGuids.AddParamWithValue(StandardConfigurationEnum.STD_GUID, compID);
 
             var ev = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid,
                                                     evClass,

@@ -1,61 +1,29 @@
-using C5;
 using Npgsql;
-using FENROBEX.Analytics.SummaryLevel.Helpers;
-using FENROBEX.AStarGPS;
-using FENROBEX.AStarGPS.Helpers;
 using FENROBEX.Data;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Statuses;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Common.Values.Records;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.DataBaseContainer;
-using FENROBEX.Data.DataBaseContainer.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Exceptions;
-using FENROBEX.Data.Files;
 using FENROBEX.Data.Map;
-using FENROBEX.Data.Masks;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.SiteNetwork;
-using FENROBEX.Data.Transient.DataExport;
-using FENROBEX.Data.Transient.DataExport.Configuration;
-using FENROBEX.Data.Transient.InstantData;
-using FENROBEX.Data.Transient.InstantData.InstantDataElements;
-using FENROBEX.Data.Transient.InstantData.Result;
-using FENROBEX.Data.Transient.TransientGroupingData;
-using FENROBEX.Data.Transient.TransientMaskingData;
-using FENROBEX.Data.Units;
 using FENROBEX.FTP;
 using FENROBEX.Security;
 using FENROBEX.Server.Common.GlobalConfigurations;
-using FENROBEX.Server.Common.ServerTimer;
-using FENROBEX.Server.Common.Threads;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.DataBase.ServerDAL;
-using FENROBEX.Server.Historical.Ortho;
 using FENROBEX.Server.Managers.Configurations;
 using FENROBEX.Server.Managers.DataBase;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Server.Managers.Files;
-using FENROBEX.Server.Managers.General;
-using FENROBEX.Server.Managers.General.Logs;
 using FENROBEX.Server.Managers.InstantData;
-using FENROBEX.Server.Managers.Masks;
-using FENROBEX.Server.Managers.Reporting;
 using FENROBEX.Server.Managers.Security;
-using FENROBEX.Server.Managers.Server.DataAcquisition;
-using FENROBEX.Server.Managers.TemporaryFilesCatalog;
-using FENROBEX.Server.Managers.Topology;
 using FENROBEX.Service;
 using WinSCP;
-using PQZIP;
-using PQZIP.ZPP1;
 using TelroLor;
-using TelroLor.ExceptionalCases;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -135,7 +103,7 @@ namespace FENROBEX.Server.Managers.Components
             _serverDAL = FENROBEXDataBaseManager.Instance.CreateServerDB(serverGuid, type, GetServerDataBaseName(serverGuid), user, login, password, secure, isCloudServer, isHybridServer);
             _isServerExists = true;
 
-            serverConfigurations.AddParamWithValue(StandardConfigurationEnum.DBVersion, SERVER_DB_VERSION.ToString());
+            serverConfigurations.AddParamWithValue(StandardConfigurationEnum.STD_DB_VERSION, SERVER_DB_VERSION.ToString());
             serverConfigurations.AddParamWithValue(StandardConfigurationEnum.ServerFirmwareVersion, Assembly.GetExecutingAssembly().GetName().Version.ToString());
             serverConfigurations.AddParamWithValue(StandardConfigurationEnum.RemoteServers, 0);
             serverConfigurations.AddParamWithValue(StandardConfigurationEnum.SecurityAllowedProtocols, PQZ_PROTOCOL_DEFAULT_NAME);
@@ -150,7 +118,7 @@ namespace FENROBEX.Server.Managers.Components
             var seretPorts = new ListValuesContainer<ushort>() { 25015};
             serverConfigurations.AddParamWithValue(StandardConfigurationEnum.LocalPorts, seretPorts);
 
-            serverConfigurations.AddParamWithValue(StandardConfigurationEnum.SSHFingerprints, DEFAULT_SSHFINGERSRINTS);
+            serverConfigurations.AddParamWithValue(StandardConfigurationEnum.STD_SSH_FINGERPRINTS, DEFAULT_SSHFINGERSRINTS);
 
 
             FENROBEXGlobalConfigurations.Instance.DataBaseType = type;
@@ -174,7 +142,7 @@ namespace FENROBEX.Server.Managers.Components
             {
                 throw new ArgumentNullException("Configuration must be initiate");
             }
-            Guid.TryParse(serverConfigurations.GetConfigurationValue<string>(StandardConfigurationEnum.ServerGuid), out Guid serverGuid);
+            Guid.TryParse(serverConfigurations.GetConfigurationValue<string>(StandardConfigurationEnum.STD_SERVER_GUID), out Guid serverGuid);
             FENROBEXGlobalConfigurations.Instance.ServerGuid = serverGuid;
             Enum.TryParse(serverConfigurations.GetConfigurationValue<string>(StandardConfigurationEnum.DataBaseType), out DataBaseType dbType);
             FENROBEXGlobalConfigurations.Instance.DataBaseType = dbType;

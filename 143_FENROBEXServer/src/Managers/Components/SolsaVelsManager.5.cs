@@ -12,7 +12,6 @@ using FENROBEX.Server.Managers.Events;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Server.Common.GlobalConfigurations;
-using FENROBEX.Server.Configurations;
 using FENROBEX.Service;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Server.Managers.DataBase;
@@ -21,12 +20,9 @@ using FENROBEX.Data.Common;
 using FENROBEX.Security;
 using FENROBEX.Data.Exceptions;
 using FENROBEX.Data.Component;
-using FENROBEX.Server.Managers.Processing;
 using System.Security.AccessControl;
 using System.Data.SQLite;
 using System.IO.Compression;
-using PQZBinary;
-using FENROBEX.Server.Managers.Storage;
 
 namespace FENROBEX.Server.Managers.Components
 {
@@ -310,7 +306,7 @@ namespace FENROBEX.Server.Managers.Components
                 {
                     var confValue = comp.GetLastConfiguration(confPeram.ConfigurationParameter);
                     var filterConf = filterConfigurations.GetConfigurationValue(confPeram.ConfigurationParameter);
-                    if (confValue.Status != PQZStatus.Success)
+                    if (confValue.Status != PQZStatus.OK)
                     {
                         skipComponent = true;
                         break;
@@ -346,7 +342,7 @@ namespace FENROBEX.Server.Managers.Components
                 skipComponent = false;
                 foreach (var item in filterByConfigurations.GetAllConfigurationsParameter())
                 {
-                    if (comp.GetLastConfiguration(item).Status != PQZStatus.Success)
+                    if (comp.GetLastConfiguration(item).Status != PQZStatus.OK)
                     {
                         skipComponent = true;
                         break;
@@ -413,7 +409,7 @@ namespace FENROBEX.Server.Managers.Components
                         try
                         {
                             var location = item.GetLastConfiguration(StandardConfigurationEnum.Location);
-                            if (location.Status == PQZStatus.Success)
+                            if (location.Status == PQZStatus.OK)
                             {
                                 var locationvalue = location.ConfigurationValue as FENROBEXValue<ListValuesContainer<double>>;
                                 if (!double.IsNaN(locationvalue.Value[0]) && !double.IsNaN(locationvalue.Value[1]))
@@ -881,7 +877,7 @@ namespace FENROBEX.Server.Managers.Components
             {
                 // A missing or unparsable owner leaves dbType at the enum's default value.
                 Enum.TryParse<DataBaseType>(configurations.GetConfigurationValue<string>(StandardConfigurationEnum.DataBaseOwner), out DataBaseType dbType);
-                if (dbType != DataBaseType.Sqlite)
+                if (dbType != DataBaseType.SQLite)
                 {
                     string hostName = configurations.GetConfigurationValue<string>(StandardConfigurationEnum.DataBaseHost);
                     string userName = configurations.GetConfigurationValue<string>(StandardConfigurationEnum.DataBaseUserName);
@@ -941,7 +937,7 @@ namespace FENROBEX.Server.Managers.Components
                             namesNotInHost.Add(name);
                         }
 
-                        compsInfo = FENROBEXDataBaseManager.Instance.GetComponentInfo(DataBaseType.Sqlite, namesNotInHost, null, requiredConfigurationParams);
+                        compsInfo = FENROBEXDataBaseManager.Instance.GetComponentInfo(DataBaseType.SQLite, namesNotInHost, null, requiredConfigurationParams);
                     }
                 }
             }

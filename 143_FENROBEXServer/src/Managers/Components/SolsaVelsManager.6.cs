@@ -1,10 +1,7 @@
 using Npgsql;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.Histograms;
 using FENROBEX.Data.Common.Statuses;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Components.Files;
-using FENROBEX.Data.Components.IrregularWaveforms;
 using FENROBEX.Data.Component;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
@@ -13,20 +10,11 @@ using FENROBEX.FTP;
 using FENROBEX.PQZIP;
 using FENROBEX.Security;
 using FENROBEX.Server.Common.GlobalConfigurations;
-using FENROBEX.Server.Common.FENROBEXPaths;
-using FENROBEX.Server.Common.ServerInformation;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Components.OnlineWaveformCount;
-using FENROBEX.Server.Components.TransientsExtraction;
 using FENROBEX.Server.DataBase;
 using FENROBEX.Server.DataBase.ServerDAL;
-using FENROBEX.Server.HostView;
-using FENROBEX.Server.Integrations.SMSNotification;
-using FENROBEX.Server.Managers.ContractCheckManager;
 using FENROBEX.Server.Managers.DataBase;
-using FENROBEX.Server.Managers.FTP;
 using FENROBEX.Server.Managers.License;
-using FENROBEX.Server.Managers.Logs;
 using FENROBEX.Server.Managers.Security;
 using FENROBEX.Server.Managers.Tasks;
 using FENROBEX.Service;
@@ -61,7 +49,7 @@ namespace FENROBEX.Server.Managers.Components
         public string GetServersInfo(ConfigurationParameterAndValueContainer configurations)
         {
             List<ServerInfo> serversInfo = null;
-            ConfigurationParameterBase standardComponentName = StandardConfigurationMapping.Instance[StandardConfigurationEnum.NAME];
+            ConfigurationParameterBase standardComponentName = StandardConfigurationMapping.Instance[StandardConfigurationEnum.STD_NAME];
             ConfigurationParameterBase standardComponentVersion = StandardConfigurationMapping.Instance[StandardConfigurationEnum.Version];
             List<ConfigurationParameterBase> configurationToCheck = new List<ConfigurationParameterBase>() { standardComponentName, standardComponentVersion };
 
@@ -276,7 +264,7 @@ namespace FENROBEX.Server.Managers.Components
 
                     // new Version throws on a null or badly formed DB_Version. The outer catch
                     // then clears _serverDAL, and the server counts as not loaded.
-                    Version serverDBVersion = new Version(_serverDAL.GetLastConfiguration<string>(StandardConfigurationEnum.DB_Version));
+                    Version serverDBVersion = new Version(_serverDAL.GetLastConfiguration<string>(StandardConfigurationEnum.STD_DB_VERSION));
                     _isServerExists = true;
                     WriteMessageLog("brefore upgade", EventLogEntryType.Warning);
                     // The upgrade runs before the component version is stamped. A failed upgrade
@@ -295,7 +283,7 @@ namespace FENROBEX.Server.Managers.Components
 
                     string serverCertificateTumbprint = string.Empty;
                     ConfigurationParameterAndValue configurationParameterAndValue = GetServerConfiguration((StandardConfigurationMapping.Instance)[StandardConfigurationEnum.CertificateTumbprint]);
-                    if (configurationParameterAndValue != null && configurationParameterAndValue.Status == PQZStatus.Success)
+                    if (configurationParameterAndValue != null && configurationParameterAndValue.Status == PQZStatus.OK)
                     {
                         FENROBEXValue<string> fenroBexValue = configurationParameterAndValue.ConfigurationValue as FENROBEXValue<string>;
                         if (fenroBexValue != null)
@@ -327,15 +315,15 @@ namespace FENROBEX.Server.Managers.Components
                 configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.DataBase_UserPassword, "");
 
                 if (FENROBEXGlobalConfigurations.Instance.IsLocalMachineServer)
-                    configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.NAME, "Common_LocalServer_VirtualName");
+                    configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.STD_NAME, "Common_LocalServer_VirtualName");
                 else
-                    configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.NAME, "Common_FENROBEXServer_VirtualName");
+                    configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.STD_NAME, "Common_FENROBEXServer_VirtualName");
 
                 CreateServer(configurationParameterAndValueContainer);
 
                 string serverCertificateTumbprint = string.Empty;
                 ConfigurationParameterAndValue configurationParameterAndValue = GetServerConfiguration((StandardConfigurationMapping.Instance)[StandardConfigurationEnum.CertificateTumbprint]);
-                if (configurationParameterAndValue != null && configurationParameterAndValue.Status == PQZStatus.Success)
+                if (configurationParameterAndValue != null && configurationParameterAndValue.Status == PQZStatus.OK)
                 {
                     FENROBEXValue<string> fenroBexValue = configurationParameterAndValue.ConfigurationValue as FENROBEXValue<string>;
                     if (fenroBexValue != null)

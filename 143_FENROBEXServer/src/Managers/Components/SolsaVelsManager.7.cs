@@ -5,35 +5,21 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Threading.Tasks;
-using FENROBEX.Analytics;
 using FENROBEX.Compression;
-using FENROBEX.Data.Commands;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.FolderWatcher;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Commtrade.CommtradeTypes;
-using FENROBEX.Data.Components;
-using FENROBEX.Data.Components.Enums;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Data;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Exceptions;
 using FENROBEX.Service;
 using TelroLor;
-using FENROBEX.Server.Analytics;
-using FENROBEX.Server.Common.Extensions;
 using FENROBEX.Server.Common.GlobalConfigurations;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Data;
-using FENROBEX.Server.Data.ExportImport;
-using FENROBEX.Server.DataBase.DBFramework.DataAgents.DataAgent;
+using static FENROBEX.Server.DataBase.DBFramework.DataAgents.DataAgent;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Server.Managers.Instant;
 using FENROBEX.Server.Managers.InstantData;
-using FENROBEX.Server.Managers.ReportsManager.Analytics;
-using FENROBEX.Server.Managers.Serialization;
 using FENROBEX.Server.Managers.Tasks;
 
 namespace FENROBEX.Server.Managers.Components
@@ -135,7 +121,7 @@ namespace FENROBEX.Server.Managers.Components
 																  "",
 																  "",
 																  "",
-																  EventStatusEnum.NEW);
+																  EventStatusEnum.New);
 								FENROBEXEventManager.Instance.RaiseAndStoreEvent(systemEvent);
 							}
 						}
@@ -191,7 +177,7 @@ namespace FENROBEX.Server.Managers.Components
 					_remoteServersOfRemoteServers.Remove(serverGuid);
 					var informationMessage = "Remote server was deleted";
 					var systemEvent = new SystemEvent(serverGuid, EventClass.SystemServerEventUnableToConnect, PQZDateTime.UtcNowTelroLor, 30,
-																			informationMessage, "", "", "", EventStatusEnum.NEW);
+																			informationMessage, "", "", "", EventStatusEnum.New);
 					FENROBEXEventManager.Instance.RaiseAndStoreEvent(systemEvent);
 				}
 
@@ -491,7 +477,7 @@ namespace FENROBEX.Server.Managers.Components
 															new FENROBEXValue<bool>(true, FENROBEXType.BooleanType)), PQZDateTime.NowTelroLor);
 					var compNotInWhiteListEvent = new SystemEvent(comp.CompGuid, EventClass.SystemEventComponentNotInWhiteList, PQZDateTime.UtcNowTelroLor, 120);
 					var name = string.Empty;
-					if (!comp.TryGetLastConfiguration(StandardConfigurationEnum.DEVICE_NAME, out name))
+					if (!comp.TryGetLastConfiguration(StandardConfigurationEnum.DeviceName, out name))
 					{
 						name = comp.CompGuid.ToString();
 					}
@@ -969,7 +955,7 @@ namespace FENROBEX.Server.Managers.Components
 				throw new Exception("Server must have data base.");
 			}
 			var confs = _serverDAL.GetTagConfiguration();
-			confs.Add(StandardConfigurationMapping.Instance[StandardConfigurationEnum.DEVICE_NAME]);
+			confs.Add(StandardConfigurationMapping.Instance[StandardConfigurationEnum.DeviceName]);
 			confs.Add(StandardConfigurationMapping.Instance[StandardConfigurationEnum.DEVICE_COMPONENT_TIMEZONEOFFSET]);
 			return confs;
 		}
@@ -1042,7 +1028,7 @@ namespace FENROBEX.Server.Managers.Components
 										return;
 									}
 								}
-								var errorStatus = PQZStatus.Success;
+								var errorStatus = PQZStatus.OK;
 								SolsaVel connectedComponent;
 								try
 								{
@@ -1066,7 +1052,7 @@ namespace FENROBEX.Server.Managers.Components
 							}
 							else
 							{
-								var errorStatus = PQZStatus.Success;
+								var errorStatus = PQZStatus.OK;
 								try
 								{
 									var connectedComponent = TryCreateVirtualComponent(comp.Item1, comp.Item2, out errorStatus);

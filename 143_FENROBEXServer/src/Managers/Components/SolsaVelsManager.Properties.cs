@@ -13,7 +13,6 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Component.Enum;
 using FENROBEX.Data.Component;
-using FENROBEX.Server.Core;
 using FENROBEX.Server.Managers.Events;
 using FENROBEX.Server.Managers.DataBase;
 using FENROBEX.Server.Managers.AddOn;
@@ -33,9 +32,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using FENROBEX.Server.Components.VirtualComponent;
-using FENROBEX.Data.Configurations.Generic;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Configurations.ConfigurationHandlers;
 using FENROBEX.Data.Common.Enums;
 using FENROBEX.Service;
 
@@ -91,7 +88,7 @@ namespace FENROBEX.Server.Managers.Components
                         case DataBaseType.SQLite:
                             t_comDAL = new PQSSQLiteComponentDAL(comp.Item2);
                             break;
-                        case DataBaseType.MySql:
+                        case DataBaseType.MySQL:
                             break;
                         case DataBaseType.Oracle:
                             break;

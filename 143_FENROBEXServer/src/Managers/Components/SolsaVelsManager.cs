@@ -16,61 +16,26 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Component;
 using FENROBEX.Data.Component.Enum;
-using FENROBEX.Data.Component.UpdateMsg;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Exceptions;
-using FENROBEX.Data.G4Programming.RecordsContainer.Records.MessageCommands;
-using FENROBEX.Data.G4Programming.RecordsContainer.Records.MessageCommands.Events;
-using FENROBEX.Data.G4Programming.RecordsContainer.Records.MessageCommands.Physical;
-using FENROBEX.Data.Measurements.Enumerations;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.ParameterOfUnit;
-using FENROBEX.Data.Measurements.SignalContainer.Containers;
-using FENROBEX.Data.Measurements.SignalContainer.Events;
-using FENROBEX.Data.Measurements.SignalContainer.Records;
-using FENROBEX.Data.Processing.Enums;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.Users;
-using FENROBEX.Files;
-using FENROBEX.Server.Common.FTPServiceClient;
-using FENROBEX.Server.Components.EmailGW;
-using FENROBEX.Server.Components.HarmonicsGW;
-using FENROBEX.Server.Components.J_BusGW;
-using FENROBEX.Server.Components.MasterExternalDevicePQGW;
-using FENROBEX.Server.Components.MasterExternalDevicePQGW.MasterDeviceThread;
-using FENROBEX.Server.Components.MasterExternalDevicePQGW.MasterDeviceThread.RecordsContainer;
-using FENROBEX.Server.Components.MasterExternalDevicePQGW.RecordsContainer.Exceptions;
-using FENROBEX.Server.Components.PhysicalComponent.Protocols.DirectLOC;
-using FENROBEX.Server.Components.FENROBEXRemoteServerConnection;
-using FENROBEX.Server.Components.SeperationGW;
 using FENROBEX.Server.Components.VirtualComponent;
 using FENROBEX.Server.DataBase.ComponentDAL;
-using FENROBEX.Server.DataBase.DBLogManager;
 using FENROBEX.Server.DataBase.ServerDAL;
-using FENROBEX.Server.Managers.CompProcessing;
 using FENROBEX.Server.Managers.Configurations;
 using FENROBEX.Server.Managers.DataBase;
-using FENROBEX.Server.Managers.Eventing.SubscriptionAccess;
 using FENROBEX.Server.Managers.License;
 using FENROBEX.Server.Managers.Notifications;
 using FENROBEX.Server.Managers.Security;
-using FENROBEX.TaskScheduler;
-using FENROBEX.TaskScheduler.Exceptions;
-using FENROBEX.TaskScheduler.Internal_Tasks.TimeScheduleTasks;
-using FENROBEX.TaskScheduler.JobScheduler;
-using FENROBEX.TaskScheduler.Job_Schedule;
 using FENROBEX.Server.Common.GlobalConfigurations;
 using FENROBEX.Service;
-using FENROBEX.Remoting;
-using FENROBEX.Data.RecordsContainer.Records.ConfigurationRecords;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Comp;
 using System.IO.Compression;
-using FENROBEX.Server.ServiceExceptions;
-using FENROBEX.Server.Comp.General_Processing;
 using myFileInfo = System.IO.FileInfo;
 using TelroLor;
 using FENROBEX.Compression;
@@ -370,9 +335,9 @@ namespace FENROBEX.Server.Managers.Components
 		    string unitType;
 		    // A configuration without ComponentType is treated as physical, but only if it names a
 		    // UnitType. Without either, it is rejected as InvalidConfig.
-		    if (compConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.ComponentType, out compTYpe) == false)
+		    if (compConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.STD_COMPONENT_TYPE, out compTYpe) == false)
 		    {
-			    if (compConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.UnitType, out unitType) == false)
+			    if (compConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.STD_UNIT_TYPE, out unitType) == false)
 				    throw new ErrorException(PQZStatus.InvalidConfig, "Must set unit type");
 			    compTYpe = ComponentType.Physical;
 		    }
@@ -426,7 +391,7 @@ namespace FENROBEX.Server.Managers.Components
 			WriteMessageLog("AddLocalComponent: Passed validation", EventLogEntryType.Information);
 
 			string unitType;
-			if (compConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.UnitType, out unitType) == false)
+			if (compConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.STD_UNIT_TYPE, out unitType) == false)
 				throw new ErrorException(PQZStatus.InvalidConfig, "Must set unit type");
 
 
@@ -504,7 +469,7 @@ namespace FENROBEX.Server.Managers.Components
 
 			byte compType;
 			if (
-				compConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.ComponentType, out compType) == false)
+				compConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.STD_COMPONENT_TYPE, out compType) == false)
 				throw new ErrorException(PQZStatus.InvalidConfig, "Must set component type");
 
 			var configManager = FENROBEXConfigurationManager.Instance;

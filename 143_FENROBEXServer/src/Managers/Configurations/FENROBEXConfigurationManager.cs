@@ -1,32 +1,19 @@
-using FENROBEX.Data.Communication.Messages;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ConfigurationGroups;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Utilities;
-using FENROBEX.Data.PoW;
 using FENROBEX.Data.PowerQuality;
-using FENROBEX.Data.Server.Enums;
 using FENROBEX.PowerQuality.Rules;
 using FENROBEX.Server.Common.GlobalConfigurations;
 using FENROBEX.Server.DataBase.ServerDAL;
 using FENROBEX.Server.Managers.AddOn;
 using FENROBEX.Server.Managers.Communication.PushCommunication.PushCommunicationManager;
 using FENROBEX.Server.Managers.Components;
-using FENROBEX.Server.Managers.Configurations.Adapters;
-using FENROBEX.Server.Managers.Configurations.PQZIPAnalyzer;
 using FENROBEX.Server.Managers.Events;
 using FENROBEX.Server.Managers.License;
-using FENROBEX.Server.Managers.Memory;
-using FENROBEX.Server.Managers.Persistency;
 using FENROBEX.Server.Managers.Security;
 using FENROBEX.Server.Managers.Tag;
-using FENROBEX.Server.Managers.Translator;
-using FENROBEX.Server.Managers.UpdateManager;
-using FENROBEX.Server.Managers.VoltageAverager;
-using FENROBEX.Server.Managers.WebNotifier;
 using FENROBEX.Service;
-using FENROBEX.Service.Communication.FENROBEXCommunicationTCP.EnginComunication.Requests;
-using FENROBEX.Service.WorkingQueue;
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -35,37 +22,23 @@ using FENROBEX.Data.Exceptions;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Component.Enum;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Server.Managers.Components.CapacitorBank;
 using FENROBEX.Data.Component;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Measurements.ParameterOfUnit;
 using FENROBEX.Server.Components;
 using FENROBEX.PQZxml;
-using PowerQualityAlgo.Algorithms;
 using FENROBEX.Data.Events;
 using Microsoft.Win32;
 using FENROBEX.Data.License;
-using FENROBEX.Data.Common.Entities;
 using FENROBEX.CommonTask;
-using FENROBEX.Data.Config;
 using FENROBEX.Data.Network.Certificate;
-using FENROBEX.Server.Managers.Network;
-using FENROBEX.Server.Managers.Files;
 using TelroLor;
-using FENROBEX.PowerQualityROP;
-using FENROBEX.Server.Managers.Billing;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Server.Managers.Components.UnitInnerBrand;
 using FENROBEX.Data.Common.Attributes;
-using FENROBEX.Server.Managers.NewOffsetManager.MultipleOffsets;
 using FENROBEX.Security;
-using FENROBEX.Server.Managers.NewOffsetManager;
 using FENROBEX.MyAnalytics;
 using System.Text.RegularExpressions;
 using System.Threading;
-using FENROBEX.Data.Compression;
-using FENROBEX.PostOffice;
-using FENROBEX.CommonTask.Common.Utils;
 using System.Linq;
 using System.Reflection;
 
@@ -862,7 +835,7 @@ namespace FENROBEX.Server.Managers.Configurations
         {
             values = null;
 
-            if (configEnum == StandardConfigurationEnum.UNIT_TYPE)
+            if (configEnum == StandardConfigurationEnum.STD_UNIT_TYPE)
             {
                  values = new List<BaseValue>();
                 foreach (var unitType in Instance.GetUnitTypes())
@@ -884,7 +857,7 @@ namespace FENROBEX.Server.Managers.Configurations
 
             if (standardConfig.ParameterEnum == StandardConfigurationEnum.CONNECT)
                 return false;
-            if (standardConfig.ParameterEnum == StandardConfigurationEnum.UNIT_ID)
+            if (standardConfig.ParameterEnum == StandardConfigurationEnum.UnitID)
                 return false;
             if((int)standardConfig.ParameterEnum == 720)
                 return false;
@@ -1300,7 +1273,7 @@ namespace FENROBEX.Server.Managers.Configurations
 
                 //Remove unused configuration parameteres
                 componetConfigurationFromGroup.Remove(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.CONNECT));
-                componetConfigurationFromGroup.Remove(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.UNIT_ID));
+                componetConfigurationFromGroup.Remove(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.UnitID));
                 componetConfigurationFromGroup.Remove(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STATE));
                 componetConfigurationFromGroup.Remove(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PROTOCOL_SPEC_CONF));
                 componetConfigurationFromGroup.Remove(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.BINARY_VALUES));
@@ -1561,7 +1534,7 @@ namespace FENROBEX.Server.Managers.Configurations
             // add only PQZ type, because we currently do not parse PQZIP
             convertersCodesAsFENROBEXValue.Add(new FENROBEXValue<string>(PQZ_CONVERTER));
 
-            var converterTypeConfiguration = new CustomConfiguration(CustomConfigurationEnum.ConverterType, FENROBEXType.STRING_VALUE);
+            var converterTypeConfiguration = new CustomConfiguration(CustomConfigurationEnum.CONVERTER_TYPE, FENROBEXType.STRING_VALUE);
             var converterTypeConfigurationWithNewPossibleValues = GetConfigurationWithDetails(converterTypeConfiguration);
             converterTypeConfigurationWithNewPossibleValues.Details.Values = convertersCodesAsFENROBEXValue;
             ReplaceCustomConfiguration(converterTypeConfigurationWithNewPossibleValues);
@@ -1710,7 +1683,7 @@ namespace FENROBEX.Server.Managers.Configurations
             if (converterName.Contains(UNIT_TYPE_SEPARATOR.ToString()))
                 return converterName;
 
-            CustomConfiguration customConfiguration = new CustomConfiguration(CustomConfigurationEnum.ConverterType , FENROBEXType.STRING_VALUE);
+            CustomConfiguration customConfiguration = new CustomConfiguration(CustomConfigurationEnum.CONVERTER_TYPE , FENROBEXType.STRING_VALUE);
 
             ConfigurationParameterBase customConfigurationFromList = null;
 
@@ -1959,7 +1932,7 @@ namespace FENROBEX.Server.Managers.Configurations
                     bool needToAdd = true;
                     if (onCreation)
                     {
-                        if (conf.ConfigurationParameter.Equals(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DATA_BASE_TYPE)) && conf.ConfigurationParameter.Details != null && conf.ConfigurationParameter.Details.Values != null)
+                        if (conf.ConfigurationParameter.Equals(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DataBaseType)) && conf.ConfigurationParameter.Details != null && conf.ConfigurationParameter.Details.Values != null)
                         {
                             FENROBEXValue<string> val = new FENROBEXValue<string>(DataBaseType.FILE_SERVER.ToString());
                             if (FENROBEXLicenseManager.Instance.GetServerLicense().LicenseType != FENROBEXLicenseType.PartialLicense

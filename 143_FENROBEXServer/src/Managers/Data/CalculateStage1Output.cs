@@ -1,36 +1,13 @@
 using System;
 using System.Collections.Generic;
-using FENROBEX.BusinessLayer.Common;
-using FENROBEX.Server.Managers.Data.Analytics;
-using C5;
-using FENROBEX.Shared.Type.Enums;
-using FENROBEX.Server.Managers.Data.Compatibility;
-using FENROBEX.BusinessLayer.FENROBEXTimer.TimerItems;
 using System.Collections.Concurrent;
-using FENROBEX.Analytics.WindowFlagger;
-using FENROBEX.Analytics.TransientHandling;
-using FENROBEX.Server.SA;
-using FENROBEX.Boot.SA;
-using FENROBEX.Schedulers.FENROBEXThread.SA;
 using TelroLor;
 using FENROBEX.Server.DataBase.Data;
-using FENROBEX.Server.Managers.Monitor;
-using FENROBEX.RecalcProtection;
-using FENROBEX.BusinessLayer.Monitor.ThreadMonitor;
-using FENROBEX.Configuration.DAL;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Server.Managers.Configuration;
-using FENROBEX.PowerQuality.Harmonics;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.EventDetectionModule.EventConfigData;
-using FENROBEX.Data.Measurements.Exceptions;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Configuration;
-using FENROBEX.Boot.AppConfig;
-using FENROBEX.Configuration;
-using FENROBEX.Configuration.BL;
-using FENROBEX.BusinessLayer.PQZTimeUtils;
 
 namespace FENROBEX.Server.Managers.Data
 {

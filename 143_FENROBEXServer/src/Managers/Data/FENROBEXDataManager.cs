@@ -16,7 +16,6 @@ using FENROBEX.Server.Components;
 using FENROBEX.Data.File;
 using FENROBEX.Data.Events;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Data.Events.Containers;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
@@ -37,7 +36,6 @@ using FENROBEX.Server.MathProcessor.ComputedSignals;
 using FENROBEX.Server.Managers.DataComposer.ParametersComposer;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Server.Managers.Utils;
 using FENROBEX.Server.Managers.License;
 using FENROBEX.Data.Binary.Chunks.Preset;
 using FENROBEX.Data.Binary.Chunks.Data;
@@ -68,7 +66,10 @@ namespace FENROBEX.Server.Managers.Data
         public enum DataManagerHandleStatus
         {
             Success,
-            Fail
+            Fail,
+            // Names the server and other parts use.
+            HandleSucceeded,
+            Succeeded
         }
 
         public delegate void DataHandleFileFinishCallBack(FilePathAndProcessAttempts filePathAndProcessAttempts, Guid compGuid, DataManagerHandleStatus status);
@@ -748,9 +749,9 @@ namespace FENROBEX.Server.Managers.Data
                                 // the callback.
                                 if (GlobalConfigurations.FENROBEXGlobalConfigurations.Instance.BlackList.Contains(SW_AppName.ToUpper()) || !SolsaVelsManager.Instance.CheckIfComponentInWhiteList(localComponent))
                                 {
-                                    localComponent.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.BlackList, new FENROBEXValue<bool>(true, FENROBEXType.Boolean)), PQZDateTime.NowTelroLor, "");
-                                    localComponent.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.BaseDataRequestInterval, new FENROBEXValue<double>(1, FENROBEXType.Double)), PQZDateTime.NowTelroLor, "");
-                                    localComponent.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.IsCollectBaseData, new FENROBEXValue<bool>(true, FENROBEXType.Boolean)), PQZDateTime.NowTelroLor, "");
+                                    localComponent.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.BlackList, new FENROBEXValue<bool>(true, FENROBEXType.BOOL)), PQZDateTime.NowTelroLor, "");
+                                    localComponent.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.BaseDataRequestInterval, new FENROBEXValue<double>(1, FENROBEXType.REAL8)), PQZDateTime.NowTelroLor, "");
+                                    localComponent.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.IsCollectBaseData, new FENROBEXValue<bool>(true, FENROBEXType.BOOL)), PQZDateTime.NowTelroLor, "");
 
                                     SystemEvent UnsupportedProtocol = new SystemEvent(localComponent.CompGuid, EventClass.UnsupportedProtocol, PQZDateTime.UtcNowTelroLor, (byte)120, String.Empty);
                                     string structureGuidStr = string.Empty;
@@ -781,7 +782,7 @@ namespace FENROBEX.Server.Managers.Data
                                     {
                                         //1. Add Enabled Configuration
                                         ChannelConfiguration isActiveParam = new ChannelConfiguration(StandardConfigurationEnum.ChannelA2DFactor, FENROBEXType.SignedInt, channelIndex);
-                                        ChannelConfiguration isEnabledParam = new ChannelConfiguration(StandardConfigurationEnum.IsEnabled, FENROBEXType.Boolean, channelIndex);//IsEnabled Parameter 
+                                        ChannelConfiguration isEnabledParam = new ChannelConfiguration(StandardConfigurationEnum.IsEnabled, FENROBEXType.BOOL, channelIndex);//IsEnabled Parameter 
 
                                         byte a2dFactor;
                                         if (configContainer.TryGetConfigurationValue(isActiveParam, out a2dFactor))
@@ -815,10 +816,10 @@ namespace FENROBEX.Server.Managers.Data
                                     {
                                         for (uint channelIndex = DIGITAL_VIRTUAL_MINIMUM_CHANNEL; channelIndex <= DIGITAL_VIRTUAL_MAXIMUM_CHANNEL; channelIndex++)
                                         {
-                                            ChannelConfiguration isActiveParam = new ChannelConfiguration(StandardConfigurationEnum.IsChannelAffectedByDigitalMask, FENROBEXType.Boolean, channelIndex);
+                                            ChannelConfiguration isActiveParam = new ChannelConfiguration(StandardConfigurationEnum.IsChannelAffectedByDigitalMask, FENROBEXType.BOOL, channelIndex);
                                             ChannelConfiguration digitalStateParam = new ChannelConfiguration(StandardConfigurationEnum.BinaryUsedBit, FENROBEXType.SignedInt, channelIndex);
 
-                                            ChannelConfiguration isEnabledParam = new ChannelConfiguration(StandardConfigurationEnum.IsEnabled, FENROBEXType.Boolean, channelIndex);//IsEnabled Parameter 
+                                            ChannelConfiguration isEnabledParam = new ChannelConfiguration(StandardConfigurationEnum.IsEnabled, FENROBEXType.BOOL, channelIndex);//IsEnabled Parameter 
                                             
                                             bool isActive;
                                             if (configContainer.TryGetConfigurationValue(isActiveParam, out isActive))
@@ -842,7 +843,7 @@ namespace FENROBEX.Server.Managers.Data
                                         for (uint channelIndex = DIGITAL_VIRTUAL_MINIMUM_CHANNEL; channelIndex <= DIGITAL_VIRTUAL_MAXIMUM_CHANNEL; channelIndex++)
                                         {
                                             ChannelConfiguration digitalStateParam = new ChannelConfiguration(StandardConfigurationEnum.BinaryUsedBit, FENROBEXType.SignedInt, channelIndex);
-                                            ChannelConfiguration isEnabledParam = new ChannelConfiguration(StandardConfigurationEnum.IsEnabled, FENROBEXType.Boolean, channelIndex);//IsEnabled Parameter 
+                                            ChannelConfiguration isEnabledParam = new ChannelConfiguration(StandardConfigurationEnum.IsEnabled, FENROBEXType.BOOL, channelIndex);//IsEnabled Parameter 
 
                                             configContainer.AddParamWithValue(isEnabledParam, false);
                                             configContainer.AddParamWithValue(digitalStateParam, (byte)DigitalState.NA);
@@ -930,9 +931,9 @@ namespace FENROBEX.Server.Managers.Data
 
                             if (!SolsaVelsManager.Instance.CheckIfComponentInWhiteList(localComponent))
                             {
-                                localComponent.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.BlackList, new FENROBEXValue<bool>(true, FENROBEXType.Boolean)), PQZDateTime.NowTelroLor, "");
-                                localComponent.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.BaseDataRequestInterval, new FENROBEXValue<double>(1, FENROBEXType.Double)), PQZDateTime.NowTelroLor, "");
-                                localComponent.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.IsCollectBaseData, new FENROBEXValue<bool>(true, FENROBEXType.Boolean)), PQZDateTime.NowTelroLor, "");
+                                localComponent.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.BlackList, new FENROBEXValue<bool>(true, FENROBEXType.BOOL)), PQZDateTime.NowTelroLor, "");
+                                localComponent.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.BaseDataRequestInterval, new FENROBEXValue<double>(1, FENROBEXType.REAL8)), PQZDateTime.NowTelroLor, "");
+                                localComponent.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.IsCollectBaseData, new FENROBEXValue<bool>(true, FENROBEXType.BOOL)), PQZDateTime.NowTelroLor, "");
 
                                 SystemEvent UnsupportedProtocol = new SystemEvent(localComponent.CompGuid, EventClass.UnsupportedProtocol, PQZDateTime.UtcNowTelroLor, (byte)120, String.Empty);
                                 string structureGuidStr = string.Empty;
@@ -1635,7 +1636,7 @@ namespace FENROBEX.Server.Managers.Data
                                     var byteValue = value as BaseDataValue<byte>;
                                     if (byteValue != null)
                                     {
-                                        floatValue = new BaseDataValue<float>(byteValue.Value, FENROBEXType.Float, byteValue.Status);
+                                        floatValue = new BaseDataValue<float>(byteValue.Value, FENROBEXType.REAL4, byteValue.Status);
                                     }
                                 }
                             }
@@ -1901,7 +1902,7 @@ namespace FENROBEX.Server.Managers.Data
                                     var baseValues = new List<BaseValue>(bulkValuesList[parameterIndex].Count);
                                     for (int i = 0; i < bulkValuesList[parameterIndex].Count; i++)
                                     {
-                                        baseValues.Add(new BaseDataValue<double>(bulkValuesList[parameterIndex][i], FENROBEXType.Double, DataValueStatus.Valid));
+                                        baseValues.Add(new BaseDataValue<double>(bulkValuesList[parameterIndex][i], FENROBEXType.REAL8, DataValueStatus.Valid));
                                     }
                                     // The bulk copy is released once it has been converted to
                                     // BaseValue, to limit memory on large files.

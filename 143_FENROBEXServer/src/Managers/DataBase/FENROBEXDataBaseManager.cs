@@ -211,7 +211,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                         #endregion
 
                         break;
-                    case DataBaseType.POSTGRESQL:
+                    case DataBaseType.PostgreSQL:
                         //We don't support creation of component database in local machine user wont be able to delete it. support in builder
                         #region
                         if (string.IsNullOrEmpty(dataSource))
@@ -241,7 +241,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                         #endregion
 
                         break;
-                    case DataBaseType.SQLITE:
+                    case DataBaseType.SQLite:
                         string guid3 = System.Guid.NewGuid().ToString().Replace("-", "").ToLower(CultureInfo.InvariantCulture);
                         connectionStr = BuildConnectionString("PQSTMP_" + guid3, dataSource, databaseType, userName, password, false, false, false, false);
                         try
@@ -309,7 +309,7 @@ namespace FENROBEX.Server.Managers.DataBase {
 
                         #endregion
                         break;
-                    case DataBaseType.POSTGRESQL:
+                    case DataBaseType.PostgreSQL:
                         #region Handle test database
                         if (string.IsNullOrEmpty(dataSource))
                         {
@@ -379,7 +379,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                             }
                         }
                         break;
-                    case DataBaseType.POSTGRESQL:
+                    case DataBaseType.PostgreSQL:
                         PostgreSQLDatabaseUtilities pPostgreSQLDatabaseUtilities = new PostgreSQLDatabaseUtilities();
                         NpgsqlConnectionStringBuilder npgcsb = new NpgsqlConnectionStringBuilder(connectionStr);
                         foreach (string component in compPhysicalNameList)
@@ -395,7 +395,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                             }
                         }
                         break;
-                    case DataBaseType.SQLITE:
+                    case DataBaseType.SQLite:
                         SQLiteDatabaseUtilities sQLiteDatabaseUtilities = new SQLiteDatabaseUtilities();
                         foreach (string component in compPhysicalNameList)
                         {
@@ -429,7 +429,7 @@ namespace FENROBEX.Server.Managers.DataBase {
             // throws, and any other extension loses its last 7 characters.
             string component = info.Name.Remove(info.Name.Length - ".sqlite".Length, ".sqlite".Length);
             string dir = Path.GetDirectoryName(filePath);
-            string connStr = BuildConnectionString(component, dir, DataBaseType.SQLITE, null, null, false, false, false, false);
+            string connStr = BuildConnectionString(component, dir, DataBaseType.SQLite, null, null, false, false, false, false);
             componentInfo = sQLiteDatabaseUtilities.GetComponentInfo(component, connStr, configPrmList);
             if (sQLiteDatabaseUtilities.IsComponentValid(componentInfo))
             {
@@ -470,7 +470,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                     }
                     
                     break;
-                case DataBaseType.POSTGRESQL:
+                case DataBaseType.PostgreSQL:
                     try
                     {
                         //tries create the instance, if a workspace with the same name already exists with different guid - an exception is thrown
@@ -482,7 +482,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                     }
 
                     break;
-                case DataBaseType.SQLITE:
+                case DataBaseType.SQLite:
                     try
                     {
                         //tries create the instance, if a workspace with the same name already exists with different guid - an exception is thrown
@@ -518,14 +518,14 @@ namespace FENROBEX.Server.Managers.DataBase {
                     }
                     fenrobexWorkspaceDAL = new PQSSQLServerDAL(connectionString, serverGUID);
                     break;
-                case DataBaseType.POSTGRESQL:
+                case DataBaseType.PostgreSQL:
                     if (PostgreSQLUtils.IsServiceRunning(connectionString) == false)
                     {
                         throw new Exception("Database engine isn't available");
                     }
                     fenrobexWorkspaceDAL = new FENROBEXPostgreSQLServerDAL(connectionString, serverGUID);
                     break;
-                case DataBaseType.SQLITE:
+                case DataBaseType.SQLite:
                     fenrobexWorkspaceDAL = new PQSSQLiteServerDAL(connectionString, serverGUID);
                     break;
                 default:
@@ -575,7 +575,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                         }
                         
                         break;
-                    case DataBaseType.POSTGRESQL:
+                    case DataBaseType.PostgreSQL:
                         if (string.IsNullOrEmpty(dataSource))
                         {
                             throw new ArgumentNullException("DatabaseInstanceName");
@@ -589,7 +589,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                         }
 
                         break;
-                    case DataBaseType.SQLITE:
+                    case DataBaseType.SQLite:
                         string newPath = Path.Combine(Path.Combine(ServerBaseDirectory, databaseName), DB_FOLDER);
                         connStr = BuildConnectionString(databaseName, newPath, databaseType, userName, password, false, false, false, false);
                         if (!isDBAlredyExists)
@@ -655,7 +655,7 @@ namespace FENROBEX.Server.Managers.DataBase {
 
                         #endregion
                         break;
-                    case DataBaseType.POSTGRESQL:
+                    case DataBaseType.PostgreSQL:
                         #region Handle test database
                         if (string.IsNullOrEmpty(dataSource))
                         {
@@ -723,7 +723,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                             }
                         }
                         break;
-                    case DataBaseType.POSTGRESQL:
+                    case DataBaseType.PostgreSQL:
                         PostgreSQLDatabaseUtilities pPostgreSQLDatabaseUtilities = new PostgreSQLDatabaseUtilities();
                         NpgsqlConnectionStringBuilder npgcsb = new NpgsqlConnectionStringBuilder(connectionStr);
                         foreach (string server in serverPhysicalNameList)
@@ -739,7 +739,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                             }
                         }
                         break;
-                    case DataBaseType.SQLITE:
+                    case DataBaseType.SQLite:
                         SQLiteDatabaseUtilities sQLiteDatabaseUtilities = new SQLiteDatabaseUtilities();
                         foreach (string server in serverPhysicalNameList)
                         {
@@ -801,7 +801,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                     }
 
                     break;
-                case DataBaseType.POSTGRESQL:
+                case DataBaseType.PostgreSQL:
                     try
                     {
                         //tries create the instance, if a workspace with the same name already exists with different guid - an exception is thrown
@@ -813,7 +813,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                     }
 
                     break;
-                case DataBaseType.SQLITE:
+                case DataBaseType.SQLite:
                     try
                     {
                         //tries create the instance, if a workspace with the same name already exists with different guid - an exception is thrown
@@ -882,7 +882,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                         sqlServerDatabaseUtilities2.UpgradeComponentDB(connectionStr, ver);
 
                         break;
-                    case DataBaseType.POSTGRESQL:
+                    case DataBaseType.PostgreSQL:
 
 
                         NpgsqlConnectionStringBuilder npgsqlcsb = new NpgsqlConnectionStringBuilder(connectionStr);
@@ -912,7 +912,7 @@ namespace FENROBEX.Server.Managers.DataBase {
 
 
                         break;
-                    case DataBaseType.SQLITE:
+                    case DataBaseType.SQLite:
                         SQLiteDatabaseUtilities sqliteDatabaseUtilities = new SQLiteDatabaseUtilities();
                         sqliteDatabaseUtilities.UpgradeComponentDB(connectionStr, ver);
                         break;
@@ -966,7 +966,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                         sqlServerDatabaseUtilities2.UpgradeServerDB(connectionStr, ver);
 
                         break;
-                    case DataBaseType.POSTGRESQL:
+                    case DataBaseType.PostgreSQL:
 
 
                         NpgsqlConnectionStringBuilder npgsqlcsb = new NpgsqlConnectionStringBuilder(connectionStr);
@@ -996,7 +996,7 @@ namespace FENROBEX.Server.Managers.DataBase {
 
 
                         break;
-                    case DataBaseType.SQLITE:
+                    case DataBaseType.SQLite:
                         SQLiteDatabaseUtilities sqliteDatabaseUtilities = new SQLiteDatabaseUtilities();
                         sqliteDatabaseUtilities.UpgradeServerDB(connectionStr, ver);
                         break;
@@ -1912,7 +1912,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                         sqlServerDatabaseUtilities.CreateComponentDB(connStr, FENROBEXGlobalConfigurations.Instance.ServerVersion);
 
                         break;
-                    case DataBaseType.POSTGRESQL:
+                    case DataBaseType.PostgreSQL:
 
                         #region Check if could connect to master db
                         try
@@ -1930,7 +1930,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                         PostgreSQLDatabaseUtilities postgreSQLDatabaseUtilities = new PostgreSQLDatabaseUtilities();
                         postgreSQLDatabaseUtilities.CreateComponentDB(connStr, FENROBEXGlobalConfigurations.Instance.ServerVersion);
                         break;
-                    case DataBaseType.SQLITE:
+                    case DataBaseType.SQLite:
 
                         connStr = BuildConnectionString(databaseName, dbDirectoryFolder, databaseType, userName, password, isInvestigationComponent, false, false, false);
                         SQLiteDatabaseUtilities sqliteDatabaseUtilities = new SQLiteDatabaseUtilities();
@@ -2009,7 +2009,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                     }
                     connStr = csb.ToString();
                     break;
-                case DataBaseType.POSTGRESQL:
+                case DataBaseType.PostgreSQL:
                     SslMode sslModeType = SslMode.Disable;
                     if (isEncryptCommunication)
                     {
@@ -2078,7 +2078,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                     }
                     connStr = pgsb.ToString();
                     break;
-                case DataBaseType.SQLITE:
+                case DataBaseType.SQLite:
                     SQLiteConnectionStringBuilder ssb = null;
                     // Investigation databases turn off synchronous writes to gain speed. Other
                     // databases use Normal sync and Serializable isolation.
@@ -2133,14 +2133,14 @@ namespace FENROBEX.Server.Managers.DataBase {
                     userName = sqlcsb.UserID;
                     password = sqlcsb.Password;
                     break;
-                case DataBaseType.POSTGRESQL:
+                case DataBaseType.PostgreSQL:
                     NpgsqlConnectionStringBuilder npgsqlcsb = new NpgsqlConnectionStringBuilder(connectionString);
                     dataSource = npgsqlcsb.Host;
                     databaseName = npgsqlcsb.Database;
                     userName = npgsqlcsb.Username;
                     password = npgsqlcsb.Password;
                     break;
-                case DataBaseType.SQLITE:
+                case DataBaseType.SQLite:
                     SQLiteConnectionStringBuilder sqlitecsb = new SQLiteConnectionStringBuilder(connectionString);
                     dataSource = sqlitecsb.DataSource;
                     // The database name is the file name without ".sqlite". SQLite has no
@@ -2186,11 +2186,11 @@ namespace FENROBEX.Server.Managers.DataBase {
             {
                 case DataBaseType.MSSQL:
                     return ScanForAllMSSQLServices();
-                case DataBaseType.POSTGRESQL:
+                case DataBaseType.PostgreSQL:
                     // PostgreSQL also gets the SQL Server scan result; no PostgreSQL-specific scan
                     // exists in this class.
                     return ScanForAllMSSQLServices();
-                case DataBaseType.SQLITE://Not Expected
+                case DataBaseType.SQLite://Not Expected
                 default:
                     WriteMessageLog("Operation : GetAvailableDBServices-> failed to get services", EventLogEntryType.Warning);
                     break;

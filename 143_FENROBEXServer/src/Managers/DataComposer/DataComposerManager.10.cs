@@ -78,7 +78,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 ((angleParam.Group == Group.VPHASORANGLE || angleParam.Group == Group.DPhasor35 || angleParam.Group == Group.HighResVPhasorAngle128 || angleParam.Group == Group.HighResPhasorAngle128) && currParamsTanList == null))
             {
                 angleParam.CalcultionBase = originalCalc;
-                parmatersContainer.Add(angleParam, null, PQZStatus.NoData);
+                parmatersContainer.Add(angleParam, null, PQZStatus.NO_DATA);
                 return;
             }
 
@@ -116,7 +116,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                                 }
                         }
                         realNewAngParam.CalcultionBase = originalCalc;
-                        parmatersContainer.Add(realNewAngParam, null, PQZStatus.NoData);
+                        parmatersContainer.Add(realNewAngParam, null, PQZStatus.NO_DATA);
                         continue;
                     }
                 }
@@ -304,7 +304,7 @@ namespace FENROBEX.Server.Managers.DataComposer
             if (currParamsAmpList == null)
             {
                 newAngParamLow.CalcultionBase = originalCalc;
-                parmatersContainer.Add(newAngParamLow, null, PQZStatus.NoData);
+                parmatersContainer.Add(newAngParamLow, null, PQZStatus.NO_DATA);
                 return;
             }
 

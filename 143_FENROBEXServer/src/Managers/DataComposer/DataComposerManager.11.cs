@@ -1,46 +1,26 @@
 using Polly;
-using FENROBEX.CommonUI.Train;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Data.WRTInfo;
-using FENROBEX.Data.WRTInfo.WRTArray;
 using FENROBEX.Data.Device;
 using FENROBEX.Data.Synchronize;
-using FENROBEX.Event2Action.Actions;
 using FENROBEX.G4.Json;
-using FENROBEX.HostView.ServerToClient;
-using FENROBEX.HostView.ServerToCollector;
-using FENROBEX.Patterns;
 using FENROBEX.PowerQuality;
 using FENROBEX.Server.Common.GlobalConfigurations;
 using FENROBEX.Server.Components;
 using FENROBEX.Service;
-using FENROBEX.Service.PublisherService;
 using FENROBEX.Translator;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using us.dot.octo.NEON;
 using Common.Logging;
 using FENROBEX.PQZIP;
 using FENROBEX.PQZBinary;
 using FENROBEX.CommonTask;
-using FENROBEX.Server.Network;
-using FENROBEX.Projects.CommonTasks;
 using MathNet.Numerics.Statistics;
-using FENROBEX.Data.Logger;
-using FENROBEX.Data.WRTInfo.WRTVoltageUpdate;
-using FENROBEX.Data.WRTInfo.WRTVoltageInstability;
-using FENROBEX.Data.Backup;
-using FENROBEX.Data.FunctionalTests;
 using TelroLor;
-using FENROBEX.PQZBinary.CalculatedFlicker;
-using FENROBEX.Server.Managers.NTPManager;
 using System.Threading.Tasks;
 using System.Net.Http;
-using FENROBEX.Server.Common.Utilities;
-using FENROBEX.G4.MessageHandlers.G4WebApi2;
 
 namespace FENROBEX.Server.Managers.DataComposer
 {
@@ -337,7 +317,7 @@ namespace FENROBEX.Server.Managers.DataComposer
             }
             measurementParam.Quantity = Data.Measurements.Enums.QuantityEnum.QSamples;
             doReturnParmToQsmaple = false;
-            if (IsParameterValid(measurementParam, endTimeRequest - startTimeRequest,true) != PQZStatus.Success)
+            if (IsParameterValid(measurementParam, endTimeRequest - startTimeRequest,true) != PQZStatus.OK)
             {
                 GetNewSyncForStatisticsParam(ref measurementParam, endTimeRequest - startTimeRequest);
                 measurementParam.Quantity = Data.Measurements.Enums.QuantityEnum.Default;

@@ -614,7 +614,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 					if (parameterAndValues.Status == PQZStatus.OK && standardParameter != null)
 					{
 						NetworkFeederMeasurementParameter feederParameter = standardParameter as NetworkFeederMeasurementParameter;
-						PhaseMeasurementEnum phase = PhaseMeasurementEnum.NONE;
+						PhaseMeasurementEnum phase = PhaseMeasurementEnum.None;
 						if (feederParameter != null)
 						{
 							phase = feederParameter.Phase;

@@ -8,62 +8,23 @@ using System.Threading.Tasks;
 using Common.Logging;
 using MathNet.Numerics.LinearAlgebra;
 using MathNet.Numerics.LinearAlgebra.Double;
-using FENROBEX.Data.Aggregation.Enums;
-using FENROBEX.Data.Archive.AggregationData;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.DataFiller;
-using FENROBEX.Data.Derived;
-using FENROBEX.Data.Derived.FlagesCalc;
-using FENROBEX.Data.Derived.SpecialDeriveParameters;
-using FENROBEX.Data.Derived.SpecialParameters;
-using FENROBEX.Data.Event_Info;
 using FENROBEX.Data.Events;
-using FENROBEX.Data.General;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements.Utils;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Data.RecordsContainer.CalculationDetails;
-using FENROBEX.Data.RecordsContainer.RecordsHolders;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.RecordsContainer.Utils;
 using FENROBEX.Data.Synchronize;
-using FENROBEX.Data.TimeUtils;
-using FENROBEX.Execution;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Converter.JsonConverter;
-using FENROBEX.Server.Converter.ServiceDatatTypes;
-using FENROBEX.Server.Domain;
-using FENROBEX.Server.Domain.RecordsContainer;
-using FENROBEX.Server.Domain.RecordsContainer.DataHolders.Records;
-using FENROBEX.Server.Domain.RecordsContainer.DataHolders.RecordsHolders;
-using FENROBEX.Server.Domain.RecordsContainer.RecordsUtils;
-using FENROBEX.Server.Domain.RecordsContainer.RecordsUtils.CalculationUtils;
-using FENROBEX.Server.Interface.EventInfo;
-using FENROBEX.Server.Managers.DataComposer.DataCalculator;
-using FENROBEX.Server.Managers.DataComposer.InterpOnNominalClc;
 using FENROBEX.Server.Managers.DataComposer.ParametersComposer;
-using FENROBEX.Server.Managers.DataComposer.SingalComposer;
-using FENROBEX.Server.Managers.EventsManager;
 using FENROBEX.Server.MathProcessor;
-using FENROBEX.Server.MathProcessor.Aggregations.IAAgg;
-using FENROBEX.Server.MathProcessor.Aggregations.MathAgg;
-using FENROBEX.Server.MathProcessor.Aggregations.StatAgg;
-using FENROBEX.Server.MathProcessor.CalculationsMath;
-using FENROBEX.Server.MathProcessor.CalculationsMath.Fft;
 using FENROBEX.Server.MathProcessor.Data;
-using FENROBEX.Server.Synchronize;
-using Utils;
-using Timer = FENROBEX.Execution.Timer;
-using FENROBEX.Data.IntervalAggregation;
-using FENROBEX.Data.RecordsContainer.RecordsAggregation;
-using FENROBEX.Utils.Arithmetic;
 using TelroLor;
-using TelroLor.TimeZoneUtils;
 
 #endregion
 
@@ -379,7 +340,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                                 BaseDataValue<double> demandValue =
                                     keyAndValues.Value[k] as BaseDataValue<double>;
                                 listOfValues.Add(new BaseDataValue<float>((float)demandValue.Value,
-                                    FENROBEXType.Float, demandValue.Status));
+                                    FENROBEXType.REAL4, demandValue.Status));
                             }
 
                             parmatersContainer.Add(demandCalcParam, listOfValues,

@@ -1,49 +1,19 @@
 using Common.Logging;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.FENROBEXEvents;
-using FENROBEX.Data.Common.TableDifinition;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Common.Values.PQMapping;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.Elements.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.Constants;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Measurements.Event;
-using FENROBEX.Data.Measurements.Flicker;
-using FENROBEX.Data.Measurements.Harmonic.JSON;
-using FENROBEX.Data.Measurements.Harmonic.Merging;
-using FENROBEX.Data.Measurements.MarkedValues;
-using FENROBEX.Data.Measurements.MarkedValues.Configure;
-using FENROBEX.Data.Measurements.MarkedValues.Enums;
-using FENROBEX.Data.Measurements.Partial;
-using FENROBEX.Data.Measurements.PowerLog;
-using FENROBEX.Data.Measurements.Status;
-using FENROBEX.Data.Measurements.Status.PQE;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Measurements.TDD;
-using FENROBEX.Data.Measurements.VirtualParameter;
-using FENROBEX.Data.Measurements.VirtualParameter.Enums;
-using FENROBEX.Data.Measurements.VirtualParameter.StandardParams;
-using FENROBEX.Data.Measurements.VirtualParameter.Virtual;
 using FENROBEX.Data.Permissions;
 using FENROBEX.Data.Permissions.Enums;
-using FENROBEX.Data.Persistency;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.RecordsContainer.Records.Interfaces;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Managers.Calculators.MeasurementCalculator;
-using FENROBEX.Server.Managers.Calculators.MeasurementCalculator.VirtualCalculator;
 using FENROBEX.Server.Managers.DataComposer.ParametersComposer;
-using FENROBEX.Server.Managers.Infrastructure.MeasurementManagers;
-using FENROBEX.Server.MediationInterfaces;
-using FENROBEX.Server.Source.DataComposer.VirtualParameters;
 using FENROBEX.Service;
 using TelroLor;
-using TelroLor.Constants;
-using TelroLor.Enums;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -127,7 +97,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         // A bulk with no reference data still gets an interval holding a
                         // Not_Available NaN value, so readings in that period are marked
                         // Not_Available instead of using a neighbouring bulk's value.
-                        if (ILTDDParam_ValueParameter.Status == PQZStatus.NoData)
+                        if (ILTDDParam_ValueParameter.Status == PQZStatus.NO_DATA)
                         {
                             //all IL values are not available -> RMS results should be available 
                             TDDTimesAndValues.Last().Item3.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.FENROBEXNonePhase, DataValueStatus.Not_Available));
@@ -154,7 +124,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 // and no values.
                 if (realIL == null)
                 {
-                    var newRecord = new MeasurementParameterAndValues(TDDRMSParamKeyValue.Key, null, PQZStatus.NoData);
+                    var newRecord = new MeasurementParameterAndValues(TDDRMSParamKeyValue.Key, null, PQZStatus.NO_DATA);
                     parmatersContainer.Add(newRecord);
                 }
                 else

@@ -1,25 +1,17 @@
-using FENROBEX.Data.Base;
-using FENROBEX.Data.Commands;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Units;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.CommonTask;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Filters;
-using FENROBEX.Data.Events.IndividualValue;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Measurements.Scheduler;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements.Statistics;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Data.Synchronize;
-using FENROBEX.Data.SystemInfo;
-using FENROBEX.Data.Types;
-using FENROBEX.PQZ_XML;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.Managers.DataComposer.ParametersComposer;
 using FENROBEX.Service;
@@ -32,7 +24,6 @@ using System.Runtime.InteropServices;
 using System.Runtime.Remoting.Channels;
 using System.ServiceModel.Channels;
 using System.Threading.Tasks;
-using static FENROBEX.Data.Events.Filters.NotchFilter;
 
 namespace FENROBEX.Server.Managers.DataComposer
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using FENROBEX.Data.AppLog;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Enums;
 using FENROBEX.Data.Common.Units;
@@ -12,50 +11,28 @@ using FENROBEX.Data.Configurations.ElectricalMapping.ByID;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Data.HARSearcher;
-using FENROBEX.Data.HARSearcher.Enums;
 using FENROBEX.Data.MathProcessor;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.AggTrend;
-using FENROBEX.Data.Measurements.Custom;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements.Statistics;
 using FENROBEX.Data.Measurements.Utils;
-using FENROBEX.Data.Query;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.Session;
-using FENROBEX.Data.SystemLink.SystemTopology;
-using FENROBEX.Server.AppLogManager;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Connections;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Configurations;
-using FENROBEX.Server.Managers.DataAccess;
 using FENROBEX.Server.Managers.DataComposer;
 using FENROBEX.Server.Managers.Events;
 using FENROBEX.Server.MathProcessor;
 using FENROBEX.Server.MathProcessor.ComputedSignals;
-using FENROBEX.Server.Postgre.Managers.WaveForms;
-using FENROBEX.Server.PowerQualityServer;
 using TelroLor;
-using FENROBEX.Analytics;
-using FENROBEX.PQZBinary.Reader;
-using FENROBEX.Server.Managers.COMTRADE;
 using FENROBEX.G4.Json;
 using System.ServiceModel;
 using FENROBEX.PQZBinary;
 using System.Numerics;
-using FENROBEX.Data.MCF;
 using FENROBEX.PQZIP;
 using FENROBEX.Data.Measurements.CustomParameter;
-using FENROBEX.Server.Conversions;
-using FENROBEX.Server.MassageInterception;
-using FENROBEX.Server.Managers.AnalysisResult;
-using FENROBEX.Data.AnalysisResult;
-using FENROBEX.Server.Wrappers;
-using FENROBEX.Data.MassageInterception;
 
 namespace FENROBEX.Server.Managers.DataComposer
 {
@@ -800,7 +777,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     await CreateWaveCycStatistics(waveCycleStatisticsDataMatrix, cmp, startTime, endTime,
                         waveCyclesDataMatrices[standardMeasurementParameter],
                         standardMeasurementParameter, waveCycleCalculationType);
-                    statisticsParamsValue.Add(new WaveCycStatisticParameterValue(network.Phase, UnitsEnum.None, waveCycleStatisticsDataMatrix));
+                    statisticsParamsValue.Add(new WaveCycStatisticParameterValue(network.Phase, UnitsEnum.STD_NONE, waveCycleStatisticsDataMatrix));
                 }
                 else
                 {
@@ -810,7 +787,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     await CreateWaveCycStatistics(waveCycleStatisticsDataMatrix, cmp, startTime, endTime,
                         waveCyclesDataMatrices[standardMeasurementParameter],
                         standardMeasurementParameter, waveCycleCalculationType);
-                    statisticsParamsValue.Add(new WaveCycStatisticParameterValue(chp.ChannelNumber, UnitsEnum.None, waveCycleStatisticsDataMatrix));
+                    statisticsParamsValue.Add(new WaveCycStatisticParameterValue(chp.ChannelNumber, UnitsEnum.STD_NONE, waveCycleStatisticsDataMatrix));
                 }
             }
         }

@@ -7,7 +7,6 @@ using System.Linq.Expressions;
 using System.ServiceModel;
 
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.Names;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
@@ -47,7 +46,7 @@ namespace FENROBEX.Server.Managers.DataComposer
             // or it is not stored as a double.
             double returnValue = 50d;
 
-            ConfigurationParameterBase configurationParameter = new StandardConfiguration(StandardConfigurationEnum.Device_General_General_Nominal_Frequency, FENROBEXType.Double);
+            ConfigurationParameterBase configurationParameter = new StandardConfiguration(StandardConfigurationEnum.Device_General_General_Nominal_Frequency, FENROBEXType.REAL8);
 
             List<ConfigurationValueAndTimes<BaseValue>> configFreqValues = localComp.GetConfigurationByTime(configurationParameter, startTimeRequest, endTimeRequest);
             if (configFreqValues != null && configFreqValues.Count > 0)
@@ -273,7 +272,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 // request time.
                 ConfigurationParameterAndValue timeShiftconfig = localComp.GetLastConfiguration(StandardConfigurationEnum.Device_General_General_TimeZone_Offset);
 
-                if (timeShiftconfig != null && timeShiftconfig.Status == PQZStatus.Success && timeShiftconfig.ConfigurationValue != null)
+                if (timeShiftconfig != null && timeShiftconfig.Status == PQZStatus.OK && timeShiftconfig.ConfigurationValue != null)
                 {
                     FENROBEXValue<long> timeShiftFENROBEXValue = timeShiftconfig.ConfigurationValue as FENROBEXValue<long>;
                     if (timeShiftFENROBEXValue != null)

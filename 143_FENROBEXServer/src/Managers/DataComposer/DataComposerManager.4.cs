@@ -11,27 +11,15 @@ namespace FENROBEX.Server.Managers.DataComposer
     using FENROBEX.Data.Common.Values;
     using FENROBEX.Data.Configurations;
     using FENROBEX.Data.Configurations.Enums;
-    using FENROBEX.Data.DevicesConfiguration.Feeders;
     using FENROBEX.Data.Events;
     using FENROBEX.Data.Events.Enums;
     using FENROBEX.Data.Exceptions;
     using FENROBEX.Data.Measurements;
     using FENROBEX.Data.Measurements.Enums;
     using FENROBEX.Data.Measurements.StandardParameter;
-    using FENROBEX.Data.Measurements.StandardParameter.Calculations;
-    using FENROBEX.Data.Measurements.StandardParameter.Calculations.Demand;
-    using FENROBEX.Data.Measurements.StandardParameter.Recognition.Flicker;
-    using FENROBEX.Data.Measurements.TimeArrayValue;
-    using FENROBEX.Data.Measurements.Transients;
     using FENROBEX.Data.RecordsContainer;
-    using FENROBEX.Data.RecordsContainer.Enum;
-    using FENROBEX.Data.RecordsContainer.NonPQZConfiguration;
-    using FENROBEX.Data.Security;
     using FENROBEX.Logging;
     using FENROBEX.Server.Components;
-    using FENROBEX.Server.Components.CommonTask;
-    using FENROBEX.Server.Components.Measurements;
-    using FENROBEX.Server.Components.Security.PrivilegesLevel;
     using FENROBEX.Service;
     using TelroLor;
 

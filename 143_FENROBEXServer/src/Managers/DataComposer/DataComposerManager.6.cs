@@ -4,12 +4,10 @@ using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Filters;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Measurements.MeasurementParameter;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Data.Synchronize;
-using FENROBEX.Framework;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.Managers.EventsDetection;
 using FENROBEX.Server.Managers.TimeBasedDataSync;
@@ -51,7 +49,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 FilterBase foundedFilter = filter.GetAllFilters().First();
                 switch (foundedFilter.FilterType)
                 {
-                    case FilterTypeEnum.ConfigID:
+                    case FilterTypeEnum.CONFIG_ID:
                         var filters = new FiltersGroupContainer();
                         // This mapping lists configuration IDs whose events are taken by ID
                         // instead of by class.
@@ -110,7 +108,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                             }
                         }
                         return foundedEvents;
-                    case FilterTypeEnum.Class:
+                    case FilterTypeEnum.CLASS:
                         var neededEventClassList = (foundedFilter as ClassFilter).GetAllEventClassed().ToList();
                         foundedEvents = GetFilteredByClassEvents(startTime, endTime, comp, neededEventClassList);
                         return foundedEvents;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using FENROBEX.Analytics.DBObjects;
-using FENROBEX.Analytics.DBObjects.RecordObjects;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
@@ -10,23 +8,14 @@ using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.PQZDataStructure;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Data.Synchronize;
-using FENROBEX.Data.TimeRelatedItems;
 using FENROBEX.Data.Triggers;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Contracts.MessagesContracts;
 using FENROBEX.Service;
 using TelroLor;
 using System.Linq;
-using FENROBEX.Server.Managers.DataComposer.Helpers;
-using FENROBEX.Service.Logger;
-using TelroLor.Exceptions;
-using FENROBEX.Data.Configurations.ExceptionConfigurationObjects;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Service.EnergyLogicService;
-using FENROBEX.ServerServices;
 
 namespace FENROBEX.Server.Managers.DataComposer
 {

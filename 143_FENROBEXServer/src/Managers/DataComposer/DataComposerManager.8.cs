@@ -3,24 +3,17 @@ using System.Linq;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using FENROBEX.Data.Configurations.ConfigurationComponents;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.RecordsContainer.Base;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Managers.Scheduler;
-using FENROBEX.Server.Managers.Scheduler.ScheduletTasks;
 using FENROBEX.Service;
 using TelroLor;
-using FENROBEX.Data.RecordsContainer.Results;
 using FENROBEX.FTP;
-using FENROBEX.Data.General;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements;
-using FENROBEX.CommonTask.Csv;
 using FENROBEX.Data.Common;
 using FENROBEX.Server.Managers.DataComposer.ParametersComposer;
 
@@ -276,7 +269,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 {
                     // Every interval starts as an Unacceptable zero. An interval that never
                     // receives an acceptable harmonic keeps that status and ends as sqrt(0) = 0.
-                    resultHarmonic.Add(new BaseDataValue<double>(0, FENROBEXType.Double, DataValueStatus.Unacceptable));
+                    resultHarmonic.Add(new BaseDataValue<double>(0, FENROBEXType.REAL8, DataValueStatus.Unacceptable));
                 }
 
                 //calculate all harmonics

@@ -4,66 +4,22 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using FENROBEX.Data;
-using FENROBEX.Data.Eek;
 using FENROBEX.Service;
 using FENROBEX.Server.Components;
-using FENROBEX.Data.Common.PQZ;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Common.Queries;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.Calculator;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Server.Managers.SystemConfiguration;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.Containers;
-using FENROBEX.Data.Configurations.Entities.l3;
-using FENROBEX.Data.Configurations.Entities.l2;
-using FENROBEX.Data.Configurations.Entities.l1;
-using FENROBEX.Data.Configurations.Entities.Base;
-using FENROBEX.Data.CommitStorage;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Commands;
 using System.Threading.Tasks;
-using FENROBEX.Data.Configurations.Manager;
-using FENROBEX.Data.DB;
-using FENROBEX.Data.DB.Queries;
-using FENROBEX.Data.DataBaseConnection;
-using FENROBEX.Data.DataBaseConnection.Interface;
-using FENROBEX.Data.QueryResultsContainer;
-using FENROBEX.Data.QueryResultsContainer.QueryResults;
-using FENROBEX.Server.Components.Entities;
-using FENROBEX.Server.Components.Queues;
-using FENROBEX.Server.Components.Queues.Slots.MemoryBuffer;
-using FENROBEX.Server.Components.Queues.Slots.UploadBuffer;
-using FENROBEX.Server.Components.Queues.Slots.UploadBuffer.MultiBaseBuffer;
-using FENROBEX.Server.Events.Actions;
-using FENROBEX.Server.Events.Notification;
 using FENROBEX.Server.MathProcessor.Data;
-using FENROBEX.Server.Tasks.DataComposer;
 using FENROBEX.Server.Managers;
-using FENROBEX.Server.Managers.Analysis;
-using FENROBEX.Server.Managers.DataComposer.CalculationManager;
 using FENROBEX.Server.Managers.DataComposer.ParametersComposer;
-using FENROBEX.Server.Managers.DataComposer.ParametersComposer.Handlers;
-using FENROBEX.Server.Managers.DataComposer.ParametersComposer.Handlers.HistoricalComposers;
-using FENROBEX.Server.Managers.DataComposer.ParametersComposer.Handlers.HistoricalComposers.HistoricalLowLevelComposer;
-using FENROBEX.Server.Managers.DataComposer.ParametersComposer.Handlers.HistoricalComposers.HistoricalTwoLevelsComposer;
-using FENROBEX.Server.Managers.DataComposer.ParametersComposer.Handlers.NormalComposers;
-using FENROBEX.Server.Managers.DataComposer.ParametersComposer.Handlers.SpecialGroupComposers;
-using FENROBEX.Server.Managers.DataComposer.ParametersComposer.ParameterCalculators;
-using FENROBEX.Server.Managers.DataComposer.MarkingComposer;
-using FENROBEX.Server.Tasks;
-using FENROBEX.Server.Tasks.QueryMarkings;
-using FENROBEX.Server.Utilities;
-using FENROBEX.Server.Managers.DataComposer.CalculationManager.Measurement.StandardParameter;
-using FENROBEX.Server.Managers.DifferedAction.MarkingContainerCollection;
-using FENROBEX.Server.MathProcessor.Slots.MemoryBuffer;
 using FENROBEX.Server.MathProcessor;
 using FENROBEX.Data.Synchronize;
-using FENROBEX.Server.MathProcessor.Managers.Coupleter.FeederParametrs;
 using TelroLor;
 
 namespace FENROBEX.Server.Managers.DataComposer
@@ -172,19 +128,19 @@ namespace FENROBEX.Server.Managers.DataComposer
                                 }
                                 else
                                 {
-                                    param1.Phase = PhaseMeasurementEnum.phaseB;
+                                    param1.Phase = PhaseMeasurementEnum.PhaseB;
                                     parmatersContainer.TryGetValue(param1, out param1Values);
 
-                                    param2.Phase = PhaseMeasurementEnum.phaseC;
+                                    param2.Phase = PhaseMeasurementEnum.PhaseC;
                                     parmatersContainer.TryGetValue(param2, out param2Values);
 
-                                    param3.Phase = PhaseMeasurementEnum.phaseA;
+                                    param3.Phase = PhaseMeasurementEnum.PhaseA;
                                     parmatersContainer.TryGetValue(param3, out param3Values);
 
-                                    param4.Phase = PhaseMeasurementEnum.phaseB;
+                                    param4.Phase = PhaseMeasurementEnum.PhaseB;
                                     parmatersContainer.TryGetValue(param4, out param4Values);
 
-                                    param5.Phase = PhaseMeasurementEnum.phaseC;
+                                    param5.Phase = PhaseMeasurementEnum.PhaseC;
                                     parmatersContainer.TryGetValue(param5, out param5Values);
                                 }
 

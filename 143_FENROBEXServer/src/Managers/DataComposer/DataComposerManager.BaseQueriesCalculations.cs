@@ -204,7 +204,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     {
                         angleAndImpAmpParameters.Add(standardParam);
                     }
-                    else if (standardParam.Group == Group.Tif)
+                    else if (standardParam.Group == Group.TIF)
                     {
                         TifParameters.Add(standardParam);
                     }

@@ -2,9 +2,6 @@ using FENROBEX.Data;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Data.Events.FlaggedData;
-using FENROBEX.Data.Events.RC;
-using FENROBEX.Data.History;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
@@ -78,7 +75,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                             // It must be within that list, and the value must implement
                             // IValueStatus, or the next line throws.
                             IValueStatus baseValueWithStatus = measurementValues[eventIndex] as IValueStatus;
-                            if (baseValueWithStatus.Status != DataValueStatus.Ok)
+                            if (baseValueWithStatus.Status != DataValueStatus.OK)
                             {
                                 baseValueWithStatus.Status = DataValueStatus.FlaggedRC;
                             }

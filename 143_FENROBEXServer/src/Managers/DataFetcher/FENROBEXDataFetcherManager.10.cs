@@ -5,28 +5,18 @@ using System.Diagnostics;
 using System.Linq;
 using System.Timers;
 using FENROBEX.AddOn.HostView;
-using FENROBEX.Analytics.Helpers;
-using FENROBEX.Data.AlarmAndAction.AlarmAndActionDefinitions;
-using FENROBEX.Data.AlarmAndAction.Enum;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Statuses;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.FileProcess;
-using FENROBEX.Data.FileProcess.Base;
-using FENROBEX.Data.FileProcess.BinFiles;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Data.RecordsContainer.Instruments;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.Reserved;
-using FENROBEX.Data.TypedClasses.Application;
-using FENROBEX.G4.Json.Json;
 using FENROBEX.PQZBinary;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.Components.Enums;
-using FENROBEX.Server.Managers.AlarmAndActions;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Data;
 using FENROBEX.Server.Managers.DataFetcher.Enum;
@@ -427,7 +417,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
 
             ConfigurationParameterAndValueContainer container =
                 new ConfigurationParameterAndValueContainer();
-            container.AddParamWithValue(StandardConfigurationEnum.SessionID, sessionID.ToString());
+            container.AddParamWithValue(StandardConfigurationEnum.STD_SESSION_ID, sessionID.ToString());
 
             // Operation type 99999 is parsed into OperationType to build the keep-alive request
             // carrying the session ID.

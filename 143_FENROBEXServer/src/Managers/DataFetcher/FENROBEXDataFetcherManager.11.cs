@@ -1,4 +1,3 @@
-using C5;
 using Npgsql;
 using FENROBEX.AddOn.HostView;
 using FENROBEX.Data.Common;
@@ -6,19 +5,14 @@ using FENROBEX.Data.Common.Statuses;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Constants;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.FileProcess;
-using FENROBEX.Data.Logs;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.Calculations;
-using FENROBEX.Data.Measurements.Calculations.Parameters;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.Utils;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.Sites;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Events;
@@ -41,7 +35,6 @@ namespace FENROBEX.Server.Managers.DataFetcher
         #region Private consts and Members
 
         private static volatile FENROBEXDataFetcherManager instance = null;
-        private static object _Lock = new object();
 
         #endregion // Private consts and Members
 

@@ -1,12 +1,7 @@
 using FENROBEX.Data;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Connection;
-using FENROBEX.Data.JETBroadcast;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.SavedData;
-using FENROBEX.Server.Logging;
-using FENROBEX.Server.StatisticalLogging;
 using FENROBEX.Service;
 using TelroLor;
 

@@ -7,22 +7,14 @@ using FENROBEX.AddOn.HostView;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Statuses;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.ConfigurationContainer;
 using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
-using FENROBEX.Data.EVTFile;
 using FENROBEX.Data.FileProcess;
-using FENROBEX.Data.General;
-using FENROBEX.Data.General.TimersAndCounters;
-using FENROBEX.Data.Interfaces;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.Sensors;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.Components.Enums;
-using FENROBEX.Server.Files.Managers;
-using FENROBEX.Server.General.CodeExecutionMonitor;
 using FENROBEX.Server.Managers.DataFetcher.Enum;
 using FENROBEX.Service;
 using TelroLor;
@@ -638,7 +630,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
             //NominalFrequency
             confBase =
                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum
-                    .NominalFrequency);
+                    .STD_NOMINAL_FREQUENCY);
             GetChConfs(confBase, enabledCh, allEnabledConfs, 33u, 208u);
             //HarmonicsSubGroups
             confBase =
@@ -753,7 +745,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
             var prevTime = PQZDateTime.MinValue.TicksTelroLor;
             var topConf =
                 (StandardConfiguration) StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum
-                    .Topology);
+                    .TOPOLOGY);
             var chSetToRemove = new HashSet<uint>();
             
             var allTopologyConfigs = new List<ConfigurationParameterBase>();

@@ -1,24 +1,13 @@
 using Common.Logging;
-using PQconfig;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
-using FENROBEX.Data.Events.ChainableFilters;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Data.RecordsContainer.ClssQ;
-using FENROBEX.Data.RecordsContainer.Enums;
-using FENROBEX.PQZIP.Memory;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Core;
-using FENROBEX.Server.InstanceProvider;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Server.Managers.RecordRetriver;
-using FENROBEX.Server.Managers.RecordsHandlers;
-using FENROBEX.Server.Managers.Response;
 using FENROBEX.Service;
-using PQZIP;
 using TelroLor;
 using System;
 using System.Collections.Concurrent;
@@ -466,7 +455,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                     // FilterConfigurationsThatNeedToBeHandeledSeperately ensures. A Topology
                     // parameter is cast directly to NetworkFeederConfiguration, so any other
                     // parameter type would throw.
-                    if (stdConf.ParameterEnum == StandardConfigurationEnum.Topology)
+                    if (stdConf.ParameterEnum == StandardConfigurationEnum.TOPOLOGY)
                     {
                         NetworkFeederConfiguration feederConf = (NetworkFeederConfiguration)stdConf;
                         var fdrVal = curPair.ConfigurationValue as FENROBEX.Data.Common.Values.FENROBEXValue<byte>;

@@ -1,39 +1,19 @@
 using Common.Logging;
-using FENROBEX.Data.Base;
-using FENROBEX.Data.Classification;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Common.Values.Enums;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.SystemElectricalMapping;
 using FENROBEX.Data.Configurations.Utilities;
-using FENROBEX.Data.DAL;
-using FENROBEX.Data.EventsAndDisturbances.Mappings;
-using FENROBEX.Data.Reports;
-using FENROBEX.Data.Voltages;
-using FENROBEX.Data.Voltages.Enums;
-using FENROBEX.FTP.ClientManager;
-using FENROBEX.PQZ_XML.Lib;
-using FENROBEX.Security.ExceptionHandling;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.Managers.Components;
-using FENROBEX.Server.Managers.Licensing;
-using FENROBEX.Server.Parsers.BinParser_v2;
-using FENROBEX.Server.Parsers.XmlParser;
-using FENROBEX.Server.Producers.EventsAndDisturbances;
-using FENROBEX.Server.Producers.ReportsProducer;
-using FENROBEX.Server.Producers.RequestFulfillment;
-using FENROBEX.Server.Producers.RequiredCalculationsProducer;
 using FENROBEX.Service;
 using TelroLor;
-using TelroLor.Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using FENROBEX.PQZBinary;
-using static FENROBEX.Data.Configurations.SystemElectricalMapping.SystemElectricalMapping;
 
 namespace FENROBEX.Server.Managers.DataFetcher
 {
@@ -514,7 +494,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                     }
                 }
             }
-            else if (chConf.ParameterEnum == StandardConfigurationEnum.ChannelType)
+            else if (chConf.ParameterEnum == StandardConfigurationEnum.CHANNEL_TYPE)
             {
                 // Raw channel type codes are collapsed into feeder-type groups: 0 and 1 map to 0,
                 // 2 and 9 map to 4, 3, 4 and 7 map to 2, and 5, 6, 8, 10 and 11 map to 3. Any

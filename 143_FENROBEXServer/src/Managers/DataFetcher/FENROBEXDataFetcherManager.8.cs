@@ -10,12 +10,9 @@ using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Server.Common.Scheduler;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.DataBase.Data;
-using FENROBEX.Server.DataBase.Synchronization.Data.SyncTime;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Data;
 using FENROBEX.Server.Managers.DataFetcher.Enum;
-using FENROBEX.Server.Managers.IO;
-using FENROBEX.Server.Messages;
 using FENROBEX.Service;
 using System;
 using System.Collections.Generic;
@@ -490,7 +487,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                         if (!_compToIntantDataSummaryMap.TryGetValue(comp.CompGuid, out summaryTuple))
                         {
                             summaryTuple = new Tuple<InstantDataSummaryBuilder, CalcEnergyHistoricalData>(new InstantDataSummaryBuilder(), new CalcEnergyHistoricalData());
-                            bool isAvgAngleSupported = (bool)(((FENROBEX.Data.Common.Values.FENROBEXValue<bool>)(comp.GetLastConfiguration(StandardConfigurationEnum.IsAvgAngleSupported).ConfigurationValue)).Value);
+                            bool isAvgAngleSupported = (bool)(((FENROBEX.Data.Common.Values.FENROBEXValue<bool>)(comp.GetLastConfiguration(StandardConfigurationEnum.STD_IS_AVG_ANGLE_SUPPORTED).ConfigurationValue)).Value);
                             _isAvgAngleSupportedDictionary[comp.CompGuid] = isAvgAngleSupported;
                             _compToIntantDataSummaryMap.Add(comp.CompGuid, summaryTuple);
                         }
@@ -527,7 +524,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                         if (!_compToReportDataSummaryMap.TryGetValue(comp.CompGuid, out summaryTuple))
                         {
                             summaryTuple = new Tuple<InstantDataSummaryBuilder, CalcEnergyHistoricalData>(new InstantDataSummaryBuilder(), new CalcEnergyHistoricalData());
-                            bool isAvgAngleSupported = (bool)(((FENROBEX.Data.Common.Values.FENROBEXValue<bool>)(comp.GetLastConfiguration(StandardConfigurationEnum.IsAvgAngleSupported).ConfigurationValue)).Value);
+                            bool isAvgAngleSupported = (bool)(((FENROBEX.Data.Common.Values.FENROBEXValue<bool>)(comp.GetLastConfiguration(StandardConfigurationEnum.STD_IS_AVG_ANGLE_SUPPORTED).ConfigurationValue)).Value);
                             _isAvgAngleSupportedDictionary[comp.CompGuid] = isAvgAngleSupported;
                             _compToReportDataSummaryMap.Add(comp.CompGuid, summaryTuple);
                         }

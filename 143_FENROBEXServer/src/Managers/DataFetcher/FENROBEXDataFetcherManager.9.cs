@@ -17,23 +17,14 @@ using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.Utils;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Server.Common.BaseData;
-using FENROBEX.Server.Common.Extensions;
 using FENROBEX.Server.Common.Scheduler;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Data;
 using FENROBEX.Server.DataBase;
-using FENROBEX.Server.DataBase.ConfigurationWriter;
 using FENROBEX.Server.DataBase.Data;
-using FENROBEX.Server.Managers.Application;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Data;
 using FENROBEX.Server.Managers.DataFetcher.Enum;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Server.Managers.GSF;
-using FENROBEX.Server.Managers.Jobs;
-using FENROBEX.Server.Managers.Monit;
-using FENROBEX.Server.Managers.FENROBEXNetwork;
 using FENROBEX.Service;
 using TelroLor;
 
@@ -188,7 +179,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                         {
                             MeasurementParameterBase prm = (MeasurementParameterBase)pair.Key.Clone();
                             float prmValue = pair.Value;
-                            var list = new List<BaseValue>() { new BaseDataValue<float>(prmValue, FENROBEXType.Float) };
+                            var list = new List<BaseValue>() { new BaseDataValue<float>(prmValue, FENROBEXType.REAL4) };
                             // Every value the calculator returns is relabelled as 15-minute net
                             // active demand, whatever quantity the source energy parameter had.
                             prm.Quantity = QuantityEnum.NetActive15MinDemand;
@@ -376,7 +367,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                         {
                             MeasurementParameterBase prm = (MeasurementParameterBase)pair.Key.Clone();
                             float prmValue = pair.Value;
-                            List<BaseValue> list = new List<BaseValue>() { new BaseDataValue<float>(prmValue, FENROBEXType.Float) };
+                            List<BaseValue> list = new List<BaseValue>() { new BaseDataValue<float>(prmValue, FENROBEXType.REAL4) };
                             // Every returned value is relabelled as 15-minute net active demand.
                             prm.Quantity = QuantityEnum.NetActive15MinDemand;
                             listMap.Add(prm, list, PQZStatus.Good);

@@ -10,27 +10,18 @@ using Common.Logging;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Data.Events.Services;
-using FENROBEX.Data.Legacies;
 using FENROBEX.Data.Measurements.Utils;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Scheduler;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Licensing.Feature;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Configurations;
 using FENROBEX.Server.Managers.DataFetcher.Enum;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Server.Services;
-using FENROBEX.Server.Services.DataFetching.Http;
 using FENROBEX.Service;
-using FENROBEX.Types;
 using TelroLor;
-using RecordsConverter = FENROBEX.Legacies.RecordsConverter;
-using FENROBEX.Data.RecordsContainer.Records.Report;
-using FENROBEX.Analytics.GridReliabilityAnalytics;
 
 #endregion
 
@@ -107,8 +98,6 @@ namespace FENROBEX.Server.Managers.DataFetcher
         private List<long> times;
         private Dictionary<Guid, SentRequestItem> _sentRequests;
         private ReaderWriterLockSlim _sentRequestsLock;
-
-        private static volatile FENROBEXDataFetcherManager instance;
         private static object _Lock = new object();
         #endregion
 

@@ -18,14 +18,12 @@ using FENROBEX.PQZIP;
 
 using FENROBEX.PQZxml;
 
-using FENROBEX.Server.CalculationUnit.CalculationConnection;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.DataFetcher;
 using FENROBEX.Server.Managers.Data;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.ServerAccess.Configurations;
 using FENROBEX.Server.Managers.DataFetcher.Enum;
 
 using TelroLor;

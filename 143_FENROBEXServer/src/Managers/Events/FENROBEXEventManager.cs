@@ -12,12 +12,9 @@ namespace FENROBEX.Server.Managers.Events
     using System.Threading;
     using FENROBEX.Server.Managers.FileFetcher;
     using FENROBEX.Service;
-    using FENROBEX.Server.Common.Database;
 
     using TelroLor;
     using System.Threading.Tasks;
-    using SMSNotification.Enums;
-    using SMSNotification.Data;
 
     public class FENROBEXEventManager : FENROBEXService
     {

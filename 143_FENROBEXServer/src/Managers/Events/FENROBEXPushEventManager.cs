@@ -141,7 +141,7 @@ namespace FENROBEX.Server.Managers.Events
                 List<ObjectIDFilter> objFilters = new List<ObjectIDFilter>();
                 foreach (var group in successor.Filters.FilterGroups)
                 {
-                    ObjectIDFilter filter = group.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.ObjectID) as ObjectIDFilter;
+                    ObjectIDFilter filter = group.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.OBJECT_ID) as ObjectIDFilter;
                     if (filter != null)
                     {
                         objFilters.Add(filter);
@@ -233,7 +233,7 @@ namespace FENROBEX.Server.Managers.Events
                 List<ObjectIDFilter> objFilters = new List<ObjectIDFilter>();
                 foreach (var group in filters.FilterGroups)
                 {
-                    ObjectIDFilter filter = group.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.ObjectID) as ObjectIDFilter;
+                    ObjectIDFilter filter = group.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.OBJECT_ID) as ObjectIDFilter;
                     if (filter != null)
                     {
                         objFilters.Add(filter);
@@ -253,7 +253,7 @@ namespace FENROBEX.Server.Managers.Events
                 List<int> cfgids = new List<int>();
                 foreach (var group in filters.FilterGroups)
                 {
-                    ConfigIDFilter filter = group.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.ConfigID) as ConfigIDFilter;
+                    ConfigIDFilter filter = group.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.CONFIG_ID) as ConfigIDFilter;
                     if (filter != null)
                     {
                         cfgids.AddRange(filter.ValueList);

@@ -133,7 +133,7 @@ namespace FENROBEX.Server.Managers.Events
             //create new commands combination filter
             foreach (var group in newFilters.FilterGroups)
             {
-                ObjectIDFilter filter = group.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.ObjectID) as ObjectIDFilter;
+                ObjectIDFilter filter = group.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.OBJECT_ID) as ObjectIDFilter;
                 if (filter != null)
                 {
                     foreach (Guid objectID in filter.ObjectsList)

@@ -90,7 +90,7 @@ namespace FENROBEX.Server.Managers.Events
                 List<ObjectIDFilter> objectFilters = new List<ObjectIDFilter>();
                 foreach (var fg in filters.FilterGroups)
                 {
-                    ObjectIDFilter objectFilter = fg.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.ObjectID) as ObjectIDFilter;
+                    ObjectIDFilter objectFilter = fg.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.OBJECT_ID) as ObjectIDFilter;
                     if (objectFilter != null)
                     {
                         objectFilters.Add(objectFilter);

@@ -1,6 +1,5 @@
 namespace FENROBEX.Server.Managers.EventsDetection
 {
-    using FENROBEX.Configurations;
     using FENROBEX.Data.Events.Enums;
 
     /// <summary>

@@ -1,21 +1,14 @@
 using System;
 using System.Collections.Generic;
-using FENROBEX.Server.DataBase.Managers.NewManagers;
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Managers.Alarms;
 using FENROBEX.Server.DataBase.Data;
-using FENROBEX.Data.BaseObjects;
 using FENROBEX.Data.Events;
 
-using FENROBEX.Data.Trends;
-using FENROBEX.Data.Normative;
 using FENROBEX.Data.Common;
 
 using FENROBEX.Server.Common.EventDetectionModule.EventConfigData;
 using TelroLor;
 
-using FENROBEX.Service.Common.Diagnostics;
-using FENROBEX.Service.Managers;
 using FENROBEX.Server.Components;
 
 

@@ -2,10 +2,6 @@ namespace FENROBEX.Server.Managers.EventsDetection
 {
     using System;
     using System.Collections.Generic;
-    using FENROBEX.Analytics.EventDetection.EventProcessing;
-    using FENROBEX.Analytics.EventDetection.EventProcessing.Interfaces;
-    using FENROBEX.CommonTask.Configuration;
-    using FENROBEX.Data.Analytics;
     using FENROBEX.Data.Common.Mapping;
     using FENROBEX.Data.Common.Values;
     using FENROBEX.Data.Configurations;
@@ -13,14 +9,11 @@ namespace FENROBEX.Server.Managers.EventsDetection
     using FENROBEX.Data.Events;
     using FENROBEX.Data.Events.Enums;
     using FENROBEX.Data.Exceptions;
-    using FENROBEX.Data.Queries.Outputs;
     using FENROBEX.PQZxml;
     using FENROBEX.Server.Common;
     using FENROBEX.Server.Common.EventDetectionModule.EventAggregationData;
     using FENROBEX.Server.Common.EventDetectionModule.EventConfigData;
     using FENROBEX.Server.Common.GlobalConfigurations;
-    using FENROBEX.Server.Common.Logging;
-    using FENROBEX.Server.Common.Utilities;
     using FENROBEX.Server.Components;
     using FENROBEX.Server.Managers.Components;
     using FENROBEX.Server.Managers.Configurations;
@@ -80,7 +73,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
             }
 
             //Add the event config ID to the event configurations
-            ConfigurationParameterBase eventConfidParamBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.EV_CONFIGURATION_ID);
+            ConfigurationParameterBase eventConfidParamBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_EV_CONFIGURATION_ID);
             eventConfigurations[eventConfidParamBase] = new ConfigurationParameterAndValue(eventConfidParamBase,
                     new Data.Common.Values.FENROBEXValue<uint>(newEventConfId, FENROBEXType.UINT), FENROBEX.Data.Common.PQZStatus.OK, null);
 
@@ -94,7 +87,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                 EnsurePathInEventFolder(eventFolderPath, aggEventFileName);
                 HandleConflictsInFileName(ref aggEventFilePath, eventFolderPath, ref aggEventFileName);
                 ushort eventClass;
-                eventConfigurations.TryGetConfigurationValue<ushort>(StandardConfigurationEnum.EV_CLASS, out eventClass);
+                eventConfigurations.TryGetConfigurationValue<ushort>(StandardConfigurationEnum.STD_EV_CLASS, out eventClass);
                 string aggEventDesc;
                 eventConfigurations.TryGetConfigurationValue<string>(StandardConfigurationEnum.EV_DESC, out aggEventDesc);
                 // adding the prefix Agg_ to the description of the new aggregated event
@@ -318,7 +311,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
             }
 
             //Add the event config ID to the event configurations
-            ConfigurationParameterBase eventConfidParamBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.EV_CONFIGURATION_ID);
+            ConfigurationParameterBase eventConfidParamBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_EV_CONFIGURATION_ID);
             eventConfigurations[eventConfidParamBase] = new ConfigurationParameterAndValue(eventConfidParamBase,
                     new Data.Common.Values.FENROBEXValue<uint>(newEventConfId, FENROBEXType.UINT), FENROBEX.Data.Common.PQZStatus.OK, null);
 
@@ -415,7 +408,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                 {
                     // An existing file whose ID cannot be read makes the whole import fail. The
                     // file is left unchanged.
-                    newEventConfId = PQZxmlReader.ReadConfigurationAndValueContainer(eventConfig, null).GetConfigurationValue<uint>(StandardConfigurationEnum.EV_CONFIGURATION_ID);
+                    newEventConfId = PQZxmlReader.ReadConfigurationAndValueContainer(eventConfig, null).GetConfigurationValue<uint>(StandardConfigurationEnum.STD_EV_CONFIGURATION_ID);
                 }
                 catch
                 {
@@ -448,7 +441,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
             }
             else // in case the command contains the event ID parameter, it must be overwritten with the same event id fetched from the actual event file if exists, so that it could be updated
             {
-                ConfigurationParameterBase eventConfidParamBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.EV_CONFIGURATION_ID);
+                ConfigurationParameterBase eventConfidParamBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_EV_CONFIGURATION_ID);
                 ConfigurationParameterAndValueContainer evConfValuesContainer = PQZxmlReader.ReadConfigurationAndValueContainer(eventConfiguration, null);
                 evConfValuesContainer[eventConfidParamBase] = new ConfigurationParameterAndValue(eventConfidParamBase,
                         new Data.Common.Values.FENROBEXValue<uint>(newEventConfId, FENROBEXType.UINT), FENROBEX.Data.Common.PQZStatus.OK, null);
@@ -777,11 +770,11 @@ namespace FENROBEX.Server.Managers.EventsDetection
         {
             // create the parameters and values container and adding the parameters and its value
             aggEventConfAndValContainer = new ConfigurationParameterAndValueContainer();
-            aggEventConfAndValContainer.AddParamWithValue<uint>(StandardConfigurationEnum.EV_CONFIGURATION_ID, confID);
+            aggEventConfAndValContainer.AddParamWithValue<uint>(StandardConfigurationEnum.STD_EV_CONFIGURATION_ID, confID);
             aggEventConfAndValContainer.AddParamWithValue<uint>(StandardConfigurationEnum.EV_AGG_CONFIGURATION_ID, aggEventAConfID);
             aggEventConfAndValContainer.AddParamWithValue<byte>(StandardConfigurationEnum.EV_AGG_EVENT_CLASS, 1);
             aggEventConfAndValContainer.AddParamWithValue<byte>(StandardConfigurationEnum.EV_AGG_RECORDING_EVENT, 0);
-            aggEventConfAndValContainer.AddParamWithValue<ushort>(StandardConfigurationEnum.EV_CLASS, eventClass);
+            aggEventConfAndValContainer.AddParamWithValue<ushort>(StandardConfigurationEnum.STD_EV_CLASS, eventClass);
             aggEventConfAndValContainer.AddParamWithValue<byte>(StandardConfigurationEnum.EV_AGG_IS_SYSTEM_EVENT, 1);
             aggEventConfAndValContainer.AddParamWithValue<string>(StandardConfigurationEnum.EV_DESC, description);
 

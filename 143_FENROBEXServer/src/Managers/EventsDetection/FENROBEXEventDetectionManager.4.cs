@@ -17,7 +17,6 @@ using FENROBEX.Server.Managers.HistoryCalc;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.ConfigurationValues;
-using FENROBEX.Server.Managers.Settings;
 using FENROBEX.Server.Managers.Events;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
@@ -382,7 +381,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
 
                                 }
 
-                                PQZStatus outStatus = PQZStatus.Success;
+                                PQZStatus outStatus = PQZStatus.OK;
                                 if (startMeasurement.IsHarmonicParameter)
                                 {
                                     SearchEventsForHarmonicMsrPrm(comp, exploreEventConfiguration, isNewInTimeCalcRecordExist, pqzStartTime,
@@ -409,7 +408,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                                 // A status that is not a success is turned into an ErrorException,
                                 // so it reaches the same status switch as errors thrown inside the
                                 // searches.
-                                if (outStatus != PQZStatus.Success)
+                                if (outStatus != PQZStatus.OK)
                                 {
                                     throw new FENROBEX.Data.Exceptions.ErrorException(outStatus);
                                 }

@@ -5,18 +5,14 @@ using System.Linq;
 using System.ServiceModel;
 using Common.Logging;
 using System.Collections;
-using FENROBEX.Server.DataBase.Query;
 using FENROBEX.Server.Common.EventDetectionModule.EventConfigData;
 using TelroLor;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Events.Enums;
-using PQZInTimeCalculation.CalculationResultsHandlerModule;
-using FENROBEX.Data.Chanels;
 using FENROBEX.PQZxml;
 using FENROBEX.Data.Events;
-using FENROBEX.Data.Security;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Server.DataBase;
@@ -24,34 +20,13 @@ using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Exceptions;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.EnumsHandling;
-using FENROBEX.Data.Common.EnumsHandling;
 using FENROBEX.Server.Common.EventDetectionModule.EventAggregationData;
 using FENROBEX.Server.Managers.HistoryCalc;
 using FENROBEX.Server.Managers.HistoryCalc.Enums;
-using FENROBEX.Data.Harmonic_Flicker;
 using FENROBEX.Service;
-using FENROBEX.AddOn.Common.ExcutorBase.Evaluation;
-using FENROBEX.Core;
-using FENROBEX.AddOn.Common.SubEvaluation.SubEvaluationHistory;
-using FENROBEX.Data.Common.RawData;
-using FENROBEX.AddOn.Common.SubEvaluation;
-using FENROBEX.Data.NetworkConfiguration;
 using FENROBEX.Data.Configurations.ElectricalMapping;
 using FENROBEX.Data.Configurations.ElectricalMapping.ByID;
-using PQZInTimeCalculation.InTimeCalculationManagerInterface.Agregation;
-using FENROBEX.Data.Archiving;
-using FENROBEX.Server.Managers.HistoricalAggregation;
-using FENROBEX.Compression.Converter;
-using FENROBEX.Compression.CompressTypes;
-using FENROBEX.Server.Managers.SubEvaluationAggregation;
-using PQZInTimeCalculation.InTimeCalculationManagerInterface;
-using FENROBEX.Server.Managers.Logic;
-using FENROBEX.EventComponent;
-using FENROBEX.Server.Managers.Evaluation;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.AddOn;
-using FENROBEX.Data.Chanels.Interface;
 using FENROBEX.Server.DataBase.Data;
 
 namespace FENROBEX.Server.Managers.EventsDetection
@@ -582,7 +557,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
             // is not Success aborts the method.
             for (int dataNum = 0; dataNum < dataToFindList.Count; dataNum++)
             {
-                if (dataToFindList[dataNum].SearchEventStatus == PQZStatus.Success)
+                if (dataToFindList[dataNum].SearchEventStatus == PQZStatus.OK)
                 {
                     eventList.AddRange(dataToFindList[dataNum].EventList);
                 }
@@ -718,7 +693,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
 
             for (int dataNum = 0; dataNum < dataToFindList.Count; dataNum++)
             {
-                if (dataToFindList[dataNum].SearchEventStatus == PQZStatus.Success)
+                if (dataToFindList[dataNum].SearchEventStatus == PQZStatus.OK)
                 {
                     eventList.AddRange(dataToFindList[dataNum].EventList);
                 }
@@ -737,7 +712,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
         /// </summary>
         private static bool IsChannelNeutralOrDC(FENROBEXLocalComponent comp, PQZDateTime endTimeDate, uint channelID)
         {
-            IDConfigurationsSortedByTime<BaseValue> channelTagConfigs = comp.GetChannelConfigurationByTime(channelID, StandardConfigurationEnum.Tag, FENROBEXType.RMSVoltage, endTimeDate.TicksTelroLor - 1, endTimeDate.TicksTelroLor);
+            IDConfigurationsSortedByTime<BaseValue> channelTagConfigs = comp.GetChannelConfigurationByTime(channelID, StandardConfigurationEnum.STD_TAG, FENROBEXType.RMSVoltage, endTimeDate.TicksTelroLor - 1, endTimeDate.TicksTelroLor);
             if (channelTagConfigs != null)
             {
                 if (channelTagConfigs.ConfigurationsList.Count == 0)
@@ -916,7 +891,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                                                                                                                           FENROBEXType.RMSVoltage, null, true);
             }
             List<EventBase> eventList = new List<EventBase>();
-            PQZStatus searchEventStatus = PQZStatus.Success;
+            PQZStatus searchEventStatus = PQZStatus.OK;
 
 
             bool isAllEventShouldBeRemove = true;

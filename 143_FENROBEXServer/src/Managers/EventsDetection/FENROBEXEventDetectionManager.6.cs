@@ -1,63 +1,24 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using FENROBEX.Server.Managers.SummaryManager;
-using FENROBEX.Server.SA;
 using TelroLor;
-using FENROBEX.Analytics.Trends.StandardTrend;
-using FENROBEX.Base;
-using FENROBEX.Boot.SA;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Exceptions;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.Exceptions;
-using FENROBEX.Data.Measurements.PQZ.Core;
-using FENROBEX.Data.Measurements.PQZ.Core.Interface;
-using FENROBEX.Data.Measurements.PQZ.Core.RMS;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Points;
-using FENROBEX.Data.Messages;
-using FENROBEX.Schedulers.FENROBEXThread.SA;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.EventDetectionModule;
 using FENROBEX.Server.Common.EventDetectionModule.EventConfigData;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Components.Monitor;
-using FENROBEX.Server.Configuration;
 using FENROBEX.Server.DataBase.Data;
-using FENROBEX.Server.Managers.CompManager;
-using FENROBEX.Server.Managers.Configuration.ConfGroup;
-using FENROBEX.Server.Managers.Data.CalcSummary;
-using FENROBEX.Server.Managers.EventsDetection.DataStructure.EventCache;
 using FENROBEX.Server.Managers.HistoryCalc;
 using FENROBEX.Server.Managers.HistoryCalc.Enums;
-using FENROBEX.Server.Managers.Monitor;
-using FENROBEX.Server.Managers.RMS;
-using FENROBEX.Server.RuntimeInfo;
 using FENROBEX.Service;
-using FENROBEX.Shared.Increment;
 using FENROBEX.Server.Managers.Data;
-using FENROBEX.Shared.Type;
-using FENROBEX.Shared.Type.Enums;
-using FENROBEX.Server.Managers.Configuration;
-using FENROBEX.Server.Managers.EventsDetection.EventsSummary;
-using FENROBEX.PQZIP.Interfaces;
-using FENROBEX.PQZIP.FacilePQZ;
-using FENROBEX.PQZIP.FiledPQZ;
-using FENROBEX.PowerQuality.Transients;
-using FENROBEX.PowerQualityGraphs.SpikeCal;
-using FENROBEX.PowerQuality.Harmonics;
-using FENROBEX.Data.Configuration;
-using FENROBEX.Data.Configuration.StandardConfiguration;
-using FENROBEX.Data.Configuration.Categories;
 using MathNet.Numerics.LinearAlgebra.Double;
-using RMSEvents = FENROBEX.Data.Events.PQZBin.RMS;
 using System.Collections.Concurrent;
 using Microsoft.SqlServer.Server;
-using FENROBEX.Boot.AppConfig;
-using FENROBEX.PQZIP.Enums;
-using FENROBEX.Server.Managers.EventsDetection.DataStructure;
 
 namespace FENROBEX.Server.Managers.EventsDetection
 {
@@ -65,7 +26,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
     /// Process-wide singleton that runs event detection per measurement point. It keeps per-point
     /// detection state between calls in a map that callers pass in and keep.
     /// </summary>
-    public class FENROBEXEventDetectionManager : FENROBEXService
+    public partial class FENROBEXEventDetectionManager : FENROBEXService
     {
         #region Privates
         

@@ -1,76 +1,25 @@
 using MathNet.Numerics;
 using MathNet.Symbolics;
 using Npgsql;
-using FENROBEX.Analytics.Basic;
-using FENROBEX.AnalyticTools;
-using FENROBEX.AnalyticTools.Events.CommonEvents;
-using FENROBEX.AnalyticTools.Events.Scheduled.Events;
-using FENROBEX.Circuit;
-using FENROBEX.Communication;
-using FENROBEX.CommonDataTypes;
-using FENROBEX.CommonInterfaces;
 using FENROBEX.CommonTask;
-using FENROBEX.Components;
 using FENROBEX.Compression;
-using FENROBEX.Configurations;
-using FENROBEX.Configurations.Common;
-using FENROBEX.Configurations.Enums;
-using FENROBEX.Data.Access;
-using FENROBEX.Data.Archive;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.AlarmAndEvents;
 using FENROBEX.Data.Common.Enums;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Data.Logs;
-using FENROBEX.Data.Site;
-using FENROBEX.Data.Storage;
-using FENROBEX.Devices.OperatingModes;
-using FENROBEX.EmailManager;
-using FENROBEX.Events;
-using FENROBEX.Events.Managers;
-using FENROBEX.LicenseManager;
-using FENROBEX.Logs;
-using FENROBEX.Managers; 
-using FENROBEX.Managers.Events;
-using FENROBEX.NetworkTopology;
-using FENROBEX.Notifier;
-using FENROBEX.Notifier.Data;
-using FENROBEX.Operator;
-using FENROBEX.Operator.Data.Task;
-using FENROBEX.FENROBEXCommonUI.Communication;
-using FENROBEX.FENROBEXManagers.Events;
-using FENROBEX.FENROBEXManagers.Validators;
-using FENROBEX.PQZCommon.Enums;
-using FENROBEX.PQZFile;
-using FENROBEX.PQZManagers.Common.DataTypes;
-using FENROBEX.PQZManagers.Common.Interface;
-using FENROBEX.PQZObjects.Common;
 using FENROBEX.PQZxml;
-using FENROBEX.Reserve;
 using FENROBEX.Service;
-using FENROBEX.Service.NewsLetterService;
-using FENROBEX.Service.ServiceArchive;
-using FENROBEX.Service.Statistics;
-using FENROBEX.Server.Common.Measurements;
-using FENROBEX.Server.Common.ServerLiveEvents;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Components.Devices;
-using FENROBEX.Server.Devices;
-using FENROBEX.Server.Managers.Archive;
 using FENROBEX.Server.Managers.Configurations;
-using FENROBEX.Server.Common.Translator;
 using FENROBEX.Server.Common.EventDetectionModule.EventAggregationData;
 using FENROBEX.Server.Common.EventDetectionModule.EventConfigData;
-using FENROBEX.Server.Common.EventDetectionModule.EventConfigBasedResult;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using CCOMMPQComponentEnums = FENROBEX.CommonDataTypes.Enums.CCOMMPQComponentEnums;
 
 
 
@@ -117,26 +66,6 @@ namespace FENROBEX.Server.Managers.EventsDetection
         public Dictionary<uint, string> EventsDescription
         {
             get { return this._configIDToDescription; }
-        }
-        
-        /// <summary>
-        /// Double-checked lock, so that only one instance is created when several threads ask for
-        /// it at the same time.
-        /// </summary>
-        public static FENROBEXEventDetectionManager Instance
-        {
-            get
-            {
-                if (instance == null)
-                {
-                    lock (_Lock)
-                    {
-                        if (instance == null)
-                            instance = new FENROBEXEventDetectionManager();
-                    }
-                }
-                return instance;
-            }      
         }
 
         #endregion

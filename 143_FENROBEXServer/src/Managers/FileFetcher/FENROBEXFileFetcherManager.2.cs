@@ -26,13 +26,10 @@ using FENROBEX.FTP;
 using FENROBEX.PQZBinary;
 using FENROBEX.Server.Common.GlobalConfigurations;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Eventing.Handlers;
 using FENROBEX.Server.Managers.AddOn;
 using FENROBEX.Server.Managers.AddOn.AddOnWrappers;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Server.Managers.FileFetcher.IotDeviceOperationFetcher;
-using FENROBEX.Server.Managers.FileFetcher.IotDeviceOperationFetcher.DataCapture;
 using FENROBEX.Server.Managers.License;
 using FENROBEX.Server.Managers.Security;
 using FENROBEX.Service;
@@ -98,12 +95,12 @@ namespace FENROBEX.Server.Managers.FileFetcher
                 if (isCR45xx6xSelected && !string.IsNullOrEmpty(dataFetchTypeString6x))
                 {
                     dataFetchTypeString = dataFetchTypeString6x;
-                    localComp.TryGetLastConfiguration(new CustomConfiguration(CustomConfigurationEnum.GatewayCodeCR45xx6x, FENROBEXType.String), out gatewayCode);
+                    localComp.TryGetLastConfiguration(new CustomConfiguration(CustomConfigurationEnum.GatewayCodeCR45xx6x, FENROBEXType.STRING), out gatewayCode);
                 }
                 else
                 {
                     dataFetchTypeString = dataFetchTypeString5x;
-                    localComp.TryGetLastConfiguration(new CustomConfiguration(CustomConfigurationEnum.GatewayCodeCR411x5x, FENROBEXType.String), out gatewayCode);
+                    localComp.TryGetLastConfiguration(new CustomConfiguration(CustomConfigurationEnum.GatewayCodeCR411x5x, FENROBEXType.STRING), out gatewayCode);
                 }
 
                 // A missing, empty or unknown fetch type string ends validation here, before the
@@ -125,13 +122,13 @@ namespace FENROBEX.Server.Managers.FileFetcher
                     {
                         localComp.TryGetLastConfiguration(StandardConfigurationEnum.DataFetchTypeCR411x5x,
                         out dataFetchTypeString);
-                        localComp.TryGetLastConfiguration(new CustomConfiguration(CustomConfigurationEnum.GatewayCodeCR411x5x, FENROBEXType.String),
+                        localComp.TryGetLastConfiguration(new CustomConfiguration(CustomConfigurationEnum.GatewayCodeCR411x5x, FENROBEXType.STRING),
                         out gatewayCode);
                     }
                     else
                     {
                         localComp.TryGetLastConfiguration(new CustomConfiguration(
-                            CustomConfigurationEnum.GatewayCodeCR45xx6x, FENROBEXType.String),
+                            CustomConfigurationEnum.GatewayCodeCR45xx6x, FENROBEXType.STRING),
                             out gatewayCode);
                     }
                 }
@@ -144,13 +141,13 @@ namespace FENROBEX.Server.Managers.FileFetcher
                     {
                         localComp.TryGetLastConfiguration(StandardConfigurationEnum.DataFetchTypeCR45xx6x,
                         out dataFetchTypeString);
-                        localComp.TryGetLastConfiguration(new CustomConfiguration(CustomConfigurationEnum.GatewayCodeCR45xx6x, FENROBEXType.String),
+                        localComp.TryGetLastConfiguration(new CustomConfiguration(CustomConfigurationEnum.GatewayCodeCR45xx6x, FENROBEXType.STRING),
                         out gatewayCode);
                     }
                     else
                     {
                         localComp.TryGetLastConfiguration(new CustomConfiguration(
-                            CustomConfigurationEnum.GatewayCodeCR411x5x, FENROBEXType.String),
+                            CustomConfigurationEnum.GatewayCodeCR411x5x, FENROBEXType.STRING),
                             out gatewayCode);
                     }
                 }
@@ -183,8 +180,8 @@ namespace FENROBEX.Server.Managers.FileFetcher
 
             switch (dataFetchType)
             {
-                case FetchTypeEnum.Ftp:
-                case FetchTypeEnum.Ftps:
+                case FetchTypeEnum.FTP:
+                case FetchTypeEnum.FTPS:
                     // The port is appended to the host only for FTP/FTPS, giving "host:port"
                     // before the FTP prefix is added. SFTP takes the port as a separate number
                     // instead.
@@ -206,8 +203,8 @@ namespace FENROBEX.Server.Managers.FileFetcher
                     {
                         ftpPw = password;
                     }
-                    return FTPClient.ValidateConnection(ipUserName, ftpPw, usePasive, FTP_PREFIX + remoteHostIP, rootFolder, false, dataFetchType == FetchTypeEnum.Ftps, useFTPKeepAlive);
-                case FetchTypeEnum.Sftp:
+                    return FTPClient.ValidateConnection(ipUserName, ftpPw, usePasive, FTP_PREFIX + remoteHostIP, rootFolder, false, dataFetchType == FetchTypeEnum.FTPS, useFTPKeepAlive);
+                case FetchTypeEnum.SFTP:
                     int portNo;
                     // An empty or non-numeric port leaves portNo at 0. How SFTPClient treats 0 is
                     // up to that client.
@@ -221,7 +218,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                     // An event is raised only when validation failed and the client returned an
                     // error text. The host is put in front of that text so the event identifies
                     // which meter failed.
-                    if (result != PQZStatus.Success && !string.IsNullOrEmpty(ex))
+                    if (result != PQZStatus.OK && !string.IsNullOrEmpty(ex))
                     {
                         ex = String.Format("{0} ex : {1}", remoteHostIP, ex);
                         SystemEvent systemEvent = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, EventClass.ExceptionOccurred, PQZDateTime.UtcNowTelroLor, new List<string> { ex },
@@ -234,7 +231,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                     // null root folder makes Directory.Exists return false.
                     if (Directory.Exists(rootFolder))
                     {
-                        return PQZStatus.Success;
+                        return PQZStatus.OK;
                     }
                     return PQZStatus.RootFolderNotExist;
                 case FetchTypeEnum.AddonAdvaPMU:
@@ -264,11 +261,11 @@ namespace FENROBEX.Server.Managers.FileFetcher
                 case FetchTypeEnum.AddonPacAcustream:
                     var parametersContainerForModbusTCP = new ConfigurationParameterAndValueContainer();
                     parametersContainerForModbusTCP.AddParamWithValue(StandardConfigurationEnum.Address, remoteHostIP);
-                    parametersContainerForModbusTCP.AddParamWithValue(StandardConfigurationEnum.Password, password);
-                    parametersContainerForModbusTCP.AddParamWithValue(StandardConfigurationEnum.UserName, userName);
+                    parametersContainerForModbusTCP.AddParamWithValue(StandardConfigurationEnum.STD_PASSWORD, password);
+                    parametersContainerForModbusTCP.AddParamWithValue(StandardConfigurationEnum.STD_USER_NAME, userName);
                     parametersContainerForModbusTCP.AddParamWithValue(StandardConfigurationEnum.RootFolder, rootFolder);
                     parametersContainerForModbusTCP.AddParamWithValue(StandardConfigurationEnum.PortNo, port);
-                    parametersContainerForModbusTCP.AddParamWithValue(StandardConfigurationEnum.FTPUserName, ftpUserName);
+                    parametersContainerForModbusTCP.AddParamWithValue(StandardConfigurationEnum.FTP_USERNAME, ftpUserName);
                     parametersContainerForModbusTCP.AddParamWithValue(StandardConfigurationEnum.FTPPassword, ftpPassword);
                     return ValidateModbusGateway(dataFetchType, parametersContainerForModbusTCP);
                 case FetchTypeEnum.AddonPqzIp:
@@ -280,14 +277,14 @@ namespace FENROBEX.Server.Managers.FileFetcher
                         (unitType == ComponentUnitTypeEnum.PQZGateway || unitType == ComponentUnitTypeEnum.PQZGatewayOEM))
                     {
                         var parametersContainerPQZ = new ConfigurationParameterAndValueContainer();
-                        var addressParam = new ConfigurationParameterAndValue(StandardConfigurationEnum.Address, new FENROBEXValue<string>(remoteHostIP, FENROBEXType.String), null);
-                        var fetchTypeParam = new ConfigurationParameterAndValue(StandardConfigurationEnum.DataFetchTypeCR411x5x, new FENROBEXValue<string>(dataFetchTypeString, FENROBEXType.String), null);
+                        var addressParam = new ConfigurationParameterAndValue(StandardConfigurationEnum.Address, new FENROBEXValue<string>(remoteHostIP, FENROBEXType.STRING), null);
+                        var fetchTypeParam = new ConfigurationParameterAndValue(StandardConfigurationEnum.DataFetchTypeCR411x5x, new FENROBEXValue<string>(dataFetchTypeString, FENROBEXType.STRING), null);
                         var keepAliveParam = new ConfigurationParameterAndValue(StandardConfigurationEnum.UseFTP_KeepAliveProperty, new FENROBEXValue<bool>(useFTPKeepAlive, FENROBEXType.Bool), null);
                         parametersContainerPQZ.Add(addressParam);
                         parametersContainerPQZ.Add(fetchTypeParam);
                         parametersContainerPQZ.Add(keepAliveParam);
-                        parametersContainerPQZ.AddParamWithValue(StandardConfigurationEnum.Password, password);
-                        parametersContainerPQZ.AddParamWithValue(StandardConfigurationEnum.UserName, userName);
+                        parametersContainerPQZ.AddParamWithValue(StandardConfigurationEnum.STD_PASSWORD, password);
+                        parametersContainerPQZ.AddParamWithValue(StandardConfigurationEnum.STD_USER_NAME, userName);
                         return ValidatePQZGateway(parametersContainerPQZ);
                     }
 
@@ -298,14 +295,14 @@ namespace FENROBEX.Server.Managers.FileFetcher
                     {
                         var parametersContainerForPac = new ConfigurationParameterAndValueContainer();
                         parametersContainerForPac.AddParamWithValue(StandardConfigurationEnum.Address, remoteHostIP);
-                        parametersContainerForPac.AddParamWithValue(StandardConfigurationEnum.Password, password);
-                        parametersContainerForPac.AddParamWithValue(StandardConfigurationEnum.UserName, userName);
+                        parametersContainerForPac.AddParamWithValue(StandardConfigurationEnum.STD_PASSWORD, password);
+                        parametersContainerForPac.AddParamWithValue(StandardConfigurationEnum.STD_USER_NAME, userName);
                         parametersContainerForPac.AddParamWithValue(StandardConfigurationEnum.RootFolder, rootFolder);
                         parametersContainerForPac.AddParamWithValue(StandardConfigurationEnum.PortNo, port);
-                        parametersContainerForPac.AddParamWithValue(StandardConfigurationEnum.FTPUserName, ftpUserName);
+                        parametersContainerForPac.AddParamWithValue(StandardConfigurationEnum.FTP_USERNAME, ftpUserName);
                         parametersContainerForPac.AddParamWithValue(StandardConfigurationEnum.FTPPassword, ftpPassword);
                         PQZStatus modbusStatus = ValidateModbusGateway(FetchTypeEnum.ModbusWiresharkTCP, parametersContainerForPac);
-                        if (modbusStatus != PQZStatus.Success)
+                        if (modbusStatus != PQZStatus.OK)
                         {
                             return modbusStatus;
                         }
@@ -318,7 +315,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                     var parametersContainerForGateway = new ConfigurationParameterAndValueContainer();
                     GetConfForValidateConnection(localComp, out password, out userName, out rootFolder, out ftpUserName, out ftpPassword, out port, out usePasive);
                     parametersContainerForGateway.AddParamWithValue(StandardConfigurationEnum.Address, remoteHostIP);
-                    parametersContainerForGateway.AddParamWithValue(StandardConfigurationEnum.Password, password);
+                    parametersContainerForGateway.AddParamWithValue(StandardConfigurationEnum.STD_PASSWORD, password);
                     return ValidateConnection(gatewayCode, parametersContainerForGateway);
                 case FetchTypeEnum.IoTOperation:
                     // The PMU gateway receives every configuration value of the component rather
@@ -443,15 +440,15 @@ namespace FENROBEX.Server.Managers.FileFetcher
         {
             // Values that are not configured are left as whatever TryGetLastConfiguration gives
             // back when it fails. Callers check for null or empty before use where it matters.
-            localComp.TryGetLastConfiguration(StandardConfigurationEnum.Password, out password);//Use the Password associated to the FTP
-            localComp.TryGetLastConfiguration(StandardConfigurationEnum.UserName, out userName);//Use the User name associated to the FTP
+            localComp.TryGetLastConfiguration(StandardConfigurationEnum.STD_PASSWORD, out password);//Use the Password associated to the FTP
+            localComp.TryGetLastConfiguration(StandardConfigurationEnum.STD_USER_NAME, out userName);//Use the User name associated to the FTP
             localComp.TryGetLastConfiguration(StandardConfigurationEnum.RootFolder, out rootFolder);//Use the Root folder associated to the FTP
             if (!localComp.TryGetLastConfiguration(StandardConfigurationEnum.PasiveModeFTP, out usePasive))//Use the Passive mode associated to the FTP
             {
                 usePasive = true;
             }
             localComp.TryGetLastConfiguration(StandardConfigurationEnum.PortNo, out port);
-            localComp.TryGetLastConfiguration(StandardConfigurationEnum.FTPUserName, out ftpUserName);//Use the Other User name associated to the FTP
+            localComp.TryGetLastConfiguration(StandardConfigurationEnum.FTP_USERNAME, out ftpUserName);//Use the Other User name associated to the FTP
             localComp.TryGetLastConfiguration(StandardConfigurationEnum.FTPPassword, out ftpPassword);//Use the Other User pass associated to the FTP
         }
 
@@ -481,7 +478,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                     bool isActiveModeFTP = false;
                     if (!string.IsNullOrEmpty(dataFetchMethod))
                     {
-                        if (dataFetchMethod.Equals(FetchTypeEnum.Ftps.ToString()))
+                        if (dataFetchMethod.Equals(FetchTypeEnum.FTPS.ToString()))
                         {
                             isActiveModeFTP = true;
                         }

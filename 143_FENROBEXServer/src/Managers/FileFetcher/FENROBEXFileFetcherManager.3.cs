@@ -16,48 +16,23 @@ using FENROBEX.Data.FileProcess;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.FTP;
-using FENROBEX.HTTP;
-using FENROBEX.Server.Common.ConfigurationDataBase;
 using FENROBEX.Server.Common.GlobalConfigurations;
-using FENROBEX.Server.Common.HelperMethods;
-using FENROBEX.Server.Common.ServerPerformance;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.DA.CalculationRequests;
-using FENROBEX.Server.Managers.CalLogic;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Configurations;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Server.Managers.FilesFetcher;
-using FENROBEX.Server.Operations;
-using FENROBEX.Server.PQZIPReader;
 using FENROBEX.Service;
 using Polly;
-using FENROBEX.Data.Utilities;
 using System.IO;
-using FENROBEX.Data.Threading;
 using System.ComponentModel.Composition;
-using FENROBEX.Data.FTP;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events;
 using System.DirectoryServices.ActiveDirectory;
 using TelroLor;
-using FENROBEX.Server.Common.CultureUtilities;
-using FENROBEX.Data.Components.Records;
-using FENROBEX.Server.DA.Components;
-using FENROBEX.Data.X509.Enums;
-using FENROBEX.Data.X509.Events;
 using FENROBEX.Server.Managers.Security;
-using FENROBEX.Data.Settings.Enums;
-using FENROBEX.Data.Resources;
 using FENROBEX.Server.Common;
-using FENROBEX.Data.Configurations.Records;
-using FENROBEX.Data.Settings;
-using FENROBEX.Data.Configurations.ConfigurationLocation.ConfigurationLocations;
-using FENROBEX.Server.DA.Common;
 using System.Net.Sockets;
 using System.Security.Authentication;
-using FENROBEX.PowerQuality.PointList;
-using FENROBEX.PowerQuality.PLC;
 
 namespace FENROBEX.Server.Managers.FileFetcher
 {
@@ -382,7 +357,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
       foreach (FENROBEXRecordBase record in respones.GetRecords())
       {
 
-        if (record.RecordType == RecordType.OPERATION_RESPONSE)
+        if (record.RecordType == RecordType.OperationResponse)
         {
           OperationResponseRecord opRes = record as OperationResponseRecord;
 

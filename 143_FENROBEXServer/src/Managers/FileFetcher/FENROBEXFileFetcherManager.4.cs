@@ -1,13 +1,4 @@
 using Microsoft.VisualBasic.Devices;
-using FENROBEX.CommonTask.Common.DataObjectFileTask;
-using FENROBEX.CommonTask.Common.DataObjectFileTask.Events;
-using FENROBEX.CommonTask.FileFetcherTask;
-using FENROBEX.CommonTask.FileProcess;
-using FENROBEX.CommonTask.Files.Common.Enums;
-using FENROBEX.CommonTask.Files.Fetching.Task;
-using FENROBEX.CommonTask.Files.Fetching.Task.Events;
-using FENROBEX.CommonTask.Files.Fetching.Task.Events.Notify;
-using FENROBEX.CommonTask.Utilities;
 using FENROBEX.Data;
 using FENROBEX.Data.Common.Fetching;
 using FENROBEX.Data.Common.Values;
@@ -15,17 +6,13 @@ using FENROBEX.Data.Component;
 using FENROBEX.Data.Component.Enum;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Database;
-using FENROBEX.Data.Devices;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Data.Extensions;
 using FENROBEX.Data.File;
 using FENROBEX.Data.File.Common;
 using FENROBEX.Data.FileProcess;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.Topology;
 using FENROBEX.FTP;
 using FENROBEX.FTP.Common;
 using FENROBEX.Server.Components;
@@ -33,17 +20,9 @@ using FENROBEX.Server.Components.Enums;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.DataBase;
-using FENROBEX.Server.Managers.DataObject.DataObjectFileTask;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Server.Managers.FileFetcher.Events;
-using FENROBEX.Server.Managers.FileFetcher.Utilitys;
-using FENROBEX.Server.Managers.PowerQuality;
 using FENROBEX.Server.Managers.Security;
-using FENROBEX.Server.Managers.StateAnalysis;
 using FENROBEX.Service;
-using FENROBEX.Service.FileTransfer;
-using FENROBEX.Service.Utility;
-using FENROBEX.Translator.FENROBEX_PQZ;
 using TelroLor;
 using System;
 using System.Collections.Generic;
@@ -187,7 +166,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                     // that value is cast to GatewayConnectionTypeEnum for the
                                     // request.
                                     byte v = 0;
-                                    if (localComponent.TryGetLastConfiguration<byte>(StandardConfigurationEnum.GatewayConnectionType,
+                                    if (localComponent.TryGetLastConfiguration<byte>(StandardConfigurationEnum.STD_GATEWAY_CONNECTION_TYPE,
                                         out v) == false)
                                     {
                                     }
@@ -553,66 +532,6 @@ namespace FENROBEX.Server.Managers.FileFetcher
                     WriteMessageLog($"Error scan request, File Fetcher, {ex.Message}, guid: {localComponent.CompGuid.ToString()}", EventLogEntryType.Error);
                 }
             }
-        }
-        private async Task DownloadFiles(FENROBEXPhysicalComponent localComponent, ScanOrder scanOrder, FetchTypeEnum FetchType, List<StatusItem> downloadingRequired = null)
-        {
-            var fetchLevelPipe = localComponent.FetchConcurrenceLevel;
-            var fileDownloadingPipe = localComponent.DownloadConcurrenceLevel;
-
-            // MaxDegreeOfParallelism must be positive or DataflowBlockOptions.Unbounded. A level
-            // of 0 makes the setter throw, and a uint above int.MaxValue turns negative in the
-            // cast.
-            var optionsFetcher = new ExecutionDataflowBlockOptions { MaxDegreeOfParallelism = (int)fetchLevelPipe };
-            var optionsDownloader = new ExecutionDataflowBlockOptions { MaxDegreeOfParallelism = (int)fileDownloadingPipe };
-
-            var source_ScanOrders = new BufferBlock<ScanOrder>();
-
-            var singleScanOrderManager = new SingleScanOrderManager(localComponent, FetchType);
-
-            // Pipeline: scan orders → fetch (up to the fetch level at once) → file buffer →
-            // download (up to the download level at once). Every link propagates completion, so
-            // completing the first buffer drains the whole chain.
-            var fetccher_ScanOrders = new TransformManyBlock<ScanOrder, IStatusItemExList>(async order =>
-            {
-                try
-                {
-                    return await singleScanOrderManager.FetchFilesForScanOrder<StatusItemExListResult>(order);
-                }
-                catch (Exception ex)
-                {
-                    WriteMessageLog($"Error scan request, File Fetcher, fetch type: {(int)FetchType} with message \"{ex.Message}\"", EventLogEntryType.Error);
-                }
-                return null;
-            }, optionsFetcher);
-
-            source_ScanOrders.LinkTo(fetccher_ScanOrders, new DataflowLinkOptions { PropagateCompletion = true });
-
-            var source_Files = new BufferBlock<StateItemEx>();
-            // The parser gets source_Files.SendAsync, so it can feed items back into the file
-            // buffer. Once the fetch stage has completed, that buffer is completed too and
-            // declines anything sent to it.
-            var _FileTransactionResultParser = CommonFileTransferUtility.CreateResultParser(localComponent, _serviceStatus, downloadingRequired, source_Files.SendAsync);
-            var fileDownloadingManager = new FileTransactionResultManager(localComponent, _FileTransactionResultParser);
-
-            var downloader_Files = new ActionBlock<StateItemEx>(async stateItemEx => { await fileDownloadingManager.ProcessPipeFileTransactionRequest(stateItemEx); }, optionsDownloader);
-
-            fetccher_ScanOrders.LinkTo(source_Files, new DataflowLinkOptions { PropagateCompletion = true });
-            source_Files.LinkTo(downloader_Files, new DataflowLinkOptions { PropagateCompletion = true });
-
-            // Load".
-            PostScanOrders(localComponent, source_ScanOrders, scanOrder, FetchType);
-
-            // Clean up.
-            source_ScanOrders.Complete();
-            // Awaiting the last block covers every stage, since completion flows down the links.
-            await downloader_Files.Completion;
-
-            // The parser is disposed only after the downloader has finished, because downloads use
-            // it until then.
-            _FileTransactionResultParser?.Dispose();
-
-            // File state is saved once, after every download of this run.
-            await CommonFileTransferUtility.SaveComponentFileState(localComponent);
         }
 
         #region Utility functions

@@ -586,7 +586,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                                             operationRequestContainer.AddParamWithValue<ListValuesContainer<string>>(StandardConfigurationEnum.LisDeviceCompatibleExtensions, new ListValuesContainer<string>(extensionsFilter));
                                                             if (_FolderToFetch != null)
                                                             {
-                                                                operationRequestContainer.AddParamWithValue<string>(new StandardConfiguration(StandardConfigurationEnum.FileName, FENROBEXType.String), _FolderToFetch.FullName);
+                                                                operationRequestContainer.AddParamWithValue<string>(new StandardConfiguration(StandardConfigurationEnum.STD_FILE_NAME, FENROBEXType.STRING), _FolderToFetch.FullName);
                                                             }
 
                                                             try
@@ -785,13 +785,13 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                                         while (!fetchSucceeded)
                                                         {
                                                             ConfigurationParameterAndValueContainer requestParameters = new ConfigurationParameterAndValueContainer();
-                                                            requestParameters.AddParamWithValue<string>(new StandardConfiguration(StandardConfigurationEnum.FileName, FENROBEXType.String), directory);
-                                                            requestParameters.AddParamWithValue<uint>(new StandardConfiguration(StandardConfigurationEnum.PageIndex, FENROBEXType.UInt32), pageIndex);
+                                                            requestParameters.AddParamWithValue<string>(new StandardConfiguration(StandardConfigurationEnum.STD_FILE_NAME, FENROBEXType.STRING), directory);
+                                                            requestParameters.AddParamWithValue<uint>(new StandardConfiguration(StandardConfigurationEnum.PageIndex, FENROBEXType.UINT4), pageIndex);
                                                             OperationRequestRecord listDirectoryRequest = new OperationRequestRecord(null, OperationType.HttpListDirectory, requestParameters);
                                                             FENROBEXRequest shortPullRequest = new FENROBEXRequest();
                                                             shortPullRequest.AddRecord(listDirectoryRequest);
                                                             byte gatewayConnectionType = 0;
-                                                            localComponent.TryGetLastConfiguration<byte>(StandardConfigurationEnum.GatewayConnectionType, out gatewayConnectionType);
+                                                            localComponent.TryGetLastConfiguration<byte>(StandardConfigurationEnum.STD_GATEWAY_CONNECTION_TYPE, out gatewayConnectionType);
 
                                                             try
                                                             {
@@ -867,7 +867,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                                             operationRequestContainer.AddParamWithValue<ListValuesContainer<string>>(StandardConfigurationEnum.LisDeviceCompatibleExtensions, new ListValuesContainer<string>(extensionsFilter));
                                                             if (_FolderToFetch != null)
                                                             {
-                                                                operationRequestContainer.AddParamWithValue<string>(new StandardConfiguration(StandardConfigurationEnum.FileName, FENROBEXType.String), _FolderToFetch.FullName);
+                                                                operationRequestContainer.AddParamWithValue<string>(new StandardConfiguration(StandardConfigurationEnum.STD_FILE_NAME, FENROBEXType.STRING), _FolderToFetch.FullName);
                                                             }
 
                                                             try

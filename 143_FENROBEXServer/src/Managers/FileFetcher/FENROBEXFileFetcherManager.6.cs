@@ -2,25 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using FENROBEX.Common;
-using FENROBEX.CommonTask.Tasks;
-using FENROBEX.CommonTask.Translator;
 using FENROBEX.Data.Common.Fetching;
-using FENROBEX.Data.Components;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.File;
 using FENROBEX.Data.File.Common;
 using FENROBEX.Data.FileProcess;
-using FENROBEX.Data.Licensing;
-using FENROBEX.Data.Mode;
-using FENROBEX.Data.Workspace;
 using FENROBEX.Logging;
 using FENROBEX.Security;
 using FENROBEX.Server.Common.Scheduler;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.LongRunning;
-using FENROBEX.Stadistic;
 using WinSCP;
-using static FENROBEX.CommonTask.Tasks.ExceptionHandler;
 
 namespace FENROBEX.Server.Managers.FileFetcher
 {

@@ -1,4 +1,3 @@
-using FENROBEX.AddIn.Timer;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,66 +20,33 @@ using System.ServiceProcess;
 using FENROBEX.Data.Configurations;
 using WinSCP;
 using System.Diagnostics;
-using FENROBEX.Server.Managers.Analytics;
 using System.Net;
 using System.Runtime.Remoting.Channels;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Server.Managers.Components;
-using FENROBEX.Server.EventLogger;
-using FENROBEX.Server.Managers.Communications;
 using FENROBEX.Server.Managers.Events;
 using FENROBEX.Server.Managers.Security;
-using FENROBEX.Server.NetServer;
-using FENROBEX.Server.Services;
-using FENROBEX.Server.CLRCommunication;
 using FENROBEX.Server.Managers.Configurations;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.PQZIP;
-using FENROBEX.Server.Managers.OperationRequest;
-using FENROBEX.Data.Media;
-using FENROBEX.Service.Service;
-using FENROBEX.Server.JSCommunication;
-using FENROBEX.Server.Managers.SoftwareLicenses;
 using System.Net.Sockets;
 using System.Net.Http;
 using Common.Logging;
 using System.Collections.Concurrent;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Managers.Users;
-using FENROBEX.Server.Managers.Write;
 using System.Security.Authentication;
-using FENROBEX.Data.Operations.Allowence;
-using FENROBEX.Data.Operations;
-using FENROBEX.Data.Operations.Base;
-using FENROBEX.Data.Action;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Dialup.Common;
 using FENROBEX.PQZIP;
-using FENROBEX.Data.Serialization;
-using FENROBEX.Data.Event.ResourceProvider;
 using System.Resources;
-using FENROBEX.Packets.PQNetConsts;
-using PQZBinaryToExcel.Basic;
-using PQZBinaryToExcel;
 using System.Threading.Tasks.Dataflow;
 using FENROBEX.Data.Device;
 using System.Data;
-using FENROBEX.Data.Records;
 using FENROBEX.Security;
 using Npgsql;
 using NpgsqlTypes;
 using FENROBEX.Server.Managers;
-using FENROBEX.Server.Managers.Database;
-using FENROBEX.Data.Event;
 using System.Runtime.InteropServices;
-using FENROBEX.Common.Helpers;
-using FENROBEX.Server.Application;
-using FENROBEX.Server.Application.ServiceMessages;
-using FENROBEX.Server.Application.ServiceMessages.ServiceRequestHandlerCommon;
-using PQZIPHandler;
-using FENROBEX.Data.Message;
-using FENROBEX.Server.Managers.Logs;
 using System.Runtime.CompilerServices;
 
 namespace FENROBEX.Server.Managers.FileFetcher
@@ -140,9 +106,9 @@ namespace FENROBEX.Server.Managers.FileFetcher
                 if (removeFromStartDate && (downloadingRequired.Count > 0))
                 {
                     List<StatusItem> downloadItemsToDeletedList = new List<StatusItem>();
-                    List<StatusItem> downloadedItems = localComponent.GetItemsWithSpecificStatus(FileItemStatus.DOWNLOADED.ToString(), this._FileParam);
+                    List<StatusItem> downloadedItems = localComponent.GetItemsWithSpecificStatus(FileItemStatus.Downloaded.ToString(), this._FileParam);
                     List<StatusItem> convertedItems = localComponent.GetItemsWithSpecificStatus(FileItemStatus.CONVERTED.ToString(), this._FileParam);
-                    List<StatusItem> processedItems = localComponent.GetItemsWithSpecificStatus(FileItemStatus.PROCESSED.ToString(), this._FileParam);
+                    List<StatusItem> processedItems = localComponent.GetItemsWithSpecificStatus(FileItemStatus.Processed.ToString(), this._FileParam);
 
 
                     foreach (StatusItem dItem in downloadingRequired)
@@ -341,7 +307,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
 
                 // These unit types over HTTP or HTTPS have their own fetcher and never enter the
                 // per-file loop.
-                if ((FetchType == FetchTypeEnum.HTTPS || FetchType == FetchTypeEnum.HTTP)
+                if ((FetchType == FetchTypeEnum.Https || FetchType == FetchTypeEnum.Http)
                     && (unitTypeEnum == ComponentUnitTypeEnum.PQBOXDB_PI1 || unitTypeEnum == ComponentUnitTypeEnum.powersight_db_pi1 || unitTypeEnum == ComponentUnitTypeEnum.ecoreports))
                 {
                     await GetFilesByHTTP(filesToDownload, localComponent, unitTypeEnum);
@@ -370,8 +336,8 @@ namespace FENROBEX.Server.Managers.FileFetcher
                 {
                     localComponent.TryGetLastConfiguration<string>(StandardConfigurationEnum.RemoteFilesPath, out remoteFilesPath);
                 }
-                localComponent.TryGetLastConfiguration<string>(StandardConfigurationEnum.Username, out username);
-                localComponent.TryGetLastConfiguration<string>(StandardConfigurationEnum.Password, out password);
+                localComponent.TryGetLastConfiguration<string>(StandardConfigurationEnum.STD_USER_NAME, out username);
+                localComponent.TryGetLastConfiguration<string>(StandardConfigurationEnum.STD_PASSWORD, out password);
                 bool deleteTheOriginalFile;
                 // If not configured, originals are deleted from the device after fetching.
                 if (!localComponent.TryGetLastConfiguration<bool>(StandardConfigurationEnum.DELETE_ORIGINAL_FILE, out deleteTheOriginalFile))
@@ -582,7 +548,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                                         goto case FTPErrorEnum.LOGIN_WITH_DEFAULT_CREDENTIALS_FAILED;
                                                     }
 
-                                                case FTPErrorEnum.TIMEOUT:
+                                                case FTPErrorEnum.TimeOut:
                                                     {
                                                         goto case FTPErrorEnum.LOGIN_WITH_DEFAULT_CREDENTIALS_FAILED;
                                                     }
@@ -718,7 +684,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                                         goto case FTPErrorEnum.LOGIN_WITH_DEFAULT_CREDENTIALS_FAILED;
                                                     }
 
-                                                case FTPErrorEnum.TIMEOUT:
+                                                case FTPErrorEnum.TimeOut:
                                                     {
                                                         goto case FTPErrorEnum.LOGIN_WITH_DEFAULT_CREDENTIALS_FAILED;
                                                     }
@@ -899,8 +865,8 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                                 // reads it, see the reread value.
                                                 remoteFilesPath = string.Empty;
 
-                                                localComponent.TryGetLastConfiguration<string>(StandardConfigurationEnum.Username, out username_local);
-                                                localComponent.TryGetLastConfiguration<string>(StandardConfigurationEnum.Password, out password_local);
+                                                localComponent.TryGetLastConfiguration<string>(StandardConfigurationEnum.STD_USER_NAME, out username_local);
+                                                localComponent.TryGetLastConfiguration<string>(StandardConfigurationEnum.STD_PASSWORD, out password_local);
                                                 // This rereads the time-limit flag into the outer
                                                 // variable. The gateway applies its own time window
                                                 // from these values.
@@ -936,7 +902,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                                 // the status store from growing without bound.
                                                 if (getFile.ToUpper().Equals(".PQZ") && localComponent.GetStatusItemsNumberWithSpecificExtension(getFile, this._FileParam) > 100)
                                                 {
-                                                    localComponent.RemoveFileItemByStatusAndExtension(getFile, null, false, new string[2] { FileItemStatus.DOWNLOADED.ToString(), FileItemStatus.CONVERTED.ToString() });
+                                                    localComponent.RemoveFileItemByStatusAndExtension(getFile, null, false, new string[2] { FileItemStatus.Downloaded.ToString(), FileItemStatus.CONVERTED.ToString() });
                                                 }
 
 
@@ -1090,13 +1056,13 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                 // For a plain file tempFile equals downloadFilePath, so the name
                                 // does not change. Only flattened CSV names differ.
                                 string incomingFile = fileToDownload.FullName.Replace(tempFile, downloadFilePath);
-                                statusItem = new StatusItem(incomingFile, FileItemStatus.DOWNLOADED.ToString(), null);
+                                statusItem = new StatusItem(incomingFile, FileItemStatus.Downloaded.ToString(), null);
                                 localComponent.InsertItems(new List<StatusItem>() { statusItem }, this._FileParam);
                             }
                             else
                             {
                                 string tempFull = fileToDownload.FullName;
-                                statusItem = new StatusItem(tempFull, FileItemStatus.DOWNLOADED.ToString(), null);
+                                statusItem = new StatusItem(tempFull, FileItemStatus.Downloaded.ToString(), null);
                                 localComponent.UpdateItemStatus(statusItem, this._FileParam);
                             }
 
@@ -1118,7 +1084,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
 
                             }
                             string tempFull = fileToDownload.FullName;
-                            statusItem = new StatusItem(tempFull, FileItemStatus.DOWNLOADED.ToString(), null);
+                            statusItem = new StatusItem(tempFull, FileItemStatus.Downloaded.ToString(), null);
                             if (removeFromStartDate)
                             {
                                 localComponent.DeleteItemStatus(statusItem, this._FileParam);
@@ -1126,7 +1092,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                 // Same renaming as above, so an already-present file is recorded
                                 // under the same name as a freshly fetched one.
                                 string fileInIncoming = fileToDownload.FullName.Replace(tempFile, downloadFilePath);
-                                statusItem = new StatusItem(fileInIncoming, FileItemStatus.DOWNLOADED.ToString(), null);
+                                statusItem = new StatusItem(fileInIncoming, FileItemStatus.Downloaded.ToString(), null);
                             }
                             localComponent.UpdateItemStatus(statusItem, this._FileParam);
 

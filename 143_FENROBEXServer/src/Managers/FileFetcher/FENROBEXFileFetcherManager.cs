@@ -180,13 +180,13 @@ namespace FENROBEX.Server.Managers.FileFetcher
             bool validateCetificate;
 
             operConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.IP_UNIT, out ip);
-            operConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.Password, out password);
-            operConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.Username, out userName);
+            operConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.STD_PASSWORD, out password);
+            operConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.STD_USER_NAME, out userName);
             operConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.RootFolder, out rootFolder);
-            operConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.FTPUsername, out ftpUserName);
+            operConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.FTP_USERNAME, out ftpUserName);
             operConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.FTPPassword, out ftpPassword);
             operConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.Port, out port);
-            operConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.UnitType, out unitType);
+            operConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.STD_UNIT_TYPE, out unitType);
 
             // The plain mapping file name is resolved only when DefaultFetchingMethod is absent
             // and FetchingMethod is present; any failure in that lookup leaves the gateway code
@@ -198,7 +198,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                 {
                     gatewayCode = (FENROBEXConfigurationManager.Instance.
                         GetConfigurationDefaultValueOfUnit(
-                            new CustomConfiguration(CustomConfigurationEnum.MappingConfigFileName, FENROBEXType.String),
+                            new CustomConfiguration(CustomConfigurationEnum.MappingConfigFileName, FENROBEXType.STRING),
                             unitType)
                             .ConfigurationValue as FENROBEXValue<string>).Value;
                 }
@@ -267,7 +267,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                     fetchingMethodStr = defaultValueFetchMethodValue;
 
                     gatewayCode = (FENROBEXConfigurationManager.Instance.GetConfigurationDefaultValueOfUnit(
-                        new CustomConfiguration(CustomConfigurationEnum.MappingConfigFileNameSecure, FENROBEXType.String),
+                        new CustomConfiguration(CustomConfigurationEnum.MappingConfigFileNameSecure, FENROBEXType.STRING),
                             unitType).ConfigurationValue as FENROBEXValue<string>).Value;
                 }
                 else
@@ -276,7 +276,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                     fetchingMethodStr = defaultFetchMethodValue;
 
                     gatewayCode = (FENROBEXConfigurationManager.Instance.GetConfigurationDefaultValueOfUnit(
-                        new CustomConfiguration(CustomConfigurationEnum.MappingConfigFileName, FENROBEXType.String),
+                        new CustomConfiguration(CustomConfigurationEnum.MappingConfigFileName, FENROBEXType.STRING),
                             unitType).ConfigurationValue as FENROBEXValue<string>).Value;
                 }
             }
@@ -294,7 +294,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
 
                     if (SolsaVelsManager.Instance.TryGetComponent(unitGuid, true, true, out unit))
                     {
-                        unitType = unit.GetLastConfiguration<string>(StandardConfigurationEnum.UnitType);
+                        unitType = unit.GetLastConfiguration<string>(StandardConfigurationEnum.STD_UNIT_TYPE);
 
                         string fetchingMethodNormal;
                         // When the configuration carries DefaultFetchingMethod, the secure mapping
@@ -303,13 +303,13 @@ namespace FENROBEX.Server.Managers.FileFetcher
                         if (operConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.DefaultFetchingMethod, out fetchingMethodNormal))
                         {
                             gatewayCode = (FENROBEXConfigurationManager.Instance.GetConfigurationDefaultValueOfUnit(
-                                new CustomConfiguration(CustomConfigurationEnum.MappingConfigFileNameSecure, FENROBEXType.String),
+                                new CustomConfiguration(CustomConfigurationEnum.MappingConfigFileNameSecure, FENROBEXType.STRING),
                                     unitType).ConfigurationValue as FENROBEXValue<string>).Value;
                         }
                         else
                         {
                             gatewayCode = (FENROBEXConfigurationManager.Instance.GetConfigurationDefaultValueOfUnit(
-                                new CustomConfiguration(CustomConfigurationEnum.MappingConfigFileName, FENROBEXType.String),
+                                new CustomConfiguration(CustomConfigurationEnum.MappingConfigFileName, FENROBEXType.STRING),
                                     unitType).ConfigurationValue as FENROBEXValue<string>).Value;
                         }
                     }
@@ -391,7 +391,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                     // Only failures that come with an exception message are reported as a
                     // fetching-error system event; the message is prefixed with the address so the
                     // event identifies the meter.
-                    if (status != PQZStatus.Success && !string.IsNullOrEmpty(exMessage))
+                    if (status != PQZStatus.OK && !string.IsNullOrEmpty(exMessage))
                     {
                         exMessage = ip + " ex : " + exMessage;
                         SystemEvent sysEvent = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, EventClass.FetchingError, PQZDateTime.UtcNowTelroLor, new List<string>() { exMessage }, 120, string.Empty, GeneratedByEnum.Server.ToString(), "", "", EventStatusEnum.Reported);
@@ -400,11 +400,11 @@ namespace FENROBEX.Server.Managers.FileFetcher
 
                     return status;
 
-                case FetchTypeEnum.Local:
+                case FetchTypeEnum.LOCAL:
                     // Local fetching needs only the root folder to exist on this server.
                     if (Directory.Exists(rootFolder))
                     {
-                        return PQZStatus.Success;
+                        return PQZStatus.OK;
                     }
 
                     return PQZStatus.Local_RootFolderIsNotExisted;
@@ -415,7 +415,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                     FENROBEXRecordsContainer request = new FENROBEXRequest();
                     // The validation request carries the original operation configurations to the
                     // IEC 61850 gateway add-on, encoded as a binary request message.
-                    OperationRequestRecord operReq = new OperationRequestRecord(null, OperationType.ValidateConnection, operConfigurations);
+                    OperationRequestRecord operReq = new OperationRequestRecord(null, OperationType.VALIDATE_CONNECTION, operConfigurations);
                     request.AddRecord(operReq);
 
                     byte[] reqBytes = PQZBinaryWriter.WriteMessage(request);
@@ -448,13 +448,13 @@ namespace FENROBEX.Server.Managers.FileFetcher
                     if (unitType == "Siemens PAC5200")
                     {
                         PQZStatus modbusResult = ValidateModbusGateway(operConfigurations, "Modbus");
-                        if (modbusResult != PQZStatus.Success)
+                        if (modbusResult != PQZStatus.OK)
                         {
                             return modbusResult;
                         }
                         GatewayWrapper siemensPAC5200GW = FENROBEXAddOnManager.Instance.GetGatewayByName("SiemensPAC");
                         FENROBEXRecordsContainer request1 = new FENROBEXRequest();
-                        OperationRequestRecord operReq1 = new OperationRequestRecord(null, OperationType.ValidateConnection, operConfigurations);
+                        OperationRequestRecord operReq1 = new OperationRequestRecord(null, OperationType.VALIDATE_CONNECTION, operConfigurations);
                         request1.AddRecord(operReq1);
 
                         byte[] reqBytes1 = PQZBinaryWriter.WriteMessage(request1);
@@ -489,18 +489,18 @@ namespace FENROBEX.Server.Managers.FileFetcher
 
                         ConfigurationParameterAndValueContainer config = new ConfigurationParameterAndValueContainer();
                         ConfigurationParameterAndValue ipConfig = new ConfigurationParameterAndValue(StandardConfigurationEnum.IP_UNIT,
-                                                                                                     new FENROBEXValue<string>(ip, FENROBEXType.String));
+                                                                                                     new FENROBEXValue<string>(ip, FENROBEXType.STRING));
                         ConfigurationParameterAndValue fetchingConfig = new ConfigurationParameterAndValue(StandardConfigurationEnum.FetchingMethod,
-                                                                                                          new FENROBEXValue<string>(fetchingMethodStr, FENROBEXType.String));
+                                                                                                          new FENROBEXValue<string>(fetchingMethodStr, FENROBEXType.STRING));
                         ConfigurationParameterAndValue validateConfig = new ConfigurationParameterAndValue(StandardConfigurationEnum.ValidateCertificate,
-                                                                                                           new FENROBEXValue<bool>(validateCetificate, FENROBEXType.Boolean));
+                                                                                                           new FENROBEXValue<bool>(validateCetificate, FENROBEXType.BOOL));
 
                         config.Add(ipConfig);
                         config.Add(fetchingConfig);
                         config.Add(validateConfig);
 
-                        config.AddParamWithValue(StandardConfigurationEnum.Password, password);
-                        config.AddParamWithValue(StandardConfigurationEnum.Username, userName);
+                        config.AddParamWithValue(StandardConfigurationEnum.STD_PASSWORD, password);
+                        config.AddParamWithValue(StandardConfigurationEnum.STD_USER_NAME, userName);
 
                         return ValidatePQZGateway(config);
                     }
@@ -508,14 +508,14 @@ namespace FENROBEX.Server.Managers.FileFetcher
                     if (unitType == "Siemens PAC5200")
                     {
                         PQZStatus modbusResult = ValidateModbusGateway(operConfigurations, "Modbus");
-                        if (modbusResult != PQZStatus.Success)
+                        if (modbusResult != PQZStatus.OK)
                         {
                             return modbusResult;
                         }
                         GatewayWrapper siemensPAC5200GW = FENROBEXAddOnManager.Instance.GetGatewayByName("SiemensPAC");
                         FENROBEXRecordsContainer request1 = new FENROBEXRequest();
 
-                        OperationRequestRecord operReq1 = new OperationRequestRecord(null, OperationType.ValidateConnection, operConfigurations);
+                        OperationRequestRecord operReq1 = new OperationRequestRecord(null, OperationType.VALIDATE_CONNECTION, operConfigurations);
                         request1.AddRecord(operReq1);
 
                         byte[] reqBytes1 = PQZBinaryWriter.WriteMessage(request1);
@@ -548,8 +548,8 @@ namespace FENROBEX.Server.Managers.FileFetcher
                         // file code, with only address and credentials.
                         ConfigurationParameterAndValueContainer config = new ConfigurationParameterAndValueContainer();
                         config.AddParamWithValue(StandardConfigurationEnum.IP_UNIT, ip);
-                        config.AddParamWithValue(StandardConfigurationEnum.Username, userName);
-                        config.AddParamWithValue(StandardConfigurationEnum.Password, password);
+                        config.AddParamWithValue(StandardConfigurationEnum.STD_USER_NAME, userName);
+                        config.AddParamWithValue(StandardConfigurationEnum.STD_PASSWORD, password);
 
                         return ValidateConnection(gatewayCode, config);
                     }

@@ -7,6 +7,10 @@ namespace FENROBEX.Server.Managers.FileFetcher
     {
         Data = 0,
         File =1,
-        Auto = 2
+        Auto = 2,
+        // Names the server and other parts use.
+        SSHShell = 3,
+        Scanner = 4,
+        Downloader = 5
     }
 }

@@ -259,7 +259,7 @@ namespace FENROBEX.Server.Managers.FileProcess
                 }
                 //creating the structeure for the push task
                 PushInformationData pushInfo;
-                if (TryGetPushToInfrormation(localComponent, out pushInfo) != PQZStatus.Success)
+                if (TryGetPushToInfrormation(localComponent, out pushInfo) != PQZStatus.OK)
                 {
                     localComponent.TransferDataStatus = TransferDataStatus.ConfigurationPushToProblem;
                     return;
@@ -340,7 +340,7 @@ namespace FENROBEX.Server.Managers.FileProcess
             {
                 FENROBEXRemoteComponent remoteComp;
                 PQZStatus status = localComponent.TryGetRemoteComponent(out remoteComp);
-                if (status != PQZStatus.Success)
+                if (status != PQZStatus.OK)
                 {
                     // A missing remote configuration raises an event naming the remote id, and the
                     // push is abandoned for this pass.
@@ -362,7 +362,7 @@ namespace FENROBEX.Server.Managers.FileProcess
                 string logMsg = "Fail to get component configuration. error : " + exc.Message;
                 WriteMessageLog(logMsg, EventLogEntryType.Error);
             }
-            return PQZStatus.Fail;
+            return PQZStatus.FAIL;
         }
         private class PushInformationData
         {
@@ -535,7 +535,7 @@ namespace FENROBEX.Server.Managers.FileProcess
                             return;
                         }
                         OperationResponseRecord operResponse = rec as OperationResponseRecord;
-                        if (operResponse != null && operResponse.Status == PQZStatus.Success)
+                        if (operResponse != null && operResponse.Status == PQZStatus.OK)
                         {
                             if (isFinished == true)
                             {
@@ -635,7 +635,7 @@ namespace FENROBEX.Server.Managers.FileProcess
                             return;
                         }
                         OperationResponseRecord operResponse = rec as OperationResponseRecord;
-                        if (operResponse != null && operResponse.Status == PQZStatus.Success)
+                        if (operResponse != null && operResponse.Status == PQZStatus.OK)
                         {
                             //1.update progress 2. file succeed update the db insert tlog and delete file
                             filePathAndAttempts.Status = FileProcessStatus.Success;

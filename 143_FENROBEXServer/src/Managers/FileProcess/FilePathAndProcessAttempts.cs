@@ -12,7 +12,7 @@ namespace FENROBEX.Server.Managers.FileProcess
       this.FilePath = filePath;
       this.ProcessAttempts = 1;
       Status = FileProcessStatus.Handling;
-      ParseError = ParseErrorEnum.Ok;
+      ParseError = ParseErrorEnum.OK;
       IsMoreThenOneFile = false;
       IsNeedToAddEnabledConfiguratiosn = false;
     }

@@ -243,7 +243,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                         // object. If several configurations fall in that range, the last one
                         // returned wins. Enumerable.Last throws InvalidOperationException if none
                         // is returned.
-                        var type = ((FENROBEXValue<byte>)comp.GetConfigurationByTime(new ChannelConfiguration(StandardConfigurationEnum.ChannelType, FENROBEXType.Uint8, kv.Key),
+                        var type = ((FENROBEXValue<byte>)comp.GetConfigurationByTime(new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TYPE, FENROBEXType.UINT8, kv.Key),
                                 dataObjectList[dataObjectIndex].StartTime, dataObjectList[dataObjectIndex].EndTime).Last().Value).Value;
 
                         // The defaults are a factor of 1 and an offset of 0, used when the channel
@@ -309,7 +309,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                             hasData = true;
                             // The 16-bit path uses the same channel-type lookup and scaling as the
                             // 32-bit path, except that there is no PMU override.
-                            var type = ((FENROBEXValue<byte>)comp.GetConfigurationByTime(new ChannelConfiguration(StandardConfigurationEnum.ChannelType, FENROBEXType.Uint8, kv.Key),
+                            var type = ((FENROBEXValue<byte>)comp.GetConfigurationByTime(new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TYPE, FENROBEXType.UINT8, kv.Key),
                                 dataObjectList[dataObjectIndex].StartTime, dataObjectList[dataObjectIndex].EndTime).Last().Value).Value;
 
                             float offset = 0;
@@ -408,7 +408,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                     if (cfg32 != null)
                     {
                         hasData = true;
-                        var type = ((FENROBEXValue<byte>)comp.GetConfigurationByTime(new ChannelConfiguration(StandardConfigurationEnum.ChannelType, FENROBEXType.Uint8, kv.Key),
+                        var type = ((FENROBEXValue<byte>)comp.GetConfigurationByTime(new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TYPE, FENROBEXType.UINT8, kv.Key),
                                 dataObjectList[dataObjectIndex].StartTime, dataObjectList[dataObjectIndex].EndTime).Last().Value).Value;
 
                         float offset = 0;
@@ -453,7 +453,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                         if (cfg16 != null)
                         {
                             hasData = true;
-                            var type = ((FENROBEXValue<byte>)comp.GetConfigurationByTime(new ChannelConfiguration(StandardConfigurationEnum.ChannelType, FENROBEXType.Uint8, kv.Key),
+                            var type = ((FENROBEXValue<byte>)comp.GetConfigurationByTime(new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TYPE, FENROBEXType.UINT8, kv.Key),
                                 dataObjectList[dataObjectIndex].StartTime, dataObjectList[dataObjectIndex].EndTime).Last().Value).Value;
 
                             float offset = 0;
@@ -545,7 +545,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                     cfg32 = cfg as ChannelSimpleAnalogue32FormatedData;
                     if (cfg32 != null)
                     {
-                        var type = ((FENROBEXValue<byte>)comp.GetConfigurationByTime(new ChannelConfiguration(StandardConfigurationEnum.ChannelType, FENROBEXType.Uint8, kv.Key),
+                        var type = ((FENROBEXValue<byte>)comp.GetConfigurationByTime(new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TYPE, FENROBEXType.UINT8, kv.Key),
                                 dataObjectList[dataObjectIndex].StartTime, dataObjectList[dataObjectIndex].EndTime).Last().Value).Value;
 
                         float offset = 0;
@@ -611,7 +611,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                         ChannelSimpleAnalogue16FormatedData cfg16 = cfg as ChannelSimpleAnalogue16FormatedData;
                         if (cfg16 != null)
                         {
-                            var type = ((FENROBEXValue<byte>)comp.GetConfigurationByTime(new ChannelConfiguration(StandardConfigurationEnum.ChannelType, FENROBEXType.Uint8, kv.Key),
+                            var type = ((FENROBEXValue<byte>)comp.GetConfigurationByTime(new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TYPE, FENROBEXType.UINT8, kv.Key),
                                 dataObjectList[dataObjectIndex].StartTime, dataObjectList[dataObjectIndex].EndTime).Last().Value).Value;
 
                             float offset = 0;

@@ -1,58 +1,13 @@
-using C5;
-using FENROBEX.Analytics;
-using FENROBEX.AutomaticDocument;
-using FENROBEX.CommonTask.TimeScaleTask;
-using FENROBEX.CommonTask.TimeScaleTask.HistoricalParams;
-using FENROBEX.CommonTask.TimeScaleTask.HistoricalParams.HighRes;
-using FENROBEX.CommonTask.TimeScaleTask.HistoricalParams.PowerQuality;
-using FENROBEX.CommonTask.TimeScaleTask.HistoricalParams.PowerQuality.RampRate;
-using FENROBEX.CommonTask.TimeScaleTask.NonHistoricalParams;
-using FENROBEX.Data.Comparers;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.Channel;
-using FENROBEX.Data.Configurations.Definitions.Resolutions;
-using FENROBEX.Data.Configurations.Definitions.Scales;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.General.OperationMode;
-using FENROBEX.Data.GeneralObjectsLogic;
-using FENROBEX.Data.HighResCyc;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.ComplianceParameter;
-using FENROBEX.Data.Measurements.ComplianceParameter.ComplainceMargin;
-using FENROBEX.Data.Measurements.DynamicParameter;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Misc;
-using FENROBEX.Data.Misc.DataContainers;
-using FENROBEX.Data.Misc.DataContainers.KendoContainer;
-using FENROBEX.Data.Misc.DataContainers.RMS_Waveformes;
-using FENROBEX.Data.Misc.Enums;
-using FENROBEX.Data.Projects;
 using FENROBEX.Data.Synchronize;
-using FENROBEX.PowerQuality.EN50160;
-using FENROBEX.PowerQuality.IEC61000_4_30_Ed2_2008;
-using FENROBEX.PowerQuality.PQStandards;
-using FENROBEX.PowerQuality.StdLevels;
-using FENROBEX.PowerQuality.StdLevels.RampRate;
-using FENROBEX.PowerQuality.StdLevels.StdRamp;
-using FENROBEX.PowerQuality.StdLevels.StdVoltageRange;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.DataBase.Data;
-using FENROBEX.Server.ECR;
-using FENROBEX.Server.EventNotification;
-using FENROBEX.Server.Managers.EventSubscription;
-using FENROBEX.Server.Managers.HistoricalParams;
-using FENROBEX.Server.Managers.HistoricalParams.PowerQuality;
-using FENROBEX.Server.Managers.HistoryCalc.CalcCalendar;
-using FENROBEX.Server.Managers.OperationMode;
-using FENROBEX.Server.Managers.PowerQuality;
-using FENROBEX.Server.Managers.ReferenceFramePhasorTask;
-using FENROBEX.Server.Managers.System;
-using FENROBEX.Server.Managers.WFT;
 using FENROBEX.Service;
 using FENROBEX.Translator;
-using PQZ.BinaryCoding;
-using PQZIP.Stream;
 using TelroLor;
 using System;
 using System.Collections.Concurrent;
@@ -66,7 +21,6 @@ namespace FENROBEX.Server.Managers.HistoryCalc
         #region Instance variables...
 
         private static volatile FENROBEXHistoryCalcManager instance = null;
-        private static object _Lock = new object();
         private static Random _r = new Random();
 
         #endregion

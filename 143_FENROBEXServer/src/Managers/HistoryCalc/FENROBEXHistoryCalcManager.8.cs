@@ -4,8 +4,7 @@ using System.Linq;
 using FENROBEX.Service;
 using System.Diagnostics;
 using FENROBEX.Server.Components;
-using FENROBEX.Data.Recalc.Json.RecalcHistoricalData;
-using static FENROBEX.Server.Managers.HistoryCalc.Enums;
+using FENROBEX.Server.Managers.HistoryCalc.Enums;
 using FENROBEX.Data.Events.Enums;
 using TelroLor;
 using FENROBEX.Data.Events;
@@ -14,15 +13,9 @@ using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Synchronize;
-using PQZIP;
-using C5;
-using FENROBEX.Server.Managers.Recalc;
 using FENROBEX.Data.Configurations.Enums;
 using System.Threading.Tasks;
-using FENROBEX.Data.Measurements.HistoricalDataGroups;
-using FENROBEX.Data.Sessions;
 using FENROBEX.Data.Common.Enums;
-using FENROBEX.Server.Helpers;
 
 namespace FENROBEX.Server.Managers.HistoryCalc
 {

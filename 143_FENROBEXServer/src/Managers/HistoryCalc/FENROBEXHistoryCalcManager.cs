@@ -16,8 +16,6 @@ using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Events;
 using FENROBEX.Server.Managers.EventsDetection;
 using FENROBEX.Server.Managers.HistoryCalc.Enums;
-using FENROBEX.Server.Parser.Shared.Container;
-using FENROBEX.Server.Parser.Shared.Container.Calc;
 using TelroLor;
 using FENROBEX.Server.Common.GlobalConfigurations;
 using System;
@@ -31,7 +29,6 @@ namespace FENROBEX.Server.Managers.HistoryCalc
 {
     public partial class FENROBEXHistoryCalcManager : FENROBEXService
     {
-        private static volatile FENROBEXHistoryCalcManager instance;
         private static Object _Lock = new Object();
         private readonly PQZTimeSpan PERIODIC_TIME_FOR_HISTORY_RECALC = PQZTimeSpan.FromSeconds(5);
         private readonly PQZTimeSpan MIN_FETCH_DURATION_TO_START_CALC = PQZTimeSpan.FromSeconds(118);

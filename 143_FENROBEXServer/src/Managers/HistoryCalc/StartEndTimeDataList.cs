@@ -1,27 +1,16 @@
 using System.Collections.Generic;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Server.Utilities;
 using FENROBEX.Server.Components;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Analytics.Utilities.Windows;
-using FENROBEX.Data.Measurements.DataSession;
-using FENROBEX.Configurations.Enums;
-using FENROBEX.Data.Events.SysEvents.SysEventParams;
-using FENROBEX.Analytics;
-using FENROBEX.Data.Analytics.Event1m;
 using TelroLor;
-using FENROBEX.Data.Measurements.Scaling;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Synchronize;
 using FENROBEX.Data.Common.Statuses;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
-using static FENROBEX.Server.Managers.HistoryCalc.Enums;
+using FENROBEX.Server.Managers.HistoryCalc.Enums;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Server.Helpers;
-using FENROBEX.Data.Measurements.HistoricalDataGroups;
-using FENROBEX.Data.Sessions;
 
 namespace FENROBEX.Server.Managers.HistoryCalc
 {

@@ -3,7 +3,6 @@ using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Monitoring;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Server.Common.Exceptions;
 using FENROBEX.Server.Common.InstantData;
@@ -53,7 +52,7 @@ namespace FENROBEX.Server.Managers.InstantData
                 _parametersLock = new System.Threading.ReaderWriterLockSlim();
                 _component = component;
                 _checkParametetersUpdateTimer = new System.Threading.Timer(RemoveNotNeededParameters, null, PERIODIC_TIME_TO_CHECK_LAST_UPDATE, System.Threading.Timeout.Infinite);
-                _connectionStatus = PQZStatus.ok;
+                _connectionStatus = PQZStatus.OK;
             }
             catch { }
         }
@@ -80,7 +79,7 @@ namespace FENROBEX.Server.Managers.InstantData
                     _parametersLock.ExitWriteLock();
                 }
             }
-            PQZStatus errorStatus = PQZStatus.ok;
+            PQZStatus errorStatus = PQZStatus.OK;
             BaseValue val;
             if (regularParameter.Values.Count == 0)
             {
@@ -151,7 +150,7 @@ namespace FENROBEX.Server.Managers.InstantData
             try
             {
                 newParametersInstanceData = _component.GetInstanceData(newParameters,false);
-                _connectionStatus = PQZStatus.ok;
+                _connectionStatus = PQZStatus.OK;
             }
             catch(NoIPDefinedException)
             {
@@ -163,7 +162,7 @@ namespace FENROBEX.Server.Managers.InstantData
             }
             // On any fetch failure each new parameter is returned with a null value and
             // ClientOffline, so the caller gets one entry per parameter.
-            if (_connectionStatus != PQZStatus.ok)
+            if (_connectionStatus != PQZStatus.OK)
             {
                 newParametersInstanceData = new MeasurementParameterAndValueContainer();
                 foreach (MeasurementParameterBase parameter in newParameters)
@@ -197,7 +196,7 @@ namespace FENROBEX.Server.Managers.InstantData
                         try
                         {
                             parametersInstanceData = _component.GetInstanceData(parameters, false);
-                            _connectionStatus = PQZStatus.ok;
+                            _connectionStatus = PQZStatus.OK;
                         }
                         catch (NoIPDefinedException)
                         {
@@ -217,7 +216,7 @@ namespace FENROBEX.Server.Managers.InstantData
                                 _connectionStatus = PQZStatus.FENROBEXServer_InternalClientFetchingDataError;
                             }
                         }
-                        if (_connectionStatus == PQZStatus.ok && parametersInstanceData != null)
+                        if (_connectionStatus == PQZStatus.OK && parametersInstanceData != null)
                         {
                             _parametersLock.EnterWriteLock();
                             try
@@ -246,7 +245,7 @@ namespace FENROBEX.Server.Managers.InstantData
                     _isRefreshDataNow = false;
                     // After a failure, every cached parameter takes the error status and the next
                     // attempt waits one minute instead of five seconds.
-                    if (_connectionStatus != PQZStatus.ok)
+                    if (_connectionStatus != PQZStatus.OK)
                     {
                         _parametersLock.EnterWriteLock();
                         try
@@ -308,7 +307,7 @@ namespace FENROBEX.Server.Managers.InstantData
                 // With no parameters left, the error status is reset, so the next new request
                 // starts from ok.
                 if (_parameters.Count == 0)
-                    _connectionStatus = PQZStatus.ok;
+                    _connectionStatus = PQZStatus.OK;
 
                 _checkParametetersUpdateTimer.Change(PERIODIC_TIME_TO_CHECK_LAST_UPDATE, System.Threading.Timeout.Infinite);
             }

@@ -1,6 +1,5 @@
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Monitoring;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Server.Components;
 using FENROBEX.Service;

@@ -50,7 +50,7 @@ namespace FENROBEX.Server.Managers.License
         private const string SETUP_FILE = "Service.exe";
         private const string SETUP_FOLDER = @"Managers\License\Setup";
 
-        private static ConfigurationParameterBase _gatewayConfiguration = new CustomConfiguration(CustomConfigurationEnum.Gateway, FENROBEXType.String);
+        private static ConfigurationParameterBase _gatewayConfiguration = new CustomConfiguration(CustomConfigurationEnum.Gateway, FENROBEXType.STRING);
 
         private const string MULTI = "MULTI_STD_";
         private const string STD = "STD_";
@@ -376,7 +376,7 @@ namespace FENROBEX.Server.Managers.License
 
             if (!ValidateSecretCode(secretCodeAndLicenseFile.SecretCode as FENROBEXSecretCode))
             {
-                throw new ErrorException(PQZStatus.InvalidSecretCode, "wrong secret code");
+                throw new ErrorException(PQZStatus.INVALID_SECRET_CODE, "wrong secret code");
             }
 
 
@@ -1449,7 +1449,7 @@ namespace FENROBEX.Server.Managers.License
                         return PQZStatus.InvalidLicense;
 
                     case LicenseStatus.Expired:
-                        return PQZStatus.LicenseExpired;
+                        return PQZStatus.LICENSE_EXPIRED;
 
                     default:
                         throw new NotSupportedException();
@@ -1459,7 +1459,7 @@ namespace FENROBEX.Server.Managers.License
 
             if (securityActions == SecurityActions.AutoFetch)
             {
-                string unitType = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.UnitType);
+                string unitType = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_UNIT_TYPE);
                 bool isAutofetchEnabled = false;
                 operationConfiguration.TryGetConfigurationValue<bool>(StandardConfigurationEnum.AutoFetchEnabledForComponent, out isAutofetchEnabled);
                 if (unitType == null)

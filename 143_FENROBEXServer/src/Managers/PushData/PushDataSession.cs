@@ -5,7 +5,6 @@ using FENROBEX.Data.RecordsContainer.Records;
 using System.Threading;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Data.RecordsContainer.Base;
 
 
 namespace FENROBEX.Server.Managers.PushData

@@ -1,10 +1,8 @@
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.Manager;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Monitoring;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.Synchronize;
 using FENROBEX.Server.Common.Events;

@@ -1,60 +1,18 @@
-using C5;
 using Common.Logging;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.Arguments;
-using FENROBEX.Data.Common.FTP;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Communications.ComCodes.Enums;
-using FENROBEX.Data.Communications.ComCodes.Events;
-using FENROBEX.Data.Communications.ComCodes.Periodic;
-using FENROBEX.Data.Communications.ComCodes.FENROBEXFile;
-using FENROBEX.Data.Communications.ComCodes.RealtimeData;
-using FENROBEX.Data.Communications.ComCodes.Setup;
-using FENROBEX.Data.Communications.ComCodes.Utilities;
-using FENROBEX.Data.Communications.Packets.Enums;
-using FENROBEX.Data.Communications.Packets.EnumsEx;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Data.EventsSetting;
 using FENROBEX.Data.Exceptions;
-using FENROBEX.Data.Files;
-using FENROBEX.Data.HistoricData;
-using FENROBEX.Data.Management;
-using FENROBEX.Data.Management.Tasks;
 using FENROBEX.Data.Map;
-using FENROBEX.Data.Monitor.Portable;
-using FENROBEX.Data.Operations;
-using FENROBEX.Data.Organization;
-using FENROBEX.Data.PowerQualityConfigurations.Enums;
-using FENROBEX.Data.PQDIF;
-using FENROBEX.Data.Protocol.Modbus.Enums;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.RecordsContainer.Records.Communications.Errors;
-using FENROBEX.Data.RecordsContainer.Records.NotificationService;
-using FENROBEX.Data.RecordsContainer.Records.Temp;
-using FENROBEX.Data.Server.Groups;
-using FENROBEX.Data.Server.License;
-using FENROBEX.Data.Users;
-using FENROBEX.RealtimeCalculation.Resources;
-using FENROBEX.Server.Common.Devices;
 using FENROBEX.Server.Common.Events;
-using FENROBEX.Server.Managers.Analytics;
 using FENROBEX.Server.Managers.Components;
-using FENROBEX.Server.Managers.Comserver;
 using FENROBEX.Server.Managers.Configurations;
-using FENROBEX.Server.Managers.Databases;
-using FENROBEX.Server.Managers.HistoricData;
-using FENROBEX.Server.Managers.LogReader;
-using FENROBEX.Server.Managers.Login;
-using FENROBEX.Server.Managers.Map;
-using FENROBEX.Server.Managers.ProtocolController;
 using FENROBEX.Server.Managers.PushData;
-using FENROBEX.Server.Managers.Results;
 using FENROBEX.Server.Managers.Security;
-using FENROBEX.Server.Managers.Task;
-using FENROBEX.Server.Managers.WaveForms;
 using FENROBEX.Service;
 using System;
 using System.Diagnostics;
@@ -105,7 +63,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                     // The success reply names OperationType.SubscribeOnEvents explicitly, while
                     // the failure replies echo the operationType that was passed in.
-                    responseRecord = new OperationResponseRecord(serverGuid, OperationType.SubscribeOnEvents, PQZStatus.Success);
+                    responseRecord = new OperationResponseRecord(serverGuid, OperationType.SUBSCRIBE_ON_EVENTS, PQZStatus.OK);
                 }
                 catch (ErrorException ex)
                 {
@@ -127,7 +85,7 @@ namespace FENROBEX.Server.Managers.Requests
                 // Event subscriptions are held only by the server that receives them, so a request
                 // aimed at another server is not forwarded. It is answered at once with
                 // ServerRemoteConnectionFailed.
-                responseRecord = new OperationResponseRecord(serverGuid, OperationType.SubscribeOnEvents, PQZStatus.ServerRemoteConnectionFailed);
+                responseRecord = new OperationResponseRecord(serverGuid, OperationType.SUBSCRIBE_ON_EVENTS, PQZStatus.ServerRemoteConnectionFailed);
             }
             #endregion
 
@@ -165,7 +123,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // entry depends on how FENROBEXPushDataManager compares subscribers.
                     FENROBEXPushDataManager.Instance.UnsubscribeToEvent(eventSubscriberKey, evtSubscriber);
 
-                    responseRecord = new OperationResponseRecord(serverGuid, OperationType.UnsubscribeOnEvents, PQZStatus.Success);
+                    responseRecord = new OperationResponseRecord(serverGuid, OperationType.UNSUBSCRIBE_ON_EVENTS, PQZStatus.OK);
                 }
                 catch (ErrorException ex)
                 {
@@ -182,7 +140,7 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 // Like subscription, unsubscription is handled locally only and is never forwarded
                 // to another server.
-                responseRecord = new OperationResponseRecord(serverGuid, OperationType.UnsubscribeOnEvents, PQZStatus.ServerRemoteConnectionFailed);
+                responseRecord = new OperationResponseRecord(serverGuid, OperationType.UNSUBSCRIBE_ON_EVENTS, PQZStatus.ServerRemoteConnectionFailed);
             }
             #endregion
 
@@ -208,13 +166,13 @@ namespace FENROBEX.Server.Managers.Requests
                 {
                     string providerName = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.MapProviderName);
                     bool serverProvider = operationConfiguration.GetConfigurationValue<bool>(StandardConfigurationEnum.VirtualServerMapProvider);
-                    string license = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.MapProviderLicense);
+                    string license = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_MAP_PROVIDER_LICENSE);
 
                     MapProvider mapProvider = new MapProvider(providerName, serverProvider, license);
                     // Name, flag and licence must all be present. GetConfigurationValue is used
                     // for each, so there is no default when one is missing.
                     SolsaVelsManager.Instance.ServerDAL.InsertMapProvider(mapProvider);
-                    responseRecord = new OperationResponseRecord(serverGuid, OperationType.AddMapProvider, PQZStatus.Success);
+                    responseRecord = new OperationResponseRecord(serverGuid, OperationType.ADD_MAP_PROVIDER, PQZStatus.OK);
                 }
                 catch (ErrorException ex)
                 {
@@ -254,7 +212,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // A missing MapProviderName still ends in the catch blocks, so the client gets
                     // an error status instead of Success.
                     string providerName = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.MapProviderName);
-                    responseRecord = new OperationResponseRecord(serverGuid, OperationType.RemoveMapProvider, PQZStatus.Success);
+                    responseRecord = new OperationResponseRecord(serverGuid, OperationType.REMOVE_MAP_PROVIDER, PQZStatus.OK);
                 }
                 catch (ErrorException ex)
                 {
@@ -292,11 +250,11 @@ namespace FENROBEX.Server.Managers.Requests
                 {
                     string providerName = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.MapProviderName);
                     bool serverProvider = operationConfiguration.GetConfigurationValue<bool>(StandardConfigurationEnum.VirtualServerMapProvider);
-                    string license = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.MapProviderLicense);
+                    string license = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_MAP_PROVIDER_LICENSE);
 
                     MapProvider mapProvider = new MapProvider(providerName, serverProvider, license);
                     SolsaVelsManager.Instance.ServerDAL.UpdateMapProvider(mapProvider);
-                    responseRecord = new OperationResponseRecord(serverGuid, OperationType.UpdateMapProvider, PQZStatus.Success);
+                    responseRecord = new OperationResponseRecord(serverGuid, OperationType.UPDATE_MAP_PROVIDER, PQZStatus.OK);
                 }
                 catch (ErrorException ex)
                 {
@@ -337,13 +295,13 @@ namespace FENROBEX.Server.Managers.Requests
                     string mapLicense = SolsaVelsManager.Instance.ServerDAL.GetMapProvider(providerName).License;
                     // The licence is wrapped as a String-typed FENROBEXValue, so the client reads
                     // it back with GetConfigurationValue<string> under MapProviderLicense.
-                    ConfigurationParameterAndValue mapLicenseConfig = new ConfigurationParameterAndValue(StandardConfigurationEnum.MapProviderLicense, new FENROBEXValue<string>(mapLicense, FENROBEXType.String));
+                    ConfigurationParameterAndValue mapLicenseConfig = new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_MAP_PROVIDER_LICENSE, new FENROBEXValue<string>(mapLicense, FENROBEXType.STRING));
                     ConfigurationParameterAndValueContainer confParamAndValCont = new ConfigurationParameterAndValueContainer();
                     confParamAndValCont.Add(mapLicenseConfig);
 
                     // Only this map provider handler attaches a configuration container to its
                     // success reply.
-                    responseRecord = new OperationResponseRecord(serverGuid, OperationType.GetMapProviderLicense, PQZStatus.Success, confParamAndValCont);
+                    responseRecord = new OperationResponseRecord(serverGuid, OperationType.GET_MAP_PROVIDER_LICENSE, PQZStatus.OK, confParamAndValCont);
                 }
                 catch (ErrorException ex)
                 {
@@ -399,7 +357,7 @@ namespace FENROBEX.Server.Managers.Requests
                         // string form. Callers must parse it back into a Guid to refer to the
                         // created user.
                         opConfig.AddParamWithValue<string>(StandardConfigurationEnum.RequestID, returnObjectGuid.ToString());
-                        responseRecord = new OperationResponseRecord(objectGuid, OperationType.AddUser, PQZStatus.Success, opConfig);
+                        responseRecord = new OperationResponseRecord(objectGuid, OperationType.AddUser, PQZStatus.OK, opConfig);
                     }
                     else
                     {
@@ -449,7 +407,7 @@ namespace FENROBEX.Server.Managers.Requests
                         Guid returnObjectGuid = FENROBEXSecurityManager.Instance.AddGroup(operationConfiguration,sessionID);
                         ConfigurationParameterAndValueContainer opConfig = new ConfigurationParameterAndValueContainer();
                         opConfig.AddParamWithValue<string>(StandardConfigurationEnum.RequestID, returnObjectGuid.ToString());
-                        responseRecord = new OperationResponseRecord(objectGuid, OperationType.AddGroup, PQZStatus.Success, opConfig);
+                        responseRecord = new OperationResponseRecord(objectGuid, OperationType.AddGroup, PQZStatus.OK, opConfig);
                     }
                     else
                     {
@@ -510,7 +468,7 @@ namespace FENROBEX.Server.Managers.Requests
                         ConfigurationParameterAndValueContainer opConfig = new ConfigurationParameterAndValueContainer();
                         // The success reply carries an empty configuration container. No
                         // identifiers come back for an update.
-                        responseRecord = new OperationResponseRecord(objectGuid, OperationType.UpdateUser, PQZStatus.Success, opConfig);
+                        responseRecord = new OperationResponseRecord(objectGuid, OperationType.UPDATE_USER, PQZStatus.OK, opConfig);
                     }
                     catch (ErrorException ex)
                     {
@@ -527,12 +485,12 @@ namespace FENROBEX.Server.Managers.Requests
                 {
                     // A session that is not an administrator's is refused before UpdateUser is
                     // called, so no change is attempted.
-                    responseRecord = new OperationResponseRecord(objectGuid, OperationType.UpdateUser, PQZStatus.InvalidSessionForUserAction); ;
+                    responseRecord = new OperationResponseRecord(objectGuid, OperationType.UPDATE_USER, PQZStatus.InvalidSessionForUserAction); ;
                 }
             }
             else
             {
-                return new OperationResponseRecord(objectGuid, OperationType.UpdateUser, PQZStatus.ServerRemoteConnectionFailed); ;
+                return new OperationResponseRecord(objectGuid, OperationType.UPDATE_USER, PQZStatus.ServerRemoteConnectionFailed); ;
             }
             #endregion
             return responseRecord;
@@ -560,7 +518,7 @@ namespace FENROBEX.Server.Managers.Requests
                         // first, then the security manager, then an empty success container.
                         FENROBEXSecurityManager.Instance.UpdateGroup(operationConfiguration,sessionID);
                         ConfigurationParameterAndValueContainer opConfig = new ConfigurationParameterAndValueContainer();
-                        responseRecord = new OperationResponseRecord(objectGuid, OperationType.UpdateGroup, PQZStatus.Success, opConfig);
+                        responseRecord = new OperationResponseRecord(objectGuid, OperationType.UPDATE_GROUP, PQZStatus.OK, opConfig);
                     }
                     catch (ErrorException ex)
                     {
@@ -575,14 +533,14 @@ namespace FENROBEX.Server.Managers.Requests
                 }
                 else
                 {
-                    responseRecord = new OperationResponseRecord(objectGuid, OperationType.UpdateGroup, PQZStatus.InvalidSessionForUserAction); ;
+                    responseRecord = new OperationResponseRecord(objectGuid, OperationType.UPDATE_GROUP, PQZStatus.InvalidSessionForUserAction); ;
                 }
             }
             else
             {
                 // Like the other account handlers, a group update for another server is refused
                 // with ServerRemoteConnectionFailed rather than forwarded.
-                return new OperationResponseRecord(objectGuid, OperationType.UpdateGroup, PQZStatus.ServerRemoteConnectionFailed); ;
+                return new OperationResponseRecord(objectGuid, OperationType.UPDATE_GROUP, PQZStatus.ServerRemoteConnectionFailed); ;
             }
             #endregion
             return responseRecord;

@@ -73,11 +73,11 @@ namespace FENROBEX.Server.Managers.Requests
                         // stay removed. An empty input list gives S_OK.
                         if(!errorHappened)
                         {
-                            retRecord = new OperationResponseRecord(objectGuid, OperationType.RemoveUsers, PQZStatus.S_OK);
+                            retRecord = new OperationResponseRecord(objectGuid, OperationType.REMOVE_USERS, PQZStatus.S_OK);
                         }
                         else
                         {
-                            retRecord = new OperationResponseRecord(objectGuid, OperationType.RemoveUsers, PQZStatus.E_USERNameNotFound, usersRemoving);
+                            retRecord = new OperationResponseRecord(objectGuid, OperationType.REMOVE_USERS, PQZStatus.E_USERNameNotFound, usersRemoving);
                         }
                     }
                     catch (ErrorException e)
@@ -99,12 +99,12 @@ namespace FENROBEX.Server.Managers.Requests
                 }
                 else
                 {
-                    retRecord = new OperationResponseRecord(objectGuid, OperationType.RemoveUsers, PQZStatus.E_LackOfPrivilagesForUserType);
+                    retRecord = new OperationResponseRecord(objectGuid, OperationType.REMOVE_USERS, PQZStatus.E_LackOfPrivilagesForUserType);
                 }
             }
             else
             {
-                retRecord = new OperationResponseRecord(objectGuid, OperationType.RemoveUsers, PQZStatus.E_SERVER_DisabledByUser);
+                retRecord = new OperationResponseRecord(objectGuid, OperationType.REMOVE_USERS, PQZStatus.E_SERVER_DisabledByUser);
             }
 
             return retRecord;
@@ -155,11 +155,11 @@ namespace FENROBEX.Server.Managers.Requests
                         // strings of the groups that failed.
                         if (!errorHappened)
                         {
-                            retRecord = new OperationResponseRecord(objectGuid, OperationType.RemoveGroups, PQZStatus.S_OK);
+                            retRecord = new OperationResponseRecord(objectGuid, OperationType.REMOVE_GROUPS, PQZStatus.S_OK);
                         }
                         else
                         {
-                            retRecord = new OperationResponseRecord(objectGuid, OperationType.RemoveGroups, PQZStatus.E_GroupGuidNotFound, allUsersGroups);
+                            retRecord = new OperationResponseRecord(objectGuid, OperationType.REMOVE_GROUPS, PQZStatus.E_GroupGuidNotFound, allUsersGroups);
                         }
                     }
                     catch (ErrorException e)
@@ -177,7 +177,7 @@ namespace FENROBEX.Server.Managers.Requests
                 }
                 else
                 {
-                    retRecord = new OperationResponseRecord(objectGuid, OperationType.RemoveGroups, PQZStatus.E_LackOfPrivilagesForUserType);
+                    retRecord = new OperationResponseRecord(objectGuid, OperationType.REMOVE_GROUPS, PQZStatus.E_LackOfPrivilagesForUserType);
                 }
             }
             else
@@ -217,7 +217,7 @@ namespace FENROBEX.Server.Managers.Requests
                         // The forwarded record is sent as GetAllSupportedParameters whatever
                         // operationType this request had, and the configuration is passed along
                         // untouched.
-                        OperationRequestRecord record = new OperationRequestRecord(remoteComp.CompGuid, OperationType.GetAllSupportedParameters, operationConfiguration);
+                        OperationRequestRecord record = new OperationRequestRecord(remoteComp.CompGuid, OperationType.GET_ALL_SUPPORTED_PARAMETERS, operationConfiguration);
                         FENROBEXRequest request = new FENROBEXRequest();
                         request.AddRecord(record);
 
@@ -295,12 +295,12 @@ namespace FENROBEX.Server.Managers.Requests
 
             if (!String.IsNullOrEmpty(measurementParametersXML))
             {
-                supportParametersContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.GetAllSupportedParametersXmlResponseKey, new FENROBEXValue<String>(measurementParametersXML, FENROBEXType.String)));
+                supportParametersContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.GetAllSupportedParametersXmlResponseKey, new FENROBEXValue<String>(measurementParametersXML, FENROBEXType.STRING)));
             }
 
             if (!String.IsNullOrEmpty(eventsXML))
             {
-                supportParametersContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.GetAllSupportedEventsParametersXmlResponseKey, new FENROBEXValue<String>(eventsXML, FENROBEXType.String)));
+                supportParametersContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.GetAllSupportedEventsParametersXmlResponseKey, new FENROBEXValue<String>(eventsXML, FENROBEXType.STRING)));
             }
 
             // The response is addressed with the component's own GUID, not with the requested
@@ -381,12 +381,12 @@ namespace FENROBEX.Server.Managers.Requests
 
             if (!String.IsNullOrEmpty(measurementParametersXML))
             {
-                supportParametersContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.GetAllSupportedParametersXmlResponseKey, new FENROBEXValue<String>(measurementParametersXML, FENROBEXType.String)));
+                supportParametersContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.GetAllSupportedParametersXmlResponseKey, new FENROBEXValue<String>(measurementParametersXML, FENROBEXType.STRING)));
             }
 
             if (!String.IsNullOrEmpty(eventsParametersXML))
             {
-                supportParametersContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.GetAllSupportedEventsParametersXmlResponseKey, new FENROBEXValue<String>(eventsParametersXML, FENROBEXType.String)));
+                supportParametersContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.GetAllSupportedEventsParametersXmlResponseKey, new FENROBEXValue<String>(eventsParametersXML, FENROBEXType.STRING)));
             }
 
             FENROBEXRecordBase retRecord = new OperationResponseRecord(localComp.CompGuid, operationType, supportParametersContainer);

@@ -14,16 +14,12 @@ using FENROBEX.Data.Measurements.ParameterOfUnit;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.PQZBinary;
-using FENROBEX.PQZBinary.Common;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.Components.Enums;
-using FENROBEX.Server.Components.FetchedData.RealtimeData;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.DataFetcher;
 using FENROBEX.Server.Managers.DataFetcher.Enum;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Server.Managers.Proxies;
-using FENROBEX.Server.Managers.RealTimeDataManager.FetchedData;
 using FENROBEX.Server.Managers.Security;
 using FENROBEX.Service;
 using TelroLor;
@@ -127,7 +123,7 @@ namespace FENROBEX.Server.Managers.Requests
                     configurationParameterAndValueContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.FENROBEXArrangementOfMeasurementParameter,
                                                                                                    new FENROBEXValue<ListValuesContainer<string>>(measurementParametersFetchedList, FENROBEXType.StringList)));
                     configurationParameterAndValueContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.StreamConvertToString,
-                                                                                                   new FENROBEXValue<string>(streamConvertToString, FENROBEXType.String)));
+                                                                                                   new FENROBEXValue<string>(streamConvertToString, FENROBEXType.STRING)));
 
                     output = new OperationResponseRecord(objectGuid, OperationType.ResponseUpdateSuccessfully, configurationParameterAndValueContainer);
                 }
@@ -171,7 +167,7 @@ namespace FENROBEX.Server.Managers.Requests
 
             if (!string.IsNullOrEmpty(streamConvertToString))
             {
-                configurationParameterAndValueContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.StreamConvertToString, new FENROBEXValue<string>(streamConvertToString, FENROBEXType.String), null));
+                configurationParameterAndValueContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.StreamConvertToString, new FENROBEXValue<string>(streamConvertToString, FENROBEXType.STRING), null));
             }
 
             return new OperationResponseRecord(new Guid?(localComp.CompGuid), OperationType.UpdateComponentParameterWithParameterThatFetched, configurationParameterAndValueContainer);
@@ -406,7 +402,7 @@ namespace FENROBEX.Server.Managers.Requests
                         pcIalComp.TransferCompressedFilesToIncomingFolder(compressedTypes);
 
                         output = new OperationResponseRecord((Guid ?)objectGuid, OperationType.ResponseFinishedDataFileTransferToIncomingFolder,
-                                                                PQZStatus.NoError, null);
+                                                                PQZStatus.OK, null);
                     }
                     else
                     {

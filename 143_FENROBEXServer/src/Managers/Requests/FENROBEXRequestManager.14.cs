@@ -54,7 +54,7 @@ namespace FENROBEX.Server.Managers.Requests
               }
             }
 
-            var fileName = operationConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.FILE_NAME);
+            var fileName = operationConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.STD_FILE_NAME);
             var fileSourceOffsetInBytes = operationConfiguration.GetConfigurationValue<long>(StandardConfigurationEnum.FILE_SOURCE_OFFSET);
             var fileFragmentSizeInBytes = operationConfiguration.GetConfigurationValue<long>(StandardConfigurationEnum.FILE_FRAGMENT_SIZE);
             var fileChecksum = operationConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.FILE_CHECKSUM);
@@ -109,7 +109,7 @@ namespace FENROBEX.Server.Managers.Requests
       {
         if (IsRunningServer(objectGuid))
         {
-          var fileName = operationConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.FILE_NAME);
+          var fileName = operationConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.STD_FILE_NAME);
           var fileOffset = operationConfiguration.GetConfigurationValue<long>(StandardConfigurationEnum.FILE_SOURCE_OFFSET);
           var fileTotalSize = operationConfiguration.GetConfigurationValue<long>(StandardConfigurationEnum.FILE_FRAGMENT_SIZE);
           byte[] fileContent = operationConfiguration.GetConfigurationValue<ListValuesContainer<byte>>(StandardConfigurationEnum.FILE_FRAGMENT).ToList().ToArray();
@@ -159,7 +159,7 @@ namespace FENROBEX.Server.Managers.Requests
           }
 
           ConfigurationParameterAndValueContainer parameterContainer = new ConfigurationParameterAndValueContainer();
-          parameterContainer.AddParamWithValue(StandardConfigurationEnum.FILE_NAME, uploadedFilePath);          
+          parameterContainer.AddParamWithValue(StandardConfigurationEnum.STD_FILE_NAME, uploadedFilePath);          
           result = new OperationResponseRecord(null, OperationType.UPLOAD_FILE, PQZStatus.COMMAND_EXECUTION_SUCCESSED, parameterContainer);
         }
         else
@@ -192,7 +192,7 @@ namespace FENROBEX.Server.Managers.Requests
           FENROBEXPhysicalComponent fenrobexPhysicalComponent = solsaVel as FENROBEXPhysicalComponent;
           if (fenrobexPhysicalComponent != null)
           {
-            var fileName = operationConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.FILE_NAME);
+            var fileName = operationConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.STD_FILE_NAME);
             fenrobexPhysicalComponent.CancelTransferFile(fileName);
             result = new OperationResponseRecord(new Guid?(objectGuid.Value), OperationType.CANCEL_UPLOAD_FILE, PQZStatus.COMMAND_EXECUTION_SUCCESSED, null);
           }
@@ -244,7 +244,7 @@ namespace FENROBEX.Server.Managers.Requests
           FENROBEXPhysicalComponent fenrobexPhysicalComponent = solsaVel as FENROBEXPhysicalComponent;
           if (fenrobexPhysicalComponent != null)
           {
-            var fileName = operationConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.FILE_NAME);
+            var fileName = operationConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.STD_FILE_NAME);
             FileProgress fileProgress;
             bool contains = fenrobexPhysicalComponent.TryGetFileProgress(fileName, out fileProgress);
             float uploadedRatio = 0;
@@ -262,7 +262,7 @@ namespace FENROBEX.Server.Managers.Requests
             }
 
             ConfigurationParameterAndValueContainer parameterContainer = new ConfigurationParameterAndValueContainer();
-            parameterContainer.AddParamWithValue(StandardConfigurationEnum.FILE_PROGRESS, uploadedRatio);
+            parameterContainer.AddParamWithValue(StandardConfigurationEnum.STD_FILE_PROGRESS, uploadedRatio);
             result = new OperationResponseRecord(new Guid?(objectGuid.Value), OperationType.GET_UPLOAD_FILE_PROCESSING_STATUS, PQZStatus.COMMAND_EXECUTION_SUCCESSED, parameterContainer);
           }
           else
@@ -317,7 +317,7 @@ namespace FENROBEX.Server.Managers.Requests
             var fileProgresXMLxml = UploadFileProgressUtil.WrtiteUploadFileProgressToXML(fenrobexPhysicalComponent.GetFilesProgress(fileNames.ToList()), false);
 
             ConfigurationParameterAndValueContainer parameterContainer = new ConfigurationParameterAndValueContainer();
-            parameterContainer.AddParamWithValue(StandardConfigurationEnum.FILE_PROGRESS, fileProgresXMLxml);
+            parameterContainer.AddParamWithValue(StandardConfigurationEnum.STD_FILE_PROGRESS, fileProgresXMLxml);
             result = new OperationResponseRecord(new Guid?(objectGuid.Value), OperationType.GET_UPLOAD_FILE_PROCESSING_STATUS, PQZStatus.COMMAND_EXECUTION_SUCCESSED, parameterContainer);
           }
           else
@@ -370,7 +370,7 @@ namespace FENROBEX.Server.Managers.Requests
 
           try
           {
-            var eventFilePath = operationConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.FILE_NAME);
+            var eventFilePath = operationConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.STD_FILE_NAME);
             var eventId = operationConfiguration.GetConfigurationValue<uint>(StandardConfigurationEnum.EVENT_ID);
             EventBase eventBase = fenrobexPhysicalComponent.GetPqEventByID(eventId);
             if (eventBase != null)

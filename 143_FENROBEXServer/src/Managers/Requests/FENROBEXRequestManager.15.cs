@@ -1,46 +1,22 @@
 using Common.Logging;
 using FENROBEX.Compression;
-using FENROBEX.Data.Alarm.NotificationRules;
-using FENROBEX.Data.Archiving;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
-using FENROBEX.Data.Events.Contracts;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Exceptions;
 using FENROBEX.Data.File;
 using FENROBEX.Data.FileProcess;
-using FENROBEX.Data.G4.Event.Tasks.Contracts;
-using FENROBEX.Data.G4.Files;
-using FENROBEX.Data.G4.Log;
-using FENROBEX.Data.G4.Triggers;
-using FENROBEX.Data.G5.Notification;
-using FENROBEX.Data.G5.Triggers;
-using FENROBEX.Data.Log;
-using FENROBEX.Data.Log.Containers;
-using FENROBEX.Data.Log.Enums;
-using FENROBEX.Data.Macroing;
 using FENROBEX.Data.Network.Certificate;
-using FENROBEX.Data.Network.Security;
-using FENROBEX.Data.PQZBinary;
-using FENROBEX.Data.Query.Result;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.SoftwareUpdates;
-using FENROBEX.Data.System.Server;
-using FENROBEX.Data.System.Server.Contracts;
-using FENROBEX.PQZ_XML;
 using FENROBEX.Security;
 using FENROBEX.Service;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.Managers.Components;
-using FENROBEX.Server.Managers.DAL;
 using FENROBEX.Server.Managers.Events;
 using FENROBEX.Server.Managers.Security;
-using FENROBEX.Server.Managers.SoftwareUpdates;
-using FENROBEX.Server.Managers.Trends;
-using FENROBEX.Server.Managers.ServerManager;
 using TelroLor;
 using System;
 using System.Collections.Generic;
@@ -51,11 +27,7 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using FENROBEX.FTP;
 using FENROBEX.Server.Managers.FileFetcher;
-using FENROBEX.Server.Managers.G5EventEngineManager;
 using FENROBEX.Server.Managers.Notifications;
-using FENROBEX.Server.Managers.Macroing;
-using FENROBEX.Server.Managers.Query.FileLocationConnector;
-using FENROBEX.Server.Managers.Transformer;
 
 namespace FENROBEX.Server.Managers.Requests
 {
@@ -119,7 +91,7 @@ namespace FENROBEX.Server.Managers.Requests
                         operationResponseConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.FileMD5Hash, md5);
                         // A successful answer carries Guid.Empty as its object id, while the error
                         // answers below echo objectGuid.
-                        defaultRecord = new OperationResponseRecord(new Guid?(Guid.Empty), operationType, PQZStatus.NoError, operationResponseConfigurationContainer);
+                        defaultRecord = new OperationResponseRecord(new Guid?(Guid.Empty), operationType, PQZStatus.OK, operationResponseConfigurationContainer);
                     }
                     catch (UnauthorizedAccessException e)
                     {
@@ -239,7 +211,7 @@ namespace FENROBEX.Server.Managers.Requests
                     FENROBEXFileFetcherManager.Instance.TryToForceScan(component);
                     // Success here only means the scan was requested. This answer carries no
                     // status or configuration.
-                    defaultRecord = new OperationResponseRecord(objectGuid, OperationType.FileFetcherForceScan, null);
+                    defaultRecord = new OperationResponseRecord(objectGuid, OperationType.FILE_FETCHER_FORCE_SCAN, null);
                 }
                 catch (ErrorException e)
                 {
@@ -275,7 +247,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // handler.
                     if (FENROBEXFileFetcherManager.Instance.TryToRemoveFilesAndFolders(component).Result)
                     {
-                        defaultRecord = new OperationResponseRecord(objectGuid, OperationType.FileFetcherRemoveDirectoriesAndFiles, PQZStatus.NoError, null);
+                        defaultRecord = new OperationResponseRecord(objectGuid, OperationType.FileFetcherRemoveDirectoriesAndFiles, PQZStatus.OK, null);
                         //Create server event
                         string userName = FENROBEXSecurityManager.Instance.GetUserNameFromSessionID(sessionID);
                         // A system event records which user removed the incoming paths. It is
@@ -354,7 +326,7 @@ namespace FENROBEX.Server.Managers.Requests
                                 // COMTRADE pairs (.cfg/.dat) reuse the G4 driver. The COMTRADE sub
                                 // type tells the component to filter accordingly.
                                 detectUnitType = "G4";   //Comtrade files - use G4 driver but setup component to filter
-                                localCfg.AddParamWithValue(CustomConfigurationEnum.ComponentSubType.ToString(), FENROBEXType.String, "COMTRADE");
+                                localCfg.AddParamWithValue(CustomConfigurationEnum.ComponentSubType.ToString(), FENROBEXType.STRING, "COMTRADE");
                                 break;
                             default:
                                 return new ErrorRecord(objectGuid, PQZStatus.FileExtensionNotSupported);
@@ -362,7 +334,7 @@ namespace FENROBEX.Server.Managers.Requests
                         WriteMessageLog("Request mananger : Finished to define unit type " + detectUnitType, EventLogEntryType.Information);
                         
                         //UnitType
-                        localCfg.AddParamWithValue(StandardConfigurationEnum.UnitType, (byte)QueryUnitTypeEnum.FileFetcher);
+                        localCfg.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_TYPE, (byte)QueryUnitTypeEnum.FileFetcher);
                         //UnitName
                         localCfg.AddParamWithValue(StandardConfigurationEnum.UnitName, detectUnitType);
                                                                
@@ -404,7 +376,7 @@ namespace FENROBEX.Server.Managers.Requests
                         if (!dtStart.HasValue)
                         {
                             SolsaVelsManager.Instance.DeleteComponent(localPhysicalComp.CompGuid, true, false, sessionID);
-                            return new OperationResponseRecord(objectGuid, OperationType.CreateInvestigationProcess, PQZStatus.CompFatalProcessing, null);
+                            return new OperationResponseRecord(objectGuid, OperationType.CREATE_INVESTIGATION_PROCESS, PQZStatus.CompFatalProcessing, null);
                         }
 
                         // The end time is read once, after the start time is known, and is used
@@ -434,12 +406,12 @@ namespace FENROBEX.Server.Managers.Requests
                         //Comtrade does not have an event type so this paramter is not always populated
                         if (!string.IsNullOrEmpty(sSupportedEvents))
                         {
-                            responseConfiguration.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.SupportedEventTypes, new Data.Common.Values.FENROBEXValue<string>(sSupportedEvents, FENROBEXType.String)));
+                            responseConfiguration.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.SupportedEventTypes, new Data.Common.Values.FENROBEXValue<string>(sSupportedEvents, FENROBEXType.STRING)));
                         }
                         //Comtrade contains no capture type data for col2 measurements
                         if (!string.IsNullOrEmpty(sSupportedVersion))
                         {
-                            responseConfiguration.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.VSupported, new Data.Common.Values.FENROBEXValue<string>(sSupportedVersion, FENROBEXType.String)));
+                            responseConfiguration.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.VSupported, new Data.Common.Values.FENROBEXValue<string>(sSupportedVersion, FENROBEXType.STRING)));
                         }
 
                         record = new OperationResponseRecord(objectGuid, operationType, responseConfiguration);
@@ -483,8 +455,8 @@ namespace FENROBEX.Server.Managers.Requests
                         string deviceURL = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.ServerURL);
                         string deviceUrlPortStr;
                         operationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.HTTPPort, out deviceUrlPortStr);
-                        string ftpUserName = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.UserName);
-                        string ftpPAssword = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.PassWord);
+                        string ftpUserName = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_USER_NAME);
+                        string ftpPAssword = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_PASSWORD);
                         string dataFetchMethod = string.Empty;
                         operationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.DataTransferMethod, out dataFetchMethod);
                         Data.Common.Values.ListValuesContainer<string> srcObjectPath = operationConfiguration.GetConfigurationValue<Data.Common.Values.ListValuesContainer<string>>(StandardConfigurationEnum.DevicePathList);
@@ -524,7 +496,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                         ConfigurationParameterAndValueContainer component = new ConfigurationParameterAndValueContainer();
 
-                        defaultRecord = new OperationResponseRecord(objectGuid, operationType, PQZStatus.NoError, component);
+                        defaultRecord = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, component);
                     }
                     else if ((qsComp is FENROBEXRemoteComponent))
                     {

@@ -1,44 +1,25 @@
-using C5;
-using FENROBEX.Archiving;
 using FENROBEX.Compression;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.ExceptionEventConfiguration;
 using FENROBEX.Data.Exceptions;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Server.Common.Operations;
-using FENROBEX.Server.Common.Operations.BaseObjects.BaseOperations;
 using FENROBEX.Server.Common.PowerQuality;
 using FENROBEX.Server.Common.Security;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Managers.Backoffice;
 using FENROBEX.Server.Managers.Components;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using FENROBEX.Server.Managers.Tasks;
-using FENROBEX.Server.Managers.Components.ComponentsInfo;
-using FENROBEX.Server.Common.Security.Authentication;
-using FENROBEX.Server.Common.Communication.SMS;
-using FENROBEX.PowerQuality.ComplexItems.MultiRangeValues;
-using FENROBEX.PowerQuality.Archiving.Events.Inspection;
-using FENROBEX.PowerQuality.Archiving.Events;
 using FENROBEX.PowerQuality;
 using FENROBEX.PowerQuality.Rules;
 using System.Diagnostics.Eventing.Reader;
-using FENROBEX.Server.Managers.PowerQuality;
-using FENROBEX.Server.Managers.ExceptionEventConfiguration;
 using FENROBEX.Service;
-using FENROBEX.Data.Configurations.DataReceiverConfiguration;
-using FENROBEX.Server.Managers.Licensing;
 using FENROBEX.Server.Managers.Compliance;
-using FENROBEX.ChannelData;
-using FENROBEX.PowerQuality.TransientAnalysis;
-using FENROBEX.Data.Records.AddOnRecords;
 using TelroLor;
 
 namespace FENROBEX.Server.Managers.Requests
@@ -129,13 +110,13 @@ namespace FENROBEX.Server.Managers.Requests
                     ConfigurationParameterAndValue complianceConf = new ConfigurationParameterAndValue(StandardConfigurationEnum.Compliance_Return_Standard_Summary, complianceSummary);
                     complianceConfiguration.Add(complianceConf);
 
-                    FENROBEXValue<string> perClientFENROBEXValue = new FENROBEXValue<string>(perClient, FENROBEXType.String);
+                    FENROBEXValue<string> perClientFENROBEXValue = new FENROBEXValue<string>(perClient, FENROBEXType.STRING);
                     complianceConf = new ConfigurationParameterAndValue(StandardConfigurationEnum.Compliance_Client_PER_Info, perClientFENROBEXValue);
                     complianceConfiguration.Add(complianceConf);
 
                     // The version is sent as its string form, the same way as the PER info above
                     // it.
-                    FENROBEXValue<string> clientVersionString = new FENROBEXValue<string>(clientVersion.ToString(), FENROBEXType.String);
+                    FENROBEXValue<string> clientVersionString = new FENROBEXValue<string>(clientVersion.ToString(), FENROBEXType.STRING);
                     complianceConf = new ConfigurationParameterAndValue(StandardConfigurationEnum.Compliance_Client_Version_Info, clientVersionString);
                     complianceConfiguration.Add(complianceConf);
 
@@ -230,13 +211,13 @@ namespace FENROBEX.Server.Managers.Requests
                         complianceSummaryConfiguration.Add(complianceSteadySummaryConf);
                     }
 
-                    FENROBEXValue<string> perClientFENROBEXValue = new FENROBEXValue<string>(perClient, FENROBEXType.String);
+                    FENROBEXValue<string> perClientFENROBEXValue = new FENROBEXValue<string>(perClient, FENROBEXType.STRING);
                     // Despite the variable name, this entry carries the PER info. The version
                     // follows as a separate entry.
                     ConfigurationParameterAndValue clientVersionFENROBEXValue = new ConfigurationParameterAndValue(StandardConfigurationEnum.Compliance_Client_PER_Info, perClientFENROBEXValue);
                     complianceSummaryConfiguration.Add(clientVersionFENROBEXValue);
 
-                    FENROBEXValue<string> clientVersionString = new FENROBEXValue<string>(clientVersion.ToString(), FENROBEXType.String);
+                    FENROBEXValue<string> clientVersionString = new FENROBEXValue<string>(clientVersion.ToString(), FENROBEXType.STRING);
                     clientVersionFENROBEXValue = new ConfigurationParameterAndValue(StandardConfigurationEnum.Compliance_Client_Version_Info, clientVersionString);
                     complianceSummaryConfiguration.Add(clientVersionFENROBEXValue);
 
@@ -342,13 +323,13 @@ namespace FENROBEX.Server.Managers.Requests
                             complianceStandardSummaryConfiguration.Add(complianceEventClassConf);
                         }
 
-                        FENROBEXValue<string> clientNameVersion = new FENROBEXValue<string>(xmlData, FENROBEXType.String);
+                        FENROBEXValue<string> clientNameVersion = new FENROBEXValue<string>(xmlData, FENROBEXType.STRING);
                         ConfigurationParameterAndValue clientNameVersionConf = new ConfigurationParameterAndValue(StandardConfigurationEnum.Compliance_Return_Standard_Client_Name_Version, clientNameVersion);
                         complianceStandardSummaryConfiguration.Add(clientNameVersionConf);
 
                         // The event-class-to-configuration string is built from the task's
                         // compliance event ids through the engine mapping.
-                        FENROBEXValue<string> perClientFENROBEXValue = new FENROBEXValue<string>(EventsMappingUtility.GetEventClassToConfsString(PowerQualityEngine.GetComplianceEventMapping(complianceData.EventsIDForCompliance), true), FENROBEXType.String);
+                        FENROBEXValue<string> perClientFENROBEXValue = new FENROBEXValue<string>(EventsMappingUtility.GetEventClassToConfsString(PowerQualityEngine.GetComplianceEventMapping(complianceData.EventsIDForCompliance), true), FENROBEXType.STRING);
                         ConfigurationParameterAndValue clientVersionFENROBEXValue = new ConfigurationParameterAndValue(StandardConfigurationEnum.Compliance_Return_Standard_Client_Type, perClientFENROBEXValue);
                         complianceStandardSummaryConfiguration.Add(clientVersionFENROBEXValue);
                     }
@@ -436,7 +417,7 @@ namespace FENROBEX.Server.Managers.Requests
                         complianceSummaryConfiguration.Add(complianceSummaryConf);
                     }
 
-                    FENROBEXValue<string> clientNameVersion = new FENROBEXValue<string>(xmlData, FENROBEXType.String);
+                    FENROBEXValue<string> clientNameVersion = new FENROBEXValue<string>(xmlData, FENROBEXType.STRING);
                     ConfigurationParameterAndValue clientNameVersionConf = new ConfigurationParameterAndValue(StandardConfigurationEnum.Compliance_Return_Standard_Client_Name_Version, clientNameVersion);
                     complianceSummaryConfiguration.Add(clientNameVersionConf);
                     

@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.ServiceModel;
 using Common.Logging;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.General;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
@@ -20,14 +19,11 @@ using FENROBEX.Server.Components;
 using FENROBEX.Server.Managers.Security;
 using FENROBEX.Service;
 using FENROBEX.Server.Managers.Components;
-using FENROBEX.Server.Managers.Monitoring;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Server.Managers.VectorTable;
 using TelroLor;
 using FENROBEX.Server.Managers.EventsDetection;
 using FENROBEX.Server.Managers.Compliance;
 using FENROBEX.PowerQuality;
-using FENROBEX.Server.Managers.System;
 
 #endregion
 

@@ -66,7 +66,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // the detection manager call has returned without throwing, so a failed import
                     // is never logged as Success.
                     if (baseOperationResponse is OperationResponseRecord operationResponse &&
-                        operationResponse.Status == PQZStatus.NoError)
+                        operationResponse.Status == PQZStatus.OK)
                     {
                         // The audit entry always records "admin" as the user, even though userName
                         // was looked up from the session.
@@ -140,7 +140,7 @@ namespace FENROBEX.Server.Managers.Requests
                     FENROBEXEventDetectionManager.Instance.EditEvent(eventIDToChangeConfigurations, operationConfiguration);
                     baseOperationResponse = new OperationResponseRecord(objectGuid, operationType, null);
                     if (baseOperationResponse is OperationResponseRecord operationResponse &&
-                        operationResponse.Status == PQZStatus.NoError)
+                        operationResponse.Status == PQZStatus.OK)
                     {
                         // The audit event records the ID only after EditEvent has returned without
                         // throwing.
@@ -210,7 +210,7 @@ namespace FENROBEX.Server.Managers.Requests
                     FENROBEXEventDetectionManager.Instance.DeleteEvent(eventIDToDelete);
                     baseOperationResponse = new OperationResponseRecord(objectGuid, operationType, null);
                     if (baseOperationResponse is OperationResponseRecord operationResponse &&
-                        operationResponse.Status == PQZStatus.NoError)
+                        operationResponse.Status == PQZStatus.OK)
                     {
                         var eventRecord = new SystemEvent(
                             FENROBEXGlobalConfigurations.Instance.ServerGuid,
@@ -349,17 +349,17 @@ namespace FENROBEX.Server.Managers.Requests
                         (endDateTime - PQZTimeSpan.FromSeconds(1)).TicksTelroLor, endDateTime.TicksTelroLor,
                         out var pQZTopologyEnum))
                     {
-                        return new OperationResponseRecord(objectGuid, OperationType.GetTopologyOfFeeder, PQZStatus.CantFindValueInPeriod);
+                        return new OperationResponseRecord(objectGuid, OperationType.GET_TOPOLOGY_OF_FEEDER, PQZStatus.CantFindValueInPeriod);
                     }
 
 
                     var responseData = new ConfigurationParameterAndValueContainer();
                     // The topology enum is sent as a single byte, so its underlying values must
                     // fit in 0 to 255.
-                    var fenrobexItem = new FENROBEXValue<byte>((byte)pQZTopologyEnum, FENROBEXType.UInt8);
-                    var parameter = new ConfigurationParameterAndValue(StandardConfigurationEnum.TopologyType, fenrobexItem, null);
+                    var fenrobexItem = new FENROBEXValue<byte>((byte)pQZTopologyEnum, FENROBEXType.UINT8);
+                    var parameter = new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_TOPOLOGY_TYPE, fenrobexItem, null);
                     responseData.Add(parameter);
-                    baseOperationResponse = new OperationResponseRecord(objectGuid, OperationType.GetTopologyOfFeeder, responseData);
+                    baseOperationResponse = new OperationResponseRecord(objectGuid, OperationType.GET_TOPOLOGY_OF_FEEDER, responseData);
 
                 }
 
@@ -434,7 +434,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                     var responseData = new ConfigurationParameterAndValueContainer();
                     var fenrobexItem =
-                        new FENROBEXValue<double>((double)feederIdNetworkNominal, FENROBEXType.Float);
+                        new FENROBEXValue<double>((double)feederIdNetworkNominal, FENROBEXType.REAL4);
                     var parameter = new ConfigurationParameterAndValue(
                         StandardConfigurationEnum.NetworkNominal, fenrobexItem, null);
                     responseData.Add(parameter);
@@ -506,12 +506,12 @@ namespace FENROBEX.Server.Managers.Requests
                         var nominalValue = (float)(result.Last().Value as FENROBEXValue<double>).Value;
                         var responseData = new ConfigurationParameterAndValueContainer();
                         var fenrobexItem =
-                            new FENROBEXValue<double>(nominalValue, FENROBEXType.Float);
-                        var parameter = new ConfigurationParameterAndValue(StandardConfigurationEnum.CurrentNominal, fenrobexItem, null);
+                            new FENROBEXValue<double>(nominalValue, FENROBEXType.REAL4);
+                        var parameter = new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_CURRENT_NOMINAL, fenrobexItem, null);
                         responseData.Add(parameter);
 
                         baseOperationResponse = new OperationResponseRecord(objectGuid,
-                            OperationType.GetCurrentNominal, responseData);
+                            OperationType.GET_CURRENT_NOMINAL, responseData);
                     }
                     else
                     {
@@ -519,7 +519,7 @@ namespace FENROBEX.Server.Managers.Requests
                         // error status. This differs from the topology and network lookups, which
                         // return CantFindValueInPeriod in the same case.
                         baseOperationResponse = new OperationResponseRecord(objectGuid,
-                            OperationType.GetCurrentNominal, null);
+                            OperationType.GET_CURRENT_NOMINAL, null);
                     }
                 }
                 catch (ErrorException hex)

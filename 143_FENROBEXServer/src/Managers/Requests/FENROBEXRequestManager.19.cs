@@ -5,83 +5,35 @@ using FENROBEX.CommonTask;
 using FENROBEX.Compression;
 using FENROBEX.Data;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.FENROBEXHeader;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Components.Channel;
-using FENROBEX.Data.Components.EquipVersions;
-using FENROBEX.Data.Components.HistoricalData;
-using FENROBEX.Data.Components.Link;
-using FENROBEX.Data.Components.MeterName;
-using FENROBEX.Data.Components.ObjectID;
-using FENROBEX.Data.Components.Replication;
-using FENROBEX.Data.Components.ReplicationMeter;
-using FENROBEX.Data.Components.ReplicationVote;
-using FENROBEX.Data.Components.ReplicationParameter;
-using FENROBEX.Data.Components.VoteParameters;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Tag;
-using FENROBEX.Data.Configurations.Zip;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Exceptions;
-using FENROBEX.Data.FTP;
-using FENROBEX.Data.Language;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.Compliance;
 using FENROBEX.Data.Measurements.CustomParameter;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Permissions;
-using FENROBEX.Data.LED;
-using FENROBEX.Data.QualitySummary;
-using FENROBEX.Data.Records;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.Reports;
-using FENROBEX.Data.Reports.Analytics;
-using FENROBEX.Data.Reports.Enums;
-using FENROBEX.Data.Reports.SummaryEvents;
-using FENROBEX.Data.Reports.SummaryQuantities;
-using FENROBEX.Data.Security;
-using FENROBEX.Data.TokenContainer;
 using FENROBEX.PQZIP;
 using FENROBEX.Security;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Delta;
 using FENROBEX.Server.Managers;
-using FENROBEX.Server.Managers.Analytics;
-using FENROBEX.Server.Managers.BaseData;
-using FENROBEX.Server.Managers.Calendar;
-using FENROBEX.Server.Managers.Channel;
-using FENROBEX.Server.Managers.Communication;
 using FENROBEX.Server.Managers.Compliance;
 using FENROBEX.Server.Managers.Components;
-using FENROBEX.Server.Managers.CustomParameter;
-using FENROBEX.Server.Managers.DataAcquisition;
 using FENROBEX.Server.Managers.DataBase;
 using FENROBEX.Server.Managers.DataFetcher;
-using FENROBEX.Server.Managers.Delta;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Server.Managers.ExtractEvent;
-using FENROBEX.Server.Managers.FTP;
 using FENROBEX.Server.Managers.HistoryCalc;
-using FENROBEX.Server.Managers.Link;
-using FENROBEX.Server.Managers.LogMessages;
-using FENROBEX.Server.Managers.Measurements;
-using FENROBEX.Server.Managers.Report;
 using FENROBEX.Server.Managers.Requests;
 using FENROBEX.Server.Managers.Security;
 using FENROBEX.Server.Managers.Tag;
-using FENROBEX.Server.Managers.UnitChange;
-using FENROBEX.Server.Managers.XMLManager;
-using FENROBEX.Server.Managers.XMLManager.Old;
-using FENROBEX.Server.Transaction;
 using FENROBEX.Service;
-using FENROBEX.Service.Server;
-using FENROBEX.Service.WCFTypes;
 using FENROBEX.Translator;
-using PQZIP.Zip64;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
@@ -302,7 +254,7 @@ namespace FENROBEX.Server.Managers.Requests
                     ConfigurationParameterAndValueContainer returnConfigurations = new ConfigurationParameterAndValueContainer();
                     returnConfigurations.AddParamWithValue(StandardConfigurationEnum.TAG_MAP, tagsXML);
 
-                    output = new OperationResponseRecord(objectGuid, operationType, PQZStatus.Success, returnConfigurations);
+                    output = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, returnConfigurations);
                 }
                 catch (ErrorException errorex)
                 {
@@ -390,7 +342,7 @@ namespace FENROBEX.Server.Managers.Requests
                         return new OperationResponseRecord(objectGuid, operationType, PQZStatus.Invalid_Path, null);
                     }
 
-                    output = new OperationResponseRecord(objectGuid, operationType, PQZStatus.Success, returnConfigurations);
+                    output = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, returnConfigurations);
                 }
                 catch (ErrorException errorex)
                 {
@@ -495,7 +447,7 @@ namespace FENROBEX.Server.Managers.Requests
                         }
                         // The same start and end times are passed for both time-range pairs of the
                         // record. A new random Guid identifies the record, not the component.
-                        BaseDataRecord outPut = new BaseDataRecord(new Guid?(Guid.NewGuid()), PQZStatus.Success, data_startTime, data_endTime, data_startTime, data_endTime, allStartTimesToReturn, parameterAndValuesContainer);
+                        BaseDataRecord outPut = new BaseDataRecord(new Guid?(Guid.NewGuid()), PQZStatus.OK, data_startTime, data_endTime, data_startTime, data_endTime, allStartTimesToReturn, parameterAndValuesContainer);
                         return outPut;
 
                     }
@@ -589,7 +541,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                     FENROBEX.Server.Managers.DataBase.FENROBEXDataBaseManager.Instance.CreateDBForTest(dataBaseType, databaseIP, dataBaseAdminOperatorUserName, dataBaseAdminOperatorPassword, taskSchedulerIsAdmin, forceCreateFailObjectsInTestAdmin, forceCreateUpgradeScriptObjectsInTestAdmin);
 
-                    output = new OperationResponseRecord(objectGuid, OperationType.Operation_Successful_Response, PQZStatus.Success, null);
+                    output = new OperationResponseRecord(objectGuid, OperationType.Operation_Successful_Response, PQZStatus.OK, null);
                 }
                 catch (ErrorException errorex)
                 {
@@ -625,7 +577,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                 FENROBEX.Server.Managers.Components.SolsaVelsManager.Instance.UpgradeComponentDB(inComponentGuid, sessionID);
 
-                output = new OperationResponseRecord(objectGuid, OperationType.Upgrade_DB_Successful_Response, PQZStatus.Success, null);
+                output = new OperationResponseRecord(objectGuid, OperationType.Upgrade_DB_Successful_Response, PQZStatus.OK, null);
             }
             catch (ErrorException errorex)
             {

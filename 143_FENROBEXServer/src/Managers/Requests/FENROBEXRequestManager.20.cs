@@ -85,7 +85,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // before any deletion is queued.
                     long endTimeTicks = operationConfiguration.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.END_TIME).TicksTelroLor;
                     bool isDeleteSystemEvents;
-                    if (!operationConfiguration.TryGetConfigurationValue<bool>(StandardConfigurationEnum.IS_DELETE_SYSTEM_EVENTS, out isDeleteSystemEvents))
+                    if (!operationConfiguration.TryGetConfigurationValue<bool>(StandardConfigurationEnum.STD_IS_DELETE_SYSTEM_EVENTS, out isDeleteSystemEvents))
                         isDeleteSystemEvents = true;
 
                     #endregion
@@ -474,7 +474,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                     ConfigurationParameterAndValueContainer responseConfig = new ConfigurationParameterAndValueContainer();
                     FENROBEXValue<long> retValue = new FENROBEXValue<long>(retUTCOffset, Data.Configurations.Enums.FENROBEXType.LONG);
-                    ConfigurationParameterAndValue paramTime = new ConfigurationParameterAndValue(StandardConfigurationEnum.UTCOFFSET, retValue);
+                    ConfigurationParameterAndValue paramTime = new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_UTC_OFFSET, retValue);
 
                     responseConfig.Add(paramTime);
                     response = new OperationResponseRecord(objectGuid, OperationType.OPERATION_GET_COMP_UTC_OFFSET, Data.Common.PQZStatus.OPERATION_SUCCESS, responseConfig);

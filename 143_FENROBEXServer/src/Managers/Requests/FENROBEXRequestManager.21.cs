@@ -1,94 +1,35 @@
 #region Namespaces
-using C5;
 using Common.Logging;
-using Microsoft.ServiceModel.Samples;
 using FENROBEX.AddOn;
-using FENROBEX.AddOn.Host;
-using FENROBEX.Analytics;
-using FENROBEX.Analytics.Processors;
 using FENROBEX.CommonUI;
-using FENROBEX.Data.Collections;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.AddOns;
-using FENROBEX.Data.Common.ComplianceData;
 using FENROBEX.Data.Common.Enums;
-using FENROBEX.Data.Common.EventLogs;
-using FENROBEX.Data.Common.FileData;
-using FENROBEX.Data.Common.PhysicalDevice;
-using FENROBEX.Data.Common.Security;
-using FENROBEX.Data.Common.SessionManager;
-using FENROBEX.Data.Common.SystemConfiguration;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Compression;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.Parameters;
 using FENROBEX.Data.Configurations.Utilities;
 using FENROBEX.Data.Events;
-using FENROBEX.Data.Events.Base;
-using FENROBEX.Data.Events.DataAnalyticsEvent;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Data.Events.FeatureEvents;
-using FENROBEX.Data.Events.StatisticalValuesEvent;
-using FENROBEX.Data.Events.SystemEvents;
-using FENROBEX.Data.Events.SystemEvents.AddOn;
-using FENROBEX.Data.Events.SystemEvents.Enums;
-using FENROBEX.Data.Events.TaskEvents;
-using FENROBEX.Data.Events.UserEvents;
 using FENROBEX.Data.Exceptions;
-using FENROBEX.Data.Logging;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.Security;
-using FENROBEX.Data.Statuses;
 using FENROBEX.Data.Tasks;
-using FENROBEX.Data.Tasks.Utilities;
 using FENROBEX.G4.Json;
 using FENROBEX.Service;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.GlobalConfigurations;
 using FENROBEX.Server.Common.Security;
-using FENROBEX.Server.Data.Metering;
-using FENROBEX.Server.Data.NPQS.PowerQuality;
-using FENROBEX.Server.Data.NPQS.Utilities;
-using FENROBEX.Server.FTP;
-using FENROBEX.Server.IEC61850.ClientServices;
-using FENROBEX.Server.M2.Meter;
 using FENROBEX.Server.Managers;
 using FENROBEX.Server.Managers.AddOn;
 using FENROBEX.Server.Managers.AddOn.AddOnWrappers;
 using FENROBEX.Server.Managers.Configurations;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Server.Managers.FileManagers;
 using FENROBEX.Server.Managers.Notifications;
-using FENROBEX.Server.Managers.ResourceManager;
 using FENROBEX.Server.Managers.Security;
-using FENROBEX.Server.Managers.Statistics;
-using FENROBEX.Server.Managers.Statistics.Processors;
 using FENROBEX.Server.Managers.Tasks;
-using FENROBEX.Server.Managers.Users;
-using FENROBEX.Server.Managers.Utilities;
-using FENROBEX.Server.NodeA;
-using FENROBEX.Server.NodeA.NodeA.Excepctions;
-using FENROBEX.Server.NodeA.PowerQualityComplianceMonitoring.DataAccessLayer.Server;
-using FENROBEX.Server.NoFaultLocation.Classifier;
-using FENROBEX.Server.NoFaultLocation.FaultLocationGGCMonitor;
-using FENROBEX.Server.NoFaultLocation.PhaseProcessor;
-using FENROBEX.Server.NoFaultLocation.Utilities;
-using FENROBEX.Server.PowerQuality.Compliance;
-using FENROBEX.Server.PowerQuality.Media;
-using FENROBEX.Server.SMS;
-using FENROBEX.Server.Tasks;
-using FENROBEX.Server.TranslatorService;
-using FENROBEX.Server.Utils;
-using FENROBEX.Utilities;
 using FENROBEX.PQZIP;
-using FENROBEX.PQZIP.Compression;
-using FENROBEX.PQZIP.Compression.Base;
-using FENROBEX.PQZIP.Compression.Utils;
 using FENROBEX.Translator;
-using FENROBEX.Translator.BaseLanguage;
-using FENROBEX.Translator.Managers;
 using TelroLor;
 using System;
 using System.Collections.Generic;
@@ -161,7 +102,7 @@ namespace FENROBEX.Server.Managers.Requests
                         ConfigurationParameterAndValueContainer container = new ConfigurationParameterAndValueContainer();
                         // The name from the installed add-on's details is preferred, and the
                         // uploaded file name is used only when InstallAddOn returns null.
-                        container.Add(StandardConfigurationEnum.AddOnName, new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>() { addOnDetails != null ? addOnDetails.AddOnName : addonName }));
+                        container.Add(StandardConfigurationEnum.STD_ADD_ON_NAME, new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>() { addOnDetails != null ? addOnDetails.AddOnName : addonName }));
                         var evtObj = new SystemEvent(
                             FENROBEXGlobalConfigurations.Instance.ServerGuid,
                             EventClass.EVT_ADDON_INSTALLED,
@@ -183,7 +124,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // The failure event carries two strings: the add-on name, then the exception
                     // message. If InstallAddOn already returned details, the installed name is
                     // used in place of the uploaded file name.
-                    container.Add(StandardConfigurationEnum.AddOnName, new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>() { addOnDetails != null ? addOnDetails.AddOnName : addonName, exception.Message }));
+                    container.Add(StandardConfigurationEnum.STD_ADD_ON_NAME, new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>() { addOnDetails != null ? addOnDetails.AddOnName : addonName, exception.Message }));
                     var evtObj = new SystemEvent(
                         FENROBEXGlobalConfigurations.Instance.ServerGuid,
                         EventClass.EVT_ADDON_INSTALL_FAIL,
@@ -199,7 +140,7 @@ namespace FENROBEX.Server.Managers.Requests
                     response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.FL_OPERATION, null);
 
                     var container = new ConfigurationParameterAndValueContainer();
-                    container.Add(StandardConfigurationEnum.AddOnName, new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>() { addOnDetails != null ? addOnDetails.AddOnName : addonName, exception.Message }));
+                    container.Add(StandardConfigurationEnum.STD_ADD_ON_NAME, new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>() { addOnDetails != null ? addOnDetails.AddOnName : addonName, exception.Message }));
                     var evtObj = new SystemEvent(
                         FENROBEXGlobalConfigurations.Instance.ServerGuid,
                         EventClass.EVT_ADDON_INSTALL_FAIL,
@@ -229,10 +170,10 @@ namespace FENROBEX.Server.Managers.Requests
             FENROBEXRequest instance = new FENROBEXRequest();
             var op2 = new ConfigurationParameterAndValueContainer();
 
-            op2.AddParamWithValue(StandardConfigurationEnum.AddOnType, (Byte)addonDetails.AddOnType);
-            op2.AddParamWithValue(StandardConfigurationEnum.AddOnVersion, addonDetails.AddOnVersion.ToString());
-            op2.AddParamWithValue(StandardConfigurationEnum.AddOnName, addonDetails.AddOnName);
-            op2.AddParamWithValue(StandardConfigurationEnum.AddOnCompliancePath, addonDetails.CompliancePath);
+            op2.AddParamWithValue(StandardConfigurationEnum.STD_ADD_ON_TYPE, (Byte)addonDetails.AddOnType);
+            op2.AddParamWithValue(StandardConfigurationEnum.STD_ADD_ON_VERSION, addonDetails.AddOnVersion.ToString());
+            op2.AddParamWithValue(StandardConfigurationEnum.STD_ADD_ON_NAME, addonDetails.AddOnName);
+            op2.AddParamWithValue(StandardConfigurationEnum.STD_ADD_ON_COMPLIANCE_PATH, addonDetails.CompliancePath);
             instance.AddRecord(new OperationRequestRecord(null, OperationType.APP_RQST_RFRSH_ADDONS, op2));
             return instance;
         }
@@ -278,7 +219,7 @@ namespace FENROBEX.Server.Managers.Requests
                         if (status == PQZStatus.SCCSS)
                         {
                             ConfigurationParameterAndValueContainer container = new ConfigurationParameterAndValueContainer();
-                            container.Add(StandardConfigurationEnum.AddOnName, new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>() { addonDetails.DisplayName }));
+                            container.Add(StandardConfigurationEnum.STD_ADD_ON_NAME, new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>() { addonDetails.DisplayName }));
                             var evtObj = new SystemEvent(
                                 FENROBEXGlobalConfigurations.Instance.ServerGuid,
                                 EventClass.EVT_ADDON_UNINSTALLED,
@@ -344,7 +285,7 @@ namespace FENROBEX.Server.Managers.Requests
         private SystemEvent CreateSystemErrorEvent(string addonName, string errDesc, EventClass err)
         {
             ConfigurationParameterAndValueContainer container = new ConfigurationParameterAndValueContainer();
-            container.Add(StandardConfigurationEnum.AddOnName, new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>() { addonName, errDesc }));
+            container.Add(StandardConfigurationEnum.STD_ADD_ON_NAME, new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>() { addonName, errDesc }));
 
             return new SystemEvent(
                 FENROBEXGlobalConfigurations.Instance.ServerGuid,

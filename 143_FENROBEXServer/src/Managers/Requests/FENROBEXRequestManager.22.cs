@@ -21,11 +21,6 @@ namespace FENROBEX.Server.Managers.Requests
     {
         #region Instances
 
-        /// <summary>
-        /// Single shared instance used for all request handling.
-        /// </summary>
-        public static FENROBEXRequestManager Instance { get; } = new FENROBEXRequestManager();
-
         #endregion
 
         #region Testing Methods
@@ -47,7 +42,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // expects a payload even though the test yields no values.
                     ConfigurationParameterAndValueContainer retVal = new ConfigurationParameterAndValueContainer();
                     FENROBEXNotificationManager.Instance.TestSMS(operationConfiguration);
-                    retValue = new OperationResponseRecord(objectGuid, operationType, PQZStatus.Success, retVal);
+                    retValue = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, retVal);
                 }
                 catch (ErrorException error)
                 {
@@ -113,7 +108,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // PQZStatus.Failure.
                     Guid guidOfDiagram = new Guid(uniqueID);
                     FENROBEXConfigurationManager.Instance.UploadLineDiagram(guidOfDiagram, name, type, length, offset, value);
-                    retValue = new OperationResponseRecord(objectGuid, operationType, PQZStatus.Success);
+                    retValue = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK);
                 }
                 else
                 {
@@ -162,7 +157,7 @@ namespace FENROBEX.Server.Managers.Requests
                         string uniqueID = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.PQ_ELECTRIC_DIAGRAM_UNIQUE_ID);
                         Guid guidOfDiagram = new Guid(uniqueID);
                         FENROBEXConfigurationManager.Instance.DeleteLineDiagramByID(guidOfDiagram);
-                        retValue = new OperationResponseRecord(objectGuid, operationType, PQZStatus.Success);
+                        retValue = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK);
                     }
                 }
                 else
@@ -223,7 +218,7 @@ namespace FENROBEX.Server.Managers.Requests
                             // The response carries the total diagram size alongside this chunk so
                             // the client can tell how many more offsets to request.
                             retVal.AddParamWithValue(StandardConfigurationEnum.LENGTH, totalSize);
-                            retValue = new OperationResponseRecord(objectGuid, operationType, PQZStatus.Success, retVal);
+                            retValue = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, retVal);
                         }
                         else
                         {
@@ -269,7 +264,7 @@ namespace FENROBEX.Server.Managers.Requests
                     ConfigurationParameterAndValueContainer retVal = new ConfigurationParameterAndValueContainer();
                     ListValuesContainer<string> listAllDiagram_Value = new ListValuesContainer<string>(listAllDiagram);
                     retVal.AddParamWithValue(StandardConfigurationEnum.PQ_ELECTRIC_DIAGRAM_LIST, listAllDiagram_Value);
-                    retValue = new OperationResponseRecord(objectGuid, operationType, PQZStatus.Success, retVal);
+                    retValue = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, retVal);
                 }
                 else
                 {
@@ -313,8 +308,8 @@ namespace FENROBEX.Server.Managers.Requests
                     // Electric diagrams use the ELECTRIC_DIAGRAM_* parameters; the line diagram
                     // methods use PQ_ELECTRIC_DIAGRAM_* for the same fields.
                     string uniqueID = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.ELECTRIC_DIAGRAM_UNIQUE_ID);
-                    string name = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.ELECTRIC_DIAGRAM_NAME);
-                    string type = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.ELECTRIC_DIAGRAM_TYPE);
+                    string name = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_ELECTRIC_DIAGRAM_NAME);
+                    string type = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_ELECTRIC_DIAGRAM_TYPE);
                     // The upload is chunked: each request carries one slice of bytes at offset,
                     // and length is passed along with it so the configuration manager can place
                     // the slice within the whole file.
@@ -323,7 +318,7 @@ namespace FENROBEX.Server.Managers.Requests
                     byte[] value = operationConfiguration.GetConfigurationValue<ListValuesContainer<byte>>(StandardConfigurationEnum.ELECTRIC_DIAGRAM_DATA).ToList().ToArray();
                     Guid guidOfDiagram = new Guid(uniqueID);
                     FENROBEXConfigurationManager.Instance.UploadElectricDiagram(guidOfDiagram, name, type, length, offset, value);
-                    retValue = new OperationResponseRecord(objectGuid, operationType, PQZStatus.Success);
+                    retValue = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK);
                 }
                 else
                 {
@@ -372,7 +367,7 @@ namespace FENROBEX.Server.Managers.Requests
                         string uniqueID = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.ELECTRIC_DIAGRAM_UNIQUE_ID);
                         Guid guidOfDiagram = new Guid(uniqueID);
                         FENROBEXConfigurationManager.Instance.DeleteElectricDiagramByID(guidOfDiagram);
-                        retValue = new OperationResponseRecord(objectGuid, operationType, PQZStatus.Success);
+                        retValue = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK);
                     }
                 }
                 else
@@ -431,7 +426,7 @@ namespace FENROBEX.Server.Managers.Requests
                             // The response carries the total diagram size alongside this chunk so
                             // the client can tell how many more offsets to request.
                             retVal.AddParamWithValue(StandardConfigurationEnum.LENGTH, totalSize);
-                            retValue = new OperationResponseRecord(objectGuid, operationType, PQZStatus.Success, retVal);
+                            retValue = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, retVal);
                         }
                         else
                         {
@@ -476,7 +471,7 @@ namespace FENROBEX.Server.Managers.Requests
                     ConfigurationParameterAndValueContainer retVal = new ConfigurationParameterAndValueContainer();
                     ListValuesContainer<string> listAllDiagram_Value = new ListValuesContainer<string>(listAllDiagram);
                     retVal.AddParamWithValue(StandardConfigurationEnum.ELECTRIC_DIAGRAM_LIST, listAllDiagram_Value);
-                    retValue = new OperationResponseRecord(objectGuid, operationType, PQZStatus.Success, retVal);
+                    retValue = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, retVal);
                 }
                 else
                 {

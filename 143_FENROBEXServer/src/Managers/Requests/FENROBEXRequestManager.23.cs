@@ -1,18 +1,13 @@
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.Create;
 using FENROBEX.Data.Common.Statuses;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.DataAccessLayer.DataBase;
 using FENROBEX.Data.Exceptions;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Data.RecordsContainer.Files;
 using FENROBEX.Service;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.DataComposer;
-using FENROBEX.Server.Managers.NotificationManager;
 using FENROBEX.Server.Managers.PushData;
-using FENROBEX.Server.Managers.ServerStatus;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,30 +16,17 @@ using System.Threading.Tasks;
 using FENROBEX.Data.Configurations.Enums;
 using System.Threading;
 using System.Diagnostics;
-using FENROBEX.Server.HistoryDataManager;
 using System.Net.Sockets;
-using FENROBEX.Server.Managers.Calculation;
 using FENROBEX.Data.Common.Values;
-using static FENROBEX.Data.PowerQualityObjects.FENROBEXObjectTypeEnum;
 using System.IO;
-using FENROBEX.Server.Builders;
 using FENROBEX.Server.Common.GlobalConfigurations;
 using FENROBEX.Server.Common.Scheduler;
-using FENROBEX.Server.Components.ComponentsBuilding;
-using FENROBEX.Server.Management;
-using FENROBEX.Server.Common.ComponentZipper;
 using FENROBEX.Server.Common;
 using TelroLor;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Server.Caching;
-using FENROBEX.Server.Common.ExceptionManagement;
-using FENROBEX.Server.Management.GlobalMonitoring;
-using FENROBEX.Data.RecordsContainer.RegistrationIndicationResults;
-using FENROBEX.Server.ComponentsPersistance;
 using FENROBEX.Server.Common.DebugData;
 using System.Diagnostics.CodeAnalysis;
 #if !WITHOUT_RELIABILITY_INDICES
-using FENROBEX.Server.Reliability;
 #endif
 
 namespace FENROBEX.Server.Managers.Requests
@@ -298,8 +280,8 @@ namespace FENROBEX.Server.Managers.Requests
 
                     // returned value
                     ConfigurationParameterAndValueContainer operRecordConfig = new ConfigurationParameterAndValueContainer();
-                    operRecordConfig.Add(new StandardConfiguration(StandardConfigurationEnum.FREQUENCY_EXISTS, FENROBEXType.Boolean),
-                        new FENROBEXValue<bool>(isFrequencyExists, FENROBEXType.Boolean));
+                    operRecordConfig.Add(new StandardConfiguration(StandardConfigurationEnum.FREQUENCY_EXISTS, FENROBEXType.BOOL),
+                        new FENROBEXValue<bool>(isFrequencyExists, FENROBEXType.BOOL));
 
                     operationResponseRecord = new OperationResponseRecord(objectGuid, OperationType.IsFrequencyExists, operRecordConfig);
                 }
@@ -331,7 +313,7 @@ namespace FENROBEX.Server.Managers.Requests
                 try
                 {
                     FENROBEXGlobalConfigurations.Instance.LoadConfigurationFile();
-                    operationResponseRecord = new OperationResponseRecord(objectGuid, OperationType.ReloadConfFile);
+                    operationResponseRecord = new OperationResponseRecord(objectGuid, OperationType.RELOAD_CONF_FILE);
                 }
                 catch (ErrorException ex)
                 {

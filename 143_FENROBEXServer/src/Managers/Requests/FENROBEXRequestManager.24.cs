@@ -5,84 +5,34 @@ using System.Linq;
 using System.Runtime.Remoting.Lifetime;
 using System.Threading;
 using System.Threading.Tasks;
-using FENROBEX.Analytics;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Files;
-using FENROBEX.Data.PowerEvent.ObjectModel;
-using FENROBEX.Data.Records.Objects;
-using FENROBEX.Data.Waveform.ObjectModel;
 using FENROBEX.Server.Common.Comunication;
-using FENROBEX.Server.Common.Configurations;
 using FENROBEX.Server.Common.GlobalConfigurations;
-using FENROBEX.Server.Common.Logger;
-using FENROBEX.Server.Common.Operations;
-using FENROBEX.Server.Common.PQZMethods;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Files;
-using FENROBEX.Server.Managers.Files;
-using FENROBEX.Server.Managers.Records.ConfigurationLogics;
 using FENROBEX.Server.Managers.Security;
-using FENROBEX.Server.Options.LimitsOption;
 using FENROBEX.Service;
-using PQZIPData = FENROBEX.Data.Files.PQZIPData;
 using FENROBEX.Server.Managers.License;
-using FENROBEX.Server.Unity;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Statuses;
 using FENROBEX.Data.Permissions;
-using FENROBEX.Data.PowerEvent;
-using FENROBEX.Data.Waveform;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Server.PQZMethodsBinder;
 using FENROBEX.Server.Managers.Components;
-using FENROBEX.Common.Utilities;
-using FENROBEX.PQZIP.Data;
-using FENROBEX.PQZIP.Data.Compression;
-using DataChannelType = FENROBEX.Data.Configurations.Enums.DataChannelType;
-using FENROBEX.Analytics.PowerQuality.Advanced;
-using FENROBEX.Analytics.PowerQuality.MonitoringStandards.IEEE_519;
-using FENROBEX.Analytics.PowerQuality.MonitoringStandards.MonitoringResultsEnums;
-using FENROBEX.Data.Display;
-using FENROBEX.Server.Managers.Display;
-using FENROBEX.Data.Display.ObjectModel;
-using FENROBEX.Analytics.PowerQuality.Advanced.FlickerCalculator;
-using FENROBEX.Server.Aggregation;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Data.Security;
-using FENROBEX.Server.FTP;
-using PQZDataTask;
-using PQZDataTask.Enums;
-using PQZDataTask.Infra;
-using FENROBEX.Server.Managers.EquipmentCommunication;
-using FENROBEX.Server.Managers.Records.Logic;
-using FENROBEX.Analytics.Aviation;
-using FENROBEX.Extensions;
-using Utilities.Extensions;
-using FENROBEX.Server.Managers.Default;
 using FENROBEX.Translator;
 using static FENROBEX.Server.Managers.Requests.FENROBEXRequestManager;
 
 using System.ComponentModel;
 using System.ServiceProcess;
 
-using static FENROBEX.Common.Utilities.Utils;
 
 using Microsoft.SqlServer.Management.Smo;
 using System.Dynamic;
 using Microsoft.SqlServer.Management.Common;
 using Newtonsoft.Json;
 using System.Diagnostics.Eventing.Reader;
-using FENROBEX.Server.Archive;
-using FENROBEX.Server.Archive.SQL_Database_Table;
-using static FENROBEX.Analytics.PowerQuality.MonitoringStandards.IEEE_519.IEEE_519Monitor;
 
-using PQZIPConverter;
-using PQZIPConverter.Data.PolyPhase;
-using FENROBEX.PQZIP.Initialization;
-using FENROBEX.PQZIP.Compliance;
 using FENROBEX.Data;
-using ZLinqDataSource;
 using StandardConfigurationEnum = FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum;
 using Polly;
 using Timer = System.Timers.Timer;
@@ -110,9 +60,9 @@ namespace FENROBEX.Server.Managers.Requests
                 switch (res)
                 {
                     case LicenseResult.LicenseInvalid:
-                        return new ErrorRecord(requestRecord.ObjectID, PQZStatus.LicenseInvalid);
+                        return new ErrorRecord(requestRecord.ObjectID, PQZStatus.LICENSE_INVALID);
                     case LicenseResult.LicenseExpired:
-                        return new ErrorRecord(requestRecord.ObjectID, PQZStatus.LicenseExpired);
+                        return new ErrorRecord(requestRecord.ObjectID, PQZStatus.LICENSE_EXPIRED);
                     case LicenseResult.LicenseNoMaintanence:
                         return new ErrorRecord(requestRecord.ObjectID, PQZStatus.ServerIsNotUpdatedOnSchedule);
                     case LicenseResult.LicenseNotPermitted:
@@ -297,9 +247,9 @@ namespace FENROBEX.Server.Managers.Requests
                 switch (res)
                 {
                     case LicenseResult.LicenseInvalid:
-                        return new ErrorRecord(requestRecord.ObjectID, PQZStatus.LicenseInvalid);
+                        return new ErrorRecord(requestRecord.ObjectID, PQZStatus.LICENSE_INVALID);
                     case LicenseResult.LicenseExpired:
-                        return new ErrorRecord(requestRecord.ObjectID, PQZStatus.LicenseExpired);
+                        return new ErrorRecord(requestRecord.ObjectID, PQZStatus.LICENSE_EXPIRED);
                     case LicenseResult.LicenseNotPermitted:
                         return new ErrorRecord(requestRecord.ObjectID, PQZStatus.NotPermitted);
                 }
@@ -504,7 +454,7 @@ namespace FENROBEX.Server.Managers.Requests
             }
 
             PQZStatus status = IsRemoteServerConnected(remoteServer);
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 // The request is sent under the remote server's own session ID, not under the
                 // local client's session.
@@ -520,7 +470,7 @@ namespace FENROBEX.Server.Managers.Requests
                 if (res is OperationResponseRecord && req.OperationType == FENROBEX.Data.RecordsContainer.OperationType.SyncComponents)
                 {
                     OperationResponseRecord opresp = res as OperationResponseRecord;
-                    if (opresp != null && opresp.OperationType == FENROBEX.Data.RecordsContainer.OperationType.SyncComponents && opresp.Status == PQZStatus.Success)
+                    if (opresp != null && opresp.OperationType == FENROBEX.Data.RecordsContainer.OperationType.SyncComponents && opresp.Status == PQZStatus.OK)
                     {
                         remoteServer.RefreshRemoteComponentsList();
                     }
@@ -541,7 +491,7 @@ namespace FENROBEX.Server.Managers.Requests
         private PQZStatus IsRemoteServerConnected(FENROBEXRemoteServer remoteServer)
         {
             if (remoteServer.Status == ServerStatus.Connected)
-                return PQZStatus.Success;
+                return PQZStatus.OK;
             if (remoteServer.Status == ServerStatus.Disconnected)
                 return PQZStatus.ServerNotResponding;
             if (remoteServer.Status == ServerStatus.closed)

@@ -2,11 +2,9 @@
 using System;
 using System.Threading.Tasks;
 using System.Collections.Generic;
-using FENROBEX.Server.DataBase.DBFramework.DataBaseFramework;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Server.DataBase.DBFramework.DataAgents.EventsAndRecordsMetaData;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Events.Filters;
 using FENROBEX.Data.RecordsContainer.Records;
@@ -29,7 +27,6 @@ using FENROBEX.Server.Common;
 using FENROBEX.Data.Permissions;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Server.Common.Exceptions;
-using FENROBEX.CommonTask.Helpers;
 #endregion
 
 namespace FENROBEX.Server.Managers.Requests
@@ -82,7 +79,7 @@ namespace FENROBEX.Server.Managers.Requests
             }
             catch (NoIPDefinedException)
 	        {
-                record = new ErrorRecord(Guid.NewGuid(), PQZStatus.General_Error);
+                record = new ErrorRecord(Guid.NewGuid(), PQZStatus.GENERAL_ERROR);
 	        }
             catch (Exception)
             {
@@ -149,7 +146,7 @@ namespace FENROBEX.Server.Managers.Requests
             }
             catch (Exception)
             {
-                record = new ErrorRecord(new Guid?(baseDataRecord.ObjectID.Value), PQZStatus.General_Error);
+                record = new ErrorRecord(new Guid?(baseDataRecord.ObjectID.Value), PQZStatus.GENERAL_ERROR);
             }
             return record;
         }
@@ -192,7 +189,7 @@ namespace FENROBEX.Server.Managers.Requests
             }
             catch (Exception)
             {
-                record = new ErrorRecord(new Guid?(baseDataRecord.ObjectID.Value), PQZStatus.General_Error);
+                record = new ErrorRecord(new Guid?(baseDataRecord.ObjectID.Value), PQZStatus.GENERAL_ERROR);
             }
             return record;
         }
@@ -245,7 +242,7 @@ namespace FENROBEX.Server.Managers.Requests
             }
             catch (Exception)
             {
-                record = new ErrorRecord(new Guid?(setBaseDataRecord.ObjectID.Value), PQZStatus.General_Error);
+                record = new ErrorRecord(new Guid?(setBaseDataRecord.ObjectID.Value), PQZStatus.GENERAL_ERROR);
             }
             return record;
         }
@@ -295,7 +292,7 @@ namespace FENROBEX.Server.Managers.Requests
             }
             catch (Exception)
             {
-                record = new ErrorRecord(new Guid?(setBaseDataRecord.ObjectID.Value), PQZStatus.General_Error);
+                record = new ErrorRecord(new Guid?(setBaseDataRecord.ObjectID.Value), PQZStatus.GENERAL_ERROR);
             }
             return record;
         }
@@ -343,7 +340,7 @@ namespace FENROBEX.Server.Managers.Requests
             }
             catch (Exception)
             {
-                record = new ErrorRecord(new Guid?(statisticDataRecord.ObjectID.Value), PQZStatus.General_Error);
+                record = new ErrorRecord(new Guid?(statisticDataRecord.ObjectID.Value), PQZStatus.GENERAL_ERROR);
             }
             return record;
         }
@@ -422,7 +419,7 @@ namespace FENROBEX.Server.Managers.Requests
             }
             catch (Exception)
             {
-                record = new ErrorRecord(objectGuid, PQZStatus.General_Error);
+                record = new ErrorRecord(objectGuid, PQZStatus.GENERAL_ERROR);
             }
             return record;
         }
@@ -550,7 +547,7 @@ namespace FENROBEX.Server.Managers.Requests
                 WriteMessageLog(
                     "Push event request error : " + exception,
                     System.Diagnostics.EventLogEntryType.Error);
-                record = new ErrorRecord(objectGuid, PQZStatus.General_Error);
+                record = new ErrorRecord(objectGuid, PQZStatus.GENERAL_ERROR);
             }
             return record;
         }

@@ -5,14 +5,9 @@ using FENROBEX.Server.Components;
 using FENROBEX.Service;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Server.Managers.Components;
-using FENROBEX.Server.Components.Jobs;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Server.Communication;
-using FENROBEX.Server.Database;
-using FENROBEX.Server.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Server.Managers.Remoting;
 using FENROBEX.Server.Managers.Security;
 using FENROBEX.Data.Permissions;
 
@@ -233,7 +228,7 @@ namespace FENROBEX.Server.Managers.Requests
                                              // the permission level can be overwritten without
                                              // touching the remote record's original value.
                                              ConfigurationParameterAndValueContainer ConfigurationContainer = new ConfigurationParameterAndValueContainer(keyVal.Value);
-                                             var permissionLevelConfigurationParameter = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PermissionLevel);
+                                             var permissionLevelConfigurationParameter = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_PERMISSION_LEVEL);
                                              // The permission level is replaced only when the
                                              // caller requested it, which is the case when the
                                              // remote reply already contains it. The local level
@@ -241,7 +236,7 @@ namespace FENROBEX.Server.Managers.Requests
                                              // server's level.
                                              if (ConfigurationContainer.Contains(permissionLevelConfigurationParameter))
                                              {
-                                                 ConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.PermissionLevel, (byte)permissionLevel);
+                                                 ConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_PERMISSION_LEVEL, (byte)permissionLevel);
                                              }
                                              objectsAndConfigurations.Add(keyVal.Key, ConfigurationContainer);
                                          }
@@ -286,7 +281,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                  var NORsName = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SerialNumber);
                  var grouvpName = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.LocationDescription);
-                 var permissionLevelName = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PermissionLevel);
+                 var permissionLevelName = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_PERMISSION_LEVEL);
                  var cpuName = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.CpuUsage);
                  var memoryName = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.MemoryUsage);
                  var hostName = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.Host);

@@ -3,37 +3,25 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ConfigurationValues;
-using FENROBEX.Data.Configurations.DataBase;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.Ftp;
-using FENROBEX.Data.Configurations.Udp;
 using FENROBEX.Data.Configurations.Utilities;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Exceptions;
 using FENROBEX.Data.FileProcess;
-using FENROBEX.Data.Parameters;
-using FENROBEX.Data.Parameters.Enums;
-using FENROBEX.Data.Parameters.Utilities;
 using FENROBEX.Data.Permissions;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Server.Common.Comunication;
-using FENROBEX.Server.Common.Comunication.RemoteClients.DataClients;
 using FENROBEX.Server.Common.Tasks;
-using FENROBEX.Server.Common.Threads;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Configurations;
-using FENROBEX.Server.DataBase.DBFramework.DataAgents.DataAgent;
+using static FENROBEX.Server.DataBase.DBFramework.DataAgents.DataAgent;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Configurations;
 using FENROBEX.Server.Managers.Data;
 using FENROBEX.Server.Managers.Events;
 using FENROBEX.Server.Managers.EventsDetection;
 using FENROBEX.Server.Managers.FileProcess;
-using FENROBEX.Server.Managers.Log;
-using FENROBEX.Server.Managers.FENROBEXParameters;
-using FENROBEX.Server.Managers.ReportGeneration;
 using FENROBEX.Server.Managers.Security;
 using FENROBEX.Service;
 using TelroLor;
@@ -170,10 +158,10 @@ namespace FENROBEX.Server.Managers.Requests
                             // A remote server is queried only while it is connected. Otherwise its
                             // connection status is returned as the error.
                             PQZStatus remoteConnectionStatus = IsRemoteServerConnected(remoteServer);
-                            if (remoteConnectionStatus == PQZStatus.Success)
+                            if (remoteConnectionStatus == PQZStatus.OK)
                             {
                                 Tuple<ConfigurationParameterAndValueContainer, PQZStatus> result = GetInstanceConfigurationFromRemoteServer(remoteServer, configuration);
-                                if (result.Item2 == PQZStatus.Success)
+                                if (result.Item2 == PQZStatus.OK)
                                 {
                                     configurationContainer = result.Item1;
                                 }
@@ -319,7 +307,7 @@ namespace FENROBEX.Server.Managers.Requests
                 return new Tuple<ConfigurationParameterAndValueContainer, PQZStatus>(null, PQZStatus.InvalidParameters);
             }
 
-            return new Tuple<ConfigurationParameterAndValueContainer, PQZStatus>(instantConfigRecord.Configuration, PQZStatus.Success);
+            return new Tuple<ConfigurationParameterAndValueContainer, PQZStatus>(instantConfigRecord.Configuration, PQZStatus.OK);
         }
 
         /// <summary>
@@ -412,7 +400,7 @@ namespace FENROBEX.Server.Managers.Requests
                             if (FENROBEXSecurityManager.Instance.IsSessionOpenedByAdmin(sessionID) == true)
                             {
                                 PQZStatus remoteConnectionStatus = IsRemoteServerConnected(remoteServer);
-                                if (remoteConnectionStatus == PQZStatus.Success)
+                                if (remoteConnectionStatus == PQZStatus.OK)
                                 {
                                     resultParamAndValues = SetInstanceConfigurationForRemoteServer(remoteServer, parameterValues, sessionID, userName);
                                 }
@@ -504,7 +492,7 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 // An event is raised only for values the remote server reports as successful, but
                 // the returned container still holds every value, including the failed ones.
-                if (configurationParamAndValue.Status == PQZStatus.Success)
+                if (configurationParamAndValue.Status == PQZStatus.OK)
                 {
                     //CRET UI LOG EVENT
                     List<string> eventResources = new List<string>();

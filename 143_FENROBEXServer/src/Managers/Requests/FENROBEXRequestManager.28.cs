@@ -3,31 +3,14 @@ using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Exceptions;
-using FENROBEX.Data.Functions.Classes;
-using FENROBEX.Data.Meters;
-using FENROBEX.Data.Monitoring;
 using FENROBEX.Data.Permissions;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.Sites;
-using FENROBEX.Data.Sites.FileFormat;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Configurations;
-using FENROBEX.Server.Managers.Database;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Server.Managers.Export;
-using FENROBEX.Server.Managers.Files;
-using FENROBEX.Server.Managers.Logs;
 using FENROBEX.Server.Managers.Security;
-using FENROBEX.Server.Managers.Settings;
-using FENROBEX.Server.Managers.Sites;
-using FENROBEX.Server.Managers.Sites.FileFormat;
-using FENROBEX.Server.Managers.Sites.FileFormat.Matlab;
-using FENROBEX.Server.Managers.Sites.FileFormat.PQDIF;
-using FENROBEX.Server.Managers.Sites.FileFormat.PQDIFFile;
-using FENROBEX.Server.Managers.Transfer;
-using FENROBEX.Server.Security;
 using FENROBEX.Service;
 using TelroLor;
 using System;
@@ -107,7 +90,7 @@ namespace FENROBEX.Server.Managers.Requests
                             string generatedBy = FENROBEXSecurityManager.Instance.GetUserNameFromSessionID(sessionID);
                             // Only READWRITE may apply settings; every other level is refused
                             // before any timestamp is processed.
-                            if (permissionLevel == PermissionLevel.READWRITE)
+                            if (permissionLevel == PermissionLevel.ReadWrite)
                             {
                                 // Each timestamp is applied in turn. If one throws, the ones
                                 // before it stay applied, but the caller only gets an error

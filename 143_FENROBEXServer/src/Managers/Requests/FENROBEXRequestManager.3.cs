@@ -13,37 +13,27 @@ using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Utilities;
-using FENROBEX.Data.Database;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Exceptions;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.PQZIP;
-using FENROBEX.AddOn.Host;
 using FENROBEX.Security;
-using FENROBEX.EmbededGateway;
 using FENROBEX.PowerQuality;
 using FENROBEX.Server.Common.GlobalConfigurations;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.EmbededGateway;
-using FENROBEX.Server.Licensing;
 using FENROBEX.Server.Managers.AddOn;
 using FENROBEX.Server.Managers.Components;
-using FENROBEX.Server.Managers.Cameo;
 using FENROBEX.Server.Managers.Configurations;
-using FENROBEX.Server.Managers.Disturbance;
-using FENROBEX.Server.Managers.Email;
 using FENROBEX.Server.Managers.Events;
 using FENROBEX.Server.Managers.License;
-using FENROBEX.Server.Managers.Options;
 using FENROBEX.Server.Managers.Security;
-using FENROBEX.Server.Managers.StripChart;
 using FENROBEX.Server.Managers.Tasks;
 using FENROBEX.Service;
 using TelroLor;
 
-using FENROBEXCommTaskService = FENROBEX.FTP.FENROBEXCommTaskServiceController;
 using CommTask = FENROBEX.CommonTask;
 #endregion
 
@@ -192,7 +182,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                     ConfigurationParameterAndValueContainer configs =new ConfigurationParameterAndValueContainer(operationConfiguration);
                     configs.Remove(StandardConfigurationMapping.Instance[StandardConfigurationEnum.PROTOCOL]);
-                    configs.Remove(StandardConfigurationMapping.Instance[StandardConfigurationEnum.UNIT_TYPE]);
+                    configs.Remove(StandardConfigurationMapping.Instance[StandardConfigurationEnum.STD_UNIT_TYPE]);
 
                     string password = "<gateway-password>";
                     string username =   "user0";
@@ -431,7 +421,7 @@ namespace FENROBEX.Server.Managers.Requests
                 try
                 {
                     ListValuesContainer<String> strTaskGuids;
-                    if (operationConfiguration.TryGetConfigurationValue<ListValuesContainer<String>>(StandardConfigurationEnum.TASK_GUID, out strTaskGuids))
+                    if (operationConfiguration.TryGetConfigurationValue<ListValuesContainer<String>>(StandardConfigurationEnum.TaskGuid, out strTaskGuids))
                     {
                         List<Guid> taskGuids = new List<Guid>();
                         foreach (String strTaskGuid in strTaskGuids)
@@ -532,7 +522,7 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 try
                 {
-                    String unitType = operationConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.UNIT_TYPE);
+                    String unitType = operationConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.STD_UNIT_TYPE);
 
                     List<byte> iconBinaryContainer = FENROBEXConfigurationManager.Instance.GetMapIconByUnitType(unitType);
                     ListValuesContainer<byte> iconBinaryContainerForSend = new ListValuesContainer<byte>();
@@ -585,7 +575,7 @@ namespace FENROBEX.Server.Managers.Requests
                 {
 
                     ConfigurationParameterAndValueContainer lastToken = new ConfigurationParameterAndValueContainer();
-                    String unitType = operationConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.UNIT_TYPE);
+                    String unitType = operationConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.STD_UNIT_TYPE);
                     ConfigurationParameterAndValue newTokens = SolsaVelsManager.Instance.ScanNetworkForDevices(unitType);
 
                     if (newTokens != null)

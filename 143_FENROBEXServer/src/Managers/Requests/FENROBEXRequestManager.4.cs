@@ -20,7 +20,6 @@ using FENROBEX.Server.Managers.DataBase;
 using FENROBEX.Server.Managers.Events;
 using FENROBEX.Server.Managers.License;
 using FENROBEX.Server.Managers.Security;
-using FENROBEX.Service.Client.Managers.CommunicationManager;
 using TelroLor;
 
 namespace FENROBEX.Server.Managers.Requests

@@ -6,12 +6,9 @@ using FENROBEX.Data.Exceptions;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Events;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Events;
 using FENROBEX.Server.Managers.Security;
-using FENROBEX.Server.Security;
-using FENROBEX.Server.Status;
 using TelroLor;
 using System;
 using System.Collections.Generic;
@@ -19,20 +16,11 @@ using System.Diagnostics;
 using FENROBEX.Server.Managers.Tasks;
 using FENROBEX.Data.Events;
 using FENROBEX.Security;
-using FENROBEX.PowerQuality.Auxiliary;
-using FENROBEX.PowerQuality.Calculations;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.PowerQuality.Calculations.EventDetector;
-using FENROBEX.PowerQuality.Calculations.PowerCalculator;
-using FENROBEX.Server.Managers.Tasks.TaskExecutionScheduler.Schedulers;
 using FENROBEX.Service;
-using FENROBEX.Server.Configurations;
-using FENROBEX.Common.Utility;
 using System.Collections.Concurrent;
 using FENROBEX.Server.Managers.Requests;
-using FENROBEX.Security.Certificates;
 using FENROBEX.CommonTask;
-using FENROBEX.PowerQuality.Auxiliary.CommonUtility;
 using FENROBEX.Server.Managers;
 
 namespace FENROBEX.Server.Managers.Requests
@@ -94,7 +82,7 @@ namespace FENROBEX.Server.Managers.Requests
                 {
                     serversGuids = this.GetServersKeysFromConfiguration(operationConfiguration);
                     SolsaVelsManager.Instance.RemoveRemoteServers(serversGuids, userName);
-                    response = new OperationResponseRecord(objectGuid, OperationType.DeleteRemoteServers, PQZStatus.EndOfProcess);
+                    response = new OperationResponseRecord(objectGuid, OperationType.DELETE_REMOTE_SERVERS, PQZStatus.EndOfProcess);
                 }
                 else
                 {
@@ -121,9 +109,9 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 if (this.IsRunningServer(objectGuid))
                 {
-                    string serverName = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationMapping.Instance[StandardConfigurationEnum.RemoteServerUserName]);
+                    string serverName = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationMapping.Instance[StandardConfigurationEnum.STD_REMOTE_SERVER_USER_NAME]);
                     string sysName = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationMapping.Instance[StandardConfigurationEnum.RemoteServerIPAddress]);
-                    string password = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationMapping.Instance[StandardConfigurationEnum.RemoteServerPassword]);
+                    string password = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationMapping.Instance[StandardConfigurationEnum.STD_REMOTE_SERVER_PASSWORD]);
                     string userName = FENROBEXSecurityManager.Instance.GetUserNameFromSessionID(sessionID);
                     Guid virtualServerGuid;
                     string warning;
@@ -244,7 +232,7 @@ namespace FENROBEX.Server.Managers.Requests
                 if (SolsaVelsManager.Instance.IsDirectlyConnected(serverGuid.Value))
                 {
                     ConfigurationParameterAndValueContainer optionalParameters = new ConfigurationParameterAndValueContainer();
-                    optionalParameters.AddParamWithValue(StandardConfigurationEnum.ServerStatus, (Byte)remoteServer.Status);
+                    optionalParameters.AddParamWithValue(StandardConfigurationEnum.STD_SERVER_STATUS, (Byte)remoteServer.Status);
                     response = new OperationResponseRecord(serverGuid, operationType, PQZStatus.EndOfProcess, optionalParameters);
                 }
                 else

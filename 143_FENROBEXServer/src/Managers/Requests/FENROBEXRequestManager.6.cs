@@ -15,58 +15,25 @@ using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Exceptions;
-using FENROBEX.Data.Log;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Data.Permissions.Enums;
-using FENROBEX.Key.Container;
-using FENROBEX.Logger.Managers;
-using FENROBEX.Server.Cloners;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Communication.Service;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.License;
 using FENROBEX.Server.Managers.Security;
-using FENROBEX.Server.Managers.Recipes;
 using FENROBEX.Server.Managers.Requests;
 using FENROBEX.Server.Managers.Tasks;
-using FENROBEX.Server.Managers.Metadata;
-using FENROBEX.Server.Managers.Server;
-using FENROBEX.Server.Communication.Service.Rest;
-using FENROBEX.Server.Managers.RemoteServerFile;
-using FENROBEX.Server.Metadata;
-using FENROBEX.Server.Remote;
-using FENROBEX.Server.Servers;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Server.Tasks.DiagnosticAnalysis;
-using FENROBEX.Server.Recipes;
-using FENROBEX.Server.Tasks;
 using System.Deployment.Internal;
 using System.Net.Sockets;
-using FENROBEX.CommonDB;
 using FENROBEX.Server.DAL;
-using FENROBEX.Server.Communication.Ftp;
-using FENROBEX.Server.DAL.Managers;
-using FENROBEX.ReportProvider;
-using FENROBEX.Server.Communication.SMTP;
-using FENROBEX.Server.Managers.SMTPReportSender;
-using FENROBEX.Render.PQLook;
 using FENROBEX.Common;
-using FENROBEX.Server.Managers.Boards;
-using FENROBEX.Data.Alerts.AlertId;
-using FENROBEX.Server.Log.ServerLog;
 using FENROBEX.Server.Managers;
-using FENROBEX.Server.Tasks.DataSelection;
-using FENROBEX.Server.Managers.ImportExport;
-using FENROBEX.Common.Log;
 using FENROBEX.Security;
-using FENROBEX.Data.Server;
 using FENROBEX.Server.Managers.Tag;
-using FENROBEX.Data.RecordsContainer.RequestsRecords;
-using FENROBEX.Server.Configurations;
 using FENROBEX.Data.Permissions;
 	using System.Collections.Concurrent;
-using FENROBEX.Event;
 using System.Diagnostics.Eventing.Reader;
 using FENROBEX.Service;
 using TelroLor;
@@ -115,7 +82,7 @@ namespace FENROBEX.Server.Managers.Requests
 					// The session is written into the caller's container before the add, so the
 					// components manager receives it inside the configuration as well as by
 					// argument.
-					operationConfiguration.AddParamWithValue(StandardConfigurationEnum.SessionID, sessionID.ToString());
+					operationConfiguration.AddParamWithValue(StandardConfigurationEnum.STD_SESSION_ID, sessionID.ToString());
 					var component = SolsaVelsManager.Instance.AddComponent(operationConfiguration, sessionID);
 					var configuration = new ConfigurationParameterAndValueContainer();
 					configuration.AddParamWithValue(StandardConfigurationEnum.Information, component.CompGuid.ToString());
@@ -447,7 +414,7 @@ namespace FENROBEX.Server.Managers.Requests
                 {
                     // This changes the caller's container, but the value is not used later in this
                     // method.
-                    operationConfiguration.AddParamWithValue(StandardConfigurationEnum.SessionID, sessionID.ToString());
+                    operationConfiguration.AddParamWithValue(StandardConfigurationEnum.STD_SESSION_ID, sessionID.ToString());
                     var configuration = new ConfigurationParameterAndValueContainer();
 
                     return new OperationResponseRecord(objectGuid, operationType, configuration);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using FENROBEX.Compression;
-using FENROBEX.Data.Collections;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
@@ -126,7 +125,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // TASK_GUID arrives as a string and has to be a valid Guid. Otherwise the Guid
                     // constructor throws and the client gets FAIL_UNKNOWN instead of a
                     // task-specific status.
-                    string taskGuidStr = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.TASK_GUID);
+                    string taskGuidStr = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.TaskGuid);
                     Guid taskID = new Guid(taskGuidStr);
                     FENROBEXTaskManager.Instance.RunSingleTask(taskID);
                     response = new OperationResponseRecord(objectGuid, operationType);
@@ -167,7 +166,7 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 try
                 {
-                    string taskGuidStr = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.TASK_GUID);
+                    string taskGuidStr = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.TaskGuid);
                     Guid taskID = new Guid(taskGuidStr);
                     FENROBEXTaskManager.Instance.StopTask(taskID);
                     response = new OperationResponseRecord(objectGuid, operationType);
@@ -210,7 +209,7 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 try
                 {
-                    string taskGuidStr = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.TASK_GUID);
+                    string taskGuidStr = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.TaskGuid);
                     Guid taskID = new Guid(taskGuidStr);
                     var configurationContainer = FENROBEXTaskManager.Instance.GetTaskConfigurations(taskID);
                     response = new OperationResponseRecord(objectGuid, operationType, configurationContainer);
@@ -444,7 +443,7 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 try
                 {
-                    Guid taskID = new Guid(operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.TASK_GUID));
+                    Guid taskID = new Guid(operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.TaskGuid));
                     var taskData = FENROBEXTaskManager.Instance.GetTaskList(taskID);
                     string taskDataStr = TaskXMLUtility.WrtiteTaskListStatusToXML(new List<TaskListData>() {taskData}, true);
 
@@ -494,7 +493,7 @@ namespace FENROBEX.Server.Managers.Requests
                 {
                     // A TASK_GUID that is missing or badly formed makes the Guid constructor
                     // throw. That ends up in the general catch and gives FAIL_UNKNOWN.
-                    Guid taskID = new Guid(operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.TASK_GUID));
+                    Guid taskID = new Guid(operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.TaskGuid));
                     var taskLogData = FENROBEXTaskManager.Instance.GetTaskLogData(taskID, sessionID);
                     string taskDataStr = TaskXMLUtility.WrtiteTaskLogToXML(new List<TaskLogData>() { taskLogData }, true);
 

@@ -11,20 +11,14 @@ using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Service;
-using FENROBEX.Data.Alarms;
 using FENROBEX.Server.Managers.DataFetcher;
-using FENROBEX.Server.Channels;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Statuses;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.FileProcess;
-using FENROBEX.Server.Managers.MessageChannel;
 using FENROBEX.Server.Managers.AddOn;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Contexts.DTOs.EventSubscriptionConfiguration;
-using FENROBEX.Data.Configurations.Extensions;
-using FENROBEX.Security.Authentication;
 using FENROBEX.Server.Managers.RealTimeData;
 using FENROBEX.Server.Managers.FileFetcher;
 using FENROBEX.Data.Measurements;
@@ -35,7 +29,6 @@ namespace FENROBEX.Server.Managers.Requests
 {
     public partial class FENROBEXRequestManager : FENROBEXService
     {
-        public static FENROBEXRequestManager Instance { get; }
 
         #region STOP REAL TIME SESSION
         private FENROBEXRecordBase StopRealTimeSession(ConfigurationParameterAndValueContainer operationConfiguration, OperationType operationType, Guid? objectGuid)
@@ -79,7 +72,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // An ErrorException keeps its own status in the reply. Any other exception is
                     // reduced to ExceptionHappenedOnTheServer.
                     FENROBEXRealTimeDataManager.Instance.StopRealTimeSession(physicalComponent, realtimeSessionGuid);                    
-                    return new OperationResponseRecord(objectGuid, OperationType.StopRealTimeSession, PQZStatus.Success, null);
+                    return new OperationResponseRecord(objectGuid, OperationType.StopRealTimeSession, PQZStatus.OK, null);
                 }
                 catch (ErrorException ex)
                 {

@@ -41,7 +41,7 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 try
                 {
-                    string unitType = solsaVel.GetLastConfiguration<string>(StandardConfigurationEnum.UnitType);
+                    string unitType = solsaVel.GetLastConfiguration<string>(StandardConfigurationEnum.STD_UNIT_TYPE);
                     //Prepare the configurations
                     string mainTabHeader = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.DefaultConfigurationHeader);
                     string deviceType = solsaVel.GetLastConfiguration<string>(StandardConfigurationEnum.DeviceTypeList);
@@ -93,7 +93,7 @@ namespace FENROBEX.Server.Managers.Requests
                         configsAndDefaultValues[confParam].Status = PQZStatus.Disabled;
                     }
 
-                    getComponentConfigurationMessageResponse = new OperationResponseRecord(componentGuid, operationType, PQZStatus.Success, configsAndDefaultValues);
+                    getComponentConfigurationMessageResponse = new OperationResponseRecord(componentGuid, operationType, PQZStatus.OK, configsAndDefaultValues);
                     ((OperationResponseRecord)getComponentConfigurationMessageResponse).IsWirteParameterDetailes = true;
                 }
                 catch (ErrorException ex)
@@ -137,7 +137,7 @@ namespace FENROBEX.Server.Managers.Requests
                 try
                 {
                     //Get Basic Configurations
-                    string unitType = solsaVel.GetLastConfiguration<string>(StandardConfigurationEnum.UnitType);
+                    string unitType = solsaVel.GetLastConfiguration<string>(StandardConfigurationEnum.STD_UNIT_TYPE);
                     //Prepare the configurations
                     string mainTabHeader = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.DefaultConfigurationHeader);
                     string deviceType = solsaVel.GetLastConfiguration<string>(StandardConfigurationEnum.DeviceTypeList);
@@ -186,7 +186,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // The success response is built before the conditional part runs. If that part
                     // throws, the catch replaces the response with a failure, even though the
                     // group values were already read.
-                    getComponentConfigurationMessageResponse = new OperationResponseRecord(componentGuid, operationType, PQZStatus.Success, configsAndDefaultValues);
+                    getComponentConfigurationMessageResponse = new OperationResponseRecord(componentGuid, operationType, PQZStatus.OK, configsAndDefaultValues);
                     ((OperationResponseRecord)getComponentConfigurationMessageResponse).IsWirteParameterDetailes = true;
 
                     //Get Conditional Configurations
@@ -271,7 +271,7 @@ namespace FENROBEX.Server.Managers.Requests
                 {
                     Dictionary<string, List<ConfigurationOfUnit>> allConditionalConfigurations = FENROBEXConfigurationManager.Instance.GetAllConditionConfigurations();
                     HashSet<ConfigurationParameterBase> conditionalConfigs = new HashSet<ConfigurationParameterBase>();
-                    string unitType = solsaVel.GetLastConfiguration<string>(StandardConfigurationEnum.UnitType);
+                    string unitType = solsaVel.GetLastConfiguration<string>(StandardConfigurationEnum.STD_UNIT_TYPE);
                     //Prepare the configurations
                     string mainTabHeader = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.DefaultConfigurationHeader);
                     string secondaryHeader = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.ConfigurationHeader);
@@ -363,7 +363,7 @@ namespace FENROBEX.Server.Managers.Requests
                         configsAndDefaultValues[confParam].Status = PQZStatus.Disabled;
                     }
 
-                    getComponentConfigurationMessageResponse = new OperationResponseRecord(componentGuid, operationType, PQZStatus.Success, configsAndDefaultValues);
+                    getComponentConfigurationMessageResponse = new OperationResponseRecord(componentGuid, operationType, PQZStatus.OK, configsAndDefaultValues);
                     ((OperationResponseRecord)getComponentConfigurationMessageResponse).IsWirteParameterDetailes = true;
                 }
                 catch (ErrorException ex)
@@ -405,7 +405,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                     Dictionary<string, List<ConfigurationOfUnit>> allConditionalConfigurations = FENROBEXConfigurationManager.Instance.GetAllConditionConfigurations();
 
-                    string unitType = solsaVel.GetLastConfiguration<string>(StandardConfigurationEnum.UnitType);
+                    string unitType = solsaVel.GetLastConfiguration<string>(StandardConfigurationEnum.STD_UNIT_TYPE);
                     //Prepare the configurations
                     string mainTabHeader = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.DefaultConfigurationHeader);
                     string secondaryHeader = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.ConfigurationHeader);
@@ -460,7 +460,7 @@ namespace FENROBEX.Server.Managers.Requests
                         configsAndDefaultValues[confParam].Status = PQZStatus.Disabled;
                     }
 
-                    getComponentConfigurationMessageResponse = new OperationResponseRecord(componentGuid, operationType, PQZStatus.Success, configsAndDefaultValues);
+                    getComponentConfigurationMessageResponse = new OperationResponseRecord(componentGuid, operationType, PQZStatus.OK, configsAndDefaultValues);
                     ((OperationResponseRecord)getComponentConfigurationMessageResponse).IsWirteParameterDetailes = true;
                 }
                 catch (ErrorException ex)

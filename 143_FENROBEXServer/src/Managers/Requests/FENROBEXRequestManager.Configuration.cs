@@ -1,6 +1,5 @@
 using Microsoft.Deployment.WindowsInstaller;
 using FENROBEX.CommonTask;
-using FENROBEX.Data.AddOn.Service.Requests;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
@@ -10,7 +9,6 @@ using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Exceptions;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.Users;
 using FENROBEX.PQZBinary;
 using FENROBEX.PQZxml;
 using FENROBEX.Service;
@@ -20,7 +18,6 @@ using FENROBEX.Server.Managers.Configurations;
 using FENROBEX.Server.Managers.Events;
 using FENROBEX.Server.Managers.License;
 using FENROBEX.Server.Managers.Security;
-using FENROBEX.Server.Managers.ServerConnection;
 using FENROBEX.Server.Managers.Tag;
 using TelroLor;
 using System;
@@ -67,7 +64,7 @@ namespace FENROBEX.Server.Managers.Requests
                         // refreshed settings are not echoed back to the caller.
                         ConfigurationParameterAndValueContainer responseConfigurationValues = new ConfigurationParameterAndValueContainer();
                         FENROBEXConfigurationManager.Instance.UpdateDeviceConfigurationFromComponent(deviceGuid);
-                        response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.NoError, responseConfigurationValues);
+                        response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, responseConfigurationValues);
                     }
                 }
                 catch (ErrorException ex)
@@ -115,7 +112,7 @@ namespace FENROBEX.Server.Managers.Requests
                         FENROBEXConfigurationManager.Instance.AddTag(configurationParameter);
                     }
                     ConfigurationParameterAndValueContainer responseConfigurationValues = new ConfigurationParameterAndValueContainer();
-                    response = new OperationResponseRecord(serverGuid, operationType, PQZStatus.NoError, responseConfigurationValues);
+                    response = new OperationResponseRecord(serverGuid, operationType, PQZStatus.OK, responseConfigurationValues);
                 }
                 catch (ErrorException ex)
                 {
@@ -160,7 +157,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // above skips it.
                     FENROBEXConfigurationManager.Instance.RemoveCustomParameters(customConfigurations);
                     ConfigurationParameterAndValueContainer responseConfigurationValues = new ConfigurationParameterAndValueContainer();
-                    response = new OperationResponseRecord(serverGuid, operationType, PQZStatus.NoError, responseConfigurationValues);
+                    response = new OperationResponseRecord(serverGuid, operationType, PQZStatus.OK, responseConfigurationValues);
                 }
                 catch (ErrorException ex)
                 {
@@ -206,7 +203,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // On success the response carries OperationType.UpdateCustomParameters
                     // regardless of the requested operationType. The error paths below echo the
                     // requested operationType.
-                    response = new OperationResponseRecord(serverGuid, OperationType.UpdateCustomParameters, PQZStatus.NoError, responseConfigurationValues);
+                    response = new OperationResponseRecord(serverGuid, OperationType.UpdateCustomParameters, PQZStatus.OK, responseConfigurationValues);
                 }
                 catch (ErrorException ex)
                 {
@@ -244,7 +241,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // On success the response carries OperationType.RemoveCustomParameter
                     // regardless of the requested operationType. The error paths echo the
                     // requested one.
-                    response = new OperationResponseRecord(serverGuid, OperationType.RemoveCustomParameter, PQZStatus.NoError, responseConfigurationValues);
+                    response = new OperationResponseRecord(serverGuid, OperationType.RemoveCustomParameter, PQZStatus.OK, responseConfigurationValues);
                 }
                 catch (ErrorException ex)
                 {
@@ -291,7 +288,7 @@ namespace FENROBEX.Server.Managers.Requests
                     }
                     // On success the response carries OperationType.AddComponentTag and no
                     // configuration values, whatever operationType was passed.
-                    response = new OperationResponseRecord(serverGuid, OperationType.AddComponentTag, PQZStatus.NoError);
+                    response = new OperationResponseRecord(serverGuid, OperationType.AddComponentTag, PQZStatus.OK);
                 }
                 catch (ErrorException ex)
                 {
@@ -340,7 +337,7 @@ namespace FENROBEX.Server.Managers.Requests
                     FENROBEXEventManager.Instance.RaiseAndStoreEvent(systemEvent);
                     // On success the response carries OperationType.RemoveFENROBEXTag and no
                     // configuration values.
-                    response = new OperationResponseRecord(serverGuid, OperationType.RemoveFENROBEXTag, PQZStatus.NoError);
+                    response = new OperationResponseRecord(serverGuid, OperationType.RemoveFENROBEXTag, PQZStatus.OK);
                 }
                 catch (ErrorException ex)
                 {
@@ -382,7 +379,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // Both the unit type and the list of wanted configuration names must be
                     // present. If either is missing, the method still answers NoError, with an
                     // empty container.
-                    if (operationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.UnitType, out unitTypeValue) && operationConfiguration.TryGetConfigurationValue<ListValuesContainer<String>>(StandardConfigurationEnum.UnitWizardConfigurationValues, out configurationEnumValues))
+                    if (operationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_UNIT_TYPE, out unitTypeValue) && operationConfiguration.TryGetConfigurationValue<ListValuesContainer<String>>(StandardConfigurationEnum.UnitWizardConfigurationValues, out configurationEnumValues))
                     {
                         foreach (var item in configurationEnumValues)
                         {
@@ -405,7 +402,7 @@ namespace FENROBEX.Server.Managers.Requests
                             }
                         }
                     }
-                    response = new OperationResponseRecord(serverGuid, operationType, PQZStatus.NoError, responseConfigurationValues);
+                    response = new OperationResponseRecord(serverGuid, operationType, PQZStatus.OK, responseConfigurationValues);
                 }
                 catch (ErrorException ex)
                 {
@@ -455,7 +452,7 @@ namespace FENROBEX.Server.Managers.Requests
                     ConfigurationParameterAndValue paramValue = new ConfigurationParameterAndValue(StandardConfigurationEnum.UnitConfigurationValues, new FENROBEXValue<string>(xml, FENROBEXType.XmlString));
 
                     responseConfigurationValues.Add(paramValue);
-                    response = new OperationResponseRecord(serverGuid, operationType, PQZStatus.NoError, responseConfigurationValues);
+                    response = new OperationResponseRecord(serverGuid, operationType, PQZStatus.OK, responseConfigurationValues);
                 }
                 catch (ErrorException ex)
                 {

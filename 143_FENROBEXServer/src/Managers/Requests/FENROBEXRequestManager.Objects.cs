@@ -6,31 +6,20 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.DAL;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Permissions;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.Components.Configurations;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Security;
 using FENROBEX.Server.Managers.Tasks;
-using FENROBEX.Server.Types;
 using TelroLor;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using FENROBEX.Service;
-using FENROBEX.Server.Common.Managers;
 using FENROBEX.Server.Common.Tasks;
-using FENROBEX.Server.Managers.Logger;
-using FENROBEX.Server.Managers.Requests.Data.Requests;
-using FENROBEX.Server.Managers.Tasks.Data;
-using FENROBEX.Server.Managers.Transfer;
 using FENROBEX.Common;                       
-using FENROBEX.Server.Managers.Actions.Enums;
-using FENROBEX.Server.Types.Converters;
-using FENROBEX.Data.RecordsContainer.Records.Descriptions;
 using System.Text.RegularExpressions;
 
 namespace FENROBEX.Server.Managers.Requests
@@ -133,13 +122,13 @@ namespace FENROBEX.Server.Managers.Requests
                                 {
                                     switch (standardConfiguration.ParameterEnum)
                                     {
-                                        case StandardConfigurationEnum.UserName:
+                                        case StandardConfigurationEnum.STD_USER_NAME:
                                             {
                                                 FENROBEXValue<string> userNameValue = new FENROBEXValue<string>(user.Credentials.UserName, SharedConfigurationConstants.UsernameConfigurationType);
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, userNameValue, PQZStatus.OK, null);
                                                 break;
                                             }
-                                        case StandardConfigurationEnum.AuthenticationProviderType:
+                                        case StandardConfigurationEnum.STD_AUTHENTICATION_PROVIDER_TYPE:
                                             {
                                                 AuthenticationProviderType authType = FENROBEXSecurityManager.Instance.GetUserGroupAuthenticationProviderType(user.Credentials.UserName);
                                                 FENROBEXValue<string> authProviderValue = new FENROBEXValue<string>(authType.ToString(), SharedConfigurationConstants.PermissionsAuthenticationProviderTypeConfigurationType);
@@ -187,7 +176,7 @@ namespace FENROBEX.Server.Managers.Requests
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, groupsValue, PQZStatus.OK, null);
                                                 break;
                                             }
-                                        case StandardConfigurationEnum.Permissions:
+                                        case StandardConfigurationEnum.STD_PERMISSIONS:
                                             {
                                                 FENROBEXValue<string> permissionsValue = new FENROBEXValue<string>(user.Permissions.GetXMLString(), SharedConfigurationConstants.XMLConfigurationType);
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, permissionsValue, PQZStatus.OK, null);
@@ -317,7 +306,7 @@ namespace FENROBEX.Server.Managers.Requests
                                 {
                                     switch (standardConfiguration.ParameterEnum)
                                     {
-                                        case StandardConfigurationEnum.GroupName:
+                                        case StandardConfigurationEnum.STD_GROUP_NAME:
                                             {
                                                 // The group name is sent with the username
                                                 // configuration type, the same type the user name
@@ -326,7 +315,7 @@ namespace FENROBEX.Server.Managers.Requests
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, groupNameValue, PQZStatus.OK, null);
                                                 break;
                                             }
-                                        case StandardConfigurationEnum.AuthenticationProviderType:
+                                        case StandardConfigurationEnum.STD_AUTHENTICATION_PROVIDER_TYPE:
                                             {
                                                 AuthenticationProviderType authType = FENROBEXSecurityManager.Instance.GetUserGroupAuthenticationProviderType(group.Name);
                                                 FENROBEXValue<string> authProviderValue = new FENROBEXValue<string>(authType.ToString(), SharedConfigurationConstants.PermissionsAuthenticationProviderTypeConfigurationType);
@@ -361,13 +350,13 @@ namespace FENROBEX.Server.Managers.Requests
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, groupsValue, PQZStatus.OK, null);
                                                 break;
                                             }
-                                        case StandardConfigurationEnum.Permissions:
+                                        case StandardConfigurationEnum.STD_PERMISSIONS:
                                             {
                                                 FENROBEXValue<string> permissionsValue = new FENROBEXValue<string>(group.Permissions.GetXMLString(), SharedConfigurationConstants.XMLConfigurationType);
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, permissionsValue, PQZStatus.OK, null);
                                                 break;
                                             }
-                                        case StandardConfigurationEnum.GroupPriority:
+                                        case StandardConfigurationEnum.STD_GROUP_PRIORITY:
                                             {
                                                 FENROBEXValue<int> isAdminValue = new FENROBEXValue<int>(group.Priority, SharedConfigurationConstants.IntConfigurationType);
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, isAdminValue, PQZStatus.OK, null);
@@ -427,10 +416,10 @@ namespace FENROBEX.Server.Managers.Requests
                         // Each task is sent as its ID, name, type, trigger type and script. The
                         // trigger type is sent as a byte, so its enum value has to fit in one
                         // byte.
-                        confs.AddParamWithValue<string>(StandardConfigurationEnum.TaskID, task.ID.ToString());
-                        confs.AddParamWithValue<string>(StandardConfigurationEnum.TaskName, task.Name);
-                        confs.AddParamWithValue<string>(StandardConfigurationEnum.TaskType, task.TaskType);
-                        confs.AddParamWithValue<byte>(StandardConfigurationEnum.TaskTriggerType, (byte)task.TriggerType);
+                        confs.AddParamWithValue<string>(StandardConfigurationEnum.STD_TASK_ID, task.ID.ToString());
+                        confs.AddParamWithValue<string>(StandardConfigurationEnum.STD_TASK_NAME, task.Name);
+                        confs.AddParamWithValue<string>(StandardConfigurationEnum.STD_TASK_TYPE, task.TaskType);
+                        confs.AddParamWithValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, (byte)task.TriggerType);
                         confs.AddParamWithValue<string>(StandardConfigurationEnum.TaskPQZScript, task.TaskCode);
 
                         // Task IDs are keys in the dictionary, so two tasks with the same ID make

@@ -33,7 +33,7 @@ namespace FENROBEX.Server.Managers.Requests
                     ConfigurationParameterAndValueContainer authorizedUserPermissions = FENROBEXSecurityManager.Instance.GetUserPermissions(sessionID, requestedAuthorizedOperationsConfiguration);
 
                     resultRecord = new OperationResponseRecord(objectGuid, OperationType.GetUserPermission, authorizedUserPermissions);
-                    resultRecord.Status = PQZStatus.Success;
+                    resultRecord.Status = PQZStatus.OK;
                 }
                 else
                 {
@@ -65,16 +65,16 @@ namespace FENROBEX.Server.Managers.Requests
                 {
                     if (FENROBEXSecurityManager.Instance.IsSessionOpenedByAdmin(sessionID))
                     {
-                        string activeDirectoryDomainPath = operationConfigurations.GetConfigurationValue<string>(StandardConfigurationEnum.UserName);
-                        string activeDirectoryUserName = operationConfigurations.GetConfigurationValue<string>(StandardConfigurationEnum.Password);
+                        string activeDirectoryDomainPath = operationConfigurations.GetConfigurationValue<string>(StandardConfigurationEnum.STD_USER_NAME);
+                        string activeDirectoryUserName = operationConfigurations.GetConfigurationValue<string>(StandardConfigurationEnum.STD_PASSWORD);
                         ListValuesContainer<string> userGroups = new ListValuesContainer<string>(FENROBEXSecurityManager.Instance.GetUserActiveDirectoryGroups(activeDirectoryDomainPath, activeDirectoryUserName));
                         ConfigurationParameterBase configurationParameterBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PqscadaUserExternalGroups);
                         FENROBEXValue<ListValuesContainer<string>> fenrobexValue = new FENROBEXValue<ListValuesContainer<string>>(userGroups, FENROBEXType.ListString);
-                        ConfigurationParameterAndValue configurationParameterAndValue = new ConfigurationParameterAndValue(configurationParameterBase, fenrobexValue, PQZStatus.Success);
+                        ConfigurationParameterAndValue configurationParameterAndValue = new ConfigurationParameterAndValue(configurationParameterBase, fenrobexValue, PQZStatus.OK);
                         ConfigurationParameterAndValueContainer configurationParameterAndValueContainer = new ConfigurationParameterAndValueContainer();
                         configurationParameterAndValueContainer.Add(configurationParameterAndValue);
                         resultRecord = new OperationResponseRecord(objectGuid, operationType, configurationParameterAndValueContainer);
-                        resultRecord.Status = PQZStatus.Success;
+                        resultRecord.Status = PQZStatus.OK;
                     }
                     else
                     {
@@ -117,11 +117,11 @@ namespace FENROBEX.Server.Managers.Requests
                         ListValuesContainer<string> groupUsers = new ListValuesContainer<string>(FENROBEXSecurityManager.Instance.GetGroupActiveDirectoryUsers(activeDirectoryGroupName));
                         ConfigurationParameterBase configurationParameterBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PqscadaGroupExternalUsers);
                         FENROBEXValue<ListValuesContainer<string>> fenrobexValue = new FENROBEXValue<ListValuesContainer<string>>(groupUsers, FENROBEXType.ListString);
-                        ConfigurationParameterAndValue configurationParameterAndValue = new ConfigurationParameterAndValue(configurationParameterBase, fenrobexValue, PQZStatus.Success);
+                        ConfigurationParameterAndValue configurationParameterAndValue = new ConfigurationParameterAndValue(configurationParameterBase, fenrobexValue, PQZStatus.OK);
                         ConfigurationParameterAndValueContainer configurationParameterAndValueContainer = new ConfigurationParameterAndValueContainer();
                         configurationParameterAndValueContainer.Add(configurationParameterAndValue);
                         resultRecord = new OperationResponseRecord(objectGuid, OperationType.SetGroupExternalPqscadaUsers, configurationParameterAndValueContainer);
-                        resultRecord.Status = PQZStatus.Success;
+                        resultRecord.Status = PQZStatus.OK;
                     }
                     else
                     {
@@ -165,12 +165,12 @@ namespace FENROBEX.Server.Managers.Requests
                         ConfigurationParameterAndValue configurationParameterAndValue;
                         if (licenseParameters.TryGetValue(configurationParameter, out configurationParameterAndValue))
                         {
-                            usedLicenseParams.Add(new ConfigurationParameterAndValue(configurationParameterAndValue.ConfigurationParameter, configurationParameterAndValue.ConfigurationValue, PQZStatus.Success, null));
+                            usedLicenseParams.Add(new ConfigurationParameterAndValue(configurationParameterAndValue.ConfigurationParameter, configurationParameterAndValue.ConfigurationValue, PQZStatus.OK, null));
                         }
                     }
 
                     resultRecord = new OperationResponseRecord(objectGuid, OperationType.GetLicenseParameters, usedLicenseParams);
-                    ((OperationResponseRecord)resultRecord).Status = PQZStatus.Success;
+                    ((OperationResponseRecord)resultRecord).Status = PQZStatus.OK;
                 }
                 else
                 {
@@ -202,8 +202,8 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 if (IsRunningServer(objectGuid))
                 {
-                    string userName = requestedOpenSessionOperationsConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.UserName, "");
-                    string password = requestedOpenSessionOperationsConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.Password, "");
+                    string userName = requestedOpenSessionOperationsConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_USER_NAME, "");
+                    string password = requestedOpenSessionOperationsConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_PASSWORD, "");
 
                     string _userName = userName;
                     string _password = password;
@@ -280,13 +280,13 @@ namespace FENROBEX.Server.Managers.Requests
 
                     PQZStatus openSessionStatus = FENROBEXSecurityManager.Instance.OpenSession(_userName, _password, authenticationUserName, authenticationPassword, loggedUserSourceType, out sessionID);
                     ConfigurationParameterAndValueContainer responseSessionIDContainer = new ConfigurationParameterAndValueContainer();
-                    responseSessionIDContainer.AddParamWithValue(StandardConfigurationEnum.SessionID, sessionID.ToString());
-                    resultRecord = new OperationResponseRecord(objectGuid, OperationType.OpenSession, openSessionStatus, responseSessionIDContainer);
+                    responseSessionIDContainer.AddParamWithValue(StandardConfigurationEnum.STD_SESSION_ID, sessionID.ToString());
+                    resultRecord = new OperationResponseRecord(objectGuid, OperationType.OPEN_SESSION, openSessionStatus, responseSessionIDContainer);
 
                     if (SolsaVelsManager.Instance.ServerDAL != null)
                     {
                         SystemEvent openSessionEvent = null;
-                        if (openSessionStatus == PQZStatus.Success)
+                        if (openSessionStatus == PQZStatus.OK)
                         {
                             openSessionEvent = new SystemEvent(SolsaVelsManager.Instance.ServerDAL.ServerGuid, EventClass.OpenSessionEvent, PQZDateTime.UtcNowTelroLor, new List<string>(new string[] { _userName }), 30, string.Empty, _userName, "", "", default(EventStatusEnum));
                         }
@@ -326,7 +326,7 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 if (IsRunningServer(objectGuid))
                 {
-                    string sessionIDString = requestedOpenSessionOperationsConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.SessionID);
+                    string sessionIDString = requestedOpenSessionOperationsConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_SESSION_ID);
 
                     Guid sessionID = new Guid(sessionIDString);
 
@@ -334,7 +334,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                     FENROBEXSecurityManager.Instance.CloseSession(sessionID);
 
-                    resultRecord = new OperationResponseRecord(objectGuid, OperationType.CloseSession, PQZStatus.Success, null);
+                    resultRecord = new OperationResponseRecord(objectGuid, OperationType.CLOSE_SESSION, PQZStatus.OK, null);
 
                     if (!string.IsNullOrEmpty(logedUserName))
                     {
@@ -373,14 +373,14 @@ namespace FENROBEX.Server.Managers.Requests
                 {
                     if (IsRunningServer(objectGuid))
                     {
-                        string userName = requestedOpenSessionOperationsConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.UserName);
+                        string userName = requestedOpenSessionOperationsConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_USER_NAME);
                         string password = requestedOpenSessionOperationsConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.ActiveDirectoryPassword);
                         string machineName = requestedOpenSessionOperationsConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.ActiveDirectoryUserName);
                         long threadID = requestedOpenSessionOperationsConfiguration.GetConfigurationValue<long>(StandardConfigurationEnum.ThreadID);
 
                         FENROBEXSecurityManager.Instance.CloseSessionByAdmin(userName, password, machineName, threadID);
 
-                        resultRecord = new OperationResponseRecord(objectGuid, OperationType.CloseSession, PQZStatus.Success, null);
+                        resultRecord = new OperationResponseRecord(objectGuid, OperationType.CLOSE_SESSION, PQZStatus.OK, null);
 
                         string forceLogedUserName = FENROBEXSecurityManager.Instance.GetUserNameFromSessionID(sessionID);
                         if (!string.IsNullOrEmpty(forceLogedUserName))

@@ -99,10 +99,10 @@ namespace FENROBEX.Server.Managers.Requests
                     string configurationUnitIndicator = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationMapping.Instance[StandardConfigurationEnum.UnitIndicator]);
                     ConfigurationParameterAndValueContainer ipv = new ConfigurationParameterAndValueContainer();
                     ListValuesContainer<string> unitGroups = new ListValuesContainer<string>(FENROBEXConfigurationManager.Instance.GetUnitGroups(configurationUnitIndicator));
-                    ipv.AddParamWithValue(StandardConfigurationEnum.UnitGroups, unitGroups);
+                    ipv.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_GROUPS, unitGroups);
                     // The reply names OperationType.GetUnitGroups directly, while the error
                     // replies echo the incoming operationType.
-                    returnedValue = new OperationResponseRecord(objectGuid, OperationType.GetUnitGroups, Data.Common.PQZStatus.OK, ipv);
+                    returnedValue = new OperationResponseRecord(objectGuid, OperationType.GET_UNIT_GROUPS, Data.Common.PQZStatus.OK, ipv);
                 }
                 catch (Data.Exceptions.ErrorException e)
                 {
@@ -142,7 +142,7 @@ namespace FENROBEX.Server.Managers.Requests
                     ListValuesContainer<string> unitGroups = new ListValuesContainer<string>(FENROBEXConfigurationManager.Instance.GetUnitMandatoryOnCreationGroups(configurationUnitIndicator));
                     // The result is stored under the UnitGroups key, as in GetUnitGroups, so
                     // clients read both replies the same way.
-                    ipv.AddParamWithValue(StandardConfigurationEnum.UnitGroups, unitGroups);
+                    ipv.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_GROUPS, unitGroups);
                     returnedValue = new OperationResponseRecord(objectGuid, OperationType.GetUnitMandatoryOnCreationGroups, Data.Common.PQZStatus.OK, ipv);
                 }
                 catch (Data.Exceptions.ErrorException e)
@@ -179,11 +179,11 @@ namespace FENROBEX.Server.Managers.Requests
                 try
                 {
                     string configurationUnitIndicator = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationMapping.Instance[StandardConfigurationEnum.UnitIndicator]);
-                    string unitGroup = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationMapping.Instance[StandardConfigurationEnum.UnitGroup]);
+                    string unitGroup = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationMapping.Instance[StandardConfigurationEnum.STD_UNIT_GROUP]);
                     // The container is built straight from the manager's result, so the reply
                     // holds whatever parameters the manager returns for that group.
                     ConfigurationParameterAndValueContainer ipv = new ConfigurationParameterAndValueContainer(FENROBEXConfigurationManager.Instance.GetUnitConfigurationsByGroup(configurationUnitIndicator, unitGroup));
-                    returnedValue = new OperationResponseRecord(objectGuid, OperationType.GetUnitConfigurationsByGroup, Data.Common.PQZStatus.OK, ipv);
+                    returnedValue = new OperationResponseRecord(objectGuid, OperationType.GET_UNIT_CONFIGURATIONS_BY_GROUP, Data.Common.PQZStatus.OK, ipv);
                     ((OperationResponseRecord)returnedValue).IsWirteParameterDetailes = true;
                 }
                 catch (Data.Exceptions.ErrorException e)
@@ -228,7 +228,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // missing value gets PARAMETER_NOT_VALID straight away, without a log entry.
                     // configurationUnitIndicator is only tested for presence here.
                     if (!operationConfiguration.TryGetConfigurationValue(StandardConfigurationMapping.Instance[StandardConfigurationEnum.UnitIndicator], out configurationUnitIndicator) ||
-                        !operationConfiguration.TryGetConfigurationValue(StandardConfigurationMapping.Instance[StandardConfigurationEnum.UnitGroup], out unitGroup) ||
+                        !operationConfiguration.TryGetConfigurationValue(StandardConfigurationMapping.Instance[StandardConfigurationEnum.STD_UNIT_GROUP], out unitGroup) ||
                         !operationConfiguration.TryGetConfigurationValue(StandardConfigurationMapping.Instance[StandardConfigurationEnum.ComponentGuid], out componentGuid))
                     {
                         // This early return skips the catches, so nothing is logged for a bad
@@ -323,7 +323,7 @@ namespace FENROBEX.Server.Managers.Requests
                 try
                 {
                     string configurationUnitIndicator = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationMapping.Instance[StandardConfigurationEnum.UnitIndicator]);
-                    string unitGroup = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationMapping.Instance[StandardConfigurationEnum.UnitGroup]);
+                    string unitGroup = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationMapping.Instance[StandardConfigurationEnum.STD_UNIT_GROUP]);
                     string header = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationMapping.Instance[StandardConfigurationEnum.UnitHeaderConfigurationName]);
 
                     ConfigurationParameterAndValueContainer ipv = new ConfigurationParameterAndValueContainer(FENROBEXConfigurationManager.Instance.GetUnitConfigurationsByGroupAndHeader(configurationUnitIndicator, unitGroup, header));
@@ -365,7 +365,7 @@ namespace FENROBEX.Server.Managers.Requests
                 try
                 {
                     string configurationUnitIndicator = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationMapping.Instance[StandardConfigurationEnum.UnitIndicator]);
-                    string unitGroup = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationMapping.Instance[StandardConfigurationEnum.UnitGroup]);
+                    string unitGroup = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationMapping.Instance[StandardConfigurationEnum.STD_UNIT_GROUP]);
                     ConfigurationParameterAndValueContainer ipv = new ConfigurationParameterAndValueContainer(FENROBEXConfigurationManager.Instance.GetUnitMandatoryOnCreationConfigurationsByGroup(configurationUnitIndicator, unitGroup));
                     returnedValue = new OperationResponseRecord(objectGuid, OperationType.GetUnitMandatoryOnCreationConfigurationsByGroup, Data.Common.PQZStatus.OK, ipv);
                     ((OperationResponseRecord)returnedValue).IsWirteParameterDetailes = true;
@@ -410,7 +410,7 @@ namespace FENROBEX.Server.Managers.Requests
                     string configurationUnitIndicator = component.GetLastConfiguration<string>(StandardConfigurationEnum.UnitIndicator);
                     ListValuesContainer<string> unitGroups = new ListValuesContainer<string>(FENROBEXConfigurationManager.Instance.GetUnitGroups(configurationUnitIndicator));
                     ConfigurationParameterAndValueContainer ipv = new ConfigurationParameterAndValueContainer();
-                    ipv.AddParamWithValue(StandardConfigurationEnum.UnitGroups, unitGroups);
+                    ipv.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_GROUPS, unitGroups);
                     returnedValue = new OperationResponseRecord(componentGuid, OperationType.GetComponentGroups, Data.Common.PQZStatus.OK, ipv);
                 }
                 catch (Data.Exceptions.ErrorException e)

@@ -1,23 +1,14 @@
-using FENROBEX.Server.Managers.Management;
 using System;
 using Common.Logging;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.ExceptionContainer;
-using FENROBEX.Server.Managers.Users;
 using FENROBEX.Server.Common.Comunication;
 using FENROBEX.Server.Managers.Components;
-using FENROBEX.Server.Managers.Tags;
 using System.IO.Compression;
-using FENROBEX.Server.Common.Compression;
-using FENROBEX.Server.Common.DebuggingTools;
-using FENROBEX.Server.Common.RoutingMessages;
 using FENROBEX.Service;
 using TelroLor;
-using FENROBEX.Server.Managers.Reports;
 using System.Threading.Tasks;
-using FENROBEX.Server.Managers.InvestigationTool;
 
 namespace FENROBEX.Server.Managers.Requests
 {
@@ -54,8 +45,6 @@ namespace FENROBEX.Server.Managers.Requests
         #endregion
 
         #region Properties
-
-        public static FENROBEXRequestManager Instance { get { return _Instance; } }
 
         #endregion
 
@@ -106,13 +95,13 @@ namespace FENROBEX.Server.Managers.Requests
                 case OperationType.CheckIfServerCanEditLicense:
                     return CheckIfServerCanEditLicense(operationConfiguration, operationType, objectGuid, session.SessionID);
 
-                case OperationType.UpdateBlackList:
+                case OperationType.UPDATE_BLACK_LIST:
                     return UpdateBlackList(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.InstallAddon:
+                case OperationType.INSTALL_ADD_ON:
                     return InstallAddOn(operationConfiguration, operationType, session.SessionID, objectGuid);
 
-                case OperationType.UninstallAddon:
+                case OperationType.UNINSTALL_ADD_ON:
                     return UninstallAddon(operationConfiguration, operationType, session.SessionID, objectGuid);
 
                 // LogoutWithoutClosingSession and its admin variant both route to session-closing
@@ -127,7 +116,7 @@ namespace FENROBEX.Server.Managers.Requests
                 case OperationType.AddServer:
                     return AddServer(operationConfiguration, operationType, objectGuid, session.SessionID);
 
-                case OperationType.AddExistingServer:
+                case OperationType.ADD_EXISTING_SERVER:
                     return AddExistingServer(operationConfiguration, operationType, objectGuid, session.SessionID);
 
                 case OperationType.DeleteServer:
@@ -136,16 +125,16 @@ namespace FENROBEX.Server.Managers.Requests
                 case OperationType.UpgradeServer:
                     return UpgradeServer(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.UpdateCustomConfigurations:
+                case OperationType.UPDATE_CUSTOM_CONFIGURATIONS:
                     return UpdateCustomConfigurations(operationConfiguration, operationType, objectGuid, session.SessionID);
 
-                case OperationType.GetDBServices:
+                case OperationType.GET_DB_SERVICES:
                     return GetDBServices(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.ResetServer:
+                case OperationType.RESET_SERVER:
                     return ResetServer(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.StopServer:
+                case OperationType.STOP_SERVER:
                     return StopServer(operationConfiguration, operationType, objectGuid);
 
                 case OperationType.GetServerStatus:
@@ -177,7 +166,7 @@ namespace FENROBEX.Server.Managers.Requests
                 case OperationType.GetExisitingServers:
                     return GetExistingServers(operationConfiguration, operationType, session.SessionID, objectGuid);
 
-                case OperationType.DeleteComponent:
+                case OperationType.DELETE_COMPONENT:
                     return DeleteComponent(operationConfiguration, operationType, objectGuid, session.SessionID);
 
                 case OperationType.RemoveAllComponents:
@@ -192,10 +181,10 @@ namespace FENROBEX.Server.Managers.Requests
                 // Only the device-name queries and CreateInvestigationProcess are awaited. Every
                 // other handler returns its record synchronously, so the async method runs
                 // synchronously for all other operations.
-                case OperationType.GetG4DeviceName:
+                case OperationType.GET_G4_DEVICE_NAME:
                     return await GetG4DeviceName(operationConfiguration, operationType, objectGuid, session.SessionID);
 
-                case OperationType.GetG5DeviceName:
+                case OperationType.GET_G5_DEVICE_NAME:
                     return await GetG5DeviceName(operationConfiguration, operationType, objectGuid, session.SessionID);
 
                 case OperationType.UpdateComponentsConfigurations:
@@ -203,7 +192,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // values, not to an update handler.
                     return GetConfigurationsComponentsValues(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.ScanNetworkForDevices:
+                case OperationType.SCAN_NETWORK_FOR_DEVICES:
                     return ScanNetworkForDevices(operationConfiguration, operationType, objectGuid);
 
                 case OperationType.UpdateUnitConfigurationFromComponent:
@@ -217,31 +206,31 @@ namespace FENROBEX.Server.Managers.Requests
                 case OperationType.SetDeviceNetworkConfiguration:
                     return SetDeviceNetworkConfiguration(operationConfiguration, objectGuid, session.SessionID);
 
-                case OperationType.GetDeviceVersion:
+                case OperationType.GET_DEVICE_VERSION:
                     return GetDeviceVersion(operationConfiguration, operationType, objectGuid, session.SessionID);
 
-                case OperationType.RebootDevice:
+                case OperationType.REBOOT_DEVICE:
                     return RebootDevice(operationConfiguration, objectGuid, session.SessionID);
 
                 case OperationType.UpdateDeviceConfigurations:
                     return UpdateDeviceConfigurations(operationConfiguration, objectGuid, session.SessionID);
 
-                case OperationType.GetConfigurationsDefaultValuesByUnitType:
+                case OperationType.GET_CONFIGURATIONS_DEFAULT_VALUES_BY_UNIT_TYPE:
                     return GetConfigurationsDefaultValuesByUnitType(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.GetUnitGroups:
+                case OperationType.GET_UNIT_GROUPS:
                     return GetUnitGroups(operationConfiguration, operationType, objectGuid);
 
                 case OperationType.GetUnitMandatoryOnCreationGroups:
                     return GetUnitMandatoryOnCreationGroups(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.GetUnitConfigurationsByGroup:
+                case OperationType.GET_UNIT_CONFIGURATIONS_BY_GROUP:
                     return GetUnitConfigurationsByGroup(operationConfiguration, operationType, objectGuid);
 
                 case OperationType.GetUnitHeaderByGroup:
                     return GetUnitHeaderByGroup(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.GetComponentConfigurationsByGroupAndHeader:
+                case OperationType.GET_COMPONENT_CONFIGURATIONS_BY_GROUP_AND_HEADER:
                     return GetComponentConfigurationsByGroupAndHeader(operationConfiguration, operationType, objectGuid);
 
                 case OperationType.GetUnitMandatoryOnConfigurationConfigurationsByGroup:
@@ -253,27 +242,27 @@ namespace FENROBEX.Server.Managers.Requests
                 case OperationType.GetMapIconPerComponent:
                     return GetMapIconPerUnitType(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.GetComponentConfigurationsParametersByGroupAndHeader:
+                case OperationType.GET_COMPONENT_CONFIGURATIONS_PARAMETERS_BY_GROUP_AND_HEADER:
                     return GetComponentConfigurationsParametersByGroupAndHeader(operationConfiguration, operationType, objectGuid);
 
                 case OperationType.GetComponentGroups:
                     return GetComponentGroups(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.GetComponentConfigurationsByGroup:
+                case OperationType.GET_COMPONENT_CONFIGURATIONS_BY_GROUP:
                     return GetComponentConfigurationsByGroup(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.GetComponentConfigurationsAndConditionalConfigurationsByGroup:
+                case OperationType.GET_COMPONENT_CONFIGURATIONS_AND_CONDITIONAL_CONFIGURATIONS_BY_GROUP:
                     return GetComponentConfigurationsAndConditionalConfigurationsByGroup(operationConfiguration, operationType, objectGuid);
 
                 // GetConfigurationDetails needs only the configuration. The object GUID and the
                 // session are not passed to it.
-                case OperationType.GetConfigurationDetails:
+                case OperationType.GET_CONFIGURATION_DETAILS:
                     return GetConfigurationDetails(operationConfiguration);
 
                 case OperationType.AddRemoteServer:
                     return AddRemoteServer(operationConfiguration, operationType, objectGuid, session.SessionID);
 
-                case OperationType.DeleteRemoteServers:
+                case OperationType.DELETE_REMOTE_SERVERS:
                     return DeleteRemoteServers(operationConfiguration, operationType, objectGuid, session.SessionID);
 
                 case OperationType.AddRemotePublicKey:
@@ -282,22 +271,22 @@ namespace FENROBEX.Server.Managers.Requests
                 case OperationType.RemoveRemotePublicKeys:
                     return DeleteRemoteServerCertificates(operationConfiguration, operationType, objectGuid, session.SessionID);
 
-                case OperationType.UpdateEventParams:
+                case OperationType.UPDATE_EVENT_PARAMS:
                     return UpdateEventParams(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.UpdateEventStatus:
+                case OperationType.UPDATE_EVENT_STATUS:
                     return UpdateEventStatus(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.UpdateEventAttachment:
+                case OperationType.UPDATE_EVENT_ATTACHMENT:
                     return UpdateEventAttachment(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.UpdateEventAdditionalData:
+                case OperationType.UPDATE_EVENT_ADDITIONALDATA:
                     return UpdateEventAddionalData(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.SubscribeOnEvents:
+                case OperationType.SUBSCRIBE_ON_EVENTS:
                     return SubscribeOnEvents(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.UnSubscribeOnEvents:
+                case OperationType.UNSUBSCRIBE_ON_EVENTS:
                     return UnsubscribeOnEvents(operationConfiguration, operationType, objectGuid);
 
                 case OperationType.GetEventNameAndConfigIDFromUnit:
@@ -308,13 +297,13 @@ namespace FENROBEX.Server.Managers.Requests
 
                 // InsertEvent receives the whole Session object rather than just its ID. It is the
                 // only handler here that does.
-                case OperationType.InsertEvent:
+                case OperationType.INSERT_EVENT:
                     return InsertEvent(operationConfiguration, operationType, objectGuid, session);
 
-                case OperationType.AddTags:
+                case OperationType.ADD_TAGS:
                     return AddTags(operationConfiguration, operationType, objectGuid, session.SessionID);
 
-                case OperationType.RemoveTags:
+                case OperationType.REMOVE_TAGS:
                     return RemoveTags(operationConfiguration, operationType, objectGuid, session.SessionID);
 
                 case OperationType.CreateTagConfigurations:
@@ -440,54 +429,54 @@ namespace FENROBEX.Server.Managers.Requests
                 case OperationType.GetUserPermission:
                     return GetUserPermission(operationConfiguration, operationType, objectGuid, session.SessionID);
 
-                case OperationType.GetUserExternalPqscadaGroups:
+                case OperationType.GET_USER_EXTERNAL_PQSCADA_GROUPS:
                     return GetUserExternalPqscadaGroups(operationConfiguration, operationType, objectGuid, session.SessionID);
 
-                case OperationType.GetGroupExternalPqscadaUsers:
+                case OperationType.GET_GROUP_EXTERNAL_PQSCADA_USERS:
                     return GetGroupExternalPqscadaUsers(operationConfiguration, operationType, objectGuid, session.SessionID);
 
-                case OperationType.AddNewUser:
+                case OperationType.ADD_NEW_USER:
                     return AddUser(operationConfiguration, operationType, objectGuid, session.SessionID);
 
-                case OperationType.UpdateUser:
+                case OperationType.UPDATE_USER:
                     return UpdateUser(operationConfiguration, operationType, objectGuid, session.SessionID);
 
-                case OperationType.AddNewGroup:
+                case OperationType.ADD_NEW_GROUP:
                     return AddGroup(operationConfiguration, operationType, objectGuid, session.SessionID);
 
-                case OperationType.UpdateGroup:
+                case OperationType.UPDATE_GROUP:
                     return UpdateGroup(operationConfiguration, operationType, objectGuid, session.SessionID);
 
-                case OperationType.RemoveUsers:
+                case OperationType.REMOVE_USERS:
                     return RemoveUsers(operationConfiguration, operationType, objectGuid, session.SessionID);
 
-                case OperationType.RemoveGroups:
+                case OperationType.REMOVE_GROUPS:
                     return RemoveGroups(operationConfiguration, operationType, objectGuid, session.SessionID);
 
-                case OperationType.CheckMasterAdminPassword:
+                case OperationType.CHECK_MASTER_ADMIN_PASSWORD:
                     return CheckMasterAdminPassword(operationConfiguration, operationType, objectGuid);
 
                 case OperationType.UpdateUserPassword:
                     return UpdateUserPassword(operationConfiguration, operationType, objectGuid, session.SessionID);
 
-                case OperationType.AddMapProvider:
+                case OperationType.ADD_MAP_PROVIDER:
                     return AddMapProvider(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.RemoveMapProvider:
+                case OperationType.REMOVE_MAP_PROVIDER:
                     return RemoveMapProvider(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.UpdateMapProvider:
+                case OperationType.UPDATE_MAP_PROVIDER:
                     return UpdateMapProvider(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.GetMapProviderLicense:
+                case OperationType.GET_MAP_PROVIDER_LICENSE:
                     return GetMapProviderLicense(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.GetAllSupportedParameters:
+                case OperationType.GET_ALL_SUPPORTED_PARAMETERS:
                     return GetAllSupportedParameters(operationConfiguration, operationType, objectGuid);
 
                 // The same handler serves two operations. The trailing flag is false for all
                 // instant parameters and true for instantaneous meter parameters.
-                case OperationType.GetAllInstantSupportedParameters:
+                case OperationType.GET_ALL_INSTANT_SUPPORTED_PARAMETERS:
                     return GetAllInstantSupportedParameters(operationConfiguration, operationType, objectGuid, false);
 
                 case OperationType.GetInstantaneousMetersParameters:
@@ -496,19 +485,19 @@ namespace FENROBEX.Server.Managers.Requests
                 case OperationType.GetCustomParameters:
                     return GetAllCustomParameters(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.GetAllReportParameters:
+                case OperationType.GET_ALL_REPORT_PARAMETERS:
                     return GetAllReportParameters(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.GetAllAutoFetchParameters:
+                case OperationType.GET_ALL_AUTO_FETCH_PARAMETERS:
                     return GetAllAutoFetchParameters(operationConfiguration, operationType, objectGuid);
 
                 case OperationType.GetAllSelectedAndUnitsPercentageParameters:
                     return GetAlldParametersThatHaveData(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.UpdateComponentParameters:
+                case OperationType.UPDATE_COMPONENT_PARAMETERS:
                     return UpdateComponentParameters(operationConfiguration, operationType, objectGuid, session.SessionID);
 
-                case OperationType.UpdateComponentParametersThatCalculateToParameterThatAutoFetch:
+                case OperationType.UPDATE_COMPONENT_PARAMETERS_THAT_CALCULATE_TO_PARAMETER_THAT_AUTO_FETCH:
                     return UpdateComponentParametersThatCalculateToParameterThatAutoFetch(operationConfiguration, operationType, objectGuid);
                 case OperationType.TransferFilesToIncoming:
                     return TransferFilesToIncoming(operationConfiguration, operationType, objectGuid);
@@ -516,10 +505,10 @@ namespace FENROBEX.Server.Managers.Requests
                 case OperationType.TransferFileToIncoming:
                     return TransferFileToIncoming(operationConfiguration, operationType, session.SessionID, objectGuid);
 
-                case OperationType.TransferFileToServerTempFolder:
+                case OperationType.TRANSFER_FILE_TO_SERVER_TEMP_FOLDER:
                     return TransferFileToServerTempFolder(operationConfiguration, operationType, session.SessionID, objectGuid);
 
-                case OperationType.CancelFileTransfer:
+                case OperationType.CANCEL_FILE_TRANSFER:
                     return CancelFileTransfer(operationConfiguration, operationType, objectGuid);
 
                 case OperationType.GetUploadedFileProcessingStatus:
@@ -528,7 +517,7 @@ namespace FENROBEX.Server.Managers.Requests
                 case OperationType.GetUploadedFilesProcessingStatus:
                     return GetUploadedFilesProcessingStatus(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.ValidateConnection:
+                case OperationType.VALIDATE_CONNECTION:
                     return ValidateConnection(operationConfiguration, operationType, session.SessionID, objectGuid);
 
                 case OperationType.ValidateUpgradableConnection:
@@ -536,7 +525,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                 // The file-fetcher operations ignore the operation configuration entirely. Only
                 // the remove variant receives the session ID.
-                case OperationType.FileFetcherForceScan:
+                case OperationType.FILE_FETCHER_FORCE_SCAN:
                     return FileFetcherForceScan(operationType, objectGuid);
 
                 case OperationType.FileFetcherRemoveDirectoriesAndFiles:
@@ -548,7 +537,7 @@ namespace FENROBEX.Server.Managers.Requests
                 case OperationType.DownloadFileFromEvent:
                     return DownloadFileFromEvent(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.CreateInvestigationProcess:
+                case OperationType.CREATE_INVESTIGATION_PROCESS:
                     return await CreateInvestigationProcess(operationConfiguration, operationType, session.SessionID, objectGuid);
 
                 case OperationType.DownloadAndUploadFTPFiles:
@@ -586,7 +575,7 @@ namespace FENROBEX.Server.Managers.Requests
                 case OperationType.GetPriredorComplianceFullSummary:
                     return GetPriredorComplianceFullSummary(operationConfiguration, operationType, session.SessionID, objectGuid);
 
-                case OperationType.GetTopologyOfFeeder:
+                case OperationType.GET_TOPOLOGY_OF_FEEDER:
                     return GetTopologyOfFeeder(operationConfiguration, operationType, session.SessionID, objectGuid);
 
                 case OperationType.GetNominalNetworkOfFeeder:
@@ -611,7 +600,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                 case OperationType.GetEventConfigurations:
                     return GetEventConfigurations(operationConfiguration, operationType, session.SessionID, objectGuid);
-                case OperationType.RecalculateData:
+                case OperationType.RECALCULATE_DATA:
                     return RecalculateData(operationConfiguration, operationType, session.SessionID, objectGuid);
                 case OperationType.ClearRecalculateData:
                     return ClearRecalculateData(operationConfiguration, operationType, session.SessionID, objectGuid);
@@ -619,14 +608,14 @@ namespace FENROBEX.Server.Managers.Requests
                 case OperationType.CreateDBTest:
                     return CreateDBTest(operationConfiguration, operationType, session.SessionID, objectGuid);
 
-                case OperationType.UpgradeComponentDB:
+                case OperationType.UPGRADE_COMPONENT_DB:
                     return UpgradeComponentDB(operationConfiguration, operationType, session.SessionID, objectGuid);
 
-                case OperationType.UpgradeAllOutdatedComponentDB:
+                case OperationType.UPGRADE_ALL_OUTDATED_COMPONENT_DB:
                     return UpgradeAllOutdatedComponentDB(operationConfiguration, operationType, session.SessionID, objectGuid);
                 case OperationType.DeleteDataFromDBInTimeRange:
                     return DeleteDataFromDBInTimeRange(operationConfiguration, operationType, session.SessionID, objectGuid);
-                case OperationType.GetDataAvailability:
+                case OperationType.GET_DATA_AVAILABILITY:
                     return GetDataAvailability(operationConfiguration, operationType, session.SessionID, objectGuid);
 
                 case OperationType.GetDataAvailabilityAcoordingToTimeInDB:
@@ -638,7 +627,7 @@ namespace FENROBEX.Server.Managers.Requests
                 // GetTagsAndValuesFromCompDB is served by a handler named for permissions.
                 case OperationType.GetTagsAndValuesFromCompDB:
                     return GetTagsAndValuesFromPermission(operationConfiguration, operationType, session.SessionID, objectGuid);
-                case OperationType.ValidateWritePermissionPath:
+                case OperationType.VALIDATE_WRITE_PERMISSION_PATH:
                     return ValidateWritePermissionPath(operationConfiguration, operationType, session.SessionID, objectGuid);
                 case OperationType.GetCompUTCOffset:
                     return GetCompUTCOffset(operationConfiguration, operationType, session.SessionID, objectGuid);
@@ -659,7 +648,7 @@ namespace FENROBEX.Server.Managers.Requests
                 case OperationType.TestMail:
                     return TestMail(operationConfiguration, operationType, objectGuid);
 
-                case OperationType.TestSMS:
+                case OperationType.TEST_SMS:
                     return TestSMS(operationConfiguration, operationType, objectGuid);
                 
                 case OperationType.UploadLineDiagram:

@@ -22,13 +22,10 @@ using FENROBEX.Server.Common;
 using FENROBEX.Data.Permissions.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Data.Enums;
-using FENROBEX.Analytics.Event;
 using FENROBEX.Server.Managers.Events;
 using FENROBEX.PQZxml;
 using FENROBEX.Server.Common.Events;
 using FENROBEX.Server.Common.Utils;
-using FENROBEX.Server.Common.Utils.PQZPI;
 using FENROBEX.Server.Components;
 using FENROBEX.Service;
 using TelroLor;
@@ -70,7 +67,7 @@ namespace FENROBEX.Server.Managers.Security
             _sessionsUsersLock = new ReaderWriterLockSlim();
 
             base.AddOperation((int)FENROBEXSecurityManagerOperation.RefreshSessions, RefreshSessions, PERIODIC_TIME_FOR_REFRESH_SESSIONS);
-            this.AddOnSession = new Session(Guid.NewGuid(), SecurityLevelType.Master, DateTime.Now.ToUniversalTime(), string.Empty, string.Empty, LoggedUserSourceType.AddOn, string.Empty);
+            this.AddOnSession = new Session(Guid.NewGuid(), SecurityLevelType.Master, DateTime.Now.ToUniversalTime(), string.Empty, string.Empty, LoggedUserSourceType.Addon, string.Empty);
             base.AddOperation((int)FENROBEXSecurityManagerOperation.RefreshSessionsUsers, RefreshSessionUsers, PERIODIC_TIME_FOR_REFRESH_COMPONENTS_PERMISSION_LEVEL);
 
         }
@@ -95,7 +92,7 @@ namespace FENROBEX.Server.Managers.Security
                 }
                 catch
                 {
-                    SolsaVelsManager.Instance.ServerDAL.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.MaxSessionOpenHours, new FENROBEXValue<int>(0, FENROBEXType.Int32)));
+                    SolsaVelsManager.Instance.ServerDAL.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.MaxSessionOpenHours, new FENROBEXValue<int>(0, FENROBEXType.INT4)));
                     maxSessionHours = 0;
                 }
 

@@ -12,7 +12,6 @@ using FENROBEX.Data.Network.Certificate;
 using FENROBEX.Server.Managers.Configurations;
 using System.Net.Security;
 using FENROBEX.Server.Managers.Components;
-using FENROBEX.Server.Common.GlobalConfigurations.Enums;
 using System.Collections.Concurrent;
 using FENROBEX.Service;
 
@@ -149,7 +148,7 @@ namespace FENROBEX.Server.Managers.Security
 
         internal PQZStatus AddSFTPFingerPrint(string thingerPrint)
         {
-            PQZStatus status = PQZStatus.GeneralError;
+            PQZStatus status = PQZStatus.GENERAL_ERROR;
             lock (this)
             {
                 try
@@ -163,8 +162,8 @@ namespace FENROBEX.Server.Managers.Security
                         sb.Append(";");
                     }
                     sb.Append(cert.FingerPrint);
-                    SolsaVelsManager.Instance.SetServerConfiguration(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance[StandardConfigurationEnum.SftpFingerprint], new FENROBEXValue<string>(sb.ToString(), FENROBEXType.String), PQZStatus.Success, null));
-                    status = PQZStatus.Success;
+                    SolsaVelsManager.Instance.SetServerConfiguration(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance[StandardConfigurationEnum.SftpFingerprint], new FENROBEXValue<string>(sb.ToString(), FENROBEXType.STRING), PQZStatus.OK, null));
+                    status = PQZStatus.OK;
                     _fingerPrints = sb.ToString();
                 }
                 catch (Exception e)

@@ -1,9 +1,7 @@
-using FENROBEX.Analytics.Event;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Exceptions;
@@ -16,7 +14,6 @@ using FENROBEX.Server.Common.Comunication;
 using FENROBEX.Server.Common.Events;
 using FENROBEX.Server.Common.GlobalConfigurations;
 using FENROBEX.Server.Common.Utils;
-using FENROBEX.Server.Common.Utils.PQZPI;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.DataBase.ServerDAL;
 using FENROBEX.Server.Managers.Components;
@@ -38,7 +35,6 @@ using System.Security.Authentication;
 using System.Security.Cryptography.X509Certificates;
 using System.Web;
 using System.Net.Http;
-using FENROBEX.Server.Managers.AddOnsManager;
 
 namespace FENROBEX.Server.Managers.Security
 {
@@ -219,9 +215,9 @@ namespace FENROBEX.Server.Managers.Security
             string domain = String.Empty;
             bool isLocalUser = true;
             ContextType contextType = System.DirectoryServices.AccountManagement.ContextType.Domain;
-            ConfigurationParameterAndValue authenticationSlService = SolsaVelsManager.Instance.ServerDAL.GetLastConfiguration(new StandardConfiguration(StandardConfigurationEnum.UseADAuthenticationSsl, FENROBEXType.Boolean));
+            ConfigurationParameterAndValue authenticationSlService = SolsaVelsManager.Instance.ServerDAL.GetLastConfiguration(new StandardConfiguration(StandardConfigurationEnum.UseADAuthenticationSsl, FENROBEXType.BOOL));
             bool isAuthenticationSlEnabled = true;
-            if (authenticationSlService.Status == PQZStatus.Success)
+            if (authenticationSlService.Status == PQZStatus.OK)
             {
                 isAuthenticationSlEnabled = (authenticationSlService.ConfigurationValue as FENROBEXValue<bool>).Value;
             }
@@ -288,9 +284,9 @@ namespace FENROBEX.Server.Managers.Security
         {
             bool validCredentials = false;
             PrincipalContext pc = null;
-            ConfigurationParameterAndValue authenticationSlService = SolsaVelsManager.Instance.ServerDAL.GetLastConfiguration(new StandardConfiguration(StandardConfigurationEnum.UseADAuthenticationSsl, FENROBEXType.Boolean));
+            ConfigurationParameterAndValue authenticationSlService = SolsaVelsManager.Instance.ServerDAL.GetLastConfiguration(new StandardConfiguration(StandardConfigurationEnum.UseADAuthenticationSsl, FENROBEXType.BOOL));
             bool isAuthenticationSlEnabled = true;
-            if (authenticationSlService.Status == PQZStatus.Success)
+            if (authenticationSlService.Status == PQZStatus.OK)
             {
                 isAuthenticationSlEnabled = (authenticationSlService.ConfigurationValue as FENROBEXValue<bool>).Value;
             }
@@ -335,9 +331,9 @@ namespace FENROBEX.Server.Managers.Security
                 if (contextType == ContextType.Domain)
                 {
                     var credentials = GetActiveDirectoryCredentials();
-                    var configuration = SolsaVelsManager.Instance.ServerDAL.GetLastConfiguration(new StandardConfiguration(StandardConfigurationEnum.UseADAuthenticationSsl, FENROBEXType.Boolean));
+                    var configuration = SolsaVelsManager.Instance.ServerDAL.GetLastConfiguration(new StandardConfiguration(StandardConfigurationEnum.UseADAuthenticationSsl, FENROBEXType.BOOL));
                     bool enableSsl = true;
-                    if (configuration.Status == PQZStatus.Success)
+                    if (configuration.Status == PQZStatus.OK)
                     {
                         enableSsl = (configuration.ConfigurationValue as FENROBEXValue<bool>).Value;
                     }
@@ -391,12 +387,12 @@ namespace FENROBEX.Server.Managers.Security
                     throw new ErrorException(PQZStatus.UserIsLocked, "");
 
                 WriteMessageLog(e.ToString(), EventLogEntryType.Error);
-                throw new ErrorException(PQZStatus.GeneralError, "");
+                throw new ErrorException(PQZStatus.GENERAL_ERROR, "");
             }
             catch (Exception e)
             {
                 WriteMessageLog(e.ToString(), EventLogEntryType.Error);
-                throw new ErrorException(PQZStatus.GeneralError, "");
+                throw new ErrorException(PQZStatus.GENERAL_ERROR, "");
             }
             finally
             {
@@ -418,9 +414,9 @@ namespace FENROBEX.Server.Managers.Security
                 if (contextType == ContextType.Domain)
                 {
                     GetActiveDirectoryCredentials();
-                    ConfigurationParameterAndValue authenticationSlService = SolsaVelsManager.Instance.ServerDAL.GetLastConfiguration(new StandardConfiguration(StandardConfigurationEnum.UseADAuthenticationSsl, FENROBEXType.Boolean));
+                    ConfigurationParameterAndValue authenticationSlService = SolsaVelsManager.Instance.ServerDAL.GetLastConfiguration(new StandardConfiguration(StandardConfigurationEnum.UseADAuthenticationSsl, FENROBEXType.BOOL));
                     bool isAuthenticationSlEnabled = true;
-                    if (authenticationSlService.Status == PQZStatus.Success)
+                    if (authenticationSlService.Status == PQZStatus.OK)
                     {
                         isAuthenticationSlEnabled = (authenticationSlService.ConfigurationValue as FENROBEXValue<bool>).Value;
                     }
@@ -504,9 +500,9 @@ namespace FENROBEX.Server.Managers.Security
                 {
                     var credentials = GetActiveDirectoryCredentials();
 
-                    var configurationService = SolsaVelsManager.Instance.ServerDAL.GetLastConfiguration(new StandardConfiguration(StandardConfigurationEnum.UseADAuthenticationSsl, FENROBEXType.Boolean));
+                    var configurationService = SolsaVelsManager.Instance.ServerDAL.GetLastConfiguration(new StandardConfiguration(StandardConfigurationEnum.UseADAuthenticationSsl, FENROBEXType.BOOL));
                     bool enableSsl = true;
-                    if (configurationService.Status == PQZStatus.Success)
+                    if (configurationService.Status == PQZStatus.OK)
                     {
                         enableSsl = (configurationService.ConfigurationValue as FENROBEXValue<bool>).Value;
                     }
@@ -559,12 +555,12 @@ namespace FENROBEX.Server.Managers.Security
                     throw new ErrorException(PQZStatus.UserIsLocked, "");
 
                 WriteMessageLog(e.ToString(), EventLogEntryType.Error);
-                throw new ErrorException(PQZStatus.GeneralError, "");
+                throw new ErrorException(PQZStatus.GENERAL_ERROR, "");
             }
             catch (Exception e)
             {
                 WriteMessageLog(e.ToString(), EventLogEntryType.Error);
-                throw new ErrorException(PQZStatus.GeneralError, "");
+                throw new ErrorException(PQZStatus.GENERAL_ERROR, "");
             }
             finally
             {
@@ -586,9 +582,9 @@ namespace FENROBEX.Server.Managers.Security
                 if (contextType == ContextType.Domain)
                 {
                     var credentials = GetActiveDirectoryCredentials();
-                    var configurationService = SolsaVelsManager.Instance.ServerDAL.GetLastConfiguration(new StandardConfiguration(StandardConfigurationEnum.UseADAuthenticationSsl, FENROBEXType.Boolean));
+                    var configurationService = SolsaVelsManager.Instance.ServerDAL.GetLastConfiguration(new StandardConfiguration(StandardConfigurationEnum.UseADAuthenticationSsl, FENROBEXType.BOOL));
                     bool enableSsl = true;
-                    if (configurationService.Status == PQZStatus.Success)
+                    if (configurationService.Status == PQZStatus.OK)
                     {
                         enableSsl = (configurationService.ConfigurationValue as FENROBEXValue<bool>).Value;
                     }
@@ -703,7 +699,7 @@ namespace FENROBEX.Server.Managers.Security
                 if (sr == null)
                     return;
 
-                var tagsToRemove = PQZxmlReader.ReadConfigurationList(sr.ConfigurationArgs.GetConfigurationValue<string>(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.TagsList)), false);
+                var tagsToRemove = PQZxmlReader.ReadConfigurationList(sr.ConfigurationArgs.GetConfigurationValue<string>(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_TAGS_LIST)), false);
                 foreach (User fenrobexUser in Instance.GetUsers(true, true, true))
                 {
                     fenrobexUser.RemoveTags(tagsToRemove);
@@ -734,9 +730,9 @@ namespace FENROBEX.Server.Managers.Security
             var userName = userNameParts[1];
 
             var configurationService =
-                SolsaVelsManager.Instance.ServerDAL.GetLastConfiguration(new StandardConfiguration(StandardConfigurationEnum.UseADAuthenticationSsl, FENROBEXType.Boolean));
+                SolsaVelsManager.Instance.ServerDAL.GetLastConfiguration(new StandardConfiguration(StandardConfigurationEnum.UseADAuthenticationSsl, FENROBEXType.BOOL));
             bool enableSsl = true;
-            if (configurationService.Status == PQZStatus.Success)
+            if (configurationService.Status == PQZStatus.OK)
             {
                 enableSsl = (configurationService.ConfigurationValue as FENROBEXValue<bool>).Value;
             }
@@ -766,20 +762,20 @@ namespace FENROBEX.Server.Managers.Security
         public PQZStatus CanAddComponent(Guid sessionID, ConfigurationParameterAndValueContainer values)
         {
             if (sessionID == AddOnSession.SessionID)
-                return PQZStatus.Success;
+                return PQZStatus.OK;
 
             PQZStatus status;
             User user;
             if (!TryGetUserFromSessionID(sessionID, out user))
-                status = PQZStatus.GeneralError;
+                status = PQZStatus.GENERAL_ERROR;
             else if (user.IsAdminOrBelongsToAdminGroup())
-                status = PQZStatus.Success;
+                status = PQZStatus.OK;
             else if (values == null)
                 status = PQZStatus.OperationIsNotAllowed;
             else if (DoTagsHaveWritePermissions(values, sessionID))
-                status = PQZStatus.Success;
+                status = PQZStatus.OK;
             else
-                status = PQZStatus.GeneralError;
+                status = PQZStatus.GENERAL_ERROR;
 
             return status;
         }
@@ -790,7 +786,7 @@ namespace FENROBEX.Server.Managers.Security
             if (!TryGetComponentPermissionLevel(sessionID, componentID, out permissionLevel))
             {
                 if (GetSession(sessionID) != null && IsSessionOpenedByAdmin(sessionID))
-                    return PQZStatus.Success;
+                    return PQZStatus.OK;
 
                 return PQZStatus.PermissionNotFound;
             }
@@ -798,7 +794,7 @@ namespace FENROBEX.Server.Managers.Security
             if (permissionLevel != PermissionLevel.Write)
                 return PQZStatus.OperationIsNotAllowed;
 
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         public Dictionary<ConfigurationParameterBase, List<BaseValue>> GetTagsAndValuesWithWritePermissions(Guid sessionID)
@@ -883,7 +879,7 @@ namespace FENROBEX.Server.Managers.Security
                             if (permissionFlag == false)
                                 permissionFlag = group.Permissions.IsOperationAuthorized(parameter as StandardConfiguration);
                         }
-                    var val = new ConfigurationParameterAndValue(parameter, new FENROBEXValue<bool>(permissionFlag, FENROBEXType.Boolean));
+                    var val = new ConfigurationParameterAndValue(parameter, new FENROBEXValue<bool>(permissionFlag, FENROBEXType.BOOL));
                     permission.Add(val);
                 }
             }
@@ -897,7 +893,7 @@ namespace FENROBEX.Server.Managers.Security
             {
                 if (IsValidOperationParameter(parameter))
                 {
-                    var val = new ConfigurationParameterAndValue(parameter, new FENROBEXValue<bool>(permissionFlag, FENROBEXType.Boolean));
+                    var val = new ConfigurationParameterAndValue(parameter, new FENROBEXValue<bool>(permissionFlag, FENROBEXType.BOOL));
                     permission.Add(val);
                 }
             }
@@ -905,7 +901,7 @@ namespace FENROBEX.Server.Managers.Security
 
             if (permissionFlag && !FENROBEXLicenseManager.Instance.UserManagementAllowed)
             {
-                permission.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.OPEATIONaCTION_UsersLicenseAllowed), new FENROBEXValue<bool>(false, FENROBEXType.Boolean));
+                permission.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.OPEATIONaCTION_UsersLicenseAllowed), new FENROBEXValue<bool>(false, FENROBEXType.BOOL));
             }
 
             return permission;
@@ -1139,7 +1135,7 @@ namespace FENROBEX.Server.Managers.Security
                 if (!ValidateUtils.ValidatePassword(password_hashed, ref isPasswordStrong, ref validateMessage))
                 {
                     if (isPasswordStrong)
-                        throw new ErrorException(PQZStatus.PasswordTooShort, "The length of the password will be at least eight (8) characters.");
+                        throw new ErrorException(PQZStatus.PASSWORD_TOO_SHORT, "The length of the password will be at least eight (8) characters.");
                     else
                         throw new ErrorException(PQZStatus.PasswordIsTooWeak, "Password is too weak");
                 }
@@ -1406,7 +1402,7 @@ namespace FENROBEX.Server.Managers.Security
             string mail = string.Empty;
             if (configurations.TryGetConfigurationValue<string>(StandardConfigurationEnum.NewUserMail, out mail))
             {
-                FENROBEXConfigurationManager.Instance.SetInstanceConfigurationInDataBase(new ConfigurationParameterAndValue(StandardConfigurationEnum.MasterAdminMail, new FENROBEXValue<string>(mail, FENROBEXType.String)));
+                FENROBEXConfigurationManager.Instance.SetInstanceConfigurationInDataBase(new ConfigurationParameterAndValue(StandardConfigurationEnum.MasterAdminMail, new FENROBEXValue<string>(mail, FENROBEXType.STRING)));
             }
 
 
@@ -1414,7 +1410,7 @@ namespace FENROBEX.Server.Managers.Security
             if (!string.IsNullOrEmpty(newUserName))
             {
                 var userName_hashed = newUserName;
-                FENROBEXConfigurationManager.Instance.SetInstanceConfigurationInDataBase(new ConfigurationParameterAndValue(StandardConfigurationEnum.MasterAdminUserName, new FENROBEXValue<string>(userName_hashed, FENROBEXType.String)));
+                FENROBEXConfigurationManager.Instance.SetInstanceConfigurationInDataBase(new ConfigurationParameterAndValue(StandardConfigurationEnum.MasterAdminUserName, new FENROBEXValue<string>(userName_hashed, FENROBEXType.STRING)));
                 this.UpdateMastAdminUserName(newUserName);
                 invalidateSessions = true;
             }
@@ -1427,8 +1423,8 @@ namespace FENROBEX.Server.Managers.Security
                 Encryption.GenerateKeyAndSalt(calculatedPasswordString, out hash, out salt);
                 string password_hashed = Encryption.EncryptConstWithTripleDESWithKey(hash);
 
-                FENROBEXConfigurationManager.Instance.SetInstanceConfigurationInDataBase(new ConfigurationParameterAndValue(StandardConfigurationEnum.MasterAdminPassword, new FENROBEXValue<string>(password_hashed, FENROBEXType.String)));
-                FENROBEXConfigurationManager.Instance.SetInstanceConfigurationInDataBase(new ConfigurationParameterAndValue(StandardConfigurationEnum.MasterAdminSalt, new FENROBEXValue<string>(salt, FENROBEXType.String)));
+                FENROBEXConfigurationManager.Instance.SetInstanceConfigurationInDataBase(new ConfigurationParameterAndValue(StandardConfigurationEnum.MasterAdminPassword, new FENROBEXValue<string>(password_hashed, FENROBEXType.STRING)));
+                FENROBEXConfigurationManager.Instance.SetInstanceConfigurationInDataBase(new ConfigurationParameterAndValue(StandardConfigurationEnum.MasterAdminSalt, new FENROBEXValue<string>(salt, FENROBEXType.STRING)));
                 invalidateSessions = true;
             }
 
@@ -1977,7 +1973,7 @@ namespace FENROBEX.Server.Managers.Security
                     session.SourceType = LoggedUserSourceType.Device;
                     _sessionIDToSessions.Add(session.SessionID, session); // no need to synchronize, further actions from the device will be from WCF task (synchronized), so its thread safe
                     sessionID = session.SessionID;
-                    return PQZStatus.Success;
+                    return PQZStatus.OK;
                 }
 
                 // validate sessions
@@ -2046,7 +2042,7 @@ namespace FENROBEX.Server.Managers.Security
                     _sessionsLock.ExitWriteLock();
                 }
                 sessionID = session.SessionID;
-                return PQZStatus.Success;
+                return PQZStatus.OK;
             }
 
             sessionID = Guid.Empty;

@@ -13,17 +13,12 @@ namespace FENROBEX.Server.Managers.Tag
     using FENROBEX.Data;
     using FENROBEX.Server.Managers.Events;
     using FENROBEX.Data.Configurations.Tag;
-    using FENROBEX.Server.FifoTasks.DataBaseTasks;
-    using FENROBEX.Server.Procedures;
     using FENROBEX.Server.Common.GlobalConfigurations;
     using FENROBEX.Data.Configurations.Enums;
     using FENROBEX.Server.Managers.Security;
     using FENROBEX.Server.Managers.Configurations;
-    using FENROBEX.Server.Entities;
     using System.Linq;
     using FENROBEX.Data.Configurations.ConfigurationValues;
-    using FENROBEX.Server.Managers.Licences;
-    using FENROBEX.Server.Managers.Fifos;
     using FENROBEX.Server.Common;
 
     public class FENROBEXTagManager : FENROBEXService

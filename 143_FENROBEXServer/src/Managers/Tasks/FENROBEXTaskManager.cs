@@ -15,84 +15,45 @@ using MathNet.Numerics;
 using FENROBEX.AddOn.HostView.Tasks;
 using FENROBEX.AddOn.HostView.Tasks.Events;
 using FENROBEX.CommonTask;
-using FENROBEX.CommonUI.Utiltiy;
 using FENROBEX.Compression;
 using FENROBEX.Data;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.Analyzers;
-using FENROBEX.Data.Common.Calculations;
-using FENROBEX.Data.Common.Dataset;
-using FENROBEX.Data.Common.Events;
-using FENROBEX.Data.Common.Events.Compliance;
-using FENROBEX.Data.Common.File.PQZFile;
-using FENROBEX.Data.Common.Filters;
-using FENROBEX.Data.Common.Indexes1DC;
 using FENROBEX.Data.Common.Mapping;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Common.ViewData;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Database;
-using FENROBEX.Data.EDSDataset;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Filters;
 using FENROBEX.Data.Exceptions;
 using FENROBEX.Data.File;
-using FENROBEX.Data.MeasurementPoint;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.Tasks;
 using FENROBEX.Data.Tasks.Enums;
 using FENROBEX.Data.Tasks.ExportDataTask;
-using FENROBEX.Data.Tasks.HistoricalTrendReportTask;
 using FENROBEX.Data.Triggers;
 using FENROBEX.Data.Triggers.Event;
 using FENROBEX.Data.Triggers.Schedule;
 using FENROBEX.FTP;
-using FENROBEX.FTP.Events;
 using FENROBEX.PQZIP;
 using FENROBEX.PQZxml;
 using FENROBEX.Security;
-using FENROBEX.Server.Common.Calculations;
 using FENROBEX.Server.Common.Events;
-using FENROBEX.Server.Common.Events.Args;
-using FENROBEX.Server.Common.Events.Compliance;
 using FENROBEX.Server.Common.GlobalConfigurations;
-using FENROBEX.Server.Common.Indexes1DC;
-using FENROBEX.Server.Common.MeasurementPoint;
-using FENROBEX.Server.Common.Notifications.Actions;
 using FENROBEX.Server.Common.Scheduler;
 using FENROBEX.Server.Common.Tasks;
-using FENROBEX.Server.Common.Tasks.Event;
 using FENROBEX.Server.Common.Tasks.Utility;
-using FENROBEX.Server.Common.Triggers.Event;
-using FENROBEX.Server.Common.Triggers.Schedule;
-using FENROBEX.Server.Common.Utilities;
-using FENROBEX.Server.Common.Utilities.Calculation;
-using FENROBEX.Server.Common.Utilities.Snapshot;
-using FENROBEX.Server.Common.Utilities.SQLQuery;
-using FENROBEX.Server.Common.Utilities.TagsIndexCollector;
-using FENROBEX.Server.Common.Validation;
 using FENROBEX.Server.Components;
-using FENROBEX.Server.DataAccess;
 using FENROBEX.Server.DataBase;
 using FENROBEX.Server.DataBase.ServerDAL;
 using FENROBEX.Server.Managers.AddOn;
 using FENROBEX.Server.Managers.AddOn.AddOnWrappers;
-using FENROBEX.Server.Managers.Alarms;
-using FENROBEX.Server.Managers.Analysis;
-using FENROBEX.Server.Managers.Calculation;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Events;
-using FENROBEX.Server.Managers.Measurements;
 using FENROBEX.Server.Managers.Notifications;
-using FENROBEX.Server.Managers.Reports;
 using FENROBEX.Server.Managers.Security;
 using FENROBEX.Server.Managers.Tag;
 using FENROBEX.Server.Managers.Tasks;
-using FENROBEX.Server.Managers.Tasks.InputData;
-using FENROBEX.Server.Managers.Tasks.TaskExecuters;
-using FENROBEX.Server.WebServices;
 using FENROBEX.Service;
 using TelroLor;
 using Quartz;
@@ -101,7 +62,6 @@ using Quartz.Impl.AdoJobStore;
 using Quartz.Impl.Matchers;
 using Quartz.Impl.Triggers;
 using Quartz.Spi;
-using SMSNotification;
 using S = FENROBEX.Data.Tasks.Enums;
 
 namespace FENROBEX.Server.Managers.Tasks
@@ -805,7 +765,7 @@ namespace FENROBEX.Server.Managers.Tasks
                 {
                     executingTask.Stop();
                 }
-                task.LastStatus = S.TaskStatus.STOP;
+                task.LastStatus = S.TaskStatus.Stop;
             }
         }
 
@@ -1657,7 +1617,7 @@ namespace FENROBEX.Server.Managers.Tasks
             // session is removed from _sessionEventTasks. insertRowNumber is true only on the
             // first request of the session.
             while (tempTask != null &&
-                (tempTask.LastStatus != S.TaskStatus.NODA && tempTask.LastStatus != S.TaskStatus.STOP))
+                (tempTask.LastStatus != S.TaskStatus.NODA && tempTask.LastStatus != S.TaskStatus.Stop))
             {
                 EventsContainer eventsContainer;
                 FENROBEXPushEventManager.Instance.RequestPushEvent(sessionID, EventRequestTypeEnum.TasksEvent, FiltersGroupContainer, 100,
@@ -1678,7 +1638,7 @@ namespace FENROBEX.Server.Managers.Tasks
                 // The task is looked up again by session on every pass. An update that replaces
                 // the session therefore stops this loop from handling events for the old task
                 // object.
-                if (tempTask != null && eventsContainer != null && tempTask.LastStatus != S.TaskStatus.NODA && tempTask.LastStatus != S.TaskStatus.STOP)
+                if (tempTask != null && eventsContainer != null && tempTask.LastStatus != S.TaskStatus.NODA && tempTask.LastStatus != S.TaskStatus.Stop)
                 {
                     foreach (var eventBase in eventsContainer)
                     {
@@ -3310,7 +3270,7 @@ namespace FENROBEX.Server.Managers.Tasks
         #region private methos helper
         private Boolean IsTaskStoped(FENROBEXTask task)
         {
-            return task.LastStatus == S.TaskStatus.STOP && task.LastStatus == S.TaskStatus.NODA &&
+            return task.LastStatus == S.TaskStatus.Stop && task.LastStatus == S.TaskStatus.NODA &&
                 task.LastStatus == S.TaskStatus.PAUS && task.LastStatus == S.TaskStatus.CANC;
 
         }

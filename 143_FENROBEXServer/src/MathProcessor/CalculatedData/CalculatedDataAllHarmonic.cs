@@ -1,4 +1,3 @@
-using FENROBEX.Analytics.MeasurementBank;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Server.MathProcessor.ComputedSignals;

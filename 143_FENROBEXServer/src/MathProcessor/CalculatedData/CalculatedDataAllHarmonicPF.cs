@@ -1,8 +1,6 @@
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.G4.Json.Processing;
 using FENROBEX.Server.MathProcessor.ComputedSignals;
-using FENROBEX.Server.MathProcessor.DataManager;
 using FENROBEX.Server.MathProcessor.Enums;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using FENROBEX.Data.Harmonic;
 using FENROBEX.Data.Measurements;
 using System;
 using System.Collections.Generic;
@@ -6,10 +5,7 @@ using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
 using System.Linq;
 using FENROBEX.Data.MathProcessor;
-using FENROBEX.Data.MathProcessor.MathUtils;
 using FENROBEX.Server.MathProcessor.ComputedSignals;
-using FENROBEX.G4.Json.Processing;
-using FENROBEX.Server.MathProcessor.DataManager;
 using FENROBEX.Server.MathProcessor.Enums;
 
 

@@ -1,7 +1,7 @@
 namespace FENROBEX.Server.MathProcessor.CalculatedData
 {
-    using Data.Measurements.Enums;
-    using Data.Measurements.StandardParameter;
+    using FENROBEX.Data.Measurements.Enums;
+    using FENROBEX.Data.Measurements.StandardParameter;
     using ComputedSignals;
     using Enums;
     using System;

@@ -1,13 +1,6 @@
-using FENROBEX.Configuration;
 using FENROBEX.Data.Binary.Chunks.Data;
-using FENROBEX.Data.Enums;
-using FENROBEX.Data.Interfaces;
 using System.Collections.Generic;
-using FENROBEX.Configuration.CalculationsConfiguration.Utils.Common.AreaFlags;
 using System.Runtime.CompilerServices;
-using FENROBEX.Configuration.CalculationsConfiguration.PowerCalculationConfiguration.Utils.Parameters;
-using FENROBEX.Data.Binary.Chunks.Utils;
-using FENROBEX.Configuration.Parameters;
 using FENROBEX.Data.Measurements.StandardParameter;
 
 namespace FENROBEX.Server.MathProcessor.Utils

@@ -1,6 +1,5 @@
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.ElectricalMapping;
-using FENROBEX.Data.Configurations.ElectricalMapping.ByChannelNumberFromElectricalID;
 using FENROBEX.Data.Configurations.ElectricalMapping.ByElectricalIDFromChannelID;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
@@ -9,10 +8,6 @@ using FENROBEX.Data.UnionDataByTimeUtil;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.MathProcessor.Data;
-using FENROBEX.Server.MathProcessor.Ex;
-using FENROBEX.Server.Managers.Handlers;
-using FENROBEX.Server.MathProcessor.DataObjects;
-using FENROBEX.Server.Managers.TransactionManagement;
 using System;
 using System.Collections.Generic;
 using System.Linq;

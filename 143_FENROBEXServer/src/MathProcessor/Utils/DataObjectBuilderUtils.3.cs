@@ -444,7 +444,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                             // voltage with the A current.
                             if (overlapTopologyAndStartEndTime.Topology == TopologyEnum.WYE
                                 || overlapTopologyAndStartEndTime.Topology == TopologyEnum.DELTA
-                                || overlapTopologyAndStartEndTime.Topology == TopologyEnum.SINGLE_PHASE)
+                                || overlapTopologyAndStartEndTime.Topology == TopologyEnum.SinglePhase)
                             {
                                 var voltageChannelTmp = GetBaseChannelFromLocalComponent(localCompDal, compID,
                                     electricalParamToBuild, TagConfigEnum.VoltageNR,
@@ -590,7 +590,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                             // Pairs the neutral voltage with the neutral current over the clamped
                             // stretch.
                             if (overlapTopologyAndStartEndTime.Topology == TopologyEnum.WYE
-                                || overlapTopologyAndStartEndTime.Topology == TopologyEnum.SINGLE_PHASE)
+                                || overlapTopologyAndStartEndTime.Topology == TopologyEnum.SinglePhase)
                             {
                                 var voltageChannelTmp = GetBaseChannelFromLocalComponent(localCompDal, compID,
                                     electricalParamToBuild, TagConfigEnum.VoltageN,

@@ -7,18 +7,13 @@ using System.Linq;
 using System.Net.Http.Headers;
 using FENROBEX.Data;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.SLDMap;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.DataCalculation;
-using FENROBEX.DataCalculation.Calculations;
-using FENROBEX.Server.DataObjectBuilder;
 using FENROBEX.Data.UnionDataByTimeUtil;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ElectricalMapping;
 using FENROBEX.Data.Configurations.ElectricalMapping.ByElectricalIDFromChannelID;
 using FENROBEX.Server.DataBase.ComponentDAL;
-using FENROBEX.Data.UnionDataByTimeUtil.SampleObjectByTime;
 using FENROBEX.Server.Managers.Components;
 
 namespace FENROBEX.Server.MathProcessor.Utils
@@ -116,7 +111,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
         /// </summary>
         private static List<ChannelsWithStartEndTime> GetFrequencyChannels(FENROBEXLocalComponent localComp, long startTime, long endTime)
         {
-            List<IDAndStartEndTimes> systemFreqChannels = localComp.GetChannelsAccordingToElectricalConfiguration(0, 0, TagConfigEnum.Frequency, startTime, endTime);
+            List<IDAndStartEndTimes> systemFreqChannels = localComp.GetChannelsAccordingToElectricalConfiguration(0, 0, TagConfigEnum.FREQUENCY, startTime, endTime);
             List<ChannelsWithStartEndTime> ans = new List<ChannelsWithStartEndTime>();
                 
             foreach (IDAndStartEndTimes item in systemFreqChannels)

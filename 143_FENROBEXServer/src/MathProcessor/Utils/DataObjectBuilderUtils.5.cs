@@ -6,7 +6,6 @@ using FENROBEX.Data.Binary.Chunks.Data.Channels;
 using FENROBEX.Data.Binary.Chunks.Data.Channels.SimpleAnalogue;
 using FENROBEX.Data.UnionDataByTimeUtil;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.PowerQuality.Measurements.Utils;
 using TelroLor;
 
 namespace FENROBEX.Server.MathProcessor.Utils
@@ -15,7 +14,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
     /// This task union chunks that arrived from different sources (by time recieved) and organize them to chunks that are unioned by minutes.
     /// It is for situtuations when there is more than one data source (chunks are arrived from different agents). 
     /// </summary>
-    public static class DataObjectBuilderUtils
+    public static partial class DataObjectBuilderUtils
     {
         /// <summary>
         /// Extra margin added around a widened query range so the edge cycles are complete when

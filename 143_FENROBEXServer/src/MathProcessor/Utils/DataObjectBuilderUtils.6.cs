@@ -18,9 +18,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.Physical;
 using FENROBEX.Server.MathProcessor.Utils.CycleBuild;
-using FENROBEX.Data.Configurations.ConfigurationValues.ConfigurationReferences.ID;
 using FENROBEX.Data.Common.Values;
 
 namespace FENROBEX.Server.MathProcessor.Utils

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using C5;
 using FENROBEX.Data.Binary.Chunks.Data;
 using FENROBEX.Data.Binary.Chunks.Data.Channels;
 using FENROBEX.Data.Configurations.Enums;
@@ -8,11 +7,8 @@ using FENROBEX.Data.MathProcessor;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements.Utils;
-using FENROBEX.Data.Sessions.Enums;
 using FENROBEX.Server.MathProcessor.Data;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Configurations.Utils;
-using FENROBEX.Server.MathProcessor.StandardParameters.Unbalance;
 using FENROBEX.Data.Configurations.ElectricalMapping;
 using FENROBEX.Data.Configurations.ElectricalMapping.ByID;
 using FENROBEX.Data.Common.Values;
@@ -46,7 +42,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 			// The tag is read first because it decides which scale factor is read below. When
 			// several values fall in the range, the most recently updated one wins.
 			IDConfigurationsSortedByTime<BaseValue> valueList = channelsConfigurations[channelID].GetInTimeRange((uint)StandardConfigurationEnum.TagConfig, chunkStartTime, chunkEndTime, out exactlyCovers);
-			TagConfigEnum tag = TagConfigEnum.none;
+			TagConfigEnum tag = TagConfigEnum.NONE;
 
 			bool isCurrentType = false;
 			if(valueList != null && valueList.Count > 0)
@@ -97,8 +93,8 @@ namespace FENROBEX.Server.MathProcessor.Utils
 			}
 
 			// Topology defaults to Wye when no topology setting exists in the range.
-			TopologyEnum topology = TopologyEnum.Wye;
-			valueList = channelsConfigurations[channelID].GetInTimeRange((uint)StandardConfigurationEnum.TopologyType, chunkStartTime, chunkEndTime, out exactlyCovers);
+			TopologyEnum topology = TopologyEnum.WYE;
+			valueList = channelsConfigurations[channelID].GetInTimeRange((uint)StandardConfigurationEnum.STD_TOPOLOGY_TYPE, chunkStartTime, chunkEndTime, out exactlyCovers);
 
 			if (valueList != null && valueList.Count > 0)
 			{
@@ -244,7 +240,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 			}
 
 			ChannelTypeEnum channelType = ChannelTypeEnum.none;
-			valueList = channelsConfigurations[channelID].GetInTimeRange((uint)StandardConfigurationEnum.ChannelType, chunkStartTime, chunkEndTime, out exactlyCovers);
+			valueList = channelsConfigurations[channelID].GetInTimeRange((uint)StandardConfigurationEnum.CHANNEL_TYPE, chunkStartTime, chunkEndTime, out exactlyCovers);
 
 			if (valueList != null && valueList.Count > 0)
 			{
@@ -287,7 +283,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
 			// A virtual channel with no phase tag is treated as a summation channel. Tagged
 			// virtual channels keep their tagged phase.
-			if(phase == PhaseMeasurementEnum.none && channelType == ChannelTypeEnum.Virtual)
+			if(phase == PhaseMeasurementEnum.None && channelType == ChannelTypeEnum.VIRTUAL)
 			{
 				phase =  PhaseMeasurementEnum.Summation;
 			}

@@ -5,9 +5,6 @@ using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Configurations.ElectricalMapping;
 using FENROBEX.Data.Configurations.ElectricalMapping.ByElectricalIDFromChannelID;
 using FENROBEX.Data.Configurations.ElectricalMapping.ByID;
-using FENROBEX.Data.Configurations.ElectricalMapping.Data;
-using FENROBEX.Data.Configurations.ElectricalMapping.Data.FormatIterator;
-using FENROBEX.Data.Configurations.ElectricalMapping.Data.RangeIterator;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
@@ -15,7 +12,6 @@ using FENROBEX.Data.Measurements.Utils;
 using FENROBEX.Data.UnionDataByTimeUtil;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.Managers.Components;
-using FENROBEX.Server.Managers.Virtualization;
 using TelroLor;
 using System;
 using System.Collections.Generic;
@@ -34,8 +30,6 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
         private const int MINIMUM_SAMPELS_FOR_WAVE_PER_CYCLE = 64;
         private const int MAXIMUM_SAMPELS_FOR_WAVE_PER_CYCLE = 1024;
-
-        private const long MARGIN_TICKS_TO_EXTRACT_DATA_FROM_DB = 40000000;
 
         private const uint A_2_D_FACOR_DEFAULT = 24;
 

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using C5;
-using FENROBEX.Data.Configurations.Utils;
 using FENROBEX.Server.MathProcessor.CycleCalculations.OneCycleSignals.BaseSignals;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSignals;
 using FENROBEX.Server.MathProcessor.Data;

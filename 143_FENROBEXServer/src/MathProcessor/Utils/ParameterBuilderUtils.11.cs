@@ -3,7 +3,6 @@
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Server.MathProcessor.CalculatedData;
 using FENROBEX.Server.MathProcessor.CalculatedData.Collections;
-using FENROBEX.Server.MathProcessor.CalculatedData.DataObjects;
 using FENROBEX.Server.MathProcessor.CycleCollections.Collections;
 using FENROBEX.Server.MathProcessor.Data;
 using FENROBEX.Server.MathProcessor.Enums;

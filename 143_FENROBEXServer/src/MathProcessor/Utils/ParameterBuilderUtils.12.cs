@@ -4,7 +4,6 @@ using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Node.MathTools.ClassACalculation.Collections;
 using FENROBEX.Server.MathProcessor.CalculatedData;
 using FENROBEX.Server.MathProcessor.CalculatedData.Collections;
-using FENROBEX.Server.MathProcessor.CalculatedData.SummationCalculations;
 using FENROBEX.Server.MathProcessor.ClassACalculation.Signals;
 using FENROBEX.Server.MathProcessor.CycleCollections.Collections;
 using FENROBEX.Server.MathProcessor.Data;
@@ -19,7 +18,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
     /// collection, records it under the parameter in the temporary map, and sets the ref flags for
     /// the time intervals the basis needs. An unsupported basis throws NotSupportedException.
     /// </summary>
-    internal static class ParameterBuilderUtils
+    internal static partial class ParameterBuilderUtils
     {
         #region TimeCalculation
         /// <summary>

@@ -5,15 +5,12 @@ using FENROBEX.Data.Events;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.MathProcessor.Enums;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Measurements.ParametersGroup;
 using FENROBEX.Data.Measurements.StandardParameter;
 using DataObjects = FENROBEX.Data.MathProcessor;
 
 using Node = FENROBEX.Node;
 using MathObject = FENROBEX.Server.MathProcessor;
-using MathServerEnums = FENROBEX.Data.MathProcessor.Enums;
 using FENROBEX.Server.MathProcessor.Data;
 using FENROBEX.Server.MathProcessor.CalculatedData;
 
@@ -23,7 +20,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
     /// Static helpers that register energy parameters for a signal: each one flags the power
     /// calculation it depends on and stores the calculation object under the parameter.
     /// </summary>
-    internal static class ParameterBuilderUtils
+    internal static partial class ParameterBuilderUtils
     {
         /// <summary>
         /// Common signature of the parameter build functions, so they can be held and called

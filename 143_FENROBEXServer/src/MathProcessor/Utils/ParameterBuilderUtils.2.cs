@@ -8,13 +8,12 @@ using FENROBEX.Server.MathProcessor.CycleCollections.Collections;
 using FENROBEX.Node.MathTools.ClassACalculation.Collections;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Server.MathProcessor.ClassACalculation;
-using FENROBEX.Server.MathProcessor.ClassACalculation.GroupSignalEvents;
 using FENROBEX.Server.MathProcessor.ClassACalculation.Signals;
 using System.Collections.Concurrent;
 
 namespace FENROBEX.Server.MathProcessor.Utils
 {
-    internal static class ParameterBuilderUtils
+    internal static partial class ParameterBuilderUtils
     {
         #region Positive
 

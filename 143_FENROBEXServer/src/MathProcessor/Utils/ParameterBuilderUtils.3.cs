@@ -6,13 +6,8 @@ using FENROBEX.Node.MathTools.ClassACalculation;
 using FENROBEX.Node.MathTools.ClassACalculation.Collections;
 using FENROBEX.Server.MathProcessor.CalculatedData;
 using FENROBEX.Server.MathProcessor.CalculatedData.Collections;
-using FENROBEX.Server.MathProcessor.CalculatedData.Group;
-using FENROBEX.Server.MathProcessor.Core;
 using FENROBEX.Server.MathProcessor.CycleCollections.Collections;
 using FENROBEX.Server.MathProcessor.Data;
-using FENROBEX.Server.MathProcessor.DataGrouping;
-using FENROBEX.Settings.Standards;
-using FENROBEX.Server.MathProcessor.DataObject;
 
 namespace FENROBEX.Server.MathProcessor.Utils
 {

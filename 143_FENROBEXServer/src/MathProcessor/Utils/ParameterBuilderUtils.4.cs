@@ -1,10 +1,8 @@
 using System;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Node.MathTools.ClassACalculation.CalculatedData.Collections;
 using FENROBEX.Server.MathProcessor.CalculatedData;
 using FENROBEX.Server.MathProcessor.CalculatedData.Collections;
-using FENROBEX.Server.MathProcessor.CalculatedData.LongIntervals;
 using FENROBEX.Server.MathProcessor.CycleCollections.Collections;
 using FENROBEX.Server.MathProcessor.Data;
 using FENROBEX.Node.MathTools.ClassACalculation.Collections;
@@ -15,7 +13,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
     /// sets the per-signal "Do..." flag, creates the calculation for the requested averaging length
     /// and adds the result holder to TempCalculatedParameters under the parameter as key.
     /// </summary>
-    internal static class ParameterBuilderUtils
+    internal static partial class ParameterBuilderUtils
     {
         #region Calculated Parameter building Functions
         private static void BuildActivePowerHarmonicsOnlyParameter(BuildParameterFunctionContainer functionParametersContainer, ref CalculatedParametersCollections calculateParametersCollections, ref SignalCollection signalCollection,
@@ -53,7 +51,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         // NetFeedSignalIdentifier, and reading Phase on it then throws
                         // NullReferenceException. Only three-phase (ABC) signals take the triple
                         // path. Every other phase takes the single-phase path.
-                        if ((signal as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.ABC)
+                        if ((signal as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.A_B_C)
                         {
                             // The HalfCyclePowerTripleParameters entry for this signal must
                             // already exist, or the indexer throws. The flag only switches on this
@@ -85,7 +83,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     }
                 case CalculationBase.CBCycle:
                     {
-                        if ((signal as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.ABC)
+                        if ((signal as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.A_B_C)
                         {
                             calculateParametersCollections.PowerTripleParameters[signal].DoActivePowerHarmonics = true;
                             CalculatedBaseSignalCollection sc_ActivePowerHarmonicsCalculationTriple = signalCollection.SignalsCycle.InitiateCalcActivePowerHarmonicsTriple(signal, sumNumberCycles,
@@ -171,7 +169,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         // For cycle-by-cycle, only non-ABC signals get a calculation. An ABC
                         // signal adds nothing to TempCalculatedParameters, yet still sets
                         // isCBCTimeIntervalNeeded below.
-                        if ((signal as NetFeedSignalIdentifier).Phase != PhaseMeasurementEnum.ABC)
+                        if ((signal as NetFeedSignalIdentifier).Phase != PhaseMeasurementEnum.A_B_C)
                         {
                             calculateParametersCollections.PowerSingleParameters[signal].DoHarmonicsActivePower = true;
                             // HarmonicNum is read only inside the single-phase branch, so an ABC
@@ -227,7 +225,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         int sumNumberHalfCycles = sumNumberCycles * 2 - 1;
 
                         isHalfCycleTimeIntervalNeeded = true;
-                        if ((signal as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.ABC)
+                        if ((signal as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.A_B_C)
                         {
                             calculateParametersCollections.HalfCyclePowerTripleParameters[signal].DoReactivePower = true;
                             calculateParametersCollections.HalfCyclePowerTripleParameters[signal].NumberOfSamplesInWaveform = dataObject.NumberOfSamplesForWavePerCycle;
@@ -253,7 +251,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         // NetFeedSignalIdentifier falls through to the single-phase path instead
                         // of throwing, which the other builders do not do.
                         FENROBEX.Server.MathProcessor.Data.NetFeedSignalIdentifier netFeedSignal = signal as FENROBEX.Server.MathProcessor.Data.NetFeedSignalIdentifier;
-                        if (netFeedSignal != null && netFeedSignal.Phase == PhaseMeasurementEnum.ABC)
+                        if (netFeedSignal != null && netFeedSignal.Phase == PhaseMeasurementEnum.A_B_C)
                         {
                             calculateParametersCollections.PowerTripleParameters[signal].DoReactivePower = true;
                             CalculatedBaseSignalCollection curCalc = signalCollection.SignalsCycle.InitiateCalcReactivePowerTriple(signal, sumNumberCycles,
@@ -307,7 +305,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         int sumNumberHalfCycles = sumNumberCycles * 2 - 1;
 
                         isHalfCycleTimeIntervalNeeded = true;
-                        if ((signal as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.ABC)
+                        if ((signal as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.A_B_C)
                         {
                             // Sets the flag on the shared per-signal entry, so several reactive
                             // quantities can be active on one signal at the same time.
@@ -334,7 +332,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     }
                 case CalculationBase.CBCycle:
                     {
-                        if ((signal as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.ABC)
+                        if ((signal as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.A_B_C)
                         {
                             calculateParametersCollections.
                                 PowerTripleParameters[signal].DoReactivePowerFundamental = true;
@@ -387,7 +385,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         int sumNumberHalfCycles = sumNumberCycles * 2 - 1;
 
                         isHalfCycleTimeIntervalNeeded = true;
-                        if ((signal as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.ABC)
+                        if ((signal as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.A_B_C)
                         {
                             calculateParametersCollections.HalfCyclePowerTripleParameters[signal].DoReactivePowerHarmonics = true;
                             calculateParametersCollections.HalfCyclePowerTripleParameters[signal].NumberOfSamplesInWaveform = dataObject.NumberOfSamplesForWavePerCycle;
@@ -414,7 +412,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         // Here the fully qualified type is the same NetFeedSignalIdentifier as in
                         // the other builders, so a signal of another type throws just as it does
                         // there.
-                        if ((signal as FENROBEX.Server.MathProcessor.Data.NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.ABC)
+                        if ((signal as FENROBEX.Server.MathProcessor.Data.NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.A_B_C)
                         {
                             calculateParametersCollections.PowerTripleParameters[signal].DoReactivePowerHarmonics = true;
                             CalculatedBaseSignalCollection curCalc = signalCollection.SignalsCycle.InitiateCalcReactivePowerHarmonicsTriple(signal,

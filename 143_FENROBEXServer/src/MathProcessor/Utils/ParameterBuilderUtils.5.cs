@@ -2,22 +2,11 @@ using System;
 
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Objects.SL.IStandardMeasurement;
 using FENROBEX.Node.MathTools.ClassACalculation.Collections;
-using FENROBEX.Node.MathTools.ClassACalculation.DuplicateCalculation;
-using FENROBEX.Node.MathTools.ClassACalculation.EnumReferenceSignals;
-using FENROBEX.Node.MathTools.Collections.Config;
 using FENROBEX.Server.MathProcessor.CalculatedData;
 using FENROBEX.Server.MathProcessor.CalculatedData.Collections;
-using FENROBEX.Server.MathProcessor.CalculationManagers;
-using FENROBEX.Server.MathProcessor.Collections.CalculatedData;
-using FENROBEX.Server.MathProcessor.CommonStructures;
 using FENROBEX.Server.MathProcessor.CycleCollections.Collections;
 using FENROBEX.Server.MathProcessor.Data;
-using FENROBEX.Server.MathProcessor.Interfaces.ICalculatedData;
-using FENROBEX.Server.MathProcessor.PeriodicCalculations;
-using FENROBEX.Server.MathProcessor.PeriodicCalculations.SlopeImpl.Collections;
-using FENROBEX.Server.MathProcessor.SpectreTools.Utils;
 using FENROBEX.Server.MathProcessor.Utils;
 
 namespace FENROBEX.Server.MathProcessor.Utils

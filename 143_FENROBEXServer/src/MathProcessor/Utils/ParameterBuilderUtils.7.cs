@@ -1,8 +1,6 @@
 using System;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Node.Data.Enums;
 using FENROBEX.Node.MathTools.ClassACalculation.Collections;
-using FENROBEX.Node.MathTools.ClassACalculation.Data;
 using FENROBEX.Server.MathProcessor.CalculatedData;
 using FENROBEX.Server.MathProcessor.Data;
 using FENROBEX.Server.MathProcessor.CycleCollections.Collections;
@@ -17,7 +15,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
     /// flags it reports which time intervals the results need. All builders share one signature,
     /// and several of its arguments are not read by some of them.
     /// </summary>
-    internal static class ParameterBuilderUtils
+    internal static partial class ParameterBuilderUtils
     {
         /// <summary>
         /// Sets up the total power factor. The power collections only get a flag, while the
@@ -44,7 +42,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         // NullReferenceException. Power parameters therefore must come from net
                         // feed signals. ABC selects the three-phase collections, and every other
                         // phase selects the single-phase ones.
-                        if ((sigID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.ABC)
+                        if ((sigID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.A_B_C)
                         {
                             calculateParametersCollections.PowerTripleParameters[sigID].DoPowerFactor = true;
                             var pwrTriple = signalCollection.SignalsCycle.InitiateCalcPowerFactorSourceTriple(sigID, sumNumberCycles, measurement.Quantity, measurement.AvgType);
@@ -83,7 +81,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         // Half-cycle results need the half-cycle time interval instead of the
                         // cycle-by-cycle one.
                         isHalfCycleTimeIntervalNeeded = true;
-                        if ((sigID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.ABC)
+                        if ((sigID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.A_B_C)
                         {
                             calculateParametersCollections.HalfCyclePowerTripleParameters[sigID].DoPowerFactor = true;
                             // The waveform sample count per cycle is copied from the data object,
@@ -136,7 +134,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             {
                 case CalculationBase.PowerCalc:
                     {
-                        if ((sigID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.ABC)
+                        if ((sigID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.A_B_C)
                         {
                             calculateParametersCollections.PowerTripleParameters[sigID].DoPowerFactorTrue = true;
                             var pwrTriple = signalCollection.SignalsCycle.InitiateCalcPowerFactorTrueSourceTriple(sigID, sumNumberCycles, measurement.Quantity, measurement.AvgType);
@@ -164,7 +162,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         // Example: 5 cycles with no carried cycle give 9 half-cycle values.
                         int desiredNumberCycles = (sumNumberCycles * 2) - 1;
                         isHalfCycleTimeIntervalNeeded = true;
-                        if ((sigID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.ABC)
+                        if ((sigID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.A_B_C)
                         {
                             calculateParametersCollections.HalfCyclePowerTripleParameters[sigID].DoPowerFactorTrue = true;
                             calculateParametersCollections.HalfCyclePowerTripleParameters[sigID].NumberOfSamplesInWaveform =
@@ -209,7 +207,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             {
                 case CalculationBase.PowerCalc:
                     {
-                        if ((sigID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.ABC)
+                        if ((sigID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.A_B_C)
                         {
                             calculateParametersCollections.PowerTripleParameters[sigID].DoPowerFactorFundamental = true;
                             var pwrTriple = signalCollection.SignalsCycle.InitiateCalcPowerFactorSourceFundamentalTriple(sigID, sumNumberCycles, measurement.Quantity, measurement.AvgType);
@@ -234,7 +232,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         // Same 2n - 1 half-cycle count as the total power factor builder.
                         int desiredNumberCycles = (sumNumberCycles * 2) - 1;
                         isHalfCycleTimeIntervalNeeded = true;
-                        if ((sigID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.ABC)
+                        if ((sigID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.A_B_C)
                         {
                             calculateParametersCollections.HalfCyclePowerTripleParameters[sigID].DoPowerFactorFundamental = true;
                             calculateParametersCollections.HalfCyclePowerTripleParameters[sigID].NumberOfSamplesInWaveform =
@@ -279,7 +277,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             {
                 case CalculationBase.PowerCalc:
                     {
-                        if ((sigID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.ABC)
+                        if ((sigID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.A_B_C)
                         {
                             calculateParametersCollections.PowerTripleParameters[sigID].DoPowerFactorHarmonics = true;
                             var pwrTriple = signalCollection.SignalsCycle.InitiateCalcPowerFactorSourceHarmonicsTriple(sigID, sumNumberCycles, measurement.Quantity, measurement.AvgType);
@@ -304,7 +302,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         // Same 2n - 1 half-cycle count as the other half-cycle builders.
                         int desiredNumberCycles = (sumNumberCycles * 2) - 1;
                         isHalfCycleTimeIntervalNeeded = true;
-                        if ((sigID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.ABC)
+                        if ((sigID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.A_B_C)
                         {
                             calculateParametersCollections.HalfCyclePowerTripleParameters[sigID].DoPowerFactorHarmonics = true;
                             calculateParametersCollections.HalfCyclePowerTripleParameters[sigID].NumberOfSamplesInWaveform =
@@ -353,7 +351,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         // For PowerCalc only non-ABC signals get a calculation. For an ABC signal
                         // nothing is registered, but the cycle-by-cycle interval is still
                         // requested.
-                        if ((sigID as NetFeedSignalIdentifier).Phase != PhaseMeasurementEnum.ABC)
+                        if ((sigID as NetFeedSignalIdentifier).Phase != PhaseMeasurementEnum.A_B_C)
                         {
                             calculateParametersCollections.PowerSingleParameters[sigID].DoHarmonicsPowerFactor = true;
                             // The single-harmonic calculation is created for this harmonic number,

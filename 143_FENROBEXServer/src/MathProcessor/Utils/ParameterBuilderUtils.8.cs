@@ -18,7 +18,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
     /// NotSupportedException before anything is registered. All builders share one signature so
     /// they can be called interchangeably, even where a method does not use every argument.
     /// </summary>
-    internal static class ParameterBuilderUtils
+    internal static partial class ParameterBuilderUtils
     {
 
         private static void BuildWaveformFundamentalParameter(BuildParameterFunctionContainer functionParametersContainer, ref CalculatedParametersCollections calculateParametersCollections, ref SignalCollection signalCollection, ref SignalGroupsCollection groupCollection, int sumNumberCycles, bool isExistsLastCycleFromPrevDataObject, ref bool isCycleWaveformTimeIntervalNeeded, ref bool isCBCTimeIntervalNeeded, ref bool isGroupTimeIntervalNeeded, ref bool isGroupWaveformTimeIntervalNeeded, ref bool isHalfCycleTimeIntervalNeeded, ref bool isRMSRWTimeIntervalNeeded)

@@ -1,12 +1,10 @@
 using FENROBEX.Node.MathTools.ClassACalculation.Collections;
 using FENROBEX.Server.MathProcessor.CalculatedData;
 using FENROBEX.Server.MathProcessor.CalculatedData.Collections;
-using FENROBEX.Server.MathProcessor.ClassACalculation.Collections;
 using FENROBEX.Server.MathProcessor.ClassACalculation.Signals;
 using FENROBEX.Server.MathProcessor.CycleCollections.Collections;
 using FENROBEX.Server.MathProcessor.Data;
 using System;
-using FENROBEX.Server.MathProcessor.CalculatedData.CycleData.CalculatedBase;
 
 namespace FENROBEX.Server.MathProcessor.Utils
 {

@@ -1,52 +1,11 @@
 using MathNet.Numerics;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Streams.Harmonics;
-using FENROBEX.Data.Streams.TagData;
-using FENROBEX.Node.MathTools.ClassACalculation.Calculator;
 using FENROBEX.Node.MathTools.ClassACalculation.Collections;
-using FENROBEX.Node.MathTools.ClassACalculation.Data;
-using FENROBEX.Node.MathTools.ClassACalculation.Descriptors;
-using FENROBEX.Server.DataAccessLayer.TableMatalab;
-using FENROBEX.Server.DataProcessors.FlickerDataProcessing.Entities;
-using FENROBEX.Server.DataProcessors.FlickerDataProcessing.Interfaces;
-using FENROBEX.Server.DataProcessors.FlickerDataProcessor;
 using FENROBEX.Server.MathProcessor.CalculatedData;
 using FENROBEX.Server.MathProcessor.CalculatedData.Collections;
-using FENROBEX.Server.MathProcessor.Common.ClassACalculation.Calculator;
-using FENROBEX.Server.MathProcessor.Common.ClassACalculation.Enums;
-using FENROBEX.Server.MathProcessor.Common.ClassACalculation.Synchronization;
-using FENROBEX.Server.MathProcessor.Common.CommonDataObjects;
-using FENROBEX.Server.MathProcessor.Common.HarmonicCalculator;
-using FENROBEX.Server.MathProcessor.Common.HarmonicResultsGroupersAndSorters;
-using FENROBEX.Server.MathProcessor.Common.InterHarmonicCalculator;
-using FENROBEX.Server.MathProcessor.Common.PhasorCalculator;
-using FENROBEX.Server.MathProcessor.Common.UnbalanceCalculator;
 using FENROBEX.Server.MathProcessor.CycleCollections.Collections;
-using FENROBEX.Server.MathProcessor.CycleCollections.Collections.Cycle;
-using FENROBEX.Server.MathProcessor.CycleCollections.Collections.CycleApparentPower;
-using FENROBEX.Server.MathProcessor.CycleCollections.Collections.CyclePowerFactor;
-using FENROBEX.Server.MathProcessor.CycleCollections.Collections.CyclePowerFactorSource;
-using FENROBEX.Server.MathProcessor.CycleCollections.Collections.CycleReactivePower;
-using FENROBEX.Server.MathProcessor.CycleCollections.Collections.CycleSymmetricalComponents;
-using FENROBEX.Server.MathProcessor.CycleCollections.Collections.SequenceCollection;
-using FENROBEX.Server.MathProcessor.CycleCollections.Collections.WaveformCollection;
-using FENROBEX.Server.MathProcessor.CycleCollections.Container;
-using FENROBEX.Server.MathProcessor.CycleCollections.Descriptors;
-using FENROBEX.Server.MathProcessor.CycleDataProcessor;
-using FENROBEX.Server.MathProcessor.CycleDataProcessor.TwoChannelsCalculation;
-using FENROBEX.Server.MathProcessor.CycleDataProcessor.TwoChannelsCalculation.PowersCalculation;
 using FENROBEX.Server.MathProcessor.Data;
-using FENROBEX.Server.MathProcessor.GroupDataProcessor;
-using FENROBEX.Server.MathProcessor.GroupDataProcessor.ClipResultsCalculation;
-using FENROBEX.Server.MathProcessor.PowerDataProcessor.Calculation;
-using FENROBEX.Server.MathProcessor.RawDataSamplesProcessor;
-using FENROBEX.Server.MathProcessor.RawDataSamplesProcessor.StandardRMS;
-using FENROBEX.Server.MathProcessor.RawDataSamplesProcessor.StandardRMS.RawDataSamples;
-using FENROBEX.Server.MathProcessor.Utils.Constants;
-using FENROBEX.Utilities.ClassA.GPS;
-using FENROBEX.Utilities.ClassA.NTP;
-using PQZIP_Global;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -253,7 +212,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
 
             //Peak
-            _BuildCalculatedParametersDelegateMap[Group.Peak] = BuildPeakParameter;
+            _BuildCalculatedParametersDelegateMap[Group.PEAK] = BuildPeakParameter;
 
 
             //Peak Fundamental
@@ -419,7 +378,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
 
             //IHRMS_B
-            _BuildCalculatedParametersDelegateMap[Group.IHRMS_B] = BuildIHRMSBParameter;
+            _BuildCalculatedParametersDelegateMap[Group.IHRMSB] = BuildIHRMSBParameter;
 
 
             //InterHarmonicAngle
@@ -435,7 +394,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
 
             //Pinst_maxHold
-            _BuildCalculatedParametersDelegateMap[Group.PinstMax] = BuildPinstMaxParameter;
+            _BuildCalculatedParametersDelegateMap[Group.PINSTMAX] = BuildPinstMaxParameter;
 
 
             //PST

@@ -2,15 +2,11 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 
-using FENROBEX.Data.Factory;
-using FENROBEX.Data.Flagger;
-using FENROBEX.Data.ErrorCode;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Binary.Chunks.Data.Channels;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.ParametersGroup;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Configurations.ElectricalMapping;
 using FENROBEX.Data.Binary.Chunks.Data.Channels.Digital;
@@ -20,16 +16,11 @@ using DataObjects = FENROBEX.Data.MathProcessor;
 
 using Node = FENROBEX.Node;
 using MathObject = FENROBEX.Server.MathProcessor;
-using MathServerEnums = FENROBEX.Data.MathProcessor.Enums;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Server.MathProcessor.Utils.CycleBuild;
-using FENROBEX.Data.Measurements.Constants;
 
 using FENROBEX.Server.MathProcessor.Data;
-using FENROBEX.Server.MathProcessor.CalculatedData.Defines;
 using FENROBEX.Server.MathProcessor.CycleCollections.Collections;
-using FENROBEX.Server.MathProcessor.Speedups;
-using FENROBEX.Server.MathProcessor.Utils.CycleDataStructure;
 
 namespace FENROBEX.Server.MathProcessor.Utils
 {

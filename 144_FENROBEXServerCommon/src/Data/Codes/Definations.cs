@@ -42,7 +42,81 @@ namespace FENROBEX.Server.Common.Data.Codes
         /// <summary>
         /// None is the last member, so any member added after it moves None's value.
         /// </summary>
-        None
+        None,
+        // Names the server and other parts use.
+        Ap,
+        Aq,
+        As,
+        Freq,
+        Pq,
+        Qs,
+        Sp,
+        Wave,
+        PP,
+        PQ,
+        PS,
+        FlickerWave,
+        Volume,
+        Q,
+        S,
+        P,
+        SPQ,
+        ApPhase,
+        AqPhase,
+        AsPhase,
+        AphaseQs,
+        AqAsPhase,
+        AsApPhase,
+        AaqAsPhase,
+        DemandIntervalEnergyIndication,
+        SubInterval,
+        PQPMLimitingValueIndication,
+        FlickerFilterCode,
+        FlickerShortCode,
+        FlickerLongCode,
+        Vrms3P,
+        PowerA,
+        PowerB,
+        PowerC,
+        PowerTotal3P,
+        KFactor,
+        PowerAB,
+        PowerBC,
+        PowerAC,
+        PowerABC3P,
+        VA,
+        VB,
+        VC,
+        VATotal,
+        VBTotal,
+        VCTotal,
+        VABCTotal,
+        OtherNeutralCurrent,
+        TYPE_A,
+        TYPE_B,
+        TYPE_C,
+        TYPE_D,
+        TYPE_AB,
+        TYPE_BC,
+        TYPE_CA,
+        TYPE_ABC,
+        TYPE_An,
+        TYPE_Bn,
+        TYPE_Cn,
+        TYPE_Dn,
+        TYPE_N,
+        TYPE_ABn,
+        TYPE_BCn,
+        TYPE_CAn,
+        TYPE_ABCn,
+        TYPE_ABn_N,
+        TYPE_BCn_N,
+        TYPE_CAn_N,
+        TYPE_LLNN,
+        TYPE_NnLLn,
+        TYPE_LnNLn,
+        TYPE_LLLnnn,
+        TYPE_EARTH
     }
 
     public enum CodesComputationType : byte
@@ -58,7 +132,18 @@ namespace FENROBEX.Server.Common.Data.Codes
         IO,
         UserValue,
         TimeStampValue,
-        EndDurationValue
+        EndDurationValue,
+        // Names the server and other parts use.
+        PhasorAngle,
+        Wave,
+        RMS,
+        Unb,
+        Polyphase,
+        Flicker,
+        Raw,
+        FFT,
+        Ang,
+        Cycle
     }
 
     public enum CodesAttribute : byte
@@ -68,7 +153,12 @@ namespace FENROBEX.Server.Common.Data.Codes
         Max,
         Avg,
         Sum,
-        MinMaxAvg
+        MinMaxAvg,
+        // Names the server and other parts use.
+        _Peak,
+        MaxInCycle,
+        MAIN_META_CURVE,
+        MAIN_CURVE
     }
 
     public enum CodesPhase : byte
@@ -84,7 +174,9 @@ namespace FENROBEX.Server.Common.Data.Codes
         L123,
         L123Delta,
         L123TopologyDependent,
-        None
+        None,
+        // Names the server and other parts use.
+        G
     }
 
     /// <summary>
@@ -109,7 +201,9 @@ namespace FENROBEX.Server.Common.Data.Codes
         VArHour,
         Bool,
         Analog,
-        Radians
+        Radians,
+        // Names the server and other parts use.
+        _degree
     }
 
     public enum DigitalStatus : byte
@@ -127,7 +221,20 @@ namespace FENROBEX.Server.Common.Data.Codes
         AnalogueInput,
         AnalogueOutput,
         Relay,
-        Vdc
+        Vdc,
+        // Names the server and other parts use.
+        IO1,
+        IO2,
+        IO3,
+        FKT,
+        ISH,
+        ILT,
+        Current1,
+        Current2,
+        Current4,
+        ThermalCapacity,
+        ThermalLife,
+        THD
     }
 
     /// <summary>
@@ -188,6 +295,8 @@ namespace FENROBEX.Server.Common.Data.Codes
         /// The trailing comma after the last member is allowed in C# and adds no member.
         /// </summary>
         FlickerSeverity,
+        // Names the server and other parts use.
+        PST,
     }
 
     public enum CodeEnergyType : byte
@@ -231,6 +340,12 @@ namespace FENROBEX.Server.Common.Data.Codes
         /// Values added up over the period rather than averaged, as energy is.
         /// </summary>
         Sum,
+        // Names the server and other parts use.
+        Aggregation_Cycle,
+        RMSAvg,
+        CP95,
+        DATA_GROUP_WEEKDAY,
+        DATA_GROUP_RAW,
     }
 
     /// <summary>
@@ -297,7 +412,26 @@ namespace FENROBEX.Server.Common.Data.Codes
         UserValues,
         Flagging,
         Vdc,
-        Statistic
+        Statistic,
+        // Names the server and other parts use.
+        Basic,
+        RapidVoltageChange,
+        VoltageEvents,
+        MISC,
+        SingleHarmonicAngle,
+        PhasorAngle,
+        SingleHarmonic,
+        AverageRMSChannelTransfers,
+        BatteryOfCapacitors,
+        ThreeAnalogInputIndication,
+        FourAnalogInputIndication,
+        Flicker,
+        Harmonic,
+        Monitoring,
+        Fundamental,
+        InterHarmonic,
+        TriplenAngle,
+        PowerQualityBinary
     }
 
     public enum CodesVoltageCurrentType : byte
@@ -311,7 +445,10 @@ namespace FENROBEX.Server.Common.Data.Codes
     public enum AvgCalculationType:byte
     {
         Arithmetic,
-        RMS
+        RMS,
+        // Names the server and other parts use.
+        Trigonometric,
+        None
     }
 
     public enum CodeHarmonicsInCalculation : byte

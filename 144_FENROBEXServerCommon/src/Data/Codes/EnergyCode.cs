@@ -28,7 +28,7 @@ namespace FENROBEX.Server.Common.Data.Codes
         /// <summary>
         /// Returns the aggregation type of the code
         /// </summary>
-        public CodesAggregationType AggregationType { get { return _AggregationType; } }
+        public CodesAggregationType AggregationType { get { return _AggregationType; } set { _AggregationType = value; } }
 
         public override bool Equals(object obj)
         {

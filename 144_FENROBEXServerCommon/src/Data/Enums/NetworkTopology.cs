@@ -57,6 +57,9 @@ namespace FENROBEX.Server.Common.Data.Enums
         Unused39,
         Unused40,
         LowVoltageRadial,
-        NetworkTopologyUnknown = 0
+        NetworkTopologyUnknown = 0,
+        // Names the server and other parts use.
+        TRI = 42,
+        ARON = 43
     }
 }

@@ -10,6 +10,12 @@ namespace FENROBEX.Server.Common.Data.Enums
         G3500 = 3500,
         G4430 = 4430,
         G4420 = 4420,
-        G4410 = 4410
+        G4410 = 4410,
+        // Names the server and other parts use.
+        QWavePqNodeDCT_3_2 = 4501,
+        SSPExpanded2500_4_40 = 4502,
+        NanoExpanded2500_4_42 = 4503,
+        NanoExpandedStudy_4_43 = 4504,
+        MiniDSPExpanded2500_5_00 = 4505
     }
 }

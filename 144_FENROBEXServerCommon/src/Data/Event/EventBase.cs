@@ -128,6 +128,15 @@ namespace FENROBEX.Server.Common.Data.Event
             set { _Severity = value; }
         }
 
+        /// <summary>
+        /// Written for the build (the PQZIP viewer shows it as an event record's type): a PQ event
+        /// or else a system event.
+        /// </summary>
+        public EventType EventType
+        {
+            get { return this is PQEvent ? EventType.G4K_PQ : EventType.G4K_SYSTEM; }
+        }
+
         #endregion Properties
 
         #region Functions

@@ -17,7 +17,9 @@ namespace FENROBEX.Server.Common.Network.SolsaVel
             Unknown,
             Node,
             Site,
-            Server
+            Server,
+            // Names the server and other parts use.
+            FENROBEXServer
         }
         private Version _Version;
         private string _Url;

@@ -102,6 +102,19 @@ namespace FENROBEX.Data.Tasks.ExportDataTask.Enums
         minute150grid150hz,
         tenMinutes23172grid150hz,
         threeSeconds450grid150hz,
-        twoHours9360grid150hz
+        twoHours9360grid150hz,
+        // Names the server and other parts use.
+        Type1,
+        Type2,
+        Type3,
+        Type4,
+        Type5,
+        Type6,
+        Type7,
+        OneInterval,
+        OneCycle,
+        One10CyclesSync,
+        FundamentalSync,
+        FourIntervalSync
     }
 }

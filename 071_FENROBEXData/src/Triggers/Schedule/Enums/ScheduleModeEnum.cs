@@ -11,6 +11,11 @@ namespace FENROBEX.Data.Triggers.Schedule.Enums
         FixedDayInMonth,
         NotFixedDayInMonth,
         LastMonthDay,
-        SpecificWeekDay
+        SpecificWeekDay,
+        // Names the server and other parts use.
+        DayReoccurrence,
+        WeekDays,
+        Monthly,
+        DayInMonth
     }
 }

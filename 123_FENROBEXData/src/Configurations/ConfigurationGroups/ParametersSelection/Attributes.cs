@@ -77,7 +77,10 @@ namespace FENROBEX.Data.Configurations.ConfigurationGroups.ParametersSelection
         ///  PQ Parameters must be Fetched from BlackBox.
         /// </summary>
         [LocalizedDescription("Common_AddTaskWizard_ScheduleTimePeriod_Sunday", "Fetch")]
-        Fetch
+        Fetch,
+        // Names the server and other parts use.
+        Summary,
+        Wave
     }
 
 
@@ -238,7 +241,12 @@ namespace FENROBEX.Data.Configurations.ConfigurationGroups.ParametersSelection
         ///  Final PQ statistics.
         /// </summary>
         [LocalizedDescription("Common_ParametersSelection_ParameterType_GStatistics", "Statistics")]
-        GStatistics
+        GStatistics,
+        // Names the server and other parts use.
+        CBC,
+        SMART,
+        GB200MFrequency3SecWLessThan21,
+        GB200MFrequency10Min
     }
 
 

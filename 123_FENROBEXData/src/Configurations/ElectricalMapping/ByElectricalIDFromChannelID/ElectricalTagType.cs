@@ -16,6 +16,8 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping.ByElectricalIDFromChann
         /// <summary>
         /// The voltage tag
         /// </summary>
-        Voltage
+        Voltage,
+        // Names the server and other parts use.
+        EmptyFeeder
     }
 }

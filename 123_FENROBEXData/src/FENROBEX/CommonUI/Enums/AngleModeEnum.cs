@@ -14,6 +14,7 @@ namespace FENROBEX.CommonUI.Enums
         [LocalizedDescription("Investigation_AngleModeEnum_From0To360Degrees", "0° - 360°")]
         From0To360Degrees,
         [LocalizedDescription("Investigation_AngleModeEnum_FromMinus180ToPlus180Degrees", "-180° - 180°")]
-        FromMinus180ToPlus180Degrees
+        FromMinus180ToPlus180Degrees,
+        Degrees
     }
 }

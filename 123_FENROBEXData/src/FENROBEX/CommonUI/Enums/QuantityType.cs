@@ -20,6 +20,12 @@ namespace FENROBEX.CommonUI.Enums
         MinMaxAvg = 0x05,
         [LocalizedDescription("Investigation_QuantityType_Sum", "Sum")]
         Sum = 0x06, 
-        Percentile = 0x07
+        Percentile = 0x07,
+        Current,
+        Power,
+        Energy,
+        PowerFactor,
+        VoltageAndCurrent,
+        values
     }
 }

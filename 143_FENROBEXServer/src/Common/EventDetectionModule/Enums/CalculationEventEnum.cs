@@ -22,5 +22,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule.Enums
         /// FENROBEXTask.ProcessingInterval
         /// </summary>
         SearchEndInLowRes,
+        // Names the server and other parts use.
+        None,
     }
 }

@@ -15,6 +15,10 @@ namespace FENROBEX.Server.Common.EventDetectionModule.Enums
         ANotB = 4,
         BNotA = 5,
         AXorB = 6,
+        // Names the server and other parts use.
+        None = 7,
+        And = 8,
+        Or = 9,
 
     }
 }

@@ -435,7 +435,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule.EventAggregationData
                 // First() needs a non-empty collection. BuildEventIdentifier always supplies at
                 // least one entry. A first tag other than None means the event must share at least
                 // one tag with the slot.
-                if (eventIdentifier.TagCollection != null && eventIdentifier.TagCollection.First() != FENROBEX.Data.Configurations.Enums.TagConfigEnum.None)
+                if (eventIdentifier.TagCollection != null && eventIdentifier.TagCollection.First() != FENROBEX.Data.Configurations.Enums.TagConfigEnum.NONE)
                 {
                     IEnumerable<FENROBEX.Data.Configurations.Enums.TagConfigEnum> intersectTags = eventIdentifier.TagCollection.Intersect(newEv.GetTags());
                     if ((intersectTags == null) || (intersectTags.Count() == 0))
@@ -556,14 +556,14 @@ namespace FENROBEX.Server.Common.EventDetectionModule.EventAggregationData
                         }
                         // Channel slots carry a single None tag, and the non-null ChList selects
                         // the channel path during matching.
-                        return new EventIdentifier(eventConf, new[] { FENROBEX.Data.Configurations.Enums.TagConfigEnum.None }, chList,voltageCurrentEnum);
+                        return new EventIdentifier(eventConf, new[] { FENROBEX.Data.Configurations.Enums.TagConfigEnum.NONE }, chList,voltageCurrentEnum);
                     }
                 }
                 else
                 {
                   // With no tag string, a None tag and a null ChList send matching to the
                   // voltage/current check.
-                  return  new EventIdentifier(eventConf, new[] { FENROBEX.Data.Configurations.Enums.TagConfigEnum.None },null,voltageCurrentEnum);
+                  return  new EventIdentifier(eventConf, new[] { FENROBEX.Data.Configurations.Enums.TagConfigEnum.NONE },null,voltageCurrentEnum);
                 }
             }
             return null;

@@ -7,8 +7,6 @@ using FENROBEX.Server.Common.EventDetectionModule.IEEE519;
 using FENROBEX.Server.DataBase.Data;
 using TelroLor;
 using System.Collections.Generic;
-using FENROBEX.Server.Common.EventDetectionModule.Limits.Enums;
-using FENROBEX.Server.Common.EventDetectionModule.Limits;
 using FENROBEX.Data.Events;
 
 namespace FENROBEX.Server.Common.EventDetectionModule.EventConfigData

@@ -15,6 +15,8 @@ namespace FENROBEX.Server.Common.EventDetectionModule.IEEE519
         /// value 30 - maximum demand current shall be the highest calculated from 30 minutes sync intervals
         /// </summary>
         SyncInterval30MIN = 30,
+        // Names the server and other parts use.
+        Minutes30 = 31,
 
 
     }

@@ -1005,7 +1005,10 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
             SQL2012,
             SQL2012Express,
             SQL2014,
-            SQL2014Express
+            SQL2014Express,
+            // Names the server and other parts use.
+            DefaultWork,
+            SQLServer16
         }
 
 		protected const string DB_VERSION_CONF_NAME = "STD_DB_VERSION";

@@ -65,13 +65,13 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
                 ost = base.OpenConnection(componentID, callback, burstCallback, out connectionID, true);
             else
             {
-                ost = new PQZGatewayOperationStatus(StatusCode.SUCCESS, "");
+                ost = new PQZGatewayOperationStatus(StatusCode.Success, "");
                 connectionID = Guid.Empty;
             }
           
             // A mapping is stored even when the real connection was skipped, under Guid.Empty. All
             // connections opened that way share that one entry.
-            if (ost.StatusCode == StatusCode.SUCCESS)
+            if (ost.StatusCode == StatusCode.Success)
             {
                 // The protocol version comes from the component's last stored configuration, so
                 // each connection decodes with the mapping of its own device version.
@@ -114,11 +114,11 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
         {
             switch (gatewayConnectionType)
             {
-                case GatewayConnectionTypeEnum.BinaryAsXml:
+                case GatewayConnectionTypeEnum.BinaryAsXML:
                     return RequestDeviceAsyncBinaryAsXML(ConnectionID, requestID, request);
                 case GatewayConnectionTypeEnum.Binary:
                     return RequestDeviceAsyncBinary(ConnectionID, requestID, request);
-                case GatewayConnectionTypeEnum.Xml:
+                case GatewayConnectionTypeEnum.XML:
                     return RequestDeviceAsyncXML(ConnectionID, requestID, request);
                 default:
                     // An unrecognised connection type returns null rather than a status object, so
@@ -198,7 +198,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
             IOperationStatus ost = Addon.RequestDevice(connectionID, requestID, requestBinary, out message);
             // The response is decoded only on success. Otherwise the status is returned with a
             // null response.
-            if (ost.StatusCode == StatusCode.SUCCESS)
+            if (ost.StatusCode == StatusCode.Success)
             {
                 //convert binary to container
                 response = PQZBinaryReader.ReadMessage(message, protocolMapping);
@@ -321,7 +321,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
                     // XML goes out as UTF-8 bytes, but the reply is decoded as binary.
                     byte[] msgBinary = Encoding.UTF8.GetBytes(reqToSend);
                     IOperationStatus ost = Addon.RequestDevice(connectionID, requestID, msgBinary, out requestBinaryResult);
-                    if (ost.StatusCode == StatusCode.SUCCESS)
+                    if (ost.StatusCode == StatusCode.Success)
                     {
                         // The mapping is looked up again here, so a connection closed in between
                         // decodes with a null mapping.
@@ -361,7 +361,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
 
                     //send request to client
                     IOperationStatus ost = Addon.RequestDevice(connectionID, requestID, msgBinary, out requestBinaryResult);
-                    if (ost.StatusCode == StatusCode.SUCCESS)
+                    if (ost.StatusCode == StatusCode.Success)
                     {
                         response = PQZBinaryReader.ReadMessage(requestBinaryResult, GetMapping(connectionID));
 
@@ -383,7 +383,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
 
             response = new FENROBEXResponse(requestID);
             response.AddRecord(oResponse);
-            return new PQZGatewayOperationStatus(StatusCode.SUCCESS, "");
+            return new PQZGatewayOperationStatus(StatusCode.Success, "");
 
         }
 
@@ -435,7 +435,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
             response = new FENROBEXResponse(requestID);
             response.AddRecord(oResponse);
 
-            return new PQZGatewayOperationStatus(StatusCode.SUCCESS, "");
+            return new PQZGatewayOperationStatus(StatusCode.Success, "");
 
         }
 
@@ -579,7 +579,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
             //Add new request to response
             response.AddRecord(operationResponse);
 
-            return new PQZGatewayOperationStatus(StatusCode.SUCCESS, "");
+            return new PQZGatewayOperationStatus(StatusCode.Success, "");
 
         }
 
@@ -637,7 +637,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
             try
             {
                 // Only successful replies are decoded. Failures are linked with a null response.
-                if (status.StatusCode == StatusCode.SUCCESS)
+                if (status.StatusCode == StatusCode.Success)
                 {
                     protocolMapping = GetMapping(connection);
                    

@@ -2,7 +2,6 @@ using System;
 using System.AddIn.Hosting;
 using System.Collections.Generic;
 using System.IO;
-using FENROBEX.AddOn.HostView.Connector;
 using FENROBEX.AddOn.HostView.Tasks;
 using FENROBEX.Data.Common.AddOns;
 using System.Xml;

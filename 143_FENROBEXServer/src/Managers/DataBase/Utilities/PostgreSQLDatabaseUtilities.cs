@@ -336,7 +336,7 @@ namespace FENROBEX.Server.Managers.DataBase.Utilities
             Version compVersion = null;
 
             configurations.TryGetValue(StandardConfigurationEnum.ComponentName, out compName);
-            configurations.TryGetValue(StandardConfigurationEnum.DBVersion, out compVerString);
+            configurations.TryGetValue(StandardConfigurationEnum.STD_DB_VERSION, out compVerString);
 
             if (compVerString != null)
             {

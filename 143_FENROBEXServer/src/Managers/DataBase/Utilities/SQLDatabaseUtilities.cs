@@ -282,7 +282,7 @@ namespace FENROBEX.Server.Managers.DataBase.Utilities
             confDic.TryGetValue(StandardConfigurationEnum.ComponentName, out serverName);
             // The version is read from ServerVersion, whereas component databases use
             // DatabaseVersion.
-            confDic.TryGetValue(StandardConfigurationEnum.ServerVersion, out versionString);
+            confDic.TryGetValue(StandardConfigurationEnum.STD_SERVER_VERSION, out versionString);
             if (versionString != null)
             {
                 version = new Version(versionString);

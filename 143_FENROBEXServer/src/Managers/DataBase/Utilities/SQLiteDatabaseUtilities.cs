@@ -1,7 +1,6 @@
 using FENROBEX.Data.Component;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Server.DataBase.DBFramework.Config;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
 using FENROBEX.Server.Managers.DataBase.Enums;
@@ -254,7 +253,7 @@ namespace FENROBEX.Server.Managers.DataBase.Utilities
             Version version = null;
 
             prmValues.TryGetValue(StandardConfigurationEnum.COMPONENT_NAME, out nameStr);
-            prmValues.TryGetValue(StandardConfigurationEnum.COMPONENT_VERSION, out versionStr);
+            prmValues.TryGetValue(StandardConfigurationEnum.STD_COMPONENT_VERSION, out versionStr);
             if (versionStr != null) { version = new Version(versionStr); }
             return new ComponentInfo(nameStr, version, new Guid(componentIDStr));
         }
@@ -321,7 +320,7 @@ namespace FENROBEX.Server.Managers.DataBase.Utilities
             // The name is read from COMPONENT_NAME while the version is read from SERVER_VERSION,
             // so both keys must be in configPrmList for the values to be found.
             prmValues.TryGetValue(StandardConfigurationEnum.COMPONENT_NAME, out nameStr);
-            prmValues.TryGetValue(StandardConfigurationEnum.SERVER_VERSION, out versionStr);
+            prmValues.TryGetValue(StandardConfigurationEnum.STD_SERVER_VERSION, out versionStr);
             if (versionStr != null) { version = new Version(versionStr); }
             return new ServerInfo(nameStr, version, new Guid(serverIdString));
         }

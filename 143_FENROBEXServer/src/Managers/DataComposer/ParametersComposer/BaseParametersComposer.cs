@@ -1,4 +1,3 @@
-using FENROBEX.Common.RemoteDataAccess;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.Enums;
@@ -13,8 +12,6 @@ using FENROBEX.Server.Components;
 using FENROBEX.Server.Managers.DataComposer.Aggregate;
 using FENROBEX.Server.MathProcessor;
 using FENROBEX.Server.MathProcessor.Data;
-using FENROBEX.Server.Parameters;
-using FENROBEXCommon;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -452,7 +449,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                             }
 
                             var paramsToInit = ConvertFinalParameterToRequestParameter(parameter);
-                            PQZStatus stt = PQZStatus.None;
+                            PQZStatus stt = PQZStatus.NONE;
                             // Energy results are marked ServiceUnavailable when the energy chunk
                             // has to be divided, so the client can tell them from complete data.
                             if (parameter.IsEnergyParameter() && IsNeedToDevideEnergyChunk)
@@ -568,7 +565,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                                 var paramsToInit = ConvertFinalParameterToRequestParameter(parameter);
                                 foreach (var param in paramsToInit)
                                 {
-                                    parmatersContainer.Add(param, dataList, PQZStatus.None, nominalVal);
+                                    parmatersContainer.Add(param, dataList, PQZStatus.NONE, nominalVal);
                                 }
                             }
                         }
@@ -615,7 +612,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                             {
                                 var paramsToInit = ConvertFinalParameterToRequestParameter(parameter);
 
-                                PQZStatus stt = PQZStatus.None;
+                                PQZStatus stt = PQZStatus.NONE;
                                 if (parameter.IsEnergyParameter() && IsNeedToDevideEnergyChunk)
                                     stt = PQZStatus.ServiceUnavailable;
 
@@ -666,11 +663,11 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 
                     if (origin.Status == DataValueStatus.Invalid)
                     {
-                        dataList.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.Float, origin.Status));
+                        dataList.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.REAL4, origin.Status));
                     }
                     else
                     {
-                        dataList.Add(new BaseDataValue<float>((float)origin.Value.Last(), FENROBEXType.Float, origin.Status));
+                        dataList.Add(new BaseDataValue<float>((float)origin.Value.Last(), FENROBEXType.REAL4, origin.Status));
                     }
                 }
             }
@@ -689,11 +686,11 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 
                 if (origin.Status == DataValueStatus.Invalid)
                 {
-                    dataList.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.Float, origin.Status));
+                    dataList.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.REAL4, origin.Status));
                 }
                 else
                 {
-                    dataList.Add(new BaseDataValue<float>((float)origin.Value.First(), FENROBEXType.Float, origin.Status));
+                    dataList.Add(new BaseDataValue<float>((float)origin.Value.First(), FENROBEXType.REAL4, origin.Status));
                 }
             }
             return dataList;
@@ -1394,7 +1391,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                 List<BaseDataValue<double>> data = new List<BaseDataValue<double>>();
                 for (int i = 0; i < startTimeList.Count; i++)
                 {
-                    data.Add(new BaseDataValue<double>(1, FENROBEXType.Double, DataValueStatus.Valid));
+                    data.Add(new BaseDataValue<double>(1, FENROBEXType.REAL8, DataValueStatus.Valid));
                 }
 
                 CalculationBase basee = GetEqualSyncAndCalcBase.GetCalcBase(sync);
@@ -2438,12 +2435,12 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                                     convertedValue.UpdateValue(p2CalValue, syncValues[i].DurationInSeconds, 0, 1);
 
                                     double val = currentDataStatusArray[i].Item2 - syncValues[i].DurationInSeconds;
-                                    convertedValue.UpdateValue(new BaseDataValue<double>(0, FENROBEXType.Double, DataValueStatus.Valid), val, 0, 1);
+                                    convertedValue.UpdateValue(new BaseDataValue<double>(0, FENROBEXType.REAL8, DataValueStatus.Valid), val, 0, 1);
                                     convertedData = convertedValue.FinalValue(SyncAction.P2);
                                 }
                                 else
                                 {
-                                    syncValues[i].UpdateValue(new BaseDataValue<double>(0, FENROBEXType.Double, DataValueStatus.Valid), 0, 0, 1);
+                                    syncValues[i].UpdateValue(new BaseDataValue<double>(0, FENROBEXType.REAL8, DataValueStatus.Valid), 0, 0, 1);
                                     convertedData = syncValues[i].FinalValue(action);
                                 }
 
@@ -2471,7 +2468,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                                 if (!group.IsAngleParameter() && currentDataStatusArray[i].Item2 > syncValues[i].DurationInSeconds)
                                 {
                                     double val = currentDataStatusArray[i].Item2 - syncValues[i].DurationInSeconds;
-                                    syncValues[i].UpdateValue(new BaseDataValue<double>(0, FENROBEXType.Double, DataValueStatus.Valid), val, 0, 1);
+                                    syncValues[i].UpdateValue(new BaseDataValue<double>(0, FENROBEXType.REAL8, DataValueStatus.Valid), val, 0, 1);
                                 }
 
                                 BaseDataValue<double> item = syncValues[i].FinalValue(action) as BaseDataValue<double>;
@@ -2601,7 +2598,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                     for (int k = 0; k < syncValues.Count; k++)
                     {
                         BaseDataValue<double> g = (syncValues[k] as CurveSyncValue).FinalValue(action) as BaseDataValue<double>;
-                        dataList.Add(new BaseDataValue<float>((float)g.Value, FENROBEXType.Float, g.Status));
+                        dataList.Add(new BaseDataValue<float>((float)g.Value, FENROBEXType.REAL4, g.Status));
                     }
                     return dataList;
                 }
@@ -2628,7 +2625,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                     // through until a valid one is found, and interpolation starts from that one.
                     if (d.Status == DataValueStatus.Invalid)
                     {
-                        dataList.Add(new BaseDataValue<float>((float)d.Value, FENROBEXType.Float, d.Status));
+                        dataList.Add(new BaseDataValue<float>((float)d.Value, FENROBEXType.REAL4, d.Status));
                         currValue = double.NaN;
 
                         while (i < syncValues.Count - 1)
@@ -2641,7 +2638,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                                 break;
                             }
 
-                            dataList.Add(new BaseDataValue<float>((float)d.Value, FENROBEXType.Float, d.Status));
+                            dataList.Add(new BaseDataValue<float>((float)d.Value, FENROBEXType.REAL4, d.Status));
                         }
 
                         if (i == syncValues.Count)
@@ -2651,7 +2648,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                     currValue = d.Value;
                     nextValue = ((syncValues.Last() as CurveSyncValue).FinalValue(action) as BaseDataValue<double>).Value;
 
-                    dataList.Add(new BaseDataValue<float>((float)currValue, FENROBEXType.Float, d.Status));
+                    dataList.Add(new BaseDataValue<float>((float)currValue, FENROBEXType.REAL4, d.Status));
 
                     // Linear fill between the last valid value and the final value over the
                     // trailing duplicate points. Example: currValue 10, nextValue 16 and 3 points
@@ -2661,7 +2658,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                     for (int j = 1; j <= numOfPointsToFill; j++)
                     {
                         double newVal = currValue + (j) * inc;
-                        dataList.Add(new BaseDataValue<float>((float)newVal, FENROBEXType.Float, DataValueStatus.Valid));
+                        dataList.Add(new BaseDataValue<float>((float)newVal, FENROBEXType.REAL4, DataValueStatus.Valid));
                     }
 
                     break;
@@ -2670,7 +2667,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                 {
                     if (d.Status == DataValueStatus.Invalid)
                     {
-                        dataList.Add(new BaseDataValue<float>((float)d.Value, FENROBEXType.Float, d.Status));
+                        dataList.Add(new BaseDataValue<float>((float)d.Value, FENROBEXType.REAL4, d.Status));
                         // An invalid point resets the current value to NaN, so a following
                         // duplicate run interpolates from NaN.
                         currValue = double.NaN;
@@ -2712,7 +2709,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                             for (int j = 1; j < numOfSucessDuplactes; j++)
                             {
                                 double newVal = currValue + (j) * inc;
-                                dataList.Add(new BaseDataValue<float>((float)newVal, FENROBEXType.Float, newStatus));
+                                dataList.Add(new BaseDataValue<float>((float)newVal, FENROBEXType.REAL4, newStatus));
                             }
 
                             currValue = nextValue;
@@ -2723,13 +2720,13 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                             {
                                 currValue = d.Value;
                                 nextValue = ((syncValues.Last() as CurveSyncValue).FinalValue(action) as BaseDataValue<double>).Value;
-                                dataList.Add(new BaseDataValue<float>((float)currValue, FENROBEXType.Float, d.Status));
+                                dataList.Add(new BaseDataValue<float>((float)currValue, FENROBEXType.REAL4, d.Status));
                                 inc = (nextValue - currValue) / numOfPointsToFill;
 
                                 for (int j = 1; j <= numOfPointsToFill; j++)
                                 {
                                     double newVal = currValue + (j) * inc;
-                                    dataList.Add(new BaseDataValue<float>((float)newVal, FENROBEXType.Float, DataValueStatus.Valid));
+                                    dataList.Add(new BaseDataValue<float>((float)newVal, FENROBEXType.REAL4, DataValueStatus.Valid));
                                 }
 
                                 break;
@@ -2740,7 +2737,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                             currValue = d.Value;
                         }
 
-                        dataList.Add(new BaseDataValue<float>((float)d.Value, FENROBEXType.Float, d.Status));
+                        dataList.Add(new BaseDataValue<float>((float)d.Value, FENROBEXType.REAL4, d.Status));
                     }
                 }
             }

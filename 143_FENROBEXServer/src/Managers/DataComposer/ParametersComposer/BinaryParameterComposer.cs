@@ -6,7 +6,6 @@ using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements.Utils;
 using FENROBEX.Data.Synchronize;
-using FENROBEX.Data.UtilityClasses;
 using FENROBEX.Server.Components;
 using FENROBEX.Server.Managers.DataComposer.Aggregate;
 using FENROBEX.Server.MathProcessor.Data;
@@ -162,7 +161,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                             {
                                 for (int i = 0; i < startTimeToAdd.Count; i++)
                                 {
-                                    dataToAdd.Add(new BaseDataValue<double>(0.0, FENROBEXType.Float, DataValueStatus.Valid));
+                                    dataToAdd.Add(new BaseDataValue<double>(0.0, FENROBEXType.REAL4, DataValueStatus.Valid));
                                 }
                             }
                             // Padded entries are marked Valid, not missing, so later consumers see
@@ -194,7 +193,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                             {
                                 for (int i = 0; i < startTimeToAdd.Count; i++)
                                 {
-                                    dataToAdd.Add(new BaseDataValue<double>(0.0, FENROBEXType.Float, DataValueStatus.Valid));
+                                    dataToAdd.Add(new BaseDataValue<double>(0.0, FENROBEXType.REAL4, DataValueStatus.Valid));
                                 }
                             }
                             // The prefix lists are built first and the existing data is appended
@@ -940,7 +939,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                 MeasurementParameterBase cloneParam = parameter.Clone() as MeasurementParameterBase;
                 StandardMeasurementParameter cloneStandardParam = cloneParam as StandardMeasurementParameter;
                 Group parameterGroup = cloneStandardParam.Group;
-                if (parameter.Quantity == QuantityEnum.aaa || parameter.Quantity == QuantityEnum.Aggregated)
+                if (parameter.Quantity == QuantityEnum.aaa || parameter.Quantity == QuantityEnum.AGGREGATED)
                 {
                     FindSmallestCalcBaseForAutoParameterBinaryCase(ref cloneParam, parameterGroup);
                     isRelevantParameterAfterUpdateCalcBase = true;
@@ -1084,7 +1083,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                 case Group.AC_INJECTION:
                 case Group.DC:
                 case Group.FRACTIONAL_MAINS_VOLTAGE:
-                case Group.POWER:
+                case Group.Power:
                 case Group.PQZ:
                 case Group.FREQUENCY:
                 case Group.RAPID_VOLTAGE_CHANGE:
@@ -1148,7 +1147,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                     optionalCalcBaseList.Add(new Tuple<PQZTimeSpan, CalculationBase>(PQZTimeSpan.FromMinutes(10), CalculationBase.GifOfMes10min));
                     minimumCalcBase = new Tuple<PQZTimeSpan, CalculationBase>(PQZTimeSpan.FromMilliseconds(200), CalculationBase.PQZ_pqZwin);
                     break;
-                case Group.ENERGY:
+                case Group.Energy:
                 case Group.AVAILABLE_CAPACITY_CURRENT:
                 case Group.AVAILABLE_CAPACITY_VOLTAGE:
                 case Group.SELDETIX_PRESSURE_GROUP:
@@ -1201,7 +1200,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                 case Group.AC_INJECTION:
                 case Group.DC:
                 case Group.FRACTIONAL_MAINS_VOLTAGE:
-                case Group.POWER:
+                case Group.Power:
                 case Group.PQZ:
                 case Group.FREQUENCY:
                 case Group.RAPID_VOLTAGE_CHANGE:
@@ -1251,7 +1250,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                 case Group.NEUTRAL_RMS:
                 case Group.OVER_DEVIATION:
                 case Group.UNDER_DEVIATION:
-                case Group.ENERGY:
+                case Group.Energy:
                 case Group.AVAILABLE_CAPACITY_CURRENT:
                 case Group.AVAILABLE_CAPACITY_VOLTAGE:
                 case Group.SELDETIX_PRESSURE_GROUP:
@@ -1419,7 +1418,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                             newValue = 100;
                         }
 
-                        dataRes.Add(new BaseDataValue<double>(newValue, FENROBEXType.Float, newData.Status));
+                        dataRes.Add(new BaseDataValue<double>(newValue, FENROBEXType.REAL4, newData.Status));
                     }
                     return dataRes;
                 }
@@ -1444,7 +1443,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                         {
                             newValue = 100;
                         }
-                        dataRes.Add(new BaseDataValue<double>(newValue, FENROBEXType.Float, newData.Status));
+                        dataRes.Add(new BaseDataValue<double>(newValue, FENROBEXType.REAL4, newData.Status));
                     }
                     return dataRes;
                 }

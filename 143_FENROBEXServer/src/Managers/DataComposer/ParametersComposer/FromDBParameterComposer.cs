@@ -503,7 +503,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 					}
 					//special case that we dont want to take data from DB
 					else if (calcBase != CalculationBase._10min_CalcBase && calcBase != CalculationBase._Periodic 
-					         && calcBase != CalculationBase._3sec && calcBase != CalculationBase._1h_CalcBase)
+					         && calcBase != CalculationBase._3Sec && calcBase != CalculationBase._1h_CalcBase)
 					{
 						commonBaseListDictionary[calcBase] = 0;
 					}
@@ -555,7 +555,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 					return PQZTimeSpan.FromMilliseconds(20).TicksTelroLor;
 				case CalculationBase._Periodic:
 					return PQZTimeSpan.FromMilliseconds(200).TicksTelroLor;
-				case CalculationBase._3sec:
+				case CalculationBase._3Sec:
 					return PQZTimeSpan.FromSeconds(3).TicksTelroLor;
 				case CalculationBase._10sec:
 					return PQZTimeSpan.FromSeconds(10).TicksTelroLor;

@@ -9,6 +9,8 @@ namespace FENROBEX.Server.Managers.DataFetcher.Enum
         FetchAllEnabled = 1,
         FetchOnlyEnabledChChanges = 2,
         FetchOnlyChanges=3,
-        FetchAllChangesEnabled = 4
+        FetchAllChangesEnabled = 4,
+        // Names the server and other parts use.
+        FetchOnlyEnabled = 5
     }
 }

@@ -50,7 +50,10 @@ namespace FENROBEX.Server.Managers.DataFetcher.Enum
         /// <summary>
         /// This is the highest code, 8.
         /// </summary>
-        HistoricalLastUpdateToCalc = 8
+        HistoricalLastUpdateToCalc = 8,
+        // Names the server and other parts use.
+        HistoricalBase = 9,
+        HistoricalStatisticsAndWave = 10
 
     }
 }

@@ -8,6 +8,8 @@ namespace FENROBEX.Server.Managers.HistoryCalc.Enums
         Calc,
         Recalc,
         Fetch,
-        Refetch
+        Refetch,
+        // Names the server and other parts use.
+        Push
     }
 }

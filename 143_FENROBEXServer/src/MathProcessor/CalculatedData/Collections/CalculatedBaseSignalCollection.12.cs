@@ -1,16 +1,7 @@
-using FENROBEX.Data.Helpers;
-using FENROBEX.Data.Interfaces;
-using FENROBEX.DataAccess.ConstDataAccess;
-using FENROBEX.Data.Calculation;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
 
-using FENROBEX.Device.Calculation.AllCyclesCollection;
-using FENROBEX.Device.Calculation.AllCyclesCollection.Cycle;
-using FENROBEX.Device.Calculation.AllCyclesCollection.SignalsPacks;
-using FENROBEX.Device.Calculation.Aggregations;
 
-using FENROBEX.Device.Calculation.AllCyclesCollection.Cycle.HalfCycleSignals;
 
 using FENROBEX.Server.MathProcessor.CycleCollections.Collections;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.Interfaces;

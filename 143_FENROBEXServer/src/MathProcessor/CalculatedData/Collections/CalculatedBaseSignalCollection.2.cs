@@ -3,13 +3,11 @@
 //******************************************************************
 using System;
 using System.Linq;
-using C5;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.Interfaces;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.HalfCycleSignals;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.CycleSignals;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSignals;
 using FENROBEX.Server.MathProcessor.ClassACalculation.Signals;
-using FENROBEX.ServerData;
 using FENROBEX.Data.Measurements.Enums;
 
 namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections

@@ -1,27 +1,8 @@
-using FENROBEX.CommonTask.Helpers;
-using FENROBEX.Compression.SharpCompress;
-using FENROBEX.Data.Measurements.Arrangements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.FENROBEX_Server.MathProcessor.CalculatedData;
-using FENROBEX.FENROBEX_Server.MathProcessor.CalculatedData.Networked;
-using FENROBEX.FENROBEX_Server.MathProcessor.CycleCollections.MultipleCycles.CalculatedProperties;
-using FENROBEX.FENROBEX_Server.MathProcessor.CycleCollections.OneCycleSignals;
-using FENROBEX.FENROBEX_Server.MathProcessor.CycleCollections.OneCycleSignals.Interfaces;
-using FENROBEX.Server.MathProcessor.CalculatedData.Collections.Interfaces;
-using FENROBEX.Server.MathProcessor.CalculatedData.Networked;
 using FENROBEX.Server.MathProcessor.CycleCalculations.OneCycleSignals.HalfCycleSignals;
-using FENROBEX.Server.MathProcessor.CycleCalculations.OneCycleSignals.SignalSets.Interfaces;
-using FENROBEX.Server.MathProcessor.CycleCalculations.OneCycleSignals.StandardSignals.BaseSignals;
-using FENROBEX.Server.MathProcessor.CycleCalculations.OneCycleSignals.StandardSignals.Interfaces;
-using FENROBEX.Server.MathProcessor.CycleCollections.MultipleCycles.CalculatedProperties;
-using FENROBEX.Server.MathProcessor.CycleCollections.NetworkedCollections;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSignals;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.Interfaces;
-using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.SignalSets.Interfaces;
-using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.StandardSignals.BaseSignals;
-using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.StandardSignals.Interfaces;
-using FENROBEX.Server.MathProcessor.Events;
 
 namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
 {

@@ -4,7 +4,6 @@ using System.Runtime.Remoting;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.Interfaces;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Server.MathProcessor.CalculatedData;
-using FENROBEX.Server.MathProcessor.CalculatedData.BaseObjects;
 
 
 namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using FENROBEX.Data.Measurements.Collections;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.Interfaces;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSignals;

@@ -3,9 +3,7 @@
 using System;
 using System.Collections.Generic;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Server.MathProcessor.CalculatedData.IndividualCycles;
 using FENROBEX.Server.MathProcessor.ClassACalculation.Signals;
-using FENROBEX.Server.MathProcessor.ClassACalculation.Signals.Interfaces;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.Interfaces;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.CycleSignals;
 using FENROBEX.Server.MathProcessor.CycleCalculations.OneCycleSignals.HalfCycleSignals;

@@ -1,22 +1,9 @@
 using System;
 using System.Collections.Generic;
-using FENROBEX.Server.Enums;
-using FENROBEX.Server.MathProcessor.CalculatedData.CalculatedColloctions;
-using FENROBEX.Server.MathProcessor.CalculatedData.CalculatedData;
-using FENROBEX.Server.MathProcessor.CalculatedData.CalculatedData.Interfaces;
-using FENROBEX.Server.MathProcessor.CalculatedData.CalculatedData.Powers;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Server.MathProcessor.CycleCalculations.OneCycleSignals.HalfCycleSignals;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.CycleSignals;
-using FENROBEX.Server.MathProcessor.Results.CycleResults.Interfaces;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.Interfaces;
-using FENROBEX.Server.MathProcessor.CycleResults;
-using FENROBEX.Server.MathProcessor.CycleResults.PowerResults;
-using FENROBEX.Server.MathProcessor.Results.CycleResults.Manual;
-using FENROBEX.Server.MathProcessor.Results.CycleResults.PowerResults;
-using FENROBEX.Server.MathProcessor.Results.CycleResults.ProbeResults.Managed;
-using FENROBEX.Server.MathProcessor.CalculatedData.CalculatedData.Voltages;
-using FENROBEX.Server.MathProcessor.CalculatedData.CalculatedData.Currents;
 
 namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
 {

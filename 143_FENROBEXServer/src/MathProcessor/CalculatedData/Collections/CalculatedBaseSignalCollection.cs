@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using TelroLor;
-using FENROBEX.Analytics.Request;
 
 namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
 {

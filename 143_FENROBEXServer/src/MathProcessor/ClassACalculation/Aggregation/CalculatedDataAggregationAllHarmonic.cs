@@ -6,8 +6,6 @@ using FENROBEX.Server.MathProcessor.Enums;
 using FENROBEX.Server.MathProcessor.ComputedSignals;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Server.MathProcessor.ClassACalculation.Enums;
-using FENROBEX.Server.MathProcessor.ClassACalculation.Classes;
 
 namespace FENROBEX.Server.MathProcessor.ClassACalculation.Aggregation
 {

@@ -1,4 +1,3 @@
-using C5;
 using MathNet.Numerics;
 using MathNet.Numerics.Integration;
 using MathNet.Symbolics;

@@ -1,11 +1,6 @@
 using FENROBEX.CommonTask;
 using FENROBEX.Data;
-using FENROBEX.Data.Logger;
-using FENROBEX.Data.Parameters;
-using FENROBEX.Data.RTData;
-using FENROBEX.Data.SP;
 using FENROBEX.Server.MathProcessor.ClassACalculation.Aggregation;
-using FENROBEX.Service.StatisticHandler;
 using TelroLor;
 using System;
 using System.Collections.Concurrent;

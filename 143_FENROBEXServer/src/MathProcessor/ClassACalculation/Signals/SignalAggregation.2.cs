@@ -9,13 +9,6 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
     public partial class SignalAggregation
     {
         #region Fields
-
-        private ICycleSignal _currentData;
-        /// <summary>
-        /// This is set when the current 3-second block begins at a 10-minute sync point. Together
-        /// with _threeSecondsCounter &gt; 1, it triggers the 10MinStart restarts.
-        /// </summary>
-        private bool _currentSignalStartAtSync10Min;
         /// <summary>
         /// This is the minimum nominal percentage passed to CheckPercentageFromNominal for
         /// inter-harmonic values.
@@ -40,17 +33,6 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
         private long _tenSecSyncTimeEnd;
 
         #region RMS/PQF 10 min Aggregation
-        protected AggregationData _RMS10MinAggregation;
-        protected AggregationData _RMSNonFundamental10MinAggregation;
-        protected AggregationData _RMSFundamental10MinAggregation;
-        protected AggregationData _THD10MinAggregation;
-        protected AggregationData _THDOdd10MinAggregation;
-        protected AggregationData _THDEven10MinAggregation;
-        protected AggregationData _THDI10MinAggregation;
-        protected AggregationData _kFactor10MinAggregation;
-        protected AggregationData _crestFactor10MinAggregation;
-        protected AggregationData _underDeviation10MinAggregation;
-        protected AggregationData _overDeviation10MinAggregation;
 
         /// <summary>
         /// Adds one cycle's RMS and distortion values to the 10-minute aggregates chosen by the
@@ -226,7 +208,6 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
         #endregion
 
         #region Aggregation 10min from Triphase Channels
-        private AggregationData _positiveSequence10MinAggregation;
         private AggregationData _negativeSequence10MinAggregation;
         private AggregationData _zeroSequence10MinAggregation;
         private AggregationData _unbalance10MinAggregation;
@@ -513,8 +494,6 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
                 }
             }
         }
-
-        protected Dictionary<int, AggregationData> _harmonicGroupRMS10MinAggregation;
         protected Dictionary<int, AggregationData> _HRMSSubGroup10MinAggregation;
 
         protected Dictionary<int, AggregationData> _harmonicGroupRMSPercentage10MinAggregation;
@@ -660,11 +639,6 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
 
         protected Dictionary<int, AggregationData> _interHarmonicSubGroup3SecAggregation;
         protected Dictionary<int, AggregationData> _interHarmonicSubGroup3SecAggregation10MinStart;
-
-        /// <summary>
-        /// These aggregate whole inter-harmonic key/value sets rather than one value per key.
-        /// </summary>
-        protected RMSAggregationHarmonics _interHarmonic3SecAggregation;
         protected RMSAggregationHarmonics _interHarmonic3SecAggregation10MinStart;
 
         /// <summary>
@@ -803,8 +777,6 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
                 }
             }
         }
-
-        protected Dictionary<int, AggregationData> _interHarmonicGroup10MinAggregation;
         protected Dictionary<int, AggregationData> _interHarmonicSubGroup10MinAggregation;
         protected Dictionary<int, AggregationData> _interHarmonic10MinAggregation;
 

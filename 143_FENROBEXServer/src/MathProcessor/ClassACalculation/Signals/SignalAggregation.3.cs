@@ -1,12 +1,6 @@
-using FENROBEX.Server.MathProcessor.ClassACalculation.Minimum10MinData;
 using System.Linq;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Server.MathProcessor.ClassACalculation.Aggregation;
-using FENROBEX.Server.MathProcessor.ClassACalculation.Helpers;
-using FENROBEX.Server.Configuration;
-using FENROBEX.Service.HostAssemblies.FENROBEXAssemblyA;
-using FENROBEX.Server.MathProcessor.ClassACalculation.ApplicationPart;
-using FENROBEX.Server.MathProcessor.ClassACalculation.Signals.Limits;
 
 namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
 {

@@ -1,22 +1,7 @@
 using System;
 
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Interfaces;
 using FENROBEX.Server.MathProcessor.ClassACalculation.Aggregation;
-using FENROBEX.Server.MathProcessor.ClassACalculation.InterharmonicSubgroup;
-using FENROBEX.Server.MathProcessor.ClassACalculation.ClassFlag;
-using FENROBEX.Server.MathProcessor.ClassACalculation.Interharmonics;
-using FENROBEX.Server.MathProcessor.ClassACalculation.Markers;
-using FENROBEX.Server.MathProcessor.ClassACalculation.HarmonicGroups;
-using FENROBEX.Server.MathProcessor.ClassACalculation.OverDeviation;
-using FENROBEX.Server.MathProcessor.ClassACalculation.PowerCalculator;
-using FENROBEX.Server.MathProcessor.ClassACalculation.SignalCharacteristics;
-using FENROBEX.Server.MathProcessor.ClassACalculation.TransientsDetection;
-using FENROBEX.Server.MathProcessor.ClassACalculation.UnderDeviation;
-using FENROBEX.Server.MathProcessor.ClassACalculation.FlickerCalculator;
-using FENROBEX.Server.MathProcessor.ClassACalculation.MarkedMeasurementPeriodCalculator;
-using FENROBEX.Server.MathProcessor.ClassACalculation.MarkedMeasurementPeriodCalculatorPlugin;
-using FENROBEX.Server.MathProcessor.ClassACalculation.TimeWindowCalculator;
 
 namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
 {

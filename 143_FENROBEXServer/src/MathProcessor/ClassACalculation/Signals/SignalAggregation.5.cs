@@ -1,11 +1,7 @@
 using System;
 using System.Linq;
-using FENROBEX.Data.Configuration.Application.Link;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Server.MathProcessor.ClassACalculation.Aggregation;
-using FENROBEX.Server.MathProcessor.Signals;
-using FENROBEX.PowerQuality.DataDictionary;
-using FENROBEX.Data.MainData;
 
 namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
 {

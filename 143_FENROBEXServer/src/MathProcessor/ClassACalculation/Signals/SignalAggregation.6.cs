@@ -4,8 +4,6 @@ using System.Linq;
 using FENROBEX.Server.MathProcessor.ClassACalculation.Aggregation;
 using FENROBEX.PowerQuality;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Server.MathProcessor.StandardCalculation;
-using FENROBEX.Server.MathProcessor.ClassACalculation.Setting;
 
 namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
 {

@@ -1,14 +1,4 @@
 using System.Collections.Generic;
-using FENROBEX.Server.CalculationLogger;
-using FENROBEX.Data.Measurements.Quantities;
-using PowerQualityModel.DbIO.MeasurementsWrapper;
-using PowerQualityModel;
-using PowerQualityModel.Vessels;
-using PowerQualityModel.DbIO;
-using FENROBEX.Server.DbIO;
-using FENROBEX.Data.Misc;
-using PowerQualityModel.Utils.FFTCalculations;
-using FENROBEX.PowerQuality.Common;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Server.MathProcessor.Utils;
 using FENROBEX.Server.MathProcessor.ClassACalculation.Aggregation;

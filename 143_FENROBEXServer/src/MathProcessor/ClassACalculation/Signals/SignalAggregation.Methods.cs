@@ -1,9 +1,6 @@
 using System.Linq;
 using TelroLor;
 using FENROBEX.Server.MathProcessor.Data;
-using FENROBEX.Server.MathProcessor.Enums.PQEvents;
-using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.Interfaces.DerivedData;
-using FENROBEX.Server.MathProcessor.Helpers;
 using FENROBEX.Server.MathProcessor.Enums;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.Interfaces;
 using FENROBEX.Server.MathProcessor.ClassACalculation.Aggregation;

@@ -1,19 +1,9 @@
 using MathNet.Numerics.LinearAlgebra;
-using FENROBEX.Server.MathProcessor.Calculation.CalculationTasks;
 using FENROBEX.Server.MathProcessor.ClassACalculation.Aggregation;
-using FENROBEX.Server.MathProcessor.ClassACalculation.ClassAAggregationHandlers.Aggregation;
-using FENROBEX.Server.MathProcessor.ClassACalculation.Helping;
-using FENROBEX.Server.MathProcessor.CycleCollections.DataCycles;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.Interfaces;
-using FENROBEX.Server.MathProcessor.CycleCollections.RangeCycleCollection;
-using FENROBEX.Server.MathProcessor.CycleCollections.RangeCycleCollection.Interfaces;
 using FENROBEX.Server.MathProcessor.Data;
 using FENROBEX.Server.MathProcessor.Enums;
-using FENROBEX.Server.MathProcessor.MathTask;
-using FENROBEX.Server.MathProcessor.MathTask.Calculation;
-using FENROBEX.Server.MathProcessor.MathTask.Calculation.Aggregation;
-using FENROBEX.Server.MathProcessor.MathTask.Processor;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -54,7 +44,6 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
 		private bool _currentSignalStartAtSync10Min;       //signal start at sync 10 min - true sr false according to the range configuration before
 		//Signals ranges from file, nominal, start, stop time
 		private double _nominalValue;
-		private double _currentMinimumNominalPercentage;
 		private long _startTime;
 		private long _endTime;
 		/// <summary>
@@ -97,7 +86,6 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
 		//status and aggregation object for 3 Seconds aggregation
 		private CalculatedStatus _threeSecondsStatus;
 		private int _numberOfGroupsInAggregation;
-		private int _threeSecondsCounter;
 		private long _threeSecondsSyncTimeStart;                 //sync time for 3 sec
 		private long _threeSecondsSyncTimeEnd;
 		private bool _isThreeSecondsFull;
@@ -127,9 +115,6 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
 		private bool _isSuppressMode;
 		//status and aggregation object for 10 Seconds
 		private CalculatedStatus _tenSecStatus;
-		private int _tenSecCounter;
-		private long _tenSecSyncTimeStart;                 //sync time for 10 sec
-		private long _tenSecSyncTimeEnd;
 		private bool _isTenSecFull;
 		private int _tenSecCounterSyncToTenMin;          //counter for 10 Seconds
 		private long _tenSecSyncTimeStartSyncToTenMin;  //sync time for 10 sec before 10 min
@@ -191,63 +176,21 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
 		protected AggregationData _underDeviation10MinAggregation;                 //for 10 min Under Deviation
 		protected AggregationData _overDeviation10MinAggregation;                 //for 10 min over Deviation
 
-		//sequences
-		private AggregationData _positiveSequence3SecAggregation;
-		private AggregationData _positiveSequence3SecAggregation10MinStart;
-		private AggregationData _negativeSequence3SecAggregation;
-		private AggregationData _negativeSequence3SecAggregation10MinStart;
-		private AggregationData _zeroSequence3SecAggregation;
-		private AggregationData _zeroSequence3SecAggregation10MinStart;
-		private AggregationData _unbalance3SecAggregation;
-		private AggregationData _unbalance3SecAggregation10MinStart;
-		private AggregationData _zeroUnbalance3SecAggregation;
-		private AggregationData _zeroUnbalance3SecAggregation10MinStart;
-
 		/// <summary>
 		/// The 10 min sequence and unbalance aggregators have no 10MinStart twin; only their 3 s
 		/// inputs do.
 		/// </summary>
 		private AggregationData _positiveSequence10MinAggregation;
-		private AggregationData _negativeSequence10MinAggregation;
-		private AggregationData _zeroSequence10MinAggregation;
-		private AggregationData _unbalance10MinAggregation;
-		private AggregationData _zeroUnbalance10MinAggregation;
-
-		//Aggregations for harmonics and inter harmonics
-		//3 Seconds
-		protected Dictionary<int, AggregationData> _harmonicGroupRMS3SecAggregation;
-		protected Dictionary<int, AggregationData> _harmonicGroupRMS3SecAggregation10MinStart;
-		protected Dictionary<int, AggregationData> _subGroupHRMS3SecAggregation;
-		protected Dictionary<int, AggregationData> _subGroupHRMS3SecAggregation10MinStart;
-		protected Dictionary<int, AggregationData> _harmonicGroupRMSPercentage3SecAggregation;
-		protected Dictionary<int, AggregationData> _harmonicGroupRMSPercentage3SecAggregation10MinStart;
-		protected Dictionary<int, AggregationData> _harmonicSubGroupRMSPercentage3SecAggregation;
-		protected Dictionary<int, AggregationData> _harmonicSubGroupRMSPercentage3SecAggregation10MinStart;
 		//10 Minutes
 		protected Dictionary<int, AggregationData> _harmonicGroupRMS10MinAggregation;
-		protected Dictionary<int, AggregationData> _HRMSSubGroup10MinAggregation;
-		protected Dictionary<int, AggregationData> _harmonicGroupRMSPercentage10MinAggregation;
-		protected Dictionary<int, AggregationData> _harmonicSubGroupRMSPercentage10MinAggregation;
-
-		//Inter Harmonics
-		protected Dictionary<int, AggregationData> _interHarmonicGroup3SecAggregation;
-		protected Dictionary<int, AggregationData> _interHarmonicGroup3SecAggregation10MinStart;
-		protected Dictionary<int, AggregationData> _interHarmonicSubGroup3SecAggregation;
-		protected Dictionary<int, AggregationData> _interHarmonicSubGroup3SecAggregation10MinStart;
 		/// <summary>
 		/// Interharmonics at 3 s use RMSAggregationHarmonics, not a dictionary, while the 10 min
 		/// counterpart _interHarmonic10MinAggregation is a dictionary. Code that moves data between
 		/// the two has to account for the different types.
 		/// </summary>
 		protected RMSAggregationHarmonics _interHarmonic3SecAggregation;
-		protected RMSAggregationHarmonics _interHarmonic3SecAggregation10MinStart;
 		//10 Minutes
 		protected Dictionary<int, AggregationData> _interHarmonicGroup10MinAggregation;
-		protected Dictionary<int, AggregationData> _interHarmonicSubGroup10MinAggregation;
-		protected Dictionary<int, AggregationData> _interHarmonic10MinAggregation;
-
-		//Aggregation for 10 Seconds Frequency Average
-		protected AggregationData _frequency10SecAvg;
 		#endregion
 		#region Calculated Data
 		//Data for calculation aggregation

@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
 using FENROBEX.Server.MathProcessor.Data;
-using FENROBEX.Server.MathComptability;
-using FENROBEX.Data.SignalMeasurement.Enum;
-using FENROBEX.Server.MathProcessor.ClassACalculation.Interfaces;
-using FENROBEX.Server.MathProcessor.Exception;
-using FENROBEX.Server.Base;
 using FENROBEX.Data.MathProcessor.FFT;
 using TelroLor;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.Interfaces;

@@ -220,7 +220,7 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
                 switch (sID.Phase)
                 {
                     case PhaseMeasurementEnum.THREE_PHASE_VOLTAGE:
-                        var top = TopologyEnum.Delta;
+                        var top = TopologyEnum.DELTA;
                         // Feeder 0 has no topology entry and is treated as Delta; the current case
                         // below has no such default and throws for an unknown feeder.
                         if (feeder != 0)
@@ -233,7 +233,7 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
                             case TopologyEnum.Open:
                                 InitNetFeedSignalBasedOnVirtualChannelSignal(signal, new SignalClassATriple(top, true));
                                 break;
-                            case TopologyEnum.Delta:
+                            case TopologyEnum.DELTA:
                             case TopologyEnum.ThreeWire:
                                 // The first three needed signals are taken as L1, L2 and L3 in
                                 // that order, so the list order sets the phase rotation and
@@ -263,7 +263,7 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
                             case TopologyEnum.Open:
                                 InitNetFeedSignalBasedOnVirtualChannelSignal(signal, new SignalClassATriple(topc, false));
                                 break;
-                            case TopologyEnum.Delta:
+                            case TopologyEnum.DELTA:
                             case TopologyEnum.ThreeWire:
                                 var prms = _virtualSignalsInfo[signal];
                                 var l1 = prms.NeededSignalsToBuildVirtualSignal[0];

@@ -4,7 +4,6 @@ using FENROBEX.Server.MathProcessor.CalculatedData;
 using FENROBEX.Data.Binary.Chunks.Data.Channels.SimpleAnalogue;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals;
 using FENROBEX.Server.MathProcessor.Data;
-using FENROBEX.Server.MathProcessor.DataAccess;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using FENROBEX.Data.MathProcessor;
-using FENROBEX.Server.MathProcessor.CalculationDataProcessor.SignalsConfigData;
 using FENROBEX.Server.MathProcessor.CycleCalculations.OneCycleSignals.BaseSignals;
 using FENROBEX.Server.MathProcessor.CycleCalculations.OneCycleSignals.HalfCycleSignals;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSignals;
@@ -7,15 +6,11 @@ using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.CycleSignal
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.HalfCycleSignals;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.Interfaces;
 using FENROBEX.Server.MathProcessor.Data;
-using FENROBEX.Server.MathProcessor.PowerCollections.Signals;
-using FENROBEX.Server.MathProcessor.PowerCollections.SingalGroup;
 using TelroLor;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FENROBEX.Data.Config.SignalsConfig;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Server.MathProcessor.Extensions;
 
 namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals
 {

@@ -40,7 +40,7 @@ namespace FENROBEX.Server.MathProcessor.Utils.CycleBuild
             switch (topology)
             {
                 case TopologyEnum.ThreeSinglePhaseWye:
-                case TopologyEnum.Wye:
+                case TopologyEnum.WYE:
                 case TopologyEnum.SinglePhase:
                     Delgate_Build = BuildNotValidTopology;
                     break;

@@ -140,6 +140,9 @@ namespace FENROBEX.Server.Common.Data.Event
         /// The trailing comma is allowed in C# enums.
         /// </summary>
         FENROBEX_CONSOLE_DEFAULT = 5000000,
+        // Names the server and other parts use.
+        RAPID_VOLTAGE_CHANGE = 5000001,
+        ImpulseTHD = 5000002,
     }
 
     /// <summary>

@@ -8,9 +8,7 @@ using System.Threading.Tasks.Dataflow;
 using Polly;
 using FENROBEX.AddOn.HostView;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.Flags;
 using FENROBEX.Data.Common.Mapping;
-using FENROBEX.Data.Common.PQIndicatorsBuilder.Calc;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
@@ -288,7 +286,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers.RealTimePQZ
                             float val = 0;
                             // Only byte and float values are read. Any other type fails the cast
                             // and reports a fault for the whole reply.
-                            if (paramAndVal.MeasurementValue.Type == FENROBEXType.Uint8)
+                            if (paramAndVal.MeasurementValue.Type == FENROBEXType.UINT8)
                                 val = ((FENROBEXValue<byte>)(paramAndVal.MeasurementValue)).Value;
                             else
                                 val = ((FENROBEXValue<float>)(paramAndVal.MeasurementValue)).Value;
@@ -372,7 +370,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers.RealTimePQZ
             newAsyncArParam.CalcultionBase = CalculationBase.RealTime;
             newAsyncArParam.SyncInterval = new SyncInterval(IntervalSynchronized.Ar1C);
             newAsyncArParam.Quantity = QuantityEnum.Mean;
-            var newVal = new BaseDataValue<float>(((FENROBEXValue<float>)value).Value, FENROBEXType.Float, DataValueStatus.Valid);
+            var newVal = new BaseDataValue<float>(((FENROBEXValue<float>)value).Value, FENROBEXType.REAL4, DataValueStatus.Valid);
             paramToValueMap.Add(newAsyncArParam, newVal);
         }
         #endregion Private Methods
@@ -387,7 +385,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers.RealTimePQZ
         {
             var protocolConfigContainer = new ConfigurationParameterAndValueContainer();
             protocolConfigContainer.Add(StandardConfigurationEnum.RealTimeRequestShouldLogout,
-                new FENROBEXValue<bool>(true, FENROBEXType.Boolean)); // To cause Restart RealTime
+                new FENROBEXValue<bool>(true, FENROBEXType.BOOL)); // To cause Restart RealTime
             protocolConfigContainer.Add(StandardConfigurationEnum.ErrorDescription,
                 new FENROBEXValue<string>(errorStatus.ToString(), FENROBEXType.UTF8String));
 

@@ -1,6 +1,5 @@
 using FENROBEX.AddOn.HostView.Gateway;
 using FENROBEX.Data.Common.Mapping;
-using FENROBEX.Data.InstantData;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using System;

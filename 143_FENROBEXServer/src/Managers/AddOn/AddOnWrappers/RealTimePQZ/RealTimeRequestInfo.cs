@@ -1,6 +1,5 @@
 using FENROBEX.Common;
 using FENROBEX.Data.Common.Mapping;
-using FENROBEX.Data.InstantData;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Utils;
 using FENROBEX.Data.RecordsContainer;

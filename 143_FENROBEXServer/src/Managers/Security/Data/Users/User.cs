@@ -56,7 +56,7 @@ namespace FENROBEX.Server.Managers.Security.Data.Users
         {
             // Starts at DENY so a non-admin with no matching exception and no matching tag rule of
             // any level ends with no access.
-            PermissionLevel permission = PermissionLevel.DENY;
+            PermissionLevel permission = PermissionLevel.Deny;
             // Admins never get below READ; the only question for them is whether some group raises
             // the component to WRITE.
             if (IsAdminOrBelongsToAdminGroup())
@@ -64,7 +64,7 @@ namespace FENROBEX.Server.Managers.Security.Data.Users
                 bool configReadFlag = false;
                 if (this.Groups != null)
                 {
-                    PermissionLevel componentPermissionLevel = PermissionLevel.READ;
+                    PermissionLevel componentPermissionLevel = PermissionLevel.Read;
                     foreach (Group _group in Groups)
                     {
                         // For admins only group exceptions are consulted, and only a WRITE
@@ -102,7 +102,7 @@ namespace FENROBEX.Server.Managers.Security.Data.Users
                 // Reached when no group exception or group WRITE tag rule matched, so the admin
                 // falls back to READ.
                 if (!configReadFlag)
-                    permission = PermissionLevel.READ;
+                    permission = PermissionLevel.Read;
             }
             else//user doesn't belong to admin group
             {
@@ -111,7 +111,7 @@ namespace FENROBEX.Server.Managers.Security.Data.Users
                 #region a.
 
                 //Check for User - if has any permission
-                PermissionLevel componentPermissionLevel = PermissionLevel.READ;
+                PermissionLevel componentPermissionLevel = PermissionLevel.Read;
                 // A user exception takes part in the max with group exceptions and, when present,
                 // skips the tag rules entirely.
                 bool isUserHasPermission = this.Permissions.Exceptions.TryGetPermissionLevel(compID, out componentPermissionLevel);
@@ -122,8 +122,8 @@ namespace FENROBEX.Server.Managers.Security.Data.Users
                 bool isGroupsHasPermissions = false;
                 // The group maximum starts at READ, so a group DENY exception can never lower it.
                 // One group with DENY still sets isGroupsHasPermissions and yields READ.
-                PermissionLevel maxGroupsPermissionLevel = PermissionLevel.READ;
-                PermissionLevel componentGroupPermissionLevel = PermissionLevel.READ;
+                PermissionLevel maxGroupsPermissionLevel = PermissionLevel.Read;
+                PermissionLevel componentGroupPermissionLevel = PermissionLevel.Read;
                 if (Groups != null)
                     foreach (var _group in Groups)
                     {
@@ -178,7 +178,7 @@ namespace FENROBEX.Server.Managers.Security.Data.Users
                         // Tag rules are checked in the order DENY, WRITE, READ, so a matching DENY
                         // rule wins over matching WRITE or READ rules. Only the user's own rules
                         // are used here, not those of the groups.
-                        var denyRules = this.Permissions.Rules.Where(p => p.Permission == PermissionLevel.DENY);
+                        var denyRules = this.Permissions.Rules.Where(p => p.Permission == PermissionLevel.Deny);
                         foreach (var rule in denyRules)
                             if (FENROBEXTagManager.Instance.IsComponentHasTagValues(rule.GetRuleParts(), compID))
                             {
@@ -187,7 +187,7 @@ namespace FENROBEX.Server.Managers.Security.Data.Users
                             }
                         if (res) //check if we have DENY
                         {
-                            permission = PermissionLevel.DENY;
+                            permission = PermissionLevel.Deny;
                             return permission;
                         }
                         bool res2 = false;
@@ -204,7 +204,7 @@ namespace FENROBEX.Server.Managers.Security.Data.Users
                             return permission;                            
                         }
                         bool res3 = false;
-                        var readRules = this.Permissions.Rules.Where(p => p.Permission == PermissionLevel.READ);
+                        var readRules = this.Permissions.Rules.Where(p => p.Permission == PermissionLevel.Read);
                         foreach (var rule in readRules)
                             if (FENROBEXTagManager.Instance.IsComponentHasTagValues(rule.GetRuleParts(), compID))
                             {
@@ -214,7 +214,7 @@ namespace FENROBEX.Server.Managers.Security.Data.Users
                         if (res3) //check if we have READ
                         {
                             // If no tag rule of any level matches, permission stays DENY.
-                            permission = PermissionLevel.READ;                            
+                            permission = PermissionLevel.Read;                            
                         }
 
                         #endregion g.

@@ -1,6 +1,5 @@
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.Interfaces;
 using FENROBEX.CommonTask;
-using FENROBEX.TelroLor;
 using FENROBEX.Server.MathProcessor.Data;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals;
 

@@ -4,24 +4,16 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using FENROBEX.Data;
-using FENROBEX.Data.Configuration.TableDefinitions;
-using FENROBEX.Data.DAL;
-using FENROBEX.Data.Extensions;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Measurements.Constants;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Server.MathProcessor.Data;
 using FENROBEX.Server.MathProcessor.Utils;
 using FENROBEX.Server.MathProcessor.ClassACalculation.Signals;
-using FENROBEX.Server.MathProcessor.ClassACalculation.Signals.Samples;
 using FENROBEX.Server.MathProcessor.CalculatedData.Collections;
 using FENROBEX.Server.MathProcessor.CycleCollections;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.Interfaces;
 using FENROBEX.Server.MathProcessor.CalculatedData;
-using FENROBEX.Server.MathProcessor.FFT;
-using FENROBEX.Server.MathProcessor.Configuration;
-using FENROBEX.Server.MathProcessor.SignalsRepository;
 using FENROBEX.Data.Events.Enums;
 
 

@@ -1,12 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using GARRITRO.FENROBEX.Data.Common.Values;
-using GARRITRO.FENROBEX.Data.Configurations.Enums;
-using GARRITRO.FENROBEX.Data.Measurements.StandardParameter;
-using GARRITRO.FENROBEX.Server.MathProcessor.ComputedSignals;
-using GARRITRO.FENROBEX.Server.MathProcessor.Data;
-using GARRITRO.FENROBEX.Data.MathProcessor;
-using GARRITRO.FENROBEX.Data.Measurements.Enums;
 
 namespace GARRITRO.FENROBEX.Server.MathProcessor.Utils
 {

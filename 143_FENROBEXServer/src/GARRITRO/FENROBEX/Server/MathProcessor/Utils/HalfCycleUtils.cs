@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GARRITRO.FENROBEX.Data.MathProcessor.FFT;
-using GARRITRO.FENROBEX.Server.MathProcessor.CycleCalculations.OneCycleSignals.BaseSignals;
-using GARRITRO.FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSignals;
 
 namespace GARRITRO.FENROBEX.Server.MathProcessor.Utils
 {

@@ -9,7 +9,6 @@ using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.Utils;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
-using FENROBEX.Server.DataBase.DBFramework.DataFactory;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
 using FENROBEX.Server.Managers.DataBase;
 using FENROBEX.Server.Managers.DataBase.Enums;

@@ -1,6 +1,5 @@
 using Common.Logging;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
-using FENROBEX.Server.DataBase.DBFramework.DataFactory;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
 using FENROBEX.Server.Managers.DataBase;
 using FENROBEX.Server.Managers.DataBase.Enums;

@@ -3,7 +3,6 @@ using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
-using FENROBEX.Server.DataBase.DBFramework.Queries.QueryGenerator;
 using FENROBEX.Server.Managers.DataBase;
 using FENROBEX.Server.Managers.DataBase.Enums;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using Common.Logging;
 using FENROBEX.Data.Component.Enum;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
-using FENROBEX.Server.DataBase.DBFramework.DataFactory;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
 using FENROBEX.Server.Managers.DataBase;
 using FENROBEX.Server.Managers.DataBase.Enums;

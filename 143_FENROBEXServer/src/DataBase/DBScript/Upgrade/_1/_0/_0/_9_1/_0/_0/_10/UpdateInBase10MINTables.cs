@@ -3,7 +3,6 @@ using FENROBEX.Server.DataBase.DBFramework.Queries;
 using FENROBEX.Server.Managers.DataBase;
 using FENROBEX.Server.Managers.DataBase.Enums;
 using System.Collections.Generic;
-using FENROBEX.Server.Managers.Configuration;
 using System.Linq;
 using System.Text;
 using FENROBEX.Server.Managers;

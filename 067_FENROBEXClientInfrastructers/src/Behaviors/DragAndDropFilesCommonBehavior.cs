@@ -52,7 +52,7 @@ namespace FENROBEX.Client.Infrastructers.Behaviors
                     UploadFilesObject result = _uploadService.ValidateFilesAndFolders(filesToDrop, false, UploadMethodType.Local,true);
 
                     // Any status other than Success ends the work here without uploading.
-                    if (result.Status == PQZStatus.Success)
+                    if (result.Status == PQZStatus.OK)
                     {
                         _uploadService.UploadFiles(serverAndComponent.Item1, serverAndComponent.Item2, result);
                     }

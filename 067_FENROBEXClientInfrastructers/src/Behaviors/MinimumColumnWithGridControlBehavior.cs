@@ -3,7 +3,6 @@ namespace FENROBEX.Client.Infrastructers.Behaviors
     using System;
     using System.Windows.Interactivity;
     using DevExpress.Xpf.Grid;
-    using FENROBEX.CommonUI.Behaviors;
     using FENROBEX.CommonUI.Utils;
 
     public class MinimumColumnWithGridControlBehavior : Behavior<DevExpress.Xpf.Grid.GridControl>

@@ -12,19 +12,19 @@ namespace FENROBEX.Client.Infrastructers.Converters
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            if (value is Data.PowerQuality.Enums.ComplianceResultEnum)
+            if (value is FENROBEX.Data.PowerQuality.Enums.ComplianceResultEnum)
             {
-                Data.PowerQuality.Enums.ComplianceResultEnum compStatus = (Data.PowerQuality.Enums.ComplianceResultEnum)value;
+                FENROBEX.Data.PowerQuality.Enums.ComplianceResultEnum compStatus = (FENROBEX.Data.PowerQuality.Enums.ComplianceResultEnum)value;
                 switch (compStatus)
                 {
-                    case ComplianceResultEnum.FAIL:
+                    case ComplianceResultEnum.Fail:
                         return System.Windows.Media.Brushes.Red;
-                    case ComplianceResultEnum.PASS:
+                    case ComplianceResultEnum.Pass:
                         return System.Windows.Media.Brushes.Green;
                     // Results without a pass or fail verdict are shown in neutral gray.
-                    case ComplianceResultEnum.NA:
-                    case ComplianceResultEnum.NODATA:
-                    case ComplianceResultEnum.NOTCALCULATED:
+                    case ComplianceResultEnum.NotApplicable:
+                    case ComplianceResultEnum.NoData:
+                    case ComplianceResultEnum.NotCalculated:
                     case ComplianceResultEnum.UnknownStatus:
                         return System.Windows.Media.Brushes.Gray;
                     // A value outside the listed cases shows red, the same as FAIL, so any enum

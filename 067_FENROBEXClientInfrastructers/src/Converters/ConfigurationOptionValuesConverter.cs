@@ -36,39 +36,39 @@ namespace FENROBEX.Client.Infrastructers.Converters
                 case FENROBEXType.None:
                     return baseValue.ToString();
 
-                case FENROBEXType.byte_:
+                case FENROBEXType.UINT1:
                     return (baseValue as FENROBEXValue<byte>).Value;
 
                 // ZERO_SHORT is read as a short, the same as short_.
-                case FENROBEXType.short_:
+                case FENROBEXType.INT2:
                 case FENROBEXType.ZERO_SHORT:
                     return (baseValue as FENROBEXValue<short>).Value;
 
-                case FENROBEXType.ushort_:
+                case FENROBEXType.UINT2:
                     return (baseValue as FENROBEXValue<ushort>).Value;
 
-                case FENROBEXType.int_:
+                case FENROBEXType.INT4:
                     return (baseValue as FENROBEXValue<int>).Value;
 
                 // uint_ is read here as FENROBEXValue<long>, so the value must be stored as long
                 // for this cast to succeed.
-                case FENROBEXType.uint_:
-                case FENROBEXType.long_:
+                case FENROBEXType.UINT4:
+                case FENROBEXType.INT8:
                     return (baseValue as FENROBEXValue<long>).Value;
 
-                case FENROBEXType.ulong_:
+                case FENROBEXType.UINT8:
                     return (baseValue as FENROBEXValue<ulong>).Value;
 
-                case FENROBEXType.float_:
+                case FENROBEXType.REAL4:
                     return (baseValue as FENROBEXValue<float>).Value;
 
-                case FENROBEXType.double_:
+                case FENROBEXType.REAL8:
                     return (baseValue as FENROBEXValue<double>).Value;
 
-                case FENROBEXType.string_:
+                case FENROBEXType.STRING:
                     return (baseValue as FENROBEXValue<string>).Value;
 
-                case FENROBEXType.bool_:
+                case FENROBEXType.BOOL:
                     return (baseValue as FENROBEXValue<bool>).Value;
 
                 // Unlisted types give an empty string, not null.

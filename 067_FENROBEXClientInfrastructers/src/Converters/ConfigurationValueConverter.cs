@@ -46,7 +46,7 @@ namespace FENROBEX.Client.Infrastructers.Converters
                     case FENROBEXType.None:
                         return baseValue.ToString();
 
-                    case FENROBEXType.byte_:
+                    case FENROBEXType.UINT1:
                         {
                             FENROBEXValue<byte> itemValue = baseValue as FENROBEXValue<byte>;
 
@@ -61,32 +61,32 @@ namespace FENROBEX.Client.Infrastructers.Converters
                                 return itemValue.Value;
                             }
                         }
-                    case FENROBEXType.short_:
+                    case FENROBEXType.INT2:
                     case FENROBEXType.ZERO_SHORT:
                         return (baseValue as FENROBEXValue<short>).Value;
 
-                    case FENROBEXType.ushort_:
+                    case FENROBEXType.UINT2:
                         return (baseValue as FENROBEXValue<ushort>).Value;
 
-                    case FENROBEXType.int_:
+                    case FENROBEXType.INT4:
                         return (baseValue as FENROBEXValue<int>).Value;
 
-                    case FENROBEXType.uint_:
+                    case FENROBEXType.UINT4:
                         return (baseValue as FENROBEXValue<uint>).Value;
 
-                    case FENROBEXType.long_:
+                    case FENROBEXType.INT8:
                         return (baseValue as FENROBEXValue<long>).Value;
 
-                    case FENROBEXType.ulong_:
+                    case FENROBEXType.UINT8:
                         return (baseValue as FENROBEXValue<ulong>).Value;
 
-                    case FENROBEXType.float_:
+                    case FENROBEXType.REAL4:
                         return (baseValue as FENROBEXValue<float>).Value;
 
-                    case FENROBEXType.double_:
+                    case FENROBEXType.REAL8:
                         return (baseValue as FENROBEXValue<double>).Value;
 
-                    case FENROBEXType.string_:
+                    case FENROBEXType.STRING:
                         {
                             FENROBEXValue<string> itemValue = baseValue as FENROBEXValue<string>;
 
@@ -99,7 +99,7 @@ namespace FENROBEX.Client.Infrastructers.Converters
                                 return itemValue.Value;
                             }
                         }
-                    case FENROBEXType.bool_:
+                    case FENROBEXType.BOOL:
                         return (baseValue as FENROBEXValue<bool>).Value;
 
                     // Unlisted types, including PQZDateTime_, end at the final return null.
@@ -129,47 +129,47 @@ namespace FENROBEX.Client.Infrastructers.Converters
 
             if (value is bool)
             {
-                return new FENROBEXValue<bool>((bool)value, FENROBEXType.bool_);
+                return new FENROBEXValue<bool>((bool)value, FENROBEXType.BOOL);
             }
             else if (value is byte)
             {
-                return new FENROBEXValue<byte>((byte)value, FENROBEXType.byte_);
+                return new FENROBEXValue<byte>((byte)value, FENROBEXType.UINT1);
             }
             else if (value is short)
             {
-                return new FENROBEXValue<short>((short)value, FENROBEXType.short_);
+                return new FENROBEXValue<short>((short)value, FENROBEXType.INT2);
             }
             else if (value is ushort)
             {
-                return new FENROBEXValue<ushort>((ushort)value, FENROBEXType.ushort_);
+                return new FENROBEXValue<ushort>((ushort)value, FENROBEXType.UINT2);
             }
             else if (value is int)
             {
-                return new FENROBEXValue<int>((int)value, FENROBEXType.int_);
+                return new FENROBEXValue<int>((int)value, FENROBEXType.INT4);
             }
             else if (value is uint)
             {
-                return new FENROBEXValue<uint>((uint)value, FENROBEXType.uint_);
+                return new FENROBEXValue<uint>((uint)value, FENROBEXType.UINT4);
             }
             else if (value is long)
             {
-                return new FENROBEXValue<long>((long)value, FENROBEXType.long_);
+                return new FENROBEXValue<long>((long)value, FENROBEXType.INT8);
             }
             else if (value is ulong)
             {
-                return new FENROBEXValue<ulong>((ulong)value, FENROBEXType.ulong_);
+                return new FENROBEXValue<ulong>((ulong)value, FENROBEXType.UINT8);
             }
             else if (value is float)
             {
-                return new FENROBEXValue<float>((float)value, FENROBEXType.float_);
+                return new FENROBEXValue<float>((float)value, FENROBEXType.REAL4);
             }
             else if (value is double)
             {
-                return new FENROBEXValue<double>((double)value, FENROBEXType.double_);
+                return new FENROBEXValue<double>((double)value, FENROBEXType.REAL8);
             }
             else if (value is string)
             {
-                return new FENROBEXValue<string>((string)value, FENROBEXType.string_);
+                return new FENROBEXValue<string>((string)value, FENROBEXType.STRING);
             }
 
             // A value of any other type, a decimal for example, gives null.

@@ -27,7 +27,7 @@ namespace FENROBEX.Client.Infrastructers.Converters
 
                 switch (sortType)
                 {
-                    case MeasurementParameterSortingType.Channels:
+                    case MeasurementParameterSortingType.ByChannel:
                         if (type == "Channels" || type == "BasedOn" || type == "Quantity" || type == "Groups")
                         {
                             visibility = System.Windows.Visibility.Visible;

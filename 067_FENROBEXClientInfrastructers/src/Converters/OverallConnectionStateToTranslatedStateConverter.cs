@@ -34,7 +34,7 @@ namespace FENROBEX.Client.Infrastructers.Converters
                         // The ". " separates the state description from the translated message,
                         // e.g. "Logged in. " followed by the expiry text.
                         rv = EnumHelper.Description(overallState.ConnectionState) + ". ";
-                        rv += Translator.TranslationManager.Instance.TranslateOrSetDefault("Inf_LicenseExpiredMsg");
+                        rv += Translator.TranslationManager.Instance.TranslateOrSetDefault("Inf_LicenseExpiredMsg", "License expired");
                     }
                     else
                     {

@@ -49,7 +49,7 @@ namespace FENROBEX.Client.Infrastructers.Converters
                         // is printed without the offset applied.
                         case "ignoreLocal":
                             formattedString = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.ShortDatesAndLongTimes, true);
-                            return utsDateTime.ToString(formattedString, DateTimeKind.Unspecified);
+                            return utsDateTime.ToString(formattedString);
                         default:
                             break;
 
@@ -60,7 +60,7 @@ namespace FENROBEX.Client.Infrastructers.Converters
                 // culture argument.
                 PQZDateTime local = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(utsDateTime);
 
-                return local.ToString(formattedString, DateTimeKind.Unspecified);
+                return local.ToString(formattedString);
             }
             return null;
         }

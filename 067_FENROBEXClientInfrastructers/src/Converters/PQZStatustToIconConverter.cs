@@ -24,7 +24,7 @@ namespace FENROBEX.Client.Infrastructers.Converters
                 
                 // This order matters because Success must be matched before the catch-all failure
                 // branch.
-                if(pqZstatus == PQZStatus.Success)
+                if(pqZstatus == PQZStatus.OK)
                 {
                     return IfrastructuresUtils.LoadImageFromApplicationBin(successIcon);
                 }

@@ -82,7 +82,7 @@ namespace FENROBEX.Client.Infrastructers.Converters
                 { }
 
 
-                return new FENROBEXValue<PQZDateTime>(pqzDateTime, FENROBEXType.PQZDateTime_);
+                return new FENROBEXValue<PQZDateTime>(pqzDateTime, FENROBEXType.PQZTIME);
             }
 
 

@@ -46,20 +46,20 @@ namespace FENROBEX.Client.Infrastructers.Converters
                     {
                         isSelected = (bool)values[2];
                     }
-                    if (values.Length > 3 && values[3] is Security.Enums.SecurityState)
+                    if (values.Length > 3 && values[3] is FENROBEX.Data.Permissions.Enums.SecurityState)
                     {
-                        switch ((Security.Enums.SecurityState)values[3])
+                        switch ((FENROBEX.Data.Permissions.Enums.SecurityState)values[3])
                         {
                             // These three states mark the button unavailable, so the Disabled
                             // image wins over the selection state.
-                            case Security.Enums.SecurityState.Unavailable:
-                            case Security.Enums.SecurityState.AddOnNotEnabled:
-                            case Security.Enums.SecurityState.FeatureUnavailable:
+                            case FENROBEX.Data.Permissions.Enums.SecurityState.Unavailable:
+                            case FENROBEX.Data.Permissions.Enums.SecurityState.AddOnNotEnabled:
+                            case FENROBEX.Data.Permissions.Enums.SecurityState.FeatureUnavailable:
                                 isDisabled = true;
                                 break;
-                            case Security.Enums.SecurityState.None:
-                            case Security.Enums.SecurityState.Readable:
-                            case Security.Enums.SecurityState.Writeable:
+                            case FENROBEX.Data.Permissions.Enums.SecurityState.None:
+                            case FENROBEX.Data.Permissions.Enums.SecurityState.Readable:
+                            case FENROBEX.Data.Permissions.Enums.SecurityState.Writeable:
                             default:
                                 break;
                         }

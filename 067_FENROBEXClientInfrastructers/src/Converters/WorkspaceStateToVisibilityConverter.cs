@@ -34,7 +34,7 @@ namespace FENROBEX.Client.Infrastructers.Converters
                 bool isErrorMessageVisibility = parameter != null && parameter.ToString() == ERROR_MESSAGE_VISIBILITY;
                 switch ((PQSE.WorkspaceState)value)
                 {
-                    case PQSE.WorkspaceState.InitializationFailed:
+                    case PQSE.WorkspaceState.FailedToLoad:
                         if (isErrorMessageVisibility)
                         {
                             retVal = Visibility.Visible;
@@ -46,13 +46,13 @@ namespace FENROBEX.Client.Infrastructers.Converters
                             retVal = Visibility.Hidden;
                         }
                         break;
-                    case PQSE.WorkspaceState.Initializing:
+                    case PQSE.WorkspaceState.Loading:
                         // While the workspace is initializing, the content and the error panel are
                         // both hidden.
                         retVal = Visibility.Hidden;
                         break;
                     case PQSE.WorkspaceState.NotInitialized:
-                    case PQSE.WorkspaceState.Initialized:
+                    case PQSE.WorkspaceState.Loaded:
                     // Unknown states fall here, showing the content and hiding the error panel.
                     default:
                         if (isErrorMessageVisibility)

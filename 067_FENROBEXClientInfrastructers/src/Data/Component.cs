@@ -94,7 +94,7 @@ namespace FENROBEX.Client.Infrastructers.Data
             get
             {
                 // check support config com:
-                var parameter = GetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.FENROBEXComUnit, FENROBEXType.String));
+                var parameter = GetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.FENROBEXComUnit, FENROBEXType.STRING));
                 if (parameter == null)
                 {
                     return false;
@@ -156,7 +156,7 @@ namespace FENROBEX.Client.Infrastructers.Data
             get
             {
                 // check support config com:
-                var parameter = GetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.FENROBEXComUnit, FENROBEXType.String));
+                var parameter = GetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.FENROBEXComUnit, FENROBEXType.STRING));
                 if (parameter == null)
                 {
                     return false;
@@ -261,7 +261,7 @@ namespace FENROBEX.Client.Infrastructers.Data
             }
             lock (this._configurationLock)
             {
-                foreach (var item in configurations)
+                foreach (ConfigurationParameterAndValue item in configurations)
                 {
                     this._configuration[item.ConfigurationParameter] = item;
                 }
@@ -276,7 +276,7 @@ namespace FENROBEX.Client.Infrastructers.Data
             String temp;
             lock (this._configurationLock)
             {
-                this._configuration.TryGetConfigurationValue<String>(StandardConfigurationEnum.Name, out temp);
+                this._configuration.TryGetConfigurationValue<String>(StandardConfigurationEnum.STD_NAME, out temp);
             }
             if (String.IsNullOrEmpty(temp))
             {
@@ -449,7 +449,7 @@ namespace FENROBEX.Client.Infrastructers.Data
         /// </summary>
         public void SetGeographicLocation(ComponentLocation componentLocation)
         {
-            FENROBEXValue<ListValuesContainer<double>> loationewValue = new FENROBEXValue<ListValuesContainer<double>>(new ListValuesContainer<double>(new List<double>() { componentLocation.Latitude, componentLocation.Longitude }));
+            FENROBEXValue<ListValuesContainer<double>> loationewValue = new FENROBEXValue<ListValuesContainer<double>>(new ListValuesContainer<double>(new List<double>() { componentLocation.Latitude, componentLocation.Longitude }), FENROBEXType.VREAL8);
             var configurationparamter = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.GPSCoordinates);
             lock (_configurationLock)
             {
@@ -467,11 +467,11 @@ namespace FENROBEX.Client.Infrastructers.Data
             String channelsConfiguration;
             if (this.TryGetConfigurationValue<String>(StandardConfigurationEnum.ChannelsToName, out channelsConfiguration))
             {
-                Dictionary < UInt32, (String Name, UInt32 network)> feedersAndNames = new Dictionary<uint, (String, uint)>();
+                Dictionary<UInt32, Tuple<String, UInt32>> feedersAndNames;
                 FENROBEX.Data.Configurations.Utilities.XMLSystemElectricalMappingUtils.ReadFeedersNamesAndNetworks(channelsConfiguration, out feedersAndNames);
                 foreach (var feerderkvp in feedersAndNames)
                 {
-                    feders[feerderkvp.Key] = feerderkvp.Value.Name;
+                    feders[feerderkvp.Key] = feerderkvp.Value.Item1;
                 }
 
             }
@@ -499,7 +499,7 @@ namespace FENROBEX.Client.Infrastructers.Data
         {
             get
             {
-                if (this._configuration.TryGetConfigurationValue(StandardConfigurationEnum.DataBaseStatus, out Byte valueOfstatusDB))
+                if (this._configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_DATA_BASE_STATUS, out Byte valueOfstatusDB))
                 {
                     return (DataBaseStatus)valueOfstatusDB;
                 }
@@ -508,7 +508,7 @@ namespace FENROBEX.Client.Infrastructers.Data
         }
         public Boolean IsPushComponent()
         {
-            if (!this._configuration.TryGetConfigurationValue<Byte>(StandardConfigurationEnum.ComponentType, out var valueComponetType))
+            if (!this._configuration.TryGetConfigurationValue<Byte>(StandardConfigurationEnum.STD_COMPONENT_TYPE, out var valueComponetType))
             {
                 return false;
             }
@@ -544,6 +544,17 @@ namespace FENROBEX.Client.Infrastructers.Data
                 }
             }
             return false;
+        }
+
+        /// <summary>
+        /// The unit type is the instrument type configuration parsed as ComponentUnitTypeEnum;
+        /// false when the configuration is missing or does not parse.
+        /// </summary>
+        public Boolean TryGetUnitType(out ComponentUnitTypeEnum unitType)
+        {
+            unitType = ComponentUnitTypeEnum.NotAvailable;
+            String itemValue;
+            return this.TryGetUnitTypeString(out itemValue) && Enum.TryParse(itemValue, out unitType);
         }
 
         public Boolean TryGetUnitTypeString(out String unitType)

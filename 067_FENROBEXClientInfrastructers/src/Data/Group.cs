@@ -76,7 +76,7 @@ namespace FENROBEX.Client.Infrastructers.Data
         /// </summary>
         public String GetName()
         {
-            StandardConfiguration conf = new StandardConfiguration(StandardConfigurationEnum.GroupName, FENROBEXType.String);
+            StandardConfiguration conf = new StandardConfiguration(StandardConfigurationEnum.STD_GROUP_NAME, FENROBEXType.STRING);
             String name;
             lock (this._configurationLock)
             {

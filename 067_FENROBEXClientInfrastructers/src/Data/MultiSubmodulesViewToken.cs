@@ -1,4 +1,3 @@
-using FENROBEX.CommonUI.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;

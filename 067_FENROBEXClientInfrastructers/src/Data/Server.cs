@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.CommonTask;
-using FENROBEX.CommonTask.LicenseAndConfiguration;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.Common;
@@ -10,10 +9,7 @@ using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Tag;
-using FENROBEX.Data.Enumerations;
 using FENROBEX.Data.License;
-using FENROBEX.Data.PQEvents;
-using FENROBEX.Data.Properties;
 using FENROBEX.Security;
 using TelroLor;
 
@@ -844,7 +840,7 @@ namespace FENROBEX.Client.Infrastructers.Data
         /// </summary>
         public Version GetVersion()
         {
-            ConfigurationParameterAndValue productVersionConf = GetConfigurationValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ProductVersion));
+            ConfigurationParameterAndValue productVersionConf = GetConfigurationValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_PRODUCT_VERSION));
             if (productVersionConf == null)
             {
                 return new Version();

@@ -19,7 +19,7 @@ namespace FENROBEX.Client.Infrastructers.Data
         public bool IsSaveCredentialsToFile;
 
         public ServerSettings(Guid? id, string url, Credentials credentials, 
-            ServerCompositeKey? parentServerKey, ConnectionState connectionState = ConnectionState.NotDefined, bool isSaveCredentialsToFile = false, Guid? sessionID = null)
+            ServerCompositeKey? parentServerKey = null, ConnectionState connectionState = ConnectionState.NotDefined, bool isSaveCredentialsToFile = false, Guid? sessionID = null)
         {
             this.ID = id;
             this.URL = url;

@@ -102,7 +102,7 @@ namespace FENROBEX.Client.Infrastructers.Data
         {
             // The lookup key is built for each call; matching relies on the container comparing
             // keys by value.
-            StandardConfiguration conf = new StandardConfiguration(StandardConfigurationEnum.Name, FENROBEXType.String);
+            StandardConfiguration conf = new StandardConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING);
             string ret;
             lock (_configurationLock)
             {

@@ -1,4 +1,3 @@
-using FENROBEX.PQZ_XML;
 using FENROBEX.Client.Infrastructers.Enums;
 
 namespace FENROBEX.Client.Infrastructers.Data

@@ -13,6 +13,7 @@ namespace FENROBEX.Client.Infrastructers.Enums
         [LocalizedDescription("Inf_AuthenticationType_WindowsUser", "Windows user")]
         WindowsUser = 0,
         [LocalizedDescription("Inf_AuthenticationType_PqscadaUser", "Pqscada user")]
-        PqscadaUser = 1
+        PqscadaUser = 1,
+        DOMAIN
     }
 }

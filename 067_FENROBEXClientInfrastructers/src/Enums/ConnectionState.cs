@@ -1,4 +1,3 @@
-using FENROBEX.Data.Connection;
 using FENROBEX.Translator.Utils;
 
 namespace FENROBEX.Client.Infrastructers.Enums
@@ -47,5 +46,6 @@ namespace FENROBEX.Client.Infrastructers.Enums
         /// </summary>
         [LocalizedDescription("Inf_ConnectionState_LicenseUpfradeNeeded", "This version needs license upgrade")]
         LicenseUpgradeNeeded,
+        DISCONNECTED
     }
 }

@@ -17,6 +17,7 @@ namespace FENROBEX.Client.Infrastructers.Enums
         /// This mode should be used when device not support this mechanizm. 
         /// </summary>
         [LocalizedDescription("Inf_PQ_EventsCalculateFetchedFromDeviceMode", "Calculate from FENROBEX server")]
-        CalculateAndFetchFromDevice
+        CalculateAndFetchFromDevice,
+        Forbidden
     }
 }

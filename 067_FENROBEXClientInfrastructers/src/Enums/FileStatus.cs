@@ -58,6 +58,7 @@ namespace FENROBEX.Client.Infrastructers.Enums
         /// Last member, value 19 counting from Uploading at 0.
         /// </summary>
         [LocalizedDescription("Inf_FileStatus_ProcessedAlready", "Already proccesed")]
-        ProcessedAlready
+        ProcessedAlready,
+        ComponentRemovedFromServer
     }
 }

@@ -10,6 +10,8 @@ namespace FENROBEX.Client.Infrastructers.Enums
         [LocalizedDescription("Inf_TimeShiftOptions_Forward", "Forward")]
         Forward,
         [LocalizedDescription("Inf_TimeShiftOptions_Back", "Back")]
-        Back
+        Back,
+        TimeInAdvance,
+        TimeLate
     }
 }

@@ -67,24 +67,24 @@ namespace FENROBEX.Client.Infrastructers.StyleSelectors
             // Types missing from this map fall back to the not-updatable string style in
             // BuildCustomConfigurationStyle.
             _styleByTypeNameMap[FENROBEXType.Bool] = BOOL_STYLE;
-            _styleByTypeNameMap[FENROBEXType.String] = STRING_STYLE;
-            _styleByTypeNameMap[FENROBEXType.UInt16] = NUMERIC_STYLE;
-            _styleByTypeNameMap[FENROBEXType.Int16] = NUMERIC_STYLE;
-            _styleByTypeNameMap[FENROBEXType.Double] = NUMERIC_STYLE;
-            _styleByTypeNameMap[FENROBEXType.Long] = NUMERIC_STYLE;
+            _styleByTypeNameMap[FENROBEXType.STRING] = STRING_STYLE;
+            _styleByTypeNameMap[FENROBEXType.UINT2] = NUMERIC_STYLE;
+            _styleByTypeNameMap[FENROBEXType.INT2] = NUMERIC_STYLE;
+            _styleByTypeNameMap[FENROBEXType.REAL8] = NUMERIC_STYLE;
+            _styleByTypeNameMap[FENROBEXType.INT8] = NUMERIC_STYLE;
             _styleByTypeNameMap[FENROBEXType.Decimal] = NUMERIC_STYLE;
-            _styleByTypeNameMap[FENROBEXType.Single] = NUMERIC_STYLE;
-            _styleByTypeNameMap[FENROBEXType.UShort] = NUMERIC_STYLE;
-            _styleByTypeNameMap[FENROBEXType.ULong] = NUMERIC_STYLE;
-            _styleByTypeNameMap[FENROBEXType.Byte] = NUMERIC_STYLE;
+            _styleByTypeNameMap[FENROBEXType.REAL4] = NUMERIC_STYLE;
+            _styleByTypeNameMap[FENROBEXType.UINT2] = NUMERIC_STYLE;
+            _styleByTypeNameMap[FENROBEXType.UINT8] = NUMERIC_STYLE;
+            _styleByTypeNameMap[FENROBEXType.UINT1] = NUMERIC_STYLE;
             _styleByTypeNameMap[FENROBEXType.GUID] = NUMERIC_STYLE;
             _styleByTypeNameMap[FENROBEXType.NotAssigned] = NUMERIC_STYLE;
-            _styleByTypeNameMap[FENROBEXType.Int] = NUMERIC_STYLE;
-            _styleByTypeNameMap[FENROBEXType.SByte] = NUMERIC_STYLE;
+            _styleByTypeNameMap[FENROBEXType.INT4] = NUMERIC_STYLE;
+            _styleByTypeNameMap[FENROBEXType.INT1] = NUMERIC_STYLE;
             _styleByTypeNameMap[FENROBEXType.GenericNumeric] = NUMERIC_STYLE;
             _styleByTypeNameMap[FENROBEXType.VoltageRationNumeric] = NUMERIC_STYLE;
             _styleByTypeNameMap[FENROBEXType.VoltageRationNumeric] = NUMERIC_STYLE;
-            _styleByTypeNameMap[FENROBEXType.DateTime] = DATETIME_STYLE;
+            _styleByTypeNameMap[FENROBEXType.PQZTIME] = DATETIME_STYLE;
             _styleByTypeNameMap[FENROBEXType.VoltageRatioPercentage] = NUMERIC_STYLE;
         }
 
@@ -101,8 +101,8 @@ namespace FENROBEX.Client.Infrastructers.StyleSelectors
             // A parameter found here takes its style from this map instead of its value type, and
             // BuildStyleName may still add the optional-values suffix to the name.
             _standartParameterStyleNameMap = new Dictionary<StandardConfigurationEnum, string>();
-            _standartParameterStyleNameMap[StandardConfigurationEnum.ProductName] = STRING_STYLE;
-            _standartParameterStyleNameMap[StandardConfigurationEnum.DeviceIP] = DEVICE_IP_STYLE;
+            _standartParameterStyleNameMap[StandardConfigurationEnum.STD_PRODUCT_NAME] = STRING_STYLE;
+            _standartParameterStyleNameMap[StandardConfigurationEnum.STD_DEVICE_IP] = DEVICE_IP_STYLE;
             _standartParameterStyleNameMap[StandardConfigurationEnum.SerialNo] = NOT_UPDATABLE_STRING_STYLE;
             _standartParameterStyleNameMap[StandardConfigurationEnum.CurrentVersion] = NOT_UPDATABLE_STRING_STYLE;
             _standartParameterStyleNameMap[StandardConfigurationEnum.CurrentBootLoaderVersion] = NOT_UPDATABLE_STRING_STYLE;
@@ -113,9 +113,9 @@ namespace FENROBEX.Client.Infrastructers.StyleSelectors
             _standartParameterStyleNameMap[StandardConfigurationEnum.FtpPassword] = ENCRYPTED_STRING_STYLE;
             _standartParameterStyleNameMap[StandardConfigurationEnum.FTPTimeout] = DATETIME_STYLE;
             _standartParameterStyleNameMap[StandardConfigurationEnum.ModbusTimeout] = DATETIME_STYLE;
-            _standartParameterStyleNameMap[StandardConfigurationEnum.SmtpUserName] = STRING_STYLE;
+            _standartParameterStyleNameMap[StandardConfigurationEnum.STD_SMTP_USERNAME] = STRING_STYLE;
             _standartParameterStyleNameMap[StandardConfigurationEnum.SmtpUserPassword] = ENCRYPTED_STRING_STYLE;
-            _standartParameterStyleNameMap[StandardConfigurationEnum.SmtpServer] = STRING_STYLE;
+            _standartParameterStyleNameMap[StandardConfigurationEnum.STD_SMTP_SERVER] = STRING_STYLE;
             _standartParameterStyleNameMap[StandardConfigurationEnum.SmtpPassword] = ENCRYPTED_STRING_STYLE;
             _standartParameterStyleNameMap[StandardConfigurationEnum.AlertTimePendingOnCommFailIn] = DATETIME_STYLE;
             _standartParameterStyleNameMap[StandardConfigurationEnum.AlertTime__UnAcknowledgedSagSwellPendingIn] = DATETIME_STYLE;

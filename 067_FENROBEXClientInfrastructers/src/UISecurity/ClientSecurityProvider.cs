@@ -43,7 +43,7 @@ namespace FENROBEX.Client.Infrastructers.UISecurity
             // instead of a verdict.
             if (!_init || _securityService == null)
             {
-                return SecurityState.Unknown;
+                return SecurityState.Uknown;
             }
 
             return _securityService.Validate(action);
@@ -139,12 +139,12 @@ namespace FENROBEX.Client.Infrastructers.UISecurity
         {
             if (!_init)
             {
-                return SecurityState.Unknown;
+                return SecurityState.Uknown;
             }
 
             if (_securityService == null)
             {
-                return SecurityState.Unknown;
+                return SecurityState.Uknown;
             }
 
             return _securityService.Validate(action, serverID, serverURL);
@@ -158,12 +158,12 @@ namespace FENROBEX.Client.Infrastructers.UISecurity
         {
             if (!_init)
             {
-                return SecurityState.Unknown;
+                return SecurityState.Uknown;
             }
 
             if (_securityService == null)
             {
-                return SecurityState.Unknown;
+                return SecurityState.Uknown;
             }
 
             return _securityService.Validate(action, serverID, serverURL, components);

@@ -15,7 +15,7 @@ namespace FENROBEX.Client.Infrastructers.Utils
         /// <summary>
         /// Any quantity not listed throws NotSupportedException.
         /// </summary>
-        public static QuantityType ConvertQuantityEnumToQuantityType(QuantityEnum quantity)
+        public static QuantityType ConvertQuantityEnumToQuantityType(this QuantityEnum quantity)
         {
             switch (quantity)
             {
@@ -38,7 +38,7 @@ namespace FENROBEX.Client.Infrastructers.Utils
         /// Both VoltageAndCurrent and Power come back as Power, so this is not a one-to-one inverse
         /// of the method above. Unlisted kinds throw.
         /// </summary>
-        public static QuantityEnum ConvertQuantityEnumFromQuantityType(QuantityType quantity)
+        public static QuantityEnum ConvertQuantityEnumFromQuantityType(this QuantityType quantity)
         {
             switch (quantity)
             {

@@ -414,10 +414,10 @@ namespace FENROBEX.Client.Infrastructers.Utils
         /// <returns></returns>
         public static FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer> ParseOperationResponse(FENROBEXResponse res, PQZStatus resStatus)
         {
-            PQZStatus operationStatus = PQZStatus.Success;
+            PQZStatus operationStatus = PQZStatus.OK;
             ConfigurationParameterAndValueContainer result = null;
 
-            if (resStatus == PQZStatus.Success)
+            if (resStatus == PQZStatus.OK)
             {
                 ParseOperationRecord(res.GetRecords()[0], ref operationStatus, ref result);
             }
@@ -471,7 +471,7 @@ namespace FENROBEX.Client.Infrastructers.Utils
             /* error , that shoudln't happened */
             UILoggerUtils.LogError(string.Format("ParseOperationRecord:Expected OperationRecord,arrived {0}", resRecord.GetType()));
 
-            return PQZStatus.GeneralFailure;
+            return PQZStatus.GENERAL_ERROR;
         }
 
         /// <summary>
@@ -481,9 +481,9 @@ namespace FENROBEX.Client.Infrastructers.Utils
         /// <returns></returns>
         public static PQZStatus ParseOperationResponseToPQZStatus(FENROBEXResultStatusPair<FENROBEXResponse> res)
         {
-            PQZStatus operationStatus = PQZStatus.Success;
+            PQZStatus operationStatus = PQZStatus.OK;
 
-            if (res.ResponseStatus == PQZStatus.Success)
+            if (res.ResponseStatus == PQZStatus.OK)
             {
                 FENROBEXRecordBase resRecord = res.Response.GetRecords()[0];
 
@@ -500,7 +500,7 @@ namespace FENROBEX.Client.Infrastructers.Utils
                 else
                 {
                     /* Not suppose to arrive ;) , error shouldn't happened */
-                    operationStatus = PQZStatus.CommunicationFailure;
+                    operationStatus = PQZStatus.FAILED_TO_CONNECT;
                 }
             }
             else
@@ -518,7 +518,7 @@ namespace FENROBEX.Client.Infrastructers.Utils
         /// <returns></returns>
         public static FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer> ParseOperationResponseRecord(FENROBEXRecordBase resRecord)
         {
-            PQZStatus operationStatus = PQZStatus.Success;
+            PQZStatus operationStatus = PQZStatus.OK;
             ConfigurationParameterAndValueContainer result = null;
 
             if (resRecord is ErrorRecord)
@@ -535,7 +535,7 @@ namespace FENROBEX.Client.Infrastructers.Utils
             else
             {
                 /* Not suppose to arrive ;) , error shouldn't happened */
-                operationStatus = PQZStatus.CommunicationFailure;                
+                operationStatus = PQZStatus.FAILED_TO_CONNECT;                
             }
 
             return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(result, operationStatus);
@@ -548,7 +548,7 @@ namespace FENROBEX.Client.Infrastructers.Utils
         /// <returns></returns>
         public static FENROBEXResultStatusPair<Dictionary<PQZDateTime, ConfigurationParameterAndValueContainer>> ParseBaseConfigurationResponseRecord(FENROBEXRecordBase resRecord)
         {
-            PQZStatus operationStatus = PQZStatus.Success;
+            PQZStatus operationStatus = PQZStatus.OK;
             Dictionary<PQZDateTime, ConfigurationParameterAndValueContainer> result = null;
 
             if (resRecord is ErrorRecord)
@@ -564,7 +564,7 @@ namespace FENROBEX.Client.Infrastructers.Utils
             else
             {
                 /* Not suppose to arrive ;) , error shouldn't happened */
-                operationStatus = PQZStatus.CommunicationFailure;
+                operationStatus = PQZStatus.FAILED_TO_CONNECT;
             }
 
             return new FENROBEXResultStatusPair<Dictionary<PQZDateTime, ConfigurationParameterAndValueContainer>>(result, operationStatus);
@@ -577,7 +577,7 @@ namespace FENROBEX.Client.Infrastructers.Utils
         /// <returns></returns>
         public static FENROBEXResultStatusPair<Tuple<MeasurementParameterAndValuesContainer, List<PQZDateTime>>> ParseBaseDataRecordResponse(FENROBEXRecordBase resRecord)
         {
-            PQZStatus operationStatus = PQZStatus.Success;
+            PQZStatus operationStatus = PQZStatus.OK;
             Tuple<MeasurementParameterAndValuesContainer, List<PQZDateTime>> result = null;
 
             if (resRecord == null) /* no records in the result */
@@ -626,28 +626,28 @@ namespace FENROBEX.Client.Infrastructers.Utils
             {
                 case ConnectionState.FailToConnect:
                 case ConnectionState.AuthenticationRequired:
-                    return PQZStatus.AuthenticationRequired;
+                    return PQZStatus.SERVER_LOGIN_REQUIRED;
 
                 case ConnectionState.LicenceRequired:
-                    return PQZStatus.LicenceRequired;
+                    return PQZStatus.LICENSE_NOT_INSTALLED;
 
                 case ConnectionState.ServerNotExists:
-                    return PQZStatus.ServerNotFound;
+                    return PQZStatus.SERVER_NOT_EXISTS;
 
                 case ConnectionState.LicenseExpired:
-                    return PQZStatus.LicenseExpired;
+                    return PQZStatus.LICENSE_EXPIRED;
 
                 case ConnectionState.LicenseInvalid:
-                    return PQZStatus.LicenseInvalid;
+                    return PQZStatus.LICENSE_INVALID;
 
                 case ConnectionState.LicenseUpgradeNeeded:
-                    return PQZStatus.LicenseUpgradeNeeded;
+                    return PQZStatus.LICENSE_UPGRADE_NEEDED;
 
                 case ConnectionState.Initializing:
-                    return PQZStatus.ConnectingToSever;
+                    return PQZStatus.SERVER_INITIALIZING;
 
                 default:
-                    return PQZStatus.Success;
+                    return PQZStatus.OK;
             }
         }
         
@@ -695,14 +695,14 @@ namespace FENROBEX.Client.Infrastructers.Utils
         /// <returns>ConfigurationParameterAndValueContainer.</returns>
         public static FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer> ParseInstantConfigurationResponse(FENROBEXResultStatusPair<FENROBEXResponse> response)
         {
-            if (response.ResponseStatus != PQZStatus.Success)
+            if (response.ResponseStatus != PQZStatus.OK)
             {
                 return FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>.GetErrorResult(response.ResponseStatus);
             }
 
             if (response.Response.RecordsCount == 0)
             {
-                return FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>.GetErrorResult(PQZStatus.EmptyResponse);
+                return FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>.GetErrorResult(PQZStatus.NoRecordsInResponse);
             }
 
             /* just one record should arrive */
@@ -729,10 +729,10 @@ namespace FENROBEX.Client.Infrastructers.Utils
             if (instRec == null)
             {
                 UILoggerUtils.LogError("Wrong type of record: expected InstantConfigurationRecord ,arrived ");
-                return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, PQZStatus.CommunicationFailure);
+                return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, PQZStatus.FAILED_TO_CONNECT);
             }
 
-            return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(instRec.Configuration, PQZStatus.Success);
+            return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(instRec.Configuration, PQZStatus.OK);
         }
 
         /// <summary>

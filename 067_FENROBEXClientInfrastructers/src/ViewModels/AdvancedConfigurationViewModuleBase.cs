@@ -10,10 +10,7 @@ using FENROBEX.Data.Configurations.ElectricalMapping;
 using FENROBEX.Client.Infrastructers.ViewModels.Configuration;
 using System.Collections.ObjectModel;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Common.Description;
 using FENROBEX.Translator;
-using FENROBEX.CommonUI.Services.StatusBar;
-using FENROBEX.CommonUI.Services.MdiStatusBar;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.Configurations.Enums;
@@ -127,7 +124,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                         foreach (UInt32 physicalChannel in new List<UInt32>(physicalChannels))
                         {
                             Byte multiplier;
-                            ChannelConfiguration multiplierConfiguration = new ChannelConfiguration(StandardConfigurationEnum.PQ_PREF_MULTIPLIER_RATIO_FOR_CHANNEL, FENROBEXType.Byte, physicalChannel);
+                            ChannelConfiguration multiplierConfiguration = new ChannelConfiguration(StandardConfigurationEnum.PQ_PREF_MULTIPLIER_RATIO_FOR_CHANNEL, FENROBEXType.UINT1, physicalChannel);
                             if (presetConfigurations.TryGetConfigurationValue<Byte>(multiplierConfiguration, out multiplier))
                             {
                                 if (multiplier == 2)
@@ -582,7 +579,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                 var parameterBase = StandardConfigurationMapping.Instance.GetParameterBase((StandardConfigurationEnum)StandardConfigurationEnum.C_PREF_IS_SYNCHRONIZED_WITH_UNIT);
                 try
                 {
-                    pchVM_UpdateValueEvent(this, new ConfigurationUpdateArgs(parameterBase, new FENROBEXValue<Boolean>(value, FENROBEXType.Boolean), false));
+                    pchVM_UpdateValueEvent(this, new ConfigurationUpdateArgs(parameterBase, new FENROBEXValue<Boolean>(value, FENROBEXType.BOOL), false));
                 }
                 catch (Exception ex)
                 {
@@ -1202,7 +1199,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
         {
             String name;
 
-            NetworkFeederConfiguration configuration = new NetworkFeederConfiguration(StandardConfigurationEnum.C_PREF_NETWORK_NAME, FENROBEXType.String, id, true);
+            NetworkFeederConfiguration configuration = new NetworkFeederConfiguration(StandardConfigurationEnum.C_PREF_NETWORK_NAME, FENROBEXType.STRING, id, true);
             if (!presetConfigurations.TryGetConfigurationValue<String>(configuration, out name))
             {
                 name = TranslationManager.Instance.TranslateOrSetDefault("Inf_AdvancedConfigurationsNetworkDefaultName", "Network") + " " + id;

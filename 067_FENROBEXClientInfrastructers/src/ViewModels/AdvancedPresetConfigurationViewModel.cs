@@ -38,7 +38,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
         /// </summary>
         public override void FireVirtualChanneChange(VirtualChannel channel, ItemVisualState state)
         {
-            if (state == ItemVisualState.Delete)
+            if (state == ItemVisualState.Deleted)
                 _deletedChannels.Add(channel);
         }
 
@@ -86,16 +86,16 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                 // Each physical value is written only when set; unset values leave the preset
                 // untouched. Each is narrowed to float, keyed by channel ID.
                 if (chn.Primary.HasValue)
-                    AddValue(StandardConfigurationEnum.PhysicalPrimaryKBase, FENROBEXType.Float, (float)chn.Primary, chn.ID);
+                    AddValue(StandardConfigurationEnum.PhysicalPrimaryKBase, FENROBEXType.REAL4, (float)chn.Primary, chn.ID);
 
                 if (chn.Secondary.HasValue)
-                    AddValue(StandardConfigurationEnum.PhysicalSecondaryKBase, FENROBEXType.Float, (float)chn.Secondary, chn.ID);
+                    AddValue(StandardConfigurationEnum.PhysicalSecondaryKBase, FENROBEXType.REAL4, (float)chn.Secondary, chn.ID);
 
                 if (chn.PhaseShift.HasValue)
-                    AddValue(StandardConfigurationEnum.PhysicalPhaseShift, FENROBEXType.Float, (float)chn.PhaseShift, chn.ID);
+                    AddValue(StandardConfigurationEnum.PhysicalPhaseShift, FENROBEXType.REAL4, (float)chn.PhaseShift, chn.ID);
 
                 if (chn.DCOffset.HasValue)
-                    AddValue(StandardConfigurationEnum.DCOffsetAdjustment, FENROBEXType.Float, (float)chn.DCOffset, chn.ID);
+                    AddValue(StandardConfigurationEnum.DCOffsetAdjustment, FENROBEXType.REAL4, (float)chn.DCOffset, chn.ID);
 
             }
 
@@ -107,7 +107,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
             {
                 // Networks and feeders both use the NetworkName parameter; the last constructor
                 // argument tells them apart.
-                NetworkFeederConfiguration networkConfig = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkName, FENROBEXType.String, network.ID, true);
+                NetworkFeederConfiguration networkConfig = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkName, FENROBEXType.STRING, network.ID, true);
                 AddValue(networkConfig, network.NetworkName);
 
                 foreach (VirtualChannel virCh in network.LogicalChannels)
@@ -115,7 +115,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
 
                 foreach (FeederNodeViewModel feeder in network.Feeders)
                 {
-                    NetworkFeederConfiguration feederConfig = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkName, FENROBEXType.String, feeder.ID, false);
+                    NetworkFeederConfiguration feederConfig = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkName, FENROBEXType.STRING, feeder.ID, false);
                     AddValue(feederConfig, feeder.FeederName);
 
                     foreach (VirtualChannel virCh in feeder.Channels)
@@ -143,7 +143,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
         /// </summary>
         private bool ShouldOverrideSummaries()
         {
-            return _fileFormat == SupportedFileFormatType.Pqz;
+            return _fileFormat == SupportedFileFormatType.PQZ;
         }
 
         /// <summary>

@@ -409,7 +409,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                     break;
             }
 
-            _presetConfigurations.AddParamWithValue(StandardConfigurationEnum.NominalFrequency, realVal);
+            _presetConfigurations.AddParamWithValue(StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, realVal);
 
             // Unparsable nominals fall back to 400 V and 50 A before being written to channels.
             if (!double.TryParse(VoltageNominal, out double voltage))
@@ -420,8 +420,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
 
             // These two keys are reused as lookup keys, with their Channel retargeted for each
             // channel visited.
-            var tagSelectionConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelTagSelection, FENROBEXType.UInt8, 1);
-            var tagConfigConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelTagConfig, FENROBEXType.UInt8, 1);
+            var tagSelectionConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelTagSelection, FENROBEXType.UINT1, 1);
+            var tagConfigConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelTagConfig, FENROBEXType.UINT1, 1);
 
             // The loop iterates over a snapshot copy because the body calls AddParamWithValue on
             // the same container while walking it.
@@ -446,7 +446,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                                 case ChannelTypeEnum.ChannelIsCurrent:
                                     if (((FENROBEXValue<byte>)paramAndVal.ConfigurationValue).Value != (byte)SelectedTopology)
                                     {
-                                        var puw = new ChannelConfiguration(StandardConfigurationEnum.ChannelPartOfPUW, FENROBEXType.Boolean, ctaC.Channel);
+                                        var puw = new ChannelConfiguration(StandardConfigurationEnum.ChannelPartOfPUW, FENROBEXType.BOOL, ctaC.Channel);
                                         _presetConfigurations.AddParamWithValue(puw, false);
                                     }
                                     break;
@@ -637,8 +637,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
         /// </summary>
         private double FindVoltageNominal()
         {
-            var tagSelectionConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelTagSelection, FENROBEXType.UInt8, 1);
-            var tagConfigConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelTagConfig, FENROBEXType.UInt8, 1);
+            var tagSelectionConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelTagSelection, FENROBEXType.UINT1, 1);
+            var tagConfigConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelTagConfig, FENROBEXType.UINT1, 1);
             foreach (var paramAndVal in _presetConfigurations.GetAllConfigurationsParameterAndValues())
             {
                 switch (paramAndVal.ConfigurationParameter)
@@ -675,7 +675,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
         /// </summary>
         private double FindCurentNominal()
         {
-            var tagSelectionConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelTagSelection, FENROBEXType.UInt8, 1);
+            var tagSelectionConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelTagSelection, FENROBEXType.UINT1, 1);
             foreach (var paramAndVal in _presetConfigurations.GetAllConfigurationsParameterAndValues())
             {
                 switch (paramAndVal.ConfigurationParameter)
@@ -703,7 +703,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
         private FrequencyTypeEnum GetFriquencyNominal()
         {
             FrequencyTypeEnum freqType;
-            if (_presetConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.NominalFrequency, out double val))
+            if (_presetConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, out double val))
             {
                 // Stored frequencies are bucketed by threshold. Up to 55 maps to 50 Hz, above 55
                 // up to 100 maps to 60 Hz, and anything higher maps to 400 Hz. A missing value

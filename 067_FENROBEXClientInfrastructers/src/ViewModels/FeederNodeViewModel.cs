@@ -337,12 +337,12 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                     {
                         UILoggerUtils.LogException(e, false);
                     }
-                    BaseConfiguration topologyConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederTopology, FENROBEXType.Unsigned8bit, ID);
+                    ConfigurationParameterBase topologyConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederTopology, FENROBEXType.UINT1, ID, false);
                     if (_source != null)
                     {
                         // The topology is sent as an unsigned 8-bit value, so the numeric value of
                         // each enum member must fit in a byte.
-                        _source.UpdateValues(this, new ConfigurationUpdateArgs(topologyConfiguration, new FENROBEXValue<Byte>((Byte)_topology, FENROBEXType.Unsigned8bit)));
+                        _source.UpdateValues(this, new ConfigurationUpdateArgs(topologyConfiguration, new FENROBEXValue<Byte>((Byte)_topology, FENROBEXType.UINT1)));
                     }
                 }
                 // Raised through the current dispatcher, so the binding reads the value back after
@@ -360,13 +360,13 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
             set
             {
                 _customerServed = value;
-                BaseConfiguration baseLineConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederRelEnergyLossCA, FENROBEXType.Double, ID);
+                ConfigurationParameterBase baseLineConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederRelEnergyLossCA, FENROBEXType.REAL8, ID, false);
                 double dValue;
                 // Text that does not parse is stored but not sent. The indexer reports it as a
                 // validation error.
                 if (_source != null && double.TryParse(_customerServed, out dValue))
                 {
-                    _source.UpdateValues(this, new ConfigurationUpdateArgs(baseLineConfiguration, new FENROBEXValue<Double>(dValue, FENROBEXType.Double)));
+                    _source.UpdateValues(this, new ConfigurationUpdateArgs(baseLineConfiguration, new FENROBEXValue<Double>(dValue, FENROBEXType.REAL8)));
                 }
             }
         }
@@ -379,10 +379,10 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
             set
             {
                 _name = value;
-                BaseConfiguration nameConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.UnicodeString, ID);
+                ConfigurationParameterBase nameConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.STRING, ID, false);
                 if (_source != null)
                 {
-                    _source.UpdateValues(this, new ConfigurationUpdateArgs(nameConfiguration, new FENROBEXValue<string>(_name, FENROBEXType.UnicodeString)));
+                    _source.UpdateValues(this, new ConfigurationUpdateArgs(nameConfiguration, new FENROBEXValue<string>(_name, FENROBEXType.STRING)));
                 }
             }
         }
@@ -429,16 +429,16 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
             {
                 if (_source != null)
                 {
-                    BaseConfiguration configuration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederEnabled, FENROBEXType.Boolean, ID);
-                    _source.UpdateValues(this, new ConfigurationUpdateArgs(configuration, new FENROBEXValue<Boolean>(true, FENROBEXType.Boolean)));
-                    configuration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.UnicodeString, ID);
-                    _source.UpdateValues(this, new ConfigurationUpdateArgs(configuration, new FENROBEXValue<string>(_name, FENROBEXType.UnicodeString)));
-                    configuration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederRelEnergyLossCA, FENROBEXType.Double, ID);
-                    _source.UpdateValues(this, new ConfigurationUpdateArgs(configuration, new FENROBEXValue<Double>(Convert.ToDouble(_customerServed), FENROBEXType.Double)));
-                    configuration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederTopology, FENROBEXType.Unsigned8bit, ID);
-                    _source.UpdateValues(this, new ConfigurationUpdateArgs(configuration, new FENROBEXValue<Byte>((Byte)_topology, FENROBEXType.Unsigned8bit)));
-                    configuration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederNetTreeID, FENROBEXType.Unsigned32bit, ID);
-                    _source.UpdateValues(this, new ConfigurationUpdateArgs(configuration, new FENROBEXValue<UInt32>(this.NetworkID, FENROBEXType.Unsigned32bit)));
+                    ConfigurationParameterBase configuration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederEnabled, FENROBEXType.BOOL, ID, false);
+                    _source.UpdateValues(this, new ConfigurationUpdateArgs(configuration, new FENROBEXValue<Boolean>(true, FENROBEXType.BOOL)));
+                    configuration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.STRING, ID, false);
+                    _source.UpdateValues(this, new ConfigurationUpdateArgs(configuration, new FENROBEXValue<string>(_name, FENROBEXType.STRING)));
+                    configuration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederRelEnergyLossCA, FENROBEXType.REAL8, ID, false);
+                    _source.UpdateValues(this, new ConfigurationUpdateArgs(configuration, new FENROBEXValue<Double>(Convert.ToDouble(_customerServed), FENROBEXType.REAL8)));
+                    configuration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederTopology, FENROBEXType.UINT1, ID, false);
+                    _source.UpdateValues(this, new ConfigurationUpdateArgs(configuration, new FENROBEXValue<Byte>((Byte)_topology, FENROBEXType.UINT1)));
+                    configuration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederNetTreeID, FENROBEXType.UINT4, ID, false);
+                    _source.UpdateValues(this, new ConfigurationUpdateArgs(configuration, new FENROBEXValue<UInt32>(this.NetworkID, FENROBEXType.UINT4)));
                 }
             }
             catch (Exception e)
@@ -457,12 +457,12 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
             {
                 if (_source != null)
                 {
-                    BaseConfiguration configuration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederEnabled, FENROBEXType.Boolean, ID);
-                    _source.UpdateValues(this, new ConfigurationUpdateArgs(configuration, new FENROBEXValue<Boolean>(false, FENROBEXType.Boolean)));
-                    configuration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.UnicodeString, ID);
-                    _source.UpdateValues(this, new ConfigurationUpdateArgs(configuration, new FENROBEXValue<string>("Feeder " + ID.ToString(), FENROBEXType.UnicodeString)));
-                    configuration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederNetTreeID, FENROBEXType.Unsigned32bit, ID);
-                    _source.UpdateValues(this, new ConfigurationUpdateArgs(configuration, new FENROBEXValue<UInt32>(2147483647u, FENROBEXType.Unsigned32bit)));
+                    ConfigurationParameterBase configuration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederEnabled, FENROBEXType.BOOL, ID, false);
+                    _source.UpdateValues(this, new ConfigurationUpdateArgs(configuration, new FENROBEXValue<Boolean>(false, FENROBEXType.BOOL)));
+                    configuration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.STRING, ID, false);
+                    _source.UpdateValues(this, new ConfigurationUpdateArgs(configuration, new FENROBEXValue<string>("Feeder " + ID.ToString(), FENROBEXType.STRING)));
+                    configuration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederNetTreeID, FENROBEXType.UINT4, ID, false);
+                    _source.UpdateValues(this, new ConfigurationUpdateArgs(configuration, new FENROBEXValue<UInt32>(2147483647u, FENROBEXType.UINT4)));
                 }
             }
             catch (Exception e)
@@ -540,8 +540,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                 {
                     if (string.IsNullOrEmpty(FeederName))
                     {
-                        var config = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.UnicodeString, ID);
-                        var configArgs = new ConfigurationUpdateArgs(config, new FENROBEXValue<String>(_name, FENROBEXType.UnicodeString));
+                        var config = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.STRING, ID, false);
+                        var configArgs = new ConfigurationUpdateArgs(config, new FENROBEXValue<String>(_name, FENROBEXType.STRING));
                         configArgs.IsInvalid = true;
                         if (_source != null)
                         {
@@ -551,8 +551,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                     }
                     if (FeederName.Length > 128)
                     {
-                        var config = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.UnicodeString, ID);
-                        var configArgs = new ConfigurationUpdateArgs(config, new FENROBEXValue<string>(_name, FENROBEXType.UnicodeString));
+                        var config = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.STRING, ID, false);
+                        var configArgs = new ConfigurationUpdateArgs(config, new FENROBEXValue<string>(_name, FENROBEXType.STRING));
                         configArgs.IsInvalid = true;
                         _source.UpdateValues(this, configArgs);
                         return TranslationManager.Instance.TranslateOrSetDefault("Inf_InputValidation_FeederNameIsToLong", "Feeder name is too long");

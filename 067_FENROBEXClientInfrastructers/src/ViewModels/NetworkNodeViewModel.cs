@@ -61,7 +61,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
         /// <param name="feedersChannels">Potrebno za kreiranje napajanja koja pripadaju mreži</param>
         /// <param name="source">Izvor kroz koji se šalju informacije</param>
         /// <param name="visulaState">Vizuelno stanje mreže-Promenjena, dodata</param>
-        public NetworkNodeViewModel(uint networkID, string networkName, IEnumerable<VirtualChannel> networkLogicalChannels, IEnumerable<VirtualChannel> feedersChannels, INetworkDataSource source, bool isEditable, ItemVisualState visulaState = ItemVisualState.None,Data.Configurations.ConfigurationParameterAndValueContainer presetConfigurations = null)
+        public NetworkNodeViewModel(uint networkID, string networkName, IEnumerable<VirtualChannel> networkLogicalChannels, IEnumerable<VirtualChannel> feedersChannels, INetworkDataSource source, bool isEditable, ItemVisualState visulaState = ItemVisualState.None,FENROBEX.Data.Configurations.ConfigurationParameterAndValueContainer presetConfigurations = null)
             : base(networkName)
         {    
             // Assigning through the property also pushes the name to the device configuration, and
@@ -194,8 +194,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
             set
             {
                 _name = value;
-                var config = new FENROBEX.Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c167_Field_ItemName, Data.Configurations.Enums.FENROBEXType.FENROBEX_STRING, ID, true);
-                _source?.UpdateValues(this, new ConfigurationUpdateArgs(config, new FENROBEXValue<string>(_name, Data.Configurations.Enums.FENROBEXType.FENROBEX_STRING)));
+                var config = new FENROBEX.Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c167_Field_ItemName, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING, ID, true);
+                _source?.UpdateValues(this, new ConfigurationUpdateArgs(config, new FENROBEXValue<string>(_name, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING)));
 
             }
         }
@@ -288,7 +288,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
 
         #region Feeder logic
 
-        private void CreateExistingFeeders(IEnumerable<VirtualChannel> feedersChannels, Data.Configurations.ConfigurationParameterAndValueContainer presetConfigurations, bool isEditable)
+        private void CreateExistingFeeders(IEnumerable<VirtualChannel> feedersChannels, FENROBEX.Data.Configurations.ConfigurationParameterAndValueContainer presetConfigurations, bool isEditable)
         {
             // With feeder channel data, one feeder is built per feeder ID found in that data, and
             // feeder 0 is skipped as "no feeder". Without it, the feeders are rebuilt from the
@@ -310,7 +310,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
 
 
 
-                        var feederNameConfig = new Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c167_Field_ItemName, FENROBEXType.FENROBEX_STRING, feeder.Key, false);
+                        var feederNameConfig = new FENROBEX.Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c167_Field_ItemName, FENROBEXType.STRING, feeder.Key, false);
                         string feederName;
                         // This path uses presetConfigurations without a null check, unlike the
                         // fallback path below.
@@ -320,7 +320,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                         }
 
                         double feederFactor;
-                        var factorConfig = new Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c2A_Field_HarmRatioBase, FENROBEXType.FENROBEX_SINGLE, feeder.Key, false);
+                        var factorConfig = new FENROBEX.Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c2A_Field_HarmRatioBase, FENROBEXType.REAL4, feeder.Key, false);
 
                         if (!presetConfigurations.TryGetConfigurationValue<double>(factorConfig, out feederFactor))
                         {
@@ -364,7 +364,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
 
                         if (presetConfigurations != null)
                         {
-                            var feederNameConfig = new Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c167_Field_ItemName, FENROBEXType.FENROBEX_STRING, feeder.Key, false);
+                            var feederNameConfig = new FENROBEX.Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c167_Field_ItemName, FENROBEXType.STRING, feeder.Key, false);
 
                             if (!presetConfigurations.TryGetConfigurationValue<string>(feederNameConfig, out feederName))
                             {
@@ -377,7 +377,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                         }
 
                         double feederFactor = 1.0;
-                        var factorConfig = new Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c2A_Field_HarmRatioBase, FENROBEXType.FENROBEX_SINGLE, feeder.Key, false);
+                        var factorConfig = new FENROBEX.Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c2A_Field_HarmRatioBase, FENROBEXType.REAL4, feeder.Key, false);
 
                         if (presetConfigurations != null)
                         {
@@ -813,14 +813,14 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                     // configuration knows about the error before the message is returned.
                     if (string.IsNullOrEmpty(NetworkName))
                     {
-                        var config = new ConfigurationUpdateArgs(new Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c167_Field_ItemName, Data.Configurations.Enums.FENROBEXType.FENROBEX_STRING, ID, true), new FENROBEXValue<string>(_name, Data.Configurations.Enums.FENROBEXType.FENROBEX_STRING), false);
+                        var config = new ConfigurationUpdateArgs(new FENROBEX.Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c167_Field_ItemName, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING, ID, true), new FENROBEXValue<string>(_name, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING), false);
                         config.IsInvalid = true;
                         _source?.UpdateValues(this, config);
                         return TranslationManager.Instance.TranslateOrSetDefault("Inf_InputValidation_NullIsNotAllowed", "Null is not allowed");
                     }
                     else if (NetworkName.Length > 128)
                     {
-                        var config = new ConfigurationUpdateArgs(new Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c167_Field_ItemName, Data.Configurations.Enums.FENROBEXType.FENROBEX_STRING, ID, true), new FENROBEXValue<string>(_name, Data.Configurations.Enums.FENROBEXType.FENROBEX_STRING), false);
+                        var config = new ConfigurationUpdateArgs(new FENROBEX.Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c167_Field_ItemName, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING, ID, true), new FENROBEXValue<string>(_name, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING), false);
                         config.IsInvalid = true;
                         _source?.UpdateValues(this, config);
                         return TranslationManager.Instance.TranslateOrSetDefault("Inf_InputValidation_NetworkNameIsToLong", "Network name is too long");
@@ -882,12 +882,12 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
         {
             try
             {
-                var config = new Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c167_Field_ItemName, Data.Configurations.Enums.FENROBEXType.FENROBEX_STRING, ID, true);
-                _source?.UpdateValues(this, new ConfigurationUpdateArgs(config, new FENROBEXValue<string>(_name, Data.Configurations.Enums.FENROBEXType.FENROBEX_STRING)));
+                var config = new FENROBEX.Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c167_Field_ItemName, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING, ID, true);
+                _source?.UpdateValues(this, new ConfigurationUpdateArgs(config, new FENROBEXValue<string>(_name, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING)));
                 // The device stores this IsConfigured flag as a byte even though the value is a
                 // bool; NotifyOnDelete clears it the same way.
-                config = new Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c109_Field_IsConfigured, Data.Configurations.Enums.FENROBEXType.FENROBEX_BYTE, ID, true);
-                _source?.UpdateValues(this, new ConfigurationUpdateArgs(config, new FENROBEXValue<bool>(true, Data.Configurations.Enums.FENROBEXType.FENROBEX_BYTE)));
+                config = new FENROBEX.Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c109_Field_IsConfigured, FENROBEX.Data.Configurations.Enums.FENROBEXType.UINT1, ID, true);
+                _source?.UpdateValues(this, new ConfigurationUpdateArgs(config, new FENROBEXValue<bool>(true, FENROBEX.Data.Configurations.Enums.FENROBEXType.UINT1)));
                 
                 foreach (VirtualChannel vch in LogicalChannels)
                 {
@@ -917,8 +917,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
         {
             try
             {
-                var config = new Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c109_Field_IsConfigured, Data.Configurations.Enums.FENROBEXType.FENROBEX_BYTE, ID, true);
-                _source?.UpdateValues(this, new ConfigurationUpdateArgs(config, new FENROBEXValue<bool>(false, Data.Configurations.Enums.FENROBEXType.FENROBEX_BYTE)));
+                var config = new FENROBEX.Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c109_Field_IsConfigured, FENROBEX.Data.Configurations.Enums.FENROBEXType.UINT1, ID, true);
+                _source?.UpdateValues(this, new ConfigurationUpdateArgs(config, new FENROBEXValue<bool>(false, FENROBEX.Data.Configurations.Enums.FENROBEXType.UINT1)));
                 foreach (FeederNodeViewModel f in Feeders)
                 {
                     foreach (var ch in f.Channels)

@@ -2,9 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
-using DevExpress.Xpf.Core.ImplementationHelpers;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.Assesors;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Translator;
@@ -123,18 +121,18 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
             {
                 // The channel type is resent with every primary change, so the receiver always
                 // gets it together with the nominal.
-                FireUpdate(StandardConfigurationEnum.IDC2HREZM2CCUChPrimaryNominalAmplitude, FENROBEXType.Single,
+                FireUpdate(StandardConfigurationEnum.IDC2HREZM2CCUChPrimaryNominalAmplitude, FENROBEXType.REAL4,
                     Primary.Value);
-                FireUpdate(StandardConfigurationEnum.IDC2HREZM2ChTypesUsed, FENROBEXType.Byte, (byte)ChannelType);
+                FireUpdate(StandardConfigurationEnum.IDC2HREZM2ChTypesUsed, FENROBEXType.UINT1, (byte)ChannelType);
             }
         }
         private void UpdateSecondary()
         {
             if (Secondary.HasValue)
             {
-                FireUpdate(StandardConfigurationEnum.IDC2HREZM2CCUChSecondaryNominalAmplitude, FENROBEXType.Single,
+                FireUpdate(StandardConfigurationEnum.IDC2HREZM2CCUChSecondaryNominalAmplitude, FENROBEXType.REAL4,
                     Secondary.Value);
-                FireUpdate(StandardConfigurationEnum.IDC2HREZM2ChTypesUsed, FENROBEXType.Byte, (byte)ChannelType);
+                FireUpdate(StandardConfigurationEnum.IDC2HREZM2ChTypesUsed, FENROBEXType.UINT1, (byte)ChannelType);
             }
         }
 
@@ -187,7 +185,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
 
                 // Sent on every assignment, including null, with no range check; only the string
                 // branch of ValidateProperty reports errors.
-                FireUpdate(StandardConfigurationEnum.IDC2HREZM2ChPhasePosition, FENROBEXType.Single, _phaseShift, true, false);
+                FireUpdate(StandardConfigurationEnum.IDC2HREZM2ChPhasePosition, FENROBEXType.REAL4, _phaseShift, true, false);
             }
         }
 
@@ -198,7 +196,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
             {
                 _DCoffset = value;
 
-                FireUpdate(StandardConfigurationEnum.IDC2HREZM2ChOffset, FENROBEXType.Single, _DCoffset, true, false);
+                FireUpdate(StandardConfigurationEnum.IDC2HREZM2ChOffset, FENROBEXType.REAL4, _DCoffset, true, false);
             }
         }
 

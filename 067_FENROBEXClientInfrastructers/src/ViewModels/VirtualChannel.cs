@@ -133,7 +133,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                 _tag = value;
                 // Sent before TagSource is told, so the device update goes out even when no tag
                 // source is set.
-                UpdateConfiguration(StandardConfigurationEnum.VIRTUAL_CHANNEL_TAG_CONFIG, FENROBEXType.FENROBEX_U_CHAR, (byte)value);
+                UpdateConfiguration(StandardConfigurationEnum.VIRTUAL_CHANNEL_TAG_CONFIG, FENROBEXType.UINT1, (byte)value);
                 if (TagSource != null)
                 {
                     // The flag stops OnTagUpdated from rebuilding this channel's tag list while it
@@ -267,7 +267,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                 // A null nominal is not reported. The last valid value stays pending until
                 // validation sends its own invalid update.
                 if(_nominal.HasValue)
-                    FireUpdate(StandardConfigurationEnum.VIRTUAL_CHANNEL_NOMINAL_CONFIG, FENROBEXType.FENROBEX_DOUBLE, value.Value);
+                    FireUpdate(StandardConfigurationEnum.VIRTUAL_CHANNEL_NOMINAL_CONFIG, FENROBEXType.REAL8, value.Value);
             }
         }
 
@@ -357,7 +357,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
             {
                 _topology = value;
                 if (_topology.HasValue)
-                    UpdateConfiguration(StandardConfigurationEnum.VIRTUAL_CHANNEL_TOPOLOGY, FENROBEXType.FENROBEX_U_CHAR, (byte)_topology.Value);
+                    UpdateConfiguration(StandardConfigurationEnum.VIRTUAL_CHANNEL_TOPOLOGY, FENROBEXType.UINT1, (byte)_topology.Value);
             }
         }
 
@@ -372,7 +372,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
             set
             {
                 _name = value;
-                UpdateConfiguration(StandardConfigurationEnum.VIRTUAL_CHANNEL_NAME_CONFIG, FENROBEXType.FENROBEX_STRING, value);
+                UpdateConfiguration(StandardConfigurationEnum.VIRTUAL_CHANNEL_NAME_CONFIG, FENROBEXType.STRING, value);
             }
         }
 
@@ -819,26 +819,26 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                     if (string.IsNullOrEmpty(_name))
                     {
                         errorMessage = TranslationManager.Instance.TranslateOrSetDefault("Inf_InputValidation_NullIsNotAllowed", "Null is not allowed");
-                        FireUpdate(StandardConfigurationEnum.VIRTUAL_CHANNEL_NAME_CONFIG, FENROBEXType.FENROBEX_STRING, string.Empty, true);
+                        FireUpdate(StandardConfigurationEnum.VIRTUAL_CHANNEL_NAME_CONFIG, FENROBEXType.STRING, string.Empty, true);
                     }
                     else if(_name.Length > 128)
                     {
                         errorMessage = TranslationManager.Instance.TranslateOrSetDefault("Inf_InputValidation_ChannelNameIsToLong", "Channel name is too long");
-                        FireUpdate(StandardConfigurationEnum.VIRTUAL_CHANNEL_NAME_CONFIG, FENROBEXType.FENROBEX_STRING, string.Empty, true);
+                        FireUpdate(StandardConfigurationEnum.VIRTUAL_CHANNEL_NAME_CONFIG, FENROBEXType.STRING, string.Empty, true);
                     }
                     break;
                 case "NominalStr":
                     errorMessage = PresetUtils.ValidateNumericValue(Nominal, NominalStr);
                     if (!string.IsNullOrEmpty(errorMessage))
                     {
-                        FireUpdate<double>(StandardConfigurationEnum.VIRTUAL_CHANNEL_NOMINAL_CONFIG, FENROBEXType.FENROBEX_DOUBLE, 0, true);
+                        FireUpdate<double>(StandardConfigurationEnum.VIRTUAL_CHANNEL_NOMINAL_CONFIG, FENROBEXType.REAL8, 0, true);
                     }
                     break;
                 case "Factor1Str":
                     errorMessage = PresetUtils.ValidateFactorNumericValue(Factor1, Factor1Str);
                     if (!string.IsNullOrEmpty(errorMessage))
                     {
-                        FireUpdate<double>(StandardConfigurationEnum.VIRTUAL_CHANNEL_FACTOR_1_CONFIG, FENROBEXType.FENROBEX_FLOAT, 0, true);
+                        FireUpdate<double>(StandardConfigurationEnum.VIRTUAL_CHANNEL_FACTOR_1_CONFIG, FENROBEXType.REAL4, 0, true);
                     }
                     break;
                 case "Factor2Str":
@@ -847,7 +847,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                         errorMessage = PresetUtils.ValidateFactorNumericValue(Factor2, Factor2Str);
                         if (!string.IsNullOrEmpty(errorMessage))
                         {
-                            FireUpdate<double>(StandardConfigurationEnum.VIRTUAL_CHANNEL_FACTOR_2_CONFIG, FENROBEXType.FENROBEX_FLOAT, 0, true);
+                            FireUpdate<double>(StandardConfigurationEnum.VIRTUAL_CHANNEL_FACTOR_2_CONFIG, FENROBEXType.REAL4, 0, true);
                         }
                     }
                     break;
@@ -857,7 +857,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                         errorMessage = PresetUtils.ValidateFactorNumericValue(Factor3, Factor3Str);
                         if (!string.IsNullOrEmpty(errorMessage))
                         {
-                            FireUpdate<double>(StandardConfigurationEnum.VIRTUAL_CHANNEL_FACTOR_3_CONFIG, FENROBEXType.FENROBEX_FLOAT, 0, true);
+                            FireUpdate<double>(StandardConfigurationEnum.VIRTUAL_CHANNEL_FACTOR_3_CONFIG, FENROBEXType.REAL4, 0, true);
                         }
                     }
                     break;
@@ -867,7 +867,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                         errorMessage = PresetUtils.ValidateFactorNumericValue(Factor4, Factor4Str);
                         if (!string.IsNullOrEmpty(errorMessage))
                         {
-                            FireUpdate<double>(StandardConfigurationEnum.VIRTUAL_CHANNEL_FACTOR_4_CONFIG, FENROBEXType.FENROBEX_FLOAT, 0, true);
+                            FireUpdate<double>(StandardConfigurationEnum.VIRTUAL_CHANNEL_FACTOR_4_CONFIG, FENROBEXType.REAL4, 0, true);
                         }
                     }
                     break;
@@ -907,7 +907,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                 // A missing channel is sent as 0, and a missing factor likewise as 0 in
                 // UpdateFactor.
                 uint newValue = value.HasValue ? value.Value : 0;
-                UpdateConfiguration(physical, FENROBEXType.FENROBEX_UNSIGNED_INT, newValue);
+                UpdateConfiguration(physical, FENROBEXType.UINT4, newValue);
             }
             catch (Exception e)
             {
@@ -920,7 +920,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
             try
             {
                 float newValue = value.HasValue ? value.Value : 0;
-                UpdateConfiguration(factor, FENROBEXType.FENROBEX_FLOAT, newValue);
+                UpdateConfiguration(factor, FENROBEXType.REAL4, newValue);
             }
             catch (Exception e)
             {
@@ -1014,7 +1014,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                     sex = ChannelTypeEnum.VIRTUAL;
                 else
                     sex = ChannelTypeEnum.VIRTUAL_SCALED;
-                FireUpdate(StandardConfigurationEnum.VIRTUAL_CHANNEL_TYPE_CONFIG, FENROBEXType.FENROBEX_U_CHAR, (byte)sex, isInValid);
+                FireUpdate(StandardConfigurationEnum.VIRTUAL_CHANNEL_TYPE_CONFIG, FENROBEXType.UINT1, (byte)sex, isInValid);
             }
         }
 

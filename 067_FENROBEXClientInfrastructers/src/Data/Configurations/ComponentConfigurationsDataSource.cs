@@ -18,6 +18,7 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations
     using FENROBEX.Translator;
     using TelroLor;
     using System.Text;
+    using FENROBEX.Data.Common;
 
     /// <summary>
     /// Containts all neccessary informations to show and edit the component configurations
@@ -122,7 +123,7 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations
             {
                 foreach (KeyValuePair<ConfigurationParameterBase, BaseValue> pair in _advanceConfigurationValues)
                 {
-                    configurationParameterAndValueContainer.Add(new ConfigurationParameterAndValue(pair.Key, pair.Value, PQZStatus.Normal));
+                    configurationParameterAndValueContainer.Add(new ConfigurationParameterAndValue(pair.Key, pair.Value, PQZStatus.OK));
                 }
             }
             if (configurationParameterAndValueContainer.Count == 0)
@@ -221,7 +222,7 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations
                     {
                         // Each code is turned into a double-typed parameter without splitting. An
                         // entry that is not a string throws on the cast.
-                        MeasurementParameterBase paramBase = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit((string)valObj, FENROBEXType.FENROBEXDouble, null, true);
+                        MeasurementParameterBase paramBase = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit((string)valObj, FENROBEXType.REAL8, null, true);
                         retList.Add(paramBase);
                     }
                     return retList;
@@ -809,7 +810,7 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations
                         {
                             break;
                         }
-                        value.UpdateValue(component, new FENROBEXValue<string>(componetName, FENROBEXType.FENROBEXString));
+                        value.UpdateValue(component, new FENROBEXValue<string>(componetName, FENROBEXType.STRING));
                         break;
                     }
                 }
@@ -901,7 +902,7 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations
                 List<Guid> newComponents = new List<Guid>();
                 foreach (ComponentConfigurationContainer configurationContainer in configurations)
                 {
-                    if (configurationContainer.Status == PQZStatus.Normal)
+                    if (configurationContainer.Status == PQZStatus.OK)
                     {
                         foreach (KeyValuePair<string, ConfigurationParameterAndValueContainer> item in configurationContainer.Configurations)
                         {

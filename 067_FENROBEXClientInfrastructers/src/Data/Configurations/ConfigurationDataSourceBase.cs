@@ -86,10 +86,10 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations
     }
 
     private static readonly StandardConfiguration _dbUserNameParameter = new StandardConfiguration(
-      FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.UserName, FENROBEX.Data.Configurations.Enums.FENROBEXType.ASCII);
+      FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_USER_NAME, FENROBEX.Data.Configurations.Enums.FENROBEXType.ASCII);
 
     private static readonly StandardConfiguration _dbUserPasswordParameter = new StandardConfiguration(
-      FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.Password, FENROBEX.Data.Configurations.Enums.FENROBEXType.ASCII);
+      FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_PASSWORD, FENROBEX.Data.Configurations.Enums.FENROBEXType.ASCII);
 
     private static readonly StandardConfiguration _dbTYpe =
       StandardConfigurationMapping.Instance.GetParameterBase(
@@ -196,7 +196,7 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations
     {
       var cconfigurations = new List<ClientConfigurationParameterAndValue>();
 
-      foreach (var configurationParameterAndValue in configurations)
+      foreach (ConfigurationParameterAndValue configurationParameterAndValue in configurations)
       {
         cconfigurations.Add(
           new ClientConfigurationParameterAndValue(configurationParameterAndValue, false, signAsReadonly == false));
@@ -274,6 +274,6 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations
       return sb.ToString();
     }
 
-    public CommonUI.Data.ServerCompositeKey ServerKey { get; set; }
+    public ServerCompositeKey ServerKey { get; set; }
   }
 }

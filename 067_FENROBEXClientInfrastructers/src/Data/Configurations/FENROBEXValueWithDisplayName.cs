@@ -1,5 +1,4 @@
 using System;
-using FENROBEX.CommonUI.Interfaces;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.Enums;
 

@@ -16,14 +16,14 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations
         /// </summary>
         private static HashSet<FENROBEXType> _vectorTypes = new HashSet<FENROBEXType>()
         {
-        FENROBEXType.FrequencyVector_Integer_ArrayUInt32,
-        FENROBEXType.FrequencyVector_Integer_UInt16,
-        FENROBEXType.IntegerVector_ArrayUInt32_Unsigned,
-        FENROBEXType.Vector_IntegerValue_Array_SByte,
+        FENROBEXType.VUINT4,
+        FENROBEXType.VUINT2,
+        FENROBEXType.VUINT4,
+        FENROBEXType.VINT1,
         FENROBEXType.Vector_IntegerValue_Array_Int16,
-        FENROBEXType.Vector_IntegerValue_Array_Int32,
-        FENROBEXType.Vector_IntegerValue_Array_Int64,
-        FENROBEXType.Vector_IntegerValue_Array_Unsigned};
+        FENROBEXType.VINT4,
+        FENROBEXType.VINT8,
+        FENROBEXType.VUINT4};
 
         private IDictionary<Guid, BaseValue> _map;
         private BaseValue _currentValue;

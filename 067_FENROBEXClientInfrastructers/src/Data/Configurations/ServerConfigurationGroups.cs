@@ -1,11 +1,5 @@
 using FENROBEX.Client.Infrastructers.Data.Configurations.MultipleComponentConfiguration;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.Emails;
-using FENROBEX.Data.Configurations.Events;
-using FENROBEX.Data.Configurations.GeneralConfiguration;
-using FENROBEX.Data.Configurations.Security;
-using FENROBEX.Data.Configurations.SMS;
-using FENROBEX.Data.Device.Tags;
 
 namespace FENROBEX.Client.Infrastructers.Data.Configurations
 {

@@ -7,7 +7,7 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations
   /// </summary>
   public class ServerDataSourceConfiguration : BaseDataSourceConfiguration
   {
-    public ServerDataSourceConfiguration(CommonUI.Data.ServerCompositeKey serverKey)
+    public ServerDataSourceConfiguration(ServerCompositeKey serverKey)
     {
       ServerKey = serverKey;
     }

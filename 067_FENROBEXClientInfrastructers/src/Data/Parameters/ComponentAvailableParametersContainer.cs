@@ -17,7 +17,6 @@ namespace FENROBEX.Client.Infrastructers.Data.Parameters
     using FENROBEX.Data.Configurations.ElectricalMapping;
     using FENROBEX.Data.Configurations.Enums;
     using FENROBEX.Data.Common.Units;
-    using FENROBEX.Data.Configurations.ParameterValueMapping;
     using FENROBEX.Data.Measurements;
     using FENROBEX.Data.Measurements.CustomParameter;
     using FENROBEX.Data.Measurements.Enums;
@@ -229,7 +228,7 @@ namespace FENROBEX.Client.Infrastructers.Data.Parameters
             }
             // This loop has no try/catch. An exception from the reader or from the filter (an
             // unsupported filter value) leaves the constructor.
-            List<CustomMeasurementParameter> customParameterList = PQZxmlReader.ReadCustomMeasurmentsParameters(customParameterFile);
+            List<CustomMeasurementParameter> customParameterList = PQZxmlReader.ReadCustomMeasurmentsParameters(customParameterFile).ToList();
             foreach (CustomMeasurementParameter param in customParameterList)
             {
                 // A custom parameter that already passes the filter is stored as is.
@@ -240,15 +239,15 @@ namespace FENROBEX.Client.Infrastructers.Data.Parameters
                 else if (isRT && param.Quantity == QuantityEnum.SampleAvg)
                 {                    
                     CustomMeasurementParameter min = param.Clone() as CustomMeasurementParameter;
-                    min.Quantity = QuantityEnum.Min;
+                    min.Quantity = QuantityEnum.QMIN;
                     AddCustomParameter(min);
 
                     CustomMeasurementParameter max = param.Clone() as CustomMeasurementParameter;
-                    max.Quantity = QuantityEnum.Max;
+                    max.Quantity = QuantityEnum.QMAX;
                     AddCustomParameter(max);
 
                     CustomMeasurementParameter avg = param.Clone() as CustomMeasurementParameter;
-                    avg.Quantity = QuantityEnum.Avg;
+                    avg.Quantity = QuantityEnum.QAVG;
                     AddCustomParameter(avg);
                 }
             }
@@ -264,7 +263,7 @@ namespace FENROBEX.Client.Infrastructers.Data.Parameters
             switch (_quantityFilter)
             {
                 case AvailableParameterQuantityFilter.MinMaxAvg:
-                    if (parameter.Quantity == QuantityEnum.Min || parameter.Quantity == QuantityEnum.Avg)
+                    if (parameter.Quantity == QuantityEnum.QMIN || parameter.Quantity == QuantityEnum.QAVG)
                     {
                         return true;
                     }
@@ -278,19 +277,19 @@ namespace FENROBEX.Client.Infrastructers.Data.Parameters
                 // Accepts both SampleAvg and Avg, unlike SampleOnly, which accepts SampleAvg
                 // alone.
                 case AvailableParameterQuantityFilter.SampleAvg:
-                    if (parameter.Quantity == QuantityEnum.SampleAvg || parameter.Quantity == QuantityEnum.Avg)
+                    if (parameter.Quantity == QuantityEnum.SampleAvg || parameter.Quantity == QuantityEnum.QAVG)
                     {
                         return true;
                     }
                     break;
                 case AvailableParameterQuantityFilter.Sum:
-                    if (parameter.Quantity == QuantityEnum.Sum)
+                    if (parameter.Quantity == QuantityEnum.QSUM)
                     {
                         return true;
                     }
                     break;
                 case AvailableParameterQuantityFilter.MinMaxAvgSum:
-                    if (parameter.Quantity == QuantityEnum.Min || parameter.Quantity == QuantityEnum.Avg || parameter.Quantity == QuantityEnum.Sum)
+                    if (parameter.Quantity == QuantityEnum.QMIN || parameter.Quantity == QuantityEnum.QAVG || parameter.Quantity == QuantityEnum.QSUM)
                     {
                         return true;
                     }
@@ -416,7 +415,7 @@ namespace FENROBEX.Client.Infrastructers.Data.Parameters
             else if (networkParameter.FeederNumber == 0)
             {
                 List<uint> feederNumbers = null;
-                if (_systemElectricalMap.TryGetFeeders(networkParameter.NetworkNumber, ref feederNumbers))
+                if (_systemElectricalMap.TryGetFeeders(networkParameter.NetworkNumber, out feederNumbers))
                 {
                     foreach (uint feederNumber in feederNumbers)
                     {
@@ -753,14 +752,14 @@ namespace FENROBEX.Client.Infrastructers.Data.Parameters
                     if (_groupToChannelParameterMapping.TryGetValue(FENROBEX.Data.Measurements.Enums.Group.Rms_new, out channels))
                     {
                         result = new ChannelMeasurementParameter(
-                            channelNumber: channelNumber,
+                            channelNum: channelNumber,
                             group: group,
-                            interval: new SyncInterval(IntervalSynchronized.Default61ColeResults),
-                            calculationBase: calculationBase,
+                            syncInterval: new SyncInterval(IntervalSynchronized.Default61ColeResults),
+                            calcBase: calculationBase,
                             quantity: quantity,
-                            averageCalculationType: AvgCalculationType.Rms,
-                            beginHarmonicNum: null,
-                            endHarmonicNum: null);
+                            avgType: AvgCalculationType.RMS,
+                            harmonicNumMin: null,
+                            harmonicNumMax: null);
                     }
                 }
                 else if (_groupToChannelParameterMapping.TryGetValue(group, out channels))
@@ -785,14 +784,14 @@ namespace FENROBEX.Client.Infrastructers.Data.Parameters
                     if (_groupToChannelParameterMapping.TryGetValue(FENROBEX.Data.Measurements.Enums.Group.Rms_new, out channels))
                     {
                         result = new ChannelMeasurementParameter(
-                            channelNumber: channelNumber,
+                            channelNum: channelNumber,
                             group: group,
-                            interval: new SyncInterval(IntervalSynchronized.Default61ColeRT),
-                            calculationBase: calculationBase,
+                            syncInterval: new SyncInterval(IntervalSynchronized.Default61ColeRT),
+                            calcBase: calculationBase,
                             quantity: quantity,
-                            averageCalculationType: AvgCalculationType.Rms, 
-                            beginHarmonicNum: null, 
-                            endHarmonicNum: null);
+                            avgType: AvgCalculationType.RMS, 
+                            harmonicNumMin: null, 
+                            harmonicNumMax: null);
                     }
                 }
                 else if (_groupToChannelParameterMapping.TryGetValue(group, out channels))

@@ -32,7 +32,7 @@ namespace FENROBEX.Client.Infrastructers.Data.RTData
             SystemIndex = systemIndex;
         }
 
-        public FENROBEX.Data.ServerCompositeKey ServerKey { get; set; }
+        public ServerCompositeKey ServerKey { get; set; }
 
         public System.Guid ComponentID { get; set; }
         public string DisplayName { get; set; }

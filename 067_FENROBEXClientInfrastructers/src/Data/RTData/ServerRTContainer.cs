@@ -1,7 +1,6 @@
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Server.RealtimeControllers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -20,7 +20,7 @@ namespace FENROBEX.Client.Infrastructers.Data.RTData
 
         public SystemFaultStatusType StatustType { get; set; }
         public PQZDateTime StartTime { get; set; }
-        public FENROBEX.Data.ServerCompositeKey ServerKey { get; set; }
+        public ServerCompositeKey ServerKey { get; set; }
         public Guid ComponentID { get; set; }
         public string DisplayName { get; set; }
 

@@ -1,22 +1,14 @@
 using System;
 using System.Linq;
 using FENROBEX.Data;
-using FENROBEX.Data.Common.Measurements;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.Calculation;
 using FENROBEX.Data.Configurations.Tag;
-using FENROBEX.Data.Configurations.Templates;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
-using FENROBEX.Client.Infrastructers.Controls.VirtualGridData.Flat;
-using FENROBEX.Data.Configurations.Measurement;
 using FENROBEX.Client.Infrastructers.Utils;
-using FENROBEX.Data.Configurations.Report;
 using FENROBEX.Client.Infrastructers.Events;
-using FENROBEX.Data.Configurations.Tree;
-using FENROBEX.Client.Infrastructers.Property;
 
 
 namespace FENROBEX.Client.Infrastructers.Data.Tags

@@ -29,13 +29,13 @@ namespace FENROBEX.Client.Infrastructers.Data.Upload
             List<string> invalidfiles = new List<string>();
             HashSet<SupportedFileFormatType> validFormats = new HashSet<SupportedFileFormatType>();
             List<string> validFiles = new List<string>();
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {                
                 foreach (var kvp in Files)
                 {
                     // Unknown formats and failed groups never become valid; their files are added
                     // to InvalidFiles below.
-                    if (kvp.Key !=  SupportedFileFormatType.Unknown && kvp.Value.ResponseStatus == PQZStatus.Success ) 
+                    if (kvp.Key !=  SupportedFileFormatType.NONE && kvp.Value.ResponseStatus == PQZStatus.OK ) 
                     {
                         // With one valid format it becomes FileFormat; with several, the last one
                         // in dictionary order wins unless overridden below.

@@ -115,7 +115,7 @@ namespace FENROBEX.Client.Infrastructers.Data.Workspace
             AngleMode = AngleModeEnum.Degrees;
             CalculationBaseMode = CalculationBaseMode.Calculate;
             EnergyChartLayout = EnergyChartLayoutType.Combined;
-            FlaggedDataMode = FlaggedDataMode.Exclude;
+            FlaggedDataMode = FlaggedDataMode.ExcludeFlaggedData;
             PhasorChartAggregationFactor = 2;
             ScatterParametersChartAggregationFactor = 10;
             ExportImageWidthInPx = 600;

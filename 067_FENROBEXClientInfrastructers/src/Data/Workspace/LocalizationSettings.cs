@@ -75,12 +75,12 @@ namespace FENROBEX.Client.Infrastructers.Data.Workspace
 
         public ManualUtcOffsetSettings()
         {
-            UTCOffsetType = UTCOffsetType.ManualUTCOffset;
+            UTCOffsetType = UTCOffsetType.Manual;
             ManualOffset = 0;
         }
 
         public ManualUtcOffsetSettings(float manualOffset)
-            : base(UTCOffsetType.ManualUTCOffset)
+            : base(UTCOffsetType.Manual)
         {
             ManualOffset = manualOffset;
         }
@@ -177,9 +177,9 @@ namespace FENROBEX.Client.Infrastructers.Data.Workspace
 
             //get the current culture date-time format to be the default
             if (System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.ShortTimePattern.Contains("tt"))
-                this.TimeFormat = TimeFormatEnum._12_Hour_Format_AM_PM;
+                this.TimeFormat = TimeFormatEnum.AM_PM;
             else
-                this.TimeFormat = TimeFormatEnum._24_Hour_Format;
+                this.TimeFormat = TimeFormatEnum.TwentyFourHours;
         }
 
         public ManualDateTimeFormat(DateOrderEnum dateOrder, TimeFormatEnum timeFormat)

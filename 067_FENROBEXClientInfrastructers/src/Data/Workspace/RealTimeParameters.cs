@@ -1,5 +1,4 @@
 using FENROBEX.Data.Measurements;
-using FENROBEX.PQZValue;
 using FENROBEX.PQZxml;
 using System;
 using System.Collections.Generic;

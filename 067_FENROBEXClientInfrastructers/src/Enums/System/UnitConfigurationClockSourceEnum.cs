@@ -60,6 +60,11 @@ namespace FENROBEX.Client.Infrastructers.Enums.System
         /// Synchronization using GPS sentence containing valid time. The sentence is parsed over Serial communication link that have to be connected and baud rate should be properly set.
         /// </summary>
         [LocalizedDescription("Inf_UnitConfigurationClockSourceEnum_GPSNoPPS", "GPS (No PPS)")]
-        GPSNOPPS = 8
+        GPSNOPPS = 8,
+        NA,
+        G5A,
+        G5B,
+        G5Ebyte,
+        G5EPPS
     }
 }

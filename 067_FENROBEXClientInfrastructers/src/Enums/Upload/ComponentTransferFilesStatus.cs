@@ -40,6 +40,7 @@ namespace FENROBEX.Client.Infrastructers.Enums.Upload
         /// Shown when the files are already processed.
         /// </summary>
         [LocalizedDescription("Inf_ComponentFileProcess_AlreadyProccesed", "Files are already proccesed")]
-        AlreadyProccesed
+        AlreadyProccesed,
+        AllfilesProcessed
     }
 }

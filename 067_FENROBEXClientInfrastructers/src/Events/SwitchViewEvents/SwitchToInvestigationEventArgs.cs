@@ -1,4 +1,3 @@
-using FENROBEX.Client.Infrastructers.ViewModels.Measurements;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.CommonUI.Data;
 

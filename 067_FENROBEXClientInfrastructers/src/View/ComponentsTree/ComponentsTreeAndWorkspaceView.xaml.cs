@@ -1,4 +1,3 @@
-using FENROBEX.Client.Infrastructers.ViewModels.Components;
 using System.Windows;
 using System.Windows.Controls;
 using DxTN = DevExpress.Xpf.Grid;

@@ -1,6 +1,5 @@
 using System.Windows;
 using FENROBEX.Client.Infrastructers.Enums;
-using FENROBEX.Client.Infrastructers.ViewModels.Navigation;
 using FENROBEX.Translator;
 
 namespace FENROBEX.Client.Infrastructers.View.Dialogs

@@ -161,7 +161,7 @@ namespace FENROBEX.Client.Infrastructers.View.Dialogs
                     var result = await _asyncAction(_actionParams, _cancelTokenSource.Token, UpdateNotificationMessage);
 
                     Result = result.Item1;
-                    if (result.Item1 != PQZStatus.IS_OK)
+                    if (result.Item1 != PQZStatus.OK)
                     {                        
 						VisualState = MessageWindowVisualState.Fail;
                     }
@@ -205,7 +205,7 @@ namespace FENROBEX.Client.Infrastructers.View.Dialogs
             }
             else
             {
-                e.Result = new Tuple<PQZStatus, string>(PQZStatus.IS_OK, TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_OperationSucceeded", "Operation succeeded."));
+                e.Result = new Tuple<PQZStatus, string>(PQZStatus.OK, TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_OperationSucceeded", "Operation succeeded."));
             }
         }
 
@@ -230,7 +230,7 @@ namespace FENROBEX.Client.Infrastructers.View.Dialogs
             var result = e.Result as Tuple<PQZStatus, string>;
 
             Result = result.Item1;
-            if (result.Item1 != PQZStatus.IS_OK)
+            if (result.Item1 != PQZStatus.OK)
             {	            
                 VisualState = MessageWindowVisualState.Fail;
             }

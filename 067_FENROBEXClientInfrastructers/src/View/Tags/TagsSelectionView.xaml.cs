@@ -1,11 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using FENROBEX.Client.Infrastructers.Interfaces;
 using FENROBEX.Client.Infrastructers.ViewModels.Tags;
-using FENROBEX.Client.Infrastructure.Controls.Tags;
-using FENROBEX.Client.Infrastructure.Controls.Tags.Events;
-using FENROBEX.Client.Infrastructers.Helpers;
-using FENROBEX.Client.Infrastructers.Helpers.Tags;
 using FENROBEX.Security;
 
 namespace FENROBEX.Client.Infrastructers.View.Tags

@@ -73,12 +73,12 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
                         // The icon is reloaded when the status drops to NotAssigned from a
                         // not-created or not-connected state, or from connected when no icon is
                         // loaded yet.
-                        if ((ComponentDBStatus == DataBaseStatus.DatabaseNotCreated || ComponentDBStatus == DataBaseStatus.DatabaseNotConnected) 
+                        if ((ComponentDBStatus == DataBaseStatus.DatabaseNotCreated || ComponentDBStatus == DataBaseStatus.NotConnected) 
                             && newDbStatus == DataBaseStatus.NotAssigned)
                         {
                             LoadIcon(ParentServerKey, ComponentKey);
                         }
-                        else if(ComponentDBStatus == DataBaseStatus.DatabaseConnected 
+                        else if(ComponentDBStatus == DataBaseStatus.Connected 
                             && newDbStatus == DataBaseStatus.NotAssigned 
                             && _imageSource == null)
                         {
@@ -90,8 +90,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
                         if (shouldResetComponentIcon)
                         {
                             if (ComponentDBStatus == DataBaseStatus.DatabaseNotCreated
-                                || ComponentDBStatus == DataBaseStatus.DatabaseNotConnected
-                                || ComponentDBStatus == DataBaseStatus.DatabaseVersionMismatch)
+                                || ComponentDBStatus == DataBaseStatus.NotConnected
+                                || ComponentDBStatus == DataBaseStatus.UpgradeNeeded)
                             {
                                 // Appends the key on every status change into these states, so
                                 // repeated changes can append it more than once.
@@ -176,7 +176,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
         /// </summary>
         public virtual void UpdateConfiguration(List<Tuple<ConfigurationParameterAndValue, DataUpdatedStatus>> values)
         {
-            var nameParm = new StandardConfiguration(StandardConfigurationEnum.DisplayName, FENROBEXType.StringType);
+            var nameParm = new StandardConfiguration(StandardConfigurationEnum.DisplayName, FENROBEXType.STRING);
             var t = values.Find(p => p.Item1.ConfigurationParameter.Equals(nameParm));
             if (t != null && t.Item2 == DataUpdatedStatus.Updated)
             {

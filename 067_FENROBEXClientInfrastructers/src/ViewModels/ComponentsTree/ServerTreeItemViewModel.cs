@@ -1,21 +1,14 @@
-using DevExpress.Mvvm.Native;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
 using FENROBEX.Data.Common.Attributes;
 using FENROBEX.Data.Common.Log;
-using FENROBEX.Client.Infrastructers.Controls.CommonTask;
-using FENROBEX.Client.Infrastructers.Controls.ComponentsTree.CommonTask;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Data.Tags;
-using FENROBEX.Client.Infrastructers.Dialogs;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.Infrastructers.Events;
 using FENROBEX.Client.Infrastructers.Events.DataUpdatedEvent;
 using FENROBEX.Client.Infrastructers.Events.Tags;
-using FENROBEX.Client.Infrastructers.Events.View;
 using FENROBEX.Client.Infrastructers.Globals;
-using FENROBEX.Client.Infrastructers.Resources.Strings;
-using FENROBEX.Client.Infrastructers.Response;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.Utils;
 using FENROBEX.Data.Common.Values;
@@ -23,14 +16,8 @@ using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Tag;
-using FENROBEX.AddOn.TaskUI.HostView.Services;
-using FENROBEX.Services.DataSvc.Common.Enums;
-using FENROBEX.Services.DataSvc.Common.Interfaces.Archiving;
-using FENROBEX.Services.DataSvc.Common.Interfaces.ArchivingConfigAndPermission;
 using FENROBEX.CommonUI.Data;
-using FENROBEX.CommonUI.Logging;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.CommonUI.Themes;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -45,7 +32,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Microsoft.Win32;
-using FENROBEX.Client.Infrastructers.Trends;
 
 namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
 {
@@ -544,7 +530,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
                     this._treeView,
                     args.ServerKey, args.ServerConfigurations, args.ServerConnectionState,
                     _supportRemoteServerHierarchy,
-                    parentServerKey: args.ParentServerKey, this.RootServerKey);
+                    parentServerKey: args.ParentServerKey, rootServerKey: this.RootServerKey);
                 parentServerTreeItemVM.Children.Add(serverTreeItemVM);
                 // The new item is stored in the parent's own map, not this one, so that FindServer
                 // and FindComponent can reach it through the chain of parent servers.
@@ -778,7 +764,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
                     _updateNumber = updateNumber;
                 }
 
-                if (configurations.TryGetConfigurationValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PRODUCT_VERSION), out version))
+                if (configurations.TryGetConfigurationValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_PRODUCT_VERSION), out version))
                 {
                     Version ver = null;
                     if (Version.TryParse(version, out ver))
@@ -1802,7 +1788,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
             Component comp;
             if (server != null && server.TryGetComponent(guid, out comp))
             {
-                var param = comp.GetConfigurationValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.UNIT_TYPE));
+                var param = comp.GetConfigurationValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_UNIT_TYPE));
                 if (param == null)
                     return;
                 var unitTypeValue = param.ConfigurationValue as FENROBEXValue<string>;

@@ -160,7 +160,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
             _dialogController = dialogController;
 
             eventAggregator.GetEvent<ServerDataUpdatedEvent>().Subscribe(UpdateTreeData);
-            eventAggregator.GetEvent<LicenseChangedEvent.ServerLicenseUpdatedEvent>().Subscribe(OnLicenseChanged);
+            eventAggregator.GetEvent<Infrastructers.Events.LicenseChangedEvent.ServerLicenseUpdatedEvent>().Subscribe(OnLicenseChanged);
 
             RootServers = new ObservableCollection<TreeItemViewModel>();
             _rootServersMap = new Dictionary<ServerCompositeKey, ServerTreeItemViewModel>();
@@ -506,7 +506,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
         protected virtual void OnLicenseChanged(ServerDataUpdatedEventArgs args)
         {
             Server localServer = _dataService.GetLocalServer();
-            if (localServer != null && localServer.LicenseType != FENROBEX.Data.License.FENROBEXLicenseType.None)
+            if (localServer != null && localServer.LicenseType != FENROBEX.Data.License.FENROBEXLicenseType.NotDefined)
             {
                 Dispatcher.Invoke(() => { ShowRootServer(localServer.GetServerCompositeKey()); });
 

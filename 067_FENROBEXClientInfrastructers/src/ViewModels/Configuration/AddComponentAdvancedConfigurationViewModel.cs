@@ -8,7 +8,6 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.PQZ_XML.Utils.PQZKeys;
 using FENROBEX.Translator;
 
 namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
@@ -162,7 +161,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
                 // The original parameter is kept, so IsSetTimeRangeParameter still matches and the
                 // range is revalidated.
-                ConfigurationUpdateArgs arg = new ConfigurationUpdateArgs(e.Parameter, new FENROBEXValue<bool>(pairIsEnable), false);
+                ConfigurationUpdateArgs arg = new ConfigurationUpdateArgs(e.Parameter, new FENROBEXValue<bool>(pairIsEnable, FENROBEXType.BOOL), false);
                 OnUpdateConfigurationValue(sender, arg);
             }
         }

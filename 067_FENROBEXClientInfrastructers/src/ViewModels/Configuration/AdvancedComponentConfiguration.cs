@@ -21,20 +21,13 @@ using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations;
 using FENROBEX.CommonUI.Commands;
-using FENROBEX.Client.Infrastructers.Naming;
-using FENROBEX.CommonUI.Service;
 using FENROBEX.Client.Infrastructers.ViewModels.Preset;
-using FENROBEX.Data.Configurations.Enums.Categories;
-using FENROBEX.CommonUI.Behaviors;
-using FENROBEX.Client.Infrastructers.Data.Tasks;
 using FENROBEX.Client.Infrastructers.Events;
 using FENROBEX.Data.Component;
 using FENROBEX.Data.Component.Enum;
-using FENROBEX.CommonUI.DataConverters.ConfigurationConverter;
 using System.Threading;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.Client.Infrastructers.ViewModels.Configuration;
-using FENROBEX.Data.Configurations.Enums.Categories.Ranges;
 using FENROBEX.Client.Infrastructers.Enums.System;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.Infrastructers.Events.SwitchViewEvents;
@@ -375,7 +368,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 // The device takes the sync source as its byte value.
                 var valueVariable = (byte)_selectedSource;
                 ConfigurationParameterAndValue val = new ConfigurationParameterAndValue(
-                    StandardConfigurationEnum.SelectedSyncSourceMode, new FENROBEXValue<byte>(valueVariable, FENROBEXType.BYTE));
+                    StandardConfigurationEnum.SelectedSyncSourceMode, new FENROBEXValue<byte>(valueVariable, FENROBEXType.UINT1));
                 conf.Add(val);
             }
             return conf;
@@ -416,9 +409,9 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                                 // A failed status or an empty reply uses up one of the 3 attempts
                                 // and waits 20 seconds. After 3 misses the block below cancels the
                                 // loop.
-                                if (confPairResp.ResponseStatus != PQZStatus.Success || confPairResp.Response.Count == 0)
+                                if (confPairResp.ResponseStatus != PQZStatus.OK || confPairResp.Response.Count == 0)
                                 {
-                                    if (confPairResp.ResponseStatus != PQZStatus.Success)
+                                    if (confPairResp.ResponseStatus != PQZStatus.OK)
                                     {
                                         UILoggerUtils.LogError(confPairResp.ResponseStatus.Description(), false);
                                     }
@@ -488,7 +481,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                                 cmp.ID,
                                 confParamsList);
                             var responce = confPairResp;
-                            if (responce.ResponseStatus != PQZStatus.Success)
+                            if (responce.ResponseStatus != PQZStatus.OK)
                             {
                                 UILoggerUtils.LogError(responce.ToString(), false);
                                 ConnectionError = true;
@@ -665,10 +658,10 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 SelectedSource = UnitConfigurationClockSourceEnum.Self;
                 byte valueVariable = (byte)SelectedSource;
                 ConfigurationParameterAndValue val = new ConfigurationParameterAndValue(
-                    StandardConfigurationEnum.SelectedSyncSourceMode, new FENROBEXValue<byte>(valueVariable, FENROBEXType.BYTE));
+                    StandardConfigurationEnum.SelectedSyncSourceMode, new FENROBEXValue<byte>(valueVariable, FENROBEXType.UINT1));
                 confParamsCont.Add(val);
                 var res = await _parent.ConfigurationService.SetInstantConfigurations(_parent.Configuration.ServerKey, _cmp.ID, confParamsCont);
-                if (res.ResponseStatus == PQZStatus.Success)
+                if (res.ResponseStatus == PQZStatus.OK)
                 {
                     confParamsCont.Clear();
                     // The device time is sent in UTC. The local offset goes in its own value.
@@ -681,14 +674,14 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                         new FENROBEXValue<PQZDateTime>(deviceLocalTime, FENROBEXType.TIMESPAN));
                     confParamsCont.Add(valPair);
                     valPair = new ConfigurationParameterAndValue(StandardConfigurationEnum.TimeZoneCorrectionFromUTC,
-                    new FENROBEXValue<int>((int)Math.Round(timeZoneOffset.TotalMinutes), FENROBEXType.INT));
+                    new FENROBEXValue<int>((int)Math.Round(timeZoneOffset.TotalMinutes), FENROBEXType.INT4));
                     confParamsCont.Add(valPair);
                     // Daylight saving is already part of the offset above, so it is sent as 0.
                     valPair = new ConfigurationParameterAndValue(StandardConfigurationEnum.DaylightSavingTimeOffset,
-                    new FENROBEXValue<int>(0, FENROBEXType.INT));
+                    new FENROBEXValue<int>(0, FENROBEXType.INT4));
                     confParamsCont.Add(valPair);
                     res = await _parent.ConfigurationService.SetInstantConfigurations(_parent.Configuration.ServerKey, _cmp.ID, confParamsCont);
-                    if (res.ResponseStatus == PQZStatus.Success)
+                    if (res.ResponseStatus == PQZStatus.OK)
                     {
                         VisualState = WizardVisualState.ApplyingSucceed;
                         NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_OperationSucceeded", "Operation succeeded.");
@@ -1128,7 +1121,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     {
                         // Channel descriptions and the zero-DC flag are kept in the preset only.
                         // They are not sent to the device.
-                        if(stdConfig.ParameterEnum != StandardConfigurationEnum.ChannelDescription)
+                        if(stdConfig.ParameterEnum != StandardConfigurationEnum.Channel_Description)
                             _changedConfigurations.Add(e.Parameter, e.Value);
                     }
                     else
@@ -1179,13 +1172,13 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             foreach (PhysicalChannelViewModel physicalChannel in PhysicalChannels)
             {
                 if (physicalChannel.Primary.HasValue)
-                    AddValue<float>(StandardConfigurationEnum.ChannelPrimary, FENROBEXType.FLOAT, physicalChannel.Primary.Value, physicalChannel.ID);
+                    AddValue<float>(StandardConfigurationEnum.ChannelPrimary, FENROBEXType.REAL4, physicalChannel.Primary.Value, physicalChannel.ID);
                 if (physicalChannel.Secondary.HasValue)
-                    AddValue<float>(StandardConfigurationEnum.ChannelSecondary, FENROBEXType.FLOAT, physicalChannel.Secondary.Value, physicalChannel.ID);
+                    AddValue<float>(StandardConfigurationEnum.ChannelSecondary, FENROBEXType.REAL4, physicalChannel.Secondary.Value, physicalChannel.ID);
                 if (physicalChannel.PhaseShift.HasValue)
-                    AddValue<float>(StandardConfigurationEnum.ChannelPhaseShift, FENROBEXType.FLOAT, physicalChannel.PhaseShift.Value, physicalChannel.ID);
+                    AddValue<float>(StandardConfigurationEnum.ChannelPhaseShift, FENROBEXType.REAL4, physicalChannel.PhaseShift.Value, physicalChannel.ID);
                 if (physicalChannel.DCOffset.HasValue)
-                    AddValue<float>(StandardConfigurationEnum.ChannelDCOffset, FENROBEXType.FLOAT, physicalChannel.DCOffset.Value, physicalChannel.ID);
+                    AddValue<float>(StandardConfigurationEnum.ChannelDCOffset, FENROBEXType.REAL4, physicalChannel.DCOffset.Value, physicalChannel.ID);
             }
 
             // Delete entries are added for every channel deleted since the last apply.
@@ -1219,7 +1212,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             // The nominal frequency is written only when a frequency is selected.
             if (Frequency != null)
             {
-                _presetConfigurations.AddParamWithValue<double>(StandardConfigurationEnum.NominalFrequency, Frequency.Frequency);
+                _presetConfigurations.AddParamWithValue<double>(StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, Frequency.Frequency);
             }
             ConfigurationParameterAndValueContainer result = new ConfigurationParameterAndValueContainer(_presetConfigurations);
             RemoveNotNeededParameters(ref result);
@@ -1307,21 +1300,21 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
                 // A communication error on the first request ends the check without cancelling the
                 // token.
-                if (confPairResp.ResponseStatus == PQZStatus.CommunicationError)
+                if (confPairResp.ResponseStatus == PQZStatus.FAILED_TO_CONNECT)
                 {
                     return;
                 }
-                while (confPairResp.ResponseStatus != PQZStatus.Success ||
+                while (confPairResp.ResponseStatus != PQZStatus.OK ||
                  confPairResp.Response.TryGetConfigurationValue(StandardConfigurationEnum.MACAddress, out string macAddress) == false || string.IsNullOrEmpty(macAddress))
                 {
                     ConnectionStatus = TranslationManager.Instance.TranslateOrSetDefault("Inf_UnitConfiguration_ErrorTimeConfigurations", "Error in retrieving time configurations, check connection configurations. trying again...");
-                    if (confPairResp.ResponseStatus != PQZStatus.Success)
+                    if (confPairResp.ResponseStatus != PQZStatus.OK)
                     {
                         UILoggerUtils.LogError(confPairResp.ResponseStatus.Description(), false);
                     }
                     // A communication error during the retries cancels the token, so no time
                     // polling starts.
-                    if (confPairResp.ResponseStatus == PQZStatus.CommunicationError)
+                    if (confPairResp.ResponseStatus == PQZStatus.FAILED_TO_CONNECT)
                     {
                         ConnectionStatus = TranslationManager.Instance.TranslateOrSetDefault("Inf_UnitConfiguration_ErrorRetrieveTimeConfigurations", "Could not retrieve time configurations.");
                         cts.Cancel();

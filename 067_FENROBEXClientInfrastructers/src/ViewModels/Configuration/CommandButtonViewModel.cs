@@ -48,7 +48,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     try
                     {
                         PQZStatus result = await commandFunct();
-                        if (result == PQZStatus.Success)
+                        if (result == PQZStatus.OK)
                         {
                             VisualState = WizardVisualState.DONE;
                             NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault(

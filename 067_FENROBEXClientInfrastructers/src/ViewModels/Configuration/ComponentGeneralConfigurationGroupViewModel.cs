@@ -12,8 +12,6 @@ using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Utilities;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Data.RecordsContainer.Configuration;
-using FENROBEX.Data.RecordsContainer.Configuration.Utilities;
 using FENROBEX.Translator;
 
 namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
@@ -32,7 +30,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
         /// up again.
         /// </summary>
         private static ConfigurationParameterBase _useServerTimeZoneParameter = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.UseServerTimeZone);
-        private static ConfigurationParameterBase _componentTimeZone = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ComponentTimeZone);
+        private static ConfigurationParameterBase _componentTimeZone = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_TIME_ZONE);
         
 	    private Services.ISecurityService _securityService;
 
@@ -85,7 +83,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 AddSingleConfiguration(false, configurationsMap, StandardConfigurationEnum.Altitude);
 
                 ConfigurationParameterBase useServerTimeZone = _mapper.GetParameterBase(StandardConfigurationEnum.UseServerTimeZone);
-                ConfigurationParameterBase componentTimeZone = _mapper.GetParameterBase(StandardConfigurationEnum.ComponentTimeZone);
+                ConfigurationParameterBase componentTimeZone = _mapper.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_TIME_ZONE);
 
                 //Add custom time zone config
                 IClientConfigurationParameterAndValue useServerTimeZoneParam, componentTimeZoneParam;

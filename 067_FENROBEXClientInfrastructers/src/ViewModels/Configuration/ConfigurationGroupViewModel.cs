@@ -183,7 +183,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     {
                         if (this._configurationsDataSource != null && !string.IsNullOrEmpty(this._configurationsDataSource.ServerKey.RootURL) && this._service.GetServer(this._configurationsDataSource.ServerKey).GetVersion() < new Version(1, 0, 5, 0))
                         {
-                            var val = new FENROBEXValue<string>(DataBaseType.MySQL.ToString(), FENROBEXType.String);
+                            var val = new FENROBEXValue<string>(DataBaseType.MySQL.ToString(), FENROBEXType.STRING);
 
                             if( parameter.OptionalValues != null && parameter.OptionalValues.Contains(val))
                                 parameter.OptionalValues.Remove(val);

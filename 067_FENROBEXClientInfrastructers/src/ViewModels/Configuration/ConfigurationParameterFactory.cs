@@ -9,7 +9,6 @@ using FENROBEX.Data.Component.Enum;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Notifications;
-using FENROBEX.Data.Device.Enum;
 using FENROBEX.Data.G3.Enums;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
@@ -99,7 +98,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 CustomConfiguration cc = paramAndValue.ConfigurationParameter as CustomConfiguration;
                 // This result is not used; the device type is read again when the gateway editor
                 // is built.
-                DeviceTypeEnum temp = dataSource.GetDeviceType();
+                string temp = dataSource.GetDeviceType();
                 CustomConfiguration tempConfig = new CustomConfiguration(CustomConfigurationEnum.Gatway_ConnectedComponents, cc.ParameterType);
                 if (cc.Equals(tempConfig))
                 {
@@ -158,11 +157,11 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                         // A missing or non-string value is shown as an empty string.
                         if (channelValue == null)
                         {
-                            channelValue = new FENROBEXValue<string>(string.Empty, FENROBEXType.String);
+                            channelValue = new FENROBEXValue<string>(string.Empty, FENROBEXType.STRING);
                         }
                         else if (channelValue.Value.Equals("Empty"))
                         {
-                            channelValue = new FENROBEXValue<string>(TranslationManager.Instance.TranslateOrSetDefault("System_General_DeviceWasNotCalibrated", "Device was not calibrated"), FENROBEXType.String);
+                            channelValue = new FENROBEXValue<string>(TranslationManager.Instance.TranslateOrSetDefault("System_General_DeviceWasNotCalibrated", "Device was not calibrated"), FENROBEXType.STRING);
                         }
                         else
                         {
@@ -195,13 +194,13 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                                         DateTime date = new DateTime(year, month, day);
                                         DateTime convertedDate = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(date);
                                         string format = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.ShortDateStandard, true);
-                                        channelValue = new FENROBEXValue<string>(convertedDate.ToString(format), FENROBEXType.String);
+                                        channelValue = new FENROBEXValue<string>(convertedDate.ToString(format), FENROBEXType.STRING);
                                     }
                                 }
                             }
                             catch
                             {
-                                channelValue = new FENROBEXValue<string>(TranslationManager.Instance.TranslateOrSetDefault("System_General_DeviceWasNotCalibrated", "Device was not calibrated"), FENROBEXType.String);
+                                channelValue = new FENROBEXValue<string>(TranslationManager.Instance.TranslateOrSetDefault("System_General_DeviceWasNotCalibrated", "Device was not calibrated"), FENROBEXType.STRING);
                             }
                         }
                         return new ConfigurationParameterViewModel(new ClientConfigurationParameterAndValue(
@@ -381,10 +380,10 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             FENROBEXType type = paramAndValue.ConfigurationParameter.ParameterType;
             switch (type)
             {
-                case FENROBEXType.Coordinates:
+                case FENROBEXType.GeographicCoordinates:
                     return new GeographicCoordinatesConfigurationViewModel(paramAndValue, shouldChangesBeIgnored);
 
-                case FENROBEXType.Double:
+                case FENROBEXType.REAL8:
                     DoubleConfigurationViewModel doubleParam = new DoubleConfigurationViewModel(paramAndValue, shouldChangesBeIgnored, AllowZero(paramAndValue.ConfigurationParameter))
                     {
                         AllowNullValues = false,
@@ -393,7 +392,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     doubleParam.ValidateNumericInput();
                     return doubleParam;
 
-                case FENROBEXType.Byte:
+                case FENROBEXType.UINT1:
                     ByteConfigurationViewModel byteParam = new ByteConfigurationViewModel(paramAndValue, shouldChangesBeIgnored)
                     {
                         AllowNullValues = false,
@@ -403,7 +402,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     byteParam.ValidateNumericInput();
                     return byteParam;
 
-                case FENROBEXType.ShortSigned:
+                case FENROBEXType.INT2:
                     ShortConfigurationViewModel shortParam = new ShortConfigurationViewModel(paramAndValue, shouldChangesBeIgnored, AllowZero(paramAndValue.ConfigurationParameter))
                     {
                         AllowNullValues = false,
@@ -412,7 +411,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     shortParam.ValidateNumericInput();
                     return shortParam;
 
-                case FENROBEXType.IntSigned:
+                case FENROBEXType.INT4:
                     IntConfigurationViewModel intParam = new IntConfigurationViewModel(paramAndValue, shouldChangesBeIgnored, AllowZero(paramAndValue.ConfigurationParameter))
                     {
                         AllowNullValues = false,
@@ -421,7 +420,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     intParam.ValidateNumericInput();
                     return intParam;
 
-                case FENROBEXType.Float:
+                case FENROBEXType.REAL4:
                     FloatConfigurationViewModel floatParam = new FloatConfigurationViewModel(paramAndValue, shouldChangesBeIgnored, AllowZero(paramAndValue.ConfigurationParameter))
                     {
                         AllowNullValues = false,
@@ -430,7 +429,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     floatParam.ValidateNumericInput();
                     return floatParam;
 
-                case FENROBEXType.LongSigned:
+                case FENROBEXType.INT8:
                     LongConfigurationViewModel longParam = new LongConfigurationViewModel(paramAndValue, shouldChangesBeIgnored, AllowZero(paramAndValue.ConfigurationParameter))
                     {
                         AllowNullValues = false,
@@ -439,7 +438,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     longParam.ValidateNumericInput();
                     return longParam;
 
-                case FENROBEXType.LongUnsigned:
+                case FENROBEXType.UINT8:
                     ULongConfigurationViewModel ulongParam = new ULongConfigurationViewModel(paramAndValue, shouldChangesBeIgnored, AllowZero(paramAndValue.ConfigurationParameter))
                     {
                         AllowNullValues = false,
@@ -450,7 +449,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
                 // ShortUnsigned and IntUnsigned both get the unsigned-short editor, while
                 // IntUnsigned16 gets the unsigned-int editor.
-                case FENROBEXType.ShortUnsigned:
+                case FENROBEXType.UINT2:
                 case FENROBEXType.IntUnsigned:
                     UShortConfigurationViewModel ushortParam = new UShortConfigurationViewModel(paramAndValue, shouldChangesBeIgnored, AllowZero(paramAndValue.ConfigurationParameter))
                     {
@@ -460,7 +459,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     ushortParam.ValidateNumericInput();
                     return ushortParam;
 
-                case FENROBEXType.IntUnsigned16:
+                case FENROBEXType.UINT4:
                     UIntConfigurationViewModel uintParam = new UIntConfigurationViewModel(paramAndValue, shouldChangesBeIgnored, AllowZero(paramAndValue.ConfigurationParameter))
                     {
                         AllowNullValues = false,
@@ -856,10 +855,10 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             FENROBEXType type = paramAndValue.ConfigurationParameter.ParameterType;
             switch (type)
             {
-                case FENROBEXType.Coordinates:
+                case FENROBEXType.GeographicCoordinates:
                     return new GeographicCoordinatesConfigurationViewModel(paramAndValue, false);
 
-                case FENROBEXType.Double:
+                case FENROBEXType.REAL8:
                     // AllowZero is given both to the constructor and as an initializer; the
                     // initializer runs after the constructor and is the value that stays. No
                     // ValidateNumericInput call is made here, unlike in the other overload.
@@ -871,7 +870,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                         IsEditable = paramAndValue.IsEditable
                     };
 
-                case FENROBEXType.Byte:
+                case FENROBEXType.UINT1:
                     return new ByteConfigurationViewModel(paramAndValue, false)
                     {
                         AllowNullValues = false,
@@ -880,7 +879,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                         IsEditable = paramAndValue.IsEditable
                     };
 
-                case FENROBEXType.ShortSigned:
+                case FENROBEXType.INT2:
                     return new ShortConfigurationViewModel(paramAndValue, false, AllowZero(paramAndValue.ConfigurationParameter))
                     {
                         AllowNullValues = false,
@@ -888,7 +887,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                         AllowOnlyPositiveValues = AllowOnlyPositiveValues(paramAndValue.ConfigurationParameter)
                     };
 
-                case FENROBEXType.IntSigned:
+                case FENROBEXType.INT4:
                     return new IntConfigurationViewModel(paramAndValue, false, AllowZero(paramAndValue.ConfigurationParameter))
                     {
                         AllowNullValues = false,
@@ -897,7 +896,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                         IsEditable = paramAndValue.IsEditable
                     };
 
-                case FENROBEXType.Float:
+                case FENROBEXType.REAL4:
                     // IsChanged is reset after construction, so the initial value is not marked as
                     // an edit. Float and ShortSigned do not copy IsEditable.
                     return new FloatConfigurationViewModel(paramAndValue, false, AllowZero(paramAndValue.ConfigurationParameter))
@@ -908,7 +907,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                         AllowOnlyPositiveValues = AllowOnlyPositiveValues(paramAndValue.ConfigurationParameter)
                     };
 
-                case FENROBEXType.LongSigned:
+                case FENROBEXType.INT8:
                     return new LongConfigurationViewModel(paramAndValue, false, AllowZero(paramAndValue.ConfigurationParameter))
                     {
                         AllowNullValues = false,
@@ -917,7 +916,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                         IsEditable = paramAndValue.IsEditable
                     };
 
-                case FENROBEXType.LongUnsigned:
+                case FENROBEXType.UINT8:
                     return new ULongConfigurationViewModel(paramAndValue, false, AllowZero(paramAndValue.ConfigurationParameter))
                     {
                         AllowNullValues = false,
@@ -926,7 +925,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                         IsEditable = paramAndValue.IsEditable
                     };
 
-                case FENROBEXType.ShortUnsigned:
+                case FENROBEXType.UINT2:
                 case FENROBEXType.IntUnsigned:
                     return new UShortConfigurationViewModel(paramAndValue, false, AllowZero(paramAndValue.ConfigurationParameter))
                     {
@@ -936,7 +935,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                         IsEditable = paramAndValue.IsEditable
                     };
 
-                case FENROBEXType.IntUnsigned16:
+                case FENROBEXType.UINT4:
                     return new UIntConfigurationViewModel(paramAndValue, false, AllowZero(paramAndValue.ConfigurationParameter))
                     {
                         AllowNullValues = false,

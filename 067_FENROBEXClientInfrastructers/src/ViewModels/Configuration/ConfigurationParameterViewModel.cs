@@ -201,36 +201,36 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             // of the result.
             switch (Parameter.ParameterType)
             {
-                case FENROBEXType.String:
+                case FENROBEXType.STRING:
                     newValues = CreateAndSortOptionalValues<string>(values, Parameter.ParameterType, ignoreSort);
                     break;
-                case FENROBEXType.UINT8:
+                case FENROBEXType.UINT1:
                     newValues = CreateAndSortOptionalValues<byte>(values, Parameter.ParameterType, ignoreSort);
                     break;
-                case FENROBEXType.INT16:
+                case FENROBEXType.INT2:
                     newValues = CreateAndSortOptionalValues<short>(values, Parameter.ParameterType, ignoreSort);
                     break;
-                case FENROBEXType.INT32:
+                case FENROBEXType.INT4:
                     newValues = CreateAndSortOptionalValues<int>(values, Parameter.ParameterType, ignoreSort);
                     break;
-                case FENROBEXType.INT64:
+                case FENROBEXType.INT8:
                     newValues = CreateAndSortOptionalValues<long>(values, Parameter.ParameterType, ignoreSort);
                     break;
                 // UINT16 is read as short, so only values stored as FENROBEXValue<short> make it
                 // into the list.
-                case FENROBEXType.UINT16:
+                case FENROBEXType.UINT2:
                     newValues = CreateAndSortOptionalValues<short>(values, Parameter.ParameterType, ignoreSort);
                     break;
-                case FENROBEXType.UINT32:
+                case FENROBEXType.UINT4:
                     newValues = CreateAndSortOptionalValues<uint>(values, Parameter.ParameterType, ignoreSort);
                     break;
-                case FENROBEXType.UINT64:
+                case FENROBEXType.UINT8:
                     newValues = CreateAndSortOptionalValues<ulong>(values, Parameter.ParameterType, ignoreSort);
                     break;
-                case FENROBEXType.Float:
+                case FENROBEXType.REAL4:
                     newValues = CreateAndSortOptionalValues<float>(values, Parameter.ParameterType, ignoreSort);
                     break;
-                case FENROBEXType.Double:
+                case FENROBEXType.REAL8:
                     newValues = CreateAndSortOptionalValues<double>(values, Parameter.ParameterType, ignoreSort);
                     break;
                 // Types without a typed case keep their original order and objects, with no
@@ -448,7 +448,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             }
 
             //check correct pqztime values
-            if (value.Type == FENROBEXType.PQZTime)
+            if (value.Type == FENROBEXType.PQZTIME)
             {
                 FENROBEXValue<PQZDateTime> dateTime = value as FENROBEXValue<PQZDateTime>;
                 if (dateTime == null)
@@ -569,9 +569,9 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             }
             set
             {
-                NoValue noString = new NoValue(FENROBEXType.String);
-                FENROBEXValue<string> tString = new FENROBEXValue<string>(string.Empty, FENROBEXType.String);
-                FENROBEXValue<string> nullString = new FENROBEXValue<string>(null, FENROBEXType.String);
+                NoValue noString = new NoValue(FENROBEXType.STRING);
+                FENROBEXValue<string> tString = new FENROBEXValue<string>(string.Empty, FENROBEXType.STRING);
+                FENROBEXValue<string> nullString = new FENROBEXValue<string>(null, FENROBEXType.STRING);
                 if (value != null)
                 {
                     if (value.Equals(noString) == false
@@ -620,12 +620,12 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             {
                 switch (paramValue.ConfigurationValue.Type)
                 {
-                    case FENROBEXType.Float:
+                    case FENROBEXType.REAL4:
                         FloatFENROBEXValueWrapper floatValue = new FloatFENROBEXValueWrapper(paramValue.ConfigurationValue, paramValue.ConfigurationValue.Type);
                         floatValue.ValueChanged += OnValueChanged;
                         _value = floatValue;
                         break;
-                    case FENROBEXType.Double:
+                    case FENROBEXType.REAL8:
                         DoubleFENROBEXValueWrapper doubleValue = new DoubleFENROBEXValueWrapper(paramValue.ConfigurationValue, paramValue.ConfigurationValue.Type);
                         doubleValue.ValueChanged += OnValueChanged;
                         _value = doubleValue;
@@ -714,13 +714,13 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
         private bool IsNullInput(BaseValue value)
         {
             // A string value on a non-string parameter counts as null when its text is empty.
-            if (value != null && value.Type != Parameter.ParameterType && value.Type == FENROBEXType.String)
+            if (value != null && value.Type != Parameter.ParameterType && value.Type == FENROBEXType.STRING)
             {
                 var strValue = value as FENROBEXValue<string>;
                 return strValue != null && string.IsNullOrEmpty(strValue.Value);
             }
 
-            FENROBEXValue<string> emptyStringValue = new FENROBEXValue<string>(string.Empty, FENROBEXType.String);
+            FENROBEXValue<string> emptyStringValue = new FENROBEXValue<string>(string.Empty, FENROBEXType.STRING);
             if (value is FENROBEXValue<string>)
             {
                 return string.IsNullOrEmpty((value as FENROBEXValue<string>).Value);

@@ -63,7 +63,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     // An empty result leaves the current URL unchanged rather than clearing it.
                     if (!string.IsNullOrEmpty(foundUrl))
                     {
-                        this.Value = new FENROBEXValue<string>(foundUrl, FENROBEX.Data.Configurations.Enums.FENROBEXType.FENROBEX_STRING);
+                        this.Value = new FENROBEXValue<string>(foundUrl, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING);
                         // Raised explicitly so the bound editor shows the scanned URL.
                         this.RaisePropertyChanged(VALUE_FIELD_NAME);
                     }

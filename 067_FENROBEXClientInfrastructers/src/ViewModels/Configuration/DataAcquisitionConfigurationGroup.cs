@@ -1,11 +1,7 @@
 using DevExpress.Mvvm;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
-using FENROBEX.AddOn.TaskUI.HostView.Task;
-using FENROBEX.Client.Infrastructers.Controllers;
 using FENROBEX.Client.Infrastructers.Events;
-using FENROBEX.Client.Infrastructers.Requests;
-using FENROBEX.Client.Infrastructers.Services.PopupDialog;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.Infrastructers.Globals;
@@ -16,10 +12,7 @@ using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.Analysis;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Common.Values.DataResource;
-using FENROBEX.Data.Common.Values.Selections.Factory;
 using FENROBEX.Data.Component.Enum;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
@@ -32,14 +25,11 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using FENROBEX.Client.Infrastructers.Requests.Configurations;
 using FENROBEX.Client.Infrastructers.Utils;
 using FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationGroup.DataAcquisition;
 using FENROBEX.Data.Common.Fetching;
 using FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationGroup.Configurations;
-using FENROBEX.PQZ_XML.Model;
 using System.Windows.Threading;
-using FENROBEX.Client.Infrastructers.Data.Configurations.Fetching;
 
 namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 {
@@ -146,7 +136,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
             if (unitType == "FastModbus")
             {
-                CustomConfiguration transport = new CustomConfiguration(CustomConfigurationEnum.ModbusTransport, FENROBEXType.String);
+                CustomConfiguration transport = new CustomConfiguration(CustomConfigurationEnum.ModbusTransport, FENROBEXType.STRING);
 
                 IClientConfigurationParameterAndValue val;
 
@@ -158,7 +148,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 }
             }
 
-            _deviceIP = AddSimpleConfiguration(configurationMap, StandardConfigurationEnum.DEVICE_IP, false, ref elemetns);
+            _deviceIP = AddSimpleConfiguration(configurationMap, StandardConfigurationEnum.STD_DEVICE_IP, false, ref elemetns);
 
             bool disableIPAddressEditOnDataSourceViewForMultipleComponents = Data.FENROBEXClientWorkspace.Instance.DisableIPAddressChangeForMultipleComponents;
             // With more than one component and the workspace setting on, the IP stays read-only,
@@ -197,8 +187,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             // through the gateway settings, see SetGatewayParameter.
             if (!pureG5)
             {
-                _deviceUsername = AddSimpleConfiguration(configurationMap, StandardConfigurationEnum.DEVICE_USERNAME, false, ref elemetns);
-                _devicePassword = AddSimpleConfiguration(configurationMap, StandardConfigurationEnum.DEVICE_PASSWORD, false, ref elemetns);
+                _deviceUsername = AddSimpleConfiguration(configurationMap, StandardConfigurationEnum.STD_DEVICE_USER_NAME, false, ref elemetns);
+                _devicePassword = AddSimpleConfiguration(configurationMap, StandardConfigurationEnum.STD_DEVICE_PASSWORD, false, ref elemetns);
             }
 
             _ftpPort = AddSimpleConfiguration(configurationMap, StandardConfigurationEnum.FTP_PORT, false, ref elemetns);
@@ -214,7 +204,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 isInv = cmp.IsInvestigation();
                 if (en != null)
                 {
-                    cv = cmp.GetConfigurationValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.COMPONENT_UNIT_TYPE));
+                    cv = cmp.GetConfigurationValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_UNIT_TYPE));
                     var testVM = new TestFetchViewModel(cv, this.Configuration.ServerKey, configurations, Enums.TestConnectionType.FileFetch);
                     _testVM = testVM;
                 }
@@ -227,8 +217,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 // command value of 1.
                 if (cds.Components.Count() == 1 && s.TryGetComponent(cds.Components.First(), out cmp))
                 {
-                    cv = new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PMU_COMMAND_TYPE), PQZStatus.Success, null);
-                    cv.ConfigurationValue = new FENROBEXValue<byte>(1, FENROBEXType.Byte);
+                    cv = new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_PMU_COMMAND_TYPE), PQZStatus.OK, null);
+                    cv.ConfigurationValue = new FENROBEXValue<byte>(1, FENROBEXType.UINT1);
                     _pmuCmdVM = new PmuCommandViewModel(cv, this.Configuration.ServerKey, null);
                     _pmuCmdVM.ComponentId = cmp.ID;
                 }
@@ -254,7 +244,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 }
             }
 
-            CustomConfiguration gatewayParameter = new CustomConfiguration(CustomConfigurationEnum.Transport, FENROBEXType.String);
+            CustomConfiguration gatewayParameter = new CustomConfiguration(CustomConfigurationEnum.Transport, FENROBEXType.STRING);
             IClientConfigurationParameterAndValue gatewayValue;
             if (configurationMap.TryGetValue(gatewayParameter, out gatewayValue))
             {
@@ -287,15 +277,15 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     {
                         // For pure/G5 the data fetcher offers only HTTP and HTTPS.
                         var dataFetchTypes = new List<BaseValue>();
-                        dataFetchTypes.Add(new FENROBEXValue<string>(FetchTypeEnum.HTTP.ToString(), FENROBEXType.String));
-                        dataFetchTypes.Add(new FENROBEXValue<string>(FetchTypeEnum.HTTPS.ToString(), FENROBEXType.String));
+                        dataFetchTypes.Add(new FENROBEXValue<string>(FetchTypeEnum.Http.ToString(), FENROBEXType.STRING));
+                        dataFetchTypes.Add(new FENROBEXValue<string>(FetchTypeEnum.Https.ToString(), FENROBEXType.STRING));
                         var dataFetchMethod = AddFetchMethodConfiguration(configurationMap, StandardConfigurationEnum.DATA_FETCHER, ref elemetns, dataFetchTypes);
                         if (cds.Components.Count() == 1 && s.TryGetComponent(cds.Components.First(), out cmp))
                         {
                             isInv = cmp.IsInvestigation();
                             if (en != null)
                             {
-                                cv = cmp.GetConfigurationValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.COMPONENT_UNIT_TYPE));
+                                cv = cmp.GetConfigurationValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_UNIT_TYPE));
                                 dataFetchMethod.TestVM = new TestFetchViewModel(cv, this.Configuration.ServerKey, configurations, Enums.TestConnectionType.DataFetch);
                                 _dataTestVM = dataFetchMethod.TestVM;
                             }
@@ -349,8 +339,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 bool isEndValid = IsValidTime(endTimeValue.ConfigurationValue);
                 // Each pair's checkbox starts ticked only if its stored time passes IsValidTime.
                 // Both wrap the same enableTimeRange parameter rather than separate ones.
-                var enableStart = new ClientConfigurationParameterAndValue(enableTimeRange, new FENROBEXValue<bool>(isStartValid, FENROBEXType.Bool), PQZStatus.Success);
-                var enableEnd = new ClientConfigurationParameterAndValue(enableTimeRange, new FENROBEXValue<bool>(isEndValid, FENROBEXType.Bool), PQZStatus.Success);
+                var enableStart = new ClientConfigurationParameterAndValue(enableTimeRange, new FENROBEXValue<bool>(isStartValid, FENROBEXType.Bool), PQZStatus.OK);
+                var enableEnd = new ClientConfigurationParameterAndValue(enableTimeRange, new FENROBEXValue<bool>(isEndValid, FENROBEXType.Bool), PQZStatus.OK);
 
                 var startPair = new DateTimeEnabledPairViewModel(enableStart, startTimeValue, null, false, IsEditable);
                 var endPair = new DateTimeEnabledPairViewModel(enableEnd, endTimeValue, null, false, IsEditable);
@@ -397,11 +387,11 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 // A missing or empty schedule flag defaults to false, so the schedule starts off.
                 if (!configurationMap.TryGetValue(enableScheduleParameter, out enableScheduleValue))
                 {
-                    enableScheduleValue = new ClientConfigurationParameterAndValue(enableScheduleParameter, new FENROBEXValue<bool>(false, FENROBEXType.Bool), PQZStatus.Success);
+                    enableScheduleValue = new ClientConfigurationParameterAndValue(enableScheduleParameter, new FENROBEXValue<bool>(false, FENROBEXType.Bool), PQZStatus.OK);
                 }
                 else if (enableScheduleValue.ConfigurationValue == null || enableScheduleValue.ConfigurationValue is NoValue)
                 {
-                    enableScheduleValue = new ClientConfigurationParameterAndValue(enableScheduleParameter, new FENROBEXValue<bool>(false, FENROBEXType.Bool), PQZStatus.Success);
+                    enableScheduleValue = new ClientConfigurationParameterAndValue(enableScheduleParameter, new FENROBEXValue<bool>(false, FENROBEXType.Bool), PQZStatus.OK);
                 }
 
                 enableSchedule = ConfigurationParameterFactory.CreateParameter(enableScheduleValue);
@@ -419,7 +409,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 IClientConfigurationParameterAndValue scheduleValue;
                 if (!configurationMap.TryGetValue(scheduleParameter, out scheduleValue))
                 {
-                    scheduleValue = new ClientConfigurationParameterAndValue(scheduleParameter, new FENROBEXValue<string>(string.Empty, FENROBEXType.String), PQZStatus.Success);
+                    scheduleValue = new ClientConfigurationParameterAndValue(scheduleParameter, new FENROBEXValue<string>(string.Empty, FENROBEXType.STRING), PQZStatus.OK);
                 }
 
                 string schedule = string.Empty;
@@ -539,7 +529,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             cmpType = string.Empty;
             if (s.TryGetComponent(cds.Components.First(), out cmp))
             {
-                cmp.TryGetConfigurationValue<string>(StandardConfigurationEnum.COMPONENT_UNIT_TYPE, out cmpType);
+                cmp.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_COMPONENT_UNIT_TYPE, out cmpType);
             }
         }
 
@@ -554,10 +544,10 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             var commandTypes = new List<BaseValue>();
             foreach (string name in Enum.GetNames(typeof(PMUCommandTypeEnum)))
             {
-                commandTypes.Add(new FENROBEXValue<string>(name, FENROBEXType.String));
+                commandTypes.Add(new FENROBEXValue<string>(name, FENROBEXType.STRING));
             }
 
-            var commandMethod = AddPmuCommandMethodConfiguration(configurationMap, StandardConfigurationEnum.PMU_COMMAND_TYPE, ref elements, commandTypes);
+            var commandMethod = AddPmuCommandMethodConfiguration(configurationMap, StandardConfigurationEnum.STD_PMU_COMMAND_TYPE, ref elements, commandTypes);
             _pmuCmdMethodVM = commandMethod;
             if (commandMethod != null)
             {
@@ -600,21 +590,21 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
         private void AddPureG5FileFetchMethod(ref List<IConfigurationElement> elemetns)
         {
             var fetchTypes = new List<BaseValue>();
-            fetchTypes.Add(new FENROBEXValue<string>(FetchTypeEnum.FTP.ToString(), FENROBEXType.String));
+            fetchTypes.Add(new FENROBEXValue<string>(FetchTypeEnum.FTP.ToString(), FENROBEXType.STRING));
             if (!_isEvbelor)
             {
-                fetchTypes.Add(new FENROBEXValue<string>(FetchTypeEnum.FTPS.ToString(), FENROBEXType.String));
+                fetchTypes.Add(new FENROBEXValue<string>(FetchTypeEnum.FTPS.ToString(), FENROBEXType.STRING));
             }
-            fetchTypes.Add(new FENROBEXValue<string>(FetchTypeEnum.SFTP.ToString(), FENROBEXType.String));
+            fetchTypes.Add(new FENROBEXValue<string>(FetchTypeEnum.SFTP.ToString(), FENROBEXType.STRING));
             if (!_isEvbelor)
             {
-                fetchTypes.Add(new FENROBEXValue<string>(FetchTypeEnum.HTTP.ToString(), FENROBEXType.String));
-                fetchTypes.Add(new FENROBEXValue<string>(FetchTypeEnum.HTTPS.ToString(), FENROBEXType.String));
+                fetchTypes.Add(new FENROBEXValue<string>(FetchTypeEnum.Http.ToString(), FENROBEXType.STRING));
+                fetchTypes.Add(new FENROBEXValue<string>(FetchTypeEnum.Https.ToString(), FENROBEXType.STRING));
             }
             if (_isEvbelor)
             {
                 _scanType = FetchTypeEnum.LOCAL;
-                fetchTypes.Add(new FENROBEXValue<string>(FetchTypeEnum.LOCAL.ToString(), FENROBEXType.String));
+                fetchTypes.Add(new FENROBEXValue<string>(FetchTypeEnum.LOCAL.ToString(), FENROBEXType.STRING));
             }
 
             var fetchMethod = AddFetchMethodConfiguration(configurationMap, StandardConfigurationEnum.FETCH_METHOD, ref elemetns, fetchTypes);
@@ -675,13 +665,13 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     }
                     break;
                 case FetchTypeEnum.LOCAL:
-                case FetchTypeEnum.HTTP:
-                case FetchTypeEnum.HTTPS:
+                case FetchTypeEnum.Http:
+                case FetchTypeEnum.Https:
                     // For LOCAL, HTTP and HTTPS on non-Evbelor units, the data fetcher is set to
                     // the same method and locked. FTP, FTPS and SFTP unlock it.
                     if (!_isEvbelor && _rtFetchMethodVM != null)
                     {
-                        _rtFetchMethodVM.SetValue(new FENROBEXValue<string>(_dataFetchType.ToString(), FENROBEXType.String), true);
+                        _rtFetchMethodVM.SetValue(new FENROBEXValue<string>(_dataFetchType.ToString(), FENROBEXType.STRING), true);
                         _rtFetchMethodVM.IsEditable = false;
                     }
                     break;
@@ -713,12 +703,12 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                         }
                         if (isOtherDefault)
                         {
-                            _fileSource.SetValue(new FENROBEXValue<string>(defaultPath, FENROBEXType.String), true);
+                            _fileSource.SetValue(new FENROBEXValue<string>(defaultPath, FENROBEXType.STRING), true);
                         }
                     }
                     else
                     {
-                        _fileSource.SetValue(new FENROBEXValue<string>(defaultPath, FENROBEXType.String), true);
+                        _fileSource.SetValue(new FENROBEXValue<string>(defaultPath, FENROBEXType.STRING), true);
                     }
                 }
             }
@@ -764,14 +754,14 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
                 AddFetchingMethod(configurationMap, ref elemetns);
 
-                _deviceIP = AddSimpleConfiguration(configurationMap, StandardConfigurationEnum.DEVICE_IP, false, ref elemetns);
+                _deviceIP = AddSimpleConfiguration(configurationMap, StandardConfigurationEnum.STD_DEVICE_IP, false, ref elemetns);
 
                 Server s = ConfigurationService.GetServer(this.Configuration.ServerKey);
                 Component cmp;
                 string unitType = string.Empty;
                 if (s.TryGetComponent(cds.Components.First(), out cmp))
                 {
-                    cmp.TryGetConfigurationValue<string>(StandardConfigurationEnum.COMPONENT_UNIT_TYPE, out unitType);
+                    cmp.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_COMPONENT_UNIT_TYPE, out unitType);
                 }
 
                 if (_deviceIP != null)
@@ -800,8 +790,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
                     bool isStartValid = IsValidTime(startTimeValue.ConfigurationValue);
                     bool isEndValid = IsValidTime(endTimeValue.ConfigurationValue);
-                    var enableStart = new ClientConfigurationParameterAndValue(enableTimeRange, new FENROBEXValue<bool>(isStartValid, FENROBEXType.Bool), PQZStatus.Success);
-                    var enableEnd = new ClientConfigurationParameterAndValue(enableTimeRange, new FENROBEXValue<bool>(isEndValid, FENROBEXType.Bool), PQZStatus.Success);
+                    var enableStart = new ClientConfigurationParameterAndValue(enableTimeRange, new FENROBEXValue<bool>(isStartValid, FENROBEXType.Bool), PQZStatus.OK);
+                    var enableEnd = new ClientConfigurationParameterAndValue(enableTimeRange, new FENROBEXValue<bool>(isEndValid, FENROBEXType.Bool), PQZStatus.OK);
 
                     var startPair = new DateTimeEnabledPairViewModel(enableStart, startTimeValue, null, false, IsEditable);
                     var endPair = new DateTimeEnabledPairViewModel(enableEnd, endTimeValue, null, false, IsEditable);
@@ -844,11 +834,11 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     IClientConfigurationParameterAndValue enableScheduleValue;
                     if (!configurationMap.TryGetValue(enableScheduleParameter, out enableScheduleValue))
                     {
-                        enableScheduleValue = new ClientConfigurationParameterAndValue(enableScheduleParameter, new FENROBEXValue<bool>(false, FENROBEXType.Bool), PQZStatus.Success);
+                        enableScheduleValue = new ClientConfigurationParameterAndValue(enableScheduleParameter, new FENROBEXValue<bool>(false, FENROBEXType.Bool), PQZStatus.OK);
                     }
                     else if (enableScheduleValue.ConfigurationValue == null || enableScheduleValue.ConfigurationValue is NoValue)
                     {
-                        enableScheduleValue = new ClientConfigurationParameterAndValue(enableScheduleParameter, new FENROBEXValue<bool>(false, FENROBEXType.Bool), PQZStatus.Success);
+                        enableScheduleValue = new ClientConfigurationParameterAndValue(enableScheduleParameter, new FENROBEXValue<bool>(false, FENROBEXType.Bool), PQZStatus.OK);
                     }
 
                     enableSchedule = ConfigurationParameterFactory.CreateParameter(enableScheduleValue);
@@ -866,7 +856,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     IClientConfigurationParameterAndValue scheduleValue;
                     if (!configurationMap.TryGetValue(scheduleParameter, out scheduleValue))
                     {
-                        scheduleValue = new ClientConfigurationParameterAndValue(scheduleParameter, new FENROBEXValue<string>(string.Empty, FENROBEXType.String), PQZStatus.Success);
+                        scheduleValue = new ClientConfigurationParameterAndValue(scheduleParameter, new FENROBEXValue<string>(string.Empty, FENROBEXType.STRING), PQZStatus.OK);
                     }
 
                     string schedule = string.Empty;
@@ -890,8 +880,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     elemetns.Add(dsvm);
                 }
 
-                _deviceUsername = AddSimpleConfiguration(configurationMap, StandardConfigurationEnum.DEVICE_USERNAME, false, ref elemetns);
-                _devicePassword = AddSimpleConfiguration(configurationMap, StandardConfigurationEnum.DEVICE_PASSWORD, false, ref elemetns);
+                _deviceUsername = AddSimpleConfiguration(configurationMap, StandardConfigurationEnum.STD_DEVICE_USER_NAME, false, ref elemetns);
+                _devicePassword = AddSimpleConfiguration(configurationMap, StandardConfigurationEnum.STD_DEVICE_PASSWORD, false, ref elemetns);
                 AddSimpleConfiguration(configurationMap, StandardConfigurationEnum.FTP_PORT, false, ref elemetns);
                 _ftpUsername = AddSimpleConfiguration(configurationMap, StandardConfigurationEnum.FTP_USERNAME, false, ref elemetns);
                 _ftpPassword = AddSimpleConfiguration(configurationMap, StandardConfigurationEnum.FTP_PASSWORD, false, ref elemetns);
@@ -902,7 +892,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 {
                     if (en != null)
                     {
-                        cv = cmp.GetConfigurationValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.COMPONENT_UNIT_TYPE));
+                        cv = cmp.GetConfigurationValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_UNIT_TYPE));
                         var testVM = new TestFetchViewModel(cv, this.Configuration.ServerKey, configurations, Enums.TestConnectionType.DataFetch);
                         _testVM = testVM;
                         elemetns.Add(testVM);
@@ -914,7 +904,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 // something else set it no visibility change happens.
                 ProceesFetchingMethod();
 
-                CustomConfiguration gatewayParameter = new CustomConfiguration(CustomConfigurationEnum.Transport, FENROBEXType.String);
+                CustomConfiguration gatewayParameter = new CustomConfiguration(CustomConfigurationEnum.Transport, FENROBEXType.STRING);
                 IClientConfigurationParameterAndValue gatewayValue;
                 if (configurationMap.TryGetValue(gatewayParameter, out gatewayValue))
                 {
@@ -1049,7 +1039,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
             var responce = await ConfigurationService.GetConfiguration(this.Configuration);
 
-            if (responce.ResponseStatus != PQZStatus.Success)
+            if (responce.ResponseStatus != PQZStatus.OK)
             {
                 VisualState = WizardVisualState.Error;
                 NotificationMessage = EnumHelper.Description(responce.ResponseStatus);
@@ -1064,7 +1054,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
             foreach (var item in cds.Components)
             {
-                var con = await ConfigurationService.GetComponentConfiguration(new List<ConfigurationParameterBase> { new StandardConfiguration(StandardConfigurationEnum.COMMENT_SOURCE_COMPONENT, FENROBEXType.ListString) }, this.Configuration.ServerKey, item);
+                var con = await ConfigurationService.GetComponentConfiguration(new List<ConfigurationParameterBase> { new StandardConfiguration(StandardConfigurationEnum.COMMENT_SOURCE_COMPONENT, FENROBEXType.VSTRING) }, this.Configuration.ServerKey, item);
 
                 ListValuesContainer<String> vals;
                 if (!con.Response.TryGetConfigurationValue<ListValuesContainer<String>>(StandardConfigurationEnum.COMMENT_SOURCE_COMPONENT, out vals))
@@ -1079,8 +1069,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
             if (gateway != null)
             {
-                var gatewayresponce = await ConfigurationService.GetConfigurationOfGateway(this.Configuration.ServerKey, cds.Components, new ClientConfigurationParameterAndValue(gateway.ConfigurationParameter, gateway.ConfigurationValue, PQZStatus.Success));
-                if (gatewayresponce.ResponseStatus == PQZStatus.Success)
+                var gatewayresponce = await ConfigurationService.GetConfigurationOfGateway(this.Configuration.ServerKey, cds.Components, new ClientConfigurationParameterAndValue(gateway.ConfigurationParameter, gateway.ConfigurationValue, PQZStatus.OK));
+                if (gatewayresponce.ResponseStatus == PQZStatus.OK)
                 {
                     AssignData(responce.Response, gatewayresponce.Response, isHaveFileExtenation);
                 }
@@ -1101,28 +1091,28 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 switch (cmpType)
                 {
                     case "Schneider PM1120H":
-                        gateway = new ClientConfigurationParameterAndValue(new CustomConfiguration(CustomConfigurationEnum.Transport, FENROBEXType.String),
-                            new FENROBEXValue<string>("Modbus", FENROBEXType.String), PQZStatus.Success);
+                        gateway = new ClientConfigurationParameterAndValue(new CustomConfiguration(CustomConfigurationEnum.Transport, FENROBEXType.STRING),
+                            new FENROBEXValue<string>("Modbus", FENROBEXType.STRING), PQZStatus.OK);
 
                         break;
                     case "G5":
                     case "Pure_3_Phase":
 
-                        gateway = new ClientConfigurationParameterAndValue(new CustomConfiguration(CustomConfigurationEnum.Transport, FENROBEXType.String),
-                            new FENROBEXValue<string>("PQZ", FENROBEXType.String), PQZStatus.Success);
+                        gateway = new ClientConfigurationParameterAndValue(new CustomConfiguration(CustomConfigurationEnum.Transport, FENROBEXType.STRING),
+                            new FENROBEXValue<string>("PQZ", FENROBEXType.STRING), PQZStatus.OK);
 
                         break;
                     case "FastModbus":
 
-                        gateway = new ClientConfigurationParameterAndValue(new CustomConfiguration(CustomConfigurationEnum.Transport, FENROBEXType.String),
-                           new FENROBEXValue<string>("FastModbusGateway", FENROBEXType.String), PQZStatus.Success); break;
+                        gateway = new ClientConfigurationParameterAndValue(new CustomConfiguration(CustomConfigurationEnum.Transport, FENROBEXType.STRING),
+                           new FENROBEXValue<string>("FastModbusGateway", FENROBEXType.STRING), PQZStatus.OK); break;
                     default:
                         break;
                 }
 
                 if (gateway != null)
                 {
-                    var gatewayresponce = await ConfigurationService.GetConfigurationOfGateway(this.Configuration.ServerKey, cds.Components, new ClientConfigurationParameterAndValue(gateway.ConfigurationParameter, gateway.ConfigurationValue, PQZStatus.Success));
+                    var gatewayresponce = await ConfigurationService.GetConfigurationOfGateway(this.Configuration.ServerKey, cds.Components, new ClientConfigurationParameterAndValue(gateway.ConfigurationParameter, gateway.ConfigurationValue, PQZStatus.OK));
                     // Unlike the branch above, the gateway response is used without checking its
                     // status.
                     AssignData(responce.Response, gatewayresponce.Response, isHaveFileExtenation);
@@ -1141,7 +1131,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
         private IClientConfigurationParameterAndValue FindGateway(IEnumerable<IClientConfigurationParameterAndValue> response)
         {
 
-            CustomConfiguration gatewayParamter = new CustomConfiguration(CustomConfigurationEnum.Transport, FENROBEXType.String);
+            CustomConfiguration gatewayParamter = new CustomConfiguration(CustomConfigurationEnum.Transport, FENROBEXType.STRING);
 
             foreach (IClientConfigurationParameterAndValue item in response)
             {
@@ -1222,7 +1212,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 case FetchTypeEnum.LOCAL:
                     HideAllUsernamesAndPasswords();
                     break;
-                case FetchTypeEnum.HTTP:
+                case FetchTypeEnum.Http:
 
                     HideShowUserNameAndPassword(false);
                     break;
@@ -1251,11 +1241,11 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     valuesMap[item.ConfigurationParameter] = temp;
                     // Device credentials that come through the gateway are tracked, so
                     // HideAllUsernamesAndPasswords can hide them.
-                    if (item.ConfigurationParameter is StandardConfiguration && ((StandardConfiguration)item.ConfigurationParameter).ParameterEnum == StandardConfigurationEnum.DEVICE_USERNAME)
+                    if (item.ConfigurationParameter is StandardConfiguration && ((StandardConfiguration)item.ConfigurationParameter).ParameterEnum == StandardConfigurationEnum.STD_DEVICE_USER_NAME)
                     {
                         _deviceUsername = temp;
                     }
-                    if (item.ConfigurationParameter is StandardConfiguration && ((StandardConfiguration)item.ConfigurationParameter).ParameterEnum == StandardConfigurationEnum.DEVICE_PASSWORD)
+                    if (item.ConfigurationParameter is StandardConfiguration && ((StandardConfiguration)item.ConfigurationParameter).ParameterEnum == StandardConfigurationEnum.STD_DEVICE_PASSWORD)
                     {
                         _devicePassword = temp;
                     }
@@ -1521,8 +1511,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 case FetchTypeEnum.LOCAL:
                     HideAllUsernamesAndPasswords();
                     break;
-                case FetchTypeEnum.HTTP:
-                case FetchTypeEnum.HTTPS:
+                case FetchTypeEnum.Http:
+                case FetchTypeEnum.Https:
                     if (_rtFetchMethodVM != null)
                     {
                         _rtFetchMethodVM.IsEditable = false;

@@ -89,7 +89,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     if (backupFolderEnableConfig.Value == null || backupFolderEnableConfig.Value is NoValue)
                     {
                         //By default need to be false
-                        backupFolderEnableConfig.SetValue(new FENROBEXValue<bool>(false, FENROBEXType.Boolean), false);
+                        backupFolderEnableConfig.SetValue(new FENROBEXValue<bool>(false, FENROBEXType.BOOL), false);
                     }
                 }
 
@@ -146,7 +146,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 // The firmware block needs the type key to be present and must not be in
                 // investigation. Otherwise the else branch strips every firmware key, so none of
                 // them is sent on.
-                if (configurationMap.ContainsKey(new StandardConfiguration(StandardConfigurationEnum.FirmwareFTPOrSFTPType,FENROBEXType.String)) && !isInvestigation)
+                if (configurationMap.ContainsKey(new StandardConfiguration(StandardConfigurationEnum.FirmwareFTPOrSFTPType,FENROBEXType.STRING)) && !isInvestigation)
                 {
                     if (!onlyRemoveFromMap)
                     {
@@ -158,9 +158,9 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     {
 
                         List<BaseValue> values = new List<BaseValue>();
-                        values.Add(new FENROBEXValue<string>(FetchTypeEnum.Disabled.ToString(), FENROBEXType.String));
-                        values.Add(new FENROBEXValue<string>(FetchTypeEnum.FTP.ToString(), FENROBEXType.String));
-                        values.Add(new FENROBEXValue<string>(FetchTypeEnum.SFTP.ToString(), FENROBEXType.String));
+                        values.Add(new FENROBEXValue<string>(FetchTypeEnum.Disabled.ToString(), FENROBEXType.STRING));
+                        values.Add(new FENROBEXValue<string>(FetchTypeEnum.FTP.ToString(), FENROBEXType.STRING));
+                        values.Add(new FENROBEXValue<string>(FetchTypeEnum.SFTP.ToString(), FENROBEXType.STRING));
                         AddG5PureTestUpgradeConfiguration(configurationMap, StandardConfigurationEnum.G5PureFirmwareFTPOrSFTPType, shouldChangesBeIgnored, configurations, server, values);
                     }
                     // If isG5Pure already consumed a key with the same parameter base, this call
@@ -384,12 +384,12 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                         }
                         if (matchByType)
                         {
-                            _fileSource.SetValue(new FENROBEXValue<string>(defaultPath, FENROBEXType.String), true);
+                            _fileSource.SetValue(new FENROBEXValue<string>(defaultPath, FENROBEXType.STRING), true);
                         }
                     }
                     else
                     {
-                         _fileSource.SetValue(new FENROBEXValue<string>(defaultPath, FENROBEXType.String), true);
+                         _fileSource.SetValue(new FENROBEXValue<string>(defaultPath, FENROBEXType.STRING), true);
                     }
 
                 }

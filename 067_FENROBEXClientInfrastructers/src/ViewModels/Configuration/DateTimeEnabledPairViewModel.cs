@@ -37,8 +37,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             // not marked as changed.
             if (IsDateTimeHasDefaultValueValue())
             {
-                EnableConfiguration.SetValue(new FENROBEXValue<bool>(false, FENROBEXType.Boolean),false);
-                base.SetEnableDisabled(new FENROBEXValue<bool>(false, FENROBEXType.Boolean), true);
+                EnableConfiguration.SetValue(new FENROBEXValue<bool>(false, FENROBEXType.BOOL),false);
+                base.SetEnableDisabled(new FENROBEXValue<bool>(false, FENROBEXType.BOOL), true);
                 //Since this is inited, and not realy updated. just when creating it, should set to false
                 this.Configuration.IsChanged = false;
             }
@@ -74,7 +74,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             // The value is saved before it is overwritten by the sentinel, so enabling again can
             // bring it back.
             SaveLastValue();
-            base.SetEnableDisabled(new FENROBEXValue<bool>(false, FENROBEXType.Boolean), onInit);
+            base.SetEnableDisabled(new FENROBEXValue<bool>(false, FENROBEXType.BOOL), onInit);
             if (onInit)
                 return;
 
@@ -90,7 +90,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 defaultValue = PQZDateTime.MaxValue;
             }
 
-            Configuration.SetNewValue(new FENROBEXValue<PQZDateTime>(defaultValue, FENROBEXType.DateTime));
+            Configuration.SetNewValue(new FENROBEXValue<PQZDateTime>(defaultValue, FENROBEXType.PQZTIME));
         }
 
         private void SaveLastValue()
@@ -100,7 +100,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
         private void EnableDateTimeConfiguration(bool onInit)
         {
-            base.SetEnableDisabled(new FENROBEXValue<bool>(true, FENROBEXType.Boolean), onInit);
+            base.SetEnableDisabled(new FENROBEXValue<bool>(true, FENROBEXType.BOOL), onInit);
             if (onInit)
                 return;
             
@@ -112,11 +112,11 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 {
                     if (IsStartDateTime())
                     {
-                        _lastValue = new FENROBEXValue<PQZDateTime>(CalculateTheBestStartTime(), FENROBEXType.DateTime);
+                        _lastValue = new FENROBEXValue<PQZDateTime>(CalculateTheBestStartTime(), FENROBEXType.PQZTIME);
                     }
                     else
                     {
-                        _lastValue = new FENROBEXValue<PQZDateTime>(CalculateTheBestEndTime(), FENROBEXType.DateTime);
+                        _lastValue = new FENROBEXValue<PQZDateTime>(CalculateTheBestEndTime(), FENROBEXType.PQZTIME);
                     }
                 }
             }
@@ -124,11 +124,11 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             {
                 if (IsStartDateTime())
                 {
-                    _lastValue = new FENROBEXValue<PQZDateTime>(CalculateTheBestStartTime(), FENROBEXType.DateTime);
+                    _lastValue = new FENROBEXValue<PQZDateTime>(CalculateTheBestStartTime(), FENROBEXType.PQZTIME);
                 }
                 else
                 {
-                    _lastValue = new FENROBEXValue<PQZDateTime>(CalculateTheBestEndTime(), FENROBEXType.DateTime);
+                    _lastValue = new FENROBEXValue<PQZDateTime>(CalculateTheBestEndTime(), FENROBEXType.PQZTIME);
                 }
             }
 

@@ -125,7 +125,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             {
                 // Only a Success result counts as a change that needs a rescan; the selection is
                 // cleared first so the new list can reselect by the stored IP.
-                bool restart = this._dController.OpenDeviceSpecialSettings(ServerKey, SelectedDevice.IPAddress, DeviceType, true) == PQZStatus.Success;
+                bool restart = this._dController.OpenDeviceSpecialSettings(ServerKey, SelectedDevice.IPAddress, DeviceType, true) == PQZStatus.OK;
 
                 if (restart)
                 {
@@ -349,7 +349,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer> r = await _service.GetListOfDevicesAsync(ServerKey, DeviceType);
             try
             {
-                if (r.ResponseStatus != PQZStatus.Success)
+                if (r.ResponseStatus != PQZStatus.OK)
                 {
                     VisualState = MessageWindowVisualState.Fail;
                     NotificationMessage = IfrastructuresUtils.ParseAndTranslatePQZStatus(r.ResponseStatus);
@@ -459,7 +459,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 {
                     if (_selectedDevice != null)
                     {
-                        this.Value = new FENROBEXValue<string>(_selectedDevice.IPAddress, FENROBEXType.FENROBEX_STRING);
+                        this.Value = new FENROBEXValue<string>(_selectedDevice.IPAddress, FENROBEXType.STRING);
 
                         if (this.DeviceSelected != null)
                         {
@@ -527,7 +527,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             // configure the parameter directly
             if (pdViewModel != null)
             {
-                this.Value = new FENROBEXValue<string>(pdViewModel.IPAddress, FENROBEXType.FENROBEX_STRING);
+                this.Value = new FENROBEXValue<string>(pdViewModel.IPAddress, FENROBEXType.STRING);
             }
 
             RaisePropertyChanged(VALUE_FIELD_NAME);

@@ -153,7 +153,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             get 
             {
                 var xmlStr = DataFetcherSchdeuleXMLUtility.DataFetcherSchdeuleToXML(_dataFetcher);
-                return new FENROBEXValue<string>(xmlStr,pqstype: FENROBEXType.StringValue);
+                return new FENROBEXValue<string>(xmlStr,type: FENROBEXType.STRING);
             }
         }
         public event EventHandler<ConfigurationUpdateArgs> UpdateValueEvent;
@@ -164,7 +164,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
         public void UpdateValue()
         {
             var str = DataFetcherSchdeuleXMLUtility.DataFetcherSchdeuleToXML(_dataFetcher);
-            var arg = new ConfigurationUpdateArgs(_param, new FENROBEXValue<string>(str, pqstype: FENROBEXType.StringValue));
+            var arg = new ConfigurationUpdateArgs(_param, new FENROBEXValue<string>(str, type: FENROBEXType.STRING));
             arg.IsInvalid = this.IsInvalid;
             // Value equality against the baseline, so turning a day off and back on clears
             // IsChanged again.

@@ -39,15 +39,15 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                         var displayName = TranslateValue(value, this.Parameter);
                         switch (this.Parameter.ParameterType)
                         {
-                            case FENROBEXType.UInt8:
+                            case FENROBEXType.UINT1:
                                 var eByte = value as FENROBEXValue<byte>;
                                 newValue = new FENROBEXValueWithDisplayName<byte>(eByte.Value, eByte.Type, displayName);
                                 break;
-                            case FENROBEXType.UInt16:
+                            case FENROBEXType.UINT2:
                                 var eUShort = value as FENROBEXValue<UInt16>;
                                 newValue = new FENROBEXValueWithDisplayName<ushort>(eUShort.Value, eUShort.Type, displayName);
                                 break;
-                            case FENROBEXType.Int32:
+                            case FENROBEXType.INT4:
                                 var eInt = value as FENROBEXValue<Int32>;
                                 newValue = new FENROBEXValueWithDisplayName<Int32>(eInt.Value, eInt.Type, displayName);
                                 break;
@@ -76,7 +76,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             string result;
             switch (this.Parameter.ParameterType)
             {
-                case FENROBEXType.UInt8:
+                case FENROBEXType.UINT1:
                     var eByte = value as FENROBEXValue<byte>;
                     T tByte;
                     if (Enum.TryParse<T>(eByte.Value.ToString(), out tByte))
@@ -88,7 +88,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                         result = eByte.ToString();
                     }
                     break;
-                case FENROBEXType.UInt16:
+                case FENROBEXType.UINT2:
                     var eUShort = value as FENROBEXValue<UInt16>;
                     T t;
                     if (Enum.TryParse<T>(eUShort.Value.ToString(), out t))
@@ -100,7 +100,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                         result = eUShort.ToString();
                     }
                     break;
-                case FENROBEXType.Int32:
+                case FENROBEXType.INT4:
                     var eInt = value as FENROBEXValue<Int32>;
                     T tInt;
                     if (Enum.TryParse<T>(eInt.Value.ToString(), out tInt))
@@ -133,21 +133,21 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 {
                     BaseValue newValue = null;
                     if (paramValue.ConfigurationValue.Type == paramValue.ConfigurationParameter.ParameterType && 
-                        !paramValue.ConfigurationValue.Equals(new NoValue(FENROBEXType.StringValue)) &&
+                        !paramValue.ConfigurationValue.Equals(new NoValue(FENROBEXType.STRING)) &&
                         !(paramValue.ConfigurationValue is NoValue))
                     {
                         var displayName = TranslateValue(paramValue.ConfigurationValue, paramValue.ConfigurationParameter);
                         switch (paramValue.ConfigurationValue.Type)
                         {
-                            case FENROBEXType.UInt8:
+                            case FENROBEXType.UINT1:
                                 var eByte = paramValue.ConfigurationValue as FENROBEXValue<byte>;
                                 newValue = new FENROBEXValueWithDisplayName<byte>(eByte.Value, eByte.Type, displayName);
                                 break;
-                            case FENROBEXType.UInt16:
+                            case FENROBEXType.UINT2:
                                 var eUShort = paramValue.ConfigurationValue as FENROBEXValue<UInt16>;
                                 newValue = new FENROBEXValueWithDisplayName<ushort>(eUShort.Value, eUShort.Type, displayName);
                                 break;
-                            case FENROBEXType.Int32:
+                            case FENROBEXType.INT4:
                                 var eInt = paramValue.ConfigurationValue as FENROBEXValue<Int32>;
                                 newValue = new FENROBEXValueWithDisplayName<Int32>(eInt.Value, eInt.Type, displayName);
                                 break;
@@ -175,20 +175,20 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 {
                     BaseValue newValue = null;
                     if (value.Type == this.Parameter.ParameterType &&
-                       !value.Equals(new NoValue(FENROBEXType.StringValue)))
+                       !value.Equals(new NoValue(FENROBEXType.STRING)))
                     {
                         var displayName = TranslateValue(value, this.Parameter);
                         switch (this.Parameter.ParameterType)
                         {
-                            case FENROBEXType.UInt8:
+                            case FENROBEXType.UINT1:
                                 var eByte = value as FENROBEXValue<byte>;
                                 newValue = new FENROBEXValueWithDisplayName<byte>(eByte.Value, eByte.Type, displayName);
                                 break;
-                            case FENROBEXType.UInt16:
+                            case FENROBEXType.UINT2:
                                 var eUShort = value as FENROBEXValue<UInt16>;
                                 newValue = new FENROBEXValueWithDisplayName<ushort>(eUShort.Value, eUShort.Type, displayName);
                                 break;
-                            case FENROBEXType.Int32:
+                            case FENROBEXType.INT4:
                                 var eInt = value as FENROBEXValue<Int32>;
                                 newValue = new FENROBEXValueWithDisplayName<Int32>(eInt.Value, eInt.Type, displayName);
                                 break;
@@ -225,20 +225,20 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 {
                     BaseValue newValue = null;
                     if (value.Type == this.Parameter.ParameterType &&
-                       !value.Equals(new NoValue(FENROBEXType.StringValue)))
+                       !value.Equals(new NoValue(FENROBEXType.STRING)))
                     {
                         var displayName = TranslateValue(value, this.Parameter);
                         switch (this.Parameter.ParameterType)
                         {
-                            case FENROBEXType.UInt8:
+                            case FENROBEXType.UINT1:
                                 var eByte = value as FENROBEXValue<byte>;
                                 newValue = new FENROBEXValueWithDisplayName<byte>(eByte.Value, eByte.Type, displayName);
                                 break;
-                            case FENROBEXType.UInt16:
+                            case FENROBEXType.UINT2:
                                 var eUShort = value as FENROBEXValue<UInt16>;
                                 newValue = new FENROBEXValueWithDisplayName<ushort>(eUShort.Value, eUShort.Type, displayName);
                                 break;
-                            case FENROBEXType.Int32:
+                            case FENROBEXType.INT4:
                                 var eInt = value as FENROBEXValue<Int32>;
                                 newValue = new FENROBEXValueWithDisplayName<Int32>(eInt.Value, eInt.Type, displayName);
                                 break;

@@ -1,5 +1,4 @@
 using DevExpress.Data.Extensions;
-using DevExpress.Data.Filtering.Exceptions;
 using DevExpress.Xpf.Charts;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.Infrastructers.Services;
@@ -9,7 +8,6 @@ using FENROBEX.Client.Infrastructers.ViewModels.Configuration;
 using FENROBEX.Client.Infrastructers.ViewModels.Dialogs;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Reports.Commands.Configuration;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,7 +20,6 @@ using System.Windows.Input;
 using Microsoft.Practices.Prism.Commands;
 using FENROBEX.CommonUI.Commands;
 using FENROBEX.Client.Infrastructers.Globals;
-using FENROBEX.Client.Infrastructers.Controls.Ellipse;
 using FENROBEX.Translator;
 using FENROBEX.Data.G3.Enums;
 using System.Windows;
@@ -73,7 +70,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 {
                     return await Task.Run(() =>
                     {
-                        var result = PQZStatus.Success;
+                        var result = PQZStatus.OK;
                         try
                         {
                             // Rows are written to a memory buffer first and copied into the target
@@ -127,7 +124,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                             // cancellation is checked only after that, so a cancel cannot stop a
                             // write that has already finished.
                             callback(50);
-                            if (ct.IsCancellationRequested) return PQZStatus.UserCanceled;
+                            if (ct.IsCancellationRequested) return PQZStatus.OPERAION_CANCELED;
 
                         }
                         catch (Exception e)
@@ -135,7 +132,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                             UILoggerUtils.LogException(e, false);
                             // Any exception is reported to the dialog as UserCanceled, not as a
                             // separate error status.
-                            return PQZStatus.UserCanceled;
+                            return PQZStatus.OPERAION_CANCELED;
                         }
 
                         return result;
@@ -176,7 +173,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 ClearParameters();
                 var respStatus = await ConfigurationService.GetG3DeviceConfiguration(Configuration);
 
-                if (respStatus.ResponseStatus != PQZStatus.Success)
+                if (respStatus.ResponseStatus != PQZStatus.OK)
                 {
                     VisualState = CommonUI.Enums.WizardVisualState.Error;
                     NotificationMessage = (respStatus.ResponseStatus).Description();
@@ -197,7 +194,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             // mode. Any other mode value leaves the editable state as it was.
             if (e.Parameter.ParameterCode == "G3_Operation_mode" && e.Value is FENROBEXValue<ushort>)
             {
-                CustomConfiguration manualConfiguration = new CustomConfiguration("G3_MANUAL_CONNECTED_STEPS", FENROBEXType.String);
+                CustomConfiguration manualConfiguration = new CustomConfiguration("G3_MANUAL_CONNECTED_STEPS", FENROBEXType.STRING);
                 // The node is found by key prefix, and FirstOrDefault returns a default pair when
                 // nothing matches, hence the null check on Value.
                 var manualConfigurationConfig = ParametersMap.FirstOrDefault(x => x.Key.StartsWith("Set system configuration"));
@@ -214,7 +211,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                             // absent, a lookup exception propagates out of the handler.
                             node.Configurations[manualConfiguration].IsEditable = true;
                         }
-                        else if (modeValue == OperationModeEnum.Auto.Description())
+                        else if (modeValue == OperationModeEnum.Automatic.Description())
                         {
                             node.Configurations[manualConfiguration].IsEditable = false;
                         }

@@ -160,15 +160,15 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                         {
                             {   _s.GetServerCompositeKey() , new List<Guid> { groupCompWithFeeder.SelectedComponentWithFeeder.CompID } }
                         });
-                        if (curRes != null && curRes.ResponseStatus == PQZStatus.Success && curRes.Response != null && curRes.Response.Count() > 0)
+                        if (curRes.ResponseStatus == PQZStatus.OK && curRes.Response != null && curRes.Response.Count() > 0)
                         {
                             ListValuesContainer<string> groupConfs = new ListValuesContainer<string>();
                             List<uint> curChosenChannels = new List<uint>();
-                            var configRes = await ConfigurationService.GetInstantConfigurations(_s.GetServerCompositeKey(), _g3CompID, new List<ConfigurationParameterBase>() { new CustomConfiguration("G3_GroupConfigurations", FENROBEXType.StringList) });
+                            var configRes = await ConfigurationService.GetInstantConfigurations(_s.GetServerCompositeKey(), _g3CompID, new List<ConfigurationParameterBase>() { new CustomConfiguration("G3_GroupConfigurations", FENROBEXType.VSTRING) });
                             // The warning is shown only when the server stores more group strings
                             // than there are group rows on this page.
-                            if (configRes.ResponseStatus == PQZStatus.Success && configRes.Response != null &&
-                                configRes.Response.TryGetConfigurationValue(new CustomConfiguration("G3_GroupConfigurations", FENROBEXType.StringList), out groupConfs) == true &&
+                            if (configRes.ResponseStatus == PQZStatus.OK && configRes.Response != null &&
+                                configRes.Response.TryGetConfigurationValue(new CustomConfiguration("G3_GroupConfigurations", FENROBEXType.VSTRING), out groupConfs) == true &&
                                 GroupsWithComponentAndFeeders != null && GroupsWithComponentAndFeeders.Count < groupConfs.Count)
                             {
                                 WarningMessage = TranslationManager.Instance.TranslateOrSetDefault("System_G3_Group_Configuration_InconsistencyWarningMessage", "There is an inconsistency between the number of groups configured at the controller \n and the configuration of groups at the component");
@@ -280,7 +280,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
         public override ChangedConfigurationsBase GetUpdatedValues()
         {
             ConfigurationParameterAndValueContainer curContainer = new ConfigurationParameterAndValueContainer();
-                CustomConfiguration curRequiredConf = new CustomConfiguration("G3_GroupConfigurations", FENROBEXType.StringList);
+                CustomConfiguration curRequiredConf = new CustomConfiguration("G3_GroupConfigurations", FENROBEXType.VSTRING);
                 ListValuesContainer<string> curAvailableValues = new ListValuesContainer<string>();
 
 
@@ -308,7 +308,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     }
                 }
                 _selectionHasChanged = false;
-                FENROBEXValue<ListValuesContainer<string>> value = new FENROBEXValue<ListValuesContainer<string>>(curAvailableValues, FENROBEXType.StringList);
+                FENROBEXValue<ListValuesContainer<string>> value = new FENROBEXValue<ListValuesContainer<string>>(curAvailableValues, FENROBEXType.VSTRING);
                 curContainer.Add(curRequiredConf, value);
                 ComponentChangedConfiguration curChangedConfig = new ComponentChangedConfiguration();
                 var curDataSourceConfig = Configuration as ComponentDataSourceConfiguration;
@@ -393,11 +393,11 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             {
                 var curRes = await ConfigurationService.GetInstantConfigurations(
                     _s.GetServerCompositeKey(), _g3CompID, new List<ConfigurationParameterBase>()
-                        { new CustomConfiguration("G3_GroupsInstalled",FENROBEXType.Ushort),
-                        new CustomConfiguration("G3_GroupConfigurations",FENROBEXType.StringList) });
+                        { new CustomConfiguration("G3_GroupsInstalled",FENROBEXType.UINT2),
+                        new CustomConfiguration("G3_GroupConfigurations",FENROBEXType.VSTRING) });
                 List<Tuple<int, Guid, uint>> groupToSelectedCompIDAndFeeder = new List<Tuple<int, Guid, uint>>();
 
-                if (curRes.ResponseStatus == PQZStatus.Success)
+                if (curRes.ResponseStatus == PQZStatus.OK)
                 {
                     _dispatcher.Invoke(() =>
                     {
@@ -407,7 +407,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                             Guid selectedCompID = Guid.Empty;
                             this.VisualState = WizardVisualState.Normal;
                             this.NotificationMessage = string.Empty;
-                            curRes.Response.TryGetConfigurationValue(new CustomConfiguration("G3_GroupConfigurations", FENROBEXType.StringList), out groupConfs);
+                            curRes.Response.TryGetConfigurationValue(new CustomConfiguration("G3_GroupConfigurations", FENROBEXType.VSTRING), out groupConfs);
 
                             try
                             {
@@ -450,7 +450,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                             // The installed group count decides how many rows there are. Each row
                             // starts with a default warning of 85. A stored entry is selected only
                             // if its component and feeder are still in the available list.
-                            if (curRes.Response.TryGetConfigurationValue(new CustomConfiguration("G3_GroupsInstalled", FENROBEXType.Ushort), out curGroupCount) == true)
+                            if (curRes.Response.TryGetConfigurationValue(new CustomConfiguration("G3_GroupsInstalled", FENROBEXType.UINT2), out curGroupCount) == true)
                             {
                                 for (int i = 0; i < curGroupCount; i++)
                                 {

@@ -93,7 +93,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 			{
 				return await Task.Run(() =>
 				{   
-					PQZStatus status = PQZStatus.General_Ok;
+					PQZStatus status = PQZStatus.OK;
 					try
 					{
 						var ms = new MemoryStream();
@@ -154,7 +154,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 					catch (Exception ex)
 					{
 						UILoggerUtils.LogException(ex, false);
-						return PQZStatus.General_InternalError;
+						return PQZStatus.GENERAL_ERROR;
 					}
 					return status;
 				});
@@ -202,7 +202,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
                 // use normal retrieval. no need for headers.
                 FENROBEXResultStatusPair<IEnumerable<IClientConfigurationParameterAndValue>> conf = await ConfigurationService.GetConfiguration(Configuration);
-                if (conf.ResponseStatus != PQZStatus.General_Ok)
+                if (conf.ResponseStatus != PQZStatus.OK)
                 {
                     VisualState = WizardVisualState.ErrorMessage;
                     NotificationMessage = conf.ResponseStatus.Description();
@@ -216,9 +216,9 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             {
                 // get all parameters and act according to the result
                 FENROBEXResultStatusPair<Dictionary<string, ConfigurationParameterAndValueContainer>> conf = await ConfigurationService.GetAllHeadersAndConfigurationsByGroup(Configuration);
-                if (conf.ResponseStatus != PQZStatus.General_Ok || conf.Response.Keys.Count == 0)
+                if (conf.ResponseStatus != PQZStatus.OK || conf.Response.Keys.Count == 0)
                 {
-                    if (conf.ResponseStatus == PQZStatus.CommunicationProcessorTimeOut)
+                    if (conf.ResponseStatus == PQZStatus.TIME_OUT)
                     {
                         NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_Msg_TimeOut", "Timeout");
                         VisualState = WizardVisualState.ErrorMessage;
@@ -246,7 +246,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                         var lastValue = conf.Response.Values.ElementAt(1);
                         // Comparison uses an Unknow-typed NoValue, so this relies on NoValue
                         // equality not depending on the type.
-                        var res = lastValue.GetAllConfigurationsParameterAndValues().All(x => x.ConfigurationValue.Equals(new NoValue(FENROBEXType.Unknow)));
+                        var res = lastValue.GetAllConfigurationsParameterAndValues().All(x => x.ConfigurationValue.Equals(new NoValue(FENROBEXType.UNKNOWN)));
                         if(res)
                         {
                             anyValueIsNoValue = true;

@@ -12,7 +12,6 @@ using FENROBEX.Data.Device.G3;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
 using Microsoft.Practices.ServiceLocation;
 using FENROBEX.Client.Infrastructers.Services;
-using FENROBEX.Data.Device.G3.Common;
 using System.Windows.Threading;
 using System.Timers;
 using FENROBEX.Data.G3.Enums;
@@ -173,7 +172,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             // this error state.
             var prodCodeResp = await ConfigurationService.GetG3ProductType(Configuration.ServerKey, _componentID);
 
-            if (prodCodeResp.ResponseStatus == PQZStatus.Success)
+            if (prodCodeResp.ResponseStatus == PQZStatus.OK)
             {
                 ProductCode = prodCodeResp.Response;
                 RaisePropertyChanged("ProductCode");
@@ -186,7 +185,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
             var response = await ConfigurationService.GetG3Screen(Configuration.ServerKey, _componentID, -1);
 
-            if (response.ResponseStatus != PQZStatus.Success)
+            if (response.ResponseStatus != PQZStatus.OK)
             {
                 _dispatcher.Invoke(() => {
                     SetError(response.ResponseStatus);
@@ -226,7 +225,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 if (ct.IsCancellationRequested)
                     return;
 
-                if (response.ResponseStatus != PQZStatus.Success)
+                if (response.ResponseStatus != PQZStatus.OK)
                 {
                     _dispatcher.Invoke(() => {
                         SetError(response.ResponseStatus);

@@ -4,9 +4,7 @@ using Microsoft.Practices.ServiceLocation;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.Infrastructers.Data.Configurations.MultipleComponentConfiguration;
-using FENROBEX.Client.Infrastructers.Proxies.ResponsesConsumers;
 using FENROBEX.Client.Infrastructers.Services;
-using FENROBEX.CommonUI.Constants;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Events;
@@ -16,8 +14,6 @@ using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Device.G3;
-using FENROBEX.Data.Device.Values;
-using FENROBEX.Data.Server.Options;
 using FENROBEX.Security;
 using FENROBEX.Translator;
 using System;
@@ -144,33 +140,33 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             ConfigurationParameterViewModel viewmodelParameter;
             if (_valuesMap.TryGetValue(parameter, out viewmodelParameter))
             {
-                viewmodelParameter.SetNewValue(new FENROBEXValue<string>(selectedDevice.Com, FENROBEXType.String));
+                viewmodelParameter.SetNewValue(new FENROBEXValue<string>(selectedDevice.Com, FENROBEXType.STRING));
             }
 
             parameter = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PhysicalDevicePortBaudRate);
             if (_valuesMap.TryGetValue(parameter, out viewmodelParameter))
             {
-                viewmodelParameter.SetNewValue(new FENROBEXValue<int>(selectedDevice.Baudrate, FENROBEXType.Int));
+                viewmodelParameter.SetNewValue(new FENROBEXValue<int>(selectedDevice.Baudrate, FENROBEXType.INT4));
             }
 
             // The gateway URL is looked up by building a new CustomConfiguration, so the lookup
             // needs that type's equality to match the key the container returned.
-            parameter = new CustomConfiguration(CustomConfigurationEnum.GatewayURL, FENROBEXType.String);
+            parameter = new CustomConfiguration(CustomConfigurationEnum.GatewayURL, FENROBEXType.STRING);
             if (_valuesMap.TryGetValue(parameter, out viewmodelParameter))
             {
-                viewmodelParameter.SetNewValue(new FENROBEXValue<string>(selectedDevice.ModelCode, FENROBEXType.String));
+                viewmodelParameter.SetNewValue(new FENROBEXValue<string>(selectedDevice.ModelCode, FENROBEXType.STRING));
             }
 
             parameter = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PhysicalDevicePortHDLCAddress);
             if (_valuesMap.TryGetValue(parameter, out viewmodelParameter))
             {
-                viewmodelParameter.SetNewValue(new FENROBEXValue<ushort>(selectedDevice.BoxCode, FENROBEXType.UShort));
+                viewmodelParameter.SetNewValue(new FENROBEXValue<ushort>(selectedDevice.BoxCode, FENROBEXType.UINT2));
             }
 
             parameter = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.GateWaySerialNumber);
             if (_valuesMap.TryGetValue(parameter, out viewmodelParameter))
             {
-                viewmodelParameter.SetNewValue(new FENROBEXValue<string>(selectedDevice.SerialNumber, FENROBEXType.String));
+                viewmodelParameter.SetNewValue(new FENROBEXValue<string>(selectedDevice.SerialNumber, FENROBEXType.STRING));
             }
         }
 
@@ -279,7 +275,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
             // On failure the list stays hidden and empty, and the status description is shown as
             // the notification.
-            if (devices.ResponseStatus == PQZStatus.Success)
+            if (devices.ResponseStatus == PQZStatus.OK)
             {
                 foreach (G3DeviceInfo device in devices.Response)
                 {
@@ -320,9 +316,9 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     var fenrobexValue = _value as FENROBEXValue<string>;
                     string gatewayCode = fenrobexValue.Value;
 
-                    var configs = await _service.GetConfigurationOfGateway(_serverKey, _components, new ClientConfigurationParameterAndValue(base.Parameter, base.Value, PQZStatus.Success), "");
+                    var configs = await _service.GetConfigurationOfGateway(_serverKey, _components, new ClientConfigurationParameterAndValue(base.Parameter, base.Value, PQZStatus.OK), "");
 
-                    if(configs.ResponseStatus == PQZStatus.Success)
+                    if(configs.ResponseStatus == PQZStatus.OK)
                     {
                         if(_container != null)
                         {

@@ -37,7 +37,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
       {
         this.ClearParameters();
         var response = await this.ConfigurationService.GetConfiguration(this.Configuration);
-        if (response.ResponseStatus != FENROBEX.Data.Common.PQZStatus.STATUS_000_OK)
+        if (response.ResponseStatus != FENROBEX.Data.Common.PQZStatus.OK)
         {
           this.VisualState = WizardVisualState.Error;
           this.NotificationMessage = response.ResponseStatus.Description();
@@ -52,9 +52,9 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
       {
         // newer version expect to have GetAllHeadersAndConfigurationsByGroup
        var response = await this.ConfigurationService.GetAllHeadersAndConfigurationsByGroup(this.Configuration);
-        if (response.ResponseStatus != FENROBEX.Data.Common.PQZStatus.STATUS_000_OK || response.Response.Keys.Count == 0)
+        if (response.ResponseStatus != FENROBEX.Data.Common.PQZStatus.OK || response.Response.Keys.Count == 0)
         {
-          if (response.ResponseStatus == FENROBEX.Data.Common.PQZStatus.STATUS_150_TIMEOUT)
+          if (response.ResponseStatus == FENROBEX.Data.Common.PQZStatus.TIME_OUT)
           {
             this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_Msg_TimeOut", "Timeout");
             this.VisualState = WizardVisualState.Error;
@@ -272,10 +272,10 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                   if (!configurations.IgnoredConfsList.Contains("G3_CAPACITORS_ENABLED"))
                   {
                     // Any stored value other than 0 or 1 is shown as 0.
-                    if (!newConf.ConfigurationValue.Equals(new FENROBEXValue<ushort>(0, FENROBEXType.FENROBEXByte)) &&
-                        !newConf.ConfigurationValue.Equals(new FENROBEXValue<ushort>(1, FENROBEXType.FENROBEXByte)))
+                    if (!newConf.ConfigurationValue.Equals(new FENROBEXValue<ushort>(0, FENROBEXType.UINT1)) &&
+                        !newConf.ConfigurationValue.Equals(new FENROBEXValue<ushort>(1, FENROBEXType.UINT1)))
                     {
-                      var fenrobexValue = new FENROBEXValue<ushort>(0, FENROBEXType.FENROBEXByte);
+                      var fenrobexValue = new FENROBEXValue<ushort>(0, FENROBEXType.UINT1);
                       newConf.ConfigurationValue = fenrobexValue;
                     }
                     var advancedConfiguration = new FENROBEX.Client.Infrastructers.Data.Configurations.ClientConfigurationParameterAndValue(newConf,false, true);
@@ -353,21 +353,21 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
           ConfigurationParameterViewModel groupInstalledParam;
           // The manual steps parameter is editable only in manual operation mode. With any other
           // mode text it keeps its current state. A null mode value counts as automatic.
-          if (configurations.HasConfiguration(new CustomConfiguration("G3_Operation_mode", FENROBEXType.FENROBEXByte), out groupInstalledParam) &&
-              configurations.HasConfiguration(new CustomConfiguration("G3_MANUAL_CONNECTED_STEPS", FENROBEXType.FENROBEXByte), out manualConnectionStepsParam))
+          if (configurations.HasConfiguration(new CustomConfiguration("G3_Operation_mode", FENROBEXType.UINT1), out groupInstalledParam) &&
+              configurations.HasConfiguration(new CustomConfiguration("G3_MANUAL_CONNECTED_STEPS", FENROBEXType.UINT1), out manualConnectionStepsParam))
           {
 
-            string conf= OperationModeEnum.AUTOMATIC.Description();
+            string conf= OperationModeEnum.Automatic.Description();
             if (groupInstalledParam?.Value != null)
             {
               conf = groupInstalledParam?.Value.ToString();
             }
 
-            if (conf == OperationModeEnum.MANUAL.Description())
+            if (conf == OperationModeEnum.Manual.Description())
             {
               manualConnectionStepsParam.IsEditable = true;
             }
-            else if (conf == OperationModeEnum.AUTOMATIC.Description())
+            else if (conf == OperationModeEnum.Automatic.Description())
             {
               manualConnectionStepsParam.IsEditable = false;
             }
@@ -388,7 +388,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             if (maxGroupsConfig != null && maxGroupsConfig.Details != null)
             {
               maxGroupsConfig.Details.MaxValue = networkNominalValue;
-              maxGroupsConfig.Details.MinValue = new FENROBEXValue<ushort>(0, FENROBEXType.FENROBEXByte);
+              maxGroupsConfig.Details.MinValue = new FENROBEXValue<ushort>(0, FENROBEXType.UINT1);
             }
           }
         }

@@ -83,6 +83,22 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             ParseNumericValue(NumericValue);
         }
 
+        /// <summary>
+        /// Checks the typed text for the numeric type of the derived class; returns the error
+        /// message, or null when the text is valid.
+        /// </summary>
+        protected virtual string ValidateNumericInput(string numericValue)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Parses the typed text into Value for the numeric type of the derived class.
+        /// </summary>
+        protected virtual void ParseNumericValue(string numericValue)
+        {
+        }
+
         public bool AllowZero { get; set; }
         public bool AllowOnlyPositiveValues { get; set; }
     }

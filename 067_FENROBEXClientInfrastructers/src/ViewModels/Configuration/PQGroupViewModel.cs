@@ -13,7 +13,6 @@ using System.Threading;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Common.Protocol;
 using FENROBEX.Data.Common;
 using FENROBEX.PQZxml;
 using FENROBEX.Client.Infrastructers.Data;
@@ -24,11 +23,11 @@ using System.Data;
 using System.Windows.Threading;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
-using FENROBEX.CommonUI.Extentions;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.CommonUI.ViewModels;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.CommonUI.Data;
+using FENROBEX.Client.Infrastructers.ViewModels.SystemConfig;
 
 namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 {
@@ -45,7 +44,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
             // On failure this returns before AssignData runs, so whatever was loaded earlier stays
             // on screen while the error state is shown.
-            if (pqConfiguratios.ResponseStatus != PQZStatus.Success)
+            if (pqConfiguratios.ResponseStatus != PQZStatus.OK)
             {
                 this.VisualState = FENROBEX.CommonUI.Enums.WizardVisualState.Error;
                 this.NotificationMessage = EnumHelper.Description(pqConfiguratios.ResponseStatus);
@@ -670,12 +669,12 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     ListValuesContainer<string> measurmentParams;
                     if (value.TryGetConfigurationValue<string>(StandardConfigurationEnum.Domain_Comp_Configuration_ParamList, out compConf))
                     {
-                        ConfigurationAndValueContainer optionalconfParamVals = PQZxmlReader.ReadConfigurationAndValueContainer(compConf, null);
+                        ConfigurationParameterAndValueContainer optionalconfParamVals = PQZxmlReader.ReadConfigurationAndValueContainer(compConf, null);
                         foreach (ConfigurationParameterAndValue optionalconfParamVal in optionalconfParamVals.GetAllConfigurationsParameterAndValues())
                         {
                             ConfigurationParameterViewModel newVM = ConfigurationParameterFactory.CreateParameter(new Data.Configurations.ClientConfigurationParameterAndValue(
                                 optionalconfParamVal.ConfigurationParameter,
-                                optionalconfParamVal.ConfigurationValue, PQZStatus.Success));
+                                optionalconfParamVal.ConfigurationValue, PQZStatus.OK));
                             newVM.IsEditable = this.IsEditable;
                             newVM.AllowNullValues = false;
                             newVM.PropertyChanged += OnComplianceConfigurationChanged;
@@ -1175,7 +1174,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     if (containingServerForComrpess != null &&
                     containingServerForComrpess.TryGetComponent(cc.ID, out currentContainingComponent))
                     {
-                        FENROBEX.Data.Component.Enum.ComponentUnitTypeEnum? cmpType;
+                        FENROBEX.Data.Component.Enum.ComponentUnitTypeEnum cmpType;
                         if (currentContainingComponent.TryGetUnitType(out cmpType))
                         {
                             // The unit type is known only if the server and the component can both
@@ -1230,7 +1229,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 ClientConfigurationParameterAndValue employee = new ClientConfigurationParameterAndValue(
                     conf.ConfigurationParameter,
                     conf.ConfigurationValue,
-                    FENROBEX.Data.Common.PQZStatus.Success);
+                    FENROBEX.Data.Common.PQZStatus.OK);
                 confs.Add(employee);
             }
             return confs;

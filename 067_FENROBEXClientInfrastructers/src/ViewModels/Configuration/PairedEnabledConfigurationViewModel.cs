@@ -66,7 +66,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 return false;
             }
             // Stores the inverse of the checkbox state when IsReverse is set, matching the getter.
-            set => EnableConfiguration.Value = new FENROBEX.Data.Common.Values.FENROBEXValue<bool>(IsReverse ? !value : value);
+            set => EnableConfiguration.Value = new FENROBEX.Data.Common.Values.FENROBEXValue<bool>(IsReverse ? !value : value, FENROBEX.Data.Configurations.Enums.FENROBEXType.BOOL);
         }
 
         public ConfigurationParameterViewModel EnableConfiguration { get; set; }

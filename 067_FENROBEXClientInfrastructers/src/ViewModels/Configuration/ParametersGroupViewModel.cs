@@ -136,7 +136,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
         {
             get
             {
-                if (AvailableFetchingMethods != AvailableFetchingMethodsEnum.NA)
+                if (AvailableFetchingMethods != AvailableFetchingMethodsEnum.NoFetchNoCalc)
                 {
                     return true;
                 }
@@ -185,7 +185,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             IsChecked = isGroupChecked;
             AvailableFetchingMethods = availableFetchingMethods;
             // The group always starts as STDEF, whatever dataSourceType was passed.
-            SelectedGroupAction = DataSourceTypeEnum.STDEF;
+            SelectedGroupAction = DataSourceTypeEnum.Calc;
         }
 
         private void treeItem_UpdateParameterDataSourceType()
@@ -210,25 +210,25 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
         {
             switch (AvailableFetchingMethods)
             {
-                case AvailableFetchingMethodsEnum.NA:
+                case AvailableFetchingMethodsEnum.NoFetchNoCalc:
                     {
                         return new List<ValueAndDescription>();
                     }
-                case AvailableFetchingMethodsEnum.ReadDevice:
+                case AvailableFetchingMethodsEnum.OnlyFetch:
                     {
                         HashSet<ValueAndDescription> item = new HashSet<ValueAndDescription>(
                             EnumHelper.GetAllValuesAndDescriptions<DataSourceTypeEnum>());
-                        item.RemoveWhere(x => (DataSourceTypeEnum)x.Value == DataSourceTypeEnum.STDEF);
+                        item.RemoveWhere(x => (DataSourceTypeEnum)x.Value == DataSourceTypeEnum.Calc);
                         return item;
                     }
-                case AvailableFetchingMethodsEnum.STDEF:
+                case AvailableFetchingMethodsEnum.OnlyCalc:
                     {
                         HashSet<ValueAndDescription> item = new HashSet<ValueAndDescription>(
                             EnumHelper.GetAllValuesAndDescriptions<DataSourceTypeEnum>());
-                        item.RemoveWhere(x => (DataSourceTypeEnum)x.Value == DataSourceTypeEnum.Device);
+                        item.RemoveWhere(x => (DataSourceTypeEnum)x.Value == DataSourceTypeEnum.Fetch);
                         return item;
                     }
-                case AvailableFetchingMethodsEnum.ReadDeviceAndSTDEF:
+                case AvailableFetchingMethodsEnum.FetchAndCalc:
                     {
                         return EnumHelper.GetAllValuesAndDescriptions<DataSourceTypeEnum>();
                     }
@@ -259,11 +259,11 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
         {
             switch (_selectedGroupAction)
             {
-                case DataSourceTypeEnum.STDEF:
-                    SetDataSourceTypeToAllGroupMembers(DataSourceTypeEnum.STDEF);
+                case DataSourceTypeEnum.Calc:
+                    SetDataSourceTypeToAllGroupMembers(DataSourceTypeEnum.Calc);
                     break;
-                case DataSourceTypeEnum.Device:
-                    SetDataSourceTypeToAllGroupMembers(DataSourceTypeEnum.Device);
+                case DataSourceTypeEnum.Fetch:
+                    SetDataSourceTypeToAllGroupMembers(DataSourceTypeEnum.Fetch);
                     break;
                 default:
                     throw new NotSupportedException("Group Action Type Not Supported");

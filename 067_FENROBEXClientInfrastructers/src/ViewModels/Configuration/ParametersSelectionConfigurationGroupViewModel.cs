@@ -97,7 +97,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             // ConfigurationParameterViewModel.
             _parametersGroupsdataSource = ParametersSelectionViewModelUtils.BuildDataSourceFromParametersTree(this.ParametersGroupContainer) as List<ParametersGroupData>;
 
-            FENROBEXValue<string> value = new FENROBEXValue<string>(ParametersSelectionUtils.WriteGroupsToXML(_parametersGroupsdataSource), FENROBEXType.String);
+            FENROBEXValue<string> value = new FENROBEXValue<string>(ParametersSelectionUtils.WriteGroupsToXML(_parametersGroupsdataSource, true), FENROBEXType.STRING);
             ConfigurationParameterViewModel vm = this.Parameters[0] as ConfigurationParameterViewModel;
             if (vm != null)
             {
@@ -138,7 +138,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
                 if (param != null)
                 {
-                    StandardConfiguration stdParam = new StandardConfiguration(StandardConfigurationEnum.StandStationRandomSelectionConf, FENROBEXType.String);
+                    StandardConfiguration stdParam = new StandardConfiguration(StandardConfigurationEnum.StandStationRandomSelectionConf, FENROBEXType.STRING);
                     if (param.ConfigurationParameter.Equals(stdParam))
                     {
                         FENROBEXValue<string> configuraion = param.ConfigurationValue as FENROBEXValue<string>;

@@ -174,7 +174,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
             // Credentials alone do nothing without a proxy, so a "No" proxy is switched to
             // auto-detect when credentials are saved.
-            if (FENROBEXClientWorkspace.Instance.ProxySettings.CurrentProxy.ProxyType == Enums.ProxyType.No)
+            if (FENROBEXClientWorkspace.Instance.ProxySettings.CurrentProxy.ProxyType == Enums.ProxyType.NoProxy)
             {
                 FENROBEXClientWorkspace.Instance.ProxySettings.CurrentProxy = new Data.Workspace.Proxy.Proxy(Enums.ProxyType.AutoDetect);
             }

@@ -31,6 +31,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Microsoft.Practices.ServiceLocation;
 using FENROBEX.Client.Infrastructers.Data;
+using Microsoft.Practices.Prism.Events;
 
 #endregion
 
@@ -117,7 +118,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
             // Each line diagram list change reloads everything, which clears SolutionsList and
             // discards unsaved edits.
-            FENROBEXTaskManager.EventAggregator.GetEvent<RefreshLineDiagramsListEvent>().Subscribe(OnLineDiagramListChanged);
+            ServiceLocator.Current.GetInstance<IEventAggregator>().GetEvent<RefreshLineDiagramsListEvent>().Subscribe(OnLineDiagramListChanged);
 
             SupportRefreshOnSelection = false;
             _isNeedToRefresh = false;
@@ -143,7 +144,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 // collection must only be changed on the dispatcher thread.
                 Dispatcher.Invoke(() =>
                 {
-                    if (resp.ResponseStatus == PQZStatus.Success)
+                    if (resp.ResponseStatus == PQZStatus.OK)
                     {
                         // The list is cleared only on success, so a failed request keeps the
                         // previous entries, including the initial empty placeholder.
@@ -204,7 +205,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                         string solutionsXml;
                         // A missing, empty or failed configuration leaves the list empty and
                         // _numberOfInitialSolutions unchanged.
-                        if (resp.ResponseStatus == PQZStatus.Success && resp.Response != null && resp.Response.Count > 0 &&
+                        if (resp.ResponseStatus == PQZStatus.OK && resp.Response != null && resp.Response.Count > 0 &&
                             resp.Response.TryGetConfigurationValue<string>(config, out solutionsXml) && !string.IsNullOrEmpty(solutionsXml))
                         {
                             var solutions = SolutionXMLUtils.ReadXML(solutionsXml);

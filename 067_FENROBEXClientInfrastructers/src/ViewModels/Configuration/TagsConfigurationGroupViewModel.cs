@@ -22,7 +22,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
         {
             ClearParameters();
             var result = await this.ConfigurationService.GetConfiguration(this.Configuration);
-            if (result.ResponseStatus != FENROBEX.Data.Common.PQZStatus.Success)
+            if (result.ResponseStatus != FENROBEX.Data.Common.PQZStatus.OK)
             {
                 this.VisualState = FENROBEX.CommonUI.Enums.WizardVisualState.Error;
                 this.NotificationMessage = FENROBEX.Translator.EnumHelper.Description(result.ResponseStatus);

@@ -10,7 +10,6 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.PQZ_XML.Utils.PQZKeys;
 using FENROBEX.Translator;
 
 using Microsoft.Practices.ServiceLocation;
@@ -59,13 +58,13 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                         // argument, which matches _testType here.
                         if (testType == TestConnectionType.DataFetch && !dataSource.TryGetConfigurationValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DataFetcherType), out string fetcherType))
                         {
-                            ConfigurationParameterAndValue config = new ConfigurationParameterAndValue(StandardConfigurationEnum.DataFetcherType, new FENROBEXValue<string>("Http"), null);
+                            ConfigurationParameterAndValue config = new ConfigurationParameterAndValue(StandardConfigurationEnum.DataFetcherType, new FENROBEXValue<string>("Http", FENROBEXType.STRING), null);
                             dataSource.Add(config);
                         }
                         // Any status other than Success shows the error state. The status
                         // description becomes the message in both cases.
                         PQZStatus status = await this._confService.TestFetchConfiguration(this._serverKey, dataSource, this._testType);
-                        if (status != PQZStatus.Success)
+                        if (status != PQZStatus.OK)
                             this.VisualState = WizardVisualState.ErrorState;
                         else
                         {
@@ -106,7 +105,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                             configurationContainer.Add(item.ConfigurationParameter, item.ConfigurationValue);
                         }
                         PQZStatus status = await this._confService.TestFetchConfiguration(this._serverKey, configurationContainer, this._testType);
-                        if (status != PQZStatus.Success)
+                        if (status != PQZStatus.OK)
                             this.VisualState = WizardVisualState.ErrorState;
                         else
                         {

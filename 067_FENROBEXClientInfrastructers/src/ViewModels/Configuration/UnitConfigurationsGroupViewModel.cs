@@ -58,7 +58,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             var responce = await ConfigurationService.GetUnitConfigurationsOfComponent(this.Configuration.ServerKey,
                 conf.Components.First());
 
-            if (responce.ResponseStatus != PQZStatus.Success)
+            if (responce.ResponseStatus != PQZStatus.OK)
             {
                 this.VisualState = WizardVisualState.Validation;
                 this.NotificationMessage = EnumHelper.Description(responce.ResponseStatus);
@@ -151,7 +151,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 timeConfigFromServer = await this.ConfigurationService.GetInstantConfigurations(this.Configuration.ServerKey, comp,
                     timeConfToRequest);
 
-                if (timeConfigFromServer.ResponseStatus != PQZStatus.Success)
+                if (timeConfigFromServer.ResponseStatus != PQZStatus.OK)
                 {
                     UILoggerUtils.LogError("Error getting response from server", false);
                 }

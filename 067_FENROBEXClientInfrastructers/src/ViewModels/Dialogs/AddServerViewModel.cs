@@ -418,7 +418,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Dialogs
                                 Tuple<PQZStatus, ConfigurationParameterAndValueContainer> res =
                                     await _service.SendOperation(_parentServerKey.Value, OperationType.DATA_VALIDATION,
                                         container);
-                                if (res.Item1==PQZStatus.SUCCES)
+                                if (res.Item1==PQZStatus.OK)
                                     addResult = await _dataService.AddRemoteServer(serverSettings);
                                 else
                                     addResult = new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(new ConfigurationParameterAndValueContainer(), res.Item1);
@@ -430,7 +430,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Dialogs
                 }
                 catch (Exception e)
                 {
-                    addResult = new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, PQZStatus.INVALIDAD_SERVER_ADDRESS);
+                    addResult = new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, PQZStatus.INVALID_URL);
                 }
 
                 _dispatcher.Invoke(new Action<PQZStatus>(OnAddServerCallback), addResult.ResponseStatus);
@@ -444,13 +444,13 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Dialogs
             if (string.IsNullOrEmpty(UserName))
             {
                 VisualState = MessageWindowVisualState.Fail;
-                NotificationMessage = EnumHelper.Description(PQZStatus.USERNAME_NOT_SET);
+                NotificationMessage = EnumHelper.Description(PQZStatus.MISSING_USER_NAME);
                 isValid = false;
             }
             else if (string.IsNullOrEmpty(Password))
             {
                 VisualState = MessageWindowVisualState.Fail;
-                NotificationMessage = EnumHelper.Description(PQZStatus.PASSWORD_NOT_SET);
+                NotificationMessage = EnumHelper.Description(PQZStatus.MISSING_PASSWORD);
                 isValid = false;
             }
             else if (_selectedAuthentication == AuthenticationType.PqscadaUser)
@@ -478,7 +478,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Dialogs
 
         private void OnAddServerCallback(PQZStatus status)
         {
-            if (status == PQZStatus.SUCCES)
+            if (status == PQZStatus.OK)
             {
                 VisualState = MessageWindowVisualState.NotificationsHidden;
                 Close();
@@ -489,16 +489,16 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Dialogs
 
                 switch (status)
                 {
-                    case PQZStatus.INVALIDAD_SERVER_ADDRESS:
+                    case PQZStatus.INVALID_URL:
                         NotificationMessage = EnumHelper.Description(status) + " " + GetPath().ToString();
                         break;
                     case PQZStatus.PATH_NOT_SET:
                     case PQZStatus.INVALID_AUTHENTICATION_TYPE:
                     case PQZStatus.INVALID_SERVER_PATH:
-                    case PQZStatus.SERVER_NOT_FOUND:
+                    case PQZStatus.SERVER_NOT_EXISTS:
                     case PQZStatus.SERVER_SERVICES_DISABLED: 
-                    case PQZStatus.USERNAME_NOT_SET:
-                    case PQZStatus.PASSWORD_NOT_SET:
+                    case PQZStatus.MISSING_USER_NAME:
+                    case PQZStatus.MISSING_PASSWORD:
                         NotificationMessage = EnumHelper.Description(status);
                         break;
                     default:

@@ -45,11 +45,11 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Dialogs
         {
             if (isCanceled == true)
             {
-                ResultStatus = PQZStatus.DialogCanceled;
+                ResultStatus = PQZStatus.OPERAION_CANCELED;
             }
             else
             {
-                ResultStatus = PQZStatus.Succeeded;
+                ResultStatus = PQZStatus.OK;
             }
             RaiseRequestClose();
         }

@@ -288,7 +288,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Dialogs
 			{
 				// Per-item statuses are applied only on success. On failure, the item rows keep
 				// whatever status they last received.
-				if(commonStatus == PQZStatus.Ok)
+				if(commonStatus == PQZStatus.OK)
 				{
 					this._dispatcher.Invoke((Action<IEnumerable<Tuple<string, PQZStatus>>>)((sts) =>
 					{

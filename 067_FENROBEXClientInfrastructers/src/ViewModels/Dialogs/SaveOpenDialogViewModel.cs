@@ -74,7 +74,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Dialogs
                         _ms = null;
                     }
 
-                    if (status == PQZStatus.Succeeded)
+                    if (status == PQZStatus.OK)
                     {
                         this.VisualState = WizardVisualState.FinishedSuccessfully;
                         NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Inf_Export_FinishToExport",

@@ -69,7 +69,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Dialogs
 			this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Investigation_ValidateFiles", "Validate files");
 			this.VisualState = WizardVisualState.InProgress;
 			UploadFilesObject uploadObects = await this._transferFileService.ValidateFilesAndFoldersAsync(filesToCheck, false, Enums.Upload.UploadMethodType.Local, true);
-			if(uploadObects.Status == PQZStatus.Ok)
+			if(uploadObects.Status == PQZStatus.OK)
 			{
 				this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Investigation_SearchForAppropriateComponents", "Finish validate files, looking for appropriate components");
 				Dictionary<ServerCompositeKey, IEnumerable<Guid>> serversAndComponents = null;

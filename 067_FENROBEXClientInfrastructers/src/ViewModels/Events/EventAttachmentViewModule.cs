@@ -2,28 +2,18 @@ using FENROBEX.Data.Common;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.CommonUI.ViewModels;
 using Microsoft.Practices.Prism.Events;
-using FENROBEX.Client.Infrastructers.Events.ServerEvents;
 using Microsoft.Practices.ServiceLocation;
 using FENROBEX.Client.Infrastructers.Services;
 using Microsoft.Practices.Prism.Commands;
-using FENROBEX.CommonUI.Dialog.Browser.Info;
-using FENROBEX.Data.CustomEvents;
-using FENROBEX.Data.CustomEvents.Parameters;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Translator;
 using FENROBEX.Client.Infrastructers.Events;
-using FENROBEX.Client.Infrastructers.Events.DataView;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Enums;
 using Microsoft.Practices.Prism;
-using FENROBEX.Data.ActionLists;
-using FENROBEX.Client.Infrastructers.Views.Event;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.CommonUI.Dialog.Browser.DataView;
-using FENROBEX.Data.Measurements.Data;
-using FENROBEX.Data.ComponentSpace;
 
 namespace FENROBEX.Client.Infrastructers.ViewModels.Events
 {

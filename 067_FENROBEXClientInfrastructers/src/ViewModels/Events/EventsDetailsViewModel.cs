@@ -6,35 +6,20 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
 using DevExpress.Data;
-using DevExpress.Data.Filtering;
 using DevExpress.Xpf.Grid;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.ServiceLocation;
-using FENROBEX.Android.CustomDatatypes;
-using FENROBEX.AnalyticsDataDefinitions;
-using FENROBEX.AnalyticsDataDefinitions.AnalyticsArguments.Location;
-using FENROBEX.AnalyticsDataDefinitions.AnalyticsObjects;
-using FENROBEX.AnalyticsDataDefinitions.AnalyticsResultBO;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.Utils;
-using FENROBEX.Client.Infrastructers.ViewModels.Analytics;
-using FENROBEX.Client.Infrastructers.ViewModels.Workspace;
 using FENROBEX.CommonUI.Commands;
 using FENROBEX.CommonUI.Data;
-using FENROBEX.CommonUI.Styles;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.CommonUI.ViewModels.Analytics2;
-using FENROBEX.CommonUI.ViewModels.Analytics2.UIConfig;
 using FENROBEX.Data;
-using FENROBEX.Data.Analytics.Filters;
-using FENROBEX.Data.Analytics.RulesEngine;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Attributes;
-using FENROBEX.Data.Configuration.RemoteObjectsConfigurations;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Custom;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.LocalizationSettings;
@@ -384,7 +369,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Events
                 // state changes only when the server reports Success.
                 PQZStatus result = _dialogController.MaskUnmaskEvents(GetAllEvents(), value);
 
-                if (result == PQZStatus.Success)
+                if (result == PQZStatus.OK)
                 {
                     _isMasked = value;
                     MaskBitChanged?.Invoke(this, EventArgs.Empty);

@@ -109,11 +109,11 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Export
                     }
                     catch (IOException)
                     {
-                        status = PQZStatus.Export_DestinationFileToUseIsOpenedElsewhere;
+                        status = PQZStatus.FAILED_TO_EXPORT_DATA_FILE_IS_LOCKED;
                     }
                     catch
                     {
-                        status = PQZStatus.Fail;
+                        status = PQZStatus.FAIL;
                     }
                     return status;
                 }));
@@ -135,10 +135,10 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Export
                 VisualState = MessageWindowVisualState.Fail;
                 switch (status)
                 {
-                    case PQZStatus.Fail:
+                    case PQZStatus.FAIL:
                         NotificationMessage = FAILED_TO_EXPORT_DATA_MSG;
                         break;
-                    case PQZStatus.Export_DestinationFileToUseIsOpenedElsewhere:
+                    case PQZStatus.FAILED_TO_EXPORT_DATA_FILE_IS_LOCKED:
                         NotificationMessage = status.Description();
                         break;
                     default:

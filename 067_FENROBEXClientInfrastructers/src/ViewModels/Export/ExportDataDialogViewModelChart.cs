@@ -69,7 +69,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Export
 
             // For Word output the file is saved once more through Word after the stream is closed,
             // and the export status is returned whatever that step does.
-            if (_exportDataType == ExportDataType.WORD)
+            if (_exportDataType == ExportDataType.Word)
             {
                 SaveDocWithWordApplication();
             }
@@ -85,7 +85,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Export
                 status = ExportDataFactory.Create(_exportDataType).ExportFromWidgets(fStream, _scaleUnits, _widgetsLayoutProvider, _billingWidgetsLayoutProvider, _tableLayout, _commonLayoutProviderList, _numOfWidgetsOnPage, _templateFilePath);
             }
 
-            if (_exportDataType == ExportDataType.WORD)
+            if (_exportDataType == ExportDataType.Word)
             {
                 SaveDocWithWordApplication();
             }

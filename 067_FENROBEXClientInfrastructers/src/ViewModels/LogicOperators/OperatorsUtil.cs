@@ -24,9 +24,9 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.LogicOperators
                     return IfrastructuresUtils.LoadImageFromApplicationBin(@"Resources_FENROBEX.Client.Infrastructers\OperatorLess.png");
                 case CustomEventOperatorEnum.Greater:
                     return IfrastructuresUtils.LoadImageFromApplicationBin(@"Resources_FENROBEX.Client.Infrastructers\OperatorGreater.png");
-                case CustomEventOperatorEnum.LessOrEquals:
+                case CustomEventOperatorEnum.LTE:
                     return IfrastructuresUtils.LoadImageFromApplicationBin(@"Resources_FENROBEX.Client.Infrastructers\OperatorLessOrEqual.png");
-                case CustomEventOperatorEnum.GreaterOrEquals:
+                case CustomEventOperatorEnum.GTE:
                     return IfrastructuresUtils.LoadImageFromApplicationBin(@"Resources_FENROBEX.Client.Infrastructers\OperatorGreaterOrEqual.png");
                 case CustomEventOperatorEnum.IsBetween:
                     return IfrastructuresUtils.LoadImageFromApplicationBin(@"Resources_FENROBEX.Client.Infrastructers\OperatorIsBetween.png");

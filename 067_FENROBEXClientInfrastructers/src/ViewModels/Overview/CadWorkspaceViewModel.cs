@@ -16,9 +16,7 @@ using System.Windows.Threading;
 using FENROBEX.Client.Infrastructers.Services;
 using Microsoft.Practices.Prism.ViewModel;
 using FENROBEX.Client.Infrastructers.Enums.Overview;
-using FENROBEX.Data.Measurements.Alarms;
 using FENROBEX.Client.Infrastructers.Events.RealtimeEvents;
-using FENROBEX.Client.Infrastructers.Exceptions.Clients;
 using FENROBEX.CommonUI.Data;
 using System.Windows;
 

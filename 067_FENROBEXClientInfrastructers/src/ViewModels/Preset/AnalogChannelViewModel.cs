@@ -498,12 +498,12 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 // ANALOG_UNIT go out with true and only CHANNEL_TYPE with false.
                 bool ignoreUpdateForDevice = updated != null && updated != StandardConfigurationEnum.ANALOG_ORIGINAL_RANGE_VALUE_LOW;
 
-                this.UpdateConfiguration<float>(StandardConfigurationEnum.ANALOG_ORIGINAL_RANGE_VALUE_LOW, FENROBEXType.SINGLE,
+                this.UpdateConfiguration<float>(StandardConfigurationEnum.ANALOG_ORIGINAL_RANGE_VALUE_LOW, FENROBEXType.REAL4,
                     LowestSourceRangeValue,  ignoreUpdateForDevice, false);
 
                 ignoreUpdateForDevice = updated != null && updated != StandardConfigurationEnum.ANALOG_ORIGINAL_RANGE_VALUE_HIGH;
 
-                this.UpdateConfiguration<float>(StandardConfigurationEnum.ANALOG_ORIGINAL_RANGE_VALUE_HIGH, FENROBEXType.SINGLE,
+                this.UpdateConfiguration<float>(StandardConfigurationEnum.ANALOG_ORIGINAL_RANGE_VALUE_HIGH, FENROBEXType.REAL4,
                     HighestSourceRangeValue, ignoreUpdateForDevice, false);
 
                 ignoreUpdateForDevice = updated != null && updated != StandardConfigurationEnum.ANALOG_TARGET_RANGE_VALUE_LOW;
@@ -512,19 +512,19 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 // they are.
                 float val = float.IsNaN(LowestTargetRangeValue) ? 0F : LowestTargetRangeValue;
 
-                this.UpdateConfiguration<float>(StandardConfigurationEnum.ANALOG_TARGET_RANGE_VALUE_LOW, FENROBEXType.SINGLE,
+                this.UpdateConfiguration<float>(StandardConfigurationEnum.ANALOG_TARGET_RANGE_VALUE_LOW, FENROBEXType.REAL4,
                     val, ignoreUpdateForDevice, false);
 
                 ignoreUpdateForDevice = updated != null && updated != StandardConfigurationEnum.ANALOG_TARGET_RANGE_VALUE_HIGH;
                 
                 val = float.IsNaN(HighestTargetRangeValue) ? 0F : HighestTargetRangeValue;
 
-                this.UpdateConfiguration<float>(StandardConfigurationEnum.ANALOG_TARGET_RANGE_VALUE_HIGH, FENROBEXType.SINGLE,
+                this.UpdateConfiguration<float>(StandardConfigurationEnum.ANALOG_TARGET_RANGE_VALUE_HIGH, FENROBEXType.REAL4,
                     val, ignoreUpdateForDevice, false);
 
-                ignoreUpdateForDevice = updated != null && updated != StandardConfigurationEnum.NAME;
+                ignoreUpdateForDevice = updated != null && updated != StandardConfigurationEnum.STD_NAME;
 
-                this.UpdateConfiguration<string>(StandardConfigurationEnum.NAME, FENROBEXType.STRING,
+                this.UpdateConfiguration<string>(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING,
                     ChannelName, ignoreUpdateForDevice, false);
 
                 ignoreUpdateForDevice = updated != null && updated != StandardConfigurationEnum.ANALOG_UNIT;
@@ -534,19 +534,19 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
 
                 ignoreUpdateForDevice = updated != null && updated != StandardConfigurationEnum.CHANNEL_TYPE;
 
-                this.UpdateConfiguration<byte>(StandardConfigurationEnum.CHANNEL_TYPE, FENROBEXType.BYTE,
+                this.UpdateConfiguration<byte>(StandardConfigurationEnum.CHANNEL_TYPE, FENROBEXType.UINT1,
                     (byte)ChannelType, ignoreUpdateForDevice,false);
 
                 // Round type and resolution always go out with ignoreUpdateForDevice true, even
                 // when they are the field that changed.
                 ignoreUpdateForDevice = true;
 
-                this.UpdateConfiguration<byte>(StandardConfigurationEnum.ANALOG_ROUND_TYPE, FENROBEXType.BYTE,
+                this.UpdateConfiguration<byte>(StandardConfigurationEnum.ANALOG_ROUND_TYPE, FENROBEXType.UINT1,
                     (byte)RoundAt, ignoreUpdateForDevice, false);
 
                 ignoreUpdateForDevice = true;
 
-                this.UpdateConfiguration<UInt32>(StandardConfigurationEnum.ANALOG_LSD_WEGHT, FENROBEXType.UINT32,
+                this.UpdateConfiguration<UInt32>(StandardConfigurationEnum.ANALOG_LSD_WEGHT, FENROBEXType.UINT4,
                     Resolution, ignoreUpdateForDevice, false);
                 
             }
@@ -590,7 +590,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 _channellName = value;
                 if (!string.IsNullOrEmpty(_channellName))
                 {
-                    UpdateChannel(StandardConfigurationEnum.NAME);
+                    UpdateChannel(StandardConfigurationEnum.STD_NAME);
                 }
                 
             }
@@ -615,7 +615,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                         if (string.IsNullOrEmpty(this._channellName))
                         {
                             // An empty name is reported as an invalid update with an empty string.
-                            this.FireUpdate<string>(StandardConfigurationEnum.NAME, FENROBEXType.STRING, string.Empty, true);
+                            this.FireUpdate<string>(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING, string.Empty, true);
 
                             this.ErrorMessage =
                                 TranslationManager.Instance.TranslateOrSetDefault(
@@ -683,7 +683,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                         {
                             // Sent as a string with SINGLE, while UpdateChannel sends the same
                             // field as UINT32.
-                            this.FireUpdate<string>(StandardConfigurationEnum.ANALOG_LSD_WEGHT, FENROBEXType.SINGLE, string.Empty, true);
+                            this.FireUpdate<string>(StandardConfigurationEnum.ANALOG_LSD_WEGHT, FENROBEXType.REAL4, string.Empty, true);
 
                             this.ErrorMessage =
                                 TranslationManager.Instance.TranslateOrSetDefault(
@@ -693,7 +693,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                         }
                         else if (!int.TryParse(this._resolutionStr, out resol))
                         {
-                            this.FireUpdate<string>(StandardConfigurationEnum.ANALOG_LSD_WEGHT, FENROBEXType.SINGLE, string.Empty, true);
+                            this.FireUpdate<string>(StandardConfigurationEnum.ANALOG_LSD_WEGHT, FENROBEXType.REAL4, string.Empty, true);
 
                             this.ErrorMessage =
                                 TranslationManager.Instance.TranslateOrSetDefault(
@@ -703,7 +703,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                         }
                         else if (resol < 0)
                         {
-                            this.FireUpdate<string>(StandardConfigurationEnum.ANALOG_LSD_WEGHT, FENROBEXType.SINGLE, string.Empty, true);
+                            this.FireUpdate<string>(StandardConfigurationEnum.ANALOG_LSD_WEGHT, FENROBEXType.REAL4, string.Empty, true);
 
                             this.ErrorMessage =
                                 TranslationManager.Instance.TranslateOrSetDefault(
@@ -746,7 +746,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
 
             if (string.IsNullOrEmpty(stringValue))
             {
-                this.FireUpdate<float>(configuration, FENROBEXType.SINGLE, 0F, true);
+                this.FireUpdate<float>(configuration, FENROBEXType.REAL4, 0F, true);
 
                 ErrorMessage =
                     TranslationManager.Instance.TranslateOrSetDefault(
@@ -760,7 +760,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
             if (!float.TryParse(stringValue, NumberStyles.Any,
                 LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), out l_highTargVal))
             {
-                this.FireUpdate<float>(configuration, FENROBEXType.SINGLE, 0F, true);
+                this.FireUpdate<float>(configuration, FENROBEXType.REAL4, 0F, true);
 
                 ErrorMessage =
                     TranslationManager.Instance.TranslateOrSetDefault(
@@ -772,7 +772,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
             // Checks both ranges, so an error in the other range also shows on this field.
             if (IsConvertedRangeIsInvalid())
             {
-                this.FireUpdate<float>(configuration, FENROBEXType.SINGLE, val, true);
+                this.FireUpdate<float>(configuration, FENROBEXType.REAL4, val, true);
 
                 ErrorMessage =
                     TranslationManager.Instance.TranslateOrSetDefault(
@@ -787,7 +787,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
             {
                 errorRangeFlag = false;
 
-                this.FireUpdate<float>(configuration, FENROBEXType.SINGLE, val, false);
+                this.FireUpdate<float>(configuration, FENROBEXType.REAL4, val, false);
 
                 _ignoreValidation = true;
                 base.RaisePropertyChanged(oppositeRangeValuePropertyName);

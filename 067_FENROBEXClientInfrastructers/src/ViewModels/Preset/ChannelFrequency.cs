@@ -75,7 +75,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 {
                     UpdateValueEvent.Invoke(this,
                         new ConfigurationUpdateArgs(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.FREQUENCY),
-                        new FENROBEXValue<double>(d_frequency, FENROBEXType.DOUBLE), false) { IsInvalid =  isInValid });
+                        new FENROBEXValue<double>(d_frequency, FENROBEXType.REAL8), false) { IsInvalid =  isInValid });
                 }
             }
         }

@@ -54,8 +54,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
         /// </summary>
         protected void FireUpdate(StandardConfigurationEnum p, bool ignoreDevice, bool isInValid = true, float value = 0)
         {
-            var args = new ConfigurationUpdateArgs(new ChannelConfiguration(p, FENROBEXType.FLOAT, ID),
-                                                   new FENROBEXValue<float>(value, FENROBEXType.FLOAT), ignoreDevice);
+            var args = new ConfigurationUpdateArgs(new ChannelConfiguration(p, FENROBEXType.REAL4, ID),
+                                                   new FENROBEXValue<float>(value, FENROBEXType.REAL4), ignoreDevice);
             args.IsInvalid = isInValid;
             if (UpdateValueEvent != null)
             {

@@ -41,7 +41,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
             try
             {
                 UpdateConfiguration(StandardConfigurationEnum.DIGITAL_INPUT_NAME, FENROBEXType.STRING, ChannelName);
-                UpdateConfiguration(StandardConfigurationEnum.DIGITAL_INPUT_TYPE, FENROBEXType.BYTE, (byte)ChannelType);
+                UpdateConfiguration(StandardConfigurationEnum.DIGITAL_INPUT_TYPE, FENROBEXType.UINT1, (byte)ChannelType);
             }
             catch (System.Exception ex)
             {
@@ -56,7 +56,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
             this.FireUpdate(configuration, type, value, false);
             if (!isInValid)
             {
-                this.FireUpdate(StandardConfigurationEnum.DIGITAL_INPUT_TYPE, FENROBEXType.BYTE, (byte)ChannelType, isInValid);
+                this.FireUpdate(StandardConfigurationEnum.DIGITAL_INPUT_TYPE, FENROBEXType.UINT1, (byte)ChannelType, isInValid);
             }
         }
 

@@ -80,7 +80,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
             TagConfigEnum.ReactivePower,
             TagConfigEnum.Vab,
             TagConfigEnum.ActivePower,
-            TagConfigEnum.Ir,
+            TagConfigEnum.IR,
         };
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 TagConfigEnum.Vc,
                 TagConfigEnum.Vab,
                 TagConfigEnum.Vre,
-                TagConfigEnum.Ir,
+                TagConfigEnum.IR,
                 TagConfigEnum.ActivePower
             }},
             { TopologyEnum.Trifasico, new HashSet<TagConfigEnum>()
@@ -108,7 +108,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 TagConfigEnum.Ib,
                 TagConfigEnum.Ic,
                 TagConfigEnum.Vre,
-                TagConfigEnum.Ir,
+                TagConfigEnum.IR,
                 TagConfigEnum.ActivePower
             }},
             { TopologyEnum.Monofasico_F_N, new HashSet<TagConfigEnum>()
@@ -116,7 +116,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 TagConfigEnum.Va,
                 TagConfigEnum.Vab,
                 TagConfigEnum.Vre,
-                TagConfigEnum.Ir,
+                TagConfigEnum.IR,
                 TagConfigEnum.ActivePower
             }},
             { TopologyEnum.BifasicoF_F_N, new HashSet<TagConfigEnum>()
@@ -125,7 +125,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 TagConfigEnum.Vb,
                 TagConfigEnum.Ia,
                 TagConfigEnum.Vre,
-                TagConfigEnum.Ir,
+                TagConfigEnum.IR,
                 TagConfigEnum.ActivePower
             }},
             { TopologyEnum.BifasicoF_F, new HashSet<TagConfigEnum>()
@@ -134,7 +134,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 TagConfigEnum.Vb,
                 TagConfigEnum.Vab,
                 TagConfigEnum.Vre,
-                TagConfigEnum.Ir,
+                TagConfigEnum.IR,
                 TagConfigEnum.ActivePower
             }},
         };
@@ -169,7 +169,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
 
             float factor;
 
-            ChannelConfiguration PhysicalChannelIDParameter1 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_1, FENROBEXType.UINT32, channelID);
+            ChannelConfiguration PhysicalChannelIDParameter1 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_1, FENROBEXType.UINT4, channelID);
 
             uint physicalChannelValue;
 
@@ -179,7 +179,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
             {
                 virtualChannel.PhysicalChannel1 = physicalChannelValue;
 
-                ChannelConfiguration FactorParameter1 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_1, FENROBEXType.FLOAT, channelID);
+                ChannelConfiguration FactorParameter1 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_1, FENROBEXType.REAL4, channelID);
 
                 // A stored factor of 0 is the placeholder written for an empty slot, so it leaves
                 // Factor1 unset instead of producing a zero factor.
@@ -189,7 +189,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 }
             }
 
-            ChannelConfiguration PhysicalChannelIDParameter2 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_2, FENROBEXType.UINT32, channelID);
+            ChannelConfiguration PhysicalChannelIDParameter2 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_2, FENROBEXType.UINT4, channelID);
 
             // An ID of 0 is the placeholder FillVirtualChannelConfiguration writes for an empty
             // slot, so it is read as no physical channel. The slot's factor is then not read
@@ -198,7 +198,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
             {
                 virtualChannel.PhysicalChannel2 = physicalChannelValue;
 
-                ChannelConfiguration FactorParameter2 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_2, FENROBEXType.FLOAT, channelID);
+                ChannelConfiguration FactorParameter2 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_2, FENROBEXType.REAL4, channelID);
 
                 if (configurations.TryGetConfigurationValue(FactorParameter2, out factor) && factor != 0)
                 {
@@ -206,13 +206,13 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 }
             }
 
-            ChannelConfiguration PhysicalChannelIDParameter3 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_3, FENROBEXType.UINT32, channelID);
+            ChannelConfiguration PhysicalChannelIDParameter3 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_3, FENROBEXType.UINT4, channelID);
 
             if (configurations.TryGetConfigurationValue(PhysicalChannelIDParameter3, out physicalChannelValue) && physicalChannelValue != 0)
             {
                 virtualChannel.PhysicalChannel3 = physicalChannelValue;
 
-                ChannelConfiguration FactorParameter3 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_3, FENROBEXType.FLOAT, channelID);
+                ChannelConfiguration FactorParameter3 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_3, FENROBEXType.REAL4, channelID);
 
                 if (configurations.TryGetConfigurationValue(FactorParameter3, out factor) && factor != 0)
                 {
@@ -220,13 +220,13 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 }
             }
 
-            ChannelConfiguration PhysicalChannelIDParameter4 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_4, FENROBEXType.UINT32, channelID);
+            ChannelConfiguration PhysicalChannelIDParameter4 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_4, FENROBEXType.UINT4, channelID);
 
             if (configurations.TryGetConfigurationValue(PhysicalChannelIDParameter4, out physicalChannelValue) && physicalChannelValue != 0)
             {
                 virtualChannel.PhysicalChannel4 = physicalChannelValue;
 
-                ChannelConfiguration FactorParameter4 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_4, FENROBEXType.FLOAT, channelID);
+                ChannelConfiguration FactorParameter4 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_4, FENROBEXType.REAL4, channelID);
 
                 if (configurations.TryGetConfigurationValue(FactorParameter4, out factor) && factor != 0)
                 {
@@ -234,7 +234,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 }
             }
 
-            ChannelConfiguration nominalParameter = new ChannelConfiguration(StandardConfigurationEnum.REF_VALUE, FENROBEXType.DOUBLE, channelID);
+            ChannelConfiguration nominalParameter = new ChannelConfiguration(StandardConfigurationEnum.REF_VALUE, FENROBEXType.REAL8, channelID);
 
             double nominal;
             if(configurations.TryGetConfigurationValue(nominalParameter, out nominal))
@@ -244,7 +244,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 virtualChannel.Nominal = (float)nominal;
             }
 
-            ChannelConfiguration networkIDParam = new ChannelConfiguration(StandardConfigurationEnum.NETWORK_ID, FENROBEXType.UINT32, channelID);
+            ChannelConfiguration networkIDParam = new ChannelConfiguration(StandardConfigurationEnum.NETWORK_ID, FENROBEXType.UINT4, channelID);
             uint networkID;
 
             if (configurations.TryGetConfigurationValue(networkIDParam, out networkID))
@@ -252,7 +252,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 virtualChannel.NetworkID = networkID;
             }
 
-            ChannelConfiguration feederConfigParam = new ChannelConfiguration(StandardConfigurationEnum.FEEDER, FENROBEXType.UINT32, channelID);
+            ChannelConfiguration feederConfigParam = new ChannelConfiguration(StandardConfigurationEnum.STD_FEEDER, FENROBEXType.UINT4, channelID);
             uint feeder;
 
             if (configurations.TryGetConfigurationValue(feederConfigParam, out feeder))
@@ -260,7 +260,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 virtualChannel.Feeder = feeder;
             }
 
-            ChannelConfiguration topologyParam = new ChannelConfiguration(StandardConfigurationEnum.TOPOLOGY, FENROBEXType.BYTE, channelID);
+            ChannelConfiguration topologyParam = new ChannelConfiguration(StandardConfigurationEnum.TOPOLOGY, FENROBEXType.UINT1, channelID);
 
             byte topologyValue;
 
@@ -271,7 +271,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 virtualChannel.Topology = topology;
             }
 
-            ChannelConfiguration channelNameParam = new ChannelConfiguration(StandardConfigurationEnum.NAME, FENROBEXType.STRING, channelID);
+            ChannelConfiguration channelNameParam = new ChannelConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING, channelID);
 
             string channelName;
 
@@ -296,7 +296,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
         /// </summary>
         internal static PhysicalChannelViewModel CreatePhysicalChannel(uint channelID, ConfigurationParameterAndValueContainer cnt, bool isEditable)
         {
-            ChannelConfiguration TypeConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TYPE, FENROBEXType.BYTE, channelID);
+            ChannelConfiguration TypeConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TYPE, FENROBEXType.UINT1, channelID);
 
             byte value;
 
@@ -304,11 +304,11 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
             {
                 ChannelTypeEnum type = (ChannelTypeEnum)value;
 
-                ChannelConfiguration CTRelationPrimaryConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.CT_RELATION_PRIMARY, FENROBEXType.SINGLE, channelID);
-                ChannelConfiguration CTRelationSecondaryConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.CT_RELATION_SECUNDARY, FENROBEXType.SINGLE, channelID);
-                ChannelConfiguration ChannelConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.NAME, FENROBEXType.STRING, channelID);
-                ChannelConfiguration AnalogLowestValueConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.ANALOG_LOWEST_VALUE, FENROBEXType.SINGLE, channelID);
-                ChannelConfiguration AnalogHighestValueConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.ANALOG_HIGHEST_VALUE, FENROBEXType.SINGLE, channelID);
+                ChannelConfiguration CTRelationPrimaryConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.CT_RELATION_PRIMARY, FENROBEXType.REAL4, channelID);
+                ChannelConfiguration CTRelationSecondaryConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.CT_RELATION_SECUNDARY, FENROBEXType.REAL4, channelID);
+                ChannelConfiguration ChannelConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING, channelID);
+                ChannelConfiguration AnalogLowestValueConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.ANALOG_LOWEST_VALUE, FENROBEXType.REAL4, channelID);
+                ChannelConfiguration AnalogHighestValueConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.ANALOG_HIGHEST_VALUE, FENROBEXType.REAL4, channelID);
 
                 // The defaults are picked by type before the stored values are read. A stored
                 // primary or secondary value always overrides them, one independently of the
@@ -328,7 +328,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                     CTRelationSecundaryFactor = CTRelationSecundaryFactorValue;
                 }
 
-                ChannelConfiguration configuration = new ChannelConfiguration(StandardConfigurationEnum.PHYSICAL_CHANNEL_ID, FENROBEXType.UINT32, channelID);
+                ChannelConfiguration configuration = new ChannelConfiguration(StandardConfigurationEnum.PHYSICAL_CHANNEL_ID, FENROBEXType.UINT4, channelID);
                 string name=String.Empty;
 
                 if (!cnt.TryGetConfigurationValue(ChannelConfigurationParameter, out name))
@@ -440,7 +440,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
 
                         if (channelConfigurationParameter != null && channelConfigurationParameter.ParameterEnum == (StandardConfigurationEnum.PHYSICAL_CHANNEL_ID))
                         {
-                            ChannelConfiguration typeConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TYPE, FENROBEXType.BYTE, channelConfigurationParameter.Channel);
+                            ChannelConfiguration typeConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TYPE, FENROBEXType.UINT1, channelConfigurationParameter.Channel);
 
                             byte TypeValue;
 
@@ -500,7 +500,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                     channelConfigurationParameter.ParameterEnum == (StandardConfigurationEnum.CHANNEL_TYPE) &&
                     (param.ConfigurationValue as FENROBEXValue<byte>).Value == (int)channelType)
                 {
-                    ChannelConfiguration nameParameterConfiguration = new ChannelConfiguration(StandardConfigurationEnum.NAME, FENROBEXType.STRING, channelConfigurationParameter.Channel);
+                    ChannelConfiguration nameParameterConfiguration = new ChannelConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING, channelConfigurationParameter.Channel);
 
                     string channelName;
 
@@ -563,7 +563,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
             // Only the NAME parameter is written, whatever channelType is passed in.
             var paramConfiguration = new ChannelConfiguration(
                 StandardConfigurationMapping.Instance
-                        .GetParameterBase(StandardConfigurationEnum.NAME) as StandardConfiguration,
+                        .GetParameterBase(StandardConfigurationEnum.STD_NAME) as StandardConfiguration,
                         channelID);
 
             FENROBEXValue<string> nameConfiguration = new FENROBEXValue<string>(name, FENROBEXType.STRING);
@@ -582,7 +582,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
         {
             var paramConfiguration = new ChannelConfiguration(
                 StandardConfigurationMapping.Instance
-                        .GetParameterBase(StandardConfigurationEnum.NAME) as StandardConfiguration,
+                        .GetParameterBase(StandardConfigurationEnum.STD_NAME) as StandardConfiguration,
                         aChannel.ID);
 
             FENROBEXValue<string> nameConfiguration = new FENROBEXValue<string>(aChannel.DisplayName, FENROBEXType.STRING);
@@ -617,12 +617,12 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
 
             if (!ignoreAddingEmptySamplers)
             {
-                ChannelConfiguration samplerConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.SAMPLERS, FENROBEXType.BYTE, channel.ID);
-                FENROBEXValue<byte> zeroValue = new FENROBEXValue<byte>(0, FENROBEXType.BYTE);
+                ChannelConfiguration samplerConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.SAMPLERS, FENROBEXType.UINT1, channel.ID);
+                FENROBEXValue<byte> zeroValue = new FENROBEXValue<byte>(0, FENROBEXType.UINT1);
                 configurations.Add(samplerConfigurationParameter, zeroValue);
             }
 
-            ChannelConfiguration ChannelTypeConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TYPE, FENROBEXType.BYTE, channel.ID);
+            ChannelConfiguration ChannelTypeConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TYPE, FENROBEXType.UINT1, channel.ID);
 
             ChannelTypeEnum type;
 
@@ -638,16 +638,16 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 type = ChannelTypeEnum.A;
             }
 
-            FENROBEXValue<byte> enumValueForType = new FENROBEXValue<byte>((byte)type, FENROBEXType.BYTE);
+            FENROBEXValue<byte> enumValueForType = new FENROBEXValue<byte>((byte)type, FENROBEXType.UINT1);
             configurations.Add(ChannelTypeConfigurationParameter, enumValueForType);
 
-            ChannelConfiguration ISApplicationConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.IS_APPLICATION, FENROBEXType.BOOLEAN, channel.ID);
+            ChannelConfiguration ISApplicationConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.IS_APPLICATION, FENROBEXType.BOOL, channel.ID);
 
-            FENROBEXValue<bool> isApplicationConfigurationParameter = new FENROBEXValue<bool>(true, FENROBEXType.BOOLEAN);
+            FENROBEXValue<bool> isApplicationConfigurationParameter = new FENROBEXValue<bool>(true, FENROBEXType.BOOL);
 
             configurations.Add(ISApplicationConfigurationParameter, isApplicationConfigurationParameter);
 
-            ChannelConfiguration Factor1ConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_1, FENROBEXType.SINGLE, channel.ID);
+            ChannelConfiguration Factor1ConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_1, FENROBEXType.REAL4, channel.ID);
 
             if (channel.Factor1.HasValue)
             {
@@ -660,7 +660,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 configurations.AddParamWithValue<float>(Factor1ConfigurationParameter, 0);
             }
 
-            ChannelConfiguration Factor2ConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_2, FENROBEXType.SINGLE, channel.ID);
+            ChannelConfiguration Factor2ConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_2, FENROBEXType.REAL4, channel.ID);
             if (channel.Factor2.HasValue)
             {
                 configurations.AddParamWithValue<float>(Factor2ConfigurationParameter, (float)channel.Factor2);
@@ -670,7 +670,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 configurations.AddParamWithValue<float>(Factor2ConfigurationParameter, 0);
             }
 
-            ChannelConfiguration Factor3ConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_3, FENROBEXType.SINGLE, channel.ID);
+            ChannelConfiguration Factor3ConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_3, FENROBEXType.REAL4, channel.ID);
             if (channel.Factor3.HasValue)
             {
                 configurations.AddParamWithValue<float>(Factor3ConfigurationParameter, (float)channel.Factor3);
@@ -680,7 +680,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 configurations.AddParamWithValue<float>(Factor3ConfigurationParameter, 0);
             }
 
-            ChannelConfiguration Factor4ConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_4, FENROBEXType.SINGLE, channel.ID);
+            ChannelConfiguration Factor4ConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_4, FENROBEXType.REAL4, channel.ID);
             if (channel.Factor4.HasValue)
             {
                 configurations.AddParamWithValue<float>(Factor4ConfigurationParameter, (float)channel.Factor4);
@@ -690,7 +690,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 configurations.AddParamWithValue<float>(Factor4ConfigurationParameter, 0);
             }
 
-            ChannelConfiguration PhysicalChannelIDParameter1 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_1, FENROBEXType.UINT32, channel.ID);
+            ChannelConfiguration PhysicalChannelIDParameter1 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_1, FENROBEXType.UINT4, channel.ID);
             if (channel.PhysicalChannel1.HasValue)
             {
                 configurations.AddParamWithValue<uint>(PhysicalChannelIDParameter1, (uint)channel.PhysicalChannel1);
@@ -705,7 +705,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 }
             }
 
-            ChannelConfiguration PhysicalChannelIDParameter2 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_2, FENROBEXType.UINT32, channel.ID);
+            ChannelConfiguration PhysicalChannelIDParameter2 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_2, FENROBEXType.UINT4, channel.ID);
             if (channel.PhysicalChannel2.HasValue)
             {
                 configurations.AddParamWithValue<uint>(PhysicalChannelIDParameter2, (uint)channel.PhysicalChannel2);
@@ -718,7 +718,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 }
             }
 
-            ChannelConfiguration PhysicalChannelIDParameter3 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_3, FENROBEXType.UINT32, channel.ID);
+            ChannelConfiguration PhysicalChannelIDParameter3 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_3, FENROBEXType.UINT4, channel.ID);
             if (channel.PhysicalChannel3.HasValue)
             {
                 configurations.AddParamWithValue<uint>(PhysicalChannelIDParameter3, (uint)channel.PhysicalChannel3);
@@ -731,7 +731,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 }
             }
 
-            ChannelConfiguration PhysicalChannelIDParameter4 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_4, FENROBEXType.UINT32, channel.ID);
+            ChannelConfiguration PhysicalChannelIDParameter4 = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_4, FENROBEXType.UINT4, channel.ID);
             if (channel.PhysicalChannel4.HasValue)
             {
                 configurations.AddParamWithValue<uint>(PhysicalChannelIDParameter4, (uint)channel.PhysicalChannel4);
@@ -744,7 +744,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 }
             }
 
-            ChannelConfiguration nominalParameter = new ChannelConfiguration(StandardConfigurationEnum.REF_VALUE, FENROBEXType.DOUBLE, channel.ID);
+            ChannelConfiguration nominalParameter = new ChannelConfiguration(StandardConfigurationEnum.REF_VALUE, FENROBEXType.REAL8, channel.ID);
 
             if (channel.Nominal.HasValue)
             {
@@ -755,21 +755,21 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 configurations.AddParamWithValue<double>(nominalParameter, 0);
             }
 
-            ChannelConfiguration networkIDParam = new ChannelConfiguration(StandardConfigurationEnum.NETWORK_ID, FENROBEXType.UINT32, channel.ID);
+            ChannelConfiguration networkIDParam = new ChannelConfiguration(StandardConfigurationEnum.NETWORK_ID, FENROBEXType.UINT4, channel.ID);
             configurations.AddParamWithValue<uint>(networkIDParam, channel.NetworkID);
 
 
-            ChannelConfiguration feederConfigParam = new ChannelConfiguration(StandardConfigurationEnum.FEEDER, FENROBEXType.UINT32, channel.ID);
+            ChannelConfiguration feederConfigParam = new ChannelConfiguration(StandardConfigurationEnum.STD_FEEDER, FENROBEXType.UINT4, channel.ID);
             configurations.AddParamWithValue<uint>(feederConfigParam, channel.Feeder);
 
-            ChannelConfiguration channelNameParam = new ChannelConfiguration(StandardConfigurationEnum.NAME, FENROBEXType.STRING, channel.ID);
+            ChannelConfiguration channelNameParam = new ChannelConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING, channel.ID);
             configurations.AddParamWithValue<string>(channelNameParam, channel.ChannelName);
 
             // TOPOLOGY is written only when a value is given. With null, any topology already
             // stored for the channel is left as it is.
             if (topology.HasValue)
             {
-                ChannelConfiguration topologyParam = new ChannelConfiguration(StandardConfigurationEnum.TOPOLOGY, FENROBEXType.BYTE, channel.ID);
+                ChannelConfiguration topologyParam = new ChannelConfiguration(StandardConfigurationEnum.TOPOLOGY, FENROBEXType.UINT1, channel.ID);
                 configurations.AddParamWithValue<byte>(topologyParam, (byte)topology.Value);
             }
         }
@@ -788,44 +788,44 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 // container after a delete.
                 List<ConfigurationParameterBase> parametersToRemove = new List<ConfigurationParameterBase>();
 
-                ChannelConfiguration channelTypeParam = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TYPE, FENROBEXType.BYTE, channel.ID);
+                ChannelConfiguration channelTypeParam = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TYPE, FENROBEXType.UINT1, channel.ID);
                 parametersToRemove.Add(channelTypeParam);
 
-                ChannelConfiguration applicationParam = new ChannelConfiguration(StandardConfigurationEnum.IS_APPLICATION, FENROBEXType.BOOLEAN, channel.ID);
+                ChannelConfiguration applicationParam = new ChannelConfiguration(StandardConfigurationEnum.IS_APPLICATION, FENROBEXType.BOOL, channel.ID);
                 parametersToRemove.Add(applicationParam);
 
-                ChannelConfiguration samplersParam = new ChannelConfiguration(StandardConfigurationEnum.SAMPLERS, FENROBEXType.BYTE, channel.ID);
+                ChannelConfiguration samplersParam = new ChannelConfiguration(StandardConfigurationEnum.SAMPLERS, FENROBEXType.UINT1, channel.ID);
                 parametersToRemove.Add(samplersParam);
 
-                ChannelConfiguration factor1Param = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_1, FENROBEXType.SINGLE, channel.ID);
-                ChannelConfiguration factor2Param = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_2, FENROBEXType.SINGLE, channel.ID);
-                ChannelConfiguration factor3Param = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_3, FENROBEXType.SINGLE, channel.ID);
-                ChannelConfiguration factor4Param = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_4, FENROBEXType.SINGLE, channel.ID);
+                ChannelConfiguration factor1Param = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_1, FENROBEXType.REAL4, channel.ID);
+                ChannelConfiguration factor2Param = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_2, FENROBEXType.REAL4, channel.ID);
+                ChannelConfiguration factor3Param = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_3, FENROBEXType.REAL4, channel.ID);
+                ChannelConfiguration factor4Param = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_FACTOR_4, FENROBEXType.REAL4, channel.ID);
 
                 parametersToRemove.Add(factor1Param);
                 parametersToRemove.Add(factor2Param);
                 parametersToRemove.Add(factor3Param);
                 parametersToRemove.Add(factor4Param);
 
-                ChannelConfiguration physicalChannel1Param = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_1, FENROBEXType.UINT32, channel.ID);
-                ChannelConfiguration physicalChannel2Param = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_2, FENROBEXType.UINT32, channel.ID);
-                ChannelConfiguration physicalChannel3Param = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_3, FENROBEXType.UINT32, channel.ID);
-                ChannelConfiguration physicalChannel4Param = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_4, FENROBEXType.UINT32, channel.ID);
+                ChannelConfiguration physicalChannel1Param = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_1, FENROBEXType.UINT4, channel.ID);
+                ChannelConfiguration physicalChannel2Param = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_2, FENROBEXType.UINT4, channel.ID);
+                ChannelConfiguration physicalChannel3Param = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_3, FENROBEXType.UINT4, channel.ID);
+                ChannelConfiguration physicalChannel4Param = new ChannelConfiguration(StandardConfigurationEnum.VIRTUAL_PHYSICAL_CHANNEL_ID_4, FENROBEXType.UINT4, channel.ID);
 
                 parametersToRemove.Add(physicalChannel1Param);
                 parametersToRemove.Add(physicalChannel2Param);
                 parametersToRemove.Add(physicalChannel3Param);
                 parametersToRemove.Add(physicalChannel4Param);
 
-                ChannelConfiguration refValueParam = new ChannelConfiguration(StandardConfigurationEnum.REF_VALUE, FENROBEXType.DOUBLE, channel.ID);
+                ChannelConfiguration refValueParam = new ChannelConfiguration(StandardConfigurationEnum.REF_VALUE, FENROBEXType.REAL8, channel.ID);
                 parametersToRemove.Add(refValueParam);
 
-                ChannelConfiguration networkIDParam = new ChannelConfiguration(StandardConfigurationEnum.NETWORK_ID, FENROBEXType.UINT32, channel.ID);
+                ChannelConfiguration networkIDParam = new ChannelConfiguration(StandardConfigurationEnum.NETWORK_ID, FENROBEXType.UINT4, channel.ID);
                 parametersToRemove.Add(networkIDParam);
-                ChannelConfiguration feederConfigParam = new ChannelConfiguration(StandardConfigurationEnum.FEEDER, FENROBEXType.UINT32, channel.ID);
+                ChannelConfiguration feederConfigParam = new ChannelConfiguration(StandardConfigurationEnum.STD_FEEDER, FENROBEXType.UINT4, channel.ID);
                 parametersToRemove.Add(feederConfigParam);
 
-                ChannelConfiguration topologyParam = new ChannelConfiguration(StandardConfigurationEnum.TOPOLOGY, FENROBEXType.BYTE, channel.ID);
+                ChannelConfiguration topologyParam = new ChannelConfiguration(StandardConfigurationEnum.TOPOLOGY, FENROBEXType.UINT1, channel.ID);
                 parametersToRemove.Add(topologyParam);
 
                 configurations.RemoveRange(parametersToRemove);
@@ -834,19 +834,19 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
             {
                 if (resetAll)
                 {
-                    ChannelConfiguration isApplicationConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.IS_APPLICATION, FENROBEXType.BOOLEAN, channel.ID);
-                    FENROBEXValue<bool> isApplicationValue = new FENROBEXValue<bool>(false, FENROBEXType.BOOLEAN);
+                    ChannelConfiguration isApplicationConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.IS_APPLICATION, FENROBEXType.BOOL, channel.ID);
+                    FENROBEXValue<bool> isApplicationValue = new FENROBEXValue<bool>(false, FENROBEXType.BOOL);
                     configurations.Add(isApplicationConfigurationParameter, isApplicationValue);
 
                     // The tag is reset to byte 0 here, while the channel type below is still
                     // worked out from the tag the channel had before the reset.
-                    ChannelConfiguration typeConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.TAGS, FENROBEXType.BYTE, channel.ID);
-                    configurations.Add(typeConfigurationParameter, new FENROBEXValue<byte>(0, FENROBEXType.BYTE));
+                    ChannelConfiguration typeConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.TAGS, FENROBEXType.UINT1, channel.ID);
+                    configurations.Add(typeConfigurationParameter, new FENROBEXValue<byte>(0, FENROBEXType.UINT1));
 
-                    ChannelConfiguration nameConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.NAME, FENROBEXType.BYTE, channel.ID);
+                    ChannelConfiguration nameConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.UINT1, channel.ID);
                     configurations.Add(nameConfigurationParameter, new FENROBEXValue<string>("Virtual " + channel.ID, FENROBEXType.STRING));
 
-                    ChannelConfiguration typeValueConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TYPE, FENROBEXType.BYTE, channel.ID);
+                    ChannelConfiguration typeValueConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TYPE, FENROBEXType.UINT1, channel.ID);
 
                     ChannelTypeEnum type;
 
@@ -859,15 +859,15 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                         type = ChannelTypeEnum.A;
                     }
 
-                    FENROBEXValue<byte> valueForType = new FENROBEXValue<byte>((byte)type, FENROBEXType.BYTE);
+                    FENROBEXValue<byte> valueForType = new FENROBEXValue<byte>((byte)type, FENROBEXType.UINT1);
                     configurations.Add(typeValueConfigurationParameter, valueForType);
 
-                    ChannelConfiguration refValueParam = new ChannelConfiguration(StandardConfigurationEnum.REF_VALUE, FENROBEXType.DOUBLE, channel.ID);
-                    configurations.Add(refValueParam, new FENROBEXValue<double>(0, FENROBEXType.DOUBLE));
+                    ChannelConfiguration refValueParam = new ChannelConfiguration(StandardConfigurationEnum.REF_VALUE, FENROBEXType.REAL8, channel.ID);
+                    configurations.Add(refValueParam, new FENROBEXValue<double>(0, FENROBEXType.REAL8));
                 }
                 else
                 {
-                    ChannelConfiguration typeValueConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TYPE, FENROBEXType.BYTE, channel.ID);
+                    ChannelConfiguration typeValueConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TYPE, FENROBEXType.UINT1, channel.ID);
 
                     ChannelTypeEnum type;
 
@@ -880,11 +880,11 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                         type = ChannelTypeEnum.A;
                     }
 
-                    FENROBEXValue<byte> valueForType = new FENROBEXValue<byte>((byte)type, FENROBEXType.BYTE);
+                    FENROBEXValue<byte> valueForType = new FENROBEXValue<byte>((byte)type, FENROBEXType.UINT1);
                     configurations.Add(typeValueConfigurationParameter, valueForType);
 
-                    ChannelConfiguration isApplicationConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.IS_APPLICATION, FENROBEXType.BOOLEAN, channel.ID);
-                    FENROBEXValue<bool> isApplicationValue = new FENROBEXValue<bool>(false, FENROBEXType.BOOLEAN);
+                    ChannelConfiguration isApplicationConfigurationParameter = new ChannelConfiguration(StandardConfigurationEnum.IS_APPLICATION, FENROBEXType.BOOL, channel.ID);
+                    FENROBEXValue<bool> isApplicationValue = new FENROBEXValue<bool>(false, FENROBEXType.BOOL);
                     configurations.Add(isApplicationConfigurationParameter, isApplicationValue);
                 }
             }
@@ -970,7 +970,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
             // Get the name from the configurations
             channelConfiguration = new ChannelConfiguration(
                 StandardConfigurationMapping.Instance
-                        .GetParameterBase(StandardConfigurationEnum.NAME) as StandardConfiguration,
+                        .GetParameterBase(StandardConfigurationEnum.STD_NAME) as StandardConfiguration,
                         id);
 
             configurations.TryGetConfigurationValue(channelConfiguration, out analogName);

@@ -1,5 +1,4 @@
 using FENROBEX.CommonUI.ViewModels;
-using FENROBEX.Data.Common.Exceptions;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.LocalizationSettings;
@@ -9,6 +8,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using FENROBEX.Data.Common.Values;
+using FENROBEX.Client.Infrastructers.ViewModels.Configuration;
 
 namespace FENROBEX.Client.Infrastructers.ViewModels.SystemConfig
 {
@@ -132,14 +132,14 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.SystemConfig
                         if (_manualVALoLD != ManualValue)
                         {
                             var manualValue = (NetworkFeederConfiguration)EnumValueTypes.NetworkFeederConfiguration.ILVA.GetNetworkConfiguration(_feederID);
-                            vals.Add(new ConfigurationParameterAndValue(manualValue, new FENROBEX.Data.Common.Values.FENROBEXValue<float>(ManualValue.Value), FENROBEX.Data.Common.PQZStatus.PQZ_OK, null));
+                            vals.Add(new ConfigurationParameterAndValue(manualValue, new FENROBEX.Data.Common.Values.FENROBEXValue<float>(ManualValue.Value, FENROBEXType.REAL4), FENROBEX.Data.Common.PQZStatus.OK, null));
                         }
                     }
                     break;
                 default:
                     break;
             }
-            vals.Add(new ConfigurationParameterAndValue(calcType, new FENROBEX.Data.Common.Values.FENROBEXValue<byte>((byte)calcTypeEnumVal), FENROBEX.Data.Common.PQZStatus.PQZ_OK, null));
+            vals.Add(new ConfigurationParameterAndValue(calcType, new FENROBEX.Data.Common.Values.FENROBEXValue<byte>((byte)calcTypeEnumVal, FENROBEXType.UINT1), FENROBEX.Data.Common.PQZStatus.OK, null));
             return vals;
         }
         private void BuildSettings(FENROBEX.Data.Common.Values.BaseValue calcType, FENROBEX.Data.Common.Values.BaseValue manualValue, bool isEditable)

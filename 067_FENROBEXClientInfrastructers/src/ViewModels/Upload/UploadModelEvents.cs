@@ -17,6 +17,7 @@ using System.Windows.Controls;
 using FENROBEX.Client.Infrastructers.Data;
 using System.Windows.Threading;
 using System.Xml.Linq;
+using Component = FENROBEX.Client.Infrastructers.Data.Component;
 
 namespace FENROBEX.Client.Infrastructers.ViewModels.Upload
 {

@@ -29,7 +29,7 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations.DataSourceConfiguat
         /// it kept its value while the active scheme's port changed or is missing from the old
         /// settings. On false, newURL stays empty.
         /// </summary>
-        public bool IsURLChanged(FENROBEX.Security.Servers.Server server, out string newURL)
+        public bool IsURLChanged(Server server, out string newURL)
         {
             newURL = string.Empty;
 
@@ -39,10 +39,10 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations.DataSourceConfiguat
             //check if http to https or other way
             bool newInternetPublicationStateActive;
             // Without the flag in the new values nothing is reported, even if a port changed.
-            if (newSettings.TryGetConfigurationValue<bool>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.CONFIG_COMM_PUBLICATION_ON_INTERNET_ACTIVE, out newInternetPublicationStateActive))
+            if (newSettings.TryGetConfigurationValue<bool>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_SERVER_IS_ENABLE_HTTPS, out newInternetPublicationStateActive))
             {
                 bool oldInternetPublicationStateActive = false;
-                prevSettings.TryGetConfigurationValue<bool>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.CONFIG_COMM_PUBLICATION_ON_INTERNET_ACTIVE, out oldInternetPublicationStateActive);
+                prevSettings.TryGetConfigurationValue<bool>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_SERVER_IS_ENABLE_HTTPS, out oldInternetPublicationStateActive);
                 if (oldInternetPublicationStateActive != newInternetPublicationStateActive)
                 {
                     // Switching to active means HTTPS. The new port wins, and the old port is used
@@ -52,9 +52,9 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations.DataSourceConfiguat
                     {
                         int newTcpPortNumberHTTPS;
                         int oldTcpPortNumberHTTPS;
-                        if (newSettings.TryGetConfigurationValue<int>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.CONFIG_COMM_INTERNET_SERVICE_TCP_PORT_NUMBER_HTTPS, out newTcpPortNumberHTTPS))
+                        if (newSettings.TryGetConfigurationValue<int>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_SERVER_HTTPS_PORT, out newTcpPortNumberHTTPS))
                         {
-                            if (prevSettings.TryGetConfigurationValue<int>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.CONFIG_COMM_INTERNET_SERVICE_TCP_PORT_NUMBER_HTTPS, out oldTcpPortNumberHTTPS))
+                            if (prevSettings.TryGetConfigurationValue<int>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_SERVER_HTTPS_PORT, out oldTcpPortNumberHTTPS))
                             {
                                 if (newTcpPortNumberHTTPS != oldTcpPortNumberHTTPS)
                                 {
@@ -78,7 +78,7 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations.DataSourceConfiguat
                         }
                         else
                         {
-                            if (prevSettings.TryGetConfigurationValue<int>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.CONFIG_COMM_INTERNET_SERVICE_TCP_PORT_NUMBER_HTTPS, out oldTcpPortNumberHTTPS))
+                            if (prevSettings.TryGetConfigurationValue<int>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_SERVER_HTTPS_PORT, out oldTcpPortNumberHTTPS))
                             {
                                 var newUrlBuilder = new UriBuilder(Uri.UriSchemeHttps, server.HostName, oldTcpPortNumberHTTPS, FENROBEX_URL_SUFFIX);
                                 newURL = newUrlBuilder.Uri.ToString();
@@ -92,9 +92,9 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations.DataSourceConfiguat
                         // the HTTPS branch.
                         int newTcpPortNumberHTTP;
                         int oldTcpPortNumberHTTP;
-                        if (newSettings.TryGetConfigurationValue<int>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.CONFIG_COMM_INTERNET_SERVICE_TCP_PORT_NUMBER_HTTP, out newTcpPortNumberHTTP))
+                        if (newSettings.TryGetConfigurationValue<int>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_SERVER_HTTP_PORT, out newTcpPortNumberHTTP))
                         {
-                            if (prevSettings.TryGetConfigurationValue<int>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.CONFIG_COMM_INTERNET_SERVICE_TCP_PORT_NUMBER_HTTP, out oldTcpPortNumberHTTP))
+                            if (prevSettings.TryGetConfigurationValue<int>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_SERVER_HTTP_PORT, out oldTcpPortNumberHTTP))
                             {
                                 if (newTcpPortNumberHTTP != oldTcpPortNumberHTTP)
                                 {
@@ -124,7 +124,7 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations.DataSourceConfiguat
                         }
                         else
                         {
-                            if (prevSettings.TryGetConfigurationValue<int>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.CONFIG_COMM_INTERNET_SERVICE_TCP_PORT_NUMBER_HTTP, out oldTcpPortNumberHTTP))
+                            if (prevSettings.TryGetConfigurationValue<int>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_SERVER_HTTP_PORT, out oldTcpPortNumberHTTP))
                             {
                                 var newUrlBuilder = new UriBuilder(Uri.UriSchemeHttp, server.HostName, oldTcpPortNumberHTTP, FENROBEX_URL_SUFFIX);
                                 newURL = newUrlBuilder.Uri.ToString();
@@ -138,15 +138,15 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations.DataSourceConfiguat
                     // The flag is unchanged, so this re-reads the same value from the old
                     // settings. A new URL results only when the current scheme's port changed or
                     // is absent from the old settings; equal ports fall through to false.
-                    if (prevSettings.TryGetConfigurationValue<bool>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.CONFIG_COMM_PUBLICATION_ON_INTERNET_ACTIVE, out newInternetPublicationStateActive))
+                    if (prevSettings.TryGetConfigurationValue<bool>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_SERVER_IS_ENABLE_HTTPS, out newInternetPublicationStateActive))
                     {
                         int portNumber;
                         if (newInternetPublicationStateActive)
                         {
-                            if (newSettings.TryGetConfigurationValue<int>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.CONFIG_COMM_INTERNET_SERVICE_TCP_PORT_NUMBER_HTTPS, out portNumber))
+                            if (newSettings.TryGetConfigurationValue<int>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_SERVER_HTTPS_PORT, out portNumber))
                             {
                                 int oldInternetServicesPort;
-                                if (prevSettings.TryGetConfigurationValue<int>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.CONFIG_COMM_INTERNET_SERVICE_TCP_PORT_NUMBER_HTTPS, out oldInternetServicesPort))
+                                if (prevSettings.TryGetConfigurationValue<int>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_SERVER_HTTPS_PORT, out oldInternetServicesPort))
                                 {
                                     if (portNumber != oldInternetServicesPort)
                                     {
@@ -165,10 +165,10 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations.DataSourceConfiguat
                         }
                         else
                         {
-                            if (newSettings.TryGetConfigurationValue<int>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.CONFIG_COMM_INTERNET_SERVICE_TCP_PORT_NUMBER_HTTP, out portNumber))
+                            if (newSettings.TryGetConfigurationValue<int>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_SERVER_HTTP_PORT, out portNumber))
                             {
                                 int oldInternetServicesPort;
-                                if (prevSettings.TryGetConfigurationValue<int>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.CONFIG_COMM_INTERNET_SERVICE_TCP_PORT_NUMBER_HTTP, out oldInternetServicesPort))
+                                if (prevSettings.TryGetConfigurationValue<int>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_SERVER_HTTP_PORT, out oldInternetServicesPort))
                                 {
                                     if (portNumber != oldInternetServicesPort)
                                     {

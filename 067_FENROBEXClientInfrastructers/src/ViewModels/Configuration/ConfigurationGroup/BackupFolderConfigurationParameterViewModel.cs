@@ -85,7 +85,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                 temp.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.App_FolderForBackupFileFullPath), Value);
 
                 var result = await _confService.SendOperation(_serverKey, OperationType.PerformConnectionTest, temp);
-                if (result.Item1 != PQZStatus.Success)
+                if (result.Item1 != PQZStatus.OK)
                 {
                     VisualState = WizardVisualState.OperationCausedAnError;
                 }

@@ -1,6 +1,5 @@
 using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.CommonUI.Worksheets.validations;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.LocalizationSettings;
@@ -110,7 +109,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                     return;
                 }
                 // Set new value
-                Value = new FENROBEXValue<double>(parsedParamValue, FENROBEXType.DoubleType);
+                Value = new FENROBEXValue<double>(parsedParamValue, FENROBEXType.REAL8);
             }
             else
             {

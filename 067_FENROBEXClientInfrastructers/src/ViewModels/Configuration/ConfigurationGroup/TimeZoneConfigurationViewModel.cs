@@ -62,7 +62,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
             // equal to an empty string NoValue.
             if (paramValue.ConfigurationValue != null
                 && paramValue.ConfigurationValue.Type == paramValue.ConfigurationParameter.ParameterType
-                && !paramValue.ConfigurationValue.Equals(new NoValue(FENROBEXType.StringType)))
+                && !paramValue.ConfigurationValue.Equals(new NoValue(FENROBEXType.STRING)))
             {
                 var value = paramValue.ConfigurationValue as FENROBEXValue<string>;
                 var timezoneDisplayFormat = this.TranslateTimeZone(value.Value);
@@ -111,10 +111,10 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
             {
                 if (set)
                 {
-                    if (_value == null || _value.Equals(new NoValue(FENROBEXType.StringType)))
+                    if (_value == null || _value.Equals(new NoValue(FENROBEXType.STRING)))
                     {
                         TimeZoneInfo zone = TimeZoneInfo.Local;
-                        FENROBEXValueWithDisplayName<string> valueToSet = new FENROBEXValueWithDisplayName<string>(zone.Id, FENROBEXType.StringType, zone.DisplayName);
+                        FENROBEXValueWithDisplayName<string> valueToSet = new FENROBEXValueWithDisplayName<string>(zone.Id, FENROBEXType.STRING, zone.DisplayName);
 
                         if (OptionalValues.Count > 0)
                         {

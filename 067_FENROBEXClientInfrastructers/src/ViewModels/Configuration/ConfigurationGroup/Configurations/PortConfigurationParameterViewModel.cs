@@ -31,7 +31,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
 
             if (VALUE_FIELD_NAME == columnName)
             {
-                if (this._value != null && _value.Type == FENROBEXType.String)
+                if (this._value != null && _value.Type == FENROBEXType.STRING)
                 {
                     FENROBEXValue<string> tmpValue = this._value as FENROBEXValue<string>;
                     int iport;

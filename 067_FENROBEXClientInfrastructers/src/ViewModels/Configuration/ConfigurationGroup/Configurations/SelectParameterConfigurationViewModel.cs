@@ -90,7 +90,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                 if(!this._isSelected)
                 {
                     // Deselecting clears the value to an empty string value.
-                    this.SetNewValue(new NoValue(FENROBEXType.String));
+                    this.SetNewValue(new NoValue(FENROBEXType.STRING));
                 }
 
                 Invalidate();
@@ -150,7 +150,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                 this.VisualState = WizardVisualState.Ongoing;
                 ConfigurationParameterAndValueContainer confContainer = new ConfigurationParameterAndValueContainer(new System.Collections.Generic.List<ConfigurationParameterAndValue>()
                 {
-                    new ConfigurationParameterAndValue(this.Parameter, this.Value, PQZStatus.Success)
+                    new ConfigurationParameterAndValue(this.Parameter, this.Value, PQZStatus.OK)
                 });
 
                 var confContainer2 = new ConfigurationParameterAndValueContainer();
@@ -161,7 +161,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                 // goes to the server.
                 Tuple<PQZStatus, ConfigurationParameterAndValueContainer> result = await this._confService.SendOperation(    _serverKey, OperationType.TestFirmwareBackupFolder, confContainer2);
 
-                if (result.Item1 != PQZStatus.Success)
+                if (result.Item1 != PQZStatus.OK)
                 {
                     this.VisualState = WizardVisualState.Failed;
                 }

@@ -41,17 +41,17 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                 var confContainer = new ConfigurationParameterAndValueContainer(new List<ConfigurationParameterAndValue>()
                 {
                     new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PmuRawCommand),
-                    PQZStatus.Success)
+                    PQZStatus.OK)
                     {
                        // The selected command travels as the PmuRawCommand parameter.
                        ConfigurationValue = this.CurrentValue
                     }
                 });
 
-                var result = await _confService.SendOperationAsync(serverComposite, this.ComponentId, OperationType.SendPmuCommand, confContainer);
+                var result = await _confService.SendOperationAsync(serverComposite, this.ComponentId, OperationType.SEND_PMU_COMMAND, confContainer);
 
 
-                if (result.Item1 == PQZStatus.Success)
+                if (result.Item1 == PQZStatus.OK)
                 {
                     this.VisualState = WizardVisualState.Success;
 

@@ -1,4 +1,3 @@
-using FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationGroup.DynamicLoadedConfiguration;
 using FENROBEX.Data.Configurations;
 using System.Collections.Generic;
 

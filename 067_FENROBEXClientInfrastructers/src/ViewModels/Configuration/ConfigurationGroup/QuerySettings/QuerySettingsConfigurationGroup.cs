@@ -9,9 +9,7 @@ using System.Windows.Threading;
 using Microsoft.Practices.Prism.Commands;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.Infrastructers.Services;
-using FENROBEX.Client.Infrastructers.ViewModels.Configurations.ConfigurationGroupViewModels.QuerySettings.ConfigurationParameter.Values;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.CommonUI.ViewModel.ModernUIIcons;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
@@ -240,7 +238,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
             ClearParameters();
             var responce = await this.ConfigurationService.GetConfiguration(this.Configuration);
 
-            if (responce.ResponseStatus != PQZStatus.NoError)
+            if (responce.ResponseStatus != PQZStatus.OK)
             {
                 this.VisualState = CommonUI.Enums.WizardVisualState.Error;
                 this.NotificationMessage = responce.ResponseStatus.Description();
@@ -460,7 +458,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                     }
                     else
                     {
-                        currentPRimNeutral = new FENROBEXValue<double>(currentPrimNeutralCurrent, FENROBEXType.DoubleValue);
+                        currentPRimNeutral = new FENROBEXValue<double>(currentPrimNeutralCurrent, FENROBEXType.REAL8);
                     }
                     double currentSecNeutralCurrent;
                     if (!responseContainer.TryGetConfigurationValue<double>(stindICNS, out currentSecNeutralCurrent))
@@ -469,7 +467,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                     }
                     else
                     {
-                        currentSecNeutral = new FENROBEXValue<double>(currentSecNeutralCurrent, FENROBEXType.DoubleValue);
+                        currentSecNeutral = new FENROBEXValue<double>(currentSecNeutralCurrent, FENROBEXType.REAL8);
                     }
 
                     // A neutral ratio that differs from the phase ratio also unlocks the neutral
@@ -586,7 +584,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                 resT =
                     ConfigurationParameterFactory.CreateParameter(
                         new ClientConfigurationParameterAndValue(residualConfigurationParameter, originalValue.Value,
-                            PQZStatus.NoError));
+                            PQZStatus.OK));
 
                 resT.UpdateValueEvent += OnConfigurationChanged;
                 resT.Invalidate();
@@ -686,7 +684,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                 if (_sequenceParamCheckBox != null && _sequenceParamCheckBox.IsChanged)
                 {
                     tuple.UpdatedValues.Add(StandardConfigurationEnum.CONF_USE_WAVEFORM_FOR_SEQUENCES,
-                        new FENROBEXValue<bool>(this._sequenceParamCheckBox.IsChecked, FENROBEXType.BoolValue));
+                        new FENROBEXValue<bool>(this._sequenceParamCheckBox.IsChecked, FENROBEXType.BOOL));
                 }
             }
             return tuple;

@@ -6,6 +6,7 @@ using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Translator;
+using FENROBEX.Data.Configurations.Enums;
 
 namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationGroup.QuerySettings
 {
@@ -79,7 +80,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                 {
                     // An unparsable entry keeps the previous parsed value but marks the pair
                     // invalid.
-                    this.VValue = new FENROBEXValue<double>(v, FENROBEXType.Double);
+                    this.VValue = new FENROBEXValue<double>(v, FENROBEXType.REAL8);
                     this.IsInvalid = false;
                 }
                 else
@@ -107,7 +108,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                 string errorString;
                 if (this.TryParseValue(value, out v, out errorString))
                 {
-                    this.IValue = new FENROBEXValue<double>(v, FENROBEXType.Double);
+                    this.IValue = new FENROBEXValue<double>(v, FENROBEXType.REAL8);
                     this.IsInvalid = false;
                 }
                 else

@@ -74,7 +74,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                     return;
                 }
 
-                Value = new FENROBEXValue<byte>(tempValue, FENROBEXType.UInt8);
+                Value = new FENROBEXValue<byte>(tempValue, FENROBEXType.UINT1);
 
             }
             else

@@ -89,7 +89,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                     return;
                 }
 
-                Value = new FENROBEXValue<float>(tempValue, FENROBEXType.Single);
+                Value = new FENROBEXValue<float>(tempValue, FENROBEXType.REAL4);
             }
             else
             {

@@ -93,7 +93,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                     return;
                 }
                 // Range is not checked here; only ValidateNumericInput applies it.
-                this.Value = new FENROBEXValue<float>(parsedValue, FENROBEXType.Float);
+                this.Value = new FENROBEXValue<float>(parsedValue, FENROBEXType.REAL4);
                 return;
             }
             else

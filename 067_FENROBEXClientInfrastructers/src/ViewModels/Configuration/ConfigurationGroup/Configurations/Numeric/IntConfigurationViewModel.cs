@@ -110,7 +110,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                     return;
                 }
 
-                Value = new FENROBEXValue<int>(tempValue, FENROBEXType.Int32);
+                Value = new FENROBEXValue<int>(tempValue, FENROBEXType.INT4);
             }
             else
             {

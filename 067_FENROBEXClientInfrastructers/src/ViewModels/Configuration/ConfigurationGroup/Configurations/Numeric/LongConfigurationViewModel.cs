@@ -94,7 +94,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                     return;
                 }
 
-                Value = new FENROBEXValue<long>(tempValue, FENROBEXType.Int64);
+                Value = new FENROBEXValue<long>(tempValue, FENROBEXType.INT8);
             }
             else
             {

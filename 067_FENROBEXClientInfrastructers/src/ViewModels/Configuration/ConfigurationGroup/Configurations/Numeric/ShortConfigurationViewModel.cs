@@ -94,7 +94,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                     return;
                 }
 
-                Value = new FENROBEXValue<short>(tempValue, FENROBEXType.Int16);
+                Value = new FENROBEXValue<short>(tempValue, FENROBEXType.INT2);
             }
             else
             {

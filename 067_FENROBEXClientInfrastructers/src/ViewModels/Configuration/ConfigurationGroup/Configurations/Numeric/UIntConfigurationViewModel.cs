@@ -105,7 +105,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                     return;
                 }
 
-                Value = new FENROBEXValue<uint>(tempValue, FENROBEXType.UInt32);
+                Value = new FENROBEXValue<uint>(tempValue, FENROBEXType.UINT4);
             }
             else
             {

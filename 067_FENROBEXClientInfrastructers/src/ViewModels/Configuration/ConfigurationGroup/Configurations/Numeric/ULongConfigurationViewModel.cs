@@ -106,7 +106,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                     return;
                 }
 
-                Value = new FENROBEXValue<ulong>(tempValue, FENROBEXType.UInt64);
+                Value = new FENROBEXValue<ulong>(tempValue, FENROBEXType.UINT8);
             }
             else
             {

@@ -108,7 +108,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                     return;
                 }
 
-                Value = new FENROBEXValue<ushort>(uValue, FENROBEXType.UShortType);
+                Value = new FENROBEXValue<ushort>(uValue, FENROBEXType.UINT2);
                 return;
             }
             // Unlike the other rejection paths, an unparsable string does not call

@@ -125,7 +125,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
         {
             get
             {
-                if (AvailableFetchingMethods != AvailableFetchingMethodsEnum.Na)
+                if (AvailableFetchingMethods != AvailableFetchingMethodsEnum.NoFetchNoCalc)
                     return true;
                 return false;
             }
@@ -154,7 +154,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
         /// value is used only for Hybrid; the other fetching methods replace it with a fixed
         /// source.
         /// </summary>
-        public ParameterTreeItemViewModel(ParameterGroupTypeEnum paramCode, AvailableFetchingMethodsEnum availableFetchingMethods, bool isEnabled = false, bool isChecked = true, DataSourceTypeEnum isCalc = DataSourceTypeEnum.NA, System.Collections.Generic.List<BaseParametersTreeItemViewModel> children = null)
+        public ParameterTreeItemViewModel(ParameterGroupTypeEnum paramCode, AvailableFetchingMethodsEnum availableFetchingMethods, bool isEnabled = false, bool isChecked = true, DataSourceTypeEnum isCalc = DataSourceTypeEnum.Calc, System.Collections.Generic.List<BaseParametersTreeItemViewModel> children = null)
         {
             ItemCode = paramCode;
             IsEnabled = isEnabled;
@@ -222,20 +222,20 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
             {
                 default:
                     throw new System.NotSupportedException("AvailableFetchingMethods not supported");
-                case AvailableFetchingMethodsEnum.Na:
+                case AvailableFetchingMethodsEnum.NoFetchNoCalc:
                     return new System.Collections.Generic.List<ValueAndDescription>();
 
-                case AvailableFetchingMethodsEnum.Stored:
+                case AvailableFetchingMethodsEnum.OnlyFetch:
                     var storedSet = new System.Collections.Generic.HashSet<ValueAndDescription>(FENROBEX.Translator.EnumHelper.GetAllValuesAndDescriptions<DataSourceTypeEnum>());
-                    storedSet.RemoveWhere(x => (DataSourceTypeEnum)x.Value == DataSourceTypeEnum.NA);
+                    storedSet.RemoveWhere(x => (DataSourceTypeEnum)x.Value == DataSourceTypeEnum.Calc);
                     return storedSet;
 
-                case AvailableFetchingMethodsEnum.Calculation:
+                case AvailableFetchingMethodsEnum.OnlyCalc:
                     var calcSet = new System.Collections.Generic.HashSet<ValueAndDescription>(FENROBEX.Translator.EnumHelper.GetAllValuesAndDescriptions<DataSourceTypeEnum>());
-                    calcSet.RemoveWhere(x => (DataSourceTypeEnum)x.Value == DataSourceTypeEnum.Measurement);
+                    calcSet.RemoveWhere(x => (DataSourceTypeEnum)x.Value == DataSourceTypeEnum.Fetch);
                     return calcSet;
 
-                case AvailableFetchingMethodsEnum.Hybrid:
+                case AvailableFetchingMethodsEnum.FetchAndCalc:
                     return FENROBEX.Translator.EnumHelper.GetAllValuesAndDescriptions<DataSourceTypeEnum>();
             }
         }
@@ -251,19 +251,19 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                 default:
                     throw new System.NotSupportedException("Fetching method not supported");
 
-                case AvailableFetchingMethodsEnum.Na:
-                    SelectedDataSourceType = DataSourceTypeEnum.NA;
+                case AvailableFetchingMethodsEnum.NoFetchNoCalc:
+                    SelectedDataSourceType = DataSourceTypeEnum.Calc;
                     break;
 
-                case AvailableFetchingMethodsEnum.Stored:
-                    SelectedDataSourceType = DataSourceTypeEnum.Measurement;
+                case AvailableFetchingMethodsEnum.OnlyFetch:
+                    SelectedDataSourceType = DataSourceTypeEnum.Fetch;
                     break;
 
-                case AvailableFetchingMethodsEnum.Calculation:
-                    SelectedDataSourceType = DataSourceTypeEnum.NA;
+                case AvailableFetchingMethodsEnum.OnlyCalc:
+                    SelectedDataSourceType = DataSourceTypeEnum.Calc;
                     break;
 
-                case AvailableFetchingMethodsEnum.Hybrid:
+                case AvailableFetchingMethodsEnum.FetchAndCalc:
                     SelectedDataSourceType = isCalc;
                     break;
             }

@@ -1,0 +1,8 @@
+// Stand-in for devDept Eyeshot's Model (a commercial CAD viewer control, not served by any registry here): the
+// control that shows a drawing. It draws nothing here.
+namespace devDept.Eyeshot
+{
+    public class Model : System.Windows.Controls.Control
+    {
+    }
+}

@@ -60,6 +60,8 @@ namespace FENROBEX.DBFramework
 		Exist = 12,
 		Initial = 13,
 		Critical = 14,
+		Good = 15,
+		Bad = 16,
 	}
 
 	public enum DatabaseVersionStatus

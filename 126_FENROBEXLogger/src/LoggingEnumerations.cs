@@ -32,6 +32,8 @@ namespace FENROBEX.Logger
         Assert,
         Informational,
         Verbose,
+        DATA,
+        FULL,
     };
 
 
@@ -69,6 +71,25 @@ namespace FENROBEX.Logger
         DATA_WONT_RESIZE_TO_GRAPH_POINTS,
         User,
         Upload,
-        Nodes
+        Nodes,
+        CatchAll,
+        Subsystem,
+        Event,
+        Control,
+        Error,
+        FAULT,
+        Job,
+        Linkable,
+        MailingList,
+        COMMON,
+        PROG,
+        CNFG,
+        PQ_DATA_FILES,
+        JobExecution,
+        DB,
+        SOLSAVEL,
+        PQSSITE,
+        Site,
+        Reports
     }
 }

@@ -78,7 +78,7 @@ namespace FENROBEX.Node
         {
             switch (DataSourceType)
             {
-                case FENROBEX.DBFramework.DataSourceType.SQL: return new FENROBEX.Node.DAL.Database.Sql.SqlNodeDAL(DataConnectionString);
+                case FENROBEX.DBFramework.DataSourceType.SqlServer: return new FENROBEX.Node.DAL.Database.Sql.SqlNodeDAL(DataConnectionString);
                 case FENROBEX.DBFramework.DataSourceType.Oracle:
                     {
                         var b = new FENROBEX.Node.DAL.Database.Oracle.OracleNodeDAL(DataConnectionString);
@@ -117,7 +117,7 @@ namespace FENROBEX.Node
         /// </summary>
         public override string VirtualName
         {
-            get { return GetConfiguration<string>(ConfigParams.NodeName); }
+            get { return GetConfiguration<string>(ConfigParams.NODE_VIRTUAL_NAME); }
             set 
             {
                 if (string.IsNullOrEmpty(value))
@@ -125,7 +125,7 @@ namespace FENROBEX.Node
                     throw new ArgumentNullException("VirtualName");
                 }
 
-                SetConfiguration(ConfigParams.NodeName, value); 
+                SetConfiguration(ConfigParams.NODE_VIRTUAL_NAME, value); 
             }
         }
 
@@ -147,7 +147,7 @@ namespace FENROBEX.Node
 
         public override SolsaVelType SolsaVelType
         {
-            get { return SolsaVelType.NODE; }
+            get { return SolsaVelType.PNode; }
         }
 
         public string ParameterTree
@@ -197,9 +197,9 @@ namespace FENROBEX.Node
             bool _problem = false;
             _problem = DAL.Configuration.SetConfiguration(Param, Value);
             if (_problem)
-                this.Logger.Report(LogType.USER, "Parameter " + Param.ToString() + " was changed to: " + Value.ToString(), SolsaVelLog.TagList(LogTag.SCHEDULER_CONFIGURATION), "system");
+                this.Logger.Report(LogType.Info, "Parameter " + Param.ToString() + " was changed to: " + Value.ToString(), SolsaVelLog.TagList(LogTag.Configuration), "system");
             else
-                this.Logger.Report(LogType.ERROR, "Parameter " + Param.ToString() + " failed to change to: " + Value.ToString(), SolsaVelLog.TagList(LogTag.SCHEDULER_CONFIGURATION), "system");
+                this.Logger.Report(LogType.Error, "Parameter " + Param.ToString() + " failed to change to: " + Value.ToString(), SolsaVelLog.TagList(LogTag.Configuration), "system");
 
             return _problem;
         }
@@ -221,13 +221,13 @@ namespace FENROBEX.Node
         {
             if (Status != SolsaVelStatus.Running)
             {
-                var fault = new FENROBEXFault("Can't execute a reuqest when the component in not running", FENROBEXFaultCode.COMPONENT_IS_NOT_RUNNING);
+                var fault = new FENROBEXFault("Can't execute a reuqest when the component in not running", FENROBEXFaultCode.StatusException);
                 throw new FaultException<FENROBEXFault>(fault);
             }
 
             if (Request == null)
             {
-                var fault = new FENROBEXFault("Empty request", FENROBEXFaultCode.INVALID_REQUEST);
+                var fault = new FENROBEXFault("Empty request", FENROBEXFaultCode.ArgumentException);
                 throw new FaultException<FENROBEXFault>(fault);
             }
 
@@ -237,11 +237,11 @@ namespace FENROBEX.Node
             }
             catch (FENROBEX.DAL.Database.DbDAL.DatabaseConnectionException dce)
             {
-                throw new FaultException<FENROBEXFault>(new FENROBEXFault("Error while request", FENROBEXFaultCode.DATABASE_ERROR) { Details = new FENROBEXFaultDatabaseDetails(FENROBEXFaultDatabaseCode.ERROR_RECOVERABLE_CONNECTION_PROBLEM, dce.Message) });
+                throw new FaultException<FENROBEXFault>(new FENROBEXFault("Error while request", FENROBEXFaultCode.DatabaseException) { Details = new FENROBEXFaultDatabaseDetails(FENROBEXFaultDatabaseCode.ERROR_RECOVERABLE_CONNECTION_PROBLEM, dce.Message) });
             }
             catch (Exception e)
             {
-                var fault = new FENROBEXFault(e.Message, FENROBEXFaultCode.GENERIC);
+                var fault = new FENROBEXFault(e.Message, FENROBEXFaultCode.GeneralError);
                 throw new FaultException<FENROBEXFault>(fault);
             }
         }
@@ -552,9 +552,9 @@ namespace FENROBEX.Node
             // Each of the three registered services maps to its own initialization setting. Any
             // other service type throws, so a new background service must be added here as well as
             // in the constructor.
-            if (Service is FTPAutoFileFetcher.FTPAutoFileFetcher) ConfigParam = ConfigParams.FTPAutoPathInit;
-            else if (Service is FENROBEX.Node.DataCoordinator.DataCoordinator) ConfigParam = ConfigParams.DataCoordinatorServiceInit;
-            else if (Service is FENROBEX.SolsaVel.EventManager) ConfigParam = ConfigParams.EventsServiceInit;
+            if (Service is FTPAutoFileFetcher.FTPAutoFileFetcher) ConfigParam = ConfigParams.SERVICE_INITIALIZATION_STATUS__FTP_FILE_FETCHER;
+            else if (Service is FENROBEX.Node.DataCoordinator.DataCoordinator) ConfigParam = ConfigParams.SERVICE_INITIALIZATION_STATUS__DATA_COORDINATOR;
+            else if (Service is FENROBEX.SolsaVel.EventManager) ConfigParam = ConfigParams.SERVICE_INITIALIZATION_STATUS__EVENT_MANAGER;
             else throw new NotSupportedException();
 
             // A null status means the stored value and its default could not be read or parsed,
@@ -569,13 +569,13 @@ namespace FENROBEX.Node
             // stopped. Any value added to the enum later reaches the default branch and throws.
             switch (status.Value)
             {
-                case SolsaVelServiceInitializationStatus.start:
+                case SolsaVelServiceInitializationStatus.Auto_Start:
                     return true;
-                case SolsaVelServiceInitializationStatus.disable:
+                case SolsaVelServiceInitializationStatus.Auto_Stopped:
                     return false;
-                case SolsaVelServiceInitializationStatus.startOnce:
+                case SolsaVelServiceInitializationStatus.Manual_Start:
                     return true;
-                case SolsaVelServiceInitializationStatus.requestStart:
+                case SolsaVelServiceInitializationStatus.Manual_Stopped:
                     return false;
                 default:
                     throw new NotSupportedException();
@@ -597,7 +597,7 @@ namespace FENROBEX.Node
             {
                 throw new InvalidOperationException("Component is not running");
             }
-            return DAL.CheckDataConsistency(StartTime, EndTime, FENROBEX.Node.Common.Data.SummaryResolution.Millisecond);
+            return DAL.CheckDataConsistency(StartTime, EndTime, FENROBEX.Node.Common.Data.SummaryResolution.Binary);
         }
 
         /// <summary>

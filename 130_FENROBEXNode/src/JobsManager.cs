@@ -10,7 +10,6 @@ using FENROBEX.Server.Common.Jobs.SchedulerTriggeredJobs;
 using FENROBEX.Scheduler;
 using FENROBEX.Server.Common.Data.Event;
 using FENROBEX.Server.Common.Jobs;
-using FENROBEX.Server.Common.Jobs.Data;
 using FENROBEX.Server.Common.Jobs.EventTriggeredJobs;
 
 namespace FENROBEX.Node

@@ -4,12 +4,8 @@ using FENROBEX.SolsaVel;
 using FENROBEX.Logger;
 using FENROBEX.DAL;
 using FENROBEX.Node.DAL.Request;
-using FENROBEX.Server.Common.RequestEvents;
 using FENROBEX.Server.Common.Data.Event;
 
-using FENROBEX.Server.Common.RequestResponse.Event;
-using FENROBEX.Server.Common.Data.Codes.Event;
-using FENROBEX.Node.rulemgr;
 
 namespace FENROBEX.Node
 {

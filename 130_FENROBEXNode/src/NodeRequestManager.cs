@@ -22,7 +22,7 @@ namespace FENROBEX.Node
 	/// </summary>
 	public class NodeRequestManager : FENROBEX.Server.Common.RequestManager.RequestManager
 	{
-		WeakReference<FENROBEXNode> _Node;
+		FENROBEX.Server.Common.WeakReference<FENROBEXNode> _Node;
 
 		public NodeRequestManager(FENROBEXNode Node, SolsaVelLog Logger)
 			: base(Node.PhysicalName, Logger)

@@ -155,6 +155,9 @@ namespace FENROBEX.PQDif {
         ID_QT_WAVEFORM = 1,
         
         ID_QT_PHASOR = 2,
+        // Names the server and other parts use.
+        Event = 3,
+        Series = 4,
     }
     
     /// <summary>
@@ -427,6 +430,9 @@ namespace FENROBEX.PQDif {
         ID_QC_TRANSFERFUNC = 126,
 
         ID_QC_STATUS = 127,
+        // Names the server and other parts use.
+        ProceduralValue = 128,
+        GeometricMaximum = 129,
     }
     
     /// <summary>

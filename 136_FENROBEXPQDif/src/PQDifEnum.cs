@@ -65,7 +65,19 @@ namespace FENROBEX.PQDif
         ID_DISTURB_1159_WAVEDISTORT_HARMONIC = 34,
         ID_DISTURB_1159_WAVEDISTORT_INTERHARMONIC = 35,
         ID_DISTURB_1159_WAVEDISTORT_NOISE = 36,
-        ID_DISTURB_1159_WAVEDISTORT_NOTCHING = 37
+        ID_DISTURB_1159_WAVEDISTORT_NOTCHING = 37,
+        // Names the server and other parts use.
+        Sag = 38,
+        Swell = 39,
+        UndervoltageUnspecified = 40,
+        Cat2_2_UnderCurrent_Overcurrent_NoVoltageCurrent = 41,
+        Cat3_1_Overvoltage = 42,
+        Cat2_3_UnderVoltage_Voltage_UnderCurrent = 43,
+        Cat3_2_Undervoltage_Voltage_NoCurrent_or_LowCurrent = 44,
+        Cat1_3_OverCurrent_FullVoltage = 45,
+        Cat3_3_Overvoltage_Voltage_and_Current = 46,
+        Cat1_2_OverCurrent_ReducedVoltage = 47,
+        Cat1_1_SwitchingTransient = 48
         
     }
 

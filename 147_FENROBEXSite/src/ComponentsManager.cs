@@ -6,7 +6,7 @@ using FENROBEX.Logger;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.SolsaVel;
 using FENROBEX.Site.DAL;
-using FENROBEX.Site.DAL.Database.Components;
+using static FENROBEX.Site.DAL.Database.Components;
 using FENROBEX.Site.DAL.Request;
 
 using SolsaVelCollection = FENROBEX.SolsaVel.SolsaVelCollection;
@@ -252,12 +252,12 @@ namespace FENROBEX.Site
                 if (string.IsNullOrEmpty(componentData.URL)) return false;
                 // Only nodes and sites get remote proxies, both over basic HTTP with no security;
                 // any other stored type throws instead of returning false.
-                if (componentData.ComponentType == SolsaVelType.FENROBEXNode) LocalComp = new FENROBEXNodeRemoteProxy
-                    (PhysicalName, PhysicalName, componentData.URL, FENROBEXProxyFactory.Bindings.BasicHttpBinding,
+                if (componentData.ComponentType == SolsaVelType.PNode) LocalComp = new FENROBEXNodeRemoteProxy
+                    (PhysicalName, PhysicalName, componentData.URL, FENROBEXProxyFactory.Bindings.BasicHttp,
                     SecurityMode.NoSecurity, true);
-                else if (componentData.ComponentType == SolsaVelType.FENROBEXSite) LocalComp = new FENROBEXSiteRemoteProxy
+                else if (componentData.ComponentType == SolsaVelType.Site) LocalComp = new FENROBEXSiteRemoteProxy
                     (PhysicalName, PhysicalName, componentData.URL, 
-                    FENROBEXProxyFactory.Bindings.BasicHttpBinding, 
+                    FENROBEXProxyFactory.Bindings.BasicHttp, 
                     SecurityMode.NoSecurity, true);
 
                 else throw new NotSupportedException();
@@ -336,7 +336,7 @@ namespace FENROBEX.Site
             {
                 foreach (FENROBEXSiteComponentData Data in _ComponentsData.Values)
                 {
-                    if (Data.ComponentType == SolsaVelType.FENROBEXSite) COmponentsNames.Add(Data.PhysicalName);
+                    if (Data.ComponentType == SolsaVelType.Site) COmponentsNames.Add(Data.PhysicalName);
                 }
             }
 
@@ -357,7 +357,7 @@ namespace FENROBEX.Site
             {
                 foreach (FENROBEXSiteComponentData Data in _ComponentsData.Values)
                 {
-                    if (Data.ComponentType == SolsaVelType.FENROBEXNode) COmponentsNames.Add(Data.PhysicalName);
+                    if (Data.ComponentType == SolsaVelType.PNode) COmponentsNames.Add(Data.PhysicalName);
                 }
             }
 
@@ -506,7 +506,7 @@ namespace FENROBEX.Site
             Record.Path = ComponentData.PhysicalName;
             Record.ComponentType = ComponentData.ComponentType;
             Record.URL = ComponentData.URL;
-            Record.Status = ComponentRecord.ComponentStatus.Active;
+            Record.Status = ComponentRecord.ComponentStatus.OK;
             // A null logical parent is stored as a null value under this key, and reading back
             // gives null again.
             Record.Parameters.Add("LogicalParent",ComponentData.LogicalParent);

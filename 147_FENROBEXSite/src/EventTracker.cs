@@ -2,7 +2,6 @@ using System;
 using System.Data.SqlClient;
 using System.Collections.Generic;
 using FENROBEX.DBFramework;
-using FENROBEX.Server.Common.PQDIF;
 using FENROBEX.Server.Common.Data.Event;
 using FENROBEX.Logger;
 using FENROBEX.Server.Common;
@@ -33,7 +32,7 @@ namespace FENROBEX.Site
         /// <summary>
         /// The site that owns the Event Tracker
         /// </summary>
-        private WeakReference<FENROBEXSite> _Parent;
+        private FENROBEX.Server.Common.WeakReference<FENROBEXSite> _Parent;
 
         /// <summary>
         /// The logger of the Event tracker
@@ -194,7 +193,7 @@ namespace FENROBEX.Site
                                 catch (Exception dalEx)
                                 {
                                     string Msg = "Cannot update LastEventID";
-                                    _Logger.Report(LogType.Warning, Msg, SolsaVelLog.TagList(LogTag.DataBase), dalEx, "system");
+                                    _Logger.Report(LogType.Warning, Msg, SolsaVelLog.TagList(LogTag.Database), dalEx, "system");
                                 }
 
                                 // This starts another refresh so a backlog keeps being pulled one
@@ -219,7 +218,7 @@ namespace FENROBEX.Site
                                 catch (Exception dalEx)
                                 {
                                     string Msg = "Cannot update LastEventID";
-                                    _Logger.Report(LogType.Warning, Msg, SolsaVelLog.TagList(LogTag.DataBase), dalEx, "system");
+                                    _Logger.Report(LogType.Warning, Msg, SolsaVelLog.TagList(LogTag.Database), dalEx, "system");
                                 }
                             }
                         }
@@ -237,7 +236,7 @@ namespace FENROBEX.Site
         {
             string OpName = GetOpName(Op, typeof(EventTrackerOperation));
             string Msg = "Event Tracker could not execute operation " + OpName;
-            _Logger.Report(LogType.Warning, Msg, SolsaVelLog.TagList(LogTag.DataBase), ex, "system");
+            _Logger.Report(LogType.Warning, Msg, SolsaVelLog.TagList(LogTag.Database), ex, "system");
         }
 
         private class TrackedComponent

@@ -129,7 +129,7 @@ namespace FENROBEX.Site
         {
             get
             {
-                return GetConfiguration<string>(ConfigParams.VirtualName);
+                return GetConfiguration<string>(ConfigParams.SITE_VIRTUAL_NAME);
             }
             set
             {
@@ -138,7 +138,7 @@ namespace FENROBEX.Site
                 if (string.IsNullOrEmpty(value))
                     throw new ArgumentNullException("VirtualName");
 
-                SetConfiguration<string>(ConfigParams.VirtualName, value);
+                SetConfiguration<string>(ConfigParams.SITE_VIRTUAL_NAME, value);
             }
         }
 
@@ -153,7 +153,7 @@ namespace FENROBEX.Site
                 if (!base.IsRunning)
                     throw new InvalidOperationException("Component is not running");
 
-                string MapString = GetConfiguration<string>(ConfigParams.Map);
+                string MapString = GetConfiguration<string>(ConfigParams.SITE_MAP);
                 if (string.IsNullOrEmpty(MapString))
                     return null;
 
@@ -172,7 +172,7 @@ namespace FENROBEX.Site
                 else
                     MapString = Convert.ToBase64String(value);
 
-                SetConfiguration<string>(ConfigParams.Map, MapString);
+                SetConfiguration<string>(ConfigParams.SITE_MAP, MapString);
             }
         }
 
@@ -301,7 +301,7 @@ namespace FENROBEX.Site
             // InvalidOperationException, so remote callers get typed faults.
             if (base.Status != SolsaVelStatus.Running)
             {
-                FENROBEXFault NotRunningFault = new FENROBEXFault("Can't execute a reuqest when the component is not running", FENROBEXFaultCode.ComponentNotRunning);
+                FENROBEXFault NotRunningFault = new FENROBEXFault("Can't execute a reuqest when the component is not running", FENROBEXFaultCode.StatusException);
                 throw new FaultException<FENROBEXFault>(NotRunningFault);
             }
 
@@ -323,7 +323,7 @@ namespace FENROBEX.Site
             }
             catch (Exception ex)
             {
-                FENROBEXFault GeneralFault = new FENROBEXFault(ex.Message, FENROBEXFaultCode.General);
+                FENROBEXFault GeneralFault = new FENROBEXFault(ex.Message, FENROBEXFaultCode.GeneralError);
                 throw new FaultException<FENROBEXFault>(GeneralFault);
             }
         }
@@ -331,7 +331,7 @@ namespace FENROBEX.Site
         /// <summary>
         /// Always returns an empty record whatever the request.
         /// </summary>
-        public override EventRecord GetTHDImpulseEvents(EventRequest Req)
+        public override EventRecord GetTHDImpulseEvents(FENROBEX.DAL.Request.EventRequest Req)
         {
             EventRecord Record = new EventRecord();
             return Record;
@@ -627,9 +627,9 @@ namespace FENROBEX.Site
             ConfigParams relevantConfigParam;
             // Only EventManager and EventTracker services are supported; any other service throws.
             if (Service is EventManager)
-                relevantConfigParam = ConfigParams.EventManagerServiceInitializationStatusUponDALInitialized;
+                relevantConfigParam = ConfigParams.SERVICE_INITIALIZATION_STATUS__EVENT_MANAGER;
             else if (Service is EventTracker)
-                relevantConfigParam = ConfigParams.EventTrackerServiceInitializationStatusUponDALInitialized;
+                relevantConfigParam = ConfigParams.SERVICE_INITIALIZATION_STATUS__EVENT_TRACKER;
             else
                 throw new NotSupportedException();
 
@@ -641,16 +641,16 @@ namespace FENROBEX.Site
             // StartAndStop mean it should not.
             switch (status.Value)
             {
-                case SolsaVelServiceInitializationStatus.StopOnly:
+                case SolsaVelServiceInitializationStatus.Auto_Stopped:
                     return false;
 
-                case SolsaVelServiceInitializationStatus.DoNothing:
+                case SolsaVelServiceInitializationStatus.Auto_Start:
                     return true;
 
-                case SolsaVelServiceInitializationStatus.StartOnly:
+                case SolsaVelServiceInitializationStatus.Manual_Start:
                     return true;
 
-                case SolsaVelServiceInitializationStatus.StartAndStop:
+                case SolsaVelServiceInitializationStatus.Manual_Stopped:
                     return false;
 
                 default:
@@ -663,7 +663,7 @@ namespace FENROBEX.Site
             switch (DataSourceType)
             {
                 // SQL Server is the only supported data source.
-                case DataSourceType.SqlServerDB:
+                case DataSourceType.SqlServer:
                     return new SqlSiteDAL(DataConnectionString);
 
                 default:

@@ -71,19 +71,19 @@ namespace FENROBEX.Site
         {
             switch (JobType)
             {
-                case JobTypeEnum.COMTRADEGeneratorJob:
+                case JobTypeEnum.SiteCOMTRADEGeneratorJob:
                     return typeof(COMTRADEGeneratorJob);
-                case JobTypeEnum.PQDIFGeneratorJob:
+                case JobTypeEnum.SitePQDIFGeneratorJob:
                     return typeof(PQDIFGeneratorJob);
-                case JobTypeEnum.PQZIPGeneratorJob:
+                case JobTypeEnum.SitePQZIPGeneratorJob:
                     return typeof(PQZIPGeneratorJob);
-                case JobTypeEnum.NotificationGeneratorJob:
+                case JobTypeEnum.SiteNotificationGeneratorJob:
                     return typeof(NotificationGeneratorJob);
-                case JobTypeEnum.ReportGeneratorJob:
+                case JobTypeEnum.SiteReportGeneratorJob:
                     return typeof(ReportGeneratorJob);
-                case JobTypeEnum.DeviceFirmwareAndConfigurationUpdateGeneratorJob:
+                case JobTypeEnum.SiteDeviceFirmwareAndConfigurationUpdateGeneratorJob:
                     return typeof(DeviceFirmwareAndConfigurationUpdateGeneratorJob);
-                case JobTypeEnum.EnergyMeterJob:
+                case JobTypeEnum.SiteEnergyMeterJob:
                     return typeof(EnergyMeterJob);
                 case JobTypeEnum.PriredorEventDetectionJob:
                     return typeof(PriredorEventDetectionJob);
@@ -104,21 +104,21 @@ namespace FENROBEX.Site
 
             switch (jobTypeEnum)
             {
-                case JobTypeEnum.COMTRADEGeneratorJob:
+                case JobTypeEnum.SiteCOMTRADEGeneratorJob:
                     return "Export";
-                case JobTypeEnum.PQDIFGeneratorJob:
+                case JobTypeEnum.SitePQDIFGeneratorJob:
                     return "Export";
-                case JobTypeEnum.PQZIPGeneratorJob:
+                case JobTypeEnum.SitePQZIPGeneratorJob:
                     return "Export";
-                case JobTypeEnum.NotificationGeneratorJob:
+                case JobTypeEnum.SiteNotificationGeneratorJob:
                     return "Export";
-                case JobTypeEnum.ReportGeneratorJob:
+                case JobTypeEnum.SiteReportGeneratorJob:
                     return "Export";
-                case JobTypeEnum.DeviceFirmwareAndConfigurationUpdateGeneratorJob:
+                case JobTypeEnum.SiteDeviceFirmwareAndConfigurationUpdateGeneratorJob:
                     // Only the device update job is placed in the "Configuration" group; every
                     // other mapped job goes to "Export".
                     return "Configuration";
-                case JobTypeEnum.EnergyMeterJob:
+                case JobTypeEnum.SiteEnergyMeterJob:
                     return "Export";
                 case JobTypeEnum.PriredorEventDetectionJob:
                     return "Export";               

@@ -46,6 +46,8 @@ namespace FENROBEX.Client.Infrastructers.Enums
         /// </summary>
         [LocalizedDescription("Inf_ConnectionState_LicenseUpfradeNeeded", "This version needs license upgrade")]
         LicenseUpgradeNeeded,
-        DISCONNECTED
+        DISCONNECTED,
+        // Names the server and other parts use.
+        Unknown
     }
 }

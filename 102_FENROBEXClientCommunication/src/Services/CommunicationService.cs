@@ -153,7 +153,7 @@ namespace FENROBEX.Client.Communication.Services
                     // services on the same machine are left running.
                     if (!IsLocalServiceResponsive())
                     {
-                        UILoggerUtils.Log("StartupLocalService:Local service  isn't responsive", LogLevel.Warrning, true);
+                        UILoggerUtils.Log("StartupLocalService:Local service  isn't responsive", LogLevel.Warning, true);
                         Process[] processes = null;
                         try
                         {
@@ -166,12 +166,12 @@ namespace FENROBEX.Client.Communication.Services
 
                                     if (Environment.UserName == userName)
                                     {
-                                        UILoggerUtils.Log("StartupLocalService:Kill Local service", LogLevel.Warrning);
+                                        UILoggerUtils.Log("StartupLocalService:Kill Local service", LogLevel.Warning);
                                         process.Kill();
                                     }
                                 }
                             }
-                            UILoggerUtils.Log("StartupLocalService:Start Local service", LogLevel.Information);
+                            UILoggerUtils.Log("StartupLocalService:Start Local service", LogLevel.Info);
                             CreateAndStartLocalServiceProcess();
                         }
                         catch (Exception ex)
@@ -364,7 +364,7 @@ namespace FENROBEX.Client.Communication.Services
                     serverProxy = _proxyFactory.CreateProxy(url, timeout);
 
                     var resultPair = await serverProxy.IdentifyRequestAsync(request);
-                    UILoggerUtils.Log($"First time try  : URI {url} Result {resultPair.ResponseStatus}", LogLevel.Information);
+                    UILoggerUtils.Log($"First time try  : URI {url} Result {resultPair.ResponseStatus}", LogLevel.Info);
                     // Any status other than OK, including a reachable server that answered with an
                     // error, triggers the port scan.
                     if (resultPair.ResponseStatus != PQZStatus.OK)
@@ -402,19 +402,19 @@ namespace FENROBEX.Client.Communication.Services
                             {
                                 uriBuilder = new UriBuilder(Uri.UriSchemeHttp, uri.Host, ports.Item2, "\\FENROBEX5");
                                 responseAndStatus = await GetIdentify(request, uriBuilder.ToString(), timeout);
-                                UILoggerUtils.Log($"URI {uriBuilder} Result {responseAndStatus.ResponseStatus}", LogLevel.Information);
+                                UILoggerUtils.Log($"URI {uriBuilder} Result {responseAndStatus.ResponseStatus}", LogLevel.Info);
                             }
                             else
                             {
                                 uriBuilder = new UriBuilder(Uri.UriSchemeHttps, uri.Host, ports.Item1, "\\FENROBEX5");
                                 responseAndStatus = await GetIdentify(request, uriBuilder.ToString(), timeout);
-                                UILoggerUtils.Log($"URI {uriBuilder} Result {responseAndStatus.ResponseStatus}", LogLevel.Information);
+                                UILoggerUtils.Log($"URI {uriBuilder} Result {responseAndStatus.ResponseStatus}", LogLevel.Info);
                                 if (responseAndStatus.ResponseStatus != PQZStatus.OK)
                                 {
                                     uriBuilder = new UriBuilder(Uri.UriSchemeHttp, uri.Host, ports.Item2, "\\FENROBEX5");
                                     responseAndStatus = await GetIdentify(request, uriBuilder.ToString(), timeout);
                                 }
-                                UILoggerUtils.Log($"URI {uriBuilder} Result {responseAndStatus.ResponseStatus}", LogLevel.Information);
+                                UILoggerUtils.Log($"URI {uriBuilder} Result {responseAndStatus.ResponseStatus}", LogLevel.Info);
                             }
                             if (responseAndStatus.ResponseStatus == PQZStatus.OK)
                             {
@@ -466,7 +466,7 @@ namespace FENROBEX.Client.Communication.Services
             }
             else
             {
-                res = new FENROBEXResultStatusPair<IdentifyResponseObject>(null, result.ResponseStatus);
+                res = new FENROBEXResultStatusPair<IdentifyResponseObject>(default(IdentifyResponseObject), result.ResponseStatus);
             }
             return res;
         }
@@ -1054,7 +1054,7 @@ namespace FENROBEX.Client.Communication.Services
 
                         if (Environment.UserName == userName)
                         {
-                            UILoggerUtils.Log("Kill Local service", LogLevel.Information);
+                            UILoggerUtils.Log("Kill Local service", LogLevel.Info);
                             process.Kill();
                         }
                     }
@@ -1068,7 +1068,7 @@ namespace FENROBEX.Client.Communication.Services
 
                         if (Environment.UserName == userName)
                         {
-                            UILoggerUtils.Log("Kill Local service", LogLevel.Information);
+                            UILoggerUtils.Log("Kill Local service", LogLevel.Info);
                             process.Kill();
                         }
                     }

@@ -826,7 +826,21 @@ namespace FENROBEX.Data.Common
         PhaseNotDetermined,
         DatabaseOperationError,
         ConfigurationRecordNotFound,
-        ValidDefault
+        ValidDefault,
+        Bad_ValueOutOfRange_PartOfData,
+        Bad_NumberOfDataValues_ExceedsTheLimit,
+        ERR_NO_MATCHING_DATA,
+        ERR_INTERN_SERVER,
+        ComponentDoesNotExist,
+        COMPONENT_NOT_REGISTERED,
+        UNEXPECTED,
+        PARAMETER_NOT_VALID,
+        UNIT_NOT_EXIST,
+        ServerNotFound,
+        ServerDBNotAvailable,
+        Communication_ExceptionWCF,
+        Communication_Cancaled,
+        Communication_ExceptionTCP
 
     };
 }

@@ -16,7 +16,7 @@ namespace FENROBEX.Data.Configurations
     /// and type), so every Add replaces any earlier entry for the same parameter instead of
     /// throwing.
     /// </summary>
-    public class ConfigurationParameterAndValueContainer : IEnumerable
+    public class ConfigurationParameterAndValueContainer : IEnumerable<ConfigurationParameterAndValue>
     {
         #region fields
 
@@ -480,9 +480,14 @@ namespace FENROBEX.Data.Configurations
             }
         }
 
-        public IEnumerator GetEnumerator()
+        public IEnumerator<ConfigurationParameterAndValue> GetEnumerator()
         {
             return this._parameterAndValue.Values.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return this.GetEnumerator();
         }
         #endregion
     }

@@ -123,7 +123,7 @@ namespace FENROBEX.Data.Events
         /// <param name="attachments"></param>
         /// <param name="status"></param>
         public SystemEvent(Guid componentID,
-                       EventClass eventCode, PQZDateTime startTime, byte severity, string message = "",
+                       EventClass eventCode, PQZDateTime startTime, byte severity = (byte)EventSeverity.Info, string message = "",
                        string generatedBy = "", string note = "", string attachments = "", EventStatusEnum status = EventStatusEnum.New)
             : base(EventSourceEnum.FENROBEX, componentID,
                        eventCode, startTime, new PQZDateTime(0), new PQZTimeSpan(0),
@@ -150,7 +150,7 @@ namespace FENROBEX.Data.Events
         /// <param name="attachments"></param>
         /// <param name="status"></param>
         public SystemEvent(Guid componentID,
-                       EventClass eventCode, PQZDateTime startTime, ConfigurationParameterAndValueContainer configurations, byte severity, string message,
+                       EventClass eventCode, PQZDateTime startTime, ConfigurationParameterAndValueContainer configurations, byte severity, string message = "",
                        string generatedBy = "", string note = "", string attachments = "", EventStatusEnum status = EventStatusEnum.New)
             : base(EventSourceEnum.FENROBEX, componentID,
                        eventCode, startTime, new PQZDateTime(0), new PQZTimeSpan(0),
@@ -179,7 +179,7 @@ namespace FENROBEX.Data.Events
         /// <param name="attachments"></param>
         /// <param name="status"></param>
         public SystemEvent(Guid componentID,
-                       EventClass eventCode, PQZDateTime startTime, List<string> messageParameters, byte severity, string message,
+                       EventClass eventCode, PQZDateTime startTime, List<string> messageParameters, byte severity = (byte)EventSeverity.Info, string message = "",
                        string generatedBy = "", string note = "", string attachments = "", EventStatusEnum status = EventStatusEnum.New)
             : base(EventSourceEnum.FENROBEX, componentID,
                        eventCode, startTime, new PQZDateTime(0), new PQZTimeSpan(0),
@@ -207,6 +207,14 @@ namespace FENROBEX.Data.Events
         }
 
         #region public methods
+
+        /// <summary>
+        /// Sets the resource key of the event's text; it is kept as the event message.
+        /// </summary>
+        public void SetTemplateKeyAndCaption(string templateKey)
+        {
+            _message = templateKey;
+        }
 
         /// <summary>
         /// add a configuration after the event was created

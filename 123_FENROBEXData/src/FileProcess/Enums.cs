@@ -35,7 +35,9 @@ namespace FENROBEX.Data.FileProcess
 		Terminated = 13,
 		Enabled = 14,
 		findEventTimeBase = 15,
-		running = 16
+		running = 16,
+		NeedToRecalc = 17,
+		RecalcSuccsessfully = 18
 	}
 
 	#endregion // CalculationStateEnum

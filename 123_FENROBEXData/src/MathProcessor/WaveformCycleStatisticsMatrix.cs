@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using FENROBEX.Data.Measurements.Statistics;
 
 namespace FENROBEX.Data.MathProcessor
 {
@@ -55,6 +56,50 @@ namespace FENROBEX.Data.MathProcessor
             _countersMatrix = NewCountersMatrix(numOfSamples);
             for (int i = 1; i + 2 < listFormat.Count; i += 3)
                 _countersMatrix[(int)listFormat[i]][(UInt32)listFormat[i + 1]] = (UInt32)listFormat[i + 2];
+        }
+
+        /// <summary>
+        /// The nominal the buckets were cut from.
+        /// </summary>
+        public double Nominal
+        {
+            get { return _nominal; }
+        }
+
+        /// <summary>
+        /// The lower end of the bucket span: minus the nominal times the square root of 8 (the
+        /// span is symmetric around zero).
+        /// </summary>
+        public double MinValue
+        {
+            get { return -_nominal * Math.Sqrt(8); }
+        }
+
+        /// <summary>
+        /// One histogram (bucket index to count) per sample position, or null for an empty matrix.
+        /// </summary>
+        public WaveCycStatValueSampleData[] MatrixData
+        {
+            get
+            {
+                if (_countersMatrix == null)
+                    return null;
+
+                WaveCycStatValueSampleData[] data = new WaveCycStatValueSampleData[_countersMatrix.Length];
+                for (int i = 0; i < data.Length; i++)
+                    data[i] = new WaveCycStatValueSampleData(_countersMatrix[i]);
+                return data;
+            }
+        }
+
+        /// <summary>
+        /// Scales the measured values by the factor. The buckets are cut relative to the nominal,
+        /// so scaling every sample and the nominal together leaves each sample in its bucket:
+        /// only the nominal changes.
+        /// </summary>
+        public void UpdateValuesFactor(double factor)
+        {
+            _nominal *= factor;
         }
 
         /// <summary>

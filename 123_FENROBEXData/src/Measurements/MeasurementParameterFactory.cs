@@ -695,7 +695,7 @@ namespace FENROBEX.Data.Measurements
             return GenerateNewMesurmentParameterWithoutSplit(parameterCodeWithoutSync.Insert(index, syncIntervalSTR));
         }
 
-        public static List<MeasurementParameterBase> GenerateNewMesurmentParameter(string parameterCodeWitoutQuantity, QuantityEnum quantity, bool isSplitHarmonics)
+        public static List<MeasurementParameterBase> GenerateNewMesurmentParameter(string parameterCodeWitoutQuantity, QuantityEnum quantity, bool isSplitHarmonics = false)
         {
             MeasurementParameterBase paramWithDefaultQuantity = GenerateNewMesurmentParameterWithoutSplit(parameterCodeWitoutQuantity);
             // The quantity is set after the code was parsed, so the default quantity picked by
@@ -1336,7 +1336,7 @@ namespace FENROBEX.Data.Measurements
         /// <summary>
         /// Validate that you can create sync interval from the inputString
         /// </summary>
-        private static SyncInterval GetSyncIntervalFromString(string syncIntervalSTR)
+        internal static SyncInterval GetSyncIntervalFromString(string syncIntervalSTR)
         {
             SyncInterval syncInterval;
             if (syncIntervalSTR.StartsWith(IntervalSynchronized.ISX.ToString())) // IntervalSynchronized with different interval 

@@ -38,6 +38,14 @@ namespace FENROBEX.Data.Measurements
             return new SyncInterval(timeIntervalInSec);
         }
 
+        /// <summary>
+        /// Parses the ToString form: an IntervalSynchronized name, or "ISX" and the length.
+        /// </summary>
+        public SyncInterval(string syncIntervalSTR)
+            : this(MeasurementParameterFactory.GetSyncIntervalFromString(syncIntervalSTR))
+        {
+        }
+
         public SyncInterval(SyncInterval syncInterval)
         {
             SyncIntervalEnum = syncInterval.SyncIntervalEnum;

@@ -25,6 +25,8 @@ namespace FENROBEX.Data.Permissions
         FullPermission = 11,
         WRITE = 12,
         Write = 13,
-        None = 14
+        None = 14,
+        Monitoring = 15,
+        Control = 16
     };
 }

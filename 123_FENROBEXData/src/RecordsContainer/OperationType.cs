@@ -719,7 +719,10 @@ namespace FENROBEX.Data.RecordsContainer
         OT_DeleteComponentFromVirtual,
         OT_AddComponentToVirtual,
         OT_GetConfigurationDetails,
-        GetUnitMandatoryOnCreationConfigurationsByGroup
+        GetUnitMandatoryOnCreationConfigurationsByGroup,
+        GetSupportedParameters,
+        StartRealTime,
+        StopRealTime
 
 
     }

@@ -64,5 +64,8 @@ namespace FENROBEX.Data.Synchronize
         Sin,
         Cos,
         Spot,
+        MakeAngleListFromSinAndCos,
+        MakeAngleFromSinAndCos,
+        MakeAngleFromSinAndCosDoubleAngle,
     }
 }

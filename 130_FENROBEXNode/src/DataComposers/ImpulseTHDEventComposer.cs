@@ -147,7 +147,7 @@ namespace FENROBEX.Node.DataComposers
 
             // Overwritten by the node's reported topology below; the value here only gives the
             // variable a start.
-            NetworkTopology topology = NetworkTopology.TOP_3P4W;
+            NetworkTopology topology = NetworkTopology.Wye;
             DateTime Start = new DateTime(StartTime);
             DateTime End = new DateTime(EndTime);
             TimeSpan maxSuspectDuration = TimeSpan.FromTicks(MAX_DURATION_FOR_SUSPECT_IMPULS_IN_MS);
@@ -165,19 +165,19 @@ namespace FENROBEX.Node.DataComposers
             // phase-to-neutral codes for four-wire networks, and THD_V1 for any other case.
             switch (topology)
             {
-                case NetworkTopology.UNKNOWN:
+                case NetworkTopology.NetworkTopologyUnknown:
                     thdList = new[] { "THD_V1"};
                     break;
 
-                case NetworkTopology.TOP_1P2W:
+                case NetworkTopology.SingleLN:
                     thdList = new[] { "THD_V12"};
                     break;
 
-                case NetworkTopology.TOP_3P3W:
+                case NetworkTopology.Delta:
                     thdList = new[] { "THD_V12", "THD_V23", "THD_V31"};
                     break;
 
-                case NetworkTopology.TOP_3P4W:
+                case NetworkTopology.Wye:
                     thdList = new[] { "THD_V1",  "THD_V2",  "THD_V3"};
                     break;
 
@@ -308,7 +308,7 @@ namespace FENROBEX.Node.DataComposers
             result.GenerateTimeVector = true;
             result.GenerateStatistics = false;
             result.GenerateTimeVector = IsTimeVectorsNeeded;
-            result.CompressionType = CompressionType.Regular;
+            result.CompressionType = CompressionType.None;
             result.EnergyEventTimeRange = EnergyEventTimeRange;
 
             foreach (string param in Parameters)
@@ -323,7 +323,7 @@ namespace FENROBEX.Node.DataComposers
                 {
                     foreach (ParameterCode code in newCode)
                     {
-                        if (code.ParameterAttribute == CodesAttribute.AVR)
+                        if (code.ParameterAttribute == CodesAttribute.Avg)
                             result.CodesCollection.AddNewCode(code);
                     }
                     continue;
@@ -335,7 +335,7 @@ namespace FENROBEX.Node.DataComposers
                 {
                     foreach (ParameterCode code in newCode)
                     {
-                        if (code.ParameterAttribute == CodesAttribute.AVR)
+                        if (code.ParameterAttribute == CodesAttribute.Avg)
                             result.CodesCollection.AddNewCode(code);
                     }
                     continue;
@@ -362,12 +362,12 @@ namespace FENROBEX.Node.DataComposers
         {
             switch (Phase)
             {
-                case CodesPhase.PHASE_1: return "THD_V1";
-                case CodesPhase.PHASE_12: return "THD_V12";
-                case CodesPhase.PHASE_2: return "THD_V2";
-                case CodesPhase.PHASE_23: return "THD_V23";
-                case CodesPhase.PHASE_3: return "THD_V3";
-                case CodesPhase.PHASE_31: return "THD_V31";
+                case CodesPhase.L1: return "THD_V1";
+                case CodesPhase.L12: return "THD_V12";
+                case CodesPhase.L2: return "THD_V2";
+                case CodesPhase.L23: return "THD_V23";
+                case CodesPhase.L3: return "THD_V3";
+                case CodesPhase.L31: return "THD_V31";
                 default: throw new ArgumentException("Not Supporrted Exception");
             }
         }
@@ -376,12 +376,12 @@ namespace FENROBEX.Node.DataComposers
         {
             switch (Phase)
             {
-                case CodesPhase.PHASE_1: return "WAVE_V1";
-                case CodesPhase.PHASE_12: return "WAVE_V12";
-                case CodesPhase.PHASE_2: return "WAVE_V2";
-                case CodesPhase.PHASE_23: return "WAVE_V23";
-                case CodesPhase.PHASE_3: return "WAVE_V3";
-                case CodesPhase.PHASE_31: return "WAVE_V31";
+                case CodesPhase.L1: return "WAVE_V1";
+                case CodesPhase.L12: return "WAVE_V12";
+                case CodesPhase.L2: return "WAVE_V2";
+                case CodesPhase.L23: return "WAVE_V23";
+                case CodesPhase.L3: return "WAVE_V3";
+                case CodesPhase.L31: return "WAVE_V31";
                 default: throw new ArgumentException("Not Supporrted Exception");
             }
         }
@@ -390,12 +390,12 @@ namespace FENROBEX.Node.DataComposers
         {
             switch (Phase)
             {
-                case CodesPhase.PHASE_1: return "WAVE_FUNDAMENTAL_V1";
-                case CodesPhase.PHASE_12: return "WAVE_FUNDAMENTAL_V12";
-                case CodesPhase.PHASE_2: return "WAVE_FUNDAMENTAL_V2";
-                case CodesPhase.PHASE_23: return "WAVE_FUNDAMENTAL_V23";
-                case CodesPhase.PHASE_3: return "WAVE_FUNDAMENTAL_V3";
-                case CodesPhase.PHASE_31: return "WAVE_FUNDAMENTAL_V31";
+                case CodesPhase.L1: return "WAVE_FUNDAMENTAL_V1";
+                case CodesPhase.L12: return "WAVE_FUNDAMENTAL_V12";
+                case CodesPhase.L2: return "WAVE_FUNDAMENTAL_V2";
+                case CodesPhase.L23: return "WAVE_FUNDAMENTAL_V23";
+                case CodesPhase.L3: return "WAVE_FUNDAMENTAL_V3";
+                case CodesPhase.L31: return "WAVE_FUNDAMENTAL_V31";
                 default: throw new ArgumentException("Not Supporrted Exception");
             }
         }
@@ -409,22 +409,22 @@ namespace FENROBEX.Node.DataComposers
             // Pair codes are checked first, because "THD_V12" also contains "V1" and would
             // otherwise map to PHASE_1.
             if (Code.Contains("V12"))
-                return CodesPhase.PHASE_12;
+                return CodesPhase.L12;
 
             if (Code.Contains("V23"))
-                return CodesPhase.PHASE_23;
+                return CodesPhase.L23;
 
             if (Code.Contains("V31"))
-                return CodesPhase.PHASE_31;
+                return CodesPhase.L31;
 
             if (Code.Contains("V1"))
-                return CodesPhase.PHASE_1;
+                return CodesPhase.L1;
 
             if (Code.Contains("V2"))
-                return CodesPhase.PHASE_2;
+                return CodesPhase.L2;
 
             if (Code.Contains("V3"))
-                return CodesPhase.PHASE_3;
+                return CodesPhase.L3;
 
             throw new ArgumentException("Not Supported Phase");
         }
@@ -501,16 +501,16 @@ namespace FENROBEX.Node.DataComposers
         {
             switch (phase)
             {
-                case CodesPhase.PHASE_1:
+                case CodesPhase.L1:
                     return graph.NominalValues.NominalV1;
 
-                case CodesPhase.PHASE_2:
+                case CodesPhase.L2:
                     return graph.NominalValues.NominalV2;
 
-                case CodesPhase.PHASE_3:
+                case CodesPhase.L3:
                     return graph.NominalValues.NominalV3;
 
-                case CodesPhase.PHASE_N:
+                case CodesPhase.LN:
                     return graph.NominalValues.NominalVN;
 
                 default:
@@ -857,9 +857,9 @@ namespace FENROBEX.Node.DataComposers
         {
             switch (Phase)
             {
-                case CodesPhase.PHASE_1: return 1;
-                case CodesPhase.PHASE_2: return 2;
-                case CodesPhase.PHASE_3: return 4;
+                case CodesPhase.L1: return 1;
+                case CodesPhase.L2: return 2;
+                case CodesPhase.L3: return 4;
                 default: throw new ArgumentException("Not suppoerted phase");
             }
         }

@@ -9,11 +9,8 @@ using FENROBEX.Node.Common.Configuration;
 using FENROBEX.Node.DAL;
 using FENROBEX.SolsaVel;
 using FENROBEX.Server.Common;
-using FENROBEX.Node.DAL.Data;
 using FENROBEX.Server.Common.Data.Event;
 using FENROBEX.Server.Common.Data.Enums;
-using FENROBEX.Node.DAL.Querying;
-using FENROBEX.Server.Common.Data.Output;
 using FENROBEX.Server.Common.Exceptions;
 using FENROBEX.Server.Common.Node.PQZIPExporter;
 using FENROBEX.Server.Common.Node;
@@ -49,23 +46,23 @@ namespace FENROBEX.Node.DataComposers
         /// </summary>
         static readonly BinaryParameter[] SupportedParametersForExport = new BinaryParameter[]
         {
-            BinaryParameter.VA,
-            BinaryParameter.VB,
-            BinaryParameter.VC,
+            BinaryParameter.V1,
+            BinaryParameter.V2,
+            BinaryParameter.V3,
             BinaryParameter.VAB,
             BinaryParameter.VBC,
             BinaryParameter.VCA,
             BinaryParameter.VAVGLN,
-            BinaryParameter.IA,
-            BinaryParameter.IB,
-            BinaryParameter.IC,
+            BinaryParameter.I1,
+            BinaryParameter.I2,
+            BinaryParameter.I3,
             BinaryParameter.IAVG,
             BinaryParameter.KWA,
             BinaryParameter.KWB,
             BinaryParameter.KWC,
             BinaryParameter.KW,
             BinaryParameter.PF,
-            BinaryParameter.FREQ
+            BinaryParameter.Frequency
         };
 
         /// <summary>
@@ -73,14 +70,10 @@ namespace FENROBEX.Node.DataComposers
         /// </summary>
         static readonly EventType[] SupportedEventTypesForExport = new EventType[]
         {
-            EventType.Unknown,
-            EventType.DigitalEvent,
-            EventType.Interruption,
-            EventType.Transient,
-            EventType.Sag,
-            EventType.Swell,
-            EventType.Waveform,
-            EventType.ActivationRecord
+            // Sags, swells, interruptions, transients and waveforms are G4K_PQ events; digital,
+            // activation and unknown events are G4K_SYSTEM ones.
+            EventType.G4K_SYSTEM,
+            EventType.G4K_PQ
         };
         #endregion
 
@@ -110,7 +103,7 @@ namespace FENROBEX.Node.DataComposers
                     // without error.
                     switch (opType)
                     {
-                        case OperationRequestType.EnableService:
+                        case OperationRequestType.Node_Start:
                             {
                                 Node.Start();
                                 response.AddOperationResponse(operation.OperationType, null);
@@ -118,7 +111,7 @@ namespace FENROBEX.Node.DataComposers
                                 break;
                             }
 
-                        case OperationRequestType.DisableService:
+                        case OperationRequestType.Node_Stop:
                             {
                                 Node.Stop();
                                 response.AddOperationResponse(operation.OperationType, null);
@@ -126,7 +119,7 @@ namespace FENROBEX.Node.DataComposers
                                 break;
                             }
 
-                        case OperationRequestType.EnableDownloading:
+                        case OperationRequestType.FileFetcher_StartService:
                             {
                                 // Status change, service start and log entry happen under one
                                 // lock, so another request cannot run its opposite change in
@@ -136,8 +129,8 @@ namespace FENROBEX.Node.DataComposers
                                     // Enable passes Starting then Started, and the matching
                                     // disable passes the same pair reversed, for the same config
                                     // key. Keep each pair mirrored when adding a service.
-                                    Node.ChangeServiceInitializationStatus(SolsaVelServiceInitializationStatus.Starting,
-                                        SolsaVelServiceInitializationStatus.Started, ConfigParams.DownloadSvcStatus);
+                                    Node.ChangeServiceInitializationStatus(SolsaVelServiceInitializationStatus.Manual_Stopped,
+                                        SolsaVelServiceInitializationStatus.Manual_Start, ConfigParams.SERVICE_INITIALIZATION_STATUS__FTP_FILE_FETCHER);
 
                                     Node._Comp_FTPAutoFileFetcher.Start();
 
@@ -150,12 +143,12 @@ namespace FENROBEX.Node.DataComposers
                                 break;
                             }
 
-                        case OperationRequestType.DisableDownloading:
+                        case OperationRequestType.FileFetcher_StopService:
                             {
                                 lock (_ServiceStateLock)
                                 {
-                                    Node.ChangeServiceInitializationStatus(SolsaVelServiceInitializationStatus.Started,
-                                        SolsaVelServiceInitializationStatus.Starting, ConfigParams.DownloadSvcStatus);
+                                    Node.ChangeServiceInitializationStatus(SolsaVelServiceInitializationStatus.Manual_Start,
+                                        SolsaVelServiceInitializationStatus.Manual_Stopped, ConfigParams.SERVICE_INITIALIZATION_STATUS__FTP_FILE_FETCHER);
 
                                     Node._Comp_FTPAutoFileFetcher.Stop();
 
@@ -168,7 +161,7 @@ namespace FENROBEX.Node.DataComposers
                                 break;
                             }
 
-                        case OperationRequestType.ForceConnection:
+                        case OperationRequestType.FileFetcher_ConnectNow:
                             {
                                 Node._Comp_FTPAutoFileFetcher.GetFile();
 
@@ -178,7 +171,7 @@ namespace FENROBEX.Node.DataComposers
 
                                 break;
                             }
-                        case OperationRequestType.RefreshDataDownloaderSettings:
+                        case OperationRequestType.FileFetcher_Refresh:
                             {
                                 Node._Comp_FTPAutoFileFetcher.Refresh();
 
@@ -186,7 +179,7 @@ namespace FENROBEX.Node.DataComposers
 
                                 break;
                             }
-                        case OperationRequestType.ResetPQZIPDirectories:
+                        case OperationRequestType.FileFetcher_ResetPQZIPDirs:
                             {
                                 Node._Comp_FTPAutoFileFetcher.ResetPQZIPDirectories();
 
@@ -196,12 +189,12 @@ namespace FENROBEX.Node.DataComposers
                                                 SolsaVelLog.TagList(LogTag.Upload, LogTag.System), Request.UserName);
                                 break;
                             }
-                        case OperationRequestType.EnableDataProcessing:
+                        case OperationRequestType.DataCoordinator_StartService:
                             {
                                 lock (_ServiceStateLock)
                                 {
-                                    Node.ChangeServiceInitializationStatus(SolsaVelServiceInitializationStatus.Starting,
-                                        SolsaVelServiceInitializationStatus.Started, ConfigParams.DataCoordinatorSvcStatus);
+                                    Node.ChangeServiceInitializationStatus(SolsaVelServiceInitializationStatus.Manual_Stopped,
+                                        SolsaVelServiceInitializationStatus.Manual_Start, ConfigParams.SERVICE_INITIALIZATION_STATUS__DATA_COORDINATOR);
 
                                     Node._Comp_DataCoordinator.Start();
                                     Node.Logger.Report(LogType.Info, "Enabled data processing.", SolsaVelLog.TagList(LogTag.Nodes), Request.UserName);
@@ -212,12 +205,12 @@ namespace FENROBEX.Node.DataComposers
                                 break;
                             }
 
-                        case OperationRequestType.DisableDataProcessing:
+                        case OperationRequestType.DataCoordinator_StopService:
                             {
                                 lock (_ServiceStateLock)
                                 {
-                                    Node.ChangeServiceInitializationStatus(SolsaVelServiceInitializationStatus.Started,
-                                        SolsaVelServiceInitializationStatus.Starting, ConfigParams.DataCoordinatorSvcStatus);
+                                    Node.ChangeServiceInitializationStatus(SolsaVelServiceInitializationStatus.Manual_Start,
+                                        SolsaVelServiceInitializationStatus.Manual_Stopped, ConfigParams.SERVICE_INITIALIZATION_STATUS__DATA_COORDINATOR);
 
                                     Node._Comp_DataCoordinator.Stop();
                                     Node.Logger.Report(LogType.Info, "Disabled data processing.", SolsaVelLog.TagList(LogTag.Nodes), Request.UserName);
@@ -229,7 +222,7 @@ namespace FENROBEX.Node.DataComposers
                                 break;
                             }
 
-                        case OperationRequestType.ForceDataParser:
+                        case OperationRequestType.DataCoordinator_ParseNow:
                             {
                                 // The file is processed before summaries are recalculated, so the
                                 // recalculation runs after this call has processed a file.
@@ -241,7 +234,7 @@ namespace FENROBEX.Node.DataComposers
 
                                 break;
                             }
-                        case OperationRequestType.RefreshDataCoordinatorSettings:
+                        case OperationRequestType.DataCoordinator_Refresh:
                             {
                                 Node._Comp_DataCoordinator.Refresh();
 
@@ -250,7 +243,7 @@ namespace FENROBEX.Node.DataComposers
                                 break;
                             }
 
-                        case OperationRequestType.AddRecalcRecords:
+                        case OperationRequestType.DataCoordinator_RecalculateRecords:
                             {
                                 // Argument reads sit outside the inner try. A missing or mistyped
                                 // argument goes to the outer catch and becomes a fault for the
@@ -287,7 +280,7 @@ namespace FENROBEX.Node.DataComposers
                                 response.AddOperationResponse(operation.OperationType, result.ToString());
                                 break;
                             }
-                        case OperationRequestType.DeleteDataWithinRange:
+                        case OperationRequestType.DataCoordinator_DeleteData:
                             {
                                 DateTime start = operation.GetArgument<DateTime>("StartTime");
                                 string startAsString = String.Format("{0} UTC",start.ToString(System.Globalization.CultureInfo.InvariantCulture));
@@ -345,7 +338,7 @@ namespace FENROBEX.Node.DataComposers
 
                                 break;
                             }
-                        case OperationRequestType.ModifyRecordsInRange:
+                        case OperationRequestType.DataCoordinator_UpdateFactorValues:
                             {
                                 DateTime start = operation.GetArgument<DateTime>("StartTime");
                                 string startAsString = String.Format("{0} UTC", start.ToString(System.Globalization.CultureInfo.InvariantCulture));
@@ -378,7 +371,7 @@ namespace FENROBEX.Node.DataComposers
                                 }
                                 break;
                             }
-                        case OperationRequestType.DeleteNullRows:
+                        case OperationRequestType.DataCoordinator_DeleteNullRows:
                             {
                                 // The list is passed through as received. Any handling of null or
                                 // empty is left to DeleteNullRows.
@@ -389,7 +382,7 @@ namespace FENROBEX.Node.DataComposers
                                     Node._Comp_DataCoordinator.DeleteNullRows(tablesToCheck);
 
                                     response.AddOperationResponse(operation.OperationType, bool.TrueString);
-                                    Node.Logger.Report(LogType.Success, $"Deleting null records from database.", SolsaVelLog.TagList(LogTag.Upload, LogTag.Database), Request.UserName);
+                                    Node.Logger.Report(LogType.Info, $"Deleting null records from database.", SolsaVelLog.TagList(LogTag.Upload, LogTag.Database), Request.UserName);
                                 }
                                 catch (Exception ex)
                                 {
@@ -400,12 +393,12 @@ namespace FENROBEX.Node.DataComposers
 
                                 break;
                             }
-                        case OperationRequestType.EnableEventMonitoring:
+                        case OperationRequestType.EventManager_StartService:
                             {
                                 lock (_ServiceStateLock)
                                 {
-                                    Node.ChangeServiceInitializationStatus(SolsaVelServiceInitializationStatus.Starting,
-                                        SolsaVelServiceInitializationStatus.Started, ConfigParams.EventManagerSvcStatus);
+                                    Node.ChangeServiceInitializationStatus(SolsaVelServiceInitializationStatus.Manual_Stopped,
+                                        SolsaVelServiceInitializationStatus.Manual_Start, ConfigParams.SERVICE_INITIALIZATION_STATUS__EVENT_MANAGER);
 
                                     Node.EventManager.Start();
                                 }
@@ -413,12 +406,12 @@ namespace FENROBEX.Node.DataComposers
                                 response.AddOperationResponse(operation.OperationType, null);
                                 break;
                             }
-                        case OperationRequestType.DisableEventMonitoring:
+                        case OperationRequestType.EventManager_StopService:
                             {
                                 lock (_ServiceStateLock)
                                 {
-                                    Node.ChangeServiceInitializationStatus(SolsaVelServiceInitializationStatus.Started,
-                                        SolsaVelServiceInitializationStatus.Starting, ConfigParams.EventManagerSvcStatus);
+                                    Node.ChangeServiceInitializationStatus(SolsaVelServiceInitializationStatus.Manual_Start,
+                                        SolsaVelServiceInitializationStatus.Manual_Stopped, ConfigParams.SERVICE_INITIALIZATION_STATUS__EVENT_MANAGER);
 
                                     Node.EventManager.Stop();
                                 }
@@ -429,7 +422,7 @@ namespace FENROBEX.Node.DataComposers
 
                         // A failed or invalid cast of the DAL throws into the outer catch and
                         // faults the request.
-                        case OperationRequestType.RebuildDatabase:
+                        case OperationRequestType.DAL_RebuildIndexes:
                             {
                                 ((IDatabaseMaintenance)Node.DAL).RebuildAllIndexes();
 
@@ -446,7 +439,7 @@ namespace FENROBEX.Node.DataComposers
                             break;
                         }
 
-                        case OperationRequestType.GetFirstAvailableBinaryDataStartTime:
+                        case OperationRequestType.DAL_GetFirstAvailableBinaryDataStartTime:
                             {
                                 DateTime start = operation.GetArgument<DateTime>("StartTime");
                                 DateTime end = operation.GetArgument<DateTime>("EndTime");
@@ -468,7 +461,7 @@ namespace FENROBEX.Node.DataComposers
                                 break;
                             }
 
-                        case OperationRequestType.GetFirstAvailableEventStartTime:
+                        case OperationRequestType.DAL_GetFirstAvailableEventStartTime:
                             {
                                 DateTime start = operation.GetArgument<DateTime>("StartTime");
                                 DateTime end = operation.GetArgument<DateTime>("EndTime");
@@ -486,7 +479,7 @@ namespace FENROBEX.Node.DataComposers
                                 break;
                             }
 
-                        case OperationRequestType.GetFirstAvailableEventBasedDataStartTime:
+                        case OperationRequestType.DAL_GetFirstAvailableEventBasedDataStartTime:
                             {
                                 DateTime start = operation.GetArgument<DateTime>("StartTime");
                                 DateTime end = operation.GetArgument<DateTime>("EndTime");
@@ -504,7 +497,7 @@ namespace FENROBEX.Node.DataComposers
                                 break;
                             }
 
-                        case OperationRequestType.CheckDatabaseConnectionStatus:
+                        case OperationRequestType.DATABASE_UpdateLastDatabaseStatus:
                             {
                                 // Only the DAL status fields are updated. No response entry is
                                 // added for this operation.
@@ -528,14 +521,14 @@ namespace FENROBEX.Node.DataComposers
                                 break;
                             }
 
-                        case OperationRequestType.GetDatabaseDataStatistics:
+                        case OperationRequestType.DATABASE_GetDatabaseStatistics:
                             {
                                 response.AddOperationResponse(operation.OperationType, Node.GetDatabaseDataStatistics());
                                 Node.Logger.Report(LogType.Info, "Requested database statistics.", SolsaVelLog.TagList(LogTag.Upload), Request.UserName);
                                 break;
                             }
 
-                        case OperationRequestType.DataExport:
+                        case OperationRequestType.PQZIPExporter_Export:
                             {
 
                                 // Digital I/O is always included in exports made through this
@@ -568,7 +561,7 @@ namespace FENROBEX.Node.DataComposers
 
                                 // A false return leaves the stream contents unused and reports the
                                 // string "Error" instead of data.
-                                if (exporter.Export(supportedBinaryParams, supportedEventTypes, requestedStart, requestedEnd, zipStream, includeFileHeader, includeDefaultInfoRecord, option, ref actualBinaryStart, ref actualBinaryEnd))
+                                if (exporter.Export(supportedBinaryParams, supportedEventTypes, requestedStart, requestedEnd, zipStream, includeFileHeader, includeDefaultInfoRecord, option, out actualBinaryStart, out actualBinaryEnd))
                                 {
 
                                     byte[] tempData = zipStream.ToArray();
@@ -592,7 +585,7 @@ namespace FENROBEX.Node.DataComposers
                                 break;
                             }
 
-                        case OperationRequestType.DeletePQZIPFile:
+                        case OperationRequestType.PQZIPFile_Delete:
                             {
                                 // Starts true and turns false only when RemoveFile throws.
                                 bool result = true;

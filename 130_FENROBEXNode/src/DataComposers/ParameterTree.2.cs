@@ -6,7 +6,6 @@ using FENROBEX.Node.Common.Data;
 using FENROBEX.DAL;
 using System.Xml.Schema;
 using FENROBEX.DAL.Database;
-using FENROBEX.Node.Control;
 using FENROBEX.DAL.Request;
 using System.ServiceModel;
 
@@ -89,7 +88,7 @@ namespace FENROBEX.Node.DataComposers
 
             switch (_LastInfo.Topology)
             {
-                case NetworkTopology.MONO:
+                case NetworkTopology.SingleLN:
                     _VisibleStatusVoltageDelta = FALSE;
                     _VisibleStatusCurrentDelta = FALSE;
                     _VisibleStatusCurrentWYE = FALSE;
@@ -121,7 +120,7 @@ namespace FENROBEX.Node.DataComposers
                     _VisableUnbalance = FALSE;
                     _VisableTotalPower = FALSE;
                     break;
-                case NetworkTopology.DELTA:
+                case NetworkTopology.Delta:
                     _VisibleStatusVoltageDelta = TRUE;
                     _VisibleStatusCurrentDelta = TRUE;
                     _VisibleStatusCurrentWYE = FALSE;
@@ -135,7 +134,7 @@ namespace FENROBEX.Node.DataComposers
                     _VisibleStatusPowerL12 = TRUE;
                     _VisableTotalPower = TRUE;
                     break;
-                case NetworkTopology.WYE:
+                case NetworkTopology.Wye:
                     _VisibleStatusVoltageDelta = FALSE;
                     _VisibleStatusCurrentDelta = FALSE;
                     _VisibleStatusCurrentWYE = TRUE;
@@ -210,7 +209,7 @@ namespace FENROBEX.Node.DataComposers
             }
 
             // Any frequency other than 50 Hz, not only 60 Hz, takes the 60 Hz harmonic limit.
-            if (_LastInfo.FrequencyNominal == Node.Common.Data.Enums.BaseFrequency.NOMINAL_50_HZ)
+            if (_LastInfo.FrequencyNominal == Node.Common.Data.Enums.BaseFrequency.Freq50Hz)
             {
                 _MaxNumberOfHarmonics = MAX_HARMONICS_IN_50HZ;
             }

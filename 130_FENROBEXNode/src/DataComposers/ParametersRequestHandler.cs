@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using FENROBEX.DAL.Validation;
 using FENROBEX.Node.Common.Configuration;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Node;
@@ -31,25 +30,25 @@ namespace FENROBEX.Node.DataComposers
                             break;
 
 
-                        case NodeParameter.NodeInfo_VirtualName:
+                        case NodeParameter.Gen_VirtualName:
                             ret.SetParameter(p, node.VirtualName);
                             break;
 
-                        case NodeParameter.NodeInfo_Description:
-                            string nodeDescription = node.GetConfiguration<string>(ConfigParams.is_Node_Description);
+                        case NodeParameter.Gen_Description:
+                            string nodeDescription = node.GetConfiguration<string>(ConfigParams.NODE_DESCRIPTION);
                             ret.SetParameter(p, nodeDescription);
                             break;
 
-                        case NodeParameter.NodeInfo_SofwareVersion:
+                        case NodeParameter.Gen_Version:
                             ret.SetParameter(p, FENROBEXGlobal.Version);
                             break;
 
-                        case NodeParameter.NodeInfo_NodeStatus:
+                        case NodeParameter.Gen_Status:
                             ret.SetParameter(p, node.Status);
                             break;
 
 
-                        case NodeParameter.NodeInfo_ComponentType:
+                        case NodeParameter.Gen_Type:
                             ret.SetParameter(p, node.SolsaVelType);
                             break;
 
@@ -61,48 +60,48 @@ namespace FENROBEX.Node.DataComposers
 
                     #region FTP Fetcher
 
-                        case NodeParameter.NodeInfo_FTPFetcher_ServiceStatus:
+                        case NodeParameter.FileFetcher_ServiceStatus:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.ServiceStatus);
                             break;
 
-                        case NodeParameter.NodeInfo_FTPFetcher_LastConnectionResult:
+                        case NodeParameter.FileFetcher_LastConnectionResult:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.LastConnectionResult);
                             break;
 
 
-                        case NodeParameter.NodeInfo_FTPFetcher_CurrentStatus:
+                        case NodeParameter.FileFetcher_FileFetcherCurrentStatus:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.FileFetcherCurrentStatus);
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_DeviceIP:
+                        case NodeParameter.FileFetcher_DeviceIP:
                             string deviceIP = node._Comp_FTPAutoFileFetcher.DeviceIP;
                             ret.SetParameter(p, deviceIP);
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_DeviceUserName:
+                        case NodeParameter.FileFetcher_DeviceUserName:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.DeviceUserName);
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_DevicePassword:
+                        case NodeParameter.FileFetcher_DeviceFTPPassword:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.DevicePassword);
                             break;
 
 
-                        case NodeParameter.Configuration_FTPFetcher_FTPAdminUserName:
+                        case NodeParameter.FileFetcher_FTPAdminUserName:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.FTPAdminUserName);
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_FTPAdminPassword:
+                        case NodeParameter.FileFetcher_FTPAdminPassword:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.FTPAdminPassword);
                             break;
 
 
-                        case NodeParameter.NodeInfo_FTPFetcher_LastDownloadedFile:
+                        case NodeParameter.FileFetcher_LastDownloadedFile:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.LastDownloadedFile);
                             break;
 
 
-                        case NodeParameter.NodeInfo_FTPFetcher_AvailableSpaceOnIncomingFolder:
+                        case NodeParameter.FileFetcher_AvailableSpaceOnLocalPQZIPFolder:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.AvailableSpaceOnIncomingFolder);
                             break;
 
@@ -110,16 +109,16 @@ namespace FENROBEX.Node.DataComposers
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.IncomingDirectorySizeLimitInMB);
                             break;
 
-                        case NodeParameter.NodeInfo_FTPFetcher_FileBeingDownloaded:
+                        case NodeParameter.FileFetcher_FileBeingDownloaded:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.FileBeingDownloaded);
                             break;
 
 
-                        case NodeParameter.NodeInfo_FTPFetcher_FileBeingDownloadedComplitionPercentage:
+                        case NodeParameter.FileFetcher_FileBeingDownloadedComplitionPercentage:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.FileBeingDownloadedComplitionPercentage);
                             break;
 
-                        case NodeParameter.NodeInfo_FTPFetcher_DownloadPerformance:
+                        case NodeParameter.FileFetcher_AverageDownloadSpeed:
                             if (!double.IsNaN(node._Comp_FTPAutoFileFetcher.DownloadPerformance))
                             {
                                 ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.DownloadPerformance);
@@ -127,7 +126,7 @@ namespace FENROBEX.Node.DataComposers
                             break;
 
 
-                        case NodeParameter.NodeInfo_FTPFetcher_EstimatedTimeForNextNewFileCheck:
+                        case NodeParameter.FileFetcher_EstimatedTimeForNextNewFileCheck:
                             TimeSpan? estimatedTime = node._Comp_FTPAutoFileFetcher.EstimatedTimeForNextNewFileCheck;
                             if (estimatedTime.HasValue)
                             {
@@ -136,35 +135,35 @@ namespace FENROBEX.Node.DataComposers
                             break;
 
 
-                        case NodeParameter.NodeInfo_FTPFetcher_DurationFromLastSuccessfulConnection:
+                        case NodeParameter.FileFetcher_DurationFromLastSuccessfulConnection:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.DurationFromLastSuccessfulConnection);
                             break;
 
 
-                        case NodeParameter.Configuration_FTPFetcher_DownloadTimeRange_IsLimited:
+                        case NodeParameter.FileFetcher_DownloadTimeRange_Active:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.DownloadTimeRange_IsLimited);
                             break;
 
 
-                        case NodeParameter.Configuration_FTPFetcher_FileDownloadMode:
+                        case NodeParameter.FileFetcher_FileDownloadMode:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.FileDownloadMode);
                             break;
 
 
-                        case NodeParameter.Configuration_FTPFetcher_DevicePQZIPDirectoryPath:
+                        case NodeParameter.FileFetcher_DevicePQZIPDirectoryPath:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.DevicePQZIPDirectoryPath);
                             break;
 
 
-                        case NodeParameter.Configuration_FTPFetcher_DownloadTimeRange_Start:
+                        case NodeParameter.FileFetcher_DownloadTimeRange_Start:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.DownloadTimeRange_Start);
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_DownloadTimeRange_End:
+                        case NodeParameter.FileFetcher_DownloadTimeRange_End:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.DownloadTimeRange_End);
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_ActivateDownload_Days:
+                        case NodeParameter.FileFetcher_ActivateDownload_Days:
                             bool[] activateDownload_Days = node._Comp_FTPAutoFileFetcher.ActivateDownload_Days;
                             StringBuilder activeDays = new StringBuilder();
                             for (int i = 0; i < 7; i++)
@@ -182,31 +181,31 @@ namespace FENROBEX.Node.DataComposers
                             ret.SetParameter(p, activeDays.ToString());
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_ActivateDownload_TimeStart:
+                        case NodeParameter.FileFetcher_ActivateDownload_TimeStart:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.ActivateDownload_TimeStart);
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_ActivateDownload_TimeEnd:
+                        case NodeParameter.FileFetcher_ActivateDownload_TimeEnd:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.ActivateDownload_TimeEnd);
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_DownloadDirection:
+                        case NodeParameter.FileFetcher_DownloadDirection:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.DownloadDirection);
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_PeriodicTimeGetFile:
+                        case NodeParameter.FileFetcher_PeriodicTimeGetFile:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.PeriodicTimeGetFile);
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_IncomingDirectorySizeLimitInMB:
+                        case NodeParameter.FileFetcher_IncomingDirectorySizeLimitInMB:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.IncomingDirectorySizeLimitInMB);
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_FTPProtocol:
+                        case NodeParameter.FileFetcher_FTPProtocol:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.FTPProtocol);
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_FTPKeepAlive:
+                        case NodeParameter.FileFetcher_FTPKeepAlive:
                             ret.SetParameter(p, node._Comp_FTPAutoFileFetcher.FTPKeepAlive);
                             break;
 
@@ -215,13 +214,13 @@ namespace FENROBEX.Node.DataComposers
                             ret.SetParameter(p, incomingDevicePath);
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_IncomingDirectoryPath_Full:
+                        case NodeParameter.IncomingFolderFullPath:
                             string incomingDevicePath2 = node._Comp_FTPAutoFileFetcher.IncomingDirectory;
                             ret.SetParameter(p, incomingDevicePath2);
                             break;
 
 
-                        case NodeParameter.NodeInfo_FTPFetcher_EstimatedTimeLeftForNextDownloadSchedule:
+                        case NodeParameter.FileFetcher_EstimatedTimeLeftForNextDownloadSchedule:
                             TimeSpan? estimatedTimeLeftForNextDownloadSchedule = node._Comp_FTPAutoFileFetcher.EstimatedTimeLeftForNextDownloadSchedule;
                             if (estimatedTimeLeftForNextDownloadSchedule.HasValue)
                             {
@@ -252,79 +251,79 @@ namespace FENROBEX.Node.DataComposers
                     #endregion FTP Fetcher
 
                     #region DataCoordinator
-                        case NodeParameter.NodeInfo_DataCoordinator_ServiceStatus:
+                        case NodeParameter.DataCoordinator_ServiceStatus:
                             ret.SetParameter(p, node._Comp_DataCoordinator.ServiceStatus);
                             break;
 
-                        case NodeParameter.NodeInfo_DataCoordinator_CurrentStatus:
+                        case NodeParameter.DataCoordinator_OperationStatus:
                             ret.SetParameter(p, node._Comp_DataCoordinator.CurrentStatus);
                             break;
 
-                        case NodeParameter.NodeInfo_DataCoordinator_LastSuccessfullyProcessedFile:
+                        case NodeParameter.DataCoordinator_LastSuccessfullyParsedFile:
                             ret.SetParameter(p, node._Comp_DataCoordinator.LastSuccessfullyProcessedFile);
                             break;
 
-                        case NodeParameter.NodeInfo_DataCoordinator_FileBeingProcessed:
+                        case NodeParameter.DataCoordinator_FileBeingProsecced:
                             ret.SetParameter(p, node._Comp_DataCoordinator.FileBeingProcessed);
                             break;
 
-                        case NodeParameter.NodeInfo_DataCoordinator_LastBadFile:
+                        case NodeParameter.DataCoordinator_LastBadFile:
                             ret.SetParameter(p, node._Comp_DataCoordinator.LastBadFile);
                             break;
 
-                        case NodeParameter.NodeInfo_DataCoordinator_PendingTotalBytesForProcessing:
+                        case NodeParameter.DataCoordinator_PendingTotalBytesForProcessing:
                             if (node._Comp_DataCoordinator.PendingTotalBytesForProcessing.HasValue)
                             {
                                 ret.SetParameter(p, node._Comp_DataCoordinator.PendingTotalBytesForProcessing.Value);
                             }
                             break;
 
-                        case NodeParameter.NodeInfo_DataCoordinator_FullPQZIPsDirectoryPath:
+                        case NodeParameter.DataCoordinator_PQZIPDirectory:
                             ret.SetParameter(p, node._Comp_DataCoordinator.FullPQZIPDirectory);
                             break;
 
-                        case NodeParameter.NodeInfo_DataCoordinator_BadPQZIPsDirectoryPath_Full:
+                        case NodeParameter.DataCoordinator_PQZIPBadFilesDirectory:
                             ret.SetParameter(p, node._Comp_DataCoordinator.FullBadPQZIPDirectory);
                             break;
 
-                        case NodeParameter.NodeInfo_DataCoordinator_IsBadPQZIPsDirectoryPathFull:
+                        case NodeParameter.DataCoordinator_IsPQZIPBadFilesDirectoryFull:
                             ret.SetParameter(p, node._Comp_DataCoordinator.IsBadPQZIPDirectoryFull);
                             break;
 
-                        case NodeParameter.NodeInfo_DataCoordinator_FullBackupPQZIPsDirectoryPath:
+                        case NodeParameter.DataCoordinator_PQZIPBackupDirectory:
                             ret.SetParameter(p, node._Comp_DataCoordinator.FullPQZIPBackupDirectory);
                             break;
 
-                        case NodeParameter.NodeInfo_DataCoordinator_AvailableSpaceOnBadPQZipDirectory:
+                        case NodeParameter.DataCoordinator_BadFilesFolderFreeDiskSpace:
                             if (node._Comp_DataCoordinator.AvailableSpaceOnBadPQZipDirectory.HasValue)
                             {
                                 ret.SetParameter(p, node._Comp_DataCoordinator.AvailableSpaceOnBadPQZipDirectory.Value);
                             }
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_BadPQZIPsDirectorySize:
+                        case NodeParameter.DataCoordinator_BadFilesFolderFileSizeLimit:
                             ret.SetParameter(p, node._Comp_DataCoordinator.BadPQZIPsDirectoryFileSizeLimitInMB);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_FileProcessPerformanceRatio:
+                        case NodeParameter.DataCoordinator_ParsingPerformance:
                             ret.SetParameter(p, node._Comp_DataCoordinator._Performance.FileProcessPerformanceRatio);
                             break;
 
-                        case NodeParameter.NodeInfo_DataCoordinator_FileProcessingPercentage:
+                        case NodeParameter.DataCoordinator_ParsingPercentage:
                             ret.SetParameter(p, node._Comp_DataCoordinator.FileProcessingPercentage);
                             break;
 
-                        case NodeParameter.NodeInfo_DataCoordinator_FileProcessPerformanceRatioBySize:
+                        case NodeParameter.DataCoordinator_ParsingPerformanceBySize:
                             ret.SetParameter(p, node._Comp_DataCoordinator._Performance.FileProcessPerformanceRatioBySize);
                             break;
 
 
-                        case NodeParameter.NodeInfo_DataCoordinator_RecalculatePerformanceRatioSummary1:
+                        case NodeParameter.DataCoordinator_RecalculatePerformance:
                             ret.SetParameter(p, node._Comp_DataCoordinator._Performance.RecalculatePerformanceRatioSummary1);
                             break;
 
 
-                        case NodeParameter.NodeInfo_DataCoordinator_RecalculationEstimatedDurationLeft:
+                        case NodeParameter.DataCoordinator_EstimatedRemeiningTime:
                             {
                                 TimeSpan estimatedDuration = TimeSpan.Zero;
 
@@ -382,7 +381,7 @@ namespace FENROBEX.Node.DataComposers
                             }
                             break;
 
-                        case NodeParameter.NodeInfo_DataCoordinator_SummaryRecalculationRecordsCountLeft:
+                        case NodeParameter.DataCoordinator_RecalcRemaining:
                             int summaryRecords = 0;
                             if (node.DAL != null)
                             {
@@ -408,117 +407,117 @@ namespace FENROBEX.Node.DataComposers
                         case NodeParameter.NodeInfo_DataCoordinator_LimitationStatus_InDatabase:
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_IsBackupPQZIPsEnabled:
+                        case NodeParameter.DataCoordinator_IsBackupPQZIPsEnabled:
                             ret.SetParameter(p, node._Comp_DataCoordinator.IsBackupPQZIPsEnabled);
                             break;
 
 
-                        case NodeParameter.Configuration_DataCoordinator_BackupPQZIPsDirectoryMaxSize:
+                        case NodeParameter.DataCoordinator_BackupPQZIPsDirectoryMaxSize:
                             ret.SetParameter(p, node._Comp_DataCoordinator.BackupPQZIPsDirectoryMaxSize);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_IsTruncateDataAutomatically:
+                        case NodeParameter.DataCoordinator_TruncateDataAutomaticaly:
                             ret.SetParameter(p, node._Comp_DataCoordinator.IsTruncateDataAutomatically);
                             break;
 
 
-                        case NodeParameter.Configuration_DataCoordinator_MaxDataSizeInDatabase:
+                        case NodeParameter.DataCoordinator_DataMaxSizeInDatabase:
                             ret.SetParameter(p, node._Comp_DataCoordinator.MaxDataSizeInDatabase);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_MaxDataTimeInDatabase:
+                        case NodeParameter.DataCoordinator_DataMaxTimeInDatabase:
                             ret.SetParameter(p, node._Comp_DataCoordinator.MaxDataTimeInDatabase);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_LimitDataSizeInDatabase:
+                        case NodeParameter.DataCoordinator_LimitDataSizeInDatabase:
                             ret.SetParameter(p, node._Comp_DataCoordinator.LimitDataSizeInDatabase);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_LimitDataTimeInDatabase:
+                        case NodeParameter.DataCoordinator_LimitDataTimeInDatabase:
                             ret.SetParameter(p, node._Comp_DataCoordinator.LimitDataTimeInDatabase);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeCycleByCycle:
+                        case NodeParameter.DataCoordinator_ComputeCycleByCycle:
                             ret.SetParameter(p, node._Comp_DataCoordinator.ComputeCycleByCycle);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeCycleByCycleWaveform:
+                        case NodeParameter.DataCoordinator_ComputeCycleByCycleWaveform:
                             ret.SetParameter(p, node._Comp_DataCoordinator.ComputeCycleByCycleWaveform);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeCycleByCycleFrequency:
+                        case NodeParameter.DataCoordinator_ComputeCycleByCycleFrequency:
                             ret.SetParameter(p, node._Comp_DataCoordinator.ComputeCycleByCycleFrequency);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeCycleByCycleHarmonicsRMS:
+                        case NodeParameter.DataCoordinator_ComputeCycleByCycleHarmonicsRMS:
                             ret.SetParameter(p, node._Comp_DataCoordinator.ComputeCycleByCycleHarmonicsRMS);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeCycleByCyclePower:
+                        case NodeParameter.DataCoordinator_ComputeCycleByCyclePower:
                             ret.SetParameter(p, node._Comp_DataCoordinator.ComputeCycleByCyclePower);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeCycleByCycleHarmonicsPower:
+                        case NodeParameter.DataCoordinator_ComputeCycleByCycleHarmonicsPower:
                             ret.SetParameter(p, node._Comp_DataCoordinator.ComputeCycleByCycleHarmonicsPower);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeCycleByCyclePowerFundamental:
+                        case NodeParameter.DataCoordinator_ComputeCycleByCyclePowerFundamental:
                             ret.SetParameter(p, node._Comp_DataCoordinator.ComputeCycleByCyclePowerFundamental);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeCycleByCyclePowerHarmonics:
+                        case NodeParameter.DataCoordinator_ComputeCycleByCyclePowerHarmonics:
                             ret.SetParameter(p, node._Comp_DataCoordinator.ComputeCycleByCyclePowerHarmonics);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassA:
+                        case NodeParameter.DataCoordinator_ComputeClassA:
                             ret.SetParameter(p, node._Comp_DataCoordinator.ComputeClassA);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassANoneStandardParameters:
+                        case NodeParameter.DataCoordinator_ComputeClassANoneStandardParameters:
                             ret.SetParameter(p, node._Comp_DataCoordinator.ComputeClassANoneStandardParameters);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassACurrent:
+                        case NodeParameter.DataCoordinator_ComputeClassACurrent:
                             ret.SetParameter(p, node._Comp_DataCoordinator.ComputeClassACurrent);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassAInterHarmonicsAmplitude:
+                        case NodeParameter.DataCoordinator_ComputeClassAInterHarmonics:
                             ret.SetParameter(p, node._Comp_DataCoordinator.ComputeClassAInterHarmonicsAmplitude);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassAInterHarmonicsAngle:
+                        case NodeParameter.DataCoordinator_ComputeClassAInterHarmonicsAngle:
                             ret.SetParameter(p, node._Comp_DataCoordinator.ComputeClassAInterHarmonicsAngle);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassAHarmonics:
+                        case NodeParameter.DataCoordinator_ComputeClassAHarmonics:
                             ret.SetParameter(p, node._Comp_DataCoordinator.ComputeClassAHarmonics);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassAPower:
+                        case NodeParameter.DataCoordinator_ComputeClassAPower:
                             ret.SetParameter(p, node._Comp_DataCoordinator.ComputeClassAPower);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassAPowerFundamental:
+                        case NodeParameter.DataCoordinator_ComputeClassAPowerFundamental:
                             ret.SetParameter(p, node._Comp_DataCoordinator.ComputeClassAPowerFundamental);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassAPowerHarmonics:
+                        case NodeParameter.DataCoordinator_ComputeClassAPowerHarmonics:
                             ret.SetParameter(p, node._Comp_DataCoordinator.ComputeClassAPowerHarmonics);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassA3SecondsAggregation:
+                        case NodeParameter.DataCoordinator_ComputeClassA3SecondsAggregation:
                             ret.SetParameter(p, node._Comp_DataCoordinator.ComputeClassA3SecondsAggregation);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassA10MinutesAggregation:
+                        case NodeParameter.DataCoordinator_ComputeClassA10MinutesAggregation:
                             ret.SetParameter(p, node._Comp_DataCoordinator.ComputeClassA10MinutesAggregation);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_EnableStatistics:
+                        case NodeParameter.DataCoordinator_EnableStatistics:
                             ret.SetParameter(p, node._Comp_DataCoordinator.EnableStatistics);
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeFrequencyCycleByCycleStatistics:
+                        case NodeParameter.DataCoordinator_ComputeFrequencyCycleByCycleStatistics:
                             ret.SetParameter(p, node._Comp_DataCoordinator.ComputeFrequencyCycleByCycleStatistics);
                             break;
 
@@ -526,7 +525,7 @@ namespace FENROBEX.Node.DataComposers
 
                         #region DataBase
 
-                        case NodeParameter.NodeInfo_DataBase_LastDATABASEStatus:
+                        case NodeParameter.DATABASE_LastDatabaseStatus:
                             if (node.DAL != null)
                             {
                                 ret.SetParameter(p, node.DAL.LastDatabaseStatus);
@@ -535,35 +534,35 @@ namespace FENROBEX.Node.DataComposers
   
                         #region General
 
-                        case NodeParameter.Configuration_DataBase_DatabaseName:
+                        case NodeParameter.DAL_DatabaseName:
                             if (node.DAL != null)
                             {
                                 ret.SetParameter(p, node.DAL.DatabaseName);
                             }
                             break;
 
-                        case NodeParameter.Configuration_DataBase_DatabaseVersion:
+                        case NodeParameter.DAL_DatabaseVersion:
                             if (node.DAL != null)
                             {
                                 ret.SetParameter(p, node.DAL.DatabaseVersion);
                             }
                             break;
 
-                        case NodeParameter.Configuration_DataBase_DatabaseSource:
+                        case NodeParameter.DAL_DataSourceName:
                             if (node.DAL != null)
                             {
                                 ret.SetParameter(p, node.DAL.DataSourceName);
                             }
                             break;
 
-                        case NodeParameter.Configuration_DataBase_DataSizeInDatabase:
+                        case NodeParameter.DAL_DataSizeInDatabase:
                             if (node.DAL != null)
                             {
                                 ret.SetParameter(p, node.DAL.DataSizeInDatabase);
                             }
                             break;
 
-                        case NodeParameter.Configuration_DataBase_FreeSpaceInHD:
+                        case NodeParameter.DAL_AvailableDiskSpace:
                             if (node.DAL != null)
                             {
                                 if (node.DAL.DiskFreeSpace != null)
@@ -573,7 +572,7 @@ namespace FENROBEX.Node.DataComposers
                             }
                             break;
 
-                        case NodeParameter.Configuration_DataBase_MinTime:
+                        case NodeParameter.DAL_FirstBinaryDateTime:
                             if (node.DAL != null)
                             {
                                 if (node.DAL.BinaryStatistics.MinTime != null)
@@ -583,7 +582,7 @@ namespace FENROBEX.Node.DataComposers
                             }
                             break;
 
-                        case NodeParameter.Configuration_DataBase_MaxTime:
+                        case NodeParameter.DAL_LastBinaryDateTime:
                             if (node.DAL != null)
                             {
                                 if (node.DAL.BinaryStatistics.MaxTime != null)
@@ -593,15 +592,15 @@ namespace FENROBEX.Node.DataComposers
                             }
                             break;
 
-                        case NodeParameter.Configuration_DataBase_LastDatabaseStatus_Improved:
+                        case NodeParameter.DAL_LastDatabaseStatus:
                                 ret.SetParameter(p, node.DAL.LastDatabaseStatusImproved);
                             break;
 
-                        case NodeParameter.Configuration_DataBase_TimeOfLastDatabaseConnectionError:
+                        case NodeParameter.DATABASE_TimeOfLastDatabaseConnectionError:
                                 ret.SetParameter(p, node.DAL.TimeOfLastDatabaseConnectionError);
                             break;
 
-                        case NodeParameter.Configuration_DataBase_TimeOfLastGoodDatabaseConnection:
+                        case NodeParameter.DATABASE_TimeOfLastGoodDatabaseConnection:
                                 ret.SetParameter(p, node.DAL.TimeOfLastGoodDatabaseConnection);
                             break;
 
@@ -611,11 +610,11 @@ namespace FENROBEX.Node.DataComposers
 
                     #region ParameterTree
 
-                        case NodeParameter.Configuration_ParameterTree_ID:
+                        case NodeParameter.ParameterTreeID:
                             ret.SetParameter(p, node.ParameterTreeID);
                             break;
 
-                        case NodeParameter.Configuration_ParameterTree_Value:
+                        case NodeParameter.ParameterTree:
                             ret.SetParameter(p, node.ParameterTree);
                             break;
 
@@ -666,17 +665,17 @@ namespace FENROBEX.Node.DataComposers
                     switch (p)
                     {
                         #region General
-                        case NodeParameter.NodeInfo_VirtualName:
+                        case NodeParameter.Gen_VirtualName:
                             if (newValue is string)
                             {
                                 node.VirtualName = (string)newValue;
                             }
                             break;
 
-                        case NodeParameter.NodeInfo_Description:
+                        case NodeParameter.Gen_Description:
                             if (newValue is string)
                             {
-                                node.SetConfiguration<string>(ConfigParams.is_Node_Description, (string)newValue);
+                                node.SetConfiguration<string>(ConfigParams.NODE_DESCRIPTION, (string)newValue);
                             }
                             break;
 
@@ -691,7 +690,7 @@ namespace FENROBEX.Node.DataComposers
 
                         #region DataCoordinator
 
-                        case NodeParameter.Configuration_DataCoordinator_BadPQZIPsDirectorySize:
+                        case NodeParameter.DataCoordinator_BadFilesFolderFileSizeLimit:
                             if (newValue is int)
                             {
                                 int bpd = (int)newValue;
@@ -701,7 +700,7 @@ namespace FENROBEX.Node.DataComposers
                             break;
 
 
-                        case NodeParameter.Configuration_DataCoordinator_IsBackupPQZIPsEnabled:
+                        case NodeParameter.DataCoordinator_IsBackupPQZIPsEnabled:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -711,7 +710,7 @@ namespace FENROBEX.Node.DataComposers
                             break;
 
 
-                        case NodeParameter.Configuration_DataCoordinator_BackupPQZIPsDirectoryMaxSize:
+                        case NodeParameter.DataCoordinator_BackupPQZIPsDirectoryMaxSize:
                             if (newValue is int)
                             {
                                 int maxSize = (int)newValue;
@@ -720,7 +719,7 @@ namespace FENROBEX.Node.DataComposers
                             }
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_IsTruncateDataAutomatically:
+                        case NodeParameter.DataCoordinator_TruncateDataAutomaticaly:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -731,7 +730,7 @@ namespace FENROBEX.Node.DataComposers
                             break;
 
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeCycleByCycle:
+                        case NodeParameter.DataCoordinator_ComputeCycleByCycle:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -741,7 +740,7 @@ namespace FENROBEX.Node.DataComposers
 
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeCycleByCycleWaveform:
+                        case NodeParameter.DataCoordinator_ComputeCycleByCycleWaveform:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -751,7 +750,7 @@ namespace FENROBEX.Node.DataComposers
 
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeCycleByCycleFrequency:
+                        case NodeParameter.DataCoordinator_ComputeCycleByCycleFrequency:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -761,7 +760,7 @@ namespace FENROBEX.Node.DataComposers
 
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeCycleByCycleHarmonicsRMS:
+                        case NodeParameter.DataCoordinator_ComputeCycleByCycleHarmonicsRMS:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -771,7 +770,7 @@ namespace FENROBEX.Node.DataComposers
 
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeCycleByCycleHarmonicsPower:
+                        case NodeParameter.DataCoordinator_ComputeCycleByCycleHarmonicsPower:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -781,7 +780,7 @@ namespace FENROBEX.Node.DataComposers
 
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeCycleByCyclePower:
+                        case NodeParameter.DataCoordinator_ComputeCycleByCyclePower:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -791,7 +790,7 @@ namespace FENROBEX.Node.DataComposers
 
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeCycleByCyclePowerHarmonics:
+                        case NodeParameter.DataCoordinator_ComputeCycleByCyclePowerHarmonics:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -801,7 +800,7 @@ namespace FENROBEX.Node.DataComposers
 
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeCycleByCyclePowerFundamental:
+                        case NodeParameter.DataCoordinator_ComputeCycleByCyclePowerFundamental:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -812,7 +811,7 @@ namespace FENROBEX.Node.DataComposers
                             break;
 
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassA:
+                        case NodeParameter.DataCoordinator_ComputeClassA:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -822,7 +821,7 @@ namespace FENROBEX.Node.DataComposers
 
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassACurrent:
+                        case NodeParameter.DataCoordinator_ComputeClassACurrent:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -833,7 +832,7 @@ namespace FENROBEX.Node.DataComposers
                             break;
 
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassAPower:
+                        case NodeParameter.DataCoordinator_ComputeClassAPower:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -843,7 +842,7 @@ namespace FENROBEX.Node.DataComposers
 
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassAPowerHarmonics:
+                        case NodeParameter.DataCoordinator_ComputeClassAPowerHarmonics:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -853,7 +852,7 @@ namespace FENROBEX.Node.DataComposers
 
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassAPowerFundamental:
+                        case NodeParameter.DataCoordinator_ComputeClassAPowerFundamental:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -863,7 +862,7 @@ namespace FENROBEX.Node.DataComposers
 
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassANoneStandardParameters:
+                        case NodeParameter.DataCoordinator_ComputeClassANoneStandardParameters:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -873,7 +872,7 @@ namespace FENROBEX.Node.DataComposers
 
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassAInterHarmonicsAmplitude:
+                        case NodeParameter.DataCoordinator_ComputeClassAInterHarmonics:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -883,7 +882,7 @@ namespace FENROBEX.Node.DataComposers
 
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassAInterHarmonicsAngle:
+                        case NodeParameter.DataCoordinator_ComputeClassAInterHarmonicsAngle:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -893,7 +892,7 @@ namespace FENROBEX.Node.DataComposers
 
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassAHarmonics:
+                        case NodeParameter.DataCoordinator_ComputeClassAHarmonics:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -903,7 +902,7 @@ namespace FENROBEX.Node.DataComposers
 
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassA3SecondsAggregation:
+                        case NodeParameter.DataCoordinator_ComputeClassA3SecondsAggregation:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -913,7 +912,7 @@ namespace FENROBEX.Node.DataComposers
 
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeClassA10MinutesAggregation:
+                        case NodeParameter.DataCoordinator_ComputeClassA10MinutesAggregation:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -923,7 +922,7 @@ namespace FENROBEX.Node.DataComposers
 
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_EnableStatistics:
+                        case NodeParameter.DataCoordinator_EnableStatistics:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -933,7 +932,7 @@ namespace FENROBEX.Node.DataComposers
 
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_ComputeFrequencyCycleByCycleStatistics:
+                        case NodeParameter.DataCoordinator_ComputeFrequencyCycleByCycleStatistics:
                             if (newValue is bool)
                             {
                                 bool isB = (bool)newValue;
@@ -950,7 +949,7 @@ namespace FENROBEX.Node.DataComposers
 
                         #region NodeFileFetcher
 
-                        case NodeParameter.Configuration_FTPFetcher_IncomingDirectorySizeLimitInMB:
+                        case NodeParameter.FileFetcher_IncomingDirectorySizeLimitInMB:
                             if (newValue is int)
                             {
                                 int incomingFilesDirMaximumSize = (int)newValue;
@@ -958,7 +957,7 @@ namespace FENROBEX.Node.DataComposers
                             }
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_PeriodicTimeGetFile:
+                        case NodeParameter.FileFetcher_PeriodicTimeGetFile:
                             if (newValue is int)
                             {
                                 int newKeepAlive = (int)newValue;
@@ -967,7 +966,7 @@ namespace FENROBEX.Node.DataComposers
                             }
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_DeviceIP:
+                        case NodeParameter.FileFetcher_DeviceIP:
                             if (newValue is string)
                             {
                                 string newDeviceIP = (string)newValue;
@@ -985,7 +984,7 @@ namespace FENROBEX.Node.DataComposers
                             }
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_FileDownloadMode:
+                        case NodeParameter.FileFetcher_FileDownloadMode:
                             if (Enum.Parse(typeof(FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadMode), newValue.ToString()) is FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadMode)
                             {
                                 FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadMode fileDownloadModeValue = (FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadMode)newValue;
@@ -993,7 +992,7 @@ namespace FENROBEX.Node.DataComposers
                             }
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_FTPProtocol:
+                        case NodeParameter.FileFetcher_FTPProtocol:
                             if (Enum.Parse(typeof(FENROBEX.Server.Common.Node.FTPAutoFileFetcher.FTPProtocolMode), newValue.ToString()) is FENROBEX.Server.Common.Node.FTPAutoFileFetcher.FTPProtocolMode)
                             {
                                 FENROBEX.Server.Common.Node.FTPAutoFileFetcher.FTPProtocolMode fTPProtocolValue = (FENROBEX.Server.Common.Node.FTPAutoFileFetcher.FTPProtocolMode)newValue;
@@ -1002,18 +1001,18 @@ namespace FENROBEX.Node.DataComposers
                             break;
 
 
-                        case NodeParameter.Configuration_FTPFetcher_FTPKeepAlive:
+                        case NodeParameter.FileFetcher_FTPKeepAlive:
                             bool fTPKeepAliveValue = (bool)newValue;
                             node._Comp_FTPAutoFileFetcher.FTPKeepAlive = fTPKeepAliveValue;
                             break;
-                        case NodeParameter.Configuration_FTPFetcher_DevicePQZIPDirectoryPath:
+                        case NodeParameter.FileFetcher_DevicePQZIPDirectoryPath:
                             if (newValue is string)
                             {
                                 string deviceFullPQZIPDirectoryPath = (string)newValue;
                                 node._Comp_FTPAutoFileFetcher.DevicePQZIPDirectoryPath = deviceFullPQZIPDirectoryPath;
                             }
                             break;
-                        case NodeParameter.Configuration_FTPFetcher_DeviceUserName:
+                        case NodeParameter.FileFetcher_DeviceUserName:
                             if (newValue is string)
                             {
                                 string deviceUserName = (string)newValue;
@@ -1022,7 +1021,7 @@ namespace FENROBEX.Node.DataComposers
                             break;
 
 
-                        case NodeParameter.Configuration_FTPFetcher_DevicePassword:
+                        case NodeParameter.FileFetcher_DeviceFTPPassword:
                             if (newValue is string)
                             {
                                 string devicePassword = (string)newValue;
@@ -1030,7 +1029,7 @@ namespace FENROBEX.Node.DataComposers
                             }
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_FTPAdminUserName:
+                        case NodeParameter.FileFetcher_FTPAdminUserName:
                             if (newValue is string)
                             {
                                 string FTPAdminUserName = (string)newValue;
@@ -1039,7 +1038,7 @@ namespace FENROBEX.Node.DataComposers
                             break;
 
 
-                        case NodeParameter.Configuration_FTPFetcher_FTPAdminPassword:
+                        case NodeParameter.FileFetcher_FTPAdminPassword:
                             if (newValue is string)
                             {
                                 string FTPAdminPassword = (string)newValue;
@@ -1047,7 +1046,7 @@ namespace FENROBEX.Node.DataComposers
                             }
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_DownloadDirection:
+                        case NodeParameter.FileFetcher_DownloadDirection:
                             if (Enum.Parse(typeof(FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadDirectionType), newValue.ToString()) is FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadDirectionType)
                             {
                                 FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadDirectionType downloadDirectionValue = (FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadDirectionType)newValue;
@@ -1056,7 +1055,7 @@ namespace FENROBEX.Node.DataComposers
                             break;
 
                     #region   Download TimeRange (From-To & Days).
-                        case NodeParameter.Configuration_FTPFetcher_DownloadTimeRange_IsLimited:
+                        case NodeParameter.FileFetcher_DownloadTimeRange_Active:
                             if (newValue is bool)
                             {
                                 bool downloadTimeRange_IsLimited = (bool)newValue;
@@ -1064,13 +1063,13 @@ namespace FENROBEX.Node.DataComposers
                             }
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_DownloadTimeRange_Start:
+                        case NodeParameter.FileFetcher_DownloadTimeRange_Start:
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_DownloadTimeRange_End:
+                        case NodeParameter.FileFetcher_DownloadTimeRange_End:
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_ActivateDownload_Days:
+                        case NodeParameter.FileFetcher_ActivateDownload_Days:
                             if (newValue is string)
                             {
                                 string workingDays = (string)newValue;
@@ -1085,7 +1084,7 @@ namespace FENROBEX.Node.DataComposers
 
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_ActivateDownload_TimeStart:
+                        case NodeParameter.FileFetcher_ActivateDownload_TimeStart:
                             if (newValue is TimeSpan)
                             {
                                 TimeSpan activateDownload_TimeStart = (TimeSpan)newValue;
@@ -1093,7 +1092,7 @@ namespace FENROBEX.Node.DataComposers
                             }
                             break;
 
-                        case NodeParameter.Configuration_FTPFetcher_ActivateDownload_TimeEnd:
+                        case NodeParameter.FileFetcher_ActivateDownload_TimeEnd:
                             if (newValue is TimeSpan)
                             {
                                 TimeSpan activateDownload_TimeEnd = (TimeSpan)newValue;
@@ -1107,7 +1106,7 @@ namespace FENROBEX.Node.DataComposers
 
                         #region DataBase
                     #region GENERAL
-                        case NodeParameter.Configuration_DataCoordinator_MaxDataSizeInDatabase:
+                        case NodeParameter.DataCoordinator_DataMaxSizeInDatabase:
                             if (newValue is double)
                             {
                                 double maxDataSize = (double)newValue;
@@ -1116,7 +1115,7 @@ namespace FENROBEX.Node.DataComposers
                             }
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_MaxDataTimeInDatabase:
+                        case NodeParameter.DataCoordinator_DataMaxTimeInDatabase:
                             if (newValue is TimeSpan)
                             {
                                 TimeSpan maxDataTime = (TimeSpan)newValue;
@@ -1125,7 +1124,7 @@ namespace FENROBEX.Node.DataComposers
                             }
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_LimitDataSizeInDatabase:
+                        case NodeParameter.DataCoordinator_LimitDataSizeInDatabase:
                             if (newValue is bool)
                             {
                                 bool limitDataSize = (bool)newValue;
@@ -1134,7 +1133,7 @@ namespace FENROBEX.Node.DataComposers
                             }
                             break;
 
-                        case NodeParameter.Configuration_DataCoordinator_LimitDataTimeInDatabase:
+                        case NodeParameter.DataCoordinator_LimitDataTimeInDatabase:
                             if (newValue is bool)
                             {
                                 bool limitDataTime = (bool)newValue;
@@ -1167,7 +1166,7 @@ namespace FENROBEX.Node.DataComposers
 
                     object startDateObject;
                     DateTime startDateValue;
-                    if (request.Parameters.TryGetValue(NodeParameter.Configuration_FTPFetcher_DownloadTimeRange_Start, out startDateObject))
+                    if (request.Parameters.TryGetValue(NodeParameter.FileFetcher_DownloadTimeRange_Start, out startDateObject))
                     {
                             startDateValue = (DateTime)startDateObject;
                     }
@@ -1178,7 +1177,7 @@ namespace FENROBEX.Node.DataComposers
 
                     object endDateObject;
                     DateTime endDateValue;
-                    if (request.Parameters.TryGetValue(NodeParameter.Configuration_FTPFetcher_DownloadTimeRange_End, out endDateObject))
+                    if (request.Parameters.TryGetValue(NodeParameter.FileFetcher_DownloadTimeRange_End, out endDateObject))
                     {
                             endDateValue = (DateTime)endDateObject;
                     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using FENROBEX.Server.Common.Node;
-using FENROBEX.Server.Common.DBG.RealTimeData;
 using System.Diagnostics;
 using FENROBEX.Logger;
 using System.Net.Sockets;

@@ -27,6 +27,7 @@ namespace FENROBEX.Server.Common.Exceptions
         DatabaseError,
         GeneralFault,
         AuthenticatorError,
-        Unknown
+        Unknown,
+        UnknownError
     }
 }

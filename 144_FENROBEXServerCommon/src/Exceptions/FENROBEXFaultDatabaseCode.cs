@@ -14,6 +14,7 @@ namespace FENROBEX.Server.Common.Exceptions
         Offline,
         // Names the server and other parts use.
         General,
-        ERROR_RECOVERABLE_CONNECTION_PROBLEM
+        ERROR_RECOVERABLE_CONNECTION_PROBLEM,
+        ConnectionError
     }
 }

@@ -71,7 +71,9 @@ namespace FENROBEX.Server.Common.Jobs
             Working_WritingFile = 7,
             Working_PostExecution = 8,
             Canceling = 9,
-            Done = 10
+            Done = 10,
+            // Names the server and other parts use.
+            DoingBackgroundWork = 11
         }
 
         /// <summary>
@@ -611,6 +613,14 @@ namespace FENROBEX.Server.Common.Jobs
         {
             get { return this._CompleteWithErrors; }
             set { this._CompleteWithErrors = value; }
+        }
+
+        /// <summary>
+        /// The result CalculateJobResult worked out at the end of Execute.
+        /// </summary>
+        public Data.Jobs.JobResult Result
+        {
+            get { return _Result; }
         }
 
         public string JobName

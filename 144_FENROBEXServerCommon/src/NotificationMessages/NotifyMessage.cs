@@ -75,7 +75,8 @@ namespace FENROBEX.Server.Common.NotificationMessages
             SMS = 2,
             // Names the server and other parts use.
             SMTPMail = 3,
-            SNMP = 4
+            SNMP = 4,
+            HTML = 5
         }
 
         /// <summary>

@@ -103,6 +103,9 @@ namespace FENROBEX.Server.Common.NotificationService
         /// </summary>
         XLSX = 13,
         // Names the server and other parts use.
-        None = 14
+        None = 14,
+        COMTRADE = 15,
+        Report = 16,
+        FILE_PATH = 17
     }
 }

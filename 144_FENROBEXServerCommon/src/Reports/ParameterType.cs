@@ -67,6 +67,8 @@ namespace FENROBEX.Server.Common.Reports
         /// Unknown data type.
         /// </summary>
         [EnumMember()]
-        Unknown
+        Unknown,
+        // Names the server and other parts use.
+        Long
     }
 }

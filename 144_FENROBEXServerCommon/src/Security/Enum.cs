@@ -17,7 +17,9 @@ namespace FENROBEX.Server.Common.Security
     // Names the server and other parts use.
     Success
   }
-  public enum SecurityMode { Low, Medium, High };
+  public enum SecurityMode { Low, Medium, High, 
+  // Names the server and other parts use.
+  NoSecurity};
 
 	/// <summary>
 	/// Values cross the service boundary through the data contract serializer, so renaming a member

@@ -184,7 +184,12 @@ namespace FENROBEX.Server.Common.Site
 		/// takes 29.
 		/// </summary>
 		[System.Runtime.Serialization.EnumMember]
-		Reports_GetAllReports = 28
+		Reports_GetAllReports = 28,
+		// Names the server and other parts use.
+		IsOn = 29,
+		InterfaceVersion = 30,
+		HeartbeatInterval = 31,
+		IndividualDataIntegrity = 32
   }
   #endregion
 }

@@ -86,6 +86,8 @@ namespace FENROBEX.Server.Common.SolsaVel
         // Names the server and other parts use.
         WaitingForStart = 15,
         PassiveActivated = 16,
-        IsMoving = 17
+        IsMoving = 17,
+        ComponentNotStarted = 18,
+        Blocked = 19
     }
 }

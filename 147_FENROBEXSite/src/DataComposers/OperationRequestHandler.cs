@@ -4,7 +4,6 @@ using System.Threading;
 using System.ServiceModel;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Data.Enums;
-using FENROBEX.Server.Common.FENROBEXServer.Client.OperationFault;
 using FENROBEX.Server.Common.RequestResponse.Common;
 using FENROBEX.Server.Common.RequestResponse.Site;
 using FENROBEX.Server.Common.Exceptions;
@@ -15,7 +14,6 @@ using FENROBEX.Site.Common.Configuration;
 using System.Diagnostics;
 
 using FENROBEX.Site.DAL;
-using FENROBEX.Site.DAL.Stubs;
 using FENROBEX.Server.Common.Jobs.SchedulerTriggeredJobs;
 using FENROBEX.Server.Common.Jobs.EventTriggeredJobs;
 using FENROBEX.Server.Common.Data.EventTemplates;
@@ -56,25 +54,25 @@ namespace FENROBEX.Site.DataComposers
                     #region switch
                     switch (opType)
                     {
-                        case OperationRequestType.StartSite:
+                        case OperationRequestType.Site_Start:
                             #region 0x00000000
 
                             Site.Start();
-                            response.AddOperationResponse(op.OperationType);
+                            response.AddOperationResponse(op.OperationType, null);
 
                             #endregion 0x00000000
 
                             break;
-                        case OperationRequestType.StopSite:
+                        case OperationRequestType.Site_Stop:
                             #region 0x00000001
 
                             Site.Stop();
-                            response.AddOperationResponse(op.OperationType);
+                            response.AddOperationResponse(op.OperationType, null);
 
                             #endregion 0x00000001
 
                             break;
-                        case OperationRequestType.RestartSite:
+                        case OperationRequestType.Site_Restart:
                             #region 0x00000002
 
                             // The total time allowed for the whole restart, covering both the stop
@@ -137,7 +135,7 @@ namespace FENROBEX.Site.DataComposers
                             #endregion 0x00000002
 
                             break;
-                        case OperationRequestType.AddComponent:
+                        case OperationRequestType.Site_AttachComponent:
                             #region 0x00000003
 
                             // Get Component information.
@@ -157,7 +155,7 @@ namespace FENROBEX.Site.DataComposers
                             #endregion 0x00000003
 
                             break;
-                        case OperationRequestType.UpdateComponent:
+                        case OperationRequestType.Site_UpdateComponent:
                             #region 0x00000005
 
                             // Get Component information.
@@ -174,7 +172,7 @@ namespace FENROBEX.Site.DataComposers
                             #endregion 0x00000005
 
                             break;
-                        case OperationRequestType.RemoveComponent:
+                        case OperationRequestType.Site_DetachComponent:
                             #region 0x00000004
 
                             // Get registration information.
@@ -192,7 +190,7 @@ namespace FENROBEX.Site.DataComposers
                             #endregion 0x00000004
 
                             break;
-                        case OperationRequestType.UpdateComponentMapData:
+                        case OperationRequestType.Site_UpdateComponentMapLocation:
                             #region 0x00000006
 
                             string lookupComponentPhysicalName;
@@ -207,7 +205,7 @@ namespace FENROBEX.Site.DataComposers
                             if (!op.TryGetArgument<string>("PhysicalName", out lookupComponentPhysicalName) || string.IsNullOrEmpty(lookupComponentPhysicalName) || !op.TryGetArgument<double>("X1", out x1) || !op.TryGetArgument<double>("Y1", out y1) || !op.TryGetArgument<double>("X2", out x2) || !op.TryGetArgument<double>("Y2", out y2))
                             {
                                 response.AddOperationResponse(op.OperationType, "InvalidArgument");
-                                Site.Logger.Report(LogType.INFORMATION, "Failed to update component " + lookupComponentPhysicalName + " map location.", SolsaVelLog.TagList(new LogTag[] { LogTag.Subsystem }), OperationRequest.UserName);
+                                Site.Logger.Report(LogType.Information, "Failed to update component " + lookupComponentPhysicalName + " map location.", SolsaVelLog.TagList(new LogTag[] { LogTag.Subsystem }), OperationRequest.UserName);
                             }
                             else
                             {
@@ -215,23 +213,23 @@ namespace FENROBEX.Site.DataComposers
                                 // ordering or range is enforced here.
                                 Site._Components.UpdateComponentMapData(lookupComponentPhysicalName, x1, y1, x2, y2);
                                 response.AddOperationResponse(op.OperationType, "OK");
-                                Site.Logger.Report(LogType.INFORMATION, "Updated component " + lookupComponentPhysicalName + " map location.", SolsaVelLog.TagList(new LogTag[] { LogTag.Subsystem }), OperationRequest.UserName);
+                                Site.Logger.Report(LogType.Information, "Updated component " + lookupComponentPhysicalName + " map location.", SolsaVelLog.TagList(new LogTag[] { LogTag.Subsystem }), OperationRequest.UserName);
                             }
 
                             #endregion 0x00000006
 
                             break;
-                        case OperationRequestType.RebuildAllIndexes:
+                        case OperationRequestType.DAL_RebuildIndexes:
                             #region 0x00000011
 
                             Site.DAL.RebuildAllIndexes();
-                            response.AddOperationResponse(op.OperationType);
-                            Site.Logger.Report(LogType.INFORMATION, "Initiated rebuilding of indices.", SolsaVelLog.TagList(new LogTag[] { LogTag.Subsystem }), OperationRequest.UserName);
+                            response.AddOperationResponse(op.OperationType, null);
+                            Site.Logger.Report(LogType.Information, "Initiated rebuilding of indices.", SolsaVelLog.TagList(new LogTag[] { LogTag.Subsystem }), OperationRequest.UserName);
 
                             #endregion 0x00000011
 
                             break;
-                        case OperationRequestType.RechechDatabaseStatus:
+                        case OperationRequestType.DATABASE_UpdateLastDatabaseStatus:
                             #region 0x0000001f
 
                             // The check result is recorded on the DAL together with a UTC time:
@@ -253,18 +251,18 @@ namespace FENROBEX.Site.DataComposers
                             #endregion 0x0000001f
 
                             break;
-                        case OperationRequestType.GetDatabaseDataStatistics:
+                        case OperationRequestType.DATABASE_GetDatabaseStatistics:
                             #region 0x00000020
 
                             // The statistics are returned directly as the response value for this
                             // operation.
                             response.AddOperationResponse(op.OperationType, Site.GetDatabaseDataStatistics());
-                            Site.Logger.Report(LogType.INFORMATION, "Requested database statistics.", SolsaVelLog.TagList(new LogTag[] { LogTag.Subsystem }), OperationRequest.UserName);
+                            Site.Logger.Report(LogType.Information, "Requested database statistics.", SolsaVelLog.TagList(new LogTag[] { LogTag.Subsystem }), OperationRequest.UserName);
 
                             #endregion 0x00000020
 
                             break;
-                        case OperationRequestType.StartEventManager:
+                        case OperationRequestType.EventManager_StartService:
                             #region 0x0000000B
 
                             // Holding the shared lock keeps the status change and the service call
@@ -274,84 +272,84 @@ namespace FENROBEX.Site.DataComposers
                             {
                                 // The stored status is moved from PAUSED to RUNNING before the
                                 // event manager is actually started.
-                                Site.ChangeServiceInitializationStatus(FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.PAUSED, FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.RUNNING, ConfigParams.EventManager);
+                                Site.ChangeServiceInitializationStatus(FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.Auto_Stopped, FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.Auto_Start, ConfigParams.SERVICE_INITIALIZATION_STATUS__EVENT_MANAGER);
                                 Site.EventManager.Start();
                             }
-                            response.AddOperationResponse(op.OperationType);
+                            response.AddOperationResponse(op.OperationType, null);
 
                             #endregion 0x0000000B
 
                             break;
-                        case OperationRequestType.PauseEventManager:
+                        case OperationRequestType.EventManager_PauseService:
                             #region 0x0000000C
 
                             lock (_ServiceStateLock)
                             {
                                 // The stored status is moved from RUNNING to PAUSED before the
                                 // event manager is paused.
-                                Site.ChangeServiceInitializationStatus(FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.RUNNING, FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.PAUSED, ConfigParams.EventManager);
+                                Site.ChangeServiceInitializationStatus(FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.Auto_Start, FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.Auto_Stopped, ConfigParams.SERVICE_INITIALIZATION_STATUS__EVENT_MANAGER);
                                 Site.EventManager.Pause();
                             }
-                            response.AddOperationResponse(op.OperationType);
+                            response.AddOperationResponse(op.OperationType, null);
 
                             #endregion 0x0000000C
 
                             break;
-                        case OperationRequestType.StopEventManager:
+                        case OperationRequestType.EventManager_StopService:
                             #region 0x0000000D
 
                             lock (_ServiceStateLock)
                             {
-                                Site.ChangeServiceInitializationStatus(FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.RUNNING, FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.PAUSED, ConfigParams.EventManager);
+                                Site.ChangeServiceInitializationStatus(FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.Auto_Start, FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.Auto_Stopped, ConfigParams.SERVICE_INITIALIZATION_STATUS__EVENT_MANAGER);
                                 Site.EventManager.Stop();
                             }
-                            response.AddOperationResponse(op.OperationType);
+                            response.AddOperationResponse(op.OperationType, null);
 
                             #endregion 0x0000000D
 
                             break;
-                        case OperationRequestType.StartEventTracker:
+                        case OperationRequestType.EventTracker_StartService:
                             #region 0x0000000E
 
                             lock (_ServiceStateLock)
                             {
                                 // The same lock and status order as for the event manager, applied
                                 // to the event tracker.
-                                Site.ChangeServiceInitializationStatus(FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.PAUSED, FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.RUNNING, ConfigParams.EventTracker);
+                                Site.ChangeServiceInitializationStatus(FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.Auto_Stopped, FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.Auto_Start, ConfigParams.SERVICE_INITIALIZATION_STATUS__EVENT_TRACKER);
                                 Site._EventTracker.Start();
                             }
-                            response.AddOperationResponse(op.OperationType);
+                            response.AddOperationResponse(op.OperationType, null);
 
                             #endregion 0x0000000E
 
                             break;
-                        case OperationRequestType.PauseEventTracker:
+                        case OperationRequestType.EventTracker_PauseService:
                             #region 0x0000000F
 
                             lock (_ServiceStateLock)
                             {
-                                Site.ChangeServiceInitializationStatus(FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.RUNNING, FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.PAUSED, ConfigParams.EventTracker);
+                                Site.ChangeServiceInitializationStatus(FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.Auto_Start, FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.Auto_Stopped, ConfigParams.SERVICE_INITIALIZATION_STATUS__EVENT_TRACKER);
                                 Site._EventTracker.Pause();
                             }
-                            response.AddOperationResponse(op.OperationType);
+                            response.AddOperationResponse(op.OperationType, null);
 
                             #endregion 0x0000000F
 
                             break;
-                        case OperationRequestType.StopEventTracker:
+                        case OperationRequestType.EventTracker_StopService:
                             #region 0x00000010
 
                             lock (_ServiceStateLock)
                             {
-                                Site.ChangeServiceInitializationStatus(FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.RUNNING, FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.PAUSED, ConfigParams.EventTracker);
+                                Site.ChangeServiceInitializationStatus(FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.Auto_Start, FENROBEX.SolsaVel.SolsaVelServiceInitializationStatus.Auto_Stopped, ConfigParams.SERVICE_INITIALIZATION_STATUS__EVENT_TRACKER);
                                 Site._EventTracker.Stop();
                             }
-                            response.AddOperationResponse(op.OperationType);
+                            response.AddOperationResponse(op.OperationType, null);
 
                             #endregion 0x00000010
 
                             break;
-                        case OperationRequestType.AssignJob:
+                        case OperationRequestType.Jobs_AssignJob:
                             #region 0x00000012
 
                             // Grab the required arguments.
@@ -389,43 +387,43 @@ namespace FENROBEX.Site.DataComposers
 
                             if (isEventTriggeredJob)
                             {
-                                Site.Logger.Report(LogType.INFORMATION, "Assigned new event based task of type " + jobType, SolsaVelLog.TagList(new LogTag[] { LogTag.Event }), OperationRequest.UserName);
+                                Site.Logger.Report(LogType.Information, "Assigned new event based task of type " + jobType, SolsaVelLog.TagList(new LogTag[] { LogTag.Event }), OperationRequest.UserName);
                             }
                             else
                             {
-                                Site.Logger.Report(LogType.INFORMATION, "Assigned new scheduled task of type " + jobType, SolsaVelLog.TagList(new LogTag[] { LogTag.Event }), OperationRequest.UserName);
+                                Site.Logger.Report(LogType.Information, "Assigned new scheduled task of type " + jobType, SolsaVelLog.TagList(new LogTag[] { LogTag.Event }), OperationRequest.UserName);
                             }
 
                             #endregion 0x00000012
 
                             break;
-                        case OperationRequestType.DeleteJob:
+                        case OperationRequestType.Jobs_RemoveJob:
                             #region 0x00000016
 
                             // The job id is passed on as received. A missing argument raises an
                             // exception before any job is removed.
                             string jID = op.GetArgument<string>("JobID");
                             Site.Jobs.RemoveJob(jID);
-                            response.AddOperationResponse(op.OperationType);
-                            Site.Logger.Report(LogType.INFORMATION, "Deleted task with ID: " + jID, SolsaVelLog.TagList(new LogTag[] { LogTag.Event }), OperationRequest.UserName);
+                            response.AddOperationResponse(op.OperationType, null);
+                            Site.Logger.Report(LogType.Information, "Deleted task with ID: " + jID, SolsaVelLog.TagList(new LogTag[] { LogTag.Event }), OperationRequest.UserName);
 
                             #endregion 0x00000016
 
                             break;
-                        case OperationRequestType.UpdateJobDescription:
+                        case OperationRequestType.Jobs_UpdateJobDescription:
                             #region 0x00000013
 
                             string jobIDForDescription = op.GetArgument<string>("JobID");
                             string newDescription = op.GetArgument<string>("JobDescription");
                             Site.Jobs.UpdateJobDescription(jobIDForDescription, newDescription);
 
-                            response.AddOperationResponse(op.OperationType);
-                            Site.Logger.Report(LogType.INFORMATION, "Updated task description task [ID: " + jobIDForDescription, SolsaVelLog.TagList(new LogTag[] { LogTag.Event, LogTag.Control }), OperationRequest.UserName);
+                            response.AddOperationResponse(op.OperationType, null);
+                            Site.Logger.Report(LogType.Information, "Updated task description task [ID: " + jobIDForDescription, SolsaVelLog.TagList(new LogTag[] { LogTag.Event, LogTag.Control }), OperationRequest.UserName);
 
                             #endregion 0x00000013
 
                             break;
-                        case OperationRequestType.UpdateJobData:
+                        case OperationRequestType.Jobs_UpdateJobData:
                             #region 0x00000014
 
                             string jobIDForData = op.GetArgument<string>("JobID");
@@ -435,13 +433,13 @@ namespace FENROBEX.Site.DataComposers
                             JobParametersBase jobParameters1 = op.GetArgument<JobParametersBase>("JobParameters");
                             Site.Jobs.UpdateJobData(jobIDForData, jobDataNew, jobParameters1);
 
-                            response.AddOperationResponse(op.OperationType);
-                            Site.Logger.Report(LogType.INFORMATION, "Updated task configuration [ID: " + jobIDForData, SolsaVelLog.TagList(new LogTag[] { LogTag.Event, LogTag.Control }), OperationRequest.UserName);
+                            response.AddOperationResponse(op.OperationType, null);
+                            Site.Logger.Report(LogType.Information, "Updated task configuration [ID: " + jobIDForData, SolsaVelLog.TagList(new LogTag[] { LogTag.Event, LogTag.Control }), OperationRequest.UserName);
 
                             #endregion 0x00000014
 
                             break;
-                        case OperationRequestType.UpdateJobTrigger:
+                        case OperationRequestType.Jobs_UpdateJobTrigger:
                             #region 0x00000015
 
                             string jobIDForTrigger = op.GetArgument<string>("JobID");
@@ -461,26 +459,26 @@ namespace FENROBEX.Site.DataComposers
                                     {
                                         response.AddOperationResponse(op.OperationType, "fail");
                                         isfail = true;
-                                        Site.Logger.Report(LogType.INFORMATION, "Failed to update task trigger [ID: " + jobIDForTrigger, SolsaVelLog.TagList(new LogTag[] { LogTag.Event, LogTag.Control }), OperationRequest.UserName);
+                                        Site.Logger.Report(LogType.Information, "Failed to update task trigger [ID: " + jobIDForTrigger, SolsaVelLog.TagList(new LogTag[] { LogTag.Event, LogTag.Control }), OperationRequest.UserName);
                                     }
                                 }
                                 if (!isfail)
                                 {
                                     Site.Jobs.UpdateJobTrigger(jobIDForTrigger, triggerDetail1 as SchedulerTrigger);
-                                    Site.Logger.Report(LogType.INFORMATION, "Updated task schedule [ID: " + jobIDForTrigger, SolsaVelLog.TagList(new LogTag[] { LogTag.Event, LogTag.Control }), OperationRequest.UserName);
+                                    Site.Logger.Report(LogType.Information, "Updated task schedule [ID: " + jobIDForTrigger, SolsaVelLog.TagList(new LogTag[] { LogTag.Event, LogTag.Control }), OperationRequest.UserName);
                                 }
                             }
                             else if (triggerDetail1 is EventTrigger)
                             {
                                 Site.Jobs.UpdateJobTrigger(jobIDForTrigger, triggerDetail1 as EventTrigger);
-                                Site.Logger.Report(LogType.INFORMATION, "Updated task trigger [ID: " + jobIDForTrigger, SolsaVelLog.TagList(new LogTag[] { LogTag.Event, LogTag.Control }), OperationRequest.UserName);
+                                Site.Logger.Report(LogType.Information, "Updated task trigger [ID: " + jobIDForTrigger, SolsaVelLog.TagList(new LogTag[] { LogTag.Event, LogTag.Control }), OperationRequest.UserName);
                             }
-                            response.AddOperationResponse(op.OperationType);
+                            response.AddOperationResponse(op.OperationType, null);
 
                             #endregion 0x00000015
 
                             break;
-                        case OperationRequestType.GetJobStatus:
+                        case OperationRequestType.Jobs_GetJobInfo:
                             #region 0x00000019
 
                             // The job information is returned as the response value for this
@@ -491,7 +489,7 @@ namespace FENROBEX.Site.DataComposers
                             #endregion 0x00000019
 
                             break;
-                        case OperationRequestType.StopJobExecution:
+                        case OperationRequestType.Jobs_StopJob:
                             #region 0x00000018
 
                             string jobId1 = op.GetArgument<string>("JobID");
@@ -502,20 +500,20 @@ namespace FENROBEX.Site.DataComposers
                             {
                                 // Stop specific instance of specified job
                                 Site.Jobs.StopJob_OneInstance(jobId1, jobInstanceID);
-                                Site.Logger.Report(LogType.INFORMATION, "Attempted to stop task [ID: " + jobId1, SolsaVelLog.TagList(new LogTag[] { LogTag.Event }), OperationRequest.UserName);
+                                Site.Logger.Report(LogType.Information, "Attempted to stop task [ID: " + jobId1, SolsaVelLog.TagList(new LogTag[] { LogTag.Event }), OperationRequest.UserName);
                             }
                             else
                             {
                                 // Stop all instances of specified job
                                 Site.Jobs.StopJob_AllInstances(jobId1);
-                                Site.Logger.Report(LogType.INFORMATION, "Failed to stop task [ID: " + jobId1, SolsaVelLog.TagList(new LogTag[] { LogTag.Event }), OperationRequest.UserName);
+                                Site.Logger.Report(LogType.Information, "Failed to stop task [ID: " + jobId1, SolsaVelLog.TagList(new LogTag[] { LogTag.Event }), OperationRequest.UserName);
                             }
-                            response.AddOperationResponse(op.OperationType);
+                            response.AddOperationResponse(op.OperationType, null);
 
                             #endregion 0x00000018
 
                             break;
-                        case OperationRequestType.AddEventTemplate:
+                        case OperationRequestType.EventsTemplates_InsertTemplate:
                             #region 0x0000001b
 
                             EventTemplate templateNew = op.GetArgument<EventTemplate>("Template");
@@ -524,24 +522,24 @@ namespace FENROBEX.Site.DataComposers
                             int retID = Site.InsertEventTemplate(templateNew);
                             response.AddOperationResponse(op.OperationType, retID.ToString());
 
-                            Site.Logger.Report(LogType.INFORMATION, "Created a new template, " + templateNew.Name + ", [ID: " + retID.ToString() + "]", SolsaVelLog.TagList(new LogTag[] { LogTag.Event, LogTag.Control }), OperationRequest.UserName);
+                            Site.Logger.Report(LogType.Information, "Created a new template, " + templateNew.Name + ", [ID: " + retID.ToString() + "]", SolsaVelLog.TagList(new LogTag[] { LogTag.Event, LogTag.Control }), OperationRequest.UserName);
 
                             #endregion 0x0000001b
 
                             break;
-                        case OperationRequestType.UpdateEventTemplate:
+                        case OperationRequestType.EventsTemplates_UpdateTemplate:
                             #region 0x0000001c
 
                             EventTemplate templateUp = op.GetArgument<EventTemplate>("Template");
                             Site.UpdateEventTemplate(templateUp);
                             response.AddOperationResponse(op.OperationType, "OK");
 
-                            Site.Logger.Report(LogType.INFORMATION, "Updated template, " + templateUp.Name + ", [ID: " + templateUp.ID.ToString() + "]", SolsaVelLog.TagList(new LogTag[] { LogTag.Event, LogTag.Control }), OperationRequest.UserName);
+                            Site.Logger.Report(LogType.Information, "Updated template, " + templateUp.Name + ", [ID: " + templateUp.ID.ToString() + "]", SolsaVelLog.TagList(new LogTag[] { LogTag.Event, LogTag.Control }), OperationRequest.UserName);
 
                             #endregion 0x0000001c
 
                             break;
-                        case OperationRequestType.DeleteEventTemplate:
+                        case OperationRequestType.EventsTemplates_DeleteTemplate:
                             #region 0x0000001d
 
                             string templateID = op.GetArgument<string>("TemplateID");
@@ -553,11 +551,11 @@ namespace FENROBEX.Site.DataComposers
 
                             response.AddOperationResponse(op.OperationType, "OK");
 
-                            Site.Logger.Report(LogType.INFORMATION, "Deleted template [ID: " + templateIDn.ToString() + "]", SolsaVelLog.TagList(new LogTag[] { LogTag.Event }), OperationRequest.UserName);
+                            Site.Logger.Report(LogType.Information, "Deleted template [ID: " + templateIDn.ToString() + "]", SolsaVelLog.TagList(new LogTag[] { LogTag.Event }), OperationRequest.UserName);
                             #endregion 0x0000001d
 
                             break;
-                        case OperationRequestType.RetrieveEventTemplate:
+                        case OperationRequestType.EventsTemplates_GetTemplate:
                             #region 0x0000001e
 
                             string templateidret = op.GetArgument<string>("TemplateID");

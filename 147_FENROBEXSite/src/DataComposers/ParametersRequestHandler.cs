@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Xml.Schema;
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.EventCompare;
-using FENROBEX.Server.Common.EventCompare.Graph;
 using FENROBEX.Server.Common.Jobs;
 using FENROBEX.Server.Common.Reports;
 using FENROBEX.Server.Common.RequestResponse;
@@ -40,12 +38,12 @@ namespace FENROBEX.Site.DataComposers
                 {
                     switch (Param)
                     {
-                        case SiteParameter.PhysicalName:
+                        case SiteParameter.Gen_PhysicalName:
                             {
                                 Response.SetParameter(Param, Site.PhysicalName);
                             }
                             break;
-                        case SiteParameter.VirtualName:
+                        case SiteParameter.Gen_VirtualName:
                             {
                                 Response.SetParameter(Param, Site.VirtualName);
                             }
@@ -55,7 +53,7 @@ namespace FENROBEX.Site.DataComposers
                                 // IsOn is answered from the SiteName configuration value, not from
                                 // a status flag. SetParameters writes the same key for IsOn, so
                                 // the two must stay in step.
-                                string virtualName = Site.GetConfiguration<string>(FENROBEX.Site.Common.Configuration.ConfigParams.SiteName);
+                                string virtualName = Site.GetConfiguration<string>(FENROBEX.Site.Common.Configuration.ConfigParams.SITE_VIRTUAL_NAME);
                                 Response.SetParameter(Param, virtualName);
                             }
                             break;
@@ -64,22 +62,22 @@ namespace FENROBEX.Site.DataComposers
                                 Response.SetParameter(Param, FENROBEXGlobal.Version);
                             }
                             break;
-                        case SiteParameter.Status:
+                        case SiteParameter.Gen_Status:
                             {
                                 Response.SetParameter(Param, Site.Status);
                             }
                             break;
-                        case SiteParameter.SolsaVelType:
+                        case SiteParameter.Gen_Type:
                             {
                                 Response.SetParameter(Param, Site.SolsaVelType);
                             }
                             break;
-                        case SiteParameter.Map:
+                        case SiteParameter.Gen_Map:
                             {
                                 Response.SetParameter(Param, Site.Map);
                             }
                             break;
-                        case SiteParameter.ComponentsRelationship:
+                        case SiteParameter.Components_AllComponentsList:
                             {
                                 // Only components whose proxy reports Blocked make it into this
                                 // list. Every other status is skipped by the continue below.
@@ -122,32 +120,32 @@ namespace FENROBEX.Site.DataComposers
                                 Response.SetParameter(Param, componentsRel);
                             }
                             break;
-                        case SiteParameter.LastDatabaseStatus:
+                        case SiteParameter.DAL_LastDatabaseStatus:
                             {
                                 Response.SetParameter(Param, Site.DAL.LastDatabaseStatus);
                             }
                             break;
-                        case SiteParameter.DatabaseName:
+                        case SiteParameter.DAL_DatabaseName:
                             {
                                 Response.SetParameter(Param, Site.DAL.DatabaseName);
                             }
                             break;
-                        case SiteParameter.DatabaseVersion:
+                        case SiteParameter.DAL_DatabaseVersion:
                             {
                                 Response.SetParameter(Param, Site.DAL.DatabaseVersion);
                             }
                             break;
-                        case SiteParameter.DataSourceName:
+                        case SiteParameter.DAL_DataSourceName:
                             {
                                 Response.SetParameter(Param, Site.DAL.DataSourceName);
                             }
                             break;
-                        case SiteParameter.DataSizeInDatabase:
+                        case SiteParameter.DAL_DataSizeInDatabase:
                             {
                                 Response.SetParameter(Param, Site.DAL.DataSizeInDatabase);
                             }
                             break;
-                        case SiteParameter.DataTimeInDatabase:
+                        case SiteParameter.DAL_DataTimeInDatabase:
                             {
                                 // When the time span has no value, this parameter is left out of
                                 // the response altogether, not sent as null. DiskFreeSpace below
@@ -159,7 +157,7 @@ namespace FENROBEX.Site.DataComposers
                                 }
                             }
                             break;
-                        case SiteParameter.DiskFreeSpace:
+                        case SiteParameter.DAL_AvailableDiskSpace:
                             {
                                 int? diskFreeSpace = Site.DAL.DiskFreeSpace;
 
@@ -176,17 +174,17 @@ namespace FENROBEX.Site.DataComposers
                                 }
                             }
                             break;
-                        case SiteParameter.LastDatabaseStatusImproved:
+                        case SiteParameter.DATABASE_LastDatabaseStatus:
                             {
                                 Response.SetParameter(Param, Site.DAL.LastDatabaseStatusImproved);
                             }
                             break;
-                        case SiteParameter.TimeOfLastDatabaseConnectionError:
+                        case SiteParameter.DATABASE_TimeOfLastDatabaseConnectionError:
                             {
                                 Response.SetParameter(Param, Site.DAL.TimeOfLastDatabaseConnectionError);
                             }
                             break;
-                        case SiteParameter.TimeOfLastGoodDatabaseConnection:
+                        case SiteParameter.DATABASE_TimeOfLastGoodDatabaseConnection:
                             {
                                 Response.SetParameter(Param, Site.DAL.TimeOfLastGoodDatabaseConnection);
                             }
@@ -201,34 +199,34 @@ namespace FENROBEX.Site.DataComposers
                                 Response.SetParameter(Param, Site.DAL.Configuration.GetConfiguration<bool>(FENROBEX.Site.Common.Configuration.ConfigParams.IndividualDataIntegrity));
                             }
                             break;
-                        case SiteParameter.JobsStatus:
+                        case SiteParameter.Jobs_AssignedJobsStatus:
                             {
                                 var jobstatus = Site.Jobs.GetJobsStatus();
                                 Response.SetParameter(Param, jobstatus);
                             }
                             break;
-                        case SiteParameter.AvailableJobsTypes:
+                        case SiteParameter.Jobs_AvailableJobsTypes:
                             {
                                 Response.SetParameter(Param, Site.Jobs.GetAvailableJobsTypes());
                             }
                             break;
-                        case SiteParameter.AvailableJobEvents:
+                        case SiteParameter.Jobs_AvailableEvents:
                             {
                                 Response.SetParameter(Param, Site.Jobs.GetAvailableEvents());
                             }
                             break;
-                        case SiteParameter.PDifSupportedParamsJSON:
+                        case SiteParameter.PQDIF_SupportedParamsList:
                             {
                                 Response.SetParameter(Param, PQDIFParameters.GetPQDIFSupportedParamsList());
                             }
                             break;
-                        case SiteParameter.EventTemplates:
+                        case SiteParameter.EventsTemplates_GetAllTemplates:
                             {
                                 Dictionary<int, string> ctrl = Site.GetAllEventsTemplates();
                                 Response.SetParameter(Param, ctrl);
                             }
                             break;
-                        case SiteParameter.Reports:
+                        case SiteParameter.Reports_GetAllReports:
                             {
                                 ICollection<ReportInfo> reports = Site.GetAllReports();
                                 Response.SetParameter(Param, reports);
@@ -265,7 +263,7 @@ namespace FENROBEX.Site.DataComposers
                 {
                     switch (param)
                     {
-                        case SiteParameter.VirtualName:
+                        case SiteParameter.Gen_VirtualName:
                             {
                                 // A value of the wrong type is ignored without any error, yet the
                                 // key is still read back below, so the caller only sees that the
@@ -280,11 +278,11 @@ namespace FENROBEX.Site.DataComposers
                             {
                                 if (value is string)
                                 {
-                                    Site.SetConfiguration(FENROBEX.Site.Common.Configuration.ConfigParams.SiteName, (string)value);
+                                    Site.SetConfiguration(FENROBEX.Site.Common.Configuration.ConfigParams.SITE_VIRTUAL_NAME, (string)value);
                                 }
                             }
                             break;
-                        case SiteParameter.Map:
+                        case SiteParameter.Gen_Map:
                             {
                                 if (value is byte[])
                                 {
@@ -319,7 +317,7 @@ namespace FENROBEX.Site.DataComposers
                 // The map is reported by its byte length instead of its content, for example 0
                 // when there is no map or 20480 for a 20 KB image. The cast assumes that
                 // GetParameters always stores Map as a byte array.
-                if (valuePair.Key == SiteParameter.Map)
+                if (valuePair.Key == SiteParameter.Gen_Map)
                 {
                     //Can be big, it is more efficient to send the size of the array
                     if (valuePair.Value == null)

@@ -5,27 +5,20 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using FENROBEX.DAL;
-using FENROBEX.FileUtilities.COMTRADE;
 using FENROBEX.Logger;
 using FENROBEX.Scheduler;
-using FENROBEX.Server.Common.Actions;
 using FENROBEX.Server.Common.Data;
-using FENROBEX.Server.Common.Data.Code;
 using FENROBEX.Server.Common.Data.Codes;
-using FENROBEX.Server.Common.Data.DatabaseEntities.Tables;
 using FENROBEX.Server.Common.Data.Event;
 using FENROBEX.Server.Common.Data.EventTemplates;
-using FENROBEX.Server.Common.Data.Misc;
 using FENROBEX.Server.Common.Exceptions;
 using FENROBEX.Server.Common.IO;
 using FENROBEX.Server.Common.Jobs;
 using FENROBEX.Server.Common.Jobs.EventTriggeredJobs;
-using FENROBEX.Server.Common.Jobs.Job;
 using FENROBEX.Server.Common.NotificationService;
 using FENROBEX.Server.Common.SolsaVel;
 using FENROBEX.Server.Common.RequestResponse.Common;
 using FENROBEX.Server.Common.RequestResponse.Node.Graph;
-using FENROBEX.Server.Common.RequestResponse.Node.PQEfiles;
 using FENROBEX.Server.Common.RequestResponse.FENROBEXRequestGroup;
 using FENROBEX.Server.Common.RequestResponse.FENROBEXResponseGroup;
 
@@ -169,9 +162,9 @@ namespace FENROBEX.Site.Jobs
 
                 JobUtils.AddJobErrorEvent(this.JobName, this.JobInstanceID, this.JobDescription, Message, this.DAL);
 
-                Logger.Report(LogType.ERROR, 
+                Logger.Report(LogType.Error, 
                                     Message, 
-                                SolsaVelLog.TagList(LogTag.CONFIGURATION, LogTag.FAULT), 
+                                SolsaVelLog.TagList(LogTag.Configuration, LogTag.FAULT), 
                                     "system");
                 
                 throw new GeneralJobExecutionException(this.ExecutionContext, Message);
@@ -196,9 +189,9 @@ namespace FENROBEX.Site.Jobs
             if (string.IsNullOrEmpty(dataContext))
             {
                 string Message = "DataContext not defined. DataContext can have to following values: WholeTimePeriod / EventsOnly";
-                Logger.Report(LogType.ERROR, 
+                Logger.Report(LogType.Error, 
 									Message,
-                                SolsaVelLog.TagList(LogTag.CONFIGURATION, LogTag.FAULT), 
+                                SolsaVelLog.TagList(LogTag.Configuration, LogTag.FAULT), 
 									"system");
                 JobUtils.AddJobErrorEvent_JobConfigurationError(JobName, JobInstanceID, JobDescription, "DataContext", Message, DAL);
                 throw new GeneralJobExecutionException(this.ExecutionContext, Message, null);
@@ -209,9 +202,9 @@ namespace FENROBEX.Site.Jobs
             {
                 string Message = string.Format("DataContext '{0}' not supported", dataContext);
                 JobUtils.AddJobErrorEvent_JobConfigurationError(JobName, JobInstanceID, JobDescription, "DataContext", Message, DAL);
-                Logger.Report(LogType.ERROR, 
+                Logger.Report(LogType.Error, 
 									Message, 
-                                SolsaVelLog.TagList(LogTag.CONFIGURATION, LogTag.FAULT), 
+                                SolsaVelLog.TagList(LogTag.Configuration, LogTag.FAULT), 
 									"system");
                 throw new InvalidOperationException(Message);
             }
@@ -222,9 +215,9 @@ namespace FENROBEX.Site.Jobs
             if (templates.Count == 0)
             {
                 string Message = "No templates were specified in the Templates collection";
-                Logger.Report(LogType.ERROR, 
+                Logger.Report(LogType.Error, 
 									Message,
-                                SolsaVelLog.TagList(LogTag.CONFIGURATION, LogTag.FAULT), 
+                                SolsaVelLog.TagList(LogTag.Configuration, LogTag.FAULT), 
 									"system");
                 JobUtils.AddJobErrorEvent_JobConfigurationError(JobName, JobInstanceID, JobDescription, "Templates", Message, DAL);
                 throw new InvalidOperationException(Message);
@@ -242,9 +235,9 @@ namespace FENROBEX.Site.Jobs
                 else
                 {
                     string Message = "Template " + templateID + " not found";
-                    Logger.Report(LogType.ERROR, 
+                    Logger.Report(LogType.Error, 
 										Message,
-                                            SolsaVelLog.TagList(LogTag.CONFIGURATION, LogTag.FAULT), 
+                                            SolsaVelLog.TagList(LogTag.Configuration, LogTag.FAULT), 
 										"system");
                     JobUtils.AddJobErrorEvent_JobConfigurationError(JobName, JobInstanceID, JobDescription, "Templates", Message, DAL);
                     HasError = true;
@@ -256,9 +249,9 @@ namespace FENROBEX.Site.Jobs
             if (Templates.Count == 0)
             {
                 string Message = "None of the templates specified were found in the database";
-                Logger.Report(LogType.ERROR, 
+                Logger.Report(LogType.Error, 
 									Message,
-                                SolsaVelLog.TagList(LogTag.CONFIGURATION, LogTag.FAULT), 
+                                SolsaVelLog.TagList(LogTag.Configuration, LogTag.FAULT), 
 									"system");
                 throw new InvalidOperationException(Message);
             }
@@ -323,9 +316,9 @@ namespace FENROBEX.Site.Jobs
                                 {
                                     string message = "No events exists for node " + NodePhysicalName + " in relevant time span";
                                     Logger.Report(
-                                        LogType.DEBUG,
+                                        LogType.Debug,
                                         message,
-										SolsaVelLog.TagList(LogTag.CONFIGURATION, LogTag.FAULT),
+										SolsaVelLog.TagList(LogTag.Configuration, LogTag.FAULT),
                                         "system");
 
                                     JobUtils.AddJobErrorEvent_ErrorDataMissingInComponent(
@@ -342,9 +335,9 @@ namespace FENROBEX.Site.Jobs
                             {
                                 string message = "Could not retrieve events from '" + NodePhysicalName + "'.";
                                 Logger.Report(
-                                    LogType.ERROR,
+                                    LogType.Error,
                                     message,
-									SolsaVelLog.TagList(LogTag.CONFIGURATION, LogTag.FAULT),
+									SolsaVelLog.TagList(LogTag.Configuration, LogTag.FAULT),
                                     "system");
                                 
                                 JobUtils.AddJobErrorEvent_ErrorGetDataFromComponent(
@@ -381,7 +374,7 @@ namespace FENROBEX.Site.Jobs
 
             Progress = 0.1;
 
-            _DataContext = DataContextEnum.SingleEvent;
+            _DataContext = DataContextEnum.EventBasedJob;
 
             //get the DAL
             DAL = (IDAL)context.GlobalObjects["DAL"].Target;
@@ -447,9 +440,9 @@ namespace FENROBEX.Site.Jobs
             catch (Exception ex)
             {
                 string Message = "Could not export to COMTRADE event no. " + EventID + " that originated at '" + NodePhysicalName + "'. Event could not be retrieved.";
-                Logger.Report(LogType.ERROR, 
+                Logger.Report(LogType.Error, 
 									Message,
-                                    SolsaVelLog.TagList(LogTag.CONFIGURATION),
+                                    SolsaVelLog.TagList(LogTag.Configuration),
 									ex,
 									"system");
 
@@ -485,9 +478,9 @@ namespace FENROBEX.Site.Jobs
                 {
                     string Message = "Could not run COMTRADE job because the 'ScheduledFireTimeUtc' is unknown";
                     JobUtils.AddJobErrorEvent(JobName, JobInstanceID, JobDescription, Message, DAL);
-                    Logger.Report(LogType.ERROR, 
+                    Logger.Report(LogType.Error, 
 										Message, 
-                                    SolsaVelLog.TagList(LogTag.CONFIGURATION, LogTag.FAULT), 
+                                    SolsaVelLog.TagList(LogTag.Configuration, LogTag.FAULT), 
 										"system");
                     throw new GeneralJobExecutionException(ExecutionContext, Message);
                 }
@@ -509,9 +502,9 @@ namespace FENROBEX.Site.Jobs
                 {
                     string Message = "Could not run COMTRADE job because there are no configured components";
                     JobUtils.AddJobErrorEvent(JobName, JobInstanceID, JobDescription, Message, DAL);
-                    Logger.Report(LogType.ERROR, 
+                    Logger.Report(LogType.Error, 
 									Message,
-                                    SolsaVelLog.TagList(LogTag.CONFIGURATION, LogTag.FAULT), 
+                                    SolsaVelLog.TagList(LogTag.Configuration, LogTag.FAULT), 
 									"system");
                     throw new GeneralJobExecutionException(ExecutionContext, Message);
                 }
@@ -525,9 +518,9 @@ namespace FENROBEX.Site.Jobs
             if (string.IsNullOrEmpty(_FilePrefix))
             {
                 string Message = "FilePrefix not defined for the COMTRADE export job.";
-				Logger.Report(LogType.ERROR, 
+				Logger.Report(LogType.Error, 
 									Message, 
-                                SolsaVelLog.TagList(LogTag.CONFIGURATION, LogTag.FAULT), 
+                                SolsaVelLog.TagList(LogTag.Configuration, LogTag.FAULT), 
 									"system");
                 JobUtils.AddJobErrorEvent_JobConfigurationError(JobName, JobInstanceID, JobDescription, "Prefix", Message, DAL);
                 throw new GeneralJobExecutionException(ExecutionContext, Message, null);
@@ -541,7 +534,7 @@ namespace FENROBEX.Site.Jobs
         /// </summary>
         protected override void OnExecute()
         {
-            Status = JobStatus.InProgress;
+            Status = JobStatus.Working_Processing;
 
             CheckConfiguration();
 
@@ -576,9 +569,9 @@ namespace FENROBEX.Site.Jobs
             if (EventsAndTemplates.Count == 0)
             {
                 string Message = "COMPTRADE file was not created";
-                Logger.Report(LogType.ERROR, 
+                Logger.Report(LogType.Error, 
 									Message,
-                                    SolsaVelLog.TagList(LogTag.CONFIGURATION), 
+                                    SolsaVelLog.TagList(LogTag.Configuration), 
 									"system");
                 this.NoData = true;
                 throw new JobNoDataException(Message);
@@ -612,7 +605,7 @@ namespace FENROBEX.Site.Jobs
                 // Explicit time frames read data as it stands; implicit ones wait for nodes to
                 // finish computing, for 10 minutes when triggered by an event and for 2 hours when
                 // triggered by the schedule.
-                if (_TimeFrame.TimeFrameType == TimeFrameDefinition.TimeFrameTypeEnum.Explicit)
+                if (_TimeFrame.TimeFrameType == TimeFrameDefinition.TimeFrameTypeEnum.Fixed)
                 {
                     args.WaitUntillNodesHaveData = false;
                 }
@@ -688,7 +681,7 @@ namespace FENROBEX.Site.Jobs
             List<string> componentsList = Args.ComponentsList;
 
 
-            Status = JobStatus.PreparingData;
+            Status = JobStatus.Working_PreExecution;
 
             #region Validate was not canceled
             if (IsCanceled)
@@ -801,9 +794,9 @@ namespace FENROBEX.Site.Jobs
 
                     string Message = string.Format("Could not load data from node '{0}'. Continuing with other nodes.", responseItem.Component);
                     JobUtils.AddJobErrorEvent_ErrorGetDataFromComponent(this.JobName, this.JobDescription, this.JobInstanceID, responseItem.Component, Message, DAL);
-					Logger.Report(LogType.ERROR, 
+					Logger.Report(LogType.Error, 
 									Message,
-                                    SolsaVelLog.TagList(LogTag.CONFIGURATION), 
+                                    SolsaVelLog.TagList(LogTag.Configuration), 
 									"system");
 
                     //No need to abort the entire job if a particular component cannot be reached. just continue to the next
@@ -900,9 +893,9 @@ namespace FENROBEX.Site.Jobs
                             // analog channel is dropped with a warning.
                             default:
                                 string Message = "Parameter skipped, Does not appear in COMTRADE:" + graphData1.ChannelName;
-                                Logger.Report(LogType.WARNING, 
+                                Logger.Report(LogType.Warning, 
 												Message,
-                                                SolsaVelLog.TagList(LogTag.CONFIGURATION), 
+                                                SolsaVelLog.TagList(LogTag.Configuration), 
 												"system");
                                 continue;
                         }
@@ -953,9 +946,9 @@ namespace FENROBEX.Site.Jobs
             if (requestedParameters.Count == 0)
             {
                 string Message = "No relevant parameters were requested for Comtrade";
-                Logger.Report(LogType.ERROR, 
+                Logger.Report(LogType.Error, 
 									Message,
-                                    SolsaVelLog.TagList(LogTag.CONFIGURATION), 
+                                    SolsaVelLog.TagList(LogTag.Configuration), 
 									"system");
                 this.NoRelevantParameters = true;
                 throw new JobNoDataException(Message);
@@ -967,9 +960,9 @@ namespace FENROBEX.Site.Jobs
             if (COMTRADEData.AnalogGraphs.Count == 0 && COMTRADEData.IOGraphs.Count == 0)
             {
                 string Message = "No data in specified time interval";
-                Logger.Report(LogType.ERROR, 
+                Logger.Report(LogType.Error, 
 									Message,
-                                    SolsaVelLog.TagList(LogTag.CONFIGURATION), 
+                                    SolsaVelLog.TagList(LogTag.Configuration), 
 									"system");
                 this.NoData = true;
                 throw new JobNoDataException(Message);
@@ -995,9 +988,9 @@ namespace FENROBEX.Site.Jobs
                 {
                     string Message = "Could not create directory '" + FilePath + "'. COMTRADE job will not continue.";
 
-					Logger.Report(LogType.ERROR, 
+					Logger.Report(LogType.Error, 
 										Message, 
-                                        SolsaVelLog.TagList(LogTag.CONFIGURATION), 
+                                        SolsaVelLog.TagList(LogTag.Configuration), 
 											ex, 
 											"system");
 
@@ -1009,7 +1002,7 @@ namespace FENROBEX.Site.Jobs
                 }
             }
 
-            Status = JobStatus.WritingData;
+            Status = JobStatus.Working_WritingFile;
 
             //Create COMTRADE memory stream
             MemoryStream configFileMemoryStream;
@@ -1050,9 +1043,9 @@ namespace FENROBEX.Site.Jobs
             }
             catch
             {
-                Logger.Report(LogType.ERROR, 
+                Logger.Report(LogType.Error, 
 									"Fail to create the file",
-                                    SolsaVelLog.TagList(LogTag.CONFIGURATION),
+                                    SolsaVelLog.TagList(LogTag.Configuration),
 									"system");
                 JobUtils.AddJobErrorEvent(this.JobName, this.JobInstanceID, this.JobDescription, "Fail to create the file", this.DAL);
                 this.HasError = true;
@@ -1064,9 +1057,9 @@ namespace FENROBEX.Site.Jobs
             // .tmp file has been created, so that file is left on disk when the check fails.
             if (fileFullNamePath.Length > 256)
             {
-                Logger.Report(LogType.ERROR, 
+                Logger.Report(LogType.Error, 
 									"Name is too long :  " + fileFullNamePath, 
-                                    SolsaVelLog.TagList(LogTag.CONFIGURATION),
+                                    SolsaVelLog.TagList(LogTag.Configuration),
 									"system");
                 JobUtils.AddJobErrorEvent(this.JobName, this.JobInstanceID, this.JobDescription, "Name is too long :  " + fileFullNamePath, this.DAL);
                 HasError = true;
@@ -1106,9 +1099,9 @@ namespace FENROBEX.Site.Jobs
                 }
                 catch (UnauthorizedAccessException ex)
                 {
-                    Logger.Report(LogType.ERROR, 
+                    Logger.Report(LogType.Error, 
 										ex.Message,
-                                            SolsaVelLog.TagList(LogTag.CONFIGURATION), ex, 
+                                            SolsaVelLog.TagList(LogTag.Configuration), ex, 
 											"system");
                     this.HasError = true;
                 }
@@ -1157,17 +1150,17 @@ namespace FENROBEX.Site.Jobs
                     JobUtils.AddJobEvent_WriteFile(this.JobName, this.JobDescription, this.JobInstanceID, cfgFileName, this.DAL);
 
                     string Message = "COMTRADE file '" + fileFullNamePath + ".CFG' was created successfully";
-                    Logger.Report(LogType.INFORMATION, 
+                    Logger.Report(LogType.Information, 
 										Message,
-                                        SolsaVelLog.TagList(LogTag.CONFIGURATION), 
+                                        SolsaVelLog.TagList(LogTag.Configuration), 
 										"system");
                 }
                 catch (FileNotFoundException ex)
                 {
                     string Message = "COMTRADE file was not created";
-                    Logger.Report(LogType.ERROR, 
+                    Logger.Report(LogType.Error, 
 										Message,
-                                        SolsaVelLog.TagList(LogTag.CONFIGURATION), 
+                                        SolsaVelLog.TagList(LogTag.Configuration), 
 											ex, 
 											"system");
                     this.NoData = true;
@@ -1179,9 +1172,9 @@ namespace FENROBEX.Site.Jobs
                     
                     JobUtils.AddJobErrorEvent(this.JobName, this.JobInstanceID, this.JobDescription, Message + " " + ex.Message, this.DAL);
 
-                    Logger.Report(LogType.ERROR, 
+                    Logger.Report(LogType.Error, 
 										Message,
-                                        SolsaVelLog.TagList(LogTag.CONFIGURATION), 
+                                        SolsaVelLog.TagList(LogTag.Configuration), 
 											ex, 
 											"system");
 
@@ -1202,17 +1195,17 @@ namespace FENROBEX.Site.Jobs
                     JobUtils.AddJobEvent_WriteFile(this.JobName, this.JobDescription, this.JobInstanceID, datFileName, this.DAL);
 
                     string Message = "COMTRADE file '" + fileFullNamePath + ".DAT' was created successfully";
-					Logger.Report(LogType.INFORMATION, 
+					Logger.Report(LogType.Information, 
 										Message,
-                                        SolsaVelLog.TagList(LogTag.CONFIGURATION), 
+                                        SolsaVelLog.TagList(LogTag.Configuration), 
 										"system");
                 }
                 catch (FileNotFoundException ex)
                 {
                     string Message = "COMTRADE file was not created";
-                    Logger.Report(LogType.ERROR, 
+                    Logger.Report(LogType.Error, 
 										Message,
-                                        SolsaVelLog.TagList(LogTag.CONFIGURATION), 
+                                        SolsaVelLog.TagList(LogTag.Configuration), 
 											ex, 
 											"system");
                     NoData = true;
@@ -1230,9 +1223,9 @@ namespace FENROBEX.Site.Jobs
                     JobUtils.AddJobErrorEvent(this.JobName, this.JobInstanceID, this.JobDescription, Message + " " + ex.Message, this.DAL);
                     
 					
-					Logger.Report(LogType.ERROR, 
+					Logger.Report(LogType.Error, 
 										Message,
-                                        SolsaVelLog.TagList(LogTag.CONFIGURATION), 
+                                        SolsaVelLog.TagList(LogTag.Configuration), 
 											ex, 
 											"system");
 					HasError = true;
@@ -1292,9 +1285,9 @@ namespace FENROBEX.Site.Jobs
                 {
                     string Message = "Component '" + ComponentName + "' is not reachable";
                     JobUtils.AddJobErrorEvent_ComponentNotAvailable(JobName, JobDescription, JobInstanceID, ComponentName, Message, DAL);
-                    Logger.Report(LogType.WARNING, 
+                    Logger.Report(LogType.Warning, 
 										Message,
-                                        SolsaVelLog.TagList(LogTag.CONFIGURATION), 
+                                        SolsaVelLog.TagList(LogTag.Configuration), 
 										"system");
                 }
 
@@ -1312,9 +1305,9 @@ namespace FENROBEX.Site.Jobs
                                             0, // Applied zero percent data.
                                             Message,
 											DAL);
-                    Logger.Report(LogType.WARNING, 
+                    Logger.Report(LogType.Warning, 
 									Message,
-                                    SolsaVelLog.TagList(LogTag.CONFIGURATION), 
+                                    SolsaVelLog.TagList(LogTag.Configuration), 
 									"system");
                 }
                 #endregion
@@ -1324,9 +1317,9 @@ namespace FENROBEX.Site.Jobs
                     if (NodesDataChecker.ComponentsWithBinaryData.Count == 0)
                     {
                         string Message = "Non of the components contain enough data. COMTRADE file will not be created.";
-                        Logger.Report(LogType.WARNING, 
+                        Logger.Report(LogType.Warning, 
 										Message,
-                                        SolsaVelLog.TagList(LogTag.CONFIGURATION), 
+                                        SolsaVelLog.TagList(LogTag.Configuration), 
 										"system");
                     }
 
@@ -1390,7 +1383,7 @@ namespace FENROBEX.Site.Jobs
 
                     break;
 
-                case DataContextEnum.SingleEvent:
+                case DataContextEnum.EventBasedJob:
 
                     // Assumes ComponentPhysicalName has at least 12 characters; a shorter name
                     // throws on this substring.
@@ -1400,9 +1393,9 @@ namespace FENROBEX.Site.Jobs
 
                 default:
                     string Message = "DataContext not initialized, Please check this jobs configuration.";
-                    Logger.Report(LogType.FATAL, 
+                    Logger.Report(LogType.Fatal, 
 									Message, 
-                                    SolsaVelLog.TagList(LogTag.CONFIGURATION), 
+                                    SolsaVelLog.TagList(LogTag.Configuration), 
 									"system");
                     JobUtils.AddJobErrorEvent_JobConfigurationError(JobName, JobInstanceID, JobDescription, "_DataContext", Message, DAL);
                     throw new GeneralJobExecutionException(this.ExecutionContext, Message, null);

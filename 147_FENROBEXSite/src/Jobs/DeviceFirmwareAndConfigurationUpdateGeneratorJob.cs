@@ -13,7 +13,6 @@ using FENROBEX.Server.Common.Jobs.EventTriggeredJobs;
 using FENROBEX.Server.Common.Data.EventTemplates;
 using FENROBEX.Site.Common.Reports.UpgradeAndUpdate;
 using FENROBEX.Site.Common.CommonObjects;
-using FENROBEX.Server.Common.Sites.Notifications;
 
 namespace FENROBEX.Site.Jobs
 {
@@ -181,6 +180,48 @@ namespace FENROBEX.Site.Jobs
             this.Progress = 0.15;
         }
 
+        /// <summary>
+        /// Event-triggered run: as the scheduled Configure, with the time frame taken relative to
+        /// the trigger's fire time; firmware and configuration come from the job parameters.
+        /// </summary>
+        public void Configure(FENROBEX.Server.Common.Jobs.EventTriggeredJobs.JobExecutionContext context)
+        {
+            EventContext = context;
+            this.Progress = 0.10;
+            this.DAL = (FENROBEX.DAL.IDAL)context.GlobalObjects["DAL"].Target;
+            this.Site = (FENROBEX.Site.FENROBEXSite)context.GlobalObjects["Site"].Target;
+            this.Logger = (FENROBEX.Logger.SolsaVelLog)context.GlobalObjects["Logger"].Target;
+            this.JobName = context.JobDetails.JobName;
+            this.JobDescription = context.JobDetails.Description;
+            this.JobInstanceID = context.JobInstanceID;
+
+            Server.Common.Jobs.JobDeviceAndConfigurationParameters Parameters = context.JobDetails.JobParameters as Server.Common.Jobs.JobDeviceAndConfigurationParameters;
+            ComponentsList = Parameters.Components;
+            DataRootDirectory = GetDataRootDirectory(this.Site, Parameters);
+            FilePrefix = Parameters.Prefix;
+            Info = GetNotificationInfo(Parameters);
+
+            _TimeFrame = Parameters.TimeFrameDetails;
+            JobUtils.CalculateEffectiveTimeSpan(_TimeFrame, context.FireTimeUtc ?? DateTime.UtcNow, out _StartTime, out _EndTime);
+
+            _IsFirmwareUpgradeNeeded = Parameters.IsFirmwareUpgradeNeeded;
+            if (_IsFirmwareUpgradeNeeded)
+            {
+                _FirmwareName = Parameters.FirmwareName;
+                _FirmwareData = Parameters.FirmwareData;
+            }
+
+            _IsConfigurationUpdateNeeded = Parameters.IsConfigurationUpdateNeeded;
+            if (_IsConfigurationUpdateNeeded)
+            {
+                _ConfigurationName = Parameters.ConfigurationName;
+                _ConfigurationData = Parameters.ConfigurationData;
+            }
+            _IsDowngradeEnabled = Parameters.IsDowngradeEnabled;
+
+            this.Progress = 0.15;
+        }
+
         public override void CheckConfiguration()
         {
             if (DAL == null)
@@ -201,7 +242,7 @@ namespace FENROBEX.Site.Jobs
                 return;
 
             // update job status & add job log events
-            Status = Server.Common.Jobs.Job.JobStatus.Running;
+            Status = Server.Common.Jobs.Job.JobStatus.Working_Processing;
 
             // Nothing to push is treated as a failed run, not a no-op.
             if (!_IsFirmwareUpgradeNeeded && !_IsConfigurationUpdateNeeded)
@@ -294,11 +335,11 @@ namespace FENROBEX.Site.Jobs
                     {
                         if (_IsFirmwareUpgradeNeeded)
                         {
-                            _Result[curComponent].UpgradeStatus = UpgradeAndUpdateStatus.Failed;
+                            _Result[curComponent].UpgradeStatus = UpgradeAndUpdateStatus.Fail;
                         }
                         if (_IsConfigurationUpdateNeeded)
                         {
-                            _Result[curComponent].ConfigurationUpdateStatus = UpgradeAndUpdateStatus.Failed;
+                            _Result[curComponent].ConfigurationUpdateStatus = UpgradeAndUpdateStatus.Fail;
                         }
                         string MassegeErro = "Fail to Update Node " + curComponent + " with IP - " + IP + " No configuration file has found.";
                         JobUtils.AddJobErrorEvent(JobName, JobInstanceID, JobDescription, MassegeErro, DAL);
@@ -326,11 +367,11 @@ namespace FENROBEX.Site.Jobs
                     {
                         if (_IsFirmwareUpgradeNeeded)
                         {
-                            _Result[curComponent].UpgradeStatus = UpgradeAndUpdateStatus.Failed;
+                            _Result[curComponent].UpgradeStatus = UpgradeAndUpdateStatus.Fail;
                         }
                         if (_IsConfigurationUpdateNeeded)
                         {
-                            _Result[curComponent].ConfigurationUpdateStatus = UpgradeAndUpdateStatus.Failed;
+                            _Result[curComponent].ConfigurationUpdateStatus = UpgradeAndUpdateStatus.Fail;
                         }
                         string MassegeErro = "Fail to Pars Configuration Version Fromn  IP - " + IP;
                         JobUtils.AddJobErrorEvent(JobName, JobInstanceID, JobDescription, MassegeErro, DAL);
@@ -368,7 +409,7 @@ namespace FENROBEX.Site.Jobs
                             int Attemp = 0;
                             // The status stays Failed unless a later read-back shows exactly the
                             // new version.
-                            _Result[curComponent].UpgradeStatus = UpgradeAndUpdateStatus.Failed;
+                            _Result[curComponent].UpgradeStatus = UpgradeAndUpdateStatus.Fail;
                             while (!IsFirmwareUpgradeNeededIpSupgradeOk && Attemp < MAX_ATTEMPT_TO_UPGRADE_FIRMWARE)
                             {
                                 if (IsCanceled)
@@ -401,11 +442,11 @@ namespace FENROBEX.Site.Jobs
                                     {
                                         if (_IsFirmwareUpgradeNeeded)
                                         {
-                                            _Result[curComponent].UpgradeStatus = UpgradeAndUpdateStatus.Failed;
+                                            _Result[curComponent].UpgradeStatus = UpgradeAndUpdateStatus.Fail;
                                         }
                                         if (_IsConfigurationUpdateNeeded)
                                         {
-                                            _Result[curComponent].ConfigurationUpdateStatus = UpgradeAndUpdateStatus.Failed;
+                                            _Result[curComponent].ConfigurationUpdateStatus = UpgradeAndUpdateStatus.Fail;
                                         }
                                         string MassegeErro = "Fail to Pars Configuration Version Fromn  IP - " + IP;
                                         JobUtils.AddJobErrorEvent(JobName, JobInstanceID, JobDescription, MassegeErro, DAL);
@@ -422,7 +463,7 @@ namespace FENROBEX.Site.Jobs
                                     if (NewFirmwareVers == ConfigurationVers)
                                     {
                                         IsFirmwareUpgradeNeededIpSupgradeOk = true;
-                                        _Result[curComponent].UpgradeStatus = UpgradeAndUpdateStatus.SUCCEEDED;
+                                        _Result[curComponent].UpgradeStatus = UpgradeAndUpdateStatus.Success;
                                         // continue leaves the loop because the loop condition is
                                         // now false.
                                         continue;
@@ -452,11 +493,11 @@ namespace FENROBEX.Site.Jobs
                     //STEP #2 - Configuration
                     if (_IsConfigurationUpdateNeeded)
                     {
-                        _Result[curComponent].ConfigurationUpdateStatus = UpgradeAndUpdateStatus.Failed;
+                        _Result[curComponent].ConfigurationUpdateStatus = UpgradeAndUpdateStatus.Fail;
                         // Configuration is pushed only when no firmware step was requested or it
                         // did not end Failed. A skipped upgrade (Build) still allows the
                         // configuration step.
-                        if (!_IsFirmwareUpgradeNeeded || _Result[curComponent].UpgradeStatus != UpgradeAndUpdateStatus.Failed)
+                        if (!_IsFirmwareUpgradeNeeded || _Result[curComponent].UpgradeStatus != UpgradeAndUpdateStatus.Fail)
                         {
                             if (!_IsFirmwareUpgradeNeeded || (_IsFirmwareUpgradeNeeded && IsFirmwareUpgradeNeededIpSupgradeOk != false))
                             {
@@ -531,7 +572,7 @@ namespace FENROBEX.Site.Jobs
                                         _Result[curComponent].ChangesXml = Diff;
                                         if (comparr.IsEqual)
                                         {
-                                            _Result[curComponent].ConfigurationUpdateStatus = UpgradeAndUpdateStatus.SUCCEEDED;
+                                            _Result[curComponent].ConfigurationUpdateStatus = UpgradeAndUpdateStatus.Success;
                                             IsConfigurationUpdateNeededOk = true;
                                         }
                                         else

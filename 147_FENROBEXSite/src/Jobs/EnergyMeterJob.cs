@@ -13,7 +13,6 @@ using FENROBEX.Scheduler;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Server.Common.Data.EventTemplates;
-using FENROBEX.Server.Common.Data.Results.Summary;
 using FENROBEX.Server.Common.Exceptions;
 using FENROBEX.Server.Common.Jobs;
 using FENROBEX.Server.Common.Jobs.EventTriggeredJobs;
@@ -21,23 +20,13 @@ using FENROBEX.Server.Common.NotificationService;
 using FENROBEX.Server.Common.RequestManager;
 using FENROBEX.Server.Common.RequestResponse;
 using FENROBEX.Server.Common.RequestResponse.Common;
-using FENROBEX.Server.Common.RequestResponse.Node.Common;
-using FENROBEX.Server.Common.RequestResponse.Node.Data;
-using FENROBEX.Server.Common.RequestResponse.Node.Event;
 using FENROBEX.Server.Common.RequestResponse.Node.Graph;
-using FENROBEX.Server.Common.RequestResponse.Node.Statistics;
-using FENROBEX.Server.Common.RequestResponse.Node.Statistics.Waveform;
 using FENROBEX.Server.Common.RequestResponse.FENROBEXRequestGroup;
 using FENROBEX.Server.Common.RequestResponse.FENROBEXResponseGroup;
-using FENROBEX.Server.Common.RequestResponse.TripEffect;
 
-using FENROBEX.Site.Common.Report.Events;
-using FENROBEX.Site.Common.Report.EventSummery;
 
 using FENROBEX.Site.Common.TOU_Data;
 
-using FENROBEX.Site.DAL.Entities;
-using FENROBEX.Site.DAL.IDAL;
 
 using System.Xml;
 using System.IO.Compression;
@@ -154,7 +143,7 @@ namespace FENROBEX.Site.Jobs
             {
                 string errStr = "Could not run EnergyMeter job because the 'ScheduledFireTimeUtc' is unknown";
                 JobUtils.AddJobErrorEvent(JobName, JobInstanceID, JobDescription, errStr, DAL);
-                Logger.Report(LogType.FAIL, errStr, SolsaVelLog.TagList(LogTag.Linkable, LogTag.MailingList), "system");
+                Logger.Report(LogType.Error, errStr, SolsaVelLog.TagList(LogTag.Linkable, LogTag.MailingList), "system");
                 // Without a fire time the effective window cannot be computed, so the job stops
                 // here.
                 throw new GeneralJobExecutionException(ExecutionContext, errStr);
@@ -204,6 +193,52 @@ namespace FENROBEX.Site.Jobs
             Progress = 0.15;
         }
 
+        /// <summary>
+        /// Event-triggered run: as the scheduled Configure, with the time frame taken relative to
+        /// the trigger's fire time instead of a scheduled fire time.
+        /// </summary>
+        public void Configure(FENROBEX.Server.Common.Jobs.EventTriggeredJobs.JobExecutionContext context)
+        {
+            EventContext = context;
+            Progress = 0.1;
+
+            this.DAL = (IDAL)context.GlobalObjects["DAL"].Target;
+            this.Site = (FENROBEXSite)context.GlobalObjects["Site"].Target;
+            this.Logger = (FENROBEX.Logger.SolsaVelLog)context.GlobalObjects["Logger"].Target;
+
+            this.JobName = context.JobDetails.JobName;
+            this.JobDescription = context.JobDetails.Description;
+            this.JobInstanceID = context.JobInstanceID;
+
+            JobEnergyMeterParameters JobParams = context.JobDetails.JobParameters as JobEnergyMeterParameters;
+
+            GMTValue = new TimeSpan(JobParams.GMTOffset);
+            _TemplateFilePath = JobParams.TemplatePath;
+            _EnergyTimeBinSize = new TimeSpan(JobParams.EnergyRecordDuration);
+
+            ComponentsList = JobParams.Components;
+            this.DataRootDirectory = GetDataRootDirectory(this.Site, JobParams);
+            this.FilePrefix = JobParams.Prefix;
+            this.Info = GetNotificationInfo(JobParams);
+
+            FileInfo CalendarFileInfo = new FileInfo(JobParams.TOUPath);
+            _CalendarFileName = CalendarFileInfo.Name;
+
+            _TimeFrame = JobParams.TimeFrameDetails;
+            JobUtils.CalculateEffectiveTimeSpan(_TimeFrame, context.FireTimeUtc ?? DateTime.UtcNow, out _StartTime, out _EndTime);
+
+            try
+            {
+                _TOUBinaryData = ReadXmlFile(JobParams.TOUPath);
+            }
+            catch (Exception ex)
+            {
+                throw new FileLoadException("Cannot Read File. msg:" + ex.Message, ex);
+            }
+
+            Progress = 0.15;
+        }
+
 
         #endregion IEventTriggeredJob Members
 
@@ -228,7 +263,7 @@ namespace FENROBEX.Site.Jobs
             // unused.
             double DelProgress = 0.9;
 
-            Status = Job.JobStatus.InProcess;
+            Status = Job.JobStatus.Working_Processing;
             _Result = new Dictionary<string, Dictionary<CodeEnergyType, TariffEnergyMeter>>();
 
             CheckConfiguration();
@@ -241,7 +276,7 @@ namespace FENROBEX.Site.Jobs
             {
                 string errStr = "Energy report execution failed. ex: components not selected.";
                 JobUtils.AddJobErrorEvent_ErrorGetDataFromComponent(JobName, JobDescription, JobInstanceID, this.Site.PhysicalName, errStr, this.DAL);
-                Logger.Report(LogType.FAIL, errStr,
+                Logger.Report(LogType.Error, errStr,
                     SolsaVelLog.TagList(LogTag.Linkable), "system");
 
                 HasError = true;
@@ -254,7 +289,7 @@ namespace FENROBEX.Site.Jobs
             {
                 string errStr = "Energy report execution failed. ex: time duration not valid.";
                 JobUtils.AddJobErrorEvent_ErrorGetDataFromComponent(JobName, JobDescription, JobInstanceID, this.Site.PhysicalName, errStr, this.DAL);
-                Logger.Report(LogType.FAIL, errStr,
+                Logger.Report(LogType.Error, errStr,
                     SolsaVelLog.TagList(LogTag.Linkable), "system");
 
                 HasError = true;
@@ -278,7 +313,7 @@ namespace FENROBEX.Site.Jobs
                 {
                     string errStr = "Fail to translate binary file : " + ex.Message;
                     JobUtils.AddJobErrorEvent_ErrorGetDataFromComponent(JobName, JobDescription, JobInstanceID, this.Site.PhysicalName, errStr, this.DAL);
-                    Logger.Report(LogType.FAIL, errStr,
+                    Logger.Report(LogType.Error, errStr,
                         SolsaVelLog.TagList(LogTag.Linkable), "system");
 
                     HasError = true;
@@ -431,7 +466,7 @@ namespace FENROBEX.Site.Jobs
                 {
                     string errStr = "Generate " + currentComponent + " report data fail: " + ex.Message;
                     JobUtils.AddJobErrorEvent_ErrorGetDataFromComponent(JobName, JobDescription, JobInstanceID, this.Site.PhysicalName, errStr, this.DAL);
-                    Logger.Report(LogType.FAIL, errStr,
+                    Logger.Report(LogType.Error, errStr,
                         SolsaVelLog.TagList(LogTag.Linkable), "system");
 
                     HasError = true;
@@ -454,7 +489,7 @@ namespace FENROBEX.Site.Jobs
                 {
                     string errStr = "Fail to Create the Report file (Dynamic Excel)";
                     JobUtils.AddJobErrorEvent_ErrorGetDataFromComponent(JobName, JobDescription, JobInstanceID, this.Site.PhysicalName, errStr, this.DAL);
-                    Logger.Report(LogType.FAIL, errStr,
+                    Logger.Report(LogType.Error, errStr,
                         SolsaVelLog.TagList(LogTag.Linkable), "system");
 
                     HasError = true;
@@ -464,7 +499,7 @@ namespace FENROBEX.Site.Jobs
             {
                 string errStr = "Fail to Update Node";
                 JobUtils.AddJobErrorEvent_ErrorGetDataFromComponent(JobName, JobDescription, JobInstanceID, this.Site.PhysicalName, errStr, this.DAL);
-                Logger.Report(LogType.FAIL, errStr,
+                Logger.Report(LogType.Error, errStr,
                     SolsaVelLog.TagList(LogTag.Linkable), "system");
 
                 HasError = true;
@@ -566,6 +601,12 @@ namespace FENROBEX.Site.Jobs
             return 0;
         }
 
+        /// <summary>
+        /// Set when the workbook step is left to later work, so this run's progress stops at 0.8
+        /// (nothing in this job sets it: the workbooks are written within the run).
+        /// </summary>
+        bool DeferExcel = false;
+
         string _TemplateFilePath = string.Empty;
         string _CalendarFileName = "xxxxx";
         TimeSpan GMTValue = new TimeSpan(2, 0, 0);
@@ -616,7 +657,7 @@ namespace FENROBEX.Site.Jobs
                     _EnergyExcelReport.Close();
                     string errStr = "Fail to Create the Report file. ex: " + ex.Message;
                     JobUtils.AddJobErrorEvent_ErrorGetDataFromComponent(JobName, JobDescription, JobInstanceID, this.Site.PhysicalName, errStr, this.DAL);
-                    Logger.Report(LogType.FAIL, errStr,
+                    Logger.Report(LogType.Error, errStr,
                         SolsaVelLog.TagList(LogTag.Linkable), ex, "system");
 
                     HasError = true;
@@ -634,7 +675,7 @@ namespace FENROBEX.Site.Jobs
 
                     string errStr = "Cannot save the report file. ex: " + ex.Message;
                     JobUtils.AddJobErrorEvent_ErrorGetDataFromComponent(JobName, JobDescription, JobInstanceID, this.Site.PhysicalName, errStr, this.DAL);
-                    Logger.Report(LogType.FAIL, errStr,
+                    Logger.Report(LogType.Error, errStr,
                         SolsaVelLog.TagList(LogTag.Linkable), ex, "system");
 
                     HasError = true;
@@ -649,7 +690,7 @@ namespace FENROBEX.Site.Jobs
                     SolsaVelLog.TagList(LogTag.Linkable), "system");
                 // Attach file to notification
 
-                AddAttachmentToNotification(FileOnNode, AttachmentType.Excel);
+                AddAttachmentToNotification(FileOnNode, AttachmentType.XLSX);
 
                 Progress += DelProgress;
             }

@@ -8,13 +8,9 @@ using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Data.Event;
 using FENROBEX.Server.Common.RequestResponse;
 using FENROBEX.Server.Common.RequestResponse.Common;
-using FENROBEX.Server.Common.RequestResponse.Event;
 using FENROBEX.Server.Common.RequestResponse.Node.Graph;
-using FENROBEX.Server.Common.RequestResponse.Node.QuickReports;
-using FENROBEX.Server.Common.RequestResponse.Node.Report;
 using FENROBEX.Server.Common.RequestResponse.FENROBEXRequestGroup;
 using FENROBEX.DAL;
-using FENROBEX.Site.Server.Common;
 
 
 namespace FENROBEX.Site.Jobs
@@ -41,7 +37,7 @@ namespace FENROBEX.Site.Jobs
                 agruments.Add(EventCodeAttributeDataType.ErrorMessage, ErrorMessage);
 
             DAL.Events.AddJobEvent(DateTime.UtcNow, JobName, JobDescription, JobInstance,
-                                       FENROBEX.Server.Common.Data.Event.EventCode.PQJobError_GENERAL, agruments);
+                                       FENROBEX.Server.Common.Data.Event.EventCode.JOB_ERROR, agruments);
         }
 
         public static void AddJobErrorEvent_OutOfMemoryError
@@ -53,7 +49,7 @@ namespace FENROBEX.Site.Jobs
                 agruments.Add(EventCodeAttributeDataType.ErrorMessage, ErrorMessage);
 
             DAL.Events.AddJobEvent(DateTime.UtcNow, JobName, JobDescription, JobInstance,
-                                       FENROBEX.Server.Common.Data.Event.EventCode.PQJobError_OUT_OF_MEMORY, agruments);
+                                       FENROBEX.Server.Common.Data.Event.EventCode.JOB_ERROR_OUT_OF_MEMORY, agruments);
         }
 
         /// <summary>
@@ -70,7 +66,7 @@ namespace FENROBEX.Site.Jobs
                 agruments.Add(EventCodeAttributeDataType.ErrorMessage, ErrorMessage);
 
             DAL.Events.AddJobEvent(DateTime.UtcNow, JobName, JobDescription, JobInstance,
-                                       FENROBEX.Server.Common.Data.Event.EventCode.PQJobError_JOB_CONFIGURATION_ERROR, agruments);
+                                       FENROBEX.Server.Common.Data.Event.EventCode.JOB_ERROR_CONFIGURATION_ERROR, agruments);
         }
 
         public static void AddJobErrorEvent_ComponentNotAvailable
@@ -85,7 +81,7 @@ namespace FENROBEX.Site.Jobs
                 agruments.Add(EventCodeAttributeDataType.ErrorMessage, ErrorMessage);
 
             DAL.Events.AddJobEvent(DateTime.UtcNow, JobName, JobDescription, JobInstance,
-                                       FENROBEX.Server.Common.Data.Event.EventCode.PQJobError_COMPONENT_NOT_AVAILABLE, agruments);
+                                       FENROBEX.Server.Common.Data.Event.EventCode.JOB_ERROR_COMPONENT_NOT_AVAILABLE, agruments);
         }
 
         public static void AddJobErrorEvent_ErrorGetDataFromComponent
@@ -99,7 +95,7 @@ namespace FENROBEX.Site.Jobs
                 agruments.Add(EventCodeAttributeDataType.ErrorMessage, ErrorMessage);
 
             DAL.Events.AddJobEvent(DateTime.UtcNow, JobName, JobDescription, JobInstance,
-                                       FENROBEX.Server.Common.Data.Event.EventCode.PQJobError_GET_COMPONENT_INFO_ERROR, agruments);
+                                       FENROBEX.Server.Common.Data.Event.EventCode.JOB_ERROR_GET_DATA_FROM_COMPONENT, agruments);
         }
        
         public static void AddJobErrorEvent_ErrorDataMissingInComponent
@@ -116,7 +112,7 @@ namespace FENROBEX.Site.Jobs
                 agruments.Add(EventCodeAttributeDataType.ErrorMessage, ErrorMessage);
 
             DAL.Events.AddJobEvent(DateTime.UtcNow, JobName, JobDescription, JobInstance,
-                                       FENROBEX.Server.Common.Data.Event.EventCode.PQJobError_DATA_MISSING_IN_COMPONENT, agruments);
+                                       FENROBEX.Server.Common.Data.Event.EventCode.JOB_ERROR_DATA_MISSING_IN_COMPONENT, agruments);
         }
 
         public static void AddJobEvent_WriteFile
@@ -127,7 +123,7 @@ namespace FENROBEX.Site.Jobs
             agruments.Add(EventCodeAttributeDataType.FullFileName, FullFileName);
 
             DAL.Events.AddJobEvent(DateTime.UtcNow, JobName, JobDescription, JobInstance,
-                                       FENROBEX.Server.Common.Data.Event.EventCode.PQJobEvent_WRITE_FILE, agruments);
+                                       FENROBEX.Server.Common.Data.Event.EventCode.JOB_WRITE_FILE, agruments);
         }
 
         #region Jobs Utils
@@ -235,7 +231,7 @@ namespace FENROBEX.Site.Jobs
         /// <param name="NodesPhysicalNames">Components in Destination filter </param>
         /// <param name="SitePhysicalName"> </param>
         /// <returns>A Request To PQNodeComponent</returns>
-        public static FENROBEXRequestGroup.FENROBEXRequest GetGraphsRequestFromNode(DateTime StartTime,
+        public static FENROBEXRequest GetGraphsRequestFromNode(DateTime StartTime,
             DateTime EndTime,
             int NumberOfPoints,
             List<string> Parameters, List<string> NodesPhysicalNames, string SitePhysicalName, int EnergyEventTimeRange = 0 , bool IsTimeVectorsNeeded = false)
@@ -305,12 +301,12 @@ namespace FENROBEX.Site.Jobs
                 }
             }
 
-            FENROBEXRequestGroup.FENROBEXRequest requestPQ = new FENROBEXRequestGroup.FENROBEXRequest();
+            FENROBEXRequest requestPQ = new FENROBEXRequest();
             // The site name is appended directly with no separator.
             requestPQ.ClientInfo.SoftwareID = "PQSCADA Site" + SitePhysicalName;
             requestPQ.ClientInfo.SoftwareVersion = FENROBEXGlobal.Version;
 
-            FENROBEXRequestGroup.RequestItem requestItem = new FENROBEXRequestGroup.RequestItem();
+            RequestItem requestItem = new RequestItem();
             requestPQ.RequestItems.Add(requestItem);
             // A single request item carries every target node, so all nodes get the same codes and
             // time window.

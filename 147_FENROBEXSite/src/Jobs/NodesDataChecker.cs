@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using FENROBEX.Server.Common.Exceptions;
-using FENROBEX.Server.Common.JobScheduling;
 using FENROBEX.Server.Common.SolsaVel;
 
 namespace FENROBEX.Site.Jobs

@@ -70,7 +70,7 @@ namespace FENROBEX.Site.Jobs
             catch (Exception exception)
             {
                 string text = "Could not export to PQZIP event no. " + eventID + " that originated at '" + sourceComponentName + "'. Event could not be retrieved.";
-                base.Logger.Report(LogType.Error, text, SolsaVelLog.TagList(new LogTag[] { LogTag.SYSTEM }), exception, "system");
+                base.Logger.Report(LogType.Error, text, SolsaVelLog.TagList(new LogTag[] { LogTag.System }), exception, "system");
                 JobUtils.AddJobErrorEvent_ErrorGetDataFromComponent(base.JobName, base.JobDescription, base.JobInstanceID, sourceComponentName, text, this.DAL);
                 // HasError is set before the throw so the failure is still flagged when the
                 // exception is caught.

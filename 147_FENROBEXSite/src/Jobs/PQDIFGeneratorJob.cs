@@ -12,10 +12,8 @@ namespace FENROBEX.Site.Jobs
   using FENROBEX.Server.Common.Exceptions;
   using FENROBEX.Server.Common.Jobs;
   using FENROBEX.Server.Common.Jobs.EventTriggeredJobs;
-  using FENROBEX.Server.Common.Jobs.Job;
   using FENROBEX.Server.Common.NotificationService;
   using FENROBEX.Server.Common.SolsaVel;
-  using FENROBEX.Server.Common.SolsaVelsManager;
   using FENROBEX.Server.Common.RequestManager;
   using FENROBEX.Server.Common.RequestResponse.Common;
   using FENROBEX.Server.Common.RequestResponse.Node.Graph;
@@ -132,7 +130,7 @@ namespace FENROBEX.Site.Jobs
       }
       catch (Exception ex)
       {
-        this.Logger.Report(LogType.ERROR, ex.Message, SolsaVelLog.TagList(LogTag.PROG, LogTag.CNFG), ex, "system");
+        this.Logger.Report(LogType.Error, ex.Message, SolsaVelLog.TagList(LogTag.PROG, LogTag.CNFG), ex, "system");
         JobUtils.AddJobErrorEvent_JobConfigurationError(this.JobName, this.JobInstanceID, this.JobDescription, "Prefix", ex.Message, this.DAL);
         this.HasError = true;
       }
@@ -143,7 +141,7 @@ namespace FENROBEX.Site.Jobs
       {
         string message = "No ComponentsList was defined for the PQDIF export job.";
         JobUtils.AddJobErrorEvent_JobConfigurationError(this.JobName, this.JobInstanceID, this.JobDescription, "Components", message, this.DAL);
-        this.Logger.Report(LogType.ERROR, message, SolsaVelLog.TagList(LogTag.PROG, LogTag.CNFG), "system");
+        this.Logger.Report(LogType.Error, message, SolsaVelLog.TagList(LogTag.PROG, LogTag.CNFG), "system");
         throw new InvalidOperationException(message);
       }
 
@@ -152,7 +150,7 @@ namespace FENROBEX.Site.Jobs
       if (string.IsNullOrEmpty(this._FilePrefix))
       {
         string ErrorMessage = "FilePrefix not defined for the PQDIF export job.";
-        this.Logger.Report(LogType.ERROR, ErrorMessage, SolsaVelLog.TagList(LogTag.PROG, LogTag.CNFG), "system");
+        this.Logger.Report(LogType.Error, ErrorMessage, SolsaVelLog.TagList(LogTag.PROG, LogTag.CNFG), "system");
         JobUtils.AddJobErrorEvent_JobConfigurationError(this.JobName, this.JobInstanceID, this.JobDescription, "Prefix", ErrorMessage, this.DAL);
         throw new GeneralJobExecutionException(ExecutionContext, ErrorMessage);
       }
@@ -172,7 +170,7 @@ namespace FENROBEX.Site.Jobs
       // GlobalObjects must hold "DAL", "Site" and "Logger" with matching types, or the casts
       // throw. JobParameters must be a JobPQDifParameters: "as" yields null otherwise, and the
       // first member access on it throws NullReferenceException.
-      Status = JobStatus.STARTING;
+      Status = JobStatus.Initializing;
 
       this.SchedulerContext = Context;
 
@@ -207,7 +205,7 @@ namespace FENROBEX.Site.Jobs
       {
         string errorMessage = "TimeFrameDetails not defined.";
         JobUtils.AddJobErrorEvent_JobConfigurationError(this.JobName, this.JobInstanceID, this.JobDescription, "TimeFrameDetails", errorMessage, this.DAL);
-        this.Logger.Report(LogType.ERROR, errorMessage, SolsaVelLog.TagList(LogTag.PROG), "system");
+        this.Logger.Report(LogType.Error, errorMessage, SolsaVelLog.TagList(LogTag.PROG), "system");
         throw new InvalidOperationException(errorMessage);
       }
 
@@ -217,7 +215,7 @@ namespace FENROBEX.Site.Jobs
 
       // A time frame of type None leaves the wait at zero and skips WaitForDataInComponents
       // entirely. Any other type waits up to 2 hours.
-      this._WaitUntillNodesHaveData = timeFrame.TimeFrameType != TimeFrameDefinition.TimeFrameTypeEnum.None;
+      this._WaitUntillNodesHaveData = timeFrame.TimeFrameType != TimeFrameDefinition.TimeFrameTypeEnum.Undefined;
 
       if (this._WaitUntillNodesHaveData)
       {
@@ -248,7 +246,7 @@ namespace FENROBEX.Site.Jobs
     /// </summary>
     public void Configure(FENROBEX.Server.Common.Jobs.EventTriggeredJobs.JobExecutionContext Context)
     {
-      Status = JobStatus.STARTING;
+      Status = JobStatus.Initializing;
 
       this.EventContext = Context;
 
@@ -280,7 +278,7 @@ namespace FENROBEX.Site.Jobs
       {
         this._TimeToWaitForDataOnNodes = TIME_TO_WAIT_FOR_DATA_ON_NODES_EVENT_TRIGGERED;
       }
-      this._DataContext = DataContextEnum.EventOnly;
+      this._DataContext = DataContextEnum.EventsOnly;
 
       // Get Templates collection
       this._Templates = Context.TriggeredEventInfo.Templates;
@@ -344,11 +342,11 @@ namespace FENROBEX.Site.Jobs
             return;
           }
 
-          Status = JobStatus.WORKING;
+          Status = JobStatus.Working_Processing;
 
           // In EventOnly context the time span is worked out again for each template from that
           // template's margins around the event. This overwrites the span the event Configure set.
-          if (this._DataContext == DataContextEnum.EventOnly)
+          if (this._DataContext == DataContextEnum.EventsOnly)
           {
             this.CalculateTimePeriod(EventTemplate, this._Event, out this._StartTime, out this._EndTime);
           }
@@ -376,7 +374,7 @@ namespace FENROBEX.Site.Jobs
               return;
             }
 
-            Status = JobStatus.RETRIEVING_DATA;
+            Status = JobStatus.Working_RetrievingData;
 
             // Create the file in the target directory with ".pqd_" suffix
             string FileFullName = this.CreateFileName(PhysicalName, false);
@@ -396,13 +394,13 @@ namespace FENROBEX.Site.Jobs
             }
             catch
             {
-              this.Logger.Report(LogType.ERROR, "Fail to create the file", SolsaVelLog.TagList(LogTag.PROG), "system");
+              this.Logger.Report(LogType.Error, "Fail to create the file", SolsaVelLog.TagList(LogTag.PROG), "system");
               JobUtils.AddJobErrorEvent(this.JobName, this.JobInstanceID, this.JobDescription, "Fail to create the file", this.DAL);
               this.HasError = true;
               throw new Exception("Fail to create the file");
             }
 
-            Status = JobStatus.WORKING;
+            Status = JobStatus.Working_Processing;
 
             //Load window events from node, or load whole data from node
             GraphResponse PQDif_GraphResponse = this.GetWholeTimePeriodDataFromNode(this._DataContext, this._StartTime, this._EndTime, PhysicalName, NumberOfPoints, EventTemplate.Parameters);
@@ -414,7 +412,7 @@ namespace FENROBEX.Site.Jobs
 
             if (PQDif_GraphResponse != null)
             {
-              Status = JobStatus.WRITING_FILE;
+              Status = JobStatus.Working_WritingFile;
 
               // Export to the correct file
               PQDif.ExportToPQDif(new PQDifExportSettings(FileFullName, false, PQDif_GraphResponse, this._PQViewCompatibility));
@@ -425,7 +423,7 @@ namespace FENROBEX.Site.Jobs
             }
             else
             {
-              this.Logger.Report(LogType.ERROR, "PQDIFGeneratorJob.Failed to get data for whole time period", SolsaVelLog.TagList(LogTag.PROG), "system");
+              this.Logger.Report(LogType.Error, "PQDIFGeneratorJob.Failed to get data for whole time period", SolsaVelLog.TagList(LogTag.PROG), "system");
             }
 
             if (this.IsCanceled)
@@ -433,7 +431,7 @@ namespace FENROBEX.Site.Jobs
               return;
             }
 
-            Status = JobStatus.WORKING;
+            Status = JobStatus.Working_Processing;
 
             //Notification events load
             List<EventBase> events = this.LoadEventsFromNodes(this._DataContext, this._StartTime, this._EndTime, EventTemplate, this._ComponentsList);
@@ -447,7 +445,7 @@ namespace FENROBEX.Site.Jobs
                 return;
               }
 
-              Status = JobStatus.RETRIEVING_DATA;
+              Status = JobStatus.Working_RetrievingData;
 
               // Each event gets its own window, taken from the template margins around that
               // event's start time.
@@ -459,7 +457,7 @@ namespace FENROBEX.Site.Jobs
               if (PQDif_GraphResponse == null)
               {
                 string errorMessage = "Could not get data for event from node " + PhysicalName + ". Continuing to other events.";
-                this.Logger.Report(LogType.ERROR, errorMessage, SolsaVelLog.TagList(LogTag.PROG), "system");
+                this.Logger.Report(LogType.Error, errorMessage, SolsaVelLog.TagList(LogTag.PROG), "system");
               }
               else
               {
@@ -468,7 +466,7 @@ namespace FENROBEX.Site.Jobs
                   return;
                 }
 
-                Status = JobStatus.WRITING_FILE;
+                Status = JobStatus.Working_WritingFile;
 
                 bool FileExists = false;
                 if (File.Exists(FileFullName))
@@ -498,7 +496,7 @@ namespace FENROBEX.Site.Jobs
               // to determine the name limitation, therefore the filename may be limited to 210.
               if ((FileFullNamePQD.Length) > 260)
               {
-                this.Logger.Report(LogType.ERROR, "Name is too long :  " + FileFullNamePQD, SolsaVelLog.TagList(LogTag.PROG), "system");
+                this.Logger.Report(LogType.Error, "Name is too long :  " + FileFullNamePQD, SolsaVelLog.TagList(LogTag.PROG), "system");
                 JobUtils.AddJobErrorEvent(this.JobName, this.JobInstanceID, this.JobDescription, "Name is too long :  " + FileFullNamePQD, this.DAL);
                 this.HasError = true;
                 continue;
@@ -511,12 +509,12 @@ namespace FENROBEX.Site.Jobs
               JobUtils.AddJobEvent_WriteFile(this.JobName, this.JobDescription, this.JobInstanceID, FileFullNamePQD, this.DAL);
 
               string logMessage = "PQDIF file '" + FileFullNamePQD + "' was created successfully";
-              this.Logger.Report(LogType.NORMAL, logMessage, SolsaVelLog.TagList(LogTag.PROG), "system");
+              this.Logger.Report(LogType.Info, logMessage, SolsaVelLog.TagList(LogTag.PROG), "system");
             }
             catch (FileNotFoundException fnfEx)
             {
               string notCreatedMessage = "PQDIF file was not created";
-              this.Logger.Report(LogType.ERROR, notCreatedMessage, SolsaVelLog.TagList(LogTag.PROG), fnfEx, "system");
+              this.Logger.Report(LogType.Error, notCreatedMessage, SolsaVelLog.TagList(LogTag.PROG), fnfEx, "system");
               this.HasError = true;
               throw new JobNoDataException(notCreatedMessage, fnfEx);
             }
@@ -524,7 +522,7 @@ namespace FENROBEX.Site.Jobs
             {
               string errorMessage = "PQDIF file was created but it's extention could not be changed to 'pqd'";
               JobUtils.AddJobErrorEvent(this.JobName, this.JobInstanceID, this.JobDescription, errorMessage + " " + ex.Message, this.DAL);
-              this.Logger.Report(LogType.ERROR, errorMessage, SolsaVelLog.TagList(LogTag.PROG), ex, "system");
+              this.Logger.Report(LogType.Error, errorMessage, SolsaVelLog.TagList(LogTag.PROG), ex, "system");
               this.HasError = true;
               throw new GeneralJobExecutionException(ExecutionContext, errorMessage, ex);
             }
@@ -539,7 +537,7 @@ namespace FENROBEX.Site.Jobs
         catch (Exception ex)
         {
           JobUtils.AddJobErrorEvent(this.JobName, this.JobInstanceID, this.JobDescription, ex.Message, this.DAL);
-          this.Logger.Report(LogType.ERROR, ex.Message, SolsaVelLog.TagList(LogTag.PROG), ex, "system");
+          this.Logger.Report(LogType.Error, ex.Message, SolsaVelLog.TagList(LogTag.PROG), ex, "system");
           this.HasError = true;
         }
       }
@@ -670,7 +668,7 @@ namespace FENROBEX.Site.Jobs
         return events;
       }
 
-      if (DataContext == DataContextEnum.EventOnly)
+      if (DataContext == DataContextEnum.EventsOnly)
       {
         events.Add(this._Event);
         return events;
@@ -720,7 +718,7 @@ namespace FENROBEX.Site.Jobs
         else
         {
           msg = string.Format("No events exists for node {0} in relevant time span", NodePhysicalName);
-          this.Logger.Report(LogType.DEBUG, msg, SolsaVelLog.TagList(LogTag.PROG), "system");
+          this.Logger.Report(LogType.Debug, msg, SolsaVelLog.TagList(LogTag.PROG), "system");
           // A null result is logged only at debug level, but it is still recorded as missing data
           // with a fraction of 0.
           JobUtils.AddJobErrorEvent_ErrorDataMissingInComponent(this.JobName, this.JobDescription, this.JobInstanceID, NodePhysicalName, 0, msg, this.DAL);
@@ -729,7 +727,7 @@ namespace FENROBEX.Site.Jobs
       catch
       {
         string msg = string.Format("Could not retrive events from '{0}'.", NodePhysicalName);
-        this.Logger.Report(LogType.ERROR, msg, SolsaVelLog.TagList(LogTag.PROG), "system");
+        this.Logger.Report(LogType.Error, msg, SolsaVelLog.TagList(LogTag.PROG), "system");
         JobUtils.AddJobErrorEvent_ErrorGetDataFromComponent(this.JobName, this.JobDescription, this.JobInstanceID, NodePhysicalName, msg, this.DAL);
         this.HasError = true;
         return null;
@@ -767,7 +765,7 @@ namespace FENROBEX.Site.Jobs
       switch (DataContext)
       {
         case DataContextEnum.WholeTimePeriod:
-        case DataContextEnum.EventOnlyWithWholeTimePeriod:
+        case DataContextEnum.WholeTimePeriodAndEvents:
           int numberOfPoints = this.GetNumberOfPoints(StartTime, EndTime, EventTemplate);
           XmlDocument graph_PQDif_WholeTimePeriod = this.GetGraphsFromNode(StartTime, EndTime, numberOfPoints,
             EventTemplate.Parameters, PhysicalName);
@@ -776,7 +774,7 @@ namespace FENROBEX.Site.Jobs
           {
             // error was already added
             string errorMessage = "Could not get data from node " + PhysicalName + ". Continuing creating PQDIF for other nodes.";
-            this.Logger.Report(LogType.ERROR, errorMessage, SolsaVelLog.TagList(LogTag.PROG), "system");
+            this.Logger.Report(LogType.Error, errorMessage, SolsaVelLog.TagList(LogTag.PROG), "system");
           }
 
           return graph_PQDif_WholeTimePeriod;
@@ -791,7 +789,7 @@ namespace FENROBEX.Site.Jobs
       switch (DataContext)
       {
         case DataContextEnum.WholeTimePeriod:
-        case DataContextEnum.EventOnlyWithWholeTimePeriod:
+        case DataContextEnum.WholeTimePeriodAndEvents:
           GraphResponse graph_PQDif_WholeTimePeriod = this.GetDataFromNode(StartTime, EndTime, NumberOfPoints,
             parameters, PhysicalName);
 
@@ -799,7 +797,7 @@ namespace FENROBEX.Site.Jobs
           {
             // error was already added
             string errorMessage = "Could not get data from node " + PhysicalName + ". Continuing creating PQDIF for other nodes.";
-            this.Logger.Report(LogType.ERROR, errorMessage, SolsaVelLog.TagList(LogTag.PROG), "system");
+            this.Logger.Report(LogType.Error, errorMessage, SolsaVelLog.TagList(LogTag.PROG), "system");
           }
 
           return graph_PQDif_WholeTimePeriod;
@@ -849,7 +847,7 @@ namespace FENROBEX.Site.Jobs
       {
         string errorMessage = string.Format("Could not evaluate data from node {0}.", PhysicalName);
         JobUtils.AddJobErrorEvent_ErrorGetDataFromComponent(this.JobName, this.JobDescription, this.JobInstanceID, PhysicalName, errorMessage + " " + ex.Message, this.DAL);
-        this.Logger.Report(LogType.ERROR, errorMessage, SolsaVelLog.TagList(LogTag.PROG), ex, "system");
+        this.Logger.Report(LogType.Error, errorMessage, SolsaVelLog.TagList(LogTag.PROG), ex, "system");
         this.HasError = true;
         return null;
       }
@@ -936,19 +934,19 @@ namespace FENROBEX.Site.Jobs
         {
           string errorMessage = string.Format("Component '{0}' is not reachable", unreachableComponent);
           JobUtils.AddJobErrorEvent_ComponentNotAvailable(this.JobName, this.JobDescription, this.JobInstanceID, unreachableComponent, errorMessage, this.DAL);
-          this.Logger.Report(LogType.WARNING, errorMessage, SolsaVelLog.TagList(LogTag.PROG), "system");
+          this.Logger.Report(LogType.Warning, errorMessage, SolsaVelLog.TagList(LogTag.PROG), "system");
         }
         foreach (var componentWithNoData in NodeDataChecker.ComponentsWithNoBinaryData)
         {
           string errorMessage = "Data missing in component '" + componentWithNoData + "'";
           JobUtils.AddJobErrorEvent_ErrorDataMissingInComponent(this.JobName, this.JobDescription, this.JobInstanceID, componentWithNoData, 0, errorMessage, this.DAL);
-          this.Logger.Report(LogType.WARNING, errorMessage, SolsaVelLog.TagList(LogTag.PROG), "system");
+          this.Logger.Report(LogType.Warning, errorMessage, SolsaVelLog.TagList(LogTag.PROG), "system");
         }
 
         if (NodeDataChecker.ComponentsWithBinaryData.Count == 0)
         {
           string logMessage = "Non of the components contain enough data. COMTRADE file will not be created.";
-          this.Logger.Report(LogType.WARNING, logMessage, SolsaVelLog.TagList(LogTag.PROG), "system");
+          this.Logger.Report(LogType.Warning, logMessage, SolsaVelLog.TagList(LogTag.PROG), "system");
 
           // A cancel here only skips the partial-data reports. OnExecute checks IsCanceled again
           // before it writes anything.
@@ -988,8 +986,8 @@ namespace FENROBEX.Site.Jobs
         NumberOfPoints,
         Parameters,
         new List<string>(1) { PhysicalName },
-        this.ComponentPhysicalName,
-        Priority: 0, IsAsync: false);
+        this.ComponentPhysicalName);
+      Fenrobex_Get_Graphs_Request.Priority = FENROBEXRequest.RequestPriority.High;
 
       FENROBEXResponse fenrobexResponse;
       try
@@ -1000,7 +998,7 @@ namespace FENROBEX.Site.Jobs
       {
         string errorMessage = "Could not retrive data from node " + PhysicalName;
         JobUtils.AddJobErrorEvent_ErrorGetDataFromComponent(this.JobName, this.JobDescription, this.JobInstanceID, PhysicalName, errorMessage + " " + e.Message, this.DAL);
-        this.Logger.Report(LogType.ERROR, errorMessage, SolsaVelLog.TagList(LogTag.PROG), e, "system");
+        this.Logger.Report(LogType.Error, errorMessage, SolsaVelLog.TagList(LogTag.PROG), e, "system");
         this.HasError = true;
         return null;
       }
@@ -1009,7 +1007,7 @@ namespace FENROBEX.Site.Jobs
       {
         string errorMessage = "Node data is missing in node " + PhysicalName;
         JobUtils.AddJobErrorEvent_ErrorDataMissingInComponent(this.JobName, this.JobDescription, this.JobInstanceID, PhysicalName, 0, errorMessage, this.DAL);
-        this.Logger.Report(LogType.WARNING, errorMessage, SolsaVelLog.TagList(LogTag.PROG), "system");
+        this.Logger.Report(LogType.Warning, errorMessage, SolsaVelLog.TagList(LogTag.PROG), "system");
         return null;
       }
 
@@ -1043,7 +1041,7 @@ namespace FENROBEX.Site.Jobs
         catch (Exception ex)
         {
           string msg = "Could not create directory '" + filePath + "'. PQDIF job will not continue.";
-          this.Logger.Report(LogType.ERROR, msg, SolsaVelLog.TagList(LogTag.PROG), ex, "system");
+          this.Logger.Report(LogType.Error, msg, SolsaVelLog.TagList(LogTag.PROG), ex, "system");
           JobUtils.AddJobErrorEvent(this.JobName, this.JobInstanceID, this.JobDescription, msg + " " + ex.Message, this.DAL);
           this.HasError = true;
           throw new GeneralJobExecutionException(ExecutionContext, msg, ex);
@@ -1089,7 +1087,7 @@ namespace FENROBEX.Site.Jobs
       {
         // shouldn't get here but just to make sure
         string message = "No templates were specified in the Templates collection";
-        this.Logger.Report(LogType.ERROR, message, SolsaVelLog.TagList(LogTag.PROG), "system");
+        this.Logger.Report(LogType.Error, message, SolsaVelLog.TagList(LogTag.PROG), "system");
         JobUtils.AddJobErrorEvent_JobConfigurationError(this.JobName, this.JobInstanceID, this.JobDescription, "Templates", message, this.DAL);
         throw new InvalidOperationException(message);
       }
@@ -1108,7 +1106,7 @@ namespace FENROBEX.Site.Jobs
         else
         {
           string message = string.Format("Template {0} not found", templatID);
-          this.Logger.Report(LogType.ERROR, message, SolsaVelLog.TagList(LogTag.PROG), "system");
+          this.Logger.Report(LogType.Error, message, SolsaVelLog.TagList(LogTag.PROG), "system");
           JobUtils.AddJobErrorEvent_JobConfigurationError(this.JobName, this.JobInstanceID, this.JobDescription, "Templates", message, this.DAL);
           this.HasError = true;
         }
@@ -1117,7 +1115,7 @@ namespace FENROBEX.Site.Jobs
       if (templates.Count == 0)
       {
         string message = "None of the templates specified were found in the database";
-        this.Logger.Report(LogType.ERROR, message, SolsaVelLog.TagList(LogTag.PROG), "system");
+        this.Logger.Report(LogType.Error, message, SolsaVelLog.TagList(LogTag.PROG), "system");
         throw new InvalidOperationException(message);
       }
 
@@ -1139,7 +1137,7 @@ namespace FENROBEX.Site.Jobs
       if (string.IsNullOrEmpty(dataContext))
       {
         string message = "DataContext not defined. DataContext can have to following values: WholeTimePeriod / EventsOnly";
-        this.Logger.Report(LogType.ERROR, message, SolsaVelLog.TagList(LogTag.PROG), "system");
+        this.Logger.Report(LogType.Error, message, SolsaVelLog.TagList(LogTag.PROG), "system");
         JobUtils.AddJobErrorEvent_JobConfigurationError(this.JobName, this.JobInstanceID, this.JobDescription, "DataContext", message, this.DAL);
         throw new GeneralJobExecutionException(ExecutionContext, message);
       }
@@ -1150,7 +1148,7 @@ namespace FENROBEX.Site.Jobs
       {
         string message = "DataContext '" + dataContext + "' not supported";
         JobUtils.AddJobErrorEvent_JobConfigurationError(this.JobName, this.JobInstanceID, this.JobDescription, "DataContext", message, this.DAL);
-        this.Logger.Report(LogType.ERROR, message, SolsaVelLog.TagList(LogTag.PROG), "system");
+        this.Logger.Report(LogType.Error, message, SolsaVelLog.TagList(LogTag.PROG), "system");
         throw new InvalidOperationException(message);
       }
 

@@ -9,9 +9,7 @@ using FENROBEX.PQDif.Data;
 using FENROBEX.PQDif.PQDifBinary;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Server.Common.Data.Event;
-using FENROBEX.Server.Common.Data.Graph;
 using FENROBEX.Server.Common.RequestResponse.Node.Graph;
-using FENROBEX.Server.Site.Export.PQDIFExport;
 using Phase = FENROBEX.PQDif.Phase;
 using SeriesValueType = FENROBEX.PQDif.SeriesValueType;
 
@@ -85,7 +83,7 @@ namespace FENROBEX.Site.Jobs
 
                         // Event exports are tagged as Simulation data sources, and trend exports
                         // as a single meter.
-                        pqdifWriter.DataSourceTypeID = exportSettings.WriteAsEvent == true ? DataSourceTypeID.Simulation : DataSourceTypeID.MeterSingle;
+                        pqdifWriter.DataSourceTypeID = exportSettings.WriteAsEvent == true ? DataSourceTypeID.SIMULATE : DataSourceTypeID.MEASURE;
                         pqdifWriter.DataSourceLocation = exportSettings.GraphResponse.NodeVirtualName;
                         pqdifWriter.DataSourceOwner = exportSettings.GraphResponse.NodeVirtualName;
 
@@ -100,7 +98,7 @@ namespace FENROBEX.Site.Jobs
                         {
                             // Event codes that are not mapped become NoEvent.
                             parameterList.DisturbanceCategory = GetDisturbanceCategoryFromEventCode(exportSettings.Event.Code);
-                            parameterList.TriggerMethod = TriggerMethod.Triggered;
+                            parameterList.TriggerMethod = TriggerMethod.ID_TRIGGER_METH_CHANNEL;
                             if(exportSettings.Event is PQEvent)
                             {
                                 PQEvent e = exportSettings.Event as PQEvent;
@@ -124,14 +122,14 @@ namespace FENROBEX.Site.Jobs
                         }
                         else
                         {
-                            _logger.Report(LogType.ERROR, "PQDifExport.ExportToPQDif:Response is empty", SolsaVelLog.TagList(LogTag.COMMON), "system");
+                            _logger.Report(LogType.Error, "PQDifExport.ExportToPQDif:Response is empty", SolsaVelLog.TagList(LogTag.COMMON), "system");
                         }
                     }
                 }
             }
             catch (Exception exception)
             {
-                _logger.Report(LogType.ERROR, string.Format("PQDifExport.ExportToPQDif:Failed to export to PQDIF format {0}", exception), SolsaVelLog.TagList(LogTag.COMMON), exception, "system");
+                _logger.Report(LogType.Error, string.Format("PQDifExport.ExportToPQDif:Failed to export to PQDIF format {0}", exception), SolsaVelLog.TagList(LogTag.COMMON), exception, "system");
                 // The exception is logged and then passed on to the caller, so a failed export
                 // never returns normally.
                 throw exception;
@@ -239,7 +237,7 @@ namespace FENROBEX.Site.Jobs
                             // In event mode, every vector of a procedural-value parameter is
                             // written as a plain Value, whatever its min/max/avg key.
                             case QuantityCharacteristics.ProceduralValue:
-                                attribute = SeriesValueType.Value;
+                                attribute = SeriesValueType.ID_SERIES_VALUE_TYPE_VAL;
                                 break;
                             default:
                                 break;
@@ -304,7 +302,7 @@ namespace FENROBEX.Site.Jobs
             parameterList.StartTime = exportSettings.GraphResponse.StartTime.Add(exportSettings.GraphResponse.UTCTimeOffset);
             parameterList.EndTime = exportSettings.GraphResponse.EndTime.Add(exportSettings.GraphResponse.UTCTimeOffset);
             parameterList.ObservationName = PQDIF_APPLICATION;
-            parameterList.TriggerMethod = TriggerMethod.Unspecified;
+            parameterList.TriggerMethod = TriggerMethod.ID_TRIGGER_METH_NONE;
             if (exportSettings.WriteAsEvent)
             {
                 // For an event, the trigger time is the start of the graph window. For a trend
@@ -328,12 +326,12 @@ namespace FENROBEX.Site.Jobs
         {
             switch(eventCode)
             {
-                case EventCode.VoltageSag:
+                case EventCode.G4K_PQ_VOLT_DIP:
                     return DisturbanceCategoryID.Sag;
-                case EventCode.VoltageSwell:
+                case EventCode.G4K_PQ_OVER_VOLT:
                     return DisturbanceCategoryID.Swell;
-                case EventCode.Interruption:
-                    return DisturbanceCategoryID.MomemtaryInteruption;
+                case EventCode.G4K_PQ_VOLT_SHORT_INTERUPTION:
+                    return DisturbanceCategoryID.ID_DISTURB_1159_SHORTDUR_MOMENT_INTERRUPT;
                 case EventCode.UnderVoltage:
                     return DisturbanceCategoryID.UndervoltageUnspecified;
                 case EventCode.Under_CurrentWithoutVoltage:
@@ -350,12 +348,12 @@ namespace FENROBEX.Site.Jobs
                     return DisturbanceCategoryID.Cat3_3_Overvoltage_Voltage_and_Current;
                 case EventCode.Over_CurrentWithVoltage:
                     return DisturbanceCategoryID.Cat1_2_OverCurrent_ReducedVoltage;
-                case EventCode.SwitchingTransient:
+                case EventCode.G4K_PQ_VOLT_TRANSIENT:
                     return DisturbanceCategoryID.Cat1_1_SwitchingTransient;
-                case EventCode.Spike:
-                    return DisturbanceCategoryID.Trasient;
+                case EventCode.G4K_PQ_VOLT_IMPULSE:
+                    return DisturbanceCategoryID.ID_DISTURB_1159_TRANSIENT;
                 default:
-                    return DisturbanceCategoryID.NoEvent;
+                    return DisturbanceCategoryID.ID_DISTURB_1159_NONE;
             }
 
         }
@@ -435,13 +433,13 @@ namespace FENROBEX.Site.Jobs
             switch (key.ToLower(CultureInfo.InvariantCulture))
             {
                 case "min":
-                    return SeriesValueType.Min;
+                    return SeriesValueType.ID_SERIES_VALUE_TYPE_MIN;
                 case "max":
-                    return SeriesValueType.Max;
+                    return SeriesValueType.ID_SERIES_VALUE_TYPE_MAX;
                 case "avg":
-                    return SeriesValueType.Average;
+                    return SeriesValueType.ID_SERIES_VALUE_TYPE_AVG;
             }
-            return SeriesValueType.Value;
+            return SeriesValueType.ID_SERIES_VALUE_TYPE_VAL;
         }
 
         private IList<double> CreateTimeVector(DateTime start, DateTime end, int numberOfPoints)
@@ -465,10 +463,10 @@ namespace FENROBEX.Site.Jobs
             // DataSeriesList.
             DataParameter dataParameter = new DataParameter(IsGroupParameter(graph));
             dataParameter.ChannelName = graph.PQSCADAParameterCode;
-            dataParameter.QuantityTypeID = QuantityTypeID.Unspecified;
+            dataParameter.QuantityTypeID = QuantityTypeID.ID_QT_VALUELOG;
 
             string stringMeasured = response.ParameterCodeToPQDIFQuantityMeasured(graph.ParameterCode);
-            QuantityMeasured quatityMeasured = QuantityMeasured.Unspecified;
+            QuantityMeasured quatityMeasured = QuantityMeasured.ID_QM_NONE;
             // When a mapped name does not parse as the enum, the value set by the DataParameter
             // constructor is kept.
             if (Enum.TryParse(stringMeasured, out quatityMeasured))
@@ -476,7 +474,7 @@ namespace FENROBEX.Site.Jobs
                 dataParameter.QuantityMeasuredID = quatityMeasured;
             }
 
-            Phase phase = FENROBEX.PQDif.Phase.Unspecified;
+            Phase phase = FENROBEX.PQDif.Phase.ID_PHASE_NONE;
             string phaseString = response.ParameterCodeToPQDIFPhase(graph.ParameterCode);
             if(Enum.TryParse(phaseString, out phase))
             {
@@ -484,7 +482,7 @@ namespace FENROBEX.Site.Jobs
             }
 
             string group = response.ParameterCodeToPQDIFGroup(graph.ParameterCode);
-            QuantityCharacteristics quantityCharacteristics = QuantityCharacteristics.Unspecified;
+            QuantityCharacteristics quantityCharacteristics = QuantityCharacteristics.ID_QC_NONE;
             if(Enum.TryParse(group, out quantityCharacteristics))
             {
                 dataParameter.QuantityCharacteristicID = quantityCharacteristics;
@@ -492,15 +490,15 @@ namespace FENROBEX.Site.Jobs
 
              // Every parameter is stored with the same storage method, and its time axis is always
              // in seconds.
-             dataParameter.StorageMethodID = SeriesMethod.RandomIntervalUniformAmplitude;
+             dataParameter.StorageMethodID = SeriesMethod.ID_SERIES_METHOD_VALUES;
 
             string quantityUnits = response.ParameterCodeToPQDIFQuantityUnit(graph.ParameterCode);
-            QuantityUnits quantityUnitsPq = QuantityUnits.NotApplicable;
+            QuantityUnits quantityUnitsPq = QuantityUnits.ID_QU_NONE;
             if(Enum.TryParse(quantityUnits, out quantityUnitsPq))
             {
                 dataParameter.QuantityUnitsID = quantityUnitsPq;
             }
-            dataParameter.TimeQuantityUnitsID = QuantityUnits.Seconds;
+            dataParameter.TimeQuantityUnitsID = QuantityUnits.ID_QU_SECONDS;
             
 
             return dataParameter;
@@ -544,30 +542,30 @@ namespace FENROBEX.Site.Jobs
             {
                 if(phaseA)
                 {
-                    phases.Add(PQDif.Phase.AB);
+                    phases.Add(PQDif.Phase.ID_PHASE_AB);
                 }
                 if (phaseB)
                 {
-                    phases.Add(PQDif.Phase.BC);
+                    phases.Add(PQDif.Phase.ID_PHASE_BC);
                 }
                 if (phaseC)
                 {
-                    phases.Add(PQDif.Phase.CA);
+                    phases.Add(PQDif.Phase.ID_PHASE_CA);
                 }
             }
             else
             {
                 if(phaseA)
                 {
-                    phases.Add(PQDif.Phase.A);
+                    phases.Add(PQDif.Phase.ID_PHASE_AN);
                 }
                 if(phaseB)
                 {
-                    phases.Add(PQDif.Phase.B);
+                    phases.Add(PQDif.Phase.ID_PHASE_BN);
                 }
                 if(phaseC)
                 {
-                    phases.Add(PQDif.Phase.C);
+                    phases.Add(PQDif.Phase.ID_PHASE_CN);
                 }
             }
             return phases;

@@ -1,12 +1,10 @@
 using FENROBEX.Server.Common.Data.Event;
 using FENROBEX.Server.Common.Jobs;
-using FENROBEX.Server.Common.PQDif;
 using FENROBEX.Server.Common.RequestResponse;
 using FENROBEX.Server.Common.RequestResponse.Node;
 using FENROBEX.Server.Common.RequestResponse.Node.Graph;
 using FENROBEX.Server.Common.RequestResponse.Utils;
 using FENROBEX.Site.Common.Configuration;
-using FENROBEX.Site.PQDif;
 
 namespace FENROBEX.Site.Jobs
 {

@@ -12,8 +12,6 @@ using FENROBEX.DBFramework;
 using System.Globalization;
 using System.Collections.Generic;
 using FENROBEX.Server.Common.SolsaVel;
-using FENROBEX.Server.Common.Schedule;
-using FENROBEX.Server.Common.Jobs.Job;
 using FENROBEX.Server.Common.Data.Event;
 using FENROBEX.Server.Common.RequestResponse.Common;
 using FENROBEX.Server.Common.NotificationService;
@@ -22,7 +20,6 @@ using FENROBEX.Server.Common.Jobs;
 using FENROBEX.Server.Common.Data.EventTemplates;
 using FENROBEX.Server.Common.Node;
 using FENROBEX.Server.Common.RequestResponse.Node;
-using FENROBEX.Server.Common.CommonExceptions;
 using FENROBEX.Server.Common.Exceptions;
 #endregion
 
@@ -102,7 +99,7 @@ namespace FENROBEX.Site.Jobs
             }
             catch (Exception e)
             {
-                Logger.Report(LogType.ERROR, e.Message, SolsaVelLog.TagList(LogTag.SYSTEM, LogTag.PQ_DATA_FILES), e, "system");
+                Logger.Report(LogType.Error, e.Message, SolsaVelLog.TagList(LogTag.System, LogTag.PQ_DATA_FILES), e, "system");
                 JobUtils.AddJobErrorEvent_JobConfigurationError(JobName, JobInstanceID, JobDescription, "Prefix", e.Message, DAL);
                 HasError = true;
             }
@@ -111,7 +108,7 @@ namespace FENROBEX.Site.Jobs
             if (String.IsNullOrEmpty(_FilePrefix))
             {
                 String msg = "FilePrefix not defined for the PQZIP export job.";
-                Logger.Report(LogType.ERROR, msg, SolsaVelLog.TagList(LogTag.SYSTEM, LogTag.PQ_DATA_FILES), "system");
+                Logger.Report(LogType.Error, msg, SolsaVelLog.TagList(LogTag.System, LogTag.PQ_DATA_FILES), "system");
                 JobUtils.AddJobErrorEvent_JobConfigurationError(JobName, JobInstanceID, JobDescription, "Prefix", msg, DAL);
                 throw new GeneralJobExecutionException(ExecutionContext, msg, null);
             }
@@ -119,7 +116,7 @@ namespace FENROBEX.Site.Jobs
             if (String.IsNullOrEmpty(_FileName))
             {
                 String msg = "FileName not defined for the PQZIP export job. Use the Properties to pass the FileName.";
-                Logger.Report(LogType.ERROR, msg, SolsaVelLog.TagList(LogTag.SYSTEM, LogTag.PQ_DATA_FILES), "system");
+                Logger.Report(LogType.Error, msg, SolsaVelLog.TagList(LogTag.System, LogTag.PQ_DATA_FILES), "system");
                 JobUtils.AddJobErrorEvent_JobConfigurationError(JobName, JobInstanceID, JobDescription, "FileName", msg, DAL);
                 throw new GeneralJobExecutionException(ExecutionContext, msg, null);
             }
@@ -129,7 +126,7 @@ namespace FENROBEX.Site.Jobs
                 String msg = "No ComponentsList was defined for the PQZIP export job.";
                 JobUtils.AddJobErrorEvent_JobConfigurationError(JobName, JobInstanceID, JobDescription, "Components", msg, DAL);
 
-                Logger.Report(LogType.ERROR, msg, SolsaVelLog.TagList(LogTag.SYSTEM, LogTag.PQ_DATA_FILES), "system");
+                Logger.Report(LogType.Error, msg, SolsaVelLog.TagList(LogTag.System, LogTag.PQ_DATA_FILES), "system");
                 throw new InvalidOperationException(msg);
             }
             // Configure sets Progress to 0.15, and passing this check raises it to 0.2. BuildFiles
@@ -140,7 +137,7 @@ namespace FENROBEX.Site.Jobs
 
         public void Configure(FENROBEX.Server.Common.Jobs.EventTriggeredJobs.JobExecutionContext Context)
         {
-            Status = JobStatus.Configuring;
+            Status = JobStatus.Initializing;
             EventContext = Context;
             Logger = (SolsaVelLog)Context.GlobalObjects["Logger"].Target;
             DAL = (IDAL)Context.GlobalObjects["DAL"].Target;
@@ -150,7 +147,7 @@ namespace FENROBEX.Site.Jobs
             JobDescription = Context.JobDetails.Description;
             JobInstanceID = Context.JobInstanceID;
             DataRootDirectory = GetDataRootDirectory(Site, Context.JobDetails.JobParameters);
-            Status = JobStatus.Running;
+            Status = JobStatus.Working_Processing;
             
             FENROBEX.Server.Common.Data.Event.EventBase eventOnly = RetrieveTriggeringEvent(Context.TriggeredEventInfo.EventID, Context.TriggeredEventInfo.SourceComponentName);
             BaseEvent = eventOnly;
@@ -176,7 +173,7 @@ namespace FENROBEX.Site.Jobs
 
         public void Configure(FENROBEX.Scheduler.JobExecutionContext context)
         {
-            Status = JobStatus.Configuring;
+            Status = JobStatus.Initializing;
             
             SchedulerContext = context;
             DAL = (IDAL)context.GlobalObjects["DAL"].Target;
@@ -187,7 +184,7 @@ namespace FENROBEX.Site.Jobs
             JobDescription = context.JobDetail.Description;
             JobInstanceID = context.JobInstanceID;
             DataRootDirectory = GetDataRootDirectory(Site, context.JobDetail.JobParameters);
-            Status = JobStatus.Running;
+            Status = JobStatus.Working_Processing;
             
             TimeFrameDefinition timeFrame = CalculateTimeFrame(context);
 
@@ -233,7 +230,7 @@ namespace FENROBEX.Site.Jobs
             // temporary ".PQZIP_" extension.
             for (int i = 0; i < _TimePeriods.Count; i++)
             {
-                Status = JobStatus.Processing;
+                Status = JobStatus.Working_Processing;
                 TimePeriod timePeriod = _TimePeriods[i];
                 if (IsCanceled)
                 {
@@ -320,7 +317,7 @@ namespace FENROBEX.Site.Jobs
                         continue;
                     }
                     String error = "No events exists for node" + path + "in relevant time span";
-                    Logger.Report(LogType.WARNING, error, SolsaVelLog.TagList(LogTag.SYSTEM), "system");
+                    Logger.Report(LogType.Warning, error, SolsaVelLog.TagList(LogTag.System), "system");
                     JobUtils.AddJobErrorEvent_ErrorDataMissingInComponent(JobName, JobDescription, JobInstanceID, path, 0d, error, DAL);
                 }
             }
@@ -337,7 +334,7 @@ namespace FENROBEX.Site.Jobs
             catch
             {
                 String error = "Could not retrieve events from '" + NodePhysicalName + "'.";
-                Logger.Report(LogType.WARNING, error, SolsaVelLog.TagList(LogTag.SYSTEM), "system");
+                Logger.Report(LogType.Warning, error, SolsaVelLog.TagList(LogTag.System), "system");
                 JobUtils.AddJobErrorEvent_ErrorGetDataFromComponent(JobName, JobDescription, JobInstanceID, NodePhysicalName, error, DAL);
                 HasError = true;
                 return null;
@@ -351,13 +348,13 @@ namespace FENROBEX.Site.Jobs
             if (templatesIDs == null)
             {
                 String error = "Invalid syntax in Templates collection. The Templates collection should contain a list of TemplateID int values seperated by commas ','";
-                Logger.Report(LogType.INFORMATION, error, SolsaVelLog.TagList(LogTag.SYSTEM), "system");
+                Logger.Report(LogType.Information, error, SolsaVelLog.TagList(LogTag.System), "system");
                 throw new ArgumentNullException(error);
             }
             if (templatesIDs.Count == 0)
             {
                 const string ERROR = "No templates were specified in the Templates collection";
-                Logger.Report(LogType.ERROR, ERROR, SolsaVelLog.TagList(LogTag.SYSTEM), "system");
+                Logger.Report(LogType.Error, ERROR, SolsaVelLog.TagList(LogTag.System), "system");
                 throw new InvalidOperationException(ERROR);
             }
             List<EventTemplate> templates = new List<EventTemplate>(templatesIDs.Count);
@@ -370,14 +367,14 @@ namespace FENROBEX.Site.Jobs
                     continue;
                 }
                 String error = string.Format("Template {0} not found", templateID);
-                Logger.Report(LogType.ERROR, error, SolsaVelLog.TagList(LogTag.SYSTEM), "system");
+                Logger.Report(LogType.Error, error, SolsaVelLog.TagList(LogTag.System), "system");
                 JobUtils.AddJobErrorEvent_JobConfigurationError(JobName, JobInstanceID, JobDescription, "Templates", error, DAL);
                 HasError = true;
             }
             if (templates.Count == 0)
             {
                 const string ERROR = "None of the templates specified were found in the database";
-                Logger.Report(LogType.ERROR, ERROR, SolsaVelLog.TagList(LogTag.SYSTEM), "system");
+                Logger.Report(LogType.Error, ERROR, SolsaVelLog.TagList(LogTag.System), "system");
                 throw new InvalidOperationException(ERROR);
             }
             return templates;
@@ -389,7 +386,7 @@ namespace FENROBEX.Site.Jobs
             if (string.IsNullOrEmpty(dataContext))
             {
                 const string ERROR = "DataContext not defined. DataContext can have to following values: WholeTimePeriod / EventsOnly";
-                Logger.Report(LogType.ERROR, ERROR, SolsaVelLog.TagList(LogTag.SYSTEM), "system");
+                Logger.Report(LogType.Error, ERROR, SolsaVelLog.TagList(LogTag.System), "system");
                 JobUtils.AddJobErrorEvent_JobConfigurationError(JobName, JobInstanceID, JobDescription, "DataContext", ERROR, DAL);
                 // An empty DataContext is logged but still defaults to WholeTimePeriod. An unknown
                 // value throws.
@@ -399,7 +396,7 @@ namespace FENROBEX.Site.Jobs
             {
                 String error = string.Format("DataContext '{0}' not supported", dataContext);
                 JobUtils.AddJobErrorEvent_JobConfigurationError(JobName, JobInstanceID, JobDescription, "DataContext", error, DAL);
-                Logger.Report(LogType.ERROR, error, SolsaVelLog.TagList(LogTag.SYSTEM), "system");
+                Logger.Report(LogType.Error, error, SolsaVelLog.TagList(LogTag.System), "system");
                 throw new InvalidOperationException(error);
             }
 
@@ -414,7 +411,7 @@ namespace FENROBEX.Site.Jobs
             {
                 const string ERROR = "TimeFrameDetails not defined.";
                 JobUtils.AddJobErrorEvent_JobConfigurationError(JobName, JobInstanceID, JobDescription, "TimeFrameDetails", ERROR, DAL);
-                Logger.Report(LogType.ERROR, ERROR, SolsaVelLog.TagList(LogTag.SYSTEM), "system");
+                Logger.Report(LogType.Error, ERROR, SolsaVelLog.TagList(LogTag.System), "system");
                 throw new InvalidOperationException(ERROR);
             }
             return timeFrame;
@@ -428,7 +425,7 @@ namespace FENROBEX.Site.Jobs
             {
                 const string ERROR = "Could not run PQZIP job because the 'ScheduledFireTimeUtc' is unknown";
                 JobUtils.AddJobErrorEvent(JobName, JobInstanceID, JobDescription, ERROR, DAL);
-                Logger.Report(LogType.ERROR, ERROR, SolsaVelLog.TagList(LogTag.SYSTEM), "system");
+                Logger.Report(LogType.Error, ERROR, SolsaVelLog.TagList(LogTag.System), "system");
                 throw new GeneralJobExecutionException(ExecutionContext, ERROR);
             }
             JobUtils.CalculateEffectiveTimeSpan(TimeFrame, context.ScheduledFireTimeUtc.Value, out StartTime, out EndTime);
@@ -503,7 +500,7 @@ namespace FENROBEX.Site.Jobs
                 // marked as an error instead.
                 if (tempFileName.Length > 260)
                 {
-                    Logger.Report(LogType.ERROR, "Name is too long :  " + tempFileName, SolsaVelLog.TagList(LogTag.SYSTEM), "system");
+                    Logger.Report(LogType.Error, "Name is too long :  " + tempFileName, SolsaVelLog.TagList(LogTag.System), "system");
                     JobUtils.AddJobErrorEvent(JobName, JobInstanceID, JobDescription, "Name is too long :  " + tempFileName, DAL);
                     HasError = true;
                 }
@@ -517,7 +514,7 @@ namespace FENROBEX.Site.Jobs
                         // last period.
                         using (FileStream fs = new FileStream(tempFileName, FileMode.Append, FileAccess.Write))
                         {
-                            Status = JobStatus.Running;
+                            Status = JobStatus.Working_Processing;
                             IPQSNode node = RetrieveTriggeringNode(path);
                             DateTime ChunkStartTime = Args.TimePeriod.StartTime;
                             DateTime ChunkEndTime = CalculateChunkEndTime(ChunkStartTime, Args.TimePeriod.EndTime);
@@ -531,7 +528,7 @@ namespace FENROBEX.Site.Jobs
                                     return;
                                 }
                                 String message = "Fetching binary data from '" + physicalName + "' : " + ChunkStartTime.ToString(CultureInfo.InvariantCulture) + " to " + ChunkEndTime.ToString(CultureInfo.InvariantCulture);
-                                Logger.Report(LogType.FULL, message, SolsaVelLog.TagList(LogTag.SYSTEM), "system");
+                                Logger.Report(LogType.FULL, message, SolsaVelLog.TagList(LogTag.System), "system");
                                 PQZIPDataResponse response = GetPQZIPDataFromNodes(ChunkStartTime, ChunkEndTime, Args.IncludeFileHeader, Args.IncludeDefaultInfoRecord, physicalName, node, out FatalErrorOccured);
                                 // A failed fetch stops this component. The `continue` further down
                                 // skips its rename and attachment, so no file is produced for a
@@ -555,7 +552,7 @@ namespace FENROBEX.Site.Jobs
                                     if (!nextBinaryDataTime.HasValue && !nextEventTime.HasValue && !nextEventBasedDataTime.HasValue)
                                     {
                                         message = "No more data is available.";
-                                        Logger.Report(LogType.FULL, message, SolsaVelLog.TagList(LogTag.SYSTEM), "system");
+                                        Logger.Report(LogType.FULL, message, SolsaVelLog.TagList(LogTag.System), "system");
                                         break;
                                     }
                                     // The node reports a next time equal to the chunk start, or
@@ -572,7 +569,7 @@ namespace FENROBEX.Site.Jobs
                                             ChunkEndTime = Args.TimePeriod.EndTime;
                                         }
                                         message = "Data not available. Error getting next available data. Moving to next chunk.";
-                                        Logger.Report(LogType.WARNING, message, SolsaVelLog.TagList(LogTag.SYSTEM), "system");
+                                        Logger.Report(LogType.Warning, message, SolsaVelLog.TagList(LogTag.System), "system");
                                     }
                                     else
                                     {
@@ -606,7 +603,7 @@ namespace FENROBEX.Site.Jobs
                                         ChunkStartTime = nextTime;
                                         ChunkEndTime = CalculateChunkEndTime(ChunkStartTime, Args.TimePeriod.EndTime);
                                         message = "Data not available. Skipping to " + ChunkStartTime.ToString(CultureInfo.InvariantCulture);
-                                        Logger.Report(LogType.FULL, message, SolsaVelLog.TagList(LogTag.SYSTEM), "system");
+                                        Logger.Report(LogType.FULL, message, SolsaVelLog.TagList(LogTag.System), "system");
                                     }
                                 }
                                 else
@@ -639,7 +636,7 @@ namespace FENROBEX.Site.Jobs
                     }
                     catch (UnauthorizedAccessException ex)
                     {
-                        Logger.Report(LogType.ERROR, ex.Message, SolsaVelLog.TagList(LogTag.SYSTEM), ex, "system");
+                        Logger.Report(LogType.Error, ex.Message, SolsaVelLog.TagList(LogTag.System), ex, "system");
                         HasError = true;
                     }
                     if (IsCanceled)
@@ -665,12 +662,12 @@ namespace FENROBEX.Site.Jobs
                             File.Move(tempFileName, fullFileName);
                             JobUtils.AddJobEvent_WriteFile(JobName, JobDescription, JobInstanceID, fullFileName, DAL);
                             String message = "PQZIP file '" + fullFileName + "' was created successfully";
-                            Logger.Report(LogType.INFORMATION, message, SolsaVelLog.TagList(LogTag.SYSTEM), "system");
+                            Logger.Report(LogType.Information, message, SolsaVelLog.TagList(LogTag.System), "system");
                         }
                         catch (FileNotFoundException ex)
                         {
                             String error = "PQZIP file was not created";
-                            Logger.Report(LogType.ERROR, error, SolsaVelLog.TagList(LogTag.SYSTEM), ex, "system");
+                            Logger.Report(LogType.Error, error, SolsaVelLog.TagList(LogTag.System), ex, "system");
                             HasError = true;
                             continue;
                         }
@@ -678,7 +675,7 @@ namespace FENROBEX.Site.Jobs
                         {
                             String error = "PQZIP file was created but it's extention could not be changed to 'pqd'";
                             JobUtils.AddJobErrorEvent(JobName, JobInstanceID, JobDescription, error + " " + ex.Message, DAL);
-                            Logger.Report(LogType.ERROR, error, SolsaVelLog.TagList(LogTag.SYSTEM), ex, "system");
+                            Logger.Report(LogType.Error, error, SolsaVelLog.TagList(LogTag.System), ex, "system");
                             HasError = true;
                             continue;
                         }
@@ -717,9 +714,9 @@ namespace FENROBEX.Site.Jobs
                 // Each of the three queries returns null when that kind of data is absent. The
                 // loop that calls this treats all three null as the end of the data for this
                 // device.
-                NextAvailableBinaryDataStartTime = (DateTime?)node.RequestOperation(OperationRequestType.GetBinaryDataNextDate, parameters);
-                NextAvailableEventStartTime = (DateTime?)node.RequestOperation(OperationRequestType.GetEventNextDate, parameters);
-                NextAvailableEventBasedDataStartTime = (DateTime?)node.RequestOperation(OperationRequestType.GetEventBasedBinaryDataNextDate, parameters);
+                NextAvailableBinaryDataStartTime = (DateTime?)node.RequestOperation(OperationRequestType.DAL_GetFirstAvailableBinaryDataStartTime, parameters);
+                NextAvailableEventStartTime = (DateTime?)node.RequestOperation(OperationRequestType.DAL_GetFirstAvailableEventStartTime, parameters);
+                NextAvailableEventBasedDataStartTime = (DateTime?)node.RequestOperation(OperationRequestType.DAL_GetFirstAvailableEventBasedDataStartTime, parameters);
 
                 // DateTime.MinValue, or a time equal to the chunk start, is treated as an error.
                 // Either would stop the caller's skip from moving forward.
@@ -751,7 +748,7 @@ namespace FENROBEX.Site.Jobs
             catch (Exception ex)
             {
                 String error = "Data not available. Error getting next available data. Moving to next chunk.";
-                Logger.Report(LogType.ERROR, error, SolsaVelLog.TagList(LogTag.SYSTEM), ex, "system");
+                Logger.Report(LogType.Error, error, SolsaVelLog.TagList(LogTag.System), ex, "system");
                 ErrorGettingNextAvailableData = true;
                 HasError = true;
                 return;
@@ -768,7 +765,7 @@ namespace FENROBEX.Site.Jobs
             catch (Exception ex)
             {
                 String error = "Could not write data to disk.";
-                Logger.Report(LogType.ERROR, error, SolsaVelLog.TagList(LogTag.SYSTEM), ex, "system");
+                Logger.Report(LogType.Error, error, SolsaVelLog.TagList(LogTag.System), ex, "system");
                 JobUtils.AddJobErrorEvent(JobName, JobInstanceID, JobDescription, error + " " + ex.Message, DAL);
                 HasError = true;
                 FatalErrorOccured = true;
@@ -789,11 +786,11 @@ namespace FENROBEX.Site.Jobs
             // chunks are appended unchanged.
             if (IncludeFileHeader)
             {
-                parameters.Add("DataTimeOption", PQZIPExporter.DataTimeOption.UpdateHeader);
+                parameters.Add("DataTimeOption", Server.Common.Node.PQZIPExporter.DataTimeOption.UpdateHeader);
             }
             else
             {
-                parameters.Add("DataTimeOption", PQZIPExporter.DataTimeOption.ChangeNothing);
+                parameters.Add("DataTimeOption", Server.Common.Node.PQZIPExporter.DataTimeOption.ChangeNothing);
             }
 
             PQZIPDataResponse data = null;
@@ -802,12 +799,12 @@ namespace FENROBEX.Site.Jobs
                 // The `as` cast yields null when the node returns some other type. In that case
                 // Error stays false, and the caller reads response.PQZIPData as if a response had
                 // arrived.
-                data = node.RequestOperation(OperationRequestType.GetPQZIPData, parameters) as PQZIPDataResponse;
+                data = node.RequestOperation(OperationRequestType.PQZIPExporter_Export, parameters) as PQZIPDataResponse;
             }
             catch (Exception ex)
             {
                 String error = "Could not retrieve data from " + PhysicalName;
-                Logger.Report(LogType.ERROR, error, SolsaVelLog.TagList(LogTag.SYSTEM), ex, "system");
+                Logger.Report(LogType.Error, error, SolsaVelLog.TagList(LogTag.System), ex, "system");
                 JobUtils.AddJobErrorEvent_ErrorGetDataFromComponent(JobName, JobDescription, JobInstanceID, PhysicalName, error, DAL);
                 HasError = true;
                 Error = true;
@@ -844,7 +841,7 @@ namespace FENROBEX.Site.Jobs
                 catch (Exception ex)
                 {
                     String error = "Could not create directory '" + filePath + "'. PQZIP job will not continue.";
-                    Logger.Report(LogType.ERROR, error, SolsaVelLog.TagList(LogTag.SYSTEM), ex, "system");
+                    Logger.Report(LogType.Error, error, SolsaVelLog.TagList(LogTag.System), ex, "system");
                     JobUtils.AddJobErrorEvent(JobName, JobInstanceID, JobDescription, error + " " + ex.Message, DAL);
                     HasError = true;
                     throw new GeneralJobExecutionException(ExecutionContext, error, ex);
@@ -867,18 +864,18 @@ namespace FENROBEX.Site.Jobs
                 {
                     string error = String.Format("Component '{0}' is not reachable", path);
                     JobUtils.AddJobErrorEvent_ComponentNotAvailable(JobName, JobDescription, JobInstanceID, path, error, DAL);
-                    Logger.Report(LogType.WARNING, error, SolsaVelLog.TagList(LogTag.SYSTEM), "system");
+                    Logger.Report(LogType.Warning, error, SolsaVelLog.TagList(LogTag.System), "system");
                 }
                 foreach (String path in nodesDataChecker.ComponentsWithNoBinaryData)
                 {
                     string error = String.Format("Data missing in component '{0}'", path);
                     JobUtils.AddJobErrorEvent_ErrorDataMissingInComponent(JobName, JobDescription, JobInstanceID, path, 0d, error, DAL);
-                    Logger.Report(LogType.WARNING, error, SolsaVelLog.TagList(LogTag.SYSTEM), "system");
+                    Logger.Report(LogType.Warning, error, SolsaVelLog.TagList(LogTag.System), "system");
                 }
                 if (nodesDataChecker.ComponentsWithBinaryData.Count == 0)
                 {
                     String error = "None of the components contain enough data. PQZIP file will not be created.";
-                    Logger.Report(LogType.WARNING, error, SolsaVelLog.TagList(LogTag.SYSTEM), "system");
+                    Logger.Report(LogType.Warning, error, SolsaVelLog.TagList(LogTag.System), "system");
                 }
                 foreach (KeyValuePair<String, double> kvp in nodesDataChecker.ComponentsWithBinaryData)
                 {

@@ -9,7 +9,7 @@ using FENROBEX.Server.Common.RequestResponse.FENROBEXRequestGroup;
 using FENROBEX.Server.Common.RequestResponse;
 using FENROBEX.Server.Common.RequestResponse.FENROBEXResponseGroup;
 using FENROBEX.Node;
-using FENROBEX.Server.Common.RequestResponse.Common.TimeFrameDefinition;
+using static FENROBEX.Server.Common.RequestResponse.Common.TimeFrameDefinition;
 using FENROBEX.Site.Common.CommonObjects;
 using FENROBEX.Site.Common.Report.PriredorReport;
 
@@ -103,7 +103,7 @@ namespace FENROBEX.Site.Jobs
         {
             _Parameters = Parameters;            
             _CurrentState = StateType.None; 
-            _CurrentSubReportType = PriredorSubReport.SubReport14;
+            _CurrentSubReportType = PriredorSubReport.PCC_OVER_VOLTAGE;
             _CurrentStateCount = 0;
 
             if(!string.IsNullOrEmpty(Parameters.SiteName))
@@ -146,7 +146,7 @@ namespace FENROBEX.Site.Jobs
                     // The chart dictionary is recreated only at the very start of the ReportData
                     // pass (first event, first chart type). Later chart types then add to the same
                     // per-event entries instead of replacing them.
-                    if(_CurrentStateCount == 0 && CurrentChartType == PriredorChartType.ChartPPCC)
+                    if(_CurrentStateCount == 0 && CurrentChartType == PriredorChartType.PCC)
                     {
                         ChartDataResponsforEachEvent = new Dictionary<int, Dictionary<PriredorChartType, List<Graph>>>();
                     }                    
@@ -181,11 +181,11 @@ namespace FENROBEX.Site.Jobs
             // PCC node, because CurrentChartType stays ChartPPCC until ReportData.
             string pccNodePhysical = _Parameters.PCCNodePhysicalName;
 
-            if (CurrentChartType == PriredorChartType.ChartTFR)
+            if (CurrentChartType == PriredorChartType.MSC)
             {
                 pccNodePhysical = _Parameters.TFRNodePhysicalName;
             }
-            else if (CurrentChartType == PriredorChartType.ChartWTC)
+            else if (CurrentChartType == PriredorChartType.WTG)
             {
                 pccNodePhysical = _Parameters.WTGNodePhysicalName;
             }
@@ -358,14 +358,14 @@ namespace FENROBEX.Site.Jobs
                     // GetReportRequest then finishes.
                     if (_CurrentStateCount >= EventsPhaseMergeCollection.Items.Count - 1)
                     {                        
-                        if (CurrentChartType == PriredorChartType.ChartPPCC)
+                        if (CurrentChartType == PriredorChartType.PCC)
                         {
-                            CurrentChartType = PriredorChartType.ChartTFR;
+                            CurrentChartType = PriredorChartType.MSC;
                             _CurrentStateCount = 0;
                         }
-                        else if (CurrentChartType == PriredorChartType.ChartTFR)
+                        else if (CurrentChartType == PriredorChartType.MSC)
                         {
-                            CurrentChartType = PriredorChartType.ChartWTC;
+                            CurrentChartType = PriredorChartType.WTG;
                             _CurrentStateCount = 0;
                         }
                         else
@@ -447,10 +447,10 @@ namespace FENROBEX.Site.Jobs
 
             switch (SubReport)
             {
-                case PriredorSubReport.SubReport14:
+                case PriredorSubReport.PCC_OVER_VOLTAGE:
                     switch(CurrentChartType)
                     {
-                        case PriredorChartType.ChartPPCC:
+                        case PriredorChartType.PCC:
                             foreach (CodesPhase Phase in Event.StartTimePerPhaseCollection.Keys)
                             {
                                 ParametersList.Add(PhaseToCode(CodesGroup.V, Phase));
@@ -465,7 +465,7 @@ namespace FENROBEX.Site.Jobs
                             }
                             break;
 
-                        case PriredorChartType.ChartTFR:
+                        case PriredorChartType.MSC:
                             foreach (CodesPhase Phase in Event.StartTimePerPhaseCollection.Keys)
                             {
                                 ParametersList.Add(PhaseToCode(CodesGroup.V, Phase));
@@ -477,7 +477,7 @@ namespace FENROBEX.Site.Jobs
                             }
                             break;
 
-                        case PriredorChartType.ChartWTC:
+                        case PriredorChartType.WTG:
                             foreach (CodesPhase Phase in Event.StartTimePerPhaseCollection.Keys)
                             {
                                 ParametersList.Add(PhaseToCode(CodesGroup.V, Phase));
@@ -492,10 +492,10 @@ namespace FENROBEX.Site.Jobs
                     }
                     break;
 
-                case PriredorSubReport.SubReport15:
+                case PriredorSubReport.PCC_PF_OUT_LIMIT:
                     switch (CurrentChartType)
                     {
-                        case PriredorChartType.ChartPPCC:
+                        case PriredorChartType.PCC:
                             foreach (CodesPhase Phase in Event.StartTimePerPhaseCollection.Keys)
                             {
                                 ParametersList.Add(CodesGroup.VLLAVG.ToString() + "_" + Phase.ToString());
@@ -507,7 +507,7 @@ namespace FENROBEX.Site.Jobs
                             }
                             break;
 
-                        case PriredorChartType.ChartTFR:
+                        case PriredorChartType.MSC:
                             foreach (CodesPhase Phase in Event.StartTimePerPhaseCollection.Keys)
                             {
                                 ParametersList.Add(CodesGroup.VNEVENT.ToString() + "_" + Phase);
@@ -515,7 +515,7 @@ namespace FENROBEX.Site.Jobs
                             break;
  
 
-                        case PriredorChartType.ChartWTC:
+                        case PriredorChartType.WTG:
                             foreach (CodesPhase Phase in Event.StartTimePerPhaseCollection.Keys)
                             {
                                 ParametersList.Add(CodesGroup.VLLAVG.ToString() + "_" + Phase.ToString());
@@ -529,10 +529,10 @@ namespace FENROBEX.Site.Jobs
                     }                   
                     break;
 
-                case PriredorSubReport.SubReport16:
+                case PriredorSubReport.PCC_FREQ_OUT_LIMIT:
                     switch (CurrentChartType)
                     {
-                        case PriredorChartType.ChartPPCC:
+                        case PriredorChartType.PCC:
                             foreach (CodesPhase Phase in Event.StartTimePerPhaseCollection.Keys)
                             {
                                 ParametersList.Add(CodesGroup.VN.ToString() + "_" + Phase.ToString());
@@ -544,7 +544,7 @@ namespace FENROBEX.Site.Jobs
                             }
                             break;
 
-                        case PriredorChartType.ChartWTC:
+                        case PriredorChartType.WTG:
                             foreach (CodesPhase Phase in Event.StartTimePerPhaseCollection.Keys)
                             {
                                 ParametersList.Add(CodesGroup.VN.ToString() + "_" + Phase.ToString());
@@ -558,10 +558,10 @@ namespace FENROBEX.Site.Jobs
                     }                    
                     break;
 
-                case PriredorSubReport.SubReport17:
+                case PriredorSubReport.LVRT:
                     switch (CurrentChartType)
                     {
-                        case PriredorChartType.ChartPPCC:
+                        case PriredorChartType.PCC:
                             foreach (CodesPhase Phase in Event.StartTimePerPhaseCollection.Keys)
                             {
                                 ParametersList.Add(CodesGroup.V.ToString() + "_" + Phase.ToString());
@@ -574,7 +574,7 @@ namespace FENROBEX.Site.Jobs
                             }
                             break;
 
-                        case PriredorChartType.ChartWTC:
+                        case PriredorChartType.WTG:
                             foreach (CodesPhase Phase in Event.StartTimePerPhaseCollection.Keys)
                             {
                                 ParametersList.Add(CodesGroup.V.ToString() + "_" + Phase.ToString());
@@ -724,8 +724,8 @@ namespace FENROBEX.Site.Jobs
             _SuspectAreas = new Dictionary<CodesPhase, InvestigateArea>();
             _DetectedAreas = new Dictionary<CodesPhase, InvestigateArea>();
            
-            CurrentChartType = PriredorChartType.ChartPPCC;
-            _CurrentSubReportType = PriredorSubReport.SubReport14;           
+            CurrentChartType = PriredorChartType.PCC;
+            _CurrentSubReportType = PriredorSubReport.PCC_OVER_VOLTAGE;           
         }       
 
         /// <summary>
@@ -778,7 +778,7 @@ namespace FENROBEX.Site.Jobs
         {
             switch (Topology)
             {
-                case NetworkTopology.Single:
+                case NetworkTopology.SingleLN:
                     _CurrentNodePhases.Add(CodesPhase.Va);
                     break;
 
@@ -786,13 +786,13 @@ namespace FENROBEX.Site.Jobs
                     _CurrentNodePhases.Add(CodesPhase.VAB);
                     break;
 
-                case NetworkTopology.Delta3:
+                case NetworkTopology.Delta:
                     _CurrentNodePhases.Add(CodesPhase.VAB);
                     _CurrentNodePhases.Add(CodesPhase.VBC);
                     _CurrentNodePhases.Add(CodesPhase.VCA); 
                     break;
 
-                case NetworkTopology.Wye3:
+                case NetworkTopology.Wye:
                     _CurrentNodePhases.Add(CodesPhase.Va);
                     _CurrentNodePhases.Add(CodesPhase.Vb);
                     _CurrentNodePhases.Add(CodesPhase.Vc);

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 
 using FENROBEX.Logger;
+using Tag = FENROBEX.Logger.LogTag;
 using FENROBEX.DAL;
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.Utils;
 using FENROBEX.Server.Common.Data.Event;
 using FENROBEX.Server.Common.RequestResponse.Common;
 using FENROBEX.Server.Common.RequestResponse.FENROBEXRequestGroup;
@@ -12,13 +12,8 @@ using FENROBEX.Server.Common.RequestResponse.Node.Graph;
 using FENROBEX.Server.Common.NotificationService;
 using FENROBEX.Server.Common.Jobs;
 using FENROBEX.Server.Common.Jobs.EventTriggeredJobs;
-using FENROBEX.Server.Common.Jobs.ReportJob;
 using FENROBEX.Site;
-using FENROBEX.Site.Data;
-using FENROBEX.Site.Notifications;
-using FENROBEX.Site.Data.Event;
 
-using FENROBEX.Configuration;
 
 using FENROBEX.Server.Common.Data.EventTemplates;
 using System.Xml.Serialization;
@@ -138,6 +133,34 @@ namespace FENROBEX.Site.Jobs
 
         }
 
+        /// <summary>
+        /// Event-triggered run: as the scheduled Configure, with the report window taken relative
+        /// to the trigger's fire time.
+        /// </summary>
+        public void Configure(FENROBEX.Server.Common.Jobs.EventTriggeredJobs.JobExecutionContext context)
+        {
+            EventContext = context;
+            Progress = 0.1;
+            DAL = (IDAL)context.GlobalObjects["DAL"].Target;
+            Site = (FENROBEXSite)context.GlobalObjects["Site"].Target;
+            Logger = (SolsaVelLog)context.GlobalObjects["Logger"].Target;
+            JobName = context.JobDetails.JobName;
+            JobDescription = context.JobDetails.Description;
+            JobInstanceID = context.JobInstanceID;
+
+            _JobParameters = context.JobDetails.JobParameters as JobPriredorReportParameters;
+            ComponentsList = _JobParameters.Components;
+            DataRootDirectory = GetDataRootDirectory(Site, _JobParameters);
+            FilePrefix = _JobParameters.Prefix;
+            _DoWaitForData = _JobParameters.DoWaitForData;
+            Info = GetNotificationInfo(_JobParameters);
+
+            _TimeFrame = _JobParameters.TimeFrameDetails;
+            JobUtils.CalculateEffectiveTimeSpan(_TimeFrame, context.FireTimeUtc ?? DateTime.UtcNow, out _StartTime, out _EndTime);
+
+            Progress = 0.15;
+        }
+
         public override void CheckConfiguration()
         {
             if (DAL == null)
@@ -153,7 +176,7 @@ namespace FENROBEX.Site.Jobs
 
         protected override void OnExecute()
         {
-            Status = JobStatus.Running;
+            Status = JobStatus.Working_Processing;
 
             // Waiting happens before CheckConfiguration and the cancel check, so a cancel
             // requested during the wait is seen only after the wait ends.

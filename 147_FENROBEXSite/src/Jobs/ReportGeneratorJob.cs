@@ -8,10 +8,8 @@ using FENROBEX.DAL;
 using FENROBEX.Logger;
 using FENROBEX.Scheduler;
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.Constants;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Server.Common.Data.Event;
-using FENROBEX.Server.Common.Data.Log;
 using FENROBEX.Server.Common.Exceptions;
 using FENROBEX.Server.Common.IO;
 using FENROBEX.Server.Common.Jobs.EventTriggeredJobs;
@@ -19,18 +17,11 @@ using FENROBEX.Server.Common.NotificationService;
 using FENROBEX.Server.Common.SolsaVel;
 using FENROBEX.Server.Common.RequestResponse.Common;
 using FENROBEX.Server.Common.RequestResponse.Node.Graph;
-using FENROBEX.Server.Common.RequestResponse.Node.RMS;
 using FENROBEX.Server.Common.RequestResponse.FENROBEXRequestGroup;
 using FENROBEX.Server.Common.RequestResponse.FENROBEXResponseGroup;
 using FENROBEX.Server.Common.Reports;
-using FENROBEX.Site.Jobs.Exceptions;
-using PQ.Site.Data.Log;
 using GraphResponse = FENROBEX.Server.Common.RequestResponse.Node.Graph.GraphResponse;
-using FENROBEX.Server.Common.RequestResponse.Node.PQDIF;
-using FENROBEX.Server.Common.RequestResponse.Node.ProcessNodeEvent;
-using FENROBEX.Server.Common.RequestResponse.Node.Wave;
 using FENROBEX.Server.Common.Jobs;
-using FENROBEX.Server.Common.PQDIF;
 
 namespace FENROBEX.Site.Jobs
 {
@@ -350,7 +341,7 @@ namespace FENROBEX.Site.Jobs
                 }
 
                 // Find the mail attachment type, or use other, if not known
-                AttachmentType attachmentType = AttachmentType.OTHER;
+                AttachmentType attachmentType = AttachmentType.Unknown;
                 try
                 {
                     // The output format must match an AttachmentType name after upper-casing, for
@@ -522,21 +513,21 @@ namespace FENROBEX.Site.Jobs
                 {
                     message = string.Format("Component '{0}' is not reachable", BadComponent);
                     JobUtils.AddJobErrorEvent_ComponentNotAvailable(JobName, JobDescription, JobInstanceID, BadComponent, message, DAL);
-                    Logger.Report(LogType.Warn, message, SolsaVelLog.TagList(LogTag.JobExecution), "system");
+                    Logger.Report(LogType.Warning, message, SolsaVelLog.TagList(LogTag.JobExecution), "system");
                 }
 
                 foreach (string BadComponent in DataChecker.ComponentsWithNoBinaryData)
                 {
                     message = string.Format("Binary Data missing in component '{0}'", BadComponent);
                     JobUtils.AddJobErrorEvent_ErrorDataMissingInComponent(JobName, JobDescription, JobInstanceID, BadComponent, 0, message, DAL);
-                    Logger.Report(LogType.Warn, message, SolsaVelLog.TagList(LogTag.JobExecution), "system");
+                    Logger.Report(LogType.Warning, message, SolsaVelLog.TagList(LogTag.JobExecution), "system");
                 }
                 // Even when no component has enough data, only a warning is logged and report
                 // generation continues.
                 if (DataChecker.ComponentsWithBinaryData.Count == 0)
                 {
                     string mess = "None of the components contain enough binary data. Report will not be created.";
-                    Logger.Report(LogType.Warn, mess, SolsaVelLog.TagList(LogTag.JobExecution), "system");
+                    Logger.Report(LogType.Warning, mess, SolsaVelLog.TagList(LogTag.JobExecution), "system");
                 }
                 foreach (KeyValuePair<string, double> Component in DataChecker.ComponentsWithBinaryData)
                 {
@@ -550,12 +541,12 @@ namespace FENROBEX.Site.Jobs
                 {
                     message = string.Format("Summary Data missing in component '{0}'", BadComponent);
                     JobUtils.AddJobErrorEvent_ErrorDataMissingInComponent(JobName, JobDescription, JobInstanceID, BadComponent, 0, message, DAL);
-                    Logger.Report(LogType.Warn, message, SolsaVelLog.TagList(LogTag.JobExecution), "system");
+                    Logger.Report(LogType.Warning, message, SolsaVelLog.TagList(LogTag.JobExecution), "system");
                 }
                 if (DataChecker.ComponentsWithSummaryData.Count == 0)
                 {
                     string mess = "None of the components contain enough summary data. Report will not be created.";
-                    Logger.Report(LogType.Warn, mess, SolsaVelLog.TagList(LogTag.JobExecution), "system");
+                    Logger.Report(LogType.Warning, mess, SolsaVelLog.TagList(LogTag.JobExecution), "system");
                 }
                 foreach (KeyValuePair<string, double> Component in DataChecker.ComponentsWithSummaryData)
                 {
@@ -590,51 +581,51 @@ namespace FENROBEX.Site.Jobs
                 // throws and stops the report.
                 switch (ReportProxy.TranslateCodeToParameterCode(reportParameter.Code))
                 {
-                    case ReportParameterCode.CURRENT_VERSION:
+                    case ReportParameterCode.VERSION:
                         newParam = new ReportParamValue(reportParameter.Code, ParameterType.String, FENROBEXGlobal.Version.ToString());
                         reportParamValues.Add(newParam);
                         break;
-                    case ReportParameterCode.COMPONENT_NAME:
+                    case ReportParameterCode.VIRTUAL_NAME:
                         // For the single combined report this names only the first component of
                         // the list.
                         var node = RetrieveTriggeringNode(TempComponentList[0]);                        
                         newParam = new ReportParamValue(reportParameter.Code, ParameterType.String, node.GetVirtualName());
                         reportParamValues.Add(newParam);
                         break;
-                    case ReportParameterCode.START_DATE:
+                    case ReportParameterCode.START_TIME:
                         //Don't Need Convertion because Specs set 'Yes' to Local DateTime
                         var type = ReportProxy.TranslateTypeToParameterType(_startTime.GetType());
                         newParam = new ReportParamValue(reportParameter.Code, type, _startTime);
                         reportParamValues.Add(newParam);
                         break;
-                    case ReportParameterCode.END_DATE:
+                    case ReportParameterCode.END_TIME:
                         //Don't Need Convertion because Specs set 'Yes' to Local DateTime
                         var endType = ReportProxy.TranslateTypeToParameterType(_endTime.GetType());
                         newParam = new ReportParamValue(reportParameter.Code, endType, _endTime);
                         reportParamValues.Add(newParam);
                         break;
-                    case ReportParameterCode.COMPONENT_LIST:
+                    case ReportParameterCode.TARGET_COMPONENTS:
                         // The parameter holds the list object itself, so later changes to
                         // TempComponentList would be seen through it.
                         var type2 = ReportProxy.TranslateTypeToParameterType(TempComponentList.GetType());
                         newParam = new ReportParamValue(reportParameter.Code, type2, TempComponentList);
                         reportParamValues.Add(newParam);
                         break;
-                    case ReportParameterCode.EVENT_CODE:
+                    case ReportParameterCode.EVENT_TYPE_CODE:
                         if (_event != null)
                         {
                             newParam = new ReportParamValue(reportParameter.Code, ParameterType.String, _event.Code.ToString());
                             reportParamValues.Add(newParam);
                         }
                         break;
-                    case ReportParameterCode.EVENT_DEVIATION:
+                    case ReportParameterCode.EVENT_MAX_DEVIATION:
                         if (_event != null && _event is PQEvent)
                         {
                             newParam = new ReportParamValue(reportParameter.Code, ParameterType.Double, ((PQEvent)_event).Deviation);
                             reportParamValues.Add(newParam);
                         }
                         break;
-                    case ReportParameterCode.EVENT_VALUE:
+                    case ReportParameterCode.EVENT_MAX_VALUE:
                         if (_event != null && _event is PQEvent)
                         {
                             newParam = new ReportParamValue(reportParameter.Code, ParameterType.Double, ((PQEvent)_event).Value);
@@ -656,7 +647,7 @@ namespace FENROBEX.Site.Jobs
                             reportParamValues.Add(newParam);
                         }
                         break;
-                    case ReportParameterCode.EVENT_PHASES:
+                    case ReportParameterCode.PHASES_MASK:
                         if (_event != null && _event is PQEvent)
                         {
                             // Phases is cast to float before being stored as a Double parameter.
@@ -664,7 +655,7 @@ namespace FENROBEX.Site.Jobs
                             reportParamValues.Add(newParam);
                         }
                         break;
-                    case ReportParameterCode.UNIT:
+                    case ReportParameterCode.UNITS:
                         if (_event != null && _event is PQEvent)
                         {
                             newParam = new ReportParamValue(reportParameter.Code, ParameterType.String, ((PQEvent)_event).UnitString);
@@ -744,7 +735,7 @@ namespace FENROBEX.Site.Jobs
             {
                 message = "Node data is missing in node " + PhysicalName;
                 JobUtils.AddJobErrorEvent_ErrorDataMissingInComponent(JobName, JobDescription, JobInstanceID, PhysicalName, 0, message, DAL);
-                Logger.Report(LogType.Warn, message, SolsaVelLog.TagList(LogTag.JobExecution), "system");
+                Logger.Report(LogType.Warning, message, SolsaVelLog.TagList(LogTag.JobExecution), "system");
                 return null;
             }
 

@@ -4,40 +4,23 @@ using System.Text;
 using FENROBEX.Logger;
 using FENROBEX.Server.Common;
 using FENROBEX.DAL;
-using FENROBEX.DAL.Site;
 using System.IO;
-using FENROBEX.Server.Common.ExportService;
 using System.Xml.Serialization;
 using FENROBEX.Server.Common.Data.Event;
 using FENROBEX.Server.Common.Data;
 using System.Threading;
 using FENROBEX.Server.Common.Exceptions;
-using FENROBEX.Site.DAL.Schema.DataTables;
-using FENROBEX.Server.Common.Event;
-using FENROBEX.Server.Common.Serializable;
 using FENROBEX.Server.Common.NotificationService;
-using FENROBEX.Site.LogsManagement;
-using FENROBEX.Server.Common.JobSchedulerModule;
-using FENROBEX.Server.Common.Util;
-using FENROBEX.Server.Common.ExecutionEngine;
 using System.ServiceModel;
 using FENROBEX.Server.Common.SolsaVel;
 using FENROBEX.Server.Common.Jobs;
 using FENROBEX.Site.Common;
 using FENROBEX.Scheduler;
 using FENROBEX.Server.Common.NotificationMessages;
-using FENROBEX.Server.Common.Data.Job;
 using System.Data.SqlClient;
-using FENROBEX.Site.ReportGeneration;
 using DevExpress.XtraReports.UI;
-using FENROBEX.Site.ReportGeneration.Reports;
-using FENROBEX.Site.JobRouting;
-using FENROBEX.Server.Common.Jobs.EventTriggeredJobs.Dynamic;
 using System.Reflection;
 using FENROBEX.Data;
-using FENROBEX.Server.Common.PQDIF;
-using FENROBEX.Server.Common.SqlCLR;
-using FENROBEX.Server.Common.Serializable.Job;
 using FENROBEX.Server.Common.RequestManager;
 using System.Globalization;
 using System.IO.Compression;
@@ -222,7 +205,7 @@ namespace FENROBEX.Site.Jobs
             // The failure is logged and written as a job error event, then rethrown so the caller
             // still sees the out-of-memory condition.
             string sMsg = "Job ran out of memory";
-            Logger.Report(LogType.FATAL, sMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL), OOM, "system");
+            Logger.Report(LogType.Fatal, sMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL), OOM, "system");
 
             JobUtils.AddJobErrorEvent_OutOfMemoryError(this.JobName, this.JobInstanceID, this.JobDescription, sMsg, this._DAL); 
             throw OOM;
@@ -309,7 +292,7 @@ namespace FENROBEX.Site.Jobs
                             // A failure on one message is logged and flagged, and the loop goes on
                             // to the next one. Progress is not advanced for the failed message.
                             string sMsg = "Fail To Send Notification of type " + notifyMessage.MsgType.ToString() + " -- " + Ex.Message;
-                            Logger.Report(LogType.ERROR, sMsg, SolsaVelLog.TagList(LogTag.PQSSITE), "system");
+                            Logger.Report(LogType.Error, sMsg, SolsaVelLog.TagList(LogTag.PQSSITE), "system");
                             JobUtils.AddJobErrorEvent(this.JobName, this.JobInstanceID, this.JobDescription, sMsg, this.DAL); 
                             HasError = true; 
                         }
@@ -338,7 +321,7 @@ namespace FENROBEX.Site.Jobs
             if (JobParameters.isMail)
             {
                 NotifyMessage MailNotification = new NotifyMessage();
-                MailNotification.MsgType = NotifyMessage.MessageType.MAIL;
+                MailNotification.MsgType = NotifyMessage.MessageType.Email;
                 MailNotification.Components = JobParameters.Components;
                 foreach (string mailAddress in JobParameters.MailAddresses)
                 {
@@ -352,7 +335,7 @@ namespace FENROBEX.Site.Jobs
             if (JobParameters.isPopup)
             {
                 NotifyMessage popupNotification = new NotifyMessage();
-                popupNotification.MsgType = NotifyMessage.MessageType.POPUP;
+                popupNotification.MsgType = NotifyMessage.MessageType.Popup;
                 popupNotification.Components = JobParameters.Components;
                 // Popup messages carry no recipients, so CheckConfiguration has nothing to
                 // validate for them.
@@ -398,7 +381,7 @@ namespace FENROBEX.Site.Jobs
             if (JobParameters.isMail)
             {
                 NotifyMessage MailNotification = new NotifyMessage();
-                MailNotification.MsgType = NotifyMessage.MessageType.MAIL;
+                MailNotification.MsgType = NotifyMessage.MessageType.Email;
                 MailNotification.Body = JobParameters.Body;
                 MailNotification.Subject = JobParameters.Subject;
                 MailNotification.Components = JobParameters.Components;
@@ -414,7 +397,7 @@ namespace FENROBEX.Site.Jobs
             if (JobParameters.isPopup)
             {
                 NotifyMessage popupNotification = new NotifyMessage();
-                popupNotification.MsgType = NotifyMessage.MessageType.POPUP;
+                popupNotification.MsgType = NotifyMessage.MessageType.Popup;
                 popupNotification.Body = JobParameters.Body;
                 popupNotification.Subject = JobParameters.Subject;
                 popupNotification.Components = JobParameters.Components;
@@ -544,7 +527,7 @@ namespace FENROBEX.Site.Jobs
             if (!this.Site._Components.TryGetComponentProxy(sourceComponentPhysicalName, out Component))
             {
                 string sMSG = string.Format("Could not find component '{0}'.", sourceComponentPhysicalName);
-                Logger.Report(LogType.ERROR, sMSG, SolsaVelLog.TagList(LogTag.SOLSAVEL), "system");
+                Logger.Report(LogType.Error, sMSG, SolsaVelLog.TagList(LogTag.SOLSAVEL), "system");
 
                 // the component does not exist 
                 JobUtils.AddJobErrorEvent_ComponentNotAvailable(this.JobName, 
@@ -566,7 +549,7 @@ namespace FENROBEX.Site.Jobs
             {
                 // could be a SolsaVel of the site instead
                 string sMSG = string.Format("The component '{0}' is not a FENROBEXNode.", sourceComponentPhysicalName);
-                Logger.Report(LogType.ERROR, sMSG, SolsaVelLog.TagList(LogTag.SOLSAVEL), "system");
+                Logger.Report(LogType.Error, sMSG, SolsaVelLog.TagList(LogTag.SOLSAVEL), "system");
 
                 JobUtils.AddJobErrorEvent_ComponentNotAvailable(this.JobName, 
                                                                     this.JobDescription, 
@@ -601,7 +584,7 @@ namespace FENROBEX.Site.Jobs
             catch (Exception ex)
             {
                 string sMsg = "Could not export Task. " + eventId + " that originated at '" + sourceComponentName + "'. Event could not be retrieved.";
-                Logger.Report(LogType.ERROR, sMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL), ex, "system");
+                Logger.Report(LogType.Error, sMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL), ex, "system");
 
                 JobUtils.AddJobErrorEvent_ErrorGetDataFromComponent(this.JobName, this.JobDescription, this.JobInstanceID, sourceComponentName, sMsg, this._DAL);
                 HasError = true;
@@ -629,7 +612,7 @@ namespace FENROBEX.Site.Jobs
             {
                 string sMsg = "No Notification Info has been passed to Job";
                 JobUtils.AddJobErrorEvent(this.JobName, this.JobInstanceID, this.JobDescription, sMsg, this._DAL);
-                Logger.Report(LogType.FATAL, sMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL, LogTag.CONFIGURATION), "system");
+                Logger.Report(LogType.Fatal, sMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL, LogTag.Configuration), "system");
                 throw new GeneralJobExecutionException(this.ExecutionContext, sMsg);
             }
 
@@ -646,16 +629,16 @@ namespace FENROBEX.Site.Jobs
                             {
                                 string sMsg = "Please add recipients.";
                                 JobUtils.AddJobErrorEvent(this.JobName, this.JobInstanceID, this.JobDescription, sMsg, this._DAL);
-                                Logger.Report(LogType.ERROR, sMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL, LogTag.CONFIGURATION), "system");
+                                Logger.Report(LogType.Error, sMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL, LogTag.Configuration), "system");
                                 throw new GeneralJobExecutionException(this.ExecutionContext, sMsg);
                             }
                         break;
-                        case NotifyMessage.MessageType.MAIL:
+                        case NotifyMessage.MessageType.Email:
                             if (rec.EmailAddress == null)
                             {
                                 string sMsg = "Please add recipients.";
                                 JobUtils.AddJobErrorEvent(this.JobName, this.JobInstanceID, this.JobDescription, sMsg, this._DAL);
-                                Logger.Report(LogType.ERROR, sMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL, LogTag.CONFIGURATION), "system");
+                                Logger.Report(LogType.Error, sMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL, LogTag.Configuration), "system");
                                 throw new GeneralJobExecutionException(this.ExecutionContext, sMsg);
                             }
                         break;
@@ -665,10 +648,10 @@ namespace FENROBEX.Site.Jobs
                         {
                             string sMsg = "No message type has been chosen, or unhandled correctly";
                             JobUtils.AddJobErrorEvent(this.JobName, this.JobInstanceID, this.JobDescription, sMsg, this._DAL);
-                            Logger.Report(LogType.FATAL, sMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL, LogTag.CONFIGURATION), "system");
+                            Logger.Report(LogType.Fatal, sMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL, LogTag.Configuration), "system");
                             throw new GeneralJobExecutionException(this.ExecutionContext, sMsg);
                         }
-                        case NotifyMessage.MessageType.POPUP:
+                        case NotifyMessage.MessageType.Popup:
                             break;
                     }
                 }
@@ -707,13 +690,13 @@ namespace FENROBEX.Site.Jobs
                 {
                     // DO NOT remove this Log statement, it is important. FENROBEX 4.0
                     string sMsg = "Could not create directory '" + filePath + "'. pdf job will not continue.";
-                    Logger.Report(LogType.ERROR, sMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL), ex, "system");
+                    Logger.Report(LogType.Error, sMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL), ex, "system");
                     JobUtils.AddJobErrorEvent(this.JobName, this.JobInstanceID, this.JobDescription, sMsg + " " + ex.Message, this.DAL);
                     throw new GeneralJobExecutionException(this.ExecutionContext, sMsg, ex);
                 }
             }
 
-            Status = Job.JobStatus.WRITING_FILE;
+            Status = Job.JobStatus.Working_WritingFile;
             string completeFileName = Path.GetFileNameWithoutExtension(fileName);
             // Path0 has no extension yet; ".pdf" is appended only when the file is opened and
             // moved.
@@ -727,7 +710,7 @@ namespace FENROBEX.Site.Jobs
             if (Path0.Length > 256)
             {
                 //DO NOT remove this Log statement, it is important. FENROBEX 2.0
-                Logger.Report(LogType.ERROR, "Name is too long " + Path0, SolsaVelLog.TagList(LogTag.SOLSAVEL), "system");
+                Logger.Report(LogType.Error, "Name is too long " + Path0, SolsaVelLog.TagList(LogTag.SOLSAVEL), "system");
                 JobUtils.AddJobErrorEvent(this.JobName, this.JobInstanceID, this.JobDescription, "Name is too long : " + Path0, this.DAL);
                 HasError = true;
                 throw new GeneralJobExecutionException(ExecutionType.Scheduled, "Name is too long :  " + Path0);
@@ -756,7 +739,7 @@ namespace FENROBEX.Site.Jobs
                 catch (UnauthorizedAccessException UAex)
                 {
                     //DO NOT remove this Log statement, it is important. FENROBEX 2.0
-                    Logger.Report(LogType.ERROR, UAex.Message, SolsaVelLog.TagList(LogTag.SOLSAVEL), UAex, "system");
+                    Logger.Report(LogType.Error, UAex.Message, SolsaVelLog.TagList(LogTag.SOLSAVEL), UAex, "system");
                     HasError = true;
                     // Leaves the loop without a file. The later File.Move then finds no source and
                     // ends in the no-data path.
@@ -785,12 +768,12 @@ namespace FENROBEX.Site.Jobs
                 // The log message shows the pre-move name, which can differ from the recorded
                 // FileNameComplete.
                 string strMsg = "Report file '" + Path0 + ".pdf" + "' was created successfully";
-                Logger.Report(LogType.INFO, strMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL), "system");
+                Logger.Report(LogType.Info, strMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL), "system");
             }
             catch (System.IO.FileNotFoundException IOEx)
             {
                 string strMsg = "Report file was not created";
-                Logger.Report(LogType.ERROR, strMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL), IOEx, "system");
+                Logger.Report(LogType.Error, strMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL), IOEx, "system");
                 // Marks the job as having no data and stops it with JobNoDataException; HasError
                 // is not set in this case.
                 this.NoData = true;
@@ -802,7 +785,7 @@ namespace FENROBEX.Site.Jobs
                 // FileNameComplete may still hold a name that was never moved to.
                 string strMsg = "Report file was created but it's extension could not be changed to 'PDF'";
                 JobUtils.AddJobErrorEvent(this.JobName, this.JobInstanceID, this.JobDescription, strMsg + " " + ex.Message, this.DAL);
-                Logger.Report(LogType.ERROR, strMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL), ex, "system");
+                Logger.Report(LogType.Error, strMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL), ex, "system");
                 HasError = true;
             }
 
@@ -838,20 +821,20 @@ namespace FENROBEX.Site.Jobs
                 {
                     // DO NOT remove this Log statement, it is important. FENROBEX 4.0
                     string sMsg = "Could not create directory '" + filePath + "'. xls job will not continue.";
-                    Logger.Report(LogType.ERROR, sMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL), ex, "system");
+                    Logger.Report(LogType.Error, sMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL), ex, "system");
                     JobUtils.AddJobErrorEvent(this.JobName, this.JobInstanceID, this.JobDescription, sMsg + " " + ex.Message, this.DAL);
                     throw new GeneralJobExecutionException(this.ExecutionContext, sMsg, ex);
                 }
             }
 
-            Status = Job.JobStatus.WRITING_FILE;
+            Status = Job.JobStatus.Working_WritingFile;
             string completeFileName = Path.GetFileNameWithoutExtension(fileName);
             string Path0 = Path.Combine(filePath, fileName); //Cannot truncate string using pos
 
             if (Path0.Length > 256)
             {
                 //DO NOT remove this Log statement, it is important. FENROBEX 2.0
-                Logger.Report(LogType.ERROR, "Name is too long " + Path0, SolsaVelLog.TagList(LogTag.SOLSAVEL), "system");
+                Logger.Report(LogType.Error, "Name is too long " + Path0, SolsaVelLog.TagList(LogTag.SOLSAVEL), "system");
                 JobUtils.AddJobErrorEvent(this.JobName, this.JobInstanceID, this.JobDescription, "Name is too long : " + Path0, this.DAL);
                 HasError = true;
                 throw new GeneralJobExecutionException(ExecutionType.Scheduled, "Name is too long :  " + Path0);
@@ -879,6 +862,68 @@ namespace FENROBEX.Site.Jobs
         {
             // True if any channel is enabled. Having recipients is not required here.
             return JobParameters.isMail || JobParameters.isPopup || JobParameters.isSMS;
+        }
+
+        /// <summary>
+        /// The virtual names of the given nodes (physical names or paths), in the same order; a
+        /// component that is not a reachable node keeps its physical name.
+        /// </summary>
+        protected List<string> PhysicalNamesToVirtualNames(List<string> PhysicalNames)
+        {
+            if (PhysicalNames == null)
+                return null;
+
+            List<string> virtualNames = new List<string>(PhysicalNames.Count);
+            foreach (string physicalName in PhysicalNames)
+                virtualNames.Add(GetNodeVirtualName(physicalName));
+            return virtualNames;
+        }
+
+        /// <summary>
+        /// The virtual name of a node given by physical name or path, or its physical name when the
+        /// node cannot be asked.
+        /// </summary>
+        protected string GetNodeVirtualName(string NodePhysicalNamePath)
+        {
+            string physicalName = GetPhysicalNameFromPath(NodePhysicalNamePath);
+            ISolsaVelBase component;
+            try
+            {
+                if (this.Site._Components.TryGetComponentProxy(physicalName, out component) && component is IPQSNode)
+                {
+                    string virtualName = ((IPQSNode)component).GetParameter(Server.Common.Node.NodeParameter.Gen_VirtualName) as string;
+                    if (!string.IsNullOrEmpty(virtualName))
+                        return virtualName;
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Report(LogType.Warning, "Could not get the virtual name of '" + physicalName + "'", SolsaVelLog.TagList(LogTag.SOLSAVEL), ex, "system");
+            }
+            return physicalName;
+        }
+
+        /// <summary>
+        /// Reads from a node the device access (FTP user, password and IP), its virtual name and
+        /// the device's upload and configuration paths. A node that cannot be found is reported as
+        /// a job error and throws.
+        /// </summary>
+        protected void GetNodeInformation(string NodePhysicalNamePath, out string UserName, out string Password, out string IP, out string VirtualName, out string UploadPath, out string ConfigurationPath)
+        {
+            IPQSNode node = RetrieveTriggeringNode(NodePhysicalNamePath);
+            if (node == null)
+                throw new GeneralJobExecutionException(this.ExecutionContext, "Could not find node '" + NodePhysicalNamePath + "'.");
+
+            Dictionary<Server.Common.Node.NodeParameter, object> values = node.GetParameters(new List<Server.Common.Node.NodeParameter> {
+                Server.Common.Node.NodeParameter.FileFetcher_DeviceUserName, Server.Common.Node.NodeParameter.FileFetcher_DeviceFTPPassword, Server.Common.Node.NodeParameter.FileFetcher_DeviceIP,
+                Server.Common.Node.NodeParameter.Gen_VirtualName, Server.Common.Node.NodeParameter.Device_Upload_Path, Server.Common.Node.NodeParameter.Device_Configuration_Path });
+
+            UserName = values[Server.Common.Node.NodeParameter.FileFetcher_DeviceUserName] as string;
+            Password = values[Server.Common.Node.NodeParameter.FileFetcher_DeviceFTPPassword] as string;
+            IP = values[Server.Common.Node.NodeParameter.FileFetcher_DeviceIP] as string;
+            VirtualName = values[Server.Common.Node.NodeParameter.Gen_VirtualName] as string;
+            UploadPath = values[Server.Common.Node.NodeParameter.Device_Upload_Path] as string;
+            ConfigurationPath = values[Server.Common.Node.NodeParameter.Device_Configuration_Path] as string;
         }
 
         #endregion

@@ -16,8 +16,6 @@ using FENROBEX.Server.Common.Site;
 using FENROBEX.Logger;
 using FENROBEX.Site.Requests.DataComposers;
 using FENROBEX.Common.DataComposers;
-using FENROBEX.Server.Common.RequestResponse.EventCompare;
-using FENROBEX.Server.Common.RequestResponse.EventCompare.Graph;
 
 namespace FENROBEX.Site.Requests
 {
@@ -27,7 +25,7 @@ namespace FENROBEX.Site.Requests
         /// The manager keeps only a weak link to the site, so it does not hold the site alive. If
         /// the site has been collected, the later uses of Target will fail.
         /// </summary>
-        private WeakReference<FENROBEXSite> _Site;
+        private FENROBEX.Server.Common.WeakReference<FENROBEXSite> _Site;
 
         public SiteRequestManager(FENROBEXSite Site, SolsaVelLog Logger)
             : base(Site.PhysicalName, Logger)

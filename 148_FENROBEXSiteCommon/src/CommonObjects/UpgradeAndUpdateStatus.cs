@@ -9,6 +9,10 @@ namespace FENROBEX.Site.Common.CommonObjects
         Fail = 1,
         NotNeeded = 2,
         FailToConnect = 3,
-        Skipped = 4
+        Skipped = 4,
+        // Names the server and other parts use.
+        NotActivated = 5,
+        Build = 6,
+        NotSuccessfull = 7
     }
 }

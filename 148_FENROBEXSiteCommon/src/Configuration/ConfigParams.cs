@@ -12,6 +12,9 @@ namespace FENROBEX.Site.Common.Configuration
         SERVICE_INITIALIZATION_STATUS__EVENT_MANAGER,
         SERVICE_INITIALIZATION_STATUS__EVENT_TRACKER,
         DATACOORDINATOR_LIMIT_DATA_SIZE_IN_DATABASE,
-        DATACOORDINATOR_MAX_DATA_SIZE_IN_DATABASE
+        DATACOORDINATOR_MAX_DATA_SIZE_IN_DATABASE,
+        // Names the server and other parts use.
+        HeartBeatInterval,
+        IndividualDataIntegrity
     }
 }

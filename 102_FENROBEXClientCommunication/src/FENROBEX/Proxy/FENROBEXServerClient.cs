@@ -21,7 +21,7 @@ namespace FENROBEX.Client.Communication.FENROBEX.Proxy
         public FENROBEXResultStatusPair<IdentifyResponse> IdentifyRequest(IdentifyRequest request)
         {
             IdentifyResponse response = null;
-            PQZStatus status = PQZStatus.Succeed;
+            PQZStatus status = PQZStatus.OK;
             bool isException = false;
             try
             {
@@ -30,7 +30,7 @@ namespace FENROBEX.Client.Communication.FENROBEX.Proxy
             }
             catch (TimeoutException ex)
             {
-                status = PQZStatus.ConnectionTimeout;
+                status = PQZStatus.TIME_OUT;
                 UILoggerUtils.LogException(ex, false);
                 isException = true;
             }
@@ -73,7 +73,7 @@ namespace FENROBEX.Client.Communication.FENROBEX.Proxy
         public async Task<FENROBEXResultStatusPair<IdentifyResponse>> IdentifyRequestAsync(IdentifyRequest request)
         {
             IdentifyResponse response = null;
-            PQZStatus status = PQZStatus.Succeed;
+            PQZStatus status = PQZStatus.OK;
             bool isException = true;
             try
             {
@@ -83,7 +83,7 @@ namespace FENROBEX.Client.Communication.FENROBEX.Proxy
             }
             catch (TimeoutException ex)
             {
-                status = PQZStatus.ConnectionTimeout;
+                status = PQZStatus.TIME_OUT;
                 UILoggerUtils.LogException(ex, true);
             }
             catch (System.ServiceModel.EndpointNotFoundException ex)
@@ -127,7 +127,7 @@ namespace FENROBEX.Client.Communication.FENROBEX.Proxy
         public FENROBEXResultStatusPair<FENROBEXResponse> Request(FENROBEXRequest request)
         {
             FENROBEXResponse response = null;
-            PQZStatus status = PQZStatus.Succeed;
+            PQZStatus status = PQZStatus.OK;
             try
             {
                 if(FENROBEXClientWorkspace.Instance.ProtocolType == ProtocolType.XML)
@@ -159,7 +159,7 @@ namespace FENROBEX.Client.Communication.FENROBEX.Proxy
             }
             catch (TimeoutException ex)
             {
-                status = PQZStatus.ConnectionTimeout;
+                status = PQZStatus.TIME_OUT;
                 UILoggerUtils.LogException(ex, false);
             }
             catch (System.ServiceModel.EndpointNotFoundException ex)
@@ -184,7 +184,7 @@ namespace FENROBEX.Client.Communication.FENROBEX.Proxy
         public async Task<FENROBEXResultStatusPair<FENROBEXResponse>> RequestAsync(FENROBEXRequest request)
         {
             FENROBEXResponse response = null;
-            PQZStatus status = PQZStatus.Succeed;
+            PQZStatus status = PQZStatus.OK;
             try
             {
                 if (FENROBEXClientWorkspace.Instance.ProtocolType == ProtocolType.XML)
@@ -216,7 +216,7 @@ namespace FENROBEX.Client.Communication.FENROBEX.Proxy
             }
             catch (TimeoutException ex)
             {
-                status = PQZStatus.ConnectionTimeout;
+                status = PQZStatus.TIME_OUT;
                 UILoggerUtils.LogException(ex, true);
             }
             catch (System.ServiceModel.EndpointNotFoundException ex)

@@ -65,7 +65,7 @@ namespace FENROBEX.Client.Communication.FENROBEX.Proxy
                     Infrastructers.Enums.ConnectionState.Unknown, false, null);
                 for (int i = 0; i < 7; i++)
                 {
-                    if ((await _service.AddRootServer(newServerSettings, CancellationToken.None, false, true)).ResponseStatus == global::FENROBEX.Data.Common.PQZStatus.Succeed)
+                    if ((await _service.AddRootServer(newServerSettings, CancellationToken.None, false, true)).ResponseStatus == global::FENROBEX.Data.Common.PQZStatus.OK)
                     {
                         break;
                     }

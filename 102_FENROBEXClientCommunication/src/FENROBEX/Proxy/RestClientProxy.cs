@@ -69,7 +69,7 @@ namespace FENROBEX.Client.Communication.FENROBEX.Proxy
 
         public async Task<FENROBEXResultStatusPair<IdentifyResponse>> IdentifyRequestAsync(IdentifyRequest request)
         {
-            PQZStatus status = PQZStatus.Success;
+            PQZStatus status = PQZStatus.OK;
             IdentifyResponse response = null;
 
             try
@@ -99,7 +99,7 @@ namespace FENROBEX.Client.Communication.FENROBEX.Proxy
             catch (TimeoutException ex)
             {
                 UILoggerUtils.LogException(ex);
-                status = PQZStatus.ServerConnectionTimeOut;
+                status = PQZStatus.TIME_OUT;
             }
             catch (Exception ex)
             {
@@ -118,13 +118,13 @@ namespace FENROBEX.Client.Communication.FENROBEX.Proxy
         public async Task<FENROBEXResultStatusPair<FENROBEXResponse>> RequestAsync(FENROBEXRequest request)
         {
             FENROBEXResponse response = null;
-            PQZStatus status = PQZStatus.Success;
+            PQZStatus status = PQZStatus.OK;
             string uri = string.Empty;
 
             try
             {
 
-                if (FENROBEXClientWorkspace.Instance.ProtocolType == ProtocolType.Xml)
+                if (FENROBEXClientWorkspace.Instance.ProtocolType == ProtocolType.XML)
                 {
                     var requestString = PQZxmlWriter.WriteMessage(request, true, null, false);
                     if (_isHttps)
@@ -148,7 +148,7 @@ namespace FENROBEX.Client.Communication.FENROBEX.Proxy
             }
             catch (TimeoutException ex)
             {
-                status = PQZStatus.ServerConnectionTimeOut;
+                status = PQZStatus.TIME_OUT;
                 UILoggerUtils.LogException(ex, true);
             }
             catch (Exception ex)

@@ -182,7 +182,7 @@ namespace FENROBEX.Client.Communication.FENROBEX.Proxy
                     srv = new FENROBEXServerClient(httpBinding, ep);
                 }                
                 //if have to set manual proxy
-                if (FENROBEXClientWorkspace.Instance.ProxySettings.CurrentProxy.ProxyType != ProxyType.None)
+                if (FENROBEXClientWorkspace.Instance.ProxySettings.CurrentProxy.ProxyType != ProxyType.NoProxy)
                 {
                     //if have to set credentianls
                     if (!FENROBEXClientWorkspace.Instance.ProxySettings.UseCredentialsSystemDefaults &&
@@ -228,13 +228,13 @@ namespace FENROBEX.Client.Communication.FENROBEX.Proxy
 
             switch (FENROBEXClientWorkspace.Instance.ProxySettings.CurrentProxy.ProxyType)
             {
-                case ProxyType.None:
+                case ProxyType.NoProxy:
                     httpBinding.UseDefaultWebProxy = false;
                     return;
-                case ProxyType.System:
+                case ProxyType.SystemProxy:
                     httpBinding.UseDefaultWebProxy = true;
                     return;
-                case ProxyType.Manual:
+                case ProxyType.ManualConfiguration:
                     httpBinding.UseDefaultWebProxy = true;
                     ManualProxy manual = FENROBEXClientWorkspace.Instance.ProxySettings.CurrentProxy as ManualProxy;
                     httpBinding.BypassProxyOnLocal = FENROBEXClientWorkspace.Instance.ProxySettings.BypassProxyServerForLocalAddresses;
@@ -251,13 +251,13 @@ namespace FENROBEX.Client.Communication.FENROBEX.Proxy
 
             switch (FENROBEXClientWorkspace.Instance.ProxySettings.CurrentProxy.ProxyType)
             {
-                case ProxyType.None:
+                case ProxyType.NoProxy:
                     httpsBinding.UseDefaultWebProxy = false;
                     return;
-                case ProxyType.System:
+                case ProxyType.SystemProxy:
                     httpsBinding.UseDefaultWebProxy = true;
                     return;
-                case ProxyType.Manual:
+                case ProxyType.ManualConfiguration:
                     httpsBinding.UseDefaultWebProxy = true;
                     ManualProxy manual = FENROBEXClientWorkspace.Instance.ProxySettings.CurrentProxy as ManualProxy;
                     httpsBinding.BypassProxyOnLocal = FENROBEXClientWorkspace.Instance.ProxySettings.BypassProxyServerForLocalAddresses;

@@ -19,6 +19,8 @@ namespace FENROBEX.Data.Common.Log
         Trace,
         TraceDebug,
         Important,
-        TraceVerbose
+        TraceVerbose,
+        // Names the server and other parts use.
+        System
     }
 }

@@ -94,5 +94,8 @@ namespace FENROBEX.Data.Common.Statuses
         Running,
         Stop,
         OperationMood,
+        DatabaseDisconnected,
+        InsufficientAuthority,
+        InvalidAccountInfo,
     }
 }

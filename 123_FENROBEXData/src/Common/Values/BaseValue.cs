@@ -72,6 +72,26 @@ namespace FENROBEX.Data.Common.Values
             return 1;
         }
 
+        /// <summary>
+        /// True when the value holds data: NoValue holds none, and a value with a status must be OK.
+        /// </summary>
+        public bool IsDataVauleAvilable()
+        {
+            if (this is NoValue)
+                return false;
+
+            IValueStatus valueStatus = this as IValueStatus;
+            return valueStatus == null || valueStatus.Status == DataValueStatus.OK;
+        }
+
+        /// <summary>
+        /// The value as a double; NaN when it holds no number.
+        /// </summary>
+        public virtual double GetValueDouble()
+        {
+            return double.NaN;
+        }
+
         #region Override
 
         public override bool Equals(object obj)

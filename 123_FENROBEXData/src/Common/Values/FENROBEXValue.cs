@@ -25,6 +25,26 @@ namespace FENROBEX.Data.Common.Values
             _Value = value;
         }
 
+        /// <summary>
+        /// The type follows T: string is STRING, bool BOOL, double REAL8 and a list of strings VSTRING.
+        /// </summary>
+        public FENROBEXValue(T value) : this(value, TypeOf(typeof(T)))
+        {
+        }
+
+        private static FENROBEXType TypeOf(Type type)
+        {
+            if (type == typeof(string))
+                return FENROBEXType.STRING;
+            if (type == typeof(bool))
+                return FENROBEXType.BOOL;
+            if (type == typeof(double))
+                return FENROBEXType.REAL8;
+            if (type == typeof(ListValuesContainer<string>))
+                return FENROBEXType.VSTRING;
+            throw new NotSupportedException("No FENROBEXType for " + type.Name);
+        }
+
         #endregion C Ctors
 
         #region Properties
@@ -44,6 +64,15 @@ namespace FENROBEX.Data.Common.Values
         #endregion Properties
 
         #region Methods
+
+        /// <summary>
+        /// Numeric values converted to double; NaN for a value that is not convertible.
+        /// </summary>
+        public override double GetValueDouble()
+        {
+            IConvertible convertible = _Value as IConvertible;
+            return convertible == null ? double.NaN : convertible.ToDouble(CultureInfo.InvariantCulture);
+        }
 
         /// <summary>
         /// Get the number of values in list or 1 if single value

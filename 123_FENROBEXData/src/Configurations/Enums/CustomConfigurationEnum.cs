@@ -188,6 +188,7 @@ namespace FENROBEX.Data.Configurations.Enums
         AddOnGatewayNames,
         SerialCommunicationPortName,
         FileFetchAppType,
-        AddOnFactoryName
+        AddOnFactoryName,
+        REPORT_PER_EVENT
     }
 }

@@ -282,7 +282,14 @@ namespace FENROBEX.Data.Configurations.Enums
         Rms,
         PQSTYPE_FLOAT,
         RMS,
-        FENROBEXTypePrimary_Uint_FrequencyChannel
+        FENROBEXTypePrimary_Uint_FrequencyChannel,
+        PQZDATETIME,
+        LONG,
+        PQZVALUE_TYPE_UINT8,
+        PQZVALUE_TYPE_ASCII,
+        PQZVALUE_TYPE_INT32,
+        PQZVALUE_TYPE_FLOAT,
+        DoubleAndDouble
 
 
     }

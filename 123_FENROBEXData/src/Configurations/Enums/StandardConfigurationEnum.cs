@@ -3378,6 +3378,21 @@ namespace FENROBEX.Data.Configurations.Enums
         ParentVirtualChannel1,
         ParentVirtualChannel2,
         ParentVirtualChannel3,
-        ParentVirtualChannel4
+        ParentVirtualChannel4,
+        // The component of the event that triggered an event-based task (with EVENT_ID, its system index).
+        EVENT_COMPONENT_ID,
+        DEVICE_NAME_FOR_SERIAL_NUMBER_ASSOCIATION,
+        CalculateHistoricalsWhileSupportingFilesAreExists,
+        LastEndTimeSummaryFile,
+        LastEndTimeBinaryDataFile,
+        TasksToWaitForCompletionByTaskID,
+        TaskStateToWaitForByTaskID,
+        TaskActionToDoByTaskID,
+        TaskStateForFirstRun,
+        TaskDoNotInsertToHistory,
+        TaskDoNotRunNow,
+        TaskLongName,
+        TaskRunEventClass,
+        DETECTION_CUSTOM_EVENTS_FILTER
     }
 }

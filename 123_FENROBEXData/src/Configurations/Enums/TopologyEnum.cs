@@ -133,6 +133,8 @@ namespace FENROBEX.Data.Configurations.Enums
 		ThreePhase3wireSimpleOpenDelta3Measure,
 		SinglePhase_L1,
 		SinglePhase_L2,
-		SinglePhase_L3
+		SinglePhase_L3,
+		MONOPHASE,
+		TWO_PHASE
 	}
 }

@@ -354,6 +354,21 @@ namespace FENROBEX.Data.Events.Enums
 		Devaition = 31,
 		ConfigurationID = 32,
 		EventIndex = 33,
+		ChannelFilter = 34,
+		DeviationFilter = 35,
+		DurationFilter = 36,
+		ConfigIDFilter = 37,
+		UserTagFilter = 38,
+		FeederFilter = 39,
+		NetworkFilter = 40,
+		StartEventFilter = 41,
+		IsAggregatedFilter = 42,
+		ClassFilter = 43,
+		SeverityFilter = 44,
+		SystemIndexFilter = 45,
+		DeviceIndexFilter = 46,
+		EventStatusFilter = 47,
+		GeneratedByFilter = 48,
 	}
 
 	#endregion // FilterTypeEnum

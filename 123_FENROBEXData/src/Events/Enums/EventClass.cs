@@ -1986,6 +1986,17 @@ namespace FENROBEX.Data.Events.Enums
         TASK_DELETED,
         BASE_BANNER,
         COMPLIANCE,
-        NOTIFICATION_FAILED_CONFIGURATION_NOT_FOUND
+        NOTIFICATION_FAILED_CONFIGURATION_NOT_FOUND,
+        ParametersFetchingChanged,
+        DELETE_DATA,
+        UnsupportedProtocol,
+        ServerUnsupportedProtocolComponent,
+        ServerFailedParseRecord,
+        ServerDeviationToLong,
+        FileFetcher,
+        PQZIP_FILE_COPY_FAILED,
+        ConnectionStatusChanged,
+        IncomingFilePaths,
+        TOU_ADD_EVENT
     }
 }

@@ -213,6 +213,10 @@ namespace FENROBEX.Data.Measurements.Enums
         TEN_MINUTE,
         T1,
         T30,
-        AllValues
+        AllValues,
+        Global,
+        No_Synchronization,
+        RecurrentCounters,
+        ExactlyStartSecond
     }
 }

@@ -129,6 +129,12 @@ namespace FENROBEX.Data.Measurements.Enums
         RapidVoltageChange,
         QuantityEnum_FREQ,
         Frequency,
-        SAMPLE
+        SAMPLE,
+        Auto,
+        QSamples,
+        Natural_Wave,
+        Profile,
+        PQ_RegHistogram,
+        Evaluation
     }
 }

@@ -14,7 +14,7 @@ namespace FENROBEX.Data.Measurements.Utils
         /// <summary>
         /// True only for the five demand groups listed, including both demand power-factor groups.
         /// </summary>
-        public static bool IsDemandParameter(Group group)
+        public static bool IsDemandParameter(this Group group)
         {
             switch (group)
             {
@@ -31,7 +31,7 @@ namespace FENROBEX.Data.Measurements.Utils
         /// <summary>
         /// A null parameter is treated as "not energy" instead of throwing.
         /// </summary>
-        public static bool IsEnergyParameter(StandardMeasurementParameter stdParam)
+        public static bool IsEnergyParameter(this StandardMeasurementParameter stdParam)
         {
             if(stdParam == null)
             {
@@ -44,7 +44,7 @@ namespace FENROBEX.Data.Measurements.Utils
         /// A null parameter, or one that is not a StandardMeasurementParameter, goes through the
         /// null check of the overload above and returns false.
         /// </summary>
-        public static bool IsEnergyParameter(MeasurementParameterBase param)
+        public static bool IsEnergyParameter(this MeasurementParameterBase param)
         {
             if (param == null)
             {
@@ -56,7 +56,7 @@ namespace FENROBEX.Data.Measurements.Utils
         /// <summary>
         /// Both forward and backward energy groups count as energy.
         /// </summary>
-        public static bool IsEnergyParameter(Group group)
+        public static bool IsEnergyParameter(this Group group)
         {
             switch (group)
             {
@@ -90,7 +90,7 @@ namespace FENROBEX.Data.Measurements.Utils
         /// harmonic, phasor, impedance and admittance angle groups. So IsAngleParameter and
         /// IsPowerFactorParameter overlap for those groups.
         /// </summary>
-        public static bool IsAngleParameter(Group group)
+        public static bool IsAngleParameter(this Group group)
         {
             switch (group)
             {
@@ -191,7 +191,7 @@ namespace FENROBEX.Data.Measurements.Utils
                     return false;
             }
         }
-        public static bool IsPowerParameter(Group group)
+        public static bool IsPowerParameter(this Group group)
         {
             switch (group)
             {

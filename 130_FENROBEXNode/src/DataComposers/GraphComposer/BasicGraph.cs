@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using FENROBEX.Server.Common.Data.Channels;
-using FENROBEX.DAL.FileReaders;
 using FENROBEX.Server.Common.Data.Codes;
-using FENROBEX.DAL.PQSqlReader;
 
 namespace FENROBEX.Node.DataComposers.GraphComposer
 {
@@ -36,7 +33,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 		public virtual void FinalizeAverageParmeters()
 		{
 			// finalize parameters that require processing (Average is just special case)
-			if (_Attribute != CodesAttribute.Average)
+			if (_Attribute != CodesAttribute.Avg)
 				return;
 
 			// loop through collected data and replace unavailable data with NaN

@@ -64,9 +64,9 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
             {
                 // Assumes the tick list is at least as long as the average graph; a shorter list
                 // throws on aux[i].
-                if (_Container[code].ContainsKey(CodesAttribute.Average)) // if No AVG no need to execute this function
+                if (_Container[code].ContainsKey(CodesAttribute.Avg)) // if No AVG no need to execute this function
                 {
-                    graph = _Container[code][CodesAttribute.Average];
+                    graph = _Container[code][CodesAttribute.Avg];
                     aux = _GraphsVolumeInTicks[code];
 
                     for (int i = 0; i < graph.Count; i++)
@@ -96,7 +96,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                 // Only RMS averages are rooted, because AppendGraphAndPowerValueBy2 stored their
                 // squares: samples 3 and 4 store 9 and 16, mean 12.5, root about 3.54. Running
                 // this twice roots the values twice.
-                if (graph.Attribute == CodesAttribute.Average && graph.GraphCode.AvgType == AvgCalculationType.RMS)
+                if (graph.Attribute == CodesAttribute.Avg && graph.GraphCode.AvgType == AvgCalculationType.RMS)
                 {
                     len = graph.Data.Count;
                     for (i = 0; i < len; i++)
@@ -136,7 +136,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
             foreach (BasicGraph graph in _BasicGraphs)
             {
-                if (graph.GraphCode.Equals(Code) && graph.Attribute == CodesAttribute.Average)
+                if (graph.GraphCode.Equals(Code) && graph.Attribute == CodesAttribute.Avg)
                 {
                     return graph.GraphsVolumeInTicks;
                 }
@@ -160,7 +160,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
             foreach (BasicGraph graph in _BasicGraphs)
             {
-                if (graph.GraphCode.Equals(Code) && graph.Attribute == CodesAttribute.Average)
+                if (graph.GraphCode.Equals(Code) && graph.Attribute == CodesAttribute.Avg)
                 {
                     // Stores the caller's list itself, so later changes to that list show in the
                     // graph.

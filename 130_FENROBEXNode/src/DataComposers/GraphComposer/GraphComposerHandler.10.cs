@@ -7,9 +7,6 @@ using FENROBEX.Scheduler;
 
 using FENROBEX.Server.Common.RequestResponse;
 using FENROBEX.Server.Common.RequestResponse.Node.Graph;
-using FENROBEX.Server.Common.Data.NetworkComponents;
-using FENROBEX.Server.Common.RequestResponse.ConfigurationRequestResponse;
-using FENROBEX.Server.Common.RequestResponse.Alarm;
 using FENROBEX.DAL;
 using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Codes;
@@ -18,17 +15,12 @@ using FENROBEX.Node.DAL;
 
 using FENROBEX.Node.DAL.Request;
 using FENROBEX.Server.Common.Data.Enums;
-using FENROBEX.Server.Common.Data.Misc;
-using FENROBEX.Node.Common.Misc;
 using System.Xml.Serialization;
 using System.IO.Compression;
 using FENROBEX.PQZIPExporter;
 
-using FENROBEX.Node.DataComposer;
 
-using FENROBEX.Node.DAL.context.node;
 
-using FENROBEX.Server.Common.RequestEvents;
 
 
 
@@ -90,7 +82,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
             switch (EnergyGroup)
             {
 
-                case CodesAggregationType.Aggregation_5MIN: // 5 min
+                case CodesAggregationType.FiveMinutes: // 5 min
 
                     // With a 5-minute group, a start of 12:37:10 rounds down to 12:35:00. An end
                     // of 12:50:00 then gives starts 12:35, 12:40 and 12:45, with ends 12:40, 12:45
@@ -112,7 +104,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                     if (NumOfPoints >= MAX_POINTS_FOR_ENERGY)
                     {
-                        _Logger.Report(LogType.PUBLIC, "Error calculating Energy Parameter, Too many points (" + NumOfPoints + ")", _Request.UserName);
+                        _Logger.Report(LogType.Info, "Error calculating Energy Parameter, Too many points (" + NumOfPoints + ")", _Request.UserName);
                         return;
                     }
 
@@ -128,7 +120,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                     break;
 
-                case CodesAggregationType.Aggregation_15MIN: // 15 min
+                case CodesAggregationType.FifteenMinutes: // 15 min
 
                     DateTime Time15min = new DateTime(Start);
                     Time15min = new DateTime(Time15min.Year,
@@ -146,7 +138,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                     if (NumOfPoints >= MAX_POINTS_FOR_ENERGY)
                     {
-                        _Logger.Report(LogType.PUBLIC, "Error calculating Energy Parameter, Too many points (" + NumOfPoints + ")", _Request.UserName);
+                        _Logger.Report(LogType.Info, "Error calculating Energy Parameter, Too many points (" + NumOfPoints + ")", _Request.UserName);
                         return;
                     }
 
@@ -161,7 +153,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                     break;
 
-                case CodesAggregationType.Aggregation_30MIN: // 30 min
+                case CodesAggregationType.ThirtyMinutes: // 30 min
 
                     // Rounds down to the half hour. For example, 12:37 becomes 12:30 and 12:29
                     // becomes 12:00.
@@ -180,7 +172,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                     if (NumOfPoints >= MAX_POINTS_FOR_ENERGY)
                     {
-                        _Logger.Report(LogType.PUBLIC, "Error calculating Energy Parameter, Too many points (" + NumOfPoints + ")", _Request.UserName);
+                        _Logger.Report(LogType.Info, "Error calculating Energy Parameter, Too many points (" + NumOfPoints + ")", _Request.UserName);
                         return;
                     }
 
@@ -194,7 +186,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                     break;
 
-                case CodesAggregationType.Aggregation_HOURLY: // 1 hour
+                case CodesAggregationType.OneHour: // 1 hour
 
                     // Minutes and seconds are dropped, so the first interval starts at the top of
                     // the hour containing the start.
@@ -213,7 +205,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                     if (NumOfPoints >= MAX_POINTS_FOR_ENERGY)
                     {
-                        _Logger.Report(LogType.PUBLIC, "Error calculating Energy Parameter, Too many points (" + NumOfPoints + ")", _Request.UserName);
+                        _Logger.Report(LogType.Info, "Error calculating Energy Parameter, Too many points (" + NumOfPoints + ")", _Request.UserName);
                         return;
                     }
 
@@ -227,7 +219,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                     break;
 
-                case CodesAggregationType.Aggregation_DAILY: // 1 day
+                case CodesAggregationType.OneDay: // 1 day
 
                     // The time of day is dropped, so the first interval starts at midnight of the
                     // start day on the shifted clock.
@@ -243,7 +235,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                     if (NumOfPoints >= MAX_POINTS_FOR_ENERGY)
                     {
-                        _Logger.Report(LogType.PUBLIC, "Error calculating Energy Parameter, Too many points (" + NumOfPoints + ")", _Request.UserName);
+                        _Logger.Report(LogType.Info, "Error calculating Energy Parameter, Too many points (" + NumOfPoints + ")", _Request.UserName);
                         return;
                     }
 
@@ -257,7 +249,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                     break;
 
-                case CodesAggregationType.Aggregation_MONTHLY: // 1 month
+                case CodesAggregationType.OneMonth: // 1 month
 
                     DateTime Time1Month = new DateTime(Start);
                     // The first interval starts on day 1 of the start month. AddMonths then steps
@@ -273,7 +265,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                     if (NumOfPoints >= MAX_POINTS_FOR_ENERGY)
                     {
-                        _Logger.Report(LogType.PUBLIC, "Error calculating Energy Parameter, Too many points (" + NumOfPoints + ")", _Request.UserName);
+                        _Logger.Report(LogType.Info, "Error calculating Energy Parameter, Too many points (" + NumOfPoints + ")", _Request.UserName);
                         return;
                     }
 
@@ -474,9 +466,9 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                 case CodesGroup.Frequency:
                 case CodesGroup.RapidVoltageChange:
-                case CodesGroup.ShortTermFlicker:
+                case CodesGroup.Flickering_PST:
                 case CodesGroup.VoltageEvents:
-                case CodesGroup.LongTermFlicker:
+                case CodesGroup.Flickering_PLT:
                     Peak_CodesGroup = CodesGroup.MISC;
                     break;
 
@@ -489,7 +481,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                     throw new ArgumentException("Not legal group " + WaveCode.Group);
 	        }
             
-            VoltageCurrentCode Peak_Code = new VoltageCurrentCode(Peak_CodeName, Peak_CodesGroup, BinaryBasedBasicCodes, ParameterAttribute, QuantityUnit, Phase, ComputationType, VoltageCurrentType, HarmonicsInCalculation, AggregationType);
+            VoltageCurrentCode Peak_Code = new VoltageCurrentCode(Peak_CodeName, Peak_CodesGroup, BinaryBasedBasicCodes, ParameterAttribute, QuantityUnit, Phase, ComputationType, VoltageCurrentType, HarmonicsInCalculation, AggregationType, WaveCode.AvgType);
            
             return Peak_Code;
         }
@@ -530,7 +522,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                     throw new ArgumentException("Not legal group " + PeakCode.Group);
             }
             
-            VoltageCurrentCode Wave_Code = new VoltageCurrentCode(Peak_CodeName, Peak_CodesGroup, BinaryBasedBasicCodes, ParameterAttribute, QuantityUnit, Phase, ComputationType, VoltageCurrentType, HarmonicsInCalculation, AggregationType);
+            VoltageCurrentCode Wave_Code = new VoltageCurrentCode(Peak_CodeName, Peak_CodesGroup, BinaryBasedBasicCodes, ParameterAttribute, QuantityUnit, Phase, ComputationType, VoltageCurrentType, HarmonicsInCalculation, AggregationType, PeakCode.AvgType);
 
             return Wave_Code;
         }
@@ -596,7 +588,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
             
             // Unit, computation type and aggregation are fixed to degree, phasor angle and
             // per-cycle. The fundamental code's own values for these are not used.
-            SingleHarmonicCode Inter_Code = new SingleHarmonicCode(Inter_CodeName, CodesGroup.PhasorAngle_InterHarmonic, BinaryBasedBasicCodes, ParameterAttribute, CodesQuantityUnit._degree, Phase, CodesComputationType.PhasorAngle, VoltageCurrentType, CodesAggregationType.Aggregation_Cycle,
+            SingleHarmonicCode Inter_Code = new SingleHarmonicCode(Inter_CodeName, CodesGroup.InterHarmonicPhasorsAngle, BinaryBasedBasicCodes, ParameterAttribute, CodesQuantityUnit._degree, Phase, CodesComputationType.PhasorAngle, VoltageCurrentType, CodesAggregationType.Aggregation_Cycle,
                 FundamentalIndex, AvgCalculationType.None);
 
             return Inter_Code;
@@ -638,7 +630,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                         SingleHarmonicNumber = ((SingleHarmonicCode)AngleCode).SingleHarmonicNumber;
                     }
                     break;
-                case CodesGroup.PhasorAngle_InterHarmonic:
+                case CodesGroup.InterHarmonicPhasorsAngle:
                     {
                         Ampl_CodeName = AngleCode.CodeName;
                         int b = Ampl_CodeName.IndexOf("PHASORANGLE");

@@ -8,7 +8,6 @@ using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Server.Common.Data.Enums;
 using FENROBEX.Server.Common.RequestResponse.Node.Graph;
-using FENROBEX.Server.Common.RequestResponse.SavedCompare;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -39,8 +38,8 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
             #region Filter Aggregation
 
-            volCurCodes.RemoveWhere(p => p.AggregationType == CodesAggregationType.TotalSum);
-            volCurCodes.RemoveWhere(p => p.AggregationType == CodesAggregationType.RMSAvg10Min);
+            volCurCodes.RemoveWhere(p => p.AggregationType == CodesAggregationType.Sum);
+            volCurCodes.RemoveWhere(p => p.AggregationType == CodesAggregationType.TenMinutes);
 
             #endregion //Filter Aggregation
 
@@ -322,11 +321,11 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                     isOneAvgVolCurCode = true;
                     dontIgnoreNomial = false;
 
-                    if (graphCode.AggregationType == CodesAggregationType.RMSAvg10Min)
+                    if (graphCode.AggregationType == CodesAggregationType.TenMinutes)
                     {
                         isOne10MinParticipating = true;
                     }
-                    else if (graphCode.AggregationType == CodesAggregationType.RMSAvg3Seconds)
+                    else if (graphCode.AggregationType == CodesAggregationType.ThreeSeconds)
                     {
                         isOne3SecParticipating = true;
                     }
@@ -540,7 +539,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                     if (mathCode.ParameterAttribute == CodesAttribute.Avg ||
                         mathCode.ParameterAttribute == CodesAttribute.MaxInCycle)
                     {
-                        if (mathCode.Group == CodesGroup.AnalogInputIndication ||
+                        if (mathCode.Group == CodesGroup.AnalogueInput ||
                             mathCode.Group == CodesGroup.ThreeAnalogInputIndication ||
                             mathCode.Group == CodesGroup.FourAnalogInputIndication)
                         {
@@ -826,7 +825,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                                             ||
                                             codeAttribute == CodesAttribute.MaxInCycle)
                                             &&
-                                            (primCode.Group == CodesGroup.AnalogInputIndication ||
+                                            (primCode.Group == CodesGroup.AnalogueInput ||
                                              primCode.Group == CodesGroup.ThreeAnalogInputIndication ||
                                              primCode.Group == CodesGroup.FourAnalogInputIndication))
                                         {
@@ -1609,7 +1608,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                                     if (binIOSig.ChannelExists(ioCode.Channel))
                                     {
-                                        binIOArray = binIOSig.GetData16Sections(ioCode.Channel);
+                                        binIOArray = binIOSig.GetDataSections(ioCode.Channel);
                                     }
 
                                     if (binIOArray != null)

@@ -9,9 +9,7 @@ using FENROBEX.Logger;
 using FENROBEX.Server.Common.RequestResponse;
 using FENROBEX.Server.Common.RequestResponse.Node.Graph;
 
-using NodeConsts = FENROBEX.Node.Common.Constants.Constants;
 
-using DALHelper = FENROBEX.DAL.Helper;
 
 using PQ = FENROBEX.Server.Common.Data;
 using DataObjects = FENROBEX.Node.Common.Data;
@@ -23,7 +21,6 @@ using FENROBEX.Node.Common.Data;
 using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Enums;
 using FENROBEX.Node.MathTools.CycleByCycle;
-using FENROBEX.Server.Common.Data.Harmonic;
 
 #endregion
 
@@ -107,27 +104,27 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                 {
                     #region Voltage Current Harmonics
 
-                    case BinaryBasedBasicCodesType.Va:
+                    case BinaryBasedBasicCodesType.V1:
                         NeedVoltage[1] = true;
                         break;
-                    case BinaryBasedBasicCodesType.Vb:
+                    case BinaryBasedBasicCodesType.V2:
                         NeedVoltage[2] = true;
                         break;
-                    case BinaryBasedBasicCodesType.Vc:
+                    case BinaryBasedBasicCodesType.V3:
                         NeedVoltage[3] = true;
                         break;
-                    case BinaryBasedBasicCodesType.Vn:
+                    case BinaryBasedBasicCodesType.VN:
                         NeedVoltage[0] = true;
                         break;
-                    case BinaryBasedBasicCodesType.Vab:
+                    case BinaryBasedBasicCodesType.V12:
                         NeedVoltage[1] = true;
                         NeedVoltage[2] = true;
                         break;
-                    case BinaryBasedBasicCodesType.Vbc:
+                    case BinaryBasedBasicCodesType.V23:
                         NeedVoltage[2] = true;
                         NeedVoltage[3] = true;
                         break;
-                    case BinaryBasedBasicCodesType.Vca:
+                    case BinaryBasedBasicCodesType.V31:
                         NeedVoltage[3] = true;
                         NeedVoltage[1] = true;
                         break;
@@ -351,7 +348,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                 catch (Exception ex)
                 {
                     string message = "Error Calculating: " + ex.Message;
-                    _Logger.Report(LogType.ERROR, message, SolsaVelLog.TagList(), _Request.UserName);
+                    _Logger.Report(LogType.Error, message, SolsaVelLog.TagList(), _Request.UserName);
                     throw new InvalidOperationException(message, ex);
                 }
                 finally

@@ -8,8 +8,6 @@ using FENROBEX.Node.Common.Data;
 using FENROBEX.Server.Common.RequestResponse.Node.Graph;
 using FENROBEX.Node.DAL;
 using FENROBEX.Node.DAL.Request;
-using FENROBEX.Node.DataComposers.GraphComposer.FENROBEXNodeGraphire;
-using FENROBEX.Node.Common.MathTools.Interpolation;
 using FENROBEX.Node.Common;
 using FENROBEX.Logger;
 
@@ -18,34 +16,6 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 {
     public sealed partial class GraphComposerHandler
     {
-        #region Private Fields
-
-        private SolsaVelLog _Logger;
-
-        private GraphRequest _Request;
-
-        private GraphResponse _Response;
-
-        private INodeDAL _DAL;
-
-        private Interpolator _Interpolator;
-
-        private List<long> _LinearTimeSamples;
-
-        private List<long> _LinearStartTime;
-
-        private List<long> _LinearEndTime;
-
-        private ParameterCodeCollection _GraphCodeCollection;
-
-        private Dictionary<string, string> _ComposingStatistics;
-
-        private readonly TimeSpan THRESHOLD_FOR_SUMMARY1;
-
-        private readonly TimeSpan THRESHOLD_FOR_SUMMARY2;
-
-        #endregion
-
         #region Private Summary Graph Composition
 
         /// <summary>
@@ -64,7 +34,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
             // Ten-minute codes are handled by ComposeTenMinAggregationParametersGraph.
             VoltageCurrentCodes.RemoveWhere(p => (p is StatisticsCode));
             VoltageCurrentCodes.RemoveWhere(p => (p is DataExistenceCode));
-            VoltageCurrentCodes.RemoveWhere(p => p.AggregationType == CodesAggregationType.Daily);
+            VoltageCurrentCodes.RemoveWhere(p => p.AggregationType == CodesAggregationType.OneDay);
             VoltageCurrentCodes.RemoveWhere(p => p.AggregationType == CodesAggregationType.TenMinutes);
             VoltageCurrentCodes.RemoveWhere(p => p.Group == CodesGroup.Monitoring);
 
@@ -198,7 +168,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
             _SummaryRequest.OptimizeQuery = true;
             
-            _SummaryRequest.Resolution = SummaryResolution.TenSeconds;
+            _SummaryRequest.Resolution = SummaryResolution.Summary1;
 
             if (_Request.ForceSummary1GraphComposing == false)
             {
@@ -207,12 +177,12 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                 // ForceSummary1GraphComposing keeps TenSeconds for any duration.
                 if (_Request.Duration > THRESHOLD_FOR_SUMMARY1)
                 {
-                    _SummaryRequest.Resolution = SummaryResolution.TenMinutes;
+                    _SummaryRequest.Resolution = SummaryResolution.Summary2;
                 }
 
                 if (_Request.Duration > THRESHOLD_FOR_SUMMARY2)
                 {
-                    _SummaryRequest.Resolution = SummaryResolution.Hour;
+                    _SummaryRequest.Resolution = SummaryResolution.Summary3;
                 }
             }
 
@@ -416,7 +386,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                 {
                     #region Minimum
 
-                    case CodesAttribute.Minimum:
+                    case CodesAttribute.Min:
 
                         List<float> TempSummaryMin = _Interpolator.DataOfDifferentTimeVector(_SummaryStartTimeVector, _SummaryEndTimeVector, _SummaryDataVector, _LinearStartTime, _LinearEndTime, Interpolator.ReTimingType.Minimum);
 
@@ -435,7 +405,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                     #region Maximum
 
-                    case CodesAttribute.Maximum:
+                    case CodesAttribute.Max:
 
                         List<float> TempSummaryMax = _Interpolator.DataOfDifferentTimeVector(_SummaryStartTimeVector, _SummaryEndTimeVector, _SummaryDataVector, _LinearStartTime, _LinearEndTime, Interpolator.ReTimingType.Maximum);
 
@@ -452,7 +422,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                     #region Average
 
-                    case CodesAttribute.Average:
+                    case CodesAttribute.Avg:
 
                         if (HarmonicOrFundamental == false)
                         {
@@ -481,7 +451,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                     default:
 
-                        _Logger.Report(LogType.Critical, "Attribute " + _Attribute.ToString() + "is unknown", SolsaVelLog.TagList(), _Request.UserName);
+                        _Logger.Report(LogType.Fatal, "Attribute " + _Attribute.ToString() + "is unknown", SolsaVelLog.TagList(), _Request.UserName);
 
                         break;
                 }
@@ -597,7 +567,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
             _AggregationRequest.StartTime = _Request.StartTime;
             _AggregationRequest.EndTime = _Request.EndTime;
             _AggregationRequest.OptimizeQuery = true;
-            _AggregationRequest.Resolution = SummaryResolution.TenSeconds;
+            _AggregationRequest.Resolution = SummaryResolution.Summary1;
             // The ten-second resolution is fixed here regardless of duration. Unlike the summary
             // path, there is no threshold switching.
             _AggregationRequest.Aggregation = CodesAggregationType.TenMinutes;
@@ -683,7 +653,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                 {
                     #region Minimum
 
-                    case CodesAttribute.Minimum:
+                    case CodesAttribute.Min:
 
                         List<float> TempSummaryMin = _Interpolator.DataOfDifferentTimeVector(_SummaryStartTimeVector, _SummaryEndTimeVector, _SummaryDataVector, _LinearStartTime, _LinearEndTime, Interpolator.ReTimingType.Minimum);
 
@@ -700,7 +670,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                     #region Maximum
 
-                    case CodesAttribute.Maximum:
+                    case CodesAttribute.Max:
 
                         List<float> TempSummaryMax = _Interpolator.DataOfDifferentTimeVector(_SummaryStartTimeVector, _SummaryEndTimeVector, _SummaryDataVector, _LinearStartTime, _LinearEndTime, Interpolator.ReTimingType.Maximum);
 
@@ -715,7 +685,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                     #region Average
 
-                    case CodesAttribute.Average:
+                    case CodesAttribute.Avg:
 
                         List<float> TempSummaryAverage = _Interpolator.DataOfDifferentTimeVector(_SummaryStartTimeVector, _SummaryEndTimeVector, _SummaryDataVector, _LinearStartTime, _LinearEndTime, _IntRetiming);
 
@@ -728,7 +698,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                     default:
 
-                        _Logger.Report(LogType.Critical, "Attribute " + _Attribute.ToString() + "is unknown", SolsaVelLog.TagList(), _Request.UserName);
+                        _Logger.Report(LogType.Fatal, "Attribute " + _Attribute.ToString() + "is unknown", SolsaVelLog.TagList(), _Request.UserName);
 
                         break;
                 }

@@ -4,15 +4,12 @@ using FENROBEX.Server.Common.RequestResponse;
 using FENROBEX.Server.Common.RequestResponse.Node.Graph;
 using FENROBEX.Node.DAL;
 using FENROBEX.Node.DAL.Request;
-using FENROBEX.Node.DAL.Response;
 using FENROBEX.Node.Common.Data;
 using FENROBEX.Logger;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.DAL.Request;
 using FENROBEX.Server.Common.Data;
 using System.Diagnostics;
-using PQZIP.Exporter;
-using FENROBEX.Node.Common.DirectoryManagement;
 
 namespace FENROBEX.Node.DataComposers.GraphComposer
 {
@@ -29,7 +26,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
             HashSet<VoltageCurrentCode> AggregationTypeCodes = _GraphCodeCollection.GetCodes<VoltageCurrentCode>();
             // Only 10-minute aggregation codes are handled here; the request below is built for
             // that aggregation, so other codes would not match its results.
-            AggregationTypeCodes.RemoveWhere(p => p.AggregationType != CodesAggregationType.Aggregation_10Minute);
+            AggregationTypeCodes.RemoveWhere(p => p.AggregationType != CodesAggregationType.TenMinutes);
             if (AggregationTypeCodes.Count == 0)
                 return;
 
@@ -50,7 +47,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
             aggReq.EndTime = _Request.EndTime;
             aggReq.OptimizeQuery = true;
             aggReq.Resolution = SummaryResolution.OneMinute;
-            aggReq.Aggregation = CodesAggregationType.Aggregation_10Minute;
+            aggReq.Aggregation = CodesAggregationType.TenMinutes;
 
             NominalRequest nomValuesReqst = new NominalRequest();
             // Nominals are taken at the window end, so all graphs share the nominal values valid
@@ -94,7 +91,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                 // any other kind throws before its data is even looked up.
                 switch (avgType)
                 {
-                    case AvgCalculationType.arithmetic:
+                    case AvgCalculationType.Arithmetic:
                         reTimingTypeForAverageCalculation = Interpolator.ReTimingType.AverageArithmetic;
                         break;
                     case AvgCalculationType.RMS:
@@ -122,19 +119,19 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                 switch (Attribute)
                 {
-                    case CodesAttribute.Minimum:
+                    case CodesAttribute.Min:
                         // Minimum and maximum use their own retiming kinds so extremes survive
                         // when several source intervals fall into one linear slot.
                         List<float> minGraph = _Interpolator.DataOfDifferentTimeVector(StartTime, EndTime, data, _LinearStartTime, _LinearEndTime, Interpolator.ReTimingType.Minimum);
                         Interpolator.ReSample(minGraph, _LinearStartTime, _LinearEndTime, _LinearTimeSamples);
                         graphBuilder.SetGraph(Code, Attribute, minGraph);
                         break;
-                    case CodesAttribute.Maximum:
+                    case CodesAttribute.Max:
                         List<float> maxGraph = _Interpolator.DataOfDifferentTimeVector(StartTime, EndTime, data, _LinearStartTime, _LinearEndTime, Interpolator.ReTimingType.Maximum);
                         Interpolator.ReSample(maxGraph, _LinearStartTime, _LinearEndTime, _LinearTimeSamples);
                         graphBuilder.SetGraph(Code, Attribute, maxGraph);
                         break;
-                    case CodesAttribute.Average:
+                    case CodesAttribute.Avg:
                         List<float> avgGraph = _Interpolator.DataOfDifferentTimeVector(StartTime, EndTime, data, _LinearStartTime, _LinearEndTime, reTimingTypeForAverageCalculation);
                         Interpolator.ReSample(avgGraph, _LinearStartTime, _LinearEndTime, _LinearTimeSamples);
                         graphBuilder.SetGraph(Code, Attribute, avgGraph);

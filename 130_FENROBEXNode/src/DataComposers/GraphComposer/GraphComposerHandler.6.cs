@@ -75,7 +75,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
             // position: item 0 is the summary dictionary and item 1 is the nominal record.
             // Reordering the AddRequest calls would break the casts below.
             HRequest.OptimizeQuery = true;
-            HRequest.Resolution = SummaryResolution.Hour;
+            HRequest.Resolution = SummaryResolution.Summary3;
 
             NominalRequest nReq = new NominalRequest();
             // The nominals are taken as of the request end time, not the start.
@@ -362,7 +362,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                     for (int i = 0; i < binaryModels.Count; i++)
                     {
                         MathProcessorDataObject mathDataObject = null;
-                        IComputedSignal result_signal_wave = null;
+                        MathProcessorDataObject result_signal_wave = null;
                         PQBinaryRecord model = binaryModels[i];
                         model.UnCompress(true);
                         long binRec_StartTime = model.StartTimeTicks;
@@ -518,7 +518,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                         for (int i = 0; i < binaryModels.Count; i++)
                         {
                             MathProcessorDataObject mathDataObject = null;
-                            IComputedSignal result_signal_wave = null;
+                            MathProcessorDataObject result_signal_wave = null;
                             PQBinaryRecord model = binaryModels[i];
                             model.UnCompress(true);
                             long binRec_StartTime = model.StartTimeTicks;

@@ -12,7 +12,6 @@ using System.Diagnostics;
 using FENROBEX.Node.Common.Data;
 using System.Linq;
 using FENROBEX.Node.Common;
-using FENROBEX.Server.Common.Utils;
 
 namespace FENROBEX.Node.DataComposers.GraphComposer
 {
@@ -60,7 +59,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                 // Daily Sum summaries give one value per day. Retiming with Minimum means a point
                 // shows the lowest daily availability it covers.
                 Req.OptimizeQuery = true;
-                Req.Resolution = SummaryResolution.Day;
+                Req.Resolution = SummaryResolution.Summary4;
                 Req.Aggregation = CodesAggregationType.Sum;
 
                 DALRequestPackage DALReqPackage = new DALRequestPackage();
@@ -101,7 +100,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                     // A code absent from the result is logged and gets no graph at all.
                     if (SummaryDic.ContainsKey(p) == false)
                     {
-                        this._Logger.Report(LogType.Error, "Data not found for " + p.ToString() + "_" + CodesAttribute.AverageValue.ToString(), SolsaVelLog.TagList(LogTag.DATA_WONT_RESIZE_TO_GRAPH_POINTS), _Request.UserName);
+                        this._Logger.Report(LogType.Error, "Data not found for " + p.ToString() + "_" + CodesAttribute.Avg.ToString(), SolsaVelLog.TagList(LogTag.DATA_WONT_RESIZE_TO_GRAPH_POINTS), _Request.UserName);
                         continue;
                     }
                     List<long> StartTimes = SummaryDic[p].StartTime;
@@ -122,7 +121,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                     }
 
                     //BE PATIEN ONLY 'AverageValue' WILL COME AT A TIME DESPITE THE LOOP
-                    g.AddVector<float>(CodesAttribute.AverageValue.ToString(), RetimedData);
+                    g.AddVector<float>(CodesAttribute.Avg.ToString(), RetimedData);
                     g.NominalValues = NominalValues;
                     _Response.AddGraph(g);
                 }
@@ -194,7 +193,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                     // The coverage curve accumulates across records. Each pass starts from the
                     // previous result, or from NumberOfPoints copies of float.MinValue on the
                     // first pass, and merges one record in by Maximum.
-                    List<float> RetimedDataList = Builder.GetGraph(Code, CodesAttribute.AverageValue);
+                    List<float> RetimedDataList = Builder.GetGraph(Code, CodesAttribute.Avg);
                     if (RetimedDataList == null)
                     {
                         RetimedDataList = new List<float>(this._Request.NumberOfPoints);
@@ -216,10 +215,10 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                     Samples = _Interpolator.DataOfDifferentTimeVector(ST_TimeStamps, ET_TimeStamps, Values, _LinearStartTime, _LinearEndTime, RetimedDataList, Interpolator.ReTimingType.Maximum);
 
-                    Builder.SetGraph(Code, CodesAttribute.AverageValue, Samples);
+                    Builder.SetGraph(Code, CodesAttribute.Avg, Samples);
                 }
 
-                List<float> ComputedSamples = Builder.GetGraph(Code, CodesAttribute.AverageValue);
+                List<float> ComputedSamples = Builder.GetGraph(Code, CodesAttribute.Avg);
                 if (ComputedSamples != null && ComputedSamples.Count > 0)
                 {
                     for (int i = 0; i < ComputedSamples.Count; i++)
@@ -250,7 +249,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                 // affects all of them.
                 foreach (VoltageCurrentCode BinaryCode in BinaryCodes)
                 {
-                    Builder.SetGraph(BinaryCode, CodesAttribute.AverageValue, ComputedSamples);
+                    Builder.SetGraph(BinaryCode, CodesAttribute.Avg, ComputedSamples);
                 }
 
                 List<SingleVectorGraphSignal> Signals = Builder.GetGraphsList();
@@ -297,26 +296,26 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
             #region prepare request
             foreach (FlickeringCode Code in Codes)
             {
-                if (Code.Group == CodesGroup.PST)
+                if (Code.Group == CodesGroup.Flickering_PST)
                 {
                     switch (Code.Phase)
                     {
-                        case CodesPhase.PhaseA:
+                        case CodesPhase.L1:
                             PST_WantedA = true;
                             break;
-                        case CodesPhase.PhaseB:
+                        case CodesPhase.L2:
                             PST_WantedB = true;
                             break;
-                        case CodesPhase.PhaseC:
+                        case CodesPhase.L3:
                             PST_WantedC = true;
                             break;
-                        case CodesPhase.PhaseAB:
+                        case CodesPhase.L12:
                             PST_WantedAB = true;
                             break;
-                        case CodesPhase.PhaseBC:
+                        case CodesPhase.L23:
                             PST_WantedBC = true;
                             break;
-                        case CodesPhase.PhaseCA:
+                        case CodesPhase.L31:
                             PST_WantedCA = true;
                             break;
                         default:
@@ -324,26 +323,26 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                     }
                     continue;
                 }
-                if (Code.Group == CodesGroup.PLT)
+                if (Code.Group == CodesGroup.Flickering_PLT)
                 {
                     switch (Code.Phase)
                     {
-                        case CodesPhase.PhaseA:
+                        case CodesPhase.L1:
                             PLT_WantedA = true;
                             break;
-                        case CodesPhase.PhaseB:
+                        case CodesPhase.L2:
                             PLT_WantedB = true;
                             break;
-                        case CodesPhase.PhaseC:
+                        case CodesPhase.L3:
                             PLT_WantedC = true;
                             break;
-                        case CodesPhase.PhaseAB:
+                        case CodesPhase.L12:
                             PLT_WantedAB = true;
                             break;
-                        case CodesPhase.PhaseBC:
+                        case CodesPhase.L23:
                             PLT_WantedBC = true;
                             break;
-                        case CodesPhase.PhaseCA:
+                        case CodesPhase.L31:
                             PLT_WantedCA = true;
                             break;
                         default:
@@ -403,7 +402,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
             }
 
 
-            Req.FlickeringType = Server.Common.Data.Enums.FlickeringType.PerTenMinutes;
+            Req.FlickeringType = Server.Common.Data.Enums.FlickeringType.PST;
 
             // PST and PLT share one fetch, so each phase is requested once even when both groups
             // need it.
@@ -411,32 +410,32 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
             if (PST_WantedA || PLT_WantedA)
             {
-                Phases.Add(CodesPhase.PhaseA);
+                Phases.Add(CodesPhase.L1);
             }
 
             if (PST_WantedB || PLT_WantedB)
             {
-                Phases.Add(CodesPhase.PhaseB);
+                Phases.Add(CodesPhase.L2);
             }
 
             if (PST_WantedC || PLT_WantedC)
             {
-                Phases.Add(CodesPhase.PhaseC);
+                Phases.Add(CodesPhase.L3);
             }
 
             if (PST_WantedAB || PLT_WantedAB)
             {
-                Phases.Add(CodesPhase.PhaseAB);
+                Phases.Add(CodesPhase.L12);
             }
 
             if (PST_WantedBC || PLT_WantedBC)
             {
-                Phases.Add(CodesPhase.PhaseBC);
+                Phases.Add(CodesPhase.L23);
             }
 
             if (PST_WantedCA || PLT_WantedCA)
             {
-                Phases.Add(CodesPhase.PhaseCA);
+                Phases.Add(CodesPhase.L31);
             }
 
             Req.Phases = Phases.ToArray();
@@ -503,11 +502,11 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                     //Original values
                     List<float> Values = FliRecord.GetValues(Phase);
 
-                    if (Code.Group == CodesGroup.PST)
+                    if (Code.Group == CodesGroup.Flickering_PST)
                     {
                         switch (Attribute)
                         {
-                            case CodesAttribute.MinimumValue:
+                            case CodesAttribute.Min:
                                 {
                                     List<float> RetimedData = this._Interpolator.DataOfDifferentTimeVector(
                                         StartTimes, EndTimes, Values,
@@ -517,27 +516,27 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                                     // to _LinearTimeSamples points. The same two steps apply to
                                     // every attribute below.
                                     List<float> SampleData = Interpolator.ReSample(RetimedData, _LinearStartTime, _LinearEndTime, this._LinearTimeSamples);
-                                    g.AddVector<float>(CodesAttribute.MinimumValue.ToString(), SampleData);
+                                    g.AddVector<float>(CodesAttribute.Min.ToString(), SampleData);
                                 }
                                 break;
-                            case CodesAttribute.MaximumValue:
+                            case CodesAttribute.Max:
                                 {
                                     List<float> RetimedData = this._Interpolator.DataOfDifferentTimeVector(
                                         StartTimes, EndTimes, Values,
                                         _LinearStartTime, _LinearEndTime,
                                         Interpolator.ReTimingType.Maximum);
                                     List<float> SampleData = Interpolator.ReSample(RetimedData, _LinearStartTime, _LinearEndTime, this._LinearTimeSamples);
-                                    g.AddVector<float>(CodesAttribute.MaximumValue.ToString(), SampleData);
+                                    g.AddVector<float>(CodesAttribute.Max.ToString(), SampleData);
                                 }
                                 break;
-                            case CodesAttribute.AverageValue:
+                            case CodesAttribute.Avg:
                                 {
                                     List<float> RetimedData = this._Interpolator.DataOfDifferentTimeVector(
                                         StartTimes, EndTimes, Values,
                                         _LinearStartTime, _LinearEndTime,
                                         Interpolator.ReTimingType.AverageArithmetic);
                                     List<float> SampleData = Interpolator.ReSample(RetimedData, _LinearStartTime, _LinearEndTime, this._LinearTimeSamples);
-                                    g.AddVector<float>(CodesAttribute.AverageValue.ToString(), SampleData);
+                                    g.AddVector<float>(CodesAttribute.Avg.ToString(), SampleData);
                                 }
                                 break;
                             default:
@@ -546,7 +545,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                         continue;
                     }
 
-                    if (Code.Group == CodesGroup.PLT)
+                    if (Code.Group == CodesGroup.Flickering_PLT)
                     {
                         // Long-term values are derived from the short-term series on the same
                         // timestamps, so StartTimes and EndTimes are reused unchanged.
@@ -554,34 +553,34 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                         List<float> PLTValues = PST2PLT(StartTimes, EndTimes, Values, this.MAX_GAP_FOR_PLT_FLICKERING);
                         switch (Attribute)
                         {
-                            case CodesAttribute.MinimumValue:
+                            case CodesAttribute.Min:
                                 {
                                     List<float> RetimedData = this._Interpolator.DataOfDifferentTimeVector(
                                         StartTimes, EndTimes, PLTValues,
                                         _LinearStartTime, _LinearEndTime,
                                         Interpolator.ReTimingType.Minimum);
                                     List<float> SampleData = Interpolator.ReSample(RetimedData, _LinearStartTime, _LinearEndTime, this._LinearTimeSamples);
-                                    g.AddVector<float>(CodesAttribute.MinimumValue.ToString(), SampleData);
+                                    g.AddVector<float>(CodesAttribute.Min.ToString(), SampleData);
                                 }
                                 break;
-                            case CodesAttribute.MaximumValue:
+                            case CodesAttribute.Max:
                                 {
                                     List<float> RetimedData = this._Interpolator.DataOfDifferentTimeVector(
                                         StartTimes, EndTimes, PLTValues,
                                         _LinearStartTime, _LinearEndTime,
                                         Interpolator.ReTimingType.Maximum);
                                     List<float> SampleData = Interpolator.ReSample(RetimedData, _LinearStartTime, _LinearEndTime, this._LinearTimeSamples);
-                                    g.AddVector<float>(CodesAttribute.MaximumValue.ToString(), SampleData);
+                                    g.AddVector<float>(CodesAttribute.Max.ToString(), SampleData);
                                 }
                                 break;
-                            case CodesAttribute.AverageValue:
+                            case CodesAttribute.Avg:
                                 {
                                     List<float> RetimedData = this._Interpolator.DataOfDifferentTimeVector(
                                         StartTimes, EndTimes, PLTValues,
                                         _LinearStartTime, _LinearEndTime,
                                         Interpolator.ReTimingType.AverageArithmetic);
                                     List<float> SampleData = Interpolator.ReSample(RetimedData, _LinearStartTime, _LinearEndTime, this._LinearTimeSamples);
-                                    g.AddVector<float>(CodesAttribute.AverageValue.ToString(), SampleData);
+                                    g.AddVector<float>(CodesAttribute.Avg.ToString(), SampleData);
                                 }
                                 break;
                             default:

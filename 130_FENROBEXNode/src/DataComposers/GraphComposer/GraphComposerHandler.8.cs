@@ -50,23 +50,23 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
             {
                 switch (aggEnegy.EnergyType)
                 {
-                    case CodeEnergyType.KW_IN:
+                    case CodeEnergyType.P_IN:
                         isKwIn = true;
                         break;
 
-                    case CodeEnergyType.KW_OUT:
+                    case CodeEnergyType.P_OUT:
                         isKwOut = true;
                         break;
 
-                    case CodeEnergyType.KVAR_IN:
+                    case CodeEnergyType.Q_IN:
                         isKVArIn = true;
                         break;
 
-                    case CodeEnergyType.KVAR_OUT:
+                    case CodeEnergyType.Q_OUT:
                         isKVArOut = true;
                         break;
 
-                    case CodeEnergyType.KVA:
+                    case CodeEnergyType.S:
                         isKVA = true;
                         break;
 
@@ -78,19 +78,19 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                 switch (aggEnegy.AggregationType)
                 {
-                    case CodesAggregationType.DATA_GROUP_AUTO:
+                    case CodesAggregationType.Automatic:
                         isGroupAuto = true;
                         break;
 
-                    case CodesAggregationType.DATA_GROUP_15MN:
+                    case CodesAggregationType.FifteenMinutes:
                         isGroupQuarterHour = true;
                         break;
 
-                    case CodesAggregationType.DATA_GROUP_HOUR:
+                    case CodesAggregationType.OneHour:
                         isGroupHour = true;
                         break;
 
-                    case CodesAggregationType.DATA_GROUP_DAY:
+                    case CodesAggregationType.OneDay:
                         isGroupDays = true;
                         break;
 
@@ -98,11 +98,11 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                         isGroupWeekDay = true;
                         break;
 
-                    case CodesAggregationType.DATA_GROUP_MONTH:
+                    case CodesAggregationType.OneMonth:
                         isGroupMonth = true;
                         break;
 
-                    case CodesAggregationType.DATA_GROUP_YEAR:
+                    case CodesAggregationType.OneYear:
                         isGroupYear = true;
                         break;
                     // Raw needs no grouping flag. It only leaves the margin unchanged.
@@ -256,7 +256,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                 switch (energyCode.AggregationType)
                 {
-                    case CodesAggregationType.DATA_GROUP_15MN:
+                    case CodesAggregationType.FifteenMinutes:
                         {
                             // Init time vector grouped in 15mn if needed
                             if (groupedTimeVectorStart15mn == null || groupedTimeVectorEnd15mn == null)
@@ -264,7 +264,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                                 GetEnergyGroupTimeVector(_Request.StartTime,
                                                          _Request.EndTime,
                                                          _Request.LocalUTCTimeOffset,
-                                                         CodesAggregationType.DATA_GROUP_15MN,
+                                                         CodesAggregationType.FifteenMinutes,
                                                          out groupedTimeVectorStart15mn,
                                                          out groupedTimeVectorEnd15mn);
                             }
@@ -287,7 +287,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                             break;
                         }
 
-                    case CodesAggregationType.DATA_GROUP_HOUR:
+                    case CodesAggregationType.OneHour:
                         {
                             // Init time vector grouped in Hour if needed
                             if (groupedTimeVectorStartHour == null || groupedTimeVectorEndHour == null)
@@ -295,7 +295,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                                 GetEnergyGroupTimeVector(_Request.StartTime,
                                                          _Request.EndTime,
                                                          _Request.LocalUTCTimeOffset,
-                                                         CodesAggregationType.DATA_GROUP_HOUR,
+                                                         CodesAggregationType.OneHour,
                                                          out groupedTimeVectorStartHour,
                                                          out groupedTimeVectorEndHour);
                             }
@@ -311,7 +311,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                             break;
                         }
 
-                    case CodesAggregationType.DATA_GROUP_DAY:
+                    case CodesAggregationType.OneDay:
                         {
                             // Init time vector grouped in Day if needed
                             if (groupedTimeVectorStartDay == null || groupedTimeVectorEndDay == null)
@@ -319,7 +319,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                                 GetEnergyGroupTimeVector(_Request.StartTime,
                                                          _Request.EndTime,
                                                          _Request.LocalUTCTimeOffset,
-                                                         CodesAggregationType.DATA_GROUP_DAY,
+                                                         CodesAggregationType.OneDay,
                                                          out groupedTimeVectorStartDay,
                                                          out groupedTimeVectorEndDay);
                             }
@@ -359,7 +359,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                             break;
                         }
 
-                    case CodesAggregationType.DATA_GROUP_MONTH:
+                    case CodesAggregationType.OneMonth:
                         {
                             // Init time vector grouped in Month if needed
                             if (groupedTimeVectorStartMonth == null || groupedTimeVectorEndMonth == null)
@@ -367,7 +367,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                                 GetEnergyGroupTimeVector(_Request.StartTime,
                                                          _Request.EndTime,
                                                          _Request.LocalUTCTimeOffset,
-                                                         CodesAggregationType.DATA_GROUP_MONTH,
+                                                         CodesAggregationType.OneMonth,
                                                          out groupedTimeVectorStartMonth,
                                                          out groupedTimeVectorEndMonth);
                             }
@@ -383,7 +383,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                             break;
                         }
 
-                    case CodesAggregationType.DATA_GROUP_YEAR:
+                    case CodesAggregationType.OneYear:
                         {
                             // Init time vector grouped in Year if needed
                             if (groupedTimeVectorStartYear == null || groupedTimeVectorEndYear == null)
@@ -391,7 +391,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                                 GetEnergyGroupTimeVector(_Request.StartTime,
                                                          _Request.EndTime,
                                                          _Request.LocalUTCTimeOffset,
-                                                         CodesAggregationType.DATA_GROUP_YEAR,
+                                                         CodesAggregationType.OneYear,
                                                          out groupedTimeVectorStartYear,
                                                          out groupedTimeVectorEndYear);
                             }
@@ -411,7 +411,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                     // length. Under 6 h it uses 15 min, under 7 days week day, under 90 days
                     // month, otherwise year. Hour and day buckets are never chosen here, even
                     // though the margin tests above consider them.
-                    case CodesAggregationType.DATA_GROUP_AUTO:
+                    case CodesAggregationType.Automatic:
                         {
                             if (timeWindow.TotalHours < 6)
                             {
@@ -421,7 +421,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                                     GetEnergyGroupTimeVector(_Request.StartTime,
                                                              _Request.EndTime,
                                                              _Request.LocalUTCTimeOffset,
-                                                             CodesAggregationType.DATA_GROUP_15MN,
+                                                             CodesAggregationType.FifteenMinutes,
                                                              out groupedTimeVectorStart15mn,
                                                              out groupedTimeVectorEnd15mn);
                                 }
@@ -441,7 +441,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                                 // the shared composition. The raw check there then takes the
                                 // grouped branch, and the graph carries the concrete grouping
                                 // rather than auto. This mutates the caller's code object.
-                                energyCode.AggregationType = CodesAggregationType.DATA_GROUP_15MN;
+                                energyCode.AggregationType = CodesAggregationType.FifteenMinutes;
 
                                 goto case CodesAggregationType.DATA_GROUP_RAW;
                             }
@@ -479,7 +479,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                                     GetEnergyGroupTimeVector(_Request.StartTime,
                                                              _Request.EndTime,
                                                              _Request.LocalUTCTimeOffset,
-                                                             CodesAggregationType.DATA_GROUP_MONTH,
+                                                             CodesAggregationType.OneMonth,
                                                              out groupedTimeVectorStartMonth,
                                                              out groupedTimeVectorEndMonth);
                                 }
@@ -491,7 +491,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                                 timeVectorStartToInterpolate = groupedTimeVectorStartMonth;
                                 timeVectorEndToInterpolate = groupedTimeVectorEndMonth;
-                                energyCode.AggregationType = CodesAggregationType.DATA_GROUP_MONTH;
+                                energyCode.AggregationType = CodesAggregationType.OneMonth;
 
                                 goto case CodesAggregationType.DATA_GROUP_RAW;
                             }
@@ -502,7 +502,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                                 GetEnergyGroupTimeVector(_Request.StartTime,
                                                          _Request.EndTime,
                                                          _Request.LocalUTCTimeOffset,
-                                                         CodesAggregationType.DATA_GROUP_YEAR,
+                                                         CodesAggregationType.OneYear,
                                                          out groupedTimeVectorStartYear,
                                                          out groupedTimeVectorEndYear);
                             }
@@ -514,7 +514,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                             timeVectorStartToInterpolate = groupedTimeVectorStartYear;
                             timeVectorEndToInterpolate = groupedTimeVectorEndYear;
-                            energyCode.AggregationType = CodesAggregationType.DATA_GROUP_YEAR;
+                            energyCode.AggregationType = CodesAggregationType.OneYear;
 
                             goto case CodesAggregationType.DATA_GROUP_RAW;
                         }
@@ -540,11 +540,11 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                             switch (energyCode.EnergyType)
                             {
-                                case CodeEnergyType.KW_IN:
+                                case CodeEnergyType.P_IN:
                                     List<float> inKw;
-                                    if (returnedEnergy.ValueExists(EnergyType.KW_IN))
+                                    if (returnedEnergy.ValueExists(EnergyType.kw_in))
                                     {
-                                        inKw = returnedEnergy.GetValues(EnergyType.KW_IN);
+                                        inKw = returnedEnergy.GetValues(EnergyType.kw_in);
                                     }
                                     else
                                     {
@@ -604,11 +604,11 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                                     break;
 
-                                case CodeEnergyType.KW_OUT:
+                                case CodeEnergyType.P_OUT:
                                     List<float> outkw;
-                                    if (returnedEnergy.ValueExists(EnergyType.KW_OUT))
+                                    if (returnedEnergy.ValueExists(EnergyType.kw_out))
                                     {
-                                        outkw = returnedEnergy.GetValues(EnergyType.KW_OUT);
+                                        outkw = returnedEnergy.GetValues(EnergyType.kw_out);
                                     }
                                     else
                                     {
@@ -663,11 +663,11 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                                     break;
 
-                                case CodeEnergyType.KVAR_IN:
+                                case CodeEnergyType.Q_IN:
                                     List<float> inKVAr;
-                                    if (returnedEnergy.ValueExists(EnergyType.KVAR_IN))
+                                    if (returnedEnergy.ValueExists(EnergyType.kVAr_in))
                                     {
-                                        inKVAr = returnedEnergy.GetValues(EnergyType.KVAR_IN);
+                                        inKVAr = returnedEnergy.GetValues(EnergyType.kVAr_in);
                                     }
                                     else
                                     {
@@ -722,11 +722,11 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                                     break;
 
-                                case CodeEnergyType.KVAR_OUT:
+                                case CodeEnergyType.Q_OUT:
                                     List<float> outKVAr;
-                                    if (returnedEnergy.ValueExists(EnergyType.KVAR_OUT))
+                                    if (returnedEnergy.ValueExists(EnergyType.kVAr_out))
                                     {
-                                        outKVAr = returnedEnergy.GetValues(EnergyType.KVAR_OUT);
+                                        outKVAr = returnedEnergy.GetValues(EnergyType.kVAr_out);
                                     }
                                     else
                                     {
@@ -781,12 +781,12 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                                     break;
 
-                                case CodeEnergyType.KVA:
+                                case CodeEnergyType.S:
                                     List<float> inKVA;
                                     // The kVA code reads the apparent value type from the record.
-                                    if (returnedEnergy.ValueExists(EnergyType.APPARENT))
+                                    if (returnedEnergy.ValueExists(EnergyType.kVA))
                                     {
-                                        inKVA = returnedEnergy.GetValues(EnergyType.APPARENT);
+                                        inKVA = returnedEnergy.GetValues(EnergyType.kVA);
                                     }
                                     else
                                     {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FENROBEX.Server.Common.RequestResponse.Node.Graph;
-using FENROBEX.Server.Common.RequestResponse.Node.Param;
-using FENROBEX.Server.Common.RequestResponse.RequestsResult;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Server.Common.Data.Enums;
 using FENROBEX.Logger;
@@ -11,14 +9,11 @@ using System.Diagnostics;
 using FENROBEX.Node.MathTools;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Data;
-using Expression;
 using FENROBEX.DAL;
 using FENROBEX.DAL.Request;
 using FENROBEX.Node.DAL.Request;
 using FENROBEX.Node.Common.Data;
 using FENROBEX.Node.Common.Data.FromStorage;
-using FENROBEX.Node.Common.Data.Binary;
-using FENROBEX.Node.Common.Formulas;
 using FENROBEX.Node.DAL;
 
 
@@ -276,25 +271,25 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                 {
                     switch (code.Phase)
                     {
-                        case CodesPhase.A:
+                        case CodesPhase.L1:
                             {
                                 UseVoltageAV = true;
                             }
                             break;
 
-                        case CodesPhase.B:
+                        case CodesPhase.L2:
                             {
                                 UseVoltageBV = true;
                             }
                             break;
 
-                        case CodesPhase.C:
+                        case CodesPhase.L3:
                             {
                                 UseVoltageCV = true;
                             }
                             break;
 
-                        case CodesPhase.N:
+                        case CodesPhase.LN:
                             {
                                 UseVoltageNV = true;
                             }
@@ -312,25 +307,25 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                 {
                     switch (code.Phase)
                     {
-                        case CodesPhase.A:
+                        case CodesPhase.L1:
                             {
                                 UseCurrentAA = true;
                             }
                             break;
 
-                        case CodesPhase.B:
+                        case CodesPhase.L2:
                             {
                                 UseCurrentBA = true;
                             }
                             break;
 
-                        case CodesPhase.C:
+                        case CodesPhase.L3:
                             {
                                 UseCurrentCA = true;
                             }
                             break;
 
-                        case CodesPhase.N:
+                        case CodesPhase.LN:
                             {
                                 UseCurrentNA = true;
                             }
@@ -448,26 +443,26 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                     {
                         switch (c.Phase)
                         {
-                            case CodesPhase.A:
+                            case CodesPhase.L1:
                                 DataFromStorage = Tolrecord.GetParamToleranceVector(BinaryParameter.FreqHzA);
                                 factorList = Tolrecord.GetParamFactorVector(BinaryParameter.FreqHzA);
 
                                 break;
 
-                            case CodesPhase.B:
+                            case CodesPhase.L2:
                                 DataFromStorage = Tolrecord.GetParamToleranceVector(BinaryParameter.FreqHzB);
                                 factorList = Tolrecord.GetParamFactorVector(BinaryParameter.FreqHzB);
 
                                 break;
 
-                            case CodesPhase.C:
+                            case CodesPhase.L3:
                                 DataFromStorage = Tolrecord.GetParamToleranceVector(BinaryParameter.FreqHzC);
                                 factorList = Tolrecord.GetParamFactorVector(BinaryParameter.FreqHzC);
 
                                 break;
 
 
-                            case CodesPhase.N:
+                            case CodesPhase.LN:
                                 DataFromStorage = Tolrecord.GetParamToleranceVector(BinaryParameter.FreqHzN);
                                 factorList = Tolrecord.GetParamFactorVector(BinaryParameter.FreqHzN);
 
@@ -483,22 +478,22 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                     {
                         switch (c.Phase)
                         {
-                            case CodesPhase.A:
+                            case CodesPhase.L1:
                                 DataFromStorage = Tolrecord.GetParamToleranceVector(BinaryParameter.VoltRmsA);
                                 factorList = Tolrecord.GetParamFactorVector(BinaryParameter.VoltRmsA);
                                 break;
 
-                            case CodesPhase.B:
+                            case CodesPhase.L2:
                                 DataFromStorage = Tolrecord.GetParamToleranceVector(BinaryParameter.VoltRmsB);
                                 factorList = Tolrecord.GetParamFactorVector(BinaryParameter.VoltRmsB);
                                 break;
 
-                            case CodesPhase.C:
+                            case CodesPhase.L3:
                                 DataFromStorage = Tolrecord.GetParamToleranceVector(BinaryParameter.VoltRmsC);
                                 factorList = Tolrecord.GetParamFactorVector(BinaryParameter.VoltRmsC);
                                 break;
 
-                            case CodesPhase.N:
+                            case CodesPhase.LN:
                                 DataFromStorage = Tolrecord.GetParamToleranceVector(BinaryParameter.VoltRmsN);
                                 factorList = Tolrecord.GetParamFactorVector(BinaryParameter.VoltRmsN);
                                 break;

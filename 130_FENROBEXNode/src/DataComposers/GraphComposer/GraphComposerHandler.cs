@@ -5,15 +5,9 @@ using System.Globalization;
 using System.Threading;
 using FENROBEX.Node.DAL;
 using FENROBEX.Logger;
-using FENROBEX.Scheduler.Schedule.Intervals;
 using FENROBEX.Server.Common.Data.Codes;
-using FENROBEX.Server.Common.RequestResponse.Node.RealTime;
-using FENROBEX.Server.Common.RequestResponse.Node.Graph.GraphItems;
-using FENROBEX.Server.Common.Data.Types;
 using FENROBEX.Server.Common.RequestResponse.Node.Graph;
 using FENROBEX.Node.MathTools;
-using FENROBEX.Node.MathTools.Statistics.BoxPlot;
-using SpecialType = FENROBEX.Server.Common.Data.Types.SpecialType;
 
 
 namespace FENROBEX.Node.DataComposers.GraphComposer
@@ -149,19 +143,19 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                 // The user request is logged only after every composer has finished without
                 // throwing.
-                _Logger.Report(LogType.FileAndEmail, "User " + _Request.UserName + " requested a graph composition.", SolsaVelLog.TagList(LogTag.UserRequest), _Request.UserName);
+                _Logger.Report(LogType.Info, "User " + _Request.UserName + " requested a graph composition.", SolsaVelLog.TagList(LogTag.Request), _Request.UserName);
             }
             catch (FENROBEX.Server.Common.RequestResponse.RequestCancledException e)
             {
-                _Logger.Report(LogType.ErrorHasOccured,"Composing graph was canceled",SolsaVelLog.TagList(),e, _Request.UserName);
+                _Logger.Report(LogType.Error,"Composing graph was canceled",SolsaVelLog.TagList(),e, _Request.UserName);
             }
             catch (ThreadAbortException e)
             {
-                _Logger.Report(LogType.ErrorHasOccured, "Composing graph was aborted", SolsaVelLog.TagList(), e, _Request.UserName);
+                _Logger.Report(LogType.Error, "Composing graph was aborted", SolsaVelLog.TagList(), e, _Request.UserName);
             }
             catch (Exception e)
             {
-                _Logger.Report(LogType.ErrorHasOccured, "Exception while composing graph", SolsaVelLog.TagList(), e, _Request.UserName);
+                _Logger.Report(LogType.Error, "Exception while composing graph", SolsaVelLog.TagList(), e, _Request.UserName);
             }
         }
 

@@ -102,19 +102,19 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                 // the record are added, in External, DSP, PSU order.
                 List<List<Single>> Values = new List<List<Single>>(3);
 
-                if (Temperatures.Contains(TemperatureParameter.ExternalTemperature))
+                if (Temperatures.Contains(TemperatureParameter.External))
                 {
-                    ExternalValues = Temperatures.GetValues(TemperatureParameter.ExternalTemperature);
+                    ExternalValues = Temperatures.GetValues(TemperatureParameter.External);
                     Values.Add(ExternalValues);
                 }
-                if (Temperatures.Contains(TemperatureParameter.DSPTemperature))
+                if (Temperatures.Contains(TemperatureParameter.InternalDSP))
                 {
-                    DSPValues = Temperatures.GetValues(TemperatureParameter.DSPTemperature);
+                    DSPValues = Temperatures.GetValues(TemperatureParameter.InternalDSP);
                     Values.Add(DSPValues);
                 }
-                if (Temperatures.Contains(TemperatureParameter.PSUTemperature))
+                if (Temperatures.Contains(TemperatureParameter.InternalPSU))
                 {
-                    PSUValues = Temperatures.GetValues(TemperatureParameter.PSUTemperature);
+                    PSUValues = Temperatures.GetValues(TemperatureParameter.InternalPSU);
                     Values.Add(PSUValues);
                 }
 

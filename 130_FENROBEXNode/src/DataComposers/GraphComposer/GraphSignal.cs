@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Codes;
-using FENROBEX.Server.Common.Node.Reports;
 using System.Xml.Serialization;
 
 namespace FENROBEX.Node.DataComposers.GraphComposer

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FENROBEX.Node.DataComposers.Topologies;
-using FENROBEX.Node.MathTools.Text;
 
 namespace FENROBEX.Node.DataComposers.GraphComposer
 {

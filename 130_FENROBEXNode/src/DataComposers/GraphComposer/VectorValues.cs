@@ -1,14 +1,9 @@
 using FENROBEX.Server.Common;
 using FENROBEX.Node.Common;
-using FENROBEX.Node.Common.Composer429;
 using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Node.DataCoordinator;
-using FENROBEX.Server.Common.Node.Reports;
-using FENROBEX.Server.Common.Data.PQReports;
-using FENROBEX.Node.DAL.BL;
 using FENROBEX.Logger;
-using FENROBEX.Server.Common.Data.Alarms;
 
 namespace FENROBEX.Node.DataComposers.GraphComposer
 {

@@ -158,7 +158,9 @@ namespace FENROBEX.Server.Common.Data.Codes
         _Peak,
         MaxInCycle,
         MAIN_META_CURVE,
-        MAIN_CURVE
+        MAIN_CURVE,
+        Heavy_Duty,
+        STATISTICS
     }
 
     public enum CodesPhase : byte
@@ -176,7 +178,20 @@ namespace FENROBEX.Server.Common.Data.Codes
         L123TopologyDependent,
         None,
         // Names the server and other parts use.
-        G
+        G,
+        Va,
+        VAB,
+        VBC,
+        VCA,
+        Vb,
+        Vc,
+        VN,
+        v1_AN,
+        v12,
+        v2_BN,
+        v23,
+        v3_CN,
+        v31
     }
 
     /// <summary>
@@ -431,7 +446,18 @@ namespace FENROBEX.Server.Common.Data.Codes
         Fundamental,
         InterHarmonic,
         TriplenAngle,
-        PowerQualityBinary
+        PowerQualityBinary,
+        Harmonics,
+        Interharmonics,
+        Current_Harmonics,
+        Current_Interharmonics,
+        Power_Harmonics,
+        Power_Interharmonics,
+        VN,
+        VNEVENT,
+        V,
+        VLLAVG,
+        VNAVG
     }
 
     public enum CodesVoltageCurrentType : byte

@@ -60,6 +60,7 @@ namespace FENROBEX.Server.Common.Data.Enums
         NetworkTopologyUnknown = 0,
         // Names the server and other parts use.
         TRI = 42,
-        ARON = 43
+        ARON = 43,
+        Split = 44
     }
 }

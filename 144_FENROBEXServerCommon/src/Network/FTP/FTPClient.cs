@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Threading;
 
 using FENROBEX.Server.Common.IO;
+using File = System.IO.File;
 using FENROBEX.Server.Common.PQZIP;
 
 namespace FENROBEX.Server.Common.Network.FTP

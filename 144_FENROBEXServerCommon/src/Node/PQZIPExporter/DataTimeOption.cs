@@ -10,6 +10,9 @@ namespace FENROBEX.Server.Common.Node.PQZIPExporter
         /// </summary>
         DataOverlapsTimeRange = 0,
         DataStartsInTimeRange = 1,
-        DataEndsInTimeRange = 2
+        DataEndsInTimeRange = 2,
+        // Names the server and other parts use.
+        UpdateHeader = 3,
+        ChangeNothing = 4
     }
 }

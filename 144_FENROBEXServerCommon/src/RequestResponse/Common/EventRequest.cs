@@ -34,7 +34,10 @@ namespace FENROBEX.Server.Common.RequestResponse.Common
             G4kSystemOnly = 2,
             SitePowerQualityOnly = 3,
             SiteSystemOnly = 4,
-            JobsOnly = 5
+            JobsOnly = 5,
+            // Names the server and other parts use.
+            TimeFrameOnly = 6,
+            SourceChannelOnly = 7
         };
         
         private DateTime _StartTime;
@@ -178,7 +181,10 @@ namespace FENROBEX.Server.Common.RequestResponse.Common
         {
             EventType = 1,
             Severity = 2,
-            EndTime = 3
+            EndTime = 3,
+            // Names the server and other parts use.
+            StartTime = 4,
+            DateAndTime = 5
         }
 
         /// <summary>

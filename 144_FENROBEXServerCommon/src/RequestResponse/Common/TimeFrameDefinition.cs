@@ -47,6 +47,9 @@ namespace FENROBEX.Server.Common.RequestResponse.Common
             /// </summary>
             [EnumMember]
             Undefined,
+            // Names the server and other parts use.
+            ImplicitByEvent,
+            Relative,
         }
 
         private TimeFrameTypeEnum _TimeFrameType;

@@ -535,7 +535,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
             CloseWizard();
             if (WizardStateChangedEvent != null)
             {
-                var triggerType = TaskTriggerType.Manual;
+                var triggerType = TaskTriggerType.Instance;
                 // A zero trigger type is treated the same as None, and both are reported as a
                 // manual trigger.
                 if (_wizardDataSource.TriggerType != TriggerType.None && _wizardDataSource.TriggerType != 0)
@@ -546,11 +546,11 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
                 // reported as a cancel with Guid.Empty.
                 if (_wizardState == ExportReportWizardState.NewTaskCreated)
                 {
-                    WizardStateChangedEvent(this, new WizardStateChangedEventArgs(_wizardDataSource.TaskID, triggerType, FENROBEX.AddOn.TaskUI.AddOnView.WizardState.New));
+                    WizardStateChangedEvent(this, new WizardStateChangedEventArgs(_wizardDataSource.TaskID, triggerType, FENROBEX.AddOn.TaskUI.AddOnView.WizardState.Finished));
                 }
                 else
                 {
-                    WizardStateChangedEvent(this, new WizardStateChangedEventArgs(Guid.Empty, triggerType, FENROBEX.AddOn.TaskUI.AddOnView.WizardState.Canceled));
+                    WizardStateChangedEvent(this, new WizardStateChangedEventArgs(Guid.Empty, triggerType, FENROBEX.AddOn.TaskUI.AddOnView.WizardState.Cancel));
                 }
             }
 
@@ -1249,13 +1249,13 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
             switch (triggerType)
             {
                 case TriggerType.EventBase:
-                    return TaskTriggerType.EventBased;
+                    return TaskTriggerType.EventBase;
                 case TriggerType.Schedule:
                     return TaskTriggerType.Schedule;
                 case TriggerType.Single:
-                    return TaskTriggerType.Single;
+                    return TaskTriggerType.Instance;
                 case TriggerType.None:
-                    return TaskTriggerType.Manual;
+                    return TaskTriggerType.Instance;
 
             }
 

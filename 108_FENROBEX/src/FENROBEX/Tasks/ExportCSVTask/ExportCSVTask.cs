@@ -35,7 +35,6 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 	using System.Text;
 	using System.IO;
 	using FENROBEX.Translator;
-	using TaskState = AddOn.Views.Tasks.TaskState;
 	using TaskStateCode = AddOn.Views.Tasks.TaskStateCode;
 
 	/// <summary>
@@ -92,6 +91,11 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 		/// The default separator of the csv files.
 		/// </summary>
 		private const string DEFAULT_SEPARATOR = ",";
+
+		/// <summary>
+		/// Separates the component ids in the output list of a task.
+		/// </summary>
+		private const string DOLLAR = "$";
 
 		/// <summary>
 		/// The name of the local assembly used by the task.
@@ -226,9 +230,9 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 			preMargin = 0;
 			postMargin = 0;
 			String eventerLogEventConfiguration;
-			if (taskConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.EVENTS_LOG_TO_EVENT_LOG_TRIGGER_CONFIGURATIONS, out eventerLogEventConfiguration)) {
+			if (taskConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.XMLTaskEventLogParameters, out eventerLogEventConfiguration)) {
 				var eventLogConfContainer = PQZxmlReader.ReadConfigurationAndValueContainer(eventerLogEventConfiguration,null);
-				return GetEventsLogFromContainer(eventLogConfContainer, ref eventsList, ref customEvents, ref preMargin, ref postMargin);
+				return GetEventsLogFromContainer(eventLogConfContainer, out eventsList, out customEvents, out preMargin, out postMargin);
 			}
 			return false;
 		}
@@ -279,7 +283,7 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 		/// Handles task cancelled.
 		/// </summary>
 		protected void HandleCancelled() {
-			_taskState.StateCode = TaskStateCode.Cancelled;
+			_taskState.StateCode = TaskStateCode.Stopped;
 			_taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskWasCancelled", "Task was cancelled");
 			_taskState.Progress = 100;
 			TaskStateChanged(this, _taskStateChangeEventArgs);
@@ -347,14 +351,14 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 			Dictionary<Guid, SystemElectricalMappingByTime> componentElectricalMap = null;
 			Dictionary<ComponentMeasurementPoint, string> compPointAndOutputName = null;
 			
-			Int64 eventSystemIdx = taskConfiguration.GetConfigurationValue<Int64>(StandardConfigurationEnum.EVENTS_SYSTEM_INDEX);
-			String eventCompIdStr = taskConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.EVENTS_COMPONENT_ID);
+			Int64 eventSystemIdx = taskConfiguration.GetConfigurationValue<Int64>(StandardConfigurationEnum.EVENT_ID);
+			String eventCompIdStr = taskConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.EVENT_COMPONENT_ID);
 			Guid eventCompID = Guid.Empty;
 			Guid.TryParse(eventCompIdStr, out eventCompID);
 
 
 			String taskSeparator;
-			if (taskConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.TASK_SEPARATOR, out taskSeparator)) {
+			if (taskConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_EXPORT_CSV_SEPARATOR, out taskSeparator)) {
 				_taskSeparator = taskSeparator;
 			}
 
@@ -362,11 +366,11 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 			// event system index
 			// event component id
 			var defaultTaskValuesContainer = new ConfigurationParameterAndValueContainer();
-			defaultTaskValuesContainer.AddParamWithValue(StandardConfigurationEnum.EVENTS_SYSTEM_INDEX, eventSystemIdx);
-			defaultTaskValuesContainer.AddParamWithValue(StandardConfigurationEnum.EVENTS_COMPONENT_ID, eventCompIdStr);
+			defaultTaskValuesContainer.AddParamWithValue(StandardConfigurationEnum.EVENT_ID, eventSystemIdx);
+			defaultTaskValuesContainer.AddParamWithValue(StandardConfigurationEnum.EVENT_COMPONENT_ID, eventCompIdStr);
 			// 
 			bool isSingleReport = false;
-			if (!taskConfiguration.TryGetConfigurationValue<bool>(StandardConfigurationEnum.SINGLE_REPORT_FOR_ALL_COMPONENTS, out isSingleReport)) {
+			if (!taskConfiguration.TryGetConfigurationValue<bool>(StandardConfigurationEnum.STD_TASK_IS_COMBINE_OUTPUTS, out isSingleReport)) {
 				isSingleReport = false;
 			}
 			// parsing event value for increasing startTime to set End Of Day
@@ -374,15 +378,15 @@ namespace FENROBEX.Tasks.ExportCSVTask {
             // Report-per-event defaults to true when it is not configured. It is passed on to the
             // common configuration reader.
             if(!taskConfiguration.TryGetConfigurationValue<Boolean>(new CustomConfiguration(
-			   CustomConfigurationEnum.REPORT_PER_EVENT.ToString(), FENROBEXType._Boolean), ref isReportPerEvent))
+			   CustomConfigurationEnum.REPORT_PER_EVENT.ToString(), FENROBEXType.BOOL), out isReportPerEvent))
             {
 				isReportPerEvent = true;
             }
             
 
 
-			base.GetCommonConfigurations(taskConfiguration, ref dataStartTimeStamp, ref dataEndTimeStamp, ref GMTOffset, 
-				ref waitForDataInHours, ref componentElectricalMap, ref compPointAndOutputName, isReportPerEvent, eventCompID);
+			base.GetCommonConfigurations(taskConfiguration, out dataStartTimeStamp, out dataEndTimeStamp, out GMTOffset, 
+				out waitForDataInHours, out componentElectricalMap, out compPointAndOutputName, isReportPerEvent, eventCompID);
 
 
 
@@ -419,9 +423,9 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 			_taskState.AdditionalData = configToWrite;
 			if (_stopTask) return null;
 
-			Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>> highResParameters = TaskXMLUtility.ReadTaskResolutionParameters(taskConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.HIGH_RES_PARAMS_RESOLUTION_TYPE));
-			HashSet<MeasurementParameterBase> waveformParameters = TaskXMLUtility.ReadTaskParameters(taskConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.WAVEFORM_PARAMS));
-			ResolutionTypeData waveResType = (ResolutionTypeData)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.WAVEFORM_PARAMS_RESOLUTION_TYPE);
+			Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>> highResParameters = TaskXMLUtility.ReadTaskResolutionParameters(taskConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.XMLTaskHighResForEvents));
+			HashSet<MeasurementParameterBase> waveformParameters = TaskXMLUtility.ReadTaskParameters(taskConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.XMLTaskWaveForEvents));
+			ResolutionTypeData waveResType = (ResolutionTypeData)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.XMLTaskWaveEventsResType);
 		
 			if (_stopTask) return null;
 
@@ -446,7 +450,7 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 
 					List<HashSet<EventBase>> eventsToLog = new List<HashSet<EventBase>>();
 					string eventsToEventLogStr;
-					if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.EVENTS_TO_EVENT_LOG, out eventsToEventLogStr)) {
+					if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_SELECTED_EVENTS_TO_EVENT_LOG, out eventsToEventLogStr)) {
 						FENROBEXEventTrigger requestedEvents = (FENROBEXEventTrigger)FENROBEXTriggerUtility.ParseXMLString(eventsToEventLogStr);
 						var eventsToLogB = GetEventsFromComponent(compPoint.SelectedCompID, dataStartTimeStampToPQZ, dataEndTimeStampToPQZ, requestedEvents.SelectedEvents, requestedEvents.SelectedCustomEvents);
 						eventsToLog.Add(eventsToLogB);
@@ -481,7 +485,7 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 				// getting events to event-log
 				List<HashSet<EventBase>> eventsToLog = new List<HashSet<EventBase>>();
 				string eventsToEventLogStr;
-				if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.EVENTS_TO_EVENT_LOG, out eventsToEventLogStr)) {
+				if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_SELECTED_EVENTS_TO_EVENT_LOG, out eventsToEventLogStr)) {
 
 					FENROBEXEventTrigger requestedEvents = (FENROBEXEventTrigger)FENROBEXTriggerUtility.ParseXMLString(eventsToEventLogStr);
 					foreach (ComponentMeasurementPoint compPoint in compPointAndOutputName.Keys) {
@@ -553,14 +557,14 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 
 			BaseValue obj;
 
-			if (taskConfiguration.TryGetConfigurationValue(new CustomConfiguration("CSV_WRITE_STATUS", FENROBEXType._Boolean), out obj)) {
+			if (taskConfiguration.TryGetConfigurationValue(new CustomConfiguration("CSV_WRITE_STATUS", FENROBEXType.BOOL), out obj)) {
 				var param = obj as FENROBEXValue<bool>;
 				if (param != null) {
 					_writeStatus = param.Value;
 				}
 			}
 			BaseValue iSOOBJ;
-			if (taskConfiguration.TryGetConfigurationValue(new CustomConfiguration("USE_ISO8601", FENROBEXType._Boolean), out iSOOBJ)) {
+			if (taskConfiguration.TryGetConfigurationValue(new CustomConfiguration("USE_ISO8601", FENROBEXType.BOOL), out iSOOBJ)) {
 				var param = iSOOBJ as FENROBEXValue<bool>;
 				if (param != null) {
 					_isUseISO8601 = param.Value;
@@ -569,7 +573,7 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 
 			BaseValue utcOBJ;
 			// UTC is read only when ISO 8601 output is on. Otherwise it stays false.
-			if (_isUseISO8601 && taskConfiguration.TryGetConfigurationValue(new CustomConfiguration("USE_ISO8601_UTC_TIME", FENROBEXType._Boolean), out utcOBJ)) {
+			if (_isUseISO8601 && taskConfiguration.TryGetConfigurationValue(new CustomConfiguration("USE_ISO8601_UTC_TIME", FENROBEXType.BOOL), out utcOBJ)) {
 				var param = utcOBJ as FENROBEXValue<bool>;
 				if (param != null) {
 					_isUseUTC = param.Value;
@@ -587,39 +591,39 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 				// if task is trigger by event and we need to check that it's the end course of event
 				Guid eventCompID = Guid.Empty;
 				long systemIdx;
-				if (taskConfiguration.TryGetConfigurationValue<Int64>(StandardConfigurationEnum.EVENTS_SYSTEM_INDEX, out systemIdx)) {
+				if (taskConfiguration.TryGetConfigurationValue<Int64>(StandardConfigurationEnum.EVENT_ID, out systemIdx)) {
 					String componentIDString;
-					if (taskConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.EVENTS_COMPONENT_ID, out componentIDString)) {
+					if (taskConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.EVENT_COMPONENT_ID, out componentIDString)) {
 						Guid.TryParse(componentIDString, out eventCompID);
 					}
 				} else {
 					systemIdx = -1;
 				}
-				var taskTriggerType = TaskTriggerType.NoTrigger;
+				var taskTriggerType = TaskTriggerType.Immediate;
 				byte taskTriggerTypeValue;
-				if (taskConfiguration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.TASK_PARAMETERS_RELATED_TRIGGER_TYPE, out taskTriggerTypeValue)) {
+				if (taskConfiguration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, out taskTriggerTypeValue)) {
 					taskTriggerType = (TaskTriggerType)taskTriggerTypeValue;
 				}
 
 				// An event-triggered run is finished at once with no outputs when the trigger
 				// fires on the event part it was not set for. That is a start event when the last
 				// part is wanted, or an end event when the first part is wanted.
-				if (taskTriggerType == TaskTriggerType.Event && systemIdx != -1 && eventCompID != Guid.Empty) {
+				if (taskTriggerType == TaskTriggerType.EventBase && systemIdx != -1 && eventCompID != Guid.Empty) {
 					// getting event object
 					var triggerEvent = GetEventFromEventID(eventCompID, systemIdx);
 					if (triggerEvent != null) {
-						StartEventTriggerType triggerByEvent = StartEventTriggerType.LastEventPart;
+						StartEventTriggerType triggerByEvent = StartEventTriggerType.End;
 						byte triggerByEventValue;
-						if (taskConfiguration.TryGetConfigurationValue<Byte>(StandardConfigurationEnum.TRIGGERED_BY_EVENT, out triggerByEventValue)) {
+						if (taskConfiguration.TryGetConfigurationValue<Byte>(StandardConfigurationEnum.STD_TASK_START_EVENT_TRIGGER_TYPE, out triggerByEventValue)) {
 							triggerByEvent = (StartEventTriggerType)triggerByEventValue;
 						}
 						string taskRunningStateDescription;
-						if ((EventsDataUtility.IsStartEvent(triggerEvent) && triggerByEvent == StartEventTriggerType.LastEventPart) ||
-							(!EventsDataUtility.IsStartEvent(triggerEvent) && triggerByEvent == StartEventTriggerType.FirstEventPart)) {
+						if ((EventsDataUtility.IsStartEvent(triggerEvent) && triggerByEvent == StartEventTriggerType.End) ||
+							(!EventsDataUtility.IsStartEvent(triggerEvent) && triggerByEvent == StartEventTriggerType.Start)) {
 
 							taskRunningStateDescription = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedsuccessfully", "Task finished successfully"); ;
 							_taskState.Progress = 100;
-							HandleEngineStateChange(TaskStateCode.Completed, taskRunningStateDescription);
+							HandleEngineStateChange(TaskStateCode.SkipTaskResult, taskRunningStateDescription);
 							return;
 						}
 					}
@@ -645,14 +649,14 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 				// becomes FinishedWithWarnings, and the files stay where they were written.
 				try {
 					// Check to see if task needed to send output to FTP server
-					if (taskConfiguration.Contains(StandardConfigurationEnum.FTP_OUTPUT_SETTINGS)) {
+					if (taskConfiguration.Contains(StandardConfigurationEnum.STD_TASK_FTP_PATH)) {
 						HandleFTPOutputRequests(taskConfiguration, _outputDictionary);
 					} else {
 						HandleMoveFilesToCustomPath(taskConfiguration, _outputDictionary);
 					}
 				} catch (Exception) {
 					_taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedsuccessfullyFailToSaveOutputs", "Task finished successfully fail to save the outputs");
-					_taskState.StateCode = TaskStateCode.FinishedWithWarnings;
+					_taskState.StateCode = TaskStateCode.FinishedSuccessfullyFailToWriteOutput;
 					isFinishedSuccefully = false;
 				}
 				List<EventToOutputs> outputsDividedByDataGroups = new List<EventToOutputs>();
@@ -677,7 +681,7 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 							// Files move from the temp folder to the default folder only when no
 							// custom output directory is set. The list entry is replaced with the
 							// new path.
-							if (!taskConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.OUTPUT_DIRECTORY_PATH, out isFtpDefaultOutputPathStr)) {
+							if (!taskConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.TASK_CUSTOM_PATH_600, out isFtpDefaultOutputPathStr)) {
 								// Move each output from Temp to default output directory 
 								outputList[i] = MoveOutputFilesToDefaultFolder(materDirectory, outputList[i]);
 							}
@@ -711,10 +715,10 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 					compsNames.Add(componentsVirtualNames[componentMeasurementPoint]);
 				}
 
-				var taskTrigger = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.TASK_PARAMETERS_RELATED_TRIGGER_TYPE);
+				var taskTrigger = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE);
 				if (isFinishedSuccefully) {
 					_taskState.Progress = 100;
-					_taskState.StateCode = TaskStateCode.Finished;
+					_taskState.StateCode = TaskStateCode.FinishedSuccessfully;
 					if (eventsOnly && _outputDictionary.Count == 0) {
 						_taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedsuccessfullyWithoutOutputs", "Task finished successfully without outputs");
 					} else {
@@ -728,12 +732,12 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 				Int64 eventSystemIdx;
 				String eventComponentIDStr;
 				HashSet<EventBase> reqEvents = null;
-				if( taskConfiguration.TryGetConfigurationValue<Int64>(StandardConfigurationEnum.EVENTS_SYSTEM_INDEX, out eventSystemIdx) && taskConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.EVENTS_COMPONENT_ID, out eventComponentIDStr)) {
+				if( taskConfiguration.TryGetConfigurationValue<Int64>(StandardConfigurationEnum.EVENT_ID, out eventSystemIdx) && taskConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.EVENT_COMPONENT_ID, out eventComponentIDStr)) {
 					// This throws a FormatException if the stored component id is not a valid
 					// Guid. The outer catch then marks the task as Failed.
 					var eventComponentID = new Guid(eventComponentIDStr);
 
-					GetEventBySystemIndex(eventComponentID, eventSystemIdx, ref reqEvents, ref requestedEventMessage);  // get event by event system id from header
+					GetEventBySystemIndex(eventComponentID, eventSystemIdx, out reqEvents, out requestedEventMessage);  // get event by event system id from header
 
 					if (reqEvents != null && reqEvents.Count > 0) {
 						requestedEvent = reqEvents.First();
@@ -744,13 +748,13 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 					}
 				}
 			
-				GetEmailSMSNotificationMessage(compsNames, _taskName, "1.0.0.53", taskTrigger, _taskState.Description, TASK_GROUP, TASK_TYPE, ref notificationMessage,
-					ref notificationMessageSMS, requestedEvent, requestedEventMessage, addToNotificationTime);
+				GetEmailSMSNotificationMessage(compsNames, _taskName, "1.0.0.53", taskTrigger, _taskState.Description, TASK_GROUP, TASK_TYPE, out notificationMessage,
+					out notificationMessageSMS, requestedEvent, requestedEventMessage, addToNotificationTime);
 				_taskState.EmailNotificationMessage = notificationMessage;
 				_taskState.SMSNotificationMessage = notificationMessageSMS;
 			} catch (Exception e) {
 				HandleException(e.Message);
-				_taskState.StateCode = TaskStateCode.Failed;
+				_taskState.StateCode = TaskStateCode.FinishedWithErrors;
 				_taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedWithErrors", "Task finished with errors");
 
 			}
@@ -771,7 +775,7 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 			// Stop only sets the flag. The running export checks it between steps and exits at the
 			// next check.
 			this._stopTask = true;
-			return new OperationStatus("", AddOn.Views.Tasks.OperationCode.OperationFinished);
+			return new OperationStatus("", AddOn.Views.Tasks.OperationCode.Successfull);
 		}
 
 		/// <summary>
@@ -801,9 +805,9 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 			var taskConfiguration = PQZxmlReader.ReadConfigurationAndValueContainer(xmlConfiguration, null);
 			var missingConfs = base.ValidateCommonConfigurations(taskConfiguration);
 			if (!string.IsNullOrEmpty(missingConfs)) {
-				return new OperationStatus(TranslationManager.Instance.TranslateOrSetDefault("Common_Task_Missing", "Missing") + ": " + missingConfs, AddOn.Views.Tasks.OperationCode.InvalidConfiguration);
+				return new OperationStatus(TranslationManager.Instance.TranslateOrSetDefault("Common_Task_Missing", "Missing") + ": " + missingConfs, AddOn.Views.Tasks.OperationCode.Failed);
 			}
-			return new OperationStatus("", AddOn.Views.Tasks.OperationCode.OperationFinished);
+			return new OperationStatus("", AddOn.Views.Tasks.OperationCode.Successfull);
 		}
 
 		/// <summary>
@@ -881,8 +885,8 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 		/// non-event runs whose output records are events-only count.
 		/// </summary>
 		private bool IsEventsOnlyRunning(ConfigurationParameterAndValueContainer taskConfiguration) {
-			var taskTriggerType = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.TASK_PARAMETERS_RELATED_TRIGGER_TYPE);
-			if (taskTriggerType == TaskTriggerType.Event) {
+			var taskTriggerType = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE);
+			if (taskTriggerType == TaskTriggerType.EventBase) {
 				return false;
 			}
 
@@ -1085,7 +1089,7 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 			if (_stopTask) return null;
 
 			// now we diverge from the regular states
-			_taskState.StateCode = TaskStateCode.WaitingForAvailableData;
+			_taskState.StateCode = TaskStateCode.WaitForData;
 			TaskStateChanged(this, _taskStateChangeEventArgs);
 			// Before any sheet is written, the method waits for each component in turn until 90%
 			// of its data is available or the wait time runs out. The state is reported as
@@ -1096,7 +1100,7 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 				if (_stopTask) return null;
 			}
 			// when this method finishes we need to return to the "do your task state"
-			_taskState.StateCode = TaskStateCode.DoingYourTask;
+			_taskState.StateCode = TaskStateCode.RequestingData;
 			TaskStateChanged(this, _taskStateChangeEventArgs);
 
 			// Output sheets counted for progress: one per low and high resolution type, one for
@@ -1381,7 +1385,7 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 			if (compIDs.Count > 1) {
 				switch (sync.SyncIntervalEnum) {
 					case (IntervalSynchronized.Period):
-						CalculationBase calcBaseMin = CalculationBase._10Min;
+						CalculationBase calcBaseMin = CalculationBase.B10MIN;
 						if (componentNetworkSignals.Count > 0 && componentNetworkSignals.First().Count > 0)
 							calcBaseMin = componentNetworkSignals.First().First().CalcultionBase;
 						else if (channelParameters.Count > 0 && channelParameters.First().Count > 0)
@@ -1394,8 +1398,8 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 						// per second gives an interval of 2 seconds.
 						sync = new SyncInterval(1 / numberOfSamplesInSecond);
 						break;
-					case IntervalSynchronized._200Millisecond:
-					case IntervalSynchronized._Millisecond200:
+					case IntervalSynchronized.IS200MS:
+					case IntervalSynchronized.Millisecond200:
 						double? dynamicNumberOfSamplesInSecond = CalculateNumberOfSamplesPerSecond(sync, startTime, endTime, compIDs.First());
 						// This assumes the dynamic rate is known. A null rate throws an
 						// InvalidOperationException here.
@@ -1468,7 +1472,7 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 
 				try {
 					base.SetServerRequestConfigurationsForMultiComponents(componentNetworkSignals, channelParameters, customParameters, tempStartTime,
-						tempEndTime, sync, componentElectricalMap, ref streamInputParameterPerComponent, ref paramInStramRequest, ref totalParamInStreamRequest);
+						tempEndTime, sync, componentElectricalMap, out streamInputParameterPerComponent, out paramInStramRequest, out totalParamInStreamRequest);
 					if (_stopTask) return string.Empty;
 					if (sections > 1) {
 						// When the period is split into more than one section, each request is
@@ -1481,7 +1485,7 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 					}
 					if (_stopTask) return string.Empty;
 					base.GetConfAndDataRecordsFromServerForMultiComponents(compIDs, tempStartTime, tempEndTime, isForceBinaryData,
-						paramInStramRequest, streamInputParameterPerComponent, totalParamInStreamRequest, frequency, ref confs, ref data);
+						paramInStramRequest, streamInputParameterPerComponent, totalParamInStreamRequest, frequency, out confs, out data);
 					if (_stopTask) return null;
 					FENROBEXRecordsContainer records = new FENROBEXRecordsContainer();
 					for (int i = 0; i < compIDs.Count; i++) {
@@ -1514,11 +1518,11 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 					// data rows under the same columns.
 					if (firstTimePass) {
 						// take the the first time pass to write headers. 
-						csvWriter.WriteHeadersToFile(ungruppedParams, compNames, ref extraHeaderLines, _writeStatus);
+						csvWriter.WriteHeadersToFile(ungruppedParams, compNames, out extraHeaderLines, _writeStatus);
 					}
 					if (records != null) {
 						List<string> tmp = null;
-						csvWriter.WriteDataToFile(records, ungruppedParams, compIDs, pqzOffset, _isUseISO8601, _isUseUTC, ref tmp, null, _writeStatus); // params with duplication, so that we can write same param for diffrent components
+						csvWriter.WriteDataToFile(records, ungruppedParams, compIDs, pqzOffset, _isUseISO8601, _isUseUTC, out tmp, null, _writeStatus); // params with duplication, so that we can write same param for diffrent components
 					}
 					//trying to release memmory :)
 					firstTimePass = false;
@@ -1567,8 +1571,8 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 				MeasurementParameterBase minClone = parameterList[index].Clone() as MeasurementParameterBase;
 
 				MeasurementParameterBase maxClone = parameterList[index + 1].Clone() as MeasurementParameterBase;
-				minClone.Quantity = QuantityEnum.avrg; maxClone.Quantity = QuantityEnum.avrg;
-				if (minClone == maxClone && parameterList[index].Quantity == QuantityEnum.max && parameterList[index + 1].Quantity == QuantityEnum.min) {
+				minClone.Quantity = QuantityEnum.QAVG; maxClone.Quantity = QuantityEnum.QAVG;
+				if (minClone == maxClone && parameterList[index].Quantity == QuantityEnum.QMAX && parameterList[index + 1].Quantity == QuantityEnum.QMIN) {
 					var savedMinParameter = parameterList[index];
 					parameterList[index] = parameterList[index + 1];
 					parameterList[index + 1] = savedMinParameter;
@@ -1596,10 +1600,10 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 			double waitForDataInHours = 0;
 			Dictionary<Guid, SystemElectricalMappingByTime> componentElectricalMap = null;
 			Dictionary<ComponentMeasurementPoint, string> compPointAndOutputName = null;
-			base.GetCommonConfigurations(taskConfiguration, ref dataStartTimeStamp, ref dataEndTimeStamp, ref GMTOffset, ref waitForDataInHours,
-				ref componentElectricalMap, ref compPointAndOutputName, false, null);
+			base.GetCommonConfigurations(taskConfiguration, out dataStartTimeStamp, out dataEndTimeStamp, out GMTOffset, out waitForDataInHours,
+				out componentElectricalMap, out compPointAndOutputName, false, null);
 			string taskSeparator;
-			if (taskConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.TASK_SEPARATOR, out taskSeparator)) {
+			if (taskConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_EXPORT_CSV_SEPARATOR, out taskSeparator)) {
 				_taskSeparator = taskSeparator;
 			}
 			// No selected components means an empty result. Run treats an empty result as an error
@@ -1616,7 +1620,7 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 
 			// get the data according to output task type
 			bool isSingleReport = false;
-			if (!taskConfiguration.TryGetConfigurationValue<Boolean>(StandardConfigurationEnum.SINGLE_REPORT_FOR_ALL_COMPONENTS, out isSingleReport)) {
+			if (!taskConfiguration.TryGetConfigurationValue<Boolean>(StandardConfigurationEnum.STD_TASK_IS_COMBINE_OUTPUTS, out isSingleReport)) {
 				isSingleReport = false;
 			}
 			OutputRecordsTypeData outputTypeData = GetOutputRecordsData(taskConfiguration);
@@ -1934,22 +1938,22 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 
         protected override void GetEventsDataFromConfigurations(ConfigurationParameterAndValueContainer taskConfiguration, out List<EventClass> eventsToRecordsList, out List<Tuple<EventClass, uint>> customEvents, out long preMargin, out long postMargin)
         {
-			var eventParams = PQZxmlReader.ReadConfigurationAndValueContainer(taskConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.EVENTS_PARAMETERS), null);
+			var eventParams = PQZxmlReader.ReadConfigurationAndValueContainer(taskConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.XMLTaskEventToRecordsParameters), null);
 
-			EventXMLUtility.ReadEventsAndCustomEVents(eventParams.GetConfigurationValue<String>(StandardConfigurationEnum.EVENT_TO_RECORDS_TRIGGER_CONFIGURATIONS), out eventsToRecordsList, out customEvents);
-			preMargin = eventParams.GetConfigurationValue<Int64>(StandardConfigurationEnum.TASK_CSV_EVENT_PRE_MARGIN);
-			postMargin = eventParams.GetConfigurationValue<Int64>(StandardConfigurationEnum.TASK_CSV_EVENT_POST_MARGIN);
+			EventXMLUtility.ReadEventsAndCustomEVents(eventParams.GetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_SELECTED_EVENTS), out eventsToRecordsList, out customEvents);
+			preMargin = eventParams.GetConfigurationValue<Int64>(StandardConfigurationEnum.XMLTaskEventRecordPrePostMarginPreEvent);
+			postMargin = eventParams.GetConfigurationValue<Int64>(StandardConfigurationEnum.XMLTaskEventRecordPrePostMarginPostEvent);
 		}
         
 		protected override void GetEventsParametersFromConfigurations(ConfigurationParameterAndValueContainer taskConfiguration, out Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>> highResParameters, out HashSet<MeasurementParameterBase> waveformResParameters, out ResolutionTypeData? waveformResParametersType)
         {
-			var eventsOnlyHiResParams = taskConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.HIGH_RES_PARAMS_RESOLUTION_TYPE);
+			var eventsOnlyHiResParams = taskConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.XMLTaskHighResForEvents);
 			highResParameters = TaskXMLUtility.ReadTaskResolutionParameters(eventsOnlyHiResParams);
 
-			var eventsOnlyWvParams = taskConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.WAVEFORM_PARAMS);
+			var eventsOnlyWvParams = taskConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.XMLTaskWaveForEvents);
 			waveformResParameters = TaskXMLUtility.ReadTaskParameters(eventsOnlyWvParams);
 
-			var eventsResType = taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.TASK_CSV_EVENTS_WAVEFORM_PARAMS_RESOLUTION_TYPE);
+			var eventsResType = taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.XMLTaskWaveEventsResType);
 			waveformResParametersType = (ResolutionTypeData)eventsResType;
 		}
         #endregion private helper functions

@@ -97,7 +97,7 @@ namespace FENROBEX.Tasks.ExportCSVTask
     /// <summary>
     /// Immutable result of an operation, pairing a code with a description.
     /// </summary>
-    public class OperationStatus : IOperationStatus
+    public class OperationStatus : AddOn.Views.Tasks.IOperationStatus
     {
         private readonly OperationCode _code;
         private readonly string _description;

@@ -15,7 +15,7 @@ namespace FENROBEX.Tasks.ExportCSVTask.Data
         {
             TaskID = taskID;
             Name = taskName;
-            StateCode = TaskStateCode.Running;
+            StateCode = TaskStateCode.Starting;
             Description = "Creating CSV files";
             Type = "ExportCSV";
             SMSNotificationMessage = "";

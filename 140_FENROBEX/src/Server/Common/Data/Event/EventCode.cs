@@ -143,6 +143,15 @@ namespace FENROBEX.Server.Common.Data.Event
         // Names the server and other parts use.
         RAPID_VOLTAGE_CHANGE = 5000001,
         ImpulseTHD = 5000002,
+        WholeTimePeriod = 5000003,
+        UnderVoltage = 5000004,
+        Under_CurrentWithoutVoltage = 5000005,
+        OverVoltageWithoutCurrent = 5000006,
+        UnderVoltageWithCurrent = 5000007,
+        Interruption_LongLasting = 5000008,
+        Over_CurrentfullVoltage = 5000009,
+        OverVoltageWithCurrent = 5000010,
+        Over_CurrentWithVoltage = 5000011,
     }
 
     /// <summary>

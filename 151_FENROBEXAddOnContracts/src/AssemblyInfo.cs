@@ -1,0 +1,8 @@
+using System.Reflection;
+using System.Runtime.InteropServices;
+
+[assembly: AssemblyTitle("FENROBEX add-on contracts")]
+[assembly: AssemblyDescription("Contracts of the FENROBEX add-on pipeline")]
+[assembly: AssemblyProduct("FENROBEX")]
+[assembly: ComVisible(false)]
+[assembly: AssemblyVersion("1.0.0.0")]

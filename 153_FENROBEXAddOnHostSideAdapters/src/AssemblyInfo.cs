@@ -1,0 +1,8 @@
+using System.Reflection;
+using System.Runtime.InteropServices;
+
+[assembly: AssemblyTitle("FENROBEX add-on host-side adapters")]
+[assembly: AssemblyDescription("Host-side adapters of the FENROBEX add-on pipeline")]
+[assembly: AssemblyProduct("FENROBEX")]
+[assembly: ComVisible(false)]
+[assembly: AssemblyVersion("1.0.0.0")]

@@ -33,6 +33,7 @@ namespace FENROBEX.Service
         Error = 22,
         BadLicence = 23,
         Initialized = 24,
-        IsRunning = 25
+        IsRunning = 25,
+        ServiceSync = 26
     }
 }

@@ -72,9 +72,49 @@ namespace FENROBEX.SMS
         void Disconnect();
     }
 
+    /// <summary>
+    /// The serial settings of the modem a message is sent through.
+    /// </summary>
+    public class MessagingModuleProperties
+    {
+        public MessagingModuleProperties(string portName, BaudRate baudRate, DataBits dataBits, System.IO.Ports.Parity parity,
+            System.IO.Ports.StopBits stopBits, FlowControl flowControl, bool readResponse)
+        {
+            PortName = portName;
+            BaudRate = baudRate;
+            DataBits = dataBits;
+            Parity = parity;
+            StopBits = stopBits;
+            FlowControl = flowControl;
+            ReadResponse = readResponse;
+        }
+
+        public string PortName { get; private set; }
+        public BaudRate BaudRate { get; private set; }
+        public DataBits DataBits { get; private set; }
+        public System.IO.Ports.Parity Parity { get; private set; }
+        public System.IO.Ports.StopBits StopBits { get; private set; }
+        public FlowControl FlowControl { get; private set; }
+
+        /// <summary>
+        /// Whether Send returns the modem's answer (the message reference).
+        /// </summary>
+        public bool ReadResponse { get; private set; }
+    }
+
     public class MessagingModule : IMessagingModule
     {
+        private static readonly Lazy<MessagingModule> _instance = new Lazy<MessagingModule>(() => new MessagingModule());
+
         private mCore.SMS _SMSModule;
+
+        /// <summary>
+        /// The one modem module of the process, shared by all senders.
+        /// </summary>
+        public static MessagingModule Instance
+        {
+            get { return _instance.Value; }
+        }
 
         /// <summary>
         /// The license must be set before the module is connected or used to send.
@@ -101,6 +141,37 @@ namespace FENROBEX.SMS
             // Null means the modem was not connected and no message went out; callers must tell
             // this apart from the library's own result.
             return null;
+        }
+
+        /// <summary>
+        /// Sends through the modem the properties describe: the port is opened with them first when
+        /// it is closed or set otherwise. A modem that can't be reached throws MessagingException.
+        /// </summary>
+        public string Send(string phone, string text, bool isAlert, MessagingModuleProperties properties)
+        {
+            lock (this)
+            {
+                StopBits stopBits = properties.StopBits == System.IO.Ports.StopBits.Two ? StopBits.Two
+                    : properties.StopBits == System.IO.Ports.StopBits.OnePointFive ? StopBits.OnePointFive : StopBits.One;
+
+                if (!_SMSModule.IsConnected || Port != properties.PortName || BaudRate != properties.BaudRate || DataBits != properties.DataBits
+                    || Parity != (Parity)properties.Parity || StopBits != stopBits || FlowControl != properties.FlowControl)
+                {
+                    Disconnect();
+                    Port = properties.PortName;
+                    BaudRate = properties.BaudRate;
+                    DataBits = properties.DataBits;
+                    Parity = (Parity)properties.Parity;
+                    StopBits = stopBits;
+                    FlowControl = properties.FlowControl;
+
+                    if (!Connect())
+                        throw new MessagingException("Could not connect to the modem on " + properties.PortName);
+                }
+
+                string response = Send(phone, text, isAlert);
+                return properties.ReadResponse ? response : null;
+            }
         }
 
         public bool Connect()

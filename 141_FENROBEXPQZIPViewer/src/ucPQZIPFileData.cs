@@ -224,9 +224,9 @@ namespace FENROBEX.PQZIP.Viewer
 
           // A new importer and a fresh set of event subscriptions are created for each load.
           this._PQZIPImporter = new FENROBEX.PQZIPImporter.PQZIPImporter(this._PQZIPFile);
-          this._PQZIPImporter.eNotifyFileSize += new FENROBEX.PQZIPImporter.PQZIPImporter.NotifyFileSize__delegate(_PQZIPImporter_eNotifyFileSize);
-          this._PQZIPImporter.eNotifyNumOfRecordsRead += new FENROBEX.PQZIPImporter.PQZIPImporter.NotifyNumOfRecordsRead__delegate(_PQZIPImporter_eNotifyNumOfRecordsRead);
-          this._PQZIPImporter.eNotifyFinishedReading += new FENROBEX.PQZIPImporter.PQZIPImporter.NotifyFinishedReading__delegate(_PQZIPImporter_eNotifyFinishedReading);
+          this._PQZIPImporter.eNotifyFileSize += new FENROBEX.PQZIPImporter.PQZIPImporter.NotifyFileSize(_PQZIPImporter_eNotifyFileSize);
+          this._PQZIPImporter.eNotifyNumOfRecordsRead += new FENROBEX.PQZIPImporter.PQZIPImporter.NotifyNumOfRecordsRead(_PQZIPImporter_eNotifyNumOfRecordsRead);
+          this._PQZIPImporter.eNotifyFinishedReading += new FENROBEX.PQZIPImporter.PQZIPImporter.NotifyFinishedReading(_PQZIPImporter_eNotifyFinishedReading);
           this._PQZIPImporter.OpenStream(Properties.Settings.Default.EnableTimeFragmentation, Properties.Settings.Default.DisableFormatException);
 
 

@@ -6,7 +6,6 @@ using System.IO;
 
 using FENROBEX.Server.Common.Data.Enums;
 using FENROBEX.PQZIPImporter;
-using FENROBEX.Server.Common.Data.PQDIF;
 using PQZIPRecordType = FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.PQZIPRecordType;
 
 namespace FENROBEX.PQZIP.Viewer
@@ -271,18 +270,18 @@ namespace FENROBEX.PQZIP.Viewer
                         {
                             switch (recordType)
                             {
-                                case PQZIPRecordType.PQDIFQ:
+                                case PQZIPRecordType.Data:
                                     recordTypes.Add(RecordTypes.Binaries);
                                     break;
-                                case PQZIPRecordType.PQDIFS:
+                                case PQZIPRecordType.Energy:
                                     recordTypes.Add(RecordTypes.Energy);
                                     break;
-                                case PQZIPRecordType.PQDIFE:
+                                case PQZIPRecordType.Event:
                                     //ADD EVENTS TO PQ EVENTS RECORD TYPE BECAUSE THERE CAN BE DUPLICATES OVERLAP BETWEEN THEM
                                     recordTypes.Add(RecordTypes.PQEvents);
                                     recordTypes.Add(RecordTypes.SystemEvents);
                                     break;
-                                case PQZIPRecordType.PQDIFX:
+                                case PQZIPRecordType.Data2:
                                     recordTypes.Add(RecordTypes.Binaries);
                                     break;
                                 default:
@@ -358,18 +357,18 @@ namespace FENROBEX.PQZIP.Viewer
                         {
                             switch (recordType)
                             {
-                                case PQZIPRecordType.PQDIFQ:
+                                case PQZIPRecordType.Data:
                                     recordTypes.Add(RecordTypes.Binaries);
                                     break;
-                                case PQZIPRecordType.PQDIFS:
+                                case PQZIPRecordType.Energy:
                                     recordTypes.Add(RecordTypes.Energy);
                                     break;
                                 // Unlike file-list mode, events map to the single Events type
                                 // here.
-                                case PQZIPRecordType.PQDIFE:
+                                case PQZIPRecordType.Event:
                                     recordTypes.Add(RecordTypes.Events);
                                     break;
-                                case PQZIPRecordType.PQDIFX:
+                                case PQZIPRecordType.Data2:
                                     recordTypes.Add(RecordTypes.Binaries);
                                     break;
                                 default:

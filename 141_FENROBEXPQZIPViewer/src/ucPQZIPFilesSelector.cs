@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using FENROBEX.PQZIPViewer;
 using System.IO;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraEditors.Controls;

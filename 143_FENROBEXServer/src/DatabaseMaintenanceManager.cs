@@ -165,7 +165,7 @@ namespace FENROBEX.Server
         {
             string OpName = base.GetOpName(Op, typeof(MaintenanceOperation));
 
-            _Logger.Report(FENROBEXErrorTypes.General_Error, "DAL Maintenance could not execute operation " + OpName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+            _Logger.Report(LogType.Error, "DAL Maintenance could not execute operation " + OpName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
         }
         #endregion
 
@@ -182,7 +182,7 @@ namespace FENROBEX.Server
             }
 
             // should we reindex?
-            bool NeedToReindex = _Parent.DAL.Configuration.GetConfiguration<bool>(FENROBEXConfigParams.FENROBEXConfig_DatabaseMaintenance_EnableReindexDatabase);
+            bool NeedToReindex = _Parent.DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATABASE_MAINTENANCE_DO_REINDEX);
             if (NeedToReindex == false)
             {
                 return;
@@ -207,13 +207,13 @@ namespace FENROBEX.Server
                         continue;
                     }
                     IDatabaseMaintenance Maintenance = Component;
-                    _Logger.Report(FENROBEXErrorTypes.general_info, "Reindexing database of component " + Component.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                    _Logger.Report(LogType.Info, "Reindexing database of component " + Component.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                     Maintenance.ReindexTablesIfNeeded();
-                    _Logger.Report(FENROBEXErrorTypes.general_debug, "Done reindexing database of component " + Component.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                    _Logger.Report(LogType.Debug, "Done reindexing database of component " + Component.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                 }
                 catch
                 {
-                    _Logger.Report(FENROBEXErrorTypes.Data_Error, "Exception occurred while re-indexing " + i, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                    _Logger.Report(LogType.Error, "Exception occurred while re-indexing " + i, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                 }
                 // The master switch is read again after each component so turning maintenance off
                 // stops a long pass before the next database.
@@ -236,13 +236,13 @@ namespace FENROBEX.Server
                         // The server is maintained through the same IDatabaseMaintenance calls as
                         // any component.
                         IDatabaseMaintenance Maintenance = _Parent;
-                        _Logger.Report(FENROBEXErrorTypes.general_info, "Reindexing database of component " + _Parent.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                        _Logger.Report(LogType.Info, "Reindexing database of component " + _Parent.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                         Maintenance.ReindexTablesIfNeeded();
-                        _Logger.Report(FENROBEXErrorTypes.general_debug, "Done reindexing database of component " + _Parent.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                        _Logger.Report(LogType.Debug, "Done reindexing database of component " + _Parent.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                     }
                     catch
                     {
-                        _Logger.Report(FENROBEXErrorTypes.Data_Error, "Exception occurred while re-indexing " + _Parent.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                        _Logger.Report(LogType.Error, "Exception occurred while re-indexing " + _Parent.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                     }
                 }
             }
@@ -260,7 +260,7 @@ namespace FENROBEX.Server
             }
 
             // should we reindex?
-            bool NeedToReindex = _Parent.DAL.Configuration.GetConfiguration<bool>(FENROBEXConfigParams.FENROBEXConfig_DatabaseMaintenance_EnableReindexDatabase);
+            bool NeedToReindex = _Parent.DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATABASE_MAINTENANCE_DO_REINDEX);
             if (NeedToReindex == false)
             {
                 return;
@@ -281,15 +281,15 @@ namespace FENROBEX.Server
                         continue;
                     }
                     IDatabaseMaintenance Maintenance = Component;
-                    _Logger.Report(FENROBEXErrorTypes.general_info, "Rebuilding indexes database of component " + Component.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                    _Logger.Report(LogType.Info, "Rebuilding indexes database of component " + Component.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                     Maintenance.RebuildAllIndexes();
-                    _Logger.Report(FENROBEXErrorTypes.general_debug, "Done rebuilding indexes database of component " + Component.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                    _Logger.Report(LogType.Debug, "Done rebuilding indexes database of component " + Component.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                 }
                 catch
                 {
                     // The log text says re-indexing even though the failed call was
                     // RebuildAllIndexes.
-                    _Logger.Report(FENROBEXErrorTypes.Data_Error, "Exception occurred while re-indexing " + i, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                    _Logger.Report(LogType.Error, "Exception occurred while re-indexing " + i, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                 }
                 if (IsAutoMaintenaceEnabeld == false)
                     break;
@@ -306,13 +306,13 @@ namespace FENROBEX.Server
                     try
                     {
                         IDatabaseMaintenance Maintenance = _Parent;
-                        _Logger.Report(FENROBEXErrorTypes.general_info, "Rebuilding indexes database of component " + _Parent.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                        _Logger.Report(LogType.Info, "Rebuilding indexes database of component " + _Parent.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                         Maintenance.RebuildAllIndexes();
-                        _Logger.Report(FENROBEXErrorTypes.general_debug, "Done rebuilding indexes database of component " + _Parent.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                        _Logger.Report(LogType.Debug, "Done rebuilding indexes database of component " + _Parent.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                     }
                     catch
                     {
-                        _Logger.Report(FENROBEXErrorTypes.Data_Error, "Exception occurred while re-indexing " + _Parent.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                        _Logger.Report(LogType.Error, "Exception occurred while re-indexing " + _Parent.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                     }
                 }
             }
@@ -329,7 +329,7 @@ namespace FENROBEX.Server
                 return;
             }
 
-            bool NeedToTruncate = _Parent.DAL.Configuration.GetConfiguration<bool>(FENROBEXConfigParams.FENROBEXConfig_DatabaseMaintenance_EnableTruncateLog);
+            bool NeedToTruncate = _Parent.DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATABASE_MAINTENANCE_DO_TRUNCATELOG);
             if (NeedToTruncate == false)
             {
                 return;
@@ -350,15 +350,15 @@ namespace FENROBEX.Server
                         continue;
                     }
                     IDatabaseMaintenance Maintenance = Component;
-                    _Logger.Report(FENROBEXErrorTypes.general_info, "Truncating database log file of component " + Component.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                    _Logger.Report(LogType.Info, "Truncating database log file of component " + Component.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                     Maintenance.TruncateDatabaseLog();
-                    _Logger.Report(FENROBEXErrorTypes.general_debug, "Done truncating database log file of component " + Component.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                    _Logger.Report(LogType.Debug, "Done truncating database log file of component " + Component.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                 }
                 catch
                 {
                     // A failure for a component is reported as uncategorized information, while a
                     // failure for the server is reported as a data error.
-                    _Logger.Report(FENROBEXErrorTypes.uncategorized_information, "Exception occurred while truncating log for " + i, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                    _Logger.Report(LogType.Info, "Exception occurred while truncating log for " + i, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                 }
                 if (IsAutoMaintenaceEnabeld == false)
                     break;
@@ -375,13 +375,13 @@ namespace FENROBEX.Server
                     try
                     {
                         IDatabaseMaintenance Maintenance = _Parent;
-                        _Logger.Report(FENROBEXErrorTypes.general_info, "Truncating database log file of component " + _Parent.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                        _Logger.Report(LogType.Info, "Truncating database log file of component " + _Parent.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                         Maintenance.TruncateDatabaseLog();
-                        _Logger.Report(FENROBEXErrorTypes.general_debug, "Done truncating database log file of component " + _Parent.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                        _Logger.Report(LogType.Debug, "Done truncating database log file of component " + _Parent.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                     }
                     catch
                     {
-                        _Logger.Report(FENROBEXErrorTypes.Data_Error, "Exception occurred truncating log for " + _Parent.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                        _Logger.Report(LogType.Error, "Exception occurred truncating log for " + _Parent.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                     }
                 }
             }
@@ -397,7 +397,7 @@ namespace FENROBEX.Server
                 return;
             }
 
-            bool NeedToShrink = _Parent.DAL.Configuration.GetConfiguration<bool>(FENROBEXConfigParams.FENROBEXConfig_DatabaseMaintenance_EnableShrinkLog);
+            bool NeedToShrink = _Parent.DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATABASE_MAINTENANCE_DO_SHRINKLOG);
             if (NeedToShrink == false)
             {
                 return;
@@ -418,13 +418,13 @@ namespace FENROBEX.Server
                         continue;
                     }
                     IDatabaseMaintenance Maintenance = Component;
-                    _Logger.Report(FENROBEXErrorTypes.general_info, "Shrinking database log file of component " + Component.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                    _Logger.Report(LogType.Info, "Shrinking database log file of component " + Component.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                     Maintenance.ShrinkDatabaseLog();
-                    _Logger.Report(FENROBEXErrorTypes.general_debug, "Done shrinking database log file of component " + Component.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                    _Logger.Report(LogType.Debug, "Done shrinking database log file of component " + Component.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                 }
                 catch
                 {
-                    _Logger.Report(FENROBEXErrorTypes.uncategorized_information, "Exception occurred while shrinking DB log file for " + i, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                    _Logger.Report(LogType.Info, "Exception occurred while shrinking DB log file for " + i, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                 }
                 if (IsAutoMaintenaceEnabeld == false)
                     break;
@@ -441,13 +441,13 @@ namespace FENROBEX.Server
                     try
                     {
                         IDatabaseMaintenance Maintenance = _Parent;
-                        _Logger.Report(FENROBEXErrorTypes.general_info, "Shrinking database log file of component " + _Parent.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                        _Logger.Report(LogType.Info, "Shrinking database log file of component " + _Parent.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                         Maintenance.ShrinkDatabaseLog();
-                        _Logger.Report(FENROBEXErrorTypes.general_debug, "Done shrinking database log file of component " + _Parent.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                        _Logger.Report(LogType.Debug, "Done shrinking database log file of component " + _Parent.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                     }
                     catch
                     {
-                        _Logger.Report(FENROBEXErrorTypes.uncategorized_information, "Exception occurred while shrinking DB log file for " + _Parent.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                        _Logger.Report(LogType.Info, "Exception occurred while shrinking DB log file for " + _Parent.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                     }
                 }
             }
@@ -463,7 +463,7 @@ namespace FENROBEX.Server
                 return;
             }
 
-            bool NeedToShrink = _Parent.DAL.Configuration.GetConfiguration<bool>(FENROBEXConfigParams.FENROBEXConfig_DatabaseMaintenance_EnableShrinkDatabase);
+            bool NeedToShrink = _Parent.DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATABASE_MAINTENANCE_DO_SHRINKDATABASE);
             if (NeedToShrink == false)
             {
                 return;
@@ -484,13 +484,13 @@ namespace FENROBEX.Server
                         continue;
                     }
                     IDatabaseMaintenance Maintenance = Component;
-                    _Logger.Report(FENROBEXErrorTypes.general_info, "Shrinking database file of component " + Component.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                    _Logger.Report(LogType.Info, "Shrinking database file of component " + Component.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                     Maintenance.ShrinkDatabase();
-                    _Logger.Report(FENROBEXErrorTypes.general_debug, "Done shrinking database file of component " + Component.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                    _Logger.Report(LogType.Debug, "Done shrinking database file of component " + Component.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                 }
                 catch
                 {
-                    _Logger.Report(FENROBEXErrorTypes.Data_Error, "Exception occurred while shrinking DB data file for " + i, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                    _Logger.Report(LogType.Error, "Exception occurred while shrinking DB data file for " + i, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                 }
                 if (IsAutoMaintenaceEnabeld == false)
                     break;
@@ -506,13 +506,13 @@ namespace FENROBEX.Server
                     try
                     {
                         IDatabaseMaintenance Maintenance = _Parent;
-                        _Logger.Report(FENROBEXErrorTypes.general_info, "Shrinking database file of component " + _Parent.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                        _Logger.Report(LogType.Info, "Shrinking database file of component " + _Parent.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                         Maintenance.ShrinkDatabase();
-                        _Logger.Report(FENROBEXErrorTypes.general_debug, "Done shrinking database file of component " + _Parent.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                        _Logger.Report(LogType.Debug, "Done shrinking database file of component " + _Parent.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                     }
                     catch
                     {
-                        _Logger.Report(FENROBEXErrorTypes.Data_Error, "Exception occurred while shrinking DB data file for " + _Parent.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                        _Logger.Report(LogType.Error, "Exception occurred while shrinking DB data file for " + _Parent.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                     }
                 }
             }
@@ -530,7 +530,7 @@ namespace FENROBEX.Server
             }
 
             // should we DeleteSummaryNullRows?
-            bool NeedToDelete = _Parent.DAL.Configuration.GetConfiguration<bool>(FENROBEXConfigParams.Maintenance_EnableDeleteNullRowsDatabase);
+            bool NeedToDelete = _Parent.DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATABASE_MAINTENANCE_DO_DELETEDATABASENULLROWS);
             if (NeedToDelete == false)
             {
                 return;
@@ -551,13 +551,13 @@ namespace FENROBEX.Server
                         continue;
                     }
                     IDatabaseMaintenance Maintenance = Component;
-                    _Logger.Report(FENROBEXErrorTypes.general_info, "Deleting null rows from summaries tables " + Component.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                    _Logger.Report(LogType.Info, "Deleting null rows from summaries tables " + Component.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                     Maintenance.DeleteNullRows();
-                    _Logger.Report(FENROBEXErrorTypes.general_debug, "Done Deleting null rows from summaries tables " + Component.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                    _Logger.Report(LogType.Debug, "Done Deleting null rows from summaries tables " + Component.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                 }
                 catch
                 {
-                    _Logger.Report(FENROBEXErrorTypes.Data_Error, "Exception occurred while Deleting null rows from summaries tables for " + i, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                    _Logger.Report(LogType.Error, "Exception occurred while Deleting null rows from summaries tables for " + i, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                 }
                 if (IsAutoMaintenaceEnabeld == false)
                     break;
@@ -573,13 +573,13 @@ namespace FENROBEX.Server
                     try
                     {
                         IDatabaseMaintenance Maintenance = _Parent;
-                        _Logger.Report(FENROBEXErrorTypes.general_info, "Deleting null rows from summaries tables " + _Parent.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                        _Logger.Report(LogType.Info, "Deleting null rows from summaries tables " + _Parent.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                         Maintenance.DeleteNullRows();
-                        _Logger.Report(FENROBEXErrorTypes.general_debug, "Done Deleting null rows from summaries tables " + _Parent.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                        _Logger.Report(LogType.Debug, "Done Deleting null rows from summaries tables " + _Parent.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                     }
                     catch
                     {
-                        _Logger.Report(FENROBEXErrorTypes.Data_Error, "Exception occurred while Deleting null rows from summaries tables for " + _Parent.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                        _Logger.Report(LogType.Error, "Exception occurred while Deleting null rows from summaries tables for " + _Parent.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                     }
                 }
             }
@@ -596,7 +596,7 @@ namespace FENROBEX.Server
                 return;
             }
 
-            bool NeedToShrink = _Parent.DAL.Configuration.GetConfiguration<bool>(FENROBEXConfigParams.FENROBEXConfig_DatabaseMaintenance_EnableShrinkLogger);
+            bool NeedToShrink = _Parent.DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATABASE_MAINTENANCE_DO_SHRINKLOGGER);
             if (NeedToShrink == false)
             {
                 return;
@@ -605,13 +605,13 @@ namespace FENROBEX.Server
             try
             {
                 IDatabaseMaintenance Maintenance = _Parent;
-                _Logger.Report(FENROBEXErrorTypes.general_info, "Shrinking logs in database", SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                _Logger.Report(LogType.Info, "Shrinking logs in database", SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
                 Maintenance.ShrinkLogger();
-                _Logger.Report(FENROBEXErrorTypes.general_info, "Done shrinking logs in database", SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                _Logger.Report(LogType.Info, "Done shrinking logs in database", SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
             }
             catch
             {
-                _Logger.Report(FENROBEXErrorTypes.uncategorized_information, "Exception occurred while shrinking Logger records in Server:" + _Parent.PhysicalName, SolsaVelLog.TagList(FENROBEXCommonTags.SERVICE, FENROBEXCommonTags.DATABASE), "system");
+                _Logger.Report(LogType.Info, "Exception occurred while shrinking Logger records in Server:" + _Parent.PhysicalName, SolsaVelLog.TagList(LogTag.Maintenance, LogTag.Database), "system");
             }
         }
         #endregion
@@ -625,7 +625,7 @@ namespace FENROBEX.Server
         {
             get
             {
-                return _Parent.DAL.Configuration.GetConfiguration<bool>(FENROBEXConfigParams.FENROBEXConfig_DatabaseMaintenance_EnableAutoMaintenance);
+                return _Parent.DAL.Configuration.GetConfiguration<bool>(ConfigParams.ENABLE_DATABASE_MAINTENANCE);
             }
         }
         #endregion

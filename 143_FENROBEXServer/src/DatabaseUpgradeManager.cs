@@ -20,7 +20,7 @@ namespace FENROBEX.Server
         { HandleUpgrade = 1 }
 
         private SolsaVelLog _Logger;
-        private WeakReference<SolsaVelCollection> _Components;
+        private FENROBEX.Server.Common.WeakReference<SolsaVelCollection> _Components;
         /// <summary>
         /// FIFO queue of physical names. The list object is also the lock for queue access.
         /// </summary>

@@ -30,6 +30,8 @@ using FENROBEX.Server.Common.Network.Database;
 using FENROBEX.Server.Common.Network.Database.SQL;
 using FENROBEX.Server.Common.Security;
 using FENROBEX.Server.Common.RequestResponse;
+using FENROBEXRequestGroup = FENROBEX.Server.Common.RequestResponse.FENROBEXRequestGroup;
+using FENROBEXResponseGroup = FENROBEX.Server.Common.RequestResponse.FENROBEXResponseGroup;
 using FENROBEX.Server.Common.Jobs;
 
 
@@ -1454,7 +1456,7 @@ namespace FENROBEX.Server
                     BasicHttpsBinding.HostNameComparisonMode = HostNameComparisonMode.StrongWildcard;
                     BasicHttpsBinding.SendTimeout = TimeSpan.FromMinutes(10);
                     BasicHttpsBinding.ReceiveTimeout = TimeSpan.FromMinutes(10);
-                    BasicHttpsBinding.Security.Mode = SecurityMode.None;
+                    BasicHttpsBinding.Security.Mode = System.ServiceModel.SecurityMode.None;
                     BasicHttpsBinding.Security.Transport.ClientCredentialType = HttpClientCredentialType.None;
                     BasicHttpsBinding.ReaderQuotas.MaxStringContentLength = 1024 * 1024 * 16;
                     BasicHttpsBinding.ReaderQuotas.MaxArrayLength = 1024 * 1024 * 16;
@@ -3387,9 +3389,9 @@ namespace FENROBEX.Server
 
                             OutputFileData outputFile = null;
                             if (Offset == -1 || DataLength == -1)
-                                outputFile = ((JobsManager)site.Jobs).GetJobOutputFile(attachment.Name);
+                                outputFile = ((FENROBEX.Site.JobsManager)site.Jobs).GetJobOutputFile(attachment.Name);
                             else
-                                outputFile = ((JobsManager)site.Jobs).GetJobOutputFile(attachment.Name, Offset, DataLength);
+                                outputFile = ((FENROBEX.Site.JobsManager)site.Jobs).GetJobOutputFile(attachment.Name, Offset, DataLength);
 
                             outputFiles.Add(outputFile);
                         }

@@ -24,7 +24,7 @@ namespace FENROBEX.Server
 
         private const int DEFAULT_WAIT_TIME_FOR_RESPONSE_IN_MS = 15000; //15 sec
        
-        private WeakReference<FENROBEXServer> _Parent;
+        private FENROBEX.Server.Common.WeakReference<FENROBEXServer> _Parent;
         private SolsaVelLog _Logger;
         private int _ListenPort;
         private int _SendPort;
@@ -34,7 +34,7 @@ namespace FENROBEX.Server
 
         public ServerPublicizeHandler(FENROBEXServer Parent, SolsaVelLog Logger, int ListenPort, int SendPort) : base("Component Publicize Handler", TimeSpan.FromSeconds(60))
         {
-            _Parent = (WeakReference<FENROBEXServer>)Parent;
+            _Parent = (FENROBEX.Server.Common.WeakReference<FENROBEXServer>)Parent;
             _Logger = Logger;
             _ListenPort = ListenPort;
             _SendPort = SendPort;

@@ -67,6 +67,19 @@ namespace Quartz.Impl.AdoJobStore
         }
     }
 
+    /// <summary>A database row lock (QRTZ_LOCKS) could not be obtained.</summary>
+    [Serializable]
+    public class LockException : JobPersistenceException
+    {
+        public LockException(string message) : base(message)
+        {
+        }
+
+        public LockException(string message, Exception cause) : base(message, cause)
+        {
+        }
+    }
+
     /// <summary>One row of the fired triggers.</summary>
     public class FiredTriggerRecord
     {

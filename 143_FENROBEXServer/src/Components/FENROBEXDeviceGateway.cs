@@ -474,7 +474,7 @@ namespace FENROBEX.Server.Components
                         // If the parameter is missing from the retried response, the result
                         // becomes DevicePropertyIsNotSet instead of keeping the stale
                         // LoginRequired value.
-                        if (!variableContainer.Configuration.TryGetConfigurationParameterandValue(confName, ref returnValue))
+                        if (!variableContainer.Configuration.TryGetConfigurationParameterandValue(confName, out returnValue))
                         {
                             returnValue = new ConfigurationParameterAndValue(confName, new NoValue(confName.ParameterType), PQZStatus.DevicePropertyIsNotSet);
                         }

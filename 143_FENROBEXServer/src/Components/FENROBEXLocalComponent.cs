@@ -3299,12 +3299,12 @@ namespace FENROBEX.Server.Components
             uint ID = 0;
             if (this.GetLastConfiguration<bool>(StandardConfigurationEnum.GENERAL_USE_LOCAL_OS_TIME_ZONE))
             {
-                TimeZoneMapping.Instance.TryGetTimeZoneIndex(TimeZoneInfo.Local.Id, ref ID);
+                TimeZoneMapping.Instance.TryGetTimeZoneIndex(TimeZoneInfo.Local.Id, out ID);
             }
             else
             {
                 TimeZoneInfo ZoneInfo = TimeZoneInfo.FindSystemTimeZoneById(this.GetLastConfiguration<string>(StandardConfigurationEnum.GENERAL_COMPONENT_TIMEZONE_STRING));
-                TimeZoneMapping.Instance.TryGetTimeZoneIndex(ZoneInfo.Id, ref ID);
+                TimeZoneMapping.Instance.TryGetTimeZoneIndex(ZoneInfo.Id, out ID);
             }
 
             return ID;
@@ -3748,7 +3748,7 @@ namespace FENROBEX.Server.Components
             CalculationBase calcBase = default(CalculationBase);
             for (int i = 0; i < prmSelectedForRecalc.SelectedConfigList.Count; i++)
             {
-                MeasurementParameterFactory.GetGroupAndCalculationBaseFromParameter(prmSelectedForRecalc.SelectedConfigList[i], ref groupStr, ref calcBase);
+                MeasurementParameterFactory.GetGroupAndCalculationBaseFromParameter(prmSelectedForRecalc.SelectedConfigList[i], out groupStr, out calcBase);
                 // If parsing fails, group becomes default(Group), and it is still added to the
                 // list.
                 Enum.TryParse(groupStr, out group);

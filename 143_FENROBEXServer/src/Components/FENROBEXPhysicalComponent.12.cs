@@ -748,7 +748,7 @@ namespace FENROBEX.Server.Components
             Guid serverId = Guid.Empty, compID = Guid.Empty;
             // Both ids are set only when parsing succeeds; otherwise the previous remote ids are
             // kept.
-            if (Utils.ParseTransferToData(configValue, ref serverId, ref compID))
+            if (Utils.ParseTransferToData(configValue, out serverId, out compID))
             {
                 _remoteComponentId = compID;
                 _remoteServerId = serverId;

@@ -453,7 +453,7 @@ namespace FENROBEX.Server.Components
                         // placeholders.
                         if (parameters.Contains(channelIndex))
                         {
-                            chunkList[i].ChannelBaseDataContainer.TryGetChannel(channelIndex, ref channelDataBase);
+                            chunkList[i].ChannelBaseDataContainer.TryGetChannel(channelIndex, out channelDataBase);
                             List<ChannelDataBase> channelList;
                             if (!binaryDataByChannel.TryGetValue(channelIndex, out channelList))
                             {

@@ -254,7 +254,7 @@ namespace FENROBEX.Server.Components
                 // the result.
                 foreach (var originalsSet in convertedParamsToOriginalsSet)
                 {
-                    if (answer.TryGetValue(originalsSet.Key, ref tmp))
+                    if (answer.TryGetValue(originalsSet.Key, out tmp))
                     {
                         foreach (MeasurementParameterBase originalParam in originalsSet.Value)
                         {

@@ -46,6 +46,7 @@ using FENROBEX.Server.Managers.HistoryCalc;
 using FENROBEX.Server.Managers.RealTimeData;
 using TelroLor;
 using Microsoft.Deployment.WindowsInstaller;
+using FENROBEX.Data.Common.Log;
 
 namespace FENROBEX.Server.Managers
 {
@@ -337,7 +338,7 @@ namespace FENROBEX.Server.Managers
         {
             this.Init();
             this.Start();
-            SystemEvent systemEvent = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, EventClass.ProductUpdate, PQZDateTime.UtcNowTelroLor, new List<string> { FENROBEXLicenseManager.Instance.FileLicenseType.ToString() }, (byte)EventSeverityType.Informational, string.Empty, "", "", "", EventStatusEnum.Open);
+            SystemEvent systemEvent = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, EventClass.ProductUpdate, PQZDateTime.UtcNowTelroLor, new List<string> { FENROBEXLicenseManager.Instance.FileLicenseType.ToString() }, (byte)EventSeverity.Info, string.Empty, "", "", "", EventStatusEnum.Open);
             FENROBEXEventManager.Instance.RaiseAndStoreEvent(systemEvent);
         }
 
@@ -694,27 +695,27 @@ namespace FENROBEX.Server.Managers
             {
                 case EventLogEntryType.Error:
                     {
-                        if (FENROBEXGlobalConfigurations.Instance.LogLevelType < LogLevelType.Error) return;
+                        if (FENROBEXGlobalConfigurations.Instance.LogLevelType < LogLevel.Error) return;
                         break;
                     }
                 case EventLogEntryType.Warning:
                     {
-                        if (FENROBEXGlobalConfigurations.Instance.LogLevelType < LogLevelType.Warning) return;
+                        if (FENROBEXGlobalConfigurations.Instance.LogLevelType < LogLevel.Warning) return;
                         break;
                     }
                 case EventLogEntryType.Information:
                     {
-                        if (FENROBEXGlobalConfigurations.Instance.LogLevelType < LogLevelType.Informational) return;
+                        if (FENROBEXGlobalConfigurations.Instance.LogLevelType < LogLevel.Info) return;
                         break;
                     }
                 case EventLogEntryType.SuccessAudit:
                     {
-                        if (FENROBEXGlobalConfigurations.Instance.LogLevelType < LogLevelType.Debug) return;
+                        if (FENROBEXGlobalConfigurations.Instance.LogLevelType < LogLevel.Debug) return;
                         break;
                     }
                 case EventLogEntryType.FailureAudit:
                     {
-                        if (FENROBEXGlobalConfigurations.Instance.LogLevelType < LogLevelType.Unknown) return;
+                        if (FENROBEXGlobalConfigurations.Instance.LogLevelType < LogLevel.Unknown) return;
                         break;
                     }
             }

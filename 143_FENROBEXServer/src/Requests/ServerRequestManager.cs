@@ -27,7 +27,7 @@ namespace FENROBEX.Server.Requests
         /// </summary>
         private const string SERVER_PHYSICAL_NAME_PREFIX = "ELSSRVR";
 
-        private WeakReference<FENROBEXServer> _Server;
+        private FENROBEX.Server.Common.WeakReference<FENROBEXServer> _Server;
 
         public ServerRequestManager(FENROBEXServer Server, SolsaVelLog Logger)
             :base(Server.PhysicalName, Logger)

@@ -66,6 +66,7 @@ namespace FENROBEX.Data.Tasks.Enums
         INFO,
         OK,
         NA,
-        PAUS
+        PAUS,
+        NOT_RUNNING
     }
 }

@@ -41,7 +41,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
             int i = 0;
             float limitVal = Single.NaN;
 
-            StandardParameter.StandardMeasurementParameter specMsrPrm = (StandardParameter.StandardMeasurementParameter)eventDetection.SpecificMsrPrm;
+            FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter specMsrPrm = (FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter)eventDetection.SpecificMsrPrm;
 
             if (specMsrPrm.Group == MeasurementEnums.Group.Harmonic)
             {

@@ -41,12 +41,12 @@ namespace FENROBEX.Server.Common.EventDetectionModule
         /// </summary>
         private static void SearchExtermum(float limitVal, float val, long curSampleTime, ReferenceTypeEnum refType, OscillationDetailsInfo oscillationDetailsInfo)
         {
-            Oscillation.ExtermumEnum curExtermumPoint;
+            EventConfigData.Oscillation.ExtermumEnum curExtermumPoint;
             float diffFromLastExtermum = 0, lastExtermumVal = 0;
             ExtermumSearchEnum curExtermumSearchType = oscillationDetailsInfo.ExtermumSearchType;
             if (curExtermumSearchType == ExtermumSearchEnum.SearchMax)
             {
-                curExtermumPoint = Oscillation.ExtermumEnum.Max;
+                curExtermumPoint = EventConfigData.Oscillation.ExtermumEnum.Max;
                 if (oscillationDetailsInfo.CurExtermumVal < val)
                 {
                     oscillationDetailsInfo.CurExtermumVal = val;
@@ -64,7 +64,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
             }
             else
             {
-                curExtermumPoint = Oscillation.ExtermumEnum.Min;
+                curExtermumPoint = EventConfigData.Oscillation.ExtermumEnum.Min;
                 if (oscillationDetailsInfo.CurExtermumVal > val)
                 {
                     oscillationDetailsInfo.CurExtermumVal = val;
@@ -105,7 +105,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                 {
                     // The recorded point is the extreme found so far, with its own timestamp, not
                     // the sample that confirmed it.
-                    var curExtermumPointInfo = new Oscillation.ExtermumPointInfo(oscillationDetailsInfo.CurExtermumTime, oscillationDetailsInfo.CurExtermumVal, curExtermumPoint);
+                    var curExtermumPointInfo = new EventConfigData.Oscillation.ExtermumPointInfo(oscillationDetailsInfo.CurExtermumTime, oscillationDetailsInfo.CurExtermumVal, curExtermumPoint);
                     oscillationDetailsInfo.ExtermumPoints.Add(curExtermumPointInfo);
 
                     // Flipping the search direction and seeding the new extreme with the

@@ -321,7 +321,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                     var standardConf = eventDetection.RefConfiguration as StandardConfiguration;
                     if (standardConf == null)
                         throw new Exception("Event Engine: reference configuration is not standard");
-                    List<ConfigurationValues.ConfigurationValueAndTimes<BaseValue>> configList = comp.GetConfigurationByTime(standardConf, originalStartTime, originalEndTime);
+                    List<FENROBEX.Data.Configurations.ConfigurationValues.ConfigurationValueAndTimes<BaseValue>> configList = comp.GetConfigurationByTime(standardConf, originalStartTime, originalEndTime);
                     // An empty configuration history is an error, not a NaN reference, so
                     // detection cannot run without limits.
                     if (configList == null || configList.Count == 0)
@@ -548,7 +548,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
         {
             float freqNominal = 0;
             StandardConfiguration configuration = new StandardConfiguration(StandardConfigurationEnum.NominalFrequency_281, FENROBEXType.D);
-            List<ConfigurationValues.ConfigurationValueAndTimes<BaseValue>> configurationValueAndTimesList = comp.GetConfigurationByTime(configuration, freqStartTime, freqEndTime);
+            List<FENROBEX.Data.Configurations.ConfigurationValues.ConfigurationValueAndTimes<BaseValue>> configurationValueAndTimesList = comp.GetConfigurationByTime(configuration, freqStartTime, freqEndTime);
             if (configurationValueAndTimesList == null || configurationValueAndTimesList.Count == 0)
             {
                 throw new ErrorException(PQZStatus.Events_FrequenctNotExist, "Frequency do not exist!");

@@ -215,7 +215,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                         // the one before last) is also above ten times that minimum. Example:
                         // values 50,4,48,4,49,3 keep the last point, because the check reaches 4.
                         if ((oscillationDetailsInfo.ExtermumPoints[totalExtermumPointsCount - 2].Value > (lastExtermumPoint.Value * 10))
-                            && lastExtermumPoint.ExtermumType == Oscillation.ExtermumEnum.Min)
+                            && lastExtermumPoint.ExtermumType == EventConfigData.Oscillation.ExtermumEnum.Min)
                         {
                             bool isNeedToReplaveLastExtremeMinum = true;
 
@@ -361,7 +361,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                             startMsrPrm = new FENROBEX.Data.Measurements.StandardParameter.ChannelMeasurementParameter(
                                     (startEventParameterDetection as FENROBEX.Data.Measurements.StandardParameter.ChannelMeasurementParameter).ChannelNumber,
                                     FENROBEX.Data.Measurements.Enums.Group.HIGH_RESOLUTION,
-                                    new FENROBEX.Data.Measurements.SyncInterval(Data.Measurements.Enums.IntervalSynchronized.ExactlyStartSecond),
+                                    new FENROBEX.Data.Measurements.SyncInterval(FENROBEX.Data.Measurements.Enums.IntervalSynchronized.ExactlyStartSecond),
                                     FENROBEX.Data.Measurements.Enums.CalculationBase.MeasurementLibraryCalc,
                                     FENROBEX.Data.Measurements.Enums.QuantityEnum.VoltageLN);
                         }
@@ -374,7 +374,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                                 startEventParameterDetectionCast.FeederNumber,
                                 startEventParameterDetectionCast.Phase,
                                 FENROBEX.Data.Measurements.Enums.Group.HIGH_RESOLUTION,
-                                new FENROBEX.Data.Measurements.SyncInterval(Data.Measurements.Enums.IntervalSynchronized.ExactlyStartSecond),
+                                new FENROBEX.Data.Measurements.SyncInterval(FENROBEX.Data.Measurements.Enums.IntervalSynchronized.ExactlyStartSecond),
                                 FENROBEX.Data.Measurements.Enums.CalculationBase.MeasurementLibraryCalc,
                                 FENROBEX.Data.Measurements.Enums.QuantityEnum.VoltageLN);
                         }

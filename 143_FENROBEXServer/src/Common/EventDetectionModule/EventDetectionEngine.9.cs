@@ -125,7 +125,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                                 EventsPhasesEnum eventsPhasesEnum = default(EventsPhasesEnum);
                                 bool isVoltage = default(bool);
 
-                                if (PhaseConvertersUtility.TryConvertFromTagToEventPhase(tagConfigEnum, ref eventsPhasesEnum, ref isVoltage))
+                                if (PhaseConvertersUtility.TryConvertFromTagToEventPhase(tagConfigEnum, out eventsPhasesEnum, out isVoltage))
                                 {
                                     if (isVoltage)
                                     {

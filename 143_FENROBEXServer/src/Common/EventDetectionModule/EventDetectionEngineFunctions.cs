@@ -48,16 +48,16 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                 uint guidTimeZoneId = comp.GetComponentTimeZoneID();
 
                 var recordToFetch = new GetBaseDataRecord(
-                    componentGuid: comp.CompGuid,
+                    objectID: comp.CompGuid,
                     startTime: startTimeTicks,
                     endTime: endTimeTicks,
-                    quantityTypeList: msrPrmList,
-                    calcType: CalculationTypeEnum.None,
-                    fetchParamBulk: 0,//We want all samples
-                    altSamplingRate: long.MinValue,
-                    filters: null,
-                    needToFillPeriod: false,
-                    guidTimeZoneId: guidTimeZoneId);
+                    parameters: msrPrmList,
+                    calculationType: CalculationTypeEnum.None,
+                    whishedPoints: 0,//We want all samples
+                    utcOffset: long.MinValue,
+                    classFilter: null,
+                    isRTA: false,
+                    timeZoneID: guidTimeZoneId);
 
                 // Blocks on the async fetch; the method stays synchronous for its callers.
                 var dataFetchResult = DataComposerManager.Instance.GetDataAsync(recordToFetch).Result;

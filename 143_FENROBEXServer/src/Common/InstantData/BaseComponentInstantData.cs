@@ -15,7 +15,7 @@ namespace FENROBEX.Server.Common.InstantData
     /// </summary>
     public abstract class BaseComponentInstantData : IDisposable
     {
-        protected SolsaVel _component;
+        protected FENROBEX.Server.Components.SolsaVel _component;
         protected Dictionary<MeasurementParameterBase, RegularDataParameter> _parameters;
 
         //Only needed for writers -  meter and router. Readers are not needed for locking because they have just one run thread
@@ -41,7 +41,7 @@ namespace FENROBEX.Server.Common.InstantData
 
         protected object _deleteLock = new object();
 
-        public BaseComponentInstantData(SolsaVel component)
+        public BaseComponentInstantData(FENROBEX.Server.Components.SolsaVel component)
         {
             try
             {

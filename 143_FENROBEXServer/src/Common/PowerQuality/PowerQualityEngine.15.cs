@@ -54,8 +54,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                         endTimeTicks,
                         msrPrmList,
                         CalculationTypeEnum.Original,
-                        wishedPoints: whishedPoints, useDataCache: true, isUseRawSampleFlag: false,
-                        isUseSingleSampleFlag: false, targetTimeZone: timeZoneId);
+                        whishedPoints: whishedPoints, timeZoneID: timeZoneId);
                 }
                 else
                 {
@@ -64,8 +63,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                         endTimeTicks,
                         msrPrmList,
                         CalculationTypeEnum.Original,
-                        wishedPoints: 0, useDataCache: true, isUseRawSampleFlag: false,
-                        isUseSingleSampleFlag: false, targetTimeZone: null);
+                        whishedPoints: 0, timeZoneID: null);
                 }
 
                 // This blocks on the asynchronous read, so the calling thread waits until the data
@@ -357,7 +355,7 @@ namespace FENROBEX.Server.Common.PowerQuality
             bool isOutOfRange = false;
             int res = 0;
             int inRangeCount = 0;
-            PQZTimeSpan maxDurationOfBinary = GlobalConfigurations.BINARY_MAXIMUM_DURATION;
+            PQZTimeSpan maxDurationOfBinary = FENROBEX.Data.Configurations.GlobalConfigurations.BINARY_MAXIMUM_DURATION;
             // A gap or overlap counts as significant only when it exceeds 0.6 of the original
             // interval. For example, with a 10 s interval, anything over 6 s counts.
             double maxIntervalForTimeDiff = 0.6;

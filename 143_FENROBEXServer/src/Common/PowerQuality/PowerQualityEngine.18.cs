@@ -223,11 +223,11 @@ namespace FENROBEX.Server.Common.PowerQuality
                 // The two requests differ only in priority, 0 here and 1 in the normal-study case.
                 if (forNormalStudy == false)
                 {
-                    getBaseDataRecord = new GetBaseDataRecord(guuID: comp.CompGuid, startTimeUtc: startTimeTicks, endTimeUtc: endTimeTicks,
-                                                             measurementsParam: measurmentsParam, calcType: calculationTypeEnum,
-                                                             priority: 0, componentHandlingID: long.MinValue,
-                                                             isDataIgnored: UseIgnoreFlags, timeZoneId: timeZoneId,
-                                                             isForExport: false, fillBlanks: false, fillBlanksMethod: FlaggingApproachEnum.ByUser, displayTimeInComponentTimeZone: true);
+                    getBaseDataRecord = new GetBaseDataRecord(objectID: comp.CompGuid, startTime: startTimeTicks, endTime: endTimeTicks,
+                                                             parameters: measurmentsParam, calculationType: calculationTypeEnum,
+                                                             whishedPoints: 0, utcOffset: long.MinValue,
+                                                             timeZoneID: timeZoneId,
+                                                             isMaxNumOfPoints: false, isMondayStartOfWeek: false, flaggingApproach: FlaggingApproachEnum.ByUser, supportGroupFilter: true);
                 }
                 else
                 {
@@ -238,18 +238,18 @@ namespace FENROBEX.Server.Common.PowerQuality
                     var spanTimeWindow = new PQZTimeSpan(endTimeTicks - startTimeTicks);
                     secondsToAdd = spanTimeWindow.TotalSeconds;
 
-                    getBaseDataRecord = new GetBaseDataRecord(guuID: comp.CompGuid, startTimeUtc: startTimeTicks, endTimeUtc: endTimeTicks,
-                                                             measurementsParam: measurmentsParam, calcType: calculationTypeEnum,
-                                                             priority: 1, componentHandlingID: long.MinValue,
-                                                             isDataIgnored: UseIgnoreFlags, timeZoneId: timeZoneId,
-                                                             isForExport: false, fillBlanks: false, fillBlanksMethod: FlaggingApproachEnum.ByUser, displayTimeInComponentTimeZone: true);
+                    getBaseDataRecord = new GetBaseDataRecord(objectID: comp.CompGuid, startTime: startTimeTicks, endTime: endTimeTicks,
+                                                             parameters: measurmentsParam, calculationType: calculationTypeEnum,
+                                                             whishedPoints: 1, utcOffset: long.MinValue,
+                                                             timeZoneID: timeZoneId,
+                                                             isMaxNumOfPoints: false, isMondayStartOfWeek: false, flaggingApproach: FlaggingApproachEnum.ByUser, supportGroupFilter: true);
                 }
 
                 // Blocks on the async call through .Result. A failure inside it reaches the catch
                 // below as an exception and becomes CalcFailed.
                 var record = DataComposerManager.Instance.GetDataAsync(getBaseDataRecord, doUseHistoricalScheduler: doUseHistoricalScheduler,
-                    isFromSummary: true, ignoreFlags: false, useCachedFilesOnly: false,
-                    phaseToIlValMap: phaseToIlValMap, syncInterval: syncInterval).Result.Item1;
+                    isTimeShiftRelevant: true, isStatisticRequest: false, isAllowDevideOfEnergy: false,
+                    ILValueFromCompliance: phaseToIlValMap, syncIntervalToUse: syncInterval).Result.Item1;
 
 
                 if (record == null)
@@ -533,18 +533,18 @@ namespace FENROBEX.Server.Common.PowerQuality
                 var timeZoneId = comp.GetComponentTimeZoneID();
 
 
-                var getBaseDataRecord = new GetBaseDataRecord(guuID: comp.CompGuid, startTimeUtc: startTimeTicks, endTimeUtc: endTimeTicks,
-                                                              measurementsParam: measurementListRef, calcType: CalculationTypeEnum.EnergyStudy,
-                                                              priority: 0, componentHandlingID: long.MinValue,
-                                                              isDataIgnored: UseIgnoreFlags, timeZoneId: timeZoneId,
-                                                              isForExport: false, fillBlanks: false, fillBlanksMethod: FlaggingApproachEnum.ByUser, displayTimeInComponentTimeZone: true);
+                var getBaseDataRecord = new GetBaseDataRecord(objectID: comp.CompGuid, startTime: startTimeTicks, endTime: endTimeTicks,
+                                                              parameters: measurementListRef, calculationType: CalculationTypeEnum.EnergyStudy,
+                                                              whishedPoints: 0, utcOffset: long.MinValue,
+                                                              timeZoneID: timeZoneId,
+                                                              isMaxNumOfPoints: false, isMondayStartOfWeek: false, flaggingApproach: FlaggingApproachEnum.ByUser, supportGroupFilter: true);
 
 
                 // Unlike GetDataAndTimeRange, this always uses the historical scheduler and passes
                 // no sync interval or IEEE 519 map. A null record is not checked and ends up as
                 // CalcFailed through the catch.
                 var record = DataComposerManager.Instance.GetDataAsync(getBaseDataRecord, doUseHistoricalScheduler: true,
-                    isFromSummary: true, ignoreFlags: false, useCachedFilesOnly: false).Result.Item1;
+                    isTimeShiftRelevant: true, isStatisticRequest: false, isAllowDevideOfEnergy: false).Result.Item1;
 
                 var measurmentParam = record.MeasurementContainer.GetAllMeasurementsParameterAndValues();
 
@@ -620,15 +620,14 @@ namespace FENROBEX.Server.Common.PowerQuality
 
             // No component GUID or time zone is passed, unlike the other two requests in this
             // file.
-            var getBaseDataRecordForAvg = new GetBaseDataRecord(guuID: null, startTimeUtc: startTimeTicksForAvg,
-                                                            endTimeUtc: startTimeTicks, measurementsParam: measurmentsParam,
-                                                            calcType: CalculationTypeEnum.EnergyStudy, priority: 1,
-                                                            componentHandlingID: long.MinValue, isDataIgnored: UseIgnoreFlags,
-                                                            timeZoneId: null, isForExport: false, fillBlanks: false,
-                                                            fillBlanksMethod: FlaggingApproachEnum.ByUser, displayTimeInComponentTimeZone: true);
+            var getBaseDataRecordForAvg = new GetBaseDataRecord(objectID: null, startTime: startTimeTicksForAvg,
+                                                            endTime: startTimeTicks, parameters: measurmentsParam,
+                                                            calculationType: CalculationTypeEnum.EnergyStudy, whishedPoints: 1,
+                                                            utcOffset: long.MinValue, timeZoneID: null, isMaxNumOfPoints: false, isMondayStartOfWeek: false,
+                                                            flaggingApproach: FlaggingApproachEnum.ByUser, supportGroupFilter: true);
 
             var record = DataComposerManager.Instance.GetDataAsync(getBaseDataRecordForAvg, doUseHistoricalScheduler: true,
-                    isFromSummary: true, ignoreFlags: false, useCachedFilesOnly: false).Result.Item1;
+                    isTimeShiftRelevant: true, isStatisticRequest: false, isAllowDevideOfEnergy: false).Result.Item1;
 
             var measurmentParam = record.MeasurementContainer.GetAllMeasurementsParameterAndValues();
 

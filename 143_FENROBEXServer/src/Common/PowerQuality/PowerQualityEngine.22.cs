@@ -102,7 +102,7 @@ namespace FENROBEX.Server.Common.PowerQuality
             {
                 isMsrPrmRefExists = true;
             }
-            string compGuid = comp.CompGuid;
+            string compGuid = comp.CompGuid.ToString();
             List<RuleHighLowLimits> valuesForInnerRules = new List<RuleHighLowLimits>();
             List<int> thresholdCalculationTypeList = new List<int>();
             List<int> maxDurationTypeList = new List<int>();

@@ -40,7 +40,7 @@ namespace FENROBEX.Server.Common.PowerQuality
             int numOfRowsOutsideLimitsPerRule = 0;
 
             ComplianceResultEnum queryOK;
-            PQZTimeSpan MAX_BINARY_DURATION = GlobalConfigurations.BINARY_MAXIMUM_DURATION;
+            PQZTimeSpan MAX_BINARY_DURATION = FENROBEX.Data.Configurations.GlobalConfigurations.BINARY_MAXIMUM_DURATION;
 
             // In high-res mode, rows that fail a limit are collected into runs and re-read at
             // finer resolution. Only the finer samples decide validity for those runs. Otherwise

@@ -114,7 +114,7 @@ namespace FENROBEX.Server.Common.PowerQuality
             }
             // The component GUID is read first because creating measurement parameters depends on
             // it.
-            string messageIdStr = comp.CompGuid;//has to be there so can create measure parameters
+            string messageIdStr = comp.CompGuid.ToString();//has to be there so can create measure parameters
             // The caller's list is replaced, not appended to. Its previous content is discarded
             // and its entries are refilled by GetValusForInnerRules.
             ruleTimePercentList = new List<float>();

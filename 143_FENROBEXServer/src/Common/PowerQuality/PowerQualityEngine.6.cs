@@ -221,8 +221,8 @@ namespace FENROBEX.Server.Common.PowerQuality
             List<EventClass> excludeEventList = null;
             Dictionary<TimeRangeInTicks, List<PQEvent>> allEventList = null;
 
-            var eNMXList = ((SolsaVel)comp).GetLastConfiguration(StandardConfigurationEnum.SERVER_STAT_ENMX_INCLUDE_SOURCES).ConfigurationValue as FENROBEXValue<ListValuesContainer<UInt32>>;
-            var noENetList = ((SolsaVel)comp).GetLastConfiguration(StandardConfigurationEnum.SERVER_STAT_NO_ENET_EVENTS_INCLUDE_SOURCES).ConfigurationValue as FENROBEXValue<ListValuesContainer<UInt32>>;
+            var eNMXList = ((FENROBEX.Server.Components.SolsaVel)comp).GetLastConfiguration(StandardConfigurationEnum.SERVER_STAT_ENMX_INCLUDE_SOURCES).ConfigurationValue as FENROBEXValue<ListValuesContainer<UInt32>>;
+            var noENetList = ((FENROBEX.Server.Components.SolsaVel)comp).GetLastConfiguration(StandardConfigurationEnum.SERVER_STAT_NO_ENET_EVENTS_INCLUDE_SOURCES).ConfigurationValue as FENROBEXValue<ListValuesContainer<UInt32>>;
             // When every parameter shares the same flag events, the exclusion list is taken from
             // the first parameter that has statistic rules. The event sources and the filter are
             // then resolved once and shared by all parameters, instead of being resolved per

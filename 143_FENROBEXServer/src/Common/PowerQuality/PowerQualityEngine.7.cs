@@ -463,7 +463,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                 DateTime calcDT = new DateTime(startDateUtc.TicksDateTimeFormat, DateTimeKind.Utc);
 
                                 bool isDummy;
-                                long offset = comp.GetLocalGMTOffset(calcDT, out isDummy);
+                                TimeSpan offset = comp.GetLocalGMTOffset(calcDT, out isDummy);
                                 SynchronizeUtils.SyncTwoHours(offset, isDummy, startTimeLong, endTimeTicks, long.MinValue, out startTime, out endTime);
                             }
                             else
@@ -505,7 +505,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                 DateTime calcDT = new DateTime(startDateUtc.TicksDateTimeFormat, DateTimeKind.Utc);
 
                                 bool isDummy;
-                                long offset = comp.GetLocalGMTOffset(calcDT, out isDummy);
+                                TimeSpan offset = comp.GetLocalGMTOffset(calcDT, out isDummy);
                                 SynchronizeUtils.SyncTwoHours(offset, isDummy, startTimeLong, endTimeTicks, long.MinValue, out startTime, out endTime);
 
                                 startDT = new PQZDateTime(startTime);

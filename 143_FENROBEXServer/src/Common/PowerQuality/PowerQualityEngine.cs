@@ -5,7 +5,6 @@ using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.PowerQuality.Enums;
-using FENROBEX.Json;
 using FENROBEX.PowerQuality;
 using FENROBEX.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Rules;
@@ -37,8 +36,8 @@ namespace FENROBEX.Server.Common.PowerQuality
                                           CustomResultInfo> resultCodeToCustomResultInfo, bool isFromClient, List<TimeRangeInTicks> userSelectedFlaggedTimeRangeInTicksList,
                                           ref List<Dictionary<MeasurementParameterBase, StatisticSummary>> paramToStatisticResList, ref double statisticRuleDataAvailableRes, ref List<ComplianceResultEnum> ruleResList, CalculatedConfigIEEE519Individual calculatedConfigIEEE519)
         {
-            RuleLimitTypeForStatisticEnum StatisticChartRuleLimitTypeEnum = complianceParam.RuleLimitTypeForStatisticChart;
-            RuleLimitTypeForStatisticEnum StatisticPresentationRuleLimitTypeEnum = complianceParam.RuleLimitTypeForStatisticPresentation;
+            RuleLimitForPresentaionEnum StatisticChartRuleLimitTypeEnum = complianceParam.RuleLimitTypeForStatisticChart;
+            RuleLimitForPresentaionEnum StatisticPresentationRuleLimitTypeEnum = complianceParam.RuleLimitTypeForStatisticPresentation;
 
             CategorySummary categorySummary = null;
 

@@ -46,7 +46,7 @@ namespace FENROBEX.Server.Common.Tasks
         /// <value>
         /// The result status.
         /// </value>
-        public Data.Tasks.Enums.TaskStatus ResultStatus { get; private set; }
+        public FENROBEX.Data.Tasks.Enums.TaskStatus ResultStatus { get; private set; }
 
         /// <summary>
         /// Gets the task components and tags.
@@ -54,7 +54,7 @@ namespace FENROBEX.Server.Common.Tasks
         /// <value>
         /// The task components and tags.
         /// </value>
-        public Data.Tasks.TaskSelectedComponentsAndTags TaskComponentsAndTags { get; private set; }
+        public FENROBEX.Data.Tasks.TaskSelectedComponentsAndTags TaskComponentsAndTags { get; private set; }
 
         /// <summary>
         /// Gets or sets the required notifications.
@@ -62,7 +62,7 @@ namespace FENROBEX.Server.Common.Tasks
         /// <value>
         /// The required notifications.
         /// </value>
-        public Data.Tasks.TaskRequiredNotifications RequiredNotifications { get; set; }
+        public FENROBEX.Data.Tasks.TaskRequiredNotifications RequiredNotifications { get; set; }
 
         /// <summary>
         /// Gets the result message.
@@ -102,7 +102,7 @@ namespace FENROBEX.Server.Common.Tasks
         /// <value>
         /// The result parameters.
         /// </value>
-        public Data.Configurations.ConfigurationParameterAndValueContainer ResultParameters { get; set; }
+        public FENROBEX.Data.Configurations.ConfigurationParameterAndValueContainer ResultParameters { get; set; }
 
 
         /// <summary>
@@ -116,8 +116,8 @@ namespace FENROBEX.Server.Common.Tasks
         /// <param name="taskEnd">The task end.</param>
         /// <param name="componentsAndTags">The components and tags.</param>
         /// <param name="resultParameters">The result parameters.</param>
-        public FENROBEXTaskResult(long resultID, Guid taskID, Data.Tasks.Enums.TaskStatus status, string message, long taskStart,
-                                long taskEnd, Data.Tasks.TaskSelectedComponentsAndTags componentsAndTags, Data.Configurations.ConfigurationParameterAndValueContainer resultParameters )
+        public FENROBEXTaskResult(long resultID, Guid taskID, FENROBEX.Data.Tasks.Enums.TaskStatus status, string message, long taskStart,
+                                long taskEnd, FENROBEX.Data.Tasks.TaskSelectedComponentsAndTags componentsAndTags, FENROBEX.Data.Configurations.ConfigurationParameterAndValueContainer resultParameters )
         {
             // This constructor is for results that already have an identifier, for example ones
             // that were stored before.
@@ -143,7 +143,7 @@ namespace FENROBEX.Server.Common.Tasks
         /// <param name="taskEnd">The task end.</param>
         /// <param name="componentsAndTags">The components and tags.</param>
         /// <param name="resultParameters">The result parameters.</param>
-        public FENROBEXTaskResult(Guid taskID, Data.Tasks.Enums.TaskStatus status, string message, long taskStart, long taskEnd, Data.Tasks.TaskSelectedComponentsAndTags componentsAndTags, Data.Configurations.ConfigurationParameterAndValueContainer resultParameters)
+        public FENROBEXTaskResult(Guid taskID, FENROBEX.Data.Tasks.Enums.TaskStatus status, string message, long taskStart, long taskEnd, FENROBEX.Data.Tasks.TaskSelectedComponentsAndTags componentsAndTags, FENROBEX.Data.Configurations.ConfigurationParameterAndValueContainer resultParameters)
         {
             // ResultID is left at 0 here and can be set later through its public setter.
             this.TaskID = taskID;

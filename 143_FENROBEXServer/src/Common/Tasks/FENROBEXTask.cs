@@ -15,7 +15,7 @@ namespace FENROBEX.Server.Common.Tasks
         /// <summary>
         /// The FENROBEX trigger
         /// </summary>
-        private Data.Triggers.Immediate.FENROBEXImmediateTrigger _fenrobexTrigger;
+        private FENROBEX.Data.Triggers.Immediate.FENROBEXImmediateTrigger _fenrobexTrigger;
 
         /// <summary>
         /// Gets the quartz trigger.
@@ -46,7 +46,7 @@ namespace FENROBEX.Server.Common.Tasks
         /// <param name="componentsAndTags">The components and tags.</param>
         /// <param name="taskNotifications">The task notifications.</param>
         public FENROBEXImmediateTask(string name, Guid id, string taskType, string taskCode, Version taskVersion, string taskConfiguration,
-                        string triggerConfiguration, Data.Tasks.TaskSelectedComponentsAndTags componentsAndTags, Data.Tasks.TaskRequiredNotifications taskNotifications, bool isInnerTask)
+                        string triggerConfiguration, FENROBEX.Data.Tasks.TaskSelectedComponentsAndTags componentsAndTags, FENROBEX.Data.Tasks.TaskRequiredNotifications taskNotifications, bool isInnerTask)
             : base(name, id, taskType, taskCode, taskVersion, taskConfiguration, TaskTriggerType.Immediate, triggerConfiguration, componentsAndTags, taskNotifications, isInnerTask)
         {
             // The trigger is built during construction, so invalid trigger XML makes the
@@ -63,7 +63,7 @@ namespace FENROBEX.Server.Common.Tasks
             // The cast fails when the XML describes a different trigger kind, and a null parse
             // result fails at the RunNow check.
             this._fenrobexTrigger =
-                (Data.Triggers.Immediate.FENROBEXImmediateTrigger)Data.Triggers.FENROBEXTriggerUtility.ParseXMLString(triggerCongiurations);
+                (FENROBEX.Data.Triggers.Immediate.FENROBEXImmediateTrigger)FENROBEX.Data.Triggers.FENROBEXTriggerUtility.ParseXMLString(triggerCongiurations);
 
             if (this._fenrobexTrigger.RunNow)
             {
@@ -102,12 +102,12 @@ namespace FENROBEX.Server.Common.Tasks
         /// <summary>
         /// The triggerd events class
         /// </summary>
-        private HashSet<Data.Events.Enums.EventClass> _triggerdEventsClass;
+        private HashSet<FENROBEX.Data.Events.Enums.EventClass> _triggerdEventsClass;
 
         /// <summary>
         /// The triggerd custom events
         /// </summary>
-        private HashSet<Tuple<Data.Events.Enums.EventClass, uint>> _triggerdCustomEvents;
+        private HashSet<Tuple<FENROBEX.Data.Events.Enums.EventClass, uint>> _triggerdCustomEvents;
 
         /// <summary>
         /// The is selected components
@@ -128,7 +128,7 @@ namespace FENROBEX.Server.Common.Tasks
         /// <value>
         /// The filters.
         /// </value>
-        public Data.Events.Filters.FiltersGroupContainer FiltersGroupContainer { get; set; }
+        public FENROBEX.Data.Events.Filters.FiltersGroupContainer FiltersGroupContainer { get; set; }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="FENROBEXEventBaseTask" /> class.
@@ -144,14 +144,14 @@ namespace FENROBEX.Server.Common.Tasks
         /// <param name="taskNotifications">The task notifications.</param>
         /// <param name="isInnerTask">if set to <c>true</c> [is inner task].</param>
         public FENROBEXEventBaseTask(string name, Guid id, string taskType, string taskCode, Version taskVersion, string taskConfiguration, 
-                                    string triggerConfiguration, Data.Tasks.TaskSelectedComponentsAndTags componentsAndTags,
-                                                        Data.Tasks.TaskRequiredNotifications taskNotifications, bool isInnerTask)
+                                    string triggerConfiguration, FENROBEX.Data.Tasks.TaskSelectedComponentsAndTags componentsAndTags,
+                                                        FENROBEX.Data.Tasks.TaskRequiredNotifications taskNotifications, bool isInnerTask)
             : base(name, id, taskType, taskCode, taskVersion, taskConfiguration, TaskTriggerType.EventBase, triggerConfiguration, componentsAndTags, taskNotifications, isInnerTask)
         {
             // The sets must exist before BuildTrigger and BuildComponents fill them in.
             this._triggerdComponents = new HashSet<Guid>();
-            this._triggerdEventsClass = new HashSet<Data.Events.Enums.EventClass>();
-            this._triggerdCustomEvents = new HashSet<Tuple<Data.Events.Enums.EventClass, uint>>();
+            this._triggerdEventsClass = new HashSet<FENROBEX.Data.Events.Enums.EventClass>();
+            this._triggerdCustomEvents = new HashSet<Tuple<FENROBEX.Data.Events.Enums.EventClass, uint>>();
             this._isSelectedComponents = false;
 
             this.BuildTrigger();
@@ -180,7 +180,7 @@ namespace FENROBEX.Server.Common.Tasks
         /// <value>
         /// The events.
         /// </value>
-        public HashSet<Data.Events.Enums.EventClass> Events { get { return this._triggerdEventsClass; } }
+        public HashSet<FENROBEX.Data.Events.Enums.EventClass> Events { get { return this._triggerdEventsClass; } }
 
         /// <summary>
         /// Gets the custom events.
@@ -188,7 +188,7 @@ namespace FENROBEX.Server.Common.Tasks
         /// <value>
         /// The custom events.
         /// </value>
-        public HashSet<Tuple<Data.Events.Enums.EventClass, uint>> CustomEvents { get { return this._triggerdCustomEvents; } }
+        public HashSet<Tuple<FENROBEX.Data.Events.Enums.EventClass, uint>> CustomEvents { get { return this._triggerdCustomEvents; } }
 
 
         /// <summary>
@@ -196,13 +196,13 @@ namespace FENROBEX.Server.Common.Tasks
         /// </summary>
         /// <param name="ev">The ev.</param>
         /// <returns></returns>
-        public bool DoRunTaskOnEVent(Data.Events.EventBase ev)
+        public bool DoRunTaskOnEVent(FENROBEX.Data.Events.EventBase ev)
         {
             // Events from outside FENROBEX are mapped to a shared custom-event ID, and 0 means there is
             // no mapping.
-            if (ev.GeneratedBy != Data.Events.Enums.GeneratedByEnum.FENROBEX.ToString())
+            if (ev.GeneratedBy != FENROBEX.Data.Events.Enums.GeneratedByEnum.FENROBEX.ToString())
             {
-                Dictionary<Data.Events.Enums.EventClass, uint> clss =
+                Dictionary<FENROBEX.Data.Events.Enums.EventClass, uint> clss =
                                     Managers.EventsDetection.FENROBEXEventDetectionManager.Instance.GetSharedEvents;
 
                 uint customId;
@@ -220,14 +220,14 @@ namespace FENROBEX.Server.Common.Tasks
                     // localComponent null before it is used.
                     FENROBEX.Server.Managers.Components.SolsaVelsManager.Instance.TryGetLocalComponent(ev.ObjectID, out localComponent);
 
-                    Data.Common.Values.ListValuesContainer<uint> configList;
-                    localComponent.TryGetLastConfiguration(Data.Configurations.StandardConfigurationMapping.Instance.GetParameterBase(Data.Configurations.Enums.StandardConfigurationEnum.DETECTION_CUSTOM_EVENTS_FILTER), out configList);
+                    FENROBEX.Data.Common.Values.ListValuesContainer<uint> configList;
+                    localComponent.TryGetLastConfiguration(FENROBEX.Data.Configurations.StandardConfigurationMapping.Instance.GetParameterBase(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.DETECTION_CUSTOM_EVENTS_FILTER), out configList);
                     //running only for what selected
                     if (configList == null || !configList.Contains(customId))
                     {
                         // The custom-event match is checked only when the component's filter list
                         // is missing or does not list this ID.
-                        if (customId != 0 && this._triggerdCustomEvents.Contains(new Tuple<Data.Events.Enums.EventClass, uint>(ev.Class, customId)))
+                        if (customId != 0 && this._triggerdCustomEvents.Contains(new Tuple<FENROBEX.Data.Events.Enums.EventClass, uint>(ev.Class, customId)))
                         {
                             return true;
                         }
@@ -245,10 +245,10 @@ namespace FENROBEX.Server.Common.Tasks
             {
                 // FENROBEX-generated PQ events are matched on their class together with their
                 // configuration ID, cast to uint.
-                Data.Events.PQEvent pqEvent = ev as Data.Events.PQEvent;
+                FENROBEX.Data.Events.PQEvent pqEvent = ev as FENROBEX.Data.Events.PQEvent;
                 if (pqEvent != null)
                 {
-                    if (this._triggerdCustomEvents.Contains(new Tuple<Data.Events.Enums.EventClass, uint>(pqEvent.Class, (uint)pqEvent.ConfigurationID)))
+                    if (this._triggerdCustomEvents.Contains(new Tuple<FENROBEX.Data.Events.Enums.EventClass, uint>(pqEvent.Class, (uint)pqEvent.ConfigurationID)))
                     {
                         return true;
                     }
@@ -270,16 +270,16 @@ namespace FENROBEX.Server.Common.Tasks
         {
             // A trigger that is not an event trigger, or fails to parse to one, leaves both sets
             // empty, so no event will ever start the task.
-            Data.Triggers.Event.FENROBEXEventTrigger eventTrigger =
-                    Data.Triggers.FENROBEXTriggerUtility.ParseXMLString(this.TriggerConfiguration) as Data.Triggers.Event.FENROBEXEventTrigger;
+            FENROBEX.Data.Triggers.Event.FENROBEXEventTrigger eventTrigger =
+                    FENROBEX.Data.Triggers.FENROBEXTriggerUtility.ParseXMLString(this.TriggerConfiguration) as FENROBEX.Data.Triggers.Event.FENROBEXEventTrigger;
             if (eventTrigger != null)
             {
-                foreach (Data.Events.Enums.EventClass cls in eventTrigger.SelectedEvents)
+                foreach (FENROBEX.Data.Events.Enums.EventClass cls in eventTrigger.SelectedEvents)
                 {
                     this._triggerdEventsClass.Add(cls);
                 }
 
-                foreach (Tuple<Data.Events.Enums.EventClass, uint> cls in eventTrigger.SelectedCustomEvents)
+                foreach (Tuple<FENROBEX.Data.Events.Enums.EventClass, uint> cls in eventTrigger.SelectedCustomEvents)
                 {
                     this._triggerdCustomEvents.Add(cls);
                 }
@@ -293,12 +293,12 @@ namespace FENROBEX.Server.Common.Tasks
         {
             // Any non-null selection marks the task as component-scoped, even when it lists no
             // components.
-            Data.Tasks.TaskSelectedComponentsAndTags componentsAndTags = this.TaskComponentsAndTags;
+            FENROBEX.Data.Tasks.TaskSelectedComponentsAndTags componentsAndTags = this.TaskComponentsAndTags;
             if (componentsAndTags != null)
             {
                 this._isSelectedComponents = true;
 
-                foreach (Data.Tasks.ExportDataTask.ComponentMeasurementPoint comp in componentsAndTags.SelectedComponents)
+                foreach (FENROBEX.Data.Tasks.ExportDataTask.ComponentMeasurementPoint comp in componentsAndTags.SelectedComponents)
                 {
                     this._triggerdComponents.Add(comp.SelectedCompID);
                 }
@@ -319,7 +319,7 @@ namespace FENROBEX.Server.Common.Tasks
         /// <summary>
         /// The FENROBEX trigger
         /// </summary>
-        private Data.Triggers.Schedule.FENROBEXScheduleTrigger _fenrobexTrigger;
+        private FENROBEX.Data.Triggers.Schedule.FENROBEXScheduleTrigger _fenrobexTrigger;
 
         /// <summary>
         /// The is day light saving sensitive
@@ -341,8 +341,8 @@ namespace FENROBEX.Server.Common.Tasks
         /// <param name="initiateQuartzTrigger">if set to <c>true</c> [initiate quartz trigger].</param>
         /// <param name="isInnerTask">if set to <c>true</c> [is inner task].</param>
         public FENROBEXScheduledTask(string name, Guid id, string taskType, string taskCode, Version taskVersion, string taskConfiguration,
-                                    string triggerConfiguration, Data.Tasks.TaskSelectedComponentsAndTags componentsAndTags,
-                                    Data.Tasks.TaskRequiredNotifications taskNotifications, bool initiateQuartzTrigger, bool isInnerTask)
+                                    string triggerConfiguration, FENROBEX.Data.Tasks.TaskSelectedComponentsAndTags componentsAndTags,
+                                    FENROBEX.Data.Tasks.TaskRequiredNotifications taskNotifications, bool initiateQuartzTrigger, bool isInnerTask)
             : base(name, id, taskType, taskCode, taskVersion, taskConfiguration, TaskTriggerType.SCHEDULED, triggerConfiguration, componentsAndTags, taskNotifications, isInnerTask)
         {
             // This is reset before BuildTaskTrigger, which may overwrite it through its out
@@ -369,7 +369,7 @@ namespace FENROBEX.Server.Common.Tasks
         /// <value>
         /// The PQ scheduler trigger.
         /// </value>
-        public Data.Triggers.Schedule.FENROBEXScheduleTrigger FENROBEXTrigger { get { return this._fenrobexTrigger; } }
+        public FENROBEX.Data.Triggers.Schedule.FENROBEXScheduleTrigger FENROBEXTrigger { get { return this._fenrobexTrigger; } }
 
         /// <summary>
         /// Gets a value indicating whether this instance is day light saving sensitive.
@@ -397,7 +397,7 @@ namespace FENROBEX.Server.Common.Tasks
             // The schedule trigger is reparsed on every call, and a different trigger type makes
             // the cast throw.
             this._fenrobexTrigger =
-                    (Data.Triggers.Schedule.FENROBEXScheduleTrigger)Data.Triggers.FENROBEXTriggerUtility.ParseXMLString(this.TriggerConfiguration);
+                    (FENROBEX.Data.Triggers.Schedule.FENROBEXScheduleTrigger)FENROBEX.Data.Triggers.FENROBEXTriggerUtility.ParseXMLString(this.TriggerConfiguration);
 
             if (initiateQuartzTrigger && this._fenrobexTrigger != null)
             {
@@ -478,7 +478,7 @@ namespace FENROBEX.Server.Common.Tasks
         /// <value>
         /// The task components and tags.
         /// </value>
-        public Data.Tasks.TaskSelectedComponentsAndTags TaskComponentsAndTags { get; private set; }
+        public FENROBEX.Data.Tasks.TaskSelectedComponentsAndTags TaskComponentsAndTags { get; private set; }
 
         /// <summary>
         /// Gets the required notifications.
@@ -486,7 +486,7 @@ namespace FENROBEX.Server.Common.Tasks
         /// <value>
         /// The required notifications.
         /// </value>
-        public Data.Tasks.TaskRequiredNotifications TaskRequiredNotifications { get; private set; }
+        public FENROBEX.Data.Tasks.TaskRequiredNotifications TaskRequiredNotifications { get; private set; }
 
 
 
@@ -497,7 +497,7 @@ namespace FENROBEX.Server.Common.Tasks
         /// <value>
         /// The status.
         /// </value>
-        public Data.Tasks.Enums.TaskStatus LastStatus { get; set; }
+        public FENROBEX.Data.Tasks.Enums.TaskStatus LastStatus { get; set; }
 
         
         /// <summary>
@@ -562,8 +562,8 @@ namespace FENROBEX.Server.Common.Tasks
         /// <param name="componentsAndTags">task selected components and components point types.</param>
         /// <param name="taskNotifications">The task notifications.</param>
         public FENROBEXTask(string name, Guid id, string taskType, string taskCode, Version taskVersion, string taskConfiguration,
-                            Data.Tasks.Enums.TaskTriggerType triggerType, string triggerConfiguration,
-                                Data.Tasks.TaskSelectedComponentsAndTags componentsAndTags, Data.Tasks.TaskRequiredNotifications taskNotifications, bool isInnerTask)
+                            FENROBEX.Data.Tasks.Enums.TaskTriggerType triggerType, string triggerConfiguration,
+                                FENROBEX.Data.Tasks.TaskSelectedComponentsAndTags componentsAndTags, FENROBEX.Data.Tasks.TaskRequiredNotifications taskNotifications, bool isInnerTask)
         {
             this.Name = name;
             this.ID = id;
@@ -578,7 +578,7 @@ namespace FENROBEX.Server.Common.Tasks
             // Callers lock on LastStatusLock to read and write LastStatus together with related
             // state. Every task starts as NOT_RUNNING.
             this.LastStatusLock = new object();
-            this.LastStatus = Data.Tasks.Enums.TaskStatus.NOT_RUNNING;
+            this.LastStatus = FENROBEX.Data.Tasks.Enums.TaskStatus.NOT_RUNNING;
             this.IsInnerTask = isInnerTask;
         }
     }

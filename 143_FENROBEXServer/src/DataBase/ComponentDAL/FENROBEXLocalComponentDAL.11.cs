@@ -99,7 +99,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         // fixSync.
                         String group1 = null;
                         CalculationBase calculationBaseFromParameter = default(CalculationBase);
-                        MeasurementParameterFactory.GetGroupAndCalculationBaseFromParameter(feederParameter, ref group1, ref calculationBaseFromParameter);
+                        MeasurementParameterFactory.GetGroupAndCalculationBaseFromParameter(feederParameter, out group1, out calculationBaseFromParameter);
                         SyncInterval fixSync = GetEqualSyncAndCalcBase.GetSync(calculationBaseFromParameter);
                         String strFormulaOriginalSampleAndFixSync = MeasurementParameterFactory.GenerateNewMesurmentParameterStr(feederParameter, fixSync.ToString());
                         QuantityEnum currentQuantityEnum;
@@ -144,7 +144,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                     String group1 = null;
                     CalculationBase calculationBaseFromParameter = default(CalculationBase);
-                    MeasurementParameterFactory.GetGroupAndCalculationBaseFromParameter(feederParameter, ref group1, ref calculationBaseFromParameter);
+                    MeasurementParameterFactory.GetGroupAndCalculationBaseFromParameter(feederParameter, out group1, out calculationBaseFromParameter);
                     // Whatever calculation base the parameter text holds is overwritten, so summed
                     // energy always uses the EnergySum sync.
                     calculationBaseFromParameter = CalculationBase.EnergySum;
@@ -380,7 +380,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                                 String str2CalculatBase = MeasurementParameterFactory.GenerateNewMesurmentParameterStr(channelParameter, IntervalSynchronized.DefaultFetchConfigValue.ToString());
                                 String group1 = null;
                                 CalculationBase calculationBaseFromParameter = default(CalculationBase);
-                                MeasurementParameterFactory.GetGroupAndCalculationBaseFromParameter(str2CalculatBase, ref group1, ref calculationBaseFromParameter);
+                                MeasurementParameterFactory.GetGroupAndCalculationBaseFromParameter(str2CalculatBase, out group1, out calculationBaseFromParameter);
                                 SyncInterval fixSync = GetEqualSyncAndCalcBase.GetSync(calculationBaseFromParameter);
                                 QuantityEnum currentQuantityEnum;
                                 Enum.TryParse(SAMPLE_QUATNTITY, out currentQuantityEnum);

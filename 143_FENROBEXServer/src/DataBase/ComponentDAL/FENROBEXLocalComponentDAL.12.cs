@@ -459,7 +459,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                             if (equalSyncInterval == null) {
                                 string group = null;
                                 CalculationBase calcBase = default(CalculationBase);
-                                MeasurementParameterFactory.GetGroupAndCalculationBaseFromParameter(filledMeasurementParameterStr, ref group, ref calcBase);
+                                MeasurementParameterFactory.GetGroupAndCalculationBaseFromParameter(filledMeasurementParameterStr, out group, out calcBase);
                                 equalSyncInterval = GetEqualSyncAndCalcBase.GetSync(calcBase); //for sample
                             }
 

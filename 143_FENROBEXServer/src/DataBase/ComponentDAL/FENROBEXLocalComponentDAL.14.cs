@@ -148,7 +148,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                                     // groupName and calcBase are declared outside the reader loop,
                                     // so values from an earlier row remain until this call writes
                                     // over them.
-                                    MeasurementParameterFactory.GetGroupAndCalculationBaseFromParameter(measurements, ref groupName, ref calcBase);
+                                    MeasurementParameterFactory.GetGroupAndCalculationBaseFromParameter(measurements, out groupName, out calcBase);
                                     syncIntervalObj = GetEqualSyncAndCalcBase.GetSync(calcBase);
                                 }
 
@@ -444,7 +444,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         SyncInterval syncIntObj = new SyncInterval(syncInterval);
                         // The fetch key comes from FindSyncCase using the configured defaults, not
                         // from GetFetchingInfo as in the standard path.
-                        FetchParametersInfo fetchParamInfo = FindSyncCase(syncIntObj, fetchInterval, defaultSyncConfig, defaultFetchConfig);
+                        FetchParametersInfo fetchParamInfo = FindSyncCase(syncIntObj, fetchInterval, defaultSyncConfig, defaultFetchConfig, false, false);
 
                         HashSet<MeasurementParameterBase> measurementSet = null;
 

@@ -50,7 +50,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             ComponentConfigurationCache componentConfigurationCache = this._configurationCache as ComponentConfigurationCache;
             NetworkFeederMeasurementParameter tempNetworkFeederParameter = new NetworkFeederMeasurementParameter(1, 0, 0, PhaseMeasurementEnum.Not_PhaseMeasurement, Group.Net_400Hz, new SyncInterval(IntervalSynchronized.No), CalculationBase.StandardAvg, QuantityEnum.V, AvgCalculationType.Harmonic, null);
             bool networkNominalFreqIs400 = false;
-            List<ConfigurationValueAndTimes<BaseValue>> res = this.GetConfigurationByTime(new StandardConfiguration(StandardConfigurationEnum.NetworkNominalFrequency), startTime, endTime);
+            List<ConfigurationValueAndTimes<BaseValue>> res = this.GetConfigurationByTime(new StandardConfiguration(StandardConfigurationEnum.NetworkNominalFrequency, FENROBEXType.REAL8), startTime, endTime);
             if (res != null && res.Count > 0)
             {
                 foreach (ConfigurationValueAndTimes<BaseValue> cfg in res)
@@ -96,7 +96,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 {
                     // groupStr and calcBase are reused across iterations, and GetGroupAndCalcBase
                     // overwrites them each time.
-                    paramOfUnit.GetGroupAndCalcBase(ref groupStr, ref calcBase);
+                    paramOfUnit.GetGroupAndCalcBase(out groupStr, out calcBase);
                     if (calcBase != CalculationBase.StandardAvg && paramOfUnit.FetchingMethod != FetchingMethodEnum.Binaries && paramOfUnit.FetchingMethod != FetchingMethodEnum.BinariesRegen)
                         removeMergeParamsAndOriginalNotMergeGroupAsStd = false;
                 }
@@ -113,7 +113,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             {
                 foreach (ParameterOfUnit paramOfUnit in paramsOfGroup)
                 {
-                    paramOfUnit.GetGroupAndCalcBase(ref groupStr, ref calcBase);
+                    paramOfUnit.GetGroupAndCalcBase(out groupStr, out calcBase);
                     if (calcBase != CalculationBase.StandardAvg && paramOfUnit.FetchingMethod != FetchingMethodEnum.Binaries && paramOfUnit.FetchingMethod != FetchingMethodEnum.BinariesRegen)
                         removeMergeParamsAndOriginalNotMergeGroupAsStd = false;
                 }

@@ -51,14 +51,50 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         /// </summary>
         /// <param name="startTimeList">List of Start time value.</param>
         /// <param name="endTimeList">List of End time valye.</param>
-        public abstract void UpdateRecordForCalculation(List<long> startTimeList, List<long> endTimeList);
+        public virtual void UpdateRecordForCalculation(List<long> startTimeList, List<long> endTimeList)
+        {
+            // Entry i of both lists is one record; every recalc group of that record is marked.
+            List<ScriptQuery> queries = new List<ScriptQuery>();
+            for (int i = 0; i < startTimeList.Count; i++)
+            {
+                ScriptQuery query = new ScriptQuery("UPDATE HistoricalCalc SET Status = @status WHERE StartTime = @startTime AND EndTime = @endTime;");
+                query.AddParameter("status", (int)CalcEnum.InProcess);
+                query.AddParameter("startTime", startTimeList[i]);
+                query.AddParameter("endTime", endTimeList[i]);
+                queries.Add(query);
+            }
+
+            _connectionCounter++;
+            using (DataAgent dataAgent = GetDataAgent())
+            {
+                dataAgent.ExecuteNonQuery(queries);
+            }
+            _connectionCounter--;
+        }
 
         /// <summary>
         /// Removes the recalc data from the DB.
         /// </summary>
         /// <param name="startTimeList">List of Start time value.</param>
         /// <param name="endTimeList">List of End time valye.</param>
-        public abstract void RemoveRecordForCalculation(List<long> startTimeList, List<long> endTimeList);
+        public virtual void RemoveRecordForCalculation(List<long> startTimeList, List<long> endTimeList)
+        {
+            List<ScriptQuery> queries = new List<ScriptQuery>();
+            for (int i = 0; i < startTimeList.Count; i++)
+            {
+                ScriptQuery query = new ScriptQuery("DELETE FROM HistoricalCalc WHERE StartTime = @startTime AND EndTime = @endTime;");
+                query.AddParameter("startTime", startTimeList[i]);
+                query.AddParameter("endTime", endTimeList[i]);
+                queries.Add(query);
+            }
+
+            _connectionCounter++;
+            using (DataAgent dataAgent = GetDataAgent())
+            {
+                dataAgent.ExecuteNonQuery(queries);
+            }
+            _connectionCounter--;
+        }
 
         /// <summary>
         /// Updates the status of the records for calculation.

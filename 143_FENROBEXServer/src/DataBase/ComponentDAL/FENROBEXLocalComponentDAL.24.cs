@@ -313,7 +313,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 StringBuilder singleFilterQuery = new StringBuilder();
 
                 /////// Filter by Channel
-                var channelFilter = eventFilter.GetFilter(Data.Events.Enums.FilterTypeEnum.ChannelFilter) as Filters.ChannelsFilter;
+                var channelFilter = eventFilter.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.ChannelFilter) as Filters.ChannelsFilter;
                 if (channelFilter != null)
                 {
                     HashSet<int> channelsSet = channelFilter.GetChannels();
@@ -324,7 +324,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 }
 
                 /////// Filter by Deviation
-                var deviationFilter = eventFilter.GetFilter(Data.Events.Enums.FilterTypeEnum.DeviationFilter) as Filters.DeviationFilter;
+                var deviationFilter = eventFilter.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.DeviationFilter) as Filters.DeviationFilter;
                 if (deviationFilter != null)
                 {
                     List<Filters.MinMaxPair<float>> minMaxDevValueList = deviationFilter.MinMaxValueList;
@@ -336,7 +336,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 }
 
                 /////// Filter by Duration
-                var durationFilter = eventFilter.GetFilter(Data.Events.Enums.FilterTypeEnum.DurationFilter) as Filters.DurationFilter;
+                var durationFilter = eventFilter.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.DurationFilter) as Filters.DurationFilter;
                 if (durationFilter != null)
                 {
                     List<Filters.MinMaxPair<TelroLor.PQZTimeSpan>> minMaxDurValueList = durationFilter.MinMaxValueList;
@@ -373,7 +373,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 }
 
                 /////// Filter by ConfigID
-                var configIDFilter = eventFilter.GetFilter(Data.Events.Enums.FilterTypeEnum.ConfigIDFilter) as Filters.ConfigIDFilter;
+                var configIDFilter = eventFilter.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.ConfigIDFilter) as Filters.ConfigIDFilter;
                 if (configIDFilter != null)
                 {
                     List<Filters.MinMaxPair<int>> minMaxconfigIDValueList = configIDFilter.MinMaxValueList;
@@ -385,7 +385,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 }
 
                 /////// Filter by Phases
-                var phasesFilter = eventFilter.GetFilter(Data.Events.Enums.FilterTypeEnum.Phases) as Filters.PhasesFilter;
+                var phasesFilter = eventFilter.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.PHASES) as Filters.PhasesFilter;
                 if (phasesFilter != null)
                 {
                     byte bytePhases = phasesFilter.Phases.BytePhases;
@@ -395,7 +395,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 }
 
                 /////// Filter by UserTag
-                var userTagFilter = eventFilter.GetFilter(Data.Events.Enums.FilterTypeEnum.UserTagFilter) as Filters.UserTagFilter;
+                var userTagFilter = eventFilter.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.UserTagFilter) as Filters.UserTagFilter;
                 if (userTagFilter != null)
                 {
                     List<Filters.MinMaxPair<byte>> minMaxUserTagValueList = userTagFilter.MinMaxValueList;
@@ -407,7 +407,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 }
 
                 /////// Filter by Feeder
-                var feederFilter = eventFilter.GetFilter(Data.Events.Enums.FilterTypeEnum.FeederFilter) as Filters.FeederFilter;
+                var feederFilter = eventFilter.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.FeederFilter) as Filters.FeederFilter;
                 if (feederFilter != null)
                 {
                     List<Filters.MinMaxPair<uint>> minMaxFeederValueList = feederFilter.FeedersMinMaxRanges;
@@ -423,7 +423,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 }
 
                 /////// Filter by Network
-                var networkFilter = eventFilter.GetFilter(Data.Events.Enums.FilterTypeEnum.NetworkFilter) as Filters.NetworkFilter;
+                var networkFilter = eventFilter.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.NetworkFilter) as Filters.NetworkFilter;
                 if (networkFilter != null)
                 {
                     List<Filters.MinMaxPair<uint>> minMaxNetworkValueList = networkFilter.NetworkMinMaxRanges;
@@ -439,7 +439,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 }
 
                 ////// Filter Ignore Start Event
-                var startEventFilter = eventFilter.GetFilter(Data.Events.Enums.FilterTypeEnum.StartEventFilter) as Filters.StartEventFilter;
+                var startEventFilter = eventFilter.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.StartEventFilter) as Filters.StartEventFilter;
                 if (startEventFilter != null)
                 {
                     // When a StartEventFilter is present, start events are excluded only if it
@@ -451,7 +451,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     singleFilterQuery.Append(" AND (EndTime != ").Append(EventsDataUtility.StartEventEndTime().TicksTelroLor).Append(")");
 
                 ////// Filter IsAggregated
-                var isAggregatedFilter = eventFilter.GetFilter(Data.Events.Enums.FilterTypeEnum.IsAggregatedFilter) as Filters.IsAggregatedFilter;
+                var isAggregatedFilter = eventFilter.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.IsAggregatedFilter) as Filters.IsAggregatedFilter;
                 if (isAggregatedFilter != null)
                 {
                     // Only a false flag adds a condition. A true flag leaves both aggregated and
@@ -530,7 +530,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         protected void AddCommonFiltersQuery(StringBuilder filterQuery, FiltersGroup eventFilter)
         {
             /////// Filter by EvetsClass
-            var eventsClassFilter = eventFilter.GetFilter(Data.Events.Enums.FilterTypeEnum.ClassFilter) as Filters.ClassFilter;
+            var eventsClassFilter = eventFilter.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.ClassFilter) as Filters.ClassFilter;
             if (eventsClassFilter != null)
             {
                 List<Filters.MinMaxPair<ushort>> minMaxclassValueList = eventsClassFilter.MinMaxValueList;
@@ -542,7 +542,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             }
 
             /////// Filter by Severity
-            var severityFilter = eventFilter.GetFilter(Data.Events.Enums.FilterTypeEnum.SeverityFilter) as Filters.SeverityFilter;
+            var severityFilter = eventFilter.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.SeverityFilter) as Filters.SeverityFilter;
             if (severityFilter != null)
             {
                 List<Filters.MinMaxPair<byte>> minMaxSeverValueList = severityFilter.MinMaxValueList;
@@ -554,7 +554,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             }
 
             /////// Filter by Id
-            var idFilter = eventFilter.GetFilter(Data.Events.Enums.FilterTypeEnum.SystemIndexFilter) as Filters.SystemIndexFilter;
+            var idFilter = eventFilter.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.SystemIndexFilter) as Filters.SystemIndexFilter;
             if (idFilter != null)
             {
                 List<Filters.MinMaxPair<long>> minMaxidValueList = idFilter.MinMaxValueList;
@@ -566,7 +566,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             }
 
             /////// Filter by DeviceID
-            var deviceIDFilter = eventFilter.GetFilter(Data.Events.Enums.FilterTypeEnum.DeviceIndexFilter) as Filters.DeviceIndexFilter;
+            var deviceIDFilter = eventFilter.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.DeviceIndexFilter) as Filters.DeviceIndexFilter;
             if (deviceIDFilter != null)
             {
                 List<Filters.MinMaxPair<long>> minMaxdevIDValueList = deviceIDFilter.MinMaxValueList;
@@ -578,7 +578,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             }
 
             /////// Filter by event status
-            var eventStatusFilter = eventFilter.GetFilter(Data.Events.Enums.FilterTypeEnum.EventStatusFilter) as Filters.EventStatusFilter;
+            var eventStatusFilter = eventFilter.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.EventStatusFilter) as Filters.EventStatusFilter;
             if (eventStatusFilter != null)
             {
                 List<Filters.MinMaxPair<byte>> minMaxEvAckValueList = eventStatusFilter.MinMaxValueList;
@@ -590,7 +590,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             }
 
             /////// Filter by generate source
-            var generatedByFilter = eventFilter.GetFilter(Data.Events.Enums.FilterTypeEnum.GeneratedByFilter) as Filters.GeneratedByFilter;
+            var generatedByFilter = eventFilter.GetFilter(FENROBEX.Data.Events.Enums.FilterTypeEnum.GeneratedByFilter) as Filters.GeneratedByFilter;
             if (generatedByFilter != null)
             {
                 List<string> valueList = generatedByFilter.ValueList;

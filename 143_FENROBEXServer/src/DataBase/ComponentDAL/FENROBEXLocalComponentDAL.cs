@@ -24,7 +24,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using System.Text.RegularExpressions;
 using System.Threading;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL {
@@ -248,7 +247,20 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
 
         public abstract void DeleteComponent(string dbFolder);
 
-        public abstract ConfigurationParameterAndValue GetConfiguration(ConfigurationParameterBase confName, long timeStamp);
+        /// <summary>
+        /// The value in force at timeStamp (the last one set at or before it), with the time it was
+        /// set; null when the setting had no value yet.
+        /// </summary>
+        public virtual ConfigurationParameterAndValue GetConfiguration(ConfigurationParameterBase confName, long timeStamp)
+        {
+            var values = GetConfigurationByTime(confName, timeStamp, timeStamp);
+            if (values.Count == 0)
+            {
+                return null;
+            }
+            var last = values[values.Count - 1];
+            return new ConfigurationParameterAndValue(confName, last.Value, PQZStatus.OK, last.StartTime);
+        }
 
         public abstract List<ConfigurationParamAndValueAndTime> GetAllChannelConfiguration();
 

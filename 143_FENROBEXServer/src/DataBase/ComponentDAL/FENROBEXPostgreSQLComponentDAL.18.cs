@@ -329,7 +329,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         // description and thresholds are passed by ref and declared outside the
                         // loop. Any value the reader leaves unchanged for a row is kept from the
                         // previous row.
-                        FENROBEX.PQZxml.PQZxmlReader.ReadSystemEventAdditionalData(additionalData, ref description, ref thresholds, (FENROBEX.Data.Common.Mapping.ProtocolMapping)null);
+                        FENROBEX.PQZxml.PQZxmlReader.ReadSystemEventAdditionalData(additionalData, out description, out thresholds, (FENROBEX.Data.Common.Mapping.ProtocolMapping)null);
                         PQZDateTime time = new PQZDateTime(timeDouble);
                         EventStatusEnum eventStatusEnum = (EventStatusEnum)eventStatus;
 

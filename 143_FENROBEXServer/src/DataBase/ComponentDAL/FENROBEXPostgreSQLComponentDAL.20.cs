@@ -26,7 +26,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         /// after applying the filters and the per-user visibility. At most maxAllowedEvents rows
         /// are returned. Throws if startTime &gt; endTime or if the filter container is null.
         /// </summary>
-        public override List<SystemEvent> GetSystemEvents(long startTime, long endTime, FiltersGroupContainer eventFilterContainer, uint maxAllowedEvents, Data.Events.Enums.LimitTypeEnum limitType, out uint numberOfEntireEvents, string userName = "")
+        public override List<SystemEvent> GetSystemEvents(long startTime, long endTime, FiltersGroupContainer eventFilterContainer, uint maxAllowedEvents, FENROBEX.Data.Events.Enums.LimitTypeEnum limitType, out uint numberOfEntireEvents, string userName = "")
         {
             string description = null;
             ConfigurationParameterAndValueContainer configurationAndValueContainer = null;
@@ -53,11 +53,11 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             numberOfEntireEvents = 0;
             switch (limitType)
             {
-                case Data.Events.Enums.LimitTypeEnum.Ascending:
+                case FENROBEX.Data.Events.Enums.LimitTypeEnum.Ascending:
                     orderByClause += " ORDER BY Ev_Events.ID ASC";
                     break;
 
-                case Data.Events.Enums.LimitTypeEnum.Descending:
+                case FENROBEX.Data.Events.Enums.LimitTypeEnum.Descending:
                     orderByClause += " ORDER BY Ev_Events.ID DESC";
                     break;
 

@@ -535,7 +535,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
 
                         //Read additional data in each specific case
-                        PQZxmlReader.ReadSystemEventAdditionalData(additionalData, ref description, ref settingGridContainer, null);
+                        PQZxmlReader.ReadSystemEventAdditionalData(additionalData, out description, out settingGridContainer, null);
 
                         TelroLor.PQZDateTime sysEventStart = new TelroLor.PQZDateTime(eventStr);
 

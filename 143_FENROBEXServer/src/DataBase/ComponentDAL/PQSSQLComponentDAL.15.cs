@@ -372,7 +372,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             using (var dataAgent = GetDataAgent())
             {
                 string systemEventAdditionalDataTmp;
-                Data.Configurations.ConfigurationParameterAndValueContainer configurationParameterAndValueContainerTmp;
+                FENROBEX.Data.Configurations.ConfigurationParameterAndValueContainer configurationParameterAndValueContainerTmp;
 
                 SystemEvent systemEvent = null;
 

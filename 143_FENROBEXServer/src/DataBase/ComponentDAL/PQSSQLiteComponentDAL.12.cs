@@ -375,7 +375,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         // additionalData and configurations are declared once for the whole method
                         // and passed by ref. Each SystemEvent is built from whatever this call
                         // leaves in them for the current row.
-                        PQZxmlReader.ReadSystemEventAdditionalData(additionalDataString, ref additionalData, ref configurations, null);
+                        PQZxmlReader.ReadSystemEventAdditionalData(additionalDataString, out additionalData, out configurations, null);
                         PQZDateTime eventStartTime = new PQZDateTime(startTimeTicks);
 
                         EventStatusEnum eventStatus2 = (EventStatusEnum)eventStatus;

@@ -176,7 +176,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     // FENROBEXValue<string>, the "as" cast yields null and .Value throws.
                     StandardConfigurationEnum standardConfigurationEnum = StandardConfigurationEnum.DeviceGUID;
                     ConfigurationParameterBase configurationParameterBase = StandardConfigurationMapping.Instance.GetParameterBase(standardConfigurationEnum);
-                    string guidString = (GetLastConfiguration(configurationParameterBase).ConfigurationValue as Data.Common.Values.FENROBEXValue<string>).Value;
+                    string guidString = (GetLastConfiguration(configurationParameterBase).ConfigurationValue as FENROBEX.Data.Common.Values.FENROBEXValue<string>).Value;
                     // Throws FormatException if the stored string is not a valid GUID.
                     Guid deviceGUID = new Guid(guidString);
 
@@ -462,7 +462,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     // non-string configuration value makes .Value throw.
                     StandardConfigurationEnum standardConfigurationEnum = StandardConfigurationEnum.DeviceGUID;
                     ConfigurationParameterBase configurationParameterBase = StandardConfigurationMapping.Instance.GetParameterBase(standardConfigurationEnum);
-                    string guidString = (GetLastConfiguration(configurationParameterBase).ConfigurationValue as Data.Common.Values.FENROBEXValue<string>).Value;
+                    string guidString = (GetLastConfiguration(configurationParameterBase).ConfigurationValue as FENROBEX.Data.Common.Values.FENROBEXValue<string>).Value;
                     Guid deviceGUID = new Guid(guidString);
 
                     while (waveformTableReader.Read())
@@ -481,7 +481,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         isMasked = DataAgent.GetDataReaderValue<bool>(waveformTableReader, "IsMasked");
 
                         // Read the system event message
-                        PQZxmlReader.ReadSystemEventAdditionalData(additionalData, ref message, ref messageContainer, null);
+                        PQZxmlReader.ReadSystemEventAdditionalData(additionalData, out message, out messageContainer, null);
                         
                         PQZDateTime startTime = new PQZDateTime(startTimeLong);
 
@@ -550,7 +550,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 // before any transaction starts.
                 StandardConfigurationEnum standardConfigurationEnum = StandardConfigurationEnum.DeviceGUID;
                 ConfigurationParameterBase configurationParameterBase = StandardConfigurationMapping.Instance.GetParameterBase(standardConfigurationEnum);
-                string guidString = (GetLastConfiguration(configurationParameterBase).ConfigurationValue as Data.Common.Values.FENROBEXValue<string>).Value;
+                string guidString = (GetLastConfiguration(configurationParameterBase).ConfigurationValue as FENROBEX.Data.Common.Values.FENROBEXValue<string>).Value;
 
                 Guid deviceGUID = new Guid(guidString);
 

@@ -118,11 +118,12 @@ namespace FENROBEX.Server.DataBase.DBFramework
             }
             else
             {
+                // Npgsql 6+ has no IntegratedSecurity key: without a password it signs in with
+                // the integrated (GSS/SSPI) method by itself.
                 connectionStringBuilder = new NpgsqlConnectionStringBuilder
                 {
                     Host = SQLEngineURL,
-                    Database = DatabaseName,
-                    IntegratedSecurity = true
+                    Database = DatabaseName
                 };
             }
 

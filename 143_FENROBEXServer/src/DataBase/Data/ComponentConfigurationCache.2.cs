@@ -235,7 +235,7 @@ namespace FENROBEX.Server.DataBase.Data
                     //if only network returns null
                     //if only feeder return tag.
 
-                    if (!_feederMappingCache.TryGetMostUpdatedChannel(feederID, tag, _configurationCacheChannel, ref channelInfoFromElectricalToChannelMapping)) { return false; }
+                    if (!_feederMappingCache.TryGetMostUpdatedChannel(feederID, tag, _configurationCacheChannel, out channelInfoFromElectricalToChannelMapping)) { return false; }
 
                     channelNum = channelInfoFromElectricalToChannelMapping.ID;
                     channelConfigStartTime = channelInfoFromElectricalToChannelMapping.StartTime;
@@ -253,7 +253,7 @@ namespace FENROBEX.Server.DataBase.Data
                         GetNetworkIdOfFeederMostUpdated(feederID, out networkID);
                     }
 
-                    if (networkID == 0 || !_networkMappingCache.TryGetMostUpdatedChannel(networkID, tag, _configurationCacheChannel, ref channelInfoFromElectricalToChannelMapping)) { return false; }
+                    if (networkID == 0 || !_networkMappingCache.TryGetMostUpdatedChannel(networkID, tag, _configurationCacheChannel, out channelInfoFromElectricalToChannelMapping)) { return false; }
 
                     channelNum = channelInfoFromElectricalToChannelMapping.ID;
                     channelConfigStartTime = channelInfoFromElectricalToChannelMapping.StartTime;
@@ -402,7 +402,7 @@ namespace FENROBEX.Server.DataBase.Data
             try
             {
                 // Any exception is swallowed and reported as false with networkID 0.
-                return _feederMappingCache.GetMostUpdatedNetworkIDOfFeeder(feederID, ref networkID);
+                return _feederMappingCache.GetMostUpdatedNetworkIDOfFeeder(feederID, out networkID);
             }
             catch { }
             return false;
@@ -463,7 +463,7 @@ namespace FENROBEX.Server.DataBase.Data
                     var endTime2 = lastTimes.EndTime;
                     if (endTime2 > endTime) { endTime2 = endTime; }
 
-                    if (_feederMappingCache.GetLastNetworkIDOfFeeder(feederID, startTime2, endTime2, ref networkID))
+                    if (_feederMappingCache.GetLastNetworkIDOfFeeder(feederID, startTime2, endTime2, out networkID))
                     {
                         return networkID;
                     }
@@ -545,7 +545,7 @@ namespace FENROBEX.Server.DataBase.Data
                 {
 
                     // return last times of feeder
-                    _feederMappingCache.GetLastAvilableTimesOfElectricalID(feeder, ref lastTimes);
+                    _feederMappingCache.GetLastAvilableTimesOfElectricalID(feeder, out lastTimes);
                     if (lastTimes != null && lastTimes.EndTime == long.MaxValue)
                     {
                         if (lastTimes.TagType != ElectricalTagType.Current)
@@ -554,7 +554,7 @@ namespace FENROBEX.Server.DataBase.Data
                             // networkID is shared across iterations and passed by ref. The else
                             // branch writes 0 explicitly so that a value left from an earlier
                             // feeder is not used.
-                            if (_feederMappingCache.GetMostUpdatedNetworkIDOfFeeder(feeder, ref networkID))
+                            if (_feederMappingCache.GetMostUpdatedNetworkIDOfFeeder(feeder, out networkID))
                             {
                                 feederToNetwork[feeder] = networkID; //there is only 1 network for the most updated feeder
                             }
@@ -613,7 +613,7 @@ namespace FENROBEX.Server.DataBase.Data
                             // Feeders with only current tags map to 0 rather than being omitted.
                             feederToNetwork[feeder] = 0; //no network there is only current.
                         }
-                        else if (_feederMappingCache.GetLastNetworkIDOfFeeder(feeder, start, end, ref networkID))
+                        else if (_feederMappingCache.GetLastNetworkIDOfFeeder(feeder, start, end, out networkID))
                         {
                             feederToNetwork[feeder] = networkID; //there is only 1 network for the most updated feeder
                         }

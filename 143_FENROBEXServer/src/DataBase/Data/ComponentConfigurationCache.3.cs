@@ -61,7 +61,7 @@ namespace FENROBEX.Server.DataBase.Data
                     {
                         // The same variable is passed by ref for every tag, and whatever value
                         // GetTagConfigurations leaves in it is what gets stored under that tag.
-                        tagsCollection.GetTagConfigurations(tag, startTime, endTime, ref mapConfigurationEnum);
+                        tagsCollection.GetTagConfigurations(tag, startTime, endTime, out mapConfigurationEnum);
                         mapConfigurationByTag.Add(tag, mapConfigurationEnum);
                     }
 
@@ -226,7 +226,7 @@ namespace FENROBEX.Server.DataBase.Data
 				{
                     // Only channels that have Tag configurations in the range get phase data.
                     // Others are left without an entry.
-                    if (_configurationCacheChannel.TryGetIDConfigurations(channelId, StandardConfigurationEnum.STD_TAG, startTime, endTime, ref mapConfiguration))
+                    if (_configurationCacheChannel.TryGetIDConfigurations(channelId, StandardConfigurationEnum.STD_TAG, startTime, endTime, out mapConfiguration))
 					{
                         PhaseSortedByTimes channelNumberAndPhaseInfo = new PhaseSortedByTimes();
 
@@ -340,7 +340,7 @@ namespace FENROBEX.Server.DataBase.Data
                 {
                     if (kvp.Value == ChannelTypeEnum.LineChannel || kvp.Value == ChannelTypeEnum.DigitalChannel)
                     {
-                        _configurationCacheChannel.TryGetIDConfigurations(kvp.Key, StandardConfigurationEnum.STD_TAG, startTime, endTime, ref res);
+                        _configurationCacheChannel.TryGetIDConfigurations(kvp.Key, StandardConfigurationEnum.STD_TAG, startTime, endTime, out res);
                         if (res != null && res.Count > 0)
                         {
                             // The last item in the range is the latest tag. A value that is not a
@@ -438,7 +438,7 @@ namespace FENROBEX.Server.DataBase.Data
                         // network lookup would return.
                         if (feederIDAvailableTimes.TagType != ElectricalTagType.EmptyFeeder)
                         {
-                            if (_feederMappingCache.GetLastNetworkIDOfFeeder(feederID, startTimeToCheck, endTimeToCheck, ref relevantNetworkID))
+                            if (_feederMappingCache.GetLastNetworkIDOfFeeder(feederID, startTimeToCheck, endTimeToCheck, out relevantNetworkID))
                             {
                                 // Dictionary.Add throws if a feeder ID repeats. The outer empty
                                 // catch would then stop all remaining feeders and channels from
@@ -457,7 +457,7 @@ namespace FENROBEX.Server.DataBase.Data
                         
                         // Topology is recorded independently of network membership, so feeders
                         // without a network can still have one.
-                        if (_feederMappingCache.GetLastRelevantTopologyOfFeederByTime(feederID, startTimeToCheck, endTimeToCheck, ref topology))
+                        if (_feederMappingCache.GetLastRelevantTopologyOfFeederByTime(feederID, startTimeToCheck, endTimeToCheck, out topology))
                         {
                             feederToTopology[feederID] = topology;
                         }
@@ -611,7 +611,7 @@ namespace FENROBEX.Server.DataBase.Data
 
                 foreach (uint feederID in _feederMappingCache.GetListOfElectricalID())
                 {
-                    _feederMappingCache.GetLastAvilableTimesOfElectricalID(feederID, ref feederIDAvailableTimes);
+                    _feederMappingCache.GetLastAvilableTimesOfElectricalID(feederID, out feederIDAvailableTimes);
                     // Only feeders whose availability is still open-ended, with EndTime equal to
                     // long.MaxValue, are treated as current. Feeders whose last availability has
                     // ended are left out of every feeder output.
@@ -621,7 +621,7 @@ namespace FENROBEX.Server.DataBase.Data
                         // feedersWithoutNetwork.
                         if (feederIDAvailableTimes.TagType != ElectricalTagType.EmptyFeeder)
                         {
-                            if (_feederMappingCache.GetMostUpdatedNetworkIDOfFeeder(feederID, ref networkID))
+                            if (_feederMappingCache.GetMostUpdatedNetworkIDOfFeeder(feederID, out networkID))
                             {
                                 feederToNetwork.Add(feederID, networkID);
                             }
@@ -635,14 +635,14 @@ namespace FENROBEX.Server.DataBase.Data
                             feedersWithoutNetwork.Add(feederID);
                         }
                         
-                        if (_feederMappingCache.GetMostUpdatedTopologyOfFeeder(feederID, ref relevantTopology))
+                        if (_feederMappingCache.GetMostUpdatedTopologyOfFeeder(feederID, out relevantTopology))
                         {
                             feederToTopology[feederID] = relevantTopology.Topology;
                         }
 
                         // A feeder is not empty only when its latest tag list exists and has at
                         // least one tag.
-                        if (_feederMappingCache.GetMostUpdatedExsitingTag(feederID, ref tags) && tags.Count != 0)
+                        if (_feederMappingCache.GetMostUpdatedExsitingTag(feederID, out tags) && tags.Count != 0)
                         {
                             feedersNotEmpty.Add(feederID);
                         }

@@ -399,7 +399,7 @@ namespace FENROBEX.Server.DataBase.Data
 
                 try
                 {
-                    if (_channelToType[channelID].TryGetNext(startTime, ref valueAndTime))
+                    if (_channelToType[channelID].TryGetNext(startTime, out valueAndTime))
                         return true;
 
                     return false;
@@ -552,7 +552,7 @@ namespace FENROBEX.Server.DataBase.Data
 
                 try
                 {
-                    if (_channelToName[channelID].TryGetNext(startTime, ref valueAndTime))
+                    if (_channelToName[channelID].TryGetNext(startTime, out valueAndTime))
                         return true;
 
                     return false;
@@ -679,7 +679,7 @@ namespace FENROBEX.Server.DataBase.Data
                     return false;
             }
             else if (!_configurationCacheChannel.TryGetNextIDConfiugration(channelConfig.Channel,
-                                              channelConfig.ParameterEnum, newTimeStamp, ref configValAndTime))
+                                              channelConfig.ParameterEnum, newTimeStamp, out configValAndTime))
                 return false;
 
             // Every false path returns before this point, so configValAndTime has been set by one
@@ -751,11 +751,11 @@ namespace FENROBEX.Server.DataBase.Data
             if (netFeederConfig.IsNetworkConfig)
             {
                 if (!_networksConfigurations.TryGetNextIDConfiugration(netFeederConfig.NetworkFeederID,
-                                                      netFeederConfig.ParameterEnum, newTimeStamp, ref configValAndTime))
+                                                      netFeederConfig.ParameterEnum, newTimeStamp, out configValAndTime))
                     return false;
             }
             else if (!_feedersConfigurations.TryGetNextIDConfiugration(netFeederConfig.NetworkFeederID,
-                                                          netFeederConfig.ParameterEnum, newTimeStamp, ref configValAndTime))
+                                                          netFeederConfig.ParameterEnum, newTimeStamp, out configValAndTime))
                 return false;
 
             value = configValAndTime.Value;

@@ -18,7 +18,7 @@ namespace FENROBEX.Server.DataBase.Data
     /// <summary>
     /// Interface to get Configurations from DB
     /// </summary>
-    public abstract partial class ComponentConfigurationCache : FENROBEX.Data.Configurations.ConfigurationCacheBase, IDisposable
+    public abstract partial class ComponentConfigurationCache : ConfigurationCacheBase, IDisposable
     {
         //All other configuration own collection for Channels are defined in this base class ConfigurationCacheBase
 

@@ -528,7 +528,7 @@ namespace FENROBEX.Server.DataBase.Data
 
                                 // tmpTime is null before this call, so the call must fill it. The
                                 // Count check below would throw if it stayed null.
-                                _configurationCacheChannel.TryGetIDConfigurations(ch_info.Key, StandardConfigurationEnum.ChannelConfiguration_FeederIDForGivenElectricalID, intrv.StartTime, intrv.EndTime, ref tmpTime);
+                                _configurationCacheChannel.TryGetIDConfigurations(ch_info.Key, StandardConfigurationEnum.ChannelConfiguration_FeederIDForGivenElectricalID, intrv.StartTime, intrv.EndTime, out tmpTime);
                                 if (tmpTime.Count > 0)
                                 {
                                     foreach (var elem1 in tmpTime.ConfigurationsList)
@@ -766,7 +766,7 @@ namespace FENROBEX.Server.DataBase.Data
 
                 try
                 {
-                    if (_channelToMultFactor[channelID].TryGetNext(startTime, ref valueAndTime))
+                    if (_channelToMultFactor[channelID].TryGetNext(startTime, out valueAndTime))
                     {
 
                         return true;
@@ -1117,7 +1117,7 @@ namespace FENROBEX.Server.DataBase.Data
                     {
                         continue;
                     }
-                    if (_configurationCacheChannelIO.TryGetIDConfigurations(chan, StandardConfigurationEnum.ChannelConfiguration_ChannelIONameString,  startTime, endTime, ref _units))
+                    if (_configurationCacheChannelIO.TryGetIDConfigurations(chan, StandardConfigurationEnum.ChannelConfiguration_ChannelIONameString,  startTime, endTime, out _units))
                     {
                         if (_units != null && _units.Count > 0)
                         {

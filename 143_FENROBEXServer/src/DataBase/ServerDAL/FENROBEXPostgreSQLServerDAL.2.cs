@@ -355,8 +355,8 @@ namespace FENROBEX.Server.DataBase.ServerDAL
             query.AddParameter("triggerJobName", trigger.JobKey.Name);
             query.AddParameter("triggerJobGroup", trigger.JobKey.Group);
             query.AddParameter("triggerDescription", trigger.Description);
-            query.AddParameter("triggerNextFireTime", (object)this.GetDbDateTimeValue(nextFireTimeUtc));
-            query.AddParameter("triggerPreviousFireTime", (object)this.GetDbDateTimeValue(trigger.GetPreviousFireTimeUtc()));
+            query.AddParameter("triggerNextFireTime", this.GetDbDateTimeValue(nextFireTimeUtc));
+            query.AddParameter("triggerPreviousFireTime", this.GetDbDateTimeValue(trigger.GetPreviousFireTimeUtc()));
             query.AddParameter("triggerState", state);
 
             // Despite its name, triggerType holds a parameter name, not the discriminator. It is
@@ -368,8 +368,8 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 str = triggerPersistenceDelegate.GetHandledTriggerTypeDiscriminator();
             query.AddParameter(triggerType, str);
 
-            query.AddParameter("triggerStartTime", (object)this.GetDbDateTimeValue(new DateTimeOffset?(trigger.StartTimeUtc)));
-            query.AddParameter("triggerEndTime", (object)this.GetDbDateTimeValue(trigger.EndTimeUtc));
+            query.AddParameter("triggerStartTime", this.GetDbDateTimeValue(new DateTimeOffset?(trigger.StartTimeUtc)));
+            query.AddParameter("triggerEndTime", this.GetDbDateTimeValue(trigger.EndTimeUtc));
             query.AddParameter("triggerCalendarName", trigger.CalendarName);
             query.AddParameter("triggerMisfireInstruction", (int?)trigger.MisfireInstruction);
             triggerType = "triggerJobJobDataMap";
@@ -403,8 +403,8 @@ namespace FENROBEX.Server.DataBase.ServerDAL
             // The fire time is the current UTC time from Quartz's SystemTime, which can be
             // replaced in tests. The scheduled time is the trigger's next fire time as it stands
             // when this is called.
-            query.AddParameter("triggerFireTime", (object)this.GetDbDateTimeValue(new DateTimeOffset?(SystemTime.UtcNow())));
-            query.AddParameter("triggerScheduledTime", (object)this.GetDbDateTimeValue(trigger.GetNextFireTimeUtc()));
+            query.AddParameter("triggerFireTime", this.GetDbDateTimeValue(new DateTimeOffset?(SystemTime.UtcNow())));
+            query.AddParameter("triggerScheduledTime", this.GetDbDateTimeValue(trigger.GetNextFireTimeUtc()));
             query.AddParameter("triggerState", state);
 
             // Without a job, the job name and group are stored as null and both flags as false.
@@ -451,8 +451,8 @@ namespace FENROBEX.Server.DataBase.ServerDAL
             query1.AddParameter("triggerJobName", trigger.JobKey.Name);
             query1.AddParameter("triggerJobGroup", trigger.JobKey.Group);
             query1.AddParameter("triggerDescription", trigger.Description);
-            query1.AddParameter("triggerNextFireTime", (object)this.GetDbDateTimeValue(trigger.GetNextFireTimeUtc()));
-            query1.AddParameter("triggerPreviousFireTime", (object)this.GetDbDateTimeValue(trigger.GetPreviousFireTimeUtc()));
+            query1.AddParameter("triggerNextFireTime", this.GetDbDateTimeValue(trigger.GetNextFireTimeUtc()));
+            query1.AddParameter("triggerPreviousFireTime", this.GetDbDateTimeValue(trigger.GetPreviousFireTimeUtc()));
             query1.AddParameter("triggerState", state);
 
             ITriggerPersistenceDelegate triggerPersistenceDelegate = this.FindTriggerPersistenceDelegate(trigger, triggerPersistenceDelegates);
@@ -461,8 +461,8 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 str = triggerPersistenceDelegate.GetHandledTriggerTypeDiscriminator();
 
             query1.AddParameter("triggerType", str);
-            query1.AddParameter("triggerStartTime", (object)this.GetDbDateTimeValue(new DateTimeOffset?(trigger.StartTimeUtc)));
-            query1.AddParameter("triggerEndTime", (object)this.GetDbDateTimeValue(trigger.EndTimeUtc));
+            query1.AddParameter("triggerStartTime", this.GetDbDateTimeValue(new DateTimeOffset?(trigger.StartTimeUtc)));
+            query1.AddParameter("triggerEndTime", this.GetDbDateTimeValue(trigger.EndTimeUtc));
             query1.AddParameter("triggerCalendarName", trigger.CalendarName);
             query1.AddParameter("triggerMisfireInstruction", (int?)trigger.MisfireInstruction);
 
@@ -528,8 +528,8 @@ namespace FENROBEX.Server.DataBase.ServerDAL
         {
             var query = new FENROBEX.Server.DataBase.DBFramework.Queries.ScriptQuery(this.ReplaceTablePrefix(StdAdoConstants.SqlUpdateFiredTrigger));
             query.AddParameter("instanceName", instanceId);
-            query.AddParameter("firedTime", (object)this.GetDbDateTimeValue(new DateTimeOffset?(SystemTime.UtcNow())));
-            query.AddParameter("scheduledTime", (object)this.GetDbDateTimeValue(trigger.GetNextFireTimeUtc()));
+            query.AddParameter("firedTime", this.GetDbDateTimeValue(new DateTimeOffset?(SystemTime.UtcNow())));
+            query.AddParameter("scheduledTime", this.GetDbDateTimeValue(trigger.GetNextFireTimeUtc()));
             query.AddParameter("entryState", state);
 
             // Without a job, the job fields are cleared and both flags set to false, the same as

@@ -10,6 +10,7 @@ using Quartz.Impl.AdoJobStore;
 using Quartz.Impl.Matchers;
 using Quartz.Spi;
 using Quartz.Util;
+using static Quartz.Impl.AdoJobStore.AdoConstants;
 namespace FENROBEX.Server.DataBase.ServerDAL
 {
     /// <summary>

@@ -589,7 +589,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                         // Parses the description and configuration parameters out of the stored
                         // XML extra data. Both values are passed by reference into variables
                         // declared outside the loop.
-                        PQZxmlReader.ReadSystemEventAdditionalData(additionalData, ref description, ref configurationParameters, null);
+                        PQZxmlReader.ReadSystemEventAdditionalData(additionalData, out description, out configurationParameters, null);
                         TelroLor.PQZDateTime timeStamp = new TelroLor.PQZDateTime(startTicks);
 
                         EventStatusEnum tmpStatus = (EventStatusEnum)status;

@@ -340,7 +340,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                         isMasked = DataAgent.GetDataReaderValue<bool>(eventReader, "IsMasked");
 
                         // Build event
-                        PQZxmlReader.ReadSystemEventAdditionalData(SystemEventsAdditionalData, ref lineFrequency, ref container);
+                        PQZxmlReader.ReadSystemEventAdditionalData(SystemEventsAdditionalData, out lineFrequency, out container);
 
                         systemEventStartTimeDataTime = new PQZDateTime(systemEventStartTime);
                         EventStatusEnum currentStatus = (EventStatusEnum)statusValue;

@@ -1098,7 +1098,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
             ScriptQuery query = new ScriptQuery("UPDATE Ev_Events SET IsMasked = @isMasked " +
                                       "WHERE ID = @systemID");
             query.AddParameter("isMasked", isMasked);
-            query.AddMultiValueParameter("systemID", DBDataType.Long, DBMultiValueObjectType.None, systemID);
+            query.AddMultiValueParameter("systemID", DBDataType.Long, 0, systemID);
 
             List<ScriptQuery> queries = new List<ScriptQuery>();
 
@@ -1304,6 +1304,71 @@ namespace FENROBEX.Server.DataBase.ServerDAL
             {
                 RemoveAllSystemEventsInTimeRange(startTimeTicks, endTimeTicks);
             }
+        }
+
+        /// <summary>
+        /// Removes the PQ events of the given event configurations in the time range, with the same
+        /// overlap rule as RemoveAllPQEventsInTimeRange. The IDs are read first: once the
+        /// Ev_PQEvents rows are gone, the Ev_Events rows could no longer be found by time.
+        /// </summary>
+        public override void RemovePQEventsInTimeRange(long startTimeTicks, long endTimeTicks, bool isDeleteOverlapEvents, List<uint> eventConfigIDList)
+        {
+            if (eventConfigIDList.Count == 0) { return; }
+
+            StringBuilder selectSB = new StringBuilder("SELECT ID FROM Ev_PQEvents WHERE ");
+            selectSB.Append(isDeleteOverlapEvents ? "@endTime > StartTime AND @startTime < EndTime" : "@startTime <= StartTime AND @endTime >= EndTime");
+            selectSB.Append(" AND Event_Configuration_ID IN (" + string.Join(",", eventConfigIDList.Select((id, i) => "@configID" + i)) + ")");
+            SelectQuery selectQuery = new SelectQuery(selectSB.ToString());
+            selectQuery.AddParameter("startTime", startTimeTicks);
+            selectQuery.AddParameter("endTime", endTimeTicks);
+            for (int i = 0; i < eventConfigIDList.Count; i++)
+            {
+                selectQuery.AddParameter("configID" + i, (long)eventConfigIDList[i]);
+            }
+
+            List<long> eventIDs = new List<long>();
+            using (DataAgent agent = GetDataAgent())
+            {
+                agent.OpenConnection();
+                try
+                {
+                    using (DbDataReader reader = agent.ExecuteReader(selectQuery))
+                    {
+                        while (reader.Read())
+                        {
+                            eventIDs.Add(Convert.ToInt64(reader.GetValue(0)));
+                        }
+                    }
+                }
+                finally
+                {
+                    agent.CloseConnection();
+                }
+
+                if (eventIDs.Count == 0) { return; }
+
+                ScriptQuery deletePQEvents = new ScriptQuery("DELETE FROM Ev_PQEvents WHERE ID = @eventID");
+                deletePQEvents.AddMultiValueParameter("eventID", DBDataType.Long, 0, eventIDs);
+                ScriptQuery deleteEvents = new ScriptQuery("DELETE FROM Ev_Events WHERE ID = @eventID");
+                deleteEvents.AddMultiValueParameter("eventID", DBDataType.Long, 0, eventIDs);
+                agent.ExecuteNonQuery(new List<ScriptQuery>() { deletePQEvents, deleteEvents });
+            }
+        }
+        #endregion
+
+        #region Status mapping
+
+        /// <summary>
+        /// The status map tables (StatusMapTable and the item tables it names) live in the
+        /// component databases only, so the server's status cache stays empty.
+        /// </summary>
+        protected override void BuildStatusCache()
+        {
+        }
+
+        protected override void InsertStatusItemIntoMapTable(MappingParameterBase param, TableNameAndColumnName tableNameAndColumnName)
+        {
+            throw new NotSupportedException("The server database keeps no status map tables");
         }
         #endregion
         #region Filters
@@ -3619,9 +3684,9 @@ namespace FENROBEX.Server.DataBase.ServerDAL
             ScriptQuery query;
             query = new ScriptQuery(sqlCmd);
             queries.Add(query);
-            query.AddMultiValueParameter("mapCode", DBDataType.String, DBMultiValueObjectType.None, mapProvidersMapCodeList);
-            query.AddMultiValueParameter("status", DBDataType.Byte, DBMultiValueObjectType.None, mapProvidersIsEnabledList);
-            query.AddMultiValueParameter("license", DBDataType.String, DBMultiValueObjectType.None, mapProvidersLicenseList);
+            query.AddMultiValueParameter("mapCode", DBDataType.String, 0, mapProvidersMapCodeList);
+            query.AddMultiValueParameter("status", DBDataType.Byte, 0, mapProvidersIsEnabledList);
+            query.AddMultiValueParameter("license", DBDataType.String, 0, mapProvidersLicenseList);
 
             using (DataAgent agent = GetDataAgent())
             {
@@ -3806,7 +3871,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
 
             if (data != null)
             {
-                NameValueCollection properties = ConvertToProperty(data.WrappedMap);
+                NameValueCollection properties = ConvertToProperty((IDictionary<string, object>)data.WrappedMap);
                 bytes = SerializeObject(properties);
             }
 
@@ -3905,7 +3970,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
 
             if (data != null && data.Length > 0)
             {
-                obj = StaticDefaultObjectSerializer.DeSerialize<T>(data);
+                obj = (T)SerializationUtils.DeserializeObject(data);
             }
 
             return obj;
@@ -3947,7 +4012,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
 
             if (data != null)
             {
-                bytes = StaticDefaultObjectSerializer.Serialize(data);
+                bytes = SerializationUtils.SerializeObject(data);
             }
           
             return bytes;

@@ -9,6 +9,7 @@ using System;
 using System.Linq;
 using Quartz.Spi;
 using Quartz.Util;
+using static Quartz.Impl.AdoJobStore.AdoConstants;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
 

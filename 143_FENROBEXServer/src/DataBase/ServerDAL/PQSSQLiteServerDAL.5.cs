@@ -409,7 +409,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                         string additionalData = DataAgent.GetDataReaderValue<string>(dataReader, "Additional_Data");
                         bool isMasked = DataAgent.GetDataReaderValue<bool>(dataReader, "IsMasked");
 
-                        PQZxmlReader.ReadSystemEventAdditionalData(additionalData, ref txtAdditionalData, ref configurations, null);
+                        PQZxmlReader.ReadSystemEventAdditionalData(additionalData, out txtAdditionalData, out configurations, null);
 
                         //read int data
                         PQZDateTime startTimeDT = new PQZDateTime(ticks);

@@ -286,7 +286,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                         isMasked = DataBase.DBFramework.DataAgents.DataAgent.GetDataReaderValue<bool>(dr, "IsMasked");
                         // Additional_Data is XML. It is split into the free-text part and the
                         // configuration parameter container before the event is built.
-                        PQZxmlReader.ReadSystemEventAdditionalData(additionalDataXml, ref additionalData, ref paramAndValue, null);
+                        PQZxmlReader.ReadSystemEventAdditionalData(additionalDataXml, out additionalData, out paramAndValue, null);
                         PQZDateTime startTimePQZ = new PQZDateTime(startTimeTicksPQZ);
 
                         EventStatusEnum status = (EventStatusEnum)eventStatusValue;

@@ -513,7 +513,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 // Attachments are written in a second command on a new connection, after the
                 // result row and its ID exist.
                 sqlStr = "";
-                var attachParameters = new Dictionary<string, object>();
+                var attachParameters = new Dictionary<string, string>();
                 var attachIndex = 0;
 
                 foreach (var attach in attachments)

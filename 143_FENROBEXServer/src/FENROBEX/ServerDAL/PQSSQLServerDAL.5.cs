@@ -429,7 +429,7 @@ namespace FENROBEX.ServerDAL
 
                         bool isMasked = DataAgent.GetDataReaderValue<bool>(reader, "IsMasked");
 
-                        PQZxmlReader.ReadSystemEventAdditionalData(additionalDataAsString, ref systemEventDescription, ref configurationParameters, null);
+                        PQZxmlReader.ReadSystemEventAdditionalData(additionalDataAsString, out systemEventDescription, out configurationParameters, null);
                         PQZDateTime eventStartTime = new PQZDateTime(startTimeValue);
                         EventStatusEnum castedStatus = (EventStatusEnum)status;
 

@@ -332,7 +332,7 @@ namespace FENROBEX.ServerDAL
                         var isMasked        = DataAgent.GetDataReaderValue<bool>(reader, "IsMasked");
 
                         // parse additional data
-                        FENROBEX.PQZxml.PQZxmlReader.ReadSystemEventAdditionalData(additionalData, ref typeEvnSys, ref cContainer);
+                        FENROBEX.PQZxml.PQZxmlReader.ReadSystemEventAdditionalData(additionalData, out typeEvnSys, out cContainer);
 
                         var startStruct  = new PQZDateTime(startTicks);
                         var eventStatus  = (EventStatusEnum)eventStatusByte;

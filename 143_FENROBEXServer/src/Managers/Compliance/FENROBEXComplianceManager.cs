@@ -574,7 +574,7 @@ namespace FENROBEX.Server.Managers.Compliance
                     ComplianceResultEnum complianceResult = ComplianceResultEnum.Error;
                     LogData logData = new LogData();
                     ComplianceSummary compSummary = PowerQualityEngine.CheckCompliance(comp, complianceClass, (float)networkNominal, networkID, feederID, sourceID, topology,
-                                                                                        logData, lastComplianceCalcTime, true, ref firstComplianceCalcTime, ref complianceResult);
+                                                                                        logData, lastComplianceCalcTime, true, ref firstComplianceCalcTime, ref complianceResult, null, false);
                     WriteMessageLog(logData.LogMessage, logData.LogType);
                     AddChartSummaryToCompliance(complianceClass, compSummary);
 
@@ -801,7 +801,7 @@ namespace FENROBEX.Server.Managers.Compliance
                     var compResultEnum = ComplianceResultEnum.Error;
                     compSummary = PowerQualityEngine.CheckCompliance(   comp, complianceClass, (float)networkNominal, networkID, feederID, sourceID, topology,
                                                                         logData, firstComplianceEndTime, isFromClient, ref complianceStartTime, ref compResultEnum,
-                                                                        isDoStoreCompliancesInDB: true);
+                                                                        userSelectedFlaggedTimeRangeInTicksList: null, isFromHistoricalCalculation: true);
 
                     if (compSummary.Result == ComplianceResultEnum.ErrorOnDecideTotalResult)
                     {
@@ -1365,7 +1365,7 @@ namespace FENROBEX.Server.Managers.Compliance
                                 break;
                             }
 
-                            if (realComp.CompStatus != SolsaVelStatusEnum.Active)
+                            if (realComp.CompStatus != ComponentStatus.Active)
                             {
                                 continue;
                             }
@@ -1435,7 +1435,7 @@ namespace FENROBEX.Server.Managers.Compliance
             LogData logData = new LogData();
             var complianceClassResult = PowerQualityEngine.CheckCompliance(comp, compliance, networkNominal, network, feeder, source,
                                                                             complianceTopologyEnum, logData, endDateTime, false, ref startTime, ref result,
-                                                                            isDoStoreCompliancesInDB: true);
+                                                                            userSelectedFlaggedTimeRangeInTicksList: null, isFromHistoricalCalculation: true);
 
             if (complianceClassResult.Result == ComplianceResultEnum.ErrorOnDecideTotalResult)
             {
@@ -1583,11 +1583,11 @@ namespace FENROBEX.Server.Managers.Compliance
 
             if (comp.TryGetNetworkNominalAndTopologyForNetworkInTimeStamp(networkID: network,
                                                              feederID: feeder,
-                                                            startTimeStampTicks: endTime - PQZTimeSpan.FromSeconds(1).TicksTelroLor,
-                                                            endTimeStampTicks: endTime,
-                                                            networkNominalVal: out networkNominal,
-                                                            topologyType: out topology,
-                                                            getTopologyFromCompliance: true) == false)
+                                                            startTimeTicks: endTime - PQZTimeSpan.FromSeconds(1).TicksTelroLor,
+                                                            endTimeTicks: endTime,
+                                                            networkNominal: out networkNominal,
+                                                            complianceTopologyType: out topology,
+                                                            isPreferLineToLine: true) == false)
             {
                 // if Nominal Voltage cannot be defined because no configuration has been sent
                 // then no analysis can be done, so we setup a Nominal Voltage of null, which
@@ -1604,7 +1604,7 @@ namespace FENROBEX.Server.Managers.Compliance
                 TopologyEnum topologyFromClient = (TopologyEnum)definedTopology;
                 complianceClassResult = PowerQualityEngine.CheckCompliance(comp, complianceClass, (float)definedNetworkNominal, 
                                                                             network, feeder, source, topologyFromClient, logData, endTimePQZDateTime,
-                                                                            true, ref startTimePQZDateTime, ref complianceResult,
+                                                                            true, ref startTimePQZDateTime, ref complianceResult, null, false,
                                                                             timeShiftConfig: timeShiftConfig);
                 if (complianceClassResult.Result == ComplianceResultEnum.ErrorOnDecideTotalResult)
                 {
@@ -1622,7 +1622,7 @@ namespace FENROBEX.Server.Managers.Compliance
             {
                 LogData logData = new LogData();
                 complianceClassResult = PowerQualityEngine.CheckCompliance(comp, complianceClass, (float)networkNominal, network, feeder, source, topology,
-                                                                            logData, endTimePQZDateTime, true, ref startTimePQZDateTime, ref complianceResult,
+                                                                            logData, endTimePQZDateTime, true, ref startTimePQZDateTime, ref complianceResult, null, false,
                                                                             timeShiftConfig: timeShiftConfig);
                 if (complianceClassResult.Result == ComplianceResultEnum.ErrorOnDecideTotalResult)
                 {
@@ -1656,7 +1656,7 @@ namespace FENROBEX.Server.Managers.Compliance
                 complianceClassResult = PowerQualityTwoComponents.CheckCompliance(preProdComp, prodComp, complianceClass, (float)preProdNetworkNominal, prodNetworkNominal,
                     preProdNetwork, preProdFeeder, source, prodNetwork, prodFeeder, source, complianceTopologyType, complianceTopologyType,
                                                                                    logData, new PQZDateTime(preProdStartTime), new PQZDateTime(preProdEndTime), new PQZDateTime(prodStartTime), new PQZDateTime(prodEndTime), true,
-                                                                                   ref result,
+                                                                                   ref result, null,
                                                                                    timeShiftConfig: timeShiftConfig);
 
                 if (complianceClassResult.Result == ComplianceResultEnum.ErrorOnDecideTotalResult)
@@ -1968,7 +1968,7 @@ namespace FENROBEX.Server.Managers.Compliance
                                                                                 complianceParam.ObservationPeriod == PQZTimeSpan.MinValue ? false : true,
                                                                                 complianceParam.ObservationPeriod,
                                                                                 ShowingResultSummaryConditionEnum.AlwaysShow,
-                                                                                isEmptySummary: false);
+                                                                                isSectionsExist: false);
                 }
                 else if (EventBaseSummaryList.Count > 0)
                 {
@@ -2025,9 +2025,9 @@ namespace FENROBEX.Server.Managers.Compliance
                                                                             complianceParam.ObservationPeriod,
                                                                             chartList,
                                                                             null ,
-                                                                            isEmptySummary: false,
-                                                                            isEventRuleHasSectionName: isEventRuleHasSectionName,
-                                                                            showingResultSummaryConditionEnum: showingResultSummaryConditionEnum);
+                                                                            isEventCountAboveLimit: false,
+                                                                            isSectionsExist: isEventRuleHasSectionName,
+                                                                            showingResultCondition: showingResultSummaryConditionEnum);
                 }
                 else
                 {
@@ -2061,7 +2061,7 @@ namespace FENROBEX.Server.Managers.Compliance
                                                                                complianceParam.ObservationPeriod,
                                                                                chartList,
                                                                                statisticRuleSummaryList,
-                                                                               isShowSummaryTable : false);
+                                                                               isShowSummaryTable : false, showingResultCondition: ShowingResultSummaryConditionEnum.AlwaysShow);
                     }
                     else
                     {
@@ -2074,7 +2074,7 @@ namespace FENROBEX.Server.Managers.Compliance
 
             return new ComplianceSummary(complianceType, ComplianceResultEnum.ConfigNotExist, 0, null, complianceClass.EvaluationPeriod, complianceClass.ComplianceVersion, 
                                                                                     startTimePQZDateTime, endTimePQZDateTime, float.NaN, network, feeder, source, TopologyEnum.CommonAll,
-                                                                                    complianceClass.SlidingWindow, false, null, complianceParamSummaryList);
+                                                                                    complianceClass.SlidingWindow, false, null, complianceParamSummaryList, null);
         }
 
         /// <summary>
@@ -2143,7 +2143,8 @@ namespace FENROBEX.Server.Managers.Compliance
                                                                                         0,
                                                                                         lowRuleLimit,
                                                                                         highRuleLimit,
-                                                                                        rulePriredor.AlfaFactor);
+                                                                                        rulePriredor.AlfaFactor,
+                                                                                        float.NaN);
                                     statisticExistResultParamsSummaryDictionary.Add(measurementParameterBase, intervalSummary);
                                 }
 
@@ -2187,7 +2188,7 @@ namespace FENROBEX.Server.Managers.Compliance
                                                                            complianceParam.ObservationPeriod,
                                                                            chartList,
                                                                            statisticRuleSummaryList,
-                                                                           isShowSummaryTable : false);
+                                                                           isShowSummaryTable : false, showingResultCondition: ShowingResultSummaryConditionEnum.AlwaysShow);
                     
                     ((ComplianceStatisticParamSummary) compParamSummary).SecondTimeRangeMap = new Tuple<long, long>(prodStartTime, prodEndTime);
                 }
@@ -2203,7 +2204,7 @@ namespace FENROBEX.Server.Managers.Compliance
             return new ComplianceSummaryPriredor(complianceType, ComplianceResultEnum.ConfigNotExist, 0, null, complianceClass.EvaluationPeriod, complianceClass.ComplianceVersion, 
                                                                                     preProdStartTimePQZDateTime, preProdEndTimePQZDateTime, preProdNetworkNominal, preProdNetwork, preProdFeeder, source, TopologyEnum.CommonAll, 
                                                                                     prodStartTimePQZDateTime, prodEndTimePQZDateTime,  prodNetworkNominal, prodNetwork, prodFeeder, source, TopologyEnum.CommonAll,
-                                                                                    complianceClass.SlidingWindow, false, null, complianceParamsSummaryList);
+                                                                                    complianceClass.SlidingWindow, false, null, complianceParamsSummaryList, null);
             
         }
 
@@ -2241,7 +2242,7 @@ namespace FENROBEX.Server.Managers.Compliance
                                                                                     complianceParam.ObservationPeriod == PQZTimeSpan.MinValue ? false : true,
                                                                                     complianceParam.ObservationPeriod,
                                                                                     ShowingResultSummaryConditionEnum.AlwaysShow,
-                                                                                    isEmptySummary: false);
+                                                                                    isSectionsExist: false);
                 }
                 else if (complianceParam.ListOfStatisticRuleAndParams.Count > 0)
                 {
@@ -2253,7 +2254,7 @@ namespace FENROBEX.Server.Managers.Compliance
                                                                            false,
                                                                            PQZTimeSpan.MinValue,
                                                                            null,
-                                                                           new List<ComplianceStatisticRuleSummary>());
+                                                                           new List<ComplianceStatisticRuleSummary>(), false, ShowingResultSummaryConditionEnum.AlwaysShow);
                 }
                 else if (complianceParam.ListOfEventRuleAndEvent.Count > 0)
                 {
@@ -2266,14 +2267,14 @@ namespace FENROBEX.Server.Managers.Compliance
                                                     PQZTimeSpan.MinValue,
                                                     null,
                                                     new List<EventsData>(),
-                                                    isEmptySummary: false);
+                                                    false, false, ShowingResultSummaryConditionEnum.AlwaysShow);
                 }
 
                 complianceParamSummaryList.Add(compParamSummary);
             }
             return new ComplianceSummary(complianceType, ComplianceResultEnum.DataExistenceAnalysisNotPass, 0, null, complianceClass.EvaluationPeriod, complianceClass.ComplianceVersion,
                                                                             startTimePQZDateTime, endTimePQZDateTime, float.NaN, network, feeder, source, TopologyEnum.CommonAll,
-                                                                            complianceClass.SlidingWindow, false, null, complianceParamSummaryList);
+                                                                            complianceClass.SlidingWindow, false, null, complianceParamSummaryList, null);
         }
 
         /// <summary>

@@ -42,6 +42,7 @@ using FENROBEX.Data.Common.Units;
 
 namespace FENROBEX.Server.Managers.Components
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     /// <summary>
     /// Presents all information and functionaliy exposed by a PQ server service and requierd PQ server functionality
     /// </summary>

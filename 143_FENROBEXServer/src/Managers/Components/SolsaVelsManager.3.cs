@@ -34,6 +34,7 @@ using FENROBEX.Security;
 
 namespace FENROBEX.Server.Managers.Components
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     public partial class SolsaVelsManager : FENROBEXService
     {
         public PQZStatus AddExistingComponent(ConfigurationParameterAndValueContainer compConfigurations, Guid session)

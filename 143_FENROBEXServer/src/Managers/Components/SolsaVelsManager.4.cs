@@ -35,6 +35,7 @@ using System.Reflection;
 using System.Security.Cryptography;
 namespace FENROBEX.Server.Managers.Components
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     public partial class SolsaVelsManager : FENROBEXService
     {
         public void CreateServer(ConfigurationParameterAndValueContainer serverConfigurations)
@@ -327,7 +328,7 @@ namespace FENROBEX.Server.Managers.Components
                 _remoteServersOfRemoteServersLock.ExitWriteLock();
             }
             var eventClass = new SystemEvent(this.ServerDAL.ServerGuid, EventClass.RemoteServerAdded, PQZDateTime.UtcNowTelroLor, new List<string>() { url },
-                30, userName: userNameToAddServer);
+                30, generatedBy: userNameToAddServer);
             FENROBEXEventManager.Instance.RaiseAndStoreEvent(eventClass);
             remoteServer.RefreshRemoteComponentsList();
             UpdateRemoteComponentsList();
@@ -639,7 +640,7 @@ namespace FENROBEX.Server.Managers.Components
                             remoteServer.Stop();
                             _remoteServersDirectlyConnected.Remove(remoteServiceKeyToRemove);
                             var eventClass = new SystemEvent(this.ServerDAL.ServerGuid, EventClass.RemoteServerDeleted, PQZDateTime.UtcNowTelroLor, new List<string>() { remoteServer.URI },
-                                30, userName: userName);
+                                30, generatedBy: userName);
                             FENROBEXEventManager.Instance.RaiseAndStoreEvent(eventClass);
                         }
                     }
@@ -715,7 +716,7 @@ namespace FENROBEX.Server.Managers.Components
                         userName = GeneratedByEnum.FENROBEX.ToString();
                     }
                     var eventClass = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, EventClass.ComponentDeleted, PQZDateTime.UtcNowTelroLor, new List<string>() { compGuid.ToString() },
-                        30, userName: userName);
+                        30, generatedBy: userName);
                     FENROBEXEventManager.Instance.RaiseAndStoreEvent(eventClass);
                 }
             }

@@ -26,6 +26,7 @@ using System.IO.Compression;
 
 namespace FENROBEX.Server.Managers.Components
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     public partial class SolsaVelsManager : FENROBEXService
     {
         #region Pusblic methods
@@ -234,7 +235,7 @@ namespace FENROBEX.Server.Managers.Components
         /// return all physical and virtual components.
         /// </summary>
         /// <param name="includeDirectToDeviceComponents">true included all physical components, false inclued only indexing physical components</param>
-        public List<FENROBEXLocalComponent> GetVirtualAndPhysicalComponents(bool includeDirectToDeviceComponents)
+        public List<FENROBEXLocalComponent> GetVirtualAndPhysicalComponents(bool includeDirectToDeviceComponents = false)
         {
             List<FENROBEXLocalComponent> _localComp = new List<FENROBEXLocalComponent>();
 
@@ -465,7 +466,7 @@ namespace FENROBEX.Server.Managers.Components
             return allComps;
         }
 
-        public List<FENROBEXPhysicalComponent> GetPhysicalComponents(bool includeDirectToDeviceComponents)
+        public List<FENROBEXPhysicalComponent> GetPhysicalComponents(bool includeDirectToDeviceComponents = false)
         {
             List<FENROBEXPhysicalComponent> physicalComponents = new List<FENROBEXPhysicalComponent>();
             try

@@ -24,6 +24,7 @@ using FENROBEX.Server.Managers.Tasks;
 
 namespace FENROBEX.Server.Managers.Components
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
 	public partial class SolsaVelsManager : FENROBEXService
 	{
 		/// <summary>

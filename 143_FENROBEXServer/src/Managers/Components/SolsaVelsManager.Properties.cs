@@ -38,6 +38,7 @@ using FENROBEX.Service;
 
 namespace FENROBEX.Server.Managers.Components
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     public partial class SolsaVelsManager : FENROBEXService
     {
         #region privates

@@ -44,6 +44,7 @@ using Convert = System.Convert;
 
 namespace FENROBEX.Server.Managers.Components
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     public partial class SolsaVelsManager : FENROBEX.Service.FENROBEXService
     {      
 		#region const

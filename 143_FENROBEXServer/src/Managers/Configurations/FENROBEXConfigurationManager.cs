@@ -414,7 +414,7 @@ namespace FENROBEX.Server.Managers.Configurations
                 {
                     var att = attributes.First();
                     if (att != null)
-                        versionNumber = Utils.ConvertUpdateVersionToString((att as UpdateNumberAttribute).Version());
+                        versionNumber = FENROBEX.Data.Common.Utils.ConvertUpdateVersionToString((att as UpdateNumberAttribute).Version());
                 }
             }
             catch (Exception ex)
@@ -546,7 +546,7 @@ namespace FENROBEX.Server.Managers.Configurations
                 _tagsLock.EnterWriteLock();
                 try
                 {
-                    PQZxmlWriter.WriteConfigurationParametersListToStream(_tagsList, fs, false, false);
+                    PQZxmlWriter.WriteConfigurationParametersListToStream(_tagsList, fs, false, false, false);
                 }
                 finally { _tagsLock.ExitWriteLock(); }
             }
@@ -561,7 +561,7 @@ namespace FENROBEX.Server.Managers.Configurations
             {
                 using (FileStream fs = new FileStream(customConfigurationPath, FileMode.Create))
                 {
-                    PQZxmlWriter.WriteConfigurationParametersListToStream(_customConfigurations, fs, false, true);
+                    PQZxmlWriter.WriteConfigurationParametersListToStream(_customConfigurations, fs, false, true, false);
                 }
             }
             catch
@@ -1400,7 +1400,7 @@ namespace FENROBEX.Server.Managers.Configurations
                         eventClass = EventClass.CONFIGURATION_PARAMETER_CHANGED_25207;
                     }
                     
-                    SystemEvent newSystemEvent = new SystemEvent(serverDAL.ServerGuid, eventClass, PQZDateTime.UtcNowTelroLor, paramsString, 30, string.Empty, userName, initialStatus: EventStatusEnum.Unmarked);
+                    SystemEvent newSystemEvent = new SystemEvent(serverDAL.ServerGuid, eventClass, PQZDateTime.UtcNowTelroLor, paramsString, 30, string.Empty, userName, status: EventStatusEnum.Unmarked);
                     newSystemEvent.AddConfiguration(paramAndValue);
                     FENROBEXEventManager.Instance.RaiseAndStoreEvent(newSystemEvent);
                 }
@@ -1448,7 +1448,7 @@ namespace FENROBEX.Server.Managers.Configurations
             paramsString.Add(value.ConfigurationParameter.ToString());
             paramsString.Add(value.ConfigurationValue.ToString());
 
-            SystemEvent newSystemEvent = new SystemEvent(serverDAL.ServerGuid, EventClass.CONFIGURATION_PARAMETER_CHANGED_25202, PQZDateTime.UtcNowTelroLor, paramsString, initialStatus: EventStatusEnum.Unmarked);
+            SystemEvent newSystemEvent = new SystemEvent(serverDAL.ServerGuid, EventClass.CONFIGURATION_PARAMETER_CHANGED_25202, PQZDateTime.UtcNowTelroLor, paramsString, status: EventStatusEnum.Unmarked);
             newSystemEvent.AddConfiguration(value);
             FENROBEXEventManager.Instance.RaiseAndStoreEvent(newSystemEvent);
 
@@ -1560,7 +1560,7 @@ namespace FENROBEX.Server.Managers.Configurations
 
         public ComplianceData LoadComplianceFromFile(Stream fs)
         {
-            return PowerQualityUtility.ParseComplianceStream(fs);
+            return FENROBEX.PowerQuality.PowerQualityUtility.ParseComplianceStream(fs);
         }
 
         public ConfigurationParameterBase GetConfigurationWithDetails(ConfigurationParameterBase configuration)
@@ -1645,7 +1645,7 @@ namespace FENROBEX.Server.Managers.Configurations
                     valuesToString = valuesToString.Remove(valuesToString.Length - 1);
                 }
                 paramsString.Add(valuesToString);
-                SystemEvent newSystemEvent = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, EventClass.CONFIGURATION_PARAMETER_CHANGED_25203, PQZDateTime.UtcNowTelroLor, paramsString, 30, string.Empty, userName, initialStatus: EventStatusEnum.Unmarked);
+                SystemEvent newSystemEvent = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, EventClass.CONFIGURATION_PARAMETER_CHANGED_25203, PQZDateTime.UtcNowTelroLor, paramsString, 30, string.Empty, userName, status: EventStatusEnum.Unmarked);
                 FENROBEXEventManager.Instance.RaiseAndStoreEvent(newSystemEvent);
             }
 

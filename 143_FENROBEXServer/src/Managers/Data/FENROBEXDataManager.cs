@@ -15,6 +15,7 @@ using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Components;
 using FENROBEX.Data.File;
 using FENROBEX.Data.Events;
+using FENROBEX.Data.Events.Enums;
 using FENROBEX.Server.Managers.Events;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Data.Configurations;
@@ -29,6 +30,7 @@ using FENROBEX.Server.Managers.DataFetcher;
 using FENROBEX.Server.DataBase;
 using FENROBEX.Data.Common;
 using FENROBEX.Server.Common.GlobalConfigurations;
+using DigitalStatus = FENROBEX.Server.Common.Data.Codes.DigitalStatus;
 using FENROBEX.Data.Measurements.ParameterOfUnit;
 using FENROBEX.Server.Common.Scheduler;
 using FENROBEX.Server.MathProcessor;
@@ -62,6 +64,8 @@ namespace FENROBEX.Server.Managers.Data
         private const uint DEVICE_MAX_VIRTUAL_CHANNEL = 512; // 1-256 - Analog channels, 1001-1256 Digitals channels
         private const uint DIGITAL_VIRTUAL_MINIMUM_CHANNEL = 1001; 
         private const uint DIGITAL_VIRTUAL_MAXIMUM_CHANNEL = 1256; 
+
+        private enum DataHandlendexes { DataHandleOpp = 0 }
 
         public enum DataManagerHandleStatus
         {
@@ -747,7 +751,7 @@ namespace FENROBEX.Server.Managers.Data
                                 // set to collect base data every 1 interval, two events are
                                 // raised, and the rest of the task is abandoned without calling
                                 // the callback.
-                                if (GlobalConfigurations.FENROBEXGlobalConfigurations.Instance.BlackList.Contains(SW_AppName.ToUpper()) || !SolsaVelsManager.Instance.CheckIfComponentInWhiteList(localComponent))
+                                if (FENROBEXGlobalConfigurations.Instance.BlackList.Contains(SW_AppName.ToUpper()) || !SolsaVelsManager.Instance.CheckIfComponentInWhiteList(localComponent))
                                 {
                                     localComponent.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.BlackList, new FENROBEXValue<bool>(true, FENROBEXType.BOOL)), PQZDateTime.NowTelroLor, "");
                                     localComponent.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.BaseDataRequestInterval, new FENROBEXValue<double>(1, FENROBEXType.REAL8)), PQZDateTime.NowTelroLor, "");
@@ -765,7 +769,7 @@ namespace FENROBEX.Server.Managers.Data
                                         structureGuidStr = localComponent.CompGuid.ToString();
                                     }
 
-                                    SystemEvent ServerUnsupportedProtocolComponent = new SystemEvent(GlobalConfigurations.FENROBEXGlobalConfigurations.Instance.ServerGuid, EventClass.ServerUnsupportedProtocolComponent, PQZDateTime.UtcNowTelroLor, new List<string>() { structureGuidStr }, 60);
+                                    SystemEvent ServerUnsupportedProtocolComponent = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, EventClass.ServerUnsupportedProtocolComponent, PQZDateTime.UtcNowTelroLor, new List<string>() { structureGuidStr }, 60);
                                     FENROBEXEventManager.Instance.RaiseAndStoreEvent(UnsupportedProtocol);
                                     FENROBEXEventManager.Instance.RaiseAndStoreEvent(ServerUnsupportedProtocolComponent);
                                     return;
@@ -825,12 +829,12 @@ namespace FENROBEX.Server.Managers.Data
                                             if (configContainer.TryGetConfigurationValue(isActiveParam, out isActive))
                                             {
                                                 configContainer.AddParamWithValue(isEnabledParam, true); 
-                                                configContainer.AddParamWithValue(digitalStateParam, (byte)DigitalState.Off); 
+                                                configContainer.AddParamWithValue(digitalStateParam, (byte)DigitalStatus.Off); 
                                             }
                                             else
                                             {
                                                 configContainer.AddParamWithValue(isEnabledParam, false); 
-                                                configContainer.AddParamWithValue(digitalStateParam, (byte)DigitalState.NA);
+                                                configContainer.AddParamWithValue(digitalStateParam, (byte)DigitalStatus.NotExist);
                                             }
                                         }
 
@@ -846,7 +850,7 @@ namespace FENROBEX.Server.Managers.Data
                                             ChannelConfiguration isEnabledParam = new ChannelConfiguration(StandardConfigurationEnum.IsEnabled, FENROBEXType.BOOL, channelIndex);//IsEnabled Parameter 
 
                                             configContainer.AddParamWithValue(isEnabledParam, false);
-                                            configContainer.AddParamWithValue(digitalStateParam, (byte)DigitalState.NA);
+                                            configContainer.AddParamWithValue(digitalStateParam, (byte)DigitalStatus.NotExist);
                                         }
 
                                         //2. Add the new Digital Mask
@@ -947,7 +951,7 @@ namespace FENROBEX.Server.Managers.Data
                                     structureGuidStr = localComponent.CompGuid.ToString();
                                 }
 
-                                SystemEvent ServerUnsupportedProtocolComponent = new SystemEvent(GlobalConfigurations.FENROBEXGlobalConfigurations.Instance.ServerGuid, EventClass.ServerUnsupportedProtocolComponent, PQZDateTime.UtcNowTelroLor, new List<string>() { structureGuidStr }, 60);
+                                SystemEvent ServerUnsupportedProtocolComponent = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, EventClass.ServerUnsupportedProtocolComponent, PQZDateTime.UtcNowTelroLor, new List<string>() { structureGuidStr }, 60);
                                 FENROBEXEventManager.Instance.RaiseAndStoreEvent(UnsupportedProtocol);
                                 FENROBEXEventManager.Instance.RaiseAndStoreEvent(ServerUnsupportedProtocolComponent);
                                 return;
@@ -1909,7 +1913,7 @@ namespace FENROBEX.Server.Managers.Data
                                     bulkValuesList[parameterIndex].Clear();
                                     bulkValuesList[parameterIndex] = null;
 
-                                    SynchronizeUtils.SyncDataOverlapCase(baseValues, startTimeList, endTimeList, PQZTimeSpan.FromMinutes(1), syncStartTimes, syncEndTimes, ref syncValues, ref isOverlapCase);
+                                    SynchronizeUtils.SyncDataOverlapCase(baseValues, startTimeList, endTimeList, PQZTimeSpan.FromMinutes(1), syncStartTimes, syncEndTimes, ref syncValues, out isOverlapCase);
 
                                     foreach (SyncAction syncAction in syncActions)
                                     {

@@ -38,6 +38,7 @@ using EventStatus = FENROBEX.Data.Events.Enums.EventStatusEnum;
 #endregion
 
 namespace FENROBEX.Server.Managers.DataBase {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     public class FENROBEXDataBaseManager : FENROBEXService {
         #region private const
 
@@ -890,7 +891,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                         string userName2 = npgsqlcsb.Username;
                         string password2 = npgsqlcsb.Password;
                         string initialCatalog2 = npgsqlcsb.Database;
-                        bool isUseWindowsAuthentication2 = npgsqlcsb.IntegratedSecurity;
+                        bool isUseWindowsAuthentication2 = string.IsNullOrEmpty(npgsqlcsb.Password); // Npgsql 6+ has no IntegratedSecurity: integrated means no password
 
                         if (string.IsNullOrEmpty(dataSource2))
                         {
@@ -974,7 +975,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                         string userName2 = npgsqlcsb.Username;
                         string password2 = npgsqlcsb.Password;
                         string initialCatalog2 = npgsqlcsb.Database;
-                        bool isUseWindowsAuthentication2 = npgsqlcsb.IntegratedSecurity;
+                        bool isUseWindowsAuthentication2 = string.IsNullOrEmpty(npgsqlcsb.Password); // Npgsql 6+ has no IntegratedSecurity: integrated means no password
 
                         if (string.IsNullOrEmpty(dataSource2))
                         {
@@ -2037,7 +2038,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                             {
                                 Host = dataSource,
                                 Database = databaseName,
-                                IntegratedSecurity = true,
+                                // Npgsql 6+ has no IntegratedSecurity: with no password it authenticates with GSS/SSPI itself.
 
                                 Pooling = false //Default is true!!!, 
                             };
@@ -2067,7 +2068,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                             {
                                 Host = dataSource,
                                 Database = databaseName,
-                                IntegratedSecurity = true,
+                                // Npgsql 6+ has no IntegratedSecurity: with no password it authenticates with GSS/SSPI itself.
 
                                 Pooling = false, //Default is true!!!, 
 

@@ -355,7 +355,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 }
 
                 bool isUnalignedOccured = false;
-                SynchronizeUtils.SyncDataOverlapCase(currAmpValuesList, currAmpStartTimeList, currAmpEndTimeList, newSyncInterval, currAngleStartTimeList, currAngleEndTimeList, ref ampPhasorSyncVals, ref isUnalignedOccured);
+                SynchronizeUtils.SyncDataOverlapCase(currAmpValuesList, currAmpStartTimeList, currAmpEndTimeList, newSyncInterval, currAngleStartTimeList, currAngleEndTimeList, ref ampPhasorSyncVals, out isUnalignedOccured);
 
 
                 List<BaseDataValue<double>> syncItems = new List<BaseDataValue<double>>();
@@ -417,7 +417,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 
                     bool isUnalignedOccured = false;
                     SynchronizeUtils.SyncDataForCycleTypeSync(currAmpValuesList, currAmpStartTimeList, currAmpEndTimeList, finalTimeList, finalEndTimeList,
-                                ref startIndex, ref ampPhasorSyncVals, ref isUnalignedOccured);
+                                ref startIndex, ref ampPhasorSyncVals, out isUnalignedOccured);
                 }
                 else
                 {
@@ -429,7 +429,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         ampPhasorSyncVals.Add(new SyncValue(new List<SyncAction>() { angAmpSyncAction }, newSyncInterval.TotalSeconds));
                     }
                     bool isUnalignedOccured = false;
-                    SynchronizeUtils.SyncDataOverlapCase(currAmpValuesList, currAmpStartTimeList, currAmpEndTimeList, newSyncInterval, finalTimeList, finalEndTimeList, ref ampPhasorSyncVals, ref isUnalignedOccured);
+                    SynchronizeUtils.SyncDataOverlapCase(currAmpValuesList, currAmpStartTimeList, currAmpEndTimeList, newSyncInterval, finalTimeList, finalEndTimeList, ref ampPhasorSyncVals, out isUnalignedOccured);
                 }
 
                 for (int i = 0; i < finalTimeList.Count; i++)
@@ -491,7 +491,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 }
                 int startIndex = 0;
                 SynchronizeUtils.SyncDataForCycleTypeSync(currAngleDataList, currAngleStartTimeList, currAngleEndTimeList, finalTimeList, finalEndTimeList,
-                    ref startIndex, ref sinAngSyncVals, ref isUnalignedOccured);
+                    ref startIndex, ref sinAngSyncVals, out isUnalignedOccured);
             }
             else
             {
@@ -510,7 +510,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 {
                     sinAngSyncVals.Add(new SyncValue(new List<SyncAction>() { angSyncAction }, newSyncInterval.TotalSeconds));
                 }
-                SynchronizeUtils.SyncDataOverlapCase(currAngleDataList, currAngleStartTimeList, currAngleEndTimeList, newSyncInterval, finalTimeList, finalEndTimeList, ref sinAngSyncVals, ref isUnalignedOccured);
+                SynchronizeUtils.SyncDataOverlapCase(currAngleDataList, currAngleStartTimeList, currAngleEndTimeList, newSyncInterval, finalTimeList, finalEndTimeList, ref sinAngSyncVals, out isUnalignedOccured);
             }
             // The result is converted under the base group of the clone, using the same action
             // that built the sync values.

@@ -1,5 +1,4 @@
 using Polly;
-using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.Device;
@@ -36,37 +35,37 @@ namespace FENROBEX.Server.Managers.DataComposer
 
             switch (angleParam.Group)
             {
-                case Data.Measurements.Enums.Group.CurrentAngleP1:
-                case Data.Measurements.Enums.Group.CurrentAngleP1200mSec:
+                case FENROBEX.Data.Measurements.Enums.Group.CurrentAngleP1:
+                case FENROBEX.Data.Measurements.Enums.Group.CurrentAngleP1200mSec:
                     {
-                        angleParam.CalcultionBase = Data.Measurements.Enums.CalculationBase.Base16;
+                        angleParam.CalcultionBase = FENROBEX.Data.Measurements.Enums.CalculationBase.Base16;
                         break;
                     }
-                case Data.Measurements.Enums.Group.VoltageToVoltageAngle200mSec:
-                case Data.Measurements.Enums.Group.VoltageToVoltageAngle150_12Cycles:
+                case FENROBEX.Data.Measurements.Enums.Group.VoltageToVoltageAngle200mSec:
+                case FENROBEX.Data.Measurements.Enums.Group.VoltageToVoltageAngle150_12Cycles:
                     {
-                        angleParam.CalcultionBase = Data.Measurements.Enums.CalculationBase.Base128;
+                        angleParam.CalcultionBase = FENROBEX.Data.Measurements.Enums.CalculationBase.Base128;
                         break;
                     }
-                case Data.Measurements.Enums.Group.VoltageToVoltageHarmAngleP1:
-                case Data.Measurements.Enums.Group.VoltageToVoltageHarmAngleP1200mSec:
+                case FENROBEX.Data.Measurements.Enums.Group.VoltageToVoltageHarmAngleP1:
+                case FENROBEX.Data.Measurements.Enums.Group.VoltageToVoltageHarmAngleP1200mSec:
                     {
-                        angleParam.CalcultionBase = Data.Measurements.Enums.CalculationBase.Base128;
+                        angleParam.CalcultionBase = FENROBEX.Data.Measurements.Enums.CalculationBase.Base128;
                         break;
                     }
-                case Data.Measurements.Enums.Group.WaveformVoltageCurrent:
-                case Data.Measurements.Enums.Group.WaveformCurrents:
-                case Data.Measurements.Enums.Group.WaveformVoltageToVoltage:
-                case Data.Measurements.Enums.Group.AngleVsTrigger200mSec:
-                case Data.Measurements.Enums.Group.WaveformVoltages:
-                case Data.Measurements.Enums.Group.WaveformVoltageCurrent256:
-                case Data.Measurements.Enums.Group.WaveformCurrents256:
-                case Data.Measurements.Enums.Group.WaveformVoltageToVoltage256:
-                case Data.Measurements.Enums.Group.AngleVsTrigger256_200mSec:
-                case Data.Measurements.Enums.Group.WaveformVoltages256:
+                case FENROBEX.Data.Measurements.Enums.Group.WaveformVoltageCurrent:
+                case FENROBEX.Data.Measurements.Enums.Group.WaveformCurrents:
+                case FENROBEX.Data.Measurements.Enums.Group.WaveformVoltageToVoltage:
+                case FENROBEX.Data.Measurements.Enums.Group.AngleVsTrigger200mSec:
+                case FENROBEX.Data.Measurements.Enums.Group.WaveformVoltages:
+                case FENROBEX.Data.Measurements.Enums.Group.WaveformVoltageCurrent256:
+                case FENROBEX.Data.Measurements.Enums.Group.WaveformCurrents256:
+                case FENROBEX.Data.Measurements.Enums.Group.WaveformVoltageToVoltage256:
+                case FENROBEX.Data.Measurements.Enums.Group.AngleVsTrigger256_200mSec:
+                case FENROBEX.Data.Measurements.Enums.Group.WaveformVoltages256:
 
                     {
-                        angleParam.CalcultionBase = Data.Measurements.Enums.CalculationBase.Base128;
+                        angleParam.CalcultionBase = FENROBEX.Data.Measurements.Enums.CalculationBase.Base128;
                         break;
                     }
 
@@ -79,9 +78,9 @@ namespace FENROBEX.Server.Managers.DataComposer
         /// by index, so both time lists must hold at least as many entries as
         /// currAngleDataListSinCos. The result has one value per input entry, in the same order.
         /// </summary>
-        private static List<Data.Common.Values.BaseValue> GetFinalValuesForAngleParamFromSinAndCosData(FENROBEX.Data.Measurements.Enums.Group group, List<long> currAngleStartTimeList, List<long> currAngleEndTimeList, List<Data.Common.Values.BaseValue> currAngleDataListSinCos)
+        private static List<FENROBEX.Data.Common.Values.BaseValue> GetFinalValuesForAngleParamFromSinAndCosData(FENROBEX.Data.Measurements.Enums.Group group, List<long> currAngleStartTimeList, List<long> currAngleEndTimeList, List<FENROBEX.Data.Common.Values.BaseValue> currAngleDataListSinCos)
         {
-            List<Data.Common.Values.BaseValue> retVal = new List<Data.Common.Values.BaseValue>();
+            List<FENROBEX.Data.Common.Values.BaseValue> retVal = new List<FENROBEX.Data.Common.Values.BaseValue>();
             if (group == FENROBEX.Data.Measurements.Enums.Group.WaveformVoltages ||
                  group == FENROBEX.Data.Measurements.Enums.Group.WaveformVoltages256)
             {
@@ -91,8 +90,8 @@ namespace FENROBEX.Server.Managers.DataComposer
                     // It is passed as both duration arguments of the SyncValue.
                     double duration = new PQZTimeSpan(currAngleEndTimeList[i] - currAngleStartTimeList[i]).TotalSeconds;
 
-                    Data.Common.Values.BaseDataValue<Data.Common.Values.ListValuesContainer<double>> finVal =
-                        new Data.Synchronize.SyncValue(new List<Data.Synchronize.SyncAction> { Data.Synchronize.SyncAction.MakeAngleListFromSinAndCos }, currAngleDataListSinCos[i], duration, duration).FinalValue(Data.Synchronize.SyncAction.MakeAngleListFromSinAndCos) as Data.Common.Values.BaseDataValue<Data.Common.Values.ListValuesContainer<double>>;
+                    FENROBEX.Data.Common.Values.BaseDataValue<FENROBEX.Data.Common.Values.ListValuesContainer<double>> finVal =
+                        new FENROBEX.Data.Synchronize.SyncValue(new List<FENROBEX.Data.Synchronize.SyncAction> { FENROBEX.Data.Synchronize.SyncAction.MakeAngleListFromSinAndCos }, currAngleDataListSinCos[i], duration, duration).FinalValue(FENROBEX.Data.Synchronize.SyncAction.MakeAngleListFromSinAndCos) as FENROBEX.Data.Common.Values.BaseDataValue<FENROBEX.Data.Common.Values.ListValuesContainer<double>>;
                     // MakeAngleListFromSinAndCos yields a list, but only its first two elements
                     // are kept, narrowed to float. The value's status carries over unchanged.
                     List<float> floats = new List<float>()
@@ -100,7 +99,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         (float)finVal.Value[0],
                         (float)finVal.Value[1]
                     };
-                    retVal.Add(new Data.Common.Values.BaseDataValue<Data.Common.Values.ListValuesContainer<float>>(new Data.Common.Values.ListValuesContainer<float>(floats), Data.Configurations.Enums.FENROBEXType.FloatList, finVal.Status));
+                    retVal.Add(new FENROBEX.Data.Common.Values.BaseDataValue<FENROBEX.Data.Common.Values.ListValuesContainer<float>>(new FENROBEX.Data.Common.Values.ListValuesContainer<float>(floats), FENROBEX.Data.Configurations.Enums.FENROBEXType.FLOAT_LIST, finVal.Status));
                 }
             }
             else
@@ -108,18 +107,18 @@ namespace FENROBEX.Server.Managers.DataComposer
                 // Every group except the voltage waveforms yields a single angle. The
                 // voltage-current waveform groups use the double-angle variant; all others use the
                 // plain one.
-                Data.Synchronize.SyncAction action = Data.Synchronize.SyncAction.MakeAngleFromSinAndCos;
+                FENROBEX.Data.Synchronize.SyncAction action = FENROBEX.Data.Synchronize.SyncAction.MakeAngleFromSinAndCos;
                 if (group == FENROBEX.Data.Measurements.Enums.Group.WaveformVoltageCurrent ||
                     group == FENROBEX.Data.Measurements.Enums.Group.WaveformVoltageCurrent256)
                 {
-                    action = Data.Synchronize.SyncAction.MakeAngleFromSinAndCosDoubleAngle;
+                    action = FENROBEX.Data.Synchronize.SyncAction.MakeAngleFromSinAndCosDoubleAngle;
                 }
 
                 for (int i = 0; i < currAngleDataListSinCos.Count; i++)
                 {
                     double duration = new PQZTimeSpan(currAngleEndTimeList[i] - currAngleStartTimeList[i]).TotalSeconds;
-                    Data.Common.Values.BaseDataValue<double> finVal = new Data.Synchronize.SyncValue(new List<Data.Synchronize.SyncAction> { action }, currAngleDataListSinCos[i], duration, duration).FinalValue(action) as Data.Common.Values.BaseDataValue<double>;
-                    retVal.Add(new Data.Common.Values.BaseDataValue<float>((float)finVal.Value, Data.Configurations.Enums.FENROBEXType.Float, finVal.Status));
+                    FENROBEX.Data.Common.Values.BaseDataValue<double> finVal = new FENROBEX.Data.Synchronize.SyncValue(new List<FENROBEX.Data.Synchronize.SyncAction> { action }, currAngleDataListSinCos[i], duration, duration).FinalValue(action) as FENROBEX.Data.Common.Values.BaseDataValue<double>;
+                    retVal.Add(new FENROBEX.Data.Common.Values.BaseDataValue<float>((float)finVal.Value, FENROBEX.Data.Configurations.Enums.FENROBEXType.REAL4, finVal.Status));
                 }
             }
             return retVal;
@@ -143,8 +142,8 @@ namespace FENROBEX.Server.Managers.DataComposer
                 case FENROBEX.Data.Measurements.Enums.Group.CurrentAngleP2200mSec:
                 case FENROBEX.Data.Measurements.Enums.Group.CurrentAngleP3200mSec:
                     {
-                        ampParam.Group = Data.Measurements.Enums.Group.CurrentRMSP1200mSec;
-                        ampParam.AvgType = Data.Measurements.Enums.AvgCalculationType.Arithmetic;
+                        ampParam.Group = FENROBEX.Data.Measurements.Enums.Group.CurrentRMSP1200mSec;
+                        ampParam.AvgType = FENROBEX.Data.Measurements.Enums.AvgCalculationType.Arithmetic;
                         break;
                     }
                 case FENROBEX.Data.Measurements.Enums.Group.VoltageToVoltageAngle200mSec:
@@ -154,8 +153,8 @@ namespace FENROBEX.Server.Managers.DataComposer
                 case FENROBEX.Data.Measurements.Enums.Group.VoltageToVoltageAngle3Seconds:
                 case FENROBEX.Data.Measurements.Enums.Group.VoltageToVoltageAngle:
                     {
-                        ampParam.Group = Data.Measurements.Enums.Group.VoltageRMS;
-                        ampParam.AvgType = Data.Measurements.Enums.AvgCalculationType.Arithmetic;
+                        ampParam.Group = FENROBEX.Data.Measurements.Enums.Group.Voltage_RMS;
+                        ampParam.AvgType = FENROBEX.Data.Measurements.Enums.AvgCalculationType.Arithmetic;
                         break;
                     }
                 // Harmonic angles pair with the first voltage harmonic on base 256.
@@ -163,31 +162,31 @@ namespace FENROBEX.Server.Managers.DataComposer
                 case FENROBEX.Data.Measurements.Enums.Group.VoltageToVoltageHarmAngleP2:
                 case FENROBEX.Data.Measurements.Enums.Group.VoltageToVoltageHarmAngleP3:
                     {
-                        ampParam.Group = Data.Measurements.Enums.Group.VoltageRMS;
+                        ampParam.Group = FENROBEX.Data.Measurements.Enums.Group.Voltage_RMS;
                         ampParam.HarmonicNum = 1;
                         ampParam.IsHarmonicParameter = true;
-                        ampParam.CalcultionBase = Data.Measurements.Enums.CalculationBase.Base256;
-                        ampParam.AvgType = Data.Measurements.Enums.AvgCalculationType.Arithmetic;
+                        ampParam.CalcultionBase = FENROBEX.Data.Measurements.Enums.CalculationBase.Base256;
+                        ampParam.AvgType = FENROBEX.Data.Measurements.Enums.AvgCalculationType.Arithmetic;
                         break;
                     }
                 // Angle-versus-trigger groups pair with the voltage-current waveform of the same
                 // resolution and use a median average.
-                case Data.Measurements.Enums.Group.AngleVsTrigger200mSec:
-                case Data.Measurements.Enums.Group.AngleVsTrigger3Sec:
-                case Data.Measurements.Enums.Group.AngleVsTrigger10Sec:
+                case FENROBEX.Data.Measurements.Enums.Group.AngleVsTrigger200mSec:
+                case FENROBEX.Data.Measurements.Enums.Group.AngleVsTrigger3Sec:
+                case FENROBEX.Data.Measurements.Enums.Group.AngleVsTrigger10Sec:
                     {
-                        ampParam.Group = Data.Measurements.Enums.Group.WaveformVoltageCurrent;
-                        ampParam.CalcultionBase = Data.Measurements.Enums.CalculationBase.Base128;
-                        ampParam.AvgType = Data.Measurements.Enums.AvgCalculationType.Median;
+                        ampParam.Group = FENROBEX.Data.Measurements.Enums.Group.WaveformVoltageCurrent;
+                        ampParam.CalcultionBase = FENROBEX.Data.Measurements.Enums.CalculationBase.Base128;
+                        ampParam.AvgType = FENROBEX.Data.Measurements.Enums.AvgCalculationType.Median;
                         break;
                     }
-                case Data.Measurements.Enums.Group.AngleVsTrigger256_200mSec:
-                case Data.Measurements.Enums.Group.AngleVsTrigger256_3Sec:
-                case Data.Measurements.Enums.Group.AngleVsTrigger256_10Sec:
+                case FENROBEX.Data.Measurements.Enums.Group.AngleVsTrigger256_200mSec:
+                case FENROBEX.Data.Measurements.Enums.Group.AngleVsTrigger256_3Sec:
+                case FENROBEX.Data.Measurements.Enums.Group.AngleVsTrigger256_10Sec:
                     {
-                        ampParam.Group = Data.Measurements.Enums.Group.WaveformVoltageCurrent256;
-                        ampParam.CalcultionBase = Data.Measurements.Enums.CalculationBase.Base128;
-                        ampParam.AvgType = Data.Measurements.Enums.AvgCalculationType.Median;
+                        ampParam.Group = FENROBEX.Data.Measurements.Enums.Group.WaveformVoltageCurrent256;
+                        ampParam.CalcultionBase = FENROBEX.Data.Measurements.Enums.CalculationBase.Base128;
+                        ampParam.AvgType = FENROBEX.Data.Measurements.Enums.AvgCalculationType.Median;
                         break;
                     }
                 default:
@@ -210,7 +209,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 
         #region Regular Statistics
 
-        private async Task<Data.Measurements.Statistics.RegularStatisticParameterValue> GetRegularParameterStatisticDataAsync(Guid objectID, long startTime, long endTime, Data.Measurements.MeasurementParameterBase statisticParamFromRequest, Data.Configurations.Enums.CalculationTypeEnum calculationType, uint numOfRanges, float lowRange, float highRange, float lowPercentage, float highPercentage, bool findRangeAutomatic, bool includeFlagData, List<System.Tuple<PQZDateTime, PQZDateTime>> eventsStartAndEndTime, Dictionary<FENROBEX.Data.Measurements.MeasurementParameterBase, FENROBEX.Data.Measurements.SyncInterval> requestParameterToSyncExistsInDB, FENROBEX.Data.Measurements.MeasurementParameterBase statisticParamForData = null, bool doReturnParmToQsmaple = false)
+        private async Task<FENROBEX.Data.Measurements.Statistics.RegularStatisticParameterValue> GetRegularParameterStatisticDataAsync(Guid objectID, long startTime, long endTime, FENROBEX.Data.Measurements.MeasurementParameterBase statisticParamFromRequest, FENROBEX.Data.Configurations.Enums.CalculationTypeEnum calculationType, uint numOfRanges, float lowRange, float highRange, float lowPercentage, float highPercentage, bool findRangeAutomatic, bool includeFlagData, List<System.Tuple<PQZDateTime, PQZDateTime>> eventsStartAndEndTime, Dictionary<FENROBEX.Data.Measurements.MeasurementParameterBase, FENROBEX.Data.Measurements.SyncInterval> requestParameterToSyncExistsInDB, FENROBEX.Data.Measurements.MeasurementParameterBase statisticParamForData = null, bool doReturnParmToQsmaple = false)
         {
 
 
@@ -248,10 +247,10 @@ namespace FENROBEX.Server.Managers.DataComposer
             }
 
 
-            List<Data.Measurements.MeasurementParameterBase> paramsVector = new List<Data.Measurements.MeasurementParameterBase>() { measurementParam };
-            Data.RecordsContainer.Records.GetBaseDataRecord requestRecord = new Data.RecordsContainer.Records.GetBaseDataRecord(objectID, startTime, endTime, paramsVector, calculationType, 0, Int64.MinValue, null, false, null, false, false, Data.RecordsContainer.FlaggingApproachEnum.None,true);
+            List<FENROBEX.Data.Measurements.MeasurementParameterBase> paramsVector = new List<FENROBEX.Data.Measurements.MeasurementParameterBase>() { measurementParam };
+            FENROBEX.Data.RecordsContainer.Records.GetBaseDataRecord requestRecord = new FENROBEX.Data.RecordsContainer.Records.GetBaseDataRecord(objectID, startTime, endTime, paramsVector, calculationType, 0, Int64.MinValue, null, false, null, false, false, FENROBEX.Data.RecordsContainer.FlaggingApproachEnum.None,true);
  
-            Data.RecordsContainer.Records.BaseDataRecord dataRecordRet = (await GetDataAsync(requestRecord, false, false)).Item1;
+            FENROBEX.Data.RecordsContainer.Records.BaseDataRecord dataRecordRet = (await GetDataAsync(requestRecord, false, false)).Item1;
             List<System.Tuple<PQZDateTime, PQZDateTime>> dataTimeStartEndVector = new List<System.Tuple<PQZDateTime, PQZDateTime>>();
 
             // Each timestamp becomes an interval whose length is either the sync interval or the
@@ -259,7 +258,7 @@ namespace FENROBEX.Server.Managers.DataComposer
             if (dataRecordRet.DataTimeStamps.Count > 0)
             {
                 long duration;
-                if (measurementParam.SyncInterval.SyncIntervalEnum != Data.Measurements.Enums.IntervalSynchronized.BasedOnCalculationType)
+                if (measurementParam.SyncInterval.SyncIntervalEnum != FENROBEX.Data.Measurements.Enums.IntervalSynchronized.BasedOnCalculationType)
                 {
                     duration = PQZTimeSpan.FromSeconds(measurementParam.SyncInterval.TimeIntervalInSec).TicksTelroLor;
                 }
@@ -275,28 +274,28 @@ namespace FENROBEX.Server.Managers.DataComposer
 
             }
             FENROBEX.Data.Measurements.MeasurementParameterAndValues dataResponse;
-            Data.Measurements.Statistics.RegularStatisticParameterValue retVal;
+            FENROBEX.Data.Measurements.Statistics.RegularStatisticParameterValue retVal;
             if (dataRecordRet.MeasurementContainer.TryGetValue(measurementParam, out dataResponse))
             {
                 retVal = BuildStatisticParameterFromData(dataResponse, dataTimeStartEndVector, numOfRanges, lowRange, highRange, lowPercentage, highPercentage, findRangeAutomatic, includeFlagData, eventsStartAndEndTime);
             }
             else
             {
-                retVal = new Data.Measurements.Statistics.RegularStatisticParameterValue(measurementParam, PQZStatus.Bad_NotFound);
+                retVal = new FENROBEX.Data.Measurements.Statistics.RegularStatisticParameterValue(measurementParam, PQZStatus.Bad_NotFound);
             }
 
             // A request-time sync is reported back as calculation-type based, matching the
             // replacement made in PrepareParameterForRequest.
             if (statisticParamFromRequest.SyncInterval.SyncIntervalEnum == FENROBEX.Data.Measurements.Enums.IntervalSynchronized.RequestTime)
             {
-                retVal.Parameter.SyncInterval = new Data.Measurements.SyncInterval(FENROBEX.Data.Measurements.Enums.IntervalSynchronized.BasedOnCalculationType);
+                retVal.Parameter.SyncInterval = new FENROBEX.Data.Measurements.SyncInterval(FENROBEX.Data.Measurements.Enums.IntervalSynchronized.BasedOnCalculationType);
             }
 
             // The request was switched away from QSamples, so the reply is relabelled with the
             // quantity the caller expects.
             if (doReturnParmToQsmaple)
             {
-                retVal.Parameter.Quantity = Data.Measurements.Enums.QuantityEnum.QSamples;
+                retVal.Parameter.Quantity = FENROBEX.Data.Measurements.Enums.QuantityEnum.QSamples;
             }
             return retVal;
        }
@@ -308,19 +307,19 @@ namespace FENROBEX.Server.Managers.DataComposer
         /// the request length, asks for Default quantity, and sets the flag that restores QSamples
         /// on the reply.
         /// </summary>
-        private void PrepareParameterForRequest(long startTimeRequest,long endTimeRequest,Data.Measurements.MeasurementParameterBase prm,ref Data.Configurations.Enums.CalculationTypeEnum calculationType,out FENROBEX.Data.Measurements.MeasurementParameterBase measurementParam, out bool doReturnParmToQsmaple)
+        private void PrepareParameterForRequest(long startTimeRequest,long endTimeRequest,FENROBEX.Data.Measurements.MeasurementParameterBase prm,ref FENROBEX.Data.Configurations.Enums.CalculationTypeEnum calculationType,out FENROBEX.Data.Measurements.MeasurementParameterBase measurementParam, out bool doReturnParmToQsmaple)
         {
             measurementParam = prm.Clone() as FENROBEX.Data.Measurements.MeasurementParameterBase;
             if (measurementParam.SyncInterval.SyncIntervalEnum == FENROBEX.Data.Measurements.Enums.IntervalSynchronized.RequestTime)
             {
-                measurementParam.SyncInterval = new Data.Measurements.SyncInterval(Data.Measurements.Enums.IntervalSynchronized.BasedOnCalculationType);
+                measurementParam.SyncInterval = new FENROBEX.Data.Measurements.SyncInterval(FENROBEX.Data.Measurements.Enums.IntervalSynchronized.BasedOnCalculationType);
             }
-            measurementParam.Quantity = Data.Measurements.Enums.QuantityEnum.QSamples;
+            measurementParam.Quantity = FENROBEX.Data.Measurements.Enums.QuantityEnum.QSamples;
             doReturnParmToQsmaple = false;
             if (IsParameterValid(measurementParam, endTimeRequest - startTimeRequest,true) != PQZStatus.OK)
             {
                 GetNewSyncForStatisticsParam(ref measurementParam, endTimeRequest - startTimeRequest);
-                measurementParam.Quantity = Data.Measurements.Enums.QuantityEnum.Default;
+                measurementParam.Quantity = FENROBEX.Data.Measurements.Enums.QuantityEnum.Default;
                 doReturnParmToQsmaple = true;
             }
 
@@ -330,39 +329,39 @@ namespace FENROBEX.Server.Managers.DataComposer
             if (calculationType == FENROBEX.Data.Configurations.Enums.CalculationTypeEnum.Raw)
             {
                 long duration = endTimeRequest - startTimeRequest;
-                if (duration > Data.Configurations.GlobalConfigurations.BINARY_MAXIMUM_DURATION.TicksTelroLor)
+                if (duration > FENROBEX.Data.Configurations.GlobalConfigurations.BINARY_MAXIMUM_DURATION.TicksTelroLor)
                 {
                     calculationType = FENROBEX.Data.Configurations.Enums.CalculationTypeEnum.Indirect;
                     FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter stdMeasurementParam = measurementParam as FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter;
                     if (stdMeasurementParam != null)
                     {
-                        if( (stdMeasurementParam.Group == Data.Measurements.Enums.Group.RMS)||
-                            (stdMeasurementParam.Group == Data.Measurements.Enums.Group.RMSWave) || 
-                            (stdMeasurementParam.Group == Data.Measurements.Enums.Group.RMSHalfCycle) ||
-                            (stdMeasurementParam.Group == Data.Measurements.Enums.Group.VoltageRMS) ||
-                            (stdMeasurementParam.Group == Data.Measurements.Enums.Group.VoltageRMSWave) ||
-                            (stdMeasurementParam.Group == Data.Measurements.Enums.Group.VoltageRMSHalfCycle))
+                        if( (stdMeasurementParam.Group == FENROBEX.Data.Measurements.Enums.Group.RMS)||
+                            (stdMeasurementParam.Group == FENROBEX.Data.Measurements.Enums.Group.RMSWave) || 
+                            (stdMeasurementParam.Group == FENROBEX.Data.Measurements.Enums.Group.RMSHalfCycle) ||
+                            (stdMeasurementParam.Group == FENROBEX.Data.Measurements.Enums.Group.Voltage_RMS) ||
+                            (stdMeasurementParam.Group == FENROBEX.Data.Measurements.Enums.Group.VoltageRMSWave) ||
+                            (stdMeasurementParam.Group == FENROBEX.Data.Measurements.Enums.Group.VoltageRMSHalfCycle))
                         {
-                            measurementParam.Quantity = Data.Measurements.Enums.QuantityEnum.Default;
+                            measurementParam.Quantity = FENROBEX.Data.Measurements.Enums.QuantityEnum.Default;
                         }
                         else
                         {
-                            measurementParam.Quantity = Data.Measurements.Enums.QuantityEnum.QSamples;
+                            measurementParam.Quantity = FENROBEX.Data.Measurements.Enums.QuantityEnum.QSamples;
                         }
 
                     }
                     else
                     {
-                        measurementParam.Quantity = Data.Measurements.Enums.QuantityEnum.Default;
+                        measurementParam.Quantity = FENROBEX.Data.Measurements.Enums.QuantityEnum.Default;
                     }
                     doReturnParmToQsmaple = true;
                 }
                 else
                 {
                     FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter stdMeasurementParam = measurementParam as FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter;
-                    if (stdMeasurementParam!=null && stdMeasurementParam.Group==Data.Measurements.Enums.Group.MagPhaseNeg)
+                    if (stdMeasurementParam!=null && stdMeasurementParam.Group==FENROBEX.Data.Measurements.Enums.Group.MagPhaseNeg)
                     {
-                        measurementParam.Quantity = Data.Measurements.Enums.QuantityEnum.QSamples;
+                        measurementParam.Quantity = FENROBEX.Data.Measurements.Enums.QuantityEnum.QSamples;
                         doReturnParmToQsmaple = true;
                     }
                 }
@@ -376,32 +375,32 @@ namespace FENROBEX.Server.Managers.DataComposer
             // The tick count is divided by 1,000,000 before being converted to seconds. For
             // example, 2,000,000,000 ticks becomes a span of 2,000 ticks.
             double duration1 = new PQZTimeSpan(duration / 1000000).TotalSeconds;
-            measurementParam.SyncInterval = new Data.Measurements.SyncInterval(duration1);
+            measurementParam.SyncInterval = new FENROBEX.Data.Measurements.SyncInterval(duration1);
         }
-        private Data.Measurements.Statistics.RegularStatisticParameterValue BuildStatisticParameterFromData(FENROBEX.Data.Measurements.MeasurementParameterAndValues parameterAndValue, List<System.Tuple<PQZDateTime, PQZDateTime>> dataTimeStartEndVector, uint numOfRanges, float lowRange, float highRange,float lowPercentage,float highPercentage, bool findRangeAutomatic, bool includeFlagData, System.Collections.Generic.List<System.Tuple<TelroLor.PQZDateTime, TelroLor.PQZDateTime>> eventsStartAndEndTime)
+        private FENROBEX.Data.Measurements.Statistics.RegularStatisticParameterValue BuildStatisticParameterFromData(FENROBEX.Data.Measurements.MeasurementParameterAndValues parameterAndValue, List<System.Tuple<PQZDateTime, PQZDateTime>> dataTimeStartEndVector, uint numOfRanges, float lowRange, float highRange,float lowPercentage,float highPercentage, bool findRangeAutomatic, bool includeFlagData, System.Collections.Generic.List<System.Tuple<TelroLor.PQZDateTime, TelroLor.PQZDateTime>> eventsStartAndEndTime)
         {
             // Failed reads pass their status straight through, with no statistics.
-            if (parameterAndValue.Status != Data.Common.PQZStatus.Success)
+            if (parameterAndValue.Status != FENROBEX.Data.Common.PQZStatus.OK)
             {
-                return new Data.Measurements.Statistics.RegularStatisticParameterValue(parameterAndValue.MeasurementParameter, parameterAndValue.Status);
+                return new FENROBEX.Data.Measurements.Statistics.RegularStatisticParameterValue(parameterAndValue.MeasurementParameter, parameterAndValue.Status);
             }
 
-            Data.Measurements.Statistics.StatisticsMeasurementInfo statistics = new Data.Measurements.Statistics.StatisticsMeasurementInfo();
-            Data.Measurements.Statistics.StatisticsMeasurementInfo rangeStatistics = new Data.Measurements.Statistics.StatisticsMeasurementInfo();
+            FENROBEX.Data.Measurements.Statistics.StatisticsMeasurementInfo statistics = new FENROBEX.Data.Measurements.Statistics.StatisticsMeasurementInfo();
+            FENROBEX.Data.Measurements.Statistics.StatisticsMeasurementInfo rangeStatistics = new FENROBEX.Data.Measurements.Statistics.StatisticsMeasurementInfo();
             List<double> totalStatisticData = new List<double>();
             List<double> rangedStatisticData = new List<double>();
 
-            Data.Measurements.Enums.Group group;
-            Data.Measurements.StandardParameter.StandardMeasurementParameter booleenParam = parameterAndValue.MeasurementParameter as Data.Measurements.StandardParameter.StandardMeasurementParameter;
+            FENROBEX.Data.Measurements.Enums.Group group;
+            FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter booleenParam = parameterAndValue.MeasurementParameter as FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter;
             if (booleenParam != null)
             {
                 group = booleenParam.Group;
             }
             else
             {
-                group = Data.Measurements.Enums.Group.Other;
+                group = FENROBEX.Data.Measurements.Enums.Group.Other;
             }
-            var resultType = Data.Measurements.MeasurementParameterFactory.GetTypeFromGroup(group);
+            var resultType = FENROBEX.Data.Measurements.MeasurementParameterFactory.GetTypeFromGroup(group);
             // Both the events and the data intervals are walked in a single forward pass. This
             // assumes both are in ascending time order, and the event index never rewinds between
             // samples.
@@ -436,24 +435,24 @@ namespace FENROBEX.Server.Managers.DataComposer
                 }
 
                 float val;
-                Data.Common.Values.DataValueStatus status;
+                FENROBEX.Data.Common.Values.DataValueStatus status;
                 // Boolean groups store their values as bytes, and all other groups as floats. A
                 // value of any other runtime type makes tmpVal null.
-                if (resultType == Data.Configurations.Enums.FENROBEXType.Boolean)
+                if (resultType == FENROBEX.Data.Configurations.Enums.FENROBEXType.BOOL)
                 {
-                    Data.Common.Values.BaseDataValue<byte> tmpVal = parameterAndValue.MeasurementValues[i] as Data.Common.Values.BaseDataValue<byte>;
+                    FENROBEX.Data.Common.Values.BaseDataValue<byte> tmpVal = parameterAndValue.MeasurementValues[i] as FENROBEX.Data.Common.Values.BaseDataValue<byte>;
                     val = tmpVal.Value;
                     status = tmpVal.Status;
                 }
                 else
                 {
-                    Data.Common.Values.BaseDataValue<float> tmpVal = parameterAndValue.MeasurementValues[i] as Data.Common.Values.BaseDataValue<float>;
+                    FENROBEX.Data.Common.Values.BaseDataValue<float> tmpVal = parameterAndValue.MeasurementValues[i] as FENROBEX.Data.Common.Values.BaseDataValue<float>;
                     val = tmpVal.Value;
                     status = tmpVal.Status;
                 }
 
                 // Bad values are ignored entirely, even in the flagged counts.
-                if (status != Data.Common.Values.DataValueStatus.Bad)
+                if (status != FENROBEX.Data.Common.Values.DataValueStatus.Bad)
                 {
                     if (dataInFlagEvent)
                     {
@@ -547,8 +546,8 @@ namespace FENROBEX.Server.Managers.DataComposer
                 // turns the running sum into the mean.
                 statistics.AvgValue /=  statistics.Count;
                 statistics.StdDeviation = (float)FENROBEX.Data.MathProcessor.CalculationUtils.CalculateStdDev(totalStatisticData);
-                statistics.PercentageLowValue = (float)FENROBEX.Data.MathProcessor.CalculationUtils.Percentile(totalStatisticData, lowPercentage);
-                statistics.PercentageHighValue = (float)FENROBEX.Data.MathProcessor.CalculationUtils.Percentile(totalStatisticData, highPercentage);
+                statistics.PercentageLowValue = (float)FENROBEX.Data.MathProcessor.CalculationUtils.Percentile(totalStatisticData, lowPercentage, true);
+                statistics.PercentageHighValue = (float)FENROBEX.Data.MathProcessor.CalculationUtils.Percentile(totalStatisticData, highPercentage, true);
                 data = totalStatisticData;
             }
 
@@ -558,8 +557,8 @@ namespace FENROBEX.Server.Managers.DataComposer
             {
                 rangeStatistics.AvgValue /= rangeStatistics.Count;
                 rangeStatistics.StdDeviation = (float)FENROBEX.Data.MathProcessor.CalculationUtils.CalculateStdDev(rangedStatisticData);
-                rangeStatistics.PercentageLowValue = (float)FENROBEX.Data.MathProcessor.CalculationUtils.Percentile(rangedStatisticData, lowPercentage);
-                rangeStatistics.PercentageHighValue = (float)FENROBEX.Data.MathProcessor.CalculationUtils.Percentile(rangedStatisticData, highPercentage);
+                rangeStatistics.PercentageLowValue = (float)FENROBEX.Data.MathProcessor.CalculationUtils.Percentile(rangedStatisticData, lowPercentage, true);
+                rangeStatistics.PercentageHighValue = (float)FENROBEX.Data.MathProcessor.CalculationUtils.Percentile(rangedStatisticData, highPercentage, true);
                 data = rangedStatisticData;
             }
             else
@@ -569,17 +568,17 @@ namespace FENROBEX.Server.Managers.DataComposer
 
             //Calculate histogram
             List<uint> histogram = null;
-            Data.Measurements.Statistics.RegularStatisticParameterValue retVal;
+            FENROBEX.Data.Measurements.Statistics.RegularStatisticParameterValue retVal;
             // data is null only when no usable value was collected. The result is then reported as
             // partial data with no histogram.
             if (data != null)
             {
                 histogram = GetRangeData(numOfRanges, lowRange, highRange, data).ToList();
-                retVal = new Data.Measurements.Statistics.RegularStatisticParameterValue(parameterAndValue.MeasurementParameter, Data.Common.PQZStatus.Success, histogram, lowRange, highRange, statistics, rangeStatistics);
+                retVal = new FENROBEX.Data.Measurements.Statistics.RegularStatisticParameterValue(parameterAndValue.MeasurementParameter, FENROBEX.Data.Common.PQZStatus.OK, histogram, lowRange, highRange, statistics, rangeStatistics);
             }
             else
             {
-                retVal = new Data.Measurements.Statistics.RegularStatisticParameterValue(parameterAndValue.MeasurementParameter, Data.Common.PQZStatus.Bad_ValueOutOfRange_PartOfData, histogram, lowRange, highRange, statistics, rangeStatistics);
+                retVal = new FENROBEX.Data.Measurements.Statistics.RegularStatisticParameterValue(parameterAndValue.MeasurementParameter, FENROBEX.Data.Common.PQZStatus.Bad_ValueOutOfRange_PartOfData, histogram, lowRange, highRange, statistics, rangeStatistics);
             }
 
 
@@ -607,10 +606,10 @@ namespace FENROBEX.Server.Managers.DataComposer
 
             if (tmpSamplesCount >= maxPoints)
             {
-                return Data.Common.PQZStatus.Bad_NumberOfDataValues_ExceedsTheLimit;
+                return FENROBEX.Data.Common.PQZStatus.Bad_NumberOfDataValues_ExceedsTheLimit;
             }
 
-            return Data.Common.PQZStatus.Success;
+            return FENROBEX.Data.Common.PQZStatus.OK;
 
         }
 

@@ -38,9 +38,9 @@ namespace FENROBEX.Server.Managers.DataComposer
 		/// <param name="syncIntervalToUse">The sync interval to use for the DB data</param>
 		/// <param name="ILValueFromCompliance">The IL value from compliance</param>
 		/// <returns>The data record and the parameters that were synced from the DB</returns>
-		private async Task<Tuple<BaseDataRecord, Dictionary<MeasurementParameterBase, SyncInterval>>> BuildDataRecordAsync(DataRequestRecord requestRecord, SolsaVel localComp,
-			int maxNumberOfPointsForRequest, bool isTimeShiftRelevant, bool doUseHistoricalScheduler, bool isAllowDevideOfEnergy, DataProgress dataProgress,
-			SyncInterval syncIntervalToUse, bool ILValueFromCompliance)
+		private async Task<Tuple<BaseDataRecord, Dictionary<MeasurementParameterBase, SyncInterval>>> BuildDataRecordAsync(GetBaseDataRecord requestRecord, FENROBEXLocalComponent localComp,
+			int maxNumberOfPointsForRequest, bool isTimeShiftRelevant, bool doUseHistoricalScheduler, bool isAllowDevideOfEnergy, RequestProgress.RequestDataProgress dataProgress,
+			SyncInterval syncIntervalToUse, Dictionary<PhaseMeasurementEnum, double> ILValueFromCompliance)
 		{
 			// Timed for the whole build but never read before return; the elapsed value does not
 			// reach the caller.
@@ -89,7 +89,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 			if (requestRecord.TimeZoneID.HasValue)
 			{
 				string timeZoneName = null;
-				TimeZoneMapping.Instance.TryGetTimeZoneName(requestRecord.TimeZoneID.Value, ref timeZoneName);
+				TimeZoneMapping.Instance.TryGetTimeZoneName(requestRecord.TimeZoneID.Value, out timeZoneName);
 				timeZone = TimeZoneInfo.FindSystemTimeZoneById(timeZoneName);
 			}
 			// Raw requests skip cycle-type syncing; the binary-fallback branch below can also set
@@ -468,9 +468,9 @@ namespace FENROBEX.Server.Managers.DataComposer
 					// use.
 					if (hasAngleAndImpAmpParameters)
 					{
-						ResponseToSpecialParameter angleResponse = await HandleAngleAndImpAmpParametersWithDBData(requestRecord, localStartTime, localEndTime, startTime, endTime,
-							isTimeShiftRelevant, timeShift, localComp, syncDuration, isNeedSyncCycleType, finalEndTimeList, angleAndImpAmpParameters, noSyncNeeded,
-							doUseHistoricalScheduler, finalTimeList, lastEndTime, dataStatusArray, parametersContainer, timeZone);
+						ResponseToSpecialParameter angleResponse = await HandleAngleParameters(angleAndImpAmpParameters, localComp, startTime, endTime, finalTimeList, localStartTime, localEndTime,
+							requestRecord, finalEndTimeList, lastEndTime, noSyncNeeded, isNeedSyncCycleType, syncDuration, parametersContainer, dataStatusArray,
+							doUseHistoricalScheduler, isTimeShiftRelevant, timeShift, timeZone);
 						finalTimeList = angleResponse.finalTimeList;
 						lastEndTime = angleResponse.lastEndTime;
 						parametersContainer = angleResponse.parmatersContainer;
@@ -483,9 +483,9 @@ namespace FENROBEX.Server.Managers.DataComposer
 
 					if (hasDigitalIOParameters)
 					{
-						ResponseToSpecialParameter digitalIOResponse = await HandleDigitalIOParametersWithDBData(requestRecord, localStartTime, localEndTime, startTime, endTime,
-							isTimeShiftRelevant, timeShift, localComp, syncDuration, isNeedSyncCycleType, finalEndTimeList, digitalIOParameters, noSyncNeeded,
-							doUseHistoricalScheduler, finalTimeList, lastEndTime, dataStatusArray, parametersContainer, timeZone);
+						ResponseToSpecialParameter digitalIOResponse = await HandleDigitalVirtualParameters(digitalIOParameters, localComp, startTime, endTime, finalTimeList, localStartTime, localEndTime,
+							requestRecord, finalEndTimeList, lastEndTime, noSyncNeeded, isNeedSyncCycleType, syncDuration, parametersContainer, dataStatusArray,
+							doUseHistoricalScheduler, isTimeShiftRelevant, timeShift, timeZone);
 						finalTimeList = digitalIOResponse.finalTimeList;
 						lastEndTime = digitalIOResponse.lastEndTime;
 						parametersContainer = digitalIOResponse.parmatersContainer;
@@ -526,9 +526,9 @@ namespace FENROBEX.Server.Managers.DataComposer
 
 			if (demandParameters.Count > 0)
 			{
-				Tuple<List<long>, List<long>, long, MeasurementParameterAndValuesContainer> demandResult = await CreateDataForDemandParameters(localStartTime, localEndTime, startTime, endTime,
-					timeShift, demandParameters, finalTimeList, finalEndTimeList, noSyncNeeded, requestRecord.WhishedPoints, localComp, requestRecord.UTCOffset,
-					requestRecord.IsMondayStartOfWeek, isNeedSyncCycleType, syncDuration, parametersContainer, timeZone);
+				Tuple<List<long>, List<long>, long, MeasurementParameterAndValuesContainer> demandResult = await BuildTimeListForEnergyCaseAndDemandNotClculatedInDBWithReqInDemandClc(localComp, localStartTime, localEndTime,
+					demandParameters, parametersContainer, timeShift, syncDuration, startTime, endTime, noSyncNeeded, finalTimeList, finalEndTimeList,
+					requestRecord.WhishedPoints, timeZone, requestRecord.UTCOffset, requestRecord.IsMondayStartOfWeek);
 				// Demand results set the timeline only when nothing before produced one.
 				if (finalTimeList == null || finalTimeList.Count == 0)
 				{
@@ -545,15 +545,15 @@ namespace FENROBEX.Server.Managers.DataComposer
 				noSyncNeeded, requestRecord.WhishedPoints, localComp, requestRecord.UTCOffset, requestRecord.IsMondayStartOfWeek, isNeedSyncCycleType, syncDuration,
 				parametersContainer, ILValueFromCompliance, timeZone);
 
-			Tuple<MeasurementParameterAndValuesContainer, List<MeasurementParameterBase>> tddResult = await CreateDataForTDDParameters(localStartTime, localEndTime, startTime, endTime,
-				timeShift, requestRecord, localComp, finalTimeList, finalEndTimeList, isNeedSyncCycleType, syncDuration, noSyncNeeded, tddParameters, parametersContainer,
-				wantedParameters, ILValueFromCompliance, timeZone);
+			Tuple<MeasurementParameterAndValuesContainer, List<MeasurementParameterBase>> tddResult = await GenerateGenericTDDByRMS(tddParameters, localComp, localStartTime, localEndTime,
+				timeShift, requestRecord, isNeedSyncCycleType, syncDuration, ILValueFromCompliance, timeZone, parametersContainer, finalTimeList,
+				wantedParameters);
 			parametersContainer = tddResult.Item1;
 			wantedParameters = tddResult.Item2;
 
-			Tuple<MeasurementParameterAndValuesContainer, List<MeasurementParameterBase>> hddResult = await CreateDataForHDDParameters(localStartTime, localEndTime, startTime, endTime,
-				timeShift, requestRecord, localComp, finalTimeList, finalEndTimeList, isNeedSyncCycleType, syncDuration, noSyncNeeded, hddParameters, parametersContainer,
-				wantedParameters, ILValueFromCompliance, timeZone);
+			Tuple<MeasurementParameterAndValuesContainer, List<MeasurementParameterBase>> hddResult = await HandleVoltageDipGenerateParameters(hddParameters, localComp, localStartTime, localEndTime,
+				timeShift, requestRecord, isNeedSyncCycleType, syncDuration, ILValueFromCompliance, timeZone, parametersContainer, finalTimeList,
+				wantedParameters);
 			parametersContainer = hddResult.Item1;
 			wantedParameters = hddResult.Item2;
 

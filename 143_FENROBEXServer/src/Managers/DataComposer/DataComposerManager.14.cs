@@ -31,7 +31,7 @@ using TelroLor;
 namespace FENROBEX.Server.Managers.DataComposer
 {
     #region  Class DataComposerManager
-    public partial class DataComposerManager : FENROBEXService
+    public partial class DataComposerManager : FENROBEX.Service.FENROBEXService
     {
         #region  BuildTimeListForEnergyCase
 
@@ -161,7 +161,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     new GetBaseDataRecord(localComp.CompGuid, energyStartTimeAfterShift,
                         energyEndTimeAfterShift,
                         energyRequestParameters.ToList(),
-                        CalculationTypeEnum.BaseRequest));
+                        CalculationTypeEnum.BaseRequest), false, false);
                 energyRecordArray[i] = baseDataRecordAndSyncIntervalByParameterTuple.Item1;
                 energyStartTimeAfterShift += energyInterval;
             }
@@ -417,7 +417,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         SynchronizeUtils.SyncDataOverlapCase(
                             valuesOfDemandCalcParametersByDemandParameter[standardMeasurementParameter],
                             startTimeList, endTimeList, syncDuration, finalStartTimeList,
-                            finalEndTimeList, ref syncValueList, ref wasThereSkippedSamples);
+                            finalEndTimeList, ref syncValueList, out wasThereSkippedSamples);
 
                         PQZStatus status =
                             demandCalcParametersStatusByDemandParameter[standardMeasurementParameter];

@@ -16,6 +16,7 @@ using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements.Utils;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
+using FENROBEX.Server.Components;
 using FENROBEX.Service;
 using System;
 using System.Collections.Generic;
@@ -34,22 +35,16 @@ namespace FENROBEX.Server.Managers.DataComposer
         /// Calculates the load current of each parameter's feeder, from a fixed configured value,
         /// a compliance value or the currents at the monthly maximum demand intervals
         /// </summary>
-        private async Task<MeasurementParameterAndValuesContainer> 
-            LoadValuesDirectlyFromEventsForMeasurementVisualizationAsync(List<StandardMeasurementParameter> ILParameters,
-                                                                         IServerCompObjects ILCompObject,
-                                                                         long startTimeOriginal,
-                                                                         long endTimeOriginal,
-                                                                         long startTimeAfterShift,
-                                                                         long endTimeAfterShift,
-                                                                         Dictionary<StandardParameter,
-                                                                         Dictionary<PhaseMeasurementEnum, SynchCalculation>> selectedOptimallyRecord = null,
-                                                                         Dictionary<StandardParameter, double?> selectedOptimallyDaa = null,
-                                                                         StandardParameter standardAggParameter = null, 
-                                                                         List<MeasurementParameterBase> ListBaseAggregatedParam = null)
+        private async Task<MeasurementParameterAndValuesContainer> CreateDataForILParameters(long startTimeOriginal,
+            long endTimeOriginal, long startTimeAfterShift, long endTimeAfterShift, long timeShift, 
+            List<StandardMeasurementParameter> ILParameters, List<long> finalStartTimeList,
+            List<long> finalEndTimeList, bool noSyncNeeded, int wishNumOfPoints, FENROBEXLocalComponent ILCompObject, 
+            long clientUTCOffset, bool isMondayStartOfWeek, bool isNeededCycleTypeSync, PQZTimeSpan syncDuration, 
+            MeasurementParameterAndValuesContainer parmatersContainer, 
+            Dictionary<PhaseMeasurementEnum, double> ILValueFromCompliance, TimeZoneInfo timeZoneInfo = null)
         {
             // There is one entry per input parameter, keyed by the original parameter. Its status
             // is Valid with one float value, or NonDetermine with null values.
-            MeasurementParameterAndValuesContainer parmatersContainer = new MeasurementParameterAndValuesContainer();
 
             Dictionary<uint, TopologyEnum> feederTopologyWaveFormCache = new Dictionary<uint, TopologyEnum>();
             foreach (var il in ILParameters)
@@ -88,7 +83,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 
                 NetworkFeederConfiguration ilCalcTypeConfig = new NetworkFeederConfiguration(StandardConfigurationEnum.MG_IL_CALC_TYPE,
                                                                                              FENROBEXType.BYTE,
-                                                                                             feederParam.FeederNumber);
+                                                                                             feederParam.FeederNumber, false);
 
                 if (ILCompObject.TryGetLastConfiguration(ilCalcTypeConfig, out byte ilCalcTypeSBte))
                     calcType = (ILCalcTypeEnum)ilCalcTypeSBte;
@@ -100,7 +95,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 {
                     NetworkFeederConfiguration fixedILConfig = new NetworkFeederConfiguration(StandardConfigurationEnum.MG_FIXED_CURRENT_VALUE,
                                                                                               FENROBEXType.FLOAT,
-                                                                                              feederParam.FeederNumber);
+                                                                                              feederParam.FeederNumber, false);
 
                     if (ILCompObject.TryGetLastConfiguration(fixedILConfig, out float ilFixedFLT))
                         parmatersContainer.Add(il,
@@ -303,8 +298,8 @@ namespace FENROBEX.Server.Managers.DataComposer
                     GetBaseDataRecord getBaseDataRc = new GetBaseDataRecord(ILCompObject.CompGuid,
                                                                             firstMonthToCheckDt.TicksTelroLor,
                                                                             monthUpDt.TicksTelroLor,
-                                                                            sumAvgList);
-                    var currentRcCrm = await GetDataAsync(getBaseDataRc);
+                                                                            sumAvgList, CalculationTypeEnum.BaseRequest);
+                    var currentRcCrm = await GetDataAsync(getBaseDataRc, false, false);
                     var currentRc = currentRcCrm.Item1;
                     // This pass needs the summed demand series for the month. From it, it finds
                     // the peak-demand interval. maxTime is the start of that interval and
@@ -319,8 +314,8 @@ namespace FENROBEX.Server.Managers.DataComposer
                     GetBaseDataRecord getBaseDataRc2 = new GetBaseDataRecord(ILCompObject.CompGuid,
                                                                              maxTime.TicksTelroLor,
                                                                              lastInterval.TicksTelroLor,
-                                                                             ilParamListForAlgo);
-                    var currentRc2Crm = await GetDataAsync(getBaseDataRc2);
+                                                                             ilParamListForAlgo, CalculationTypeEnum.BaseRequest);
+                    var currentRc2Crm = await GetDataAsync(getBaseDataRc2, false, false);
                     var currentRc2 = currentRc2Crm.Item1;
                     // A month adds a value only if CalcAvgRMSValue succeeds on the records from
                     // the peak interval. A failure moves to the next month and adds nothing.
@@ -368,8 +363,8 @@ namespace FENROBEX.Server.Managers.DataComposer
                     GetBaseDataRecord getBaseDataRc = new GetBaseDataRecord(ILCompObject.CompGuid,
                                                                             startMonthTicks,
                                                                             endMonthTicks,
-                                                                            sumAvgList);
-                    var currentRcCrm = await GetDataAsync(getBaseDataRc);
+                                                                            sumAvgList, CalculationTypeEnum.BaseRequest);
+                    var currentRcCrm = await GetDataAsync(getBaseDataRc, false, false);
                     var currentRc = currentRcCrm.Item1;
                     // A null record or no peak found means the fallback cannot determine a value,
                     // so the parameter is NonDetermine.
@@ -384,8 +379,8 @@ namespace FENROBEX.Server.Managers.DataComposer
                     GetBaseDataRecord getBaseDataRc2 = new GetBaseDataRecord(ILCompObject.CompGuid,
                                                                              maxTime.TicksTelroLor,
                                                                              lastInterval.TicksTelroLor,
-                                                                             ilParamListForAlgo);
-                    var currentRc2Crm = await GetDataAsync(getBaseDataRc2);
+                                                                             ilParamListForAlgo, CalculationTypeEnum.BaseRequest);
+                    var currentRc2Crm = await GetDataAsync(getBaseDataRc2, false, false);
                     var currentRc2 = currentRc2Crm.Item1;
                     // The fallback value is stored on its own, without averaging, because only one
                     // month was searched.

@@ -78,7 +78,7 @@ namespace FENROBEX.Server.Managers.DataComposer
             var fiels = new List<MeasurementParameterBase>()
                     {
                         new NetworkFeederMeasurementParameter(1, 0, 0, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.AllPhases,
-                        (Group)FENROBEX.Data.Measurements.Enums.Group.Voltage, digitalVirtualParams.First().SyncInterval, FENROBEX.Data.Measurements.Enums.CalculationBase.Left, FENROBEX.Data.Measurements.Enums.QuantityEnum.AC)
+                        (Group)FENROBEX.Data.Measurements.Enums.Group.Voltage, digitalVirtualParams.First().SyncInterval, FENROBEX.Data.Measurements.Enums.CalculationBase.Left, FENROBEX.Data.Measurements.Enums.QuantityEnum.AC, FENROBEX.Data.Measurements.Enums.AvgCalculationType.RMS)
                     };
 
 
@@ -88,7 +88,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 
 
             // Sync is disabled so the timestamps come back as recorded, not moved onto the grid.
-            var rvmsData = await GetDataAsync(record, masterDisable: false, disableSync: true);
+            var rvmsData = await GetDataAsync(record, doUseHistoricalScheduler, isTimeShiftRelevant);
 
 
 
@@ -100,10 +100,10 @@ namespace FENROBEX.Server.Managers.DataComposer
             var index = 0;
 
 
-            while (first.MeasurementValues[index].Status == DataValueStatus.NaNEmpty) index++;
+            while ((first.MeasurementValues[index] as IValueStatus)?.Status == DataValueStatus.NaNEmpty) index++;
             startTimeExists = vmsData.DataTimeStamps[index].TicksTelroLor;
             index = first.MeasurementValues.Count - 1;
-            while (first.MeasurementValues[index].Status == DataValueStatus.NaNEmpty) index--;
+            while ((first.MeasurementValues[index] as IValueStatus)?.Status == DataValueStatus.NaNEmpty) index--;
             endTimeExists = vmsData.DataTimeStamps[index].TicksTelroLor;
 
 
@@ -114,7 +114,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 
                 List<SyncAction> syncActionList = new List<SyncAction>();
                 // One sync action is shared by every slot of this parameter.
-                var syncAction = SynchronizeUtils.InitSyncActionParameter(digitalParameter, true, noSyncNeeded: true);
+                var syncAction = SynchronizeUtils.InitSyncActionParameter(digitalParameter, true, true);
                 syncActionList.Add(syncAction);
 
                 if (finalTimeList.Count > 0)
@@ -315,7 +315,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 
                 // The synced slots are converted with this parameter's own group and added to the
                 // shared container.
-                var translate = dbparameter.ConvertDataToListOfBaseValues(digitalParameter.Group, tmpSyncValueList, syncAction, digitalParameter);
+                var translate = dbparameter.ConvertDataToListOfBaseValues(digitalParameter.Group, tmpSyncValueList, syncAction, digitalParameter, false);
                 parmatersContainer.Add(digitalParameter, translate);
             }
 

@@ -36,7 +36,7 @@ using FENROBEX.Data.Measurements.CustomParameter;
 
 namespace FENROBEX.Server.Managers.DataComposer
 {
-    public partial class DataComposerManager : FENROBEXService
+    public partial class DataComposerManager : FENROBEX.Service.FENROBEXService
     {
         /// <summary>
         /// Computes statistic distributions for the requested parameters and appends one
@@ -64,7 +64,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 ConfigurationParameterAndValue lastTimeShift =
                     cmp.GetLastConfiguration(StandardConfigurationEnum.GlobalSynchronizeTime);
 
-                if (lastTimeShift != null && ((IDConfigurationParameterBase)lastTimeShift).Status == PQZStatus.OK)
+                if (lastTimeShift != null && lastTimeShift.Status == PQZStatus.OK)
                 {
                     if (lastTimeShift.ConfigurationValue is FENROBEXValue<long> timeShiftValue
                     )
@@ -84,8 +84,8 @@ namespace FENROBEX.Server.Managers.DataComposer
 
             // Parameters are grouped by unit so each unit gets its own container. That container
             // holds the loaded values used to find the auto-detected ranges.
-            Dictionary<UnitsEnum, List<Measurements.MeasurementParameterBase>> paramToLoad =
-                new Dictionary<UnitsEnum, List<Measurements.MeasurementParameterBase>>();
+            Dictionary<UnitsEnum, List<FENROBEX.Data.Measurements.MeasurementParameterBase>> paramToLoad =
+                new Dictionary<UnitsEnum, List<FENROBEX.Data.Measurements.MeasurementParameterBase>>();
             // One timestamp list is kept per calculation base. It is filled from the first load of
             // that base and reused for the event-flag check of every parameter with the same base.
             Dictionary<CalculationBase, List<PQZDateTime>> cacheDataTimestamp =
@@ -111,7 +111,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     if (requestRecord.AutoDetectRange)
                     {
                         UnitsEnum unit;
-                        List<Measurements.MeasurementParameterBase> parameters;
+                        List<FENROBEX.Data.Measurements.MeasurementParameterBase> parameters;
                         // Network-feeder parameters take their unit from group, base and phase.
                         // Channel parameters also use the channel's CT/PT/VT type for the window
                         // when one is configured, and fall back to group and base alone otherwise.
@@ -126,7 +126,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 
                             IDConfigurationsSortedByTime<BaseValue> channelType = cmp.GetChannelConfigurationByTime(
                                 chp.ChannelNumber, StandardConfigurationEnum.CT_PT_VT_Type,
-                                Data.Configurations.Enums.FENROBEXType.Channel, startTime, endTime);
+                                FENROBEX.Data.Configurations.Enums.FENROBEXType.Channel, startTime, endTime);
                             if (null != channelType)
                             {
                                 ChannelTypeEnum channelTypeEnum =
@@ -154,7 +154,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     // Custom parameters are grouped by the unit name stored in their details. A
                     // name that does not parse as a UnitsEnum leaves the parameter out of range
                     // detection, so it later takes the request's own LowRange and HighRange.
-                    if (stp.Parameter is Measurements.CustomParameter.CustomMeasurementParameter cmp1)
+                    if (stp.Parameter is FENROBEX.Data.Measurements.CustomParameter.CustomMeasurementParameter cmp1)
                     {
                         if (stp.Parameter.CalcultionBase == CalculationBase.Cycle ||
                             stp.Parameter.CalcultionBase == CalculationBase.Machine02Sec ||
@@ -167,7 +167,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 
                         if (Enum.TryParse(cmp1.Details.Units.Name, out UnitsEnum unit))
                         {
-                            List<Measurements.MeasurementParameterBase> parameters;
+                            List<FENROBEX.Data.Measurements.MeasurementParameterBase> parameters;
                             if (!paramToLoad.TryGetValue(unit, out parameters))
                             {
                                 parameters = new List<MeasurementParameterBase>();
@@ -200,10 +200,10 @@ namespace FENROBEX.Server.Managers.DataComposer
             Dictionary<MeasurementParameterBase, SyncInterval> dataParametersSyncInterval =
                 new Dictionary<MeasurementParameterBase, SyncInterval>();
 
-            foreach (KeyValuePair<UnitsEnum, List<Measurements.MeasurementParameterBase>> item in paramToLoad)
+            foreach (KeyValuePair<UnitsEnum, List<FENROBEX.Data.Measurements.MeasurementParameterBase>> item in paramToLoad)
             {
-                Measurements.MeasurementParameterAndValuesContainer container =
-                    new Measurements.MeasurementParameterAndValuesContainer();
+                FENROBEX.Data.Measurements.MeasurementParameterAndValuesContainer container =
+                    new FENROBEX.Data.Measurements.MeasurementParameterAndValuesContainer();
                 // Int64.MaxValue means the base calculation duration for this unit group has not
                 // been set yet.
                 long baseCalcDuration = Int64.MaxValue;
@@ -231,7 +231,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         parametersToLoad, calculationType, 0, long.MinValue,
                         null, false, null, false, false, FlaggingApproachEnum.IfAnyIsFlagged, true);
                     Tuple<BaseDataRecord, Dictionary<MeasurementParameterBase, SyncInterval>> tmp =
-                        await GetDataAsync(dataRecord, false);
+                        await GetDataAsync(dataRecord, false, false);
                     BaseDataRecord baseDataRecord = tmp.Item1;
                     if (baseDataRecord.MeasurementContainer.Count > 0)
                     {
@@ -290,7 +290,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                                             parametersToLoad1, calculationType, 0, long.MinValue,
                                             null, false, null, false, false, FlaggingApproachEnum.IfAnyIsFlagged, true);
                                     Tuple<BaseDataRecord, Dictionary<MeasurementParameterBase, SyncInterval>> tt =
-                                        await GetDataAsync(dataRecord, false);
+                                        await GetDataAsync(dataRecord, false, false);
                                     baseDataRecord = tt.Item1;
                                     foreach (KeyValuePair<MeasurementParameterBase, SyncInterval>
                                         loadedParameterSyncInterval in tt.Item2)
@@ -454,343 +454,5 @@ namespace FENROBEX.Server.Managers.DataComposer
                 statisticsParamsValue.Add(statisticsParameterValue);
             }
         }
-
-        #region WaveCycle Statistics Parameters
-
-        /// <summary>
-        /// Builds waveform-cycle statistics matrices for each requested standard parameter and
-        /// appends one WaveCycStatisticParameterValue per parameter, in input order.
-        /// </summary>
-        private async Task LoadWaveCycStatisticParameterValues(GetStatisticsRecord requestRecord, bool isTimeShiftRelevant,
-            List<StandardMeasurementParameter> waveCycStatisticsParameters,
-            List<StatisticsParameterValue> statisticsParamsValue)
-        {
-            long startTime = requestRecord.StartTime.TicksTelroLor;
-            long endTime = requestRecord.EndTime.TicksTelroLor;
-
-            FENROBEXPhysicalComponent cmp =
-                SolsaVelsManager.Instance.GetPhysicalComponent(requestRecord.ObjectID.Value);
-
-            // This applies the same clock-offset shift as LoadStatisticParameterValues.
-            if (isTimeShiftRelevant)
-            {
-                ConfigurationParameterAndValue lastTimeShift =
-                    cmp.GetLastConfiguration(StandardConfigurationEnum.GlobalSynchronizeTime);
-
-                if (lastTimeShift != null && ((IDConfigurationParameterBase) lastTimeShift).Status == PQZStatus.OK)
-                {
-                    if (lastTimeShift.ConfigurationValue is FENROBEXValue<long> timeShiftValue
-                    )
-                    {
-                        startTime += timeShiftValue.Value;
-                        endTime += timeShiftValue.Value;
-                    }
-                }
-            }
-
-            Dictionary<StandardMeasurementParameter, WaveformCycleStatisticsMatrix> waveCyclesDataMatrices =
-                new Dictionary<StandardMeasurementParameter, WaveformCycleStatisticsMatrix>();
-
-            Dictionary<StandardMeasurementParameter, WaveformCycleStatisticsMatrix>
-                waveCycleStatisticsDataMatricesForDataComposer = new Dictionary<StandardMeasurementParameter, WaveformCycleStatisticsMatrix>();
-
-            // Matrices from the computation step are read as Average and later sent on with this
-            // calculation type.
-            CalculationTypeEnum waveCycleCalculationType = CalculationTypeEnum.Average;
-            MeasurementParameterBase waveCyclesMeasurementParameter = null;
-
-            //Prepared calculation measurementParam matrices statistics beans (Only for parameters with new-SyncInterval)
-            //Old-SyncInterval params are processed during flag Engine processing
-            foreach (StandardMeasurementParameter standardMeasurementParameter in waveCycStatisticsParameters)
-            {
-                // Parameters whose synced resolution differs from their stored interval kind are
-                // computed here. The others have no entry in waveCyclesDataMatrices.
-                SyncInterval waveCycleResolution =
-                    SyncInterval.GetSyncInterval(standardMeasurementParameter.SyncInterval.TimeIntervalInSec, true);
-                if (waveCycleResolution.SyncIntervalEnum != (IntervalSynchronized) standardMeasurementParameter.SyncInterval.SyncIntervalEnum)
-                {
-                    // Only one clone is kept in this variable. When several parameters qualify,
-                    // the last one overwrites the earlier ones, and every data object below and
-                    // every result lookup then uses that last clone.
-                    waveCyclesMeasurementParameter = standardMeasurementParameter.Clone() as MeasurementParameterBase;
-                    waveCyclesMeasurementParameter.SyncInterval = waveCycleResolution;
-                    waveCycleStatisticsDataMatricesForDataComposer[standardMeasurementParameter] = null;
-                    if (standardMeasurementParameter is NetworkFeederMeasurementParameter network)
-                    {
-                        waveCycleStatisticsDataMatricesForDataComposer[standardMeasurementParameter] =
-                            new WaveformCycleStatisticsMatrix(network.Phase, null);
-                    }
-                    else
-                    {
-                        ChannelMeasurementParameter chp = standardMeasurementParameter as ChannelMeasurementParameter;
-                        waveCycleStatisticsDataMatricesForDataComposer[standardMeasurementParameter] =
-                            new WaveformCycleStatisticsMatrix(null, chp.ChannelNumber);
-                    }
-                }
-            }
-
-            if (waveCycleStatisticsDataMatricesForDataComposer.Count > 0)
-            {
-                List<MathProcessorDataObject> dataComposerFileDataObjects =
-                    new List<MathProcessorDataObject>();
-                foreach (StandardMeasurementParameter standardMeasurementParameter in waveCycleStatisticsDataMatricesForDataComposer.Keys)
-                {
-                    // For Angle parameters that are not Phasor, the Phasor copy is computed as
-                    // Maximum and as Minimum into an AngleDisplay parameter. Those bounds are
-                    // merged with the cycle average below.
-                    if (standardMeasurementParameter.Group == Group.Angle && standardMeasurementParameter.CalcultionBase != CalculationBase.Phasor)
-                    {
-                        MeasurementParameterBase measurementParameterCopy = standardMeasurementParameter.Clone() as MeasurementParameterBase;
-                        measurementParameterCopy.CalcultionBase = CalculationBase.Phasor;
-                        StandardMeasurementParameter angleDisplayParameter = new StandardMeasurementParameter(Group.AngleDisplay,
-                            standardMeasurementParameter.CalcultionBase, standardMeasurementParameter.SyncInterval);
-
-                        if (standardMeasurementParameter is NetworkFeederMeasurementParameter network)
-                        {
-                            var feederParam = measurementParameterCopy as NetworkFeederMeasurementParameter;
-                            NetworkFeederMeasurementParameter feederDisplayParam = new NetworkFeederMeasurementParameter(Group.AngleDisplay,
-                                standardMeasurementParameter.CalcultionBase, standardMeasurementParameter.SyncInterval,
-                                feederParam.Phase);
-                            dataComposerFileDataObjects.Add(new MathProcessorDataObject(measurementParameterCopy, startTime, endTime, feederParam.Phase, feederDisplayParam, CalculationTypeEnum.Maximum));
-                            dataComposerFileDataObjects.Add(new MathProcessorDataObject(measurementParameterCopy, startTime, endTime, feederParam.Phase, feederDisplayParam, CalculationTypeEnum.Minimum));
-                        }
-                        else
-                        {
-                            ChannelMeasurementParameter chParam = measurementParameterCopy as ChannelMeasurementParameter;
-                            ChannelMeasurementParameter chDisplayParam = new ChannelMeasurementParameter(Group.AngleDisplay,
-                                standardMeasurementParameter.CalcultionBase, standardMeasurementParameter.SyncInterval,
-                                chParam.ChannelNumber);
-                            dataComposerFileDataObjects.Add(new MathProcessorDataObject(measurementParameterCopy, startTime, endTime, chParam.ChannelNumber, chDisplayParam, CalculationTypeEnum.Maximum));
-                            dataComposerFileDataObjects.Add(new MathProcessorDataObject(measurementParameterCopy, startTime, endTime, chParam.ChannelNumber, chDisplayParam, CalculationTypeEnum.Minimum));
-
-                        }
-                    }
-                    dataComposerFileDataObjects.Add(new MathProcessorDataObject(waveCyclesMeasurementParameter, startTime, endTime, 
-                        waveCycleStatisticsDataMatricesForDataComposer[standardMeasurementParameter], waveCycleCalculationType));
-                }
-
-                var computedResult = await ComputeMathProcessorDataObject(cmp,
-                                                                                    dataComposerFileDataObjects,
-                                                                                    startTime,
-                                                                                    endTime,
-                                                                                    false,
-                                                                                    false,
-                                                                                    false,
-                                                                                    getFftDataType: false,
-                                                                                    dataType: default(DataType));
-
-
-                // Only the first computed result set is read.
-                Dictionary<StandardMeasurementParameter, IComputedSignal> cyclicsData = computedResult.Item2[0];
-                foreach (StandardMeasurementParameter standardMeasurementParameter in waveCycleStatisticsDataMatricesForDataComposer.Keys)
-                {
-                    SyncInterval waveCycleResolution =SyncInterval.GetSyncInterval(standardMeasurementParameter.SyncInterval.TimeIntervalInSec, true);
-
-                    if (cyclicsData.TryGetValue(waveCyclesMeasurementParameter as StandardMeasurementParameter,
-                        out IComputedSignal cycData) && null != cycData)
-                    {
-                        waveCyclesDataMatrices[standardMeasurementParameter] =
-                            cycData.GetDataAs<WaveformCycleStatisticsMatrix>(CalculationTypeEnum.Average);
-                        waveCyclesDataMatrices[standardMeasurementParameter].SyncInterval = waveCycleResolution;
-
-                    }
-
-                    if (standardMeasurementParameter.Group == Group.Angle && standardMeasurementParameter.CalcultionBase != CalculationBase.Phasor)
-                    {
-                        WaveformCycleStatisticsMatrix anglesCyclesData = null;
-                        if (cyclicsData.TryGetValue(new StandardMeasurementParameter(Group.AngleDisplay, standardMeasurementParameter.CalcultionBase,
-                            standardMeasurementParameter.SyncInterval)
-                            , out IComputedSignal anglesData) && null != anglesData)
-                        {
-                            anglesCyclesData = anglesData.GetDataAs<WaveformCycleStatisticsMatrix>(CalculationTypeEnum.Average);
-                        }
-
-                        if (anglesCyclesData != null)
-                        {
-                            WaveformCycleStatisticsMatrix waveformCycleMatrix = waveCycleStatisticsDataMatricesForDataComposer[standardMeasurementParameter];
-
-                            // Each cell merges the angle Minimum, the angle Maximum and the cycle
-                            // Average. An Invalid minimum or maximum falls back to the angle
-                            // Average first. This index step assumes the angle matrix and the
-                            // cycle matrix have the same shape as the matrix prepared for this
-                            // parameter.
-                            for (int ii = 0; ii < waveCycleStatisticsDataMatricesForDataComposer[standardMeasurementParameter].CalculationResults.Count; ii++)
-                            {
-                                for (int jj = 0; jj < waveformCycleMatrix.CalculationResults[ii].Count; jj++)
-                                {
-                                    Data.Common.Values.BaseDataValue<float> u0 =
-                                        anglesCyclesData.CalculationResults[ii][jj][CalculationTypeEnum.Minimum] as
-                                            Data.Common.Values.BaseDataValue<float>;
-                                    if (u0.Status == DataValueStatus.Invalid)
-                                    {
-                                        u0 =
-                                            anglesCyclesData.CalculationResults[ii][jj][CalculationTypeEnum.Average] as
-                                                Data.Common.Values.BaseDataValue<float>;
-                                    }
-
-                                    Data.Common.Values.BaseDataValue<float> u1 =
-                                        anglesCyclesData.CalculationResults[ii][jj][CalculationTypeEnum.Maximum] as
-                                            Data.Common.Values.BaseDataValue<float>;
-                                    if (u1.Status == DataValueStatus.Invalid)
-                                    {
-                                        u1 =
-                                            anglesCyclesData.CalculationResults[ii][jj][CalculationTypeEnum.Average] as
-                                                Data.Common.Values.BaseDataValue<float>;
-                                    }
-
-                                    Data.Common.Values.BaseDataValue<float> u =
-                                        waveCyclesDataMatrices[standardMeasurementParameter].CalculationResults[ii][jj][
-                                            CalculationTypeEnum.Average] as Data.Common.Values.BaseDataValue<float>;
-
-                                    // When both bounds are still Invalid, the cell is written with
-                                    // the Invalid bounds around the cycle average.
-                                    if (u1.Status == DataValueStatus.Invalid && u0.Status == DataValueStatus.Invalid)
-                                    {
-                                        waveCyclesDataMatrices[standardMeasurementParameter].CalculationResults[ii][jj][
-                                            CalculationTypeEnum.Minimum] = u0;
-                                        waveCyclesDataMatrices[standardMeasurementParameter].CalculationResults[ii][jj][
-                                            CalculationTypeEnum.Average] = u;
-                                        waveCyclesDataMatrices[standardMeasurementParameter].CalculationResults[ii][jj][
-                                            CalculationTypeEnum.Maximum] = u1;
-                                    }
-                                    else if (u0.Status == DataValueStatus.Invalid && u.Status == DataValueStatus.Valid)
-                                    {
-                                        Data.Common.Values.BaseDataValue<float> uAvg = new Data.Common.Values.BaseDataValue<float>(u.TimeStamp, TimestampSourceType.Storage, DataValueStatus.Invalid);
-                                        Data.Common.Values.BaseDataValue<float> uMax = new Data.Common.Values.BaseDataValue<float>(u.TimeStamp, TimestampSourceType.Storage, DataValueStatus.Invalid);
-                                        if (u.Value < u1.Value)
-                                        {
-                                            uMax = u1;
-                                            uAvg = u;
-                                        }
-                                        else if (u.Value > u1.Value)
-                                        {
-                                            uMax = u;
-                                            uAvg = u1;
-                                        }
-
-                                        waveCyclesDataMatrices[standardMeasurementParameter].CalculationResults[ii][jj][
-                                                CalculationTypeEnum.Minimum] = new Data.Common.Values.BaseDataValue<float>(
-                                                    u.TimeStamp, TimestampSourceType.Storage, DataValueStatus.Invalid);
-                                        waveCyclesDataMatrices[standardMeasurementParameter].CalculationResults[ii][jj][
-                                            CalculationTypeEnum.Average] = uAvg;
-                                        waveCyclesDataMatrices[standardMeasurementParameter].CalculationResults[ii][jj][
-                                            CalculationTypeEnum.Maximum] = uMax;
-                                    }
-                                    else if (u0.Status == DataValueStatus.Invalid)
-                                    {
-                                        continue;
-                                    }
-                                    else
-                                    {
-                                        // The three values are sorted into min, middle and max,
-                                        // with the value objects kept so their timestamps and
-                                        // status carry over. For example, u0=170, u1=-170, u=5
-                                        // gives Min=-170, Average=5, Max=170.
-                                        float min = Math.Min(u0.Value, Math.Min(u1.Value, u.Value));
-                                        float max = Math.Max(u0.Value, Math.Max(u1.Value, u.Value));
-
-                                        Data.Common.Values.BaseDataValue<float> uMin = new Data.Common.Values.BaseDataValue<float>(u0.TimeStamp, TimestampSourceType.Storage, DataValueStatus.Invalid);
-                                        Data.Common.Values.BaseDataValue<float> uAvg = new Data.Common.Values.BaseDataValue<float>(u.TimeStamp, TimestampSourceType.Storage, DataValueStatus.Invalid);
-                                        Data.Common.Values.BaseDataValue<float> uMax = new Data.Common.Values.BaseDataValue<float>(u1.TimeStamp, TimestampSourceType.Storage, DataValueStatus.Invalid);
-
-
-                                        if (u0.Value == min)
-                                        {
-                                            uMin = u0;
-                                        }
-                                        else if (u1.Value == min)
-                                        {
-                                            uMin = u1;
-                                        }
-                                        else
-                                        {
-                                            uMin = u;
-                                        }
-
-                                        if (u0.Value == max)
-                                        {
-                                            uMax = u0;
-                                        }
-                                        else if (u1.Value == max)
-                                        {
-                                            uMax = u1;
-                                        }
-                                        else
-                                        {
-                                            uMax = u;
-                                        }
-
-                                        // If all the picked values are equal, Average takes a
-                                        // different object from Max: u0 when Max is u, and u
-                                        // otherwise.
-                                        if (uMax == uMin)
-                                        {
-                                            if (uMax == u)
-                                            {
-                                                uAvg = u0;
-                                            }
-                                            else
-                                            {
-                                                uAvg = u;
-                                            }
-                                        }
-                                        else
-                                        {
-                                            if (u0 != uMax && u0 != uMin)
-                                            {
-                                                uAvg = u0;
-                                            }
-                                            else if (u1 != uMax && u1 != uMin)
-                                            {
-                                                uAvg = u1;
-                                            }
-                                            else
-                                            {
-                                                uAvg = u;
-                                            }
-                                        }
-
-                                        waveCyclesDataMatrices[standardMeasurementParameter].CalculationResults[ii][jj][
-                                            CalculationTypeEnum.Minimum] = uMin;
-                                        waveCyclesDataMatrices[standardMeasurementParameter].CalculationResults[ii][jj][
-                                            CalculationTypeEnum.Average] = uAvg;
-                                        waveCyclesDataMatrices[standardMeasurementParameter].CalculationResults[ii][jj][
-                                            CalculationTypeEnum.Maximum] = uMax;
-
-                                    }
-                                }
-                            }
-                        }
-
-                    }
-                }
-            }
-            
-            // Every input parameter is expected to have an entry in waveCyclesDataMatrices. A
-            // parameter skipped above makes this lookup throw.
-            foreach (var standardMeasurementParameter in waveCycStatisticsParameters)
-            {
-                if (standardMeasurementParameter is NetworkFeederMeasurementParameter network)
-                {
-                    WaveformCycleStatisticsMatrix waveCycleStatisticsDataMatrix =
-                    new WaveformCycleStatisticsMatrix(network.Phase, null);
-                    await CreateWaveCycStatistics(waveCycleStatisticsDataMatrix, cmp, startTime, endTime,
-                        waveCyclesDataMatrices[standardMeasurementParameter],
-                        standardMeasurementParameter, waveCycleCalculationType);
-                    statisticsParamsValue.Add(new WaveCycStatisticParameterValue(network.Phase, UnitsEnum.STD_NONE, waveCycleStatisticsDataMatrix));
-                }
-                else
-                {
-                    ChannelMeasurementParameter chp = standardMeasurementParameter as ChannelMeasurementParameter;
-                    WaveformCycleStatisticsMatrix waveCycleStatisticsDataMatrix =
-                    new WaveformCycleStatisticsMatrix(null, chp.ChannelNumber);
-                    await CreateWaveCycStatistics(waveCycleStatisticsDataMatrix, cmp, startTime, endTime,
-                        waveCyclesDataMatrices[standardMeasurementParameter],
-                        standardMeasurementParameter, waveCycleCalculationType);
-                    statisticsParamsValue.Add(new WaveCycStatisticParameterValue(chp.ChannelNumber, UnitsEnum.STD_NONE, waveCycleStatisticsDataMatrix));
-                }
-            }
-        }
-        #endregion
     }
 }

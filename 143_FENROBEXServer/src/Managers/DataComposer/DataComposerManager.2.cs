@@ -110,8 +110,8 @@ namespace FENROBEX.Server.Managers.DataComposer
                 isNeededsyncCycleType = true;
 
                 var cycleTypeTimes = await InitCycleTypeTimeList(localComp: localComp,
-                                                                 startTimeOriginal: startTimeAfterShift,
-                                                                 endTimeOriginal: endTimeAfterShift,
+                                                                 stratTimeRequest: startTimeAfterShift,
+                                                                 endTimeRequest: endTimeAfterShift,
                                                                  whishedPoints: requestRecord.WhishedPoints,
                                                                  syncInterval: requestRecord.Parameters.First().SyncInterval,
                                                                  doUseHistoricalScheduler: doUseHistoricalScheduler,

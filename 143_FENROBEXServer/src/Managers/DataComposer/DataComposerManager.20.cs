@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using FENROBEX.Service;
 using FENROBEX.Logger;
 using FENROBEX.Data.Configurations;
+using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Server.MathProcessor;
 using FENROBEX.Server.MathProcessor.ComputedSignals;
@@ -51,7 +52,7 @@ namespace FENROBEX.Server.Managers.DataComposer
             {
                 // The time shift is added to both ends, so the duration is unchanged; a missing,
                 // failed or non-long configuration leaves the request unshifted.
-                var shiftTimeData = localComp.GetLastConfiguration(StandardConfigurationEnum.TIME_SHIFT) as ConfigurationParameterAndValue;
+                var shiftTimeData = localComp.GetLastConfiguration(StandardConfigurationEnum.GlobalSynchronizeTime) as ConfigurationParameterAndValue;
                 if (shiftTimeData != null && shiftTimeData.Status == PQZStatus.OK && shiftTimeData.ConfigurationValue != null && shiftTimeData.ConfigurationValue is FENROBEXValue<long>)
                 {
                     long sTime = (shiftTimeData.ConfigurationValue as FENROBEXValue<long>).Value;
@@ -69,7 +70,7 @@ namespace FENROBEX.Server.Managers.DataComposer
             // Computed signals are tried only for ROW requests shorter than the binary maximum
             // duration, or for any INTENSIVE request regardless of length. Everything else goes
             // straight to the stored records.
-            if ((durationTemp < Data.Configurations.GlobalConfigurations.BINARY_MAXIMUM_DURATION.TicksTelroLor && requestRecord.CalculationType == CalculationTypeEnum.ROW) || (requestRecord.CalculationType == CalculationTypeEnum.INTENSIVE))
+            if ((durationTemp < FENROBEX.Data.Configurations.GlobalConfigurations.BINARY_MAXIMUM_DURATION.TicksTelroLor && requestRecord.CalculationType == CalculationTypeEnum.Regular) || (requestRecord.CalculationType == CalculationTypeEnum.Raw))
             {
                 // If too little raw data covers the shifted range, every requested parameter is
                 // read from the stored records instead.
@@ -97,10 +98,10 @@ namespace FENROBEX.Server.Managers.DataComposer
                     // Every parameter starts as not reconstructed.
                     var waveCycleCalcSpecialDataList = GetDataObjectList(localComp, reqStartTemp, reqEndTemp, 0,
                         paramsIsReconst, paramsComputedSignals.Cast<MeasurementParameterBase>().ToList(),
-                        true);
+                        true, null);
 
                     TaskScheduler taskScheduler = FENROBEX.Server.Common.Scheduler.PQTaskScheduler.DataComposerMathProcessorCalculateInstance;
-                    MathProcessor.MathProcessor mathProcessor = new MathProcessor.MathProcessor(taskScheduler, isSkiped: true);
+                    MathProcessor.MathProcessor mathProcessor = new MathProcessor.MathProcessor(taskScheduler, true, true);
                     long minTimeTLogicalComponent = Int64.MaxValue;
                     long maxTimeTLogicalComponent = Int64.MinValue;
 
@@ -205,7 +206,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     // Stored wave-cycle statistics are requested as the Average quantity.
                     clonedParameter.Quantity = QuantityEnum.Average;
                     Dictionary<MeasurementParameterBase, List<ParameterDataAndTime>> paramAndData;
-                    paramsComposer.GetNewParameterWithNewSyncInterval<List<float>>(clonedParameter, out paramAndData, isSyncByInterval: false, isSyncByNewTimes: true);
+                    paramsComposer.GetNewParameterWithNewSyncInterval<List<float>>(clonedParameter, out paramAndData);
                     // If the composer returns nothing for a parameter, it is reported as failed
                     // and the next parameter is processed.
                     if (paramAndData == null || paramAndData.Count == 0)
@@ -294,7 +295,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                                 // The channel's tag configuration over the original, unshifted
                                 // request range decides the phase. The last change in that range
                                 // is used, and any failure leaves the default.
-                                var channelConf = new FENROBEX.Data.Configurations.ChannelConfiguration(StandardConfigurationEnum.CHANNELS_LIST, FENROBEXType._2, chanParam.ChannelNumber);
+                                var channelConf = new FENROBEX.Data.Configurations.ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TAG, FENROBEXType.BYTE, chanParam.ChannelNumber);
                                 var whereConfigChanged = localComp.GetConfigurationByTime(channelConf, requestRecord.StartTime.TicksTelroLor, requestRecord.EndTime.TicksTelroLor);
                                 if (whereConfigChanged != null && whereConfigChanged.Count > 0)
                                 {

@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 
 namespace FENROBEX.Server.Managers.DataComposer
 {
-    public partial class DataComposerManager : Service.FENROBEXService
+    public partial class DataComposerManager : FENROBEX.Service.FENROBEXService
     {
         #region private methods
 
@@ -23,7 +23,7 @@ namespace FENROBEX.Server.Managers.DataComposer
         /// <param name="duration"> time of request( endTime - startTime )</param>
         /// <param name="wishNumOfPoints"> whished number of points (if defined by requester)</param>
         /// <returns></returns>
-        private long GetRequestedNumOfPointsInResponseTimeLine(Data.Measurements.MeasurementParameterBase parameter, long duration, int wishNumOfPoints, int numOfParameters)
+        private long GetRequestedNumOfPointsInResponseTimeLine(FENROBEX.Data.Measurements.MeasurementParameterBase parameter, long duration, int wishNumOfPoints, int numOfParameters)
         {
             long requestedNumerOfRecordPoints;
             // A nonzero wished count from the client overrides any count derived from the
@@ -36,7 +36,7 @@ namespace FENROBEX.Server.Managers.DataComposer
             else
             {
 
-                if (parameter.SyncInterval.SyncIntervalEnum != Data.Measurements.Enums.IntervalSynchronized.No_Synchronization)
+                if (parameter.SyncInterval.SyncIntervalEnum != FENROBEX.Data.Measurements.Enums.IntervalSynchronized.No_Synchronization)
                 {
                     //for sync intervals
                     double heuristicForOverHead = parameter.SyncInterval.TimeIntervalInSec;
@@ -49,32 +49,32 @@ namespace FENROBEX.Server.Managers.DataComposer
                 else //calculation base
                 {
                     double timeIntervalInNs;
-                    Data.Measurements.Enums.CalculationBase calcBase = parameter.CalcultionBase;
-                    if (calcBase == Data.Measurements.Enums.CalculationBase.Cycle_10_12)
+                    FENROBEX.Data.Measurements.Enums.CalculationBase calcBase = parameter.CalcultionBase;
+                    if (calcBase == FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle_10_12)
                     {
-                        Data.Measurements.StandardParameter.StandardMeasurementParameter measurementParameter = parameter as Data.Measurements.StandardParameter.StandardMeasurementParameter;
+                        FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter measurementParameter = parameter as FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter;
                         if (measurementParameter != null)
                         {
-                            if (measurementParameter.Group == Data.Measurements.Enums.Group.I_Rms_1_2 ||
-                                measurementParameter.Group == Data.Measurements.Enums.Group.U_Rms_1_2 ||
-                                measurementParameter.Group == Data.Measurements.Enums.Group.U_DC_1_2)
+                            if (measurementParameter.Group == FENROBEX.Data.Measurements.Enums.Group.I_Rms_1_2 ||
+                                measurementParameter.Group == FENROBEX.Data.Measurements.Enums.Group.U_Rms_1_2 ||
+                                measurementParameter.Group == FENROBEX.Data.Measurements.Enums.Group.U_DC_1_2)
                             {
                                 // The half-cycle RMS and DC groups are counted at the Cycle_1
                                 // interval instead of the Cycle_10_12 interval.
-                                calcBase = Data.Measurements.Enums.CalculationBase.Cycle_1;
+                                calcBase = FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle_1;
                             }
                         }
                     }
 
-                    if (calcBase != Data.Measurements.Enums.CalculationBase.Profile_Time_Format)
+                    if (calcBase != FENROBEX.Data.Measurements.Enums.CalculationBase.Profile_Time_Format)
                     {
                         timeIntervalInNs = GetDurationFromCalcBase(calcBase);
                     }
                     else
                     {
                         //workaround- this calc base has no duration.
-                        if (parameter.Quantity == Data.Measurements.Enums.QuantityEnum.Natural_Wave ||
-                            parameter.Quantity == Data.Measurements.Enums.QuantityEnum.Profile)
+                        if (parameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.Natural_Wave ||
+                            parameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.Profile)
                         {
                             // Profile time format has no duration of its own, so 20,000,000 ns is
                             // used for every quantity.
@@ -102,72 +102,72 @@ namespace FENROBEX.Server.Managers.DataComposer
         /// </summary>
         /// <param name="calcBase"></param>
         /// <returns></returns>
-        private static long GetDurationFromCalcBase(Data.Measurements.Enums.CalculationBase calcBase)
+        private static long GetDurationFromCalcBase(FENROBEX.Data.Measurements.Enums.CalculationBase calcBase)
         {
             long timeIntervalInNs; ;
             switch (calcBase)
             {
-                case Data.Measurements.Enums.CalculationBase.Day_1: //1 day in nsec is 
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Day_1: //1 day in nsec is 
                     // 86,400 s times 1e9 ns per second.
                     timeIntervalInNs = 86400000000000; //1day = 86400 sec
                     break;
-                case Data.Measurements.Enums.CalculationBase.Hour_2: //2 Hour in nsec is 
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Hour_2: //2 Hour in nsec is 
                     timeIntervalInNs = 7200000000000;
                     break;
-                case Data.Measurements.Enums.CalculationBase.Hour_1: //Hour in nsec is 
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Hour_1: //Hour in nsec is 
                     timeIntervalInNs = 3600000000000;
                     break;
-                case Data.Measurements.Enums.CalculationBase.Minute_30: //Half hour 30min in nsec is  
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Minute_30: //Half hour 30min in nsec is  
                     timeIntervalInNs = 1800000000000;
                     break;
-                case Data.Measurements.Enums.CalculationBase.Minute_15: //.25 Hour in nsec is  
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Minute_15: //.25 Hour in nsec is  
                     timeIntervalInNs = 900000000000;
                     break;
-                case Data.Measurements.Enums.CalculationBase.Minute_10:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Minute_10:
                     timeIntervalInNs = 600000000000;
                     break;
-                case Data.Measurements.Enums.CalculationBase.Minute_5: //.083 Hour in nsec is  
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Minute_5: //.083 Hour in nsec is  
                     timeIntervalInNs = 300000000000;
                     break;
-                case Data.Measurements.Enums.CalculationBase.Minute_1:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Minute1:
                     timeIntervalInNs = 60000000000;
                     break;
-                case Data.Measurements.Enums.CalculationBase.Second_10:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Second_10:
                     timeIntervalInNs = 10000000000;
                     break;
-                case Data.Measurements.Enums.CalculationBase.Second_3: //.05 min in nsec is
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Second_3: //.05 min in nsec is
                     timeIntervalInNs = 3000000000;
                     break;
-                case Data.Measurements.Enums.CalculationBase.Second_0_2: //200 ms in nsec is  
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Second_0_2: //200 ms in nsec is  
                     // Leading zeros in a C# integer literal do not make it octal, so this value is
                     // 200,000,000 ns.
                     timeIntervalInNs = 0200000000;
                     break;
-                case Data.Measurements.Enums.CalculationBase.Cycle_10_12:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle_10_12:
                     timeIntervalInNs = 0020000000 * 1; //20000000;
                     break;
-                case Data.Measurements.Enums.CalculationBase.Natural_Wave:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Natural_Wave:
                     timeIntervalInNs = 0010000000 * 1; //10000000;
                     break;
-                case Data.Measurements.Enums.CalculationBase.Cycle_4:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle_4:
                     timeIntervalInNs = 0001250000;
                     break;
-                case Data.Measurements.Enums.CalculationBase.Cycle_2:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle_2:
                     timeIntervalInNs = 0000625000; //1250000/2
                     break;
-                case Data.Measurements.Enums.CalculationBase.Cycle_0_5:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle_0_5:
                     timeIntervalInNs = 312500;
                     break;
-                case Data.Measurements.Enums.CalculationBase.Cycle_0_25:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle_0_25:
                     timeIntervalInNs = 156250;
                     break;
-                case Data.Measurements.Enums.CalculationBase.ADC_78125:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.ADC_78125:
                     timeIntervalInNs = 78125;
                     break;
-                case Data.Measurements.Enums.CalculationBase.ADC_39062:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.ADC_39062:
                     timeIntervalInNs = 39062;
                     break;
-                case Data.Measurements.Enums.CalculationBase.Cycle_1:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle_1:
                     timeIntervalInNs = 19531;
                     break;
                 default:
@@ -185,9 +185,9 @@ namespace FENROBEX.Server.Managers.DataComposer
         /// <param name="requestedStartTime">requested start time</param>
         /// <param name="requestedEndTime">requested endtime</param>
         /// <param name="parmatersContainer">requested protocol object that returns with parameters containers</param>
-        private void HandleParametersToBuildFromDBData(ParametersComposer.FromDBParameterComposer parametersComposer, FENROBEXLocalComponent localComp, long requestedStartTime, long requestedEndTime, ref Data.Measurements.MeasurementParameterAndValuesContainer parmatersContainer)
+        private void HandleParametersToBuildFromDBData(ParametersComposer.FromDBParameterComposer parametersComposer, FENROBEXLocalComponent localComp, long requestedStartTime, long requestedEndTime, ref FENROBEX.Data.Measurements.MeasurementParameterAndValuesContainer parmatersContainer)
         {
-            foreach (Data.Measurements.MeasurementParameterBase parameterFromDB in parametersComposer.GetNeededParametersFromDBList())
+            foreach (FENROBEX.Data.Measurements.MeasurementParameterBase parameterFromDB in parametersComposer.GetNeededParametersFromDBList())
             {
                 // DB parameters pass no data or time lists. The composer reads them from stored
                 // data itself.
@@ -197,7 +197,11 @@ namespace FENROBEX.Server.Managers.DataComposer
                     null,
                     null,
                     false,
-                    true);
+                    true,
+                    null,
+                    null,
+                    null,
+                    false);
             }
             // Partial sync data has to be closed before the final results are written into the
             // container.
@@ -212,7 +216,7 @@ namespace FENROBEX.Server.Managers.DataComposer
         /// <param name="dataList"></param>
         /// <param name="startTimeList"></param>
         /// <param name="endTimeList"></param>
-        private void GetDataAndTimeListFromDBData(Data.Measurements.ParameterDataAndTimeRange<float> param_calc_data, out List<double> dataList, out List<long> startTimeList, out List<long> endTimeList)
+        private void GetDataAndTimeListFromDBData(FENROBEX.Data.Measurements.ParameterDataAndTimeRange<float> param_calc_data, out List<double> dataList, out List<long> startTimeList, out List<long> endTimeList)
         {
             dataList = new List<double>();
             for (int j = 0; j < param_calc_data.HistoricalDataList.Count; j++)
@@ -237,15 +241,15 @@ namespace FENROBEX.Server.Managers.DataComposer
         /// <param name="endTimeRequest"></param>
         /// <param name="requestRecord"></param>
         private async Task HandleBinaryStandardParametersAsync(ParametersComposer.BinaryParameterComposer binaryComposer, long stratTimeRequest,
-            long endTimeRequest, Data.RecordsContainer.Records.GetBaseDataRecord requestRecord, FENROBEXLocalComponent localComp,
-            bool doUseHistoricalScheduler, Data.Measurements.MeasurementParameterAndValuesContainer parmatersContainer, RequestProgress.RequestDataProgress dataProgress)
+            long endTimeRequest, FENROBEX.Data.RecordsContainer.Records.GetBaseDataRecord requestRecord, FENROBEXLocalComponent localComp,
+            bool doUseHistoricalScheduler, FENROBEX.Data.Measurements.MeasurementParameterAndValuesContainer parmatersContainer, RequestProgress.RequestDataProgress dataProgress)
         {
 
             if (binaryComposer.BaseParameters.Count == 0)
             {
                 return;
             }
-            Data.Measurements.SyncInterval sync = null;
+            FENROBEX.Data.Measurements.SyncInterval sync = null;
             if (requestRecord.Parameters != null && requestRecord.Parameters.Count > 0)
             {
                 // The sync interval is taken from the first requested parameter only.
@@ -272,10 +276,10 @@ namespace FENROBEX.Server.Managers.DataComposer
                 taskScheduler = Common.Scheduler.PQTaskScheduler.DataComposerMathProcessorCalculateInstance;
             }
             MathProcessor.MathProcessor mp = new MathProcessor.MathProcessor(taskScheduler,
-                    isCriticalRestInMathProcessor: true, useCache: true);
+                    true, true);
             bool isLastDataObject = false;
-            Dictionary<Data.Measurements.StandardParameter.StandardMeasurementParameter, long> msrPrmToLastOccuranceMap =
-                new Dictionary<Data.Measurements.StandardParameter.StandardMeasurementParameter, long>();
+            Dictionary<FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter, long> msrPrmToLastOccuranceMap =
+                new Dictionary<FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter, long>();
             // With an empty list this is a double division by zero, which gives infinity without
             // throwing. The loop then never runs, so the value is never used.
             double recordProgress = 100d / dataObjectList.Count;
@@ -288,7 +292,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 {
                     try
                     {
-                        Tuple<bool, List<Dictionary<Data.Measurements.StandardParameter.StandardMeasurementParameter, MathProcessor.ComputedSignals.IComputedSignal>>> itemTuple =
+                        Tuple<bool, List<Dictionary<FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter, MathProcessor.ComputedSignals.IComputedSignal>>> itemTuple =
                         await mp.CalculateParametersAsync(dataObject).ConfigureAwait(false);
                         var calculateParameters = itemTuple.Item2;
                         // If the first result dictionary is empty, the chunk is skipped without
@@ -297,14 +301,14 @@ namespace FENROBEX.Server.Managers.DataComposer
                         {
                             continue;
                         }
-                        List<Data.Measurements.StandardParameter.StandardMeasurementParameter> msrPrmsList = new List<Data.Measurements.StandardParameter.StandardMeasurementParameter>();
+                        List<FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter> msrPrmsList = new List<FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter>();
                         if (calculateParameters.Count != 0)
                         {
                             msrPrmsList = calculateParameters[0].Keys.ToList();
                         }
                         bool isCalcBaseRequested = itemTuple.Item1;
-                        Dictionary<Data.Measurements.StandardParameter.StandardMeasurementParameter, Tuple<bool, long>> msrPrmToIsGapMap = new Dictionary<Data.Measurements.StandardParameter.StandardMeasurementParameter, Tuple<bool, long>>();
-                        List<Data.Measurements.StandardParameter.StandardMeasurementParameter> measurementToProcess = new List<Data.Measurements.StandardParameter.StandardMeasurementParameter>();
+                        Dictionary<FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter, Tuple<bool, long>> msrPrmToIsGapMap = new Dictionary<FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter, Tuple<bool, long>>();
+                        List<FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter> measurementToProcess = new List<FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter>();
                         measurementToProcess.AddRange(msrPrmsList);
                         for (int j = 0; j < measurementToProcess.Count; j++)
                         {
@@ -362,8 +366,8 @@ namespace FENROBEX.Server.Managers.DataComposer
         }
 
         private void AggregateAndSyncDataForBinaryParameters(ParametersComposer.BinaryParameterComposer binaryComposer,
-            Dictionary<Data.Measurements.StandardParameter.StandardMeasurementParameter, Tuple<bool, long>> msrPrmToIsGapMap,
-            List<Dictionary<Data.Measurements.StandardParameter.StandardMeasurementParameter, MathProcessor.ComputedSignals.IComputedSignal>> calculateParameters, bool isLastDataObject, bool isFirstDataObject,
+            Dictionary<FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter, Tuple<bool, long>> msrPrmToIsGapMap,
+            List<Dictionary<FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter, MathProcessor.ComputedSignals.IComputedSignal>> calculateParameters, bool isLastDataObject, bool isFirstDataObject,
             Dictionary<Tuple<uint, Guid>, MathProcessor.Data.ConfigurationsOfChannel> channelsConfigs,
             Dictionary<MathProcessor.Data.SignalIdentifier, Tuple<uint, Guid>> electricalToChannels,
             Dictionary<uint, uint> feederToNetwork, bool isSpectrum, bool isCriticalResetInMathProcessor)
@@ -374,25 +378,25 @@ namespace FENROBEX.Server.Managers.DataComposer
                 {
 
                     //Handle each parameter of data object.
-                    Data.Measurements.StandardParameter.StandardMeasurementParameter measurementParameter = item.Key;
+                    FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter measurementParameter = item.Key;
 
                     List<long> startTimeList, endTimeList;
-                    List<Data.Common.Values.BaseValue> dataList;
+                    List<FENROBEX.Data.Common.Values.BaseValue> dataList;
 
                     // These groups carry phasor values and need the phasor extractor. All other
                     // groups use the plain value lists.
-                    if (measurementParameter.Group == Data.Measurements.Enums.Group.PLL_Angle_45 ||
-                        measurementParameter.Group == Data.Measurements.Enums.Group.Symmetric_Component_48 ||
-                        measurementParameter.Group == Data.Measurements.Enums.Group.Voltage_16 ||
-                        measurementParameter.Group == Data.Measurements.Enums.Group.Single_Voltage_25 ||
-                        measurementParameter.Group == Data.Measurements.Enums.Group.Single_Current_22 ||
-                        measurementParameter.Group == Data.Measurements.Enums.Group.Voltage_TI_124 ||
-                        measurementParameter.Group == Data.Measurements.Enums.Group.Current_TI_127 ||
-                        measurementParameter.Group == Data.Measurements.Enums.Group.Voltage_INH_128 ||
-                        measurementParameter.Group == Data.Measurements.Enums.Group.Current_INH_116 ||
-                        measurementParameter.Group == Data.Measurements.Enums.Group.Voltage_Digits_123 ||
-                        measurementParameter.Group == Data.Measurements.Enums.Group.Current_Digits_120 ||
-                        measurementParameter.Group == Data.Measurements.Enums.Group.Power_Value_19)
+                    if (measurementParameter.Group == FENROBEX.Data.Measurements.Enums.Group.PLL_Angle_45 ||
+                        measurementParameter.Group == FENROBEX.Data.Measurements.Enums.Group.Symmetric_Component_48 ||
+                        measurementParameter.Group == FENROBEX.Data.Measurements.Enums.Group.Voltage_16 ||
+                        measurementParameter.Group == FENROBEX.Data.Measurements.Enums.Group.Single_Voltage_25 ||
+                        measurementParameter.Group == FENROBEX.Data.Measurements.Enums.Group.Single_Current_22 ||
+                        measurementParameter.Group == FENROBEX.Data.Measurements.Enums.Group.Voltage_TI_124 ||
+                        measurementParameter.Group == FENROBEX.Data.Measurements.Enums.Group.Current_TI_127 ||
+                        measurementParameter.Group == FENROBEX.Data.Measurements.Enums.Group.Voltage_INH_128 ||
+                        measurementParameter.Group == FENROBEX.Data.Measurements.Enums.Group.Current_INH_116 ||
+                        measurementParameter.Group == FENROBEX.Data.Measurements.Enums.Group.Voltage_Digits_123 ||
+                        measurementParameter.Group == FENROBEX.Data.Measurements.Enums.Group.Current_Digits_120 ||
+                        measurementParameter.Group == FENROBEX.Data.Measurements.Enums.Group.Power_Value_19)
                     {
                         MathProcessor.Utils.GetDataAndTimeFromComputedSignalUtility.GetPhasorDataAndTimeList(calculateParameters,
                             measurementParameter, out startTimeList, out endTimeList, out dataList);
@@ -404,8 +408,8 @@ namespace FENROBEX.Server.Managers.DataComposer
                     }
                     // V_AN_32 is excluded from half-cycle time alignment even when its calc base
                     // is natural wave.
-                    if (item.Key.CalcultionBase == Data.Measurements.Enums.CalculationBase.Natural_Wave
-                        && item.Key.Group != Data.Measurements.Enums.Group.V_AN_32)
+                    if (item.Key.CalcultionBase == FENROBEX.Data.Measurements.Enums.CalculationBase.Natural_Wave
+                        && item.Key.Group != FENROBEX.Data.Measurements.Enums.Group.V_AN_32)
                     {
                         // In a chunk that isn't the last, a single natural-wave value is skipped,
                         // because there is no second point to realign against.
@@ -436,10 +440,10 @@ namespace FENROBEX.Server.Managers.DataComposer
         }
 
 
-        private static void AjustTimesOfHalfCycleParameters(Data.Measurements.Enums.Group group, bool isFirstDataObject, Tuple<bool, long> isGapAndDuration,  ref List<long> startTimeList, ref List<long> endTimeList, ref List<Data.Common.Values.BaseValue> dataList)
+        private static void AjustTimesOfHalfCycleParameters(FENROBEX.Data.Measurements.Enums.Group group, bool isFirstDataObject, Tuple<bool, long> isGapAndDuration,  ref List<long> startTimeList, ref List<long> endTimeList, ref List<FENROBEX.Data.Common.Values.BaseValue> dataList)
         {
             //Diff between first and follow data objects(other than first)
-            if (group != Data.Measurements.Enums.Group.Freq_3)
+            if (group != FENROBEX.Data.Measurements.Enums.Group.Freq_3)
             {
                 //for number of points in graph(v_rms_1_2_1) other than F. drop first point always
                 if (isFirstDataObject)
@@ -449,7 +453,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     {
                         List<long> newStartTimeList = new List<long>();
                         List<long> newEndTimeList = new List<long>();
-                        List<Data.Common.Values.BaseValue> newDataList = new List<Data.Common.Values.BaseValue>();
+                        List<FENROBEX.Data.Common.Values.BaseValue> newDataList = new List<FENROBEX.Data.Common.Values.BaseValue>();
                         newStartTimeList.Add(startTimeList[0]);
                         // In the first chunk the first value is split into two points,
                         // start0..start1 and start1..end0, both carrying value 0. Later values
@@ -497,7 +501,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 {
                     List<long> newStartTimeList = new List<long>();
                     List<long> newEndTimeList = new List<long>();
-                    List<Data.Common.Values.BaseValue> newDataList = new List<Data.Common.Values.BaseValue>();
+                    List<FENROBEX.Data.Common.Values.BaseValue> newDataList = new List<FENROBEX.Data.Common.Values.BaseValue>();
                     newStartTimeList.Add(startTimeList[0]);
                     newEndTimeList.Add(endTimeList[0]);
                     newDataList.Add(dataList[0]);
@@ -529,8 +533,8 @@ namespace FENROBEX.Server.Managers.DataComposer
         }
 
         private List<MathProcessor.MathProcessorDataObject> GetDataObjectList(FENROBEXLocalComponent localComp, long startTime, long endTime,
-            int whishedNumOfPoints, Dictionary<Data.Measurements.StandardParameter.StandardMeasurementParameter, bool> posibleNotToCalculateParameters,
-            List<Data.Measurements.MeasurementParameterBase> standardParameters, bool calculateBinary, Data.Measurements.SyncInterval syncInterval)
+            int whishedNumOfPoints, Dictionary<FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter, bool> posibleNotToCalculateParameters,
+            List<FENROBEX.Data.Measurements.MeasurementParameterBase> standardParameters, bool calculateBinary, FENROBEX.Data.Measurements.SyncInterval syncInterval)
         {
 
             List<MathProcessor.MathProcessorDataObject> dataObjectList = null;
@@ -550,7 +554,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 }
                 else if (syncInterval != null)
                 {
-                    if (syncInterval.SyncIntervalEnum != Data.Measurements.Enums.IntervalSynchronized.No_Synchronization)
+                    if (syncInterval.SyncIntervalEnum != FENROBEX.Data.Measurements.Enums.IntervalSynchronized.No_Synchronization)
                     {
                         double heuristicForOverHead = syncInterval.TimeIntervalInSec;
                         PQZTimeSpan duration = new PQZTimeSpan(endTime - startTime);
@@ -565,11 +569,11 @@ namespace FENROBEX.Server.Managers.DataComposer
                     }
                 }
 
-                List<Data.Measurements.StandardParameter.StandardMeasurementParameter> standarMeausurementParameters = new List<Data.Measurements.StandardParameter.StandardMeasurementParameter>();
-                foreach (Data.Measurements.MeasurementParameterBase item in standardParameters)
+                List<FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter> standarMeausurementParameters = new List<FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter>();
+                foreach (FENROBEX.Data.Measurements.MeasurementParameterBase item in standardParameters)
                 {
                     // Entries that aren't StandardMeasurementParameter are added as null.
-                    standarMeausurementParameters.Add(item as Data.Measurements.StandardParameter.StandardMeasurementParameter);
+                    standarMeausurementParameters.Add(item as FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter);
                 }
 
                 dataObjectList =
@@ -578,11 +582,11 @@ namespace FENROBEX.Server.Managers.DataComposer
                   calculateHalfCycleParametersInWaveform, posibleNotToCalculateParameters, true, true, true, false);
                 return dataObjectList;
             }
-            catch (Data.Exceptions.ErrorException e)
+            catch (FENROBEX.Data.Exceptions.ErrorException e)
             {
                 // No matching data is not an error here. The method returns null, which the caller
                 // turns into an empty list.
-                if (e.ErrorStatus == Data.Common.PQZStatus.ERR_NO_MATCHING_DATA)
+                if (e.ErrorStatus == FENROBEX.Data.Common.PQZStatus.ERR_NO_MATCHING_DATA)
                 {
                     return dataObjectList;
                 }
@@ -592,7 +596,7 @@ namespace FENROBEX.Server.Managers.DataComposer
             {
                 // Any other exception is replaced by an internal server error, and the original
                 // exception isn't kept.
-                throw new Data.Exceptions.ErrorException(Data.Common.PQZStatus.ERR_INTERN_SERVER, "");
+                throw new FENROBEX.Data.Exceptions.ErrorException(FENROBEX.Data.Common.PQZStatus.ERR_INTERN_SERVER, "");
             }
         }
 
@@ -601,11 +605,11 @@ namespace FENROBEX.Server.Managers.DataComposer
         /// </summary>
         /// <param name="parameters"></param>
         /// <returns></returns>
-        private bool CheckRequestParametersSync(List<Data.Measurements.MeasurementParameterBase> parameters)
+        private bool CheckRequestParametersSync(List<FENROBEX.Data.Measurements.MeasurementParameterBase> parameters)
         {
             // First() throws on an empty list, so callers must pass at least one parameter.
-            Data.Measurements.SyncInterval syncInterval = parameters.First().SyncInterval;
-            foreach (Data.Measurements.MeasurementParameterBase item in parameters)
+            FENROBEX.Data.Measurements.SyncInterval syncInterval = parameters.First().SyncInterval;
+            foreach (FENROBEX.Data.Measurements.MeasurementParameterBase item in parameters)
             {
                 // Equality is checked against the first parameter's interval, so a single mismatch
                 // fails the whole request.
@@ -623,35 +627,35 @@ namespace FENROBEX.Server.Managers.DataComposer
         /// </summary>
         /// <param name="parameters"></param>
         /// <returns></returns>
-        private bool CheckCalcBaseInRequestParametersWithSyncIN(List<Data.Measurements.MeasurementParameterBase> parameters)
+        private bool CheckCalcBaseInRequestParametersWithSyncIN(List<FENROBEX.Data.Measurements.MeasurementParameterBase> parameters)
         {
             // An empty request passes trivially.
             if (parameters.Count == 0)
             {
                 return true;
             }
-            Data.Measurements.Enums.CalculationBase calcBase = parameters.First().CalcultionBase;
+            FENROBEX.Data.Measurements.Enums.CalculationBase calcBase = parameters.First().CalcultionBase;
             bool mathProcessorRequested = false;
             bool otherParameterRequested = false;
             // Under Cycle_10_12, the half-cycle RMS groups are processed by the math processor
             // while the others are not, so the two kinds may not be mixed in one request.
-            if (calcBase == Data.Measurements.Enums.CalculationBase.Cycle_10_12)
+            if (calcBase == FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle_10_12)
             {
-                foreach (Data.Measurements.MeasurementParameterBase item in parameters)
+                foreach (FENROBEX.Data.Measurements.MeasurementParameterBase item in parameters)
                 {
                     if (!item.CalcultionBase.Equals(calcBase))
                     {
                         return false;
                     }
-                    Data.Measurements.StandardParameter.StandardMeasurementParameter measurementParameter = item as Data.Measurements.StandardParameter.StandardMeasurementParameter;
+                    FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter measurementParameter = item as FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter;
                     // A non-standard parameter counts as an "other" parameter.
                     if (measurementParameter == null)
                     {
                         otherParameterRequested = true;
                     }
-                    else if (measurementParameter.Group == Data.Measurements.Enums.Group.I_Rms_1_2 ||
-                        measurementParameter.Group == Data.Measurements.Enums.Group.U_Rms_1_2 ||
-                        measurementParameter.Group == Data.Measurements.Enums.Group.U_DC_1_2)
+                    else if (measurementParameter.Group == FENROBEX.Data.Measurements.Enums.Group.I_Rms_1_2 ||
+                        measurementParameter.Group == FENROBEX.Data.Measurements.Enums.Group.U_Rms_1_2 ||
+                        measurementParameter.Group == FENROBEX.Data.Measurements.Enums.Group.U_DC_1_2)
                     {
                         mathProcessorRequested = true;
                     }
@@ -668,7 +672,7 @@ namespace FENROBEX.Server.Managers.DataComposer
             }
             else
             {
-                foreach (Data.Measurements.MeasurementParameterBase item in parameters)
+                foreach (FENROBEX.Data.Measurements.MeasurementParameterBase item in parameters)
                 {
                     if (!item.CalcultionBase.Equals(calcBase))
                     {

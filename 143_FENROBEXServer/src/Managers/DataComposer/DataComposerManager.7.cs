@@ -308,55 +308,6 @@ namespace FENROBEX.Server.Managers.DataComposer
         }
 
         /// <summary>
-        /// For each wanted parameter, queries the mapped RMS parameter separately and appends one
-        /// percentage series to parmatersContainer. Parameters with no query result are logged and
-        /// skipped, so the container may hold fewer series than wantedParameters.
-        /// </summary>
-        private async Task<Tuple<MeasurementParameterAndValuesContainer, List<MeasurementParameterBase>>> CreateDataForHDDParameters(long startTimeILOriginal, long endTimeILOriginal,
-            long startTimeAfterShift, long endTimeAfterShift, long timeShift, GetBaseDataRecord requestRecord, FENROBEXLocalComponent localComp, List<long> finalStartTimeList, List<long> finalEndTimeList,
-            bool isNeededCycleTypeSync, PQZTimeSpan syncDuration, bool noSyncNeeded,
-            Dictionary<StandardMeasurementParameter, StandardMeasurementParameter> HDDToHRMSMapping,
-            MeasurementParameterAndValuesContainer parmatersContainer,
-            List<MeasurementParameterBase> wantedParameters,
-            Dictionary<PhaseMeasurementEnum, double> ILValueFromCompliance, TimeZoneInfo timeZoneInfo = null)
-        {
-            foreach (MeasurementParameterBase HddParam in wantedParameters)
-            {
-                //convert HDD param to HRMS (RMS FINE when NOT FUNDAMENTAL) TO get the wanted MG
-                StandardMeasurementParameter HrmsParamMappingWithProperMg = new StandardMeasurementParameter((StandardMeasurementParameter)HDDToHRMSMapping[HddParam as StandardMeasurementParameter],
-                    HddParam.MeasurementGroup);
-                // The request is cloned so that changing the wanted parameters and query type does
-                // not alter the caller's requestRecord for later iterations.
-                var tempRequestRecord = (GetBaseDataRecord)requestRecord.Clone();
-
-                tempRequestRecord.WantedParameters = new List<MeasurementParameterBase>() { HrmsParamMappingWithProperMg };
-                tempRequestRecord.DisturbanceQueryType = DisturbanceQueryTypeEnum.None;
-                tempRequestRecord.QueryDurationType = QueryDurationTypeEnum.Interval;
-
-
-                //query using DB (overlapped_multi_records)
-                var queryRes = await localComp.BaseDataGetter.GetDataFromRecordRepository(tempRequestRecord);
-                if (queryRes.ResultCode != ResultCodeEnum.Successful || queryRes.Records.Count == 0)
-                {
-                    DataComposerLogger.LogWarning("couldn't find data from HRMS RMS Fine type to calc HDD" + HddParam.ToString());
-                    continue;
-                }
-                var hrmsData = queryRes.Records[0].MeasurementContainer.GetAllMeasurementsParameterAndValues().First();
-                //group in same index the orgianl (after time shift) times with the IL values from and to for each HDD point
-                List<Tuple<PQZDateTime, PQZDateTime, List<BaseDataValue<float>>>> neededTimesForIL = FindTheRightILTimesWithHDD(startTimeILOriginal, endTimeILOriginal,
-                    finalStartTimeList, finalEndTimeList, isNeededCycleTypeSync, syncDuration, noSyncNeeded, ILValueFromCompliance);
-
-                //calc the percent param using IL as denominator and HRMS(RMS Fine) as enumerator
-                StandardMeasurementParameter HddParamInResponse = (StandardMeasurementParameter)((StandardMeasurementParameter)HDDToHRMSMapping[HddParam as StandardMeasurementParameter]).Clone();
-                HddParamInResponse.MeasurementParameterType = HddParam.MeasurementParameterType;
-                CalcHDDSingleParam(HddParamInResponse, hrmsData, finalStartTimeList, neededTimesForIL, parmatersContainer);
-            }
-
-            return new Tuple<MeasurementParameterAndValuesContainer, List<MeasurementParameterBase>>(parmatersContainer, wantedParameters);
-
-        }
-
-        /// <summary>
         /// Converts each RMS reading into a percentage of the load current in effect at its start
         /// time, capped at PERCENT_PARAM_MAX_VALUE. finalStartTimeList must be index-aligned with
         /// hrmsData values, and neededTimesForIL must be ordered by end time, because the search
@@ -440,52 +391,6 @@ namespace FENROBEX.Server.Managers.DataComposer
             }
             MeasurementParameterAndValues hddData = new MeasurementParameterAndValues(HddParamInResponse, valuesToInsert);
             parmatersContainer.Add(hddData);
-        }
-
-
-        /// <summary>
-        /// Same flow as the HDD version, but it uses the non-fine RMS mapping and TDD load current
-        /// times, and then reuses CalcHDDSingleParam for the percentage.
-        /// </summary>
-        private async Task<Tuple<MeasurementParameterAndValuesContainer, List<MeasurementParameterBase>>> CreateDataForTDDParameters(long startTimeILOriginal, long endTimeILOriginal,
-            long startTimeAfterShift, long endTimeAfterShift, long timeShift, GetBaseDataRecord requestRecord, FENROBEXLocalComponent localComp, List<long> finalStartTimeList, List<long> finalEndTimeList,
-            bool isNeededCycleTypeSync, PQZTimeSpan syncDuration, bool noSyncNeeded,
-            Dictionary<StandardMeasurementParameter, StandardMeasurementParameter> TDDToRMSNonFundamentalMapping,
-            MeasurementParameterAndValuesContainer parmatersContainer,
-            List<MeasurementParameterBase> wantedParameters,
-            Dictionary<PhaseMeasurementEnum, double> ILValueFromCompliance, TimeZoneInfo timeZoneInfo = null)
-        {
-            foreach (MeasurementParameterBase TDDParam in wantedParameters)
-            {
-                //convert TDD param to HRMS (RMS NON FINE when NON FUNDAMENTAL) TO get the wanted MG
-                StandardMeasurementParameter RMSParamMappingWithProperMg = new StandardMeasurementParameter((StandardMeasurementParameter)TDDToRMSNonFundamentalMapping[TDDParam as StandardMeasurementParameter],
-                    TDDParam.MeasurementGroup);
-                var tempRequestRecord = (GetBaseDataRecord)requestRecord.Clone();
-
-                tempRequestRecord.WantedParameters = new List<MeasurementParameterBase>() { RMSParamMappingWithProperMg };
-                tempRequestRecord.DisturbanceQueryType = DisturbanceQueryTypeEnum.None;
-                tempRequestRecord.QueryDurationType = QueryDurationTypeEnum.Interval;
-
-
-                //query using DB (overlapped_multi_records)
-                var queryRes = await localComp.BaseDataGetter.GetDataFromRecordRepository(tempRequestRecord);
-                if (queryRes.ResultCode != ResultCodeEnum.Successful || queryRes.Records.Count == 0)
-                {
-                    DataComposerLogger.LogWarning("couldn't find data from HRMS RMS NON Fine type to calc TDD" + TDDParam.ToString());
-                    continue;
-                }
-                var hrmsData = queryRes.Records[0].MeasurementContainer.GetAllMeasurementsParameterAndValues().First();
-                //group in same index the Original- before time shift, IL values from- and to for each TDD point
-                List<Tuple<PQZDateTime, PQZDateTime, List<BaseDataValue<float>>>> neededTimesForIL = FindTheRightILTimesWithTDD(startTimeILOriginal, endTimeILOriginal,
-                    finalStartTimeList, finalEndTimeList, isNeededCycleTypeSync, syncDuration, noSyncNeeded, ILValueFromCompliance);
-
-                //calc the percent param using IL as denominator and HRMS(RMS Fine) as enumerator
-                StandardMeasurementParameter TDDParamInResponse = (StandardMeasurementParameter)((StandardMeasurementParameter)TDDToRMSNonFundamentalMapping[TDDParam as StandardMeasurementParameter]).Clone();
-                TDDParamInResponse.MeasurementParameterType = TDDParam.MeasurementParameterType;
-                CalcHDDSingleParam(TDDParamInResponse, hrmsData, finalStartTimeList, neededTimesForIL, parmatersContainer);
-            }
-
-            return new Tuple<MeasurementParameterAndValuesContainer, List<MeasurementParameterBase>>(parmatersContainer, wantedParameters);
         }
     }
 }

@@ -149,7 +149,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 }
             }
 
-            var record = new GetBaseDataRecord(requestRecord.ObjectID, startTimeOriginal, endTimeOriginal, iecParametersToQuery.ToList(),  requestRecord.CalculationType, wishNumOfPoints,filter:requestRecord.Filter);
+            var record = new GetBaseDataRecord(requestRecord.ObjectID, startTimeOriginal, endTimeOriginal, iecParametersToQuery.ToList(),  requestRecord.CalculationType, wishNumOfPoints,classFilter:requestRecord.Filter);
 
 
             var dataTask2 = await GetDataAsync(record, false, true);

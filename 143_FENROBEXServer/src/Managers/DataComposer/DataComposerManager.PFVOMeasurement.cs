@@ -8,7 +8,9 @@ using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
+using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Data.Synchronize;
+using FENROBEX.Server.Components;
 using FENROBEX.Server.Managers.DataComposer.ParametersComposer;
 using FENROBEX.Server.MathProcessor.Data;
 using TelroLor;
@@ -25,14 +27,16 @@ namespace FENROBEX.Server.Managers.DataComposer
         /// passed in may be rebuilt here, so callers must take them from the returned response and
         /// not from their own copies.
         /// </summary>
-        private async Task<ResponseToSpecialParameter> BuildPFParametersFinalData(RequestToGetRequestedParametersV3 requestRecord,
-            Dictionary<MeasurementParameterBase, PowerFactorParameters> powerFactorParameters, List<MeasurementParameterBase> wantedParameters,
-            ParametersContainer parmatersContainer, LocalComponent localComp,
-            Dictionary<CalculationBase, List<Tuple<DataValueStatus, double>>> dataStatusArray,
-            Dictionary<MeasurementParameterBase, HashSet<int>> parametersAllHarmonicsToHarmonicsList, bool isDataExistsInSomeHarmonic,
-            long startTimeOriginal, long endTimeOriginal, long startTimeFromDB, long endTimeFromDB,
-            List<long> finalStartTimeList, List<long> finalEndTimeList, long lastEndTime, bool noSyncNeeded, bool isNeededSyncOfCycleType,
-            PQZTimeSpan syncDuration, bool doUseHistoricalScheduler, bool isTimeShiftRelevant, long timeShift, string timeZoneInfo)
+        private async Task<ResponseToSpecialParameter> CreateDataForPFParametersAVG(
+            GetBaseDataRecord requestRecord, Dictionary<MeasurementParameterBase, PowerFactorParameters> powerFactorParameters,
+            Dictionary<MeasurementParameterBase, HashSet<int>> parametersAllHarmonicsToHarmonicsList, 
+            FENROBEXLocalComponent localComp, long startTimeOriginal, long endTimeOriginal, long startTimeFromDB, 
+            long endTimeFromDB, TimeZoneInfo timeZoneInfo, bool isTimeShiftRelevant, long timeShift, 
+            bool isNeededSyncOfCycleType, List<long> finalEndTimeList, PQZTimeSpan syncDuration, bool noSyncNeeded, 
+            bool doUseHistoricalScheduler, MeasurementParameterAndValuesContainer parmatersContainer, 
+            List<MeasurementParameterBase> wantedParameters, List<long> finalStartTimeList, long lastEndTime,
+            Dictionary<CalculationBase, List<Tuple<DataValueStatus, double>>> dataStatusArray, 
+            Dictionary<MeasurementParameterBase, bool> isDataExistsInSomeHarmonic)
         {
             ResponseToSpecialParameter result = new ResponseToSpecialParameter();
             List<StandardMeasurementParameter> specialParamMissing = new List<StandardMeasurementParameter>();
@@ -673,7 +677,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 
                                     SynchronizeUtils.SyncDataForCycleTypeSync(item.Data, item.StartTime, item.EndTime,
                                                                               finalStartTimeList, finalEndTimeList,
-                                                                              ref lastIndex, ref syncValues, ref isCycleTypeSyncNeeded);
+                                                                              ref lastIndex, ref syncValues, out isCycleTypeSyncNeeded);
                                 }
 
                             }
@@ -698,7 +702,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                                         }
                                     }
                                     SynchronizeUtils.SyncDataOverlapCase(item.Data, item.StartTime, item.EndTime,
-                                     syncDuration, finalStartTimeList, finalEndTimeList, ref syncValues, ref isOverlapSyncNeeded);
+                                     syncDuration, finalStartTimeList, finalEndTimeList, ref syncValues, out isOverlapSyncNeeded);
                                 }
                             }
 

@@ -158,7 +158,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     if (dataProgress.IsProgressChangedFromLastRequest)
                     {
                         ConfigurationParameterAndValueContainer progressContainer = new ConfigurationParameterAndValueContainer();
-                        progressContainer.AddParamWithValue((int)StandardConfigurationEnum.ServerCalculationPercent, dataProgress.Progress);
+                        progressContainer.AddParamWithValue(StandardConfigurationEnum.ServerCalculationPercent, dataProgress.Progress);
                         InstantConfigurationRecord instantConfigurationRecord = new InstantConfigurationRecord(null, progressContainer);
                         // Cleared so the same percent is not sent twice to the polling client.
                         dataProgress.IsProgressChangedFromLastRequest = false;
@@ -222,7 +222,7 @@ namespace FENROBEX.Server.Managers.DataComposer
             else
             {
                 ConfigurationParameterAndValueContainer progressContainer = new ConfigurationParameterAndValueContainer();
-                progressContainer.AddParamWithValue((int)StandardConfigurationEnum.ServerCalculationPercent, dataProgress.Progress);
+                progressContainer.AddParamWithValue(StandardConfigurationEnum.ServerCalculationPercent, dataProgress.Progress);
                 InstantConfigurationRecord instantConfigurationRecord = new InstantConfigurationRecord(null, progressContainer);
                 dataProgress.IsProgressChangedFromLastRequest = false;
                 return instantConfigurationRecord;
@@ -265,12 +265,12 @@ namespace FENROBEX.Server.Managers.DataComposer
             {
                 // Both paths append into the same value list, so the regular results come before
                 // the waveform-cycle results in the returned record.
-                await GetRegularStatisticsParametersAsync(requestRecord, regularStatisticsParameters, statisticsParamsValue, isTimeShiftRelevant);
+                await LoadStatisticParameterValues(requestRecord, isTimeShiftRelevant, regularStatisticsParameters, statisticsParamsValue);
             }
 
             if (waveCycStatisticsParameters.Count > 0)
             {
-                await GetWaveCycStatisticsParametersAsync(requestRecord, waveCycStatisticsParameters, statisticsParamsValue, isTimeShiftRelevant);
+                await SetWaveCycleStatisticsDataStatus(waveCycStatisticsParameters, requestRecord, isTimeShiftRelevant, statisticsParamsValue);
             }
 
             return new StatisticsRecord(requestRecord.ObjectID, requestRecord.StartTime, requestRecord.EndTime, requestRecord.CalculationType, requestRecord.StatisticMode,
@@ -290,7 +290,7 @@ namespace FENROBEX.Server.Managers.DataComposer
             {
                 case DebugOperationEnum.Is1minRegressionCrossSummarySync:
                     {
-                        result = await Debug_IsCross1MinSummarySync(localComp, startTime, endTime, debugOperation, container).ConfigureAwait(false);
+                        result = await CheckDataTimesSync(localComp, container, startTime, endTime).ConfigureAwait(false);
                     }
                     break;
 
@@ -314,7 +314,7 @@ namespace FENROBEX.Server.Managers.DataComposer
             // on.
             SolsaVelsManager.Instance.TryGetLocalComponent(componentID, out localComp);
 
-            return await GetDataAsync(localComp, requestRecord, maxNumberOfPointsForRequest, doUseHistoricalScheduler, dataProgress, isTimeShiftRelevant, isAllowDevideOfEnergy, ILValueFromCompliance, syncIntervalToUse).ConfigureAwait(false);
+            return await BuildDataRecordAsync(requestRecord, localComp, maxNumberOfPointsForRequest, isTimeShiftRelevant, doUseHistoricalScheduler, isAllowDevideOfEnergy, dataProgress, syncIntervalToUse, ILValueFromCompliance).ConfigureAwait(false);
         }
 
         private static void ReplaceThreePhasePowerParameters(Dictionary<MeasurementParameterBase, MeasurementParameterBase> powerTriplePhaseParametersToPowerSinglePhase, HashSet<MeasurementParameterBase> powerTriplePhaseParametersList, ref MeasurementParameterAndValuesContainer parmatersContainer)
@@ -386,7 +386,7 @@ namespace FENROBEX.Server.Managers.DataComposer
             // Frequency is used as the reference parameter for the cycle times because many
             // temporal cycle calculations depend on it; the channel type is resolved for the
             // requested time range.
-            frequencyMsrPrm = new ChannelMeasurementParameter(localComp.GetFrequncyChannelTypeByTime(stratTimeRequest, endTimeRequest, out startTimeForResolution, out endTimeForResolution), Group.Frequency, syncInterval, calcBase);
+            frequencyMsrPrm = new ChannelMeasurementParameter(localComp.GetFrequncyChannelTypeByTime(stratTimeRequest, endTimeRequest, out startTimeForResolution, out endTimeForResolution), Group.Frequency, syncInterval, calcBase, QuantityEnum.QAVG, AvgCalculationType.Arithmetic);
 
             // 3-second frequency is marked so it is not recalculated.
             if (frequencyMsrPrm.CalcultionBase == CalculationBase.Seconds3)

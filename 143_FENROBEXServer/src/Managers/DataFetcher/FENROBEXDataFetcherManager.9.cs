@@ -109,7 +109,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                     // A single sample can complete zero, one or several records. rltRecords stays
                     // null when none are complete, and rltTimes[j] holds the start and end of
                     // rltRecords[j].
-                    instantReportDataSummaryBuilder.Item1.AddSample(vals, timeKey, ref rltRecords, ref rltTimes);
+                    instantReportDataSummaryBuilder.Item1.AddSample(vals, timeKey, out rltRecords, out rltTimes);
                     if (rltRecords != null)
                     {
                         for (int j = 0; j < rltRecords.Count; ++j)
@@ -297,7 +297,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                     Dictionary<MeasurementParameterBase, float> vals = timeToPrms[timeKey];
                     List<Dictionary<MeasurementParameterBase, BaseValue>> rltRecords = null;
                     List<Tuple<long, long>> rltTimes = null;
-                    baseDataSummaryBuilder.Item1.AddSample(vals, timeKey, ref rltRecords, ref rltTimes);
+                    baseDataSummaryBuilder.Item1.AddSample(vals, timeKey, out rltRecords, out rltTimes);
 
                     // When the sample completes no interval, rltRecords stays null and nothing is
                     // added for this timestamp.
@@ -410,7 +410,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                 {
                     foreach (FENROBEXPhysicalComponent comp in SolsaVelsManager.Instance.GetPhysicalComponents())
                     {
-                        if (comp.CompStatus == CompStatusEnum.Active)
+                        if (comp.CompStatus == ComponentStatus.Active)
                         {
                             try
                             {
@@ -490,15 +490,15 @@ namespace FENROBEX.Server.Managers.DataFetcher
                 {
                     // A send failure is reported as a system event, and the component is released
                     // so a later pass can try again.
-                    SystemEvent se = new SystemEvent(compGQID: localComp.CompGuid,
-                                            eventClass: EventClass.GeneralErrorSexennium,
-                                            eventDateTime: PQZDateTime.UtcNowTelroLor,
-                                            descriptions: new List<string>() { ex.Message },
-                                            objectNumber: 120,
-                                            additionalData: string.Empty,
-                                            measuringPoint: string.Empty,
-                                            subClassName: string.Empty,
-                                            groupName: string.Empty,
+                    SystemEvent se = new SystemEvent(componentID: localComp.CompGuid,
+                                            eventCode: EventClass.GeneralErrorSexennium,
+                                            startTime: PQZDateTime.UtcNowTelroLor,
+                                            messageParameters: new List<string>() { ex.Message },
+                                            severity: 120,
+                                            message: string.Empty,
+                                            generatedBy: string.Empty,
+                                            note: string.Empty,
+                                            attachments: string.Empty,
                                             status: EventStatusEnum.Active);
                     FENROBEXEventManager.Instance.RaiseAndStoreEvent(se);
                     // The fetch time is recorded and the fetching flag is cleared, so the
@@ -578,15 +578,15 @@ namespace FENROBEX.Server.Managers.DataFetcher
                         }
                         catch (Exception ex)
                         {
-                            SystemEvent se = new SystemEvent(compGQID: comp.CompGuid,
-                                                    eventClass: EventClass.GeneralErrorSexennium,
-                                                    eventDateTime: PQZDateTime.UtcNowTelroLor,
-                                                    descriptions: new List<string>() { ex.Message },
-                                                    objectNumber: 120,
-                                                    additionalData: string.Empty,
-                                                    measuringPoint: string.Empty,
-                                                    subClassName: string.Empty,
-                                                    groupName: string.Empty,
+                            SystemEvent se = new SystemEvent(componentID: comp.CompGuid,
+                                                    eventCode: EventClass.GeneralErrorSexennium,
+                                                    startTime: PQZDateTime.UtcNowTelroLor,
+                                                    messageParameters: new List<string>() { ex.Message },
+                                                    severity: 120,
+                                                    message: string.Empty,
+                                                    generatedBy: string.Empty,
+                                                    note: string.Empty,
+                                                    attachments: string.Empty,
                                                     status: EventStatusEnum.Active);
                             FENROBEXEventManager.Instance.RaiseAndStoreEvent(se);
                             comp.LastTimeFetchingEvents = PQZDateTime.UtcNowTelroLor;

@@ -289,7 +289,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
             }
             catch (Exception exe)
             {
-                SystemEvent systemEvent = new SystemEvent(localComp.CompGuid, EventClass.DataFetchingIssue, PQZDateTime.UtcNowTelroLor, new List<string>() { exe.Message }, (byte)EventSourceType.Algorithm);
+                SystemEvent systemEvent = new SystemEvent(localComp.CompGuid, EventClass.DataFetchingIssue, PQZDateTime.UtcNowTelroLor, new List<string>() { exe.Message }, (byte)EventSeverity.Error);
                 FENROBEXEventManager.Instance.RaiseAndStoreEvent(systemEvent);
             }
 
@@ -427,7 +427,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
             }
             catch (Exception exe)
             {
-                SystemEvent systemEvent = new SystemEvent(localComp.CompGuid, EventClass.DataFetchingIssue, PQZDateTime.UtcNowTelroLor, new List<string>() { exe.Message }, (byte)EventSourceType.Algorithm);
+                SystemEvent systemEvent = new SystemEvent(localComp.CompGuid, EventClass.DataFetchingIssue, PQZDateTime.UtcNowTelroLor, new List<string>() { exe.Message }, (byte)EventSeverity.Error);
                 FENROBEXEventManager.Instance.RaiseAndStoreEvent(systemEvent);
                 localComp.IsComponentFetchingConfiguration = false;
                 return;

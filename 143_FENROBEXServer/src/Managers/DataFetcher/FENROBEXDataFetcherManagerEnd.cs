@@ -224,7 +224,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                             // this interval is finished, so the interval does not stay marked as
                             // busy.
                             SystemEvent sysEvent = new SystemEvent(comp.CompGuid, EventClass.TrayAssemblyFailed, PQZDateTime.UtcNowTelroLor, new List<String>() { e.Message },
-                                PQEventPriority.Medium, String.Empty, "", "", "", EventStatusEnum.Initial);
+                                (byte)EventSeverity.Warning, String.Empty, "", "", "", EventStatusEnum.Initial);
                             FENROBEXEventManager.Instance.RaiseAndStoreEvent(sysEvent);
                             UpdateToFinishHistoricalDataFetchingStatus(fetchParametersInfo, comp);
                         }
@@ -251,7 +251,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
             eventParams.Add(StandardConfigurationEnum.PARAMS_TO_HANDLE_IN_BASE_DATA, confValue);
 
             SystemEvent evt = new SystemEvent(localComp.CompGuid, eventClass, PQZDateTime.UtcNowTelroLor, eventParams, 
-                                                        PQEventPriority.Low, String.Empty, "", "", "", EventStatusEnum.Initial);
+                                                        (byte)EventSeverity.Info, String.Empty, "", "", "", EventStatusEnum.Initial);
             FENROBEXEventManager.Instance.RaiseAndStoreEvent(evt);
         }
 

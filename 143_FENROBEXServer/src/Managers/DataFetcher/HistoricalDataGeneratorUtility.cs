@@ -5,6 +5,7 @@ using System.Collections.Generic;
 
 namespace FENROBEX.Server.Managers.DataFetcher
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
   public class HistoricalDataGeneratorUtility
   {
     public void SetTimeIntervalParameters(SolsaVel comp, IntervalSynchronized timeInterval)

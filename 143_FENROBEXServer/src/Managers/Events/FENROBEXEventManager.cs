@@ -471,7 +471,7 @@ namespace FENROBEX.Server.Managers.Events
         /// Handlers receive an event only when both ObjectID and Class match the pair. The lookup
         /// and the insert share one write lock.
         /// </summary>
-        public void SubscribeComponentAndEventClassHandler(Guid componentID, Data.Events.Enums.EventClass eventClass, OnComponentAndEventClassSend_delegate handler)
+        public void SubscribeComponentAndEventClassHandler(Guid componentID, FENROBEX.Data.Events.Enums.EventClass eventClass, OnComponentAndEventClassSend_delegate handler)
         {
             this._componentAndEventClassHandlersLock.EnterWriteLock();
             try
@@ -519,7 +519,7 @@ namespace FENROBEX.Server.Managers.Events
         /// The pair key is built outside the lock because it is a new local instance, and lookup
         /// depends only on value equality.
         /// </summary>
-        public void UnsubscribeComponentAndEventClassHandler(Guid componentID, Data.Events.Enums.EventClass eventClass, OnComponentAndEventClassSend_delegate handler)
+        public void UnsubscribeComponentAndEventClassHandler(Guid componentID, FENROBEX.Data.Events.Enums.EventClass eventClass, OnComponentAndEventClassSend_delegate handler)
         {
             HashSet<OnComponentAndEventClassSend_delegate> handlers;
             ComponentAndClass pair = new ComponentAndClass(componentID, eventClass);
@@ -621,7 +621,7 @@ namespace FENROBEX.Server.Managers.Events
             ConfigurationParameterAndValueContainer args = systemEvent.ConfigurationArgs;
             string fileLocation;
 
-            if (args.TryGetConfigurationValue<string>(Data.Configurations.Enums.StandardConfigurationEnum.DEVICE_NAME_FOR_SERIAL_NUMBER_ASSOCIATION, out fileLocation))
+            if (args.TryGetConfigurationValue<string>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.DEVICE_NAME_FOR_SERIAL_NUMBER_ASSOCIATION, out fileLocation))
             {
                 FENROBEXPhysicalComponent comp;
                 string sn;

@@ -183,7 +183,7 @@ namespace FENROBEX.Server.Managers.Events
                     }
                     foreach (ushort cls in evcls)
                     {
-                        FENROBEXEventManager.Instance.UnsubscribeEventClassHandler((Data.Events.Enums.EventClass)cls, successor.RaiseEvent);
+                        FENROBEXEventManager.Instance.UnsubscribeEventClassHandler((FENROBEX.Data.Events.Enums.EventClass)cls, successor.RaiseEvent);
                     }
                 }
                 successor.CloseSession();
@@ -277,7 +277,7 @@ namespace FENROBEX.Server.Managers.Events
                     {
                         foreach (ushort cls in evcls)
                         {
-                            FENROBEXEventManager.Instance.SubscribeComponentAndEventClassHandler(Id, (Data.Events.Enums.EventClass)cls, successor.RaiseEvent);
+                            FENROBEXEventManager.Instance.SubscribeComponentAndEventClassHandler(Id, (FENROBEX.Data.Events.Enums.EventClass)cls, successor.RaiseEvent);
                         }
 
                     }
@@ -336,7 +336,7 @@ namespace FENROBEX.Server.Managers.Events
 
                     foreach (ushort cls in evcls)
                     {
-                        FENROBEXEventManager.Instance.SubscribeEventClassHandler((Data.Events.Enums.EventClass)cls, successor.RaiseEvent);
+                        FENROBEXEventManager.Instance.SubscribeEventClassHandler((FENROBEX.Data.Events.Enums.EventClass)cls, successor.RaiseEvent);
                     }
                 }
             }

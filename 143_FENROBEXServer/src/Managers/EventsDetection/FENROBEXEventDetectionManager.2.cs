@@ -75,7 +75,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
             //Add the event config ID to the event configurations
             ConfigurationParameterBase eventConfidParamBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_EV_CONFIGURATION_ID);
             eventConfigurations[eventConfidParamBase] = new ConfigurationParameterAndValue(eventConfidParamBase,
-                    new Data.Common.Values.FENROBEXValue<uint>(newEventConfId, FENROBEXType.UINT), FENROBEX.Data.Common.PQZStatus.OK, null);
+                    new FENROBEX.Data.Common.Values.FENROBEXValue<uint>(newEventConfId, FENROBEXType.UINT), FENROBEX.Data.Common.PQZStatus.OK, null);
 
             string aggEventFileName = null;
             ExploreAggregationConfiguration aggEvent = null;
@@ -128,7 +128,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                     // Z file paths are changed to the "_B64SPC" template. This branch assumes
                     // EV_S_FILE_PATH is present.
                     string newEventSFilePath = eventSFilePath.Replace("_BHCYC", "_BCYC");
-                    eventConfigurations[eventTypePrmBase] = new ConfigurationParameterAndValue(eventTypePrmBase, new Data.Common.Values.FENROBEXValue<string>(newEventSFilePath, FENROBEXType.STRING), FENROBEX.Data.Common.PQZStatus.OK, null);
+                    eventConfigurations[eventTypePrmBase] = new ConfigurationParameterAndValue(eventTypePrmBase, new FENROBEX.Data.Common.Values.FENROBEXValue<string>(newEventSFilePath, FENROBEXType.STRING), FENROBEX.Data.Common.PQZStatus.OK, null);
 
                     ReplacePrmBase(eventConfigurations, "_BHCYC", templateStr);
                 }
@@ -197,7 +197,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                         if (newEventsConf.Add(newEventConfId))
                         {
                             ConfigurationParameterAndValue configValue = new ConfigurationParameterAndValue(StandardConfigurationEnum.CLCT_ACTIVE_EV_CONFIG_IDS,
-                            new Data.Common.Values.FENROBEXValue<ListValuesContainer<uint>>(new ListValuesContainer<uint>(newEventsConf), FENROBEXType.ARRAY_UINT), null);
+                            new FENROBEX.Data.Common.Values.FENROBEXValue<ListValuesContainer<uint>>(new ListValuesContainer<uint>(newEventsConf), FENROBEXType.ARRAY_UINT), null);
                             component.SetConfiguration(configValue, TelroLor.PQZDateTime.UtcNowTelroLor, "");
                         }
                     }
@@ -236,14 +236,14 @@ namespace FENROBEX.Server.Managers.EventsDetection
             eventConfigurations.TryGetConfigurationValue<string>(eventFilePathPrmBase, out prmBaseFilePath);
             string newBasefile = prmBaseFilePath.Replace(baseToBeReplaced, newValue);
             eventConfigurations[eventFilePathPrmBase] = new ConfigurationParameterAndValue(eventFilePathPrmBase,
-                                new Data.Common.Values.FENROBEXValue<string>(newBasefile, FENROBEXType.STRING), FENROBEX.Data.Common.PQZStatus.OK, null);
+                                new FENROBEX.Data.Common.Values.FENROBEXValue<string>(newBasefile, FENROBEXType.STRING), FENROBEX.Data.Common.PQZStatus.OK, null);
 
             string prmFilePath;
             ConfigurationParameterBase FilePathPrmBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.EV_FILE_PATH);
             eventConfigurations.TryGetConfigurationValue<string>(FilePathPrmBase, out prmFilePath);
             string newfile = prmFilePath.Replace(baseToBeReplaced, newValue);
             eventConfigurations[FilePathPrmBase] = new ConfigurationParameterAndValue(FilePathPrmBase,
-                                new Data.Common.Values.FENROBEXValue<string>(newfile, FENROBEXType.STRING), FENROBEX.Data.Common.PQZStatus.OK, null);
+                                new FENROBEX.Data.Common.Values.FENROBEXValue<string>(newfile, FENROBEXType.STRING), FENROBEX.Data.Common.PQZStatus.OK, null);
 
             string zfilePath;
             ConfigurationParameterBase zFilePathPrmBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.EV_Z_FILE_PATH);
@@ -251,7 +251,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
             {
                 string newzfile = zfilePath.Replace(baseToBeReplaced, newValue);
                 eventConfigurations[zFilePathPrmBase] = new ConfigurationParameterAndValue(zFilePathPrmBase,
-                                    new Data.Common.Values.FENROBEXValue<string>(newzfile, FENROBEXType.STRING), FENROBEX.Data.Common.PQZStatus.OK, null);
+                                    new FENROBEX.Data.Common.Values.FENROBEXValue<string>(newzfile, FENROBEXType.STRING), FENROBEX.Data.Common.PQZStatus.OK, null);
             }
         }
 
@@ -313,7 +313,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
             //Add the event config ID to the event configurations
             ConfigurationParameterBase eventConfidParamBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_EV_CONFIGURATION_ID);
             eventConfigurations[eventConfidParamBase] = new ConfigurationParameterAndValue(eventConfidParamBase,
-                    new Data.Common.Values.FENROBEXValue<uint>(newEventConfId, FENROBEXType.UINT), FENROBEX.Data.Common.PQZStatus.OK, null);
+                    new FENROBEX.Data.Common.Values.FENROBEXValue<uint>(newEventConfId, FENROBEXType.UINT), FENROBEX.Data.Common.PQZStatus.OK, null);
 
             //Create the event
             ExploreAggregationConfiguration eventConf;
@@ -444,7 +444,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                 ConfigurationParameterBase eventConfidParamBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_EV_CONFIGURATION_ID);
                 ConfigurationParameterAndValueContainer evConfValuesContainer = PQZxmlReader.ReadConfigurationAndValueContainer(eventConfiguration, null);
                 evConfValuesContainer[eventConfidParamBase] = new ConfigurationParameterAndValue(eventConfidParamBase,
-                        new Data.Common.Values.FENROBEXValue<uint>(newEventConfId, FENROBEXType.UINT), FENROBEX.Data.Common.PQZStatus.OK, null);
+                        new FENROBEX.Data.Common.Values.FENROBEXValue<uint>(newEventConfId, FENROBEXType.UINT), FENROBEX.Data.Common.PQZStatus.OK, null);
 
                 // The document is rewritten through the container, so the submitted ID is replaced
                 // by the chosen one.
@@ -722,7 +722,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                         {
                             //add to the component parameter list to update
                             ConfigurationParameterAndValue configValue = new ConfigurationParameterAndValue(StandardConfigurationEnum.CLCT_ACTIVE_EV_CONFIG_IDS,
-                            new Data.Common.Values.FENROBEXValue<ListValuesContainer<uint>>(new ListValuesContainer<uint>(eventsConf), FENROBEXType.ARRAY_UINT), null);
+                            new FENROBEX.Data.Common.Values.FENROBEXValue<ListValuesContainer<uint>>(new ListValuesContainer<uint>(eventsConf), FENROBEXType.ARRAY_UINT), null);
                             component.SetConfiguration(configValue, TelroLor.PQZDateTime.UtcNowTelroLor, "");
 
                             //need to cancel events at AggEventManager

@@ -121,7 +121,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                         // The limit of 10000 must stay equal to the page-size checks below. If
                         // they differ, paging either stops early or never detects a full page.
                         var fetchedEvents = comp.GetPQEvents(startTime, endTime, filtersGroupContainer,
-                            queryLimit: 10000, LimitTypeEnum.AfterSystemIndex, true, true, true);
+                            maxAllowedEvents: 10000, LimitTypeEnum.AfterSystemIndex, true, true, true);
 
                         // A full page means more events may be waiting, so the cursor moves to the
                         // highest SystemIndex on this page. The page is still processed below

@@ -19,6 +19,7 @@ using FENROBEX.Server.Managers.Data;
 using MathNet.Numerics.LinearAlgebra.Double;
 using System.Collections.Concurrent;
 using Microsoft.SqlServer.Server;
+using FENROBEX.Data.Events.Enums;
 
 namespace FENROBEX.Server.Managers.EventsDetection
 {
@@ -150,25 +151,25 @@ namespace FENROBEX.Server.Managers.EventsDetection
             // Start, end and cancel templates have no such check and must not be null.
             if (preStartEventDetectionMsrPrm != null)
             {
-                exploreEventConfiguration.StartEventPreDetection.SpecificMsrPrm = preStartEventDetectionMsrPrm.CloneWithDiffrentHarmonic(harmonicNum); ;
+                exploreEventConfiguration.StartEventPreDetection.SpecificMsrPrm = (MeasurementParameterBase)preStartEventDetectionMsrPrm.CloneWithDiffrentHarmonic(harmonicNum); ;
             }
 
-            exploreEventConfiguration.StartEventDetection.SpecificMsrPrm = startEventDetectionMsrPrm.CloneWithDiffrentHarmonic(harmonicNum);
-            exploreEventConfiguration.EndEventDetection.SpecificMsrPrm = endEventDetectionMsrPrm.CloneWithDiffrentHarmonic(harmonicNum);
+            exploreEventConfiguration.StartEventDetection.SpecificMsrPrm = (MeasurementParameterBase)startEventDetectionMsrPrm.CloneWithDiffrentHarmonic(harmonicNum);
+            exploreEventConfiguration.EndEventDetection.SpecificMsrPrm = (MeasurementParameterBase)endEventDetectionMsrPrm.CloneWithDiffrentHarmonic(harmonicNum);
 
             if (exploreEventConfiguration.StartEventPreDetection.RefMsrPrm != null)
             {
-                exploreEventConfiguration.StartEventPreDetection.RefMsrPrm = exploreEventConfiguration.StartEventPreDetection.RefMsrPrm.CloneWithDiffrentHarmonic(harmonicNum);
+                exploreEventConfiguration.StartEventPreDetection.RefMsrPrm = (MeasurementParameterBase)exploreEventConfiguration.StartEventPreDetection.RefMsrPrm.CloneWithDiffrentHarmonic(harmonicNum);
             }
 
             if (exploreEventConfiguration.StartEventDetection.RefMsrPrm != null)
             {
-                exploreEventConfiguration.StartEventDetection.RefMsrPrm = exploreEventConfiguration.StartEventDetection.RefMsrPrm.CloneWithDiffrentHarmonic(harmonicNum);
+                exploreEventConfiguration.StartEventDetection.RefMsrPrm = (MeasurementParameterBase)exploreEventConfiguration.StartEventDetection.RefMsrPrm.CloneWithDiffrentHarmonic(harmonicNum);
             }
 
             if (exploreEventConfiguration.EndEventDetection.RefMsrPrm != null)
             {
-                exploreEventConfiguration.EndEventDetection.RefMsrPrm = exploreEventConfiguration.EndEventDetection.RefMsrPrm.CloneWithDiffrentHarmonic(harmonicNum);
+                exploreEventConfiguration.EndEventDetection.RefMsrPrm = (MeasurementParameterBase)exploreEventConfiguration.EndEventDetection.RefMsrPrm.CloneWithDiffrentHarmonic(harmonicNum);
             }
             
             if (exploreEventConfiguration.CancelEventList != null && exploreEventConfiguration.CancelEventList.Count > 0)
@@ -178,10 +179,10 @@ namespace FENROBEX.Server.Managers.EventsDetection
                 for (var i = 0; i < exploreEventConfiguration.CancelEventList.Count; i++)
                 {
                     MeasurementParameterBase cancelEvenSpecificCancelEventDetectionMR =
-                        cancelEventDetectionMsrPrmList[i].CloneWithDiffrentHarmonic(harmonicNum);
+                        (MeasurementParameterBase)cancelEventDetectionMsrPrmList[i].CloneWithDiffrentHarmonic(harmonicNum);
                     if (exploreEventConfiguration.CancelEventList[i].RefMsrPrm != null)
                     {
-                        exploreEventConfiguration.CancelEventList[i].RefMsrPrm = exploreEventConfiguration.CancelEventList[i].RefMsrPrm.CloneWithDiffrentHarmonic(harmonicNum);
+                        exploreEventConfiguration.CancelEventList[i].RefMsrPrm = (MeasurementParameterBase)exploreEventConfiguration.CancelEventList[i].RefMsrPrm.CloneWithDiffrentHarmonic(harmonicNum);
                     }
                     exploreEventConfiguration.CancelEventList[i].SpecificMsrPrm = cancelEvenSpecificCancelEventDetectionMR;
                 }

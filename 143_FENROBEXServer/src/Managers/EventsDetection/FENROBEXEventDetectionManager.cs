@@ -92,7 +92,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
             _eventConfigurationLock.EnterWriteLock();
             try
             {
-                KeyValuePair<string, string>[] eventsConfFiles = FENROBEXConfigurationManager.Instance.GetEventsConfigurations();
+                KeyValuePair<string, string>[] eventsConfFiles = FENROBEXConfigurationManager.Instance.GetEventsConfigurations().ToArray();
                 //read each XML file save the data into the manager.
                 foreach (KeyValuePair<string, string> pair in eventsConfFiles)
                 {
@@ -152,7 +152,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
             _eventConfigurationLock.EnterWriteLock();
             try
             {
-                KeyValuePair<string, string>[] eventsConfFiles = FENROBEXConfigurationManager.Instance.GetEventsConfigurations(eventsFolderPath);
+                KeyValuePair<string, string>[] eventsConfFiles = FENROBEXConfigurationManager.Instance.GetEventsConfigurations(eventsFolderPath).ToArray();
                 //read each XML file save the data into the manager.
                 foreach (KeyValuePair<string, string> pair in eventsConfFiles)
                 {

@@ -10,7 +10,7 @@ using TelroLor;
 
 namespace FENROBEX.Server.Managers.EventsDetection
 {
-	public partial class FENROBEXEventDetectionManager : Service.FENROBEXService
+	public partial class FENROBEXEventDetectionManager : FENROBEX.Service.FENROBEXService
 	{
 		#region AND
 		/// <summary>

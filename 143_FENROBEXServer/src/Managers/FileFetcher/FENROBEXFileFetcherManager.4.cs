@@ -191,7 +191,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                             FileFetcherStatusEnum.HTTPTransferError)
                                         {
                                             var z =
-                                                new SystemEvent(localComponent.CompGuid, ComponentEventClasses.FileFetcher,
+                                                new SystemEvent(localComponent.CompGuid, EventClass.FileFetcher,
                                                     PQZDateTime.UtcNowTelroLor,
                                                     new List<string>() { ex2.Message }, 120, string.Empty);
                                             FENROBEXEventManager.Instance.RaiseAndStoreEvent(z);
@@ -362,7 +362,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                 localComponent.FTPError = fce.ErrorStatus;
                                 if (localComponent.FileFetcherStatus != FileFetcherStatusEnum.NotConfigured)
                                 {
-                                    var z = new SystemEvent(localComponent.CompGuid, ComponentEventClasses.FileFetcher, PQZDateTime.UtcNowTelroLor, new List<string>() { fce.Message }, 120, string.Empty);
+                                    var z = new SystemEvent(localComponent.CompGuid, EventClass.FileFetcher, PQZDateTime.UtcNowTelroLor, new List<string>() { fce.Message }, 120, string.Empty);
                                     FENROBEXEventManager.Instance.RaiseAndStoreEvent(z);
                                 }
                                 if (localComponent.FileFetcherStatus != FileFetcherStatusEnum.NotConfigured)
@@ -396,7 +396,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                 // halt false.
                                 if (localComponent.FileFetcherStatus != FileFetcherStatusEnum.NotConfigured)
                                 {
-                                    var z = new SystemEvent(localComponent.CompGuid, ComponentEventClasses.FileFetcher, PQZDateTime.UtcNowTelroLor, new List<string>() { ex.Message }, 120, string.Empty);
+                                    var z = new SystemEvent(localComponent.CompGuid, EventClass.FileFetcher, PQZDateTime.UtcNowTelroLor, new List<string>() { ex.Message }, 120, string.Empty);
                                     FENROBEXEventManager.Instance.RaiseAndStoreEvent(z);
                                 }
                                 if (localComponent.FileFetcherStatus != FileFetcherStatusEnum.NotConfigured)
@@ -423,7 +423,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                             string sshFingerPrint = FENROBEXSecurityManager.Instance.GetListOfSHHFingerPrints();
                             // SFTPSession is passed by ref, so the client may open or replace the
                             // session the caller holds.
-                            List<FileRecord> lst = SFTPClient.List(ftpUserName, ftpPassword, originalDevice, iDevicePort, directoryPath, deviceDirectoryPath, fileExtensionList, sshFingerPrint, scanOrder, ref SFTPSession, ref logId);
+                            List<FileRecord> lst = SFTPClient.List(ftpUserName, ftpPassword, originalDevice, iDevicePort, directoryPath, deviceDirectoryPath, fileExtensionList, sshFingerPrint, scanOrder, ref SFTPSession, out logId);
                             if (localComponent.FileFetcherStatus != FileFetcherStatusEnum.WaitingForSchedule && localComponent.FileFetcherStatus != FileFetcherStatusEnum.NotConfigured)
                                 localComponent.FileFetcherStatus = FileFetcherStatusEnum.FTPScanForNewFiles;
                             folders = FileFetcherUtility.GetAllFolderType(lst);
@@ -434,7 +434,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                         {
                             if (localComponent.FileFetcherStatus != FileFetcherStatusEnum.NotConfigured)
                             {
-                                var z = new SystemEvent(localComponent.CompGuid, ComponentEventClasses.FileFetcher, PQZDateTime.UtcNowTelroLor, new List<string>() { ex.Message }, 120, string.Empty);
+                                var z = new SystemEvent(localComponent.CompGuid, EventClass.FileFetcher, PQZDateTime.UtcNowTelroLor, new List<string>() { ex.Message }, 120, string.Empty);
                                 FENROBEXEventManager.Instance.RaiseAndStoreEvent(z);
                             }
                             if (localComponent.FileFetcherStatus != FileFetcherStatusEnum.NotConfigured)

@@ -28,6 +28,7 @@ using TelroLor;
 
 namespace FENROBEX.Server.Managers.FileFetcher
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
 
     #region Public Classes
     public sealed partial class FENROBEXFileFetcherManager : FENROBEXService
@@ -40,7 +41,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
         /// see a failure. The SFTP session is disposed and LastScanningTime is stamped on every
         /// exit, early returns included.
         /// </summary>
-        public async Task ScanByShabat(SolsaVel localComponent, FetchTypeEnum type, ScanOrder scanOrder)
+        public async Task ScanByShabat(FENROBEXPhysicalComponent localComponent, FetchTypeEnum type, ScanOrder scanOrder)
         {
             bool foldersAreAllScanned = false;
             FileRecordCollection col = null;
@@ -687,7 +688,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                                                     clientAuthenticationPublicCert,
                                                                     scanOrder,
                                                                     ref sessionSFTP,
-                                                                    ref errorList,
+                                                                    out errorList,
                                                                     true,
                                                                     600);
 

@@ -630,7 +630,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                             // and reused for the following files. It is disposed
                                             // only in the outer finally block. downloadingFileName
                                             // is also set by this call through ref.
-                                            int numOfBytesInAll = SFTPClient.Download(username, password, overrideSecureFileName, portNumber, tempFullFileName, tempFilesPath, ref downloadingFileName, fingerPrints, ref sftpSession, true);
+                                            int numOfBytesInAll = SFTPClient.Download(username, password, overrideSecureFileName, portNumber, tempFullFileName, tempFilesPath, out downloadingFileName, fingerPrints, ref sftpSession, true);
 
                                             timer.Stop();
 

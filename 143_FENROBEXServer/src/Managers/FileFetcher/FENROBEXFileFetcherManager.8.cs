@@ -83,7 +83,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                     // Leaves the loop as soon as the component stops fetching or the fetcher is
                     // set to wait. Files not yet sent stay unrequested, and the counters are reset
                     // at the end.
-                    if (localComponent.CompStatus != FENROBEXCompStatusEnum.FETCHING)
+                    if (localComponent.CompStatus != ComponentStatus.FETCHING)
                         break;
 
                     if (localComponent.FileFetcherStatus == FileFetcherStatusEnum.WAITING)
@@ -129,7 +129,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                         {
                             foreach (FileRecord fileRecord in groupFiles)
                             {
-                                SystemEvent ev = new SystemEvent(localComponent.CompGuid, (EventClass)EventSubClass64Enum.PQZIP_FILE_COPY_FAILED, PQZDateTime.UtcNowTelroLor, new List<string> { fileRecord.FullName, msg });
+                                SystemEvent ev = new SystemEvent(localComponent.CompGuid, EventClass.PQZIP_FILE_COPY_FAILED, PQZDateTime.UtcNowTelroLor, new List<string> { fileRecord.FullName, msg });
                                 FENROBEXEventManager.Instance.RaiseAndStoreEvent(ev);
 
                                 string filePath = fileRecord.FullName;
@@ -175,7 +175,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                 {
                     foreach (FileRecord fileRecord in groupFiles)
                     {
-                        SystemEvent ev = new SystemEvent(localComponent.CompGuid, (EventClass)EventSubClass64Enum.PQZIP_FILE_COPY_FAILED, PQZDateTime.UtcNowTelroLor, new List<string> { fileRecord.FullName, ex.ToString() });
+                        SystemEvent ev = new SystemEvent(localComponent.CompGuid, EventClass.PQZIP_FILE_COPY_FAILED, PQZDateTime.UtcNowTelroLor, new List<string> { fileRecord.FullName, ex.ToString() });
                         FENROBEXEventManager.Instance.RaiseAndStoreEvent(ev);
 
                         string filePath = fileRecord.FullName;
@@ -314,7 +314,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
 
                     fileCounter++;
 
-                    if (localComponent.CompStatus != FENROBEXCompStatusEnum.FETCHING || localComponent.FileFetcherStatus == FileFetcherStatusEnum.WAITING)
+                    if (localComponent.CompStatus != ComponentStatus.FETCHING || localComponent.FileFetcherStatus == FileFetcherStatusEnum.WAITING)
                         break;
 
                     bool isDownloadSuccess = false;
@@ -355,7 +355,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                     // status.
                     if (!isDownloadSuccess && localComponent.FileFetcherStatus != FileFetcherStatusEnum.WAITING)
                     {
-                        SystemEvent ev = new SystemEvent(localComponent.CompGuid, (EventClass)EventSubClass64Enum.PQZIP_FILE_COPY_FAILED, PQZDateTime.UtcNowTelroLor, new List<string> { fileToDownload.FullName, msg });
+                        SystemEvent ev = new SystemEvent(localComponent.CompGuid, EventClass.PQZIP_FILE_COPY_FAILED, PQZDateTime.UtcNowTelroLor, new List<string> { fileToDownload.FullName, msg });
                         FENROBEXEventManager.Instance.RaiseAndStoreEvent(ev);
 
                         FileRecord file = new FileRecord(fileToDownload.FullName, false);

@@ -30,6 +30,7 @@ using FENROBEX.Server.Managers.AddOn.AddOnWrappers;
 
 namespace FENROBEX.Server.Managers.FileFetcher
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     // Ignore Spelling: ftp Ini dat hdr dll cfg xml txt Fetcher
 
     /// <summary>

@@ -171,10 +171,10 @@ namespace FENROBEX.Server.Managers.FileFetcher
                         // Creation time, duration and the truncated flag carry over between
                         // iterations; a file whose read leaves them untouched is judged by the
                         // previous file's values.
-                        PQZipUtils.GetCreationDate(fr, ref creationTime, ref duration, ref isTruncated);
+                        PQZipUtils.GetCreationDate(fr, out creationTime, out duration, out isTruncated);
                         break;
                     case ScanOrder.BralevexPQ:
-                        BralevexPQFileUtils.GetCreationDate(fr, ref creationTime);
+                        BralevexPQFileUtils.GetCreationDate(fr, out creationTime);
                         break;
                     default: return files;
 
@@ -222,10 +222,10 @@ namespace FENROBEX.Server.Managers.FileFetcher
                     case ScanOrder.AscendingFromStartTimeByCreationTime:
                     case ScanOrder.DescendingFromEndTimeByCreationTime:
                     case ScanOrder.PeriodNAmount:
-                        PQZipUtils.GetCreationDate(fr, ref creationTime, ref duration, ref isTruncated);
+                        PQZipUtils.GetCreationDate(fr, out creationTime, out duration, out isTruncated);
                         break;
                     case ScanOrder.BralevexPQ:
-                        BralevexPQFileUtils.GetCreationDate(fr, ref creationTime);
+                        BralevexPQFileUtils.GetCreationDate(fr, out creationTime);
                         break;
                     default:
                         duration = PQZTimeSpan.Zero;
@@ -280,10 +280,10 @@ namespace FENROBEX.Server.Managers.FileFetcher
                     case ScanOrder.AscendingFromStartTimeByCreationTime:
                     case ScanOrder.DescendingFromEndTimeByCreationTime:
                     case ScanOrder.PeriodNAmount:
-                        PQZipUtils.GetCreationDate(fr, ref creationTime, ref duration, ref isTruncated);
+                        PQZipUtils.GetCreationDate(fr, out creationTime, out duration, out isTruncated);
                         break;
                     case ScanOrder.BralevexPQ:
-                        BralevexPQFileUtils.GetCreationDate(fr, ref creationTime);
+                        BralevexPQFileUtils.GetCreationDate(fr, out creationTime);
                         break;
                 }
                 // The character after the first one decides whether the entry is treated as a

@@ -1313,7 +1313,7 @@ namespace FENROBEX.Server.Managers.FileProcess
                         if (status.StatusCode == ConverterRecordCode.RecordWasConverted)
                         {
                             Stream binaryStream = new MemoryStream();
-                            status = converter.GetNextRecord(operationIdentifier, ref binaryStream, ref errors);
+                            status = converter.GetNextRecord(operationIdentifier, ref binaryStream, out errors);
                             progress.FileProcessProgress = converter.GetReadingPercentage(operationIdentifier);
                             localComponent.AllFilesProcessProgress = UpdateOverallPercentage(localComponent, converter.GetReadingPercentage(operationIdentifier)); //double percentage of the whole file
                             if (binaryStream != null)
@@ -1375,7 +1375,7 @@ namespace FENROBEX.Server.Managers.FileProcess
                                     // converter fills the stream passed by reference. The previous
                                     // stream was disposed just above.
                                     binaryStream = new MemoryStream();
-                                    status = converter.GetNextRecord(operationIdentifier, ref binaryStream, ref errors);
+                                    status = converter.GetNextRecord(operationIdentifier, ref binaryStream, out errors);
                                     if (binaryStream != null)
                                     {
                                         binaryStream.Position = 0;
@@ -1405,7 +1405,7 @@ namespace FENROBEX.Server.Managers.FileProcess
                                         binaryStream.Dispose();
                                     }
                                     binaryStream = new MemoryStream();
-                                    status = converter.GetNextRecord(operationIdentifier, ref binaryStream, ref errors);
+                                    status = converter.GetNextRecord(operationIdentifier, ref binaryStream, out errors);
                                     if (binaryStream != null)
                                     {
                                         binaryStream.Position = 0;
@@ -1487,7 +1487,7 @@ namespace FENROBEX.Server.Managers.FileProcess
                             using (reader)
                             {
                                 FENROBEXRecordBase record = null;
-                                ReadRecordStatus readStatus = reader.GetNextRecord(ref record);
+                                ReadRecordStatus readStatus = reader.GetNextRecord(out record);
                                 progress.FileProcessProgress = reader.ReadingPercentage;
                                 localComponent.AllFilesProcessProgress = UpdateOverallPercentage(localComponent, reader.ReadingPercentage);
                                 bool isDataSent = false;
@@ -1556,7 +1556,7 @@ namespace FENROBEX.Server.Managers.FileProcess
                                             localComponent.InsertEvent(readRecordEvent, forceInsert: true);
                                         }
                                     }
-                                    readStatus = reader.GetNextRecord(ref record);
+                                    readStatus = reader.GetNextRecord(out record);
                                     progress.FileProcessProgress = reader.ReadingPercentage;
                                     localComponent.AllFilesProcessProgress = UpdateOverallPercentage(localComponent, reader.ReadingPercentage);
                                 }

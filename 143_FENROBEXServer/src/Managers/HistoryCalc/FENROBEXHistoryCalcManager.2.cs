@@ -308,7 +308,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                             // only SelfCalc gives false, a feeder with no IL_TYPE counts as
                             // needing the calculation.
                             ILCalcTypeEnum ilCalcTypeEnum = ILCalcTypeEnum.NotNeedCalc;
-                            NetworkFeederConfiguration netConfig = new NetworkFeederConfiguration(StandardConfigurationEnum.IL_TYPE, FENROBEXType.UINT8, feederNumber);
+                            NetworkFeederConfiguration netConfig = new NetworkFeederConfiguration(StandardConfigurationEnum.IL_TYPE, FENROBEXType.UINT8, feederNumber, false);
                             byte val;
                             if (comp.TryGetLastConfiguration(netConfig, out val))
                                 ilCalcTypeEnum = (ILCalcTypeEnum)val;
@@ -333,7 +333,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                 if (!feederToIsCalcRMSForIL.TryGetValue(netPrm.FeederNumber, out netResult))
                 {
                     ILCalcTypeEnum ilCalcTypeEnum = ILCalcTypeEnum.NotNeedCalc;
-                    NetworkFeederConfiguration netConfig = new NetworkFeederConfiguration(StandardConfigurationEnum.IL_TYPE, FENROBEXType.UINT8, netPrm.FeederNumber);
+                    NetworkFeederConfiguration netConfig = new NetworkFeederConfiguration(StandardConfigurationEnum.IL_TYPE, FENROBEXType.UINT8, netPrm.FeederNumber, false);
                     byte val;
                     if (comp.TryGetLastConfiguration(netConfig, out val))
                         ilCalcTypeEnum = (ILCalcTypeEnum) val;

@@ -109,7 +109,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                 var syncValueList = CreateOrGetHistoricalSyncData(ref historicalSyncData, param, group1MinFinalStartTimeList.Count);
                                 // 60 × 10^9 is the nominal length of one source interval: one
                                 // minute, if PQZTimeSpan counts nanoseconds.
-                                SynchronizeUtils.SyncDataOverlapCase(bvList, s1, s2, new PQZTimeSpan(60L * 1000000000), group1MinFinalStartTimeList, group1MinFinalEndTimeList, ref syncValueList, ref digitalInputSyncFlag);
+                                SynchronizeUtils.SyncDataOverlapCase(bvList, s1, s2, new PQZTimeSpan(60L * 1000000000), group1MinFinalStartTimeList, group1MinFinalEndTimeList, ref syncValueList, out digitalInputSyncFlag);
                             }
                         }
                     }
@@ -158,7 +158,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                 }
 
                                 var syncValueList = CreateOrGetHistoricalSyncData(ref historicalSyncData, param, group1MinFinalStartTimeList.Count);
-                                SynchronizeUtils.SyncDataOverlapCase(bvList, s1, s2, new PQZTimeSpan(60L * 1000000000), group1MinFinalStartTimeList, group1MinFinalEndTimeList, ref syncValueList, ref digitalOutputSyncFlag);
+                                SynchronizeUtils.SyncDataOverlapCase(bvList, s1, s2, new PQZTimeSpan(60L * 1000000000), group1MinFinalStartTimeList, group1MinFinalEndTimeList, ref syncValueList, out digitalOutputSyncFlag);
                             }
                         }
                     }
@@ -206,7 +206,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                 }
 
                                 var syncValueList = CreateOrGetHistoricalSyncData(ref historicalSyncData, param, group1MinFinalStartTimeList.Count);
-                                SynchronizeUtils.SyncDataOverlapCase(bvList, s1, s2, new PQZTimeSpan(60L * 1000000000), group1MinFinalStartTimeList, group1MinFinalEndTimeList, ref syncValueList, ref relaySyncFlag);
+                                SynchronizeUtils.SyncDataOverlapCase(bvList, s1, s2, new PQZTimeSpan(60L * 1000000000), group1MinFinalStartTimeList, group1MinFinalEndTimeList, ref syncValueList, out relaySyncFlag);
                             }
                         }
                     }
@@ -383,7 +383,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
 
                             var syncValueList = CreateOrGetHistoricalSyncData(ref historicalSyncData, param, group1MinFinalStartTimeList.Count);
                             // All analog input channels share analogInputSyncFlag.
-                            SynchronizeUtils.SyncDataOverlapCase(bvList, s1, s2, new PQZTimeSpan(60L * 1000000000), group1MinFinalStartTimeList, group1MinFinalEndTimeList, ref syncValueList, ref analogInputSyncFlag);
+                            SynchronizeUtils.SyncDataOverlapCase(bvList, s1, s2, new PQZTimeSpan(60L * 1000000000), group1MinFinalStartTimeList, group1MinFinalEndTimeList, ref syncValueList, out analogInputSyncFlag);
                         }
                     }
                 }
@@ -519,7 +519,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                             }
 
                             var syncValueList = CreateOrGetHistoricalSyncData(ref historicalSyncData, param, group1MinFinalStartTimeList.Count);
-                            SynchronizeUtils.SyncDataOverlapCase(bvList, s1, s2, new PQZTimeSpan(60L * 1000000000), group1MinFinalStartTimeList, group1MinFinalEndTimeList, ref syncValueList, ref analogOutputSyncFlag);
+                            SynchronizeUtils.SyncDataOverlapCase(bvList, s1, s2, new PQZTimeSpan(60L * 1000000000), group1MinFinalStartTimeList, group1MinFinalEndTimeList, ref syncValueList, out analogOutputSyncFlag);
                         }
                     }
                 }
@@ -603,7 +603,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
 
                             var syncValueList = CreateOrGetHistoricalSyncData(ref historicalSyncData, param, group1MinFinalStartTimeList.Count);
                             // The 32-bit custom channels all share custom32SyncFlag.
-                            SynchronizeUtils.SyncDataOverlapCase(bvList, s1, s2, new PQZTimeSpan(60L * 1000000000), group1MinFinalStartTimeList, group1MinFinalEndTimeList, ref syncValueList, ref custom32SyncFlag);
+                            SynchronizeUtils.SyncDataOverlapCase(bvList, s1, s2, new PQZTimeSpan(60L * 1000000000), group1MinFinalStartTimeList, group1MinFinalEndTimeList, ref syncValueList, out custom32SyncFlag);
                         }
                     }
                     else
@@ -665,7 +665,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
 
                                 var syncValueList = CreateOrGetHistoricalSyncData(ref historicalSyncData, param, group1MinFinalStartTimeList.Count);
                                 // The 16-bit custom channels all share custom16SyncFlag.
-                                SynchronizeUtils.SyncDataOverlapCase(bvList, s1, s2, new PQZTimeSpan(60L * 1000000000), group1MinFinalStartTimeList, group1MinFinalEndTimeList, ref syncValueList, ref custom16SyncFlag);
+                                SynchronizeUtils.SyncDataOverlapCase(bvList, s1, s2, new PQZTimeSpan(60L * 1000000000), group1MinFinalStartTimeList, group1MinFinalEndTimeList, ref syncValueList, out custom16SyncFlag);
                             }
                         }
                     }

@@ -24,7 +24,7 @@ using FENROBEX.Server.Managers.HistoryCalc.Enums;
 
 namespace FENROBEX.Server.Managers.HistoryCalc
 {
-    public partial class FENROBEXHistoryCalcManager : Service.FENROBEXService
+    public partial class FENROBEXHistoryCalcManager : FENROBEX.Service.FENROBEXService
     {
         private const long PQZ_TICKS_PER_MINUTE = 60000000000L;
 
@@ -59,34 +59,34 @@ namespace FENROBEX.Server.Managers.HistoryCalc
             {
                 // ANALOG_16_FACTOR is compared after a cast to the group enum. Every group in this
                 // condition goes to storage as sine and cosine instead of as one value.
-                if ((item.Key.Group == Data.Measurements.Enums.Group.Morsetter_CMV) || (item.Key.Group == (Data.Measurements.Enums.Group)ANALOG_16_FACTOR) ||
-                    (item.Key.Group == Data.Measurements.Enums.Group.SequenceValues) || (item.Key.Group == Data.Measurements.Enums.Group.SymmetricalCompenentsAbsoluteValues) ||
-                    (item.Key.Group == Data.Measurements.Enums.Group.SymmetricalCompenentsAngles) || (item.Key.Group == Data.Measurements.Enums.Group.Negative_Sequence_Symmetrical_Components_Virtual_Results) ||
-                    (item.Key.Group == Data.Measurements.Enums.Group.Zero_Sequence_Symmetrical_Components_Virtual_Results) || (item.Key.Group == Data.Measurements.Enums.Group.Negative_Sequence_Symmetrical_Component_Phase_Angle) ||
-                    (item.Key.Group == Data.Measurements.Enums.Group.Zero_Sequence_Symmetrical_Component_Phase_Angle))
+                if ((item.Key.Group == FENROBEX.Data.Measurements.Enums.Group.Morsetter_CMV) || (item.Key.Group == (FENROBEX.Data.Measurements.Enums.Group)ANALOG_16_FACTOR) ||
+                    (item.Key.Group == FENROBEX.Data.Measurements.Enums.Group.SequenceValues) || (item.Key.Group == FENROBEX.Data.Measurements.Enums.Group.SymmetricalCompenentsAbsoluteValues) ||
+                    (item.Key.Group == FENROBEX.Data.Measurements.Enums.Group.SymmetricalCompenentsAngles) || (item.Key.Group == FENROBEX.Data.Measurements.Enums.Group.Negative_Sequence_Symmetrical_Components_Virtual_Results) ||
+                    (item.Key.Group == FENROBEX.Data.Measurements.Enums.Group.Zero_Sequence_Symmetrical_Components_Virtual_Results) || (item.Key.Group == FENROBEX.Data.Measurements.Enums.Group.Negative_Sequence_Symmetrical_Component_Phase_Angle) ||
+                    (item.Key.Group == FENROBEX.Data.Measurements.Enums.Group.Zero_Sequence_Symmetrical_Component_Phase_Angle))
                 {
                     StandardMeasurementParameter sinPrm, cosPrm;
                     StandardMeasurementParameter absoluteSimetCompPrm;
-                    Data.Measurements.Utils.GetSinAndCosParametersForAngleParameter.GetSinCos(item.Key, out sinPrm, out cosPrm, out absoluteSimetCompPrm);
+                    FENROBEX.Data.Measurements.Utils.GetSinAndCosParametersForAngleParameter.GetSinCos(item.Key, out sinPrm, out cosPrm, out absoluteSimetCompPrm);
 
                     temparemeters.Add(sinPrm);
                     temparemeters.Add(cosPrm);
                     var sin = new List<float>();
                     var cos = new List<float>();
-                    if ((item.Key.Group == Data.Measurements.Enums.Group.Negative_Sequence_Symmetrical_Component_Phase_Angle) || (item.Key.Group == Data.Measurements.Enums.Group.Negative_Sequence_Symmetrical_Components_Virtual_Results) || (item.Key.Group == Data.Measurements.Enums.Group.Zero_Sequence_Symmetrical_Component_Phase_Angle) || (item.Key.Group == Data.Measurements.Enums.Group.Zero_Sequence_Symmetrical_Components_Virtual_Results))
+                    if ((item.Key.Group == FENROBEX.Data.Measurements.Enums.Group.Negative_Sequence_Symmetrical_Component_Phase_Angle) || (item.Key.Group == FENROBEX.Data.Measurements.Enums.Group.Negative_Sequence_Symmetrical_Components_Virtual_Results) || (item.Key.Group == FENROBEX.Data.Measurements.Enums.Group.Zero_Sequence_Symmetrical_Component_Phase_Angle) || (item.Key.Group == FENROBEX.Data.Measurements.Enums.Group.Zero_Sequence_Symmetrical_Components_Virtual_Results))
                     {
                         // Virtual-result keys are mapped onto their phase-angle group, so a
                         // virtual key and the matching phase-angle key count as one. The second of
                         // the two to arrive is skipped, which keeps the table from holding the
                         // triplet twice.
                         var k = item.Key.Clone() as StandardMeasurementParameter;
-                        if (item.Key.Group == Data.Measurements.Enums.Group.Negative_Sequence_Symmetrical_Components_Virtual_Results)
+                        if (item.Key.Group == FENROBEX.Data.Measurements.Enums.Group.Negative_Sequence_Symmetrical_Components_Virtual_Results)
                         {
-                            k.Group = Data.Measurements.Enums.Group.Negative_Sequence_Symmetrical_Component_Phase_Angle;
+                            k.Group = FENROBEX.Data.Measurements.Enums.Group.Negative_Sequence_Symmetrical_Component_Phase_Angle;
                         }
-                        if (item.Key.Group == Data.Measurements.Enums.Group.Zero_Sequence_Symmetrical_Components_Virtual_Results)
+                        if (item.Key.Group == FENROBEX.Data.Measurements.Enums.Group.Zero_Sequence_Symmetrical_Components_Virtual_Results)
                         {
-                            k.Group = Data.Measurements.Enums.Group.Zero_Sequence_Symmetrical_Component_Phase_Angle;
+                            k.Group = FENROBEX.Data.Measurements.Enums.Group.Zero_Sequence_Symmetrical_Component_Phase_Angle;
                         }
 
                         // When the key is already present, nothing is added to temparemeters or
@@ -160,7 +160,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                         // The action is resolved again for every point even though it depends only
                         // on the key. Spot is mapped to Average here as well, matching
                         // CreateOrGetHistoricalSyncData.
-                        var action = Data.Synchronize.SynchronizeUtils.InitSyncActionParameter(item.Key, true, true);
+                        var action = FENROBEX.Data.Synchronize.SynchronizeUtils.InitSyncActionParameter(item.Key, true, true);
                         if (action == SyncAction.Spot)
                         {
                             action = SyncAction.Average;
@@ -200,13 +200,13 @@ namespace FENROBEX.Server.Managers.HistoryCalc
         {
             SyncAction action;
             // OMS_ADVANCED always combines by Max, whatever the parameter's normal sync action is.
-            if (parameter.Group == Data.Measurements.Enums.Group.OMS_ADVANCED)
+            if (parameter.Group == FENROBEX.Data.Measurements.Enums.Group.OMS_ADVANCED)
             {
-                action = Data.Synchronize.SyncAction.Max;
+                action = FENROBEX.Data.Synchronize.SyncAction.Max;
             }
             else
             {
-                action = Data.Synchronize.SynchronizeUtils.InitSyncActionParameter(parameter, true, true);
+                action = FENROBEX.Data.Synchronize.SynchronizeUtils.InitSyncActionParameter(parameter, true, true);
             }
             // Spot has no meaning once values are merged over an interval, so Average is used
             // instead.
@@ -404,11 +404,11 @@ namespace FENROBEX.Server.Managers.HistoryCalc
             bool needToExpandTime = false;
             foreach (var param in parameters)
             {
-                if (param.CalcultionBase == Data.Measurements.Enums.CalculationBase.TenMin)
+                if (param.CalcultionBase == FENROBEX.Data.Measurements.Enums.CalculationBase.TenMin)
                 {
                     needToExpandTime = true;
                 }
-                else if ((param.CalcultionBase == Data.Measurements.Enums.CalculationBase.OneMin) || (param.CalcultionBase == Data.Measurements.Enums.CalculationBase.DIP))
+                else if ((param.CalcultionBase == FENROBEX.Data.Measurements.Enums.CalculationBase.OneMin) || (param.CalcultionBase == FENROBEX.Data.Measurements.Enums.CalculationBase.DIP))
                 {
                     needToExpandTime = true;
                 }
@@ -450,7 +450,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
         /// </summary>
         private bool IsComponentNeedsToCalcHistoricalData(FENROBEXLocalComponent comp)
         {
-            if (comp.CompStatus == Data.Configurations.Enums.ComponentStatus.Enable)
+            if (comp.CompStatus == FENROBEX.Server.Components.ComponentStatus.Started)
             {
                 if (!comp.IsInDeleteDataStatus)
                 {
@@ -463,7 +463,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                             // CalculateHistoricalsWhileSupportingFilesAreExists setting it waits
                             // for summary data to lead binary data by more than two days. With the
                             // setting it waits for the recalc backlog to settle.
-                            if (comp.CalculationState == Data.FileProcess.CalculationStateEnum.NeedToRecalc)
+                            if (comp.CalculationState == FENROBEX.Data.FileProcess.CalculationStateEnum.NeedToRecalc)
                             {
                                 int numberOfRecordsInHistoriCalc = -1;
                                 if ((!comp.IsCalculateHistoricalWhileProcessinFiles) && (comp.IsComponentFileProcessEnable))
@@ -473,7 +473,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                         if (comp.IsComponentProcessingFile)
                                         {
                                             bool isCalcHistoricalWhileFetchExist;
-                                            if (comp.TryGetLastConfiguration(Data.Configurations.Enums.StandardConfigurationEnum.CalculateHistoricalsWhileSupportingFilesAreExists, out isCalcHistoricalWhileFetchExist) == false)
+                                            if (comp.TryGetLastConfiguration(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.CalculateHistoricalsWhileSupportingFilesAreExists, out isCalcHistoricalWhileFetchExist) == false)
                                             {
                                                 if (!IsDifferenceBetweenBinaryAndSummaryEndTimeIsBigEnougth(comp))
                                                 {
@@ -501,7 +501,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                                 if ((filesInInIncoming != null) && (filesInInIncoming.Length > 0))
                                                 {
                                                     bool isCalcHistoricalWhileFetchExist;
-                                                    if (comp.TryGetLastConfiguration(Data.Configurations.Enums.StandardConfigurationEnum.CalculateHistoricalsWhileSupportingFilesAreExists, out isCalcHistoricalWhileFetchExist) == false)
+                                                    if (comp.TryGetLastConfiguration(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.CalculateHistoricalsWhileSupportingFilesAreExists, out isCalcHistoricalWhileFetchExist) == false)
                                                     {
                                                         if (!IsDifferenceBetweenBinaryAndSummaryEndTimeIsBigEnougth(comp))
                                                         {
@@ -533,7 +533,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                 {
                                     if (comp.DAL.ConnectionStatus ==  FENROBEX.Data.Common.Statuses.DataBaseStatus.Normal)
                                     {
-                                        if (_serviceStatus != Service.FENROBEXServiceStatusEnum.ServiceSync)
+                                        if (_serviceStatus != FENROBEX.Service.FENROBEXServiceStatusEnum.ServiceSync)
                                         {
                                             comp.IsComponentCalcHistorical = true;
                                             return true;
@@ -546,7 +546,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                         {
                             // When historical processing is disabled, a pending recalc is marked
                             // done so it is not picked up again.
-                            comp.CalculationState = Data.FileProcess.CalculationStateEnum.RecalcSuccsessfully;
+                            comp.CalculationState = FENROBEX.Data.FileProcess.CalculationStateEnum.RecalcSuccsessfully;
                         }
                     }
                 }
@@ -562,18 +562,18 @@ namespace FENROBEX.Server.Managers.HistoryCalc
         private bool IsDifferenceBetweenBinaryAndSummaryEndTimeIsBigEnougth(FENROBEXLocalComponent comp)
         {
             TelroLor.PQZTimeSpan maxTimeToLateFile = TelroLor.PQZTimeSpan.FromDays(2);
-            Data.Configurations.ConfigurationParameterAndValue configurationParameterAndValue;
-            var configLastEndTimeSummaryFile = Data.Configurations.StandardConfigurationMapping.Instance.GetParameterBase(Data.Configurations.Enums.StandardConfigurationEnum.LastEndTimeSummaryFile) as Data.Configurations.StandardConfiguration;
+            FENROBEX.Data.Configurations.ConfigurationParameterAndValue configurationParameterAndValue;
+            var configLastEndTimeSummaryFile = FENROBEX.Data.Configurations.StandardConfigurationMapping.Instance.GetParameterBase(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.LastEndTimeSummaryFile) as FENROBEX.Data.Configurations.StandardConfiguration;
             comp.TryGetSpecialConfiguration(configLastEndTimeSummaryFile, Guid.Empty, out configurationParameterAndValue, 0, 0);
             if (configurationParameterAndValue.ConfigurationValue != null)
             {
-                TelroLor.PQZDateTime lastEndTimeSummaryFile = (configurationParameterAndValue.ConfigurationValue as Data.Common.Values.FENROBEXValue<TelroLor.PQZDateTime>).Value;
+                TelroLor.PQZDateTime lastEndTimeSummaryFile = (configurationParameterAndValue.ConfigurationValue as FENROBEX.Data.Common.Values.FENROBEXValue<TelroLor.PQZDateTime>).Value;
 
-                var configLastEndTimeBinaryDataFile = Data.Configurations.StandardConfigurationMapping.Instance.GetParameterBase(Data.Configurations.Enums.StandardConfigurationEnum.LastEndTimeBinaryDataFile) as Data.Configurations.StandardConfiguration;
+                var configLastEndTimeBinaryDataFile = FENROBEX.Data.Configurations.StandardConfigurationMapping.Instance.GetParameterBase(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.LastEndTimeBinaryDataFile) as FENROBEX.Data.Configurations.StandardConfiguration;
                 comp.TryGetSpecialConfiguration(configLastEndTimeBinaryDataFile, Guid.Empty, out configurationParameterAndValue, 0, 0);
                 if (configurationParameterAndValue.ConfigurationValue != null)
                 {
-                    TelroLor.PQZDateTime lastEndTimeBinaryDataFile = (configurationParameterAndValue.ConfigurationValue as Data.Common.Values.FENROBEXValue<TelroLor.PQZDateTime>).Value;
+                    TelroLor.PQZDateTime lastEndTimeBinaryDataFile = (configurationParameterAndValue.ConfigurationValue as FENROBEX.Data.Common.Values.FENROBEXValue<TelroLor.PQZDateTime>).Value;
                     if ((lastEndTimeBinaryDataFile + maxTimeToLateFile) < lastEndTimeSummaryFile)
                     {
                         return true;
@@ -611,7 +611,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
             }
             return true;
         }
-        private void InsertCalcEventAndComplianceRecordsInFetch(FENROBEXLocalComponent comp, ConfigSelectedForRecalc<string> configSelectedForRecalcPrms, CalcHistoricalSourceTypeEnum calcType, int recalcGroupNum, DataBase.Data.TimeRangeContainer timeRangeContainer)
+        private void InsertCalcEventAndComplianceRecordsInFetch(FENROBEXLocalComponent comp, ConfigSelectedForRecalc<string> configSelectedForRecalcPrms, CalcHistoricalSourceTypeEnum calcType, int recalcGroupNum, FENROBEX.Server.DataBase.Data.TimeRangeContainer timeRangeContainer)
         {
             switch (calcType)
             {
@@ -683,7 +683,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                         }
                         else
                         {
-                            comp.RemoveRecalcRecords(-1, recalcGroupNum, DataBase.Data.CalcEnum.InCalc);
+                            comp.RemoveRecalcRecords(-1, recalcGroupNum, FENROBEX.Server.DataBase.Data.CalcEnum.InCalc);
                         }
                     }
                     break;
@@ -701,7 +701,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
             startTimeInTicks = 0;
             endTimeInTicks = 0;
             confWithoutTimeRange = null;
-            string[] confAndTimeRange = comp.GetConfiguratioForRecalcGroup(recalcGroupNum, resolution, DataBase.Data.CalcEnum.InCalc).Split(new string[] { comp.SeperatorBetweenTimeRangeAndConfForRefetch }, StringSplitOptions.None);
+            string[] confAndTimeRange = comp.GetConfiguratioForRecalcGroup(recalcGroupNum, resolution, FENROBEX.Server.DataBase.Data.CalcEnum.InCalc).Split(new string[] { comp.SeperatorBetweenTimeRangeAndConfForRefetch }, StringSplitOptions.None);
             if (confAndTimeRange.Length > 1)
             {
                 confWithoutTimeRange = confAndTimeRange[1];
@@ -740,7 +740,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                     CalcHistoricalSourceTypeEnum calcHistoricalSourceTypeEnum;
                     if (!comp.IsResolutionExistsInGroup(RESOLUTION_OF_REFETCH_PRMS_READY_TO_HISTORICAL_CALC, recalcGroupNum))
                     {
-                        string calcDependsOnRes2Event = comp.GetConfiguratioForRecalcGroup(recalcGroupNum, FENROBEXHistoryCalcManager.RESOLUTION_OF_EVENTS, DataBase.Data.CalcEnum.NeedToCalc);
+                        string calcDependsOnRes2Event = comp.GetConfiguratioForRecalcGroup(recalcGroupNum, FENROBEXHistoryCalcManager.RESOLUTION_OF_EVENTS, FENROBEX.Server.DataBase.Data.CalcEnum.NeedToCalc);
                         if ((calcDependsOnRes2Event != null) && calcDependsOnRes2Event.Contains("-1"))
                         {
                             calcHistoricalSourceTypeEnum = CalcHistoricalSourceTypeEnum.Refetch;
@@ -763,12 +763,12 @@ namespace FENROBEX.Server.Managers.HistoryCalc
         /// result covers one run with short holes. A container with at most one range is returned
         /// as the same instance.
         /// </summary>
-        public DataBase.Data.TimeRangeContainer SeperateToSequenceTimeRangeBulks(DataBase.Data.TimeRangeContainer timeRangeWithHolesContainer, int maxGapInMinutes)
+        public FENROBEX.Server.DataBase.Data.TimeRangeContainer SeperateToSequenceTimeRangeBulks(FENROBEX.Server.DataBase.Data.TimeRangeContainer timeRangeWithHolesContainer, int maxGapInMinutes)
         {
-            DataBase.Data.TimeRangeContainer timeRangeContainer;
+            FENROBEX.Server.DataBase.Data.TimeRangeContainer timeRangeContainer;
             if (timeRangeWithHolesContainer.StartTimeList.Count > 1)
             {
-                timeRangeContainer = new DataBase.Data.TimeRangeContainer();
+                timeRangeContainer = new FENROBEX.Server.DataBase.Data.TimeRangeContainer();
                 timeRangeContainer.StartTimeList.Add(timeRangeWithHolesContainer.StartTimeList[0]);
                 var maxGapInMinutesTpan = TelroLor.PQZTimeSpan.FromMinutes(maxGapInMinutes);
 
@@ -809,7 +809,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
         /// shorter tail chunk. Any further ranges are not carried over. For example, 25 minutes
         /// split by 10 gives 10, 10 and 5.
         /// </summary>
-        internal DataBase.Data.TimeRangeContainer SplitLargeTimeRange(DataBase.Data.TimeRangeContainer timeRangeContainer, TelroLor.PQZTimeSpan chunkTimeSpan)
+        internal FENROBEX.Server.DataBase.Data.TimeRangeContainer SplitLargeTimeRange(FENROBEX.Server.DataBase.Data.TimeRangeContainer timeRangeContainer, TelroLor.PQZTimeSpan chunkTimeSpan)
         {
             var durationOfTimeRangeInTicks = timeRangeContainer.EndTimeList[0] - timeRangeContainer.StartTimeList[0];
             var durationOfTimeRangeInPQZtimeSpan = new TelroLor.PQZTimeSpan(durationOfTimeRangeInTicks);
@@ -818,7 +818,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                 TelroLor.PQZDateTime startTimeSPandF = new TelroLor.PQZDateTime(timeRangeContainer.StartTimeList[0]);
                 TelroLor.PQZDateTime endTimeSPandF = new TelroLor.PQZDateTime(timeRangeContainer.EndTimeList[0]);
                 TelroLor.PQZDateTime lastPossibleStartTimeSPandF = endTimeSPandF - chunkTimeSpan;
-                DataBase.Data.TimeRangeContainer newTimeRangeContainer = new DataBase.Data.TimeRangeContainer();
+                FENROBEX.Server.DataBase.Data.TimeRangeContainer newTimeRangeContainer = new FENROBEX.Server.DataBase.Data.TimeRangeContainer();
                 var count = 0;
                 // A strict < means a range whose length is an exact multiple ends with a full
                 // chunk from the check below, not a zero-length tail.

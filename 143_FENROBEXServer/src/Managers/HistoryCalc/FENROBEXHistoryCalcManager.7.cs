@@ -39,7 +39,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
         /// background insert task. Returns early, without waiting for a pending insert, when the
         /// component stops running, historical processing is disabled or the database disconnects.
         /// </summary>
-        private async Task CalcParameters(SolsaVelBase comp, ConfigSelectedForRecalcParameters configSelectedForRecalcPrms, List<MeasurementParameterBase> parameters, bool isCalcDigitalIO, List<long> startTimeList, List<long> endTimeList)
+        private async Task CalcParameters(FENROBEXLocalComponent comp, ConfigSelectedForRecalc<string> configSelectedForRecalcPrms, List<MeasurementParameterBase> parameters, bool isCalcDigitalIO, List<long> startTimeList, List<long> endTimeList)
         {
             Stopwatch calculateStopwatch = new Stopwatch();
             calculateStopwatch.Start();
@@ -112,14 +112,14 @@ namespace FENROBEX.Server.Managers.HistoryCalc
 
                     // Checked before each group so that a stopped component leaves without queuing
                     // more inserts.
-                    if (comp.CompStatus != FENROBEX.Data.Common.Statuses.ComponentStatus.Running)
+                    if (comp.CompStatus != FENROBEX.Server.Components.ComponentStatus.Started)
                     {
                         return;
                     }
 
                     StartEndTimeData currTimeRange = groupsList[index];
                     
-                    PQZTimeSpan minuteTimeSpan = new PQZTimeSpan(TelroLor.PQZTimeSpan.NanosecondsInMinute);
+                    PQZTimeSpan minuteTimeSpan = new PQZTimeSpan(TelroLor.PQZTimeSpan.PQZTicksPerMinute);
                     long totalStartEndTimeDuration;
 
                     
@@ -136,13 +136,13 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                     List<long> group10SecSampleFinalStartTimeList = new List<long>();
                     List<long> group10SecSampleFinalEndTimeList = new List<long>();
 
-                    List<uint> statuses = null;
-                    List<long> triggerTimes = null;
-                    List<long> analogTriggerTimes = null;
-                    List<long> analogTimes = null;
-                    List<uint> analogDataUnitIds = null;
+                    Dictionary<uint, List<StandardMeasurementParameter>> statuses = null;
+                    Dictionary<uint, List<StandardMeasurementParameter>> triggerTimes = null;
+                    Dictionary<uint, List<StandardMeasurementParameter>> analogTriggerTimes = null;
+                    Dictionary<uint, List<StandardMeasurementParameter>> analogTimes = null;
+                    Dictionary<uint, List<StandardMeasurementParameter>> analogDataUnitIds = null;
 
-                    List<int> analogParamDividesAndSummesIds = null;
+                    Dictionary<uint, List<StandardMeasurementParameter>> analogParamDividesAndSummesIds = null;
 
 
 
@@ -232,7 +232,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                     {
                         // These checks run before every data object, so cancelling, disabling or
                         // losing the database stops the work within one object.
-                        if (comp.CompStatus != FENROBEX.Data.Common.Statuses.ComponentStatus.Running)
+                        if (comp.CompStatus != FENROBEX.Server.Components.ComponentStatus.Started)
                         {
                             return;
                         }
@@ -329,7 +329,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                                     pstValueEntered = true;
 
                                                     pstGroupFinalStartTimeList.Add(listTimes[i]);
-                                                    pstGroupFinalEndTimeList.Add(listTimes[i] + PQZTimeSpan.NanosecondsInMinute * 10);                                             
+                                                    pstGroupFinalEndTimeList.Add(listTimes[i] + PQZTimeSpan.PQZTicksPerMinute * 10);                                             
                                                 }
                                                 if (!pstParamData.TryGetValue(parameter, out var rmsList))
                                                 {
@@ -361,7 +361,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                                     rmsValueEntered10Min = true;
 
                                                     group10MinFinalStartTimeList.Add(listTimes[i]);
-                                                    group10MinFinalEndTimeList.Add(listTimes[i] + PQZTimeSpan.NanosecondsInMinute * 10);
+                                                    group10MinFinalEndTimeList.Add(listTimes[i] + PQZTimeSpan.PQZTicksPerMinute * 10);
                                                 }
                                                 if (!tenMinParamData.TryGetValue(parameter, out var rmsList))
                                                 {
@@ -402,7 +402,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                                 listValuesBase.Add(new BaseDataValue<ListValuesContainer<float>>(new ListValuesContainer<float>(listContainer), FENROBEXType.ListValuesContainer_float, FENROBEX.Data.Common.Values.DataValueStatus.NotFlagged));
                                         }
                                         bool syncResult = false;
-                                        SynchronizeUtils.SyncData(listValuesBase, waveformTimes, waveformDurations, new PQZTimeSpan(PQZTimeSpan.NanosecondsInMinute), orlginalGroup1MinFinalStartTimeList, ref listValues, ref syncResult);
+                                        SynchronizeUtils.SyncData(listValuesBase, waveformTimes, waveformDurations, new PQZTimeSpan(PQZTimeSpan.PQZTicksPerMinute), orlginalGroup1MinFinalStartTimeList, ref listValues, ref syncResult);
 
                                     }
                                     else if (parameter.Quantity == QuantityEnum.MeanValue)
@@ -473,7 +473,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                         var listValues = this.CreateOrGetHistoricalSyncData(ref dicHistoricalSynchDataForInsert, parameter, orlginalGroup1MinFinalStartTimeList.Count);
 
                                         bool syncResult = false;
-                                        SynchronizeUtils.SyncDataOverlapCase(listValuesBase, listTimes, listDurations, new PQZTimeSpan(PQZTimeSpan.NanosecondsInMinute), orlginalGroup1MinFinalStartTimeList, orlginalGroup1MinFinalEndTimeList, ref listValues, ref syncResult);
+                                        SynchronizeUtils.SyncDataOverlapCase(listValuesBase, listTimes, listDurations, new PQZTimeSpan(PQZTimeSpan.PQZTicksPerMinute), orlginalGroup1MinFinalStartTimeList, orlginalGroup1MinFinalEndTimeList, ref listValues, ref syncResult);
                                         // Tracks covered duration only for harmonic non-angle
                                         // parameters, and only when the group has more than one
                                         // data object, which is the same condition under which the
@@ -504,7 +504,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                         totalGroupDurationInSec += mathProcessorDataObj.Duration.TotalSeconds;
 
 
-                        comp.CalculateHistoricalDataProgress += increment;
+                        comp.CalculateHistoricalDataProgress += (float)increment;
                         if (isdeactivedAsNotAvailableParameter == false)
                         {
                             calculatedTotalForDeactivatedAsUnAvailableParameters += mathProcessorDataObj.Duration.TicksTelroLor;
@@ -555,7 +555,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                 totalMSList.Add(timesList.First() + totalcalc);
                                 var syncData = CreateOrGetHistoricalSyncData(ref dicHistoricalSynchDataForInsert, param.Key, orlginalGroup1MinFinalStartTimeList.Count);
                                 bool syncResult = false;
-                                SynchronizeUtils.SyncDataOverlapCase(valuesBase, timesList, totalMSList, minuteTimeSpan, orlginalGroup1MinFinalStartTimeList, orlginalGroup1MinFinalEndTimeList, ref syncData, ref syncResult);
+                                SynchronizeUtils.SyncDataOverlapCase(valuesBase, timesList, totalMSList, minuteTimeSpan, orlginalGroup1MinFinalStartTimeList, orlginalGroup1MinFinalEndTimeList, ref syncData, out syncResult);
                             }
                         }
 
@@ -654,37 +654,38 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                         {
                             Stopwatch insertTaskStopwatch = new Stopwatch();
                             insertTaskStopwatch.Start();
-                            await insertDataToDB(comp,
-                                taskTenMinParamData,
-                                taskPstParamData,
-                                task3SecSampleParamData,
-                                task10SecSampleParamData,
-                                taskHistoricalSyncData,
-                                taskHistoricalSyncData_WaveCycStat,
+                            await Task1MinCalc_ExecMain(comp,
                                 taskCurrGroupStartEndTime,
+                                taskHistoricalSyncData,
                                 taskGroup1MinFinalStartTimeList,
                                 taskGroup1MinFinalEndTimeList,
+                                taskTenMinParamData,
                                 taskGroup10MinFinalStartTimeList,
                                 taskGroup10MinFinalEndTimeList,
+                                taskPstParamData,
                                 taskPstGroupFinalStartTimeList,
                                 taskPstGroupFinalEndTimeList,
+                                taskHistoricalSyncData_WaveCycStat,
+                                task3SecSampleParamData,
                                 taskGroup3SecSampleFinalStartTimeList,
                                 taskGroup3SecSampleFinalEndTimeList,
+                                task10SecSampleParamData,
                                 taskGroup10SecSampleFinalStartTimeList,
                                 taskGroup10SecSampleFinalEndTimeList,
+                                totalCalulationsDurationSec,
                                 totalGroupDurationInSec,
-                                configSelectedForRecalcPrms.RecalcGroupNum);
+                                configSelectedForRecalcPrms);
 
-                            LogMessage("DAL");
+                            WriteMessageLog("DAL", EventLogEntryType.Information);
                             var totalCalulationsDurationSpan = TimeSpan.FromSeconds(totalCalulationsDurationSec);
-                            LogMessage("Total Calulations Duration = " + OperationUtils.TimeSpanTostring(totalCalulationsDurationSpan));
+                            WriteMessageLog("Total Calulations Duration = " + totalCalulationsDurationSpan.ToString(), EventLogEntryType.Information);
                             insertTaskStopwatch.Stop();
                             var totalInsertTaskDurationSpan = insertTaskStopwatch.Elapsed;
-                            LogMessage("Total insert task Duration = " + OperationUtils.TimeSpanTostring(totalInsertTaskDurationSpan));
+                            WriteMessageLog("Total insert task Duration = " + totalInsertTaskDurationSpan.ToString(), EventLogEntryType.Information);
                         }
                         catch (Exception ex)
                         {
-                            LogErrorMessage(ex);
+                            WriteMessageLog(ex.ToString(), EventLogEntryType.Error);
                             throw ex;
                         }
 

@@ -658,8 +658,8 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                 {
                     var clonedPrms =
                         UpdateParametersForRes1Calc(parametersForRecalcRes1, configSelectedForRecalcPrms, comp);
-                    await CalcResulotion1ParametersAsync(comp, clonedPrms, timeRangeContainer.StartTimeList,
-                        timeRangeContainer.EndTimeList, configSelectedForRecalcPrms, isRecalcRes1AllPrms);
+                    await CalcParameters(comp, configSelectedForRecalcPrms, clonedPrms, isRecalcRes1AllPrms,
+                        timeRangeContainer.StartTimeList, timeRangeContainer.EndTimeList);
                 }
                 else
                 {

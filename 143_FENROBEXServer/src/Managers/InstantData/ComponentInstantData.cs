@@ -15,6 +15,7 @@ using System.Timers;
 
 namespace FENROBEX.Server.Managers.InstantData
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     /// <summary>
     /// Caches the latest value for each requested parameter of one component. Values are refreshed
     /// by a one-shot timer that rearms itself, and parameters nobody has asked for recently are

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 
 namespace FENROBEX.Server.Managers.InstantData
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     /// <summary>
     /// Process-wide singleton that maps component Guids to their ComponentInstantData caches.
     /// </summary>

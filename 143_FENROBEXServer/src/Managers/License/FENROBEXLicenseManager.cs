@@ -56,7 +56,7 @@ namespace FENROBEX.Server.Managers.License
         private const string STD = "STD_";
 
         private static FENROBEXLicenseManager _instance = null;
-        private LicenseStatus _licenseStatus = LicenseStatus.NoLicense;
+        private LicenseStatus _licenseStatus = LicenseStatus.NotInstalled;
         private FENROBEXLicenseType _licenseType;
         private FENROBEXLicenseType _fileLicenseType;
         private FENROBEXSecretCode _secretCode;
@@ -216,7 +216,7 @@ namespace FENROBEX.Server.Managers.License
                     case LicenseStatus.Valid:
                         break;
 
-                    case LicenseStatus.NoLicense:
+                    case LicenseStatus.NotInstalled:
                         return LicenseResult.LicenseInvalid;
 
                     case LicenseStatus.Invalid:
@@ -225,7 +225,7 @@ namespace FENROBEX.Server.Managers.License
                     case LicenseStatus.Expired:
                         return LicenseResult.LicenseExpired;
 
-                    case LicenseStatus.NoMaintenance:
+                    case LicenseStatus.NoMaintanence:
                         return LicenseResult.LicenseNoMaintanence;
 
                     default:
@@ -239,7 +239,7 @@ namespace FENROBEX.Server.Managers.License
                     case LicenseStatus.Valid:
                         return LicenseResult.LicenseOK;
 
-                    case LicenseStatus.NoLicense:
+                    case LicenseStatus.NotInstalled:
                         return LicenseResult.LicenseInvalid;
 
                     case LicenseStatus.Invalid:
@@ -248,7 +248,7 @@ namespace FENROBEX.Server.Managers.License
                     case LicenseStatus.Expired:
                         return LicenseResult.LicenseExpired;
 
-                    case LicenseStatus.NoMaintenance:
+                    case LicenseStatus.NoMaintanence:
                         // Outside Enterprise, missing maintenance does not block requests. An
                         // unlisted status falls through to the feature checks.
                         return LicenseResult.LicenseOK;
@@ -301,7 +301,7 @@ namespace FENROBEX.Server.Managers.License
                 case LicenseStatus.Expired:
                     return true;
 
-                case LicenseStatus.NoLicense:
+                case LicenseStatus.NotInstalled:
                     return false;
 
                 case LicenseStatus.Invalid:
@@ -908,7 +908,7 @@ namespace FENROBEX.Server.Managers.License
                         {
                             _licenseType = FENROBEXLicenseType.LocalMachineExpress;
                             _license = GetDefaultLicenseSettingsForExpress();
-                            _licenseStatus = LicenseStatus.NoLicense;
+                            _licenseStatus = LicenseStatus.NotInstalled;
                         }
                         else
                         {
@@ -926,12 +926,12 @@ namespace FENROBEX.Server.Managers.License
                     {
                         _licenseType = FENROBEXLicenseType.LocalMachineExpress;
                         _license = GetDefaultLicenseSettingsForExpress();
-                        _licenseStatus = LicenseStatus.NoLicense;
+                        _licenseStatus = LicenseStatus.NotInstalled;
                     }
                     else
                     {
                         _licenseType = FENROBEXLicenseType.Unknown;
-                        _licenseStatus = LicenseStatus.NoLicense;
+                        _licenseStatus = LicenseStatus.NotInstalled;
                     }
                 }
             }
@@ -943,13 +943,13 @@ namespace FENROBEX.Server.Managers.License
                 {
                     _licenseType = FENROBEXLicenseType.LocalMachineExpress;
                     _license = GetDefaultLicenseSettingsForExpress();
-                    _licenseStatus = LicenseStatus.NoLicense;
+                    _licenseStatus = LicenseStatus.NotInstalled;
                     _fileLicenseType = FENROBEXLicenseType.LocalMachineExpress;
                 }
                 else
                 {
                     _licenseType = FENROBEXLicenseType.Unknown;
-                    _licenseStatus = LicenseStatus.NoLicense;
+                    _licenseStatus = LicenseStatus.NotInstalled;
                     _fileLicenseType = FENROBEXLicenseType.Unknown;
                 }
             }
@@ -1062,7 +1062,7 @@ namespace FENROBEX.Server.Managers.License
             }
             else if (!isMaintenanceValid)
             {
-                _licenseStatus = LicenseStatus.NoMaintenance;
+                _licenseStatus = LicenseStatus.NoMaintanence;
                 WriteMessageLog("Enterpise service: license maintanence expired", EventLogEntryType.Warning);
             }
             else
@@ -1143,7 +1143,7 @@ namespace FENROBEX.Server.Managers.License
                         {
                             _licenseMaintenanceExpiredDate = PQZDateTime.MinValue;
                         }
-                        _licenseStatus = LicenseStatus.NoMaintenance;
+                        _licenseStatus = LicenseStatus.NoMaintanence;
                         _license = GetDefaultLicenseSettingsForExpress();
                         _licenseType = FENROBEXLicenseType.LocalMachineExpress;
 
@@ -1442,7 +1442,7 @@ namespace FENROBEX.Server.Managers.License
                     case LicenseStatus.Valid:
                         break;
 
-                    case LicenseStatus.NoLicense:
+                    case LicenseStatus.NotInstalled:
                         return PQZStatus.NoLicense;
 
                     case LicenseStatus.Invalid:
@@ -1665,7 +1665,7 @@ namespace FENROBEX.Server.Managers.License
             if (_license != null)
             {
                 if (FENROBEXGlobalConfigurations.Instance.IsLocalMachineServer
-                    && _licenseStatus == LicenseStatus.NoMaintenance)
+                    && _licenseStatus == LicenseStatus.NoMaintanence)
                 {
                     return _licenseMaintenanceExpiredDate;
                 }

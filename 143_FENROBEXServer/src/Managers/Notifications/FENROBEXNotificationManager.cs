@@ -27,6 +27,8 @@ using System.Linq;
 using System.Net.Mail;
 using System.Security.Cryptography.X509Certificates;
 using FENROBEX.Server.Common.GlobalConfigurations;
+using MessagingModule = FENROBEX.SMS.MessagingModule;
+using MessagingModuleProperties = FENROBEX.SMS.MessagingModuleProperties;
 
 namespace FENROBEX.Server.Managers.Notifications
 {
@@ -125,7 +127,7 @@ namespace FENROBEX.Server.Managers.Notifications
             var messagingModule = MessagingModule.Instance;
             const bool readResponse = true;
 
-            var properties = new MessagingModuleProperties(portName, baudRate, dataBits, comParity, comStopBits, comFlowControl, readResponse);
+            var properties = new MessagingModuleProperties(portName, (FENROBEX.SMS.BaudRate)baudRate, (FENROBEX.SMS.DataBits)dataBits, comParity, comStopBits, (FENROBEX.SMS.FlowControl)comFlowControl, readResponse);
             try
             {
                 messagingModule.Send(phoneNumber, "Test Message", false, properties);
@@ -237,6 +239,39 @@ namespace FENROBEX.Server.Managers.Notifications
         /// Sends the same text to every phone and keeps going after a failed number; returns false
         /// if settings can't be read or any send failed, with one event raised per failure.
         /// </summary>
+        /// <summary>
+        /// Reads the stored SMS modem settings; false when one of them is missing or invalid.
+        /// </summary>
+        private bool GetSMSConfigurations(out string portName, out BaudRate baudRate, out DataBits dataBits, out FlowControl comFlowControl,
+            out System.IO.Ports.Parity comParity, out System.IO.Ports.StopBits comStopBits, out int comMemoryLocation)
+        {
+            portName = null;
+            baudRate = default(BaudRate);
+            dataBits = default(DataBits);
+            comFlowControl = default(FlowControl);
+            comParity = default(System.IO.Ports.Parity);
+            comStopBits = default(System.IO.Ports.StopBits);
+            comMemoryLocation = 0;
+
+            try
+            {
+                var serverDAL = SolsaVelsManager.Instance.ServerDAL;
+                comFlowControl = (FlowControl)serverDAL.GetLastConfiguration<byte>(StandardConfigurationEnum.FlowControl);
+                comParity = (System.IO.Ports.Parity)serverDAL.GetLastConfiguration<int>(StandardConfigurationEnum.Parity);
+                portName = serverDAL.GetLastConfiguration<string>(StandardConfigurationEnum.PortName);
+                baudRate = (BaudRate)serverDAL.GetLastConfiguration<int>(StandardConfigurationEnum.BaudRate);
+                dataBits = (DataBits)serverDAL.GetLastConfiguration<int>(StandardConfigurationEnum.DataBits);
+                comStopBits = (System.IO.Ports.StopBits)(int)serverDAL.GetLastConfiguration<double>(StandardConfigurationEnum.StopBits);
+                comMemoryLocation = serverDAL.GetLastConfiguration<int>(StandardConfigurationEnum.MemoryLocation);
+            }
+            catch
+            {
+                return false;
+            }
+
+            return !string.IsNullOrEmpty(portName);
+        }
+
         private bool SendSMS(FENROBEXTaskResult taskResult, string smsMessage)
         {
             string portName;
@@ -254,7 +289,7 @@ namespace FENROBEX.Server.Managers.Notifications
             var messagingModule = MessagingModule.Instance;
             const bool readResponse = true;
 
-            var properties = new MessagingModuleProperties(portName, baudRate, dataBits, comParity, comStopBits, comFlowControl, readResponse);
+            var properties = new MessagingModuleProperties(portName, (FENROBEX.SMS.BaudRate)baudRate, (FENROBEX.SMS.DataBits)dataBits, comParity, comStopBits, (FENROBEX.SMS.FlowControl)comFlowControl, readResponse);
             var error = false;
 
             foreach (var phone in taskResult.RequiredNotifications.Phones)

@@ -5,6 +5,7 @@ using FENROBEX.Data.RecordsContainer.Records;
 using System.Threading;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Server.Managers.Events;
+using FENROBEX.Data.Common;
 
 
 namespace FENROBEX.Server.Managers.PushData
@@ -91,7 +92,7 @@ namespace FENROBEX.Server.Managers.PushData
 
         private void HandleEvent(FENROBEX.Data.Events.EventBase ev)
         {
-            EventsRecord eventRecord = new EventsRecord();
+            EventsRecord eventRecord = new EventsRecord(ev.ObjectID, PQZStatus.OK);
             eventRecord.AddEvent(ev);
             AddRecord(eventRecord);
             // Set comes after the record is queued, so a woken KeepAlive always finds it.
@@ -125,7 +126,7 @@ namespace FENROBEX.Server.Managers.PushData
                     throw new ArgumentException("can not config system event and PQ event");
                 }
 
-                FENROBEX.Data.Events.Enums.EventComponent component = eventSubscriberConfig.Component;
+                Guid component = eventSubscriberConfig.Component;
 
                 FENROBEXEventManager.Instance.SubscribeComponentSystemEventHandler(component, HandleSystemEvent);
                 return;
@@ -139,7 +140,7 @@ namespace FENROBEX.Server.Managers.PushData
                     throw new ArgumentException("can not config system event and PQ event");
                 }
 
-                FENROBEX.Data.Events.Enums.EventComponent component = eventSubscriberConfig.Component;
+                Guid component = eventSubscriberConfig.Component;
 
                 FENROBEXEventManager.Instance.SubscribeComponentPQEventHandler(component, HandlePQEvent);
                 return;
@@ -162,7 +163,7 @@ namespace FENROBEX.Server.Managers.PushData
                     throw new ArgumentException("can not config system event and PQ event");
                 }
 
-                FENROBEX.Data.Events.Enums.EventComponent component = eventSubscriberConfig.Component;
+                Guid component = eventSubscriberConfig.Component;
 
                 FENROBEXEventManager.Instance.UnsubscribeComponentSystemEventHandler(component, HandleSystemEvent);
                 return;
@@ -175,7 +176,7 @@ namespace FENROBEX.Server.Managers.PushData
                     throw new ArgumentException("can not config system event and PQ event");
                 }
 
-                FENROBEX.Data.Events.Enums.EventComponent component = eventSubscriberConfig.Component;
+                Guid component = eventSubscriberConfig.Component;
 
                 FENROBEXEventManager.Instance.UnsubscribeComponentPQEventHandler(component, HandlePQEvent);
                 return;

@@ -15,6 +15,7 @@ using System.Collections.Generic;
 
 namespace FENROBEX.Server.Managers.RealTimeData
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     /// <summary>
     /// Process-wide singleton that keeps one ComponentRealTimeData per component Guid and creates
     /// it when it is first needed.

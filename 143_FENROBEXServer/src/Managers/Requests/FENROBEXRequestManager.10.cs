@@ -27,6 +27,7 @@ using FENROBEX.Service;
 
 namespace FENROBEX.Server.Managers.Requests
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     public partial class FENROBEXRequestManager : FENROBEXService
     {
         #region Events
@@ -59,7 +60,7 @@ namespace FENROBEX.Server.Managers.Requests
                 // Routing order is this server first, then a linked remote server, then a
                 // measuring unit; the first match handles the update. An ID that matches none of
                 // them returns ERROR_INVALID_PARAMETER rather than ERROR_OBJECT_ID_INVALID.
-                if (this.IsRunningServer(objectID))
+                if (IsRunningServer(objectID))
                 {
                     SolsaVelsManager.Instance.ServerDAL.UpdateEventStatus(eventID, eventStatusEnum);
                 }
@@ -138,7 +139,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                 // Same routing order as the status update; an unknown ID gives
                 // ERROR_INVALID_PARAMETER.
-                if (this.IsRunningServer(objectID))
+                if (IsRunningServer(objectID))
                 {
                     SolsaVelsManager.Instance.ServerDAL.UpdateEventAttachment(eventID, eventAttachment);
                 }
@@ -206,7 +207,7 @@ namespace FENROBEX.Server.Managers.Requests
                 }
 
                 // Same routing order as the other event updates.
-                if (this.IsRunningServer(objectID))
+                if (IsRunningServer(objectID))
                 {
                     SolsaVelsManager.Instance.ServerDAL.UpdateEventAdditionalData(eventID, eventAdditionalData);
                 }
@@ -283,7 +284,7 @@ namespace FENROBEX.Server.Managers.Requests
                 EventStatusEnum eventStatusEnum = (EventStatusEnum)eventStatus;
 
                 // All four fields are passed in a single call to whichever target matches.
-                if (this.IsRunningServer(objectID))
+                if (IsRunningServer(objectID))
                 {
                     SolsaVelsManager.Instance.ServerDAL.UpdateEvent(eventID, eventStatusEnum, eventDescription, eventClassification, eventAttachment);
                 }
@@ -507,7 +508,7 @@ namespace FENROBEX.Server.Managers.Requests
                         result = new ErrorRecord(objectID, PQZStatus.ERROR_INVALID_PARAMETER);
                     }
                 }
-                else if (this.IsRunningServer(objectID.Value))
+                else if (IsRunningServer(objectID.Value))
                 {
                     String eventXML;
 

@@ -24,7 +24,7 @@ namespace FENROBEX.Server.Managers.Requests
 
             // Removal is performed only when the target object is this running server. Otherwise
             // the user is told the server is disabled, and the request is not forwarded.
-            if (this.IsRunningServer(objectGuid))
+            if (IsRunningServer(objectGuid))
             {
                 // Only a session opened by an administrator may remove users. Any other session
                 // gets a privilege error and nothing is removed.
@@ -114,7 +114,7 @@ namespace FENROBEX.Server.Managers.Requests
         {
             FENROBEXRecordBase retRecord;
 
-            if (this.IsRunningServer(objectGuid))
+            if (IsRunningServer(objectGuid))
             {
                 if (FENROBEXSecurityManager.Instance.IsSessionOpenedByAdmin(sessionID))
                 {
@@ -449,7 +449,7 @@ namespace FENROBEX.Server.Managers.Requests
             FENROBEXRecordBase retRecord;
             // When the target is not this running server, the whole request is forwarded unchanged
             // and the remote response is returned as is.
-            if (this.IsRunningServer(objectGuid))
+            if (IsRunningServer(objectGuid))
             {
                 try
                 {

@@ -26,6 +26,7 @@ using TelroLor;
 
 namespace FENROBEX.Server.Managers.Requests
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     public partial class FENROBEXRequestManager : FENROBEXService
     {
 
@@ -245,7 +246,7 @@ namespace FENROBEX.Server.Managers.Requests
                         {
                             // One ParametersFetchingChanged event per changed group, carrying the
                             // group name and its new fetching method as arguments.
-                            SystemEvent eventObj = new SystemEvent(localComp.CompGuid, Data.Events.Enums.EventClass.ParametersFetchingChanged, PQZDateTime.UtcNowTelroLor, new List<string>() { changedGroup.Key.ToString(), changedGroup.Value }, 30,
+                            SystemEvent eventObj = new SystemEvent(localComp.CompGuid, FENROBEX.Data.Events.Enums.EventClass.ParametersFetchingChanged, PQZDateTime.UtcNowTelroLor, new List<string>() { changedGroup.Key.ToString(), changedGroup.Value }, 30,
                                                                    string.Empty, username, "", "");
                             FENROBEXEventManager.Instance.RaiseAndStoreEvent(eventObj);
                         }

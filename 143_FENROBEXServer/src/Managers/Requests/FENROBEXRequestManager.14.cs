@@ -19,6 +19,7 @@ using FENROBEX.Service;
 
 namespace FENROBEX.Server.Managers.Requests
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
   public partial class FENROBEXRequestManager : FENROBEXService
   {
     private FENROBEXRecordBase TransferFileToIncoming(ConfigurationParameterAndValueContainer operationConfiguration, OperationType operationType, System.Guid sessionID, Guid? objectGuid)

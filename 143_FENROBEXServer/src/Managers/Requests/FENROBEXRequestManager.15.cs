@@ -31,6 +31,7 @@ using FENROBEX.Server.Managers.Notifications;
 
 namespace FENROBEX.Server.Managers.Requests
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     public partial class FENROBEXRequestManager : FENROBEXService
     {
         #region OperationRequest
@@ -86,7 +87,7 @@ namespace FENROBEX.Server.Managers.Requests
                         // a partial read returns the hash of that chunk only.
                         string md5 = FileUtil.GetFileMD5Hash(data);
                         ConfigurationParameterAndValueContainer operationResponseConfigurationContainer = new ConfigurationParameterAndValueContainer();
-                        var dataValueList = new Data.Common.Values.ListValuesContainer<byte>(data);
+                        var dataValueList = new FENROBEX.Data.Common.Values.ListValuesContainer<byte>(data);
                         operationResponseConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.SelectedData, dataValueList);
                         operationResponseConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.FileMD5Hash, md5);
                         // A successful answer carries Guid.Empty as its object id, while the error
@@ -183,7 +184,7 @@ namespace FENROBEX.Server.Managers.Requests
                         string userName = FENROBEXSecurityManager.Instance.GetUserNameFromSessionID(sessionID);
                         // The system event records the URI, the status and the user behind the
                         // session.
-                        SystemEvent sysEvent = new SystemEvent(SolsaVelsManager.Instance.ServerDAL.ServerGuid, (EventClass)EventIDEnum.ConnectionStatusChanged, PQZDateTime.UtcNowTelroLor, new List<string>() { e.URI, e.ErrorStatus.ToString() }, (byte)SystemEventTypeEnum.CertificateRejected, string.Empty, userName);
+                        SystemEvent sysEvent = new SystemEvent(SolsaVelsManager.Instance.ServerDAL.ServerGuid, EventClass.ConnectionStatusChanged, PQZDateTime.UtcNowTelroLor, new List<string>() { e.URI, e.ErrorStatus.ToString() }, (byte)EventSeverity.Error, string.Empty, userName);
                     }
                     WriteMessageLog("Operation request fail : " + operationType.ToString() + ". Exception : " + e + ". Error Status : " + e.ErrorStatus.ToString(), EventLogEntryType.Error);
                 }
@@ -252,7 +253,7 @@ namespace FENROBEX.Server.Managers.Requests
                         string userName = FENROBEXSecurityManager.Instance.GetUserNameFromSessionID(sessionID);
                         // A system event records which user removed the incoming paths. It is
                         // raised only when the removal reported success.
-                        SystemEvent sysEvent = new SystemEvent(objectGuid.Value, (EventClass)EventIDEnum.IncomingFilePaths, PQZDateTime.UtcNowTelroLor, new List<string>(), (byte)SystemEventTypeEnum.IncomingPathRemoved, string.Empty, userName);
+                        SystemEvent sysEvent = new SystemEvent(objectGuid.Value, EventClass.IncomingFilePaths, PQZDateTime.UtcNowTelroLor, new List<string>(), (byte)EventSeverity.Info, string.Empty, userName);
                         FENROBEXEventManager.Instance.RaiseAndStoreEvent(sysEvent);
                     }
                     else
@@ -291,7 +292,7 @@ namespace FENROBEX.Server.Managers.Requests
                 try
                 {
                     //Get Zip data from configuration parameter IncomingFile
-                    Dictionary<string, byte[]> filesData = FilesCompressor.ExtractZipData(operationConfiguration.GetConfigurationValue<Data.Common.Values.ListValuesContainer<byte>>(StandardConfigurationEnum.IncomingFile).ToArray());
+                    Dictionary<string, byte[]> filesData = FilesCompressor.ExtractZipData(operationConfiguration.GetConfigurationValue<FENROBEX.Data.Common.Values.ListValuesContainer<byte>>(StandardConfigurationEnum.IncomingFile).ToArray());
 
                     //Get InvestigationTimeSpan to read configuration
                     long invTimePan = operationConfiguration.GetConfigurationValue<long>(StandardConfigurationEnum.InvestigationTimePan);
@@ -399,19 +400,19 @@ namespace FENROBEX.Server.Managers.Requests
                         // must treat it as optional.
                         if (localLoad != null)
                         {
-                            Data.Common.Values.ListValuesContainer<string> loadList = new Data.Common.Values.ListValuesContainer<string>();
+                            FENROBEX.Data.Common.Values.ListValuesContainer<string> loadList = new FENROBEX.Data.Common.Values.ListValuesContainer<string>();
                             loadList.AddRange(localLoad.ToList());
-                            responseConfiguration.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.HasLoad, new Data.Common.Values.FENROBEXValue<Data.Common.Values.ListValuesContainer<string>>(loadList, FENROBEXType.StringList)));
+                            responseConfiguration.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.HasLoad, new FENROBEX.Data.Common.Values.FENROBEXValue<FENROBEX.Data.Common.Values.ListValuesContainer<string>>(loadList, FENROBEXType.StringList)));
                         }
                         //Comtrade does not have an event type so this paramter is not always populated
                         if (!string.IsNullOrEmpty(sSupportedEvents))
                         {
-                            responseConfiguration.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.SupportedEventTypes, new Data.Common.Values.FENROBEXValue<string>(sSupportedEvents, FENROBEXType.STRING)));
+                            responseConfiguration.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.SupportedEventTypes, new FENROBEX.Data.Common.Values.FENROBEXValue<string>(sSupportedEvents, FENROBEXType.STRING)));
                         }
                         //Comtrade contains no capture type data for col2 measurements
                         if (!string.IsNullOrEmpty(sSupportedVersion))
                         {
-                            responseConfiguration.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.VSupported, new Data.Common.Values.FENROBEXValue<string>(sSupportedVersion, FENROBEXType.STRING)));
+                            responseConfiguration.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.VSupported, new FENROBEX.Data.Common.Values.FENROBEXValue<string>(sSupportedVersion, FENROBEXType.STRING)));
                         }
 
                         record = new OperationResponseRecord(objectGuid, operationType, responseConfiguration);
@@ -459,7 +460,7 @@ namespace FENROBEX.Server.Managers.Requests
                         string ftpPAssword = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_PASSWORD);
                         string dataFetchMethod = string.Empty;
                         operationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.DataTransferMethod, out dataFetchMethod);
-                        Data.Common.Values.ListValuesContainer<string> srcObjectPath = operationConfiguration.GetConfigurationValue<Data.Common.Values.ListValuesContainer<string>>(StandardConfigurationEnum.DevicePathList);
+                        FENROBEX.Data.Common.Values.ListValuesContainer<string> srcObjectPath = operationConfiguration.GetConfigurationValue<FENROBEX.Data.Common.Values.ListValuesContainer<string>>(StandardConfigurationEnum.DevicePathList);
                         Dictionary<string, UploadDownloadFileProgress> filesPorogressCollection = new Dictionary<string, UploadDownloadFileProgress>();
                         
                         // An optional port is appended as ":port" to the device URL. An empty or

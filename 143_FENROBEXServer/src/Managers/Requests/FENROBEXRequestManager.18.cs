@@ -46,7 +46,7 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 return new ErrorRecord(objectGuid, PQZStatus.NoAdminAccess);
             }
-            if (this.IsRunningServer(objectGuid))
+            if (IsRunningServer(objectGuid))
             {
                 // The user name is taken from the session before the try block, so a failure here
                 // is not converted into an error response.
@@ -129,7 +129,7 @@ namespace FENROBEX.Server.Managers.Requests
             }
 
             FENROBEXRecordBase baseOperationResponse = null;
-            if (this.IsRunningServer(objectGuid))
+            if (IsRunningServer(objectGuid))
             {
                 try
                 {
@@ -199,7 +199,7 @@ namespace FENROBEX.Server.Managers.Requests
             }
 
             FENROBEXRecordBase baseOperationResponse = null;
-            if (this.IsRunningServer(objectGuid))
+            if (IsRunningServer(objectGuid))
             {
                 try
                 {
@@ -266,7 +266,7 @@ namespace FENROBEX.Server.Managers.Requests
             }
 
             FENROBEXRecordBase baseOperationResponse = null;
-            if (this.IsRunningServer(objectGuid))
+            if (IsRunningServer(objectGuid))
             {
                 try
                 {

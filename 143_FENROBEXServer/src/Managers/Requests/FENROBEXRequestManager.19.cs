@@ -213,7 +213,7 @@ namespace FENROBEX.Server.Managers.Requests
         private FENROBEXRecordBase GetTagsAndValuesFromPermission(ConfigurationParameterAndValueContainer operationConfiguration, OperationType operationType, Guid sessionID, Guid? objectGuid)
         {
             FENROBEXRecordBase output;
-            if (this.IsRunningServer(objectGuid) == true)
+            if (IsRunningServer(objectGuid) == true)
             {
                 try
                 {
@@ -283,7 +283,7 @@ namespace FENROBEX.Server.Managers.Requests
         private FENROBEXRecordBase ValidateWritePermissionPath(ConfigurationParameterAndValueContainer operationConfiguration, OperationType operationType, Guid sessionID, Guid? objectGuid)
         {
             FENROBEXRecordBase output;
-            if (this.IsRunningServer(objectGuid) == true)
+            if (IsRunningServer(objectGuid) == true)
             {
                 try
                 {
@@ -485,7 +485,7 @@ namespace FENROBEX.Server.Managers.Requests
         private FENROBEXRecordBase CreateDBTest(ConfigurationParameterAndValueContainer operationConfiguration, OperationType operationType, Guid sessionID, Guid? objectGuid)
         {
             FENROBEXRecordBase output = null;
-            if (this.IsRunningServer(objectGuid) == true)
+            if (IsRunningServer(objectGuid) == true)
             {
                 try
                 {

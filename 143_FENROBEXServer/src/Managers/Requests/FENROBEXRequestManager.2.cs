@@ -28,7 +28,7 @@ namespace FENROBEX.Server.Managers.Requests
     public partial class FENROBEXRequestManager : Service.FENROBEXService
     {
         private FENROBEXRecordBase GetSessionFromDevice(ConfigurationParameterAndValueContainer operationConfiguration,
-            Data.RecordsContainer.OperationType operationType, Guid? objectGuid)
+            FENROBEX.Data.RecordsContainer.OperationType operationType, Guid? objectGuid)
         {
             FENROBEXRecordBase operationResponse;
             try
@@ -60,7 +60,7 @@ namespace FENROBEX.Server.Managers.Requests
         }
 
         private FENROBEXRecordBase SetGatewayParametersOfUnit(ConfigurationParameterAndValueContainer operationConfiguration,
-            Data.RecordsContainer.OperationType operationType, Guid? objectGuid)
+            FENROBEX.Data.RecordsContainer.OperationType operationType, Guid? objectGuid)
         {
             if (SolsaVelsManager.Instance.TryGetComponent(objectGuid ?? Guid.Empty, true, true, out var component))
             {
@@ -78,7 +78,7 @@ namespace FENROBEX.Server.Managers.Requests
         }
 
         private FENROBEXRecordBase UpdateUserPassword(ConfigurationParameterAndValueContainer operationConfiguration,
-            Data.RecordsContainer.OperationType operationType, Guid? objectGuid, Guid sessionID)
+            FENROBEX.Data.RecordsContainer.OperationType operationType, Guid? objectGuid, Guid sessionID)
         {
             FENROBEXRecordBase operationResponse = null;
 
@@ -92,10 +92,10 @@ namespace FENROBEX.Server.Managers.Requests
 
                     // Create operation response record.
                     operationResponse = new OperationResponseRecord(objectGuid,
-                        Data.RecordsContainer.OperationType.UpdateUserPassword, PQZStatus.Done,
+                        FENROBEX.Data.RecordsContainer.OperationType.UpdateUserPassword, PQZStatus.Done,
                         returnedConfigurations);
                 }
-                catch (Data.Exceptions.ErrorException exp)
+                catch (FENROBEX.Data.Exceptions.ErrorException exp)
                 {
                     // Create operation response record.
                     operationResponse = new OperationResponseRecord(objectGuid, operationType,
@@ -119,7 +119,7 @@ namespace FENROBEX.Server.Managers.Requests
             else
             {
                 return new OperationResponseRecord(objectGuid,
-                    Data.RecordsContainer.OperationType.UpdateUserPassword, PQZStatus.PQZEXP_WrongServerGuid);
+                    FENROBEX.Data.RecordsContainer.OperationType.UpdateUserPassword, PQZStatus.PQZEXP_WrongServerGuid);
             }
 
             return operationResponse;
@@ -176,7 +176,7 @@ namespace FENROBEX.Server.Managers.Requests
                                             FENROBEXRequest operationRequest = new FENROBEXRequest();
                                             var operationConfigurations = operationConfiguration;
                                             var sessionRecord =
-                                                new Data.RecordsContainer.Records.SetInstantConfigurationRecord(
+                                                new FENROBEX.Data.RecordsContainer.Records.SetInstantConfigurationRecord(
                                                     objectGuid, operationConfigurations);
                                             operationRequest.AddRecord(sessionRecord);
 
@@ -189,11 +189,11 @@ namespace FENROBEX.Server.Managers.Requests
                                             {
                                                 status = PQZStatus.Done;
                                                 FENROBEXRecordBase responseRecord = response.GetRecord(0);
-                                                if (responseRecord is Data.RecordsContainer.Records.ErrorRecord)
+                                                if (responseRecord is FENROBEX.Data.RecordsContainer.Records.ErrorRecord)
                                                 {
-                                                    status = ((Data.RecordsContainer.Records.ErrorRecord)responseRecord).Status;
+                                                    status = ((FENROBEX.Data.RecordsContainer.Records.ErrorRecord)responseRecord).Status;
                                                 }
-                                                else if (responseRecord is Data.RecordsContainer.Records.InstantConfigurationRecord defConfigRecord)
+                                                else if (responseRecord is FENROBEX.Data.RecordsContainer.Records.InstantConfigurationRecord defConfigRecord)
                                                 {
                                                     returnedConfigurations.AddRange(defConfigRecord.Configuration);
                                                     if (defConfigRecord.Configuration != null && defConfigRecord.Configuration.Count > 0)
@@ -216,19 +216,19 @@ namespace FENROBEX.Server.Managers.Requests
 
                             }
                             operationResponse =
-                                new OperationResponseRecord(objectGuid, Data.RecordsContainer.OperationType.UpdateDeviceConfigurations, status, returnedConfigurations);
+                                new OperationResponseRecord(objectGuid, FENROBEX.Data.RecordsContainer.OperationType.UpdateDeviceConfigurations, status, returnedConfigurations);
                         }
                         else
                             operationResponse =
-                                new OperationResponseRecord(objectGuid, Data.RecordsContainer.OperationType.UpdateDeviceConfigurations, PQZStatus.PQZEXP_SameUnitGUID);
+                                new OperationResponseRecord(objectGuid, FENROBEX.Data.RecordsContainer.OperationType.UpdateDeviceConfigurations, PQZStatus.PQZEXP_SameUnitGUID);
                     }
                     else // if component is a remote component.
                     {
                         var remoteComponent = component as FENROBEXRemoteComponent;
                         // Create a connection operation request record.
-                        var operationRequestRecord = new Data.RecordsContainer.Records.OperationRequestRecord(
+                        var operationRequestRecord = new FENROBEX.Data.RecordsContainer.Records.OperationRequestRecord(
                             remoteComponent.CompGuid,
-                            Data.RecordsContainer.OperationType.UpdateDeviceConfigurations, operationConfiguration);
+                            FENROBEX.Data.RecordsContainer.OperationType.UpdateDeviceConfigurations, operationConfiguration);
 
                         // Create a FENROBEXRequest for the operation request to get the unit's data.
                         var operationRequest = new FENROBEXRequest();
@@ -242,29 +242,29 @@ namespace FENROBEX.Server.Managers.Requests
                 else // failed to get component from components manager.
                 {
                     operationResponse =
-                        new Data.RecordsContainer.Records.ErrorRecord(objectGuid, PQZStatus.PQZEXP_UnitNotConnected);
+                        new FENROBEX.Data.RecordsContainer.Records.ErrorRecord(objectGuid, PQZStatus.PQZEXP_UnitNotConnected);
                 }
             }
-            catch (Data.Exceptions.ErrorException exp)
+            catch (FENROBEX.Data.Exceptions.ErrorException exp)
             {
                 // Create operation response record.
-                operationResponse = new OperationResponseRecord(objectGuid, Data.RecordsContainer.OperationType.UpdateDeviceConfigurations,
+                operationResponse = new OperationResponseRecord(objectGuid, FENROBEX.Data.RecordsContainer.OperationType.UpdateDeviceConfigurations,
                     exp.ErrorStatus);
 
                 // Write a log error.
                 WriteMessageLog(
-                    "Operation request fail : " + Data.RecordsContainer.OperationType.UpdateDeviceConfigurations + ". Exception : " + exp +
+                    "Operation request fail : " + FENROBEX.Data.RecordsContainer.OperationType.UpdateDeviceConfigurations + ". Exception : " + exp +
                     ". Error Status : " + exp.ErrorStatus, EventLogEntryType.Error);
             }
             catch (Exception exp)
             {
                 // Create operation response record.
-                operationResponse = new OperationResponseRecord(objectGuid, Data.RecordsContainer.OperationType.UpdateDeviceConfigurations,
+                operationResponse = new OperationResponseRecord(objectGuid, FENROBEX.Data.RecordsContainer.OperationType.UpdateDeviceConfigurations,
                                 PQZStatus.PQZEXP_GeneralUnknownError);
 
                 // Write a log error.
                 WriteMessageLog(
-                    "Operation request fail : " + Data.RecordsContainer.OperationType.UpdateDeviceConfigurations + ". Exception : " + exp,
+                    "Operation request fail : " + FENROBEX.Data.RecordsContainer.OperationType.UpdateDeviceConfigurations + ". Exception : " + exp,
                     EventLogEntryType.Error);
             }
 
@@ -323,7 +323,7 @@ namespace FENROBEX.Server.Managers.Requests
                                             FENROBEXRequest operationRequest = new FENROBEXRequest();
                                             var operationConfigurations = new ConfigurationParameterAndValueContainer();
                                             var sessionRecord =
-                                                new Data.RecordsContainer.Records.SetInstantConfigurationRecord(
+                                                new FENROBEX.Data.RecordsContainer.Records.SetInstantConfigurationRecord(
                                                     objectGuid, operationConfigurations);
                                             operationConfigurations.AddParamWithValue(
                                                 StandardConfigurationEnum.DataAndConfigurationReset, (byte)1);
@@ -338,11 +338,11 @@ namespace FENROBEX.Server.Managers.Requests
                                             {
                                                 status = PQZStatus.Done;
                                                 FENROBEXRecordBase responseRecord = response.GetRecord(0);
-                                                if (responseRecord is Data.RecordsContainer.Records.ErrorRecord)
+                                                if (responseRecord is FENROBEX.Data.RecordsContainer.Records.ErrorRecord)
                                                 {
-                                                    status = ((Data.RecordsContainer.Records.ErrorRecord)responseRecord).Status;
+                                                    status = ((FENROBEX.Data.RecordsContainer.Records.ErrorRecord)responseRecord).Status;
                                                 }
-                                                else if (responseRecord is Data.RecordsContainer.Records.InstantConfigurationRecord defConfigRecord)
+                                                else if (responseRecord is FENROBEX.Data.RecordsContainer.Records.InstantConfigurationRecord defConfigRecord)
                                                 {
                                                     if (defConfigRecord.Configuration != null && defConfigRecord.Configuration.Count > 0)
                                                     {
@@ -365,19 +365,19 @@ namespace FENROBEX.Server.Managers.Requests
                             }
                             returnedConfigurations = new ConfigurationParameterAndValueContainer();
                             operationResponse =
-                                new OperationResponseRecord(objectGuid, Data.RecordsContainer.OperationType.RebootDevice, status, returnedConfigurations);
+                                new OperationResponseRecord(objectGuid, FENROBEX.Data.RecordsContainer.OperationType.REBOOT_DEVICE, status, returnedConfigurations);
                         }
                         else
                             operationResponse =
-                                new OperationResponseRecord(objectGuid, Data.RecordsContainer.OperationType.RebootDevice, PQZStatus.PQZEXP_SameUnitGUID);
+                                new OperationResponseRecord(objectGuid, FENROBEX.Data.RecordsContainer.OperationType.REBOOT_DEVICE, PQZStatus.PQZEXP_SameUnitGUID);
                     }
                     else // if component is a remote component.
                     {
                         var remoteComponent = component as FENROBEXRemoteComponent;
                         // Create a connection operation request record.
-                        var operationRequestRecord = new Data.RecordsContainer.Records.OperationRequestRecord(
+                        var operationRequestRecord = new FENROBEX.Data.RecordsContainer.Records.OperationRequestRecord(
                             remoteComponent.CompGuid,
-                            Data.RecordsContainer.OperationType.RebootDevice, operationConfiguration);
+                            FENROBEX.Data.RecordsContainer.OperationType.REBOOT_DEVICE, operationConfiguration);
 
                         // Create a FENROBEXRequest for the operation request to get the unit's data.
                         var operationRequest = new FENROBEXRequest();
@@ -391,29 +391,29 @@ namespace FENROBEX.Server.Managers.Requests
                 else // failed to get component from components manager.
                 {
                     operationResponse =
-                        new Data.RecordsContainer.Records.ErrorRecord(objectGuid, PQZStatus.PQZEXP_UnitNotConnected);
+                        new FENROBEX.Data.RecordsContainer.Records.ErrorRecord(objectGuid, PQZStatus.PQZEXP_UnitNotConnected);
                 }
             }
-            catch (Data.Exceptions.ErrorException exp)
+            catch (FENROBEX.Data.Exceptions.ErrorException exp)
             {
                 // Create operation response record.
-                operationResponse = new OperationResponseRecord(objectGuid, Data.RecordsContainer.OperationType.RebootDevice,
+                operationResponse = new OperationResponseRecord(objectGuid, FENROBEX.Data.RecordsContainer.OperationType.REBOOT_DEVICE,
                     exp.ErrorStatus);
 
                 // Write a log error.
                 WriteMessageLog(
-                    "Operation request fail : " + Data.RecordsContainer.OperationType.RebootDevice + ". Exception : " + exp +
+                    "Operation request fail : " + FENROBEX.Data.RecordsContainer.OperationType.REBOOT_DEVICE + ". Exception : " + exp +
                     ". Error Status : " + exp.ErrorStatus, EventLogEntryType.Error);
             }
             catch (Exception exp)
             {
                 // Create operation response record.
-                operationResponse = new OperationResponseRecord(objectGuid, Data.RecordsContainer.OperationType.RebootDevice,
+                operationResponse = new OperationResponseRecord(objectGuid, FENROBEX.Data.RecordsContainer.OperationType.REBOOT_DEVICE,
                                 PQZStatus.PQZEXP_GeneralUnknownError);
 
                 // Write a log error.
                 WriteMessageLog(
-                    "Operation request fail : " + Data.RecordsContainer.OperationType.RebootDevice + ". Exception : " + exp,
+                    "Operation request fail : " + FENROBEX.Data.RecordsContainer.OperationType.REBOOT_DEVICE + ". Exception : " + exp,
                     EventLogEntryType.Error);
             }
 
@@ -421,7 +421,7 @@ namespace FENROBEX.Server.Managers.Requests
         }
 
         private FENROBEXRecordBase ValidateUpgradeConnection(ConfigurationParameterAndValueContainer operationConfiguration,
-            Data.RecordsContainer.OperationType operationType, Guid? objectGuid)
+            FENROBEX.Data.RecordsContainer.OperationType operationType, Guid? objectGuid)
         {
             FENROBEXRecordBase operationResponse;
 
@@ -436,7 +436,7 @@ namespace FENROBEX.Server.Managers.Requests
                     operationResponse = new OperationResponseRecord(objectGuid, operationType,
                         authenticationStatus, returnedConfigurations);
                 }
-                catch (Data.Exceptions.ErrorException exp)
+                catch (FENROBEX.Data.Exceptions.ErrorException exp)
                 {
                     // Create operation response record.
                     operationResponse = new OperationResponseRecord(objectGuid, operationType,
@@ -467,7 +467,7 @@ namespace FENROBEX.Server.Managers.Requests
         }
 
         private FENROBEXRecordBase RemoveTOUConfig(ConfigurationParameterAndValueContainer operationConfiguration,
-            Data.RecordsContainer.OperationType operationType, Guid sessionID, Guid? objectGuid)
+            FENROBEX.Data.RecordsContainer.OperationType operationType, Guid sessionID, Guid? objectGuid)
         {
             FENROBEXRecordBase operationResponse = null;
 
@@ -475,12 +475,12 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 if (!FENROBEXLicenseManager.Instance.IsEnergyModuleEnabled)
                 {
-                    return new Data.RecordsContainer.Records.ErrorRecord(objectGuid, PQZStatus.PQZEXP_LicenseEnergyModuleViolation);
+                    return new FENROBEX.Data.RecordsContainer.Records.ErrorRecord(objectGuid, PQZStatus.PQZEXP_LicenseEnergyModuleViolation);
                 }
 
                 if (!FENROBEXSecurityManager.Instance.IsSessionOpenedByAdmin(sessionID))
                 {
-                    return new Data.RecordsContainer.Records.ErrorRecord(objectGuid, PQZStatus.PQZEXP_PrivilegeViolation);
+                    return new FENROBEX.Data.RecordsContainer.Records.ErrorRecord(objectGuid, PQZStatus.PQZEXP_PrivilegeViolation);
 
                 }
 
@@ -521,7 +521,7 @@ namespace FENROBEX.Server.Managers.Requests
                     operationResponse = SendOperationRequestToRemoteServer(operationType, operationConfiguration, objectGuid);
                 }
             }
-            catch (Data.Exceptions.ErrorException exp)
+            catch (FENROBEX.Data.Exceptions.ErrorException exp)
             {
                 // Create operation response record.
                 operationResponse = new OperationResponseRecord(objectGuid, operationType,

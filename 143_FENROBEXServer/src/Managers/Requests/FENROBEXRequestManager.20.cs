@@ -141,7 +141,7 @@ namespace FENROBEX.Server.Managers.Requests
                             string userName = FENROBEXSecurityManager.Instance.GetUserNameFromSessionID(sessionID);
                             // The event carries the start and end of the deleted range as two
                             // strings and the session's user name as its author.
-                            var removeAllDataEvent = new SystemEvent(objectGuid.Value, Data.Events.Enums.EventClass.DELETE_DATA, PQZDateTime.UtcNowTelroLor, new List<string>() { (new PQZDateTime(startTimeTicks).ToString()), new PQZDateTime(endTimeTicks).ToString() }, (byte)30, string.Empty, userName);
+                            var removeAllDataEvent = new SystemEvent(objectGuid.Value, FENROBEX.Data.Events.Enums.EventClass.DELETE_DATA, PQZDateTime.UtcNowTelroLor, new List<string>() { (new PQZDateTime(startTimeTicks).ToString()), new PQZDateTime(endTimeTicks).ToString() }, (byte)30, string.Empty, userName);
                             FENROBEXEventManager.Instance.RaiseAndStoreEvent(removeAllDataEvent);
 
                             comp.IsInDeleteDataStatus = false;
@@ -219,12 +219,12 @@ namespace FENROBEX.Server.Managers.Requests
                     }
 
                     ConfigurationParameterAndValueContainer responseConfig = new ConfigurationParameterAndValueContainer();
-                    responseConfig.Add(new StandardConfiguration(StandardConfigurationEnum.DATA_AVALABILITY, Data.Configurations.Enums.FENROBEXType.DOUBLE), new FENROBEXValue<double>(percentageAvilabilty, Data.Configurations.Enums.FENROBEXType.DOUBLE));
+                    responseConfig.Add(new StandardConfiguration(StandardConfigurationEnum.DATA_AVALABILITY, FENROBEX.Data.Configurations.Enums.FENROBEXType.DOUBLE), new FENROBEXValue<double>(percentageAvilabilty, FENROBEX.Data.Configurations.Enums.FENROBEXType.DOUBLE));
                     if (isHistorical)
                     {
                         #region Get End Time Of Historical Data availability
 
-                        StandardConfiguration historicalEndTimeConfiguration = new StandardConfiguration(StandardConfigurationEnum.End_Time_Historical_Data, Data.Configurations.Enums.FENROBEXType.PQZDATETIME);
+                        StandardConfiguration historicalEndTimeConfiguration = new StandardConfiguration(StandardConfigurationEnum.End_Time_Historical_Data, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZDATETIME);
                         ConfigurationParameterAndValue historicalEndTimeValue;
                         // The historical end time is added under End_Time_Historical_Data as
                         // filled in by the component.
@@ -242,7 +242,7 @@ namespace FENROBEX.Server.Managers.Requests
                         PQZDateTime? binaryDataEndTimeFromDB = comp.GetBinaryDataEndTime();
                         if (binaryDataEndTimeFromDB.HasValue)
                             binaryDataEndTime = binaryDataEndTimeFromDB.Value;
-                        responseConfig.Add(new StandardConfiguration(StandardConfigurationEnum.End_Time_Binary_Data, Data.Configurations.Enums.FENROBEXType.PQZDATETIME), new FENROBEXValue<PQZDateTime>(binaryDataEndTime, Data.Configurations.Enums.FENROBEXType.PQZDATETIME));
+                        responseConfig.Add(new StandardConfiguration(StandardConfigurationEnum.End_Time_Binary_Data, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZDATETIME), new FENROBEXValue<PQZDateTime>(binaryDataEndTime, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZDATETIME));
                         #endregion
                     }
                     response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OPERATION_SUCCESS, responseConfig);
@@ -303,7 +303,7 @@ namespace FENROBEX.Server.Managers.Requests
                     {
                         #region Get End Time Of Historical Data availability
 
-                        StandardConfiguration historicalEndTimeConfigurationMax = new StandardConfiguration(StandardConfigurationEnum.END_TIME, Data.Configurations.Enums.FENROBEXType.PQZDATETIME);
+                        StandardConfiguration historicalEndTimeConfigurationMax = new StandardConfiguration(StandardConfigurationEnum.END_TIME, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZDATETIME);
                         ConfigurationParameterAndValue historicalEndTimeValueMax;
                         comp.GetHistoricalEndTime(historicalEndTimeConfigurationMax, out historicalEndTimeValueMax);
 
@@ -318,7 +318,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                         // The end time, not a start time, is returned under
                         // End_Time_Historical_Data despite the variable name.
-                        StandardConfiguration historicalStartTimeConfigurationMin = new StandardConfiguration(StandardConfigurationEnum.End_Time_Historical_Data, Data.Configurations.Enums.FENROBEXType.PQZDATETIME);
+                        StandardConfiguration historicalStartTimeConfigurationMin = new StandardConfiguration(StandardConfigurationEnum.End_Time_Historical_Data, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZDATETIME);
 
                         responseConfig.AddParamWithValue(historicalStartTimeConfigurationMin, endTimeMax.Value);
 
@@ -327,7 +327,7 @@ namespace FENROBEX.Server.Managers.Requests
                     else
                     {
                         #region Get End Time Of Binary Data availability
-                        StandardConfiguration binaryDataEndTimeConfigurationMax = new StandardConfiguration(StandardConfigurationEnum.End_Time_Binary_Data, Data.Configurations.Enums.FENROBEXType.PQZDATETIME);
+                        StandardConfiguration binaryDataEndTimeConfigurationMax = new StandardConfiguration(StandardConfigurationEnum.End_Time_Binary_Data, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZDATETIME);
 
                         PQZDateTime? binaryDataEndTimeFromDB = comp.GetBinaryDataEndTime();
                         PQZDateTime binaryDataEndTime = new PQZDateTime();
@@ -345,13 +345,13 @@ namespace FENROBEX.Server.Managers.Requests
                         #endregion
                     }
 
-                    responseConfig.Add(new StandardConfiguration(StandardConfigurationEnum.DATA_AVALABILITY, Data.Configurations.Enums.FENROBEXType.DOUBLE), new FENROBEXValue<double>(percentageAvilabilty, Data.Configurations.Enums.FENROBEXType.DOUBLE));
+                    responseConfig.Add(new StandardConfiguration(StandardConfigurationEnum.DATA_AVALABILITY, FENROBEX.Data.Configurations.Enums.FENROBEXType.DOUBLE), new FENROBEXValue<double>(percentageAvilabilty, FENROBEX.Data.Configurations.Enums.FENROBEXType.DOUBLE));
 
                     // Start and end are returned in every case so the client sees the exact window
                     // the percentage was computed over.
-                    responseConfig.AddParamWithValue(new StandardConfiguration(StandardConfigurationEnum.START_TIME, Data.Configurations.Enums.FENROBEXType.PQZDATETIME), new PQZDateTime(startTicks));
+                    responseConfig.AddParamWithValue(new StandardConfiguration(StandardConfigurationEnum.START_TIME, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZDATETIME), new PQZDateTime(startTicks));
 
-                    responseConfig.AddParamWithValue(new StandardConfiguration(StandardConfigurationEnum.END_TIME, Data.Configurations.Enums.FENROBEXType.PQZDATETIME), new PQZDateTime(endTicks));
+                    responseConfig.AddParamWithValue(new StandardConfiguration(StandardConfigurationEnum.END_TIME, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZDATETIME), new PQZDateTime(endTicks));
 
                     response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OPERATION_SUCCESS, responseConfig);
                 }
@@ -395,7 +395,7 @@ namespace FENROBEX.Server.Managers.Requests
                     if (!comp.TryGetLastConfiguration<bool>(StandardConfigurationEnum.IS_HISTORICAL, out isHistorical))
                         isHistorical = false;
 
-                    StandardConfiguration endTimeConfigurationMax = new StandardConfiguration(StandardConfigurationEnum.END_TIME, Data.Configurations.Enums.FENROBEXType.PQZDATETIME);
+                    StandardConfiguration endTimeConfigurationMax = new StandardConfiguration(StandardConfigurationEnum.END_TIME, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZDATETIME);
                     ConfigurationParameterAndValue endTime;
 
                     if (isHistorical)
@@ -473,11 +473,11 @@ namespace FENROBEX.Server.Managers.Requests
                     long retUTCOffset = PQZTimeSpan.FromDateTimeTicks(getLocalGMTOffset.Ticks).TicksTelroLor;
 
                     ConfigurationParameterAndValueContainer responseConfig = new ConfigurationParameterAndValueContainer();
-                    FENROBEXValue<long> retValue = new FENROBEXValue<long>(retUTCOffset, Data.Configurations.Enums.FENROBEXType.LONG);
+                    FENROBEXValue<long> retValue = new FENROBEXValue<long>(retUTCOffset, FENROBEX.Data.Configurations.Enums.FENROBEXType.LONG);
                     ConfigurationParameterAndValue paramTime = new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_UTC_OFFSET, retValue);
 
                     responseConfig.Add(paramTime);
-                    response = new OperationResponseRecord(objectGuid, OperationType.OPERATION_GET_COMP_UTC_OFFSET, Data.Common.PQZStatus.OPERATION_SUCCESS, responseConfig);
+                    response = new OperationResponseRecord(objectGuid, OperationType.OPERATION_GET_COMP_UTC_OFFSET, FENROBEX.Data.Common.PQZStatus.OPERATION_SUCCESS, responseConfig);
 
                 }
                 catch (ErrorException ex)

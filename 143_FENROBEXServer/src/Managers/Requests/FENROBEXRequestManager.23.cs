@@ -31,6 +31,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace FENROBEX.Server.Managers.Requests
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     public partial class FENROBEXRequestManager : FENROBEXService
 	{
         #region private members

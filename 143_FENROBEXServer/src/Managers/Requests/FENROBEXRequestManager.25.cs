@@ -31,6 +31,7 @@ using FENROBEX.Server.Common.Exceptions;
 
 namespace FENROBEX.Server.Managers.Requests
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     public partial class FENROBEXRequestManager : FENROBEX.Service.FENROBEXService
     {
         /// <summary>

@@ -13,6 +13,7 @@ using FENROBEX.Data.Permissions;
 
 namespace FENROBEX.Server.Managers.Requests
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
      public partial class FENROBEXRequestManager : FENROBEXService
         {
 
@@ -171,7 +172,7 @@ namespace FENROBEX.Server.Managers.Requests
                          }
                      }
                      response = new ObjectsResponseRecord(objectGuid, objectType, filterType, resObjctsAndConfigurations);
-                     (response as ObjectsResponseRecord).Status = Data.Common.PQZStatus.Success;
+                     (response as ObjectsResponseRecord).Status = FENROBEX.Data.Common.PQZStatus.OK;
 
 
 
@@ -181,7 +182,7 @@ namespace FENROBEX.Server.Managers.Requests
                      // Any failure while collecting components produces an empty Fail record
                      // rather than a partial list.
                      response = new ObjectsResponseRecord(objectGuid, objectType, filterType);
-                     (response as ObjectsResponseRecord).Status = Data.Common.PQZStatus.Fail;
+                     (response as ObjectsResponseRecord).Status = FENROBEX.Data.Common.PQZStatus.FAIL;
                  }
              }//if
              else
@@ -193,8 +194,8 @@ namespace FENROBEX.Server.Managers.Requests
 
                  if (remoteServer != null)
                  {
-                     Data.Common.PQZStatus remoteSeverStatus = IsRemoteServerConnected(remoteServer);
-                     if (remoteSeverStatus == Data.Common.PQZStatus.Success)
+                     FENROBEX.Data.Common.PQZStatus remoteSeverStatus = IsRemoteServerConnected(remoteServer);
+                     if (remoteSeverStatus == FENROBEX.Data.Common.PQZStatus.OK)
                      {
                          FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), remoteServer.SessionID);
                          ObjectsRequestRecord keys = new ObjectsRequestRecord(objectGuid, objectType, filterType, filterConfigurations, aditionalConfigurations);
@@ -260,7 +261,7 @@ namespace FENROBEX.Server.Managers.Requests
                  }
                  else
                  {
-                     response = new ErrorRecord(objectGuid, Data.Common.PQZStatus.ComponentDoesNotExist);
+                     response = new ErrorRecord(objectGuid, FENROBEX.Data.Common.PQZStatus.ComponentDoesNotExist);
                  }
              }
 
@@ -289,8 +290,8 @@ namespace FENROBEX.Server.Managers.Requests
                  {
                      // The connection status is reported under the PermissionLevel parameter, and
                      // the URI under SerialNumber.
-                     ConfigurationParameterAndValue communication = new ConfigurationParameterAndValue(permissionLevelName, new FENROBEXValue<byte>((byte)c.Status, Data.Configurations.Enums.FENROBEXType.PQZVALUE_TYPE_UINT8), Data.Common.PQZStatus.Success);
-                     ConfigurationParameterAndValue name = new ConfigurationParameterAndValue(NORsName, new FENROBEXValue<string>(c.URI, Data.Configurations.Enums.FENROBEXType.PQZVALUE_TYPE_ASCII), Data.Common.PQZStatus.Success);
+                     ConfigurationParameterAndValue communication = new ConfigurationParameterAndValue(permissionLevelName, new FENROBEXValue<byte>((byte)c.Status, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZVALUE_TYPE_UINT8), FENROBEX.Data.Common.PQZStatus.OK);
+                     ConfigurationParameterAndValue name = new ConfigurationParameterAndValue(NORsName, new FENROBEXValue<string>(c.URI, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZVALUE_TYPE_ASCII), FENROBEX.Data.Common.PQZStatus.OK);
                      ConfigurationParameterAndValueContainer configurationValues = new ConfigurationParameterAndValueContainer();
                      configurationValues.Add(communication);
                      configurationValues.Add(name);
@@ -304,9 +305,9 @@ namespace FENROBEX.Server.Managers.Requests
                          FENROBEXValue<int> CPU = c.GetLastConfiguration(cpuName) as FENROBEXValue<int>;
                          FENROBEXValue<double> memory = c.GetLastConfiguration(memoryName) as FENROBEXValue<double>;
                          FENROBEXValue<string> host = c.GetLastConfiguration(hostName) as FENROBEXValue<string>;
-                         ConfigurationParameterAndValue CPUValue = new ConfigurationParameterAndValue(cpuName, new FENROBEXValue<int>(CPU.Value, Data.Configurations.Enums.FENROBEXType.PQZVALUE_TYPE_INT32), Data.Common.PQZStatus.Success);
-                         ConfigurationParameterAndValue memoryValue = new ConfigurationParameterAndValue(memoryName, new FENROBEXValue<double>(memory.Value, Data.Configurations.Enums.FENROBEXType.PQZVALUE_TYPE_FLOAT), Data.Common.PQZStatus.Success);
-                         ConfigurationParameterAndValue hostValue = new ConfigurationParameterAndValue(hostName, new FENROBEXValue<string>(host.Value, Data.Configurations.Enums.FENROBEXType.PQZVALUE_TYPE_ASCII), Data.Common.PQZStatus.Success);
+                         ConfigurationParameterAndValue CPUValue = new ConfigurationParameterAndValue(cpuName, new FENROBEXValue<int>(CPU.Value, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZVALUE_TYPE_INT32), FENROBEX.Data.Common.PQZStatus.OK);
+                         ConfigurationParameterAndValue memoryValue = new ConfigurationParameterAndValue(memoryName, new FENROBEXValue<double>(memory.Value, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZVALUE_TYPE_FLOAT), FENROBEX.Data.Common.PQZStatus.OK);
+                         ConfigurationParameterAndValue hostValue = new ConfigurationParameterAndValue(hostName, new FENROBEXValue<string>(host.Value, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZVALUE_TYPE_ASCII), FENROBEX.Data.Common.PQZStatus.OK);
                          configurationValues.Add(CPUValue);
                          configurationValues.Add(memoryValue);
                          configurationValues.Add(hostValue);
@@ -350,12 +351,12 @@ namespace FENROBEX.Server.Managers.Requests
                      }
                      catch
                      {
-                         response = new ErrorRecord(objectGuid, Data.Common.PQZStatus.ComponentDoesNotExist);
+                         response = new ErrorRecord(objectGuid, FENROBEX.Data.Common.PQZStatus.ComponentDoesNotExist);
                      }
                  }
                  else
                  {
-                     response = new ErrorRecord(objectGuid, Data.Common.PQZStatus.ComponentDoesNotExist);
+                     response = new ErrorRecord(objectGuid, FENROBEX.Data.Common.PQZStatus.ComponentDoesNotExist);
                  }
              }
 
@@ -387,8 +388,8 @@ namespace FENROBEX.Server.Managers.Requests
 
                  if (remoteServer != null)
                  {
-                     Data.Common.PQZStatus remoteSeverStatus = IsRemoteServerConnected(remoteServer);
-                     if (remoteSeverStatus == Data.Common.PQZStatus.Success)
+                     FENROBEX.Data.Common.PQZStatus remoteSeverStatus = IsRemoteServerConnected(remoteServer);
+                     if (remoteSeverStatus == FENROBEX.Data.Common.PQZStatus.OK)
                      {
                          FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), remoteServer.SessionID);
                          // The request is forwarded as AllRemoteServers with no filter or extra
@@ -404,7 +405,7 @@ namespace FENROBEX.Server.Managers.Requests
                  }
                  else
                  {
-                     response = new ErrorRecord(objectGuid, Data.Common.PQZStatus.ComponentDoesNotExist);
+                     response = new ErrorRecord(objectGuid, FENROBEX.Data.Common.PQZStatus.ComponentDoesNotExist);
                  }
 
              }

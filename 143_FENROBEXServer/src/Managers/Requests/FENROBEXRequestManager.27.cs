@@ -32,6 +32,7 @@ using System.Threading.Tasks;
 
 namespace FENROBEX.Server.Managers.Requests
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     public partial class FENROBEXRequestManager : FENROBEXService
     {
         #region Private PQZ

@@ -21,6 +21,7 @@ using System.ServiceModel.Web;
 
 namespace FENROBEX.Server.Managers.Requests
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     /// <summary>
     /// Manages all requests on the server
     /// </summary>

@@ -39,6 +39,7 @@ using CommTask = FENROBEX.CommonTask;
 
 namespace FENROBEX.Server.Managers.Requests
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     /// <summary>
     /// Register and handle the requests from the client side.
     /// </summary>
@@ -75,7 +76,7 @@ namespace FENROBEX.Server.Managers.Requests
                 if (!FENROBEXSecurityManager.Instance.IsSessionOpenedByAdmin(sessionID))
                     return new ErrorRecord(objectGuid, PQZStatus.PQZERR_Permission_General);
 
-                if (this.IsRunningServer(objectGuid))
+                if (IsRunningServer(objectGuid))
                 {
                     String touFileServerPath = String.Empty;
                     String comptroller = String.Empty;
@@ -89,7 +90,7 @@ namespace FENROBEX.Server.Managers.Requests
                         rc_record = new OperationResponseRecord(objectGuid, operationType, PQZStatus.PQZ_OK);
 
                         //Raise TOU installed event
-                        SystemEvent tou_added_sys_event = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, (EventClass)EventClassEnum.TOU_ADD_EVENT, PQZDateTime.UtcNowTelroLor, new List<string>() { touFileName }, 30, string.Empty, userName);
+                        SystemEvent tou_added_sys_event = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, EventClass.TOU_ADD_EVENT, PQZDateTime.UtcNowTelroLor, new List<string>() { touFileName }, 30, string.Empty, userName);
                         FENROBEXEventManager.Instance.RaiseAndStoreEvent(tou_added_sys_event);
                     }
                     else
@@ -129,7 +130,7 @@ namespace FENROBEX.Server.Managers.Requests
         {
             FENROBEXRecordBase rc_record = null;
 
-            if (this.IsRunningServer(objectGuid))
+            if (IsRunningServer(objectGuid))
             {
                 try
                 {
@@ -171,7 +172,7 @@ namespace FENROBEX.Server.Managers.Requests
         {
             FENROBEXRecordBase rc_record = null;
 
-            if(this.IsRunningServer(objectGuid))
+            if(IsRunningServer(objectGuid))
             {
                 String protocol;
                 if(operationConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.PROTOCOL,out protocol))
@@ -358,7 +359,7 @@ namespace FENROBEX.Server.Managers.Requests
         private FENROBEXRecordBase GetDeviceNetworkConfiguration(ConfigurationParameterAndValueContainer operationConfiguration, Guid? objectGuid, Guid sessionID)
         {
             FENROBEXRecordBase rc_record = null;
-            if (this.IsRunningServer(objectGuid))
+            if (IsRunningServer(objectGuid))
             {
                 String protocol;
                 if (operationConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.PROTOCOL, out protocol))
@@ -416,7 +417,7 @@ namespace FENROBEX.Server.Managers.Requests
         {
             FENROBEXRecordBase rc_record = null;
 
-            if (this.IsRunningServer(objectGuid))
+            if (IsRunningServer(objectGuid))
             {
                 try
                 {
@@ -481,7 +482,7 @@ namespace FENROBEX.Server.Managers.Requests
         {
             FENROBEXRecordBase rec = null;
 
-            if (this.IsRunningServer(objectGuid))
+            if (IsRunningServer(objectGuid))
             {
                 try
                 {
@@ -518,7 +519,7 @@ namespace FENROBEX.Server.Managers.Requests
         private FENROBEXRecordBase GetMapIconPerUnitType(ConfigurationParameterAndValueContainer operationConfiguration, OperationType operationType, Guid? serverGuid)
         {
             FENROBEXRecordBase rec = null;
-            if (this.IsRunningServer(serverGuid))
+            if (IsRunningServer(serverGuid))
             {
                 try
                 {
@@ -569,7 +570,7 @@ namespace FENROBEX.Server.Managers.Requests
         {
             FENROBEXRecordBase rec = null;
 
-            if (this.IsRunningServer(objectGuid))
+            if (IsRunningServer(objectGuid))
             {
                 try
                 {

@@ -34,7 +34,7 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 if(FENROBEXSecurityManager.Instance.IsSessionOpenedByAdmin(sessionID))
                 {
-                    if (this.IsRunningServer(objectGuid))
+                    if (IsRunningServer(objectGuid))
                     {
                         if (!SolsaVelsManager.Instance.IsPhysicalOrVirtualComponentExists)
                         {
@@ -78,7 +78,7 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 string userName = FENROBEXSecurityManager.Instance.GetUserNameFromSessionID(sessionID);
 
-                if (this.IsRunningServer(objectGuid))
+                if (IsRunningServer(objectGuid))
                 {
                     serversGuids = this.GetServersKeysFromConfiguration(operationConfiguration);
                     SolsaVelsManager.Instance.RemoveRemoteServers(serversGuids, userName);
@@ -107,7 +107,7 @@ namespace FENROBEX.Server.Managers.Requests
             FENROBEXRecordBase response = null;
             try
             {
-                if (this.IsRunningServer(objectGuid))
+                if (IsRunningServer(objectGuid))
                 {
                     string serverName = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationMapping.Instance[StandardConfigurationEnum.STD_REMOTE_SERVER_USER_NAME]);
                     string sysName = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationMapping.Instance[StandardConfigurationEnum.RemoteServerIPAddress]);
@@ -256,7 +256,7 @@ namespace FENROBEX.Server.Managers.Requests
         private FENROBEXRecordBase UpgradeServer(ConfigurationParameterAndValueContainer operationConfiguration, OperationType operationType, Guid? serverGuid)
         {
             FENROBEXRecordBase response;
-            if (this.IsRunningServer(serverGuid))
+            if (IsRunningServer(serverGuid))
             {
                 try
                 {
@@ -292,7 +292,7 @@ namespace FENROBEX.Server.Managers.Requests
 
             try
             {
-                if (this.IsRunningServer(objectGuid))
+                if (IsRunningServer(objectGuid))
                 {
                     FENROBEXSecurityManager.Instance.AddCertificateToWhiteList(operationConfiguration);
                     response = new OperationResponseRecord(objectGuid, operationType, null);
@@ -325,7 +325,7 @@ namespace FENROBEX.Server.Managers.Requests
 
             try
             {
-                if (this.IsRunningServer(objectGuid))
+                if (IsRunningServer(objectGuid))
                 {
                     ListValuesContainer<string> certificatesThumbprints = null;
                     operationConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.CertificatesThumbprint, out certificatesThumbprints);

@@ -27,6 +27,7 @@ using TelroLor;
 
 namespace FENROBEX.Server.Managers.Requests
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     public partial class FENROBEXRequestManager : FENROBEXService
     {
 

@@ -18,6 +18,7 @@ using FENROBEX.Data.Configurations.ConfigurationGroups;
 
 namespace FENROBEX.Server.Managers.Requests
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     /// <summary>
     /// Management the Requests coming from UserListener
     /// </summary>

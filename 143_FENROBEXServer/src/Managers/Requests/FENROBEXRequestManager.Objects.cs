@@ -24,6 +24,7 @@ using System.Text.RegularExpressions;
 
 namespace FENROBEX.Server.Managers.Requests
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     /// <summary>
     /// data manager
     /// </summary>
@@ -566,7 +567,7 @@ namespace FENROBEX.Server.Managers.Requests
                                         // The value -1 means no channel has supplied a count yet.
                                         if (numOfCycles == -1)
                                         {
-                                            chData.Value[i].TryGetNumberOfCycles(ref numOfCycles);
+                                            chData.Value[i].TryGetNumberOfCycles(out numOfCycles);
                                         }
                                     }
                                 }

@@ -31,6 +31,7 @@ using FENROBEX.FTP;
 using FENROBEX.G4.Json;
 namespace FENROBEX.Server.Managers.Requests
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     public partial class FENROBEXRequestManager
     {
         #region COMPONENT

@@ -14,6 +14,7 @@ using FENROBEX.Data.File;
 
 namespace FENROBEX.Server.Managers.Requests
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     public partial class FENROBEXRequestManager
     {
         #region Get functions
@@ -63,10 +64,10 @@ namespace FENROBEX.Server.Managers.Requests
                 {
                     // An unknown unit is answered with an ErrorRecord rather than an
                     // OperationResponseRecord, and nothing is logged.
-                    return new ErrorRecord(objectGuid, Data.Common.PQZStatus.COMPONENT_NOT_REGISTERED);
+                    return new ErrorRecord(objectGuid, FENROBEX.Data.Common.PQZStatus.COMPONENT_NOT_REGISTERED);
                 }
             }
-            catch (Data.Exceptions.ErrorException e)
+            catch (FENROBEX.Data.Exceptions.ErrorException e)
             {
                 returnedValue = new OperationResponseRecord(objectGuid,
                             operationType,
@@ -78,7 +79,7 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 returnedValue = new OperationResponseRecord(objectGuid,
                            operationType,
-                           Data.Common.PQZStatus.UNEXPECTED);
+                           FENROBEX.Data.Common.PQZStatus.UNEXPECTED);
                 WriteMessageLog("Operation request fail : " + operationType.ToString() + ". Exception : " + e, System.Diagnostics.EventLogEntryType.Error);
             }
             return returnedValue;
@@ -102,9 +103,9 @@ namespace FENROBEX.Server.Managers.Requests
                     ipv.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_GROUPS, unitGroups);
                     // The reply names OperationType.GetUnitGroups directly, while the error
                     // replies echo the incoming operationType.
-                    returnedValue = new OperationResponseRecord(objectGuid, OperationType.GET_UNIT_GROUPS, Data.Common.PQZStatus.OK, ipv);
+                    returnedValue = new OperationResponseRecord(objectGuid, OperationType.GET_UNIT_GROUPS, FENROBEX.Data.Common.PQZStatus.OK, ipv);
                 }
-                catch (Data.Exceptions.ErrorException e)
+                catch (FENROBEX.Data.Exceptions.ErrorException e)
                 {
                     returnedValue = new OperationResponseRecord(objectGuid,
                             operationType,
@@ -116,7 +117,7 @@ namespace FENROBEX.Server.Managers.Requests
                 {
                     returnedValue = new OperationResponseRecord(objectGuid,
                                operationType,
-                               Data.Common.PQZStatus.UNEXPECTED);
+                               FENROBEX.Data.Common.PQZStatus.UNEXPECTED);
                     WriteMessageLog("Operation request fail : " + operationType.ToString() + ". Exception : " + e, System.Diagnostics.EventLogEntryType.Error);
                 }
             }
@@ -143,9 +144,9 @@ namespace FENROBEX.Server.Managers.Requests
                     // The result is stored under the UnitGroups key, as in GetUnitGroups, so
                     // clients read both replies the same way.
                     ipv.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_GROUPS, unitGroups);
-                    returnedValue = new OperationResponseRecord(objectGuid, OperationType.GetUnitMandatoryOnCreationGroups, Data.Common.PQZStatus.OK, ipv);
+                    returnedValue = new OperationResponseRecord(objectGuid, OperationType.GetUnitMandatoryOnCreationGroups, FENROBEX.Data.Common.PQZStatus.OK, ipv);
                 }
-                catch (Data.Exceptions.ErrorException e)
+                catch (FENROBEX.Data.Exceptions.ErrorException e)
                 {
                     returnedValue = new OperationResponseRecord(objectGuid,
                             operationType,
@@ -157,7 +158,7 @@ namespace FENROBEX.Server.Managers.Requests
                 {
                     returnedValue = new OperationResponseRecord(objectGuid,
                                operationType,
-                               Data.Common.PQZStatus.UNEXPECTED);
+                               FENROBEX.Data.Common.PQZStatus.UNEXPECTED);
                     WriteMessageLog("Operation request fail : " + operationType.ToString() + ". Exception : " + e, System.Diagnostics.EventLogEntryType.Error);
                 }
             }
@@ -183,10 +184,10 @@ namespace FENROBEX.Server.Managers.Requests
                     // The container is built straight from the manager's result, so the reply
                     // holds whatever parameters the manager returns for that group.
                     ConfigurationParameterAndValueContainer ipv = new ConfigurationParameterAndValueContainer(FENROBEXConfigurationManager.Instance.GetUnitConfigurationsByGroup(configurationUnitIndicator, unitGroup));
-                    returnedValue = new OperationResponseRecord(objectGuid, OperationType.GET_UNIT_CONFIGURATIONS_BY_GROUP, Data.Common.PQZStatus.OK, ipv);
+                    returnedValue = new OperationResponseRecord(objectGuid, OperationType.GET_UNIT_CONFIGURATIONS_BY_GROUP, FENROBEX.Data.Common.PQZStatus.OK, ipv);
                     ((OperationResponseRecord)returnedValue).IsWirteParameterDetailes = true;
                 }
-                catch (Data.Exceptions.ErrorException e)
+                catch (FENROBEX.Data.Exceptions.ErrorException e)
                 {
                     returnedValue = new OperationResponseRecord(objectGuid,
                             operationType,
@@ -198,7 +199,7 @@ namespace FENROBEX.Server.Managers.Requests
                 {
                     returnedValue = new OperationResponseRecord(objectGuid,
                                operationType,
-                               Data.Common.PQZStatus.UNEXPECTED);
+                               FENROBEX.Data.Common.PQZStatus.UNEXPECTED);
                     WriteMessageLog("Operation request fail : " + operationType.ToString() + ". Exception : " + e, System.Diagnostics.EventLogEntryType.Error);
                 }
             }
@@ -235,7 +236,7 @@ namespace FENROBEX.Server.Managers.Requests
                         // request.
                         return new OperationResponseRecord(objectGuid,
                             operationType,
-                            Data.Common.PQZStatus.PARAMETER_NOT_VALID);
+                            FENROBEX.Data.Common.PQZStatus.PARAMETER_NOT_VALID);
                     }
 
                     //get unit header configurations 
@@ -253,7 +254,7 @@ namespace FENROBEX.Server.Managers.Requests
                         // If the stored HeaderConfigurationsByUnitIndicator cannot be read or is
                         // empty, the component's UnitIndicator is used as the header source
                         // instead.
-                        if (parameters.Status != Data.Common.PQZStatus.OK || string.IsNullOrEmpty(parameters.ConfigurationValue.ToString()))
+                        if (parameters.Status != FENROBEX.Data.Common.PQZStatus.OK || string.IsNullOrEmpty(parameters.ConfigurationValue.ToString()))
                         {
                             parameters = component.GetLastConfiguration(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.UnitIndicator));
                         }
@@ -291,17 +292,17 @@ namespace FENROBEX.Server.Managers.Requests
                     ConfigurationParameterAndValueContainer ipv = new ConfigurationParameterAndValueContainer();
 
                     ipv.AddParamWithValue(StandardConfigurationEnum.UnitHeaderConfigurationsNames, new ListValuesContainer<string>(headerNames));
-                    returnedValue = new OperationResponseRecord(objectGuid, operationType, Data.Common.PQZStatus.OK, ipv);
+                    returnedValue = new OperationResponseRecord(objectGuid, operationType, FENROBEX.Data.Common.PQZStatus.OK, ipv);
                     ((OperationResponseRecord)returnedValue).IsWirteParameterDetailes = true;
                 }
-                catch (Data.Exceptions.ErrorException e)
+                catch (FENROBEX.Data.Exceptions.ErrorException e)
                 {
                     returnedValue = new OperationResponseRecord(objectGuid, operationType, e.ErrorStatus);
                     WriteMessageLog("Operation request fail : " + operationType.ToString() + ". Exception : " + e + ". Error Status : " + e.ErrorStatus.ToString(), System.Diagnostics.EventLogEntryType.Error);
                 }
                 catch (Exception e)
                 {
-                    returnedValue = new OperationResponseRecord(objectGuid, operationType, Data.Common.PQZStatus.UNEXPECTED);
+                    returnedValue = new OperationResponseRecord(objectGuid, operationType, FENROBEX.Data.Common.PQZStatus.UNEXPECTED);
                     WriteMessageLog("Operation request fail : " + operationType.ToString() + ". Exception : " + e, System.Diagnostics.EventLogEntryType.Error);
                 }
             }
@@ -327,10 +328,10 @@ namespace FENROBEX.Server.Managers.Requests
                     string header = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationMapping.Instance[StandardConfigurationEnum.UnitHeaderConfigurationName]);
 
                     ConfigurationParameterAndValueContainer ipv = new ConfigurationParameterAndValueContainer(FENROBEXConfigurationManager.Instance.GetUnitConfigurationsByGroupAndHeader(configurationUnitIndicator, unitGroup, header));
-                    returnedValue = new OperationResponseRecord(objectGuid, operationType, Data.Common.PQZStatus.OK, ipv);
+                    returnedValue = new OperationResponseRecord(objectGuid, operationType, FENROBEX.Data.Common.PQZStatus.OK, ipv);
                     ((OperationResponseRecord)returnedValue).IsWirteParameterDetailes = true;
                 }
-                catch (Data.Exceptions.ErrorException e)
+                catch (FENROBEX.Data.Exceptions.ErrorException e)
                 {
                     returnedValue = new OperationResponseRecord(objectGuid,
                             operationType,
@@ -342,7 +343,7 @@ namespace FENROBEX.Server.Managers.Requests
                 {
                     returnedValue = new OperationResponseRecord(objectGuid,
                                operationType,
-                               Data.Common.PQZStatus.UNEXPECTED);
+                               FENROBEX.Data.Common.PQZStatus.UNEXPECTED);
                     WriteMessageLog("Operation request fail : " + operationType.ToString() + ". Exception : " + e, System.Diagnostics.EventLogEntryType.Error);
                 }
             }
@@ -367,10 +368,10 @@ namespace FENROBEX.Server.Managers.Requests
                     string configurationUnitIndicator = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationMapping.Instance[StandardConfigurationEnum.UnitIndicator]);
                     string unitGroup = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationMapping.Instance[StandardConfigurationEnum.STD_UNIT_GROUP]);
                     ConfigurationParameterAndValueContainer ipv = new ConfigurationParameterAndValueContainer(FENROBEXConfigurationManager.Instance.GetUnitMandatoryOnCreationConfigurationsByGroup(configurationUnitIndicator, unitGroup));
-                    returnedValue = new OperationResponseRecord(objectGuid, OperationType.GetUnitMandatoryOnCreationConfigurationsByGroup, Data.Common.PQZStatus.OK, ipv);
+                    returnedValue = new OperationResponseRecord(objectGuid, OperationType.GetUnitMandatoryOnCreationConfigurationsByGroup, FENROBEX.Data.Common.PQZStatus.OK, ipv);
                     ((OperationResponseRecord)returnedValue).IsWirteParameterDetailes = true;
                 }
-                catch (Data.Exceptions.ErrorException e)
+                catch (FENROBEX.Data.Exceptions.ErrorException e)
                 {
                     returnedValue = new OperationResponseRecord(objectGuid,
                             operationType,
@@ -382,7 +383,7 @@ namespace FENROBEX.Server.Managers.Requests
                 {
                     returnedValue = new OperationResponseRecord(objectGuid,
                                operationType,
-                               Data.Common.PQZStatus.UNEXPECTED);
+                               FENROBEX.Data.Common.PQZStatus.UNEXPECTED);
                     WriteMessageLog("Operation request fail : " + operationType.ToString() + ". Exception : " + e, System.Diagnostics.EventLogEntryType.Error);
                 }
             }
@@ -411,9 +412,9 @@ namespace FENROBEX.Server.Managers.Requests
                     ListValuesContainer<string> unitGroups = new ListValuesContainer<string>(FENROBEXConfigurationManager.Instance.GetUnitGroups(configurationUnitIndicator));
                     ConfigurationParameterAndValueContainer ipv = new ConfigurationParameterAndValueContainer();
                     ipv.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_GROUPS, unitGroups);
-                    returnedValue = new OperationResponseRecord(componentGuid, OperationType.GetComponentGroups, Data.Common.PQZStatus.OK, ipv);
+                    returnedValue = new OperationResponseRecord(componentGuid, OperationType.GetComponentGroups, FENROBEX.Data.Common.PQZStatus.OK, ipv);
                 }
-                catch (Data.Exceptions.ErrorException e)
+                catch (FENROBEX.Data.Exceptions.ErrorException e)
                 {
                     returnedValue = new OperationResponseRecord(componentGuid,
                             operationType,
@@ -425,7 +426,7 @@ namespace FENROBEX.Server.Managers.Requests
                 {
                     returnedValue = new OperationResponseRecord(componentGuid,
                                operationType,
-                               Data.Common.PQZStatus.UNEXPECTED);
+                               FENROBEX.Data.Common.PQZStatus.UNEXPECTED);
                     WriteMessageLog("Operation request fail : " + operationType.ToString() + ". Exception : " + e, System.Diagnostics.EventLogEntryType.Error);
                 }
             }
@@ -433,7 +434,7 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 // The not-registered reply is an OperationResponseRecord here, while
                 // GetNotDownloadedFiles uses an ErrorRecord for the same case.
-                returnedValue = new OperationResponseRecord(componentGuid, OperationType.GetComponentGroups, Data.Common.PQZStatus.COMPONENT_NOT_REGISTERED);
+                returnedValue = new OperationResponseRecord(componentGuid, OperationType.GetComponentGroups, FENROBEX.Data.Common.PQZStatus.COMPONENT_NOT_REGISTERED);
             }
             return returnedValue;
         }
@@ -463,10 +464,10 @@ namespace FENROBEX.Server.Managers.Requests
                     ConfigurationParameterBase iconParameter = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.Icon);
                     // The value is built by hand with FENROBEXType.List_Byte so that the byte list is
                     // typed as such in the reply. The null last argument is passed as it stands.
-                    ipv.Add(new ConfigurationParameterAndValue(iconParameter, new Data.Common.Values.FENROBEXValue<ListValuesContainer<byte>>(icon, Data.Configurations.Enums.FENROBEXType.List_Byte), Data.Common.PQZStatus.OK, null));
-                    returnedValue = new OperationResponseRecord(serverGuid, operationType, Data.Common.PQZStatus.OK, ipv);
+                    ipv.Add(new ConfigurationParameterAndValue(iconParameter, new FENROBEX.Data.Common.Values.FENROBEXValue<ListValuesContainer<byte>>(icon, FENROBEX.Data.Configurations.Enums.FENROBEXType.ListByte), FENROBEX.Data.Common.PQZStatus.OK, null));
+                    returnedValue = new OperationResponseRecord(serverGuid, operationType, FENROBEX.Data.Common.PQZStatus.OK, ipv);
                 }
-                catch (Data.Exceptions.ErrorException e)
+                catch (FENROBEX.Data.Exceptions.ErrorException e)
                 {
                     returnedValue = new OperationResponseRecord(serverGuid,
                             operationType,
@@ -478,13 +479,13 @@ namespace FENROBEX.Server.Managers.Requests
                 {
                     returnedValue = new OperationResponseRecord(serverGuid,
                                operationType,
-                               Data.Common.PQZStatus.UNEXPECTED);
+                               FENROBEX.Data.Common.PQZStatus.UNEXPECTED);
                     WriteMessageLog("Operation request fail : " + operationType.ToString() + ". Exception : " + e, System.Diagnostics.EventLogEntryType.Error);
                 }
             }
             else
             {
-                returnedValue = new ErrorRecord(serverGuid, Data.Common.PQZStatus.UNIT_NOT_EXIST);
+                returnedValue = new ErrorRecord(serverGuid, FENROBEX.Data.Common.PQZStatus.UNIT_NOT_EXIST);
             }
             return returnedValue;
         }

@@ -32,6 +32,7 @@ using TelroLor;
 
 namespace FENROBEX.Server.Managers.Security
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     /// <summary>
     /// FENROBEX Security manager
     /// </summary>
@@ -333,7 +334,7 @@ namespace FENROBEX.Server.Managers.Security
             userPasswordList.Add(userNameOld);
             var userPasswordEvent = new SystemEvent(SolsaVelsManager.Instance.ServerDAL.ServerGuid, EventClass.UserPasswordChanged,
                 PQZDateTime.UtcNowTelroLor,
-                userPasswordList, (byte)ItemPriority.Information, string.Empty, userName_moderator, "", "");
+                userPasswordList, (byte)EventSeverity.Info, string.Empty, userName_moderator, "", "");
             userEvents.Add(userPasswordEvent);
 
             SolsaVelsManager.Instance.ServerDAL.InsertUser(userOld);

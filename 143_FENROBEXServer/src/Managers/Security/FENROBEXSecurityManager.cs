@@ -1132,7 +1132,7 @@ namespace FENROBEX.Server.Managers.Security
                 if (calculatedPasswordString != string.Empty &&
                     calculatedPasswordString.ToLower().Contains(userName.ToLower()))
                     throw new ErrorException(PQZStatus.PasswordIsStillTooWeak, "Password is too weak");
-                if (!ValidateUtils.ValidatePassword(password_hashed, ref isPasswordStrong, ref validateMessage))
+                if (!ValidateUtils.ValidatePassword(password_hashed, out isPasswordStrong, out validateMessage))
                 {
                     if (isPasswordStrong)
                         throw new ErrorException(PQZStatus.PASSWORD_TOO_SHORT, "The length of the password will be at least eight (8) characters.");
@@ -1185,7 +1185,7 @@ namespace FENROBEX.Server.Managers.Security
             SolsaVelsManager.Instance.ServerDAL.InsertUser(newUser);
             var userName_moderator = this.GetUserNameFromSessionID(sessionID);
             var eventUser = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, EventClass.UserAdded, TelroLor.PQZDateTime.UtcNowTelroLor,
-                new List<string>() { userName }, (byte)ItemPriority.Information, string.Empty, userName_moderator, "", "");
+                new List<string>() { userName }, (byte)EventSeverity.Info, string.Empty, userName_moderator, "", "");
 
             FENROBEXEventManager.Instance.RaiseAndStoreEvent(eventUser);
 
@@ -1258,7 +1258,7 @@ namespace FENROBEX.Server.Managers.Security
                 newUserNameList.Add(userNameOld);
                 var userNameEvent = new SystemEvent(SolsaVelsManager.Instance.ServerDAL.ServerGuid, EventClass.ModifyUserName,
                     TelroLor.PQZDateTime.UtcNowTelroLor,
-                    newUserNameList, (byte)ItemPriority.Information, string.Empty, userName_moderator, "", "");
+                    newUserNameList, (byte)EventSeverity.Info, string.Empty, userName_moderator, "", "");
 
                 userEvents.Add(userNameEvent);
             }
@@ -1299,7 +1299,7 @@ namespace FENROBEX.Server.Managers.Security
                 userPasswordList.Add(userNameOld);// the current name userName
                 var userPasswordEvent = new SystemEvent(SolsaVelsManager.Instance.ServerDAL.ServerGuid, EventClass.UserPasswordChanged,
                     TelroLor.PQZDateTime.UtcNowTelroLor,
-                    userPasswordList, (byte)ItemPriority.Information, string.Empty, userName_moderator, "", "");
+                    userPasswordList, (byte)EventSeverity.Info, string.Empty, userName_moderator, "", "");
 
                 userEvents.Add(userPasswordEvent);
             }
@@ -1330,7 +1330,7 @@ namespace FENROBEX.Server.Managers.Security
                 {
                     var groupEvent = new SystemEvent(SolsaVelsManager.Instance.ServerDAL.ServerGuid, EventClass.ModifyGroupName,
                         TelroLor.PQZDateTime.UtcNowTelroLor,
-                        lResult, (byte)ItemPriority.Information, string.Empty, userName_moderator, "", "");
+                        lResult, (byte)EventSeverity.Info, string.Empty, userName_moderator, "", "");
                     userEvents.Add(groupEvent);
                 }
             }
@@ -1344,7 +1344,7 @@ namespace FENROBEX.Server.Managers.Security
                 lResult.Add(newMail);
                 var mailEvent = new SystemEvent(SolsaVelsManager.Instance.ServerDAL.ServerGuid, EventClass.ChangeUserMail,
                     TelroLor.PQZDateTime.UtcNowTelroLor,
-                    lResult, (byte)ItemPriority.Information, string.Empty, userName_moderator, "", "");
+                    lResult, (byte)EventSeverity.Info, string.Empty, userName_moderator, "", "");
 
                 userEvents.Add(mailEvent);
             }
@@ -1359,7 +1359,7 @@ namespace FENROBEX.Server.Managers.Security
                 lResult.Add(permissionString);
                 var permissionsEvent = new SystemEvent(SolsaVelsManager.Instance.ServerDAL.ServerGuid, EventClass.ChangeUserPermissions,
                     TelroLor.PQZDateTime.UtcNowTelroLor,
-                    lResult, (byte)ItemPriority.Information, string.Empty, userName_moderator, "", "");
+                    lResult, (byte)EventSeverity.Info, string.Empty, userName_moderator, "", "");
                 userEvents.Add(permissionsEvent);
             }
 
@@ -1374,7 +1374,7 @@ namespace FENROBEX.Server.Managers.Security
                     lResult.Add(priority.ToString());
                     var permissionsEvent = new SystemEvent(SolsaVelsManager.Instance.ServerDAL.ServerGuid, EventClass.ChangeUserPriority,
                         TelroLor.PQZDateTime.UtcNowTelroLor,
-                        lResult, (byte)ItemPriority.Information, string.Empty, userName_moderator, "", "");
+                        lResult, (byte)EventSeverity.Info, string.Empty, userName_moderator, "", "");
                     userEvents.Add(permissionsEvent);
                 }
             }
@@ -1442,7 +1442,7 @@ namespace FENROBEX.Server.Managers.Security
             var userName = this.GetUserNameFromSessionID(sessionID);
 
             var eventUser = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, EventClass.UserRemoved, TelroLor.PQZDateTime.UtcNowTelroLor,
-                new List<string>() { user.Credentials.UserName }, (byte)ItemPriority.Information, string.Empty, userName, "", "");
+                new List<string>() { user.Credentials.UserName }, (byte)EventSeverity.Info, string.Empty, userName, "", "");
 
             FENROBEXEventManager.Instance.RaiseAndStoreEvent(eventUser);
 
@@ -1627,7 +1627,7 @@ namespace FENROBEX.Server.Managers.Security
             SolsaVelsManager.Instance.ServerDAL.InsertGroup(newGroup);
             var userName = GetUserNameFromSessionID(sessionID);
             var eventUser = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, EventClass.GroupAdded, TelroLor.PQZDateTime.UtcNowTelroLor,
-               new List<string>() { groupName }, (byte)ItemPriority.Information, string.Empty, userName, "", "");
+               new List<string>() { groupName }, (byte)EventSeverity.Info, string.Empty, userName, "", "");
 
             FENROBEXEventManager.Instance.RaiseAndStoreEvent(eventUser);
 
@@ -1710,7 +1710,7 @@ namespace FENROBEX.Server.Managers.Security
             RefreshSessionUsers();
             var userName = GetUserNameFromSessionID(sessionID);
             var eventUser = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, EventClass.GroupNameChanged, TelroLor.PQZDateTime.UtcNowTelroLor,
-                new List<string>() { group.Name}, (byte)ItemPriority.Information, string.Empty, userName, "", "");
+                new List<string>() { group.Name}, (byte)EventSeverity.Info, string.Empty, userName, "", "");
             FENROBEXEventManager.Instance.RaiseAndStoreEvent(eventUser);
         }
 
@@ -1741,7 +1741,7 @@ namespace FENROBEX.Server.Managers.Security
             }
             var userName = GetUserNameFromSessionID(sessionID);
             var eventUser = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, EventClass.GroupRemoved, TelroLor.PQZDateTime.UtcNowTelroLor,
-                 new List<string>() { group.Name }, (byte)ItemPriority.Information, string.Empty, userName, "", "");
+                 new List<string>() { group.Name }, (byte)EventSeverity.Info, string.Empty, userName, "", "");
             FENROBEXEventManager.Instance.RaiseAndStoreEvent(eventUser);
         }
 

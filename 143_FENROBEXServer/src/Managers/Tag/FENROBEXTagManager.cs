@@ -145,7 +145,7 @@ namespace FENROBEX.Server.Managers.Tag
                 
                 if (doRaiseEvent)
                 {
-                    SystemEvent ev = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, Data.Events.Enums.EventClass.FENROBEXMessageEvents + 601, PQZDateTime.UtcNowTelroLor, new List<string>() { configurationParameter.ParameterCode });
+                    SystemEvent ev = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, FENROBEX.Data.Events.Enums.EventClass.FENROBEXMessageEvents + 601, PQZDateTime.UtcNowTelroLor, new List<string>() { configurationParameter.ParameterCode });
                     FENROBEXEventManager.Instance.RaiseAndStoreEvent(ev);                
                 }
                 //Log action(s)
@@ -165,7 +165,7 @@ namespace FENROBEX.Server.Managers.Tag
 
                 if (doRaiseEvent)
                 {
-                    SystemEvent ev = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, Data.Events.Enums.EventClass.FENROBEXMessageEvents + 602, PQZDateTime.UtcNowTelroLor, new List<string>() { configurationParameter.ParameterCode }, 30, string.Empty, userName);
+                    SystemEvent ev = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, FENROBEX.Data.Events.Enums.EventClass.FENROBEXMessageEvents + 602, PQZDateTime.UtcNowTelroLor, new List<string>() { configurationParameter.ParameterCode }, 30, string.Empty, userName);
                     FENROBEXEventManager.Instance.RaiseAndStoreEvent(ev);
                 }
             }
@@ -257,8 +257,8 @@ namespace FENROBEX.Server.Managers.Tag
                 // A non-admin session sees values from its Monitoring and Control rules merged;
                 // Control values are added to the Monitoring list of the same tag without
                 // duplicates.
-                Dictionary<ConfigurationParameterBase, List<BaseValue>> monitoringRulles = FENROBEXSecurityManager.Instance.GetRulsOfPermission(Session, Data.Permissions.PermissionLevel.Monitoring);
-                Dictionary<ConfigurationParameterBase, List<BaseValue>> ControlRulles = FENROBEXSecurityManager.Instance.GetRulsOfPermission(Session, Data.Permissions.PermissionLevel.Control);
+                Dictionary<ConfigurationParameterBase, List<BaseValue>> monitoringRulles = FENROBEXSecurityManager.Instance.GetRulsOfPermission(Session, FENROBEX.Data.Permissions.PermissionLevel.Monitoring);
+                Dictionary<ConfigurationParameterBase, List<BaseValue>> ControlRulles = FENROBEXSecurityManager.Instance.GetRulsOfPermission(Session, FENROBEX.Data.Permissions.PermissionLevel.Control);
                 
                 foreach (var c in ControlRulles)
                 {
@@ -406,7 +406,7 @@ namespace FENROBEX.Server.Managers.Tag
             {
                 // Physical components count only while their status is Active; any other component
                 // type is always included.
-                if (c is FENROBEXPhysicalComponent && ((FENROBEXPhysicalComponent)c).CompStatus == CompStatusEnum.Active || !(c is FENROBEXPhysicalComponent))
+                if (c is FENROBEXPhysicalComponent && ((FENROBEXPhysicalComponent)c).CompStatus == ComponentStatus.Active || !(c is FENROBEXPhysicalComponent))
                 {
                     BaseValue compConfigVal = GetComponentConfigurationValue(tag, c);
                     result.AddTagValueAndComponent(compConfigVal, c.CompGuid);

@@ -66,6 +66,7 @@ using S = FENROBEX.Data.Tasks.Enums;
 
 namespace FENROBEX.Server.Managers.Tasks
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     public partial class FENROBEXTaskManager : FENROBEXService
     {
 
@@ -239,37 +240,37 @@ namespace FENROBEX.Server.Managers.Tasks
 
             var result = PQZStatus.OK;
             var id = Guid.NewGuid();
-            var name = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskName);
-            var taskCode = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskCode);
-            var version = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskVersion);
-            var taskType = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskType);
-            var taskConfig = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskConfiguration);
-            var triggerType = (TaskTriggerType)parameters.GetConfigurationValue<Byte>(TaskParametersConfigurationEnum.TriggerType);
-            var triggerConfig = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TriggerConfiguration);
-            var tasksToWaitXml = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TasksToWaitForCompletionByTaskID);
-            var tasksToWaitState = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskStateToWaitForByTaskID);
-            var tasksToActAction = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskActionToDoByTaskID);
-            var tasksFirstState = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskStateForFirstRun);
+            var name = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_NAME);
+            var taskCode = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_CODE);
+            var version = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_VERSION);
+            var taskType = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_TYPE);
+            var taskConfig = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS);
+            var triggerType = (TaskTriggerType)parameters.GetConfigurationValue<Byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE);
+            var triggerConfig = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_TRIGGER_CONFIGURATIONS);
+            var tasksToWaitXml = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.TasksToWaitForCompletionByTaskID);
+            var tasksToWaitState = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.TaskStateToWaitForByTaskID);
+            var tasksToActAction = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.TaskActionToDoByTaskID);
+            var tasksFirstState = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.TaskStateForFirstRun);
 
-            var taskComponentsAndTagsXml = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskComponentsAndTags);
-            var taskNofificationsXml = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskRequiredNotifications);
-            var doNotInsertToHistory = parameters.GetConfigurationValue<Boolean>(TaskParametersConfigurationEnum.TaskDoNotInsertToHistory);
-            var doNotRunNow = parameters.GetConfigurationValue<Boolean>(TaskParametersConfigurationEnum.TaskDoNotRunNow);
+            var taskComponentsAndTagsXml = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS);
+            var taskNofificationsXml = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_RQUIRED_NOTIFICATIONS);
+            var doNotInsertToHistory = parameters.GetConfigurationValue<Boolean>(StandardConfigurationEnum.TaskDoNotInsertToHistory);
+            var doNotRunNow = parameters.GetConfigurationValue<Boolean>(StandardConfigurationEnum.TaskDoNotRunNow);
 
             TaskSelectedComponentsAndTags taskComponentsAndTags = TaskXMLUtility.ReadTaskComponentsAndTags(taskComponentsAndTagsXml);
             TaskRequiredNotifications taskNofifications = TaskXMLUtility.ReadTaskRequiredNotifications(taskNofificationsXml);
             var assemblyVersion = new Version(version);
 
-            var longName = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskLongName);
+            var longName = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.TaskLongName);
             #endregion
 
             if (!doNotInsertToHistory)
             {
                 SystemEvent evAddTask = new SystemEvent(
-                                null,
                                 FENROBEXGlobalConfigurations.Instance.ServerGuid,
                                 EventClass.TASK_ADD,
-                                name.ToEnumerable(),
+                                PQZDateTime.UtcNowTelroLor,
+                                new List<String>() { name },
                                 30,
                                 longName,
                                 userName);
@@ -297,14 +298,14 @@ namespace FENROBEX.Server.Managers.Tasks
                         FENROBEXValue<ListValuesContainer<String>> exValue = new FENROBEXValue<ListValuesContainer<String>>(
                             new ListValuesContainer<String>() { name, ex.Message },
                             FENROBEXType.ARRAY_OF_STRING);
-                        evarg.Add(TaskArguments.TASK_ID_NAME, exValue);
+                        evarg.Add(StandardConfigurationEnum.STD_EVENTS_DETAILS_PARAMETERS, exValue);
 
                         SystemEvent evTaskAddingFailed = new SystemEvent(
-                            null,
                             FENROBEXGlobalConfigurations.Instance.ServerGuid,
                             EventClass.TASK_ADDING_FAILED,
+                            PQZDateTime.UtcNowTelroLor,
                             evarg,
-                            (Byte)HostViewArguments.NumberOfBytesForAddTaskArguments,
+                            (Byte)EventSeverity.Error,
                             string.Empty,
                             "",
                             "",
@@ -342,14 +343,14 @@ namespace FENROBEX.Server.Managers.Tasks
                         FENROBEXValue<ListValuesContainer<String>> exValue = new FENROBEXValue<ListValuesContainer<String>>(
                             new ListValuesContainer<String>() { name, ex.Message },
                             FENROBEXType.ARRAY_OF_STRING);
-                        evarg.Add(TaskArguments.TASK_ID_NAME, exValue);
+                        evarg.Add(StandardConfigurationEnum.STD_EVENTS_DETAILS_PARAMETERS, exValue);
 
                         SystemEvent evTaskAddingFailed = new SystemEvent(
-                            null,
                             FENROBEXGlobalConfigurations.Instance.ServerGuid,
                             EventClass.TASK_ADDING_FAILED,
+                            PQZDateTime.UtcNowTelroLor,
                             evarg,
-                            (Byte)HostViewArguments.NumberOfBytesForAddTaskArguments,
+                            (Byte)EventSeverity.Error,
                             string.Empty,
                             "",
                             "",
@@ -391,14 +392,14 @@ namespace FENROBEX.Server.Managers.Tasks
                         FENROBEXValue<ListValuesContainer<String>> exValue = new FENROBEXValue<ListValuesContainer<String>>(
                             new ListValuesContainer<String>() { name, ex.Message },
                             FENROBEXType.ARRAY_OF_STRING);
-                        evarg.Add(TaskArguments.TASK_ID_NAME, exValue);
+                        evarg.Add(StandardConfigurationEnum.STD_EVENTS_DETAILS_PARAMETERS, exValue);
 
                         SystemEvent evTaskAddingFailed = new SystemEvent(
-                            null,
                             FENROBEXGlobalConfigurations.Instance.ServerGuid,
                             EventClass.TASK_ADDING_FAILED,
+                            PQZDateTime.UtcNowTelroLor,
                             evarg,
-                            (Byte)HostViewArguments.NumberOfBytesForAddTaskArguments,
+                            (Byte)EventSeverity.Error,
                             string.Empty,
                             "",
                             "",
@@ -442,7 +443,7 @@ namespace FENROBEX.Server.Managers.Tasks
                 throw new ErrorException(PQZStatus.K_COULD_NOT_COMPLETE_TASK_DUE_TO_MISSING_ADD_ON);
             }
 
-            var taskIDStr = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskID);
+            var taskIDStr = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_ID);
             var taskID = new Guid(taskIDStr);
 
             if (!TryGetTask(taskID, out FENROBEXTask existingTaskContainer, out TaskTriggerType existedTriggerType))
@@ -450,9 +451,9 @@ namespace FENROBEX.Server.Managers.Tasks
                 var longName = "Failed to update task - task was not found";
 
                 SystemEvent evCouldNotUpdateTask = new SystemEvent(
-                   null,
                    FENROBEXGlobalConfigurations.Instance.ServerGuid,
                    EventClass.TASK_NOT_UPDATED,
+                   PQZDateTime.UtcNowTelroLor,
                    120,
                    longName,
                    "",
@@ -467,21 +468,21 @@ namespace FENROBEX.Server.Managers.Tasks
             #region Get task data
 
             var existtaskCode = existingTaskContainer.TaskCode;
-            var name = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskName);
-            var taskCode = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskCode);
-            var version = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskVersion);
-            var taskType = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskType);
-            var taskConfig = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskConfiguration);
-            var triggerType = (TaskTriggerType)parameters.GetConfigurationValue<Byte>(TaskParametersConfigurationEnum.TriggerType);
-            var triggerConfig = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TriggerConfiguration);
+            var name = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_NAME);
+            var taskCode = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_CODE);
+            var version = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_VERSION);
+            var taskType = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_TYPE);
+            var taskConfig = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS);
+            var triggerType = (TaskTriggerType)parameters.GetConfigurationValue<Byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE);
+            var triggerConfig = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_TRIGGER_CONFIGURATIONS);
 
-            var tasksToWaitXml = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TasksToWaitForCompletionByTaskID);
-            var tasksToWaitState = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskStateToWaitForByTaskID);
-            var tasksToActAction = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskActionToDoByTaskID);
-            var tasksFirstState = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskStateForFirstRun);
+            var tasksToWaitXml = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.TasksToWaitForCompletionByTaskID);
+            var tasksToWaitState = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.TaskStateToWaitForByTaskID);
+            var tasksToActAction = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.TaskActionToDoByTaskID);
+            var tasksFirstState = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.TaskStateForFirstRun);
 
-            var taskComponentsAndTagsXml = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskComponentsAndTags);
-            var taskNofificationsXml = parameters.GetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskRequiredNotifications);
+            var taskComponentsAndTagsXml = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS);
+            var taskNofificationsXml = parameters.GetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_RQUIRED_NOTIFICATIONS);
 
             TaskSelectedComponentsAndTags taskComponentsAndTags = TaskXMLUtility.ReadTaskComponentsAndTags(taskComponentsAndTagsXml);
             TaskRequiredNotifications taskNofifications = TaskXMLUtility.ReadTaskRequiredNotifications(taskNofificationsXml);
@@ -492,9 +493,9 @@ namespace FENROBEX.Server.Managers.Tasks
                 var longName = "Failed to update task - Task Add-On must not be change";
 
                 SystemEvent evCouldNotUpdateTask = new SystemEvent(
-                   null,
                    FENROBEXGlobalConfigurations.Instance.ServerGuid,
                    EventClass.TASK_NOT_UPDATED_ADDON_WRONG,
+                   PQZDateTime.UtcNowTelroLor,
                    120,
                    longName,
                    "",
@@ -513,9 +514,9 @@ namespace FENROBEX.Server.Managers.Tasks
                 var longName = "Failed to update task - task was not found";
 
                 SystemEvent evCouldNotUpdateTask = new SystemEvent(
-                   null,
                    FENROBEXGlobalConfigurations.Instance.ServerGuid,
                    EventClass.TASK_NOT_UPDATED_TRIGGER_WRONG,
+                   PQZDateTime.UtcNowTelroLor,
                    120,
                    longName,
                    "",
@@ -560,8 +561,8 @@ namespace FENROBEX.Server.Managers.Tasks
         /// <param name="sessionID">current user session</param>
         public void DeleteTask(ConfigurationParameterAndValueContainer parameters, String userName, Guid sessionID)
         {
-            var taskIdStr = parameters.GetConfigurationValue<String>(StandardConfigurationMapping.Instance.GetParameterBase(TaskParametersConfigurationEnum.TaskID));
-            var doDeleteResult = parameters.GetConfigurationValue<bool>(StandardConfigurationMapping.Instance.GetParameterBase(TaskParametersConfigurationEnum.TASK_OPERATION_WITH_RESULT));
+            var taskIdStr = parameters.GetConfigurationValue<String>(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_TASK_ID));
+            var doDeleteResult = parameters.GetConfigurationValue<bool>(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_TASK_DELETE_DATA));
 
             Guid taskID = new Guid(taskIdStr);
             String taskName = string.Empty;
@@ -708,7 +709,7 @@ namespace FENROBEX.Server.Managers.Tasks
         /// <param name="parameters">ConfigurationParameterAndValueContainer must contain TaskID (as string)</param>
         public void DeleteTaskResult(ConfigurationParameterAndValueContainer parameters)
         {
-            var taskIdStr = parameters.GetConfigurationValue<Int64>(StandardConfigurationMapping.Instance.GetParameterBase(TaskParametersConfigurationEnum.TASK_RESULT_ID));
+            var taskIdStr = parameters.GetConfigurationValue<Int64>(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_TASK_RESULT_ID));
 
             var taskResult = SolsaVelsManager.Instance.ServerDAL.GetTaskResultByID(taskIdStr);
 
@@ -783,7 +784,7 @@ namespace FENROBEX.Server.Managers.Tasks
 
                 String taskConfigurationXML = string.Empty;
 
-                if (config.TryGetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskConfiguration, out taskConfigurationXML))
+                if (config.TryGetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS, out taskConfigurationXML))
                 {
                     var taskConfiguration = PQZxmlReader.ReadConfigurationAndValueContainer(taskConfigurationXML);
 
@@ -816,18 +817,18 @@ namespace FENROBEX.Server.Managers.Tasks
             {
                 String assemblyVersion = FENROBEXAddOnManager.Instance.GetTasVersion(task.TaskCode);
 
-                result.AddParamWithValue(TaskParametersConfigurationEnum.TaskID, task.ID.ToString());
-                result.AddParamWithValue(TaskParametersConfigurationEnum.TaskVersion, assemblyVersion);
-                result.AddParamWithValue(TaskParametersConfigurationEnum.TaskName, task.Name);
-                result.AddParamWithValue(TaskParametersConfigurationEnum.TaskCode, task.TaskCode);
-                result.AddParamWithValue(TaskParametersConfigurationEnum.TaskType, task.TaskType);
-                result.AddParamWithValue(TaskParametersConfigurationEnum.TaskConfiguration, task.TaskConfiguration);
-                result.AddParamWithValue(TaskParametersConfigurationEnum.TriggerType, (Byte)task.TriggerType);
-                result.AddParamWithValue(TaskParametersConfigurationEnum.TriggerConfiguration, task.TriggerConfiguration);
+                result.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, task.ID.ToString());
+                result.AddParamWithValue(StandardConfigurationEnum.STD_TASK_VERSION, assemblyVersion);
+                result.AddParamWithValue(StandardConfigurationEnum.STD_TASK_NAME, task.Name);
+                result.AddParamWithValue(StandardConfigurationEnum.STD_TASK_CODE, task.TaskCode);
+                result.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TYPE, task.TaskType);
+                result.AddParamWithValue(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS, task.TaskConfiguration);
+                result.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, (Byte)task.TriggerType);
+                result.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_CONFIGURATIONS, task.TriggerConfiguration);
                 String taskComponentsAndTags = TaskXMLUtility.WriteTaskComponentsAndTags(task.TaskComponentsAndTags, false);
-                result.AddParamWithValue(TaskParametersConfigurationEnum.TaskComponentsAndTags, taskComponentsAndTags);
+                result.AddParamWithValue(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS, taskComponentsAndTags);
                 String taskRequiredNotifications = TaskXMLUtility.WriteTaskRequiredNotifications(task.TaskRequiredNotifications, false);
-                result.AddParamWithValue(TaskParametersConfigurationEnum.TaskRequiredNotifications, taskRequiredNotifications);
+                result.AddParamWithValue(StandardConfigurationEnum.STD_TASK_RQUIRED_NOTIFICATIONS, taskRequiredNotifications);
 
             }
 
@@ -998,23 +999,23 @@ namespace FENROBEX.Server.Managers.Tasks
 
         public PQZStatus ValidateOutputPath(ConfigurationParameterAndValueContainer operationConfiguration)
         {
-            if (operationConfiguration.TryGetConfigurationValue<String>(TaskParametersConfigurationEnum.OUTPUT_OPERATION_OPTION, out var serverFolder))
+            if (operationConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_OUTPUT_PATH, out var serverFolder))
             {
                 return ValidateServerPath(serverFolder);
             }
-            else if (operationConfiguration.TryGetConfigurationValue<String>(TaskParametersConfigurationEnum.OUTPUT_FTP_FOLDER, out var ftpFolder))
+            else if (operationConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_FTP_PATH, out var ftpFolder))
             {
-                if (!operationConfiguration.TryGetConfigurationValue<String>(TaskParametersConfigurationEnum.OUTPUT_FTP_USERNAME, out var ftpUserName))
+                if (!operationConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_FTP_USERNAME, out var ftpUserName))
                 {
                     return PQZStatus.K_INVALID_PARAMETERS;
                 }
 
-                if (!operationConfiguration.TryGetConfigurationValue<String>(TaskParametersConfigurationEnum.OUTPUT_FTP_PASSWORD, out var ftpPassword))
+                if (!operationConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_FTP_PASSWORD, out var ftpPassword))
                 {
                     return PQZStatus.K_INVALID_PARAMETERS;
                 }
 
-                if (!operationConfiguration.TryGetConfigurationValue<Boolean>(TaskParametersConfigurationEnum.OUTPUT_FTP_PASSIVE, out var ftpPassive))
+                if (!operationConfiguration.TryGetConfigurationValue<Boolean>(StandardConfigurationEnum.STD_TASK_FTP_IS_PASSIVE, out var ftpPassive))
                 {
                     ftpPassive = true;
                 }
@@ -1032,7 +1033,7 @@ namespace FENROBEX.Server.Managers.Tasks
 
                 bool isDayLightSavingSensitive;
                 IOperableTrigger trigger = QuartzTriggerUtility.SchedulerTriggerToQuartzTriggerBuilder(
-                    (FENROBEXScheduleTrigger)FENROBEXTriggerUtility.ParseXMLString(parameters.GetConfigurationValue<string>(TaskParametersConfigurationEnum.TriggerConfiguration)), "next_exe", out isSelectedTimeValid, out timeToChangeToGetValid, out isDayLightSavingSensitive);
+                    (FENROBEXScheduleTrigger)FENROBEXTriggerUtility.ParseXMLString(parameters.GetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_TRIGGER_CONFIGURATIONS)), "next_exe", out isSelectedTimeValid, out timeToChangeToGetValid, out isDayLightSavingSensitive);
 
                 // Triggered(null) advances the freshly built trigger to its first fire time;
                 // without it GetNextFireTimeUtc has no value and the call throws.
@@ -1135,7 +1136,7 @@ namespace FENROBEX.Server.Managers.Tasks
             {
                 ConfigurationParameterAndValueContainer parameters = PQZxmlReader.ReadConfigurationAndValueContainer(imediateTask.TaskConfiguration);
 
-                parameters.AddParamWithValue(TaskParametersConfigurationEnum.ReportFolderPath, SolsaVelsManager.Instance.GetReportFolderPath());
+                parameters.AddParamWithValue(StandardConfigurationEnum.TASK_TEMP_FOLDER_590, SolsaVelsManager.Instance.GetReportFolderPath());
 
                 String taskConfigXml = PQZxmlWriter.WriteParameterAndValueContainer(parameters, false, false);
 
@@ -1214,7 +1215,7 @@ namespace FENROBEX.Server.Managers.Tasks
                         {
                             if (_manager != null)
                             {
-                                while (_manager.Status != Data.Common.Statuses.RunningStatus.Started)
+                                while (_manager.Status != FENROBEX.Data.Common.Statuses.RunningStatus.Started)
                                 {
                                     System.Threading.Thread.Sleep(5000);
                                 }
@@ -1777,21 +1778,21 @@ namespace FENROBEX.Server.Managers.Tasks
                 startTime = startTime.AddPQZDateTimeTicks(eventTrigger.PreMarginPQZTimeSpanTicks);
                 endTime = endTime.AddPQZDateTimeTicks(-eventTrigger.PostMarginPQZTimeSpanTicks);
 
-                notificationResult.AddParamWithValue(TaskParametersConfigurationEnum.TaskStartRunTime, startTime);
-                notificationResult.AddParamWithValue(TaskParametersConfigurationEnum.TaskEndRunTime, endTime);
+                notificationResult.AddParamWithValue(StandardConfigurationEnum.STD_TASK_START_TIME, startTime);
+                notificationResult.AddParamWithValue(StandardConfigurationEnum.STD_TASK_END_TIME, endTime);
             }
             else
             {
-                notificationResult.AddParamWithValue(TaskParametersConfigurationEnum.TaskStartRunTime, ev.StartTime);
-                notificationResult.AddParamWithValue(TaskParametersConfigurationEnum.TaskEndRunTime, ev.EndTime);
+                notificationResult.AddParamWithValue(StandardConfigurationEnum.STD_TASK_START_TIME, ev.StartTime);
+                notificationResult.AddParamWithValue(StandardConfigurationEnum.STD_TASK_END_TIME, ev.EndTime);
             }
 
 
 
-            notificationResult.AddParamWithValue(TaskParametersConfigurationEnum.TaskRunEventClass, (Int32)ev.Class);
-            notificationResult.AddParamWithValue(TaskParametersConfigurationEnum.TaskRunEventIndex, ev.SystemIndex);
-            notificationResult.AddParamWithValue(TaskParametersConfigurationEnum.TaskRunEventObjectID, ev.ObjectID.ToString());
-            notificationResult.AddParamWithValue(TaskParametersConfigurationEnum.ReportFolderPath, SolsaVelsManager.Instance.GetReportFolderPath());
+            notificationResult.AddParamWithValue(StandardConfigurationEnum.TaskRunEventClass, (Int32)ev.Class);
+            notificationResult.AddParamWithValue(StandardConfigurationEnum.EVENT_ID, ev.SystemIndex);
+            notificationResult.AddParamWithValue(StandardConfigurationEnum.EVENT_COMPONENT_ID, ev.ObjectID.ToString());
+            notificationResult.AddParamWithValue(StandardConfigurationEnum.TASK_TEMP_FOLDER_590, SolsaVelsManager.Instance.GetReportFolderPath());
 
             var newTaskConfigration = PQZxmlWriter.UpdateTaskConfigurations(eventTask.TaskConfiguration, notificationResult, false, false);
             return newTaskConfigration;
@@ -1812,8 +1813,8 @@ namespace FENROBEX.Server.Managers.Tasks
 
                 ConfigurationParameterAndValueContainer parameters = PQZxmlReader.ReadConfigurationAndValueContainer(task.TaskConfiguration);
 
-                parameters.AddParamWithValue(TaskParametersConfigurationEnum.TaskScheduledFireTime, new PQZDateTime(fireTime));
-                parameters.AddParamWithValue(TaskParametersConfigurationEnum.ReportFolderPath, SolsaVelsManager.Instance.GetReportFolderPath());
+                parameters.AddParamWithValue(StandardConfigurationEnum.STD_TASK_FIRE_TIME, new PQZDateTime(fireTime));
+                parameters.AddParamWithValue(StandardConfigurationEnum.TASK_TEMP_FOLDER_590, SolsaVelsManager.Instance.GetReportFolderPath());
 
                 String taskConfigXml = PQZxmlWriter.WriteParameterAndValueContainer(parameters, false, false);
 
@@ -1827,7 +1828,7 @@ namespace FENROBEX.Server.Managers.Tasks
             {
                 ConfigurationParameterAndValueContainer parameters = PQZxmlReader.ReadConfigurationAndValueContainer(task.TaskConfiguration);
 
-                parameters.AddParamWithValue(TaskParametersConfigurationEnum.ReportFolderPath, SolsaVelsManager.Instance.GetReportFolderPath());
+                parameters.AddParamWithValue(StandardConfigurationEnum.TASK_TEMP_FOLDER_590, SolsaVelsManager.Instance.GetReportFolderPath());
 
                 String taskConfigXml = PQZxmlWriter.WriteParameterAndValueContainer(parameters, false, false);
 
@@ -3499,10 +3500,10 @@ namespace FENROBEX.Server.Managers.Tasks
             Int64 eventIndex = -1;
 
 
-            if (taskConfiguration.TryGetConfigurationValue<Int64>(TaskParametersConfigurationEnum.TaskRunEventIndex, out eventIndex))
+            if (taskConfiguration.TryGetConfigurationValue<Int64>(StandardConfigurationEnum.EVENT_ID, out eventIndex))
             {
                 var componentID = Guid.Empty;
-                if (!taskConfiguration.TryGetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskRunEventObjectID, out compId))
+                if (!taskConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.EVENT_COMPONENT_ID, out compId))
                 {
                     return;
                 }
@@ -3528,7 +3529,7 @@ namespace FENROBEX.Server.Managers.Tasks
             {
                 String outputToCmpAndIndexXml;
 
-                if (taskConfiguration.TryGetConfigurationValue<String>(TaskParametersConfigurationEnum.TaskEventIndexToOutputPath, out outputToCmpAndIndexXml))
+                if (taskConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.CSV_EVENT_INDEXES_473, out outputToCmpAndIndexXml))
                 {
                     var eventIndexToOutputs = TaskXMLUtility.ReadXMLEventToOutputs(outputToCmpAndIndexXml);
 

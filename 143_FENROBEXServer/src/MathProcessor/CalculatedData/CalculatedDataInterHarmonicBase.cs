@@ -558,7 +558,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
         {
             var ComputedSignal = new BinaryComputedSignal();
 
-            if (Parameter.Group == Data.Measurements.Enums.Group.InterHarmonicAmplitude)
+            if (Parameter.Group == FENROBEX.Data.Measurements.Enums.Group.InterHarmonicAmplitude)
             {
                 List<double> values = new List<double>();
                 // The series is padded at the front up to _numberOfCycles, with 0 for amplitude
@@ -581,7 +581,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                 ComputedSignal.SumTimesDuration = _amplitudeSumTimesDuration;
             }
 
-            if (Parameter.Group == Data.Measurements.Enums.Group.InterHarmonicAngle)
+            if (Parameter.Group == FENROBEX.Data.Measurements.Enums.Group.InterHarmonicAngle)
             {
                 List<double> values = new List<double>();
                 if (_angleData.Count < _numberOfCycles)
@@ -600,7 +600,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
             }
 
             // InPhaseAndQuadrature uses the phasor angle series, the same as PhasorAngle.
-            if (Parameter.Group == Data.Measurements.Enums.Group.InterHarmonicPhasorAngle || Parameter.Group == Data.Measurements.Enums.Group.InterHarmonicInPhaseAndQuadrature)
+            if (Parameter.Group == FENROBEX.Data.Measurements.Enums.Group.InterHarmonicPhasorAngle || Parameter.Group == FENROBEX.Data.Measurements.Enums.Group.InterHarmonicInPhaseAndQuadrature)
             {
                 List<double> values = new List<double>();
                 if (_phasorAngleData.Count < _numberOfCycles)
@@ -627,20 +627,20 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
             // Index i therefore addresses the same interval in all of them.
             List<SummaryComputedSignal> ComputeSignalList = new List<SummaryComputedSignal>(_statusList.Count);
             double dataToCalculate = double.NaN;
-            if (parameter.Group == Data.Measurements.Enums.Group.InterHarmonicAmplitude)
+            if (parameter.Group == FENROBEX.Data.Measurements.Enums.Group.InterHarmonicAmplitude)
             {
                 // Only Min, Max and AvgStdDev are accepted. Any other quantity throws.
                 for (int i = 0; i < _statusList.Count; i++)
                 {
                     switch (parameter.Quantity)
                     {
-                        case Data.Measurements.Enums.QuantityEnum.Min:
+                        case FENROBEX.Data.Measurements.Enums.QuantityEnum.Min:
                             dataToCalculate = _amplitudeMinValueList[i];
                             break;
-                        case Data.Measurements.Enums.QuantityEnum.Max:
+                        case FENROBEX.Data.Measurements.Enums.QuantityEnum.Max:
                             dataToCalculate = _amplitudeMaxValueList[i];
                             break;
-                        case Data.Measurements.Enums.QuantityEnum.AvgStdDev:
+                        case FENROBEX.Data.Measurements.Enums.QuantityEnum.AvgStdDev:
                             dataToCalculate = _amplitudeAvgValueList[i];
                             break;
                         default:
@@ -654,7 +654,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                 }
             }
 
-            if (parameter.Group == Data.Measurements.Enums.Group.InterHarmonicAngle)
+            if (parameter.Group == FENROBEX.Data.Measurements.Enums.Group.InterHarmonicAngle)
             {
                 for (int i = 0; i < _statusList.Count; i++)
                 {
@@ -672,17 +672,17 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
 
                     switch (parameter.Quantity)
                     {
-                        case Data.Measurements.Enums.QuantityEnum.Min:
+                        case FENROBEX.Data.Measurements.Enums.QuantityEnum.Min:
                             dataToCalculate = _angleMinValueList[i];
                             // Angle summaries carry the matching amplitude statistic of the same
                             // interval as a second value.
                             additionalDateToCalculate = _amplitudeMinValueList[i];
                             break;
-                        case Data.Measurements.Enums.QuantityEnum.Max:
+                        case FENROBEX.Data.Measurements.Enums.QuantityEnum.Max:
                             dataToCalculate = _angleMaxValueList[i];
                            additionalDateToCalculate = _amplitudeMaxValueList[i];
                             break;
-                        case Data.Measurements.Enums.QuantityEnum.AvgStdDev:
+                        case FENROBEX.Data.Measurements.Enums.QuantityEnum.AvgStdDev:
                             dataToCalculate = _angleAvgList[i];
                             additionalDateToCalculate = _amplitudeAvgValueList[i];
 
@@ -696,7 +696,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                 }
             }
 
-            if (parameter.Group == Data.Measurements.Enums.Group.InterHarmonicPhasorAngle)
+            if (parameter.Group == FENROBEX.Data.Measurements.Enums.Group.InterHarmonicPhasorAngle)
             {
                 for (int i = 0; i < _statusList.Count; i++)
                 {
@@ -713,15 +713,15 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
 
                     switch (parameter.Quantity)
                     {
-                        case Data.Measurements.Enums.QuantityEnum.Min:
+                        case FENROBEX.Data.Measurements.Enums.QuantityEnum.Min:
                             dataToCalculate = _phasorAngleMinValueList[i];
                             additionalDateToCalculate = _amplitudeMinValueList[i];
                             break;
-                        case Data.Measurements.Enums.QuantityEnum.Max:
+                        case FENROBEX.Data.Measurements.Enums.QuantityEnum.Max:
                             dataToCalculate = _phasorAngleMaxValueList[i];
                             additionalDateToCalculate = _amplitudeMaxValueList[i];
                             break;
-                        case Data.Measurements.Enums.QuantityEnum.AvgStdDev:
+                        case FENROBEX.Data.Measurements.Enums.QuantityEnum.AvgStdDev:
                             dataToCalculate = _phasorAngleAvgList[i];
                             additionalDateToCalculate = _amplitudeAvgValueList[i];
 
@@ -761,9 +761,9 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
 
             AngleComputedSignal aggregateData = new AngleComputedSignal(parameter);
 
-            if (parameter.Group == Data.Measurements.Enums.Group.InterHarmonicAngle ||
-                parameter.Group == Data.Measurements.Enums.Group.InterHarmonicGroupAmplitude ||
-                parameter.Group == Data.Measurements.Enums.Group.InterHarmonicFrequency)
+            if (parameter.Group == FENROBEX.Data.Measurements.Enums.Group.InterHarmonicAngle ||
+                parameter.Group == FENROBEX.Data.Measurements.Enums.Group.InterHarmonicGroupAmplitude ||
+                parameter.Group == FENROBEX.Data.Measurements.Enums.Group.InterHarmonicFrequency)
             {
                 // Angle and amplitude samples are appended in the same call, so equal indices in
                 // both arrays belong to the same reading.
@@ -771,8 +771,8 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                 aggregateData.AmpVector = _amplitudeData.ToArray();
             }
 
-            if (parameter.Group == Data.Measurements.Enums.Group.InterHarmonicPhasorAngle ||
-                parameter.Group == Data.Measurements.Enums.Group.InterHarmonicInPhaseAndQuadrature)
+            if (parameter.Group == FENROBEX.Data.Measurements.Enums.Group.InterHarmonicPhasorAngle ||
+                parameter.Group == FENROBEX.Data.Measurements.Enums.Group.InterHarmonicInPhaseAndQuadrature)
             {
                 aggregateData.AngleVector = _phasorAngleData.ToArray();
                 aggregateData.AmpVector = _amplitudeData.ToArray();

@@ -322,7 +322,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                 FENROBEXPhysicalComponent physicalComp = localComp as FENROBEXPhysicalComponent;
                 if (physicalComp != null)
                 {
-                    physicalComp.BuildDigitalRelayAndAnalogParameters(startTime, endTime, new SyncInterval(Data.Measurements.Enums.IntervalSynchronized.RecurrentCounters), out digitalSummaryRelayChannelsToParameters,
+                    physicalComp.BuildDigitalRelayAndAnalogParameters(startTime, endTime, new SyncInterval(FENROBEX.Data.Measurements.Enums.IntervalSynchronized.RecurrentCounters), out digitalSummaryRelayChannelsToParameters,
                         out digitalSummaryRelayChannelsToDestinationParameters, out digitalTCPRelayChannelsToParameters, out digitalTCPRelayChannelsToDestinationParameters,
                         out analogInputChannelsToParameters, out analogInputChannelsToDestinationParameters, out IOChannels);
                 }
@@ -540,7 +540,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
         private static List<Tuple<uint, Guid>> FindNotValidPhysicalChannels(VirtualToPhysicalChannelsMappingWithStartEndTime virtualToPhysicalChannelsMappingWithStartEndTime, ChunkData chunkData)
         {
             List<Tuple<uint, Guid>> ans = new List<Tuple<uint, Guid>>();
-            HashSet<Tuple<uint, Guid>> allPhysicalChannels = virtualToPhysicalChannelsMappingWithStartEndTime.GetAllPhysicalChannels();
+            List<Tuple<uint, Guid>> allPhysicalChannels = virtualToPhysicalChannelsMappingWithStartEndTime.GetAllPhysicalChannels();
             foreach (Tuple<uint,Guid> item in allPhysicalChannels)
             {
                 if (!chunkData.ChannelFormatedDataContainer.IsChannelExist(new Tuple<uint, Guid>(item.Item1, item.Item2)))

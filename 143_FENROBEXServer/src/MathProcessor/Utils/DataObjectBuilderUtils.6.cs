@@ -95,7 +95,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                             }
                             else
                             {
-                                channelData.TryGetNumberOfCycles(ref numOfCycles);
+                                channelData.TryGetNumberOfCycles(out numOfCycles);
                                 break;
                             }
                         }

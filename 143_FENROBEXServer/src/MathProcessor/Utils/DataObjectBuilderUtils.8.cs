@@ -41,7 +41,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
 			// The tag is read first because it decides which scale factor is read below. When
 			// several values fall in the range, the most recently updated one wins.
-			IDConfigurationsSortedByTime<BaseValue> valueList = channelsConfigurations[channelID].GetInTimeRange((uint)StandardConfigurationEnum.TagConfig, chunkStartTime, chunkEndTime, out exactlyCovers);
+			IDConfigurationsSortedByTime<BaseValue> valueList = channelsConfigurations[channelID].GetInTimeRange(StandardConfigurationEnum.TagConfig, chunkStartTime, chunkEndTime, out exactlyCovers);
 			TagConfigEnum tag = TagConfigEnum.NONE;
 
 			bool isCurrentType = false;
@@ -63,7 +63,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 			// current-type channels get ic and leave vc at 0.
 			if (!isCurrentType)
 			{
-				valueList = channelsConfigurations[channelID].GetInTimeRange((uint)StandardConfigurationEnum.VscaleFactor, chunkStartTime, chunkEndTime, out exactlyCovers);
+				valueList = channelsConfigurations[channelID].GetInTimeRange(StandardConfigurationEnum.VscaleFactor, chunkStartTime, chunkEndTime, out exactlyCovers);
 
 				if (valueList != null && valueList.Count > 0)
 				{
@@ -79,7 +79,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 			uint ic= 0;
 			if (isCurrentType)
 			{
-				valueList = channelsConfigurations[channelID].GetInTimeRange((uint)StandardConfigurationEnum.CscaleFactor, chunkStartTime, chunkEndTime, out exactlyCovers);
+				valueList = channelsConfigurations[channelID].GetInTimeRange(StandardConfigurationEnum.CscaleFactor, chunkStartTime, chunkEndTime, out exactlyCovers);
 
 				if (valueList != null && valueList.Count > 0)
 				{
@@ -94,7 +94,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
 			// Topology defaults to Wye when no topology setting exists in the range.
 			TopologyEnum topology = TopologyEnum.WYE;
-			valueList = channelsConfigurations[channelID].GetInTimeRange((uint)StandardConfigurationEnum.STD_TOPOLOGY_TYPE, chunkStartTime, chunkEndTime, out exactlyCovers);
+			valueList = channelsConfigurations[channelID].GetInTimeRange(StandardConfigurationEnum.STD_TOPOLOGY_TYPE, chunkStartTime, chunkEndTime, out exactlyCovers);
 
 			if (valueList != null && valueList.Count > 0)
 			{
@@ -107,7 +107,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 			}
 
 			double voltageNominal = 0;
-			valueList = channelsConfigurations[channelID].GetInTimeRange((uint)StandardConfigurationEnum.VoltageNominal, chunkStartTime, chunkEndTime, out exactlyCovers);
+			valueList = channelsConfigurations[channelID].GetInTimeRange(StandardConfigurationEnum.VoltageNominal, chunkStartTime, chunkEndTime, out exactlyCovers);
 
 			if (valueList != null && valueList.Count > 0)
 			{
@@ -128,7 +128,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 			}
 			else
 			{
-				valueList = channelsConfigurations[channelID].GetInTimeRange((uint)StandardConfigurationEnum.MultFactor, chunkStartTime, chunkEndTime, out exactlyCovers);
+				valueList = channelsConfigurations[channelID].GetInTimeRange(StandardConfigurationEnum.MultFactor, chunkStartTime, chunkEndTime, out exactlyCovers);
 
 				if (valueList != null && valueList.Count > 0)
 				{
@@ -150,7 +150,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 			}
 			else
 			{
-				valueList = channelsConfigurations[channelID].GetInTimeRange((uint)StandardConfigurationEnum.MultFactorVI, chunkStartTime, chunkEndTime, out exactlyCovers);
+				valueList = channelsConfigurations[channelID].GetInTimeRange(StandardConfigurationEnum.MultFactorVI, chunkStartTime, chunkEndTime, out exactlyCovers);
 
 				if (valueList != null && valueList.Count > 0)
 				{
@@ -166,7 +166,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 			// Range factors for voltage and current default to 1, so a missing setting leaves the
 			// samples unscaled.
 			float vA = 1;
-			valueList = channelsConfigurations[channelID].GetInTimeRange((uint)StandardConfigurationEnum.RangeMultFactorV, chunkStartTime, chunkEndTime, out exactlyCovers);
+			valueList = channelsConfigurations[channelID].GetInTimeRange(StandardConfigurationEnum.RangeMultFactorV, chunkStartTime, chunkEndTime, out exactlyCovers);
 
 			if (valueList != null && valueList.Count > 0)
 			{
@@ -179,7 +179,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 			}
 
 			float iA = 1;
-			valueList = channelsConfigurations[channelID].GetInTimeRange((uint)StandardConfigurationEnum.RangeMultFactorI, chunkStartTime, chunkEndTime, out exactlyCovers);
+			valueList = channelsConfigurations[channelID].GetInTimeRange(StandardConfigurationEnum.RangeMultFactorI, chunkStartTime, chunkEndTime, out exactlyCovers);
 
 			if (valueList != null && valueList.Count > 0)
 			{
@@ -192,7 +192,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 			}
 
 			float vB = 1;
-			valueList = channelsConfigurations[channelID].GetInTimeRange((uint)StandardConfigurationEnum.RangeMultFactorV_2, chunkStartTime, chunkEndTime, out exactlyCovers);
+			valueList = channelsConfigurations[channelID].GetInTimeRange(StandardConfigurationEnum.RangeMultFactorV_2, chunkStartTime, chunkEndTime, out exactlyCovers);
 
 			if (valueList != null && valueList.Count > 0)
 			{
@@ -205,7 +205,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 			}
 
 			float vC = 1;
-			valueList = channelsConfigurations[channelID].GetInTimeRange((uint)StandardConfigurationEnum.RangeMultFactorV_3, chunkStartTime, chunkEndTime, out exactlyCovers);
+			valueList = channelsConfigurations[channelID].GetInTimeRange(StandardConfigurationEnum.RangeMultFactorV_3, chunkStartTime, chunkEndTime, out exactlyCovers);
 
 			if (valueList != null && valueList.Count > 0)
 			{
@@ -226,7 +226,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 			}
 			else
 			{
-				valueList = channelsConfigurations[channelID].GetInTimeRange((uint)StandardConfigurationEnum.DCOffset, chunkStartTime, chunkEndTime, out exactlyCovers);
+				valueList = channelsConfigurations[channelID].GetInTimeRange(StandardConfigurationEnum.DCOffset, chunkStartTime, chunkEndTime, out exactlyCovers);
 
 				if (valueList != null && valueList.Count > 0)
 				{
@@ -240,7 +240,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 			}
 
 			ChannelTypeEnum channelType = ChannelTypeEnum.none;
-			valueList = channelsConfigurations[channelID].GetInTimeRange((uint)StandardConfigurationEnum.CHANNEL_TYPE, chunkStartTime, chunkEndTime, out exactlyCovers);
+			valueList = channelsConfigurations[channelID].GetInTimeRange(StandardConfigurationEnum.CHANNEL_TYPE, chunkStartTime, chunkEndTime, out exactlyCovers);
 
 			if (valueList != null && valueList.Count > 0)
 			{
@@ -253,7 +253,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 			}
 
 			float nominalV = 0;
-			valueList = channelsConfigurations[channelID].GetInTimeRange((uint)StandardConfigurationEnum.VoltageNominalScale, chunkStartTime, chunkEndTime, out exactlyCovers);
+			valueList = channelsConfigurations[channelID].GetInTimeRange(StandardConfigurationEnum.VoltageNominalScale, chunkStartTime, chunkEndTime, out exactlyCovers);
 
 			if (valueList != null && valueList.Count > 0)
 			{
@@ -266,7 +266,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 			}
 
 			float nominalI = 0;
-			valueList = channelsConfigurations[channelID].GetInTimeRange((uint)StandardConfigurationEnum.CurrentNominalScale, chunkStartTime, chunkEndTime, out exactlyCovers);
+			valueList = channelsConfigurations[channelID].GetInTimeRange(StandardConfigurationEnum.CurrentNominalScale, chunkStartTime, chunkEndTime, out exactlyCovers);
 
 			if (valueList != null && valueList.Count > 0)
 			{

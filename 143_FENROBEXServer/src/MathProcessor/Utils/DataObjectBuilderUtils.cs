@@ -150,9 +150,9 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         }
 
                         var subDataObjectsList = CreateDataObjectList(startTimeList, endTimeList, localComp, deviceSerial, configurations,
-                            configurationsForDataObjectBuilderList, topologiesList, power_by_range_device_type: powerByRangeDeviceType, buildCyclesOnly: buildCyclesOnly,
+                            configurationsForDataObjectBuilderList, topologiesList, limitNoCalculateParamsIndexCunckData: powerByRangeDeviceType, buildCyclesOnly: buildCyclesOnly,
                             posibleNotToCalculateParameters: posibleNotToCalculateParameters, calculateBinary: calculateBinary, numOfPoints: numOfPoints,
-                            isForceHalfCycleWaveformCalculations: isForceHalfCycleWaveformCalculations, a2DHighFactor: a2DFactor, allowTrim: allowTrim);
+                            isForceHalfCycleWaveformCalculations: isForceHalfCycleWaveformCalculations, freqChannel: a2DFactor, allowTrimData: allowTrim);
 
                         dataObjectsList.AddRange(subDataObjectsList);
                     }
@@ -300,9 +300,11 @@ namespace FENROBEX.Server.MathProcessor.Utils
             configurationsForDataObjectBuilder.freqParametersOfNetFeedType = freqParametersOfNetFeedType;
             configurationsForDataObjectBuilderList.Add(configurationsForDataObjectBuilder);
 
-            // powerByRangeDeviceType is passed as the A/D factor, and only the first data object
+            // powerByRangeDeviceType holds the frequency channel, and only the first data object
             // that is built is returned.
-            return CreateDataObjectList(chunckData.StartTime.TicksTelroLor, chunckData.EndTime.TicksTelroLor, localComp, deviceSerial, configurations, configurationsForDataObjectBuilderList, topologiesList, a2DHighFactor: powerByRangeDeviceType).First();
+            return CreateDataObjectList(chunckData.StartTime.TicksTelroLor, chunckData.EndTime.TicksTelroLor, localComp, deviceSerial, configurations, configurationsForDataObjectBuilderList, topologiesList, limitNoCalculateParamsIndexCunckData: 0, buildCyclesOnly: false,
+                posibleNotToCalculateParameters: null, calculateBinary: false, numOfPoints: -1, isForceHalfCycleWaveformCalculations: false,
+                freqChannel: powerByRangeDeviceType, allowTrimData: false).First();
 
 
         }

@@ -34,7 +34,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
         {
             // The phasor must be calculated before FundamentalAngleV1 is read, since the angle
             // comes from that calculation.
-            signal.CalculatePhasor(returnHarmonics: true, processKnownAngles: true);
+            signal.CalculatePhasor(doPhasor: true, isReferenceChannel: true);
 
 
             // Add throws on a duplicate feeder ID. This cannot happen here because the IDs come

@@ -38,7 +38,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             var mathProcessorDataObject = functionParametersContainer.DataObject;
             switch (parameter.CalcultionBase)
             {
-                case Data.Measurements.Enums.CalculationBase.GroupCyc3SecAgg:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.GroupCyc3SecAgg:
 
                     // Only parameters whose collections were not initialised before the
                     // calculations are registered here. When the flag is already true, nothing is
@@ -73,7 +73,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
                     break;
 
-                case Data.Measurements.Enums.CalculationBase.Group3SecAgg:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Group3SecAgg:
                     // Unlike the cycle-based group case, the 3-second aggregation is registered
                     // unconditionally and sets no time-interval flag here.
                     calculateParametersCollections.ClassAParametersPerSignal[signalID].DoHRMSPercentage = true;
@@ -91,7 +91,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
                     break;
 
-                case Data.Measurements.Enums.CalculationBase.Group10MinAgg:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Group10MinAgg:
                     // The 10-minute aggregation follows the same rule as the 3-second case: it
                     // always registers and flags no time interval.
                     calculateParametersCollections.ClassAParametersPerSignal[signalID].DoHRMSPercentage = true;
@@ -142,7 +142,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             var mathProcessorDataObject = functionParametersContainer.DataObject;
             switch (parameter.CalcultionBase)
             {
-                case Data.Measurements.Enums.CalculationBase.TotalInHalfCycle:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.TotalInHalfCycle:
                     // The carried-over last cycle of the previous data object counts as one more
                     // cycle, so it must be added before the half-cycle window is derived from the
                     // count. This increment changes only the local copy and the caller's count is
@@ -188,7 +188,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
                     break;
 
-                case Data.Measurements.Enums.CalculationBase.CycBinCnt:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.CycBinCnt:
                     // Cycle-by-cycle spectra use the plain cycle count without the previous-object
                     // adjustment that the half-cycle case applies.
                     calculateParametersCollections.SimpleVirtualParameters[signalID].DoHRMSPercentage = true;
@@ -241,7 +241,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             var mathProcessorDataObject = functionParametersContainer.DataObject;
             switch (parameter.CalcultionBase)
             {
-                case Data.Measurements.Enums.CalculationBase.GroupCyc3SecAgg:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.GroupCyc3SecAgg:
 
                     if (!mathProcessorDataObject.InitCollectionsBeforeCalculations[parameter])
                     {
@@ -297,7 +297,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             var mathProcessorDataObject = functionParametersContainer.DataObject;
             switch (parameter.CalcultionBase)
             {
-                case Data.Measurements.Enums.CalculationBase.GroupCyc3SecAgg:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.GroupCyc3SecAgg:
 
                     // Already-initialised parameters are skipped, leaving both the collection and
                     // the interval flag untouched.
@@ -322,7 +322,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
                     break;
 
-                case Data.Measurements.Enums.CalculationBase.Group3SecAgg:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Group3SecAgg:
                     // The aggregation bases register without the initialisation check, so calling
                     // them twice for one parameter reaches Add twice.
                     calculateParametersCollections.ClassAParametersPerSignal[signalID].DoIHRMS = true;
@@ -340,7 +340,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
                     break;
 
-                case Data.Measurements.Enums.CalculationBase.Group10MinAgg:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.Group10MinAgg:
                     calculateParametersCollections.ClassAParametersPerSignal[signalID].DoIHRMS = true;
 
                     if (parameter.HarmonicNum.Value != -1)
@@ -389,7 +389,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             var mathProcessorDataObject = functionParametersContainer.DataObject;
             switch (parameter.CalcultionBase)
             {
-                case Data.Measurements.Enums.CalculationBase.GroupCyc3SecAgg:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.GroupCyc3SecAgg:
 
                     if (!mathProcessorDataObject.InitCollectionsBeforeCalculations[parameter])
                     {
@@ -441,7 +441,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             var mathProcessorDataObject = functionParametersContainer.DataObject;
             switch (parameter.CalcultionBase)
             {
-                case Data.Measurements.Enums.CalculationBase.GroupCyc3SecAgg:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.GroupCyc3SecAgg:
 
                     if (!mathProcessorDataObject.InitCollectionsBeforeCalculations[parameter])
                     {
@@ -497,7 +497,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             var mathProcessorDataObject = functionParametersContainer.DataObject;
             switch (parameter.CalcultionBase)
             {
-                case Data.Measurements.Enums.CalculationBase.GroupCyc3SecAgg:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.GroupCyc3SecAgg:
 
                     if (!mathProcessorDataObject.InitCollectionsBeforeCalculations[parameter])
                     {

@@ -111,13 +111,13 @@ namespace FENROBEX.Server.Common.PowerQuality.Data
 					    max = tmpStatistics.MeasuredMaxVal;
 					    if (!float.IsNaN(max))
 					    {
-						    CommonChartUtils.NormalizeLoadToCapInd(max, ref tempTempMax, ref tempMax);
+						    CommonChartUtils.NormalizeLoadToCapInd(max, out tempTempMax, out tempMax);
 						    tmpStatistics.MeasuredMaxVal = (float)tempMax;
 					    }
 					    min = tmpStatistics.MeasuredMinVal;
 					    if (!float.IsNaN(min))
 					    {
-						    CommonChartUtils.NormalizeLoadToCapInd(min, ref tempTempMin, ref tempMin);
+						    CommonChartUtils.NormalizeLoadToCapInd(min, out tempTempMin, out tempMin);
 						    tmpStatistics.MeasuredMinVal = (float)tempMin;
 					    }
 
@@ -129,14 +129,14 @@ namespace FENROBEX.Server.Common.PowerQuality.Data
 					    // otherwise they are left as stored.
 					    if (!float.IsNaN(probHigh) && tmpStatistics.ProbLowHighStatus == ComplianceResultEnum.Success)
 					    {
-						    CommonChartUtils.NormalizeLoadToCapInd(probHigh, ref tempTempProbHigh, ref tempProbHigh);
+						    CommonChartUtils.NormalizeLoadToCapInd(probHigh, out tempTempProbHigh, out tempProbHigh);
 						    tmpStatistics.ProbHighVal = (float)tempProbHigh;
 					    }
 					    probLow = tmpStatistics.ProbLowVal;
 
 					    if (!float.IsNaN(probLow) && tmpStatistics.ProbLowHighStatus == ComplianceResultEnum.Success)
 					    {
-						    CommonChartUtils.NormalizeLoadToCapInd(probLow, ref tempTempProbLow, ref tempProbLow);
+						    CommonChartUtils.NormalizeLoadToCapInd(probLow, out tempTempProbLow, out tempProbLow);
 						    tmpStatistics.ProbLowVal = (float)tempProbLow;
 					    }
 
@@ -145,14 +145,14 @@ namespace FENROBEX.Server.Common.PowerQuality.Data
 					    // is not turned into a real angle.
 					    if (limitHigh != float.MaxValue)
 					    {
-						    CommonChartUtils.NormalizeLoadToCapInd(limitHigh, ref tempTempLimitHigh, ref tempLimitHigh);
+						    CommonChartUtils.NormalizeLoadToCapInd(limitHigh, out tempTempLimitHigh, out tempLimitHigh);
 						    tmpStatistics.HighLimit.CalculatedLimit = (float)tempLimitHigh;
 					    }
 					    limitLow = tmpStatistics.LowLimit.CalculatedLimit;
 					    // MinValue likewise marks a missing low limit.
 					    if (limitLow != float.MinValue)
 					    {
-						    CommonChartUtils.NormalizeLoadToCapInd(limitLow, ref tempTempLimitLow, ref tempLimitLow);
+						    CommonChartUtils.NormalizeLoadToCapInd(limitLow, out tempTempLimitLow, out tempLimitLow);
 						    tmpStatistics.LowLimit.CalculatedLimit = (float)tempLimitLow;
 					    }
 					}

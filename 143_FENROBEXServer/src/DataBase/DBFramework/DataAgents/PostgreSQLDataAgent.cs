@@ -699,6 +699,190 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
         }
 
         /// <summary>
+        /// Runs a PostgreSQL procedure. Afterwards every Output, InputOutput and ReturnValue
+        /// parameter is copied back into prmStoredProcedure, with DBNull stored as null.
+        /// </summary>
+        protected override int InternalExecuteNonQuery(StoredProcedure prmStoredProcedure, TimeSpan Timeout)
+        {
+            if (IsDisposed) { throw new ObjectDisposedException(ToString()); }
+            if (!IsConnectionOpened) { throw new ConnectionNotOpenedException(ConnectionString); }
+            if (prmStoredProcedure == null) { throw new ArgumentNullException("prmStoredProcedure"); }
+
+            using (NpgsqlCommand cmd = new NpgsqlCommand(prmStoredProcedure.ProcName, Connection as NpgsqlConnection))
+            {
+                cmd.Transaction = Trans as NpgsqlTransaction;
+                cmd.CommandType = CommandType.StoredProcedure;
+                cmd.CommandTimeout = (int)Timeout.TotalSeconds;
+                foreach (SPParameter param in prmStoredProcedure.Parameters)
+                {
+                    cmd.Parameters.Add(ConvertPSParameter(param));
+                }
+
+                int returnValue;
+                try
+                {
+                    returnValue = cmd.ExecuteNonQuery();
+                }
+                catch (NpgsqlException ex)
+                {
+                    throw new CouldNotRunStoredProcedureException(DatabaseName, DataSourceName, prmStoredProcedure, string.Empty, ex);
+                }
+
+                foreach (SPParameter param in prmStoredProcedure.Parameters)
+                {
+                    if ((param.Direction == ParameterDirection.Output) ||
+                        (param.Direction == ParameterDirection.InputOutput) ||
+                        (param.Direction == ParameterDirection.ReturnValue))
+                    {
+                        object val = cmd.Parameters[param.ParameterName].Value;
+                        param.Value = (val is DBNull) ? null : val;
+                    }
+                }
+                return returnValue;
+            }
+        }
+
+        /// <summary>
+        /// Runs an insert and reads the identity through lastval(), the value the session's
+        /// sequence gave last (the serial column of the inserted row).
+        /// </summary>
+        protected override int InternalExecuteNonQuery(InsertQuery prmQuery, TimeSpan Timeout, out int? prmIdentity)
+        {
+            int result = InternalExecuteNonQuery((IWriteQuery)prmQuery, Timeout);
+
+            using (NpgsqlCommand cmd = new NpgsqlCommand("SELECT lastval()", Connection as NpgsqlConnection))
+            {
+                cmd.Transaction = Trans as NpgsqlTransaction;
+                object identity = cmd.ExecuteScalar();
+                prmIdentity = (identity == null || identity is DBNull) ? (int?)null : Convert.ToInt32(identity);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Runs a script list in order, like the SQL Server agent. Each entry whose text equals
+        /// BULK_INSERT_STR inserts the rows of the next BulkInfo in bulkInfoList into its
+        /// destination table, one parameterized INSERT per row on the current transaction.
+        /// </summary>
+        protected override void InternalExecuteWithBulk(List<ScriptQuery> prmQueryList, TimeSpan Timeout, List<BulkInfo> bulkInfoList)
+        {
+            if (IsDisposed) { throw new ObjectDisposedException(ToString()); }
+            if (!IsConnectionOpened) { throw new ConnectionNotOpenedException(ConnectionString); }
+
+            int bulkCount = 0;
+            foreach (ScriptQuery query in prmQueryList)
+            {
+                if (query.GetQuery() != BULK_INSERT_STR)
+                {
+                    InternalExecuteNonQuery(new List<ScriptQuery>() { query }, Timeout);
+                    continue;
+                }
+
+                BulkInfo bulkInfo = bulkInfoList[bulkCount];
+                bulkCount++;
+                using (NpgsqlCommand cmd = new NpgsqlCommand())
+                {
+                    cmd.Connection = Connection as NpgsqlConnection;
+                    cmd.Transaction = Trans as NpgsqlTransaction;
+                    cmd.CommandTimeout = (int)Timeout.TotalSeconds;
+                    cmd.CommandText = string.Format("INSERT INTO {0} ({1}) VALUES ({2})", bulkInfo.DestinationTable,
+                        string.Join(",", bulkInfo.ColumnNamesList), string.Join(",", bulkInfo.ColumnNamesList.Select((c, i) => "@p" + i)));
+                    foreach (DataRow row in bulkInfo.SourceDataTable.Rows)
+                    {
+                        cmd.Parameters.Clear();
+                        for (int i = 0; i < bulkInfo.ColumnNamesList.Count; i++)
+                        {
+                            cmd.Parameters.AddWithValue("p" + i, row[bulkInfo.ColumnNamesList[i]]);
+                        }
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+            }
+        }
+
+        public override void ReIndex(string prmTableName)
+        {
+            ExecuteArgs executeArgs = new ExecuteArgs() { Timeout = TIMEOUT_FOR_REINDEX };
+            this.ExecuteNonQueryWithoutTransaction(new ScriptQuery("REINDEX TABLE " + prmTableName), executeArgs);
+        }
+
+        /// <summary>
+        /// PostgreSQL keeps its indexes balanced itself; what goes stale is the planner's
+        /// statistics, which ANALYZE refreshes.
+        /// </summary>
+        public override void ReindexIfNeeded()
+        {
+            ExecuteArgs executeArgs = new ExecuteArgs() { Timeout = TIMEOUT_FOR_REINDEX_IF_NEEDED };
+            this.ExecuteNonQueryWithoutTransaction(new ScriptQuery("ANALYZE"), executeArgs);
+        }
+
+        public override void RebuildAllIndexes()
+        {
+            ExecuteArgs executeArgs = new ExecuteArgs() { Timeout = TIMEOUT_FOR_REBUILD_ALL_INDEXES };
+            this.ExecuteNonQueryWithoutTransaction(new ScriptQuery("REINDEX DATABASE " + DatabaseName), executeArgs);
+        }
+
+        /// <summary>
+        /// The write-ahead log is PostgreSQL's transaction log: a checkpoint lets the server
+        /// recycle the segments written before it.
+        /// </summary>
+        public override void TruncateLog()
+        {
+            ExecuteArgs executeArgs = new ExecuteArgs() { Timeout = TIMEOUT_FOR_TRUNCATE_LOG };
+            this.ExecuteNonQueryWithoutTransaction(new ScriptQuery("CHECKPOINT"), executeArgs);
+        }
+
+        public override void ShrinkLog()
+        {
+            ExecuteArgs executeArgs = new ExecuteArgs() { Timeout = TIMEOUT_FOR_SHRINK_LOG };
+            this.ExecuteNonQueryWithoutTransaction(new ScriptQuery("CHECKPOINT"), executeArgs);
+        }
+
+        /// <summary>
+        /// VACUUM FULL rewrites the tables and gives the freed space back to the operating system.
+        /// </summary>
+        public override void ShrinkDatabase()
+        {
+            ExecuteArgs executeArgs = new ExecuteArgs() { Timeout = TIMEOUT_FOR_SHRINK_DATABASE };
+            this.ExecuteNonQueryWithoutTransaction(new ScriptQuery("VACUUM FULL"), executeArgs);
+        }
+
+        /// <summary>
+        /// The provider list names SQL Server editions only, so PostgreSQL reports Unknown.
+        /// </summary>
+        public override DatabaseProviderVersion GetDataProviderVersion()
+        {
+            return DatabaseProviderVersion.Unknown;
+        }
+
+        /// <summary>
+        /// Free bytes on the drive of the server's data directory. The server runs on this machine,
+        /// so the directory it reports is read here.
+        /// </summary>
+        public override long GetDiskFreeSpace()
+        {
+            this.OpenConnection();
+            try
+            {
+                string dataDirectory;
+                using (DbDataReader reader = this.ExecuteReader(new SelectQuery("SELECT current_setting('data_directory')")))
+                {
+                    reader.Read();
+                    dataDirectory = reader.GetString(0);
+                }
+                return new System.IO.DriveInfo(System.IO.Path.GetPathRoot(dataDirectory)).AvailableFreeSpace;
+            }
+            catch (Exception ex)
+            {
+                throw new GetDiskFreeSpaceException(this.DatabaseName, this.DataSourceName, null, ex);
+            }
+            finally
+            {
+                this.CloseConnection();
+            }
+        }
+
+        /// <summary>
         /// Sets the database version of the database
         /// </summary>
         /// <param name="ver">Version object. We suggest in major.minor.build.revision format</param>

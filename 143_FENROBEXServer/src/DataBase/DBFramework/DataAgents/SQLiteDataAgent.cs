@@ -445,6 +445,188 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
             return reader;
         }
 
+        protected override object InternalGetValue(IReadQuery prmQuery)
+        {
+            if (IsDisposed)
+            {
+                throw new ObjectDisposedException(ToString());
+            }
+            if (!IsConnectionOpened)
+            {
+                throw new ConnectionNotOpenedException(ConnectionString);
+            }
+
+            using (System.Data.SQLite.SQLiteCommand command = new System.Data.SQLite.SQLiteCommand(Connection as System.Data.SQLite.SQLiteConnection))
+            {
+                command.Transaction = Trans as System.Data.SQLite.SQLiteTransaction;
+                command.CommandText = prmQuery.GetQuery();
+
+                foreach (QueryParameter qParam in prmQuery.Parameters)
+                {
+                    System.Data.SQLite.SQLiteParameter prm = ConvertQueryParameter(qParam);
+                    prm.Value = qParam.Value;
+                    command.Parameters.Add(prm);
+                }
+
+                try
+                {
+                    // An empty result gives null, and otherwise the first column of the first row.
+                    object value = command.ExecuteScalar();
+                    return (value is DBNull) ? null : value;
+                }
+                catch (System.Data.SQLite.SQLiteException exc)
+                {
+                    throw new CouldNotRunQueryException(DatabaseName, DataSourceName, prmQuery, string.Empty, exc);
+                }
+            }
+        }
+
+        /// <summary>
+        /// SQLite has no stored procedures; the SQLite DALs send all their statements as queries.
+        /// </summary>
+        protected override int InternalExecuteNonQuery(StoredProcedure prmStoredProcedure, TimeSpan Timeout)
+        {
+            throw new NotSupportedException("SQLite has no stored procedures: " + prmStoredProcedure.ProcName);
+        }
+
+        protected override System.Data.Common.DbDataReader InternalExecuteReader(StoredProcedure prmStoredProcedure, DataAgent.ReaderBehavior prmReaderBehavior, TimeSpan Timeout)
+        {
+            throw new NotSupportedException("SQLite has no stored procedures: " + prmStoredProcedure.ProcName);
+        }
+
+        /// <summary>
+        /// Runs an insert and reads the rowid of the inserted row through last_insert_rowid().
+        /// </summary>
+        protected override int InternalExecuteNonQuery(InsertQuery prmQuery, TimeSpan Timeout, out int? prmIdentity)
+        {
+            int result = InternalExecuteNonQuery((IWriteQuery)prmQuery, Timeout);
+
+            using (System.Data.SQLite.SQLiteCommand command = new System.Data.SQLite.SQLiteCommand("SELECT last_insert_rowid()", Connection as System.Data.SQLite.SQLiteConnection))
+            {
+                command.Transaction = Trans as System.Data.SQLite.SQLiteTransaction;
+                prmIdentity = Convert.ToInt32(command.ExecuteScalar());
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Runs a script list in order. Each entry whose text equals BULK_INSERT_STR inserts the
+        /// rows of the next BulkInfo in bulkInfoList into its destination table, one
+        /// parameterized INSERT per row on the current transaction.
+        /// </summary>
+        protected override void InternalExecuteWithBulk(List<ScriptQuery> prmQueryList, TimeSpan Timeout, List<BulkInfo> bulkInfoList)
+        {
+            if (IsDisposed)
+            {
+                throw new ObjectDisposedException(ToString());
+            }
+            if (!IsConnectionOpened)
+            {
+                throw new ConnectionNotOpenedException(ConnectionString);
+            }
+
+            int bulkCount = 0;
+            foreach (ScriptQuery query in prmQueryList)
+            {
+                if (query.GetQuery() != BULK_INSERT_STR)
+                {
+                    InternalExecuteNonQuery(new List<ScriptQuery>() { query }, Timeout);
+                    continue;
+                }
+
+                BulkInfo bulkInfo = bulkInfoList[bulkCount];
+                bulkCount++;
+                using (System.Data.SQLite.SQLiteCommand command = new System.Data.SQLite.SQLiteCommand(Connection as System.Data.SQLite.SQLiteConnection))
+                {
+                    command.Transaction = Trans as System.Data.SQLite.SQLiteTransaction;
+                    command.CommandTimeout = (int)Timeout.TotalSeconds;
+                    command.CommandText = string.Format("INSERT INTO {0} ({1}) VALUES ({2})", bulkInfo.DestinationTable,
+                        string.Join(",", bulkInfo.ColumnNamesList), string.Join(",", bulkInfo.ColumnNamesList.Select((c, i) => "@p" + i)));
+                    foreach (DataRow row in bulkInfo.SourceDataTable.Rows)
+                    {
+                        command.Parameters.Clear();
+                        for (int i = 0; i < bulkInfo.ColumnNamesList.Count; i++)
+                        {
+                            command.Parameters.AddWithValue("@p" + i, row[bulkInfo.ColumnNamesList[i]]);
+                        }
+                        command.ExecuteNonQuery();
+                    }
+                }
+            }
+        }
+
+        public override void ReIndex(string prmTableName)
+        {
+            ExecuteArgs executeArgs = new ExecuteArgs() { Timeout = TIMEOUT_FOR_REINDEX };
+            this.ExecuteNonQueryWithoutTransaction(new ScriptQuery("REINDEX " + prmTableName), executeArgs);
+        }
+
+        /// <summary>
+        /// SQLite indexes need rebuilding only after a collation change; what goes stale is the
+        /// query planner's statistics, which ANALYZE refreshes.
+        /// </summary>
+        public override void ReindexIfNeeded()
+        {
+            ExecuteArgs executeArgs = new ExecuteArgs() { Timeout = TIMEOUT_FOR_REINDEX_IF_NEEDED };
+            this.ExecuteNonQueryWithoutTransaction(new ScriptQuery("ANALYZE"), executeArgs);
+        }
+
+        public override void RebuildAllIndexes()
+        {
+            ExecuteArgs executeArgs = new ExecuteArgs() { Timeout = TIMEOUT_FOR_REBUILD_ALL_INDEXES };
+            this.ExecuteNonQueryWithoutTransaction(new ScriptQuery("REINDEX"), executeArgs);
+        }
+
+        /// <summary>
+        /// Copies the write-ahead log back into the database file and empties it. In the default
+        /// rollback-journal mode there is no log to truncate and the pragma does nothing.
+        /// </summary>
+        public override void TruncateLog()
+        {
+            ExecuteArgs executeArgs = new ExecuteArgs() { Timeout = TIMEOUT_FOR_TRUNCATE_LOG };
+            this.ExecuteNonQueryWithoutTransaction(new ScriptQuery("PRAGMA wal_checkpoint(TRUNCATE)"), executeArgs);
+        }
+
+        public override void ShrinkLog()
+        {
+            ExecuteArgs executeArgs = new ExecuteArgs() { Timeout = TIMEOUT_FOR_SHRINK_LOG };
+            this.ExecuteNonQueryWithoutTransaction(new ScriptQuery("PRAGMA wal_checkpoint(TRUNCATE)"), executeArgs);
+        }
+
+        /// <summary>
+        /// VACUUM rebuilds the database file without its free pages.
+        /// </summary>
+        public override void ShrinkDatabase()
+        {
+            ExecuteArgs executeArgs = new ExecuteArgs() { Timeout = TIMEOUT_FOR_SHRINK_DATABASE };
+            this.ExecuteNonQueryWithoutTransaction(new ScriptQuery("VACUUM"), executeArgs);
+        }
+
+        /// <summary>
+        /// The provider list names SQL Server editions only, so SQLite reports Unknown.
+        /// </summary>
+        public override DataAgent.DatabaseProviderVersion GetDataProviderVersion()
+        {
+            return DataAgent.DatabaseProviderVersion.Unknown;
+        }
+
+        /// <summary>
+        /// Free bytes on the drive that holds the database file.
+        /// </summary>
+        public override long GetDiskFreeSpace()
+        {
+            try
+            {
+                string fileName = new System.Data.SQLite.SQLiteConnectionStringBuilder(ConnectionString).DataSource;
+                string root = System.IO.Path.GetPathRoot(System.IO.Path.GetFullPath(fileName));
+                return new System.IO.DriveInfo(root).AvailableFreeSpace;
+            }
+            catch (Exception exc)
+            {
+                throw new GetDiskFreeSpaceException(DatabaseName, DataSourceName, null, exc);
+            }
+        }
+
         public override void SetDatabaseVersion(Version ver, long currUTCDateTimeTicks)
         {
             string verStr = ver.ToString();

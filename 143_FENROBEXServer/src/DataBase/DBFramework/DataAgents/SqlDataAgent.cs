@@ -974,6 +974,37 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
             return reader;
         }
 
+        /// <summary>
+        /// Runs each query on its own command, with no transaction attached. Returns the reader
+        /// from the last query whose text starts with "S", or null if none does.
+        /// </summary>
+        protected override DbDataReader InternalExecuteReaderInMiddle(List<ScriptQuery> prmQueryList)
+        {
+            DbDataReader reader = null;
+
+            foreach (ScriptQuery query in prmQueryList)
+            {
+                using (SqlCommand cmd = new SqlCommand(query.GetQuery(), Connection as SqlConnection))
+                {
+                    foreach (QueryParameter p in query.Parameters)
+                    {
+                        cmd.Parameters.Add(ConvertQueryParameter(p.DataType, p.ParameterName, p.Size, ParameterDirection.Input, p.Value));
+                    }
+
+                    if (cmd.CommandText.StartsWith("S"))
+                    {
+                        reader = cmd.ExecuteReader();
+                    }
+                    else
+                    {
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+            }
+
+            return reader;
+        }
+
         protected override DbDataReader InternalExecuteReader(IReadQuery prmQuery, ReaderBehavior prmReaderBehavior, TimeSpan Timeout)
         {
             if (this.IsDisposed)
@@ -1880,7 +1911,7 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
             SqlBulkCopyOptions options;
             // TableLock is used only when it is requested. Every other option falls back to
             // Default.
-            if (bulkInfo.SqlBulkCopyOptions == BulkInfo.SqlBulkCopyOptionsForBulk.TableLock)
+            if (bulkInfo.SqlBulkCopyOptions == BulkCopyOptions.TableLock)
             {
                 options = SqlBulkCopyOptions.TableLock;
             }
@@ -1905,7 +1936,7 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
         private async Task BulkCopyAsync(BulkInfo bulkInfo, SqlConnection conn, SqlTransaction tran)
         {
             SqlBulkCopyOptions options;
-            if (bulkInfo.SqlBulkCopyOptions == BulkInfo.SqlBulkCopyOptionsForBulk.TableLock)
+            if (bulkInfo.SqlBulkCopyOptions == BulkCopyOptions.TableLock)
             {
                 options = SqlBulkCopyOptions.TableLock;
             }

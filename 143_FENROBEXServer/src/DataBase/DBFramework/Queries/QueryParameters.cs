@@ -99,24 +99,24 @@ namespace FENROBEX.Server.DataBase.DBFramework.Queries
         #region Overload Add (with nullable objects)
         /// <summary>
         /// Each nullable overload in this region passes the boxed value to a QueryParameter
-        /// constructor with a matching argument type. The string overload takes its size from the
+        /// with the matching DBDataType. The string overload takes its size from the
         /// string's length.
         /// </summary>
         public void Add(string prmParameterName, int? prmValue)
         {
-            QueryParameter _p = new QueryParameter(prmParameterName, prmValue);
+            QueryParameter _p = new QueryParameter(prmParameterName, DBDataType.Integer, prmValue);
             this.Add(_p);
         }
 
         public void Add(string prmParameterName, float? prmValue)
         {
-            QueryParameter _p = new QueryParameter(prmParameterName, prmValue);
+            QueryParameter _p = new QueryParameter(prmParameterName, DBDataType.Real, prmValue);
             this.Add(_p);
         }
 
         public void Add(string prmParameterName, decimal? prmValue)
         {
-            QueryParameter _p = new QueryParameter(prmParameterName, prmValue);
+            QueryParameter _p = new QueryParameter(prmParameterName, DBDataType.Decimal, prmValue);
             this.Add(_p);
         }
 
@@ -128,19 +128,19 @@ namespace FENROBEX.Server.DataBase.DBFramework.Queries
 
         public void Add(string prmParameterName, long? prmValue)
         {
-            QueryParameter _p = new QueryParameter(prmParameterName, prmValue);
+            QueryParameter _p = new QueryParameter(prmParameterName, DBDataType.Long, prmValue);
             this.Add(_p);
         }
 
         public void Add(string prmParameterName, bool? prmValue)
         {
-            QueryParameter _p = new QueryParameter(prmParameterName, prmValue);
+            QueryParameter _p = new QueryParameter(prmParameterName, DBDataType.Boolean, prmValue);
             this.Add(_p);
         }
 
         public void Add(string prmParameterName, DateTime? prmValue)
         {
-            QueryParameter _p = new QueryParameter(prmParameterName, prmValue);
+            QueryParameter _p = new QueryParameter(prmParameterName, DBDataType.DateTime, prmValue);
             this.Add(_p);
         }
         #endregion

@@ -392,6 +392,15 @@ namespace FENROBEX.Server.DataBase.DBFramework.StoredProcedures
             this.Add(p);
         }
 
+        /// <summary>
+        /// Adds an input parameter of the given type to the collection.
+        /// </summary>
+        public void AddInputParam(string prmParameterName, DBDataType prmDBDataType, object prmValue)
+        {
+            SPParameter p = new SPInputParameter(prmParameterName, prmDBDataType, prmValue);
+            this.Add(p);
+        }
+
         public void AddOutputParam(string prmParameterName, DBDataType prmDBDataType)
         {
             SPParameter p = new SPOutputParameter(prmParameterName, prmDBDataType);

@@ -64,7 +64,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
             // list, even when null is returned.
             log = new List<string>();
             if (Addon != null)
-                return Addon.GetNextRecord(ID, ref outputStream, ref log);
+                return Addon.GetNextRecord(ID, ref outputStream, out log);
 
             return null;
         }
@@ -73,7 +73,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
         {
             log = new List<string>();
             if (Addon != null)
-                return Addon.ConvertToPQZ(configuration, inputStreams, ref outputStream, ref log);
+                return Addon.ConvertToPQZ(configuration, inputStreams, ref outputStream, out log);
 
             return null;
         }

@@ -47,7 +47,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
             this.Addon = new PQZGateway();
             this._PQZVersion = 1;
             this.IsRunOnLocal = true;
-            this.AddOnDetails = new Data.Common.AddOns.AddOnDetails(
+            this.AddOnDetails = new FENROBEX.Data.Common.AddOns.AddOnDetails(
                                                     name: "PQZ gateway",
                                                     version: new Version(1, 0, 0, 0),
                                                     filePath: "",
@@ -225,7 +225,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
             // GetSupportedParameters is always answered locally. In real-time mode, the resulting
             // parameter map is also pushed to the connection's real-time device, creating that
             // device if needed.
-            if (operationRecord != null &&  operationRecord.OperationType == Data.RecordsContainer.OperationType.GetSupportedParameters)
+            if (operationRecord != null &&  operationRecord.OperationType == FENROBEX.Data.RecordsContainer.OperationType.GetSupportedParameters)
             {
 
 
@@ -256,7 +256,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
                         realTimeDevice = new RealTimePQZDevice(Addon, componentID);
                         _realTimePerDeviceCollection[connectionID] = realTimeDevice;
 
-                        if (operationRecord.OperationType == Data.RecordsContainer.OperationType.StartRealTime)
+                        if (operationRecord.OperationType == FENROBEX.Data.RecordsContainer.OperationType.StartRealTime)
                         {
                             //Trigger that you need to init the real time device
                             CheckSupportedParametersForRealTime(requestID, protocolMapping, operationRecord, isRealTimeOperationRequest, out response, out realTimeRequestedParameterToBestParameter);
@@ -267,12 +267,12 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
                     // A real-time request must therefore carry an OperationRequestRecord first.
                     switch (operationRecord.OperationType)
                     {
-                        case Data.RecordsContainer.OperationType.StartRealTime:
+                        case FENROBEX.Data.RecordsContainer.OperationType.StartRealTime:
                            return  InitRealTimeData(connectionID, requestID, realTimeDevice, operationRecord, protocolMapping, out response);
                            
                           
 
-                        case Data.RecordsContainer.OperationType.StopRealTime:
+                        case FENROBEX.Data.RecordsContainer.OperationType.StopRealTime:
                             return StopRealTime(realTimeDevice, requestID, out response);
 
                         default:
@@ -293,16 +293,16 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
                         // substitute is remembered with its original so that reply values can be
                         // labelled with what the caller asked for.
                         NetworkFeederMeasurementParameter param_networkFeeder = param as NetworkFeederMeasurementParameter; //Ion v3
-                        if (param_networkFeeder != null && param_networkFeeder.Group == Data.Measurements.Enums.Group.NetworkFeeder)
+                        if (param_networkFeeder != null && param_networkFeeder.Group == FENROBEX.Data.Measurements.Enums.Group.NetworkFeeder)
                         {
-                            ChannelMeasurementParameter param_Channel = new ChannelMeasurementParameter(209u, Data.Measurements.Enums.Group.NetworkFeeder, param_networkFeeder.SyncInterval, param_networkFeeder.CalcultionBase, param_networkFeeder.Quantity, param_networkFeeder.AvgType);
+                            ChannelMeasurementParameter param_Channel = new ChannelMeasurementParameter(209u, FENROBEX.Data.Measurements.Enums.Group.NetworkFeeder, param_networkFeeder.SyncInterval, param_networkFeeder.CalcultionBase, param_networkFeeder.Quantity, param_networkFeeder.AvgType);
                             getInstantRequestedParameterToBestParameter.Add(param_Channel, param_networkFeeder);    //For response - example: channel 5 get's network feeder 0
                             paramerers.Add(param_Channel);
                         }
-                        else if (param.GetGroupName() == Data.Measurements.Enums.Group.GlobalPerTest.ToString())
+                        else if (param.GetGroupName() == FENROBEX.Data.Measurements.Enums.Group.GlobalPerTest.ToString())
                         {
                             MeasurementParameterBase param_clone = param.Clone() as MeasurementParameterBase;
-                            param_clone.SyncInterval = new Data.Measurements.SyncInterval(Data.Measurements.Enums.IntervalSynchronized.Global);
+                            param_clone.SyncInterval = new FENROBEX.Data.Measurements.SyncInterval(FENROBEX.Data.Measurements.Enums.IntervalSynchronized.Global);
                             getInstantRequestedParameterToBestParameter.Add(param_clone, param);    //For response - Ex. var => Global_value, var => 43_value
                             paramerers.Add(param_clone);
                         }
@@ -340,7 +340,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
                                 {
                                     // The status is set to OK for every remapped value, whatever
                                     // status the device reported.
-                                    responseContainer.Add(new MeasurementParameterAndValue(param, mparam.MeasurementValue, Data.Common.PQZStatus.OK));
+                                    responseContainer.Add(new MeasurementParameterAndValue(param, mparam.MeasurementValue, FENROBEX.Data.Common.PQZStatus.OK));
                                 }
                                 else
                                 {
@@ -378,7 +378,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
             // Stopping gives the same fixed-form reply as starting, and always reports success.
             OperationResponseRecord oResponse = new OperationResponseRecord(
                 new Guid?(Guid.Empty),
-                (Data.RecordsContainer.OperationType)99999,
+                (FENROBEX.Data.RecordsContainer.OperationType)99999,
                 null);
 
             response = new FENROBEXResponse(requestID);
@@ -408,13 +408,13 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
 
                         foreach (var parameter in requestedParameter)
                         {
-                            var newMsrParam = Data.Measurements.MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(parameter, Data.Configurations.Enums.FENROBEXType.STRING);
+                            var newMsrParam = FENROBEX.Data.Measurements.MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(parameter, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING);
                             // The same network feeder to channel substitution as the support
                             // check, so the streamed parameters match the keys in the device's
                             // requested-to-best map.
-                            if (newMsrParam.GroupCode == Data.Measurements.Enums.Group.NetworkFeeder.ToString() && newMsrParam as NetworkFeederMeasurementParameter != null)
+                            if (newMsrParam.GroupCode == FENROBEX.Data.Measurements.Enums.Group.NetworkFeeder.ToString() && newMsrParam as NetworkFeederMeasurementParameter != null)
                             {
-                                newMsrParam = new ChannelMeasurementParameter(209, Data.Measurements.Enums.Group.NetworkFeeder, newMsrParam.SyncInterval, newMsrParam.CalcultionBase, newMsrParam.Quantity, newMsrParam.AvgType);
+                                newMsrParam = new ChannelMeasurementParameter(209, FENROBEX.Data.Measurements.Enums.Group.NetworkFeeder, newMsrParam.SyncInterval, newMsrParam.CalcultionBase, newMsrParam.Quantity, newMsrParam.AvgType);
                             }
                             realTimeParameters.Add(newMsrParam);
                         }
@@ -429,7 +429,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
             // the request's type. Callers can only tell it apart by that value.
             oResponse = new OperationResponseRecord(
                 new Guid?(Guid.Empty),
-                (Data.RecordsContainer.OperationType)99999,
+                (FENROBEX.Data.RecordsContainer.OperationType)99999,
                 null);
 
             response = new FENROBEXResponse(requestID);
@@ -457,27 +457,27 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
             List<string> paramterAndStatus = new List<string>();
 
             //default calculation base
-            Data.Measurements.Enums.CalculationBase calcBase = Data.Measurements.Enums.CalculationBase.ms12;
+            FENROBEX.Data.Measurements.Enums.CalculationBase calcBase = FENROBEX.Data.Measurements.Enums.CalculationBase.ms12;
             foreach (var ab in parametersFromDispatcherRequest)
             {
                 bool isSuppotedParameterForRealTime;
                 try
                 {
                     //check if parameter is supported
-                    StandardMeasurementParameter measurementFromDB = Data.Measurements.MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(ab, Data.Configurations.Enums.FENROBEXType.STRING) as StandardMeasurementParameter;
+                    StandardMeasurementParameter measurementFromDB = FENROBEX.Data.Measurements.MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(ab, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING) as StandardMeasurementParameter;
                     NetworkFeederMeasurementParameter networkFeederMeasurement = measurementFromDB as NetworkFeederMeasurementParameter;
                     // Network feeder parameters are replaced by a channel parameter with the same
                     // interval, base, quantity and averaging before lookup, so support is checked
                     // on the channel form the device uses.
-                    if (networkFeederMeasurement != null && networkFeederMeasurement.Group == Data.Measurements.Enums.Group.NetworkFeeder)
+                    if (networkFeederMeasurement != null && networkFeederMeasurement.Group == FENROBEX.Data.Measurements.Enums.Group.NetworkFeeder)
                     {
-                        measurementFromDB = new ChannelMeasurementParameter(209, Data.Measurements.Enums.Group.NetworkFeeder, measurementFromDB.SyncInterval, measurementFromDB.CalcultionBase, measurementFromDB.Quantity, measurementFromDB.AvgType);
+                        measurementFromDB = new ChannelMeasurementParameter(209, FENROBEX.Data.Measurements.Enums.Group.NetworkFeeder, measurementFromDB.SyncInterval, measurementFromDB.CalcultionBase, measurementFromDB.Quantity, measurementFromDB.AvgType);
                     }
                     // Support is decided per group. A group with no entry in the protocol mapping
                     // is unsupported, whatever its quantity or interval.
-                    if (protocolMapping.TryGetSupportedCalcBase(measurementFromDB.Group, out HashSet<Tuple<Data.Measurements.Enums.IntervalSynchronized, Data.Measurements.Enums.CalculationBase, Data.Measurements.Enums.QuantityEnum>> defaultSupportedIntSyncAndCalcBase))
+                    if (protocolMapping.TryGetSupportedCalcBase(measurementFromDB.Group, out HashSet<Tuple<FENROBEX.Data.Measurements.Enums.IntervalSynchronized, FENROBEX.Data.Measurements.Enums.CalculationBase, FENROBEX.Data.Measurements.Enums.QuantityEnum>> defaultSupportedIntSyncAndCalcBase))
                     {
-                        HashSet<Data.Measurements.Enums.CalculationBase> defaultsupportedsCalculationBaseWithAutoQuantity = new HashSet<Data.Measurements.Enums.CalculationBase>();
+                        HashSet<FENROBEX.Data.Measurements.Enums.CalculationBase> defaultsupportedsCalculationBaseWithAutoQuantity = new HashSet<FENROBEX.Data.Measurements.Enums.CalculationBase>();
                         bool isExactSupported = true;
                         foreach (var pram in defaultSupportedIntSyncAndCalcBase)
                         {
@@ -498,7 +498,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
                                 realTimeRequestedParameterToBestParameter[clone] = cloneExectCSBase;
                                 break;
                             }
-                            if (pram.Item3 == Data.Measurements.Enums.QuantityEnum.Auto)
+                            if (pram.Item3 == FENROBEX.Data.Measurements.Enums.QuantityEnum.Auto)
                             {
                                 defaultsupportedsCalculationBaseWithAutoQuantity.Add(pram.Item2);
                             }
@@ -522,20 +522,20 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
                                 // value is what is actually streamed: Auto quantity, with a sync
                                 // interval derived from the chosen base, or Global for
                                 // GlobalPerTest.
-                                calcBase = Data.Measurements.Utils.GetBestCalcBaseInAutoCase.GetBestCalcBaseForRealTimeParameter(measurementFromDB.SyncInterval, defaultsupportedsCalculationBaseWithAutoQuantity, measurementFromDB.Quantity);
+                                calcBase = FENROBEX.Data.Measurements.Utils.GetBestCalcBaseInAutoCase.GetBestCalcBaseForRealTimeParameter(measurementFromDB.SyncInterval, defaultsupportedsCalculationBaseWithAutoQuantity, measurementFromDB.Quantity);
                                 var clone = (measurementFromDB.Clone() as MeasurementParameterBase);
 
                                 clone.CalcultionBase = calcBase;
 
                                 MeasurementParameterBase cloneExectCalcBase = clone.Clone() as MeasurementParameterBase;
-                                cloneExectCalcBase.Quantity = Data.Measurements.Enums.QuantityEnum.Auto;
-                                if (cloneExectCalcBase.GroupCode == Data.Measurements.Enums.Group.GlobalPerTest.ToString())
+                                cloneExectCalcBase.Quantity = FENROBEX.Data.Measurements.Enums.QuantityEnum.Auto;
+                                if (cloneExectCalcBase.GroupCode == FENROBEX.Data.Measurements.Enums.Group.GlobalPerTest.ToString())
                                 {
-                                    cloneExectCalcBase.SyncInterval = new Data.Measurements.SyncInterval(Data.Measurements.Enums.IntervalSynchronized.Global);
+                                    cloneExectCalcBase.SyncInterval = new FENROBEX.Data.Measurements.SyncInterval(FENROBEX.Data.Measurements.Enums.IntervalSynchronized.Global);
                                 }
                                 else
                                 {
-                                    cloneExectCalcBase.SyncInterval = Data.Measurements.Utils.GetEqualSyncAndCalcBase.GetSync(cloneExectCalcBase.CalcultionBase);
+                                    cloneExectCalcBase.SyncInterval = FENROBEX.Data.Measurements.Utils.GetEqualSyncAndCalcBase.GetSync(cloneExectCalcBase.CalcultionBase);
                                 }
                                
                                 realTimeRequestedParameterToBestParameter[clone] = cloneExectCalcBase;

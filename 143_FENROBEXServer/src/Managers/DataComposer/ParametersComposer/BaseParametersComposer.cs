@@ -1321,14 +1321,14 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                     return;
                 }
 
-                SynchronizeUtils.BuildFinalTimeListForEnergyISNParameter(requestStartTime, requestEndTime, _syncDuration, requestWhishedPoints, ref _finalResponseStartTimeList, ref _finalResponseEndTimeList);
+                SynchronizeUtils.BuildFinalTimeListForEnergyISNParameter(requestStartTime, requestEndTime, _syncDuration, requestWhishedPoints, out _finalResponseStartTimeList, out _finalResponseEndTimeList);
 
                 if(_finalResponseEndTimeList != null)
                     FinalEndTime = _finalResponseEndTimeList.Last();
             }
             else
             {
-                SynchronizeUtils.BuildFinalTimeListForEnergy(requestStartTime, requestEndTime, parameter.SyncInterval, _syncDuration, clientUTCOffset, isMondayStartOfWeek, ref _finalResponseStartTimeList, ref _finalResponseEndTimeList, ClientTimeZoneInfo);
+                SynchronizeUtils.BuildFinalTimeListForEnergy(requestStartTime, requestEndTime, parameter.SyncInterval, _syncDuration, clientUTCOffset, isMondayStartOfWeek, out _finalResponseStartTimeList, out _finalResponseEndTimeList, ClientTimeZoneInfo);
 
                 if (_finalResponseEndTimeList != null && _finalResponseEndTimeList.Count > 0)
                     FinalEndTime = _finalResponseEndTimeList.Last();
@@ -2257,7 +2257,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                 List<CurveSyncValue> convertedData = mappingTree.SyncHistoricalData.CreateOrGetHistoricalDataForWaveParametersInInvestigationOnly(generalSycnParam, actionsToSyncData, _syncDuration.TotalSeconds);
 
                 SynchronizeUtils.SyncDataCurveType(dataList, startTimeList, endTimeList, _syncDuration, _finalResponseStartTimeList,
-                    ref convertedData, ref isNanDataExists);
+                    ref convertedData, out isNanDataExists);
             }
             else if ((generalParameter as StandardMeasurementParameter).IsEnergyParameter())
             {
@@ -2265,7 +2265,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                 List<SyncValue> convertedData = mappingTree.SyncHistoricalData.CreateOrGetHistoricalDataEnergyCase(generalSycnParam, actionsToSyncData, _syncDuration.TotalSeconds, _syncDuraionForEnergyWithDayLightInSec, _indexOfDayLightForEnergyParam);
 
                 SynchronizeUtils.SyncDataOverlapCase(dataList, startTimeList, endTimeList, _syncDuration,
-                    _finalResponseStartTimeList, _finalResponseEndTimeList, ref convertedData, ref isNanDataExists);
+                    _finalResponseStartTimeList, _finalResponseEndTimeList, ref convertedData, out isNanDataExists);
             }
             else if (IsSpectrumRequest)
             {
@@ -2278,7 +2278,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                 // response start.
                 var updateStartTimeInSpectrum = new List<long>() { _finalResponseStartTimeList.First() + _syncDuration.TicksTelroLor };
                 SynchronizeUtils.SyncDataOverlapCase(dataList, startTimeList, endTimeList, _syncDuration,
-                    _finalResponseStartTimeList, updateStartTimeInSpectrum, ref convertedData, ref isNanDataExists);
+                    _finalResponseStartTimeList, updateStartTimeInSpectrum, ref convertedData, out isNanDataExists);
             }
             else if (IsInitCycleTypeSync(currSync.SyncIntervalEnum) && IsNeededSyncOfCycleType)
             {
@@ -2287,7 +2287,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                 List<SyncValue> convertedData = mappingTree.SyncHistoricalData.CreateOrGetHistoricalDataForSyncCycleType(generalSycnParam, actionsToSyncData, _finalResponseStartTimeList, _finalResponseEndTimeList, out nextIndexToFill);
 
                 SynchronizeUtils.SyncDataForCycleTypeSync(dataList, startTimeList, endTimeList, _finalResponseStartTimeList, _finalResponseEndTimeList,
-                    ref nextIndexToFill, ref convertedData, ref isNanDataExists);
+                    ref nextIndexToFill, ref convertedData, out isNanDataExists);
 
                 // Cycle-type sync fills slots in order and keeps the next index in the history, so
                 // the next chunk continues where this one stopped.
@@ -2300,7 +2300,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                 List<SyncValue> convertedData = mappingTree.SyncHistoricalData.CreateOrGetHistoricalData(generalSycnParam, actionsToSyncData, _syncDuration.TotalSeconds, out nextIndexToFill);
 
                 SynchronizeUtils.SyncDataOverlapCase(dataList, startTimeList, endTimeList, _syncDuration,
-                    _finalResponseStartTimeList, _finalResponseEndTimeList, ref convertedData, ref isNanDataExists);
+                    _finalResponseStartTimeList, _finalResponseEndTimeList, ref convertedData, out isNanDataExists);
             }
 
             UpdateAllNaNData(isNanDataExists, parametersToBuild_withSameSync, mappingTree);

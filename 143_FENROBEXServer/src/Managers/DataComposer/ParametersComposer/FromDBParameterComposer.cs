@@ -944,11 +944,11 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 				
 				newParameter.SyncInterval = new SyncInterval(IntervalSynchronized.Period200mSec);
 				
-				newParameter.Quantity = Data.Measurements.Enums.QuantityEnum.Avg;
+				newParameter.Quantity = FENROBEX.Data.Measurements.Enums.QuantityEnum.Avg;
 				newParameter.CalcultionBase = CalculationBase._NoCalcBase;
 				
 				this.GetNewParameterWithNewSyncInterval<float>(newParameter, out parametrsWithNewSyncIntervalsAndDataAndTime, isNeedToExpandRequestedTime, false, false, syncIntervalToUse);
-				if (parametrsWithNewSyncIntervalsAndDataAndTime == null && parameter.Quantity != Data.Measurements.Enums.QuantityEnum.Avg)
+				if (parametrsWithNewSyncIntervalsAndDataAndTime == null && parameter.Quantity != FENROBEX.Data.Measurements.Enums.QuantityEnum.Avg)
 				{
 					newParameter.Quantity = parameter.Quantity;
 					
@@ -963,11 +963,11 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 			else 
 			{
 				this.GetNewParameterWithNewSyncInterval<float>(parameter, out parametrsWithNewSyncIntervalsAndDataAndTime, isNeedToExpandRequestedTime, false, false, syncIntervalToUse);
-				if (parameter.Quantity != Data.Measurements.Enums.QuantityEnum.Avg && this.IsNeedToQuerySampleQuntityFromDB(parameter, parametrsWithNewSyncIntervalsAndDataAndTime))
+				if (parameter.Quantity != FENROBEX.Data.Measurements.Enums.QuantityEnum.Avg && this.IsNeedToQuerySampleQuntityFromDB(parameter, parametrsWithNewSyncIntervalsAndDataAndTime))
 				{
 					var newParameter = parameter.Clone() as MeasurementParameterBase;
 					
-					newParameter.Quantity = Data.Measurements.Enums.QuantityEnum.Avg;
+					newParameter.Quantity = FENROBEX.Data.Measurements.Enums.QuantityEnum.Avg;
 					
 					this.GetNewParameterWithNewSyncInterval<float>(newParameter, out parametrsWithNewSyncIntervalsAndDataAndTWithOtherQuantity, isNeedToExpandRequestedTime, false, false, syncIntervalToUse);
 				}
@@ -1162,7 +1162,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 			var CachedCalcBase = parameter.CalcultionBase;
 			parameter.CalcultionBase = CalculationBase._1Mms;
 			var cachedQuantity = parameter.Quantity;
-			parameter.Quantity = Data.Measurements.Enums.QuantityEnum.Avg;
+			parameter.Quantity = FENROBEX.Data.Measurements.Enums.QuantityEnum.Avg;
 			var cachedSync = parameter.SyncInterval;
 			parameter.SyncInterval = new SyncInterval(IntervalSynchronized.Specturm);
 			System.Collections.Generic.Dictionary<MeasurementParameterBase, long> res = this.GetLongestIntervalForPrms(requestStartTime, requestEndTime, new List<MeasurementParameterBase> { parameter });

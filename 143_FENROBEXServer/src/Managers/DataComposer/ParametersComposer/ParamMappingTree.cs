@@ -137,7 +137,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
             paramMapping.ParametersToBuildCollection.AddParameterToBuild(parameterToBuild);
         }
 
-        public void UpdateDataAndTimeInParamMapping(MeasurementParameterBase parameterName, List<Data.Common.Values.BaseDataValue<double>> data
+        public void UpdateDataAndTimeInParamMapping(MeasurementParameterBase parameterName, List<FENROBEX.Data.Common.Values.BaseDataValue<double>> data
             ,  List<long> startTime,  List<long> endTime)
         {
             ParamMapping paramMapping = GetParameterMapping(parameterName);

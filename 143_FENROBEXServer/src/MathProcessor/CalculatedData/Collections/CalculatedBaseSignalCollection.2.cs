@@ -210,7 +210,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
         /// <summary>
         /// RMS summaries use the RMS value that includes DC.
         /// </summary>
-        public void InitiateRMSCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, Data.Measurements.Enums.AvgCalculationType avgType)
+        public void InitiateRMSCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             if (_RMSCalculation == null)
             {
@@ -243,7 +243,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
 
         #region --------------RMSNonFundamental    ----------------
 
-        public void InitiateRMSNonFundamentalCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, Data.Measurements.Enums.AvgCalculationType avgType)
+        public void InitiateRMSNonFundamentalCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             if (_RMSNonFundamentalCalculation == null)
             {
@@ -273,7 +273,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
 
         #region --------------RMSFundamental    ----------------
 
-        public void InitiateRMSFundamentalCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, Data.Measurements.Enums.AvgCalculationType avgType)
+        public void InitiateRMSFundamentalCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             if (_RMSFundamentalCalculation == null)
             {
@@ -304,7 +304,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
 
         #region --------------THDMain    ----------------
 
-        public void InitiateTHDCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, Data.Measurements.Enums.AvgCalculationType avgType)
+        public void InitiateTHDCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             if (_THDCalculation == null)
             {
@@ -335,7 +335,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
 
         #region --------------THDOdd    ----------------
 
-        public void InitiateTHDOddCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, Data.Measurements.Enums.AvgCalculationType avgType)
+        public void InitiateTHDOddCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             if (_THDOddCalculation == null)
             {
@@ -363,7 +363,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
 
         #region --------------THDEven   ----------------
 
-        public void InitiateTHDEvenCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, Data.Measurements.Enums.AvgCalculationType avgType)
+        public void InitiateTHDEvenCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             if (_THDEvenCalculation == null)
             {
@@ -391,7 +391,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
 
         #region --------------THDI    ----------------
 
-        public void InitiateTHDICalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, Data.Measurements.Enums.AvgCalculationType avgType)
+        public void InitiateTHDICalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             if (_THDICalculation == null)
             {
@@ -423,7 +423,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
 
         #region --------------KFactor    ----------------
 
-        public void InitiateKFactorCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, Data.Measurements.Enums.AvgCalculationType avgType)
+        public void InitiateKFactorCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             if (_kFactorCalculation == null)
             {
@@ -449,7 +449,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
 
         #region --------------CrestFactor   ----------------
 
-        public void InitiateCrestFactorCalculatedData(int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity, Data.Measurements.Enums.AvgCalculationType avgType)
+        public void InitiateCrestFactorCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             if (_crestFactorCalculation == null)
             {
@@ -476,7 +476,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
 
         #region --------------UnderDeviation   ----------------
 
-        public void InitiateUnderDeviationCalculatedData(int NumberOfCycles, Data.Measurements.Enums.QuantityEnum Att, Data.Measurements.Enums.AvgCalculationType AvgType)
+        public void InitiateUnderDeviationCalculatedData(int NumberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum Att, FENROBEX.Data.Measurements.Enums.AvgCalculationType AvgType)
         {
             if (_underDeviationCalculation == null)
             {
@@ -508,7 +508,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
 
         #region --------------OverDeviation   ----------------
 
-        public void InitiateOverDeviationCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, Data.Measurements.Enums.AvgCalculationType avgType)
+        public void InitiateOverDeviationCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             if (_overDeviationCalculation == null)
             {
@@ -650,7 +650,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
         /// Peaks use CalculatedDataPeak, built from the cycle count only. The average type argument
         /// is not used for peaks.
         /// </summary>
-        public void InitiatePeakCalculatedData(int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity, Data.Measurements.Enums.AvgCalculationType avgType)
+        public void InitiatePeakCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             if (_peakCalculation == null)
             {
@@ -682,7 +682,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
         /// This is a separate accumulator from the min/max peaks. It keeps one magnitude per cycle
         /// and averages it like the other quantities.
         /// </summary>
-        public void InitiatePeakVectorData(int NumberOfCycles, Data.Measurements.Enums.QuantityEnum Att, Data.Measurements.Enums.AvgCalculationType AvgType)
+        public void InitiatePeakVectorData(int NumberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum Att, FENROBEX.Data.Measurements.Enums.AvgCalculationType AvgType)
         {
             if (_peakVectorCalculation == null)
             {
@@ -715,7 +715,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
         /// <summary>
         /// This is the same min/max peak scheme, applied to the fundamental component.
         /// </summary>
-        public void InitiatePeakFundamentalCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, Data.Measurements.Enums.AvgCalculationType avgType)
+        public void InitiatePeakFundamentalCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             if (_peakFundamentalCalculation == null)
             {
@@ -745,7 +745,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
         /// <summary>
         /// This is the same min/max peak scheme, applied to the harmonics component.
         /// </summary>
-        public void InitiatePeakHarmonicsCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, Data.Measurements.Enums.AvgCalculationType avgType)
+        public void InitiatePeakHarmonicsCalculatedData(int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             if (_peakHarmonicsCalculation == null)
             {

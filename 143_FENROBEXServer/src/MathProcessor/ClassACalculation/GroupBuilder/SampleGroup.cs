@@ -12,6 +12,7 @@ using FENROBEX.Server.MathProcessor.Data;
 using System;
 using System.Linq;
 using System.Runtime.ExceptionServices;
+using uFourierWrapper = FENROBEX.Node.MathTools.uFourierWrapper;
 
 namespace FENROBEX.Server.MathProcessor.ClassACalculation.GroupBuilder
 {

@@ -474,7 +474,7 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
             if (!_isFrequency10SecAvgNeedd)
             {
                 _calculatedDataFrequency10SecAvg = new CalculatedDataAggregation(numberOfGroups, AvgType);
-                _frequency10SecAvg = new ArithmeticAggregationData();
+                _frequency10SecAvg = new ArithmeticAggregationData(false);
                 _isFrequency10SecAvgNeedd = true;
                 _isSummUpFrequency10SecAvgNeeded = true;
             }

@@ -6,6 +6,7 @@ using TelroLor;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.Interfaces;
 using FENROBEX.Data.MathProcessor;
 using FENROBEX.Data.Measurements.Enums;
+using FourierWrapper = FENROBEX.Node.MathTools.FourierWrapper;
 
 namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
 {

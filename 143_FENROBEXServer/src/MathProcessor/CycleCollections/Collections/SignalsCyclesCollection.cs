@@ -786,8 +786,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
 
         //init methods
 
-        public CalculatedBaseSignalCollection InitiateCalcFlicker(SignalIdentifier config, Data.Measurements.Enums.QuantityEnum quantity, bool doPST,
-                                                                  Data.Measurements.Enums.BaseFrequencyEnum freqNominal, double voltageNominal)
+        public CalculatedBaseSignalCollection InitiateCalcFlicker(SignalIdentifier config, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, bool doPST,
+                                                                  FENROBEX.Data.Measurements.Enums.BaseFrequencyEnum freqNominal, double voltageNominal)
         {
             // Every Initiate method fetches or creates the single collection for the signal, so
             // several statistics on one signal share it.
@@ -821,7 +821,7 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             _prevCalculatedSignalsForFlicker.Clear();
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcFrequency(SignalIdentifier config, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity, Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcFrequency(SignalIdentifier config, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateFrequencyCalculatedData(numberOfCycles, quantity, avgType);
@@ -833,7 +833,7 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         /// The aggregation is created only once, keyed by the first signal passed. Later calls
         /// reinitialize it with new settings but keep that key.
         /// </summary>
-        public SignalAggregation InitiateAggregation10SecFrequency(SignalIdentifier config, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity, Data.Measurements.Enums.AvgCalculationType avgType)
+        public SignalAggregation InitiateAggregation10SecFrequency(SignalIdentifier config, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             if (_freq10SSecAggregation == null)
                 _freq10SSecAggregation = new Tuple<SignalIdentifier, SignalAggregation>(config, new SignalAggregation(config));
@@ -845,8 +845,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcRMS(SignalIdentifier config, int numberOfCycles,
-                                                                           Data.Measurements.Enums.QuantityEnum quantity,
-                                                                           Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                           FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                           FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateRMSCalculatedData(numberOfCycles, quantity, avgType);
@@ -855,8 +855,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcRMSNonFundamental(SignalIdentifier signalID, int numberOfCycles,
-                                                                          Data.Measurements.Enums.QuantityEnum quantity,
-                                                                          Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                          FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                          FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateRMSNonFundamentalCalculatedData(numberOfCycles, quantity, avgType);
@@ -865,8 +865,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcRMSFundamental(SignalIdentifier config, int numberOfCycles,
-                                                                         Data.Measurements.Enums.QuantityEnum quantity,
-                                                                         Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                         FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                         FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateRMSFundamentalCalculatedData(numberOfCycles, quantity, avgType);
@@ -874,8 +874,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
         public CalculatedBaseSignalCollection InitiateCalcTHD(SignalIdentifier config, int numberOfCycles,
-                                                               Data.Measurements.Enums.QuantityEnum quantity,
-                                                               Data.Measurements.Enums.AvgCalculationType avgType)
+                                                               FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                               FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateTHDCalculatedData(numberOfCycles, quantity, avgType);
@@ -884,8 +884,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcTHDOdd(SignalIdentifier config, int numberOfCycles,
-                                                                  Data.Measurements.Enums.QuantityEnum quantity,
-                                                                  Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                  FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                  FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateTHDOddCalculatedData(numberOfCycles, quantity, avgType);
@@ -894,8 +894,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcTHDEven(SignalIdentifier config, int numberOfCycles,
-                                                                  Data.Measurements.Enums.QuantityEnum quantity,
-                                                                  Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                  FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                  FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateTHDEvenCalculatedData(numberOfCycles, quantity, avgType);
@@ -904,8 +904,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcKFactor(SignalIdentifier config, int numberOfCycles,
-                                                                   Data.Measurements.Enums.QuantityEnum quantity,
-                                                                   Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                   FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                   FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateKFactorCalculatedData(numberOfCycles, quantity, avgType);
@@ -914,8 +914,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcCrestFactor(SignalIdentifier config, int numberOfCycles,
-                                                                   Data.Measurements.Enums.QuantityEnum quantity,
-                                                                   Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                   FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                   FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateCrestFactorCalculatedData(numberOfCycles, quantity, avgType);
@@ -956,8 +956,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcPeak(SignalIdentifier config, int numberOfCycles,
-                                                                Data.Measurements.Enums.QuantityEnum quantity,
-                                                                Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiatePeakCalculatedData(numberOfCycles, quantity, avgType);
@@ -966,8 +966,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcPeakFundamental(SignalIdentifier config, int numberOfCycles,
-                                                                          Data.Measurements.Enums.QuantityEnum quantity,
-                                                                          Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                          FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                          FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiatePeakFundamentalCalculatedData(numberOfCycles, quantity, avgType);
@@ -976,8 +976,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcPeakHarmonics(SignalIdentifier config, int numberOfCycles,
-                                                                   Data.Measurements.Enums.QuantityEnum quantity,
-                                                                   Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                   FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                   FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiatePeakHarmonicsCalculatedData(numberOfCycles, quantity, avgType);
@@ -986,8 +986,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcPositiveSequence(SignalIdentifier config, int numberOfCycles,
-                                                                   Data.Measurements.Enums.QuantityEnum quantity,
-                                                                   Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                   FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                   FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiatePositiveSequenceCalculatedData(numberOfCycles, quantity, avgType);
@@ -996,8 +996,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcNegativeSequence(SignalIdentifier config, int numberOfCycles,
-                                                                            Data.Measurements.Enums.QuantityEnum quantity,
-                                                                            Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                            FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                            FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateNegativeSequenceCalculatedData(numberOfCycles, quantity, avgType);
@@ -1006,8 +1006,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcZeroSequence(SignalIdentifier config, int numberOfCycles,
-                                                                        Data.Measurements.Enums.QuantityEnum quantity,
-                                                                        Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                        FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                        FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateZeroSequenceCalculatedData(numberOfCycles, quantity, avgType);
@@ -1016,8 +1016,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcUnbalance(SignalIdentifier config, int numberOfCycles,
-                                                                    Data.Measurements.Enums.QuantityEnum quantity,
-                                                                    Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                    FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                    FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateUnbalanceCalculatedData(numberOfCycles, quantity, avgType);
@@ -1026,8 +1026,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcZeroUnbalance(SignalIdentifier config, int numberOfCycles,
-                                                                        Data.Measurements.Enums.QuantityEnum quantity,
-                                                                        Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                        FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                        FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateZeroUnbalanceCalculatedData(numberOfCycles, quantity, avgType);
@@ -1036,8 +1036,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcFundamentalComplex(SignalIdentifier config, int numberOfCycles,
-                                                                             Data.Measurements.Enums.QuantityEnum quantity,
-                                                                             Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                             FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                             FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateFundamentalCalculatedDataComplex(numberOfCycles, quantity, avgType);
@@ -1050,8 +1050,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcImpedanceAngleAndAmp(SignalIdentifier config, int numberOfCycles,
-                                                                               Data.Measurements.Enums.QuantityEnum quantity,
-                                                                               Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                               FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                               FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateImpedanceAngleAndAmpCalculatedData(numberOfCycles, quantity, avgType);
@@ -1060,8 +1060,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcImpedanceReal(SignalIdentifier config, int numberOfCycles,
-                                                                Data.Measurements.Enums.QuantityEnum quantity,
-                                                                Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateImpedanceRealCalculatedData(numberOfCycles, quantity, avgType);
@@ -1070,8 +1070,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcImpedanceImaginary(SignalIdentifier config, int numberOfCycles,
-                                                        Data.Measurements.Enums.QuantityEnum quantity,
-                                                        Data.Measurements.Enums.AvgCalculationType avgType)
+                                                        FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                        FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateImpedanceImaginaryCalculatedData(numberOfCycles, quantity, avgType);
@@ -1081,8 +1081,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
 
         public CalculatedBaseSignalCollection InitiateCalcAdmittanceAngleAndAmp(
                                                                        SignalIdentifier signalId, int numOfCycles,
-                                                                       Data.Measurements.Enums.QuantityEnum quantity,
-                                                                       Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                       FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                       FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalId);
             calcSignal.InitiateAdmittanceAngleAndAmpCalculatedData(numOfCycles, quantity, avgType);
@@ -1091,8 +1091,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcAdmittanceReal(SignalIdentifier config, int numberOfCycles,
-                                                        Data.Measurements.Enums.QuantityEnum quantity,
-                                                        Data.Measurements.Enums.AvgCalculationType avgType)
+                                                        FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                        FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateAdmittanceRealCalculatedData(numberOfCycles, quantity, avgType);
@@ -1101,8 +1101,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcAdmittanceImaginary(SignalIdentifier config, int numberOfCycles,
-                                                Data.Measurements.Enums.QuantityEnum quantity,
-                                                Data.Measurements.Enums.AvgCalculationType avgType)
+                                                FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateAdmittanceImaginaryCalculatedData(numberOfCycles, quantity, avgType);
@@ -1111,8 +1111,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcResistance(SignalIdentifier config, int numberOfCycles,
-                                                                     Data.Measurements.Enums.QuantityEnum quantity,
-                                                                     Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                     FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                     FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateResistanceCalculatedData(numberOfCycles, quantity, avgType);
@@ -1121,8 +1121,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcResistanceHarmonics(SignalIdentifier config, int numberOfCycles,
-                                                                              Data.Measurements.Enums.QuantityEnum quantity,
-                                                                              Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                              FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                              FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateResistanceHarmonicsCalculatedData(numberOfCycles, quantity, avgType);
@@ -1131,8 +1131,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcResistanceFundamental(SignalIdentifier config, int numberOfCycles,
-                                                                                Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateResistanceFundamentalCalculatedData(numberOfCycles, quantity, avgType);
@@ -1141,8 +1141,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcActivePower(SignalIdentifier config, int numberOfCycles,
-                                                                      Data.Measurements.Enums.QuantityEnum quantity,
-                                                                      Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                      FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                      FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateActivePowerCalculatedData(numberOfCycles, quantity, avgType);
@@ -1150,8 +1150,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcActivePowerHarmonics(SignalIdentifier config, int numberOfCycles,
-                                                                               Data.Measurements.Enums.QuantityEnum quantity,
-                                                                               Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                               FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                               FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateActivePowerHarmonicsCalculatedData(numberOfCycles, quantity, avgType);
@@ -1159,8 +1159,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcActivePowerFundamental(SignalIdentifier config, int numberOfCycles,
-                                                                                 Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                 Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                 FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                 FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateActivePowerFundamentalCalculatedData(numberOfCycles, quantity, avgType);
@@ -1168,8 +1168,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcReactivePower(SignalIdentifier config, int numberOfCycles,
-                                                                        Data.Measurements.Enums.QuantityEnum quantity,
-                                                                        Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                        FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                        FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateReactivePowerCalculatedData(numberOfCycles, quantity, avgType);
@@ -1177,8 +1177,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcReactivePowerHarmonics(SignalIdentifier config, int numberOfCycles,
-                                                                                 Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                 Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                 FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                 FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateReactivePowerHarmonicsCalculatedData(numberOfCycles, quantity, avgType);
@@ -1186,8 +1186,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcReactivePowerFundamental(SignalIdentifier config, int numberOfCycles,
-                                                                                   Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                   Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                   FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                   FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateReactivePowerFundamentalCalculatedData(numberOfCycles, quantity, avgType);
@@ -1195,8 +1195,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcApparentPower(SignalIdentifier config, int numberOfCycles,
-                                                                        Data.Measurements.Enums.QuantityEnum quantity,
-                                                                        Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                        FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                        FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateApparentPowerCalculatedData(numberOfCycles, quantity, avgType);
@@ -1204,8 +1204,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcApparentPowerHarmonics(SignalIdentifier config, int numberOfCycles,
-                                                                                 Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                 Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                 FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                 FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateApparentPowerHarmonicsCalculatedData(numberOfCycles, quantity, avgType);
@@ -1213,8 +1213,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcApparentPowerFundamental(SignalIdentifier config, int numberOfCycles,
-                                                                         Data.Measurements.Enums.QuantityEnum quantity,
-                                                                         Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                         FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                         FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateApparentPowerFundamentalCalculatedData(numberOfCycles, quantity, avgType);
@@ -1222,8 +1222,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcPowerFactor(SignalIdentifier config, int numberOfCycles,
-                                                                      Data.Measurements.Enums.QuantityEnum quantity,
-                                                                      Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                      FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                      FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiatePowerFactorCalculatedData(numberOfCycles, quantity, avgType);
@@ -1231,8 +1231,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcPowerFactorTrue(SignalIdentifier config, int numberOfCycles,
-                                                                          Data.Measurements.Enums.QuantityEnum quantity,
-                                                                          Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                          FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                          FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiatePowerFactorTrueCalculatedData(numberOfCycles, quantity, avgType);
@@ -1240,8 +1240,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcPowerFactorHarmonics(SignalIdentifier config, int numberOfCycles,
-                                                                               Data.Measurements.Enums.QuantityEnum quantity,
-                                                                               Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                               FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                               FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiatePowerFactorHarmonicsCalculatedData(numberOfCycles, quantity, avgType);
@@ -1249,8 +1249,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcPowerFactorFundamental(SignalIdentifier config, int numberOfCycles,
-                                                                                 Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                 Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                 FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                 FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiatePowerFactorFundamentalCalculatedData(numberOfCycles, quantity, avgType);
@@ -1258,8 +1258,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcPowerFactorSource(SignalIdentifier config, int numberOfCycles,
-                                                                            Data.Measurements.Enums.QuantityEnum quantity,
-                                                                            Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                            FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                            FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiatePowerFactorSourceCalculatedData(numberOfCycles, quantity, avgType);
@@ -1267,8 +1267,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcPowerFactorTrueSource(SignalIdentifier config, int numberOfCycles,
-                                                                                Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiatePowerFactorTrueSourceCalculatedData(numberOfCycles, quantity, avgType);
@@ -1276,8 +1276,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcPowerFactorSourceHarmonics(SignalIdentifier config, int numberOfCycles,
-                                                                                     Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                     Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                     FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                     FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiatePowerFactorSourceHarmonicsCalculatedData(numberOfCycles, quantity, avgType);
@@ -1285,8 +1285,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcPowerFactorSourceFundamental(SignalIdentifier config, int numberOfCycles,
-                                                                                       Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                       Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                       FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                       FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiatePowerFactorSourceFundamentalCalculatedData(numberOfCycles, quantity, avgType);
@@ -1294,8 +1294,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcActivePowerTriple(SignalIdentifier config, int numberOfCycles,
-                                                                            Data.Measurements.Enums.QuantityEnum quantity,
-                                                                            Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                            FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                            FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateActivePowerCalculatedDataTriple(numberOfCycles, quantity, avgType);
@@ -1303,8 +1303,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcActivePowerHarmonicsTriple(SignalIdentifier config, int numberOfCycles,
-                                                                                     Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                     Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                     FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                     FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateActivePowerHarmonicsCalculatedDataTriple(numberOfCycles, quantity, avgType);
@@ -1312,8 +1312,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcActivePowerFundamentalTriple(SignalIdentifier config, int numberOfCycles,
-                                                                                       Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                       Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                       FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                       FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateActivePowerFundamentalCalculatedDataTriple(numberOfCycles, quantity, avgType);
@@ -1321,8 +1321,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcReactivePowerTriple(SignalIdentifier config, int numberOfCycles,
-                                                                              Data.Measurements.Enums.QuantityEnum quantity,
-                                                                              Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                              FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                              FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateReactivePowerCalculatedDataTriple(numberOfCycles, quantity, avgType);
@@ -1330,8 +1330,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcReactivePowerHarmonicsTriple(SignalIdentifier config, int numberOfCycles,
-                                                                                       Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                       Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                       FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                       FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateReactivePowerHarmonicsCalculatedDataTriple(numberOfCycles, quantity, avgType);
@@ -1339,8 +1339,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcReactivePowerFundamentalTriple(SignalIdentifier config, int numberOfCycles,
-                                                                                              Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                              Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                              FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                              FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateReactivePowerFundamentalCalculatedDataTriple(numberOfCycles, quantity, avgType);
@@ -1348,8 +1348,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcApparentPowerTriple(SignalIdentifier config, int numberOfCycles,
-                                                                              Data.Measurements.Enums.QuantityEnum quantity,
-                                                                              Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                              FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                              FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateApparentPowerCalculatedDataTriple(numberOfCycles, quantity, avgType);
@@ -1357,8 +1357,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcApparentPowerHarmonicsTriple(SignalIdentifier config, int numberOfCycles,
-                                                                                       Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                       Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                       FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                       FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateApparentPowerHarmonicsCalculatedDataTriple(numberOfCycles, quantity, avgType);
@@ -1366,8 +1366,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcApparentPowerFundamentalTriple(SignalIdentifier config, int numberOfCycles,
-                                                                                               Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                               Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                               FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                               FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateApparentPowerFundamentalCalculatedDataTriple(numberOfCycles, quantity, avgType);
@@ -1375,8 +1375,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcPowerFactorTriple(SignalIdentifier config, int numberOfCycles,
-                                                                            Data.Measurements.Enums.QuantityEnum quantity,
-                                                                            Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                            FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                            FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiatePowerFactorCalculatedDataTriple(numberOfCycles, quantity, avgType);
@@ -1384,8 +1384,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcPowerFactorTrueTriple(SignalIdentifier config, int numberOfCycles,
-                                                                                Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiatePowerFactorTrueCalculatedDataTriple(numberOfCycles, quantity, avgType);
@@ -1393,8 +1393,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcPowerFactorHarmonicsTriple(SignalIdentifier config, int numberOfCycles,
-                                                                                     Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                     Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                     FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                     FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiatePowerFactorHarmonicsCalculatedDataTriple(numberOfCycles, quantity, avgType);
@@ -1402,8 +1402,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcPowerFactorFundamentalTriple(SignalIdentifier config, int numberOfCycles,
-                                                                                       Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                       Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                       FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                       FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiatePowerFactorFundamentalCalculatedDataTriple(numberOfCycles, quantity, avgType);
@@ -1411,8 +1411,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcPowerFactorSourceTriple(SignalIdentifier config, int numberOfCycles,
-                                                                                  Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                  Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                  FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                  FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiatePowerFactorSourceCalculatedDataTriple(numberOfCycles, quantity, avgType);
@@ -1420,8 +1420,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcPowerFactorTrueSourceTriple(SignalIdentifier config, int numberOfCycles,
-                                                                                      Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                      Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                      FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                      FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiatePowerFactorTrueSourceCalculatedDataTriple(numberOfCycles, quantity, avgType);
@@ -1429,8 +1429,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcPowerFactorSourceHarmonicsTriple(SignalIdentifier config, int numberOfCycles,
-                                                                                           Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                           Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                           FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                           FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiatePowerFactorSourceHarmonicsCalculatedDataTriple(numberOfCycles, quantity, avgType);
@@ -1438,16 +1438,16 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcPowerFactorSourceFundamentalTriple(SignalIdentifier config, int numberOfCycles,
-                                                                                             Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                             Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                             FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                             FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiatePowerFactorSourceFundamentalCalculatedDataTriple(numberOfCycles, quantity, avgType);
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcSingleHRMS(SignalIdentifier config, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                     int harmonicNumber, Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcSingleHRMS(SignalIdentifier config, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                     int harmonicNumber, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateSingleHRMSCalculatedData(numberOfCycles, quantity, harmonicNumber, avgType);
@@ -1455,8 +1455,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcAllHRMS(SignalIdentifier config, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                         Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcAllHRMS(SignalIdentifier config, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                         FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateAllHRMSCalculatedData(numberOfCycles, quantity, avgType);
@@ -1464,8 +1464,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcSingleHRMSPercentage(SignalIdentifier config, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                               int harmonicNumber, Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcSingleHRMSPercentage(SignalIdentifier config, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                               int harmonicNumber, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateSingleHRMSPercentageCalculatedData(numberOfCycles, quantity, harmonicNumber, avgType);
@@ -1473,8 +1473,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcAllHRMSPercentageData(SignalIdentifier config, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcAllHRMSPercentageData(SignalIdentifier config, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateAllHRMSPercentageCalculatedData(numberOfCycles, quantity, avgType);
@@ -1482,8 +1482,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcHalfCycleSingleHRMSPercentage(SignalIdentifier config, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                         int harmonicNumber, Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcHalfCycleSingleHRMSPercentage(SignalIdentifier config, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                         int harmonicNumber, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateHalfCycleSingleHRMSPercenatgeCalculatedData(numberOfCycles, quantity, harmonicNumber, avgType);
@@ -1492,8 +1492,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcHalfCycleAllHRMSPercentage(SignalIdentifier config, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                     Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcHalfCycleAllHRMSPercentage(SignalIdentifier config, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                     FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateHalfCycleAllHRMSPercentageCalculatedData(numberOfCycles, quantity, avgType);
@@ -1502,8 +1502,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcSingleHarmonicsActivePower(SignalIdentifier signalID, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                     int harmonicNumber, Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcSingleHarmonicsActivePower(SignalIdentifier signalID, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                     int harmonicNumber, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateSingleHarmonicsActivePowerCalculatedData(numberOfCycles, quantity, harmonicNumber, avgType);
@@ -1511,8 +1511,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcAllHarmonicsActivePowerData(SignalIdentifier signalID, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                      Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcAllHarmonicsActivePowerData(SignalIdentifier signalID, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                      FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateAllHarmonicsActivePowerCalculatedData(numberOfCycles, quantity, avgType);
@@ -1520,8 +1520,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleActivePowerTriple(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                       Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleActivePowerTriple(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                       FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateActivePowerCalculatedDataTriple(numberOfHalfCycles, quantity, avgType);
@@ -1530,8 +1530,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleActivePower(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                 Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleActivePower(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                 FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateActivePowerCalculatedData(numberOfHalfCycles, quantity, avgType);
@@ -1540,8 +1540,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleActivePowerFundamentalTriple(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                   Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleActivePowerFundamentalTriple(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                   FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateActivePowerFundamentalCalculatedDataTriple(numberOfHalfCycles, quantity, avgType);
@@ -1550,8 +1550,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleActivePowerFundamental(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                               Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleActivePowerFundamental(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                               FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateActivePowerFundamentalCalculatedData(numberOfHalfCycles, quantity, avgType);
@@ -1560,8 +1560,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleActivePowerHarmonicsTriple(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleActivePowerHarmonicsTriple(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateActivePowerHarmonicsCalculatedDataTriple(numberOfHalfCycles, quantity, avgType);
@@ -1570,8 +1570,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleActivePowerHarmonics(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                          Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleActivePowerHarmonics(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                          FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateActivePowerHarmonicsCalculatedData(numberOfHalfCycles, quantity, avgType);
@@ -1580,8 +1580,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleAllHarmonicsActivePowerData(SignalIdentifier signalID, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                              Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleAllHarmonicsActivePowerData(SignalIdentifier signalID, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                              FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateAllHarmonicsActivePowerCalculatedData(numberOfCycles, quantity, avgType);
@@ -1590,8 +1590,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleSingleHarmonicActivePower(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                               int harmonicNumber, Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleSingleHarmonicActivePower(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                               int harmonicNumber, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateSingleHarmonicsActivePowerCalculatedData(numberOfHalfCycles, quantity, harmonicNumber, avgType);
@@ -1600,8 +1600,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcSingleHarmonicsReactivePower(SignalIdentifier signalID, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                       int harmonicNumber, Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcSingleHarmonicsReactivePower(SignalIdentifier signalID, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                       int harmonicNumber, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateSingleHarmonicsReactivePowerCalculatedData(numberOfCycles, quantity, harmonicNumber, avgType);
@@ -1609,8 +1609,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcAllHarmonicsReactivePowerData(SignalIdentifier signalID, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                        Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcAllHarmonicsReactivePowerData(SignalIdentifier signalID, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                        FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateAllHarmonicsReactivePowerCalculatedData(numberOfCycles, quantity, avgType);
@@ -1618,8 +1618,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleReactivePowerTriple(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                         Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleReactivePowerTriple(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                         FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateReactivePowerCalculatedDataTriple(numberOfHalfCycles, quantity, avgType);
@@ -1628,8 +1628,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleReactivePower(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                   Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleReactivePower(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                   FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateReactivePowerCalculatedData(numberOfHalfCycles, quantity, avgType);
@@ -1638,8 +1638,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleReactivePowerFundamentalTriple(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                    Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleReactivePowerFundamentalTriple(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                    FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateReactivePowerFundamentalCalculatedDataTriple(numberOfHalfCycles, quantity, avgType);
@@ -1648,8 +1648,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleReactivePowerFundamental(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                              Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleReactivePowerFundamental(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                              FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateReactivePowerFundamentalCalculatedData(numberOfHalfCycles, quantity, avgType);
@@ -1658,8 +1658,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleReactivePowerHarmonicsTriple(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                   Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleReactivePowerHarmonicsTriple(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                   FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateReactivePowerHarmonicsCalculatedDataTriple(numberOfHalfCycles, quantity, avgType);
@@ -1668,8 +1668,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleReactivePowerHarmonics(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                            Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleReactivePowerHarmonics(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                            FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateReactivePowerHarmonicsCalculatedData(numberOfHalfCycles, quantity, avgType);
@@ -1678,8 +1678,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleAllHarmonicsReactivePowerData(SignalIdentifier signalID, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                   Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleAllHarmonicsReactivePowerData(SignalIdentifier signalID, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                   FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateAllHarmonicsReactivePowerCalculatedData(numberOfCycles, quantity, avgType);
@@ -1688,8 +1688,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleSingleHarmonicReactivePower(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                 int harmonicNumber, Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleSingleHarmonicReactivePower(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                 int harmonicNumber, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateSingleHarmonicsReactivePowerCalculatedData(numberOfHalfCycles, quantity, harmonicNumber, avgType);
@@ -1698,8 +1698,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcSingleHarmonicsApparentPower(SignalIdentifier signalID, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                       int harmonicNumber, Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcSingleHarmonicsApparentPower(SignalIdentifier signalID, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                       int harmonicNumber, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateSingleHarmonicsApparentPowerCalculatedData(numberOfCycles, quantity, harmonicNumber, avgType);
@@ -1707,8 +1707,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcAllHarmonicsApparentPowerData(SignalIdentifier signalID, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                        Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcAllHarmonicsApparentPowerData(SignalIdentifier signalID, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                        FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateAllHarmonicsApparentPowerCalculatedData(numberOfCycles, quantity, avgType);
@@ -1716,8 +1716,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleApparentPowerTriple(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                         Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleApparentPowerTriple(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                         FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateApparentPowerCalculatedDataTriple(numberOfHalfCycles, quantity, avgType);
@@ -1726,8 +1726,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleApparentPower(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                   Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleApparentPower(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                   FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateApparentPowerCalculatedData(numberOfHalfCycles, quantity, avgType);
@@ -1736,8 +1736,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleApparentPowerFundamentalTriple(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                    Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleApparentPowerFundamentalTriple(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                    FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateApparentPowerFundamentalCalculatedDataTriple(numberOfHalfCycles, quantity, avgType);
@@ -1746,8 +1746,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleApparentPowerFundamental(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                              Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleApparentPowerFundamental(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                              FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateApparentPowerFundamentalCalculatedData(numberOfHalfCycles, quantity, avgType);
@@ -1756,8 +1756,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleApparentPowerHarmonicsTriple(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                   Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleApparentPowerHarmonicsTriple(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                   FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateApparentPowerHarmonicsCalculatedDataTriple(numberOfHalfCycles, quantity, avgType);
@@ -1766,8 +1766,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleApparentPowerHarmonics(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                            Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleApparentPowerHarmonics(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                            FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateApparentPowerHarmonicsCalculatedData(numberOfHalfCycles, quantity, avgType);
@@ -1776,8 +1776,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleAllHarmonicsApparentPowerData(SignalIdentifier signalID, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                   Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleAllHarmonicsApparentPowerData(SignalIdentifier signalID, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                   FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateAllHarmonicsApparentPowerCalculatedData(numberOfCycles, quantity, avgType);
@@ -1786,8 +1786,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleSingleHarmonicApparentPower(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                 int harmonicNumber, Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleSingleHarmonicApparentPower(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                 int harmonicNumber, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateSingleHarmonicsApparentPowerCalculatedData(numberOfHalfCycles, quantity, harmonicNumber, avgType);
@@ -1796,8 +1796,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcSingleHarmonicsPowerFactor(SignalIdentifier signalID, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                     int harmonicNumber, Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcSingleHarmonicsPowerFactor(SignalIdentifier signalID, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                     int harmonicNumber, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateSingleHarmonicsPowerFactorCalculatedData(numberOfCycles, quantity, harmonicNumber, avgType);
@@ -1805,8 +1805,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcAllHarmonicsPowerFactorData(SignalIdentifier signalID, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                       Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcAllHarmonicsPowerFactorData(SignalIdentifier signalID, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                       FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateAllHarmonicsPowerFactorCalculatedData(numberOfCycles, quantity, avgType);
@@ -1814,8 +1814,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorTriple(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                       Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorTriple(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                       FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiatePowerFactorCalculatedDataTriple(numberOfHalfCycles, quantity, avgType);
@@ -1824,8 +1824,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorTrueTriple(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                       Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorTrueTriple(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                       FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiatePowerFactorTrueCalculatedDataTriple(numberOfHalfCycles, quantity, avgType);
@@ -1834,8 +1834,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactor(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                 Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactor(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                 FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiatePowerFactorCalculatedData(numberOfHalfCycles, quantity, avgType);
@@ -1844,8 +1844,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorTrue(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                  Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorTrue(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                  FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiatePowerFactorTrueCalculatedData(numberOfHalfCycles, quantity, avgType);
@@ -1854,8 +1854,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorFundamentalTriple(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                  Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorFundamentalTriple(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                  FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiatePowerFactorFundamentalCalculatedDataTriple(numberOfHalfCycles, quantity, avgType);
@@ -1864,8 +1864,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorFundamental(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                            Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorFundamental(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                            FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiatePowerFactorFundamentalCalculatedData(numberOfHalfCycles, quantity, avgType);
@@ -1874,8 +1874,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorHarmonicsTriple(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                  Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorHarmonicsTriple(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                  FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiatePowerFactorHarmonicsCalculatedDataTriple(numberOfHalfCycles, quantity, avgType);
@@ -1884,8 +1884,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorHarmonics(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                           Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorHarmonics(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                           FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiatePowerFactorHarmonicsCalculatedData(numberOfHalfCycles, quantity, avgType);
@@ -1894,8 +1894,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleAllHarmonicsPowerFactorData(SignalIdentifier signalID, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                   Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleAllHarmonicsPowerFactorData(SignalIdentifier signalID, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                   FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateAllHarmonicsPowerFactorCalculatedData(numberOfCycles, quantity, avgType);
@@ -1904,8 +1904,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleSingleHarmonicPowerFactor(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                 int harmonicNumber, Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleSingleHarmonicPowerFactor(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                 int harmonicNumber, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateSingleHarmonicsPowerFactorCalculatedData(numberOfHalfCycles, quantity, harmonicNumber, avgType);
@@ -1914,8 +1914,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcSingleHarmonicsPowerFactorSource(SignalIdentifier signalID, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                           int harmonicNumber, Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcSingleHarmonicsPowerFactorSource(SignalIdentifier signalID, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                           int harmonicNumber, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateSingleHarmonicsPowerFactorSourceCalculatedData(numberOfCycles, quantity, harmonicNumber, avgType);
@@ -1923,8 +1923,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcAllHarmonicsPowerFactorSourceData(SignalIdentifier signalID, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                      Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcAllHarmonicsPowerFactorSourceData(SignalIdentifier signalID, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                      FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateAllHarmonicsPowerFactorSourceCalculatedData(numberOfCycles, quantity, avgType);
@@ -1932,8 +1932,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorSourceTriple(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                             Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorSourceTriple(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                             FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiatePowerFactorSourceCalculatedDataTriple(numberOfHalfCycles, quantity, avgType);
@@ -1942,8 +1942,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorTrueSourceTriple(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                 Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorTrueSourceTriple(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                 FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiatePowerFactorTrueSourceCalculatedDataTriple(numberOfHalfCycles, quantity, avgType);
@@ -1952,8 +1952,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorSource(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                       Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorSource(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                       FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiatePowerFactorSourceCalculatedData(numberOfHalfCycles, quantity, avgType);
@@ -1962,8 +1962,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorTrueSource(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                        Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorTrueSource(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                        FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiatePowerFactorTrueSourceCalculatedData(numberOfHalfCycles, quantity, avgType);
@@ -1972,8 +1972,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorSourceFundamentalTriple(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                        Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorSourceFundamentalTriple(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                        FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiatePowerFactorSourceFundamentalCalculatedDataTriple(numberOfHalfCycles, quantity, avgType);
@@ -1982,8 +1982,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorSourceFundamental(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                  Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorSourceFundamental(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                  FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiatePowerFactorSourceFundamentalCalculatedData(numberOfHalfCycles, quantity, avgType);
@@ -1992,8 +1992,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorSourceHarmonicsTriple(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                       Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorSourceHarmonicsTriple(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                       FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiatePowerFactorSourceHarmonicsCalculatedDataTriple(numberOfHalfCycles, quantity, avgType);
@@ -2002,8 +2002,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorSourceHarmonics(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCyclePowerFactorSourceHarmonics(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiatePowerFactorSourceHarmonicsCalculatedData(numberOfHalfCycles, quantity, avgType);
@@ -2012,8 +2012,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleAllHarmonicsPowerFactorSourceData(SignalIdentifier signalID, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                   Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleAllHarmonicsPowerFactorSourceData(SignalIdentifier signalID, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                   FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateAllHarmonicsPowerFactorSourceCalculatedData(numberOfCycles, quantity, avgType);
@@ -2022,8 +2022,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleSingleHarmonicPowerFactorSource(SignalIdentifier signalID, int numberOfHalfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                 int harmonicNumber, Data.Measurements.Enums.AvgCalculationType avgType)
+        internal CalculatedBaseSignalCollection InitiateCalcHalfCycleSingleHarmonicPowerFactorSource(SignalIdentifier signalID, int numberOfHalfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                 int harmonicNumber, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateSingleHarmonicsPowerFactorSourceCalculatedData(numberOfHalfCycles, quantity, harmonicNumber, avgType);
@@ -2033,8 +2033,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         //angle
-        public CalculatedBaseSignalCollection InitiateCalcSingleHarmonicsAngle(SignalIdentifier config, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                      int harmonicNumber, Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcSingleHarmonicsAngle(SignalIdentifier config, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                      int harmonicNumber, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateSingleHarmonicsAngleCalculatedData(numberOfCycles, quantity, harmonicNumber, avgType);
@@ -2042,8 +2042,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcAllHarmonicsAngle(SignalIdentifier config, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                    Data.Measurements.Enums.AvgCalculationType avgType, Data.Measurements.Enums.BaseFrequencyEnum freqEnum)
+        public CalculatedBaseSignalCollection InitiateCalcAllHarmonicsAngle(SignalIdentifier config, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                    FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType, FENROBEX.Data.Measurements.Enums.BaseFrequencyEnum freqEnum)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateAllHarmonicsAngleCalculatedData(numberOfCycles, quantity, avgType, freqEnum);
@@ -2053,8 +2053,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
 
         //angle relative to v1
         
-        public CalculatedBaseSignalCollection InitiateCalcSingleHarmonicsAngleRelativeToV1(SignalIdentifier config, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                                      int harmonicNumber, Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcSingleHarmonicsAngleRelativeToV1(SignalIdentifier config, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                                      int harmonicNumber, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateSingleHarmonicsAngleRelativeToV1CalculatedData(numberOfCycles, quantity, harmonicNumber, avgType);
@@ -2062,8 +2062,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcAllHarmonicsAngleRelativeToV1(SignalIdentifier config, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                    Data.Measurements.Enums.AvgCalculationType avgType, Data.Measurements.Enums.BaseFrequencyEnum freqEnum)
+        public CalculatedBaseSignalCollection InitiateCalcAllHarmonicsAngleRelativeToV1(SignalIdentifier config, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                    FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType, FENROBEX.Data.Measurements.Enums.BaseFrequencyEnum freqEnum)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateAllHarmonicsAngleRelativeToV1CalculatedData(numberOfCycles, quantity, avgType, freqEnum);
@@ -2073,8 +2073,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
 
         //energy
         public CalculatedBaseSignalCollection InitiateCalcActiveEnergyIn(SignalIdentifier config, int numberOfCycles,
-                                                                  Data.Measurements.Enums.QuantityEnum quantity,
-                                                                   Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                  FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                   FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateActiveEnergyInCalculatedData(numberOfCycles, quantity, avgType);
@@ -2082,8 +2082,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcActiveEnergyInTriple(SignalIdentifier config, int numberOfCycles,
-                                                                                Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                 Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                 FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateActiveEnergyInCalculatedDataTriple(numberOfCycles, quantity, avgType);
@@ -2091,8 +2091,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcActiveEnergyOut(SignalIdentifier config, int numberOfCycles,
-                                                                   Data.Measurements.Enums.QuantityEnum quantity,
-                                                                    Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                   FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                    FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateActiveEnergyOutCalculatedData(numberOfCycles, quantity, avgType);
@@ -2100,8 +2100,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcActiveEnergyOutTriple(SignalIdentifier config, int numberOfCycles,
-                                                                           Data.Measurements.Enums.QuantityEnum quantity,
-                                                                            Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                           FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                            FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateActiveEnergyOutCalculatedDataTriple(numberOfCycles, quantity, avgType);
@@ -2109,8 +2109,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcReactiveEnergyIn(SignalIdentifier config, int numberOfCycles,
-                                                                   Data.Measurements.Enums.QuantityEnum quantity,
-                                                                    Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                   FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                    FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateReactiveEnergyInCalculatedData(numberOfCycles, quantity, avgType);
@@ -2118,8 +2118,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcReactiveEnergyInTriple(SignalIdentifier config, int numberOfCycles,
-                                                                           Data.Measurements.Enums.QuantityEnum quantity,
-                                                                            Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                           FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                            FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateReactiveEnergyInCalculatedDataTriple(numberOfCycles, quantity, avgType);
@@ -2127,8 +2127,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcReactiveEnergyOut(SignalIdentifier config, int numberOfCycles,
-                                                                   Data.Measurements.Enums.QuantityEnum quantity,
-                                                                    Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                   FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                    FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateReactiveEnergyOutCalculatedData(numberOfCycles, quantity, avgType);
@@ -2136,8 +2136,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcReactiveEnergyOutTriple(SignalIdentifier config, int numberOfCycles,
-                                                                   Data.Measurements.Enums.QuantityEnum quantity,
-                                                                    Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                   FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                    FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateReactiveEnergyOutCalculatedDataTriple(numberOfCycles, quantity, avgType);
@@ -2145,8 +2145,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcApparentEnergy(SignalIdentifier config, int numberOfCycles,
-                                                                  Data.Measurements.Enums.QuantityEnum quantity,
-                                                                   Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                  FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                   FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateApparentEnergyCalculatedData(numberOfCycles, quantity, avgType);
@@ -2154,16 +2154,16 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcApparentEnergyTriple(SignalIdentifier config, int numberOfCycles,
-                                                                         Data.Measurements.Enums.QuantityEnum quantity,
-                                                                          Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                         FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                          FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateApparentEnergyCalculatedDataTriple(numberOfCycles, quantity, avgType);
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcPhasor(SignalIdentifier signalID, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                 Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcPhasor(SignalIdentifier signalID, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                 FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiatePhasorCalculatedData(numberOfCycles, quantity, avgType);
@@ -2179,7 +2179,7 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcFrequencyByPhase(SignalIdentifier signalID, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity, Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcFrequencyByPhase(SignalIdentifier signalID, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateFrequencyPhaseCalculatedData(numberOfCycles, quantity, avgType);
@@ -2215,8 +2215,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         //half cycle methods
 
         public CalculatedBaseSignalCollection InitiateCalcHalfCycleRMS(SignalIdentifier config, int numberOfCycles,
-                                                          Data.Measurements.Enums.QuantityEnum quantity,
-                                                          Data.Measurements.Enums.AvgCalculationType avgType)
+                                                          FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                          FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateHalfCycleRMSCalculatedData(numberOfCycles, quantity, avgType);
@@ -2226,8 +2226,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcHalfCycleRMSNonFundamental(SignalIdentifier config, int numberOfCycles,
-                                                                                   Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                   Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                   FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                   FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateHalfCycleRMSNonFundamentalCalculatedData(numberOfCycles, quantity, avgType);
@@ -2237,8 +2237,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcHalfCycleRMSFundamental(SignalIdentifier config, int numberOfCycles,
-                                                                                    Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                    Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                    FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                    FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateHalfCycleRMSFundamentalCalculatedData(numberOfCycles, quantity, avgType);
@@ -2248,8 +2248,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcHalfCycleRMSRW(SignalIdentifier config, int numberOfCycles,
-                                                           Data.Measurements.Enums.QuantityEnum quantity,
-                                                           Data.Measurements.Enums.AvgCalculationType avgType)
+                                                           FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                           FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateHalfCycleRMSRWCalculatedData(numberOfCycles, quantity, avgType);
@@ -2259,8 +2259,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcHalfCycleTHD(SignalIdentifier config, int numberOfCycles,
-                                                                       Data.Measurements.Enums.QuantityEnum quantity,
-                                                                       Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                       FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                       FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateHalfCycleTHDCalculatedData(numberOfCycles, quantity, avgType);
@@ -2270,8 +2270,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcHalfCycleTHDOdd(SignalIdentifier config, int numberOfCycles,
-                                                                          Data.Measurements.Enums.QuantityEnum quantity,
-                                                                          Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                          FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                          FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateHalfCycleTHDOddCalculatedData(numberOfCycles, quantity, avgType);
@@ -2281,8 +2281,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcHalfCycleTHDEven(SignalIdentifier config, int numberOfCycles,
-                                                                           Data.Measurements.Enums.QuantityEnum quantity,
-                                                                           Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                           FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                           FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateHalfCycleTHDEvenCalculatedData(numberOfCycles, quantity, avgType);
@@ -2292,8 +2292,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcHalfCycleKFactor(SignalIdentifier config, int numberOfCycles,
-                                                                           Data.Measurements.Enums.QuantityEnum quantity,
-                                                                           Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                           FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                           FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateHalfCycleKFactorCalculatedData(numberOfCycles, quantity, avgType);
@@ -2303,8 +2303,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcHalfCycleCrestFactor(SignalIdentifier config, int numberOfCycles,
-                                                                           Data.Measurements.Enums.QuantityEnum quantity,
-                                                                           Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                           FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                           FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateHalfCycleCrestFactorCalculatedData(numberOfCycles, quantity, avgType);
@@ -2314,8 +2314,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcPositiveSequenceHalfCycle(SignalIdentifier config, int numberOfCycles,
-                                                                           Data.Measurements.Enums.QuantityEnum quantity,
-                                                                           Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                           FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                           FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiatePositiveSequenceCalculatedDataHalfCycle(numberOfCycles, quantity, avgType);
@@ -2325,8 +2325,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcNegativeSequenceHalfCycle(SignalIdentifier config, int numberOfCycles,
-                                                                                    Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                    Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                    FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                    FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateNegativeSequenceCalculatedDataHalfCycle(numberOfCycles, quantity, avgType);
@@ -2336,8 +2336,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcZeroSequenceHalfCycle(SignalIdentifier config, int numberOfCycles,
-                                                                                Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateZeroSequenceCalculatedDataHalfCycle(numberOfCycles, quantity, avgType);
@@ -2347,8 +2347,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcUnbalanceHalfCycle(SignalIdentifier config, int numberOfCycles,
-                                                                             Data.Measurements.Enums.QuantityEnum quantity,
-                                                                             Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                             FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                             FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateUnbalanceCalculatedDataHalfCycle(numberOfCycles, quantity, avgType);
@@ -2358,8 +2358,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcZeroUnbalanceHalfCycle(SignalIdentifier config, int numberOfCycles,
-                                                                                 Data.Measurements.Enums.QuantityEnum quantity,
-                                                                                 Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                                 FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                                 FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateZeroUnbalanceCalculatedDataHalfCycle(numberOfCycles, quantity, avgType);
@@ -2369,8 +2369,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
         }
 
         public CalculatedBaseSignalCollection InitiateCalcHalfCyclePhasor(SignalIdentifier signalID, int numberOfCycles,
-                                                                          Data.Measurements.Enums.QuantityEnum quantity,
-                                                                          Data.Measurements.Enums.AvgCalculationType avgType)
+                                                                          FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                          FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(signalID);
             calcSignal.InitiateHalfCyclePhasorCalculatedData(numberOfCycles, quantity, avgType);
@@ -2379,8 +2379,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcHalfCycleSingleHRMS(SignalIdentifier config, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                              int harmonicNumber, Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcHalfCycleSingleHRMS(SignalIdentifier config, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                              int harmonicNumber, FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateHalfCycleSingleHRMSCalculatedData(numberOfCycles, quantity, harmonicNumber, avgType);
@@ -2389,8 +2389,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
             return calcSignal;
         }
 
-        public CalculatedBaseSignalCollection InitiateCalcHalfCycleAllHRMS(SignalIdentifier config, int numberOfCycles, Data.Measurements.Enums.QuantityEnum quantity,
-                                                                      Data.Measurements.Enums.AvgCalculationType avgType)
+        public CalculatedBaseSignalCollection InitiateCalcHalfCycleAllHRMS(SignalIdentifier config, int numberOfCycles, FENROBEX.Data.Measurements.Enums.QuantityEnum quantity,
+                                                                      FENROBEX.Data.Measurements.Enums.AvgCalculationType avgType)
         {
             CalculatedBaseSignalCollection calcSignal = GetCalculatedBaseSignalCollectionBySignalID(config);
             calcSignal.InitiateHalfCycleAllHRMSCalculatedData(numberOfCycles, quantity, avgType);

@@ -43,7 +43,7 @@ namespace FENROBEX.Server.MathProcessor.Utils.CycleBuild
         {
             if (_physicalData.IsCycleChanged)
             {
-                double currFreq = _physicalData.CurrCycleSignalData;
+                var currFreq = _physicalData.CurrCycleSignalData;
                 currPhisicalCycleSignal = new SignalCycleFrequency(_physicalData.CurrentCycleFrequency);
                 currPhisicalCycleSignal.CheckParameters(calculatedParametersCollections.FreqParameters.Value);
             }

@@ -42,7 +42,7 @@ namespace FENROBEX.Server.MathProcessor.Utils.CycleBuild
         /// Build must run after both voltage and current builders have produced their current
         /// cycle, and after SetHalfCycleMembers has set the request window.
         /// </summary>
-        public void Build(MathProcessor.Data.CalculatedParametersCollections calculatedParametersCollections, ref MathProcessor.CycleCollections.OneCycleSignals.SignalsCycle newSignalsCycle)
+        public void Build(FENROBEX.Server.MathProcessor.Data.CalculatedParametersCollections calculatedParametersCollections, ref FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.SignalsCycle newSignalsCycle)
         {
             CurrentHalfCycle = new SignalHalfCyclePower(_voltageSignalBuilder.CurrVirtualSignalCycle.Signal, _currentSignalBuilder.CurrVirtualSignalCycle.Signal, _powerHarmonicStruct,
                 _forceHalfCycleWavefromCalc, _requestStartTime, _requestEndtime);
@@ -67,7 +67,7 @@ namespace FENROBEX.Server.MathProcessor.Utils.CycleBuild
         /// Links the previous cycle's power signal to the current one. Harmonics are treated as
         /// unchanged only if both voltage and current are equal to the previous cycle.
         /// </summary>
-        public void SetFollowCycleSignal(ref MathProcessor.CycleCollections.OneCycleSignals.SignalsCycle prevCycle, bool isFirstCycleInFirstDataObject, bool isLastCycleInLastDataObject, bool isBinaryResulotion)
+        public void SetFollowCycleSignal(ref FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.SignalsCycle prevCycle, bool isFirstCycleInFirstDataObject, bool isLastCycleInLastDataObject, bool isBinaryResulotion)
         {
             // The TryGet result is ignored; if no signal is found, prevSignalPower is left empty
             // and the next call throws.

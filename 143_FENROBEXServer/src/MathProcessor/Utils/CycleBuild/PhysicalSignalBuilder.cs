@@ -33,7 +33,7 @@ namespace FENROBEX.Server.MathProcessor.Utils.CycleBuild
             // frequency change within the same data cycle flags the dependent virtual signals.
             if (_physicalData.IsCycleChanged)
             {
-                double currValue = _physicalData.CurrCycleSignalData;
+                var currValue = _physicalData.CurrCycleSignalData;
                 _physicalData.CurrCycleFrequency = freqValue;
                 currPhisicalCycleSignal = new PhysicalCycleSignal(_physicalData.CurrCycleSignalData, freqValue);
             }

@@ -2,6 +2,7 @@ using FENROBEX.Data.MathProcessor;
 using FENROBEX.Server.MathProcessor.CycleCollections;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals;
 using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.CycleSignals;
+using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSignals;
 using FENROBEX.Server.MathProcessor.Data;
 using System.Collections.Generic;
 

@@ -327,7 +327,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers.RealTimePQZ
                     {
                         // The builder fills the collections only when a synchronised sample is
                         // ready, so a reply can produce no data here.
-                        res.RequestInfo.Builder.AddSample(dictOfReceivedVals, res.Time, ref dataContainerCollectionForServer, ref startEndTimeList);
+                        res.RequestInfo.Builder.AddSample(dictOfReceivedVals, res.Time, out dataContainerCollectionForServer, out startEndTimeList);
                     }
 
                     if (paramToSyncArValue.Count > 0)

@@ -11,6 +11,7 @@ using System.Security.Principal;
 
 namespace FENROBEX.Server.Managers.Security.Data.Users
 {
+    using SolsaVel = FENROBEX.Server.Components.SolsaVel;
     /// <summary>
     /// Permissions must be set before any calculation runs; the constructor leaves it null and only
     /// creates the cache.

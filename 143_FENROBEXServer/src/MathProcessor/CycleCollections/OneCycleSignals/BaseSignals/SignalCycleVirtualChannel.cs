@@ -5,6 +5,7 @@ using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.Interfaces;
 using FENROBEX.Server.MathProcessor.Data;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.MathProcessor.FFT;
+using uFourierWrapper = FENROBEX.Node.MathTools.uFourierWrapper;
 
 namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSignals
 {

@@ -55,5 +55,10 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.CycleSi
         {
             _params = parameters;
         }
+
+        public void InitFlagsCycleInfo(bool isFirstCycleInFirstDataObject, bool isLastCycleInLastDataObject, bool isBinary)
+        {
+            throw new System.NotSupportedException();
+        }
     }
 }

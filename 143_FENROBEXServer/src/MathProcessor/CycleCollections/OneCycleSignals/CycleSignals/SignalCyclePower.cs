@@ -1084,6 +1084,11 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.CycleSi
             return Double.NaN;
         }
 
+        public void InitFlagsCycleInfo(bool isFirstCycleInFirstDataObject, bool isLastCycleInLastDataObject, bool isBinary)
+        {
+            throw new NotSupportedException();
+        }
+
         #endregion
     }
 }

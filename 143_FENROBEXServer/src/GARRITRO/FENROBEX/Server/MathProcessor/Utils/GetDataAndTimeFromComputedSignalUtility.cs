@@ -1,7 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
+using FENROBEX.Data.Common.Values;
+using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Data.MathProcessor;
+using FENROBEX.Data.Measurements.Enums;
+using FENROBEX.Data.Measurements.StandardParameter;
+using FENROBEX.Server.MathProcessor.ComputedSignals;
 
-namespace GARRITRO.FENROBEX.Server.MathProcessor.Utils
+namespace FENROBEX.Server.MathProcessor.Utils
 {
 
     /// <summary>
@@ -36,7 +42,7 @@ namespace GARRITRO.FENROBEX.Server.MathProcessor.Utils
                         // Each waveform vector is flattened into one value per sample, so the time
                         // vectors added below must give one start and one end per sample to keep
                         // the three lists aligned.
-                        dataList.AddRange(signal.WaveformAttributeVectors.SelectMany(j => j.Select(v => new BaseDataValue<double>(v, FENROBEXType.Float))));
+                        dataList.AddRange(signal.WaveformAttributeVectors.SelectMany(j => j.Select(v => new BaseDataValue<double>(v, FENROBEXType.REAL4))));
                         foreach (var ts in signal.WaveformAttributeTimeStamp)
                         {
                             long[] s;
@@ -50,7 +56,7 @@ namespace GARRITRO.FENROBEX.Server.MathProcessor.Utils
                     {
                         // RMS values take their times from the waveform timestamps, not from
                         // AttributeStartTime or AttributeEndTime.
-                        dataList.AddRange(signal.AttributeVectors.Select(v => new BaseDataValue<double>(v, FENROBEXType.Float)));
+                        dataList.AddRange(signal.AttributeVectors.Select(v => new BaseDataValue<double>(v, FENROBEXType.REAL4)));
                         foreach (var ts in signal.WaveformAttributeTimeStamp)
                         {
                             long[] s;
@@ -63,13 +69,13 @@ namespace GARRITRO.FENROBEX.Server.MathProcessor.Utils
                     }
                     else if (parameter.Group == Group.RapidVoltageChanges_RVC || parameter.Group == Group.RapidVoltageChanges_RVCPercentile)
                     {
-                        dataList.AddRange(signal.AttributeVectors.Select(v => new BaseDataValue<double>(v, FENROBEXType.Float)));
+                        dataList.AddRange(signal.AttributeVectors.Select(v => new BaseDataValue<double>(v, FENROBEXType.REAL4)));
                         startTimeList.AddRange(signal.AttributeStartTime);
                         endTimeList.AddRange(signal.AttributeEndTime);
                     }
                     else
                     {
-                        dataList.AddRange(signal.AttributeVectors.Select(v => new BaseDataValue<double>(v, FENROBEXType.Float)));
+                        dataList.AddRange(signal.AttributeVectors.Select(v => new BaseDataValue<double>(v, FENROBEXType.REAL4)));
                         startTimeList.AddRange(signal.AttributeStartTime);
                         endTimeList.AddRange(signal.AttributeEndTime);
                     }
@@ -84,7 +90,7 @@ namespace GARRITRO.FENROBEX.Server.MathProcessor.Utils
                     {
                         if (signal.AttributeVectors != null)
                         {
-                            dataList.AddRange(signal.AttributeVectors.Select(v => new BaseDataValue<double>(v, FENROBEXType.Float)));
+                            dataList.AddRange(signal.AttributeVectors.Select(v => new BaseDataValue<double>(v, FENROBEXType.REAL4)));
                             startTimeList.AddRange(signal.AttributeStartTime);
                             endTimeList.AddRange(signal.AttributeEndTime);
                         }
@@ -111,7 +117,7 @@ namespace GARRITRO.FENROBEX.Server.MathProcessor.Utils
                         }
                         else
                         {
-                            dataList.Add(new BaseDataValue<double>(value, FENROBEXType.Float));
+                            dataList.Add(new BaseDataValue<double>(value, FENROBEXType.REAL4));
                         }
                     }
                 }
@@ -187,13 +193,13 @@ namespace GARRITRO.FENROBEX.Server.MathProcessor.Utils
                     switch (parameter.Quantity)
                     {
                         case QuantityEnum.MIN:
-                            dataList.Add(new BaseDataValue<double>(signal.MinValue, FENROBEXType.Float));
+                            dataList.Add(new BaseDataValue<double>(signal.MinValue, FENROBEXType.REAL4));
                             break;
                         case QuantityEnum.MAX:
-                            dataList.Add(new BaseDataValue<double>(signal.MaxValue, FENROBEXType.Float));
+                            dataList.Add(new BaseDataValue<double>(signal.MaxValue, FENROBEXType.REAL4));
                             break;
                         case QuantityEnum.AVG:
-                            dataList.Add(new BaseDataValue<double>(signal.GetAvg(), FENROBEXType.Float));
+                            dataList.Add(new BaseDataValue<double>(signal.GetAvg(), FENROBEXType.REAL4));
                             break;
                         default:
                             // Binary signals support only MIN, MAX and AVG; any other quantity
@@ -218,7 +224,7 @@ namespace GARRITRO.FENROBEX.Server.MathProcessor.Utils
                     }
                     else
                     {
-                        dataList.Add(new BaseDataValue<double>(value, FENROBEXType.Float));
+                        dataList.Add(new BaseDataValue<double>(value, FENROBEXType.REAL4));
                     }
                     
                 }
@@ -228,7 +234,7 @@ namespace GARRITRO.FENROBEX.Server.MathProcessor.Utils
             {
                 // An absent parameter gives a 0 placeholder rather than an empty list, so callers
                 // always get one element.
-                dataList.Add(new BaseDataValue<double>(0, FENROBEXType.Float));
+                dataList.Add(new BaseDataValue<double>(0, FENROBEXType.REAL4));
             }
         }
     }

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using uFourierWrapper = FENROBEX.Node.MathTools.uFourierWrapper;
+using FENROBEX.Server.MathProcessor.CycleCalculations.OneCycleSignals.BaseSignals;
+using FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSignals;
 
-namespace GARRITRO.FENROBEX.Server.MathProcessor.Utils
+namespace FENROBEX.Server.MathProcessor.Utils
 {
     /// <summary>
     /// A Utility class for dealing with building synchronized waveform and half cycle signals

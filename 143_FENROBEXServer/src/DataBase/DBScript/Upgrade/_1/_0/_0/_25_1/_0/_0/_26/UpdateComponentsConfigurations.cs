@@ -214,7 +214,7 @@ namespace FENROBEX.Server.DataBase.DBScript.Upgrade._1._0._0._25_1._0._0._26
                     var mParam = mList.First();
                     var syncInt = GetEqualSyncAndCalcBase.GetSync(mParam.CalcultionBase);
                     mParam.SyncInterval = syncInt;
-                    mParam.Quantity = Data.Measurements.Enums.QuantityEnum.PQ_RegHistogram;
+                    mParam.Quantity = FENROBEX.Data.Measurements.Enums.QuantityEnum.PQ_RegHistogram;
                     strList = strList + mParam.ToString() + "#";
                 }
             }

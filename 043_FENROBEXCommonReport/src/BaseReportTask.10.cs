@@ -5,28 +5,21 @@ using System.Data;
 using System.Drawing;
 using System.Linq;
 using DevExpress.XtraCharts;
-using FENROBEX.CommonTask.Base;
-using FENROBEX.CommonTask.Helpers;
-using FENROBEX.CommonTask.Helpers.CustomReport;
-using FENROBEX.CommonUI.Dialogs.ProgressBar;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Enums;
 using FENROBEX.Data.Common.Units;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Constants;
-using FENROBEX.Data.Counters.TopologyBased;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.Statistics;
-using FENROBEX.Data.Measurements.Statistics.Enums;
 using FENROBEX.Data.PowerQuality.Enums;
 using FENROBEX.Data.Tasks;
+using FENROBEX.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.CommonReport.Enums;
 using FENROBEX.Translator;
-using FENROBEXService.BL;
 using TelroLor;
 using FENROBEX.Data.Events;
 using FENROBEX.CommonTask;
@@ -194,7 +187,7 @@ namespace FENROBEX.CommonReport
                     if (complianceStatisticParamSummaryEveryTimeRangeOfCurrentCompliance.ComplianceResultType == ComplianceResultEnum.Fail ||
                         complianceStatisticParamSummaryEveryTimeRangeOfCurrentCompliance.ComplianceResultType == ComplianceResultEnum.AlertMarginalLow ||
                         complianceStatisticParamSummaryEveryTimeRangeOfCurrentCompliance.ComplianceResultType == ComplianceResultEnum.NoData ||
-                        complianceStatisticParamSummaryEveryTimeRangeOfCurrentCompliance.ComplianceResultType == ComplianceResultEnum.None ||
+                        complianceStatisticParamSummaryEveryTimeRangeOfCurrentCompliance.ComplianceResultType == ComplianceResultEnum.NONE ||
                         complianceStatisticParamSummaryEveryTimeRangeOfCurrentCompliance.ComplianceResultType == ComplianceResultEnum.Pass ||
                         complianceStatisticParamSummaryEveryTimeRangeOfCurrentCompliance.ComplianceResultType == ComplianceResultEnum.ObservationRangeToSmallToCalculateCompliance ||
                         complianceStatisticParamSummaryEveryTimeRangeOfCurrentCompliance.ComplianceResultType == ComplianceResultEnum.Warning ||

@@ -5,13 +5,11 @@ using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Media;
-using ComponentForPlugIn;
 using DevExpress.XtraCharts;
 using DevExpress.XtraPrinting;
 using DevExpress.XtraReports;
 using DevExpress.XtraReports.UI;
 using MathNet.Symbolics;
-using FENROBEX.AddOn.Views.Task;
 using FENROBEX.AddOn.Views.Tasks;
 using FENROBEX.CommonReport.Enums;
 using FENROBEX.CommonUI.ParameterColorManager;
@@ -182,7 +180,7 @@ namespace FENROBEX.CommonReport
                                     List<TimeRangeInTicks> allTimeRangesListSorted = null; // for the event stutus chart, every for each param there is a different time range list e.g. frequency variations events on 10/100,  voltage variations events on 20/200 etc.
                                     bool hasLocationFromTrasient = false;
                                     long paramStartTime = 0;
-                                    var timeRangeBarChartCells = complianceEventParamSummary.GetTimeRangeBarChartCells(complianceSummary, complianceEventParamSummary, clientUTCOffset, ref allTimeRangesListSorted, ref hasLocationFromTrasient, ref paramStartTime);
+                                    var timeRangeBarChartCells = complianceEventParamSummary.GetTimeRangeBarChartCells(complianceSummary, complianceEventParamSummary, clientUTCOffset, out allTimeRangesListSorted, out hasLocationFromTrasient, out paramStartTime);
                                     eventSubReport.AddHorizontalTimeRangeStatusBar(timeRangeBarChartCells, allTimeRangesListSorted, paramDuration, chartTitle, paramStartTime, _preTranslationStr, this);
                                 }
                                 else if (chartSummaryInfo.ChartType == ChartTypeEnum.Scatter_NRS_X)
@@ -415,18 +413,18 @@ namespace FENROBEX.CommonReport
 
             Dictionary<MeasurementParameterBase, StatisticSummary> statisticSummaryDict = complianceStatisticRuleSummary.ParamToStatisticRes;
 
-            RuleLimit ruleLimit = statisticSummaryDict.Values.First().HighLimit;
+            FENROBEX.PowerQuality.Rules.RuleLimit ruleLimit = statisticSummaryDict.Values.First().HighLimit;
             if (ruleLimit != null)
             {
                 if (graphicElementEnum == GraphicElementEnum.Table)
                 {
                     // The high limit type is taken from the first rule and its first parameter
                     // only, and it is assumed to hold for the whole parameter.
-                    ruleLimit.GetLimitForPresentation(ref highLimitType);
+                    ruleLimit.GetLimitForPresentation(out highLimitType);
                 }
                 else if (graphicElementEnum == GraphicElementEnum.Chart)
                 {
-                    ruleLimit.GetLimitForChart(ref highLimitType);
+                    ruleLimit.GetLimitForChart(out highLimitType);
                 }
             }
             else
@@ -540,7 +538,7 @@ namespace FENROBEX.CommonReport
             OperationRequestRecord operationRequestRecord = new OperationRequestRecord(compGuid, OperationType.GetComponentConfigurationResult, configurationParameterAndValueContainerRequest);
             FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
             request.AddRecord(operationRequestRecord);
-            var strRequest = PQZxmlWriter.WriteMessage(request);
+            var strRequest = PQZxmlWriter.WriteMessage(request, true);
             FENROBEXResponse responseMsg = PQZxmlReader.ReadMessage(_xmlRequest(strRequest)) as FENROBEXResponse;
 
             OperationResponseRecord responseRecord = responseMsg.GetRecord(0) as OperationResponseRecord;
@@ -578,7 +576,7 @@ namespace FENROBEX.CommonReport
             OperationRequestRecord operationRequestRecordCompliance = new OperationRequestRecord(componentPhysicalName, operationType, configurationRequest);
             FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
             request.AddRecord(operationRequestRecordCompliance);
-            var strRequest = PQZxmlWriter.WriteMessage(request);
+            var strRequest = PQZxmlWriter.WriteMessage(request, true);
 
             FENROBEXResponse responseMsg = PQZxmlReader.ReadMessage(_xmlRequest(strRequest)) as FENROBEXResponse;
             responseRecordManyCompliance = responseMsg.GetRecord(0) as OperationResponseRecord;
@@ -592,24 +590,24 @@ namespace FENROBEX.CommonReport
             {
                 return TaskStateCode.Stopped;
             }
-            else if (responseRecordManyCompliance.Status == ResponseStateCode.ObjectNotExist)
+            else if (responseRecordManyCompliance.Status == PQZStatus.UKNOWN_OBJECT_ID)
             {
                 return TaskStateCode.ObjectNotExistOnServerError;
             }
-            else if (responseRecordManyCompliance.Status == ResponseStateCode.NoDataAvailble)
+            else if (responseRecordManyCompliance.Status == PQZStatus.NO_DATA)
             {
                 return TaskStateCode.NoDataAvailbleForSpecifiedTimeError;
             }
-            else if (responseRecordManyCompliance.Status == ResponseStateCode.ServerLicenseError)
+            else if (responseRecordManyCompliance.Status == PQZStatus.LICENSE_NOT_SUPPORT_REQUEST)
             {
                 return TaskStateCode.ServerLicenseError;
             }
-            else if (responseRecordManyCompliance.Status == ResponseStateCode.UnhandeledError)
+            else if (responseRecordManyCompliance.Status == PQZStatus.UNEXPECTED)
             {
                 return TaskStateCode.ComponentUnhandeledError;
             }
 
-            return TaskStateCode.Done;
+            return TaskStateCode.FinishedSuccessfully;
         }
 
         protected virtual MasterReportBase HandleMasterReport(PQZTimeSpan clientUTCOffset, string complianceTypeStr, string[] confVals, ComplianceParametersSelection complianceParametersSelection, ComplianceSummary complianceSummaryAllTimeRangeMain, string componentVirualName, string feederName, string componentUnitType, string userImageURL)

@@ -103,7 +103,7 @@ namespace FENROBEX.CommonReport
                 //Task trigger type
                 byte extractedTriggerType = 0;
                 var taskType = TaskTriggerType.Time;
-                if (confAndValContainer.TryGetConfigurationValue<byte>(StandardConfigurationEnum.INT_TASK_TRIGGER_TYPE, out extractedTriggerType))
+                if (confAndValContainer.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, out extractedTriggerType))
                 {
                     // The raw byte is cast without a range check. A value that matches no member
                     // simply matches neither branch that follows.
@@ -122,7 +122,7 @@ namespace FENROBEX.CommonReport
                             //get start only or not flag from configuration
                             StartEventTriggerType startEvLimit = StartEventTriggerType.End;
                             byte startEventLimit;
-                            if (confAndValContainer.TryGetConfigurationValue<byte>(StandardConfigurationEnum.START_EVENT_TRIGGER_TYPE, out startEventLimit))
+                            if (confAndValContainer.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_START_EVENT_TRIGGER_TYPE, out startEventLimit))
                                 startEvLimit = (StartEventTriggerType)startEventLimit;
                             // Skips when the edge does not match: a Start setting with a non-start
                             // event, or an End setting with a start event. The state is Skipped
@@ -132,7 +132,7 @@ namespace FENROBEX.CommonReport
                             {
                                 String errMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedsuccessfully", "Task finished successfully");
                                 _taskState.Progress = 100;
-                                HandleEngineStateChange(TaskStateCode.Skipped, errMessage);
+                                HandleEngineStateChange(TaskStateCode.SkipTaskResult, errMessage);
                                 return;
                             }
                         }
@@ -144,7 +144,7 @@ namespace FENROBEX.CommonReport
                 // Unlike the earlier lookup, this read has no fallback, so a missing trigger type
                 // throws into the outer catch.
                 triggerType = (TaskTriggerType)confAndValContainer.GetConfigurationValue<byte>(
-                    StandardConfigurationEnum.INT_TASK_TRIGGER_TYPE);
+                    StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE);
                 // The flag is read from BOOL_LOCATION_NOT_SET. It is later sent to the server
                 // under that same key and passed on as the e-mail and SMS flag.
                 confAndValContainer.TryGetConfigurationValue<bool>(StandardConfigurationEnum.BOOL_LOCATION_NOT_SET, out createEmailAndSMS);
@@ -169,7 +169,7 @@ namespace FENROBEX.CommonReport
                 }
 
                 //Time Range
-                base.ReadStartEndTimeFromTriggerConfigurations(triggerType, confAndValContainer, taskTrigger, ref taskStartTime, ref taskEndTime);
+                base.ReadStartEndTimeFromTriggerConfigurations(triggerType, confAndValContainer, taskTrigger, out taskStartTime, out taskEndTime);
                 String reportFormatXML = confAndValContainer.GetConfigurationValue<String>(
                                         StandardConfigurationEnum.STR_DEFINITIONS_CONTAINER_XML);
                 // The start and end ticks come from the trigger settings. They replace the
@@ -226,7 +226,7 @@ namespace FENROBEX.CommonReport
                 string task_selected_language = string.Empty;
                 // If the language key is missing, the out value is null and the Equals calls below
                 // throw. That leads to the failure path.
-                confAndValContainer.TryGetConfigurationValue<String>(StandardConfigurationEnum.INT_SELECTED_LANGUAGE, out task_selected_language);
+                confAndValContainer.TryGetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_LANGUAGE, out task_selected_language);
                 base.InitializeLanguageManager(task_selected_language);
                 // Only these three culture names switch to the general font. All other languages
                 // use the report default.
@@ -246,7 +246,7 @@ namespace FENROBEX.CommonReport
                 // BOOL_FTP_ENABLED being present instead.
                 uint outputFileDestination = confAndValContainer.GetConfigurationValue<uint>(StandardConfigurationEnum.STD_OUTPUT_LOCATION); //0 local , 1 remote, 2 local + remote
 
-                String ftpDestinationPath = confAndValContainer.GetConfigurationValue<String>(StandardConfigurationEnum.STD_OUTPUT_FTP_DESTINATION_PATH);
+                String ftpDestinationPath = confAndValContainer.GetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_FTP_PATH);
                 bool showLandscapeReport;
                 // The default is landscape when the setting is missing.
                 if (!confAndValContainer.TryGetConfigurationValue<bool>(StandardConfigurationEnum.LANDSCAPE, out showLandscapeReport))
@@ -254,7 +254,7 @@ namespace FENROBEX.CommonReport
                     showLandscapeReport = true;
                 }
 
-                var showSummaryInLandScape = new CustomConfiguration("TASK_CREATE_COMPLIANCE_SUMMARY_IN_LANDSCAPE", FENROBEXType.Boolean);
+                var showSummaryInLandScape = new CustomConfiguration("TASK_CREATE_COMPLIANCE_SUMMARY_IN_LANDSCAPE", FENROBEXType.BOOL);
                 bool createComplianceLandscape = false;
 
                 // When the compliance summary is requested in landscape, the general landscape
@@ -276,7 +276,7 @@ namespace FENROBEX.CommonReport
                 bool compareCmp = true;
                 // This defaults to true, so filtering to the selected component applies unless it
                 // is turned off.
-                if (!confAndValContainer.TryGetConfigurationValue<bool>(new CustomConfiguration(CustomConfigurationEnum.COMPARE_CMP.ToString(), FENROBEXType.Boolean), out compareCmp))
+                if (!confAndValContainer.TryGetConfigurationValue<bool>(new CustomConfiguration(CustomConfigurationEnum.COMPARE_CMP.ToString(), FENROBEXType.BOOL), out compareCmp))
                     compareCmp = true;
 
                 selectedCompID = Guid.Empty;
@@ -362,18 +362,18 @@ namespace FENROBEX.CommonReport
                 // reused.
                 configurationParameterAndValueContainer = new ConfigurationParameterAndValueContainer();
                 //
-                var startStamp = new FENROBEXValue<PQZDateTime>(startSelectedEvent, FENROBEXType.Timestamp);
+                var startStamp = new FENROBEXValue<PQZDateTime>(startSelectedEvent, FENROBEXType.TIMESTAMP);
                 {
                     var startDate_conf_to_srv_request = new ConfigurationParameterAndValue(
-                            StandardConfigurationEnum.INT_DATE_TIME_RANGE_START,
+                            StandardConfigurationEnum.STD_COMPLIANCE_START_TIME,
                             startStamp);
                     configurationParameterAndValueContainer.Add(startDate_conf_to_srv_request);
                 }
                 //
-                var endStamp = new FENROBEXValue<PQZDateTime>(endSelectedEvent, FENROBEXType.Timestamp);
+                var endStamp = new FENROBEXValue<PQZDateTime>(endSelectedEvent, FENROBEXType.TIMESTAMP);
                 {
                     var endDate_conf_to_srv_request = new ConfigurationParameterAndValue(
-                            StandardConfigurationEnum.INT_DATE_TIME_RANGE_END,
+                            StandardConfigurationEnum.STD_COMPLIANCE_END_TIME,
                             endStamp);
                     configurationParameterAndValueContainer.Add(endDate_conf_to_srv_request);
                 }
@@ -462,18 +462,18 @@ namespace FENROBEX.CommonReport
                                         {
                                             HandleEngineStateChange(complianceSummaryReportTaskResult, "System failure while computing compliance");
                                         }
-                                        if (complianceSummaryReportTaskResult == TaskStateCode.TimeRangeInvalid) //
+                                        if (complianceSummaryReportTaskResult == TaskStateCode.TimeRangeIsTooLongForReport) //
                                         {
                                             // A range that is too long stops the whole task at
                                             // once. Other results let the loop go on.
                                             HandleEngineStateChange(complianceSummaryReportTaskResult, "Time range is too long for report");
                                             return;
                                         }
-                                        if (complianceSummaryReportTaskResult == TaskStateCode.NoDataFoundInTimeRange) //
+                                        if (complianceSummaryReportTaskResult == TaskStateCode.FeederNotHaveNetwork) //
                                         {
                                             HandleEngineStateChange(complianceSummaryReportTaskResult, "Selected feeder does not have network");
                                         }
-                                        if (complianceSummaryReportTaskResult != TaskStateCode.Completed)
+                                        if (complianceSummaryReportTaskResult != TaskStateCode.FinishedSuccessfully)
                                         {
                                             // _taskState.Description holds the message set by
                                             // HandleEngineStateChange above, so the error keeps
@@ -497,7 +497,7 @@ namespace FENROBEX.CommonReport
                                 // This re-reads the landscape summary flag. Here it defaults to
                                 // true, while earlier it defaulted to false, and it is passed as
                                 // the landscape argument for the combined report.
-                                var showSumaryInLandScape = new CustomConfiguration("TASK_CREATE_COMPLIANCE_SUMMARY_IN_LANDSCAPE", FENROBEXType.Boolean);
+                                var showSumaryInLandScape = new CustomConfiguration("TASK_CREATE_COMPLIANCE_SUMMARY_IN_LANDSCAPE", FENROBEXType.BOOL);
                                 bool showLandscapeReport__ = true;
                                 if (!confAndValContainer.TryGetConfigurationValue<bool>(showSumaryInLandScape, out showLandscapeReport__))
                                 {
@@ -519,12 +519,12 @@ namespace FENROBEX.CommonReport
                                 {
                                     HandleEngineStateChange(complianceSummaryReportTaskResult, "System failure while computing compliance");
                                 }
-                                if (complianceSummaryReportTaskResult == TaskStateCode.TimeRangeInvalid) //
+                                if (complianceSummaryReportTaskResult == TaskStateCode.TimeRangeIsTooLongForReport) //
                                 {
                                     HandleEngineStateChange(complianceSummaryReportTaskResult, "Time range is too long for report");
                                     return;
                                 }
-                                if (complianceSummaryReportTaskResult == TaskStateCode.NoDataFoundInTimeRange) //
+                                if (complianceSummaryReportTaskResult == TaskStateCode.FeederNotHaveNetwork) //
                                 {
                                     HandleEngineStateChange(complianceSummaryReportTaskResult, "Selected feeder does not have network");
                                 }
@@ -585,16 +585,16 @@ namespace FENROBEX.CommonReport
                                     {
                                         HandleEngineStateChange(complianceSummaryReportTaskResult, "System failure while computing compliance");
                                     }
-                                    if (complianceSummaryReportTaskResult == TaskStateCode.TimeRangeInvalid) //
+                                    if (complianceSummaryReportTaskResult == TaskStateCode.TimeRangeIsTooLongForReport) //
                                     {
                                         HandleEngineStateChange(complianceSummaryReportTaskResult, "Time range is too long for report");
                                         return;
                                     }
-                                    if (complianceSummaryReportTaskResult == TaskStateCode.NoDataFoundInTimeRange) //
+                                    if (complianceSummaryReportTaskResult == TaskStateCode.FeederNotHaveNetwork) //
                                     {
                                         HandleEngineStateChange(complianceSummaryReportTaskResult, "Selected feeder does not have network");
                                     }
-                                    if (complianceSummaryReportTaskResult != TaskStateCode.Completed)
+                                    if (complianceSummaryReportTaskResult != TaskStateCode.FinishedSuccessfully)
                                     {
                                         errors.Add(Tuple.Create(keycomponentsFeeders, feederID, _taskState.Description));
                                     }
@@ -683,20 +683,20 @@ namespace FENROBEX.CommonReport
                                     // start plus the pre-event margin.
                                     if (startTimeTicks >= endTimeTicks) endTimeTicks = startTimeTicks + eventOnlyOutputRecordsTypeData.PreEventMarginPQZTicks;
 
-                                    startStamp = new FENROBEXValue<PQZDateTime>(new PQZDateTime(startTimeTicks), FENROBEXType.Timestamp);
+                                    startStamp = new FENROBEXValue<PQZDateTime>(new PQZDateTime(startTimeTicks), FENROBEXType.TIMESTAMP);
                                     {
                                         var startDate_conf_to_srv_request = new ConfigurationParameterAndValue(
-                                                StandardConfigurationEnum.INT_DATE_TIME_RANGE_START,
+                                                StandardConfigurationEnum.STD_COMPLIANCE_START_TIME,
                                                 startStamp);
                                         // The start and end entries are added again for each
                                         // event. Unlike the feeder id, the old entries are not
                                         // removed first.
                                         configurationParameterAndValueContainer.Add(startDate_conf_to_srv_request);
                                     }
-                                    endStamp = new FENROBEXValue<PQZDateTime>(new PQZDateTime(endTimeTicks), FENROBEXType.Timestamp);
+                                    endStamp = new FENROBEXValue<PQZDateTime>(new PQZDateTime(endTimeTicks), FENROBEXType.TIMESTAMP);
                                     {
                                         var endDate_conf_to_srv_request = new ConfigurationParameterAndValue(
-                                                StandardConfigurationEnum.INT_DATE_TIME_RANGE_END,
+                                                StandardConfigurationEnum.STD_COMPLIANCE_END_TIME,
                                                 endStamp);
                                         configurationParameterAndValueContainer.Add(endDate_conf_to_srv_request);
                                     }
@@ -754,10 +754,10 @@ namespace FENROBEX.CommonReport
                                                 case (TaskStateCode.Error):
                                                     message = "System failure while computing compliance";
                                                     break;
-                                                case (TaskStateCode.TimeRangeInvalid):
+                                                case (TaskStateCode.TimeRangeIsTooLongForReport):
                                                     message = "Time range is too long for report";
                                                     break;
-                                                case (TaskStateCode.NoDataFoundInTimeRange):
+                                                case (TaskStateCode.FeederNotHaveNetwork):
                                                     message = "Selected feeder does not have network";
                                                     break;
                                             }
@@ -768,15 +768,15 @@ namespace FENROBEX.CommonReport
                                             if (!string.IsNullOrEmpty(message))
                                             {
                                                 _taskState.Progress = 100;
-                                                HandleEngineStateChange(TaskStateCode.Failed, message);
+                                                HandleEngineStateChange(TaskStateCode.FinishedWithErrors, message);
                                                 return;
                                             }
 
-                                            if (complianceSummaryReportTaskResult != TaskStateCode.Completed)
+                                            if (complianceSummaryReportTaskResult != TaskStateCode.FinishedSuccessfully)
                                             {
                                                 errors.Add(Tuple.Create(componentKey, feederID, _taskState.Description));
                                             }
-                                            if (complianceSummaryReportTaskResult == TaskStateCode.Completed)
+                                            if (complianceSummaryReportTaskResult == TaskStateCode.FinishedSuccessfully)
                                             {
                                                 if (complianceSummariesPerComponent.Count > 0)
                                                 {
@@ -838,7 +838,7 @@ namespace FENROBEX.CommonReport
                     // new Guid throws on a malformed id. Inside this try block, that marks the
                     // whole task as failed even after the reports were built.
                     Guid triggeringComponentGuid = new Guid(triggeringEventComponentID);
-                    base.GetEventBySystemIndex(triggeringComponentGuid, triggeringEventSystemIndex, ref selectedEvents, ref taskGuersSubject);
+                    base.GetEventBySystemIndex(triggeringComponentGuid, triggeringEventSystemIndex, out selectedEvents, out taskGuersSubject);
                     if (selectedEvents != null && selectedEvents.Count > 0)
                     {
                         triggeringEvent = selectedEvents.First();
@@ -854,12 +854,12 @@ namespace FENROBEX.CommonReport
                 // and sends no notice.
                 _taskState.Progress = 100;
                 HandleEngineStateChange(
-                       TaskStateCode.Failed,
+                       TaskStateCode.FinishedWithErrors,
                        "Error with task configurations or with compliance engine. Ex: " + e.Message);
                 return;
             }
 
-            TaskStateCode resultCode = TaskStateCode.Completed;
+            TaskStateCode resultCode = TaskStateCode.FinishedSuccessfully;
             _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedsuccessfully", "Task finished successfully");
             _taskState.Progress = 100;
 
@@ -867,7 +867,7 @@ namespace FENROBEX.CommonReport
             // added to the description as a localized feeder label, the index and the message.
             if (errors.Count != 0)
             {
-                resultCode = TaskStateCode.Failed;
+                resultCode = TaskStateCode.FinishedWithErrors;
                 _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskHadErrors", "Task finished with errors");
                 foreach (var tuple in errors)
                 {
@@ -922,7 +922,7 @@ namespace FENROBEX.CommonReport
 
                 if (complianceNames.Count > 0)
                 {
-                    base.GetEmailSMSNotificationMessageForEachComponent(complianceNames, _taskName, GetReportVersion(), triggerType, _taskState.Description, TASK_GROUP, ReportName, ref emailSubjectPQZ, ref emaiLSMS,
+                    base.GetEmailSMSNotificationMessageForEachComponent(complianceNames, _taskName, GetReportVersion(), triggerType, _taskState.Description, TASK_GROUP, ReportName, out emailSubjectPQZ, out emaiLSMS,
                            triggeringEvent, taskGuersSubject, timeOffset);
                 }
             }
@@ -933,7 +933,7 @@ namespace FENROBEX.CommonReport
                 {
                     eventsNames.Add(nameFile.Value.Item1);
                 }
-                base.GetEmailSMSNotificationMessage(eventsNames, _taskName, GetReportVersion(), triggerType, _taskState.Description, TASK_GROUP, ReportName, ref emailSubjectPQZ, ref emaiLSMS,
+                base.GetEmailSMSNotificationMessage(eventsNames, _taskName, GetReportVersion(), triggerType, _taskState.Description, TASK_GROUP, ReportName, out emailSubjectPQZ, out emaiLSMS,
                        triggeringEvent, taskGuersSubject, timeOffset);
             }
 

@@ -15,18 +15,11 @@ using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.Reports.Enums;
-using FENROBEX.Data.RulesSettings;
 using FENROBEX.Data.Tasks.Enums;
 using FENROBEX.Data.Tasks;
-using FENROBEX.Data.ApplicationData.Enums;
-using FENROBEX.Data.ApplicationData;
 using FENROBEX.PowerQuality;
 using FENROBEX.PowerQuality.Enums;
-using FENROBEX.PowerQuality.Graph.Compliance;
 using FENROBEX.PowerQuality.Results;
-using FENROBEX.CommonTask.PowerQuality.Graph;
-using FENROBEX.CommonTask.PowerQuality.Report;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -35,8 +28,6 @@ using System.Drawing;
 using System.Linq;
 using DevExpress.XtraReports.UI;
 using DevExpress.XtraPrinting;
-using FENROBEX.Common.ExtensionMethods.TelroLor;
-using FENROBEX.Data.Copies.CustomCopies.CommonReport.BaseReportTask;
 
 namespace FENROBEX.CommonReport
 {
@@ -92,13 +83,13 @@ namespace FENROBEX.CommonReport
 					if (complianceSummaryRecord.OperationConfigurationResult.TryGetConfigurationValue(StandardConfigurationEnum.COMPLIANCE_CALCULATION_INFORMATION, out additionalConf))
 						additionalReportInfo = ComplianceAdditionalConfUtility.ParseReportAdditionalInfoString(additionalConf);
 
-                    if (chartAndInfoDataTaskState != TaskStateCode.COMPLETED)
+                    if (chartAndInfoDataTaskState != TaskStateCode.FinishedSuccessfully)
 						return chartAndInfoDataTaskState;
 
 					// A main-signal violation whose results are based on nominal values still
 					// counts as a usable summary. Any other status stops the whole build with
 					// FAILED.
-					if (complianceSummaryRecord.Status == PQZStatus.Success || complianceSummaryRecord.Status == PQZStatus.WARN_MAIN_SIGNAL_VIOLATION_WITH_RESULTS_BASED_ON_NOMINAL)
+					if (complianceSummaryRecord.Status == PQZStatus.OK || complianceSummaryRecord.Status == PQZStatus.WARN_MAIN_SIGNAL_VIOLATION_WITH_RESULTS_BASED_ON_NOMINAL)
 					{
 						ComplianceSummary complianceSummary = null;
 						List<ComplianceSummary> complianceSummaryArray = new List<ComplianceSummary>();
@@ -147,10 +138,10 @@ namespace FENROBEX.CommonReport
 						// Cancellation is checked only after each measurement point finishes, so a
 						// running request is not interrupted.
 						if (_stopTask)
-							return TaskStateCode.CANCELED;
+							return TaskStateCode.Cancelled;
 					}
 					else
-						return TaskStateCode.FAILED;
+						return TaskStateCode.FinishedWithErrors;
 				}
 			}
 
@@ -164,7 +155,7 @@ namespace FENROBEX.CommonReport
             catch
             {
             }
-			return TaskStateCode.COMPLETED;
+			return TaskStateCode.FinishedSuccessfully;
 		}
 
 		/// <summary>
@@ -243,7 +234,7 @@ namespace FENROBEX.CommonReport
 						_customCultureName = customCultureName;
 					LocalizationSettings.Instance.TimeFormatProvider = new CustomCultureDateTimeFormat(_customCultureName);
 				}
-				if (_dateTimeFormatMode == DateTimeFormatMode.MANUAL)
+				if (_dateTimeFormatMode == DateTimeFormatMode.Manual)
 				{
 					_dateOrderType = (DateOrderEnum)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.CLIENT_COPY_SETTINGS_DATE_ORDER);
 					_timeFormatMode = (TimeFormatEnum)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.CLIENT_COPY_SETTINGS_TIME_FORMAT);
@@ -271,7 +262,7 @@ namespace FENROBEX.CommonReport
 		/// </summary>
 		public DataTable BuildDataTable(long prmStartTime, long prmEndTime, PQZTimeSpan GMTOffset, FENROBEXResponse resComplianceData, ComplianceRegularPrmData complianceRegularPrmData, string unitType, ICollection<MeasurementParameterBase> msrPrmSet, bool isCapInd, List<uint> flaggedEvents, out List<Color> colorList, out List<string> msrPrmGroupNameList, out float minDataValue, out float maxDataValue, out float maxValue, out bool hasFlagedData, bool isShowHarmonicNum = false)
 		{
-			MeasurementParameterAndValues measurementParmValues = new MeasurementParameterAndValues(); ;
+			MeasurementParameterAndValues measurementParmValues = null; ;
 			DataTable dataTable = null;
 			List<MeasurementParameterBase> msrPrmList;
 			msrPrmList = msrPrmSet.ToList();
@@ -429,7 +420,7 @@ namespace FENROBEX.CommonReport
 			foreach (FENROBEXRecordBase rec in resComplianceScatterData.GetRecords())
 			{
 				BaseDataRecord dataRecord = rec as BaseDataRecord;
-				MeasurementParameterAndValues paramValues = new MeasurementParameterAndValues(), paramXValues = new MeasurementParameterAndValues();
+				MeasurementParameterAndValues paramValues = null, paramXValues = null;
 
 				if (prmStartTime <= dataRecord.StartTime.AddSeconds(4).TicksTelroLor && dataRecord.StartTime.AddSeconds(-4).TicksTelroLor < prmStartTime
 					&& dataRecord.MeasurementContainer.TryGetValue(complianceMsrPrmAxisX, out paramXValues) && dataRecord.MeasurementContainer.TryGetValue(complianceMsrPrmAxisY, out paramValues))

@@ -8,6 +8,8 @@ using FENROBEX.CommonReport.Output;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations;
+using FENROBEX.Data.Configurations.SystemElectricalMapping;
+using FENROBEX.Data.Tasks.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.PowerQuality.Enums;
 using System.Linq;
@@ -212,7 +214,7 @@ namespace FENROBEX.CommonReport
             // Only sets a flag. Work already in progress keeps running until the flag is checked,
             // for example at the end of RunTaskOnComponent.
             _stopTask = true;
-            return new OperationStatus(String.Empty, OperationCode.OK);
+            return new OperationStatus(String.Empty, OperationCode.Successfull);
         }
 
         public IOperationStatus Suspend()
@@ -227,7 +229,7 @@ namespace FENROBEX.CommonReport
 
         public IOperationStatus Validate(string xmlConfiguration)
         {
-            return new OperationStatus(String.Empty, OperationCode.OK);
+            return new OperationStatus(String.Empty, OperationCode.Successfull);
         }
 
         public IOperationStatus Notify(string request)
@@ -341,6 +343,20 @@ namespace FENROBEX.CommonReport
 
         protected override void GetEventsParametersFromConfigurations(ConfigurationParameterAndValueContainer taskConfiguration, out Dictionary<ResolutionTypeData,
             HashSet<MeasurementParameterBase>> highResParameters, out HashSet<MeasurementParameterBase> waveformResParameters, out ResolutionTypeData? waveformResParametersType)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Report tasks take their parameters and networks from the compliance definitions the
+        /// server returns, not from the task configuration, so the export-data lookups are not used.
+        /// </summary>
+        protected override HashSet<MeasurementParameterBase> GetTaskParametersFromConfigurations(TaskTriggerType triggerType, ConfigurationParameterAndValueContainer taskConfiguration)
+        {
+            throw new NotImplementedException();
+        }
+
+        protected override Dictionary<Guid, SystemElectricalMappingByTime> GetElectricalMapFromServer(long startTime, long endTime, IEnumerable<Guid> comps)
         {
             throw new NotImplementedException();
         }
@@ -566,20 +582,20 @@ namespace FENROBEX.CommonReport
             , long? eventid, bool isBuildReportForEachEvaluation, ComplianceData complianceData, ref Dictionary<Guid, Tuple<string, List<string>>> outputFiles)
         {
             double calcComplanceProgrssPercent = CALC_COMPLIANCE_PERCENT; //In percents out of single component
-            PQZDateTime startTimeDateTime = configurationRequest.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.TaskInStartTime);
+            PQZDateTime startTimeDateTime = configurationRequest.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.STD_COMPLIANCE_START_TIME);
 
             OperationResponseRecord opResponseRecord;
             // Any state other than Running from the compliance request is handed back to the
             // caller unchanged.
             TaskStateCode complianceRequestStatus = RequestComplianceData(componentPhysicalName, configurationRequest, OperationType.CalcCompliance, out opResponseRecord);
-            if (complianceRequestStatus != TaskStateCode.Running)
+            if (complianceRequestStatus != TaskStateCode.FinishedSuccessfully)
             {
                 return complianceRequestStatus;
             }
 
             // Status code 601 is accepted as well as Success and goes down the same report path.
             // Any other status fails the component.
-            if (opResponseRecord.Status == PQZStatus.Success || (int)opResponseRecord.Status == 601)
+            if (opResponseRecord.Status == PQZStatus.OK || (int)opResponseRecord.Status == 601)
             {
                 ComplianceSummary complianceSummary = null;
                 List<ComplianceSummary> reportSummaryList = new List<ComplianceSummary>();
@@ -628,7 +644,7 @@ namespace FENROBEX.CommonReport
                             , eventid, singleCompProgressOutOfTotal, startTimeDateTime, responseGuiProperties, reportSummaryList, complianceData, ref outputFiles);
 
                     // Running means continue. Any other state ends this component early.
-                    if (retStatus != TaskStateCode.Running)
+                    if (retStatus != TaskStateCode.FinishedSuccessfully)
                     {
                         return retStatus;
                     }
@@ -661,7 +677,7 @@ namespace FENROBEX.CommonReport
                         , componentPhysicalName, complianceTypeStr, eventid, singleCompProgressOutOfTotal
                         , startTimeDateTime, responseGuiProperties, reportSummaryList, complianceData, ref outputFiles);
 
-                    if (retStatus != TaskStateCode.Running)
+                    if (retStatus != TaskStateCode.FinishedSuccessfully)
                     {
                         return retStatus;
                     }
@@ -684,7 +700,7 @@ namespace FENROBEX.CommonReport
                             , componentPhysicalName, complianceTypeStr, eventid, singleCompProgressOutOfTotal
                             , startTimeDateTime, responseGuiProperties, new List<ComplianceSummary> { reportSummary }, complianceData, ref outputFiles);
 
-                        if (retStatus != TaskStateCode.Running)
+                        if (retStatus != TaskStateCode.FinishedSuccessfully)
                         {
                             return retStatus;
                         }
@@ -697,11 +713,11 @@ namespace FENROBEX.CommonReport
                     return TaskStateCode.Cancelled;
                 }
 
-                return TaskStateCode.Running;
+                return TaskStateCode.FinishedSuccessfully;
             }
             else
             {
-                return TaskStateCode.Failed;
+                return TaskStateCode.FinishedWithErrors;
             }
         }
     }

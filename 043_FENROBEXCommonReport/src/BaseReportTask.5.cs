@@ -3,44 +3,31 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using FENROBEX.PQZxml;
-using FENROBEX.Data.Rules.Enums;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.AddOn.Views.Tasks;
-using FENROBEX.Data.Tasks.Sender;
-using FENROBEX.Data.RecordsContainer.Records.Enums;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Data.Exeptions;
 using MathNet.Symbolics;
 using DevExpress.XtraReports.UI;
 using DevExpress.XtraCharts;
 using DevExpress.XtraPrinting;
-using DevExpress.XtraReports.Parameters;
-using Expression = MathNet.Symbolics.SymbolicExpression;
-using FENROBEX.Data.Alerts;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Tasks;
 using TelroLor;
-using FENROBEX.Data.FieldsAndLimits;
-using FENROBEX.Data.Rules.Measurements;
 using FENROBEX.PowerQuality;
 using FENROBEX.PowerQuality.AdditionalInfo;
-using FENROBEX.PowerQuality.Configurations;
 using FENROBEX.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.PowerQuality.Rules;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.PowerQuality.Limits;
 using FENROBEX.CommonReport.Output;
 using FENROBEX.CommonReport.Enums;
 using DevExpress.XtraRichEdit;
-using DevExpress.XtraRichEdit.Model;
 using DevExpress.XtraRichEdit.API.Native;
-using DevExpress.XtraRichEdit.Export.Native;
 using System.Drawing.Imaging;
 using FENROBEX.CommonTask;
 using FENROBEX.Data.PowerQuality.Enums;
@@ -163,7 +150,7 @@ namespace FENROBEX.CommonReport
             // the next data request, report build or file export.
             if (_stopTask)
             {
-                return TaskStateCode.CanceledOperation;
+                return TaskStateCode.Cancelled;
             }
             FENROBEXResponse wfGraphResponseMain;
             Dictionary<string, FENROBEXResponse> prmCodeToChartsInfoResponseMap;
@@ -223,7 +210,7 @@ namespace FENROBEX.CommonReport
 
             if (_stopTask)
             {
-                return TaskStateCode.CanceledOperation;
+                return TaskStateCode.Cancelled;
             }
 
             // Report names come from the component and feeder configuration; virtualName appears
@@ -237,7 +224,7 @@ namespace FENROBEX.CommonReport
             // build and export steps.
             if (_taskState.Progress >= 90)
             {
-                this.HandleEngineStateChange(TaskStateCode.RunningOperation, "Build PQ Report");
+                this.HandleEngineStateChange(TaskStateCode.CreateLayout, "Build PQ Report");
             }
             this.HanldeEngineProgressChange(singleCompProgressOutOfTotal, 5);
 
@@ -247,7 +234,7 @@ namespace FENROBEX.CommonReport
 
             if (_stopTask)
             {
-                return TaskStateCode.CanceledOperation;
+                return TaskStateCode.Cancelled;
             }
 
             List<ComplianceBaseParamSummary> paramsOfChartsAddedForBuildReport = new List<ComplianceBaseParamSummary>();
@@ -283,7 +270,7 @@ namespace FENROBEX.CommonReport
 
             if (_stopTask)
             {
-                return TaskStateCode.CanceledOperation;
+                return TaskStateCode.Cancelled;
             }
 
                 PQZTimeSpan fileNameUtcOffset = clientUTCOffset;
@@ -330,11 +317,11 @@ namespace FENROBEX.CommonReport
 
             if (_stopTask)
             {
-                return TaskStateCode.CanceledOperation;
+                return TaskStateCode.Cancelled;
             }
 
             this.HanldeEngineProgressChange(singleCompProgressOutOfTotal, 10);
-            return TaskStateCode.Success;
+            return TaskStateCode.FinishedSuccessfully;
 
 
         }
@@ -363,7 +350,7 @@ namespace FENROBEX.CommonReport
 
             if (compFeederToComplianceSummary == null || compFeederToComplianceSummary.Keys == null || compFeederToComplianceSummary.Keys.Count == 0)
             {
-                return TaskStateCode.ValidationFailed;
+                return TaskStateCode.Error;
             }
 
             string uniqueName;
@@ -403,7 +390,7 @@ namespace FENROBEX.CommonReport
             }
             if (_stopTask)
             {
-                return TaskStateCode.CanceledOperation;
+                return TaskStateCode.Cancelled;
             }
 
 
@@ -431,7 +418,7 @@ namespace FENROBEX.CommonReport
 
             if (_taskState.Progress >= 90)
             {
-                this.HandleEngineStateChange(TaskStateCode.RunningOperation, "Build PQ Report");
+                this.HandleEngineStateChange(TaskStateCode.CreateLayout, "Build PQ Report");
             }
             this.HanldeEngineProgressChange(singleCompProgressOutOfTotal, 5);
 
@@ -441,7 +428,7 @@ namespace FENROBEX.CommonReport
 
             if (_stopTask)
             {
-                return TaskStateCode.CanceledOperation;
+                return TaskStateCode.Cancelled;
             }
 
             List<ComplianceBaseParamSummary> paramsOfChartsAddedForBuildReport = new List<ComplianceBaseParamSummary>();
@@ -478,7 +465,7 @@ namespace FENROBEX.CommonReport
 
             if (_stopTask)
             {
-                return TaskStateCode.CanceledOperation;
+                return TaskStateCode.Cancelled;
             }
 
 
@@ -528,11 +515,11 @@ namespace FENROBEX.CommonReport
 
             if (_stopTask)
             {
-                return TaskStateCode.CanceledOperation;
+                return TaskStateCode.Cancelled;
             }
 
             this.HanldeEngineProgressChange(singleCompProgressOutOfTotal, 10);
-            return TaskStateCode.Success;
+            return TaskStateCode.FinishedSuccessfully;
         }
 
 
@@ -592,24 +579,24 @@ namespace FENROBEX.CommonReport
 
 
 
-            StandardConfiguration evaluateStartTermField = new StandardConfiguration(StandardConfigurationEnum.EVALUATIONPERIOD_STARTTERM, FENROBEXType.DateTime);
+            StandardConfiguration evaluateStartTermField = new StandardConfiguration(StandardConfigurationEnum.EVALUATIONPERIOD_STARTTERM, FENROBEXType.PQZTIME);
             // Existing start and end terms are removed before the new ones are added so the
             // request carries a single value of each.
             configurationRequest.Remove(evaluateStartTermField);
-            FENROBEXValue<PQZDateTime> startBatchTimeVal = new FENROBEXValue<PQZDateTime>(startBatchTime, FENROBEXType.DateTime);
+            FENROBEXValue<PQZDateTime> startBatchTimeVal = new FENROBEXValue<PQZDateTime>(startBatchTime, FENROBEXType.PQZTIME);
             var startBatchTimeAndVal = new ConfigurationParameterAndValue(StandardConfigurationEnum.EVALUATIONPERIOD_STARTTERM, startBatchTimeVal);
             configurationRequest.Add(startBatchTimeAndVal);
 
-            StandardConfiguration evaluateEndTermField = new StandardConfiguration(StandardConfigurationEnum.EVALUATIONPERIOD_ENDTERM, FENROBEXType.DateTime);
+            StandardConfiguration evaluateEndTermField = new StandardConfiguration(StandardConfigurationEnum.EVALUATIONPERIOD_ENDTERM, FENROBEXType.PQZTIME);
             configurationRequest.Remove(evaluateEndTermField);
-            FENROBEXValue<PQZDateTime> endBatchTimeVal = new FENROBEXValue<PQZDateTime>(endBatchTime, FENROBEXType.DateTime);
+            FENROBEXValue<PQZDateTime> endBatchTimeVal = new FENROBEXValue<PQZDateTime>(endBatchTime, FENROBEXType.PQZTIME);
             var endBatchTimeAndVal = new ConfigurationParameterAndValue(StandardConfigurationEnum.EVALUATIONPERIOD_ENDTERM, endBatchTimeVal);
             configurationRequest.Add(endBatchTimeAndVal);
 
 
             //4.1.36 #758 
-            CustomConfiguration createCompSumInLandscapeField = new CustomConfiguration("TASK_CREATE_COMPLIANCE_SUMMARY_IN_LANDSCAPE", FENROBEXType.Boolean);
-            StandardConfiguration includeAllComponentsConclusionsConfig = new StandardConfiguration(StandardConfigurationEnum.INCLUDE_ALL_COMPONENTS_CONCLUSIONS, FENROBEXType.Boolean);
+            CustomConfiguration createCompSumInLandscapeField = new CustomConfiguration("TASK_CREATE_COMPLIANCE_SUMMARY_IN_LANDSCAPE", FENROBEXType.BOOL);
+            StandardConfiguration includeAllComponentsConclusionsConfig = new StandardConfiguration(StandardConfigurationEnum.INCLUDE_ALL_COMPONENTS_CONCLUSIONS, FENROBEXType.BOOL);
             if (configurationRequest.TryGetConfigurationValue<bool>(createCompSumInLandscapeField, out bool isInLandscape))
             {
                 // A landscape summary forces the all-components conclusions setting to false, but
@@ -623,10 +610,10 @@ namespace FENROBEX.CommonReport
 
 
             OperationRequestRecord complianceGetReportRecord = new OperationRequestRecord(componentPhysicalName, OperationType.GetCompliance, configurationRequest);
-            FENROBEXRequest complianceGetReportRequest = new FENROBEXRequest(Guid.NewGuid());
+            FENROBEXRequest complianceGetReportRequest = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
             complianceGetReportRequest.AddRecord(complianceGetReportRecord);
 
-            string xmlRequestForReport = PQZxmlWriter.WriteMessage(complianceGetReportRequest);
+            string xmlRequestForReport = PQZxmlWriter.WriteMessage(complianceGetReportRequest, true);
             string xmlResponseForReport = _xmlRequest(xmlRequestForReport);
             // The response is cast directly, so a reply of another message type throws.
             FENROBEXResponse responseForReport = (FENROBEXResponse)PQZxmlReader.ReadMessage(xmlResponseForReport);
@@ -636,10 +623,10 @@ namespace FENROBEX.CommonReport
             OperationResponseRecord complianceResponseRecordForReport = responseForReport.GetRecord(0) as OperationResponseRecord;
 
             // On a non-success status the main summary stays as it was passed in.
-            if (complianceResponseRecordForReport.Status == PQZStatus.Success)
+            if (complianceResponseRecordForReport.Status == PQZStatus.OK)
             {
                 // Only the first string of the full summary list is parsed.
-                string complianceFullSummaryForPeriodString = complianceResponseRecordForReport.OperationConfigurationResult.GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.COMPLIANCE_FULL_SUMMARY).First();
+                string complianceFullSummaryForPeriodString = complianceResponseRecordForReport.OperationConfigurationResult.GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.STD_COMPLIANCE_FULL_SUMMARY).First();
                 complianceSummaryAllTimeRangeMain = PowerQualityUtility.ParseComplianceFullSummaryString(complianceFullSummaryForPeriodString);
 
                 ListValuesContainer<uint> eventsIDs;

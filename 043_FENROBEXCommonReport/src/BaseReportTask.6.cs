@@ -12,23 +12,12 @@ using FENROBEX.PowerQuality;
 using FENROBEX.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Results;
 using TelroLor;
-using FENROBEX.Common.Cache;
 using FENROBEX.Data.Common.Mapping;
-using FENROBEX.CommonTask.Results;
 using FENROBEX.Data;
-using FENROBEX.PowerQuality.Tasks;
 using FENROBEX.PQZxml;
-using FENROBEX.PowerQuality.Configurations.Enums;
-using FENROBEX.PowerQuality.Mapping;
 using System.Threading.Tasks;
-using FENROBEX.Data.Configurations.Serialization.Readers;
-using FENROBEX.Data.Configurations.Serialization;
 using DevExpress.XtraReports.UI;
-using FENROBEX.Common.Logger;
-using FENROBEX.PowerQuality.Configurations;
-using FENROBEX.CommonReport.Config;
 using FENROBEX.CommonTask;
-using FENROBEX.CommonTask.Tasks;
 using FENROBEX.Translator;
 
 namespace FENROBEX.CommonReport
@@ -242,9 +231,9 @@ namespace FENROBEX.CommonReport
         {
 
             List<ConfigurationParameterBase> confList = new List<ConfigurationParameterBase>();
-            StandardConfiguration res_config = new StandardConfiguration(StandardConfigurationEnum.VirtualName, FENROBEXType.Board);
+            StandardConfiguration res_config = new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.Board);
             confList.Add(res_config);
-            res_config = new StandardConfiguration(StandardConfigurationEnum.UnitType, FENROBEXType.Board);
+            res_config = new StandardConfiguration(StandardConfigurationEnum.STD_UNIT_TYPE, FENROBEXType.Board);
             confList.Add(res_config);
             NetworkFeederConfiguration feederConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.FeederName, FENROBEXType.Board, feederID, false);
             confList.Add(feederConfiguration);
@@ -260,8 +249,8 @@ namespace FENROBEX.CommonReport
             // record is of any other type, the as-cast gives null and the reads below fail.
             InstantConfigurationRecord _instantConfigurationRecord = res.GetRecord(0) as InstantConfigurationRecord;
             // Unlike the feeder name, these two values are read with no fallback.
-            componentVirualName = _instantConfigurationRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.VirtualName);
-            componentUnitType = _instantConfigurationRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.UnitType);
+            componentVirualName = _instantConfigurationRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_VIRTUAL_NAME);
+            componentUnitType = _instantConfigurationRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_UNIT_TYPE);
             if (!_instantConfigurationRecord.Configuration.TryGetConfigurationValue<string>(feederConfiguration,
                out feederName))
             {

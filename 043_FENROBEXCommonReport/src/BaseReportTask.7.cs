@@ -1,28 +1,19 @@
 using FENROBEX.AddOn.Views.Tasks;
-using FENROBEX.CommonReport.ENGINE;
 using FENROBEX.CommonReport.Enums;
-using FENROBEX.CommonTask.Engines;
-using FENROBEX.CommonTask.Engines.LogicData;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.Helpers;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.SystemSetup;
 using FENROBEX.Data.Tasks;
-using FENROBEX.Helpers;
-using FENROBEX.PowerQuality.Calculations;
 using FENROBEX.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Results;
-using FENROBEX.PowerQuality.Settings.Prm;
 using FENROBEX.PQZBinary;
 using FENROBEX.Translator;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using KeyValuePair = FENROBEX.Data.Common.KeyValuePair;
 
 namespace FENROBEX.CommonReport
 {
@@ -231,14 +222,14 @@ namespace FENROBEX.CommonReport
             // Progress is reported once all requests are built and before any is sent.
             HanldeEngineProgressChange(new double[] { singleCompProgressOutOfTotal, 10 });
 
-            HandleEngineStateChange(TaskStateCode.DataImport, $"Requesting measurements paramters data (for reports graph)");
+            HandleEngineStateChange(TaskStateCode.RequestingData, $"Requesting measurements paramters data (for reports graph)");
 
             // Filled in a fixed order: AllRegular first, then the harmonic entries. The regular
             // batch is sent even when it holds no records, so the AllRegular key is always
             // present.
             resComplianceData = new Dictionary<ComplianceChapterAndChartCode, FENROBEXResponse>();
 
-            FENROBEXRequest reqAllRegularMeasurements = new FENROBEXRequest(Guid.NewGuid());
+            FENROBEXRequest reqAllRegularMeasurements = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
             reqAllRegularMeasurements.AddRecords(reqsAllRegularList);
             byte[] body = PQZBinaryWriter.WriteMessage(reqAllRegularMeasurements);
             // Each batch is a synchronous round trip. A failure in the channel or in decoding
@@ -251,7 +242,7 @@ namespace FENROBEX.CommonReport
                 FENROBEXResponse resHarmonicMeasurement = null;
                 if (reqsAllHarmonicList != null && 0 < reqsAllHarmonicList.Count)
                 {
-                    FENROBEXRequest reqAllHarmonicMeasurements = new FENROBEXRequest(Guid.NewGuid());
+                    FENROBEXRequest reqAllHarmonicMeasurements = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
                     reqAllHarmonicMeasurements.AddRecords(reqsAllHarmonicList);
                     body = PQZBinaryWriter.WriteMessage(reqAllHarmonicMeasurements);
                     resData = _binaryRequest(body);
@@ -267,7 +258,7 @@ namespace FENROBEX.CommonReport
                 {
                     ComplianceChapterAndChartCode key = item.Key;
 
-                    FENROBEXRequest reqHarmonicMeasurement = new FENROBEXRequest(Guid.NewGuid());
+                    FENROBEXRequest reqHarmonicMeasurement = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
                     reqHarmonicMeasurement.AddRecords(item.Value);
                     body = PQZBinaryWriter.WriteMessage(reqHarmonicMeasurement);
                     resData = _binaryRequest(body);
@@ -281,7 +272,7 @@ namespace FENROBEX.CommonReport
             {
                 ComplianceChapterAndChartCode charciCode = item.Key;
 
-                FENROBEXRequest reqHarmonicMeasurement = new FENROBEXRequest(Guid.NewGuid());
+                FENROBEXRequest reqHarmonicMeasurement = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
                 reqHarmonicMeasurement.AddRecords(item.Value);
                 body = PQZBinaryWriter.WriteMessage(reqHarmonicMeasurement);
                 resData = _binaryRequest(body);
@@ -293,7 +284,7 @@ namespace FENROBEX.CommonReport
             // sent only in that case.
             if (reqsScatter != null)
             {
-                FENROBEXRequest reqScatterMeasurement = new FENROBEXRequest(Guid.NewGuid());
+                FENROBEXRequest reqScatterMeasurement = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
                 reqScatterMeasurement.AddRecords(reqsScatter);
                 body = PQZBinaryWriter.WriteMessage(reqScatterMeasurement);
                 resData = _binaryRequest(body);

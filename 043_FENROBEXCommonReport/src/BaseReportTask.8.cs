@@ -2,30 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using FENROBEX.AddOn.Components.ValidationsManager;
 using FENROBEX.AddOn.Views.Tasks;
 using FENROBEX.CommonReport.Output;
-using FENROBEX.CommonReport.PopUp;
 using FENROBEX.CommonUI;
 using FENROBEX.Data;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Extensions;
 using FENROBEX.Data.Common.Mapping;
-using FENROBEX.Data.Components;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.Prototypes;
-using FENROBEX.Data.Custom.Common;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Filters;
-using FENROBEX.Data.Exports.AcousticSignals;
-using FENROBEX.Data.Exports.AcousticSignals.Enums;
-using FENROBEX.Data.Flags;
-using FENROBEX.Data.Flags.Enums;
-using FENROBEX.Data.LookUpTables;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.Prototypes;
 using FENROBEX.Data.Measurements.Statistics;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
@@ -91,8 +80,7 @@ namespace FENROBEX.CommonReport
                         CalculationTypeEnum.Total,
                         0,
                         clientUTCOffsetInTicks,
-                        flagsFilterGroup,
-                        isAlwaysFlagged: true);
+                        flagsFilterGroup);
 
 
                 // Requests are grouped by chapter code with no chart code, so a harmonic entry
@@ -140,8 +128,7 @@ namespace FENROBEX.CommonReport
                                 measurementParameterBases.ToList(),
                                 CalculationTypeEnum.Total,
                                 1, // Maximum,
-                                clientUTCOffsetInTicks,
-                                isAlwaysFlagged: true);
+                                clientUTCOffsetInTicks);
                         break;
                     case HarmonicChartMinMaxEnum.Long:
                         var flagsFilterGroup = FindChapterFlaggedConfFilter(eventClassToConfIDMap, complianceData, chapterCodeAndChart.PrmCode);
@@ -154,8 +141,7 @@ namespace FENROBEX.CommonReport
                                 CalculationTypeEnum.Total,
                                 0, // Average,
                                 clientUTCOffsetInTicks,
-                                flagsFilterGroup,
-                                isAlwaysFlagged: true);
+                                flagsFilterGroup);
                         break;
                     case HarmonicChartMinMaxEnum.Everything:
                         break;
@@ -215,8 +201,7 @@ namespace FENROBEX.CommonReport
                             measurementParameterBases.ToList(),
                             CalculationTypeEnum.Total,
                             0,
-                            clientUTCOffsetInTicks,
-                            isAlwaysFlagged: true);
+                            clientUTCOffsetInTicks);
 
                     List<FENROBEXRecordBase> scatterRecordList;
                     if (!complianceScatterPrmCodeToRecListMap.TryGetValue(prmCode,
@@ -239,7 +224,7 @@ namespace FENROBEX.CommonReport
                 singleCompProgressOutOfTotal, 10d
             });
 
-            HandleEngineStateChange(TaskStateCode.InProgress, "Requesting measurements paramters data (for reports graph)");
+            HandleEngineStateChange(TaskStateCode.RequestingData, "Requesting measurements paramters data (for reports graph)");
 
             // One blocking round trip per chart key: all records for a key go in a single request
             // and the whole response is stored under that key. A failing transport or a reply that
@@ -442,7 +427,7 @@ namespace FENROBEX.CommonReport
 
                     // Build the logic path, as well as create all the needed directories along the way:
                     var outPath = BuildSpecialPath(generateFullPath, compPhysName.ToString(),
-                        strComponentVirtualName);
+                        strComponentVirtualName, "\\", false);
 
                     // CreateDirectory builds every missing level, so nested template folders need
                     // no separate creation.

@@ -3,50 +3,32 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data.OleDb;
 using FENROBEX.Data.Tasks;
-using FENROBEX.Data.SQLContainers;
 using TelroLor;
-using FENROBEX.CommonTask.FileContainers.Report.Reports;
-using FENROBEX.CommonTask.FileContainers.Report.Reports.Layout;
 using FENROBEX.Data.Common;
 using FENROBEX.CommonReport.Output;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.SQLContainers.PQSql;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 
 using TPQZSortedList = System.Collections.Generic.List<TelroLor.PQZDateTime>;
-using TIEC61000File = FENROBEX.Data.FileContainers.FileFormat.IEC61000File;
-using TIEC61000FileRecord = FENROBEX.Data.FileContainers.FileFormat.IEC61000FileRecord;
 
 using TPQZxmlWriter = FENROBEX.PQZxml.PQZxmlWriter;
 using TPQZxmlReader = FENROBEX.PQZxml.PQZxmlReader;
 
 using DateTimeAxisShowEnum = DevExpress.XtraCharts.ChartElementVisibility;
-using TT2ReportCreatorManager = FENROBEX.CommonReport.StandardReport.TT2ReportCreator.T2ReportCreatorManager;
-using TT2ReportCreatorID = FENROBEX.CommonReport.StandardReport.TT2ReportCreator.T2ReportCreatorID;
 using DevExpress.XtraReports.UI;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 using DevExpress.XtraPrinting;
 using FENROBEX.PowerQuality;
-using FENROBEX.Data.MeasurementsRequestor;
-using FENROBEX.Data.MetaData;
-using FENROBEX.Data.MetaData.Enums;
-using FENROBEX.PowerQuality.Result;
-using FENROBEX.Data.DataExchange.TTBinary.Enums;
 using FENROBEX.PowerQuality.Enums;
-using FENROBEX.PowerQuality.Class.CommonDataRecord;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Measurements.Phase;
 using FENROBEX.PowerQuality.Priredor.Results;
-using FENROBEX.Data.DataExchange.TTBinary.Enums.Compliance;
 using FENROBEX.AddOn.Views.Tasks;
-using FENROBEX.Data.DataExchange.TTBinary;
-using FENROBEX.Data.DataExchange.TTBinary.Body;
 
 namespace FENROBEX.CommonReport
 {
@@ -162,7 +144,7 @@ namespace FENROBEX.CommonReport
                                     // HighLimit and applied to every harmonic of that rule. This
                                     // assumes each rule has at least one result; First() throws on
                                     // an empty ParamToStatisticRes.
-                                    float tmpLimitMax = tmpComplianceStatisticRuleSummary.ParamToStatisticRes.Values.First().HighLimit.GetLimitForChart(ref ruleLimitType);
+                                    float tmpLimitMax = tmpComplianceStatisticRuleSummary.ParamToStatisticRes.Values.First().HighLimit.GetLimitForChart(out ruleLimitType);
                                     float timePercentLimit = tmpComplianceStatisticRuleSummary.TimePercentLimit;
                                     foreach (var tmpParamToStatisticRes in tmpComplianceStatisticRuleSummary.ParamToStatisticRes)
                                     {
@@ -183,7 +165,7 @@ namespace FENROBEX.CommonReport
                                 {
                                     if (harmonicChartSummaryInfo.RuleIDList.Contains(tmpComplianceStatisticRuleSummary.RuleID))
                                     {
-                                        float tmpLimitMax = tmpComplianceStatisticRuleSummary.ParamToStatisticRes.Values.First().HighLimit.GetLimitForChart(ref ruleLimitType);
+                                        float tmpLimitMax = tmpComplianceStatisticRuleSummary.ParamToStatisticRes.Values.First().HighLimit.GetLimitForChart(out ruleLimitType);
                                         float timePercentLimit = tmpComplianceStatisticRuleSummary.TimePercentLimit;
                                         foreach (var tmpParamToStatisticRes in tmpComplianceStatisticRuleSummary.ParamToStatisticRes)
                                         {
@@ -216,7 +198,7 @@ namespace FENROBEX.CommonReport
                                     // Every harmonic of a rule gets the limit taken from the
                                     // rule's first result. First() throws if the rule has no
                                     // results.
-                                    float tmpLimitMax = tmpComplianceStatisticRuleSummary.ParamToStatisticRes.Values.First().HighLimit.GetLimitForChart(ref ruleLimitType);
+                                    float tmpLimitMax = tmpComplianceStatisticRuleSummary.ParamToStatisticRes.Values.First().HighLimit.GetLimitForChart(out ruleLimitType);
                                     float timePercentLimit = tmpComplianceStatisticRuleSummary.TimePercentLimit;
                                     foreach (var tmpMeasurementParameter in tmpComplianceStatisticRuleSummary.ParamToStatisticRes.Keys)
                                     {
@@ -233,7 +215,7 @@ namespace FENROBEX.CommonReport
                                 {
                                     if (harmonicChartSummaryInfo.RuleIDList.Contains(tmpComplianceStatisticRuleSummary.RuleID))
                                     {
-                                        float tmpLimitMax = tmpComplianceStatisticRuleSummary.ParamToStatisticRes.Values.First().HighLimit.GetLimitForChart(ref ruleLimitType);
+                                        float tmpLimitMax = tmpComplianceStatisticRuleSummary.ParamToStatisticRes.Values.First().HighLimit.GetLimitForChart(out ruleLimitType);
                                         float timePercentLimit = tmpComplianceStatisticRuleSummary.TimePercentLimit;
                                         foreach (var tmpMeasurementParameter in tmpComplianceStatisticRuleSummary.ParamToStatisticRes.Keys)
                                         {
@@ -478,7 +460,7 @@ namespace FENROBEX.CommonReport
 
             FENROBEXRequest tmpFENROBEXRequest = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
             tmpFENROBEXRequest.AddRecord(tmpRecord);
-            string TTBinaryXMLStrRequest = TPQZxmlWriter.WriteMessage(tmpFENROBEXRequest);
+            string TTBinaryXMLStrRequest = TPQZxmlWriter.WriteMessage(tmpFENROBEXRequest, true);
             // This is a synchronous round trip through _xmlRequest. The response is assumed to
             // hold an InstantConfigurationRecord at index 0; any other shape ends in a null or
             // cast exception.
@@ -546,7 +528,7 @@ namespace FENROBEX.CommonReport
 
             // The method always reports Completed. Failures surface as exceptions, not as a state
             // code.
-            return TaskStateCode.Completed;
+            return TaskStateCode.FinishedSuccessfully;
         }
 
         /// <summary>
@@ -580,8 +562,8 @@ namespace FENROBEX.CommonReport
                         // present.
                         if (null != tmpStatisticSummary.HighLimit)
                         {
-                            float limitMax = tmpStatisticSummary.HighLimit.GetLimitForChart(ref ruleLimitType);
-                            float limitMin = tmpStatisticSummary.LowLimit.GetLimitForChart(ref ruleLimitType);
+                            float limitMax = tmpStatisticSummary.HighLimit.GetLimitForChart(out ruleLimitType);
+                            float limitMin = tmpStatisticSummary.LowLimit.GetLimitForChart(out ruleLimitType);
 
                             // The ruleLimitType set by GetLimitForChart is overwritten on each
                             // call, and its value is not used by this method.
@@ -591,8 +573,8 @@ namespace FENROBEX.CommonReport
                             if (tmpStatisticSummary is FENROBEX.PowerQuality.Results.IntervalByTargetSummary)
                             {
                                 FENROBEX.PowerQuality.Results.IntervalByTargetSummary tmpIntervalByTargetSummary = tmpStatisticSummary as FENROBEX.PowerQuality.Results.IntervalByTargetSummary;
-                                float limitMaxTarget = tmpIntervalByTargetSummary.HighLimitByTarget.GetLimitForChart(ref ruleLimitType);
-                                float limitMinTarget = tmpIntervalByTargetSummary.LowLimitByTarget.GetLimitForChart(ref ruleLimitType);
+                                float limitMaxTarget = tmpIntervalByTargetSummary.HighLimitByTarget.GetLimitForChart(out ruleLimitType);
+                                float limitMinTarget = tmpIntervalByTargetSummary.LowLimitByTarget.GetLimitForChart(out ruleLimitType);
 
                                 tmpLimitsByTargetRuleMinMaxLimits.AddRule(limitMinTarget, limitMaxTarget, tmpComplianceStatisticRuleSummary.TimePercentLimit);
                             }
@@ -617,15 +599,15 @@ namespace FENROBEX.CommonReport
                         StatisticSummary tmpStatisticSummary = tmpComplianceStatisticRuleSummary.ParamToStatisticRes.Values.First();
                         // There is no HighLimit null check in this path. A listed rule without
                         // limits throws here.
-                        float limitMax = tmpStatisticSummary.HighLimit.GetLimitForChart(ref ruleLimitType);
-                        float limitMin = tmpStatisticSummary.LowLimit.GetLimitForChart(ref ruleLimitType);
+                        float limitMax = tmpStatisticSummary.HighLimit.GetLimitForChart(out ruleLimitType);
+                        float limitMin = tmpStatisticSummary.LowLimit.GetLimitForChart(out ruleLimitType);
 
                         tmpRuleMinMaxLimits.AddRule(limitMin, limitMax, tmpComplianceStatisticRuleSummary.TimePercentLimit);
                         if (tmpStatisticSummary is FENROBEX.PowerQuality.Results.IntervalByTargetSummary)
                         {
                             FENROBEX.PowerQuality.Results.IntervalByTargetSummary tmpIntervalByTargetSummary = tmpStatisticSummary as FENROBEX.PowerQuality.Results.IntervalByTargetSummary;
-                            float limitMaxTarget = tmpIntervalByTargetSummary.HighLimitByTarget.GetLimitForChart(ref ruleLimitType);
-                            float limitMinTarget = tmpIntervalByTargetSummary.LowLimitByTarget.GetLimitForChart(ref ruleLimitType);
+                            float limitMaxTarget = tmpIntervalByTargetSummary.HighLimitByTarget.GetLimitForChart(out ruleLimitType);
+                            float limitMinTarget = tmpIntervalByTargetSummary.LowLimitByTarget.GetLimitForChart(out ruleLimitType);
 
                             tmpLimitsByTargetRuleMinMaxLimits.AddRule(limitMinTarget, limitMaxTarget, tmpComplianceStatisticRuleSummary.TimePercentLimit);
                         }

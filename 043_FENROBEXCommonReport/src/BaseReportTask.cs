@@ -4,18 +4,15 @@ using FENROBEX.CommonReport.Output;
 using FENROBEX.CommonTask;
 using FENROBEX.Data.Common.Enums;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Events.BaseParameters;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.Tasks;
 using FENROBEX.PowerQuality;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.Translator;
-using FENROBEX.Tasks.CompositeReport;
 using TelroLor;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using CommonOutput = FENROBEX.Data.Commands.Output.OutputFormat;
 
 namespace FENROBEX.CommonReport
 {

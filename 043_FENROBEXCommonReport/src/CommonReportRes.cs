@@ -169,9 +169,9 @@ namespace FENROBEX.CommonReport
                     dataCell.Text = result;
                     break;
                 }
-                case ComplianceResultEnum.Nodata:
+                case ComplianceResultEnum.NoData:
                 {
-                    string result = EnumHelper.Description(ComplianceResultEnum.Nodata);
+                    string result = EnumHelper.Description(ComplianceResultEnum.NoData);
                     dataCell.Text = result;
                     break;
                 }
@@ -207,7 +207,7 @@ namespace FENROBEX.CommonReport
                 case ComplianceResultEnum.ScorePercentGreater:
                 case ComplianceResultEnum.ScorePercentEqualToOrLessThan:
                 case ComplianceResultEnum.Presence:
-                case ComplianceResultEnum.None:
+                case ComplianceResultEnum.NONE:
                 case ComplianceResultEnum.Warning:
                 case ComplianceResultEnum.Unknown:
                 case ComplianceResultEnum.Error:
@@ -379,9 +379,9 @@ namespace FENROBEX.CommonReport
                     break;
                 }
 
-                case ComplianceResultEnum.Nodata:
+                case ComplianceResultEnum.NoData:
                 {
-                    string result = EnumHelper.Description(ComplianceResultEnum.Nodata);
+                    string result = EnumHelper.Description(ComplianceResultEnum.NoData);
                     dataCell.Text = result;
                     break;
                 }
@@ -421,7 +421,7 @@ namespace FENROBEX.CommonReport
                 case ComplianceResultEnum.ScorePercentGreater:
                 case ComplianceResultEnum.ScorePercentEqualToOrLessThan:
                 case ComplianceResultEnum.Presence:
-                case ComplianceResultEnum.None:
+                case ComplianceResultEnum.NONE:
                 case ComplianceResultEnum.Warning:
                 case ComplianceResultEnum.Unknown:
                 case ComplianceResultEnum.Error:

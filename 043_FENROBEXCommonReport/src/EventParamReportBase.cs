@@ -14,7 +14,6 @@ using FENROBEX.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.PowerQuality.Rules;
 using FENROBEX.Translator;
-using FENROBEX.Translator.Language;
 using TelroLor;
 
 using System;
@@ -26,7 +25,6 @@ using System.Drawing.Printing;
 using DevExpress.XtraCharts;
 using DevExpress.Utils;
 using DevExpress.XtraPrinting;
-using DevExpress.XtraReports.Parameters;
 using DevExpress.XtraRichEdit;
 using System.Linq;
 
@@ -443,7 +441,7 @@ namespace FENROBEX.CommonReport
                     eventRow.Cells.Add(eventNumberXrTableCell);
 
                     //Resulte
-                    var resultCell = CommonReportRes.GetStatisticResCell(baseReport, eventRow, currEventBaseSummary.Result,
+                    var resultCell = CommonReportRes.GetStatisticResCell(baseReport, eventRow, currEventBaseSummary.Result, resultTag: null,
                         borders: styleHeader.Borders, backColor: styleHeader.BackColor, preTranslationStr: preTranslationStr);
                     eventRow.Cells.Add(resultCell);
                 }
@@ -617,7 +615,7 @@ namespace FENROBEX.CommonReport
 
                     eventRow.Cells.Add(eventNumberAllowXrTableCell);
 
-                    var resultCell = CommonReportRes.GetStatisticResCell(baseReport, eventRow, currEventSummary.Result,
+                    var resultCell = CommonReportRes.GetStatisticResCell(baseReport, eventRow, currEventSummary.Result, resultTag: null,
                             borders: styleHeader.Borders, backColor: styleHeader.BackColor, preTranslationStr: preTranslationStr);
                     eventRow.Cells.Add(resultCell);
                 }
@@ -1401,6 +1399,70 @@ namespace FENROBEX.CommonReport
             Detail.Controls.Add(myChart);
 
         }
+        public void AddSEMIScatterChart(ComplianceEventParamSummary eventSummary, ChartSummaryInfo chartSummaryInfo,
+                                      string preTranslationStr, BaseReportTask baseReport)
+        {
+            // SEMI F47 covers 0 to 1000 ms and 0 to 100 % of the nominal voltage; longer events
+            // widen the duration axis.
+            var maxDeviation = (float)100;
+            var maxDurationInMillSecond = (float)1000;
+            var minDuration = (float)0;
+
+            var chartHeadStr = baseReport.TranslateOrSetDefault(chartSummaryInfo.ChartTitleCode, chartSummaryInfo.ChartTitleCode);
+
+            XRChart myChart = new XRChart();
+            myChart.LocationF = new PointF(0, DetailBandPostionY);
+            myChart.HeightF = 450;
+            myChart.WidthF = _pageWidth;
+
+            myChart.Titles.Add(ChartTitleStyleIEEE(chartHeadStr));
+            DevExpress.XtraCharts.Legend Legend = myChart.Legend;
+            LegendStyle(Legend);
+
+            Series seriesText = new Series("Text", ViewType.Point);
+            RemoveSeriesLable(seriesText);
+            RemoveSeriesLegend(seriesText);
+            UpdateSeriesTextView(seriesText);
+            myChart.Series.Add(seriesText);
+
+            AddSEMIChartText(myChart, seriesText, preTranslationStr, baseReport);
+
+            Series seriesEvents = new Series("Voltage Events", ViewType.Point);
+            RemoveSeriesLable(seriesEvents);
+            BuildEventsPointsSEMI(eventSummary, ref minDuration, ref maxDeviation, ref maxDurationInMillSecond, seriesEvents);
+            myChart.Series.Add(seriesEvents);
+
+            Series seriesUnaffected = new Series("Unaffected", ViewType.RangeArea);
+            RemoveSeriesLable(seriesUnaffected);
+            RemoveSeriesLegend(seriesUnaffected);
+            AddEventUnaffectedAreaSEMI(seriesUnaffected, minDuration, maxDurationInMillSecond, maxDeviation);
+            myChart.Series.Add(seriesUnaffected);
+
+            // The border between the unaffected region above it and the misoperation region below.
+            Series seriesBorder = new Series("Border", ViewType.Line);
+            RemoveSeriesLable(seriesBorder);
+            RemoveSeriesLegend(seriesBorder);
+            RemoveSeriesMarker(seriesBorder);
+            AddEventBorderSEMI(seriesBorder, minDuration, maxDurationInMillSecond, maxDeviation);
+            myChart.Series.Add(seriesBorder);
+
+            XYDiagram diagram = myChart.Diagram as XYDiagram;
+            UpdateAxisAppearenceSEMI(diagram);
+            diagram.AxisX.Tickmarks.MinorVisible = false;
+
+            diagram.AxisY.VisualRange.SetMinMaxValues(0, maxDeviation);
+            diagram.AxisY.WholeRange.SetMinMaxValues(0, maxDeviation);
+            diagram.AxisX.VisualRange.SetMinMaxValues(minDuration, maxDurationInMillSecond);
+            diagram.AxisX.WholeRange.SetMinMaxValues(minDuration, maxDurationInMillSecond);
+
+            diagram.AxisY.VisualRange.SideMarginsValue = 0;
+            diagram.AxisX.VisualRange.SideMarginsValue = 0;
+
+            DetailBandPostionY += myChart.HeightF + 8;
+
+            Detail.Controls.Add(myChart);
+        }
+
         public void AddNRSSectionTable(ComplianceEventParamSummary eventSummary, string preTranslationStr, BaseReportTask baseReport)
         {
             XRTable xrTable = new XRTable();
@@ -2532,6 +2594,18 @@ namespace FENROBEX.CommonReport
             seriesInterruptionBorder.Points.Add(new SeriesPoint(3000, new double[] { 10 }));
             seriesInterruptionBorder.Points.Add(new SeriesPoint(3000, new double[] { 85 }));
             seriesInterruptionBorder.Points.Add(new SeriesPoint(maxDurationInMillSecond, new double[] { 85 }));
+        }
+        /// <summary>
+        /// The charts' legend: under the diagram, centred, its items left to right in the report font.
+        /// </summary>
+        protected void LegendStyle(Legend legend)
+        {
+            legend.Visibility = DefaultBoolean.True;
+            legend.AlignmentHorizontal = LegendAlignmentHorizontal.Center;
+            legend.AlignmentVertical = LegendAlignmentVertical.BottomOutside;
+            legend.Direction = LegendDirection.LeftToRight;
+            legend.Font = new Font(_fontFamily, 8);
+            legend.TextColor = Color.Black;
         }
         private ChartTitle ChartTitleStyleNRS(string chartTitle)
         {

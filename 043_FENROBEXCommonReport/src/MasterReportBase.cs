@@ -6,15 +6,12 @@ using System.Drawing;
 using DevExpress.XtraReports.UI;
 using DevExpress.XtraPrinting.Native;
 using System.ComponentModel;
-using DevExpress.XtraReports.Native;
 using System.Diagnostics;
 using FENROBEX.PowerQuality;
 using System.Collections;
 using System.IO;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.PowerQuality.Enums;
-using FENROBEX.Data.Commons.UserSettings;
-using PQZ = FENROBEX.PQZBinary.PQZBinary;
 using FENROBEX.Data.PowerQuality.Enums;
 using System.Linq;
 using FENROBEX.Data.Events;
@@ -3009,7 +3006,7 @@ namespace FENROBEX.CommonReport
         /// </summary>
         /// <param name="baseReport">The base report.</param>
         /// <param name="isSubReportOnlyOnPgae">if set to <c>true</c> [is sub report only on page].</param>
-        public void AddSubReprtToMasterReport(XtraReport baseReport, bool isSubReportOnlyOnPgae)
+        public void AddSubReprtToMasterReport(XtraReport baseReport, bool isSubReportOnlyOnPgae = false)
         {
             // The user's font is applied to the sub-report before it is embedded, so it matches
             // the rest of the master report.

@@ -12,7 +12,21 @@ namespace FENROBEX.CommonReport
         DateTitleStyle,
         SpecificHarmonicTitleStyle,
         HarmonicTableStyle,
-        EventSummaryStyle
+        EventSummaryStyle,
+        // Names the server and other parts use.
+        DetailReportStyleGray,
+        DetailReportStylePink,
+        DetailReportStyleHeader,
+        LabelStyle_BigText,
+        TableCellStyle_Default,
+        TableHeaderStyle_Voltage,
+        Title2,
+        FormatBelarusGOST,
+        TableData,
+        RowDataLeft,
+        RowDataRight,
+        NormalStringReducedHeigth,
+        UnitRegularFont
     }
 
     /// <summary>

@@ -1,4 +1,3 @@
-using FENROBEX.PowerQuality.Configs;
 
 namespace FENROBEX.CommonReport
 {

@@ -1,6 +1,4 @@
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Utils;
-using FENROBEX.PowerQuality.Configs;
 using FENROBEX.PowerQuality.Results;
 
 namespace FENROBEX.CommonReport

@@ -36,10 +36,10 @@ namespace FENROBEX.CommonReport
 
 				// order by CHANNEL (all, then seg) 
 				if (a.MeasurementParameter.Quantity == Data.Measurements.Enums.QuantityEnum.Seg &&
-				    b.MeasurementParameter.Quantity == Data.Measurements.Enums.QuantityEnum.All)
+				    b.MeasurementParameter.Quantity == Data.Measurements.Enums.QuantityEnum.ALL)
 					return 1;
 
-				if (a.MeasurementParameter.Quantity == Data.Measurements.Enums.QuantityEnum.All &&
+				if (a.MeasurementParameter.Quantity == Data.Measurements.Enums.QuantityEnum.ALL &&
 				    b.MeasurementParameter.Quantity == Data.Measurements.Enums.QuantityEnum.Seg)
 					return -1;
 
@@ -69,10 +69,10 @@ namespace FENROBEX.CommonReport
 
 			// order by CHANNEL (all, then seg) 
 			if (a.MeasurementParameter.Quantity == Data.Measurements.Enums.QuantityEnum.Seg &&
-			    b.MeasurementParameter.Quantity == Data.Measurements.Enums.QuantityEnum.All)
+			    b.MeasurementParameter.Quantity == Data.Measurements.Enums.QuantityEnum.ALL)
 				return 1;
 
-			if (a.MeasurementParameter.Quantity == Data.Measurements.Enums.QuantityEnum.All &&
+			if (a.MeasurementParameter.Quantity == Data.Measurements.Enums.QuantityEnum.ALL &&
 			    b.MeasurementParameter.Quantity == Data.Measurements.Enums.QuantityEnum.Seg)
 				return -1;
 

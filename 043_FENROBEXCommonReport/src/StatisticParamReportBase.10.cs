@@ -2,17 +2,11 @@ using DevExpress.XtraReports.UI;
 using FENROBEX.CommonTask;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Dfr.PresetHistory;
-using FENROBEX.Data.Dfr.PresetHistory.Enums;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Measurements.Phase;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Others;
 using FENROBEX.Data.PowerQuality.Enums;
-using FENROBEX.Data.PowerQuality.StandardCompliance;
-using FENROBEX.Data.PowerQuality.StandardCompliance.CompliantMeasurements;
 using FENROBEX.PowerQuality.Enums;
 using FENROBEX.Translator;
 using TelroLor;
@@ -251,7 +245,7 @@ namespace FENROBEX.CommonReport
                     // limitType is passed by ref and shared by the presentation calls that follow.
                     // Whatever this call writes into it is seen by the measured-max calls for all
                     // three phases, and it carries over from one row to the next.
-                    float val = msrPrmAndSummaryList[index].CompliancePrmSummary.HighLimit.GetLimitForPresentation(ref limitType);
+                    float val = msrPrmAndSummaryList[index].CompliancePrmSummary.HighLimit.GetLimitForPresentation(out limitType);
                     // A NaN limit means the report shows the translated "No Limit" text instead of
                     // a number.
                     if (float.IsNaN(val))
@@ -261,7 +255,7 @@ namespace FENROBEX.CommonReport
                     c = new XRTableCell();
                     r.Cells.Add(c);
 
-                    float value = msrPrmAndSummaryList[index].CompliancePrmSummary.GetMaxValForPresentation(ref limitType, MinMaxTypeEnum.Maximum);
+                    float value = msrPrmAndSummaryList[index].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Maximum);
                     // A NaN maximum is shown as blank, except when the evaluation period was too
                     // big for the database, which gets its own message. The same rule is applied
                     // to each phase below.
@@ -277,7 +271,7 @@ namespace FENROBEX.CommonReport
                     c = new XRTableCell();
                     r.Cells.Add(c);
 
-                    value = msrPrmAndSummaryList[index + 1].CompliancePrmSummary.GetMaxValForPresentation(ref limitType, MinMaxTypeEnum.Maximum);
+                    value = msrPrmAndSummaryList[index + 1].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Maximum);
                     if (float.IsNaN(value))
                     {
                         if (msrPrmAndSummaryList[index + 1].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.EvaluationPeriodIsTooBigDBFailure)
@@ -290,7 +284,7 @@ namespace FENROBEX.CommonReport
                     c = new XRTableCell();
                     r.Cells.Add(c);
 
-                    value = msrPrmAndSummaryList[index + 2].CompliancePrmSummary.GetMaxValForPresentation(ref limitType, MinMaxTypeEnum.Maximum);
+                    value = msrPrmAndSummaryList[index + 2].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Maximum);
                     if (float.IsNaN(value))
                     {
                         if (msrPrmAndSummaryList[index + 2].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.EvaluationPeriodIsTooBigDBFailure)
@@ -380,7 +374,7 @@ namespace FENROBEX.CommonReport
                     r.Cells.Add(c);
 
                     c = new XRTableCell();
-                    float val = msrPrmAndSummaryList[i].CompliancePrmSummary.HighLimit.GetLimitForPresentation(ref limitType);
+                    float val = msrPrmAndSummaryList[i].CompliancePrmSummary.HighLimit.GetLimitForPresentation(out limitType);
                     if (float.IsNaN(val))
                         c.Text = baseReport.TranslateOrSetDefault($"{preTranslationStr}_NoLimit", "No Limit");
                     else
@@ -388,7 +382,7 @@ namespace FENROBEX.CommonReport
                     r.Cells.Add(c);
 
                     c = new XRTableCell();
-                    float b = msrPrmAndSummaryList[i].CompliancePrmSummary.GetMaxValForPresentation(ref limitType, MinMaxTypeEnum.Maximum);
+                    float b = msrPrmAndSummaryList[i].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Maximum);
                     if (float.IsNaN(b))
                     {
                         if (msrPrmAndSummaryList[i].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.EvaluationPeriodIsTooBigDBFailure)

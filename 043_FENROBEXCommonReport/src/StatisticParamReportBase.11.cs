@@ -1,22 +1,12 @@
 using System;
 using System.Drawing.Printing;
 using DevExpress.XtraReports.UI;
-using FENROBEX.AddOn.Views.Files;
-using FENROBEX.AddOn.Views.Forms;
-using FENROBEX.CommonTask.Result;
-using FENROBEX.CommonUI.Helpers;
-using FENROBEX.CommonUI.ReportDesign;
-using FENROBEX.Data.Base.Specs;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.PowerQuality.Configuration;
 using DevExpress.XtraPrinting;
-using FENROBEX.CommonTask.Views.Tasks;
-using FENROBEX.CommonUI.UIHelpers;
 using FENROBEX.AddOn.Views.Tasks;
 using FENROBEX.CommonReport.Output;
 using DevExpress.XtraRichEdit;
-using FENROBEX.CommonReport.Configurations;
 
 
 using Size = System.Drawing.Size;

@@ -8,17 +8,15 @@ using DevExpress.XtraCharts;
 using DevExpress.XtraReports.UI;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
+using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.FieldData;
 using FENROBEX.Data.Measurements;
+using FENROBEX.Data.Measurements.Statistics;
+using FENROBEX.PowerQuality.Enums;
 using FENROBEX.CommonUI;
-using FENROBEX.CommonUI.Controls;
 using FENROBEX.CommonUI.Enums;
-using FENROBEX.CommonReport.Properties;
 using FENROBEX.CommonUI.Utils;
 using System;
-using FENROBEX.Data.Locations;
-using FENROBEX.CommonTask.Compliance;
 using System.Linq;
 using FENROBEX.CommonTask;
 
@@ -416,6 +414,55 @@ public partial class StatisticParamReportBase : XtraReport
         chartTitle1.TextColor = Color.Black;
         chartTitle1.Indent = DESCRIPTION_TO_TABLE_MARGIN;
         return chartTitle1;
+    }
+
+    /// <summary>
+    /// The charts' legend: under the diagram, centred, its items left to right in the report font.
+    /// </summary>
+    protected void LegendStyle(Legend legend)
+    {
+        legend.Visibility = DefaultBoolean.True;
+        legend.AlignmentHorizontal = LegendAlignmentHorizontal.Center;
+        legend.AlignmentVertical = LegendAlignmentVertical.BottomOutside;
+        legend.Direction = LegendDirection.LeftToRight;
+        legend.Font = new Font(_fontFamily, 8);
+        legend.TextColor = Color.Black;
+    }
+
+    /// <summary>
+    /// Draws the statistics of each parameter as bars: one bar per range of LowRange..HighRange
+    /// split into numberOfRanges, its height the number of values in that range (the same in both
+    /// statistics modes). Values that are not regular statistics draw no bars.
+    /// </summary>
+    public void AddStatisticsChart(List<StatisticsParameterValue> statisticsPrmsValue, string chartTitle,
+        bool isChapterContainsSeveralCharts, BaseReportTask baseReport, StatisticsModeEnum statisticsMode, uint numberOfRanges)
+    {
+        var culture = LocalizationSettings.Instance.NumberFormatSettings.GetCulture();
+        var panel = new XRChart();
+        Detail.Controls.Add(panel);
+        panel.HeightF = GetChartHeight();
+        panel.WidthF = _pageWidth;
+        panel.LocationF = new PointF(0, DetailBandPostionY);
+        DetailBandPostionY += panel.HeightF + 4;
+
+        foreach (var paramValue in statisticsPrmsValue.OfType<RegularStatisticParameterValue>())
+        {
+            if (paramValue.Values == null) { continue; }
+            string unit = MsrPrmTranslator.GetMsrPrmUnits(paramValue.Parameter);
+            ushort precision = BaseReportTask.GetValuePrecision(unit);
+            var series = new Series(MsrPrmTranslator.GetMsrPrmNameForGraphLegend(paramValue.Parameter, true), ViewType.Bar);
+            series.LabelsVisibility = DefaultBoolean.False;
+            for (int i = 0; i < paramValue.Values.Count; i++)
+            {
+                Tuple<float, float> range = MapPointIndexToRange(paramValue.LowRange, paramValue.HighRange, numberOfRanges, i);
+                string argument = NumericFormatUtils.Format(range.Item1, unit, culture, precision) + " - " + NumericFormatUtils.Format(range.Item2, unit, culture, precision);
+                series.Points.Add(new SeriesPoint(argument, new double[] { paramValue.Values[i] }));
+            }
+            panel.Series.Add(series);
+        }
+
+        panel.Titles.Add(ChartTitleStyle(chartTitle));
+        LegendStyle(panel.Legend);
     }
 
     /// <summary>

@@ -63,7 +63,7 @@ namespace FENROBEX.CommonReport
                     XRLabel StatisticDateLabel = new XRLabel();
                     Detail.Controls.Add(StatisticDateLabel);
                     StatisticDateLabel.LocationF = new PointF(0, DetailBandPostionY);
-                    var DateTimeFormat = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.Date_Only, true);
+                    var DateTimeFormat = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.DateOnly, true);
                     // Translation keys are built from the caller's prefix, with English defaults
                     // when no translation exists.
                     var startTimeTranslatedStr = baseReport.TranslateOrSetDefault(preTranslationStr + "_Start_Time", "Start time");

@@ -9,20 +9,16 @@ using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Measurements.StandardHarmonicParameters;
 using FENROBEX.Data.PowerQuality.Enums;
-using FENROBEX.Data.ExpressionCalculaionsCommon;
 using FENROBEX.PowerQuality.Results;
 
 using FENROBEX.Translator;
 using FENROBEX.Data.LocalizationSettings;
-using FENROBEX.PowerQuality.Classes;
 using FENROBEX.PowerQuality.Enums;
 using FENROBEX.Data.Common;
 
 using FENROBEX.CommonTask;
 using TelroLor;
-using FENROBEX.Data.LocalizationSettings.Attributes;
 using FENROBEX.Data.LocalizationSettings.Enums;
 
 namespace FENROBEX.CommonReport
@@ -320,7 +316,7 @@ namespace FENROBEX.CommonReport
 
                     var TableHighCellVal = new XRTableCell();
                     TableRow.Cells.Add(TableHighCellVal);
-                    float highLimit = harmonicSummaryList[tailHarmonicSummaryIndex].CompliancePrmSummary.HighLimit.GetLimitForPresentation(ref evenLimitTypeEnum);
+                    float highLimit = harmonicSummaryList[tailHarmonicSummaryIndex].CompliancePrmSummary.HighLimit.GetLimitForPresentation(out evenLimitTypeEnum);
                     // NaN from the limit lookup is shown as "No Limit" instead of a number.
                     if (float.IsNaN(highLimit))
                     {
@@ -335,7 +331,7 @@ namespace FENROBEX.CommonReport
                     TableCell = new XRTableCell();
                     TableRow.Cells.Add(TableCell);
 
-                    float maxValue = harmonicSummaryList[tailHarmonicSummaryIndex].CompliancePrmSummary.GetMaxValForPresentation(ref evenLimitTypeEnum, MinMaxTypeEnum.Upper);
+                    float maxValue = harmonicSummaryList[tailHarmonicSummaryIndex].CompliancePrmSummary.GetMaxValForPresentation(out evenLimitTypeEnum, MinMaxTypeEnum.Upper);
 
                     // NaN means there is no measured value. The cell shows a database-failure
                     // message only when the status reports that failure; otherwise it stays blank.
@@ -358,7 +354,7 @@ namespace FENROBEX.CommonReport
 
                     TableCell = new XRTableCell();
                     TableRow.Cells.Add(TableCell);
-                    var maxValue2 = harmonicSummaryList[tailHarmonicSummaryIndex + 1].CompliancePrmSummary.GetMaxValForPresentation(ref evenLimitTypeEnum, MinMaxTypeEnum.Upper);
+                    var maxValue2 = harmonicSummaryList[tailHarmonicSummaryIndex + 1].CompliancePrmSummary.GetMaxValForPresentation(out evenLimitTypeEnum, MinMaxTypeEnum.Upper);
                     if (float.IsNaN(maxValue2))
                     {
                         if (harmonicSummaryList[tailHarmonicSummaryIndex + 1].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.DataBaseFailure)
@@ -377,7 +373,7 @@ namespace FENROBEX.CommonReport
 
                     TableCell = new XRTableCell();
                     TableRow.Cells.Add(TableCell);
-                    var maxValue3 = harmonicSummaryList[tailHarmonicSummaryIndex + 2].CompliancePrmSummary.GetMaxValForPresentation(ref evenLimitTypeEnum, MinMaxTypeEnum.Upper);
+                    var maxValue3 = harmonicSummaryList[tailHarmonicSummaryIndex + 2].CompliancePrmSummary.GetMaxValForPresentation(out evenLimitTypeEnum, MinMaxTypeEnum.Upper);
                     if (float.IsNaN(maxValue3))
                     {
                         if (harmonicSummaryList[tailHarmonicSummaryIndex + 2].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.DataBaseFailure)
@@ -499,7 +495,7 @@ namespace FENROBEX.CommonReport
                     var TableHighCellVal = new XRTableCell();
                     TableRow.Cells.Add(TableHighCellVal);
 
-                    float highLimit = harmonicSummaryList[i].CompliancePrmSummary.HighLimit.GetLimitForPresentation(ref evenLimitTypeEnum);
+                    float highLimit = harmonicSummaryList[i].CompliancePrmSummary.HighLimit.GetLimitForPresentation(out evenLimitTypeEnum);
                     if (float.IsNaN(highLimit))
                     {
                         TableHighCellVal.Text = baseReport.TranslateOrSetDefault(preTranslationStr + "_NoLimit", "No Limit");
@@ -513,7 +509,7 @@ namespace FENROBEX.CommonReport
                     // The column order is unchanged.
                     var TableCell = new XRTableCell();
 
-                    float maxValue = harmonicSummaryList[i].CompliancePrmSummary.GetMaxValForPresentation(ref evenLimitTypeEnum, MinMaxTypeEnum.Upper);
+                    float maxValue = harmonicSummaryList[i].CompliancePrmSummary.GetMaxValForPresentation(out evenLimitTypeEnum, MinMaxTypeEnum.Upper);
 
                     if (float.IsNaN(maxValue))
                     {

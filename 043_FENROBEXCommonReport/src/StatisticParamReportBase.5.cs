@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
-using FENROBEX.Data.Events.EventTypes.Enums;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
 using FENROBEX.Data.Measurements;
@@ -98,7 +97,7 @@ namespace FENROBEX.CommonReport
             // which take it by ref; any value one call writes back is what the next call receives.
             RuleLimitTypeEnum limitType = default(RuleLimitTypeEnum);
             string text;
-            if (complianceTopologyEnum == TopologyEnum.THREE_PHASE_WYE || complianceTopologyEnum == TopologyEnum.SINGLE_PHASE_AND_NEUTRAL_BASED)
+            if (complianceTopologyEnum == TopologyEnum.ThreePhaseWYE || complianceTopologyEnum == TopologyEnum.SINGLE_PHASE_AND_NEUTRAL_BASED)
             {
                 #region three_phase || single
                 // The page is split into eight equal columns: harmonic, regulation max, three
@@ -278,7 +277,7 @@ namespace FENROBEX.CommonReport
                     // NaN from the limit is shown as "No Limit" and not printed as a number. A
                     // real limit is formatted with the default ToString and not with
                     // limitNumOfDigitsAfterPointDouble.
-                    float limit = allList[index].CompliancePrmSummary.HighLimit.GetLimitForPresentation(ref limitType);
+                    float limit = allList[index].CompliancePrmSummary.HighLimit.GetLimitForPresentation(out limitType);
                     if (float.IsNaN(limit))
                     {
                         cell.Text=baseReport.TranslateOrSetDefault(preTranslationStr+"_NoLimit","No Limit");
@@ -294,7 +293,7 @@ namespace FENROBEX.CommonReport
                     // NaN means no measured value is present. It shows a "duration too long" note
                     // only when the status is OutOfPeriodFail, and otherwise leaves the cell blank
                     // so that missing data does not read as zero.
-                    float val = allList[index].CompliancePrmSummary.GetMaxValForPresentation(ref limitType, MinMaxTypeEnum.Max);
+                    float val = allList[index].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Max);
                     if (float.IsNaN(val))
                     {
                         if (allList[index].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.OutOfPeriodFail)
@@ -313,7 +312,7 @@ namespace FENROBEX.CommonReport
                     cell = new XRTableCell();
                     dataRow.Cells.Add(cell);
                     // The same rule is applied to the second channel of the group.
-                    val = allList[index + 1].CompliancePrmSummary.GetMaxValForPresentation(ref limitType, MinMaxTypeEnum.Max);
+                    val = allList[index + 1].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Max);
                     if (float.IsNaN(val))
                     {
                         if (allList[index + 1].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.OutOfPeriodFail)
@@ -332,7 +331,7 @@ namespace FENROBEX.CommonReport
                     cell = new XRTableCell();
                     dataRow.Cells.Add(cell);
                     // The same rule is applied to the third channel of the group.
-                    val = allList[index + 2].CompliancePrmSummary.GetMaxValForPresentation(ref limitType, MinMaxTypeEnum.Max);
+                    val = allList[index + 2].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Max);
                     if (float.IsNaN(val))
                     {
                         if (allList[index + 2].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.OutOfPeriodFail)
@@ -425,7 +424,7 @@ namespace FENROBEX.CommonReport
                     dataRow.Cells.Add(cell);
 
                     cell = new XRTableCell();
-                    float limit = allList[i].CompliancePrmSummary.HighLimit.GetLimitForPresentation(ref limitType);
+                    float limit = allList[i].CompliancePrmSummary.HighLimit.GetLimitForPresentation(out limitType);
                     if (float.IsNaN(limit))
                     {
                         cell.Text=baseReport.TranslateOrSetDefault(preTranslationStr+"_NoLimit","No Limit");
@@ -439,7 +438,7 @@ namespace FENROBEX.CommonReport
                     cell = new XRTableCell();
                     // The same NaN rule as in the three-channel layout: a "duration too long" note
                     // for OutOfPeriodFail, otherwise an empty cell.
-                    float val = allList[i].CompliancePrmSummary.GetMaxValForPresentation(ref limitType, MinMaxTypeEnum.Max);
+                    float val = allList[i].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Max);
                     if (float.IsNaN(val))
                     {
                         if (allList[i].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.OutOfPeriodFail)

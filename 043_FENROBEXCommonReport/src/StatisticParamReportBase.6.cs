@@ -17,17 +17,12 @@ using FENROBEX.Data.Common;
 using System.Drawing;
 using FENROBEX.Translator;
 using FENROBEX.PQZBinary;
-using FENROBEX.CommonUI.Localization;
 using TelroLor;
 
 namespace FENROBEX.CommonReport
 {
     public partial class StatisticParamReportBase : XtraReport
     {
-        protected DetailBand Detail;
-
-        protected int _pageWidth;
-
     private static void UpdateAxisY(XYDiagram diagram, bool isCapInd, string unitPrefixPattern, float minValue, float maxValue)
     {
         if (isCapInd)
@@ -269,8 +264,8 @@ namespace FENROBEX.CommonReport
                             valuesRow.Cells.Add(minLimitMsrCell);
                             valuesRow.Cells.Add(minValMsrCell);
 
-                            float limitValue = msrPrmToStats.Value.LowLimit.GetLimitForPresentation(ref limitType);
-                            float msrMin = statisticSummary.GetMinValForPresentation(ref limitType, MinMaxTypeEnum.Total);
+                            float limitValue = msrPrmToStats.Value.LowLimit.GetLimitForPresentation(out limitType);
+                            float msrMin = statisticSummary.GetMinValForPresentation(out limitType, MinMaxTypeEnum.Total);
 
                             if (float.IsNaN(limitValue))
                             {
@@ -281,7 +276,7 @@ namespace FENROBEX.CommonReport
 
                                     if (float.IsNaN(msrMin))
                                     {
-                                        if (statisticSummary.ProbLowHighStatus == ComplianceResultEnum.EvaluationPeriodIsTooBig_DBfailure)
+                                        if (statisticSummary.ProbLowHighStatus == ComplianceResultEnum.EvaluationPeriodIsTooBigDBFailure)
                                         {
                                             minValMsrCell.Text = baseReport.TranslateOrSetDefault($"{preTranslationStr}_EvaluationPeriodIsTooBigDBFailure", "Report Duration Is Too Long");
                                         }
@@ -307,7 +302,7 @@ namespace FENROBEX.CommonReport
 
                                 if (float.IsNaN(msrMin))
                                 {
-                                    if (statisticSummary.ProbLowHighStatus == ComplianceResultEnum.EvaluationPeriodIsTooBig_DBfailure)
+                                    if (statisticSummary.ProbLowHighStatus == ComplianceResultEnum.EvaluationPeriodIsTooBigDBFailure)
                                     {
                                         minValMsrCell.Text = baseReport.TranslateOrSetDefault($"{preTranslationStr}_EvaluationPeriodIsTooBigDBFailure", "Report Duration Is Too Long");
                                     }
@@ -344,8 +339,8 @@ namespace FENROBEX.CommonReport
                             XRTableCell maxValMsrCell = new XRTableCell();
                             valuesRow.Cells.Add(maxValMsrCell);
 
-                            float limitValue = msrPrmToStats.Value.HighLimit.GetLimitForPresentation(ref limitType);
-                            float msrMax = statisticSummary.GetMaxValForPresentation(ref limitType, MinMaxTypeEnum.Total);
+                            float limitValue = msrPrmToStats.Value.HighLimit.GetLimitForPresentation(out limitType);
+                            float msrMax = statisticSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Total);
 
                             if (float.IsNaN(limitValue))
                             {
@@ -356,7 +351,7 @@ namespace FENROBEX.CommonReport
 
                                     if (float.IsNaN(msrMax))
                                     {
-                                        if (statisticSummary.ProbLowHighStatus == ComplianceResultEnum.EvaluationPeriodIsTooBig_DBfailure)
+                                        if (statisticSummary.ProbLowHighStatus == ComplianceResultEnum.EvaluationPeriodIsTooBigDBFailure)
                                         {
                                             maxValMsrCell.Text = baseReport.TranslateOrSetDefault($"{preTranslationStr}_EvaluationPeriodIsTooBigDBFailure", "Report Duration Is Too Long");
                                         }
@@ -382,7 +377,7 @@ namespace FENROBEX.CommonReport
 
                                 if (float.IsNaN(msrMax))
                                 {
-                                    if (statisticSummary.ProbLowHighStatus == ComplianceResultEnum.EvaluationPeriodIsTooBig_DBfailure)
+                                    if (statisticSummary.ProbLowHighStatus == ComplianceResultEnum.EvaluationPeriodIsTooBigDBFailure)
                                     {
                                         maxValMsrCell.Text = baseReport.TranslateOrSetDefault($"{preTranslationStr}_EvaluationPeriodIsTooBigDBFailure", "Report Duration Is Too Long");
                                     }

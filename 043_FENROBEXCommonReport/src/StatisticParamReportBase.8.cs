@@ -171,7 +171,7 @@ namespace FENROBEX.CommonReport
                         showLowLimitInRow = true;
                         XRTableCell paramLowLimitCell = new XRTableCell();
                         row.Cells.Add(paramLowLimitCell);
-                        float valueLowLimit = summaryForRule.LowLimit.GetLimitForPresentation(ref ruleLimitType);
+                        float valueLowLimit = summaryForRule.LowLimit.GetLimitForPresentation(out ruleLimitType);
 
                         // A NaN value with an undefined limit shows "No Limit". A NaN value with a
                         // defined limit leaves the cell blank.
@@ -208,7 +208,7 @@ namespace FENROBEX.CommonReport
                         showHighLimitInRow = true;
                         XRTableCell paramHighLimitCell = new XRTableCell();
                         row.Cells.Add(paramHighLimitCell);
-                        float valueHighLimit = summaryForRule.HighLimit.GetLimitForPresentation(ref ruleLimitType);
+                        float valueHighLimit = summaryForRule.HighLimit.GetLimitForPresentation(out ruleLimitType);
                         if (float.IsNaN(valueHighLimit))
                         {
                             if (float.IsNaN(summaryForRule.HighLimit.LimitDefinition))

@@ -1,12 +1,11 @@
 using DevExpress.XtraCharts;
 using DevExpress.XtraReports.UI;
 using FENROBEX.Data.Common;
+using FENROBEX.Data.Measurements;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
 using FENROBEX.PowerQuality;
 using FENROBEX.PowerQuality.AdditionalInfo;
-using FENROBEX.PowerQuality.ComparisonProfiles;
-using FENROBEX.PowerQuality.MeasureParameters;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.Translator;
 using System;
@@ -466,7 +465,7 @@ namespace FENROBEX.CommonReport
             var culture = LocalizationSettings.Instance.NumberFormatSettings.GetCulture();
             ushort valuePrecision = BaseReportTask.GetValuePrecision(unitTypeY);
             List<ConstantLine> constantLines;
-            this.AddChartLimits(compliancePrmData, minDataValueY, maxDataValueY, culture, valuePrecision, multByY, false, prefixY, baseReport, preTranslationStr, out constantLines, ref maxValue, ref minValue);
+            AddChartLimits(compliancePrmData, minDataValueY, maxDataValueY, culture, valuePrecision, multByY, false, prefixY, baseReport, preTranslationStr, out constantLines, ref maxValue, ref minValue);
 
             float chartWidthByY = Math.Abs(maxValue - minValue);
             float chartWidthByX = Math.Abs(maxDataValueX - minDataValueX);

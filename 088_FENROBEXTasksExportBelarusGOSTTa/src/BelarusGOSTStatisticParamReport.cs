@@ -4,7 +4,6 @@ using System.Globalization;
 using DevExpress.XtraReports.UI;
 using FENROBEX.CommonReport;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.Utiles;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
@@ -76,7 +75,7 @@ namespace FENROBEX.Tasks.ExportBelarusGOSTTask
             harmonicItemList.Sort();
 
             XRControlStyle tableHeaderStyleByfunc;
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.Header, out tableHeaderStyleByfunc);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.TableHeaderStyle, out tableHeaderStyleByfunc);
             XRTable HarmonicHeadertbl;
             XRControlStyle style, oddStyle, evenStyle;
 
@@ -87,8 +86,8 @@ namespace FENROBEX.Tasks.ExportBelarusGOSTTask
             HarmonicHeadertbl.CanGrow = true;
             HarmonicHeadertbl.Borders = BorderSide.All;
 
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.Odd, out oddStyle);
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.Even, out evenStyle);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.OddRowsStyle, out oddStyle);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.EvenRowsStyle, out evenStyle);
 
             HarmonicHeadertbl.BeginInit();
             HarmonicHeadertbl.WidthF = _pageWidth;
@@ -319,7 +318,7 @@ namespace FENROBEX.Tasks.ExportBelarusGOSTTask
                     row.Cells.Add(cell);
                     // A NaN limit means there is no high limit to show. It is printed as a
                     // translated "No Limit" text rather than being formatted as a number.
-                    float limit = harmonicItemList[harmonicItemIndex].CompliancePrmSummary.HighLimit.GetLimitForPresentation(ref limitType);
+                    float limit = harmonicItemList[harmonicItemIndex].CompliancePrmSummary.HighLimit.GetLimitForPresentation(out limitType);
                     if (float.IsNaN(limit))
                     {
                         cell.Text = baseReport.TranslateOrSetDefault(preTranslationStr + "_NoLimit", "No Limit");
@@ -332,7 +331,7 @@ namespace FENROBEX.Tasks.ExportBelarusGOSTTask
 
                     cell = new XRTableCell();
                     row.Cells.Add(cell);
-                    float reglimit = harmonicItemList[harmonicItemIndex].CompliancePrmSummary.GetMaxValForPresentation(ref limitType, MinMaxTypeEnum.Value);
+                    float reglimit = harmonicItemList[harmonicItemIndex].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Value);
                     // A NaN measured maximum is shown as the "duration too long" message only when
                     // the status reports a database failure because the evaluation period is too
                     // big. Any other NaN leaves the cell blank.
@@ -355,7 +354,7 @@ namespace FENROBEX.Tasks.ExportBelarusGOSTTask
 
                     cell = new XRTableCell();
                     row.Cells.Add(cell);
-                    reglimit = harmonicItemList[harmonicItemIndex + 1].CompliancePrmSummary.GetMaxValForPresentation(ref limitType, MinMaxTypeEnum.Value);
+                    reglimit = harmonicItemList[harmonicItemIndex + 1].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Value);
                     if (float.IsNaN(reglimit))
                     {
                         if (harmonicItemList[harmonicItemIndex + 1].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.EvaluationPeriodIsTooBigDBFailure)
@@ -375,7 +374,7 @@ namespace FENROBEX.Tasks.ExportBelarusGOSTTask
 
                     cell = new XRTableCell();
                     row.Cells.Add(cell);
-                    reglimit = harmonicItemList[harmonicItemIndex + 2].CompliancePrmSummary.GetMaxValForPresentation(ref limitType, MinMaxTypeEnum.Value);
+                    reglimit = harmonicItemList[harmonicItemIndex + 2].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Value);
                     if (float.IsNaN(reglimit))
                     {
                         if (harmonicItemList[harmonicItemIndex + 2].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.EvaluationPeriodIsTooBigDBFailure)
@@ -491,7 +490,7 @@ namespace FENROBEX.Tasks.ExportBelarusGOSTTask
                     // In this layout cells are added to the row only after their text is set. In
                     // the three-phase layout they are added first. For the resulting row the order
                     // of these two steps makes no difference.
-                    float limit = harmonicItemList[i].CompliancePrmSummary.HighLimit.GetLimitForPresentation(ref limitType);
+                    float limit = harmonicItemList[i].CompliancePrmSummary.HighLimit.GetLimitForPresentation(out limitType);
                     if (float.IsNaN(limit))
                     {
                         cell.Text = baseReport.TranslateOrSetDefault(preTranslationStr + "_NoLimit", "No Limit"); ;
@@ -505,7 +504,7 @@ namespace FENROBEX.Tasks.ExportBelarusGOSTTask
 
 
                     cell = new XRTableCell();
-                    float reglimit = harmonicItemList[i].CompliancePrmSummary.GetMaxValForPresentation(ref limitType, MinMaxTypeEnum.Value);
+                    float reglimit = harmonicItemList[i].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Value);
                     if (float.IsNaN(reglimit))
                     {
                         if (harmonicItemList[i].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.EvaluationPeriodIsTooBigDBFailure)

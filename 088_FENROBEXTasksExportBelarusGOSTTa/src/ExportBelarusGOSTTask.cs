@@ -1,6 +1,5 @@
 using DevExpress.XtraReports.UI;
 using FENROBEX.AddOn.Views.Common;
-using FENROBEX.AddOn.Views.Report;
 using FENROBEX.AddOn.Views.Tasks;
 using FENROBEX.CommonReport;
 using FENROBEX.Data.PowerQuality.Enums;

@@ -558,6 +558,13 @@ namespace FENROBEX.AddOn.Views.Tasks
         /// Module in a "standby" mode, waiting for next cycle to start
         /// </summary>
         Idle,
+        // Names the server and other parts use.
+        ServerNoDataError,
+        ObjectNotExistOnServerError,
+        NoDataAvailbleForSpecifiedTimeError,
+        ServerLicenseError,
+        ComponentUnhandeledError,
+        Cancelled,
     }
 
     /// <summary>

@@ -5,6 +5,9 @@ using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using FENROBEX.Compression.Zlib;
+using ICSharpCode.SharpZipLib.BZip2;
+using IronSnappy;
+using K4os.Compression.LZ4.Streams;
 
 namespace FENROBEX.Compression
 {
@@ -35,6 +38,22 @@ namespace FENROBEX.Compression
             Algorithm = alg;
         }
 
+
+        /// <summary>
+        /// Compresses a binary buffer with the given algorithm.
+        /// </summary>
+        public static byte[] CompressBytesToBytes(byte[] Data, CompressionAlgorithm alg)
+        {
+            return new Compressor(alg).CompressBytesToBytes(Data);
+        }
+
+        /// <summary>
+        /// Decompresses a binary buffer that the given algorithm compressed.
+        /// </summary>
+        public static byte[] DeCompressBytesToBytes(byte[] Data, CompressionAlgorithm alg)
+        {
+            return new Compressor(alg).DeCompressBytesToBytes(Data);
+        }
 
         /// <summary>
         /// Compress a binary buffer using the Algoritm specified.
@@ -385,6 +404,17 @@ namespace FENROBEX.Compression
 
                 case CompressionAlgorithm.Deflate:
                     return new DeflateStream(stream, mode);
+
+                case CompressionAlgorithm.Snappy:
+                    return mode == CompressionMode.Compress ? Snappy.OpenWriter(stream) : Snappy.OpenReader(stream);
+
+                // Both names are the standard LZ4 frame format.
+                case CompressionAlgorithm.LZ4:
+                case CompressionAlgorithm.Lz4Standard:
+                    return mode == CompressionMode.Compress ? (Stream)LZ4Stream.Encode(stream) : LZ4Stream.Decode(stream);
+
+                case CompressionAlgorithm.BZIP2:
+                    return mode == CompressionMode.Compress ? (Stream)new BZip2OutputStream(stream) : new BZip2InputStream(stream);
 
                 default:
                     throw new NotSupportedException("Algorithm " + algorithm + " is not supported");

@@ -26,6 +26,13 @@ namespace FENROBEX.DBFramework
 		Oracle = 1,
 		[EnumMember]
 		VistaDB = 2,
+		// Names the server and other parts use.
+		[EnumMember]
+		Empty = 3,
+		[EnumMember]
+		OleDb = 4,
+		[EnumMember]
+		Odbc = 5
 	}
 
 	[DataContract]

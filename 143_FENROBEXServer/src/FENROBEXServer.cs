@@ -136,7 +136,7 @@ namespace FENROBEX.Server
             Authenticator.Instance.SetComponentsTree(ref _ComponentsTree);
             Authenticator.Instance.SetComponentsCollection(ref _Components);
 
-            _DatabaseUpgradeManager = new DatabaseUpgradeManager(_Components, base.Logger);
+            _DatabaseUpgradeManager = new DatabaseUpgradeManager(_Components, base.Logger, false);
             _RequestManager = new ServerRequestManager(this, base.Logger);
 
 
@@ -312,7 +312,7 @@ namespace FENROBEX.Server
             foreach (Recipient rec in notification.Recipients)
                 recipientsIDs.Add(rec.RecipientID);
 
-            DAL.Notifications.UpdateNotification(notification.NotifyMessageID, recipientsIDs, null, null, FENROBEX.Server.DAL.DalComponents.Shared.NotificationMessage.NotificationStatus.CancelledSixTimes, FENROBEX.Server.DAL.DalComponents.Shared.NotificationMessage.NotificationStatus.CancelledSixTimes);
+            DAL.Notifications.UpdateNotification(notification.NotifyMessageID, recipientsIDs, null, null, FENROBEX.Server.DAL.DalComponents.Shared.NotificationMessage.NotificationStatus.CancelledSixTimes, FENROBEX.Server.DAL.DalComponents.Shared.NotificationMessage.NotificationStatus.CancelledSixTimes, null);
             return true;
         }
 
@@ -1739,11 +1739,11 @@ namespace FENROBEX.Server
                 switch (compRec.ComponentType)
                 {
                     case SolsaVelType.Node:
-                        AttachNodeToDB(compRec.PhysicalName, FullComponentsDirectory, compRec.DataSource, compRec.ConnectionString);
+                        AttachNodeToDB(compRec.PhysicalName, FullComponentsDirectory, (DataSourceType)compRec.DataSource, compRec.ConnectionString);
                         break;
 
                     case SolsaVelType.Site:
-                        AttachSiteToDB(compRec.PhysicalName, FullComponentsDirectory, compRec.DataSource, compRec.ConnectionString);
+                        AttachSiteToDB(compRec.PhysicalName, FullComponentsDirectory, (DataSourceType)compRec.DataSource, compRec.ConnectionString);
                         break;
 
                     default:

@@ -313,7 +313,7 @@ namespace FENROBEX.Server
                     Subject = notification.Subject,
                     Body = notification.Body,
                     From = GetVirtualName(notification.PhysicalName) + "@FENROBEX.example",
-                    Status = notification.Status,
+                    Status = (FENROBEX.Server.Common.NotificationMessages.NotifyMessage.NotificationStatus)notification.Status,
                     Importance = (NotifyMessage.ImportanceLevel)notification.Importance,
                     NotifyMessageID = notification.NotifyMessageID,
                     InsertDateTime = notification.InsertDateTime
@@ -576,7 +576,7 @@ namespace FENROBEX.Server
                     if (notifiedRecipientsIDs.Count > 0)
                     {
                         _DAL.Notifications.UpdateNotification(currentMessage.NotifyMessageID, notifiedRecipientsIDs, DateTime.Now, null, NotificationMessage.NotificationStatus.Read,
-                                                              NotificationMessage.NotificationStatus.Failed);
+                                                              NotificationMessage.NotificationStatus.Failed, null);
                     }
                 }
 
@@ -611,7 +611,7 @@ namespace FENROBEX.Server
                     if (notifiedRecipientsIDs.Count > 0)
                     {
                         _DAL.Notifications.UpdateNotification(currentMessage.NotifyMessageID, notifiedRecipientsIDs, DateTime.Now, null, NotificationMessage.NotificationStatus.Read,
-                                                              NotificationMessage.NotificationStatus.Failed);
+                                                              NotificationMessage.NotificationStatus.Failed, null);
                     }
                 }
             }
@@ -717,14 +717,14 @@ namespace FENROBEX.Server
                         _DAL.Notifications.UpdateNotification(nMessage.NotifyMessageID, notifiedRecipientsIDs,
                                                               messageSentTime, messageReceptionTime,
                                                              NotificationMessage.NotificationStatus.Read,
-                                                             NotificationMessage.NotificationStatus.Success);
+                                                             NotificationMessage.NotificationStatus.Success, null);
                     }
                     else if (notifiedRecipientsIDs.Count > 0)
                     {
                         _DAL.Notifications.UpdateNotification(nMessage.NotifyMessageID, notifiedRecipientsIDs,
                                                               messageSentTime, messageReceptionTime,
                                                              NotificationMessage.NotificationStatus.Read,
-                                                             null);
+                                                             null, null);
                     }        
                 }
             }
@@ -770,7 +770,7 @@ namespace FENROBEX.Server
                     Subject = msg.Subject,
                     Body = msg.Body,
                     From = GetVirtualName(msg.PhysicalName) + "@FENROBEX.example",
-                    Status = msg.Status,
+                    Status = (FENROBEX.Server.Common.NotificationMessages.NotifyMessage.NotificationStatus)msg.Status,
                     Importance = (NotifyMessage.ImportanceLevel)msg.Importance,
                     NotifyMessageID = msg.NotifyMessageID,
                     InsertDateTime = msg.InsertDateTime
@@ -904,7 +904,7 @@ namespace FENROBEX.Server
                             Subject = msg.Subject,
                             Body = msg.Body,
                             From = msg.Sender,
-                            Status = msg.Status,
+                            Status = (FENROBEX.Server.Common.NotificationMessages.NotifyMessage.NotificationStatus)msg.Status,
                             Importance = (NotifyMessage.ImportanceLevel)msg.Importance,
                             NotifyMessageID = msg.NotifyMessageID,
                             InsertDateTime = msg.InsertDateTime
@@ -946,7 +946,7 @@ namespace FENROBEX.Server
                             Subject = msg.Subject,
                             Body = msg.Body,
                             From = msg.Sender,
-                            Status = msg.Status,
+                            Status = (FENROBEX.Server.Common.NotificationMessages.NotifyMessage.NotificationStatus)msg.Status,
                             Importance = (NotifyMessage.ImportanceLevel)msg.Importance,
                             NotifyMessageID = msg.NotifyMessageID,
                             InsertDateTime = msg.InsertDateTime,
@@ -994,7 +994,7 @@ namespace FENROBEX.Server
                             Subject = msg.Subject,
                             Body = msg.Body,
                             From = msg.Sender,
-                            Status = msg.Status,
+                            Status = (FENROBEX.Server.Common.NotificationMessages.NotifyMessage.NotificationStatus)msg.Status,
                             Importance = (NotifyMessage.ImportanceLevel)msg.Importance,
                             NotifyMessageID = msg.NotifyMessageID,
                             InsertDateTime = msg.InsertDateTime,

@@ -338,8 +338,8 @@ namespace DevExpress.XtraBars
             item.Text = string.Empty;
         }
 
-        /// <summary>Puts the value back to none.</summary>
-        public void Reset() { EditValue = null; }
+        /// <summary>Puts the value back to none, or a progress bar back to its minimum.</summary>
+        public void Reset() { EditValue = edit is RepositoryItemProgressBar ? (object)((RepositoryItemProgressBar)edit).Minimum : null; }
 
         public override void Refresh()
         {

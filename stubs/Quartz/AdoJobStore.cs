@@ -221,6 +221,8 @@ namespace Quartz.Impl.AdoJobStore
         public const string ColumnScheduledTime = "SCHED_TIME";
         public const string ColumnInstanceName = "INSTANCE_NAME";
 
+        public const string TTypeBlob = "BLOB";
+
         public const string StateWaiting = "WAITING";
         public const string StateAcquired = "ACQUIRED";
     }

@@ -1,6 +1,5 @@
 using System.Drawing.Printing;
 using System.Windows.Media;
-using FENROBEX.Data.Base.Specs;
 using FENROBEX.Data.Measurements;
 
 using Point = System.Drawing.Point;

@@ -29,7 +29,7 @@ namespace FENROBEX.CommonReport.Output
         public static OperationStatus SuccessfullStatus
         {
             // Builds a new instance with an empty description on every read.
-            get { return new OperationStatus("", OperationCode.Success); }
+            get { return new OperationStatus("", OperationCode.Successfull); }
         }
     }
 }

@@ -6,14 +6,14 @@ namespace FENROBEX.CommonReport.Output
     public class PQReportTaskState : ITaskState
     {
         /// <summary>
-        /// A new state always starts as Running with zero progress and fixed description and type
+        /// A new state always starts as Starting with zero progress and fixed description and type
         /// texts.
         /// </summary>
         public PQReportTaskState(Guid taskID, string taskName)
         {
             TaskID = taskID;
             Name = taskName;
-            StateCode = TaskStateCode.Running;
+            StateCode = TaskStateCode.Starting;
             Description = "Creating PQReport files";
             Type = "ExportPQReport";
             Progress = 0.0;

@@ -34,7 +34,40 @@ namespace FENROBEX.PowerQuality.Enums
         // Names the server and other parts use.
         ScatterChart,
         TableChart,
-        StatisticChart
+        StatisticChart,
+        SpectrumBarChart,
+        HarmonicBarChart,
+        StaticTable,
+        StatisticsChart,
+        Image,
+        EventTable,
+        EventTotalCountTable,
+        EventStatusBarChart,
+        Scatter_NRS_X,
+        Scatter_IEEE_Transient,
+        Scatter_IEEE_HarmInter,
+        Scatter_IEEE_Flicker,
+        Scatter_ITIC_SEMI_Y,
+        Scatter_CBEMA_Y,
+        Scatter_SEMI_Y,
+        RegularChart,
+        PriredorHarmonicChart,
+        HarmonicChart,
+        Scatter,
+        Statistics,
+        IEEE_1_ObservedDip,
+        IEEE_2_ObservedDip,
+        IEEE_3_ObservedDip,
+        EventsTable,
+        TimeRangeEventsTable,
+        AbnormalityShortCircuitDetailedEvent,
+        AbnormalityLowVoltageDetailedEvent,
+        LocalizationEventsChart,
+        InvisibleTable,
+        DetectionThreshold,
+        Events,
+        EventsWithConsecutives,
+        ThresholdTableMultipleChart
     }
 
     /// <summary>
@@ -155,7 +188,13 @@ namespace FENROBEX.PowerQuality.Enums
         Merged,//Statistics and Events
         WithoutType,// for bridge of new logic
         // Names the server and other parts use.
-        NoData
+        NoData,
+        Stage,
+        StatisticalParameter,
+        EventParameter,
+        Statistic,
+        Event,
+        StatisticParameter
     }
 
     /// <summary>
@@ -185,7 +224,8 @@ namespace FENROBEX.PowerQuality.Enums
         EVENT,
         EVENT_DELTA,
         RuleEventType,
-        RuleEventDelta
+        RuleEventDelta,
+        Single
     }
 
     /// <summary>
@@ -197,7 +237,15 @@ namespace FENROBEX.PowerQuality.Enums
         IncludeFlaggedData,
         WithoutFlaggedData,
         RulePercentileWithouFlaggedData,
-        NotDefined              
+        NotDefined,              
+        // Names the server and other parts use.
+        Max,
+        Depiction,
+        Percentile,
+        Min,
+        Short,
+        Long,
+        Everything
     }
 
     public enum IEEEReportConfEnum
@@ -214,7 +262,14 @@ namespace FENROBEX.PowerQuality.Enums
     public enum MinMaxTypeEnum
     {
          MeasuredMinMax = 1,
-         ProbMinMax
+         ProbMinMax,
+         // Names the server and other parts use.
+         Maximum,
+         Upper,
+         Max,
+         Total,
+         SelectedForNominalVoltages,
+         Value
     }
 
 
@@ -265,7 +320,11 @@ namespace FENROBEX.PowerQuality.Enums
         OPEN,
         CLOSE,
         CLOSE_INCLUDE,
-        OPEN_INCLUDE
+        OPEN_INCLUDE,
+        MinMaxExcluded,
+        MinExcludedMaxIncluded,
+        MinIncludedMaxExcluded,
+        MinMaxIncluded
     }
     public enum RuleLimitForPresentaionEnum
     {
@@ -289,7 +348,12 @@ namespace FENROBEX.PowerQuality.Enums
     {
         Percentage,
         LikeMeasurementParameter,
-        NotDefined      
+        NotDefined,      
+        // Names the server and other parts use.
+        Default,
+        Absolute,
+        Percent,
+        AbsoluteValue
     }    
     public enum ShowingResultSummaryConditionEnum
     {
@@ -347,7 +411,11 @@ namespace FENROBEX.PowerQuality.Enums
         MinMax,
         Limit,
         Sequence,
-        CategoryAnalysis
+        CategoryAnalysis,
+        LimitSequence,
+        Percentile,
+        MagnetFieldIntensity,
+        Category
     }
     /// <summary>
     /// Both the values and the localization keys are used for display, so renaming a member changes

@@ -39,7 +39,7 @@ namespace FENROBEX.Tasks.ExportNRSTask
             eventCountTable.LocationF = new PointF(0f, DetailBandPostionY);
 
             XRControlStyle dataTableHeaderStyle;
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.DataTableHeader, out dataTableHeaderStyle);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.TableHeaderStyle, out dataTableHeaderStyle);
             XRTableRow eventCountTableHeaderRow = new XRTableRow();
             eventCountTable.Rows.Add(eventCountTableHeaderRow);
             eventCountTableHeaderRow.Styles.Style = dataTableHeaderStyle; ;
@@ -51,11 +51,11 @@ namespace FENROBEX.Tasks.ExportNRSTask
             eventCountTableHeaderRow.Cells.Add(eventCountTableHeaderCell);
 
             XRControlStyle firstRowStyle;
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.FirstRowStyle, out firstRowStyle);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.EvenRowsStyle, out firstRowStyle);
             // The same out variable is reused for both lookups, so the first style has to be
             // copied out before the second TryGetValue overwrites it.
             XRControlStyle firstRowDataBackGroundStyle = firstRowStyle;
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.SecondRowStyle, out firstRowStyle);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.OddRowsStyle, out firstRowStyle);
             XRControlStyle secondRowDataBackGroundStyle = firstRowStyle;
 
             // When TryGetValue finds no style, the copy is null and the .Name access in the loop
@@ -125,7 +125,7 @@ namespace FENROBEX.Tasks.ExportNRSTask
         {
             // Add label that it is "Event Summary"
             XRControlStyle dataLabelStyle;
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.Label, out dataLabelStyle);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.TitleStyle, out dataLabelStyle);
 
             var eventSummaryLabel = new XRLabel();            
             Detail.Controls.Add(eventSummaryLabel);
@@ -148,15 +148,15 @@ namespace FENROBEX.Tasks.ExportNRSTask
             eventTable.LocationF = new PointF(0f, DetailBandPostionY);
 
             XRControlStyle firstRowStyle, secondRowStyle;
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.FirstRowStyle, out firstRowStyle);
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.SecondRowStyle, out secondRowStyle);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.EvenRowsStyle, out firstRowStyle);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.OddRowsStyle, out secondRowStyle);
 
             // Both formats are read once, before the loops, so every row uses the same formatting.
-            string dateTimeFormat = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.TimeZoneRecorded, includeSeconds: true);
+            string dateTimeFormat = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.TimeZoneRecorded);
             string timeSpanFormat = LocalizationSettings.Instance.TimeFormatProvider.GetTimeSpanFormat(TimeSpanFormatOptionEnum.Default);
 
             XRControlStyle dataTableHeaderStyle;
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.DataTableHeader, out dataTableHeaderStyle);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.TableHeaderStyle, out dataTableHeaderStyle);
             XRTableRow eventTableHeaderRow = new XRTableRow();
             eventTable.Rows.Add(eventTableHeaderRow);
             eventTableHeaderRow.Styles.Style = dataTableHeaderStyle; ;

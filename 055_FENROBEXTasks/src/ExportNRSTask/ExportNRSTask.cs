@@ -4,15 +4,12 @@ using System.Collections.Generic;
 using FENROBEX.PowerQuality;
 using FENROBEX.CommonReport;
 using FENROBEX.Data.Measurements;
-using DevExpress.XtraReports.Serialization;
 using DevExpress.XtraReports.UI;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Harmonic;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.Translator;
 using DevExpress.XtraRichEdit;
 using DevExpress.XtraRichEdit.API.Native;
-using DevExpress.XtraReports.Native;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.Tasks;
@@ -24,8 +21,6 @@ using System.Security.Permissions;
 using System.IO.Pipes;
 using FENROBEX.Data.Configurations.Enums;
 using TelroLor;
-using FENROBEX.AddOn.Views.Commands;
-using CompliancePrmChartInfoDataDto = FENROBEX.Communication.ServiceContracts.Dtos.Reporting.CompliancePrmChartInfoData;
 using FENROBEX.Data.RecordsContainer;
 
 namespace FENROBEX.Tasks.ExportNRSTask

@@ -1,14 +1,10 @@
 using FENROBEX.AddOn.Views.Tasks;
 using FENROBEX.AddOn.Views.Common;
 using FENROBEX.CommonTask;
-using DiagramExportTask;
 using System;
 using System.AddIn;
 using System.AddIn.Pipeline;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Data.Records;
-using FENROBEX.Data.Queries.Enums;
-using FENROBEX.AddOn.Views.Task;
 
 namespace FENROBEX.Tasks.ExportNRSTask
 {

@@ -29,6 +29,6 @@ namespace FENROBEX.Tasks.ExportNRSTask
         /// <summary>
         /// Each access returns a new instance with an empty description.
         /// </summary>
-        public static OperationStatus SuccessfullStatus { get { return new OperationStatus("", OperationCode.Success); } }
+        public static OperationStatus SuccessfullStatus { get { return new OperationStatus("", OperationCode.Successfull); } }
     }
 }

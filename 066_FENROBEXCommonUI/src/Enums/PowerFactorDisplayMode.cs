@@ -19,7 +19,10 @@ namespace FENROBEX.CommonUI.Enums
         [LocalizedDescriptionAttribute("Investigation_PowerFactorDisplayMode_Source", "Source")]
         Source = 1,
         MeasuredOnLineFENROBEX,
-        Numerical
+        Numerical,
+        // Names the server and other parts use.
+        kActualDisplay,
+        CapInd
     }
 
     /// <summary>

@@ -18,11 +18,8 @@ using System.IO;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
 using System.Reflection;
-using FENROBEX.Data.BaseClasses;
-using FENROBEX.Data.Component.Entities;
 using FENROBEX.Data.PowerQuality.Enums;
 using FENROBEX.Data.Component.Enum;
-using FENROBEX.PowerQuality.Utility;
 using System.ComponentModel;
 using DevExpress.XtraPrinting;
 
@@ -315,7 +312,7 @@ namespace FENROBEX.CommonReport
             }
             else
             {
-                string nominalValueWithNumberFormat = NumericFormatUtils.FormatValueWithoutUnits(networkNominal, LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), numberOfDigits: LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces);
+                string nominalValueWithNumberFormat = NumericFormatUtils.FormatValueWithoutUnits(networkNominal, LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), precision: LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces);
                 configDataList.Add( nominalValueWithNumberFormat + NumericFormatUtils.GetPrefixKey(networkNominal) + "V");
             }
 

@@ -11,33 +11,21 @@ using System.Linq;
 using System.Globalization;
 using System.Drawing.Printing;
 using FENROBEX.PowerQuality.Enums;
-using FENROBEX.PowerQuality.Harmonic;
-using FENROBEX.PowerQuality.Flicker;
-using FENROBEX.PowerQuality.AboveUnder;
 using TelroLor;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Devices.Enums;
 using FENROBEX.Data.PowerQuality.Enums;
 using FENROBEX.Data.Tasks;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
-using FENROBEX.Data.LocalizationSettings.Managers;
-using FENROBEX.Data.LocalizationSettings.Formatters;
-using FENROBEX.PowerQuality.EvaluationMethods;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.PowerQuality.Denominator;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Translator;
 using FENROBEX.PowerQuality;
 using FENROBEX.CommonReport.Enums;
-using IEC61000PartFourReport.Detectors;
-using FENROBEX.PowerQuality.AboveUnder.Duration;
-using FENROBEX.PowerQuality.Results.InterruptionResults;
-using FENROBEX.Data.PowerQuality.MinMaxStatistics;
 using FENROBEX.PowerQuality.Priredor.Results;
 using FENROBEX.PowerQuality.Priredor;
 
@@ -193,7 +181,7 @@ namespace FENROBEX.CommonReport
                     constantLineList.Add(limitLineHigh);
 
                     double multipliedHighLimit = highLimit * multiplyBy;
-                    string highLimitStr = multipliedHighLimit.FormatPercentValueWithoutUnits(cultureInfoForNumberFormat, numPrecision);
+                    string highLimitStr = NumericFormatUtils.FormatPercentValueWithoutUnits(multipliedHighLimit, cultureInfoForNumberFormat, numPrecision);
                     limitLineHigh.AxisValue = multipliedHighLimit;
                     limitLineHigh.Visible = true;
                     limitLineHigh.ShowInLegend = false;
@@ -225,7 +213,7 @@ namespace FENROBEX.CommonReport
 
                     double multipliedLowLimit = lowLimit * multiplyBy;
                     limitLineLow.AxisValue = multipliedLowLimit;
-                    string lowLimitStr = multipliedLowLimit.FormatPercentValueWithoutUnits(cultureInfoForNumberFormat, numPrecision);
+                    string lowLimitStr = NumericFormatUtils.FormatPercentValueWithoutUnits(multipliedLowLimit, cultureInfoForNumberFormat, numPrecision);
                     limitLineLow.Visible = true;
                     limitLineLow.ShowInLegend = false;
                     limitLineLow.LegendText = "Some Threshold";
@@ -266,7 +254,7 @@ namespace FENROBEX.CommonReport
                     limitLineHigh.ShowInLegend = false;
                     limitLineHigh.LegendText = "Some Threshold";
                     limitLineHigh.ShowBehind = false;
-                    string highLimitStr = multipliedHighLimit.FormatPercentValueWithoutUnits(cultureInfoForNumberFormat, numPrecision);
+                    string highLimitStr = NumericFormatUtils.FormatPercentValueWithoutUnits(multipliedHighLimit, cultureInfoForNumberFormat, numPrecision);
                     limitLineHigh.Title.Visible = true;
                     string maxStr = baseReport.TranslateOrSetDefault(preTranslationStr + "_MaxLimit", "max limit");
                     limitLineHigh.Title.Text = ruleLimits.TimePercentList[i] + "% "+ maxStr + " " + highLimitStr + unitPrefixPattern;
@@ -305,7 +293,7 @@ namespace FENROBEX.CommonReport
                         minValue = tempVlaue;
                     }
                     double multipliedLowLimit = lowLimit * multiplyBy;
-                    string lowLimitStr = multipliedLowLimit.FormatPercentValueWithoutUnits(cultureInfoForNumberFormat, numPrecision);
+                    string lowLimitStr = NumericFormatUtils.FormatPercentValueWithoutUnits(multipliedLowLimit, cultureInfoForNumberFormat, numPrecision);
                     limitLineLow.AxisValue = multipliedLowLimit;
                     limitLineLow.Visible = true;
                     limitLineLow.ShowInLegend = false;

@@ -3,7 +3,6 @@ using FENROBEX.CommonTask;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
 using FENROBEX.Data.PowerQuality.Enums;
-using FENROBEX.Data.PQZone.Abstractions;
 using FENROBEX.Data.Tasks;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.Translator;

@@ -467,7 +467,6 @@ namespace FENROBEX.Data.Common
         Status_0022_USER_NOT_AUTHORIZED_FOR_THE_OPERATION,
         ErrorInInstantDataGatewayLost,
         Status_0106_TOKEN_IS_INVALID,
-        Succeeded,
         FailedToGetData,
         GeneralError_AddOnDllLoadFailed,
         GeneralError_AddOnWrongProtocol,
@@ -584,7 +583,6 @@ namespace FENROBEX.Data.Common
         Requested_range_smaller_than_defined_min_val_for_event_calculation,
         Requested_range_exceeds_defined_max_val_for_event_calculation,
         Historical_Fail_to_handle_cancel_event,
-        SUCCESS,
         CALC_FAILED_NOT_SEQUENCE_MEASUREMENT,
         CALC_SUMMARY_EMPTY,
         CALC_EVENT_COUNT_ABOVE_THREASHOLD,
@@ -840,7 +838,10 @@ namespace FENROBEX.Data.Common
         ServerDBNotAvailable,
         Communication_ExceptionWCF,
         Communication_Cancaled,
-        Communication_ExceptionTCP
+        Communication_ExceptionTCP,
+        COMPLIANCE_MEASURE_POINT_WITHOUT_NETWORK,
+        COMPLIANCE_TOO_LONG_CALCULATION_TIME_DUE_BINARY_INVESTIGATION,
+        WARN_MAIN_SIGNAL_VIOLATION_WITH_RESULTS_BASED_ON_NOMINAL
 
     };
 }

@@ -150,7 +150,7 @@ namespace FENROBEX.Data.Events
         /// <param name="attachments"></param>
         /// <param name="status"></param>
         public SystemEvent(Guid componentID,
-                       EventClass eventCode, PQZDateTime startTime, ConfigurationParameterAndValueContainer configurations, byte severity, string message = "",
+                       EventClass eventCode, PQZDateTime startTime, ConfigurationParameterAndValueContainer configurations, byte severity = (byte)EventSeverity.Info, string message = "",
                        string generatedBy = "", string note = "", string attachments = "", EventStatusEnum status = EventStatusEnum.New)
             : base(EventSourceEnum.FENROBEX, componentID,
                        eventCode, startTime, new PQZDateTime(0), new PQZTimeSpan(0),

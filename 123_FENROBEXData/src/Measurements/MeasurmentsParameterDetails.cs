@@ -1,5 +1,6 @@
 using System;
 using FENROBEX.Data.Common.Units;
+using FENROBEX.Data.Measurements.Enums;
 
 namespace FENROBEX.Data.Measurements
 {
@@ -23,11 +24,16 @@ namespace FENROBEX.Data.Measurements
         public string Name { get; set; }
 
         /// <summary>
+        /// Whether and how the device gives instant values of the parameter.
+        /// </summary>
+        public SupportInstantParameterEnum SupportInstantParam { get; set; }
+
+        /// <summary>
         /// The unit is cloned too, so the copy can be changed on its own.
         /// </summary>
         public object Clone()
         {
-            return new MeasurmentsParameterDetails(Units == null ? null : (UnitBase)Units.Clone(), Description, Name);
+            return new MeasurmentsParameterDetails(Units == null ? null : (UnitBase)Units.Clone(), Description, Name) { SupportInstantParam = SupportInstantParam };
         }
 
         /// <summary>

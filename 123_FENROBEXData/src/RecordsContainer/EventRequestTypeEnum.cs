@@ -21,6 +21,7 @@ namespace FENROBEX.Data.RecordsContainer
         Raw,
         SelectedOnlyEvents,
         GetLastEvents,
-        TasksEvent
+        TasksEvent,
+        ALL
     }
 }

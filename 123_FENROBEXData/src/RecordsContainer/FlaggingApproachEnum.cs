@@ -22,6 +22,8 @@ namespace FENROBEX.Data.RecordsContainer
         ByFeeder,
         NoFlagging,
         NEW,
-        ByUser
+        ByUser,
+        Current,
+        Deprecated
     }
 }

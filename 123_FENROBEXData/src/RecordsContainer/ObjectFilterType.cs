@@ -13,6 +13,7 @@ namespace FENROBEX.Data.RecordsContainer
         HasConfigurationParam,
         HasConfigurationParamWithValue,
         ByConfigurationAndValue,
-        ObjectsWithConfiguration
+        ObjectsWithConfiguration,
+        ListOfAllObjectConfigurations
     }
 }

@@ -722,7 +722,13 @@ namespace FENROBEX.Data.RecordsContainer
         GetUnitMandatoryOnCreationConfigurationsByGroup,
         GetSupportedParameters,
         StartRealTime,
-        StopRealTime
+        StopRealTime,
+        GetComponentConfigurationResult,
+        BackupSystemCompliance,
+        GET_INFORMATION,
+        CalcCompliance,
+        GetCompliance,
+        PrepareHistoricalPeriodicAggregationResult
 
 
     }

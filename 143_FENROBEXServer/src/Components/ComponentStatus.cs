@@ -15,6 +15,8 @@ namespace FENROBEX.Server.Components
         Normal = 6,
         NoDbConnection = 7,
         NeedToUpgrade = 8,
-        BlackListed = 9
+        BlackListed = 9,
+        FETCHING = 10,
+        Handling = 11
     }
 }

@@ -1,3 +1,4 @@
+using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ConfigurationValues;
@@ -349,9 +350,9 @@ namespace FENROBEX.Server.Components
             try
             {
                 // Frequency is treated as present when at least one channel is configured with the
-                // Frequency tag on network phase A for the range. Any failure of the lookup counts
+                // Frequency tag of the system (network and feeder 0) for the range. Any failure of the lookup counts
                 // as not present.
-                List<PhysicalChannelParam> chnList = GetChannelsAccordingToElectricalConfiguration((uint)TagPhaseEnum.PhaseNetwork, (uint)PhaseMeasurementEnum.PhaseA,
+                List<FENROBEX.Data.Configurations.ElectricalMapping.ByElectricalIDFromChannelID.IDAndStartEndTimes> chnList = GetChannelsAccordingToElectricalConfiguration(0, 0,
                 TagConfigEnum.FREQUENCY, startTime, endTime);
                 if (chnList.Count == 0)
                     return false;
@@ -376,17 +377,15 @@ namespace FENROBEX.Server.Components
         {
             try
             {
-                bool isL1VToIEnabled, isL2VToIEnabled, isL3VToIEnabled,
-                 isL1IToVEnabled, is0VToIEnabled, isL1Enabled, isL2Enabled, isL3Enabled;
-                double L1VToIAB, L1VToIBC, L1VToICA, L2VToIAB, L2VToIBC, L2VToICA, L3VToIAB, L3VToIBC, L3VToICA, IToVAB, IToVBC, IToVCA;
-                GetPTAndCTAndVtoIRatio(out isL1VToIEnabled, out isL2VToIEnabled, out isL3VToIEnabled, out isL1IToVEnabled,
-                    out is0VToIEnabled, out isL1Enabled, out isL2Enabled, out isL3Enabled, out L1VToIAB,
-                    out L1VToIBC, out L1VToICA, out L2VToIAB, out L2VToIBC, out L2VToICA, out L3VToIAB, out L3VToIBC, out L3VToICA,
-                    out IToVAB, out IToVBC, out IToVCA);
+                bool isPTExists, isCTExists, isPTNExists, isCTNExists, isCTPTExists, isCTPTNExists, isVToIExists, isVToINExists;
+                double ptRatio, ctRatio, ptNRatio, ctNRatio, ctPtRatio, ctPtNRatio, vToIRatio, vToINRatio;
+                GetPTAndCTAndVtoIRatio(out isPTExists, out isCTExists, out isPTNExists, out isCTNExists,
+                    out isCTPTExists, out isCTPTNExists, out isVToIExists, out isVToINExists,
+                    out ptRatio, out ctRatio, out ptNRatio, out ctNRatio, out ctPtRatio, out ctPtNRatio, out vToIRatio, out vToINRatio);
             
 
-                if (isL1VToIEnabled || isL2VToIEnabled || isL3VToIEnabled ||
-                    isL1IToVEnabled || is0VToIEnabled || isL1Enabled || isL2Enabled || isL3Enabled)
+                if (isPTExists || isCTExists || isPTNExists || isCTNExists ||
+                    isCTPTExists || isCTPTNExists || isVToIExists || isVToINExists)
                 {
                     // Iterates over a copy of the container because entries of
                     // updateParametersValues are replaced inside the loop.
@@ -422,10 +421,8 @@ namespace FENROBEX.Server.Components
 
                         double ratio;
                         bool rslt = GetRatioOfPTCTToMultDataAccordingToGroup(stdPrm.Group, phaseMeasurement,
-                        isL1VToIEnabled, isL2VToIEnabled, isL3VToIEnabled,
-                           isL1IToVEnabled, is0VToIEnabled, isL1Enabled, isL2Enabled, isL3Enabled,
-                           L1VToIAB, L1VToIBC, L1VToICA, L2VToIAB, L2VToIBC, L2VToICA, L3VToIAB, L3VToIBC, L3VToICA,
-             IToVAB, IToVBC, IToVCA, out ratio);
+                           isPTExists, isCTExists, isPTNExists, isCTNExists, isCTPTExists, isCTPTNExists, isVToIExists, isVToINExists,
+                           ptRatio, ctRatio, ptNRatio, ctNRatio, ctPtRatio, ctPtNRatio, vToIRatio, vToINRatio, out ratio);
 
                         if (rslt)
                         {
@@ -465,7 +462,7 @@ namespace FENROBEX.Server.Components
             if (isTimeShiftRelevant)
             {
                 ConfigurationParameterAndValue confValue = GetLastConfiguration(StandardConfigurationEnum.TimeShift);
-                if (confValue != null && confValue.Status == PQZStatus.None && confValue.ConfigurationValue != null)
+                if (confValue != null && confValue.Status == PQZStatus.OK && confValue.ConfigurationValue != null)
                 {
                     FENROBEXValue<long> configValue = confValue.ConfigurationValue as FENROBEXValue<long>;
                     if (configValue != null)
@@ -590,7 +587,7 @@ namespace FENROBEX.Server.Components
             if (isTimeShiftRelevant)
             {
                 ConfigurationParameterAndValue confValue = GetLastConfiguration(StandardConfigurationEnum.TimeShift);
-                if (confValue != null && confValue.Status == PQZStatus.None && confValue.ConfigurationValue != null)
+                if (confValue != null && confValue.Status == PQZStatus.OK && confValue.ConfigurationValue != null)
                 {
                     FENROBEXValue<long> configValue = confValue.ConfigurationValue as FENROBEXValue<long>;
                     if (configValue != null)
@@ -643,7 +640,7 @@ namespace FENROBEX.Server.Components
             if (isTimeShiftRelevant)
             {
                 ConfigurationParameterAndValue confValue = GetLastConfiguration(StandardConfigurationEnum.TimeShift);
-                if (confValue != null && confValue.Status == PQZStatus.None && confValue.ConfigurationValue != null)
+                if (confValue != null && confValue.Status == PQZStatus.OK && confValue.ConfigurationValue != null)
                 {
                     FENROBEXValue<long> configValue = confValue.ConfigurationValue as FENROBEXValue<long>;
                     if (configValue != null)

@@ -819,25 +819,25 @@ namespace FENROBEX.Server.Components
 			// reflects the latest check.
 			if (SolsaVelsManager.Instance.TryGetRemoteServer(_remoteServerId, out server) == false)
 			{
-                TransferDataStatus = TransferDataStatus.NOT_READY;
+                TransferDataStatus = TransferDataStatus.FailedToConnect;
                 return PQZStatus.NO_SERVER_FOUND_ERROR;
 			}
 
 			if (server.Status != ServerStatus.MasterServerRun)
 			{
-                TransferDataStatus = TransferDataStatus.NOT_READY;
+                TransferDataStatus = TransferDataStatus.FailedToConnect;
                 return PQZStatus.SERVER_NOT_RUN;
 			}
 
 			if (server.TryGetComponent(_remoteComponentId, out comp) == true)
 			{
-                TransferDataStatus = TransferDataStatus.READY;
+                TransferDataStatus = TransferDataStatus.Connected;
                 return PQZStatus.OK;
 			}
 			
 			// A server that is found and running but does not have the component reports
-			// DEVICE_NOT_EXISTS_IN_DATABASE. The returned code is still NO_SERVER_FOUND_ERROR.
-			TransferDataStatus = TransferDataStatus.DEVICE_NOT_EXISTS_IN_DATABASE;
+			// ComponentDoesNotExist. The returned code is still NO_SERVER_FOUND_ERROR.
+			TransferDataStatus = TransferDataStatus.ComponentDoesNotExist;
 			return PQZStatus.NO_SERVER_FOUND_ERROR;
 		}
 

@@ -719,7 +719,7 @@ namespace FENROBEX.Server.Components
                         // A temporary connection sent straight to the gateway, with no file
                         // reading or writing, keeps this request apart from the normal fetching
                         // connection.
-                        var response = DeviceGateway.RequestDevice(fenrobexRequest, writeToFile: false, readFromFile: false, connectionType: GatewayConnectionTypeEnum.TempConnection, deviceGatewayRequestAproach: DeviceGatewayRequestAproach.RequestGatewayDirectly);
+                        var response = DeviceGateway.RequestDevice(fenrobexRequest, gatewayConnectionType: GatewayConnectionTypeEnum.TempConnection, requestApproach: DeviceGatewayRequestAproach.RequestGatewayDirectly);
 
                         if (response != null && response.RecordsCount > 0)
                         {

@@ -313,7 +313,7 @@ namespace FENROBEX.Server.Components
 
                     
                     eventArgs.Add(val);
-                    SystemEvent confEvent = new SystemEvent(_compID, FENROBEXEventClassCode.ConfigurationChanged, PQZDateTime.UtcNowTelroLor, eventArgs, (byte)EventImportanceEnum.Normal, string.Empty, generatedBy);
+                    SystemEvent confEvent = new SystemEvent(_compID, EventClass.EVENT_CLASSIFICATION_CUSTOM_SERVER_INFO_COMPONENT_CONFIGURATION_CHANGED, PQZDateTime.UtcNowTelroLor, eventArgs, (byte)EventSeverity.Info, string.Empty, generatedBy);
                     FENROBEXEventManager.Instance.RaiseAndStoreEvent(confEvent);
                 }
 
@@ -528,7 +528,7 @@ namespace FENROBEX.Server.Components
                     List<string> eventArgs = new List<string>();
                     eventArgs.Add(confChanged.ConfigurationParameter.ParameterCode);
                     eventArgs.Add(confChanged.ConfigurationValue.ToString());
-                    SystemEvent confEvent = new SystemEvent(_compID, FENROBEXEventClassCode.ConfigurationChanged, PQZDateTime.UtcNowTelroLor, eventArgs, (byte)EventImportanceEnum.Normal, string.Empty, generatedBy);
+                    SystemEvent confEvent = new SystemEvent(_compID, EventClass.EVENT_CLASSIFICATION_CUSTOM_SERVER_INFO_COMPONENT_CONFIGURATION_CHANGED, PQZDateTime.UtcNowTelroLor, eventArgs, (byte)EventSeverity.Info, string.Empty, generatedBy);
                     FENROBEXEventManager.Instance.RaiseAndStoreEvent(confEvent);
                 }
 
@@ -621,7 +621,7 @@ namespace FENROBEX.Server.Components
                 && !string.IsNullOrEmpty(oldSerialNum) && !string.IsNullOrEmpty(newSerialNum) && newSerialNum != oldSerialNum)
             {
                 //Raise a configuration event
-                SystemEvent confEvent = new SystemEvent(this.CompGuid, FENROBEXEventClassCode.SerialNumberChanged, PQZDateTime.UtcNowTelroLor, new List<string>() { oldSerialNum, newSerialNum }, (byte)EventImportanceEnum.Normal, string.Empty);
+                SystemEvent confEvent = new SystemEvent(this.CompGuid, EventClass.EVENT_CLASSIFICATION_CUSTOM_SERVER_INFO_COMPONENT_SERIAL_NUMBER_CHANGED, PQZDateTime.UtcNowTelroLor, new List<string>() { oldSerialNum, newSerialNum }, (byte)EventSeverity.Info, string.Empty);
                 FENROBEXEventManager.Instance.RaiseAndStoreEvent(confEvent);
             }
         }
@@ -707,7 +707,7 @@ namespace FENROBEX.Server.Components
         {
             ConfigurationParameterAndValue result = null;
 
-            if (CompStatus != ComponentStatus.Running)
+            if (CompStatus != ComponentStatus.Started)
                 return result;
 
             if (confParameter is StandardConfiguration)

@@ -37,7 +37,7 @@ namespace FENROBEX.Server.Components
             ConfigurationParameterAndValue conf = null;
 
 
-            if (!(this.CompStatus == PQZStatus.OK))
+            if (!(this.CompStatus == ComponentStatus.Started))
                 return conf;
 
             if (confParameter is StandardConfiguration)
@@ -419,7 +419,7 @@ namespace FENROBEX.Server.Components
                         
                         ConfigurationParameterAndValueContainer deviceConfig = DeviceGateway.OperationRequest(
                             OperationType.CommissionaRequestGetConfigurationParam,
-                            config, interleavedReading: true);                        
+                            config);                        
 
                         configSet.AddRange(deviceConfig);
                     }
@@ -444,7 +444,7 @@ namespace FENROBEX.Server.Components
                         // The status is checked before each parameter. If the component leaves Ok
                         // partway through, the container is returned at once, and the remaining
                         // parameters keep their NoValue placeholders.
-                        if (this.CompStatus != PQZStatus.OK)
+                        if (this.CompStatus != ComponentStatus.Started)
                             return configSet;
                         ConfigurationParameterAndValue val;
                         try
@@ -508,7 +508,7 @@ namespace FENROBEX.Server.Components
             StandardConfiguration configuration = confParameter as StandardConfiguration;
 
             ConfigurationParameterAndValue confParamAndVal;
-            if (TryGetSpecialConfiguration(configuration, null, out confParamAndVal, start: start, end: end))
+            if (TryGetSpecialConfiguration(configuration, null, out confParamAndVal, startTime: start, endTime: end))
             {
                 confValue = new ConfigurationValueAndTimes<BaseValue>(confParamAndVal.ConfigurationValue,start, end);
                 return new List<ConfigurationValueAndTimes<BaseValue>>() { confValue };
@@ -530,7 +530,7 @@ namespace FENROBEX.Server.Components
                 if (standardConf != null)
                 {
                     ConfigurationParameterAndValue configurationParameter;
-                    if (TryGetSpecialConfiguration(standardConf, null, out configurationParameter, start: start, end: end))
+                    if (TryGetSpecialConfiguration(standardConf, null, out configurationParameter, startTime: start, endTime: end))
                     {
                         // The key here is standardConf, which is the same object as confParam.
                         confParamAndVal.Add(standardConf, new List<ConfigurationValueAndTimes<BaseValue>>()

@@ -35,7 +35,7 @@ namespace FENROBEX.Server.Components
             switch (config.ParameterEnum)
             {
                 case StandardConfigurationEnum.TRANSFER_DATA_STATUS:
-                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)base.TransferDataStatus, config.ParameterType), PQZStatus.OK, null);
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)this.TransferDataStatus, config.ParameterType), PQZStatus.OK, null);
                     return true;
 
                 case StandardConfigurationEnum.STD_COMPONENT_TIME_ZONE:
@@ -55,11 +55,11 @@ namespace FENROBEX.Server.Components
                     return true;
 
                 case StandardConfigurationEnum.STD_FILE_FETCHER_STATUS:
-                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)base.FileFetcherStatus, config.ParameterType), PQZStatus.OK, null);
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)this.FileFetcherStatus, config.ParameterType), PQZStatus.OK, null);
                     return true;
 
                 case StandardConfigurationEnum.FTP_ERROR:
-                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)base.FTPError, config.ParameterType), PQZStatus.OK, null);
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)this.FTPError, config.ParameterType), PQZStatus.OK, null);
                     return true;
 
                 case StandardConfigurationEnum.STD_HISTORICAL_DATA_CALCULATION_STATE:
@@ -251,7 +251,7 @@ namespace FENROBEX.Server.Components
                     return this.GetIsInDeleteDataStatus(config, out value);
 
                 case StandardConfigurationEnum.STD_FETCHING_DATA_STATUS:
-                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)base.FetchingDataStatus, config.ParameterType), PQZStatus.OK, null);
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)this.FetchingDataStatus, config.ParameterType), PQZStatus.OK, null);
                     return true;
 
                 case StandardConfigurationEnum.INCOMING_FOLDER_PATH:

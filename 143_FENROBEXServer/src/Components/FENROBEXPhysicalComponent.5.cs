@@ -53,7 +53,7 @@ namespace FENROBEX.Server.Components
             {
                 if(DeviceGateway != null)
                 {
-                    ConfigurationParameterAndValue DeviceVersion = DeviceGateway.GetLastConfiguration(StandardConfiguration.DeviceVersion);
+                    ConfigurationParameterAndValue DeviceVersion = DeviceGateway.GetLastConfiguration(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_PRODUCT_VERSION));
                     ConfigurationParameterAndValueContainer parametersContainer = new ConfigurationParameterAndValueContainer();
                     parametersContainer.Add(DeviceVersion);
                     bool dummyBool;
@@ -136,7 +136,7 @@ namespace FENROBEX.Server.Components
 
             // This reads the last stored low-resolution flag. Here there is no fallback default as
             // in the chunk overload.
-            bool isLowResolutinMode = this.GetLastConfiguration<bool>(StandardConfiguration.IsLowResolutionMode);
+            bool isLowResolutinMode = this.GetLastConfiguration<bool>(StandardConfigurationEnum.IsLowResolutionMode);
             List<byte[]> data = new List<byte[]>();
 
             foreach (var channelData in channelDataBaseList)
@@ -238,7 +238,7 @@ namespace FENROBEX.Server.Components
             bool isLowResolutionMode;
             // When the low-resolution flag was never configured, the batch is treated as low
             // resolution.
-            if (!this.TryGetLastConfiguration<bool>(StandardConfiguration.IsLowResolutionMode, out isLowResolutionMode))
+            if (!this.TryGetLastConfiguration<bool>(StandardConfigurationEnum.IsLowResolutionMode, out isLowResolutionMode))
                 isLowResolutionMode = true;
 
             List<uint> channels = new List<uint>();
@@ -276,10 +276,10 @@ namespace FENROBEX.Server.Components
             ConfigurationParameterAndValueContainer parameters = new ConfigurationParameterAndValueContainer();
             ListValuesContainer<long> binarysStartTimes = new ListValuesContainer<long>(stratTimeList);
             ListValuesContainer<long> binarysEndTimes = new ListValuesContainer<long>(endTimeList);
-            parameters.Add(StandardConfiguration.ListStartTimes1970, new FENROBEXValue<ListValuesContainer<long>>(binarysStartTimes, FENROBEXType.FENROBEXListOfLongs));
-            parameters.Add(StandardConfiguration.ListEndTimes1970, new FENROBEXValue<ListValuesContainer<long>>(binarysEndTimes, FENROBEXType.FENROBEXListOfLongs));
-            parameters.Add(StandardConfiguration.IsBinariesSummaryExist, new FENROBEXValue<bool>(isSummaryExists, FENROBEXType.FENROBEXBoolean));
-            parameters.Add(StandardConfiguration.IsBinariesGeneratedByServer, new FENROBEXValue<bool>(isGeneratedByServer, FENROBEXType.FENROBEXBoolean));
+            parameters.Add(StandardConfigurationEnum.STD_HISTORICAL_DATA_START_TIME_LIST, new FENROBEXValue<ListValuesContainer<long>>(binarysStartTimes, FENROBEXType.FENROBEXListOfLongs));
+            parameters.Add(StandardConfigurationEnum.STD_HISTORICAL_DATA_END_TIME_LIST, new FENROBEXValue<ListValuesContainer<long>>(binarysEndTimes, FENROBEXType.FENROBEXListOfLongs));
+            parameters.Add(StandardConfigurationEnum.STD_IS_SUMMARY_EXISTS, new FENROBEXValue<bool>(isSummaryExists, FENROBEXType.FENROBEXBoolean));
+            parameters.Add(StandardConfigurationEnum.STD_IS_GENERATED_BY_SERVER, new FENROBEXValue<bool>(isGeneratedByServer, FENROBEXType.FENROBEXBoolean));
             SystemEvent systemEventResendParameters = new SystemEvent(_compID, EventClass.CalcBinary,
                           PQZDateTime.UtcNowTelroLor, parameters, 30, String.Empty, String.Empty, String.Empty, String.Empty, EventStatusEnum.NONE);
             // The recalculation event is only raised and dispatched, never persisted.
@@ -304,7 +304,7 @@ namespace FENROBEX.Server.Components
             // produced.
             if (A2DFactor != null)
             {
-                chunkConfigurations.AddParamWithValue(StandardConfiguration.A2DNormalizationFactor, A2DFactor.Value);
+                chunkConfigurations.AddParamWithValue(StandardConfigurationEnum.STD_PQZ_A2D_NORM_FACTOR, A2DFactor.Value);
             }
 
             for (int j = 0; j < recordLength; j++)
@@ -638,19 +638,19 @@ namespace FENROBEX.Server.Components
             if (_isExternalDB)
             {
                 ConfigurationParameterAndValueContainer parameters = new ConfigurationParameterAndValueContainer();
-                parameters.AddParamWithValue<PQZDateTime>(StandardConfiguration.TimeStartQueryPQZTimeProperty, new PQZDateTime(startTime));
-                parameters.AddParamWithValue(StandardConfiguration.TimeEndQueryPQZTimeProperty, new PQZDateTime(endTime));
+                parameters.AddParamWithValue<PQZDateTime>(StandardConfigurationEnum.STD_OPERATION_START_TIME, new PQZDateTime(startTime));
+                parameters.AddParamWithValue(StandardConfigurationEnum.STD_OPERATION_END_TIME, new PQZDateTime(endTime));
                 // For a remote database the gateway computes the percentage. If the answer lacks
                 // the value, the result stays 0.
                 var configContainer = DeviceGateway.OperationRequest(OperationType.GetDataAvalibaltyOfRemoteDB, parameters, true);
-                configContainer.TryGetConfigurationValue<double>(StandardConfiguration.PercentageOfDataInTimePeriod, out result);
+                configContainer.TryGetConfigurationValue<double>(StandardConfigurationEnum.STD_DB_PERCENTAGE_FOR_DAT_AVAILABILITY, out result);
                 return result;
             }
 
 
             double minNumber = 0;
             // When the minimum cycles per second was never configured, 50 is used.
-            if (!this.TryGetLastConfiguration<double>(StandardConfiguration.MinNumOfCyclesPerSecond, out minNumber))
+            if (!this.TryGetLastConfiguration<double>(StandardConfigurationEnum.MinNumOfCyclesPerSecond, out minNumber))
             {
                 minNumber = 50;
             }

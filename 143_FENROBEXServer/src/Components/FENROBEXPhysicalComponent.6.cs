@@ -79,7 +79,7 @@ namespace FENROBEX.Server.Components
                 // itself.
                 if (FetchingDataStatus == FetchingDataStatusEnum.OK)
                 {
-                    SystemEvent systemEvent = new SystemEvent(CompGuid, EventClass.Communication, TelroLor.PQZDateTime.UtcNowTelroLor, new List<string>() { ex.Message }, (byte)EventImportance.CriticalEvents, string.Empty, GeneratedByEnum.SystemAndUsers.ToString(), "", "", EventStatusEnum.Done);
+                    SystemEvent systemEvent = new SystemEvent(CompGuid, EventClass.Communication, TelroLor.PQZDateTime.UtcNowTelroLor, new List<string>() { ex.Message }, (byte)EventSeverity.Fatal, string.Empty, GeneratedByEnum.SystemAndUsers.ToString(), "", "", EventStatusEnum.Done);
 
                     FENROBEXEventManager.Instance.RaiseAndStoreEvent(systemEvent);
                 }
@@ -185,7 +185,7 @@ namespace FENROBEX.Server.Components
                             // ratio of 100, [2.3, 45] becomes [230, 45].
                             if (stdParameter.Group == Group.Phasor || stdParameter.Group == Group.Scope || stdParameter.Group == Group.EventScope)
                             {
-                                FENROBEXValue<ListValuesContainer<float>> listValue = answer.MeasurementValue as FENROBEXValue<ListValuesContainer<float>>;
+                                BaseDataValue<ListValuesContainer<float>> listValue = answer.MeasurementValue as BaseDataValue<ListValuesContainer<float>>;
                                 ListValuesContainer<float> resvalList = new ListValuesContainer<float>(new List<float>());
 
                                 float angValue = listValue.Value[0];
@@ -335,7 +335,7 @@ namespace FENROBEX.Server.Components
                                 // list is scaled.
                                 if (stdParameter.Group == Group.Phasor || stdParameter.Group == Group.Scope || stdParameter.Group == Group.EventScope)
                                 {
-                                    FENROBEXValue<ListValuesContainer<float>> listValue = measuredParamAndVal.MeasurementValue as FENROBEXValue<ListValuesContainer<float>>;
+                                    BaseDataValue<ListValuesContainer<float>> listValue = measuredParamAndVal.MeasurementValue as BaseDataValue<ListValuesContainer<float>>;
                                     ListValuesContainer<float> resvalList = new ListValuesContainer<float>(new List<float>());
 
                                     float angValue = listValue.Value[0];
@@ -390,7 +390,7 @@ namespace FENROBEX.Server.Components
                 // here; instead the data fetcher manager marks the connections as failed.
                 if (FetchingDataStatus == FetchingDataStatusEnum.OK)
                 {
-                    SystemEvent systemEvent = new SystemEvent(CompGuid, EventClass.Communication, TelroLor.PQZDateTime.UtcNowTelroLor, new List<string>() { ex.Message }, (byte)EventImportance.CriticalEvents, string.Empty, "", "", "", EventStatusEnum.Done);
+                    SystemEvent systemEvent = new SystemEvent(CompGuid, EventClass.Communication, TelroLor.PQZDateTime.UtcNowTelroLor, new List<string>() { ex.Message }, (byte)EventSeverity.Fatal, string.Empty, "", "", "", EventStatusEnum.Done);
 
                     FENROBEXEventManager.Instance.RaiseAndStoreEvent(systemEvent);
                 }

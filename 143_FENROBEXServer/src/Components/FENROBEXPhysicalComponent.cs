@@ -55,6 +55,24 @@ namespace FENROBEX.Server.Components
         private readonly TimeSpan MAX_TIME_TO_ASK_FOR_CALIBRATION;
         private ReportPrmStatusEnum _reportPrmStatusType;
         private List<string> _reportDisabledPrmsList;
+        /// <summary>
+        /// A physical unit over its own database. isInnerBrand and isInvestigation are fixed for the
+        /// unit's life; the rest of the state is loaded by Initiate.
+        /// </summary>
+        public FENROBEXPhysicalComponent(Guid guid, FENROBEX.Server.DataBase.ComponentDAL.FENROBEXLocalComponentDAL dal, bool isInnerBrand, string unitType, bool isInvestigation)
+            : base(guid, unitType, dal)
+        {
+            IsInnerBrand = isInnerBrand;
+            IsInvestigation = isInvestigation;
+            // Binary requests longer than the maximum binary duration are logged as large.
+            DURATION_TO_TEST_FOR_BINARY_REQUEST = FENROBEX.Data.Configurations.GlobalConfigurations.BINARY_MAXIMUM_DURATION.TicksTelroLor;
+            // Data availability is queried one day at a time.
+            MAX_DURATION_FOR_1_QUERY_IN_DATA_AVILABILITY = PQZTimeSpan.FromDays(1).TicksTelroLor;
+            // The device is asked for its calibration info at most every 10 minutes.
+            MAX_TIME_TO_ASK_FOR_CALIBRATION = TimeSpan.FromMinutes(10);
+            _reportDisabledPrmsList = new List<string>();
+        }
+
         #region Fetch Configurations
 
         public override void Initiate()

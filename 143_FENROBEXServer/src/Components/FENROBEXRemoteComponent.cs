@@ -6,10 +6,12 @@ using FENROBEX.Data.Configurations.ElectricalMapping.ByElectricalIDFromChannelID
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
+using FENROBEX.Data.Events.Filters;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Server.DataBase.ComponentDAL;
+using FENROBEX.Server.Managers.EventsDetection;
 using TelroLor;
 using System;
 using System.Collections.Generic;

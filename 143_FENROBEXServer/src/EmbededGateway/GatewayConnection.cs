@@ -179,12 +179,12 @@ namespace FENROBEX.Server.EmbededGateway
                     break;
                 case GatewayConnectionTypeEnum.XML:
                     string xmlResponse;
-                    string xmlMessage = PQZxmlWriter.WriteMessage(req);
+                    string xmlMessage = PQZxmlWriter.WriteMessage(req, true);
                     request = RequestDevice(req.ID, xmlMessage, out xmlResponse);
                     break;
                 case GatewayConnectionTypeEnum.XML_BINARY:
                     Byte[] xmlBinaryResponse;
-                    string xmlMessage1 = PQZxmlWriter.WriteMessage(req);
+                    string xmlMessage1 = PQZxmlWriter.WriteMessage(req, true);
                     Byte[] xmlRequest = Encoding.UTF8.GetBytes(xmlMessage1);
                     request = RequestDevice(req.ID, xmlRequest, out xmlBinaryResponse);
                     break;

@@ -399,6 +399,39 @@ namespace FENROBEX.Server.EmbededGateway
 			}
 		}
 
+		/// <summary>
+		/// Reads from the host's device configuration the gateway connection type (Http when missing), the
+		/// device user name and password, and whether the gateway data is encrypted.
+		/// </summary>
+		private void GetConnectionTypeUserNamseAndPassword(FENROBEXResponse pqzDeviceConfigResponse, out GatewayConnectionTypeEnum gatewayConnectionType,
+			out string userName, out string password, out bool isDataEncypted)
+		{
+			gatewayConnectionType = GatewayConnectionTypeEnum.Http;
+			userName = string.Empty;
+			password = string.Empty;
+			isDataEncypted = false;
+
+			foreach (var record in pqzDeviceConfigResponse.GetRecords())
+			{
+				InstantConfigurationRecord instantConfigRecord = record as InstantConfigurationRecord;
+				if (instantConfigRecord != null)
+				{
+					byte gatewayConnTypeByte;
+					if (instantConfigRecord.Configuration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_GATEWAY_CONNECTION_TYPE, out gatewayConnTypeByte))
+						gatewayConnectionType = (GatewayConnectionTypeEnum)gatewayConnTypeByte;
+
+					string configValue;
+					if (instantConfigRecord.Configuration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_DEVICE_USER_NAME, out configValue))
+						userName = configValue;
+					if (instantConfigRecord.Configuration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_DEVICE_PASSWORD, out configValue))
+						password = configValue;
+					instantConfigRecord.Configuration.TryGetConfigurationValue<bool>(StandardConfigurationEnum.GATEWAY_DATA_ENCRYPTION, out isDataEncypted);
+
+					return;
+				}
+			}
+		}
+
 		public IOperationStatus CloseConnection(Guid connectionID)
 		{
 			IOperationStatus returnStatus = null;
@@ -897,7 +930,7 @@ namespace FENROBEX.Server.EmbededGateway
 
 					foreach (string paramStr in paramsPram)
 					{
-						MeasurementParameterBase strongParam = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(paramStr, FENROBEXType.REAL4, null, resolveCalcAbIfUnknown: true);
+						MeasurementParameterBase strongParam = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(paramStr, FENROBEXType.REAL4, null, true);
 						MeasurementParameterBase morphedParam;
 
 						if (strongParam is ChannelMeasurementParameter)

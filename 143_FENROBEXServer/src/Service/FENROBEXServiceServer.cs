@@ -31,6 +31,7 @@ using FENROBEX.Server.Managers;
 using FENROBEX.Server.Managers.AddOn;
 using FENROBEX.Server.Managers.Compliance;
 using FENROBEX.Server.Managers.Configurations;
+using FENROBEX.Server.Managers.License;
 using FENROBEX.Server.FENROBEXProxy;
 using FENROBEX.Server.Service.Security;
 

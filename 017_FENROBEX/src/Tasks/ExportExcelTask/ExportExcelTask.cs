@@ -2,9 +2,7 @@ using TelroLor;
 using FENROBEX.AddOn.Views.Tasks;
 using FENROBEX.CommonTask;
 using FENROBEX.Data.Common.Enums;
-using FENROBEX.Data.Common.Modbus;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Server.Extensions;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.SystemElectricalMapping;
 using FENROBEX.Data.Events;
@@ -14,17 +12,13 @@ using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.CustomParameter;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Records.StoredRecordsContainer;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.RecordsContainer.Records.Enums;
-using FENROBEX.Data.Server;
 using FENROBEX.Data.Tasks;
 using FENROBEX.Data.Tasks.Enums;
 using FENROBEX.Data.Tasks.ExportDataTask;
 using FENROBEX.Data.Tasks.ExportDataTask.Data;
 using FENROBEX.Data.Tasks.ExportDataTask.Enums;
-using FENROBEX.Data.Translation;
 using FENROBEX.Data.Triggers;
 using FENROBEX.Data.Triggers.Event;
 using FENROBEX.ExcelEngine;
@@ -138,12 +132,12 @@ namespace FENROBEX.Tasks.ExportExcelTask
             preMargin = default(long);
             postMargin = default(long);
             string filterXML;
-            if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.EVENTS_LOG_PARAMETERS, out filterXML))
+            if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskEventLogParameters, out filterXML))
             {
                 // The events-log parameters are stored as nested XML and parsed into their own
                 // container before the base class reads the filter and margins.
                 ConfigurationParameterAndValueContainer filterContainer = PQZxmlReader.ReadConfigurationAndValueContainer(filterXML, null);
-                return base.GetEventsLogFromContainer(filterContainer, ref eventsList, ref customEvents, ref preMargin, ref postMargin);
+                return base.GetEventsLogFromContainer(filterContainer, out eventsList, out customEvents, out preMargin, out postMargin);
             } 
             return false;
         }
@@ -175,7 +169,7 @@ namespace FENROBEX.Tasks.ExportExcelTask
 
         protected override void HandleException(string exceptionMessage)
         {
-            _taskState.StateCode = AddOn.Views.Tasks.TaskStateCode.Failed;
+            _taskState.StateCode = AddOn.Views.Tasks.TaskStateCode.FinishedWithErrors;
             _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_FailToParseConfiguration", "Fail to parse configuration") + ": " + exceptionMessage;
             double engineProgress = 0;
             _taskState.Progress += engineProgress;
@@ -184,7 +178,7 @@ namespace FENROBEX.Tasks.ExportExcelTask
 
         protected void HandleCancelled()
         {
-            _taskState.StateCode = AddOn.Views.Tasks.TaskStateCode.Cancelled;
+            _taskState.StateCode = AddOn.Views.Tasks.TaskStateCode.Stopped;
             _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskWasCancelled", "Task was cancelled");
             // A cancelled task reports 100% so that clients see the run as ended.
             _taskState.Progress = 100;
@@ -278,7 +272,7 @@ namespace FENROBEX.Tasks.ExportExcelTask
             // output path is registered twice within one run.
             _outputNameToEventID = new Dictionary<string, long>();
             string language;
-            taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.LANGUAGE, out language);
+            taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_LANGUAGE, out language);
             base.InitializeLanguageManager(language);
             string defaultOutputDirectory = base.SetOutputDirectory(taskConfiguration);
             // Engine progress is added to the task progress. This subscription must be in place
@@ -303,32 +297,32 @@ namespace FENROBEX.Tasks.ExportExcelTask
                 }
                 else
                     eventID = -1;
-                TaskTriggerType triggerType = TaskTriggerType.Manual;
+                TaskTriggerType triggerType = TaskTriggerType.Immediate;
                 byte triggerTypeValue;
-                if (taskConfiguration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.RUN_MODE, out triggerTypeValue))
+                if (taskConfiguration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, out triggerTypeValue))
                     triggerType = (TaskTriggerType)triggerTypeValue;
                 // The trigger event is looked up only for event-triggered runs that have both an
                 // event ID and a component ID that parses. Otherwise the trigger-edge check is
                 // skipped and the export runs.
-                if (triggerType == TaskTriggerType.Event && eventID != -1 && eventComponentID != Guid.Empty)
+                if (triggerType == TaskTriggerType.EventBase && eventID != -1 && eventComponentID != Guid.Empty)
                 {
                     triggerEvent = base.GetEventFromEventID(eventComponentID, eventID);
                     if (triggerEvent != null)
                     {
-                        StartEventTriggerType startEventTriggerType = StartEventTriggerType.EndEvent;
+                        StartEventTriggerType startEventTriggerType = StartEventTriggerType.End;
                         byte startEventTriggerValue;
-                        if (taskConfiguration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.START_EVENT_TRIGGER_TYPE, out startEventTriggerValue))
+                        if (taskConfiguration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_START_EVENT_TRIGGER_TYPE, out startEventTriggerValue))
                             startEventTriggerType = (StartEventTriggerType)startEventTriggerValue;
                         // An event trigger runs only for the configured edge. By default the task
                         // waits for the end event, so an event that does not match the configured
                         // start or end kind ends the run as NotTriggered, with 100% progress and
                         // no export.
-                        if ((startEventTriggerType == StartEventTriggerType.StartEvent && !EventsDataUtility.IsStartEvent(triggerEvent)) ||
-                            (startEventTriggerType == StartEventTriggerType.EndEvent && EventsDataUtility.IsStartEvent(triggerEvent)))
+                        if ((startEventTriggerType == StartEventTriggerType.Start && !EventsDataUtility.IsStartEvent(triggerEvent)) ||
+                            (startEventTriggerType == StartEventTriggerType.End && EventsDataUtility.IsStartEvent(triggerEvent)))
                         {
                             string finishedDescription = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedsuccessfully", "Task finished successfully");
                             _taskState.Progress = 100;
-                            HandleEngineStateChange(AddOn.Views.Tasks.TaskStateCode.NotTriggered, finishedDescription);
+                            HandleEngineStateChange(AddOn.Views.Tasks.TaskStateCode.SkipTaskResult, finishedDescription);
                             return;
                         }
                     }
@@ -346,7 +340,7 @@ namespace FENROBEX.Tasks.ExportExcelTask
                 bool outputsSaved = true;
                 try
                 {
-                    if (taskConfiguration.Contains(StandardConfigurationEnum.FTP_OUTPUT))
+                    if (taskConfiguration.Contains(StandardConfigurationEnum.STD_TASK_FTP_PATH))
                         base.HandleFTPOutputRequests(taskConfiguration, outputsPerTask);
                     else
                         base.HandleMoveFilesToCustomPath(taskConfiguration, outputsPerTask);
@@ -356,7 +350,7 @@ namespace FENROBEX.Tasks.ExportExcelTask
                     // A failure while placing the outputs does not fail the run. It is recorded as
                     // FinishedFailToSaveOutputs, and the notification messages are still built.
                     _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedSuccessfulyFailToSaveOutputs", "Task finished successfuly fail to save the outputs");
-                    _taskState.StateCode = AddOn.Views.Tasks.TaskStateCode.FinishedFailToSaveOutputs;
+                    _taskState.StateCode = AddOn.Views.Tasks.TaskStateCode.FinishedSuccessfullyFailToWriteOutput;
                     outputsSaved = false;
                 }
                 List<EventToOutputs> eventsToOutputs = new List<EventToOutputs>();
@@ -385,7 +379,7 @@ namespace FENROBEX.Tasks.ExportExcelTask
                             // Files are moved into the default output folder only when no custom
                             // output path is configured. The moved path replaces the entry in
                             // place, so later steps see the final location.
-                            if (!taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.CUSTOM_OUTPUT_PATH, out customOutputPath))
+                            if (!taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.TASK_CUSTOM_PATH_600, out customOutputPath))
                                 outputFiles[i] = base.MoveOutputFilesToDefaultFolder(defaultOutputDirectory, outputFiles[i]);
                             if (eventOutputs != null)
                                 eventOutputs.OutputPath.Add(outputFiles[i]);
@@ -401,7 +395,7 @@ namespace FENROBEX.Tasks.ExportExcelTask
                 // The monitoring-step flag sets up hasMergedOutputs before the loop. When it is
                 // true, files listed per component are not added a second time, because merged
                 // runs list them under Guid.Empty as well.
-                if (!taskConfiguration.TryGetConfigurationValue<bool>(StandardConfigurationEnum.IS_MONITORING_STEP, out hasMergedOutputs))
+                if (!taskConfiguration.TryGetConfigurationValue<bool>(StandardConfigurationEnum.STD_TASK_IS_COMBINE_OUTPUTS, out hasMergedOutputs))
                     hasMergedOutputs = false;
                 foreach (KeyValuePair<Guid, Tuple<string, List<string>>> componentOutputs in outputsPerTask)
                 {
@@ -438,7 +432,7 @@ namespace FENROBEX.Tasks.ExportExcelTask
                     componentsNames.Add(taskComponents[component]);
                 // GetConfigurationValue is used here without a fallback, unlike the TryGet read
                 // earlier that defaults to Manual.
-                TaskTriggerType taskTriggerType = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.RUN_MODE);
+                TaskTriggerType taskTriggerType = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE);
                 EventBase notificationEvent = null;
                 string eventComponentName = string.Empty;
                 PQZTimeSpan? eventOffset = null;
@@ -464,13 +458,13 @@ namespace FENROBEX.Tasks.ExportExcelTask
                 if (outputsSaved)
                 {
                     _taskState.Progress = 100;
-                    _taskState.StateCode = AddOn.Views.Tasks.TaskStateCode.Finished;
+                    _taskState.StateCode = AddOn.Views.Tasks.TaskStateCode.FinishedSuccessfully;
                     if (isEventsOnlyRunning && outputsPerTask.Count == 0)
                         _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedSuccessfulyWithoutOutputs", "Task finished successfuly without outputs");
                     else
                         _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedSuccessfuly", "Task finished successfuly");
                 }
-                base.GetEmailSMSNotificationMessage(componentsNames, _taskName, "1.0.0.72", taskTriggerType, _taskState.Description, TASK_GROUP, TASK_TYPE, ref emailMessage, ref smsMessage, notificationEvent, eventComponentName, eventOffset);
+                base.GetEmailSMSNotificationMessage(componentsNames, _taskName, "1.0.0.72", taskTriggerType, _taskState.Description, TASK_GROUP, TASK_TYPE, out emailMessage, out smsMessage, notificationEvent, eventComponentName, eventOffset);
                 _taskState.EmailNotificationMessage = emailMessage;
                 _taskState.SMSNotificationMessage = smsMessage;
             }
@@ -497,8 +491,8 @@ namespace FENROBEX.Tasks.ExportExcelTask
 
         private bool IsEventsOnlyRunning(ConfigurationParameterAndValueContainer taskConfiguration)
         {
-            AddOn.Views.Tasks.Enums.RunMode runMode = (AddOn.Views.Tasks.Enums.RunMode)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.RUN_MODE);
-            if (runMode == AddOn.Views.Tasks.Enums.RunMode.ScheduleService)
+            TaskTriggerType runMode = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE);
+            if (runMode == TaskTriggerType.Schedule)
                 return false;
             OutputRecordsTypeData taskOutputRecordsTypeData = GetOutputRecordsData(taskConfiguration);
             if (taskOutputRecordsTypeData == null)
@@ -645,7 +639,7 @@ namespace FENROBEX.Tasks.ExportExcelTask
             // stop.
             if (_stopTask == true)
                 return null;
-            _taskState.StateCode = AddOn.Views.Tasks.TaskStateCode.ExecutingRetrieve_Data;
+            _taskState.StateCode = AddOn.Views.Tasks.TaskStateCode.WaitForData;
             TaskStateChanged(this, _taskStateChangeEventArgs);
             for (int i = 0; i < compID.Count; i++)
             {
@@ -657,7 +651,7 @@ namespace FENROBEX.Tasks.ExportExcelTask
                     return null;
             }
 
-            _taskState.StateCode = AddOn.Views.Tasks.TaskStateCode.Executing;
+            _taskState.StateCode = AddOn.Views.Tasks.TaskStateCode.RequestingData;
             TaskStateChanged(this, _taskStateChangeEventArgs);
 
             // file
@@ -725,7 +719,7 @@ namespace FENROBEX.Tasks.ExportExcelTask
                             // A low-resolution group whose first parameter is synchronised as
                             // single points is written as interim data. Every other low-resolution
                             // group is read without forcing binary data.
-                            if (resType2Parameters.Value.First().First().SyncInterval.SyncIntervalEnum == IntervalSynchronized.SINGLE_POINTS)
+                            if (resType2Parameters.Value.First().First().SyncInterval.SyncIntervalEnum == IntervalSynchronized.ISN)
                                 isInterimParameters = true;
                             // Sheet names are built from the translated title and the resolution
                             // description, with spaces turned into underscores and slashes into
@@ -941,8 +935,8 @@ namespace FENROBEX.Tasks.ExportExcelTask
             {
                 switch (sync.SyncIntervalEnum)
                 {
-                    case IntervalSynchronized.FREQ_1HZ_CHANNEL_192:
-                        CalculationBase calcBase = CalculationBase.Frequency10s;
+                    case IntervalSynchronized.Period:
+                        CalculationBase calcBase = CalculationBase.B10MIN;
                        if (componentNetworkSignals.Count > 0 && componentNetworkSignals.First().Count > 0)
                             calcBase = componentNetworkSignals.First().First().CalcultionBase;
                         else if (channelParameters.Count > 0 && channelParameters.First().Count > 0)
@@ -952,8 +946,8 @@ namespace FENROBEX.Tasks.ExportExcelTask
                         double pointsInASecond = base.CalculateNumberOfSamplesInSecondFromCalcBase(startTime, endTime, compIDs.First(), calcBase);
                         sync = new SyncInterval(1.0 / pointsInASecond);
                         break;
-                    case IntervalSynchronized.SINGLE_POINTS_INTERIM:
-                    case IntervalSynchronized.SINGLE_POINTS_REG:
+                    case IntervalSynchronized.IS200MS:
+                    case IntervalSynchronized.Millisecond200:
                         double? numOfSamplesPerSecond = base.CalculateNumberOfSamplesPerSecond(sync, startTime, endTime, compIDs.First());
                         // numOfSamplesPerSecond is nullable, and .Value throws when the server
                         // returns no rate. That exception is rethrown by the caller as an
@@ -1108,10 +1102,10 @@ namespace FENROBEX.Tasks.ExportExcelTask
                     return new Dictionary<Guid, Tuple<string, List<string>>>();
 
             bool itIsMonitoringStep = false;
-            if (!taskConfiguration.TryGetConfigurationValue<bool>(StandardConfigurationEnum.IS_MONITORING_STEP, out itIsMonitoringStep))
+            if (!taskConfiguration.TryGetConfigurationValue<bool>(StandardConfigurationEnum.STD_TASK_IS_COMBINE_OUTPUTS, out itIsMonitoringStep))
                 itIsMonitoringStep = false;
             bool formatValues;
-            if (!taskConfiguration.TryGetConfigurationValue<bool>(StandardConfigurationEnum.FORMAT_VALUES, out formatValues))
+            if (!taskConfiguration.TryGetConfigurationValue<bool>(StandardConfigurationEnum.STD_TASK_IS_FORMAT_VALUES, out formatValues))
                 formatValues = true;
 
             OutputRecordsTypeData taskOutputRecordsTypeData = GetOutputRecordsData(taskConfiguration);
@@ -1231,9 +1225,9 @@ namespace FENROBEX.Tasks.ExportExcelTask
                             List<Tuple<EventClass, uint>> customFilter;
                             if (!GetEventsToEventLogFromConfigurations(taskConfiguration, out eventsFilter, out customFilter, out eventsMarginLeft, out eventsMarginRight))
                                 throw new ArgumentNullException("Event-log configurations Not found");
-                            HashSet<EventBase> currEvents = GetEventsFromComponent(allComps.Key.SelectedCompID, startTime - eventsMarginLeft, endTime - eventsMarginRight, eventsFilter, customFilter);
+                            HashSet<EventBase> currPeriodicEvents = GetEventsFromComponent(allComps.Key.SelectedCompID, startTime - eventsMarginLeft, endTime - eventsMarginRight, eventsFilter, customFilter);
                             HashSet<PQEvent> allEvents = new HashSet<PQEvent>();
-                            foreach (EventBase currEvent in currEvents)
+                            foreach (EventBase currEvent in currPeriodicEvents)
                             {
                                 PQEvent tempEvent = currEvent as PQEvent;
                                 if (tempEvent != null)
@@ -1552,15 +1546,15 @@ namespace FENROBEX.Tasks.ExportExcelTask
 
 
             bool itIsMonitoringStep = false;
-            if (!taskConfiguration.TryGetConfigurationValue<bool>(StandardConfigurationEnum.IS_MONITORING_STEP, out itIsMonitoringStep))
+            if (!taskConfiguration.TryGetConfigurationValue<bool>(StandardConfigurationEnum.STD_TASK_IS_COMBINE_OUTPUTS, out itIsMonitoringStep))
                 itIsMonitoringStep = false;
             bool isEventComponentOnly = true;
             // EVENT_COMPONENT_ONLY defaults to true, so unless it is configured,
             // GetCommonConfigurations is passed the event's component as a filter.
-            if (!taskConfiguration.TryGetConfigurationValue<bool>(new CustomConfiguration(CustomConfigurationEnum.EVENT_COMPONENT_ONLY.ToString(), FENROBEXType.Boolean), out isEventComponentOnly))
+            if (!taskConfiguration.TryGetConfigurationValue<bool>(new CustomConfiguration(CustomConfigurationEnum.XMLRunOnlyOnTriggeredComponent.ToString(), FENROBEXType.BOOL), out isEventComponentOnly))
                 isEventComponentOnly = true;
             bool formatValues;
-            if (!taskConfiguration.TryGetConfigurationValue<bool>(StandardConfigurationEnum.FORMAT_VALUES, out formatValues))
+            if (!taskConfiguration.TryGetConfigurationValue<bool>(StandardConfigurationEnum.STD_TASK_IS_FORMAT_VALUES, out formatValues))
                 formatValues = true;
             base.GetCommonConfigurations(taskConfiguration, out startTime, out endTime, out GMTOffset, out waitForDataTimeInHours, out systemElectricalMap, out taskComponents, isEventComponentOnly, eventCompGuid);
 
@@ -1591,9 +1585,9 @@ namespace FENROBEX.Tasks.ExportExcelTask
             if (_stopTask == true)
                 return null;
 
-            Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>> highResParameters = TaskXMLUtility.ReadTaskResolutionParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.EVENT_RESOLUTION_XML));
-            HashSet<MeasurementParameterBase> waveformResParameters = TaskXMLUtility.ReadTaskParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.EVENT_PARAMS_XML));
-            ResolutionTypeData waveformResParametersType = (ResolutionTypeData)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.EVENT_WAVEFORM_RESOLUTION_TYPE);
+            Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>> highResParameters = TaskXMLUtility.ReadTaskResolutionParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskHighResForEvents));
+            HashSet<MeasurementParameterBase> waveformResParameters = TaskXMLUtility.ReadTaskParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskWaveForEvents));
+            ResolutionTypeData waveformResParametersType = (ResolutionTypeData)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.XMLTaskWaveEventsResType);
             
             if (_stopTask == true)
                 return null;
@@ -1615,7 +1609,7 @@ namespace FENROBEX.Tasks.ExportExcelTask
                         eventEndTime = eventStartTime + MIN_ALLOWED_PQZ_TIME_SPAN_TICKS_EVENT_MARGIN;
                     List<HashSet<PQEvent>> eventToLog = new List<HashSet<PQEvent>>();
                     string eventFilterXML;
-                    if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.TRIGGER_PARAMETERS, out eventFilterXML))
+                    if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_SELECTED_EVENTS_TO_EVENT_LOG, out eventFilterXML))
                     {
                         FENROBEXEventTrigger eventsFilter = (FENROBEXEventTrigger)FENROBEXTriggerUtility.ParseXMLString(eventFilterXML);
                         HashSet<EventBase> filterEvents = GetEventsFromComponent(allComps.Key.SelectedCompID, eventStartTime, eventEndTime,
@@ -1656,7 +1650,7 @@ namespace FENROBEX.Tasks.ExportExcelTask
                     eventEndTime = eventStartTime + MIN_ALLOWED_PQZ_TIME_SPAN_TICKS_EVENT_MARGIN;
                 List<HashSet<PQEvent>> eventToLog = new List<HashSet<PQEvent>>();
                 string eventFilterXML;
-                if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.TRIGGER_PARAMETERS, out eventFilterXML))
+                if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_SELECTED_EVENTS_TO_EVENT_LOG, out eventFilterXML))
                 {
                     FENROBEXEventTrigger eventsFilter = (FENROBEXEventTrigger)FENROBEXTriggerUtility.ParseXMLString(eventFilterXML);
                     foreach (KeyValuePair<ComponentMeasurementPoint, string> allComps in taskComponents)
@@ -1696,21 +1690,19 @@ namespace FENROBEX.Tasks.ExportExcelTask
             ConfigurationParameterAndValueContainer tempFilterContainer;
             // The filter and margins are read from a nested XML container. The required keys are
             // read with GetConfigurationValue, which has no fallback.
-            tempFilterContainer = PQZxmlReader.ReadConfigurationAndValueContainer(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.TEMP_FILTER_PARAMS), null);
-            EventXMLUtility.ReadEventsAndCustomEVents(tempFilterContainer.GetConfigurationValue<string>(StandardConfigurationEnum.FILTER_PARAMETERS), out eventsToRecordsList, out customEvents);
-            preMargin = tempFilterContainer.GetConfigurationValue<long>(StandardConfigurationEnum.LEFT_MARGIN);
-            postMargin = tempFilterContainer.GetConfigurationValue<long>(StandardConfigurationEnum.RIGHT_MARGIN);
+            tempFilterContainer = PQZxmlReader.ReadConfigurationAndValueContainer(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskEventToRecordsParameters), null);
+            EventXMLUtility.ReadEventsAndCustomEVents(tempFilterContainer.GetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_SELECTED_EVENTS), out eventsToRecordsList, out customEvents);
+            preMargin = tempFilterContainer.GetConfigurationValue<long>(StandardConfigurationEnum.XMLTaskEventRecordPrePostMarginPreEvent);
+            postMargin = tempFilterContainer.GetConfigurationValue<long>(StandardConfigurationEnum.XMLTaskEventRecordPrePostMarginPostEvent);
         }
 
         protected override void GetEventsParametersFromConfigurations(ConfigurationParameterAndValueContainer taskConfiguration, out Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>> highResParameters, out HashSet<MeasurementParameterBase> waveformResParameters, out ResolutionTypeData? waveformResParametersType)
         {
-            string resolutionXml = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.EVENT_RESOLUTION_XML);
+            string resolutionXml = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskHighResForEvents);
             highResParameters = TaskXMLUtility.ReadTaskResolutionParameters(resolutionXml);
-            string paramXml = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.EVENT_PARAMS_XML);
+            string paramXml = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskWaveForEvents);
             waveformResParameters = TaskXMLUtility.ReadTaskParameters(paramXml);
-            // This reads EVENT_WAVE_RESOLUTION_TYPE. RunEventBaseExportTask reads
-            // EVENT_WAVEFORM_RESOLUTION_TYPE for the same purpose.
-            byte waveType = taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.EVENT_WAVE_RESOLUTION_TYPE);
+            byte waveType = taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.XMLTaskWaveEventsResType);
             waveformResParametersType = (ResolutionTypeData)waveType;
         }
 
@@ -1756,7 +1748,7 @@ namespace FENROBEX.Tasks.ExportExcelTask
             _stopTask = true; 
             if (_excelEngine != null)
                 _excelEngine.StopTask();
-            return new OperationStatus(string.Empty, AddOn.Views.Tasks.OperationCode.NoError);
+            return new OperationStatus(string.Empty, AddOn.Views.Tasks.OperationCode.Successfull);
         }
         /// <summary>
         /// Suspend task.
@@ -1787,8 +1779,8 @@ namespace FENROBEX.Tasks.ExportExcelTask
             ConfigurationParameterAndValueContainer parameters = PQZxmlReader.ReadConfigurationAndValueContainer(xmlConfiguration, null);
             string missingParameters = base.ValidateCommonConfigurations(parameters);
             if (!string.IsNullOrEmpty(missingParameters))
-                return new OperationStatus(TranslationManager.Instance.TranslateOrSetDefault("Common_Task_Missing", "Missing") + ": " + missingParameters, AddOn.Views.Tasks.OperationCode.Error);
-            return new OperationStatus(string.Empty, AddOn.Views.Tasks.OperationCode.NoError);
+                return new OperationStatus(TranslationManager.Instance.TranslateOrSetDefault("Common_Task_Missing", "Missing") + ": " + missingParameters, AddOn.Views.Tasks.OperationCode.Failed);
+            return new OperationStatus(string.Empty, AddOn.Views.Tasks.OperationCode.Successfull);
         }
         /// <summary>
         /// Send string message to task.

@@ -158,6 +158,6 @@ namespace FENROBEX.Tasks.ExportExcelTask
         /// <summary>
         /// Each read builds a new instance with an empty description.
         /// </summary>
-        public static OperationStatus SuccessfullStatus { get { return new OperationStatus("", OperationCode.Successful); } }
+        public static OperationStatus SuccessfullStatus { get { return new OperationStatus("", OperationCode.Successfull); } }
     }
 }

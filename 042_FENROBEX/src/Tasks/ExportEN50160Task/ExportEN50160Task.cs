@@ -11,16 +11,11 @@ using FENROBEX.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Results;
 using TelroLor;
 using DevExpress.XtraReports.UI;
-using FENROBEX.Data.PowerQuality.Omicron;
-using FENROBEX.PowerQuality.RefVoltageCurve;
-using FENROBEX.CommonReport.CustomStyles;
+using static FENROBEX.CommonReport.CustomStyles;
 using FENROBEX.PowerQuality.Rules;
 using System.Security.Cryptography;
-using FENROBEX.Data.PowerQuality.Helpers;
 using FENROBEX.Data.PowerQuality.Enums;
 using FENROBEX.AddOn.Views.Version;
-using FENROBEX.Data.Components;
-using FENROBEX.Data.PowerQuality.GSDB;
 using FENROBEX.Data.Common.Enums;
 
 namespace FENROBEX.Tasks.ExportEN50160Task

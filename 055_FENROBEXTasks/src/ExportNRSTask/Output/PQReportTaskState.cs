@@ -13,7 +13,7 @@ namespace FENROBEX.Tasks.ExportNRSTask.Output
             TaskID = taskID;
             Name = taskName;
 
-            StateCode = TaskStateCode.Running;
+            StateCode = TaskStateCode.Starting;
             Description = "Creating PQReport files";
             Type = "ExportPQReport";
             // Progress is set by other code; nothing shown here changes it.

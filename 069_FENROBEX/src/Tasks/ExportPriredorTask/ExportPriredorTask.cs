@@ -10,19 +10,15 @@ using FENROBEX.Data.Common.Units;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.ExternalDataSource.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.Collections;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.PowerQuality.Enums;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.Resources;
-using FENROBEX.Data.Scada;
 using FENROBEX.Data.Tasks;
 using FENROBEX.Data.Tasks.Enums;
 using FENROBEX.Data.Tasks.ExportDataTask.Data;
@@ -30,7 +26,6 @@ using FENROBEX.PowerQuality;
 using FENROBEX.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.PowerQuality.Rules;
-using FENROBEX.PQZ_XML;
 using FENROBEX.PQZxml;
 using TelroLor;
 using System;
@@ -310,8 +305,8 @@ namespace FENROBEX.Tasks.ExportPriredorTask
             string emailNotificationMessage = "";
             string smsNotificationMessage = "";
             GetEmailSMSNotificationMessage(retrunedMails, _taskName, GetReportVersion(), currTaskTriggerType,
-                                    _taskState.Description, "Report", ReportName, ref emailNotificationMessage,
-                                    ref smsNotificationMessage, eventBase, errorStr, eventClientUTCOffset);
+                                    _taskState.Description, "Report", ReportName, out emailNotificationMessage,
+                                    out smsNotificationMessage, eventBase, errorStr, eventClientUTCOffset);
             _taskState.EmailNotificationMessage = emailNotificationMessage;
             _taskState.SMSNotificationMessage = smsNotificationMessage;
             HandleEngineStateChange(tempTaskStateCode, _taskState.Description);
@@ -509,15 +504,15 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                 GetDataForReportCharts(preProdComponentPhysicalName, clientUTCOffset.TicksTelroLor, singleCompProgressOutOfTotal,
                                        preProdTimeIntervalToRegularMeasureSetMap.First().Value,
                                        preProdTimeIntervalToHarmonicMeasureSetMap, complianceChapterAndStatisticChartToPreProdData,
-                                       timeIntervalToMsrPrmSetToData, ref ComplianceChapterAndChartToPreProdResMap,
-                                       ref ComplianceChapterAndStatisticChartToPreProdResMap, ref resPreProdComplianceData,
+                                       timeIntervalToMsrPrmSetToData, out ComplianceChapterAndChartToPreProdResMap,
+                                       out ComplianceChapterAndStatisticChartToPreProdResMap, out resPreProdComplianceData,
                                        complianceSummaryAllTimeRangeMain);
 
                 GetDataForReportCharts(prodComponentPhysicalName, clientUTCOffset.TicksTelroLor, singleCompProgressOutOfTotal,
                                        prodTimeIntervalToRegularMeasureSetMap.First().Value,
                                        prodTimeIntervalToHarmonicMeasureSetMap, complianceChapterAndStatisticChartToProdData,
-                                       timeIntervalToMsrPrmSetToData, ref ComplianceChapterAndChartToProdResMap,
-                                       ref ComplianceChapterAndStatisticChartToProdResMap, ref resProdComplianceData,
+                                       timeIntervalToMsrPrmSetToData, out ComplianceChapterAndChartToProdResMap,
+                                       out ComplianceChapterAndStatisticChartToProdResMap, out resProdComplianceData,
                                        complianceSummaryAllTimeRangeMain);
 
                 if (_stopTask)
@@ -525,13 +520,13 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                     return TaskStateCode.Stopped;
                 }
 
-                GetReportConfigurations(preProdComponentPhysicalName, preProdFeeder, ref preProdCompVirualName, ref preProdSC_compType, ref preProdFeederName);
+                GetReportConfigurations(preProdComponentPhysicalName, preProdFeeder, out preProdCompVirualName, out preProdSC_compType, out preProdFeederName);
 
                 // The configuration is read a second time only when the prod side differs by
                 // component or feeder.
                 if (preProdComponentPhysicalName != prodComponentPhysicalName || preProdFeeder != prodFeeder)
                 {
-                    GetReportConfigurations(prodComponentPhysicalName, prodFeeder, ref prodCompVirualName, ref prodSC_compType, ref prodFeederName);
+                    GetReportConfigurations(prodComponentPhysicalName, prodFeeder, out prodCompVirualName, out prodSC_compType, out prodFeederName);
                 }
                 else
                 {
@@ -714,9 +709,9 @@ namespace FENROBEX.Tasks.ExportPriredorTask
             var preNoDataConfigReqR = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
             preNoDataConfigReqR.AddRecord(preProdGetConfigRecord);
 
-            string configXML = preNoDataConfigReqR.WriteMessage();
+            string configXML = PQZxmlWriter.WriteMessage(preNoDataConfigReqR, true);
             var configQueryResultRequese = _xmlRequest(configXML);
-            var configQueryResult = configQueryResultRequese.ReadMessage();
+            var configQueryResult = PQZxmlReader.ReadMessage(configQueryResultRequese);
             InstantConfigurationRecord queryRecord = configQueryResult.GetRecord(0) as InstantConfigurationRecord;
 
             string preProdName = queryRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_COMPONENT_NAME);
@@ -755,9 +750,9 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                 var prodNodataConfigReqR = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
                 prodNodataConfigReqR.AddRecord(prodGetConfigRecord);
 
-                configXML = prodNodataConfigReqR.WriteMessage();
+                configXML = PQZxmlWriter.WriteMessage(prodNodataConfigReqR, true);
                 configQueryResultRequese = _xmlRequest(configXML);
-                configQueryResult = configQueryResultRequese.ReadMessage();
+                configQueryResult = PQZxmlReader.ReadMessage(configQueryResultRequese);
                 queryRecord = configQueryResult.GetRecord(0) as InstantConfigurationRecord;
 
                 prodName = queryRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_COMPONENT_NAME);
@@ -1077,12 +1072,12 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                                                                 complianceRegularPrmData.MsrPrmSet,
                                                                 includeRelaxation,
                                                                 eventsFlaggedIDs,
-                                                                ref colorList,
-                                                                ref msrPrmGroupNameListNone,
-                                                                ref prmChartHighestValOfTwoSeries,
-                                                                ref prmChartLowestValOfTwoSeries,
-                                                                ref prmChartNominalVal,
-                                                                ref dataTableIndication,
+                                                                out colorList,
+                                                                out msrPrmGroupNameListNone,
+                                                                out prmChartHighestValOfTwoSeries,
+                                                                out prmChartLowestValOfTwoSeries,
+                                                                out prmChartNominalVal,
+                                                                out dataTableIndication,
                                                                 false);
                                             string chartTitle = TranslateOrSetDefault(preTranslationStr + "_" + chartSummaryInfo.ChartTitleCode, chartSummaryInfo.ChartTitleCode);
                                             string preProdChartTitle = $"{chartTitle} {preProdName}";
@@ -1112,12 +1107,12 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                                                                 complianceRegularPrmData.SecondaryMsrPrmSet,
                                                                 includeRelaxation,
                                                                 eventsFlaggedIDs,
-                                                                ref colorList,
-                                                                ref msrPrmGroupNameListNone,
-                                                                ref prmChartHighestValOfTwoSeries,
-                                                                ref prmChartLowestValOfTwoSeries,
-                                                                ref prmChartNominalVal,
-                                                                ref dataTableIndication,
+                                                                out colorList,
+                                                                out msrPrmGroupNameListNone,
+                                                                out prmChartHighestValOfTwoSeries,
+                                                                out prmChartLowestValOfTwoSeries,
+                                                                out prmChartNominalVal,
+                                                                out dataTableIndication,
                                                                 false);
                                             statisticParamReport.AddChart(dataTable, chartSummaryInfo, complianceRegularPrmData, msrPrmGroupNameListNone, colorList,
                                                         prodChartTitle, msrPrmsUnit, prmChartHighestValOfTwoSeries,
@@ -1285,7 +1280,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                             // as it was before the sync change.
                             complianceRegularPrmData.SecondaryMsrPrmSet = msrPrmHashSet;
 
-                            ChangeMsrPrmSync(tempTimeRange, SYNC_MAGIC_NUMBER_400, ref msrPrmHashSet);
+                            ChangeMsrPrmSync(tempTimeRange, NUMBER_OF_POINTS_IN_GRAPH, ref msrPrmHashSet);
                             PrepareMapBeforeBuildRecord(prmCodeToDifferDataRequests, tempTimeRange, msrPrmHashSet, ref timeIntervalToRegularMeasureSetMap);
                         }
                         break;
@@ -1364,8 +1359,8 @@ namespace FENROBEX.Tasks.ExportPriredorTask
             FENROBEXRequest getManyComplianceReq = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
             getManyComplianceReq.AddRecord(requestCompliance);
 
-            string manyComplianceRequestXML = getManyComplianceReq.WriteMessage();
-            FENROBEXResponse managementRequestResults = (FENROBEXResponse)_xmlRequest(manyComplianceRequestXML).ReadMessage();
+            string manyComplianceRequestXML = PQZxmlWriter.WriteMessage(getManyComplianceReq, true);
+            FENROBEXResponse managementRequestResults = (FENROBEXResponse)PQZxmlReader.ReadMessage(_xmlRequest(manyComplianceRequestXML));
 
             responseRecordManyCompliance = managementRequestResults.GetRecord(0) as OperationResponseRecord;
 
@@ -1422,12 +1417,12 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                 {
                     // The record counts only if it holds the first parameter of the list. Because
                     // HashSet order is not defined, which parameter comes first is not fixed.
-                    if (timedDataRecord.MeasurementContainer.TryGetValue(complianceMsrPrmList.First(), ref msrValuesAndPrmTemp))
+                    if (timedDataRecord.MeasurementContainer.TryGetValue(complianceMsrPrmList.First(), out msrValuesAndPrmTemp))
                     {
                         itemList.Add(msrValuesAndPrmTemp);
                         for (int msrPrmCount = 1; msrPrmCount < complianceMsrPrmCount; msrPrmCount++)
                         {
-                            if (timedDataRecord.MeasurementContainer.TryGetValue(complianceMsrPrmList[msrPrmCount], ref msrValuesAndPrmTemp))
+                            if (timedDataRecord.MeasurementContainer.TryGetValue(complianceMsrPrmList[msrPrmCount], out msrValuesAndPrmTemp))
                             {
                                 itemList.Add(msrValuesAndPrmTemp);
                             }
@@ -1519,8 +1514,8 @@ namespace FENROBEX.Tasks.ExportPriredorTask
             FENROBEXRequest getManyComplianceReq = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
             getManyComplianceReq.AddRecord(requestCompliance);
 
-            string manyComplianceRequestXML = getManyComplianceReq.WriteMessage();
-            FENROBEXResponse managementRequestResults = (FENROBEXResponse)_xmlRequest(manyComplianceRequestXML).ReadMessage();
+            string manyComplianceRequestXML = PQZxmlWriter.WriteMessage(getManyComplianceReq, true);
+            FENROBEXResponse managementRequestResults = (FENROBEXResponse)PQZxmlReader.ReadMessage(_xmlRequest(manyComplianceRequestXML));
 
             HanldeEngineProgressChange(new double[] { singleCompProgressOutOfTotal, calcSingleCompliancePercent });
             OperationResponseRecord compResponseRecordOneComplianceMainPeriod = managementRequestResults.GetRecord(0) as OperationResponseRecord;

@@ -15,7 +15,6 @@ namespace FENROBEX.Tasks.ExportPQZTask
     using FENROBEX.CommonTask;
     using FENROBEX.Data.Common;
     using FENROBEX.Data.Common.Enums;
-    using FENROBEX.Data.Common.Lists;
     using FENROBEX.Data.Common.Units;
     using FENROBEX.Data.Common.Values;
     using FENROBEX.Data.Configurations;
@@ -25,16 +24,13 @@ namespace FENROBEX.Tasks.ExportPQZTask
     using FENROBEX.Data.Events.Enums;
     using FENROBEX.Data.Events.Filters;
     using FENROBEX.Data.Measurements;
-    using FENROBEX.Data.Records.Enums;
     using FENROBEX.Data.RecordsContainer;
     using FENROBEX.Data.RecordsContainer.Records;
     using FENROBEX.Data.Tasks;
-    using FENROBEX.Data.Tasks.Context;
     using FENROBEX.Data.Tasks.Enums;
     using FENROBEX.Data.Tasks.ExportDataTask;
     using FENROBEX.Data.Tasks.ExportDataTask.Enums;
     using FENROBEX.Data.Triggers;
-    using FENROBEX.Data.Triggers.Calendar;
     using FENROBEX.Data.Triggers.Event;
     using FENROBEX.PQZBinary;
     using FENROBEX.PQZxml;
@@ -164,7 +160,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
         public FENROBEXResponse RequestEvents(Guid compID, long strattime, long endTime, bool isIncludeHistorical)
         {
             var filterList = new FiltersGroupContainer();
-            EventRequestTypeEnum eventTytpe = EventRequestTypeEnum.GetAllType;
+            EventRequestTypeEnum eventTytpe = EventRequestTypeEnum.AllEvents;
             // At most MAX_NUMBER_OF_EVENTS_TO_REQUEST events are returned per call. Events may
             // start inside the window and end after it.
             GetEventsRecord eventRec = new GetEventsRecord(compID, strattime, endTime, eventTytpe, MAX_NUMBER_OF_EVENTS_TO_REQUEST, LimitTypeEnum.EventsStartCanExceedEndTime, SegmentationTypeEnum.None, filterList);
@@ -182,9 +178,9 @@ namespace FENROBEX.Tasks.ExportPQZTask
             ConfigurationParameterAndValueContainer requestConfiguration = new ConfigurationParameterAndValueContainer();
             // The server prepares periodic aggregation results for one sync interval over [start,
             // end].
-            requestConfiguration.AddParamWithValue(StandardConfigurationEnum.Start_PQZDateTime, new PQZDateTime(strattime));
-            requestConfiguration.AddParamWithValue(StandardConfigurationEnum.End_PQZDateTime, new PQZDateTime(endTime));
-            requestConfiguration.AddParamWithValue(StandardConfigurationEnum.SyncIntervalValue, syncInterval);
+            requestConfiguration.AddParamWithValue(StandardConfigurationEnum.STD_OPERATION_START_TIME, new PQZDateTime(strattime));
+            requestConfiguration.AddParamWithValue(StandardConfigurationEnum.STD_OPERATION_END_TIME, new PQZDateTime(endTime));
+            requestConfiguration.AddParamWithValue(StandardConfigurationEnum.STD_SYNC_INTERVAL, syncInterval);
             requestConfiguration.AddParamWithValue(StandardConfigurationEnum.IsIncludeHarmonics, includeHarmonics);
 
             OperationRequestRecord preparePreiodicAggsRecord = new OperationRequestRecord(compID,
@@ -201,7 +197,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
         public FENROBEXResponse RequestHistoricalData(Guid compID, long strattime, long endTime, List<MeasurementParameterBase> parameters)
         {
             FENROBEXRequest request = new FENROBEXRequest();
-            GetBaseDataRecord baseDataRec = new GetBaseDataRecord(compID, strattime, endTime, parameters, CalculationTypeEnum.Historical, 0, long.MinValue, null, false, null, false, false, FlaggingApproachEnum.Deprecated, true);
+            GetBaseDataRecord baseDataRec = new GetBaseDataRecord(compID, strattime, endTime, parameters, CalculationTypeEnum.FORCE_DB_DATA, 0, long.MinValue, null, false, null, false, false, FlaggingApproachEnum.Deprecated, true);
 
             request.AddRecord(baseDataRec);
             return RequestFromServer(request);
@@ -219,10 +215,10 @@ namespace FENROBEX.Tasks.ExportPQZTask
             string filterXML;
             // Without a FilterXML value, no event log configuration is read and the result is
             // false.
-            if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.FilterXML, out filterXML))
+            if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.XMLTaskEventLogParameters, out filterXML))
             {
                 ConfigurationParameterAndValueContainer cont = PQZxmlReader.ReadConfigurationAndValueContainer(filterXML);
-                return GetEventsLogFromContainer(cont, ref eventsList, ref customEvents, ref preMargin, ref postMargin);
+                return GetEventsLogFromContainer(cont, out eventsList, out customEvents, out preMargin, out postMargin);
 
             }
             return false;
@@ -251,10 +247,10 @@ namespace FENROBEX.Tasks.ExportPQZTask
                 Guid eventCompID = Guid.Empty;
                 EventBase triggerEvent = null;
                 long eventSystemIndex;
-                if (cont.TryGetConfigurationValue(StandardConfigurationEnum.EventSysIndex, out eventSystemIndex))
+                if (cont.TryGetConfigurationValue(StandardConfigurationEnum.EVENT_ID, out eventSystemIndex))
                 {
                     string eventCompIDStr;
-                    if (cont.TryGetConfigurationValue(StandardConfigurationEnum.ComponentId, out eventCompIDStr))
+                    if (cont.TryGetConfigurationValue(StandardConfigurationEnum.EVENT_COMPONENT_ID, out eventCompIDStr))
                         Guid.TryParse(eventCompIDStr, out eventCompID);
                 }
                 else
@@ -262,21 +258,21 @@ namespace FENROBEX.Tasks.ExportPQZTask
                     eventSystemIndex = -1;
                 }
 
-                TaskTriggerType taskTriggerType = TaskTriggerType.Manual;
+                TaskTriggerType taskTriggerType = TaskTriggerType.Immediate;
                 byte triggerTypeValue;
-                if (cont.TryGetConfigurationValue(StandardConfigurationEnum.TriggerType, out triggerTypeValue))
+                if (cont.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, out triggerTypeValue))
                     taskTriggerType = (TaskTriggerType)triggerTypeValue;
 
                 // Only event triggers that carry both an event index and a parsable component id
                 // go through this check. All other triggers export directly.
-                if (taskTriggerType == TaskTriggerType.Event && eventSystemIndex != -1 && eventCompID != Guid.Empty)
+                if (taskTriggerType == TaskTriggerType.EventBase && eventSystemIndex != -1 && eventCompID != Guid.Empty)
                 {
                     triggerEvent = GetEventFromEventID(eventCompID, eventSystemIndex);
                     if (triggerEvent != null)
                     {
                         StartEventTriggerType startEventTriggerType = StartEventTriggerType.End;
                         byte startEventTriggerTypeValue;
-                        if (cont.TryGetConfigurationValue(StandardConfigurationEnum.StartEventTriggerType, out startEventTriggerTypeValue))
+                        if (cont.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_START_EVENT_TRIGGER_TYPE, out startEventTriggerTypeValue))
                             startEventTriggerType = (StartEventTriggerType)startEventTriggerTypeValue;
 
                         // An event trigger is skipped when the event phase does not match the
@@ -287,7 +283,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
                         {
                             string description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedsuccessfully", "Task finished successfully");
                             _taskState.Progress = 100;
-                            HandleEngineStateChange(TaskStateCode.Skipped, description);
+                            HandleEngineStateChange(TaskStateCode.SkipTaskResult, description);
                             return;
                         }
                     }
@@ -303,7 +299,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
                     // Runs that carry a recording id send their files over FTP. All other runs
                     // move the files to a custom path. A failure here keeps the created files but
                     // marks the run completed with errors.
-                    if (cont.Contains(StandardConfigurationEnum.RecordingID))
+                    if (cont.Contains(StandardConfigurationEnum.STD_TASK_FTP_PATH))
                         HandleFTPOutputRequests(cont, resultsFileNames);
                     else
                         HandleMoveFilesToCustomPath(cont, resultsFileNames);
@@ -311,7 +307,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
                 catch (Exception)
                 {
                     _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedsuccessfullyFailToSaveOutputs", "Task finished successfully fail to save the outputs");
-                    _taskState.StateCode = TaskStateCode.FinishedCompletedWithErrors;
+                    _taskState.StateCode = TaskStateCode.FinishedSuccessfullyFailToWriteOutput;
                     isOutputSaved = false;
                 }
 
@@ -336,7 +332,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
                         // Without a configured output path, each file is moved to the default
                         // folder. The moved path replaces the entry, so outputs and event indexes
                         // refer to the final location.
-                        if (!cont.TryGetConfigurationValue(StandardConfigurationEnum.OutputPath, out string outputDirectoryPath))
+                        if (!cont.TryGetConfigurationValue(StandardConfigurationEnum.TASK_CUSTOM_PATH_600, out string outputDirectoryPath))
                         {
                             files[i] = MoveOutputFilesToDefaultFolder(outputDirectory, files[i]);
                         }
@@ -370,7 +366,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
                 compsNames.Add(comps[compKey]);
             }
 
-            var triggerType = (TaskTriggerType)cont.GetConfigurationValue<byte>(StandardConfigurationEnum.TriggerType);
+            var triggerType = (TaskTriggerType)cont.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE);
 
             //get event by index
             var firstEvent = default(EventBase);
@@ -378,11 +374,11 @@ namespace FENROBEX.Tasks.ExportPQZTask
             PQZTimeSpan? offsetFromUTC = default(PQZTimeSpan?);
             // The first event is used only to enrich the notification message and its UTC offset.
             // If it cannot be found, the message is built without it.
-            if (cont.TryGetConfigurationValue(StandardConfigurationEnum.EventSysIndex, out long eventIndex) && cont.TryGetConfigurationValue(StandardConfigurationEnum.ComponentId, out string compidStr))
+            if (cont.TryGetConfigurationValue(StandardConfigurationEnum.EVENT_ID, out long eventIndex) && cont.TryGetConfigurationValue(StandardConfigurationEnum.EVENT_COMPONENT_ID, out string compidStr))
             {
                 var compId = new Guid(compidStr);
                 HashSet<EventBase> events = null;
-                GetEventBySystemIndex(compId, eventIndex, ref events, ref firstEventDescription);
+                GetEventBySystemIndex(compId, eventIndex, out events, out firstEventDescription);
                 if (events != null && events.Count > 0)
                 {
                     firstEvent = events.First();
@@ -390,7 +386,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
                 }
             }
             GetEmailSMSNotificationMessage(compsNames, _taskName, "1.0.0.48", triggerType, _taskState.Description, TASK_GROUP, TASK_TYPE,
-                                            ref messageForMail, ref messageForSms,
+                                            out messageForMail, out messageForSms,
                                             firstEvent, firstEventDescription, offsetFromUTC);
 
             _taskState.EmailNotificationMessage = messageForMail;
@@ -416,7 +412,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
         {
             // This only sets a flag. Work stops at the next flag check, not right away.
             _stopTask = true;
-            return new OperationStatus("", OperationCode.Success);
+            return new OperationStatus("", OperationCode.Successfull);
         }
 
         public IOperationStatus Validate(string xmlConfiguration)
@@ -424,7 +420,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
             // Validation only parses the XML. Malformed input throws instead of returning a
             // failure status.
             PQZxmlReader.ReadConfigurationAndValueContainer(xmlConfiguration);
-            return new OperationStatus("", OperationCode.Success);
+            return new OperationStatus("", OperationCode.Successfull);
         }
 
         public IEnumerable<IOutput> GetOutput()
@@ -532,14 +528,14 @@ namespace FENROBEX.Tasks.ExportPQZTask
             Dictionary<Guid, SystemElectricalMappingByTime> systemMappings = null;
             Dictionary<ComponentMeasurementPoint, string> comps = null;
 
-            long eventSystemIndex = taskConfiguration.GetConfigurationValue<long>(StandardConfigurationEnum.EventSysIndex);
-            string eventCompIDStr = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.ComponentId);
+            long eventSystemIndex = taskConfiguration.GetConfigurationValue<long>(StandardConfigurationEnum.EVENT_ID);
+            string eventCompIDStr = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.EVENT_COMPONENT_ID);
             Guid eventCompID = Guid.Empty;
             Guid.TryParse(eventCompIDStr, out eventCompID);
 
             ConfigurationParameterAndValueContainer paramValContainer = new ConfigurationParameterAndValueContainer();
-            paramValContainer.AddParamWithValue(StandardConfigurationEnum.EventSysIndex, eventSystemIndex);
-            paramValContainer.AddParamWithValue(StandardConfigurationEnum.ComponentId, eventCompIDStr);
+            paramValContainer.AddParamWithValue(StandardConfigurationEnum.EVENT_ID, eventSystemIndex);
+            paramValContainer.AddParamWithValue(StandardConfigurationEnum.EVENT_COMPONENT_ID, eventCompIDStr);
             string paramValContainerXml = PQZxmlWriter.WriteParameterAndValueContainer(paramValContainer);
             // The triggering event's index and component are stored in AdditionalData, so
             // consumers of the state can identify the event.
@@ -550,18 +546,18 @@ namespace FENROBEX.Tasks.ExportPQZTask
             if (
                 !taskConfiguration.TryGetConfigurationValue(
                     new CustomConfiguration(
-                        CustomConfigurationEnum.RecordingExportConfiguration.ToString(),
-                        FENROBEXType.Boolean), out isRecorded))
+                        CustomConfigurationEnum.XMLRunOnlyOnTriggeredComponent.ToString(),
+                        FENROBEXType.BOOL), out isRecorded))
             {
                 isRecorded = true;
             }
             base.GetCommonConfigurations(taskConfiguration,
-                                            ref exportStartTime,
-                                            ref exportEndTime,
-                                            ref offsetFromUTC,
-                                            ref waitForDatainHours,
-                                            ref systemMappings,
-                                            ref comps,
+                                            out exportStartTime,
+                                            out exportEndTime,
+                                            out offsetFromUTC,
+                                            out waitForDatainHours,
+                                            out systemMappings,
+                                            out comps,
                                             isRecorded,
                                             eventCompID);
             bool isBinaryIncluded = taskConfiguration.GetConfigurationValue<bool>(StandardConfigurationEnum.IsBinaryIncluded);
@@ -578,7 +574,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
             Dictionary<Guid, Tuple<string, List<string>>> resultsFileNames = new Dictionary<Guid, Tuple<string, List<string>>>();
 
             string eventTriggerXML;
-            if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.EventConfXml, out eventTriggerXML))
+            if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.TaskTriggerXML, out eventTriggerXML))
             {
                 FENROBEXEventTrigger eventTrigger = (FENROBEXEventTrigger)FENROBEXTriggerUtility.ParseXMLString(eventTriggerXML);
             }
@@ -641,10 +637,10 @@ namespace FENROBEX.Tasks.ExportPQZTask
         {
             // ExportedEvents holds a nested configuration XML with the filter and the pre/post
             // margins.
-            ConfigurationParameterAndValueContainer evConf = PQZxmlReader.ReadConfigurationAndValueContainer(taskConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.ExportedEvents));
-            EventXMLUtility.ReadEventsAndCustomEVents(evConf.GetConfigurationValue<String>(StandardConfigurationEnum.FilterXML), out eventsToRecordsList, out customEvents);
-            preMargin = evConf.GetConfigurationValue<long>(StandardConfigurationEnum.StartOffset);
-            postMargin = evConf.GetConfigurationValue<long>(StandardConfigurationEnum.EndOffset);
+            ConfigurationParameterAndValueContainer evConf = PQZxmlReader.ReadConfigurationAndValueContainer(taskConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.XMLTaskEventToRecordsParameters));
+            EventXMLUtility.ReadEventsAndCustomEVents(evConf.GetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_SELECTED_EVENTS), out eventsToRecordsList, out customEvents);
+            preMargin = evConf.GetConfigurationValue<long>(StandardConfigurationEnum.XMLTaskEventRecordPrePostMarginPreEvent);
+            postMargin = evConf.GetConfigurationValue<long>(StandardConfigurationEnum.XMLTaskEventRecordPrePostMarginPostEvent);
         }
 
         protected override void GetEventsParametersFromConfigurations(ConfigurationParameterAndValueContainer taskConfiguration,
@@ -666,7 +662,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
 
 
 
-            var triggerType = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.TriggerType);
+            var triggerType = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE);
             IPQSTrigger trigger = GetTaskTriggerFromConfigurations(taskConfiguration);
 
             bool isBinaryIncluded = taskConfiguration.GetConfigurationValue<bool>(StandardConfigurationEnum.IsBinaryIncluded);
@@ -674,7 +670,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
             bool isIncludeHarmonics = taskConfiguration.GetConfigurationValue<bool>(StandardConfigurationEnum.IsIncludeHarmonics);
             long startTime = 0;
             long endTime = 0;
-            ReadStartEndTimeFromTriggerConfigurations(triggerType, taskConfiguration, trigger, ref startTime, ref endTime);
+            ReadStartEndTimeFromTriggerConfigurations(triggerType, taskConfiguration, trigger, out startTime, out endTime);
 
             List<Tuple<long, long, long>> timeVectorToRunOn = GetTimeVectorToRunOn(taskConfiguration, startTime, endTime);
 
@@ -684,7 +680,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
             if (comps == null || comps.Keys.Count == 0)
                 return new Dictionary<Guid, Tuple<string, List<string>>>();
 
-            ExportDataRecordsType exportDataType = (ExportDataRecordsType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.ExportDataType);
+            ExportDataRecordsType exportDataType = (ExportDataRecordsType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_EXPORT_DATA_OUTPUT_RECORDS_TYPE);
             Dictionary<Guid, Tuple<string, List<string>>> resultsFileNames = new Dictionary<Guid, Tuple<string, List<string>>>();
             // Progress is divided evenly between components. For example, 4 components give 0.25
             // each.
@@ -697,7 +693,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
 
                 switch (exportDataType)
                 {
-                    case ExportDataRecordsType.EventBased:
+                    case ExportDataRecordsType.PeriodicAndEvents:
                         List<EventClass> eventsToRecordList;
                         List<Tuple<EventClass, uint>> customEvents;
                         long preMargin, postMargin;
@@ -761,7 +757,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
                         }
 
                         break;
-                    case ExportDataRecordsType.PeriodicBased:
+                    case ExportDataRecordsType.PeriodicOnly:
                         foreach (var timeSlot in timeVectorToRunOn)
                         {
                             string fullPQZOutput = BuildOutput(comp.Key.SelectedCompID, comps[comp.Key], timeSlot.Item1 + timeSlot.Item3, timeSlot.Item2 + timeSlot.Item3);
@@ -778,7 +774,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
                             fileNamesForThisComp.Add(fullPQZOutput);
                         }
                         break;
-                    case ExportDataRecordsType.ContinuousEvents:
+                    case ExportDataRecordsType.EventsOnly:
                         List<EventClass> eventsToRecordList_DB;
                         List<Tuple<EventClass, uint>> customEvents_DB;
                         long preMargin_DB, postMargin_DB;
@@ -822,7 +818,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
 
                         break;
                     // Trend export is not supported by this task and always throws.
-                    case ExportDataRecordsType.MeasurementsTrend:
+                    case ExportDataRecordsType.None:
                     default:
                         throw new NotSupportedException();
                 }
@@ -837,16 +833,16 @@ namespace FENROBEX.Tasks.ExportPQZTask
             PQZTimeSpan offset;
 
             byte exportOption;
-            if (taskConfiguration.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.PQZTASK_EXPORTOPTION.ToString(), FENROBEXType.Enum), out exportOption))
+            if (taskConfiguration.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.PQZTASK_EXPORTOPTION.ToString(), FENROBEXType.UINT1), out exportOption))
             {
                 ExportDataOptions option = (ExportDataOptions)exportOption;
                 switch (option)
                 {
-                    case ExportDataOptions.ExportAll:
+                    case ExportDataOptions.SaveAsSingleFile:
                         offset = GetOffsetFromConfigurations(taskConfiguration, new PQZDateTime(startTime));
                         retVal.Add(new Tuple<long, long, long>(startTime, endTime, offset.TicksTelroLor));
                         break;
-                    case ExportDataOptions.SplitDaily:
+                    case ExportDataOptions.SaveFilePerDay:
                         // Daily split: the first day starts at the local midnight of the start
                         // date, minus the offset. Every later day recomputes the offset from its
                         // own date, so offset changes between days are taken into account.
@@ -902,13 +898,13 @@ namespace FENROBEX.Tasks.ExportPQZTask
 
             // The state is WaitingForData while waiting for binary data to arrive, and Started
             // once export begins. Both changes are raised to listeners.
-            _taskState.StateCode = TaskStateCode.WaitingForData;
+            _taskState.StateCode = TaskStateCode.WaitForData;
             TaskStateChanged?.Invoke(this, _taskStateChangeEventArgs);
             WaitForData(compID, params_DB, new PQZDateTime(startTime), new PQZDateTime(endTime), MIN_PERS_AVAILABLE_DATA, waitForDatainHours);
             if (_stopTask)
                 return;
 
-            _taskState.StateCode = TaskStateCode.Started;
+            _taskState.StateCode = TaskStateCode.RequestingData;
             TaskStateChanged?.Invoke(this, _taskStateChangeEventArgs);
 
             long compTimeShift = GetCompTimeShift(compID);
@@ -1143,7 +1139,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
                 {
 
                     BaseDataRecord baseHistoricalData = RequestHistoricalDataBaseOnSyncInterval(componentID, startTimesList[i], endTimesList[i], syncInt, isHarmonicsIncluded).GetRecord(0) as BaseDataRecord;
-                    if (baseHistoricalData != null && baseHistoricalData.Status == PQZStatus.Success)
+                    if (baseHistoricalData != null && baseHistoricalData.Status == PQZStatus.OK)
                     {
                         FENROBEXRecordsContainer cont = new FENROBEXRecordsContainer();
                         cont.AddRecord(baseHistoricalData);
@@ -1186,7 +1182,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
             // one interval.
             foreach (string parameterName in parameterNames)
             {
-                MeasurementParameterBase parameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(parameterName, FENROBEXType.Float, null, true);
+                MeasurementParameterBase parameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(parameterName, FENROBEXType.REAL4, null, true);
                 List<MeasurementParameterBase> parameters;
                 if (!parametersBySyncInterval.TryGetValue(parameter.SyncInterval, out parameters))
                 {
@@ -1210,7 +1206,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
                 foreach (var syncIntervalParameters in parametersBySyncInterval)
                 {
                     BaseDataRecord baseHistoricalData = RequestHistoricalData(componentID, startTimesList[i], endTimesList[i], syncIntervalParameters.Value).GetRecord(0) as BaseDataRecord;
-                    if (baseHistoricalData != null && baseHistoricalData.Status == PQZStatus.Success)
+                    if (baseHistoricalData != null && baseHistoricalData.Status == PQZStatus.OK)
                     {
                         FENROBEXRecordsContainer cont = new FENROBEXRecordsContainer();
                         cont.AddRecord(baseHistoricalData);
@@ -1233,14 +1229,14 @@ namespace FENROBEX.Tasks.ExportPQZTask
         private long GetCompTimeShift(Guid componentID)
         {
             var compTimeShift = (long)0;
-            var configs = new List<ConfigurationParameterBase> { StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.Time_Shift) };
+            var configs = new List<ConfigurationParameterBase> { StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.TimeShift) };
             GetInstantConfigurationRecord instantConfiRecBinary = new GetInstantConfigurationRecord(componentID, configs);
             FENROBEXRequest FENROBEXRequestReq = new FENROBEXRequest();
             FENROBEXRequestReq.AddRecord(instantConfiRecBinary);
             InstantConfigurationRecord baseConfigTime = RequestFromServer(FENROBEXRequestReq).GetRecord(0) as InstantConfigurationRecord;
             if (baseConfigTime != null)
             {
-                if (!baseConfigTime.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.Time_Shift, out compTimeShift))
+                if (!baseConfigTime.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.TimeShift, out compTimeShift))
                 {
                     compTimeShift = 0;
                 }
@@ -1255,16 +1251,16 @@ namespace FENROBEX.Tasks.ExportPQZTask
             PQZDateTime startTime = PQZDateTime.MinValue;
             PQZDateTime endTime = PQZDateTime.MaxValue;
 
-            var configs = new List<ConfigurationParameterBase> { StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ActualBinaryStartTime),
-                                                                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ActualBinaryEndTime)};
+            var configs = new List<ConfigurationParameterBase> { StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_DB_BINARY_DATA_START_TIME),
+                                                                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_DB_BINARY_DATA_END_TIME)};
             GetInstantConfigurationRecord instantConfiRecBinary = new GetInstantConfigurationRecord(componentID, configs);
             FENROBEXRequest FENROBEXRequestReq = new FENROBEXRequest();
             FENROBEXRequestReq.AddRecord(instantConfiRecBinary);
             InstantConfigurationRecord baseConfig = RequestFromServer(FENROBEXRequestReq).GetRecord(0) as InstantConfigurationRecord;
             if (baseConfig != null)
             {
-                baseConfig.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.ActualBinaryStartTime, out startTime);
-                baseConfig.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.ActualBinaryEndTime, out endTime);
+                baseConfig.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_DB_BINARY_DATA_START_TIME, out startTime);
+                baseConfig.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_DB_BINARY_DATA_END_TIME, out endTime);
                 // The server reports "nothing recorded" as start = MaxValue or end = MinValue.
                 // These are turned into an open range, so no clipping happens and no margin is
                 // applied.
@@ -1291,16 +1287,16 @@ namespace FENROBEX.Tasks.ExportPQZTask
             PQZDateTime startTime = PQZDateTime.MinValue;
             PQZDateTime endTime = PQZDateTime.MaxValue;
 
-            var configs = new List<ConfigurationParameterBase> { StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ActualHistoricalStartTime),
-                                                                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ActualHistoricalEndTime)};
+            var configs = new List<ConfigurationParameterBase> { StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_DB_HISTORICAL_DATA_START_TIME),
+                                                                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_DB_HISTORICAL_DATA_END_TIME)};
             GetInstantConfigurationRecord instantConfiRecBinary = new GetInstantConfigurationRecord(componentID, configs);
             FENROBEXRequest FENROBEXRequestReq = new FENROBEXRequest();
             FENROBEXRequestReq.AddRecord(instantConfiRecBinary);
             InstantConfigurationRecord baseConfig = RequestFromServer(FENROBEXRequestReq).GetRecord(0) as InstantConfigurationRecord;
             if (baseConfig != null)
             {
-                baseConfig.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.ActualHistoricalStartTime, out startTime);
-                baseConfig.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.ActualHistoricalEndTime, out endTime);
+                baseConfig.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_DB_HISTORICAL_DATA_START_TIME, out startTime);
+                baseConfig.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_DB_HISTORICAL_DATA_END_TIME, out endTime);
                 if (startTime == PQZDateTime.MaxValue)
                     startTime = PQZDateTime.MinValue; // Means no value was recorded if start in its original value is In Max.
                 if (endTime == PQZDateTime.MinValue)
@@ -1415,16 +1411,16 @@ namespace FENROBEX.Tasks.ExportPQZTask
 
         private float GetBinaryDataPercents(Guid componentID, PQZDateTime startTime, PQZDateTime endTime)
         {
-            var configs = new List<ConfigurationParameterBase> { StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ActualBinaryStartTime),
-                                                                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ActualBinaryEndTime)};
+            var configs = new List<ConfigurationParameterBase> { StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_DB_BINARY_DATA_START_TIME),
+                                                                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_DB_BINARY_DATA_END_TIME)};
             GetInstantConfigurationRecord recordRequestInsConfig = new GetInstantConfigurationRecord(componentID, configs);
             FENROBEXRequest reqInstConfig = new FENROBEXRequest();
             reqInstConfig.AddRecord(recordRequestInsConfig);
             InstantConfigurationRecord confRec = RequestFromServer(reqInstConfig).GetRecord(0) as InstantConfigurationRecord;
             if (confRec != null)
             {
-                PQZDateTime resStart = confRec.Configuration.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.ActualBinaryStartTime);
-                PQZDateTime resEnd = confRec.Configuration.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.ActualBinaryEndTime);
+                PQZDateTime resStart = confRec.Configuration.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.STD_DB_BINARY_DATA_START_TIME);
+                PQZDateTime resEnd = confRec.Configuration.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.STD_DB_BINARY_DATA_END_TIME);
 
                 // If the device's binary data starts after the window ends, nothing more can
                 // arrive for this window, so it is reported as complete (100). If the data ends
@@ -1484,8 +1480,8 @@ namespace FENROBEX.Tasks.ExportPQZTask
                 pair.Value.Remove(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.HasCustomData));
                 pair.Value.Remove(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.CriticalPeriodicServerFilesWriteTime));
                 pair.Value.Remove(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.MarkedAsDeletedOn));
-                pair.Value.Remove(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.Time_Shift));
-                pair.Value.Remove(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.LastConfigurationUpdateTime));
+                pair.Value.Remove(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.TimeShift));
+                pair.Value.Remove(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_LAST_CONFIGURATION_UPDATE_TIME));
 
                 // MinValue keys are left unshifted, because subtracting the offset from them would
                 // underflow. The same rule applies to the start and end below.
@@ -1512,12 +1508,12 @@ namespace FENROBEX.Tasks.ExportPQZTask
         {
             FENROBEXRequest req = new FENROBEXRequest();
             GetInstantConfigurationRecord instantConfiRecBinary = new GetInstantConfigurationRecord(compID);
-            instantConfiRecBinary.AddCnfiguration(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SyncIntervalList));
+            instantConfiRecBinary.AddCnfiguration(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_SUPPORTED_SYNC_INTERVALS));
             req.AddRecord(instantConfiRecBinary);
             InstantConfigurationRecord baseConfig = RequestFromServer(req).GetRecord(0) as InstantConfigurationRecord;
             List<string> allSyncIntervals = new List<string>();
             if (baseConfig != null)
-                allSyncIntervals = baseConfig.Configuration.GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.SyncIntervalList).ToList();
+                allSyncIntervals = baseConfig.Configuration.GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.STD_SUPPORTED_SYNC_INTERVALS).ToList();
 
             return allSyncIntervals;
         }
@@ -1526,12 +1522,12 @@ namespace FENROBEX.Tasks.ExportPQZTask
         {
             FENROBEXRequest req = new FENROBEXRequest();
             GetInstantConfigurationRecord instantConfiRec = new GetInstantConfigurationRecord(compID);
-            instantConfiRec.AddCnfiguration(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ParametersNotCalculatedByServerList));
+            instantConfiRec.AddCnfiguration(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_GET_ALL_PARAMETERS_NOT_CALCULATE_BY_SERVER));
             req.AddRecord(instantConfiRec);
             InstantConfigurationRecord baseConfig = RequestFromServer(req).GetRecord(0) as InstantConfigurationRecord;
             List<string> allParameters = new List<string>();
             if (baseConfig != null)
-                allParameters = baseConfig.Configuration.GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.ParametersNotCalculatedByServerList).ToList();
+                allParameters = baseConfig.Configuration.GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.STD_GET_ALL_PARAMETERS_NOT_CALCULATE_BY_SERVER).ToList();
 
             return allParameters;
         }

@@ -24,7 +24,7 @@ namespace FENROBEX.Tasks.ExportPQZTask {
         /// </summary>
         public static OperationStatus SuccessfullStatus
         {
-            get { return new OperationStatus( "", AddOn.Views.Tasks.OperationCode.Ok ); }
+            get { return new OperationStatus( "", AddOn.Views.Tasks.OperationCode.Successfull ); }
         }
     }
 }

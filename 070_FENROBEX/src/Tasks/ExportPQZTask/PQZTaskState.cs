@@ -12,7 +12,7 @@ namespace FENROBEX.Tasks.ExportPQZTask {
         public PQZTaskState( Guid taskID, string taskName ) {
             TaskID = taskID;
             Name = taskName;
-            StateCode = TaskStateCode.NotInRun;
+            StateCode = TaskStateCode.Starting;
             Description = "Creating PQZ files";
             Type = "ExportPQZ";
             SMSNotificationMessage = "";

@@ -27,7 +27,9 @@ namespace FENROBEX.Data.Tasks.Enums
         Nothing,
         Undifined,
         SCHEDULED,
-        Manual
+        Manual,
+        Time,
+        Background
     }
 
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using FENROBEX.CommonReport;
-using FENROBEX.CommonReport.CustomStyles;
+using static FENROBEX.CommonReport.CustomStyles;
 using FENROBEX.CommonTask;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
@@ -257,7 +257,7 @@ namespace FENROBEX.Tasks.ExportIEEE519
                 }
 
 
-                if (valueStatistics.Status == PQZStatus.Ok)
+                if (valueStatistics.Status == PQZStatus.OK)
                 {
                     RegularStatisticParameterValue valueStat = valueStatistics as RegularStatisticParameterValue;
 
@@ -556,9 +556,9 @@ namespace FENROBEX.Tasks.ExportIEEE519
             //Build request
             FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
             req.AddRecord(rec);
-            string resPQZxml = PQZxmlWriter.WriteMessage(req);
+            string resPQZxml = PQZxmlWriter.WriteMessage(req, true);
 
-            MeasurementParameterAndValues measurementValues = new MeasurementParameterAndValues();
+            MeasurementParameterAndValues measurementValues = null;
 
             // This is a blocking request through the host's xml request callback.
             FENROBEXResponse res = (FENROBEXResponse)PQZxmlReader.ReadMessage(_xmlRequest(resPQZxml));
@@ -566,9 +566,9 @@ namespace FENROBEX.Tasks.ExportIEEE519
 
             for (int i = 0; i < msrPrmListRequested.Count / 2; i++)
             {
-                // The same measurementValues instance is reused for each lookup. If a lookup fails
-                // and does not reset it, the previous parameter's values could be read again.
-                baseDataRecord.MeasurementContainer.TryGetValue(msrPrmListRequested[2 * i], ref measurementValues);
+                // The same measurementValues variable is reused for each lookup; a failed lookup
+                // leaves it null.
+                baseDataRecord.MeasurementContainer.TryGetValue(msrPrmListRequested[2 * i], out measurementValues);
 
                 if (measurementValues.MeasurementValues != null)
                 {
@@ -580,7 +580,7 @@ namespace FENROBEX.Tasks.ExportIEEE519
                     }
                 }
 
-                baseDataRecord.MeasurementContainer.TryGetValue(msrPrmListRequested[2 * i + 1], ref measurementValues);
+                baseDataRecord.MeasurementContainer.TryGetValue(msrPrmListRequested[2 * i + 1], out measurementValues);
 
                 if (measurementValues.MeasurementValues != null)
                 {

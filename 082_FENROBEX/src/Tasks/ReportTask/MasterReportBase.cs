@@ -8,7 +8,6 @@ using FENROBEX.Data.Events;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
 using FENROBEX.Data.PowerQuality.Enums;
-using FENROBEX.Data.PQZone.Abstractions;
 using FENROBEX.Data.Tasks;
 using FENROBEX.Data.Tasks.Enums;
 using FENROBEX.PowerQuality;

@@ -109,7 +109,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
             preMargin = 0;
             postMargin = 0;
             string eventFilterXml;
-            if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.EventsFilter, out eventFilterXml))
+            if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskEventLogParameters, out eventFilterXml))
             {
                 var eventsFilterContainer = PQZxmlReader.ReadConfigurationAndValueContainer(eventFilterXml);
 
@@ -120,7 +120,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
 
         protected override void HandleException(string exceptionMessage)
         {
-            _taskState.StateCode = TaskStateCode.Failed;
+            _taskState.StateCode = TaskStateCode.FinishedWithErrors;
             _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_FailToRunTask", "Fail to run task : ") + exceptionMessage;
             TaskStateChanged(this, _taskStateChangeEventArgs);
         }
@@ -192,11 +192,11 @@ namespace FENROBEX.Tasks.ExportComtradeTask
             double waitForDatainHours;
             Dictionary<Guid, SystemElectricalMappingByTime> componentMappings;
             Dictionary<ComponentMeasurementPoint, string> templetes;
-            long eventID = taskConfiguration.GetConfigurationValue<long>(StandardConfigurationEnum.EventID);
-            string outputObjectId = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.OutputObjectId);
+            long eventID = taskConfiguration.GetConfigurationValue<long>(StandardConfigurationEnum.EVENT_ID);
+            string outputObjectId = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.EVENT_COMPONENT_ID);
             ConfigurationParameterAndValueContainer taskPrivateConfigurationContainer = new ConfigurationParameterAndValueContainer();
-            taskPrivateConfigurationContainer.AddParamWithValue<long>(StandardConfigurationEnum.EventID, eventID);
-            taskPrivateConfigurationContainer.AddParamWithValue<string>(StandardConfigurationEnum.OutputObjectId, outputObjectId);
+            taskPrivateConfigurationContainer.AddParamWithValue<long>(StandardConfigurationEnum.EVENT_ID, eventID);
+            taskPrivateConfigurationContainer.AddParamWithValue<string>(StandardConfigurationEnum.EVENT_COMPONENT_ID, outputObjectId);
             Guid selectedMeasurePointType = Guid.Empty;
             // If OutputObjectId is not a Guid, TryParse leaves Guid.Empty, and that is what
             // GetCommonConfigurations then receives.
@@ -206,13 +206,13 @@ namespace FENROBEX.Tasks.ExportComtradeTask
             // may later replace it with the events-to-outputs index.
             _taskState.AdditionalData = xmlSerializedConfiguration;
             bool useTimeOffset = true;
-            if (!taskConfiguration.TryGetConfigurationValue<bool>(new CustomConfiguration(CustomConfigurationEnum.UsePQZOffset.ToString(), FENROBEXType.Bool), out useTimeOffset))
+            if (!taskConfiguration.TryGetConfigurationValue<bool>(new CustomConfiguration(CustomConfigurationEnum.XMLRunOnlyOnTriggeredComponent.ToString(), FENROBEXType.BOOL), out useTimeOffset))
             {
                 useTimeOffset = true;
             }
             GetCommonConfigurations(taskConfiguration, out startTicks, out endTicks, out PQZOffset, out waitForDatainHours, out componentMappings, out templetes, useTimeOffset, selectedMeasurePointType);
             #endregion
-            CustomConfiguration timeLengthConfig = new CustomConfiguration(CustomConfigurationEnum.SampleRate.ToString(), FENROBEXType.I32);
+            CustomConfiguration timeLengthConfig = new CustomConfiguration(CustomConfigurationEnum.TaskSampleRate.ToString(), FENROBEXType.INT4);
             int sampleRate;
             if (!taskConfiguration.TryGetConfigurationValue<int>(timeLengthConfig, out sampleRate))
             {
@@ -232,7 +232,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
 
             // Event-triggered runs take their sample rate from the custom SampleRate entry,
             // falling back to DEFAULT_SAMPLE_RATE, not from SampleRateEvents.
-            HashSet<MeasurementParameterBase> Parameters = TaskXMLUtility.ReadTaskParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.HighResolutionParameters));
+            HashSet<MeasurementParameterBase> Parameters = TaskXMLUtility.ReadTaskParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS));
 
             if (Parameters == null || Parameters.Count == 0)
             {
@@ -281,8 +281,8 @@ namespace FENROBEX.Tasks.ExportComtradeTask
 
         protected override PeriodOnlyOutputRecordsTypeData CreatePeriodOnlyOutputRecordsTypeData(ConfigurationParameterAndValueContainer taskConfiguration)
         {
-            HashSet<MeasurementParameterBase> waveformResolutionParameters = TaskXMLUtility.ReadTaskParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.HighResolutionParameters));
-            ResolutionTypeData waveformType = (ResolutionTypeData)(taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.HighResolutionParametersType));
+            HashSet<MeasurementParameterBase> waveformResolutionParameters = TaskXMLUtility.ReadTaskParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS));
+            ResolutionTypeData waveformType = (ResolutionTypeData)(taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_SELECTED));
 
             return new PeriodOnlyOutputRecordsTypeData(null, null, waveformResolutionParameters, null, waveformType, null);
         }
@@ -351,10 +351,10 @@ namespace FENROBEX.Tasks.ExportComtradeTask
                 }
                 selectedMeasurePointType = Guid.Empty;
                 eventID = -1;
-                if (taskCommonConfigurationContainer.TryGetConfigurationValue<long>(StandardConfigurationEnum.EventID, out eventID))
+                if (taskCommonConfigurationContainer.TryGetConfigurationValue<long>(StandardConfigurationEnum.EVENT_ID, out eventID))
                 {
                     string eventIDString;
-                    if (taskCommonConfigurationContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.OutputObjectId, out eventIDString))
+                    if (taskCommonConfigurationContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.EVENT_COMPONENT_ID, out eventIDString))
                     {
                         Guid.TryParse(eventIDString, out selectedMeasurePointType);
                     }
@@ -363,37 +363,37 @@ namespace FENROBEX.Tasks.ExportComtradeTask
                 {
                     eventID = -1;
                 }
-                TaskTriggerType taskTriggerType = TaskTriggerType.Single;
+                TaskTriggerType taskTriggerType = TaskTriggerType.Immediate;
 
-                if (taskCommonConfigurationContainer.TryGetConfigurationValue<byte>(StandardConfigurationEnum.TaskTriggerType, out taskTriggerTypeByte))
+                if (taskCommonConfigurationContainer.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, out taskTriggerTypeByte))
                 {
                     taskTriggerType = (TaskTriggerType)taskTriggerTypeByte;
                 }
 
                 // An event trigger is resolved only when an event id and a parseable output object
                 // id are both present. Otherwise the run goes on as a normal export.
-                if (taskTriggerType == TaskTriggerType.Event && eventID != -1 && selectedMeasurePointType != Guid.Empty)
+                if (taskTriggerType == TaskTriggerType.EventBase && eventID != -1 && selectedMeasurePointType != Guid.Empty)
                 {
 
                     eventBase = GetEventFromEventID(selectedMeasurePointType, eventID);
 
                     if (eventBase != null)
                     {
-                        StartEventTriggerType startEventTriggerType = StartEventTriggerType.StartEvent;
+                        StartEventTriggerType startEventTriggerType = StartEventTriggerType.Start;
                         byte startEventTriggerTypeByte;
-                        if (taskCommonConfigurationContainer.TryGetConfigurationValue<byte>(StandardConfigurationEnum.StartEventTriggerType, out startEventTriggerTypeByte))
+                        if (taskCommonConfigurationContainer.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_START_EVENT_TRIGGER_TYPE, out startEventTriggerTypeByte))
                         {
                             startEventTriggerType = (StartEventTriggerType)startEventTriggerTypeByte;
                         }
 
                         // The run ends as Done with no files when the event's phase matches the
                         // configured StartEventTriggerType.
-                        if ((startEventTriggerType == StartEventTriggerType.EndEvent && (!EventsDataUtility.IsStartEvent(eventBase))) ||
-                            (startEventTriggerType == StartEventTriggerType.StartEvent && EventsDataUtility.IsStartEvent(eventBase)))
+                        if ((startEventTriggerType == StartEventTriggerType.End && (!EventsDataUtility.IsStartEvent(eventBase))) ||
+                            (startEventTriggerType == StartEventTriggerType.Start && EventsDataUtility.IsStartEvent(eventBase)))
                         {
                             string stateDescription = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedsuccessfully", "Task finished successfully");
                             _taskState.Progress = 100;
-                            HandleEngineStateChange(TaskStateCode.Done, stateDescription);
+                            HandleEngineStateChange(TaskStateCode.SkipTaskResult, stateDescription);
                             return;
                         }
                     }
@@ -418,7 +418,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
                     // When Outputs is configured the files are uploaded, otherwise they are moved
                     // to the custom path. A failure in either marks the task Abandon but still
                     // builds the notifications.
-                    if (taskCommonConfigurationContainer.Contains(StandardConfigurationEnum.Outputs))
+                    if (taskCommonConfigurationContainer.Contains(StandardConfigurationEnum.STD_TASK_FTP_PATH))
                         HandleFTPOutputRequests(taskCommonConfigurationContainer, outputs);
                     else
                         HandleMoveFilesToCustomPath(taskCommonConfigurationContainer, outputs);
@@ -426,7 +426,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
                 catch (Exception)
                 {
                     _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedsuccessfullyFailToSaveOutputs", "Task finished successfully fail to save the outputs");
-                    _taskState.StateCode = TaskStateCode.Abandon;
+                    _taskState.StateCode = TaskStateCode.FinishedSuccessfullyFailToWriteOutput;
                     finalizeTask = false;
                 }
 
@@ -455,7 +455,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
                         // With no CustomPath set, each file is moved to the default folder and the
                         // list entry is replaced with the new path. This happens before
                         // ComtradeOutput and the event index record the name.
-                        if (!taskCommonConfigurationContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.CustomPath, out customPath))
+                        if (!taskCommonConfigurationContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.TASK_CUSTOM_PATH_600, out customPath))
                         {
                             compAndOutputs.Value.Item2[i] = MoveOutputFilesToDefaultFolder(outputDirectory, compAndOutputs.Value.Item2[i]);
                         }
@@ -490,10 +490,10 @@ namespace FENROBEX.Tasks.ExportComtradeTask
                     devicesNames.Add(systemCompsMap[key]);
                 }
 
-                var configTriggerType = (TaskTriggerType)taskCommonConfigurationContainer.GetConfigurationValue<byte>(StandardConfigurationEnum.TaskTriggerType);
+                var configTriggerType = (TaskTriggerType)taskCommonConfigurationContainer.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE);
                 if (finalizeTask)
                 {
-                    _taskState.StateCode = TaskStateCode.Succeeded;
+                    _taskState.StateCode = TaskStateCode.FinishedSuccessfully;
                     // This test cannot pass, because an empty result already threw above.
                     if (eventsOnlyRunning && outputs.Count == 0)
                     {
@@ -511,8 +511,8 @@ namespace FENROBEX.Tasks.ExportComtradeTask
                 PQZTimeSpan? notificationOffset = null;
                 long sysIndex;
                 string eventOutputObjId;
-                if (taskCommonConfigurationContainer.TryGetConfigurationValue<long>(StandardConfigurationEnum.EventID, out sysIndex) &&
-                    taskCommonConfigurationContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.OutputObjectId, out eventOutputObjId))
+                if (taskCommonConfigurationContainer.TryGetConfigurationValue<long>(StandardConfigurationEnum.EVENT_ID, out sysIndex) &&
+                    taskCommonConfigurationContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.EVENT_COMPONENT_ID, out eventOutputObjId))
                 {
                     // new Guid throws on an id that is not a Guid, unlike TryParse earlier in the
                     // method. The exception is caught below and marks the whole task Failed.
@@ -557,7 +557,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
             {
                 _comtradeEngine.StopTask();
             }
-            return new OperationStatus("", OperationCode.Success);
+            return new OperationStatus("", OperationCode.Successfull);
         }
 
         public IOperationStatus Suspend()
@@ -576,9 +576,9 @@ namespace FENROBEX.Tasks.ExportComtradeTask
             string missingParameter = ValidateCommonConfigurations(taskCommonConfigurationContainer);
             if (!string.IsNullOrEmpty(missingParameter))
             {
-                return new OperationStatus(TranslationManager.Instance.TranslateOrSetDefault("Common_Task_Missing", "Missing : ") + missingParameter, OperationCode.Failure);
+                return new OperationStatus(TranslationManager.Instance.TranslateOrSetDefault("Common_Task_Missing", "Missing : ") + missingParameter, OperationCode.Failed);
             }
-            return new OperationStatus("", OperationCode.Success);
+            return new OperationStatus("", OperationCode.Successfull);
         }
 
         public IOperationStatus Notify(string request)
@@ -624,9 +624,9 @@ namespace FENROBEX.Tasks.ExportComtradeTask
 
             // A missing TaskTriggerType makes GetConfigurationValue fail here, before the try
             // block in Run.
-            TaskTriggerType triggerType = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.TaskTriggerType);
+            TaskTriggerType triggerType = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE);
 
-            if (triggerType == TaskTriggerType.Event)
+            if (triggerType == TaskTriggerType.EventBase)
                 return false;
 
             OutputRecordsTypeData outputRecordsType = GetOutputRecordsData(taskConfiguration);
@@ -656,39 +656,39 @@ namespace FENROBEX.Tasks.ExportComtradeTask
 
         protected override string ValidatePeriodicOnlyParameters(ConfigurationParameterAndValueContainer configs)
         {
-            if (!configs.Contains(StandardConfigurationEnum.SampleRate))
-                return StandardConfigurationEnum.SampleRate.ToString();
+            if (!configs.Contains(StandardConfigurationEnum.STD_PERIOD_BASED_SAMPLE_RATE_COMTRADE))
+                return StandardConfigurationEnum.STD_PERIOD_BASED_SAMPLE_RATE_COMTRADE.ToString();
 
-            if (!configs.Contains(StandardConfigurationEnum.HighResolutionParameters))
-                return StandardConfigurationEnum.HighResolutionParameters.ToString();
+            if (!configs.Contains(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS))
+                return StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS.ToString();
 
             return null;
 
         }
         protected override string ValidateEventsOnlyParameters(ConfigurationParameterAndValueContainer configs)
         {
-            if (!configs.Contains(StandardConfigurationEnum.EventsDataParameters))
-                return StandardConfigurationEnum.EventsDataParameters.ToString();
+            if (!configs.Contains(StandardConfigurationEnum.XMLTaskEventToRecordsParameters))
+                return StandardConfigurationEnum.XMLTaskEventToRecordsParameters.ToString();
 
-            if (!configs.Contains(StandardConfigurationEnum.SampleRateEvents))
-                return StandardConfigurationEnum.SampleRateEvents.ToString();
+            if (!configs.Contains(StandardConfigurationEnum.STD_EVENT_BASED_SAMPLE_RATE_COMTRADE))
+                return StandardConfigurationEnum.STD_EVENT_BASED_SAMPLE_RATE_COMTRADE.ToString();
 
-            if (!configs.Contains(StandardConfigurationEnum.HighResolutionParameters))
-                return StandardConfigurationEnum.HighResolutionParameters.ToString();
+            if (!configs.Contains(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS))
+                return StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS.ToString();
 
             return null;
         }
 
         protected override string ValidateEventBaseParameters(ConfigurationParameterAndValueContainer configs)
         {
-            if (!configs.Contains(StandardConfigurationEnum.OutputObjectId))
-                return StandardConfigurationEnum.OutputObjectId.ToString();
+            if (!configs.Contains(StandardConfigurationEnum.EVENT_COMPONENT_ID))
+                return StandardConfigurationEnum.EVENT_COMPONENT_ID.ToString();
 
-            if (!configs.Contains(StandardConfigurationEnum.SampleRateEvents))
-                return StandardConfigurationEnum.SampleRateEvents.ToString();
+            if (!configs.Contains(StandardConfigurationEnum.STD_EVENT_BASED_SAMPLE_RATE_COMTRADE))
+                return StandardConfigurationEnum.STD_EVENT_BASED_SAMPLE_RATE_COMTRADE.ToString();
 
-            if (!configs.Contains(StandardConfigurationEnum.HighResolutionParameters))
-                return StandardConfigurationEnum.HighResolutionParameters.ToString();
+            if (!configs.Contains(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS))
+                return StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS.ToString();
 
             return null;
         }
@@ -697,22 +697,22 @@ namespace FENROBEX.Tasks.ExportComtradeTask
             out List<EventClass> eventsToRecordsList, out List<Tuple<EventClass, uint>> customEvents, out long preMargin, out long postMargin)
         {
             ConfigurationParameterAndValueContainer eventsAndMarginsContainer = PQZxmlReader.ReadConfigurationAndValueContainer(
-                taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.EventsDataParameters));
-            EventXMLUtility.ReadEventsAndCustomEVents(eventsAndMarginsContainer.GetConfigurationValue<string>(StandardConfigurationEnum.EventsFilter), out eventsToRecordsList,
+                taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskEventToRecordsParameters));
+            EventXMLUtility.ReadEventsAndCustomEVents(eventsAndMarginsContainer.GetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_SELECTED_EVENTS), out eventsToRecordsList,
                                                                                                             out customEvents);
-            preMargin = eventsAndMarginsContainer.GetConfigurationValue<long>(StandardConfigurationEnum.EventPreMargin);
-            postMargin = eventsAndMarginsContainer.GetConfigurationValue<long>(StandardConfigurationEnum.EventPostMargin);
+            preMargin = eventsAndMarginsContainer.GetConfigurationValue<long>(StandardConfigurationEnum.XMLTaskEventRecordPrePostMarginPreEvent);
+            postMargin = eventsAndMarginsContainer.GetConfigurationValue<long>(StandardConfigurationEnum.XMLTaskEventRecordPrePostMarginPostEvent);
         }
 
         protected override void GetEventsParametersFromConfigurations(ConfigurationParameterAndValueContainer taskConfiguration,
             out Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>> highResParameters,
             out HashSet<MeasurementParameterBase> waveformResParameters, out ResolutionTypeData? waveformResParametersType)
         {
-            string serializedParameters = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.HighResolutionParameters);
+            string serializedParameters = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS);
             waveformResParameters = TaskXMLUtility.ReadTaskParameters(serializedParameters);
             // The waveform resolution type is read from SampleRateEvents and cast to
             // ResolutionTypeData.
-            byte highResParametersTypeByte = taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.SampleRateEvents);
+            byte highResParametersTypeByte = taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_EVENT_BASED_SAMPLE_RATE_COMTRADE);
             waveformResParametersType = (ResolutionTypeData)highResParametersTypeByte;
             highResParameters = null;
         }
@@ -758,7 +758,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
                 if (outputRecordsType is PeriodOnlyOutputRecordsTypeData)
                 {
                     PeriodOnlyOutputRecordsTypeData periodType = outputRecordsType as PeriodOnlyOutputRecordsTypeData;
-                    int sampleRate = taskConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.SampleRate);
+                    int sampleRate = taskConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.STD_PERIOD_BASED_SAMPLE_RATE_COMTRADE);
                     RecordsTriggerType triggerType = RecordsTriggerType.Periodic;
                     if (periodType.WaveformResolutionParameters != null && periodType.WaveformResolutionParameters.Count > 0)
                     {
@@ -772,7 +772,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
                 if (outputRecordsType is EventsOnlyOutputRecordsTypeData)
                 {
                     EventsOnlyOutputRecordsTypeData eventType = outputRecordsType as EventsOnlyOutputRecordsTypeData;
-                    int sampleRate = taskConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.SampleRateEvents);
+                    int sampleRate = taskConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.STD_EVENT_BASED_SAMPLE_RATE_COMTRADE);
                     RecordsTriggerType triggerType = RecordsTriggerType.Event;
                     List<EventBase> events = new List<EventBase>(GetEventsFromComponent(templeteKeyValue.Key.SelectedCompID, startTicks, endTicks, eventType.RequestedEventsRecords, eventType.RequestedCustomEvents));
                     double fileProgress = 100;
@@ -825,7 +825,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
                 {
                     PeriodicAndEventsOutputRecordsTypeData peiodicAndEventType = outputRecordsType as PeriodicAndEventsOutputRecordsTypeData;
 
-                    int sampleRate = taskConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.SampleRate);
+                    int sampleRate = taskConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.STD_PERIOD_BASED_SAMPLE_RATE_COMTRADE);
                     RecordsTriggerType triggerType = RecordsTriggerType.Periodic;
                     if (peiodicAndEventType.PeriodicPart.WaveformResolutionParameters != null && peiodicAndEventType.PeriodicPart.WaveformResolutionParameters.Count > 0)
                     {
@@ -835,7 +835,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
                             sampleRate, startTicks, endTicks, PQZOffset, waitForDatainHours, triggerType, peiodicAndEventType.PeriodicPart.WaveformResolutionParameters, componentMappings[templeteKeyValue.Key.SelectedCompID], DEFAULT_FREQUENCY_VALUE);
                         compOutputs.AddRange(comtradeFilesNames);
                     }
-                    sampleRate = taskConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.SampleRateEvents);
+                    sampleRate = taskConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.STD_EVENT_BASED_SAMPLE_RATE_COMTRADE);
                     triggerType = RecordsTriggerType.Event;
                     HashSet<EventBase> eventsSet = GetEventsFromComponent(templeteKeyValue.Key.SelectedCompID, startTicks, endTicks, peiodicAndEventType.EventsPart.RequestedEventsRecords, peiodicAndEventType.EventsPart.RequestedCustomEvents);
                     if (eventsSet.Count > 0)
@@ -925,7 +925,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
             }
             // The state is reported as DataNotReady before waiting, so observers can tell a task
             // that is waiting for data from one that is writing files.
-            _taskState.StateCode = TaskStateCode.DataNotReady;
+            _taskState.StateCode = TaskStateCode.WaitForData;
             TaskStateChanged(this, _taskStateChangeEventArgs);
             // The task blocks here until at least MIN_PERS_AVAILABLE_DATA percent of the window's
             // data is present or waitForDatainHours runs out. Stop is checked again afterwards
@@ -935,7 +935,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
             {
                 return;
             }
-            _taskState.StateCode = TaskStateCode.InProgress;
+            _taskState.StateCode = TaskStateCode.RequestingData;
             TaskStateChanged(this, _taskStateChangeEventArgs);
             List<NetworkFeederMeasurementParameter> componentSignals = new List<NetworkFeederMeasurementParameter>();
             List<ChannelMeasurementParameter> channels = new List<ChannelMeasurementParameter>();
@@ -983,37 +983,37 @@ namespace FENROBEX.Tasks.ExportComtradeTask
             // is requested in both sets.
             foreach (var channel in neededChannels)
             {
-                ChannelConfiguration unitConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelStandardConfigsUnits, FENROBEXType.I32, channel);
+                ChannelConfiguration unitConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelStandardConfigsUnits, FENROBEXType.INT4, channel);
                 configsToGetFromServer.Add(unitConfig);
-                ChannelConfiguration multiplyConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelStandardConfigsMultiplyBy, FENROBEXType.I32, channel);
+                ChannelConfiguration multiplyConfig = new ChannelConfiguration(StandardConfigurationEnum.STD_PQZ_MULT_FACTOR, FENROBEXType.INT4, channel);
                 configsToGetFromServer.Add(multiplyConfig);
-                ChannelConfiguration channelTypesConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelStandardConfigsCoupling, FENROBEXType.Byte, channel);
+                ChannelConfiguration channelTypesConfig = new ChannelConfiguration(StandardConfigurationEnum.STD_TYPE, FENROBEXType.INT1, channel);
                 configsToGetFromServer.Add(channelTypesConfig);
-                ChannelConfiguration polarityConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelStandardConfigsPolarity, FENROBEXType.I16, channel);
+                ChannelConfiguration polarityConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelStandardConfigsPolarity, FENROBEXType.INT2, channel);
                 configsToGetFromServer.Add(polarityConfig);
             }
             foreach (var channel in channelsFromSignals)
             {
-                ChannelConfiguration multiplyConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelStandardConfigsMultiplyBy, FENROBEXType.I32, channel);
+                ChannelConfiguration multiplyConfig = new ChannelConfiguration(StandardConfigurationEnum.STD_PQZ_MULT_FACTOR, FENROBEXType.INT4, channel);
                 configsToGetFromServer.Add(multiplyConfig);
-                ChannelConfiguration primaryConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelStandardConfigsPrimaryValue, FENROBEXType.U32, channel);
+                ChannelConfiguration primaryConfig = new ChannelConfiguration(StandardConfigurationEnum.STD_MAIN_RATIO_PRI, FENROBEXType.UINT4, channel);
                 configsToGetFromServer.Add(primaryConfig);
-                ChannelConfiguration secondaryConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelStandardConfigsSecondaryValue, FENROBEXType.U32, channel);
+                ChannelConfiguration secondaryConfig = new ChannelConfiguration(StandardConfigurationEnum.STD_MAIN_RATIO_SEC, FENROBEXType.UINT4, channel);
                 configsToGetFromServer.Add(secondaryConfig);
-                ChannelConfiguration aFactorConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelStandardConfigsAFactor, FENROBEXType.I16, channel);
+                ChannelConfiguration aFactorConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelStandardConfigsAFactor, FENROBEXType.INT2, channel);
                 configsToGetFromServer.Add(aFactorConfig);
-                ChannelConfiguration bFactorConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelStandardConfigsBFactor, FENROBEXType.I32, channel);
+                ChannelConfiguration bFactorConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelStandardConfigsBFactor, FENROBEXType.INT4, channel);
                 configsToGetFromServer.Add(bFactorConfig);
-                ChannelConfiguration cFactorConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelStandardConfigsCFactor, FENROBEXType.I32, channel);
+                ChannelConfiguration cFactorConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelStandardConfigsCFactor, FENROBEXType.INT4, channel);
                 configsToGetFromServer.Add(cFactorConfig);
-                ChannelConfiguration dFactorConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelStandardConfigsDFactor, FENROBEXType.I32, channel);
+                ChannelConfiguration dFactorConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelStandardConfigsDFactor, FENROBEXType.INT4, channel);
                 configsToGetFromServer.Add(dFactorConfig);
             }
-            StandardConfiguration fNominalConfig = new StandardConfiguration(StandardConfigurationEnum.SystemPhaseFGeneral, FENROBEXType.F64);
+            StandardConfiguration fNominalConfig = new StandardConfiguration(StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, FENROBEXType.REAL8);
             configsToGetFromServer.Add(fNominalConfig);
-            StandardConfiguration samplingRateConfig = new StandardConfiguration(StandardConfigurationEnum.SystemSamplingRate, FENROBEXType.Floating23_9);
+            StandardConfiguration samplingRateConfig = new StandardConfiguration(StandardConfigurationEnum.SystemSamplingRate, FENROBEXType.REAL4);
             configsToGetFromServer.Add(samplingRateConfig);
-            StandardConfiguration timeMode = new StandardConfiguration(StandardConfigurationEnum.DataParametersTimeMode, FENROBEXType.Byte);
+            StandardConfiguration timeMode = new StandardConfiguration(StandardConfigurationEnum.DataParametersTimeMode, FENROBEXType.UINT1);
             configsToGetFromServer.Add(timeMode);
             PQZDateTime start = new PQZDateTime(startTime);
             PQZDateTime end = new PQZDateTime(endTime);
@@ -1040,7 +1040,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
             }
             // Each feeder signal is requested twice, once as current (I) and once as voltage (U).
             // Clones are used so the caller's parameter objects keep their own Quantity.
-            GetBaseDataRecord getPQDiffData = new GetBaseDataRecord(componentID, start.TicksTelroLor, end.TicksTelroLor, signals, CalculationTypeEnum.AverageCalculation, 1, long.MinValue);
+            GetBaseDataRecord getPQDiffData = new GetBaseDataRecord(componentID, start.TicksTelroLor, end.TicksTelroLor, signals, CalculationTypeEnum.AUTOMATIC, 1, long.MinValue);
             request.AddRecord(getPQDiffData);
 
             FENROBEXResponse response = RequestBinaryFromServer(request);
@@ -1073,7 +1073,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
             foreach (var key in configRecord.TimeToConfigurationContainerDictionary.Keys)
             {
                 double fNomVal;
-                if (configRecord.TimeToConfigurationContainerDictionary[key].TryGetConfigurationValue<double>(StandardConfigurationEnum.SystemPhaseFGeneral, out fNomVal))
+                if (configRecord.TimeToConfigurationContainerDictionary[key].TryGetConfigurationValue<double>(StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, out fNomVal))
                 {
                     fVal = fNomVal;
                 }
@@ -1127,7 +1127,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
                 // Only the first entry of each channel's sorted type list is checked. The first
                 // channel whose first type is Frequency is taken, and frequencyChannel is 0 when
                 // no channel matches.
-                if (item.Value.SortedList.First().Type == ChannelTypeEnum.Frequency)
+                if (item.Value.SortedList.First().Type == ChannelTypeEnum.ElectricalFrequency)
                 {
                     frequencyChannel = item.Key;
                     return true;
@@ -1146,11 +1146,11 @@ namespace FENROBEX.Tasks.ExportComtradeTask
             // in the .cfg will not match the data.
             startTime += PQZOffset.TicksTelroLor;
             endTime += PQZOffset.TicksTelroLor;
-            configurations.AddParamWithValue<PQZDateTime>(StandardConfigurationEnum._StartTime, new PQZDateTime(startTime));
-            configurations.AddParamWithValue<PQZDateTime>(StandardConfigurationEnum._EndTime, new PQZDateTime(endTime));
-            configurations.AddParamWithValue<long>(StandardConfigurationEnum.TimeZoneOffset, PQZOffset.TicksTelroLor);
-            configurations.AddParamWithValue<double>(StandardConfigurationEnum.SystemPhaseFGeneral, freqNominal);
-            configurations.AddParamWithValue<int>(CustomConfigurationEnum.SampleRate.ToString(), FENROBEXType.I32, sampleRate);
+            configurations.AddParamWithValue<PQZDateTime>(StandardConfigurationEnum.STD_COMTRADE_EVENT_START_TIME, new PQZDateTime(startTime));
+            configurations.AddParamWithValue<PQZDateTime>(StandardConfigurationEnum.STD_COMTRADE_EVENT_END_TIME, new PQZDateTime(endTime));
+            configurations.AddParamWithValue<long>(StandardConfigurationEnum.STD_UTC_OFFSET, PQZOffset.TicksTelroLor);
+            configurations.AddParamWithValue<double>(StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, freqNominal);
+            configurations.AddParamWithValue<int>(CustomConfigurationEnum.TaskSampleRate.ToString(), FENROBEXType.INT4, sampleRate);
             string signalNodes;
             if (componentSignals != null)
             {
@@ -1160,7 +1160,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
             {
                 signalNodes = "";
             }
-            configurations.AddParamWithValue<string>(CustomConfigurationEnum.JoinedComponentSignals.ToString(), FENROBEXType.String, signalNodes);
+            configurations.AddParamWithValue<string>(CustomConfigurationEnum.ComtradeTaskRequestedSignals.ToString(), FENROBEXType.STRING, signalNodes);
             string channelsNodes;
             if (channels != null && channels.Count > 0)
             {
@@ -1170,7 +1170,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
             {
                 channelsNodes = "";
             }
-            configurations.AddParamWithValue<string>(CustomConfigurationEnum.JoinedChannels.ToString(), FENROBEXType.String, channelsNodes);
+            configurations.AddParamWithValue<string>(CustomConfigurationEnum.ComtradeTaskRequestedChannels.ToString(), FENROBEXType.STRING, channelsNodes);
             return PQZxmlWriter.WriteParameterAndValueContainer(configurations, true, true);
         }
         private void BuildOutputs(long dataStartTimeTicks, long duration, string station, string compVirtualName, string company,
@@ -1258,8 +1258,8 @@ namespace FENROBEX.Tasks.ExportComtradeTask
             company = string.Empty;
             FENROBEXRequest request = new FENROBEXRequest();
             GetInstantConfigurationRecord record = new GetInstantConfigurationRecord(compID);
-            record.AddCnfiguration(new CustomConfiguration(CustomConfigurationEnum.SubstationStandardConfigsStationName, FENROBEXType.String));
-            record.AddCnfiguration(new CustomConfiguration(CustomConfigurationEnum.SubstationStandardConfigsCompanyName, FENROBEXType.String));
+            record.AddCnfiguration(new CustomConfiguration(CustomConfigurationEnum.SubstationStandardConfigsStationName, FENROBEXType.STRING));
+            record.AddCnfiguration(new CustomConfiguration(CustomConfigurationEnum.SubstationStandardConfigsCompanyName, FENROBEXType.STRING));
             request.AddRecord(record);
 
             // Only the first response record is read. If it is missing or of another type, station
@@ -1268,8 +1268,8 @@ namespace FENROBEX.Tasks.ExportComtradeTask
 
             if (response != null)
             {
-                response.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration(CustomConfigurationEnum.SubstationStandardConfigsStationName, FENROBEXType.String), out station);
-                response.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration(CustomConfigurationEnum.SubstationStandardConfigsCompanyName, FENROBEXType.String), out company);
+                response.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration(CustomConfigurationEnum.SubstationStandardConfigsStationName, FENROBEXType.STRING), out station);
+                response.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration(CustomConfigurationEnum.SubstationStandardConfigsCompanyName, FENROBEXType.STRING), out company);
             }
         }
         #endregion

@@ -34,7 +34,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
         {
             get
             {
-                return (new OperationStatus("", FENROBEX.AddOn.Views.Tasks.OperationCode.Success));
+                return (new OperationStatus("", FENROBEX.AddOn.Views.Tasks.OperationCode.Successfull));
             }
         }
 

@@ -1,7 +1,7 @@
 using DevExpress.XtraReports.UI;
 using FENROBEX.AddOn.Views.Tasks;
 using FENROBEX.CommonReport;
-using FENROBEX.CommonReport.CustomStyles;
+using static FENROBEX.CommonReport.CustomStyles;
 using FENROBEX.CommonTask;
 using FENROBEX.Data.PowerQuality.Enums;
 using FENROBEX.Data.RecordsContainer;

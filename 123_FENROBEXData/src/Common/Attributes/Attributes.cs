@@ -771,6 +771,15 @@ namespace FENROBEX.Data.Common.Attributes
             return subComponent.ParentComponent;
         }
 
+        /// <summary>
+        /// A G5 unit: one of the unit types named after G5 (G5, G5Pure, G5UnitByVersion...) or a unit
+        /// whose parent component is G5.
+        /// </summary>
+        public static bool IsG5Unit(this FENROBEX.Data.Component.Enum.ComponentUnitTypeEnum unitType)
+        {
+            return unitType.ToString().StartsWith("G5") || unitType.GetParentComponent() == "G5";
+        }
+
         public static bool IsSupportedPush(this Enum e)
         {
             System.Reflection.FieldInfo fieldInfo = e.GetType().GetField(e.ToString());

@@ -8,7 +8,11 @@ namespace FENROBEX.Data.Common.Enums
         FilePerComponent,
 
         [LocalizedDescription("Common_ExportWizard_AddTaskWizard_FileforAllComponents", "Create one file for all components")]
-        FileForAllComponents
+        FileForAllComponents,
+        // Names the server and other parts use.
+        FilePerComponentAllFeedersTogether,
+        FilePerFeeder,
+        Component
     }
 
     /// <summary>

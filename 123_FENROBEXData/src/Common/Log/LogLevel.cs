@@ -21,6 +21,7 @@ namespace FENROBEX.Data.Common.Log
         Important,
         TraceVerbose,
         // Names the server and other parts use.
-        System
+        System,
+        Unknown
     }
 }

@@ -219,6 +219,7 @@ namespace FENROBEX.Data.Common.Units
         Watt = 49,
         VoltAmpere = 50,
         Var = 51,
-        Null = 52
+        Null = 52,
+        Hz = 53
     }
 }

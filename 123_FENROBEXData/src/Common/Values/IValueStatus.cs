@@ -77,7 +77,8 @@ namespace FENROBEX.Data.Common.Values
         Exception,
         ValueNoDataFlag,
         OutOfRange,
-        NotFlagged
+        NotFlagged,
+        NotExist
     }
 
     /// <summary>

@@ -29,6 +29,11 @@ namespace FENROBEX.Data.Configurations.Enums
         AggregateStatistics,
         EnergyStudy,
         Normal,
-        Calculate
+        Calculate,
+        Harmonic,
+        NoAggregation,
+        Total,
+        AverageCalculationWithoutEmbeddedData,
+        Fixed
     }
 }

@@ -134,6 +134,7 @@ namespace FENROBEX.Data.Configurations.Enums
         ChannelType_FullPhaseCurrent,
         ChannelType_ReceivedSinglePhase,
         ChannelType_Neutral,
-        ChannelType_Ground
+        ChannelType_Ground,
+        MillAmpTransformer
     }
 }

@@ -189,6 +189,11 @@ namespace FENROBEX.Data.Configurations.Enums
         SerialCommunicationPortName,
         FileFetchAppType,
         AddOnFactoryName,
-        REPORT_PER_EVENT
+        REPORT_PER_EVENT,
+        COMPARE_CMP,
+        SubstationStandardConfigsStationName,
+        SubstationStandardConfigsCompanyName,
+        PQZTASK_EXPORTOPTION,
+        AddBlackListItem
     }
 }

@@ -289,7 +289,10 @@ namespace FENROBEX.Data.Configurations.Enums
         PQZVALUE_TYPE_ASCII,
         PQZVALUE_TYPE_INT32,
         PQZVALUE_TYPE_FLOAT,
-        DoubleAndDouble
+        DoubleAndDouble,
+        Integer,
+        Board,
+        Vision
 
 
     }

@@ -21,6 +21,8 @@ namespace FENROBEX.Data.Configurations.Enums
         Disconnected,
         NoPassword,
         OK,
-        LoginFailed
+        LoginFailed,
+        closed,
+        Down
     }
 }

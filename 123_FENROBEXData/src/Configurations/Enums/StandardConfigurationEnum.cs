@@ -14,8 +14,10 @@ namespace FENROBEX.Data.Configurations.Enums
         /// read as a number maps to STD_GUID.
         /// </summary>
         [LocalizedDescription("Common_StandardConfiguration_STD_GUID", "ID")]
+        [Type("STRING")]
         STD_GUID = 0,
         [LocalizedDescription("Common_StandardConfiguration_STD_VIRTUAL_NAME", "Virtual name")]
+        [Type("STRING")]
         STD_VIRTUAL_NAME = 1,
         [LocalizedDescription("Common_StandardConfiguration_STD_UNIT_TYPES", "Unit types")]
         STD_UNIT_TYPES = 2,
@@ -32,6 +34,7 @@ namespace FENROBEX.Data.Configurations.Enums
         /// <summary>
         /// Members without a LocalizedDescription have no translatable label here.
         /// </summary>
+        [Type("STRING")]
         STD_COMPONENT_SELECTED_TIME_ZONE_STRING = 6,
         [LocalizedDescription("Common_StandardConfiguration_STD_UTC_OFFSET", "UTC offset")]
         [Type("INT8")]
@@ -45,16 +48,21 @@ namespace FENROBEX.Data.Configurations.Enums
         [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENTS_GUIDS", "Component ID's")]
         STD_COMPONENTS_GUIDS = 14,
         [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_UNIT_TYPE", "Component unit type")]
+        [Type("STRING")]
         STD_COMPONENT_UNIT_TYPE = 15,
         [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_TYPE", "Component  type")]
+        [Type("UINT1")]
         STD_COMPONENT_TYPE = 16,
         [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_TREE_ICON", "Tree icon")]
+        [Type("STRING")]
         STD_COMPONENT_TREE_ICON = 17,
         [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_MAP_ICON", "Map icon")]
         STD_COMPONENT_MAP_ICON = 18,
         [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENTS_SUPPORTED_PARAMETERS", "Components parameters")]
+        [Type("STRING")]
         STD_COMPONENTS_SUPPORTED_PARAMETERS = 19,
         [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_SYSTEM_ELECTRICAL_MAP", "Electrical map")]
+        [Type("STRING")]
         STD_COMPONENT_SYSTEM_ELECTRICAL_MAP = 20,
         [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_SYSTEM_ELECTRICAL_MAP_BY_TIME", "Electrical map ordered by time")]
         STD_COMPONENT_SYSTEM_ELECTRICAL_MAP_BY_TIME = 21,
@@ -76,6 +84,7 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_COMPONENT_FEEDERS_NAMES_AND_NETWORKS = 27,
         [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_IGNORE_LIST_OF_REALTIME_PARAMETERS", "List of real time parameters")]
         STD_COMPONENT_LIST_OF_REALTIME_PARAMETERS = 28,
+        [Type("UINT1")]
         STD_TOPOLOGY_TYPE = 29,
         STD_SERVER_INFO = 30,
         STD_COMPONENT_IS_SPECTRUM_REAL_TIME = 31,
@@ -145,18 +154,23 @@ namespace FENROBEX.Data.Configurations.Enums
         [LocalizedDescription("Common_StandardConfiguration_STD_INCOMING_DIRECTORY_SIZE_LIMIT_IN_MB", "Incoming directory size limit (in MB)")]
         STD_INCOMING_DIRECTORY_SIZE_LIMIT_IN_MB = 66,
         [LocalizedDescription("Common_StandardConfiguration_STD_DEVICE_IP", "Device IP/Address")]
+        [Type("STRING")]
         STD_DEVICE_IP = 67,
         [LocalizedDescription("Common_StandardConfiguration_USERNAME", "User name")]
+        [Type("STRING")]
         STD_DEVICE_USER_NAME = 68,
         [LocalizedDescription("Common_StandardConfiguration_STD_DEVICE_PASSWORD", "Password")]
+        [Type("STRING")]
         STD_DEVICE_PASSWORD = 69,
         [LocalizedDescription("Common_StandardConfiguration_STD_LIST_OF_PHYSICAL_DEVICES", "Physical devices")]
         STD_LIST_OF_PHYSICAL_DEVICES = 70,
         [LocalizedDescription("Common_StandardConfiguration_STD_PRODUCT_VERSION", "Firmware version")]
+        [Type("STRING")]
         STD_PRODUCT_VERSION = 71,
         [LocalizedDescription("Common_StandardConfiguration_STD_DEVICE_CONNECTION_STATUS", "Device connection status")]
         STD_DEVICE_CONNECTION_STATUS = 72,
         [LocalizedDescription("Common_StandardConfiguration_STD_PQZ_A2D_NORM_FACTORS", "A2D factor")]
+        [Type("UINT4")]
         STD_PQZ_A2D_NORM_FACTOR = 73,
         /// <summary>
         /// This label reuses the resource key of STD_LIST_OF_PHYSICAL_DEVICES, so translated output
@@ -164,6 +178,7 @@ namespace FENROBEX.Data.Configurations.Enums
         /// </summary>
         [LocalizedDescription("Common_StandardConfiguration_STD_LIST_OF_PHYSICAL_DEVICES", "G3 devices")]
         STD_LIST_OF_TELBETEC_PHYSICAL_DEVICES = 74,
+        [Type("VINT1")]
         STD_LIST_OF_SUPPORTED_TOPOLOGIES = 75,
         [LocalizedDescription("Common_StandardConfiguration_STD_DEVICE_WEBSITE_PASSWORD", "Website password")]
         STD_DEVICE_WEBSITE_PASSWORD = 76,
@@ -212,11 +227,13 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_G5_PARRWORDS_CODES = 116,
         STD_G5_PASSWORDS = 117,
         [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_STATUS", "Server status")]
+        [Type("UINT1")]
         STD_SERVER_STATUS = 118,
         /// <summary>
         /// The default label text here duplicates STD_SERVER_STATUS.
         /// </summary>
         [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_GUID", "Server status")]
+        [Type("STRING")]
         STD_SERVER_GUID = 119,
         [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_MASTER_ADMIN_PASSWORD", "Server master admin password")]
         STD_SERVER_MASTER_ADMIN_PASSWORD = 120,
@@ -235,18 +252,23 @@ namespace FENROBEX.Data.Configurations.Enums
         [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_ACTIVE_DIRECTORY_PASSWORD", "Active directory password")]
         STD_SERVER_ACTIVE_DIRECTORY_PASSWORD = 126,
         [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_VERSION", "Server version")]
+        [Type("STRING")]
         STD_SERVER_VERSION = 127,
         [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_CERTIFICATES", "Certificate")]
         STD_SERVER_CERTIFICATE = 128,
         STD_SERVER_CERTIFICATES = 129,
         STD_REMOTE_SERVER_CERTIFICATES = 130,
         [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_IS_ENABLE_HTTPS", "Is enable https")]
+        [Type("BOOL")]
         STD_SERVER_IS_ENABLE_HTTPS = 131,
         [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_HTTP_PORT", "Http port")]
+        [Type("INT4")]
         STD_SERVER_HTTP_PORT = 132,
         [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_HTTPS_PORT", "Https port")]
+        [Type("INT4")]
         STD_SERVER_HTTPS_PORT = 133,
         [LocalizedDescription("Common_StandardConfiguration_STD_IS_LOCAL_SERVER", "Is local server")]
+        [Type("BOOL")]
         STD_IS_LOCAL_SERVER = 134,
         STD_SERVER_ACTIVE_DIRECTORY_USERS_BASE_DN = 135,
         STD_SERVER_ACTIVE_DIRECTORY_GROUPS_BASE_DN = 136,
@@ -263,8 +285,10 @@ namespace FENROBEX.Data.Configurations.Enums
         [LocalizedDescription("Common_StandardConfiguration_STD_REMOTE_SERVER_DATABASE_EXIST", "Remote server DB exists")]
         STD_REMOTE_SERVER_DATABASE_EXIST = 145,
         [LocalizedDescription("Common_StandardConfiguration_STD_REMOTE_SERVER_USER_NAME", "Remote server username")]
+        [Type("STRING")]
         STD_REMOTE_SERVER_USER_NAME = 146,
         [LocalizedDescription("Common_StandardConfiguration_STD_REMOTE_SERVER_PASSWORD", "Remote server password")]
+        [Type("STRING")]
         STD_REMOTE_SERVER_PASSWORD = 147,
         [LocalizedDescription("Common_StandardConfiguration_STD_REMOTE_SERVER_IS_LICENSE_EXIST", "Remote server license exists")]
         STD_REMOTE_SERVER_IS_LICENSE_EXIST = 148,
@@ -283,6 +307,7 @@ namespace FENROBEX.Data.Configurations.Enums
         [LocalizedDescription("Common_StandardConfiguration_STD_DB_SUPPORTED_SERVICES", "Supported services")]
         STD_DB_SUPPORTED_SERVICES = 155,
         [LocalizedDescription("Common_StandardConfiguration_STD_DB_VERSION", "DB version")]
+        [Type("STRING")]
         STD_DB_VERSION = 156,
         [LocalizedDescription("Common_StandardConfiguration_STD_DB_HISTORICAL_DATA_START_TIME", "DB start time")]
         STD_DB_HISTORICAL_DATA_START_TIME = 157,
@@ -302,6 +327,7 @@ namespace FENROBEX.Data.Configurations.Enums
         [LocalizedDescription("Common_StandardConfiguration_STD_DB_DIRECTORY_PATH", "DB directory path")]
         STD_DB_DIRECTORY_PATH = 165,
         [LocalizedDescription("Common_StandardConfiguration_STD_DB_PERCENTAGE_FOR_DAT_AVAILABILITY", "Data availability")]
+        [Type("REAL8")]
         STD_DB_PERCENTAGE_FOR_DAT_AVAILABILITY = 166,
         [LocalizedDescription("Common_StandardConfiguration_STD_IS_USE_SUMMARY_FOR_DATA_AVAILABILITY", "Data availability type")]
         STD_IS_USE_SUMMARY_FOR_DATA_AVAILABILITY = 167,
@@ -438,12 +464,14 @@ namespace FENROBEX.Data.Configurations.Enums
         [LocalizedDescription("Common_StandardConfiguration_STD_HISTORICAL_DATA_IS_COMPONENT_FINSIHED_CALCULATE", "Is calculation finished")]
         STD_HISTORICAL_DATA_IS_COMPONENT_FINSIHED_CALCULATE = 240,
         [LocalizedDescription("Common_StandardConfiguration_STD_HISTORICAL_DATA_START_TIME_LIST", "List of start times to calculate historical data.")]
+        [Type("VINT8")]
         STD_HISTORICAL_DATA_START_TIME_LIST = 241,
         /// <summary>
         /// This label reuses the start-time-list resource key, so translated text for end times
         /// follows the start-time entry.
         /// </summary>
         [LocalizedDescription("Common_StandardConfiguration_STD_HISTORICAL_DATA_START_TIME_LIST", "List of end times to calculate historical data.")]
+        [Type("VINT8")]
         STD_HISTORICAL_DATA_END_TIME_LIST = 242,
         STD_BUILD_1_MINUTE_SYNC_FROM_HISTORICAL_DATA = 243,
         STD_RECALC_EVENTS_COMPLIANCE_WHEN_HISTORICAL_DATA_INSERT = 244,
@@ -502,9 +530,12 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_PRMS_FOR_NON_AND_DELETE = 276,
         STD_COMPLIANCE_FOR_RECALC = 277,
         STD_EVENTS_FOR_RECALC = 278,
+        [Type("BOOL")]
         STD_IS_DELETE_SYSTEM_EVENTS = 279,
         STD_IS_IN_DELETE_DATA_STATUS = 280,
+        [Type("BOOL")]
         STD_IS_SUMMARY_EXISTS = 281,
+        [Type("BOOL")]
         STD_IS_GENERATED_BY_SERVER = 282,
         [LocalizedDescription("Common_StandardConfiguration_STD_IS_ACTIVE_RECALC_IN_VIRTUAL_COMP", "Active recalc in virtual component")]
         STD_IS_ACTIVE_RECALC_IN_VIRTUAL_COMP = 283,
@@ -513,18 +544,24 @@ namespace FENROBEX.Data.Configurations.Enums
         /// to the same text.
         /// </summary>
         [LocalizedDescription("Common_StandardConfiguration_STD_SOURCE", "Is channel enable")]
+        [Type("BOOL")]
         STD_ENABLED = 284,
         [LocalizedDescription("Common_StandardConfiguration_STD_SOURCE", "Source")]
         STD_SOURCE = 285,
         [LocalizedDescription("Common_StandardConfiguration_STD_NETWORK", "Network")]
+        [Type("UINT4")]
         STD_NETWORK = 286,
         [LocalizedDescription("Common_StandardConfiguration_STD_FEEDER", "Feeder")]
+        [Type("UINT4")]
         STD_FEEDER = 287,
         [LocalizedDescription("Common_StandardConfiguration_STD_TAG", "Tag")]
+        [Type("INT1")]
         STD_TAG = 288,
         [LocalizedDescription("Common_StandardConfiguration_STD_TYPE", "Type")]
+        [Type("INT1")]
         STD_TYPE = 289,
         [LocalizedDescription("Common_StandardConfiguration_STD_NOMINAL", "Nominal")]
+        [Type("REAL8")]
         STD_NOMINAL = 290,
         [LocalizedDescription("Common_StandardConfiguration_STD_NOMINAL_WAVE_PEAK", "Nominal wawe peak")]
         STD_NOMINAL_WAVE_PEAK = 291,
@@ -535,10 +572,13 @@ namespace FENROBEX.Data.Configurations.Enums
         [LocalizedDescription("Common_StandardConfiguration_STD_NUMCH", "Number of channel")]
         STD_NUMCH = 294,
         [LocalizedDescription("Common_StandardConfiguration_STD_FEEDER_TOPOLOGY", "Feeder topology")]
+        [Type("INT1")]
         STD_FEEDER_TOPOLOGY = 295,
         [LocalizedDescription("Common_StandardConfiguration_STD_PQZIP_TYPE", "PQZIP type")]
+        [Type("INT1")]
         STD_PQZIP_TYPE = 296,
         [LocalizedDescription("Common_StandardConfiguration_STD_PQZ_MULT_FACTOR", "Multifactor")]
+        [Type("REAL4")]
         STD_PQZ_MULT_FACTOR = 297,
         [LocalizedDescription("Common_StandardConfiguration_STD_PQZ_V_I_MULT_FACTOR", "V/I Multifactor")]
         STD_PQZ_V_I_MULT_FACTOR = 298,
@@ -548,18 +588,23 @@ namespace FENROBEX.Data.Configurations.Enums
         [Type("REAL8")]
         STD_NOMINAL_FREQUENCY = 300,
         [LocalizedDescription("Common_StandardConfiguration_STD_PHY_ID", "Physical ID")]
+        [Type("UINT2")]
         STD_PHY_ID = 301,
         [LocalizedDescription("Common_StandardConfiguration_STD_VIR_COEF_A", "Virtual coefficient A")]
+        [Type("REAL4")]
         STD_VIR_COEF_A = 302,
         [LocalizedDescription("Common_StandardConfiguration_STD_VIR_COEF_B", "Virtual coefficient B")]
+        [Type("REAL4")]
         STD_VIR_COEF_B = 303,
         [LocalizedDescription("Common_StandardConfiguration_STD_VIR_COEF_C", "Virtual coefficient C")]
         STD_VIR_COEF_C = 304,
         [LocalizedDescription("Common_StandardConfiguration_STD_VIR_COEF_D", "Virtual coefficient D")]
         STD_VIR_COEF_D = 305,
         [LocalizedDescription("Common_StandardConfiguration_STD_VIR_ID_A", "Virtual ID A")]
+        [Type("UINT4")]
         STD_VIR_ID_A = 306,
         [LocalizedDescription("Common_StandardConfiguration_STD_VIR_ID_B", "Virtual ID B")]
+        [Type("UINT4")]
         STD_VIR_ID_B = 307,
         [LocalizedDescription("Common_StandardConfiguration_STD_VIR_ID_C", "Virtual ID C")]
         STD_VIR_ID_C = 308,
@@ -584,8 +629,10 @@ namespace FENROBEX.Data.Configurations.Enums
         [LocalizedDescription("Common_StandardConfiguration_STD_GET_FEEDER_TO_NETWORK", "Get the network to each feeder")]
         STD_GET_FEEDER_TO_NETWORK = 318,
         [LocalizedDescription("Common_StandardConfiguration_STD_MAIN_RATIO_PRI", "Main ratio PRI")]
+        [Type("REAL4")]
         STD_MAIN_RATIO_PRI = 319,
         [LocalizedDescription("Common_StandardConfiguration_STD_MAIN_RATIO_SEC", "Main ratio SEC")]
+        [Type("REAL4")]
         STD_MAIN_RATIO_SEC = 320,
         [LocalizedDescription("Common_StandardConfiguration_STD_AUX_RATIO_PRI", "Aux ratio PRI")]
         STD_AUX_RATIO_PRI = 321,
@@ -602,14 +649,19 @@ namespace FENROBEX.Data.Configurations.Enums
         [LocalizedDescription("Common_StandardConfiguration_STD_VIRTUAL_ALL", "All virtuals channels")]
         STD_VIRTUAL_ALL = 327,
         [LocalizedDescription("Common_StandardConfiguration_STD_AN_CONV_UNITS_NAME", "Channel units")]
+        [Type("STRING")]
         STD_AN_CONV_UNITS_NAME = 328,
         [LocalizedDescription("Common_StandardConfiguration_STD_AN_MIN", "Minimum value range for initial values before conversion of analog channel")]
+        [Type("REAL4")]
         STD_AN_MIN = 329,
         [LocalizedDescription("Common_StandardConfiguration_STD_AN_MAX", "Maximum value range for initial values before conversion of analog channel")]
+        [Type("REAL4")]
         STD_AN_MAX = 330,
         [LocalizedDescription("Common_StandardConfiguration_STD_AN_CONV_UNITS_MIN", "Minimum value for converted range of analog channel")]
+        [Type("REAL4")]
         STD_AN_CONV_UNITS_MIN = 331,
         [LocalizedDescription("Common_StandardConfiguration_STD_AN_CONV_UNITS_MAX", "Maximum value for converted range of analog channel")]
+        [Type("REAL4")]
         STD_AN_CONV_UNITS_MAX = 332,
         [LocalizedDescription("Common_StandardConfiguration_STD_AUX_TYPE", "Clamp type")]
         STD_AUX_TYPE = 333,
@@ -664,6 +716,7 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_OPTIONAL_CUSTOM_EVENT_NAME = 365,
         STD_EVENT_CONFIGURATIONS = 366,
         STD_EVENT_IS_FILE_NAME_ALREADY_EXIST = 367,
+        [Type("VSTRING")]
         STD_SUPPORTED_EVENTS_ID_AND_NAME = 368,
         STD_SUPPORTED_EVENTS_STRUCT = 369,
         [LocalizedDescription("Common_StandardConfiguration_STD_COMPONENT_RUNNING_EVENTS", "Detecting events")]
@@ -676,6 +729,7 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_COMPONENT_SUPPORTED_SIMPLE_AND_AGG_EVENTS = 376,
         STD_EV_USERTAG = 377,
         [LocalizedDescription("Common_StandardConfiguration_STD_NAME", "Name")]
+        [Type("STRING")]
         STD_NAME = 378,
         STD_EV_ISAGG = 379,
         STD_EV_EVENT_COUNT_PER_MINUTE_THRESHOLD = 380,
@@ -706,14 +760,17 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_INTERVAL_MINIMUM_MS = 401,
         STD_INTERVAL_MAXIMUM_MS = 402,
         STD_USER_INPUT = 403,
+        [Type("UINT2")]
         STD_EV_CLASS = 404,
         STD_EVENT_SYSTEM_INDEX = 405,
         STD_EVENT_SOURCE = 406,
         STD_EV_STATUS = 407,
         STD_EVENT_ATTACHMENTS = 408,
+        [Type("STRING")]
         STD_EVENT_ADDITIONAL_DATA = 409,
         STD_EVENT_GENERATED_BY = 410,
         STD_EVENT_NOTE = 411,
+        [Type("UINT4")]
         STD_EV_CONFIGURATION_ID = 412,
         STD_EV_DESCRIPTION = 413,
         STD_EV_CLASS_DYN_FLAG = 414,
@@ -856,11 +913,17 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_EVENTS_SUBSCRIBER_IS_SYSTEM_EVENTS = 535,
         STD_EVENTS_SUBSCRIBER_IS_PQ_EVENTS = 536,
         STD_EVENTS_SUBSCRIBER_EVENT_CLASS = 537,
+        [Type("UINT8")]
         STD_EV_SEV_BASE = 538,
+        [Type("UINT8")]
         STD_EV_SEV_T_MAX = 539,
+        [Type("UINT8")]
         STD_EV_SEV_D_MAX = 540,
+        [Type("REAL4")]
         STD_EV_SEV_TF = 541,
+        [Type("REAL4")]
         STD_EV_SEV_DF = 542,
+        [Type("VSTRING")]
         STD_EVENTS_DETAILS_PARAMETERS = 543,
         /// <summary>
         /// The member name says kilometres while the resource key says metres. Values are stored
@@ -873,9 +936,13 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_CUSTOM_PHASES = 546,
         STD_ADD_ON_DATA_COMPRESS = 547,
         STD_ADD_ON_INSTALLED_ADD_ONS_DETAILS = 548,
+        [Type("UINT1")]
         STD_ADD_ON_TYPE = 549,
+        [Type("VSTRING")]
         STD_ADD_ON_NAME = 550,
+        [Type("STRING")]
         STD_ADD_ON_VERSION = 551,
+        [Type("STRING")]
         STD_ADD_ON_COMPLIANCE_PATH = 552,
         STD_PQZ_PROTOCOL_PATH = 553,
         STD_SAVE_ONLY_BINARY_CONFIGURATIONS = 554,
@@ -894,6 +961,7 @@ namespace FENROBEX.Data.Configurations.Enums
         [LocalizedDescription("Common_StandardConfiguration_STD_GATEWAY_SLAVE_ID", "Slave ID")]
         STD_GATEWAY_SLAVE_ID = 561,
         [LocalizedDescription("Common_StandardConfiguration_STD_GATEWAY_CONNECTION_TYPE", "Gateway connection type")]
+        [Type("UINT1")]
         STD_GATEWAY_CONNECTION_TYPE = 562,
         STD_GATEWAY_REPORT_ENABLE_FLAG = 563,
         /// <summary>
@@ -915,6 +983,7 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_ENERGY_MULT_FACTOR = 574,
         STD_MODBUS_GATEWAY_TIME_PARSE = 575,
         STD_IS_DEVICE_PF_VALUES_RANGE_2_MINOS_2 = 576,
+        [Type("INT4")]
         STD_POWER_FACTOR_DISPLAY_MODE = 577,
         STD_GATEWAY_REAL_TIME_REQUEST_DELAY_IN_MS = 578,
         STD_GATEWAY_OPEN_CONNECTION_ON_INITIALAZATION = 579,
@@ -927,57 +996,91 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_DO_NOT_CHANGE_NETWORK_FEEDER_PARAM_TO_CHANNEL = 586,
         STD_TASK_GROUPS = 587,
         STD_TASK_GROUP = 588,
+        [Type("STRING")]
         STD_TASK_ID = 589,
+        [Type("STRING")]
         STD_TASK_NAME = 590,
+        [Type("STRING")]
         STD_TASK_LANGUAGE = 591,
+        [Type("UINT1")]
         STD_TASK_TRIGGER_TYPE = 592,
+        [Type("STRING")]
         STD_TASK_TYPE = 593,
+        [Type("STRING")]
         STD_TASK_TRIGGER_CONFIGURATIONS = 594,
+        [Type("STRING")]
         STD_TASK_CONFIGURATIONS = 595,
+        [Type("STRING")]
         STD_TASK_CODE = 596,
+        [Type("STRING")]
         STD_TASK_VERSION = 597,
+        [Type("PQZTIME")]
         STD_TASK_START_TIME = 598,
+        [Type("PQZTIME")]
         STD_TASK_END_TIME = 599,
         STD_TASK_NOTIFICATIONS_CONFIGURATION = 600,
+        [Type("REAL8")]
         STD_TASK_WAIT_FOR_DATA_TIME_IN_HOURS = 601,
+        [Type("STRING")]
         STD_TASK_COMPONENTS_AND_TAGS = 602,
         STD_TASKS_LOG_DATA = 603,
+        [Type("REAL8")]
         STD_TASK_SCHEDULE_SHIFT_FROM_EXECUTION = 604,
+        [Type("REAL8")]
         STD_TASK_SCHEDULE_DATA_DURATION_ACCORDING_TO_TYPE = 605,
+        [Type("UINT1")]
         STD_TASK_SCHEDULE_DATA_DURATION_TYPE = 606,
+        [Type("PQZTIME")]
         STD_TASK_FIRE_TIME = 607,
+        [Type("STRING")]
         STD_TASK_SELECTED_EVENTS = 608,
+        [Type("STRING")]
         STD_TASK_SELECTED_EVENTS_TO_EVENT_LOG = 609,
+        [Type("INT8")]
         STD_TASK_EVENT_PRE_MARGIN_TIME_SPAN_TICKS = 610,
+        [Type("INT8")]
         STD_TASK_EVENT_POST_MARGIN_TIME_SPAN_TICKS = 611,
+        [Type("PQZTIME")]
         STD_TASK_NEXT_EXECUTION_TIME = 612,
         STD_TASK_GET_EVENT_BASE = 613,
+        [Type("BOOL")]
         STD_TASK_IS_TASKS_SAVE_WITH_DAY_LIGHT_SAVING = 614,
+        [Type("BOOL")]
         STD_TASK_IS_SELECTED_TIME_VALID = 615,
+        [Type("PQZTIME")]
         STD_TASK_TIME_TO_CHANGE_TO_GET_VALID = 616,
         STD_TASK_OUTPUT_DIRECTORY = 617,
+        [Type("INT8")]
         STD_TASK_RESULT_ID = 618,
         STD_TASK_RESULT_STATUS = 619,
         STD_TASK_IS_INNER_TASK = 620,
         STD_TASK_IS_COPY_EDIT_TASK = 621,
+        [Type("BOOL")]
         STD_TASK_DELETE_DATA = 622,
+        [Type("STRING")]
         STD_TASK_EXPORT_CSV_SEPARATOR = 623,
         STD_TASK_EXPORT_PQZ_DO_CREATE_ONLY_RAW_DATA = 624,
         STD_TASK_UI_DATA_COMPRESSED = 625,
+        [Type("REAL4")]
         STD_TASK_AVAILABLE_DATA_IN_PERCENTS = 626,
         STD_TASK_NUMBER_OF_WEEKS = 627,
         STD_TASK_LOWER_LIMIT_DV = 628,
         STD_TASK_UPPER_LIMIT_DV = 629,
         STD_TASK_NUMBER_CYCLE_DP = 630,
         [LocalizedDescription("Common_StandardConfiguration_STD_SERVER_PATH", "Outputh path")]
+        [Type("STRING")]
         STD_TASK_OUTPUT_PATH = 631,
         [LocalizedDescription("Common_StandardConfiguration_STD_TASK_FTP_PATH", "FTP path")]
+        [Type("STRING")]
         STD_TASK_FTP_PATH = 632,
         [LocalizedDescription("Common_StandardConfiguration_STD_TASK_FTP_USERNAME", "FTP username")]
+        [Type("STRING")]
         STD_TASK_FTP_USERNAME = 633,
         [LocalizedDescription("Common_StandardConfiguration_STD_TASK_FTP_PASSWORD", "FTP password")]
+        [Type("STRING")]
         STD_TASK_FTP_PASSWORD = 634,
         [LocalizedDescription("Common_StandardConfiguration_STD_TASK_FTP_IS_PASSIVE", "FTP is passive")]
+        [Type("BOOL")]
         STD_TASK_FTP_IS_PASSIVE = 635,
         STD_TASK_SUPPORTED_TRIGGER_TYPES = 636,
         [LocalizedDescription("Common_StandardConfiguration_STD_TASK_INCLUDE_HISTORICAL_DATA", "Include historical data")]
@@ -986,6 +1089,7 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_TASK_INCLUDE_BINARY_DATA = 638,
         [LocalizedDescription("Common_StandardConfiguration_STD_TASK_INCLUDE_HISTORICAL_HARMONICS_DATA", "Include harmonics data")]
         STD_TASK_INCLUDE_HISTORICAL_HARMONICS_DATA = 639,
+        [Type("STRING")]
         STD_TASK_RQUIRED_NOTIFICATIONS = 640,
         STD_TASK_ID_LIST = 641,
         STD_TASK_EVENT_SOURCE_DETECTION_ID = 642,
@@ -994,37 +1098,50 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_TASK_DATA_AVIALABILITY_DURATION_TO_CHECK_IN_SEC = 645,
         STD_TASK_DATA_AVIALABILITY_THRESHOLD = 646,
         STD_TASK_DATA_AVIALABILITY_DELAY_IN_SEC = 647,
+        [Type("BOOL")]
         STD_TASK_IS_COMBINE_OUTPUTS = 648,
         [LocalizedDescription("Common_StandardConfiguration_STD_TASK_IS_FORMAT_VALUES", "Format the values")]
         STD_TASK_IS_FORMAT_VALUES = 649,
         [LocalizedDescription("Common_StandardConfiguration_STD_TASK_SEND_MULTIPLE_EMAILS", "Send multiple emails")]
+        [Type("BOOL")]
         STD_TASK_SEND_MULTIPLE_EMAILS = 650,
         STD_NOTIFICATION_MAIL_ADDRESS = 651,
         STD_NOTIFICATIONPHONE_NUMBER = 652,
         [LocalizedDescription("Common_StandardConfiguration_STD_LOCALIZATIONSETTINGS_CULTURE", "Culture")]
         STD_LOCALIZATIONSETTINGS_CULTURE = 653,
+        [Type("UINT1")]
         STD_LOCALIZATIONSETTINGS_DATE_TIME_FORMAT_MODE = 654,
         [LocalizedDescription("Common_StandardConfiguration_STD_LOCALIZATIONSETTINGS_UTC_OFFSET_TYPE", "UTC offset type")]
+        [Type("UINT1")]
         STD_LOCALIZATIONSETTINGS_UTC_OFFSET_TYPE = 655,
         [LocalizedDescription("Common_StandardConfiguration_STD_LOCALIZATIONSETTINGS_SELECTED_TIME_ZONE_ID", "Time zone ID")]
+        [Type("STRING")]
         STD_LOCALIZATIONSETTINGS_SELECTED_TIME_ZONE_ID = 656,
         [LocalizedDescription("Common_StandardConfiguration_STD_LOCALIZATIONSETTINGS_MANUAL_UTC_OFFSET_VALUE", "Manual UTC offset")]
+        [Type("REAL4")]
         STD_LOCALIZATIONSETTINGS_MANUAL_UTC_OFFSET_VALUE = 657,
         [LocalizedDescription("Common_StandardConfiguration_STD_LOCALIZATIONSETTINGS_DATE_TIME_DAY_MONTH_ORDER", "Day month order")]
+        [Type("UINT1")]
         STD_LOCALIZATIONSETTINGS_DATE_TIME_DAY_MONTH_ORDER = 658,
         [LocalizedDescription("Common_StandardConfiguration_STD_LOCALIZATIONSETTINGS_TIME_FORMAT", "Time format")]
+        [Type("UINT1")]
         STD_LOCALIZATIONSETTINGS_TIME_FORMAT = 659,
         [LocalizedDescription("Common_StandardConfiguration_STD_LOCALIZATIONSETTINGS_DATE_SEPERATOR", "Date separator")]
+        [Type("STRING")]
         STD_LOCALIZATIONSETTINGS_DATE_SEPERATOR = 660,
         [LocalizedDescription("Common_StandardConfiguration_STD_LOCALIZATIONSETTINGS_TIME_SEPERATOR", "Time separator")]
+        [Type("STRING")]
         STD_LOCALIZATIONSETTINGS_TIME_SEPERATOR = 661,
         [LocalizedDescription("Common_StandardConfiguration_STD_LOCALIZATIONSETTINGS_WEEK_STARTS_AT", "Week starts at")]
+        [Type("UINT1")]
         STD_LOCALIZATIONSETTINGS_WEEK_STARTS_AT = 662,
+        [Type("STRING")]
         STD_TAGS_MAP = 663,
         STD_TAGS_GET_ALL_TAG_PARAMETERS = 664,
         STD_TAG_PARAMETERS = 665,
         STD_TAG_COMPONENTS_VALUES = 666,
         STD_TAGS_AND_VALUES_WITH_WRITE_PERMISSIONS = 667,
+        [Type("BOOL")]
         STD_TAGS_DISPLAY_TAGS = 668,
         STD_FILTER_CONFIGURATIONS = 669,
         STD_LICENSE_SERVER_LICENSE_FILE = 670,
@@ -1107,7 +1224,9 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_IS_USER_MASTER_ADMIN = 739,
         STD_IS_GROUP_ADMIN = 740,
         STD_GROUPS_GUIDS = 741,
+        [Type("STRING")]
         STD_SESSION_ID = 742,
+        [Type("UINT1")]
         STD_PERMISSION_LEVEL = 743,
         STD_IS_ADD_USERS_ALLOWED = 744,
         STD_VALIDATE_WRITE_PATH = 745,
@@ -1121,12 +1240,15 @@ namespace FENROBEX.Data.Configurations.Enums
         [LocalizedDescription("Common_StandardConfiguration_STD_USE_LDAP_ENCRYPTED_CHANNEL", "Use LDAP encrypt channel")]
         STD_USE_LDAP_ENCRYPTED_CHANNEL = 750,
         [LocalizedDescription("Common_StandardConfiguration_STD_UNIT_GROUP", "Unit group")]
+        [Type("STRING")]
         STD_UNIT_GROUP = 751,
         [LocalizedDescription("Common_StandardConfiguration_STD_UNIT_GROUPS", "Unit groups")]
+        [Type("VSTRING")]
         STD_UNIT_GROUPS = 752,
         [LocalizedDescription("Common_StandardConfiguration_STD_VOLTAGE_LEVEL", "Voltage level")]
         STD_VOLTAGE_LEVEL = 753,
         [LocalizedDescription("Common_StandardConfiguration_STD_CURRENT_NOMINAL", "Current nominal")]
+        [Type("REAL8")]
         STD_CURRENT_NOMINAL = 754,
         [LocalizedDescription("Common_StandardConfiguration_STD_SYNC_COMPONENT_CONFIGURATIONS_WITH_UNITN", "Sync configurations with unit")]
         STD_SYNC_COMPONENT_CONFIGURATIONS_WITH_UNIT = 755,
@@ -1154,6 +1276,7 @@ namespace FENROBEX.Data.Configurations.Enums
         [LocalizedDescription("Common_StandardConfiguration_STD_MAP_PROVIDER_IS_ENABLE", "Is provider enabled")]
         STD_MAP_PROVIDER_IS_ENABLE = 770,
         [LocalizedDescription("Common_StandardConfiguration_STD_MAP_PROVIDER_LICENSE", "Provider license")]
+        [Type("STRING")]
         STD_MAP_PROVIDER_LICENSE = 771,
         STD_IS_SUPPORTED_PARAMETER = 772,
         STD_PARAMETERS = 773,
@@ -1166,12 +1289,16 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_PARAMETERS_OF_UNIT = 779,
 
         [LocalizedDescription("Common_StandardConfiguration_STD_RES_PT_PRI", "Primary PT")]
+        [Type("REAL8")]
         STD_RES_PT_PRI = 780,
         [LocalizedDescription("Common_StandardConfiguration_STD_RES_PT_SEC", "Secondary PT")]
+        [Type("REAL8")]
         STD_RES_PT_SEC = 781,
         [LocalizedDescription("Common_StandardConfiguration_STD_RES_CT_PRI", "Primary CT")]
+        [Type("REAL8")]
         STD_RES_CT_PRI = 782,
         [LocalizedDescription("Common_StandardConfiguration_STD_RES_CT_SEC", "Secondary CT")]
+        [Type("REAL8")]
         STD_RES_CT_SEC = 783,
         [LocalizedDescription("Common_StandardConfiguration_STD_RES_N_CT_PRI", "Primary CT for neutral channel")]
         STD_RES_CT_N_PRI = 784,
@@ -1198,8 +1325,10 @@ namespace FENROBEX.Data.Configurations.Enums
         [LocalizedDescription("Common_StandardConfiguration_STD_ENERGY_BILLING_INTERVAL", "Energy billing interval")]
         STD_ENERGY_BILLING_SUB_INTERVAL = 793,
         [LocalizedDescription("Common_StandardConfiguration_STD_IL_CALC_TYPE", "Maximum demand load current calculation type")]
+        [Type("UINT1")]
         STD_IL_CALC_TYPE = 794,
         [LocalizedDescription("Common_StandardConfiguration_STD_IL_MANUAL_VALUE", "Demand load current value")]
+        [Type("REAL4")]
         STD_IL_MANUAL_VALUE = 795,
         [LocalizedDescription("Common_StandardConfiguration_STD_SHOW_SEQ_AS_WAVE", "Show sequence parameters as waveform peak")]
         STD_SHOW_SEQ_AS_WAVE = 796,
@@ -1211,19 +1340,26 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_FETCHING_DATA_STATUS = 799,
 
         STD_FAIL_TO_CONNECT_MESSAGE = 800,
+        [Type("UINT1")]
         STD_DATA_BASE_STATUS = 801,
 
         STD_IS_FULL_DIRECTORY_RESCAN_REQUIRED = 802,
+        [Type("PQZTIME")]
         STD_OPERATION_START_TIME = 803,
+        [Type("PQZTIME")]
         STD_OPERATION_END_TIME = 804,
         STD_OPERATION_PROGRESS = 805,
         STD_FILE_DATA = 806,
+        [Type("STRING")]
         STD_FILE_NAME = 807,
         STD_FILES_NAME = 808,
         STD_FILE_OFFSET = 809,
+        [Type("INT8")]
         STD_FILE_SIZE_INT8 = 810,
+        [Type("INT4")]
         STD_FILE_SIZE_INT4 = 811,
         STD_FILE_MD5 = 812,
+        [Type("STRING")]
         STD_FILE_PROGRESS = 813,
         STD_DO_COMPRESS_DATA = 814,
         STD_PQZ_SEARCH_PATH = 815,
@@ -1263,24 +1399,33 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_SMS_SEND_REATTEMPTS = 835,
         STD_EVENT_BASED_HIGH_RESOLUTION_PARAMETERS = 836,
         STD_EVENT_BASED_WAVEFORM_RESOLUTION_PARAMETERS = 837,
+        [Type("STRING")]
         STD_PERIOD_BASED_HIGH_RESOLUTION_PARAMETERS = 838,
+        [Type("STRING")]
         STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS = 839,
+        [Type("STRING")]
         STD_LOW_RESOLUTION_PARAMETERS = 840,
         STD_PERIOD_BASED_SAMPLE_RATE_COMTRADE = 841,
         STD_EVENT_BASED_SAMPLE_RATE_COMTRADE = 842,
         STD_EVENT_BASED_HIGH_RESOLUTION_SELECTED = 843,
         STD_EVENT_BASED_WAVEFORM_RESOLUTION_SELECTED = 844,
         STD_PERIOD_BASED_HIGH_RESOLUTION_SELECTED = 845,
+        [Type("UINT1")]
         STD_PERIOD_BASED_WAVEFORM_RESOLUTION_SELECTED = 846,
+        [Type("UINT1")]
         STD_PERIOD_BASED_ENERGY_RESOLUTION_SELECTED = 847,
+        [Type("STRING")]
         STD_PERIOD_BASED_ENERGY_RESOLUTION_PARAMETERS = 848,
         STD_LOW_RESOLUTION_SELECTED = 849,
         STD_COMPONENT_PARAMETERS_SELECTION = 850,
+        [Type("STRING")]
         STD_PQDIF_RECORDS_INFO = 851,
         STD_EVENTS_TO_RECORDS_DATA_OUTPUT = 852,
         STD_EVENTS_TO_RECORDS_DATA_POST_MARGIN = 853,
         STD_EVENTS_TO_RECORDS_DATA_PRE_MARGIN = 854,
+        [Type("UINT1")]
         STD_EXPORT_DATA_OUTPUT_RECORDS_TYPE = 855,
+        [Type("BOOL")]
         STD_IS_EXTERNAL_DB = 856,
         [LocalizedDescription("Common_StandardConfiguration_STD_EXTERNAL_DB_DEVICE_ID", "External DB device ID")]
         STD_EXTERNAL_DB_DEVICE_ID = 857,
@@ -1351,8 +1496,10 @@ namespace FENROBEX.Data.Configurations.Enums
         [LocalizedDescription("Common_StandardConfiguration_STD_LINE_DIAGRAM_COMPONENT_LOCATION", "Line diagram component location")]
         STD_LINE_DIAGRAM_COMPONENT_LOCATION = 901,
         [LocalizedDescription("Common_StandardConfiguration_STD_ELECTRIC_DIAGRAM_NAME", "Electric diagram name")]
+        [Type("STRING")]
         STD_ELECTRIC_DIAGRAM_NAME = 902,
         [LocalizedDescription("Common_StandardConfiguration_STD_ELECTRIC_DIAGRAM_TYPE", "Electric diagram type")]
+        [Type("STRING")]
         STD_ELECTRIC_DIAGRAM_TYPE = 903,
         [LocalizedDescription("Common_StandardConfiguration_STD_ELECTRIC_DIAGRAM_ID", "Electric diagram ID")]
         STD_ELECTRIC_DIAGRAM_ID = 904,
@@ -1365,6 +1512,7 @@ namespace FENROBEX.Data.Configurations.Enums
         [LocalizedDescription("Common_StandardConfiguration_STD_HW_VERSION", "HW version")]
         STD_HW_VERSION = 909,
         [LocalizedDescription("Common_StandardConfiguration_STD_SITE_NAME", "Site name")]
+        [Type("STRING")]
         STD_SITE_NAME = 910,
         [LocalizedDescription("Common_StandardConfiguration_STD_OPERATOR_NAME", "Operator name")]
         STD_OPERATOR_NAME = 911,
@@ -1373,12 +1521,15 @@ namespace FENROBEX.Data.Configurations.Enums
         [LocalizedDescription("Common_StandardConfiguration_STD_COMPANY_NAME", "Company name")]
         STD_COMPANY_NAME = 913,
         [LocalizedDescription("Common_StandardConfiguration_STD_USER_NAME", "User name")]
+        [Type("STRING")]
         STD_USER_NAME = 914,
         [LocalizedDescription("Common_StandardConfiguration_STD_AUTHENTICATION_PROVIDER_TYPE", "Authentication provider")]
         STD_AUTHENTICATION_PROVIDER_TYPE = 915,
         [LocalizedDescription("Common_StandardConfiguration_STD_PASSWORD", "Password")]
+        [Type("STRING")]
         STD_PASSWORD = 916,
         [LocalizedDescription("Common_StandardConfiguration_STD_GROUP_NAME", "Group name")]
+        [Type("STRING")]
         STD_GROUP_NAME = 917,
         [LocalizedDescription("Common_StandardConfiguration_STD_GROUP_PRIORITY", "Group priority")]
         STD_GROUP_PRIORITY = 918,
@@ -1392,6 +1543,7 @@ namespace FENROBEX.Data.Configurations.Enums
         /// member here would shift these values and clash with 924.
         /// </summary>
         STD_PRODUCT_CHECKSUM,
+        [Type("BOOL")]
         STD_IS_SIMPLE_POP_UP_NEEDED,
         STD_ADD_ON_NOTIFY_UNINSTALL,
         [LocalizedDescription("Common_StandardConfiguration_STD_PRODUCT_NAME", "Product name")]
@@ -1425,6 +1577,7 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_ANGLE_AND_AMP_TO_PHASOR_ORIGINAL_PARAMETERS = 937,
         STD_CONVERTED_TO_ORIGINALS_PARAMETERS = 938,
         STD_ENABLE_OPEN_CONNECTION_PQZ = 939,
+        [Type("BOOL")]
         STD_IS_AVG_ANGLE_SUPPORTED = 940,
         STD_IS_DEVICE_ANGLE_UNITS_DEGREES = 941,
         STD_PRM_DEBUG_CALC_BASE = 942,
@@ -1500,6 +1653,7 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_REBOOT,
         STD_FPGA_VERSION,
         STD_FPGA_BUILD_NUMBER,
+        [Type("STRING")]
         STD_UNIT_TYPE,
         STD_PRODUCT_NAME,
         /// <summary>
@@ -1528,6 +1682,7 @@ namespace FENROBEX.Data.Configurations.Enums
         /// explicitly.
         /// </summary>
         [LocalizedDescription("Common_StandardConfiguration_STD_TASK_START_EVENT_TRIGGER_TYPE", "Event type to start task on")]
+        [Type("UINT1")]
         STD_TASK_START_EVENT_TRIGGER_TYPE = 980,
         STD_DEVICE_CONTINUES_RECORDING_STATUS = 981,
         STD_DEVICE_RECORDING_TIME = 982,
@@ -1555,6 +1710,7 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_AN_SENSOR_DATA,
         [LocalizedDescription("Common_StandardConfiguration_STD_PMU_COMMAND_TYPE", "Send device command")]
         STD_PMU_COMMAND_TYPE,
+        [Type("STRING")]
         STD_SSH_FINGERPRINTS,
         STD_PMU_PARAMETER_MAPPING_NAME,
         STD_PMU_COMMAND_STATUS,
@@ -1640,39 +1796,63 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_IS_OVERVIEW_SELECT_EDIT_ALLOWED,
         STD_IS_SELECT_COMPONENT_TREE_ALLOWED,
         STD_IS_SELECT_EVENT_LOG_TO_CONFIGURE_ALLOWED,
+        [Type("INT1")]
         STD_CHANNEL_IS_LINE_TO_LINE,
+        [Type("UINT4")]
         STD_CHANNEL_STANDARD_FUNDAMENTAL,
+        [Type("REAL4")]
         STD_CHANNEL_STANDARD_FUNDAMENTAL_NOMINAL,
+        [Type("BOOL")]
         STD_IS_CALCULATED,
+        [Type("STRING")]
         STD_JOIN_CHUNK_MEASUREMENTS_PARAM_LIST,
+        [Type("REAL4")]
         STD_CHANNEL_ADDITION,
         STD_COMTRADE_DC_OFFSET,
+        [Type("STRING")]
         STD_COMTRADE_DATA_FILE_CREATION_METHOD,
+        [Type("INT1")]
         STD_COMTRADE_DELIMITER,
         [Type("PQZTIME")]
         STD_COMTRADE_EVENT_START_TIME,
         [Type("PQZTIME")]
         STD_COMTRADE_EVENT_END_TIME,
+        [Type("BOOL")]
         STD_COMTRADE_IS_TIME_STAMPS_MULTIPLIED,
+        [Type("INT1")]
         STD_COMTRADE_NUMBER_OF_DATA_FILES,
         STD_COMTRADE_RECORDING_DEVICE_ID,
         STD_COMTRADE_STATION_NAME,
+        [Type("INT1")]
         STD_COMTRADE_TIME_STAMP_MULTIPLICATION_FACTOR,
+        [Type("UINT2")]
         STD_COMTRADE_TOTAL_NUMBER_OF_CHANNELS,
+        [Type("INT1")]
         STD_COMTRADE_A_CONVERSION_FACTOR_MULTIPLIER,
+        [Type("BOOL")]
         STD_CHANNEL_VECTORS,
+        [Type("INT1")]
         STD_CHANNEL_DATA_DIGITAL_TYPE,
         STD_DEVICE_CLOCK_RESOLUTION,
+        [Type("INT8")]
         STD_FILE_TIME_STAMP,
+        [Type("UINT2")]
         STD_PHASE_DEGREES,
+        [Type("INT1")]
         STD_RMS_AGGREGATION_TYPE,
+        [Type("INT1")]
         STD_RMS_PHASE_ANGLE,
+        [Type("STRING")]
         STD_TAGS_LIST,
         STD_TRIGGER_TIME,
         STD_XML_INI,
+        [Type("STRING")]
         CSV_EVENT_INDEXES_473,
+        [Type("STRING")]
         ChannelName,
+        [Type("UINT1")]
         ChannelSetValue,
+        [Type("VUINT4")]
         EVENT_EXCLUDE_COMTRADE_RANGES,
         ExportDataFileFormat,
         ExportDataTaskCustomExportDataDivision,
@@ -1683,28 +1863,47 @@ namespace FENROBEX.Data.Configurations.Enums
         ExportDataTaskEventsCustomExportDataDivisionCustomParam,
         ExportDataTaskEventsCustomExportFileName,
         ExportDataTaskEventsCustomExportHaveFileName,
+        [Type("UINT1")]
         ExportDataTaskOutputType,
+        [Type("INT8")]
         GMTOffsetInSec,
+        [Type("STRING")]
         HardwareComponentName,
+        [Type("STRING")]
         NUMERAL_FORMAT_CUSTOM_CULTURE_NAME_885,
+        [Type("UINT4")]
         NUMERAL_FORMAT_NUMERIC_DECIMAL_PLACES_884,
+        [Type("UINT4")]
         NUMERAL_FORMAT_PERCENTAGE_DECIMAL_PLACES_883,
         OutputSelectedDataResolution,
+        [Type("REAL4")]
         SecRating,
+        [Type("UINT4")]
         SensorRatio,
+        [Type("STRING")]
         SystemElectricalMappingMessage,
+        [Type("STRING")]
         SystemElectricalMappingXML,
+        [Type("STRING")]
         TASK_CUSTOM_PATH_600,
+        [Type("STRING")]
         TASK_TEMP_FOLDER_590,
         TaskComponentsAndChannelsList,
         TaskDataSource,
         TaskEventsIncludedFilter,
+        [Type("STRING")]
         TaskEventsXML,
+        [Type("INT8")]
         TaskPostMargin,
+        [Type("INT8")]
         TaskPreMargin,
+        [Type("STRING")]
         TaskTriggerXML,
+        [Type("STRING")]
         TriggerDateTimeFormat,
+        [Type("REAL8")]
         TripLevelLimit,
+        [Type("UINT1")]
         VoltageAdjustment,
         /// <summary>
         /// Names the G4 device map (FENROBEX.G4.Json, G4JsonMap) uses.
@@ -1729,93 +1928,167 @@ namespace FENROBEX.Data.Configurations.Enums
         VT1_RATIO_NUM,
         VT2_RATIO_NUM,
         VTDeviceRatio,
+        [Type("INT8")]
         TimeZoneOffsetNoDST,
+        [Type("PQZTIME")]
         RecorderFirstMeasurementTimeInPqzFile,
+        [Type("PQZTIME")]
         RecorderLastMeasurementTimeInPqzFile,
         /// <summary>
         /// PQZ file configuration: the PQZ module version, the instant configuration XML and the
         /// archive gap in seconds.
         /// </summary>
+        [Type("STRING")]
         PQZMODULEVERSION,
+        [Type("STRING")]
         CONFIGURATION_XML,
+        [Type("INT8")]
         PQZCONFIG_GAP,
+        [Type("STRING")]
         CATSelectedEvents,
+        [Type("VSTRING")]
         ConfigCustomVavent,
+        [Type("VUINT4")]
         FENROBEXEventsList,
+        [Type("STRING")]
         FeedersNamesStringList,
+        [Type("STRING")]
         FormatOfTheDate,
+        [Type("BOOL")]
         IsFromEdit,
+        [Type("INT8")]
         ItemCreationUTCTime,
+        [Type("STRING")]
         ModificationTime,
+        [Type("STRING")]
         OperationParameters,
+        [Type("STRING")]
         PathToCustomExportMeasurementParameters,
+        [Type("STRING")]
         ReportGenerationFilterAndSettingsPQZ,
+        [Type("VSTRING")]
         SCADA_CommonAlarms,
+        [Type("STRING")]
         SCADA_ElectricMapping,
+        [Type("PQZTIME")]
         ScopeEnd,
+        [Type("PQZTIME")]
         ScopeStart,
+        [Type("STRING")]
         TaskElectricalMapping,
+        [Type("STRING")]
         TaskElectricalNetworkParameters,
+        [Type("STRING")]
         TaskGuid,
+        [Type("STRING")]
         TaskSelectedTagsOrder,
+        [Type("VINT1")]
         TaskTriggerTypeOptions,
+        [Type("UINT1")]
         TimePattern,
+        [Type("STRING")]
         WorkstationCultureDateTimeFormat,
+        [Type("PQZTIME")]
         XMLMeasurementAndRecordsSearchEndTime,
+        [Type("PQZTIME")]
         XMLMeasurementAndRecordsSearchStartTime,
+        [Type("STRING")]
         XMLTaskAttrContainerStr,
+        [Type("STRING")]
         XMLTaskEnergyRes,
+        [Type("UINT1")]
         XMLTaskEnergyResType,
+        [Type("STRING")]
         XMLTaskEventLogParameters,
+        [Type("INT8")]
         XMLTaskEventLogPostEventMargin,
+        [Type("INT8")]
         XMLTaskEventLogPreEventMargin,
+        [Type("INT8")]
         XMLTaskEventRecordPrePostMarginPostEvent,
+        [Type("INT8")]
         XMLTaskEventRecordPrePostMarginPreEvent,
+        [Type("STRING")]
         XMLTaskEventToRecordsParameters,
+        [Type("UINT1")]
         XMLTaskExportDataOutputFileDataRecordsType,
+        [Type("UINT1")]
         XMLTaskHighEventsResType,
+        [Type("UINT1")]
         XMLTaskHighPeriodResType,
+        [Type("STRING")]
         XMLTaskHighRes,
+        [Type("STRING")]
         XMLTaskHighResForEvents,
+        [Type("STRING")]
         XMLTaskIDString,
+        [Type("BOOL")]
         XMLTaskIsScaleUnits,
+        [Type("STRING")]
         XMLTaskLowRes,
+        [Type("UINT1")]
         XMLTaskLowResType,
+        [Type("STRING")]
         XMLTaskSelectedComponentsElectricalMap,
+        [Type("UINT1")]
         XMLTaskWaveEventsResType,
+        [Type("STRING")]
         XMLTaskWaveForEvents,
+        [Type("STRING")]
         XMLTaskWaveForm,
+        [Type("UINT1")]
         XMLTaskWavePeriodResType,
         /// <summary>
         /// Configuration names the client infrastructure (067) uses.
         /// </summary>
+        [Type("BOOL")]
         IsRealtimeParametersSupport,
+        [Type("STRING")]
         InstrumentType,
+        [Type("STRING")]
         RemoteComponentID,
+        [Type("BOOL")]
         IsWebServerSupport,
+        [Type("VREAL8")]
         GPSCoordinates,
         LineDiagramsPosition,
+        [Type("UINT1")]
         InstrumnetState,
+        [Type("STRING")]
         ChannelsToName,
+        [Type("STRING")]
         FENROBEXVersion,
+        [Type("BOOL")]
         IgnoreTransportTimeAtSync,
         EventDetection_ChannelsOfRunningDetectors_Compliance,
+        [Type("VSTRING")]
         CompliancesDefinition_MeasurementParameterCodes_Compliance,
+        [Type("STRING")]
         EventDetection_ValueProviders_Compliance,
+        [Type("VUINT4")]
         Registration_SupportedEvents,
+        [Type("VSTRING")]
         OverAllDevice_EventComplianceCodeList,
         OverAllDevice_Name,
         EventDetection_EnabledTransientTypes,
         Components_Secondary,
         Components_Primary,
         OverAllDevice_DeviceType,
+        [Type("STRING")]
         DataBaseType,
+        [Type("BOOL")]
         IsAdmin,
+        [Type("VSTRING")]
         RecalcData,
+        [Type("STRING")]
         NetworkFeederMapping,
+        [Type("VSTRING")]
         MeasurmentsParameters,
+        [Type("STRING")]
         CustomParametersPath,
+        [Type("BOOL")]
         IsCurrentUserHasAdminPermissions,
+        [Type("BOOL")]
         IsCurrentUserIsMasterAdmin,
         SerialNo,
         CurrentVersion,
@@ -1857,68 +2130,126 @@ namespace FENROBEX.Data.Configurations.Enums
         PM_SQLite_Database_Path,
         Enable_Disable_Database_Limit_Alert_In_Days,
         PMUCommandDataMethod,
+        [Type("BOOL")]
         IsEncrypted,
+        [Type("STRING")]
         DatabaseServerUserName,
+        [Type("STRING")]
         DatabaseServerPassword,
+        [Type("STRING")]
         C_PREF_ELECTRICAL_CONFIGURATION,
+        [Type("REAL8")]
         C_PREF_INCOMING_SIGNAL_FREQUENCY,
+        [Type("STRING")]
         C_PREF_NETWORK_NAME,
+        [Type("UINT1")]
         PQ_PREF_MULTIPLIER_RATIO_FOR_CHANNEL,
+        [Type("BOOL")]
         C_PREF_IS_SYNCHRONIZED_WITH_UNIT,
+        [Type("STRING")]
         NetworkName,
+        [Type("REAL8")]
         Frequency,
+        [Type("REAL4")]
         PhysicalPrimaryKBase,
+        [Type("REAL4")]
         PhysicalSecondaryKBase,
+        [Type("REAL4")]
         PhysicalPhaseShift,
+        [Type("REAL4")]
         DCOffsetAdjustment,
+        [Type("REAL8")]
         PrimaryCTRatio,
+        [Type("REAL8")]
         SecondaryCTRatio,
+        [Type("REAL8")]
         PrimaryPTRatio,
+        [Type("REAL8")]
         SecondaryPTRatio,
+        [Type("REAL8")]
         VRatio,
+        [Type("REAL8")]
         IRatio,
+        [Type("REAL8")]
         PrimaryCTRatioNeutral,
+        [Type("REAL8")]
         SecondaryCTRatioNeutral,
+        [Type("REAL8")]
         VRatioNeutral,
+        [Type("REAL8")]
         IRatioNeutral,
+        [Type("UINT1")]
         ChannelTagSelection,
+        [Type("UINT1")]
         ChannelTagConfig,
         ChannelTagAssignment,
+        [Type("BOOL")]
         ChannelPartOfPUW,
+        [Type("BOOL")]
         SettingsChanged,
+        [Type("STRING")]
         DeviceName,
+        [Type("VINT1")]
         ChannelNumberAndPQZConnectionValues,
+        [Type("VSTRING")]
         DeviceDescription,
+        [Type("STRING")]
         DisplayName,
+        [Type("UINT1")]
         ComponentDBStatus,
+        [Type("STRING")]
         DEVICE_NODE_NAME,
+        [Type("STRING")]
         SERVER_UPDATE_NUMBER_VERSION,
+        [Type("REAL8")]
         SERVER_UPDATE_NUMBER_INCLUDING_MINOR_VERSION,
+        [Type("INT4")]
         SERVER_UPDATE_NUMBER,
+        [Type("STRING")]
         ServerName,
+        [Type("STRING")]
         ServerRootName,
+        [Type("STRING")]
         ServerDescription,
+        [Type("REAL8")]
         TreeItemX,
+        [Type("REAL8")]
         TreeItemY,
         PQTStartDT,
         PQTEndDT,
         EnableTimeRange,
         ValidateCert,
+        [Type("BOOL")]
         HasPUSynchLabel,
+        [Type("BOOL")]
         PhysicalUnitPresetZeroDCEnabled,
+        [Type("REAL4")]
         ChannelPrimary,
+        [Type("REAL4")]
         ChannelSecondary,
+        [Type("REAL4")]
         ChannelPhaseShift,
+        [Type("REAL4")]
         ChannelDCOffset,
+        [Type("STRING")]
         ItemName,
+        [Type("STRING")]
         MACAddress,
+        [Type("STRING")]
         SNTPAlternate,
+        [Type("STRING")]
         SNTPMain,
+        [Type("UINT1")]
         SelectedSyncSourceMode,
+        [Type("PQZTIME")]
         DeviceSecondDateTime,
+        [Type("UINT1")]
         SelectedClockSignalStrength,
+        [Type("INT4")]
         TimeZoneCorrectionFromUTC,
+        [Type("INT4")]
         DaylightSavingTimeOffset,
+        [Type("PQZTIME")]
         DeviceDateTime,
         UseServerTimeZone,
         CanShowModbusCommandSectionInAddOn,
@@ -1928,6 +2259,7 @@ namespace FENROBEX.Data.Configurations.Enums
         App_FolderForBackupFileFullPath,
         FWUP_FolderToBackupFirmwareInServerComputer,
         PmuRawCommand,
+        [Type("STRING")]
         PmuCommandResponseFrame,
         CONF_PT_RATIO_PRI,
         CONF_PT_RATIO_SEC,
@@ -1936,17 +2268,21 @@ namespace FENROBEX.Data.Configurations.Enums
         CONF_CT_RATIO_SEC,
         CONF_VPH_RATIO,
         CONF_IPH_RATIO,
+        [Type("BOOL")]
         CONF_USE_WAVEFORM_FOR_SEQUENCES,
         CONF_RESID_CT_N_PRI,
         CONF_RESID_PT_N_PRI,
         CONF_RESID_PT_N_SEC,
         CONF_RESID_CT_N_SEC,
+        [Type("REAL8")]
         CONF_VCNS_RATIO,
+        [Type("REAL8")]
         CONF_ICNS_RATIO,
         DBStorageDays,
         DBDataStorageBehavior,
         SourceType,
         ItemID,
+        [Type("STRING")]
         UnitID,
         ModbusMasterTransmitConfiguration,
         ModbusBaudRate,
@@ -1977,18 +2313,23 @@ namespace FENROBEX.Data.Configurations.Enums
         DataService_TeradataPort,
         DataService_AWSTeradataPort,
         DataService_PIServerPort,
+        [Type("VSTRING")]
         COMMENT_SOURCE_COMPONENT,
         ENABLE_DOWNLOAD,
         DATA_FETCHER,
         COLLAPSE_TRANSPARENCY_ON_CLICK,
         FILE_SOURCE,
         FTP_PORT,
+        [Type("STRING")]
         FTP_USERNAME,
         FTP_PASSWORD,
+        [Type("BOOL")]
         ENABLE_TIME_RANGE,
         DOWNLOAD_START_TIME,
         DOWNLOAD_END_TIME,
+        [Type("BOOL")]
         ENABLE_DOWNLOAD_SCHEDULE,
+        [Type("STRING")]
         DOWNLOAD_SCHEDULE,
         ENABLE_DATA_PROCESSING,
         ENABLE_DATA_ANALYSIS,
@@ -1996,6 +2337,7 @@ namespace FENROBEX.Data.Configurations.Enums
         FETCH_METHOD,
         BackupFolder,
         BackupFolderMaxSize,
+        [Type("STRING")]
         FirmwareFTPOrSFTPType,
         G5PureFirmwareFTPOrSFTPType,
         FirmwareFTPSAddress,
@@ -2029,28 +2371,43 @@ namespace FENROBEX.Data.Configurations.Enums
         DOWNLOAD_TIME_RANGE_START_TIME,
         DOWNLOAD_TIME_RANGE_END_TIME,
         ExcludeStart,
+        [Type("VSTRING")]
         ACQ_LIST_OF_DEVICES,
+        [Type("STRING")]
         DownloadSchedule,
         PhysicalDevicePortName,
         PhysicalDevicePortBaudRate,
         PhysicalDevicePortHDLCAddress,
         GateWaySerialNumber,
         Compliance_AllAvailableCompliances,
+        [Type("VSTRING")]
         Compliance_EnabledCompliances,
+        [Type("VUINT4")]
         EnabledEvents,
         Communication_GSM_OverrideCoundter,
         Communication_GSM_InputRatio,
         UserBox_Feeder_Name,
+        [Type("STRING")]
         Domain_Comp_Configuration_ParamList,
+        [Type("VUINT4")]
         Compliance_EventID,
+        [Type("VSTRING")]
         Compliance_MeasurmentParamsRequired,
+        [Type("VUINT4")]
         CurrentlyEnabledEvents,
+        [Type("STRING")]
         StandStationRandomSelectionConf,
+        [Type("STRING")]
         DataFetcherType,
+        [Type("STRING")]
         DataFetcherMode,
+        [Type("STRING")]
         RemotePath,
+        [Type("STRING")]
         HTTPRemoteDirectory,
+        [Type("STRING")]
         RetryTimeout,
+        [Type("STRING")]
         MaxConnection,
         IEC61000_4_30NagativeComponent,
         SamplingSettings,
@@ -2058,72 +2415,136 @@ namespace FENROBEX.Data.Configurations.Enums
         PQParametersAggregationTime,
         LRICalculation,
         LRIKFactor,
+        [Type("STRING")]
         PEER_TO_PEER_CERTIFICATE,
+        [Type("REAL8")]
         EventDetection_FaultDistance,
+        [Type("UINT1")]
         NetworkFeederTopology,
+        [Type("REAL8")]
         NetworkFeederRelEnergyLossCA,
+        [Type("STRING")]
         NetworkFeederName,
+        [Type("BOOL")]
         NetworkFeederEnabled,
+        [Type("UINT4")]
         NetworkFeederNetTreeID,
+        [Type("STRING")]
         c167_Field_ItemName,
+        [Type("REAL8")]
         c2A_Field_HarmRatioBase,
+        [Type("UINT1")]
         c109_Field_IsConfigured,
+        [Type("REAL4")]
         IDC2HREZM2CCUChPrimaryNominalAmplitude,
+        [Type("UINT1")]
         IDC2HREZM2ChTypesUsed,
+        [Type("REAL4")]
         IDC2HREZM2CCUChSecondaryNominalAmplitude,
+        [Type("REAL4")]
         IDC2HREZM2ChPhasePosition,
+        [Type("REAL4")]
         IDC2HREZM2ChOffset,
+        [Type("UINT1")]
         CHANNEL_TYPE,
+        [Type("UINT1")]
         ANALOG_ROUND_TYPE,
+        [Type("REAL4")]
         ANALOG_ORIGINAL_RANGE_VALUE_LOW,
+        [Type("REAL4")]
         ANALOG_ORIGINAL_RANGE_VALUE_HIGH,
+        [Type("REAL4")]
         ANALOG_TARGET_RANGE_VALUE_LOW,
+        [Type("REAL4")]
         ANALOG_TARGET_RANGE_VALUE_HIGH,
+        [Type("STRING")]
         ANALOG_UNIT,
+        [Type("REAL4")]
         ANALOG_LSD_WEGHT,
+        [Type("REAL8")]
         FREQUENCY,
+        [Type("STRING")]
         DIGITAL_INPUT_NAME,
+        [Type("UINT1")]
         DIGITAL_INPUT_TYPE,
+        [Type("UINT1")]
         TAGS,
+        [Type("UINT4")]
         VIRTUAL_PHYSICAL_CHANNEL_ID_1,
+        [Type("REAL4")]
         VIRTUAL_FACTOR_1,
+        [Type("UINT4")]
         VIRTUAL_PHYSICAL_CHANNEL_ID_2,
+        [Type("REAL4")]
         VIRTUAL_FACTOR_2,
+        [Type("UINT4")]
         VIRTUAL_PHYSICAL_CHANNEL_ID_3,
+        [Type("REAL4")]
         VIRTUAL_FACTOR_3,
+        [Type("UINT4")]
         VIRTUAL_PHYSICAL_CHANNEL_ID_4,
+        [Type("REAL4")]
         VIRTUAL_FACTOR_4,
+        [Type("REAL8")]
         REF_VALUE,
+        [Type("UINT4")]
         NETWORK_ID,
+        [Type("UINT1")]
         TOPOLOGY,
+        [Type("REAL4")]
         CT_RELATION_PRIMARY,
+        [Type("REAL4")]
         CT_RELATION_SECUNDARY,
+        [Type("REAL4")]
         ANALOG_LOWEST_VALUE,
+        [Type("REAL4")]
         ANALOG_HIGHEST_VALUE,
+        [Type("UINT4")]
         PHYSICAL_CHANNEL_ID,
+        [Type("VUINT4")]
         VIRTUAL_CHANNELS_ID,
+        [Type("VUINT4")]
         RN_PHYSICAL_CHANNELS_ID,
+        [Type("VUINT4")]
         EPS_PHYSICAL_CHANNELS_ID,
+        [Type("STRING")]
         UNITS,
+        [Type("UINT1")]
         SAMPLERS,
+        [Type("BOOL")]
         IS_APPLICATION,
+        [Type("REAL4")]
         LOWEST_VALUE,
+        [Type("REAL4")]
         HIGHEST_VALUE,
+        [Type("REAL4")]
         ALRAM_CLOSE_VALUE,
+        [Type("REAL4")]
         ALARM_OPEN_VALUE,
+        [Type("UINT4")]
         NUMBER_DECIMALS_DISPLAY,
+        [Type("UINT1")]
         ROUND_TYPE,
+        [Type("UINT1")]
         VIRTUAL_CHANNEL_TYPE_CONFIG,
+        [Type("UINT1")]
         VIRTUAL_CHANNEL_TAG_CONFIG,
+        [Type("REAL8")]
         VIRTUAL_CHANNEL_NOMINAL_CONFIG,
+        [Type("UINT1")]
         VIRTUAL_CHANNEL_TOPOLOGY,
+        [Type("STRING")]
         VIRTUAL_CHANNEL_NAME_CONFIG,
+        [Type("REAL4")]
         VIRTUAL_CHANNEL_FACTOR_1_CONFIG,
         VIRTUAL_CHANNEL_PHYSICAL_CHANNEL_1_CONFIG,
+        [Type("REAL4")]
         VIRTUAL_CHANNEL_FACTOR_2_CONFIG,
         VIRTUAL_CHANNEL_PHYSICAL_CHANNEL_2_CONFIG,
+        [Type("REAL4")]
         VIRTUAL_CHANNEL_FACTOR_3_CONFIG,
         VIRTUAL_CHANNEL_PHYSICAL_CHANNEL_3_CONFIG,
+        [Type("REAL4")]
         VIRTUAL_CHANNEL_FACTOR_4_CONFIG,
         VIRTUAL_CHANNEL_PHYSICAL_CHANNEL_4_CONFIG,
         /// <summary>
@@ -2201,13 +2622,17 @@ namespace FENROBEX.Data.Configurations.Enums
         FeederID,
         My_ChannelNum,
         StateReferenceChannel,
+        [Type("BOOL")]
         IsRemoveDCOffset,
+        [Type("BOOL")]
         IsAntiAliasingFilter,
         MAP_CHANNEL_F_MIN,
         MAP_CHANNEL_F_MAX,
+        [Type("UINT1")]
         TagConfig,
         VscaleFactor,
         CscaleFactor,
+        [Type("REAL8")]
         VoltageNominal,
         MultFactor,
         MultFactorVI,
@@ -2218,166 +2643,310 @@ namespace FENROBEX.Data.Configurations.Enums
         DCOffset,
         VoltageNominalScale,
         CurrentNominalScale,
+        [Type("STRING")]
         Organization,
+        [Type("STRING")]
         AddOnDestFolder,
+        [Type("STRING")]
         AddOnSourceZip,
         ENCRYPTED_FTP_PASSWORD,
         ENCRYPTED_SMTP_PASSWORD,
         SNMP_VERISON_3_AUTHENTCATION_PASSWORD,
         SNMP_VERISON_3_PRIVACY_PASSWORD,
+        [Type("STRING")]
         TASK_RESOLUTION_DATA_PARAMS,
+        [Type("STRING")]
         TASK_RESOLUTION_SUMMARY_PARAMS,
+        [Type("STRING")]
         CsvSignalParameters,
+        [Type("UINT1")]
         EventResolution,
+        [Type("STRING")]
         CometradeSignalParameters,
+        [Type("UINT1")]
         ComtradeResolution,
+        [Type("UINT1")]
         PQDIFResolution,
+        [Type("STRING")]
         ExcelSignalParameters,
+        [Type("UINT1")]
         ExcelResolution,
+        [Type("STRING")]
         EventSignalParameters,
+        [Type("STRING")]
         GATEWAY_CONNECTION_ID,
+        [Type("STRING")]
         GATEWAY_TCP_PORT,
+        [Type("STRING")]
         FTP_SERVER_PROTOCOL,
+        [Type("VSTRING")]
         MEASUREMENT_PARAM_LIST,
+        [Type("STRING")]
         SYSTEM_TO_ELECTRIC_NTW_MAP_PATH,
+        [Type("STRING")]
         UNDEFINED,
+        [Type("STRING")]
         PROTOCOL_MAPPING_PATH,
+        [Type("BOOL")]
         GATEWAY_DATA_ENCRYPTION,
+        [Type("STRING")]
         GATEWAY_USER_NAME,
+        [Type("STRING")]
         GATEWAY_PASSWORD,
+        [Type("STRING")]
         WEB_SOCKET_SESSION_ID,
+        [Type("UINT4")]
         IS_IP_ACQUISITION_ENABLE,
+        [Type("STRING")]
         IP_ADDRESS,
+        [Type("STRING")]
         PQZProtocolVersion,
         SelectRealTimeParameters,
+        [Type("VSTRING")]
         SupportedParametersForRealTime,
+        [Type("BOOL")]
         RealTimeRequestShouldLogout,
+        [Type("STRING")]
         ErrorDescription,
+        [Type("VSTRING")]
         Addons_AddonsToBeDeleted,
+        [Type("STRING")]
         ProtocolMappingFolderPath,
+        [Type("STRING")]
         PQZParserGetComplianceRelatedConfigurationReport,
+        [Type("VUINT4")]
         PQZParserGetComplianceRequiredEventIDs,
+        [Type("VSTRING")]
         PQZParserGetComplianceRequiredMonitoredParameters,
+        [Type("UINT1")]
         OnlineFlag,
+        [Type("VSTRING")]
         PQZParserCompliance,
+        [Type("VSTRING")]
         CompliancesToCalculate,
+        [Type("INT4")]
         ComplianceCalcDelayInMinutes,
+        [Type("UINT1")]
         CompTypeAsByte,
+        [Type("STRING")]
         CompUnitTye,
+        [Type("STRING")]
         G4Loc,
+        [Type("STRING")]
         G4TransportType,
+        [Type("STRING")]
         G4Url,
         G4Password,
         G4CloudPortalEncrPassword,
+        [Type("STRING")]
         CompSourceName,
+        [Type("BOOL")]
         IniIsOnPremise,
+        [Type("STRING")]
         CompDBUserName,
+        [Type("STRING")]
         CompDBPassWord,
+        [Type("BOOL")]
         DBAuthenticationWindows,
+        [Type("BOOL")]
         DBSqlServerSnapShotIsolation,
+        [Type("BOOL")]
         DBSqlServerSnapShotCommittedOn,
+        [Type("STRING")]
         CompPath,
+        [Type("INT8")]
         CompServerUTCOffset,
+        [Type("BOOL")]
         IsComplianceAutoLimitValues,
+        [Type("VSTRING")]
         CompCompliances,
+        [Type("STRING")]
         CompUID,
+        [Type("STRING")]
         CompDBVersion,
+        [Type("STRING")]
         CompDBInstVersion,
+        [Type("BOOL")]
         IDNIsRegistered,
+        [Type("BOOL")]
         IsMarkAsResetted,
+        [Type("VUINT4")]
         CompEventIDToDo,
+        [Type("VUINT4")]
         CompEventIDToIgnore,
+        [Type("BOOL")]
         G4Active,
+        [Type("STRING")]
         IniParameterDetails,
+        [Type("STRING")]
         DataBaseServerAddress,
+        [Type("BOOL")]
         IsEncryptionEnabled,
+        [Type("STRING")]
         UserCredentialName,
+        [Type("STRING")]
         UserPasswordCredential,
+        [Type("BOOL")]
         Encrypt,
+        [Type("BOOL")]
         TrustServerCertificate,
+        [Type("BOOL")]
         MultiSubnetFailover,
+        [Type("STRING")]
         DataBaseFilePath,
+        [Type("STRING")]
         ComponentFilePath,
+        [Type("STRING")]
         DataBaseVersion,
+        [Type("BOOL")]
         IsWriteWaveform,
+        [Type("BOOL")]
         IsEnableCommunication,
+        [Type("VSTRING")]
         ListChildNodesInVirtualComp,
+        [Type("VSTRING")]
         ListGuidsOfVirtualComponents,
+        [Type("STRING")]
         SQLServerUserName,
+        [Type("STRING")]
         SQLServerUserPassword,
+        [Type("STRING")]
         SQLServerPassword,
+        [Type("BOOL")]
         SQLServerSecure,
+        [Type("BOOL")]
         IsCloud,
+        [Type("BOOL")]
         IsHybrid,
+        [Type("STRING")]
         ServerFirmwareVersion,
+        [Type("INT4")]
         RemoteServers,
+        [Type("STRING")]
         SecurityAllowedProtocols,
+        [Type("BOOL")]
         IsDaylightSavingTime,
+        [Type("VUINT2")]
         LocalPorts,
+        [Type("VSTRING")]
         Certificates,
+        [Type("STRING")]
         ServerDBVersion,
+        [Type("VSTRING")]
         ComponentGuidsFilter,
+        [Type("VREAL8")]
         Location,
+        [Type("STRING")]
         ComponentFriendlyName,
+        [Type("STRING")]
         Seral,
+        [Type("STRING")]
         BackupPath,
         ComponentActivateDate,
+        [Type("STRING")]
         DataBaseOwner,
+        [Type("STRING")]
         DataBaseHost,
+        [Type("STRING")]
         DataBaseUserName,
+        [Type("STRING")]
         DataBasePassword,
+        [Type("BOOL")]
         DataBaseIsWindowsSecurity,
+        [Type("BOOL")]
         DataBaseRemoveNetServices,
+        [Type("BOOL")]
         DataBaseVerifyServerCertificate,
+        [Type("STRING")]
         SQLiteRootFolder,
+        [Type("STRING")]
         Version,
+        [Type("BOOL")]
         EncryptionInDataBase,
+        [Type("STRING")]
         DataBase_DataBaseType,
+        [Type("STRING")]
         DataBase_Host,
+        [Type("STRING")]
         DataBase_UserName,
+        [Type("STRING")]
         DataBase_UserPassword,
+        [Type("BOOL")]
         DataBase_IntegratedSecurity,
+        [Type("BOOL")]
         DataBase_EncryptSQLConnection,
+        [Type("BOOL")]
         DataBase_TrustServerCertificate,
+        [Type("STRING")]
         UNIT_NAME_KEY,
+        [Type("BOOL")]
         UntrustedUnit,
+        [Type("REAL8")]
         FloorOverVoltage,
+        [Type("BOOL")]
         EnableFloorOverVoltage,
+        [Type("STRING")]
         CertificateTumbprint,
+        [Type("BOOL")]
         OnlyBinaryFiles,
+        [Type("INT8")]
         LAST_SYSTEM_ID,
+        [Type("UINT8")]
         MAX_BACK_UP_FOLDER_SIZE_IN_MB,
+        [Type("BOOL")]
         IS_BLACK_LIST,
+        [Type("REAL8")]
         SAMPLE_RATE,
+        [Type("BOOL")]
         ENABLE_SAMPLE_RATE_CONFIGURATION_BY_USER,
         DEVICE_COMPONENT_TIMEZONEOFFSET,
+        [Type("STRING")]
         CompGuid,
+        [Type("STRING")]
         DataBaseServer,
+        [Type("STRING")]
         DataBaseUsername,
+        [Type("BOOL")]
         IntegratedSecurity,
+        [Type("BOOL")]
         IsMasterCredentialsDB,
+        [Type("BOOL")]
         NoEncryptDB,
+        [Type("STRING")]
         DataBaseFileName,
+        [Type("INT8")]
         PQZStartTimeTicks,
+        [Type("VSTRING")]
         ComponentsList,
+        [Type("STRING")]
         ComponentDBVersion,
+        [Type("STRING")]
         PQZVersion,
+        [Type("STRING")]
         BRAND,
+        [Type("VSTRING")]
         UNIT_MEMBERS_ID_LIST,
+        [Type("STRING")]
         DATA_BASE_VERSION,
+        [Type("VSTRING")]
         WEB_CERT_WHITE_LIST,
+        [Type("STRING")]
         COMPONENT_GUID,
         DEVICE_ROTARY_SWITCH_VALUE,
+        [Type("VSTRING")]
         NETWORK_DEVICE_LIST,
         SQL_ON_DATA_BASE_VIEWER,
         SQL_ON_EVENT_VIEWER,
         SQL_ON_REAL_TIME_VIEWER,
+        [Type("BOOL")]
         FENROBEX_WATCH_CONFIGURATIONS_FILE_LOAD,
         THUMBPRINT,
         HTTPS_ENABLE,
         HTTP_PORT,
         HTTPS_PORT,
+        [Type("STRING")]
         DATA_BASE_PASSWORD,
+        [Type("STRING")]
         SSH_FINGERPRINT,
         FENROBEX_OLD_ANALYSIS_ENABLE,
         CONNECT,
@@ -2394,180 +2963,342 @@ namespace FENROBEX.Data.Configurations.Enums
         LATEST_RECORD_TIME_STAMP,
         IS_SNAP_SHOT_SUPPORTED,
         PQZIP_CONFIG_FILE,
+        [Type("BOOL")]
         IsValidComponent,
+        [Type("BOOL")]
         RecalcHistoricalEventsAndCompliance,
+        [Type("STRING")]
         StationName,
+        [Type("BOOL")]
         BlackList,
+        [Type("REAL8")]
         BaseDataRequestInterval,
+        [Type("BOOL")]
         IsCollectBaseData,
+        [Type("STRING")]
         StationNumber_Meta_ID,
+        [Type("UINT1")]
         ChannelA2DFactor,
+        [Type("BOOL")]
         IsEnabled,
+        [Type("INT4")]
         DigitalMask,
+        [Type("BOOL")]
         IsChannelAffectedByDigitalMask,
+        [Type("UINT1")]
         BinaryUsedBit,
         VoltageMeasurementConnection,
         SyncUnitToTime,
         IsDivider2Mode,
+        [Type("BOOL")]
         DoStage1Calculations,
+        [Type("BOOL")]
         IsMonitorNoMOCTaskComponentsType,
+        [Type("BOOL")]
         AggregateBaseDataTo1Min,
+        [Type("BOOL")]
         InsertAllBaseDataParameters,
+        [Type("BOOL")]
         CalculateEnergyFromCounters,
+        [Type("INT4")]
         PruningDataDuration,
+        [Type("VSTRING")]
         CompDeleteDataLimit,
+        [Type("PQZTIME")]
         HistoricalDataLowestTime,
+        [Type("VSTRING")]
         DatabaseInstanceName,
+        [Type("STRING")]
         ComponentName,
         DatabaseVersion,
         COMPONENT_NAME,
+        [Type("STRING")]
         SamplingRate,
+        [Type("BOOL")]
         IS_DB_DATA_PREFERRED,
+        [Type("BOOL")]
         IS_SUMMARY_MAPPING_USED,
         CHANNEL_TAG,
+        [Type("BOOL")]
         IS_PEAK_VALUES_IN_AMPLITUDE,
+        [Type("UINT1")]
         ActivePower_Energy_Interval_ForDemand_Calc_IN,
+        [Type("UINT1")]
         ActivePower_Energy_Interval_ForDemand_Calc_OUT,
         ASSOCIATED_FEEDER_NO,
         ASSOCIATED_FEEDER_PHASE,
+        [Type("UINT1")]
         MG_IL_CALC_TYPE,
+        [Type("REAL4")]
         MG_FIXED_CURRENT_VALUE,
+        [Type("UINT1")]
         MG_ENERGY_INTERVAL,
+        [Type("PQZTIME")]
         HIST_START_TIME,
+        [Type("PQZTIME")]
         HIST_END_TIME,
+        [Type("PQZTIME")]
         Demand_Average_Window,
+        [Type("PQZTIME")]
         SERVER_START_TIME_OF_MEASUREMENTS,
+        [Type("INT8")]
         GlobalSynchronizeTime,
         CT_PT_VT_Type,
+        [Type("REAL8")]
         Device_General_General_Nominal_Frequency,
+        [Type("INT8")]
         Device_General_General_TimeZone_Offset,
+        [Type("VUINT4")]
         TRAND_TO_EVENT_CLASS_MAPPING,
         METER_NOMINAL_FREQUENCY,
+        [Type("REAL8")]
         ServerCalculationPercent,
         ClassA_FlickerMethod,
         _269_Phase,
+        [Type("UINT4")]
         EventsAggregation_ConfigurationID,
+        [Type("UINT4")]
         EventsAggregation_EventAConfigurationID,
+        [Type("UINT4")]
         EventsAggregation_EventBConfigurationID,
+        [Type("UINT4")]
         EventsAggregation_EventCConfigurationID,
+        [Type("UINT4")]
         EventsAggregation_EventDConfigurationID,
+        [Type("STRING")]
         EventsAggregation_EventATags,
+        [Type("STRING")]
         EventsAggregation_EventBTags,
+        [Type("STRING")]
         EventsAggregation_EventCTags,
+        [Type("STRING")]
         EventsAggregation_EventDTags,
+        [Type("UINT1")]
         EventsAggregation_EventATagsVoltageCurrentType,
+        [Type("UINT1")]
         EventsAggregation_EventBTagsVoltageCurrentType,
+        [Type("UINT1")]
         EventsAggregation_EventCTagsVoltageCurrentType,
+        [Type("UINT1")]
         EventsAggregation_EventDTagsVoltageCurrentType,
+        [Type("UINT1")]
         EventsAggregation_EventAIsNotOperator,
+        [Type("UINT1")]
         EventsAggregation_EventBIsNotOperator,
+        [Type("UINT1")]
         EventsAggregation_EventCIsNotOperator,
+        [Type("UINT1")]
         EventsAggregation_EventDIsNotOperator,
+        [Type("UINT1")]
         EventsAggregation_EventAggregationLogicalOperator,
+        [Type("UINT1")]
         EventsAggregation_EventAggDeviationMode,
+        [Type("UINT2")]
         EventAggregation_EventClassType,
+        [Type("UINT1")]
         EventsAggregation_EventAggregationPhase,
+        [Type("STRING")]
         EventsAggregation_EventDescription,
+        [Type("BOOL")]
         FetchEventAttributesAndStatusChanged,
+        [Type("BOOL")]
         ConfigurationsValidAndUpdated,
+        [Type("BOOL")]
         FetchHistoricalDataEnabled,
+        [Type("BOOL")]
         FetchInstantDataEnabled,
+        [Type("BOOL")]
         FetchEventEnabled,
+        [Type("UINT1")]
         ConnectionsInformation,
+        [Type("BOOL")]
         UseDataDateTimeLimitation,
+        [Type("PQZTIME")]
         StartDateTimeLimitation,
+        [Type("PQZTIME")]
         EndDateTimeLimitation,
+        [Type("BOOL")]
         FetchWaveformEnabled,
+        [Type("REAL8")]
         BinaryDataFetchingIntervalInMinutes,
+        [Type("REAL8")]
         HistoricalDataFetchingIntervalInMinutes,
+        [Type("BOOL")]
         FilesTransferEnabled,
+        [Type("REAL8")]
         ConfigurationsFetchingIntervalInMinutes,
+        [Type("REAL8")]
         EventsFetchingIntervalInMinutes,
+        [Type("BOOL")]
         IsEnabledDataAcquisitionFromRecorder,
+        [Type("UINT1")]
         FetchDataFromDevice_Attempts,
+        [Type("BOOL")]
         ComponentHandlerEnable,
+        [Type("UINT4")]
         STD_LOCAL_GROUP_EVENT_CONFIG_ID,
+        [Type("UINT1")]
         STD_LOCAL_EVENT_CREATE_TYPE,
+        [Type("UINT1")]
         STD_LOCAL_EVENT_IS_AGGREGATED,
+        [Type("UINT1")]
         STD_LOCAL_USER_TAG_CLASSIFICATION,
+        [Type("STRING")]
         STD_LOCAL_EVENT_DESCRIPTION,
+        [Type("UINT1")]
         STD_LOCAL_EVENT_TIME_FORMAT,
+        [Type("BOOL")]
         STD_LOCAL_IS_SHARED_EVENT,
+        [Type("UINT1")]
         STD_LOCAL_EVENT_CLASS_TYPE_BY_RULE_RANGE_AND_DURATION,
+        [Type("UINT2")]
         STD_LOCAL_EVENT_CLASS,
+        [Type("BOOL")]
         STD_LOCAL_EVENT_IS_CAN_BES_TART_EVENT,
+        [Type("INT4")]
         STD_LOCAL_NOTI_EVENT_COUNT_PER_MINUTE_THRESHOLD,
+        [Type("UINT1")]
         STD_LOCAL_NOTI_START_EVENT_NOTIFY,
+        [Type("UINT1")]
         STD_LOCAL_NOTI_END_EVENT_NOTIFY,
+        [Type("UINT1")]
         STD_LOCAL_WAV_TAKE_WAVEFORM_FRAGMENT_ON_START,
+        [Type("UINT1")]
         STD_LOCAL_WAV_TAKE_WAVEFORM_FRAGMENT_ON_END,
+        [Type("UINT1")]
         STD_LOCAL_EVENT_ON_START_EVENT,
+        [Type("UINT1")]
         STD_LOCAL_EVENT_ON_END_EVENT,
+        [Type("UINT1")]
         STD_LOCAL_EVENTS_SUBENGINE_TYPE_EDIT_ONLY,
+        [Type("INT8")]
         STD_LOCAL_EVENT_MINIMUM_EVENT_DURATION,
+        [Type("INT8")]
         STD_LOCAL_EVENT_MAXIMUM_EVENT_DURATION,
+        [Type("UINT1")]
         STD_LOCAL_EVENT_MAGNITUDE_IS_PEAK_OR_AVERAGE,
+        [Type("UINT1")]
         STD_LOCAL_EVENT_DEVIATION_IS_PERCENT_OR_MAGNITUDE,
+        [Type("UINT1")]
         STD_LOCAL_EVENT_DUPLICATION_EVENT_TYPE_FLAG,
+        [Type("UINT4")]
         STD_LOCAL_DUPLICATION_TIME_EVENT_TYPE_FLAG_RANGE_START,
+        [Type("UINT4")]
         STD_LOCAL_DUPLICATION_TIME_EVENT_TYPE_FLAG_RANGE_END,
+        [Type("UINT1")]
         STD_LOCAL_EV_CONDITIONED_IS_ENABLED,
+        [Type("STRING")]
         STD_LOCAL_EV_CONDITIONED_REF_CODE,
+        [Type("REAL4")]
         STD_LOCAL_EV_CONDITIONED_VAL_RANGE_START,
+        [Type("REAL4")]
         STD_LOCAL_EV_CONDITIONED_VAL_RANGE_END,
+        [Type("STRING")]
         STD_LOCAL_EV_START_XCODE,
+        [Type("UINT1")]
         STD_LOCAL_EV_START_REF_TYPE,
+        [Type("STRING")]
         STD_LOCAL_EV_START_REF_CODE,
+        [Type("REAL4")]
         STD_LOCAL_EV_START_VAL,
+        [Type("UINT4")]
         STD_LOCAL_EV_START_PERSISTENCE_DURATION,
+        [Type("UINT1")]
         STD_LOCAL_EV_START_USE_REF,
+        [Type("REAL4")]
         STD_LOCAL_EV_START_MAX_TRESH,
+        [Type("REAL4")]
         STD_LOCAL_EV_START_MIN_TRESH,
+        [Type("UINT1")]
         STD_LOCAL_EV_START_MIN_EQUALITY,
+        [Type("UINT1")]
         STD_LOCAL_EV_START_MAX_EQUALITY,
+        [Type("UINT1")]
         STD_LOCAL_EV_START_LOGIC_TYPE,
+        [Type("INT8")]
         STD_LOCAL_EV_START_MINIMUM_DURATION,
+        [Type("STRING")]
         STD_LOCAL_EV_END_XCODE,
+        [Type("UINT1")]
         STD_LOCAL_EV_END_REF_TYPE,
+        [Type("STRING")]
         STD_LOCAL_EV_END_REF_CODE,
+        [Type("REAL4")]
         STD_LOCAL_EV_END_VAL,
+        [Type("UINT4")]
         STD_LOCAL_EV_END_PERSISTENCE_DURATION,
+        [Type("UINT1")]
         STD_LOCAL_EV_END_USE_REF,
+        [Type("REAL4")]
         STD_LOCAL_EV_END_MAX_TRESH,
+        [Type("REAL4")]
         STD_LOCAL_EV_END_MIN_TRESH,
+        [Type("UINT1")]
         STD_LOCAL_EV_END_MIN_EQUALITY,
+        [Type("UINT1")]
         STD_LOCAL_EV_END_MAX_EQUALITY,
+        [Type("UINT1")]
         STD_LOCAL_EV_END_LOGIC_TYPE,
+        [Type("INT8")]
         STD_LOCAL_EV_END_MINIMUM_DURATION,
+        [Type("STRING")]
         STD_LOCAL_EV_CANCEL_XCODE,
+        [Type("UINT1")]
         STD_LOCAL_EV_CANCEL_REF_TYPE,
+        [Type("STRING")]
         STD_LOCAL_EV_CANCEL_REF_CODE,
+        [Type("REAL4")]
         STD_LOCAL_EV_CANCEL_VAL,
+        [Type("UINT4")]
         STD_LOCAL_EV_CANCEL_PERSISTENCE_DURATION,
+        [Type("UINT1")]
         STD_LOCAL_EV_CANCEL_USE_REF,
+        [Type("REAL4")]
         STD_LOCAL_EV_CANCEL_MAX_TRESH,
+        [Type("REAL4")]
         STD_LOCAL_EV_CANCEL_MIN_TRESH,
+        [Type("UINT1")]
         STD_LOCAL_EV_CANCEL_MIN_EQUALITY,
+        [Type("UINT1")]
         STD_LOCAL_EV_CANCEL_MAX_EQUALITY,
+        [Type("UINT1")]
         STD_LOCAL_EV_CANCEL_LOGIC_TYPE,
+        [Type("INT8")]
         STD_LOCAL_EV_CANCEL_MINIMUM_DURATION,
+        [Type("STRING")]
         STD_LOCAL_EV_PRE_START_XCODE,
+        [Type("UINT1")]
         STD_LOCAL_EV_PRE_START_REF_TYPE,
+        [Type("STRING")]
         STD_LOCAL_EV_PRE_START_REF_CODE,
+        [Type("REAL4")]
         STD_LOCAL_EV_PRE_START_VAL,
+        [Type("UINT4")]
         STD_LOCAL_EV_PRE_START_PERSISTENCE_DURATION,
+        [Type("UINT1")]
         STD_LOCAL_EV_PRE_START_USE_REF,
+        [Type("REAL4")]
         STD_LOCAL_EV_PRE_START_MAX_TRESH,
+        [Type("REAL4")]
         STD_LOCAL_EV_PRE_START_MIN_TRESH,
+        [Type("UINT1")]
         STD_LOCAL_EV_PRE_START_MIN_EQUALITY,
+        [Type("UINT1")]
         STD_LOCAL_EV_PRE_START_MAX_EQUALITY,
+        [Type("UINT1")]
         STD_LOCAL_EV_PRE_START_LOGIC_TYPE,
+        [Type("INT8")]
         STD_LOCAL_EV_PRE_START_MINIMUM_DURATION,
+        [Type("VREAL4")]
         STD_LOCAL_IEE5519_RANGE_THRESHOLDS,
+        [Type("VREAL4")]
         STD_LOCAL_IEE5519_NOMINAL_THRESHOLDS,
+        [Type("VREAL4")]
         STD_LOCAL_IEE5519_DURATION_THRESHOLDS,
         FeederTopologyType,
+        [Type("PQZTIME")]
         TimeMsSource,
+        [Type("BOOL")]
         FetchFilesOnDemandOnly,
         EnableEvaluation,
         CtPrimaryCurrent,
@@ -2609,340 +3340,662 @@ namespace FENROBEX.Data.Configurations.Enums
         ChannelState,
         GlobalFeederType,
         ChannelFeederType,
+        [Type("BOOL")]
         BinaryRealTime,
+        [Type("PQZTIME")]
         CoverageStartTime,
+        [Type("PQZTIME")]
         CoverageEndTime,
+        [Type("BOOL")]
         Configure_AngleABAugmentsModeAlign,
+        [Type("BOOL")]
         SupportPTAndCT,
+        [Type("REAL8")]
         FetchingInstantDataIntervalLength,
+        [Type("BOOL")]
         IsRemoteEventReceivingAvailable,
+        [Type("UINT1")]
         USER_EVENTS_IEEE519_IND_OPT_LOAD_CUR_INTERVAL,
+        [Type("REAL4")]
         USER_EVENTS_IEEE519_IND_OPT_ISC,
+        [Type("REAL8")]
         USER_EVENTS_IEEE519_IND_OPT_VOLTAGE_LEVEL,
+        [Type("INT4")]
         USER_EVENTS_IEEE519_IND_OPT_NUM_OF_PULSES_PCC,
+        [Type("REAL4")]
         USER_EVENTS_IEEE519_IND_OPT_EVEN_HARM_MULT_FACTOR,
+        [Type("PQZTIME")]
         CALC_CURRENT_DATA_SAMPLE_TIME_TICKS,
+        [Type("VSTRING")]
         PARAMS_TO_HANDLE_IN_BASE_DATA,
         StandardNominalVoltageValueIdentification_720,
         NominalFrequency_281,
+        [Type("STRING")]
         PATH_TO_FILE,
+        [Type("STRING")]
         Transient_Additional,
         Phase,
+        [Type("UINT4")]
         FeederNumber,
+        [Type("UINT4")]
         NetworkNumber,
+        [Type("BOOL")]
         EV_AGG_EVENT_CREATED,
+        [Type("STRING")]
         EV_DESC,
+        [Type("STRING")]
         EV_BASE_FILE_PATH,
+        [Type("STRING")]
         EV_S_FILE_PATH,
+        [Type("VUINT4")]
         CLCT_ACTIVE_EV_CONFIG_IDS,
+        [Type("STRING")]
         EV_FILE_PATH,
+        [Type("STRING")]
         EV_Z_FILE_PATH,
+        [Type("UINT1")]
         EV_AGG_EVENT_CLASS,
+        [Type("UINT4")]
         EV_AGG_CONFIGURATION_ID,
+        [Type("UINT1")]
         EV_AGG_RECORDING_EVENT,
+        [Type("UINT1")]
         EV_AGG_IS_SYSTEM_EVENT,
+        [Type("VUINT4")]
         SELECTED_EVENT_CONF_TO_CALCULATE,
+        [Type("VSTRING")]
         DESCRIPTION,
         AGGREGATION_TIME_WINDOW,
+        [Type("VUINT4")]
         EVENT_CONFIGURATION_DETECTED_ON_FENROBEX_SERVER,
+        [Type("STRING")]
         DataFetchTypeCR411x5x,
+        [Type("STRING")]
         DataFetchTypeCR45xx6x,
+        [Type("BOOL")]
         IsCR45XX6XSelected,
+        [Type("STRING")]
         Address,
+        [Type("BOOL")]
         UseFTP_KeepAliveProperty,
+        [Type("STRING")]
         CompType,
+        [Type("STRING")]
         RootFolder,
+        [Type("STRING")]
         PortNo,
+        [Type("STRING")]
         FTPPassword,
+        [Type("BOOL")]
         PasiveModeFTP,
+        [Type("STRING")]
         UA_CONFIGURATION_FTPHost,
+        [Type("STRING")]
         UA_CONFIGURATION_FtpHost_PBParam,
+        [Type("STRING")]
         UA_CONFIGURATION_FTPPort,
+        [Type("STRING")]
         UA_CONFIGURATION_FtpPort_PBParam,
+        [Type("STRING")]
         UA_CONFIGURATION_FTPDirectory,
+        [Type("STRING")]
         UA_CONFIGURATION_FTPUsername,
+        [Type("STRING")]
         UA_CONFIGURATION_FTPUsername_PBParam,
+        [Type("STRING")]
         UA_CONFIGURATION_FTPPassword,
+        [Type("STRING")]
         UA_CONFIGURATION_FtpPassword_PBParam,
+        [Type("STRING")]
         UA_CONFIGURATION_FetcherConnection_Ftp_Password,
+        [Type("STRING")]
         UA_CONFIGURATION_FetcherConnection_Ftp_Username,
+        [Type("STRING")]
         UA_CONFIGURATION_UNIT_NAME,
+        [Type("STRING")]
         UA_CONFIGURATION_UNIT_TYPE,
+        [Type("BOOL")]
         UA_CONFIGURATION_INVERT_FETCH_PASSIVE,
+        [Type("BOOL")]
         UA_CONFIGURATION_ENABLE_SFTP_UNCOMPRESSED,
+        [Type("STRING")]
         UA_CONFIGURATION_FILE_AND_FOLDER_DATA_PBParam,
+        [Type("BOOL")]
         UA_CONFIGURATION_ALL_DIR_LIST_SENT_PBParam,
+        [Type("STRING")]
         DeviceFileStorageLocation,
+        [Type("VSTRING")]
         DeviceFileListAccept,
+        [Type("STRING")]
         UnitFileFetcher_ListOfFiles,
+        [Type("STRING")]
         UDO_ListOfFiles_Path,
+        [Type("UINT4")]
         RequestForBinaryFiles_LoadingOffset,
+        [Type("BOOL")]
         UnitFileFetcher_UseGSMCore,
+        [Type("PQZTIME")]
         UnitFileFetcher_AccessStartUTCTime,
+        [Type("PQZTIME")]
         UnitFileFetcher_AccessStopUTCTime,
+        [Type("STRING")]
         UnitFileFetcher_Password,
+        [Type("STRING")]
         NetworkAddress_IP,
+        [Type("STRING")]
         NetworkAddress_IPPort,
+        [Type("STRING")]
         DeviceFileFetcher_FileStorageLocation,
+        [Type("BOOL")]
         DeviceFileFetcher_IncludeSubDirectories,
+        [Type("PQZTIME")]
         DeviceFileFetcher_FileAcceptanceWindowStart,
+        [Type("PQZTIME")]
         DeviceFileFetcher_FileAcceptanceWindowEnd,
+        [Type("STRING")]
         UDO_LoginCredentials_Username,
+        [Type("STRING")]
         UDO_LoginCredentials_Password,
+        [Type("STRING")]
         DeviceIPAddress,
+        [Type("STRING")]
         DeviceServicePort,
+        [Type("STRING")]
         CommunicationFtpUser,
+        [Type("STRING")]
         CommunicationFtpPass,
+        [Type("VSTRING")]
         LisDeviceCompatibleExtensions,
+        [Type("BOOL")]
         EnablePQZStructure,
+        [Type("BOOL")]
         NotificationFileFetching,
+        [Type("UINT1")]
         RecordFileFormat,
+        [Type("BOOL")]
         UseGatewayFileFetching,
+        [Type("BOOL")]
         IsFolderScanned,
+        [Type("STRING")]
         DeviceDirectoryPath,
+        [Type("BOOL")]
         ScanFilesOnly,
+        [Type("BOOL")]
         EnableTimeFilter,
+        [Type("PQZTIME")]
         TimeFilterStartTime,
+        [Type("PQZTIME")]
         TimeFilterEndTime,
+        [Type("STRING")]
         TimeZoneId,
+        [Type("STRING")]
         FilesCollection,
+        [Type("UINT4")]
         PageIndex,
+        [Type("STRING")]
         DeviceSerialNumber,
+        [Type("STRING")]
         DeviceMacAddress,
+        [Type("BOOL")]
         EnableFetching,
+        [Type("BOOL")]
         UseKeepAliveWithServer,
+        [Type("STRING")]
         IntervalTypeOrder,
+        [Type("BOOL")]
         DELETE_OLD_FILES_FROM_START_IN_DOWNLOADING_REQUIRED,
+        [Type("BOOL")]
         FILE_FETCH_TURN_DISABLE_ON_LIMIT,
+        [Type("BOOL")]
         USING_TIME_LIMIT_FETCHING,
+        [Type("INT4")]
         MAX_NUMBER_OF_FILES_TO_DOWNLOAD_CONFIG,
+        [Type("REAL8")]
         MAX_DOWNLOADING_DURATION_CONFIG,
+        [Type("STRING")]
         Host,
+        [Type("STRING")]
         Port,
+        [Type("STRING")]
         RemoteFilesPath,
+        [Type("BOOL")]
         DELETE_ORIGINAL_FILE,
+        [Type("BOOL")]
         X_OW_LEVEL_REMOTE_FILE_IMPROVE,
+        [Type("BOOL")]
         FILE_FETCHER_ENABLED,
+        [Type("STRING")]
         FTP_MACRO_HEADER,
+        [Type("STRING")]
         GIVEN_FILE_NAME,
+        [Type("STRING")]
         USERNAME_CONFIG,
+        [Type("STRING")]
         PASSWORD_CONFIG,
+        [Type("STRING")]
         TARGET_FILE_NAME,
+        [Type("INT4")]
         NUMBER_OF_BYTES_IN_MACRO,
+        [Type("PQZTIME")]
         START_TIME_LIMIT_FETCHING,
+        [Type("PQZTIME")]
         END_TIME_LIMIT_FETCHING,
+        [Type("STRING")]
         STD_RESULT_EXPORT_DEFAULT_DIR_PATH,
+        [Type("STRING")]
         STD_PQZ_FILE_FULL_PATH_LIST,
+        [Type("BOOL")]
         STD_GET_ALL_RECORDS,
+        [Type("STRING")]
         STD_PQZ_FILE_FULL_PATH,
+        [Type("INT8")]
         STD_PQZ_FILE_DOWNLOAD_OFFSET,
+        [Type("INT8")]
         STD_PQZ_FILE_LENGTH,
+        [Type("VINT1")]
         STD_RESPONSE_BYTE_LIST_CONTAINER,
+        [Type("STRING")]
         STD_PQZ_FILE_LAST_MODIFIED_TIME,
+        [Type("STRING")]
         IP_UNIT,
+        [Type("STRING")]
         DefaultFetchingMethod,
+        [Type("STRING")]
         FetchingMethod,
+        [Type("BOOL")]
         UsePassive,
+        [Type("BOOL")]
         Default_ValidateFetchingMethod,
+        [Type("STRING")]
         UnitGuid,
+        [Type("BOOL")]
         ValidateCertificate,
+        [Type("VUINT4")]
         DetectedEvents,
+        [Type("VUINT4")]
         CalculatedEvents,
+        [Type("STRING")]
         FileProcessPushFileName,
+        [Type("INT8")]
         FileProcessPushFileOffset,
+        [Type("INT8")]
         FileProcessPushFileLength,
+        [Type("STRING")]
         FileProcessPushFileHash,
+        [Type("UINT1")]
         FileProcessPushFileDeleteOnTheFly,
+        [Type("VINT1")]
         FileProcessPushFileContent,
+        [Type("VSTRING")]
         EventsParameters,
+        [Type("BOOL")]
         SaveFileInComponentExist,
+        [Type("BOOL")]
         FilenameToPositionEnabled,
+        [Type("STRING")]
         PQZProtocolFileTemp,
+        [Type("STRING")]
         TempFolder,
+        [Type("STRING")]
         ComponentGuid,
+        [Type("STRING")]
         TimeZoneStr,
+        [Type("BOOL")]
         UseFullFileNameInQuestureTable,
+        [Type("BOOL")]
         DstDataExist,
+        [Type("BOOL")]
         IsCustomFormat,
+        [Type("STRING")]
         ComtradeTimeQualityCapture,
+        [Type("INT8")]
         FileProcessFileSizeOffset,
+        [Type("UINT1")]
         IL_TYPE,
+        [Type("BOOL")]
         EventsCalcEnabled,
+        [Type("UINT1")]
         ComplianceMonitoringEnabled,
+        [Type("BOOL")]
         RecalcHistoricalDataMonitorEvent,
+        [Type("BOOL")]
         EventDetectionEnable,
+        [Type("UINT1")]
         ContractTypeEnable,
+        [Type("REAL4")]
         MAXIMUM_DEMAND_LOAD_FOR_HARMONIC_CALC_UA,
+        [Type("REAL4")]
         CATEGORY_IEEE519_IL_ALL,
+        [Type("INT4")]
         ILISC_RATIO_WITH_THREE_PHASES,
+        [Type("BOOL")]
         USER_INPUT_FOR_OVERRIDE_ISC,
+        [Type("UINT1")]
         IL_CALC_TYPE_FOR_ISC,
+        [Type("REAL4")]
         ILOAD_USED_FOR_ISC_OF_HARMONIC_CALC_UA,
+        [Type("VUINT4")]
         SERVER_STAT_ENMX_INCLUDE_SOURCES,
+        [Type("VUINT4")]
         SERVER_STAT_NO_ENET_EVENTS_INCLUDE_SOURCES,
+        [Type("BOOL")]
         AutoFetchEnabledForComponent,
+        [Type("UINT1")]
         FlowControl,
+        [Type("INT4")]
         Parity,
+        [Type("STRING")]
         PortName,
+        [Type("INT4")]
         BaudRate,
+        [Type("INT4")]
         DataBits,
+        [Type("REAL8")]
         StopBits,
+        [Type("INT4")]
         MemoryLocation,
+        [Type("STRING")]
         PhoneNumber,
+        [Type("BOOL")]
         SendAttachmentsInMail,
+        [Type("STRING")]
         NotificationEmailAddress,
+        [Type("STRING")]
         SMTPServerName,
+        [Type("INT4")]
         SMTPServerPort,
+        [Type("BOOL")]
         EnableSSLForMail,
+        [Type("STRING")]
         SenderEmailUsername,
+        [Type("STRING")]
         SenderEmailPassword,
+        [Type("STRING")]
         recipientOfEmail,
+        [Type("VUINT4")]
         MeasurementsTopology140kV_USP_MeasurementOutCommaSeparated,
+        [Type("VUINT4")]
         MeasurementWtg_HV_MeasurementOutCommaSeparated,
+        [Type("INT8")]
         EVENT_ID,
+        [Type("UINT1")]
         EVENT_STATUS,
+        [Type("STRING")]
         EVENT_ATTACHMENT,
+        [Type("STRING")]
         EVENT_DESCRIPTION,
+        [Type("STRING")]
         EVENT_CLASSIFICATION,
+        [Type("VSTRING")]
         DETECTED_EVENTS_TABLE_EVENT_CONFIG_ID_AND_NAME,
+        [Type("VINT8")]
         DETECTED_EVENTS_TABLE_EVENT_CONFIG_ID,
+        [Type("BOOL")]
         EVENT_MASK,
+        [Type("STRING")]
         EVENT_XML,
+        [Type("STRING")]
         EventsSubscriberKey,
+        [Type("BOOL")]
         OnlyNewEvents,
+        [Type("BOOL")]
         WithWaveForms,
+        [Type("INT4")]
         EventClass,
+        [Type("STRING")]
         MapProviderName,
+        [Type("BOOL")]
         VirtualServerMapProvider,
+        [Type("STRING")]
         RequestID,
+        [Type("VSTRING")]
         UsersGuidsToRemove,
+        [Type("VSTRING")]
         UsernamesOfFaildToremove,
+        [Type("VSTRING")]
         GroupsGuidsToRemove,
+        [Type("VSTRING")]
         GroupsGuidsOfFaildToRemove,
+        [Type("PQZTIME")]
         GetSupportedParametersStartDateTime,
+        [Type("PQZTIME")]
         GetSupportedParametersEndDateTime,
+        [Type("INT8")]
         ExternalDevicesOffset,
+        [Type("VSTRING")]
         SupergroupParametersNames,
+        [Type("STRING")]
         GetAllSupportedParametersXmlResponseKey,
+        [Type("STRING")]
         GetAllSupportedEventsParametersXmlResponseKey,
+        [Type("STRING")]
         GetCustomParametersXmlResponseKey,
+        [Type("VSTRING")]
         FENROBEXArrangementOfMeasurementParameter,
+        [Type("STRING")]
         StreamConvertToString,
+        [Type("STRING")]
         MeasurementParametersOfUnit,
+        [Type("BOOL")]
         IsReportEnable,
+        [Type("VINT1")]
         ListOfFileCompressedTypePriority,
+        [Type("UINT1")]
         CommunicationProtocol,
+        [Type("BOOL")]
         IsHotLineVoltageExist,
+        [Type("STRING")]
         ModelCode,
+        [Type("PQZTIME")]
         FeaturesList,
+        [Type("PQZTIME")]
         RecordsList,
+        [Type("VUINT4")]
         ChannelsIDs,
+        [Type("INT8")]
         FILE_SOURCE_OFFSET,
+        [Type("INT8")]
         FILE_FRAGMENT_SIZE,
+        [Type("STRING")]
         FILE_CHECKSUM,
+        [Type("VINT1")]
         FILE_FRAGMENT,
+        [Type("VSTRING")]
         FILE_SOURCE_LIST,
+        [Type("BOOL")]
         FENROBEX_CONFIG_IS_BLACK_LIST,
+        [Type("BOOL")]
         FENROBEX_CONFIG_FETCHING_HISTORICAL_DATA_ENABLED,
+        [Type("BOOL")]
         FENROBEX_CONFIG_BINARY_DATA_FETCH_ENABLED,
+        [Type("BOOL")]
         FENROBEX_CONFIG_USE_COMPONENT_FILES_PROCESSING_ING,
+        [Type("REAL8")]
         STD_RES_VALUE,
+        [Type("UINT8")]
         FENROBEX_CONFIG_COMPONENT_BACKUP_FOLDER_QUOTA_MB,
+        [Type("REAL4")]
         ELECTRICAL_CHANNEL_VMIN,
         ELECTRICAL_CHANNEL_VMAX,
         ELECTRICAL_CHANNEL_IMIN,
         ELECTRICAL_CHANNEL_IMAX,
         ELECTRICAL_CHANNEL_ANALOG_TENTH_STEP_COUNT,
+        [Type("UINT1")]
         ELECTRICAL_CHANNEL_TYPE,
+        [Type("REAL4")]
         ELECTRICAL_CHANNEL_CLIB_MUL,
+        [Type("REAL4")]
         ELECTRICAL_CHANNEL_CLIB_PLUS,
+        [Type("REAL4")]
         CHANNEL_SECOND_CLIB_MUL,
+        [Type("REAL4")]
         CHANNEL_SECOND_CLIB_PLUS,
+        [Type("INT8")]
         MISC_HISTORY_OR_HOUR_SHIFT_FROM_TIME_TAG,
         ELECTRICAL_NOMINAL_FREQUENCY,
+        [Type("BOOL")]
         FENROBEX_CONFIG_FETCH_ON_RECALC,
+        [Type("BOOL")]
         FENROBEX_CONFIG_IS_RECALC_EVENT,
+        [Type("BOOL")]
         CLIENT_DATA_CHECK_DATA_FLAG_ON_FETCH,
+        [Type("VSTRING")]
         FENROBEX_CONFIG_PARAMETER_GROUP_TO_RECALCULATE,
+        [Type("VSTRING")]
         CLIENT_DATA_REFETCH_PARAMETERS,
+        [Type("VSTRING")]
         FENROBEX_CONFIG_PARAMTERS_TO_NONE_AND_DELETE,
+        [Type("VUINT4")]
         FENROBEX_CONFIG_EVENTS_TO_RECALCULATE,
+        [Type("VSTRING")]
         FENROBEX_CONFIG_COMPLIANCE_TO_RECALCULATE,
+        [Type("BOOL")]
         GENERAL_USE_LOCAL_OS_TIME_ZONE,
+        [Type("STRING")]
         GENERAL_COMPONENT_TIMEZONE_STRING,
+        [Type("STRING")]
         CHANNEL_MODULE_DEVICE_SERIAL,
+        [Type("UINT1")]
         GENERAL_COMPONENT_TYPE,
+        [Type("REAL8")]
         FENROBEX_CONFIG_DB_SIZE_IN_USE_INMB,
+        [Type("REAL8")]
         FENROBEX_CONFIG_LIMIT_DB_SIZE_INMB,
+        [Type("INT4")]
         DB_LICENSE_DURATION_MONTHS,
+        [Type("UINT1")]
         ELECTRICAL_CHANNEL_TAG,
         MISC_VOLTAGE_FULL_WAVE,
+        [Type("STRING")]
         IncomingFilePathList,
+        [Type("INT8")]
         OffsetLocation,
+        [Type("INT4")]
         NumberOfBytesToRead,
+        [Type("UINT4")]
         EventID,
+        [Type("VINT1")]
         SelectedData,
+        [Type("STRING")]
         FileMD5Hash,
+        [Type("STRING")]
         HttpsServerCertificate,
+        [Type("STRING")]
         SFTPServerCertificate,
+        [Type("VINT1")]
         IncomingFile,
+        [Type("INT8")]
         InvestigationTimePan,
+        [Type("STRING")]
         UnitName,
+        [Type("STRING")]
         UserSessionID,
+        [Type("PQZTIME")]
         BinaryDataStartTime,
+        [Type("PQZTIME")]
         BinaryDataEndTime,
+        [Type("VSTRING")]
         HasLoad,
+        [Type("STRING")]
         SupportedEventTypes,
+        [Type("STRING")]
         VSupported,
+        [Type("STRING")]
         ServerURL,
+        [Type("STRING")]
         HTTPPort,
+        [Type("STRING")]
         DataTransferMethod,
+        [Type("VSTRING")]
         DevicePathList,
+        [Type("BOOL")]
         DataFetcherEnable,
         RemoteNetwokFeederNominal,
+        [Type("UINT1")]
         ChannelTag,
+        [Type("INT8")]
         TimeShift,
+        [Type("PQZTIME")]
         Start_Time,
+        [Type("PQZTIME")]
         End_Time,
+        [Type("STRING")]
         Compliance_Task_Name,
+        [Type("UINT4")]
         Measure_Point_ID,
+        [Type("REAL8")]
         Compliance_ParameterForFull_VoltageRange,
+        [Type("UINT1")]
         Compliance_ParameterForFull_MinimalVoltage,
+        [Type("BOOL")]
         Extend_Search,
         Compliance_Task_Text_Data,
+        [Type("VSTRING")]
         Compliance_Return_Standard_Summary,
+        [Type("STRING")]
         Compliance_Client_PER_Info,
+        [Type("STRING")]
         Compliance_Client_Version_Info,
+        [Type("VUINT4")]
         Compliance_Return_Standard_Event_Class_Mapping,
+        [Type("BOOL")]
         Compliance_Decode_Investigation,
+        [Type("VSTRING")]
         Compliance_Return_Transient_Summary,
+        [Type("VINT8")]
         Compliance_Invalid_Start_Time,
+        [Type("VINT8")]
         Compliance_Invalid_End_Time,
+        [Type("BOOL")]
         Is_Byte_Stream_Task,
+        [Type("STRING")]
         Compliance_Return_Standard_Client_Name_Version,
+        [Type("STRING")]
         Compliance_Return_Standard_Client_Type,
+        [Type("STRING")]
         Compliance_Source_ID,
+        [Type("STRING")]
         Compliance_Task,
+        [Type("PQZTIME")]
         Compliance_Valid_Start_Time,
+        [Type("PQZTIME")]
         Compliance_Valid_End_Time,
+        [Type("UINT4")]
         Compliance_Source_Measure_Point_ID,
+        [Type("PQZTIME")]
         HISTORY_START_TIME,
+        [Type("PQZTIME")]
         HISTORY_END_TIME,
+        [Type("REAL8")]
         AVAILABLE_DATA_PERCENTAGE,
+        [Type("UINT1")]
         CHANNEL_TOPOLOGY,
+        [Type("REAL8")]
         NOMINAL_VOLTAGE,
         IS_CHANNEL_ON,
+        [Type("STRING")]
         COMPLIANCE_METHODNAME,
+        [Type("STRING")]
         COMPLIANCE_DEFINITIONDETAIL,
+        [Type("STRING")]
         COMPLIANCE_DEFINITIONPRM_DESC_MAP,
+        [Type("INT8")]
         COMPLIANCE_TIME_RANGE,
+        [Type("PQZTIME")]
         STARTING_PERIOD,
+        [Type("PQZTIME")]
         ENDING_PERIOD,
+        [Type("UINT4")]
         FEEDER_ID,
+        [Type("STRING")]
         COMPLIANCE_CHAPTERS_AND_CODES,
+        [Type("STRING")]
         COMPLIANCE_EVENT_DEFINITION,
+        [Type("UINT4")]
         COMPLIANCE_NEW_EVENT_ID,
+        [Type("BOOL")]
         IsDataFetchingEnable,
+        [Type("BOOL")]
         IsFileFetchingEnable,
         IaskPormanctlyCurrentData,
         IsEnableCalculation,
@@ -2955,83 +4008,138 @@ namespace FENROBEX.Data.Configurations.Enums
         ICProtoclDisplayName,
         IUnitType,
         IsLastCalibrationEnable,
+        [Type("VSTRING")]
         NExternalDataComplianceMethods,
+        [Type("STRING")]
         NCalcDataTimeout,
         KfactorsEachHarmonicOrder,
+        [Type("REAL8")]
         ICableLoss,
         CPasswordAccessToSetting,
         CPasswordAccessRemote,
         CDataUploadPassWord,
+        [Type("STRING")]
         CHostPort,
         CPasswordServicePQBox,
         ProxyPassword,
         PasswordPQBoxTransferFileToUpdateMBOX,
         CPasswordServicePQView,
+        [Type("STRING")]
         SCommandGetSettingsHostPort,
         SenderPassword,
         CTransferFilesProxyPassword,
         CSftpPQWebBoxProxyPassword,
         CGatewayDataFetch,
         MQTTPassword,
+        [Type("STRING")]
         CHostAddress,
+        [Type("BOOL")]
         BGetSettingSelfData,
+        [Type("STRING")]
         SCommandGetSettingsHostAddress,
+        [Type("STRING")]
         CRemoteComponentIdAndServerID,
+        [Type("STRING")]
         AddEventConfigurationFileName,
+        [Type("STRING")]
         AddEventConfigurationCategoryNameOfMessagePopUp,
+        [Type("PQZTIME")]
         StartTime,
+        [Type("PQZTIME")]
         EndTime,
+        [Type("UINT4")]
         FeederId,
+        [Type("REAL8")]
         NetworkNominal,
+        [Type("BOOL")]
         ScanFilesIsFinished,
+        [Type("PQZTIME")]
         DATA_FETCHER_RECALCULATE_START_TIME,
+        [Type("PQZTIME")]
         DATA_FETCHER_RECALCULATE_END_TIME,
+        [Type("BOOL")]
         DATA_FETCHER_RECALCULATE_IS_RESOLUTION_1,
+        [Type("BOOL")]
         DATA_FETCHER_RECALCULATE_IS_EVENTS,
+        [Type("BOOL")]
         DATA_FETCHER_RECALCULATE_IS_COMPLIANCE,
+        [Type("BOOL")]
         IS_RECALCULATING,
+        [Type("BOOL")]
         SERIAL_NUMBER_IS_LICENSED,
+        [Type("UINT1")]
         PERMISSION_LEVEL_TO_GET,
+        [Type("STRING")]
         TAG_MAP,
+        [Type("STRING")]
         FETCH_PQ_CONFIG_FOLDER_PATH,
+        [Type("STRING")]
         SYNC_PARAMETERS_RESOLUTIONS,
+        [Type("BOOL")]
         IS_SYNC_CALCULATE_FROM_HOUR_RESOLUTION,
+        [Type("STRING")]
         DATABASE_TYPE_NAME,
+        [Type("STRING")]
         SERIAL_NUMBER_DATABASEIP,
+        [Type("BOOL")]
         SERIAL_NUMBER_DB_ISENCRYPTED,
+        [Type("STRING")]
         SERIAL_NUMBER_DB_ADMIN_OPERATOR_USERNAME,
+        [Type("STRING")]
         SERIAL_NUMBER_DB_ADMIN_OPERATOR_PASSWORD,
+        [Type("BOOL")]
         IN_CREATE_DB_TEST_SCRIPT_TASK_SCHEDULER_IS_ADMIN,
+        [Type("BOOL")]
         FORCE_CREATE_FAIL_OBJECTS,
+        [Type("BOOL")]
         FORCE_CREATE_UPGRADE_SCRIPTS_OBJECTS,
+        [Type("STRING")]
         OPERATION_UPGRADE_DB_COMPONENT_GUID,
+        [Type("BOOL")]
         IS_DATA_FETECH_ENABLED,
+        [Type("BOOL")]
         IS_SEND_PARAMETERS_TO_CS_ENABLED,
         SECURITY_VPN_CONNECTION_PASSWORD,
         SECURITY_VPN_CONNECTION_ACCOUNT_PASSWORD,
         SECURITY_FTP_CONNECTION_PASSWORD,
         SECURITY_FTP_CONNECTION_ACCOUNT_PASSWORD,
         COM_IS_VOLTAGE_LEVEL_NEEDED,
+        [Type("STRING")]
         COM_DESTINATION_CONFIGURATION_MODULES,
+        [Type("STRING")]
         DEVICE_SERIAL_NUMBER,
         COM_INPUT_CHANNELS_NOMINAL_VALUES,
         REPORT_PRM_STATUS_TYPE,
         REPORT_DISABLED_PRMS_LIST,
         COM_IS_BACKUP_FILE,
         SYSTEM_INTERVAL_RECONNECT_ON_FAIL,
+        [Type("STRING")]
         ParameterOfUnit,
+        [Type("STRING")]
         DeviceModel,
+        [Type("STRING")]
         DeviceCurrentMode,
+        [Type("UINT1")]
         DataAndConfigurationReset,
+        [Type("STRING")]
         SheetName,
+        [Type("STRING")]
         TOUProfileName,
+        [Type("PQZTIME")]
         START_TIME,
+        [Type("PQZTIME")]
         END_TIME,
+        [Type("BOOL")]
         IS_HISTORICAL,
+        [Type("REAL8")]
         DATA_AVALABILITY,
+        [Type("PQZTIME")]
         End_Time_Historical_Data,
+        [Type("PQZTIME")]
         End_Time_Binary_Data,
+        [Type("INT8")]
         AVAILABLE_TIME_IN_Second,
+        [Type("INT8")]
         TIME,
         TRANSFER_DATA_STATUS,
         AVERAGE_DOWNLOAD_PER_SECOND,
@@ -3042,9 +4150,11 @@ namespace FENROBEX.Data.Configurations.Enums
         DB_SIZE_IN_USE_MB,
         DB_LIMIT_SIZE_MB,
         DB_DEFINED_SIZE_LIMIT_MB,
+        [Type("BOOL")]
         IS_DB_USER_PASSWORD_ENCRYPTED,
         LICENSE_DATA_DURATION_LIMIT_MONTHS,
         BINARY_DATA_START_TIME,
+        [Type("INT8")]
         IS_FILE_TIME_UTC_MANUAL_MINUTES,
         BINARY_DATA_END_TIME,
         HISTORICAL_START_TIME,
@@ -3072,131 +4182,243 @@ namespace FENROBEX.Data.Configurations.Enums
         VOLTAGE_CHANNELS,
         CURRENT_CHANNELS,
         ENABLED_VIRTUAL_CHANNELS,
+        [Type("UINT1")]
         REPORT_PARAMETERS_STATUS_TYPE,
         REPORT_DISABLED_PARAMETERS_LIST,
         SFTP_USER_NAME,
         SFTP_PASSWORD,
         IS_SUPPORT_INSTANT_PARAMS,
+        [Type("STRING")]
         AddOnFileName,
+        [Type("INT8")]
         AddOnFileLocationPosition,
+        [Type("INT8")]
         AddOnFileLength,
+        [Type("STRING")]
         AddOnFileUploadJobID,
+        [Type("VINT1")]
         AddOnByteArray,
+        [Type("VSTRING")]
         AddOnJobIDs,
+        [Type("STRING")]
         PhysicalDeviceType,
         DeviceFeederMap_Serial_Numbers,
         DeviceFeederMapPageNo,
         DeviceFeederMapMaxNoOfRecords,
         DeviceFeederMapReportType,
+        [Type("STRING")]
         PQ_ELECTRIC_DIAGRAM_UNIQUE_ID,
+        [Type("STRING")]
         PQ_ELECTRIC_DIAGRAM_NAME,
+        [Type("STRING")]
         PQ_ELECTRIC_DIAGRAM_TYPE,
+        [Type("INT8")]
         LENGTH,
+        [Type("INT8")]
         OFFSET,
+        [Type("VINT1")]
         ELECTRIC_DIAGRAM_DATA,
+        [Type("VSTRING")]
         PQ_ELECTRIC_DIAGRAM_LIST,
+        [Type("STRING")]
         ELECTRIC_DIAGRAM_UNIQUE_ID,
+        [Type("VSTRING")]
         ELECTRIC_DIAGRAM_LIST,
+        [Type("VSTRING")]
         ParameterList,
+        [Type("STRING")]
         Session,
+        [Type("BOOL")]
         StopGetRealTimeData,
+        [Type("BOOL")]
         FREQUENCY_EXISTS,
+        [Type("STRING")]
         DEBUG_OPERATION_TYPE,
+        [Type("VSTRING")]
         BOOLEAN_RESULTS,
+        [Type("VSTRING")]
         STRING_RESULTS,
+        [Type("STRING")]
         GatwaySupportPhasorAngle,
         UserType,
+        [Type("VSTRING")]
         OriginalParameterList,
+        [Type("BOOL")]
         IsMeasurementRealTime,
+        [Type("STRING")]
         InstanceName,
+        [Type("BOOL")]
         IsFillHistoricalDataTimeGap,
+        [Type("INT8")]
         MaxDistanceBetweenSingleValuesDataInSec,
+        [Type("STRING")]
         OUTPUT_GETINTERVALLISTFORPARAMLIST,
+        [Type("VSTRING")]
         INPUT_GETPARAMLISTFORINTERVAL,
+        [Type("STRING")]
         OUTPUT_GETPARAMLISTFORINTERVAL,
+        [Type("UINT1")]
         ComponentStatus,
+        [Type("STRING")]
         SoftwareVersion,
+        [Type("STRING")]
         SerialNumber,
         LocationDescription,
+        [Type("INT4")]
         CpuUsage,
+        [Type("REAL8")]
         MemoryUsage,
+        [Type("UINT1")]
         DevicesType,
+        [Type("BOOL")]
         DoBackupFiles,
+        [Type("BOOL")]
         DoesDeviceSupportFileListing,
+        [Type("STRING")]
         LastVersionUpdatedFrom,
+        [Type("BOOL")]
         ConnectDeviceOnStartup,
+        [Type("BOOL")]
         ConnectFileFetchingDeviceOnStartup,
+        [Type("STRING")]
         UnitTypeName,
+        [Type("BOOL")]
         IsFileProcessEnable,
+        [Type("VSTRING")]
         Convert2PQDIFLastLoadedFile,
+        [Type("BOOL")]
         SyncConfigurationsToUnit,
+        [Type("VSTRING")]
         EventEventResources,
+        [Type("BOOL")]
         FileLock,
+        [Type("BOOL")]
         IsInBlackList,
+        [Type("STRING")]
         MasterAdminPassword,
+        [Type("STRING")]
         StringParameter0,
+        [Type("BOOL")]
         DeleteDBWithComponent,
+        [Type("UINT1")]
         Uint8Value0,
+        [Type("INT8")]
         Int64Value0,
+        [Type("UINT1")]
         Uint8Value1,
+        [Type("STRING")]
         SmallStringValue0,
+        [Type("STRING")]
         MediumStringValue0,
+        [Type("STRING")]
         StringParameter1,
+        [Type("STRING")]
         StringParameter2,
+        [Type("BOOL")]
         IsPQEventsParameter,
+        [Type("BOOL")]
         IsSystemEventsParameter,
+        [Type("INT4")]
         Int32Value0,
+        [Type("BOOL")]
         KeepAlive,
+        [Type("STRING")]
         EventsSystemWizardPassword,
+        [Type("STRING")]
         LoginPassword,
+        [Type("STRING")]
         ProviderInterfaceMachineInternetAddress,
+        [Type("STRING")]
         ProviderInterfaceMachineName,
+        [Type("STRING")]
         ServerSessionIDResult,
+        [Type("BOOL")]
         DataBaseExist,
+        [Type("STRING")]
         AdminUserName,
+        [Type("STRING")]
         AdminPassword,
+        [Type("STRING")]
         TOU_FILE_SERVER_PATH,
+        [Type("STRING")]
         COMPTROLLER,
+        [Type("STRING")]
         TOU_FILE_NAME,
+        [Type("STRING")]
         COMTRADE_CFG_BUF,
+        [Type("STRING")]
         COMTRADE_DAT_BUF,
+        [Type("STRING")]
         PROTOCOL,
+        [Type("STRING")]
         GATEWAY_USERNAME,
+        [Type("BOOL")]
         AES_ENCRYPTED,
+        [Type("STRING")]
         FIRMWARE_VERSION,
+        [Type("STRING")]
         FETCH_TYPE,
         IP,
         MASK,
         GATEWAY,
         COMMUNICATION_PORT,
+        [Type("VSTRING")]
         TASK_GUIDS_COMPLIANCE,
+        [Type("VINT1")]
         UNIT_TYPE_MAP_ICON_BLOB,
+        [Type("STRING")]
         LicenseEditUserName,
+        [Type("STRING")]
         LicenseEditPassword,
+        [Type("BOOL")]
         IsLicenseMasterAdminPasswordCorrect,
+        [Type("STRING")]
         CS,
+        [Type("STRING")]
         FileLicensePath,
+        [Type("UINT1")]
         NewLicenseType,
+        [Type("UINT1")]
         OldLicenseType,
+        [Type("STRING")]
         DeactivateOldLicense,
+        [Type("BOOL")]
         IsDeleteLicense,
+        [Type("BOOL")]
         LicenseChangedToGreater,
+        [Type("BOOL")]
         CanEditLicense,
+        [Type("STRING")]
         RemoteServerIPAddress,
+        [Type("STRING")]
         VirtualServerGuid,
+        [Type("STRING")]
         WARNINGMessage,
+        [Type("STRING")]
         VirtualServerName,
+        [Type("VSTRING")]
         CertificatesThumbprint,
+        [Type("BOOL")]
         Backloader,
+        [Type("STRING")]
         Information,
+        [Type("STRING")]
         Certificate,
+        [Type("STRING")]
         GetExistingCompNotCon_Result,
+        [Type("STRING")]
         GetExistingServers_Result,
+        [Type("STRING")]
         DBConnections_Host_Address,
+        [Type("INT8")]
         DBConnections_Port,
+        [Type("INT8")]
         DBConnections_TimeoutSeconds,
+        [Type("STRING")]
         DBConnections_Name,
+        [Type("VINT1")]
         DBConnections_EncryptedPassword,
+        [Type("STRING")]
         Security_CryptoID,
         ParametersOfUnits,
         HistoricalDataCalc,
@@ -3218,17 +4440,24 @@ namespace FENROBEX.Data.Configurations.Enums
         IsComponentFinisedCalculationFirstTime,
         AllComponentParametersStr,
         SyncIntervals,
+        [Type("STRING")]
         MasterComponent,
         HistoricalDataCalcEnable,
         DataFetchMethodAllParametersList,
+        [Type("PQZTIME")]
         HistoricalEventRecalcStartTime,
+        [Type("PQZTIME")]
         HistoricalEventRecalcEndTime,
+        [Type("BOOL")]
         HistoricalEventRecalcResolution1,
+        [Type("BOOL")]
         HistoricalEventRecalcEventRecalc,
+        [Type("BOOL")]
         HistoricalEventRecalcCompliance,
         ChannelIndexCoeffA,
         ChannelIndexPhysChannelA,
         ChannelIndexComponentA,
+        [Type("BOOL")]
         DataExists_,
         ChannelIndexCoeffB,
         ChannelIndexPhysChannelB,
@@ -3239,36 +4468,66 @@ namespace FENROBEX.Data.Configurations.Enums
         ChannelIndexCoeffD,
         ChannelIndexPhysChannelD,
         ChannelIndexComponentD,
+        [Type("VINT8")]
         StartTimeList,
+        [Type("VINT8")]
         EndTimeList,
+        [Type("BOOL")]
         HistoricalRecalcAlsoParam,
+        [Type("BOOL")]
         HistoricalRecalcAlsoApp,
+        [Type("STRING")]
         ADD_ON_GUID,
+        [Type("INT4")]
         CHUNK_SIZE,
+        [Type("VINT1")]
         TASK_UI,
+        [Type("INT8")]
         DATA_FILE_LENGTH,
+        [Type("PQZTIME")]
         ASSIGNED_SESSION_LOG_TIME_START,
+        [Type("PQZTIME")]
         ASSIGNED_SESSION_LOG_TIME_END,
+        [Type("STRING")]
         CSA_TASKS_LIST,
+        [Type("PQZTIME")]
         TASK_NEXT_EXECUTIION_TIME,
+        [Type("PQZTIME")]
         TASK_TIME_TO_CANCEL,
+        [Type("BOOL")]
         TASK_IS_CONTINUOUS,
+        [Type("STRING")]
         ModuleGuid,
+        [Type("UINT1")]
         FetchStatus,
+        [Type("UINT1")]
         Flags,
+        [Type("BOOL")]
         IsFailedStatus,
+        [Type("STRING")]
         CommunicationStatus,
+        [Type("VSTRING")]
         FilePathList,
+        [Type("STRING")]
         DefaultConfigurationHeader,
+        [Type("STRING")]
         DeviceTypeList,
+        [Type("STRING")]
         ConfigurationHeader,
+        [Type("STRING")]
         AddOrEditTagCommand,
+        [Type("VSTRING")]
         UnitWizardConfigurationValues,
+        [Type("STRING")]
         UnitConfigurationValues,
         MeasurementSource,
+        [Type("UINT1")]
         MeterType,
+        [Type("UINT1")]
         InstrumentTransformerTag,
+        [Type("UINT4")]
         FeederForChannel,
+        [Type("UINT4")]
         NetworkForChannel,
         IsDevice,
         IsMasterAdmin,
@@ -3279,38 +4538,69 @@ namespace FENROBEX.Data.Configurations.Enums
         GroupIsAdmin,
         Users,
         ADDUsers,
+        [Type("STRING")]
         TaskPQZScript,
+        [Type("INT8")]
         DataChunkStartTimeOffset,
+        [Type("VSTRING")]
         PqscadaUserExternalGroups,
+        [Type("STRING")]
         PqscadaExternalGoupName,
+        [Type("VSTRING")]
         PqscadaGroupExternalUsers,
+        [Type("STRING")]
         ActiveDirectoryUserName,
+        [Type("STRING")]
         ActiveDirectoryPassword,
+        [Type("UINT1")]
         UserAuthenticationSource,
+        [Type("BOOL")]
         OpenSessionWhenAlreadyOpened,
+        [Type("BOOL")]
         IsPasswordEncrypted,
+        [Type("BOOL")]
         AllowSimultaneousUserSession,
+        [Type("INT8")]
         ThreadID,
+        [Type("BOOL")]
         STD_DELETE_FROM_CONFIG,
+        [Type("STRING")]
         STD_APPLIED_DEVICE_IP,
+        [Type("STRING")]
         WV_STD_GROUPNAME,
+        [Type("VSTRING")]
         WV_STD_GROUP_TASKS,
+        [Type("VSTRING")]
         NotDownloadedFiles,
+        [Type("STRING")]
         UnitIndicator,
         HeaderConfigurationsByUnitIndicator,
+        [Type("VSTRING")]
         UnitHeaderConfigurationsNames,
+        [Type("STRING")]
         UnitHeaderConfigurationName,
+        [Type("VINT1")]
         Icon,
         FrequencyNominal,
+        [Type("REAL8")]
         NetworkNominalFrequency,
+        [Type("STRING")]
         MasterAdminUserName,
+        [Type("STRING")]
         MasterAdminSalt,
+        [Type("BOOL")]
         UseADAuthenticationSsl,
+        [Type("STRING")]
         AdUserNameHashed,
+        [Type("STRING")]
         AdPasswordHashed,
+        [Type("STRING")]
         UsersBaseDN,
+        [Type("STRING")]
         GroupsBaseDN,
+        [Type("VSTRING")]
         ComponentID,
+        [Type("BOOL")]
         OPEATIONaCTION_UsersLicenseAllowed,
         OPEATIONaCTION_CloseOtherUsersAllowed,
         OPEATIONaCTION_EventsDBSchemaAndDataEditingAllowed,
@@ -3319,43 +4609,76 @@ namespace FENROBEX.Data.Configurations.Enums
         OPEATIONaCTION_ClearAllTablesInDataBase,
         OPEATIONaCTION_ComponentsUserUpdateExceptionAllowed,
         OPEATIONaCTION_ConfigurationChangesAllowed,
+        [Type("STRING")]
         CurrentActiveDirectoryDomainName,
+        [Type("STRING")]
         NewUserName,
+        [Type("STRING")]
         NewUserPassword,
+        [Type("VSTRING")]
         NewUserGroupsIDs,
+        [Type("STRING")]
         NewUserPermission,
+        [Type("STRING")]
         NewUserMail,
+        [Type("INT4")]
         NewUserPriority,
+        [Type("STRING")]
         UserID,
+        [Type("STRING")]
         UserOldPassword,
+        [Type("STRING")]
         MasterAdminMail,
+        [Type("STRING")]
         NewGroupName,
+        [Type("VSTRING")]
         NewGroupUsersIDs,
+        [Type("INT4")]
         NewGroupPriority,
+        [Type("INT4")]
         MaxSessionOpenHours,
+        [Type("STRING")]
         CertificateValue,
+        [Type("STRING")]
         SftpFingerprint,
+        [Type("STRING")]
         CompGUID,
+        [Type("VSTRING")]
         CompGUIDList,
+        [Type("BOOL")]
         IsServerSupportHarmonicWithGroup,
+        [Type("REAL4")]
         INSTANT_INTERVAL_TIME,
+        [Type("BOOL")]
         SEND_INSTANT_HARMONIC_ENERGY,
+        [Type("STRING")]
         FeederName,
+        [Type("STRING")]
         SystemGuid,
+        [Type("STRING")]
         GuiLastSavedSystemEventConfig,
         IsBackupRequired,
         BackupDirectorySizeLimited,
+        [Type("UINT1")]
         RmsConfiguration,
+        [Type("STRING")]
         LastConfigurationGUID,
+        [Type("STRING")]
         DeviceGUID,
         RemoveDataMaxDBFileSizeEnable,
+        [Type("REAL8")]
         RemoveDataMaxAllocatedDBFileSizeMegabyte,
+        [Type("STRING")]
         PQDeeviceID,
+        [Type("BOOL")]
         LimitSizeDB,
+        [Type("REAL8")]
         LimitSize,
         NETWORK_TAG,
         IsOn,
+        [Type("UINT1")]
         TAG_CONFIG,
+        [Type("REAL8")]
         NOMINAL_GAP_281,
         VALUE_COMPONENT_CURRENT_NOMINAL_271,
         TriNominal,
@@ -3380,19 +4703,140 @@ namespace FENROBEX.Data.Configurations.Enums
         ParentVirtualChannel3,
         ParentVirtualChannel4,
         // The component of the event that triggered an event-based task (with EVENT_ID, its system index).
+        [Type("STRING")]
         EVENT_COMPONENT_ID,
+        [Type("STRING")]
         DEVICE_NAME_FOR_SERIAL_NUMBER_ASSOCIATION,
+        [Type("BOOL")]
         CalculateHistoricalsWhileSupportingFilesAreExists,
+        [Type("PQZTIME")]
         LastEndTimeSummaryFile,
+        [Type("PQZTIME")]
         LastEndTimeBinaryDataFile,
+        [Type("STRING")]
         TasksToWaitForCompletionByTaskID,
+        [Type("STRING")]
         TaskStateToWaitForByTaskID,
+        [Type("STRING")]
         TaskActionToDoByTaskID,
+        [Type("STRING")]
         TaskStateForFirstRun,
+        [Type("BOOL")]
         TaskDoNotInsertToHistory,
+        [Type("BOOL")]
         TaskDoNotRunNow,
+        [Type("STRING")]
         TaskLongName,
+        [Type("INT4")]
         TaskRunEventClass,
-        DETECTION_CUSTOM_EVENTS_FILTER
+        [Type("VUINT4")]
+        DETECTION_CUSTOM_EVENTS_FILTER,
+        [Type("BOOL")]
+        IsLowResolutionMode,
+        [Type("REAL8")]
+        MinNumOfCyclesPerSecond,
+        [Type("STRING")]
+        CompCode,
+        COMPLIANCE_PARM_DESC_LOCATION_CONFIG,
+        COMPLIANCE_PARM_DESC_LOCATION_RESULT_CONFIG,
+        INTERNAL_LONG_EVENT_SYSTEM_ID,
+        INTERNAL_STR_EXPORTS_EVENT_INFORMATION,
+        BOOL_LOCATION_NOT_SET,
+        STR_DEFINITIONS_CONTAINER_XML,
+        STR_PARAMETER_COLOR_USER_DEFINE_SETTINGS,
+        STD_CUSTOM_CULTURE_NAME,
+        CALCULATED_DATA_DECIMAL_ROUND_NUMBERS,
+        STD_PRECENTAGE_DECIMAL_ROUND_NUMBERS,
+        STR_EXPORT_REPORT_SELECTED_DATA_LOG,
+        STD_OUTPUT_LOCATION,
+        LANDSCAPE,
+        STR_EXPORT_REPORT_SELECTED_COMPONENT,
+        INT_CLEANED_COMPLIANCE_PARAMETERS,
+        BOOL_MERGEFILESCHANNELS,
+        FILE_PER_COMPONENT_SETTING,
+        INT32_FEEDER_ID,
+        BOOL_FTP_ENABLED,
+        BOOL_POPUP_DIALOG_ON_COMPLETE,
+        COMPLIANCE_REQUEST_TIME_STAMP_CRITERIA,
+        COMPLIANCE_USE_FLAG_EVENTS_FROM_FILTERS,
+        COMPLIANCE_FROM_TIME,
+        COMPLIANCE_TO_TIME,
+        COMPLIANCE_TYPE,
+        COMPLIANCE_CALCULATION_SELECTED_SLIP_WINDOW_NUMBER,
+        COMPLIANCE_IS_EXPORTING_FILES,
+        COMPLIANCE_CALCULATION_INFORMATION,
+        COMPLIANCE_SUMMARY_EXPORTER,
+        COMPLIANCE_FLAGGED_EVENTS_LIST,
+        CLIENT_COPY_SETTINGS_DATE_TIME_FORMAT_MODE,
+        CLIENT_COPY_SETTINGS_TIME_FORMAT_PROVIDER,
+        CLIENT_COPY_SETTINGS_DATE_ORDER,
+        CLIENT_COPY_SETTINGS_TIME_FORMAT,
+        CLIENT_COPY_SETTINGS_DATE_SEPERATOR,
+        CLIENT_COPY_SETTINGS_TIME_SEPERATOR,
+        TaskInDataRecordsType,
+        TaskInExportDataConfigurationsXmlRequest,
+        Events,
+        PreMargin,
+        PostMargin,
+        TaskOutComplianceResult,
+        TaskOutHeirarchyGuiProperties,
+        TaskInFlaggedEvents,
+        TaskInAdditionalInfo,
+        TASK_DEFAULT_AUTO_REPORT_PATH,
+        EVALUATIONPERIOD_STARTTERM,
+        EVALUATIONPERIOD_ENDTERM,
+        INCLUDE_ALL_COMPONENTS_CONCLUSIONS,
+        COMPLIANCE_FLAGGED_EVENTS_IDS,
+        CustomReportGenerationFullPath,
+        LastConfigurationChangeTime,
+        LocationAndNetRelatedFeederIDWithProtocolRevesion,
+        LocationMeterName,
+        MsrPrmRequestTimeRange,
+        CustomReportFilePath,
+        ChannelStandardConfigsUnits,
+        ChannelStandardConfigsPolarity,
+        ChannelStandardConfigsAFactor,
+        ChannelStandardConfigsBFactor,
+        ChannelStandardConfigsCFactor,
+        ChannelStandardConfigsDFactor,
+        SystemSamplingRate,
+        DataParametersTimeMode,
+        STD_RESULT_ID_INT8,
+        STD_FILE_PATH_NAME,
+        STD_FILE_OFFSET_INT8,
+        STD_VALUE_BLOB,
+        IsIncludeHarmonics,
+        IsBinaryIncluded,
+        IsIncludeHistorical,
+        IsCreatedByServer,
+        PeriodicServerFilesWriteTime,
+        PeriodicServerFilesPeriod,
+        TimeBasedProcessStartTime,
+        TimeBasedProcessEndTime,
+        HistFlagPer1StartLimitExceeded,
+        HistFlagPer1EndLimitExceeded,
+        HistFlagPer2StartLimitExceeded,
+        HistFlagPer2EndLimitExceeded,
+        BinaryFlagStartLimitExceeded,
+        BinaryFlagEndLimitExceeded,
+        BinaryDataLastReceivedTime,
+        BinaryDataFirstReceivedTime,
+        PeriodicServerFilesStartTimeIndex,
+        DataReceivingMode,
+        GPSSyncStateModulationValue,
+        GPSLatitude,
+        GPSLongitude,
+        GPSStatusValue,
+        LastDataSyncTime,
+        LastConnectionTime,
+        HasCustomData,
+        CriticalPeriodicServerFilesWriteTime,
+        MarkedAsDeletedOn,
+        RequestForBinaryFiles_FileName,
+        RequestForBinaryFiles_PersistFiles,
+        IsGeneration,
+        SHORT_CIRCUIT_CURRENTS,
+        UNIT_CURRENT_RATING,
+        AdditionalData
     }
 }

@@ -135,6 +135,19 @@ namespace FENROBEX.Data.Configurations.Enums
 		SinglePhase_L2,
 		SinglePhase_L3,
 		MONOPHASE,
-		TWO_PHASE
+		TWO_PHASE,
+		ThreePhase4WireWye,
+		Single,
+		Delta2Wire,
+		ThreePhaseFourwire_4LN3,
+		ThreePhaseThreewire_3LN,
+		kTopLL,
+		kTopLLLG,
+		kTopLN,
+		kTopLLG,
+		ThreePhase4WireLineToLine,
+		SINGLE_PHASE_AND_NEUTRAL_BASED,
+		ThreeLine4Wires,
+		ThreeLine4WiresWithGround
 	}
 }

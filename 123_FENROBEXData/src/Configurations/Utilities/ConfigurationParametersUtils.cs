@@ -192,6 +192,15 @@ namespace FENROBEX.Data.Configurations.Utilities
                 // if not standard verify that a param type is supported
                 if (string.IsNullOrEmpty(parameterTypeStr))
                 {
+                    // Standard members named without the "STD_" prefix (TASK_TEMP_FOLDER_590 ...)
+                    // are written without a type, like every standard parameter, so their type
+                    // comes from the standard mapping.
+                    StandardConfiguration namedStandard = GetConfigurationBase(FENROBEXType.UNKNOWN, parameterName) as StandardConfiguration;
+                    if (namedStandard != null)
+                    {
+                        namedStandard.ParameterType = StandardConfigurationMapping.Instance.GetParameterBase(namedStandard.ParameterEnum).ParameterType;
+                        return namedStandard;
+                    }
                     throw new System.Exception("ParameterType is missing");
                 }
                 FENROBEXType realType;

@@ -13,6 +13,8 @@ namespace FENROBEX.Data.Events.Enums
       // Names the server and other parts use.
       PreEventVoltage = 5,
       TimeToNominal = 6,
-      PercentForId519 = 7
+      PercentForId519 = 7,
+      Limit = 8,
+      Harmonic = 9
 	}
 }

@@ -280,7 +280,10 @@ namespace FENROBEX.Data.Events.Enums
 		PhaseB_C = 150,
 		PhaseA_C = 151,
 		PhaseA_B_C = 152,
-		NotInPhase = 153
+		NotInPhase = 153,
+		L1 = 154,
+		L2 = 155,
+		L3 = 156
 	}
 
 	#endregion // EventsPhasesEnum
@@ -579,7 +582,9 @@ namespace FENROBEX.Data.Events.Enums
 		Beginning,
 		End,
 		NoLimitation,
-		EntireEvents
+		EntireEvents,
+		TILL,
+		EventsStartCanExceedEndTime
 	}
 
 	#endregion // LimitEnum
@@ -901,7 +906,8 @@ namespace FENROBEX.Data.Events.Enums
 		StillAtRange,
 		UnSegmented,
 		Compress,
-		AllEvents
+		AllEvents,
+		COUNT
 	}
 
 	#endregion // SegmentationTypeEnum

@@ -1997,6 +1997,11 @@ namespace FENROBEX.Data.Events.Enums
         PQZIP_FILE_COPY_FAILED,
         ConnectionStatusChanged,
         IncomingFilePaths,
-        TOU_ADD_EVENT
+        TOU_ADD_EVENT,
+        Rapid_Voltage_Change,
+        Undervoltage,
+        Overvoltage,
+        Interruption,
+        Underdeviationfrointerruption
     }
 }

@@ -10,6 +10,11 @@ namespace FENROBEX.Data.Events.Log
     public class LogEventRecord
     {
         /// <summary>
+        /// Owner of the records the system writes (the constructor's default owner).
+        /// </summary>
+        public const string SYSTEM_LOG_RECORD = "system";
+
+        /// <summary>
         /// Level type of message.
         /// </summary>
         LogEventLevelEnum _levelType;

@@ -130,7 +130,14 @@ namespace FENROBEX.Data.File.Common
         DescendingFromEndTime = 19,
         AscendingFromStartTimeByCreationTime = 20,
         DescendingFromEndTimeByCreationTime = 21,
-        PeriodNAmount = 22
+        PeriodNAmount = 22,
+        PQZipFileName = 23,
+        PQZipFileTime = 24,
+        SortByDictionary = 25,
+        SortByIndex = 26,
+        SortByTime = 27,
+        SortByTimeReverse = 28,
+        BralevexPQFileName = 29
     }
 
 	#endregion // ScanOrder

@@ -16,6 +16,9 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         CustomCulture = 1,
         [LocalizedDescription("Common_DateTimeFormatMode_Manual", "Manual")]
         Manual = 2,
-        DateTimeFormat = 3
+        DateTimeFormat = 3,
+        // Names the server and other parts use.
+        CULTURE_INVARIANT = 4,
+        CULTURE_SPECIFIC = 5
     }
 }

@@ -42,6 +42,19 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         YearWithDateTime,
         ShortNameFormat,
         ShortDateStandard,
-        Short
+        Short,
+        // Names the server and other parts use.
+        DayAndTime,
+        DateTime,
+        SummaryTableShort,
+        CommonDateTimeWithoutOffsetMSecFormat,
+        Full_Medium_Date_Medium_Time_No_Time_Zone,
+        WithSeconds,
+        TableHeadDate,
+        CustomWithMonthDayYear,
+        TimeZoneRecorded,
+        FullDateMillisecondsMonthNameDay,
+        FullDateMilisec,
+        DateDivSlashCustomTimeNoSecFullYear
     }
 }

@@ -7,6 +7,8 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         /// </summary>
         Auto,
         Manual,
-        AutoCultureLocale
+        AutoCultureLocale,
+        // Names the server and other parts use.
+        InvariantCulture
     }
 }

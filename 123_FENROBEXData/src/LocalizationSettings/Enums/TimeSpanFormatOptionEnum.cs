@@ -10,6 +10,10 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         /// </summary>
         HourMinutes = 0,
         MinutesSecondsMillisec = 1,
-        TimeOnly = 2
+        TimeOnly = 2,
+        // Names the server and other parts use.
+        Standard = 3,
+        Default = 4,
+        Short = 5
     }
 }

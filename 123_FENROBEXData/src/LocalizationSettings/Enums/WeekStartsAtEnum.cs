@@ -25,6 +25,7 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         SystemTime,
         Shabbat,
         // Names the server and other parts use.
-        LanguageDefault
+        LanguageDefault,
+        Culture
     }
 }

@@ -1352,6 +1352,17 @@ namespace FENROBEX.Data.Measurements.Enums
         Magnitude,
         MagnitudePercentile,
         TemporaryOvervoltages_TOV,
-        TemporaryOvervoltages_TOVPercentile
+        TemporaryOvervoltages_TOVPercentile,
+        Capacitor_SwitchingActivityStatisticsGroup,
+        Capacitor_StatusRangeStatisticsGroup,
+        Capacitor_CurrentRangeStatisticsGroup,
+        Capacitor_VoltageRangeStatisticsGroup_Type3,
+        Capacitor_VoltageRangeStatisticsGroup,
+        Capacitor_CurrentRangeStatisticsGroup_Type3,
+        Capacitor_SwitchingActivityStatisticsGroup_Type3,
+        Capacitor_ThermalRangeStatisticsGroup,
+        Capacitor_ThermalRangeStatisticsGroup_Type3,
+        Induction_DriverEfficiencyIndexStatisticsGroup_Type3,
+        Induction_ThermalRangeStatisticsGroup_Type3
     }
 }

@@ -217,6 +217,11 @@ namespace FENROBEX.Data.Measurements.Enums
         Global,
         No_Synchronization,
         RecurrentCounters,
-        ExactlyStartSecond
+        ExactlyStartSecond,
+        Whole,
+        _7Day,
+        Sag10msecHalfCycle,
+        IntervalAggregated,
+        Sliding150270CyclesAndAllAvailable1SecSlidingBy1Cycle
     }
 }

@@ -649,7 +649,12 @@ namespace FENROBEX.Data.Measurements.Enums
         L3_SHIELD,
         INDIVIDUAL_A_SHIELD,
         INDIVIDUAL_B_SHIELD,
-        INDIVIDUAL_C_SHIELD
+        INDIVIDUAL_C_SHIELD,
+        P1_P2_P3_Avarage,
+        P2_P3_Avarage,
+        P1_P2_P3_Worst,
+        Cross_P1_P2,
+        Cross_P2_P1
 
     }
 }

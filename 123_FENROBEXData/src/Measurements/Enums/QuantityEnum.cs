@@ -135,6 +135,10 @@ namespace FENROBEX.Data.Measurements.Enums
         Natural_Wave,
         Profile,
         PQ_RegHistogram,
-        Evaluation
+        Evaluation,
+        Magnitude,
+        Angle,
+        Seg,
+        Pct95OfRms200Ms
     }
 }

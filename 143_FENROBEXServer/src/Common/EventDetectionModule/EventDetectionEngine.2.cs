@@ -450,7 +450,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                     // The evaluation period is adjusted to a whole number of intervals of the
                     // pre-detection parameter.
                     evaluationPeriodInTicksTelroLor = CalcEvaluationPeriodForNumOfIntervals(eventConfigMsrPrm, evaluationPeriodInTicksTelroLor, 
-	                    numberOfIntervalsInFullData, preStartEventDetectionDetails, synchIntervalRatio: 1.0f);
+	                    numberOfIntervalsInFullData, preStartEventDetectionDetails, maxMultBy: 1.0f);
 
                     // Walks the window in evaluation-period chunks. The last chunk is cut off at
                     // endDateTime so that it never reads past the window.
@@ -694,7 +694,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
 
                 long evaluationPeriodInTicksTelroLor = evaluatePeriodInTicksTelroLor;
                 evaluationPeriodInTicksTelroLor = CalcEvaluationPeriodForNumOfIntervals(startEventConfigMsrPrm,
-					evaluationPeriodInTicksTelroLor, numberOfIntervalsInFullData, startEventDetectionDetails, synchIntervalRatio: 1.0f);
+					evaluationPeriodInTicksTelroLor, numberOfIntervalsInFullData, startEventDetectionDetails, maxMultBy: 1.0f);
 
 
                 long highResStartTimeToSearch = long.MinValue;
@@ -1109,7 +1109,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
 
                 long evaluationPeriodInTicksTelroLor = evaluatePeriodInTicksTelroLor;
                 evaluationPeriodInTicksTelroLor = CalcEvaluationPeriodForNumOfIntervals(endEventConfigMsrPrm,
-					evaluationPeriodInTicksTelroLor, numberOfIntervalsInFullData, tempDetails, synchIntervalRatio: 1.0f);
+					evaluationPeriodInTicksTelroLor, numberOfIntervalsInFullData, tempDetails, maxMultBy: 1.0f);
 
                 var noMatterBool = false;
 
@@ -1456,7 +1456,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
 
                 long evaluationPeriodInTicksTelroLor = sampleDurationTicks;
                 evaluationPeriodInTicksTelroLor = CalcEvaluationPeriodForNumOfIntervals(endEventConfigMsrPrm,
-					evaluationPeriodInTicksTelroLor, numberOfIntervalsInFullData, endEventDetectionDetails, synchIntervalRatio: 1.0f);
+					evaluationPeriodInTicksTelroLor, numberOfIntervalsInFullData, endEventDetectionDetails, maxMultBy: 1.0f);
 
 
 

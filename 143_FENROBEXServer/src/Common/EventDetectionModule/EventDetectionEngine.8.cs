@@ -363,7 +363,8 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                                     FENROBEX.Data.Measurements.Enums.Group.HIGH_RESOLUTION,
                                     new FENROBEX.Data.Measurements.SyncInterval(FENROBEX.Data.Measurements.Enums.IntervalSynchronized.ExactlyStartSecond),
                                     FENROBEX.Data.Measurements.Enums.CalculationBase.MeasurementLibraryCalc,
-                                    FENROBEX.Data.Measurements.Enums.QuantityEnum.VoltageLN);
+                                    FENROBEX.Data.Measurements.Enums.QuantityEnum.VoltageLN,
+                                    FENROBEX.Data.Measurements.Enums.AvgCalculationType.RMS);
                         }
                         else if (startEventParameterDetection is FENROBEX.Data.Measurements.StandardParameter.NetworkFeederMeasurementParameter)
                         {
@@ -376,7 +377,8 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                                 FENROBEX.Data.Measurements.Enums.Group.HIGH_RESOLUTION,
                                 new FENROBEX.Data.Measurements.SyncInterval(FENROBEX.Data.Measurements.Enums.IntervalSynchronized.ExactlyStartSecond),
                                 FENROBEX.Data.Measurements.Enums.CalculationBase.MeasurementLibraryCalc,
-                                FENROBEX.Data.Measurements.Enums.QuantityEnum.VoltageLN);
+                                FENROBEX.Data.Measurements.Enums.QuantityEnum.VoltageLN,
+                                    FENROBEX.Data.Measurements.Enums.AvgCalculationType.RMS);
                         }
 
                         GetDataAndTimeRange(comp, startTickIncludingStart, endTickIncludingStartAndEnd, startMsrPrm, out startValueDataAndTimeRange, 1);
@@ -598,7 +600,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                     long startTickIncludingStart = calculationEventDetails.EventStartTime;
                     // A fixed one-second span is used only to locate the channels and feeder of
                     // the stored start event.
-                    long endTickIncludingStartAndEnd = startTickIncludingStart + (new PQZTimeSpan(TimeSpan.FromSeconds(1)).TicksTelroLor);
+                    long endTickIncludingStartAndEnd = startTickIncludingStart + PQZTimeSpan.FromSeconds(1).TicksTelroLor;
                     List<int> relevantChannels = null;
                     List<uint> relevantNetworks = null;
                     List<uint> relevantFeeders = null;

@@ -627,7 +627,7 @@ namespace FENROBEX.Server.Common.GlobalConfigurations
                                 }
                                 catch
                                 {
-                                    _dataBaseType = DataBaseType.NONE;
+                                    _dataBaseType = DataBaseType.Unknown;
                                 }
 
                                 break;
@@ -891,7 +891,7 @@ namespace FENROBEX.Server.Common.GlobalConfigurations
                                 }
                                 catch
                                 {
-                                    _dataBaseType = DataBaseType.NONE;
+                                    _dataBaseType = DataBaseType.Unknown;
                                 }
                                 break;
 

@@ -249,7 +249,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                             EventsData tmpEvent = new EventsData(eventItem.SystemIndex,
                                 eventItem.Description, eventItem.StartTime.TicksTelroLor,
                                 eventItem.Duration.TicksTelroLor, eventItem.Deviation, eventItem.Value,
-                                eventItemPhasesStats, eventItem.Class);
+                                eventItemPhasesStats, eventItem.Class, null);
                             EventsDataList.Add(tmpEvent);
                             numOfEventsDataToRetrieve++;
                         }
@@ -366,7 +366,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                 tmpEvent = new EventsData(pqEventTmp.SystemIndex,
                                     pqEventTmp.Description, pqEventTmp.StartTime.TicksTelroLor,
                                     pqEventTmp.Duration.TicksTelroLor, pqEventTmp.Deviation, pqEventTmp.Value,
-                                    eventItemPhasesStats, pqEventTmp.Class);
+                                    eventItemPhasesStats, pqEventTmp.Class, null);
                             }
                             else
                             {

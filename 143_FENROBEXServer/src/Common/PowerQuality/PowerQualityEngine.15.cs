@@ -280,10 +280,10 @@ namespace FENROBEX.Server.Common.PowerQuality
                 feederNEW,
                 phase: phaseEnum,
                 group: Group.EnergyInfo,
-                synchronization: new SyncInterval(IntervalSynchronized.ThirteenMinutes24),
+                syncInterval: new SyncInterval(IntervalSynchronized.ThirteenMinutes24),
                 calcBase: CalculationBase.ActualOverOneShortFlickerPST3SecondDuration,
-                scaling: QuantityEnum.OneThird,
-                type: AvgCalculationType.MinimumOfAggregate);
+                quantity: QuantityEnum.OneThird,
+                avgType: AvgCalculationType.MinimumOfAggregate);
 
 
             // The status of the read is ignored. Any failure shows up only as a null or empty

@@ -711,7 +711,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                 {
                     paramResSum = new ComplianceStatisticAndEventParamSummary(dataSizePre, dataSizeProd, complianceParamRes, (float)complianceParamMinResult, complianceParam.ComplianceParamCode,
                         complianceParam.ComplianceParamDisplayName, complianceStatisticRuleSummaryList, eventSummaryBaseList, isNeedToShowBar, complianceParam.ObservationPeriod,
-                        complianceParam.ShowingResultSummaryCondition, hideRuleWithoutEvents: isNeedToCalculateProdIfThereIsNotGridState);
+                        complianceParam.ShowingResultSummaryCondition, isSectionsExist: isNeedToCalculateProdIfThereIsNotGridState);
                 }
                 else if (complianceParam.ListOfEventRuleAndEvent != null && complianceParam.ListOfEventRuleAndEvent.Count > 0)
                 {

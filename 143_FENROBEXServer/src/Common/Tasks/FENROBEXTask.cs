@@ -215,7 +215,7 @@ namespace FENROBEX.Server.Common.Tasks
                 // this branch always returns false.
                 if (this._isSelectedComponents)
                 {
-                    Server.Components.FENROBEXLocalComponent localComponent;
+                    FENROBEX.Server.Components.FENROBEXLocalComponent localComponent;
                     // The result of TryGetLocalComponent is ignored, so an unknown ObjectID leaves
                     // localComponent null before it is used.
                     FENROBEX.Server.Managers.Components.SolsaVelsManager.Instance.TryGetLocalComponent(ev.ObjectID, out localComponent);

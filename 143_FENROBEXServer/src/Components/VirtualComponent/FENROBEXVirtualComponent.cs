@@ -151,7 +151,7 @@ namespace FENROBEX.Server.Components.VirtualComponent
                     // One configuration change event is raised per stored parameter. Its arguments
                     // are the parameter code followed by the new value as text.
                     SystemEvent tmpCompositeParametersEvent = new SystemEvent(_compID, EventClass.ConfigurationManagemnt, PQZDateTime.UtcNowTelroLor,
-                        parameters, (byte)EventID.ConfigurationParameterChange,string.Empty, generatedBy);
+                        parameters, (byte)EventSeverity.Info,string.Empty, generatedBy);
                     FENROBEXEventManager.Instance.RaiseAndStoreEvent(tmpCompositeParametersEvent);
                 }
 
@@ -1034,7 +1034,7 @@ namespace FENROBEX.Server.Components.VirtualComponent
             {
                 string msg = string.Format("Fail to recalculate historical data for the time period : start time : {0} end time : {1}. Exection: {2} ", startTimeLog.ToString(), endTimeLog.ToString(), ex.Message);
                 FENROBEXEventManager.Instance.RaiseAndStoreEvent(new SystemEvent(CompGuid, EventClass.ComponentManagement,
-                                         PQZDateTime.UtcNowTelroLor, (byte)EventID.FailInRuntime, msg, "", "", "", EventStatusEnum.None));
+                                         PQZDateTime.UtcNowTelroLor, (byte)EventSeverity.Error, msg, "", "", "", EventStatusEnum.None));
             }
 
         }
@@ -1376,7 +1376,7 @@ namespace FENROBEX.Server.Components.VirtualComponent
             {
                 string msg = "Fail to update recalc table with new data time";
                 FENROBEXEventManager.Instance.RaiseAndStoreEvent(new SystemEvent(CompGuid, EventClass.ComponentManagement,
-                                          PQZDateTime.UtcNowTelroLor, (byte)EventID.FailInRuntime, msg, "", "", "", EventStatusEnum.None));
+                                          PQZDateTime.UtcNowTelroLor, (byte)EventSeverity.Error, msg, "", "", "", EventStatusEnum.None));
             }
 
         }
@@ -1533,6 +1533,198 @@ namespace FENROBEX.Server.Components.VirtualComponent
             return true;
         }
         #endregion IPQSLocalComponent Members
+
+        #region Compliance, configuration and parameters of the virtual unit's own database
+
+        public override Dictionary<ComplianceAndMeasurePoint, PQZDateTime> GetAllLastCompliances()
+        {
+            return _DAL.GetAllLastCompliances();
+        }
+
+        public override string GetLastComplianceInMsrPoint(string complianceName, uint source, uint feeder, uint network)
+        {
+            return _DAL.GetLastComplianceInMsrPoint(complianceName, source, feeder, network);
+        }
+
+        public override List<string> GetLastComplianceInAllMsrPoint()
+        {
+            return _DAL.GetLastComplianceInAllMsrPoint();
+        }
+
+        public override List<string> GetLastRelevantComplianceInTimeRange(long startTimeTicks, long endTimeTicks, List<ComplianceAndMeasurePoint> complianceAndMeasurePointList)
+        {
+            return _DAL.GetLastRelevantComplianceInTimeRange(startTimeTicks, endTimeTicks, complianceAndMeasurePointList);
+        }
+
+        public override bool TryGetComplianceInExactTimeRangeInMeasurePoint(string complianceName, long startTime, long endTime, uint source, uint network, uint feeder, out byte[] complianceSummaryXML)
+        {
+            return _DAL.TryGetComplianceInExactTimeRangeInMeasurePoint(complianceName, startTime, endTime, source, network, feeder, out complianceSummaryXML);
+        }
+
+        public override void GetComplianceSummaryAtMsrPointInTimeRange(string complianceType, long startTimeTicks, long endTimeTicks, uint sourceID, uint networkID, uint feederID,
+            bool isOnlyPartialSummary, out List<string> partialSummaryXML, out List<string> fullSummaryXML)
+        {
+            _DAL.GetComplianceSummaryAtMsrPointInTimeRange(complianceType, startTimeTicks, endTimeTicks, sourceID, networkID, feederID, isOnlyPartialSummary, out partialSummaryXML, out fullSummaryXML);
+        }
+
+        public override void RemoveComplianceInTimeRange(long startTimeTicks, long endTimeTicks, List<string> complianceStringContainer, bool isDeleteOverlapCompliance)
+        {
+            _DAL.RemoveComplianceInTimeRange(startTimeTicks, endTimeTicks, complianceStringContainer, isDeleteOverlapCompliance);
+        }
+
+        public override List<ComplianceMsrPointData> GetMostUpdatedMeasurementPoints()
+        {
+            return _DAL.GetMostUpdatedMeasurementPoints();
+        }
+
+        public override Dictionary<ConfigurationParameterBase, List<ConfigurationValueAndTimes<BaseValue>>> GetAllConfigurationUntillTimeStamp(long endTimestamp)
+        {
+            return _DAL.GetAllConfigurationUntillTimeStamp(endTimestamp);
+        }
+
+        public override Dictionary<ConfigurationParameterBase, List<ConfigurationValueAndTimes<BaseValue>>> GetEnableConfigurationTypeByTime(long start, long end)
+        {
+            return _DAL.GetEnableConfigurationTypeByTime(start, end);
+        }
+
+        public override void GetAllInstantElectricalParameters(bool isRealTimeOperation, out HashSet<string> standardParameters, out string customParameters, out string networkToFeederXMLMapping)
+        {
+            _DAL.GetAllMeasurementInstantParameters(false, isRealTimeOperation, out standardParameters, out customParameters, out networkToFeederXMLMapping);
+        }
+
+        public override void GetAllMeasurementParametersThatHaveData(out List<string> standardParameters, out string customParameters)
+        {
+            _DAL.GetAllMeasurementParametersThatHaveData(out standardParameters, out customParameters);
+        }
+
+        public override Dictionary<MeasurementParameterBase, Dictionary<CalculationBase, HashSet<SyncInterval>>> GetBaseListForParamList(List<MeasurementParameterBase> paramList)
+        {
+            return _DAL.GetAllBaseAndIntervalForParam(paramList);
+        }
+
+        #endregion
+
+        #region Events of the virtual unit's own database
+
+        public override List<PQEvent> GetPQEvents(long startTime, long endTime, FiltersGroupContainer eventFilterContainer, uint maxAllowedEvents, LimitTypeEnum limitType, bool isTimeShiftRelevant = true, bool isGetAlsoSingleAggregated = false, bool isGetStartedEvents = false)
+        {
+            // As in GetEvents: the range is moved forward by the unit's time shift and the event
+            // times are moved back by it.
+            long shift = isTimeShiftRelevant ? GetTimeShift() : 0;
+            uint count;
+            List<PQEvent> results = _DAL.GetPQEvents(startTime + shift, endTime + shift, eventFilterContainer, maxAllowedEvents, FENROBEXEventDetectionManager.Instance.EventsDescription, limitType, out count, isGetAlsoSingleAggregated, isGetStartedEvents);
+            if (shift != 0)
+            {
+                PQZTimeSpan shiftTime = new PQZTimeSpan(shift);
+                foreach (PQEvent evt in results)
+                {
+                    evt.StartTime -= shiftTime;
+                    evt.EndTime -= shiftTime;
+                }
+            }
+            return results;
+        }
+
+        public override List<SystemEvent> GetSystemEvent(long startTime, long endTime, FiltersGroupContainer eventFilterContainer, uint maxAllowedEvents, LimitTypeEnum limitType, bool isTimeShiftRelevant = true)
+        {
+            long shift = isTimeShiftRelevant ? GetTimeShift() : 0;
+            uint count;
+            List<SystemEvent> results = _DAL.GetSystemEvents(startTime + shift, endTime + shift, eventFilterContainer, maxAllowedEvents, limitType, out count, "");
+            if (shift != 0)
+            {
+                PQZTimeSpan shiftTime = new PQZTimeSpan(shift);
+                foreach (SystemEvent evt in results)
+                {
+                    evt.StartTime -= shiftTime;
+                    evt.EndTime -= shiftTime;
+                }
+            }
+            return results;
+        }
+
+        /// <summary>
+        /// The unit's TimeShift configuration in ticks; 0 when it is not set.
+        /// </summary>
+        private long GetTimeShift()
+        {
+            ConfigurationParameterAndValue value = GetLastConfiguration(StandardConfigurationEnum.TimeShift);
+            if (value != null && value.Status == PQZStatus.OK)
+            {
+                FENROBEXValue<long> shiftValue = value.ConfigurationValue as FENROBEXValue<long>;
+                if (shiftValue != null)
+                {
+                    return shiftValue.Value;
+                }
+            }
+            return 0;
+        }
+
+        #endregion
+
+        #region Data availability of the member units
+
+        /// <summary>
+        /// A virtual unit has data only where all of its members have: the lowest percentage of the
+        /// members that can be resolved, 0 when none can.
+        /// </summary>
+        public override double GetDataPercentageTimeRange(long startTime, long endTime)
+        {
+            return GetMinimumOfMembers(comp => comp.GetDataPercentageTimeRange(startTime, endTime));
+        }
+
+        public override double GetDataAvilabiltyInTimeRange(long startTime, long endTime)
+        {
+            return GetMinimumOfMembers(comp => comp.GetDataAvilabiltyInTimeRange(startTime, endTime));
+        }
+
+        public override double GetDataAvalilablePercentage(long compliancePrmStartTimeTicks, long compliancePrmEndTimeTicks)
+        {
+            return GetDataPercentageTimeRange(compliancePrmStartTimeTicks, compliancePrmEndTimeTicks);
+        }
+
+        public override double GetPrmDataPercentage(PQZDateTime reqStartTime, PQZDateTime reqEndTime)
+        {
+            return GetMinimumOfMembers(comp => comp.GetPrmDataPercentage(reqStartTime, reqEndTime));
+        }
+
+        private double GetMinimumOfMembers(Func<FENROBEXLocalComponent, double> percentageOfMember)
+        {
+            double result = double.MaxValue;
+            foreach (Guid id in _componentsIDs)
+            {
+                FENROBEXLocalComponent comp;
+                if (SolsaVelsManager.Instance.TryGetLocalComponent(id, out comp))
+                {
+                    result = Math.Min(result, percentageOfMember(comp));
+                }
+            }
+            return result == double.MaxValue ? 0 : result;
+        }
+
+        /// <summary>
+        /// The binary times of a virtual unit are read from its members on each request
+        /// (GetBinaryDataStartTime/GetBinaryDataEndTime), so there is nothing to cache.
+        /// </summary>
+        public override void CalculateBinaryTimes()
+        {
+        }
+
+        /// <summary>
+        /// A virtual unit stores no binary data of its own; its members' binaries are read from the
+        /// members.
+        /// </summary>
+        public override Dictionary<uint, List<ChannelDataBase>> GetBinaryData(long startTime, long endTime, List<uint> parameters,
+            out List<long> startTimeList, out List<long> endTimeList, out long minStartTime, out long maxEndTime)
+        {
+            startTimeList = new List<long>();
+            endTimeList = new List<long>();
+            minStartTime = PQZDateTime.MinValue.TicksTelroLor;
+            maxEndTime = PQZDateTime.MaxValue.TicksTelroLor;
+            return new Dictionary<uint, List<ChannelDataBase>>();
+        }
+
+        #endregion
+
 
 
     }

@@ -117,7 +117,7 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                             updatedParameterDictionary.Add(parameterPair.Key, updatedMeasurements);
                         }
 
-                        string updatedParamString = TaskXMLUtility.WriteTaskResolutionParameters(updatedParameterDictionary);
+                        string updatedParamString = TaskXMLUtility.WriteTaskResolutionParameters(updatedParameterDictionary, false);
                         // Overwrites the old string with the rewritten set, which keeps only the
                         // types mapped above.
                         confPrmAndValuesContainer.AddParamWithValue(StandardConfigurationEnum.TASK_RESOLUTION_DATA_PARAMS, updatedParamString);
@@ -162,7 +162,7 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                             updatedParameterDictionary.Add(parameterPair.Key, updatedMeasurements);
                         }
 
-                        string updatedParamString = TaskXMLUtility.WriteTaskResolutionParameters(updatedParameterDictionary);
+                        string updatedParamString = TaskXMLUtility.WriteTaskResolutionParameters(updatedParameterDictionary, false);
                         confPrmAndValuesContainer.AddParamWithValue(StandardConfigurationEnum.TASK_RESOLUTION_SUMMARY_PARAMS, updatedParamString);
                     }
                 }

@@ -130,7 +130,7 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                                 new Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>>()
                                 {
                                     {resolutionEvemt, setParameters},
-                                });
+                                }, false);
 
                         // Overwrites the old flat list under the same key.
                         config.AddParamWithValue(StandardConfigurationEnum.CsvSignalParameters, xmlparam);
@@ -156,7 +156,7 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                                 new Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>>()
                                 {
                                     {resolutionEvemt, setParameters},
-                                });
+                                }, false);
 
                         config.AddParamWithValue(StandardConfigurationEnum.CometradeSignalParameters, xmlparam);
                     }
@@ -202,7 +202,7 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                                 new Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>>()
                                 {
                                     {resolutionEvemt, setParameters},
-                                });
+                                }, false);
 
                         config.AddParamWithValue(StandardConfigurationEnum.ExcelSignalParameters, xmlparam);
                     }
@@ -307,7 +307,7 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                                 new Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>>()
                                 {
                                     {resolutionEvemt, setParameters},
-                                });
+                                }, false);
 
                         config.AddParamWithValue(StandardConfigurationEnum.CsvSignalParameters, xmlparam);
                     }
@@ -331,7 +331,7 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                                 new Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>>()
                                 {
                                     {resolutionEvemt, setParameters},
-                                });
+                                }, false);
 
                         config.AddParamWithValue(StandardConfigurationEnum.CometradeSignalParameters, xmlparam);
                     }
@@ -375,7 +375,7 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                                 new Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>>()
                                 {
                                     {resolutionEvemt, setParameters},
-                                });
+                                }, false);
 
                         config.AddParamWithValue(StandardConfigurationEnum.ExcelSignalParameters, xmlparam);
                     }

@@ -270,7 +270,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             // the next call.
             if (!channelConfig.TryGetValue(channelFeederTuple, out tagFeeder))
             {
-                var meterType = (MeterTypeEnum)_fenrobexLocalComponentConfigurationCache.GetChannelConfigurationByTime<byte>(channel, StandardConfigurationEnum.MeterType, timeStamp);
+                var meterType = _fenrobexLocalComponentConfigurationCache.GetChannelConfigurationByTime<byte>(channel, StandardConfigurationEnum.MeterType, timeStamp);
                 TagConfigEnum tag = (TagConfigEnum)_fenrobexLocalComponentConfigurationCache.GetChannelConfigurationByTime<byte>(channel, StandardConfigurationEnum.InstrumentTransformerTag, timeStamp);
                 string feeder = string.Empty;
                 // Current tags are matched against the channel's feeder, all other tags against

@@ -189,7 +189,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                 // An auto-calculated parameter goes into both sets, not only the auto-calculated
                 // one.
-                if (prameterType == (byte)FENROBEX.Data.Measurements.Enums.PrameterTypeEnum.AUTOCALCULATED)
+                if (prameterType == (byte)FetchingMethodEnum.AUTO_FETCH)
                 {
                     autoCalcParameters.Add(parameterStr + "#" + ((CompositeQuantityEnum)calculatin).ToString().Replace("_", "#"));
                 }

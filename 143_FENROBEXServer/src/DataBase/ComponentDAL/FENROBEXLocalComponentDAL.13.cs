@@ -13,7 +13,6 @@ using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements.Utils;
 using FENROBEX.Security;
 using FENROBEX.Server.Managers.DataFetcher.Enum;
-using static FENROBEX.Server.DataBase.ComponentDAL.FENROBEXQueryLocalization;
 
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
@@ -478,7 +477,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                             continue;
                         }
 
-                        bool isAutoCalculated = measurementGroup == (byte)MeasurementGroupEnum.AutoCalculated;
+                        bool isAutoCalculated = measurementGroup == (byte)FetchingMethodEnum.AUTO_FETCH;
 
                         parameters.Add(channelParameterCode + "#" + quantity);
 

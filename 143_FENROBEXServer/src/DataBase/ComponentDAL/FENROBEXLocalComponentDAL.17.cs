@@ -75,7 +75,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             {
                 // Only entries with SUCCESS status are stored; anything else, including a download
                 // still in progress, is dropped before any comparison.
-                if (confAndValue.Status != PQZStatus.SUCCESS || confAndValue.Status == PQZStatus.DOWNLOAD_IN_PROGRESS)
+                if (confAndValue.Status != PQZStatus.OK || confAndValue.Status == PQZStatus.DOWNLOAD_IN_PROGRESS)
                 {
                     setRemainingQueryList.Remove(confAndValue.ConfigurationParameter);
                     continue;

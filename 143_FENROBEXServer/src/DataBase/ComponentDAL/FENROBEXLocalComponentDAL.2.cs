@@ -68,7 +68,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 }
                 catch
                 {
-                    _connectionStatus = DataBaseStatus.Disconnected;
+                    _connectionStatus = DataBaseStatus.NotConnected;
                     throw;
                 }
             }
@@ -85,7 +85,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         public void InsertItemsIntoDB(List<StatusItem> statusItems, MappingStatusParameter parameter)
         {
             TableNameAndColumnName statusParameterMapping = GetAndCreateStatusParameterTableAndColumn(parameter);
-            List<string> alreadyExistItemPathList = InsertStatusItemsIntoItemsTable(statusItems, statusParameterMapping);
+            List<StatusItem> alreadyExistItemPathList = InsertStatusItemsIntoItemsTable(statusItems, statusParameterMapping);
 
             // Throws when the list returned by the insert is empty.
             if (alreadyExistItemPathList.Count == 0)

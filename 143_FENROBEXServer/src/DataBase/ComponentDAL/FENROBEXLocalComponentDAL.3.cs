@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data.SQLite;
-using DbResult = System.Tuple<System.Data.DataTable, FENROBEX.Server.DataBase.Data.DbExecuteResult>;
-using VoidResult = System.Tuple<int, FENROBEX.Server.DataBase.Data.DbExecuteResult>;
 using System.Text.RegularExpressions;
 using System.Data;
 using TelroLor;
@@ -94,9 +92,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         /// <summary>
         /// Gets the names of all binary tables.
         /// </summary>
-        protected IEnumerable<string> GetBinaryTableNames()
+        protected List<string> GetBinaryTableNames()
         {
-            IEnumerable<string> binaryTables = null;
+            List<string> binaryTables = null;
 
             _mappingBinariesLock.EnterReadLock();
 
@@ -673,10 +671,11 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
         /// <summary>
         /// Gets the duration in ticks in Requested parameters in reqrange, using all parameters synced intervsl numofrows values
-        /// But not really the most accurate
+        /// But not really the most accurate. Without a requested range (reqEndTimeTicks 0) the
+        /// duration is not trimmed.
         /// </summary>
         protected PQZTimeSpan GetDurationFromNumOfRows(Int64 prmNumOfRows, IntervalSynchronized interval,
-                                                             long reqStartTimeTicks, long reqEndTimeTicks, long startTimeInTicks, long endTimeInTicks)
+                                                             long reqStartTimeTicks = 0L, long reqEndTimeTicks = 0L, long startTimeInTicks = 0L, long endTimeInTicks = 0L)
         {
             PQZTimeSpan durationFromNumOfRow = PQZTimeSpan.Zero;
 

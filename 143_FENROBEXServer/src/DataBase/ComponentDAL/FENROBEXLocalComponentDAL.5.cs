@@ -17,6 +17,19 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 {
     public abstract partial class FENROBEXLocalComponentDAL : PQSDAL, IDisposable
     {
+        /// <summary>
+        /// The Resolution values of the HistoricalCalc records, as FENROBEXHistoryCalcManager
+        /// processes them; the summary of a range is its compliance results.
+        /// </summary>
+        protected enum ResolutionEnum
+        {
+            Resolution1Minute = FENROBEXHistoryCalcManager.RESOLUTION_1,
+            Resolution1hour = FENROBEXHistoryCalcManager.RESOLUTION_2,
+            Day = FENROBEXHistoryCalcManager.RESOLUTION_3,
+            ResolutionSummary = FENROBEXHistoryCalcManager.RESOLUTION_OF_COMPLIANCE,
+            ResolutionEvents = FENROBEXHistoryCalcManager.RESOLUTION_OF_EVENTS
+        }
+
         #region Miscellaneous
 
         public void HistoricalDataNoneAndDelete(long startTime, long endTime, List<MeasurementParameterBase> paramList)

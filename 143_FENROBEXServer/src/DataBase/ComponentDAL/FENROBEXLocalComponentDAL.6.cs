@@ -162,7 +162,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                                 if (fetchTempParam is CustomMeasurementParameter)
                                 {
                                     CustomMeasurementParameter customParam = fetchTempParam as CustomMeasurementParameter;
-                                    string parameterStringDetails = PQZxmlWriter.WriteMeasurementsParameterDetails(customParam.Details);
+                                    string parameterStringDetails = PQZxmlWriter.WriteMeasurementsParameterDetails(customParam.Details, false);
                                     CompositeQuantityEnum firstQuantity = this.GetFirstQuantity(fetchTempParam.Quantity);
                                     // A custom parameter whose quantity maps to the zero value is
                                     // registered for all quantities.

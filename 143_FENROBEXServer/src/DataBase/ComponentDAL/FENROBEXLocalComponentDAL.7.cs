@@ -181,7 +181,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             if (confAndValues == null || confAndValues.Count == 0)
                 throw new Exception("Given container is null or empty");
 
-            var MAX_NUM = this.MAX_CONF_NUM_IN_SINGLE_INSERT;
+            var MAX_NUM = MAX_CONF_NUM_IN_SINGLE_INSERT;
             isChannelCacheBuilded = false;
             isElectricalConfsChanged = false;
 
@@ -256,7 +256,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             if (confAndValues == null || confAndValues.Count == 0)
                 throw new Exception("Given container is null or empty");
 
-            var MAX_NUM = this.MAX_CONF_NUM_IN_SINGLE_INSERT;
+            var MAX_NUM = MAX_CONF_NUM_IN_SINGLE_INSERT;
             isChannelCacheBuilded = false;
             isElectricalConfsChanged = false;
 
@@ -357,7 +357,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
             // When the database connection is not OK, this returns false with default(T) and does
             // not touch the configuration store.
-            if (_connectionStatus != Statuses.DataBaseStatus.OK)
+            if (_connectionStatus != FENROBEX.Data.Common.Statuses.DataBaseStatus.Connected)
                 return false;
 
             var confBase = StandardConfigurationMapping.Instance.GetParameterBase(confEnum);

@@ -71,7 +71,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             foreach (uint channel in digitalInputs)
             {
                 ChannelMeasurementParameter dataParam = new ChannelMeasurementParameter(channel, Group.DigitalInput, sync, CalculationBase.Singal, QuantityEnum.DataSum, AvgCalculationType.Calculate);
-                ChannelMeasurementParameter statusParam = new ChannelMeasurementParameter(channel, Group.DigitalInput, sync, CalculationBase.Singal, QuantityEnum.StatusOr);
+                ChannelMeasurementParameter statusParam = new ChannelMeasurementParameter(channel, Group.DigitalInput, sync, CalculationBase.Singal, QuantityEnum.StatusOr, AvgCalculationType.None);
 
                 List<StandardMeasurementParameter> commonTypes = new List<StandardMeasurementParameter>();
                 commonTypes.Add(dataParam); commonTypes.Add(statusParam);
@@ -86,7 +86,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             foreach (uint channel in digitalOutputs)
             {
                 ChannelMeasurementParameter dataParam = new ChannelMeasurementParameter(channel, Group.DigitalOutput, sync, CalculationBase.Singal, QuantityEnum.DataSum, AvgCalculationType.Calculate);
-                ChannelMeasurementParameter statusParam = new ChannelMeasurementParameter(channel, Group.DigitalOutput, sync, CalculationBase.Singal, QuantityEnum.StatusOr);
+                ChannelMeasurementParameter statusParam = new ChannelMeasurementParameter(channel, Group.DigitalOutput, sync, CalculationBase.Singal, QuantityEnum.StatusOr, AvgCalculationType.None);
 
                 List<StandardMeasurementParameter> commonTypes = new List<StandardMeasurementParameter>();
                 commonTypes.Add(dataParam); commonTypes.Add(statusParam);
@@ -98,7 +98,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             foreach (uint channel in relay)
             {
                 ChannelMeasurementParameter dataParam = new ChannelMeasurementParameter(channel, Group.RELAY, sync, CalculationBase.Singal, QuantityEnum.DataSum, AvgCalculationType.Calculate);
-                ChannelMeasurementParameter statusParam = new ChannelMeasurementParameter(channel, Group.RELAY, sync, CalculationBase.Singal, QuantityEnum.StatusOr);
+                ChannelMeasurementParameter statusParam = new ChannelMeasurementParameter(channel, Group.RELAY, sync, CalculationBase.Singal, QuantityEnum.StatusOr, AvgCalculationType.None);
 
                 List<StandardMeasurementParameter> commonTypes = new List<StandardMeasurementParameter>();
                 commonTypes.Add(dataParam); commonTypes.Add(statusParam);
@@ -110,8 +110,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             foreach (uint channel in analogInputs)
             {
                 ChannelMeasurementParameter avgParam = new ChannelMeasurementParameter(channel, Group.Analog, sync, CalculationBase.Singal, QuantityEnum.Avg, AvgCalculationType.Calculate);
-                ChannelMeasurementParameter maxParam = new ChannelMeasurementParameter(channel, Group.Analog, sync, CalculationBase.Singal, QuantityEnum.Max);
-                ChannelMeasurementParameter minParam = new ChannelMeasurementParameter(channel, Group.Analog, sync, CalculationBase.Singal, QuantityEnum.Min);
+                ChannelMeasurementParameter maxParam = new ChannelMeasurementParameter(channel, Group.Analog, sync, CalculationBase.Singal, QuantityEnum.Max, AvgCalculationType.None);
+                ChannelMeasurementParameter minParam = new ChannelMeasurementParameter(channel, Group.Analog, sync, CalculationBase.Singal, QuantityEnum.Min, AvgCalculationType.None);
 
                 List<StandardMeasurementParameter> commonTypes = new List<StandardMeasurementParameter>();
                 commonTypes.Add(avgParam); commonTypes.Add(maxParam);
@@ -124,8 +124,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             foreach (uint channel in analogOutput)
             {
                 ChannelMeasurementParameter avgParam = new ChannelMeasurementParameter(channel, Group.AnalogOutput, sync, CalculationBase.Singal, QuantityEnum.Avg, AvgCalculationType.Calculate);
-                ChannelMeasurementParameter maxParam = new ChannelMeasurementParameter(channel, Group.AnalogOutput, sync, CalculationBase.Singal, QuantityEnum.Max);
-                ChannelMeasurementParameter minParam = new ChannelMeasurementParameter(channel, Group.AnalogOutput, sync, CalculationBase.Singal, QuantityEnum.Min);
+                ChannelMeasurementParameter maxParam = new ChannelMeasurementParameter(channel, Group.AnalogOutput, sync, CalculationBase.Singal, QuantityEnum.Max, AvgCalculationType.None);
+                ChannelMeasurementParameter minParam = new ChannelMeasurementParameter(channel, Group.AnalogOutput, sync, CalculationBase.Singal, QuantityEnum.Min, AvgCalculationType.None);
 
                 List<StandardMeasurementParameter> commonTypes = new List<StandardMeasurementParameter>();
                 commonTypes.Add(avgParam); commonTypes.Add(maxParam);
@@ -138,8 +138,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             foreach (uint channel in customChannel)
             {
                 ChannelMeasurementParameter avgParam = new ChannelMeasurementParameter(channel, Group.CUSTOM, sync, CalculationBase.Singal, QuantityEnum.Avg, AvgCalculationType.Calculate);
-                ChannelMeasurementParameter maxParam = new ChannelMeasurementParameter(channel, Group.CUSTOM, sync, CalculationBase.Singal, QuantityEnum.Max);
-                ChannelMeasurementParameter minParam = new ChannelMeasurementParameter(channel, Group.CUSTOM, sync, CalculationBase.Singal, QuantityEnum.Min);
+                ChannelMeasurementParameter maxParam = new ChannelMeasurementParameter(channel, Group.CUSTOM, sync, CalculationBase.Singal, QuantityEnum.Max, AvgCalculationType.None);
+                ChannelMeasurementParameter minParam = new ChannelMeasurementParameter(channel, Group.CUSTOM, sync, CalculationBase.Singal, QuantityEnum.Min, AvgCalculationType.None);
 
                 List<StandardMeasurementParameter> commonTypes = new List<StandardMeasurementParameter>();
                 commonTypes.Add(avgParam); commonTypes.Add(maxParam);
@@ -307,6 +307,44 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// get the compliance topology of the feeder at startTime - endTime: the topology the
+        /// feeder had first in the range.
+        /// </summary>
+        public bool TryGetTopologyOfFeederInTimeStamp(uint feederID, long startTimeTicks, long endTimeTicks, out TopologyEnum complianceTopologyType)
+        {
+            complianceTopologyType = TopologyEnum.Unknown;
+            _configurationCacheLock.EnterReadLock();
+            try
+            {
+                List<FENROBEX.Data.Configurations.ElectricalMapping.TopologyAndStartEndTime> topologies;
+                if (!(_configurationCache as ComponentConfigurationCache).TryGetTopologiesAccordingToFeederIDByTime(feederID, startTimeTicks, endTimeTicks, out topologies))
+                    return false;
+                complianceTopologyType = PQZTopologyToComplianceTopology(topologies.First().Topology);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            finally
+            {
+                _configurationCacheLock.ExitReadLock();
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// get the network nominal of network and feeder and the compliance topology of the feeder
+        /// at startTime - endTime; false when either is missing.
+        /// </summary>
+        public bool TryGetNetworkNominalAndTopologyForNetworkInTimeStamp(uint networkID, uint feederID, long startTimeTicks, long endTimeTicks, out double networkNominal, out TopologyEnum complianceTopologyType, bool isPreferLineToLine)
+        {
+            complianceTopologyType = TopologyEnum.Unknown;
+            return TryGetNetworkNominalOfNetworkInTimeStamp(networkID, feederID, startTimeTicks, endTimeTicks, out networkNominal, isPreferLineToLine)
+                && TryGetTopologyOfFeederInTimeStamp(feederID, startTimeTicks, endTimeTicks, out complianceTopologyType);
         }
 
         /// <summary>

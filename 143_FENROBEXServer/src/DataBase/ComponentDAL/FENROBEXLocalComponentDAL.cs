@@ -61,6 +61,12 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
         protected const string BINARY_DATA_TABLE = "Binary_Data";
         protected const string EVENTS_CONF = "EventsConfiguration";
         protected const string HISTORICAL_CALC = "HistoricalCalc";
+        // Columns of HistoricalCalc.
+        protected const string HISTORICAL_CALC_STRATTIME_COL = "StartTime";
+        protected const string HISTORICAL_CALC_ENDTIME_COL = "EndTime";
+        protected const string HISTORICAL_CALC_RESOLUTION_COL = "Resolution";
+        protected const string HISTORICAL_CALC_STATUS = "Status";
+        protected const string HISTORICAL_CALC_RECALC_GROUP_COL = "RecalcGroup";
         protected const string HISTORICAL_RECALC_PRMS = "HistoricalRecalcPrms";
         protected const string MEASUREMENT_PARAMS = "MeasurementParameters";
         protected const string COMPLIANCE = "Compliance";

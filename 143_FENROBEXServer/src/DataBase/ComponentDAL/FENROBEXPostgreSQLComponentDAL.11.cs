@@ -797,13 +797,13 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 }
                 // Reached only after a successful open and read, so the status reflects that the
                 // connection worked.
-                _connectionStatus = DataBaseStatus.Opened;
+                _connectionStatus = DataBaseStatus.Connected;
             }
             catch (DataAgent.OpenConnectionException)
             {
                 // A failure to open is recorded as a credential problem and then rethrown with its
                 // original stack trace.
-                _connectionStatus = DataBaseStatus.InvalidUserNamePassword;
+                _connectionStatus = DataBaseStatus.NotConnected;
                 throw;
             }
             catch (Exception)

@@ -326,7 +326,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             }
 
             sb.Clear();
-            sb.Append("UPDATE ").Append(Server.DataBase.AbstractLayer.AbstractHistoricalComponentDAL.HISTORICAL_CALC).Append(" SET Resolution = ").Append(newResolution).Append(" WHERE Resolution = ")
+            sb.Append("UPDATE ").Append(HISTORICAL_CALC).Append(" SET Resolution = ").Append(newResolution).Append(" WHERE Resolution = ")
                 .Append(oldResolution).Append(" AND RecalcGroup = ").Append(calcGroup).Append(";");
             IWriteQuerypostgreSQLQuery = new ScriptQuery(sb.ToString());
             using (DBFramework.DataAgents.PostgreSQLDataAgent postgreSQLDataAgent = new
@@ -340,7 +340,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         public override void UpdateRecordTimeRangeAndResolution(int oldResolution, int newResolution, long newStartTimeinTicks, long newEndTimeInTicks, int calcGroup)
         {
             StringBuilder sb = new StringBuilder();
-            sb.Append("UPDATE ").Append(Server.DataBase.AbstractLayer.AbstractHistoricalComponentDAL.HISTORICAL_CALC).Append(" SET Resolution = ").Append(newResolution);
+            sb.Append("UPDATE ").Append(HISTORICAL_CALC).Append(" SET Resolution = ").Append(newResolution);
             sb.Append(", StartTime = ").Append(newStartTimeinTicks).Append(", EndTime = ").Append(newEndTimeInTicks).Append(" WHERE Resolution = ").Append(oldResolution);
             sb.Append(" AND RecalcGroup = ").Append(calcGroup).Append("; ");
             sb.Append("UPDATE ").Append(HISTORICAL_RECALC_PRMS).Append(" SET Resolution = ").Append(newResolution).
@@ -377,7 +377,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     sb.Append("AND A.Resolution = ").Append(RMS_RESOLUTION).Append(" AND A.StartTime < ").Append(endTimeInTicks).Append(";");
                 }
 
-                sb.Append(" UPDATE ").Append(Server.DataBase.AbstractLayer.AbstractHistoricalComponentDAL.HISTORICAL_CALC).Append(" SET Resolution = ").Append(newResolution).Append(" WHERE Resolution = ").
+                sb.Append(" UPDATE ").Append(HISTORICAL_CALC).Append(" SET Resolution = ").Append(newResolution).Append(" WHERE Resolution = ").
                     Append(oldResolution).Append(" AND RecalcGroup = ").Append(calcGroup).Append(" AND StartTime < ").Append(endTimeInTicks);
             }
             else
@@ -394,7 +394,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     sb.Append("AND A.EndTime <= ").Append(endTimeInTicks).Append(";");
                 }
 
-                sb.Append(" UPDATE ").Append(Server.DataBase.AbstractLayer.AbstractHistoricalComponentDAL.HISTORICAL_CALC).Append(" SET Resolution = ").Append(newResolution).Append(" WHERE Resolution = ").
+                sb.Append(" UPDATE ").Append(HISTORICAL_CALC).Append(" SET Resolution = ").Append(newResolution).Append(" WHERE Resolution = ").
                     Append(oldResolution).Append(" AND RecalcGroup = ").Append(calcGroup).Append(" AND EndTime <= ").Append(endTimeInTicks);
             }
 
@@ -415,9 +415,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         public override void UpdateRecordGroupAndResolution(int oldResolution, int newResolution, int oldGroup, int newCalcGroup)
         {
             StringBuilder sb = new StringBuilder();
-            sb.Append("UPDATE ").Append(Server.DataBase.AbstractLayer.AbstractHistoricalComponentDAL.HISTORICAL_CALC).Append(" SET Resolution = ").
+            sb.Append("UPDATE ").Append(HISTORICAL_CALC).Append(" SET Resolution = ").
                 Append(newResolution).Append(" WHERE Resolution = ").Append(oldResolution).Append(" AND RecalcGroup = ").Append(oldGroup).Append("; ");
-            sb.Append("UPDATE ").Append(Server.DataBase.AbstractLayer.AbstractHistoricalComponentDAL.HISTORICAL_CALC).Append(" SET RecalcGroup = ").
+            sb.Append("UPDATE ").Append(HISTORICAL_CALC).Append(" SET RecalcGroup = ").
                 Append(newCalcGroup).Append(" WHERE RecalcGroup = ").Append(oldGroup).Append("; ");
 
             sb.Append("UPDATE ").Append(HISTORICAL_RECALC_PRMS).Append(" SET Resolution = ").Append(newResolution).Append(" WHERE Resolution = ").

@@ -35,11 +35,11 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
             // By default only operator-manual parameters are selected. isNoneAndDelete switches
             // the filter to the no-response-and-deleted flag value.
-            int operator_flag = (int)(FetchDataMethodEnum.OperatorMenual);
+            int operator_flag = (int)(FetchingMethodEnum.CALC_HISTORICAL);
 
             if (isNoneAndDelete)
             {
-                operator_flag = (int)(FetchDataMethodEnum.NoReponsedAndDeleted);
+                operator_flag = (int)(FetchingMethodEnum.NONE_AND_DELETE);
             }
 
 
@@ -366,7 +366,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     // network parameters(electrical parameter)
                     string selectParams = PrepareSourceNetworkFeederInnerQuery(feederParameterPrefix, null, false);
                     selectDataQuery = new SelectQuery(
-                        "SELECT Parameter,Quantity,Interval FROM  MeasurementParameters  WHERE (" + selectParams + ") AND FetchDataMethodFlag <>" + ((int)(FetchDataMethodEnum.None)).ToString() + TestResultantion + true.ToString()
+                        "SELECT Parameter,Quantity,Interval FROM  MeasurementParameters  WHERE (" + selectParams + ") AND FetchDataMethodFlag <>" + ((int)(FetchingMethodEnum.NO_FETCH_AND_CALC)).ToString() + TestResultantion + true.ToString()
                         );
                     List<uint> SourceTypeFlagListing = new List<uint>() { (uint)FENROBEX.Data.Configurations.Enums.SourceTypeEnum.Network };
                     using (var dbDataReader = dataAgent.ExecuteReader(selectDataQuery))
@@ -382,7 +382,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         string selectParams2 = PrepareSourceNetworkFeederInnerQuery(networkParameterPostfix, null, true);
 
                         selectDataQuery = new SelectQuery(
-                        "SELECT Parameter,Quantity,Interval FROM  MeasurementParameters  WHERE (" + selectParams2 + ") AND FetchDataMethodFlag <>" + ((int)(FetchDataMethodEnum.None)).ToString() + TestResultantion + true.ToString()
+                        "SELECT Parameter,Quantity,Interval FROM  MeasurementParameters  WHERE (" + selectParams2 + ") AND FetchDataMethodFlag <>" + ((int)(FetchingMethodEnum.NO_FETCH_AND_CALC)).ToString() + TestResultantion + true.ToString()
                             );
                         List<FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter> standardMeasurementParameterListADR = new List<FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter>();
                         using (var dbDataReader = dataAgent.ExecuteReader(selectDataQuery))
@@ -399,7 +399,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         // feeder parameters(electrical parameter)                    
                         string selectParams4 = PrepareSourceNetworkFeederInnerQuery(networkParameterPrefix, feederParameterPostfix, true);
                         selectDataQuery = new SelectQuery(
-                                "SELECT Parameter,Quantity,Interval FROM  MeasurementParameters  WHERE (" + selectParams4 + ") AND FetchDataMethodFlag <>" + ((int)(FetchDataMethodEnum.None)).ToString() + TestResultantion + true.ToString()
+                                "SELECT Parameter,Quantity,Interval FROM  MeasurementParameters  WHERE (" + selectParams4 + ") AND FetchDataMethodFlag <>" + ((int)(FetchingMethodEnum.NO_FETCH_AND_CALC)).ToString() + TestResultantion + true.ToString()
                             );
 
                         using (var dbDataReader = dataAgent.ExecuteReader(selectDataQuery))
@@ -414,7 +414,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 {
                     string selectParamsChannel = PrepareChannelInnerQuery(); //parameters for all channels
                     selectDataQuery = new SelectQuery(
-                    "SELECT Parameter,Quantity,Interval,SupportChannelType FROM  MeasurementParameters  WHERE (" + selectParamsChannel + ") AND FetchDataMethodFlag <>" + ((int)(FetchDataMethodEnum.None)).ToString() + TestResultantion + true.ToString()
+                    "SELECT Parameter,Quantity,Interval,SupportChannelType FROM  MeasurementParameters  WHERE (" + selectParamsChannel + ") AND FetchDataMethodFlag <>" + ((int)(FetchingMethodEnum.NO_FETCH_AND_CALC)).ToString() + TestResultantion + true.ToString()
                         );
                     using (var dbDataReader = dataAgent.ExecuteReader(selectDataQuery))
                     {

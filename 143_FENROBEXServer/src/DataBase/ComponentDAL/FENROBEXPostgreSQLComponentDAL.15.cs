@@ -69,7 +69,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                         //build the output query
                         selectQuery = new SelectQuery(@"SELECT Parameter,Quantity,Interval,SupportInstant,FetchingPeriod" +
-                                                      @" FROM " + GetTableName(DBConstants.TABLE_MEASUREMENT_PARAMETERS, postgreSQLDataAgent) + " " +
+                                                      @" FROM " + MEASUREMENT_PARAMS + " " +
                                                       @" WHERE (" + sourceNetworkFeederInnerQuery + @") AND FetchDataMethodFlag = " + fetchingMethod);
 
                         //read the result from the parameters from DB and iterate over them
@@ -87,7 +87,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                             //build the output query
                             selectQuery = new SelectQuery(@"SELECT Parameter,Quantity,Interval,SupportInstant,FetchingPeriod" +
-                                                      @" FROM " + GetTableName(DBConstants.TABLE_MEASUREMENT_PARAMETERS, postgreSQLDataAgent) + " " +
+                                                      @" FROM " + MEASUREMENT_PARAMS + " " +
                                                       @" WHERE (" + sourceNetworkFeederInnerQuery2 + @") AND FetchDataMethodFlag = " + fetchingMethod);
 
                             //read the result from the parameters from DB and iterate over them
@@ -105,7 +105,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                             String sourceNetworkFeederInnerQuery3 = PrepareSourceNetworkFeederInnerQuery(postfixesList, customPrmsPrefix, true);
                             //construct the query
                             selectQuery = new SelectQuery(@"SELECT Parameter,Quantity,Interval,SupportInstant,FetchingPeriod" +
-                                                  @" FROM " + GetTableName(DBConstants.TABLE_MEASUREMENT_PARAMETERS, postgreSQLDataAgent) + " " +
+                                                  @" FROM " + MEASUREMENT_PARAMS + " " +
                                                   @" WHERE (" + sourceNetworkFeederInnerQuery3 + @") AND FetchDataMethodFlag = " + fetchingMethod);
 
                             //read the result from the parameters from DB and iterate over them
@@ -123,7 +123,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         String channelInnerQuery = PrepareChannelInnerQuery();
                         //build the query
                         selectQuery = new SelectQuery(@"SELECT Parameter,Quantity,Interval,SupportInstant,SupportChannelType,FetchingPeriod" +
-                                              @" FROM " + GetTableName(DBConstants.TABLE_MEASUREMENT_PARAMETERS, postgreSQLDataAgent) + " " +
+                                              @" FROM " + MEASUREMENT_PARAMS + " " +
                                               @" WHERE (" + channelInnerQuery + @") AND FetchDataMethodFlag = " + fetchingMethod);
 
                         //read the result from the parameters from DB and iterate over them
@@ -563,7 +563,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     //Open connection to DB
                     postgreSQLDataAgent.OpenConnection();
                     //build the query string
-                    SelectQuery selectQuery = new SelectQuery(@"SELECT Parameter,Quantity,Interval,SupportInstant,SupportFetchingMethod,FetchDataMethodFlag,FetchingPeriod,FetchingHistoricalPeriod,Resolution_2,Resolution_3,SupportChannelType,FENROBEXType,Details FROM " + GetTableName(DBConstants.TABLE_MEASUREMENT_PARAMETERS, postgreSQLDataAgent));
+                    SelectQuery selectQuery = new SelectQuery(@"SELECT Parameter,Quantity,Interval,SupportInstant,SupportFetchingMethod,FetchDataMethodFlag,FetchingPeriod,FetchingHistoricalPeriod,Resolution_2,Resolution_3,SupportChannelType,FENROBEXType,Details FROM " + MEASUREMENT_PARAMS);
 
                     //read the result from  data base
                     using (DbDataReader dataReader = postgreSQLDataAgent.ExecuteReader(selectQuery))
@@ -622,7 +622,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     //Open connection to DB
                     postgreSQLDataAgent.OpenConnection();
                     //build the query string
-                    SelectQuery selectQuery = new SelectQuery(@"SELECT Parameter,Quantity,Interval,SupportInstant,SupportFetchingMethod,FetchDataMethodFlag,FetchingPeriod,FetchingHistoricalPeriod,Resolution_2,Resolution_3,SupportChannelType,FENROBEXType,Details FROM " + GetTableName(DBConstants.TABLE_MEASUREMENT_PARAMETERS, postgreSQLDataAgent) + " " +
+                    SelectQuery selectQuery = new SelectQuery(@"SELECT Parameter,Quantity,Interval,SupportInstant,SupportFetchingMethod,FetchDataMethodFlag,FetchingPeriod,FetchingHistoricalPeriod,Resolution_2,Resolution_3,SupportChannelType,FENROBEXType,Details FROM " + MEASUREMENT_PARAMS + " " +
                                @"Where Parameter LIKE '%STD_" + group.ToString() + "%'");
 
                     //read the result from  data base
@@ -730,7 +730,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 {
                     sysEvent = eventBase as SystemEvent;
                     if (insertAdditionalData)
-                        additionalData = FENROBEX.PQZxml.PQZxmlWriter.WriteEventAdditionalData(sysEvent);
+                        additionalData = FENROBEX.PQZxml.PQZxmlWriter.WriteEventAdditionalData(sysEvent, false);
 
 
                     // lastval() takes the identity generated by the Ev_Events insert earlier in

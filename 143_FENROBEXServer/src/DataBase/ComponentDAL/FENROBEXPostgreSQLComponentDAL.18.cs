@@ -112,11 +112,11 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             try
             {
                 postgreSQLDataAgent.OpenConnection();
-                _connectionStatus = FENROBEX.Data.Common.Statuses.DataBaseStatus.Active;
+                _connectionStatus = FENROBEX.Data.Common.Statuses.DataBaseStatus.Connected;
             }
             catch (DataAgent.OpenConnectionException)
             {
-                _connectionStatus = FENROBEX.Data.Common.Statuses.DataBaseStatus.Closed;
+                _connectionStatus = FENROBEX.Data.Common.Statuses.DataBaseStatus.NotConnected;
                 throw;
             }
 

@@ -319,7 +319,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             {
                 // On a connection failure updatedConfs stays empty. Every remaining parameter then
                 // falls through to the plain insert below.
-                _connectionStatus = DataBaseStatus.UnavailableNow;
+                _connectionStatus = DataBaseStatus.NotConnected;
             }
 
 

@@ -466,7 +466,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             }
             catch (FENROBEX.Server.DataBase.DBFramework.DataAgents.DataAgent.OpenConnectionException ex)
             {
-                _connectionStatus = DataBaseStatus.ConnectionFailed;
+                _connectionStatus = DataBaseStatus.NotConnected;
             }
             finally
             {
@@ -745,7 +745,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             }
             catch (FENROBEX.Server.DataBase.DBFramework.DataAgents.DataAgent.OpenConnectionException ex)
             {
-                _connectionStatus = DataBaseStatus.ConnectionFailed;
+                _connectionStatus = DataBaseStatus.NotConnected;
                 throw;
             }
             catch

@@ -353,13 +353,13 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     }
                     catch (Exception ex)
                     {
-                        // The status is set to Corrupt only for an NpgsqlException whose message
+                        // The status is set to Error only for an NpgsqlException whose message
                         // contains "corrupt". The exception is always rethrown with its original
                         // stack.
                         var npgEx = ex as NpgsqlException;
                         if (npgEx != null && npgEx.Message.Contains("corrupt"))
                         {
-                            _connectionStatus = DataBaseStatus.Corrupt;
+                            _connectionStatus = DataBaseStatus.Error;
                         }
                         throw;
                     }

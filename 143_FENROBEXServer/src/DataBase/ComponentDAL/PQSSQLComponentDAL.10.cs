@@ -357,13 +357,13 @@ public override void InsertParameters(IEnumerable<ParameterOfUnit> paramList)
                 syncIntervalList.Add(param.SyncInterval);
                 isInstantList.Add((byte)param.SupportInstant);
                 supprotFetchMethodList.Add((byte)param.SupportFetching);
-                fetchMethodList.Add(Convert.ToByte((FetchDataMethodFlagEnum)param.FetchingMethod));
+                fetchMethodList.Add(Convert.ToByte((FetchingMethodEnum)param.FetchingMethod));
                 fetchPeriodList.Add(param.FetchPeriod);
                 fetchHistoricalPeriodList.Add(param.FetchHistoricalPeriod);
                 isRes2List.Add(Convert.ToByte(param.IsResolution2));
                 isRes3List.Add(Convert.ToByte(param.IsResolution3));
                 supportChList.Add(Convert.ToByte(param.SupportChannelType));
-                prmTypeList.Add(Convert.ToByte((ParameterTypeEnum)param.ParamType));
+                prmTypeList.Add(Convert.ToByte((FENROBEXType)param.ParamType));
                 descList.Add(param.ParamDetails);
             }
 
@@ -462,10 +462,10 @@ public override void InsertParameters(IEnumerable<ParameterOfUnit> paramList)
                     var sourceNetworkFeederInnerQuery = PrepareSourceNetworkFeederInnerQuery(standardPostfixes, null, false);
 
                     SelectQuery qr = new SelectQuery("SELECT Parameter,Quantity,Interval,SupportInstant,FetchingHistoricalPeriod FROM " + "" + " MeasurementParameters " +
-                        " WHERE (" + sourceNetworkFeederInnerQuery + ") AND FetchDataMethodFlag = " + ((int)FetchDataMethodFlagEnum.Historical).ToString() + secondFilterPart);
+                        " WHERE (" + sourceNetworkFeederInnerQuery + ") AND FetchDataMethodFlag = " + ((int)FetchingMethodEnum.FETCH_HISTORICAL).ToString() + secondFilterPart);
                     using (DbDataReader reader = da.ExecuteReader(qr))
                     {
-                        BuildElectericalParametersFetching(reader, new List<uint>() { (uint)SourceNetworkEnum.Feeder }, ref traceParamsDict, ref msrPrmSetForInitSyncUtill, ref resultList);
+                        BuildElectericalParametersFetching(reader, new List<uint>() { (uint)SourceTypeEnum.Network }, ref traceParamsDict, ref msrPrmSetForInitSyncUtill, ref resultList);
                     }
 
                     /// since a feeder and its counterpart might be connected to different network buses, allow parameters for both.
@@ -479,7 +479,7 @@ public override void InsertParameters(IEnumerable<ParameterOfUnit> paramList)
                         sourceNetworkFeederInnerQuery = PrepareSourceNetworkFeederInnerQuery(topologyPostfixes, null, true);
 
                         qr = new SelectQuery("SELECT Parameter,Quantity,Interval,SupportInstant,FetchingHistoricalPeriod FROM " + "" + " MeasurementParameters " +
-                            " WHERE (" + sourceNetworkFeederInnerQuery + ") AND FetchDataMethodFlag = " + ((int)FetchDataMethodFlagEnum.Historical).ToString() + secondFilterPart);
+                            " WHERE (" + sourceNetworkFeederInnerQuery + ") AND FetchDataMethodFlag = " + ((int)FetchingMethodEnum.FETCH_HISTORICAL).ToString() + secondFilterPart);
                         using (DbDataReader reader = da.ExecuteReader(qr))
                         {
                             BuildElectericalParametersFetching(reader, comparedNetworkSourceKeys, ref traceParamsDict,ref msrPrmSetForInitSyncUtill,  ref resultList);
@@ -491,7 +491,7 @@ public override void InsertParameters(IEnumerable<ParameterOfUnit> paramList)
                         string standardSourcNetworkStr = PrepareSourceNetworkFeederInnerQuery(postfixes, prefixes, true);
 
                         qr = new SelectQuery("SELECT Parameter,Quantity,Interval,SupportInstant,FetchingHistoricalPeriod FROM " + "" + " MeasurementParameters " +
-                            " WHERE (" + standardSourcNetworkStr + ") AND FetchDataMethodFlag = " + ((int)FetchDataMethodFlagEnum.Historical).ToString() + secondFilterPart);
+                            " WHERE (" + standardSourcNetworkStr + ") AND FetchDataMethodFlag = " + ((int)FetchingMethodEnum.FETCH_HISTORICAL).ToString() + secondFilterPart);
                         using (DbDataReader reader = da.ExecuteReader(qr))
                         {
                             BuildElectericalParametersFetching(reader, compareNetworkKeys, ref traceParamsDict, ref msrPrmSetForInitSyncUtill,ref resultList);
@@ -503,7 +503,7 @@ public override void InsertParameters(IEnumerable<ParameterOfUnit> paramList)
                 {
                     var sourceNetworkFeederInnerQuery = PrepareChannelInnerQuery();
                     SelectQuery qr = new SelectQuery("SELECT Parameter,Quantity,Interval,SupportChannelType,SupportInstant,FetchingHistoricalPeriod FROM " + "" +  " MeasurementParameters " +
-                    " WHERE (" + sourceNetworkFeederInnerQuery + ") AND FetchDataMethodFlag = " + ((int)FetchDataMethodFlagEnum.Historical).ToString() + secondFilterPart);
+                    " WHERE (" + sourceNetworkFeederInnerQuery + ") AND FetchDataMethodFlag = " + ((int)FetchingMethodEnum.FETCH_HISTORICAL).ToString() + secondFilterPart);
 
                     using (DbDataReader reader = da.ExecuteReader(qr))
                     {

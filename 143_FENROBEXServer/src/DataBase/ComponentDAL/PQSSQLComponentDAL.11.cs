@@ -100,7 +100,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     #endregion
                     #region feeder parameters (post cahnges)
                     var selectInnerQueryFeeder = $"SELECT Parameter,Quantity,Interval,SupportInstant,FetchingHistoricalPeriod FROM " +
-                        $" {MeasurementParameter.TABLE_NAME} " +
+                        $" {MEASUREMENT_PARAMS} " +
                         $" WHERE ({electricalFeederQueryCondition}) AND FetchDataMethodFlag = {(int)FetchParameterDataMethod.Historical}" + intParamTimesInnerQuery;
                     var selectIntroQueryFeeder = new SelectQuery(selectInnerQueryFeeder);
                     // Feeder-level rows are recorded under the fixed id 1, not under the feeder's
@@ -122,7 +122,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         string electricalSourceNetworkQueryCondition = PrepareSourceNetworkFeederInnerQuery(feederPostfixes, null, true);
 
                         string selectInnerQuerySource = $"SELECT Parameter,Quantity,Interval,SupportInstant,FetchingHistoricalPeriod FROM " +
-                        $" {MeasurementParameter.TABLE_NAME} " +
+                        $" {MEASUREMENT_PARAMS} " +
                         $" WHERE ({electricalSourceNetworkQueryCondition}) AND FetchDataMethodFlag = {(int)FetchParameterDataMethod.Historical}" + intParamTimesInnerQuery;
                         var selectIntroQuerySource = new SelectQuery(selectInnerQuerySource);
                         var rpListSource = new List<StandardMeasurementParameter>();
@@ -143,7 +143,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         string electricalConnectQueryCondition = PrepareSourceNetworkFeederInnerQuery(sourcePrefixes, feederPrefixes, true);
 
                         string selectInnerQueryConnect = $"SELECT Parameter,Quantity,Interval,SupportInstant,FetchingHistoricalPeriod FROM " +
-                        $" {MeasurementParameter.TABLE_NAME} " +
+                        $" {MEASUREMENT_PARAMS} " +
                         $" WHERE ({electricalConnectQueryCondition}) AND FetchDataMethodFlag = {(int)FetchParameterDataMethod.Historical}" + intParamTimesInnerQuery;
                         var selectIntroQueryConnect = new SelectQuery(selectInnerQueryConnect);
                         using (var reader = db.ExecuteReader(selectIntroQueryConnect))
@@ -163,7 +163,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     // Unlike the electrical queries, this one also selects SupportChannelType,
                     // which the channel builder reads.
                     string selectInnerQueryChannel = $"SELECT Parameter,Quantity,Interval,SupportChannelType,SupportInstant,FetchingHistoricalPeriod FROM " +
-                    $" {MeasurementParameter.TABLE_NAME} " +
+                    $" {MEASUREMENT_PARAMS} " +
                     $" WHERE ({electricalChannelQueryCondition}) AND FetchDataMethodFlag = {(int)FetchParameterDataMethod.Historical}" + intParamTimesInnerQuery;
                     var selectIntroQueryChannel = new SelectQuery(selectInnerQueryChannel);
 
@@ -214,7 +214,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     string electricalFeederQueryCondition = PrepareSourceNetworkFeederInnerQuery(sourcePostfixes, null, false);
                     #endregion
                     #region feeder parameters
-                    selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval FROM {MeasurementParameter.TABLE_NAME} WHERE ({electricalFeederQueryCondition}) AND FetchDataMethodFlag ={fetchDataMethodFlags}");
+                    selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval FROM {MEASUREMENT_PARAMS} WHERE ({electricalFeederQueryCondition}) AND FetchDataMethodFlag ={fetchDataMethodFlags}");
 
                     // As in the historical path, feeder-level rows are recorded under the fixed id
                     // 1.
@@ -232,7 +232,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                         string electricalSourceNetworkQueryCondition = PrepareSourceNetworkFeederInnerQuery(feederPostfixes, null, true);
 
-                        selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval FROM {MeasurementParameter.TABLE_NAME} WHERE ({electricalSourceNetworkQueryCondition}) AND FetchDataMethodFlag ={fetchDataMethodFlags}");
+                        selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval FROM {MEASUREMENT_PARAMS} WHERE ({electricalSourceNetworkQueryCondition}) AND FetchDataMethodFlag ={fetchDataMethodFlags}");
 
                         using (var reader = db.ExecuteReader(selectQuery))
                             BuildElectericalParameters(reader, networks, ref rpList);
@@ -249,7 +249,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                         string electricalConnectQueryCondition = PrepareSourceNetworkFeederInnerQuery(sourcePrefixes, feederPrefixes, true);
 
-                        selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval FROM {MeasurementParameter.TABLE_NAME} WHERE ({electricalConnectQueryCondition}) AND FetchDataMethodFlag ={fetchDataMethodFlags}");
+                        selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval FROM {MEASUREMENT_PARAMS} WHERE ({electricalConnectQueryCondition}) AND FetchDataMethodFlag ={fetchDataMethodFlags}");
 
                         using (var reader = db.ExecuteReader(selectQuery))
                             BuildElectericalParameters(reader, connectSource, ref rpList);
@@ -263,7 +263,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 if (channels.Count > 0)
                 {
                     string electricalChannelQueryCondition = PrepareChannelInnerQuery();
-                    selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval,SupportChannelType FROM {MeasurementParameter.TABLE_NAME} WHERE ({electricalChannelQueryCondition}) AND FetchDataMethodFlag ={fetchDataMethodFlags}");
+                    selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval,SupportChannelType FROM {MEASUREMENT_PARAMS} WHERE ({electricalChannelQueryCondition}) AND FetchDataMethodFlag ={fetchDataMethodFlags}");
                     using (var reader = db.ExecuteReader(selectQuery))
                         BuildChannelParametersWithoutElectricalParameters(reader, channels, ref rpList);
                 }
@@ -331,7 +331,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     #region feeder parameters
                     // The doubled parentheses keep the topology condition and the appended " AND
                     // (...)" group clause as one condition.
-                    selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval FROM {MeasurementParameter.TABLE_NAME} WHERE (({electricalFeederQueryCondition}) {gcCondition})");
+                    selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval FROM {MEASUREMENT_PARAMS} WHERE (({electricalFeederQueryCondition}) {gcCondition})");
 
                     var feeders = new List<uint> { 1 };
                     using (var reader = db.ExecuteReader(selectQuery))
@@ -354,7 +354,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                         string electricalSourceNetworkQueryCondition = PrepareSourceNetworkFeederInnerQuery(feederPostfixes, null, true);
 
-                        selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval FROM  {MeasurementParameter.TABLE_NAME}  WHERE (({electricalSourceNetworkQueryCondition}) {gcCondition})");
+                        selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval FROM  {MEASUREMENT_PARAMS}  WHERE (({electricalSourceNetworkQueryCondition}) {gcCondition})");
 
                         using (var reader = db.ExecuteReader(selectQuery))
                         {
@@ -375,7 +375,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                         string electricalConnectQueryCondition = PrepareSourceNetworkFeederInnerQuery(sourcePrefixes, feederPrefixes, true);
 
-                        selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval FROM  {MeasurementParameter.TABLE_NAME}  WHERE (({electricalConnectQueryCondition}) {gcCondition})");
+                        selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval FROM  {MEASUREMENT_PARAMS}  WHERE (({electricalConnectQueryCondition}) {gcCondition})");
 
                         using (var reader = db.ExecuteReader(selectQuery))
                         {
@@ -394,7 +394,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 if (channels.Count > 0)
                 {
                     string electricalChannelQueryCondition = PrepareChannelInnerQuery();
-                    selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval,SupportChannelType FROM  {MeasurementParameter.TABLE_NAME}  WHERE (({electricalChannelQueryCondition}) {gcCondition})");
+                    selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval,SupportChannelType FROM  {MEASUREMENT_PARAMS}  WHERE (({electricalChannelQueryCondition}) {gcCondition})");
                     using (var reader = db.ExecuteReader(selectQuery))
                     {
                         if (whereConditionNeeded)
@@ -474,7 +474,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     // The text following "<>None" is the resolution condition followed by the
                     // OnInterval number. The two only read as one condition when
                     // fetchDataMethodFlagsCondition is set.
-                    selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval FROM {MeasurementParameter.TABLE_NAME} WHERE ({electricalFeederQueryCondition}) AND FetchDataMethodFlag <>{(int)FetchParameterDataMethod.None}{fetchDataMethodFlagsCondition}{(int)FetchParameterDataMethod.OnInterval}");
+                    selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval FROM {MEASUREMENT_PARAMS} WHERE ({electricalFeederQueryCondition}) AND FetchDataMethodFlag <>{(int)FetchParameterDataMethod.None}{fetchDataMethodFlagsCondition}{(int)FetchParameterDataMethod.OnInterval}");
                     var feeders = new List<uint> { 1 };
                     using (var reader = db.ExecuteReader(selectQuery))
                         BuildElectericalParameters(reader, feeders, resolutionNum, intervalSynchronized, ref calcGroupParametersSet);
@@ -489,7 +489,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                         string electricalSourceNetworkQueryCondition = PrepareSourceNetworkFeederInnerQuery(sourcePostfixes, null, true);
 
-                        selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval FROM {MeasurementParameter.TABLE_NAME} WHERE ({electricalSourceNetworkQueryCondition}) AND FetchDataMethodFlag <>{(int)FetchParameterDataMethod.None}{fetchDataMethodFlagsCondition}{(int)FetchParameterDataMethod.OnInterval}");
+                        selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval FROM {MEASUREMENT_PARAMS} WHERE ({electricalSourceNetworkQueryCondition}) AND FetchDataMethodFlag <>{(int)FetchParameterDataMethod.None}{fetchDataMethodFlagsCondition}{(int)FetchParameterDataMethod.OnInterval}");
 
                         var rpListSource = new List<StandardMeasurementParameter>();
                         using (var reader = db.ExecuteReader(selectQuery))
@@ -506,7 +506,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                         string electricalConnectQueryCondition = PrepareSourceNetworkFeederInnerQuery(sourcePrefixes, feederPrefixes, true);
 
-                        selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval FROM {MeasurementParameter.TABLE_NAME} WHERE ({electricalConnectQueryCondition}) AND FetchDataMethodFlag <>{(int)FetchParameterDataMethod.None}{fetchDataMethodFlagsCondition}{(int)FetchParameterDataMethod.OnInterval}");
+                        selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval FROM {MEASUREMENT_PARAMS} WHERE ({electricalConnectQueryCondition}) AND FetchDataMethodFlag <>{(int)FetchParameterDataMethod.None}{fetchDataMethodFlagsCondition}{(int)FetchParameterDataMethod.OnInterval}");
 
                         using (var reader = db.ExecuteReader(selectQuery))
                             BuildElectericalParameters(reader, connectSource, resolutionNum, intervalSynchronized, ref calcGroupParametersSet);
@@ -522,7 +522,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 if (channels.Count > 0)
                 {
                     string electricalChannelQueryCondition = PrepareChannelInnerQuery();
-                    selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval,SupportChannelType FROM {MeasurementParameter.TABLE_NAME} WHERE ({electricalChannelQueryCondition}) AND FetchDataMethodFlag <>{(int)FetchParameterDataMethod.None}{fetchDataMethodFlagsCondition}{(int)FetchParameterDataMethod.OnInterval}");
+                    selectQuery = new SelectQuery($"SELECT Parameter,Quantity,Interval,SupportChannelType FROM {MEASUREMENT_PARAMS} WHERE ({electricalChannelQueryCondition}) AND FetchDataMethodFlag <>{(int)FetchParameterDataMethod.None}{fetchDataMethodFlagsCondition}{(int)FetchParameterDataMethod.OnInterval}");
                     using (var reader = db.ExecuteReader(selectQuery))
                         BuildChannelParameters(reader, channels, resolutionNum, intervalSynchronized, ref calcGroupParametersSet);
                 }

@@ -39,7 +39,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             // If the table is empty, the method returns an empty list.
             var retVal = new List<ParameterOfUnit>();
             var reader = new ScriptQuery("SELECT Parameter,Quantity,Interval,SupportInstant,SupportFetchingMethod,FetchDataMethodFlag,FetchingPeriod,FetchingHistoricalPeriod,Resolution_2,Resolution_3,SupportChannelType,FENROBEXType,Details FROM MeasurementParameters");
-            DBDataAgent dataAgent = new SqlDataAgent(ConnectionString);
+            DataAgent dataAgent = new SqlDataAgent(ConnectionString);
             dataAgent.OpenConnection();
             try
             {
@@ -274,7 +274,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                 scriptQuery.InsertQuery(builder.ToString());
 
-                using (DBDataAgent dataAgent = new SqlDataAgent(ConnectionString))
+                using (DataAgent dataAgent = new SqlDataAgent(ConnectionString))
                 {
                     dataAgent.OpenConnection();
 
@@ -625,7 +625,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 eventIndex = eventIndex - 1;
                 #endregion
 
-                using (DBDataAgent dataAgent = new SqlDataAgent(ConnectionString))
+                using (DataAgent dataAgent = new SqlDataAgent(ConnectionString))
                 {
                     dataAgent.OpenConnection();
                     dataAgent.BeginTransaction();

@@ -81,7 +81,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     sysEvent = current as SystemEvent;
 
                     //SystemEvent can be delivered from the server or devices
-                    additionalData = PQZxmlWriter.WriteEventAdditionalData(sysEvent);
+                    additionalData = PQZxmlWriter.WriteEventAdditionalData(sysEvent, false);
                     currentScript.AddParameter("start", sysEvent.StartTime.TicksTelroLor);
                     currentScript.AddParameter("severity", (int)sysEvent.Severity);
                     currentScript.AddParameter("additionalData", additionalData);
@@ -355,11 +355,11 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                 // The status flips to Connect only when the PQ count succeeds. An open failure
                 // sets Disconnect and rethrows.
-                _connectionStatus = FENROBEX.Data.Common.Statuses.DataBaseStatus.Connect;
+                _connectionStatus = FENROBEX.Data.Common.Statuses.DataBaseStatus.Connected;
             }
             catch (DataAgent.OpenConnectionException)
             {
-                _connectionStatus = FENROBEX.Data.Common.Statuses.DataBaseStatus.Disconnect;
+                _connectionStatus = FENROBEX.Data.Common.Statuses.DataBaseStatus.NotConnected;
                 throw;
             }
             catch

@@ -8,6 +8,7 @@ using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.ConfigurationGroups.ParametersSelection;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
+using FENROBEX.Data.Events.Enums;
 using FENROBEX.PowerQuality;
 using FENROBEX.Server.DataBase.Data;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
@@ -636,23 +637,23 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 {
                     while (reader.Read())
                     {
-                        ID = reader.GetDataReaderValue<long>("ID");
-                        long existingDuration = reader.GetDataReaderValue<long>("Duration");
-                        uint classType = reader.GetDataReaderValue<uint>("Class");
-                        byte userTag = reader.GetDataReaderValue<byte>("UserTag");
-                        long startTime = reader.GetDataReaderValue<long>("StartTime");
-                        long sndEndTime = reader.GetDataReaderValue<long>("EndTime");
+                        ID = DataAgent.GetDataReaderValue<long>(reader, "ID");
+                        long existingDuration = DataAgent.GetDataReaderValue<long>(reader, "Duration");
+                        uint classType = DataAgent.GetDataReaderValue<uint>(reader, "Class");
+                        byte userTag = DataAgent.GetDataReaderValue<byte>(reader, "UserTag");
+                        long startTime = DataAgent.GetDataReaderValue<long>(reader, "StartTime");
+                        long sndEndTime = DataAgent.GetDataReaderValue<long>(reader, "EndTime");
 
-                        uint feederA = reader.GetDataReaderValue<uint>("Feeder_a");
-                        uint feederB = reader.GetDataReaderValue<uint>("Feeder_b");
-                        uint feederC = reader.GetDataReaderValue<uint>("Feeder_c");
-                        uint networkA = reader.GetDataReaderValue<uint>("Network_a");
-                        uint networkB = reader.GetDataReaderValue<uint>("Network_b");
-                        uint networkC = reader.GetDataReaderValue<uint>("Network_c");
-                        int chA = reader.GetDataReaderValue<int>("CH_a");
-                        int chB = reader.GetDataReaderValue<int>("CH_b");
-                        int chC = reader.GetDataReaderValue<int>("CH_c");
-                        int chD = reader.GetDataReaderValue<int>("CH_d");
+                        uint feederA = DataAgent.GetDataReaderValue<uint>(reader, "Feeder_a");
+                        uint feederB = DataAgent.GetDataReaderValue<uint>(reader, "Feeder_b");
+                        uint feederC = DataAgent.GetDataReaderValue<uint>(reader, "Feeder_c");
+                        uint networkA = DataAgent.GetDataReaderValue<uint>(reader, "Network_a");
+                        uint networkB = DataAgent.GetDataReaderValue<uint>(reader, "Network_b");
+                        uint networkC = DataAgent.GetDataReaderValue<uint>(reader, "Network_c");
+                        int chA = DataAgent.GetDataReaderValue<int>(reader, "CH_a");
+                        int chB = DataAgent.GetDataReaderValue<int>(reader, "CH_b");
+                        int chC = DataAgent.GetDataReaderValue<int>(reader, "CH_c");
+                        int chD = DataAgent.GetDataReaderValue<int>(reader, "CH_d");
 
                         PQEvent other = pqEvent;
 
@@ -739,7 +740,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         /// <param name="prefix">Prefix strings that the parameter contain to fetch</param>
         /// <param name="isIncludeMulti">True if thr MULTI_ parameters included in the inner query</param>        
         /// <returns>Standard inner query string</returns>        
-        private string PrepareSourceNetworkFeederInnerQuery(List<string> postfixList, List<string> prefix, bool isIncludeMulti)
+        private string PrepareSourceNetworkFeederInnerQuery(List<string> postfixList, List<string> prefix = null, bool isIncludeMulti = false)
         {
             StringBuilder sb = new StringBuilder();
 

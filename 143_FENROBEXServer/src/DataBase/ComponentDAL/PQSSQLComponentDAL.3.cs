@@ -25,7 +25,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             // -1 is returned when Binary_Index is empty, because MIN then yields NULL.
             long lowestTimeID = -1;
 
-            ReadQuery readQuery = new SelectQuery("SELECT MIN(TimeID) FROM Binary_Index");
+            SelectQuery readQuery = new SelectQuery("SELECT MIN(TimeID) FROM Binary_Index");
 
             using (var sqlDataAgent = new SqlDataAgent(ConnectionString))
             {
@@ -50,7 +50,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         {
             long totalNumOfRecords = 0;
 
-            ReadQuery readQuery = new SelectQuery("SELECT COUNT(*) FROM Binary_Index WHERE IsValid = 1");
+            SelectQuery readQuery = new SelectQuery("SELECT COUNT(*) FROM Binary_Index WHERE IsValid = 1");
 
             using (var sqlDataAgent = new SqlDataAgent(ConnectionString))
             {
@@ -374,7 +374,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         /// </summary>
         protected override void BuildHistoryDataCache()
         {
-            ReadQuery readQuery = new SelectQuery("SELECT ParameterName, TableName, ColumnName, Index_ID FROM Historicaly_DataMapping");
+            SelectQuery readQuery = new SelectQuery("SELECT ParameterName, TableName, ColumnName, Index_ID FROM Historicaly_DataMapping");
 
             var sqlDataAgent = new SqlDataAgent(ConnectionString);
 
@@ -619,7 +619,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 sqlDataAgent.OpenConnection();
 
                 HashSet<string> tableNames = new HashSet<string>();
-                ReadQuery readQuery = new SelectQuery("SELECT Index_ID FROM IndexMappingTable");
+                SelectQuery readQuery = new SelectQuery("SELECT Index_ID FROM IndexMappingTable");
                 using (DbDataReader indexReader = sqlDataAgent.ExecuteReader(readQuery))
                 {
                     while (indexReader.Read())
@@ -670,7 +670,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 sqlDataAgent.OpenConnection();
 
                 HashSet<string> tableNames = new HashSet<string>();
-                ReadQuery readQuery = new SelectQuery("SELECT Index_ID FROM IndexMappingTable");
+                SelectQuery readQuery = new SelectQuery("SELECT Index_ID FROM IndexMappingTable");
                 using (DbDataReader indexReader = sqlDataAgent.ExecuteReader(readQuery))
                 {
                     while (indexReader.Read())
@@ -729,7 +729,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 sqlDataAgent.OpenConnection();
 
                 string indexTableName = "";
-                ReadQuery readQuery = new SelectQuery("SELECT Index_ID FROM [Historicaly_DataMapping] WHERE [ParameterName] LIKE @paramName;");
+                SelectQuery readQuery = new SelectQuery("SELECT Index_ID FROM [Historicaly_DataMapping] WHERE [ParameterName] LIKE @paramName;");
                 // Inside LIKE, [_] matches a literal underscore rather than any single character.
                 readQuery.AddParameter("paramName", "STD%[_]" + paramName + "[_]" + sync + "%");
 
@@ -787,7 +787,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 sqlDataAgent.OpenConnection();
 
                 string indexTableName = "";
-                ReadQuery readQuery = new SelectQuery("SELECT Index_ID FROM [Historicaly_DataMapping] WHERE [ParameterName] LIKE @paramName;");
+                SelectQuery readQuery = new SelectQuery("SELECT Index_ID FROM [Historicaly_DataMapping] WHERE [ParameterName] LIKE @paramName;");
                 // Only one-minute mappings are searched here. There is no fallback to one-second
                 // data.
                 readQuery.AddParameter("paramName", "STD%[_]" + paramName + "[_]IS1MI%");

@@ -47,6 +47,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 string columnName;
                 int numberOfInserts = startTimeList.Count;
                 List<BulkInfo> bulks;
+                List<ScriptQuery> sqlQueries;
                 List<TimeIDInfo> timeIDList = new List<TimeIDInfo>();
 
                 for (int i = 0; i < numberOfInserts; i++)
@@ -100,7 +101,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 {
                     dataAgent.OpenConnection();
                     dataAgent.BeginTransaction();
-                    List<ScriptQuery> sqlQueries = new List<ScriptQuery>();
+                    sqlQueries = new List<ScriptQuery>();
                     List<TimeIDInfo> newIndexesToAdd = new List<TimeIDInfo>();
                     
                     // Only rows between the smallest and largest start time in the batch are read,

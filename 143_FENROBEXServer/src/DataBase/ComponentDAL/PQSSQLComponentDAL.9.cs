@@ -544,13 +544,13 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         }
                     }
                 }
-                _connectionStatus = DataBaseStatus.OK;
+                _connectionStatus = DataBaseStatus.Connected;
             }
             catch (DataAgent.OpenConnectionException)
             {
                 // The status records a failed open before the exception is rethrown. Any
-                // successful count resets it to OK.
-                _connectionStatus = DataBaseStatus.ConnectionIssuesHaveBeenDetected;
+                // successful count resets it to Connected.
+                _connectionStatus = DataBaseStatus.NotConnected;
                 throw;
             }
             catch (Exception)

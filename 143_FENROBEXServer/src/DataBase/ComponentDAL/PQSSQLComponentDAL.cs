@@ -381,13 +381,13 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     }
                 }
 
-                // The status is set to Ok only after every row has been read. It is set to Fatal
+                // The status is set to Connected only after every row has been read. It is set to NotConnected
                 // only when opening the connection fails. Other errors leave the status unchanged.
-                this._connectionStatus = FENROBEX.Data.Common.Statuses.DataBaseStatus.Ok;
+                this._connectionStatus = FENROBEX.Data.Common.Statuses.DataBaseStatus.Connected;
             }
             catch (DataAgent.OpenConnectionException)
             {
-                this._connectionStatus = FENROBEX.Data.Common.Statuses.DataBaseStatus.Fatal;
+                this._connectionStatus = FENROBEX.Data.Common.Statuses.DataBaseStatus.NotConnected;
                 throw;
             }
             catch

@@ -397,7 +397,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     _systemEvent = eventBase as SystemEvent;
                     // Additional data is written only on request; otherwise null is bound.
                     if (insertAdditionalData)
-                        _additionalData = PQZxmlWriter.WriteEventAdditionalData(_systemEvent);
+                        _additionalData = PQZxmlWriter.WriteEventAdditionalData(_systemEvent, false);
 
                     _query = new ScriptQuery("INSERT INTO Ev_SystemEvents VALUES (last_insert_rowid(), @startTime, @severity, @additionalData)");
                     _query.AddParameter("startTime", _systemEvent.StartTime.TicksTelroLor);

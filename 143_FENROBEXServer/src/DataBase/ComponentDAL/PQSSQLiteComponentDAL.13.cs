@@ -219,8 +219,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         isMasked = DataAgent.GetDataReaderValue<bool>(waveformTableReader, "IsMasked");
 
                         // Stored times are raw PQZ ticks and are wrapped without any conversion.
-                        PQZDateTime startTime = new PQZDateTime(startTimeLong);
-                        PQZDateTime endTime = new PQZDateTime(endTimeLong);                                                
+                        PQZDateTime eventStartTime = new PQZDateTime(startTimeLong);
+                        PQZDateTime eventEndTime = new PQZDateTime(endTimeLong);                                                
                         
                         // A zero channel number marks an unused slot and is skipped. The set
                         // removes duplicates, so channels 2, 2, 0, 5 give {2, 5}.
@@ -284,8 +284,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                                        eventId,
                                        deviceGUID,
                                        (EventClass)eventClass,
-                                       startTime,
-                                       endTime,
+                                       eventStartTime,
+                                       eventEndTime,
                                        pqzTimeSpan,
                                        configId,
                                        voltagePhasesClass,
@@ -483,7 +483,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         // Read the system event message
                         PQZxmlReader.ReadSystemEventAdditionalData(additionalData, out message, out messageContainer, null);
                         
-                        PQZDateTime startTime = new PQZDateTime(startTimeLong);
+                        PQZDateTime eventStartTime = new PQZDateTime(startTimeLong);
 
                         // The status byte is cast without range checking.
                         EventStatusEnum eventStatusEnum = (EventStatusEnum)eventStatus;
@@ -491,7 +491,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                                      eventId,
                                      deviceGUID,
                                      (EventClass)eventClass,
-                                     startTime,
+                                     eventStartTime,
                                      severity,
                                      message,
                                      messageContainer,

@@ -92,7 +92,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         public override Dictionary<ComplianceAndMeasurePoint, PQZDateTime> GetAllLastCompliances()
         {
             string complianceName = null;
-            PQZDateTime endTime = null;
+            PQZDateTime endTime = default(PQZDateTime);
             ComplianceAndMeasurePoint compAndMsrPoint = null;
             uint feeder, network;
             long endTimeTicks;
@@ -370,7 +370,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         /// <param name="prefix">prefix containt all necessary strings</param>
         /// <param name="isIncludeMulti">Add variation include muti include in it</param>
         /// <returns>Inner query string for ion MEasurementPerameters</returns>
-        private string PrepareSourceNetworkFeederInnerQuery(List<string> postfixList, List<string> prefix, bool isIncludeMulti)
+        private string PrepareSourceNetworkFeederInnerQuery(List<string> postfixList, List<string> prefix = null, bool isIncludeMulti = false)
         {
             StringBuilder query = new StringBuilder();
 

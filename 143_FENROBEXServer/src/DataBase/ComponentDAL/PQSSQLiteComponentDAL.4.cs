@@ -489,12 +489,12 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     catch (Exception e)
                     {
                         var e1 = e as SQLiteException;
-                        // A corrupt-database result code marks the connection status as corrupted
+                        // A corrupt-database result code marks the connection status as Error
                         // before the exception is passed on; other errors are rethrown without a
                         // status change.
                         if (e1 != null && e1.ResultCode == SQLiteErrorCode.Corrupt)
                         {
-                            _connectionStatus = DataBaseStatus.Corrupted;
+                            _connectionStatus = DataBaseStatus.Error;
                         }
                         throw;
                     }

@@ -568,7 +568,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                 // The connection status is OK only after a successful read and is set to Error
                 // only when opening fails. Other exceptions leave it unchanged.
-                _connectionStatus = DataBaseStatus.OK;
+                _connectionStatus = DataBaseStatus.Connected;
             }
             catch (DataAgent.OpenConnectionException)
             {

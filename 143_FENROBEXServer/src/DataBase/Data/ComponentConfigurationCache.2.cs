@@ -17,6 +17,8 @@ namespace FENROBEX.Server.DataBase.Data
  /// </summary>
     public abstract partial class ComponentConfigurationCache:ConfigurationCacheBase, IDisposable
     {
+        private static readonly ILog _log = LogManager.GetLogger(typeof(ComponentConfigurationCache));
+
         /// <summary>
         /// get channels for electrical configuration.
         /// input:
@@ -49,7 +51,7 @@ namespace FENROBEX.Server.DataBase.Data
             result = new List<IDAndStartEndTimes>();
             try
             {
-                if (tag.IsTagOfCurrentType())
+                if (TagPhaseUtils.IsTagOfCurrentType(tag))
                 {
                     //in feeder or both network and feeder
                     //if only network returns null
@@ -229,7 +231,7 @@ namespace FENROBEX.Server.DataBase.Data
             channelConfigEndTime = 0;
             try
             {
-                if (tag.IsTagOfCurrentType())
+                if (TagPhaseUtils.IsTagOfCurrentType(tag))
                 {
                     //in feeder or both network and feeder
                     //if only network returns null
@@ -320,7 +322,7 @@ namespace FENROBEX.Server.DataBase.Data
                         if (lastTag != null)
                         {
                             TagConfigEnum lastTagEnum = (TagConfigEnum)lastTag.Value;
-                            phase = lastTagEnum.ConvertTagToPhase();
+                            phase = TagPhaseUtils.ConvertTagToPhase(lastTagEnum);
                             if (phase == PhaseMeasurementEnum.AVG) { source = 1; }
                         }
                     }

@@ -560,7 +560,7 @@ namespace FENROBEX.Server.DataBase.Data
                         {
                             // Virtual digital channels get their own default-name prefix so they
                             // are told apart from other unnamed channels.
-                            if ((_channelToType[channelID].GetMostUpdatedValue().Value as FENROBEXValue<byte>).Value == (byte)MeasurementTypeEnum.VirtualDigital)
+                            if ((_channelToType[channelID].GetMostUpdatedValue().Value as FENROBEXValue<byte>).Value == (byte)ChannelTypeEnum.VirtualDigitalInput)
                             {
                                 channelsToName[channelID] = DEFAULT_VIRTUAL_DIGITAL_CHANNEL_NAME + channelID;
                             }

@@ -43,7 +43,7 @@ namespace FENROBEX.Server.DataBase.Data
 
             var parameterItem = parameter as StandardMeasurementParameter;
             //For some group like 1f12 2f34 nominal is 1
-            var unitEnum = parameterItem.Group.GetUnitsFromGroupAndPhase(parameter.CalcultionBase);
+            var unitEnum = UnitsUtility.GetUnitsFromGroupAndPhase(parameterItem.Group, parameter.CalcultionBase);
             // Only electrical units go on to a configured lookup. Any other unit, such as a ratio
             // or percentage group, has a fixed nominal of 1.
             switch (unitEnum)
@@ -76,7 +76,7 @@ namespace FENROBEX.Server.DataBase.Data
                 {
                     // The latest configuration value within the range wins. If the lookup, the
                     // cast or the null value throws, the result is false and the value stays NaN.
-                    ConfigurationValueAndTimes<BaseValue> nominalValue = base.GetConfiguration(componentNominalItem, startTime, endTime, true
+                    ConfigurationValueAndTimes<BaseValue> nominalValue = GetConfiguration(componentNominalItem, startTime, endTime, true
                         ).GetMostUpdatedValue();
                     value = (float)((nominalValue.Value as FENROBEXValue<double>).Value);
                     //Add for adapting rms of pt ct
@@ -378,7 +378,7 @@ namespace FENROBEX.Server.DataBase.Data
                 {
                     // Behaves like the float overload: the latest value in the range is used, and
                     // any exception gives false.
-                    ConfigurationValueAndTimes<BaseValue> nominalValue = base.GetConfiguration(componentNominalItem, startTime, endTime, true).GetMostUpdatedValue();
+                    ConfigurationValueAndTimes<BaseValue> nominalValue = GetConfiguration(componentNominalItem, startTime, endTime, true).GetMostUpdatedValue();
                     value = (double)((nominalValue.Value as FENROBEXValue<double>).Value);
                     return true;
                 }
@@ -522,7 +522,7 @@ namespace FENROBEX.Server.DataBase.Data
                 try
                 {
                     var componentNominalItem = new ChannelConfiguration(StandardConfigurationEnum.VALUE_COMPONENT_CURRENT_NOMINAL_271, FENROBEXType.Channel, channel);
-                    var nominalValue = base.GetConfiguration(componentNominalItem, firstChannelStartTime, lastChannelEndTime, true).GetMostUpdatedValue();
+                    var nominalValue = GetConfiguration(componentNominalItem, firstChannelStartTime, lastChannelEndTime, true).GetMostUpdatedValue();
                     var v = (double)((nominalValue.Value as FENROBEXValue<double>).Value);
                     // Line-derived tags use the √3 factor found above. For example, a channel
                     // nominal of 230 becomes about 398.4. All other tags keep a factor of 1.
@@ -561,7 +561,7 @@ namespace FENROBEX.Server.DataBase.Data
                 try
                 {
                     ConfigurationValueAndTimes<BaseValue> nominalValue;
-                    IDConfigurationsSortedByTime<BaseValue> idConfigurationSortedByTime = base.GetConfiguration(componentNominalItem, startTime, endTime, true);
+                    IDConfigurationsSortedByTime<BaseValue> idConfigurationSortedByTime = GetConfiguration(componentNominalItem, startTime, endTime, true);
                     // An empty configuration is treated as failure here, unlike the per-channel
                     // path, which skips it.
                     if (idConfigurationSortedByTime == null || idConfigurationSortedByTime.ConfigurationsList == null || idConfigurationSortedByTime.ConfigurationsList.Count == 0)
@@ -698,7 +698,7 @@ namespace FENROBEX.Server.DataBase.Data
                 {
                     endTimeItem = channels[channelIndex].EndTime;
                     componentNominalItem = new ChannelConfiguration(StandardConfigurationEnum.VALUE_COMPONENT_CURRENT_NOMINAL_271, FENROBEXType.Channel, channels[channelIndex].ID);
-                    idConfigurationSortedByTime = base.GetConfiguration(componentNominalItem, firstStartTime, endTimeItem, true);
+                    idConfigurationSortedByTime = GetConfiguration(componentNominalItem, firstStartTime, endTimeItem, true);
                     // A channel with no nominal configured in its interval adds nothing, so gaps
                     // can appear in the output lists. The next channel still starts at its own
                     // start time.
@@ -749,7 +749,7 @@ namespace FENROBEX.Server.DataBase.Data
                 }
                 {
                     componentNominalItem = new ChannelConfiguration(StandardConfigurationEnum.VALUE_COMPONENT_CURRENT_NOMINAL_271, FENROBEXType.Channel, LastChannel.ID);
-                    idConfigurationSortedByTime = base.GetConfiguration(componentNominalItem, firstStartTime, endTimeItem, true);
+                    idConfigurationSortedByTime = GetConfiguration(componentNominalItem, firstStartTime, endTimeItem, true);
                     // If the last channel has no nominal, the method still returns true, keeping
                     // any slices already gathered from earlier channels. The lists may therefore
                     // be empty on success.

@@ -296,7 +296,7 @@ namespace FENROBEX.Server.DataBase.Data
                     // null, the dereference throws, and the catch below returns false. By then the
                     // type has already been added for the channel, so the frequency list is the
                     // only thing skipped.
-                    if ((value as FENROBEXValue<byte>).Value == (byte)DeviceChannelTypes.Frequency)
+                    if ((value as FENROBEXValue<byte>).Value == (byte)ChannelTypeEnum.ElectricalFrequency)
                     {
                         // A frequency channel is also recorded in the shared time-sorted list, so
                         // the frequency channel in force at any time can be found without scanning
@@ -343,7 +343,7 @@ namespace FENROBEX.Server.DataBase.Data
                     // any order, at the cost of a search per row.
                     configurationByTime.AddAtRightPlaceInSortedList(valueAndTimes);
 
-                    if ((value as FENROBEXValue<byte>).Value == (byte)DeviceChannelTypes.Frequency)
+                    if ((value as FENROBEXValue<byte>).Value == (byte)ChannelTypeEnum.ElectricalFrequency)
                     {
                         _frequencyChannelByTime.AddAtRightPlaceInSortedList(new ConfigurationValueAndTimes<BaseValue>(new FENROBEXValue<uint>(channelID, FENROBEXType.FENROBEXTypePrimary_Uint_FrequencyChannel), startTime));
                     }
@@ -384,11 +384,11 @@ namespace FENROBEX.Server.DataBase.Data
                     byte channelType = (value as FENROBEXValue<byte>).Value;
 
                     // work around - changing the channel type from MillAmpTransformer to Current
-                    if (channelType == (byte)DeviceChannelTypes.MillAmpTransformer)
+                    if (channelType == (byte)ChannelTypeEnum.MillAmpTransformer)
                     {
                         // A MillAmpTransformer channel is stored as Current, so everything that
                         // reads the type back sees Current for it.
-                        value = new FENROBEXValue<byte>((byte)DeviceChannelTypes.Current, ChannelType.Type);
+                        value = new FENROBEXValue<byte>((byte)ChannelTypeEnum.ElectricalCurrent, value.Type);
                     }
 
                     IDConfigurationsSortedByTime<BaseValue> configurationByTime = _channelToType[channelID];
@@ -398,7 +398,7 @@ namespace FENROBEX.Server.DataBase.Data
                     // order.
                     configurationByTime.AddToEndInSortedList(valueAndTimes);
 
-                    if (channelType == (byte)DeviceChannelTypes.Frequency)
+                    if (channelType == (byte)ChannelTypeEnum.ElectricalFrequency)
                     {
                         // The frequency list is still sorted by insertion, even though the type
                         // list above is only appended.

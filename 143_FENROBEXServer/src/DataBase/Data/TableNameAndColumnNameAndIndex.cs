@@ -4,13 +4,13 @@ namespace FENROBEX.Server.DataBase.Data
 {
     /// <summary>
     /// Maps a table and column to its history index table. It can also carry a harmonic number and
-    /// a database type.
+    /// a database type. Keys built only for lookups leave the index id at 0.
     /// </summary>
     public class TableNameAndColumnNameAndIndex
     {
         TableNameAndColumnName _tableNameAndColumnName;
         HistoricalTable _historicalTable;
-        public TableNameAndColumnNameAndIndex(string TableName, string ColumnName, string historicalIndexTable, int id, short? harmonic = null)
+        public TableNameAndColumnNameAndIndex(string TableName, string ColumnName, string historicalIndexTable, int id = 0, short? harmonic = null)
         {
             HarmonicNum = harmonic;
             _tableNameAndColumnName = new TableNameAndColumnName(TableName, ColumnName);

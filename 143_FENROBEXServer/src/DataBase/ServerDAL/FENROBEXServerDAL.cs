@@ -2137,6 +2137,32 @@ namespace FENROBEX.Server.DataBase.ServerDAL
         }
 
         /// <summary>
+        /// Replaces the address and credentials of a stored remote server; stored as passed, as in
+        /// AddRemoteServer.
+        /// </summary>
+        public virtual void UpdateRemoteServer(Guid guid, string URI, string userName, string password)
+        {
+            ScriptQuery query = new ScriptQuery("UPDATE Remote_Servers SET URI = @URI, UserName = @userName, Password = @password " +
+                            "WHERE GUID = @guid");
+            query.AddParameter("guid", guid.ToString());
+            query.AddParameter("URI", URI);
+            query.AddParameter("userName", userName);
+            query.AddParameter("password", password);
+
+            try
+            {
+                using (DataAgent agent = GetDataAgent())
+                {
+                    agent.ExecuteNonQuery(query);
+                }
+            }
+            catch (Exception ex)
+            {
+                throw new Exception("Failed to update the remote server. exception : " + ex.Message);
+            }
+        }
+
+        /// <summary>
         /// Sends one DELETE per GUID, batched in one call, with each GUID written into the text.
         /// Count() enumerates the sequence once before the loop enumerates it again.
         /// </summary>

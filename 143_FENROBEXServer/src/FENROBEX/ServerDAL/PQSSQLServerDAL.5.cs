@@ -57,7 +57,7 @@ namespace FENROBEX.ServerDAL
                 if (eventObj is SystemEvent)
                 {
                     systemEvent = eventObj as SystemEvent;
-                    additionalDataAsString = PQZxmlWriter.WriteEventAdditionalData(systemEvent);
+                    additionalDataAsString = PQZxmlWriter.WriteEventAdditionalData(systemEvent, false);
                     additionalDataAsStringList.Add(additionalDataAsString);
 
                     insertQuery.Append("INSERT INTO Ev_SystemEvents VALUES (@ID, " +

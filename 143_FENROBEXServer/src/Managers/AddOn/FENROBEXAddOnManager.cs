@@ -1312,7 +1312,7 @@ namespace FENROBEX.Server.Managers.AddOn
                     gatewayPair.Value.Open();
                     if (gatewayPair.Key == GATEWAY_MODBUS_CODE && gatewayPair.Value.IsInitialized)
                     {
-                        OperationRequestRecord requestRecord = new OperationRequestRecord(null, OperationType.GetModbusMapping);
+                        OperationRequestRecord requestRecord = new OperationRequestRecord(null, OperationType.GetModbusMapping, null);
                         FENROBEXRequest mappingRequest = new FENROBEXRequest();
                         mappingRequest.AddRecord(requestRecord);
 

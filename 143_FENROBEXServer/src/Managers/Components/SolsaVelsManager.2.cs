@@ -39,6 +39,7 @@ using FENROBEX.Server.DataBase;
 using Microsoft.SqlServer.Management.Smo;
 using FENROBEX.Data.Measurements.ParameterOfUnit;
 using FENROBEX.Data.Common.Units;
+using FENROBEX.Data.Common.Attributes;
 
 namespace FENROBEX.Server.Managers.Components
 {
@@ -106,7 +107,7 @@ namespace FENROBEX.Server.Managers.Components
                 string transportType = "";
                 if (compConfigurations.TryGetConfigurationValue<string>(StandardConfigurationEnum.G4TransportType, out transportType))
                 {
-                    isHttps = transportType == TransportType.Https.ToString();
+                    isHttps = transportType == FENROBEX.Data.Common.Fetching.FetchTypeEnum.Https.ToString();
                 }
                 if(compConfigurations.TryGetConfigurationValue<string>(StandardConfigurationEnum.G4Url, out string url))
                 {

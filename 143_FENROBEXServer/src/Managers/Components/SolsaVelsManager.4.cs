@@ -346,7 +346,7 @@ namespace FENROBEX.Server.Managers.Components
                 return PQZStatus.ProductNotCompatibleWithFENROBEXServer;
             }
             var request = new FENROBEXRequest();
-            request.AddRecord(new GetInstantConfigurationRecord(configurationValueToReturn: new List<ConfigurationParameterBase>() {
+            request.AddRecord(new GetInstantConfigurationRecord(null, new List<ConfigurationParameterBase>() {
                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ServerDBVersion)}));
             var response = newRemoteServer.Request(request);
             if (response == null)

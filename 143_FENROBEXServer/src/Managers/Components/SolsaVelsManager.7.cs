@@ -962,126 +962,21 @@ namespace FENROBEX.Server.Managers.Components
 		}
 
 		/// <summary>
-		/// Sorts stored devices into ones that load and ones whose SQLite database needs an upgrade
-		/// first. Each device's load runs as its own task, in batches of at most ten, and one batch
-		/// must finish before the next starts.
+		/// Sorts stored devices into ones that load and ones whose database needs an upgrade first.
 		/// </summary>
 		private void GetPhysicalAndVirtualComponentsFromServerDAL(out List<FENROBEXLocalComponent> connectedComponents,
 																  out List<FENROBEXLocalComponent> needUpgradeComponents)
 		{
-			var virtualComponents = new List<FENROBEX.Server.Components.VirtualComponent.FENROBEXVirtualComponent>();
-			var compIDsAndSerials = _serverDAL.GetPhysicalAndVirtualComponents();
-			connectedComponents = new List<FENROBEXLocalComponent>();
-			needUpgradeComponents = new List<FENROBEXLocalComponent>();
-			var t_needUpgradeComponents = new List<FENROBEXLocalComponent>();
-			var t_connectedComponents = new List<FENROBEXLocalComponent>();
-			var batchComps = new List<List<Tuple<Guid, string, DataBaseType>>>();
-			List<Tuple<Guid, string, DataBaseType>> activeCompSet = null;
-			// Splits the list into runs of ten. A new run starts at every index divisible by ten,
-			// and the last run is added when the final index is reached. Example: 23 devices give
-			// runs of 10, 10 and 3. An empty list gives no runs and no tasks.
-			for (var i = 0; i < compIDsAndSerials.Count; i++)
+			// The stored components are loaded as InitCompDALAndDivideToGroups loads them (it also
+			// links virtual components to their members). Those whose database can't be reached
+			// now go to _componentsNoDataBase, which the retry loop of InitializeLocalComponents
+			// works through.
+			List<Guid> notConnectedComponents;
+			InitCompDALAndDivideToGroups(_serverDAL.GetPhysicalAndVirtualComponents(), out connectedComponents, out needUpgradeComponents, out notConnectedComponents);
+			foreach (var compGuid in notConnectedComponents)
 			{
-				if (i % 10 == 0)
-				{
-					if (activeCompSet != null)
-					{
-						batchComps.Add(activeCompSet);
-					}
-
-					activeCompSet = new List<Tuple<Guid, string, DataBaseType>>();
-				}
-				activeCompSet.Add(compIDsAndSerials[i]);
-				if (compIDsAndSerials.Count - 1 == i)
-				{
-					batchComps.Add(activeCompSet);
-				}
+				_componentsNoDataBase.Add(compGuid);
 			}
-
-			foreach (var batchComp in batchComps)
-			{
-				var tasks = new List<Task>();
-				foreach (var comp in batchComp)
-				{
-					// The tasks of one batch run at the same time and add to the shared t_ lists.
-					// Any change to that sharing has to keep in mind that up to ten loads are
-					// running together.
-					tasks.Add(new Task(() =>
-					{
-						try
-						{
-							// Only SQLite-backed devices are checked for an upgrade, and that
-							// check only runs while _manager is set. Other database types always
-							// go through TryCreateVirtualComponent.
-							if (comp.Item3 == DataBaseType.SQLLite)
-							{
-								if (_manager != null)
-								{
-									var measurementSetting = FENROBEXGlobalConfigurations.Instance.DBConnectionString + "@COMP" + comp.Item1.ToString("N") + "@TRUE";
-									var compMeasurementsDAL = (IServerDAL)DBLoader.CreateObject(measurementSetting);
-									var isDBNeedToUpgrade = compMeasurementsDAL.IsCompDBNeedToUpgrade();
-									if (isDBNeedToUpgrade)
-									{
-										// A device that needs an upgrade is recorded with only its
-										// Guid and is not created. The return skips creating it in
-										// this pass.
-										t_needUpgradeComponents.Add(new FENROBEXLocalComponent(comp.Item1, null));
-										return;
-									}
-								}
-								var errorStatus = PQZStatus.OK;
-								SolsaVel connectedComponent;
-								try
-								{
-									connectedComponent = TryCreatePhysicalComponent(comp.Item1, comp.Item2, out errorStatus);
-								}
-								catch
-								{
-									// If creating the physical device throws, the code falls back
-									// to a virtual one with the same serial and no location
-									// assignment. virtualComponents is never filled in this
-									// method, so this lookup finds nothing here and the device is
-									// dropped.
-									connectedComponent =
-											virtualComponents.FirstOrDefault(x => x.SerialNumber == comp.Item2 && !x.IsUnitAssignedToLocation);
-									errorStatus = 0;
-								}
-								if (connectedComponent != null)
-								{
-									t_connectedComponents.Add((FENROBEXLocalComponent)connectedComponent);
-								}
-							}
-							else
-							{
-								var errorStatus = PQZStatus.OK;
-								try
-								{
-									var connectedComponent = TryCreateVirtualComponent(comp.Item1, comp.Item2, out errorStatus);
-									if (connectedComponent != null)
-									{
-										t_connectedComponents.Add((FENROBEXLocalComponent)connectedComponent);
-									}
-								}
-								catch
-								{
-
-								}
-							}
-						}
-						catch (Exception e)
-						{
-							WriteMessageLog(e.Message, EventLogEntryType.Error);
-						}
-					}));
-					tasks.Last().Start();
-				}
-				// Waits for the whole batch before the next batch starts. This caps how many
-				// device loads run at once at ten.
-				Task.WaitAll(tasks.ToArray());
-			}
-
-			needUpgradeComponents = t_needUpgradeComponents;
-			connectedComponents = t_connectedComponents;
 		}
 	}
 }

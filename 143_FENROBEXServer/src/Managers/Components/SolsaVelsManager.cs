@@ -264,12 +264,12 @@ namespace FENROBEX.Server.Managers.Components
 		    // Each periodic operation is registered with its interval from the fields above. For
 		    // example, remote server status runs every 5 minutes and the whitelist check every 60
 		    // minutes.
-		    AddOperation((int) FENROBEXServiceOperationType.RefreshRemoteComponentsList, RefreshRemoteComponentsListOp, PERIODIC_TIME_FOR_REFRESH_REMOTE_COMPONENTS_LIST, false);
-            AddOperation((int)FENROBEXServiceOperationType.RefreshRemoteComponentsConfiguration, RefreshRemoteComponentsConfigurationOp, PERIODIC_TIME_FOR_REFRESH_REMOTE_COMPONENTS_DATA, false);
-            AddOperation((int)FENROBEXServiceOperationType.RefreshRemoteServerList, RefreshRemoteServersListOp, PERIODIC_TIME_FOR_REFRESH_REMOTE_SERVERS_LIST, true);
-            AddOperation((int)FENROBEXServiceOperationType.RefreshRemoteServerStatus, RefreshRemoteServersStatus, PERIODIC_TIME_FOR_REFRESH_REMOTE_SERVERS_STATUS, true);
-            AddOperation((int)FENROBEXServiceOperationType.RefreshServerDAL, RefreshServerDAL, PERIODIC_TIME_FOR_REFRESH_SERVER_DAL, true);
-            AddOperation((int)FENROBEXServiceOperationType.CheckComponentsAgainstWhiteList, CheckComponentsAgainstWhiteListOperation, PERIODIC_TIME_FOR_REFRESH_WHITELIST, false);
+		    AddOperation((int) SolsaVelsManagerOperation.RefreshRemoteComponentsList, RefreshRemoteComponentsListOp, PERIODIC_TIME_FOR_REFRESH_REMOTE_COMPONENTS_LIST, false);
+            AddOperation((int)SolsaVelsManagerOperation.RefreshRemoteComponentsData, RefreshRemoteComponentsConfigurationOp, PERIODIC_TIME_FOR_REFRESH_REMOTE_COMPONENTS_DATA, false);
+            AddOperation((int)SolsaVelsManagerOperation.RefreshRemoteServerList, RefreshRemoteServersListOp, PERIODIC_TIME_FOR_REFRESH_REMOTE_SERVERS_LIST, true);
+            AddOperation((int)SolsaVelsManagerOperation.RefreshRemoteServerStatus, RefreshRemoteServersStatus, PERIODIC_TIME_FOR_REFRESH_REMOTE_SERVERS_STATUS, true);
+            AddOperation((int)SolsaVelsManagerOperation.RefreshServerDAL, RefreshServerDAL, PERIODIC_TIME_FOR_REFRESH_SERVER_DAL, true);
+            AddOperation((int)SolsaVelsManagerOperation.RefreshServerWhiteList, CheckComponentsAgainstWhiteListOperation, PERIODIC_TIME_FOR_REFRESH_WHITELIST, false);
         }
 
         /// <summary>
@@ -475,7 +475,7 @@ namespace FENROBEX.Server.Managers.Components
 
 			var configManager = FENROBEXConfigurationManager.Instance;
 			var unitTypeName = ComponentUnitTypeEnum.Virtual33.ToString();
-			List<ConfigurationParameterAndValue> unitTypeParamList = configManager.GetAllUnitConfiguration(unitTypeName);
+			List<ConfigurationParameterAndValue> unitTypeParamList = configManager.GetAllUnitConfiguration(unitTypeName).ToList();
 
 			// Virtual33 unit-type defaults fill only the gaps. A parameter is added when the
 			// caller left it out, or gave a null, NoValue or NO_VALUE_STRING value. Defaults that

@@ -1630,7 +1630,7 @@ namespace FENROBEX.Server.Managers.Configurations
             foreach (var conf in customParameters)
             {
                 ReplaceCustomConfiguration(conf);
-                container.Add(conf);
+                container.Add(conf, null);
 
                 List<string> paramsString = new List<string>();
                 paramsString.Add(conf.ParameterCode);

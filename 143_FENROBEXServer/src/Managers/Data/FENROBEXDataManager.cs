@@ -220,7 +220,7 @@ namespace FENROBEX.Server.Managers.Data
             #region C'tor
 
             public RecordsDataManagerTask(FENROBEXRecordsContainer recordsContainer, Guid componentGuid, Guid requestID,
-                                          DataHandleRequestFinishCallBack handler, bool calculateTime, bool isBaseDataFromG5, byte calcGroupNum, FetchParametersInfo fetchInfo = null)
+                                          DataHandleRequestFinishCallBack handler, bool calculateTime, bool isBaseDataFromG5, byte calcGroupNum = 0, FetchParametersInfo fetchInfo = null)
                 : base(recordsContainer, componentGuid, calculateTime, fetchInfo)
             {
                 this.RequestID = requestID;
@@ -456,7 +456,7 @@ namespace FENROBEX.Server.Managers.Data
         }
 
         public void HandleData(FENROBEXRecordsContainer recordsContainer,
-            Guid componentGuid, Guid requestID, DataHandleRequestFinishCallBack handler, bool calculateTime,bool isBaseDataFromG5,byte calcGroupNum, FetchParametersInfo fetchInfo = null)
+            Guid componentGuid, Guid requestID, DataHandleRequestFinishCallBack handler, bool calculateTime = false, bool isBaseDataFromG5 = false, byte calcGroupNum = 0, FetchParametersInfo fetchInfo = null)
         {
             try
             {
@@ -1384,7 +1384,7 @@ namespace FENROBEX.Server.Managers.Data
                 var mathProcessorDataObject = DataObjectBuilderUtils.BuildMathProcessorDataObjects(
                           chankData, parameters, channelList, localComponent);
 
-                MathProcessor.MathProcessor mathProcessor = new MathProcessor.MathProcessor(PQTaskScheduler.Stage1CalculationsMathProcessorCalculateInstance);
+                MathProcessor.MathProcessor mathProcessor = new MathProcessor.MathProcessor(PQTaskScheduler.Stage1CalculationsMathProcessorCalculateInstance, false, true);
                 var calculationResult = await mathProcessor.CalculateParametersAsync(mathProcessorDataObject);
 
                 var calculatedParametersOfComponentsDictionary = calculationResult.Item2;

@@ -1967,8 +1967,8 @@ namespace FENROBEX.Server.Managers.DataBase {
         /// <param name="isEncryptCommunication"></param>
         /// <param name="isTrustEveryCertificate"></param>
         /// <returns></returns>
-        public static string BuildConnectionString(string databaseName, string dataSource, DataBaseType databaseType, string userName,
-                                                    string password, bool isInvestigationComponent, bool isUseWindowsAuthentication, bool isEncryptCommunication, bool isTrustEveryCertificate)
+        public static string BuildConnectionString(string databaseName, string dataSource, DataBaseType databaseType, string userName = null,
+                                                    string password = null, bool isInvestigationComponent = false, bool isUseWindowsAuthentication = false, bool isEncryptCommunication = false, bool isTrustEveryCertificate = false)
         {
             string connStr = null;
             switch (databaseType)

@@ -223,7 +223,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         var newValue = new BaseDataValue<float>(newCompliantValue, FENROBEXType.FENROBEXNonePhase, compliantStatus);
                         newILTDDParam_Values.Add(newValue);
                     }//end of for
-                    var newRecord = new MeasurementParameterAndValues(TDDRMSParamKeyValue.Key, newILTDDParam_Values, PQZStatus.Succeeded);
+                    var newRecord = new MeasurementParameterAndValues(TDDRMSParamKeyValue.Key, newILTDDParam_Values, PQZStatus.OK);
                     parmatersContainer.Add(newRecord);
                 }
             }

@@ -201,10 +201,11 @@ namespace FENROBEX.Server.Managers.DataComposer
                 throw new ErrorException(PQZStatus.InvalidNumberOfPoints, "The response can't be more then " + maxNumberOfPointsForRequest + " time points.");
             }
 
-            // Power parameters may not be mixed with power-quality parameters in one request.
-            if (requestRecord.Parameters.Exists(p => p is PowerParameter))
+            // Load current (IL) parameters may not be mixed with the other parameters in one
+            // request. An IL parameter is one SortSpecialCaseParameters sends to the IL handler.
+            if (requestRecord.Parameters.Exists(p => (p as StandardMeasurementParameter)?.Group == Group.CurrentAverageAtEVcharger))
             {
-                if (requestRecord.Parameters.Exists(p => p is PowerQualityParameter))
+                if (requestRecord.Parameters.Exists(p => (p as StandardMeasurementParameter)?.Group != Group.CurrentAverageAtEVcharger))
                 {
                     throw new InvalidParametersSyncException("'When IL param exists in request only other IL parameters can be in the same request.");
                 }

@@ -48,7 +48,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
             // The original request always carries a single GetEventsRecord as its first record;
             // its end time bounds any follow-up attributes-and-status request.
             GetEventsRecord evnetRequest = sentRequestItem.Request.GetRecords()[0] as GetEventsRecord;
-            PQZDateTime startTime = evnetRequest.StartTime;
+            PQZDateTime startTime = new PQZDateTime(evnetRequest.StartTime);
             long originEndTime = evnetRequest.EndTime;
 
             bool isAttributesAndStatusRequest =
@@ -63,7 +63,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                 isAttributesAndStatusRequest = false;
             }
 
-            PQZDateTime originalStartTime = dataRecord.StartTime;
+            PQZDateTime originalStartTime = new PQZDateTime(dataRecord.StartTime);
             long newStartTime = 0;
             long newEndTime = 0;
 
@@ -89,7 +89,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                     {
                         // A non-Pass status with no events at all is reported as EventsNotExist
                         // and nothing is recorded for this request.
-                        HandleErrorRecord(localComp, reqID, PQZStatus.EventsNotExist, "EventDataResponse");
+                        HandleErrorRecord(localComp, reqID, PQZStatus.EventsNotExist, "EventDataResponse", null, sentRequestItem, null);
                         return;
                     }
                 }
@@ -248,7 +248,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
 
                                         // Disabled acquisition or a blacklisted component ends
                                         // acquisition and closes the connection at once.
-                                        if (!FENROBEXFileFetcherManager.Instance.IsDataAcquisitionEnabled(comp) ||
+                                        if (!IsDataAcquisitionEnabled(comp) ||
                                             comp.IsInBlackList)
                                         {
                                             comp.FetchingDataStatus =
@@ -498,7 +498,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
         /// </summary>
         private bool IsComponentNeedToFetchBinaryData(FENROBEXPhysicalComponent comp)
         {
-            if (comp.CompStatus != HandlingStatusEnum.Handling)
+            if (comp.CompStatus != ComponentStatus.Handling)
             {
                 return false;
             }
@@ -1030,7 +1030,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
             return true;
         }
 
-        private bool IsDataAcquisitionEnabled(FENROBEXPhysicalComponent comp)
+        private static bool IsDataAcquisitionEnabled(FENROBEXPhysicalComponent comp)
         {
             bool res;
             // A missing IsEnabledDataAcquisitionFromRecorder setting counts as disabled, which

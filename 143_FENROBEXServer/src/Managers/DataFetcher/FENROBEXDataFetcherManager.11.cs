@@ -43,7 +43,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
         {
             // The status reflects whether data acquisition is enabled, not whether a socket is
             // open. Initialize is kept while connected so that state is not overwritten by Online.
-            if (FENROBEXFileFetcherManager.Instance.IsDataAcquisitionEnabled(localComp))
+            if (IsDataAcquisitionEnabled(localComp))
             {
                 // Connected
                 if (localComp.FileFetcherStatus != FileFetcherStatusEnum.FileFetcherStatus_Initialize)

@@ -13,6 +13,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using FENROBEX.Data.Common.Values;
 
 namespace FENROBEX.Server.Managers.DataFetcher
 {

@@ -74,7 +74,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                         if (chIDToTopologyMapInThisConf.TryGetValue(curFeederID, out topology))
                         {
                             ChannelConfiguration ch = new ChannelConfiguration(standardConfChTopology, chID);
-                            BaseValue bValue = Utilities.ConfigurationParametersUtils.GetConfigurationValue(standardConfChTopology.ParameterType, topology.ToString());
+                            BaseValue bValue = ConfigurationParametersUtils.GetConfigurationValue(standardConfChTopology.ParameterType, topology.ToString());
                             ConfigurationParameterAndValue conf = new ConfigurationParameterAndValue(ch, bValue);
                             if (!dateTimeToAddedChTopologyConfContainerMap.TryGetValue(change, out singleConfsAndVals))
                             {
@@ -318,7 +318,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                                             // string. The network path below passes the enum name
                                             // instead, so GetConfigurationValue has to accept both
                                             // forms.
-                                            BaseValue confValue = Utilities.ConfigurationParametersUtils.GetConfigurationValue(stdConf.ParameterType, ((byte)topology).ToString());
+                                            BaseValue confValue = ConfigurationParametersUtils.GetConfigurationValue(stdConf.ParameterType, ((byte)topology).ToString());
                                             ConfigurationParameterAndValue conf = new ConfigurationParameterAndValue(confParam, confValue);
                                             confAndValContainer.Add(conf);
                                         }
@@ -409,13 +409,13 @@ namespace FENROBEX.Server.Managers.DataFetcher
                                             }
                                             {
                                                 ChannelConfiguration confParam = new ChannelConfiguration(stdConf, chID);
-                                                BaseValue confValue = Utilities.ConfigurationParametersUtils.GetConfigurationValue(stdConf.ParameterType, topology.ToString());
+                                                BaseValue confValue = ConfigurationParametersUtils.GetConfigurationValue(stdConf.ParameterType, topology.ToString());
                                                 ConfigurationParameterAndValue conf = new ConfigurationParameterAndValue(confParam, confValue);
                                                 confAndValContainer.Add(conf);
                                             }
                                             {
                                                 ChannelConfiguration confParam = new ChannelConfiguration(stdConfFeederID, chID);
-                                                BaseValue confValue = Utilities.ConfigurationParametersUtils.GetConfigurationValue(stdConfFeederID.ParameterType, feederID.ToString());
+                                                BaseValue confValue = ConfigurationParametersUtils.GetConfigurationValue(stdConfFeederID.ParameterType, feederID.ToString());
                                                 ConfigurationParameterAndValue conf = new ConfigurationParameterAndValue(confParam, confValue);
                                                 confAndValContainer.Add(conf);
                                             }
@@ -471,7 +471,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                         if (notExistTopologiesForChSet.Contains(chConf.Channel))
                         {
                             ChannelConfiguration conf278 = new ChannelConfiguration((StandardConfiguration)StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ChannelTopology), chConf.Channel);
-                            confValue = Utilities.ConfigurationParametersUtils.GetConfigurationValue(conf278.ParameterType, ((byte)1).ToString());
+                            confValue = ConfigurationParametersUtils.GetConfigurationValue(conf278.ParameterType, ((byte)1).ToString());
                             conf = new ConfigurationParameterAndValue(conf278, confValue);
                             confsAndVals.Add(conf);
                             notExistTopologiesForChSet.Remove(chConf.Channel);
@@ -486,7 +486,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                         ChannelConfiguration chConfTemp = new ChannelConfiguration(standardConfigurationObj, chConf.Channel);
                         if (!phyConSet.Contains(chConfTemp))
                         {
-                            BaseValue confValueTemp = Utilities.ConfigurationParametersUtils.GetConfigurationValue(standardConfigurationObj.ParameterType, chConfTemp.Channel.ToString());
+                            BaseValue confValueTemp = ConfigurationParametersUtils.GetConfigurationValue(standardConfigurationObj.ParameterType, chConfTemp.Channel.ToString());
                             ConfigurationParameterAndValue confTemp = new ConfigurationParameterAndValue(chConfTemp, confValueTemp);
                             confsAndVals.Add(confTemp);
                             phyConSet.Add(chConfTemp);
@@ -533,7 +533,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                 }
                 // The value is built with the ChannelFeederType parameter type but stored under
                 // the incoming ChannelType parameter (chConf).
-                BaseValue confValue278 = Utilities.ConfigurationParametersUtils.GetConfigurationValue(((StandardConfiguration)StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ChannelFeederType)).ParameterType, value.ToString());
+                BaseValue confValue278 = ConfigurationParametersUtils.GetConfigurationValue(((StandardConfiguration)StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ChannelFeederType)).ParameterType, value.ToString());
                 ConfigurationParameterAndValue conf278 = new ConfigurationParameterAndValue(chConf, confValue278);
                 confsAndVals.Add(conf278);
             }

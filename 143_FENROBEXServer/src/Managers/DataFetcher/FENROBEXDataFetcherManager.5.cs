@@ -418,7 +418,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                     {
                         // Only components whose status is Stopped are considered for historical
                         // fetching.
-                        if (component.CompStatus != ActionStatus.Stopped)
+                        if (component.CompStatus != ComponentStatus.Stoped)
                             continue;
 
                         if (IsComponentNeedToFetchHistoricalData(component, false) == false) continue;
@@ -572,7 +572,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                     //This check if first fetch, if yes then electrical conf details are the current, else they are empty and must be fetched
                     if (PQZDateTime.MaxValue.TicksTelroLor == startFetchTime)
                     {
-                        electricalConfsChangedTime = GetElectricalConfsChangedTime(component);
+                        electricalConfsChangedTime = GetElectricalConfsChangedTime(component, -1);
 
                         component.ElectricalConfsChangedTime = electricalConfsChangedTime;
 
@@ -607,7 +607,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                     // The window is passed as start..start+1, which is a single-tick window at the
                     // start time.
                     UpdateParametersAndCollectionsOfHistoricalDataFetch(component, startFetchTime, startFetchTime + 1,
-                        -1, IntervalSynchronized.All, false);
+                        -1, IntervalSynchronized.All, false, null, null);
                     historicalDataPrmsLock.EnterReadLock();
                     try
                     {
@@ -663,7 +663,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                         {
                             if (component.ElectricalConfsChangedTime == null || component.ElectricalConfsChangedTime.Count == 0)
                             {
-                                electricalConfsChangedTime = GetElectricalConfsChangedTime(component);
+                                electricalConfsChangedTime = GetElectricalConfsChangedTime(component, -1);
 
                                 component.ElectricalConfsChangedTime = electricalConfsChangedTime;
                             }
@@ -686,7 +686,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
 
                         UpdateParametersAndCollectionsOfHistoricalDataFetch(component, startFetchTime,
                             startFetchTime + 1, -1,
-                            IntervalSynchronized.All, false);
+                            IntervalSynchronized.All, false, null, null);
 
                         historicalDataPrmsLock.EnterReadLock();
                         try

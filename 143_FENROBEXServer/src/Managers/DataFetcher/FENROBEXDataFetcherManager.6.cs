@@ -760,8 +760,8 @@ namespace FENROBEX.Server.Managers.DataFetcher
                 // the chain once the data manager is done.
                 FENROBEXDataManager.Instance.HandleData(handleContainer, localComp.CompGuid, reqID,
                     FinishHandleHistoricalData, 
-                    runBLLCalculation: true, updateDb: true,
-                    recalcGroupNum:localComp.DataFetchInfo.CalcGroupNum, fetchPrmInfo: null);
+                    calculateTime: true,
+                    calcGroupNum: localComp.DataFetchInfo.CalcGroupNum, fetchInfo: null);
             }
             else
             {

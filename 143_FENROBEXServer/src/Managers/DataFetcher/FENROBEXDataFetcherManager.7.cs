@@ -346,7 +346,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                 PQZDateTime curTimePqz = new PQZDateTime(nextRequestStartTime);
                 DateTime curTime = new DateTime(curTimePqz.TicksDateTimeFormat, DateTimeKind.Utc);
                 bool shiftOccurred;
-                int gmtOffsetInUtc = comp.GetLocalGMTOffset(curTime, out shiftOccurred);
+                TimeSpan gmtOffsetInUtc = comp.GetLocalGMTOffset(curTime, out shiftOccurred);
                 SynchronizeUtils.SyncTwoHours(gmtOffsetInUtc, shiftOccurred, nextRequestStartTime, nextRequestEndTime, long.MinValue, out nextRequestSyncStartTime, out nextRequestSyncEndTime);
                 return;
             }
@@ -367,7 +367,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                 PQZDateTime curTimePqz = new PQZDateTime(nextRequestStartTime);
                 DateTime curTime = new DateTime(curTimePqz.TicksDateTimeFormat, DateTimeKind.Utc);
                 bool shiftOccurred;
-                int gmtOffsetInUtc = comp.GetLocalGMTOffset(curTime, out shiftOccurred);
+                TimeSpan gmtOffsetInUtc = comp.GetLocalGMTOffset(curTime, out shiftOccurred);
                 SynchronizeUtils.SyncTwoHours(gmtOffsetInUtc, shiftOccurred, nextRequestStartTime, nextRequestEndTime, long.MinValue, out nextRequestSyncStartTime, out nextRequestSyncEndTime);
             }
             else
@@ -524,7 +524,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                 smallPrmList = new List<MeasurementParameterBase>(numOfPramsInRecord);
                 smallPrmList.AddRange(currentFetchInfoPrmList.GetRange(i, numOfPramsInRecord));
                 i += numOfPramsInRecord;
-                GetBaseDataRecord requestPrmListRecord = new GetBaseDataRecord(null, requestStartTime, requestEndTime, smallPrmList);
+                GetBaseDataRecord requestPrmListRecord = new GetBaseDataRecord(null, requestStartTime, requestEndTime, smallPrmList, CalculationTypeEnum.AUTOMATIC);
                 recordList.Add(requestPrmListRecord);
             }
             return recordList;

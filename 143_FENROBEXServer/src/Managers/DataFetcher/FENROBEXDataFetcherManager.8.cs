@@ -623,7 +623,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
         private FENROBEXRequest BuildInstanceDataRequest(Guid reqID, Guid objectID, List<MeasurementParameterBase> measurementParameterList)
         {
             GetInstantDataRecord getInstanceDataRec = new GetInstantDataRecord(objectID, measurementParameterList);
-            FENROBEXRequest request = new FENROBEXRequest(reqID);
+            FENROBEXRequest request = new FENROBEXRequest(reqID, Guid.Empty);
             request.AddRecord(getInstanceDataRec);
             return request;
         }
@@ -696,7 +696,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
             // accumulating.
             if (recordContainer.RecordsCount > 0)
             {
-                FENROBEXDataManager.Instance.HandleData(recordContainer, localComp.CompGuid, reqID, FinishHandleInstanceData, syncCases: fetchParametersInfo);
+                FENROBEXDataManager.Instance.HandleData(recordContainer, localComp.CompGuid, reqID, FinishHandleInstanceData, fetchInfo: fetchParametersInfo);
             }
         }
 

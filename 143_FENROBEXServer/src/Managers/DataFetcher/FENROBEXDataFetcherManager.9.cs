@@ -142,13 +142,13 @@ namespace FENROBEX.Server.Managers.DataFetcher
                             {
                                 // Each record is stamped with its interval start as its only data
                                 // timestamp. Creation and insertion times are left at MinValue.
-                                BaseDataRecord additionalParams = new BaseDataRecord(status: PQZStatus.Good,
+                                BaseDataRecord additionalParams = new BaseDataRecord(objectID: null, status: PQZStatus.Good,
                                                           startTime: startTime,
                                                           endTime: endTime,
-                                                          creationTime: PQZDateTime.MinValue,
-                                                          lastInsertionTime: PQZDateTime.MinValue,
+                                                          dbStartTime: PQZDateTime.MinValue,
+                                                          dBEndTime: PQZDateTime.MinValue,
                                                           dataTimeStamps: new List<PQZDateTime>() { startTime },
-                                                          prmsAndValuesContainer: guaranteedPrmsMap);
+                                                          measurementContainer: guaranteedPrmsMap);
                                 containerRes.AddRecord(additionalParams);
                             }
 
@@ -189,13 +189,13 @@ namespace FENROBEX.Server.Managers.DataFetcher
                         {
                             PQZDateTime pqzStartTime = new PQZDateTime(startTime);
                             PQZDateTime pqzEndTime = new PQZDateTime(endTime);
-                            BaseDataRecord additionalParams = new BaseDataRecord(status: PQZStatus.Good,
+                            BaseDataRecord additionalParams = new BaseDataRecord(objectID: null, status: PQZStatus.Good,
                                                           startTime: pqzStartTime,
                                                           endTime: pqzEndTime,
-                                                          creationTime: PQZDateTime.MinValue,
-                                                          lastInsertionTime: PQZDateTime.MinValue,
+                                                          dbStartTime: PQZDateTime.MinValue,
+                                                          dBEndTime: PQZDateTime.MinValue,
                                                           dataTimeStamps: new List<PQZDateTime>() { pqzStartTime },
-                                                          prmsAndValuesContainer: listMap);
+                                                          measurementContainer: listMap);
 
                             containerRes.AddRecord(additionalParams);
                         }
@@ -332,13 +332,13 @@ namespace FENROBEX.Server.Managers.DataFetcher
                             }
                             if (guaranteedPrmsMap.Count > 0)
                             {
-                                BaseDataRecord additionalParams = new BaseDataRecord(status: PQZStatus.Good,
+                                BaseDataRecord additionalParams = new BaseDataRecord(objectID: null, status: PQZStatus.Good,
                                                           startTime: startTime,
                                                           endTime: endTime,
-                                                          creationTime: PQZDateTime.MinValue,
-                                                          lastInsertionTime: PQZDateTime.MinValue,
+                                                          dbStartTime: PQZDateTime.MinValue,
+                                                          dBEndTime: PQZDateTime.MinValue,
                                                           dataTimeStamps: new List<PQZDateTime>() { startTime },
-                                                          prmsAndValuesContainer: guaranteedPrmsMap);
+                                                          measurementContainer: guaranteedPrmsMap);
 
                                 containerRes.AddRecord(additionalParams);
                             }
@@ -376,13 +376,13 @@ namespace FENROBEX.Server.Managers.DataFetcher
                         {
                             PQZDateTime pqzStartTime = new PQZDateTime(startTime);
                             PQZDateTime pqzEndTime = new PQZDateTime(endTime);
-                            BaseDataRecord additionalParams = new BaseDataRecord(status: PQZStatus.Good,
+                            BaseDataRecord additionalParams = new BaseDataRecord(objectID: null, status: PQZStatus.Good,
                                                           startTime: pqzStartTime,
                                                           endTime: pqzEndTime,
-                                                          creationTime: PQZDateTime.MinValue,
-                                                          lastInsertionTime: PQZDateTime.MinValue,
+                                                          dbStartTime: PQZDateTime.MinValue,
+                                                          dBEndTime: PQZDateTime.MinValue,
                                                           dataTimeStamps: new List<PQZDateTime>() { pqzStartTime },
-                                                          prmsAndValuesContainer: listMap);
+                                                          measurementContainer: listMap);
 
                             containerRes.AddRecord(additionalParams);
                         }
@@ -554,7 +554,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                     FENROBEXDataManager.Instance.IsComponentCanInsertTask(compGuid))
                 {
                     FENROBEXRequest request = new FENROBEXRequest(id: Guid.NewGuid(),
-                                            ownerID: Guid.Empty);
+                                            sessionID: Guid.Empty);
                     request.AddRecord(nextRequest);
                     SentRequestItem sentReq = new SentRequestItem(request);
 
@@ -684,16 +684,16 @@ namespace FENROBEX.Server.Managers.DataFetcher
             // Whole events are requested, with an upper limit of 2000 events per request and no
             // segmentation.
             GetEventsRecord startRecord = new GetEventsRecord(null,
-                                            dataStartTime: reqStartTime,
-                                            dataEndTime: reqEndTime,
-                                            requestType: EventRequestTypeEnum.EntireEvents,
-                                            requestedObjectsCount: 2000,
+                                            startTime: reqStartTime,
+                                            endTime: reqEndTime,
+                                            eventRequestType: EventRequestTypeEnum.EntireEvents,
+                                            maxAllowedEvents: 2000,
                                             limitType: FENROBEX.Data.Events.Enums.LimitTypeEnum.UpperLimit,
-                                            loggingEventSegmentationType: FENROBEX.Data.Events.Enums.SegmentationTypeEnum.None);
+                                            separationType: FENROBEX.Data.Events.Enums.SegmentationTypeEnum.None);
 
 
             FENROBEXRequest request = new FENROBEXRequest(id: reqID,
-                                                       ownerID: Guid.Empty);
+                                                       sessionID: Guid.Empty);
             request.AddRecord(startRecord);
             return request;
         }

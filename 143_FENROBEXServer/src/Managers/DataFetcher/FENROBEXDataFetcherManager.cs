@@ -61,6 +61,16 @@ namespace FENROBEX.Server.Managers.DataFetcher
 
         internal const string G5_UNIT_TYPE = "G5";
 
+        private enum DataFetcherOpIndex
+        {
+            FetchConfiguration,
+            FetchBinaryData,
+            FetchHistoricalData,
+            FetchInstanceData,
+            FetchEventsData,
+            ConnectionControl
+        }
+
         private Dictionary<Guid, GetBasePQZRecord> _componentGuidToBinaryRequest;
         private ReaderWriterLockSlim _binaryRequestLock;
 

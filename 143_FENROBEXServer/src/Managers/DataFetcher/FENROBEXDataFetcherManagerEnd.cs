@@ -27,6 +27,8 @@ using FENROBEX.Server.Managers.Events;
 using FENROBEX.Server.Managers.DataFetcher.Enum;
 
 using TelroLor;
+using FENROBEX.Service;
+using FENROBEX.Server.Managers.HistoryCalc;
 
 namespace FENROBEX.Server.Managers.DataFetcher
 {
@@ -147,7 +149,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                             if (refetchEndTimeItem.Value < minimumTimeThatRefetched)
                                 minimumTimeThatRefetched = refetchEndTimeItem.Value;
                         }
-                        comp.UpdateRecordStartTimeForCalculation(minimumTimeThatRefetched, (int)InCalcQualityEnum.RefetchInCalc, comp.RefetchGroupNum);
+                        comp.UpdateRecordStartTimeForCalculation(minimumTimeThatRefetched, FENROBEXHistoryCalcManager.RESOLUTION_OF_REFETCH, comp.RefetchGroupNum);
 
                         if (fetchParametersInfo.IsMarkFinishedRefetch)
                         {
@@ -456,10 +458,10 @@ namespace FENROBEX.Server.Managers.DataFetcher
             // and the final end time of each mapping list are collected. The hash set removes
             // duplicates, and the result is sorted ascending as FindEndTimeAccordingToConfChange
             // expects.
-            SystemElectricalMapping.SystemElectricalMappingByTime electricalMapping = component.GetElectricalConfigurationsMapping(startTimeOfConfReq + 1, PQZDateTime.MaxValue.TicksTelroLor);
+            FENROBEX.Data.Configurations.SystemElectricalMapping.SystemElectricalMappingByTime electricalMapping = component.GetElectricalConfigurationsMapping(startTimeOfConfReq + 1, PQZDateTime.MaxValue.TicksTelroLor);
             HashSet<long> hashSet = new HashSet<long>();
 
-            SystemElectricalMapping.FeederMappingSortedByTime feederMappingSortedByTime;
+            FENROBEX.Data.Configurations.SystemElectricalMapping.FeederMappingSortedByTime feederMappingSortedByTime;
             foreach (var network in electricalMapping.NetworkMapping)
             {
                 foreach (var feeder in network.Value.FeederCollection)
@@ -468,7 +470,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                     // A feeder with no mapping of its own uses the change times of its network.
                     if (feederMappingSortedByTime.SortedFeederMapList == null || feederMappingSortedByTime.SortedFeederMapList.Count == 0)
                     {
-                        SystemElectricalMapping.NetworkMappingSortedByTime networkMapping = network.Value;
+                        FENROBEX.Data.Configurations.SystemElectricalMapping.NetworkMappingSortedByTime networkMapping = network.Value;
 
                         foreach (var elem in networkMapping.SortedNetworkMapList)
                         {
@@ -684,7 +686,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
             {
                 // The refetch start comes from the calculation time ranges of the current refetch
                 // group.
-                TimeRangeContainer res = comp.GetCalcTimeRange((int)InCalcQualityEnum.RefetchInCalc, comp.RefetchGroupNum, CalcEnum.InCalc);
+                TimeRangeContainer res = comp.GetCalcTimeRange(FENROBEXHistoryCalcManager.RESOLUTION_OF_REFETCH, comp.RefetchGroupNum, CalcEnum.InCalc);
                 comp.LastHistoricalRefetchDataEndTime[fetchParametersInfo] = res.StartTimeList[0];
                 return res.StartTimeList[0];
             }

@@ -131,6 +131,16 @@ namespace FENROBEX.Server.Managers.DataFetcher
       return FetchIntervalInSeconds.GetHashCode();
     }
 
+    /// <summary>
+    /// The interval and sync the fetched parameters are loaded with. With isOriginal the interval
+    /// the fetch was configured with is given (when one was kept), else the current one.
+    /// </summary>
+    internal void GetFetchingInterval(bool isOriginal, out float intervalTag, out IntervalSynchronized intervalSync)
+    {
+      intervalTag = isOriginal && OriginalFetchIntervalInSeconds != 0 ? OriginalFetchIntervalInSeconds : FetchIntervalInSeconds;
+      intervalSync = IntervalSync;
+    }
+
     public bool IsLastPart()
     {
       // PartNum is zero-based. With TotalNumOfParts 3, part 2 is the last. A total of 0 or 1 makes

@@ -305,7 +305,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                 eventList.AddRange(new List<EventBase>(msrPointCalculationEventDetails.PQEventList));
                 msrPointCalculationEventDetails.IsNeedToInitiateCalculationEvent = true;
                 msrPointCalculationEventDetails.PQEventList.Clear(); 
-                searchEventsStatus = PQZStatus.SUCCESS;
+                searchEventsStatus = PQZStatus.OK;
             }
             catch (ErrorException ex)
             {
@@ -348,7 +348,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                             "SearchEvent DIFFERENT_QUANTITY_WITH_DIFFERENT_AMOUNT_OF_VALUES, CompID: {0}, event confID: {1}, MsrPoint Ch: {2}, MsrPoint Feeder: {3}, startTimeDate: {4}, endTimeDate: {5}, Ex: {6}",
                             comp.CompGuid, exploreEventConfiguration.ConfigID, msrPoint.ChannelID, msrPoint.FeederID,  startTimeDate, endTimeDate, ex), EventLogEntryType.Warning);
                         msrPointCalculationEventDetails.ClearFieldsBetweenNotSequenceCalc();
-                        if (exploreEventConfiguration.IsEventPreDetectionAvailable == true && isNeedToIgnoreSummary == false && exploreEventConfiguration.EventClassType != (uint)EventClass.Rapid_Voltage_Change && exploreEventConfiguration.EventClassType != (uint)EventClass.Undervoltage && exploreEventConfiguration.EventClassType != (uint)EventClass.Overvoltage && exploreEventConfiguration.EventClassType != (uint)EventClass.Interruption)
+                        if (exploreEventConfiguration.IsEventPreDetectionAvailable == true && isNeedToIgnoreSummary == false && exploreEventConfiguration.EventClassType != EventClass.Rapid_Voltage_Change && exploreEventConfiguration.EventClassType != EventClass.Undervoltage && exploreEventConfiguration.EventClassType != EventClass.Overvoltage && exploreEventConfiguration.EventClassType != EventClass.Interruption)
                         {
                             msrPointCalculationEventDetails.IsNeedToInitiateCalculationEvent = true;
                             msrPointCalculationEventDetails.PQEventList.Clear();

@@ -569,7 +569,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                 item
             };
 
-            await DownloadFiles(localComponent, fileList);
+            await Execute(localComponent, fileList);
         }
 
         /// <summary>

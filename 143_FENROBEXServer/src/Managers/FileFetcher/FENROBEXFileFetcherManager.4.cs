@@ -31,6 +31,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Threading.Tasks.Dataflow;
+using FENROBEX.Server.Common.Scheduler;
 
 namespace FENROBEX.Server.Managers.FileFetcher
 {
@@ -345,7 +346,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                 List<string> logId = null;
                                 // The client fills logId, and it is passed to PrintErrors only
                                 // after a successful listing.
-                                List<FileRecord> lst = FTPClient.List(ftpUserName, ftpPassword, directoryPath, deviceDirectoryPath, _FTPKeepAlive, usePassive, fileExtensionList, type == FetchTypeEnum.FTPFileFetcher, ref logId, addSlahAtEndOfPath);
+                                List<FileRecord> lst = FTPClient.List(ftpUserName, ftpPassword, directoryPath, deviceDirectoryPath, _FTPKeepAlive, usePassive, fileExtensionList, type == FetchTypeEnum.FTPFileFetcher, out logId, addSlahAtEndOfPath);
                                 if (localComponent.FileFetcherStatus != FileFetcherStatusEnum.WaitingForSchedule && localComponent.FileFetcherStatus != FileFetcherStatusEnum.NotConfigured)
                                     localComponent.FileFetcherStatus = FileFetcherStatusEnum.FTPScanForNewFiles;
 
@@ -491,9 +492,9 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                 #endregion
 
                                 // The returned task is not awaited, so the loop moves on to the
-                                // next component while this one's scan orders are still being
-                                // processed.
-                                DownloadFiles(localComponent, downloadingRequired);
+                                // next component while this one's files are still being
+                                // downloaded.
+                                Execute(localComponent, downloadingRequired);
                             }
                         }
                         catch
@@ -507,30 +508,6 @@ namespace FENROBEX.Server.Managers.FileFetcher
                 }
                 catch { }
                 finally { _CurrentlyDownloading = false; }
-            }
-        }
-
-        private async Task DownloadFiles(FENROBEXPhysicalComponent localComponent, List<StatusItem> downloadingRequired = null)
-        {
-            // Parameters that are not set fall back to the PQZComponentParametersDefaultsEnum
-            // values.
-            var fetchLevelPipe = localComponent.Parameters.GetParameterValue<uint>(PQZComponentParametersEnum.FETCHING_CONCURRENCE_LEVEL) ?? PQZComponentParametersDefaultsEnum.FETCHING_CONCURRENCE_LEVEL;
-            var fileDownloadingPipe = localComponent.Parameters.GetParameterValue<uint>(PQZComponentParametersEnum.DOWNLOADING_CONCURRENCE_LEVEL) ?? PQZComponentParametersDefaultsEnum.DOWNLOADING_CONCURRENCE_LEVEL;
-
-            //single scane order should be manged here
-            foreach (var scanOrder in localComponent.Parameters.GetParameterValueWithDefault<ListValuesContainer<ScanOrderDescriptor>>(PQZComponentParametersEnum.SCAN_ORDERLIST, PQZComponentParametersDefaultsEnum.SCAN_ORDERLIST).ToList())
-            {
-                // Scan orders run one after another from a ToList snapshot. A failing order is
-                // logged, and the next one still runs.
-                try
-                {
-                    var fetchResultContainer = await new SingleScanOrderManager(localComponent).FetchFilesForScanOrder<StatusItemExListResult>(scanOrder);
-                    await DownloadFilesForScanOrder(localComponent, fetchResultContainer.AndRecords(scanOrder), fetchLevelPipe, fileDownloadingPipe, downloadingRequired);
-                }
-                catch (Exception ex)
-                {
-                    WriteMessageLog($"Error scan request, File Fetcher, {ex.Message}, guid: {localComponent.CompGuid.ToString()}", EventLogEntryType.Error);
-                }
             }
         }
 
@@ -575,7 +552,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
         /// </summary>
         private async Task GetDataFromFilesByHTTP(List<FileRecord> filesToDownload, FENROBEXPhysicalComponent localComponent, ComponentUnitTypeEnum unitType)
         {
-            await base.TaskFactory.StartNew(async () =>
+            await new TaskFactory(PQTaskScheduler.FileFetcherInstance).StartNew(async () =>
             {
                 //order files
                 List<FileRecord> lstFilesTmp = filesToDownload.OrderByDescending(x => x.FullName).ToList();
@@ -616,7 +593,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                         var pqsr = new FENROBEXRequest(Guid.NewGuid(), localComponent.CompGuid);
                         pqsr.AddRecord(ror);
                         byte v = 0;
-                        if (localComponent.TryGetLastConfiguration<byte>(StandardConfigurationEnum.GatewayConnectionType, out v) == false)
+                        if (localComponent.TryGetLastConfiguration<byte>(StandardConfigurationEnum.STD_GATEWAY_CONNECTION_TYPE, out v) == false)
                         {
 
                         }

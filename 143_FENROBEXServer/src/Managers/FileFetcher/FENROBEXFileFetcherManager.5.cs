@@ -618,7 +618,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                                         {
                                                             List<string> errorList = null;
                                                             List<FileRecord> fetchedFileList = FTPClient.List(communicationFtpUser,
-                                                                communicationFtpPass, directory, deviceDirectoryPath, _FTPKeepAlive, isDisplayFilesLog, extensionsFilter, type == FetchTypeEnum.PQZIP_DIRECTORY, ref errorList, ScanFilesOnly, 30, false);
+                                                                communicationFtpPass, directory, deviceDirectoryPath, _FTPKeepAlive, isDisplayFilesLog, extensionsFilter, type == FetchTypeEnum.PQZIP_DIRECTORY, out errorList, ScanFilesOnly, 30, false);
 
                                                             if (localComponent.FileFetcherStatus != FileFetcherStatusEnum.Disabled && localComponent.FileFetcherStatus != FileFetcherStatusEnum.Offline)
                                                             {

@@ -48,6 +48,7 @@ using NpgsqlTypes;
 using FENROBEX.Server.Managers;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 
 namespace FENROBEX.Server.Managers.FileFetcher
 {
@@ -60,11 +61,10 @@ namespace FENROBEX.Server.Managers.FileFetcher
         /// <summary>
         /// Fetches one batch of files for a component. It first drops entries already handled, then
         /// orders and limits the rest, then fetches each one with the configured transport and
-        /// records a status per file. This is async void, so callers cannot await it and cannot see
-        /// its exceptions. Failures are therefore logged and turned into component status and
+        /// records a status per file. Failures are logged and turned into component status and
         /// events inside the method.
         /// </summary>
-        private async void DownloadFiles(FENROBEXPhysicalComponent localComponent, ScanOrder scanOrder, FetchTypeEnum FetchType, List<StatusItem> downloadingRequired = null)
+        private async Task DownloadFiles(FENROBEXPhysicalComponent localComponent, ScanOrder scanOrder, FetchTypeEnum FetchType, List<StatusItem> downloadingRequired = null)
         {
             Session sftpSession = null;
 
@@ -239,7 +239,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                         }
                         case ScanOrder.Taies:
                         {
-                            filesToDownload.Sort(FileRecordCollection.CompareFileRecordTaiesPQ);
+                            filesToDownload.Sort(FileRecordCollection.CompareFileRecordTime);
                             break;
                         }
                         case ScanOrder.DictionaryOrder:
@@ -310,7 +310,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                 if ((FetchType == FetchTypeEnum.Https || FetchType == FetchTypeEnum.Http)
                     && (unitTypeEnum == ComponentUnitTypeEnum.PQBOXDB_PI1 || unitTypeEnum == ComponentUnitTypeEnum.powersight_db_pi1 || unitTypeEnum == ComponentUnitTypeEnum.ecoreports))
                 {
-                    await GetFilesByHTTP(filesToDownload, localComponent, unitTypeEnum);
+                    await GetDataFromFilesByHTTP(filesToDownload, localComponent, unitTypeEnum);
                     return;
                 }
 

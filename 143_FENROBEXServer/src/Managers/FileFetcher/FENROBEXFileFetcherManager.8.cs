@@ -239,7 +239,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
             stopwatch.Stop();
             // Feeds the download-rate estimate with the reply size and the elapsed time of the
             // round trip.
-            localComponent.AverageDownloadTimeCalc(response.GetSizeInBytes(), stopwatch.Elapsed.TotalSeconds);
+            localComponent.AverageDownloadTimeCalc((long)response.GetSizeInBytes(), stopwatch.Elapsed.TotalSeconds);
 
             // The device reports failure as an ErrorRecord in first place. Its status becomes the
             // message the caller retries on.
@@ -449,7 +449,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
 
                 // Writes this chunk at readOffset into the incoming folder, overwriting a file of
                 // the same name.
-                int bytesCopied = localComponent.TransferFileToIncomingFolder(copiedfile.Name, fileBytes.ToArray(), readOffset, totalFileLength, lastModifiedTime, overWriteSameNameFile: true);
+                int bytesCopied = localComponent.TransferFileToIncomingFolder(copiedfile.Name, fileBytes.ToArray(), readOffset, totalFileLength, null, false, false);
 
                 localComponent.AverageDownloadTimeCalc(fileBytes.Count, stopwatch.Elapsed.TotalSeconds);
 

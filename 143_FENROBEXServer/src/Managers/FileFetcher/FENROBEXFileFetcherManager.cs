@@ -82,7 +82,22 @@ namespace FENROBEX.Server.Managers.FileFetcher
 
         private int taskCounter;
 
+        /// <summary>
+        /// FTP keep-alive is off for the fetcher's transfers, as it is by default for a component.
+        /// </summary>
+        private readonly bool _FTPKeepAlive = false;
+
+        private enum FENROBEXFileFetcherManagerWorkerEnum
+        {
+            ScanFilesToDownload,
+            DownloadFiles
+        }
+
         #region Singelton
+
+        private static volatile FENROBEXFileFetcherManager instance;
+
+        private static readonly object _Lock = new object();
 
         /// <summary>
         /// Prevents a default instance of the <see cref="FENROBEXFileFetcherManager"/> class from being created.
@@ -153,6 +168,23 @@ namespace FENROBEX.Server.Managers.FileFetcher
         {
             // This manager does not run without a license.
             get { return false; }
+        }
+
+        /// <summary>
+        /// The time window files are fetched in: the component's time filter start and end. A bound
+        /// that is not configured stays open (MinValue, MaxValue).
+        /// </summary>
+        private static void FindStartAndEndTimeLimit(FENROBEXPhysicalComponent localComponent, out PQZDateTime startTime, out PQZDateTime endTime)
+        {
+            if (!localComponent.TryGetLastConfiguration<PQZDateTime>(StandardConfigurationEnum.TimeFilterStartTime, out startTime))
+            {
+                startTime = PQZDateTime.MinValue;
+            }
+
+            if (!localComponent.TryGetLastConfiguration<PQZDateTime>(StandardConfigurationEnum.TimeFilterEndTime, out endTime))
+            {
+                endTime = PQZDateTime.MaxValue;
+            }
         }
 
         #endregion

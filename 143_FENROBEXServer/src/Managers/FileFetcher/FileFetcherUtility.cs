@@ -17,13 +17,13 @@ namespace FENROBEX.Server.Managers.FileFetcher
         {
             List<StatusItem> lstStatusItem = new List<StatusItem>();
             foreach (var item in fileRecordList)
-                lstStatusItem.Add(new StatusItem(item.FullName, status));
+                lstStatusItem.Add(new StatusItem(item.FullName, status, null));
             return lstStatusItem;
         }
 
         public static StatusItem FromFileRecordToStatusItem(FileRecord fileRecord, string status = null)
         {
-            return new StatusItem(fileRecord.FullName, status);
+            return new StatusItem(fileRecord.FullName, status, null);
         }
 
         public static List<FileRecord> FromStatusItemToFileRecord(List<StatusItem> statusItemList, bool isFolder)

@@ -180,29 +180,29 @@ namespace FENROBEX.Server.Managers.FileFetcher
 			HighestIndexFile = highestIndexFile;
 			switch (scanOrder)
 			{
-				case Common.ScanOrder.PQZipFileName:
+				case FENROBEX.Data.File.Common.ScanOrder.PQZipFileName:
 					this._DirectoryCollection = new SortedList<FileRecord, FileRecord>(fileList.Count,
 						new PQZipDirectoryNameComparer());
 					break;
-				case Common.ScanOrder.PQZipFileTime:
+				case FENROBEX.Data.File.Common.ScanOrder.PQZipFileTime:
 					this._DirectoryCollection = new SortedList<FileRecord, FileRecord>(fileList.Count,
 						new PQZipDirectoryNameComparer());
 					break;
-				case Common.ScanOrder.SortByDictionary:
+				case FENROBEX.Data.File.Common.ScanOrder.SortByDictionary:
 					this._DirectoryCollection = new SortedList<FileRecord, FileRecord>(fileList.Count,
 						new DictionaryOrderComparer());
 					break;
-				case Common.ScanOrder.SortByIndex:
+				case FENROBEX.Data.File.Common.ScanOrder.SortByIndex:
 					this._DirectoryCollection = new SortedList<FileRecord, FileRecord>(fileList.Count, new IndexOrderComparer());
 					break;
-				case Common.ScanOrder.SortByTime:
+				case FENROBEX.Data.File.Common.ScanOrder.SortByTime:
 					this._DirectoryCollection = new SortedList<FileRecord, FileRecord>(fileList.Count, new TimeOrderComparer());
 					break;
-				case Common.ScanOrder.SortByTimeReverse:
+				case FENROBEX.Data.File.Common.ScanOrder.SortByTimeReverse:
 					this._DirectoryCollection = new SortedList<FileRecord, FileRecord>(fileList.Count,
 						new DictionaryOrderComparer());
 					break;
-				case Common.ScanOrder.BralevexPQFileName:
+				case FENROBEX.Data.File.Common.ScanOrder.BralevexPQFileName:
 					this._DirectoryCollection = new SortedList<FileRecord, FileRecord>(fileList.Count,
 						new BralevexPQFileNameComparer());
 					break;
@@ -259,26 +259,26 @@ namespace FENROBEX.Server.Managers.FileFetcher
 			{
 				switch (scanOrder)
 				{
-					case Common.ScanOrder.PQZipFileName:
+					case FENROBEX.Data.File.Common.ScanOrder.PQZipFileName:
 						this._FileCollection = new SortedList<FileRecord, FileRecord>(fileList.Count, new PQZipFileNameComparer());
 						break;
-					case Common.ScanOrder.PQZipFileTime:
+					case FENROBEX.Data.File.Common.ScanOrder.PQZipFileTime:
 						this._FileCollection = new SortedList<FileRecord, FileRecord>(fileList.Count, new PQZipFileNameComparer());
 						break;
-					case Common.ScanOrder.SortByDictionary:
+					case FENROBEX.Data.File.Common.ScanOrder.SortByDictionary:
 						this._FileCollection = new SortedList<FileRecord, FileRecord>(fileList.Count, new DictionaryOrderComparer());
 						break;
-					case Common.ScanOrder.SortByIndex:
+					case FENROBEX.Data.File.Common.ScanOrder.SortByIndex:
 						this._FileCollection = new SortedList<FileRecord, FileRecord>(fileList.Count, new IndexOrderComparer());
 						break;
-					case Common.ScanOrder.SortByTime:
+					case FENROBEX.Data.File.Common.ScanOrder.SortByTime:
 						this._FileCollection = new SortedList<FileRecord, FileRecord>(fileList.Count, new TimeOrderComparer());
 						break;
-					case Common.ScanOrder.SortByTimeReverse:
+					case FENROBEX.Data.File.Common.ScanOrder.SortByTimeReverse:
 						this._FileCollection = new SortedList<FileRecord, FileRecord>(fileList.Count,
 							new DictionaryOrderComparer());
 						break;
-					case Common.ScanOrder.BralevexPQFileName:
+					case FENROBEX.Data.File.Common.ScanOrder.BralevexPQFileName:
 						this._FileCollection = new SortedList<FileRecord, FileRecord>(fileList.Count,
 							new BralevexPQFileNameComparer());
 						break;
@@ -320,8 +320,8 @@ namespace FENROBEX.Server.Managers.FileFetcher
 			List<FileRecord> results = new List<FileRecord>();
 			switch (scanOrder)
 			{
-				case Common.ScanOrder.PQZipFileName:
-				case Common.ScanOrder.PQZipFileTime:
+				case FENROBEX.Data.File.Common.ScanOrder.PQZipFileName:
+				case FENROBEX.Data.File.Common.ScanOrder.PQZipFileTime:
 					//filter
 					foreach (KeyValuePair<FileRecord, FileRecord> pair in _FileCollection)
 					{
@@ -333,10 +333,10 @@ namespace FENROBEX.Server.Managers.FileFetcher
 						}
 					}
 					break;
-				case Common.ScanOrder.SortByDictionary:
-				case Common.ScanOrder.SortByIndex:
-				case Common.ScanOrder.SortByTime:
-				case Common.ScanOrder.BralevexPQFileName:
+				case FENROBEX.Data.File.Common.ScanOrder.SortByDictionary:
+				case FENROBEX.Data.File.Common.ScanOrder.SortByIndex:
+				case FENROBEX.Data.File.Common.ScanOrder.SortByTime:
+				case FENROBEX.Data.File.Common.ScanOrder.BralevexPQFileName:
 					results = _FileCollection.Values.ToList();
 					break;
 			}

@@ -820,7 +820,7 @@ namespace FENROBEX.Server.Managers.FileProcess
                 FENROBEXValue<ListValuesContainer<string>> paramValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string> { fileInformation.Name }, FENROBEXType.FENROBEXStringList);
                 configurations.Add(StandardConfigurationEnum.EventsParameters, paramValue);
                 SystemEvent fileProcessed = new SystemEvent(localComponent.CompGuid, eventClass, PQZDateTime.UtcNowTelroLor, configurations, (byte)30, string.Empty, string.Empty, string.Empty, string.Empty, EventStatusEnum.New);
-                localComponent.InsertEvent(fileProcessed, forceInsert: true);
+                localComponent.InsertEvent(fileProcessed, insertAdditionalData: true);
 
                 if (IsComponentNeedsToContinueDataProcess(localComponent))
                 {
@@ -1533,7 +1533,7 @@ namespace FENROBEX.Server.Managers.FileProcess
                                                 FENROBEXValue<ListValuesContainer<string>> eventParams = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string> { new FileInfo(fileStreams.First().Name).Name, readErrorMsg }, FENROBEXType.FENROBEXStringList);
                                                 eventConfigurations.Add(StandardConfigurationEnum.EventsParameters, eventParams);
                                                 SystemEvent readRecordEvent = new SystemEvent(localComponent.CompGuid, EventClass.FileProcessReadRecordError, PQZDateTime.UtcNowTelroLor, eventConfigurations, (byte)120, string.Empty, string.Empty, string.Empty, string.Empty, EventStatusEnum.New);
-                                                localComponent.InsertEvent(readRecordEvent, forceInsert: true);
+                                                localComponent.InsertEvent(readRecordEvent, insertAdditionalData: true);
                                             }
                                         }
                                     }
@@ -1553,7 +1553,7 @@ namespace FENROBEX.Server.Managers.FileProcess
                                             FENROBEXValue<ListValuesContainer<string>> eventParams = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string> { new FileInfo(fileStreams.First().Name).Name, readErrorMsg }, FENROBEXType.FENROBEXStringList);
                                             eventConfigurations.Add(StandardConfigurationEnum.EventsParameters, eventParams);
                                             SystemEvent readRecordEvent = new SystemEvent(localComponent.CompGuid, EventClass.FileProcessReadRecordError, PQZDateTime.UtcNowTelroLor, eventConfigurations, (byte)120, string.Empty, string.Empty, string.Empty, string.Empty, EventStatusEnum.New);
-                                            localComponent.InsertEvent(readRecordEvent, forceInsert: true);
+                                            localComponent.InsertEvent(readRecordEvent, insertAdditionalData: true);
                                         }
                                     }
                                     readStatus = reader.GetNextRecord(out record);
@@ -2113,7 +2113,7 @@ namespace FENROBEX.Server.Managers.FileProcess
                             FENROBEXValue<ListValuesContainer<string>> paramValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string> { FileInformation.Name }, FENROBEXType.FENROBEXStringList);
                             configurations.Add(StandardConfigurationEnum.EventsParameters, paramValue);
                             SystemEvent fileProcessed = new SystemEvent(compGuid, eventClass, PQZDateTime.UtcNowTelroLor, configurations, (byte)30, string.Empty, string.Empty, string.Empty, string.Empty, EventStatusEnum.New);
-                            localComponent.InsertEvent(fileProcessed, forceInsert: true);
+                            localComponent.InsertEvent(fileProcessed, insertAdditionalData: true);
                         }
                         break;
                     case FENROBEXDataManager.DataManagerHandleStatus.Fail:
@@ -2144,8 +2144,8 @@ namespace FENROBEX.Server.Managers.FileProcess
                                 FENROBEXValue<ListValuesContainer<string>> paramValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string> { FileInformation.Name }, FENROBEXType.FENROBEXStringList);
                                 configurations.Add(StandardConfigurationEnum.EventsParameters, paramValue);
                                 SystemEvent fileProcessed = new SystemEvent(compGuid, EventClass.FileProcessFailed, PQZDateTime.UtcNowTelroLor, configurations, (byte)30, string.Empty, string.Empty, string.Empty, string.Empty, EventStatusEnum.New);
-                                localComponent.InsertEvent(fileProcessed, forceInsert: true);
-                                localComponent.InsertEvent(fileProcessed, forceInsert: true);
+                                localComponent.InsertEvent(fileProcessed, insertAdditionalData: true);
+                                localComponent.InsertEvent(fileProcessed, insertAdditionalData: true);
                             }
                         }
 
@@ -2352,7 +2352,7 @@ namespace FENROBEX.Server.Managers.FileProcess
                     {
                         //update the event table with the added event
                         SystemEvent fileMoveToErrorDir = new SystemEvent(localComponent.CompGuid, EventClass.FileAlreadyExistInIncomeOrLocalComponentFolder, PQZDateTime.UtcNowTelroLor, new List<string> { fileInfo.Name }, (byte)30, string.Empty, string.Empty, string.Empty, string.Empty, EventStatusEnum.New);
-                        localComponent.InsertEvent(fileMoveToErrorDir, forceInsert: true);
+                        localComponent.InsertEvent(fileMoveToErrorDir, insertAdditionalData: true);
                     }
                 }
             }

@@ -364,7 +364,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
 
             // Parameters are fetched for the whole span, from the first start to the last end, at
             // IS1HOUR.
-            ICollection<string> prmGivenByUser = comp.GetParametersForRecalc((uint)ReportTypeEnum.RecalcResolution2, timeRangeContainer.StartTimeList.First(),
+            ICollection<string> prmGivenByUser = comp.GetParametersForRecalc(RESOLUTION_2, timeRangeContainer.StartTimeList.First(),
                 timeRangeContainer.EndTimeList.Last(), configSelectedForRecalcPrms, IntervalSynchronized.IS1HOUR);
 
             // A null parameter collection returns before RemoveRecalcRecords is reached, so InCalc
@@ -387,7 +387,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                     throw new Exception("IS1HOUR interval doesn't exist");
                 var intervalInfo = new SyncInterval(intervalSyncRandomTimeSt);
                 // NaN is passed where CalculateResolution3 passes the hourly interval length.
-                comp.RecalcHistoricalDataAndReturnTimeRange((int)ReportTypeEnum.RecalcResolution2, NUMBER_OF_ROWS_TO_RECALC_TOGETHER, numOfRowsToRecalc, intervalInfo.TimeIntervalInSec, Double.NaN, RES2_INTERVAL, timeRangeContainer, userSelectedParamsToRecalc_res1m, configSelectedForRecalcPrms, out startTimesPerParamsList, out endTimesPerParamsList);
+                comp.RecalcHistoricalDataAndReturnTimeRange((int)RESOLUTION_2, NUMBER_OF_ROWS_TO_RECALC_TOGETHER, numOfRowsToRecalc, intervalInfo.TimeIntervalInSec, Double.NaN, RES2_INTERVAL, timeRangeContainer, userSelectedParamsToRecalc_res1m, configSelectedForRecalcPrms, out startTimesPerParamsList, out endTimesPerParamsList);
 
                 //Insert information to the calcTable about the next resolution (IS1DAY).
                 if (startTimesPerParamsList != null && startTimesPerParamsList.Count > 0)
@@ -451,13 +451,13 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                     }
 
                     //Insert the time range to DB
-                    comp.InsertCalcTable((uint)ReportTypeEnum.RecalcResolution3, startTimeListOfNextResolution, endTimeListOfNextResolution, (long)configSelectedForRecalcPrms.RecalcGroupNum, CalcEnum.NeedToCalc, configSelectedForRecalcPrms.SelectedConfigStr);
+                    comp.InsertCalcTable(RESOLUTION_3, startTimeListOfNextResolution, endTimeListOfNextResolution, configSelectedForRecalcPrms.RecalcGroupNum, CalcEnum.NeedToCalc, configSelectedForRecalcPrms.SelectedConfigStr);
                 }
             }
 
             // Records still InCalc for this group are removed whenever parameters were found, even
             // if the list turned out empty after replacement.
-            comp.RemoveRecalcRecords((uint)ReportTypeEnum.RecalcResolution2, (long)configSelectedForRecalcPrms.RecalcGroupNum, CalcEnum.InCalc);
+            comp.RemoveRecalcRecords(RESOLUTION_2, configSelectedForRecalcPrms.RecalcGroupNum, CalcEnum.InCalc);
         }
 
         /// <summary>
@@ -467,11 +467,11 @@ namespace FENROBEX.Server.Managers.HistoryCalc
         private void CalculateResolution3(FENROBEXLocalComponent comp, int numOfRowsToRecalc, int recalcGroupNum, ConfigSelectedForRecalc<string> configSelectedForRecalcPrms)
         {
             // First() and Last() below need this container to hold at least one range.
-            TimeRangeContainer timeRangeContainer = comp.GetCalcTimeRange((uint)ReportTypeEnum.RecalcResolution3, (long)recalcGroupNum, CalcEnum.InCalc);
+            TimeRangeContainer timeRangeContainer = comp.GetCalcTimeRange(RESOLUTION_3, recalcGroupNum, CalcEnum.InCalc);
             IntervalSynchronized intervalSyncRandomTimeSt;
             if (!Enum.TryParse(RES2_INTERVAL, out intervalSyncRandomTimeSt))
                 throw new Exception("IS1HOUR interval doesn't exist");
-            ICollection<string> prmGivenByUser = comp.GetParametersForRecalc((uint)ReportTypeEnum.RecalcResolution3, timeRangeContainer.StartTimeList.First(),
+            ICollection<string> prmGivenByUser = comp.GetParametersForRecalc(RESOLUTION_3, timeRangeContainer.StartTimeList.First(),
                 timeRangeContainer.EndTimeList.Last(), configSelectedForRecalcPrms, intervalSyncRandomTimeSt);
 
             if (prmGivenByUser == null)
@@ -493,10 +493,10 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                 var intervalInfo1Day = new SyncInterval(intervalSyncRandomTimeSt2);
                 // The day length is passed as the target interval and the hour length as the
                 // source interval.
-                comp.RecalcHistoricalDataAndReturnTimeRange((int)ReportTypeEnum.RecalcResolution3, NUMBER_OF_ROWS_TO_RECALC_TOGETHER, numOfRowsToRecalc, intervalInfo1Day.TimeIntervalInSec, intervalInfo.TimeIntervalInSec, RES3_INTERVAL, timeRangeContainer, userSelectedParamsToRecalc_res1m, configSelectedForRecalcPrms, out startTimesPerParamsList, out endTimesPerParamsList);
+                comp.RecalcHistoricalDataAndReturnTimeRange((int)RESOLUTION_3, NUMBER_OF_ROWS_TO_RECALC_TOGETHER, numOfRowsToRecalc, intervalInfo1Day.TimeIntervalInSec, intervalInfo.TimeIntervalInSec, RES3_INTERVAL, timeRangeContainer, userSelectedParamsToRecalc_res1m, configSelectedForRecalcPrms, out startTimesPerParamsList, out endTimesPerParamsList);
             }
 
-            comp.RemoveRecalcRecords((uint)ReportTypeEnum.RecalcResolution3, (long)configSelectedForRecalcPrms.RecalcGroupNum, CalcEnum.InCalc);
+            comp.RemoveRecalcRecords(RESOLUTION_3, configSelectedForRecalcPrms.RecalcGroupNum, CalcEnum.InCalc);
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
         /// Analog input, analog output and custom channels are always processed. Any parameter
         /// whose Quantity is not handled by its switch throws NotSupportedException.
         /// </summary>
-        private void CalculateSummariesIO(
+        internal void CalculateSummariesIO(
             FENROBEXPhysicalComponent comp, 
             ref Dictionary<StandardMeasurementParameter, List<SyncValue>> historicalSyncData, 
             List<long> group1MinFinalStartTimeList, 

@@ -622,7 +622,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
             comp.InsertHistoricalData(prmSeqDynamicParamListCalc2, startTimeList, endTimeList, valueListForInsert);
 
             //get values
-            List<List<float>> resListFromDatabase = comp.GetHistoricalData<float>(startTimeList.First(), endTimeList.Last(), prmSeqDynamicParamListCalc2);
+            var resListFromDatabase = comp.GetHistoricalData<float>(startTimeList.First(), endTimeList.Last(), prmSeqDynamicParamListCalc2);
 
             byte nPassCycle = 2;
             // Queues group 3 over the one-day range as NeedToCalc.

@@ -402,7 +402,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                                 listValuesBase.Add(new BaseDataValue<ListValuesContainer<float>>(new ListValuesContainer<float>(listContainer), FENROBEXType.ListValuesContainer_float, FENROBEX.Data.Common.Values.DataValueStatus.NotFlagged));
                                         }
                                         bool syncResult = false;
-                                        SynchronizeUtils.SyncData(listValuesBase, waveformTimes, waveformDurations, new PQZTimeSpan(PQZTimeSpan.PQZTicksPerMinute), orlginalGroup1MinFinalStartTimeList, ref listValues, ref syncResult);
+                                        SynchronizeUtils.SyncData(listValuesBase, waveformTimes, waveformDurations, new PQZTimeSpan(PQZTimeSpan.PQZTicksPerMinute), orlginalGroup1MinFinalStartTimeList, ref listValues, out syncResult);
 
                                     }
                                     else if (parameter.Quantity == QuantityEnum.MeanValue)
@@ -473,7 +473,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                         var listValues = this.CreateOrGetHistoricalSyncData(ref dicHistoricalSynchDataForInsert, parameter, orlginalGroup1MinFinalStartTimeList.Count);
 
                                         bool syncResult = false;
-                                        SynchronizeUtils.SyncDataOverlapCase(listValuesBase, listTimes, listDurations, new PQZTimeSpan(PQZTimeSpan.PQZTicksPerMinute), orlginalGroup1MinFinalStartTimeList, orlginalGroup1MinFinalEndTimeList, ref listValues, ref syncResult);
+                                        SynchronizeUtils.SyncDataOverlapCase(listValuesBase, listTimes, listDurations, new PQZTimeSpan(PQZTimeSpan.PQZTicksPerMinute), orlginalGroup1MinFinalStartTimeList, orlginalGroup1MinFinalEndTimeList, ref listValues, out syncResult);
                                         // Tracks covered duration only for harmonic non-angle
                                         // parameters, and only when the group has more than one
                                         // data object, which is the same condition under which the

@@ -485,7 +485,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                     {
                         // An aborted operation keeps its records so the interrupted event
                         // detection can run again. Any other failure drops them.
-                        if (ex.ErrorStatus != ErrorStatusEnum.AbortedOperation)
+                        if (ex.ErrorStatus != FENROBEX.Data.Common.PQZStatus.CompInterruptedByUser)
                         {
                             comp.RemoveRecalcRecords((int)RESOLUTION_OF_EVENTS, recalcGroupNum, CalcEnum.InCalc);
                         }
@@ -525,7 +525,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                         // If an aggregated-event run fails and was not aborted, the partial
                         // single-aggregated events are cleared before the records are dropped, so
                         // no half-built groups are left behind.
-                        if (ex.ErrorStatus != ErrorStatusEnum.AbortedOperation)
+                        if (ex.ErrorStatus != FENROBEX.Data.Common.PQZStatus.CompInterruptedByUser)
                         {
                             comp.RemoveAllSingleAggPQEventsInTimeRange();
                             comp.RemoveRecalcRecords((int)RESOLUTION_OF_AGG_EVENTS, recalcGroupNum, CalcEnum.InCalc);
@@ -568,7 +568,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                 }
                 catch (ErrorException ex)
                 {
-                    if (ex.ErrorStatus != ErrorStatusEnum.AbortedOperation)
+                    if (ex.ErrorStatus != FENROBEX.Data.Common.PQZStatus.HistoricalProcessDisabled)
                     {
                         comp.RemoveRecalcRecords((int)RESOLUTION_OF_COMPLIANCE, recalcGroupNum, CalcEnum.InCalc);
                         WriteMessageLog($"Exception calc and store compliance {ex}", EventLogEntryType.Error);

@@ -319,6 +319,22 @@ namespace FENROBEX.Server.Managers.License
         }
 
         /// <summary>
+        /// Sets the license, with all the checks of SetLicense, when it differs from the installed
+        /// license file. The same license again returns false with the installed file's type.
+        /// </summary>
+        public bool CheckIfNotEqualAndSetLicense(string licenseAndSercretEncrypt, out FENROBEXLicenseType newLicenseType)
+        {
+            if (File.Exists(LicenseFilePath) && File.ReadAllText(LicenseFilePath) == licenseAndSercretEncrypt)
+            {
+                newLicenseType = FileLicenseType;
+                return false;
+            }
+
+            newLicenseType = SetLicense(licenseAndSercretEncrypt);
+            return true;
+        }
+
+        /// <summary>
         /// Sets the license.
         /// </summary>
         /// <param name="licenseAndSercretEncrypt">The encrypted license and secret code.</param>

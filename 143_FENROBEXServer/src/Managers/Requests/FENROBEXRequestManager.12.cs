@@ -471,7 +471,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // The merged set is written back as one XML string with supportStringID off.
                     // If no component reports anything, an XML document with no parameters is
                     // still returned with a success status.
-                    String customParametersXML = FENROBEX.PQZxml.PQZxmlWriter.WriteCustomMeasurmentsParameters(totalCustomParameters.ToList(), supportStringID: false);
+                    String customParametersXML = FENROBEX.PQZxml.PQZxmlWriter.WriteCustomMeasurmentsParameters(totalCustomParameters.ToList(), false);
 
                     ConfigurationParameterAndValueContainer customParameter = new ConfigurationParameterAndValueContainer();
                     customParameter.AddParamWithValue<String>(StandardConfigurationEnum.GetCustomParametersXmlResponseKey, customParametersXML);

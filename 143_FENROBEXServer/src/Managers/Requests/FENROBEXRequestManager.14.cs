@@ -73,7 +73,7 @@ namespace FENROBEX.Server.Managers.Requests
               OperationRequestRecord operationRequestRecord = new OperationRequestRecord(new Guid?(fenrobexRemoteComponent.CompGuid), operationType, operationConfiguration);
               FENROBEXRequest request = new FENROBEXRequest();
               request.AddRecord(operationRequestRecord);
-              FENROBEXRequest response = fenrobexRemoteComponent.RemoteServer.Request(request);
+              FENROBEXResponse response = fenrobexRemoteComponent.RemoteServer.Request(request);
               return response.GetRecord(0);
             }
             else
@@ -205,7 +205,7 @@ namespace FENROBEX.Server.Managers.Requests
               OperationRequestRecord operationRequestRecord = new OperationRequestRecord(new Guid?(fenrobexRemoteComponent.CompGuid), operationType, operationConfiguration);
               FENROBEXRequest request = new FENROBEXRequest();
               request.AddRecord(operationRequestRecord);
-              FENROBEXRequest response = fenrobexRemoteComponent.RemoteServer.Request(request);
+              FENROBEXResponse response = fenrobexRemoteComponent.RemoteServer.Request(request);
               return response.GetRecord(0);
             }
             else
@@ -274,7 +274,7 @@ namespace FENROBEX.Server.Managers.Requests
               OperationRequestRecord operationRequestRecord = new OperationRequestRecord(new Guid?(fenrobexRemoteComponent.CompGuid), operationType, operationConfiguration);
               FENROBEXRequest request = new FENROBEXRequest();
               request.AddRecord(operationRequestRecord);
-              FENROBEXRequest response = fenrobexRemoteComponent.RemoteServer.Request(request);
+              FENROBEXResponse response = fenrobexRemoteComponent.RemoteServer.Request(request);
               return response.GetRecord(0);
             }
             else
@@ -329,7 +329,7 @@ namespace FENROBEX.Server.Managers.Requests
               OperationRequestRecord operationRequestRecord = new OperationRequestRecord(new Guid?(fenrobexRemoteComponent.CompGuid), operationType, operationConfiguration);
               FENROBEXRequest request = new FENROBEXRequest();
               request.AddRecord(operationRequestRecord);
-              FENROBEXRequest response = fenrobexRemoteComponent.RemoteServer.Request(request);
+              FENROBEXResponse response = fenrobexRemoteComponent.RemoteServer.Request(request);
               return response.GetRecord(0);
             }
             else

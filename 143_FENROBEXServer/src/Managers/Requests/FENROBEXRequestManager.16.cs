@@ -88,7 +88,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // compliance is computed. Returning here still leaves the try block normally.
                     if (!feederToNetworkMapping.TryGetValue(mesurmentPoint, out networkId) || networkId == 0)
                     {
-                        resultRecord = new OperationResponseRecord(objectGuid, operationType, (PQZStatus)FENROBEXDataManagerStatusEnum.COMPLIANCE_MEASURE_POINT_WITHOUT_NETWORK, null);
+                        resultRecord = new OperationResponseRecord(objectGuid, operationType, PQZStatus.COMPLIANCE_MEASURE_POINT_WITHOUT_NETWORK, null);
                         return resultRecord;
                     }
 
@@ -134,7 +134,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // Calculations that ran too long because of binary investigation are reported
                     // as an event on the component instead of the message log. All other
                     // ErrorExceptions are logged with their status.
-                    if (err.ErrorStatus == (PQZStatus)FENROBEXDataManagerStatusEnum.COMPLIANCE_TOO_LONG_CALCULATION_TIME_DUE_BINARY_INVESTIGATION)
+                    if (err.ErrorStatus == PQZStatus.COMPLIANCE_TOO_LONG_CALCULATION_TIME_DUE_BINARY_INVESTIGATION)
                         FENROBEXComplianceManager.WriteEventAboutTooLongComplianceCalculationDueToBinaryInvestigation(localComponent, err);
                     else
                         WriteMessageLog("Operation request fail : " + operationType.ToString() + ". Exception : " + err + ". Error Status : " + err.ErrorStatus.ToString(), EventLogEntryType.Error);
@@ -143,7 +143,7 @@ namespace FENROBEX.Server.Managers.Requests
                 {
                     // Any other failure is returned as GENERAL_ERROR, so the caller never sees the
                     // exception itself.
-                    resultRecord = new OperationResponseRecord(objectGuid, operationType, (PQZStatus)FENROBEXDataManagerStatusEnum.GENERAL_ERROR, null);
+                    resultRecord = new OperationResponseRecord(objectGuid, operationType, PQZStatus.GENERAL_ERROR, null);
                     WriteMessageLog("Operation request fail : " + operationType.ToString() + ". Exception : " + ex, EventLogEntryType.Error);
                 }
             }
@@ -185,7 +185,7 @@ namespace FENROBEX.Server.Managers.Requests
                     localComponent.GetElectricalMappingFeederToNetwork(mappingStartTime.TicksTelroLor, endTime.TicksTelroLor, out feederToNetworkMapping);
                     if (!feederToNetworkMapping.TryGetValue(mesurmentPoint, out networkId) || networkId == 0)
                     {
-                        resultRecord = new OperationResponseRecord(objectGuid, operationType, (PQZStatus)FENROBEXDataManagerStatusEnum.COMPLIANCE_MEASURE_POINT_WITHOUT_NETWORK, null);
+                        resultRecord = new OperationResponseRecord(objectGuid, operationType, PQZStatus.COMPLIANCE_MEASURE_POINT_WITHOUT_NETWORK, null);
                         return resultRecord;
                     }
 
@@ -226,14 +226,14 @@ namespace FENROBEX.Server.Managers.Requests
                 catch (ErrorException err)
                 {
                     resultRecord = new OperationResponseRecord(objectGuid, operationType, err.ErrorStatus, null);
-                    if (err.ErrorStatus == (PQZStatus)FENROBEXDataManagerStatusEnum.COMPLIANCE_TOO_LONG_CALCULATION_TIME_DUE_BINARY_INVESTIGATION)
+                    if (err.ErrorStatus == PQZStatus.COMPLIANCE_TOO_LONG_CALCULATION_TIME_DUE_BINARY_INVESTIGATION)
                         FENROBEXComplianceManager.WriteEventAboutTooLongComplianceCalculationDueToBinaryInvestigation(localComponent, err);
                     else
                         WriteMessageLog("Operation request fail : " + operationType.ToString() + ". Exception : " + err + ". Error Status : " + err.ErrorStatus.ToString(), EventLogEntryType.Error);
                 }
                 catch (Exception ex)
                 {
-                    resultRecord = new OperationResponseRecord(objectGuid, operationType, (PQZStatus)FENROBEXDataManagerStatusEnum.GENERAL_ERROR, null);
+                    resultRecord = new OperationResponseRecord(objectGuid, operationType, PQZStatus.GENERAL_ERROR, null);
                     WriteMessageLog("Operation request fail : " + operationType.ToString() + ". Exception : " + ex, EventLogEntryType.Error);
                 }
             }
@@ -310,7 +310,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // Payload entries are added only for SUCCESS or
                     // COMPLIANCE_EXTENDED_RANGE_IN_LOCAL_SERVER. Any other status still returns a
                     // record carrying that status and an empty container.
-                    if (status == PQZStatus.SUCCESS || status == PQZStatus.COMPLIANCE_EXTENDED_RANGE_IN_LOCAL_SERVER)
+                    if (status == PQZStatus.OK || status == PQZStatus.COMPLIANCE_EXTENDED_RANGE_IN_LOCAL_SERVER)
                     {
                         FENROBEXValue<ListValuesContainer<string>> complianceSummary = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(complianceInTimeRangeForMsrPointContainer), FENROBEXType.VectorString);
                         ConfigurationParameterAndValue complianceSummaryConf = new ConfigurationParameterAndValue(StandardConfigurationEnum.Compliance_Return_Standard_Summary, complianceSummary);
@@ -340,14 +340,14 @@ namespace FENROBEX.Server.Managers.Requests
                 catch (ErrorException err)
                 {
                     resultRecord = new OperationResponseRecord(objectGuid, operationType, err.ErrorStatus, null);
-                    if (err.ErrorStatus == (PQZStatus)FENROBEXDataManagerStatusEnum.COMPLIANCE_TOO_LONG_CALCULATION_TIME_DUE_BINARY_INVESTIGATION)
+                    if (err.ErrorStatus == PQZStatus.COMPLIANCE_TOO_LONG_CALCULATION_TIME_DUE_BINARY_INVESTIGATION)
                         FENROBEXComplianceManager.WriteEventAboutTooLongComplianceCalculationDueToBinaryInvestigation(localComponent, err);
                     else
                         WriteMessageLog("Operation request fail : " + operationType.ToString() + ". Exception : " + err + ". Error Status : " + err.ErrorStatus.ToString(), EventLogEntryType.Error);
                 }
                 catch (Exception ex)
                 {
-                    resultRecord = new OperationResponseRecord(objectGuid, operationType, (PQZStatus)FENROBEXDataManagerStatusEnum.GENERAL_ERROR, null);
+                    resultRecord = new OperationResponseRecord(objectGuid, operationType, PQZStatus.GENERAL_ERROR, null);
                     WriteMessageLog("Operation request fail : " + operationType.ToString() + ". Exception : " + ex, EventLogEntryType.Error);
                 }
             }
@@ -410,7 +410,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                     // The summary is added only for SUCCESS or the extended-range status. The
                     // client name and version entry below is added for every status.
-                    if (status == PQZStatus.SUCCESS || status == PQZStatus.COMPLIANCE_EXTENDED_RANGE_IN_LOCAL_SERVER)
+                    if (status == PQZStatus.OK || status == PQZStatus.COMPLIANCE_EXTENDED_RANGE_IN_LOCAL_SERVER)
                     {
                         FENROBEXValue<ListValuesContainer<string>> complianceSummary = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(complianceInTimeRangeForMsrPointContainer), FENROBEXType.VectorString);
                         ConfigurationParameterAndValue complianceSummaryConf = new ConfigurationParameterAndValue(StandardConfigurationEnum.Compliance_Return_Standard_Summary, complianceSummary);
@@ -428,14 +428,14 @@ namespace FENROBEX.Server.Managers.Requests
                 catch (ErrorException err)
                 {
                     resultRecord = new OperationResponseRecord(objectGuid, operationType, err.ErrorStatus, null);
-                    if (err.ErrorStatus == (PQZStatus)FENROBEXDataManagerStatusEnum.COMPLIANCE_TOO_LONG_CALCULATION_TIME_DUE_BINARY_INVESTIGATION)
+                    if (err.ErrorStatus == PQZStatus.COMPLIANCE_TOO_LONG_CALCULATION_TIME_DUE_BINARY_INVESTIGATION)
                         FENROBEXComplianceManager.WriteEventAboutTooLongComplianceCalculationDueToBinaryInvestigation(localComponent, err);
                     else
                         WriteMessageLog("Operation request fail : " + operationType.ToString() + ". Exception : " + err + ". Error Status : " + err.ErrorStatus.ToString(), EventLogEntryType.Error);
                 }
                 catch (Exception ex)
                 {
-                    resultRecord = new OperationResponseRecord(objectGuid, operationType, (PQZStatus)FENROBEXDataManagerStatusEnum.GENERAL_ERROR, null);
+                    resultRecord = new OperationResponseRecord(objectGuid, operationType, PQZStatus.GENERAL_ERROR, null);
                     WriteMessageLog("Operation request fail : " + operationType.ToString() + ". Exception : " + ex, EventLogEntryType.Error);
                 }
             }

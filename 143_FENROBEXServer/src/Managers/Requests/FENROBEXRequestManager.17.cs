@@ -339,7 +339,7 @@ namespace FENROBEX.Server.Managers.Requests
                     {
                         // The event is attributed to the fixed user name "admin" and timestamped
                         // with the current UTC time, whichever admin session made the request.
-                        SystemEvent item = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, (EventClass)FENROBEX.Data.Common.PQZResources.ResourceClass.COMPLIANCE, PQZDateTime.UtcNowTelroLor, (byte)30, $"Created new event definition: ID {newEventID}", "admin", "", "", EventStatusEnum.NOT_READY);
+                        SystemEvent item = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, EventClass.COMPLIANCE, PQZDateTime.UtcNowTelroLor, (byte)30, $"Created new event definition: ID {newEventID}", "admin", "", "", EventStatusEnum.NOT_READY);
                         // An exception raised while storing the system event is caught below and
                         // replaces the success response, although the event definition has already
                         // been added.
@@ -394,7 +394,7 @@ namespace FENROBEX.Server.Managers.Requests
                     {
                         // Same system event as in AddNewEvent: fixed "admin" user, current UTC
                         // time, and raised only after a StatusOK response.
-                        SystemEvent item = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, (EventClass)FENROBEX.Data.Common.PQZResources.ResourceClass.COMPLIANCE, PQZDateTime.UtcNowTelroLor, (byte)30, $"Created new event definition: ID {newEventID}", "admin", "", "", EventStatusEnum.NOT_READY);
+                        SystemEvent item = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, EventClass.COMPLIANCE, PQZDateTime.UtcNowTelroLor, (byte)30, $"Created new event definition: ID {newEventID}", "admin", "", "", EventStatusEnum.NOT_READY);
                         FENROBEXEventManager.Instance.RaiseAndStoreEvent(item);
                     }
                 }

@@ -25,7 +25,7 @@ using TelroLor;
 
 namespace FENROBEX.Server.Managers.Requests
 {
-    public partial class FENROBEXRequestManager : Service.FENROBEXService
+    public partial class FENROBEXRequestManager : FENROBEX.Service.FENROBEXService
     {
         private FENROBEXRecordBase GetSessionFromDevice(ConfigurationParameterAndValueContainer operationConfiguration,
             FENROBEX.Data.RecordsContainer.OperationType operationType, Guid? objectGuid)

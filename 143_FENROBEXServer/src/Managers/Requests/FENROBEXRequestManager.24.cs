@@ -26,9 +26,7 @@ using System.ComponentModel;
 using System.ServiceProcess;
 
 
-using Microsoft.SqlServer.Management.Smo;
 using System.Dynamic;
-using Microsoft.SqlServer.Management.Common;
 using Newtonsoft.Json;
 using System.Diagnostics.Eventing.Reader;
 

@@ -269,7 +269,7 @@ namespace FENROBEX.Server.Managers.Requests
                         {
                             FENROBEXRecordsContainer recordsContainer = new FENROBEXRecordsContainer();
                             recordsContainer.AddRecord(setBaseDataRecord);
-                            FENROBEXDataManager.Instance.HandleData(recordsContainer, physicalComponent.CompGuid);
+                            FENROBEXDataManager.Instance.HandleData(recordsContainer, physicalComponent.CompGuid, Guid.NewGuid(), null);
                         }
                         record = new BaseDataRecord(new Guid?(physicalComponent.CompGuid), PQZStatus.OK, setBaseDataRecord.StartTime, setBaseDataRecord.EndTime);
                     }
@@ -441,7 +441,7 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 // A database connection failure is turned into Data_Base_Connection, so
                 // HandleEventRequest reports that status instead of General_Error.
-                if (e is DataBase.DBFramework.DataAgents.DataAgent.OpenConnectionException)
+                if (e is FENROBEX.Server.DataBase.DBFramework.DataAgents.DataAgent.OpenConnectionException)
                 {
                     throw new ErrorException(PQZStatus.Data_Base_Connection, e.Message);
                 }

@@ -123,7 +123,7 @@ namespace FENROBEX.Server.Managers.Requests
                                 // Connection is checked once before the loop, so a link that drops
                                 // midway surfaces as an exception, not as this status.
                                 PQZStatus status = IsRemoteServerConnected(remoteServer);
-                                if (status == PQZStatus.SUCCESS)
+                                if (status == PQZStatus.OK)
                                 {
                                     foreach (KeyValuePair<PQZDateTime, ConfigurationParameterAndValueContainer> kvp in parameterValuesAndTime)
                                     {
@@ -233,7 +233,7 @@ namespace FENROBEX.Server.Managers.Requests
             parameterValuesAndTime.Add(timeStamp, parameterValues);
             BaseConfigurationRecord baseConfigurationRecord = new BaseConfigurationRecord(remoteServer.ServerGuid, recordStartTime, recordEndTime, parameterValuesAndTime);
             request.AddRecord(baseConfigurationRecord);
-            FENROBEXRequest results = remoteServer.Request(request);
+            FENROBEXResponse results = remoteServer.Request(request);
 
             // The reply must hold an InstantConfigurationRecord at index 0. An error record or an
             // empty reply throws here and becomes FAILED in the caller.
@@ -242,7 +242,7 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 // Only changes the remote server accepted raise an event. Rejected ones are
                 // returned but not logged as events.
-                if (cpv.Status == PQZStatus.SUCCESS)
+                if (cpv.Status == PQZStatus.OK)
                 {
                     //Raise Configuration change event here
                     List<string> parameters = new List<string>();

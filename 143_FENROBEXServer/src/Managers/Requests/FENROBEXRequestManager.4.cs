@@ -446,7 +446,7 @@ namespace FENROBEX.Server.Managers.Requests
                     List<string> toAdd = new List<string>();
                     string s;
 
-                    if (operationConfiguration.TryGetConfigurationValue(new CustomConfiguration ((CustomConfigurationEnum)PartsCommandsEnum.AddBlackListItem, FENROBEXType.STRING), out s))
+                    if (operationConfiguration.TryGetConfigurationValue(new CustomConfiguration (CustomConfigurationEnum.AddBlackListItem, FENROBEXType.STRING), out s))
                     {
                         toAdd = s.Split(new[] { '$' }).ToList();
                         FENROBEXGlobalConfigurations.Instance.BlackList = FENROBEXGlobalConfigurations.Instance.BlackList.Union(toAdd).ToList();

@@ -80,7 +80,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                 if (IsRunningServer(objectGuid))
                 {
-                    serversGuids = this.GetServersKeysFromConfiguration(operationConfiguration);
+                    serversGuids = GetServersKeysFromConfiguration(operationConfiguration);
                     SolsaVelsManager.Instance.RemoveRemoteServers(serversGuids, userName);
                     response = new OperationResponseRecord(objectGuid, OperationType.DELETE_REMOTE_SERVERS, PQZStatus.EndOfProcess);
                 }
@@ -243,7 +243,7 @@ namespace FENROBEX.Server.Managers.Requests
                     request.AddRecord(operationRecord);
 
                     //Send command
-                    FENROBEXRequest responses = remoteServer.Request(request);
+                    FENROBEXResponse responses = remoteServer.Request(request);
                     response = responses.GetRecord(0);
                 }
             }

@@ -15,6 +15,10 @@ using FENROBEX.Server.Managers.Security;
 using FENROBEX.Service;
 using FENROBEX.Server.Managers.Tasks;
 using TelroLor;
+using FENROBEX.Data.Common;
+using FENROBEX.Data.Measurements;
+using FENROBEX.Server.Components;
+using FENROBEX.Server.Managers.Components;
 
 namespace FENROBEX.Server.Managers.Requests
 {
@@ -58,7 +62,7 @@ namespace FENROBEX.Server.Managers.Requests
                 }
                 catch (Exception ex)
                 {
-                    response = new OperationResponseRecord(objectGuid, operationType, FENROBEXRecordBase.FAIL_UNKNOWN);
+                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.GENERAL_ERROR);
                     base.WriteMessageLog("Operation request fail : " + operationType.ToString()
                                     + ". Exception : " + ex,
                                     System.Diagnostics.EventLogEntryType.Error);
@@ -97,7 +101,7 @@ namespace FENROBEX.Server.Managers.Requests
                 }
                 catch (Exception ex)
                 {
-                    response = new OperationResponseRecord(objectGuid, operationType, FENROBEXRecordBase.FAIL_UNKNOWN);
+                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.GENERAL_ERROR);
                     base.WriteMessageLog("Operation request fail : " + operationType.ToString()
                                     + ". Exception : " + ex,
                                     System.Diagnostics.EventLogEntryType.Error);
@@ -141,7 +145,7 @@ namespace FENROBEX.Server.Managers.Requests
                 }
                 catch (Exception ex)
                 {
-                    response = new OperationResponseRecord(objectGuid, operationType, FENROBEXRecordBase.FAIL_UNKNOWN);
+                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.GENERAL_ERROR);
                     base.WriteMessageLog("Operation request fail : " + operationType.ToString()
                                     + ". Exception : " + ex,
                                     System.Diagnostics.EventLogEntryType.Error);
@@ -182,7 +186,7 @@ namespace FENROBEX.Server.Managers.Requests
                 }
                 catch (Exception ex)
                 {
-                    response = new OperationResponseRecord(objectGuid, operationType, FENROBEXRecordBase.FAIL_UNKNOWN);
+                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.GENERAL_ERROR);
                     base.WriteMessageLog("Operation request fail : " + operationType.ToString()
                                     + ". Exception : " + ex,
                                     System.Diagnostics.EventLogEntryType.Error);
@@ -224,7 +228,7 @@ namespace FENROBEX.Server.Managers.Requests
                 }
                 catch (Exception ex)
                 {
-                    response = new OperationResponseRecord(objectGuid, operationType, FENROBEXRecordBase.FAIL_UNKNOWN);
+                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.GENERAL_ERROR);
                     base.WriteMessageLog("Operation request fail : " + operationType.ToString()
                                     + ". Exception : " + ex,
                                     System.Diagnostics.EventLogEntryType.Error);
@@ -303,7 +307,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // The response is built with an explicit SUCCESS status because a data
                     // container comes with it. Error replies use the shorter constructor that
                     // takes only a status.
-                    response = new OperationResponseRecord(objectGuid, operationType, FENROBEXRecordBase.SUCCESS, configurationContainer);
+                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, configurationContainer);
                 }
                 catch (ErrorException exact)
                 {
@@ -315,7 +319,7 @@ namespace FENROBEX.Server.Managers.Requests
                 }
                 catch (Exception ex)
                 {
-                    response = new OperationResponseRecord(objectGuid, operationType, FENROBEXRecordBase.FAIL_UNKNOWN);
+                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.GENERAL_ERROR);
                     base.WriteMessageLog("Operation request fail : " + operationType.ToString()
                                     + ". Exception : " + ex,
                                     System.Diagnostics.EventLogEntryType.Error);
@@ -359,7 +363,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                     ConfigurationParameterAndValueContainer configurationContainer = new ConfigurationParameterAndValueContainer();
                     configurationContainer.AddParamWithValue(StandardConfigurationEnum.CSA_TASKS_LIST, tasksLogStr);
-                    response = new OperationResponseRecord(objectGuid, operationType, FENROBEXRecordBase.SUCCESS, configurationContainer);
+                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, configurationContainer);
                 }
                 catch (ErrorException exact)
                 {
@@ -371,7 +375,7 @@ namespace FENROBEX.Server.Managers.Requests
                 }
                 catch (Exception ex)
                 {
-                    response = new OperationResponseRecord(objectGuid, operationType, FENROBEXRecordBase.FAIL_UNKNOWN);
+                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.GENERAL_ERROR);
                     base.WriteMessageLog("Operation request fail : " + operationType.ToString()
                                     + ". Exception : " + ex,
                                     System.Diagnostics.EventLogEntryType.Error);
@@ -402,7 +406,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                     ConfigurationParameterAndValueContainer configurationContainer = new ConfigurationParameterAndValueContainer();
                     configurationContainer.AddParamWithValue(StandardConfigurationEnum.CSA_TASKS_LIST, tasksListStr);
-                    response = new OperationResponseRecord(objectGuid, operationType, FENROBEXRecordBase.SUCCESS, configurationContainer);
+                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, configurationContainer);
                 }
                 catch (ErrorException exact)
                 {
@@ -414,7 +418,7 @@ namespace FENROBEX.Server.Managers.Requests
                 }
                 catch (Exception ex)
                 {
-                    response = new OperationResponseRecord(objectGuid, operationType, FENROBEXRecordBase.FAIL_UNKNOWN);
+                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.GENERAL_ERROR);
                     base.WriteMessageLog("Operation request fail : " + operationType.ToString()
                                     + ". Exception : " + ex,
                                     System.Diagnostics.EventLogEntryType.Error);
@@ -449,7 +453,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                     ConfigurationParameterAndValueContainer configurationContainer = new ConfigurationParameterAndValueContainer();
                     configurationContainer.AddParamWithValue(StandardConfigurationEnum.CSA_TASKS_LIST, taskDataStr);
-                    response = new OperationResponseRecord(objectGuid, operationType, FENROBEXRecordBase.SUCCESS, configurationContainer);
+                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, configurationContainer);
                 }
                 catch (ErrorException exact)
                 {
@@ -461,7 +465,7 @@ namespace FENROBEX.Server.Managers.Requests
                 }
                 catch (Exception ex)
                 {
-                    response = new OperationResponseRecord(objectGuid, operationType, FENROBEXRecordBase.FAIL_UNKNOWN);
+                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.GENERAL_ERROR);
                     base.WriteMessageLog("Operation request fail : " + operationType.ToString()
                                     + ". Exception : " + ex,
                                     System.Diagnostics.EventLogEntryType.Error);
@@ -499,7 +503,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                     ConfigurationParameterAndValueContainer configurationContainer = new ConfigurationParameterAndValueContainer();
                     configurationContainer.AddParamWithValue(StandardConfigurationEnum.CSA_TASKS_LIST, taskDataStr);
-                    response = new OperationResponseRecord(objectGuid, operationType, FENROBEXRecordBase.SUCCESS, configurationContainer);
+                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, configurationContainer);
                 }
                 catch (ErrorException exact)
                 {
@@ -511,7 +515,7 @@ namespace FENROBEX.Server.Managers.Requests
                 }
                 catch (Exception ex)
                 {
-                    response = new OperationResponseRecord(objectGuid, operationType, FENROBEXRecordBase.FAIL_UNKNOWN);
+                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.GENERAL_ERROR);
                     base.WriteMessageLog("Operation request fail : " + operationType.ToString()
                                     + ". Exception : " + ex,
                                     System.Diagnostics.EventLogEntryType.Error);
@@ -554,7 +558,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                 // A successful reply carries Guid.Empty, while the error replies below echo
                 // objectGuid. Clients should not rely on the object ID being returned here.
-                response = new OperationResponseRecord(Guid.Empty, operationType, FENROBEXRecordBase.SUCCESS, configurationContainer);
+                response = new OperationResponseRecord(Guid.Empty, operationType, PQZStatus.OK, configurationContainer);
             }
             catch (ErrorException exact)
             {
@@ -566,7 +570,7 @@ namespace FENROBEX.Server.Managers.Requests
             }
             catch (Exception ex)
             {
-                response = new OperationResponseRecord(objectGuid, operationType, FENROBEXRecordBase.FAIL_UNKNOWN);
+                response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.GENERAL_ERROR);
                 base.WriteMessageLog("Operation request fail : " + operationType.ToString()
                                 + ". Exception : " + ex,
                                 System.Diagnostics.EventLogEntryType.Error);
@@ -574,6 +578,187 @@ namespace FENROBEX.Server.Managers.Requests
             return response;
         }
         #endregion
+
+        #region 15. Get Attachment Size In Bytes
+        /// <summary>
+        /// Returns the size of one attachment of a task result, found by the result ID and the
+        /// attachment's file name.
+        /// </summary>
+        private FENROBEXRecordBase GetAttachmentSizeInBytes(
+            ConfigurationParameterAndValueContainer operationConfiguration,
+            OperationType operationType,
+            Guid? objectGuid)
+        {
+            return HandleTaskRequest(operationConfiguration, operationType, objectGuid, IsRunningServer(objectGuid), () =>
+            {
+                long resultID = operationConfiguration.GetConfigurationValue<long>(StandardConfigurationEnum.STD_RESULT_ID_INT8);
+                string fileName = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_FILE_PATH_NAME);
+
+                long fileSize;
+                if (!FENROBEXTaskManager.Instance.TryGetFileSizeInBytes(resultID, fileName, out fileSize))
+                {
+                    return new OperationResponseRecord(objectGuid, operationType, PQZStatus.FileNotFound);
+                }
+
+                ConfigurationParameterAndValueContainer configurationContainer = new ConfigurationParameterAndValueContainer();
+                configurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_FILE_SIZE_INT8, fileSize);
+                return new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, configurationContainer);
+            });
+        }
+        #endregion
+
+        #region 16. Download Attachment
+        /// <summary>
+        /// Returns a chunk of one attachment of a task result with the MD5 hash of that chunk; an
+        /// offset and size of -1 each ask for the whole file.
+        /// </summary>
+        private FENROBEXRecordBase DownloadAttachment(
+            ConfigurationParameterAndValueContainer operationConfiguration,
+            OperationType operationType,
+            Guid? objectGuid)
+        {
+            return HandleTaskRequest(operationConfiguration, operationType, objectGuid, IsRunningServer(objectGuid), () =>
+            {
+                long resultID = operationConfiguration.GetConfigurationValue<long>(StandardConfigurationEnum.STD_RESULT_ID_INT8);
+                string fileName = operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_FILE_PATH_NAME);
+                long offset = operationConfiguration.GetConfigurationValue<long>(StandardConfigurationEnum.STD_FILE_OFFSET_INT8);
+                int dataSize = operationConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.STD_FILE_SIZE_INT4);
+
+                byte[] data;
+                string md5;
+                FENROBEXTaskManager.Instance.DownloadAttachment(resultID, fileName, offset, dataSize, out data, out md5);
+                if (data == null)
+                {
+                    return new OperationResponseRecord(objectGuid, operationType, PQZStatus.FileNotFound);
+                }
+
+                ConfigurationParameterAndValueContainer configurationContainer = new ConfigurationParameterAndValueContainer();
+                configurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_VALUE_BLOB, new ListValuesContainer<byte>(data));
+                configurationContainer.AddParamWithValue(StandardConfigurationEnum.FileMD5Hash, md5);
+                return new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, configurationContainer);
+            });
+        }
+        #endregion
+
+        #region 17. Get Task Available Data In Percents
+        /// <summary>
+        /// Returns how much of the task parameters' historical data the component (objectGuid) holds
+        /// in the time range, in percent: the lowest percentage of the parameters, or the
+        /// component's whole historical data when no parameter is given.
+        /// </summary>
+        private FENROBEXRecordBase GetTaskAvailableDataInPercents(
+            ConfigurationParameterAndValueContainer operationConfiguration,
+            OperationType operationType,
+            Guid? objectGuid)
+        {
+            return HandleTaskRequest(operationConfiguration, operationType, objectGuid, true, () =>
+            {
+                FENROBEXLocalComponent component = SolsaVelsManager.Instance.GetComponent(objectGuid.Value) as FENROBEXLocalComponent;
+                if (component == null)
+                {
+                    return new OperationResponseRecord(objectGuid, operationType, PQZStatus.COMPONENT_NOT_FOUND);
+                }
+
+                long startTime = operationConfiguration.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.STD_TASK_START_TIME).TicksTelroLor;
+                long endTime = operationConfiguration.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.STD_TASK_END_TIME).TicksTelroLor;
+                string parametersXml;
+                operationConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_COMPONENTS_SUPPORTED_PARAMETERS, out parametersXml);
+
+                float percents;
+                HashSet<MeasurementParameterBase> parameters = string.IsNullOrEmpty(parametersXml) ? null : TaskXMLUtility.ReadTaskParameters(parametersXml);
+                if (parameters != null && parameters.Count > 0)
+                {
+                    percents = component.GetHistoricalPrmDataPercentage(startTime, endTime, parameters.ToList()).Values.DefaultIfEmpty(0).Min();
+                }
+                else
+                {
+                    percents = component.GetHistoricalDataPercentageInTimeRange(startTime, endTime);
+                }
+
+                ConfigurationParameterAndValueContainer configurationContainer = new ConfigurationParameterAndValueContainer();
+                configurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_AVAILABLE_DATA_IN_PERCENTS, percents);
+                return new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, configurationContainer);
+            });
+        }
+        #endregion
+
+        #region 18. Test Task FTP
+        /// <summary>
+        /// Checks the output folder (server folder or FTP folder with its credentials) that a task
+        /// would write to; the answer's status is the result.
+        /// </summary>
+        private FENROBEXRecordBase TestTaskFTP(
+            ConfigurationParameterAndValueContainer operationConfiguration,
+            OperationType operationType,
+            Guid? objectGuid)
+        {
+            return HandleTaskRequest(operationConfiguration, operationType, objectGuid, IsRunningServer(objectGuid), () =>
+                new OperationResponseRecord(objectGuid, operationType, FENROBEXTaskManager.Instance.ValidateOutputPath(operationConfiguration)));
+        }
+        #endregion
+
+        #region 19. Get Task Required Notifications
+        /// <summary>
+        /// Returns the mail addresses and phone numbers a task notifies (STD_TASK_RQUIRED_NOTIFICATIONS).
+        /// </summary>
+        private FENROBEXRecordBase GetTaskRequiredNotifications(
+            ConfigurationParameterAndValueContainer operationConfiguration,
+            OperationType operationType,
+            Guid? objectGuid)
+        {
+            return HandleTaskRequest(operationConfiguration, operationType, objectGuid, IsRunningServer(objectGuid), () =>
+            {
+                Guid taskID = new Guid(operationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_ID));
+                string notifications;
+                if (!FENROBEXTaskManager.Instance.GetTaskConfigurations(taskID).TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_RQUIRED_NOTIFICATIONS, out notifications))
+                {
+                    return new OperationResponseRecord(objectGuid, operationType, PQZStatus.RecordNotExist);
+                }
+
+                ConfigurationParameterAndValueContainer configurationContainer = new ConfigurationParameterAndValueContainer();
+                configurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_RQUIRED_NOTIFICATIONS, notifications);
+                return new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, configurationContainer);
+            });
+        }
+        #endregion
+
+        /// <summary>
+        /// Answers a task request here when isLocal (else forwards it to the server it names), turning
+        /// an ErrorException into its status and any other exception into GENERAL_ERROR, as the
+        /// task requests above do.
+        /// </summary>
+        private FENROBEXRecordBase HandleTaskRequest(ConfigurationParameterAndValueContainer operationConfiguration,
+            OperationType operationType, Guid? objectGuid, bool isLocal, Func<FENROBEXRecordBase> handle)
+        {
+            FENROBEXRecordBase response;
+            if (isLocal)
+            {
+                try
+                {
+                    response = handle();
+                }
+                catch (ErrorException exact)
+                {
+                    response = new OperationResponseRecord(objectGuid, operationType, exact.ErrorStatus);
+                    base.WriteMessageLog("Operation request fail : " + operationType.ToString()
+                                    + ". Exception : " + exact
+                                    + ". Error Status : " + exact.ErrorStatus,
+                                    System.Diagnostics.EventLogEntryType.Error);
+                }
+                catch (Exception ex)
+                {
+                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.GENERAL_ERROR);
+                    base.WriteMessageLog("Operation request fail : " + operationType.ToString()
+                                    + ". Exception : " + ex,
+                                    System.Diagnostics.EventLogEntryType.Error);
+                }
+            }
+            else
+            {
+                response = this.SendOperationRequestToRemoteServer(operationType, operationConfiguration, objectGuid);
+            }
+            return response;
+        }
 
         #endregion
     }

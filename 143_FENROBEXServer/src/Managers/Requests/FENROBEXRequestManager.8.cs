@@ -489,11 +489,11 @@ namespace FENROBEX.Server.Managers.Requests
                     List<FENROBEX.Data.File.FileRecord> fileRecorde = new List<FENROBEX.Data.File.FileRecord>();
                     foreach (var file in valuesContainer)
                     {
-                        fileRecorde.Add(new FENROBEX.Data.File.FileRecord(file, false));
+                        fileRecorde.Add(new FENROBEX.Data.File.FileRecord((string)file, false));
                     }
                     // The component is cast to physical here. A remote component makes this throw,
                     // and the caller gets the generic server error.
-                    FENROBEXFileFetcherManager.Instance.InsertFilesToDB((FENROBEXPhysicalComponent)component, fileRecorde);
+                    FENROBEXFileFetcherManager.Instance.InsertFilesToDB((FENROBEXPhysicalComponent)component, fileRecorde, FENROBEX.Data.File.Common.FileItemStatus.DownloadRequired);
 
                     ConfigurationParameterAndValueContainer outputConfig = null;
                     // A successful insert is answered with a null output configuration.

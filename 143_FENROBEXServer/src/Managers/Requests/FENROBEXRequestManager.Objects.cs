@@ -21,6 +21,7 @@ using FENROBEX.Service;
 using FENROBEX.Server.Common.Tasks;
 using FENROBEX.Common;                       
 using System.Text.RegularExpressions;
+using FENROBEX.Data.RecordsContainer;
 
 namespace FENROBEX.Server.Managers.Requests
 {
@@ -125,32 +126,32 @@ namespace FENROBEX.Server.Managers.Requests
                                     {
                                         case StandardConfigurationEnum.STD_USER_NAME:
                                             {
-                                                FENROBEXValue<string> userNameValue = new FENROBEXValue<string>(user.Credentials.UserName, SharedConfigurationConstants.UsernameConfigurationType);
+                                                FENROBEXValue<string> userNameValue = new FENROBEXValue<string>(user.Credentials.UserName, FENROBEXType.STRING);
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, userNameValue, PQZStatus.OK, null);
                                                 break;
                                             }
                                         case StandardConfigurationEnum.STD_AUTHENTICATION_PROVIDER_TYPE:
                                             {
                                                 AuthenticationProviderType authType = FENROBEXSecurityManager.Instance.GetUserGroupAuthenticationProviderType(user.Credentials.UserName);
-                                                FENROBEXValue<string> authProviderValue = new FENROBEXValue<string>(authType.ToString(), SharedConfigurationConstants.PermissionsAuthenticationProviderTypeConfigurationType);
+                                                FENROBEXValue<string> authProviderValue = new FENROBEXValue<string>(authType.ToString(), FENROBEXType.STRING);
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, authProviderValue, PQZStatus.OK, null);
                                                 break;
                                             }
                                         case StandardConfigurationEnum.IsAdmin:
                                             {
-                                                FENROBEXValue<bool> isAdminValue = new FENROBEXValue<bool>(user.Permissions.IsAdmin, SharedConfigurationConstants.BooleanConfigurationType);
+                                                FENROBEXValue<bool> isAdminValue = new FENROBEXValue<bool>(user.Permissions.IsAdmin, FENROBEXType.BOOL);
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, isAdminValue, PQZStatus.OK, null);
                                                 break;
                                             }
                                         case StandardConfigurationEnum.IsDevice:
                                             {
-                                                FENROBEXValue<bool> isDeviceValue = new FENROBEXValue<bool>(user.Permissions.IsDevice, SharedConfigurationConstants.BooleanConfigurationType);
+                                                FENROBEXValue<bool> isDeviceValue = new FENROBEXValue<bool>(user.Permissions.IsDevice, FENROBEXType.BOOL);
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, isDeviceValue, PQZStatus.OK, null);
                                                 break;
                                             }
                                         case StandardConfigurationEnum.IsMasterAdmin:
                                             {
-                                                FENROBEXValue<bool> isAdminValue = new FENROBEXValue<bool>(FENROBEXSecurityManager.Instance.IsMasterAdmin(user.ID), SharedConfigurationConstants.BooleanConfigurationType);
+                                                FENROBEXValue<bool> isAdminValue = new FENROBEXValue<bool>(FENROBEXSecurityManager.Instance.IsMasterAdmin(user.ID), FENROBEXType.BOOL);
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, isAdminValue, PQZStatus.OK, null);
                                                 break;
                                             }
@@ -179,7 +180,7 @@ namespace FENROBEX.Server.Managers.Requests
                                             }
                                         case StandardConfigurationEnum.STD_PERMISSIONS:
                                             {
-                                                FENROBEXValue<string> permissionsValue = new FENROBEXValue<string>(user.Permissions.GetXMLString(), SharedConfigurationConstants.XMLConfigurationType);
+                                                FENROBEXValue<string> permissionsValue = new FENROBEXValue<string>(user.Permissions.GetXMLString(), FENROBEXType.STRING);
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, permissionsValue, PQZStatus.OK, null);
                                                 break;
                                             }
@@ -212,11 +213,11 @@ namespace FENROBEX.Server.Managers.Requests
                                                 // with status OK, not as an empty string.
                                                 if (!string.IsNullOrEmpty(email))
                                                 {
-                                                    emailValue = new FENROBEXValue<string>(email, SharedConfigurationConstants.EMailConfigurationType);
+                                                    emailValue = new FENROBEXValue<string>(email, FENROBEXType.STRING);
                                                 }
                                                 else
                                                 {
-                                                    emailValue = new NoValue(SharedConfigurationConstants.EMailConfigurationType);
+                                                    emailValue = new NoValue(FENROBEXType.STRING);
                                                 }
 
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, emailValue, PQZStatus.OK, null);
@@ -224,7 +225,7 @@ namespace FENROBEX.Server.Managers.Requests
                                             }
                                         case StandardConfigurationEnum.Priority:
                                             {
-                                                FENROBEXValue<int> isAdminValue = new FENROBEXValue<int>(user.Priority, SharedConfigurationConstants.IntConfigurationType);
+                                                FENROBEXValue<int> isAdminValue = new FENROBEXValue<int>(user.Priority, FENROBEXType.INT4);
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, isAdminValue, PQZStatus.OK, null);
                                                 break;
                                             }
@@ -312,20 +313,20 @@ namespace FENROBEX.Server.Managers.Requests
                                                 // The group name is sent with the username
                                                 // configuration type, the same type the user name
                                                 // uses.
-                                                FENROBEXValue<string> groupNameValue = new FENROBEXValue<string>(group.Name, SharedConfigurationConstants.UsernameConfigurationType);
+                                                FENROBEXValue<string> groupNameValue = new FENROBEXValue<string>(group.Name, FENROBEXType.STRING);
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, groupNameValue, PQZStatus.OK, null);
                                                 break;
                                             }
                                         case StandardConfigurationEnum.STD_AUTHENTICATION_PROVIDER_TYPE:
                                             {
                                                 AuthenticationProviderType authType = FENROBEXSecurityManager.Instance.GetUserGroupAuthenticationProviderType(group.Name);
-                                                FENROBEXValue<string> authProviderValue = new FENROBEXValue<string>(authType.ToString(), SharedConfigurationConstants.PermissionsAuthenticationProviderTypeConfigurationType);
+                                                FENROBEXValue<string> authProviderValue = new FENROBEXValue<string>(authType.ToString(), FENROBEXType.STRING);
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, authProviderValue, PQZStatus.OK, null);
                                                 break;
                                             }
                                         case StandardConfigurationEnum.GroupIsAdmin:
                                             {
-                                                FENROBEXValue<bool> isAdminValue = new FENROBEXValue<bool>(group.Permissions.IsAdmin, SharedConfigurationConstants.BooleanConfigurationType);
+                                                FENROBEXValue<bool> isAdminValue = new FENROBEXValue<bool>(group.Permissions.IsAdmin, FENROBEXType.BOOL);
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, isAdminValue, PQZStatus.OK, null);
                                                 break;
                                             }
@@ -353,13 +354,13 @@ namespace FENROBEX.Server.Managers.Requests
                                             }
                                         case StandardConfigurationEnum.STD_PERMISSIONS:
                                             {
-                                                FENROBEXValue<string> permissionsValue = new FENROBEXValue<string>(group.Permissions.GetXMLString(), SharedConfigurationConstants.XMLConfigurationType);
+                                                FENROBEXValue<string> permissionsValue = new FENROBEXValue<string>(group.Permissions.GetXMLString(), FENROBEXType.STRING);
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, permissionsValue, PQZStatus.OK, null);
                                                 break;
                                             }
                                         case StandardConfigurationEnum.STD_GROUP_PRIORITY:
                                             {
-                                                FENROBEXValue<int> isAdminValue = new FENROBEXValue<int>(group.Priority, SharedConfigurationConstants.IntConfigurationType);
+                                                FENROBEXValue<int> isAdminValue = new FENROBEXValue<int>(group.Priority, FENROBEXType.INT4);
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, isAdminValue, PQZStatus.OK, null);
                                                 break;
                                             }
@@ -454,7 +455,7 @@ namespace FENROBEX.Server.Managers.Requests
                         request.AddRecord(subrequest);
 
                         //send request
-                        FENROBEXRequest responseRequest = remoteServer.Request(request);
+                        FENROBEXResponse responseRequest = remoteServer.Request(request);
                         response = responseRequest.GetRecord(0);
                     }
                     else

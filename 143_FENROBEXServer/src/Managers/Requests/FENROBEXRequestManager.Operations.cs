@@ -202,8 +202,8 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 if (IsRunningServer(objectGuid))
                 {
-                    string userName = requestedOpenSessionOperationsConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_USER_NAME, "");
-                    string password = requestedOpenSessionOperationsConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_PASSWORD, "");
+                    string userName = requestedOpenSessionOperationsConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_USER_NAME) ?? "";
+                    string password = requestedOpenSessionOperationsConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_PASSWORD) ?? "";
 
                     string _userName = userName;
                     string _password = password;

@@ -347,7 +347,7 @@ namespace FENROBEX.Server.Managers.Requests
                             "STD_DEVICE_IP");
                     }
 
-                    string reponse = PQZGateway.GetIdentifyResponse(deviceIP);
+                    string reponse = PQZGateway.GetIdentifyResponse(deviceIP, false);
                     if (string.IsNullOrEmpty(reponse))
                     {
                         // When the first identify request returns null or empty, it is tried once

@@ -63,6 +63,7 @@ using Quartz.Impl.Matchers;
 using Quartz.Impl.Triggers;
 using Quartz.Spi;
 using S = FENROBEX.Data.Tasks.Enums;
+using System.Globalization;
 
 namespace FENROBEX.Server.Managers.Tasks
 {
@@ -141,7 +142,7 @@ namespace FENROBEX.Server.Managers.Tasks
 
             try
             {
-                tasks = SolsaVelsManager.Instance.ServerDAL.GetAllTasks(true);
+                tasks = SolsaVelsManager.Instance.ServerDAL.GetAllTasks(true).ToList();
 
                 foreach (var task in tasks)
                 {
@@ -788,7 +789,7 @@ namespace FENROBEX.Server.Managers.Tasks
                 {
                     var taskConfiguration = PQZxmlReader.ReadConfigurationAndValueContainer(taskConfigurationXML);
 
-                    if (taskConfiguration.TryGetConfigurationValue(CalculationParameterConfigurationEnum.ComplianceDescription, out string compliance))
+                    if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.CompCode, out string compliance))
                         taskAndCompliance[taskID] = compliance;
                 }
             }
@@ -806,6 +807,16 @@ namespace FENROBEX.Server.Managers.Tasks
 
 
             return null;
+        }
+
+        /// <summary>
+        /// Finds the task in the scheduled, immediate or event-based tasks, with its trigger type.
+        /// </summary>
+        private bool TryGetTask(Guid taskID, out FENROBEXTask task, out TaskTriggerType triggerType)
+        {
+            task = GetTask(taskID);
+            triggerType = task != null ? task.TriggerType : default(TaskTriggerType);
+            return task != null;
         }
 
         public ConfigurationParameterAndValueContainer GetTaskConfigurations(Guid taskID)
@@ -1767,7 +1778,7 @@ namespace FENROBEX.Server.Managers.Tasks
 
                 ListValuesContainer<String> param = new ListValuesContainer<string>();
 
-                compEv.ConfigurationArgs.TryGetConfigurationValue(CalculationParameterConfigurationEnum.ComplianceCalculationOutput, out param);
+                compEv.ConfigurationArgs.TryGetConfigurationValue(StandardConfigurationEnum.PQZParserCompliance, out param);
 
                 PQZDateTime startTime;
                 PQZDateTime.TryParse(param[1], out startTime);
@@ -2866,7 +2877,7 @@ namespace FENROBEX.Server.Managers.Tasks
 
                             taskResultTemp.RequiredNotifications = task.TaskRequiredNotifications;
 
-                            var outputsTemp = task.GetOutput();
+                            var outputsTemp = executingTask.GetOutput();
                             var attachedFilesTemp = WriteFilesToServerFolder(outputsTemp);
 
                             var taskResultIdTemp = SolsaVelsManager.Instance.ServerDAL.InsertTaskResult(taskResultTemp, attachedFilesTemp);
@@ -3077,7 +3088,7 @@ namespace FENROBEX.Server.Managers.Tasks
             Boolean wasDayLightSaving = false;
             try
             {
-                wasDayLightSaving = SolsaVelsManager.Instance.ServerDAL.GetLastConfiguration<Boolean>(ConfigurationParemetersUtility.LastSaveOfDayLightSaving);
+                wasDayLightSaving = SolsaVelsManager.Instance.ServerDAL.GetLastConfiguration<Boolean>(StandardConfigurationEnum.STD_TASK_IS_TASKS_SAVE_WITH_DAY_LIGHT_SAVING);
             }
             catch
             {
@@ -3092,7 +3103,7 @@ namespace FENROBEX.Server.Managers.Tasks
             }
 
             SolsaVelsManager.Instance.ServerDAL.SetConfiguration(
-                new ConfigurationParameterAndValue(ConfigurationParemetersUtility.LastSaveOfDayLightSaving, new FENROBEXValue<Boolean>(isNowDayLightSaving, FENROBEXType.BOOL)));
+                new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_TASK_IS_TASKS_SAVE_WITH_DAY_LIGHT_SAVING, new FENROBEXValue<Boolean>(isNowDayLightSaving, FENROBEXType.BOOL)));
 
             var waitingTime = GetTimeToWaitForDaylightChange(isNowDayLightSaving, daylightDates);
 
@@ -3170,7 +3181,7 @@ namespace FENROBEX.Server.Managers.Tasks
             UpdateTasksDayLightTrigger(isNowDayLightSaving, daylightDates.Delta);
 
             SolsaVelsManager.Instance.ServerDAL.SetConfiguration(
-                new ConfigurationParameterAndValue(ConfigurationParemetersUtility.LastSaveOfDayLightSaving, new FENROBEXValue<Boolean>(isNowDayLightSaving, FENROBEXType.BOOL)));
+                new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_TASK_IS_TASKS_SAVE_WITH_DAY_LIGHT_SAVING, new FENROBEXValue<Boolean>(isNowDayLightSaving, FENROBEXType.BOOL)));
 
 
 

@@ -14,7 +14,7 @@ namespace FENROBEX.Tasks.ExportExcelTask.Data
         {
             TaskID = taskID;
             Name = taskName;
-            StateCode = TaskStateCode.Wait;
+            StateCode = TaskStateCode.Starting;
             // Falls back to the English text when no translation exists for the key.
             Description = TranslationManager.Instance.TranslateOrSetDefault("ExportExcelTask_ExcelTaskState_CreatingExcelFiles", "Creating Excel files");
             Type = "ExportExcel";

@@ -25,7 +25,7 @@ namespace FENROBEX.Tasks.ExportPQZTask.Data {
             PreEventMargin = preEventMarginPQZTimeSpanTicks;
             PostEventMargin = postEventMarginPQZTimeSpanTicks;
             RequestedEventsRecordsForEventLog = requestedEventsRecordsForEventLog;
-            TypeOfExportDataRecords = ExportDataRecordsType.OutputOnlyExportData;
+            TypeOfExportDataRecords = ExportDataRecordsType.EventsOnly;
         }
 
         /// <summary>

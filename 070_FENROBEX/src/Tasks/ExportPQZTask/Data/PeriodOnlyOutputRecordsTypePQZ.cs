@@ -34,7 +34,7 @@ namespace FENROBEX.Tasks.ExportPQZTask.Data {
             // Assigned through the property so the sync interval gets computed during
             // construction.
             LowResolutionType = lowResolutionType;
-            TypeOfExportDataRecords = ExportDataRecordsType.Period;
+            TypeOfExportDataRecords = ExportDataRecordsType.PeriodicOnly;
         }
 
         private void SetLowResSyncIntervalAccordingToResType() {
@@ -42,27 +42,27 @@ namespace FENROBEX.Tasks.ExportPQZTask.Data {
 
             // Any resolution not listed below, including unexpected values, falls back to minute
             // synchronization.
-            IntervalSynchronized syncType = IntervalSynchronized.SyncWithMinute;
+            IntervalSynchronized syncType = IntervalSynchronized.IS1MIN;
             switch( _lowResolutionType ) {
 
-                case ResolutionTypeData.Minute10:
+                case ResolutionTypeData.TenMinutes:
 
-                    syncType = IntervalSynchronized.SyncWith10Minutes;
-
-                    break;
-                case ResolutionTypeData.Minute15:
-
-                    syncType = IntervalSynchronized.SyncWith15Minutes;
+                    syncType = IntervalSynchronized.IS10MIN;
 
                     break;
-                case ResolutionTypeData.Minute30:
+                case ResolutionTypeData.FifteenMinutes:
 
-                    syncType = IntervalSynchronized.SyncWith30Minutes;
+                    syncType = IntervalSynchronized.IS15MIN;
 
                     break;
-                case ResolutionTypeData.Hour2:
+                case ResolutionTypeData.ThirtyMinutes:
 
-                    syncType = IntervalSynchronized.SyncWith2Hours;
+                    syncType = IntervalSynchronized.IS30MIN;
+
+                    break;
+                case ResolutionTypeData.IS2HOUR:
+
+                    syncType = IntervalSynchronized.IS2HOUR;
 
                     break;
 

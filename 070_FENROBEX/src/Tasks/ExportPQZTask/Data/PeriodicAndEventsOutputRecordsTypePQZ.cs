@@ -25,7 +25,7 @@ namespace FENROBEX.Tasks.ExportPQZTask.Data {
 
             PeriodicPart = new PeriodOnlyOutputRecordsTypePQZ(lowResolutionParameters, lowResolutionType);
             EventsPart = new EventsOnlyOutputRecordsTypePQZ(requestedEventsRecordsToEventLog, preEventMarginPQZTimeSpanTicks, postEventMarginPQZTimeSpanTicks);
-            TypeOfExportDataRecords = ExportDataRecordsType.PeriodAndEvents;
+            TypeOfExportDataRecords = ExportDataRecordsType.PeriodicAndEvents;
 
         }
 		

@@ -17,7 +17,10 @@ namespace FENROBEX.Data.Tasks.ExportDataTask.Enums
         [LocalizedDescriptionAttribute("Common_Wizard_TaskType_None", "None")]
         None,
         FullWaveformWavelet,
-        RMSValues
+        RMSValues,
+        // Names the server and other parts use.
+        PeriodOnly,
+        ALL
 
     }
 }

@@ -28,7 +28,7 @@ namespace FENROBEX.Tasks.ExportIEEE519.Output
 			get
 			{
 				// A new instance is built on each read, with an empty description.
-				return new OperationStatus("", OperationCode.Success);
+				return new OperationStatus("", OperationCode.Successfull);
 			}
 		}
 	}

@@ -12,7 +12,7 @@ namespace FENROBEX.Tasks.ExportIEEE519.Output
             Name = taskName;
             // Every new task begins as waiting with zero progress; the host advances StateCode and
             // Progress after construction.
-            StateCode = TaskStateCode.WAITING;
+            StateCode = TaskStateCode.WaitForData;
             Description = "Creating PQReport files";
             // Type is a fixed tag shared by all instances, so every export task reports the same
             // type.

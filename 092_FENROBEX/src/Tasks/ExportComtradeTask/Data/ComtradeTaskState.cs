@@ -12,7 +12,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask.Data
         {
             TaskID = taskID;
             Name = taskName;
-            StateCode = TaskStateCode.Neutral;
+            StateCode = TaskStateCode.Starting;
             Description = "Creating comtrade files";
             Type = "ExportComtrade";
             // Notification messages start as empty strings, not null, so readers can use them

@@ -1,4 +1,3 @@
-using EACommon;//FENROBEX.CommonReport
 
 namespace FENROBEX.AddOn.Views.Version
 {

@@ -984,7 +984,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule.EventConfigData
                             x58165STDEVPREDSTARTPERSISTENCEDURATION, isUseReferencePrestart,
                             x58165STDEVPREDSTARTMAXOFVAL, x58167STDEVPREDSTARTMINOFVAL, x58177STDEVPREDSTARTMIN,
                             x58178STDEVPREDSTARTMAX, prestartConfigurationParameter,
-                            x58179STDEVPREDSTARTLOGICTYPE, 1);
+                            x58179STDEVPREDSTARTLOGICTYPE, 1, false);
 
                     StartEventDetection = new EventDetection(x58112STD_EV_START_XCODE, startReferenceType,
                         startMeasurementParameter, x58114STDEVSTARTVAL,
@@ -1022,7 +1022,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule.EventConfigData
                             x58165STDEVPREDSTARTPERSISTENCEDURATION, true,
                             x58165STDEVPREDSTARTMAXOFVAL, x58167STDEVPREDSTARTMINOFVAL, DeviationEqualityEnum.Above,
                             x58178STDEVPREDSTARTMAX, prestartConfigurationParameter,
-                            LogicBetweenOperatorsEnum.BOrA, 1);
+                            LogicBetweenOperatorsEnum.BOrA, 1, false);
 
                     StartEventDetection = new EventDetection(x58112STD_EV_START_XCODE, startReferenceType, startMeasurementParameter, x58114STDEVSTARTVAL,
                         x58115STDEVSTARTPERSISTENCEDURATION, true, x58118STDEVSTARTMAXOFVAL, x58119STDEVSTARTMINOFVAL,
@@ -1063,7 +1063,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule.EventConfigData
                             x58165STDEVPREDSTARTPERSISTENCEDURATION, true,
                             x58165STDEVPREDSTARTMAXOFVAL, x58165STDEVPREDSTARTMAXOFVAL, 
                             DeviationEqualityEnum.Above, DeviationEqualityEnum.Above, prestartConfigurationParameter,
-                            LogicBetweenOperatorsEnum.BOrA, 1);
+                            LogicBetweenOperatorsEnum.BOrA, 1, false);
 
                     StartEventDetection = new EventDetection(x58112STD_EV_START_XCODE, startReferenceType,
                         startMeasurementParameter, x58114STDEVSTARTVAL,
@@ -1087,7 +1087,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule.EventConfigData
                             x58165STDEVPREDSTARTPERSISTENCEDURATION, true,
                             x58165STDEVPREDSTARTMAXOFVAL, x58167STDEVPREDSTARTMINOFVAL, 
                             DeviationEqualityEnum.Above, x58178STDEVPREDSTARTMAX, prestartConfigurationParameter,
-                            LogicBetweenOperatorsEnum.AOnly, 1);
+                            LogicBetweenOperatorsEnum.AOnly, 1, false);
 
                     StartEventDetection = new EventDetection(x58112STD_EV_START_XCODE, startReferenceType,
                         startMeasurementParameter, x58114STDEVSTARTVAL,
@@ -1115,7 +1115,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule.EventConfigData
                        x58165STDEVPREDSTARTPERSISTENCEDURATION, true,
                        x58165STDEVPREDSTARTMAXOFVAL, x58167STDEVPREDSTARTMINOFVAL, 
                        DeviationEqualityEnum.Above, x58178STDEVPREDSTARTMAX, prestartConfigurationParameter,
-                       LogicBetweenOperatorsEnum.AOnly, 1);
+                       LogicBetweenOperatorsEnum.AOnly, 1, false);
 
                     StartEventDetection = new EventDetection(x58112STD_EV_START_XCODE, startReferenceType,
                         startMeasurementParameter, x58114STDEVSTARTVAL,

@@ -48,9 +48,9 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
             this._PQZVersion = 1;
             this.IsRunOnLocal = true;
             this.AddOnDetails = new FENROBEX.Data.Common.AddOns.AddOnDetails(
-                                                    name: "PQZ gateway",
+                                                    code: "PQZ gateway",
                                                     version: new Version(1, 0, 0, 0),
-                                                    filePath: "",
+                                                    releaseNotes: "",
                                                     isLicenseValid: true,
                                                     isEmbedded: isEmbedded,
                     addOnType: GetAddOnType());

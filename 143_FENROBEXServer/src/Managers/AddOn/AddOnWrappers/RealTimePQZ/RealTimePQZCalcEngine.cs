@@ -281,7 +281,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers.RealTimePQZ
                         {
                             failParamList.Add(param);
                         }
-                        else if (paramAndVal.Status == PQZStatus.Succeeded)
+                        else if (paramAndVal.Status == PQZStatus.OK)
                         {
                             float val = 0;
                             // Only byte and float values are read. Any other type fails the cast
@@ -421,7 +421,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers.RealTimePQZ
                     {
                         List<BaseValue> paramRouteVal = new List<BaseValue>();
                         paramRouteVal.Add(keyVal.Value);
-                        container.Add(keyVal.Key, paramRouteVal, PQZStatus.Succeeded);
+                        container.Add(keyVal.Key, paramRouteVal, PQZStatus.OK);
                     }
                 }
                 var setBaseDataRecord = new SetBaseDataRecord(_componentID, TelroLor.PQZDateTime.MinValue, TelroLor.PQZDateTime.MinValue, timeList, container);
@@ -463,7 +463,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers.RealTimePQZ
                     var container = new MeasurementParameterAndValuesContainer();
                     foreach (var keyVal in tups.Item2)
                     {
-                        container.Add(keyVal.Key, keyVal.Value, PQZStatus.Succeeded);
+                        container.Add(keyVal.Key, keyVal.Value, PQZStatus.OK);
                     }
                     var setBaseDataRecord = new SetBaseDataRecord(_componentID, TelroLor.PQZDateTime.MinValue, TelroLor.PQZDateTime.MinValue,
                             tups.Item1, container);

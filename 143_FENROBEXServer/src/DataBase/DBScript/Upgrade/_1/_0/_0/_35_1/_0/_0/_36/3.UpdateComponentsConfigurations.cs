@@ -210,6 +210,27 @@ namespace FENROBEX.Server.DataBase.DBScript.Upgrade._1._0._0._35_1._0._0._36
             }
         }
 
+        /// <summary>
+        /// Reads the component's unit type (the valid STD_COMPONENT_UNIT_TYPE row); false when it
+        /// is missing or names no ComponentUnitTypeEnum member.
+        /// </summary>
+        private bool FindUnitType(DataAgent dataAgent, out ComponentUnitTypeEnum unitType)
+        {
+            SelectQuery selectQuery = new SelectQuery("SELECT ConfValue FROM Conf_Configurations WHERE ConfName = @confName AND IsValid = @isValid");
+            selectQuery.AddParameter("confName", "STD_COMPONENT_UNIT_TYPE");
+            selectQuery.AddParameter("isValid", true);
+            string unitTypeStr = null;
+            using (DbDataReader reader = dataAgent.ExecuteReader(selectQuery))
+            {
+                while (reader.Read())
+                {
+                    unitTypeStr = reader.GetString(0);
+                }
+            }
+
+            return System.Enum.TryParse(unitTypeStr, out unitType);
+        }
+
         private void UpdateParamsTable(DataAgent dataAgent)
         {
             // Matches any parameter name that contains TEMPDSP, TEMPPSU or TEMPEXTERNAL, in any

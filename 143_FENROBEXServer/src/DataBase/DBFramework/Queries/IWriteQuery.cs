@@ -1,0 +1,9 @@
+namespace FENROBEX.Server.DataBase.DBFramework.Queries
+{
+    /// <summary>
+    /// A query that writes: the data agents run it through ExecuteNonQuery.
+    /// </summary>
+    public interface IWriteQuery : IQuery
+    {
+    }
+}

@@ -262,12 +262,12 @@ namespace FENROBEX.Jalrino.Gateway
                 {
                     isNeedEnergyMultFactor = true;
                 }
-                else if (param.IsPowerFactorParameter() && _isNeedToChangePFRangeTo2minus2)
+                else if (IsGroupTypeUtil.IsPowerFactorParameter(param) && _isNeedToChangePFRangeTo2minus2)
                 {
                     StandardMeasurementParameter activeParam = null;
                     StandardMeasurementParameter reactiveParam = null;
                     bool isRangedMinus1_1 = false;
-                    PowerFactorDataValue.InitActiveAndReactiveParamsForPFCase(param as StandardMeasurementParameter, ref activeParam, ref reactiveParam, ref isRangedMinus1_1);
+                    PowerFactorDataValue.InitActiveAndReactiveParamsForPFCase(param as StandardMeasurementParameter, out activeParam, out reactiveParam, out isRangedMinus1_1);
                     GetModbusParameterFromMapping(ref collectionByModbusParam, activeParam);
                     GetModbusParameterFromMapping(ref collectionByModbusParam, reactiveParam);
                     powerFactorParametersToValues[param] = new PowerFactorDataValue(isRangedMinus1_1);
@@ -281,7 +281,7 @@ namespace FENROBEX.Jalrino.Gateway
             // round trip only when needed.
             if (isNeedEnergyMultFactor && _isNeedMultFactorForEnergy)
             {
-                ConfigurationParameterBase PTRATIOConf = new StandardConfiguration(StandardConfigurationEnum.KT, FENROBEXType.Float);
+                ConfigurationParameterBase PTRATIOConf = new StandardConfiguration(StandardConfigurationEnum.KT, FENROBEXType.REAL4);
                 List<ConfigurationParameterBase> confsList = new List<ConfigurationParameterBase>
                 {
                     PTRATIOConf
@@ -346,7 +346,7 @@ namespace FENROBEX.Jalrino.Gateway
                     }
                     _proxy.SendRequest(requet.RequestBytes);
                     PQZDateTime responseTime = default(PQZDateTime);
-                    byte[] response = _proxy.ReadResponse(requet.ResponseBufferSize, ref responseTime);
+                    byte[] response = _proxy.ReadResponse(requet.ResponseBufferSize, out responseTime);
                     BaseValue[] responseValues;
                     try
                     {
@@ -368,7 +368,7 @@ namespace FENROBEX.Jalrino.Gateway
                 foreach (var paramToPFValuePair in powerFactorParametersToValues)
                 {
                     float pf2minus2Sacle = paramToPFValuePair.Value.GetPFValue2Minos2();
-                    answer[paramToPFValuePair.Key] = new FENROBEXValue<float>(pf2minus2Sacle, FENROBEXType.Float);
+                    answer[paramToPFValuePair.Key] = new FENROBEXValue<float>(pf2minus2Sacle, FENROBEXType.REAL4);
                 }
             }
 
@@ -511,7 +511,7 @@ namespace FENROBEX.Jalrino.Gateway
             foreach (ConfigurationParameterAndValue config in configurations.GetAllConfigurationsParameterAndValues())
             {
                 string parameterString = config.ConfigurationParameter.ParameterCode;
-                if (parameterString == CustomConfigurationEnum.JalrinoPort.ToString())
+                if (parameterString == CustomConfigurationEnum.JALRINO_PORT.ToString())
                 {
                     FENROBEXValue<ushort> valueUshort = config.ConfigurationValue as FENROBEXValue<ushort>;
                     if (valueUshort != null)
@@ -623,7 +623,7 @@ namespace FENROBEX.Jalrino.Gateway
                     // In the 10-minute case, Avg and Inst both read the average archive, stored
                     // under Inst. Flicker is stored under Avg. The quantity mapping below depends
                     // on this choice of keys.
-                    case IntervalSynchronized.Min10:
+                    case IntervalSynchronized.IS10MIN:
                         if (parameters.Any(p => p.Quantity == QuantityEnum.Avg || p.Quantity == QuantityEnum.Inst))
                         {
                             dataBlocks[QuantityEnum.Inst] = GetSyncedValues(_avg10MinCache, startTime, endTime, JalrinoProtocolHelpers.Build10MinArchiveRequest, JalrinoProtocolHelpers.Build10MinAvgArchiveRequest, JalrinoProtocolHelpers.ParseAverageValues, NUM_OF_EXPECTED_AVG_VALUES, 10, out error);
@@ -813,7 +813,7 @@ namespace FENROBEX.Jalrino.Gateway
                                 {
                                     for (int i = 0; i < numOfRecords; ++i)
                                     {
-                                        var convertedValue = dataParser(records[i]).Select(v => new BaseDataValue<float>(v, FENROBEXType.Float)).ToList();
+                                        var convertedValue = dataParser(records[i]).Select(v => new BaseDataValue<float>(v, FENROBEXType.REAL4)).ToList();
                                         // Example: with minMult 10, record 3 is stamped at
                                         // recordDateTime + 30 minutes.
                                         returnValue[recordDateTime.AddMinutes(minMult * i)] = convertedValue;
@@ -823,7 +823,7 @@ namespace FENROBEX.Jalrino.Gateway
                                 {
                                     for (int i = 0; i < numOfRecords; ++i)
                                     {
-                                        var convertedValue = Enumerable.Repeat(new BaseDataValue<float>(float.NaN, FENROBEXType.Float), numOfExpectedValues).ToList();
+                                        var convertedValue = Enumerable.Repeat(new BaseDataValue<float>(float.NaN, FENROBEXType.REAL4), numOfExpectedValues).ToList();
                                         returnValue[startTime.AddMinutes(minMult * i)] = convertedValue;
                                     }
                                 }
@@ -930,13 +930,13 @@ namespace FENROBEX.Jalrino.Gateway
 
                 UpdateRequestRealTimeInfo(ref requetsInfo, rmsParameter);
                 
-                if (parameter.IsPowerFactorParameter() && _isNeedToChangePFRangeTo2minus2)
+                if (IsGroupTypeUtil.IsPowerFactorParameter(parameter) && _isNeedToChangePFRangeTo2minus2)
                 {
                     StandardMeasurementParameter activeParam = null, reactiveParam = null;
                     bool isRangedMinus1_1 = false;
                     // The PF is keyed by rmsParameter, because the consumer looks values up by the
                     // parameters stored in the plan, which are the rms clones.
-                    PowerFactorDataValue.InitActiveAndReactiveParamsForPFCase(rmsParameter as StandardMeasurementParameter, ref activeParam, ref reactiveParam, ref isRangedMinus1_1);
+                    PowerFactorDataValue.InitActiveAndReactiveParamsForPFCase(rmsParameter as StandardMeasurementParameter, out activeParam, out reactiveParam, out isRangedMinus1_1);
                     UpdateRequestRealTimeInfo(ref requetsInfo, activeParam);
                     UpdateRequestRealTimeInfo(ref requetsInfo, reactiveParam);
                     powerFactorParametersToValues[rmsParameter] = new PowerFactorDataValue(isRangedMinus1_1);
@@ -1273,7 +1273,7 @@ namespace FENROBEX.Jalrino.Gateway
                     // The placeholder parameter only keeps the byte layout intact so later values
                     // are found at the right offsets. It is never sent to the host because its
                     // type is NA.
-                    MeasurementParameterBase gapParamRMS = new ChannelMeasurementParameter(1, default(Group), new SyncInterval(IntervalSynchronized.Sec10), CalculationBase.All_Min10_RMS, QuantityEnum.Avg, AvgCalculationType.Default);
+                    MeasurementParameterBase gapParamRMS = new ChannelMeasurementParameter(1, default(Group), new SyncInterval(IntervalSynchronized.IS10SEC), CalculationBase.All_Min10_RMS, QuantityEnum.Avg, AvgCalculationType.Default);
                     int numOfGapBytes = _proxy.GetNumOfBytesInOneRegister(requetsInfo.FunctionCode) * numOfGapRegisters;
                     mergedRequests[unionListIndex].AddParam((int)startGap, gapParamRMS, numOfGapRegisters, FENROBEXType.NA, numOfGapBytes, 1f, FENROBEXType.NA);
                 }
@@ -1338,7 +1338,7 @@ namespace FENROBEX.Jalrino.Gateway
 
                 if (numOfGapRegisters > 0)
                 {
-                    MeasurementParameterBase gapParamRMS = new ChannelMeasurementParameter(1, default(Group), new SyncInterval(IntervalSynchronized.Sec10), CalculationBase.All_Min10_RMS, QuantityEnum.Avg, AvgCalculationType.Default);
+                    MeasurementParameterBase gapParamRMS = new ChannelMeasurementParameter(1, default(Group), new SyncInterval(IntervalSynchronized.IS10SEC), CalculationBase.All_Min10_RMS, QuantityEnum.Avg, AvgCalculationType.Default);
                     int numOfGapBytes = _proxy.GetNumOfBytesInOneRegister(requetsInfo.FunctionCode) * numOfGapRegisters;
                     mergedRequests[unionListIndex].AddParam((int)startGap, gapParamRMS, numOfGapRegisters, FENROBEXType.NA, numOfGapBytes, 1f, FENROBEXType.NA);
                 }
@@ -1464,7 +1464,7 @@ namespace FENROBEX.Jalrino.Gateway
                                     BaseValue parsedValue = ModbusGatewayUtils.ParsePhasorAmplitudeValue(messurementParameter, responseValues, _isDegreesForAngleParam);
                                     MeasurementParameterBase rms = messurementParameter.Clone() as MeasurementParameterBase;
                                     rms.CalcultionBase = CalculationBase.All_Sec1_RMS;
-                                    rms.SyncInterval = new SyncInterval(IntervalSynchronized.Sec1);
+                                    rms.SyncInterval = new SyncInterval(IntervalSynchronized.IS1SEC);
                                     rms.Quantity = QuantityEnum.Avg;
                                     data11.Add(rms, parsedValue);
                                 }
@@ -1573,7 +1573,7 @@ namespace FENROBEX.Jalrino.Gateway
                             {
                                 // The summary builder gets the raw samples and returns aggregated
                                 // rows only when an interval closes, so newData is often empty.
-                                _realTimeDataSummaryBuilder.AddSample(instantCollection, request.Item1, ref newData, ref currStrtuEndTime);
+                                _realTimeDataSummaryBuilder.AddSample(instantCollection, request.Item1, out newData, out currStrtuEndTime);
                             }
                             if (currContinerSync.Count > 0)
                             {
@@ -1612,7 +1612,7 @@ namespace FENROBEX.Jalrino.Gateway
         private void InitParamCollectionSyncAndNotSync(MeasurementParameterBase param, RealTimeRequestInfo reqInfo, float newVal, ref Dictionary<MeasurementParameterBase, float> currResult, 
             ref Dictionary<MeasurementParameterBase, BaseValue> paramToValueMap)
         {
-            BaseValue newBaseVal = new BaseDataValue<float>(newVal, FENROBEXType.Float);
+            BaseValue newBaseVal = new BaseDataValue<float>(newVal, FENROBEXType.REAL4);
             if (reqInfo.ParamSyncTypeCollection.TryGetValue(param, out ParamSyncType syncType))
             {
                 switch (syncType)
@@ -1648,7 +1648,7 @@ namespace FENROBEX.Jalrino.Gateway
         {
             var copyParam = param.Clone() as MeasurementParameterBase;
             copyParam.CalcultionBase = CalculationBase.All_Sec1_RMS;
-            copyParam.SyncInterval = new SyncInterval(IntervalSynchronized.Sec1);
+            copyParam.SyncInterval = new SyncInterval(IntervalSynchronized.IS1SEC);
             copyParam.Quantity = QuantityEnum.Avg;
             paramToValueMap.Add(copyParam, value);
         }
@@ -1665,7 +1665,7 @@ namespace FENROBEX.Jalrino.Gateway
             {
                 BaseValue newResultValue;
                 BaseValue responseValue = responseValues[index];
-                if (paramInfo.ParamType == FENROBEXType.FloatArray || paramInfo.TypeInScada == FENROBEXType.FloatArray)
+                if (paramInfo.ParamType == FENROBEXType.VREAL4 || paramInfo.TypeInScada == FENROBEXType.VREAL4)
                 {
                     FENROBEXValue<ListValuesContainer<float>> arr = responseValue as FENROBEXValue<ListValuesContainer<float>>;
                     if (arr == null) { return false; }
@@ -1709,7 +1709,7 @@ namespace FENROBEX.Jalrino.Gateway
                         {
                             // BMR arrays interleave four phases per harmonic. Example: harmonic 3
                             // of phase B is index 2 + 4*2 - 1 = 9.
-                            newResultValue = new FENROBEXValue<float>(floatArr[blockOffset + 4 * ((int)param.HarmonicNum - 1) - 1], FENROBEXType.Float);
+                            newResultValue = new FENROBEXValue<float>(floatArr[blockOffset + 4 * ((int)param.HarmonicNum - 1) - 1], FENROBEXType.REAL4);
                         }
                         catch
                         {
@@ -1721,7 +1721,7 @@ namespace FENROBEX.Jalrino.Gateway
                         try
                         {
                             // Plain arrays start at harmonic 1. Example: harmonic 5 is index 4.
-                            newResultValue = new FENROBEXValue<float>(floatArr[(int)param.HarmonicNum - 1], FENROBEXType.Float);
+                            newResultValue = new FENROBEXValue<float>(floatArr[(int)param.HarmonicNum - 1], FENROBEXType.REAL4);
                         }
                         catch
                         {
@@ -1730,7 +1730,7 @@ namespace FENROBEX.Jalrino.Gateway
                     }
                     result = newResultValue;
                 }
-                else if (paramInfo.ParamType == FENROBEXType.Float || paramInfo.TypeInScada == FENROBEXType.Float)
+                else if (paramInfo.ParamType == FENROBEXType.REAL4 || paramInfo.TypeInScada == FENROBEXType.REAL4)
                 {
                     newResultValue = responseValues[index];
                     result = newResultValue;
@@ -1757,7 +1757,7 @@ namespace FENROBEX.Jalrino.Gateway
             {
                 var configurations = new ConfigurationParameterAndValueContainer();
                 configurations.Add(StandardConfigurationEnum.ComError, new FENROBEXValue<bool>(true, FENROBEXType.Bool));
-                configurations.Add(StandardConfigurationEnum.ErrorText, new FENROBEXValue<string>(errorStatus.ToString(), FENROBEXType.String));
+                configurations.Add(StandardConfigurationEnum.ErrorText, new FENROBEXValue<string>(errorStatus.ToString(), FENROBEXType.STRING));
                 var request = new FENROBEXRequest(component, Guid.Empty);
                 var record = new OperationRequestRecord(component, OperationType.Set, configurations);
                 request.AddRecord(record);
@@ -1861,7 +1861,7 @@ namespace FENROBEX.Jalrino.Gateway
                     // compares against the boxed enum.
                     if (singleParam.GetGroupName().Equals(Group.Inst))
                     {
-                        newValue = new FENROBEXValue<ListValuesContainer<float>>(((FENROBEXValue<ListValuesContainer<float>>)(ModbusGatewayUtils.ParsePhasorAmplitudeValue(singleParam, responseValues, _isDegreesForAngleParam) as BaseDataValue<ListValuesContainer<float>>)).Value, FENROBEXType.FloatArray);
+                        newValue = new FENROBEXValue<ListValuesContainer<float>>(((FENROBEXValue<ListValuesContainer<float>>)(ModbusGatewayUtils.ParsePhasorAmplitudeValue(singleParam, responseValues, _isDegreesForAngleParam) as BaseDataValue<ListValuesContainer<float>>)).Value, FENROBEXType.VREAL4);
                     }
                     else
                     {
@@ -1872,16 +1872,16 @@ namespace FENROBEX.Jalrino.Gateway
                         if(_isNeedMultFactorForEnergy && singleParam.IsEnergyParameter())
                         {
                             // Energy values that are not plain floats are left out of the answer.
-                            if(newValue.Type == FENROBEXType.Float)
+                            if(newValue.Type == FENROBEXType.REAL4)
                             {
                                 var newFloatVal = ((FENROBEXValue<float>)newValue).Value * energyMultFactor;
-                                ans[singleParam] = new FENROBEXValue<float>(newFloatVal, FENROBEXType.Float);
+                                ans[singleParam] = new FENROBEXValue<float>(newFloatVal, FENROBEXType.REAL4);
                             }
                         }
                         else if(activeReaticePFToPF.TryGetValue(singleParam, out MeasurementParameterBase pfKey))
                         {
                             var param = singleParam as StandardMeasurementParameter;
-                            if (powerFactorParametersToValues.TryGetValue(pfKey, out PowerFactorDataValue pfData) && newValue.Type == FENROBEXType.Float)
+                            if (powerFactorParametersToValues.TryGetValue(pfKey, out PowerFactorDataValue pfData) && newValue.Type == FENROBEXType.REAL4)
                             {
                                 FENROBEXValue<float> floatValue = newValue as FENROBEXValue<float>;
                                 if (param.Group == Group.KB || param.Group == Group.KBIndSet1 || param.Group == Group.KBCpd|| param.Group == Group.KBRaw)
@@ -1937,26 +1937,26 @@ namespace FENROBEX.Jalrino.Gateway
             {
                 case FENROBEXType.NA:
                     return bv.ToString();
-                case FENROBEXType.Byte:
+                case FENROBEXType.UINT1:
                     return (bv as FENROBEXValue<byte>).Value;
-                case FENROBEXType.Short:
+                case FENROBEXType.INT2:
                 case FENROBEXType.Duration:
                     return (bv as FENROBEXValue<short>).Value;
-                case FENROBEXType.UShort:
+                case FENROBEXType.UINT2:
                     return (bv as FENROBEXValue<ushort>).Value;
-                case FENROBEXType.Int:
+                case FENROBEXType.INT4:
                     return (bv as FENROBEXValue<int>).Value;
-                case FENROBEXType.UInt:
+                case FENROBEXType.UINT4:
                     return (bv as FENROBEXValue<uint>).Value;
-                case FENROBEXType.Long:
+                case FENROBEXType.INT8:
                     return (bv as FENROBEXValue<long>).Value;
-                case FENROBEXType.ULong:
+                case FENROBEXType.UINT8:
                     return (bv as FENROBEXValue<ulong>).Value;
-                case FENROBEXType.Float:
+                case FENROBEXType.REAL4:
                     return (bv as FENROBEXValue<float>).Value;
-                case FENROBEXType.Double:
+                case FENROBEXType.REAL8:
                     return (bv as FENROBEXValue<double>).Value;
-                case FENROBEXType.String:
+                case FENROBEXType.STRING:
                     return (bv as FENROBEXValue<string>).Value;
                 case FENROBEXType.Bool:
                     return (bv as FENROBEXValue<bool>).Value;

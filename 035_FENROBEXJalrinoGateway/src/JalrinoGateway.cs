@@ -160,8 +160,8 @@ namespace FENROBEX.Jalrino.Gateway
             _requestHandlers = new Dictionary<RecordType, Func<FENROBEXRecordBase, JalrinoConnection, FENROBEXRecordBase>>
             {
                 { RecordType.GetInstantData, GetInstantData },
-                { RecordType.SetInstantConfigurationRequest, SetInstantConfiguration },
-                { RecordType.GetInstantConfigurationRequest, GetInstantConfiguration },
+                { RecordType.SetInstantConfiguration, SetInstantConfiguration },
+                { RecordType.GetInstantConfiguration, GetInstantConfiguration },
                 { RecordType.OperationRequest, SendOperationRequest },
                 { RecordType.GetBaseData, GetBaseData },
                 { RecordType.GetEvents, GetEventsData }
@@ -182,11 +182,11 @@ namespace FENROBEX.Jalrino.Gateway
                 // BuildMappingsForDevice swallows its own exceptions.
                 SetThreadSafeGatewatState(GatewayState.Running);
                 Logger.LogInfo("[Jalrino Gateway] Jalrino gateway started successfully.");
-                return new OperationStatus(StatusCode.Ok, "Gateway was successfully started");
+                return new OperationStatus(StatusCode.Success, "Gateway was successfully started");
             }
             catch (Exception e)
             {
-                return new OperationStatus(StatusCode.Error, e.Message);
+                return new OperationStatus(StatusCode.Failure, e.Message);
             }
         }
 
@@ -224,7 +224,7 @@ namespace FENROBEX.Jalrino.Gateway
             catch (Exception e)
             {
                 Logger.LogError("Failed to close Jalrino gateway.");
-                return new OperationStatus(StatusCode.Error, $"Failed to close Jalrino gateway.\n{e.Message}");
+                return new OperationStatus(StatusCode.Failure, $"Failed to close Jalrino gateway.\n{e.Message}");
             }
         }
 
@@ -254,14 +254,14 @@ namespace FENROBEX.Jalrino.Gateway
                 if (status != PQZStatus.OK)
                 {
                     Logger.LogError($"Failed to get configurations for component {componentID}");
-                    return new OperationStatus(StatusCode.Error, EnumHelper.Description(status));
+                    return new OperationStatus(StatusCode.Failure, EnumHelper.Description(status));
                 }
 
                 status = TryCreateConnection(componentID, container, out connection, out var connectionExists);
                 if (status != PQZStatus.OK)
                 {
                     Logger.LogError($"Failed to create connection for component {componentID}");
-                    return new OperationStatus(StatusCode.Error, EnumHelper.Description(status));
+                    return new OperationStatus(StatusCode.Failure, EnumHelper.Description(status));
                 }
 
                 if (!connectionExists)
@@ -288,12 +288,12 @@ namespace FENROBEX.Jalrino.Gateway
                 connection.AddComponent(componentID);
 
                 Logger.LogInfo($"Successfully opened connection {connectionID} for component {componentID}");
-                return new OperationStatus(StatusCode.Ok, "Connection opened successfully");
+                return new OperationStatus(StatusCode.Success, "Connection opened successfully");
             }
             catch (Exception e)
             {
                 Logger.LogError($"Failed to create connection for component {componentID}");
-                return new OperationStatus(StatusCode.Error, e.Message);
+                return new OperationStatus(StatusCode.Failure, e.Message);
             }
         }
 
@@ -320,12 +320,12 @@ namespace FENROBEX.Jalrino.Gateway
                     Logger.LogInfo($"Successfully closed connection {connectionID}");
                 }
 
-                return new OperationStatus(StatusCode.Ok, "");
+                return new OperationStatus(StatusCode.Success, "");
             }
             catch (Exception e)
             {
                 Logger.LogError($"Failed to close connection with ID {connectionID} with the following error:\n{e.Message}.");
-                return new OperationStatus(StatusCode.Error, e.Message);
+                return new OperationStatus(StatusCode.Failure, e.Message);
             }
         }
 
@@ -338,7 +338,7 @@ namespace FENROBEX.Jalrino.Gateway
 
             if (state == GatewayState.Suspended || state == GatewayState.Closed)
             {
-                return new OperationStatus(StatusCode.Error, "Gateway is closed or suspended");
+                return new OperationStatus(StatusCode.Failure, "Gateway is closed or suspended");
             }
 
             // An unknown connection ID still returns success, and no callback ever fires. The
@@ -367,7 +367,7 @@ namespace FENROBEX.Jalrino.Gateway
 
             if (state == GatewayState.Suspended || state == GatewayState.Closed)
             {
-                return new OperationStatus(StatusCode.Error, "Gateway is closed or suspended");
+                return new OperationStatus(StatusCode.Failure, "Gateway is closed or suspended");
             }
 
             if (_connectionToCancellationSource.TryGetValue(connectionID, out var source))
@@ -394,7 +394,7 @@ namespace FENROBEX.Jalrino.Gateway
                 if (!_connectionIdMapping.TryGetValue(ConnectionID, out var connection))
                 {
                     Logger.LogError($"Failed to get connection with ID {ConnectionID}.");
-                    return new OperationStatus(StatusCode.Error, $"Failed to get connection with ID {ConnectionID}.");
+                    return new OperationStatus(StatusCode.Failure, $"Failed to get connection with ID {ConnectionID}.");
                 }
 
                 var clientRequest = PQZBinaryReader.ReadMessage(request) as FENROBEXRequest;
@@ -407,7 +407,7 @@ namespace FENROBEX.Jalrino.Gateway
             catch (Exception e)
             {
                 Logger.LogError($"Failed to retrieve connection with ID {ConnectionID} with the following error:\n{e.Message}.");
-                return new OperationStatus(StatusCode.Error, e.Message);
+                return new OperationStatus(StatusCode.Failure, e.Message);
             }
         }
 
@@ -420,7 +420,7 @@ namespace FENROBEX.Jalrino.Gateway
                 if (!_connectionIdMapping.TryGetValue(ConnectionID, out var connection))
                 {
                     Logger.LogError($"Failed to get connection with ID {ConnectionID}.");
-                    return new OperationStatus(StatusCode.Error, $"Failed to get connection with ID {ConnectionID}.");
+                    return new OperationStatus(StatusCode.Failure, $"Failed to get connection with ID {ConnectionID}.");
                 }
 
                 var clintRequest = PQZxmlReader.ReadMessage(request) as FENROBEXRequest;
@@ -433,7 +433,7 @@ namespace FENROBEX.Jalrino.Gateway
             catch (Exception e)
             {
                 Logger.LogError($"Failed to retrieve connection with ID {ConnectionID} with the following error:\n{e.Message}.");
-                return new OperationStatus(StatusCode.Error, e.Message);
+                return new OperationStatus(StatusCode.Failure, e.Message);
             }
         }
 
@@ -636,7 +636,7 @@ namespace FENROBEX.Jalrino.Gateway
                         endTime);
                     // An empty result and a failed read are reported the same way, as "no archive
                     // data in period". The underlying status is not passed to the host.
-                    if (result.TimeStamps.Count == 0 || result.Status != PQZStatus.OK)
+                    if (result.TimeStamps.Count == 0 || result.Status != JalrinoErrorEnum.NoError)
                     {
                         return new ErrorRecord(record.ObjectID, PQZStatus.E_NO_ARCH_DATA_IN_TIME_PERIOD);
                     }
@@ -774,25 +774,25 @@ namespace FENROBEX.Jalrino.Gateway
                         {
                             var container = new ConfigurationParameterAndValueContainer();
                             container.AddParamWithValue(StandardConfigurationEnum.GATEWAY_COM_PORT, (uint)502);
-                            container.AddParamWithValue(StandardConfigurationEnum.MODBUS_SLAVE_ADDRESS, 159);
+                            container.AddParamWithValue(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID, 159);
                             container.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_AMOUNT_OF_REGISTERS_PER_READ,
-                                    FENROBEXType.UINT_16_TYPE),
-                                    new FENROBEX.Data.Common.Values.FENROBEXValue<ushort>((ushort)0x01, FENROBEXType.UINT_16_TYPE));
+                                    FENROBEXType.UINT2),
+                                    new FENROBEX.Data.Common.Values.FENROBEXValue<ushort>((ushort)0x01, FENROBEXType.UINT2));
                             container.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_AMOUNT_OF_REGISTERS_PER_WRITE,
-                                FENROBEXType.UINT_16_TYPE),
-                                new FENROBEX.Data.Common.Values.FENROBEXValue<ushort>((ushort)0x01, FENROBEXType.UINT_16_TYPE));
+                                FENROBEXType.UINT2),
+                                new FENROBEX.Data.Common.Values.FENROBEXValue<ushort>((ushort)0x01, FENROBEXType.UINT2));
                             container.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_REGISTER_ADDRESSING_START_OFFSET,
-                                FENROBEXType.INT_32_TYPE),
-                                new FENROBEX.Data.Common.Values.FENROBEXValue<int>((int)0x10, FENROBEXType.INT_32_TYPE));
+                                FENROBEXType.INT4),
+                                new FENROBEX.Data.Common.Values.FENROBEXValue<int>((int)0x10, FENROBEXType.INT4));
                             container.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_REGISTER_ADDRESSING_MIN_NUMBER_VALUE,
-                                FENROBEXType.INT_32_TYPE),
-                                new FENROBEX.Data.Common.Values.FENROBEXValue<int>((int)0x10, FENROBEXType.INT_32_TYPE));
+                                FENROBEXType.INT4),
+                                new FENROBEX.Data.Common.Values.FENROBEXValue<int>((int)0x10, FENROBEXType.INT4));
                             container.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_REGISTER_TYPE,
-                                FENROBEXType.BOOLEAN_TYPE),
-                                new FENROBEX.Data.Common.Values.FENROBEXValue<bool>((bool)false, FENROBEXType.BOOLEAN_TYPE));
+                                FENROBEXType.BOOL),
+                                new FENROBEX.Data.Common.Values.FENROBEXValue<bool>((bool)false, FENROBEXType.BOOL));
                             container.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_USE_LENNGTH_IN_QUERY,
-                                FENROBEXType.BOOLEAN_TYPE),
-                                new FENROBEX.Data.Common.Values.FENROBEXValue<bool>((bool)false, FENROBEXType.BOOLEAN_TYPE));
+                                FENROBEXType.BOOL),
+                                new FENROBEX.Data.Common.Values.FENROBEXValue<bool>((bool)false, FENROBEXType.BOOL));
                            
                             return new OperationResponseRecord(operationRequest.ObjectID, operationRequest.OperationType, container);
                         }
@@ -801,7 +801,7 @@ namespace FENROBEX.Jalrino.Gateway
                             var container = new ConfigurationParameterAndValueContainer();
                             container.AddParamWithValue(StandardConfigurationEnum.NETWORK_SERVER_URI, "");
                             container.AddParamWithValue(StandardConfigurationEnum.GATEWAY_COM_PORT, (uint)502);
-                            container.AddParamWithValue(StandardConfigurationEnum.MODBUS_SLAVE_ADDRESS, 159);
+                            container.AddParamWithValue(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID, 159);
                             container.AddParamWithValue(StandardConfigurationEnum.IGNORE_CERTIFICATE_CHECKS, true);
                             container.AddParamWithValue(StandardConfigurationEnum.IS_SECURE_CONNECTION, false);
                             container.AddParamWithValue(StandardConfigurationEnum.GATEWAY_TRANSACTION_ID, 100);
@@ -811,23 +811,23 @@ namespace FENROBEX.Jalrino.Gateway
                             container.AddParamWithValue(StandardConfigurationEnum.COMMUNICATION_LOG_ENABLED, false);
                             container.AddParamWithValue(StandardConfigurationEnum.REPORT_TIMESTAMPS_OFFSET_FORMAT, false);
                             container.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_AMOUNT_OF_REGISTERS_PER_READ,
-                                    FENROBEXType.UINT_16_TYPE),
-                                    new FENROBEX.Data.Common.Values.FENROBEXValue<ushort>((ushort)0x01, FENROBEXType.UINT_16_TYPE));
+                                    FENROBEXType.UINT2),
+                                    new FENROBEX.Data.Common.Values.FENROBEXValue<ushort>((ushort)0x01, FENROBEXType.UINT2));
                             container.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_AMOUNT_OF_REGISTERS_PER_WRITE,
-                                    FENROBEXType.UINT_16_TYPE),
-                                    new FENROBEX.Data.Common.Values.FENROBEXValue<ushort>((ushort)0x01, FENROBEXType.UINT_16_TYPE));
+                                    FENROBEXType.UINT2),
+                                    new FENROBEX.Data.Common.Values.FENROBEXValue<ushort>((ushort)0x01, FENROBEXType.UINT2));
                             container.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_REGISTER_ADDRESSING_START_OFFSET,
-                                FENROBEXType.INT_32_TYPE),
-                                new FENROBEX.Data.Common.Values.FENROBEXValue<int>((int)0x10, FENROBEXType.INT_32_TYPE));
+                                FENROBEXType.INT4),
+                                new FENROBEX.Data.Common.Values.FENROBEXValue<int>((int)0x10, FENROBEXType.INT4));
                             container.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_REGISTER_ADDRESSING_MIN_NUMBER_VALUE,
-                                FENROBEXType.INT_32_TYPE),
-                                new FENROBEX.Data.Common.Values.FENROBEXValue<int>((int)0x10, FENROBEXType.INT_32_TYPE));
+                                FENROBEXType.INT4),
+                                new FENROBEX.Data.Common.Values.FENROBEXValue<int>((int)0x10, FENROBEXType.INT4));
                             container.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_REGISTER_TYPE,
-                                FENROBEXType.BOOLEAN_TYPE),
-                                new FENROBEX.Data.Common.Values.FENROBEXValue<bool>((bool)false, FENROBEXType.BOOLEAN_TYPE));
+                                FENROBEXType.BOOL),
+                                new FENROBEX.Data.Common.Values.FENROBEXValue<bool>((bool)false, FENROBEXType.BOOL));
                             container.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_USE_LENNGTH_IN_QUERY,
-                                FENROBEXType.BOOLEAN_TYPE),
-                                new FENROBEX.Data.Common.Values.FENROBEXValue<bool>((bool)false, FENROBEXType.BOOLEAN_TYPE));
+                                FENROBEXType.BOOL),
+                                new FENROBEX.Data.Common.Values.FENROBEXValue<bool>((bool)false, FENROBEXType.BOOL));
 
                             return new OperationResponseRecord(operationRequest.ObjectID, operationRequest.OperationType, container);
                         }
@@ -852,9 +852,9 @@ namespace FENROBEX.Jalrino.Gateway
                                 foreach (var parameter in list)
                                 {
                                     var availableCalcBase = connection.OptionalCalcBase;
-                                    var measurement = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(parameter, FENROBEXType.FLOAT_TYPE);
+                                    var measurement = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(parameter, FENROBEXType.REAL4);
                                     var hasMapping = false;
-                                    var calcBase = CalculationBase.NONE;
+                                    var calcBase = CalculationBase.None;
                                     var sync = measurement.SyncInterval;
                                     if (isAuto)
                                     {
@@ -927,7 +927,7 @@ namespace FENROBEX.Jalrino.Gateway
                                 {
                                     foreach (var param in ((FENROBEX.Data.Common.Values.FENROBEXValue<ListValuesContainer<string>>)kv.ConfigurationValue).Value.ToList())
                                     {
-                                        var measurement = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(param, FENROBEXType.FLOAT_TYPE);
+                                        var measurement = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(param, FENROBEXType.REAL4);
                                         parametersSet.Add(measurement);
                                     }
                                 }
@@ -981,12 +981,12 @@ namespace FENROBEX.Jalrino.Gateway
                         }
                         return new ErrorRecord(operationRequest.ObjectID, PQZStatus.E_CFG_TRANSACTION_PARAMETER_NOT_FOUND);
                     case OperationType.GetAllSupportedCodes:
-                        var codesParameter = new CustomConfiguration(CustomConfigurationEnum.MAPPING_MODBUS_LIST, FENROBEXType.STRING_TYPE);
+                        var codesParameter = new CustomConfiguration(CustomConfigurationEnum.MAPPING_MODBUS_LIST, FENROBEXType.STRING);
                         // The list holds one device type at most, because only DEVICE_TYPE is ever
                         // added to _deviceMappings.
                         var val = string.Join(",", _deviceMappings.Keys);
                         var answer = new ConfigurationParameterAndValue(codesParameter,
-                            new FENROBEX.Data.Common.Values.FENROBEXValue<string>(val, FENROBEXType.STRING_TYPE),
+                            new FENROBEX.Data.Common.Values.FENROBEXValue<string>(val, FENROBEXType.STRING),
                             PQZStatus.OK);
                         var cfgVal = new ConfigurationParameterAndValueContainer();
                         cfgVal.Add(answer);
@@ -1036,7 +1036,7 @@ namespace FENROBEX.Jalrino.Gateway
                     var modbusMap = new ModbusMapping(parametersMapping, optionalCalcBase, deviceType);
                     _deviceMappings.GetOrAdd(deviceType, modbusMap);
                     _deviceRanges.GetOrAdd(deviceType, modbusRange);
-                    _jalrinoMappingConfig.Details.Values.Add(new FENROBEX.Data.Common.Values.FENROBEXValue<string>(deviceType, FENROBEXType.STRING_TYPE));
+                    _jalrinoMappingConfig.Details.Values.Add(new FENROBEX.Data.Common.Values.FENROBEXValue<string>(deviceType, FENROBEXType.STRING));
                 }
 
                 var files = Directory.GetFiles(protoMappingFolder);
@@ -1058,15 +1058,15 @@ namespace FENROBEX.Jalrino.Gateway
                         SyncInterval sync;
                         if (mappingName.Contains("10Min"))
                         {
-                            sync = new SyncInterval(IntervalSynchronized.MIN_10);
+                            sync = new SyncInterval(IntervalSynchronized.IS10MIN);
                         }
                         else if (mappingName.Contains("1Min"))
                         {
-                            sync = new SyncInterval(IntervalSynchronized.MIN_1);
+                            sync = new SyncInterval(IntervalSynchronized.IS1MIN);
                         }
                         else if (mappingName.Contains("2Hour"))
                         {
-                            sync = new SyncInterval(IntervalSynchronized.HOUR_2);
+                            sync = new SyncInterval(IntervalSynchronized.IS2HOUR);
                         }
                         else
                         {
@@ -1083,7 +1083,7 @@ namespace FENROBEX.Jalrino.Gateway
                                 map.AddRange(dictMapping);
                                 return map;
                             });
-                        _jalrinoMappingConfig.Details.Values.Add(new FENROBEX.Data.Common.Values.FENROBEXValue<string>(DEVICE_TYPE, FENROBEXType.STRING_TYPE));
+                        _jalrinoMappingConfig.Details.Values.Add(new FENROBEX.Data.Common.Values.FENROBEXValue<string>(DEVICE_TYPE, FENROBEXType.STRING));
                     }
                 }
             }
@@ -1106,7 +1106,7 @@ namespace FENROBEX.Jalrino.Gateway
                 if (modbusEntry.IsMapped)
                 {
                     var param =
-                        MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(modbusEntry.StandardName, FENROBEXType.FLOAT_TYPE);
+                        MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(modbusEntry.StandardName, FENROBEXType.REAL4);
                     // The first mapped entry for a standard name wins, and later duplicates in the
                     // same file are ignored.
                     if (!dict.ContainsKey(param))
@@ -1134,7 +1134,7 @@ namespace FENROBEX.Jalrino.Gateway
             connectionExists = false;
             if (container.TryGetConfigurationValue<string>(StandardConfigurationEnum.NETWORK_SERVER_URI, out var ip) &&
                 container.TryGetConfigurationValue<uint>(StandardConfigurationEnum.GATEWAY_COM_PORT, out var port) &&
-                container.TryGetConfigurationValue(StandardConfigurationEnum.MODBUS_SLAVE_ADDRESS, out int slaveAddress) &&
+                container.TryGetConfigurationValue(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID, out int slaveAddress) &&
                 container.TryGetConfigurationValue(StandardConfigurationEnum.IGNORE_CERTIFICATE_CHECKS, out bool ignoreSSL) &&
                 container.TryGetConfigurationValue(StandardConfigurationEnum.IS_SECURE_CONNECTION, out bool isSecure) &&
                 container.TryGetConfigurationValue(StandardConfigurationEnum.COMMUNICATION_LOG_USERNAME, out string communicationLogUsername) &&
@@ -1162,7 +1162,7 @@ namespace FENROBEX.Jalrino.Gateway
                     ranges = new List<Tuple<int, int>>();
                 }
                 if (!container.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.MODBUS_REGISTER_ADDRESSING_START_OFFSET,
-                                                        FENROBEXType.INT_32_TYPE), out int registerAddressingStartOffset))
+                                                        FENROBEXType.INT4), out int registerAddressingStartOffset))
                 {
                     // These fallbacks differ from the values GetDefaults advertises. Here a
                     // missing setting becomes start offset 16, min number 32, register type true,
@@ -1172,31 +1172,31 @@ namespace FENROBEX.Jalrino.Gateway
                 }
 
                 if (!container.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.MODBUS_REGISTER_ADDRESSING_MIN_NUMBER_VALUE,
-                                                        FENROBEXType.INT_32_TYPE), out int registerAddressingMinNumberValue))
+                                                        FENROBEXType.INT4), out int registerAddressingMinNumberValue))
                 {
                     registerAddressingMinNumberValue = 32;
                 }
 
                 if (!container.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.MODBUS_REGISTER_TYPE,
-                                                        FENROBEXType.BOOLEAN_TYPE), out bool registerType))
+                                                        FENROBEXType.BOOL), out bool registerType))
                 {
                     registerType = true;
                 }
 
                 if (!container.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.MODBUS_USE_LENNGTH_IN_QUERY,
-                                                        FENROBEXType.BOOLEAN_TYPE), out bool useLengthInQuery))
+                                                        FENROBEXType.BOOL), out bool useLengthInQuery))
                 {
                     useLengthInQuery = true;
                 }
 
                 if (!container.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.MODBUS_AMOUNT_OF_REGISTERS_PER_WRITE,
-                                                        FENROBEXType.UINT_16_TYPE), out ushort amountOfRegistersPerWrite))
+                                                        FENROBEXType.UINT2), out ushort amountOfRegistersPerWrite))
                 {
                     amountOfRegistersPerWrite = 3000;
                 }
 
                 if (!container.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.MODBUS_AMOUNT_OF_REGISTERS_PER_READ,
-                                                        FENROBEXType.UINT_16_TYPE), out ushort amountOfRegistersPerRead))
+                                                        FENROBEXType.UINT2), out ushort amountOfRegistersPerRead))
                 {
                     amountOfRegistersPerRead = 1;
                 }
@@ -1280,7 +1280,7 @@ namespace FENROBEX.Jalrino.Gateway
             var configs = new GetInstantConfigurationRecord(componentID);
             configs.RequestedParameters.Add(StandardConfigurationMapping.Instance[StandardConfigurationEnum.NETWORK_SERVER_URI]);
             configs.RequestedParameters.Add(StandardConfigurationMapping.Instance[StandardConfigurationEnum.GATEWAY_COM_PORT]);
-            configs.RequestedParameters.Add(StandardConfigurationMapping.Instance[StandardConfigurationEnum.MODBUS_SLAVE_ADDRESS]);
+            configs.RequestedParameters.Add(StandardConfigurationMapping.Instance[StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID]);
             configs.RequestedParameters.Add(StandardConfigurationMapping.Instance[StandardConfigurationEnum.IGNORE_CERTIFICATE_CHECKS]);
             configs.RequestedParameters.Add(StandardConfigurationMapping.Instance[StandardConfigurationEnum.IS_SECURE_CONNECTION]);
             configs.RequestedParameters.Add(StandardConfigurationMapping.Instance[StandardConfigurationEnum.GATEWAY_TRANSACTION_ID]);
@@ -1288,12 +1288,12 @@ namespace FENROBEX.Jalrino.Gateway
             configs.RequestedParameters.Add(StandardConfigurationMapping.Instance[StandardConfigurationEnum.COMMUNICATION_LOG_ENABLED]);
             configs.RequestedParameters.Add(StandardConfigurationMapping.Instance[StandardConfigurationEnum.RESPONSE_TIMESTAMP_TIMEZONE_FORMAT_IDENTIFIER]);
             configs.RequestedParameters.Add(StandardConfigurationMapping.Instance[StandardConfigurationEnum.REPORT_TIMESTAMPS_OFFSET_FORMAT]);
-            configs.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_AMOUNT_OF_REGISTERS_PER_READ, FENROBEXType.UINT_16_TYPE));
-            configs.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_AMOUNT_OF_REGISTERS_PER_WRITE, FENROBEXType.UINT_16_TYPE));
-            configs.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_REGISTER_ADDRESSING_START_OFFSET, FENROBEXType.INT_32_TYPE));
-            configs.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_REGISTER_ADDRESSING_MIN_NUMBER_VALUE, FENROBEXType.INT_32_TYPE));
-            configs.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_REGISTER_TYPE, FENROBEXType.BOOLEAN_TYPE));
-            configs.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_USE_LENNGTH_IN_QUERY, FENROBEXType.BOOLEAN_TYPE));
+            configs.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_AMOUNT_OF_REGISTERS_PER_READ, FENROBEXType.UINT2));
+            configs.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_AMOUNT_OF_REGISTERS_PER_WRITE, FENROBEXType.UINT2));
+            configs.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_REGISTER_ADDRESSING_START_OFFSET, FENROBEXType.INT4));
+            configs.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_REGISTER_ADDRESSING_MIN_NUMBER_VALUE, FENROBEXType.INT4));
+            configs.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_REGISTER_TYPE, FENROBEXType.BOOL));
+            configs.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_USE_LENNGTH_IN_QUERY, FENROBEXType.BOOL));
             var request = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
             request.AddRecord(configs);
             return request;
@@ -1313,7 +1313,7 @@ namespace FENROBEX.Jalrino.Gateway
                 IsValuesExtendable = false,
                 Values = new List<FENROBEX.Data.Common.Values.BaseValue>()
             };
-            return new CustomConfiguration("MODBUS_GATEWAY_MAPPING_CODES", FENROBEXType.STRING_TYPE, details);
+            return new CustomConfiguration("MODBUS_GATEWAY_MAPPING_CODES", FENROBEXType.STRING, details);
         }
         #endregion
 

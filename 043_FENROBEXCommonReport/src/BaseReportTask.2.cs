@@ -362,7 +362,7 @@ namespace FENROBEX.CommonReport
                 // reused.
                 configurationParameterAndValueContainer = new ConfigurationParameterAndValueContainer();
                 //
-                var startStamp = new FENROBEXValue<PQZDateTime>(startSelectedEvent, FENROBEXType.TIMESTAMP);
+                var startStamp = new FENROBEXValue<PQZDateTime>(startSelectedEvent, FENROBEXType.PQZTIME);
                 {
                     var startDate_conf_to_srv_request = new ConfigurationParameterAndValue(
                             StandardConfigurationEnum.STD_COMPLIANCE_START_TIME,
@@ -370,7 +370,7 @@ namespace FENROBEX.CommonReport
                     configurationParameterAndValueContainer.Add(startDate_conf_to_srv_request);
                 }
                 //
-                var endStamp = new FENROBEXValue<PQZDateTime>(endSelectedEvent, FENROBEXType.TIMESTAMP);
+                var endStamp = new FENROBEXValue<PQZDateTime>(endSelectedEvent, FENROBEXType.PQZTIME);
                 {
                     var endDate_conf_to_srv_request = new ConfigurationParameterAndValue(
                             StandardConfigurationEnum.STD_COMPLIANCE_END_TIME,
@@ -559,12 +559,12 @@ namespace FENROBEX.CommonReport
 
                             foreach (var feederID in valueFeeders)
                             {
-                                var ocrd = new StandardConfiguration(StandardConfigurationEnum.INT32_FEEDER_ID, FENROBEXType.Integer);
+                                var ocrd = new StandardConfiguration(StandardConfigurationEnum.INT32_FEEDER_ID, FENROBEXType.UINT4);
                                 // Removes the previous feeder id first so that the container holds
                                 // only one INT32_FEEDER_ID.
                                 configurationParameterAndValueContainer.Remove(ocrd);
 
-                                var startStampOutput = new FENROBEXValue<uint>(feederID, FENROBEXType.Integer);
+                                var startStampOutput = new FENROBEXValue<uint>(feederID, FENROBEXType.UINT4);
                                 {
                                     var conc = new ConfigurationParameterAndValue(
                                             StandardConfigurationEnum.INT32_FEEDER_ID,
@@ -683,7 +683,7 @@ namespace FENROBEX.CommonReport
                                     // start plus the pre-event margin.
                                     if (startTimeTicks >= endTimeTicks) endTimeTicks = startTimeTicks + eventOnlyOutputRecordsTypeData.PreEventMarginPQZTicks;
 
-                                    startStamp = new FENROBEXValue<PQZDateTime>(new PQZDateTime(startTimeTicks), FENROBEXType.TIMESTAMP);
+                                    startStamp = new FENROBEXValue<PQZDateTime>(new PQZDateTime(startTimeTicks), FENROBEXType.PQZTIME);
                                     {
                                         var startDate_conf_to_srv_request = new ConfigurationParameterAndValue(
                                                 StandardConfigurationEnum.STD_COMPLIANCE_START_TIME,
@@ -693,7 +693,7 @@ namespace FENROBEX.CommonReport
                                         // removed first.
                                         configurationParameterAndValueContainer.Add(startDate_conf_to_srv_request);
                                     }
-                                    endStamp = new FENROBEXValue<PQZDateTime>(new PQZDateTime(endTimeTicks), FENROBEXType.TIMESTAMP);
+                                    endStamp = new FENROBEXValue<PQZDateTime>(new PQZDateTime(endTimeTicks), FENROBEXType.PQZTIME);
                                     {
                                         var endDate_conf_to_srv_request = new ConfigurationParameterAndValue(
                                                 StandardConfigurationEnum.STD_COMPLIANCE_END_TIME,
@@ -729,10 +729,10 @@ namespace FENROBEX.CommonReport
                                     }
                                     foreach (var feederID in feeders)
                                     {
-                                        var ocrd = new StandardConfiguration(StandardConfigurationEnum.INT32_FEEDER_ID, FENROBEXType.Integer);
+                                        var ocrd = new StandardConfiguration(StandardConfigurationEnum.INT32_FEEDER_ID, FENROBEXType.UINT4);
                                         configurationParameterAndValueContainer.Remove(ocrd);
 
-                                        var startStampOutput = new FENROBEXValue<uint>(feederID, FENROBEXType.Integer);
+                                        var startStampOutput = new FENROBEXValue<uint>(feederID, FENROBEXType.UINT4);
                                         {
                                             var conc = new ConfigurationParameterAndValue(
                                                     StandardConfigurationEnum.INT32_FEEDER_ID,

@@ -634,7 +634,7 @@ namespace FENROBEX.CommonReport
                     HanldeEngineProgressChange(singleCompProgressOutOfTotal, calcComplanceProgrssPercent);
                     // When no data is available, a no-data report is built instead of the full
                     // report, and its state is returned directly.
-                    if (complianceSummary.Result == ComplianceResultEnum.UnavailableData)
+                    if (complianceSummary.Result == ComplianceResultEnum.NoData)
                     {
                         return BuildNoDataAndConfigReport(clientUTCOffset, configurationRequest, componentPhysicalName, feeder
                             , complianceTypeStr, singleCompProgressOutOfTotal, complianceParametersSelection, complianceSummary

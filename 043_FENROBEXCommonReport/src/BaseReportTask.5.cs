@@ -109,7 +109,7 @@ namespace FENROBEX.CommonReport
 
             foreach (var prmCodeToCompSummary in complianceSummaryAllTimeRangeMain.ParamsSummaryList)
             {
-                if (prmCodeToCompSummary.ComplianceParameterType == ComplianceParameterEnum.Stage)
+                if (prmCodeToCompSummary.ComplianceParameterType == ComplianceParameterEnum.Statistics)
                 {
                     bool isSelected;
                     // A parameter missing from the selection map, or any parameter when no
@@ -143,6 +143,7 @@ namespace FENROBEX.CommonReport
                     {
                         prmCodeMain = complianceStatisticParamSummaryMain.ParamCode;
                     }
+System.IO.File.AppendAllText("/tmp/b18_trace.log", "prepare " + prmCodeMain + " charts " + complianceStatisticParamSummaryMain.InfoForChartList.Count + "\n");
                     PrepareComplianceResForDataRequestsAndForBuildingReport(prmCodeMain, paramToCompliancePrmChartInfoList, ref eventsListMapFromParamCodeToFailedMPList, ref failedMPListMapFromChapterAndChartCode, ref chartToStatisticComplianceMap, ref paramToListAllOfFailedMeasur, complianceStatisticParamSummaryMain, complianceTimeRangeMain);
                 }
             }
@@ -361,7 +362,7 @@ namespace FENROBEX.CommonReport
             // not used afterwards.
             foreach (var prmCodeToCompSummary in complianceSummaryAllTimeRangeMain.ParamsSummaryList)
             {
-                if (prmCodeToCompSummary.ComplianceParameterType == ComplianceParameterEnum.Stage)
+                if (prmCodeToCompSummary.ComplianceParameterType == ComplianceParameterEnum.Statistics)
                 {
 
                     bool isSelected;

@@ -85,12 +85,12 @@ namespace FENROBEX.CommonReport
                     // parameter did not already end with one, so two statistical chapters in a row
                     // are separated by a single break rather than a blank page.
                     if (!isPageBreakFromLastPrm &&
-                       paramSummary.ComplianceParameterType == ComplianceParameterEnum.StatisticalParameter)
+                       paramSummary.ComplianceParameterType == ComplianceParameterEnum.Statistics)
                     {
                         pqReport.AddPageBreakToMasterReport();
                     }
 
-                    if (paramSummary.ComplianceParameterType == ComplianceParameterEnum.StatisticalParameter)
+                    if (paramSummary.ComplianceParameterType == ComplianceParameterEnum.Statistics)
                     {
                         bool handlePrm;
                         // A parameter missing from the selection map, or a null selection, counts
@@ -137,7 +137,7 @@ namespace FENROBEX.CommonReport
 
                     //event params are displayed before the first statistic param.
                     //the other params also may need the events.
-                    if (paramSummary.ComplianceParameterType == ComplianceParameterEnum.EventParameter)
+                    if (paramSummary.ComplianceParameterType == ComplianceParameterEnum.Events)
                     {
                         // Event parameters are only collected here, in summary order, and rendered
                         // together by HandleEventsPrms after the loop. The list belongs to the
@@ -145,7 +145,7 @@ namespace FENROBEX.CommonReport
                         complianceEventParamSummaryList.Add(paramSummary);
                     }
 
-                    if (paramSummary.ComplianceParameterType == ComplianceParameterEnum.StatisticalParameter)
+                    if (paramSummary.ComplianceParameterType == ComplianceParameterEnum.Statistics)
                     {
                         // Setting the flag tells the next statistical parameter, in this call or
                         // the next one through the ref argument, that a break is already in place.
@@ -231,11 +231,11 @@ namespace FENROBEX.CommonReport
         {
 
             List<ConfigurationParameterBase> confList = new List<ConfigurationParameterBase>();
-            StandardConfiguration res_config = new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.Board);
+            StandardConfiguration res_config = new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.STRING);
             confList.Add(res_config);
-            res_config = new StandardConfiguration(StandardConfigurationEnum.STD_UNIT_TYPE, FENROBEXType.Board);
+            res_config = new StandardConfiguration(StandardConfigurationEnum.STD_UNIT_TYPE, FENROBEXType.STRING);
             confList.Add(res_config);
-            NetworkFeederConfiguration feederConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.FeederName, FENROBEXType.Board, feederID, false);
+            NetworkFeederConfiguration feederConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.FeederName, FENROBEXType.STRING, feederID, false);
             confList.Add(feederConfiguration);
 
             GetInstantConfigurationRecord instantRequestRecords = new GetInstantConfigurationRecord(componentPhysicalName, confList);
@@ -269,7 +269,7 @@ namespace FENROBEX.CommonReport
         {
 
             List<ConfigurationParameterBase> confList = new List<ConfigurationParameterBase>();        
-            NetworkFeederConfiguration feederConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.FeederName, FENROBEXType.Board, feederID, false);
+            NetworkFeederConfiguration feederConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.FeederName, FENROBEXType.STRING, feederID, false);
             confList.Add(feederConfiguration);
 
             GetInstantConfigurationRecord instantRequestRecords = new GetInstantConfigurationRecord(componentPhysicalName, confList);

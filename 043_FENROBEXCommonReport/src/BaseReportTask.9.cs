@@ -76,6 +76,7 @@ namespace FENROBEX.CommonReport
 
                 ChartSummaryInfo complianceStatisticChartSummary = UISummaryInfo as ChartSummaryInfo;
                 var chartType = complianceStatisticChartSummary.ChartType;
+System.IO.File.AppendAllText("/tmp/b18_trace.log", "chart " + complianceStatisticChartSummary.ChartType + " " + (int)complianceStatisticChartSummary.ChartType + "\n");
                 switch (chartType)
                 {
                     case FENROBEX.PowerQuality.Enums.ChartTypeEnum.RegularChart:
@@ -444,16 +445,16 @@ namespace FENROBEX.CommonReport
             // one instant configuration request.
             List<ConfigurationParameterBase> confParamList = new List<ConfigurationParameterBase>();
 
-            StandardConfiguration tmpConf = new StandardConfiguration(StandardConfigurationEnum.LastConfigurationChangeTime, FENROBEXType.Vision);
+            StandardConfiguration tmpConf = new StandardConfiguration(StandardConfigurationEnum.LastConfigurationChangeTime, FENROBEXType.STRING);
             confParamList.Add(tmpConf);
 
             // The feeder configuration object is kept so its feeder name can be looked up by that
             // same object below.
             NetworkFeederConfiguration Feeder = new NetworkFeederConfiguration(StandardConfigurationEnum.LocationAndNetRelatedFeederIDWithProtocolRevesion,
-                                                                     FENROBEXType.Vision, feederID, false);
+                                                                     FENROBEXType.STRING, feederID, false);
             confParamList.Add(Feeder);
 
-            tmpConf = new StandardConfiguration(StandardConfigurationEnum.LocationMeterName, FENROBEXType.Vision);
+            tmpConf = new StandardConfiguration(StandardConfigurationEnum.LocationMeterName, FENROBEXType.STRING);
             confParamList.Add(tmpConf);
 
             GetInstantConfigurationRecord tmpRecord = new GetInstantConfigurationRecord(componentPhysicalName, confParamList);

@@ -658,13 +658,13 @@ namespace FENROBEX.CommonReport
             // Parameters of any other type are left out of both tables.
             foreach (var compParam in complianceSummary.ParamsSummaryList)
             {
-                if (compParam.ComplianceParameterType == ComplianceParameterEnum.Statistic)
+                if (compParam.ComplianceParameterType == ComplianceParameterEnum.Statistics)
                 {
                     // The type is checked through ComplianceParameterType before the cast.
                     var statisticParam = compParam as ComplianceStatisticParamSummary;
                     statisticParasms.Add(statisticParam);
                 }
-                else if (compParam.ComplianceParameterType == ComplianceParameterEnum.Event)
+                else if (compParam.ComplianceParameterType == ComplianceParameterEnum.Events)
                 {
                     var eventParam = compParam as ComplianceEventParamSummary;
                     eventParams.Add(eventParam);
@@ -750,7 +750,7 @@ namespace FENROBEX.CommonReport
             {
                 foreach (var compParam in complianceSummaryWindows[0].ParamsSummaryList)
                 {
-                    if (compParam.ComplianceParameterType == ComplianceParameterEnum.Statistic)
+                    if (compParam.ComplianceParameterType == ComplianceParameterEnum.Statistics)
                     {
                         var statisticParam = compParam as ComplianceStatisticParamSummary;
                         statisticParasms.Add(statisticParam);
@@ -2018,7 +2018,7 @@ namespace FENROBEX.CommonReport
                             // variant of the parameter. I_T_Product is excluded from this and
                             // never gets a percent suffix, so its rows show only the translated
                             // name.
-                            if (statRule.TimePercentLimit == 0 && statRule.StatisticRuleType == StatisticRuleEnum.LimitSequence 
+                            if (statRule.TimePercentLimit == 0 && statRule.StatisticRuleType == StatisticRuleEnum.COMP_RULE_SEQUENCE 
                                 && complianceStatisticPrmSummaryList[i].ParamCode != "I_T_Product")
                             {
                                 isThereParamWithZeroPercent = true;
@@ -2259,7 +2259,7 @@ namespace FENROBEX.CommonReport
                                 foreach (var statRule in statisticParasms[i].StatisticRulesSummaryList)
                                 {
                                     currentPrmTimePercent.Add(statRule.TimePercentLimit);
-                                    if (statRule.TimePercentLimit == 0 && statRule.StatisticRuleType == StatisticRuleEnum.LimitSequence
+                                    if (statRule.TimePercentLimit == 0 && statRule.StatisticRuleType == StatisticRuleEnum.COMP_RULE_SEQUENCE
                                         && statisticParasms[i].ParamCode != "I_T_Product")
                                     {
                                         isThereParamWithZeroPercent = true;
@@ -2275,7 +2275,7 @@ namespace FENROBEX.CommonReport
                                     foreach (var statRule in statisticParasms[i].ComplianceStatisticRuleSummaryForTimeRangeList)
                                     {
                                         currentPrmTimePercent.Add(statRule.TimePercentLimit);
-                                        if (statRule.TimePercentLimit == 0 && statRule.StatisticRuleType == StatisticRuleEnum.LimitSequence
+                                        if (statRule.TimePercentLimit == 0 && statRule.StatisticRuleType == StatisticRuleEnum.COMP_RULE_SEQUENCE
                                             && statisticParasms[i].ParamCode != "I_T_Product")
                                         {
                                             isThereParamWithZeroPercent = true;
@@ -2526,7 +2526,7 @@ namespace FENROBEX.CommonReport
                                             parameters.Add(statisticRule.TimePercentLimit.ToString());
                                             paramToDisplay = paramName + " " + statisticRule.TimePercentLimit.ToString() + "%";
                                         }
-                                        else if (statisticRule.StatisticRuleType == StatisticRuleEnum.LimitSequence)
+                                        else if (statisticRule.StatisticRuleType == StatisticRuleEnum.COMP_RULE_SEQUENCE)
                                         {
                                             // A zero-limit LimitSequence rule is labelled
                                             // "Sequence" instead of "0%".

@@ -26,7 +26,9 @@ namespace FENROBEX.CommonReport
         RowDataLeft,
         RowDataRight,
         NormalStringReducedHeigth,
-        UnitRegularFont
+        UnitRegularFont,
+        EXTRA_STYLE_APPLY_TO_ALL_VEXTAS_TABLE,
+        EXTRA_STYLE_CHART_HEADER
     }
 
     /// <summary>

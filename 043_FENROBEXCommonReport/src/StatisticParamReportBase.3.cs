@@ -32,15 +32,15 @@ namespace FENROBEX.CommonReport
                 if (item.Result != ComplianceResultEnum.NoSupportAxis)
                 {
                     // Percentile and MagnetFieldIntensity rules share the interval table layout.
-                    if (item.StatisticRuleType == StatisticRuleEnum.Interval || item.StatisticRuleType == StatisticRuleEnum.Percentile || item.StatisticRuleType == StatisticRuleEnum.MagnetFieldIntensity)
+                    if (item.StatisticRuleType == StatisticRuleEnum.COMP_RULE_INTERVALS || item.StatisticRuleType == StatisticRuleEnum.Percentile || item.StatisticRuleType == StatisticRuleEnum.MagnetFieldIntensity)
                     {
                         intervalStatisticResults.Add(item);
                     }
-                    else if (item.StatisticRuleType == StatisticRuleEnum.Sequence)
+                    else if (item.StatisticRuleType == StatisticRuleEnum.COMP_RULE_SEQUENCE)
                     {
                         sequenceStatisticResults.Add(item);
                     }
-                    else if (item.StatisticRuleType == StatisticRuleEnum.Category)
+                    else if (item.StatisticRuleType == StatisticRuleEnum.COMP_RULE_CATEGORY)
                     {
                         categoryStatisticResults.Add(item);
                     }                  

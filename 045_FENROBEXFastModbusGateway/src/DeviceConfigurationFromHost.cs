@@ -49,7 +49,7 @@ namespace FENROBEX.FastModbusGateway
             SerialPortDataBits = 8;
             // Serial is the default connection type, so a TCP device must set this along with
             // IpWithPort.
-            ConnectionType = ModbusConnectionTypeEnum.Serial;
+            ConnectionType = ModbusConnectionTypeEnum.RTU;
         }
 
         public Guid ComponentID { get; set; }

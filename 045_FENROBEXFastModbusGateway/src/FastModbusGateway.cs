@@ -72,7 +72,7 @@ namespace FENROBEX.FastModbusGateway
         {
             return new OperationStatus()
             {
-                StatusCode = StatusCode.STATUS_DEVICE_SUCCESSFULLY, StatusDescription = ""
+                StatusCode = StatusCode.Success, StatusDescription = ""
             };
         }
 
@@ -115,7 +115,7 @@ namespace FENROBEX.FastModbusGateway
             }
             return new OperationStatus()
             {
-                StatusCode = StatusCode.STATUS_DEVICE_SUCCESSFULLY, StatusDescription = ""
+                StatusCode = StatusCode.Success, StatusDescription = ""
             };
         }
 
@@ -147,11 +147,11 @@ namespace FENROBEX.FastModbusGateway
             {
                 BuildMappingsForDevice();
                 _state = GatewayState.Running;
-                retStatus = new OperationStatus(string.Empty, StatusCode.STATUS_DEVICE_SUCCESSFULLY);
+                retStatus = new OperationStatus(string.Empty, StatusCode.Success);
             }
             catch (Exception e)
             {
-                retStatus = new OperationStatus(e.ToString(), StatusCode.STATUS_DEVICE_FAILURE);
+                retStatus = new OperationStatus(e.ToString(), StatusCode.Failure);
             }
             return retStatus;
         }
@@ -211,14 +211,14 @@ namespace FENROBEX.FastModbusGateway
                 {
                     var resp = HandleRequestResponse(fenrobexRequestBase, connection, ConnectionID);
                     response = PQZBinaryWriter.WriteMessage(resp, null);
-                    return new OperationStatus("", StatusCode.STATUS_DEVICE_SUCCESSFULLY);
+                    return new OperationStatus("", StatusCode.Success);
                 }
-                return new OperationStatus("fail to get connection", StatusCode.STATUS_DEVICE_FAILURE);
+                return new OperationStatus("fail to get connection", StatusCode.Failure);
 
             }
             catch (Exception e)
             {
-                return new OperationStatus(e.ToString(), StatusCode.STATUS_DEVICE_FAILURE);
+                return new OperationStatus(e.ToString(), StatusCode.Failure);
             }
         }
 
@@ -235,14 +235,14 @@ namespace FENROBEX.FastModbusGateway
                     // component by connection ID use the default Guid.
                     var resp = HandleRequestResponse(fenrobexRequestBase, connection);
                     response = PQZxmlWriter.WriteMessage(resp, false, null, false);
-                    return new OperationStatus("", StatusCode.STATUS_DEVICE_SUCCESSFULLY);
+                    return new OperationStatus("", StatusCode.Success);
                 }
-                return new OperationStatus("fail to get connection", StatusCode.STATUS_DEVICE_FAILURE);
+                return new OperationStatus("fail to get connection", StatusCode.Failure);
                 
             }
             catch (Exception e)
             {
-                return new OperationStatus(e.ToString(), StatusCode.STATUS_DEVICE_FAILURE);
+                return new OperationStatus(e.ToString(), StatusCode.Failure);
             }
         }
 
@@ -252,7 +252,7 @@ namespace FENROBEX.FastModbusGateway
             // thread, and this method returns success as soon as the task is queued.
             if (_state == GatewayState.Suspended || _state == GatewayState.Closed)
             {
-                return new OperationStatus("Gateway is closed or suspended", StatusCode.STATUS_DEVICE_FAILURE);
+                return new OperationStatus("Gateway is closed or suspended", StatusCode.Failure);
             }
 
             if (_connectionIDToIPMap.TryGetValue(connectionID, out var ip))
@@ -266,12 +266,12 @@ namespace FENROBEX.FastModbusGateway
                 }
                 else
                 {
-                    return new OperationStatus("Connection doesn't exist", StatusCode.STATUS_DEVICE_FAILURE);
+                    return new OperationStatus("Connection doesn't exist", StatusCode.Failure);
                 }
             }
             else
             {
-                return new OperationStatus("IP doesn't exist", StatusCode.STATUS_DEVICE_FAILURE);
+                return new OperationStatus("IP doesn't exist", StatusCode.Failure);
             }
 
             return OperationStatus.SuccessfullStatus;
@@ -282,7 +282,7 @@ namespace FENROBEX.FastModbusGateway
         {
             if (_state == GatewayState.Suspended || _state == GatewayState.Closed)
             {
-                return new OperationStatus("Gateway is closed or suspended", StatusCode.STATUS_DEVICE_FAILURE);
+                return new OperationStatus("Gateway is closed or suspended", StatusCode.Failure);
             }
 
             if (_connectionIDToIPMap.TryGetValue(ConnectionID, out var ip))
@@ -296,12 +296,12 @@ namespace FENROBEX.FastModbusGateway
                 }
                 else
                 {
-                    return new OperationStatus("Connection doesn't exist", StatusCode.STATUS_DEVICE_FAILURE);
+                    return new OperationStatus("Connection doesn't exist", StatusCode.Failure);
                 }
             }
             else
             {
-                return new OperationStatus("IP doesn't exist", StatusCode.STATUS_DEVICE_FAILURE);
+                return new OperationStatus("IP doesn't exist", StatusCode.Failure);
             }
             return OperationStatus.SuccessfullStatus;
         }
@@ -333,14 +333,14 @@ namespace FENROBEX.FastModbusGateway
             {
                 var fenrobexRequestBase = PQZBinaryReader.ReadMessage(request, null, false) as FENROBEXRequest;
                 ret = PQZBinaryWriter.WriteMessage(HandleRequestResponse(fenrobexRequestBase, connection, connectionID), null);
-                OperationStatus status = new OperationStatus("", StatusCode.STATUS_DEVICE_SUCCESSFULLY);
+                OperationStatus status = new OperationStatus("", StatusCode.Success);
                 // The reply is delivered through the callback stored on the shared connection,
                 // which belongs to the first component that opened that IP.
                 connection.BinaryCallback(connectionID, requestID, ret, status, null);
             }
             catch (Exception e)
             {
-                OperationStatus status = new OperationStatus(e.Message, StatusCode.STATUS_DEVICE_FAILURE);
+                OperationStatus status = new OperationStatus(e.Message, StatusCode.Failure);
                 if (connection != null && connection.BinaryCallback != null)
                 {
                     // On failure the host still receives a binary reply, carrying an ErrorRecord
@@ -368,12 +368,12 @@ namespace FENROBEX.FastModbusGateway
             {
                 var fenrobexRequestBase = PQZxmlReader.ReadMessage(request, null, false) as FENROBEXRequest;
                 ret = PQZxmlWriter.WriteMessage(HandleRequestResponse(fenrobexRequestBase, connection), false, null, false);
-                OperationStatus status = new OperationStatus("", StatusCode.STATUS_DEVICE_SUCCESSFULLY);
+                OperationStatus status = new OperationStatus("", StatusCode.Success);
                 connection.XmlCallback(connectionID, requestID, ret, status, null);
             }
             catch (Exception e)
             {
-                OperationStatus status = new OperationStatus(e.Message, StatusCode.STATUS_DEVICE_FAILURE);
+                OperationStatus status = new OperationStatus(e.Message, StatusCode.Failure);
                 // When parsing or handling fails, ret is still null when it is passed to the
                 // callback.
                 if (connection != null && connection.BinaryCallback != null)
@@ -394,7 +394,7 @@ namespace FENROBEX.FastModbusGateway
             {
                 switch (rec.RecordType)
                 {
-                    case RecordType.GET_INSTANT_DATA:
+                    case RecordType.GetInstantData:
                         {
                             try
                             {
@@ -405,7 +405,7 @@ namespace FENROBEX.FastModbusGateway
                                 MeasurementParameterAndValueContainer container = new MeasurementParameterAndValueContainer();
                                 foreach (KeyValuePair<MeasurementParameterBase, BaseValue> item in recValues)
                                 {
-                                    container.Add(item.Key, item.Value, Data.Common.PQZStatus.SUCCESS);
+                                    container.Add(item.Key, item.Value, Data.Common.PQZStatus.OK);
                                 }
                                 InstantDataRecord instantData = new InstantDataRecord(getInstantDataRec.ObjectID, container);
                                 response.AddRecord(instantData);
@@ -430,7 +430,7 @@ namespace FENROBEX.FastModbusGateway
                             break;
                         }
 
-                    case RecordType.GET_INSTANT_CONFIGURATION:
+                    case RecordType.GetInstantConfiguration:
                         {
                             try
                             {
@@ -451,7 +451,7 @@ namespace FENROBEX.FastModbusGateway
                             break;
                         }
 
-                    case RecordType.OPERATION_REQUEST:
+                    case RecordType.OperationRequest:
                         {
                             OperationRequestRecord operationRequstRecord = rec as OperationRequestRecord;
                             switch (operationRequstRecord.OperationType)
@@ -466,39 +466,39 @@ namespace FENROBEX.FastModbusGateway
                                             _modbusMappingConfig.Details.Values.First());
                                         // These are fixed defaults offered to the host. They are
                                         // not read from any device.
-                                        container.AddParamWithValue(StandardConfigurationEnum.PORT, 5001u);
-                                        container.Add(new CustomConfiguration(CustomConfigurationEnum.NUM_BITS_FC_4, FENROBEXType.Int32), new FENROBEXValue<int>(16, FENROBEXType.Int32));
-                                        container.AddParamWithValue(StandardConfigurationEnum.SLAVE_ID, 159);
-                                        container.Add(new CustomConfiguration(CustomConfigurationEnum.NUM_BITS_FC_3, FENROBEXType.Int32), new FENROBEXValue<int>(16, FENROBEXType.Int32));
-                                        container.Add(new CustomConfiguration(CustomConfigurationEnum.HIGH_BYTE_FIRST, FENROBEXType.Boolean), new FENROBEXValue<bool>(false, FENROBEXType.Boolean));
-                                        container.Add(new CustomConfiguration(CustomConfigurationEnum.HIGH_WORD_FIRST, FENROBEXType.Boolean), new FENROBEXValue<bool>(true, FENROBEXType.Boolean));
+                                        container.AddParamWithValue(StandardConfigurationEnum.Port, 5001u);
+                                        container.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_NUM_BIT_FC4, FENROBEXType.INT4), new FENROBEXValue<int>(16, FENROBEXType.INT4));
+                                        container.AddParamWithValue(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID, 159);
+                                        container.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_NUM_BIT_FC3, FENROBEXType.INT4), new FENROBEXValue<int>(16, FENROBEXType.INT4));
+                                        container.Add(new CustomConfiguration(CustomConfigurationEnum.BIG_ENDIAN, FENROBEXType.BOOL), new FENROBEXValue<bool>(false, FENROBEXType.BOOL));
+                                        container.Add(new CustomConfiguration(CustomConfigurationEnum.IS_HIGH_WORD_FIRST, FENROBEXType.BOOL), new FENROBEXValue<bool>(true, FENROBEXType.BOOL));
                                         OperationResponseRecord getSettingsResponseRecord = new OperationResponseRecord(operationRequstRecord.ObjectID, operationRequstRecord.OperationType, container);
                                         response.AddRecord(getSettingsResponseRecord);
                                         break;
                                     }
-                                case OperationType.GET_CONNECTION_SETTINGS:
+                                case OperationType.GetGatewayParameters:
                                     {
                                         ConfigurationParameterAndValueContainer container =
                                             new ConfigurationParameterAndValueContainer();
-                                        container.AddParamWithValue(StandardConfigurationEnum.IP_ADDRESS_WITH_PORT, "");
-                                        container.AddParamWithValue(StandardConfigurationEnum.PORT, 5001u);
-                                        container.AddParamWithValue(StandardConfigurationEnum.SLAVE_ID, 159);
+                                        container.AddParamWithValue(StandardConfigurationEnum.IP, "");
+                                        container.AddParamWithValue(StandardConfigurationEnum.Port, 5001u);
+                                        container.AddParamWithValue(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID, 159);
                                         container.Add(_modbusMappingConfig,
                                             _modbusMappingConfig.Details.Values.First());
-                                        container.Add(new CustomConfiguration(CustomConfigurationEnum.NUM_BITS_FC_4, FENROBEXType.Int32), new FENROBEXValue<int>(16, FENROBEXType.Int32));
-                                        container.Add(new CustomConfiguration(CustomConfigurationEnum.NUM_BITS_FC_3, FENROBEXType.Int32), new FENROBEXValue<int>(16, FENROBEXType.Int32));
-                                        container.Add(new CustomConfiguration(CustomConfigurationEnum.HIGH_BYTE_FIRST, FENROBEXType.Boolean), new FENROBEXValue<bool>(false, FENROBEXType.Boolean));
+                                        container.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_NUM_BIT_FC4, FENROBEXType.INT4), new FENROBEXValue<int>(16, FENROBEXType.INT4));
+                                        container.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_NUM_BIT_FC3, FENROBEXType.INT4), new FENROBEXValue<int>(16, FENROBEXType.INT4));
+                                        container.Add(new CustomConfiguration(CustomConfigurationEnum.BIG_ENDIAN, FENROBEXType.BOOL), new FENROBEXValue<bool>(false, FENROBEXType.BOOL));
                                         // Here HIGH_WORD_FIRST defaults to false, while
                                         // GET_DEVICE_SETTINGS reports true.
-                                        container.Add(new CustomConfiguration(CustomConfigurationEnum.HIGH_WORD_FIRST, FENROBEXType.Boolean), new FENROBEXValue<bool>(false, FENROBEXType.Boolean));
-                                        container.AddParamWithValue(StandardConfigurationEnum.NEED_TO_CONVERT_ANGLE_PARAM_TO_DEGREES, true);
+                                        container.Add(new CustomConfiguration(CustomConfigurationEnum.IS_HIGH_WORD_FIRST, FENROBEXType.BOOL), new FENROBEXValue<bool>(false, FENROBEXType.BOOL));
+                                        container.AddParamWithValue(StandardConfigurationEnum.STD_IS_DEVICE_ANGLE_UNITS_DEGREES, true);
                                         container.AddParamWithValue(StandardConfigurationEnum.USE_HOST_TIMESTAMP, false);
-                                        container.AddParamWithValue(StandardConfigurationEnum.MAX_REGISTERS_IN_REQUEST, 100);
+                                        container.AddParamWithValue(StandardConfigurationEnum.STD_MAX_NUM_REGISTERS_UNION_IN_REQUEST, 100);
                                         container.AddParamWithValue(StandardConfigurationEnum.USE_ARRIVAL_TIMESTAMP, false);
-                                        container.AddParamWithValue(StandardConfigurationEnum.TIME_ZONE, "");
+                                        container.AddParamWithValue(StandardConfigurationEnum.TimeZoneId, "");
                                         container.AddParamWithValue(StandardConfigurationEnum.TIME_FORMAT, "");
-                                        container.AddParamWithValue(StandardConfigurationEnum.NEED_TOTAL_MULTIPLICATION_FACTORS, false);
-                                        container.AddParamWithValue(StandardConfigurationEnum.MODBUS_CHANGE_PF_RANGE_TO_2_MINUS_2, false);
+                                        container.AddParamWithValue(StandardConfigurationEnum.STD_IS_NEED_MULT_FACTOR_FOR_ENERGY, false);
+                                        container.AddParamWithValue(StandardConfigurationEnum.STD_IS_DEVICE_PF_VALUES_RANGE_2_MINOS_2, false);
 
                                         OperationResponseRecord getSettingsResponseRecord = new OperationResponseRecord(operationRequstRecord.ObjectID, operationRequstRecord.OperationType, container);
                                         response.AddRecord(getSettingsResponseRecord);
@@ -522,7 +522,7 @@ namespace FENROBEX.FastModbusGateway
                                                 // When the requested-parameter list is missing, an
                                                 // ErrorRecord with an empty ID is returned instead
                                                 // of a result.
-                                                response.AddRecord(new ErrorRecord(Guid.Empty));
+                                                response.AddRecord(new ErrorRecord(Guid.Empty, Data.Common.PQZStatus.ERR_FAILED_TO_EXECUTE_REQUECT));
                                                 break;
                                             }
 
@@ -544,7 +544,7 @@ namespace FENROBEX.FastModbusGateway
                                                 // connection, and from the search for the next
                                                 // requested measurement.
                                                 HashSet<CalculationBase> temporarCalcBases = conn.OptionalCalcBase;
-                                                var measurementParamBase = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(requestedMeasurement, FENROBEXType.Float);
+                                                var measurementParamBase = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(requestedMeasurement, FENROBEXType.REAL4);
                                                 bool isMappingContainThisParameter = false;
                                                 CalculationBase requestedCalcBase = CalculationBase.Calculation8;
                                                 SyncInterval requestedSyncInterval = measurementParamBase.SyncInterval;
@@ -562,7 +562,7 @@ namespace FENROBEX.FastModbusGateway
                                                         // A matched parameter is always rewritten as an INST
                                                         // quantity, with the sync interval that corresponds
                                                         // to the chosen calc base.
-                                                        measurementParamBase.Quantity = QuantityEnum.INST;
+                                                        measurementParamBase.Quantity = QuantityEnum.Inst;
                                                         measurementParamBase.SyncInterval = GetEqualSyncAndCalcBase.GetSync(requestedCalcBase);
                                                         isMappingContainThisParameter = conn.GetModbusParameterFromMapping(ref map, measurementParamBase);
                                                         if (isMappingContainThisParameter)
@@ -603,7 +603,7 @@ namespace FENROBEX.FastModbusGateway
                                                     {
                                                         foreach (string paramFromDevice in ((FENROBEXValue<ListValuesContainer<string>>)configParam.ConfigurationValue).Value.ToList())
                                                         {
-                                                            var measurementParamBase = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(paramFromDevice, FENROBEXType.Float);
+                                                            var measurementParamBase = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(paramFromDevice, FENROBEXType.REAL4);
                                                             requestedParameters.Add(measurementParamBase);
                                                         }
                                                     }
@@ -621,7 +621,7 @@ namespace FENROBEX.FastModbusGateway
                                             // component lookup and before the fetch starts. It
                                             // does not reflect whether InitRealTimeProcess
                                             // succeeds.
-                                            OperationResponseRecord getSettingsResponseRecord = new OperationResponseRecord(Guid.Empty, OperationType.FETCHING_STATUS);
+                                            OperationResponseRecord getSettingsResponseRecord = new OperationResponseRecord(Guid.Empty, OperationType.FetchingDataStatus);
                                             response.AddRecord(getSettingsResponseRecord);
 
                                             // The lookup condition is negated. The component is
@@ -649,26 +649,26 @@ namespace FENROBEX.FastModbusGateway
                                         }
                                         break;
                                     }
-                                case OperationType.PING:
+                                case OperationType.Ping:
                                     {
-                                        RecordBase resp = null;
+                                        FENROBEXRecordBase resp = null;
                                         // Ping opens a separate, temporary ModbusTCP to the
                                         // address in the request. It does not touch the shared
                                         // connections.
                                         ModbusTCP con = new ModbusTCP()
                                         {
                                             IP = operationRequstRecord.OperationConfiguration.
-                                                GetConfigurationValue<string>(StandardConfigurationEnum.IP_ADDRESS_WITH_PORT),
+                                                GetConfigurationValue<string>(StandardConfigurationEnum.IP),
                                             SlaveId = operationRequstRecord.OperationConfiguration.
-                                                GetConfigurationValue<int>(StandardConfigurationEnum.SLAVE_ID),
+                                                GetConfigurationValue<int>(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID),
                                             Port = (int)operationRequstRecord.OperationConfiguration.
-                                                GetConfigurationValue<uint>(StandardConfigurationEnum.PORT)
+                                                GetConfigurationValue<uint>(StandardConfigurationEnum.Port)
                                         };
                                         if (con.ValidateConnection())
                                         {
                                             resp =
                                                 new OperationResponseRecord(operationRequstRecord.ObjectID,
-                                                    OperationType.PING, Data.Common.PQZStatus.SUCCESS, null);
+                                                    OperationType.Ping, Data.Common.PQZStatus.OK, null);
                                         }
                                         else
                                         {
@@ -680,7 +680,7 @@ namespace FENROBEX.FastModbusGateway
                                 case OperationType.GET_AVAILABLE_MAP_NAMES:
                                     {
                                         var confContainer = new ConfigurationParameterAndValueContainer();
-                                        CustomConfiguration conf = new CustomConfiguration(CustomConfigurationEnum.MODBUS_CONVERSION_MAP_CODE, FENROBEXType.List);
+                                        CustomConfiguration conf = new CustomConfiguration(CustomConfigurationEnum.MODBUS_GATEWAY_MAPPING_CODES, FENROBEXType.List);
                                         string concatNames = string.Empty;
                                         foreach (KeyValuePair<string, ModbusMapping> valuePair in _deviceMappings)
                                         {
@@ -692,11 +692,11 @@ namespace FENROBEX.FastModbusGateway
                                             concatNames = concatNames.Remove(concatNames.Length - 1, 1);
                                         ConfigurationParameterAndValue confKeyval = new ConfigurationParameterAndValue(conf, new
                                             FENROBEXValue<string>(concatNames, FENROBEXType.List),
-                                            Data.Common.PQZStatus.SUCCESS);
+                                            Data.Common.PQZStatus.OK);
                                         confContainer.Add(confKeyval);
                                         var resp =
                                         new OperationResponseRecord(operationRequstRecord.ObjectID,
-                                            OperationType.GET_AVAILABLE_MAP_NAMES, Data.Common.PQZStatus.SUCCESS,
+                                            OperationType.GET_AVAILABLE_MAP_NAMES, Data.Common.PQZStatus.OK,
                                             confContainer);
                                         response.AddRecord(resp);
                                         break;
@@ -783,7 +783,7 @@ namespace FENROBEX.FastModbusGateway
         {
             connectionID = Guid.Empty;
             if (!GetDeviceConfigurationFromHost(componentID, out var deviceConfigObj))
-                return new OperationStatus("Failed to parse configuration", StatusCode.STATUS_DEVICE_FAILURE);
+                return new OperationStatus("Failed to parse configuration", StatusCode.Failure);
             string ip = string.Empty;
             if (deviceConfigObj.ConnectionType == ModbusConnectionTypeEnum.TCP)
             {
@@ -870,7 +870,7 @@ namespace FENROBEX.FastModbusGateway
             // CloseConnection and the RequestDevice methods resolve the connection through this
             // map, so an ID that is never added here cannot reach a connection.
             _connectionIDToIPMap.TryAdd(connectionID, ip);
-            return new OperationStatus("", StatusCode.STATUS_DEVICE_SUCCESSFULLY);
+            return new OperationStatus("", StatusCode.Success);
         }
 
         /// <summary>
@@ -893,13 +893,13 @@ namespace FENROBEX.FastModbusGateway
                 response = PQZxmlReader.ReadMessage(_HostXmlRequestDelegete(xml), null) as FENROBEXResponse;
                 foreach (var record in response.GetRecords())
                 {
-                    if (record.RecordType == RecordType.INSTANT_CONFIGURATION)
+                    if (record.RecordType == RecordType.InstantConfiguration)
                     {
                         // The fields are read from record 0, not from the record found by the
                         // loop. This gives the same record only when the configuration record
                         // comes first in the response.
                         instantConfigurationRecord = response.GetRecord(0) as InstantConfigurationRecord;
-                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.IP_ADDRESS_WITH_PORT, out string temp))
+                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.IP, out string temp))
                         {
                             configObject.IpWithPort = "";
                         }
@@ -908,7 +908,7 @@ namespace FENROBEX.FastModbusGateway
                             configObject.IpWithPort = temp;
                         }
 
-                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.PORT, out uint temp2))
+                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.Port, out uint temp2))
                         {
                             configObject.Port = 0;
                         }
@@ -917,7 +917,7 @@ namespace FENROBEX.FastModbusGateway
                             configObject.Port = (int)temp2;
                         }
 
-                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.SLAVE_ID, out int temp3))
+                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID, out int temp3))
                         {
                             configObject.SlaveID = 0;
                         }
@@ -926,7 +926,7 @@ namespace FENROBEX.FastModbusGateway
                             configObject.SlaveID = temp3;
                         }
 
-                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.MODBUS_CONVERSION_MAP_CODE, FENROBEXType.List), out string temp4))
+                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.MODBUS_GATEWAY_MAPPING_CODES, FENROBEXType.List), out string temp4))
                         {
                             configObject.ModbusMapName = "";
                         }
@@ -934,7 +934,7 @@ namespace FENROBEX.FastModbusGateway
                         {
                             configObject.ModbusMapName = temp4;
                         }
-                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.NUM_BITS_FC_4, FENROBEXType.Int32), out int temp5))
+                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.MODBUS_NUM_BIT_FC4, FENROBEXType.INT4), out int temp5))
                         {
                             configObject.NumBitsFC4 = 16;
                         }
@@ -943,7 +943,7 @@ namespace FENROBEX.FastModbusGateway
                             configObject.NumBitsFC4 = temp5;
                         }
 
-                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.NUM_BITS_FC_3, FENROBEXType.Int32), out int temp6))
+                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.MODBUS_NUM_BIT_FC3, FENROBEXType.INT4), out int temp6))
                         {
                             configObject.NumBitsFC3 = 32;
                         }
@@ -952,7 +952,7 @@ namespace FENROBEX.FastModbusGateway
                             configObject.NumBitsFC3 = temp6;
                         }
 
-                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.HIGH_BYTE_FIRST, FENROBEXType.Boolean), out bool temp7))
+                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.BIG_ENDIAN, FENROBEXType.BOOL), out bool temp7))
                         {
                             configObject.IsHighByteFirst = true;
                         }
@@ -961,7 +961,7 @@ namespace FENROBEX.FastModbusGateway
                             configObject.IsHighByteFirst = temp7;
                         }
 
-                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.HIGH_WORD_FIRST, FENROBEXType.Boolean), out bool temp8))
+                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.IS_HIGH_WORD_FIRST, FENROBEXType.BOOL), out bool temp8))
                         {
                             configObject.IsHighWordFirst = true;
                         }
@@ -970,7 +970,7 @@ namespace FENROBEX.FastModbusGateway
                             configObject.IsHighWordFirst = temp8;
                         }
 
-                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.PHASOR_ANGLES_ARE_DIFFERENTIAL, FENROBEXType.Boolean), out bool temp9))
+                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.MODBUS_IS_PHASES_ARE_DIFFRENTIOAL, FENROBEXType.BOOL), out bool temp9))
                         {
                             configObject.IsPhasorPhasesAreDiffrentioal = false;
                         }
@@ -978,7 +978,7 @@ namespace FENROBEX.FastModbusGateway
                         {
                             configObject.IsPhasorPhasesAreDiffrentioal = temp9;
                         }
-                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.NEED_TO_CONVERT_ANGLE_PARAM_TO_DEGREES, out bool temp10))
+                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_IS_DEVICE_ANGLE_UNITS_DEGREES, out bool temp10))
                         {
                             configObject.IsDegreesForAngleParam = false;
                         }
@@ -987,7 +987,7 @@ namespace FENROBEX.FastModbusGateway
                             configObject.IsDegreesForAngleParam = temp10;
                         }
 
-                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.TIME_ZONE, out string timeZone))
+                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.TimeZoneId, out string timeZone))
                         {
                             configObject.TimeZoneID = "";
                         }
@@ -996,7 +996,7 @@ namespace FENROBEX.FastModbusGateway
                             configObject.TimeZoneID = timeZone;
                         }
 
-                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.MAX_REGISTERS_IN_REQUEST, out int temp11))
+                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_MAX_NUM_REGISTERS_UNION_IN_REQUEST, out int temp11))
                         {
                             configObject.MaxRegistersInRequest = 0;
                         }
@@ -1005,7 +1005,7 @@ namespace FENROBEX.FastModbusGateway
                             configObject.MaxRegistersInRequest = temp11;
                         }
 
-                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.NEED_TOTAL_MULTIPLICATION_FACTORS, out bool temp12))
+                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_IS_NEED_MULT_FACTOR_FOR_ENERGY, out bool temp12))
                         {
                             configObject.IsNeedMultFactorForEnergy = false;
                         }
@@ -1032,14 +1032,14 @@ namespace FENROBEX.FastModbusGateway
                             configObject.IsFetchParametersFromGatewayBuffer = temp15;
                         }
 
-                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.TIME_PARSE_TYPE, out string timeParseType))
+                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_MODBUS_GATEWAY_TIME_PARSE, out string timeParseType))
                         {
                             timeParseType = "";
                         }
 
                         if (!Enum.TryParse(timeParseType, out TimeParseTypeEnum type))
                         {
-                            configObject.TimeParseType = TimeParseTypeEnum.NONE;
+                            configObject.TimeParseType = TimeParseTypeEnum.None;
                         }
                         else
                         {
@@ -1049,16 +1049,16 @@ namespace FENROBEX.FastModbusGateway
                         // GetConfigurationValue without a Try fallback. How a missing value
                         // behaves depends on that method.
                         configObject.IsNeedToChangePFRangeTo2minus2 = instantConfigurationRecord
-                            .Configuration.GetConfigurationValue<bool>(StandardConfigurationEnum.MODBUS_CHANGE_PF_RANGE_TO_2_MINUS_2);
+                            .Configuration.GetConfigurationValue<bool>(StandardConfigurationEnum.STD_IS_DEVICE_PF_VALUES_RANGE_2_MINOS_2);
 
                         // When no connection type is sent, ConnectionType keeps the default set by
                         // the DeviceConfigurationFromHost constructor.
-                        if (instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.MODBUS_CONNECTION_TYPE, out int modbusConnType))
+                        if (instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_MODBUS_CONNECTION_TYPE, out int modbusConnType))
                         {
                             configObject.ConnectionType = (ModbusConnectionTypeEnum)modbusConnType;
                         }
 
-                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.BAUD_RATE, out int temp17))
+                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_GATEWAY_SERIAL_PORT_BOUDRATE, out int temp17))
                         {
                             configObject.SerialPortBaudrate = 19200;
                         }
@@ -1068,9 +1068,9 @@ namespace FENROBEX.FastModbusGateway
                         }
 
                         configObject.SerialPortName = instantConfigurationRecord
-                            .Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.SERIAL_PORT);
+                            .Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_GATEWAY_SERIAL_PORT);
 
-                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.SERIAL_PORT_NUM_OF_DATA_BITS, out byte temp18))
+                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_SERIAL_DATA_BITS, out byte temp18))
                         {
                             configObject.SerialPortDataBits = 8;
                         }
@@ -1079,7 +1079,7 @@ namespace FENROBEX.FastModbusGateway
                             configObject.SerialPortDataBits = temp18;
                         }
 
-                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.SERIAL_PORT_PARITY, out Parity temp19))
+                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_SERIAL_PARITY, out Parity temp19))
                         {
                             configObject.SerialPortParity = Parity.Even;
                         }
@@ -1088,7 +1088,7 @@ namespace FENROBEX.FastModbusGateway
                             configObject.SerialPortParity = temp19;
                         }
 
-                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.SERIAL_PORT_STOP_BITS, out StopBits temp20))
+                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_SERIAL_STOP_BITS, out StopBits temp20))
                         {
                             configObject.SerialPortStopBits = StopBits.One;
                         }
@@ -1130,31 +1130,31 @@ namespace FENROBEX.FastModbusGateway
         private static string BuildDeviceConfigurationRequest(Guid componentID)
         {
             GetInstantConfigurationRecord net = new GetInstantConfigurationRecord(componentID);
-            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.IP_ADDRESS_WITH_PORT, FENROBEXType.List));
-            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.PORT, FENROBEXType.UInt32));
-            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.SLAVE_ID, FENROBEXType.Int32));
+            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.IP, FENROBEXType.List));
+            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.Port, FENROBEXType.UINT4));
+            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID, FENROBEXType.INT4));
             // This uses the same custom code string as _modbusMappingConfig. The reply is read
             // back through MODBUS_CONVERSION_MAP_CODE.
             net.RequestedParameters.Add(new CustomConfiguration("MODBUS_GATEWAY_MAPPING_CODES", FENROBEXType.List));
-            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.NEED_TO_CONVERT_ANGLE_PARAM_TO_DEGREES, FENROBEXType.Boolean));
-            net.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.NUM_BITS_FC_4, FENROBEXType.Int32));
-            net.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.NUM_BITS_FC_3, FENROBEXType.Int32));
-            net.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.PHASOR_ANGLES_ARE_DIFFERENTIAL, FENROBEXType.Boolean));
-            net.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.HIGH_BYTE_FIRST, FENROBEXType.Boolean));
-            net.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.HIGH_WORD_FIRST, FENROBEXType.Boolean));
-            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.USE_HOST_TIMESTAMP, FENROBEXType.Boolean));
-            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.TIME_BETWEEN_FETCH_DATA_IN_MS, FENROBEXType.Double));
-            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.MAX_REGISTERS_IN_REQUEST, FENROBEXType.Int32));
-            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.TIME_ZONE, FENROBEXType.List));
-            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.NEED_TOTAL_MULTIPLICATION_FACTORS, FENROBEXType.Boolean));
-            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.TIME_PARSE_TYPE, FENROBEXType.List));
-            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.MODBUS_CHANGE_PF_RANGE_TO_2_MINUS_2, FENROBEXType.Boolean));
-            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.MODBUS_CONNECTION_TYPE, FENROBEXType.UInt8));
-            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.SERIAL_PORT, FENROBEXType.List));
-            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.SERIAL_PORT_STOP_BITS, FENROBEXType.UInt8));
-            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.SERIAL_PORT_NUM_OF_DATA_BITS, FENROBEXType.UInt8));
-            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.SERIAL_PORT_PARITY, FENROBEXType.UInt8));
-            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.MODBUS_GET_DATA_FROM_FENROBEX, FENROBEXType.Boolean));
+            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_IS_DEVICE_ANGLE_UNITS_DEGREES, FENROBEXType.BOOL));
+            net.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_NUM_BIT_FC4, FENROBEXType.INT4));
+            net.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_NUM_BIT_FC3, FENROBEXType.INT4));
+            net.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_IS_PHASES_ARE_DIFFRENTIOAL, FENROBEXType.BOOL));
+            net.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.BIG_ENDIAN, FENROBEXType.BOOL));
+            net.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.IS_HIGH_WORD_FIRST, FENROBEXType.BOOL));
+            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.USE_HOST_TIMESTAMP, FENROBEXType.BOOL));
+            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.TIME_BETWEEN_FETCH_DATA_IN_MS, FENROBEXType.REAL8));
+            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_MAX_NUM_REGISTERS_UNION_IN_REQUEST, FENROBEXType.INT4));
+            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.TimeZoneId, FENROBEXType.List));
+            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_IS_NEED_MULT_FACTOR_FOR_ENERGY, FENROBEXType.BOOL));
+            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_MODBUS_GATEWAY_TIME_PARSE, FENROBEXType.List));
+            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_IS_DEVICE_PF_VALUES_RANGE_2_MINOS_2, FENROBEXType.BOOL));
+            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_MODBUS_CONNECTION_TYPE, FENROBEXType.UINT1));
+            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_GATEWAY_SERIAL_PORT, FENROBEXType.List));
+            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_SERIAL_STOP_BITS, FENROBEXType.UINT1));
+            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_SERIAL_DATA_BITS, FENROBEXType.UINT1));
+            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_SERIAL_PARITY, FENROBEXType.UINT1));
+            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.MODBUS_GET_DATA_FROM_FENROBEX, FENROBEXType.BOOL));
 
             FENROBEXRequest pqReq = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
             pqReq.AddRecord(net);
@@ -1185,7 +1185,7 @@ namespace FENROBEX.FastModbusGateway
             var operation = rec as OperationResponseRecord;
             // A non-success status returns the empty list, so the component runs with no
             // parameters instead of failing.
-            if (operation.Status != Data.Common.PQZStatus.SUCCESS)
+            if (operation.Status != Data.Common.PQZStatus.OK)
             {
                 LogWrapper.Error($"Parameter record status is not OK, the status is: {operation.Status} sessionID is: {rec.SessionID} encountered in: Modbus {nameof(GetParameters)}");
                 return result;

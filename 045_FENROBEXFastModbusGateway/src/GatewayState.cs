@@ -3,7 +3,6 @@ using System.Timers;
 using System.AddIn;
 
 using FENROBEX.Data;
-using FENROBEX.Data.Models;
 using FENROBEX.Logging;
 using FENROBEX.Modbus;
 using FENROBEX.Modbus.Models;

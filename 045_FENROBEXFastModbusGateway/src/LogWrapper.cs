@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Reflection;
-using FENROBEX.Data.Common.RetrieveConfig;
 using FENROBEX.Logging;
 using System.Xml;
 

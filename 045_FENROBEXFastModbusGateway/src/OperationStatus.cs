@@ -35,6 +35,6 @@ namespace FENROBEX.FastModbusGateway
         /// or alter one common object.
         /// </summary>
         public static IOperationStatus SuccessfullStatus =>
-            new OperationStatus("", StatusCode.Successful);
+            new OperationStatus("", StatusCode.Success);
     }
 }

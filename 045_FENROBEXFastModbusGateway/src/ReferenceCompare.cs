@@ -1,4 +1,3 @@
-using FENROBEX.Data.Models;
 using FENROBEX.Modbus.Models;
 using System.Collections.Generic;
 

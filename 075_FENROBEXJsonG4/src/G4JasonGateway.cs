@@ -1,7 +1,6 @@
 using System;
 using System.AddIn;
 using FENROBEX.AddOn.Views;
-using FENROBEX.AddOn.Views.Utils;
 using System.Diagnostics;
 
 using System.AddIn.Pipeline;
@@ -14,7 +13,6 @@ using FENROBEX.Data.Common;
 using System.IO;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.Values;
 using FENROBEX.Translator;
 using FENROBEX.PQZBinary;
 using FENROBEX.Data.RecordsContainer;
@@ -22,7 +20,6 @@ using FENROBEX.Data.Common.Mapping;
 using FENROBEX.PQZxml;
 using System.Reflection;
 using System.Linq;
-using FENROBEX.Data.RecordsContainer.Records.Mapping.Xml;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.Utils;
 using FENROBEX.Data.Common.Values;

@@ -12,10 +12,6 @@ using FENROBEX.Data.Measurements;
 using FENROBEX.G4.Json;
 using FENROBEX.G4.Json.Enums;
 using FENROBEX.Json.G4.Realtime;
-using FENROBEX.Translator.Backend;
-using PQZ.TimeFormat;
-using PQZ.XML;
-using PQZ.XML.Monitoring.Optimized;
 using System.Threading.Tasks;
 using System.Threading;
 

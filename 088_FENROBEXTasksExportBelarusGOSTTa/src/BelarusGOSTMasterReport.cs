@@ -1175,14 +1175,14 @@ namespace FENROBEX.Tasks.ExportBelarusGOSTTask
             // An empty ParamsSummaryList still produces both tables, built from empty lists.
             foreach (ComplianceBaseParamSummary currentParamSummery in complianceSummary.ParamsSummaryList)
             {
-                if (currentParamSummery.ComplianceParameterType == FENROBEX.PowerQuality.Enums.ComplianceParameterEnum.StatisticParameter)
+                if (currentParamSummery.ComplianceParameterType == FENROBEX.PowerQuality.Enums.ComplianceParameterEnum.Statistics)
                 {
                     // The "as" cast gives null if the object is not really of the statistic
                     // summary type; that null is added to the list unchecked.
                     ComplianceStatisticParamSummary statisticParamSummery = currentParamSummery as ComplianceStatisticParamSummary;
                     statisticParamSummaryList.Add(statisticParamSummery);
                 }
-                else if (currentParamSummery.ComplianceParameterType == FENROBEX.PowerQuality.Enums.ComplianceParameterEnum.EventParameter)
+                else if (currentParamSummery.ComplianceParameterType == FENROBEX.PowerQuality.Enums.ComplianceParameterEnum.Events)
                 {
                     ComplianceEventParamSummary evaluationParamSummery = currentParamSummery as ComplianceEventParamSummary;
                     eventParamSummaryList.Add(evaluationParamSummery);

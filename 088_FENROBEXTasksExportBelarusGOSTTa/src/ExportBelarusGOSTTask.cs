@@ -127,7 +127,7 @@ namespace FENROBEX.Tasks.ExportBelarusGOSTTask
                             }
                         }
                     }
-                    else if (paramSumm.ComplianceParameterType == ComplianceParameterEnum.Event) // Events parameters
+                    else if (paramSumm.ComplianceParameterType == ComplianceParameterEnum.Events) // Events parameters
                     {
                         // Event parameters are only collected at this point. Their pages are built
                         // after the loop by HandleEventsPrms, so all event tables come after all

@@ -565,6 +565,9 @@ namespace FENROBEX.AddOn.Views.Tasks
         ServerLicenseError,
         ComponentUnhandeledError,
         Cancelled,
+        TimeIntresetOverflow,
+        NoInnerNetworkData,
+        ComponentSpecFileNotMatchTopology,
     }
 
     /// <summary>
@@ -720,6 +723,12 @@ namespace FENROBEX.AddOn.Views
         /// Transation terminated due to Server SSL Certificate invalid
         /// </summary>
         CertificateError,
+        // Names the server and other parts use.
+        InvalidParameter,
+        timeOut,
+        cacheMiss,
+        InvalidLogin,
+        STATUS_FETCH_HOST_SESSION_ERROR,
     }
 
 

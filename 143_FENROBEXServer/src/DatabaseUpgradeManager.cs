@@ -1,3 +1,4 @@
+extern alias DBScripts;
 using System.Collections.Generic;
 using FENROBEX.Server.Common.Threading;
 using FENROBEX.SolsaVel;
@@ -7,6 +8,7 @@ using FENROBEX.Server.Common.SolsaVel;
 using System.Threading;
 using System;
 using FENROBEX.DBFramework;
+using DatabaseUtilities = DBScripts::FENROBEX.Server.DBScripts.DatabaseUtilities;
 
 namespace FENROBEX.Server
 {

@@ -1,3 +1,4 @@
+extern alias DBScripts;
 #region Using directives
 
 using System;
@@ -42,6 +43,7 @@ using FENROBEX.Server.DAL.DalComponents.Interfaces;
 
 using FENROBEX.Security;
 using FENROBEX.DBFramework;
+using DatabaseUtilities = DBScripts::FENROBEX.Server.DBScripts.DatabaseUtilities;
 using FENROBEX.SolsaVel;
 using FENROBEX.Logger;
 using FENROBEX.Site;

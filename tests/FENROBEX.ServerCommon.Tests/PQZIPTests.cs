@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using FENROBEX.Node.Common.Data;
 using FENROBEX.PQZIP;
 using FENROBEX.PQZIP.Records;
@@ -114,6 +115,66 @@ namespace FENROBEX.ServerCommon.Tests
             Assert.Equal(45f, readTemperature.DSP, 1);
             Assert.Equal(38.5f, readTemperature.PSU, 1);
             Assert.Equal(-5f, readTemperature.ExternalTemperature, 1);
+        }
+
+        [Fact]
+        public void APQZIPFileIsConvertedToFENROBEXDataRecordsWithItsValues()
+        {
+            var info = NewInfoRecord();
+            var data = new DataRecord(Start, Start + TimeSpan.FromSeconds(1).Ticks, info);
+            data.AddBinarySignal(BinaryParameter.Frequency, new BinaryFrequencySignal(new[] { 50.02, 49.97 }, new ushort[] { 20, 30 }));
+            info.DescriptorTypes = data.Parameters;
+            var pq = new PQEvent { Code = EventCode.G4K_PQ_VOLT_DIP, Severity = 3, Value = 182.5f, Deviation = 20f, Phases = 2,
+                                   StartTime = new DateTime(Start), EndTime = new DateTime(Start).AddSeconds(2) };
+            var energies = new FENROBEX.Node.Common.Data.FromStorage.EnergyRecord();
+            var energyDal = (FENROBEX.Node.Common.Data.FromStorage.IDALEnergyRecord)energies;
+            energyDal.SetTimeVector(new List<long> { Start }, new List<long> { Start + TimeSpan.FromMinutes(15).Ticks });
+            foreach (var value in new[] { Tuple.Create(EnergyType.kw_in, 12.5f), Tuple.Create(EnergyType.kw_out, 0.5f), Tuple.Create(EnergyType.kVA, 13f),
+                                          Tuple.Create(EnergyType.kVAr_in, 2f), Tuple.Create(EnergyType.kVAr_out, 1f) })
+                energyDal.SetEnergyValues(value.Item1, new List<float> { value.Item2 });
+
+            var stream = new MemoryStream();
+            var writer = new PQZIPStreamWriter(stream);
+            writer.Write(data);
+            writer.Write(new PQEventRecord(Events(pq), 0));
+            writer.Write(new EnergyEventRecord(energies, 0));
+            writer.Close();
+
+            var records = new List<FENROBEX.Data.RecordsContainer.Records.FENROBEXRecordBase>();
+            using (var reader = new PQZIPReader(new MemoryStream(stream.ToArray())))
+            {
+                FENROBEX.Data.RecordsContainer.Records.FENROBEXRecordBase record;
+                for (int i = 0; i < 20 && reader.GetNextRecord(out record).Status != FENROBEX.Data.FileProcess.RecordCode.EndOfStream; i++)
+                    records.Add(record);
+                Assert.False(reader.HasErrors);
+            }
+
+            var configuration = records.OfType<FENROBEX.Data.RecordsContainer.Records.BaseConfigurationRecord>().Single().TimeToConfigurationContainerDictionary.Values.Single();
+            string site, serial;
+            Assert.True(configuration.TryGetConfigurationValue(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_SITE_NAME, out site));
+            Assert.True(configuration.TryGetConfigurationValue(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.DEVICE_SERIAL_NUMBER, out serial));
+            Assert.Equal(new[] { "North substation", "00-11-22-33" }, new[] { site, serial });
+
+            var chunk = records.OfType<FENROBEX.Data.RecordsContainer.Records.BasePQZRecord>().Single().Chunks.Single();
+            Assert.Equal(new DateTime(Start), chunk.StartTime.DateTime);
+            Assert.Equal(50u, chunk.NumOfCycles);
+            FENROBEX.Data.Binary.Chunks.Data.Channels.ChannelDataBase channel;
+            Assert.True(chunk.ChannelBaseDataContainer.TryGetChannel(194, out channel, Guid.Empty));
+            var frequency = (FENROBEX.Data.Binary.Chunks.Data.Channels.SimpleAnalogue.ChannelSimpleAnalogue32FormatedData)channel.GetFormatedData();
+            Assert.Equal(new ushort[] { 20, 30 }, frequency.Cycles);
+            Assert.Equal(new[] { 50.02, 49.97 }, frequency.Amplitude.Select(a => Math.Round(a * frequency.MultFactor.Value / int.MaxValue, 4)));
+
+            var dip = Assert.IsType<FENROBEX.Data.Events.PQEvent>(records.OfType<FENROBEX.Data.RecordsContainer.Records.EventsRecord>().SelectMany(e => e.GetEventsContainer().GetAllEvents()).Single());
+            Assert.Equal(FENROBEX.Data.Events.Enums.EventClass.EVENT_CLASSIFICATION_DIP, dip.Class);
+            Assert.Equal(new DateTime(Start), dip.StartTime.DateTime);
+            Assert.Equal(TelroLor.PQZTimeSpan.FromSeconds(2).TicksTelroLor, dip.Duration.TicksTelroLor);
+            Assert.Equal(182.5f, dip.Value);
+            Assert.Equal(80f, dip.Deviation, 1);
+            Assert.Equal(new[] { 2 }, dip.Channels);
+
+            var energy = records.OfType<FENROBEX.Data.RecordsContainer.Records.BaseDataRecord>().Single();
+            Assert.Equal(new DateTime(Start).AddMinutes(15), energy.EndTime.DateTime);
+            Assert.Equal(new[] { 12.5f, 0.5f, 2f, 1f, 13f }, energy.MeasurementContainer.GetAllMeasurementsParameterAndValues().Select(m => m.GetBaseDataValue<float>().Single().Value));
         }
     }
 }

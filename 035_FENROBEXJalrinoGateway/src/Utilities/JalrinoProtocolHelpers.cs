@@ -488,7 +488,7 @@ namespace FENROBEX.Jalrino.Gateway.Utilities
                 index += 2;
                 index += 4;
 
-                events.Add(new PQEvent(startTime, endTime, endTime - startTime, evClass, 0, 0, 0, residual, 0, new List<int>() { phase }, new List<uint>() { 1 }, new List<uint>() { 1 }, new EventPhases(phase)));
+                events.Add(new PQEvent(startTime, endTime, endTime - startTime, evClass, 0, 0, 0, residual, 0, new List<int>() { phase }, new List<uint>() { 1 }, new List<uint>() { 1 }, new EventPhases(phase), string.Empty));
             }
 
             return events;
@@ -536,7 +536,7 @@ namespace FENROBEX.Jalrino.Gateway.Utilities
                 index += 4;
                 index += 1;
 
-                events.Add(new PQEvent(startTime, endTime, PQZTimeSpan.FromMilliseconds(duration), evClass, 0, 0, 0, residual, 0, new List<int>() { phase }, new List<uint>() { 1 }, new List<uint>() { 1 }, new EventPhases(phase)));
+                events.Add(new PQEvent(startTime, endTime, PQZTimeSpan.FromMilliseconds(duration), evClass, 0, 0, 0, residual, 0, new List<int>() { phase }, new List<uint>() { 1 }, new List<uint>() { 1 }, new EventPhases(phase), string.Empty));
             }
 
             return events;

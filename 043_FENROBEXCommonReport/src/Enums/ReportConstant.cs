@@ -23,7 +23,10 @@ namespace FENROBEX.CommonReport.Enums
         MaxLimit,
         MinVal,
         MinLimit,
-        ResultPercent
+        ResultPercent,
+        // Names the server and other parts use.
+        LowLimit,
+        HighLimit
     }
 
     /// <summary>

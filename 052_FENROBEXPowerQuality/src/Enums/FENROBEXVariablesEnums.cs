@@ -67,7 +67,8 @@ namespace FENROBEX.PowerQuality.Enums
         DetectionThreshold,
         Events,
         EventsWithConsecutives,
-        ThresholdTableMultipleChart
+        ThresholdTableMultipleChart,
+        LineChart
     }
 
     /// <summary>
@@ -188,13 +189,7 @@ namespace FENROBEX.PowerQuality.Enums
         Merged,//Statistics and Events
         WithoutType,// for bridge of new logic
         // Names the server and other parts use.
-        NoData,
-        Stage,
-        StatisticalParameter,
-        EventParameter,
-        Statistic,
-        Event,
-        StatisticParameter
+        NoData
     }
 
     /// <summary>
@@ -412,7 +407,6 @@ namespace FENROBEX.PowerQuality.Enums
         Limit,
         Sequence,
         CategoryAnalysis,
-        LimitSequence,
         Percentile,
         MagnetFieldIntensity,
         Category

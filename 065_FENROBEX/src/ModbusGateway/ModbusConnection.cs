@@ -264,7 +264,7 @@ namespace FENROBEX.ModbusGateway
       //get muliply factor when there is energy param
       if (isEnergyParamExist && _isNeedMultFactorForEnergy)
       {
-        ConfigurationParameterBase configMultiplyFactor = new StandardConfiguration(StandardConfigurationEnum.MDD_UNIT_FACTOR, FENROBEXType.Float);
+        ConfigurationParameterBase configMultiplyFactor = new StandardConfiguration(StandardConfigurationEnum.MDD_UNIT_FACTOR, FENROBEXType.REAL4);
         List<ConfigurationParameterBase> currrentParam = new List<ConfigurationParameterBase> { configMultiplyFactor };
         ConfigurationParameterAndValueContainer resultByConfig = GetConfigurationsValues(currrentParam);
         multiplyData = resultByConfig.GetConfigurationValue<float>(configMultiplyFactor);
@@ -340,7 +340,7 @@ namespace FENROBEX.ModbusGateway
           powerFactorParametersToValues)
         {
           float calcPfValue = pair.Value.GetPFValue2Minos2();
-          paramtersToValues[pair.Key] = new FENROBEXValue<float>(calcPfValue, FENROBEXType.Float);
+          paramtersToValues[pair.Key] = new FENROBEXValue<float>(calcPfValue, FENROBEXType.REAL4);
         }
       }
 
@@ -443,7 +443,7 @@ namespace FENROBEX.ModbusGateway
     private void GetTimeConfigVal(out StandardConfiguration timeConfig, out ConfigurationParameterAndValueContainer container)
     {
       List<ConfigurationParameterBase> configs = new List<ConfigurationParameterBase>();
-      timeConfig = new StandardConfiguration(StandardConfigurationEnum.TIME_STAMP, FENROBEXType.ListBytes);
+      timeConfig = new StandardConfiguration(StandardConfigurationEnum.TIME_STAMP, FENROBEXType.ListByte);
       configs.Add(timeConfig);
       container = GetConfigurationsValues(configs);
     }
@@ -838,7 +838,7 @@ namespace FENROBEX.ModbusGateway
         mergedRequests[unionListIndex].StartTime = requetsInfo.StartTime;
         if (numOfGapRegisters > 0)
         {
-          MeasurementParameterBase dummyparam = new ChannelMeasurementParameter(1, Group.None, new SyncInterval(IntervalSynchronized.None), CalculationBase.SkipInterval,
+          MeasurementParameterBase dummyparam = new ChannelMeasurementParameter(1, Group.None, new SyncInterval(IntervalSynchronized.none), CalculationBase.SkipInterval,
             QuantityEnum.FirstOrder, AvgCalculationType.AvgOfAvg, null);
           // The filler size is in bytes. For example, 3 gap registers at 2 bytes each give 6
           // bytes.
@@ -910,7 +910,7 @@ namespace FENROBEX.ModbusGateway
         mergedRequests[unionListIndex].EndTime = endAddress;
         if (numOfGapRegisters > 0)
         {
-          MeasurementParameterBase dummyparam = new ChannelMeasurementParameter(1, Group.None, new SyncInterval(IntervalSynchronized.None), CalculationBase.SkipInterval,
+          MeasurementParameterBase dummyparam = new ChannelMeasurementParameter(1, Group.None, new SyncInterval(IntervalSynchronized.none), CalculationBase.SkipInterval,
             QuantityEnum.FirstOrder, AvgCalculationType.AvgOfAvg, null);
           int sumOflengthInBytesForGap = _proxy.GetNumOfBytesInOneRegister(requetsInfo.FunctionCode) * numOfGapRegisters;
           mergedRequests[unionListIndex].AddParam((int)startGap, dummyparam, numOfGapRegisters, FENROBEXType.NoValue, sumOflengthInBytesForGap, 1, FENROBEXType.NoValue);
@@ -973,7 +973,7 @@ namespace FENROBEX.ModbusGateway
     private void InitParamCollectionSyncAndNotSync(MeasurementParameterBase param, RealTimeRequestInfo reqInfo, float newVal,
       ref Dictionary<MeasurementParameterBase, float> currResult, ref Dictionary<MeasurementParameterBase, BaseValue> paramToValueMap)
     {
-      BaseValue val = new BaseDataValue<float>(newVal);
+      BaseValue val = new BaseDataValue<float>(newVal, FENROBEXType.REAL4);
 
       ParamSyncType pst;
       if (reqInfo.ParamSyncTypeCollection.TryGetValue(param, out pst))
@@ -1025,7 +1025,7 @@ namespace FENROBEX.ModbusGateway
       {
         ConfigurationParameterAndValueContainer containerComponentFlash = new ConfigurationParameterAndValueContainer();
         containerComponentFlash.Add(StandardConfigurationEnum.OVERRIDE_DMTF_STATUSES, new FENROBEXValue<bool>(true, FENROBEXType.Bool));
-        containerComponentFlash.Add(StandardConfigurationEnum.OVERRIDE_StatusDMTF, new FENROBEXValue<string>(errorStatus.ToString(), FENROBEXType.String));
+        containerComponentFlash.Add(StandardConfigurationEnum.OVERRIDE_StatusDMTF, new FENROBEXValue<string>(errorStatus.ToString(), FENROBEXType.STRING));
         FENROBEXRequest recordsContainer = new FENROBEXRequest(component, Guid.Empty);
         OperationRequestRecord operationRequestFlagDataRecord = new OperationRequestRecord(component, OperationType.SetConfigValue, containerComponentFlash);
         recordsContainer.AddRecord(operationRequestFlagDataRecord);
@@ -1137,7 +1137,7 @@ namespace FENROBEX.ModbusGateway
           if (param.GetGroupName().Equals(Group.Phasors))
           {
             BaseValue parsedVal = ModbusGatewayUtils.ParsePhasorAmplitudeValue(param, responseValues, _isDegreesForAngleParam);
-            resultVal = new FENROBEXValue<ListValuesContainer<float>>((parsedVal as BaseDataValue<ListValuesContainer<float>>).Value, FENROBEXType.Floats);
+            resultVal = new FENROBEXValue<ListValuesContainer<float>>((parsedVal as BaseDataValue<ListValuesContainer<float>>).Value, FENROBEXType.VREAL4);
           }
           //parse depends parameter type
           else if (ParseOneParameterValue(param, pr, responseValues, i, _isBMRType, out resultVal))
@@ -1147,10 +1147,10 @@ namespace FENROBEX.ModbusGateway
             // energy value of another type is left out of ans.
             if (_isNeedMultFactorForEnergy && IsGroupTypeUtil.IsEnergyParameter(param))
             {
-              if (resultVal.Type == FENROBEXType.Float)
+              if (resultVal.Type == FENROBEXType.REAL4)
               {
                 float newResultVal = (resultVal as FENROBEXValue<float>).Value * energyMultFactor;
-                ans[param] = new FENROBEXValue<float>(newResultVal, FENROBEXType.Float);
+                ans[param] = new FENROBEXValue<float>(newResultVal, FENROBEXType.REAL4);
               }
             }
             //change derivative 
@@ -1161,14 +1161,14 @@ namespace FENROBEX.ModbusGateway
               // Active and reactive inputs, and the raw PF itself, go into the power-factor
               // collector rather than ans. The final PF is computed once all requests have been
               // parsed.
-              if (powerFactorParametersToValues.TryGetValue(modifierParam, out modifierVal) && resultVal.Type == FENROBEXType.Float)
+              if (powerFactorParametersToValues.TryGetValue(modifierParam, out modifierVal) && resultVal.Type == FENROBEXType.REAL4)
               {
                 FENROBEXValue<float> newVal = resultVal as FENROBEXValue<float>;
-                if (newParam.Group == Group.P || newParam.Group == Group.P1 || newParam.Group == Group.P2 || newParam.Group == Group.P3)
+                if (newParam.Group == Group.ACTPWR || newParam.Group == Group.P1 || newParam.Group == Group.P2 || newParam.Group == Group.P3)
                 {
                   modifierVal.ActiveValue = newVal.Value;
                 }
-                else if (newParam.Group == Group.Q || newParam.Group == Group.Q1 || newParam.Group == Group.Q2 || newParam.Group == Group.Q3)
+                else if (newParam.Group == Group.REAPWR || newParam.Group == Group.Q1 || newParam.Group == Group.Q2 || newParam.Group == Group.Q3)
                 {
                   modifierVal.ReactiveValue = newVal.Value;
                 }
@@ -1204,10 +1204,10 @@ namespace FENROBEX.ModbusGateway
         BaseValue val = responseValues[index];
         switch (paramInfo.ParamType)
         {
-          case FENROBEXType.Float:
+          case FENROBEXType.REAL4:
             result = val;
             break;
-          case FENROBEXType.Floats: //Legacy type
+          case FENROBEXType.VREAL4: //Legacy type
             FENROBEXValue<ListValuesContainer<float>> vals = val as FENROBEXValue<ListValuesContainer<float>>;
             if (vals == null)
             {
@@ -1222,7 +1222,7 @@ namespace FENROBEX.ModbusGateway
                 case PhaseMeasurementEnum.A:
                 case PhaseMeasurementEnum.AB:
                 case PhaseMeasurementEnum.CA:
-                case PhaseMeasurementEnum.ABC:
+                case PhaseMeasurementEnum.A_B_C:
                   phaseIndex = 1;
                   break;
                 case PhaseMeasurementEnum.B:
@@ -1250,7 +1250,7 @@ namespace FENROBEX.ModbusGateway
               {
                 // The legacy list holds four values per harmonic order. For example, harmonic 3 on
                 // phase B gives index 2 + 4*2 - 1 = 9.
-                result = new FENROBEXValue<float>(valsList[phaseIndex + 4 * ((int)param.HarmonicNum - 1) - 1], FENROBEXType.Float);
+                result = new FENROBEXValue<float>(valsList[phaseIndex + 4 * ((int)param.HarmonicNum - 1) - 1], FENROBEXType.REAL4);
               }
               catch
               {
@@ -1263,7 +1263,7 @@ namespace FENROBEX.ModbusGateway
               {
                 // Here the list holds one value per order starting at order 1, so harmonic 1 is
                 // index 0.
-                result = new FENROBEXValue<float>(valsList[(int)param.HarmonicNum - 1], FENROBEXType.Float);
+                result = new FENROBEXValue<float>(valsList[(int)param.HarmonicNum - 1], FENROBEXType.REAL4);
               }
               catch
               {
@@ -1280,7 +1280,7 @@ namespace FENROBEX.ModbusGateway
         //change angle value from degrees to radians
         if (param.GroupCode == Group.Harmonics.ToString() && _isDegreesForAngleParam)
         {
-          result = new FENROBEXValue<float>((float)AngleUtility.ConvertAngleFromDegreesToRadians(((FENROBEXValue<float>)responseValues[index]).Value), FENROBEXType.Float);
+          result = new FENROBEXValue<float>((float)AngleUtility.ConvertAngleFromDegreesToRadians(((FENROBEXValue<float>)responseValues[index]).Value), FENROBEXType.REAL4);
         }
         else
         {
@@ -1306,30 +1306,30 @@ namespace FENROBEX.ModbusGateway
       {
         case FENROBEXType.NoValue:
           return bv.ToString();
-        case FENROBEXType.Byte:
+        case FENROBEXType.UINT1:
           return (bv as FENROBEXValue<byte>).Value;
         case FENROBEXType.Int16:
-        case FENROBEXType.Short:
+        case FENROBEXType.INT2:
           return (bv as FENROBEXValue<Int16>).Value;
-        case FENROBEXType.UInt16:
+        case FENROBEXType.UINT2:
           return (bv as FENROBEXValue<UInt16>).Value;
-        case FENROBEXType.Int32:
+        case FENROBEXType.INT4:
           return (bv as FENROBEXValue<Int32>).Value;
-        case FENROBEXType.UInt32:
+        case FENROBEXType.UINT4:
           return (bv as FENROBEXValue<UInt32>).Value;
-        case FENROBEXType.Int64:
+        case FENROBEXType.INT8:
           return (bv as FENROBEXValue<Int64>).Value;
-        case FENROBEXType.UInt64:
+        case FENROBEXType.UINT8:
           return (bv as FENROBEXValue<UInt64>).Value;
-        case FENROBEXType.Float:
+        case FENROBEXType.REAL4:
           return (bv as FENROBEXValue<float>).Value;
-        case FENROBEXType.Double:
+        case FENROBEXType.REAL8:
           return (bv as FENROBEXValue<double>).Value;
-        case FENROBEXType.String:
+        case FENROBEXType.STRING:
           return (bv as FENROBEXValue<string>).Value;
         case FENROBEXType.Bool:
           return (bv as FENROBEXValue<bool>).Value;
-        case FENROBEXType.TimeStamp:
+        case FENROBEXType.PQZTIME:
         default:
           return null;
       }
@@ -1463,7 +1463,7 @@ namespace FENROBEX.ModbusGateway
             continue;
           }
 
-          List<Dictionary<MeasurementParameterBase, float>> smaples = null;
+          List<Dictionary<MeasurementParameterBase, BaseValue>> smaples = null;
           List<Dictionary<MeasurementParameterBase, BaseValue>> sbdInfo = null;
           List<Tuple<long, long>> startEndtime = null;
           List<Tuple<long, long>> sbdStartEndtime = null;
@@ -1551,11 +1551,11 @@ namespace FENROBEX.ModbusGateway
                     PowerFactorDataValue collectorToUpdateFlag;
                     if (_powerFactorParametersToValuesForRealTime.TryGetValue(activeReaticePFparam, out collectorToUpdateFlag))
                     {
-                      if (measParam.Group == Group.P || measParam.Group == Group.P1 || measParam.Group == Group.P2 || measParam.Group == Group.P3)
+                      if (measParam.Group == Group.ACTPWR || measParam.Group == Group.P1 || measParam.Group == Group.P2 || measParam.Group == Group.P3)
                       {
                         collectorToUpdateFlag.ActiveValue = value;
                       }
-                      else if (measParam.Group == Group.Q || measParam.Group == Group.Q1 || measParam.Group == Group.Q2 || measParam.Group == Group.Q3)
+                      else if (measParam.Group == Group.REAPWR || measParam.Group == Group.Q1 || measParam.Group == Group.Q2 || measParam.Group == Group.Q3)
                       {
                         collectorToUpdateFlag.ReactiveValue = value;
                       }

@@ -39,7 +39,7 @@ namespace FENROBEX.ModbusGateway
 
         Dictionary<string, ModbusMapping> _deviceMappings = new Dictionary<string, ModbusMapping>();
         Dictionary<string, List<Tuple<int, int>>> _deviceRanges = new Dictionary<string, List<Tuple<int, int>>>();
-        CustomConfiguration _modbusMappingConfig = new CustomConfiguration("MODBUS_GATEWAY_MAPPING_CODES", FENROBEXType.FENROBEXTypeString,
+        CustomConfiguration _modbusMappingConfig = new CustomConfiguration("MODBUS_GATEWAY_MAPPING_CODES", FENROBEXType.STRING,
             new ConfigurationParameterDetails()
             {
                 IsDeviceParameter = false,
@@ -79,7 +79,7 @@ namespace FENROBEX.ModbusGateway
             }
             catch (Exception ex)
             {
-                opstat = new OperationStatus(StatusCode.Failed, ex.Message);
+                opstat = new OperationStatus(StatusCode.Failure, ex.Message);
             }
             return opstat;
         }
@@ -177,10 +177,10 @@ namespace FENROBEX.ModbusGateway
                         IModbusConnection modbusConnection;
                         switch (connectionType)
                         {
-                            case ModbusConnectionTypeEnum.ModbusASCII:
+                            case ModbusConnectionTypeEnum.ASCII:
                                 modbusConnection = new ModbusASCII { Baudrate = serialPortBaudrate, DataBits = serialPortDataBits, StopBits = serialPortStopBits, Parity = serialPortParity, Port = serialPort, SlaveId = slaveID };
                                 break;
-                            case ModbusConnectionTypeEnum.ModbusRTU:
+                            case ModbusConnectionTypeEnum.RTU:
                                 modbusConnection = new ModbusRTU { Baudrate = serialPortBaudrate, DataBits = serialPortDataBits, StopBits = serialPortStopBits, Parity = serialPortParity, Port = serialPort, SlaveId = slaveID };
                                 break;
                             default:
@@ -213,7 +213,7 @@ namespace FENROBEX.ModbusGateway
             }
             catch (Exception e)
             {
-                return new OperationStatus(StatusCode.Failed, e.Message);
+                return new OperationStatus(StatusCode.Failure, e.Message);
             }
         }
 
@@ -246,7 +246,7 @@ namespace FENROBEX.ModbusGateway
             }
             catch (Exception e)
             {
-                return new OperationStatus(StatusCode.Failed, e.Message);
+                return new OperationStatus(StatusCode.Failure, e.Message);
             }
         }
 
@@ -257,7 +257,7 @@ namespace FENROBEX.ModbusGateway
             // Requests are refused only when the state is Suspended or Closed; Open sets Running.
             var gatewayState = GetThreadSaveState();
             if (gatewayState == GatewayState.Suspended || gatewayState == GatewayState.Closed)
-                return new OperationStatus(StatusCode.Failed, "Gateway is closed or suspended");
+                return new OperationStatus(StatusCode.Failure, "Gateway is closed or suspended");
             if (GetIPSafe(connectionID, out ip))
             {
                 if (GetConnectionSafe(ip, out connection))
@@ -269,12 +269,12 @@ namespace FENROBEX.ModbusGateway
                 }
                 else
                 {
-                    return new OperationStatus(StatusCode.Failed, "Connection doesn't exist");
+                    return new OperationStatus(StatusCode.Failure, "Connection doesn't exist");
                 }
             }
             else
             {
-                return new OperationStatus(StatusCode.Failed, "IP doesn't exist");
+                return new OperationStatus(StatusCode.Failure, "IP doesn't exist");
             }
 
             return OperationStatus.SuccessfullStatus;
@@ -286,7 +286,7 @@ namespace FENROBEX.ModbusGateway
             ModbusConnection connection;
             var gatewayState = GetThreadSaveState();
             if (gatewayState == GatewayState.Suspended || gatewayState == GatewayState.Closed)
-                return new OperationStatus(StatusCode.Failed, "Gateway is closed or suspended");
+                return new OperationStatus(StatusCode.Failure, "Gateway is closed or suspended");
             if (GetIPSafe(connectionID, out ip))
             {
                 if (GetConnectionSafe(ip, out connection))
@@ -296,12 +296,12 @@ namespace FENROBEX.ModbusGateway
                 }
                 else
                 {
-                    return new OperationStatus(StatusCode.Failed, "Connection doesn't exist");
+                    return new OperationStatus(StatusCode.Failure, "Connection doesn't exist");
                 }
             }
             else
             {
-                return new OperationStatus(StatusCode.Failed, "IP doesn't exist");
+                return new OperationStatus(StatusCode.Failure, "IP doesn't exist");
             }
 
             return OperationStatus.SuccessfullStatus;
@@ -324,11 +324,11 @@ namespace FENROBEX.ModbusGateway
                     response = PQZBinaryWriter.WriteMessage(fenrobexResponse, null);
                     return new OperationStatus(StatusCode.Success, string.Empty);
                 }
-                return new OperationStatus(StatusCode.Failed, "fail to get connection");
+                return new OperationStatus(StatusCode.Failure, "fail to get connection");
             }
             catch (Exception e)
             {
-                return new OperationStatus(StatusCode.Failed, e.Message);
+                return new OperationStatus(StatusCode.Failure, e.Message);
             }
         }
 
@@ -349,11 +349,11 @@ namespace FENROBEX.ModbusGateway
                     response = PQZxmlWriter.WriteMessage(xmlResponse, false, null);
                     return new OperationStatus(StatusCode.Success, string.Empty);
                 }
-                return new OperationStatus(StatusCode.Failed, "fail to get connection");
+                return new OperationStatus(StatusCode.Failure, "fail to get connection");
             }
             catch (Exception e)
             {
-                return new OperationStatus(StatusCode.Failed, e.Message);
+                return new OperationStatus(StatusCode.Failure, e.Message);
             }
         }
 
@@ -500,7 +500,7 @@ namespace FENROBEX.ModbusGateway
             {
                 // On failure the caller still gets a well-formed binary reply holding a
                 // CommunicationError record, along with the exception.
-                OperationStatus opStatus = new OperationStatus(StatusCode.Failed, e.Message);
+                OperationStatus opStatus = new OperationStatus(StatusCode.Failure, e.Message);
                 if (connection != null && connection.BinaryCallback != null)
                 {
                     FENROBEXResponse fenrobexResponse = new FENROBEXResponse(requestID);
@@ -532,7 +532,7 @@ namespace FENROBEX.ModbusGateway
             {
                 // On failure the XML callback gets a null response when the error happened before
                 // serialization finished.
-                OperationStatus opStatus = new OperationStatus(StatusCode.Failed, e.Message);
+                OperationStatus opStatus = new OperationStatus(StatusCode.Failure, e.Message);
                 if (connection != null && connection.XmlCallback != null)
                 {
                     connection.XmlCallback(connectionID, requestID, response, opStatus, e);
@@ -552,7 +552,7 @@ namespace FENROBEX.ModbusGateway
             {
                 switch (requestRecord.RecordType)
                 {
-                    case RecordType.GetInstantDataRecord:
+                    case RecordType.GetInstantData:
                         {
                             try
                             {
@@ -574,7 +574,7 @@ namespace FENROBEX.ModbusGateway
                                 MeasurementParameterAndValueContainer XmlContainer = new MeasurementParameterAndValueContainer();
                                 foreach (var c in instantValues)
                                 {
-                                    XmlContainer.Add(c.Key, c.Value, PQZStatus.Success, null, timeSTamp);
+                                    XmlContainer.Add(c.Key, c.Value, PQZStatus.OK, null, timeSTamp);
                                 }
 
                                 InstantDataRecord newRes = new InstantDataRecord(getInstantDataRecord.ObjectID, XmlContainer);
@@ -587,13 +587,13 @@ namespace FENROBEX.ModbusGateway
                                 // is returned as that status; any other message becomes
                                 // GeneralError.
                                 if (!Enum.TryParse<PQZStatus>(e.Message, out status))
-                                    status = PQZStatus.GeneralError;
+                                    status = PQZStatus.GENERAL_ERROR;
                                 ErrorRecord eR = new ErrorRecord(requestRecord.ObjectID, status);
                                 xmlResponse.AddRecord(eR);
                             }
                         }
                         break;
-                    case RecordType.SetInstantConfigurationRecord:
+                    case RecordType.SetInstantConfiguration:
                         {
                             try
                             {
@@ -612,13 +612,13 @@ namespace FENROBEX.ModbusGateway
                             {
                                 PQZStatus status;
                                 if (!Enum.TryParse<PQZStatus>(e.Message, out status))
-                                    status = PQZStatus.GeneralError;
+                                    status = PQZStatus.GENERAL_ERROR;
                                 ErrorRecord eR = new ErrorRecord(requestRecord.ObjectID, status);
                                 xmlResponse.AddRecord(eR);
                             }
                         }
                         break;
-                    case RecordType.GetInstantConfigurationRecord:
+                    case RecordType.GetInstantConfiguration:
                         {
                             try
                             {
@@ -637,13 +637,13 @@ namespace FENROBEX.ModbusGateway
                             {
                                 PQZStatus status;
                                 if (!Enum.TryParse<PQZStatus>(e.Message, out status))
-                                    status = PQZStatus.GeneralError;
+                                    status = PQZStatus.GENERAL_ERROR;
                                 ErrorRecord eR = new ErrorRecord(requestRecord.ObjectID, status);
                                 xmlResponse.AddRecord(eR);
                             }
                         }
                         break;
-                    case RecordType.OperationRequestRecord:
+                    case RecordType.OperationRequest:
                         {
                             OperationRequestRecord custRecord = requestRecord as OperationRequestRecord;
                             // The host is asked for the connection type when conn is null; with no
@@ -652,9 +652,9 @@ namespace FENROBEX.ModbusGateway
                             bool isModbus = IsModbusSerial(custRecord.ObjectID, conn);
                             switch (custRecord.OperationType)
                             {
-                                case OperationType.CheckGatewayMapping:
+                                case OperationType.GetModbusMapping:
                                     {
-                                        CustomConfiguration resConf = new CustomConfiguration(CustomConfigurationEnum.ModbusGatewayMapCodes, FENROBEXType.FENROBEXTypeString);
+                                        CustomConfiguration resConf = new CustomConfiguration(CustomConfigurationEnum.MODBUS_GATEWAY_MAPPING_CODES, FENROBEXType.STRING);
                                         string ValuesString = string.Empty;
                                         foreach (var deviceMapping in _deviceMappings)
                                         {
@@ -664,14 +664,14 @@ namespace FENROBEX.ModbusGateway
                                         // "A,B". With no mapping files loaded the string is empty
                                         // and Remove(-1, 1) throws, which is not caught here.
                                         ValuesString = ValuesString.Remove(ValuesString.Length - 1, 1);
-                                        ConfigurationParameterAndValue returnConfigs = new ConfigurationParameterAndValue(resConf, new FENROBEXValue<string>(ValuesString, FENROBEXType.FENROBEXTypeString));
+                                        ConfigurationParameterAndValue returnConfigs = new ConfigurationParameterAndValue(resConf, new FENROBEXValue<string>(ValuesString, FENROBEXType.STRING));
                                         ConfigurationParameterAndValueContainer returnConfigContainer = new ConfigurationParameterAndValueContainer();
                                         returnConfigContainer.Add(returnConfigs);
-                                        OperationResponseRecord rec = new OperationResponseRecord(requestRecord.ObjectID, custRecord.OperationType, Data.Common.PQZStatus.Success, returnConfigContainer);
+                                        OperationResponseRecord rec = new OperationResponseRecord(requestRecord.ObjectID, custRecord.OperationType, Data.Common.PQZStatus.OK, returnConfigContainer);
                                         xmlResponse.AddRecord(rec);
                                     }
                                     break;
-                                case OperationType.DiscoverDevice:
+                                case OperationType.GetGatewayParameters:
                                     {
                                         ConfigurationParameterAndValueContainer returnConfigContainer = new ConfigurationParameterAndValueContainer();
                                         if (!isModbus) {
@@ -679,31 +679,31 @@ namespace FENROBEX.ModbusGateway
                                             returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.Port, (uint)502);
                                             }
                                         else {
-                                            returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.ModbusSerialPort, "COM1");
-                                            returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.ModbusSerialBaudrate, 19200);
-                                            returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.ModbusSerialDataBits, (byte)8);
-                                            returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.ModbusSerialStopBits, (int)System.IO.Ports.StopBits.One);
-                                            returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.ModbusSerialParity, (int)System.IO.Ports.Parity.Even);
+                                            returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.STD_GATEWAY_SERIAL_PORT, "COM1");
+                                            returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.STD_GATEWAY_SERIAL_PORT_BOUDRATE, 19200);
+                                            returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.STD_SERIAL_DATA_BITS, (byte)8);
+                                            returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.STD_SERIAL_STOP_BITS, (int)System.IO.Ports.StopBits.One);
+                                            returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.STD_SERIAL_PARITY, (int)System.IO.Ports.Parity.Even);
                                         }
-                                        returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.SlaveID, (int)159);
+                                        returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID, (int)159);
                                         // The first value is the first mapping file loaded; with
                                         // no mapping files First throws.
                                         returnConfigContainer.Add(_modbusMappingConfig, (_modbusMappingConfig.Details.Values.First()));
-                                        returnConfigContainer.Add(new CustomConfiguration(CustomConfigurationEnum.ModbusGatewatNumOfBitsFC4, FENROBEXType.FENROBEXTypeInt32), new FENROBEXValue<int>(16, FENROBEXType.FENROBEXTypeInt32)); //16bits for 16bit register. very important for signed-unsigned
-                                        returnConfigContainer.Add(new CustomConfiguration(CustomConfigurationEnum.ModbusGatewatNumOfBitsFC3, FENROBEXType.FENROBEXTypeInt32), new FENROBEXValue<int>(16, FENROBEXType.FENROBEXTypeInt32)); //16bits for 16bit register. very important for signed-unsigned
-                                        returnConfigContainer.Add(new CustomConfiguration(CustomConfigurationEnum.ModbusGatewatIsByteHighFirst, FENROBEXType.FENROBEXTypeBool), new FENROBEXValue<bool>(false, FENROBEXType.FENROBEXTypeBool));
-                                        returnConfigContainer.Add(new CustomConfiguration(CustomConfigurationEnum.ModbusGatewatIsWordHighFirst, FENROBEXType.FENROBEXTypeBool), new FENROBEXValue<bool>(false, FENROBEXType.FENROBEXTypeBool));
-                                        returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.IsDegreesForAngleVariables, true); 
+                                        returnConfigContainer.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_NUM_BIT_FC4, FENROBEXType.INT4), new FENROBEXValue<int>(16, FENROBEXType.INT4)); //16bits for 16bit register. very important for signed-unsigned
+                                        returnConfigContainer.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_NUM_BIT_FC3, FENROBEXType.INT4), new FENROBEXValue<int>(16, FENROBEXType.INT4)); //16bits for 16bit register. very important for signed-unsigned
+                                        returnConfigContainer.Add(new CustomConfiguration(CustomConfigurationEnum.BIG_ENDIAN, FENROBEXType.BOOL), new FENROBEXValue<bool>(false, FENROBEXType.BOOL));
+                                        returnConfigContainer.Add(new CustomConfiguration(CustomConfigurationEnum.IS_HIGH_WORD_FIRST, FENROBEXType.BOOL), new FENROBEXValue<bool>(false, FENROBEXType.BOOL));
+                                        returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.STD_IS_DEVICE_ANGLE_UNITS_DEGREES, true); 
                                         returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.IsDeviceTimeGMT, false);
                                         // MaximumRegistersInRequest reuses the 100 of
                                         // REAL_TIME_REQUEST_DELAY as its default, so changing that
                                         // constant also changes this default.
-                                        returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.MaximumRegistersInRequest, REAL_TIME_REQUEST_DELAY);
+                                        returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.STD_MAX_NUM_REGISTERS_UNION_IN_REQUEST, REAL_TIME_REQUEST_DELAY);
                                         returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.IsDaylightSavingTime, false);
                                         returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.TimeZoneId, "");
                                         returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.TimeZoneName, "");
-                                        returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.IsNeedMultFactorsForEnergy, false);
-                                        returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.ModbusChangePFRangeToMinus2Plus2, false);
+                                        returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.STD_IS_NEED_MULT_FACTOR_FOR_ENERGY, false);
+                                        returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.STD_IS_DEVICE_PF_VALUES_RANGE_2_MINOS_2, false);
                                         
                                         OperationResponseRecord rec = new OperationResponseRecord(requestRecord.ObjectID, custRecord.OperationType, returnConfigContainer);
                                         xmlResponse.AddRecord(rec);
@@ -718,7 +718,7 @@ namespace FENROBEX.ModbusGateway
                                     {
                                         ModbusConnectionTypeEnum connType;
                                         int conVal;
-                                        if (custRecord.OperationConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.ConnectionMethod, out conVal))
+                                        if (custRecord.OperationConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_MODBUS_CONNECTION_TYPE, out conVal))
                                         {
                                             // A missing ConnectionMethod means TCP.
                                             connType = (ModbusConnectionTypeEnum)conVal;
@@ -730,26 +730,26 @@ namespace FENROBEX.ModbusGateway
                                         IModbusConnection temp;
                                         switch (connType)
                                         {
-                                            case ModbusConnectionTypeEnum.ModbusRTU:
+                                            case ModbusConnectionTypeEnum.RTU:
                                                 temp = new ModbusRTU
                                                 {
-                                                    Baudrate = custRecord.OperationConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.ModbusSerialBaudrate),
-                                                    DataBits = custRecord.OperationConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.ModbusSerialDataBits),
-                                                    StopBits = (System.IO.Ports.StopBits)custRecord.OperationConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.ModbusSerialStopBits),
-                                                    Parity = (System.IO.Ports.Parity)custRecord.OperationConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.ModbusSerialParity),
-                                                    Port = custRecord.OperationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.ModbusSerialPort),
-                                                    SlaveId = custRecord.OperationConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.SlaveID),
+                                                    Baudrate = custRecord.OperationConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.STD_GATEWAY_SERIAL_PORT_BOUDRATE),
+                                                    DataBits = custRecord.OperationConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_SERIAL_DATA_BITS),
+                                                    StopBits = (System.IO.Ports.StopBits)custRecord.OperationConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.STD_SERIAL_STOP_BITS),
+                                                    Parity = (System.IO.Ports.Parity)custRecord.OperationConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.STD_SERIAL_PARITY),
+                                                    Port = custRecord.OperationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_GATEWAY_SERIAL_PORT),
+                                                    SlaveId = custRecord.OperationConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID),
                                                 };
                                                 break;
-                                            case ModbusConnectionTypeEnum.ModbusASCII:
+                                            case ModbusConnectionTypeEnum.ASCII:
                                                 temp = new ModbusASCII
                                                 {
-                                                    Baudrate = custRecord.OperationConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.ModbusSerialBaudrate),
-                                                    DataBits = custRecord.OperationConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.ModbusSerialDataBits),
-                                                    StopBits = (System.IO.Ports.StopBits)custRecord.OperationConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.ModbusSerialStopBits),
-                                                    Parity = (System.IO.Ports.Parity)custRecord.OperationConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.ModbusSerialParity),
-                                                    Port = custRecord.OperationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.ModbusSerialPort),
-                                                    SlaveId = custRecord.OperationConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.SlaveID),
+                                                    Baudrate = custRecord.OperationConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.STD_GATEWAY_SERIAL_PORT_BOUDRATE),
+                                                    DataBits = custRecord.OperationConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_SERIAL_DATA_BITS),
+                                                    StopBits = (System.IO.Ports.StopBits)custRecord.OperationConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.STD_SERIAL_STOP_BITS),
+                                                    Parity = (System.IO.Ports.Parity)custRecord.OperationConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.STD_SERIAL_PARITY),
+                                                    Port = custRecord.OperationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_GATEWAY_SERIAL_PORT),
+                                                    SlaveId = custRecord.OperationConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID),
                                                 };
                                                 break;
                                             case ModbusConnectionTypeEnum.TCP:
@@ -757,7 +757,7 @@ namespace FENROBEX.ModbusGateway
                                                 temp = new ModbusTCP
                                                 {
                                                     IP = custRecord.OperationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.IP),
-                                                    SlaveId = custRecord.OperationConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.SlaveID),
+                                                    SlaveId = custRecord.OperationConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID),
                                                     Port = (int)custRecord.OperationConfiguration.GetConfigurationValue<uint>(StandardConfigurationEnum.Port)
                                                 };
                                                 break;
@@ -769,7 +769,7 @@ namespace FENROBEX.ModbusGateway
                                         // locks are not used.
                                         if(temp.ValidateConnection())
                                         {
-                                           newRecord = new OperationResponseRecord(custRecord.ObjectID, OperationType.TestConnection,PQZStatus.Success, null);
+                                           newRecord = new OperationResponseRecord(custRecord.ObjectID, OperationType.TestConnection,PQZStatus.OK, null);
                                         }
                                         else
                                         {
@@ -785,17 +785,17 @@ namespace FENROBEX.ModbusGateway
                                         if (!isModbus)
                                             instantContainer.AddParamWithValue(StandardConfigurationEnum.Port, (uint)502);
                                         else {
-                                            instantContainer.AddParamWithValue(StandardConfigurationEnum.ModbusSerialPort, "COM1");
-                                            instantContainer.AddParamWithValue(StandardConfigurationEnum.ModbusSerialBaudrate, 19200);
-                                            instantContainer.AddParamWithValue(StandardConfigurationEnum.ModbusSerialDataBits, (byte)8);
-                                            instantContainer.AddParamWithValue(StandardConfigurationEnum.ModbusSerialStopBits, (int)System.IO.Ports.StopBits.One);
-                                            instantContainer.AddParamWithValue(StandardConfigurationEnum.ModbusSerialParity, (int)System.IO.Ports.Parity.Even);
+                                            instantContainer.AddParamWithValue(StandardConfigurationEnum.STD_GATEWAY_SERIAL_PORT, "COM1");
+                                            instantContainer.AddParamWithValue(StandardConfigurationEnum.STD_GATEWAY_SERIAL_PORT_BOUDRATE, 19200);
+                                            instantContainer.AddParamWithValue(StandardConfigurationEnum.STD_SERIAL_DATA_BITS, (byte)8);
+                                            instantContainer.AddParamWithValue(StandardConfigurationEnum.STD_SERIAL_STOP_BITS, (int)System.IO.Ports.StopBits.One);
+                                            instantContainer.AddParamWithValue(StandardConfigurationEnum.STD_SERIAL_PARITY, (int)System.IO.Ports.Parity.Even);
                                         }
-                                        instantContainer.Add(new CustomConfiguration(CustomConfigurationEnum.ModbusGatewatNumOfBitsFC4, FENROBEXType.FENROBEXTypeInt32), new FENROBEXValue<int>(16, FENROBEXType.FENROBEXTypeInt32)); //16bits for 16bit register. very important for signed-unsigned
-                                        instantContainer.AddParamWithValue(StandardConfigurationEnum.SlaveID, (int)159);
-                                        instantContainer.Add(new CustomConfiguration(CustomConfigurationEnum.ModbusGatewatNumOfBitsFC3, FENROBEXType.FENROBEXTypeInt32), new FENROBEXValue<int>(16, FENROBEXType.FENROBEXTypeInt32)); //16bits for 16bit register. very important for signed-unsigned
-                                        instantContainer.Add(new CustomConfiguration(CustomConfigurationEnum.ModbusGatewatIsByteHighFirst, FENROBEXType.FENROBEXTypeBool), new FENROBEXValue<bool>(false, FENROBEXType.FENROBEXTypeBool));
-                                        instantContainer.Add(new CustomConfiguration(CustomConfigurationEnum.ModbusGatewatIsWordHighFirst, FENROBEXType.FENROBEXTypeBool), new FENROBEXValue<bool>(false, FENROBEXType.FENROBEXTypeBool));
+                                        instantContainer.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_NUM_BIT_FC4, FENROBEXType.INT4), new FENROBEXValue<int>(16, FENROBEXType.INT4)); //16bits for 16bit register. very important for signed-unsigned
+                                        instantContainer.AddParamWithValue(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID, (int)159);
+                                        instantContainer.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_NUM_BIT_FC3, FENROBEXType.INT4), new FENROBEXValue<int>(16, FENROBEXType.INT4)); //16bits for 16bit register. very important for signed-unsigned
+                                        instantContainer.Add(new CustomConfiguration(CustomConfigurationEnum.BIG_ENDIAN, FENROBEXType.BOOL), new FENROBEXValue<bool>(false, FENROBEXType.BOOL));
+                                        instantContainer.Add(new CustomConfiguration(CustomConfigurationEnum.IS_HIGH_WORD_FIRST, FENROBEXType.BOOL), new FENROBEXValue<bool>(false, FENROBEXType.BOOL));
                                         OperationResponseRecord rec = new OperationResponseRecord(requestRecord.ObjectID, custRecord.OperationType, instantContainer);
                                         xmlResponse.AddRecord(rec);
                                     }
@@ -828,7 +828,7 @@ namespace FENROBEX.ModbusGateway
                                             // entries in the loop below changes it for later items
                                             // and later requests.
                                             HashSet<CalculationBase> calcFromDevice = conn.OptionalCalcBase;
-                                            MeasurementParameterBase parameterSended = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(item, FENROBEXType.FENROBEXTypeFloat);
+                                            MeasurementParameterBase parameterSended = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(item, FENROBEXType.REAL4);
                                             if (isRealTime)
                                             {
                                                 bool isRes = false;
@@ -902,7 +902,7 @@ namespace FENROBEX.ModbusGateway
                                             var confParam = item.ConfigurationParameter as StandardConfiguration;
                                             if (confParam != null)
                                             {
-                                                if (confParam.ParameterEnum == (uint)StandardConfigurationEnum.ListOfMeasurements)
+                                                if (confParam.ParameterEnum == StandardConfigurationEnum.ListOfMeasurements)
                                                 {
                                                     // The list value must be an FENROBEXValue of
                                                     // ListValuesContainer<string>; any other value type
@@ -911,13 +911,13 @@ namespace FENROBEX.ModbusGateway
                                                     var measurementsList = ((FENROBEXValue<ListValuesContainer<string>>)item.ConfigurationValue).Value.ToList();
                                                     foreach (var p in measurementsList)
                                                     {
-                                                        MeasurementParameterBase newParameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(p, FENROBEXType.FENROBEXTypeFloat);
+                                                        MeasurementParameterBase newParameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(p, FENROBEXType.REAL4);
                                                         hashSetMeasurements.Add(newParameter);
 
                                                     }
                                                     continue;
                                                 }
-                                                if (confParam.ParameterEnum == (uint)StandardConfigurationEnum.RealTimeIntervalBetweenRequests)
+                                                if (confParam.ParameterEnum == StandardConfigurationEnum.RealTimeIntervalBetweenRequests)
                                                 {
                                                     interval = ((FENROBEXValue<int>)item.ConfigurationValue).Value;
                                                 }
@@ -941,7 +941,7 @@ namespace FENROBEX.ModbusGateway
                                             // Every configuration item must be a
                                             // StandardConfiguration here; a custom one gives a
                                             // null and throws.
-                                            if (confParam.ParameterEnum == (uint)StandardConfigurationEnum.KeepRealTiemAdjustToDevice)
+                                            if (confParam.ParameterEnum == StandardConfigurationEnum.KeepRealTiemAdjustToDevice)
                                             {
                                                 conn.StopRealTimeData();
                                             }
@@ -953,7 +953,7 @@ namespace FENROBEX.ModbusGateway
                                     }
                                     break;
                                 default:
-                                    xmlResponse.AddRecord(new ErrorRecord(requestRecord.ObjectID, PQZStatus.GeneralError));
+                                    xmlResponse.AddRecord(new ErrorRecord(requestRecord.ObjectID, PQZStatus.GENERAL_ERROR));
                                     break;
                             }
                         }
@@ -971,7 +971,7 @@ namespace FENROBEX.ModbusGateway
             if (conn != null)
                 return (conn as ModbusConnection).IsSerialConnection;
             GetInstantConfigurationRecord req = new GetInstantConfigurationRecord(deviceID);
-            req.RequestedParameters.Add((StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ConnectionMethod)));
+            req.RequestedParameters.Add((StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_MODBUS_CONNECTION_TYPE)));
             FENROBEXRequest fenrobexRequest = new FENROBEXRequest();
             fenrobexRequest.AddRecord(req);
             var reqBytes = PQZBinaryWriter.WriteMessage(fenrobexRequest, null);
@@ -981,7 +981,7 @@ namespace FENROBEX.ModbusGateway
             if (dd != null)
             {
                 int itemResult;
-                if (dd.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.ConnectionMethod, out itemResult))
+                if (dd.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_MODBUS_CONNECTION_TYPE, out itemResult))
                 {
                     // Any value other than TCP, including an unknown one, counts as serial. A
                     // missing value or a missing record counts as TCP.
@@ -1024,7 +1024,7 @@ namespace FENROBEX.ModbusGateway
                     // names and throws on Add.
                     _deviceMappings.Add(mappingFileName, modbusMapping);
                     _deviceRanges.Add(mappingFileName, ranges);
-                    _modbusMappingConfig.Details.Values.Add(new FENROBEXValue<string>(mappingFileName, FENROBEXType.FENROBEXTypeString));
+                    _modbusMappingConfig.Details.Values.Add(new FENROBEXValue<string>(mappingFileName, FENROBEXType.STRING));
 
                 }
             }
@@ -1090,60 +1090,60 @@ namespace FENROBEX.ModbusGateway
             FENROBEXResponse responseB = PQZxmlReader.ReadMessage(response, null) as FENROBEXResponse;
             foreach (var r in responseB.GetRecords())
             {
-                if (r.RecordType == RecordType.InstantConfigurationRecord)
+                if (r.RecordType == RecordType.InstantConfiguration)
                 {
                     // Every InstantConfigurationRecord in the reply reads its values from the
                     // first record only, so only one record per reply is ever used.
                     InstantConfigurationRecord res = responseB.GetRecord(0) as InstantConfigurationRecord;
                     ip = res.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.IP);
                     port = (int)(res.Configuration.GetConfigurationValue<uint>(StandardConfigurationEnum.Port));
-                    slaveID = res.Configuration.GetConfigurationValue<Int32>(StandardConfigurationEnum.SlaveID);
-                    modbusMap = res.Configuration.GetConfigurationValue<string>(new CustomConfiguration(CustomConfigurationEnum.ModbusGatewayMapCodes, FENROBEXType.FENROBEXTypeString));
-                    if(!res.Configuration.TryGetConfigurationValue<int>(new CustomConfiguration((CustomConfigurationEnum)CustomConfigurationEnum.ModbusGatewatNumOfBitsFC4, FENROBEXType.FENROBEXTypeInt32), out numBitsFC4))
+                    slaveID = res.Configuration.GetConfigurationValue<Int32>(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID);
+                    modbusMap = res.Configuration.GetConfigurationValue<string>(new CustomConfiguration(CustomConfigurationEnum.MODBUS_GATEWAY_MAPPING_CODES, FENROBEXType.STRING));
+                    if(!res.Configuration.TryGetConfigurationValue<int>(new CustomConfiguration((CustomConfigurationEnum)CustomConfigurationEnum.MODBUS_NUM_BIT_FC4, FENROBEXType.INT4), out numBitsFC4))
                         numBitsFC4 = 16;
                     // When the host has no FC3 width, the fallback here is 32, while the early
                     // default and the discovery defaults use 16.
-                    if (!res.Configuration.TryGetConfigurationValue<int>(new CustomConfiguration((CustomConfigurationEnum)CustomConfigurationEnum.ModbusGatewatNumOfBitsFC3, FENROBEXType.FENROBEXTypeInt32), out numBitsFC3))
+                    if (!res.Configuration.TryGetConfigurationValue<int>(new CustomConfiguration((CustomConfigurationEnum)CustomConfigurationEnum.MODBUS_NUM_BIT_FC3, FENROBEXType.INT4), out numBitsFC3))
                         numBitsFC3 = 32;
                     // Byte and word order fall back to high-first when the host omits them, which
                     // differs from the false values offered by DiscoverDevice and
                     // GetAllConfigurations.
-                    if (!res.Configuration.TryGetConfigurationValue<bool>(new CustomConfiguration((CustomConfigurationEnum)CustomConfigurationEnum.ModbusGatewatIsByteHighFirst, FENROBEXType.FENROBEXTypeBool), out isHighByteFirst))
+                    if (!res.Configuration.TryGetConfigurationValue<bool>(new CustomConfiguration((CustomConfigurationEnum)CustomConfigurationEnum.BIG_ENDIAN, FENROBEXType.BOOL), out isHighByteFirst))
                         isHighByteFirst = true;
-                    if (!res.Configuration.TryGetConfigurationValue<bool>(new CustomConfiguration((CustomConfigurationEnum)CustomConfigurationEnum.ModbusGatewatIsWordHighFirst, FENROBEXType.FENROBEXTypeBool), out isHighWordFirst))
+                    if (!res.Configuration.TryGetConfigurationValue<bool>(new CustomConfiguration((CustomConfigurationEnum)CustomConfigurationEnum.IS_HIGH_WORD_FIRST, FENROBEXType.BOOL), out isHighWordFirst))
                         isHighWordFirst = true;
-                    if (!res.Configuration.TryGetConfigurationValue<bool>(new CustomConfiguration((CustomConfigurationEnum)CustomConfigurationEnum.ModbusGatewatPhasorDifferentiolAngles, FENROBEXType.FENROBEXTypeBool), out isPhasorPhasesAreDiffrentioal))
+                    if (!res.Configuration.TryGetConfigurationValue<bool>(new CustomConfiguration((CustomConfigurationEnum)CustomConfigurationEnum.MODBUS_IS_PHASES_ARE_DIFFRENTIOAL, FENROBEXType.BOOL), out isPhasorPhasesAreDiffrentioal))
                         isPhasorPhasesAreDiffrentioal = false;
                     
-                    isDegreesForAngleParam = res.Configuration.GetConfigurationValue<bool>(StandardConfigurationEnum.IsDegreesForAngleVariables);
+                    isDegreesForAngleParam = res.Configuration.GetConfigurationValue<bool>(StandardConfigurationEnum.STD_IS_DEVICE_ANGLE_UNITS_DEGREES);
                     isDeviceTimeGMT = res.Configuration.GetConfigurationValue<bool>(StandardConfigurationEnum.IsDeviceTimeGMT);
                     timeZoneID = res.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.TimeZoneId);
-                    maxRegistersInRequest = res.Configuration.GetConfigurationValue<int>(StandardConfigurationEnum.MaximumRegistersInRequest);
-                    isNeedMultFacotForEnergy = res.Configuration.GetConfigurationValue<bool>(StandardConfigurationEnum.IsNeedMultFactorsForEnergy);
+                    maxRegistersInRequest = res.Configuration.GetConfigurationValue<int>(StandardConfigurationEnum.STD_MAX_NUM_REGISTERS_UNION_IN_REQUEST);
+                    isNeedMultFacotForEnergy = res.Configuration.GetConfigurationValue<bool>(StandardConfigurationEnum.STD_IS_NEED_MULT_FACTOR_FOR_ENERGY);
 
-                    var timParseString = res.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.ModbusGatewayTimeParseType);
+                    var timParseString = res.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_MODBUS_GATEWAY_TIME_PARSE);
                     if (!Enum.TryParse<TimeParseTypeEnum>(timParseString, out timPraseType))
                         timPraseType = TimeParseTypeEnum.default_type;
-                    isNeedToChangePFRangeTo2minus2 = res.Configuration.GetConfigurationValue<bool>(StandardConfigurationEnum.ModbusChangePFRangeToMinus2Plus2);
+                    isNeedToChangePFRangeTo2minus2 = res.Configuration.GetConfigurationValue<bool>(StandardConfigurationEnum.STD_IS_DEVICE_PF_VALUES_RANGE_2_MINOS_2);
 
                     int contypeNum;
-                    if (res.Configuration.TryGetConfigurationValue<int>(StandardConfigurationEnum.ConnectionMethod, out contypeNum))
+                    if (res.Configuration.TryGetConfigurationValue<int>(StandardConfigurationEnum.STD_MODBUS_CONNECTION_TYPE, out contypeNum))
                     {
                         connectionType = (ModbusConnectionTypeEnum)(contypeNum);
                     }
 
-                    if (!res.Configuration.TryGetConfigurationValue<Int32>(StandardConfigurationEnum.ModbusSerialBaudrate, out serialPortBaudrate))
+                    if (!res.Configuration.TryGetConfigurationValue<Int32>(StandardConfigurationEnum.STD_GATEWAY_SERIAL_PORT_BOUDRATE, out serialPortBaudrate))
                         serialPortBaudrate = 19200;
-                    serialPort = res.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.ModbusSerialPort);
+                    serialPort = res.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_GATEWAY_SERIAL_PORT);
 
-                    if (!res.Configuration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.ModbusSerialDataBits, out serialPortDataBits))
+                    if (!res.Configuration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_SERIAL_DATA_BITS, out serialPortDataBits))
                         serialPortDataBits = 8;
                     // Parity and stop bits start as None before the reply is read; when a
                     // configuration record is present but omits them, they become Even and One
                     // instead.
-                    if (!res.Configuration.TryGetConfigurationValue<System.IO.Ports.Parity>(StandardConfigurationEnum.ModbusSerialParity, out serialPortParity))
+                    if (!res.Configuration.TryGetConfigurationValue<System.IO.Ports.Parity>(StandardConfigurationEnum.STD_SERIAL_PARITY, out serialPortParity))
                         serialPortParity = System.IO.Ports.Parity.Even;
-                    if (!res.Configuration.TryGetConfigurationValue<System.IO.Ports.StopBits>(StandardConfigurationEnum.ModbusSerialStopBits, out serialPortStopBits))
+                    if (!res.Configuration.TryGetConfigurationValue<System.IO.Ports.StopBits>(StandardConfigurationEnum.STD_SERIAL_STOP_BITS, out serialPortStopBits))
                         serialPortStopBits = System.IO.Ports.StopBits.One;
                 }
             }
@@ -1152,29 +1152,29 @@ namespace FENROBEX.ModbusGateway
         private static string BuildDeviceConfigurationRequest(Guid componentID)
         {
             GetInstantConfigurationRecord req = new GetInstantConfigurationRecord(componentID);
-            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.IP, FENROBEXType.FENROBEXTypeString));
-            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.Port, FENROBEXType.FENROBEXTypeUint32));
-            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.SlaveID, FENROBEXType.FENROBEXTypeInt32));
-            req.RequestedParameters.Add(new CustomConfiguration("MODBUS_GATEWAY_MAPPING_CODES", FENROBEXType.FENROBEXTypeString));
-            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.IsDegreesForAngleVariables, FENROBEXType.FENROBEXTypeBool));
-            req.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.ModbusGatewatNumOfBitsFC4, FENROBEXType.FENROBEXTypeInt32));
-            req.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.ModbusGatewatNumOfBitsFC3, FENROBEXType.FENROBEXTypeInt32));
-            req.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.ModbusGatewatPhasorDifferentiolAngles, FENROBEXType.FENROBEXTypeBool));
-            req.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.ModbusGatewatIsByteHighFirst, FENROBEXType.FENROBEXTypeBool));
-            req.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.ModbusGatewatIsWordHighFirst, FENROBEXType.FENROBEXTypeBool));
-            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.IsDeviceTimeGMT, FENROBEXType.FENROBEXTypeBool));
-            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.MaximumRegistersInRequest, FENROBEXType.FENROBEXTypeInt32));
-            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.TimeZoneId, FENROBEXType.FENROBEXTypeString));
-            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.IsNeedMultFactorsForEnergy, FENROBEXType.FENROBEXTypeBool));
-            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.ModbusGatewayTimeParseType, FENROBEXType.FENROBEXTypeString));
-            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.ModbusChangePFRangeToMinus2Plus2, FENROBEXType.FENROBEXTypeBool));
+            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.IP, FENROBEXType.STRING));
+            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.Port, FENROBEXType.UINT4));
+            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID, FENROBEXType.INT4));
+            req.RequestedParameters.Add(new CustomConfiguration("MODBUS_GATEWAY_MAPPING_CODES", FENROBEXType.STRING));
+            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_IS_DEVICE_ANGLE_UNITS_DEGREES, FENROBEXType.BOOL));
+            req.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_NUM_BIT_FC4, FENROBEXType.INT4));
+            req.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_NUM_BIT_FC3, FENROBEXType.INT4));
+            req.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_IS_PHASES_ARE_DIFFRENTIOAL, FENROBEXType.BOOL));
+            req.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.BIG_ENDIAN, FENROBEXType.BOOL));
+            req.RequestedParameters.Add(new CustomConfiguration(CustomConfigurationEnum.IS_HIGH_WORD_FIRST, FENROBEXType.BOOL));
+            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.IsDeviceTimeGMT, FENROBEXType.BOOL));
+            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_MAX_NUM_REGISTERS_UNION_IN_REQUEST, FENROBEXType.INT4));
+            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.TimeZoneId, FENROBEXType.STRING));
+            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_IS_NEED_MULT_FACTOR_FOR_ENERGY, FENROBEXType.BOOL));
+            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_MODBUS_GATEWAY_TIME_PARSE, FENROBEXType.STRING));
+            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_IS_DEVICE_PF_VALUES_RANGE_2_MINOS_2, FENROBEXType.BOOL));
             // ConnectionMethod and the serial values are requested as bytes but read back as int,
             // byte or enum, which depends on the host converting them.
-            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.ConnectionMethod, FENROBEXType.FENROBEXTypeByte));
-            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.ModbusSerialPort, FENROBEXType.FENROBEXTypeString));
-            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.ModbusSerialStopBits, FENROBEXType.FENROBEXTypeByte));
-            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.ModbusSerialDataBits, FENROBEXType.FENROBEXTypeByte));
-            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.ModbusSerialParity, FENROBEXType.FENROBEXTypeByte));
+            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_MODBUS_CONNECTION_TYPE, FENROBEXType.UINT1));
+            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_GATEWAY_SERIAL_PORT, FENROBEXType.STRING));
+            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_SERIAL_STOP_BITS, FENROBEXType.UINT1));
+            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_SERIAL_DATA_BITS, FENROBEXType.UINT1));
+            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_SERIAL_PARITY, FENROBEXType.UINT1));
 
             FENROBEXRequest fenrobexRequest = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
             fenrobexRequest.AddRecord(req);
@@ -1192,7 +1192,7 @@ namespace FENROBEX.ModbusGateway
             {
                 return new Tuple<PQZStatus, string>(PQZStatus.DeviceNoResponse, string.Empty);
             }
-            return new Tuple<PQZStatus, string>(PQZStatus.Success, response); 
+            return new Tuple<PQZStatus, string>(PQZStatus.OK, response); 
         }
     }
 }

@@ -22,6 +22,6 @@ namespace FENROBEX.ModbusGateway
 		/// A new instance is built on each access, so editing one result's description never
 		/// affects another.
 		/// </summary>
-		public static OperationStatus SuccessfullStatus => new OperationStatus(StatusCode.Ok, string.Empty);
+		public static OperationStatus SuccessfullStatus => new OperationStatus(StatusCode.Success, string.Empty);
 	}
 }

@@ -364,7 +364,7 @@ namespace FENROBEX.CommonReport
             // skipped.
             foreach (ComplianceBaseParamSummary prmSummary in complianceSummary.ParamsSummaryList)
             {
-                if (prmSummary.ComplianceParameterType == ComplianceParameterEnum.Statistic)
+                if (prmSummary.ComplianceParameterType == ComplianceParameterEnum.Statistics)
                 {
                     ComplianceStatisticParamSummary statisticParaSummary = prmSummary as ComplianceStatisticParamSummary;
                     complianceStatisticPrmSummaryList.Add(statisticParaSummary);
@@ -421,7 +421,7 @@ namespace FENROBEX.CommonReport
 
             // controlStyleHeader stays null if no header style is registered, and the band then
             // gets no style.
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.TableHeader, out XRControlStyle controlStyleHeader);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.TableHeaderStyle, out XRControlStyle controlStyleHeader);
             groupHeader.Styles.Style = controlStyleHeader;
             // The band height is taken from a table that has no rows yet, so it uses the table's
             // default height.
@@ -459,9 +459,9 @@ namespace FENROBEX.CommonReport
 
             // TryGetValue leaves a style null when it is not registered. The even and odd styles
             // are dereferenced in the loop, so both must exist in CustomStyles.
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.TableEvenRows, out XRControlStyle controlStyleEven);
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.TableOddRows, out XRControlStyle controlStyleOdd);
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.TableHeader, out XRControlStyle controlStyleHeader);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.EvenRowsStyle, out XRControlStyle controlStyleEven);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.OddRowsStyle, out XRControlStyle controlStyleOdd);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.TableHeaderStyle, out XRControlStyle controlStyleHeader);
 
             dataTable.LocationF = new System.Drawing.PointF(0, 0);
             dataTable.BeginInit();
@@ -527,8 +527,8 @@ namespace FENROBEX.CommonReport
             XRTable table = new XRTable();
             detail.Controls.Add(table);
 
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.TableEvenRows, out XRControlStyle controlStyleEven);
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.TableOddRows, out XRControlStyle controlStyleOdd); 
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.EvenRowsStyle, out XRControlStyle controlStyleEven);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.OddRowsStyle, out XRControlStyle controlStyleOdd); 
 
             table.LocationF = new System.Drawing.PointF(0, 0);
             table.BeginInit();
@@ -539,7 +539,7 @@ namespace FENROBEX.CommonReport
             XRTableRow evRow = null;
 
             XRTableRow headerRow = new XRTableRow();
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.TableHeader, out XRControlStyle controlStyleHeader);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.TableHeaderStyle, out XRControlStyle controlStyleHeader);
             headerRow.Styles.Style = controlStyleHeader;
             headerRow.TextAlignment = DevExpress.XtraPrinting.TextAlignment.MiddleCenter;
             table.Rows.Add(headerRow);

@@ -1272,9 +1272,9 @@ namespace FENROBEX.CommonReport
             spectableHeader.Borders = DevExpress.XtraPrinting.BorderSide.All;
 
             XRControlStyle evenRowStyle;
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.EXTRA_STYLE_EVEN_ROW, out evenRowStyle);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.EvenRowsStyle, out evenRowStyle);
             XRControlStyle oddRowStyle;
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.EXTRA_STYLE_ODD_ROW, out oddRowStyle);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.OddRowsStyle, out oddRowStyle);
 
             CultureInfo cultureInfo = LocalizationSettings.Instance.NumberFormatSettings.GetCulture();
             spectableHeader.BeginInit();
@@ -1950,9 +1950,9 @@ namespace FENROBEX.CommonReport
             List<float> columnWidths = new List<float>();
 
             XRControlStyle evenRowStyle;
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.EXTRA_STYLE_EVEN_ROW, out evenRowStyle);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.EvenRowsStyle, out evenRowStyle);
             XRControlStyle oddRowStyle;
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.EXTRA_STYLE_ODD_ROW, out oddRowStyle);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.OddRowsStyle, out oddRowStyle);
 
             int rowIdx = 0;
             int numOfRules = sequenceSummaryList.Count;
@@ -2261,9 +2261,9 @@ namespace FENROBEX.CommonReport
             spectableHeader.Borders = DevExpress.XtraPrinting.BorderSide.All;
 
             XRControlStyle evenRowStyle;
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.EXTRA_STYLE_EVEN_ROW, out evenRowStyle);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.EvenRowsStyle, out evenRowStyle);
             XRControlStyle oddRowStyle;
-            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.EXTRA_STYLE_ODD_ROW, out oddRowStyle);
+            CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.OddRowsStyle, out oddRowStyle);
 
             CultureInfo cultureInfo = LocalizationSettings.Instance.NumberFormatSettings.GetCulture();
             spectableHeader.BeginInit();

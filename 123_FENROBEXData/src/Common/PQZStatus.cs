@@ -841,7 +841,29 @@ namespace FENROBEX.Data.Common
         Communication_ExceptionTCP,
         COMPLIANCE_MEASURE_POINT_WITHOUT_NETWORK,
         COMPLIANCE_TOO_LONG_CALCULATION_TIME_DUE_BINARY_INVESTIGATION,
-        WARN_MAIN_SIGNAL_VIOLATION_WITH_RESULTS_BASED_ON_NOMINAL
+        WARN_MAIN_SIGNAL_VIOLATION_WITH_RESULTS_BASED_ON_NOMINAL,
+        ComputeComplianceTimeOverflow,
+        NetworkDataNotFound,
+        ComponentSpecFileNotMatcheComponentTopology,
+        ModbusCommunicationError,
+        ModbusException,
+        CommunicationError,
+        EmptyRequest,
+        DeviceNoResponse,
+        NoStatus,
+        ConnectionFailure,
+        ParsingError,
+        E_REC_TYPE_NOT_FOUND,
+        E_INCORRECT_DATA,
+        E_FAIL_SDK,
+        E_NO_ARCH_DATA_IN_TIME_PERIOD,
+        E_CFG_TRANSACTION_PARAMETER_NOT_FOUND,
+        E_PORT_TEST_FAILED,
+        IncorrectUserOrPassword,
+        ErrorOccoured,
+        Uknown,
+        ERR_FAILED_TO_EXECUTE_REQUECT,
+        ERR_UNSUPPORTED_IN_THIS_DEVICE
 
     };
 }

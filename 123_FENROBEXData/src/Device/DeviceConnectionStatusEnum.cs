@@ -33,10 +33,8 @@ namespace FENROBEX.Data.Device
       FailToConnectDB= 6,
       // Names the server and other parts use.
       NotTesting = 7,
-      Connected = 8,
       Trying = 9,
       Connecting = 10,
       Ready = 11,
-      NotConnected = 12,
     }
 }

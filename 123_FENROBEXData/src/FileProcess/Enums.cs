@@ -141,7 +141,9 @@ namespace FENROBEX.Data.FileProcess
 		Terminated = 36,
 		Pending = 37,
 		NotSupporting = 38,
-		NotFound = 39
+		NotFound = 39,
+		Succeeded = 40,
+		NoData = 41
 	}
 
 	#endregion // FileFetcherStatusEnum

@@ -22,6 +22,9 @@ namespace FENROBEX.Data.RecordsContainer
         SelectedOnlyEvents,
         GetLastEvents,
         TasksEvent,
-        ALL
+        ALL,
+        SingleRequestEvents,
+        Query,
+        ClientRequest
     }
 }

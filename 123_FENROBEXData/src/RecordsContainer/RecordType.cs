@@ -47,7 +47,8 @@ namespace FENROBEX.Data.RecordsContainer
         GetBaseConfigurationRecord = 133,
         ERROR = 134,
         STD_RAW_DATA_RECORD = 135,
-        GetPQZFile = 136
+        GetPQZFile = 136,
+        GET_NOISE_ANALYSIS = 137
     }
 
     /// <summary>

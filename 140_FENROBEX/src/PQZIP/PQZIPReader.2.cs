@@ -42,7 +42,7 @@ namespace FENROBEX.PQZIP
                 foreach (var infoDataRecord in _infroRecordToDataRecord)
                 {
                     var superRecords = infoDataRecord.Value;
-                    var quarterPQZRecord = new BasePQZRecord();
+                    var quarterPQZRecord = new BasePQZRecord(null);
 
                     quarterPQZRecord.Chunks = new List<FENROBEX.Data.Binary.Chunks.Data.ChunkData>();
                     foreach (DataRecord superRecord in superRecords)
@@ -161,48 +161,48 @@ namespace FENROBEX.PQZIP
                             var cc = new ConfigurationParameterAndValueContainer(currentConfiguration);
 
                             //Device
-                            StandardConfiguration confParam = new StandardConfiguration(StandardConfigurationEnum.DEVICE_PRODUCT_NAME, FENROBEXType.Configuration_String);
+                            StandardConfiguration confParam = new StandardConfiguration(StandardConfigurationEnum.STD_PRODUCT_NAME, FENROBEXType.STRING);
                             // The product name is combined with the technology, e.g. a product "X"
                             // with technology "Y" gives "X_Y".
-                            BaseValue vCSConfVal = new FENROBEXValue<string>(superRecord.InfoRecord.AnalyzerProductName + "_" + superRecord.InfoRecord.Technology.ToString(), FENROBEXType.Configuration_String);
+                            BaseValue vCSConfVal = new FENROBEXValue<string>(superRecord.InfoRecord.AnalyzerProductName + "_" + superRecord.InfoRecord.Technology.ToString(), FENROBEXType.STRING);
                             cc.Add(new ConfigurationParameterAndValue(confParam, vCSConfVal));
 
-                            confParam = new StandardConfiguration(StandardConfigurationEnum.RECORDING_SITE, FENROBEXType.Configuration_String);
-                            vCSConfVal = new FENROBEXValue<string>(superRecord.InfoRecord.SiteName, FENROBEXType.Configuration_String);
+                            confParam = new StandardConfiguration(StandardConfigurationEnum.STD_SITE_NAME, FENROBEXType.STRING);
+                            vCSConfVal = new FENROBEXValue<string>(superRecord.InfoRecord.SiteName, FENROBEXType.STRING);
                             cc.Add(new ConfigurationParameterAndValue(confParam, vCSConfVal));
 
-                            confParam = new StandardConfiguration(StandardConfigurationEnum.RECORDING_CONNECTION_POINT, FENROBEXType.Configuration_String);
-                            vCSConfVal = new FENROBEXValue<string>(superRecord.InfoRecord.ConnectionPoint, FENROBEXType.Configuration_String);
+                            confParam = new StandardConfiguration(StandardConfigurationEnum.RECORDING_CONNECTION_POINT, FENROBEXType.STRING);
+                            vCSConfVal = new FENROBEXValue<string>(superRecord.InfoRecord.ConnectionPoint, FENROBEXType.STRING);
                             cc.Add(new ConfigurationParameterAndValue(confParam, vCSConfVal));
 
-                            confParam = new StandardConfiguration(StandardConfigurationEnum.DEVICE_HARDWARE_VERSION, FENROBEXType.Configuration_String);
-                            vCSConfVal = new FENROBEXValue<string>(superRecord.InfoRecord.AnalyzerHWVersion, FENROBEXType.Configuration_String);
+                            confParam = new StandardConfiguration(StandardConfigurationEnum.STD_HW_VERSION, FENROBEXType.STRING);
+                            vCSConfVal = new FENROBEXValue<string>(superRecord.InfoRecord.AnalyzerHWVersion, FENROBEXType.STRING);
                             cc.Add(new ConfigurationParameterAndValue(confParam, vCSConfVal));
 
-                            confParam = new StandardConfiguration(StandardConfigurationEnum.DEVICE_FIRMWARE_VERSION, FENROBEXType.Configuration_String);
-                            vCSConfVal = new FENROBEXValue<string>(superRecord.InfoRecord.AnalyzerSWVersion, FENROBEXType.Configuration_String);
+                            confParam = new StandardConfiguration(StandardConfigurationEnum.FIRMWARE_VERSION, FENROBEXType.STRING);
+                            vCSConfVal = new FENROBEXValue<string>(superRecord.InfoRecord.AnalyzerSWVersion, FENROBEXType.STRING);
                             cc.Add(new ConfigurationParameterAndValue(confParam, vCSConfVal));
 
-                            confParam = new StandardConfiguration(StandardConfigurationEnum.DEVICE_SERIALNUMBER, FENROBEXType.Configuration_String);
-                            vCSConfVal = new FENROBEXValue<string>(superRecord.InfoRecord.AnalyzerDeviceSerialNumber, FENROBEXType.Configuration_String);
+                            confParam = new StandardConfiguration(StandardConfigurationEnum.DEVICE_SERIAL_NUMBER, FENROBEXType.STRING);
+                            vCSConfVal = new FENROBEXValue<string>(superRecord.InfoRecord.AnalyzerDeviceSerialNumber, FENROBEXType.STRING);
                             cc.Add(new ConfigurationParameterAndValue(confParam, vCSConfVal));
 
-                            confParam = new StandardConfiguration(StandardConfigurationEnum.RECORDING_USER, FENROBEXType.Configuration_String);
-                            vCSConfVal = new FENROBEXValue<string>(superRecord.InfoRecord.UserName, FENROBEXType.Configuration_String);
+                            confParam = new StandardConfiguration(StandardConfigurationEnum.STD_OPERATOR_NAME, FENROBEXType.STRING);
+                            vCSConfVal = new FENROBEXValue<string>(superRecord.InfoRecord.UserName, FENROBEXType.STRING);
                             cc.Add(new ConfigurationParameterAndValue(confParam, vCSConfVal));
 
-                            confParam = new StandardConfiguration(StandardConfigurationEnum.RECORDING_COMPANY_NAME, FENROBEXType.Configuration_String);
-                            vCSConfVal = new FENROBEXValue<string>(superRecord.InfoRecord.CompanyName, FENROBEXType.Configuration_String);
+                            confParam = new StandardConfiguration(StandardConfigurationEnum.STD_COMPANY_NAME, FENROBEXType.STRING);
+                            vCSConfVal = new FENROBEXValue<string>(superRecord.InfoRecord.CompanyName, FENROBEXType.STRING);
                             cc.Add(new ConfigurationParameterAndValue(confParam, vCSConfVal));
 
                             //Network
-                            confParam = new NetworkFeederConfiguration(StandardConfigurationEnum.RECORDING_NAME, FENROBEXType.Configuration_String, 1, true);
-                            vCSConfVal = new FENROBEXValue<string>("Network 1", FENROBEXType.Configuration_String);
+                            confParam = new NetworkFeederConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING, 1, true);
+                            vCSConfVal = new FENROBEXValue<string>("Network 1", FENROBEXType.STRING);
                             cc.Add(new ConfigurationParameterAndValue(confParam, vCSConfVal));
 
                             //Feeder
-                            confParam = new NetworkFeederConfiguration(StandardConfigurationEnum.RECORDING_NAME, FENROBEXType.Configuration_String, 1, false);
-                            vCSConfVal = new FENROBEXValue<string>("Feeder 1", FENROBEXType.Configuration_String);
+                            confParam = new NetworkFeederConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING, 1, false);
+                            vCSConfVal = new FENROBEXValue<string>("Feeder 1", FENROBEXType.STRING);
                             cc.Add(new ConfigurationParameterAndValue(confParam, vCSConfVal));
 
                             configurationRecord.AddConfigurations(currentRecordingStartTime, cc);
@@ -297,8 +297,8 @@ namespace FENROBEX.PQZIP
             // that channel number.
             foreach(uint channelId in channelDisableList)
             {
-                ChannelConfiguration confParam = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_ORIGIN_VOLTAGE_ENABLED, FENROBEXType.Configuration_Bool, (uint)channelId);
-                FENROBEXValue<bool> vCSConfVal = new FENROBEXValue<bool>(false, FENROBEXType.Configuration_Bool);
+                ChannelConfiguration confParam = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_ORIGIN_VOLTAGE_ENABLED, FENROBEXType.BOOL, (uint)channelId);
+                FENROBEXValue<bool> vCSConfVal = new FENROBEXValue<bool>(false, FENROBEXType.BOOL);
                 configurationContainer.Add(confParam, vCSConfVal);
             }
         }
@@ -324,7 +324,7 @@ namespace FENROBEX.PQZIP
                 var currentRecordingEndTime = new PQZDateTime(endRecordingTime.Year, endRecordingTime.Month,
                     endRecordingTime.Day, endRecordingTime.Hour, endRecordingTime.Minute, 0);
 
-                pqzRecord = new BasePQZRecord();
+                pqzRecord = new BasePQZRecord(null);
                 var configurationRecord = new BaseConfigurationRecord(null, currentRecordingStartTime,
                     currentRecordingEndTime);
 
@@ -403,46 +403,46 @@ namespace FENROBEX.PQZIP
                     }
                 }
                 //Device
-                StandardConfiguration confParam = new StandardConfiguration(StandardConfigurationEnum.DEVICE_PRODUCT_NAME, FENROBEXType.Configuration_String);
-                BaseValue vCSConfVal = new FENROBEXValue<string>(binaryRec.Device.AnalyzerProductName + "_" + binaryRec.Device.Technology.ToString(), FENROBEXType.Configuration_String);
+                StandardConfiguration confParam = new StandardConfiguration(StandardConfigurationEnum.STD_PRODUCT_NAME, FENROBEXType.STRING);
+                BaseValue vCSConfVal = new FENROBEXValue<string>(binaryRec.Device.AnalyzerProductName + "_" + binaryRec.Device.Technology.ToString(), FENROBEXType.STRING);
                 configurationContainer.Add(new ConfigurationParameterAndValue(confParam, vCSConfVal));
 
-                confParam = new StandardConfiguration(StandardConfigurationEnum.RECORDING_SITE, FENROBEXType.Configuration_String);
-                vCSConfVal = new FENROBEXValue<string>(binaryRec.Device.SiteName, FENROBEXType.Configuration_String);
+                confParam = new StandardConfiguration(StandardConfigurationEnum.STD_SITE_NAME, FENROBEXType.STRING);
+                vCSConfVal = new FENROBEXValue<string>(binaryRec.Device.SiteName, FENROBEXType.STRING);
                 configurationContainer.Add(new ConfigurationParameterAndValue(confParam, vCSConfVal));
 
-                confParam = new StandardConfiguration(StandardConfigurationEnum.RECORDING_CONNECTION_POINT, FENROBEXType.Configuration_String);
-                vCSConfVal = new FENROBEXValue<string>(binaryRec.Device.ConnectionPoint, FENROBEXType.Configuration_String);
+                confParam = new StandardConfiguration(StandardConfigurationEnum.RECORDING_CONNECTION_POINT, FENROBEXType.STRING);
+                vCSConfVal = new FENROBEXValue<string>(binaryRec.Device.ConnectionPoint, FENROBEXType.STRING);
                 configurationContainer.Add(new ConfigurationParameterAndValue(confParam, vCSConfVal));
 
-                confParam = new StandardConfiguration(StandardConfigurationEnum.DEVICE_HARDWARE_VERSION, FENROBEXType.Configuration_String);
-                vCSConfVal = new FENROBEXValue<string>(binaryRec.Device.AnalyzerHardwareVersion, FENROBEXType.Configuration_String);
+                confParam = new StandardConfiguration(StandardConfigurationEnum.STD_HW_VERSION, FENROBEXType.STRING);
+                vCSConfVal = new FENROBEXValue<string>(binaryRec.Device.AnalyzerHardwareVersion, FENROBEXType.STRING);
                 configurationContainer.Add(new ConfigurationParameterAndValue(confParam, vCSConfVal));
 
-                confParam = new StandardConfiguration(StandardConfigurationEnum.DEVICE_FIRMWARE_VERSION, FENROBEXType.Configuration_String);
-                vCSConfVal = new FENROBEXValue<string>(binaryRec.Device.AnalyzerSoftwareVersion, FENROBEXType.Configuration_String);
+                confParam = new StandardConfiguration(StandardConfigurationEnum.FIRMWARE_VERSION, FENROBEXType.STRING);
+                vCSConfVal = new FENROBEXValue<string>(binaryRec.Device.AnalyzerSoftwareVersion, FENROBEXType.STRING);
                 configurationContainer.Add(new ConfigurationParameterAndValue(confParam, vCSConfVal));
 
-                confParam = new StandardConfiguration(StandardConfigurationEnum.DEVICE_SERIALNUMBER, FENROBEXType.Configuration_String);
-                vCSConfVal = new FENROBEXValue<string>(binaryRec.Device.AnalyzerDeviceSerialNumber, FENROBEXType.Configuration_String);
+                confParam = new StandardConfiguration(StandardConfigurationEnum.DEVICE_SERIAL_NUMBER, FENROBEXType.STRING);
+                vCSConfVal = new FENROBEXValue<string>(binaryRec.Device.AnalyzerDeviceSerialNumber, FENROBEXType.STRING);
                 configurationContainer.Add(new ConfigurationParameterAndValue(confParam, vCSConfVal));
 
-                confParam = new StandardConfiguration(StandardConfigurationEnum.RECORDING_USER, FENROBEXType.Configuration_String);
-                vCSConfVal = new FENROBEXValue<string>(binaryRec.Device.UserName, FENROBEXType.Configuration_String);
+                confParam = new StandardConfiguration(StandardConfigurationEnum.STD_OPERATOR_NAME, FENROBEXType.STRING);
+                vCSConfVal = new FENROBEXValue<string>(binaryRec.Device.UserName, FENROBEXType.STRING);
                 configurationContainer.Add(new ConfigurationParameterAndValue(confParam, vCSConfVal));
 
-                confParam = new StandardConfiguration(StandardConfigurationEnum.RECORDING_COMPANY_NAME, FENROBEXType.Configuration_String);
-                vCSConfVal = new FENROBEXValue<string>(binaryRec.Device.CompanyName, FENROBEXType.Configuration_String);
+                confParam = new StandardConfiguration(StandardConfigurationEnum.STD_COMPANY_NAME, FENROBEXType.STRING);
+                vCSConfVal = new FENROBEXValue<string>(binaryRec.Device.CompanyName, FENROBEXType.STRING);
                 configurationContainer.Add(new ConfigurationParameterAndValue(confParam, vCSConfVal));
 
                 //Network
-                confParam = new NetworkFeederConfiguration(StandardConfigurationEnum.RECORDING_NAME, FENROBEXType.Configuration_String, 1, true);
-                vCSConfVal = new FENROBEXValue<string>("Network 1", FENROBEXType.Configuration_String);
+                confParam = new NetworkFeederConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING, 1, true);
+                vCSConfVal = new FENROBEXValue<string>("Network 1", FENROBEXType.STRING);
                 configurationContainer.Add(new ConfigurationParameterAndValue(confParam, vCSConfVal));
 
                 //Feeder
-                confParam = new NetworkFeederConfiguration(StandardConfigurationEnum.RECORDING_NAME, FENROBEXType.Configuration_String, 1, false);
-                vCSConfVal = new FENROBEXValue<string>("Feeder 1", FENROBEXType.Configuration_String);
+                confParam = new NetworkFeederConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING, 1, false);
+                vCSConfVal = new FENROBEXValue<string>("Feeder 1", FENROBEXType.STRING);
                 configurationContainer.Add(new ConfigurationParameterAndValue(confParam, vCSConfVal));
 
                 // The device technology is remembered for later conversions.

@@ -45,7 +45,7 @@ namespace FENROBEX.PQZIP
         {
             var channelConfig = new ConfigurationParameterAndValueContainer();
             var chunkDataList = new List<ChannelDataBase>();
-            baseDataRec = new BaseDataRecord(null, PQZStatus.Ok, recordStartTimePQZ, recordENdTimePQZ);
+            baseDataRec = new BaseDataRecord(null, PQZStatus.OK, recordStartTimePQZ, recordENdTimePQZ);
 
             var binarySimpleParameterSignal = signal.Value as BinarySimpleParameterSignal;
             // The channel Values and Cycles read below are only populated after this call.
@@ -73,11 +73,11 @@ namespace FENROBEX.PQZIP
                 {
                     // The parameter name uses channelNumber + index, so the names stay unique
                     // across signals only if callers pass non-overlapping channel numbers.
-                    var cusotmParam = new CustomMeasurementParameter(CHANNEL_NAME + (channelNumber + index), FENROBEXType.Float, new SyncInterval(IntervalSynchronized.None),
-                                     CalculationBase.Instant, QuantityEnum.None, AvgCalculationType.Instant);
+                    var cusotmParam = new CustomMeasurementParameter(CHANNEL_NAME + (channelNumber + index), FENROBEXType.REAL4, new SyncInterval(IntervalSynchronized.none),
+                                     CalculationBase.Instant, QuantityEnum.NONE, AvgCalculationType.Instantaneous);
                     cusotmParam.Details = new MeasurmentsParameterDetails(unit: new StandartUnits(UnitsEnum.Boolean), displayName: "channelName");
-                    cusotmParam.Details.SupportInstantParam = SupportInstantParameterEnum.NoInstantValue;
-                    var measurmentVal = new MeasurementParameterAndValues(cusotmParam, PQZStatus.Ok);
+                    cusotmParam.Details.SupportInstantParam = SupportInstantParameterEnum.NotSupported;
+                    var measurmentVal = new MeasurementParameterAndValues(cusotmParam, PQZStatus.OK);
                     measurmentVal.MeasurementValues = new List<BaseValue>();
                     customerMeasurementContainer.Add(measurmentVal);
                     // Add throws on a duplicate key, so the channel keys must be distinct.
@@ -125,7 +125,7 @@ namespace FENROBEX.PQZIP
                                 channelParameterIndexCounter[channelKey][1] = 0;
                             }
                             var value = channelCnt.Values[channelIndex];
-                            measurmentVal.MeasurementValues.Add(new BaseDataValue<float>((float)value, FENROBEXType.Float, DataValueStatus.Ok));
+                            measurmentVal.MeasurementValues.Add(new BaseDataValue<float>((float)value, FENROBEXType.REAL4, DataValueStatus.OK));
                             // The counter is advanced after the value is read, so the comparison
                             // above checks against the count already emitted.
                             channelParameterIndexCounter[channelKey][1] = channelParameterIndexCounter[channelKey][1] + 1;
@@ -173,22 +173,22 @@ namespace FENROBEX.PQZIP
                             // quantization, so this must stay identical to the divisor used above.
                             chunkData.MultFactor = maxDataPoint;
                             var channelInd = string.Empty;
-                            var chConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelBinaryRecorded, FENROBEXType.Byte, channelNumber + index);
+                            var chConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelBinaryRecorded, FENROBEXType.UINT1, channelNumber + index);
                             if (signal.Key == BinaryParameter.IOAnalogInput)
                             {
-                                channelConfig.Add(chConfig, new FENROBEXValue<byte>((byte)SimpleChannelMeasurementType.AnalogInput, FENROBEXType.Byte));
+                                channelConfig.Add(chConfig, new FENROBEXValue<byte>((byte)SimpleChannelMeasurementType.AnalogInput, FENROBEXType.UINT1));
                                 // Analog names are numbered from 1 within the signal, while the
                                 // configuration key uses the absolute channel number.
                                 channelInd = ANALOG_INPUT + (index + 1);
                             }
                             else if (signal.Key == BinaryParameter.IOAnalogOutput)
                             {
-                                channelConfig.Add(chConfig, new FENROBEXValue<byte>((byte)SimpleChannelMeasurementType.AnalogOutput, FENROBEXType.Byte));
+                                channelConfig.Add(chConfig, new FENROBEXValue<byte>((byte)SimpleChannelMeasurementType.AnalogOutput, FENROBEXType.UINT1));
                                 channelInd = ANALOG_OUTPUT + (index + 1);
                             }
                             else if (signal.Key == BinaryParameter.UserValues)
                             {
-                                channelConfig.Add(chConfig, new FENROBEXValue<byte>((byte)SimpleChannelMeasurementType.CustomParameter, FENROBEXType.Byte));
+                                channelConfig.Add(chConfig, new FENROBEXValue<byte>((byte)SimpleChannelMeasurementType.CustomParameter, FENROBEXType.UINT1));
                                 channelInd = CHANNEL_NAME + (channelNumber + index);
                             }
                             else
@@ -197,33 +197,33 @@ namespace FENROBEX.PQZIP
                                 // other key aborts the whole conversion.
                                 throw new NotSupportedException("not supported channel type : " + signal.Key.ToString());
                             }
-                            var sigNameConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelBinarySignal, FENROBEXType.String, channelNumber + index);
-                            var channleName = new FENROBEXValue<string>(channelInd, FENROBEXType.String);
+                            var sigNameConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelBinarySignal, FENROBEXType.STRING, channelNumber + index);
+                            var channleName = new FENROBEXValue<string>(channelInd, FENROBEXType.STRING);
 
                             //signal name reciorded param
                             channelConfig.Add(sigNameConfig, channleName);
-                            var uniConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelUnitsRecorded, FENROBEXType.String, channelNumber + index);
-                            var unitName = new FENROBEXValue<string>(UnitsEnum.Volt.ToString(), FENROBEXType.String);
+                            var uniConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelUnitsRecorded, FENROBEXType.STRING, channelNumber + index);
+                            var unitName = new FENROBEXValue<string>(UnitsEnum.STD_VOLT.ToString(), FENROBEXType.STRING);
                             channelConfig.Add(uniConfig, unitName);
 
-                            var minConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelMinimumData, FENROBEXType.Float, channelNumber + index);
-                            var minValue = new FENROBEXValue<float>(MIN_VALUE, FENROBEXType.Float);
+                            var minConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelMinimumData, FENROBEXType.REAL4, channelNumber + index);
+                            var minValue = new FENROBEXValue<float>(MIN_VALUE, FENROBEXType.REAL4);
                             channelConfig.Add(minConfig, minValue);
 
-                            var maxConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelMaximumData, FENROBEXType.Float, channelNumber + index);
-                            var maxValue = new FENROBEXValue<float>(MAX_VALUE, FENROBEXType.Float);
+                            var maxConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelMaximumData, FENROBEXType.REAL4, channelNumber + index);
+                            var maxValue = new FENROBEXValue<float>(MAX_VALUE, FENROBEXType.REAL4);
                             channelConfig.Add(maxConfig, maxValue);
 
-                            var minrecConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelMinimumRecording, FENROBEXType.Float, channelNumber + index);
-                            var minrecValue = new FENROBEXValue<float>(MIN_VALUE, FENROBEXType.Float);
+                            var minrecConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelMinimumRecording, FENROBEXType.REAL4, channelNumber + index);
+                            var minrecValue = new FENROBEXValue<float>(MIN_VALUE, FENROBEXType.REAL4);
                             channelConfig.Add(minrecConfig, minrecValue);
 
-                            var maxrecConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelMaximumRecording, FENROBEXType.Float, channelNumber + index);
-                            var maxrecValue = new FENROBEXValue<float>(MAX_VALUE, FENROBEXType.Float);
+                            var maxrecConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelMaximumRecording, FENROBEXType.REAL4, channelNumber + index);
+                            var maxrecValue = new FENROBEXValue<float>(MAX_VALUE, FENROBEXType.REAL4);
                             channelConfig.Add(maxrecConfig, maxrecValue);
 
-                            var chNoConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelRecorded, FENROBEXType.UInt16, channelNumber + index);
-                            var chNoValue = new FENROBEXValue<ushort>((ushort)(channelNumber + index), FENROBEXType.UInt16);
+                            var chNoConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelRecorded, FENROBEXType.UINT2, channelNumber + index);
+                            var chNoValue = new FENROBEXValue<ushort>((ushort)(channelNumber + index), FENROBEXType.UINT2);
                             channelConfig.Add(chNoConfig, chNoValue);
 
                             chunkDataList.Add(chunkData);
@@ -284,84 +284,84 @@ namespace FENROBEX.PQZIP
 
                                 // The physical DC channel is always configured at channelNumber
                                 // itself, not at channelNumber + index.
-                                var chRecConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelRecorded, FENROBEXType.UInt16, channelNumber);
-                                var chRecValue = new FENROBEXValue<ushort>((ushort)(channelNumber), FENROBEXType.UInt16);
+                                var chRecConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelRecorded, FENROBEXType.UINT2, channelNumber);
+                                var chRecValue = new FENROBEXValue<ushort>((ushort)(channelNumber), FENROBEXType.UINT2);
                                 channelConfig.Add(chRecConfig, chRecValue);
 
                                 // This counter is advanced once per Vdc channel. It is shared
                                 // state on the reader and survives across calls.
                                 _lastVoltageChannel = _lastVoltageChannel + 1;
-                                var sigNameConfig = new FENROBEXValue<string>("Physical voltage DC", FENROBEXType.String);
-                                var channelNameConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelBinarySignal, FENROBEXType.String, channelNumber);
+                                var sigNameConfig = new FENROBEXValue<string>("Physical voltage DC", FENROBEXType.STRING);
+                                var channelNameConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelBinarySignal, FENROBEXType.STRING, channelNumber);
 
                                 channelConfig.Add(channelNameConfig, sigNameConfig);
-                                var log = new ChannelConfiguration(StandardConfigurationEnum.ChannelBinaryRecorded, FENROBEXType.Byte, channelNumber);
-                                channelConfig.Add(log, new FENROBEXValue<byte>((byte)0, FENROBEXType.Byte));
-                                var logFrqEvltg = new ChannelConfiguration(StandardConfigurationEnum.ChannelLogDataFrequentEvents, FENROBEXType.Byte, channelNumber);
-                                channelConfig.Add(logFrqEvltg, new FENROBEXValue<byte>((byte)0, FENROBEXType.Byte));
+                                var log = new ChannelConfiguration(StandardConfigurationEnum.ChannelBinaryRecorded, FENROBEXType.UINT1, channelNumber);
+                                channelConfig.Add(log, new FENROBEXValue<byte>((byte)0, FENROBEXType.UINT1));
+                                var logFrqEvltg = new ChannelConfiguration(StandardConfigurationEnum.ChannelLogDataFrequentEvents, FENROBEXType.UINT1, channelNumber);
+                                channelConfig.Add(logFrqEvltg, new FENROBEXValue<byte>((byte)0, FENROBEXType.UINT1));
 
                                 TopologyEnum topologyEnum = ConvertDataRecTopologyToTopologyType(topology);
                                 // The virtual channel number comes from the parameter kind, not
                                 // from channelNumber, so all of the settings below go under that
                                 // separate channel.
                                 var voltageChannelNumber = ConvertBinaryParameterToVirtualChannelNumber(signal.Key);
-                                var visualNameConfig1 = new ChannelConfiguration(StandardConfigurationEnum.ChannelBinarySignal, FENROBEXType.String, voltageChannelNumber);
-                                var diNameValue1 = new FENROBEXValue<string>((TagConfigEnum.D1).ToString(), FENROBEXType.String);
+                                var visualNameConfig1 = new ChannelConfiguration(StandardConfigurationEnum.ChannelBinarySignal, FENROBEXType.STRING, voltageChannelNumber);
+                                var diNameValue1 = new FENROBEXValue<string>((TagConfigEnum.D1).ToString(), FENROBEXType.STRING);
                                 channelConfig.Add(visualNameConfig1, diNameValue1);
 
-                                var isVirtualChannelConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelVirtualChannel, FENROBEXType.Boolean, voltageChannelNumber);
-                                var isVirtualChannelValue = new FENROBEXValue<bool>(true, FENROBEXType.Boolean);
+                                var isVirtualChannelConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelVirtualChannel, FENROBEXType.BOOL, voltageChannelNumber);
+                                var isVirtualChannelValue = new FENROBEXValue<bool>(true, FENROBEXType.BOOL);
                                 channelConfig.Add(isVirtualChannelConfig, isVirtualChannelValue);
 
-                                var chTypeConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelMeasurementType, FENROBEXType.Byte, voltageChannelNumber);
-                                var chTypeValue = new FENROBEXValue<byte>((byte)SimpleChannelMeasurementType.LowVoltageDC, FENROBEXType.Byte);
+                                var chTypeConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelMeasurementType, FENROBEXType.UINT1, voltageChannelNumber);
+                                var chTypeValue = new FENROBEXValue<byte>((byte)SimpleChannelMeasurementType.LowVoltageDC, FENROBEXType.UINT1);
                                 channelConfig.Add(chTypeConfig, chTypeValue);
 
-                                var chSensorConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelSensitivity, FENROBEXType.Double, voltageChannelNumber);
+                                var chSensorConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelSensitivity, FENROBEXType.REAL8, voltageChannelNumber);
                                 // The sensitivity is set to the absolute peak, which is one tenth
                                 // of the chunk multiplier.
-                                var chSensorValue = new FENROBEXValue<double>((double)maxAmplitudeEx, FENROBEXType.Double);
+                                var chSensorValue = new FENROBEXValue<double>((double)maxAmplitudeEx, FENROBEXType.REAL8);
                                 channelConfig.Add(chSensorConfig, chSensorValue);
 
-                                var chMultConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelDataSummationFactor, FENROBEXType.UInt32, voltageChannelNumber);
-                                var chMultValue = new FENROBEXValue<uint>(1, FENROBEXType.UInt32);
+                                var chMultConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelDataSummationFactor, FENROBEXType.UINT4, voltageChannelNumber);
+                                var chMultValue = new FENROBEXValue<uint>(1, FENROBEXType.UINT4);
                                 channelConfig.Add(chMultConfig, chMultValue);
 
-                                var connectionTypeConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelSensorConnectionType, FENROBEXType.Byte, voltageChannelNumber);
-                                var connectionTypeValue = new FENROBEXValue<byte>((byte)topologyEnum, FENROBEXType.Byte);
+                                var connectionTypeConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelSensorConnectionType, FENROBEXType.UINT1, voltageChannelNumber);
+                                var connectionTypeValue = new FENROBEXValue<byte>((byte)topologyEnum, FENROBEXType.UINT1);
                                 channelConfig.Add(connectionTypeConfig, connectionTypeValue);
 
-                                var chLogConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelBinaryRecorded, FENROBEXType.Byte, voltageChannelNumber);
-                                var chLogValue = new FENROBEXValue<byte>((byte)0, FENROBEXType.Byte);
+                                var chLogConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelBinaryRecorded, FENROBEXType.UINT1, voltageChannelNumber);
+                                var chLogValue = new FENROBEXValue<byte>((byte)0, FENROBEXType.UINT1);
                                 channelConfig.Add(chLogConfig, chLogValue);
 
                                 //voltage meas parmaters
-                                var upConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelNominalVln, FENROBEXType.UInt32, voltageChannelNumber);
-                                var uc = new ChannelConfiguration(StandardConfigurationEnum.ChannelNominalVdc, FENROBEXType.Float, voltageChannelNumber);
+                                var upConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelNominalVln, FENROBEXType.UINT4, voltageChannelNumber);
+                                var uc = new ChannelConfiguration(StandardConfigurationEnum.ChannelNominalVdc, FENROBEXType.REAL4, voltageChannelNumber);
                                 // The Vln nominal entry receives the physical channel number and
                                 // not a voltage, which links the virtual channel to its source
                                 // channel.
-                                var upValue = new FENROBEXValue<uint>(channelNumber, FENROBEXType.UInt32);
+                                var upValue = new FENROBEXValue<uint>(channelNumber, FENROBEXType.UINT4);
 
-                                var udcvalue = new FENROBEXValue<float>((float)1, FENROBEXType.Float);
+                                var udcvalue = new FENROBEXValue<float>((float)1, FENROBEXType.REAL4);
                                 channelConfig.Add(upConfig, upValue);
                                 channelConfig.Add(uc, udcvalue);
 
-                                var ul1Config = new ChannelConfiguration(StandardConfigurationEnum.ChannelNominalVl1, FENROBEXType.UInt32, voltageChannelNumber);
-                                var up1Config = new ChannelConfiguration(StandardConfigurationEnum.ChannelNominalVl2, FENROBEXType.UInt32, voltageChannelNumber);
-                                var upc1Config = new ChannelConfiguration(StandardConfigurationEnum.ChannelNominalVl3, FENROBEXType.UInt32, voltageChannelNumber);
-                                var udc1Config = new ChannelConfiguration(StandardConfigurationEnum.ChannelNominalVl1R, FENROBEXType.Float, voltageChannelNumber);
-                                var udc2Config = new ChannelConfiguration(StandardConfigurationEnum.ChannelNominalVl2R, FENROBEXType.Float, voltageChannelNumber);
-                                var udc3Config = new ChannelConfiguration(StandardConfigurationEnum.ChannelNominalVl3R, FENROBEXType.Float, voltageChannelNumber);
+                                var ul1Config = new ChannelConfiguration(StandardConfigurationEnum.ChannelNominalVl1, FENROBEXType.UINT4, voltageChannelNumber);
+                                var up1Config = new ChannelConfiguration(StandardConfigurationEnum.ChannelNominalVl2, FENROBEXType.UINT4, voltageChannelNumber);
+                                var upc1Config = new ChannelConfiguration(StandardConfigurationEnum.ChannelNominalVl3, FENROBEXType.UINT4, voltageChannelNumber);
+                                var udc1Config = new ChannelConfiguration(StandardConfigurationEnum.ChannelNominalVl1R, FENROBEXType.REAL4, voltageChannelNumber);
+                                var udc2Config = new ChannelConfiguration(StandardConfigurationEnum.ChannelNominalVl2R, FENROBEXType.REAL4, voltageChannelNumber);
+                                var udc3Config = new ChannelConfiguration(StandardConfigurationEnum.ChannelNominalVl3R, FENROBEXType.REAL4, voltageChannelNumber);
 
                                 // The per-phase nominals are zeroed because only the DC nominal,
                                 // set to 1 above, applies to this channel.
-                                var upValue1 = new FENROBEXValue<uint>(0, FENROBEXType.UInt32);
-                                var upValue2 = new FENROBEXValue<uint>(0, FENROBEXType.UInt32);
-                                var upValue3 = new FENROBEXValue<uint>(0, FENROBEXType.UInt32);
-                                var udc1Value = new FENROBEXValue<float>(0, FENROBEXType.Float);
-                                var udc2Value = new FENROBEXValue<float>(0, FENROBEXType.Float);
-                                var udc3Value = new FENROBEXValue<float>(0, FENROBEXType.Float);
+                                var upValue1 = new FENROBEXValue<uint>(0, FENROBEXType.UINT4);
+                                var upValue2 = new FENROBEXValue<uint>(0, FENROBEXType.UINT4);
+                                var upValue3 = new FENROBEXValue<uint>(0, FENROBEXType.UINT4);
+                                var udc1Value = new FENROBEXValue<float>(0, FENROBEXType.REAL4);
+                                var udc2Value = new FENROBEXValue<float>(0, FENROBEXType.REAL4);
+                                var udc3Value = new FENROBEXValue<float>(0, FENROBEXType.REAL4);
                                 channelConfig.Add(ul1Config, upValue1);
                                 channelConfig.Add(up1Config, upValue2);
                                 channelConfig.Add(upc1Config, upValue3);
@@ -401,20 +401,20 @@ namespace FENROBEX.PQZIP
                                 var channelInd = string.Empty;
                                 // The BinaryRecorded entry holds the measurement type of the
                                 // channel, keyed by its absolute channel number.
-                                var chConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelBinaryRecorded, FENROBEXType.Byte, channelNumber + index);
+                                var chConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelBinaryRecorded, FENROBEXType.UINT1, channelNumber + index);
                                 if (signal.Key == BinaryParameter.IOAnalogInput)
                                 {
-                                    channelConfig.Add(chConfig, new FENROBEXValue<byte>((byte)SimpleChannelMeasurementType.AnalogInput, FENROBEXType.Byte));
+                                    channelConfig.Add(chConfig, new FENROBEXValue<byte>((byte)SimpleChannelMeasurementType.AnalogInput, FENROBEXType.UINT1));
                                     channelInd = ANALOG_INPUT + (index + 1);
                                 }
                                 else if (signal.Key == BinaryParameter.IOAnalogOutput)
                                 {
-                                    channelConfig.Add(chConfig, new FENROBEXValue<byte>((byte)SimpleChannelMeasurementType.AnalogOutput, FENROBEXType.Byte));
+                                    channelConfig.Add(chConfig, new FENROBEXValue<byte>((byte)SimpleChannelMeasurementType.AnalogOutput, FENROBEXType.UINT1));
                                     channelInd = ANALOG_OUTPUT + (index + 1);
                                 }
                                 else if (signal.Key == BinaryParameter.UserValues)
                                 {
-                                    channelConfig.Add(chConfig, new FENROBEXValue<byte>((byte)SimpleChannelMeasurementType.CustomParameter, FENROBEXType.Byte));
+                                    channelConfig.Add(chConfig, new FENROBEXValue<byte>((byte)SimpleChannelMeasurementType.CustomParameter, FENROBEXType.UINT1));
                                     channelInd = CHANNEL_NAME + (channelNumber + index);
                                 }
                                 else
@@ -424,29 +424,29 @@ namespace FENROBEX.PQZIP
                                     throw new NotSupportedException("not supported channel type : " + signal.Key.ToString());
                                 }
 
-                                var sigNameConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelBinarySignal, FENROBEXType.String, channelNumber + index);
-                                var channleName = new FENROBEXValue<string>(channelInd, FENROBEXType.String);
+                                var sigNameConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelBinarySignal, FENROBEXType.STRING, channelNumber + index);
+                                var channleName = new FENROBEXValue<string>(channelInd, FENROBEXType.STRING);
 
                                 //signal name reciorded param
                                 channelConfig.Add(sigNameConfig, channleName);
-                                var uniConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelUnitsRecorded, FENROBEXType.String, channelNumber + index);
-                                var unitName = new FENROBEXValue<string>(UnitsEnum.Volt.ToString(), FENROBEXType.String);
+                                var uniConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelUnitsRecorded, FENROBEXType.STRING, channelNumber + index);
+                                var unitName = new FENROBEXValue<string>(UnitsEnum.STD_VOLT.ToString(), FENROBEXType.STRING);
                                 channelConfig.Add(uniConfig, unitName);
 
-                                var minConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelMinimumData, FENROBEXType.Float, channelNumber + index);
-                                var minValue = new FENROBEXValue<float>(MIN_VALUE, FENROBEXType.Float);
+                                var minConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelMinimumData, FENROBEXType.REAL4, channelNumber + index);
+                                var minValue = new FENROBEXValue<float>(MIN_VALUE, FENROBEXType.REAL4);
                                 channelConfig.Add(minConfig, minValue);
 
-                                var maxConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelMaximumData, FENROBEXType.Float, channelNumber + index);
-                                var maxValue = new FENROBEXValue<float>(MAX_VALUE, FENROBEXType.Float);
+                                var maxConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelMaximumData, FENROBEXType.REAL4, channelNumber + index);
+                                var maxValue = new FENROBEXValue<float>(MAX_VALUE, FENROBEXType.REAL4);
                                 channelConfig.Add(maxConfig, maxValue);
 
-                                var minrecConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelMinimumRecording, FENROBEXType.Float, channelNumber + index);
-                                var minrecValue = new FENROBEXValue<float>(MIN_VALUE, FENROBEXType.Float);
+                                var minrecConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelMinimumRecording, FENROBEXType.REAL4, channelNumber + index);
+                                var minrecValue = new FENROBEXValue<float>(MIN_VALUE, FENROBEXType.REAL4);
                                 channelConfig.Add(minrecConfig, minrecValue);
 
-                                var maxrecConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelMaximumRecording, FENROBEXType.Float, channelNumber + index);
-                                var maxrecValue = new FENROBEXValue<float>(MAX_VALUE, FENROBEXType.Float);
+                                var maxrecConfig = new ChannelConfiguration(StandardConfigurationEnum.ChannelMaximumRecording, FENROBEXType.REAL4, channelNumber + index);
+                                var maxrecValue = new FENROBEXValue<float>(MAX_VALUE, FENROBEXType.REAL4);
                                 channelConfig.Add(maxrecConfig, maxrecValue);
 
                                 // Unlike the 16-bit path, this path does not add a ChannelRecorded

@@ -69,34 +69,34 @@ namespace FENROBEX.PQZIP
                     channelData.Data = channelDigitalFormatedData.GetRawData();
                     // numberOfCycles is passed by reference and shared across channels. Its final
                     // value is never used in this method.
-                    channelData.TryGetNumberOfCycles(ref numberOfCycles);
+                    channelData.TryGetNumberOfCycles(out numberOfCycles);
                     // Each existing channel takes the next consecutive output number,
                     // channelNumber + newChannelsCount. Channels that do not exist are skipped
                     // without using up a number, so output numbers have no gaps.
-                    var channelNumberOfLevel = new ChannelConfiguration(StandardConfigurationEnum.ChannelNumberOfLevelsNO, FENROBEXType.Byte, channelNumber + newChannelsCount);
+                    var channelNumberOfLevel = new ChannelConfiguration(StandardConfigurationEnum.ChannelNumberOfLevelsNO, FENROBEXType.UINT1, channelNumber + newChannelsCount);
                     // Digital channels are declared with two levels.
-                    var channelValueOfLevel = new FENROBEXValue<byte>(2, FENROBEXType.Byte);
+                    var channelValueOfLevel = new FENROBEXValue<byte>(2, FENROBEXType.UINT1);
                     container.Add(channelNumberOfLevel, channelValueOfLevel);
 
-                    var channelType = new ChannelConfiguration(StandardConfigurationEnum.ChannelTypeNULL, FENROBEXType.Byte, channelNumber + newChannelsCount);
+                    var channelType = new ChannelConfiguration(StandardConfigurationEnum.ChannelTypeNULL, FENROBEXType.UINT1, channelNumber + newChannelsCount);
                     FENROBEXValue<byte> channelValueType;
                     string channelName = string.Empty;
 
                     if (signal.Key == BinaryParameter.IODigitalInput)
                     {
-                        channelValueType = new FENROBEXValue<byte>(3, FENROBEXType.Byte);
+                        channelValueType = new FENROBEXValue<byte>(3, FENROBEXType.UINT1);
                         // Tag numbering is 1-based and counts only converted channels. For
                         // example, the second existing input channel gets DIGITAL_INPUT + "2".
                         channelName = DIGITAL_INPUT + (newChannelsCount + 1).ToString();
                     }
                     else if (signal.Key == BinaryParameter.IODigitalOutput)
                     {
-                        channelValueType = new FENROBEXValue<byte>(4, FENROBEXType.Byte);
+                        channelValueType = new FENROBEXValue<byte>(4, FENROBEXType.UINT1);
                         channelName = DIGITAL_OUTPUT + (newChannelsCount + 1).ToString();
                     }
                     else if (signal.Key == BinaryParameter.IORelay)
                     {
-                        channelValueType = new FENROBEXValue<byte>(7, FENROBEXType.Byte);
+                        channelValueType = new FENROBEXValue<byte>(7, FENROBEXType.UINT1);
                         channelName = RELAY + (newChannelsCount + 1).ToString();
                     }
                     else
@@ -108,11 +108,11 @@ namespace FENROBEX.PQZIP
                     }
                     
                     container.Add(channelType, channelValueType);
-                    var channelTag = new ChannelConfiguration(StandardConfigurationEnum.ChannelTagName, FENROBEXType.CHARN, channelNumber + newChannelsCount);
-                    var channelValueTag = new FENROBEXValue<string>(channelName, FENROBEXType.CHARN);
+                    var channelTag = new ChannelConfiguration(StandardConfigurationEnum.ChannelTagName, FENROBEXType.STRING, channelNumber + newChannelsCount);
+                    var channelValueTag = new FENROBEXValue<string>(channelName, FENROBEXType.STRING);
                     container.Add(channelTag, channelValueTag);
-                    var channelIndex = new ChannelConfiguration(StandardConfigurationEnum.ChannelNumberIO, FENROBEXType.Ushort, channelNumber + newChannelsCount);
-                    var channelValueIndex = new FENROBEXValue<ushort>((ushort)(channelNumber + newChannelsCount), FENROBEXType.Ushort);
+                    var channelIndex = new ChannelConfiguration(StandardConfigurationEnum.ChannelNumberIO, FENROBEXType.UINT2, channelNumber + newChannelsCount);
+                    var channelValueIndex = new FENROBEXValue<ushort>((ushort)(channelNumber + newChannelsCount), FENROBEXType.UINT2);
                     container.Add(channelIndex, channelValueIndex);
 
                     // The result is indexed by the runtime channel number, not by its position in
@@ -176,25 +176,25 @@ namespace FENROBEX.PQZIP
             {
                 // A frequency channel is declared with four levels, unlike the two used for
                 // digital channels.
-                var configType = new ChannelConfiguration(StandardConfigurationEnum.ChannelNumberOfLevelsNO, FENROBEXType.Byte, channelNumber);
-                var valueType = new FENROBEXValue<byte>(4, FENROBEXType.Byte);
+                var configType = new ChannelConfiguration(StandardConfigurationEnum.ChannelNumberOfLevelsNO, FENROBEXType.UINT1, channelNumber);
+                var valueType = new FENROBEXValue<byte>(4, FENROBEXType.UINT1);
                 container.Add(configType, valueType);
             }
 
             {
                 TagConfigEnum type = ConvertSignalParamToTagType(signal.Key);
-                var configType = new ChannelConfiguration(StandardConfigurationEnum.ChannelTagName, FENROBEXType.CHARN, channelNumber);
-                var valueType = new FENROBEXValue<string>(type.ToString(), FENROBEXType.CHARN);
+                var configType = new ChannelConfiguration(StandardConfigurationEnum.ChannelTagName, FENROBEXType.STRING, channelNumber);
+                var valueType = new FENROBEXValue<string>(type.ToString(), FENROBEXType.STRING);
                 container.Add(configType, valueType);
 
-                var config2Type = new ChannelConfiguration(StandardConfigurationEnum.MeasureType, FENROBEXType.Boolean, channelNumber);
-                var value2Type = new FENROBEXValue<bool>(true, FENROBEXType.Boolean);
+                var config2Type = new ChannelConfiguration(StandardConfigurationEnum.MeasureType, FENROBEXType.BOOL, channelNumber);
+                var value2Type = new FENROBEXValue<bool>(true, FENROBEXType.BOOL);
                 container.Add(config2Type, value2Type);
 
-                var config3Type = new ChannelConfiguration(StandardConfigurationEnum.ChannelTypeIDNO, FENROBEXType.Byte, channelNumber);
+                var config3Type = new ChannelConfiguration(StandardConfigurationEnum.ChannelTypeIDNO, FENROBEXType.UINT1, channelNumber);
                 // The channel type ID is the numeric value of the same tag enum whose name is used
                 // as the tag.
-                var value3Type = new FENROBEXValue<byte>((byte)type, FENROBEXType.Byte);
+                var value3Type = new FENROBEXValue<byte>((byte)type, FENROBEXType.UINT1);
                 container.Add(config3Type, value3Type);
             }
 
@@ -203,25 +203,25 @@ namespace FENROBEX.PQZIP
                 // The nominal value is a StandardConfiguration with no channel number, unlike the
                 // per-channel entries around it. Its value is freqNominal, converted from int to
                 // double.
-                var nominalConfigType = new StandardConfiguration(StandardConfigurationEnum.NominalValue, FENROBEXType.Float);
-                var nominalValueType = new FENROBEXValue<double>(freqNominal, FENROBEXType.Float);
+                var nominalConfigType = new StandardConfiguration(StandardConfigurationEnum.NominalValue, FENROBEXType.REAL4);
+                var nominalValueType = new FENROBEXValue<double>(freqNominal, FENROBEXType.REAL4);
                 container.Add(nominalConfigType, nominalValueType);
             }
             {
-                var configType = new ChannelConfiguration(StandardConfigurationEnum.TopoLocation, FENROBEXType.Byte, channelNumber);
-                var valueType = new FENROBEXValue<byte>((byte)ConvertDataRecTopologyToTopologyType(topology), FENROBEXType.Byte);
+                var configType = new ChannelConfiguration(StandardConfigurationEnum.TopoLocation, FENROBEXType.UINT1, channelNumber);
+                var valueType = new FENROBEXValue<byte>((byte)ConvertDataRecTopologyToTopologyType(topology), FENROBEXType.UINT1);
                 container.Add(configType, valueType);
             }
             {
-                var configType = new ChannelConfiguration(StandardConfigurationEnum.ChannelTypeNULL, FENROBEXType.Byte, channelNumber);
-                var valueType = new FENROBEXValue<byte>((byte)2, FENROBEXType.Byte);
+                var configType = new ChannelConfiguration(StandardConfigurationEnum.ChannelTypeNULL, FENROBEXType.UINT1, channelNumber);
+                var valueType = new FENROBEXValue<byte>((byte)2, FENROBEXType.UINT1);
                 container.Add(configType, valueType);
             }
 
             {
-                var configType = new ChannelConfiguration(StandardConfigurationEnum.ChannelNumberIO, FENROBEXType.Ushort, channelNumber);
+                var configType = new ChannelConfiguration(StandardConfigurationEnum.ChannelNumberIO, FENROBEXType.UINT2, channelNumber);
                 // The cast to ushort keeps only the low 16 bits of channelNumber.
-                var valueType = new FENROBEXValue<ushort>((ushort)channelNumber, FENROBEXType.Ushort);
+                var valueType = new FENROBEXValue<ushort>((ushort)channelNumber, FENROBEXType.UINT2);
                 container.Add(configType, valueType);
             }
             return new Tuple<List<ChannelDataBase>, ConfigurationParameterAndValueContainer>(new List<ChannelDataBase>() { result }, container);

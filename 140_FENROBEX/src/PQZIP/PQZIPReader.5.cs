@@ -120,10 +120,10 @@ namespace FENROBEX.PQZIP
             List<ChannelDataBase> harmonicList = new List<ChannelDataBase>();
             harmonicList.Add(channelHarmonicData);
 
-            ChannelConfiguration samplingMode = new ChannelConfiguration(StandardConfigurationEnum.SAMPLING_MODE, FENROBEXType.USHORT, channelNumber);
+            ChannelConfiguration samplingMode = new ChannelConfiguration(StandardConfigurationEnum.SAMPLING_MODE, FENROBEXType.UINT2, channelNumber);
             // The sampling-mode value is the channel number cast to ushort. A channel number above
             // 65535 would wrap.
-            FENROBEXValue<ushort> samplingModeValue = new FENROBEXValue<ushort>((ushort)channelNumber, FENROBEXType.USHORT);
+            FENROBEXValue<ushort> samplingModeValue = new FENROBEXValue<ushort>((ushort)channelNumber, FENROBEXType.UINT2);
             configuration.Add(samplingMode, samplingModeValue);
 
             string label = "Physical voltage channel ";
@@ -142,27 +142,27 @@ namespace FENROBEX.PQZIP
             }
             label += physicalChannelIndex;
 
-            FENROBEXValue<string> labelValue = new FENROBEXValue<string>(label, FENROBEXType.STRING_UTF8);
-            ConfigurationParameterBase labelConfig = new ChannelConfiguration(StandardConfigurationEnum.USER_SIGNAL_LABEL, FENROBEXType.STRING_UTF8, channelNumber);
+            FENROBEXValue<string> labelValue = new FENROBEXValue<string>(label, FENROBEXType.STRING);
+            ConfigurationParameterBase labelConfig = new ChannelConfiguration(StandardConfigurationEnum.USER_SIGNAL_LABEL, FENROBEXType.STRING, channelNumber);
             configuration.Add(labelConfig, labelValue);
 
-            ConfigurationParameterBase signalTypeConfig = new ChannelConfiguration(StandardConfigurationEnum.SIGNAL_TYPE, FENROBEXType.BYTE, channelNumber);
+            ConfigurationParameterBase signalTypeConfig = new ChannelConfiguration(StandardConfigurationEnum.SIGNAL_TYPE, FENROBEXType.UINT1, channelNumber);
             FENROBEXValue<byte> signalTypeValue;
             // For the physical channel, the Voltage_AC_IntervalAverages tag also counts as voltage
             // (0). The virtual, dual and ground channels below decide only by the signal's class.
             if (harmonics is BinaryVoltageSignal || type == TagConfigEnum.Voltage_AC_IntervalAverages)
             {
-                signalTypeValue = new FENROBEXValue<byte>(0, FENROBEXType.BYTE);
+                signalTypeValue = new FENROBEXValue<byte>(0, FENROBEXType.UINT1);
             }
             else
             {
-                signalTypeValue = new FENROBEXValue<byte>(1, FENROBEXType.BYTE);
+                signalTypeValue = new FENROBEXValue<byte>(1, FENROBEXType.UINT1);
             }
             configuration.Add(signalTypeConfig, signalTypeValue);
 
-            ConfigurationParameterBase optionFlagsConfig = new ChannelConfiguration(StandardConfigurationEnum.OPTION_FLAGS, FENROBEXType.BYTE, channelNumber);
+            ConfigurationParameterBase optionFlagsConfig = new ChannelConfiguration(StandardConfigurationEnum.OPTION_FLAGS, FENROBEXType.UINT1, channelNumber);
             FENROBEXValue<byte> optionFlagsValue;
-            optionFlagsValue = new FENROBEXValue<byte>(0, FENROBEXType.BYTE);
+            optionFlagsValue = new FENROBEXValue<byte>(0, FENROBEXType.UINT1);
             configuration.Add(optionFlagsConfig, optionFlagsValue);
 
             // The topology is converted once and written unchanged to every virtual, dual and
@@ -170,75 +170,75 @@ namespace FENROBEX.PQZIP
             TopologyEnum pqsibTopology = this.ConvertDataRecTopologyToTopologyType(topology);
             if (this.IsSingleVirtualChannelNeeded(topology, type))
             {
-                ConfigurationParameterBase labelConfig1 = new ChannelConfiguration(StandardConfigurationEnum.USER_SIGNAL_LABEL, FENROBEXType.STRING_UTF8, virtualChannel);
+                ConfigurationParameterBase labelConfig1 = new ChannelConfiguration(StandardConfigurationEnum.USER_SIGNAL_LABEL, FENROBEXType.STRING, virtualChannel);
                 // The virtual channel's label is the tag's enum name, and its function byte is the
                 // same tag cast to byte.
-                FENROBEXValue<string> labelValue1 = new FENROBEXValue<string>(type.ToString(), FENROBEXType.STRING_UTF8);
+                FENROBEXValue<string> labelValue1 = new FENROBEXValue<string>(type.ToString(), FENROBEXType.STRING);
                 configuration.Add(labelConfig1, labelValue1);
 
-                ConfigurationParameterBase labelConfig2 = new ChannelConfiguration(StandardConfigurationEnum.LOGIC_CHANNEL, FENROBEXType.BOOLEAN, virtualChannel);
-                FENROBEXValue<bool> labelValue2 = new FENROBEXValue<bool>(true, FENROBEXType.BOOLEAN);
+                ConfigurationParameterBase labelConfig2 = new ChannelConfiguration(StandardConfigurationEnum.LOGIC_CHANNEL, FENROBEXType.BOOL, virtualChannel);
+                FENROBEXValue<bool> labelValue2 = new FENROBEXValue<bool>(true, FENROBEXType.BOOL);
                 configuration.Add(labelConfig2, labelValue2);
 
-                ConfigurationParameterBase channelFunctionConfig = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_FUNCTION, FENROBEXType.BYTE, virtualChannel);
-                FENROBEXValue<byte> channelFunctionValue = new FENROBEXValue<byte>((byte)type, FENROBEXType.BYTE);
+                ConfigurationParameterBase channelFunctionConfig = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_FUNCTION, FENROBEXType.UINT1, virtualChannel);
+                FENROBEXValue<byte> channelFunctionValue = new FENROBEXValue<byte>((byte)type, FENROBEXType.UINT1);
                 configuration.Add(channelFunctionConfig, channelFunctionValue);
 
-                ConfigurationParameterBase nominalValue = new ChannelConfiguration(StandardConfigurationEnum.NOMINAL_VALUE, FENROBEXType.DOUBLE, virtualChannel);
-                FENROBEXValue<double> nominalValueValue = new FENROBEXValue<double>(nominal, FENROBEXType.DOUBLE);
+                ConfigurationParameterBase nominalValue = new ChannelConfiguration(StandardConfigurationEnum.NOMINAL_VALUE, FENROBEXType.REAL8, virtualChannel);
+                FENROBEXValue<double> nominalValueValue = new FENROBEXValue<double>(nominal, FENROBEXType.REAL8);
                 configuration.Add(nominalValue, nominalValueValue);
 
-                ConfigurationParameterBase inPath = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_PHYSICAL_PATH_PQ_SIBS, FENROBEXType.UINT, virtualChannel);
-                FENROBEXValue<uint> inPathValue = new FENROBEXValue<uint>(1, FENROBEXType.UINT);
+                ConfigurationParameterBase inPath = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_PHYSICAL_PATH_PQ_SIBS, FENROBEXType.UINT4, virtualChannel);
+                FENROBEXValue<uint> inPathValue = new FENROBEXValue<uint>(1, FENROBEXType.UINT4);
                 configuration.Add(inPath, inPathValue);
 
                 // Only current tags get the auxiliary current path entry; voltage tags get only
                 // the main path.
                 if (TagPhaseUtils.IsTagOfCurrentType(type))
                 {
-                    ConfigurationParameterBase inPathAux = new ChannelConfiguration(StandardConfigurationEnum.CURRENT_CHANNEL_PHYSICAL_PATH_PQ_SIBS_AUX, FENROBEXType.UINT, virtualChannel);
-                    FENROBEXValue<uint> inPathAuxValue = new FENROBEXValue<uint>(1, FENROBEXType.UINT);
+                    ConfigurationParameterBase inPathAux = new ChannelConfiguration(StandardConfigurationEnum.CURRENT_CHANNEL_PHYSICAL_PATH_PQ_SIBS_AUX, FENROBEXType.UINT4, virtualChannel);
+                    FENROBEXValue<uint> inPathAuxValue = new FENROBEXValue<uint>(1, FENROBEXType.UINT4);
                     configuration.Add(inPathAux, inPathAuxValue);
                 }
 
-                ConfigurationParameterBase topologyConfig = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TOPOLOGY, FENROBEXType.BYTE, virtualChannel);
-                FENROBEXValue<byte> topologyValue = new FENROBEXValue<byte>((byte)pqsibTopology, FENROBEXType.BYTE);
+                ConfigurationParameterBase topologyConfig = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TOPOLOGY, FENROBEXType.UINT1, virtualChannel);
+                FENROBEXValue<byte> topologyValue = new FENROBEXValue<byte>((byte)pqsibTopology, FENROBEXType.UINT1);
                 configuration.Add(topologyConfig, topologyValue);
 
-                ConfigurationParameterBase signalTypeConfigV = new ChannelConfiguration(StandardConfigurationEnum.SIGNAL_TYPE, FENROBEXType.BYTE, virtualChannel);
+                ConfigurationParameterBase signalTypeConfigV = new ChannelConfiguration(StandardConfigurationEnum.SIGNAL_TYPE, FENROBEXType.UINT1, virtualChannel);
                 FENROBEXValue<byte> signalTypeValueV;
                 if (harmonics is BinaryVoltageSignal)
                 {
-                    signalTypeValueV = new FENROBEXValue<byte>(0, FENROBEXType.BYTE);
+                    signalTypeValueV = new FENROBEXValue<byte>(0, FENROBEXType.UINT1);
                 }
                 else
                 {
-                    signalTypeValueV = new FENROBEXValue<byte>(1, FENROBEXType.BYTE);
+                    signalTypeValueV = new FENROBEXValue<byte>(1, FENROBEXType.UINT1);
                 }
                 configuration.Add(signalTypeConfigV, signalTypeValueV);
 
                 // The single virtual channel takes only this physical channel, with weight 1. All
                 // auxiliary and second-column slots are set to 0, so its value is just the
                 // physical signal.
-                ConfigurationParameterBase collumn = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN, FENROBEXType.UINT, virtualChannel);
-                ChannelConfiguration row = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW, FENROBEXType.FLOAT, virtualChannel);
-                FENROBEXValue<uint> collumnValue = new FENROBEXValue<uint>(channelNumber, FENROBEXType.UINT);
-                FENROBEXValue<float> rowValue = new FENROBEXValue<float>(1, FENROBEXType.FLOAT);
+                ConfigurationParameterBase collumn = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN, FENROBEXType.UINT4, virtualChannel);
+                ChannelConfiguration row = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW, FENROBEXType.REAL4, virtualChannel);
+                FENROBEXValue<uint> collumnValue = new FENROBEXValue<uint>(channelNumber, FENROBEXType.UINT4);
+                FENROBEXValue<float> rowValue = new FENROBEXValue<float>(1, FENROBEXType.REAL4);
                 configuration.Add(collumn, collumnValue);
                 configuration.Add(row, rowValue);
 
-                ChannelConfiguration collumn2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_AUX, FENROBEXType.UINT, virtualChannel);
-                ChannelConfiguration collumn3 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_2, FENROBEXType.UINT, virtualChannel);
-                ChannelConfiguration collumn4 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_2_AUX, FENROBEXType.UINT, virtualChannel);
-                ChannelConfiguration row2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_AUX, FENROBEXType.FLOAT, virtualChannel);
-                ChannelConfiguration row3 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_2, FENROBEXType.FLOAT, virtualChannel);
-                ChannelConfiguration row4 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_2_AUX, FENROBEXType.FLOAT, virtualChannel);
-                FENROBEXValue<uint> collumn2Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT);
-                FENROBEXValue<uint> collumn3Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT);
-                FENROBEXValue<uint> collumn4Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT);
-                FENROBEXValue<float> row2Value = new FENROBEXValue<float>(0, FENROBEXType.FLOAT);
-                FENROBEXValue<float> row3Value = new FENROBEXValue<float>(0, FENROBEXType.FLOAT);
-                FENROBEXValue<float> row4Value = new FENROBEXValue<float>(0, FENROBEXType.FLOAT);
+                ChannelConfiguration collumn2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_AUX, FENROBEXType.UINT4, virtualChannel);
+                ChannelConfiguration collumn3 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_2, FENROBEXType.UINT4, virtualChannel);
+                ChannelConfiguration collumn4 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_2_AUX, FENROBEXType.UINT4, virtualChannel);
+                ChannelConfiguration row2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_AUX, FENROBEXType.REAL4, virtualChannel);
+                ChannelConfiguration row3 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_2, FENROBEXType.REAL4, virtualChannel);
+                ChannelConfiguration row4 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_2_AUX, FENROBEXType.REAL4, virtualChannel);
+                FENROBEXValue<uint> collumn2Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT4);
+                FENROBEXValue<uint> collumn3Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT4);
+                FENROBEXValue<uint> collumn4Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT4);
+                FENROBEXValue<float> row2Value = new FENROBEXValue<float>(0, FENROBEXType.REAL4);
+                FENROBEXValue<float> row3Value = new FENROBEXValue<float>(0, FENROBEXType.REAL4);
+                FENROBEXValue<float> row4Value = new FENROBEXValue<float>(0, FENROBEXType.REAL4);
                 configuration.Add(collumn2, collumn2Value);
                 configuration.Add(collumn3, collumn3Value);
                 configuration.Add(collumn4, collumn4Value);
@@ -254,16 +254,16 @@ namespace FENROBEX.PQZIP
             // and auxiliary channel come from the helper and are only meaningful in that case.
             if (this.ConvertBinaryParameterToVirtualDualChannelNumber(signal.Key, topology, existingSignals, out dualTag, out dualChannel, out dualAuxChannel))
             {
-                ConfigurationParameterBase labelConfig1 = new ChannelConfiguration(StandardConfigurationEnum.USER_SIGNAL_LABEL, FENROBEXType.STRING_UTF8, dualChannel);
-                FENROBEXValue<string> labelValue1 = new FENROBEXValue<string>(dualTag.ToString(), FENROBEXType.STRING_UTF8);
+                ConfigurationParameterBase labelConfig1 = new ChannelConfiguration(StandardConfigurationEnum.USER_SIGNAL_LABEL, FENROBEXType.STRING, dualChannel);
+                FENROBEXValue<string> labelValue1 = new FENROBEXValue<string>(dualTag.ToString(), FENROBEXType.STRING);
                 configuration.Add(labelConfig1, labelValue1);
 
-                ConfigurationParameterBase labelConfig2 = new ChannelConfiguration(StandardConfigurationEnum.LOGIC_CHANNEL, FENROBEXType.BOOLEAN, dualChannel);
-                FENROBEXValue<bool> labelValue2 = new FENROBEXValue<bool>(true, FENROBEXType.BOOLEAN);
+                ConfigurationParameterBase labelConfig2 = new ChannelConfiguration(StandardConfigurationEnum.LOGIC_CHANNEL, FENROBEXType.BOOL, dualChannel);
+                FENROBEXValue<bool> labelValue2 = new FENROBEXValue<bool>(true, FENROBEXType.BOOL);
                 configuration.Add(labelConfig2, labelValue2);
 
-                ConfigurationParameterBase channelFunctionConfig = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_FUNCTION, FENROBEXType.BYTE, dualChannel);
-                FENROBEXValue<byte> channelFunctionValue = new FENROBEXValue<byte>((byte)dualTag, FENROBEXType.BYTE);
+                ConfigurationParameterBase channelFunctionConfig = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_FUNCTION, FENROBEXType.UINT1, dualChannel);
+                FENROBEXValue<byte> channelFunctionValue = new FENROBEXValue<byte>((byte)dualTag, FENROBEXType.UINT1);
                 configuration.Add(channelFunctionConfig, channelFunctionValue);
 
                 double nominalResValue;
@@ -280,35 +280,35 @@ namespace FENROBEX.PQZIP
                     nominalResValue = harmonics.Nominal * Math.Sqrt(3);
                 }
 
-                ConfigurationParameterBase nominalValue = new ChannelConfiguration(StandardConfigurationEnum.NOMINAL_VALUE, FENROBEXType.DOUBLE, dualChannel);
-                FENROBEXValue<double> nominalValueValue = new FENROBEXValue<double>(nominalResValue, FENROBEXType.DOUBLE);
+                ConfigurationParameterBase nominalValue = new ChannelConfiguration(StandardConfigurationEnum.NOMINAL_VALUE, FENROBEXType.REAL8, dualChannel);
+                FENROBEXValue<double> nominalValueValue = new FENROBEXValue<double>(nominalResValue, FENROBEXType.REAL8);
                 configuration.Add(nominalValue, nominalValueValue);
 
-                ConfigurationParameterBase inPath = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_PHYSICAL_PATH_PQ_SIBS, FENROBEXType.UINT, dualChannel);
-                FENROBEXValue<uint> inPathValue = new FENROBEXValue<uint>(1, FENROBEXType.UINT);
+                ConfigurationParameterBase inPath = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_PHYSICAL_PATH_PQ_SIBS, FENROBEXType.UINT4, dualChannel);
+                FENROBEXValue<uint> inPathValue = new FENROBEXValue<uint>(1, FENROBEXType.UINT4);
                 configuration.Add(inPath, inPathValue);
 
                 // As with the virtual channel, only current tags get the auxiliary path.
                 if (TagPhaseUtils.IsTagOfCurrentType(dualTag))
                 {
-                    ConfigurationParameterBase inPathAux = new ChannelConfiguration(StandardConfigurationEnum.CURRENT_CHANNEL_PHYSICAL_PATH_PQ_SIBS_AUX, FENROBEXType.UINT, dualChannel);
-                    FENROBEXValue<uint> inPathAuxValue = new FENROBEXValue<uint>(1, FENROBEXType.UINT);
+                    ConfigurationParameterBase inPathAux = new ChannelConfiguration(StandardConfigurationEnum.CURRENT_CHANNEL_PHYSICAL_PATH_PQ_SIBS_AUX, FENROBEXType.UINT4, dualChannel);
+                    FENROBEXValue<uint> inPathAuxValue = new FENROBEXValue<uint>(1, FENROBEXType.UINT4);
                     configuration.Add(inPathAux, inPathAuxValue);
                 }
 
-                ConfigurationParameterBase topologyConfig = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TOPOLOGY, FENROBEXType.BYTE, dualChannel);
-                FENROBEXValue<byte> topologyValue = new FENROBEXValue<byte>((byte)pqsibTopology, FENROBEXType.BYTE);
+                ConfigurationParameterBase topologyConfig = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TOPOLOGY, FENROBEXType.UINT1, dualChannel);
+                FENROBEXValue<byte> topologyValue = new FENROBEXValue<byte>((byte)pqsibTopology, FENROBEXType.UINT1);
                 configuration.Add(topologyConfig, topologyValue);
 
-                ConfigurationParameterBase signalTypeConfigV = new ChannelConfiguration(StandardConfigurationEnum.SIGNAL_TYPE, FENROBEXType.BYTE, dualChannel);
+                ConfigurationParameterBase signalTypeConfigV = new ChannelConfiguration(StandardConfigurationEnum.SIGNAL_TYPE, FENROBEXType.UINT1, dualChannel);
                 FENROBEXValue<byte> signalTypeValueV;
                 if (harmonics is BinaryVoltageSignal)
                 {
-                    signalTypeValueV = new FENROBEXValue<byte>(0, FENROBEXType.BYTE);
+                    signalTypeValueV = new FENROBEXValue<byte>(0, FENROBEXType.UINT1);
                 }
                 else
                 {
-                    signalTypeValueV = new FENROBEXValue<byte>(1, FENROBEXType.BYTE);
+                    signalTypeValueV = new FENROBEXValue<byte>(1, FENROBEXType.UINT1);
                 }
                 configuration.Add(signalTypeConfigV, signalTypeValueV);
 
@@ -316,31 +316,31 @@ namespace FENROBEX.PQZIP
                 // and -1). For example, 230 and -115 give 345.
                 if (harmonics is BinaryVoltageSignal)
                 {
-                    ConfigurationParameterBase collumn = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN, FENROBEXType.UINT, dualChannel);
-                    ConfigurationParameterBase auxcollumn = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_AUX, FENROBEXType.UINT, dualChannel);
-                    ChannelConfiguration row = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW, FENROBEXType.FLOAT, dualChannel);
-                    ChannelConfiguration auxrow = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_AUX, FENROBEXType.FLOAT, dualChannel);
+                    ConfigurationParameterBase collumn = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN, FENROBEXType.UINT4, dualChannel);
+                    ConfigurationParameterBase auxcollumn = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_AUX, FENROBEXType.UINT4, dualChannel);
+                    ChannelConfiguration row = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW, FENROBEXType.REAL4, dualChannel);
+                    ChannelConfiguration auxrow = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_AUX, FENROBEXType.REAL4, dualChannel);
 
-                    FENROBEXValue<uint> collumnValue = new FENROBEXValue<uint>(channelNumber, FENROBEXType.UINT);
-                    FENROBEXValue<uint> auxcollumnValue = new FENROBEXValue<uint>(dualAuxChannel, FENROBEXType.UINT);
+                    FENROBEXValue<uint> collumnValue = new FENROBEXValue<uint>(channelNumber, FENROBEXType.UINT4);
+                    FENROBEXValue<uint> auxcollumnValue = new FENROBEXValue<uint>(dualAuxChannel, FENROBEXType.UINT4);
 
-                    FENROBEXValue<float> rowValue = new FENROBEXValue<float>(1, FENROBEXType.FLOAT);
-                    FENROBEXValue<float> auxrowValue = new FENROBEXValue<float>(-1, FENROBEXType.FLOAT);
+                    FENROBEXValue<float> rowValue = new FENROBEXValue<float>(1, FENROBEXType.REAL4);
+                    FENROBEXValue<float> auxrowValue = new FENROBEXValue<float>(-1, FENROBEXType.REAL4);
 
                     configuration.Add(collumn, collumnValue);
                     configuration.Add(auxcollumn, auxcollumnValue);
                     configuration.Add(row, rowValue);
                     configuration.Add(auxrow, auxrowValue);
 
-                    ConfigurationParameterBase collumn2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_2, FENROBEXType.UINT, dualChannel);
-                    ConfigurationParameterBase auxcollumn2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_2_AUX, FENROBEXType.UINT, dualChannel);
-                    ChannelConfiguration row2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_2, FENROBEXType.FLOAT, dualChannel);
-                    ChannelConfiguration auxrow2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_2_AUX, FENROBEXType.FLOAT, dualChannel);
+                    ConfigurationParameterBase collumn2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_2, FENROBEXType.UINT4, dualChannel);
+                    ConfigurationParameterBase auxcollumn2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_2_AUX, FENROBEXType.UINT4, dualChannel);
+                    ChannelConfiguration row2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_2, FENROBEXType.REAL4, dualChannel);
+                    ChannelConfiguration auxrow2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_2_AUX, FENROBEXType.REAL4, dualChannel);
 
-                    FENROBEXValue<uint> collumn2Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT);
-                    FENROBEXValue<uint> auxcollumn2Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT);
-                    FENROBEXValue<float> row2Value = new FENROBEXValue<float>(0, FENROBEXType.FLOAT);
-                    FENROBEXValue<float> auxrow2Value = new FENROBEXValue<float>(0, FENROBEXType.FLOAT);
+                    FENROBEXValue<uint> collumn2Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT4);
+                    FENROBEXValue<uint> auxcollumn2Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT4);
+                    FENROBEXValue<float> row2Value = new FENROBEXValue<float>(0, FENROBEXType.REAL4);
+                    FENROBEXValue<float> auxrow2Value = new FENROBEXValue<float>(0, FENROBEXType.REAL4);
                     configuration.Add(collumn2, collumn2Value);
                     configuration.Add(auxcollumn2, auxcollumn2Value);
                     configuration.Add(row2, row2Value);
@@ -351,31 +351,31 @@ namespace FENROBEX.PQZIP
                     // A current dual channel uses weights 1/3 and -1/3, which gives (this channel
                     // - auxiliary channel) / 3. For example, 9 and 3 give 2. The weights are
                     // stored as float, so 1/3 is approximate.
-                    ConfigurationParameterBase collumn = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN, FENROBEXType.UINT, dualChannel);
-                    ConfigurationParameterBase auxcollumn = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_AUX, FENROBEXType.UINT, dualChannel);
-                    ChannelConfiguration row = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW, FENROBEXType.FLOAT, dualChannel);
-                    ChannelConfiguration auxrow = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_AUX, FENROBEXType.FLOAT, dualChannel);
+                    ConfigurationParameterBase collumn = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN, FENROBEXType.UINT4, dualChannel);
+                    ConfigurationParameterBase auxcollumn = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_AUX, FENROBEXType.UINT4, dualChannel);
+                    ChannelConfiguration row = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW, FENROBEXType.REAL4, dualChannel);
+                    ChannelConfiguration auxrow = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_AUX, FENROBEXType.REAL4, dualChannel);
 
-                    FENROBEXValue<uint> collumnValue = new FENROBEXValue<uint>(channelNumber, FENROBEXType.UINT);
-                    FENROBEXValue<uint> auxcollumnValue = new FENROBEXValue<uint>(dualAuxChannel, FENROBEXType.UINT);
+                    FENROBEXValue<uint> collumnValue = new FENROBEXValue<uint>(channelNumber, FENROBEXType.UINT4);
+                    FENROBEXValue<uint> auxcollumnValue = new FENROBEXValue<uint>(dualAuxChannel, FENROBEXType.UINT4);
 
-                    FENROBEXValue<float> rowValue = new FENROBEXValue<float>((float)1.0 / 3, FENROBEXType.FLOAT);
-                    FENROBEXValue<float> auxrowValue = new FENROBEXValue<float>((float)-1.0 / 3, FENROBEXType.FLOAT);
+                    FENROBEXValue<float> rowValue = new FENROBEXValue<float>((float)1.0 / 3, FENROBEXType.REAL4);
+                    FENROBEXValue<float> auxrowValue = new FENROBEXValue<float>((float)-1.0 / 3, FENROBEXType.REAL4);
 
                     configuration.Add(collumn, collumnValue);
                     configuration.Add(auxcollumn, auxcollumnValue);
                     configuration.Add(row, rowValue);
                     configuration.Add(auxrow, auxrowValue);
 
-                    ConfigurationParameterBase collumn2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_2, FENROBEXType.UINT, dualChannel);
-                    ConfigurationParameterBase auxcollumn2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_2_AUX, FENROBEXType.UINT, dualChannel);
-                    ChannelConfiguration row2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_2, FENROBEXType.FLOAT, dualChannel);
-                    ChannelConfiguration auxrow2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_2_AUX, FENROBEXType.FLOAT, dualChannel);
+                    ConfigurationParameterBase collumn2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_2, FENROBEXType.UINT4, dualChannel);
+                    ConfigurationParameterBase auxcollumn2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_2_AUX, FENROBEXType.UINT4, dualChannel);
+                    ChannelConfiguration row2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_2, FENROBEXType.REAL4, dualChannel);
+                    ChannelConfiguration auxrow2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_2_AUX, FENROBEXType.REAL4, dualChannel);
 
-                    FENROBEXValue<uint> collumn2Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT);
-                    FENROBEXValue<uint> auxcollumn2Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT);
-                    FENROBEXValue<float> row2Value = new FENROBEXValue<float>(0, FENROBEXType.FLOAT);
-                    FENROBEXValue<float> auxrow2Value = new FENROBEXValue<float>(0, FENROBEXType.FLOAT);
+                    FENROBEXValue<uint> collumn2Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT4);
+                    FENROBEXValue<uint> auxcollumn2Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT4);
+                    FENROBEXValue<float> row2Value = new FENROBEXValue<float>(0, FENROBEXType.REAL4);
+                    FENROBEXValue<float> auxrow2Value = new FENROBEXValue<float>(0, FENROBEXType.REAL4);
                     configuration.Add(collumn2, collumn2Value);
                     configuration.Add(auxcollumn2, auxcollumn2Value);
                     configuration.Add(row2, row2Value);
@@ -390,50 +390,50 @@ namespace FENROBEX.PQZIP
             // channel and auxiliary channel from the helper.
             if (this.ConvertBinaryParameterToGroundChannelNumber(signal.Key, topology, existingSignals, out groundTag, out groundChannel, out groundAuxChannel))
             {
-                ConfigurationParameterBase labelConfig1 = new ChannelConfiguration(StandardConfigurationEnum.USER_SIGNAL_LABEL, FENROBEXType.STRING_UTF8, groundChannel);
-                FENROBEXValue<string> labelValue1 = new FENROBEXValue<string>(groundTag.ToString(), FENROBEXType.STRING_UTF8);
+                ConfigurationParameterBase labelConfig1 = new ChannelConfiguration(StandardConfigurationEnum.USER_SIGNAL_LABEL, FENROBEXType.STRING, groundChannel);
+                FENROBEXValue<string> labelValue1 = new FENROBEXValue<string>(groundTag.ToString(), FENROBEXType.STRING);
                 configuration.Add(labelConfig1, labelValue1);
 
-                ConfigurationParameterBase labelConfig2 = new ChannelConfiguration(StandardConfigurationEnum.LOGIC_CHANNEL, FENROBEXType.BOOLEAN, groundChannel);
-                FENROBEXValue<bool> labelValue2 = new FENROBEXValue<bool>(true, FENROBEXType.BOOLEAN);
+                ConfigurationParameterBase labelConfig2 = new ChannelConfiguration(StandardConfigurationEnum.LOGIC_CHANNEL, FENROBEXType.BOOL, groundChannel);
+                FENROBEXValue<bool> labelValue2 = new FENROBEXValue<bool>(true, FENROBEXType.BOOL);
                 configuration.Add(labelConfig2, labelValue2);
 
-                ConfigurationParameterBase channelFunctionConfig = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_FUNCTION, FENROBEXType.BYTE, groundChannel);
-                FENROBEXValue<byte> channelFunctionValue = new FENROBEXValue<byte>((byte)groundTag, FENROBEXType.BYTE);
+                ConfigurationParameterBase channelFunctionConfig = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_FUNCTION, FENROBEXType.UINT1, groundChannel);
+                FENROBEXValue<byte> channelFunctionValue = new FENROBEXValue<byte>((byte)groundTag, FENROBEXType.UINT1);
                 configuration.Add(channelFunctionConfig, channelFunctionValue);
 
                 // The ground nominal is the raw signal nominal, without the square-root-of-3
                 // scaling used for the dual channel and without the zero-to-1 substitution.
                 double nominalResValue = harmonics.Nominal;
 
-                ConfigurationParameterBase nominalValue = new ChannelConfiguration(StandardConfigurationEnum.NOMINAL_VALUE, FENROBEXType.DOUBLE, groundChannel);
-                FENROBEXValue<double> nominalValueValue = new FENROBEXValue<double>(nominalResValue, FENROBEXType.DOUBLE);
+                ConfigurationParameterBase nominalValue = new ChannelConfiguration(StandardConfigurationEnum.NOMINAL_VALUE, FENROBEXType.REAL8, groundChannel);
+                FENROBEXValue<double> nominalValueValue = new FENROBEXValue<double>(nominalResValue, FENROBEXType.REAL8);
                 configuration.Add(nominalValue, nominalValueValue);
 
-                ConfigurationParameterBase inPath = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_PHYSICAL_PATH_PQ_SIBS, FENROBEXType.UINT, groundChannel);
-                FENROBEXValue<uint> inPathValue = new FENROBEXValue<uint>(1, FENROBEXType.UINT);
+                ConfigurationParameterBase inPath = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_PHYSICAL_PATH_PQ_SIBS, FENROBEXType.UINT4, groundChannel);
+                FENROBEXValue<uint> inPathValue = new FENROBEXValue<uint>(1, FENROBEXType.UINT4);
                 configuration.Add(inPath, inPathValue);
 
                 if (TagPhaseUtils.IsTagOfCurrentType(groundTag))
                 {
-                    ConfigurationParameterBase inPathAux = new ChannelConfiguration(StandardConfigurationEnum.CURRENT_CHANNEL_PHYSICAL_PATH_PQ_SIBS_AUX, FENROBEXType.UINT, groundChannel);
-                    FENROBEXValue<uint> inPathAuxValue = new FENROBEXValue<uint>(1, FENROBEXType.UINT);
+                    ConfigurationParameterBase inPathAux = new ChannelConfiguration(StandardConfigurationEnum.CURRENT_CHANNEL_PHYSICAL_PATH_PQ_SIBS_AUX, FENROBEXType.UINT4, groundChannel);
+                    FENROBEXValue<uint> inPathAuxValue = new FENROBEXValue<uint>(1, FENROBEXType.UINT4);
                     configuration.Add(inPathAux, inPathAuxValue);
                 }
 
-                ConfigurationParameterBase topologyConfig = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TOPOLOGY, FENROBEXType.BYTE, groundChannel);
-                FENROBEXValue<byte> topologyValue = new FENROBEXValue<byte>((byte)pqsibTopology, FENROBEXType.BYTE);
+                ConfigurationParameterBase topologyConfig = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TOPOLOGY, FENROBEXType.UINT1, groundChannel);
+                FENROBEXValue<byte> topologyValue = new FENROBEXValue<byte>((byte)pqsibTopology, FENROBEXType.UINT1);
                 configuration.Add(topologyConfig, topologyValue);
 
-                ConfigurationParameterBase signalTypeConfigV = new ChannelConfiguration(StandardConfigurationEnum.SIGNAL_TYPE, FENROBEXType.BYTE, groundChannel);
+                ConfigurationParameterBase signalTypeConfigV = new ChannelConfiguration(StandardConfigurationEnum.SIGNAL_TYPE, FENROBEXType.UINT1, groundChannel);
                 FENROBEXValue<byte> signalTypeValueV;
                 if (harmonics is BinaryVoltageSignal)
                 {
-                    signalTypeValueV = new FENROBEXValue<byte>(0, FENROBEXType.BYTE);
+                    signalTypeValueV = new FENROBEXValue<byte>(0, FENROBEXType.UINT1);
                 }
                 else
                 {
-                    signalTypeValueV = new FENROBEXValue<byte>(1, FENROBEXType.BYTE);
+                    signalTypeValueV = new FENROBEXValue<byte>(1, FENROBEXType.UINT1);
                 }
                 configuration.Add(signalTypeConfigV, signalTypeValueV);
 
@@ -441,31 +441,31 @@ namespace FENROBEX.PQZIP
                 // and -1).
                 if (harmonics is BinaryVoltageSignal)
                 {
-                    ConfigurationParameterBase collumn = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN, FENROBEXType.UINT, groundChannel);
-                    ConfigurationParameterBase auxcollumn = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_AUX, FENROBEXType.UINT, groundChannel);
-                    ChannelConfiguration row = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW, FENROBEXType.FLOAT, groundChannel);
-                    ChannelConfiguration auxrow = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_AUX, FENROBEXType.FLOAT, groundChannel);
+                    ConfigurationParameterBase collumn = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN, FENROBEXType.UINT4, groundChannel);
+                    ConfigurationParameterBase auxcollumn = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_AUX, FENROBEXType.UINT4, groundChannel);
+                    ChannelConfiguration row = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW, FENROBEXType.REAL4, groundChannel);
+                    ChannelConfiguration auxrow = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_AUX, FENROBEXType.REAL4, groundChannel);
 
-                    FENROBEXValue<uint> collumnValue = new FENROBEXValue<uint>(channelNumber, FENROBEXType.UINT);
-                    FENROBEXValue<uint> auxcollumnValue = new FENROBEXValue<uint>(groundAuxChannel, FENROBEXType.UINT);
+                    FENROBEXValue<uint> collumnValue = new FENROBEXValue<uint>(channelNumber, FENROBEXType.UINT4);
+                    FENROBEXValue<uint> auxcollumnValue = new FENROBEXValue<uint>(groundAuxChannel, FENROBEXType.UINT4);
 
-                    FENROBEXValue<float> rowValue = new FENROBEXValue<float>(1, FENROBEXType.FLOAT);
-                    FENROBEXValue<float> auxrowValue = new FENROBEXValue<float>(-1, FENROBEXType.FLOAT);
+                    FENROBEXValue<float> rowValue = new FENROBEXValue<float>(1, FENROBEXType.REAL4);
+                    FENROBEXValue<float> auxrowValue = new FENROBEXValue<float>(-1, FENROBEXType.REAL4);
 
                     configuration.Add(collumn, collumnValue);
                     configuration.Add(auxcollumn, auxcollumnValue);
                     configuration.Add(row, rowValue);
                     configuration.Add(auxrow, auxrowValue);
 
-                    ConfigurationParameterBase collumn2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_2, FENROBEXType.UINT, groundChannel);
-                    ConfigurationParameterBase auxcollumn2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_2_AUX, FENROBEXType.UINT, groundChannel);
-                    ChannelConfiguration row2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_2, FENROBEXType.FLOAT, groundChannel);
-                    ChannelConfiguration auxrow2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_2_AUX, FENROBEXType.FLOAT, groundChannel);
+                    ConfigurationParameterBase collumn2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_2, FENROBEXType.UINT4, groundChannel);
+                    ConfigurationParameterBase auxcollumn2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_2_AUX, FENROBEXType.UINT4, groundChannel);
+                    ChannelConfiguration row2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_2, FENROBEXType.REAL4, groundChannel);
+                    ChannelConfiguration auxrow2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_2_AUX, FENROBEXType.REAL4, groundChannel);
 
-                    FENROBEXValue<uint> collumn2Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT);
-                    FENROBEXValue<uint> auxcollumn2Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT);
-                    FENROBEXValue<float> row2Value = new FENROBEXValue<float>(0, FENROBEXType.FLOAT);
-                    FENROBEXValue<float> auxrow2Value = new FENROBEXValue<float>(0, FENROBEXType.FLOAT);
+                    FENROBEXValue<uint> collumn2Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT4);
+                    FENROBEXValue<uint> auxcollumn2Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT4);
+                    FENROBEXValue<float> row2Value = new FENROBEXValue<float>(0, FENROBEXType.REAL4);
+                    FENROBEXValue<float> auxrow2Value = new FENROBEXValue<float>(0, FENROBEXType.REAL4);
                     configuration.Add(collumn2, collumn2Value);
                     configuration.Add(auxcollumn2, auxcollumn2Value);
                     configuration.Add(row2, row2Value);
@@ -473,31 +473,31 @@ namespace FENROBEX.PQZIP
                 }
                 else
                 {
-                    ConfigurationParameterBase collumn = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN, FENROBEXType.UINT, groundChannel);
-                    ConfigurationParameterBase auxcollumn = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_AUX, FENROBEXType.UINT, groundChannel);
-                    ChannelConfiguration row = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW, FENROBEXType.FLOAT, groundChannel);
-                    ChannelConfiguration auxrow = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_AUX, FENROBEXType.FLOAT, groundChannel);
+                    ConfigurationParameterBase collumn = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN, FENROBEXType.UINT4, groundChannel);
+                    ConfigurationParameterBase auxcollumn = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_AUX, FENROBEXType.UINT4, groundChannel);
+                    ChannelConfiguration row = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW, FENROBEXType.REAL4, groundChannel);
+                    ChannelConfiguration auxrow = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_AUX, FENROBEXType.REAL4, groundChannel);
 
-                    FENROBEXValue<uint> collumnValue = new FENROBEXValue<uint>(channelNumber, FENROBEXType.UINT);
-                    FENROBEXValue<uint> auxcollumnValue = new FENROBEXValue<uint>(groundAuxChannel, FENROBEXType.UINT);
+                    FENROBEXValue<uint> collumnValue = new FENROBEXValue<uint>(channelNumber, FENROBEXType.UINT4);
+                    FENROBEXValue<uint> auxcollumnValue = new FENROBEXValue<uint>(groundAuxChannel, FENROBEXType.UINT4);
 
-                    FENROBEXValue<float> rowValue = new FENROBEXValue<float>((float)1.0 / 3, FENROBEXType.FLOAT);
-                    FENROBEXValue<float> auxrowValue = new FENROBEXValue<float>((float)-1.0 / 3, FENROBEXType.FLOAT);
+                    FENROBEXValue<float> rowValue = new FENROBEXValue<float>((float)1.0 / 3, FENROBEXType.REAL4);
+                    FENROBEXValue<float> auxrowValue = new FENROBEXValue<float>((float)-1.0 / 3, FENROBEXType.REAL4);
 
                     configuration.Add(collumn, collumnValue);
                     configuration.Add(auxcollumn, auxcollumnValue);
                     configuration.Add(row, rowValue);
                     configuration.Add(auxrow, auxrowValue);
 
-                    ConfigurationParameterBase collumn2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_2, FENROBEXType.UINT, groundChannel);
-                    ConfigurationParameterBase auxcollumn2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_2_AUX, FENROBEXType.UINT, groundChannel);
-                    ChannelConfiguration row2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_2, FENROBEXType.FLOAT, groundChannel);
-                    ChannelConfiguration auxrow2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_2_AUX, FENROBEXType.FLOAT, groundChannel);
+                    ConfigurationParameterBase collumn2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_2, FENROBEXType.UINT4, groundChannel);
+                    ConfigurationParameterBase auxcollumn2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_COLUMN_2_AUX, FENROBEXType.UINT4, groundChannel);
+                    ChannelConfiguration row2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_2, FENROBEXType.REAL4, groundChannel);
+                    ChannelConfiguration auxrow2 = new ChannelConfiguration(StandardConfigurationEnum.MATRIX_ROW_2_AUX, FENROBEXType.REAL4, groundChannel);
 
-                    FENROBEXValue<uint> collumn2Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT);
-                    FENROBEXValue<uint> auxcollumn2Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT);
-                    FENROBEXValue<float> row2Value = new FENROBEXValue<float>(0, FENROBEXType.FLOAT);
-                    FENROBEXValue<float> auxrow2Value = new FENROBEXValue<float>(0, FENROBEXType.FLOAT);
+                    FENROBEXValue<uint> collumn2Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT4);
+                    FENROBEXValue<uint> auxcollumn2Value = new FENROBEXValue<uint>(0, FENROBEXType.UINT4);
+                    FENROBEXValue<float> row2Value = new FENROBEXValue<float>(0, FENROBEXType.REAL4);
+                    FENROBEXValue<float> auxrow2Value = new FENROBEXValue<float>(0, FENROBEXType.REAL4);
                     configuration.Add(collumn2, collumn2Value);
                     configuration.Add(auxcollumn2, auxcollumn2Value);
                     configuration.Add(row2, row2Value);

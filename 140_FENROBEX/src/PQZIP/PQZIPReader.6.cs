@@ -229,32 +229,32 @@ namespace FENROBEX.PQZIP
 		{
 			switch (param)
 			{
-				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.V1: return TagConfigEnum.Va;
-				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.V2: return TagConfigEnum.Vb;
-				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.V3: return TagConfigEnum.Vc;
-				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.VN: return TagConfigEnum.Vn;
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.V1: return TagConfigEnum.V1N;
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.V2: return TagConfigEnum.V2N;
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.V3: return TagConfigEnum.V3N;
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.VN: return TagConfigEnum.VN;
 
-				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.I1: return TagConfigEnum.Ia;
-				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.I2: return TagConfigEnum.Ib;
-				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.I3: return TagConfigEnum.Ic;
-				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.IN: return TagConfigEnum.In;
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.I1: return TagConfigEnum.I1;
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.I2: return TagConfigEnum.I2;
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.I3: return TagConfigEnum.I3;
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.IN: return TagConfigEnum.IN;
 				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.I5: return TagConfigEnum.Iab;//Not Supported Now so use iab... such as in PQZConverter
 
 				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.V5: return TagConfigEnum.Vab;
-				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.Vdc: return TagConfigEnum.Vdc;
-				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.Frequency: return TagConfigEnum.Freq;
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.Vdc: return TagConfigEnum.VDC;
+				case FENROBEX.Server.Common.Data.Enums.BinaryParameter.Frequency: return TagConfigEnum.FREQUENCY;
 			}
-			return TagConfigEnum.None;
+			return TagConfigEnum.NONE;
 		}
 
 		private TopologyEnum ConvertDataRecTopologyToTopologyType(FENROBEX.Server.Common.Data.Enums.NetworkTopology topology)
 		{
 			switch (topology)
 			{
-				case FENROBEX.Server.Common.Data.Enums.NetworkTopology.SingleLN: return TopologyEnum.LN;
-				case FENROBEX.Server.Common.Data.Enums.NetworkTopology.SingleLL: return TopologyEnum.LL;
-				case FENROBEX.Server.Common.Data.Enums.NetworkTopology.Delta: return TopologyEnum.Delta;
-				case FENROBEX.Server.Common.Data.Enums.NetworkTopology.Wye: return TopologyEnum.Wye;
+				case FENROBEX.Server.Common.Data.Enums.NetworkTopology.SingleLN: return TopologyEnum.SINGLE_LN;
+				case FENROBEX.Server.Common.Data.Enums.NetworkTopology.SingleLL: return TopologyEnum.SINGLE_LL;
+				case FENROBEX.Server.Common.Data.Enums.NetworkTopology.Delta: return TopologyEnum.DELTA;
+				case FENROBEX.Server.Common.Data.Enums.NetworkTopology.Wye: return TopologyEnum.WYE;
 				case FENROBEX.Server.Common.Data.Enums.NetworkTopology.Two_Phase_TR: return TopologyEnum.Single;
 				// Any topology outside these five stops the conversion.
 				default: throw new NotSupportedException("unknown Network Topology Type");
@@ -266,7 +266,7 @@ namespace FENROBEX.PQZIP
 		private void ConvertEventRecords(EventRecord eventRecord)
 		{
 
-			var eventRec = new EventsRecord();
+			var eventRec = new EventsRecord(null, PQZStatus.OK);
 			eventRec.EventRequestType = EventRequestTypeEnum.SingleRequestEvents;
 			FENROBEX.Server.Common.Data.Event.EventBase eve = null;
 
@@ -315,19 +315,19 @@ namespace FENROBEX.PQZIP
 			// A topology not listed here keeps the Wye default.
 			switch (topologyEnum)
 			{
-				case TopologyEnum.LN:
+				case TopologyEnum.SINGLE_LN:
 					top = FENROBEX.Server.Common.Data.Enums.NetworkTopology.SingleLN;
 					break;
 				case TopologyEnum.Single:
 					top = FENROBEX.Server.Common.Data.Enums.NetworkTopology.Two_Phase_TR;
 					break;
-				case TopologyEnum.Wye:
+				case TopologyEnum.WYE:
 					top = FENROBEX.Server.Common.Data.Enums.NetworkTopology.Wye;
 					break;
-				case TopologyEnum.LL:
+				case TopologyEnum.SINGLE_LL:
 					top = FENROBEX.Server.Common.Data.Enums.NetworkTopology.SingleLL;
 					break;
-				case TopologyEnum.Delta:
+				case TopologyEnum.DELTA:
 					top = FENROBEX.Server.Common.Data.Enums.NetworkTopology.Delta;
 					break;
 			}
@@ -414,15 +414,15 @@ namespace FENROBEX.PQZIP
 		private MeasurementParameterAndValuesContainer CreateFlickeringContainer(FlickeringEventRecord flickeringEventRec)
 		{
 			MeasurementParameterAndValuesContainer values = new MeasurementParameterAndValuesContainer();
-			var syncint = new SyncInterval(IntervalSynchronized.None);//Not synchronized parameter
+			var syncint = new SyncInterval(IntervalSynchronized.none);//Not synchronized parameter
 			Group group = Group.Flickering;//To Display in the numerical tab in the GUI
 			CalculationBase calBase = CalculationBase.CalcAccordingToTopology;//No NOminal needed	
-			QuantityEnum quantity = QuantityEnum.None;//Not needed in our case
-			AvgCalculationType calcType = AvgCalculationType.NoneOrDepends;//No avg calc type
+			QuantityEnum quantity = QuantityEnum.NONE;//Not needed in our case
+			AvgCalculationType calcType = AvgCalculationType.None;//No avg calc type
 
 			{//Plt1
 				List<BaseValue> plt = new List<BaseValue>();
-				BaseDataValue<float> plt1Value = new BaseDataValue<float>(flickeringEventRec.V1, FENROBEXType.FLOAT, DataValueStatus.OK);
+				BaseDataValue<float> plt1Value = new BaseDataValue<float>(flickeringEventRec.V1, FENROBEXType.REAL4, DataValueStatus.OK);
 				plt.Add(plt1Value);
 				// The channel numbers are 1, 2 and 3 for phases and 12, 13 and 14 for
 				// line-to-line. V23 maps to 13 and V31 maps to 14, not to the numbers in their
@@ -432,35 +432,35 @@ namespace FENROBEX.PQZIP
 			}
 			{//Plt2
 				List<BaseValue> plt = new List<BaseValue>();
-				BaseDataValue<float> plt2 = new BaseDataValue<float>(flickeringEventRec.V2, FENROBEXType.FLOAT, DataValueStatus.OK);
+				BaseDataValue<float> plt2 = new BaseDataValue<float>(flickeringEventRec.V2, FENROBEXType.REAL4, DataValueStatus.OK);
 				plt.Add(plt2);
 				ChannelMeasurementParameter plt1 = new ChannelMeasurementParameter(2/*Vb*/, group, syncint, calBase, quantity, calcType);
 				values.Add(plt1, plt, PQZStatus.OK);
 			}
 			{//Plt3
 				List<BaseValue> plt = new List<BaseValue>();
-				BaseDataValue<float> plt3 = new BaseDataValue<float>(flickeringEventRec.V3, FENROBEXType.FLOAT, DataValueStatus.OK);
+				BaseDataValue<float> plt3 = new BaseDataValue<float>(flickeringEventRec.V3, FENROBEXType.REAL4, DataValueStatus.OK);
 				plt.Add(plt3);
 				ChannelMeasurementParameter plt1 = new ChannelMeasurementParameter(3/*Vc*/, group, syncint, calBase, quantity, calcType);
 				values.Add(plt1, plt, PQZStatus.OK);
 			}
 			{//Plt12
 				List<BaseValue> plt = new List<BaseValue>();
-				BaseDataValue<float> plt12 = new BaseDataValue<float>(flickeringEventRec.V12, FENROBEXType.FLOAT, DataValueStatus.OK);
+				BaseDataValue<float> plt12 = new BaseDataValue<float>(flickeringEventRec.V12, FENROBEXType.REAL4, DataValueStatus.OK);
 				plt.Add(plt12);
 				ChannelMeasurementParameter plt1 = new ChannelMeasurementParameter(12/*Vab*/, group, syncint, calBase, quantity, calcType);
 				values.Add(plt1, plt, PQZStatus.OK);
 			}
 			{//Plt23
 				List<BaseValue> plt = new List<BaseValue>();
-				BaseDataValue<float> plt23 = new BaseDataValue<float>(flickeringEventRec.V23, FENROBEXType.FLOAT, DataValueStatus.OK);
+				BaseDataValue<float> plt23 = new BaseDataValue<float>(flickeringEventRec.V23, FENROBEXType.REAL4, DataValueStatus.OK);
 				plt.Add(plt23);
 				ChannelMeasurementParameter plt1 = new ChannelMeasurementParameter(13/*Vbc*/, group, syncint, calBase, quantity, calcType);
 				values.Add(plt1, plt, PQZStatus.OK);
 			}
 			{//Plt31
 				List<BaseValue> plt = new List<BaseValue>();
-				BaseDataValue<float> plt31 = new BaseDataValue<float>(flickeringEventRec.V31, FENROBEXType.FLOAT, DataValueStatus.OK);
+				BaseDataValue<float> plt31 = new BaseDataValue<float>(flickeringEventRec.V31, FENROBEXType.REAL4, DataValueStatus.OK);
 				plt.Add(plt31);
 				ChannelMeasurementParameter plt1 = new ChannelMeasurementParameter(14/*Vca*/, group, syncint, calBase, quantity, calcType);
 				values.Add(plt1, plt, PQZStatus.OK);
@@ -496,45 +496,45 @@ namespace FENROBEX.PQZIP
 			PQZDateTime endDaylightSaving = new PQZDateTime(0);
 
 			#region Temperature DSP Value
-			CustomMeasurementParameter temperatureDSPParam = new CustomMeasurementParameter(TEMP_DSP, FENROBEXType.FLOAT, new SyncInterval(IntervalSynchronized.None),
-						CalculationBase.CalcAccordingToTopology, QuantityEnum.None, AvgCalculationType.NoneOrDepends);
+			CustomMeasurementParameter temperatureDSPParam = new CustomMeasurementParameter(TEMP_DSP, FENROBEXType.REAL4, new SyncInterval(IntervalSynchronized.none),
+						CalculationBase.CalcAccordingToTopology, QuantityEnum.NONE, AvgCalculationType.None);
 			{//Init Details of parameter temperature DSP
 				temperatureDSPParam.Details = new MeasurmentsParameterDetails(new StandartUnits(UnitsEnum.Dgree),
 				TranslationManager.Instance.TranslateOrSetDefault(TEMP_DSP, "Temperature DSP"));
 				temperatureDSPParam.Details.SupportInstantParam = SupportInstantParameterEnum.Always;
 			}
 			var temper = new List<BaseValue>();
-			BaseDataValue<float> tempDSPValue = new BaseDataValue<float>(rec.DSP, FENROBEXType.FLOAT, DataValueStatus.OK);
+			BaseDataValue<float> tempDSPValue = new BaseDataValue<float>(rec.DSP, FENROBEXType.REAL4, DataValueStatus.OK);
 			temper.Add(tempDSPValue);
 
 			MeasurementParameterAndValues dsp = new MeasurementParameterAndValues(temperatureDSPParam, temper, PQZStatus.OK);
 			#endregion
 
 			#region Temperature PSU Value
-			CustomMeasurementParameter temperaturePSUParam = new CustomMeasurementParameter(TEMP_PSU, FENROBEXType.FLOAT, new SyncInterval(IntervalSynchronized.None),
-						CalculationBase.CalcAccordingToTopology, QuantityEnum.None, AvgCalculationType.NoneOrDepends);
+			CustomMeasurementParameter temperaturePSUParam = new CustomMeasurementParameter(TEMP_PSU, FENROBEXType.REAL4, new SyncInterval(IntervalSynchronized.none),
+						CalculationBase.CalcAccordingToTopology, QuantityEnum.NONE, AvgCalculationType.None);
 			{
 				temperaturePSUParam.Details = new MeasurmentsParameterDetails(new StandartUnits(UnitsEnum.Dgree),
 				"The temperture of the PSU");
 				temperaturePSUParam.Details.SupportInstantParam = SupportInstantParameterEnum.Always;
 			}
 			var temperPSU = new List<BaseValue>();
-			BaseDataValue<float> tempPSUValue = new BaseDataValue<float>(rec.PSU, FENROBEXType.FLOAT, DataValueStatus.OK);
+			BaseDataValue<float> tempPSUValue = new BaseDataValue<float>(rec.PSU, FENROBEXType.REAL4, DataValueStatus.OK);
 			temperPSU.Add(tempPSUValue);
 
 			MeasurementParameterAndValues psu = new MeasurementParameterAndValues(temperaturePSUParam, temperPSU, PQZStatus.OK);
 			#endregion
 
 			#region Temperature External Value
-			CustomMeasurementParameter temperatureExternalParam = new CustomMeasurementParameter(TEMP_EXTERNAL, FENROBEXType.FLOAT, new SyncInterval(IntervalSynchronized.None),
-						CalculationBase.CalcAccordingToTopology, QuantityEnum.None, AvgCalculationType.NoneOrDepends);
+			CustomMeasurementParameter temperatureExternalParam = new CustomMeasurementParameter(TEMP_EXTERNAL, FENROBEXType.REAL4, new SyncInterval(IntervalSynchronized.none),
+						CalculationBase.CalcAccordingToTopology, QuantityEnum.NONE, AvgCalculationType.None);
 			{
 				temperatureExternalParam.Details = new MeasurmentsParameterDetails(new StandartUnits(UnitsEnum.Dgree),
 				"The temperture of the EXTERNAL");
 				temperatureExternalParam.Details.SupportInstantParam = SupportInstantParameterEnum.Always;
 			}
 			var temperExternal = new List<BaseValue>();
-			BaseDataValue<float> tempExternalValue = new BaseDataValue<float>(rec.ExternalTemperature, FENROBEXType.FLOAT, DataValueStatus.OK);
+			BaseDataValue<float> tempExternalValue = new BaseDataValue<float>(rec.ExternalTemperature, FENROBEXType.REAL4, DataValueStatus.OK);
 			temperExternal.Add(tempExternalValue);
 
 			MeasurementParameterAndValues external = new MeasurementParameterAndValues(temperatureExternalParam, temperExternal, PQZStatus.OK);

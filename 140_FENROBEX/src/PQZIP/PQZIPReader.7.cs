@@ -42,11 +42,11 @@ namespace FENROBEX.PQZIP
 
             #region Kwh
             //Kwh SET NO MEASUREMENT PARAMETER -G_CONSUMED
-            NetworkFeederMeasurementParameter kwhImportParameter = new NetworkFeederMeasurementParameter(0, 0, 1, PhaseMeasurementEnum.A0, Group.NO_MEASUREMENT_G_CONSUMED, new SyncInterval(IntervalSynchronized.DEFAULT_FIVE_SECS_INTERVAL), CalculationBase.L_NEUTRAL, QuantityEnum.ENERGY, AvgCalculationType.RMS);
+            NetworkFeederMeasurementParameter kwhImportParameter = new NetworkFeederMeasurementParameter(0, 0, 1, PhaseMeasurementEnum.A0, Group.ENERGYINACT, new SyncInterval(IntervalSynchronized.IS5SEC), CalculationBase.L_NEUTRAL, QuantityEnum.Energy, AvgCalculationType.RMS);
 
             List<BaseValue> measurementsValuesImport = new List<BaseValue>();
             // The raw float is passed through unscaled, so the unit is whatever the device wrote.
-            BaseValue kwhImportValue = new BaseDataValue<float>(energyRec.Kw_in, FENROBEXType.FENROBEX_Float, DataValueStatus.OK);
+            BaseValue kwhImportValue = new BaseDataValue<float>(energyRec.Kw_in, FENROBEXType.REAL4, DataValueStatus.OK);
             measurementsValuesImport.Add(kwhImportValue);
 
             measurementsAndValues.Add(kwhImportParameter, measurementsValuesImport, PQZStatus.OK);
@@ -54,12 +54,12 @@ namespace FENROBEX.PQZIP
 
             #region Kwh  NO MEASUREMENT PARAMETER, G_GENERATED
             //Kwh postive:G_GENERATED 
-            NetworkFeederMeasurementParameter kwhExportParameter = new NetworkFeederMeasurementParameter(0, 0, 1, PhaseMeasurementEnum.A0, Group.NO_MEASUREMENT_G_GENERATED, new SyncInterval(IntervalSynchronized.DEFAULT_FIVE_SECS_INTERVAL), CalculationBase.L_NEUTRAL, QuantityEnum.ENERGY, AvgCalculationType.RMS);
+            NetworkFeederMeasurementParameter kwhExportParameter = new NetworkFeederMeasurementParameter(0, 0, 1, PhaseMeasurementEnum.A0, Group.ENERGYOUTACT, new SyncInterval(IntervalSynchronized.IS5SEC), CalculationBase.L_NEUTRAL, QuantityEnum.Energy, AvgCalculationType.RMS);
 
             List<BaseValue> measurementsValuesExport = new List<BaseValue>();
             // Exported active energy uses the G_GENERATED group, so that it is kept apart from the
             // imported value above.
-            BaseValue kwhExportValue = new BaseDataValue<float>(energyRec.Kw_out, FENROBEXType.FENROBEX_Float, DataValueStatus.OK);
+            BaseValue kwhExportValue = new BaseDataValue<float>(energyRec.Kw_out, FENROBEXType.REAL4, DataValueStatus.OK);
             measurementsValuesExport.Add(kwhExportValue);
 
             measurementsAndValues.Add(kwhExportParameter, measurementsValuesExport, PQZStatus.OK);
@@ -67,10 +67,10 @@ namespace FENROBEX.PQZIP
 
             #region K VARh
             //K VARh   NO MEASUREMENT PARAMETER , Q_CONSUMED
-            NetworkFeederMeasurementParameter kVarImportParameter = new NetworkFeederMeasurementParameter(0, 0, 1, PhaseMeasurementEnum.A0, Group.NO_MEASUREMENT_Q_CONSUMED, new SyncInterval(IntervalSynchronized.DEFAULT_FIVE_SECS_INTERVAL), CalculationBase.L_NEUTRAL, QuantityEnum.ENERGY, AvgCalculationType.RMS);
+            NetworkFeederMeasurementParameter kVarImportParameter = new NetworkFeederMeasurementParameter(0, 0, 1, PhaseMeasurementEnum.A0, Group.ENERGYINREA, new SyncInterval(IntervalSynchronized.IS5SEC), CalculationBase.L_NEUTRAL, QuantityEnum.Energy, AvgCalculationType.RMS);
 
             List<BaseValue> measurementsValuesKVarImport = new List<BaseValue>();
-            BaseValue kVarImportValue = new BaseDataValue<float>(energyRec.KVAr_in, FENROBEXType.FENROBEX_Float, DataValueStatus.OK);
+            BaseValue kVarImportValue = new BaseDataValue<float>(energyRec.KVAr_in, FENROBEXType.REAL4, DataValueStatus.OK);
             measurementsValuesKVarImport.Add(kVarImportValue);
 
             measurementsAndValues.Add(kVarImportParameter, measurementsValuesKVarImport, PQZStatus.OK);
@@ -78,11 +78,11 @@ namespace FENROBEX.PQZIP
 
             #region K VARh  NO MEASUREMENT PARAMETER, Q_GENERATED
             //K VARh    negative:  Q_GENERATED
-            NetworkFeederMeasurementParameter kVarExportParameter = new NetworkFeederMeasurementParameter(0, 0, 1, PhaseMeasurementEnum.A0, Group.NO_MEASUREMENT_Q_GENERATED, new SyncInterval(IntervalSynchronized.DEFAULT_FIVE_SECS_INTERVAL), CalculationBase.L_NEUTRAL, QuantityEnum.ENERGY, AvgCalculationType.RMS);
+            NetworkFeederMeasurementParameter kVarExportParameter = new NetworkFeederMeasurementParameter(0, 0, 1, PhaseMeasurementEnum.A0, Group.ENERGYOUTREA, new SyncInterval(IntervalSynchronized.IS5SEC), CalculationBase.L_NEUTRAL, QuantityEnum.Energy, AvgCalculationType.RMS);
 
             List<BaseValue> measurementsValuesKVarExport = new List<BaseValue>();
             // Exported reactive energy uses the Q_GENERATED group.
-            BaseValue kVarExportValue = new BaseDataValue<float>(energyRec.KVAr_out, FENROBEXType.FENROBEX_Float, DataValueStatus.OK);
+            BaseValue kVarExportValue = new BaseDataValue<float>(energyRec.KVAr_out, FENROBEXType.REAL4, DataValueStatus.OK);
             measurementsValuesKVarExport.Add(kVarExportValue);
 
             measurementsAndValues.Add(kVarExportParameter, measurementsValuesKVarExport, PQZStatus.OK);
@@ -90,11 +90,11 @@ namespace FENROBEX.PQZIP
 
             #region K VAh
             //K VAh    KVA TOTAL
-            NetworkFeederMeasurementParameter kVaTotalParameter = new NetworkFeederMeasurementParameter(0, 0, 1, PhaseMeasurementEnum.A0, Group.NO_MEASUREMENT_S_CONSUMED, new SyncInterval(IntervalSynchronized.DEFAULT_FIVE_SECS_INTERVAL), CalculationBase.L_NEUTRAL, QuantityEnum.ENERGY, AvgCalculationType.RMS);
+            NetworkFeederMeasurementParameter kVaTotalParameter = new NetworkFeederMeasurementParameter(0, 0, 1, PhaseMeasurementEnum.A0, Group.ENERGYAPP, new SyncInterval(IntervalSynchronized.IS5SEC), CalculationBase.L_NEUTRAL, QuantityEnum.Energy, AvgCalculationType.RMS);
 
             List<BaseValue> measurementsValuesKVaImport = new List<BaseValue>();
             // Apparent energy has only a consumed entry. There is no separate import and export.
-            BaseValue kVaImportValue = new BaseDataValue<float>(energyRec.KVA, FENROBEXType.FENROBEX_Float, DataValueStatus.OK);
+            BaseValue kVaImportValue = new BaseDataValue<float>(energyRec.KVA, FENROBEXType.REAL4, DataValueStatus.OK);
             measurementsValuesKVaImport.Add(kVaImportValue);
 
             measurementsAndValues.Add(kVaTotalParameter, measurementsValuesKVaImport, PQZStatus.OK);
@@ -166,7 +166,7 @@ namespace FENROBEX.PQZIP
                 // 10 gives 110. Every other class takes it as a drop below nominal, so a deviation
                 // of 10 gives 90. This includes classes that are not voltage events, such as
                 // frequency.
-                if (eventClass == FENROBEX.Data.Events.Enums.EventClass.OverVoltageEvent) //for over voltage, add event pertentage to 100, to show the right value. 
+                if (eventClass == FENROBEX.Data.Events.Enums.EventClass.EVENT_CLASSIFICATION_SWELL) //for over voltage, add event pertentage to 100, to show the right value. 
                     eventPercentage += 100;
                 else
                     eventPercentage = 100 - eventPercentage;
@@ -174,7 +174,7 @@ namespace FENROBEX.PQZIP
                 // The companion event is added to the list before the main event, so callers see
                 // it first. It carries the raw deviation as its value, while the main event
                 // carries pqEvent.Value. Both get the same percentage.
-                if (eventClass == FENROBEX.Data.Events.Enums.EventClass.RapidVoltageChangesEvent)
+                if (eventClass == FENROBEX.Data.Events.Enums.EventClass.EVENT_CLASSIFICATION_RAPID_VOLTAGE_CHANGES)
                 {
                     //Rapid voltage changes also get a companion event carrying the deviation, with the same start time, end time, duration, phases, channels and percentage.
                     FENROBEX.Data.Events.PQEvent eventBaseResult1 = new FENROBEX.Data.Events.PQEvent(startTime, endTime, duration, FENROBEX.Data.Events.Enums.EventClass.RapidVoltageChangesDeviationEvent, sevirity, userTag, sUser, pqEvent.Deviation, eventPercentage,
@@ -221,10 +221,10 @@ namespace FENROBEX.PQZIP
             switch (eventCode)
             {
                 case EventCode.G4K_LOGIN_VIA_TELNET:
-                    return FENROBEX.Data.Events.Enums.EventClass.LoginViaTelnet;
+                    return FENROBEX.Data.Events.Enums.EventClass.DEVICE_LOGIN_VIA_TELNET;
 
                 case EventCode.G4K_IP_CHANGED:
-                    return FENROBEX.Data.Events.Enums.EventClass.IPChanged;
+                    return FENROBEX.Data.Events.Enums.EventClass.DEVICE_IP_CHANGED;
 
                 // Power-up and startup both map to PowerUP, so the two cannot be told apart after
                 // conversion.
@@ -233,50 +233,50 @@ namespace FENROBEX.PQZIP
                     return FENROBEX.Data.Events.Enums.EventClass.PowerUP;
 
                 case EventCode.G4K_AUDIT_PQ_EVALUATION_CHANGE_STATE:
-                    return FENROBEX.Data.Events.Enums.EventClass.PQAuditChangeState;
+                    return FENROBEX.Data.Events.Enums.EventClass.DEVICE_AUDIT_PQ_EVALUATION_CHANGE_STATE;
 
                 case EventCode.G4K_SNTP_SERVER_SWITCH_TO_MAIN:
                     return FENROBEX.Data.Events.Enums.EventClass.SNTPServerSwitchedToMain;
                 case EventCode.G4K_TIME_SYNC:
-                    return FENROBEX.Data.Events.Enums.EventClass.TimeChanged;
+                    return FENROBEX.Data.Events.Enums.EventClass.DEVICE_TIME_SYNC;
 
-                case EventCode.G4K_SYS_143: return FENROBEX.Data.Events.Enums.EventClass.EventSystem143;
+                case EventCode.G4K_SYS_143: return FENROBEX.Data.Events.Enums.EventClass.DEVICE_SYS_143;
 
-                case EventCode.G4K_SYS_146: return FENROBEX.Data.Events.Enums.EventClass.EventSystem146;
+                case EventCode.G4K_SYS_146: return FENROBEX.Data.Events.Enums.EventClass.DEVICE_SYS_146;
 
                 case EventCode.G4K_START_SHUTDOWN_POWER_LOSS:
                 case EventCode.G4K_START_SHUTDOWN_BY_USER:
                     return FENROBEX.Data.Events.Enums.EventClass.PowerDown;
-                case EventCode.G4K_PQZIP_ENABLED: return FENROBEX.Data.Events.Enums.EventClass.PQZIPEnabled;
-                case EventCode.G4K_PQZIP_DISABLED: return FENROBEX.Data.Events.Enums.EventClass.PQZIPDisabled;
+                case EventCode.G4K_PQZIP_ENABLED: return FENROBEX.Data.Events.Enums.EventClass.DEVICE_PQZIP_ENABLED;
+                case EventCode.G4K_PQZIP_DISABLED: return FENROBEX.Data.Events.Enums.EventClass.DEVICE_PQZIP_DISABLED;
 
-                case EventCode.G4K_PQ_FREQ: return FENROBEX.Data.Events.Enums.EventClass.FrequencyEvent;
-                case EventCode.G4K_PQ_VOLT_VARIATION: return FENROBEX.Data.Events.Enums.EventClass.VoltVariationMinuteEvent;
-                case EventCode.G4K_PQ_VOLT_DIP: return FENROBEX.Data.Events.Enums.EventClass.VoltageDipEvent;
-                case EventCode.G4K_PQ_VOLT_SHORT_INTERUPTION: return FENROBEX.Data.Events.Enums.EventClass.VoltageShortInterruptionEvent;
-                case EventCode.G4K_PQ_OVER_VOLT: return FENROBEX.Data.Events.Enums.EventClass.OverVoltageEvent;
-                case EventCode.G4K_PQ_VOLT_TRANSIENT: return FENROBEX.Data.Events.Enums.EventClass.VoltSpikeEvent;
-                case EventCode.G4K_PQ_VOLT_UNBALANCE: return FENROBEX.Data.Events.Enums.EventClass.VoltUnBalaceEvent;
-                case EventCode.G4K_PQ_VOLT_HARMONICS: return FENROBEX.Data.Events.Enums.EventClass.VoltHarmonicsEvent;
-                case EventCode.G4K_PQ_VOLT_INTER_HARMONICS: return FENROBEX.Data.Events.Enums.EventClass.VoltInterHarmonicsEvent;
-                case EventCode.G4K_PQ_VOLT_FLICKERING: return FENROBEX.Data.Events.Enums.EventClass.FlickerPstEvent;
-                case EventCode.G4K_PQ_VOLT_MAIN_SIGNALING: return FENROBEX.Data.Events.Enums.EventClass.MainsSignalingEvent;
-                case EventCode.G4K_PQ_RAPID_VOLT_CHANGES: return FENROBEX.Data.Events.Enums.EventClass.RapidVoltageChangesEvent;
+                case EventCode.G4K_PQ_FREQ: return FENROBEX.Data.Events.Enums.EventClass.EVENT_CLASSIFICATION_FREQUENCY;
+                case EventCode.G4K_PQ_VOLT_VARIATION: return FENROBEX.Data.Events.Enums.EventClass.EVENT_CLASSIFICATION_VARIATION;
+                case EventCode.G4K_PQ_VOLT_DIP: return FENROBEX.Data.Events.Enums.EventClass.EVENT_CLASSIFICATION_DIP;
+                case EventCode.G4K_PQ_VOLT_SHORT_INTERUPTION: return FENROBEX.Data.Events.Enums.EventClass.EVENT_CLASSIFICATION_SHORT_INTERRUPTION;
+                case EventCode.G4K_PQ_OVER_VOLT: return FENROBEX.Data.Events.Enums.EventClass.EVENT_CLASSIFICATION_SWELL;
+                case EventCode.G4K_PQ_VOLT_TRANSIENT: return FENROBEX.Data.Events.Enums.EventClass.EVENT_CLASSIFICATION_TRANSIENT_WAVEFORM;
+                case EventCode.G4K_PQ_VOLT_UNBALANCE: return FENROBEX.Data.Events.Enums.EventClass.EVENT_CLASSIFICATION_UNBALANCE;
+                case EventCode.G4K_PQ_VOLT_HARMONICS: return FENROBEX.Data.Events.Enums.EventClass.EVENT_CLASSIFICATION_HARMONICS;
+                case EventCode.G4K_PQ_VOLT_INTER_HARMONICS: return FENROBEX.Data.Events.Enums.EventClass.EVENT_CLASSIFICATION_INTER_HARM;
+                case EventCode.G4K_PQ_VOLT_FLICKERING: return FENROBEX.Data.Events.Enums.EventClass.EVENT_CLASSIFICATION_FLICKERING;
+                case EventCode.G4K_PQ_VOLT_MAIN_SIGNALING: return FENROBEX.Data.Events.Enums.EventClass.EVENT_CLASSIFICATION_MAIN_SIGNALING;
+                case EventCode.G4K_PQ_RAPID_VOLT_CHANGES: return FENROBEX.Data.Events.Enums.EventClass.EVENT_CLASSIFICATION_RAPID_VOLTAGE_CHANGES;
                 // Long interruptions share a class with short interruptions, so after conversion
                 // the two cannot be told apart.
-                case EventCode.G4K_PQ_VOLT_LONG_INTERUPTION: return FENROBEX.Data.Events.Enums.EventClass.VoltageShortInterruptionEvent;
-                case EventCode.G4K_PQZIP_DROPPED_EVENTS: return FENROBEX.Data.Events.Enums.EventClass.PQZIPDroppedEvents;
-                case EventCode.G4K_CONFIGURATION_CHANGED: return FENROBEX.Data.Events.Enums.EventClass.ConfigurationChanged;
-                case EventCode.G4K_PQZIP_CONFIGURATION_CHANGED: return FENROBEX.Data.Events.Enums.EventClass.PQZIPConfigChanged;
-                case EventCode.G4K_ENERGY_RESET: return FENROBEX.Data.Events.Enums.EventClass.EnergyReset;
+                case EventCode.G4K_PQ_VOLT_LONG_INTERUPTION: return FENROBEX.Data.Events.Enums.EventClass.EVENT_CLASSIFICATION_SHORT_INTERRUPTION;
+                case EventCode.G4K_PQZIP_DROPPED_EVENTS: return FENROBEX.Data.Events.Enums.EventClass.DEVICE_PQZIP_DROPPED_EVENTS;
+                case EventCode.G4K_CONFIGURATION_CHANGED: return FENROBEX.Data.Events.Enums.EventClass.CONFIGURATION_CHANGED;
+                case EventCode.G4K_PQZIP_CONFIGURATION_CHANGED: return FENROBEX.Data.Events.Enums.EventClass.DEVICE_PQZIP_CONFIGURATION_CHANGED;
+                case EventCode.G4K_ENERGY_RESET: return FENROBEX.Data.Events.Enums.EventClass.DEVICE_ENERGY_RESET;
                 case EventCode.G4K_PQ_260: return FENROBEX.Data.Events.Enums.EventClass.TrendPointEvent;
                 // Firmware update start and success both map to the same class.
                 case EventCode.G4K_FIRMWARE_UPDATE_START: return FENROBEX.Data.Events.Enums.EventClass.NotActivatedFileTransferEvent;
                 case EventCode.G4K_FIRMWARE_UPDATE_SUCCEEDED: return FENROBEX.Data.Events.Enums.EventClass.NotActivatedFileTransferEvent;
-                case EventCode.G4K_START_SHUTDOWN: return FENROBEX.Data.Events.Enums.EventClass.ShutDownByUserEvent;
-                case EventCode.G4K_LOGIN_VIA_FTP: return FENROBEX.Data.Events.Enums.EventClass.LoginViaFTP;
-                case EventCode.G4K_DROPPED_EVENTS: return FENROBEX.Data.Events.Enums.EventClass.ALLServerDroppedEvents;
-                case EventCode.G4K_POWER_CONFIGURATION_CHANGED: return FENROBEX.Data.Events.Enums.EventClass.PowerConfigurationChanged;
+                case EventCode.G4K_START_SHUTDOWN: return FENROBEX.Data.Events.Enums.EventClass.DEVICE_START_SHUTDOWN;
+                case EventCode.G4K_LOGIN_VIA_FTP: return FENROBEX.Data.Events.Enums.EventClass.DEVICE_LOGIN_VIA_FTP;
+                case EventCode.G4K_DROPPED_EVENTS: return FENROBEX.Data.Events.Enums.EventClass.DEVICE_DROPPED_EVENTS;
+                case EventCode.G4K_POWER_CONFIGURATION_CHANGED: return FENROBEX.Data.Events.Enums.EventClass.DEVICE_POWER_CONFIGURATION_CHANGED;
                 case EventCode.G4K_START_SHUTDOWN_SYSTEM_ERROR: return FENROBEX.Data.Events.Enums.EventClass.ShutdownSystemErrorEvent;
                 case EventCode.G4K_PQ_USERDEFINED_1: userTag = 1; return FENROBEX.Data.Events.Enums.EventClass.UserDefinedEvent;
                 case EventCode.G4K_PQ_USERDEFINED_2: userTag = 2; return FENROBEX.Data.Events.Enums.EventClass.UserDefinedEvent;
@@ -311,10 +311,10 @@ namespace FENROBEX.PQZIP
                 case EventCode.G4K_PQ_USERDEFINED_31: userTag = 31; return FENROBEX.Data.Events.Enums.EventClass.UserDefinedEvent;
                 case EventCode.G4K_PQ_USERDEFINED_32: userTag = 32; return FENROBEX.Data.Events.Enums.EventClass.UserDefinedEvent;
 
-                case EventCode.G4K_AUDIT_PQ_EVALUATION_START: return FENROBEX.Data.Events.Enums.EventClass.PQAuditStart;
-                case EventCode.G4K_AUDIT_PQ_EVALUATION_STOP: return FENROBEX.Data.Events.Enums.EventClass.PQAuditStop;
-                case EventCode.G4K_EMAIL_SENDING_FAIL: return FENROBEX.Data.Events.Enums.EventClass.EMailSendingFail;
-                case EventCode.G4K_SYS_145: return FENROBEX.Data.Events.Enums.EventClass.EventSystem145;
+                case EventCode.G4K_AUDIT_PQ_EVALUATION_START: return FENROBEX.Data.Events.Enums.EventClass.DEVICE_AUDIT_PQ_EVALUATION_START;
+                case EventCode.G4K_AUDIT_PQ_EVALUATION_STOP: return FENROBEX.Data.Events.Enums.EventClass.DEVICE_AUDIT_PQ_EVALUATION_STOP;
+                case EventCode.G4K_EMAIL_SENDING_FAIL: return FENROBEX.Data.Events.Enums.EventClass.DEVICE_EMAIL_SENDING_FAIL;
+                case EventCode.G4K_SYS_145: return FENROBEX.Data.Events.Enums.EventClass.DEVICE_SYS_145;
             }
 
             // Any code not listed here falls back to SystemEventError instead of throwing.
@@ -388,7 +388,7 @@ namespace FENROBEX.PQZIP
             if (isFreqOnGridEvent)
             {
                 eventChannels.Add((int)ChannelNumbers.FREQ_GRID);
-                eventsPhasesEnumList.Add(EventsPhasesEnum.FrequencyNetwork);
+                eventsPhasesEnumList.Add(EventsPhasesEnum.GND_FREQUENCY);
             }
 
             // Line-to-neutral phases A, B and C are only reported for single-phase and wye
@@ -398,19 +398,19 @@ namespace FENROBEX.PQZIP
             {
                 if (pqevent.IsPhaseI)
                 {
-                    eventsPhasesEnumList.Add(EventsPhasesEnum.A);
+                    eventsPhasesEnumList.Add(EventsPhasesEnum.PH1);
                     if (addPhaseChannel)
                         eventChannels.Add((int)ChannelNumbers.VRMS_I);
                 }
                 if (pqevent.IsPhaseII)
                 {
-                    eventsPhasesEnumList.Add(EventsPhasesEnum.B);
+                    eventsPhasesEnumList.Add(EventsPhasesEnum.PH2);
                     if (addPhaseChannel)
                         eventChannels.Add((int)ChannelNumbers.VRMS_II);
                 }
                 if (pqevent.IsPhaseIII)
                 {
-                    eventsPhasesEnumList.Add(EventsPhasesEnum.C);
+                    eventsPhasesEnumList.Add(EventsPhasesEnum.PH3);
                     if (addPhaseChannel)
                         eventChannels.Add((int)ChannelNumbers.VRMS_III);
                 }
@@ -421,19 +421,19 @@ namespace FENROBEX.PQZIP
             {
                 if (pqevent.IsPhaseI)
                 {
-                    eventsPhasesEnumList.Add(EventsPhasesEnum.AB);
+                    eventsPhasesEnumList.Add(EventsPhasesEnum.PH12);
                     if (addPhaseChannel)
                         eventChannels.Add((int)ChannelNumbers.VLL_PH_I);
                 }
                 if (pqevent.IsPhaseII)
                 {
-                    eventsPhasesEnumList.Add(EventsPhasesEnum.BC);
+                    eventsPhasesEnumList.Add(EventsPhasesEnum.PH23);
                     if (addPhaseChannel)
                         eventChannels.Add((int)ChannelNumbers.VLL_PH_II);
                 }
                 if (pqevent.IsPhaseIII)
                 {
-                    eventsPhasesEnumList.Add(EventsPhasesEnum.CA);
+                    eventsPhasesEnumList.Add(EventsPhasesEnum.PH31);
                     if (addPhaseChannel)
                         eventChannels.Add((int)ChannelNumbers.VLL_PH_III);
                 }
@@ -517,7 +517,7 @@ namespace FENROBEX.PQZIP
                 bytes = this.ReadBytes(2);
 
                 // reverse the bytes if its coming with MSB
-                if (_Endian == PQZIPEnumerations.Endian.MSB_LITTLE_ENDIAN)
+                if (_Endian == PQZIPEnumerations.Endian.Big)
                     Array.Reverse(bytes);
 
                 return BitConverter.ToUInt16(bytes, 0);
@@ -540,7 +540,7 @@ namespace FENROBEX.PQZIP
                 bytes = this.ReadBytes(4);
 
                 // reverse the bytes if its coming with MSB
-                if (_Endian == PQZIPEnumerations.Endian.MSB_LITTLE_ENDIAN)
+                if (_Endian == PQZIPEnumerations.Endian.Big)
                     Array.Reverse(bytes);
 
                 return BitConverter.ToUInt32(bytes, 0);
@@ -563,7 +563,7 @@ namespace FENROBEX.PQZIP
                 bytes = this.ReadBytes(4);
 
                 // reverse the bytes if its coming with MSB
-                if (_Endian == PQZIPEnumerations.Endian.MSB_LITTLE_ENDIAN)
+                if (_Endian == PQZIPEnumerations.Endian.Big)
                     Array.Reverse(bytes);
 
                 return BitConverter.ToInt32(bytes, 0);

@@ -542,7 +542,7 @@ namespace FENROBEX.PQZIP
                     new PQZDateTime(Record.StartTime),
                     configValues1);
 
-                var eventRec = new EventsRecord();
+                var eventRec = new EventsRecord(null, FENROBEX.Data.Common.PQZStatus.OK);
                 eventRec.AddEvent(SEWarn);
 
                 this._records.AddRecord(eventRec);

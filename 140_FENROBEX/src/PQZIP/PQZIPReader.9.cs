@@ -129,8 +129,8 @@ namespace FENROBEX.PQZIP
 			//
 			uint NumberOfBytesToRead = System.BitConverter.ToUInt32( RawData , ( int) StartPointer ) ; 
 			// The length is read in machine order and then swapped when the stream is marked
-			// Little, so every field goes through the same conversion step.
-			if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little )
+			// Big, so every field goes through the same conversion step.
+			if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big )
 			{
 				EndianConverters.Convert( ref NumberOfBytesToRead ) ; 
 			}
@@ -159,12 +159,12 @@ namespace FENROBEX.PQZIP
 				ushort Value = ( ushort ) System.BitConverter.ToUInt16( RawData, (int)( StartPointer + CurrentDataIndex ) ) ; 
 				ushort SkipCount = ( ushort ) System.BitConverter.ToUInt16( RawData, (int)( StartPointer + CurrentDataIndex ) + 2 ) ; 
 				
-				if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little )
+				if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big )
 				{
 					EndianConverters.Convert( ref Value ) ; 
 				}
 
-				if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little )
+				if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big )
 				{
 					EndianConverters.Convert( ref SkipCount ); 
 				}
@@ -214,7 +214,7 @@ namespace FENROBEX.PQZIP
 			// Extract the number of bytes to read 
 			//
 			uint NumberOfBytesToRead = System.BitConverter.ToUInt32( RawData , ( int) StartPointer ) ; 
-			if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little )
+			if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big )
 			{
 				EndianConverters.Convert( ref NumberOfBytesToRead ) ; 
 			}
@@ -244,12 +244,12 @@ namespace FENROBEX.PQZIP
 				ushort Value = System.BitConverter.ToUInt16( RawData, (int)( StartPointer + CurrentDataIndex ) ) ; 
 				double FreqValue = System.BitConverter.ToDouble( RawData, (int)( StartPointer + CurrentDataIndex ) + 2 ) ; 
 				
-				if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little )
+				if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big )
 				{
 					EndianConverters.Convert( ref Value ); 
 				}
 
-				if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little )
+				if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big )
 				{
 					EndianConverters.Convert( ref FreqValue ); 
 				}
@@ -300,7 +300,7 @@ namespace FENROBEX.PQZIP
 			System.Collections.Generic.Dictionary< int , FENROBEX.Node.Common.Data.Harmonic > Rtn = new System.Collections.Generic.Dictionary<int, FENROBEX.Node.Common.Data.Harmonic>() ; 
 			
 			ushort NumberOfHarmonics = System.BitConverter.ToUInt16( RawData , ( int ) Pointer ) ;
-			if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little ) 
+			if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big ) 
 			{
 				EndianConverters.Convert( ref NumberOfHarmonics ) ; 
 			}
@@ -325,7 +325,7 @@ namespace FENROBEX.PQZIP
 
 				uint NumberOfBytes = System.BitConverter.ToUInt32( RawData , ( int) ( Pointer + 1 ) ) ; 
 				
-				if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little ) 
+				if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big ) 
 				{
 					EndianConverters.Convert( ref NumberOfBytes ) ; 
 				}
@@ -355,7 +355,7 @@ namespace FENROBEX.PQZIP
 							throw new FENROBEX.PQZIP.Exceptions.InvalidPQZIPFormatException( "Zero cycles found on harmonic " + HarmonicNumber.ToString() ) ; 
 						}
 
-						if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little ) 
+						if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big ) 
 						{
 							EndianConverters.Convert( ref NumberOfCycleInHarmonic ) ;
 						}
@@ -377,12 +377,12 @@ namespace FENROBEX.PQZIP
 							P1 = System.BitConverter.ToUInt16( RawData , ( int )( Pointer + ByteCounter + 2 ) ) ; 
 							P2 = System.BitConverter.ToUInt16( RawData , ( int )( Pointer + ByteCounter + 4 ) ) ; 
 						
-							if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little ) 
+							if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big ) 
 							{
 								EndianConverters.Convert( ref P1 );
 							}
 
-							if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little ) 
+							if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big ) 
 							{
 								EndianConverters.Convert( ref P2 );
 							}
@@ -456,7 +456,7 @@ namespace FENROBEX.PQZIP
 			System.Collections.Generic.Dictionary< int , FENROBEX.Node.Common.Data.BinaryIODigitalSignal.BinaryIODigitalChannel > Rtn = new System.Collections.Generic.Dictionary< int , FENROBEX.Node.Common.Data.BinaryIODigitalSignal.BinaryIODigitalChannel >(8) ; 
 
 			ushort NumberOfChannels = System.BitConverter.ToUInt16( RawData , ( int ) StartPointer ) ;
-			if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little ) 
+			if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big ) 
 			{
 				EndianConverters.Convert( ref NumberOfChannels ) ; 
 			}
@@ -477,7 +477,7 @@ namespace FENROBEX.PQZIP
 				
 				uint NumberOfBytes = System.BitConverter.ToUInt32( RawData , ( int) ( StartPointer + 1 ) ) ; 
 				
-				if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little ) 
+				if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big ) 
 				{
 					EndianConverters.Convert( ref NumberOfBytes ) ; 
 				}
@@ -499,14 +499,14 @@ namespace FENROBEX.PQZIP
 					{
 						ushort RawDataFromRecord = System.BitConverter.ToUInt16( RawData , ( int )( StartPointer + Index ) ) ; 
 					
-						if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little ) 
+						if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big ) 
 						{
 							EndianConverters.Convert( ref RawDataFromRecord ) ;
 						}
 
 						ushort P1 = System.BitConverter.ToUInt16( RawData , ( int )( StartPointer + Index + 2 ) ) ; 
 						
-						if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little ) 
+						if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big ) 
 						{
 							EndianConverters.Convert( ref P1 );
 						}
@@ -567,7 +567,7 @@ namespace FENROBEX.PQZIP
 			System.Collections.Generic.Dictionary< int , FENROBEX.Node.Common.Data.BinarySimpleParameterSignal.BinarySimpleParameterChannel > Rtn = new System.Collections.Generic.Dictionary< int , FENROBEX.Node.Common.Data.BinarySimpleParameterSignal.BinarySimpleParameterChannel >(4) ; 
 			
 			ushort NumberOfChannels = System.BitConverter.ToUInt16( RawData , ( int ) StartPointer ) ;
-			if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little ) 
+			if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big ) 
 			{
 				EndianConverters.Convert( ref NumberOfChannels ) ; 
 			}
@@ -606,7 +606,7 @@ namespace FENROBEX.PQZIP
 
 				uint NumberOfBytes = System.BitConverter.ToUInt32( RawData , ( int) ( StartPointer + 1 ) ) ; 
 				
-				if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little ) 
+				if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big ) 
 				{
 					EndianConverters.Convert( ref NumberOfBytes ) ; 
 				}
@@ -628,7 +628,7 @@ namespace FENROBEX.PQZIP
 					{
 						ushort CycleCount = System.BitConverter.ToUInt16( RawData , ( int )( StartPointer + _Index ) ) ; 
 					
-						if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little ) 
+						if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big ) 
 						{
 							EndianConverters.Convert( ref CycleCount ) ;
 						}
@@ -651,7 +651,7 @@ namespace FENROBEX.PQZIP
 								// Each value is copied out and reversed instead of going through
 								// EndianConverters. The Ushort type is read as signed Int16.
 								System.Array.Copy( RawData , StartPointer + _Index + 2 , Temp , 0 , 2 ) ; 
-								if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little ) 
+								if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big ) 
 								{
 									System.Array.Reverse( Temp ) ; 
 								}
@@ -662,7 +662,7 @@ namespace FENROBEX.PQZIP
 							case FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.SimpleParameterType.Integer : 
 								byte[] Temp2 = new byte[4]; 
 								System.Array.Copy( RawData , StartPointer + _Index + 2 , Temp2 , 0 , 4 ) ; 
-								if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little ) 
+								if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big ) 
 								{
 									System.Array.Reverse( Temp2 ) ; 
 								}
@@ -673,7 +673,7 @@ namespace FENROBEX.PQZIP
 							case FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.SimpleParameterType.Float32 : 
 								byte[] Temp3 = new byte[4]; 
 								System.Array.Copy( RawData , StartPointer + _Index + 2 , Temp3 , 0 , 4 ) ; 
-								if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little ) 
+								if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big ) 
 								{
 									System.Array.Reverse( Temp3 ) ; 
 								}
@@ -684,7 +684,7 @@ namespace FENROBEX.PQZIP
 							case FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.SimpleParameterType.Double : 
 								byte[] Temp4 = new byte[8]; 
 								System.Array.Copy( RawData , StartPointer + _Index + 2 , Temp4 , 0 , 8 ) ; 
-								if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little ) 
+								if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big ) 
 								{
 									System.Array.Reverse( Temp4 ) ; 
 								}
@@ -730,7 +730,7 @@ namespace FENROBEX.PQZIP
 		/// </summary>
 		private FENROBEX.Data.Binary.Enums.DataChunkSyncQuality  ConvertTimeQuality( byte PQZIPTimeQuality ) 
 		{
-			FENROBEX.Data.Binary.Enums.DataChunkSyncQuality Q = FENROBEX.Data.Binary.Enums.DataChunkSyncQuality.Unknown; 
+			FENROBEX.Data.Binary.Enums.DataChunkSyncQuality Q = FENROBEX.Data.Binary.Enums.DataChunkSyncQuality.NotSet; 
 
 			if( PQZIPTimeQuality == ( byte ) ( ( int ) Values.Enums.PQZIPTimeQuality.Locked ) )
 			{
@@ -750,7 +750,7 @@ namespace FENROBEX.PQZIP
 			}
 			else 
 			{
-				Q = FENROBEX.Data.Binary.Enums.DataChunkSyncQuality.Unknown; 
+				Q = FENROBEX.Data.Binary.Enums.DataChunkSyncQuality.NotSet; 
 			}
 
 			
@@ -775,7 +775,7 @@ namespace FENROBEX.PQZIP
 		private void SkipUnknownChannelData( byte[] RawData , ref uint StartPointer ) 
 		{
 			ushort NumberOfChannels = System.BitConverter.ToUInt16( RawData , ( int ) StartPointer ) ;
-			if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little ) 
+			if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big ) 
 			{
 				EndianConverters.Convert( ref NumberOfChannels ) ; 
 			}
@@ -788,7 +788,7 @@ namespace FENROBEX.PQZIP
 				
 				uint NumberOfBytesToRead = System.BitConverter.ToUInt32( RawData , ( int) StartPointer + 1 ) ; 
 				
-				if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Little ) 
+				if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big ) 
 				{
 					EndianConverters.Convert( ref NumberOfBytesToRead ) ; 
 				}

@@ -282,7 +282,7 @@ namespace FENROBEX.PQZIP
         {
             // The start time of MaxValue and end time of MinValue let the first real record's
             // times replace both bounds.
-            _baseDataRec = new BaseDataRecord(null, PQZStatus.Success, PQZDateTime.MaxValue, PQZDateTime.MinValue);
+            _baseDataRec = new BaseDataRecord(null, PQZStatus.OK, PQZDateTime.MaxValue, PQZDateTime.MinValue);
             _AllowFragmantation = true;
             _RecordBuffer = new List<Record>();
             // Format errors are suppressed unless this is changed after construction.
@@ -521,7 +521,7 @@ namespace FENROBEX.PQZIP
                     // records stay queued for the next call.
                     if (errors.Count > 0)//if there are errors
                     {
-                        readRecordStatus.Status = RecordCode.OtherError;
+                        readRecordStatus.Status = RecordCode.Fail;
                         foreach (var error in errors)
                         {
                             readRecordStatus.AddMessage(error);
@@ -536,7 +536,7 @@ namespace FENROBEX.PQZIP
                     }
                     else//if no ereor and no recoders
                     {
-                        readRecordStatus.Status = RecordCode.EndOfFileReached;
+                        readRecordStatus.Status = RecordCode.EndOfStream;
                         return readRecordStatus;
                     }
                     #endregion
@@ -558,7 +558,7 @@ namespace FENROBEX.PQZIP
             }
             catch (Exception e)
             {
-                readRecordStatus.Status = RecordCode.OtherError;
+                readRecordStatus.Status = RecordCode.Fail;
                 readRecordStatus.AddMessage(e.Message);
                 return readRecordStatus;
             }
@@ -580,7 +580,7 @@ namespace FENROBEX.PQZIP
 
             if (immediateErrors.Count > 0)
             {
-                readRecordStatus.Status = RecordCode.OtherError;
+                readRecordStatus.Status = RecordCode.Fail;
                 foreach (var error in immediateErrors)
                 {
                     readRecordStatus.AddMessage(error);
@@ -595,7 +595,7 @@ namespace FENROBEX.PQZIP
             }
             else
             {
-                readRecordStatus.Status = RecordCode.EndOfFileReached;
+                readRecordStatus.Status = RecordCode.EndOfStream;
                 return readRecordStatus;
             }
 
@@ -680,48 +680,48 @@ namespace FENROBEX.PQZIP
             switch (topology)
             {
                 case NetworkTopology.SingleLN:
-                    if (tag == TagConfigEnum.A1 || 
-                        tag == TagConfigEnum.D1 || 
-                        tag == TagConfigEnum.A0 || 
-                        tag == TagConfigEnum.E0 || 
-                        tag == TagConfigEnum.E1 || 
-                        tag == TagConfigEnum.D0 || 
-                        tag == TagConfigEnum.H0)
+                    if (tag == TagConfigEnum.I1 || 
+                        tag == TagConfigEnum.IN || 
+                        tag == TagConfigEnum.V1N || 
+                        tag == TagConfigEnum.Vab || 
+                        tag == TagConfigEnum.Iab || 
+                        tag == TagConfigEnum.VN || 
+                        tag == TagConfigEnum.VDC)
                     {
                         return true;
                     }
                     return false;
                 case NetworkTopology.SingleLL:
-                    if (tag == TagConfigEnum.E1 || 
-                        tag == TagConfigEnum.D0 || 
-                        tag == TagConfigEnum.H0 || 
-                        tag == TagConfigEnum.A0 ||  
-                        tag == TagConfigEnum.B0)
+                    if (tag == TagConfigEnum.Iab || 
+                        tag == TagConfigEnum.VN || 
+                        tag == TagConfigEnum.VDC || 
+                        tag == TagConfigEnum.V1N ||  
+                        tag == TagConfigEnum.V2N)
                     {
                         return true;
                     }
                     return false;
                 case NetworkTopology.Delta:
-                    if (tag == TagConfigEnum.E1 || 
-                        tag == TagConfigEnum.D0 || 
-                        tag == TagConfigEnum.H0 || 
-                        tag == TagConfigEnum.A0 || 
-                        tag == TagConfigEnum.B0 || 
-                        tag == TagConfigEnum.C0)
+                    if (tag == TagConfigEnum.Iab || 
+                        tag == TagConfigEnum.VN || 
+                        tag == TagConfigEnum.VDC || 
+                        tag == TagConfigEnum.V1N || 
+                        tag == TagConfigEnum.V2N || 
+                        tag == TagConfigEnum.V3N)
                     {
                         return true;
                     }
                     return false;
                 case NetworkTopology.Two_Phase_TR:
-                    if (tag == TagConfigEnum.A1 || 
-                        tag == TagConfigEnum.B1 || 
-                        tag == TagConfigEnum.D1 || 
-                        tag == TagConfigEnum.A0 || 
-                        tag == TagConfigEnum.B0 || 
-                        tag == TagConfigEnum.E0 || 
-                        tag == TagConfigEnum.E1 || 
-                        tag == TagConfigEnum.D0 || 
-                        tag == TagConfigEnum.H0)
+                    if (tag == TagConfigEnum.I1 || 
+                        tag == TagConfigEnum.I2 || 
+                        tag == TagConfigEnum.IN || 
+                        tag == TagConfigEnum.V1N || 
+                        tag == TagConfigEnum.V2N || 
+                        tag == TagConfigEnum.Vab || 
+                        tag == TagConfigEnum.Iab || 
+                        tag == TagConfigEnum.VN || 
+                        tag == TagConfigEnum.VDC)
                     {
                         return true;
                     }

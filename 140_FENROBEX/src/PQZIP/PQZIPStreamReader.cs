@@ -116,15 +116,15 @@ namespace FENROBEX.PQZIP
         public DateTime FileEndTimeWithOffset { get { return new DateTime(_Header.RTCEnd + _Header.RTCEndOffset); } }
 
         /// <summary>
-        /// Part of the stream read so far, in percent.
+        /// Part of the stream read so far, as a fraction from 0 to 1 (as PQDifReader.PercentRead).
         /// </summary>
         public double PercentRead
         {
             get
             {
                 if (BaseStream.Length == 0)
-                    return 100;
-                return (double)BaseStream.Position * 100 / BaseStream.Length;
+                    return 1;
+                return (double)BaseStream.Position / BaseStream.Length;
             }
         }
 
@@ -430,8 +430,7 @@ namespace FENROBEX.PQZIP
             systemEvent.StartTime = new DateTime(endTime);
             systemEvent.EndTime = new DateTime(endTime);
             int additionalLength = (int)Length - EventRecord.EVENT_HEADER_LENGTH;
-            if (additionalLength > 0)
-                systemEvent.AditionalBinaryData = ReadBytes(additionalLength);
+            systemEvent.AditionalBinaryData = additionalLength > 0 ? ReadBytes(additionalLength) : new byte[0];
             ((FENROBEX.Server.Common.Data.FromStorage.IDALEventRecord)events).AddEvent(systemEvent);
             return new SystemEventRecord(events, 0);
         }

@@ -41,6 +41,8 @@ namespace FENROBEX.PQZIP
                 AnalogOuput = 6006,
                 UserValues = 6007,
                 Vdc = 6008,
+                // Names the server and other parts use.
+                HarmonicsWaveV5 = 9016,
             }
 
         #endregion

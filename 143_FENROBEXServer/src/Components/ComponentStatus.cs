@@ -7,16 +7,10 @@ namespace FENROBEX.Server.Components
     {
         Started = 0,
         Stoped = 1,
-        // Names the server and other parts use.
-        Online = 2,
-        Running = 3,
-        Connected = 4,
-        Active = 5,
-        Normal = 6,
+        // Reported to the client (request manager) for components that are not loaded:
+        // no database connection, an older software version, blacklisted.
         NoDbConnection = 7,
         NeedToUpgrade = 8,
-        BlackListed = 9,
-        FETCHING = 10,
-        Handling = 11
+        BlackListed = 9
     }
 }

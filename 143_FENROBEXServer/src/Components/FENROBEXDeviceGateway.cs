@@ -151,8 +151,8 @@ namespace FENROBEX.Server.Components
                                     var request = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
                                     FENROBEXRecordsContainer container;
                                     ConfigurationParameterAndValueContainer confAndValContainer = new ConfigurationParameterAndValueContainer();
-                                    CustomConfiguration group1 = new CustomConfiguration("G3_MODEL_CODE_GROUP1", FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZASCIIString);
-                                    CustomConfiguration group2 = new CustomConfiguration("G3_MODEL_CODE_GROUP2", FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZASCIIString);
+                                    CustomConfiguration group1 = new CustomConfiguration("G3_MODEL_CODE_GROUP1", FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING);
+                                    CustomConfiguration group2 = new CustomConfiguration("G3_MODEL_CODE_GROUP2", FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING);
 
                                     List<ConfigurationParameterBase> group = new List<ConfigurationParameterBase>();
                                     group.Add(group1);
@@ -182,11 +182,11 @@ namespace FENROBEX.Server.Components
                                                         switch (conf.ConfigurationParameter.ParameterCode)
                                                         {
                                                             case "G3_MODEL_CODE_GROUP1":
-                                                                group1Configuration = new ConfigurationParameterAndValue(new CustomConfiguration("G3_MODEL_CODE_GROUP1", FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZASCIIString), conf.ConfigurationValue);
+                                                                group1Configuration = new ConfigurationParameterAndValue(new CustomConfiguration("G3_MODEL_CODE_GROUP1", FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING), conf.ConfigurationValue);
                                                                 solsaVel.SetConfiguration(group1Configuration, PQZDateTime.MinValue, "");
                                                                 break;
                                                             case "G3_MODEL_CODE_GROUP2":
-                                                                group2Configuration = new ConfigurationParameterAndValue(new CustomConfiguration("G3_MODEL_CODE_GROUP2", FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZASCIIString), conf.ConfigurationValue);
+                                                                group2Configuration = new ConfigurationParameterAndValue(new CustomConfiguration("G3_MODEL_CODE_GROUP2", FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING), conf.ConfigurationValue);
                                                                 solsaVel.SetConfiguration(group2Configuration, PQZDateTime.MinValue, "");
                                                                 break;
                                                         }
@@ -215,7 +215,7 @@ namespace FENROBEX.Server.Components
                                                 if (modelCode.ToString() != "G3")
                                                 {
 
-                                                    FENROBEXValue<String> code = new FENROBEXValue<String>(modelCode.ToString(), FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZASCIIString);
+                                                    FENROBEXValue<String> code = new FENROBEXValue<String>(modelCode.ToString(), FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING);
                                                     ConfigurationParameterAndValue modelCodeConfig = new ConfigurationParameterAndValue(StandardConfigurationEnum.ModelCode, code);
                                                     solsaVel.SetConfiguration(modelCodeConfig, PQZDateTime.MinValue,"");
                                                 }

@@ -1257,10 +1257,10 @@ namespace FENROBEX.Server.Components
                     VminCh.ParameterEnum = StandardConfigurationEnum.ELECTRICAL_CHANNEL_IMAX;
                     List<ConfigurationValueAndTimes<BaseValue>> ImaxRes = GetConfigurationByTime(VminCh, startTimeRequest, endTimeRequest);
 
-                    ChannelConfiguration analogRoundForPrecesion = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_ANALOG_TENTH_STEP_COUNT, FENROBEXType.AnalogRounding, channelNum);
+                    ChannelConfiguration analogRoundForPrecesion = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_ANALOG_TENTH_STEP_COUNT, FENROBEXType.UINT4, channelNum);
                     List<ConfigurationValueAndTimes<BaseValue>> analogRoundForPrecesionRes = GetConfigurationByTime(analogRoundForPrecesion, startTimeRequest, endTimeRequest);
 
-                    analogRoundForPrecesion = new ChannelConfiguration(StandardConfigurationEnum.ANALOG_ROUND_TYPE, FENROBEXType.Byte, channelNum);
+                    analogRoundForPrecesion = new ChannelConfiguration(StandardConfigurationEnum.ANALOG_ROUND_TYPE, FENROBEXType.UINT1, channelNum);
                     List<ConfigurationValueAndTimes<BaseValue>> analogRoundTypeRes = GetConfigurationByTime(analogRoundForPrecesion, startTimeRequest, endTimeRequest);
                     if (VminRes != null && VminRes.Count > 0 && VmaxRes != null && VmaxRes.Count > 0 && IminRes != null && IminRes.Count > 0 && ImaxRes != null && ImaxRes.Count > 0)
                     {
@@ -1313,7 +1313,7 @@ namespace FENROBEX.Server.Components
                         channelToV_iDicWasCalculated[channelNum] = channelData;
                     }
 
-                    ChannelConfiguration channelTypeConf = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_TYPE, FENROBEXType.Byte, channelNum);
+                    ChannelConfiguration channelTypeConf = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_TYPE, FENROBEXType.UINT1, channelNum);
                     List<ConfigurationValueAndTimes<BaseValue>> channelTypeRes = GetConfigurationByTime(channelTypeConf, startTimeRequest, endTimeRequest);
                     if (channelTypeRes != null && channelTypeRes.Count > 0)
                     {
@@ -1440,10 +1440,10 @@ namespace FENROBEX.Server.Components
                     VminCh.ParameterEnum = StandardConfigurationEnum.ELECTRICAL_CHANNEL_IMAX;
                     List<ConfigurationValueAndTimes<BaseValue>> ImaxRes = GetConfigurationByTime(VminCh, startTimeRequest, endTimeRequest);
 
-                    ChannelConfiguration analogRoundForPrecesion = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_ANALOG_TENTH_STEP_COUNT, FENROBEXType.AnalogRounding, channelNum);
+                    ChannelConfiguration analogRoundForPrecesion = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_ANALOG_TENTH_STEP_COUNT, FENROBEXType.UINT4, channelNum);
                     List<ConfigurationValueAndTimes<BaseValue>> analogRoundForPrecesionRes = GetConfigurationByTime(analogRoundForPrecesion, startTimeRequest, endTimeRequest);
 
-                    analogRoundForPrecesion = new ChannelConfiguration(StandardConfigurationEnum.ANALOG_ROUND_TYPE, FENROBEXType.Byte, channelNum);
+                    analogRoundForPrecesion = new ChannelConfiguration(StandardConfigurationEnum.ANALOG_ROUND_TYPE, FENROBEXType.UINT1, channelNum);
                     List<ConfigurationValueAndTimes<BaseValue>> analogRoundTypeRes = GetConfigurationByTime(analogRoundForPrecesion, startTimeRequest, endTimeRequest);
                     if (VminRes != null && VminRes.Count > 0 && VmaxRes != null && VmaxRes.Count > 0 && IminRes != null && IminRes.Count > 0 && ImaxRes != null && ImaxRes.Count > 0)
                     {
@@ -1492,7 +1492,7 @@ namespace FENROBEX.Server.Components
                 // Unlike the list overload, the channel type here is re-read for every parameter
                 // from the last configuration, not from the requested time range. If the read
                 // fails, the out value is 0 and it is cast to the enum.
-                ChannelConfiguration channelTypeConf = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_TYPE, FENROBEXType.Byte, channelNum);
+                ChannelConfiguration channelTypeConf = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_TYPE, FENROBEXType.UINT1, channelNum);
                 byte channelTypeConfigVal;
                 this.TryGetLastConfiguration(channelTypeConf, out channelTypeConfigVal);
                 ChannelTypeEnum channelType =(ChannelTypeEnum)channelTypeConfigVal;
@@ -1592,10 +1592,10 @@ namespace FENROBEX.Server.Components
                 VminCh.ParameterEnum = StandardConfigurationEnum.ELECTRICAL_CHANNEL_IMAX;
                 List<ConfigurationValueAndTimes<BaseValue>> ImaxRes = GetConfigurationByTime(VminCh, startTimeRequest, endTimeRequest);
 
-                ChannelConfiguration analogRoundForPrecesion = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_ANALOG_TENTH_STEP_COUNT, FENROBEXType.AnalogRounding, channelNum);
+                ChannelConfiguration analogRoundForPrecesion = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_ANALOG_TENTH_STEP_COUNT, FENROBEXType.UINT4, channelNum);
                 List<ConfigurationValueAndTimes<BaseValue>> analogRoundForPrecesionRes = GetConfigurationByTime(analogRoundForPrecesion, startTimeRequest, endTimeRequest);
 
-                analogRoundForPrecesion = new ChannelConfiguration(StandardConfigurationEnum.ANALOG_ROUND_TYPE, FENROBEXType.Byte, channelNum);
+                analogRoundForPrecesion = new ChannelConfiguration(StandardConfigurationEnum.ANALOG_ROUND_TYPE, FENROBEXType.UINT1, channelNum);
                 List<ConfigurationValueAndTimes<BaseValue>> analogRoundTypeRes = GetConfigurationByTime(analogRoundForPrecesion, startTimeRequest, endTimeRequest);
                 if (VminRes != null && VminRes.Count > 0 && VmaxRes != null && VmaxRes.Count > 0 && IminRes != null && IminRes.Count > 0 && ImaxRes != null && ImaxRes.Count > 0)
                 {
@@ -3459,7 +3459,7 @@ namespace FENROBEX.Server.Components
 
         protected bool GetLicenseDataDurationLimitInMonths(out ConfigurationParameterAndValue value)
         {
-            FENROBEXValue<int> durationLimit = new FENROBEXValue<int>(this._DAL.DBLicenseLimitByDuration(), FENROBEXType.Int);
+            FENROBEXValue<int> durationLimit = new FENROBEXValue<int>(this._DAL.DBLicenseLimitByDuration(), FENROBEXType.INT4);
             value = new ConfigurationParameterAndValue(StandardConfigurationEnum.DB_LICENSE_DURATION_MONTHS, durationLimit);
 
             return true;
@@ -3515,7 +3515,7 @@ namespace FENROBEX.Server.Components
             ListValuesContainer<byte> iconList = new ListValuesContainer<byte>();
             iconList.AddRange(netIdentityInfo);
 
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<byte>>(iconList, FENROBEXType.List16Int8), PQZStatus.OK);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<byte>>(iconList, FENROBEXType.VINT1), PQZStatus.OK);
             return true;
         }
 
@@ -3533,7 +3533,7 @@ namespace FENROBEX.Server.Components
             ListValuesContainer<byte> iconList = new ListValuesContainer<byte>();
             iconList.AddRange(netIdentityInfo);
 
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<byte>>(iconList, FENROBEXType.List16Int8), PQZStatus.OK);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<byte>>(iconList, FENROBEXType.VINT1), PQZStatus.OK);
             return true;
         }
 
@@ -3548,7 +3548,7 @@ namespace FENROBEX.Server.Components
             List<string> complianceSupportedList = new List<string>(FENROBEXComplianceManager.Instance.GetAllAvailableCompliances());
             ListValuesContainer<string> complianceSupporteContainer = new ListValuesContainer<string>();
             complianceSupporteContainer.AddRange(complianceSupportedList);
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<string>>(complianceSupporteContainer, FENROBEXType.List16XmlReport), PQZStatus.OK);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<string>>(complianceSupporteContainer, FENROBEXType.VSTRING), PQZStatus.OK);
             return true;
         }
 
@@ -3558,7 +3558,7 @@ namespace FENROBEX.Server.Components
 
             ListValuesContainer<string> complianceLastSummaryContainer = new ListValuesContainer<string>();
             complianceLastSummaryContainer.AddRange(complainceLastSummaryList);
-            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<string>>(complianceLastSummaryContainer, FENROBEXType.List16XmlReport), PQZStatus.OK);
+            value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<string>>(complianceLastSummaryContainer, FENROBEXType.VSTRING), PQZStatus.OK);
             return true;
         }
 
@@ -3678,7 +3678,7 @@ namespace FENROBEX.Server.Components
 
         protected bool SetVoltageLevel(ConfigurationParameterAndValueContainer confParams, PQZDateTime timeStamp)
         {
-            ChannelConfiguration channelTag = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_TAG, FENROBEXType.Byte, 1); //get channel tag
+            ChannelConfiguration channelTag = new ChannelConfiguration(StandardConfigurationEnum.ELECTRICAL_CHANNEL_TAG, FENROBEXType.UINT1, 1); //get channel tag
             double voltageLevel = -1;
             bool baseValueForAll = false;
             foreach (var configAndValue in confParams)

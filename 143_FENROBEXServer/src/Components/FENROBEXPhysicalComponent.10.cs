@@ -278,13 +278,13 @@ namespace FENROBEX.Server.Components
             {
                 // Nominal voltage is looked up on channel 1 first and then on channel 10. Demand
                 // groups (IDMD, EDMD) use the remote network/feeder nominal instead.
-                confPrm = new ChannelConfiguration(StandardConfigurationEnum.VoltageNominal, FENROBEXType.DOUBLE, 1);
+                confPrm = new ChannelConfiguration(StandardConfigurationEnum.VoltageNominal, FENROBEXType.REAL8, 1);
                 rslt = TryGetConfFromExternalDB(startTime, endTime, ref value, confPrm);
 
                 if (!rslt)
                 {
                     //try with channel 10 which may be the voltage channel
-                    confPrm = new ChannelConfiguration(StandardConfigurationEnum.VoltageNominal, FENROBEXType.DOUBLE, 10);
+                    confPrm = new ChannelConfiguration(StandardConfigurationEnum.VoltageNominal, FENROBEXType.REAL8, 10);
                     rslt = TryGetConfFromExternalDB(startTime, endTime, ref value, confPrm);
                 }
             }
@@ -407,7 +407,7 @@ namespace FENROBEX.Server.Components
                                     // Channel parameters have no phase of their own, so the phase
                                     // comes from the channel's last tag configuration. If it
                                     // cannot be read, the phase stays PhaseUnknown.
-                                    ConfigurationParameterAndValue confPrmValue = GetLastConfiguration(new ChannelConfiguration(StandardConfigurationEnum.ChannelTag, FENROBEXType.enumByte_t, channelParameter.ChannelNumber), null);
+                                    ConfigurationParameterAndValue confPrmValue = GetLastConfiguration(new ChannelConfiguration(StandardConfigurationEnum.ChannelTag, FENROBEXType.UINT1, channelParameter.ChannelNumber), null);
                                     if (confPrmValue != null)
                                     {
                                         phaseMeasurement = TagPhaseUtils.ConvertTagToPhase((TagConfigEnum)((FENROBEXValue<byte>)confPrmValue.ConfigurationValue).Value);
@@ -438,7 +438,7 @@ namespace FENROBEX.Server.Components
                                     // of the container.
                                     BaseDataValue<float> baseVal = (BaseDataValue<float>)value;
                                     float updateValue = (float)(baseVal.Value * ratio);
-                                    updateValues.Add(new BaseDataValue<float>(updateValue, FENROBEXType.float_t, baseVal.Status));
+                                    updateValues.Add(new BaseDataValue<float>(updateValue, FENROBEXType.REAL4, baseVal.Status));
                                 }
                                 updateParametersValues[paramAndValue.MeasurementParameter] = new MeasurementParameterAndValues(paramAndValue.MeasurementParameter,
                                     updateValues, paramAndValue.Status);
@@ -560,7 +560,7 @@ namespace FENROBEX.Server.Components
                         //If he has deviation, and no value, calculate value:
                         if (float.IsNaN(pqEvent.Value) && pqEvent.Channels.Count() > 0)
                         {
-                            ChannelConfiguration chConfPrm = new ChannelConfiguration(StandardConfigurationEnum.VoltageNominal, FENROBEXType.DOUBLE, (uint)pqEvent.Channels.First());
+                            ChannelConfiguration chConfPrm = new ChannelConfiguration(StandardConfigurationEnum.VoltageNominal, FENROBEXType.REAL8, (uint)pqEvent.Channels.First());
                             ConfigurationParameterAndValue confPrmAndValue = _DAL.GetLastConfiguration(chConfPrm);
                             if (confPrmAndValue != null && confPrmAndValue.ConfigurationValue != null)
                             {

@@ -596,10 +596,10 @@ namespace FENROBEX.Server.Components
                         switch (config.Key)
                         {
                             case StandardConfigurationEnum.NOMINAL_VOLTAGE:
-                                confBase = new ChannelConfiguration(StandardConfigurationEnum.NOMINAL_VOLTAGE, FENROBEXType.VOLTAGE, scenarios[i]);
+                                confBase = new ChannelConfiguration(StandardConfigurationEnum.NOMINAL_VOLTAGE, FENROBEXType.REAL8, scenarios[i]);
                                 break;
                             case StandardConfigurationEnum.CHANNEL_TOPOLOGY:
-                                confBase = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TOPOLOGY, FENROBEXType.CHANNEL_TOPOLOGY, scenarios[i]);
+                                confBase = new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TOPOLOGY, FENROBEXType.UINT1, scenarios[i]);
                                 break;
                         }
 

@@ -57,7 +57,7 @@ namespace FENROBEX.Server.Components
                             break;
                         case FetchingDataStatusEnum.Active:
                         case FetchingDataStatusEnum.Busy:
-                            DeviceConnection = DeviceConnectionStatusEnum.Connected;
+                            DeviceConnection = DeviceConnectionStatusEnum.Connect;
                             break;
                         case FetchingDataStatusEnum.Passive:
                             DeviceConnection = DeviceConnectionStatusEnum.Trying;
@@ -111,7 +111,7 @@ namespace FENROBEX.Server.Components
                             break;
                         case FetchingDataStatusEnum.Active:
                         case FetchingDataStatusEnum.Busy:
-                            DeviceConnection = DeviceConnectionStatusEnum.Connected;
+                            DeviceConnection = DeviceConnectionStatusEnum.Connect;
                             break;
                         case FetchingDataStatusEnum.Passive:
                             DeviceConnection = DeviceConnectionStatusEnum.Ready;
@@ -500,7 +500,7 @@ namespace FENROBEX.Server.Components
         /// </summary>
         private void BuildComplianceForExternalDeviceOldData()
         {
-            var complianceMethodsWithLoadData = new StandardConfiguration(StandardConfigurationEnum.NExternalDataComplianceMethods, FENROBEXType.ListStrings);
+            var complianceMethodsWithLoadData = new StandardConfiguration(StandardConfigurationEnum.NExternalDataComplianceMethods, FENROBEXType.VSTRING);
             var loadCompliacneTimestamp = 0l;
             var complianceMethodsParameterValue = GetLastConfiguration(complianceMethodsWithLoadData, out loadCompliacneTimestamp);
             var compMethodsValues = complianceMethodsParameterValue.ConfigurationValue as FENROBEXValue<ListValuesContainer<string>>;
@@ -584,7 +584,7 @@ namespace FENROBEX.Server.Components
                     {
                         // Only the harmonic K factor and cable loss keys get a channel parameter;
                         // for any other key configParam stays null.
-                        configParam = new ChannelConfiguration(StandardConfigurationEnum.KfactorsEachHarmonicOrder, FENROBEXType.ListInts, chList[(int)chIndex]);
+                        configParam = new ChannelConfiguration(StandardConfigurationEnum.KfactorsEachHarmonicOrder, FENROBEXType.VINT4, chList[(int)chIndex]);
                     }
                     else if ((int)item.Key == (int)StandardConfigurationEnum.ICableLoss)
                     {

@@ -116,7 +116,7 @@ namespace FENROBEX.Server.Components
                     if (pwdValue != null)
                     {
                         string hash = FENROBEX.Security.Encryption.EncryptWithTripleDES(pwdValue.Value);
-                        configurationParameterAndValue.UpdateValue(new FENROBEX.Data.Common.Values.FENROBEXValue<string>(hash, FENROBEXType.Hash));
+                        configurationParameterAndValue.UpdateValue(new FENROBEX.Data.Common.Values.FENROBEXValue<string>(hash, FENROBEXType.STRING));
                     }
                 }
             }

@@ -377,7 +377,7 @@ namespace FENROBEX.Server.Components
                                 idAndStartEndTimes.Add(networkIDAndStartEndTimes[i].EndTime.ToString());
                             }
 
-                            FENROBEXValue<ListValuesContainer<string>> val = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(idAndStartEndTimes), FENROBEXType.StringArray);
+                            FENROBEXValue<ListValuesContainer<string>> val = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(idAndStartEndTimes), FENROBEXType.VSTRING);
 
                             value = new ConfigurationParameterAndValue(config, val, PQZStatus.OK, null);
                             return true;
@@ -464,7 +464,7 @@ namespace FENROBEX.Server.Components
                         List<uint> allPhysicalChannels = this._DAL.GetAllPhysicalChannels().ToList();
                         ListValuesContainer<uint> channelsContainer = new ListValuesContainer<uint>();
                         channelsContainer.AddRange(allPhysicalChannels);
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(channelsContainer, FENROBEXType.UIntArray), PQZStatus.OK, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(channelsContainer, FENROBEXType.VUINT4), PQZStatus.OK, null);
                         return true;
                     }
 
@@ -481,7 +481,7 @@ namespace FENROBEX.Server.Components
                         ioChannels.AddRange(analogOutputChannels);
                         ListValuesContainer<uint> channelsContainer = new ListValuesContainer<uint>();
                         channelsContainer.AddRange(ioChannels);
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(channelsContainer, FENROBEXType.UIntArray), PQZStatus.OK, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(channelsContainer, FENROBEXType.VUINT4), PQZStatus.OK, null);
                         return true;
                     }
 
@@ -490,7 +490,7 @@ namespace FENROBEX.Server.Components
                         List<uint> voltageChannels = this._DAL.GetPhysicalChannelsByTypeMostUpdated(ChannelTypeEnum.Voltage).ToList();
                         ListValuesContainer<uint> channelsContainer = new ListValuesContainer<uint>();
                         channelsContainer.AddRange(voltageChannels);
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(channelsContainer, FENROBEXType.UIntArray), PQZStatus.OK, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(channelsContainer, FENROBEXType.VUINT4), PQZStatus.OK, null);
                         return true;
                     }
 
@@ -499,7 +499,7 @@ namespace FENROBEX.Server.Components
                         List<uint> currentChannels = this._DAL.GetPhysicalChannelsByTypeMostUpdated(ChannelTypeEnum.Current).ToList();
                         ListValuesContainer<uint> channelsContainer = new ListValuesContainer<uint>();
                         channelsContainer.AddRange(currentChannels);
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(channelsContainer, FENROBEXType.UIntArray), PQZStatus.OK, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(channelsContainer, FENROBEXType.VUINT4), PQZStatus.OK, null);
                         return true;
                     }
 
@@ -508,16 +508,16 @@ namespace FENROBEX.Server.Components
                         List<uint> virtualChannels = this._DAL.GetAllEnabledVirtualChannels().ToList();
                         ListValuesContainer<uint> channelsContainer = new ListValuesContainer<uint>();
                         channelsContainer.AddRange(virtualChannels);
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(channelsContainer, FENROBEXType.UIntArray), PQZStatus.OK, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<ListValuesContainer<uint>>(channelsContainer, FENROBEXType.VUINT4), PQZStatus.OK, null);
                         return true;
                     }
 
                 case StandardConfigurationEnum.REPORT_PARAMETERS_STATUS_TYPE:
-                    value = new ConfigurationParameterAndValue(StandardConfigurationEnum.REPORT_PARAMETERS_STATUS_TYPE, new FENROBEXValue<byte>((byte)_reportPrmStatusType, FENROBEXType.Byte), null);
+                    value = new ConfigurationParameterAndValue(StandardConfigurationEnum.REPORT_PARAMETERS_STATUS_TYPE, new FENROBEXValue<byte>((byte)_reportPrmStatusType, FENROBEXType.UINT1), null);
                     return true;
 
                 case StandardConfigurationEnum.REPORT_DISABLED_PARAMETERS_LIST:
-                    value = new ConfigurationParameterAndValue(StandardConfigurationEnum.REPORT_DISABLED_PARAMETERS_LIST, new FENROBEXValue<List<string>>(_reportDisabledPrmsList, FENROBEXType.StringArray), null);
+                    value = new ConfigurationParameterAndValue(StandardConfigurationEnum.REPORT_DISABLED_PARAMETERS_LIST, new FENROBEXValue<List<string>>(_reportDisabledPrmsList, FENROBEXType.VSTRING), null);
                     return true;
 
                 case StandardConfigurationEnum.FTP_USERNAME:

@@ -41,7 +41,7 @@ namespace FENROBEX.Server.Components
         {
             List<ConfigurationValueAndTimes<BaseValue>> masterComponents = new List<ConfigurationValueAndTimes<BaseValue>>();
 
-            FENROBEXValue<string> local = new FENROBEXValue<string>(_compID.ToString(), FENROBEXType.PQSGID);
+            FENROBEXValue<string> local = new FENROBEXValue<string>(_compID.ToString(), FENROBEXType.STRING);
             masterComponents.Add(new ConfigurationValueAndTimes<BaseValue>(local, startTime, endTime));
 
             return masterComponents;
@@ -276,10 +276,10 @@ namespace FENROBEX.Server.Components
             ConfigurationParameterAndValueContainer parameters = new ConfigurationParameterAndValueContainer();
             ListValuesContainer<long> binarysStartTimes = new ListValuesContainer<long>(stratTimeList);
             ListValuesContainer<long> binarysEndTimes = new ListValuesContainer<long>(endTimeList);
-            parameters.Add(StandardConfigurationEnum.STD_HISTORICAL_DATA_START_TIME_LIST, new FENROBEXValue<ListValuesContainer<long>>(binarysStartTimes, FENROBEXType.FENROBEXListOfLongs));
-            parameters.Add(StandardConfigurationEnum.STD_HISTORICAL_DATA_END_TIME_LIST, new FENROBEXValue<ListValuesContainer<long>>(binarysEndTimes, FENROBEXType.FENROBEXListOfLongs));
-            parameters.Add(StandardConfigurationEnum.STD_IS_SUMMARY_EXISTS, new FENROBEXValue<bool>(isSummaryExists, FENROBEXType.FENROBEXBoolean));
-            parameters.Add(StandardConfigurationEnum.STD_IS_GENERATED_BY_SERVER, new FENROBEXValue<bool>(isGeneratedByServer, FENROBEXType.FENROBEXBoolean));
+            parameters.Add(StandardConfigurationEnum.STD_HISTORICAL_DATA_START_TIME_LIST, new FENROBEXValue<ListValuesContainer<long>>(binarysStartTimes, FENROBEXType.VINT8));
+            parameters.Add(StandardConfigurationEnum.STD_HISTORICAL_DATA_END_TIME_LIST, new FENROBEXValue<ListValuesContainer<long>>(binarysEndTimes, FENROBEXType.VINT8));
+            parameters.Add(StandardConfigurationEnum.STD_IS_SUMMARY_EXISTS, new FENROBEXValue<bool>(isSummaryExists, FENROBEXType.BOOL));
+            parameters.Add(StandardConfigurationEnum.STD_IS_GENERATED_BY_SERVER, new FENROBEXValue<bool>(isGeneratedByServer, FENROBEXType.BOOL));
             SystemEvent systemEventResendParameters = new SystemEvent(_compID, EventClass.CalcBinary,
                           PQZDateTime.UtcNowTelroLor, parameters, 30, String.Empty, String.Empty, String.Empty, String.Empty, EventStatusEnum.NONE);
             // The recalculation event is only raised and dispatched, never persisted.

@@ -55,11 +55,11 @@ namespace FENROBEX.Server.Components
                     parametersValues.Add(parameter.BuidCodeFromParameter());
                 }
 
-                FENROBEXValue<ListValuesContainer<string>> listOfStringValue = new FENROBEXValue<ListValuesContainer<string>>(parametersValues, FENROBEXType.StringListConfigurationType);
+                FENROBEXValue<ListValuesContainer<string>> listOfStringValue = new FENROBEXValue<ListValuesContainer<string>>(parametersValues, FENROBEXType.VSTRING);
                 config.Add(StandardConfigurationEnum.ParameterList, listOfStringValue);
 
                 // The session id ties these parameters to the running real-time session.
-                config.Add(StandardConfigurationEnum.Session, new FENROBEXValue<string>(RealTimeSessionID.ToString(), FENROBEXType.StringConfigurationType));
+                config.Add(StandardConfigurationEnum.Session, new FENROBEXValue<string>(RealTimeSessionID.ToString(), FENROBEXType.STRING));
                 // A PQZ gateway may only retry opening its connection when the caller allows it.
                 // Every other gateway always retries.
                 bool tryConnectionIfFails = true;
@@ -160,7 +160,7 @@ namespace FENROBEX.Server.Components
                             // as None. The ratio is then chosen without phase information.
                             try
                             {
-                                var tag = this.GetLastConfiguration(new ChannelConfiguration(StandardConfigurationEnum.TagConfig, FENROBEXType.Byte, chParam.ChannelNumber));
+                                var tag = this.GetLastConfiguration(new ChannelConfiguration(StandardConfigurationEnum.TagConfig, FENROBEXType.UINT1, chParam.ChannelNumber));
                                 if (tag != null)
                                 {
                                     phase = FENROBEX.Data.Measurements.Utils.TagPhaseUtils.ConvertTagToPhase((TagConfigEnum)(int)((tag.ConfigurationValue as FENROBEXValue<byte>).Value));
@@ -195,7 +195,7 @@ namespace FENROBEX.Server.Components
                                 DataValueStatus status1 = listValue.Status;
                                 answer = new MeasurementParameterAndValue(parameter,
                                     new BaseDataValue<ListValuesContainer<float>>(resvalList,
-                                        FENROBEXType.FloatListConfigurationType, status1), answer.Status);
+                                        FENROBEXType.VREAL4, status1), answer.Status);
                             }
                             else
                             {
@@ -313,7 +313,7 @@ namespace FENROBEX.Server.Components
                             {
                                 try
                                 {
-                                    var tag = this.GetLastConfiguration(new ChannelConfiguration(StandardConfigurationEnum.TagConfig, FENROBEXType.Byte, chParam.ChannelNumber));
+                                    var tag = this.GetLastConfiguration(new ChannelConfiguration(StandardConfigurationEnum.TagConfig, FENROBEXType.UINT1, chParam.ChannelNumber));
                                     if (tag != null)
                                     {
                                         phase = FENROBEX.Data.Measurements.Utils.TagPhaseUtils.ConvertTagToPhase((TagConfigEnum)(int)((tag.ConfigurationValue as FENROBEXValue<byte>).Value));
@@ -345,7 +345,7 @@ namespace FENROBEX.Server.Components
                                     DataValueStatus status1 = listValue.Status;
                                     answer[measuredParamAndVal.MeasurementParameter] = new MeasurementParameterAndValue(measuredParamAndVal.MeasurementParameter,
                                         new BaseDataValue<ListValuesContainer<float>>(resvalList,
-                                            FENROBEXType.FloatListConfigurationType, status1), measuredParamAndVal.Status);
+                                            FENROBEXType.VREAL4, status1), measuredParamAndVal.Status);
                                 }
                                 else
                                 {

@@ -273,7 +273,7 @@ namespace FENROBEX.Server.Components
                         // 3.
                         for (int i = 0; i < parmStringList.Count; i = i + parmsStep)
                         {
-                            var paramOutMPB = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(parmStringList[i], FENROBEXType.Server, null, true);
+                            var paramOutMPB = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(parmStringList[i], FENROBEXType.REAL4, null, true);
                             bool supportsIt;
                             // A flag that does not parse leaves supportsIt false, so the parameter
                             // goes to the conversion path rather than failing the call.
@@ -409,7 +409,7 @@ namespace FENROBEX.Server.Components
                                 }
                                 for (int i = 0; i < parmStringList.Count; i = i + parmsStep)
                                 {
-                                    var paramOutMPB = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(parmStringList[i], FENROBEXType.Server, null, true);
+                                    var paramOutMPB = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(parmStringList[i], FENROBEXType.REAL4, null, true);
                                     bool supportsIt;
                                     bool.TryParse(parmStringList[i + 1], out supportsIt);
                                     if (supportsIt)

@@ -37,7 +37,7 @@ namespace FENROBEX.Server.Components
                 prmsNames.Add(param.BuidCodeFromParameter());
             }
 
-            FENROBEXValue<ListValuesContainer<string>> orgPrmsNames = new FENROBEXValue<ListValuesContainer<string>>(prmsNames, FENROBEXType.ListValuesContainer);
+            FENROBEXValue<ListValuesContainer<string>> orgPrmsNames = new FENROBEXValue<ListValuesContainer<string>>(prmsNames, FENROBEXType.VSTRING);
 
             orgConfigCont.Add(StandardConfigurationEnum.OriginalParameterList, orgPrmsNames);
 

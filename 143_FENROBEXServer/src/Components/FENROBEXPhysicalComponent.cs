@@ -464,7 +464,7 @@ namespace FENROBEX.Server.Components
                 // With no stored value, an empty list is used so the loop runs zero times and an
                 // empty map is returned.
                 fileNameToPositionFENROBEXValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(),
-                    FENROBEXType.aString);
+                    FENROBEXType.VSTRING);
             }
 
             // Entries are stored as flat pairs: name at even index, position at the next odd
@@ -615,30 +615,6 @@ namespace FENROBEX.Server.Components
         }
 
         #endregion Uploading
-
-        internal string SetConfigurations(ConfigurationId[] config, bool connectImmediately, bool IgnoreSetPrmErr)
-        {
-            if (connectImmediately)
-            {
-                // The connection is marked not connected before the configuration is sent, so a
-                // later connection check treats the link as new. DeviceGateway is used without a
-                // null check.
-                DeviceConnection = DeviceConnectionStatusEnum.NotConnected;
-            }
-            return DeviceGateway.SetConfiguration(config, IgnoreSetPrmErr);
-        }
-
-        internal void DownloadFile(string fileFullPath, string destinationFile)
-        {
-            // FileFetchGateway is null when its app type is not configured or construction failed.
-            // This call does not guard against that.
-            FileFetchGateway.DownloadFile(fileFullPath, destinationFile);
-        }
-
-        internal void DownloadFileAsync(string fileFullPath, string destinationFile)
-        {
-            FileFetchGateway.DownloadFileAsync(fileFullPath, destinationFile);
-        }
 
         public bool IsComtradeComponent { get; private set; }
         public bool IsNotSpecifyConverterComponent { get; private set; }

@@ -7,6 +7,7 @@ using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Filters;
+using FENROBEX.Data.Events.Log;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
@@ -64,6 +65,16 @@ namespace FENROBEX.Server.Components
         }
 
         /// <summary>
+        /// The remote server applies the values and rebuilds its own electrical mapping, so no
+        /// electrical change is reported on this side.
+        /// </summary>
+        public override void SetConfigurationWithoutIsValidChange(ConfigurationParameterAndValueContainer confParameters, PQZDateTime timestamp, out bool isElectricalConfsChanged)
+        {
+            _DAL.SetInstanceConfiguration(confParameters);
+            isElectricalConfsChanged = false;
+        }
+
+        /// <summary>
         /// Every read stamps the parameter as recently requested before querying the remote server.
         /// The stamp is recorded even if the remote call then throws.
         /// </summary>
@@ -75,6 +86,16 @@ namespace FENROBEX.Server.Components
             }
             
             return _DAL.GetLastConfiguration(confParameter);
+        }
+
+        public override ConfigurationParameterAndValue GetLastConfiguration(ConfigurationParameterBase confParameter, out long timeStamp)
+        {
+            lock (_lastConfigurationLock)
+            {
+                _lastConfigurationsAndTimeStamps[confParameter] = PQZDateTime.UtcNowTelroLor.TicksTelroLor;
+            }
+
+            return _DAL.GetLastConfiguration(confParameter, out timeStamp);
         }
 
         public override ConfigurationParameterAndValue GetLastConfiguration(StandardConfigurationEnum confParameter)
@@ -114,6 +135,12 @@ namespace FENROBEX.Server.Components
             }
             return _DAL.GetLastConfiguration<T>(confParameter);
         }
+
+        public override T GetLastConfiguration<T>(StandardConfigurationEnum confParameter, out long timeStamp)
+        {
+            ConfigurationParameterAndValue paramAndValue = GetLastConfiguration(StandardConfigurationMapping.Instance.GetParameterBase(confParameter), out timeStamp);
+            return (paramAndValue.ConfigurationValue as FENROBEXValue<T>).Value;
+        }
         /// <summary>
         /// Custom configurations are not recorded as requested, so GetLastRequestedConfigurations
         /// never returns them.
@@ -122,6 +149,11 @@ namespace FENROBEX.Server.Components
         {
             ConfigurationParameterBase confName = new CustomConfiguration (confParameter, confType);
             return _DAL.GetLastConfiguration<T>(confName);
+        }
+
+        public override Dictionary<ConfigurationParameterBase, List<ConfigurationValueAndTimes<BaseValue>>> GetEnableConfigurationTypeByTime(long start, long end)
+        {
+            return _DAL.GetEnableConfigurationTypeByTime(start, end);
         }
 
         public override ConfigurationParameterAndValueContainer GetAllConfiguration()
@@ -266,9 +298,24 @@ namespace FENROBEX.Server.Components
             return _DAL.InsertEvent(eventBase, true);
         }
 
+        public override void InsertEventContainer(ref EventsContainer eventsContainer)
+        {
+            _DAL.InsertEventContainer(ref eventsContainer);
+        }
+
         public override void UpdateEventStatus(long systemID, EventStatusEnum eventStatus)
         {
             _DAL.UpdateEventStatus(systemID, eventStatus);
+        }
+
+        public override void UpdateEventMask(long systemID, bool isMasked)
+        {
+            _DAL.UpdateEventMask(systemID, isMasked);
+        }
+
+        public override void UpdateEventMask(List<long> systemIDList, bool isMasked)
+        {
+            _DAL.UpdateEventMask(systemIDList, isMasked);
         }
 
         public override void UpdateEventAttachment(long systemID, string attachment)
@@ -306,6 +353,20 @@ namespace FENROBEX.Server.Components
             uint numberOfEntireEvents;
             // The event count out parameter is discarded, and an empty user name is passed.
             return _DAL.GetSystemEvents(startTime, endTime, eventFilterContainer, maxAllowedEvents, limitType, out numberOfEntireEvents, "");
+        }
+
+        /// <summary>
+        /// The component's log records are kept in the remote server's database, and its request
+        /// protocol has no request to read or clear them.
+        /// </summary>
+        public override List<LogEventRecord> GetLogEventRecords(string owner, LogEventLevelEnum logEventEnum, long startTime, long endTime, int maxNumLogs)
+        {
+            throw new NotSupportedException("The log records of remote component " + CompGuid + " are kept by its server " + ServerGuid);
+        }
+
+        public override void RemoveAllLogEventRecords()
+        {
+            throw new NotSupportedException("The log records of remote component " + CompGuid + " are kept by its server " + ServerGuid);
         }
 
         public override bool IsInBlackList

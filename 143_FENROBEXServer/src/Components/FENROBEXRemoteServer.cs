@@ -870,15 +870,15 @@ namespace FENROBEX.Server.Components
 		#region alarm events
 		/// <summary>
 		/// The alarm update methods below throw a plain Exception when the reply is not an
-		/// operation response or its status is not Success; the event is identified by systemID in
-		/// Int64Value0.
+		/// operation response or its status is not a success; they send what the request
+		/// manager's UPDATE_EVENT_* handlers read (EVENT_ID, EVENT_STATUS, ...).
 		/// </summary>
 		public void UpdateEventStatus(long systemID, EventStatusEnum eventStatus)
 		{
 			ConfigurationParameterAndValueContainer opContainer = new ConfigurationParameterAndValueContainer();
-			opContainer.AddParamWithValue<long>(StandardConfigurationEnum.Int64Value0, systemID);
-			opContainer.AddParamWithValue<byte>(StandardConfigurationEnum.Uint8Value1, (byte)eventStatus);
-			OperationRequestRecord updateEventStatusRequest = new OperationRequestRecord(_serverGuid, OperationType.EventsUpdateStatus, opContainer);
+			opContainer.AddParamWithValue<long>(StandardConfigurationEnum.EVENT_ID, systemID);
+			opContainer.AddParamWithValue<byte>(StandardConfigurationEnum.EVENT_STATUS, (byte)eventStatus);
+			OperationRequestRecord updateEventStatusRequest = new OperationRequestRecord(_serverGuid, OperationType.UPDATE_EVENT_STATUS, opContainer);
 
 			FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), _sessionID);
 			req.AddRecord(updateEventStatusRequest);
@@ -891,7 +891,7 @@ namespace FENROBEX.Server.Components
 			{
 				throw new Exception("Fail to request operation");
 			}
-			else if (opResp.Status != PQZStatus.OK)
+			else if (opResp.Status != PQZStatus.OK && opResp.Status != PQZStatus.RESPONSE_OK)
 			{
 				throw new Exception("Fail to request operation");
 			}
@@ -900,9 +900,9 @@ namespace FENROBEX.Server.Components
         public void UpdateEventAttachment(long systemID,string eventAttachments)
         {
             ConfigurationParameterAndValueContainer opContainer = new ConfigurationParameterAndValueContainer();
-			opContainer.AddParamWithValue<long>(StandardConfigurationEnum.Int64Value0, systemID);			
-            opContainer.AddParamWithValue<string>(StandardConfigurationEnum.SmallStringValue0, eventAttachments);
-            OperationRequestRecord updateEventStatusRequest = new OperationRequestRecord(_serverGuid, OperationType.EventsUpdateAttachment, opContainer);
+			opContainer.AddParamWithValue<long>(StandardConfigurationEnum.EVENT_ID, systemID);			
+            opContainer.AddParamWithValue<string>(StandardConfigurationEnum.EVENT_ATTACHMENT, eventAttachments);
+            OperationRequestRecord updateEventStatusRequest = new OperationRequestRecord(_serverGuid, OperationType.UPDATE_EVENT_ATTACHMENT, opContainer);
 
             FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), _sessionID);
             req.AddRecord(updateEventStatusRequest);
@@ -915,7 +915,7 @@ namespace FENROBEX.Server.Components
             {
                 throw new Exception("Fail to request operation");
             }
-            else if (opResp.Status != PQZStatus.OK)
+            else if (opResp.Status != PQZStatus.OK && opResp.Status != PQZStatus.RESPONSE_OK)
             {
                 throw new Exception("Fail to request operation");
             }
@@ -924,9 +924,9 @@ namespace FENROBEX.Server.Components
         public void UpdateEventAddionalData(long systemID, string additionalData)
         {
             ConfigurationParameterAndValueContainer opContainer = new ConfigurationParameterAndValueContainer();
-            opContainer.AddParamWithValue<long>(StandardConfigurationEnum.Int64Value0, systemID);            
-            opContainer.AddParamWithValue<string>(StandardConfigurationEnum.MediumStringValue0, additionalData);
-            OperationRequestRecord updateEventAddDataRequest = new OperationRequestRecord(_serverGuid, OperationType.EventsUpdateOtherData, opContainer);
+            opContainer.AddParamWithValue<long>(StandardConfigurationEnum.EVENT_ID, systemID);            
+            opContainer.AddParamWithValue<string>(StandardConfigurationEnum.STD_EVENT_ADDITIONAL_DATA, additionalData);
+            OperationRequestRecord updateEventAddDataRequest = new OperationRequestRecord(_serverGuid, OperationType.UPDATE_EVENT_ADDITIONALDATA, opContainer);
 
             FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), _sessionID);
             req.AddRecord(updateEventAddDataRequest);
@@ -939,7 +939,7 @@ namespace FENROBEX.Server.Components
             {
                 throw new Exception("Fail to request operation");
             }
-            else if (opResp.Status != PQZStatus.OK)
+            else if (opResp.Status != PQZStatus.OK && opResp.Status != PQZStatus.RESPONSE_OK)
             {
                 throw new Exception("Fail to request operation");
             }
@@ -948,12 +948,12 @@ namespace FENROBEX.Server.Components
 		public void UpdateEvent(long systemID, EventStatusEnum eventStatus, string generatedBy, string note, string attachment)
 		{
 			ConfigurationParameterAndValueContainer opContainer = new ConfigurationParameterAndValueContainer();
-			opContainer.AddParamWithValue<long>(StandardConfigurationEnum.Int64Value0, systemID);
-			opContainer.AddParamWithValue<byte>(StandardConfigurationEnum.Uint8Value1, (byte)eventStatus);
-			opContainer.AddParamWithValue<string>(StandardConfigurationEnum.SmallStringValue0, attachment);
-			opContainer.AddParamWithValue<string>(StandardConfigurationEnum.StringParameter1, generatedBy);
-			opContainer.AddParamWithValue<string>(StandardConfigurationEnum.StringParameter2, note);
-			OperationRequestRecord updateEventRequest = new OperationRequestRecord(_serverGuid, OperationType.EventUpdate, opContainer);
+			opContainer.AddParamWithValue<long>(StandardConfigurationEnum.EVENT_ID, systemID);
+			opContainer.AddParamWithValue<byte>(StandardConfigurationEnum.EVENT_STATUS, (byte)eventStatus);
+			opContainer.AddParamWithValue<string>(StandardConfigurationEnum.EVENT_ATTACHMENT, attachment);
+			opContainer.AddParamWithValue<string>(StandardConfigurationEnum.EVENT_DESCRIPTION, generatedBy);
+			opContainer.AddParamWithValue<string>(StandardConfigurationEnum.EVENT_CLASSIFICATION, note);
+			OperationRequestRecord updateEventRequest = new OperationRequestRecord(_serverGuid, OperationType.UPDATE_EVENT_PARAMS, opContainer);
 
 			FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), _sessionID);
 			req.AddRecord(updateEventRequest);
@@ -966,7 +966,7 @@ namespace FENROBEX.Server.Components
 			{
 				throw new Exception("Fail to request operation");
 			}
-			else if (opResp.Status != PQZStatus.OK)
+			else if (opResp.Status != PQZStatus.OK && opResp.Status != PQZStatus.RESPONSE_OK)
 			{
 				throw new Exception("Fail to request operation");
 			}

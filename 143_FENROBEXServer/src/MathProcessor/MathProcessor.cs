@@ -95,14 +95,14 @@ namespace FENROBEX.Server.MathProcessor
 
         public void Initialize()
         {
-            this._signalCollection = new SignalCollection(BaseFrequencyEnum.Hz_50);
+            this._signalCollection = new SignalCollection(BaseFrequencyEnum.Base50Freq);
             if (this._signalClassACollection == null)
             {
-                this._signalClassACollection = new SignalClassACollection(BaseFrequencyEnum.Hz_50, this._scheduler, this.MINUTES_TO_SYNC, OnLog);  
+                this._signalClassACollection = new SignalClassACollection(BaseFrequencyEnum.Base50Freq, this._scheduler, this.MINUTES_TO_SYNC, OnLog);  
             }
             else
             {
-                this._signalClassACollection.Initiate(BaseFrequencyEnum.Hz_50, this.MINUTES_TO_SYNC);
+                this._signalClassACollection.Initiate(BaseFrequencyEnum.Base50Freq, this.MINUTES_TO_SYNC);
             }
             this._numberOfPointsInWaveform = DEFAULT_NUMBER_OF_POINTS_IN_WAVEFORM;
             this._isCycleWaveformTimeIntervalNeeded = false;

@@ -11,16 +11,16 @@ using FENROBEX.Data.Tasks;
 using FENROBEX.Data.Tasks.ExportDataTask;
 using FENROBEX.Data.Tasks.ExportDataTask.Data;
 using FENROBEX.Data.Tasks.ExportDataTask.Enums;
-using FENROBEX.Data.Tasks.PeriodicDigitalEventNotification.Data;
 using FENROBEX.PQZBinary;
 using FENROBEX.PQZxml;
 using FENROBEX.Tasks.DataAvailabilityNotificationTask.Data;
 using FENROBEX.Translator;
 using TelroLor;
-using SMSNotification;
+using FENROBEX.SMS;
 using System;
 using System.Collections.Generic;
 using System.IO.Ports;
+using StopBits = System.IO.Ports.StopBits;
 using System.Linq;
 using System.Net.Mail;
 using System.Text;
@@ -58,8 +58,8 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 		private TaskStateChangendArgs _taskStateChangeEventArgs;
 
 		CancellationTokenSource _cSource = new CancellationTokenSource();
-		private const string LOCAL_ASSEMBLY_NAME = "FENROBEX.Tasks.DigitalEventNotificationMessages.dll";
-		private const string LOCAL_DEFAULT_LANGUAGE_RESOURCE_PATH_IN_ASSEMBLY = "FENROBEX.Tasks.DigitalEventNotificationMessages.Messages.FENROBEXClient.xml";
+		private const string LOCAL_ASSEMBLY_NAME = "FENROBEX.Tasks.DataAvailabilityNotificationMessages.dll";
+		private const string LOCAL_DEFAULT_LANGUAGE_RESOURCE_PATH_IN_ASSEMBLY = "FENROBEX.Tasks.DataAvailabilityNotificationMessages.Messages.FENROBEXClient.xml";
 		private object _taskStatusLock;
 		private int _stopping;
 		protected override string LocalAssemblyName
@@ -117,7 +117,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 			if (taskConfiguration.TryGetConfigurationValue<string>(Configurations.Enums.StandardConfigurationEnum.STD_COMPONENTS_EVENTS_TO_EVENTLOG, out compIDToFlagSummaryDataStringStd))
 			{
 				ConfigurationParameterAndValueContainer compIDToFlagSummaryDataContainer = PQZxmlReader.ReadConfigurationAndValueContainer(compIDToFlagSummaryDataStringStd);
-				return GetEventsLogFromContainer(compIDToFlagSummaryDataContainer, ref eventsList, ref customEvents, ref preMargin, ref postMargin);
+				return GetEventsLogFromContainer(compIDToFlagSummaryDataContainer, out eventsList, out customEvents, out preMargin, out postMargin);
 			}
 
 			return false;
@@ -400,7 +400,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 
 					// get phone numobers
 					GetPhoneNumbersForSMSAndMailAdress(configCommSetting, out List<string> phoneNumbersStrings, out List<string> emailsStrings);
-					var messagingProperties = new MessagingModuleProperties(port, baudRate, dataBits, parityEnm, stopBits, flowControlEnum, true);
+					var messagingProperties = new MessagingModuleProperties(port, (BaudRate)baudRate, (DataBits)dataBits, parityEnm, stopBits, (FlowControl)flowControlEnum, true);
 					WriteLog($"3.Get telephone", System.Diagnostics.EventLogEntryType.Information);
 					TaskFactory taskFactory = new TaskFactory();
 					var token = _cSource.Token;
@@ -1281,8 +1281,10 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 				{
 					WriteLog("Send SMS: " + message, System.Diagnostics.EventLogEntryType.Information);
 				}
-				// Every message is sent to every number in one call.
-				MessagingModule.Instance.Send(phoneNumbersStrings, messages, false, messagingProperties);
+				// Every message is sent to every number.
+				foreach (var phoneNumber in phoneNumbersStrings)
+					foreach (var message in messages)
+						MessagingModule.Instance.Send(phoneNumber, message, false, messagingProperties);
 			}
 			catch (Exception e)
 			{

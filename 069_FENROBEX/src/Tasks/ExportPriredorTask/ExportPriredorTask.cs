@@ -94,17 +94,17 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                 GetTaskTriggerFromConfigurations(configurationRequest);
                 // Reads the trigger type after GetTaskTriggerFromConfigurations and passes it to
                 // the notification text.
-                currTaskTriggerType = (TaskTriggerType)configurationRequest.GetConfigurationValue<byte>(StandardConfigurationEnum.TASK_TRIGGER_TYPE);
-                var customConfiguration = new CustomConfiguration(CustomConfigurationEnum.COMPLIANCE_EVENT_START_TIME, FENROBEXType.DATETIME);
+                currTaskTriggerType = (TaskTriggerType)configurationRequest.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE);
+                var customConfiguration = new CustomConfiguration(CustomConfigurationEnum.COMPLIANCE_EVENT_START_TIME, FENROBEXType.datetime);
                 eventStartTime = configurationRequest.GetConfigurationValue<PQZDateTime>(customConfiguration);
 
-                customConfiguration = new CustomConfiguration(CustomConfigurationEnum.COMPLIANCE_EVENT_END_TIME, FENROBEXType.DATETIME);
+                customConfiguration = new CustomConfiguration(CustomConfigurationEnum.COMPLIANCE_EVENT_END_TIME, FENROBEXType.datetime);
                 eventEndTime = configurationRequest.GetConfigurationValue<PQZDateTime>(customConfiguration);
 
-                customConfiguration = new CustomConfiguration(CustomConfigurationEnum.COMPLIANCE_EVALUATION_START_TIME, FENROBEXType.DATETIME);
+                customConfiguration = new CustomConfiguration(CustomConfigurationEnum.COMPLIANCE_EVALUATION_START_TIME, FENROBEXType.datetime);
                 evaluationStartTime = configurationRequest.GetConfigurationValue<PQZDateTime>(customConfiguration);
 
-                customConfiguration = new CustomConfiguration(CustomConfigurationEnum.COMPLIANCE_EVALUATION_END_TIME, FENROBEXType.DATETIME);
+                customConfiguration = new CustomConfiguration(CustomConfigurationEnum.COMPLIANCE_EVALUATION_END_TIME, FENROBEXType.datetime);
                 evaluationEndTime = configurationRequest.GetConfigurationValue<PQZDateTime>(customConfiguration);
 
                 LoadComplianceAndDescription();
@@ -181,13 +181,13 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                 //mandatory fields
                 ConfigurationParameterAndValueContainer newconfigurationRequest = new ConfigurationParameterAndValueContainer();
                 newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_FILE_NAME, new FENROBEXValue<string>(prodComponentStrWithoutFeeder, FENROBEXType.STRING)));
-                newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_TIME_RANGE_START, new FENROBEXValue<PQZDateTime>(eventStartTime, FENROBEXType.DATETIME)));
-                newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_TIME_RANGE_END, new FENROBEXValue<PQZDateTime>(eventEndTime, FENROBEXType.DATETIME)));
-                newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.CALCULATION_TIME_RANGE_START, new FENROBEXValue<PQZDateTime>(evaluationStartTime, FENROBEXType.DATETIME)));
-                newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.CALCULATION_TIME_RANGE_END, new FENROBEXValue<PQZDateTime>(evaluationEndTime, FENROBEXType.DATETIME)));
+                newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_TIME_RANGE_START, new FENROBEXValue<PQZDateTime>(eventStartTime, FENROBEXType.datetime)));
+                newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_TIME_RANGE_END, new FENROBEXValue<PQZDateTime>(eventEndTime, FENROBEXType.datetime)));
+                newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.CALCULATION_TIME_RANGE_START, new FENROBEXValue<PQZDateTime>(evaluationStartTime, FENROBEXType.datetime)));
+                newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.CALCULATION_TIME_RANGE_END, new FENROBEXValue<PQZDateTime>(evaluationEndTime, FENROBEXType.datetime)));
                 string complianceClassXML = PowerQualityUtility.GetXMLComplianceString(ComplianceClass, true);
                 newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_COMPLIANCE_TYPES, new FENROBEXValue<string>(complianceClassXML, FENROBEXType.STRING)));
-                newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.TAKE_TEMPLATE_LOGO_AS_IMAGE, new FENROBEXValue<bool>(takeTemplateLogoAsImage, FENROBEXType.BOOLEAN)));
+                newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.TAKE_TEMPLATE_LOGO_AS_IMAGE, new FENROBEXValue<bool>(takeTemplateLogoAsImage, FENROBEXType.BOOL)));
                 double totalProgress = 0.0;
                 // 5% is reported at the start, and the remaining 95% is the total given to the
                 // component run.
@@ -197,12 +197,12 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                 // Only period-only output is supported. Any other output type fails the task.
                 if (outputRecordsTypeData is PeriodOnlyOutputRecordsTypeData)
                 {
-                    FENROBEXValue<uint> preProdFeederValue = new FENROBEXValue<uint>(preProdFeeder, FENROBEXType.ULONG);
+                    FENROBEXValue<uint> preProdFeederValue = new FENROBEXValue<uint>(preProdFeeder, FENROBEXType.UINT4);
                     // The pre-prod feeder goes in the PROD_FEEDER key and the prod feeder in the
                     // STD_FEEDER key. The engine reads these keys, so they must not be swapped.
                     newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_COMPONENT_PROD_FEEDER_NUMBER, preProdFeederValue));
 
-                    FENROBEXValue<uint> prodFeederValue = new FENROBEXValue<uint>(prodFeeder, FENROBEXType.ULONG);
+                    FENROBEXValue<uint> prodFeederValue = new FENROBEXValue<uint>(prodFeeder, FENROBEXType.UINT4);
                     newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_COMPONENT_STD_FEEDER_NUMBER, prodFeederValue));
                     try
                     {
@@ -221,7 +221,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                         // feeders.
                         switch (taskStateCode)
                         {
-                            case TaskStateCode.Failed:
+                            case TaskStateCode.FinishedWithErrors:
                                 HandleEngineStateChange(taskStateCode, "System failure while computing compliance");
                                 return;
                             case TaskStateCode.TimeIntresetOverflow:
@@ -230,11 +230,11 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                             case TaskStateCode.NoInnerNetworkData:
                                 HandleEngineStateChange(taskStateCode, "Selected feeder does not have network");
                                 return;
-                            case TaskStateCode.TopologiesNotMatch:
+                            case TaskStateCode.TopologyNotMatch:
                                 HandleEngineStateChange(taskStateCode, "Topology of components not match");
                                 return;
                         }
-                        if (taskStateCode != TaskStateCode.Succeeded)
+                        if (taskStateCode != TaskStateCode.FinishedSuccessfully)
                         {
                             taskOuput.Add(new Tuple<Guid, uint, string>(preProdComponentGuid, preProdFeeder, _taskState.Description));
                             taskOuput.Add(new Tuple<Guid, uint, string>(prodComponentGuid, prodFeeder, _taskState.Description));
@@ -269,24 +269,24 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                 }
                 else //other eventsOverPeriod
                 {
-                    HandleEngineStateChange(TaskStateCode.FailureOccurred, "Task is not periodic.");
+                    HandleEngineStateChange(TaskStateCode.Error, "Task is not periodic.");
                 }
             }
             catch (Exception ex)
             {
                 _taskState.Progress = 100;
-                HandleEngineStateChange(TaskStateCode.FailureOccurred, "Error with task configurations or with compliance engine. Ex: " + ex.Message);
+                HandleEngineStateChange(TaskStateCode.Error, "Error with task configurations or with compliance engine. Ex: " + ex.Message);
                 return;
             }
 
-            TaskStateCode tempTaskStateCode = TaskStateCode.Succeeded;
+            TaskStateCode tempTaskStateCode = TaskStateCode.FinishedSuccessfully;
             _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedsuccessfully", "Task finished successfully");
             _taskState.Progress = 100;
             // Any recorded error turns the result into FailureOccurred and adds one "Feeder<n>:
             // message" line for each entry. The HashSet removes duplicate tuples.
             if (taskOuput.Count != 0)
             {
-                tempTaskStateCode = TaskStateCode.FailureOccurred;
+                tempTaskStateCode = TaskStateCode.Error;
                 _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskHadErrors", "Task finished with errors");
                 foreach (Tuple<Guid, uint, string> tuple in taskOuput)
                 {
@@ -339,7 +339,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
             TaskStateCode callComplianceTaskStateCode = RequestComplianceData(preProdComponentPhysicalName, configurationRequest,
                                                                            OperationType.GetManyCompliance, out manyComplianceStatesRecord);
 
-            if (callComplianceTaskStateCode != TaskStateCode.Succeeded)
+            if (callComplianceTaskStateCode != TaskStateCode.FinishedSuccessfully)
             {
                 return callComplianceTaskStateCode;
             }
@@ -379,7 +379,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
             string prodFeederName = null;
 
             // NoDataFound still builds a report. Any other status gives Failed.
-            if (manyComplianceStatesRecord.Status == PQZStatus.Success ||
+            if (manyComplianceStatesRecord.Status == PQZStatus.OK ||
                 manyComplianceStatesRecord.Status == PQZStatus.NoDataFound)
             {
                 #region 1. Get Summary Information
@@ -453,7 +453,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
 
                 foreach (ComplianceBaseParamSummary compBaseParamSummary in complianceSummaryAllTimeRangeMain.ParamsSummaryList)
                 {
-                    if (compBaseParamSummary.ComplianceParameterType == ComplianceParameterEnum.Statistic)
+                    if (compBaseParamSummary.ComplianceParameterType == ComplianceParameterEnum.Statistics)
                     {
                         //skip the not selected compliance params 
                         bool compIsSelected;
@@ -537,7 +537,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                 #endregion
 
                 #region 4. Build PQ report
-                HandleEngineStateChange(TaskStateCode.OutputGenerated, "Build PQ Report");
+                HandleEngineStateChange(TaskStateCode.CreateLayout, "Build PQ Report");
                 HanldeEngineProgressChange(new double[] { singleCompProgressOutOfTotal, 0.05 * 100 });
                 bool isAllDataFound = true;
                 if (_stopTask)
@@ -585,9 +585,9 @@ namespace FENROBEX.Tasks.ExportPriredorTask
             }
             else
             {
-                return TaskStateCode.Failed;
+                return TaskStateCode.FinishedWithErrors;
             }
-            return TaskStateCode.Succeeded;
+            return TaskStateCode.FinishedSuccessfully;
         }
 
         #endregion
@@ -631,13 +631,13 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                 }
 
                 // if we are not in the first compliance chapter, we should make a page break before we start working on the next chapter
-                if (!isPageBreakFromLastPrm && complianceBaseParamSummary.ComplianceParameterType == ComplianceParameterEnum.Statistic)
+                if (!isPageBreakFromLastPrm && complianceBaseParamSummary.ComplianceParameterType == ComplianceParameterEnum.Statistics)
                 {
                     masterReport.AddPageBreakToMasterReport();
                 }
 
                 //statistic compliance parameter 
-                if (complianceBaseParamSummary.ComplianceParameterType == ComplianceParameterEnum.Statistic)
+                if (complianceBaseParamSummary.ComplianceParameterType == ComplianceParameterEnum.Statistics)
                 {
                     //skip the not selected compliance params
                     bool compIsSelected;
@@ -663,7 +663,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
 
                 // Every statistic chapter ends with a page break and moves the progress on, even
                 // when it was not selected or produced no sub-report.
-                if (complianceBaseParamSummary.ComplianceParameterType == ComplianceParameterEnum.Statistic)
+                if (complianceBaseParamSummary.ComplianceParameterType == ComplianceParameterEnum.Statistics)
                 {
                     isPageBreakFromLastPrm = true;
                     HanldeEngineProgressChange(new double[] { singleCompProgressOutOfTotal, chapterPercentOutOfTotal });
@@ -694,7 +694,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
 
             #region get preProd configuraion
             var confs = new List<ConfigurationParameterBase>();
-            StandardConfiguration currConf = new StandardConfiguration(StandardConfigurationEnum.STD_COMPONENT_NAME, FENROBEXType.STRING);
+            StandardConfiguration currConf = new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.STRING);
             confs.Add(currConf);
             // The feeder number is passed as given. The final flag turns off subtracting one from
             // it.
@@ -714,7 +714,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
             var configQueryResult = PQZxmlReader.ReadMessage(configQueryResultRequese);
             InstantConfigurationRecord queryRecord = configQueryResult.GetRecord(0) as InstantConfigurationRecord;
 
-            string preProdName = queryRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_COMPONENT_NAME);
+            string preProdName = queryRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_VIRTUAL_NAME);
 
             string preFeeder;
             // If the server gives no feeder label, the numeric feeder ID is used in its place.
@@ -735,7 +735,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
             if (preProdComponentPhysicalName != prodComponentPhysicalName
              || preProdFeederID != prodFeederID)
             {
-                currConf = new StandardConfiguration(StandardConfigurationEnum.STD_COMPONENT_NAME, FENROBEXType.STRING);
+                currConf = new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.STRING);
                 // This adds to the same confs list used for the pre-prod request, so the prod
                 // request carries each setting twice. Only the name, feeder and unit type are read
                 // back from it.
@@ -755,7 +755,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                 configQueryResult = PQZxmlReader.ReadMessage(configQueryResultRequese);
                 queryRecord = configQueryResult.GetRecord(0) as InstantConfigurationRecord;
 
-                prodName = queryRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_COMPONENT_NAME);
+                prodName = queryRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_VIRTUAL_NAME);
                 if (!queryRecord.Configuration.TryGetConfigurationValue<string>(feederConf, out prodFeeder))
                 {
                     prodFeeder = prodFeederID.ToString();
@@ -785,7 +785,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
             masterReport.ExportReportToPDF(output.OutputFullName);
 
             HanldeEngineProgressChange(new double[] { singleCompProgressOutOfTotal, 0.1 * 100 });
-            return TaskStateCode.Succeeded;
+            return TaskStateCode.FinishedSuccessfully;
         }
 
 
@@ -945,7 +945,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                 // Only period results with real values get a table. Hidden, Description,
                 // NotApplicable and any other result type add no row for that period.
                 if (statisticPrmOfCurrPeriod.ComplianceResultType == ComplianceResultEnum.Success ||
-                    statisticPrmOfCurrPeriod.ComplianceResultType == ComplianceResultEnum.Failure ||
+                    statisticPrmOfCurrPeriod.ComplianceResultType == ComplianceResultEnum.Fail ||
                     statisticPrmOfCurrPeriod.ComplianceResultType == ComplianceResultEnum.NominalRange ||
                     statisticPrmOfCurrPeriod.ComplianceResultType == ComplianceResultEnum.Flicker ||
                     statisticPrmOfCurrPeriod.ComplianceResultType == ComplianceResultEnum.SagSwell ||
@@ -976,7 +976,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                         // For THD groups the table unit is forced to percent. The first rule's
                         // first parameter decides this for the whole table.
                         var msrPrm = statisticPrmOfCurrPeriod.StatisticRulesSummaryList.First().ParamToStatisticRes.First().Key as NetworkFeederMeasurementParameter;
-                        if (msrPrm != null && msrPrm.Group == Group.VoltageTHD)
+                        if (msrPrm != null && msrPrm.Group == Group.Voltage_THD)
                         {
                             Uni = "%";
                         }
@@ -1043,7 +1043,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
 
                                         // Line charts are drawn only when the chapter result is
                                         // not Failure.
-                                        if (complianceStatisticParamSummaryOfMainCompliance.ComplianceResultType != ComplianceResultEnum.Failure)
+                                        if (complianceStatisticParamSummaryOfMainCompliance.ComplianceResultType != ComplianceResultEnum.Fail)
                                         {
                                             string preProdName = TranslateOrSetDefault(preTranslationStr + "_Pre_Prod", "Pre-Prod");
                                             string prodName = TranslateOrSetDefault(preTranslationStr + "_Prod", "Prod");
@@ -1052,7 +1052,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                                             bool includeRelaxation = false;
                                             // Relaxation lines are added only for unitless
                                             // parameters.
-                                            if (msrPrmsUnit == Translator.EnumHelper.Description(UnitsEnum.None))
+                                            if (msrPrmsUnit == Translator.EnumHelper.Description(UnitsEnum.STD_NONE))
                                             {
                                                 includeRelaxation = true;
                                             }
@@ -1133,7 +1133,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                                 {
                                     CompliancePriredorHarmonicPrmData priredorHarmonicPrmData = (CompliancePriredorHarmonicPrmData)prmChartList[prmChartListIndex];
 
-                                    if (complianceStatisticParamSummaryOfMainCompliance.ComplianceResultType == ComplianceResultEnum.Failure)
+                                    if (complianceStatisticParamSummaryOfMainCompliance.ComplianceResultType == ComplianceResultEnum.Fail)
                                     {
                                         if (priredorHarmonicPrmData.HarmonicNumToRuleMap.First().Value == null)
                                         {
@@ -1158,7 +1158,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                                         NetworkFeederMeasurementParameter networkFeederMsrPrm = firstMsrPrm as NetworkFeederMeasurementParameter;
                                         // THD groups are drawn in percent, whatever unit the
                                         // parameter itself reports.
-                                        if (networkFeederMsrPrm != null && networkFeederMsrPrm.Group == Group.VoltageTHD)
+                                        if (networkFeederMsrPrm != null && networkFeederMsrPrm.Group == Group.Voltage_THD)
                                         {
                                             msrPrmsUnit = "%";
                                         }
@@ -1366,7 +1366,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
 
             if (responseRecordManyCompliance == null)
             {
-                return TaskStateCode.Failed;
+                return TaskStateCode.FinishedWithErrors;
             }
             if (_stopTask)
             {
@@ -1385,7 +1385,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                 return TaskStateCode.ComponentSpecFileNotMatchTopology;
             }
 
-            return TaskStateCode.Succeeded;
+            return TaskStateCode.FinishedSuccessfully;
         }
 
         /// <summary>
@@ -1494,18 +1494,18 @@ namespace FENROBEX.Tasks.ExportPriredorTask
             var endTime = complianceSummaryAllTimeRangeList.Last().EndComplianceTime;
             ConfigurationParameterAndValue configurationRequestStart = default(ConfigurationParameterAndValue);
 
-            StandardConfiguration configurationStartTime = new StandardConfiguration(StandardConfigurationEnum.STD_TIME_RANGE_START, FENROBEXType.DATETIME);
+            StandardConfiguration configurationStartTime = new StandardConfiguration(StandardConfigurationEnum.STD_TIME_RANGE_START, FENROBEXType.datetime);
             // Remove is called before Add, so the container holds only one start entry, which the
             // new value replaces.
             configurationRequest.Remove(configurationStartTime);
-            FENROBEXValue<PQZDateTime> startDateTQSValue = new FENROBEXValue<PQZDateTime>(startTime, FENROBEXType.DATETIME);
+            FENROBEXValue<PQZDateTime> startDateTQSValue = new FENROBEXValue<PQZDateTime>(startTime, FENROBEXType.datetime);
             configurationRequestStart = new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_TIME_RANGE_START, startDateTQSValue);
             configurationRequest.Add(configurationRequestStart);
 
 
-            StandardConfiguration configurationEndTime = new StandardConfiguration(StandardConfigurationEnum.STD_TIME_RANGE_END, FENROBEXType.DATETIME);
+            StandardConfiguration configurationEndTime = new StandardConfiguration(StandardConfigurationEnum.STD_TIME_RANGE_END, FENROBEXType.datetime);
             configurationRequest.Remove(configurationEndTime);
-            FENROBEXValue<PQZDateTime> endDateTQSValue = new FENROBEXValue<PQZDateTime>(endTime, FENROBEXType.DATETIME);
+            FENROBEXValue<PQZDateTime> endDateTQSValue = new FENROBEXValue<PQZDateTime>(endTime, FENROBEXType.datetime);
             configurationRequestStart = new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_TIME_RANGE_END, endDateTQSValue);
             configurationRequest.Add(configurationRequestStart);
 
@@ -1521,7 +1521,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
             OperationResponseRecord compResponseRecordOneComplianceMainPeriod = managementRequestResults.GetRecord(0) as OperationResponseRecord;
 
             //handle the case where there is result
-            if (compResponseRecordOneComplianceMainPeriod.Status == PQZStatus.Success)
+            if (compResponseRecordOneComplianceMainPeriod.Status == PQZStatus.OK)
             {
                 string result = compResponseRecordOneComplianceMainPeriod.OperationConfigurationResult.GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.STD_COMPLIANCE_STATE_SUMMARY_RESULT).First();
 

@@ -181,7 +181,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
             requestConfiguration.AddParamWithValue(StandardConfigurationEnum.STD_OPERATION_START_TIME, new PQZDateTime(strattime));
             requestConfiguration.AddParamWithValue(StandardConfigurationEnum.STD_OPERATION_END_TIME, new PQZDateTime(endTime));
             requestConfiguration.AddParamWithValue(StandardConfigurationEnum.STD_SYNC_INTERVAL, syncInterval);
-            requestConfiguration.AddParamWithValue(StandardConfigurationEnum.IsIncludeHarmonics, includeHarmonics);
+            requestConfiguration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_INCLUDE_HISTORICAL_HARMONICS_DATA, includeHarmonics);
 
             OperationRequestRecord preparePreiodicAggsRecord = new OperationRequestRecord(compID,
                                                                                           FENROBEX.Data.RecordsContainer.OperationType.PrepareHistoricalPeriodicAggregationResult,
@@ -355,6 +355,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
             catch (Exception ex)
             {
                 HandleException(ex.Message);
+                isOutputSaved = false;
             }
 
             string messageForMail = "";
@@ -560,9 +561,9 @@ namespace FENROBEX.Tasks.ExportPQZTask
                                             out comps,
                                             isRecorded,
                                             eventCompID);
-            bool isBinaryIncluded = taskConfiguration.GetConfigurationValue<bool>(StandardConfigurationEnum.IsBinaryIncluded);
-            bool isHistoricalInclude = taskConfiguration.GetConfigurationValue<bool>(StandardConfigurationEnum.IsIncludeHistorical);
-            bool isIncludeHarmonics = taskConfiguration.GetConfigurationValue<bool>(StandardConfigurationEnum.IsIncludeHarmonics);
+            bool isBinaryIncluded = taskConfiguration.GetConfigurationValue<bool>(StandardConfigurationEnum.STD_TASK_INCLUDE_BINARY_DATA);
+            bool isHistoricalInclude = taskConfiguration.GetConfigurationValue<bool>(StandardConfigurationEnum.STD_TASK_INCLUDE_HISTORICAL_DATA);
+            bool isIncludeHarmonics = taskConfiguration.GetConfigurationValue<bool>(StandardConfigurationEnum.STD_TASK_INCLUDE_HISTORICAL_HARMONICS_DATA);
 
             if (comps == null || comps.Keys.Count == 0)
                 return new Dictionary<Guid, Tuple<string, List<string>>>();
@@ -665,9 +666,9 @@ namespace FENROBEX.Tasks.ExportPQZTask
             var triggerType = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE);
             IPQSTrigger trigger = GetTaskTriggerFromConfigurations(taskConfiguration);
 
-            bool isBinaryIncluded = taskConfiguration.GetConfigurationValue<bool>(StandardConfigurationEnum.IsBinaryIncluded);
-            bool isHistoricalInclude = taskConfiguration.GetConfigurationValue<bool>(StandardConfigurationEnum.IsIncludeHistorical);
-            bool isIncludeHarmonics = taskConfiguration.GetConfigurationValue<bool>(StandardConfigurationEnum.IsIncludeHarmonics);
+            bool isBinaryIncluded = taskConfiguration.GetConfigurationValue<bool>(StandardConfigurationEnum.STD_TASK_INCLUDE_BINARY_DATA);
+            bool isHistoricalInclude = taskConfiguration.GetConfigurationValue<bool>(StandardConfigurationEnum.STD_TASK_INCLUDE_HISTORICAL_DATA);
+            bool isIncludeHarmonics = taskConfiguration.GetConfigurationValue<bool>(StandardConfigurationEnum.STD_TASK_INCLUDE_HISTORICAL_HARMONICS_DATA);
             long startTime = 0;
             long endTime = 0;
             ReadStartEndTimeFromTriggerConfigurations(triggerType, taskConfiguration, trigger, out startTime, out endTime);
@@ -1251,16 +1252,16 @@ namespace FENROBEX.Tasks.ExportPQZTask
             PQZDateTime startTime = PQZDateTime.MinValue;
             PQZDateTime endTime = PQZDateTime.MaxValue;
 
-            var configs = new List<ConfigurationParameterBase> { StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_DB_BINARY_DATA_START_TIME),
-                                                                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_DB_BINARY_DATA_END_TIME)};
+            var configs = new List<ConfigurationParameterBase> { StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.BINARY_DATA_START_TIME),
+                                                                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.BINARY_DATA_END_TIME)};
             GetInstantConfigurationRecord instantConfiRecBinary = new GetInstantConfigurationRecord(componentID, configs);
             FENROBEXRequest FENROBEXRequestReq = new FENROBEXRequest();
             FENROBEXRequestReq.AddRecord(instantConfiRecBinary);
             InstantConfigurationRecord baseConfig = RequestFromServer(FENROBEXRequestReq).GetRecord(0) as InstantConfigurationRecord;
             if (baseConfig != null)
             {
-                baseConfig.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_DB_BINARY_DATA_START_TIME, out startTime);
-                baseConfig.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_DB_BINARY_DATA_END_TIME, out endTime);
+                baseConfig.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.BINARY_DATA_START_TIME, out startTime);
+                baseConfig.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.BINARY_DATA_END_TIME, out endTime);
                 // The server reports "nothing recorded" as start = MaxValue or end = MinValue.
                 // These are turned into an open range, so no clipping happens and no margin is
                 // applied.
@@ -1287,16 +1288,16 @@ namespace FENROBEX.Tasks.ExportPQZTask
             PQZDateTime startTime = PQZDateTime.MinValue;
             PQZDateTime endTime = PQZDateTime.MaxValue;
 
-            var configs = new List<ConfigurationParameterBase> { StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_DB_HISTORICAL_DATA_START_TIME),
-                                                                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_DB_HISTORICAL_DATA_END_TIME)};
+            var configs = new List<ConfigurationParameterBase> { StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.HISTORICAL_START_TIME),
+                                                                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.HISTORICAL_END_TIME)};
             GetInstantConfigurationRecord instantConfiRecBinary = new GetInstantConfigurationRecord(componentID, configs);
             FENROBEXRequest FENROBEXRequestReq = new FENROBEXRequest();
             FENROBEXRequestReq.AddRecord(instantConfiRecBinary);
             InstantConfigurationRecord baseConfig = RequestFromServer(FENROBEXRequestReq).GetRecord(0) as InstantConfigurationRecord;
             if (baseConfig != null)
             {
-                baseConfig.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_DB_HISTORICAL_DATA_START_TIME, out startTime);
-                baseConfig.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_DB_HISTORICAL_DATA_END_TIME, out endTime);
+                baseConfig.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.HISTORICAL_START_TIME, out startTime);
+                baseConfig.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.HISTORICAL_END_TIME, out endTime);
                 if (startTime == PQZDateTime.MaxValue)
                     startTime = PQZDateTime.MinValue; // Means no value was recorded if start in its original value is In Max.
                 if (endTime == PQZDateTime.MinValue)
@@ -1411,16 +1412,16 @@ namespace FENROBEX.Tasks.ExportPQZTask
 
         private float GetBinaryDataPercents(Guid componentID, PQZDateTime startTime, PQZDateTime endTime)
         {
-            var configs = new List<ConfigurationParameterBase> { StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_DB_BINARY_DATA_START_TIME),
-                                                                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_DB_BINARY_DATA_END_TIME)};
+            var configs = new List<ConfigurationParameterBase> { StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.BINARY_DATA_START_TIME),
+                                                                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.BINARY_DATA_END_TIME)};
             GetInstantConfigurationRecord recordRequestInsConfig = new GetInstantConfigurationRecord(componentID, configs);
             FENROBEXRequest reqInstConfig = new FENROBEXRequest();
             reqInstConfig.AddRecord(recordRequestInsConfig);
             InstantConfigurationRecord confRec = RequestFromServer(reqInstConfig).GetRecord(0) as InstantConfigurationRecord;
             if (confRec != null)
             {
-                PQZDateTime resStart = confRec.Configuration.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.STD_DB_BINARY_DATA_START_TIME);
-                PQZDateTime resEnd = confRec.Configuration.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.STD_DB_BINARY_DATA_END_TIME);
+                PQZDateTime resStart = confRec.Configuration.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.BINARY_DATA_START_TIME);
+                PQZDateTime resEnd = confRec.Configuration.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.BINARY_DATA_END_TIME);
 
                 // If the device's binary data starts after the window ends, nothing more can
                 // arrive for this window, so it is reported as complete (100). If the data ends
@@ -1522,12 +1523,12 @@ namespace FENROBEX.Tasks.ExportPQZTask
         {
             FENROBEXRequest req = new FENROBEXRequest();
             GetInstantConfigurationRecord instantConfiRec = new GetInstantConfigurationRecord(compID);
-            instantConfiRec.AddCnfiguration(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_GET_ALL_PARAMETERS_NOT_CALCULATE_BY_SERVER));
+            instantConfiRec.AddCnfiguration(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PARAMETERS_NOT_CALCULATED_BY_SERVER));
             req.AddRecord(instantConfiRec);
             InstantConfigurationRecord baseConfig = RequestFromServer(req).GetRecord(0) as InstantConfigurationRecord;
             List<string> allParameters = new List<string>();
             if (baseConfig != null)
-                allParameters = baseConfig.Configuration.GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.STD_GET_ALL_PARAMETERS_NOT_CALCULATE_BY_SERVER).ToList();
+                allParameters = baseConfig.Configuration.GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.PARAMETERS_NOT_CALCULATED_BY_SERVER).ToList();
 
             return allParameters;
         }

@@ -18,7 +18,7 @@ using FENROBEX.Data.Tasks.Enums;
 using FENROBEX.Data;
 using FENROBEX.Security;
 using FENROBEX.Translator;
-using SMSNotification;
+using FENROBEX.SMS;
 using System.IO;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.ElectricalMapping;
@@ -43,6 +43,12 @@ using System.Net;
 using FENROBEX.Data.Tasks.ExportDataTask.Data;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Tasks.NotificationTask.Data;
+using IOperationStatus = FENROBEX.AddOn.Views.Tasks.IOperationStatus;
+using Parity = System.IO.Ports.Parity;
+using StopBits = System.IO.Ports.StopBits;
+using BaudRate = FENROBEX.SMS.BaudRate;
+using DataBits = FENROBEX.SMS.DataBits;
+using FlowControl = FENROBEX.SMS.FlowControl;
 
 namespace FENROBEX.Tasks.NotificationTask
 {
@@ -53,8 +59,8 @@ namespace FENROBEX.Tasks.NotificationTask
         private const string TASK_TYPE = "Notification";
         private const string TASK_GROUP = "Control";
 
-        private const string LOCAL_ASSEMBLY_NAME = "FENROBEX.Tasks.FENROBEX.Tasks.NotificationMessage.dll";
-        private const string LOCAL_DEFAULT_LANGUAGE_RESOURCE_PATH_IN_ASSEMBLY = "FENROBEX.Tasks.FENROBEX.Tasks.NotificationMessage.Messages.FENROBEXClient.xml";
+        private const string LOCAL_ASSEMBLY_NAME = "FENROBEX.Tasks.NotificationMessage.dll";
+        private const string LOCAL_DEFAULT_LANGUAGE_RESOURCE_PATH_IN_ASSEMBLY = "FENROBEX.Tasks.NotificationMessage.Messages.FENROBEXClient.xml";
         private const string DEFAULT_MAIL_SENDER = "NOREPLY@MAILER.EXAMPLE";
 
         #endregion
@@ -131,17 +137,17 @@ namespace FENROBEX.Tasks.NotificationTask
             customEvents = new List<Tuple<EventClass, uint>>();
 
             string eventlogConfiguration;
-            if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_EVENTS_LOG_CONFIG, out eventlogConfiguration))
+            if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskEventLogParameters, out eventlogConfiguration))
             {
                 ConfigurationParameterAndValueContainer container = PQZxmlReader.ReadConfigurationAndValueContainer(eventlogConfiguration);
-                return this.GetEventsLogFromContainer(container, ref eventsList, ref customEvents, ref preMargin, ref postMargin);
+                return this.GetEventsLogFromContainer(container, out eventsList, out customEvents, out preMargin, out postMargin);
             }
             return false;
         }
 
         protected override void HandleException(string exceptionMessage)
         {
-            this._taskState.StateCode = TaskStateCode.Fail;
+            this._taskState.StateCode = TaskStateCode.FinishedWithErrors;
             this._taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_FailToRunTask", "Fail to run task : ") + exceptionMessage;
             this.TaskStateChanged(this, _taskStateChangeEventArgs);
         }
@@ -283,7 +289,7 @@ namespace FENROBEX.Tasks.NotificationTask
             ConfigurationParameterAndValueContainer taskConfigContainer = PQZxmlReader.ReadConfigurationAndValueContainer(xmlConfiguration);
             // The culture from the configuration sets the time format used when the event times
             // are printed. GetValueWithUnit also reads it to format the numeric value.
-            if (taskConfigContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_CULTURE, out _culture))
+            if (taskConfigContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_CULTURE, out _culture))
             {
                 LocalizationSettings.Instance.TimeFormatProvider = new CustomCultureDateTimeFormat(_culture);
             }
@@ -295,8 +301,8 @@ namespace FENROBEX.Tasks.NotificationTask
                     return;
                 }
 
-                long eventId = taskConfigContainer.GetConfigurationValue<long>(StandardConfigurationEnum.STD_EVENT_ID);
-                string compIdStr = taskConfigContainer.GetConfigurationValue<string>(StandardConfigurationEnum.STD_Component_ID);
+                long eventId = taskConfigContainer.GetConfigurationValue<long>(StandardConfigurationEnum.EVENT_ID);
+                string compIdStr = taskConfigContainer.GetConfigurationValue<string>(StandardConfigurationEnum.EVENT_COMPONENT_ID);
                 Guid compId = new Guid(compIdStr);
 
                 // An id of 0 means the event was never stored, so there is nothing to fetch. The
@@ -304,7 +310,7 @@ namespace FENROBEX.Tasks.NotificationTask
                 if (eventId == 0)
                 {
                     WriteLog(string.Format("Invalid ID {0} Source {1} Time {2}", eventId, compIdStr, DateTime.Now.ToLongTimeString()), System.Diagnostics.EventLogEntryType.Error);
-                    this._taskState.StateCode = TaskStateCode.Fail;
+                    this._taskState.StateCode = TaskStateCode.FinishedWithErrors;
                     this._taskState.Description = "Cannot run task on event that not stored in database";
                     this._taskState.Progress = 100;
                     this.TaskStateChanged(this, _taskStateChangeEventArgs);
@@ -331,18 +337,18 @@ namespace FENROBEX.Tasks.NotificationTask
                 GetEventsRecord eventRecord = new GetEventsRecord(compId,
                     long.MinValue,
                     long.MaxValue,
-                    EventRequestTypeEnum.Full,
+                    EventRequestTypeEnum.DETAILED_EVENT_STRUCTURE_WITH_MASK_AGGREGATION_AND_WITH_EVENT_SOURCE,
                     1,
-                    LimitTypeEnum.Exclusive,
+                    LimitTypeEnum.None,
                     SegmentationTypeEnum.None,
                     innerGroupsCont);
 
                 GetInstantConfigurationRecord getSystemConfigRecord = new GetInstantConfigurationRecord(compId);
-                getSystemConfigRecord.AddCnfiguration(new StandardConfiguration(StandardConfigurationEnum.STD_ELECTRICAL_MAP, FENROBEXType.String));
-                getSystemConfigRecord.AddCnfiguration(new StandardConfiguration(StandardConfigurationEnum.STD_DEVICE_NAME, FENROBEXType.String));
+                getSystemConfigRecord.AddCnfiguration(new StandardConfiguration(StandardConfigurationEnum.STD_COMPONENT_SYSTEM_ELECTRICAL_MAP, FENROBEXType.STRING));
+                getSystemConfigRecord.AddCnfiguration(new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.STRING));
 
                 ConfigurationParameterAndValueContainer emptyChildConfig = new ConfigurationParameterAndValueContainer();
-                OperationRequestRecord operationRecord = new OperationRequestRecord(compId, OperationType.GetEventsLogHeaders, emptyChildConfig);
+                OperationRequestRecord operationRecord = new OperationRequestRecord(compId, OperationType.GetEventNameAndConfigIDFromUnit, emptyChildConfig);
 
                 request.AddRecord(eventRecord);
                 request.AddRecord(getSystemConfigRecord);
@@ -358,7 +364,7 @@ namespace FENROBEX.Tasks.NotificationTask
                 // reason goes to the event log.
                 if (receivedEventRecord.GetEventsContainer().Count == 0)
                 {
-                    this._taskState.StateCode = TaskStateCode.Fail;
+                    this._taskState.StateCode = TaskStateCode.FinishedWithErrors;
                     WriteLog(string.Format("Cannot run task on event with id {0} , no data arrived for this event", eventId), System.Diagnostics.EventLogEntryType.Error);
                     this._taskState.Description = string.Format("Cannot run task on event with id {0} , no data arrived for this event", eventId);
                     this._taskState.Progress = 100;
@@ -371,8 +377,8 @@ namespace FENROBEX.Tasks.NotificationTask
                 // Response record 1 answers getSystemConfigRecord, which carries the electrical
                 // map and the device name.
                 InstantConfigurationRecord getSystemConfigResponse = response.GetRecord(1) as InstantConfigurationRecord;
-                SystemElectricalMap electricalMap = new SystemElectricalMap(getSystemConfigResponse.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_ELECTRICAL_MAP));
-                string compName = getSystemConfigResponse.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_DEVICE_NAME);
+                SystemElectricalMap electricalMap = new SystemElectricalMap(getSystemConfigResponse.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_COMPONENT_SYSTEM_ELECTRICAL_MAP));
+                string compName = getSystemConfigResponse.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_VIRTUAL_NAME);
 
                 // The configured offset is applied to both ends of the event, so the duration
                 // stays unchanged. Both message builders then print these shifted times.
@@ -388,7 +394,7 @@ namespace FENROBEX.Tasks.NotificationTask
                 // configured event display names.
                 OperationResponseRecord operationResponse = response.GetRecord(2) as OperationResponseRecord;
                 ListValuesContainer<string> eventsNameList;
-                operationResponse.OperationConfigurationResult.TryGetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.STD_EVENTS_LOG_HEADERS_NAMES, out eventsNameList);
+                operationResponse.OperationConfigurationResult.TryGetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.DETECTED_EVENTS_TABLE_EVENT_CONFIG_ID_AND_NAME, out eventsNameList);
                 //Create a dictionary for fast search event id to its display name
                 IEnumerable<Tuple<int, string, EventClass, AggregationEnum, bool>> spaceDelimitedData = EventsDataUtility.ParseEventsCodeAndNames(eventsNameList);
                 Dictionary<int, string> eventIdToName = new Dictionary<int, string>();
@@ -435,7 +441,7 @@ namespace FENROBEX.Tasks.NotificationTask
                     string notificationErrMsg;
                     if (!HandleTaskNotifications(taskConfigContainer, msgEmailTemp, msgSMSTemp, out notificationErrMsg))
                     {
-                        this._taskState.StateCode = TaskStateCode.Fail;
+                        this._taskState.StateCode = TaskStateCode.FinishedWithErrors;
                         this._taskState.Description = notificationErrMsg;
                         this._taskState.Progress = 100;
                         this.TaskStateChanged(this, _taskStateChangeEventArgs);
@@ -449,8 +455,8 @@ namespace FENROBEX.Tasks.NotificationTask
                         HandleCancelled();
                         return;
                     }
-                    this._taskState.StateCode = TaskStateCode.Success;
-                    this._taskState.Description = EnumHelper.Description(TaskStateCode.Success);
+                    this._taskState.StateCode = TaskStateCode.FinishedSuccessfully;
+                    this._taskState.Description = EnumHelper.Description(TaskStateCode.FinishedSuccessfully);
 
                 }
                 #endregion
@@ -473,7 +479,7 @@ namespace FENROBEX.Tasks.NotificationTask
         public IOperationStatus Stop()
         {
             this._stopTask = true;
-            return new OperationStatus("", OperationCode.Success);
+            return new OperationStatus("", OperationCode.Successfull);
         }
 
         public IOperationStatus Suspend()
@@ -496,10 +502,10 @@ namespace FENROBEX.Tasks.NotificationTask
             string missingConfigurations = ValidateCommonConfigurations(config);
             if (!string.IsNullOrEmpty(missingConfigurations))
             {
-                return new OperationStatus(TranslationManager.Instance.TranslateOrSetDefault("Common_Task_Missing", "Missing : ") + missingConfigurations, OperationCode.Init);
+                return new OperationStatus(TranslationManager.Instance.TranslateOrSetDefault("Common_Task_Missing", "Missing : ") + missingConfigurations, OperationCode.NotDefined);
             }
 
-            return new OperationStatus("", OperationCode.Success);
+            return new OperationStatus("", OperationCode.Successfull);
         }
 
         public IOperationStatus Notify(string request)
@@ -585,8 +591,8 @@ namespace FENROBEX.Tasks.NotificationTask
 
         protected override string ValidateEventBaseParameters(ConfigurationParameterAndValueContainer configs)
         {
-            if (!configs.Contains(StandardConfigurationEnum.STD_EVENTS_LOG_CONFIG))
-                return StandardConfigurationEnum.STD_EVENTS_LOG_CONFIG.ToString();
+            if (!configs.Contains(StandardConfigurationEnum.XMLTaskEventLogParameters))
+                return StandardConfigurationEnum.XMLTaskEventLogParameters.ToString();
             return null;
         }
 
@@ -851,7 +857,7 @@ namespace FENROBEX.Tasks.NotificationTask
                 case EventClass.MaxEvent:
                 case EventClass.AvgEvent:
                     {
-                        unitToPrint = EnumHelper.Description(UnitsEnum.Volt);
+                        unitToPrint = EnumHelper.Description(UnitsEnum.STD_VOLT);
                         break;
                     }
 
@@ -878,7 +884,7 @@ namespace FENROBEX.Tasks.NotificationTask
             List<string> emailRecipient = new List<string>();
             List<string> smsPhoneNumbers = new List<string>();
             string notificationRequiredStr;
-            if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_NOTIFICATION_REQUIRED_RESULTS, out notificationRequiredStr))
+            if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_RQUIRED_NOTIFICATIONS, out notificationRequiredStr))
             {
                 var ret = TaskXMLUtility.ReadTaskRequiredNotifications(notificationRequiredStr);
                 smsPhoneNumbers = ret.Phones;
@@ -928,12 +934,12 @@ namespace FENROBEX.Tasks.NotificationTask
             FlowControl flowcontrol;
             try
             {
-                comPort = notificationConfiguraions.GetConfigurationValue<string>(StandardConfigurationEnum.STD_NOTIFICATION_COM_PORT);
-                baudRate = (BaudRate)notificationConfiguraions.GetConfigurationValue<BaudRate>(StandardConfigurationEnum.STD_NOTIFICATION_BAUD_RATE);
-                dataBits = (DataBits)notificationConfiguraions.GetConfigurationValue<DataBits>(StandardConfigurationEnum.STD_NOTIFICATION_DATA_BITS);
-                parity = (Parity)notificationConfiguraions.GetConfigurationValue<Parity>(StandardConfigurationEnum.STD_NOTIFICATION_PARITY);
-                stopBits = (StopBits)notificationConfiguraions.GetConfigurationValue<StopBits>(StandardConfigurationEnum.STD_NOTIFICATION_STOP_BITS);
-                flowcontrol = (FlowControl)notificationConfiguraions.GetConfigurationValue<FlowControl>(StandardConfigurationEnum.STD_NOTIFICATION_FLOW_CONTROL);
+                comPort = notificationConfiguraions.GetConfigurationValue<string>(StandardConfigurationEnum.STD_SMS_COM_PORT);
+                baudRate = (BaudRate)notificationConfiguraions.GetConfigurationValue<BaudRate>(StandardConfigurationEnum.STD_SMS_BAUDRATE);
+                dataBits = (DataBits)notificationConfiguraions.GetConfigurationValue<DataBits>(StandardConfigurationEnum.STD_SMS_DATABITS);
+                parity = (Parity)notificationConfiguraions.GetConfigurationValue<Parity>(StandardConfigurationEnum.STD_SMS_PARITY);
+                stopBits = (StopBits)notificationConfiguraions.GetConfigurationValue<StopBits>(StandardConfigurationEnum.STD_SMS_STOP_BITS);
+                flowcontrol = (FlowControl)notificationConfiguraions.GetConfigurationValue<FlowControl>(StandardConfigurationEnum.STD_SMS_FLOW_CONTROL);
                 // The timeout value is read only so that a missing or unreadable entry fails
                 // validation here. The result is not used.
                 notificationConfiguraions.GetConfigurationValue<int>(StandardConfigurationEnum.STD_NOTIFICATION_TIMEOUT);
@@ -941,12 +947,12 @@ namespace FENROBEX.Tasks.NotificationTask
             }
             catch
             {
-                errMessage = EnumHelper.Description(PQZStatus.InvalidConfigurations);
+                errMessage = EnumHelper.Description(PQZStatus.InvalidConfigurationValue);
                 return false;
             }
             string errorMsg = string.Empty;
 
-            IMessagingModule sms = MessagingModule.Instance;
+            MessagingModule sms = MessagingModule.Instance;
 
             bool needConfirmation = true;
             MessagingModuleProperties messagingModuleProperties = new MessagingModuleProperties(comPort, baudRate, dataBits, parity, stopBits, flowcontrol, needConfirmation);
@@ -956,7 +962,7 @@ namespace FENROBEX.Tasks.NotificationTask
                 string smsToSend = smsMessage;
                 try
                 {
-                    sms.Send(phoneNumber, smsToSend, writeInLog: false, properties: messagingModuleProperties);
+                    sms.Send(phoneNumber, smsToSend, isAlert: false, properties: messagingModuleProperties);
 
                 }
                 catch (Exception exc)
@@ -983,14 +989,14 @@ namespace FENROBEX.Tasks.NotificationTask
             string pass = "";
             try
             {
-                isAttachEvents = notificationConfiguraions.GetConfigurationValue<bool>(StandardConfigurationEnum.STD_ATTACH_EVENTS);
+                isAttachEvents = notificationConfiguraions.GetConfigurationValue<bool>(StandardConfigurationEnum.STD_EMAIL_ALLOW_ATTACHMENTS);
 
-                senderMail = notificationConfiguraions.GetConfigurationValue<string>(StandardConfigurationEnum.STD_SENDER_MAIL);
-                smtpHost = notificationConfiguraions.GetConfigurationValue<string>(StandardConfigurationEnum.STD_SMTP_HOST);
-                port = notificationConfiguraions.GetConfigurationValue<int>(StandardConfigurationEnum.STD_SMTP_PORT);
-                useSSL = notificationConfiguraions.GetConfigurationValue<bool>(StandardConfigurationEnum.STD_SMTP_IS_SSL);
+                senderMail = notificationConfiguraions.GetConfigurationValue<string>(StandardConfigurationEnum.STD_EMAIL_FROM);
+                smtpHost = notificationConfiguraions.GetConfigurationValue<string>(StandardConfigurationEnum.STD_EMAIL_SMTP_GATEWAY);
+                port = notificationConfiguraions.GetConfigurationValue<int>(StandardConfigurationEnum.STD_EMAIL_SMTP_PORT);
+                useSSL = notificationConfiguraions.GetConfigurationValue<bool>(StandardConfigurationEnum.STD_EMAIL_ENABLE_SSL);
                 username = notificationConfiguraions.GetConfigurationValue<string>(StandardConfigurationEnum.STD_USER_NAME);
-                string passStr = notificationConfiguraions.GetConfigurationValue<string>(StandardConfigurationEnum.STD_PASS);
+                string passStr = notificationConfiguraions.GetConfigurationValue<string>(StandardConfigurationEnum.STD_EMAIL_PASSWORD);
                 pass = null;
                 // The stored password is first tried as TripleDES-encrypted text. If decryption
                 // throws, the raw stored value is used as the password.
@@ -1005,7 +1011,7 @@ namespace FENROBEX.Tasks.NotificationTask
             }
             catch
             {
-                errorMsg = EnumHelper.Description(PQZStatus.InvalidConfigurations);
+                errorMsg = EnumHelper.Description(PQZStatus.InvalidConfigurationValue);
                 return false;
             }
             List<MailAddress> incorrectMailAdress = new List<MailAddress>();
@@ -1114,19 +1120,19 @@ namespace FENROBEX.Tasks.NotificationTask
             List<ConfigurationParameterBase> configs = new List<ConfigurationParameterBase>();
 
 
-            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_SMTP_HOST));
-            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_SMTP_PORT));
+            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_EMAIL_SMTP_GATEWAY));
+            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_EMAIL_SMTP_PORT));
             configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_USER_NAME));
-            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_PASS));
-            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_SENDER_MAIL));
-            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_SMTP_IS_SSL));
-            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_ATTACH_EVENTS));
-            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_NOTIFICATION_COM_PORT));
-            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_NOTIFICATION_BAUD_RATE));
-            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_NOTIFICATION_DATA_BITS));
-            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_NOTIFICATION_PARITY));
-            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_NOTIFICATION_STOP_BITS));
-            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_NOTIFICATION_FLOW_CONTROL));
+            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_EMAIL_PASSWORD));
+            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_EMAIL_FROM));
+            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_EMAIL_ENABLE_SSL));
+            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_EMAIL_ALLOW_ATTACHMENTS));
+            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_SMS_COM_PORT));
+            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_SMS_BAUDRATE));
+            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_SMS_DATABITS));
+            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_SMS_PARITY));
+            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_SMS_STOP_BITS));
+            configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_SMS_FLOW_CONTROL));
             configs.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_NOTIFICATION_TIMEOUT));
 
             GetInstantConfigurationRecord getInstantConfigurationRecord = new GetInstantConfigurationRecord(null, configs);

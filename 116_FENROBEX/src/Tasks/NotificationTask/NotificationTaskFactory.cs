@@ -3,8 +3,6 @@ using System;
 using System.AddIn;
 using System.AddIn.Pipeline;
 using FENROBEX.AddOn.Views.Common;
-using FENROBEX.AddOn.Views.Data;
-using FENROBEX.AddOn.Views.IO;
 using FENROBEX.AddOn.Views.Tasks;
 using FENROBEX.AddOn.Views.Version;
 using FENROBEX.Tasks.NotificationTask.Data;

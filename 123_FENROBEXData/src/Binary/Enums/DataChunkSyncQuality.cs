@@ -22,6 +22,11 @@ namespace FENROBEX.Data.Binary.Enums
         WarningSyncHeapIsOff,
         WarningFaultClockOscillator,
         ClockFail,
-        ClockLocked
+        ClockLocked,
+        // Names the server and other parts use.
+        DSPSyncToEstPrecise,
+        DSPSyncToEstCoarse,
+        DSPSyncToGoodClock,
+        DSPSyncToPoorClock
     }
 }

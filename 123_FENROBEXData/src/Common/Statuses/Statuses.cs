@@ -51,8 +51,6 @@ namespace FENROBEX.Data.Common.Statuses
         NotConnected,
         // Names the server and other parts use.
         DataAcquisitionFinished,
-        ConnectionStatus_Connected,
-        ConnectionStatus_Disconnected,
         ConnectedButUnableToFetchContinuouslyAndErrorsOccurred,
         NoData,
         None,
@@ -65,6 +63,8 @@ namespace FENROBEX.Data.Common.Statuses
         FailedToFetch,
         Idle,
         Fetching,
+        Disconnected,
+        ComponentIsNotFetchingData,
     }
 
     /// <summary>

@@ -220,6 +220,9 @@ namespace FENROBEX.Data.Common.Units
         VoltAmpere = 50,
         Var = 51,
         Null = 52,
-        Hz = 53
+        Hz = 53,
+        Boolean = 54,
+        Dgree = 55,
+        Degree = 56
     }
 }

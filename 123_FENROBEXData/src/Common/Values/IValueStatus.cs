@@ -78,7 +78,8 @@ namespace FENROBEX.Data.Common.Values
         ValueNoDataFlag,
         OutOfRange,
         NotFlagged,
-        NotExist
+        NotExist,
+        Normal
     }
 
     /// <summary>

@@ -194,6 +194,23 @@ namespace FENROBEX.Data.Configurations.Enums
         SubstationStandardConfigsStationName,
         SubstationStandardConfigsCompanyName,
         PQZTASK_EXPORTOPTION,
-        AddBlackListItem
+        AddBlackListItem,
+        COMPLIANCE_EVENT_START_TIME,
+        COMPLIANCE_EVENT_END_TIME,
+        COMPLIANCE_EVALUATION_START_TIME,
+        COMPLIANCE_EVALUATION_END_TIME,
+        PRIREDOR_COMPLIANCE_PREPROD_COMPONENT_ID,
+        PRIREDOR_COMPLIANCE_PROD_COMPONENT_ID,
+        JalrinoId,
+        MODBUS_AMOUNT_OF_REGISTERS_PER_READ,
+        MODBUS_AMOUNT_OF_REGISTERS_PER_WRITE,
+        MODBUS_REGISTER_ADDRESSING_START_OFFSET,
+        MODBUS_REGISTER_ADDRESSING_MIN_NUMBER_VALUE,
+        MODBUS_REGISTER_TYPE,
+        MODBUS_USE_LENNGTH_IN_QUERY,
+        MAPPING_MODBUS_LIST,
+        PCC,
+        HV,
+        MV
     }
 }

@@ -475,6 +475,7 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_HISTORICAL_DATA_END_TIME_LIST = 242,
         STD_BUILD_1_MINUTE_SYNC_FROM_HISTORICAL_DATA = 243,
         STD_RECALC_EVENTS_COMPLIANCE_WHEN_HISTORICAL_DATA_INSERT = 244,
+        [Type("VSTRING")]
         [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_FULL_SUMMARY", "Compliance full summary")]
         STD_COMPLIANCE_FULL_SUMMARY = 245,
         [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_ONLY_CHAPTERS_SUMMARY", "Only chapter summary")]
@@ -487,8 +488,10 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_COMPLIANCE_EVALUATION_PERIOD = 249,
         [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_DELAY_IN_MIN", "Compliance delay (in min)")]
         STD_COMPLIANCE_DELAY_IN_MIN = 250,
+        [Type("PQZTIME")]
         [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_START_TIME", "Compliance start time")]
         STD_COMPLIANCE_START_TIME = 251,
+        [Type("PQZTIME")]
         [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_END_TIME", "Compliance end time")]
         STD_COMPLIANCE_END_TIME = 252,
         [LocalizedDescription("Common_StandardConfiguration_STD_COMPLIANCE_CODE", "Compliance code")]
@@ -4737,35 +4740,61 @@ namespace FENROBEX.Data.Configurations.Enums
         MinNumOfCyclesPerSecond,
         [Type("STRING")]
         CompCode,
+        [Type("STRING")]
         COMPLIANCE_PARM_DESC_LOCATION_CONFIG,
+        [Type("STRING")]
         COMPLIANCE_PARM_DESC_LOCATION_RESULT_CONFIG,
+        [Type("INT8")]
         INTERNAL_LONG_EVENT_SYSTEM_ID,
+        [Type("STRING")]
         INTERNAL_STR_EXPORTS_EVENT_INFORMATION,
+        [Type("BOOL")]
         BOOL_LOCATION_NOT_SET,
+        [Type("STRING")]
         STR_DEFINITIONS_CONTAINER_XML,
+        [Type("STRING")]
         STR_PARAMETER_COLOR_USER_DEFINE_SETTINGS,
+        [Type("STRING")]
         STD_CUSTOM_CULTURE_NAME,
+        [Type("UINT4")]
         CALCULATED_DATA_DECIMAL_ROUND_NUMBERS,
+        [Type("UINT4")]
         STD_PRECENTAGE_DECIMAL_ROUND_NUMBERS,
+        [Type("STRING")]
         STR_EXPORT_REPORT_SELECTED_DATA_LOG,
+        [Type("UINT4")]
         STD_OUTPUT_LOCATION,
+        [Type("BOOL")]
         LANDSCAPE,
+        [Type("STRING")]
         STR_EXPORT_REPORT_SELECTED_COMPONENT,
+        [Type("STRING")]
         INT_CLEANED_COMPLIANCE_PARAMETERS,
+        [Type("BOOL")]
         BOOL_MERGEFILESCHANNELS,
+        [Type("UINT1")]
         FILE_PER_COMPONENT_SETTING,
+        [Type("UINT4")]
         INT32_FEEDER_ID,
+        [Type("BOOL")]
         BOOL_FTP_ENABLED,
+        [Type("BOOL")]
         BOOL_POPUP_DIALOG_ON_COMPLETE,
+        [Type("PQZTIME")]
         COMPLIANCE_REQUEST_TIME_STAMP_CRITERIA,
+        [Type("BOOL")]
         COMPLIANCE_USE_FLAG_EVENTS_FROM_FILTERS,
         COMPLIANCE_FROM_TIME,
         COMPLIANCE_TO_TIME,
+        [Type("STRING")]
         COMPLIANCE_TYPE,
         COMPLIANCE_CALCULATION_SELECTED_SLIP_WINDOW_NUMBER,
+        [Type("BOOL")]
         COMPLIANCE_IS_EXPORTING_FILES,
         COMPLIANCE_CALCULATION_INFORMATION,
+        [Type("VSTRING")]
         COMPLIANCE_SUMMARY_EXPORTER,
+        [Type("VUINT4")]
         COMPLIANCE_FLAGGED_EVENTS_LIST,
         CLIENT_COPY_SETTINGS_DATE_TIME_FORMAT_MODE,
         CLIENT_COPY_SETTINGS_TIME_FORMAT_PROVIDER,
@@ -4773,25 +4802,43 @@ namespace FENROBEX.Data.Configurations.Enums
         CLIENT_COPY_SETTINGS_TIME_FORMAT,
         CLIENT_COPY_SETTINGS_DATE_SEPERATOR,
         CLIENT_COPY_SETTINGS_TIME_SEPERATOR,
+        [Type("UINT1")]
         TaskInDataRecordsType,
+        [Type("STRING")]
         TaskInExportDataConfigurationsXmlRequest,
+        [Type("STRING")]
         Events,
+        [Type("INT8")]
         PreMargin,
+        [Type("INT8")]
         PostMargin,
+        [Type("VSTRING")]
         TaskOutComplianceResult,
+        [Type("STRING")]
         TaskOutHeirarchyGuiProperties,
+        [Type("VUINT4")]
         TaskInFlaggedEvents,
+        [Type("STRING")]
         TaskInAdditionalInfo,
+        [Type("STRING")]
         TASK_DEFAULT_AUTO_REPORT_PATH,
+        [Type("PQZTIME")]
         EVALUATIONPERIOD_STARTTERM,
+        [Type("PQZTIME")]
         EVALUATIONPERIOD_ENDTERM,
+        [Type("BOOL")]
         INCLUDE_ALL_COMPONENTS_CONCLUSIONS,
         COMPLIANCE_FLAGGED_EVENTS_IDS,
+        [Type("STRING")]
         CustomReportGenerationFullPath,
+        [Type("STRING")]
         LastConfigurationChangeTime,
         LocationAndNetRelatedFeederIDWithProtocolRevesion,
+        [Type("STRING")]
         LocationMeterName,
+        [Type("PQZTIME")]
         MsrPrmRequestTimeRange,
+        [Type("STRING")]
         CustomReportFilePath,
         ChannelStandardConfigsUnits,
         ChannelStandardConfigsPolarity,
@@ -4805,9 +4852,6 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_FILE_PATH_NAME,
         STD_FILE_OFFSET_INT8,
         STD_VALUE_BLOB,
-        IsIncludeHarmonics,
-        IsBinaryIncluded,
-        IsIncludeHistorical,
         IsCreatedByServer,
         PeriodicServerFilesWriteTime,
         PeriodicServerFilesPeriod,
@@ -4837,6 +4881,147 @@ namespace FENROBEX.Data.Configurations.Enums
         IsGeneration,
         SHORT_CIRCUIT_CURRENTS,
         UNIT_CURRENT_RATING,
-        AdditionalData
+        AdditionalData,
+        STD_PARAMETERS_COLOR_CONFIGURATION,
+        STD_NUMERIC_CUSTOM_CULTURE,
+        STD_NUMERIC_DECIMAL_POINTS,
+        STD_PRECENTAGE_DECIMAL_POINTS,
+        STD_LANGUAGE_ACRONYM,
+        TAKE_TEMPLATE_LOGO_AS_IMAGE,
+        STD_TIME_RANGE_START,
+        STD_TIME_RANGE_END,
+        CALCULATION_TIME_RANGE_START,
+        CALCULATION_TIME_RANGE_END,
+        STD_COMPLIANCE_TYPES,
+        STD_COMPONENT_PROD_FEEDER_NUMBER,
+        STD_COMPONENT_STD_FEEDER_NUMBER,
+        EXPORT_TO_REMOTE,
+        STD_COMPLIANCE_REPORT_ADITIONAL_INFO,
+        STD_COMPLIANCE_STATE_SUMMARY_RESULT,
+        STD_SCADA_PROD_UNIT_TYPE,
+        RECORDING_CONNECTION_POINT,
+        CHANNEL_ORIGIN_VOLTAGE_ENABLED,
+        ChannelBinaryRecorded,
+        ChannelBinarySignal,
+        ChannelUnitsRecorded,
+        ChannelMinimumData,
+        ChannelMaximumData,
+        ChannelMinimumRecording,
+        ChannelMaximumRecording,
+        ChannelRecorded,
+        ChannelLogDataFrequentEvents,
+        ChannelVirtualChannel,
+        ChannelMeasurementType,
+        ChannelSensitivity,
+        ChannelDataSummationFactor,
+        ChannelSensorConnectionType,
+        ChannelNominalVln,
+        ChannelNominalVdc,
+        ChannelNominalVl1,
+        ChannelNominalVl2,
+        ChannelNominalVl3,
+        ChannelNominalVl1R,
+        ChannelNominalVl2R,
+        ChannelNominalVl3R,
+        ChannelNumberOfLevelsNO,
+        ChannelTypeNULL,
+        ChannelTagName,
+        ChannelNumberIO,
+        MeasureType,
+        ChannelTypeIDNO,
+        NominalValue,
+        TopoLocation,
+        SAMPLING_MODE,
+        USER_SIGNAL_LABEL,
+        SIGNAL_TYPE,
+        OPTION_FLAGS,
+        LOGIC_CHANNEL,
+        CHANNEL_FUNCTION,
+        NOMINAL_VALUE,
+        CHANNEL_PHYSICAL_PATH_PQ_SIBS,
+        CURRENT_CHANNEL_PHYSICAL_PATH_PQ_SIBS_AUX,
+        MATRIX_COLUMN,
+        MATRIX_ROW,
+        MATRIX_COLUMN_AUX,
+        MATRIX_COLUMN_2,
+        MATRIX_COLUMN_2_AUX,
+        MATRIX_ROW_AUX,
+        MATRIX_ROW_2,
+        MATRIX_ROW_2_AUX,
+        Warning_Incomplete_Record,
+        MDD_UNIT_FACTOR,
+        TIME_STAMP,
+        OVERRIDE_DMTF_STATUSES,
+        OVERRIDE_StatusDMTF,
+        IsDeviceTimeGMT,
+        TimeZoneName,
+        ListOfMeasurements,
+        IsRealTimeData,
+        ListOfMeasurementsResult,
+        RealTimeIntervalBetweenRequests,
+        KeepRealTiemAdjustToDevice,
+        STD_NOTIFICATION_PARAMS,
+        STD_NOTIFICATION_RESTYPE,
+        STD_EVENTS_STREAM_CONFIG,
+        STD_NOTIFICATION_POST_MARGIN,
+        STD_NOTIFICATION_PRE_MARGIN,
+        STD_EVENTS_DATA_CONFIG,
+        STD_EVENTS_STREAM_PRE_MARGIN,
+        STD_EVENTS_STREAM_POST_MARGIN,
+        STD_NOTIFICATION_TIMEOUT,
+        KT,
+        DateTimeChannel,
+        JalrinoIP,
+        ComError,
+        ErrorText,
+        GATEWAY_COM_PORT,
+        NETWORK_SERVER_URI,
+        IGNORE_CERTIFICATE_CHECKS,
+        IS_SECURE_CONNECTION,
+        GATEWAY_TRANSACTION_ID,
+        COMMUNICATION_LOG_USE_PROXY,
+        COMMUNICATION_LOG_USERNAME,
+        COMMUNICATION_LOG_PASSWORD,
+        COMMUNICATION_LOG_ENABLED,
+        REPORT_TIMESTAMPS_OFFSET_FORMAT,
+        MEASUREMENT_PARAMETER_LIST,
+        SELECT_AUTO_CALC_BASE,
+        MEASUREMENT_PARAMETER_LIST_VALIDATION,
+        GATEWAY_ID,
+        RESPONSE_TIMESTAMP_TIMEZONE_FORMAT_IDENTIFIER,
+        contractData,
+        descriptionOfLocation,
+        systemName,
+        PasswordClear,
+        DeviceType,
+        TimeBetweenReports,
+        IsDownloadIntervalSingle,
+        TimeZone,
+        DeviceFullUrl,
+        DownloadTimeRange_Start,
+        DownloadTimeRange_End,
+        DeviceFilenamesPattern,
+        FilesArray,
+        DeviceFilePath,
+        FileLocalTempPath,
+        SystemElectricalMapping,
+        PhaseToNominal,
+        LNConnectionType,
+        DataFetchingStatus,
+        ReportMessage,
+        IsFetchDataEnabled,
+        IsActive,
+        USE_HOST_TIMESTAMP,
+        USE_ARRIVAL_TIMESTAMP,
+        TIME_FORMAT,
+        MODBUS_REQUESTED_MEASUREMENT_PARAMETERS,
+        MODBUS_NEED_TO_FIND_BEST_SYNC_AND_CALC_BASE,
+        MODBUS_PARAMETERS_THAT_EXIST_IN_MAPPING,
+        MODBUS_TIME_BETWEEN_REQUEST,
+        COMMAND_MODE,
+        MODBUS_GET_DATA_FROM_FENROBEX,
+        TIME_BETWEEN_FETCH_DATA_IN_MS,
+        REQUESTED_MEASUREMENT_PARAMETERS,
+        REQUESTED_CUSTOM_MEASUREMENT_PARAMETERS
     }
 }

@@ -338,6 +338,9 @@ namespace FENROBEX.Data.Configurations.Enums
 		In_PhaseToPhase,
 		Dips,
 		Surges,
-		RapidVoltageChanges
+		RapidVoltageChanges,
+		D1,
+		Voltage_AC_IntervalAverages,
+		Iab
 	}
 }

@@ -148,6 +148,12 @@ namespace FENROBEX.Data.Configurations.Enums
 		ThreePhase4WireLineToLine,
 		SINGLE_PHASE_AND_NEUTRAL_BASED,
 		ThreeLine4Wires,
-		ThreeLine4WiresWithGround
+		ThreeLine4WiresWithGround,
+		WyeGrounded,
+		SingleChannel,
+		Scada_ThreePhaseToGround_SinglePhasePMs,
+		Scada_ThreePhaseToGround_ThreePhasePMs,
+		Scada_SinglePhaseToGround_SinglePhasePMs,
+		EmphasysReport_Delta_ThreePhasePMs
 	}
 }

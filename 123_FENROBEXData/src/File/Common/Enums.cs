@@ -137,7 +137,8 @@ namespace FENROBEX.Data.File.Common
         SortByIndex = 26,
         SortByTime = 27,
         SortByTimeReverse = 28,
-        BralevexPQFileName = 29
+        BralevexPQFileName = 29,
+        TOP = 30
     }
 
 	#endregion // ScanOrder

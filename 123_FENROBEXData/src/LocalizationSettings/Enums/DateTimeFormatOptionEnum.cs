@@ -55,6 +55,8 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         TimeZoneRecorded,
         FullDateMillisecondsMonthNameDay,
         FullDateMilisec,
-        DateDivSlashCustomTimeNoSecFullYear
+        DateDivSlashCustomTimeNoSecFullYear,
+        ShortWithTime,
+        DateFormat
     }
 }

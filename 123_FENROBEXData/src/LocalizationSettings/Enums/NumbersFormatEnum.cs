@@ -9,6 +9,7 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         Manual,
         AutoCultureLocale,
         // Names the server and other parts use.
-        InvariantCulture
+        InvariantCulture,
+        Locale
     }
 }

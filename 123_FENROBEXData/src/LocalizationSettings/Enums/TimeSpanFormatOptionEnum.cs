@@ -14,6 +14,7 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         // Names the server and other parts use.
         Standard = 3,
         Default = 4,
-        Short = 5
+        Short = 5,
+        OnlyTime = 6
     }
 }

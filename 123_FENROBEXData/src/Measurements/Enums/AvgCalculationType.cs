@@ -69,6 +69,9 @@ namespace FENROBEX.Data.Measurements.Enums
         Mathematic = 35,
         Quadratic = 36,
         CalculationByMean = 37,
-        CalculationByRMS = 38
+        CalculationByRMS = 38,
+        AvgOfAvg = 39,
+        Default = 40,
+        Mean = 41
     }
 }

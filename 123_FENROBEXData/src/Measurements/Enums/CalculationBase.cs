@@ -336,5 +336,13 @@ public enum CalculationBase : ushort
     Group3SecAgg,
     Group10MinAgg,
     TotalInHalfCycle,
-    CycBinCnt
+    CycBinCnt,
+    Instant,
+    CalcAccordingToTopology,
+    L_NEUTRAL,
+    SkipInterval,
+    All_Min10_RMS,
+    All_Sec1_RMS,
+    OverPeriod,
+    Calculation8
 }

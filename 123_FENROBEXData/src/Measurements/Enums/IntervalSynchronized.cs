@@ -222,6 +222,9 @@ namespace FENROBEX.Data.Measurements.Enums
         _7Day,
         Sag10msecHalfCycle,
         IntervalAggregated,
-        Sliding150270CyclesAndAllAvailable1SecSlidingBy1Cycle
+        Sliding150270CyclesAndAllAvailable1SecSlidingBy1Cycle,
+        Instant,
+        Sync10Sec,
+        Active
     }
 }

@@ -654,7 +654,23 @@ namespace FENROBEX.Data.Measurements.Enums
         P2_P3_Avarage,
         P1_P2_P3_Worst,
         Cross_P1_P2,
-        Cross_P2_P1
+        Cross_P2_P1,
+        LN,
+        A0,
+        ABN,
+        BCN,
+        ABCN,
+        CBN,
+        ResidualA,
+        NeutralA,
+        ResidualB,
+        NeutralB,
+        ResidualC,
+        NeutralC,
+        ResidualN,
+        NeutralN,
+        Blank,
+        NonStandard
 
     }
 }

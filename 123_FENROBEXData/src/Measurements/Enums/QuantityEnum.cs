@@ -139,6 +139,10 @@ namespace FENROBEX.Data.Measurements.Enums
         Magnitude,
         Angle,
         Seg,
-        Pct95OfRms200Ms
+        Pct95OfRms200Ms,
+        FirstOrder,
+        Instantinous,
+        Inst,
+        EnergyActive
     }
 }

@@ -58,5 +58,6 @@ namespace FENROBEX.Data.Measurements.Enums
         None,
         InstantWithSynch,
         InstantWithEnergySynch,
+        Always,
     }
 }

@@ -12,6 +12,13 @@ namespace FENROBEX.Data.Measurements.Utils
         AllCycle,
         Ar,
         AllCyclePlusAr,
-        Origin
+        Origin,
+        NoneSync,
+        AlwaysSend,
+        OnlyWithSync,
+        SendInstantAndWithSyncInterval,
+        NotSyncToRMS,
+        NotSyncRMS,
+        SyncRMSAndNotSync
     }
 }

@@ -270,7 +270,6 @@ namespace FENROBEX.Data.PowerQuality.Enums
         Skipped,
         Exceeded,
         Limited,
-        UnavailableData,
         HasSyncWF,
         Ignored,
         NotConfigured,
@@ -316,6 +315,17 @@ namespace FENROBEX.Data.PowerQuality.Enums
         NotIncluded,
         NoEvents,
         ResultIsEmpty,
-        NotMeasured
+        NotMeasured,
+        Description,
+        NoDataAndConfigForAllTimeRange,
+        DBFailure,
+        NetworkDataNotFound,
+        Hidden,
+        NominalRange,
+        Flicker,
+        SagSwell,
+        Harmonic,
+        Transient,
+        TransientRMSChange
     }
 }

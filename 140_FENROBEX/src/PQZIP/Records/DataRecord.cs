@@ -138,6 +138,11 @@ namespace FENROBEX.PQZIP.Records
         public long DurationTicks { get { return _EndTimeTicks - _StartTimeTicks; } }
         
         public byte TimeQuality { get { return _TimeQuality; } set { _TimeQuality = value; } }
+
+        /// <summary>
+        /// Number of the info record the reader read this record under; Clone and Join keep it.
+        /// </summary>
+        public int InfoRecordID { get; set; }
 #endregion
 
         /// <summary>
@@ -315,6 +320,7 @@ namespace FENROBEX.PQZIP.Records
             // Nominal, sync time and the time offsets are not copied, so the clone keeps their
             // defaults.
             Clone._TimeQuality = _TimeQuality;
+            Clone.InfoRecordID = InfoRecordID;
             Clone.InfoRecord = _InfoRecord;
 
             return Clone;
@@ -363,6 +369,7 @@ namespace FENROBEX.PQZIP.Records
             // Time quality comes from this, the earlier record; the later record's quality is not
             // used.
             Joined.TimeQuality = _TimeQuality;
+            Joined.InfoRecordID = InfoRecordID;
 
             return Joined;
         }

@@ -223,7 +223,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                             // shorter than valueToAdd.
                             float retVal = float.MinValue;
 
-                            if (currValue.Type == FENROBEXType.Single)
+                            if (currValue.Type == FENROBEXType.REAL4)
                             {
                                 var tempVal = currValue as BaseDataValue<float>;
                                 // Missing samples are stored as NaN, so arithmetic on them yields
@@ -350,7 +350,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                             BaseValue currValue = retValues[i];
                             float retVal = float.MinValue;
 
-                            if (currValue.Type == FENROBEXType.Single)
+                            if (currValue.Type == FENROBEXType.REAL4)
                             {
                                 var tempVal = currValue as BaseDataValue<float>;
                                 if (tempVal.Status == DataValueStatus.MissingData)
@@ -454,7 +454,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                             BaseValue currValue = retValues[i];
                            float retVal = float.MinValue;
 
-                            if (currValue.Type == FENROBEXType.Single)
+                            if (currValue.Type == FENROBEXType.REAL4)
                             {
                                 var tempVal = currValue as BaseDataValue<float>;
                                 if (tempVal.Status == DataValueStatus.MissingData)

@@ -338,41 +338,41 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                         float confVal = Single.NaN;
                         switch (standardConf.ParameterType)
                         {
-                            case FENROBEXType.SB:
+                            case FENROBEXType.INT1:
                                 // Each case casts with "as". A value whose runtime type differs
                                 // from ParameterType makes the cast null, and the .Value access
                                 // then throws NullReferenceException.
                                 confVal = (conf.Value as FENROBEXValue<sbyte>).Value;
                                 break;
-                            case FENROBEXType.B:
+                            case FENROBEXType.UINT1:
                                 confVal = (conf.Value as FENROBEXValue<byte>).Value;
                                 break;
-                            case FENROBEXType.SW:
+                            case FENROBEXType.INT2:
                                 confVal = (conf.Value as FENROBEXValue<Int16>).Value;
                                 break;
-                            case FENROBEXType.W:
+                            case FENROBEXType.UINT2:
                                 confVal = (conf.Value as FENROBEXValue<UInt16>).Value;
                                 break;
-                            case FENROBEXType.SI:
+                            case FENROBEXType.INT4:
                                 confVal = (conf.Value as FENROBEXValue<Int32>).Value;
                                 break;
-                            case FENROBEXType.I:
+                            case FENROBEXType.UINT4:
                                 confVal = (conf.Value as FENROBEXValue<UInt32>).Value;
                                 break;
-                            case FENROBEXType.SL:
+                            case FENROBEXType.INT8:
                                 confVal = (conf.Value as FENROBEXValue<Int64>).Value;
                                 break;
-                            case FENROBEXType.L:
+                            case FENROBEXType.UINT8:
                                 // Large 64-bit integers lose precision when converted to float.
                                 confVal = (conf.Value as FENROBEXValue<UInt64>).Value;
                                 break;
-                            case FENROBEXType.F:
+                            case FENROBEXType.REAL4:
                                 confVal = (conf.Value as FENROBEXValue<float>).Value;
                                 break;
-                            case FENROBEXType.D:
+                            case FENROBEXType.REAL8:
                                 confVal = (float)(conf.Value as FENROBEXValue<double>).Value;
                                 break;
-                            case FENROBEXType.FENROBEXString:
+                            case FENROBEXType.STRING:
                                 break;
                             default:
                                 throw new Exception("Event Engine: configuration type is invalid for this engine");
@@ -547,7 +547,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
         private static float GetFrequencyNominal(FENROBEXLocalComponent comp, long freqStartTime, long freqEndTime)
         {
             float freqNominal = 0;
-            StandardConfiguration configuration = new StandardConfiguration(StandardConfigurationEnum.NominalFrequency_281, FENROBEXType.D);
+            StandardConfiguration configuration = new StandardConfiguration(StandardConfigurationEnum.NominalFrequency_281, FENROBEXType.REAL8);
             List<FENROBEX.Data.Configurations.ConfigurationValues.ConfigurationValueAndTimes<BaseValue>> configurationValueAndTimesList = comp.GetConfigurationByTime(configuration, freqStartTime, freqEndTime);
             if (configurationValueAndTimesList == null || configurationValueAndTimesList.Count == 0)
             {

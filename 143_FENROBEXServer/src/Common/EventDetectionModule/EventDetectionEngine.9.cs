@@ -97,7 +97,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
 
 
 
-                    IDConfigurationsSortedByTime<BaseValue> idConfigurationPhase = comp.GetChannelConfigurationByTime(startChannelMeasurementParameter.ChannelNumber, StandardConfigurationEnum.Phase, FENROBEXType.Custom_8, eventStartTime, eventEndTime);
+                    IDConfigurationsSortedByTime<BaseValue> idConfigurationPhase = comp.GetChannelConfigurationByTime(startChannelMeasurementParameter.ChannelNumber, StandardConfigurationEnum.Phase, FENROBEXType.UINT1, eventStartTime, eventEndTime);
                     IDConfigurationsSortedByTime<BaseValue> idConfigurationFeeder = comp.GetChannelConfigurationByTime(startChannelMeasurementParameter.ChannelNumber, StandardConfigurationEnum.FeederNumber, FENROBEXType.UINT4, eventStartTime, eventEndTime);
                     IDConfigurationsSortedByTime<BaseValue> idConfigurationNetwork = comp.GetChannelConfigurationByTime(startChannelMeasurementParameter.ChannelNumber, StandardConfigurationEnum.NetworkNumber, FENROBEXType.UINT4, eventStartTime, eventEndTime);
 

@@ -110,7 +110,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                         {
                             BaseValue paramData = paramDataInChunk[j];
                             float valueForDetection = float.MinValue;
-                            if (paramData.Type == FENROBEXType.Single)
+                            if (paramData.Type == FENROBEXType.REAL4)
                             {
                                 var singleVal = paramData as BaseDataValue<float>;
 

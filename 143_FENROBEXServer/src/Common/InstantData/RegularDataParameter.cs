@@ -39,7 +39,7 @@ namespace FENROBEX.Server.Common.InstantData
             {
                 // The padding type comes from the new values, then from the stored ones, and is
                 // float when both are empty.
-                FENROBEXType newValuesType = FENROBEXType.f;
+                FENROBEXType newValuesType = FENROBEXType.REAL4;
                 if (newValues.Count > 0)
                 {
                     newValuesType = newValues.First().Type;
@@ -55,24 +55,24 @@ namespace FENROBEX.Server.Common.InstantData
 
                 switch (newValuesType)
                 {
-                    case FENROBEXType.f:
+                    case FENROBEXType.REAL4:
                         {
-                            valueToFillWithZeros = new BaseDataValue<float>(float.NaN, FENROBEXType.f, DataValueStatus.ReadError);
+                            valueToFillWithZeros = new BaseDataValue<float>(float.NaN, FENROBEXType.REAL4, DataValueStatus.ReadError);
                             break;
                         }
-                    case FENROBEXType.waveform:
+                    case FENROBEXType.VREAL4:
                         {
-                            valueToFillWithZeros = new BaseDataValue<ListValuesContainer<float>>(new ListValuesContainer<float>(new List<float>()),FENROBEXType.waveform, DataValueStatus.ReadError);
+                            valueToFillWithZeros = new BaseDataValue<ListValuesContainer<float>>(new ListValuesContainer<float>(new List<float>()),FENROBEXType.VREAL4, DataValueStatus.ReadError);
                             break;
                         }
-                    case FENROBEXType.b:
+                    case FENROBEXType.UINT1:
                         {
-                            valueToFillWithZeros = new BaseDataValue<byte>(0, FENROBEXType.b, DataValueStatus.ReadError);
+                            valueToFillWithZeros = new BaseDataValue<byte>(0, FENROBEXType.UINT1, DataValueStatus.ReadError);
                             break;
                         }
                     default:
                         {
-                            valueToFillWithZeros = new BaseDataValue<float>(float.NaN, FENROBEXType.f, DataValueStatus.ReadError);
+                            valueToFillWithZeros = new BaseDataValue<float>(float.NaN, FENROBEXType.REAL4, DataValueStatus.ReadError);
                             break;
                         }
                 }
@@ -92,22 +92,22 @@ namespace FENROBEX.Server.Common.InstantData
                 var tmpType = baseValue.Type;
                 switch (tmpType)
                 {
-                    case FENROBEXType.f:
+                    case FENROBEXType.REAL4:
                         {
                             var var = baseValue as BaseDataValue<float>;
-                            Values.Add(new BaseDataValue<float>(var.Value, FENROBEXType.f, var.Status));
+                            Values.Add(new BaseDataValue<float>(var.Value, FENROBEXType.REAL4, var.Status));
                             break;
                         }
-                    case FENROBEXType.waveform:
+                    case FENROBEXType.VREAL4:
                         {
                             var var = baseValue as BaseDataValue<ListValuesContainer<float>>;
-                            Values.Add(new BaseDataValue<ListValuesContainer<float>>(var.Value, FENROBEXType.waveform, var.Status));
+                            Values.Add(new BaseDataValue<ListValuesContainer<float>>(var.Value, FENROBEXType.VREAL4, var.Status));
                             break;
                         }
-                    case FENROBEXType.b:
+                    case FENROBEXType.UINT1:
                         {
                             var var = baseValue as BaseDataValue<byte>;
-                            Values.Add(new BaseDataValue<byte>(var.Value, FENROBEXType.b, var.Status));
+                            Values.Add(new BaseDataValue<byte>(var.Value, FENROBEXType.UINT1, var.Status));
                             break;
                         }
                 }

@@ -23,7 +23,7 @@ namespace FENROBEX.Server.Common.InstantData
         public SpectrumDataParameter(MeasurementParameterBase param)
             : base(param)
         {
-            _value = new BaseDataValue<float>(float.NaN, FENROBEXType.f, DataValueStatus.WaitForData);
+            _value = new BaseDataValue<float>(float.NaN, FENROBEXType.REAL4, DataValueStatus.WaitForData);
         }
 
 

@@ -505,7 +505,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                 // Values of a type that is neither single nor double are kept as
                                 // float.MinValue and are not skipped.
                                 float value32 = float.MinValue;
-                                if (baseValue.Type == FENROBEXType.SingleValue)
+                                if (baseValue.Type == FENROBEXType.REAL4)
                                 {
                                     BaseDataValue<float> baseDataValue = baseValue as BaseDataValue<float>;
                                     // Samples that are exceptional or NaN are dropped together
@@ -517,7 +517,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                     else
                                         value32 = baseDataValue.Value;
                                 }
-                                else if (baseValue.Type == FENROBEXType.DoubleValue)
+                                else if (baseValue.Type == FENROBEXType.REAL8)
                                 {
                                     BaseDataValue<double> baseDataValue = baseValue as BaseDataValue<double>;
                                     if (baseDataValue.Status == DataValueStatus.Exception || double.IsNaN(baseDataValue.Value))
@@ -567,7 +567,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                             {
                                 BaseValue baseValue = retrivedValues[i];
                                 float value32 = float.MinValue;
-                                if (baseValue.Type == FENROBEXType.SingleValue)
+                                if (baseValue.Type == FENROBEXType.REAL4)
                                 {
                                     BaseDataValue<float> baseDataValue = baseValue as BaseDataValue<float>;
                                     if (baseDataValue.Status == DataValueStatus.Exception || float.IsNaN(baseDataValue.Value))
@@ -575,7 +575,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                     else
                                         value32 = baseDataValue.Value;
                                 }
-                                else if (baseValue.Type == FENROBEXType.DoubleValue)
+                                else if (baseValue.Type == FENROBEXType.REAL8)
                                 {
                                     BaseDataValue<double> baseDataValue = baseValue as BaseDataValue<double>;
                                     if (baseDataValue.Status == DataValueStatus.Exception || double.IsNaN(baseDataValue.Value))
@@ -649,7 +649,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                     BaseValue baseMinValue = retrivedValuesMin[i];
                                     float maxValue = float.NaN;
                                     float minValue = float.NaN;
-                                    if (baseMaxValue.Type == FENROBEXType.SingleValue)
+                                    if (baseMaxValue.Type == FENROBEXType.REAL4)
                                     {
                                         BaseDataValue<float> maxDataValue = baseMaxValue as BaseDataValue<float>;
                                         BaseDataValue<float> minDataValue = baseMinValue as BaseDataValue<float>;
@@ -666,7 +666,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                             minValue = minDataValue.Value;
                                         }
                                     }
-                                    else if (baseMaxValue.Type == FENROBEXType.DoubleValue)
+                                    else if (baseMaxValue.Type == FENROBEXType.REAL8)
                                     {
                                         BaseDataValue<double> maxDataValue = baseMaxValue as BaseDataValue<double>;
                                         BaseDataValue<double> minDataValue = baseMinValue as BaseDataValue<double>;

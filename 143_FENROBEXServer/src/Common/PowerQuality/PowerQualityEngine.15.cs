@@ -100,7 +100,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                             // still gets a time slot. No status is added for it, so the status
                             // list can end up shorter than the value list.
                             float number = float.MinValue;
-                            if (val.Type == FENROBEXType.FENROBEXFloatValue)
+                            if (val.Type == FENROBEXType.REAL4)
                             {
                                 BaseDataValue<float> valFloat = val as BaseDataValue<float>;
                                 if (valFloat.Status == DataValueStatus.Invalid)
@@ -116,7 +116,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                     valuestatuses.Add(valFloat.Status);
                                 }
                             }
-                            else if (val.Type == FENROBEXType.FENROBEXDoubleValue)
+                            else if (val.Type == FENROBEXType.REAL8)
                             {
                                 BaseDataValue<double> valDouble = val as BaseDataValue<double>;
                                 if (valDouble.Status == DataValueStatus.Invalid)

@@ -205,7 +205,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                 // Values of any type other than single are kept with NaN as the
                                 // value, since only single-precision samples are unpacked in this
                                 // branch.
-                                if (valMax.Type == FENROBEXType.SINGLE)
+                                if (valMax.Type == FENROBEXType.REAL4)
                                 {
                                     BaseDataValue<float> baseValMax = valMax as BaseDataValue<float>;
 
@@ -289,7 +289,7 @@ namespace FENROBEX.Server.Common.PowerQuality
 
                                     // Types other than single and double are appended with NaN for
                                     // both max and min.
-                                    if (valMax.Type == FENROBEXType.SINGLE)
+                                    if (valMax.Type == FENROBEXType.REAL4)
                                     {
                                         BaseDataValue<float> baseValMax = valMax as BaseDataValue<float>;
                                         BaseDataValue<float> baseValMin = valMin as BaseDataValue<float>;
@@ -309,7 +309,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                         dataMax = baseValMax.Value;
                                         dataMin = baseValMin.Value;
                                     }
-                                    else if (valMax.Type == FENROBEXType.DOUBLE)
+                                    else if (valMax.Type == FENROBEXType.REAL8)
                                     {
                                         BaseDataValue<double> baseValMax = valMax as BaseDataValue<double>;
                                         BaseDataValue<double> baseValMin = valMin as BaseDataValue<double>;

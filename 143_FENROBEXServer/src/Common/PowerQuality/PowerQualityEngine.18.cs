@@ -374,7 +374,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                             float valueMaxDouble = float.MaxValue;
                             float valueMinDouble = float.MinValue;
 
-                            if (valueMax.Type == FENROBEXType.FloatType)
+                            if (valueMax.Type == FENROBEXType.REAL4)
                             {
                                 var dataValueMax = valueMax as BaseDataValue<float>;
 
@@ -395,7 +395,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                 valueMaxDouble = dataValueMax.Value;
                                 valueMinDouble = dataValueMin.Value;
                             }
-                            else if (valueMax.Type == FENROBEXType.DoubleType)
+                            else if (valueMax.Type == FENROBEXType.REAL8)
                             {
                                 var dataValueMax = valueMax as BaseDataValue<double>;
 
@@ -562,7 +562,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                         // float.MinValue.
                         float j2FloatVal = float.MinValue;
 
-                        if (value.Type == FENROBEXType.FloatType)
+                        if (value.Type == FENROBEXType.REAL4)
                         {
                             var dataValue = value as BaseDataValue<float>;
                             // A sample that has no data or is NaN is skipped, so its timestamp is
@@ -575,7 +575,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                             j2FloatVal = dataValue.Value;
 
                         }
-                        else if (value.Type == FENROBEXType.DoubleType)
+                        else if (value.Type == FENROBEXType.REAL8)
                         {
                             var dataValue = value as BaseDataValue<double>;
                             if (dataValue.Status == DataValueStatus.NoData || double.IsNaN(dataValue.Value))
@@ -610,7 +610,7 @@ namespace FENROBEX.Server.Common.PowerQuality
         {
             // Builds a fresh float parameter from the code of msrPrm, so changing its quantity and
             // interval below does not touch the caller's parameter.
-            var avgMsrPrm = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(msrPrm.BuidCodeFromParameter(), FENROBEXType.FloatType, null, true);
+            var avgMsrPrm = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(msrPrm.BuidCodeFromParameter(), FENROBEXType.REAL4, null, true);
             avgMsrPrm.Quantity = QuantityEnum.Average;
             avgMsrPrm.SyncInterval = new SyncInterval(IntervalSynchronized.Dynamic); //take synce from summary
             var measurmentsParam = new List<MeasurementParameterBase>() { avgMsrPrm };
@@ -642,7 +642,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                 // here catches it.
                 var value = baseValueList.First();
 
-                if (value.Type == FENROBEXType.FloatType)
+                if (value.Type == FENROBEXType.REAL4)
                 {
                     var dataValue = value as BaseDataValue<float>;
                     if (dataValue.Status != DataValueStatus.NoData)
@@ -650,7 +650,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                         avg = dataValue.Value;
                     }
                 }
-                else if (value.Type == FENROBEXType.DoubleType)
+                else if (value.Type == FENROBEXType.REAL8)
                 {
                     var dataValue = value as BaseDataValue<double>;
                     if (dataValue.Status != DataValueStatus.NoData)

@@ -795,7 +795,7 @@ namespace FENROBEX.Server.Components.VirtualComponent
                             networkIDToStartTimeEndTime.Add(listIDsTimes[i].EndTime.ToString());
                         }
 
-                        FENROBEXValue<ListValuesContainer<string>> NetworkICapsValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(networkIDToStartTimeEndTime), FENROBEXType.StringList);
+                        FENROBEXValue<ListValuesContainer<string>> NetworkICapsValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(networkIDToStartTimeEndTime), FENROBEXType.VSTRING);
                         value = new ConfigurationParameterAndValue(config, NetworkICapsValue);
                         return true;
                         }
@@ -1119,13 +1119,13 @@ namespace FENROBEX.Server.Components.VirtualComponent
 
                     ChannelConfiguration channelIndexCoeffConfig = new ChannelConfiguration(StandardConfigurationMapping.Instance.GetParameterBase(channelIndexCoeffEnum) as StandardConfiguration, item.Key);
 
-                    FENROBEXValue<float> channelIndexCoeffValue = new FENROBEXValue<float>(indexMap.Value.Factor, FENROBEXType.FLOAT);
+                    FENROBEXValue<float> channelIndexCoeffValue = new FENROBEXValue<float>(indexMap.Value.Factor, FENROBEXType.REAL4);
 
                     confParamAndValCont.Add(channelIndexCoeffConfig, channelIndexCoeffValue);
 
                     // for channel index phys
                     channelIndexCoeffConfig = new ChannelConfiguration(StandardConfigurationMapping.Instance.GetParameterBase(channelIndexPhysChannelEnum) as StandardConfiguration,item.Key);
-                    FENROBEXValue<uint> chanIndeyPhysChanknValue = new FENROBEXValue<uint>(indexMap.Value.PhysicalChannel, FENROBEXType.UINT32);
+                    FENROBEXValue<uint> chanIndeyPhysChanknValue = new FENROBEXValue<uint>(indexMap.Value.PhysicalChannel, FENROBEXType.UINT4);
 
                     confParamAndValCont.Add(channelIndexCoeffConfig, chanIndeyPhysChanknValue);
 

@@ -716,7 +716,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         TableNameAndColumnNameAndIndex tableNameColumnNameAndindexID = new TableNameAndColumnNameAndIndex(tableName, columnName, indexTableName, indexID);
                         // Each parameter name is mapped without split and without harmonic, as a
                         // general parameter, to use as the cache key.
-                        MeasurementParameterBase prmDataMapping = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplitAndWithoutHarmonic(prmName, FENROBEXType.GeneralParameter);
+                        MeasurementParameterBase prmDataMapping = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplitAndWithoutHarmonic(prmName, FENROBEXType.REAL4);
                         _historicalCache.Add(prmDataMapping, tableNameColumnNameAndindexID);
 
                         // Counts the mapped columns of each historical table.

@@ -435,7 +435,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
         /// Hz and other frequencies still triggers the cut.
         /// </summary>
         private void RemoveHarmonicsParametersAccordingToFreqNominal(long startTime, long endTime, ref HashSet<string> standardParameters) {
-            var fregNom = GetConfigurationByTime(new StandardConfiguration(StandardConfigurationEnum.FrequencyNominal, FENROBEXType.Binary), startTime, endTime);
+            var fregNom = GetConfigurationByTime(new StandardConfiguration(StandardConfigurationEnum.FrequencyNominal, FENROBEXType.VBINARY), startTime, endTime);
             // A null or empty configuration result leaves the parameters unchanged.
             if (fregNom != null && fregNom.Count > 0) {
                 var hz50Involved = false;

@@ -133,7 +133,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 // The part from "#" onward is the quantity suffix. The removal needs the "#QAVG"
                 // match made by the filter, otherwise IndexOf returns -1 and Remove throws.
                 string paramStrWithOuthQunaities = stdCheckBase.Remove(stdCheckBase.IndexOf("#"));
-                NetworkFeederMeasurementParameter networkFeederV = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(paramStrWithOuthQunaities, FENROBEXType.Default) as NetworkFeederMeasurementParameter;
+                NetworkFeederMeasurementParameter networkFeederV = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(paramStrWithOuthQunaities, FENROBEXType.REAL4) as NetworkFeederMeasurementParameter;
                 if (networkFeederV == null)
                 {
                     continue;
@@ -158,7 +158,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             foreach (string stdCheckBase in check4I_STDParams)
             {
                 string paramStrWithOuthQunaities = stdCheckBase.Remove(stdCheckBase.IndexOf("#"));
-                NetworkFeederMeasurementParameter networkFeederI = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(paramStrWithOuthQunaities, FENROBEXType.Default) as NetworkFeederMeasurementParameter;
+                NetworkFeederMeasurementParameter networkFeederI = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(paramStrWithOuthQunaities, FENROBEXType.REAL4) as NetworkFeederMeasurementParameter;
                 if (networkFeederI == null)
                 {
                     continue;
@@ -183,7 +183,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             foreach (string stdCheckBase in checkP_STDParams)
             {
                 string paramStrWithOuthQunaities = stdCheckBase.Remove(stdCheckBase.IndexOf("#"));
-                NetworkFeederMeasurementParameter networkFeederP = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(paramStrWithOuthQunaities, FENROBEXType.Default) as NetworkFeederMeasurementParameter;
+                NetworkFeederMeasurementParameter networkFeederP = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(paramStrWithOuthQunaities, FENROBEXType.REAL4) as NetworkFeederMeasurementParameter;
                 if (networkFeederP == null)
                 {
                     continue;
@@ -301,7 +301,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                 // A null value is ignored, except for the two communication server default types.
                 // For those types null is stored as an empty ConfValue.
-                if (value == null && confName.ParameterType.ToString() != FENROBEXType.CommunicationServerHostnameDefault.ToString() && confName.ParameterType.ToString() != FENROBEXType.CommunicationServerIpDefault.ToString())
+                if (value == null && confName.ParameterType.ToString() != FENROBEXType.STRING.ToString() && confName.ParameterType.ToString() != FENROBEXType.STRING.ToString())
                 {
 
                 }

@@ -99,7 +99,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         // A null value is stored only for I64 and Str parameters. Null for any
                         // other type drops the item.
                         if (item.ConfigurationValue == null && 
-                            !(item.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.I64.ToString() || item.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.Str.ToString()))
+                            !(item.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.INT8.ToString() || item.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.STRING.ToString()))
                         {
                             newConfAndValues.Remove(item.ConfigurationParameter);
                             continue;
@@ -592,7 +592,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 {
                     // Same rule as above: null is kept only for I64 and Str parameters.
                     if (item.ConfigurationValue == null && 
-                        !( item.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.I64.ToString() || item.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.Str.ToString()))
+                        !( item.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.INT8.ToString() || item.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.STRING.ToString()))
                     {
                         notChangedConfAndValues.Remove(item.ConfigurationParameter);
                         continue;

@@ -54,7 +54,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     scriptQuery.AddParameter("val", parAndVal.ConfigurationValue.ToString());
                     scriptQueryList.Add(scriptQuery);
                 }
-                else if (confType == FENROBEXType.NoType.ToString())
+                else if (confType == FENROBEXType.UNKNOWN.ToString())
                 {
                     ScriptQuery scriptQuery = new ScriptQuery(specialQuery);
                     scriptQuery.AddParameter("confName", confName);
@@ -340,7 +340,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         }
                     }
                 }
-                else if (confType == FENROBEXType.NoType.ToString())
+                else if (confType == FENROBEXType.UNKNOWN.ToString())
                 {
                     queryString = "INSERT INTO Conf_Configurations (ConfName, ConfType, ConfValue, TimeStamp, IsValid) VALUES (@confName, @confType, '', @timestamp, 1);";
                     scriptQuery = new ScriptQuery(queryString);

@@ -214,7 +214,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             HashSet<MeasurementParameterBase> mesurParamSet = new HashSet<MeasurementParameterBase>();
             foreach (string param in paramCollection)
             {
-                MeasurementParameterBase measurementParameterBase = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(param, FENROBEXType.PQMON2, null, true);
+                MeasurementParameterBase measurementParameterBase = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(param, FENROBEXType.REAL4, null, true);
                 // Harmonic parameters are keyed in the cache without a harmonic number, so the
                 // number is cleared before lookup to match one entry per harmonic family.
                 if (measurementParameterBase.IsHarmonicParameter)
@@ -419,7 +419,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         // from their text, and they map to the columns of that parameter.
                         if (curParameter.GroupCode.StartsWith("HRMSPER"))
                         {
-                            MeasurementParameterBase tempParam = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(param.ToString().Replace("PER", ""), FENROBEXType.PQMON2, null, true);
+                            MeasurementParameterBase tempParam = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(param.ToString().Replace("PER", ""), FENROBEXType.REAL4, null, true);
                             tempParam.HarmonicNum = null;
                             tempParam.MinimumHarmonicNum = null;
                             tempParam.MaximumHarmonicNum = null;
@@ -432,8 +432,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         {
                             // ITIC is not stored as such. It is served by its VUIH and VTIM
                             // columns together, and only when both are mapped.
-                            MeasurementParameterBase vParameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(param.ToString().Replace(param.GroupCode, Group.VUIH.ToString()), FENROBEXType.PQMON2, null, true) as MeasurementParameterBase;
-                            MeasurementParameterBase tParameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(param.ToString().Replace(param.GroupCode, Group.VTIM.ToString()), FENROBEXType.PQMON2, null, true) as MeasurementParameterBase;
+                            MeasurementParameterBase vParameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(param.ToString().Replace(param.GroupCode, Group.VUIH.ToString()), FENROBEXType.REAL4, null, true) as MeasurementParameterBase;
+                            MeasurementParameterBase tParameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(param.ToString().Replace(param.GroupCode, Group.VTIM.ToString()), FENROBEXType.REAL4, null, true) as MeasurementParameterBase;
                             TableNameAndColumnNameAndIndex columnTableToGetwrVParameter;
                             TableNameAndColumnNameAndIndex columnTableToGetwrTParameter;
                             if (this._historicalCache.TryGetValue(vParameter, out columnTableToGetwrVParameter) && this._historicalCache.TryGetValue(tParameter, out columnTableToGetwrTParameter))
@@ -446,8 +446,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         {
                             // SEMI likewise needs both the VSEM and VTIM columns. If either one is
                             // missing, nothing is added.
-                            MeasurementParameterBase vParameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(param.ToString().Replace(param.GroupCode, Group.VSEM.ToString()), FENROBEXType.PQMON2, null, true) as MeasurementParameterBase;
-                            MeasurementParameterBase tParameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(param.ToString().Replace(param.GroupCode, Group.VTIM.ToString()), FENROBEXType.PQMON2, null, true) as MeasurementParameterBase;
+                            MeasurementParameterBase vParameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(param.ToString().Replace(param.GroupCode, Group.VSEM.ToString()), FENROBEXType.REAL4, null, true) as MeasurementParameterBase;
+                            MeasurementParameterBase tParameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(param.ToString().Replace(param.GroupCode, Group.VTIM.ToString()), FENROBEXType.REAL4, null, true) as MeasurementParameterBase;
                             TableNameAndColumnNameAndIndex columnTableToGetwrVParameter;
                             TableNameAndColumnNameAndIndex columnTableToGetwrTParameter;
                             if (this._historicalCache.TryGetValue(vParameter, out columnTableToGetwrVParameter) && this._historicalCache.TryGetValue(tParameter, out columnTableToGetwrTParameter))

@@ -794,7 +794,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             // getting name of each feeder
             foreach (var feeder in feedersToNetworksOfElectricalMapping.Keys)
             {
-                NetworkFeederConfiguration param = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.UBITE, feeder, false);
+                NetworkFeederConfiguration param = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.UINT1, feeder, false);
                 string feederName;
                 // A feeder with no stored name, or one with a non-string value, falls back to its
                 // numeric ID as text.

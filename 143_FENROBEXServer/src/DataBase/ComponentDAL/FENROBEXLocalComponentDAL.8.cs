@@ -64,7 +64,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             Dictionary<uint, string> feederIdToLastFeederName = new Dictionary<uint, string>();
             foreach (KeyValuePair<uint, uint> currFeeder2Net in feederToNetwork)
             {
-                NetworkFeederConfiguration netFeederConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.FENROBEX, currFeeder2Net.Key, false);
+                NetworkFeederConfiguration netFeederConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.STRING, currFeeder2Net.Key, false);
                 string lastFeederName;
                 if (!TryGetLastConfiguration(netFeederConfiguration, out lastFeederName))
                 {
@@ -80,7 +80,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 {            
                     // The last argument true marks this as a network lookup, with the same
                     // FEEDER_NAME configuration id as feeders.
-                    NetworkFeederConfiguration networkConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.FENROBEX, currFeeder2Net.Value, true);
+                    NetworkFeederConfiguration networkConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.STRING, currFeeder2Net.Value, true);
                     string lastNetworkName;
                     if (!TryGetLastConfiguration(networkConfiguration, out lastNetworkName))
                     {
@@ -97,7 +97,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             // lookup to appear in the XML.
             foreach (uint feederWithoutNetwork in feedersWithoutNetwork)
             {
-                NetworkFeederConfiguration netFeederConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.FENROBEX, feederWithoutNetwork, false);
+                NetworkFeederConfiguration netFeederConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.STRING, feederWithoutNetwork, false);
                 string lastFeederName;
                 if (!TryGetLastConfiguration(netFeederConfiguration, out lastFeederName))
                 {
@@ -156,7 +156,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             Dictionary<uint, string> feederIdToLastFeederName = new Dictionary<uint, string>();
             foreach (KeyValuePair<uint, uint> currFeeder2Net in feederToNetwork)
             {
-                NetworkFeederConfiguration netFeederConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.FENROBEX, currFeeder2Net.Key, false);
+                NetworkFeederConfiguration netFeederConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.STRING, currFeeder2Net.Key, false);
                 string lastFeederName;
                 if (!TryGetLastConfiguration(netFeederConfiguration, out lastFeederName))
                 {
@@ -168,7 +168,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                 if (!networkIdToLastNetworkName.ContainsKey(currFeeder2Net.Value))
                 {               
-                    NetworkFeederConfiguration networkConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.FENROBEX, currFeeder2Net.Value, true);
+                    NetworkFeederConfiguration networkConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.STRING, currFeeder2Net.Value, true);
                     string lastNetworkName;
                     if (!TryGetLastConfiguration(networkConfiguration, out lastNetworkName))
                     {
@@ -182,7 +182,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
             foreach (uint feederWithoutNetwork in feedersWithoutNetwork)
             {
-                NetworkFeederConfiguration netFeederConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.FENROBEX, feederWithoutNetwork, false);
+                NetworkFeederConfiguration netFeederConfiguration = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.STRING, feederWithoutNetwork, false);
                 string lastFeederName;
                 if (!TryGetLastConfiguration(netFeederConfiguration, out lastFeederName))
                 {

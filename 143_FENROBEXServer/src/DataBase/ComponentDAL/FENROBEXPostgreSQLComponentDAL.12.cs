@@ -725,7 +725,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     {
                         string paramStr = oleDbDataReader.GetString(0);
                         retVal.Add(MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(paramStr,
-                            FENROBEX.Data.Configurations.Enums.FENROBEXType.Analytic, (FENROBEX.Data.Common.Units.UnitBase)null, true));
+                            FENROBEX.Data.Configurations.Enums.FENROBEXType.REAL4, (FENROBEX.Data.Common.Units.UnitBase)null, true));
                     }
                 }
             }

@@ -183,7 +183,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     {
                         // Each parameter is built from its name alone with a block size of 100; no
                         // quantity or interval columns are read.
-                        MeasurementParameterBase b1 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit((string)dataReader.GetString(0), FENROBEXType.BlockSize_100, null);
+                        MeasurementParameterBase b1 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit((string)dataReader.GetString(0), FENROBEXType.REAL4, null);
                         
                         result.Add(b1);
                     }
@@ -489,7 +489,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         while (dataReader.Read())
                         {
                             //build the parameter
-                            MeasurementParameterBase b1 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit((string)dataReader.GetString(0), FENROBEXType.BlockSize_100, null);
+                            MeasurementParameterBase b1 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit((string)dataReader.GetString(0), FENROBEXType.REAL4, null);
                             // The real quantity is saved before the key is normalised, since the
                             // key's Quantity is overwritten with Q_ALL.
                             QuantityEnum quantity = b1.Quantity;

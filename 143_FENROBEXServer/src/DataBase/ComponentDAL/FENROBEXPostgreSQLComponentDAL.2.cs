@@ -108,7 +108,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         // parameters, and it is stored as an empty string. Null values of other
                         // types are dropped.
                         if (confAndVal.ConfigurationValue != null || confAndVal.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.STRING.ToString()
-                            || confAndVal.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.LongString.ToString())
+                            || confAndVal.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.STRING.ToString())
                         {
                             cnt++;
                             string cntName = "confName" + cnt.ToString();
@@ -608,7 +608,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     // nulls are dropped.
                     if (confAndVal.ConfigurationValue != null ||
                         confAndVal.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.STRING.ToString()
-                        || confAndVal.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.LongString.ToString())
+                        || confAndVal.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.STRING.ToString())
                     {
                         cnt++;
                         string cntName = "confName" + cnt.ToString();

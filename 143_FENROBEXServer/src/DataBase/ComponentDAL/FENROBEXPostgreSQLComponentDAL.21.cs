@@ -286,8 +286,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 			bool isBackupRequired = false;
 			double backupLimitSize = 0;
 
-			StandardConfiguration backupConfig = new StandardConfiguration(StandardConfigurationEnum.IsBackupRequired, FENROBEXType.Database);
-			StandardConfiguration backupSizeConfig = new StandardConfiguration(StandardConfigurationEnum.BackupDirectorySizeLimited, FENROBEXType.Computer);
+			StandardConfiguration backupConfig = new StandardConfiguration(StandardConfigurationEnum.IsBackupRequired, FENROBEXType.BOOL);
+			StandardConfiguration backupSizeConfig = new StandardConfiguration(StandardConfigurationEnum.BackupDirectorySizeLimited, FENROBEXType.REAL8);
 
 			List<StandardConfiguration> queryConfigurationConatiner = new List<StandardConfiguration>
 			{
@@ -326,7 +326,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 			// -1 remains if BackupDirectorySizeLimited has no stored value.
 			double backupLimitSize = -1;
 
-			StandardConfiguration backupSizeConfig = new StandardConfiguration(StandardConfigurationEnum.BackupDirectorySizeLimited, FENROBEXType.Computer);
+			StandardConfiguration backupSizeConfig = new StandardConfiguration(StandardConfigurationEnum.BackupDirectorySizeLimited, FENROBEXType.REAL8);
 
 			List<StandardConfiguration> queryConfigurationConatiner = new List<StandardConfiguration>
 			{

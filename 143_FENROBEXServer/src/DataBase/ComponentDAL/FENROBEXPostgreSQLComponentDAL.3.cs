@@ -45,7 +45,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     confValueStr = confAndValue.ConfigurationValue.ToString();
                     sqlSB.Append("INSERT INTO Conf_Configurations (ConfName, ConfType, ConfValue, TimeStamp, IsValid) VALUES (\'" + EscapeSqlLiteral(confName) + "\', \'" + confType + "\', \'" + EscapeSqlLiteral(confValueStr) + "\', " + timeStamp.ToString() + ", " + true.ToString() + ");");
                 }
-                else if (confType == FENROBEXType.SimpleConfigurationString.ToString())
+                else if (confType == FENROBEXType.STRING.ToString())
                 {
                     sqlSB.Append("UPDATE Conf_Configurations SET IsValid = false WHERE ConfName = \'" + EscapeSqlLiteral(confName) + "\' AND ConfType = \'" + confType + "\' AND TimeStamp >= " + timeStamp.ToString() + ";");
                     sqlSB.Append("INSERT INTO Conf_Configurations (ConfName, ConfType, ConfValue, TimeStamp, IsValid) VALUES (\'" + EscapeSqlLiteral(confName) + "\', \'" + confType + "\', \'\', " + timeStamp.ToString() + ", " + true.ToString() + ");");
@@ -311,7 +311,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                             break;
                     }
                 }
-                else if (confType == FENROBEXType.SimpleConfigurationString.ToString())
+                else if (confType == FENROBEXType.STRING.ToString())
                 {
                     sqlCommand = "INSERT INTO Conf_Configurations (ConfName, ConfType, ConfValue, TimeStamp, IsValid) VALUES (\'" + EscapeSqlLiteral(confName) + "\', \'" + confType + "\', \'\', " + timeStamp.ToString() + ", " + true.ToString() + ");";
                 }

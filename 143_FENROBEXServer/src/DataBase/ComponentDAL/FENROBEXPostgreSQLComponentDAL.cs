@@ -92,7 +92,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 || !cachedValue.Equals(value))
             {
                 // a null value is written only for types that accept it
-                if (!((value == null) && (confName.ParameterType.ToString() != FENROBEXType.FENROBEXNull.ToString()) && (confName.ParameterType.ToString() != FENROBEXType.FENROBEXString.ToString())))
+                if (!((value == null) && (confName.ParameterType.ToString() != FENROBEXType.UNKNOWN.ToString()) && (confName.ParameterType.ToString() != FENROBEXType.STRING.ToString())))
                 {
                     string configName = confName.ToString();
                     string configType = confName.ParameterType.ToString();
@@ -567,8 +567,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 {
                     // writing a null value
                     if ((confAndValue.ConfigurationValue == null) &&
-                        (confAndValue.ConfigurationParameter.ParameterType.ToString() != FENROBEXType.FENROBEXNull.ToString()) &&
-                        (confAndValue.ConfigurationParameter.ParameterType.ToString() != FENROBEXType.FENROBEXString.ToString()))
+                        (confAndValue.ConfigurationParameter.ParameterType.ToString() != FENROBEXType.UNKNOWN.ToString()) &&
+                        (confAndValue.ConfigurationParameter.ParameterType.ToString() != FENROBEXType.STRING.ToString()))
                     {
                         confAndValuesForCheck.Remove(confAndValue.ConfigurationParameter);
                     }

@@ -676,7 +676,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     while (dr.Read())
                     {
                         var mParameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(
-                                        dr.GetString(0), FENROBEXType.STD, null,true);
+                                        dr.GetString(0), FENROBEXType.REAL4, null,true);
 
                         QuantityEnum prevQuantity = mParameter.Quantity;
                         // Sync interval and quantity are normalised before the parameter is used

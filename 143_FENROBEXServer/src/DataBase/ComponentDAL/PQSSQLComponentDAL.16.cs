@@ -620,8 +620,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             Double maxMDBFileSizeInMegaByte = 0;
 
             //Get the DBMS memory and local memory parameters limitations
-            StandardConfiguration enableMaxDBFileSizeConfig = new StandardConfiguration(StandardConfigurationEnum.RemoveDataMaxDBFileSizeEnable, FENROBEXType.FENROBEXServer);
-            StandardConfiguration maxDBFileSizeMegabyteConfig = new StandardConfiguration(StandardConfigurationEnum.RemoveDataMaxAllocatedDBFileSizeMegabyte, FENROBEXType.FENROBEXServerDB);
+            StandardConfiguration enableMaxDBFileSizeConfig = new StandardConfiguration(StandardConfigurationEnum.RemoveDataMaxDBFileSizeEnable, FENROBEXType.BOOL);
+            StandardConfiguration maxDBFileSizeMegabyteConfig = new StandardConfiguration(StandardConfigurationEnum.RemoveDataMaxAllocatedDBFileSizeMegabyte, FENROBEXType.REAL8);
 
             List<StandardConfiguration> setStandardConfigs = new List<StandardConfiguration>();
             setStandardConfigs.Add(enableMaxDBFileSizeConfig);
@@ -828,8 +828,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             bool enableMaxDBFileSize = false;
 
             //Get the DBMS memory and local memory parameters limitations
-            StandardConfiguration enableMaxDBFileSizeConfig = new StandardConfiguration(StandardConfigurationEnum.RemoveDataMaxDBFileSizeEnable, FENROBEXType.FENROBEXServer);
-            StandardConfiguration maxDBFileSizeMegabyteConfig = new StandardConfiguration(StandardConfigurationEnum.RemoveDataMaxAllocatedDBFileSizeMegabyte, FENROBEXType.FENROBEXServerDB);
+            StandardConfiguration enableMaxDBFileSizeConfig = new StandardConfiguration(StandardConfigurationEnum.RemoveDataMaxDBFileSizeEnable, FENROBEXType.BOOL);
+            StandardConfiguration maxDBFileSizeMegabyteConfig = new StandardConfiguration(StandardConfigurationEnum.RemoveDataMaxAllocatedDBFileSizeMegabyte, FENROBEXType.REAL8);
 
             List<StandardConfiguration> setStandardConfigs = new List<StandardConfiguration>();
             setStandardConfigs.Add(enableMaxDBFileSizeConfig);

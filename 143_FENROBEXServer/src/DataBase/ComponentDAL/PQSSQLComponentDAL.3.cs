@@ -400,7 +400,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                         string indexTableName = GetIndexTableName(indexOfTable);
 
-                        MeasurementParameterBase measurementParameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplitAndWithoutHarmonic(parameterName, FENROBEX.Data.Configurations.Enums.FENROBEXType.Historical, null);
+                        MeasurementParameterBase measurementParameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplitAndWithoutHarmonic(parameterName, FENROBEX.Data.Configurations.Enums.FENROBEXType.REAL4, null);
                         TableNameAndColumnNameAndIndex tableNameAndColumnNameAndTable = new TableNameAndColumnNameAndIndex(tableName, columnName, indexTableName, indexOfTable, null);
 
                         _historicalCache.Add(measurementParameter, tableNameAndColumnNameAndTable);

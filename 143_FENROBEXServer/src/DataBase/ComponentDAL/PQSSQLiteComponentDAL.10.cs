@@ -219,7 +219,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         while (_reader.Read())
                         {
                             MeasurementParameterBase _paramSet = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(
-                                _reader.GetString(0),FENROBEXType.BATTERY);
+                                _reader.GetString(0),FENROBEXType.REAL4);
 
                             // The stored quantity is kept aside. The key is then normalized to
                             // ten-minute sync and quantity MAX, so all quantities of one parameter

@@ -473,7 +473,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             bool limitSizeHasChanged = false;
 
             StandardConfiguration configLimitSizeDB = new StandardConfiguration(StandardConfigurationEnum.LimitSizeDB, FENROBEXType.BOOL);
-            StandardConfiguration configLimitSize = new StandardConfiguration(StandardConfigurationEnum.LimitSize, FENROBEXType.DOUBLE);
+            StandardConfiguration configLimitSize = new StandardConfiguration(StandardConfigurationEnum.LimitSize, FENROBEXType.REAL8);
             // The second value of each pair is the time the setting was stored. A time of 0 is
             // read as "never changed by a user".
             var lastConfigurations = GetLastConfigurationAndTime(new List<StandardConfiguration> { configLimitSizeDB, configLimitSize });
@@ -526,7 +526,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     {
                         bool success;
                         SetConfiguration(configLimitSizeDB, new  FENROBEXValue<Boolean>(true, FENROBEXType.BOOL), out success);
-                        SetConfiguration(configLimitSize, new  FENROBEXValue<Double>(10000d, FENROBEXType.DOUBLE), out success);
+                        SetConfiguration(configLimitSize, new  FENROBEXValue<Double>(10000d, FENROBEXType.REAL8), out success);
                         dbSizeLimitInMegaByte = 10000d;
                     }
                 }
@@ -542,7 +542,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             dbSizeLimitInMegaByte = -1;
             bool limitSizeHasChanged = false;
 
-            StandardConfiguration configLimitSize = new StandardConfiguration(StandardConfigurationEnum.LimitSize, FENROBEXType.DOUBLE);
+            StandardConfiguration configLimitSize = new StandardConfiguration(StandardConfigurationEnum.LimitSize, FENROBEXType.REAL8);
             var lastConfigurations = GetLastConfigurationAndTime(new List<StandardConfiguration> { configLimitSize });
             foreach (KeyValuePair<ConfigurationParameterAndValue, long> confAndTime in lastConfigurations)
             {
@@ -571,7 +571,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     if (LIMIT_DB_FROM_VERSION < databaseVersion)
                     {
                         bool success;
-                        SetConfiguration(configLimitSize, new  FENROBEXValue<Double>(10000d, FENROBEXType.DOUBLE), out success);
+                        SetConfiguration(configLimitSize, new  FENROBEXValue<Double>(10000d, FENROBEXType.REAL8), out success);
                         dbSizeLimitInMegaByte = 10000d;
                     }
                 }

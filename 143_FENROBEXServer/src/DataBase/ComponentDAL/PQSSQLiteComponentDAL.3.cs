@@ -458,7 +458,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         // holds its times.
                         string indexTableName = GetIndexTableName(index_ID);
                         TableNameAndColumnNameAndIndex tCI = new TableNameAndColumnNameAndIndex(tableName, columnName, indexTableName, index_ID);
-                        MeasurementParameterBase param = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplitAndWithoutHarmonic(paramName, FENROBEXType.Historical);
+                        MeasurementParameterBase param = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplitAndWithoutHarmonic(paramName, FENROBEXType.REAL4);
                         _historicalCache.Add(param, tCI);
 
                         // Counts how many mapped parameters each data table holds, starting at 1

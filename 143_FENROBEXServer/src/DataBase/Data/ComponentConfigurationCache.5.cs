@@ -71,7 +71,7 @@ namespace FENROBEX.Server.DataBase.Data
             var channelParam = parameter as ChannelMeasurementParameter;
             if (channelParam != null)
             {
-                var componentNominalItem = new ChannelConfiguration(StandardConfigurationEnum.VALUE_COMPONENT_CURRENT_NOMINAL_271, FENROBEXType.Channel, channelParam.ChannelNumber);
+                var componentNominalItem = new ChannelConfiguration(StandardConfigurationEnum.VALUE_COMPONENT_CURRENT_NOMINAL_271, FENROBEXType.UINT1, channelParam.ChannelNumber);
                 try
                 {
                     // The latest configuration value within the range wins. If the lookup, the
@@ -373,7 +373,7 @@ namespace FENROBEX.Server.DataBase.Data
             var channelParam = parameter as ChannelMeasurementParameter;
             if (channelParam != null)
             {
-                var componentNominalItem = new ChannelConfiguration(StandardConfigurationEnum.VALUE_COMPONENT_CURRENT_NOMINAL_271, FENROBEXType.Channel, channelParam.ChannelNumber);
+                var componentNominalItem = new ChannelConfiguration(StandardConfigurationEnum.VALUE_COMPONENT_CURRENT_NOMINAL_271, FENROBEXType.UINT1, channelParam.ChannelNumber);
                 try
                 {
                     // Behaves like the float overload: the latest value in the range is used, and
@@ -521,7 +521,7 @@ namespace FENROBEX.Server.DataBase.Data
 
                 try
                 {
-                    var componentNominalItem = new ChannelConfiguration(StandardConfigurationEnum.VALUE_COMPONENT_CURRENT_NOMINAL_271, FENROBEXType.Channel, channel);
+                    var componentNominalItem = new ChannelConfiguration(StandardConfigurationEnum.VALUE_COMPONENT_CURRENT_NOMINAL_271, FENROBEXType.UINT1, channel);
                     var nominalValue = GetConfiguration(componentNominalItem, firstChannelStartTime, lastChannelEndTime, true).GetMostUpdatedValue();
                     var v = (double)((nominalValue.Value as FENROBEXValue<double>).Value);
                     // Line-derived tags use the √3 factor found above. For example, a channel
@@ -557,7 +557,7 @@ namespace FENROBEX.Server.DataBase.Data
                 startTimeList = new List<long>();
                 endTimeList = new List<long>();
 
-                var componentNominalItem = new ChannelConfiguration(StandardConfigurationEnum.VALUE_COMPONENT_CURRENT_NOMINAL_271, FENROBEXType.Channel, channelParam.ChannelNumber);
+                var componentNominalItem = new ChannelConfiguration(StandardConfigurationEnum.VALUE_COMPONENT_CURRENT_NOMINAL_271, FENROBEXType.UINT1, channelParam.ChannelNumber);
                 try
                 {
                     ConfigurationValueAndTimes<BaseValue> nominalValue;
@@ -697,7 +697,7 @@ namespace FENROBEX.Server.DataBase.Data
                 for (int channelIndex = 0; channelIndex < len; channelIndex++)
                 {
                     endTimeItem = channels[channelIndex].EndTime;
-                    componentNominalItem = new ChannelConfiguration(StandardConfigurationEnum.VALUE_COMPONENT_CURRENT_NOMINAL_271, FENROBEXType.Channel, channels[channelIndex].ID);
+                    componentNominalItem = new ChannelConfiguration(StandardConfigurationEnum.VALUE_COMPONENT_CURRENT_NOMINAL_271, FENROBEXType.UINT1, channels[channelIndex].ID);
                     idConfigurationSortedByTime = GetConfiguration(componentNominalItem, firstStartTime, endTimeItem, true);
                     // A channel with no nominal configured in its interval adds nothing, so gaps
                     // can appear in the output lists. The next channel still starts at its own
@@ -748,7 +748,7 @@ namespace FENROBEX.Server.DataBase.Data
                     endTimeItem = endTime;
                 }
                 {
-                    componentNominalItem = new ChannelConfiguration(StandardConfigurationEnum.VALUE_COMPONENT_CURRENT_NOMINAL_271, FENROBEXType.Channel, LastChannel.ID);
+                    componentNominalItem = new ChannelConfiguration(StandardConfigurationEnum.VALUE_COMPONENT_CURRENT_NOMINAL_271, FENROBEXType.UINT1, LastChannel.ID);
                     idConfigurationSortedByTime = GetConfiguration(componentNominalItem, firstStartTime, endTimeItem, true);
                     // If the last channel has no nominal, the method still returns true, keeping
                     // any slices already gathered from earlier channels. The lists may therefore

@@ -839,7 +839,7 @@ namespace FENROBEX.Server.DataBase.Data
 
                 // The TriNominal RMS configuration is read from the device that owns the reference
                 // channel.
-                ChannelConfiguration channelConfg = new ChannelConfiguration(StandardConfigurationEnum.TriNominal, FENROBEXType.Rms, mainDevice);
+                ChannelConfiguration channelConfg = new ChannelConfiguration(StandardConfigurationEnum.TriNominal, FENROBEXType.REAL8, mainDevice);
 
 
                 // This narrows the window to the overlap of the channel window and the latest

@@ -46,7 +46,7 @@ namespace FENROBEX.Server.DataBase.Data
                 {
                     IDAndStartEndTimes iDAndStartEndTime = channels[i];
 
-                    ChannelConfiguration nominalConfiguration = new ChannelConfiguration(StandardConfigurationEnum.CHNominalThreshold, FENROBEXType.PQSTYPE_FLOAT, iDAndStartEndTime.ID);
+                    ChannelConfiguration nominalConfiguration = new ChannelConfiguration(StandardConfigurationEnum.CHNominalThreshold, FENROBEXType.REAL8, iDAndStartEndTime.ID);
 
                     IDConfigurationsSortedByTime<BaseValue> configList = GetConfiguration(nominalConfiguration, iDAndStartEndTime.StartTime, iDAndStartEndTime.EndTime, true);
 
@@ -177,7 +177,7 @@ namespace FENROBEX.Server.DataBase.Data
                     // period.
                     TryGetTopologiesAccordingToFeederIDByTime(feederID, iDAndStartEndTimes.StartTime, iDAndStartEndTimes.EndTime, out feedersTopologyList);
 
-                    ChannelConfiguration nominalConfiguration = new ChannelConfiguration(StandardConfigurationEnum.CHNominalThreshold, FENROBEXType.PQSTYPE_FLOAT, iDAndStartEndTimes.ID);
+                    ChannelConfiguration nominalConfiguration = new ChannelConfiguration(StandardConfigurationEnum.CHNominalThreshold, FENROBEXType.REAL8, iDAndStartEndTimes.ID);
                     for (int j = 0; j < feedersTopologyList.Count; j++)
                     {
                         TopologyAndStartEndTime topology = feedersTopologyList[j];
@@ -246,7 +246,7 @@ namespace FENROBEX.Server.DataBase.Data
                                 // Only the start time is copied into the result. Values from
                                 // different channels and topology periods are appended in loop
                                 // order, not sorted by time.
-                                nominalConfigsByTime.Add(new ConfigurationValueAndTimes<BaseValue>(new FENROBEXValue<double>(v, FENROBEXType.PQSTYPE_FLOAT), configsList[k].StartTime));
+                                nominalConfigsByTime.Add(new ConfigurationValueAndTimes<BaseValue>(new FENROBEXValue<double>(v, FENROBEXType.REAL8), configsList[k].StartTime));
                             }
                         }
 

@@ -188,7 +188,7 @@ namespace FENROBEX.Server.DataBase.Data
             if (voltageEndTimeToUse > endTime) voltageEndTimeToUse = endTime;
             try
             {
-                ChannelConfiguration configToGet = new ChannelConfiguration(StandardConfigurationEnum.RmsNominalConfiguration, FENROBEXType.RMS, id);
+                ChannelConfiguration configToGet = new ChannelConfiguration(StandardConfigurationEnum.RmsNominalConfiguration, FENROBEXType.REAL8, id);
                 double voltageValue = (GetConfiguration(configToGet, voltageStartTimeToUse, voltageEndTimeToUse, true).GetMostUpdatedValue().Value as FENROBEXValue<double>).Value;
                 voltageValue *= nominal;
                 value = (float)voltageValue;

@@ -301,7 +301,7 @@ namespace FENROBEX.Server.DataBase.Data
                         // A frequency channel is also recorded in the shared time-sorted list, so
                         // the frequency channel in force at any time can be found without scanning
                         // every channel type.
-                        _frequencyChannelByTime.AddAtRightPlaceInSortedList(new ConfigurationValueAndTimes<BaseValue>(new FENROBEXValue<uint>(channelID, FENROBEXType.FENROBEXTypePrimary_Uint_FrequencyChannel), startTime));
+                        _frequencyChannelByTime.AddAtRightPlaceInSortedList(new ConfigurationValueAndTimes<BaseValue>(new FENROBEXValue<uint>(channelID, FENROBEXType.UINT4), startTime));
                     }
 
                     return true;
@@ -345,7 +345,7 @@ namespace FENROBEX.Server.DataBase.Data
 
                     if ((value as FENROBEXValue<byte>).Value == (byte)ChannelTypeEnum.ElectricalFrequency)
                     {
-                        _frequencyChannelByTime.AddAtRightPlaceInSortedList(new ConfigurationValueAndTimes<BaseValue>(new FENROBEXValue<uint>(channelID, FENROBEXType.FENROBEXTypePrimary_Uint_FrequencyChannel), startTime));
+                        _frequencyChannelByTime.AddAtRightPlaceInSortedList(new ConfigurationValueAndTimes<BaseValue>(new FENROBEXValue<uint>(channelID, FENROBEXType.UINT4), startTime));
                     }
 
                     return true;
@@ -402,7 +402,7 @@ namespace FENROBEX.Server.DataBase.Data
                     {
                         // The frequency list is still sorted by insertion, even though the type
                         // list above is only appended.
-                        _frequencyChannelByTime.AddAtRightPlaceInSortedList(new ConfigurationValueAndTimes<BaseValue>(new FENROBEXValue<uint>(channelID, FENROBEXType.FENROBEXTypePrimary_Uint_FrequencyChannel), startTime));
+                        _frequencyChannelByTime.AddAtRightPlaceInSortedList(new ConfigurationValueAndTimes<BaseValue>(new FENROBEXValue<uint>(channelID, FENROBEXType.UINT4), startTime));
                     }
 
                     return true;

@@ -596,8 +596,8 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 // their ToString text. For any other type the method returns before any query is
                 // built, so neither the database nor the cache changes.
                 if (value == null &&
-                    confName.ParameterType.ToString() != FENROBEXType.NoType.ToString()
-                    && confName.ParameterType.ToString() != FENROBEXType.FileType.ToString())
+                    confName.ParameterType.ToString() != FENROBEXType.UNKNOWN.ToString()
+                    && confName.ParameterType.ToString() != FENROBEXType.VINT1.ToString())
                 {
                     return;
                 }

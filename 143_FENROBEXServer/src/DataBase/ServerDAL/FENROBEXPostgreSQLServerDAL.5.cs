@@ -77,7 +77,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                     //In the store procedure, if the value is empty, so there is no value for this configuration
                     if (confAndValue.ConfigurationValue == null &&
                         (confAndValue.ConfigurationParameter.ParameterType.ToString() != FENROBEXType.ENUM.ToString() &&
-                         confAndValue.ConfigurationParameter.ParameterType.ToString() != FENROBEXType.NoneEnum.ToString()))
+                         confAndValue.ConfigurationParameter.ParameterType.ToString() != FENROBEXType.UNKNOWN.ToString()))
                     {
                         // A null value is kept only for Enum and NoneEnum parameters. For any
                         // other type the entry is discarded rather than written as an empty value.

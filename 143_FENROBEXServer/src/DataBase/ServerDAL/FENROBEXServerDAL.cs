@@ -326,8 +326,8 @@ namespace FENROBEX.Server.DataBase.ServerDAL
             {
                 // null is stored only for tag and string configurations. For any other type a null
                 // value is ignored, and nothing is written or cached.
-                if ((value == null) && !((confName.ParameterType.ToString() == FENROBEXType.TagConfiguration.ToString()) ||
-                                        (confName.ParameterType.ToString() == FENROBEXType.StringConfiguration.ToString())))
+                if ((value == null) && !((confName.ParameterType.ToString() == FENROBEXType.UINT1.ToString()) ||
+                                        (confName.ParameterType.ToString() == FENROBEXType.STRING.ToString())))
                 {
                     return;
                 }
@@ -452,8 +452,8 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                     // A null value is stored only for tag and string configurations. For any other
                     // type a null entry is dropped silently.
                     if ((confAndvalue.ConfigurationValue == null) &&
-                            !((confAndvalue.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.TagConfiguration.ToString()) ||
-                            (confAndvalue.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.StringConfiguration.ToString())))
+                            !((confAndvalue.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.UINT1.ToString()) ||
+                            (confAndvalue.ConfigurationParameter.ParameterType.ToString() == FENROBEXType.STRING.ToString())))
                     {
                         containerForSelet.Remove(confAndvalue.ConfigurationParameter);
                         continue;
@@ -795,7 +795,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                     // CONFIGURATION_NOT_EXISTS. Tag configurations are the exception: they parse
                     // the empty string as a value. A not-existing result is not cached, so the
                     // next call queries again.
-                    if (!String.IsNullOrEmpty(strVal) || (confName.ParameterType == FENROBEXType.TagConfiguration))
+                    if (!String.IsNullOrEmpty(strVal) || (confName.ParameterType == FENROBEXType.UINT1))
                     {
                         baseValue = ConfigurationParametersUtils.GetConfigurationValue(confName.ParameterType, strVal);
                     }

@@ -710,7 +710,7 @@ namespace FENROBEX.Server.Managers.AddOn
             var list = new ListValuesContainer<string>();
             list.Add(addonToUninstall.ToString());
             var cp = new ConfigurationParameterAndValueContainer();
-            cp.Add(StandardConfigurationEnum.Addons_AddonsToBeDeleted, new FENROBEXValue<ListValuesContainer<string>>(list, FENROBEX.Data.Configurations.Enums.FENROBEXType.StringList));
+            cp.Add(StandardConfigurationEnum.Addons_AddonsToBeDeleted, new FENROBEXValue<ListValuesContainer<string>>(list, FENROBEX.Data.Configurations.Enums.FENROBEXType.VSTRING));
             var req = new OperationRequestRecord(null, OperationType.DeleteAddons, cp);
             var ret = new FENROBEXRequest { ID = Guid.NewGuid() };
             ret.AddRecord(req);

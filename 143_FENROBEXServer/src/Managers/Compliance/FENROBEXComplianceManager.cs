@@ -1365,7 +1365,7 @@ namespace FENROBEX.Server.Managers.Compliance
                                 break;
                             }
 
-                            if (realComp.CompStatus != ComponentStatus.Active)
+                            if (realComp.CompStatus != ComponentStatus.Started)
                             {
                                 continue;
                             }
@@ -2344,7 +2344,7 @@ namespace FENROBEX.Server.Managers.Compliance
             // with a bad configuration does not stop the timer pass.
             try
             {
-                StandardConfiguration complianceListConfig = new StandardConfiguration(StandardConfigurationEnum.CompliancesToCalculate, FENROBEXType.ListOfStrings);
+                StandardConfiguration complianceListConfig = new StandardConfiguration(StandardConfigurationEnum.CompliancesToCalculate, FENROBEXType.VSTRING);
                 long lastConfigTime;
                 var complianceNamesValue = comp.GetLastConfiguration(complianceListConfig, out lastConfigTime).ConfigurationValue as FENROBEXValue<ListValuesContainer<string>>;
                 if (complianceNamesValue == null)
@@ -2511,7 +2511,7 @@ namespace FENROBEX.Server.Managers.Compliance
                 }
                 else
                 {
-                    StandardConfiguration complianceListConfig = new StandardConfiguration(StandardConfigurationEnum.CompliancesToCalculate, FENROBEXType.ListOfStrings);
+                    StandardConfiguration complianceListConfig = new StandardConfiguration(StandardConfigurationEnum.CompliancesToCalculate, FENROBEXType.VSTRING);
                     long lastConfigTime;
                     var complianceNamesValue = comp.GetLastConfiguration(complianceListConfig, out lastConfigTime).ConfigurationValue as FENROBEXValue<ListValuesContainer<string>>;
                     if (complianceNamesValue == null)

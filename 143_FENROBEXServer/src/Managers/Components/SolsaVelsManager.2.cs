@@ -134,7 +134,7 @@ namespace FENROBEX.Server.Managers.Components
                                 if (conf.ConfigurationValue is FENROBEXValue<string> defaultValueOfPassW)
                                 {
                                     string encryptedSourcePassw = Encryption.EncryptWithTripleDES(defaultValueOfPassW.Value);
-                                    conf.UpdateValue(new FENROBEXValue<string>(encryptedSourcePassw, FENROBEXType.EncryptedString));
+                                    conf.UpdateValue(new FENROBEXValue<string>(encryptedSourcePassw, FENROBEXType.STRING));
                                 }
                             }
                         }
@@ -154,7 +154,7 @@ namespace FENROBEX.Server.Managers.Components
                                 if (compConValue.ConfigurationValue is FENROBEXValue<string> valueOfPassW)
                                 {
                                     string encryptedSourcePassw = Encryption.EncryptWithTripleDES(valueOfPassW.Value);
-                                    compConValue.UpdateValue(new FENROBEXValue<string>(encryptedSourcePassw, FENROBEXType.EncryptedString));
+                                    compConValue.UpdateValue(new FENROBEXValue<string>(encryptedSourcePassw, FENROBEXType.STRING));
                                 }
                             }
                         }
@@ -517,7 +517,7 @@ namespace FENROBEX.Server.Managers.Components
                         {
                             idPar = paramID.Replace("#", "1");
                         }
-                        var paramToAdd = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(idPar, FENROBEXType.NotSupported, (UnitBase)null, true);
+                        var paramToAdd = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(idPar, FENROBEXType.REAL4, (UnitBase)null, true);
                         AddParamToRequierdParams(paramToAdd, ref requiredParameters);
                     }
                 }

@@ -546,7 +546,7 @@ namespace FENROBEX.Server.Managers.Components
             }
             ConfigurationParameterAndValueContainer paramContainerOfVirtCompGuids = new ConfigurationParameterAndValueContainer();
             var toTwoCompGuidsValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>{
-                compID }, FENROBEXType.ListValues);
+                compID }, FENROBEXType.VSTRING);
             paramContainerOfVirtCompGuids.Add(StandardConfigurationEnum.ListGuidsOfVirtualComponents, toTwoCompGuidsValue);
 
             paramContainerOfVirtCompGuids.AddParamWithValue(StandardConfigurationEnum.STD_GUID, compID);

@@ -459,7 +459,7 @@ namespace FENROBEX.Server.Managers.Components
         {
             _serverDAL.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.Certificates,
                  new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(certificates),
-                 FENROBEXType.ListOfString)));
+                 FENROBEXType.VSTRING)));
         }
 
 
@@ -477,7 +477,7 @@ namespace FENROBEX.Server.Managers.Components
         {
             _serverDAL.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.Certificates,
                 new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(new List<string>()),
-                FENROBEXType.ListOfString)));
+                FENROBEXType.VSTRING)));
         }
         #region Components
 

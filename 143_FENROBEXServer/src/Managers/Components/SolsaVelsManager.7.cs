@@ -325,7 +325,7 @@ namespace FENROBEX.Server.Managers.Components
 					try
 					{
 						var backupDirectorySize = 0UL;
-						if (comp.CompStatus != ComponentStatus.Online)
+						if (comp.CompStatus != ComponentStatus.Started)
 						{
 							continue;
 						}
@@ -469,13 +469,13 @@ namespace FENROBEX.Server.Managers.Components
 				if (!wasBlackList)
 				{
 					comp.SetConfiguration(
-						new ConfigurationParameterAndValue(StandardConfigurationEnum.IS_BLACK_LIST, new FENROBEXValue<bool>(true, FENROBEXType.BooleanType)),
+						new ConfigurationParameterAndValue(StandardConfigurationEnum.IS_BLACK_LIST, new FENROBEXValue<bool>(true, FENROBEXType.BOOL)),
 						PQZDateTime.NowTelroLor);
 					comp.SetConfiguration(
-						new ConfigurationParameterAndValue(StandardConfigurationEnum.SAMPLE_RATE, new FENROBEXValue<double>(1, FENROBEXType.DoubleType)), PQZDateTime.NowTelroLor);
+						new ConfigurationParameterAndValue(StandardConfigurationEnum.SAMPLE_RATE, new FENROBEXValue<double>(1, FENROBEXType.REAL8)), PQZDateTime.NowTelroLor);
 					comp.SetConfiguration(
 						new ConfigurationParameterAndValue(StandardConfigurationEnum.ENABLE_SAMPLE_RATE_CONFIGURATION_BY_USER,
-															new FENROBEXValue<bool>(true, FENROBEXType.BooleanType)), PQZDateTime.NowTelroLor);
+															new FENROBEXValue<bool>(true, FENROBEXType.BOOL)), PQZDateTime.NowTelroLor);
 					var compNotInWhiteListEvent = new SystemEvent(comp.CompGuid, EventClass.SystemEventComponentNotInWhiteList, PQZDateTime.UtcNowTelroLor, 120);
 					var name = string.Empty;
 					if (!comp.TryGetLastConfiguration(StandardConfigurationEnum.DeviceName, out name))
@@ -500,11 +500,11 @@ namespace FENROBEX.Server.Managers.Components
 				if (isBlackList && wasBlackList)
 				{
 					comp.SetConfiguration(
-						new ConfigurationParameterAndValue(StandardConfigurationEnum.IS_BLACK_LIST, new FENROBEXValue<bool>(false, FENROBEXType.BooleanType)),
+						new ConfigurationParameterAndValue(StandardConfigurationEnum.IS_BLACK_LIST, new FENROBEXValue<bool>(false, FENROBEXType.BOOL)),
 						PQZDateTime.NowTelroLor);
 					comp.SetConfiguration(
 						new ConfigurationParameterAndValue(StandardConfigurationEnum.ENABLE_SAMPLE_RATE_CONFIGURATION_BY_USER,
-															new FENROBEXValue<bool>(false, FENROBEXType.BooleanType)), PQZDateTime.NowTelroLor);
+															new FENROBEXValue<bool>(false, FENROBEXType.BOOL)), PQZDateTime.NowTelroLor);
 				}
 			}
 		}

@@ -540,7 +540,7 @@ namespace FENROBEX.Server.Managers.Components
                 throw new ErrorException(PQZStatus.ERROR_MULTI_INTEGRATION, ex.Message);
             }
 
-            FENROBEXValue<ListValuesContainer<string>> t_parameterValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(devicesStringList), FENROBEXType.STRING_LIST);
+            FENROBEXValue<ListValuesContainer<string>> t_parameterValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(devicesStringList), FENROBEXType.VSTRING);
 
             return new ConfigurationParameterAndValue(StandardConfigurationEnum.NETWORK_DEVICE_LIST, t_parameterValue);
         }

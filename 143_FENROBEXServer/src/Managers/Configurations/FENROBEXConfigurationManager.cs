@@ -7,7 +7,6 @@ using FENROBEX.PowerQuality.Rules;
 using FENROBEX.Server.Common.GlobalConfigurations;
 using FENROBEX.Server.DataBase.ServerDAL;
 using FENROBEX.Server.Managers.AddOn;
-using FENROBEX.Server.Managers.Communication.PushCommunication.PushCommunicationManager;
 using FENROBEX.Server.Managers.Components;
 using FENROBEX.Server.Managers.Events;
 using FENROBEX.Server.Managers.License;
@@ -588,7 +587,7 @@ namespace FENROBEX.Server.Managers.Configurations
                         {
                             WriteMessageLog(string.Format("FENROBEX Configuration Manager - Build configuration of unit : {0}", fileName), EventLogEntryType.Information);
 
-                            List<ConfigurationOfUnit> configurationOfUnits = FENROBEXPushCommunicationManager.Instance.UpdateParserProtocolMapping(PQZxmlReader.BuildUnitConfiguration(fs, out unitType));
+                            List<ConfigurationOfUnit> configurationOfUnits = PQZxmlReader.BuildUnitConfiguration(fs, out unitType);
                             ///// Getting Configuration with VisibilityCondition
 
                             List<ConfigurationOfUnit> conditionedConfigOfUnits =
@@ -765,14 +764,14 @@ namespace FENROBEX.Server.Managers.Configurations
 
                             this.SetConfiguration(
                                 new ConfigurationParameterAndValue(StandardConfigurationEnum.DATA_BASE_PASSWORD,
-                                    new FENROBEXValue<string>(sEncrypt, FENROBEXType.STRING_VALUE)), PQZDateTime.UtcNowTelroLor);
+                                    new FENROBEXValue<string>(sEncrypt, FENROBEXType.STRING)), PQZDateTime.UtcNowTelroLor);
                             return true;
                         }
 
                     case StandardConfigurationEnum.SSH_FINGERPRINT:
                         {
                             string sshFingerprint = (paramAndValue.ConfigurationValue as FENROBEXValue<string>).Value;
-                            this.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.SSH_FINGERPRINT, new FENROBEXValue<string>(sshFingerprint, FENROBEXType.STRING_VALUE)), PQZDateTime.UtcNowTelroLor);
+                            this.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.SSH_FINGERPRINT, new FENROBEXValue<string>(sshFingerprint, FENROBEXType.STRING)), PQZDateTime.UtcNowTelroLor);
 
                             if(string.IsNullOrEmpty(sshFingerprint))
                             {
@@ -1534,7 +1533,7 @@ namespace FENROBEX.Server.Managers.Configurations
             // add only PQZ type, because we currently do not parse PQZIP
             convertersCodesAsFENROBEXValue.Add(new FENROBEXValue<string>(PQZ_CONVERTER));
 
-            var converterTypeConfiguration = new CustomConfiguration(CustomConfigurationEnum.CONVERTER_TYPE, FENROBEXType.STRING_VALUE);
+            var converterTypeConfiguration = new CustomConfiguration(CustomConfigurationEnum.CONVERTER_TYPE, FENROBEXType.STRING);
             var converterTypeConfigurationWithNewPossibleValues = GetConfigurationWithDetails(converterTypeConfiguration);
             converterTypeConfigurationWithNewPossibleValues.Details.Values = convertersCodesAsFENROBEXValue;
             ReplaceCustomConfiguration(converterTypeConfigurationWithNewPossibleValues);
@@ -1552,7 +1551,7 @@ namespace FENROBEX.Server.Managers.Configurations
                 gatewaysTypesAsFENROBEXValue.Add(gatewayValue);
             }
 
-            var gatewayTypeconfiguration = new CustomConfiguration(CustomConfigurationEnum.GatewayType, FENROBEXType.STRING_VALUE);
+            var gatewayTypeconfiguration = new CustomConfiguration(CustomConfigurationEnum.GatewayType, FENROBEXType.STRING);
             var gatewayTypeconfigurationWithNewPossibleValues = GetConfigurationWithDetails(gatewayTypeconfiguration);
             gatewayTypeconfigurationWithNewPossibleValues.Details.Values = gatewaysTypesAsFENROBEXValue;
             ReplaceCustomConfiguration(gatewayTypeconfigurationWithNewPossibleValues);
@@ -1683,7 +1682,7 @@ namespace FENROBEX.Server.Managers.Configurations
             if (converterName.Contains(UNIT_TYPE_SEPARATOR.ToString()))
                 return converterName;
 
-            CustomConfiguration customConfiguration = new CustomConfiguration(CustomConfigurationEnum.CONVERTER_TYPE , FENROBEXType.STRING_VALUE);
+            CustomConfiguration customConfiguration = new CustomConfiguration(CustomConfigurationEnum.CONVERTER_TYPE , FENROBEXType.STRING);
 
             ConfigurationParameterBase customConfigurationFromList = null;
 

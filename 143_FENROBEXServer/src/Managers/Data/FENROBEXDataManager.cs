@@ -785,7 +785,7 @@ namespace FENROBEX.Server.Managers.Data
                                     for (uint channelIndex = 1; channelIndex <= DEVICE_MAX_VIRTUAL_CHANNEL; channelIndex++)
                                     {
                                         //1. Add Enabled Configuration
-                                        ChannelConfiguration isActiveParam = new ChannelConfiguration(StandardConfigurationEnum.ChannelA2DFactor, FENROBEXType.SignedInt, channelIndex);
+                                        ChannelConfiguration isActiveParam = new ChannelConfiguration(StandardConfigurationEnum.ChannelA2DFactor, FENROBEXType.UINT1, channelIndex);
                                         ChannelConfiguration isEnabledParam = new ChannelConfiguration(StandardConfigurationEnum.IsEnabled, FENROBEXType.BOOL, channelIndex);//IsEnabled Parameter 
 
                                         byte a2dFactor;
@@ -821,7 +821,7 @@ namespace FENROBEX.Server.Managers.Data
                                         for (uint channelIndex = DIGITAL_VIRTUAL_MINIMUM_CHANNEL; channelIndex <= DIGITAL_VIRTUAL_MAXIMUM_CHANNEL; channelIndex++)
                                         {
                                             ChannelConfiguration isActiveParam = new ChannelConfiguration(StandardConfigurationEnum.IsChannelAffectedByDigitalMask, FENROBEXType.BOOL, channelIndex);
-                                            ChannelConfiguration digitalStateParam = new ChannelConfiguration(StandardConfigurationEnum.BinaryUsedBit, FENROBEXType.SignedInt, channelIndex);
+                                            ChannelConfiguration digitalStateParam = new ChannelConfiguration(StandardConfigurationEnum.BinaryUsedBit, FENROBEXType.UINT1, channelIndex);
 
                                             ChannelConfiguration isEnabledParam = new ChannelConfiguration(StandardConfigurationEnum.IsEnabled, FENROBEXType.BOOL, channelIndex);//IsEnabled Parameter 
                                             
@@ -846,7 +846,7 @@ namespace FENROBEX.Server.Managers.Data
                                     {
                                         for (uint channelIndex = DIGITAL_VIRTUAL_MINIMUM_CHANNEL; channelIndex <= DIGITAL_VIRTUAL_MAXIMUM_CHANNEL; channelIndex++)
                                         {
-                                            ChannelConfiguration digitalStateParam = new ChannelConfiguration(StandardConfigurationEnum.BinaryUsedBit, FENROBEXType.SignedInt, channelIndex);
+                                            ChannelConfiguration digitalStateParam = new ChannelConfiguration(StandardConfigurationEnum.BinaryUsedBit, FENROBEXType.UINT1, channelIndex);
                                             ChannelConfiguration isEnabledParam = new ChannelConfiguration(StandardConfigurationEnum.IsEnabled, FENROBEXType.BOOL, channelIndex);//IsEnabled Parameter 
 
                                             configContainer.AddParamWithValue(isEnabledParam, false);
@@ -892,7 +892,7 @@ namespace FENROBEX.Server.Managers.Data
                                         // IsDivider2Mode is removed before the configuration is
                                         // applied. The device-reported value therefore never
                                         // overrides it.
-                                        container.Remove(new StandardConfiguration(StandardConfigurationEnum.IsDivider2Mode, FENROBEXType.Byte));
+                                        container.Remove(new StandardConfiguration(StandardConfigurationEnum.IsDivider2Mode, FENROBEXType.UINT1));
                                         localComponent.SetConfigurationWithoutIsValidChange(container, timeKeyValue.Key, out anyConfChanged);
                                         // The earliest time at which a configuration actually
                                         // changed is tracked. Fetch parameters are rebuilt from

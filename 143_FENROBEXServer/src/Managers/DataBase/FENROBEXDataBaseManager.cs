@@ -1459,7 +1459,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                                     }
 
                                     ConfigurationParameterAndValueContainer cpvc3 = new ConfigurationParameterAndValueContainer();
-                                    FENROBEXValue<ListValuesContainer<string>> fenrobexValue = new FENROBEXValue<ListValuesContainer<string>>(ConfigDic2, FENROBEXType.ListValuesContainer_String);
+                                    FENROBEXValue<ListValuesContainer<string>> fenrobexValue = new FENROBEXValue<ListValuesContainer<string>>(ConfigDic2, FENROBEXType.VSTRING);
                                     cpvc3.Add(StandardConfigurationEnum.CompDeleteDataLimit, fenrobexValue);
 
                                     SystemEvent deleteDataFromCompDueToBinaryDBSizeLimit = new SystemEvent(comp.CompGuid, EventClass.ComponentDeletedDataAccordingToDBSizeLimit, PQZDateTime.UtcNowTelroLor,
@@ -2249,7 +2249,7 @@ namespace FENROBEX.Server.Managers.DataBase {
                     WriteMessageLog(ex.Message, EventLogEntryType.Error);
                 }
 
-                cpvDS = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(services), FENROBEXType.ListValuesContainer_String);
+                cpvDS = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(services), FENROBEXType.VSTRING);
 
                 return new ConfigurationParameterAndValue(StandardConfigurationEnum.DatabaseInstanceName, cpvDS, null);
         }

@@ -146,7 +146,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                             bottomDataList.Add(sintVal.Value);
                             bottomDataList.Add(cosVal.Value);
                             bottomDataList.Add(tanVal.Value);
-                            currAngleValuesList.Add(new BaseDataValue<ListValuesContainer<double>>(bottomDataList, FENROBEXType.FENROBEXList_Double, sintVal.Status));
+                            currAngleValuesList.Add(new BaseDataValue<ListValuesContainer<double>>(bottomDataList, FENROBEXType.VREAL8, sintVal.Status));
                         }
 
                     }
@@ -166,7 +166,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                             var cosVal = (currParamsCosTimeAndValues[i][j].Data[k] as BaseDataValue<double>);
                             bottomDataList.Add(sintVal.Value);
                             bottomDataList.Add(cosVal.Value);
-                            currAngleValuesList.Add(new BaseDataValue<ListValuesContainer<double>>(bottomDataList, FENROBEXType.FENROBEXList_Double, sintVal.Status));
+                            currAngleValuesList.Add(new BaseDataValue<ListValuesContainer<double>>(bottomDataList, FENROBEXType.VREAL8, sintVal.Status));
                         }
 
                     }
@@ -376,7 +376,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     var curranghlow = finalAngleValuesNotSync[i] as BaseDataValue<double>;
                     tempval.Add((float)curranghlow.Value);
                     var angStatus = curranghlow.Status;
-                    currAmpValues.Add(new BaseDataValue<ListValuesContainer<float>>(tempval, FENROBEXType.FENROBEXList_Float, angStatus));
+                    currAmpValues.Add(new BaseDataValue<ListValuesContainer<float>>(tempval, FENROBEXType.VREAL4, angStatus));
                 }
             }
             else
@@ -451,7 +451,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     var curranghighres = finalSyncAngValues[i] as BaseDataValue<float>;
                     tempval.Add(curranghighres.Value);
                     var angStatus = curranghighres.Status;
-                    currAmpValues.Add(new BaseDataValue<ListValuesContainer<float>>(tempval, FENROBEXType.FENROBEXList_Float, angStatus));
+                    currAmpValues.Add(new BaseDataValue<ListValuesContainer<float>>(tempval, FENROBEXType.VREAL4, angStatus));
                 }
 
             }

@@ -99,7 +99,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         (float)finVal.Value[0],
                         (float)finVal.Value[1]
                     };
-                    retVal.Add(new FENROBEX.Data.Common.Values.BaseDataValue<FENROBEX.Data.Common.Values.ListValuesContainer<float>>(new FENROBEX.Data.Common.Values.ListValuesContainer<float>(floats), FENROBEX.Data.Configurations.Enums.FENROBEXType.FLOAT_LIST, finVal.Status));
+                    retVal.Add(new FENROBEX.Data.Common.Values.BaseDataValue<FENROBEX.Data.Common.Values.ListValuesContainer<float>>(new FENROBEX.Data.Common.Values.ListValuesContainer<float>(floats), FENROBEX.Data.Configurations.Enums.FENROBEXType.VREAL4, finVal.Status));
                 }
             }
             else

@@ -628,7 +628,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 								try
 								{
 									List<ConfigurationValueAndTimes<BaseValue>> channelTags = localComp.GetConfigurationByTime(new ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TAG,
-										FENROBEXType.BYTE, channelParameter.ChannelNumber), requestRecord.StartTime, requestRecord.EndTime);
+										FENROBEXType.UINT1, channelParameter.ChannelNumber), requestRecord.StartTime, requestRecord.EndTime);
 									if (channelTags != null && channelTags.Count > 0)
 										phase = TagPhaseUtils.ConvertTagToPhase((TagConfigEnum)(channelTags.Last().Value as FENROBEXValue<byte>).Value);
 								}
@@ -658,7 +658,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 									BaseDataValue<ListValuesContainer<float>> listValue = values[i] as BaseDataValue<ListValuesContainer<float>>;
 									newValue.Add(listValue.Value[0] * floatRatio);
 									newValue.Add(listValue.Value[1]);
-									newValues.Add(new BaseDataValue<ListValuesContainer<float>>(newValue, FENROBEXType.FLOAT_LIST, listValue.Status));
+									newValues.Add(new BaseDataValue<ListValuesContainer<float>>(newValue, FENROBEXType.VREAL4, listValue.Status));
 								}
 								parameterAndValues.MeasurementValues = newValues;
 							}

@@ -65,7 +65,7 @@ namespace FENROBEX.Server.Managers.DataComposer
             StandardConfiguration active_Power_Energy_Interval_INConfig =
                 new StandardConfiguration(
                     StandardConfigurationEnum.ActivePower_Energy_Interval_ForDemand_Calc_IN,
-                    FENROBEXType.Config);
+                    FENROBEXType.UINT1);
             EnergyIntervalEnum activePowerEnergyIntervalINConfig =
                 EnergyIntervalEnum.Interval_15Minute;
             byte temp1byte;
@@ -78,7 +78,7 @@ namespace FENROBEX.Server.Managers.DataComposer
             StandardConfiguration active_Power_Energy_Interval_OUTConfig =
                 new StandardConfiguration(
                     StandardConfigurationEnum.ActivePower_Energy_Interval_ForDemand_Calc_OUT,
-                    FENROBEXType.Config);
+                    FENROBEXType.UINT1);
             EnergyIntervalEnum activePowerEnergyIntervalOUTConfig =
                 EnergyIntervalEnum.Interval_15Minute;
             byte temp2byte;
@@ -204,7 +204,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                             if (energyParameterAndValues.Status == PQZStatus.BadData)
                             {
                                 UpdateDemandVal(
-                                    new BaseDataValue<double>(double.NaN, FENROBEXType.DemandVal,
+                                    new BaseDataValue<double>(double.NaN, FENROBEXType.REAL8,
                                         DataValueStatus.BadData), demandParameter,
                                     PQZStatus.Uninitialized, originalEnergyParameterByDemandParameter,
                                     valuesOfDemandCalcParametersByDemandParameter, demandCalcParametersStatusByDemandParameter,
@@ -223,7 +223,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                                 {
                                     UpdateDemandVal(
                                         new BaseDataValue<double>(
-                                            energyValueAsDouble.Value / intervlDurationAsHours, FENROBEXType.DemandVal,
+                                            energyValueAsDouble.Value / intervlDurationAsHours, FENROBEXType.REAL8,
                                             energyValueAsDouble.Status), demandParameter,
                                         energyParameterAndValues.Status, originalEnergyParameterByDemandParameter,
                                         valuesOfDemandCalcParametersByDemandParameter,
@@ -233,7 +233,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                                 else
                                 {
                                     UpdateDemandVal(
-                                        new BaseDataValue<double>(Double.NaN, FENROBEXType.DemandVal,
+                                        new BaseDataValue<double>(Double.NaN, FENROBEXType.REAL8,
                                             DataValueStatus.BadData), demandParameter,
                                         energyParameterAndValues.Status, originalEnergyParameterByDemandParameter,
                                         valuesOfDemandCalcParametersByDemandParameter,

@@ -59,14 +59,14 @@ namespace FENROBEX.Server.Managers.DataComposer
                     ChannelMeasurementParameter chParam = il as ChannelMeasurementParameter;
                     var chLastRecord = ILCompObject.GetChannelConfigurationByTime(chParam.ChannelNumber,
                                                                                   StandardConfigurationEnum.ASSOCIATED_FEEDER_NO,
-                                                                                  FENROBEXType.UINT32,
+                                                                                  FENROBEXType.UINT4,
                                                                                   startTimeOriginal,
                                                                                   endTimeOriginal).GetLastItem();
                     uint afeederNum = (chLastRecord.Value as FENROBEXValue<uint>).Value;
 
                     var phVal = ILCompObject.GetChannelConfigurationByTime(chParam.ChannelNumber,
                                                                     StandardConfigurationEnum.ASSOCIATED_FEEDER_PHASE,
-                                                                    FENROBEXType.UINT32,
+                                                                    FENROBEXType.UINT4,
                                                                     startTimeOriginal,
                                                                     endTimeOriginal).GetLastItem();
 
@@ -82,7 +82,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 ILCalcTypeEnum calcType = ILCalcTypeEnum.ConvertPowerDataToCurrent;
 
                 NetworkFeederConfiguration ilCalcTypeConfig = new NetworkFeederConfiguration(StandardConfigurationEnum.MG_IL_CALC_TYPE,
-                                                                                             FENROBEXType.BYTE,
+                                                                                             FENROBEXType.UINT1,
                                                                                              feederParam.FeederNumber, false);
 
                 if (ILCompObject.TryGetLastConfiguration(ilCalcTypeConfig, out byte ilCalcTypeSBte))
@@ -94,14 +94,14 @@ namespace FENROBEX.Server.Managers.DataComposer
                 if (calcType == ILCalcTypeEnum.FixedRatedCurrent)
                 {
                     NetworkFeederConfiguration fixedILConfig = new NetworkFeederConfiguration(StandardConfigurationEnum.MG_FIXED_CURRENT_VALUE,
-                                                                                              FENROBEXType.FLOAT,
+                                                                                              FENROBEXType.REAL4,
                                                                                               feederParam.FeederNumber, false);
 
                     if (ILCompObject.TryGetLastConfiguration(fixedILConfig, out float ilFixedFLT))
                         parmatersContainer.Add(il,
                                                new List<BaseValue>()
                                                {
-                                                      new BaseDataValue<float>(ilFixedFLT, FENROBEXType.FLOAT, DataValueStatus.Valid)
+                                                      new BaseDataValue<float>(ilFixedFLT, FENROBEXType.REAL4, DataValueStatus.Valid)
                                                },
                                                PQZStatus.Valid);
                     else
@@ -119,7 +119,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     {
                         var listComp = new List<BaseValue>()
                         {
-                                   new BaseDataValue<float>((float)compVal, FENROBEXType.FLOAT, DataValueStatus.Valid)
+                                   new BaseDataValue<float>((float)compVal, FENROBEXType.REAL4, DataValueStatus.Valid)
                         };
                         parmatersContainer.Add(il,
                                                listComp,
@@ -140,7 +140,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 PQZDateTime firstMonthToCheckInitDt = new PQZDateTime(firstMonthToCheckDt.TicksTelroLor);
 
                 StandardConfiguration ilEnergyIntervalConfig = new StandardConfiguration(StandardConfigurationEnum.MG_ENERGY_INTERVAL,
-                                                                                         FENROBEXType.BYTE);
+                                                                                         FENROBEXType.UINT1);
                 // The result of this lookup is not checked. With no configuration,
                 // energyIntervalSBte keeps its default of zero, and that zero is cast to
                 // EnergyIntervalEnum.
@@ -388,7 +388,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     {
                         var rmsValsLst = new List<BaseValue>()
                         {
-                            new BaseDataValue<float>((float)rmsVal, FENROBEXType.FLOAT, DataValueStatus.Valid)
+                            new BaseDataValue<float>((float)rmsVal, FENROBEXType.REAL4, DataValueStatus.Valid)
                         };
                         parmatersContainer.Add(il,
                                                rmsValsLst,
@@ -411,7 +411,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     double rmsVal = rmsValsList.Average();
                     var rmsValsLst = new List<BaseValue>()
                         {
-                            new BaseDataValue<float>((float)rmsVal, FENROBEXType.FLOAT, DataValueStatus.Valid)
+                            new BaseDataValue<float>((float)rmsVal, FENROBEXType.REAL4, DataValueStatus.Valid)
                         };
                     parmatersContainer.Add(il,
                                            rmsValsLst,

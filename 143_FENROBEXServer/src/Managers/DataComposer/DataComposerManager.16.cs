@@ -49,7 +49,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     var averageWindow = PQZDateTime.MaxValue;
                     localComp.TryGetSpecialConfiguration(
                         new StandardConfiguration(StandardConfigurationEnum.Demand_Average_Window,
-                            FENROBEXType.FENROBEXDateTime), null, out var averageExists, 0, 0);
+                            FENROBEXType.PQZTIME), null, out var averageExists, 0, 0);
                     if (averageExists.ConfigurationValue is FENROBEXValue<PQZDateTime> averageWindowValue)
                     {
                         averageWindow = averageWindowValue.Value;
@@ -114,7 +114,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 
                         if (nonFundamentalMeasurement.Status == PQZStatus.DataNotAvailable)
                         {
-                            timeData.Item3.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.FENROBEXFloat, DataValueStatus.InsufficientData));
+                            timeData.Item3.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.REAL4, DataValueStatus.InsufficientData));
                         }
                         else
                         {

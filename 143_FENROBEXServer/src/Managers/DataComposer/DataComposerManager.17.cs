@@ -55,7 +55,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     FENROBEX.Data.Configurations.ConfigurationParameterAndValue serverStartTimeOfMeasurementsValue;
                     // The configuration lookup's outcome is not checked; when the value is not a
                     // PQZDateTime, the start time remains MaxValue and no clipping happens.
-                    localComp.TryGetSpecialConfiguration(new StandardConfiguration(StandardConfigurationEnum.SERVER_START_TIME_OF_MEASUREMENTS, FENROBEXType.FENROBEXDateTimeMinusTime), null, out serverStartTimeOfMeasurementsValue, 0, 0);
+                    localComp.TryGetSpecialConfiguration(new StandardConfiguration(StandardConfigurationEnum.SERVER_START_TIME_OF_MEASUREMENTS, FENROBEXType.PQZTIME), null, out serverStartTimeOfMeasurementsValue, 0, 0);
                     FENROBEXValue<PQZDateTime> FENROBEXDateTimeMinusTime = serverStartTimeOfMeasurementsValue.ConfigurationValue as FENROBEXValue<PQZDateTime>;
                     if (FENROBEXDateTimeMinusTime != null)
                         serverStartTimeOfMeasurements = FENROBEXDateTimeMinusTime.Value;
@@ -100,7 +100,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         if (ILTDDParam_ValueParameter.Status == PQZStatus.NO_DATA)
                         {
                             //all IL values are not available -> RMS results should be available 
-                            TDDTimesAndValues.Last().Item3.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.FENROBEXNonePhase, DataValueStatus.Not_Available));
+                            TDDTimesAndValues.Last().Item3.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.REAL4, DataValueStatus.Not_Available));
                         }
                         else
                         {
@@ -220,7 +220,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                             }
 
                         }
-                        var newValue = new BaseDataValue<float>(newCompliantValue, FENROBEXType.FENROBEXNonePhase, compliantStatus);
+                        var newValue = new BaseDataValue<float>(newCompliantValue, FENROBEXType.REAL4, compliantStatus);
                         newILTDDParam_Values.Add(newValue);
                     }//end of for
                     var newRecord = new MeasurementParameterAndValues(TDDRMSParamKeyValue.Key, newILTDDParam_Values, PQZStatus.OK);

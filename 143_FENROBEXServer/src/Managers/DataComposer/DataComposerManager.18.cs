@@ -183,7 +183,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         if (valuesList.Count == 0)
                             // for first value that not in frame take the previous status.
                             valuesList.Add(new BaseDataValue<double>(0,
-                                FENROBEXType.RMSValue, DataValueStatus.Valid));
+                                FENROBEXType.REAL8, DataValueStatus.Valid));
 
                         // An event after the data end only closes the placeholder segment at the
                         // data end. Later ones are dropped because the count is no longer 1.
@@ -193,7 +193,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                             {
                                 // for last synchr value that not in frame take the previous status.
                                 valuesList.Add(new BaseDataValue<double>(0,
-                                    FENROBEXType.RMSValue, DataValueStatus.Valid));
+                                    FENROBEXType.REAL8, DataValueStatus.Valid));
 
 
                                 tmpFinalEndList.Add(endTimeExists);
@@ -205,7 +205,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                             // Each in-range event ends the previous segment and starts a new one
                             // at its own time.
                             valuesList.Add(new BaseDataValue<double>(1,
-                                    FENROBEXType.RMSValue, DataValueStatus.Valid));
+                                    FENROBEXType.REAL8, DataValueStatus.Valid));
 
                             tmpFinalEndList.Add(item.StartTime.TicksTelroLor);
                             tmpFinalTimeList.Add(item.StartTime.TicksTelroLor);
@@ -216,7 +216,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         if (valuesList.Count == 0)
                             // for first value that not in frame take the previous status.
                             valuesList.Add(new BaseDataValue<double>(1,
-                                FENROBEXType.RMSValue, DataValueStatus.Valid));
+                                FENROBEXType.REAL8, DataValueStatus.Valid));
 
                         if (item.StartTime.TicksTelroLor > endTimeExists)
                         {
@@ -224,7 +224,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                             {
                                 // for last synchr value that not in frame take the previous status.
                                 valuesList.Add(new BaseDataValue<double>(1,
-                                    FENROBEXType.RMSValue, DataValueStatus.Valid));
+                                    FENROBEXType.REAL8, DataValueStatus.Valid));
 
 
                                 tmpFinalEndList.Add(endTimeExists);
@@ -234,7 +234,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         else
                         {
                             valuesList.Add(new BaseDataValue<double>(0,
-                                    FENROBEXType.RMSValue, DataValueStatus.Valid));
+                                    FENROBEXType.REAL8, DataValueStatus.Valid));
 
                             tmpFinalEndList.Add(item.StartTime.TicksTelroLor);
                             tmpFinalTimeList.Add(item.StartTime.TicksTelroLor);
@@ -245,7 +245,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         if (valuesList.Count == 0)
                             // for first value that not in frame take the previous status.
                             valuesList.Add(new BaseDataValue<double>(item.Value,
-                                FENROBEXType.RMSValue, DataValueStatus.Valid));
+                                FENROBEXType.REAL8, DataValueStatus.Valid));
 
                         if (item.StartTime.TicksTelroLor > endTimeExists)
                         {
@@ -253,7 +253,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                             {
                                 // for last synchr value that not in frame take the previous status.
                                 valuesList.Add(new BaseDataValue<double>(item.Value,
-                                    FENROBEXType.RMSValue, DataValueStatus.Valid));
+                                    FENROBEXType.REAL8, DataValueStatus.Valid));
 
 
                                 tmpFinalEndList.Add(endTimeExists);
@@ -263,7 +263,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         else
                         {
                             valuesList.Add(new BaseDataValue<double>(item.Value,
-                                    FENROBEXType.RMSValue, DataValueStatus.Valid));
+                                    FENROBEXType.REAL8, DataValueStatus.Valid));
 
                             tmpFinalEndList.Add(item.StartTime.TicksTelroLor);
                             tmpFinalTimeList.Add(item.StartTime.TicksTelroLor);

@@ -126,7 +126,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 
                             IDConfigurationsSortedByTime<BaseValue> channelType = cmp.GetChannelConfigurationByTime(
                                 chp.ChannelNumber, StandardConfigurationEnum.CT_PT_VT_Type,
-                                FENROBEX.Data.Configurations.Enums.FENROBEXType.Channel, startTime, endTime);
+                                FENROBEX.Data.Configurations.Enums.FENROBEXType.UINT1, startTime, endTime);
                             if (null != channelType)
                             {
                                 ChannelTypeEnum channelTypeEnum =

@@ -295,7 +295,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                                 // The channel's tag configuration over the original, unshifted
                                 // request range decides the phase. The last change in that range
                                 // is used, and any failure leaves the default.
-                                var channelConf = new FENROBEX.Data.Configurations.ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TAG, FENROBEXType.BYTE, chanParam.ChannelNumber);
+                                var channelConf = new FENROBEX.Data.Configurations.ChannelConfiguration(StandardConfigurationEnum.CHANNEL_TAG, FENROBEXType.UINT1, chanParam.ChannelNumber);
                                 var whereConfigChanged = localComp.GetConfigurationByTime(channelConf, requestRecord.StartTime.TicksTelroLor, requestRecord.EndTime.TicksTelroLor);
                                 if (whereConfigChanged != null && whereConfigChanged.Count > 0)
                                 {

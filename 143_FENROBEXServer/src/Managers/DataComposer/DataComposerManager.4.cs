@@ -77,7 +77,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                                     if (voltLValue.Status == DataValueStatus.Invalid)
                                         val = Single.NaN;
 
-                                    voltL.Add(new BaseDataValue<float>(val, FENROBEXType.Single, voltLValue.Status));
+                                    voltL.Add(new BaseDataValue<float>(val, FENROBEXType.REAL4, voltLValue.Status));
                                 }
 
                                 // The continue skips the sibling-harmonic search, so a parameter
@@ -157,7 +157,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                                                 if (paramValue.Status == DataValueStatus.Invalid)
                                                     val = Single.NaN;
 
-                                                paramHarmonicValues.Add(new BaseDataValue<float>(val, FENROBEXType.Single, paramValue.Status));
+                                                paramHarmonicValues.Add(new BaseDataValue<float>(val, FENROBEXType.REAL4, paramValue.Status));
                                             }
                                             parametersContainer.Add(newParam, paramHarmonicValues, status: PQZStatus.OK);
                                         }                                    
@@ -191,7 +191,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                                             if (paramValue.Status == DataValueStatus.Invalid)
                                                 val = Single.NaN;
 
-                                            paramHarmonicValues.Add(new BaseDataValue<float>(val, FENROBEXType.Single, paramValue.Status));
+                                            paramHarmonicValues.Add(new BaseDataValue<float>(val, FENROBEXType.REAL4, paramValue.Status));
                                         }
                                     }
                                     
@@ -224,7 +224,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 List<BaseValue> baseValuesNaN = new List<BaseValue>();
                 for (int k = 0; k < numOfValues; k++)
                 {
-                    baseValuesNaN.Add(new BaseDataValue<float>(Single.NaN, FENROBEXType.Single, DataValueStatus.Invalid));
+                    baseValuesNaN.Add(new BaseDataValue<float>(Single.NaN, FENROBEXType.REAL4, DataValueStatus.Invalid));
                 }
 
                 foreach (MeasurementParameterAndValues mVal in parametersContainer.GetAllMeasurementsParameterAndValues())

@@ -137,7 +137,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 firstPaddingStartTime.Add(currentTime);
                 currentTime += durationInTicks;
                 firstPaddingEndTime.Add(currentTime);
-                firstPaddingData.Add(new BaseDataValue<double>(0, FENROBEXType.AnalyticalDouble, DataValueStatus.NotValid));
+                firstPaddingData.Add(new BaseDataValue<double>(0, FENROBEXType.REAL8, DataValueStatus.NotValid));
             }
             List<Int64> endPaddingStartTime = new List<long>();
             List<Int64> endPaddingEndTime = new List<long>();
@@ -150,7 +150,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 endPaddingStartTime.Add(currentTime);
                 currentTime += durationInTicks;
                 endPaddingEndTime.Add(currentTime);
-                endPaddingData.Add(new BaseDataValue<double>(0, FENROBEXType.AnalyticalDouble, DataValueStatus.NotValid));
+                endPaddingData.Add(new BaseDataValue<double>(0, FENROBEXType.REAL8, DataValueStatus.NotValid));
             }
 
             startTimeWithPadding.AddRange(firstPaddingStartTime);
@@ -286,11 +286,11 @@ namespace FENROBEX.Server.Managers.DataComposer
                 BaseDataValue<double> newBaseParamValue;
                 if (newStatus == DataValueStatus.NotValid)
                 {
-                    newBaseParamValue = new BaseDataValue<double>(0.0, FENROBEXType.AnalyticalDouble, newStatus);
+                    newBaseParamValue = new BaseDataValue<double>(0.0, FENROBEXType.REAL8, newStatus);
                 }
                 else
                 {
-                    newBaseParamValue = new BaseDataValue<double>(newParamValue, FENROBEXType.AnalyticalDouble, newStatus);
+                    newBaseParamValue = new BaseDataValue<double>(newParamValue, FENROBEXType.REAL8, newStatus);
                 }
                 startTimeParamIndex++;
                 middleDataList.Add(newBaseParamValue);
@@ -301,7 +301,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 
             while (middleTimeParamIndex < middleStartTime.Count)
             {
-                BaseDataValue<double> newBaseParamValue = new BaseDataValue<double>(0.0, FENROBEXType.AnalyticalDouble, DataValueStatus.NotValid);
+                BaseDataValue<double> newBaseParamValue = new BaseDataValue<double>(0.0, FENROBEXType.REAL8, DataValueStatus.NotValid);
                 middleDataList.Add(newBaseParamValue);
                 middleTimeParamIndex++;
             }
@@ -387,7 +387,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 
                 }
 
-                valuesToInsert.Add(new BaseDataValue<float>(finalValue, FENROBEXType.Real, status));
+                valuesToInsert.Add(new BaseDataValue<float>(finalValue, FENROBEXType.REAL4, status));
             }
             MeasurementParameterAndValues hddData = new MeasurementParameterAndValues(HddParamInResponse, valuesToInsert);
             parmatersContainer.Add(hddData);

@@ -69,13 +69,13 @@ namespace FENROBEX.Server.Managers.DataComposer
                                     // 1/sqrt(1.5625) = 1/1.25 = 0.8. When x = 0 the result is 1,
                                     // and it tends towards 0 as |x| grows.
                                     var env = (float)(1.0 / Math.Sqrt(1 + IValue.Value * IValue.Value));
-                                    envelopValuesToAdd.Add(new BaseDataValue<float>(env, FENROBEXType.TableFloat, IValue.Status));
+                                    envelopValuesToAdd.Add(new BaseDataValue<float>(env, FENROBEXType.REAL4, IValue.Status));
                                 }
                                 else
                                 {
                                     // Invalid or NaN samples become NaN but keep their status, so
                                     // the output stays aligned index-for-index with the source.
-                                    envelopValuesToAdd.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.TableFloat, IValue.Status));
+                                    envelopValuesToAdd.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.REAL4, IValue.Status));
                                 }
                             }
 
@@ -169,11 +169,11 @@ namespace FENROBEX.Server.Managers.DataComposer
                                         // This uses the same 1/sqrt(1 + x²) envelope as the
                                         // network case, applied to the f0divf ratio.
                                         float env = (float) (1.0 / Math.Sqrt(1 + (f0divf * f0divf)));
-                                        envelopValuesToAdd.Add(new BaseDataValue<float>(env, FENROBEXType.TableFloat, orginalValue.Status));
+                                        envelopValuesToAdd.Add(new BaseDataValue<float>(env, FENROBEXType.REAL4, orginalValue.Status));
                                     }
                                     else
                                     {
-                                        envelopValuesToAdd.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.TableFloat, orginalValue.Status));
+                                        envelopValuesToAdd.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.REAL4, orginalValue.Status));
                                     }
                                 }
 
@@ -278,7 +278,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         percent = (sequenceValues[i].Value / maxAvg) * PERCENT_PARAM_MAX_VALUE;
                     }
 
-                    balanceBasedOnILValues.Add(new BaseDataValue<float>(percent, FENROBEXType.TableFloat, sequenceValues[i].Status));
+                    balanceBasedOnILValues.Add(new BaseDataValue<float>(percent, FENROBEXType.REAL4, sequenceValues[i].Status));
                 }
 
                 // When there are no sequence samples, no entry is added for this parameter.
@@ -398,7 +398,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 	                {
 	                    BaseDataValue<double> pureDigitalValue = valuesFromDB[piIter] as BaseDataValue<double>;
 	                    float floatValuePureDI = (float) pureDigitalValue.Value;
-	                    pureAngleList.Add(new BaseDataValue<float>(floatValuePureDI, FENROBEXType.TableFloat, pureDigitalValue.Status));
+	                    pureAngleList.Add(new BaseDataValue<float>(floatValuePureDI, FENROBEXType.REAL4, pureDigitalValue.Status));
 	                }
 
 	                StandardMeasurementParameter originalParamClone = syncIntervalParam.Clone() as StandardMeasurementParameter;
@@ -430,7 +430,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 	                    {
 	                        BaseDataValue<double> pureAngleValue = valuesFromDB[iter] as BaseDataValue<double>;
 	                        float floatValuePureDI = (float) pureAngleValue.Value;
-	                        angleValueList.Add(new BaseDataValue<float>(floatValuePureDI, FENROBEXType.TableFloat, pureAngleValue.Status));
+	                        angleValueList.Add(new BaseDataValue<float>(floatValuePureDI, FENROBEXType.REAL4, pureAngleValue.Status));
 	                    }
 	                }
 

@@ -169,7 +169,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                                 // status taken from the status array.
                                 if (activeValue.Status == DataValueStatus.NoConfigurationConnection)
                                 {
-                                    resultVals.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.PFPKVA, dataStatus));
+                                    resultVals.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.REAL4, dataStatus));
                                 }
                                 else
                                 {
@@ -199,7 +199,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                                         powerFactor = ((activeFloatValue / apparentFloatValue) - 1) * reactiveDirection;
                                     }
 
-                                    resultVals.Add(new BaseDataValue<float>(powerFactor, FENROBEXType.PFPKVA, dataStatus));
+                                    resultVals.Add(new BaseDataValue<float>(powerFactor, FENROBEXType.REAL4, dataStatus));
                                 }
                             }
                         }
@@ -230,7 +230,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 
                                 if (activeValue.Status == DataValueStatus.NoConfigurationConnection)
                                 {
-                                    resultVals.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.PFPKVA, dataStatus));
+                                    resultVals.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.REAL4, dataStatus));
                                 }
                                 else
                                 {
@@ -254,7 +254,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                                         powerFactor = ((activeFloatValue / apparentFloatValue) - 1) * reactiveDirection;
                                     }
 
-                                    resultVals.Add(new BaseDataValue<float>(powerFactor, FENROBEXType.PFPKVA, dataStatus));
+                                    resultVals.Add(new BaseDataValue<float>(powerFactor, FENROBEXType.REAL4, dataStatus));
                                 }
 
 
@@ -302,7 +302,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 
                                     if (activeValue.Status == DataValueStatus.NoConfigurationConnection)
                                     {
-                                        resultVals.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.PFPKVA, dataStatus));
+                                        resultVals.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.REAL4, dataStatus));
                                     }
                                     else
                                     {
@@ -328,7 +328,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                                             powerFactor = (float)((basepf / newValue - 1) * wantedDivider);
                                         }
 
-                                        resultVals.Add(new BaseDataValue<float>(powerFactor, FENROBEXType.PFPKVA, dataStatus));
+                                        resultVals.Add(new BaseDataValue<float>(powerFactor, FENROBEXType.REAL4, dataStatus));
                                     }
                                 }
                             }
@@ -382,7 +382,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 
                                     if (activeValue.Status == DataValueStatus.NoConfigurationConnection)
                                     {
-                                        resultVals.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.PFPKVA, dataStatus));
+                                        resultVals.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.REAL4, dataStatus));
                                     }
                                     else
                                     {
@@ -414,7 +414,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                                             powerFactor = (float)(basePf * newValue - 1) * reactiveDirection;
                                         }
 
-                                        resultVals.Add(new BaseDataValue<float>(powerFactor, FENROBEXType.PFPKVA, dataStatus));
+                                        resultVals.Add(new BaseDataValue<float>(powerFactor, FENROBEXType.REAL4, dataStatus));
                                     }
                                 }
 
@@ -476,7 +476,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 
                                 if (activeValue.Status == DataValueStatus.NoConfigurationConnection)
                                 {
-                                    resultVals.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.PFPKVA, dataStatus));
+                                    resultVals.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.REAL4, dataStatus));
                                 }
                                 else
                                 {
@@ -493,7 +493,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                                         powerFactor = ((activeFloatValue / apparentFloatValue) - 1) * reactiveDirection;
                                     }
 
-                                    resultVals.Add(new BaseDataValue<float>(powerFactor, FENROBEXType.PFPKVA, dataStatus));
+                                    resultVals.Add(new BaseDataValue<float>(powerFactor, FENROBEXType.REAL4, dataStatus));
                                 }
                             }
                         }
@@ -585,12 +585,12 @@ namespace FENROBEX.Server.Managers.DataComposer
                             {
                                 for (int i = 0; i < missingStatusArray.Count; i++)
                                 {
-                                    lstValueMissingParam.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.PFPKVA, missingStatusArray[i].Item1));
+                                    lstValueMissingParam.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.REAL4, missingStatusArray[i].Item1));
                                 }
                             }
                             else
                             {
-                                lstValueMissingParam.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.PFPKVA, DataValueStatus.NoConfigurationConnection));
+                                lstValueMissingParam.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.REAL4, DataValueStatus.NoConfigurationConnection));
                             }
                             parmatersContainer.Add(missingParam, lstValueMissingParam, PQZStatus.OK);
                         }

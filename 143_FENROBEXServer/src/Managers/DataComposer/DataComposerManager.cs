@@ -115,7 +115,7 @@ namespace FENROBEX.Server.Managers.DataComposer
         /// The method return Tuple<Data record, dic<Mearurement paramter, SyncInterval>>, in case that the client request for smart calaculation 
         /// the result will not necessari be only a single sync and it will be reurn in the dictionary for ex: only 10 and 15 min parameters wes returned to the udnerviwng client
         /// </summary> 
-        public async Task<Tuple<BaseDataRecord, Dictionary<MeasurementParameterBase, SyncInterval>>> GetDataAsync(GetBaseDataRecord requestRecord, bool doUseHistoricalScheduler, bool isTimeShiftRelevant, bool isStatisticRequest = false, bool isAllowDevideOfEnergy = false, Dictionary<PhaseMeasurementEnum, double> ILValueFromCompliance = null, SyncInterval syncIntervalToUse = null)
+        public async Task<Tuple<BaseDataRecord, Dictionary<MeasurementParameterBase, SyncInterval>>> GetDataAsync(GetBaseDataRecord requestRecord, bool doUseHistoricalScheduler = false, bool isTimeShiftRelevant = false, bool isStatisticRequest = false, bool isAllowDevideOfEnergy = false, Dictionary<PhaseMeasurementEnum, double> ILValueFromCompliance = null, SyncInterval syncIntervalToUse = null)
         {
             // Local progress holder with a fresh ID; it is not registered in the request map, so
             // nobody polls it and it only satisfies the worker signature.

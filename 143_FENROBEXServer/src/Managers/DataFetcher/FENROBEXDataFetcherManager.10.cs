@@ -498,7 +498,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
         /// </summary>
         private bool IsComponentNeedToFetchBinaryData(FENROBEXPhysicalComponent comp)
         {
-            if (comp.CompStatus != ComponentStatus.Handling)
+            if (comp.CompStatus != ComponentStatus.Started)
             {
                 return false;
             }

@@ -50,14 +50,14 @@ namespace FENROBEX.Server.Managers.DataFetcher
                 {
                     localComp.FileFetcherStatus = FileFetcherStatusEnum.FileFetcherStatus_Online;
                 }
-                localComp.FetchingDataStatus = FetchingDataStatusEnum.ConnectionStatus_Connected;
+                localComp.FetchingDataStatus = FetchingDataStatusEnum.Connected;
             }
             else
             {
                 // Disconnected
-                if (localComp.FetchingDataStatus != FetchingDataStatusEnum.ConnectionStatus_Disconnected)
+                if (localComp.FetchingDataStatus != FetchingDataStatusEnum.NotConnected)
                 {
-                    localComp.FetchingDataStatus = FetchingDataStatusEnum.ConnectionStatus_Disconnected;
+                    localComp.FetchingDataStatus = FetchingDataStatusEnum.NotConnected;
                 }
                 // When disconnected, only Online is moved back to Open. Other file-fetcher states
                 // are left as they are.

@@ -520,7 +520,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
             for (uint ch = currentNumOfConfToContinueWith; ch <= 368u; ch++)
             {
                 var confEnableEv =
-                    new ChannelConfiguration(StandardConfigurationEnum.EnableEvaluation, FENROBEXType.Basic,
+                    new ChannelConfiguration(StandardConfigurationEnum.EnableEvaluation, FENROBEXType.BOOL,
                         ch);
                 if (confs.Count < maxConfsInSingleReq)
                 {
@@ -539,7 +539,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                 foNetTopIndx++)
             {
                 var confEnableEv =
-                    new NetworkFeederConfiguration(StandardConfigurationEnum.EnableEvaluation, FENROBEXType.Basic,
+                    new NetworkFeederConfiguration(StandardConfigurationEnum.EnableEvaluation, FENROBEXType.BOOL,
                         foNetTopIndx, false);
                 if (confs.Count < maxConfsInSingleReq)
                 {
@@ -557,7 +557,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                 foNetIsolatedTopIndx++)
             {
                 var confEnableEv =
-                    new NetworkFeederConfiguration(StandardConfigurationEnum.EnableEvaluation, FENROBEXType.Basic,
+                    new NetworkFeederConfiguration(StandardConfigurationEnum.EnableEvaluation, FENROBEXType.BOOL,
                         foNetIsolatedTopIndx, true);
                 if (confs.Count < maxConfsInSingleReq)
                 {

@@ -304,17 +304,17 @@ namespace FENROBEX.Server.Managers.DataFetcher
             List<ConfigurationParameterBase> confBaseList = new List<ConfigurationParameterBase>();
             for (uint curCh = 1; curCh < 369; curCh++)
             {
-                ChannelConfiguration newChConf = new ChannelConfiguration(StandardConfigurationEnum.Enable, FENROBEXType.Channel, curCh);
+                ChannelConfiguration newChConf = new ChannelConfiguration(StandardConfigurationEnum.Enable, FENROBEXType.UINT1, curCh);
                 confBaseList.Add(newChConf);
             }
             for (uint curFeeder = 1; curFeeder < 17; curFeeder++)
             {
-                NetworkFeederConfiguration newFeederConf = new NetworkFeederConfiguration(StandardConfigurationEnum.Enable, FENROBEXType.Channel, curFeeder, false);
+                NetworkFeederConfiguration newFeederConf = new NetworkFeederConfiguration(StandardConfigurationEnum.Enable, FENROBEXType.UINT1, curFeeder, false);
                 confBaseList.Add(newFeederConf);
             }
             for (uint curnet = 1; curnet < 17; curnet++)
             {
-                NetworkFeederConfiguration newNetworkConf = new NetworkFeederConfiguration(StandardConfigurationEnum.Enable, FENROBEXType.Channel, curnet, true);
+                NetworkFeederConfiguration newNetworkConf = new NetworkFeederConfiguration(StandardConfigurationEnum.Enable, FENROBEXType.UINT1, curnet, true);
                 confBaseList.Add(newNetworkConf);
             }
 

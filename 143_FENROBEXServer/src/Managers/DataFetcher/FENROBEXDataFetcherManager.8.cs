@@ -322,7 +322,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                 {
                     foreach (FENROBEXPhysicalComponent localComp in SolsaVelsManager.Instance.GetPhysicalComponents())
                     {
-                        if (localComp.CompStatus == ComponentStatus.Running)
+                        if (localComp.CompStatus == ComponentStatus.Started)
                         {
                             // Errors from one component are swallowed so the pass continues with
                             // the rest.

@@ -410,7 +410,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                 {
                     foreach (FENROBEXPhysicalComponent comp in SolsaVelsManager.Instance.GetPhysicalComponents())
                     {
-                        if (comp.CompStatus == ComponentStatus.Active)
+                        if (comp.CompStatus == ComponentStatus.Started)
                         {
                             try
                             {

@@ -335,7 +335,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                             // Only connected components are polled. Others are skipped silently,
                             // and per-component exceptions are swallowed so one device cannot stop
                             // the rest.
-                            if (comp.CompStatus != ComponentStatus.Connected)
+                            if (comp.CompStatus != ComponentStatus.Started)
                                 continue;
 
                             if (IsComponentNeedToFetchConfiguration(comp))

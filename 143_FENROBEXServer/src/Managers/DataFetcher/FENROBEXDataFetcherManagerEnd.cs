@@ -249,7 +249,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
 
             ConfigurationParameterAndValueContainer eventParams = new ConfigurationParameterAndValueContainer();
             FENROBEXValue<ListValuesContainer<string>> confValue = 
-                new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>() { "ID: " + requestID + ", ", message }, FENROBEXType.Strings);
+                new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>() { "ID: " + requestID + ", ", message }, FENROBEXType.VSTRING);
             eventParams.Add(StandardConfigurationEnum.PARAMS_TO_HANDLE_IN_BASE_DATA, confValue);
 
             SystemEvent evt = new SystemEvent(localComp.CompGuid, eventClass, PQZDateTime.UtcNowTelroLor, eventParams, 

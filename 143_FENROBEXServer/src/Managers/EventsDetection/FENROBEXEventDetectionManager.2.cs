@@ -75,7 +75,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
             //Add the event config ID to the event configurations
             ConfigurationParameterBase eventConfidParamBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_EV_CONFIGURATION_ID);
             eventConfigurations[eventConfidParamBase] = new ConfigurationParameterAndValue(eventConfidParamBase,
-                    new FENROBEX.Data.Common.Values.FENROBEXValue<uint>(newEventConfId, FENROBEXType.UINT), FENROBEX.Data.Common.PQZStatus.OK, null);
+                    new FENROBEX.Data.Common.Values.FENROBEXValue<uint>(newEventConfId, FENROBEXType.UINT4), FENROBEX.Data.Common.PQZStatus.OK, null);
 
             string aggEventFileName = null;
             ExploreAggregationConfiguration aggEvent = null;
@@ -197,7 +197,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                         if (newEventsConf.Add(newEventConfId))
                         {
                             ConfigurationParameterAndValue configValue = new ConfigurationParameterAndValue(StandardConfigurationEnum.CLCT_ACTIVE_EV_CONFIG_IDS,
-                            new FENROBEX.Data.Common.Values.FENROBEXValue<ListValuesContainer<uint>>(new ListValuesContainer<uint>(newEventsConf), FENROBEXType.ARRAY_UINT), null);
+                            new FENROBEX.Data.Common.Values.FENROBEXValue<ListValuesContainer<uint>>(new ListValuesContainer<uint>(newEventsConf), FENROBEXType.VUINT4), null);
                             component.SetConfiguration(configValue, TelroLor.PQZDateTime.UtcNowTelroLor, "");
                         }
                     }
@@ -313,7 +313,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
             //Add the event config ID to the event configurations
             ConfigurationParameterBase eventConfidParamBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_EV_CONFIGURATION_ID);
             eventConfigurations[eventConfidParamBase] = new ConfigurationParameterAndValue(eventConfidParamBase,
-                    new FENROBEX.Data.Common.Values.FENROBEXValue<uint>(newEventConfId, FENROBEXType.UINT), FENROBEX.Data.Common.PQZStatus.OK, null);
+                    new FENROBEX.Data.Common.Values.FENROBEXValue<uint>(newEventConfId, FENROBEXType.UINT4), FENROBEX.Data.Common.PQZStatus.OK, null);
 
             //Create the event
             ExploreAggregationConfiguration eventConf;
@@ -444,7 +444,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                 ConfigurationParameterBase eventConfidParamBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_EV_CONFIGURATION_ID);
                 ConfigurationParameterAndValueContainer evConfValuesContainer = PQZxmlReader.ReadConfigurationAndValueContainer(eventConfiguration, null);
                 evConfValuesContainer[eventConfidParamBase] = new ConfigurationParameterAndValue(eventConfidParamBase,
-                        new FENROBEX.Data.Common.Values.FENROBEXValue<uint>(newEventConfId, FENROBEXType.UINT), FENROBEX.Data.Common.PQZStatus.OK, null);
+                        new FENROBEX.Data.Common.Values.FENROBEXValue<uint>(newEventConfId, FENROBEXType.UINT4), FENROBEX.Data.Common.PQZStatus.OK, null);
 
                 // The document is rewritten through the container, so the submitted ID is replaced
                 // by the chosen one.
@@ -722,7 +722,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                         {
                             //add to the component parameter list to update
                             ConfigurationParameterAndValue configValue = new ConfigurationParameterAndValue(StandardConfigurationEnum.CLCT_ACTIVE_EV_CONFIG_IDS,
-                            new FENROBEX.Data.Common.Values.FENROBEXValue<ListValuesContainer<uint>>(new ListValuesContainer<uint>(eventsConf), FENROBEXType.ARRAY_UINT), null);
+                            new FENROBEX.Data.Common.Values.FENROBEXValue<ListValuesContainer<uint>>(new ListValuesContainer<uint>(eventsConf), FENROBEXType.VUINT4), null);
                             component.SetConfiguration(configValue, TelroLor.PQZDateTime.UtcNowTelroLor, "");
 
                             //need to cancel events at AggEventManager

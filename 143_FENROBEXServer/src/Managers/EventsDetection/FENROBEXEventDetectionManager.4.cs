@@ -82,7 +82,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
             }
             else
             {
-                StandardConfiguration sc = new StandardConfiguration(StandardConfigurationEnum.SELECTED_EVENT_CONF_TO_CALCULATE, FENROBEXType.LIST_UINT32);
+                StandardConfiguration sc = new StandardConfiguration(StandardConfigurationEnum.SELECTED_EVENT_CONF_TO_CALCULATE, FENROBEXType.VUINT4);
                 long t;
                 ListValuesContainer<uint> idListOfSelectedEvents = (comp.GetLastConfiguration(sc, out t).ConfigurationValue as FENROBEXValue<ListValuesContainer<uint>>)?.Value;
 
@@ -340,12 +340,12 @@ namespace FENROBEX.Server.Managers.EventsDetection
                                 var endMeasurementStr = exploreEventConfiguration.EndEventDetection.DefinedMsrPrm;
                                 var preEventStartMeasurementStr = exploreEventConfiguration.StartEventPreDetection.DefinedMsrPrm;
 
-                                var startMeasurement = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(startMeasurementStr, FENROBEXType.MEASUREMENT_PARAMETER);
-                                var endMeasurement = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(endMeasurementStr, FENROBEXType.MEASUREMENT_PARAMETER);
+                                var startMeasurement = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(startMeasurementStr, FENROBEXType.REAL4);
+                                var endMeasurement = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(endMeasurementStr, FENROBEXType.REAL4);
                                 MeasurementParameterBase preEventStartMeasurement = null;
                                 if (!string.IsNullOrEmpty(preEventStartMeasurementStr))
                                 {
-                                    preEventStartMeasurement = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(preEventStartMeasurementStr, FENROBEXType.MEASUREMENT_PARAMETER);
+                                    preEventStartMeasurement = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(preEventStartMeasurementStr, FENROBEXType.REAL4);
                                 }
                                 MeasurePoint msrPrtMeasurePoint = null;
 
@@ -373,7 +373,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                                 if (exploreEventConfiguration.CancelEventList != null && exploreEventConfiguration.CancelEventList.Count > 0)
                                 {
                                     cancelEventDeftctionMsrPrmList = new List<MeasurementParameterBase>();
-                                    MeasurementParameterBase canceMpb = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(exploreEventConfiguration.CancelEventList[0].DefinedMsrPrm, FENROBEXType.MEASUREMENT_PARAMETER);
+                                    MeasurementParameterBase canceMpb = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(exploreEventConfiguration.CancelEventList[0].DefinedMsrPrm, FENROBEXType.REAL4);
                                     for (int cancelIndex = 0; cancelIndex < exploreEventConfiguration.CancelEventList.Count; cancelIndex++)
                                     {
                                         cancelEventDeftctionMsrPrmList.Add(canceMpb);
@@ -451,7 +451,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                                     var idsAndErr = ex.Message.Split('#');
 
                                     {
-                                        StandardConfiguration spConfgTemp = new StandardConfiguration(StandardConfigurationEnum.SELECTED_EVENT_CONF_TO_CALCULATE, FENROBEXType.LIST_UINT32);
+                                        StandardConfiguration spConfgTemp = new StandardConfiguration(StandardConfigurationEnum.SELECTED_EVENT_CONF_TO_CALCULATE, FENROBEXType.VUINT4);
                                         long lsUtDt = 0;
                                         var lsVl = comp.GetLastConfiguration(spConfgTemp, out lsUtDt);
                                         FENROBEXValue<ListValuesContainer<uint>> fenrobexVal = lsVl.ConfigurationValue as FENROBEXValue<ListValuesContainer<uint>>;
@@ -467,7 +467,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                                             eventsIDListSelected = lstEvtsToCalc.ToList();
                                             eventsIDListSelected.RemoveAll(p => p == searchedEventID);
                                             lstEvtsToCalc = new ListValuesContainer<uint>(eventsIDListSelected);
-                                            var spvTemp = new FENROBEXValue<ListValuesContainer<uint>>(lstEvtsToCalc, FENROBEXType.LIST_UINT32);
+                                            var spvTemp = new FENROBEXValue<ListValuesContainer<uint>>(lstEvtsToCalc, FENROBEXType.VUINT4);
                                             ConfigurationParameterAndValue cpcvTemp;
                                             cpcvTemp = new ConfigurationParameterAndValue(StandardConfigurationEnum.SELECTED_EVENT_CONF_TO_CALCULATE, spvTemp);
                                             comp.SetConfiguration(cpcvTemp, PQZDateTime.UtcNowTelroLor);
@@ -482,7 +482,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                                         erorsList.Add(idsAndErr[i1]);
                                     }
 
-                                    FENROBEXValue<ListValuesContainer<string>> value = new FENROBEXValue<ListValuesContainer<string>>(erorsList, FENROBEXType.LIST_STRING);
+                                    FENROBEXValue<ListValuesContainer<string>> value = new FENROBEXValue<ListValuesContainer<string>>(erorsList, FENROBEXType.VSTRING);
                                     notePrmValPair.Add(StandardConfigurationEnum.DESCRIPTION, value);
 
                                     SystemEvent evt1 = new FENROBEX.Data.Events.SystemEvent(comp.CompGuid, EventClass.HistoricalExceptionEventDuplicationFiled, PQZDateTime.UtcNowTelroLor, notePrmValPair);
@@ -495,7 +495,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                                     string note = ex.Message;
                                     ConfigurationParameterAndValueContainer notePrmValPair1 = new ConfigurationParameterAndValueContainer();
 
-                                    FENROBEXValue<ListValuesContainer<string>> value1 = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>() { note }, FENROBEXType.LIST_STRING);
+                                    FENROBEXValue<ListValuesContainer<string>> value1 = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>() { note }, FENROBEXType.VSTRING);
                                     notePrmValPair1.Add(StandardConfigurationEnum.DESCRIPTION, value1);
 
                                     SystemEvent evt2 = new FENROBEX.Data.Events.SystemEvent(comp.CompGuid, EventClass.DuplicationFailedObjectReferenceSetToNull, PQZDateTime.UtcNowTelroLor, notePrmValPair1);
@@ -516,7 +516,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                                     }
 
 
-                                    FENROBEXValue<ListValuesContainer<string>> value2 = new FENROBEXValue<ListValuesContainer<string>>(notesPvl, FENROBEXType.LIST_STRING);
+                                    FENROBEXValue<ListValuesContainer<string>> value2 = new FENROBEXValue<ListValuesContainer<string>>(notesPvl, FENROBEXType.VSTRING);
                                     notePrmValPair2.Add(StandardConfigurationEnum.DESCRIPTION, value2);
 
                                     SystemEvent evt3 = new FENROBEX.Data.Events.SystemEvent(comp.CompGuid, EventClass.HistoricalExceptionEventCreateFailed, PQZDateTime.UtcNowTelroLor, notePrmValPair2);
@@ -534,7 +534,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                                     ConfigurationParameterAndValueContainer notePrmValPair3 = new ConfigurationParameterAndValueContainer();
                                     ListValuesContainer<string> notesPvl3 = new ListValuesContainer<string>();
                                     notesPvl3.AddRange(notesObj.ToList());
-                                    FENROBEXValue<ListValuesContainer<string>> value3 = new FENROBEXValue<ListValuesContainer<string>>(notesPvl3, FENROBEXType.LIST_STRING);
+                                    FENROBEXValue<ListValuesContainer<string>> value3 = new FENROBEXValue<ListValuesContainer<string>>(notesPvl3, FENROBEXType.VSTRING);
                                     notePrmValPair3.Add(StandardConfigurationEnum.DESCRIPTION, value3);
                                     SystemEvent evt5 = new FENROBEX.Data.Events.SystemEvent(comp.CompGuid, EventClass.HistoricalExceptionFailedToHandleCancelEvent, PQZDateTime.UtcNowTelroLor, notePrmValPair3);
                                     FENROBEXEventManager.Instance.RaiseAndStoreEvent(evt5);

@@ -226,7 +226,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
 
                         var phase1InStartDetector =
                             MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(onePhase,
-                                                                        FENROBEXType.RMSVoltage, null, true);
+                                                                        FENROBEXType.REAL4, null, true);
 
                         startRequiredParameters.Add(phase1InStartDetector);
 
@@ -282,7 +282,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                     }
 
                     measurementList.Add(MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(onePhase,
-                                                                                                                FENROBEXType.RMSVoltage,
+                                                                                                                FENROBEXType.REAL4,
                                                                                                                 null,
                                                                                                                 true));
 
@@ -712,7 +712,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
         /// </summary>
         private static bool IsChannelNeutralOrDC(FENROBEXLocalComponent comp, PQZDateTime endTimeDate, uint channelID)
         {
-            IDConfigurationsSortedByTime<BaseValue> channelTagConfigs = comp.GetChannelConfigurationByTime(channelID, StandardConfigurationEnum.STD_TAG, FENROBEXType.RMSVoltage, endTimeDate.TicksTelroLor - 1, endTimeDate.TicksTelroLor);
+            IDConfigurationsSortedByTime<BaseValue> channelTagConfigs = comp.GetChannelConfigurationByTime(channelID, StandardConfigurationEnum.STD_TAG, FENROBEXType.REAL4, endTimeDate.TicksTelroLor - 1, endTimeDate.TicksTelroLor);
             if (channelTagConfigs != null)
             {
                 if (channelTagConfigs.ConfigurationsList.Count == 0)
@@ -741,7 +741,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
         private static bool IsFeederNeutralOrDC(FENROBEXLocalComponent comp, string startDetectMsrPrmWithFeederID)
         {
             var netMsrPrm = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(startDetectMsrPrmWithFeederID,
-                                                                       FENROBEXType.RMSVoltage, null, true) as
+                                                                       FENROBEXType.REAL4, null, true) as
                                                                                            NetworkFeederMeasurementParameter;
             // A parameter that is not a network feeder parameter is treated as neutral or DC, so
             // the caller skips that feeder.
@@ -870,7 +870,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                 for (int i = 0; i < exploreEventConfiguration.CancelEventList.Count; i++)
                 {
                     var currentCancelEventMsrPrm = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(exploreEventConfiguration.CancelEventList[i].DefinedMsrPrm.Replace(channelOrFeederDefintionGeneric, channelOrFeederDefintion),
-                                                                                                                        FENROBEXType.RMSVoltage, null, true);
+                                                                                                                        FENROBEXType.REAL4, null, true);
                     if (exploreEventConfiguration.CancelEventList[i].RefMsrPrm != null)
                     {
                         //update reference measurment if exist
@@ -881,14 +881,14 @@ namespace FENROBEX.Server.Managers.EventsDetection
             }
 
             MeasurementParameterBase currentStartSearchEventMsrPrm = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(currentStartEventDetectMsrPrm,
-                                                                                                                                         FENROBEXType.RMSVoltage, null, true);
+                                                                                                                                         FENROBEXType.REAL4, null, true);
             MeasurementParameterBase currentEndSearchEventMsrPrm = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(currentEndEventDetectMsrPrm,
-                                                                                                                                         FENROBEXType.RMSVoltage, null, true);
+                                                                                                                                         FENROBEXType.REAL4, null, true);
             MeasurementParameterBase currentEndPreSearchEventMsrPrm = null;
             if (startEventPreDetectMsrPrm != null)
             {
                 currentEndPreSearchEventMsrPrm = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(currentEndEventPreDetectMsrPrm,
-                                                                                                                          FENROBEXType.RMSVoltage, null, true);
+                                                                                                                          FENROBEXType.REAL4, null, true);
             }
             List<EventBase> eventList = new List<EventBase>();
             PQZStatus searchEventStatus = PQZStatus.OK;

@@ -157,7 +157,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                             FENROBEXType.STRING), directoryPath);
                                     rp1.AddParamWithValue(
                                         new StandardConfiguration(
-                                            StandardConfigurationEnum.RequestForBinaryFiles_LoadingOffset, FENROBEXType.UINT),
+                                            StandardConfigurationEnum.RequestForBinaryFiles_LoadingOffset, FENROBEXType.UINT4),
                                         loadingOffset);
                                     var ror = new OperationRequestRecord(null, OperationType.DeviceConfigurationSetting,
                                         rp1);
@@ -476,7 +476,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                             {
                                 break;
                             }
-                            if (localComponent.CompStatus != ComponentStatus.Online)
+                            if (localComponent.CompStatus != ComponentStatus.Started)
                                 continue;
                             List<StatusItem> downloadingRequired;
                             if (IsComponentNeedToDownload(localComponent, out downloadingRequired))
@@ -546,208 +546,6 @@ namespace FENROBEX.Server.Managers.FileFetcher
             }
         }
 
-        /// <summary>
-        /// Requests the files from the gateway in batches, then converts and stores each returned
-        /// file and applies its state updates.
-        /// </summary>
-        private async Task GetDataFromFilesByHTTP(List<FileRecord> filesToDownload, FENROBEXPhysicalComponent localComponent, ComponentUnitTypeEnum unitType)
-        {
-            await new TaskFactory(PQTaskScheduler.FileFetcherInstance).StartNew(async () =>
-            {
-                //order files
-                List<FileRecord> lstFilesTmp = filesToDownload.OrderByDescending(x => x.FullName).ToList();
-                var bestEffortsFileEventRecorder = new BestEffortsFileEventRecorder(localComponent.DatabaseContext);
-
-                while (lstFilesTmp.Count > 0)
-                {
-                    try
-                    {
-                        if (_serviceStatus == FENROBEXServiceStatusEnum.Stop)
-                        {
-                            break;
-                        }
-                        if (localComponent.CompStatus != ComponentStatus.Online)
-                            break;
-                        List<FileRecord> packet = new List<FileRecord>();
-
-                        var getStructure = new ConfigurationParameterAndValueContainer();
-                        // The storage folder comes from the first file of the whole list and is
-                        // reused for every batch, so all files must share one folder: "/rec/a.dat"
-                        // gives "/rec". A name with no '/' makes Remove(-1) throw, and the outer
-                        // catch logs that and ends the loop.
-                        getStructure.AddParamWithValue(StandardConfigurationEnum.DeviceFileStorageLocation, filesToDownload[0].FullName.Remove((filesToDownload[0].FullName.LastIndexOf('/'))));
-                        // Each request carries at most 50 file names. The packet keeps them in the
-                        // same order for ParseHTTPResponseByUnit.
-                        for (int i = 0; i < 50; i++)
-                        {
-                            if (lstFilesTmp.Count <= 0)
-                                break;
-                            FileRecord fileToDownload = lstFilesTmp.PopBack();
-                            packet.Add(fileToDownload);
-                            getStructure.AddParamWithValue(StandardConfigurationEnum.RequestForBinaryFiles_FileName, fileToDownload.Name);
-                        }
-
-                        getStructure.AddParamWithValue(StandardConfigurationEnum.RequestForBinaryFiles_PersistFiles, !CommonFENROBEXService.Instance.IsRawZipToBeDeleted);
-                        var ror = new OperationRequestRecord(null, OperationType.FileFetcher, getStructure);
-
-                        var pqsr = new FENROBEXRequest(Guid.NewGuid(), localComponent.CompGuid);
-                        pqsr.AddRecord(ror);
-                        byte v = 0;
-                        if (localComponent.TryGetLastConfiguration<byte>(StandardConfigurationEnum.STD_GATEWAY_CONNECTION_TYPE, out v) == false)
-                        {
-
-                        }
-
-                        var sc = localComponent.FileFetchGateway;
-                        if (sc == null)
-                            sc = localComponent.DeviceGateway;
-
-
-                        try
-                        {
-                            //this is very important for assigning file specific data.
-                            var resp = sc.RequestDevice(pqsr, true, false, (GatewayConnectionTypeEnum)v, DeviceGatewayRequestAproach.RequestDevice);
-                            var fileRecordUpdateContainer = ParseHTTPResponseByUnit(resp, packet);
-
-                            var stateItemRecordsUpdate = new List<ITransferableStateItemRecord>();
-                            var fileEventRecorders = new List<(IPQZFileRecorder, FileRecord)>();
-                            foreach (var fileRecord in fileRecordUpdateContainer.Item1)
-                            {
-                                var file = new FileRecord(fileRecord.LocationFullFileName, null);
-                                var dataToBeStoreRecords = await CommonFileTransferUtility.ConvertBinaryToXmlInMemory(fileRecord, unitType);
-                                // Only the first File record that converts without an exception
-                                // counts as the original. If that record throws, the flag stays
-                                // true for the next one.
-                                var isOriginalFile = true;
-                                foreach (var dataToBeStoredRecord in dataToBeStoreRecords)
-                                {
-                                    switch (dataToBeStoredRecord)
-                                    {
-                                        case FileRecordUpdate.FileAndData fd:
-                                            // The start time is taken before storing, so the
-                                            // recorded transfer includes the storage time.
-                                            var startTime = DateTime.UtcNow;
-                                            try
-                                            {
-                                                await CommonFileTransferUtility.StoreDataRecorderFiles(file, fd.FileRecords, localComponent, bestEffortsFileEventRecorder.Commit);
-                                                await bestEffortsFileEventRecorder?.RecordSuccessfulTransfer(startTime, fd.ToFileRecordIdentifiers(localComponent.CompGuid));
-                                            }
-                                            catch (Exception ex)
-                                            {
-                                                FileFetcherUtility.AppendDeviceLog(localComponent.CompGuid,
-                                                    PQZDateTime.UtcNow, $"Stopped storage of file: {fileRecord.LocationFullFileName} due to {ex.Message}");
-                                                // A storage failure is logged and recorded as a
-                                                // failed transfer. The remaining records of the file
-                                                // are still processed.
-                                                await bestEffortsFileEventRecorder?.RecordFailedTransfer(startTime, fd.ToFileRecordIdentifiers(localComponent.CompGuid), "Departition Error: " + ex.Message);
-                                            }
-
-                                            break;
-                                        case FileRecordUpdate.File fu:
-                                            try
-                                            {
-                                                var stateItem = await ProcessPartitioningFileRecordUpdate<TranslatedFileParitioningRecordUpdate.FileToCreate>(fu, file.FullName, localComponent, isOriginalFile);
-                                                // Error state items are not added here. They come
-                                                // only from the catch below.
-                                                if (stateItem != null && stateItem.IsError == false)
-                                                    stateItemRecordsUpdate.Add(stateItem);
-
-                                                isOriginalFile = false;
-                                            }
-                                            catch (Exception ex)
-                                            {
-                                                // The exception's own state item is preferred. Any
-                                                // other exception gets a new error record with its
-                                                // message.
-                                                var stateItem = ex is TranslatedFileParitioningRecordUpdateException fpex
-                                                        ? fpex.StateItem
-                                                        : FileFetcherUtility.CreateGetItemStateRecord(localComponent.CompGuid, file.FullName, ex.Message, true);
-
-                                                stateItemRecordsUpdate.Add(stateItem);
-
-                                                // The size counter takes an int, so files of
-                                                // int.MaxValue bytes or more, e.g. 3,221,225,472,
-                                                // are not counted.
-                                                var length = new FileInfo(stateItem.ItemName)?.Length ?? 0;
-                                                if (length < int.MaxValue)
-                                                    CommonFileTransferUtility.TrackingLogger.OurFileFailedTransferSizeBucketInc((int)length);
-
-                                                if (ex is TranslatedFileParitioningRecordUpdateException fpex1)
-                                                {
-                                                    foreach (var failedFileDataTransfer in fpex1.FileDataTransfers)
-                                                    {
-                                                        if (failedFileDataTransfer.Success == false)
-                                                        {
-                                                            fileEventRecorders.Add((bestEffortsFileEventRecorder, failedFileDataTransfer.File));
-                                                        }
-                                                        else
-                                                        {
-                                                            fileEventRecorders.Add((bestEffortsFileEventRecorder, failedFileDataTransfer.File));
-                                                        }
-                                                    }
-                                                    fileEventRecorders.Add((bestEffortsFileEventRecorder, new FileRecord(file.FullName, null)));
-                                                }
-                                                else
-                                                {
-                                                    // The staging path without its extension, e.g.
-                                                    // "C:\stage\a.zip" → "C:\stage\a", is recorded if
-                                                    // that folder exists. Otherwise the same is tried on
-                                                    // the state item name.
-                                                    var originalPath = Path.Combine(Path.GetDirectoryName(fu.StagingLocation), Path.GetFileNameWithoutExtension(fu.StagingLocation));
-                                                    if (Directory.Exists(originalPath))
-                                                    {
-                                                        fileEventRecorders.Add((bestEffortsFileEventRecorder, new FileRecord(originalPath, null)));
-                                                    }
-                                                    else
-                                                    {
-                                                        var tmpPath = Path.Combine(Path.GetDirectoryName(stateItem.ItemName), Path.GetFileNameWithoutExtension(stateItem.ItemName));
-                                                        if (Directory.Exists(tmpPath))
-                                                        {
-                                                            fileEventRecorders.Add((bestEffortsFileEventRecorder, new FileRecord(tmpPath, null)));
-                                                        }
-                                                    }
-
-                                                }
-                                            }
-                                            break;
-                                    }
-                                }
-                            }
-
-                            // A stop here discards this batch's state updates and queued files,
-                            // even though its data may already have been stored above.
-                            if (_serviceStatus == FENROBEXServiceStatusEnum.Stop)
-                            {
-                                break;
-                            }
-                            // Updates are applied only after the whole batch has converted, so an
-                            // exception earlier in the batch leaves none of them applied.
-                            foreach (var stateItemRecordUpdate in stateItemRecordsUpdate)
-                            {
-                                CommonFileTransferUtility.ApplyStateItemUpdate(localComponent, stateItemRecordUpdate);
-                            }
-                            foreach (var (fileRecorder, fileRecord) in fileEventRecorders)
-                            {
-                                ((BestEffortsFileEventRecorder) fileRecorder)?.EnqueueFile(fileRecord.Name);
-                            }
-                        }
-                        catch (Exception ex)
-                        {
-                            WriteMessageLog($"Error communication with Gateway in File Fetcher {ex}, guid: {localComponent.CompGuid.ToString()} {unitType.ToString()}", EventLogEntryType.Error);
-                        }
-                    }
-                    catch (Exception ex)
-                    {
-                        WriteMessageLog($"Function: GetDataFromFilesByHTTP Error: {ex}, guid: {localComponent.CompGuid.ToString()} {unitType.ToString()}", EventLogEntryType.Error);
-                        break;
-                    }
-                }
-
-                // This runs however the loop ended: finished, stopped, component offline or error.
-                FileFetcherUtility.InformPowerQualityService(localComponent);
-                FENROBEXFileTransferManager.Instance.ExecuteTransferToOther();
-            });
-        }
         #endregion
     }
 }

@@ -305,13 +305,12 @@ namespace FENROBEX.Server.Managers.FileFetcher
                 // branch below does not match.
                 Enum.TryParse(localComponent.UnitType, out unitTypeEnum);
 
-                // These unit types over HTTP or HTTPS have their own fetcher and never enter the
-                // per-file loop.
+                // These unit types over HTTP or HTTPS fetch their files through the component's
+                // file-fetch gateway (or device gateway), as the gateway-inherited case does.
                 if ((FetchType == FetchTypeEnum.Https || FetchType == FetchTypeEnum.Http)
                     && (unitTypeEnum == ComponentUnitTypeEnum.PQBOXDB_PI1 || unitTypeEnum == ComponentUnitTypeEnum.powersight_db_pi1 || unitTypeEnum == ComponentUnitTypeEnum.ecoreports))
                 {
-                    await GetDataFromFilesByHTTP(filesToDownload, localComponent, unitTypeEnum);
-                    return;
+                    FetchType = FetchTypeEnum.INHERITED_FROM_GATEWAY;
                 }
 
 
@@ -371,7 +370,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                     {
                         // Checked before every file, so disabling the fetcher, uninstalling or
                         // stopping the component ends the batch between files.
-                        if (!localComponent.GetLastConfiguration<bool>(StandardConfigurationEnum.FILE_FETCHER_ENABLED) || this._serviceStatus == FENROBEXServiceStatusEnum.Uninstalling || localComponent.CompStatus != ComponentStatus.Running)
+                        if (!localComponent.GetLastConfiguration<bool>(StandardConfigurationEnum.FILE_FETCHER_ENABLED) || this._serviceStatus == FENROBEXServiceStatusEnum.Uninstalling || localComponent.CompStatus != ComponentStatus.Started)
                         {
                             break;
                         }
@@ -592,7 +591,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                                 // The copy is made only while the component is
                                                 // running, so a stopped component leaves incoming
                                                 // unchanged.
-                                                if (File.Exists(pathToCopyFileFrom) && localComponent.CompStatus == ComponentStatus.Running)
+                                                if (File.Exists(pathToCopyFileFrom) && localComponent.CompStatus == ComponentStatus.Started)
                                                 {
                                                     File.Copy(pathToCopyFileFrom, incomingFilePath);
                                                 }
@@ -955,7 +954,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                                 // request skips the event and goes to the next file.
                                                 // The check at the top of the loop then stops the
                                                 // run.
-                                                if (localComponent.CompStatus != ComponentStatus.Running) continue;
+                                                if (localComponent.CompStatus != ComponentStatus.Started) continue;
 
                                                 SystemEvent e = new SystemEvent(localComponent.CompGuid, EventClass.NetworkError,
                                                     PQZDateTime.UtcNowTelroLor, new List<string>() { fileToDownload.FullName, exp.ToString() }, (byte)120);

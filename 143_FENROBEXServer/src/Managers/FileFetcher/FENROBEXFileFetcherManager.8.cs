@@ -83,7 +83,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                     // Leaves the loop as soon as the component stops fetching or the fetcher is
                     // set to wait. Files not yet sent stay unrequested, and the counters are reset
                     // at the end.
-                    if (localComponent.CompStatus != ComponentStatus.FETCHING)
+                    if (localComponent.CompStatus != ComponentStatus.Started)
                         break;
 
                     if (localComponent.FileFetcherStatus == FileFetcherStatusEnum.WAITING)
@@ -212,11 +212,11 @@ namespace FENROBEX.Server.Managers.FileFetcher
 
             ConfigurationParameterAndValueContainer operationConfigurationContainer = new ConfigurationParameterAndValueContainer();
             operationConfigurationContainer.AddParamWithValue(
-                new StandardConfiguration(StandardConfigurationEnum.STD_PQZ_FILE_FULL_PATH_LIST, FENROBEXType.FENROBEXString), filesListSTR);
+                new StandardConfiguration(StandardConfigurationEnum.STD_PQZ_FILE_FULL_PATH_LIST, FENROBEXType.STRING), filesListSTR);
 
             // Only USB units ask for all records.
             if (isGetAllRecords)
-                operationConfigurationContainer.AddParamWithValue(new StandardConfiguration(StandardConfigurationEnum.STD_GET_ALL_RECORDS, FENROBEXType.FENROBEXBool), true);
+                operationConfigurationContainer.AddParamWithValue(new StandardConfiguration(StandardConfigurationEnum.STD_GET_ALL_RECORDS, FENROBEXType.BOOL), true);
 
             OperationRequestRecord operationRequestRecordTimeSpan =
                 new OperationRequestRecord(null, OperationType.STD_MULTI_PQZ_FILES_DOWNLOAD_REQ_RECORD, operationConfigurationContainer);
@@ -314,7 +314,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
 
                     fileCounter++;
 
-                    if (localComponent.CompStatus != ComponentStatus.FETCHING || localComponent.FileFetcherStatus == FileFetcherStatusEnum.WAITING)
+                    if (localComponent.CompStatus != ComponentStatus.Started || localComponent.FileFetcherStatus == FileFetcherStatusEnum.WAITING)
                         break;
 
                     bool isDownloadSuccess = false;
@@ -394,7 +394,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
         {
             ConfigurationParameterAndValueContainer operationConfigurationContainer = new ConfigurationParameterAndValueContainer();
             operationConfigurationContainer.AddParamWithValue(
-                new StandardConfiguration(StandardConfigurationEnum.STD_PQZ_FILE_FULL_PATH, FENROBEXType.FENROBEXString), filebaseDirectory + fileToDownload.FullName);
+                new StandardConfiguration(StandardConfigurationEnum.STD_PQZ_FILE_FULL_PATH, FENROBEXType.STRING), filebaseDirectory + fileToDownload.FullName);
 
             long offset = 0;
             // Resumes from the offset stored after an earlier partial chunk. A file with no stored
@@ -403,7 +403,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                 offset = 0;
 
             operationConfigurationContainer.AddParamWithValue(
-                new StandardConfiguration(StandardConfigurationEnum.STD_PQZ_FILE_DOWNLOAD_OFFSET, FENROBEXType.FENROBEXLong), offset);
+                new StandardConfiguration(StandardConfigurationEnum.STD_PQZ_FILE_DOWNLOAD_OFFSET, FENROBEXType.INT8), offset);
 
             OperationRequestRecord operationRequestRecordTimeSpan =
                 new OperationRequestRecord(null, OperationType.STD_PQZ_FILE_DOWNLOAD_REQ_RECORD, operationConfigurationContainer);

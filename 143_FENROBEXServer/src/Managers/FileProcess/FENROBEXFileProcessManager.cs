@@ -253,7 +253,7 @@ namespace FENROBEX.Server.Managers.FileProcess
         {
             try
             {
-                if (localComponent.CompStatus != ComponentStatus.Active)
+                if (localComponent.CompStatus != ComponentStatus.Started)
                 {
                     return;
                 }
@@ -508,13 +508,13 @@ namespace FENROBEX.Server.Managers.FileProcess
                     }
                     ListValuesContainer<byte> bytesToStore = new ListValuesContainer<byte>(Compressor.CompressBytesToBytes(buffer, CompressionAlgorithm.BZIP2));
                     ConfigurationParameterAndValueContainer configurations = new ConfigurationParameterAndValueContainer();
-                    configurations.Add(StandardConfigurationEnum.FileProcessPushFileName, new FENROBEXValue<string>(fileToDownload.Name, FENROBEXType.FENROBEXString));
-                    configurations.Add(StandardConfigurationEnum.FileProcessPushFileOffset, new FENROBEXValue<Int64>(offset, FENROBEXType.FENROBEXInt64));
-                    configurations.Add(StandardConfigurationEnum.FileProcessPushFileLength, new FENROBEXValue<Int64>(fileToDownload.Length, FENROBEXType.FENROBEXInt64));
-                    configurations.Add(StandardConfigurationEnum.FileProcessPushFileHash, new FENROBEXValue<string>(hash, FENROBEXType.FENROBEXString));
+                    configurations.Add(StandardConfigurationEnum.FileProcessPushFileName, new FENROBEXValue<string>(fileToDownload.Name, FENROBEXType.STRING));
+                    configurations.Add(StandardConfigurationEnum.FileProcessPushFileOffset, new FENROBEXValue<Int64>(offset, FENROBEXType.INT8));
+                    configurations.Add(StandardConfigurationEnum.FileProcessPushFileLength, new FENROBEXValue<Int64>(fileToDownload.Length, FENROBEXType.INT8));
+                    configurations.Add(StandardConfigurationEnum.FileProcessPushFileHash, new FENROBEXValue<string>(hash, FENROBEXType.STRING));
                     // Every chunk asks the receiver to delete on the fly, the same flag the
                     // single-request upload sends.
-                    configurations.Add(StandardConfigurationEnum.FileProcessPushFileDeleteOnTheFly, new FENROBEXValue<byte>((byte)1, FENROBEXType.FENROBEXByte));
+                    configurations.Add(StandardConfigurationEnum.FileProcessPushFileDeleteOnTheFly, new FENROBEXValue<byte>((byte)1, FENROBEXType.UINT1));
                     configurations.AddParamWithValue(StandardConfigurationEnum.FileProcessPushFileContent, bytesToStore);
 
                     FENROBEXRemoteComponent remoteComponent = pushInfo.RemoteComponent;
@@ -537,6 +537,7 @@ namespace FENROBEX.Server.Managers.FileProcess
                         OperationResponseRecord operResponse = rec as OperationResponseRecord;
                         if (operResponse != null && operResponse.Status == PQZStatus.OK)
                         {
+                            progress.CompletedSendBytes = offset + buffer.Length;
                             if (isFinished == true)
                             {
                                 filePathAndAttempts.Status = FileProcessStatus.Success;
@@ -615,7 +616,7 @@ namespace FENROBEX.Server.Managers.FileProcess
                 //get the compressed file byte array
                 ListValuesContainer<byte> bytesToStore = new ListValuesContainer<byte>(FilesCompressor.CompressFilesToZipByteArray(new string[] { fileToDownload.FullName }));
                 configurations.AddParamWithValue(StandardConfigurationEnum.FileProcessPushFileContent, bytesToStore);
-                configurations.Add(StandardConfigurationEnum.FileProcessPushFileDeleteOnTheFly, new FENROBEXValue<byte>((byte)1, FENROBEXType.FENROBEXByte));
+                configurations.Add(StandardConfigurationEnum.FileProcessPushFileDeleteOnTheFly, new FENROBEXValue<byte>((byte)1, FENROBEXType.UINT1));
                 //run the task to open file to push
                 OperationRequestRecord uploadRequestRecord = new OperationRequestRecord(pushInfo.RemoteComponent.CompGuid, OperationType.PushCompresedFile, configurations);
 
@@ -817,7 +818,7 @@ namespace FENROBEX.Server.Managers.FileProcess
                 }
                 //update the event table with the added event
                 ConfigurationParameterAndValueContainer configurations = new ConfigurationParameterAndValueContainer();
-                FENROBEXValue<ListValuesContainer<string>> paramValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string> { fileInformation.Name }, FENROBEXType.FENROBEXStringList);
+                FENROBEXValue<ListValuesContainer<string>> paramValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string> { fileInformation.Name }, FENROBEXType.VSTRING);
                 configurations.Add(StandardConfigurationEnum.EventsParameters, paramValue);
                 SystemEvent fileProcessed = new SystemEvent(localComponent.CompGuid, eventClass, PQZDateTime.UtcNowTelroLor, configurations, (byte)30, string.Empty, string.Empty, string.Empty, string.Empty, EventStatusEnum.New);
                 localComponent.InsertEvent(fileProcessed, insertAdditionalData: true);
@@ -908,7 +909,7 @@ namespace FENROBEX.Server.Managers.FileProcess
             try
             {
                 WriteMessageLog($"Start ProcessFilesInComponent {localComponent.CompGuid}", EventLogEntryType.SuccessAudit);
-                if (localComponent.CompStatus != ComponentStatus.Active)
+                if (localComponent.CompStatus != ComponentStatus.Started)
                 {
                     return;
                 }
@@ -1530,7 +1531,7 @@ namespace FENROBEX.Server.Managers.FileProcess
                                             foreach (string readErrorMsg in readStatus.ErrorMsgs.Distinct().ToList())
                                             {
                                                 ConfigurationParameterAndValueContainer eventConfigurations = new ConfigurationParameterAndValueContainer();
-                                                FENROBEXValue<ListValuesContainer<string>> eventParams = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string> { new FileInfo(fileStreams.First().Name).Name, readErrorMsg }, FENROBEXType.FENROBEXStringList);
+                                                FENROBEXValue<ListValuesContainer<string>> eventParams = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string> { new FileInfo(fileStreams.First().Name).Name, readErrorMsg }, FENROBEXType.VSTRING);
                                                 eventConfigurations.Add(StandardConfigurationEnum.EventsParameters, eventParams);
                                                 SystemEvent readRecordEvent = new SystemEvent(localComponent.CompGuid, EventClass.FileProcessReadRecordError, PQZDateTime.UtcNowTelroLor, eventConfigurations, (byte)120, string.Empty, string.Empty, string.Empty, string.Empty, EventStatusEnum.New);
                                                 localComponent.InsertEvent(readRecordEvent, insertAdditionalData: true);
@@ -1550,7 +1551,7 @@ namespace FENROBEX.Server.Managers.FileProcess
                                         foreach (string readErrorMsg in readStatus.ErrorMsgs.Distinct().ToList())
                                         {
                                             ConfigurationParameterAndValueContainer eventConfigurations = new ConfigurationParameterAndValueContainer();
-                                            FENROBEXValue<ListValuesContainer<string>> eventParams = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string> { new FileInfo(fileStreams.First().Name).Name, readErrorMsg }, FENROBEXType.FENROBEXStringList);
+                                            FENROBEXValue<ListValuesContainer<string>> eventParams = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string> { new FileInfo(fileStreams.First().Name).Name, readErrorMsg }, FENROBEXType.VSTRING);
                                             eventConfigurations.Add(StandardConfigurationEnum.EventsParameters, eventParams);
                                             SystemEvent readRecordEvent = new SystemEvent(localComponent.CompGuid, EventClass.FileProcessReadRecordError, PQZDateTime.UtcNowTelroLor, eventConfigurations, (byte)120, string.Empty, string.Empty, string.Empty, string.Empty, EventStatusEnum.New);
                                             localComponent.InsertEvent(readRecordEvent, insertAdditionalData: true);
@@ -1790,7 +1791,7 @@ namespace FENROBEX.Server.Managers.FileProcess
         {
             converter = null;
             isTypeNotSpecify = false;
-            CustomConfiguration customConfiguration = new CustomConfiguration(CustomConfigurationEnum.DataFileExtension, FENROBEXType.FENROBEXString);
+            CustomConfiguration customConfiguration = new CustomConfiguration(CustomConfigurationEnum.DataFileExtension, FENROBEXType.STRING);
             var conRec = comp.GetLastConfiguration(customConfiguration);
             BaseValue value = conRec.ConfigurationValue;
             if (value is NoValue)
@@ -2110,7 +2111,7 @@ namespace FENROBEX.Server.Managers.FileProcess
                             }
                             //update the event table with the added event
                             ConfigurationParameterAndValueContainer configurations = new ConfigurationParameterAndValueContainer();
-                            FENROBEXValue<ListValuesContainer<string>> paramValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string> { FileInformation.Name }, FENROBEXType.FENROBEXStringList);
+                            FENROBEXValue<ListValuesContainer<string>> paramValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string> { FileInformation.Name }, FENROBEXType.VSTRING);
                             configurations.Add(StandardConfigurationEnum.EventsParameters, paramValue);
                             SystemEvent fileProcessed = new SystemEvent(compGuid, eventClass, PQZDateTime.UtcNowTelroLor, configurations, (byte)30, string.Empty, string.Empty, string.Empty, string.Empty, EventStatusEnum.New);
                             localComponent.InsertEvent(fileProcessed, insertAdditionalData: true);
@@ -2141,7 +2142,7 @@ namespace FENROBEX.Server.Managers.FileProcess
                                 }
                                 //update the event table with the added event
                                 ConfigurationParameterAndValueContainer configurations = new ConfigurationParameterAndValueContainer();
-                                FENROBEXValue<ListValuesContainer<string>> paramValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string> { FileInformation.Name }, FENROBEXType.FENROBEXStringList);
+                                FENROBEXValue<ListValuesContainer<string>> paramValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string> { FileInformation.Name }, FENROBEXType.VSTRING);
                                 configurations.Add(StandardConfigurationEnum.EventsParameters, paramValue);
                                 SystemEvent fileProcessed = new SystemEvent(compGuid, EventClass.FileProcessFailed, PQZDateTime.UtcNowTelroLor, configurations, (byte)30, string.Empty, string.Empty, string.Empty, string.Empty, EventStatusEnum.New);
                                 localComponent.InsertEvent(fileProcessed, insertAdditionalData: true);
@@ -2405,7 +2406,7 @@ namespace FENROBEX.Server.Managers.FileProcess
             // A new scan starts only for an active component that is neither processing nor
             // searching. File processing must also be enabled, and the component must not be
             // deleting data or blacklisted.
-            if (comp.CompStatus != ComponentStatus.Active)
+            if (comp.CompStatus != ComponentStatus.Started)
             {
                 return false;
             }
@@ -2441,7 +2442,7 @@ namespace FENROBEX.Server.Managers.FileProcess
         /// </summary>
         private bool IsComponentNeedsToContinueDataProcess(FENROBEXPhysicalComponent comp)
         {
-            if (comp.CompStatus != ComponentStatus.Active)
+            if (comp.CompStatus != ComponentStatus.Started)
             {
                 return false;
             }

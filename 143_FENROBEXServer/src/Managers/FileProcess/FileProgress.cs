@@ -1,8 +1,38 @@
+using System;
+using System.Threading;
+
 namespace FENROBEX.Server.Managers.FileProcess
 {
   public class FileProgress
   {
-    public double FileProcessProgress { get; set; }
+    private double _fileProcessProgress;
+    private int _numberOfSubscribers;
+
+    /// <summary>
+    /// Raised with the overall percentage (GetFileProgress) and the bytes sent so far each time the
+    /// reading/sending progress changes; FENROBEXPhysicalComponent.SubscribeFileTransfer attaches to it.
+    /// </summary>
+    public event EventHandler<CompletedProcessEventArgs> CompletedPercentageFileProgressEvent;
+
+    public double FileProcessProgress
+    {
+      get { return _fileProcessProgress; }
+      set
+      {
+        _fileProcessProgress = value;
+        CompletedPercentageFileProgressEvent?.Invoke(this, new CompletedProcessEventArgs(GetFileProgress(), CompletedSendBytes));
+      }
+    }
+
+    /// <summary>
+    /// Bytes of the file already accepted by the receiver when the file is pushed in chunks.
+    /// </summary>
+    public long CompletedSendBytes { get; set; }
+
+    public int NumberOfSubscribers
+    {
+      get { return _numberOfSubscribers; }
+    }
 
     public int NumberOfNotHandleRecords { get; set; }
 
@@ -13,6 +43,16 @@ namespace FENROBEX.Server.Managers.FileProcess
       FileProcessProgress = 0.0;
       NumberOfNotHandleRecords = 0;
       NumOfHandleRecords = 0;
+    }
+
+    public void AddSubscriber()
+    {
+      Interlocked.Increment(ref _numberOfSubscribers);
+    }
+
+    public void RemoveSubscriber()
+    {
+      Interlocked.Decrement(ref _numberOfSubscribers);
     }
 
     /// <summary>
@@ -31,6 +71,22 @@ namespace FENROBEX.Server.Managers.FileProcess
       }
 
       return totalFileProgress;
+    }
+  }
+
+  /// <summary>
+  /// Progress of a file handled by FileProgress: the overall percentage and the bytes sent so far.
+  /// </summary>
+  public class CompletedProcessEventArgs : EventArgs
+  {
+    public double CompletedPercentage { get; private set; }
+
+    public long CompletedSendBytes { get; private set; }
+
+    public CompletedProcessEventArgs(double completedPercentage, long completedSendBytes)
+    {
+      CompletedPercentage = completedPercentage;
+      CompletedSendBytes = completedSendBytes;
     }
   }
 }

@@ -287,7 +287,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                         //Get the feeders that are related to the channel - they use the 
                         //I - IL type decide whether to calc RMS or not. 
                         var res = comp.GetChannelConfigurationByTime(chnPrm.ChannelNumber,
-                            StandardConfigurationEnum.STD_FEEDER, FENROBEXType.UINT32, 0, long.MaxValue);
+                            StandardConfigurationEnum.STD_FEEDER, FENROBEXType.UINT4, 0, long.MaxValue);
                         foreach (var configRes in res.ConfigurationsList)
                         {
                             FENROBEXValue<UInt32> feederNumObj = configRes.Value as FENROBEXValue<UInt32>;

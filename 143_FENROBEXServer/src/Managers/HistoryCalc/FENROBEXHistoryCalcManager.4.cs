@@ -95,10 +95,10 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                 switch (param.Quantity)
                                 {
                                     case QuantityEnum.Min:
-                                        bvList.Add(new BaseDataValue<double>(find0, FENROBEXType.Float64, DataValueStatus.Valid));
+                                        bvList.Add(new BaseDataValue<double>(find0, FENROBEXType.REAL8, DataValueStatus.Valid));
                                         break;
                                     case QuantityEnum.Max:
-                                        bvList.Add(new BaseDataValue<double>(find1, FENROBEXType.Float64, DataValueStatus.Valid));
+                                        bvList.Add(new BaseDataValue<double>(find1, FENROBEXType.REAL8, DataValueStatus.Valid));
                                         break;
                                     default:
                                         throw new NotSupportedException();
@@ -148,10 +148,10 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                 switch (param.Quantity)
                                 {
                                     case QuantityEnum.Min:
-                                        bvList.Add(new BaseDataValue<double>(find0, FENROBEXType.Float64, DataValueStatus.Valid));
+                                        bvList.Add(new BaseDataValue<double>(find0, FENROBEXType.REAL8, DataValueStatus.Valid));
                                         break;
                                     case QuantityEnum.Max:
-                                        bvList.Add(new BaseDataValue<double>(find1, FENROBEXType.Float64, DataValueStatus.Valid));
+                                        bvList.Add(new BaseDataValue<double>(find1, FENROBEXType.REAL8, DataValueStatus.Valid));
                                         break;
                                     default:
                                         throw new NotSupportedException();
@@ -196,10 +196,10 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                 switch (param.Quantity)
                                 {
                                     case QuantityEnum.Min:
-                                        bvList.Add(new BaseDataValue<double>(find0, FENROBEXType.Float64, DataValueStatus.Valid));
+                                        bvList.Add(new BaseDataValue<double>(find0, FENROBEXType.REAL8, DataValueStatus.Valid));
                                         break;
                                     case QuantityEnum.Max:
-                                        bvList.Add(new BaseDataValue<double>(find1, FENROBEXType.Float64, DataValueStatus.Valid));
+                                        bvList.Add(new BaseDataValue<double>(find1, FENROBEXType.REAL8, DataValueStatus.Valid));
                                         break;
                                     default:
                                         throw new NotSupportedException();
@@ -368,14 +368,14 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                 case QuantityEnum.Min:
                                     // vMaxVI holds the smallest value, so it is the Min result.
                                     // See the note where it is declared.
-                                    bvList.Add(new BaseDataValue<double>(vMaxVI, FENROBEXType.Float64, DataValueStatus.Valid));
+                                    bvList.Add(new BaseDataValue<double>(vMaxVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                     break;
                                 case QuantityEnum.Max:
                                     // vMinVI holds the largest value, so it is the Max result.
-                                    bvList.Add(new BaseDataValue<double>(vMinVI, FENROBEXType.Float64, DataValueStatus.Valid));
+                                    bvList.Add(new BaseDataValue<double>(vMinVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                     break;
                                 case QuantityEnum.Avg:
-                                    bvList.Add(new BaseDataValue<double>(vAvgVI, FENROBEXType.Float64, DataValueStatus.Valid));
+                                    bvList.Add(new BaseDataValue<double>(vAvgVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                     break;
                                 default:
                                     throw new NotSupportedException();
@@ -506,13 +506,13 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                             switch (param.Quantity)
                             {
                                 case QuantityEnum.Min:
-                                    bvList.Add(new BaseDataValue<double>(vMaxVI, FENROBEXType.Float64, DataValueStatus.Valid));
+                                    bvList.Add(new BaseDataValue<double>(vMaxVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                     break;
                                 case QuantityEnum.Max:
-                                    bvList.Add(new BaseDataValue<double>(vMinVI, FENROBEXType.Float64, DataValueStatus.Valid));
+                                    bvList.Add(new BaseDataValue<double>(vMinVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                     break;
                                 case QuantityEnum.Avg:
-                                    bvList.Add(new BaseDataValue<double>(vAvgVI, FENROBEXType.Float64, DataValueStatus.Valid));
+                                    bvList.Add(new BaseDataValue<double>(vAvgVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                     break;
                                 default:
                                     throw new NotSupportedException();
@@ -589,13 +589,13 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                             switch (param.Quantity)
                             {
                                 case QuantityEnum.Min:
-                                    bvList.Add(new BaseDataValue<double>(vMaxVI, FENROBEXType.Float64, DataValueStatus.Valid));
+                                    bvList.Add(new BaseDataValue<double>(vMaxVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                     break;
                                 case QuantityEnum.Max:
-                                    bvList.Add(new BaseDataValue<double>(vMinVI, FENROBEXType.Float64, DataValueStatus.Valid));
+                                    bvList.Add(new BaseDataValue<double>(vMinVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                     break;
                                 case QuantityEnum.Avg:
-                                    bvList.Add(new BaseDataValue<double>(vAvgVI, FENROBEXType.Float64, DataValueStatus.Valid));
+                                    bvList.Add(new BaseDataValue<double>(vAvgVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                     break;
                                 default:
                                     throw new NotSupportedException();
@@ -651,13 +651,13 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                 switch (param.Quantity)
                                 {
                                     case QuantityEnum.Min:
-                                        bvList.Add(new BaseDataValue<double>(vMaxVI, FENROBEXType.Float64, DataValueStatus.Valid));
+                                        bvList.Add(new BaseDataValue<double>(vMaxVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                         break;
                                     case QuantityEnum.Max:
-                                        bvList.Add(new BaseDataValue<double>(vMinVI, FENROBEXType.Float64, DataValueStatus.Valid));
+                                        bvList.Add(new BaseDataValue<double>(vMinVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                         break;
                                     case QuantityEnum.Avg:
-                                        bvList.Add(new BaseDataValue<double>(vAvgVI, FENROBEXType.Float64, DataValueStatus.Valid));
+                                        bvList.Add(new BaseDataValue<double>(vAvgVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                         break;
                                     default:
                                         throw new NotSupportedException();

@@ -68,7 +68,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
             List<MeasurementParameterBase> msrPrmListToCheck2 = new List<MeasurementParameterBase>();
             foreach (String prm in msrPrmListToCheck)
             {
-                dynamicParam = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(prm, FENROBEXType.Server);
+                dynamicParam = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(prm, FENROBEXType.REAL4);
                 msrPrmListToCheck2.Add(dynamicParam);
             }
 
@@ -105,7 +105,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
             List<MeasurementParameterBase> msrPrmListToCheck2 = new List<MeasurementParameterBase>();
             foreach (String prm in msrPrmListToCheck)
             {
-                dynamicParam = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(prm, FENROBEXType.Server);
+                dynamicParam = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(prm, FENROBEXType.REAL4);
                 msrPrmListToCheck2.Add(dynamicParam);
             }
 
@@ -398,25 +398,25 @@ namespace FENROBEX.Server.Managers.HistoryCalc
         private static void TestCorrectness(FENROBEXPhysicalComponent comp, out List<long> startTimeList, out List<long> endTimeList)
         {
 
-            MeasurementParameterBase dynamicParam_QMAX1 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_RMS_IS1MIN_QMAX_CH_1", FENROBEXType.Server);
-            MeasurementParameterBase dynamicParam_QMIN1 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_RMS_IS1MIN_QMIN_CH_1", FENROBEXType.Server);
-            MeasurementParameterBase dynamicParam_QAVG1 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_RMS_IS1MIN_QAVG_CH_1", FENROBEXType.Server);
-            MeasurementParameterBase dynamicParam_QAVG2 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_RMS_IS1MIN_QAVG_CH_2", FENROBEXType.Server);
+            MeasurementParameterBase dynamicParam_QMAX1 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_RMS_IS1MIN_QMAX_CH_1", FENROBEXType.REAL4);
+            MeasurementParameterBase dynamicParam_QMIN1 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_RMS_IS1MIN_QMIN_CH_1", FENROBEXType.REAL4);
+            MeasurementParameterBase dynamicParam_QAVG1 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_RMS_IS1MIN_QAVG_CH_1", FENROBEXType.REAL4);
+            MeasurementParameterBase dynamicParam_QAVG2 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_RMS_IS1MIN_QAVG_CH_2", FENROBEXType.REAL4);
 
-            MeasurementParameterBase dynamicParam_QMAX1_tHD = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_THD_IS1MIN_QMAX_CH_1", FENROBEXType.Server);
-            MeasurementParameterBase dynamicParam_QAVG2_tHD = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_THD_IS1MIN_QAVG_CH_2", FENROBEXType.Server);
+            MeasurementParameterBase dynamicParam_QMAX1_tHD = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_THD_IS1MIN_QMAX_CH_1", FENROBEXType.REAL4);
+            MeasurementParameterBase dynamicParam_QAVG2_tHD = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_THD_IS1MIN_QAVG_CH_2", FENROBEXType.REAL4);
 
-            MeasurementParameterBase dynamicParam_QMAX1_tHD_PST = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_THD_IS2HOUR_QMAX_CH_1", FENROBEXType.Server);
-            MeasurementParameterBase dynamicParam_QAVG2_tHD_PST = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_THD_IS2HOUR_QAVG_CH_2", FENROBEXType.Server);
+            MeasurementParameterBase dynamicParam_QMAX1_tHD_PST = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_THD_IS2HOUR_QMAX_CH_1", FENROBEXType.REAL4);
+            MeasurementParameterBase dynamicParam_QAVG2_tHD_PST = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_THD_IS2HOUR_QAVG_CH_2", FENROBEXType.REAL4);
 
-            MeasurementParameterBase dynamicParam_Flg1 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_THD_IS1DAY_QAVG_CH_2", FENROBEXType.Server);
+            MeasurementParameterBase dynamicParam_Flg1 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_THD_IS1DAY_QAVG_CH_2", FENROBEXType.REAL4);
 
-            MeasurementParameterBase dynamicParam_QMAX1_HRMS = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("MULTI_STD_HRMS_1_IS10MIN_B10MIN_QMAX_CH_1", FENROBEXType.Server);
-            MeasurementParameterBase dynamicParam_QMAX1_HRMS_4 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("MULTI_STD_HRMS_4_IS10MIN_B10MIN_QMAX_CH_1", FENROBEXType.Server);
-            MeasurementParameterBase dynamicParam_QMAX1_HRMS_2 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("MULTI_STD_HRMS_2_IS10MIN_B10MIN_QMAX_CH_1", FENROBEXType.Server);
-            MeasurementParameterBase dynamicParam_QMAX1_HRMS_8 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("MULTI_STD_HRMS_8_IS10MIN_B10MIN_QMAX_CH_1", FENROBEXType.Server);
-            MeasurementParameterBase dynamicParam_QAVG2_HRMS = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("MULTI_STD_HRMS_2_IS10MIN_B10MIN_QAVG_CH_1", FENROBEXType.Server);
-            MeasurementParameterBase dynamicParam_QAVG2_HRMS_6 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("MULTI_STD_HRMS_6_IS10MIN_B10MIN_QAVG_CH_1", FENROBEXType.Server);
+            MeasurementParameterBase dynamicParam_QMAX1_HRMS = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("MULTI_STD_HRMS_1_IS10MIN_B10MIN_QMAX_CH_1", FENROBEXType.REAL4);
+            MeasurementParameterBase dynamicParam_QMAX1_HRMS_4 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("MULTI_STD_HRMS_4_IS10MIN_B10MIN_QMAX_CH_1", FENROBEXType.REAL4);
+            MeasurementParameterBase dynamicParam_QMAX1_HRMS_2 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("MULTI_STD_HRMS_2_IS10MIN_B10MIN_QMAX_CH_1", FENROBEXType.REAL4);
+            MeasurementParameterBase dynamicParam_QMAX1_HRMS_8 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("MULTI_STD_HRMS_8_IS10MIN_B10MIN_QMAX_CH_1", FENROBEXType.REAL4);
+            MeasurementParameterBase dynamicParam_QAVG2_HRMS = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("MULTI_STD_HRMS_2_IS10MIN_B10MIN_QAVG_CH_1", FENROBEXType.REAL4);
+            MeasurementParameterBase dynamicParam_QAVG2_HRMS_6 = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("MULTI_STD_HRMS_6_IS10MIN_B10MIN_QAVG_CH_1", FENROBEXType.REAL4);
             List<MeasurementParameterBase> prmSeqDynamicParamListCalc1 = new List<MeasurementParameterBase>();
             prmSeqDynamicParamListCalc1.Add(dynamicParam_QMAX1);
             prmSeqDynamicParamListCalc1.Add(dynamicParam_QMIN1);

@@ -342,7 +342,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                                     // it gets 2 NaNs and then its own value.
                                                     for (int j = pstGroupFinalStartTimeList.Count - 1, j2 = 0; j2 < j; j2++)
                                                     {
-                                                        rmsList.Add(new BaseDataValue<double>(double.NaN, FENROBEXType.Real, FENROBEX.Data.Common.Values.DataValueStatus.Invalid));
+                                                        rmsList.Add(new BaseDataValue<double>(double.NaN, FENROBEXType.REAL8, FENROBEX.Data.Common.Values.DataValueStatus.Invalid));
                                                     }
 
                                                     pstParamData.Add(parameter, rmsList);
@@ -369,7 +369,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
 
                                                     for (int j = group10MinFinalStartTimeList.Count - 1, j2 = 0; j2 < j; j2++)
                                                     {
-                                                        rmsList.Add(new BaseDataValue<double>(double.NaN, FENROBEXType.Real, FENROBEX.Data.Common.Values.DataValueStatus.Invalid));
+                                                        rmsList.Add(new BaseDataValue<double>(double.NaN, FENROBEXType.REAL8, FENROBEX.Data.Common.Values.DataValueStatus.Invalid));
                                                     }
 
                                                     tenMinParamData.Add(parameter, rmsList);
@@ -397,9 +397,9 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                             // marked Invalid is stored, so the values keep their
                                             // positions against waveformTimes.
                                             if (listContainer == null)
-                                                listValuesBase.Add(new BaseDataValue<ListValuesContainer<float>>(new ListValuesContainer<float>(new List<float>()), FENROBEXType.ListValuesContainer_float, FENROBEX.Data.Common.Values.DataValueStatus.Invalid));
+                                                listValuesBase.Add(new BaseDataValue<ListValuesContainer<float>>(new ListValuesContainer<float>(new List<float>()), FENROBEXType.VREAL4, FENROBEX.Data.Common.Values.DataValueStatus.Invalid));
                                             else
-                                                listValuesBase.Add(new BaseDataValue<ListValuesContainer<float>>(new ListValuesContainer<float>(listContainer), FENROBEXType.ListValuesContainer_float, FENROBEX.Data.Common.Values.DataValueStatus.NotFlagged));
+                                                listValuesBase.Add(new BaseDataValue<ListValuesContainer<float>>(new ListValuesContainer<float>(listContainer), FENROBEXType.VREAL4, FENROBEX.Data.Common.Values.DataValueStatus.NotFlagged));
                                         }
                                         bool syncResult = false;
                                         SynchronizeUtils.SyncData(listValuesBase, waveformTimes, waveformDurations, new PQZTimeSpan(PQZTimeSpan.PQZTicksPerMinute), orlginalGroup1MinFinalStartTimeList, ref listValues, out syncResult);
@@ -432,7 +432,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
 
                                                     for (int j = group3SecSampleFinalStartTimeList.Count - listTimes.Count, j2 = 0; j2 < j; j2++)
                                                     {
-                                                        rmsList.Add(new BaseDataValue<double>(double.NaN, FENROBEXType.Real, FENROBEX.Data.Common.Values.DataValueStatus.Invalid));
+                                                        rmsList.Add(new BaseDataValue<double>(double.NaN, FENROBEXType.REAL8, FENROBEX.Data.Common.Values.DataValueStatus.Invalid));
                                                     }
 
                                                     sec3SampleParamData.Add(parameter, rmsList);
@@ -455,7 +455,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
 
                                                     for (int j = group10SecSampleFinalStartTimeList.Count - listTimes.Count, j2 = 0; j2 < j; j2++)
                                                     {
-                                                        rmsList.Add(new BaseDataValue<double>(double.NaN, FENROBEXType.Real, FENROBEX.Data.Common.Values.DataValueStatus.Invalid));
+                                                        rmsList.Add(new BaseDataValue<double>(double.NaN, FENROBEXType.REAL8, FENROBEX.Data.Common.Values.DataValueStatus.Invalid));
                                                     }
 
                                                     sec10SampleParamData.Add(parameter, rmsList);
@@ -530,7 +530,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                         var totalMS = dataObjectList.Sum(objData => objData.Duration.TicksTelroLor);
 
                         List<BaseValue> valuesBase = new List<BaseValue>();
-                        valuesBase.Add(new BaseDataValue<double>(0.0, FENROBEXType.Real, FENROBEX.Data.Common.Values.DataValueStatus.NotFlagged));
+                        valuesBase.Add(new BaseDataValue<double>(0.0, FENROBEXType.REAL8, FENROBEX.Data.Common.Values.DataValueStatus.NotFlagged));
                         List<long> timesList = new List<long>();
                         timesList.Add(orlginalGroup1MinFinalStartTimeList.First());
                         // add zeros for longOp

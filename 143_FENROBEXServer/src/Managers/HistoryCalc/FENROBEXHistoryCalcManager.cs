@@ -342,7 +342,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
         public async Task CalcDataAsync(FENROBEXLocalComponent comp, int recalcGroupNum, bool isContinuesBinaryRecording, CalcHistoricalSourceTypeEnum calcType,
         bool isHistoricalFetchDataExist, bool isRefetchPrmsExists = false)
         {
-            if (comp.CompStatus != ComponentStatus.Normal)
+            if (comp.CompStatus != ComponentStatus.Started)
             {
                 return;
             }
@@ -356,7 +356,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
             // Returning early leaves the claimed records in the InCalc state.
             if ((recordNum = comp.UpdateRecordForCalculation(FILE_RECORDS_GROUP_NUM, (byte)recalcGroupNum)) > 0)
             {
-                if (comp.CompStatus != ComponentStatus.Normal)
+                if (comp.CompStatus != ComponentStatus.Started)
                 {
                     return;
                 }
@@ -391,13 +391,13 @@ namespace FENROBEX.Server.Managers.HistoryCalc
 
 
             //////////////////////////////////////////////////////////////////////////////////////////////////////////////////////
-            if (comp.CompStatus != ComponentStatus.Normal || !comp.IsComponentHistoricalProcessEnable)
+            if (comp.CompStatus != ComponentStatus.Started || !comp.IsComponentHistoricalProcessEnable)
             {
                 return;
             }
             if ((recordNum = comp.UpdateRecordForCalculation((int)RESOLUTION_2, (byte)recalcGroupNum)) > 0)
             {
-                if (comp.CompStatus != ComponentStatus.Normal)
+                if (comp.CompStatus != ComponentStatus.Started)
                 {
                     return;
                 }
@@ -420,13 +420,13 @@ namespace FENROBEX.Server.Managers.HistoryCalc
             }
 
             //////////////////////////////////////////////////////////////////////////////////////////////////////////////////////
-            if (comp.CompStatus != ComponentStatus.Normal || !comp.IsComponentHistoricalProcessEnable)
+            if (comp.CompStatus != ComponentStatus.Started || !comp.IsComponentHistoricalProcessEnable)
             {
                 return;
             }
             if ((recordNum = comp.UpdateRecordForCalculation((int)RESOLUTION_3, (byte)recalcGroupNum)) > 0)
             {
-                if (comp.CompStatus != ComponentStatus.Normal)
+                if (comp.CompStatus != ComponentStatus.Started)
                 {
                     return;
                 }
@@ -446,7 +446,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                 comp.CalculateHistoricalDataProgress = PROGRESS_FOR_CALCULATE_RESULTION_1 + PROGRESS_FOR_CALCULATE_RESULTION_2 + PROGRESS_FOR_CALCULATE_RESULTION_3;
             }
             //////////////////////////////////////////////////////////////////////////////////////////////////////////////////////
-            if (comp.CompStatus != ComponentStatus.Normal || !comp.IsComponentHistoricalProcessEnable)
+            if (comp.CompStatus != ComponentStatus.Started || !comp.IsComponentHistoricalProcessEnable)
             {
                 return;
             }
@@ -542,7 +542,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                 comp.CalculateHistoricalDataProgress = PROGRESS_FOR_CALCULATE_RESULTION_1 + PROGRESS_FOR_CALCULATE_RESULTION_2 + PROGRESS_FOR_CALCULATE_RESULTION_3 + PROGRESS_FOR_CALCULATE_EVENTS + PROGRESS_FOR_CALCULATE_AGG_EVENTS;
 
             }//////////////////////////////////////////////////////////////////////////////////////////////////////////////////////
-            if (comp.CompStatus != ComponentStatus.Normal || !comp.IsComponentHistoricalProcessEnable)
+            if (comp.CompStatus != ComponentStatus.Started || !comp.IsComponentHistoricalProcessEnable)
             {
                 return;
             }
@@ -581,7 +581,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                 }
             }
             //////////////////////////////////////////////////////////////////////////////////////////////////////////////////////
-            if (comp.CompStatus != ComponentStatus.Normal || !comp.IsComponentHistoricalProcessEnable)
+            if (comp.CompStatus != ComponentStatus.Started || !comp.IsComponentHistoricalProcessEnable)
             {
                 return;
             }

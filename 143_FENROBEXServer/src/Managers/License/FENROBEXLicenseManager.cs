@@ -763,6 +763,16 @@ namespace FENROBEX.Server.Managers.License
             return false;
         }
 
+        /// <summary>
+        /// Reloads the license file that another process replaced (OperationType.SyncLicense) and
+        /// refreshes the installed flag, as Init does; the secret code built by Init stays.
+        /// </summary>
+        public void UpdateLicense()
+        {
+            ReadLicenseFile();
+            FENROBEXGlobalConfigurations.Instance.IsLicenseInstalled = IsLicenseInstalled();
+        }
+
         public void LicenseResetUpdtaeStatuses()
         {
             _lastUpdatedTime = PQZDateTime.UtcNowTelroLor;
@@ -1640,7 +1650,7 @@ namespace FENROBEX.Server.Managers.License
             }
 
             return new ConfigurationParameterAndValue(standartConfig,
-                new FENROBEXValue<ListValuesContainer<byte>>(supportedTriggerTypes, FENROBEXType.ByteList),
+                new FENROBEXValue<ListValuesContainer<byte>>(supportedTriggerTypes, FENROBEXType.VINT1),
                 PQZStatus.ValidationOK, null);
         }
 

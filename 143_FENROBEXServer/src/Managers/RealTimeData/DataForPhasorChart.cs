@@ -104,7 +104,7 @@ namespace FENROBEX.Server.Managers.RealTimeData
         {
             // The angle is given relative to the V1 phase, which starts at 0, so the raw angle is
             // returned until a V1 phase arrives.
-            return new BaseDataValue<ListValuesContainer<float>>(new ListValuesContainer<float>(new List<float> { _ampData, _angData - _v1AngData }), FENROBEXType.Data_Amp_Phase);
+            return new BaseDataValue<ListValuesContainer<float>>(new ListValuesContainer<float>(new List<float> { _ampData, _angData - _v1AngData }), FENROBEXType.VREAL4);
         }
     }
 }

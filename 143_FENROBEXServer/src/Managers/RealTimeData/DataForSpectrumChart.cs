@@ -52,7 +52,7 @@ namespace FENROBEX.Server.Managers.RealTimeData
                 // The result is narrowed to float for the chart, and its status is kept.
                 BaseDataValue<double> temp = _syncValue.FinalValue(_maxAction) as BaseDataValue<double>;
 
-                return new BaseDataValue<float>((float)temp.Value, FENROBEXType.Data_Float, temp.Status);
+                return new BaseDataValue<float>((float)temp.Value, FENROBEXType.REAL4, temp.Status);
             }
         }
 
@@ -62,7 +62,7 @@ namespace FENROBEX.Server.Managers.RealTimeData
             {
                 BaseDataValue<double> temp = _syncValue.FinalValue(_minAction) as BaseDataValue<double>;
 
-                return new BaseDataValue<float>((float)temp.Value, FENROBEXType.Data_Float, temp.Status);
+                return new BaseDataValue<float>((float)temp.Value, FENROBEXType.REAL4, temp.Status);
             }
         }
 
@@ -72,7 +72,7 @@ namespace FENROBEX.Server.Managers.RealTimeData
             {
                 BaseDataValue<double> temp = _syncValue.FinalValue(_avgAction) as BaseDataValue<double>;
 
-                return new BaseDataValue<float>((float)temp.Value, FENROBEXType.Data_Float, temp.Status);
+                return new BaseDataValue<float>((float)temp.Value, FENROBEXType.REAL4, temp.Status);
             }
         }
 
@@ -82,7 +82,7 @@ namespace FENROBEX.Server.Managers.RealTimeData
         /// </summary>
         public void AddSample(double value)
         {
-            BaseDataValue<double> newValue = new BaseDataValue<double>(value, FENROBEX.Data.Configurations.Enums.FENROBEXType.Data_Double);
+            BaseDataValue<double> newValue = new BaseDataValue<double>(value, FENROBEX.Data.Configurations.Enums.FENROBEXType.REAL8);
             //update sync value
             _syncValue.UpdateValue(newValue, 1,1,2);
 

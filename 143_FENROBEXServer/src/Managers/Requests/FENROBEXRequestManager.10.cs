@@ -350,7 +350,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // The names are wrapped as a LIST_STRING value under
                     // DETECTED_EVENTS_TABLE_EVENT_CONFIG_ID_AND_NAME, the only entry of the reply
                     // container.
-                    FENROBEXValue<ListValuesContainer<String>> eventNameAndConfigIDs = new FENROBEXValue<ListValuesContainer<String>>(new ListValuesContainer<String>(FENROBEXEventDetectionManager.Instance.GetEventsIdAndName()), FENROBEXType.LIST_STRING);
+                    FENROBEXValue<ListValuesContainer<String>> eventNameAndConfigIDs = new FENROBEXValue<ListValuesContainer<String>>(new ListValuesContainer<String>(FENROBEXEventDetectionManager.Instance.GetEventsIdAndName()), FENROBEXType.VSTRING);
 
                     ConfigurationParameterAndValue eventNameAndConfigIDsConfiguration = new ConfigurationParameterAndValue(StandardConfigurationEnum.DETECTED_EVENTS_TABLE_EVENT_CONFIG_ID_AND_NAME, eventNameAndConfigIDs);
 

@@ -59,7 +59,7 @@ namespace FENROBEX.Server.Managers.Requests
                             }
                         }
 
-                        FENROBEXValue<ListValuesContainer<String>> faildUsersValue = new FENROBEXValue<ListValuesContainer<String>>(faildUsersToRemove, FENROBEXType.SetOf_String);
+                        FENROBEXValue<ListValuesContainer<String>> faildUsersValue = new FENROBEXValue<ListValuesContainer<String>>(faildUsersToRemove, FENROBEXType.VSTRING);
 
                         ConfigurationParameterAndValue responseUserNotFoundParam = new ConfigurationParameterAndValue(StandardConfigurationEnum.UsernamesOfFaildToremove, faildUsersValue);
 
@@ -143,7 +143,7 @@ namespace FENROBEX.Server.Managers.Requests
                             }
                         }
 
-                        FENROBEXValue<ListValuesContainer<String>> responseUsersValue = new FENROBEXValue<ListValuesContainer<String>>(faildGroupsToRemove, FENROBEXType.SetOf_String);
+                        FENROBEXValue<ListValuesContainer<String>> responseUsersValue = new FENROBEXValue<ListValuesContainer<String>>(faildGroupsToRemove, FENROBEXType.VSTRING);
 
                         ConfigurationParameterAndValue responseUserNotFoundParam = new ConfigurationParameterAndValue(StandardConfigurationEnum.GroupsGuidsOfFaildToRemove, responseUsersValue);
 
@@ -290,7 +290,7 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 ListValuesContainer<String> listGroups = new ListValuesContainer<String>();
                 listGroups.AddRange(superGroup.ToList());
-                supportParametersContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.SupergroupParametersNames, new FENROBEXValue<ListValuesContainer<String>>(listGroups, FENROBEX.Data.Configurations.Enums.FENROBEXType.SetOf_String)));
+                supportParametersContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.SupergroupParametersNames, new FENROBEXValue<ListValuesContainer<String>>(listGroups, FENROBEX.Data.Configurations.Enums.FENROBEXType.VSTRING)));
             }
 
             if (!String.IsNullOrEmpty(measurementParametersXML))
@@ -376,7 +376,7 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 ListValuesContainer<String> listGroups = new ListValuesContainer<String>();
                 listGroups.AddRange(superGroup.ToList());
-                supportParametersContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.SupergroupParametersNames, new FENROBEXValue<ListValuesContainer<String>>(listGroups, FENROBEX.Data.Configurations.Enums.FENROBEXType.SetOf_String)));
+                supportParametersContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.SupergroupParametersNames, new FENROBEXValue<ListValuesContainer<String>>(listGroups, FENROBEX.Data.Configurations.Enums.FENROBEXType.VSTRING)));
             }
 
             if (!String.IsNullOrEmpty(measurementParametersXML))

@@ -73,7 +73,7 @@ namespace FENROBEX.Server.Managers.Requests
                     }
 
                     configurationParameterAndValueContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.FENROBEXArrangementOfMeasurementParameter,
-                                                                                                   new FENROBEXValue<ListValuesContainer<string>>(measurementParametersThatScadaCalculateList, FENROBEXType.StringList)));
+                                                                                                   new FENROBEXValue<ListValuesContainer<string>>(measurementParametersThatScadaCalculateList, FENROBEXType.VSTRING)));
 
                     // An empty list is still a success response when no group qualifies.
                     output = new OperationResponseRecord(objectGuid, OperationType.ResponseUpdateSuccessfully, configurationParameterAndValueContainer);
@@ -122,7 +122,7 @@ namespace FENROBEX.Server.Managers.Requests
                     }
 
                     configurationParameterAndValueContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.FENROBEXArrangementOfMeasurementParameter,
-                                                                                                   new FENROBEXValue<ListValuesContainer<string>>(measurementParametersFetchedList, FENROBEXType.StringList)));
+                                                                                                   new FENROBEXValue<ListValuesContainer<string>>(measurementParametersFetchedList, FENROBEXType.VSTRING)));
                     configurationParameterAndValueContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.StreamConvertToString,
                                                                                                    new FENROBEXValue<string>(streamConvertToString, FENROBEXType.STRING)));
 
@@ -163,7 +163,7 @@ namespace FENROBEX.Server.Managers.Requests
                 measurementParametersIHaveDataList.AddRange(measurementParametersThatHaveData.ToList());
 
                 configurationParameterAndValueContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.FENROBEXArrangementOfMeasurementParameter,
-                                                                                                new FENROBEXValue<ListValuesContainer<string>>(measurementParametersIHaveDataList, FENROBEXType.StringList)));
+                                                                                                new FENROBEXValue<ListValuesContainer<string>>(measurementParametersIHaveDataList, FENROBEXType.VSTRING)));
             }
 
             if (!string.IsNullOrEmpty(streamConvertToString))

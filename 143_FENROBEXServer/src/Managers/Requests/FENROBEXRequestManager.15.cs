@@ -402,7 +402,7 @@ namespace FENROBEX.Server.Managers.Requests
                         {
                             FENROBEX.Data.Common.Values.ListValuesContainer<string> loadList = new FENROBEX.Data.Common.Values.ListValuesContainer<string>();
                             loadList.AddRange(localLoad.ToList());
-                            responseConfiguration.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.HasLoad, new FENROBEX.Data.Common.Values.FENROBEXValue<FENROBEX.Data.Common.Values.ListValuesContainer<string>>(loadList, FENROBEXType.StringList)));
+                            responseConfiguration.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.HasLoad, new FENROBEX.Data.Common.Values.FENROBEXValue<FENROBEX.Data.Common.Values.ListValuesContainer<string>>(loadList, FENROBEXType.VSTRING)));
                         }
                         //Comtrade does not have an event type so this paramter is not always populated
                         if (!string.IsNullOrEmpty(sSupportedEvents))

@@ -106,7 +106,7 @@ namespace FENROBEX.Server.Managers.Requests
                     complianceResults.Add(complianceResult);
 
                     ConfigurationParameterAndValueContainer complianceConfiguration = new ConfigurationParameterAndValueContainer();
-                    FENROBEXValue<ListValuesContainer<string>> complianceSummary = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(complianceResults), FENROBEXType.VectorString);
+                    FENROBEXValue<ListValuesContainer<string>> complianceSummary = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(complianceResults), FENROBEXType.VSTRING);
                     ConfigurationParameterAndValue complianceConf = new ConfigurationParameterAndValue(StandardConfigurationEnum.Compliance_Return_Standard_Summary, complianceSummary);
                     complianceConfiguration.Add(complianceConf);
 
@@ -120,7 +120,7 @@ namespace FENROBEX.Server.Managers.Requests
                     complianceConf = new ConfigurationParameterAndValue(StandardConfigurationEnum.Compliance_Client_Version_Info, clientVersionString);
                     complianceConfiguration.Add(complianceConf);
 
-                    FENROBEXValue<ListValuesContainer<uint>> complianceEventClass = new FENROBEXValue<ListValuesContainer<uint>>(new ListValuesContainer<uint>(complianceData.EventsIDForCompliance), FENROBEXType.VectorUInt);
+                    FENROBEXValue<ListValuesContainer<uint>> complianceEventClass = new FENROBEXValue<ListValuesContainer<uint>>(new ListValuesContainer<uint>(complianceData.EventsIDForCompliance), FENROBEXType.VUINT4);
                     complianceConf = new ConfigurationParameterAndValue(StandardConfigurationEnum.Compliance_Return_Standard_Event_Class_Mapping, complianceEventClass);
                     complianceConfiguration.Add(complianceConf);
 
@@ -198,7 +198,7 @@ namespace FENROBEX.Server.Managers.Requests
                     FENROBEXComplianceManager.Instance.GetTaskData(taskName, out perClient, out clientVersion);
 
                     ConfigurationParameterAndValueContainer complianceSummaryConfiguration = new ConfigurationParameterAndValueContainer();
-                    FENROBEXValue<ListValuesContainer<string>> complianceSummary = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(forTransientResult), FENROBEXType.VectorString);
+                    FENROBEXValue<ListValuesContainer<string>> complianceSummary = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(forTransientResult), FENROBEXType.VSTRING);
                     ConfigurationParameterAndValue complianceSummaryConf = new ConfigurationParameterAndValue(StandardConfigurationEnum.Compliance_Return_Transient_Summary, complianceSummary);
                     complianceSummaryConfiguration.Add(complianceSummaryConf);
 
@@ -206,7 +206,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // decoded, so the response then has no standard summary entry.
                     if (!decodeInvestigationTables)
                     {
-                        FENROBEXValue<ListValuesContainer<string>> complianceSteadySummary = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(forSteadyResult), FENROBEXType.VectorString);
+                        FENROBEXValue<ListValuesContainer<string>> complianceSteadySummary = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(forSteadyResult), FENROBEXType.VSTRING);
                         ConfigurationParameterAndValue complianceSteadySummaryConf = new ConfigurationParameterAndValue(StandardConfigurationEnum.Compliance_Return_Standard_Summary, complianceSteadySummary);
                         complianceSummaryConfiguration.Add(complianceSteadySummaryConf);
                     }
@@ -312,13 +312,13 @@ namespace FENROBEX.Server.Managers.Requests
                     // record carrying that status and an empty container.
                     if (status == PQZStatus.OK || status == PQZStatus.COMPLIANCE_EXTENDED_RANGE_IN_LOCAL_SERVER)
                     {
-                        FENROBEXValue<ListValuesContainer<string>> complianceSummary = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(complianceInTimeRangeForMsrPointContainer), FENROBEXType.VectorString);
+                        FENROBEXValue<ListValuesContainer<string>> complianceSummary = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(complianceInTimeRangeForMsrPointContainer), FENROBEXType.VSTRING);
                         ConfigurationParameterAndValue complianceSummaryConf = new ConfigurationParameterAndValue(StandardConfigurationEnum.Compliance_Return_Standard_Summary, complianceSummary);
                         complianceStandardSummaryConfiguration.Add(complianceSummaryConf);
 
                         if (complianceData != null)
                         {
-                            FENROBEXValue<ListValuesContainer<uint>> complianceEventClass = new FENROBEXValue<ListValuesContainer<uint>>(new ListValuesContainer<uint>(complianceData.EventsIDForCompliance), FENROBEXType.VectorUInt);
+                            FENROBEXValue<ListValuesContainer<uint>> complianceEventClass = new FENROBEXValue<ListValuesContainer<uint>>(new ListValuesContainer<uint>(complianceData.EventsIDForCompliance), FENROBEXType.VUINT4);
                             ConfigurationParameterAndValue complianceEventClassConf = new ConfigurationParameterAndValue(StandardConfigurationEnum.Compliance_Return_Standard_Event_Class_Mapping, complianceEventClass);
                             complianceStandardSummaryConfiguration.Add(complianceEventClassConf);
                         }
@@ -412,7 +412,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // client name and version entry below is added for every status.
                     if (status == PQZStatus.OK || status == PQZStatus.COMPLIANCE_EXTENDED_RANGE_IN_LOCAL_SERVER)
                     {
-                        FENROBEXValue<ListValuesContainer<string>> complianceSummary = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(complianceInTimeRangeForMsrPointContainer), FENROBEXType.VectorString);
+                        FENROBEXValue<ListValuesContainer<string>> complianceSummary = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(complianceInTimeRangeForMsrPointContainer), FENROBEXType.VSTRING);
                         ConfigurationParameterAndValue complianceSummaryConf = new ConfigurationParameterAndValue(StandardConfigurationEnum.Compliance_Return_Standard_Summary, complianceSummary);
                         complianceSummaryConfiguration.Add(complianceSummaryConf);
                     }

@@ -171,7 +171,7 @@ namespace FENROBEX.Server.Managers.Requests
                     long complianceEvalPeriodTicks = FENROBEXComplianceManager.Instance.GetComplianceEvaluationPeriod(requiredComponent, complianceMethod);
                     // prepare operation configuration
                     ConfigurationParameterAndValueContainer responseConfiguration = new ConfigurationParameterAndValueContainer();
-                    FENROBEXValue<long> complianceEvalPeriodTicksParam = new FENROBEXValue<long>(complianceEvalPeriodTicks, FENROBEX.Data.Configurations.Enums.FENROBEXType.TIMESTAMP);
+                    FENROBEXValue<long> complianceEvalPeriodTicksParam = new FENROBEXValue<long>(complianceEvalPeriodTicks, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZTIME);
                     ConfigurationParameterAndValue responseConfParamAndValue = new ConfigurationParameterAndValue(StandardConfigurationEnum.COMPLIANCE_TIME_RANGE, complianceEvalPeriodTicksParam);
                     responseConfiguration.Add(responseConfParamAndValue);
                     // create response record

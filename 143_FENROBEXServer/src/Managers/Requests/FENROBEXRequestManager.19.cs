@@ -433,14 +433,14 @@ namespace FENROBEX.Server.Managers.Requests
                             {
                                 for (int j = 0; j < param.Value.HistoricalDataList.Count; j++)
                                 {
-                                    valueOfParam.Add(new BaseDataValue<byte>((byte)param.Value.HistoricalDataList[j], FENROBEXType.INTEGER_BYTE));
+                                    valueOfParam.Add(new BaseDataValue<byte>((byte)param.Value.HistoricalDataList[j], FENROBEXType.UINT1));
                                 }
                             }
                             else
                             {
                                 for (int j = 0; j < param.Value.HistoricalDataList.Count; j++)
                                 {
-                                    valueOfParam.Add(new BaseDataValue<float>(param.Value.HistoricalDataList[j], FENROBEXType.FLOAT));
+                                    valueOfParam.Add(new BaseDataValue<float>(param.Value.HistoricalDataList[j], FENROBEXType.REAL4));
                                 }
                             }
                             parameterAndValuesContainer.Add(currentParam, valueOfParam);

@@ -219,12 +219,12 @@ namespace FENROBEX.Server.Managers.Requests
                     }
 
                     ConfigurationParameterAndValueContainer responseConfig = new ConfigurationParameterAndValueContainer();
-                    responseConfig.Add(new StandardConfiguration(StandardConfigurationEnum.DATA_AVALABILITY, FENROBEX.Data.Configurations.Enums.FENROBEXType.DOUBLE), new FENROBEXValue<double>(percentageAvilabilty, FENROBEX.Data.Configurations.Enums.FENROBEXType.DOUBLE));
+                    responseConfig.Add(new StandardConfiguration(StandardConfigurationEnum.DATA_AVALABILITY, FENROBEX.Data.Configurations.Enums.FENROBEXType.REAL8), new FENROBEXValue<double>(percentageAvilabilty, FENROBEX.Data.Configurations.Enums.FENROBEXType.REAL8));
                     if (isHistorical)
                     {
                         #region Get End Time Of Historical Data availability
 
-                        StandardConfiguration historicalEndTimeConfiguration = new StandardConfiguration(StandardConfigurationEnum.End_Time_Historical_Data, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZDATETIME);
+                        StandardConfiguration historicalEndTimeConfiguration = new StandardConfiguration(StandardConfigurationEnum.End_Time_Historical_Data, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZTIME);
                         ConfigurationParameterAndValue historicalEndTimeValue;
                         // The historical end time is added under End_Time_Historical_Data as
                         // filled in by the component.
@@ -242,7 +242,7 @@ namespace FENROBEX.Server.Managers.Requests
                         PQZDateTime? binaryDataEndTimeFromDB = comp.GetBinaryDataEndTime();
                         if (binaryDataEndTimeFromDB.HasValue)
                             binaryDataEndTime = binaryDataEndTimeFromDB.Value;
-                        responseConfig.Add(new StandardConfiguration(StandardConfigurationEnum.End_Time_Binary_Data, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZDATETIME), new FENROBEXValue<PQZDateTime>(binaryDataEndTime, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZDATETIME));
+                        responseConfig.Add(new StandardConfiguration(StandardConfigurationEnum.End_Time_Binary_Data, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZTIME), new FENROBEXValue<PQZDateTime>(binaryDataEndTime, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZTIME));
                         #endregion
                     }
                     response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OPERATION_SUCCESS, responseConfig);
@@ -303,7 +303,7 @@ namespace FENROBEX.Server.Managers.Requests
                     {
                         #region Get End Time Of Historical Data availability
 
-                        StandardConfiguration historicalEndTimeConfigurationMax = new StandardConfiguration(StandardConfigurationEnum.END_TIME, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZDATETIME);
+                        StandardConfiguration historicalEndTimeConfigurationMax = new StandardConfiguration(StandardConfigurationEnum.END_TIME, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZTIME);
                         ConfigurationParameterAndValue historicalEndTimeValueMax;
                         comp.GetHistoricalEndTime(historicalEndTimeConfigurationMax, out historicalEndTimeValueMax);
 
@@ -318,7 +318,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                         // The end time, not a start time, is returned under
                         // End_Time_Historical_Data despite the variable name.
-                        StandardConfiguration historicalStartTimeConfigurationMin = new StandardConfiguration(StandardConfigurationEnum.End_Time_Historical_Data, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZDATETIME);
+                        StandardConfiguration historicalStartTimeConfigurationMin = new StandardConfiguration(StandardConfigurationEnum.End_Time_Historical_Data, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZTIME);
 
                         responseConfig.AddParamWithValue(historicalStartTimeConfigurationMin, endTimeMax.Value);
 
@@ -327,7 +327,7 @@ namespace FENROBEX.Server.Managers.Requests
                     else
                     {
                         #region Get End Time Of Binary Data availability
-                        StandardConfiguration binaryDataEndTimeConfigurationMax = new StandardConfiguration(StandardConfigurationEnum.End_Time_Binary_Data, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZDATETIME);
+                        StandardConfiguration binaryDataEndTimeConfigurationMax = new StandardConfiguration(StandardConfigurationEnum.End_Time_Binary_Data, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZTIME);
 
                         PQZDateTime? binaryDataEndTimeFromDB = comp.GetBinaryDataEndTime();
                         PQZDateTime binaryDataEndTime = new PQZDateTime();
@@ -345,13 +345,13 @@ namespace FENROBEX.Server.Managers.Requests
                         #endregion
                     }
 
-                    responseConfig.Add(new StandardConfiguration(StandardConfigurationEnum.DATA_AVALABILITY, FENROBEX.Data.Configurations.Enums.FENROBEXType.DOUBLE), new FENROBEXValue<double>(percentageAvilabilty, FENROBEX.Data.Configurations.Enums.FENROBEXType.DOUBLE));
+                    responseConfig.Add(new StandardConfiguration(StandardConfigurationEnum.DATA_AVALABILITY, FENROBEX.Data.Configurations.Enums.FENROBEXType.REAL8), new FENROBEXValue<double>(percentageAvilabilty, FENROBEX.Data.Configurations.Enums.FENROBEXType.REAL8));
 
                     // Start and end are returned in every case so the client sees the exact window
                     // the percentage was computed over.
-                    responseConfig.AddParamWithValue(new StandardConfiguration(StandardConfigurationEnum.START_TIME, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZDATETIME), new PQZDateTime(startTicks));
+                    responseConfig.AddParamWithValue(new StandardConfiguration(StandardConfigurationEnum.START_TIME, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZTIME), new PQZDateTime(startTicks));
 
-                    responseConfig.AddParamWithValue(new StandardConfiguration(StandardConfigurationEnum.END_TIME, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZDATETIME), new PQZDateTime(endTicks));
+                    responseConfig.AddParamWithValue(new StandardConfiguration(StandardConfigurationEnum.END_TIME, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZTIME), new PQZDateTime(endTicks));
 
                     response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OPERATION_SUCCESS, responseConfig);
                 }
@@ -395,7 +395,7 @@ namespace FENROBEX.Server.Managers.Requests
                     if (!comp.TryGetLastConfiguration<bool>(StandardConfigurationEnum.IS_HISTORICAL, out isHistorical))
                         isHistorical = false;
 
-                    StandardConfiguration endTimeConfigurationMax = new StandardConfiguration(StandardConfigurationEnum.END_TIME, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZDATETIME);
+                    StandardConfiguration endTimeConfigurationMax = new StandardConfiguration(StandardConfigurationEnum.END_TIME, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZTIME);
                     ConfigurationParameterAndValue endTime;
 
                     if (isHistorical)
@@ -473,7 +473,7 @@ namespace FENROBEX.Server.Managers.Requests
                     long retUTCOffset = PQZTimeSpan.FromDateTimeTicks(getLocalGMTOffset.Ticks).TicksTelroLor;
 
                     ConfigurationParameterAndValueContainer responseConfig = new ConfigurationParameterAndValueContainer();
-                    FENROBEXValue<long> retValue = new FENROBEXValue<long>(retUTCOffset, FENROBEX.Data.Configurations.Enums.FENROBEXType.LONG);
+                    FENROBEXValue<long> retValue = new FENROBEXValue<long>(retUTCOffset, FENROBEX.Data.Configurations.Enums.FENROBEXType.INT8);
                     ConfigurationParameterAndValue paramTime = new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_UTC_OFFSET, retValue);
 
                     responseConfig.Add(paramTime);

@@ -397,11 +397,11 @@ namespace FENROBEX.Server.Managers.Requests
                     {
                         boolItems.Add(debugResult.Item1[i].ToString());
                     }
-                    FENROBEXValue<ListValuesContainer<string>> boolRes = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(boolItems), FENROBEXType.StringList);
-                    operRecordConfig.Add(new StandardConfiguration(StandardConfigurationEnum.BOOLEAN_RESULTS, FENROBEXType.StringList), boolRes);
+                    FENROBEXValue<ListValuesContainer<string>> boolRes = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(boolItems), FENROBEXType.VSTRING);
+                    operRecordConfig.Add(new StandardConfiguration(StandardConfigurationEnum.BOOLEAN_RESULTS, FENROBEXType.VSTRING), boolRes);
 
-                    FENROBEXValue<ListValuesContainer<string>> strRes = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(strItems), FENROBEXType.StringList);
-                    operRecordConfig.Add(new StandardConfiguration(StandardConfigurationEnum.STRING_RESULTS, FENROBEXType.StringList), strRes);
+                    FENROBEXValue<ListValuesContainer<string>> strRes = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(strItems), FENROBEXType.VSTRING);
+                    operRecordConfig.Add(new StandardConfiguration(StandardConfigurationEnum.STRING_RESULTS, FENROBEXType.VSTRING), strRes);
 
                     operationResponseRecord = new OperationResponseRecord(objectGuid, operationType, operRecordConfig);
                 }

@@ -290,8 +290,8 @@ namespace FENROBEX.Server.Managers.Requests
                  {
                      // The connection status is reported under the PermissionLevel parameter, and
                      // the URI under SerialNumber.
-                     ConfigurationParameterAndValue communication = new ConfigurationParameterAndValue(permissionLevelName, new FENROBEXValue<byte>((byte)c.Status, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZVALUE_TYPE_UINT8), FENROBEX.Data.Common.PQZStatus.OK);
-                     ConfigurationParameterAndValue name = new ConfigurationParameterAndValue(NORsName, new FENROBEXValue<string>(c.URI, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZVALUE_TYPE_ASCII), FENROBEX.Data.Common.PQZStatus.OK);
+                     ConfigurationParameterAndValue communication = new ConfigurationParameterAndValue(permissionLevelName, new FENROBEXValue<byte>((byte)c.Status, FENROBEX.Data.Configurations.Enums.FENROBEXType.UINT1), FENROBEX.Data.Common.PQZStatus.OK);
+                     ConfigurationParameterAndValue name = new ConfigurationParameterAndValue(NORsName, new FENROBEXValue<string>(c.URI, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING), FENROBEX.Data.Common.PQZStatus.OK);
                      ConfigurationParameterAndValueContainer configurationValues = new ConfigurationParameterAndValueContainer();
                      configurationValues.Add(communication);
                      configurationValues.Add(name);
@@ -305,9 +305,9 @@ namespace FENROBEX.Server.Managers.Requests
                          FENROBEXValue<int> CPU = c.GetLastConfiguration(cpuName) as FENROBEXValue<int>;
                          FENROBEXValue<double> memory = c.GetLastConfiguration(memoryName) as FENROBEXValue<double>;
                          FENROBEXValue<string> host = c.GetLastConfiguration(hostName) as FENROBEXValue<string>;
-                         ConfigurationParameterAndValue CPUValue = new ConfigurationParameterAndValue(cpuName, new FENROBEXValue<int>(CPU.Value, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZVALUE_TYPE_INT32), FENROBEX.Data.Common.PQZStatus.OK);
-                         ConfigurationParameterAndValue memoryValue = new ConfigurationParameterAndValue(memoryName, new FENROBEXValue<double>(memory.Value, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZVALUE_TYPE_FLOAT), FENROBEX.Data.Common.PQZStatus.OK);
-                         ConfigurationParameterAndValue hostValue = new ConfigurationParameterAndValue(hostName, new FENROBEXValue<string>(host.Value, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZVALUE_TYPE_ASCII), FENROBEX.Data.Common.PQZStatus.OK);
+                         ConfigurationParameterAndValue CPUValue = new ConfigurationParameterAndValue(cpuName, new FENROBEXValue<int>(CPU.Value, FENROBEX.Data.Configurations.Enums.FENROBEXType.INT4), FENROBEX.Data.Common.PQZStatus.OK);
+                         ConfigurationParameterAndValue memoryValue = new ConfigurationParameterAndValue(memoryName, new FENROBEXValue<double>(memory.Value, FENROBEX.Data.Configurations.Enums.FENROBEXType.REAL8), FENROBEX.Data.Common.PQZStatus.OK);
+                         ConfigurationParameterAndValue hostValue = new ConfigurationParameterAndValue(hostName, new FENROBEXValue<string>(host.Value, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING), FENROBEX.Data.Common.PQZStatus.OK);
                          configurationValues.Add(CPUValue);
                          configurationValues.Add(memoryValue);
                          configurationValues.Add(hostValue);

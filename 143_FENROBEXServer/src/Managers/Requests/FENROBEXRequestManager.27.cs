@@ -22,6 +22,7 @@ using FENROBEX.Server.Managers.Data;
 using FENROBEX.Server.Managers.Events;
 using FENROBEX.Server.Managers.EventsDetection;
 using FENROBEX.Server.Managers.FileProcess;
+using FENROBEX.Server.Managers.License;
 using FENROBEX.Server.Managers.Security;
 using FENROBEX.Service;
 using TelroLor;
@@ -65,7 +66,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                     ConfigurationParameterAndValueContainer eventResources = new ConfigurationParameterAndValueContainer();
                     //add the name of the file
-                    FENROBEXValue<ListValuesContainer<string>> file = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>() { fileName }, FENROBEXType.ValuesContainerString);
+                    FENROBEXValue<ListValuesContainer<string>> file = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>() { fileName }, FENROBEXType.VSTRING);
                     eventResources.Add(StandardConfigurationEnum.EventEventResources, file);
 
                     SystemEvent configurationEvent = new SystemEvent(physicalComp.CompGuid, EventClass.FileSaved,
@@ -282,6 +283,61 @@ namespace FENROBEX.Server.Managers.Requests
             }
 
             return configurationContainer;
+        }
+
+        /// <summary>
+        /// Server parameters whose value is computed at request time rather than stored in the
+        /// server database: the task trigger types the licence allows (asked by the export wizard)
+        /// and the licence details and update flag kept by the licence manager. Any other parameter
+        /// returns false and is read from the stored configuration.
+        /// </summary>
+        private bool TryGetSpecialConfigurationServer(ConfigurationParameterBase conf, Guid sessionID, out ConfigurationParameterAndValue value)
+        {
+            value = null;
+            StandardConfiguration config = conf as StandardConfiguration;
+            if (config == null)
+            {
+                return false;
+            }
+
+            FENROBEXLicenseManager licenseManager = FENROBEXLicenseManager.Instance;
+            switch (config.ParameterEnum)
+            {
+                case StandardConfigurationEnum.TaskTriggerTypeOptions:
+                    value = licenseManager.GetTaskTriggerTypesSupportedByLicense(config);
+                    return true;
+
+                case StandardConfigurationEnum.STD_LICENSE_IS_UPDATE_LICENSE_NEEDED:
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<bool>(licenseManager.IsLicenseUpdateNeeded(), config.ParameterType), PQZStatus.OK);
+                    return true;
+
+                case StandardConfigurationEnum.STD_LICENSE_TYPE:
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<byte>((byte)licenseManager.GetLicenseType(), config.ParameterType), PQZStatus.OK);
+                    return true;
+
+                case StandardConfigurationEnum.STD_LICENSE_EXPIRED_DATE:
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<PQZDateTime>(licenseManager.GetLicenseExpiredDate(), config.ParameterType), PQZStatus.OK);
+                    return true;
+
+                case StandardConfigurationEnum.STD_LICENSE_MAINTENANCE_EXPIRED_DATE:
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<PQZDateTime>(licenseManager.GetLicenseMaintenanceExpiredDate(), config.ParameterType), PQZStatus.OK);
+                    return true;
+
+                case StandardConfigurationEnum.STD_LICENSE_MAINTENANCE_FILE_EXPIRED_DATE:
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<PQZDateTime>(licenseManager.GetLicenseFileMaintenanceExpiredDate(), config.ParameterType), PQZStatus.OK);
+                    return true;
+
+                case StandardConfigurationEnum.STD_LICENSE_ISSUED_TO:
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(licenseManager.GetCustomerNameFromLicense(), config.ParameterType), PQZStatus.OK);
+                    return true;
+
+                case StandardConfigurationEnum.STD_LICENSE_SERVER_LICENSE_FILE:
+                    value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(licenseManager.GetLicenseFileString(), config.ParameterType), PQZStatus.OK);
+                    return true;
+
+                default:
+                    return false;
+            }
         }
 
         private Tuple<ConfigurationParameterAndValueContainer, PQZStatus> GetInstanceConfigurationFromRemoteServer(FENROBEXRemoteServer remoteServer, HashSet<ConfigurationParameterBase> configuration)

@@ -535,7 +535,7 @@ namespace FENROBEX.Server.Managers.Requests
                     var configContainer = new ConfigurationParameterAndValueContainer();
 
                     ConfigurationParameterBase cpb = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.UNIT_TYPE_MAP_ICON_BLOB);
-                    configContainer.Add(new ConfigurationParameterAndValue(cpb, new FENROBEXValue<ListValuesContainer<byte>>(iconBinaryContainerForSend, FENROBEXType.BYTE_ARRAY), PQZStatus.PQZ_OK));
+                    configContainer.Add(new ConfigurationParameterAndValue(cpb, new FENROBEXValue<ListValuesContainer<byte>>(iconBinaryContainerForSend, FENROBEXType.VINT1), PQZStatus.PQZ_OK));
 
                     rec = new OperationResponseRecord(serverGuid, operationType, PQZStatus.PQZ_OK, configContainer);
                 }

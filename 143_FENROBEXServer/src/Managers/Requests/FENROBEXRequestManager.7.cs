@@ -296,7 +296,7 @@ namespace FENROBEX.Server.Managers.Requests
                     Array.Copy(uiCompressData, offset, sendChunk, 0, sendChunkSize);
                     // The chunk is sent as a byte list tagged ByteArray, which is how TASK_UI
                     // values travel.
-                    var uiCompressDataList = new FENROBEXValue<ListValuesContainer<byte>>(new ListValuesContainer<byte>(sendChunk.ToList()), FENROBEXType.ByteArray);
+                    var uiCompressDataList = new FENROBEXValue<ListValuesContainer<byte>>(new ListValuesContainer<byte>(sendChunk.ToList()), FENROBEXType.VINT1);
                     ConfigurationParameterAndValue UIData = new ConfigurationParameterAndValue(StandardConfigurationEnum.TASK_UI, uiCompressDataList);
 
                     ConfigurationParameterAndValueContainer configurationContainer = new ConfigurationParameterAndValueContainer();

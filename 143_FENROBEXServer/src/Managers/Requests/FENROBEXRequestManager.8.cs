@@ -105,6 +105,78 @@ namespace FENROBEX.Server.Managers.Requests
         }
         #endregion STOP REAL TIME SESSION
 
+        #region GET REAL TIME PARAMETERS
+        /// <summary>
+        /// Returns the real time samples the gateway pushed for the session's parameters since its
+        /// last poll (ModuleGuid is the session, SelectRealTimeParameters the parameter names,
+        /// STD_COMPONENT_IS_SPECTRUM_REAL_TIME asks for the latest values only).
+        /// </summary>
+        private FENROBEXRecordBase GetRealTimeParameters(ConfigurationParameterAndValueContainer operationConfiguration, OperationType operationType, Guid? objectGuid)
+        {
+            try
+            {
+                if (SolsaVelsManager.Instance.TryGetComponent((Guid)objectGuid, true, true, out SolsaVel component) == false)
+                {
+                    return new ErrorRecord(objectGuid, PQZStatus.ObjectNotFound);
+                }
+                else if (component as FENROBEXPhysicalComponent is FENROBEXPhysicalComponent physicalComponent)
+                {
+                    Guid realtimeSessionGuid = Guid.Empty;
+                    if (operationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.ModuleGuid, out string moduleGuid))
+                    {
+                        realtimeSessionGuid = new Guid(moduleGuid);
+                    }
+
+                    var parameterList = new List<MeasurementParameterBase>();
+                    if (operationConfiguration.TryGetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.SelectRealTimeParameters, out ListValuesContainer<string> parameterNames))
+                    {
+                        foreach (string parameterName in parameterNames)
+                        {
+                            parameterList.Add(MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(parameterName, FENROBEXType.STRING));
+                        }
+                    }
+
+                    if (!operationConfiguration.TryGetConfigurationValue<bool>(StandardConfigurationEnum.STD_COMPONENT_IS_SPECTRUM_REAL_TIME, out bool isSpectrumType))
+                    {
+                        isSpectrumType = false;
+                    }
+
+                    FENROBEXRealTimeDataManager.Instance.GetComponentRealTimeData(physicalComponent, realtimeSessionGuid, parameterList, isSpectrumType,
+                        out MeasurementParameterAndValuesContainer parameterContainer, out List<PQZDateTime> timestampList, out PQZStatus status);
+
+                    PQZDateTime startTime = timestampList.Count > 0 ? timestampList.First() : PQZDateTime.UtcNowTelroLor;
+                    PQZDateTime endTime = timestampList.Count > 0 ? timestampList.Last() : startTime;
+                    return new BaseDataRecord(objectGuid, status, startTime, endTime, startTime, endTime, timestampList, parameterContainer);
+                }
+                else if (component is FENROBEXRemoteComponent)
+                {
+                    var remoteComponent = component as FENROBEXRemoteComponent;
+
+                    var operationRequestRecord = new OperationRequestRecord(remoteComponent.CompGuid, operationType, operationConfiguration);
+                    var operationRequest = new FENROBEXRequest();
+                    operationRequest.AddRecord(operationRequestRecord);
+
+                    var response = remoteComponent.RemoteServer.Request(operationRequest);
+                    return response.GetRecord(0);
+                }
+                else
+                {
+                    return new ErrorRecord(objectGuid, PQZStatus.OperationNotSupported);
+                }
+            }
+            catch (ErrorException ex)
+            {
+                WriteMessageLog("Operation request fail : " + operationType + ". Exception : " + ex + ". Error Status : " + ex.ErrorStatus, EventLogEntryType.Error);
+                return new OperationResponseRecord(objectGuid, operationType, ex.ErrorStatus, null);
+            }
+            catch (Exception ex)
+            {
+                WriteMessageLog("Operation request fail : " + operationType + ". Exception : " + ex, EventLogEntryType.Error);
+                return new OperationResponseRecord(objectGuid, operationType, PQZStatus.ExceptionHappenedOnTheServer, null);
+            }
+        }
+        #endregion GET REAL TIME PARAMETERS
+
         #region STOP ON GATEWAY
         private FENROBEXRecordBase StopOperationInGateway(ConfigurationParameterAndValueContainer operationConfiguration, OperationType operationType, Guid? objectGuid)
         {
@@ -334,7 +406,7 @@ namespace FENROBEX.Server.Managers.Requests
                 {
                     // Without an add-on factory name there is nothing to ask, and an empty
                     // configuration is returned.
-                    var addOnFactoryName = operationConfiguration.GetConfigurationValue<string>(new CustomConfiguration(CustomConfigurationEnum.AddOnFactoryName, FENROBEXType.G4));
+                    var addOnFactoryName = operationConfiguration.GetConfigurationValue<string>(new CustomConfiguration(CustomConfigurationEnum.AddOnFactoryName, FENROBEXType.STRING));
 
                     if (string.IsNullOrEmpty(addOnFactoryName) == false)
                     {

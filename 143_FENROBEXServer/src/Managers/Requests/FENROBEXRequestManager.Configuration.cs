@@ -449,7 +449,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // string. The caller receives a single UnitConfigurationValues entry, not one
                     // entry per parameter.
                     string xml = PQZxmlWriter.WriteConfigurationAndValues(returnConfigValues, false);
-                    ConfigurationParameterAndValue paramValue = new ConfigurationParameterAndValue(StandardConfigurationEnum.UnitConfigurationValues, new FENROBEXValue<string>(xml, FENROBEXType.XmlString));
+                    ConfigurationParameterAndValue paramValue = new ConfigurationParameterAndValue(StandardConfigurationEnum.UnitConfigurationValues, new FENROBEXValue<string>(xml, FENROBEXType.STRING));
 
                     responseConfigurationValues.Add(paramValue);
                     response = new OperationResponseRecord(serverGuid, operationType, PQZStatus.OK, responseConfigurationValues);

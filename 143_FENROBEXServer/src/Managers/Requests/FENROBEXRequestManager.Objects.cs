@@ -165,7 +165,7 @@ namespace FENROBEX.Server.Managers.Requests
                                                         groupList.Add(group.ID.ToString());
                                                     }
                                                 }
-                                                FENROBEXValue < ListValuesContainer<string>> groupsValue = new FENROBEXValue<ListValuesContainer<string>>(groupList, FENROBEXType.ListString);
+                                                FENROBEXValue < ListValuesContainer<string>> groupsValue = new FENROBEXValue<ListValuesContainer<string>>(groupList, FENROBEXType.VSTRING);
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, groupsValue, PQZStatus.OK, null);
                                                 break;
                                             }
@@ -174,7 +174,7 @@ namespace FENROBEX.Server.Managers.Requests
                                                 // This Active Directory lookup is made with the
                                                 // stored credentials of the user, once for every
                                                 // user listed.
-                                                FENROBEXValue<ListValuesContainer<string>> groupsValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(FENROBEXSecurityManager.Instance.GetUserActiveDirectoryGroups(user.Credentials.UserName, user.Credentials.Password)), FENROBEXType.ListString);
+                                                FENROBEXValue<ListValuesContainer<string>> groupsValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(FENROBEXSecurityManager.Instance.GetUserActiveDirectoryGroups(user.Credentials.UserName, user.Credentials.Password)), FENROBEXType.VSTRING);
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, groupsValue, PQZStatus.OK, null);
                                                 break;
                                             }
@@ -340,7 +340,7 @@ namespace FENROBEX.Server.Managers.Requests
                                                         userList.Add(user.ID.ToString());
                                                     }
                                                 }
-                                                FENROBEXValue<ListValuesContainer<string>> groupsValue = new FENROBEXValue<ListValuesContainer<string>>(userList, FENROBEXType.ListString);
+                                                FENROBEXValue<ListValuesContainer<string>> groupsValue = new FENROBEXValue<ListValuesContainer<string>>(userList, FENROBEXType.VSTRING);
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, groupsValue, PQZStatus.OK, null);
                                                 break;
                                             }
@@ -348,7 +348,7 @@ namespace FENROBEX.Server.Managers.Requests
                                             {
                                                 // The group name is used to query Active Directory
                                                 // for that group's users.
-                                                FENROBEXValue<ListValuesContainer<string>> groupsValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(FENROBEXSecurityManager.Instance.GetGroupActiveDirectoryUsers(group.Name)), FENROBEXType.ListString);
+                                                FENROBEXValue<ListValuesContainer<string>> groupsValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(FENROBEXSecurityManager.Instance.GetGroupActiveDirectoryUsers(group.Name)), FENROBEXType.VSTRING);
                                                 newConfigAndValue = new ConfigurationParameterAndValue(config, groupsValue, PQZStatus.OK, null);
                                                 break;
                                             }

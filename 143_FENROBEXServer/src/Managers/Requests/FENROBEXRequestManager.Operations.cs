@@ -69,7 +69,7 @@ namespace FENROBEX.Server.Managers.Requests
                         string activeDirectoryUserName = operationConfigurations.GetConfigurationValue<string>(StandardConfigurationEnum.STD_PASSWORD);
                         ListValuesContainer<string> userGroups = new ListValuesContainer<string>(FENROBEXSecurityManager.Instance.GetUserActiveDirectoryGroups(activeDirectoryDomainPath, activeDirectoryUserName));
                         ConfigurationParameterBase configurationParameterBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PqscadaUserExternalGroups);
-                        FENROBEXValue<ListValuesContainer<string>> fenrobexValue = new FENROBEXValue<ListValuesContainer<string>>(userGroups, FENROBEXType.ListString);
+                        FENROBEXValue<ListValuesContainer<string>> fenrobexValue = new FENROBEXValue<ListValuesContainer<string>>(userGroups, FENROBEXType.VSTRING);
                         ConfigurationParameterAndValue configurationParameterAndValue = new ConfigurationParameterAndValue(configurationParameterBase, fenrobexValue, PQZStatus.OK);
                         ConfigurationParameterAndValueContainer configurationParameterAndValueContainer = new ConfigurationParameterAndValueContainer();
                         configurationParameterAndValueContainer.Add(configurationParameterAndValue);
@@ -116,7 +116,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                         ListValuesContainer<string> groupUsers = new ListValuesContainer<string>(FENROBEXSecurityManager.Instance.GetGroupActiveDirectoryUsers(activeDirectoryGroupName));
                         ConfigurationParameterBase configurationParameterBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PqscadaGroupExternalUsers);
-                        FENROBEXValue<ListValuesContainer<string>> fenrobexValue = new FENROBEXValue<ListValuesContainer<string>>(groupUsers, FENROBEXType.ListString);
+                        FENROBEXValue<ListValuesContainer<string>> fenrobexValue = new FENROBEXValue<ListValuesContainer<string>>(groupUsers, FENROBEXType.VSTRING);
                         ConfigurationParameterAndValue configurationParameterAndValue = new ConfigurationParameterAndValue(configurationParameterBase, fenrobexValue, PQZStatus.OK);
                         ConfigurationParameterAndValueContainer configurationParameterAndValueContainer = new ConfigurationParameterAndValueContainer();
                         configurationParameterAndValueContainer.Add(configurationParameterAndValue);

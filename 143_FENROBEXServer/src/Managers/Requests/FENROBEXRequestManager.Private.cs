@@ -438,7 +438,7 @@ namespace FENROBEX.Server.Managers.Requests
                     ConfigurationParameterAndValueContainer resultContainer = new ConfigurationParameterAndValueContainer();
                     // The list is wrapped as PT_ArrayStringPair, the type the client expects for
                     // this parameter.
-                    var tasksNameValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(FENROBEXAddOnManager.Instance.GetTasksByGroup(groupName)),FENROBEXType.PT_ArrayStringPair);
+                    var tasksNameValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(FENROBEXAddOnManager.Instance.GetTasksByGroup(groupName)),FENROBEXType.VSTRING);
                     ConfigurationParameterAndValue resultParam = new ConfigurationParameterAndValue(StandardConfigurationEnum.WV_STD_GROUP_TASKS, tasksNameValue);
                     resultContainer.Add(resultParam);
                     response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.Stat_NoError, resultContainer);

@@ -385,8 +385,10 @@ namespace FENROBEX.Server.Managers.Requests
                 case OperationType.SetKeybordButton:
                     return SetKeybordButton(operationConfiguration, operationType, objectGuid);
 
+                // Starting real time data is a plain gateway operation: the gateway gets the request
+                // and its output configuration is the answer, as for the gateway reads below.
                 case OperationType.InitGatewayRealTimeData:
-                    return InitGatewayRealTimeData(operationConfiguration, operationType, objectGuid);
+                    return GetGatwayAllDeviceConfigurations(operationConfiguration, operationType, objectGuid);
 
                 case OperationType.StopOperationInGateway:
                     return StopOperationInGateway(operationConfiguration, operationType, objectGuid);

@@ -406,7 +406,7 @@ namespace FENROBEX.Server.Managers.Tag
             {
                 // Physical components count only while their status is Active; any other component
                 // type is always included.
-                if (c is FENROBEXPhysicalComponent && ((FENROBEXPhysicalComponent)c).CompStatus == ComponentStatus.Active || !(c is FENROBEXPhysicalComponent))
+                if (c is FENROBEXPhysicalComponent && ((FENROBEXPhysicalComponent)c).CompStatus == ComponentStatus.Started || !(c is FENROBEXPhysicalComponent))
                 {
                     BaseValue compConfigVal = GetComponentConfigurationValue(tag, c);
                     result.AddTagValueAndComponent(compConfigVal, c.CompGuid);

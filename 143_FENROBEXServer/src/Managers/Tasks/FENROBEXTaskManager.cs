@@ -298,7 +298,7 @@ namespace FENROBEX.Server.Managers.Tasks
                         ConfigurationParameterAndValueContainer evarg = new ConfigurationParameterAndValueContainer();
                         FENROBEXValue<ListValuesContainer<String>> exValue = new FENROBEXValue<ListValuesContainer<String>>(
                             new ListValuesContainer<String>() { name, ex.Message },
-                            FENROBEXType.ARRAY_OF_STRING);
+                            FENROBEXType.VSTRING);
                         evarg.Add(StandardConfigurationEnum.STD_EVENTS_DETAILS_PARAMETERS, exValue);
 
                         SystemEvent evTaskAddingFailed = new SystemEvent(
@@ -343,7 +343,7 @@ namespace FENROBEX.Server.Managers.Tasks
                         ConfigurationParameterAndValueContainer evarg = new ConfigurationParameterAndValueContainer();
                         FENROBEXValue<ListValuesContainer<String>> exValue = new FENROBEXValue<ListValuesContainer<String>>(
                             new ListValuesContainer<String>() { name, ex.Message },
-                            FENROBEXType.ARRAY_OF_STRING);
+                            FENROBEXType.VSTRING);
                         evarg.Add(StandardConfigurationEnum.STD_EVENTS_DETAILS_PARAMETERS, exValue);
 
                         SystemEvent evTaskAddingFailed = new SystemEvent(
@@ -392,7 +392,7 @@ namespace FENROBEX.Server.Managers.Tasks
                         ConfigurationParameterAndValueContainer evarg = new ConfigurationParameterAndValueContainer();
                         FENROBEXValue<ListValuesContainer<String>> exValue = new FENROBEXValue<ListValuesContainer<String>>(
                             new ListValuesContainer<String>() { name, ex.Message },
-                            FENROBEXType.ARRAY_OF_STRING);
+                            FENROBEXType.VSTRING);
                         evarg.Add(StandardConfigurationEnum.STD_EVENTS_DETAILS_PARAMETERS, exValue);
 
                         SystemEvent evTaskAddingFailed = new SystemEvent(

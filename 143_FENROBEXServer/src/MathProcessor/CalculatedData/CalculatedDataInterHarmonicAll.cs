@@ -151,9 +151,9 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
         {
             _avgType = avgType;
 
-            if (freq == BaseFrequencyEnum.Base50)
+            if (freq == BaseFrequencyEnum.Base50Freq)
                 _numberOfInterHarmonics = MAX_NUMBER_OF_INTER_HARMONICS_50HZ;
-            else if (freq == BaseFrequencyEnum.Base60)
+            else if (freq == BaseFrequencyEnum.Base60Freq)
                 _numberOfInterHarmonics = MAX_NUMBER_OF_INTER_HARMONICS_60HZ;
 
             // Reset sizes every per-interharmonic list from _numberOfInterHarmonics, so it must

@@ -128,7 +128,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
         {
             switch (_nominalFreq)
             {
-                case BaseFrequencyEnum.Hz_60:
+                case BaseFrequencyEnum.Base60Freq:
                     _hpFactorsOutputData = hp_output_60;
                     _hpFactorsInputData = hp_input_60;
                     _lpFactorsOutputData1 = lp1_output_60;
@@ -140,7 +140,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
 
                     _sampleRateFor1Sec = SAMPLE_RATE_60;
                     break;
-                case BaseFrequencyEnum.Hz_50:
+                case BaseFrequencyEnum.Base50Freq:
                 default:
                     _hpFactorsOutputData = hp_output_50;
                     _hpFactorsInputData = hp_input_50;

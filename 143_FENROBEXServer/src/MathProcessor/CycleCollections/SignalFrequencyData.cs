@@ -114,7 +114,7 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections
 
                     // Ticks here are nanoseconds: 50 Hz gives 0.02 s, which is 20,000,000 ticks.
                     _currentCycleDurationTicks = (long)(1e9 * _currentCycleDurationSeconds);
-                    if(FreqNominal == BaseFrequencyEnum.BASE_FREQUENCY_400HZ)
+                    if(FreqNominal == BaseFrequencyEnum.Base400Ferq)
                         _currCycle = new SignalCycleData400Hz(HarmonicList, Real, Image, FreqNominal);
                     else
                         _currCycle = new SignalCycleData(HarmonicList, Real, Image, FreqNominal);
@@ -306,7 +306,7 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections
 
             _currentCycleFrequency = _amplitude[_index];
 
-            if(FreqNominal == BaseFrequencyEnum.BASE_FREQUENCY_400HZ)
+            if(FreqNominal == BaseFrequencyEnum.Base400Ferq)
                 _currCycle = new SignalCycleData400Hz(HarmonicList, Real, Image, FreqNominal);
             else
                 _currCycle = new SignalCycleData(HarmonicList, Real, Image, FreqNominal);

@@ -202,13 +202,13 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         // A channel contributes feeders only when a feeder activation
                         // configuration exists in the range. The activation value itself is not
                         // checked here.
-                        var activationConfig = localComp.GetChannelConfigurationByTime(chParam.ChannelNumber, StandardConfigurationEnum.FeederActivation, FENROBEXType.BooleanConfiguration, startTime, endTime);
+                        var activationConfig = localComp.GetChannelConfigurationByTime(chParam.ChannelNumber, StandardConfigurationEnum.FeederActivation, FENROBEXType.BOOL, startTime, endTime);
                         if (activationConfig == null)
                         {
                             continue;
                         }
 
-                        var feederConfiguraions = localComp.GetChannelConfigurationByTime(chParam.ChannelNumber, StandardConfigurationEnum.FeederID, FENROBEXType.IntConfiguration, startTime, endTime);
+                        var feederConfiguraions = localComp.GetChannelConfigurationByTime(chParam.ChannelNumber, StandardConfigurationEnum.FeederID, FENROBEXType.INT4, startTime, endTime);
                         if (feederConfiguraions == null || feederConfiguraions.Count == 0)
                         {
                             continue;
@@ -296,9 +296,9 @@ namespace FENROBEX.Server.MathProcessor.Utils
             bool calculateBinary, int numOfPoints, bool isForceHalfCycleWaveformCalculations, uint freqChannel, bool allowTrimData)
         {
             List<MathProcessorDataObject> dataObjectList = new List<MathProcessorDataObject>();
-            var StartRefChannelDataConfigs = localComp.GetConfigurationByTime(new StandardConfiguration(StandardConfigurationEnum.My_ChannelNum, FENROBEXType.UIntConfiguration), startTime,
+            var StartRefChannelDataConfigs = localComp.GetConfigurationByTime(new StandardConfiguration(StandardConfigurationEnum.My_ChannelNum, FENROBEXType.UINT4), startTime,
                 endTime);
-            var StateReferenceChannel = localComp.GetConfigurationByTime(new StandardConfiguration(StandardConfigurationEnum.StateReferenceChannel, FENROBEXType.BooleanConfiguration), startTime, endTime);
+            var StateReferenceChannel = localComp.GetConfigurationByTime(new StandardConfiguration(StandardConfigurationEnum.StateReferenceChannel, FENROBEXType.BOOL), startTime, endTime);
 
             bool isTake2CycleForFrequencyToSync = false;
             ComponentUnitTypeEnum componentType;

@@ -39,7 +39,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             {
                 // The harmonics layout depends on the nominal frequency; only the 60 Hz case is
                 // flagged and every other setting is treated alike.
-                PowerSignalHarmonicsStruct powerHarmonicStruct = SignalBuiderUtils.BuildPowerHarmonicsStruct(signalID, voltageBuilder, currentBuilder, dataObject.FreqNominalEnum == BaseFrequencyEnum.HZ_60);
+                PowerSignalHarmonicsStruct powerHarmonicStruct = SignalBuiderUtils.BuildPowerHarmonicsStruct(signalID, voltageBuilder, currentBuilder, dataObject.FreqNominalEnum == BaseFrequencyEnum.Base60Freq);
 
                 HalfCyclePowerSignalBuilder builder = new HalfCyclePowerSignalBuilder(signalID, powerHarmonicStruct, voltageBuilder, currentBuilder, new List<IsSignalChanged>(),dataObject.IsForceHalfCycleWaveformCalculation);
                 buildersCollections.Stage6HalfCycleBuilders.Add(signalID, builder);
@@ -47,7 +47,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             }
             else if (!buildersCollections.Stage4Builders.ContainsKey(signalID))
             {
-                PowerSignalHarmonicsStruct powerHarmonicStruct = SignalBuiderUtils.BuildPowerHarmonicsStruct(signalID, voltageBuilder, currentBuilder, dataObject.FreqNominalEnum == BaseFrequencyEnum.HZ_60);
+                PowerSignalHarmonicsStruct powerHarmonicStruct = SignalBuiderUtils.BuildPowerHarmonicsStruct(signalID, voltageBuilder, currentBuilder, dataObject.FreqNominalEnum == BaseFrequencyEnum.Base60Freq);
 
                 var builder = new PowerSingleSignalBuilder(signalID, powerHarmonicStruct, voltageBuilder, currentBuilder, new List<IsSignalChanged>());
                 buildersCollections.Stage4Builders.Add(signalID, builder);

@@ -169,6 +169,9 @@ namespace FENROBEX.Server.Common.Data.Enums
         KWB,
         KWC,
         KW,
-        PF
+        PF,
+        V12,
+        V23,
+        V31
     }
 }

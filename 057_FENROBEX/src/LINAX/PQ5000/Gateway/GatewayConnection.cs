@@ -130,14 +130,14 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                 ConnectToDevice(password);
                 if (!ValidateSecurityANdGetGMTOffset())
 				{
-                    return new OperationStatus(StatusCode.genericError, "Wrong password");
+                    return new OperationStatus(StatusCode.Failure, "Wrong password");
                 }
-                return new OperationStatus(StatusCode.ok, "");
+                return new OperationStatus(StatusCode.Success, "");
             }
 			catch (Exception ex)
 			{
                 System.Diagnostics.EventLog.WriteEntry("Application", "Open Connection Exception : " + ex.Message, System.Diagnostics.EventLogEntryType.Warning, 111, 1);
-                return new OperationStatus(StatusCode.genericError, "");
+                return new OperationStatus(StatusCode.Failure, "");
 
             }
         }
@@ -256,7 +256,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                     }
 
                     if (string.IsNullOrEmpty(pageResponse) || !pageResponse.Contains("html"))
-                        return new OperationStatus(StatusCode.genericError, "");
+                        return new OperationStatus(StatusCode.Failure, "");
 
                     fileRecords = new List<Data.File.FileRecord>();
 
@@ -308,7 +308,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                             frequencyData = true;
                         }
                     }
-                    operationStatus = new OperationStatus(StatusCode.ok, "");
+                    operationStatus = new OperationStatus(StatusCode.Success, "");
                 }
             }
             catch (WebException e)
@@ -321,7 +321,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                 if (e.Status == WebExceptionStatus.ConnectFailure)
                     return new OperationStatus(StatusCode.timeOut, e.Message);                
                 else
-                    return new OperationStatus(StatusCode.genericError, e.Message);
+                    return new OperationStatus(StatusCode.Failure, e.Message);
             }
             catch (Exception ex)
             {
@@ -344,7 +344,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                 }
 
 
-                operationStatus = new OperationStatus(StatusCode.genericError, ex.Message);
+                operationStatus = new OperationStatus(StatusCode.Failure, ex.Message);
             }
             return operationStatus;
 
@@ -446,9 +446,9 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                     }
 
                     if (receivingDone)
-                        operationStatus = new OperationStatus(StatusCode.ok, "");
+                        operationStatus = new OperationStatus(StatusCode.Success, "");
                     else
-                        operationStatus = new OperationStatus(StatusCode.genericError, "");
+                        operationStatus = new OperationStatus(StatusCode.Failure, "");
                 }
                 catch (WebException e)
                 {
@@ -459,11 +459,11 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                     if (e.Status == WebExceptionStatus.CacheEntryNotFound)
                         return new OperationStatus(StatusCode.cacheMiss, e.Message);
                     else
-                        return new OperationStatus(StatusCode.genericError, e.Message);
+                        return new OperationStatus(StatusCode.Failure, e.Message);
                 }
                 catch (Exception ex)
                 {
-                    operationStatus = new OperationStatus(StatusCode.genericError, ex.Message);
+                    operationStatus = new OperationStatus(StatusCode.Failure, ex.Message);
                 }
                 return operationStatus;
             }
@@ -561,7 +561,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                         float changeValue = float.Parse(node.SelectNodes("value1")[0].InnerText, System.Globalization.CultureInfo.InvariantCulture);
                         float nominalVoltage = float.Parse(node.SelectNodes("reference")[0].InnerText, System.Globalization.CultureInfo.InvariantCulture);
                         float maxValue = (((changeValue) / nominalVoltage) * 100);
-                        Data.Events.PQEvent ev = new Data.Events.PQEvent(eventTimestamp, eventEndTimestamp, eventDuration, eventClass, 0x00, 0x00, 0, changeValue, maxValue, phases, channels, channels, eventPhase);
+                        Data.Events.PQEvent ev = new Data.Events.PQEvent(eventTimestamp, eventEndTimestamp, eventDuration, eventClass, 0x00, 0x00, 0, changeValue, maxValue, phases, channels, channels, eventPhase, string.Empty);
                         ev.GeneratedBy = "LINAX PQ5000";
                         ev.ActivateThreshold = nominalVoltage;
                         eventsContainer.AddEvent(ev);
@@ -570,7 +570,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                         {
                             float swellComponent = float.Parse(node.SelectNodes("value2")[0].InnerText, System.Globalization.CultureInfo.InvariantCulture);
 
-                            Data.Events.PQEvent swellEv = new Data.Events.PQEvent(eventTimestamp, eventEndTimestamp, eventDuration, Data.Events.Enums.EventClass.Swell_Interruption, 0x00, 0x00, 0, swellComponent, maxValue, phases, channels, channels, eventPhase);
+                            Data.Events.PQEvent swellEv = new Data.Events.PQEvent(eventTimestamp, eventEndTimestamp, eventDuration, Data.Events.Enums.EventClass.Swell_Interruption, 0x00, 0x00, 0, swellComponent, maxValue, phases, channels, channels, eventPhase, string.Empty);
                             swellEv.GeneratedBy = "LINAX PQ5000";
                             swellEv.ActivateThreshold = nominalVoltage;
                             eventsContainer.AddEvent(swellEv);
@@ -689,7 +689,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                                 return DownloadFrequencyData(incomingFileFullPath, fileName, attampts);
                             }
                             else
-                                return new OperationStatus(StatusCode.genericError, ex.Message);
+                                return new OperationStatus(StatusCode.Failure, ex.Message);
                         }
                     }
                 }
@@ -701,7 +701,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                 }
 
                 if (length == 0)
-                    return new OperationStatus(StatusCode.ok, "");
+                    return new OperationStatus(StatusCode.Success, "");
 
                 System.Threading.Thread.Sleep(TIME_TO_WAIT_FOR_FREQUENCY_IN_MILISECONDS * attampts);
 
@@ -730,7 +730,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                                 return DownloadFrequencyData(incomingFileFullPath, fileName, attampts);
                             }
                             else
-                                return new OperationStatus(StatusCode.genericError, ex.Message);
+                                return new OperationStatus(StatusCode.Failure, ex.Message);
                         }
                     }
                 }
@@ -751,7 +751,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                         return DownloadFrequencyData(incomingFileFullPath, fileName, attampts);
                     }
                     else
-                        return new OperationStatus(StatusCode.genericError, "");
+                        return new OperationStatus(StatusCode.Failure, "");
 
                 }
 
@@ -766,7 +766,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                     if (nodes != null && nodes.Count < length)
                     {
                         System.Diagnostics.EventLog.WriteEntry("Application", "Frequency "+ URL+ " not equal :  number of recotd " + length + " nodes counter " + nodes.Count, System.Diagnostics.EventLogEntryType.Warning, 103);
-                        return new OperationStatus(StatusCode.genericError, "");
+                        return new OperationStatus(StatusCode.Failure, "");
                     }
 
 
@@ -778,7 +778,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                             double timestampSeconds = double.Parse(node.Attributes[1].Value, System.Globalization.CultureInfo.InvariantCulture);
                             PQZDateTime recordStartTime = PQZDateTime.MinValue.AddSeconds(timestampSeconds);
                             times.Add(recordStartTime);
-                            frequencyMeasuerments.Add(new BaseDataValue<float>(frequency));
+                            frequencyMeasuerments.Add(new BaseDataValue<float>(frequency, FENROBEXType.REAL4));
                         }
                     }
 
@@ -793,9 +793,9 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
 
                 Measurements.MeasurementParameterAndValuesContainer frequencyMeasurementContainer = new Measurements.MeasurementParameterAndValuesContainer();
 
-                frequencyMeasurementContainer.Add(new ChannelMeasurementParameter(192, Measurements.Enums.Group.FundamentalFrequency, new SyncInterval(Measurements.Enums.IntervalSynchronized.Sync10Sec), Measurements.Enums.CalculationBase.oneCycle, Measurements.Enums.QuantityEnum.Frequency, Measurements.Enums.AvgCalculationType.Mean), frequencyMeasuerments);
+                frequencyMeasurementContainer.Add(new ChannelMeasurementParameter(192, Measurements.Enums.Group.FundamentalFrequency, new SyncInterval(Measurements.Enums.IntervalSynchronized.Sync10Sec), Measurements.Enums.CalculationBase.OneCycle, Measurements.Enums.QuantityEnum.Frequency, Measurements.Enums.AvgCalculationType.Mean), frequencyMeasuerments);
 
-                BaseDataRecord frequency10SecRecord = new BaseDataRecord(null, PQZStatus.Ok, startTime, endTime, startTime, endTime, times, frequencyMeasurementContainer);
+                BaseDataRecord frequency10SecRecord = new BaseDataRecord(null, PQZStatus.OK, startTime, endTime, startTime, endTime, times, frequencyMeasurementContainer);
 
                 FENROBEXRecordsContainer frequencyContainer = new FENROBEXRecordsContainer();
 
@@ -820,7 +820,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                     fileStream.Write(byteData, 0, byteData.Length);
                 }
 
-                return new OperationStatus(StatusCode.ok, "");
+                return new OperationStatus(StatusCode.Success, "");
             }
             catch (Exception ex)
             {
@@ -832,7 +832,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                     return DownloadFrequencyData(incomingFileFullPath, fileName, attampts);
                 }
                 else
-                    return new OperationStatus(StatusCode.genericError, ex.Message);
+                    return new OperationStatus(StatusCode.Failure, ex.Message);
             }
 
         }
@@ -874,14 +874,14 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
 
                     foreach (var item in mergedActivePowerForward)
                     {
-                        energyValues.Add(new BaseDataValue<float>(item.Item2, Configurations.Enums.FENROBEXType.Float, DataValueStatus.Normal));
+                        energyValues.Add(new BaseDataValue<float>(item.Item2, Configurations.Enums.FENROBEXType.REAL4, DataValueStatus.Normal));
                         times.Add(item.Item1);
                     }
 
                     Measurements.MeasurementParameterAndValuesContainer energyMeasurementContainer = new Measurements.MeasurementParameterAndValuesContainer();
 
                     energyMeasurementContainer.Add(new NetworkFeederMeasurementParameter(1, 1, 1, Measurements.Enums.PhaseMeasurementEnum.Blank, Measurements.Enums.Group.EnergyImportActive, new SyncInterval(Measurements.Enums.IntervalSynchronized.Active), Measurements.Enums.CalculationBase.OverPeriod, Measurements.Enums.QuantityEnum.EnergyActive, Measurements.Enums.AvgCalculationType.Mean), energyValues);
-                    BaseDataRecord energyRecord = new BaseDataRecord(null, PQZStatus.Ok, startTime, endTime, startTime, endTime, times, energyMeasurementContainer);
+                    BaseDataRecord energyRecord = new BaseDataRecord(null, PQZStatus.OK, startTime, endTime, startTime, endTime, times, energyMeasurementContainer);
 
                     energyContainer.AddRecord(energyRecord);
                 }
@@ -900,14 +900,14 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
 
                     foreach (var item in mergedReactivePowerForward)
                     {
-                        energyValues.Add(new BaseDataValue<float>(item.Item2, Configurations.Enums.FENROBEXType.Float, DataValueStatus.Normal));
+                        energyValues.Add(new BaseDataValue<float>(item.Item2, Configurations.Enums.FENROBEXType.REAL4, DataValueStatus.Normal));
                         times.Add(item.Item1);
                     }
 
                     Measurements.MeasurementParameterAndValuesContainer energyMeasurementContainer = new Measurements.MeasurementParameterAndValuesContainer();
 
                     energyMeasurementContainer.Add(new NetworkFeederMeasurementParameter(1, 1, 1, Measurements.Enums.PhaseMeasurementEnum.Blank, Measurements.Enums.Group.EnergyImportReactive, new SyncInterval(Measurements.Enums.IntervalSynchronized.Active), Measurements.Enums.CalculationBase.OverPeriod, Measurements.Enums.QuantityEnum.EnergyActive, Measurements.Enums.AvgCalculationType.Mean), energyValues);
-                    BaseDataRecord energyRecord = new BaseDataRecord(null, PQZStatus.Ok, startTime, endTime, startTime, endTime, times, energyMeasurementContainer);
+                    BaseDataRecord energyRecord = new BaseDataRecord(null, PQZStatus.OK, startTime, endTime, startTime, endTime, times, energyMeasurementContainer);
 
                     energyContainer.AddRecord(energyRecord);
                 }
@@ -924,10 +924,10 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
             }
             catch (Exception ex)
             {
-                return new OperationStatus(StatusCode.genericError, ex.Message);
+                return new OperationStatus(StatusCode.Failure, ex.Message);
             }
 
-            return new OperationStatus(StatusCode.ok, "");
+            return new OperationStatus(StatusCode.Success, "");
         }
 
         List<Tuple<PQZDateTime, float>> MergeEnergyData(List<Tuple<PQZDateTime, float>> firstEnergy, List<Tuple<PQZDateTime, float>> secondEnergy)
@@ -1010,17 +1010,17 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
             string street = GetConfiguration(STREET);
             string energyDistributor = GetConfiguration(ENERGY);
 
-            configurations.AddParamWithValue(StandardConfigurationEnum.serialNumber, serialNumber);
+            configurations.AddParamWithValue(StandardConfigurationEnum.SerialNumber, serialNumber);
             configurations.AddParamWithValue(StandardConfigurationEnum.contractData, version.ToString());
             configurations.AddParamWithValue(StandardConfigurationEnum.descriptionOfLocation, deviceTag);
             configurations.AddParamWithValue(StandardConfigurationEnum.systemName, title);
 
-            configurations.AddParamWithValue(new NetworkFeederConfiguration(StandardConfigurationEnum.locationDescription, FENROBEXType.String, 1, false), feeder);
-            configurations.AddParamWithValue(new CustomConfiguration("Subject", FENROBEXType.String), subject);
-            configurations.AddParamWithValue(new CustomConfiguration(CustomConfigurationEnum.PCC, FENROBEXType.String), region);
-            configurations.AddParamWithValue(new CustomConfiguration(CustomConfigurationEnum.HV, FENROBEXType.String), city);
-            configurations.AddParamWithValue(new CustomConfiguration(CustomConfigurationEnum.MV, FENROBEXType.String), street);
-            configurations.AddParamWithValue(new CustomConfiguration("Energy_distributor", FENROBEXType.String), energyDistributor);
+            configurations.AddParamWithValue(new NetworkFeederConfiguration(StandardConfigurationEnum.LocationDescription, FENROBEXType.STRING, 1, false), feeder);
+            configurations.AddParamWithValue(new CustomConfiguration("Subject", FENROBEXType.STRING), subject);
+            configurations.AddParamWithValue(new CustomConfiguration(CustomConfigurationEnum.PCC, FENROBEXType.STRING), region);
+            configurations.AddParamWithValue(new CustomConfiguration(CustomConfigurationEnum.HV, FENROBEXType.STRING), city);
+            configurations.AddParamWithValue(new CustomConfiguration(CustomConfigurationEnum.MV, FENROBEXType.STRING), street);
+            configurations.AddParamWithValue(new CustomConfiguration("Energy_distributor", FENROBEXType.STRING), energyDistributor);
 
             InstantConfigurationRecord record = new InstantConfigurationRecord(null, configurations);
             return record;

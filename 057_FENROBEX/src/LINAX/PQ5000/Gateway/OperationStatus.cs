@@ -21,6 +21,6 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
         /// Builds a new instance on every read, so callers may change StatusDescription without
         /// affecting later success results.
         /// </summary>
-        public static OperationStatus SuccessfullStatus { get { return new OperationStatus(StatusCode.OK, string.Empty); } }
+        public static OperationStatus SuccessfullStatus { get { return new OperationStatus(StatusCode.Success, string.Empty); } }
     }
 }

@@ -111,7 +111,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
             FENROBEXRequest req = PQZxmlReader.ReadMessage(request) as FENROBEXRequest;
             HandleRequestResponse(null, req, out FENROBEXResponse response);
 
-            return PQZxmlWriter.WriteMessage(response, minify: false);
+            return PQZxmlWriter.WriteMessage(response, false);
         }
 
         /// <summary>
@@ -173,7 +173,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
             }
             catch (Exception ex)
             {
-                status = new OperationStatus(StatusCode.Fail, ex.Message);
+                status = new OperationStatus(StatusCode.Failure, ex.Message);
             }
 
             return status;
@@ -212,7 +212,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
             }
             catch (Exception ex)
             {
-                status = new OperationStatus(StatusCode.Fail, ex.Message);
+                status = new OperationStatus(StatusCode.Failure, ex.Message);
             }
 
             return status;
@@ -229,7 +229,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
             }
             catch (Exception ex)
             {
-                status = new OperationStatus(StatusCode.Fail, ex.Message);
+                status = new OperationStatus(StatusCode.Failure, ex.Message);
             }
 
             return status;
@@ -246,7 +246,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
             }
             catch (Exception ex)
             {
-                status = new OperationStatus(StatusCode.Fail, ex.Message);
+                status = new OperationStatus(StatusCode.Failure, ex.Message);
             }
 
             return status;
@@ -268,13 +268,13 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
             // reaches the host and the device.
             if (GetThreadSaveState() == GatewayState.Suspended)
             {
-                return new OperationStatus(StatusCode.Fail, "Gateway is suspended");
+                return new OperationStatus(StatusCode.Failure, "Gateway is suspended");
             }
 
             FENROBEXResponse deviceConfigResponse = GetDeviceConfigurationFromHost(componentID);
             if (deviceConfigResponse == null)
             {
-                return new OperationStatus(StatusCode.Fail, "Device configuration is null or empty");
+                return new OperationStatus(StatusCode.Failure, "Device configuration is null or empty");
             }
 
             // Both outputs start as empty strings, so a missing address is caught by the empty
@@ -282,7 +282,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
             GetDeviceURLAndPassword(deviceConfigResponse, out string ipAddress, out string password);
             if (string.IsNullOrEmpty(ipAddress))
             {
-                return new OperationStatus(StatusCode.Fail, "URL is null or empty");
+                return new OperationStatus(StatusCode.Failure, "URL is null or empty");
             }
 
             OperationStatus status = null;
@@ -309,7 +309,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                 // not updated here.
                 SendConnectionStatus(componentID, FetchingDataStatusEnum.Disconnected, FileFetcherStatusEnum.Error);
                 EventLog.WriteEntry("Application", "Failed connection opened in gateway", EventLogEntryType.Warning, 555);
-                return new OperationStatus(StatusCode.Fail, ex.Message);
+                return new OperationStatus(StatusCode.Failure, ex.Message);
             }
 
             return status;
@@ -334,7 +334,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                 // runs even when the login failed. The failure is then turned into an exception
                 // for OpenConnection to catch.
                 gatewayConnection.InitUnitConfigurations();
-                if (opStatus.StatusCode == StatusCode.Fail)
+                if (opStatus.StatusCode == StatusCode.Failure)
                 {
                     throw new Exception(opStatus.StatusDescription);
                 }
@@ -361,7 +361,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                 if ((record as InstantConfigurationRecord) is InstantConfigurationRecord instantConfigurationRecord)
                 {
                     //device ip configuration
-                    instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.Password, out ip);
+                    instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_PASSWORD, out ip);
                     instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.PasswordClear, out password);
                 }
             }
@@ -445,7 +445,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
             }
             catch (Exception ex)
             {
-                return new OperationStatus(StatusCode.Fail, ex.Message);
+                return new OperationStatus(StatusCode.Failure, ex.Message);
             }
 
             // The lock object is removed only after the monitor is released, so a waiting thread
@@ -479,7 +479,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
             var threadSavedGateState = GetThreadSaveState();
 
             if (threadSavedGateState == GatewayState.Suspended || threadSavedGateState == GatewayState.Closed)
-                return new OperationStatus(StatusCode.Fail, "Gateway is closed or suspended");
+                return new OperationStatus(StatusCode.Failure, "Gateway is closed or suspended");
 
             if (GetConnectionSafe(connectionID, out connection))
             {
@@ -489,7 +489,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
 
             }
 
-            return new OperationStatus(StatusCode.Fail, "Connection doesn't exist");
+            return new OperationStatus(StatusCode.Failure, "Connection doesn't exist");
         }
 
         public IOperationStatus RequestDeviceAsync(Guid connectionID, Guid requestID, string request)
@@ -499,7 +499,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
             var threadSavedGateState = GetThreadSaveState();
 
             if (threadSavedGateState == GatewayState.Suspended || threadSavedGateState == GatewayState.Closed)
-                return new OperationStatus(StatusCode.Fail, "Gateway is closed or suspended");
+                return new OperationStatus(StatusCode.Failure, "Gateway is closed or suspended");
 
             if (GetConnectionSafe(connectionID, out connection))
             {
@@ -509,7 +509,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                 return OperationStatus.SuccessfullStatus;
 
             }
-            return new OperationStatus(StatusCode.Fail, "Connection doesn't exist");
+            return new OperationStatus(StatusCode.Failure, "Connection doesn't exist");
         }
 
 
@@ -531,7 +531,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                 GatewayState threadSavedGateState = this.GetThreadSaveState();
 
                 if (threadSavedGateState == GatewayState.Suspended || threadSavedGateState == GatewayState.Closed)
-                    return new OperationStatus(StatusCode.Fail, "Gateway is closed or suspended");
+                    return new OperationStatus(StatusCode.Failure, "Gateway is closed or suspended");
                 if (GetConnectionSafe(ConnectionID, out GatewayConnection connection))
                 {
                     FENROBEXRecordsContainer container = PQZBinaryReader.ReadMessage(request);
@@ -559,14 +559,14 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                     }
                     else
                     {
-                        status = new OperationStatus(StatusCode.Fail, "Connection doesn't exist");
+                        status = new OperationStatus(StatusCode.Failure, "Connection doesn't exist");
                     }
                 }
 
             }
             catch (Exception ex)
             {
-                status = new OperationStatus(StatusCode.Fail, ex.Message);
+                status = new OperationStatus(StatusCode.Failure, ex.Message);
             }
 
             return status;
@@ -581,7 +581,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                 GatewayState threadSavedGateState = this.GetThreadSaveState();
 
                 if (threadSavedGateState == GatewayState.Suspended || threadSavedGateState == GatewayState.Closed)
-                    return new OperationStatus(StatusCode.Fail, "Gateway is closed or suspended");
+                    return new OperationStatus(StatusCode.Failure, "Gateway is closed or suspended");
 
 
                 if (GetConnectionSafe(ConnectionID, out GatewayConnection connection))
@@ -592,17 +592,17 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
 
                     // The synchronous XML reply is minified, while the public Request(string)
                     // reply is not.
-                    response = PQZxmlWriter.WriteMessage(res, minify: true);
+                    response = PQZxmlWriter.WriteMessage(res, true);
 
                     return status;
                 }
 
 
-                return new OperationStatus(StatusCode.Fail, "Connection doesn't exist");
+                return new OperationStatus(StatusCode.Failure, "Connection doesn't exist");
             }
             catch (Exception ex)
             {
-                return new OperationStatus(StatusCode.Fail, ex.Message);
+                return new OperationStatus(StatusCode.Failure, ex.Message);
             }
 
         }
@@ -697,7 +697,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
             }
             catch (Exception ex)
             {
-                OperationStatus operationStatus = new OperationStatus(StatusCode.Fail, "Response failed");
+                OperationStatus operationStatus = new OperationStatus(StatusCode.Failure, "Response failed");
 
                 if (connection != null)
                     connection.BinaryCallback?.Invoke(connectionID, requestID, response, operationStatus, ex);
@@ -714,13 +714,13 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
 
                 IOperationStatus status = HandleRequestResponse(connection, container, out FENROBEXResponse res);
 
-                response = PQZxmlWriter.WriteMessage(res, minify: true);
+                response = PQZxmlWriter.WriteMessage(res, true);
 
                 connection.XmlCallback?.Invoke(connectionID, requestID, response, status, null);
             }
             catch (Exception ex)
             {
-                OperationStatus operationStatus = new OperationStatus(StatusCode.Fail, "Response failed");
+                OperationStatus operationStatus = new OperationStatus(StatusCode.Failure, "Response failed");
                 if (connection != null)
                     connection.XmlCallback?.Invoke(connectionID, requestID, response, operationStatus, ex);
             }
@@ -766,10 +766,10 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                                 res.AddRecord(response);
                                 break;
                             }
-                        case OperationType.DiscoveryDevice:
+                        case OperationType.GetGatewayParameters:
                             {
                                 ConfigurationParameterAndValueContainer confPrmAndValueCont = new ConfigurationParameterAndValueContainer();
-                                confPrmAndValueCont.AddParamWithValue(StandardConfigurationEnum.Password, string.Empty);
+                                confPrmAndValueCont.AddParamWithValue(StandardConfigurationEnum.STD_PASSWORD, string.Empty);
                                 OperationResponseRecord response = new OperationResponseRecord(opRecord.ObjectID, opRecord.OperationType, confPrmAndValueCont);
                                 res.AddRecord(response);
                                 break;
@@ -865,7 +865,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                                 string fullPath = opRecord.OperationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.FileLocalTempPath);
                                 string timeZoneStr = opRecord.OperationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.TimeZone);
                                 opRecord.OperationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.PasswordClear);
-                                string password = opRecord.OperationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.DevicePassword);
+                                string password = opRecord.OperationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_DEVICE_PASSWORD);
 
                                 TimeZoneInfo timeZone;
                                 try
@@ -957,7 +957,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                                 // GetDeviceURLAndPassword uses. It builds a separate connection
                                 // with empty IDs, so it works without an open connection and never
                                 // touches the connection maps.
-                                opRecord.OperationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.Password, out var ipAddress);
+                                opRecord.OperationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_PASSWORD, out var ipAddress);
                                 opRecord.OperationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.PasswordClear, out var password);
                                 connection = new GatewayConnection(Guid.Empty, Guid.Empty)
                                 {
@@ -972,7 +972,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                                 // as wrong user or password, and anything else as a general error.
                                 if (QualificationStatus.StatusCode == StatusCode.Success)
                                 {
-                                    response.Status = PQZStatus.Success;
+                                    response.Status = PQZStatus.OK;
                                 }
                                 else if (QualificationStatus.StatusCode == StatusCode.InvalidLogin)
                                 {
@@ -1001,7 +1001,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
 
                     //delegate callback
                     EventsContainer eventsContainer = connection.GetEvents(getEventRecord.StartTime, getEventRecord.EndTime);
-                    EventsRecord eventsRecord = new EventsRecord(null, PQZStatus.Success, getEventRecord.StartTime, getEventRecord.EndTime, EventRequestTypeEnum.ClientRequest, (uint)eventsContainer.Count, eventsContainer);
+                    EventsRecord eventsRecord = new EventsRecord(null, PQZStatus.OK, getEventRecord.StartTime, getEventRecord.EndTime, EventRequestTypeEnum.ClientRequest, (uint)eventsContainer.Count, eventsContainer);
 
                     res.AddRecord(eventsRecord);
                 }
@@ -1048,7 +1048,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                 // If the mapping key is absent, the text passed on is null, and the result depends
                 // on the XML reader.
                 systemElectricalMappingXML = XMLSystemElectricalMappingUtils.ReadElectricalMappingMessage(systemElectricalMappingText);
-                return PQZStatus.Success;
+                return PQZStatus.OK;
             }
             else if (record is ErrorRecord errorRecord)
             {
@@ -1142,7 +1142,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                     }
                 }
 
-                return PQZStatus.Success;
+                return PQZStatus.OK;
             }
             else if (record is ErrorRecord errorRecord)
             {
@@ -1175,7 +1175,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
             FENROBEXRequest fullRequest = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
 
             ConfigurationParameterAndValueContainer dataContainer = new ConfigurationParameterAndValueContainer();
-            dataContainer.Add(StandardConfigurationEnum.FetchingDataStatus, new FENROBEXValue<byte>((byte)connectionStatus, FENROBEXType.RANGE));
+            dataContainer.Add(StandardConfigurationEnum.STD_FETCHING_DATA_STATUS, new FENROBEXValue<byte>((byte)connectionStatus, FENROBEXType.RANGE));
             dataContainer.Add(StandardConfigurationEnum.DataFetchingStatus, new FENROBEXValue<byte>((byte)dataFetchingStatus, FENROBEXType.RANGE));
             // Only a Disconnected report carries the disconnection message text.
             if (connectionStatus == FetchingDataStatusEnum.Disconnected)
@@ -1209,13 +1209,13 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
 
             // Both parameters are requested because the device address and password are read from
             // these two keys.
-            recordToRequest.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.Password, FENROBEXType.STRING));
+            recordToRequest.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_PASSWORD, FENROBEXType.STRING));
             recordToRequest.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.PasswordClear, FENROBEXType.STRING));
 
             //build entire rquest
             FENROBEXRecordsContainer fullRequest = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
             fullRequest.AddRecord(recordToRequest);
-            return PQZxmlWriter.WriteMessage(fullRequest, minify: true);
+            return PQZxmlWriter.WriteMessage(fullRequest, true);
         }
 
 
@@ -1248,13 +1248,13 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
             bool isActive = false;
             // build params request
             GetInstantConfigurationRecord record = new GetInstantConfigurationRecord(componentID);
-            record.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.IsFetchDataEnabled, FENROBEXType.BOOLEAN));
-            record.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.IsActive, FENROBEXType.BOOLEAN));
+            record.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.IsFetchDataEnabled, FENROBEXType.BOOL));
+            record.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.IsActive, FENROBEXType.BOOL));
 
             FENROBEXRequest fullRequest = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
             fullRequest.AddRecord(record);
             //convert request to message
-            string xmlRequestMessage = PQZxmlWriter.WriteMessage(fullRequest, minify: true);
+            string xmlRequestMessage = PQZxmlWriter.WriteMessage(fullRequest, true);
 
 
             string xmlResponseMessage = _HostXmlRequestDelegate(xmlRequestMessage);

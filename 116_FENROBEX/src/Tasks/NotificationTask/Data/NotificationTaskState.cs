@@ -14,7 +14,7 @@ namespace FENROBEX.Tasks.NotificationTask.Data
         {
             TaskID = taskID;
             Name = taskName;
-            StateCode = TaskStateCode.Created;
+            StateCode = TaskStateCode.Starting;
             // Falls back to the English text when the translation key has no entry.
             Description =
                 TranslationManager.Instance.TranslateOrSetDefault(

@@ -652,7 +652,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                     {
                         newValue.Add((float)valueod[j]);
                     }
-                    dataList.Add(new BaseDataValue<ListValuesContainer<float>>(newValue, FENROBEXType.ListOfSingle, status));
+                    dataList.Add(new BaseDataValue<ListValuesContainer<float>>(newValue, FENROBEXType.VREAL4, status));
                 }
             }
             else
@@ -2373,7 +2373,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                     {
                         newValue.Add((float)valueod[j]);
                     }
-                    dataList.Add(new BaseDataValue<ListValuesContainer<float>>(newValue, FENROBEXType.ListOfSingle, status));
+                    dataList.Add(new BaseDataValue<ListValuesContainer<float>>(newValue, FENROBEXType.VREAL4, status));
                 }
                 return dataList;
             }

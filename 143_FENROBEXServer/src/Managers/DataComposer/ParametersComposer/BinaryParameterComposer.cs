@@ -154,7 +154,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                                 for (int i = 0; i < startTimeToAdd.Count; i++)
                                 {
                                     ListValuesContainer<double> container = new ListValuesContainer<double>(new List<double>() { 0.0, double.NaN });
-                                    dataToAdd.Add(new BaseDataValue<ListValuesContainer<double>>(container, FENROBEXType.TwoDoubles, DataValueStatus.Valid));
+                                    dataToAdd.Add(new BaseDataValue<ListValuesContainer<double>>(container, FENROBEXType.VREAL8, DataValueStatus.Valid));
                                 }
                             }
                             else
@@ -186,7 +186,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                                 for (int i = 0; i < startTimeToAdd.Count; i++)
                                 {
                                     ListValuesContainer<double> container = new ListValuesContainer<double>(new List<double>() { 0.0, double.NaN });
-                                    dataToAdd.Add(new BaseDataValue<ListValuesContainer<double>>(container, FENROBEXType.TwoDoubles, DataValueStatus.Valid));
+                                    dataToAdd.Add(new BaseDataValue<ListValuesContainer<double>>(container, FENROBEXType.VREAL8, DataValueStatus.Valid));
                                 }
                             }
                             else
@@ -961,7 +961,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                         if (cloneParamChannel != null)
                         {
                             foreach (ConfigurationValueAndTimes<BaseValue> item in localComp.GetChannelConfigurationByTime(cloneParamChannel.ChannelNumber,
-                                StandardConfigurationEnum.ClassA_FlickerMethod, FENROBEXType.Byte, 0, long.MaxValue).ConfigurationsList)
+                                StandardConfigurationEnum.ClassA_FlickerMethod, FENROBEXType.UINT1, 0, long.MaxValue).ConfigurationsList)
                             {
                                 if (((item.Value as FENROBEXValue<byte>).Value == (byte)ClassAFlickerMethod.BlocksMethod || (item.Value as FENROBEXValue<byte>).Value == (byte)ClassAFlickerMethod.AvgBlocksMethod))
                                 {

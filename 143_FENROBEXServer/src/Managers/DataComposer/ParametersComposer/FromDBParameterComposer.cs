@@ -480,7 +480,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 					ChannelMeasurementParameter channelParameter = parameter as ChannelMeasurementParameter;
 					if (channelParameter is ChannelMeasurementParameter)
 					{
-						foreach (var configInCertainTime in this.localComp.GetChannelConfigurationByTime(channelParameter.ChannelNumber, StandardConfigurationEnum._269_Phase, FENROBEXType.BYTE,  0, long.MaxValue).ConfigurationsList)
+						foreach (var configInCertainTime in this.localComp.GetChannelConfigurationByTime(channelParameter.ChannelNumber, StandardConfigurationEnum._269_Phase, FENROBEXType.UINT1,  0, long.MaxValue).ConfigurationsList)
 						{
 							if ((configInCertainTime.Value as FENROBEXValue<byte>).Value == (byte)TagConfigEnum.Tag_AR || (configInCertainTime.Value as FENROBEXValue<byte>).Value == (byte)TagConfigEnum.Tag_AN)
 							{
@@ -1870,7 +1870,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 							for (int valueIndex = 0; valueIndex < paramAndData.Value.HistoricalDataList.Count; valueIndex++)
 							{
 								double value = paramAndData.Value.HistoricalDataList[valueIndex];
-								values.Add(new BaseDataValue<double>(value, FENROBEXType.DOUBLE, DataValueStatus.Valid));
+								values.Add(new BaseDataValue<double>(value, FENROBEXType.REAL8, DataValueStatus.Valid));
 							}
 							data.Add(values);
 							startTimeFromDB.Add(paramAndData.Value.StartTimeList);
@@ -1941,12 +1941,12 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 								if (valueList == null)
 								{
 									var emptyContainer = new ListValuesContainer<float>(new List<float>());
-									values.Add(new BaseDataValue<ListValuesContainer<float>>(emptyContainer, FENROBEXType.FLOAT_ARRAY, DataValueStatus.Invalid));
+									values.Add(new BaseDataValue<ListValuesContainer<float>>(emptyContainer, FENROBEXType.VREAL4, DataValueStatus.Invalid));
 								}
 								else
 								{
 									var valuesContainer = new ListValuesContainer<float>(valueList);
-									values.Add(new BaseDataValue<ListValuesContainer<float>>(valuesContainer, FENROBEXType.FLOAT_ARRAY, DataValueStatus.Valid));
+									values.Add(new BaseDataValue<ListValuesContainer<float>>(valuesContainer, FENROBEXType.VREAL4, DataValueStatus.Valid));
 								}
 							}
 							data.Add(values);
@@ -1999,15 +1999,15 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 							float value = paramAndData.Value.HistoricalDataList[valueIndex];
 							if (float.IsNaN(value))
 							{
-								values.Add(new BaseDataValue<double>(double.NaN, FENROBEXType.DOUBLE, DataValueStatus.Invalid));
+								values.Add(new BaseDataValue<double>(double.NaN, FENROBEXType.REAL8, DataValueStatus.Invalid));
 							}
 							else if (float.MaxValue == value)
 							{
-								values.Add(new BaseDataValue<double>(double.NaN, FENROBEXType.DOUBLE, DataValueStatus.Valid));
+								values.Add(new BaseDataValue<double>(double.NaN, FENROBEXType.REAL8, DataValueStatus.Valid));
 							}
 							else
 							{
-								values.Add(new BaseDataValue<double>(value, FENROBEXType.DOUBLE, DataValueStatus.Valid));
+								values.Add(new BaseDataValue<double>(value, FENROBEXType.REAL8, DataValueStatus.Valid));
 							}
 						}
 					}
@@ -2026,11 +2026,11 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 							double firstHarmonicValue = firstHarmonicValues[valueIndex];
 							if (double.IsNaN(harmonicValue) || double.IsNaN(firstHarmonicValue))
 							{
-								values.Add(new BaseDataValue<double>(double.NaN, FENROBEXType.DOUBLE, DataValueStatus.Invalid));
+								values.Add(new BaseDataValue<double>(double.NaN, FENROBEXType.REAL8, DataValueStatus.Invalid));
 							}
 							else
 							{
-								values.Add(new BaseDataValue<double>(harmonicValue / firstHarmonicValue, FENROBEXType.DOUBLE, DataValueStatus.Valid));
+								values.Add(new BaseDataValue<double>(harmonicValue / firstHarmonicValue, FENROBEXType.REAL8, DataValueStatus.Valid));
 							}
 						}
 					}
@@ -2062,11 +2062,11 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 								double value = paramAndData.Value.HistoricalDataList[valueIndex];
 								if (double.IsNaN(value))
 								{
-									values.Add(new BaseDataValue<double>(double.NaN, FENROBEXType.DOUBLE, DataValueStatus.Invalid));
+									values.Add(new BaseDataValue<double>(double.NaN, FENROBEXType.REAL8, DataValueStatus.Invalid));
 								}
 								else
 								{
-									values.Add(new BaseDataValue<double>(value, FENROBEXType.DOUBLE, DataValueStatus.Valid));
+									values.Add(new BaseDataValue<double>(value, FENROBEXType.REAL8, DataValueStatus.Valid));
 								}
 							}
 						}
@@ -2118,7 +2118,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 				// total list.
 				if (double.IsNaN(totalValue) || double.IsNaN(partValue) || totalValue <= 0)
 				{
-					values.Add(new BaseDataValue<double>(double.NaN, FENROBEXType.DOUBLE, DataValueStatus.Invalid));
+					values.Add(new BaseDataValue<double>(double.NaN, FENROBEXType.REAL8, DataValueStatus.Invalid));
 				}
 				else
 				{
@@ -2127,7 +2127,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 					{
 						percent = 100;
 					}
-					values.Add(new BaseDataValue<double>(percent, FENROBEXType.DOUBLE, DataValueStatus.Valid));
+					values.Add(new BaseDataValue<double>(percent, FENROBEXType.REAL8, DataValueStatus.Valid));
 				}
 			}
 			return true;

@@ -132,12 +132,6 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.GroupBuilder
             switch (frequency)
             {
                 case BaseFrequencyEnum.Base60Freq:
-                case BaseFrequencyEnum.HZ_60:
-                case BaseFrequencyEnum.Hz60:
-                case BaseFrequencyEnum.Base60:
-                case BaseFrequencyEnum.Hz_60:
-                case BaseFrequencyEnum.HZ60:
-                case BaseFrequencyEnum.Freq60Hz:
                     return true;
                 default:
                     return false;

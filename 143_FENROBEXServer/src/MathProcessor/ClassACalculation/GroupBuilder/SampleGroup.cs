@@ -71,9 +71,9 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.GroupBuilder
             int index_Of_First_Harmonic_Grater_Than_DC = cycleData.IndexOfFirstHarmonicGraterThanDC;
 
             double harmFrequency;
-            if (currentCycles.FrequencyNominal == BaseFrequencyEnum.HZ50)
+            if (currentCycles.FrequencyNominal == BaseFrequencyEnum.Base50Freq)
                 harmFrequency = 50;
-            else if (currentCycles.FrequencyNominal == BaseFrequencyEnum.HZ60)
+            else if (currentCycles.FrequencyNominal == BaseFrequencyEnum.Base60Freq)
                 harmFrequency = 60;
             else
                 throw new InvalidCastException("Invalid Frequency Nominal");
@@ -246,9 +246,9 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.GroupBuilder
             // group.
             int numberOfSamplesToSkip = 10;
 
-            if (firstCycle.FrequencyNominal == BaseFrequencyEnum.HZ50)
+            if (firstCycle.FrequencyNominal == BaseFrequencyEnum.Base50Freq)
                 harmFrequency = 50;
-            else if (firstCycle.FrequencyNominal == BaseFrequencyEnum.HZ60)
+            else if (firstCycle.FrequencyNominal == BaseFrequencyEnum.Base60Freq)
             {
                 harmFrequency = 60;
                 numberOfSamplesToSkip = 12;
@@ -373,9 +373,9 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.GroupBuilder
             double harmFrequency;
             int numberOfSamplesToSkip = 10;
 
-            if (firstCycle.FrequencyNominal == BaseFrequencyEnum.HZ50)
+            if (firstCycle.FrequencyNominal == BaseFrequencyEnum.Base50Freq)
                 harmFrequency = 50;
-            else if (firstCycle.FrequencyNominal == BaseFrequencyEnum.HZ60)
+            else if (firstCycle.FrequencyNominal == BaseFrequencyEnum.Base60Freq)
             {
                 harmFrequency = 60;
                 numberOfSamplesToSkip = 12;
@@ -746,9 +746,9 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.GroupBuilder
             // The nominal frequency is taken from the first cycle only, and the group is assumed
             // not to mix 50 and 60 Hz cycles.
             SignalsCycle firstCycle = cycleGroup.CycleList.First();
-            if (firstCycle.FrequencyNominal == BaseFrequencyEnum.HZ50)
+            if (firstCycle.FrequencyNominal == BaseFrequencyEnum.Base50Freq)
                 harmFrequency = 50;
-            else if (firstCycle.FrequencyNominal == BaseFrequencyEnum.HZ60)
+            else if (firstCycle.FrequencyNominal == BaseFrequencyEnum.Base60Freq)
                 harmFrequency = 60;
             else
                 throw new InvalidCastException("Invalid Frequency Nominal");
@@ -767,9 +767,9 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.GroupBuilder
         private static int FindMaxPosibleHarmonic(SignalsCycle currentCycles, double maxFrequency)
         {
             double harmFrequency;
-            if (currentCycles.FrequencyNominal == BaseFrequencyEnum.HZ50)
+            if (currentCycles.FrequencyNominal == BaseFrequencyEnum.Base50Freq)
                 harmFrequency = 50;
-            else if (currentCycles.FrequencyNominal == BaseFrequencyEnum.HZ60)
+            else if (currentCycles.FrequencyNominal == BaseFrequencyEnum.Base60Freq)
                 harmFrequency = 60;
             else
                 throw new InvalidCastException("Invalid Frequency Nominal");

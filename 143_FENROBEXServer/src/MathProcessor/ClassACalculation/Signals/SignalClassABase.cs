@@ -176,11 +176,11 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
             _isExecutingCalculation = false;
             _claculationLock = new object();
 
-            if (_systemFrequency == BaseFrequencyEnum.Freq50Hz)
+            if (_systemFrequency == BaseFrequencyEnum.Base50Freq)
             {
                 _frequencyNominal = 50;
             }
-            else if (_systemFrequency == BaseFrequencyEnum.Freq60Hz)
+            else if (_systemFrequency == BaseFrequencyEnum.Base60Freq)
             {
                 _frequencyNominal = 60;
             }

@@ -387,7 +387,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers.RealTimePQZ
             protocolConfigContainer.Add(StandardConfigurationEnum.RealTimeRequestShouldLogout,
                 new FENROBEXValue<bool>(true, FENROBEXType.BOOL)); // To cause Restart RealTime
             protocolConfigContainer.Add(StandardConfigurationEnum.ErrorDescription,
-                new FENROBEXValue<string>(errorStatus.ToString(), FENROBEXType.UTF8String));
+                new FENROBEXValue<string>(errorStatus.ToString(), FENROBEXType.STRING));
 
             var sessionID = FENROBEXSecurityManager.Instance.AddOnSession.SessionID;
             var rc = new FENROBEXRequest(_componentID, sessionID);

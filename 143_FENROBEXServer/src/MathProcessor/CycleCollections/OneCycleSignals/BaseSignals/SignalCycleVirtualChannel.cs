@@ -176,7 +176,7 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSig
             this.init(channelNominal, freqNominal);
             // 400 Hz data gets its own data type because the waveform code reads the separate
             // HarmonicIndexForWaveform table from it.
-            if (freqNominal == BaseFrequencyEnum.Hz400)
+            if (freqNominal == BaseFrequencyEnum.Base400Ferq)
             {
                 _cycleData = new SignalCycleData400Hz(unionHarmonicIndex, real, image, _freqNomianl);
             }
@@ -896,7 +896,7 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSig
         private void CalculateRMSTHDKFactor(bool doRMS, bool doTHD, bool doKFactor, bool doHRMS, bool doHRMSPercentage, bool includeDcInRMS)
         {
             double[] realArr, imageArr;
-            if (_cycleData.FreqNomianl == BaseFrequencyEnum.Hz400)
+            if (_cycleData.FreqNomianl == BaseFrequencyEnum.Base400Ferq)
             {
                 realArr = _cycleData.Real;
                 imageArr = _cycleData.Image;
@@ -1243,7 +1243,7 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSig
                         int[] harmonicsToWorkWith = _cycleData.HarmonicIndex;
                         // At 400 Hz, harmonics are placed into the inverse-transform buffer by
                         // HarmonicIndexForWaveform instead of the measurement index.
-                        if (_cycleData.FreqNomianl == BaseFrequencyEnum.Hz400)
+                        if (_cycleData.FreqNomianl == BaseFrequencyEnum.Base400Ferq)
                         {
                             harmonicsToWorkWith = (_cycleData as SignalCycleData400Hz).HarmonicIndexForWaveform;
                         }
@@ -1495,7 +1495,7 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSig
                         double[] imageArr = _cycleData.Image;
 
                         int[] harmonicsToWorkWith = _cycleData.HarmonicIndex;
-                        if (_cycleData.FreqNomianl == BaseFrequencyEnum.Hz400)
+                        if (_cycleData.FreqNomianl == BaseFrequencyEnum.Base400Ferq)
                         {
                             harmonicsToWorkWith = (_cycleData as SignalCycleData400Hz).HarmonicIndexForWaveform;
                         }
@@ -1700,7 +1700,7 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSig
             double[] imageArr = _cycleData.Image;
 
             int[] harmonicsToWorkWith = _cycleData.HarmonicIndex;
-            if (_cycleData.FreqNomianl == BaseFrequencyEnum.Hz400)
+            if (_cycleData.FreqNomianl == BaseFrequencyEnum.Base400Ferq)
             {
                 harmonicsToWorkWith = (_cycleData as SignalCycleData400Hz).HarmonicIndexForWaveform;
             }
@@ -1874,7 +1874,7 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSig
                     double[] imageArr = _cycleData.Image;
 
                     int[] harmonicsToWorkWith = _cycleData.HarmonicIndex;
-                    if (_cycleData.FreqNomianl == BaseFrequencyEnum.Hz400)
+                    if (_cycleData.FreqNomianl == BaseFrequencyEnum.Base400Ferq)
                     {
                         harmonicsToWorkWith = (_cycleData as SignalCycleData400Hz).HarmonicIndexForWaveform;
                     }
@@ -2207,7 +2207,7 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSig
                 float[] allSamplesInCycle = new float[samples];
 
                 int harmonic = _cycleData.HarmonicIndex[indexOfFundemntal];
-                if (_cycleData.FreqNomianl == BaseFrequencyEnum.Hz400)
+                if (_cycleData.FreqNomianl == BaseFrequencyEnum.Base400Ferq)
                 {
                     harmonic = (_cycleData as SignalCycleData400Hz).HarmonicIndexForWaveform[indexOfFundemntal];
                 }
@@ -2377,7 +2377,7 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSig
                         float[] data = new float[samples];
 
                         int harmonic = _cycleData.HarmonicIndex[indexOfFundemntal];
-                        if (_cycleData.FreqNomianl == BaseFrequencyEnum.Hz400)
+                        if (_cycleData.FreqNomianl == BaseFrequencyEnum.Base400Ferq)
                         {
                             harmonic = (_cycleData as SignalCycleData400Hz).HarmonicIndexForWaveform[indexOfFundemntal];
                         }
@@ -2565,7 +2565,7 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSig
             double[] imageArr = _cycleData.Image;
 
             int[] harmonicsToWorkWith = _cycleData.HarmonicIndex;
-            if (_cycleData.FreqNomianl == BaseFrequencyEnum.Hz400)
+            if (_cycleData.FreqNomianl == BaseFrequencyEnum.Base400Ferq)
             {
                 harmonicsToWorkWith = (_cycleData as SignalCycleData400Hz).HarmonicIndexForWaveform;
             }

@@ -193,12 +193,12 @@ namespace FENROBEX.Node.MathTools.ClassACalculation.Collections
             _isPhasorNeeded = false;
             _groupManyHarmonicCase = null;
             // set data to needed values (1024 default)
-            if (_systemFrequency == BaseFrequencyEnum.Hz50)
+            if (_systemFrequency == BaseFrequencyEnum.Base50Freq)
             {
                 _numberOfSamples = DEFAULT_NUMBER_OF_SAMPLES_50_HZ;
                 _frequencyMaximum = DEFAULT_FREQUENCY_MAXIMUM_50_HZ;
             }
-            else if (_systemFrequency == BaseFrequencyEnum.Hz60)
+            else if (_systemFrequency == BaseFrequencyEnum.Base60Freq)
             {
                 _numberOfSamples = DEFAULT_NUMBER_OF_SAMPLES_60_HZ;
                 _frequencyMaximum = DEFAULT_FREQUENCY_MAXIMUM_60_HZ;
@@ -220,12 +220,12 @@ namespace FENROBEX.Node.MathTools.ClassACalculation.Collections
             _isPhasorNeeded = false;
             _groupManyHarmonicCase = null;
             // set data to needed values (1024 default)
-            if (_systemFrequency == BaseFrequencyEnum.Hz50)
+            if (_systemFrequency == BaseFrequencyEnum.Base50Freq)
             {
                 _numberOfSamples = DEFAULT_NUMBER_OF_SAMPLES_50_HZ;
                 _frequencyMaximum = DEFAULT_FREQUENCY_MAXIMUM_50_HZ;
             }
-            else if (_systemFrequency == BaseFrequencyEnum.Hz60)
+            else if (_systemFrequency == BaseFrequencyEnum.Base60Freq)
             {
                 _numberOfSamples = DEFAULT_NUMBER_OF_SAMPLES_60_HZ;
                 _frequencyMaximum = DEFAULT_FREQUENCY_MAXIMUM_60_HZ;

@@ -1541,12 +1541,12 @@ namespace FENROBEX.Node.MathTools.ClassACalculation.Collections
         {
             switch (_frequency)
             {
-                case BaseFrequencyEnum.Hz50:
+                case BaseFrequencyEnum.Base50Freq:
                     _numberOfCyclesInGroup = 10; break;
-                case BaseFrequencyEnum.Hz60:
+                case BaseFrequencyEnum.Base60Freq:
                     _numberOfCyclesInGroup = 12; break;
                 // For Hz400 the previous value of _numberOfCyclesInGroup is kept as it is.
-                case BaseFrequencyEnum.Hz400:
+                case BaseFrequencyEnum.Base400Ferq:
                     break;
                 default:
                     throw new NotSupportedException();

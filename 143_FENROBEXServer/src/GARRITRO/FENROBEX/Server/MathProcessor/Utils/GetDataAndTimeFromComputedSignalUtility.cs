@@ -112,7 +112,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                             var dataPair = new ListValuesContainer<double>(new List<double>());
                             dataPair.Add(amplitude);
                             dataPair.Add(value);
-                            dataList.Add(new BaseDataValue<ListValuesContainer<double>>(dataPair, FENROBEXType.DoubleAndDouble));
+                            dataList.Add(new BaseDataValue<ListValuesContainer<double>>(dataPair, FENROBEXType.VREAL8));
 
                         }
                         else
@@ -148,7 +148,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                 var amp = new ListValuesContainer<double>(new List<double>());
                 amp.Add(signal.AmpVector[i]);
                 amp.Add(signal.AngleVector[i]);
-                ampAndAngleDataList.Add(new BaseDataValue<ListValuesContainer<double>>(amp, FENROBEXType.DoubleAndDouble));
+                ampAndAngleDataList.Add(new BaseDataValue<ListValuesContainer<double>>(amp, FENROBEXType.VREAL8));
             }
             startTimeList.AddRange(signal.AttributeStartTime);
             endTimeList.AddRange(signal.AttributeEndTime);
@@ -220,7 +220,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         var dataPair = new ListValuesContainer<double>(new List<double>());
                         dataPair.Add((double)summarySignal.AmpValue);
                         dataPair.Add(value);
-                        dataList.Add(new BaseDataValue<ListValuesContainer<double>>(dataPair, FENROBEXType.DoubleAndDouble));
+                        dataList.Add(new BaseDataValue<ListValuesContainer<double>>(dataPair, FENROBEXType.VREAL8));
                     }
                     else
                     {

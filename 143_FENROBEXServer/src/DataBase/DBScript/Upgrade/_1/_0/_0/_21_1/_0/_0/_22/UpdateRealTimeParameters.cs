@@ -87,7 +87,7 @@ namespace FENROBEX.Server.DataBase.DBScript.Upgrade._1._0._0._21_1._0._0._22
                         {
                             MeasurementParameterFactory.GetGroupAndCalculationBaseFromParameter(prm, out group, out calculationBase);
                             SyncInterval interval = GetEqualSyncAndCalcBase.GetSync(calculationBase);
-                            MeasurementParameterBase generatedParameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(prm, FENROBEXType.PQZ, null, true);
+                            MeasurementParameterBase generatedParameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(prm, FENROBEXType.REAL4, null, true);
                             // The sync interval is overwritten with the one that matches the
                             // calculation base before the code is rebuilt.
                             generatedParameter.SyncInterval = interval;
@@ -156,7 +156,7 @@ namespace FENROBEX.Server.DataBase.DBScript.Upgrade._1._0._0._21_1._0._0._22
                         {
                             MeasurementParameterFactory.GetGroupAndCalculationBaseFromParameter(prm, out group, out calculationBase);
                             SyncInterval interval = GetEqualSyncAndCalcBase.GetSync(calculationBase);
-                            MeasurementParameterBase generatedParameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(prm, FENROBEXType.PQZ, null, true);
+                            MeasurementParameterBase generatedParameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(prm, FENROBEXType.REAL4, null, true);
                             generatedParameter.SyncInterval = interval;
                             newPrmsList.Add(generatedParameter.BuidCodeFromParameter());
                         }

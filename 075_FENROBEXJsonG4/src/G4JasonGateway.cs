@@ -87,10 +87,10 @@ namespace FENROBEX.Json.G4
         public G4JasonGateway()
         {
             //Commands map
-            _handleRecordMapping[RecordType.GetInstantDataRecord] = GetInstantData;
-            _handleRecordMapping[RecordType.SetInstantConfigurationRecord] = SetInstanceConfigurations;
-            _handleRecordMapping[RecordType.GetInstantConfigurationRecord] = GetInstantConfigurations;
-            _handleRecordMapping[RecordType.OperationRequestRecord] = SendOperationRequest;
+            _handleRecordMapping[RecordType.GetInstantData] = GetInstantData;
+            _handleRecordMapping[RecordType.SetInstantConfiguration] = SetInstanceConfigurations;
+            _handleRecordMapping[RecordType.GetInstantConfiguration] = GetInstantConfigurations;
+            _handleRecordMapping[RecordType.OperationRequest] = SendOperationRequest;
             
         }
 
@@ -120,7 +120,7 @@ namespace FENROBEX.Json.G4
                 GetInstantDataRecord record = bd as GetInstantDataRecord;
                 var reslt = conn.GetParametersValues(record.Parameters);
 
-                if (reslt.Item1 != PQZStatus.Success)
+                if (reslt.Item1 != PQZStatus.OK)
                 {
                     return new ErrorRecord(bd.ObjectID, reslt.Item1);
                 }
@@ -132,7 +132,7 @@ namespace FENROBEX.Json.G4
                 {
                     foreach (var kv in reslt.Item2)
                     {
-                        paramContainer.Add(kv.Key, kv.Value, PQZStatus.Success);
+                        paramContainer.Add(kv.Key, kv.Value, PQZStatus.OK);
                     }
                 }
 
@@ -210,10 +210,10 @@ namespace FENROBEX.Json.G4
                         // empty string value. The host can use it as a template for what to fill
                         // in.
                         var respondContainer = new ConfigurationParameterAndValueContainer();
-                        respondContainer.Add(StandardConfigurationEnum.IP, new FENROBEXValue<string>("", FENROBEXType.String));
-                        respondContainer.Add(StandardConfigurationEnum.J_PORT, new FENROBEXValue<string>("", FENROBEXType.String));
-                        respondContainer.Add(StandardConfigurationEnum.PASSWORD, new FENROBEXValue<string>("", FENROBEXType.String));
-                        respondContainer.Add(StandardConfigurationEnum.USER_NAME, new FENROBEXValue<string>("", FENROBEXType.String));
+                        respondContainer.Add(StandardConfigurationEnum.IP, new FENROBEXValue<string>("", FENROBEXType.STRING));
+                        respondContainer.Add(StandardConfigurationEnum.J_PORT, new FENROBEXValue<string>("", FENROBEXType.STRING));
+                        respondContainer.Add(StandardConfigurationEnum.STD_PASSWORD, new FENROBEXValue<string>("", FENROBEXType.STRING));
+                        respondContainer.Add(StandardConfigurationEnum.STD_USER_NAME, new FENROBEXValue<string>("", FENROBEXType.STRING));
                         var response = new OperationResponseRecord(record.ObjectID, record.OperationType, respondContainer);
                         return response;
                     }
@@ -377,7 +377,7 @@ namespace FENROBEX.Json.G4
                 // and PASSWORD are required. USER_NAME is optional and stays null when absent. A
                 // non-empty port is appended as "ip:port", the same key format used in
                 // TryCreateConnection.
-                case OperationType.ValidateConnection:
+                case OperationType.VALIDATE_CONNECTION:
                     {
                         if (record.OperationConfiguration != null && record.OperationConfiguration.Count > 0)
                         {
@@ -385,10 +385,10 @@ namespace FENROBEX.Json.G4
                             string ip = record.OperationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.IP);
 
                             string userName;
-                            record.OperationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.USER_NAME, out userName);
+                            record.OperationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_USER_NAME, out userName);
 
                             string password;
-                            if (!record.OperationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.PASSWORD, out password))
+                            if (!record.OperationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_PASSWORD, out password))
                             {
                                 return new ErrorRecord(Guid.Empty, PQZStatus.MissingConfiguration);
                             }
@@ -402,7 +402,7 @@ namespace FENROBEX.Json.G4
                             FENROBEXRecordBase response;
                             if (JsonConnection.ValidateConnection(ip, userName, password))
                             {
-                                response = new OperationResponseRecord(record.ObjectID, OperationType.ValidateConnection, PQZStatus.Success, null);
+                                response = new OperationResponseRecord(record.ObjectID, OperationType.VALIDATE_CONNECTION, PQZStatus.OK, null);
                             }
                             else
                             {
@@ -687,12 +687,12 @@ namespace FENROBEX.Json.G4
             {
                 ConfigurationParameterAndValueContainer cnt;
                 var resultTryConfiguration = TryGetConfiguration(componentID, out cnt);
-                if (resultTryConfiguration == PQZStatus.Success)
+                if (resultTryConfiguration == PQZStatus.OK)
                 {
                     JsonConnection connection;
                     bool connctionExsits;
                     var result = TryCreateConnection(componentID, cnt, out connection, out connctionExsits);
-                    if (result == PQZStatus.Success)
+                    if (result == PQZStatus.OK)
                     {
                         // Callbacks are set only on a new connection. A shared one keeps the
                         // callbacks of the component that opened it first.
@@ -772,17 +772,17 @@ namespace FENROBEX.Json.G4
             if (connection != null)
             {
                 connectioExist = true;
-                return PQZStatus.Success;
+                return PQZStatus.OK;
             }
 
             string password;
-            if (!cnt.TryGetConfigurationValue<string>(StandardConfigurationEnum.PASSWORD, out password))
+            if (!cnt.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_PASSWORD, out password))
             {
                 return PQZStatus.MissingConfiguration;
             }
             string userName=string.Empty;
             // If USER_NAME is missing, the out parameter overwrites the empty-string default.
-            cnt.TryGetConfigurationValue<string>(StandardConfigurationEnum.USER_NAME, out userName);
+            cnt.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_USER_NAME, out userName);
             
 
             connection = new JsonConnection(ip, userName, password);
@@ -824,7 +824,7 @@ namespace FENROBEX.Json.G4
             cnt = configurationRecord.Configuration;
 
 
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         /// <summary>
@@ -846,8 +846,8 @@ namespace FENROBEX.Json.G4
 
             List<StandardConfigurationEnum> confsList = new List<StandardConfigurationEnum>();
             confsList.Add(StandardConfigurationEnum.IP);
-            confsList.Add(StandardConfigurationEnum.PASSWORD);
-            confsList.Add(StandardConfigurationEnum.USER_NAME);
+            confsList.Add(StandardConfigurationEnum.STD_PASSWORD);
+            confsList.Add(StandardConfigurationEnum.STD_USER_NAME);
             confsList.Add(StandardConfigurationEnum.J_PORT);
 
             foreach (StandardConfigurationEnum itemEnum in confsList)

@@ -129,7 +129,7 @@ namespace FENROBEX.Json.G4
                         this.CID = cid;
                         this.UNID = uNid;
                         IsConnected = true;
-                        return PQZStatus.Good;
+                        return PQZStatus.OK;
                     }
                     else if (webErr == AUTHENTICATION_FAILED)
                     {
@@ -228,7 +228,7 @@ namespace FENROBEX.Json.G4
             //  Value: identical fenrobex params
             Dictionary<JsonParameter, HashSet<MeasurementParameterBase>> jasonAndPQZParams = new Dictionary<JsonParameter, HashSet<MeasurementParameterBase>>();
 
-            PQZStatus res = PQZStatus.Good;
+            PQZStatus res = PQZStatus.OK;
             try
             {
                 //  Build a list of all (Jason parameters - FENROBEX parameter) pairs
@@ -239,7 +239,7 @@ namespace FENROBEX.Json.G4
 
                 if (parameters.Count() == 0)
                 {
-                    return new Tuple<PQZStatus, Dictionary<MeasurementParameterBase, BaseValue>>(PQZStatus.Good, new Dictionary<MeasurementParameterBase, BaseValue>());
+                    return new Tuple<PQZStatus, Dictionary<MeasurementParameterBase, BaseValue>>(PQZStatus.OK, new Dictionary<MeasurementParameterBase, BaseValue>());
                 }
 
                 //  Group all Jason parameters by group.
@@ -264,7 +264,7 @@ namespace FENROBEX.Json.G4
                             }
                             break;
 
-                        case JsonParameterType.Harmonics:
+                        case JsonParameterType.VoltageCurrentHarmonics:
                             res = SendHarmonics(parametersGroupedByGroup, jasonAndPQZParams, ans);
                             if (res == PQZStatus.Bad_NotConnected)
                             {
@@ -272,12 +272,12 @@ namespace FENROBEX.Json.G4
                             }
                             break;
 
-                        case JsonParameterType.PwrHarmonics:
+                        case JsonParameterType.PowerHarmonics:
                             res = RetrieveHarmonics(parametersGroupedByGroup, jasonAndPQZParams, ref ans, "ampl", true);
                             if (res == PQZStatus.Bad_NotConnected_Retry || res == PQZStatus.Good_NoData)
                             {
                                 var connRes = Connect();
-                                if (connRes != PQZStatus.Good)
+                                if (connRes != PQZStatus.OK)
                                 {
                                     return new Tuple<PQZStatus, Dictionary<MeasurementParameterBase, BaseValue>>(connRes, ans);
                                 }
@@ -285,14 +285,14 @@ namespace FENROBEX.Json.G4
                             }
                             break;
 
-                        case JsonParameterType.DI_COM:
-                        case JsonParameterType.RELAY_COM:
-                        case JsonParameterType.DO_COM:
+                        case JsonParameterType.DI:
+                        case JsonParameterType.Relay:
+                        case JsonParameterType.DO:
                             res = Retrieve_DI_RELAY_DO_Parameters(parametersGroupedByGroup, parametersGroupedByGroup.Key, jasonAndPQZParams, ans);
                             if (res == PQZStatus.Bad_NotConnected_Retry || res == PQZStatus.Good_NoData)
                             {
                                 var connRes = Connect();
-                                if (connRes != PQZStatus.Good)
+                                if (connRes != PQZStatus.OK)
                                 {
                                     return new Tuple<PQZStatus, Dictionary<MeasurementParameterBase, BaseValue>>(connRes, ans);
                                 }
@@ -300,7 +300,7 @@ namespace FENROBEX.Json.G4
                             }
                             break;
 
-                        case JsonParameterType.Phasors:
+                        case JsonParameterType.Phasor:
                             List<MeasurementParameterBase> phasors = new List<MeasurementParameterBase>();
                             foreach (JsonParameter param in parametersGroupedByGroup)
                             {
@@ -315,7 +315,7 @@ namespace FENROBEX.Json.G4
                             if (res == PQZStatus.Bad_NotConnected_Retry || res == PQZStatus.Good_NoData)
                             {
                                 var connRes = Connect();
-                                if (connRes != PQZStatus.Good)
+                                if (connRes != PQZStatus.OK)
                                 {
                                     return new Tuple<PQZStatus, Dictionary<MeasurementParameterBase, BaseValue>>(connRes, ans);
                                 }
@@ -343,7 +343,7 @@ namespace FENROBEX.Json.G4
         {
             var currentToCollect = new Dictionary<JsonParameter, HashSet<MeasurementParameterBase>>();
             int counter = 0;
-            PQZStatus res = PQZStatus.Good;
+            PQZStatus res = PQZStatus.OK;
 
             foreach (JsonParameter jsonP in jsonParameters)
             {
@@ -388,7 +388,7 @@ namespace FENROBEX.Json.G4
             if (res == PQZStatus.Bad_NotConnected_Retry || res == PQZStatus.Good_NoData)
             {
                 var connRes = this.Connect();
-                if (connRes != PQZStatus.Good)
+                if (connRes != PQZStatus.OK)
                 {
                     return connRes;
                 }
@@ -403,7 +403,7 @@ namespace FENROBEX.Json.G4
             if (res == PQZStatus.Bad_NotConnected_Retry || res == PQZStatus.Good_NoData)
             {
                 var connRes = this.Connect();
-                if (connRes != PQZStatus.Good)
+                if (connRes != PQZStatus.OK)
                 {
                     return res;
                 }
@@ -426,7 +426,7 @@ namespace FENROBEX.Json.G4
                 }
 
                 var res = G4JsonUtils.ParsePhasors(response, parameters, this.Mapping);
-                if (res.Item2 == PQZStatus.Good)
+                if (res.Item2 == PQZStatus.OK)
                 {
                     foreach (KeyValuePair<MeasurementParameterBase, BaseValue> kvp in res.Item1)
                     {
@@ -437,7 +437,7 @@ namespace FENROBEX.Json.G4
                 {
                     return res.Item2;
                 }
-                return PQZStatus.Good;
+                return PQZStatus.OK;
             }
             else
             {
@@ -461,15 +461,15 @@ namespace FENROBEX.Json.G4
             string request = "";
             switch (paramType)
             {
-                case JsonParameterType.DI_COM:
+                case JsonParameterType.DI:
                     request = G4JsonUtils.CreateDICommonRequest(IP, CID, UNID);
                     break;
 
-                case JsonParameterType.RELAY_COM:
+                case JsonParameterType.Relay:
                     request = G4JsonUtils.CreateRELAYCommonRequest(IP, CID, UNID);
                     break;
 
-                case JsonParameterType.DO_COM:
+                case JsonParameterType.DO:
                     request = G4JsonUtils.CreateDOCommonRequest(IP, CID, UNID);
                     break;
             }
@@ -485,7 +485,7 @@ namespace FENROBEX.Json.G4
                 }
 
                 var res = G4JsonUtils.Parse_DI_RELAY_DO(response, jasonAndPQZParams, paramType);
-                if (res.Item2 == PQZStatus.Good)
+                if (res.Item2 == PQZStatus.OK)
                 {
                     foreach (KeyValuePair<MeasurementParameterBase, BaseValue> kvp in res.Item1)
                     {
@@ -523,7 +523,7 @@ namespace FENROBEX.Json.G4
             {
                 var res = G4JsonUtils.ParseHarmonics(response, valuesPrefix, jasonAndPQZParams, prmsGroupedByGroup);  
                 
-                if (res.Item2 == PQZStatus.Good)
+                if (res.Item2 == PQZStatus.OK)
                 {
                     foreach (KeyValuePair<MeasurementParameterBase, BaseValue> kvp in res.Item1)
                     {
@@ -548,7 +548,7 @@ namespace FENROBEX.Json.G4
             if (TrySendRequest(request, out response, out error))
             {
                 var res = G4JsonUtils.ParseCommonResponse(response, jasonAndPQZParams, parametersGroupedByGroup);
-                if (res.Item2 == PQZStatus.Good)
+                if (res.Item2 == PQZStatus.OK)
                 {
                     foreach (KeyValuePair<MeasurementParameterBase, BaseValue> kvp in res.Item1)
                     {
@@ -582,7 +582,7 @@ namespace FENROBEX.Json.G4
             if (TrySendRequest(request, out response, out error))
             {
                 var res = G4JsonUtils.ParseConfigurationCommonResponse(response, jasonAndPQZParams);
-                if (res.Item2 == PQZStatus.Good)
+                if (res.Item2 == PQZStatus.OK)
                 {
                     foreach (KeyValuePair<ConfigurationParameterBase, BaseValue> kvp in res.Item1)
                     {
@@ -631,7 +631,7 @@ namespace FENROBEX.Json.G4
             if (status == PQZStatus.Bad_NotConnected_Retry || status == PQZStatus.Good_NoData)
             {
                 PQZStatus connRes = Connect();
-                if (connRes != PQZStatus.Good)
+                if (connRes != PQZStatus.OK)
                 {
                     foreach (ConfigurationParameterBase configuration in jasonAndPQZParams.Keys)
                     {
@@ -640,19 +640,19 @@ namespace FENROBEX.Json.G4
                 }
 
                 status = RetrieveRegularConfigurations(jasonAndPQZParams, ref ans);
-                if (status == PQZStatus.Good)
+                if (status == PQZStatus.OK)
                 {
                     foreach (KeyValuePair<ConfigurationParameterBase, BaseValue> kvp in ans)
                     {
-                        resultContainer.Add(new ConfigurationParameterAndValue(kvp.Key, kvp.Value, PQZStatus.Good, null));
+                        resultContainer.Add(new ConfigurationParameterAndValue(kvp.Key, kvp.Value, PQZStatus.OK, null));
                     }
                 }
             }
-            else if (status == PQZStatus.Good)
+            else if (status == PQZStatus.OK)
             {
                 foreach (KeyValuePair<ConfigurationParameterBase, BaseValue> kvp in ans)
                 {
-                    resultContainer.Add(new ConfigurationParameterAndValue(kvp.Key, kvp.Value, PQZStatus.Good, null));
+                    resultContainer.Add(new ConfigurationParameterAndValue(kvp.Key, kvp.Value, PQZStatus.OK, null));
                 }
             }
             return resultContainer;

@@ -27,7 +27,7 @@ namespace FENROBEX.Json.G4.Realtime
         public override Tuple<Dictionary<MeasurementParameterBase, BaseValue>, PQZStatus> GetValues()
         {
             // Parsed with the relay parameter type, so the reply is read exactly as a relay reply.
-            return G4JsonUtils.Parse_DI_RELAY_DO(Response, Parameters, JsonParameterType.RELAY);
+            return G4JsonUtils.Parse_DI_RELAY_DO(Response, Parameters, JsonParameterType.Relay);
         }
     }
 }

@@ -48,7 +48,7 @@ namespace FENROBEX.Json.G4.Realtime
             _timeStamps[CalculationBase.UPDATE] = now;
             _timeStamps[CalculationBase.FIFO] = now;
             _timeStamps[CalculationBase.PRECISE] = now;
-            _timeStamps[CalculationBase.INSTANT] = now;
+            _timeStamps[CalculationBase.Instant] = now;
         }
       
         #region Start Stop Realtime
@@ -82,7 +82,7 @@ namespace FENROBEX.Json.G4.Realtime
                 // base, so the mapping lookup works on a normalized key while the caller's set
                 // stays untouched.
                 MeasurementParameterBase paramToAdd = param.Clone() as MeasurementParameterBase;
-                paramToAdd.Quantity = QuantityEnum.VALUE;
+                paramToAdd.Quantity = QuantityEnum.Value;
                 paramToAdd.SyncInterval = GetEqualSyncAndCalcBase.GetSync(param.CalcultionBase);
                 toRequest.Add(paramToAdd);
             }
@@ -95,7 +95,7 @@ namespace FENROBEX.Json.G4.Realtime
                 [CalculationBase.UPDATE] = new Dictionary<MeasurementParameterBase, PQZJsonParameterPair>(),
                 [CalculationBase.FIFO] = new Dictionary<MeasurementParameterBase, PQZJsonParameterPair>(),
                 [CalculationBase.PRECISE] = new Dictionary<MeasurementParameterBase, PQZJsonParameterPair>(),
-                [CalculationBase.INSTANT] = new Dictionary<MeasurementParameterBase, PQZJsonParameterPair>()
+                [CalculationBase.Instant] = new Dictionary<MeasurementParameterBase, PQZJsonParameterPair>()
             };
             foreach (var measurementParameter in toRequest)
             {
@@ -330,21 +330,21 @@ namespace FENROBEX.Json.G4.Realtime
         {
             switch (key)
             {
-                case JsonParameterType.NotSet:
+                case JsonParameterType.Common:
                     return new CommonParametersResult(jsonAndPQZParams, jparameters, settings);
-                case JsonParameterType.Harmonic:
+                case JsonParameterType.VoltageCurrentHarmonics:
                     return new HarmonicResult(jsonAndPQZParams, jparameters, "harm", settings, false);
-                case JsonParameterType.Amplitude:
+                case JsonParameterType.PowerHarmonics:
                     return new HarmonicResult(jsonAndPQZParams, jparameters, "ampl", settings, true);
                 case JsonParameterType.Phasor:
                     return new PhasorResult(jsonAndPQZParams, jparameters, settings);
-                case JsonParameterType.DigitalChnnelInformation:
+                case JsonParameterType.DI:
                     return new DIResult(jsonAndPQZParams, jparameters, settings);
-                case JsonParameterType.Ethernet:
+                case JsonParameterType.DO:
                     return new DOResult(jsonAndPQZParams, jparameters, settings);
-                case JsonParameterType.ConfigurationParameters:
+                case JsonParameterType.Clamp:
                     return new ClampResult(jsonAndPQZParams, jparameters, settings);
-                case JsonParameterType.G4s:
+                case JsonParameterType.Relay:
                     return new RelayResult(jsonAndPQZParams, jparameters, settings);
                 default:
                     // Reached only for a JsonParameterType added without a matching result class.
@@ -501,7 +501,7 @@ namespace FENROBEX.Json.G4.Realtime
                         float val = float.NaN;
                         switch (keyAndValue.Value.Type)
                         {
-                            case FENROBEXType.BYTE:
+                            case FENROBEXType.UINT1:
                                 val = (keyAndValue.Value as FENROBEXValue<byte>).Value;
                                 break;
                             // Any type other than BYTE is assumed to be a float value; a value of
@@ -551,37 +551,37 @@ namespace FENROBEX.Json.G4.Realtime
             BaseValue res = null;
             switch (value.Type)
             {
-                case FENROBEXType.FLOAT:
+                case FENROBEXType.REAL4:
                     var val = value as FENROBEXValue<float>;
                     if (val == null || float.IsNaN(val.Value))
                     {
-                        res = new BaseDataValue<float>(float.NaN, FENROBEXType.FLOAT, DataValueStatus.NOT_VALID_DATA);
+                        res = new BaseDataValue<float>(float.NaN, FENROBEXType.REAL4, DataValueStatus.NOT_VALID_DATA);
                     }
                     else
                     {
-                        res = new BaseDataValue<float>(val.Value, FENROBEXType.FLOAT);
+                        res = new BaseDataValue<float>(val.Value, FENROBEXType.REAL4);
                     }
                     break;
                 case FENROBEXType.ARRAY:
                     var valArr = value as FENROBEXValue<ListValuesContainer<float>>;
                     if (valArr == null)
                     {
-                        res = new BaseDataValue<ListValuesContainer<float>>(new ListValuesContainer<float>(new List<float>() { float.NaN, float.NaN }), FENROBEXType.FLOAT, DataValueStatus.NOT_VALID_DATA);
+                        res = new BaseDataValue<ListValuesContainer<float>>(new ListValuesContainer<float>(new List<float>() { float.NaN, float.NaN }), FENROBEXType.REAL4, DataValueStatus.NOT_VALID_DATA);
                     }
                     else
                     {
                         res = new BaseDataValue<ListValuesContainer<float>>(valArr.Value, FENROBEXType.ARRAY);
                     }
                     break;
-                case FENROBEXType.BYTE:
+                case FENROBEXType.UINT1:
                     var valByte = value as FENROBEXValue<byte>;
                     if (valByte == null)
                     {
-                        res = new BaseDataValue<byte>(0, FENROBEXType.BYTE);
+                        res = new BaseDataValue<byte>(0, FENROBEXType.UINT1);
                     }
                     else
                     {
-                        res = new BaseDataValue<byte>(valByte.Value, FENROBEXType.BYTE);
+                        res = new BaseDataValue<byte>(valByte.Value, FENROBEXType.UINT1);
                     }
                     break;
             }
@@ -602,7 +602,7 @@ namespace FENROBEX.Json.G4.Realtime
                 paramsContainer.Add(StandardConfigurationEnum.SYSTEM_NOT_IN_SERVICE_STATUS, new FENROBEXValue<bool>(true, FENROBEXType.BOOL));
 
                 // ComponentStatus
-                paramsContainer.Add(StandardConfigurationEnum.COMPONENT_STATUS, new FENROBEXValue<string>(errorStatus.ToString(), FENROBEXType.STRING));
+                paramsContainer.Add(StandardConfigurationEnum.ComponentStatus, new FENROBEXValue<string>(errorStatus.ToString(), FENROBEXType.STRING));
 
                 var req = new FENROBEXRequest(componentID, Guid.Empty);
 
@@ -705,7 +705,7 @@ namespace FENROBEX.Json.G4.Realtime
             MeasurementParameterBase paramO = param.Clone() as MeasurementParameterBase;
             paramO.CalcultionBase = CalculationBase.NONE_NEED_FOR_CALCULATION;
             paramO.SyncInterval = new SyncInterval(IntervalSynchronized.INTERVAL_19);
-            paramO.Quantity = QuantityEnum.VALUE;
+            paramO.Quantity = QuantityEnum.Value;
             paramToValueMap.Add(paramO, value);
         }
         #endregion

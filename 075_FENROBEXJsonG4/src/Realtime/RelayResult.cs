@@ -36,7 +36,7 @@ namespace FENROBEX.Json.G4.Realtime
         /// </summary>
         public override Tuple<Dictionary<MeasurementParameterBase, BaseValue>, PQZStatus> GetValues()
         {
-            return G4JsonUtils.Parse_DI_RELAY_DO(this.Response, this.Parameters, JsonParameterType.DIGITAL);
+            return G4JsonUtils.Parse_DI_RELAY_DO(this.Response, this.Parameters, JsonParameterType.Relay);
         }
     }
 

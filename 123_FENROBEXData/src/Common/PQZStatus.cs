@@ -863,7 +863,19 @@ namespace FENROBEX.Data.Common
         ErrorOccoured,
         Uknown,
         ERR_FAILED_TO_EXECUTE_REQUECT,
-        ERR_UNSUPPORTED_IN_THIS_DEVICE
+        ERR_UNSUPPORTED_IN_THIS_DEVICE,
+        UnexpectedError,
+        FailedToMakeConnection,
+        NotSupportedFunction,
+        Bad_UserAccessDenied,
+        Bad_NotConnected,
+        Bad_NotConnected_Retry,
+        Good_NoData,
+        InternalError,
+        Bad_CommFailure,
+        ResponseError,
+        ERROR_ON_DATA_UPLOAD_TIMEOUT,
+        ERROR_COMMUNICATION_WITH_ADDON
 
     };
 }

@@ -756,7 +756,14 @@ namespace FENROBEX.Data.RecordsContainer
         STOP_REALTIME_FETCHING_PROCESS,
         GET_AVAILABLE_MAP_NAMES,
         DEVICE_COMMAND,
-        GET_ALL_DEVICE_PARAMETERS
+        GET_ALL_DEVICE_PARAMETERS,
+        JsonMappingList,
+        GetUnitMapping,
+        GetListAllParameters,
+        StartRTMeasurmentBySchema,
+        UnknownOperation,
+        StopMeasurment,
+        OPERATION_TYPE_SET_CONFIGURATION_PARAMETER
 
 
     }

@@ -245,7 +245,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 
 		public void Run(string xmlConfiguration)
 		{
-			_taskState.StateCode = TaskStateCode.Running;
+			_taskState.StateCode = TaskStateCode.Starting;
 			TaskStateChanged(this, _taskStateChangeEventArgs);
 
 			WriteLog("1.Start run", System.Diagnostics.EventLogEntryType.Information);

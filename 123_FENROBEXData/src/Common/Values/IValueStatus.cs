@@ -79,7 +79,8 @@ namespace FENROBEX.Data.Common.Values
         OutOfRange,
         NotFlagged,
         NotExist,
-        Normal
+        Normal,
+        NOT_VALID_DATA
     }
 
     /// <summary>

@@ -140,7 +140,9 @@ namespace FENROBEX.Data.Configurations.Enums
         NetTime,
         NA,
         Duration,
-        RANGE
+        RANGE,
+        Numeric,
+        ARRAY
 
 
     }

@@ -344,5 +344,10 @@ public enum CalculationBase : ushort
     All_Min10_RMS,
     All_Sec1_RMS,
     OverPeriod,
-    Calculation8
+    Calculation8,
+    SLOW,
+    UPDATE,
+    FIFO,
+    PRECISE,
+    NONE_NEED_FOR_CALCULATION
 }

@@ -225,6 +225,7 @@ namespace FENROBEX.Data.Measurements.Enums
         Sliding150270CyclesAndAllAvailable1SecSlidingBy1Cycle,
         Instant,
         Sync10Sec,
-        Active
+        Active,
+        INTERVAL_19
     }
 }

@@ -19,6 +19,9 @@ namespace FENROBEX.Data.Measurements.Utils
         SendInstantAndWithSyncInterval,
         NotSyncToRMS,
         NotSyncRMS,
-        SyncRMSAndNotSync
+        SyncRMSAndNotSync,
+        InstantAndAdd,
+        OtherAndAdd,
+        InstantAndAlso
     }
 }

@@ -25,7 +25,6 @@ using FENROBEX.Data.Common.Enums;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
-using FENROBEX.Data.RecordsContainer.Enums;
 using FENROBEX.Data.Measurements.Statistics;
 using FENROBEX.Data.Events.Filters;
 using FENROBEX.Data.Events.Utility;
@@ -61,7 +60,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
     /// Word document per component. Progress, the final state and the notification texts go out
     /// through TaskStateChanged.
     /// </summary>
-    public class ExportBasedOnTemplateTask : ExportDataBaseTask, ITask, IDisposable
+    public partial class ExportBasedOnTemplateTask : ExportDataBaseTask, ITask, IDisposable
     {
         #region Members
         /*-----------------------------------------------------------------------------------------------------------*/
@@ -224,7 +223,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
             if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.EventsPublisher_EventsPublisherEvents, out eventsPublisherXmlConfig))
             {
                 ConfigurationParameterAndValueContainer eventsNetworkConfig = PQZxmlReader.ReadConfigurationAndValueContainer(eventsPublisherXmlConfig);
-                return GetEventsLogFromContainer(eventsNetworkConfig, ref eventsList, ref customEvents, ref preMargin, ref postMargin);
+                return GetEventsLogFromContainer(eventsNetworkConfig, out eventsList, out customEvents, out preMargin, out postMargin);
             }
 
             return false;
@@ -246,7 +245,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
         /// </summary>
         protected override void HandleException(string exceptionMessage)
         {
-            _taskState.StateCode = TaskStateCode.Failure;
+            _taskState.StateCode = TaskStateCode.FinishedWithErrors;
             _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_FailToParseConfiguration", "Fail to parse configuration") + ": " + exceptionMessage;
             // Adding 0 leaves the progress as it was, so a failure keeps the progress reached so
             // far.
@@ -313,10 +312,10 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
 
             // GetConfigurationValue, not TryGet, so an event-triggered run needs this setting
             // present.
-            long eventID = taskConfiguration.GetConfigurationValue<long>(StandardConfigurationEnum.ExportBasedOnTemplate_EventID);
+            long eventID = taskConfiguration.GetConfigurationValue<long>(StandardConfigurationEnum.EVENT_ID);
             string eventSourceID;
 
-            if (!taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.ExportBasedOnTemplate_EventSource, out eventSourceID))
+            if (!taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.EVENT_COMPONENT_ID, out eventSourceID))
                 eventSourceID = string.Empty;
 
             //בחירת האם להריץ משימה רק על היכלול במשימה או ליצור קבצים עבור כל הרכיבים שהוגדרו
@@ -324,7 +323,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
 
             // The setting is optional. When it is absent or unreadable, only the triggering
             // component gets a file.
-            if (!taskConfiguration.TryGetConfigurationValue<bool>(new CustomConfiguration(CustomConfigurationEnum.Export_Basedon_Template_IsRunOnlyOnTriggeredComponent.ToString(),FENROBEXType.Boolean),
+            if (!taskConfiguration.TryGetConfigurationValue<bool>(new CustomConfiguration(CustomConfigurationEnum.Export_Basedon_Template_IsRunOnlyOnTriggeredComponent.ToString(),FENROBEXType.BOOL),
                 out isRunOnlyOnTriggeredComponent))
             {
                 isRunOnlyOnTriggeredComponent = true;
@@ -426,10 +425,10 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
 
                 // An event ID without a source leaves triggerComponentID empty, so the edge check
                 // below is skipped.
-                if (taskConfiguration.TryGetConfigurationValue<long>(StandardConfigurationEnum.ExportBasedOnTemplate_EventID, out triggerEventID))
+                if (taskConfiguration.TryGetConfigurationValue<long>(StandardConfigurationEnum.EVENT_ID, out triggerEventID))
                 {
                     string triggerSourceID;
-                    if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.ExportBasedOnTemplate_EventSource, out triggerSourceID))
+                    if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.EVENT_COMPONENT_ID, out triggerSourceID))
                     {
                         Guid.TryParse(triggerSourceID, out triggerComponentID);
                     }
@@ -440,9 +439,9 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                     triggerEventID = -1;
                 }
 
-                TaskTriggerType currentTriggerType = TaskTriggerType.Unknown;
+                TaskTriggerType currentTriggerType = TaskTriggerType.None;
                 byte triggerTypeValue;
-                if (taskConfiguration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.BaseScheduleTask_TaskTriggerType, out triggerTypeValue))
+                if (taskConfiguration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, out triggerTypeValue))
                 {
                     currentTriggerType = (TaskTriggerType)triggerTypeValue;
                 }
@@ -458,7 +457,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                         // record.
                         StartEventTriggerType startEventTriggerType = StartEventTriggerType.End;
                         byte startEventTriggerValue;
-                        if (taskConfiguration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.BaseScheduleTask_StartEventTriggerType, out startEventTriggerValue))
+                        if (taskConfiguration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_START_EVENT_TRIGGER_TYPE, out startEventTriggerValue))
                         {
                             startEventTriggerType = (StartEventTriggerType)startEventTriggerValue;
                         }
@@ -470,7 +469,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                         {
                             string finishedDescription = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedsuccessfully", "Task finished successfully");
                             _taskState.Progress = 100;
-                            HandleEngineStateChange(TaskStateCode.Completed, finishedDescription);
+                            HandleEngineStateChange(TaskStateCode.FinishedSuccessfully, finishedDescription);
                             return;
                         }
                     }
@@ -499,7 +498,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                     // An FTP URI sends the outputs to FTP. Otherwise they go to a custom path. A
                     // failure in either does not fail the task. It is downgraded to
                     // CompletedWithErrors.
-                    if (taskConfiguration.Contains(StandardConfigurationEnum.CommonOutput_OutputFTPServerURI))
+                    if (taskConfiguration.Contains(StandardConfigurationEnum.STD_TASK_FTP_PATH))
                     {
                         HandleFTPOutputRequests(taskConfiguration, engineProducedOutput);
                     }
@@ -511,7 +510,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                 catch (Exception)
                 {
                     _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedsuccessfullyFailToSaveOutputs", "Task finished successfully fail to save the outputs") + "";
-                    _taskState.StateCode = TaskStateCode.CompletedWithErrors;
+                    _taskState.StateCode = TaskStateCode.FinishedWithErrors;
                     isOutputSaved = false;
                 }
 
@@ -565,7 +564,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                                     // path.
                                     if (!taskConfiguration.TryGetConfigurationValue<string>
                                         (
-                                        StandardConfigurationEnum.CommonOutput_OutputFolderPath,
+                                        StandardConfigurationEnum.TASK_CUSTOM_PATH_600,
                                         out folder)
                                         )
                                     {
@@ -623,7 +622,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                     componentsNames.Add(componentsIDsToNamesFromConfigurations[x]);
                 }
 
-                TaskTriggerType triggerType = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.BaseScheduleTask_TaskTriggerType);
+                TaskTriggerType triggerType = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE);
                 EventBase eventsSource = null;
                 String eventsSourceName = string.Empty;
                 Nullable<PQZTimeSpan> offset = null;
@@ -633,14 +632,14 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
 
                 // Used only to add the event's details and its time offset to the notification
                 // text. A missing event leaves both out.
-                if (taskConfiguration.TryGetConfigurationValue<long>(StandardConfigurationEnum.ExportBasedOnTemplate_EventID, out eventID) &&
-                    taskConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.ExportBasedOnTemplate_EventSource, out eventSourceID))
+                if (taskConfiguration.TryGetConfigurationValue<long>(StandardConfigurationEnum.EVENT_ID, out eventID) &&
+                    taskConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.EVENT_COMPONENT_ID, out eventSourceID))
                 {
                     HashSet<EventBase> eventBaseSet = null;
                     // new Guid throws on a malformed source string. That exception fails the whole
                     // run through the catch below.
                     Guid componentMeasurementID = new Guid(eventSourceID);
-                    GetEventBySystemIndex(componentMeasurementID, eventID, ref eventBaseSet, ref eventsSourceName);
+                    GetEventBySystemIndex(componentMeasurementID, eventID, out eventBaseSet, out eventsSourceName);
 
                     if (eventBaseSet != null && eventBaseSet.Count > 0)
                     {
@@ -652,7 +651,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                 }
 
                 GetEmailSMSNotificationMessage(componentsNames, _taskName, "1.0.0.14", triggerType, _taskState.Description,
-                    TASK_GROUP, TASK_TYPE, ref emailNotificationMessage, ref smsNotificationMessage, eventsSource, eventsSourceName, offset);
+                    TASK_GROUP, TASK_TYPE, out emailNotificationMessage, out smsNotificationMessage, eventsSource, eventsSourceName, offset);
 
                 _taskState.EmailNotificationMessage = emailNotificationMessage;
                 _taskState.SMSNotificationMessage = smsNotificationMessage;
@@ -677,7 +676,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                 if (isOutputSaved)
                 {
                     _taskState.Progress = 100;
-                    _taskState.StateCode = TaskStateCode.Success;
+                    _taskState.StateCode = TaskStateCode.FinishedSuccessfully;
                     if (isEventsOnlyRunning && (engineProducedOutput.Count == 0))
                     {
                         _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedsuccessfullyWithoutOutputs", "Task finished successfully without outputs");
@@ -725,7 +724,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
             // Only sets a flag. The work notices it at its next _stopTask check, so Stop returns
             // before the run has actually ended.
             _stopTask = true;
-            return new OperationStatus("", OperationCode.OK);
+            return new OperationStatus("", OperationCode.Successfull);
         }
 
         public IOperationStatus Validate(string xmlConfiguration)
@@ -733,7 +732,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
             // Validation only checks that the XML parses. A parse error comes out as an exception,
             // not as a failed status.
             PQZxmlReader.ReadConfigurationAndValueContainer(xmlConfiguration);
-            return new OperationStatus("", OperationCode.OK);
+            return new OperationStatus("", OperationCode.Successfull);
         }
 
         public IEnumerable<IOutput> GetOutput()
@@ -779,13 +778,13 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
             List<MeasurementParameterDataSource> measurementDataSource = CreateTrendSummaryResultList(parametersChartDataSource);
 
 
-            if (compsDataWithStatus.ResponseStatus != PQZStatus.Success)
+            if (compsDataWithStatus.ResponseStatus != PQZStatus.OK)
                 return measurementDataSource;
 
 
             foreach (ObjectConfigurationContainer<Guid, IComponentData> compData in compsDataWithStatus.Response)
             {
-                if (compData.Status == PQZStatus.Success)
+                if (compData.Status == PQZStatus.OK)
                 {
                     ComponentMeasurementParametersData compMeasData = compData.Configuration as ComponentMeasurementParametersData;
                     IEnumerable<MeasurementParameterDataSource> componentParameters = measurementDataSource.Where(x => x.ComponentID == compData.Key);
@@ -926,13 +925,13 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
             // NaN stays as the value when the data point is missing, infinite or flagged
             // otherError. The status can still be Success in that case.
             value = float.NaN;
-            status = PQZStatus.Success;
+            status = PQZStatus.OK;
 
             MeasurementParameterAndValues measurementParameterAndValues;
 
             if (measurementData.MeasurementContainer.TryGetValue(param, out measurementParameterAndValues))
             {
-                if (measurementParameterAndValues.Status == PQZStatus.Success)
+                if (measurementParameterAndValues.Status == PQZStatus.OK)
                 {
                     List<BaseDataValue<float>> quantityMeasurementdataList = measurementData.MeasurementContainer.GetMeasurementValues<float>(param);
 
@@ -1037,13 +1036,13 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                 // The file name uses the window start moved by the GMT offset, so it shows local
                 // time.
                 string filePath = BuildOutputPath(compMeasPoint.SelectedCompID, component.Item1, startTime.TicksTelroLor + taskConf.GMTOffset.TicksTelroLor, eventID);
-                PQZStatus status = PQZStatus.Success;
+                PQZStatus status = PQZStatus.OK;
 
                 // The file is created before export and kept in outputs even if export fails, so a
                 // failed component can still leave a document or an empty file.
                 using (FileStream stream = new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite))
                 {
-                    IExportData exportToWord = ExportDataFactory.Create(ExportDataType.WORD);
+                    IExportData exportToWord = ExportDataFactory.Create(ExportDataType.Word);
                     try
                     {
                         status = exportToWord.ExportFromInvestigation(stream, investigationProvider, taskConf.BasedOnTemplateDataContainer.LayoutTemplate.Template);
@@ -1061,7 +1060,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
 
                 // Only a successful export is re-saved through Word. Since status is still Success
                 // when the export threw, an exception also leads here.
-                if (status == PQZStatus.Success)
+                if (status == PQZStatus.OK)
                 {
                     ExportUtilities.SaveDocWithWordApplication(filePath);
                 }
@@ -1147,19 +1146,19 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
             var res = new TaskConfigurationData();
 
             // Throws when the trigger type is missing. Run has no other fallback for it.
-            TaskTriggerType taskTriggerType = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.BaseScheduleTask_TaskTriggerType);
+            TaskTriggerType taskTriggerType = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE);
             FENROBEX.Data.Triggers.IPQSTrigger trigger = GetTaskTriggerFromConfigurations(taskConfiguration);
             long startTimeMargin = 0;
             long endTimeMargin = 0;
 
             //Read start and end time
-            ReadStartEndTimeFromTriggerConfigurations(taskTriggerType, taskConfiguration, trigger, ref startTimeMargin, ref endTimeMargin);
+            ReadStartEndTimeFromTriggerConfigurations(taskTriggerType, taskConfiguration, trigger, out startTimeMargin, out endTimeMargin);
 
             //Get Time zone and Time stamps format
-            DateOrderEnum dateOrderType = (DateOrderEnum)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.CommonOutput_FormatDateTimeFileDateOrderFormat);
-            TimeFormatEnum timeFormatMode = (TimeFormatEnum)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.CommonOutput_FormatDateTimeFileTimeFormat);
-            string dateSeparator = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.CommonOutput_FormatDateTimeFileDateSeparator);
-            string timeSeparator = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.CommonOutput_FormatDateTimeFileTimeSeparator);
+            DateOrderEnum dateOrderType = (DateOrderEnum)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_TIME_DAY_MONTH_ORDER);
+            TimeFormatEnum timeFormatMode = (TimeFormatEnum)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_TIME_FORMAT);
+            string dateSeparator = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_SEPERATOR);
+            string timeSeparator = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_TIME_SEPERATOR);
             // This manual date format is set before SetCultureData runs again on a later run. In
             // Run, SetCultureData runs first and this line then replaces its provider.
             LocalizationSettings.Instance.TimeFormatProvider = new ManualDateTimeFormat(dateOrderType, timeFormatMode, dateSeparator, timeSeparator);
@@ -1203,7 +1202,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
             if (!taskConfiguration.TryGetConfigurationValue<String>(basedTemplatesConfig, out basedTemplatesXML))
                 throw new Exception("Failed to get templates configurations");
             BasedOnTemplateDataContainer basedTemplateData = new BasedOnTemplateDataContainer();
-            var isParsed = BasedOnTemplateXMLUtility.TryParseXML(basedTemplatesXML, ref basedTemplateData);
+            var isParsed = BasedOnTemplateXMLUtility.TryParseXML(basedTemplatesXML, out basedTemplateData);
             // Any template parse failure stops the run. The thrown text is the tuple's ToString,
             // which includes both items.
             if (!isParsed.Item1)
@@ -1267,7 +1266,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
 
         private void HandleCancelled()
         {
-            _taskState.StateCode = TaskStateCode.Aborted;
+            _taskState.StateCode = TaskStateCode.Error;
             _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskWasCancelled", "Task was cancelled");
             _taskState.Progress = 100;
 
@@ -1277,7 +1276,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
         private bool IsEventsOnlyRunning(ConfigurationParameterAndValueContainer taskConfiguration)
         {
             // Despite its name, this returns true for every trigger except Event.
-            if (taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.BaseScheduleTask_TaskTriggerType) == (byte)TaskTriggerType.Event)
+            if (taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE) == (byte)TaskTriggerType.Event)
             {
                 return false;
             }
@@ -1349,7 +1348,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                             // Feeders whose topology is unknown are skipped, but they still get
                             // their progress step below.
                             TopologyEnum currentTopology = default(TopologyEnum); // can be changed by TryGetTopologyByFeeder
-                            if (electricalMap.TryGetTopologyByFeeder(feeder, ref currentTopology))
+                            if (electricalMap.TryGetTopologyByFeeder(feeder, out currentTopology))
                             {
                                 var templateTopology = TemplateTopologyUtility.ConvertToTemplateTopologyEnum(currentTopology);
 
@@ -1642,7 +1641,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                             break;
                     }
 
-                    if (compsDataWithStatus.ResponseStatus != PQZStatus.Success)
+                    if (compsDataWithStatus.ResponseStatus != PQZStatus.OK)
                     {
                         HasFailuresOnSomeReports = true;
                     }
@@ -1702,7 +1701,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                             EventParametersTemplate eventtemplate = templateData.TemplateObject as EventParametersTemplate;
 
                             InvestigationViewDataSource viewOfEvent = InvestigationUtils.CreateInvestigationViewDataSourceFromEvent(source, map, e, supportedParameters, eventtemplate,
-                                wishedNumberOfPoints: 300);
+                                wishedNumOfPoints: 300);
                             result.Add(viewOfEvent);
                         }
                         catch (Exception exc)
@@ -1774,7 +1773,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
             uint percentagePrecision;
 
             string numericCustomCultureName;
-            if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.CommonOutput_DecimalNumbersFormatCustomCultureName, out numericCustomCultureName))
+            if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.NUMERAL_FORMAT_CUSTOM_CULTURE_NAME_885, out numericCustomCultureName))
             {
                 _numericCustomCultureName = numericCustomCultureName;
             }
@@ -1783,7 +1782,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
             // reused.
             LocalizationSettings.Instance.NumberFormatSettings = new NumbersFormatSettings(NumbersFormatEnum.CustomCulture, _numericCustomCultureName);
 
-            if (taskConfiguration.TryGetConfigurationValue<uint>(StandardConfigurationEnum.CommonOutput_NumberPrecision, out numericPrecision))
+            if (taskConfiguration.TryGetConfigurationValue<uint>(StandardConfigurationEnum.NUMERAL_FORMAT_NUMERIC_DECIMAL_PLACES_884, out numericPrecision))
             {
                 LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces = (UInt16)numericPrecision;
             }
@@ -1792,7 +1791,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                 LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces = (UInt16)NUMERIC_PERCISION;
             }
 
-            if (taskConfiguration.TryGetConfigurationValue<uint>(StandardConfigurationEnum.CommonOutput_PercentagePrecision, out percentagePrecision))
+            if (taskConfiguration.TryGetConfigurationValue<uint>(StandardConfigurationEnum.NUMERAL_FORMAT_PERCENTAGE_DECIMAL_PLACES_883, out percentagePrecision))
             {
                 LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces = (UInt16)percentagePrecision;
             }
@@ -1805,7 +1804,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
         private void SetCultureData(ConfigurationParameterAndValueContainer taskConfiguration)
         {
             byte dateTimeFormatMode;
-            if (taskConfiguration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.CommonOutput_FormatDateTimeFileCultureFormat, out dateTimeFormatMode))
+            if (taskConfiguration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_TIME_FORMAT_MODE, out dateTimeFormatMode))
             {
                 _dateTimeFormatMode = (DateTimeFormatMode)dateTimeFormatMode;
 
@@ -1825,10 +1824,10 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
 
                 if (_dateTimeFormatMode == DateTimeFormatMode.ManualFormat)
                 {
-                    _dateOrderType = (DateOrderEnum)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.CommonOutput_FormatDateTimeFileDateOrderFormat);
-                    _timeFormatMode = (TimeFormatEnum)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.CommonOutput_FormatDateTimeFileTimeFormat);
-                    _dateSeperator = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.CommonOutput_FormatDateTimeFileDateSeparator);
-                    _timeSeperator = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.CommonOutput_FormatDateTimeFileTimeSeparator);
+                    _dateOrderType = (DateOrderEnum)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_TIME_DAY_MONTH_ORDER);
+                    _timeFormatMode = (TimeFormatEnum)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_TIME_FORMAT);
+                    _dateSeperator = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_SEPERATOR);
+                    _timeSeperator = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_TIME_SEPERATOR);
 
                     LocalizationSettings.Instance.TimeFormatProvider = new ManualDateTimeFormat(_dateOrderType, _timeFormatMode, _dateSeperator, _timeSeperator);
                 }
@@ -1854,7 +1853,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
             {
                 FENROBEXRequest req = new FENROBEXRequest();
                 StandardConfiguration compElectricalMapConfig = new StandardConfiguration(
-                    StandardConfigurationEnum.Common_ComponentElectricalMap,
+                    StandardConfigurationEnum.STD_COMPONENT_SYSTEM_ELECTRICAL_MAP,
                     FENROBEXType.XML);
                 var configParams = new List<ConfigurationParameterBase>() { compElectricalMapConfig };
                 foreach (var item in comps)
@@ -1891,7 +1890,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
 
                     SystemElectricalMap map = new SystemElectricalMap(
                         elecMapRec.TimeToConfigurationContainerDictionary.First().
-                        Value.GetConfigurationValue<string>(StandardConfigurationEnum.Common_ComponentElectricalMap));
+                        Value.GetConfigurationValue<string>(StandardConfigurationEnum.STD_COMPONENT_SYSTEM_ELECTRICAL_MAP));
 
                     if (map == null)
                     {
@@ -2013,7 +2012,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                 {
                     EventsRecord receivedRecord = record as EventsRecord;
 
-                    if (receivedRecord != null && receivedRecord.Status == PQZStatus.Success)
+                    if (receivedRecord != null && receivedRecord.Status == PQZStatus.OK)
                     {
                         if (receivedRecord.ObjectID != null)
                         {
@@ -2041,7 +2040,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                                                     foreach (uint networkID in item.Networks)
                                                     {
                                                         List<uint> feeders = null;
-                                                        if (map.TryGetFeeders(networkID, ref feeders))
+                                                        if (map.TryGetFeeders(networkID, out feeders))
                                                         {
                                                             SearchForEvents(eventsPerFeeder, item, feeders);
                                                         }
@@ -2097,7 +2096,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                 return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(null, PQZStatus.Failure);
             }
 
-            return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(compsData, PQZStatus.Success);
+            return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(compsData, PQZStatus.OK);
         }
 
         private FENROBEXRequest CreateGetChartMeasurementDataRequest(MeasurementParametersChartDataSource chartDataSource,
@@ -2106,7 +2105,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
             Int64 endTimePQZTicks,
             Boolean isForceBinary = false)
         {
-            CalculationTypeEnum calcType = CalculationTypeEnum.Automatic;
+            CalculationTypeEnum calcType = CalculationTypeEnum.AUTOMATIC;
             if (isForceBinary)
             {
                 calcType = CalculationTypeEnum.FFT;
@@ -2132,7 +2131,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                     long gmtOffsetTicks = 0;
                     // Each record uses the host's time zone and UTC offset for the server-side
                     // time handling.
-                    LocalizationSettingsUtils.GetTimeZoneIDAndUTCOffset(ref deviceTimeZoneID, ref gmtOffsetTicks);
+                    LocalizationSettingsUtils.GetTimeZoneIDAndUTCOffset(out deviceTimeZoneID, out gmtOffsetTicks);
 
                     GetBaseDataRecord getBaseDataRecord = new GetBaseDataRecord(item, startTimePQZTicks, endTimePQZTicks,
                         new List<MeasurementParameterBase>(componentParameters), calcType, whishedNumOfPoints, gmtOffsetTicks,
@@ -2197,7 +2196,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                 return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(null, PQZStatus.Failure);
             }
 
-            return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(compsData, PQZStatus.Success);
+            return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(compsData, PQZStatus.OK);
         }
 
         private FENROBEXRequest CreateGetChartEventsDataRequest
@@ -2219,7 +2218,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
             {
                 GetEventsRecord getEventsRecord = new GetEventsRecord(compID, startTimePQZTicks, endTimePQZTicks, EventRequestTypeEnum.RequestByFilteredEventsCount,
                         (uint)chartDataSource.ChartDisplaySettings.MaximumNumberOfEvents, InvestigationUtils.ToLimitTypeEnum(chartDataSource.ChartDisplaySettings.EventsOrder),
-                        SegmentationTypeEnum.NoSegmentation, filterGroupConta);
+                        SegmentationTypeEnum.None, filterGroupConta);
 
                 GetInstantConfigurationRecord getComponentScadaRecord =
                     new GetInstantConfigurationRecord(compID, new List<ConfigurationParameterBase>() { StandardConfigurationMapping.Instance[StandardConfigurationEnum.Common_ReportIsGeneratedByScada] });
@@ -2321,7 +2320,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                 WriteLog("Get Investigation View Chart Scatter Event Data Error:\n" + exc.ToString(), System.Diagnostics.EventLogEntryType.Error);
                 return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(null, PQZStatus.Failure);
             }
-            return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(compsData, PQZStatus.Success);
+            return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(compsData, PQZStatus.OK);
         }
 
         public FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>> GetInvestigationViewChartStatisticsData
@@ -2351,7 +2350,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                 return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(null, PQZStatus.Failure);
             }
 
-            return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(compsData, PQZStatus.Success);
+            return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(compsData, PQZStatus.OK);
         }
 
         private List<ObjectConfigurationContainer<Guid, IComponentData>> ParseChartStatisticsDataResponse(FENROBEXResponse response)
@@ -2407,7 +2406,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                 return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(null, PQZStatus.Failure);
             }
 
-            return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(compsData, PQZStatus.Success);
+            return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(compsData, PQZStatus.OK);
         }
 
         private List<ObjectConfigurationContainer<Guid, IComponentData>>
@@ -2480,7 +2479,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
 
                 GetStatisticsRecord getStatisticsRecord =
                     new GetStatisticsRecord(compId, startTimePQZTicks, endTimePQZTicks, statisticsParameters,
-                    0, 0, 0, CalculationTypeEnum.Automatic, GetStatisticModeEnum.FixAbsoluteNominal, false, false, false);
+                    0, 0, 0, CalculationTypeEnum.AUTOMATIC, GetStatisticModeEnum.FixAbsoluteNominal, false, false, false);
 
 
                 req.AddRecord(getStatisticsRecord);
@@ -2492,7 +2491,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                 StatisticsRecord statisticsRecord = rec.GetRecord(0) as StatisticsRecord;
 
                 compsData = new List<ObjectConfigurationContainer<Guid, IComponentData>>() {new ObjectConfigurationContainer<Guid, IComponentData>(compId,
-                PQZStatus.Success,  new ComponentStatisticsData() { StatisticsValues = statisticsRecord.StatisticsValues })
+                PQZStatus.OK,  new ComponentStatisticsData() { StatisticsValues = statisticsRecord.StatisticsValues })
             };
             }
             catch (Exception exc)
@@ -2501,7 +2500,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                 return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(null, PQZStatus.Failure);
             }
 
-            return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(compsData, PQZStatus.Success);
+            return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(compsData, PQZStatus.OK);
         }
 
         /// <summary>
@@ -2539,7 +2538,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                 return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(null, PQZStatus.Failure);
             }
 
-            return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(compsData, PQZStatus.Success);
+            return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(compsData, PQZStatus.OK);
         }
 
         private void ParseChartSummaryDataResponse(
@@ -2579,7 +2578,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                     {
                         FENROBEXResultStatusPair<Tuple<MeasurementParameterAndValuesContainer, List<PQZDateTime>>> dataContainerWithStatus = ParseBaseDataRecordResponse(item);
 
-                        if (dataContainerWithStatus.ResponseStatus == PQZStatus.Success)
+                        if (dataContainerWithStatus.ResponseStatus == PQZStatus.OK)
                         {
                             // Power-factor values are grouped per feeder, so that the min and max
                             // are worked out over the raw data of each feeder.
@@ -2647,12 +2646,12 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                                     {
                                         case QuantityEnum.Minimum:
                                             pfSummaryData.Add(new Tuple<Guid, MeasurementParameterBase, BaseValue>(item.ObjectID.Value, param,
-                                                new BaseDataValue<float>(minToConvert, FENROBEXType.Float, DataValueStatus.normal)));
+                                                new BaseDataValue<float>(minToConvert, FENROBEXType.REAL4, DataValueStatus.Normal)));
                                             break;
 
                                         case QuantityEnum.Maximum:
                                             pfSummaryData.Add(new Tuple<Guid, MeasurementParameterBase, BaseValue>(item.ObjectID.Value, param,
-                                                new BaseDataValue<float>(maxToConvert, FENROBEXType.Float, DataValueStatus.normal)));
+                                                new BaseDataValue<float>(maxToConvert, FENROBEXType.REAL4, DataValueStatus.Normal)));
                                             break;
 
                                         case QuantityEnum.Average:
@@ -2703,7 +2702,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
              Int64 endTimePQZTicks,
              Boolean isForceBinary = false)
         {
-            CalculationTypeEnum calcType = CalculationTypeEnum.Automatic;
+            CalculationTypeEnum calcType = CalculationTypeEnum.AUTOMATIC;
 
             if (isForceBinary)
             {
@@ -2726,7 +2725,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
 
                     Nullable<uint> deviceTimeZoneID = null;
                     long gmtOffsetTicks = 0;
-                    LocalizationSettingsUtils.GetTimeZoneIDAndUTCOffset(ref deviceTimeZoneID, ref gmtOffsetTicks);
+                    LocalizationSettingsUtils.GetTimeZoneIDAndUTCOffset(out deviceTimeZoneID, out gmtOffsetTicks);
 
                     GetBaseDataRecord getBaseDataRecord = new GetBaseDataRecord(item, startTimePQZTicks, endTimePQZTicks,
                         new List<MeasurementParameterBase>(componentParameters), calcType, whishedNumOfPoints, gmtOffsetTicks,
@@ -2745,7 +2744,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
              Int64 endTimePQZTicks,
              Boolean isForceBinary = false)
         {
-            CalculationTypeEnum calcType = CalculationTypeEnum.Automatic;
+            CalculationTypeEnum calcType = CalculationTypeEnum.AUTOMATIC;
 
             if (isForceBinary)
             {
@@ -2774,7 +2773,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
 
                     Nullable<uint> deviceTimeZoneID = null;
                     long gmtOffsetTicks = 0;
-                    LocalizationSettingsUtils.GetTimeZoneIDAndUTCOffset(ref deviceTimeZoneID, ref gmtOffsetTicks);
+                    LocalizationSettingsUtils.GetTimeZoneIDAndUTCOffset(out deviceTimeZoneID, out gmtOffsetTicks);
 
                     // A point count of 0 requests the full series, so the true PF extremes can be
                     // found.
@@ -2799,14 +2798,14 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                 Int64 endTimePQZTicks = chartDataSource.ParentViewDataSource.EndTime.TicksTelroLor;
 
                 FENROBEXRequest request = CreateGetTrendChartSummaryDataRequest(chartDataSource, startTimePQZTicks, endTimePQZTicks);
-                FENROBEXResultStatusPair<FENROBEXResponse> resultOfResponse = new FENROBEXResultStatusPair<FENROBEXResponse>(null, PQZStatus.serverNotResponding);
+                FENROBEXResultStatusPair<FENROBEXResponse> resultOfResponse = new FENROBEXResultStatusPair<FENROBEXResponse>(null, PQZStatus.ServerNotResponding);
 
                 try
                 {
                     FENROBEXResponse res = RequestFromServer(request);
 
                     resultOfResponse.Response = res;
-                    resultOfResponse.ResponseStatus = PQZStatus.Success;
+                    resultOfResponse.ResponseStatus = PQZStatus.OK;
                 }
                 catch
                 {
@@ -2823,7 +2822,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                 WriteLog("Get Trend Chart Summary Data error: \n" + exc.ToString(), System.Diagnostics.EventLogEntryType.Error);
                 return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(null, PQZStatus.Failure);
             }
-            return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(compsData, PQZStatus.Success);
+            return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(compsData, PQZStatus.OK);
         }
 
         private List<ObjectConfigurationContainer<Guid, IComponentData>> ParseTrendSummaryDataResponse(FENROBEXRequest request, FENROBEXResultStatusPair<FENROBEXResponse> responseWithStatus)
@@ -2832,7 +2831,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
             FENROBEXResponse response = responseWithStatus.Response;
             List<ObjectConfigurationContainer<Guid, IComponentData>> compsData = new List<ObjectConfigurationContainer<Guid, IComponentData>>();
 
-            if (respStatus == PQZStatus.Success)
+            if (respStatus == PQZStatus.OK)
             {
                 foreach (FENROBEXRecordBase item in response.GetRecords())
                 {
@@ -2903,7 +2902,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
 
                         Nullable<uint> deviceTimeZoneID = null;
                         long gmtOffsetTicks = 0;
-                        LocalizationSettingsUtils.GetTimeZoneIDAndUTCOffset(ref deviceTimeZoneID, ref gmtOffsetTicks);
+                        LocalizationSettingsUtils.GetTimeZoneIDAndUTCOffset(out deviceTimeZoneID, out gmtOffsetTicks);
 
                         var angleChangedParams = ChangePowerFactorParametersGroupIfNeeded(measParameters);
 
@@ -2913,7 +2912,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                         }
 
                         GetBaseDataRecord getBaseDataRecord = new GetBaseDataRecord(item, startTimePQZTicks, endTimePQZTicks,
-                            measParameters, CalculationTypeEnum.Automatic, 1, gmtOffsetTicks, null, false, deviceTimeZoneID, false, false,
+                            measParameters, CalculationTypeEnum.AUTOMATIC, 1, gmtOffsetTicks, null, false, deviceTimeZoneID, false, false,
                             BasedOnTemplateData.FlaggingApproach, true);
 
                         request.AddRecord(getBaseDataRecord);
@@ -2926,7 +2925,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
         private FENROBEXResultStatusPair<Tuple<MeasurementParameterAndValuesContainer, List<PQZDateTime>>> ParseBaseDataRecordResponse
                 (FENROBEXRecordBase resRecord)
         {
-            PQZStatus status = PQZStatus.Success;
+            PQZStatus status = PQZStatus.OK;
             Tuple<MeasurementParameterAndValuesContainer, List<PQZDateTime>> parameterWithValues = null;
 
             // A null record counts as Success with no data.
@@ -2948,7 +2947,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
             {
                 // Any record type that is neither data nor error is treated as
                 // serverNotResponding.
-                status = PQZStatus.serverNotResponding;
+                status = PQZStatus.ServerNotResponding;
             }
 
             return new FENROBEXResultStatusPair<Tuple<MeasurementParameterAndValuesContainer, List<PQZDateTime>>>(parameterWithValues, status);

@@ -9,7 +9,6 @@ using FENROBEX.Data.Configurations;
 using FENROBEX.Data.License.Enums;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Service.Connection.Constatns;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,10 +40,10 @@ namespace FENROBEX.Client.CoreModule
             // directly as a string parameter. The rest come from the shared mapping.
             List<ConfigurationParameterBase> getInstantConfigurationParameters = new List<ConfigurationParameterBase>
             {
-                new StandardConfiguration(StandardConfigurationEnum.CfgTypeID, FENROBEXType.FENROBEXString),
+                new StandardConfiguration(StandardConfigurationEnum.CfgTypeID, FENROBEXType.STRING),
                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DataBaseName),
                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ProjectName),
-                StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ServerStatus),
+                StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_SERVER_STATUS),
                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.MasterScale),
                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.RemoteEMLLinkSupport),
                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DesignatedServer),
@@ -85,16 +84,16 @@ namespace FENROBEX.Client.CoreModule
         {
             ConfigurationParameterAndValueContainer operationParameters = new ConfigurationParameterAndValueContainer();
 
-            StandardConfiguration serverURLParameter = new StandardConfiguration(StandardConfigurationEnum.ServerURL, FENROBEXType.FENROBEXString);
-            FENROBEXValue<string> serverURLValue = new FENROBEXValue<string>(url, FENROBEXType.FENROBEXString);
+            StandardConfiguration serverURLParameter = new StandardConfiguration(StandardConfigurationEnum.ServerURL, FENROBEXType.STRING);
+            FENROBEXValue<string> serverURLValue = new FENROBEXValue<string>(url, FENROBEXType.STRING);
             operationParameters.Add(serverURLParameter, serverURLValue);
 
-            StandardConfiguration serverUserNameParameter = new StandardConfiguration(StandardConfigurationEnum.UserName, FENROBEXType.FENROBEXString);
-            FENROBEXValue<string> serverUserNameValue = new FENROBEXValue<string>(userName, FENROBEXType.FENROBEXString);
+            StandardConfiguration serverUserNameParameter = new StandardConfiguration(StandardConfigurationEnum.STD_USER_NAME, FENROBEXType.STRING);
+            FENROBEXValue<string> serverUserNameValue = new FENROBEXValue<string>(userName, FENROBEXType.STRING);
             operationParameters.Add(serverUserNameParameter, serverUserNameValue);
 
-            StandardConfiguration serverPasswordParameter = new StandardConfiguration(StandardConfigurationEnum.Password, FENROBEXType.FENROBEXString);
-            FENROBEXValue<string> serverPasswordValue = new FENROBEXValue<string>(password, FENROBEXType.FENROBEXString);
+            StandardConfiguration serverPasswordParameter = new StandardConfiguration(StandardConfigurationEnum.STD_PASSWORD, FENROBEXType.STRING);
+            FENROBEXValue<string> serverPasswordValue = new FENROBEXValue<string>(password, FENROBEXType.STRING);
             operationParameters.Add(serverPasswordParameter, serverPasswordValue);
 
             OperationRequestRecord aserListRecord = new OperationRequestRecord(parentServerID, OperationType.AddRemoteServer, operationParameters);
@@ -118,7 +117,7 @@ namespace FENROBEX.Client.CoreModule
                 StandardConfigurationMapping.Instance.GetParameterBase( StandardConfigurationEnum.CfgTypeID),
                 StandardConfigurationMapping.Instance.GetParameterBase( StandardConfigurationEnum.DataBaseName),
                 StandardConfigurationMapping.Instance.GetParameterBase( StandardConfigurationEnum.ProjectName),
-                StandardConfigurationMapping.Instance.GetParameterBase( StandardConfigurationEnum.ServerStatus),
+                StandardConfigurationMapping.Instance.GetParameterBase( StandardConfigurationEnum.STD_SERVER_STATUS),
                 StandardConfigurationMapping.Instance.GetParameterBase( StandardConfigurationEnum.RemoteEMLLinkSupport),
                 StandardConfigurationMapping.Instance.GetParameterBase( StandardConfigurationEnum.DesignatedServer),
                 StandardConfigurationMapping.Instance.GetParameterBase( StandardConfigurationEnum.ServerCapabilities)
@@ -172,7 +171,7 @@ namespace FENROBEX.Client.CoreModule
             try
             {
                 ServerStatus serverState = (ServerStatus)serverConfiguration.GetConfigurationValue<byte>(
-                    new FENROBEX.Data.Configurations.StandardConfiguration(StandardConfigurationEnum.ServerStatus, FENROBEXType.FENROBEXByte));
+                    new FENROBEX.Data.Configurations.StandardConfiguration(StandardConfigurationEnum.STD_SERVER_STATUS, FENROBEXType.UINT1));
 
                 switch (serverState)
                 {
@@ -269,7 +268,7 @@ namespace FENROBEX.Client.CoreModule
             {
                 component.RemoveConfiguration(configurationParameter);
                 // A removed parameter is reported with no value and status Ok.
-                changedConfigurations.Add(new Tuple<ConfigurationParameterAndValue, DataUpdatedStatus>(new ConfigurationParameterAndValue(configurationParameter, PQZStatus.Ok), DataUpdatedStatus.RemovedConfigurationValue));
+                changedConfigurations.Add(new Tuple<ConfigurationParameterAndValue, DataUpdatedStatus>(new ConfigurationParameterAndValue(configurationParameter, PQZStatus.OK), DataUpdatedStatus.RemovedConfigurationValue));
             }
             foreach (ConfigurationParameterBase configurationParameter in parametersToAdd)
             {
@@ -312,7 +311,7 @@ namespace FENROBEX.Client.CoreModule
             foreach (ConfigurationParameterBase configurationParameter in parametersToRemove)
             {
                 user.RemoveConfiguration(configurationParameter);
-                changedConfigurations.Add(new Tuple<ConfigurationParameterAndValue, DataUpdatedStatus>(new ConfigurationParameterAndValue(configurationParameter, PQZStatus.Ok), DataUpdatedStatus.RemovedConfigurationValue));
+                changedConfigurations.Add(new Tuple<ConfigurationParameterAndValue, DataUpdatedStatus>(new ConfigurationParameterAndValue(configurationParameter, PQZStatus.OK), DataUpdatedStatus.RemovedConfigurationValue));
             }
             foreach(ConfigurationParameterBase configurationParameter in parametersToAdd)
             {
@@ -353,7 +352,7 @@ namespace FENROBEX.Client.CoreModule
             foreach (ConfigurationParameterBase configurationParameter in parametersToRemove)
             {
                 group.RemoveConfiguration(configurationParameter);
-                changedConfigurations.Add(new Tuple<ConfigurationParameterAndValue, DataUpdatedStatus>(new ConfigurationParameterAndValue(configurationParameter, PQZStatus.Ok), DataUpdatedStatus.RemovedConfigurationValue));
+                changedConfigurations.Add(new Tuple<ConfigurationParameterAndValue, DataUpdatedStatus>(new ConfigurationParameterAndValue(configurationParameter, PQZStatus.OK), DataUpdatedStatus.RemovedConfigurationValue));
             }
             foreach (ConfigurationParameterBase configurationParameter in parametersToAdd)
             {
@@ -399,13 +398,13 @@ namespace FENROBEX.Client.CoreModule
         internal static FENROBEXRequest BuildGetUsersAndGroupsRequest(Guid sessionID)
         {
             List<ConfigurationParameterBase> userParameters = new List<ConfigurationParameterBase>();
-            userParameters.Add(new StandardConfiguration(StandardConfigurationEnum.UserLoginName, FENROBEXType.FENROBEXString));
+            userParameters.Add(new StandardConfiguration(StandardConfigurationEnum.UserLoginName, FENROBEXType.STRING));
             userParameters.Add(new StandardConfiguration(StandardConfigurationEnum.DataBaseName, FENROBEXType.FENROBEXGuid));
             userParameters.Add(new StandardConfiguration(StandardConfigurationEnum.UserGroupIDs, FENROBEXType.FENROBEXGuid));
             ObjectsRequestRecord usersRecord = new ObjectsRequestRecord(null, ObjectType.User, ObjectFilterType.TypeIDs, null, userParameters);
 
             List<ConfigurationParameterBase> groupParameters = new List<ConfigurationParameterBase>();
-            groupParameters.Add(new StandardConfiguration(StandardConfigurationEnum.GroupName, FENROBEXType.FENROBEXString));
+            groupParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_GROUP_NAME, FENROBEXType.STRING));
             groupParameters.Add(new StandardConfiguration(StandardConfigurationEnum.GroupUserIDs, FENROBEXType.FENROBEXGuid));
             ObjectsRequestRecord groupsRecord = new ObjectsRequestRecord(null, ObjectType.Group, ObjectFilterType.TypeIDs, null, groupParameters);
 
@@ -453,7 +452,7 @@ namespace FENROBEX.Client.CoreModule
                         arivedConfigValue = new ConfigurationParameterAndValue(
                                 configParam,
                                 new NoValue(configParam.ParameterType),
-                                PQZStatus.Ok);
+                                PQZStatus.OK);
 
                         isUpdated = true;
                     }
@@ -525,7 +524,7 @@ namespace FENROBEX.Client.CoreModule
                         arivedConfigValue = new ConfigurationParameterAndValue(
                                 configParam,
                                 new NoValue(configParam.ParameterType),
-                                PQZStatus.Ok);
+                                PQZStatus.OK);
 
                         isUpdated = true;
                     }
@@ -565,7 +564,7 @@ namespace FENROBEX.Client.CoreModule
                 {
                     if (!newParameter.ConfigurationValue.Equals(cpav.ConfigurationValue))
                     {
-                        updatedConfigurationParameters.Add(new ConfigurationParameterAndValue(newParameter.ConfigurationParameter, newParameter.ConfigurationValue, PQZStatus.Ok));
+                        updatedConfigurationParameters.Add(new ConfigurationParameterAndValue(newParameter.ConfigurationParameter, newParameter.ConfigurationValue, PQZStatus.OK));
                     }
                 }
             }
@@ -581,17 +580,17 @@ namespace FENROBEX.Client.CoreModule
         internal static FENROBEXRequest BuildGetUserAuthorizedOperationRequest( Guid serverID, Guid sessionID, Version serverVersion)
         {
             ConfigurationParameterAndValueContainer operationParameters = new ConfigurationParameterAndValueContainer();
-            operationParameters.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ID), PQZStatus.Ok));
-            operationParameters.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.UserName), PQZStatus.Ok));
-            operationParameters.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.OperationName), PQZStatus.Ok));
-            operationParameters.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ObjectName), PQZStatus.Ok));
-            operationParameters.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ParamSetName), PQZStatus.Ok));
-            operationParameters.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ParameterValue), PQZStatus.Ok));
-            operationParameters.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ObjectType_Op), PQZStatus.Ok));
+            operationParameters.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ID), PQZStatus.OK));
+            operationParameters.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_USER_NAME), PQZStatus.OK));
+            operationParameters.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.OperationName), PQZStatus.OK));
+            operationParameters.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ObjectName), PQZStatus.OK));
+            operationParameters.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ParamSetName), PQZStatus.OK));
+            operationParameters.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ParameterValue), PQZStatus.OK));
+            operationParameters.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ObjectType_Op), PQZStatus.OK));
 
             if (serverVersion > new Version(1, 0, 4, 29))
             {
-                operationParameters.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.InspReportAuthorized), PQZStatus.Ok));
+                operationParameters.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.InspReportAuthorized), PQZStatus.OK));
             }
 
             FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), sessionID);

@@ -17,7 +17,6 @@ using Microsoft.Practices.ServiceLocation;
 using Microsoft.Win32;
 
 using FENROBEX.Client.CoreModule.Controllers;
-using FENROBEX.Client.CoreModule.Dialogs;
 using FENROBEX.Client.CoreModule.Views;
 using FENROBEX.Client.Infrastructers;
 using FENROBEX.Client.Infrastructers.Commands;
@@ -32,9 +31,7 @@ using FENROBEX.Client.Infrastructers.View.Dialogs;
 using FENROBEX.Client.Infrastructers.ViewModels;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.Data.C2Kernel.Kernels;
 using FENROBEX.Data.Common;
-using FENROBEX.PQZ_XML;
 using FENROBEX.Translator;
 
 namespace FENROBEX.Client.CoreModule {
@@ -82,7 +79,7 @@ namespace FENROBEX.Client.CoreModule {
 			// When the local server is not yet connected, the license check is deferred until
 			// initialization finishes or the local server reports an update; otherwise it runs
 			// now.
-			if (_dataService == null || _dataService.GetLocalServer() == null || _dataService.GetLocalServer().ConnectionState != ConnectionState.Connected) {
+			if (_dataService == null || _dataService.GetLocalServer() == null || _dataService.GetLocalServer().ConnectionState != ConnectionState.LoggedIn) {
 				_eventAggregator.GetEvent<ClientInitializingProcessFinishedEvent>().Subscribe(ClientInitializingProcessFinishedEventEventHandler);
 				_eventAggregator.GetEvent<ServerDataUpdatedEvent>().Subscribe(OnServerUpdated);
 			}
@@ -116,15 +113,15 @@ namespace FENROBEX.Client.CoreModule {
 				// it can accept a new license; the Success case ignores this value.
 				FENROBEXResultStatusPair<bool> canUpdateLicenseResponse = await _dataService.IsServerCanUpdateLicense();
 				switch(result) {
-					case PQZStatus.Success:
+					case PQZStatus.OK:
 						CheckServiceVersion();
 						break;
-					case PQZStatus.Fail_LicenseInvalidForeign:
+					case PQZStatus.LICENSE_INVALID:
 						if (FENROBEXClientWorkspace.Instance.LicenseSettings.DisplayLicenseWizard && canUpdateLicenseResponse.Response) {
 							_coreDialogController.OpenInstallLicenseWizardCommand.Invoke(true, string.Empty);
 						}
 						break;
-					case PQZStatus.Fail_LicenseExpired:
+					case PQZStatus.LICENSE_EXPIRED:
 						if (FENROBEXClientWorkspace.Instance.LicenseSettings.DisplayLicenseWizard && canUpdateLicenseResponse.Response) {
 							_coreDialogController.OpenInstallLicenseWizardCommand.Invoke(true, TranslationManager.Instance.TranslateOrSetDefault("Inf_LicenseModule_LicenseExpiredWarning", "Your license is expired,please renew your license."));
 						}
@@ -196,13 +193,13 @@ namespace FENROBEX.Client.CoreModule {
 				// The setup executable is expected beside the assembly that defines RegionNames.
 				string setupPath = Path.Combine(Path.GetDirectoryName(Assembly.GetAssembly(typeof(RegionNames)).Location), SETUP_FILE);
 				Process.Start(setupPath);
-				return new Tuple<PQZStatus, string>(PQZStatus.Success, string.Empty);
+				return new Tuple<PQZStatus, string>(PQZStatus.OK, string.Empty);
 			}
 			catch(Exception ex) {
 				Application.Current.Dispatcher.Invoke(() => {
 					var message = new MessageWindow(TranslationManager.Instance.TranslateOrSetDefault("Core_License_LicenseWizard_Error", "Error"),
 						 TranslationManager.Instance.TranslateOrSetDefault("Core_License_LicenseWizard_FailedToStartSetup", "Failed to start FENROBEX Windows Service Setup. For more information please refer application log.") + ex.Message,
-						 MessageWindowButtonType.Ok);
+						 MessageWindowButtonType.OK);
 					message.ShowDialog();
 				});
 			}

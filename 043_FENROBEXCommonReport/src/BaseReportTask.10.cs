@@ -430,7 +430,7 @@ namespace FENROBEX.CommonReport
                                         // parameter (prmStartTicks to prmEndTicks) and uses the
                                         // client UTC offset in PQZ ticks, so trend timestamps line
                                         // up with the tables printed above.
-                                        var getBaseDataRecord = new GetBaseDataRecord(componentPhysicalName, prmStartTicks, prmEndTicks, failedHarmonics, CalculationTypeEnum.Harmonic,
+                                        var getBaseDataRecord = new GetBaseDataRecord(componentPhysicalName, prmStartTicks, prmEndTicks, failedHarmonics, CalculationTypeEnum.AUTOMATIC,
                                                                                       0, clientUTCOffset.TicksTelroLor, null, false, null, false, false,
                                                                                       default(FlaggingApproachEnum), true);
                                         var requestMessage = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);

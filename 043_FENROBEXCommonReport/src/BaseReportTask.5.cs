@@ -143,7 +143,6 @@ namespace FENROBEX.CommonReport
                     {
                         prmCodeMain = complianceStatisticParamSummaryMain.ParamCode;
                     }
-System.IO.File.AppendAllText("/tmp/b18_trace.log", "prepare " + prmCodeMain + " charts " + complianceStatisticParamSummaryMain.InfoForChartList.Count + "\n");
                     PrepareComplianceResForDataRequestsAndForBuildingReport(prmCodeMain, paramToCompliancePrmChartInfoList, ref eventsListMapFromParamCodeToFailedMPList, ref failedMPListMapFromChapterAndChartCode, ref chartToStatisticComplianceMap, ref paramToListAllOfFailedMeasur, complianceStatisticParamSummaryMain, complianceTimeRangeMain);
                 }
             }

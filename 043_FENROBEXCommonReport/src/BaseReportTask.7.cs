@@ -81,7 +81,7 @@ namespace FENROBEX.CommonReport
                     timeSpan.StartTime,
                     timeSpan.EndTime,
                     measSet.ToList(),
-                    CalculationTypeEnum.NoAggregation,
+                    CalculationTypeEnum.FORCE_RAW_DATA,
                     0,
                     clientUTCOffsetInTicks,
                     filterGroup);
@@ -115,7 +115,7 @@ namespace FENROBEX.CommonReport
                     switch (harmonicStoredProcKey.HarmonicChartMinMaxType)
                     {
                         case HarmonicChartMinMaxEnum.Min:
-                            req = new GetBaseDataRecord(componentPhysicalName, timeSpan.StartTime, timeSpan.EndTime, measSet.ToList(), CalculationTypeEnum.NoAggregation, 1, clientUTCOffsetInTicks);
+                            req = new GetBaseDataRecord(componentPhysicalName, timeSpan.StartTime, timeSpan.EndTime, measSet.ToList(), CalculationTypeEnum.FORCE_RAW_DATA, 1, clientUTCOffsetInTicks);
                             break;
                         case HarmonicChartMinMaxEnum.Max:
 
@@ -126,7 +126,7 @@ namespace FENROBEX.CommonReport
                                 timeSpan.StartTime,
                                 timeSpan.EndTime,
                                 measSet.ToList(),
-                                CalculationTypeEnum.NoAggregation,
+                                CalculationTypeEnum.FORCE_RAW_DATA,
                                 0,
                                 clientUTCOffsetInTicks,
                                 filterGroup);
@@ -160,7 +160,7 @@ namespace FENROBEX.CommonReport
                     switch (harmonicStoredProcKey.HarmonicChartMinMaxType)
                     {
                         case HarmonicChartMinMaxEnum.Min:
-                            req = new GetBaseDataRecord(componentPhysicalName, timeSpan.StartTime, timeSpan.EndTime, measSet.ToList(), CalculationTypeEnum.NoAggregation, 1, clientUTCOffsetInTicks);
+                            req = new GetBaseDataRecord(componentPhysicalName, timeSpan.StartTime, timeSpan.EndTime, measSet.ToList(), CalculationTypeEnum.FORCE_RAW_DATA, 1, clientUTCOffsetInTicks);
                             break;
                         case HarmonicChartMinMaxEnum.Max:
 
@@ -171,7 +171,7 @@ namespace FENROBEX.CommonReport
                                 timeSpan.StartTime,
                                 timeSpan.EndTime,
                                 measSet.ToList(),
-                                CalculationTypeEnum.NoAggregation,
+                                CalculationTypeEnum.FORCE_RAW_DATA,
                                 0,
                                 clientUTCOffsetInTicks,
                                 filterGroup);
@@ -212,7 +212,7 @@ namespace FENROBEX.CommonReport
                     timeSpan.StartTime,
                     timeSpan.EndTime,
                     measSet.ToList(),
-                    CalculationTypeEnum.NoAggregation,
+                    CalculationTypeEnum.FORCE_RAW_DATA,
                     0,
                     clientUTCOffsetInTicks);
                     reqsScatter.Add(req);

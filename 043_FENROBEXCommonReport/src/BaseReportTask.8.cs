@@ -77,7 +77,7 @@ namespace FENROBEX.CommonReport
                         timeInterval.StartTime,
                         timeInterval.EndTime,
                         measurementParameterBases.ToList(),
-                        CalculationTypeEnum.Total,
+                        CalculationTypeEnum.AUTOMATIC,
                         0,
                         clientUTCOffsetInTicks,
                         flagsFilterGroup);
@@ -126,7 +126,7 @@ namespace FENROBEX.CommonReport
                                 timeInterval.StartTime,
                                 timeInterval.EndTime,
                                 measurementParameterBases.ToList(),
-                                CalculationTypeEnum.Total,
+                                CalculationTypeEnum.AUTOMATIC,
                                 1, // Maximum,
                                 clientUTCOffsetInTicks);
                         break;
@@ -138,7 +138,7 @@ namespace FENROBEX.CommonReport
                                 timeInterval.StartTime,
                                 timeInterval.EndTime,
                                 measurementParameterBases.ToList(),
-                                CalculationTypeEnum.Total,
+                                CalculationTypeEnum.AUTOMATIC,
                                 0, // Average,
                                 clientUTCOffsetInTicks,
                                 flagsFilterGroup);
@@ -199,7 +199,7 @@ namespace FENROBEX.CommonReport
                             timeInterval.StartTime,
                             timeInterval.EndTime,
                             measurementParameterBases.ToList(),
-                            CalculationTypeEnum.Total,
+                            CalculationTypeEnum.AUTOMATIC,
                             0,
                             clientUTCOffsetInTicks);
 
@@ -346,7 +346,7 @@ namespace FENROBEX.CommonReport
                         statisticsValue.NumberOfRanges,
                         statisticsValue.PercentileLow,
                         statisticsValue.PercentileHigh,
-                        CalculationTypeEnum.Total,
+                        CalculationTypeEnum.AUTOMATIC,
                         GetStatisticModeEnum.Statistics,
                         autoDetectMinMax,
                         autoRound,

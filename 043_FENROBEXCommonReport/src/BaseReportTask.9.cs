@@ -76,7 +76,6 @@ namespace FENROBEX.CommonReport
 
                 ChartSummaryInfo complianceStatisticChartSummary = UISummaryInfo as ChartSummaryInfo;
                 var chartType = complianceStatisticChartSummary.ChartType;
-System.IO.File.AppendAllText("/tmp/b18_trace.log", "chart " + complianceStatisticChartSummary.ChartType + " " + (int)complianceStatisticChartSummary.ChartType + "\n");
                 switch (chartType)
                 {
                     case FENROBEX.PowerQuality.Enums.ChartTypeEnum.RegularChart:

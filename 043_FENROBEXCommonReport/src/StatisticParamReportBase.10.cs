@@ -255,7 +255,7 @@ namespace FENROBEX.CommonReport
                     c = new XRTableCell();
                     r.Cells.Add(c);
 
-                    float value = msrPrmAndSummaryList[index].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Maximum);
+                    float value = msrPrmAndSummaryList[index].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.MeasuredMinMax);
                     // A NaN maximum is shown as blank, except when the evaluation period was too
                     // big for the database, which gets its own message. The same rule is applied
                     // to each phase below.
@@ -271,7 +271,7 @@ namespace FENROBEX.CommonReport
                     c = new XRTableCell();
                     r.Cells.Add(c);
 
-                    value = msrPrmAndSummaryList[index + 1].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Maximum);
+                    value = msrPrmAndSummaryList[index + 1].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.MeasuredMinMax);
                     if (float.IsNaN(value))
                     {
                         if (msrPrmAndSummaryList[index + 1].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.EvaluationPeriodIsTooBigDBFailure)
@@ -284,7 +284,7 @@ namespace FENROBEX.CommonReport
                     c = new XRTableCell();
                     r.Cells.Add(c);
 
-                    value = msrPrmAndSummaryList[index + 2].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Maximum);
+                    value = msrPrmAndSummaryList[index + 2].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.MeasuredMinMax);
                     if (float.IsNaN(value))
                     {
                         if (msrPrmAndSummaryList[index + 2].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.EvaluationPeriodIsTooBigDBFailure)
@@ -382,7 +382,7 @@ namespace FENROBEX.CommonReport
                     r.Cells.Add(c);
 
                     c = new XRTableCell();
-                    float b = msrPrmAndSummaryList[i].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Maximum);
+                    float b = msrPrmAndSummaryList[i].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.MeasuredMinMax);
                     if (float.IsNaN(b))
                     {
                         if (msrPrmAndSummaryList[i].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.EvaluationPeriodIsTooBigDBFailure)

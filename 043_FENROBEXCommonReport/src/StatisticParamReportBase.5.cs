@@ -293,7 +293,7 @@ namespace FENROBEX.CommonReport
                     // NaN means no measured value is present. It shows a "duration too long" note
                     // only when the status is OutOfPeriodFail, and otherwise leaves the cell blank
                     // so that missing data does not read as zero.
-                    float val = allList[index].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Max);
+                    float val = allList[index].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.MeasuredMinMax);
                     if (float.IsNaN(val))
                     {
                         if (allList[index].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.OutOfPeriodFail)
@@ -312,7 +312,7 @@ namespace FENROBEX.CommonReport
                     cell = new XRTableCell();
                     dataRow.Cells.Add(cell);
                     // The same rule is applied to the second channel of the group.
-                    val = allList[index + 1].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Max);
+                    val = allList[index + 1].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.MeasuredMinMax);
                     if (float.IsNaN(val))
                     {
                         if (allList[index + 1].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.OutOfPeriodFail)
@@ -331,7 +331,7 @@ namespace FENROBEX.CommonReport
                     cell = new XRTableCell();
                     dataRow.Cells.Add(cell);
                     // The same rule is applied to the third channel of the group.
-                    val = allList[index + 2].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Max);
+                    val = allList[index + 2].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.MeasuredMinMax);
                     if (float.IsNaN(val))
                     {
                         if (allList[index + 2].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.OutOfPeriodFail)
@@ -438,7 +438,7 @@ namespace FENROBEX.CommonReport
                     cell = new XRTableCell();
                     // The same NaN rule as in the three-channel layout: a "duration too long" note
                     // for OutOfPeriodFail, otherwise an empty cell.
-                    float val = allList[i].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Max);
+                    float val = allList[i].CompliancePrmSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.MeasuredMinMax);
                     if (float.IsNaN(val))
                     {
                         if (allList[i].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.OutOfPeriodFail)

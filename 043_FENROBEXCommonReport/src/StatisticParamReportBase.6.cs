@@ -265,7 +265,7 @@ namespace FENROBEX.CommonReport
                             valuesRow.Cells.Add(minValMsrCell);
 
                             float limitValue = msrPrmToStats.Value.LowLimit.GetLimitForPresentation(out limitType);
-                            float msrMin = statisticSummary.GetMinValForPresentation(out limitType, MinMaxTypeEnum.Total);
+                            float msrMin = statisticSummary.GetMinValForPresentation(out limitType, MinMaxTypeEnum.MeasuredMinMax);
 
                             if (float.IsNaN(limitValue))
                             {
@@ -340,7 +340,7 @@ namespace FENROBEX.CommonReport
                             valuesRow.Cells.Add(maxValMsrCell);
 
                             float limitValue = msrPrmToStats.Value.HighLimit.GetLimitForPresentation(out limitType);
-                            float msrMax = statisticSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.Total);
+                            float msrMax = statisticSummary.GetMaxValForPresentation(out limitType, MinMaxTypeEnum.MeasuredMinMax);
 
                             if (float.IsNaN(limitValue))
                             {

@@ -252,7 +252,7 @@ namespace FENROBEX.CommonReport
                                 List<MeasurementParameterBase> mList = dayRangeData.Value;
                                 // One request per day range, so a report with many failing days
                                 // makes that many server round trips, one after another.
-                                GetBaseDataRecord baseReq = new GetBaseDataRecord(componentPhysicalName, dtStart.TicksTelroLor, dtEnd.TicksTelroLor, mList, CalculationTypeEnum.AverageCalculationWithoutEmbeddedData, 0, GMTOffset.TicksTelroLor, null, false, null, false, false, FlaggingApproachEnum.Current, true);
+                                GetBaseDataRecord baseReq = new GetBaseDataRecord(componentPhysicalName, dtStart.TicksTelroLor, dtEnd.TicksTelroLor, mList, CalculationTypeEnum.AUTOMATIC, 0, GMTOffset.TicksTelroLor, null, false, null, false, false, FlaggingApproachEnum.Current, true);
                                 FENROBEXRequest requestTrend = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
                                 requestTrend.AddRecord(baseReq);
                                 FENROBEXResponse response = baseReport.RequestBinaryFromServer(requestTrend);

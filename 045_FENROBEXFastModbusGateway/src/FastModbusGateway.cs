@@ -466,7 +466,7 @@ namespace FENROBEX.FastModbusGateway
                                             _modbusMappingConfig.Details.Values.First());
                                         // These are fixed defaults offered to the host. They are
                                         // not read from any device.
-                                        container.AddParamWithValue(StandardConfigurationEnum.Port, 5001u);
+                                        container.AddParamWithValue(StandardConfigurationEnum.STD_MODBUS_GATEWAY_PORT, 5001u);
                                         container.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_NUM_BIT_FC4, FENROBEXType.INT4), new FENROBEXValue<int>(16, FENROBEXType.INT4));
                                         container.AddParamWithValue(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID, 159);
                                         container.Add(new CustomConfiguration(CustomConfigurationEnum.MODBUS_NUM_BIT_FC3, FENROBEXType.INT4), new FENROBEXValue<int>(16, FENROBEXType.INT4));
@@ -480,8 +480,8 @@ namespace FENROBEX.FastModbusGateway
                                     {
                                         ConfigurationParameterAndValueContainer container =
                                             new ConfigurationParameterAndValueContainer();
-                                        container.AddParamWithValue(StandardConfigurationEnum.IP, "");
-                                        container.AddParamWithValue(StandardConfigurationEnum.Port, 5001u);
+                                        container.AddParamWithValue(StandardConfigurationEnum.STD_DEVICE_IP, "");
+                                        container.AddParamWithValue(StandardConfigurationEnum.STD_MODBUS_GATEWAY_PORT, 5001u);
                                         container.AddParamWithValue(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID, 159);
                                         container.Add(_modbusMappingConfig,
                                             _modbusMappingConfig.Details.Values.First());
@@ -658,11 +658,11 @@ namespace FENROBEX.FastModbusGateway
                                         ModbusTCP con = new ModbusTCP()
                                         {
                                             IP = operationRequstRecord.OperationConfiguration.
-                                                GetConfigurationValue<string>(StandardConfigurationEnum.IP),
+                                                GetConfigurationValue<string>(StandardConfigurationEnum.STD_DEVICE_IP),
                                             SlaveId = operationRequstRecord.OperationConfiguration.
                                                 GetConfigurationValue<int>(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID),
                                             Port = (int)operationRequstRecord.OperationConfiguration.
-                                                GetConfigurationValue<uint>(StandardConfigurationEnum.Port)
+                                                GetConfigurationValue<uint>(StandardConfigurationEnum.STD_MODBUS_GATEWAY_PORT)
                                         };
                                         if (con.ValidateConnection())
                                         {
@@ -899,7 +899,7 @@ namespace FENROBEX.FastModbusGateway
                         // loop. This gives the same record only when the configuration record
                         // comes first in the response.
                         instantConfigurationRecord = response.GetRecord(0) as InstantConfigurationRecord;
-                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.IP, out string temp))
+                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_DEVICE_IP, out string temp))
                         {
                             configObject.IpWithPort = "";
                         }
@@ -908,7 +908,7 @@ namespace FENROBEX.FastModbusGateway
                             configObject.IpWithPort = temp;
                         }
 
-                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.Port, out uint temp2))
+                        if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_MODBUS_GATEWAY_PORT, out uint temp2))
                         {
                             configObject.Port = 0;
                         }
@@ -1130,8 +1130,8 @@ namespace FENROBEX.FastModbusGateway
         private static string BuildDeviceConfigurationRequest(Guid componentID)
         {
             GetInstantConfigurationRecord net = new GetInstantConfigurationRecord(componentID);
-            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.IP, FENROBEXType.List));
-            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.Port, FENROBEXType.UINT4));
+            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_DEVICE_IP, FENROBEXType.List));
+            net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_MODBUS_GATEWAY_PORT, FENROBEXType.UINT4));
             net.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID, FENROBEXType.INT4));
             // This uses the same custom code string as _modbusMappingConfig. The reply is read
             // back through MODBUS_CONVERSION_MAP_CODE.

@@ -33,7 +33,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
             {
                 // A new instance is built on every read, so two reads never return the same
                 // object; the description is empty rather than null.
-                return new OperationStatus("", OperationCode.Success);
+                return new OperationStatus("", OperationCode.Successfull);
             }
         }
     }

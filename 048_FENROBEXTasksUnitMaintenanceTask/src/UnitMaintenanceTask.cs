@@ -49,14 +49,14 @@ using System.Xml;
 
 namespace FENROBEX.Tasks.UnitMaintenanceTask
 {
-    public class UnitMaintenanceTask : ExportDataBaseTask, ITask, IDisposable
+    public partial class UnitMaintenanceTask : ExportDataBaseTask, ITask, IDisposable
     {
         #region Properties
 
         private const string TASK_TYPE = "Unit Maintenance";
         private const string TASK_GROUP = "Control";
-        private const string LOCAL_ASSEMBLY_NAME = "FENROBEX.Tasks.FENROBEX.Tasks.UnitMaintenanceTask.dll";
-        private const string LOCAL_DEFAULT_LANGUAGE_RESOURCE_PATH_IN_ASSEMBLY = "FENROBEX.Tasks.FENROBEX.Tasks.UnitMaintenanceMessage.Messages.FENROBEXClient.xml";
+        private const string LOCAL_ASSEMBLY_NAME = "FENROBEX.Tasks.UnitMaintenanceMessages.dll";
+        private const string LOCAL_DEFAULT_LANGUAGE_RESOURCE_PATH_IN_ASSEMBLY = "FENROBEX.Tasks.UnitMaintenanceMessages.Messages.FENROBEXUnitMaintenance.xml";
 
         //In Url writer
         private const string FTP_PREFIX = "ftp://";
@@ -162,7 +162,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
         public void Run(string xmlConfiguration)
         {
 
-            _taskState.StateCode = TaskStateCode.RUNNING;
+            _taskState.StateCode = TaskStateCode.Starting;
             TaskStateChanged(this, _taskStateChangeEventArgs);
 
             ConfigurationParameterAndValueContainer taskConfigurations = PQZxmlReader.ReadConfigurationAndValueContainer(xmlConfiguration, null);
@@ -171,7 +171,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                 _confAndValContainer = taskConfigurations;
             }
             string timeFormat;
-            if (taskConfigurations.TryGetConfigurationValue<string>(StandardConfigurationEnum.TimeFormat, out timeFormat))
+            if (taskConfigurations.TryGetConfigurationValue<string>(StandardConfigurationEnum.TIME_FORMAT, out timeFormat))
             {
                 LocalizationSettings.Instance.TimeFormatProvider = new CustomCultureDateTimeFormat(timeFormat);
             }
@@ -205,7 +205,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                 }
 
                 string taskName;
-                if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.TaskName, out taskName))
+                if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_NAME, out taskName))
                 {
                     reportInfo.TaskName = taskName;
                 }
@@ -213,12 +213,12 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                 ListValuesContainer<byte> binaryValue;
 
                 //Task Parameters
-                if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.FirmwareData, out binaryValue))
+                if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.STD_COMPONENT_UPGRADE_DATA, out binaryValue))
                 {
                     firmwaredata = binaryValue.ToArray<byte>();
                 }
 
-                if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.ConfigurationData, out binaryValue))
+                if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.STD_COMPONENT_CONFIGURATION_UPDATE_DATA, out binaryValue))
                 {
                     configurationData = binaryValue.ToArray<byte>();
                 }
@@ -249,18 +249,18 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
 
                 
                 //Custom Parameters
-                if (taskConfigurations.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.CertificateData, FENROBEXType.Binary), out binaryValue))
+                if (taskConfigurations.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.CertificateData, FENROBEXType.VBINARY), out binaryValue))
                 {
                     certificateData = binaryValue.ToArray<byte>();
                 }
 
-                if (taskConfigurations.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.CAData, FENROBEXType.Binary), out binaryValue))
+                if (taskConfigurations.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.CAData, FENROBEXType.VBINARY), out binaryValue))
                 {
                     caData = binaryValue.ToArray<byte>();
                 }
 
                 string CertificatePath = string.Empty;
-                bool isCertificateNeeded = taskConfigurations.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.CertificateFilePath, FENROBEXType.String), out CertificatePath);
+                bool isCertificateNeeded = taskConfigurations.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.CertificateFilePath, FENROBEXType.STRING), out CertificatePath);
                 if (!string.IsNullOrEmpty(CertificatePath))
                 {
                     FileInfo fileInfo = new FileInfo(CertificatePath);
@@ -270,12 +270,12 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
 
                 string certificatePassword = string.Empty;
 
-                bool isCertificatePassword = taskConfigurations.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.CertificatePassword, FENROBEXType.String), out certificatePassword);
+                bool isCertificatePassword = taskConfigurations.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.CertificatePassword, FENROBEXType.STRING), out certificatePassword);
 
 
 
                 string CAPath = string.Empty;
-                bool isCANeeded = taskConfigurations.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.CAFilePath, FENROBEXType.String), out CAPath);
+                bool isCANeeded = taskConfigurations.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.CAFilePath, FENROBEXType.STRING), out CAPath);
                 if (!string.IsNullOrEmpty(CAPath))
                 {
                     FileInfo fileInfo = new FileInfo(CAPath);
@@ -286,7 +286,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                 TaskSelectedComponentsAndTags taskSelectedComponentsAndTags = GetSelectedComponentsAndTagsFromConfigurations(taskConfigurations);
 
                 string unitType = string.Empty;
-                taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.ComponentUnitType, out unitType);
+                taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.STD_COMPONENT_UNIT_TYPE, out unitType);
 
                 if (taskSelectedComponentsAndTags != null)
                 {
@@ -367,31 +367,31 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
 
                         List<ConfigurationParameterBase> list1 = new List<ConfigurationParameterBase>
                         {
-                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.UpgradeProtocolNumber),
-                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.UpgradeIP),
-                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.UpgradePortNumber),
-                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.UpgradeFileDirectory),
-                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.UpgradeUserName),
-                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.UpgradePassword),
-                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ConfigurationProtocolNumber),
-                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ConfigurationIP),
-                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ConfigurationPortNumber),
-                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ConfigurationFileDirectory),
-                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ConfigurationUserName),
-                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ConfigurationPassword),
+                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_UPGRADE_CONNECTION_TYPE),
+                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_UPGRADE_IP),
+                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_UPGRADE_PORT),
+                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_UPGRADE_PATH),
+                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_UPGRADE_USER_NAME),
+                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_UPGRADE_PASSWORD),
+                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_CONFIGURATION_UPDATE_CONNECTION_TYPE),
+                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_CONFIGURATION_UPDATE_IP),
+                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_CONFIGURATION_UPDATE_PORT),
+                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_CONFIGURATION_UPDATE_PATH),
+                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_CONFIGURATION_UPDATE_USER_NAME),
+                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_CONFIGURATION_UPDATE_PASSWORD),
                             StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.IP),
                             StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PurePortNumber),
                             StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PureIPAddress),
                             StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PortNumber),
-                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.VirtualName),
+                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_VIRTUAL_NAME),
                             StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SecureCommunication),
                             StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PureEnablement),
-                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ComponentUserName),
-                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ComponentPassword),
+                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_DEVICE_USER_NAME),
+                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_DEVICE_PASSWORD),
                             StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.FingerPrints),
                             StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.UpgradeVersion),
                             StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ConfigurationVersion),
-                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ComponentUnitType)
+                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_UNIT_TYPE)
                         };
 
                         GetInstantConfigurationRecord confRecord1 = new GetInstantConfigurationRecord(comp.SelectedCompID, list1);
@@ -427,25 +427,25 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
 
                         if (instantConfigurationRecord != null)
                         {
-                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.UpgradeProtocolNumber, out upgradeProtocolNumber);
-                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.UpgradeIP, out upgradeIp);
-                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.UpgradePortNumber, out upgradePortNumber);
-                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.UpgradeFileDirectory, out upgradeFileDir);
-                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.UpgradeUserName, out upgradeUserName);
-                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.UpgradePassword, out upgradePassword);
+                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_COMPONENT_UPGRADE_CONNECTION_TYPE, out upgradeProtocolNumber);
+                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_COMPONENT_UPGRADE_IP, out upgradeIp);
+                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_COMPONENT_UPGRADE_PORT, out upgradePortNumber);
+                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_COMPONENT_UPGRADE_PATH, out upgradeFileDir);
+                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_COMPONENT_UPGRADE_USER_NAME, out upgradeUserName);
+                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_COMPONENT_UPGRADE_PASSWORD, out upgradePassword);
 
-                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.ConfigurationProtocolNumber, out configurationProtocolNumber);
-                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.ConfigurationIP, out configurationIp);
-                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.ConfigurationPortNumber, out configurationPortNumber);
-                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.ConfigurationFileDirectory, out configurationFileDir);
-                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.ConfigurationUserName, out configurationUserName);
-                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.ConfigurationPassword, out configurationPassword);
+                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_COMPONENT_CONFIGURATION_UPDATE_CONNECTION_TYPE, out configurationProtocolNumber);
+                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_COMPONENT_CONFIGURATION_UPDATE_IP, out configurationIp);
+                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_COMPONENT_CONFIGURATION_UPDATE_PORT, out configurationPortNumber);
+                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_COMPONENT_CONFIGURATION_UPDATE_PATH, out configurationFileDir);
+                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_COMPONENT_CONFIGURATION_UPDATE_USER_NAME, out configurationUserName);
+                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_COMPONENT_CONFIGURATION_UPDATE_PASSWORD, out configurationPassword);
 
                             instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.IP, out currentIp);
-                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.VirtualName, out componentName);
+                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_VIRTUAL_NAME, out componentName);
                             instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.SecureCommunication, out secureCommunication);
-                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.ComponentUserName, out componentUserName);
-                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.ComponentPassword, out componentPassword);
+                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_DEVICE_USER_NAME, out componentUserName);
+                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_DEVICE_PASSWORD, out componentPassword);
 
                             instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.PurePortNumber, out upgradePureNumber);
                             instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.PureIPAddress, out upgradePureIP);
@@ -573,7 +573,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                                         }
                                         LoadPQZMap();
 
-                                        bool isSecureCommunication = secureCommunication == FetchTypeEnum.HTTPS.ToString();
+                                        bool isSecureCommunication = secureCommunication == FetchTypeEnum.Https.ToString();
 
                                         sessionID = GetSessionID(ip, componentUserName, componentPassword, isSecureCommunication);
 
@@ -632,12 +632,12 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                                             SFTPClient.Upload(upgradeUserName, upgradePassword, upgradeIp, portNumber, upgradeFileDir, upgradeFileName,
                                                 memoryStreamS, true, true, fingerprints, true, 600);
                                             break;
-                                        case FetchTypeEnum.File:
+                                        case FetchTypeEnum.LOCAL:
                                             File.WriteAllBytes(Path.Combine(upgradeFileDir, upgradeFileName), firmwaredata);
                                             break;
-                                        case FetchTypeEnum.HTTPS:
+                                        case FetchTypeEnum.Https:
                                             break;
-                                        case FetchTypeEnum.HTTP:
+                                        case FetchTypeEnum.Http:
                                         case FetchTypeEnum.eTiger:
                                         default:
                                             throw new NotSupportedException();
@@ -700,7 +700,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                                                             ip2 = ip2 + ":" + upgradePortNumber;
                                                         }
 
-                                                        bool isSecureCommunication = secureCommunication == FetchTypeEnum.HTTPS.ToString();
+                                                        bool isSecureCommunication = secureCommunication == FetchTypeEnum.Https.ToString();
 
                                                         sessionID = GetSessionID(ip2, componentUserName, componentPassword, isSecureCommunication);
 
@@ -764,11 +764,11 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                                 {
                                     switch (fTPClientException.ErrorStatus)
                                     {
-                                        case FTPErrorEnum.FailedToLogin:
+                                        case FTPErrorEnum.InvalidLogin:
                                             _deviceConfigurationResult[comp.SelectedCompID].UpgradeStatusString = TranslationManager.Instance.TranslateOrSetDefault("Common_EVENT_CLASSIFICATION_CUSTOM_SERVER_ERROR_FAIL_TO_CONNECT_DEVICE", "Fail to connect the device") + ": ";
                                             _deviceConfigurationResult[comp.SelectedCompID].UpgradeStatusString += TranslationManager.Instance.TranslateOrSetDefault("Common_PQZStatus_USER_NAME_OR_PASSWORD_NOT_VALID", "User name or password is incorrect");
                                             break;
-                                        case FTPErrorEnum.FailedToConnect:
+                                        case FTPErrorEnum.ConnectFailure:
                                             _deviceConfigurationResult[comp.SelectedCompID].UpgradeStatusString = TranslationManager.Instance.TranslateOrSetDefault("Common_EVENT_CLASSIFICATION_CUSTOM_SERVER_ERROR_FAIL_TO_CONNECT_DEVICE", "Fail to connect the device");
                                             break;
                                         default:
@@ -875,13 +875,13 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                                                     SFTPClient.Upload(configurationUserName, configurationPassword, configurationIp, intPort, configurationFileDir, configurationFileName,
                                                                                        localFileStream, true, true, fingerprints, true, 600);
                                                     break;
-                                                case FetchTypeEnum.File:
+                                                case FetchTypeEnum.LOCAL:
                                                     File.WriteAllBytes(Path.Combine(configurationFileDir, configurationFileName), configurationData);
                                                     break;
 
-                                                case FetchTypeEnum.HTTPS:
+                                                case FetchTypeEnum.Https:
                                                     break;
-                                                case FetchTypeEnum.HTTP:
+                                                case FetchTypeEnum.Http:
                                                 case FetchTypeEnum.eTiger:
                                                 default:
                                                     throw new NotSupportedException();
@@ -974,7 +974,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                                             //Load to _protocolMap the PQZ configuration map
                                             LoadPQZMap();
 
-                                            bool isSecureCommunication = secureCommunication == FetchTypeEnum.HTTPS.ToString();
+                                            bool isSecureCommunication = secureCommunication == FetchTypeEnum.Https.ToString();
 
                                             Guid sessionID = GetSessionID(currentIp, componentUserName, componentPassword, isSecureCommunication);
 
@@ -1031,7 +1031,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                             {
 
                                 bool isNeedToEnableSecureCommunication;
-                                bool isSecureCommunication = secureCommunication == FetchTypeEnum.HTTPS.ToString();
+                                bool isSecureCommunication = secureCommunication == FetchTypeEnum.Https.ToString();
 
                                 Guid sessionID = GetSessionID(currentIp, componentUserName, componentPassword, isSecureCommunication);
                                 Version currentVersion = GetConfigurationVersionPQZ(currentIp, componentUserName, componentPassword, isSecureCommunication, ref sessionID, out isNeedToEnableSecureCommunication);
@@ -1068,7 +1068,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                                                 string caB64 = Convert.ToBase64String(caData);
                                                 configs.AddParamWithValue(StandardConfigurationEnum.CAData, caB64);
 
-                                                OperationRequestRecord record = new OperationRequestRecord(comp.SelectedCompID, OperationType.UPLOAD_CA_FILE, configs);
+                                                OperationRequestRecord record = new OperationRequestRecord(comp.SelectedCompID, OperationType.CONTROL_CA_FILE, configs);
                                                 pqzRequest.AddRecord(record);
                                             }
                                             else
@@ -1091,7 +1091,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                                                 configs.AddParamWithValue(StandardConfigurationEnum.CAData, caB64);
 
                                                 //External Pair
-                                                OperationRequestRecord record = new OperationRequestRecord(comp.SelectedCompID, OperationType.UPLOAD_CA_FILE, configs);
+                                                OperationRequestRecord record = new OperationRequestRecord(comp.SelectedCompID, OperationType.CONTROL_CA_FILE, configs);
                                                 pqzRequest.AddRecord(record);
                                             }
                                             else
@@ -1136,7 +1136,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                                             string caB64 = Convert.ToBase64String(caData);
                                             configs.AddParamWithValue(StandardConfigurationEnum.CAData, caB64);
 
-                                            record = new OperationRequestRecord(comp.SelectedCompID, OperationType.UPLOAD_CA_FILE, configs);
+                                            record = new OperationRequestRecord(comp.SelectedCompID, OperationType.CONTROL_CA_FILE, configs);
 
                                             pqzRequest.AddRecord(record);
                                         }
@@ -1362,7 +1362,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
 
                 #region Prparing Results
 
-                _taskState.StateCode = TaskStateCode.PREPARING_RESULTS;
+                _taskState.StateCode = TaskStateCode.CreateLayout;
                 UnitMaintenanceOutput unitMaintenanceOutput = CreateOutput(reportInfo);
                 HanldeEngineProgressChange(10.0);
 
@@ -1413,7 +1413,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                 catch (Exception)
                 {
                     _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedSuccessfulyFailToSaveOutputs", "Task finished successfuly fail to save the outputs");
-                    _taskState.StateCode = TaskStateCode.SUCCEED_FAIL_TO_SAVE_OUTPUTS;
+                    _taskState.StateCode = TaskStateCode.FinishedSuccessfullyFailToWriteOutput;
                 }
 
                 #endregion FTP Handling
@@ -1467,16 +1467,16 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
 
                 if (numOfErrors > 0)
                 {
-                    _taskState.StateCode = TaskStateCode.FAILED;
+                    _taskState.StateCode = TaskStateCode.FinishedWithErrors;
                     _taskState.Description = errorString;
                 }
                 else
                 {
-                    _taskState.StateCode = TaskStateCode.SUCCEED;
+                    _taskState.StateCode = TaskStateCode.FinishedSuccessfully;
                 }
 
-                string notificationsMessageEmail = CreateNotificationMessageEmail(_taskName, "1.0.0.25", TaskTriggerType.ONCE, EnumHelper.Description(_taskState.StateCode), TASK_GROUP, TASK_TYPE, isFirmwareUpgradeNeeded, isConfigurationUpdateNeeded, isCertificateNeeded, isCANeeded);
-                string notificationsMessageSMS = CreateNotificationMessageSMS(_taskName, "1.0.0.25", TaskTriggerType.ONCE, EnumHelper.Description(_taskState.StateCode), TASK_GROUP, TASK_TYPE, isFirmwareUpgradeNeeded, isConfigurationUpdateNeeded, isCertificateNeeded, isCANeeded);
+                string notificationsMessageEmail = CreateNotificationMessageEmail(_taskName, "1.0.0.25", TaskTriggerType.Immediate, EnumHelper.Description(_taskState.StateCode), TASK_GROUP, TASK_TYPE, isFirmwareUpgradeNeeded, isConfigurationUpdateNeeded, isCertificateNeeded, isCANeeded);
+                string notificationsMessageSMS = CreateNotificationMessageSMS(_taskName, "1.0.0.25", TaskTriggerType.Immediate, EnumHelper.Description(_taskState.StateCode), TASK_GROUP, TASK_TYPE, isFirmwareUpgradeNeeded, isConfigurationUpdateNeeded, isCertificateNeeded, isCANeeded);
 
                 _taskState.EmailNotificationMessage = notificationsMessageEmail;
                 _taskState.SMSNotificationMessage = notificationsMessageSMS;
@@ -1521,7 +1521,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                 #region Handle Exception
 
                 HandleException(exc.Message);
-                _taskState.StateCode = TaskStateCode.FINISHED_WITH_ERRORS;
+                _taskState.StateCode = TaskStateCode.FinishedWithErrors;
                 _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedWithErrors", "Task finished with errors");
 
                 #endregion Handle Exception
@@ -1606,11 +1606,11 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
         {
             //Get component virtual name
             List<ConfigurationParameterBase> list = new List<ConfigurationParameterBase>();
-            ConfigurationParameterBase configuration = new StandardConfiguration(StandardConfigurationEnum.VirtualName, FENROBEXType.String);
+            ConfigurationParameterBase configuration = new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.STRING);
             list.Add(configuration);
-            configuration = new StandardConfiguration(StandardConfigurationEnum.ComponentUnitType, FENROBEXType.String);
+            configuration = new StandardConfiguration(StandardConfigurationEnum.STD_COMPONENT_UNIT_TYPE, FENROBEXType.STRING);
             list.Add(configuration);
-            configuration = new NetworkFeederConfiguration(StandardConfigurationEnum.FeederName, FENROBEXType.String, feederID);
+            configuration = new NetworkFeederConfiguration(StandardConfigurationEnum.FeederName, FENROBEXType.STRING, feederID, false);
             list.Add(configuration);
             GetInstantConfigurationRecord confRecord = new GetInstantConfigurationRecord(componentPhysicalName, list);
             FENROBEXRequest pqzRequest = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
@@ -1619,8 +1619,8 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
             
             InstantConfigurationRecord instantConfigurationRecord = PQZxmlReader.ReadMessage(_xmlRequest(xmlRequest), null).GetRecord(0) as InstantConfigurationRecord;
 
-            componentVirualName = instantConfigurationRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.VirtualName);
-            componentUnitType = instantConfigurationRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.ComponentUnitType);
+            componentVirualName = instantConfigurationRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_VIRTUAL_NAME);
+            componentUnitType = instantConfigurationRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_COMPONENT_UNIT_TYPE);
             if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(configuration, out feederName))
             {
                 feederName = feederID.ToString();
@@ -1653,7 +1653,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
         {
             Guid guid = comp.SelectedCompID;
             ConfigurationParameterAndValueContainer paramsContainer = new ConfigurationParameterAndValueContainer();
-            paramsContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.SecureCommunication, new FENROBEXValue<string>(FetchTypeEnum.HTTPS.ToString(), FENROBEXType.String)));
+            paramsContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.SecureCommunication, new FENROBEXValue<string>(FetchTypeEnum.Https.ToString(), FENROBEXType.STRING)));
             SetInstantConfigurationRecord setInstantConfigurationRecord = new SetInstantConfigurationRecord(guid, paramsContainer);
             FENROBEXRequest pqzRequest = new FENROBEXRequest();
             pqzRequest.AddRecord(setInstantConfigurationRecord);
@@ -1741,7 +1741,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                 mre.Set();
             }
 
-            return new OperationStatus("", OperationCode.OK);
+            return new OperationStatus("", OperationCode.Successfull);
         }
 
         public IOperationStatus Validate(string xmlConfiguration)
@@ -1762,9 +1762,9 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
             }
             if (!string.IsNullOrEmpty(errorSring))
             {
-                return new OperationStatus((TranslationManager.Instance.TranslateOrSetDefault("Common_Task_Missing", "Missing : ") + errorSring), OperationCode.ERROR);
+                return new OperationStatus((TranslationManager.Instance.TranslateOrSetDefault("Common_Task_Missing", "Missing : ") + errorSring), OperationCode.Failed);
             }
-            return new OperationStatus("", OperationCode.OK);
+            return new OperationStatus("", OperationCode.Successfull);
         }
         #endregion
 
@@ -2029,7 +2029,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
 
         protected override void HandleException(string exceptionMessage)
         {
-            _taskState.StateCode = TaskStateCode.FAILED;
+            _taskState.StateCode = TaskStateCode.FinishedWithErrors;
             _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_FailToRunTask", "Fail to run task : ") + exceptionMessage;
 
             TaskStateChanged(this, _taskStateChangeEventArgs);
@@ -2072,7 +2072,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
 
         protected void HandleCancelled()
         {
-            _taskState.StateCode = TaskStateCode.CANCELLED;
+            _taskState.StateCode = TaskStateCode.Cancelled;
             _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskWasCancelled", "Task was cancelled");
             _taskState.Progress = 100.0;
             TaskStateChanged(this, _taskStateChangeEventArgs);
@@ -2162,7 +2162,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
             catch (Exception ex)
             {
                 HandleException(ex.Message);
-                _taskState.StateCode = TaskStateCode.FINISHED_WITH_ERRORS;
+                _taskState.StateCode = TaskStateCode.FinishedWithErrors;
                 _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedWithErrors", "Task finished with errors");
             }
 
@@ -2239,7 +2239,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
         {
             FENROBEXRequest pqzRequest = new FENROBEXRequest(Guid.NewGuid(), sessionID);
             List<ConfigurationParameterBase> confList = new List<ConfigurationParameterBase>();
-            confList.Add(new StandardConfiguration(StandardConfigurationEnum.PQVersion, FENROBEXType.String));
+            confList.Add(new StandardConfiguration(StandardConfigurationEnum.PQVersion, FENROBEXType.STRING));
             GetInstantConfigurationRecord confRecord = new GetInstantConfigurationRecord(null, confList);
             pqzRequest.AddRecord(confRecord);
 
@@ -2607,8 +2607,8 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
         {
             ConfigurationParameterAndValueContainer paramsContainer = new ConfigurationParameterAndValueContainer();
             paramsContainer.AddParamWithValue(StandardConfigurationEnum.KeepSessionAlive, false);
-            paramsContainer.AddParamWithValue(StandardConfigurationEnum.UserName, userName);
-            paramsContainer.AddParamWithValue(StandardConfigurationEnum.Password, password);
+            paramsContainer.AddParamWithValue(StandardConfigurationEnum.STD_USER_NAME, userName);
+            paramsContainer.AddParamWithValue(StandardConfigurationEnum.STD_PASSWORD, password);
 
             OperationRequestRecord record = new OperationRequestRecord(null, OperationType.OPEN_SESSION, paramsContainer);
 
@@ -2635,7 +2635,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                     ErrorRecord errorRecord = recordBase as ErrorRecord;
                     throw new Exception("Failed to open session " + EnumHelper.Description(errorRecord.Status));
                 }
-                if (!(pqzRquest.GetRecord(0) as OperationResponseRecord).OperationConfigurationResult.TryGetConfigurationValue(StandardConfigurationEnum.SessionID, out sid))
+                if (!(pqzRquest.GetRecord(0) as OperationResponseRecord).OperationConfigurationResult.TryGetConfigurationValue(StandardConfigurationEnum.STD_SESSION_ID, out sid))
                 {
                     throw new Exception("Fail to open session,response is empty");
                 }

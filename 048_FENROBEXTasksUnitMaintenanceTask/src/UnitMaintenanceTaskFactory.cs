@@ -5,7 +5,6 @@ using System.Net.Http;
 using FENROBEX.AddOn.Views.Common;
 using FENROBEX.AddOn.Views.Tasks;
 using FENROBEX.CommonTask;
-using FENROBEX.CommonTask.Utility.DebugTool;
 
 namespace FENROBEX.Tasks.UnitMaintenanceTask
 {

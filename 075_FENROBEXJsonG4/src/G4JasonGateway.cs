@@ -210,7 +210,7 @@ namespace FENROBEX.Json.G4
                         // empty string value. The host can use it as a template for what to fill
                         // in.
                         var respondContainer = new ConfigurationParameterAndValueContainer();
-                        respondContainer.Add(StandardConfigurationEnum.IP, new FENROBEXValue<string>("", FENROBEXType.STRING));
+                        respondContainer.Add(StandardConfigurationEnum.STD_DEVICE_IP, new FENROBEXValue<string>("", FENROBEXType.STRING));
                         respondContainer.Add(StandardConfigurationEnum.J_PORT, new FENROBEXValue<string>("", FENROBEXType.STRING));
                         respondContainer.Add(StandardConfigurationEnum.STD_PASSWORD, new FENROBEXValue<string>("", FENROBEXType.STRING));
                         respondContainer.Add(StandardConfigurationEnum.STD_USER_NAME, new FENROBEXValue<string>("", FENROBEXType.STRING));
@@ -382,7 +382,7 @@ namespace FENROBEX.Json.G4
                         if (record.OperationConfiguration != null && record.OperationConfiguration.Count > 0)
                         {
 
-                            string ip = record.OperationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.IP);
+                            string ip = record.OperationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_DEVICE_IP);
 
                             string userName;
                             record.OperationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_USER_NAME, out userName);
@@ -579,7 +579,7 @@ namespace FENROBEX.Json.G4
             // The XML entry point works without a connection: handlers get null for the
             // connection, so meter-bound records land in their error paths.
             FENROBEXRequest req = PQZxmlReader.ReadMessage(request) as FENROBEXRequest;
-            return PQZxmlWriter.WriteMessage(HandleRequestResponse(req, null));
+            return PQZxmlWriter.WriteMessage(HandleRequestResponse(req, null), false);
         }
 
         private FENROBEXResponse HandleRequestResponse(FENROBEXRequest request, JsonConnection connection)
@@ -755,7 +755,7 @@ namespace FENROBEX.Json.G4
             connection = null;
             connectioExist = false;
             string ip;
-            if (!cnt.TryGetConfigurationValue<string>(StandardConfigurationEnum.IP, out ip))
+            if (!cnt.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_DEVICE_IP, out ip))
             {
                 return PQZStatus.MissingConfiguration;
             }
@@ -845,7 +845,7 @@ namespace FENROBEX.Json.G4
             GetInstantConfigurationRecord configurationRecord = new GetInstantConfigurationRecord(componentID);
 
             List<StandardConfigurationEnum> confsList = new List<StandardConfigurationEnum>();
-            confsList.Add(StandardConfigurationEnum.IP);
+            confsList.Add(StandardConfigurationEnum.STD_DEVICE_IP);
             confsList.Add(StandardConfigurationEnum.STD_PASSWORD);
             confsList.Add(StandardConfigurationEnum.STD_USER_NAME);
             confsList.Add(StandardConfigurationEnum.J_PORT);
@@ -883,7 +883,7 @@ namespace FENROBEX.Json.G4
 
                 var req = PQZxmlReader.ReadMessage(request) as FENROBEXRequest;
                 var resp = HandleRequestResponse(req, con);
-                response = PQZxmlWriter.WriteMessage(resp);
+                response = PQZxmlWriter.WriteMessage(resp, false);
                 return new GatewayOperationStatus(StatusCode.Success);
             }
             catch (Exception e)
@@ -980,7 +980,7 @@ namespace FENROBEX.Json.G4
 
                         var req = PQZxmlReader.ReadMessage(request) as FENROBEXRequest;
                         var resp = HandleRequestResponse(req, conn);
-                        var response = PQZxmlWriter.WriteMessage(resp);
+                        var response = PQZxmlWriter.WriteMessage(resp, false);
                         IOperationStatus status = new GatewayOperationStatus(StatusCode.Success);
                         conn.XmlCallback(ConnectionID, requestID, response, status, null);
                     }

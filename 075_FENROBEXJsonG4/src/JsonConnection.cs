@@ -620,7 +620,7 @@ namespace FENROBEX.Json.G4
                 {
                     resultContainer.Add(new ConfigurationParameterAndValue(configuration, new NoValue(configuration.ParameterType), PQZStatus.Bad_CommFailure, null));
                 }
-                else if (Mapping.TryGetConfiguration(configuration.ParameterCode, ref jsonPrm))
+                else if (Mapping.TryGetConfiguration(configuration.ParameterCode, out jsonPrm))
                 {
                     jasonAndPQZParams[configuration] = jsonPrm;
                 }
@@ -680,6 +680,23 @@ namespace FENROBEX.Json.G4
             {
                 return false;
             }
+        }
+        /// <summary>
+        /// The map's parameter for a measurement parameter (by its code; a harmonic not mapped by its own
+        /// order falls back to the map's entry for the parameter without an order).
+        /// </summary>
+        internal bool GetParameterFromMapping(MeasurementParameterBase param, out JsonParameter jPrm)
+        {
+            jPrm = null;
+            if (Mapping == null)
+            {
+                return false;
+            }
+            if (Mapping.TryGetParameter(param.BuidCodeFromParameter(), out jPrm))
+            {
+                return true;
+            }
+            return param.IsHarmonicParameter && Mapping.TryGetParameter(param.BuidCodeWithoutHarmonicFromParameter(), out jPrm);
         }
         #endregion //Json and PQZ relations map
 

@@ -1,4 +1,3 @@
-using FENROBEX.Client.Infrastructure.Helper;
 using System.ComponentModel.Composition;
 using System.Windows;
 using FENROBEX.Client.OverviewModule.Views;

@@ -5,7 +5,6 @@ using FENROBEX.Client.Infrastructure;
 using FENROBEX.Client.Infrastructure.Behaviors;
 using FENROBEX.Client.OverviewModule.Services;
 using FENROBEX.Client.OverviewModule.ViewModels;
-using FENROBEX.Client.Infrastructure.Helper;
 
 namespace FENROBEX.Client.OverviewModule
 {

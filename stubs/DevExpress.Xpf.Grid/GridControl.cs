@@ -38,6 +38,11 @@ namespace DevExpress.Xpf.Grid
 
     public class GridColumnCollection : ObservableCollection<GridColumn>
     {
+        /// <summary>The column bound to a field, or null.</summary>
+        public GridColumn this[string fieldName]
+        {
+            get { return this.FirstOrDefault(c => c.FieldName == fieldName); }
+        }
     }
 
     public class GridSummaryItemCollection : ObservableCollection<GridSummaryItem>
@@ -385,6 +390,19 @@ namespace DevExpress.Xpf.Grid
 
         public void ClearGrouping()
         {
+        }
+
+        /// <summary>Groups by the column bound to the field: it gets the next group index, after the other
+        /// grouping columns when they are kept, else as the only one.</summary>
+        public void GroupBy(string fieldName, bool keepOtherGroups)
+        {
+            var column = this.Columns[fieldName];
+            if (column == null) return;
+            if (!keepOtherGroups)
+            {
+                foreach (var other in this.Columns) other.GroupIndex = -1;
+            }
+            column.GroupIndex = this.Columns.Count(c => c.GroupIndex >= 0);
         }
 
         public bool IsGroupRowHandle(int rowHandle)

@@ -229,7 +229,7 @@ namespace DevExpress.XtraCharts
     {
         public RadarAxisX AxisX { get; } = new RadarAxisX();
         public RadarAxisY AxisY { get; } = new RadarAxisY();
-        public int StartAngleInDegrees { get; set; }
+        public double StartAngleInDegrees { get; set; }
     }
 
     /// <summary>The diagram of a pie.</summary>

@@ -258,11 +258,12 @@ namespace DevExpress.XtraReports.UI
             }
         }
 
+        /// <summary>The band the control is in; a band is its own band.</summary>
         public Band Band
         {
             get
             {
-                for (XRControl c = Parent; c != null; c = c.Parent) if (c is Band b) return b;
+                for (XRControl c = this; c != null; c = c.Parent) if (c is Band b) return b;
                 return null;
             }
         }

@@ -13,7 +13,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Data
         {
             this.TaskID = taskID;
             this.Name = taskName;
-            this.StateCode = TaskStateCode.OK;
+            this.StateCode = TaskStateCode.Starting;
             this.Description = description;
             this.Type = type;
             this.SMSNotificationMessage = "";

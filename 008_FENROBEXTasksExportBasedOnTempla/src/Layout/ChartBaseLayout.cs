@@ -5,7 +5,6 @@ using FENROBEX.CommonUI;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.PQZ_XML;
 using FENROBEX.Tasks.ExportBasedOnTemplateTask.Utils;
 using FENROBEX.Translator;
 using FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout.Enums;

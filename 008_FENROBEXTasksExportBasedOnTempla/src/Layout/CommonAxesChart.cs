@@ -98,7 +98,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
             float actualMaxPoint = maxPoint;
             // When parsing fails, unitType keeps the default enum value, which decides the
             // branches below.
-            if (unitType == FENROBEX.Data.Common.Units.UnitsEnum.CapInd)
+            if (unitType == FENROBEX.Data.Common.Units.UnitsEnum.STD_CAP_IND)
             {
                 CreateCapIndLabels(min, step, maxPoint, monitorToPointNumber);
             }
@@ -118,7 +118,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                         unitsSymbol = FENROBEX.CommonUI.Utils.CommonChartUtils.GetAngleDescription(AngleMode);
                     }
                     ushort numberDecimalPlaces;
-                    if (unitType == FENROBEX.Data.Common.Units.UnitsEnum.Percent)
+                    if (unitType == FENROBEX.Data.Common.Units.UnitsEnum.STD_PERCENT)
                     {
                         numberDecimalPlaces = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces;
                     }
@@ -165,7 +165,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
             FENROBEX.CommonUI.Enums.PowerFactorDisplayModeEnum powerFactorDisplayMode = base.PowerFactorDisplayMode;
             switch (powerFactorDisplayMode)
             {
-                case FENROBEX.CommonUI.Enums.PowerFactorDisplayModeEnum.CAP_IND:
+                case FENROBEX.CommonUI.Enums.PowerFactorDisplayModeEnum.CapInd:
                     // Labels run downward from maxPoint in step decrements and stop before
                     // reaching min, so min itself never gets a label.
                     while (currMin > min)
@@ -394,7 +394,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
             // percent axis must already be in the map under that code.
             if (FENROBEX.CommonUI.Utils.CommonChartUtils.IsNorminalizationAllowed(_chartDataSource.ChartDisplaySettings.DisplayMode, _chartDataSource.ChartType, code))
             {
-                code = FENROBEX.Data.Common.Units.UnitsEnum.Percent.ToString();
+                code = FENROBEX.Data.Common.Units.UnitsEnum.STD_PERCENT.ToString();
             }
             // The indexer throws if no Y axis was stored for the code.
             DevExpress.XtraCharts.AxisYBase axisY = _unitsToYAxisMap[code];

@@ -90,11 +90,11 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                 var axisMinMax = CalculateMinMaxAxisValues(data.Points);
                 // Stored for every parameter, even one that gets no series.
                 // RecalculateStackedBarAxisYMinMax reads this map.
-                _parameterToSeriesMinAxisValue[parameterDataSource] = axisMinMax;
+                _seriesMinMaxTupleMapping[parameterDataSource] = axisMinMax;
 
                 if (parameterSeries != null)
                 {
-                    _parameterToSeriesMap.Add(parameterDataSource, parameterSeries);
+                    _seriesMapping.Add(parameterDataSource, parameterSeries);
                     parameterSeries.Tag = parameterDataSource;
                     parameterSeries.Name = CommonChartUtils.CreateParameterLegendName(
                         _chartDataSource, parameterDataSource, true, true, false, false);
@@ -376,7 +376,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
             // Parameters in the same group stack onto one bar, so their extremes are summed per
             // group. Across groups sharing units, the largest sum and the smallest minimum set
             // that axis.
-            var groups = _parameterToSeriesMinAxisValue.GroupBy(p => p.Key.Parameter.GetGroupName());
+            var groups = _seriesMinMaxTupleMapping.GroupBy(p => p.Key.Parameter.GetGroupName());
 
             foreach (var group in groups)
             {

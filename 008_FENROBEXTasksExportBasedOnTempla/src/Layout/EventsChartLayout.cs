@@ -2,7 +2,6 @@ using FENROBEX.CommonUI;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.PQZ_XML;
 using FENROBEX.Tasks.ExportBasedOnTemplateTask.Utils;
 using FENROBEX.Translator;
 using TelroLor;
@@ -91,7 +90,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                 {
                     foreach (var componentId in componentIDs)
                     {
-                        var componentName = componentId.GetComponentName(_chartDataSource);
+                        _chartDataSource.TryGetComponentName(componentId, out var componentName);
                         if (!string.IsNullOrEmpty(componentName))
                         {
                             componentsNames.Add(componentName);

@@ -132,7 +132,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                     // and the raw units otherwise.
                     if (isNormalizedMode)
                     {
-                        viewbase.Tag = EnumHelper.Description(UnitsEnum.Percent);
+                        viewbase.Tag = EnumHelper.Description(UnitsEnum.STD_PERCENT);
                     }
                     else if (parameter.GetUnitsCode() == UnitsEnum.Angle.ToString())
                     {
@@ -196,10 +196,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                                InvestigationUtils.CreateParameterLegendName(
                                     _chartDataSource,
                                     parameterDataSource,
-                                    includeChannel: true,
-                                    includeUnits: true,
-                                    includeHarmonic: true,
-                                    includeCalculationBase: true),
+                                    displayCalcBase: true),
                                ViewType.RangeBar);
 
             var viewBase = series.View as RangeBarSeriesView;
@@ -378,10 +375,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                                 InvestigationUtils.CreateParameterLegendName(
                                     _chartDataSource,
                                     parameterDataSource,
-                                    includeChannel: true,
-                                    includeUnits: true,
-                                    includeHarmonic: true,
-                                    includeCalculationBase: true),
+                                    displayCalcBase: true),
                                 ViewType.Line);
 
             // Line series carry one value per point and ignore MaxPoints.
@@ -455,10 +449,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                                 InvestigationUtils.CreateParameterLegendName(
                                     _chartDataSource,
                                     parameterDataSource,
-                                    includeChannel: true,
-                                    includeUnits: true,
-                                    includeHarmonic: true,
-                                    includeCalculationBase: true),
+                                    displayCalcBase: true),
                                 ViewType.RangeArea);
 
             // A range area spans from Points (first value) to MaxPoints (second value) at each
@@ -543,7 +534,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
         /// plotted points, or null when Data is not SeriesData. Angle and cap/ind values are
         /// converted first, exactly as the series builders do.
         /// </summary>
-        protected override Tuple<float, float> CalculateMinMax(MeasurementParameterDataSource parameterDataSource)
+        protected virtual Tuple<float, float> CalculateMinMax(MeasurementParameterDataSource parameterDataSource)
         {
             Tuple<float, float> result = null;
             if (parameterDataSource.Data is SeriesData data)
@@ -884,7 +875,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
 
                 // An Unknown phase is left out of the caption, but its phase type is still checked
                 // for Voltage or Current.
-                if (networkFeederParameter.Phase != FENROBEX.Data.Measurements.Enums.Phase.Unknown)
+                if (networkFeederParameter.Phase != FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.None)
                 {
                     result = result + " " + EnumHelper.Description(networkFeederParameter.Phase);
                 }

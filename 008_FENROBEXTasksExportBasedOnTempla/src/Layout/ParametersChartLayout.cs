@@ -2,7 +2,6 @@ using FENROBEX.CommonUI;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Data;
 using System;
-using FENROBEX.Data.Reports.Trend;
 
 namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
 {

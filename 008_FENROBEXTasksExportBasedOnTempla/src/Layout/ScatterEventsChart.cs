@@ -197,7 +197,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                 // A series is added to the result only when a matching events container exists for
                 // the component and feeder; otherwise it is dropped, but the colour index still
                 // advances.
-                if (ScatterEventsChartDataSource.TryGetEventsContainer(eventsSeries.ComponentID, feederId, ref evSeries))
+                if (ScatterEventsChartDataSource.TryGetEventsContainer(eventsSeries.ComponentID, feederId, out evSeries))
                 {
                     copyCurve.Series = seriesXY2D;
                     result.Add(copyCurve);
@@ -287,7 +287,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
             // events.
             if (ScatterEventsChartDataSource.ChartDisplaySettings.IsPQEventsAggregated)
             {
-                events = events.AggregatePQEvents(PQZTimeSpan.FromSeconds(ScatterEventsChartDataSource.ChartDisplaySettings.EventAggregatedDuration));
+                events = InvestigationUtils.AggregatePQEvents(events, PQZTimeSpan.FromSeconds(ScatterEventsChartDataSource.ChartDisplaySettings.EventAggregatedDuration));
             }
 
             if (ScatterEventsChartDataSource.ChartDisplaySettings.HideMaskedEvents)
@@ -304,7 +304,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                 events = events.Where(eDS => eDS.Event is PQEvent && ((PQEvent)eDS.Event).Duration.TotalSeconds <= 1);
             }
 
-            foreach (var point in events.GetPointsToEventsDSList())
+            foreach (var point in ScatterEventsChartUtils.GetPointsToEventsDSList(events))
             {
                 SeriesPoint sp = new SeriesPoint(point.Key.Item1, point.Key.Item2);
                 // The tag keeps the events behind each point so that a point can be traced back to
@@ -434,7 +434,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                 case ScatterEventChartTypeEnum.AS61000_330_B2:
                     prefix = EnumHelper.Description(ScatterEventsChartDataSource.ScatterEventsChartSettings.ScatterEventChartType);
                     break;
-                case ScatterEventChartTypeEnum.IEEE_1668:
+                case ScatterEventChartTypeEnum.IEEE1668:
                     prefix = EnumHelper.Description(ScatterEventsChartDataSource.ScatterEventsChartSettings.ScatterEventChartType);
                     // IEEE 1668 requires IEEE1668Type to be set; the prefix then reads as the
                     // description followed by " - " and the type.
@@ -474,7 +474,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                 case ScatterEventChartTypeEnum.AS61000_330_B2:
                     ScatterAreaUtils.AddAS61000AreaLayerToChart66KV(chart, seriesData);
                     break;
-                case ScatterEventChartTypeEnum.IEEE_1668:
+                case ScatterEventChartTypeEnum.IEEE1668:
                     ScatterAreaUtils.AddIEEE1668AreaLayerToChart(chart, seriesData, ScatterEventsChartDataSource);
                     break;
                 case ScatterEventChartTypeEnum.NRS:

@@ -1,4 +1,3 @@
-using DevExpress.Data.Filtering;
 using DevExpress.Utils;
 using DevExpress.XtraCharts;
 using DevExpress.XtraPrinting;
@@ -116,7 +115,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
         /// </summary>
         /// <param name="parameterDataSource">Measurement parameter data</param>
         /// <returns>Min and Max values</returns>
-        protected override Tuple<float, float> CalculateMinMax(MeasurementParameterDataSource parameterDataSource)
+        protected virtual Tuple<float, float> CalculateMinMax(MeasurementParameterDataSource parameterDataSource)
         {
             Tuple<float, float> currentMinMax = null;
             SeriesData data = parameterDataSource.Data as SeriesData;
@@ -125,7 +124,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                 List<Point> normalizedPointsList;
                 // Power-factor and angle values are transformed before taking the range so it
                 // matches what is plotted.
-                if (parameterDataSource.GetUnitsCode() == UnitsEnum.Cap_ind.ToString())
+                if (parameterDataSource.GetUnitsCode() == UnitsEnum.STD_CAP_IND.ToString())
                 {
                     normalizedPointsList = CommonChartUtils.NormalizeCapIndPoints(data.Points, PowerFactorDisplayMode, parameterDataSource.IsAnalogIO);
                 }
@@ -432,7 +431,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                 // CalculateMinMax; otherwise points could fall outside the computed range and the
                 // cell grid.
                 List<Point> normalizedPointsListX;
-                if (xyDataSource.XDataSource.GetUnitsCode() == UnitsEnum.Cap_ind.ToString())
+                if (xyDataSource.XDataSource.GetUnitsCode() == UnitsEnum.STD_CAP_IND.ToString())
                 {
                     normalizedPointsListX = CommonChartUtils.NormalizeCapIndPoints(xData.Points, PowerFactorDisplayMode, xyDataSource.XDataSource.IsAnalogIO);
                 }
@@ -446,7 +445,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                 }
 
                 List<Point> normalizedPointsListY;
-                if (xyDataSource.YDataSource.GetUnitsCode() == UnitsEnum.Cap_ind.ToString())
+                if (xyDataSource.YDataSource.GetUnitsCode() == UnitsEnum.STD_CAP_IND.ToString())
                 {
                     normalizedPointsListY = CommonChartUtils.NormalizeCapIndPoints(yData.Points, PowerFactorDisplayMode, xyDataSource.YDataSource.IsAnalogIO);
                 }

@@ -140,7 +140,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                         series2D.Points.Add(point);
                     }
                 }
-                else if (parameterDataSource.GetUnitsCode() == UnitsEnum.Cap_Ind.ToString())
+                else if (parameterDataSource.GetUnitsCode() == UnitsEnum.STD_CAP_IND.ToString())
                 {
                     List<FENROBEX.CommonUI.Data.Point> normPoints = CommonChartUtils.NormalizeCapIndPoints(seriesData.Points, PowerFactorDisplayMode, parameterDataSource.IsAnalogIO);
                     for (i = 0; i < normPoints.Count; i++)
@@ -257,7 +257,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                         series2D.Points.Add(point);
                     }
                 }
-                else if (parameterDataSource.GetUnitsCode() == UnitsEnum.Cap_Ind.ToString())
+                else if (parameterDataSource.GetUnitsCode() == UnitsEnum.STD_CAP_IND.ToString())
                 {
                     List<FENROBEX.CommonUI.Data.Point> normPoints = CommonChartUtils.NormalizeCapIndPoints(seriesData.Points, PowerFactorDisplayMode, parameterDataSource.IsAnalogIO);
                     List<FENROBEX.CommonUI.Data.Point> normPoints2 = CommonChartUtils.NormalizeCapIndPoints(seriesData.MaxPoints, PowerFactorDisplayMode, parameterDataSource.IsAnalogIO);

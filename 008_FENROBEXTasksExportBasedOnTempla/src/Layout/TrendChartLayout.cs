@@ -2,7 +2,6 @@ using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Data;
 using System;
 using System.Threading.Tasks;
-using FENROBEX.Data.Reports.Trend;
 using FENROBEX.Tasks.ExportBasedOnTemplateTask.Utils;
 
 namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout

@@ -6,7 +6,6 @@ using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.Events;
-using FENROBEX.PQZ_XML;
 using FENROBEX.Tasks.ExportBasedOnTemplateTask.Utils;
 using FENROBEX.Translator;
 using FENROBEX.PQZBinary;
@@ -127,7 +126,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                     // selected feeder.
                     if (_chartDataSource.ChartDisplaySettings.IsPQEventsAggregated)
                     {
-                        eventDSList = eventDSList.AggregatePQEvents(PQZTimeSpan.FromSeconds(_chartDataSource.ChartDisplaySettings.EventAggregatedDuration));
+                        eventDSList = InvestigationUtils.AggregatePQEvents(eventDSList, PQZTimeSpan.FromSeconds(_chartDataSource.ChartDisplaySettings.EventAggregatedDuration));
                     }
 
                     foreach (var eventDS in eventDSList)

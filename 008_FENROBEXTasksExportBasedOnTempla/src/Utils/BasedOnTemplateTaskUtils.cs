@@ -20,7 +20,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Utils
         /// </summary>
         /// <param name="mediaColor"></param>
         /// <returns></returns>
-        public static System.Drawing.Color ConvertMediaColorToDrawingColor(System.Windows.Media.Color mediaColor)
+        public static System.Drawing.Color ConvertMediaColorToDrawingColor(this System.Windows.Media.Color mediaColor)
         {
             // The A, R, G and B channels are all bytes on both sides, so converting back and forth
             // is lossless.
@@ -32,7 +32,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Utils
         /// </summary>
         /// <param name="drawingColor"></param>
         /// <returns></returns>
-        public static System.Windows.Media.Color ConvertDrawingColorToMediaColor(System.Drawing.Color drawingColor)
+        public static System.Windows.Media.Color ConvertDrawingColorToMediaColor(this System.Drawing.Color drawingColor)
         {
             return System.Windows.Media.Color.FromArgb(drawingColor.A, drawingColor.R, drawingColor.G, drawingColor.B);
         }
@@ -102,10 +102,10 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Utils
         /// <summary>
         /// Set chart status
         /// </summary>
-        public static ChartDataStatus SetChartStatus(IEnumerable<MeasurementParameterDataSource> allParams)
+        public static ChartDataStatus SetChartStatus(this IEnumerable<MeasurementParameterDataSource> allParams)
         {
             //get all parameter that are ok - status = 0
-            IEnumerable<MeasurementParameterDataSource> parametersThatAreOK = allParams.Where(x => x.Status == PQZStatus.Ok);
+            IEnumerable<MeasurementParameterDataSource> parametersThatAreOK = allParams.Where(x => x.Status == PQZStatus.OK);
 
             //get all the parameters that are not ok
             IEnumerable<MeasurementParameterDataSource> invalidParameters = allParams.Except(parametersThatAreOK);

@@ -1,12 +1,10 @@
 using DevExpress.Utils;
 using DevExpress.XtraCharts;
 using DevExpress.XtraReports.UI;
-using FENROBEX.CommonTask.InvestigationCommon;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Data.Investigation.DataSource.Chart.Events;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.Translator;
-using FENROBEX.Translator.Investigation.Graphtype.History;
 using TelroLor;
 using System;
 using System.Drawing;
@@ -199,29 +197,29 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Utils
             // Each range-area point holds two Y values: the fill is drawn between them at that X.
             // Here the first value is always the top of the Y range, and the second traces the
             // boundary.
-            double[] yValues = new[] { seriesData.YminMax.Item2, seriesData.YminMax.Item2 };
+            double[] yValues = new double[] { seriesData.YminMax.Item2, seriesData.YminMax.Item2 };
             // At 16 µs both values are equal, so the fill starts with zero height and widens to
             // the 200 level at 1 ms.
             SeriesPoint seriesPoint = new SeriesPoint(PQZTimeSpan.FromMicroseconds(16).TicksTelroLor, yValues);
             prohibitedRegion.Points.Add(seriesPoint);
-            yValues = new[] { seriesData.YminMax.Item2, 200 };
+            yValues = new double[] { seriesData.YminMax.Item2, 200 };
             seriesPoint = new SeriesPoint(PQZTimeSpan.FromMilliseconds(1).TicksTelroLor, yValues);
             prohibitedRegion.Points.Add(seriesPoint);
-            yValues = new[] { seriesData.YminMax.Item2, 140 };
+            yValues = new double[] { seriesData.YminMax.Item2, 140 };
             seriesPoint = new SeriesPoint(PQZTimeSpan.FromMilliseconds(3).TicksTelroLor, yValues);
             prohibitedRegion.Points.Add(seriesPoint);
-            yValues = new[] { seriesData.YminMax.Item2, 120 };
+            yValues = new double[] { seriesData.YminMax.Item2, 120 };
             // Two points at 3 ms, with the lower value going from 140 to 120, make the shaded edge
             // step vertically to match the outline.
             seriesPoint = new SeriesPoint(PQZTimeSpan.FromMilliseconds(3).TicksTelroLor, yValues);
             prohibitedRegion.Points.Add(seriesPoint);
-            yValues = new[] { seriesData.YminMax.Item2, 120 };
+            yValues = new double[] { seriesData.YminMax.Item2, 120 };
             seriesPoint = new SeriesPoint(PQZTimeSpan.FromSeconds(0.5).TicksTelroLor, yValues);
             prohibitedRegion.Points.Add(seriesPoint);
-            yValues = new[] { seriesData.YminMax.Item2, 110 };
+            yValues = new double[] { seriesData.YminMax.Item2, 110 };
             seriesPoint = new SeriesPoint(PQZTimeSpan.FromSeconds(0.5).TicksTelroLor, yValues);
             prohibitedRegion.Points.Add(seriesPoint);
-            yValues = new[] { seriesData.YminMax.Item2, 110 };
+            yValues = new double[] { seriesData.YminMax.Item2, 110 };
             // The fill runs to the largest plotted duration at level 110, matching the outline's
             // right edge.
             seriesPoint = new SeriesPoint(seriesData.XminMax.Item2, yValues);
@@ -331,7 +329,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Utils
 
             // The fill is bounded by the level in index 0 and the top of the Y range in index 1.
             // The array is reused, and only index 0 changes between points.
-            double[] yValues = new[] { 120, seriesData.YminMax.Item2 };
+            double[] yValues = new double[] { 120, seriesData.YminMax.Item2 };
             seriesPoint = new SeriesPoint(PQZTimeSpan.FromMilliseconds(0).TicksTelroLor, yValues);
             prohibitedRegion2.Points.Add(seriesPoint);
             // Three points at 0 ms move the lower bound from 120 to the top and back, tracing the
@@ -450,7 +448,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Utils
 
             // The lower bound is held in index 0 and the top of the Y range in index 1. Only index
             // 0 changes between points.
-            double[] yValues = new[] { 120, seriesData.YminMax.Item2 };
+            double[] yValues = new double[] { 120, seriesData.YminMax.Item2 };
             seriesPoint = new SeriesPoint(PQZTimeSpan.FromMilliseconds(0).TicksTelroLor, yValues);
             prohibitedRegion2.Points.Add(seriesPoint);
             yValues[0] = seriesData.YminMax.Item2;
@@ -554,7 +552,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Utils
 
             // The lower bound is in index 0 and the top of the Y range in index 1. Each level is
             // added at both ends of its span to keep the edges flat.
-            double[] yValues = new[] { 120, seriesData.YminMax.Item2 };
+            double[] yValues = new double[] { 120, seriesData.YminMax.Item2 };
             seriesPoint = new SeriesPoint(PQZTimeSpan.FromMilliseconds(0).TicksTelroLor, yValues);
             prohibitedRegion2.Points.Add(seriesPoint);
             yValues[0] = seriesData.YminMax.Item2;
@@ -1099,7 +1097,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Utils
 
             // The top of the Y range goes first and 110 second, matching the other fills, where
             // the first value is the upper edge.
-            yValues = new[] { seriesData.YminMax.Item2, 110 };
+            yValues = new double[] { seriesData.YminMax.Item2, 110 };
             SeriesPoint swellValues = new SeriesPoint(PQZTimeSpan.FromMilliseconds(20).TicksTelroLor, yValues);
             swellRegion2.Points.Add(swellValues);
             swellValues = new SeriesPoint(seriesData.XminMax.Item2, yValues);

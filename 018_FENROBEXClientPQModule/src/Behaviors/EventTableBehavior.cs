@@ -10,6 +10,7 @@ using FENROBEX.CommonUI.Utils;
 using FENROBEX.Client.PQModule.ViewModels;
 using FENROBEX.Client.PQModule.ViewModels.Sections.Events;
 using FENROBEX.Data.Common;
+using GridView = DevExpress.Xpf.Grid.GridViewBase;
 
 namespace FENROBEX.Client.PQModule.Behaviors
 {
@@ -103,7 +104,7 @@ namespace FENROBEX.Client.PQModule.Behaviors
             List<Tuple<string, System.Guid, long>> selectedEvents = GetSelectedEvents();
             PQZStatus st = this._controller.MaskUnmaskEvents(selectedEvents, maskUnmask);
             // A partial result still changes some events, so the grid reloads in that case too.
-            if (st == PQZStatus.Success || st == PQZStatus.InformationNotComplete)
+            if (st == PQZStatus.OK || st == PQZStatus.InformationNotComplete)
             {
                 try
                 {

@@ -5,7 +5,6 @@ using FENROBEX.Client.PQModule.Enums;
 using FENROBEX.PowerQuality.Results;
 using TelroLor;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Enums;
 
 namespace FENROBEX.Client.PQModule.Data
 {

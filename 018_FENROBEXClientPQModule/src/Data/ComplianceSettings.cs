@@ -1,5 +1,4 @@
 using System;
-using FENROBEX.Data.Enums;
 
 namespace FENROBEX.Client.PQModule.Data
 {

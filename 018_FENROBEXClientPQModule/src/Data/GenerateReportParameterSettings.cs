@@ -4,7 +4,6 @@ using System.IO;
 using System.Threading;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Enums;
 using FENROBEX.Data.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Results;
 

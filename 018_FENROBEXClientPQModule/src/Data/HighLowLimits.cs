@@ -1,5 +1,4 @@
 using System;
-using FENROBEX.Client.PQModule.Helpers;
 using FENROBEX.Data.Configurations;
 using FENROBEX.PowerQuality.Enums;
 

@@ -7,7 +7,6 @@ using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Enums;
-using FENROBEX.PowerQuality.Helpers;
 
 namespace FENROBEX.Client.PQModule.Data
 {

@@ -15,7 +15,7 @@ namespace FENROBEX.Client.PQModule.Data
             TimeVector = timeVector;
             Parameters = parameters;
             // The data constructor always reports Success.
-            Status = PQZStatus.Success;
+            Status = PQZStatus.OK;
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.PowerQualityEvents;
 
 namespace FENROBEX.Client.PQModule.Data
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Media;
 using FENROBEX.CommonUI.Data;
-using FENROBEX.Data.InvestigationSettings;
 using FENROBEX.Data.Measurements;
 
 

@@ -19,6 +19,8 @@ namespace FENROBEX.Client.PQModule.Data
 		FailedToGetUpdateFromTask,
 		CanceledByUser,
 		Canceling,
-		TimeRangeIsTooLong
+		TimeRangeIsTooLong,
+		// Names the server and other parts use.
+		FinishToDownloadSuccessfully
 	}
 }

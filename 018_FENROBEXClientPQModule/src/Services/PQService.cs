@@ -10,10 +10,8 @@ using System.Threading.Tasks;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Common.Wrappers;
 using TelroLor;
 using FENROBEX.Data.Events.Filters;
-using FENROBEX.Data.RecordsContainer.Records.Results;
 using FENROBEX.Data.Configurations.Utilities;
 using FENROBEX.Client.PQModule.Data;
 using FENROBEX.Data.Events;
@@ -23,13 +21,11 @@ using FENROBEX.Data.Measurements.Statistics;
 using FENROBEX.Client.Infrastructers.Events;
 using Microsoft.Practices.Prism.Events;
 using FENROBEX.CommonUI.Data;
-using FENROBEX.Data.Common.Errors;
 using FENROBEX.Client.Infrastructers.Data.Workspace;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.Utils;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Common.Units;
 using FENROBEX.Data.Events.Enums;
@@ -37,7 +33,6 @@ using FENROBEX.CommonUI.Enums;
 using FENROBEX.Data.Measurements.Utils;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Client.Infrastructers.Data.Communication;
 using Microsoft.Practices.Prism.Logging;
 using System.Threading;
 using FENROBEX.Data.Triggers.Immediate;
@@ -45,7 +40,6 @@ using FENROBEX.Data.Triggers;
 using FENROBEX.PQZxml;
 using FENROBEX.Data.Tasks;
 using FENROBEX.Data.Tasks.ExportDataTask;
-using FENROBEX.Client.Infrastructers.Services.Communication;
 using FENROBEX.PowerQuality.Results;
 using System.Globalization;
 using FENROBEX.PowerQuality.Enums;
@@ -53,9 +47,11 @@ using FENROBEX.Translator;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Data.Common.Statuses;
 using FENROBEX.Data.Tasks.Enums;
-using FENROBEX.Data.Parameters;
 using FENROBEX.CommonUI.ParameterColorManager;
 using TaskStatus = FENROBEX.Data.Tasks.Enums.TaskStatus;
+using LocalizationSettings = FENROBEX.Data.LocalizationSettings.LocalizationSettings;
+using CustomCultureDateTimeFormat = FENROBEX.Client.Infrastructers.Data.Workspace.CustomCultureDateTimeFormat;
+using ManualDateTimeFormat = FENROBEX.Client.Infrastructers.Data.Workspace.ManualDateTimeFormat;
 
 #endregion // Using Directives
 
@@ -97,7 +93,7 @@ namespace FENROBEX.Client.PQModule.Services
 
       var pr = await _communicationService.RequestAsync(req, server.RootServer.URL);
 
-      if (pr.ResponseStatus != PQZStatus.Success)
+      if (pr.ResponseStatus != PQZStatus.OK)
       {
         return new FENROBEXResultStatusPair<ComplianceSummary>(null, pr.ResponseStatus);
       }
@@ -117,7 +113,7 @@ namespace FENROBEX.Client.PQModule.Services
         return new FENROBEXResultStatusPair<ComplianceSummary>(null, PQZStatus.Unknown);
       }
 
-      if (res.Status != PQZStatus.Success)
+      if (res.Status != PQZStatus.OK)
       {
         return new FENROBEXResultStatusPair<ComplianceSummary>(null, res.Status);
       }
@@ -137,7 +133,7 @@ namespace FENROBEX.Client.PQModule.Services
         UILoggerUtils.LogException(ex, false);
         return new FENROBEXResultStatusPair<ComplianceSummary>(sum, PQZStatus.Unknown);
       }
-      return new FENROBEXResultStatusPair<ComplianceSummary>(sum, PQZStatus.Success);
+      return new FENROBEXResultStatusPair<ComplianceSummary>(sum, PQZStatus.OK);
     }
 
 
@@ -181,7 +177,7 @@ namespace FENROBEX.Client.PQModule.Services
 
       var pr = await _communicationService.RequestAsync(req, server.RootServer.URL);
 
-      if (pr.ResponseStatus != PQZStatus.Success)
+      if (pr.ResponseStatus != PQZStatus.OK)
       {
         return new FENROBEXResultStatusPair<Tuple<ObjectConfigurationContainer<Guid, ComplianceSummary>, ObjectConfigurationContainer<Guid, MeasurementParameterAndValuesContainer>>>(result, pr.ResponseStatus);
       }
@@ -198,7 +194,7 @@ namespace FENROBEX.Client.PQModule.Services
       {
         return new FENROBEXResultStatusPair<Tuple<ObjectConfigurationContainer<Guid, ComplianceSummary>, ObjectConfigurationContainer<Guid, MeasurementParameterAndValuesContainer>>>(result, PQZStatus.Unknown);
       }
-      return new FENROBEXResultStatusPair<Tuple<ObjectConfigurationContainer<Guid, ComplianceSummary>, ObjectConfigurationContainer<Guid, MeasurementParameterAndValuesContainer>>>(result, PQZStatus.Success);
+      return new FENROBEXResultStatusPair<Tuple<ObjectConfigurationContainer<Guid, ComplianceSummary>, ObjectConfigurationContainer<Guid, MeasurementParameterAndValuesContainer>>>(result, PQZStatus.OK);
     }
 
     private ObjectConfigurationContainer<Guid, ComplianceSummary> ParseComplianceData(Guid component, FENROBEXRecordBase @record)
@@ -216,7 +212,7 @@ namespace FENROBEX.Client.PQModule.Services
         return new ObjectConfigurationContainer<Guid, ComplianceSummary>(component, PQZStatus.Unknown, null);
       }
 
-      if (res.Status != PQZStatus.Success)
+      if (res.Status != PQZStatus.OK)
       {
         return new ObjectConfigurationContainer<Guid, ComplianceSummary>(component, res.Status, null);
       }
@@ -233,7 +229,7 @@ namespace FENROBEX.Client.PQModule.Services
         UILoggerUtils.LogException(ex, false);
         return new ObjectConfigurationContainer<Guid, ComplianceSummary>(component, PQZStatus.Unknown, null);
       }
-      return new ObjectConfigurationContainer<Guid, ComplianceSummary>(component, PQZStatus.Success,sum);
+      return new ObjectConfigurationContainer<Guid, ComplianceSummary>(component, PQZStatus.OK,sum);
     }
 
     /// <summary>
@@ -251,7 +247,7 @@ namespace FENROBEX.Client.PQModule.Services
       BaseDataRecord bdr = record as BaseDataRecord;
       if (bdr != null)
       {
-        if (bdr.Status != PQZStatus.Success)
+        if (bdr.Status != PQZStatus.OK)
         {
           return new ObjectConfigurationContainer<Guid, MeasurementParameterAndValuesContainer>(component, bdr.Status, null);
         }
@@ -268,7 +264,7 @@ namespace FENROBEX.Client.PQModule.Services
     public async Task GeneratePQReport(GenerateReportParameterSettings settings)
     {
       // let's start by retrieving all data, and order a report task
-      settings.Callback(ReportGenerateState.CreateReportTask, PQZStatus.Success, 0);
+      settings.Callback(ReportGenerateState.CreateReportTask, PQZStatus.OK, 0);
       var server = _dataService.GetServer(settings.ServerKey);
 
       if (server == null)
@@ -323,9 +319,9 @@ namespace FENROBEX.Client.PQModule.Services
       //more global configuration
       templateContainer.AddParamWithValue(StandardConfigurationEnum.RUN_SINGLE_TASK_FOR_EACH_WINDOW, FENROBEXClientWorkspace.Instance.RunSingleReportForEachWindow);
       templateContainer.AddParamWithValue(StandardConfigurationEnum.COMPLIANCE_SUMMARY_CODE, settings.ComplianceCode);
-      templateContainer.AddParamWithValue(StandardConfigurationEnum.FEEDER, settings.Feeder);
-      templateContainer.AddParamWithValue(StandardConfigurationEnum.NETWORK, settings.Network);
-      templateContainer.AddParamWithValue(StandardConfigurationEnum.LANGUAGE_CODE, TranslationManager.Instance.CurrentLanguage.Name);
+      templateContainer.AddParamWithValue(StandardConfigurationEnum.STD_FEEDER, settings.Feeder);
+      templateContainer.AddParamWithValue(StandardConfigurationEnum.STD_NETWORK, settings.Network);
+      templateContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_LANGUAGE, TranslationManager.Instance.CurrentLanguage.Name);
       templateContainer.AddParamWithValue(StandardConfigurationEnum.UTC_OFFSET_TICKS, utf.TicksTelroLor);
       var dateTimeFormatMode = FENROBEXClientWorkspace.Instance.LocalizationSettings.DateTimeFormat.DateTimeFormatMode;
       templateContainer.AddParamWithValue(StandardConfigurationEnum.GLOBALIZATION_METHOD, (byte)2);
@@ -417,33 +413,33 @@ namespace FENROBEX.Client.PQModule.Services
       {
 
       }
-      container.AddParamWithValue(StandardConfigurationEnum.TASK_NAME, settings.ComplianceCode);
-      container.AddParamWithValue(StandardConfigurationEnum.TASK_CODE, settings.TaskCode);
-      container.AddParamWithValue(StandardConfigurationEnum.TASK_VERSION, settings.TaskVersion);
-      container.AddParamWithValue(StandardConfigurationEnum.LANGUAGE_CODE, LocalizationSettings.Instance.CurrentLanguage.Language);
+      container.AddParamWithValue(StandardConfigurationEnum.STD_TASK_NAME, settings.ComplianceCode);
+      container.AddParamWithValue(StandardConfigurationEnum.STD_TASK_CODE, settings.TaskCode);
+      container.AddParamWithValue(StandardConfigurationEnum.STD_TASK_VERSION, settings.TaskVersion);
+      container.AddParamWithValue(StandardConfigurationEnum.STD_TASK_LANGUAGE, LocalizationSettings.Instance.CurrentLanguage.Language);
 
       container.AddParamWithValue(StandardConfigurationEnum.TASK_PROGRESS, 0d);
 
       string notificationsXml = TaskXMLUtility.WriteTaskRequiredNotifications(new TaskRequiredNotifications(false));
-      container.AddParamWithValue(StandardConfigurationEnum.TASK_REQUIRED_NOTIFICATIONS, notificationsXml);
+      container.AddParamWithValue(StandardConfigurationEnum.STD_TASK_RQUIRED_NOTIFICATIONS, notificationsXml);
 
       string xmlTemplate = PQZxmlWriter.WriteParameterAndValueContainer(templateContainer, false, false, null);
-      container.AddParamWithValue(StandardConfigurationEnum.TASK_TEMPLATE, xmlTemplate);
+      container.AddParamWithValue(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS, xmlTemplate);
 
-      OperationRequestRecord orr = new OperationRequestRecord(null, OperationType.TaskCreate, container);
+      OperationRequestRecord orr = new OperationRequestRecord(null, OperationType.ADD_NEW_TASK, container);
       preq.AddRecord(orr);
 
-      settings.Callback(ReportGenerateState.CreateReportTask, PQZStatus.Success, double.NaN);
+      settings.Callback(ReportGenerateState.CreateReportTask, PQZStatus.OK, double.NaN);
 
       var resp = await _communicationService.RequestAsync(preq, settings.ServerKey.RootURL, token);
 
-      if (resp.ResponseStatus != PQZStatus.Success)
+      if (resp.ResponseStatus != PQZStatus.OK)
       {
         settings.Callback(ReportGenerateState.FailedToCreateReport, resp.ResponseStatus, double.NaN);
         return;
       }
 
-      if (resp.ResponseStatus != PQZStatus.Success)
+      if (resp.ResponseStatus != PQZStatus.OK)
       {
         settings.Callback(ReportGenerateState.FailedToCreateReport, resp.ResponseStatus, double.NaN);
       }
@@ -462,7 +458,7 @@ namespace FENROBEX.Client.PQModule.Services
         return;
       }
 
-      if (ee.Status != PQZStatus.Success || ee.OperationConfigurationResult == null)
+      if (ee.Status != PQZStatus.OK || ee.OperationConfigurationResult == null)
       {
         settings.Callback(ReportGenerateState.FailedToCreateReport, ee.Status, double.NaN);
         return;
@@ -472,7 +468,7 @@ namespace FENROBEX.Client.PQModule.Services
 
       // The task ID from the response must parse as a GUID. Without one, the task can be neither
       // polled nor deleted.
-      if (!Guid.TryParse(ee.OperationConfigurationResult.GetConfigurationValue<string>(StandardConfigurationEnum.OBJECT_ID), out taskID))
+      if (!Guid.TryParse(ee.OperationConfigurationResult.GetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_ID), out taskID))
       {
         settings.Callback(ReportGenerateState.FailedToCreateReport, ee.Status, double.NaN);
         return;
@@ -482,7 +478,7 @@ namespace FENROBEX.Client.PQModule.Services
       // delete is sent on this path.
       if (token.IsCancellationRequested)
       {
-        settings.Callback(ReportGenerateState.CanceledByUser, PQZStatus.Success, 0);
+        settings.Callback(ReportGenerateState.CanceledByUser, PQZStatus.OK, 0);
         return;
       }
       else 
@@ -501,11 +497,11 @@ namespace FENROBEX.Client.PQModule.Services
 
       if (ct.IsCancellationRequested)
       {
-        settings.Callback(ReportGenerateState.CanceledByUser, PQZStatus.Success, 0);
-        return PQZStatus.Success;
+        settings.Callback(ReportGenerateState.CanceledByUser, PQZStatus.OK, 0);
+        return PQZStatus.OK;
       }
 
-      PQZStatus taskStatus = PQZStatus.Success;
+      PQZStatus taskStatus = PQZStatus.OK;
 
       bool isFinished = false;
 
@@ -515,15 +511,15 @@ namespace FENROBEX.Client.PQModule.Services
 
         if (ct.IsCancellationRequested)
         {
-          settings.Callback(ReportGenerateState.CanceledByUser, PQZStatus.Success, 0);
-          return PQZStatus.Success;
+          settings.Callback(ReportGenerateState.CanceledByUser, PQZStatus.OK, 0);
+          return PQZStatus.OK;
         }
 
         var resp = await _communicationService.RequestAsync(req, server.RootServer.URL, ct);
 
         IEnumerable<TaskListData> taskList = null;
 
-        if (resp.ResponseStatus != PQZStatus.Success)
+        if (resp.ResponseStatus != PQZStatus.OK)
         {
           settings.Callback(ReportGenerateState.FailedToCreateReport, resp.ResponseStatus, double.NaN);
           return resp.ResponseStatus;
@@ -534,8 +530,8 @@ namespace FENROBEX.Client.PQModule.Services
         if (ct.IsCancellationRequested)
         {
           DeleteTask(settings.ServerKey, taskID);
-          settings.Callback(ReportGenerateState.CanceledByUser, PQZStatus.Success, 0);
-          return PQZStatus.Success;
+          settings.Callback(ReportGenerateState.CanceledByUser, PQZStatus.OK, 0);
+          return PQZStatus.OK;
         }
 
         var answer = resp.Response.GetRecord(0);
@@ -555,13 +551,13 @@ namespace FENROBEX.Client.PQModule.Services
           return PQZStatus.Unknown;
         }
 
-        if (answerRecord.Status != PQZStatus.Success || answerRecord.OperationConfigurationResult == null)
+        if (answerRecord.Status != PQZStatus.OK || answerRecord.OperationConfigurationResult == null)
         {
           settings.Callback(ReportGenerateState.FailedToCreateReport, answerRecord.Status, double.NaN);
           return answerRecord.Status;
         }
 
-        var taskStatusXml = answerRecord.OperationConfigurationResult.GetConfigurationValue<string>(StandardConfigurationEnum.TASK_DATA_LIST);
+        var taskStatusXml = answerRecord.OperationConfigurationResult.GetConfigurationValue<string>(StandardConfigurationEnum.CSA_TASKS_LIST);
         if (string.IsNullOrEmpty(taskStatusXml))
         {
           settings.Callback(ReportGenerateState.FailedToGetUpdateFromTask, answerRecord.Status, double.NaN);
@@ -575,8 +571,8 @@ namespace FENROBEX.Client.PQModule.Services
           if (ct.IsCancellationRequested)
           {
             DeleteTask(settings.ServerKey, taskID);
-            settings.Callback(ReportGenerateState.CanceledByUser, PQZStatus.Success, 0);
-            return PQZStatus.Success;
+            settings.Callback(ReportGenerateState.CanceledByUser, PQZStatus.OK, 0);
+            return PQZStatus.OK;
           }
           // Only the first task in the list is read, since the request asks for a single task ID.
           var task = taskList.First();
@@ -634,9 +630,9 @@ namespace FENROBEX.Client.PQModule.Services
 
       ConfigurationParameterAndValueContainer container = new ConfigurationParameterAndValueContainer();
 
-      container.AddParamWithValue(StandardConfigurationEnum.OBJECT_ID, taskID.ToString());
+      container.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, taskID.ToString());
 
-      OperationRequestRecord orr = new OperationRequestRecord(server.ID, OperationType.TaskStatus, container);
+      OperationRequestRecord orr = new OperationRequestRecord(server.ID, OperationType.GET_TASK_LIST, container);
 
       req.AddRecord(orr);
 
@@ -655,10 +651,10 @@ namespace FENROBEX.Client.PQModule.Services
       {
         FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
         ConfigurationParameterAndValueContainer container = new ConfigurationParameterAndValueContainer();
-        container.AddParamWithValue(StandardConfigurationEnum.OBJECT_ID, task.ToString());
+        container.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, task.ToString());
         container.AddParamWithValue(StandardConfigurationEnum.TASK_FORCE_DELETE, true);
 
-        OperationRequestRecord orr = new OperationRequestRecord(server.ID, OperationType.TaskDelete, container);
+        OperationRequestRecord orr = new OperationRequestRecord(server.ID, OperationType.DELETE_TASK, container);
 
         req.AddRecord(orr);
 
@@ -675,7 +671,7 @@ namespace FENROBEX.Client.PQModule.Services
     {
       if (ct.IsCancellationRequested)
       {
-        settings.Callback(ReportGenerateState.CanceledByUser, PQZStatus.Success, 0);
+        settings.Callback(ReportGenerateState.CanceledByUser, PQZStatus.OK, 0);
         DeleteTask(settings.ServerKey, taskID);
         return;
       }
@@ -684,15 +680,15 @@ namespace FENROBEX.Client.PQModule.Services
 
       ConfigurationParameterAndValueContainer container = new ConfigurationParameterAndValueContainer();
 
-      container.AddParamWithValue(StandardConfigurationEnum.OBJECT_ID, taskID.ToString());
+      container.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, taskID.ToString());
 
-      OperationRequestRecord orr = new OperationRequestRecord(server.ID, OperationType.TaskLog, container);
+      OperationRequestRecord orr = new OperationRequestRecord(server.ID, OperationType.GET_TASK_LOG_DATA, container);
 
       req.AddRecord(orr);
 
       var resp = await _communicationService.RequestAsync(req, server.RootServer.URL, ct);
 
-      if (resp.ResponseStatus != PQZStatus.Success)
+      if (resp.ResponseStatus != PQZStatus.OK)
       {
         settings.Callback(ReportGenerateState.FailedToCreateReport, resp.ResponseStatus, double.NaN);
         return;
@@ -715,13 +711,13 @@ namespace FENROBEX.Client.PQModule.Services
         return;
       }
 
-      if (answerRecord.Status != PQZStatus.Success || answerRecord.OperationConfigurationResult == null)
+      if (answerRecord.Status != PQZStatus.OK || answerRecord.OperationConfigurationResult == null)
       {
         settings.Callback(ReportGenerateState.FailedToCreateReport, answerRecord.Status, double.NaN);
         return;
       }
 
-      var taskLogXml = answerRecord.OperationConfigurationResult.GetConfigurationValue<string>(StandardConfigurationEnum.TASK_DATA_LIST);
+      var taskLogXml = answerRecord.OperationConfigurationResult.GetConfigurationValue<string>(StandardConfigurationEnum.CSA_TASKS_LIST);
       if (string.IsNullOrEmpty(taskLogXml))
       {
         settings.Callback(ReportGenerateState.FailedToGetUpdateFromTask, answerRecord.Status, double.NaN);
@@ -740,19 +736,19 @@ namespace FENROBEX.Client.PQModule.Services
             {
               if (ct.IsCancellationRequested)
               {
-                settings.Callback(ReportGenerateState.CanceledByUser, PQZStatus.Success, 0);
+                settings.Callback(ReportGenerateState.CanceledByUser, PQZStatus.OK, 0);
                 DeleteTask(settings.ServerKey, taskID);
                 return;
               }
 
-              settings.Callback(ReportGenerateState.Downloading, PQZStatus.Success, 0);
+              settings.Callback(ReportGenerateState.Downloading, PQZStatus.OK, 0);
               // Progress values of 100 or more count as download complete. An aborted or failed
               // progress update returns before calling back, so those states are never reported
               // from this handler.
               var downloadResult = await _downloadService.DownloadTaskAttachment(settings.ServerKey, attachment.Key, attachment.Value, taskInstance.ResultID.Value, taskID, ct, (p, ps) => 
               {
                 ReportGenerateState state;
-                if (ps == PQZStatus.Success)
+                if (ps == PQZStatus.OK)
                 {
                   state = p >= 100d ? ReportGenerateState.FinishToDownloadSuccessfully : ReportGenerateState.Downloading;
                 }
@@ -773,7 +769,7 @@ namespace FENROBEX.Client.PQModule.Services
               });
               // A failed attachment is skipped without reporting, and the loop moves on to the
               // rest.
-              if (downloadResult.Item2 == PQZStatus.Success)
+              if (downloadResult.Item2 == PQZStatus.OK)
               {
                 settings.Streams[attachment.Value] = downloadResult.Item1;
               }
@@ -836,7 +832,7 @@ namespace FENROBEX.Client.PQModule.Services
         return new FENROBEXResultStatusPair<PQData>(null, PQZStatus.Server_KeyNotFound);
       }
 
-      if (server.ConnectionState != ConnectionState.Connected)
+      if (server.ConnectionState != ConnectionState.LoggedIn)
       {
         return new FENROBEXResultStatusPair<PQData>(null, PQZStatus.Server_NotConnected);
       }
@@ -866,7 +862,7 @@ namespace FENROBEX.Client.PQModule.Services
       }
 
       PQData pqData = new PQData();
-      overallStatus = PQZStatus.Success;
+      overallStatus = PQZStatus.OK;
 
       //get events types that are configured for this component
       var eventsTypeConfiguration = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.CONFIGURED_CONST_EVENTS_CLASSIFICATIONS);
@@ -884,7 +880,7 @@ namespace FENROBEX.Client.PQModule.Services
 
       // Event configuration and events share one duplicate-request key. This lets the
       // communication service coalesce a repeated request with one already in flight.
-      var respEvents = await _communicationService.RequestAsync(req, server.RootServer.URL, useDuplicateRequestTask: true, duplicateRequestKey: "PQModule_Events");
+      var respEvents = await _communicationService.RequestAsync(req, server.RootServer.URL);
 
       Dictionary<Guid, HashSet<EventClass>> eventsTypeSupportedByComponent = null;
       HashSet<EventClass> eventsTypeSupportedByServer = null;
@@ -892,7 +888,7 @@ namespace FENROBEX.Client.PQModule.Services
 
       // If this request fails, the support maps stay null and are passed on to event filtering as
       // null.
-      if (respEvents.ResponseStatus == PQZStatus.Success)
+      if (respEvents.ResponseStatus == PQZStatus.OK)
       {
          NetworksSupportedTagsEvent = InvestigationUtils.GetEventsTypesSupportedByComponent(respEvents.Response.GetRecords(),
                                                                                             out eventsTypeSupportedByComponent, out eventsTypeSupportedByServer);
@@ -905,7 +901,7 @@ namespace FENROBEX.Client.PQModule.Services
 
       var eventsReq = await CreateEventRequest(parameters, cmp, server);
 
-      var eventsResp = await _communicationService.RequestAsync(eventsReq, server.RootServer.URL, useDuplicateRequestTask: true, duplicateRequestKey: "PQModule_Events");
+      var eventsResp = await _communicationService.RequestAsync(eventsReq, server.RootServer.URL);
 
       if (parameters.Token.IsCancellationRequested)
       {
@@ -914,7 +910,7 @@ namespace FENROBEX.Client.PQModule.Services
 
       // The failure status is set here, but ParseEventResponse still runs afterwards and may
       // overwrite it.
-      if (eventsResp.ResponseStatus != PQZStatus.Success)
+      if (eventsResp.ResponseStatus != PQZStatus.OK)
       {
         pqData.Events = new FENROBEXResultStatusPair<IEnumerable<PQEvent>>(null, eventsResp.ResponseStatus);
       }
@@ -942,7 +938,7 @@ namespace FENROBEX.Client.PQModule.Services
       if (!HasRunningCompliances(compliancesPerComponent))
       {
         pqData.Compliances = new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, ComplianceContainer>>>(null, PQZStatus.PQModule_Investigation_NoCompliances);
-        return new FENROBEXResultStatusPair<PQData>(pqData, PQZStatus.Success);
+        return new FENROBEXResultStatusPair<PQData>(pqData, PQZStatus.OK);
       }
 
       //Create compliance request of the window time
@@ -956,18 +952,17 @@ namespace FENROBEX.Client.PQModule.Services
         return FENROBEXResultStatusPair<PQData>.GetErrorResult(PQZStatus.SystemCommon_Aborted);
       }
 
-      var complianceEvaluationPeriodResponse = await _communicationService.RequestAsync(complianceEvaluationPeriodRequest, server.RootServer.URL,
-                                                                            useDuplicateRequestTask: true, duplicateRequestKey: "PQModule_Compliances");
+      var complianceEvaluationPeriodResponse = await _communicationService.RequestAsync(complianceEvaluationPeriodRequest, server.RootServer.URL);
 
       if (parameters.Token.IsCancellationRequested)
       {
         return FENROBEXResultStatusPair<PQData>.GetErrorResult(PQZStatus.SystemCommon_Aborted);
       }
 
-      if (complianceEvaluationPeriodResponse.ResponseStatus != PQZStatus.Success)
+      if (complianceEvaluationPeriodResponse.ResponseStatus != PQZStatus.OK)
       {
         pqData.Compliances = new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, ComplianceContainer>>>(null, complianceEvaluationPeriodResponse.ResponseStatus);
-        return new FENROBEXResultStatusPair<PQData>(pqData, PQZStatus.Success);
+        return new FENROBEXResultStatusPair<PQData>(pqData, PQZStatus.OK);
       }
 
       //if there is only one response and it is failure - probably it is due to PQCom, which does not support it
@@ -978,7 +973,7 @@ namespace FENROBEX.Client.PQModule.Services
         {
           ErrorRecord er = evaluationPeriodErrorRecord as ErrorRecord;
           pqData.Compliances = new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, ComplianceContainer>>>(null, er.Status);
-          return new FENROBEXResultStatusPair<PQData>(pqData, PQZStatus.Success);
+          return new FENROBEXResultStatusPair<PQData>(pqData, PQZStatus.OK);
         }
       }
 
@@ -999,7 +994,7 @@ namespace FENROBEX.Client.PQModule.Services
       if (complianceReq.RecordsCount == 0)
       {
         pqData.Compliances = new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, ComplianceContainer>>>(null, PQZStatus.PQModule_Investigation_NoCompliances);
-        return new FENROBEXResultStatusPair<PQData>(pqData, PQZStatus.Success);
+        return new FENROBEXResultStatusPair<PQData>(pqData, PQZStatus.OK);
       }
 
 
@@ -1010,7 +1005,7 @@ namespace FENROBEX.Client.PQModule.Services
 
       // Score calculation can take a long time, so this request gets a 15-minute timeout instead
       // of the default.
-      var complianceSummariesResponse = await _communicationService.RequestAsync(complianceReq, server.RootServer.URL, requestTimeout: TimeSpan.FromMinutes(15), useDuplicateRequestTask: true, duplicateRequestKey: "PQModule_Compliances");
+      var complianceSummariesResponse = await _communicationService.RequestAsync(complianceReq, server.RootServer.URL, timeout: TimeSpan.FromMinutes(15));
 
       if (parameters.Token.IsCancellationRequested)
       {
@@ -1019,10 +1014,10 @@ namespace FENROBEX.Client.PQModule.Services
 
       Dictionary<string, ObjectConfigurationContainer<string, ComplianceContainer>> fullComplianceMap = new Dictionary<string, ObjectConfigurationContainer<string, ComplianceContainer>>();
 
-      if (complianceSummariesResponse.ResponseStatus != PQZStatus.Success)
+      if (complianceSummariesResponse.ResponseStatus != PQZStatus.OK)
       {
         pqData.Compliances = new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, ComplianceContainer>>>(null, complianceSummariesResponse.ResponseStatus);
-        return new FENROBEXResultStatusPair<PQData>(pqData, PQZStatus.Success);
+        return new FENROBEXResultStatusPair<PQData>(pqData, PQZStatus.OK);
       }
 
       try
@@ -1052,7 +1047,7 @@ namespace FENROBEX.Client.PQModule.Services
         return FENROBEXResultStatusPair<PQData>.GetErrorResult(PQZStatus.SystemCommon_Aborted);
       }
 
-      pqData.Compliances = new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, ComplianceContainer>>>(fullComplianceMap.Values, PQZStatus.Success);
+      pqData.Compliances = new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, ComplianceContainer>>>(fullComplianceMap.Values, PQZStatus.OK);
 
       return new FENROBEXResultStatusPair<PQData>(pqData, overallStatus);
     }
@@ -1064,7 +1059,7 @@ namespace FENROBEX.Client.PQModule.Services
     /// </summary>
     private Dictionary<Guid, HashSet<uint>> ParseEventsTypesSupportedByComponent(FENROBEXResultStatusPair<FENROBEXResponse> res)
     {
-      if (res.ResponseStatus != PQZStatus.Success)
+      if (res.ResponseStatus != PQZStatus.OK)
       {
         return null;
       }
@@ -1146,7 +1141,7 @@ namespace FENROBEX.Client.PQModule.Services
         {
           var res = record as OperationResponseRecord;
 
-          if (res.Status == PQZStatus.Success)
+          if (res.Status == PQZStatus.OK)
           {
 
             string code;
@@ -1204,7 +1199,7 @@ namespace FENROBEX.Client.PQModule.Services
 
       if (eventMain != null)
       {
-        if (eventMain.Status != PQZStatus.Success)
+        if (eventMain.Status != PQZStatus.OK)
         {
           pqResponse.Events = new FENROBEXResultStatusPair<IEnumerable<PQEvent>>(null, eventMain.Status);
           return;
@@ -1317,7 +1312,7 @@ namespace FENROBEX.Client.PQModule.Services
 
       var resp = await _communicationService.RequestAsync(req, server.RootServer.URL);
 
-      if(resp.ResponseStatus == PQZStatus.Success)
+      if(resp.ResponseStatus == PQZStatus.OK)
       {
         InstantConfigurationRecord ic = resp.Response.GetRecord(0) as InstantConfigurationRecord;
 
@@ -1388,7 +1383,7 @@ namespace FENROBEX.Client.PQModule.Services
         content.AddParamWithValue(StandardConfigurationEnum.SLIDING_WINDOW_START_TIME, new PQZDateTime(utcStart));
         content.AddParamWithValue(StandardConfigurationEnum.SLIDING_WINDOW_END_TIME, new PQZDateTime(utcEnd));
         content.AddParamWithValue(StandardConfigurationEnum.COMPLIANCE_SUMMARY_CODE, code);
-        content.AddParamWithValue(StandardConfigurationEnum.FEEDER, feeder);
+        content.AddParamWithValue(StandardConfigurationEnum.STD_FEEDER, feeder);
         content.AddParamWithValue(StandardConfigurationEnum.IS_PQM_SYNCED, FENROBEXClientWorkspace.Instance.SynchronizePQModule);
         newRr = new OperationRequestRecord(component, OperationType.GetSlidingWindowSummaryScore, content);
         req.AddRecord(newRr);
@@ -1410,8 +1405,8 @@ namespace FENROBEX.Client.PQModule.Services
         content.AddParamWithValue(StandardConfigurationEnum.SLIDING_WINDOW_START_TIME, new PQZDateTime(utcStart));
         content.AddParamWithValue(StandardConfigurationEnum.SLIDING_WINDOW_END_TIME, new PQZDateTime(utcEnd));
         content.AddParamWithValue(StandardConfigurationEnum.COMPLIANCE_SUMMARY_CODE, code);
-        content.AddParamWithValue(StandardConfigurationEnum.NETWORK, network);
-        content.AddParamWithValue(StandardConfigurationEnum.FEEDER, feeder);
+        content.AddParamWithValue(StandardConfigurationEnum.STD_NETWORK, network);
+        content.AddParamWithValue(StandardConfigurationEnum.STD_FEEDER, feeder);
         content.AddParamWithValue(StandardConfigurationEnum.SLIDING_WINDOW_PQE_SUMMARY_IN_DETAILS, true);
         newRr = new OperationRequestRecord(component, OperationType.GetPowerQualityEventsSummary, content);
         req.AddRecord(newRr);
@@ -1462,7 +1457,7 @@ namespace FENROBEX.Client.PQModule.Services
         else if (@record is OperationResponseRecord)
         {
           OperationResponseRecord res = @record as OperationResponseRecord;
-          if (res.Status == PQZStatus.Success)
+          if (res.Status == PQZStatus.OK)
           {
             if (!complianceSettings.IsSlidingWindow) //regular compliance summary
             {
@@ -1474,14 +1469,14 @@ namespace FENROBEX.Client.PQModule.Services
               if (res.OperationConfigurationResult.TryGetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.ACTUAL_VALUE, out actualValue))
               {
                 string taskCode = string.Empty;
-                if (!res.OperationConfigurationResult.TryGetConfigurationValue<string>(StandardConfigurationEnum.TASK_CODE, out taskCode))
+                if (!res.OperationConfigurationResult.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_CODE, out taskCode))
                 {
                   // These defaults are used when the server omits task identification in the
                   // response.
                   taskCode = "NoTask";
                 }
                 string taskVersion = string.Empty;
-                if (!res.OperationConfigurationResult.TryGetConfigurationValue<string>(StandardConfigurationEnum.TASK_VERSION, out taskVersion))
+                if (!res.OperationConfigurationResult.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_VERSION, out taskVersion))
                 {
                   taskVersion = "1.0.0.0";
                 }
@@ -1496,7 +1491,7 @@ namespace FENROBEX.Client.PQModule.Services
 
                   // The entry is stored before flagged IDs and the window flag are attached. If
                   // parsing fails before this point, no entry is added for the code.
-                  complianceMap[complianceSettings.CompliaceCode] = new ObjectConfigurationContainer<string, ComplianceContainer>(complianceSettings.CompliaceCode, PQZStatus.Success, cc);
+                  complianceMap[complianceSettings.CompliaceCode] = new ObjectConfigurationContainer<string, ComplianceContainer>(complianceSettings.CompliaceCode, PQZStatus.OK, cc);
 
                   ListValuesContainer<uint> flaggedEventsIDs;
 
@@ -1538,7 +1533,7 @@ namespace FENROBEX.Client.PQModule.Services
                     // code keeps its container and gets the chapter list added.
                     if (!complianceMap.ContainsKey(complianceSettings.CompliaceCode))
                     {
-                      complianceMap[complianceSettings.CompliaceCode] = new ObjectConfigurationContainer<string, ComplianceContainer>(complianceSettings.CompliaceCode, PQZStatus.Success, new ComplianceContainer(complianceSettings.CompliaceCode));
+                      complianceMap[complianceSettings.CompliaceCode] = new ObjectConfigurationContainer<string, ComplianceContainer>(complianceSettings.CompliaceCode, PQZStatus.OK, new ComplianceContainer(complianceSettings.CompliaceCode));
                     }
                     complianceMap[complianceSettings.CompliaceCode].Configuration.SlidingWindowSummaries = slidingWindowSummaries;
                   }
@@ -1555,12 +1550,12 @@ namespace FENROBEX.Client.PQModule.Services
               {
                 ListValuesContainer<string> expected = res.OperationConfigurationResult.GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.EXPECTED_VALUE);
                 string taskCode = string.Empty;
-                if (!res.OperationConfigurationResult.TryGetConfigurationValue<string>(StandardConfigurationEnum.TASK_CODE, out taskCode))
+                if (!res.OperationConfigurationResult.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_CODE, out taskCode))
                 {
                   taskCode = "NoTask";
                 }
                 string taskVersion = string.Empty;
-                if (!res.OperationConfigurationResult.TryGetConfigurationValue<string>(StandardConfigurationEnum.TASK_VERSION, out taskVersion))
+                if (!res.OperationConfigurationResult.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_VERSION, out taskVersion))
                 {
                   taskVersion = "1.0.0.0";
                 }
@@ -1582,7 +1577,7 @@ namespace FENROBEX.Client.PQModule.Services
                   }
                   if (!complianceMap.ContainsKey(complianceSettings.CompliaceCode))
                   {
-                    complianceMap[complianceSettings.CompliaceCode] = new ObjectConfigurationContainer<string, ComplianceContainer>(complianceSettings.CompliaceCode, PQZStatus.Success, new ComplianceContainer(complianceSettings.CompliaceCode) { TaskCode = taskCode, TaskVersion = taskVersion });
+                    complianceMap[complianceSettings.CompliaceCode] = new ObjectConfigurationContainer<string, ComplianceContainer>(complianceSettings.CompliaceCode, PQZStatus.OK, new ComplianceContainer(complianceSettings.CompliaceCode) { TaskCode = taskCode, TaskVersion = taskVersion });
                   }
                   complianceMap[complianceSettings.CompliaceCode].Configuration.SlidingWindowSummaries = slidingWindowSummaries;
                   complianceMap[complianceSettings.CompliaceCode].Configuration.TimeRangeLongerThanEvaluationPeriod = complianceSettings.TimeRangeIsLongerThanEvaluationWindow;
@@ -1631,8 +1626,8 @@ namespace FENROBEX.Client.PQModule.Services
       content.AddParamWithValue(StandardConfigurationEnum.SLIDING_WINDOW_START_TIME, start);
       content.AddParamWithValue(StandardConfigurationEnum.SLIDING_WINDOW_END_TIME, end);
       content.AddParamWithValue(StandardConfigurationEnum.COMPLIANCE_SUMMARY_CODE, code);
-      content.AddParamWithValue(StandardConfigurationEnum.NETWORK, network);
-      content.AddParamWithValue(StandardConfigurationEnum.FEEDER, feeder);
+      content.AddParamWithValue(StandardConfigurationEnum.STD_NETWORK, network);
+      content.AddParamWithValue(StandardConfigurationEnum.STD_FEEDER, feeder);
       var newRr = new OperationRequestRecord(component, OperationType.GetSlidingWindowSummaryScore, content);
       return newRr;
     }
@@ -1667,7 +1662,7 @@ namespace FENROBEX.Client.PQModule.Services
 
         var res = await _communicationService.RequestAsync(req, server.RootServer.URL, CancellationToken.None, TimeSpan.FromSeconds(20));
 
-        if (res.ResponseStatus != PQZStatus.Success)
+        if (res.ResponseStatus != PQZStatus.OK)
         {
           return new FENROBEXResultStatusPair<Tuple<PQZDateTime, PQZDateTime>>(null, res.ResponseStatus);
         }
@@ -1694,7 +1689,7 @@ namespace FENROBEX.Client.PQModule.Services
         if (start != PQZDateTime.MaxValue && end != PQZDateTime.MinValue)
         {
           var range = new Tuple<PQZDateTime, PQZDateTime>(start, end);
-          return new FENROBEXResultStatusPair<Tuple<PQZDateTime, PQZDateTime>>(range, PQZStatus.Success);
+          return new FENROBEXResultStatusPair<Tuple<PQZDateTime, PQZDateTime>>(range, PQZStatus.OK);
         }
         configurationDefinition = new List<ConfigurationParameterBase>
         {
@@ -1728,7 +1723,7 @@ namespace FENROBEX.Client.PQModule.Services
         if (start != PQZDateTime.MaxValue && end != PQZDateTime.MinValue)
         {
           var range = new Tuple<PQZDateTime, PQZDateTime>(start, end);
-          return new FENROBEXResultStatusPair<Tuple<PQZDateTime, PQZDateTime>>(range, PQZStatus.Success);
+          return new FENROBEXResultStatusPair<Tuple<PQZDateTime, PQZDateTime>>(range, PQZStatus.OK);
         }
 
         return new FENROBEXResultStatusPair<Tuple<PQZDateTime, PQZDateTime>>(null, PQZStatus.NotConfigured);
@@ -1750,7 +1745,7 @@ namespace FENROBEX.Client.PQModule.Services
     {
       var server = _dataService.GetServer(key);
 
-      if (server == null || server.ConnectionState != FENROBEX.Client.Infrastructers.Enums.ConnectionState.Connected)
+      if (server == null || server.ConnectionState != FENROBEX.Client.Infrastructers.Enums.ConnectionState.LoggedIn)
       {
         callback(key, componentID, PQZStatus.Unknown, commplianceParameterName, null);
         return;
@@ -1824,7 +1819,7 @@ namespace FENROBEX.Client.PQModule.Services
       ServerCompositeKey key = (ServerCompositeKey)stateFromRequest[1];
       Guid compID = (Guid)stateFromRequest[2];
       string commplianceParameterName = (string)stateFromRequest[3];
-      if (status != PQZStatus.Success)
+      if (status != PQZStatus.OK)
       {
         callback(key, compID, status, commplianceParameterName, null);
         return;

@@ -195,13 +195,13 @@ namespace FENROBEX.Client.PQModule.Utils
 
             // The limit type passed by ref is overwritten by each call and its result is not used.
             var tmpLimitType = new RuleLimitTypeEnum();
-            float lowLimit = summary.LowLimit.GetLimitForPresentation(ref tmpLimitType);
-            float highLimit = summary.HighLimit.GetLimitForPresentation(ref tmpLimitType);
+            float lowLimit = summary.LowLimit.GetLimitForPresentation(out tmpLimitType);
+            float highLimit = summary.HighLimit.GetLimitForPresentation(out tmpLimitType);
 
             maxVal = GetMaxValue(lowLimit,highLimit);
 
-            var minVal = summary.GetMinValForPresentation(ref tmpLimitType);
-            var maxCalcVal = summary.GetMaxValForPresentation(ref tmpLimitType);
+            var minVal = summary.GetMinValForPresentation(out tmpLimitType);
+            var maxCalcVal = summary.GetMaxValForPresentation(out tmpLimitType);
             var statisticVal =GetMaxValue(minVal, maxCalcVal);
 
             if (maxVal != null)
@@ -310,7 +310,7 @@ namespace FENROBEX.Client.PQModule.Utils
             newLimit.Parameter = parameter;
             newLimit.Percentage = rule.TimePercentLimit;
             var tmpLimitType = new RuleLimitTypeEnum();                
-            var limit = ruleLimit.GetLimitForChart(ref tmpLimitType);
+            var limit = ruleLimit.GetLimitForChart(out tmpLimitType);
             newLimit.LimitType = tmpLimitType;
             newLimit.AbsoluteValue = limit;
             newLimit.IsMinLimit = isMin;

@@ -1,12 +1,10 @@
 using Microsoft.Practices.Prism.ViewModel;
 using FENROBEX.Client.PQModule.Utils;
-using FENROBEX.Monitoring2.CompliantInfo;
 using FENROBEX.Translator;
 using FENROBEX.PowerQuality.Rules;
 using FENROBEX.PowerQuality;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.MeasurementParameter;
 using FENROBEX.PowerQuality.Results;
 using System.Collections.Generic;
 

@@ -4,7 +4,6 @@ using FENROBEX.PowerQuality;
 using FENROBEX.PowerQuality.Results; 
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.MeasurementParameter; 
 
 namespace FENROBEX.Client.PQModule.ViewModels
 {

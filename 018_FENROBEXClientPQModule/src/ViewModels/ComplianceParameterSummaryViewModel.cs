@@ -5,12 +5,10 @@ using FENROBEX.Client.PQModule.Utils;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.Data.Alarms;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Measurements.Events;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements.Statistics;
 using FENROBEX.Data.RecordsContainer.Records;
@@ -224,7 +222,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
 			{
 				var statisticsParameters = InvestigationUtils.ParseStatisticsRecordResponse(record);
 
-				if (statisticsParameters.ResponseStatus == PQZStatus.Success)
+				if (statisticsParameters.ResponseStatus == PQZStatus.OK)
 				{
 					foreach (var parameter in statisticsParameters.Response)
 					{
@@ -329,12 +327,12 @@ namespace FENROBEX.Client.PQModule.ViewModels
 
 			foreach (var measParamAndValues in parameters.GetAllMeasurementsParameterAndValues())
 			{
-				if ((measParamAndValues.Status != PQZStatus.Success)
+				if ((measParamAndValues.Status != PQZStatus.OK)
 					|| (measParamAndValues.MeasurementParameter == null) ||
 					(measParamAndValues.MeasurementValues == null) || (measParamAndValues.MeasurementValues.Count == 0))
 					continue;
 
-				var temp = new MeasurementParameterAndValues(measParamAndValues.MeasurementParameter, new List<BaseValue>(), PQZStatus.Success);
+				var temp = new MeasurementParameterAndValues(measParamAndValues.MeasurementParameter, new List<BaseValue>(), PQZStatus.OK);
 
 				var processed = measParamAndValues.GetBaseDataValue<float>().Where(x => x.Status != DataValueStatus.Invalid).ToList();
 

@@ -30,8 +30,8 @@ namespace FENROBEX.Client.PQModule.ViewModels
                         {
                             switch (summary.ComplianceTopology)
                             {
-                                case TopologyEnum.Wye:
-                                case TopologyEnum.Delta:
+                                case TopologyEnum.WYE:
+                                case TopologyEnum.DELTA:
                                     var multiHarmonicsTable = new MultiHarmonicsTableViewModel(complianceStatisticParamSummary, summary, new List<ComplianceStatisticRuleSummary>(ruleGroup), true, false);
                                     Rules.Add(multiHarmonicsTable);
                                     break;

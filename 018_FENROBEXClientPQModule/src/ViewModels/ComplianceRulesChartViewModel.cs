@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using FENROBEX.Client.Infrastructers.ViewModel;
 
 namespace FENROBEX.Client.PQModule.ViewModels
 {

@@ -19,13 +19,11 @@ using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.PowerQuality.Enums;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Library.Extensions;
 using FENROBEX.PowerQuality.CommonHelpers;
 using FENROBEX.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.Translator;
 using TelroLor;
-using DataType = FENROBEX.CommonUI.Enums.DataType;
 
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
@@ -113,7 +111,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
                     // NOT_APPLICABLE and IGNORED parameters get no view model and no _parameterMap
                     // entry. Measurement callbacks for them are dropped in
                     // MeasurementParameterCallback.
-                    if (paramSummary.ComplianceResultType != ComplianceResultEnum.NOT_APPLICABLE && paramSummary.ComplianceResultType != ComplianceResultEnum.IGNORED)
+                    if (paramSummary.ComplianceResultType != ComplianceResultEnum.NotApplicable && paramSummary.ComplianceResultType != ComplianceResultEnum.Ignored)
                     {
                         List<SlidingWindowViewModule> windows = CreateSlidingWindowsForSingleComplianceParameter(container, paramSummary);
                         ComplianceParameterSummaryViewModel parameterVM = new ComplianceParameterSummaryViewModel(paramSummary, windows, serverKey, component, _overallCompliance.StartComplianceTime, _overallCompliance.EndComplianceTime, container.OverallCompliance);
@@ -147,7 +145,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
                     // Parameters that appear only in later windows are not shown.
                     foreach (ComplianceBaseParamSummary paramSummary in container.SlidingWindowSummaries.First().ParamsSummaryList)
                     {
-                        if (paramSummary.ComplianceResultType != ComplianceResultEnum.NOT_APPLICABLE && paramSummary.ComplianceResultType != ComplianceResultEnum.IGNORED)
+                        if (paramSummary.ComplianceResultType != ComplianceResultEnum.NotApplicable && paramSummary.ComplianceResultType != ComplianceResultEnum.Ignored)
                         {
                             List<SlidingWindowViewModule> windows = CreateSlidingWindowsForSingleComplianceParameter(container, paramSummary);
                             // Without an overall summary there are no rule results, so every
@@ -187,9 +185,9 @@ namespace FENROBEX.Client.PQModule.ViewModels
                     // windowParameter is shared across iterations and passed by ref. Its value is
                     // read only when TryGetParameter returns true. A window without this parameter
                     // code is shown as NO_DATA.
-                    ComplianceResultEnum status = summary.TryGetParameter(parameter.ParamCode, ref windowParameter)
+                    ComplianceResultEnum status = summary.TryGetParameter(parameter.ParamCode, out windowParameter)
                         ? windowParameter.ComplianceResultType
-                        : ComplianceResultEnum.NO_DATA;
+                        : ComplianceResultEnum.NoData;
                     // Windows keep the order of SlidingWindowSummaries. AggregateSlidingWindows
                     // takes start and end times from the first and last entries of each group, so
                     // it depends on that order.
@@ -375,7 +373,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
                 }
 
 
-                if (result.ResponseStatus == PQZStatus.SUCCESS)
+                if (result.ResponseStatus == PQZStatus.OK)
                 {
 
                     SetCompliance(args, result.Response);
@@ -439,12 +437,12 @@ namespace FENROBEX.Client.PQModule.ViewModels
                     //the request is not still valid. One of the following parameters has changed: Substation, Component, Network or Feeder
                     return;
                 }
-                if (_res.ResponseStatus == PQZStatus.SUCCESS)
+                if (_res.ResponseStatus == PQZStatus.OK)
                 {
                     // The outer status covers the whole call and Item1.Status covers only the
                     // compliance part. The compliance summary is applied only when both succeed.
                     // Item2, the chart data, is not used here.
-                    if (_res.Response.Item1.Status == PQZStatus.SUCCESS)
+                    if (_res.Response.Item1.Status == PQZStatus.OK)
                     {
                         SetCompliance(args, _res.Response.Item1.Configuration);
                     }
@@ -895,7 +893,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
                 {
                     return;
                 }
-                if (status != PQZStatus.SUCCESS)
+                if (status != PQZStatus.OK)
                 {
                     location.State = ComplianceDataSourceState.Failed;
                     return;
@@ -955,7 +953,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
                                                 {
                                                     MeasurementParameterBase par = h.MeasurementParameter.Clone() as MeasurementParameterBase;
                                                     par.Quantity = QuantityEnum.Magnitude;
-                                                    MeasurementParameterAndValues parValPair = new MeasurementParameterAndValues(par, new List<BaseValue> { h.MeasurementValues.First() }, PQZStatus.SUCCESS);
+                                                    MeasurementParameterAndValues parValPair = new MeasurementParameterAndValues(par, new List<BaseValue> { h.MeasurementValues.First() }, PQZStatus.OK);
                                                     measurementParametersData.Add(parValPair);
                                                 }
                                             }
@@ -1034,7 +1032,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
                 }
                 else
                 {
-                    if (magnitude[0] == null || float.IsInfinity(magnitude[0].Value) || magnitude[0].Status == DataValueStatus.NO_DATA)
+                    if (magnitude[0] == null || float.IsInfinity(magnitude[0].Value) || magnitude[0].Status == DataValueStatus.NoData)
                     {
                         magData.Add(new FENROBEX.CommonUI.Data.Point(float.NaN, DataValueStatus.UNINITIALIZED));
                     }
@@ -1051,7 +1049,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
                 }
                 else
                 {
-                    if (angle[0] == null || float.IsInfinity(angle[0].Value) || angle[0].Status == DataValueStatus.NO_DATA)
+                    if (angle[0] == null || float.IsInfinity(angle[0].Value) || angle[0].Status == DataValueStatus.NoData)
                     {
                         angleData.Add(new FENROBEX.CommonUI.Data.Point(float.NaN, DataValueStatus.UNINITIALIZED));
                     }

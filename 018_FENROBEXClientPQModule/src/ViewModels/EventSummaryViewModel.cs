@@ -1,6 +1,5 @@
 using FENROBEX.Data.Common;
 using FENROBEX.Data.LocalizationSettings;
-using FENROBEX.Monitoring2.CompliantInfo;
 using FENROBEX.Translator;
 using FENROBEX.PowerQuality.Rules;
 using FENROBEX.PowerQuality;

@@ -1,4 +1,3 @@
-using FENROBEX.Client.PQModule.Rules;
 using FENROBEX.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.Translator;

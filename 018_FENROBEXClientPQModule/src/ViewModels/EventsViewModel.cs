@@ -18,7 +18,6 @@ using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Utility;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
-using FENROBEX.Infrastructers;
 using FENROBEX.PowerQuality.Rules;
 using FENROBEX.Translator;
 using TelroLor;
@@ -194,7 +193,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
                     _feederIDsToNames = null;
                     Component comp = null;
 
-                    server.TryGetComponent(componentKey, ref comp);
+                    server.TryGetComponent(componentKey, out comp);
                     if (comp != null)
                     {
                         _feederIDsToNames = comp.GetFeedersAndNames();
@@ -287,7 +286,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
 
                                 Component comp = null;
 
-                                server.TryGetComponent(_componentKey, ref comp);
+                                server.TryGetComponent(_componentKey, out comp);
                                 currEv.ComponentName = comp.GetVirtualName();
                                 currEv.Deviation = ev.Deviation;
                                 if (currEv != null)

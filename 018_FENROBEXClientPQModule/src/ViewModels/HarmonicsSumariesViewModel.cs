@@ -9,7 +9,6 @@ using System.Linq;
 using System.Windows;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.Data.Measurements.Types;
 
 namespace FENROBEX.Client.PQModule.ViewModels
 {

@@ -1,7 +1,6 @@
 using Microsoft.Practices.Prism.ViewModel;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.LocalizationSettings;
-using FENROBEX.Monitoring2.CompliantInfo;
 using FENROBEX.Translator;
 using FENROBEX.PowerQuality.Rules;
 using FENROBEX.PowerQuality;

@@ -21,29 +21,21 @@ using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Editors.Settings;
 using DevExpress.Xpf.Editors;
-using DevExpress.Xpf.Core.Serialization;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Statuses;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.Common;
-using FENROBEX.Data.Plugins.RawDataAdapterPluginModel;
-using FENROBEX.Data.Workspaces;
 using FENROBEX.Data.Permissions;
 using FENROBEX.Data.Permissions.Enums;
-using FENROBEX.Data.ObjectUtils;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.CommonUI.Commands;
-using FENROBEX.CommonUI.ControlsExtentions;
 using FENROBEX.CommonUI.ViewModels;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.CommonUI.ViewModels.Configuration;
 using FENROBEX.CommonUI.Converters;
-using FENROBEX.PQZ_XML;
 using FENROBEX.Client.Infrastructers.Data;
-using FENROBEX.Client.Infrastructers.Data.ComponentsTree;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.Infrastructers.Events;
 using FENROBEX.Client.Infrastructers.Events.ComponentTreeEvents;
@@ -51,9 +43,7 @@ using FENROBEX.Client.Infrastructers.Events.DataUpdatedEvent;
 using FENROBEX.Client.Infrastructers.Events.SwitchViewEvents;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.ViewModels;
-using FENROBEX.Client.Infrastructers.ViewModels.Prism;
 using FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree;
-using FENROBEX.Client.Infrastructers.ViewModels.Compliance;
 using FENROBEX.Client.Infrastructers.ViewModels.Dialogs;
 using FENROBEX.Client.Infrastructers.Utils;
 using FENROBEX.Client.Infrastructers.ViewModels.Tags;
@@ -63,19 +53,15 @@ using FENROBEX.Client.PQModule.Services;
 using FENROBEX.Client.PQModule.Events;
 using FENROBEX.Translator;
 using FENROBEX.Client.PQModule.Utils;
-using FENROBEX.Client.PQModule.Data.ObjectModel;
 
 using FenrobexResult = FENROBEX.CommonUI.Data.FENROBEXResultStatusPair<FENROBEX.Client.PQModule.Data.PQData>;
 using System.Windows.Interactivity;
 using FENROBEX.Client.Infrastructers.Behaviors;
-using FENROBEX.Client.Infrastructers.ViewModels.PowerConsumption;
 using FENROBEX.Client.Infrastructers.Communication;
 
 using TelroLor;
 using FENROBEX.Data.LocalizationSettings;
-using TelroLor.Calculators;
 using System.Windows.Controls;
-using FENROBEX.Client.PQModule.Controls.MainPQControlView;
 using System.Xml.Serialization;
 using FENROBEX.PowerQuality;
 using FENROBEX.Client.Infrastructers.Data.Workspace.PQ;
@@ -726,7 +712,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
                         {
                             var result = await _pqService.GetAllTimePeriod(this.ComponentsTree.SelectedServer.ServerKey, components.Value);
 
-                            if (result.ResponseStatus == PQZStatus.Success && result.Response != null)
+                            if (result.ResponseStatus == PQZStatus.OK && result.Response != null)
                             {
                                 // The MinValue/MaxValue sentinels mean the database holds no data,
                                 // and the range falls back to the last hour.
@@ -1060,7 +1046,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
             RaisePropertyChanged("InLoadingState");
             RaisePropertyChanged("IsQueryRunning");
 
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 VisualState = MessageWindowVisualState.Main;
 
@@ -1103,7 +1089,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
                 RaisePropertyChanged("InLoadingState");
                 RaisePropertyChanged("IsQueryRunning");
 
-                if (status == PQZStatus.Success)
+                if (status == PQZStatus.OK)
                 {
                     VisualState = MessageWindowVisualState.Main;
 

@@ -372,19 +372,19 @@ namespace FENROBEX.Client.PQModule.ViewModels
                 switch (param.Phase)
                 {
                     case PhaseMeasurementEnum.A:
-                    case PhaseMeasurementEnum.VA:
+                    case PhaseMeasurementEnum.UV1N:
                     case PhaseMeasurementEnum.Velocity:
                     case PhaseMeasurementEnum.AN:
                         paramPhase1 = item;
                         break;
                     case PhaseMeasurementEnum.B:
-                    case PhaseMeasurementEnum.VB:
+                    case PhaseMeasurementEnum.UV2N:
                     case PhaseMeasurementEnum.Damping:
                     case PhaseMeasurementEnum.BN:
                         paramPhase2 = item;
                         break;
                     case PhaseMeasurementEnum.C:
-                    case PhaseMeasurementEnum.VC:
+                    case PhaseMeasurementEnum.UV3N:
                     case PhaseMeasurementEnum.DampingRatio:
                     case PhaseMeasurementEnum.CN:
                         paramPhase3 = item;
@@ -418,12 +418,12 @@ namespace FENROBEX.Client.PQModule.ViewModels
                     Phase3Caption = isVoltage.Value ? PhaseMeasurementEnum.C.Description() : PhaseMeasurementEnum.DampingRatio.Description();
                     break;
                 case TopologyEnum.TwoPhaseHorizontalPhaseAngel:
-                    Phase1Caption = isVoltage.Value ? PhaseMeasurementEnum.VA.Description() : PhaseMeasurementEnum.AN.Description();
-                    Phase2Caption = isVoltage.Value ? PhaseMeasurementEnum.VB.Description() : PhaseMeasurementEnum.BN.Description();
-                    Phase3Caption = isVoltage.Value ? PhaseMeasurementEnum.VC.Description() : PhaseMeasurementEnum.CN.Description();
+                    Phase1Caption = isVoltage.Value ? PhaseMeasurementEnum.UV1N.Description() : PhaseMeasurementEnum.AN.Description();
+                    Phase2Caption = isVoltage.Value ? PhaseMeasurementEnum.UV2N.Description() : PhaseMeasurementEnum.BN.Description();
+                    Phase3Caption = isVoltage.Value ? PhaseMeasurementEnum.UV3N.Description() : PhaseMeasurementEnum.CN.Description();
                     break;
                 case TopologyEnum.Equilibrium:
-                    Phase1Caption = isVoltage.Value ? PhaseMeasurementEnum.VA.Description() : PhaseMeasurementEnum.AN.Description();
+                    Phase1Caption = isVoltage.Value ? PhaseMeasurementEnum.UV1N.Description() : PhaseMeasurementEnum.AN.Description();
                     break;
                 case TopologyEnum.ProtectionFactor:
                     Phase1Caption = isVoltage.Value ? PhaseMeasurementEnum.A.Description() : PhaseMeasurementEnum.Velocity.Description();

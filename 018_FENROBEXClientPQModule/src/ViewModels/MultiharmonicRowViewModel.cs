@@ -1,5 +1,6 @@
 using System.Linq;
 using FENROBEX.PowerQuality.Enums;
+using FENROBEX.Data.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Results;
 using TelroLor;
 

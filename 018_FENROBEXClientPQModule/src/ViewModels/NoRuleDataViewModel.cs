@@ -1,9 +1,7 @@
-using FENROBEX.Monitoring2.CompliantInfo;
 using FENROBEX.Translator;
 using FENROBEX.PowerQuality.Rules;
 using FENROBEX.PowerQuality;
 using FENROBEX.Data.Common;
-using FENROBEX.Client.Infrastructers.Event;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.LocalizationSettings;

@@ -1,4 +1,3 @@
-using FENROBEX.Monitoring2.CompliantInfo;
 using FENROBEX.Translator;
 using FENROBEX.PowerQuality.Rules;
 using FENROBEX.PowerQuality;

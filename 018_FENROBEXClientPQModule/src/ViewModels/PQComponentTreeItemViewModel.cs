@@ -83,7 +83,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
             try
             {
                 var map = new Dictionary<uint, Tuple<string, uint>>();
-                XMLSystemElectricalMappingUtils.ReadFeedersNamesAndNetworks(sMap, ref map);              
+                XMLSystemElectricalMappingUtils.ReadFeedersNamesAndNetworks(sMap, out map);              
                 // Children are cleared before any branch so a rebuild never keeps stale feeders.
                 Children.Clear();
                     // With exactly one feeder no child is added; this item stands for it, with

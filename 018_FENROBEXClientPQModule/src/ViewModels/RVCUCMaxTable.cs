@@ -1,8 +1,6 @@
 using Microsoft.Practices.Prism.ViewModel;
 using FENROBEX.Client.Infrastructers.Converters;
 using FENROBEX.PowerQuality.Results;  
-using FENROBEX.PowerQuality.Results.QualityParameters;
-using FENROBEX.PowerQuality.TimeSlicing;
 using TelroLor;
 using System.Collections.Generic;
 using System.Data;

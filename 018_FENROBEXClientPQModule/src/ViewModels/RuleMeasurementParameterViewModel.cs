@@ -69,8 +69,8 @@ namespace FENROBEX.Client.PQModule.ViewModels
 
             // Defaults taken from the raw limits; they are replaced below for power-factor
             // parameters.
-            min = _summary.LowLimit.GetLimitForPresentation(ref typeMin);
-            max = _summary.HighLimit.GetLimitForPresentation(ref typeMax);
+            min = _summary.LowLimit.GetLimitForPresentation(out typeMin);
+            max = _summary.HighLimit.GetLimitForPresentation(out typeMax);
 
 
 
@@ -78,7 +78,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
             // unchanged for other consumers.
             if (measurementParameter.IsPFParameter())
             {
-                string low_units = UnitsEnum.CapInd.Description().ToString();
+                string low_units = UnitsEnum.STD_CAP_IND.Description().ToString();
                 RuleLimit lowLimit = new RuleLimit(_summary.LowLimit.LimitDefinition, _summary.LowLimit.CalculatedLimit, _summary.LowLimit.ComplianceLimitType, _summary.LowLimit.RuleLimitTypeForPresentation, _summary.LowLimit.RuleLimitTypeForChart);
                 RuleLimit highLimit = new RuleLimit(_summary.HighLimit.LimitDefinition, _summary.HighLimit.CalculatedLimit, _summary.HighLimit.ComplianceLimitType, _summary.HighLimit.RuleLimitTypeForPresentation, _summary.HighLimit.RuleLimitTypeForChart);
                 double temp = lowLimit.CalculatedLimit;
@@ -104,8 +104,8 @@ namespace FENROBEX.Client.PQModule.ViewModels
                 highLimit.LimitDefinition = (float)temp;
                 highLmtUnits = high_units;
 
-                min = lowLimit.GetLimitForPresentation(ref typeMin);
-                max = highLimit.GetLimitForPresentation(ref typeMax);
+                min = lowLimit.GetLimitForPresentation(out typeMin);
+                max = highLimit.GetLimitForPresentation(out typeMax);
             }
 
             // The unit suffix is added only when formatting produced a value, so an absent limit
@@ -124,24 +124,24 @@ namespace FENROBEX.Client.PQModule.ViewModels
 
             // These calls may overwrite typeMin and typeMax, so the regulation strings must be
             // formatted before this point.
-            float measuredMin = _summary.GetMinValForPresentation(ref typeMin, MinMaxTypeEnum.ValidData);
-            float measuredMax = _summary.GetMaxValForPresentation(ref typeMax, MinMaxTypeEnum.ValidData);
+            float measuredMin = _summary.GetMinValForPresentation(out typeMin, MinMaxTypeEnum.ValidData);
+            float measuredMax = _summary.GetMaxValForPresentation(out typeMax, MinMaxTypeEnum.ValidData);
 
             // For power factor, the measured extremes come from the probability low and high
             // values after normalisation. The units of the measured columns can differ from those
             // of the limit columns.
             if (measurementParameter.IsPFParameter())
             {
-                string prob_low_units = UnitsEnum.CapInd.Description().ToString();
+                string prob_low_units = UnitsEnum.STD_CAP_IND.Description().ToString();
                 double prob_low_value = _summary.ProbLowVal;
                 CommonChartUtils.NormalizeToCapIndIfNeeded(ref prob_low_units, ref prob_low_value, FENROBEXClientWorkspace.Instance.InvestigationSettings.PowerFactorDisplayMode);
-                measuredMin = _summary.GetMinValForPFParameterPresentation(ref typeMin, (float)prob_low_value);
+                measuredMin = _summary.GetMinValForPFParameterPresentation(out typeMin, (float)prob_low_value);
                 lmtUnits = prob_low_units;
 
-                string prob_high_units = UnitsEnum.CapInd.Description().ToString();
+                string prob_high_units = UnitsEnum.STD_CAP_IND.Description().ToString();
                 double prob_high_value = _summary.ProbHighVal;
                 CommonChartUtils.NormalizeToCapIndIfNeeded(ref prob_high_units, ref prob_high_value, FENROBEXClientWorkspace.Instance.InvestigationSettings.PowerFactorDisplayMode);
-                measuredMax = _summary.GetMaxValForPFParameterPresentation(ref typeMax, (float)prob_high_value);
+                measuredMax = _summary.GetMaxValForPFParameterPresentation(out typeMax, (float)prob_high_value);
                 highLmtUnits = prob_high_units;
             }
 

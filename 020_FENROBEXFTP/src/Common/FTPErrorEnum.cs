@@ -81,6 +81,15 @@ namespace FENROBEX.FTP.Common
         TRANSFER_TIME_OUT = 36,
         IO_ERROR = 37,
         PROGRAM_ERROR = 38,
-        CREDENTIALS_FAILED_TO_CONNECT_REMOTE_FILE_FETCHER = 39
+        CREDENTIALS_FAILED_TO_CONNECT_REMOTE_FILE_FETCHER = 39,
+        None = 40,
+        InvalidDeviceType = 41,
+        DeviceError = 42,
+        FirmwareDataOutOfDate = 43,
+        FirmwareMajorVerDifferent = 44,
+        FirmwarMinorVerDifferent = 45,
+        FirmwareParseFailed = 46,
+        SPEC_File_Error = 47,
+        Unknown = 48
     }
 }

@@ -1,5 +1,4 @@
 using FENROBEX.Client.Infrastructers.Services;
-using FENROBEX.CommonUI.Commanding;
 using FENROBEX.CommonUI.Controllers;
 using FENROBEX.Data.Common;
 using Microsoft.Practices.Prism.Events;
@@ -17,9 +16,9 @@ namespace FENROBEX.Client.CoreModule.Controllers
     /// Exported as a shared MEF part, so one instance serves the whole application. Each command is
     /// exposed as a delegate to its private handler.
     /// </summary>
-    [Export(typeof(Client.Infrastructers.Controllers.ICoreDialogController))]
+    [Export(typeof(ICoreDialogController))]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    public class CoreDialogController : Client.Infrastructers.Controllers.ICoreDialogController
+    public class CoreDialogController : ICoreDialogController
     {
         private readonly IDataService _dataservice;
         private readonly IEventAggregator _eventAggregator;
@@ -69,7 +68,7 @@ namespace FENROBEX.Client.CoreModule.Controllers
             {
                 // ignored
             }
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
         /// <summary>
         /// Blocks until the about dialog closes, then reports Success.
@@ -79,7 +78,7 @@ namespace FENROBEX.Client.CoreModule.Controllers
             var aboutVM = new ViewModels.AboutDialogViewModel();
             var aboutView = new Views.AboutDialog() { DataContext = aboutVM };
             aboutView.ShowDialog();
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
         private PQZStatus OpenDownloadClientNewVersionHandler(Version newVersion, PQZDateTime latestVersionReleaseDate, string releaseNotes, string realeseNotesURI, int updateNumber, int updateBuidNumber, bool isUpdate, string releaseNotesUpdate, string downloadPath)
         {
@@ -90,7 +89,7 @@ namespace FENROBEX.Client.CoreModule.Controllers
             if (downLoadDialogWindow != null)
             {
                 downLoadDialogWindow.Activate();
-                return PQZStatus.Success;
+                return PQZStatus.OK;
             }
             var downloadVM = new ViewModels.DownloadNewVersionViewModel(latestVersionReleaseDate)
             {
@@ -121,7 +120,7 @@ namespace FENROBEX.Client.CoreModule.Controllers
             downloadView.Show();
 
 
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
     }
 }

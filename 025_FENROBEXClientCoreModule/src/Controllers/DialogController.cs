@@ -7,10 +7,8 @@ using System.Windows;
 using System.Windows.Threading;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Enums;
-using FENROBEX.Client.Infrastructers.Server;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.CoreModule.Views;
-using FENROBEX.Client.CoreModule.View.Dialogs;
 using FENROBEX.Client.CoreModule.ViewModels;
 using FENROBEX.Client.Infrastructers.View.Dialogs;
 using Microsoft.Practices.Prism.Events;
@@ -27,7 +25,6 @@ using FENROBEX.Client.Infrastructers.ViewModels.Configuration;
 using System.Threading;
 using FENROBEX.Client.PQModule.ViewModels.Dialogs;
 using System.Windows.Controls;
-using FENROBEX.Client.PQModule.Views.Dialogs;
 using FENROBEX.Client.CoreModule.ViewModels.InstallLicenseWizard;
 using TelroLor;
 using System.Threading.Tasks;
@@ -181,7 +178,7 @@ namespace FENROBEX.Client.CoreModule.Controllers
             dialog.DataContext = vm;
             vm.Start();
             dialog.ShowDialog();
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         /// <summary>
@@ -394,7 +391,7 @@ namespace FENROBEX.Client.CoreModule.Controllers
             var serverKey = (ServerCompositeKey)((object[])data)[0];
             var res = _dataService.Logout(serverKey);
             Tuple<PQZStatus, string> status = null;
-            if (res == PQZStatus.Success)
+            if (res == PQZStatus.OK)
             {
                 status = new Tuple<PQZStatus, string>(res, res.Description());
             }
@@ -412,7 +409,7 @@ namespace FENROBEX.Client.CoreModule.Controllers
         /// </summary>
         public PQZStatus OpenDeviceSpecialSettings(Infrastructers.Data.ServerCompositeKey serverKey, string deviceIP, string deviceType, bool autoTryToConnect = true)
         {
-            PQZStatus status = PQZStatus.Success;
+            PQZStatus status = PQZStatus.OK;
             try
             {
                 if (deviceType == "Pure_3_Phase")
@@ -445,7 +442,7 @@ namespace FENROBEX.Client.CoreModule.Controllers
             var configurationService = ServiceLocator.Current.GetInstance<IConfigurationService>();
             PQZStatus res = await configurationService.MaskUnmaskEvents(selectedEvents, setUnsetMask);
             Tuple<PQZStatus, string> status = null;
-            if (res == PQZStatus.Success)
+            if (res == PQZStatus.OK)
             {
                 status = new Tuple<PQZStatus, string>(res, TranslationManager.Instance.TranslateOrSetDefault("SetupModule_OperationSucceded", "Operation succeeded"));
             }
@@ -491,7 +488,7 @@ namespace FENROBEX.Client.CoreModule.Controllers
             }
             catch { }
 
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
         /// <summary>
         /// Returns false only when the dialog is cancelled. If the entered text does not parse,

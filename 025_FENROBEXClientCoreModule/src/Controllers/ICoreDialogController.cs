@@ -1,15 +1,10 @@
-using FENROBEX.Client.Infrastructers.Server;
 using FENROBEX.Client.Infrastructers.Services;
-using FENROBEX.Client.CoreModule.View.Dialogs;
 using FENROBEX.Client.CoreModule.Enums;
-using FENROBEX.CommonUI.Controlers;
 using IoC = Microsoft.Practices.ServiceLocation.ServiceLocator;
 using System;
 using FENROBEX.Client.CoreModule.ViewModels.InstallLicenseWizard;
 using TelroLor;
 using FENROBEX.Data.Common;
-using FENROBEX.Client.CoreModule.Views.UpdateVersionWindow;
-using FENROBEX.Client.CoreModule.ViewModels.UpdateVersion;
 using System.Windows.Controls;
 using FENROBEX.Client.Infrastructers.View.Dialogs;
 

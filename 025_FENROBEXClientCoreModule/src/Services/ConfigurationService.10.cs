@@ -1,12 +1,8 @@
-using FENROBEX.Client.CoreModule.Services.Specified;
-using FENROBEX.Client.CoreModule.ViewsModels.GridViewModel;
-using FENROBEX.Client.CoreModule.ViewsModels.GridViewModel.Row;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.CommonUI.Common;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
@@ -23,8 +19,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Media.Media3D;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.CommonUI.Data.Decorating;
-using FENROBEX.CommonUI.ContextMenu.Menues;
 using Microsoft.Win32;
 using FENROBEX.Security;
 using FENROBEX.Translator;
@@ -97,14 +91,14 @@ namespace FENROBEX.Client.CoreModule.Services
 
                 // A failed tag operation stops the method before any component value is sent, and
                 // its status is returned with the empty list.
-                if (respAsync.ResponseStatus != PQZStatus.NoError )
+                if (respAsync.ResponseStatus != PQZStatus.OK )
                 {
                     return new FENROBEXResultStatusPair<IEnumerable<Tuple<ConfigurationParameterBase, PQZStatus>>>(listOfWrangConfigurations, respAsync.ResponseStatus);
                 }
             }
 
 
-            PQZStatus responseResult = PQZStatus.NoError;
+            PQZStatus responseResult = PQZStatus.OK;
             // The null check here comes too late to protect line 69 and line 79, which already use
             // parametersToUpdate.
             if (parametersToUpdate != null && parametersToUpdate.Count > 0)
@@ -122,7 +116,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     // swallowed. The method then goes on with the time settings and still returns
                     // the status collected so far.
                     FENROBEXResultStatusPair<FENROBEXResponse> respAsync = await _communicationService.RequestAsync(fenrobexRequest, server.RootServer.URL);
-                    if (respAsync.ResponseStatus == PQZStatus.NoError)
+                    if (respAsync.ResponseStatus == PQZStatus.OK)
                     {
                         // This inner catch also covers the tag refresh and the coordinate update.
                         // A failure there stops the collection of rejected parameters, but
@@ -159,7 +153,7 @@ namespace FENROBEX.Client.CoreModule.Services
                                 {
                                     foreach (ConfigurationParameterAndValue currEl in irec.Configuration.GetAllConfigurationsParameterAndValues())
                                     {
-                                        if (currEl.Status != PQZStatus.NoError)
+                                        if (currEl.Status != PQZStatus.OK)
                                         {
                                             listOfWrangConfigurations.Add(new Tuple<ConfigurationParameterBase, PQZStatus>(currEl.ConfigurationParameter, currEl.Status));
                                         }
@@ -198,7 +192,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 try
                 {
                     FENROBEXResultStatusPair<FENROBEXResponse> respAsync = await _communicationService.RequestAsync(fenrobexRequest, server.RootServer.URL);
-                    if (respAsync.ResponseStatus == PQZStatus.NoError)
+                    if (respAsync.ResponseStatus == PQZStatus.OK)
                     {
                         foreach (FENROBEXRecordBase fenrobexRecord in respAsync.Response.GetRecords())
                         {
@@ -210,7 +204,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                                     foreach (ConfigurationParameterAndValue currEl in record.Configuration.GetAllConfigurationsParameterAndValues())
                                     {
-                                        if (currEl.Status != PQZStatus.NoError)
+                                        if (currEl.Status != PQZStatus.OK)
                                         {
                                             listOfWrangConfigurations.Add(new Tuple<ConfigurationParameterBase, PQZStatus>(currEl.ConfigurationParameter, currEl.Status));
                                         }
@@ -256,7 +250,7 @@ namespace FENROBEX.Client.CoreModule.Services
             fenrobexRequest.AddRecord(rec);
 
             FENROBEXResultStatusPair<FENROBEXResponse> respAsync = await _communicationService.RequestAsync(fenrobexRequest, server.RootServer.URL);
-            if (respAsync.ResponseStatus == PQZStatus.NoError)
+            if (respAsync.ResponseStatus == PQZStatus.OK)
             {
                 // None means the server answered but gave no usable value. Unknown is returned
                 // only when the server is missing.
@@ -290,7 +284,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     }
                 }
 
-                return new FENROBEXResultStatusPair<G3ProductTypeEnum>(g3ProductType, PQZStatus.NoError);
+                return new FENROBEXResultStatusPair<G3ProductTypeEnum>(g3ProductType, PQZStatus.OK);
 
             }
             else
@@ -317,10 +311,10 @@ namespace FENROBEX.Client.CoreModule.Services
             {
                 // Dictionary.Add throws on a duplicate ID, so Components must not contain the same
                 // component twice.
-                responseMap.Add(currID, new ComponentConfigurationContainer(currID, new Dictionary<string, ConfigurationParameterAndValueContainer>(), PQZStatus.NoError));
+                responseMap.Add(currID, new ComponentConfigurationContainer(currID, new Dictionary<string, ConfigurationParameterAndValueContainer>(), PQZStatus.OK));
             }
 
-            PQZStatus status = PQZStatus.NoError;
+            PQZStatus status = PQZStatus.OK;
             status = await GetPQComponentConfigurations(componentDataSourceConfiguration.ServerKey, responseMap, componentDataSourceConfiguration.Components, CancellationToken.None);
 
             // The containers are returned even when the status shows an error, so a caller must
@@ -364,7 +358,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
 
                     FENROBEXResultStatusPair<FENROBEXResponse> respAsync = await _communicationService.RequestAsync(fenrobexRequestParams, server.RootServer.URL, null, null, true, "PQ_updatedValues");
-                    if (respAsync.ResponseStatus == PQZStatus.NoError)
+                    if (respAsync.ResponseStatus == PQZStatus.OK)
                     {
                         foreach (FENROBEXRecordBase record in respAsync.Response.GetRecords())
                         {
@@ -382,7 +376,7 @@ namespace FENROBEX.Client.CoreModule.Services
                             {
                                 foreach (ConfigurationParameterAndValue currEl in irec.Configuration.GetAllConfigurationsParameterAndValues())
                                 {
-                                    if (currEl.Status != PQZStatus.NoError)
+                                    if (currEl.Status != PQZStatus.OK)
                                     {
                                         listOfWrongConfigurations.Add(new Tuple<ConfigurationParameterBase, PQZStatus>(currEl.ConfigurationParameter, currEl.Status));
                                     }
@@ -427,7 +421,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                     // must recalc here
                     var recalcResult = await Recalculate(configurations);
-                    if (recalcResult.ResponseStatus == PQZStatus.NoError)
+                    if (recalcResult.ResponseStatus == PQZStatus.OK)
                     {
                         // Historical data is enabled on every component only after the
                         // recalculation reports NoError. A failure here is logged and does not
@@ -441,7 +435,7 @@ namespace FENROBEX.Client.CoreModule.Services
                             fenrobexRequestParamsEnableHisotrical.AddRecord(rec);
                         }
                         FENROBEXResultStatusPair<FENROBEXResponse> respAsync = await _communicationService.RequestAsync(fenrobexRequestParamsEnableHisotrical, server.RootServer.URL, null, null, true, "PQ_Recalc_Enable_Historical");
-                        if (respAsync.ResponseStatus != PQZStatus.NoError)
+                        if (respAsync.ResponseStatus != PQZStatus.OK)
                         {
                             UILoggerUtils.LogError(respAsync.ResponseStatus.Description(), false);
                         }
@@ -454,11 +448,11 @@ namespace FENROBEX.Client.CoreModule.Services
                     // Only the first component receives the time settings. First() throws on an
                     // empty list, and the outer catch then logs that exception.
                     var result = await SetInstantConfigurations(configurations.ServerKey, configurations.Components.First(), configurations.TimeConfigurations);
-                    if (result.ResponseStatus == PQZStatus.NoError)
+                    if (result.ResponseStatus == PQZStatus.OK)
                     {
                         foreach (ConfigurationParameterAndValue currEl in result.Response.GetAllConfigurationsParameterAndValues())
                         {
-                            if (currEl.Status != PQZStatus.NoError)
+                            if (currEl.Status != PQZStatus.OK)
                             {
                                 listOfWrongConfigurations.Add(new Tuple<ConfigurationParameterBase, PQZStatus>(currEl.ConfigurationParameter, currEl.Status));
                             }
@@ -471,7 +465,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 UILoggerUtils.LogException(ex, false);
             }
 
-            return new FENROBEXResultStatusPair<IEnumerable<Tuple<ConfigurationParameterBase, PQZStatus>>>(listOfWrongConfigurations, PQZStatus.NoError);
+            return new FENROBEXResultStatusPair<IEnumerable<Tuple<ConfigurationParameterBase, PQZStatus>>>(listOfWrongConfigurations, PQZStatus.OK);
         }
 
         /// <summary>

@@ -9,17 +9,12 @@ using System.Windows.Interactivity;
 using FENROBEX.Client.Infrastructers;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
-using FENROBEX.Client.Infrastructers.Data.FormulaEngine;
 using FENROBEX.Client.Infrastructers.Services;
-using FENROBEX.CommonUI.Services;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.MeasurementWithTag;
-using FENROBEX.Data.OrderLists;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using Constants = FENROBEX.Client.Infrastructers.Data.Constants;
 using FENROBEX.CommonUI.Data;
 
 
@@ -31,16 +26,8 @@ namespace FENROBEX.Client.CoreModule.Services
     /// One shared instance is exported for IConfigurationService, so every importer gets the same
     /// service and it must hold no per-call state.
     /// </summary>
-    [PartCreationPolicy(CreationPolicy.Shared)]
-    [Export(typeof(IConfigurationService))]
-    public class ConfigurationService : IConfigurationService
+    public partial class ConfigurationService : IConfigurationService
     {
-        #region Attibutes
-
-        private readonly ICommunicationService _communicationService;
-        private readonly IDataService _dataService;
-        
-        #endregion
 
         #region Methods
 

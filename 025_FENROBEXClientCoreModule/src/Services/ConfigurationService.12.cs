@@ -17,7 +17,6 @@ using System.IO;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Data.ImageMap;
 using FENROBEX.Security;
-using FENROBEX.Data.CommonConfigurations;
 
 namespace FENROBEX.Client.CoreModule.Services
 {
@@ -48,7 +47,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                 var methodWithRes = await _communicationService.RequestAsync(fenrobexRequest, server.RootServer.URL);
                 
-                if (methodWithRes.ResponseStatus != PQZStatus.Success)
+                if (methodWithRes.ResponseStatus != PQZStatus.OK)
                     return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, methodWithRes.ResponseStatus);
 
                 var rec = methodWithRes.Response.GetRecord(0);
@@ -66,7 +65,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 if (res == null)
                     return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, PQZStatus.MediatorRequestUnknown);
 
-                return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(res.Configuration, PQZStatus.Success);
+                return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(res.Configuration, PQZStatus.OK);
             }
             catch(Exception e)
             {
@@ -95,7 +94,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                 var methodWithRes = await _communicationService.RequestAsync(req, server.RootServer.URL,useManda:true);
 
-                if (methodWithRes.ResponseStatus != PQZStatus.Success)
+                if (methodWithRes.ResponseStatus != PQZStatus.OK)
                     return new FENROBEXResultStatusPair<IEnumerable<ElectricalDiagram>>(null, methodWithRes.ResponseStatus);
 
                 var rec = methodWithRes.Response.GetRecord(0);
@@ -127,7 +126,7 @@ namespace FENROBEX.Client.CoreModule.Services
                                     res.Add(electricalDiagram);
                                 }
                             }
-                            return new FENROBEXResultStatusPair<IEnumerable<ElectricalDiagram>>(res, PQZStatus.Success);
+                            return new FENROBEXResultStatusPair<IEnumerable<ElectricalDiagram>>(res, PQZStatus.OK);
                         }
                         else
                             return new FENROBEXResultStatusPair<IEnumerable<ElectricalDiagram>>(res, PQZStatus.ConfigurationParameterTypeMissmatched);
@@ -153,7 +152,7 @@ namespace FENROBEX.Client.CoreModule.Services
         public async Task<FENROBEXResultStatusPair<IEnumerable<ImageMap>>> GetImagelDiagramsAsync(ServerCompositeKey serverKey)
         {
             List<ImageMap> res = new List<ImageMap>();
-            PQZStatus status = PQZStatus.Success;
+            PQZStatus status = PQZStatus.OK;
 
             var server = _dataService.GetServer(serverKey);
             if (server == null)
@@ -168,7 +167,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                 var methodWithRes = await _communicationService.RequestAsync(req, server.RootServer.URL);
 
-                if (methodWithRes.ResponseStatus != PQZStatus.Success)
+                if (methodWithRes.ResponseStatus != PQZStatus.OK)
                     return new FENROBEXResultStatusPair<IEnumerable<ImageMap>>(null, methodWithRes.ResponseStatus);
 
                 var rec = methodWithRes.Response.GetRecord(0);
@@ -180,7 +179,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 else if (rec is OperationResponseRecord)
                 {
                     var opResp = (rec as OperationResponseRecord);
-                    if(opResp.Status != PQZStatus.Success)
+                    if(opResp.Status != PQZStatus.OK)
                         return new FENROBEXResultStatusPair<IEnumerable<ImageMap>>(null, PQZStatus.ConfigurationResultError);
                     var config = opResp.OperationConfigurationResult;
                     if (config != null)
@@ -232,7 +231,7 @@ namespace FENROBEX.Client.CoreModule.Services
             long fileSize = 0;
             long fileOffset = 0;
             bool isFirst = true;
-            PQZStatus status = PQZStatus.Success;
+            PQZStatus status = PQZStatus.OK;
 
             var server = _dataService.GetServer(serverKey);
             if (server == null)
@@ -249,7 +248,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                     StandardConfigurationEnum param = isImage ? StandardConfigurationEnum.GetImageByID : StandardConfigurationEnum.GetElectricalDiagramByID;
                     config.Add(param, new FENROBEXValue<string>(id.ToString(), FENROBEXType.STRING));
-                    config.Add(StandardConfigurationEnum.FileOffset, new FENROBEXValue<long>(fileOffset, FENROBEXType.LONG));
+                    config.Add(StandardConfigurationEnum.STD_FILE_OFFSET, new FENROBEXValue<long>(fileOffset, FENROBEXType.INT8));
                     
                     OperationType opType = OperationType.GetImageByID;
                     if (!isImage)
@@ -263,7 +262,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                     var methodWithRes = await _communicationService.RequestAsync(req, server.RootServer.URL); //request ImageByID
                     
-                    if (methodWithRes.ResponseStatus != PQZStatus.Success)
+                    if (methodWithRes.ResponseStatus != PQZStatus.OK)
                         return new FENROBEXResultStatusPair<byte[]>(null, methodWithRes.ResponseStatus);
 
                     var rec = methodWithRes.Response.GetRecord(0);
@@ -278,7 +277,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     {
                         var opResp = (rec as OperationResponseRecord);
 
-                        if (opResp.Status != PQZStatus.Success)
+                        if (opResp.Status != PQZStatus.OK)
                             return new FENROBEXResultStatusPair<byte[]>(null, opResp.Status);
 
                         var operationConfigurationResult = opResp.OperationConfigurationResult;
@@ -328,7 +327,7 @@ namespace FENROBEX.Client.CoreModule.Services
                                                                                   bool useWindowsAuth,
                                                                                   Guid dBGuid)
         {
-            PQZStatus res = PQZStatus.Success;
+            PQZStatus res = PQZStatus.OK;
             try
             {
                 var server = _dataService.GetServer(serverKey);
@@ -344,9 +343,9 @@ namespace FENROBEX.Client.CoreModule.Services
                 if (dBType == DataBaseType.MSSQL || dBType == DataBaseType.EMBEDDED || dBType == DataBaseType.SQLEXPRESS)
                 {
                     var encryptedPassword = Encryption.EncryptWithTripleDES(dBServerPassword);
-                    configuration.AddParamWithValue(StandardConfigurationEnum.DBURL, dBURL);
+                    configuration.AddParamWithValue(StandardConfigurationEnum.STD_DB_URL, dBURL);
                     configuration.AddParamWithValue(StandardConfigurationEnum.DBServer, dBServerName);
-                    configuration.AddParamWithValue(StandardConfigurationEnum.DBPassword, encryptedPassword);
+                    configuration.AddParamWithValue(StandardConfigurationEnum.STD_DB_PASSWORD, encryptedPassword);
                     configuration.AddParamWithValue(StandardConfigurationEnum.UseWindowsAuthentication, useWindowsAuth);
                 }
 
@@ -355,7 +354,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                 var methodWithRes = await _communicationService.RequestAsync(fenrobexRequest, server.RootServer.URL);
                 
-                if (methodWithRes.ResponseStatus != PQZStatus.Success)
+                if (methodWithRes.ResponseStatus != PQZStatus.OK)
                     return methodWithRes.ResponseStatus;
 
                 var rec = methodWithRes.Response.GetRecord(0);
@@ -400,20 +399,20 @@ namespace FENROBEX.Client.CoreModule.Services
                 configuration.AddParamWithValue(StandardConfigurationEnum.DataBaseType, dBType.ToString());
                 if (dBType == DataBaseType.MSSQL || dBType == DataBaseType.EMBEDDED || dBType == DataBaseType.SQLEXPRESS)
                 {
-                    configuration.AddParamWithValue(StandardConfigurationEnum.DBURL, dBURL);
+                    configuration.AddParamWithValue(StandardConfigurationEnum.STD_DB_URL, dBURL);
                     configuration.AddParamWithValue(StandardConfigurationEnum.UseWindowsAuthentication, useWindowsAuth);
                     if (server.SupportEncriptedCredentials())
                     {
                         var encryptedString = Encryption.EncryptWithTripleDES(dBServerName);
                         configuration.AddParamWithValue(StandardConfigurationEnum.DBServer, encryptedString);
                         encryptedString = Encryption.EncryptWithTripleDES(dBServerPassword);
-                        configuration.AddParamWithValue(StandardConfigurationEnum.DBPassword, encryptedString);
+                        configuration.AddParamWithValue(StandardConfigurationEnum.STD_DB_PASSWORD, encryptedString);
                         configuration.AddParamWithValue(StandardConfigurationEnum.EncryptedCredentials, true);
                     }
                     else
                     {
                         configuration.AddParamWithValue(StandardConfigurationEnum.DBServer, dBServerName);
-                        configuration.AddParamWithValue(StandardConfigurationEnum.DBPassword, dBServerPassword);
+                        configuration.AddParamWithValue(StandardConfigurationEnum.STD_DB_PASSWORD, dBServerPassword);
                     }
                 }
 
@@ -422,7 +421,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                 var methodWithRes = await _communicationService.RequestAsync(fenrobexRequest, server.RootServer.URL);
 
-                if (methodWithRes.ResponseStatus != PQZStatus.Success)
+                if (methodWithRes.ResponseStatus != PQZStatus.OK)
                     return new FENROBEXResultStatusPair<string>(null, methodWithRes.ResponseStatus);
 
                 var rec = methodWithRes.Response.GetRecord(0);
@@ -436,12 +435,12 @@ namespace FENROBEX.Client.CoreModule.Services
                 if (opResp == null)
                     return new FENROBEXResultStatusPair<string>(null, PQZStatus.MediatorRequestUnknown);
 
-                if (opResp.Status != PQZStatus.Success)
+                if (opResp.Status != PQZStatus.OK)
                     return new FENROBEXResultStatusPair<string>(null, opResp.Status);
 
                 string res;
                 if (opResp.OperationConfigurationResult.TryGetConfigurationValue<string>(StandardConfigurationEnum.DBServicesList,out res))
-                    return new FENROBEXResultStatusPair<string>(res, PQZStatus.Success);
+                    return new FENROBEXResultStatusPair<string>(res, PQZStatus.OK);
                 else
                     UILoggerUtils.LogError($"GetExistingDBServices: there is no available services");
                     

@@ -1,7 +1,6 @@
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.Infrastructers.Data.Configurations.DataSourceConfiguation;
-using FENROBEX.Client.Infrastructers.Data.Configurations.SubstationConfiguration;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.Utils;
 using FENROBEX.CommonUI.Data;
@@ -35,8 +34,8 @@ namespace FENROBEX.Client.CoreModule.Services
         /// <returns></returns>
         public async Task<PQZStatus> MaskUnmaskEvents(List<Tuple<string, Guid, long>> selectedEvents, bool setUnsetMask)
         {
-            PQZStatus status = PQZStatus.Success;
-            PQZStatus lastStaus = PQZStatus.Success;
+            PQZStatus status = PQZStatus.OK;
+            PQZStatus lastStaus = PQZStatus.OK;
             int serverRequests = 0;
             int serverValidRequest = 0;
             bool hasAnyValidRecord = false;
@@ -66,14 +65,14 @@ namespace FENROBEX.Client.CoreModule.Services
                         if (request.RecordsCount > 0)
                         {
                             var result = await _communicationService.RequestAsync(request, server.Key);
-                            if (result.ResponseStatus == PQZStatus.Success)
+                            if (result.ResponseStatus == PQZStatus.OK)
                             {
                                 int total = result.Response.RecordsCount;
                                 int valid = 0;
                                 foreach (var record in result.Response.GetRecords())
                                 {
                                     PQZStatus st = IfrastructuresUtils.ParseOperationRecord(record);
-                                    if (st == PQZStatus.Success)
+                                    if (st == PQZStatus.OK)
                                     {
                                         hasAnyValidRecord = true;
                                         valid++;
@@ -178,7 +177,7 @@ namespace FENROBEX.Client.CoreModule.Services
         {
 
             Dictionary<Guid, string> result = new Dictionary<Guid, string>();
-            PQZStatus ps = PQZStatus.Success;
+            PQZStatus ps = PQZStatus.OK;
            
             try
             {
@@ -207,7 +206,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 }
 
                 FENROBEXResultStatusPair<FENROBEXResponse> result2 = await _communicationService.RequestAsync(request, server.RootServer.URL);
-                if (result2.ResponseStatus != PQZStatus.Success)
+                if (result2.ResponseStatus != PQZStatus.OK)
                 {
                     return new FENROBEXResultStatusPair<Dictionary<Guid, string>>(result, result2.ResponseStatus);
                 }
@@ -250,7 +249,7 @@ namespace FENROBEX.Client.CoreModule.Services
             IEnumerable<TOUConfigurationData> result = null;
             List<TOUConfigurationData> tous = null;
            
-            PQZStatus ps = PQZStatus.Success;
+            PQZStatus ps = PQZStatus.OK;
             try
             {
                 var server = _dataService.GetServer(serverKey);
@@ -270,7 +269,7 @@ namespace FENROBEX.Client.CoreModule.Services
                         // through the root server's session and URL.
                         FENROBEXResultStatusPair<FENROBEXResponse> result2 = await _communicationService.RequestAsync(request, server.RootServer.URL, null, null, true, "Energy");
                         ps = result2.ResponseStatus;
-                        if (ps == PQZStatus.Success)
+                        if (ps == PQZStatus.OK)
                         {
 
                             // Only the first response record is inspected. It is either an error
@@ -397,7 +396,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 // The request uses the session of rootServer but the URL of rootServer.RootServer,
                 // and it asks for the taggable list of the inner server's ID.
                 FENROBEXResultStatusPair<FENROBEXResponse> result = await _communicationService.RequestAsync(request, rootServer.RootServer.URL);
-                if (result.ResponseStatus != PQZStatus.Success)
+                if (result.ResponseStatus != PQZStatus.OK)
                 {
                     return FENROBEXResultStatusPair<IEnumerable<ConfigurationParameterBase>>.GetErrorResult(result.ResponseStatus);
                 }
@@ -437,7 +436,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     confParams = new List<ConfigurationParameterBase>();
 
                 }
-                return new FENROBEXResultStatusPair<IEnumerable<ConfigurationParameterBase>>(confParams, PQZStatus.Success);
+                return new FENROBEXResultStatusPair<IEnumerable<ConfigurationParameterBase>>(confParams, PQZStatus.OK);
             }
             catch (Exception ex)
             {
@@ -470,7 +469,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 {
                     try
                     {
-                        if (status == PQZStatus.Success)
+                        if (status == PQZStatus.OK)
                         {
                             InstantConfigurationRecord instRecord = (resp.GetRecord(0) as InstantConfigurationRecord);
 

@@ -6,7 +6,6 @@ using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Records;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using TelroLor;
@@ -332,7 +331,7 @@ namespace FENROBEX.Client.CoreModule.Services
                         if (operationResult != null && operationResult.OperationConfigurationResult != null)
                         {
                             var val = operationResult.OperationConfigurationResult.GetConfigurationValue<string>(
-                                new StandardConfiguration(StandardConfigurationEnum.PQZxmlWithAdditionalParameters, FENROBEXType.String));
+                                new StandardConfiguration(StandardConfigurationEnum.PQZxmlWithAdditionalParameters, FENROBEXType.STRING));
                             // An empty or missing XML result means the server reported no
                             // additional parameters; the caller gets an empty dictionary.
                             if (!string.IsNullOrEmpty(val))

@@ -6,12 +6,8 @@ namespace FENROBEX.Client.CoreModule.Services
     using FENROBEX.Client.Infrastructers.Data.Configurations;
     using FENROBEX.Client.Infrastructers.Enums;
     using FENROBEX.Client.Infrastructers.Events;
-    using FENROBEX.Client.Infrastructers.Events.EventAggregator;
-    using FENROBEX.Client.Infrastructers.Events.EventArgs;
-    using FENROBEX.Client.Infrastructers.Extentions;
     using FENROBEX.Client.Infrastructers.Services;
     using FENROBEX.CommonUI.Data;
-    using FENROBEX.CommonUI.Services;
     using FENROBEX.Data.Common;
     using FENROBEX.Data.Common.Values;
     using FENROBEX.Data.Configurations;
@@ -21,9 +17,6 @@ namespace FENROBEX.Client.CoreModule.Services
     using FENROBEX.Data.Measurements.ParameterOfUnit;
     using FENROBEX.Data.RecordsContainer;
     using FENROBEX.Data.RecordsContainer.Records;
-    using FENROBEX.Service.Data;
-    using FENROBEX.Service.Data.Configurations;
-    using FENROBEX.Service.Tasks;
     using FENROBEX.Translator;
     using System;
     using System.Collections.Generic;
@@ -53,7 +46,7 @@ namespace FENROBEX.Client.CoreModule.Services
             if (cfr.RequestedParameters.Count == 0)
             {
                 IEnumerable<IClientConfigurationParameterAndValue> values = new List<IClientConfigurationParameterAndValue>();
-                return new FENROBEXResultStatusPair<IEnumerable<IClientConfigurationParameterAndValue>>(values, FENROBEX.Data.Common.PQZStatus.Success);
+                return new FENROBEXResultStatusPair<IEnumerable<IClientConfigurationParameterAndValue>>(values, FENROBEX.Data.Common.PQZStatus.OK);
             }
             request.AddRecord(cfr);
             FENROBEXResponse response = (await this._communicationService.RequestAsync(request, server.RootServer.URL)).Response;
@@ -167,7 +160,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     // editable.
                     values1.Add(new ClientConfigurationParameterAndValue(channelPathValue, false, false));
 
-                    ConfigurationParameterAndValue channelId = new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SessionId), new FENROBEXValue<string>(server.ID.ToString(), FENROBEXType.STRING), PQZStatus.WriteSucceeded);
+                    ConfigurationParameterAndValue channelId = new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_SESSION_ID), new FENROBEXValue<string>(server.ID.ToString(), FENROBEXType.STRING), PQZStatus.WriteSucceeded);
                     values1.Add(new ClientConfigurationParameterAndValue(channelId, false, false));
 
                     if (offsetValue != null)
@@ -191,7 +184,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     break;
             }
 
-            return new FENROBEXResultStatusPair<IEnumerable<IClientConfigurationParameterAndValue>>(values1, PQZStatus.Success);
+            return new FENROBEXResultStatusPair<IEnumerable<IClientConfigurationParameterAndValue>>(values1, PQZStatus.OK);
         }
 
         #region Private Methods
@@ -214,7 +207,7 @@ namespace FENROBEX.Client.CoreModule.Services
             FENROBEX.Data.Measurements.Enums.CalculationBase calcBase;
             List<MeasurementParameterBase> mpl = new List<MeasurementParameterBase>();
 
-            if (res.ResponseStatus == FENROBEX.Data.Common.PQZStatus.Success)
+            if (res.ResponseStatus == FENROBEX.Data.Common.PQZStatus.OK)
             {
                 var records = res.Response.GetRecord(0);
                 var obj = records as FENROBEX.Data.RecordsContainer.Records.InstantConfigurationRecord;
@@ -289,7 +282,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
             foreach (Server sr in servers)
             {
-                if (sr.ConnectionState == ConnectionState.Connected)
+                if (sr.ConnectionState == ConnectionState.LoggedIn)
                 {
                     FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), sr.SessionID);
 
@@ -302,7 +295,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     // This call is blocking and is made once per connected server.
                     var response = this._communicationService.Request(request, sr.URL);
 
-                    if (response.ResponseStatus == PQZStatus.Success)
+                    if (response.ResponseStatus == PQZStatus.OK)
                     {
                         FENROBEXRecordBase record = response.Response.GetRecord(0);
                         if (record != null)
@@ -358,7 +351,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
             foreach (Server sr in servers)
             {
-                if (sr.ConnectionState == ConnectionState.Connected)
+                if (sr.ConnectionState == ConnectionState.LoggedIn)
                 {
                     FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), sr.SessionID);
 
@@ -370,7 +363,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     request.AddRecord(cr);
                     var response = this._communicationService.Request(request, sr.URL);
 
-                    if (response.ResponseStatus == PQZStatus.Success)
+                    if (response.ResponseStatus == PQZStatus.OK)
                     {
                         FENROBEXRecordBase record = response.Response.GetRecord(0);
                         if (record != null)

@@ -1,6 +1,5 @@
 #region Using Directives
 
-using FENROBEX.Client.CoreModule.Providers;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.Infrastructers.Globals;
@@ -38,10 +37,10 @@ namespace FENROBEX.Client.CoreModule.Services
             // An empty selection returns a null payload with Success, not an empty list, so
             // callers must handle null.
             if (comps.Count() == 0)
-                return new FENROBEXResultStatusPair<IEnumerable<string>>(null, PQZStatus.Success);
+                return new FENROBEXResultStatusPair<IEnumerable<string>>(null, PQZStatus.OK);
 
             var server = this._dataService.GetServer(sk);
-            if (server == null || server.ConnectionState == Infrastructers.Enums.ConnectionState.Disconnected)
+            if (server == null || server.ConnectionState == Infrastructers.Enums.ConnectionState.DISCONNECTED)
                 return FENROBEXResultStatusPair<IEnumerable<string>>.GetErrorResult(PQZStatus.OperationFailed);
 
             // One request carries one record per device, so all devices are queried in a single
@@ -58,7 +57,7 @@ namespace FENROBEX.Client.CoreModule.Services
             // A transport-level failure is returned as is. Failures of individual records are
             // skipped in the loop below.
             var result = await this._communicationService.RequestAsync(request, server.RootServer.URL);
-            if (result.ResponseStatus != PQZStatus.Success)
+            if (result.ResponseStatus != PQZStatus.OK)
                 return FENROBEXResultStatusPair<IEnumerable<string>>.GetErrorResult(result.ResponseStatus);
 
             //Now Get the data sources groups and get the common groups [intersection of the all groups]
@@ -67,12 +66,12 @@ namespace FENROBEX.Client.CoreModule.Services
 
             foreach (OperationResponseRecord operationResponseRecord in result.Response.GetRecords().OfType<OperationResponseRecord>())
             {
-                if (operationResponseRecord.Status != PQZStatus.Success ||
+                if (operationResponseRecord.Status != PQZStatus.OK ||
                     operationResponseRecord.OperationConfigurationResult == null || operationResponseRecord.OperationConfigurationResult.Count <= 0)
                     continue;
 
                 if (!operationResponseRecord.OperationConfigurationResult.TryGetConfigurationValue
-                                        (StandardConfiguration.DATA_SOURCES_GROUPS, out ListValuesContainer<string> groups))
+                                        (StandardConfigurationEnum.DATA_SOURCES_GROUPS, out ListValuesContainer<string> groups))
                     continue;
 
                 List<string> groupList = new List<string>();
@@ -95,7 +94,7 @@ namespace FENROBEX.Client.CoreModule.Services
             // If no device reported groups, the method returns an empty list with Success. That
             // list has no "Log" entry, unlike every other successful path.
             if (response == null)
-                return new FENROBEXResultStatusPair<IEnumerable<string>>(new List<string>(), PQZStatus.Success);
+                return new FENROBEXResultStatusPair<IEnumerable<string>>(new List<string>(), PQZStatus.OK);
 
             // The common group is removed from the list shown to the caller.
             // GetGroupConfigurationAsync later requests the common configuration on its own as
@@ -116,7 +115,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 // If the component is not found or has no type value, no device-specific groups
                 // are added or removed.
                 if (server.TryGetComponent(compGuid, out Component found) &&
-                    found.TryGetConfigurationValue(StandardConfiguration.COMPONENT_TYPE, ref componentTypeText))
+                    found.TryGetConfigurationValue(StandardConfigurationEnum.COMPONENT_TYPE, ref componentTypeText))
                 {
                     // If the component type text does not parse, the device is treated like a
                     // power quality meter and gets the same extra groups.
@@ -170,7 +169,7 @@ namespace FENROBEX.Client.CoreModule.Services
             // GroupsComparer imposes.
             response.Insert(0, "Log");
 
-            return new FENROBEXResultStatusPair<IEnumerable<string>>(response, PQZStatus.Success);
+            return new FENROBEXResultStatusPair<IEnumerable<string>>(response, PQZStatus.OK);
         }
 
         public async Task<FENROBEXResultStatusPair<Dictionary<string, ConfigurationParameterAndValueContainer>>> GetGroupConfigurationAsync(BaseDataSourceConfiguration configuration)
@@ -214,11 +213,11 @@ namespace FENROBEX.Client.CoreModule.Services
                     return new FENROBEXResultStatusPair<Dictionary<string, ConfigurationParameterAndValueContainer>>
                     (response, PQZStatus.InvalidParameters);
 
-                parameterContainer.AddParamWithValue(StandardConfiguration.COMPONENT_GUID, compGuid.ToString());
-                parameterContainer.AddParamWithValue(StandardConfiguration.COMPONENT_TYPE, unitType.ToString());
+                parameterContainer.AddParamWithValue(StandardConfigurationEnum.COMPONENT_GUID, compGuid.ToString());
+                parameterContainer.AddParamWithValue(StandardConfigurationEnum.COMPONENT_TYPE, unitType.ToString());
                 // At this point componentDataSourceConfiguration is non-null, because a null
                 // configuration leaves compGuid empty and the method returns above.
-                parameterContainer.AddParamWithValue(StandardConfiguration.DATA_SOURCES_GROUP_NAME, componentDataSourceConfiguration.GroupCode);
+                parameterContainer.AddParamWithValue(StandardConfigurationEnum.DATA_SOURCES_GROUP_NAME, componentDataSourceConfiguration.GroupCode);
 
                 // The group list is requested for the server ID, not the component. The component
                 // is identified through COMPONENT_GUID in the parameters.
@@ -229,7 +228,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                 var result = await this._communicationService.RequestAsync(request, server.RootServer.URL);
 
-                if (result.ResponseStatus != PQZStatus.Success)
+                if (result.ResponseStatus != PQZStatus.OK)
                     return new FENROBEXResultStatusPair<Dictionary<string, ConfigurationParameterAndValueContainer>>
                         (response, result.ResponseStatus);
 
@@ -275,9 +274,9 @@ namespace FENROBEX.Client.CoreModule.Services
                 {
                     parameterContainer = new ConfigurationParameterAndValueContainer();
 
-                    parameterContainer.AddParamWithValue(StandardConfiguration.COMPONENT_TYPE, unitType.ToString());
-                    parameterContainer.AddParamWithValue(StandardConfiguration.DATA_SOURCES_GROUP_NAME, componentDataSourceConfiguration.GroupCode);
-                    parameterContainer.AddParamWithValue(StandardConfiguration.CONFIGURATION_GROUP_NAME, str);
+                    parameterContainer.AddParamWithValue(StandardConfigurationEnum.COMPONENT_TYPE, unitType.ToString());
+                    parameterContainer.AddParamWithValue(StandardConfigurationEnum.DATA_SOURCES_GROUP_NAME, componentDataSourceConfiguration.GroupCode);
+                    parameterContainer.AddParamWithValue(StandardConfigurationEnum.CONFIGURATION_GROUP_NAME, str);
 
                     operationRequestRecord
                         = new OperationRequestRecord(componentDataSourceConfiguration.Components.FirstOrDefault(), OperationType.GetDataSourceGroupConfiguration, parameterContainer);
@@ -287,7 +286,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                 result = await this._communicationService.RequestAsync(request, server.RootServer.URL);
 
-                if (result.ResponseStatus != PQZStatus.Success)
+                if (result.ResponseStatus != PQZStatus.OK)
                     return new FENROBEXResultStatusPair<Dictionary<string, ConfigurationParameterAndValueContainer>>
                         (response, result.ResponseStatus);
 
@@ -330,7 +329,7 @@ namespace FENROBEX.Client.CoreModule.Services
             }
 
             return new FENROBEXResultStatusPair<Dictionary<string, ConfigurationParameterAndValueContainer>>
-                            (response, PQZStatus.Success);
+                            (response, PQZStatus.OK);
         }
         #endregion
         #endregion

@@ -5,24 +5,19 @@
 namespace FENROBEX.Client.CoreModule.Services
 {
     using FENROBEX.Client.Infrastructers;
-    using FENROBEX.Client.Infrastructers.Communications;
     using FENROBEX.Client.Infrastructers.Data;
     using FENROBEX.Client.Infrastructers.Data.Configurations;
     using FENROBEX.Client.Infrastructers.Events;
-    using FENROBEX.Client.Infrastructers.Modules;
     using FENROBEX.Client.Infrastructers.Services;
     using FENROBEX.CommonUI.Data;
     using FENROBEX.CommonUI.Utils;
     using FENROBEX.Data;
     using FENROBEX.Data.Common;
-    using FENROBEX.Data.Common.PQZUtils;
     using FENROBEX.Data.Common.Values;
     using FENROBEX.Data.Configurations;
     using FENROBEX.Data.Configurations.Enums;
     using FENROBEX.Data.Configurations.Utilities;
-    using FENROBEX.Data.Enums;
     using FENROBEX.Data.RecordsContainer;
-    using FENROBEX.Data.RecordsContainer.Collections;
     using FENROBEX.Data.RecordsContainer.Records;
     using System;
     using System.Collections.Generic;
@@ -31,12 +26,10 @@ namespace FENROBEX.Client.CoreModule.Services
     using System.Threading.Tasks;
 
 
-    using FENROBEX.Client.Infrastructers.OperationResult;
 
     using Properties;
     using ConfigurationParameterAndValueContainer = FENROBEX.Data.Configurations.ConfigurationParameterAndValueContainer;
 
-    using FENROBEX.Data.Configurations.Values;
 
     public partial class ConfigurationService : IConfigurationService
     {

@@ -3,24 +3,14 @@ using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.Client;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
-using FENROBEX.Client.Infrastructers.Data.Configurations.AlrmConfigurations;
-using FENROBEX.Client.Infrastructers.Data.Configurations.DataSchedulingConfigurations;
 using FENROBEX.Client.Infrastructers.Data.Configurations.DataSourceConfiguation;
-using FENROBEX.Client.Infrastructers.Data.Configurations.DataSourceConfiguration;
-using FENROBEX.Client.Infrastructers.Data.Configurations.DigitalNotificationConfigurations;
-using FENROBEX.Client.Infrastructers.Data.Configurations.GisConfigurations;
-using FENROBEX.Client.Infrastructers.Data.Configurations.MailSettingsConfigurations;
-using FENROBEX.Client.Infrastructers.Data.Configurations.SystemConfigurations;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.RecordsContainer.Records.DataGroupClasses;
-using FENROBEX.Data.RecordsContainer.Records.Outage;
 using System;
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;
@@ -132,7 +122,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 // The request goes to the root server's URL using the root session, even when the
                 // target is a child server.
                 var response = await _communicationService.RequestAsync(request, server.RootServer.URL, null, null, true, "Server configuration");
-                if (response.ResponseStatus != PQZStatus.Success)
+                if (response.ResponseStatus != PQZStatus.OK)
                     return FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>.GetErrorResult(response.ResponseStatus);
 
                 // handle error
@@ -145,7 +135,7 @@ namespace FENROBEX.Client.CoreModule.Services
                         return FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>.GetErrorResult((responseRecord as ErrorRecord).Status);
                     else if (responseRecord is OperationResponseRecord operationResponse)
                     {
-                        if (operationResponse.Status == PQZStatus.Success)
+                        if (operationResponse.Status == PQZStatus.OK)
                             continue;
 
                         return FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>.GetErrorResult(operationResponse.Status);
@@ -157,7 +147,7 @@ namespace FENROBEX.Client.CoreModule.Services
                         // Success.
                         foreach (ConfigurationParameterAndValue config in configurationRecord.Configuration.GetAllConfigurationsParameterAndValues())
                         {
-                            if (config.Status != PQZStatus.Success)
+                            if (config.Status != PQZStatus.OK)
                             {
                                 errorConfigurations.Add(config);
                             }
@@ -182,7 +172,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 if (errorConfigurations.Count == 0)
                     await _dataService.InvokeServerRefreshAsync(serverConfiguration.ServerKey);
 
-                return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(errorConfigurations, PQZStatus.Success);
+                return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(errorConfigurations, PQZStatus.OK);
             }
             catch (Exception ex)
             {

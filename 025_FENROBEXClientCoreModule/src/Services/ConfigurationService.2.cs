@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Practices.Prism.Events;
-using FENROBEX.Client.CoreModule.Events;
 using FENROBEX.Client.Infrastructers.Data;
-using FENROBEX.Client.Infrastructers.Encryption;
 using FENROBEX.Client.Infrastructers.Events.CertificateValidation;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.CommonUI.Data;
@@ -40,7 +38,7 @@ namespace FENROBEX.Client.CoreModule.Services
              string certString;
              if (resObject.ResponseStatus == Data.Common.PQZStatus.InvalidCertificate)
              {
-                 if (resObject.Response.TryGetConfigurationValue<string>(StandardConfigurationEnum.CERTIFICATE, out certString))
+                 if (resObject.Response.TryGetConfigurationValue<string>(StandardConfigurationEnum.Certificate, out certString))
                  {
                      CertificateObj certObj = CertificateUtility.GetCertificateFromFullString(certString);
 
@@ -53,12 +51,12 @@ namespace FENROBEX.Client.CoreModule.Services
                      if (args.Approved)
                      {
                          ConfigurationParameterAndValueContainer acceptParam = new ConfigurationParameterAndValueContainer();
-                         acceptParam.AddParamWithValue(StandardConfigurationEnum.CERTIFICATE, certString);
+                         acceptParam.AddParamWithValue(StandardConfigurationEnum.Certificate, certString);
                          Server server = GetServer(serverKey);
                          // A failed acceptance returns an empty container with the acceptance
                          // status instead of retrying the add.
                          var resOfCommand = await SendOperation(server.GetServerCompositeKey(), Data.RecordsContainer.OperationType.CertificateAccepted, acceptParam);
-                         if (resOfCommand.Item1 == Data.Common.PQZStatus.Success)
+                         if (resOfCommand.Item1 == Data.Common.PQZStatus.OK)
                          {
                              // Only one retry is made; if the server still rejects the
                              // certificate, that result is returned as is.
@@ -91,7 +89,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
             // The request holds a single record, so the answer is read at index 0.
             int recordID = 0;
-            ConfigurationParameterBase cpb = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.UNIT_TYPES);
+            ConfigurationParameterBase cpb = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_UNIT_TYPES);
             GetInstantConfigurationRecord getInstantConfigurationRecord = new GetInstantConfigurationRecord
                 (server.ID, new List<ConfigurationParameterBase> { cpb });
 
@@ -102,7 +100,7 @@ namespace FENROBEX.Client.CoreModule.Services
                                                server.RootServer.URL,
                                                delegate (FENROBEXResponse resp, Guid id, object state, Data.Common.PQZStatus status)
                                                {
-                                                   if (status == Data.Common.PQZStatus.Success)
+                                                   if (status == Data.Common.PQZStatus.OK)
                                                    {
                                                        FENROBEXRecordBase fenrobexRecord = resp.GetRecord(recordID);
                                                        if (fenrobexRecord is ErrorRecord)
@@ -204,7 +202,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 return Data.Common.PQZStatus.Cancelled;
             }
 
-            if (mainRequestPair.ResponseStatus != Data.Common.PQZStatus.Success)
+            if (mainRequestPair.ResponseStatus != Data.Common.PQZStatus.OK)
             {
                 return mainRequestPair.ResponseStatus;
             }
@@ -289,7 +287,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 var res = await _communicationService.RequestAsync(complianceConfigurationRequest, server.RootServer.URL, cToken
                                    , null, true, "PQ get compliance configurations");
 
-                if (res.ResponseStatus == Data.Common.PQZStatus.Success)
+                if (res.ResponseStatus == Data.Common.PQZStatus.OK)
                 {
                     ParseComplianceConfigurationRequest(res.Response, complincesPerComponentMap, componentsResultObjects);
                 }
@@ -308,7 +306,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 
                 var res2 = await _communicationService.RequestAsync(req2, server.RootServer.URL, cToken
                                    , null, false);
-                if (res2.ResponseStatus == Data.Common.PQZStatus.Success)
+                if (res2.ResponseStatus == Data.Common.PQZStatus.OK)
                 {
                     if (res2.Response.GetRecord(0) is InstantConfigurationRecord)
                     {
@@ -330,9 +328,9 @@ namespace FENROBEX.Client.CoreModule.Services
                                     // Each feeder asks for three values with their own wire types:
                                     // active power as Float, active energy as Int16, reactive
                                     // energy as Int32.
-                                    instantCPBs.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.NETWORK_FEEDER_ADD_SUB_ACTIVE_POWER, FENROBEXType.Float, feeder));
-                                    instantCPBs.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.NETWORK_FEEDER_ADD_SUB_ACTIVE_ENERGY, FENROBEXType.Int16, feeder));
-                                    instantCPBs.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.NETWORK_FEEDER_ADD_SUB_REACTIVE_ENERGY, FENROBEXType.Int32, feeder));
+                                    instantCPBs.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.NETWORK_FEEDER_ADD_SUB_ACTIVE_POWER, FENROBEXType.REAL4, feeder, false));
+                                    instantCPBs.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.NETWORK_FEEDER_ADD_SUB_ACTIVE_ENERGY, FENROBEXType.Int16, feeder, false));
+                                    instantCPBs.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.NETWORK_FEEDER_ADD_SUB_REACTIVE_ENERGY, FENROBEXType.INT4, feeder, false));
                                 }
 
                                 req2 = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
@@ -343,7 +341,7 @@ namespace FENROBEX.Client.CoreModule.Services
                                                    , null, true, "PQ Energy settings");
 
 
-                                if (res2.ResponseStatus == Data.Common.PQZStatus.Success)
+                                if (res2.ResponseStatus == Data.Common.PQZStatus.OK)
                                 {
                                     if (res2.Response.GetRecord(0) is InstantConfigurationRecord)
                                     {
@@ -356,7 +354,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                 }
             }
-            return Data.Common.PQZStatus.Success; ;
+            return Data.Common.PQZStatus.OK; ;
         }
 
         private void SetPQConfigurations(Dictionary<Tuple<Guid, int>, string> complincesPerComponentMap, FENROBEXRequest complianceConfigurationRequest, FENROBEXRecordBase rec
@@ -417,7 +415,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     // OperationResponseRecord or did not succeed is skipped.
                     var res = fenroBexResponse.GetRecord(cPerIndex.Key.Item2) as OperationResponseRecord;
                     ComponentConfigurationContainer container;
-                    if (res != null && res.Status == Data.Common.PQZStatus.Success &&
+                    if (res != null && res.Status == Data.Common.PQZStatus.OK &&
                         componentsResultObjects.TryGetValue(cPerIndex.Key.Item1, out container))
                     {
                         if (container.ComplianceConfigurations == null)
@@ -448,10 +446,10 @@ namespace FENROBEX.Client.CoreModule.Services
         {
             ListValuesContainer<string> lvc;
             int currentIndex = 0;
-            if (iRec.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.COMPLIANCE_TYPES,
+            if (iRec.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_COMPLIANCE_TYPES,
                                                            out lvc))
             {
-                foreach (var l in lvc)
+                foreach (string l in lvc)
                 {
                     ConfigurationParameterAndValueContainer p = new ConfigurationParameterAndValueContainer();
                     p.AddParamWithValue(StandardConfigurationEnum.COMPLIANCE_STANDARD_CATEGORY, l);
@@ -510,7 +508,7 @@ namespace FENROBEX.Client.CoreModule.Services
         {
             List<ConfigurationParameterBase> cpbs = new List<ConfigurationParameterBase>();
 
-            var cpb1 = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.COMPLIANCE_TYPES);
+            var cpb1 = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPLIANCE_TYPES);
             var cpb2 = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.Compliance_Configurations);
             var cpb3 = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.EVENTS_RUNNING_ON_UNIT_FOR_PQ);
             var cpb5 = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.MEASUREMENT__SUPPORTED_PARAMETERS);

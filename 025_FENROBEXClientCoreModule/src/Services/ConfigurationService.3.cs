@@ -46,7 +46,7 @@ namespace FENROBEX.Client.CoreModule.Services
             // are read from it, so any non-success status ends the call here.
             var resp = await _communicationService.RequestAsync(unitRequest, server.RootServer.URL, null, null, true, "Get Unit  channels");
 
-            if (resp.ResponseStatus != PQZStatus.Success)
+            if (resp.ResponseStatus != PQZStatus.OK)
             {
                 return FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>.GetErrorResult(resp.ResponseStatus);
             }
@@ -83,7 +83,7 @@ namespace FENROBEX.Client.CoreModule.Services
             var errRes = await _communicationService.RequestAsync(channelReq, server.RootServer.URL, null, null, true, "Get Unit  channels configuration");
             // A failed or mistyped channel reply is not an error for the whole call. The channel
             // settings are simply left out and loading goes on.
-            if (errRes.ResponseStatus == PQZStatus.Success && errRes.Response.GetRecord(0) is InstantConfigurationRecord)
+            if (errRes.ResponseStatus == PQZStatus.OK && errRes.Response.GetRecord(0) is InstantConfigurationRecord)
             {
                 var eRec = errRes.Response.GetRecord(0) as InstantConfigurationRecord;
                 unitConfigContainer.AddRange(eRec.Configuration);
@@ -108,13 +108,13 @@ namespace FENROBEX.Client.CoreModule.Services
                     // therefore appear once as each.
                     foreach (uint networkID in networksFeedersAndChannelsMap.GetAvailableNetworks())
                     {
-                        NetworkFeederConfiguration networkConfigKey = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.String, networkID, true);
-                        unitConfigContainer.Add(networkConfigKey, new FENROBEXValue<string>(networksFeedersAndChannelsMap.GetNetworkName(networkID), FENROBEXType.String));
+                        NetworkFeederConfiguration networkConfigKey = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.STRING, networkID, true);
+                        unitConfigContainer.Add(networkConfigKey, new FENROBEXValue<string>(networksFeedersAndChannelsMap.GetNetworkName(networkID), FENROBEXType.STRING));
                     }
                     foreach (uint feederID in networksFeedersAndChannelsMap.GetAvailableFeeders())
                     {
-                        NetworkFeederConfiguration feederConfigKey = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.String, feederID, false);
-                        unitConfigContainer.Add(feederConfigKey, new FENROBEXValue<string>(networksFeedersAndChannelsMap.GetFeederName(feederID), FENROBEXType.String));
+                        NetworkFeederConfiguration feederConfigKey = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.STRING, feederID, false);
+                        unitConfigContainer.Add(feederConfigKey, new FENROBEXValue<string>(networksFeedersAndChannelsMap.GetFeederName(feederID), FENROBEXType.STRING));
                     }
 
                     // The feeder type is asked for once per feeder as a byte. With no feeders, a
@@ -123,7 +123,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     List<ConfigurationParameterBase> parametersToAsk = new List<ConfigurationParameterBase>();
                     foreach (uint feederID in networksFeedersAndChannelsMap.GetAvailableFeeders())
                     {
-                        NetworkFeederConfiguration feederConfig = new NetworkFeederConfiguration(StandardConfigurationEnum.FeederType, FENROBEXType.Byte, feederID, false);
+                        NetworkFeederConfiguration feederConfig = new NetworkFeederConfiguration(StandardConfigurationEnum.FeederType, FENROBEXType.UINT1, feederID, false);
                         parametersToAsk.Add(feederConfig);
                     }
                     GetInstantConfigurationRecord infoRequestRec = new GetInstantConfigurationRecord(componentID, parametersToAsk);
@@ -134,7 +134,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     // Only the first record of the reply is parsed. Its values are added only on
                     // success, so a failed reply leaves just the names taken from the map.
                     var currentNetworkFeederParameteVAnd = IfrastructuresUtils.ParseInstantConfigurationResponseRecord(networkFeederNameResp.Response.GetRecord(0));
-                    if (currentNetworkFeederParameteVAnd.ResponseStatus == PQZStatus.Success)
+                    if (currentNetworkFeederParameteVAnd.ResponseStatus == PQZStatus.OK)
                     {
                         unitConfigContainer.AddRange(currentNetworkFeederParameteVAnd.Response);
                     }
@@ -197,7 +197,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 var analogResp = await _communicationService.RequestAsync(analogRequest, server.RootServer.URL, null, null, true, "Get Unit  analog channels");
                 // A failed analog reply is ignored. Records that are not configuration records, or
                 // that have no configuration, are skipped one by one.
-                if (analogResp.ResponseStatus == PQZStatus.Success)
+                if (analogResp.ResponseStatus == PQZStatus.OK)
                 {
                     foreach (FENROBEXRecordBase rec in analogResp.Response.GetRecords())
                     {
@@ -210,7 +210,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     }
                 }
             }
-            return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(unitConfigContainer, PQZStatus.Success);
+            return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(unitConfigContainer, PQZStatus.OK);
         }
         /// <summary>
         /// Collects channel IDs in a fixed order: electric, temperature, vibration, then optical
@@ -272,7 +272,7 @@ namespace FENROBEX.Client.CoreModule.Services
             {
                 foreach (uint analogChannelID in analogChannelsIDs)
                 {
-                    ChannelConfiguration channelRemoteIDKey = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelPhysicalID, FENROBEXType.UInt, analogChannelID);
+                    ChannelConfiguration channelRemoteIDKey = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelPhysicalID, FENROBEXType.UINT4, analogChannelID);
                     parametersToAsk.Add(channelRemoteIDKey);
                 }
             }
@@ -307,8 +307,8 @@ namespace FENROBEX.Client.CoreModule.Services
                 List<ConfigurationParameterBase> parametersToAsk = new List<ConfigurationParameterBase>();
                 foreach (uint analogChannelID in analogChannelsIDs)
                 {
-                    ChannelConfiguration channelRemoteIDKey = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelNetWorkID, FENROBEXType.UShort, analogChannelID);
-                    ChannelConfiguration channelRemoteIDKey2 = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelFeederID, FENROBEXType.UShort, analogChannelID);
+                    ChannelConfiguration channelRemoteIDKey = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelNetWorkID, FENROBEXType.UINT2, analogChannelID);
+                    ChannelConfiguration channelRemoteIDKey2 = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelFeederID, FENROBEXType.UINT2, analogChannelID);
                     uint val;
 
                     if (unitConfigContainer.TryGetConfigurationValue(channelRemoteIDKey, out val))
@@ -325,7 +325,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     // ID 0 is never requested as a name.
                     if (remoteid != 0)
                     {
-                        NetworkFeederConfiguration removeRemoteIDKey = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.String, remoteid, true);
+                        NetworkFeederConfiguration removeRemoteIDKey = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.STRING, remoteid, true);
                         parametersToAsk.Add(removeRemoteIDKey);
                     }
                 }
@@ -334,7 +334,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 {
                     if (remoteid != 0)
                     {
-                        NetworkFeederConfiguration removeRemoteIDKey = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.String, remoteid, false);
+                        NetworkFeederConfiguration removeRemoteIDKey = new NetworkFeederConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.STRING, remoteid, false);
                         parametersToAsk.Add(removeRemoteIDKey);
                     }
                 }
@@ -418,35 +418,35 @@ namespace FENROBEX.Client.CoreModule.Services
         /// </summary>
         private void CreateVirtualChannelConfiguration(List<ConfigurationParameterBase> channels, uint channelID)
         {
-            ChannelConfiguration physicalIDKey = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelPhysicalID, FENROBEXType.Int, channelID);
+            ChannelConfiguration physicalIDKey = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelPhysicalID, FENROBEXType.INT4, channelID);
             channels.Add(physicalIDKey);
-            ChannelConfiguration remoteNumberKey = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelRemoteNumber, FENROBEXType.Int, channelID);
+            ChannelConfiguration remoteNumberKey = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelRemoteNumber, FENROBEXType.INT4, channelID);
             channels.Add(remoteNumberKey);
-            ChannelConfiguration nominalValue = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelAENominalValue, FENROBEXType.Float, channelID);
+            ChannelConfiguration nominalValue = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelAENominalValue, FENROBEXType.REAL4, channelID);
             channels.Add(nominalValue);
-            ChannelConfiguration nominalValue2 = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelFENominalValue, FENROBEXType.Float, channelID);
+            ChannelConfiguration nominalValue2 = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelFENominalValue, FENROBEXType.REAL4, channelID);
             channels.Add(nominalValue2);
-            ChannelConfiguration notAcvValue = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelAENotActivValue, FENROBEXType.Float, channelID);
+            ChannelConfiguration notAcvValue = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelAENotActivValue, FENROBEXType.REAL4, channelID);
             channels.Add(notAcvValue);
-            ChannelConfiguration notActiveValue2 = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelFENotActivValue, FENROBEXType.Float, channelID);
+            ChannelConfiguration notActiveValue2 = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelFENotActivValue, FENROBEXType.REAL4, channelID);
             channels.Add(notActiveValue2);
-            ChannelConfiguration minAlarmValue = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelAEMinimumAlarmValue, FENROBEXType.UShort, channelID);
+            ChannelConfiguration minAlarmValue = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelAEMinimumAlarmValue, FENROBEXType.UINT2, channelID);
             channels.Add(minAlarmValue);
-            ChannelConfiguration maxAlarmValue = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelAEMaximumAlarmValue, FENROBEXType.UShort, channelID);
+            ChannelConfiguration maxAlarmValue = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelAEMaximumAlarmValue, FENROBEXType.UINT2, channelID);
             channels.Add(maxAlarmValue);
-            ChannelConfiguration minAlarmValue2 = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelFEMinimumAlarmValue, FENROBEXType.UShort, channelID);
+            ChannelConfiguration minAlarmValue2 = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelFEMinimumAlarmValue, FENROBEXType.UINT2, channelID);
             channels.Add(minAlarmValue2);
-            ChannelConfiguration maxAlarmValue2 = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelFEMaximumAlarmValue, FENROBEXType.UShort, channelID);
+            ChannelConfiguration maxAlarmValue2 = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelFEMaximumAlarmValue, FENROBEXType.UINT2, channelID);
             channels.Add(maxAlarmValue2);
-            ChannelConfiguration type = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelType, FENROBEXType.Float, channelID);
+            ChannelConfiguration type = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelType, FENROBEXType.REAL4, channelID);
             channels.Add(type);
-            ChannelConfiguration netIDKey = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelNetWorkID, FENROBEXType.UShort, channelID);
+            ChannelConfiguration netIDKey = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelNetWorkID, FENROBEXType.UINT2, channelID);
             channels.Add(netIDKey);
-            ChannelConfiguration feederIDKey = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelFeederID, FENROBEXType.UShort, channelID);
+            ChannelConfiguration feederIDKey = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelFeederID, FENROBEXType.UINT2, channelID);
             channels.Add(feederIDKey);
-            ChannelConfiguration moduleIDKey = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelModuleID, FENROBEXType.UShort, channelID);
+            ChannelConfiguration moduleIDKey = new ChannelConfiguration(StandardConfigurationEnum.AnalogChannelModuleID, FENROBEXType.UINT2, channelID);
             channels.Add(moduleIDKey);
-            ChannelConfiguration remoteNetIDKey = new ChannelConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.String, channelID);
+            ChannelConfiguration remoteNetIDKey = new ChannelConfiguration(StandardConfigurationEnum.NetworkFeederName, FENROBEXType.STRING, channelID);
             channels.Add(remoteNetIDKey);
         }
     }

@@ -29,29 +29,29 @@ namespace FENROBEX.Client.CoreModule.Services
         static void CreatePhysicalChannelConfiguration(List<ConfigurationParameterBase> channels, uint channelID)
         {
             //Create Measurement Type configuration item
-            ChannelConfiguration meaMentContainer = new ChannelConfiguration(StandardConfigurationEnum.MeasurementType, FENROBEXType.List_Byte, channelID);
+            ChannelConfiguration meaMentContainer = new ChannelConfiguration(StandardConfigurationEnum.MeasurementType, FENROBEXType.ListByte, channelID);
             // Each physical channel gets the same six settings, tagged with its channel ID so that
             // channels with equal settings stay apart.
             channels.Add(meaMentContainer);
 
             //Create user nominal supply voltage configuration item
-            ChannelConfiguration userNominalSuppVoltContainer = new ChannelConfiguration(StandardConfigurationEnum.NominalVoltage, FENROBEXType.Double, channelID);
+            ChannelConfiguration userNominalSuppVoltContainer = new ChannelConfiguration(StandardConfigurationEnum.NominalVoltage, FENROBEXType.REAL8, channelID);
             channels.Add(userNominalSuppVoltContainer);
 
             //Create user nominal input voltage configuration item
-            ChannelConfiguration nominalInputVoltContainer = new ChannelConfiguration(StandardConfigurationEnum.InputNominalVoltage, FENROBEXType.Double, channelID);
+            ChannelConfiguration nominalInputVoltContainer = new ChannelConfiguration(StandardConfigurationEnum.InputNominalVoltage, FENROBEXType.REAL8, channelID);
             channels.Add(nominalInputVoltContainer);
 
             //Create nominal frequency configuration item
-            ChannelConfiguration nominalFreqContainer = new ChannelConfiguration(StandardConfigurationEnum.NominalFrequency, FENROBEXType.Double, channelID);
+            ChannelConfiguration nominalFreqContainer = new ChannelConfiguration(StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, FENROBEXType.REAL8, channelID);
             channels.Add(nominalFreqContainer);
 
             //Create user mapping configuration item
-            ChannelConfiguration mappingContainer = new ChannelConfiguration(StandardConfigurationEnum.PhysicalChannelMapping, FENROBEXType.Double, channelID);
+            ChannelConfiguration mappingContainer = new ChannelConfiguration(StandardConfigurationEnum.PhysicalChannelMapping, FENROBEXType.REAL8, channelID);
             channels.Add(mappingContainer);
 
             //Create userInputChannelLabel
-            ChannelConfiguration userInputChannelLabel = new ChannelConfiguration(StandardConfigurationEnum.SensorLabel, FENROBEXType.String, channelID);
+            ChannelConfiguration userInputChannelLabel = new ChannelConfiguration(StandardConfigurationEnum.SensorLabel, FENROBEXType.STRING, channelID);
             channels.Add(userInputChannelLabel);
         }
 
@@ -107,7 +107,7 @@ namespace FENROBEX.Client.CoreModule.Services
             // an exception that carries the status name on failure.
             Action<Exception> callback = state as Action<Exception>;
             Exception e = null;
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 // Only the first record decides the outcome; a reply that is neither an operation
                 // response nor an error record is treated as Unknown, so it counts as a failure.
@@ -125,7 +125,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 {
                     respStatus = PQZStatus.Unknown;
                 }
-                if (respStatus != PQZStatus.Success)
+                if (respStatus != PQZStatus.OK)
                 {
                     e = new Exception(respStatus.ToString());
                 }
@@ -166,7 +166,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     return;
                 }
 
-                if (status == PQZStatus.Success)
+                if (status == PQZStatus.OK)
                 {
                     FENROBEXRecordBase firstRec = resp.GetRecord(0);
 
@@ -242,7 +242,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     }
                     Dictionary<string, ConfigurationParameterAndValueContainer> configurations = new Dictionary<string, ConfigurationParameterAndValueContainer>();
                     FENROBEXResultStatusPair<FENROBEXResponse> result = _communicationService.Request(mulReq, server.RootServer.URL);
-                    if (result.ResponseStatus == PQZStatus.Success)
+                    if (result.ResponseStatus == PQZStatus.OK)
                     {
                         //转换为ConfigurationParameterAndValueContainer
                         foreach (var kvPair in groupIDMap)
@@ -293,7 +293,7 @@ namespace FENROBEX.Client.CoreModule.Services
         {
 
             var configParams = new ConfigurationParameterAndValueContainer();
-            configParams.AddParamWithValue(StandardConfigurationEnum.UnitType, unitType);
+            configParams.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_TYPE, unitType);
             configParams.AddParamWithValue(StandardConfigurationEnum.ConfigurationGroup, groupCode.ToString());
             OperationRequestRecord opReqConf = new OperationRequestRecord(server.ID, OperationType.GetWritableConfigurationOfGroup, configParams);
 
@@ -324,14 +324,14 @@ namespace FENROBEX.Client.CoreModule.Services
                 // This request goes to server.URL, while the other requests here go to
                 // RootServer.URL.
                 FENROBEXResultStatusPair<FENROBEXResponse> result = _communicationService.Request(mulReq, server.URL);
-                if (result.ResponseStatus == PQZStatus.Success)
+                if (result.ResponseStatus == PQZStatus.OK)
                 {
                     // The request holds a single record, so its answer is at index 0.
                     OperationResponseRecord configOpt = result.Response.GetRecord(i) as OperationResponseRecord;
                     if (configOpt != null && configOpt.OperationConfigurationResult != null && configOpt.OperationConfigurationResult.Count > 0)
                     {
                         ListValuesContainer<string> groupValues;
-                        if (configOpt.OperationConfigurationResult.TryGetConfigurationValue(new StandardConfiguration(StandardConfigurationEnum.GetWritableConfigurationGroups, FENROBEXType.String), out groupValues))
+                        if (configOpt.OperationConfigurationResult.TryGetConfigurationValue(new StandardConfiguration(StandardConfigurationEnum.GetWritableConfigurationGroups, FENROBEXType.STRING), out groupValues))
                         {
                             return groupValues;
                         }
@@ -384,7 +384,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 }
 
                 FENROBEXResultStatusPair<FENROBEXResponse> result = _communicationService.Request(mulReq, server.RootServer.URL);
-                if (result.ResponseStatus == PQZStatus.Success)
+                if (result.ResponseStatus == PQZStatus.OK)
                 {
                     //转换为ConfigurationParameterAndValueContainer
                     foreach (var kvPair in groupIDMap)
@@ -484,10 +484,10 @@ namespace FENROBEX.Client.CoreModule.Services
         {
             //为所有允许修改的Group创建获取配置请求
             ListValuesContainer<string> groups;
-            if (record.OperationConfigurationResult.TryGetConfigurationValue(new StandardConfiguration(StandardConfigurationEnum.GetWritableConfigurationGroups, FENROBEXType.String), out groups))
+            if (record.OperationConfigurationResult.TryGetConfigurationValue(new StandardConfiguration(StandardConfigurationEnum.GetWritableConfigurationGroups, FENROBEXType.STRING), out groups))
             {
                 Dictionary<int, string> groupIDMap = new Dictionary<int, string>();
-                foreach (var gCode in groups)
+                foreach (string gCode in groups)
                 {
                     //请求的参数
                     var parameters = new ConfigurationParameterAndValueContainer();
@@ -572,7 +572,7 @@ namespace FENROBEX.Client.CoreModule.Services
             tagAndValues = tagAndValues.Except(
                     new List<ConfigurationParameterBase>()
                     {
-                        StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.UnitType),
+                        StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_UNIT_TYPE),
                         StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.CityOfUnit)
                     }).ToList();
             //补充Value为NoValue

@@ -8,10 +8,8 @@ using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.MeasurementParameters;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.PowerQuality.Measurements;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Client.Infrastructers.Data;
@@ -24,17 +22,8 @@ using FENROBEX.Data.LineDiagram.Utils;
 
 namespace FENROBEX.Client.CoreModule.Services
 {
-    [Export(typeof(IConfigurationService))]
-    [PartCreationPolicy(CreationPolicy.Shared)]
-    public class ConfigurationService : IConfigurationService
+    public partial class ConfigurationService : IConfigurationService
     {
-        #region private members
-        private readonly ICommunicationService _communicationService;
-        private readonly IDataService _dataService;
-        private readonly IEventAggregator _eventAggregator;
-
-        private ILoggerFacade _logger;
-        #endregion private members
 
         public async Task<IEnumerable<ObjectConfigurationContainer<ServerCompositeKey, IEnumerable<ObjectConfigurationContainer<Guid, ConfigurationParameterAndValueContainer>>>>>
             GetInstantParametersOfComponents(Dictionary<ServerCompositeKey, IEnumerable<Guid>> serversAndComponents)
@@ -82,7 +71,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     request.AddRecord(rec);
                 }
                 var responseAndStatus = await _communicationService.RequestAsync(request, server.URL);
-                if (responseAndStatus.ResponseStatus != PQZStatus.Success)
+                if (responseAndStatus.ResponseStatus != PQZStatus.OK)
                 {
                     return new ObjectConfigurationContainer<ServerCompositeKey, IEnumerable<ObjectConfigurationContainer<Guid, ConfigurationParameterAndValueContainer>>>(serverKey, responseAndStatus.ResponseStatus, null);
                 }
@@ -161,7 +150,7 @@ namespace FENROBEX.Client.CoreModule.Services
         /// </summary>
         public PQZStatus RemoveComponentElectricDiagram(ServerCompositeKey serverCompositeKey, Guid componentGuid)
         {
-            PQZStatus retVal = PQZStatus.Success;
+            PQZStatus retVal = PQZStatus.OK;
 
             Server server = _dataService.GetServer(serverCompositeKey);
             if (server == null)
@@ -183,7 +172,7 @@ namespace FENROBEX.Client.CoreModule.Services
         /// </summary>
         public PQZStatus RemoveComponetLineDiagramCoordinates(ServerCompositeKey serverCompositeKey, Guid componentGuid, Guid lineDiagramID)
         {
-            PQZStatus retVal = PQZStatus.Success;
+            PQZStatus retVal = PQZStatus.OK;
             Server server = _dataService.GetServer(serverCompositeKey);
             if (server == null)
             {
@@ -232,7 +221,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                 // This is a blocking call on the caller's thread.
                 var responseAndStatus = _communicationService.Request(request, server.RootServer.URL);
-                if (responseAndStatus.ResponseStatus == PQZStatus.Success)
+                if (responseAndStatus.ResponseStatus == PQZStatus.OK)
                 {
                     // One record was sent, so only the first response record is read.
                     FENROBEXRecordBase baseResponseRec = responseAndStatus.Response.GetRecord(0);
@@ -292,7 +281,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
             FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
 
-            var retVal = PQZStatus.Success;
+            var retVal = PQZStatus.OK;
             ConfigurationParameterAndValueContainer conf = new ConfigurationParameterAndValueContainer();
 
             // Both coordinates are sent as NaN to mark the component as having no geographic
@@ -304,7 +293,7 @@ namespace FENROBEX.Client.CoreModule.Services
             try
             {
                 var responseAndStatus = _communicationService.Request(request, server.RootServer.URL);
-                if (responseAndStatus.ResponseStatus == PQZStatus.Success)
+                if (responseAndStatus.ResponseStatus == PQZStatus.OK)
                 {
                     FENROBEXRecordBase baseResponseRec = responseAndStatus.Response.GetRecord(0);
                     if (baseResponseRec is ErrorRecord)
@@ -323,7 +312,7 @@ namespace FENROBEX.Client.CoreModule.Services
                                 // The local component is cleared only after the server reports
                                 // success for the parameter, so the client copy keeps its location
                                 // when the server refuses the change.
-                                if (parameter.Status == PQZStatus.Success)
+                                if (parameter.Status == PQZStatus.OK)
                                 {
                                     // A component missing from the cache is skipped silently, and
                                     // the server's success status is still returned.
@@ -401,7 +390,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 request.AddRecord(rec);
 
                 var responseAndStatus = await _communicationService.RequestAsync(request, server.RootServer.URL);
-                if (responseAndStatus.ResponseStatus != PQZStatus.Success)
+                if (responseAndStatus.ResponseStatus != PQZStatus.OK)
                 {
                     return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, responseAndStatus.ResponseStatus);
                 }

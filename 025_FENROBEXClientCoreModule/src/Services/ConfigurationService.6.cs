@@ -8,65 +8,26 @@ using System.Threading.Tasks;
 using System.Xml.Serialization;
 using Microsoft.Practices.Prism.Logging;
 using Microsoft.VisualBasic;
-using FENROBEX.Client.CoreModule.Extentions;
 using FENROBEX.Client.Infrastructers;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.Infrastructers.Data.Configurations.MultipleComponentConfiguration;
-using FENROBEX.Client.Infrastructers.Data.Snapshots;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.Infrastructers.Events;
-using FENROBEX.Client.Infrastructers.Events.Components;
-using FENROBEX.Client.Infrastructers.Events.Snapshots;
-using FENROBEX.Client.Infrastructers.Extentions;
-using FENROBEX.Client.Infrastructers.Options.Server;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Compression;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.RealTime;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.Driver;
-using FENROBEX.Data.Configurations.Driver.Enums;
-using FENROBEX.Data.Configurations.Driver.Values;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.Maintanence;
-using FENROBEX.Data.Configurations.OperationConfigurations;
-using FENROBEX.Data.Configurations.Snapshot;
-using FENROBEX.Data.Configurations.Snapshot.Values;
-using FENROBEX.Data.Configurations.Topology;
-using FENROBEX.Data.Configurations.Topology.Enums;
-using FENROBEX.Data.DBProvider.Log.DAL;
-using FENROBEX.Data.DBProvider.Log.DAL.Dtos;
 using FENROBEX.Data.Events;
-using FENROBEX.Data.LogRecords;
-using FENROBEX.Data.Power.Enums;
-using FENROBEX.Data.FENROBEXDateTime;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.RecordsContainer.Records.DocumentRecords;
-using FENROBEX.Data.Topology;
-using FENROBEX.FTP.FTPStatistics;
-using FENROBEX.FTP.Parameters;
 using FENROBEX.PowerQuality;
-using FENROBEX.PQZ_XML.PQZ_XML;
 using FENROBEX.Security;
 using FENROBEX.Service;
-using FENROBEX.Service.Configuration;
-using FENROBEX.Service.Database;
-using FENROBEX.Service.Database.SnapshotFiles;
-using FENROBEX.Service.DFR.Definitions;
-using FENROBEX.Service.Email;
-using FENROBEX.Service.Helpers;
-using FENROBEX.Service.Historical;
-using FENROBEX.Service.LogSocket;
-using FENROBEX.Service.FENROBEXBackgroundService;
-using FENROBEX.Service.PQZTimeZone;
-using FENROBEX.Service.UDP;
-using FENROBEX.Service.XML.Comtrade;
-using FENROBEX.Translator.FileFormatsResults;
 
 namespace FENROBEX.Client.CoreModule.Services
 {
@@ -98,7 +59,7 @@ namespace FENROBEX.Client.CoreModule.Services
             try
             {
                 var res = await _communicationService.RequestAsync(request, server.RootServer.URL);
-                if (res.ResponseStatus != PQZStatus.Success)
+                if (res.ResponseStatus != PQZStatus.OK)
                 {
                     return new FENROBEXResultStatusPair<IEnumerable<IClientConfigurationParameterAndValue>>(null, res.ResponseStatus);
                 }
@@ -123,7 +84,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 // An empty configuration is a success with an empty list, not a null one.
                 if (container.Count == 0)
                 {
-                    return new FENROBEXResultStatusPair<IEnumerable<IClientConfigurationParameterAndValue>>(new List<IClientConfigurationParameterAndValue>(), PQZStatus.Success);
+                    return new FENROBEXResultStatusPair<IEnumerable<IClientConfigurationParameterAndValue>>(new List<IClientConfigurationParameterAndValue>(), PQZStatus.OK);
                 }
 
                 // This unit type gets a serial-port parameter added to the container, so the port
@@ -149,7 +110,7 @@ namespace FENROBEX.Client.CoreModule.Services
                         request.AddRecord(instantConfigurationRecord);
                     }
                     res = await _communicationService.RequestAsync(request, server.RootServer.URL);
-                    if (res.ResponseStatus != PQZStatus.Success)
+                    if (res.ResponseStatus != PQZStatus.OK)
                     {
                         return new FENROBEXResultStatusPair<IEnumerable<IClientConfigurationParameterAndValue>>(null, res.ResponseStatus);
                     }
@@ -165,7 +126,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     }
                 }
 
-                return new FENROBEXResultStatusPair<IEnumerable<IClientConfigurationParameterAndValue>>(resultList, PQZStatus.Success);
+                return new FENROBEXResultStatusPair<IEnumerable<IClientConfigurationParameterAndValue>>(resultList, PQZStatus.OK);
             }
             catch (Exception ex)
             {
@@ -191,7 +152,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 request.AddRecord(getAvailableComPortsRecord);
 
                 var res = await _communicationService.RequestAsync(request, server.RootServer.URL);
-                if (res.ResponseStatus == PQZStatus.Success &&
+                if (res.ResponseStatus == PQZStatus.OK &&
                     res.Response != null &&
                     res.Response.RecordsCount > 0)
                 {
@@ -212,7 +173,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                             foreach (var item in availableComPortConfVal)
                             {
-                                container[instantConfigurationComPorts].ConfigurationParameter.Details.Values.Add(new FENROBEXValue<String>(item.ToString(), FENROBEXType.String));
+                                container[instantConfigurationComPorts].ConfigurationParameter.Details.Values.Add(new FENROBEXValue<String>(item.ToString(), FENROBEXType.STRING));
                             }
                         }
                     }
@@ -375,7 +336,7 @@ namespace FENROBEX.Client.CoreModule.Services
                             if (readBytes < FILE_CHUNK_SIZE)
                             {
                                 buffer = ReArrangeBuffer(buffer, readBytes);
-                                addComponentBasedOnFileCallback(Guid.Empty, PQZStatus.Success, 100, AddComponentOnBasedOnExistingDBState.FileUploaded);
+                                addComponentBasedOnFileCallback(Guid.Empty, PQZStatus.OK, 100, AddComponentOnBasedOnExistingDBState.FileUploaded);
                             }
 
                             var request = CreateRquest(fileTempName, server, fs, hashString, buffer, offset, destinationPath);
@@ -396,7 +357,7 @@ namespace FENROBEX.Client.CoreModule.Services
                                 await _communicationService.RequestAsync(requestCancel, server.RootServer.URL);
                                 return FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>.GetErrorResult(PQZStatus.RequestCanceled);
                             }
-                            if (res.ResponseStatus != PQZStatus.Success)
+                            if (res.ResponseStatus != PQZStatus.OK)
                             {
                                 return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, res.ResponseStatus);
                             }
@@ -417,7 +378,7 @@ namespace FENROBEX.Client.CoreModule.Services
                             if (fs.Length != fs.Position)
                             {
                                 var factor = (double)fs.Position / (double)fs.Length;
-                                addComponentBasedOnFileCallback(Guid.Empty, PQZStatus.Success, Math.Round((100 * factor), 2), AddComponentOnBasedOnExistingDBState.FileUploading);
+                                addComponentBasedOnFileCallback(Guid.Empty, PQZStatus.OK, Math.Round((100 * factor), 2), AddComponentOnBasedOnExistingDBState.FileUploading);
                             }
                             else
                             {
@@ -427,7 +388,7 @@ namespace FENROBEX.Client.CoreModule.Services
                                 // UnexpectedError.
                                 var reducedRecord = record as OperationResponseRecord;
                                 resultContainer = reducedRecord.OperationConfigurationResult;
-                                if (reducedRecord.Status != PQZStatus.Success)
+                                if (reducedRecord.Status != PQZStatus.OK)
                                 {
                                     // A failed final status still returns the container the server
                                     // sent, so the caller can inspect what came back.
@@ -444,14 +405,14 @@ namespace FENROBEX.Client.CoreModule.Services
                     return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, PQZStatus.UnexpectedError);
                 }
 
-                return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(resultContainer, PQZStatus.Success);
+                return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(resultContainer, PQZStatus.OK);
             });
         }
 
         private FENROBEXRequest CreateCancelRequest(string fileTempName, Server server)
         {
             ConfigurationParameterAndValueContainer param = new ConfigurationParameterAndValueContainer();
-            param.Add(StandardConfigurationEnum.FileName, new FENROBEXValue<string>(fileTempName, FENROBEXType.String));
+            param.Add(StandardConfigurationEnum.STD_FILE_NAME, new FENROBEXValue<string>(fileTempName, FENROBEXType.STRING));
             var requestRecord = new OperationRequestRecord(null, OperationType.CancelFileTransferring, param);
             var request = new FENROBEXRequest(Guid.NewGuid(), server.SessionID);
             request.AddRecord(requestRecord);
@@ -470,20 +431,20 @@ namespace FENROBEX.Client.CoreModule.Services
         {
             // Each chunk is compressed on its own, so the offset and total length always refer to
             // the uncompressed file.
-            var contents = new ListValuesContainer<byte>(Compressor.CompressBytesToBytes(buffer));
+            var contents = new ListValuesContainer<byte>(Compressor.CompressBytesToBytes(buffer, CompressionAlgorithm.GZip));
 
             ConfigurationParameterAndValueContainer param = new ConfigurationParameterAndValueContainer();
 
-            param.Add(StandardConfigurationEnum.FileName, new FENROBEXValue<string>(filePAth, FENROBEXType.String));
-            param.Add(StandardConfigurationEnum.File_Offset, new FENROBEXValue<long>(offset, FENROBEXType.Long));
-            param.Add(StandardConfigurationEnum.File_Total_Length, new FENROBEXValue<long>(fs.Length, FENROBEXType.Long));
-            param.Add(StandardConfigurationEnum.SpecificFIleChecksum, new FENROBEXValue<string>(hashString, FENROBEXType.String));
+            param.Add(StandardConfigurationEnum.STD_FILE_NAME, new FENROBEXValue<string>(filePAth, FENROBEXType.STRING));
+            param.Add(StandardConfigurationEnum.STD_FILE_OFFSET, new FENROBEXValue<long>(offset, FENROBEXType.INT8));
+            param.Add(StandardConfigurationEnum.File_Total_Length, new FENROBEXValue<long>(fs.Length, FENROBEXType.INT8));
+            param.Add(StandardConfigurationEnum.SpecificFIleChecksum, new FENROBEXValue<string>(hashString, FENROBEXType.STRING));
             param.AddParamWithValue(StandardConfigurationEnum.Contents, contents);
             // The destination path is sent only when one is given; otherwise the server's own
             // default applies.
             if (!string.IsNullOrEmpty(destinationPath))
             {
-                param.Add(StandardConfigurationEnum.Path, new FENROBEXValue<string>(destinationPath, FENROBEXType.String));
+                param.Add(StandardConfigurationEnum.Path, new FENROBEXValue<string>(destinationPath, FENROBEXType.STRING));
             }
 
             var requestRecord = new OperationRequestRecord(null, OperationType.CreateGateWay, param);

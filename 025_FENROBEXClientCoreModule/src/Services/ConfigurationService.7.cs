@@ -55,7 +55,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     }
                     OperationResponseRecord response = resultRecord as OperationResponseRecord;
 
-                    if (response.Status != PQZStatus.Success)
+                    if (response.Status != PQZStatus.OK)
                     {
                         return new FENROBEXResultStatusPair<IEnumerable<ComponentInfo>>(null, response.Status);
                     }
@@ -72,7 +72,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     UILoggerUtils.LogException(ex);
                     return new FENROBEXResultStatusPair<IEnumerable<ComponentInfo>>(null, PQZStatus.Failure);
                 }
-                return new FENROBEXResultStatusPair<IEnumerable<ComponentInfo>>(finalResult, PQZStatus.Success);
+                return new FENROBEXResultStatusPair<IEnumerable<ComponentInfo>>(finalResult, PQZStatus.OK);
             }
 
             public async Task<FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>> AddComponentsWithExistingDataBases(ServerCompositeKey serverKey, IEnumerable<ComponentInfo> componentsToAdd, ConfigurationParameterAndValueContainer container, CancellationToken token, Action<Guid, PQZStatus, double, AddComponentOnBasedOnExistingDBState> AddComponentBasedOnFileCallback)
@@ -86,7 +86,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                 if (componentsToAdd == null || componentsToAdd.Count() == 0)
                 {
-                    return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(new ConfigurationParameterAndValueContainer(), PQZStatus.Success);
+                    return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(new ConfigurationParameterAndValueContainer(), PQZStatus.OK);
                 }
 
                 if (server.SupportEncriptedCredentials())
@@ -144,7 +144,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                             PQZStatus result = communicationResult.ResponseStatus;
 
-                            if (communicationResult.ResponseStatus == PQZStatus.Success)
+                            if (communicationResult.ResponseStatus == PQZStatus.OK)
                             {
                                 var resultRecord = communicationResult.Response.GetRecord(0);
                                 if (resultRecord != null)
@@ -164,7 +164,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                             switch (result)
                             {
-                                case PQZStatus.Success:
+                                case PQZStatus.OK:
                                 case PQZStatus.SuccessDBNotDetached:
                                     break;
                                 default:
@@ -182,7 +182,7 @@ namespace FENROBEX.Client.CoreModule.Services
                         }
                         else
                         {
-                            resultStatus = PQZStatus.Success;
+                            resultStatus = PQZStatus.OK;
                         }
 
                         resultContainer = new ConfigurationParameterAndValueContainer();
@@ -209,7 +209,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                 FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
 
-                PQZStatus result = PQZStatus.Success;
+                PQZStatus result = PQZStatus.OK;
 
                 ConfigurationParameterAndValueContainer container = new ConfigurationParameterAndValueContainer();
                 container.AddParamWithValue(StandardConfigurationEnum.TrendLimitXMLFile, fileContent);
@@ -223,7 +223,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 {
                     var communicationResult = _communicationService.Request(req, server.RootServer.URL);
 
-                    if (communicationResult.ResponseStatus == PQZStatus.Success)
+                    if (communicationResult.ResponseStatus == PQZStatus.OK)
                     {
                         var resultRecord = communicationResult.Response.GetRecord(0);
                         if (resultRecord is ErrorRecord)
@@ -421,7 +421,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 {
                     var communicationResult = await _communicationService.RequestAsync(req, server.RootServer.URL);
 
-                    if (communicationResult.ResponseStatus != PQZStatus.Success)
+                    if (communicationResult.ResponseStatus != PQZStatus.OK)
                     {
                         return new FENROBEXResultStatusPair<IEnumerable<G3DeviceInfo>>(null, PQZStatus.Failure);
                     }
@@ -443,7 +443,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                     // First make sure that the response was successful.
 
-                    if (response.Status != PQZStatus.Success)
+                    if (response.Status != PQZStatus.OK)
                     {
                         return new FENROBEXResultStatusPair<IEnumerable<G3DeviceInfo>>(null, response.Status);
                     }
@@ -451,7 +451,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     // Parse the devices info received from the server.
                     List<G3DeviceInfo> devices = ParseG3Devices(response);
 
-                    return new FENROBEXResultStatusPair<IEnumerable<G3DeviceInfo>>(devices, PQZStatus.Success);
+                    return new FENROBEXResultStatusPair<IEnumerable<G3DeviceInfo>>(devices, PQZStatus.OK);
                 }
                 catch (Exception ex)
                 {
@@ -505,7 +505,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                     var communicationResult = _communicationService.Request(req, server.RootServer.URL);
 
-                    if (communicationResult.ResponseStatus != PQZStatus.Success)
+                    if (communicationResult.ResponseStatus != PQZStatus.OK)
                     {
                         return communicationResult.ResponseStatus;
                     }
@@ -556,22 +556,22 @@ namespace FENROBEX.Client.CoreModule.Services
                     FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
 
                     ConfigurationParameterAndValueContainer container = new ConfigurationParameterAndValueContainer();
-                    container.AddParamWithValue(StandardConfigurationEnum.DBType, dBSettings.DBType);
+                    container.AddParamWithValue(StandardConfigurationEnum.STD_DB_TYPE, dBSettings.DBType);
                     container.AddParamWithValue(StandardConfigurationEnum.ServerDBURL, dBSettings.ServerDBURL);
-                    container.AddParamWithValue(StandardConfigurationEnum.UseWindowsAuth, dBSettings.UseWindowsAuth);
+                    container.AddParamWithValue(StandardConfigurationEnum.STD_USE_WINDOWS_AUTH, dBSettings.UseWindowsAuth);
 
                     if (server.SupportEncriptedCredentials())
                     {
                         string temp = Encryption.EncryptWithTripleDES(dBSettings.UserName);
-                        container.AddParamWithValue(StandardConfigurationEnum.UserName, temp);
+                        container.AddParamWithValue(StandardConfigurationEnum.STD_USER_NAME, temp);
                         temp = Encryption.EncryptWithTripleDES(dBSettings.Password);
-                        container.AddParamWithValue(StandardConfigurationEnum.Password, temp);
+                        container.AddParamWithValue(StandardConfigurationEnum.STD_PASSWORD, temp);
                         container.AddParamWithValue(StandardConfigurationEnum.UserNameAndPasswordEncrypted, true);
                     }
                     else
                     {
-                        container.AddParamWithValue(StandardConfigurationEnum.UserName, dBSettings.UserName);
-                        container.AddParamWithValue(StandardConfigurationEnum.Password, dBSettings.Password);
+                        container.AddParamWithValue(StandardConfigurationEnum.STD_USER_NAME, dBSettings.UserName);
+                        container.AddParamWithValue(StandardConfigurationEnum.STD_PASSWORD, dBSettings.Password);
                     }
 
                     OperationRequestRecord rec = new OperationRequestRecord(server.ID, OperationType.TestDBSettings, container);
@@ -580,7 +580,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                     var communicationResult = await _communicationService.RequestAsync(req, server.RootServer.URL);
 
-                    if (communicationResult.ResponseStatus != PQZStatus.Success)
+                    if (communicationResult.ResponseStatus != PQZStatus.OK)
                     {
                         return communicationResult.ResponseStatus;
                     }

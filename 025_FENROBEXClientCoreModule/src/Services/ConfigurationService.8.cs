@@ -50,13 +50,13 @@ namespace FENROBEX.Client.CoreModule.Services
                     // the caller no longer holds it after the call. A connection test keeps it; a
                     // permission or licence check is sent without it.
                     case TestConnectionType.UserPermission:
-                        configurations.Remove(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.Password));
+                        configurations.Remove(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_PASSWORD));
                         break;
                     case TestConnectionType.LicenseCheck:
                         // A licence check asks for a different operation but against the same
                         // server ID and the same container.
                         configurationOperation = OperationType.FetchLicense;
-                        configurations.Remove(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.Password));
+                        configurations.Remove(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_PASSWORD));
                         break;
                     case TestConnectionType.ServerConnection:
                     default:
@@ -230,7 +230,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                 // Without a live session the request cannot be sent, so this fails early with a
                 // session error.
-                if (rootServer.ConnectionState != ConnectionState.Connected)
+                if (rootServer.ConnectionState != ConnectionState.LoggedIn)
                 {
                     return FENROBEXResultStatusPair<ConfigurationParameterBase>.
                         GetErrorResult(PQZStatus.TK_Non_Exist_Session_Error);
@@ -247,16 +247,16 @@ namespace FENROBEX.Client.CoreModule.Services
                 // values, and a null sequence throws into the catch.
                 foreach (var value in values)
                 {
-                    configurationParameterDetails.Values.Add(new FENROBEXValue<string>(value, FENROBEXType.String));
+                    configurationParameterDetails.Values.Add(new FENROBEXValue<string>(value, FENROBEXType.STRING));
                 }
                
                 OperationType operationRequest = isUpdatedConf ? OperationType.UpdateCustomConfiguration : OperationType.AddCustomConfiguration;
-                var customConf = new CustomConfiguration(configurationName, FENROBEXType.String, configurationParameterDetails);
+                var customConf = new CustomConfiguration(configurationName, FENROBEXType.STRING, configurationParameterDetails);
                 
                 var configurationAndValueContainer = new ConfigurationParameterAndValueContainer();
                 // The setting definition is the payload; NoValue marks that no current value is
                 // being set.
-                configurationAndValueContainer.Add(customConf, new NoValue(FENROBEXType.String));
+                configurationAndValueContainer.Add(customConf, new NoValue(FENROBEXType.STRING));
 
                 var operationRequestRecord = new OperationRequestRecord(server.ID, operationRequest, configurationAndValueContainer);
                 requestContainer.AddRecord(operationRequestRecord);
@@ -541,7 +541,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 {
                     // Entries that cannot be parsed are logged and skipped, so one bad entry does
                     // not fail the whole list.
-                    foreach (var result in secResult)
+                    foreach (string result in secResult)
                     {
                         try
                         {
@@ -579,7 +579,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     GetErrorResult(PQZStatus.TK_Component_Not_Exist);
             }
 
-            if (server.ConnectionState != ConnectionState.Connected)
+            if (server.ConnectionState != ConnectionState.LoggedIn)
             {
                 return FENROBEXResultStatusPair
                     <IEnumerable<IClientConfigurationParameterAndValue>>.GetErrorResult

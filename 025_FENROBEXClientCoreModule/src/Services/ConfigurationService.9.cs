@@ -109,7 +109,7 @@ namespace FENROBEX.Client.CoreModule.Services
                             res.Add(new ClientConfigurationParameterAndValue(ctd, false, true));
                         }
                         return new FENROBEXResultStatusPair<IEnumerable<IClientConfigurationParameterAndValue>>(res,
-                            PQZStatus.Success);
+                            PQZStatus.OK);
                     }
                 }
 
@@ -120,7 +120,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 var result =
                await _communicationService.RequestAsync(Prequest, server.RootServer.URL);
 
-                if (result.ResponseStatus == PQZStatus.Success)
+                if (result.ResponseStatus == PQZStatus.OK)
                 {
                     Client.Infrastructers.Data.Configurations.MultipleComponentConfiguration.MultipleComponentConfigurationGroup
                         mccGroup = null;
@@ -131,7 +131,7 @@ namespace FENROBEX.Client.CoreModule.Services
                             if (component is OperationResponseRecord)
                             {
                                 var r = component as OperationResponseRecord;
-                                if (r.Status == PQZStatus.Success)
+                                if (r.Status == PQZStatus.OK)
                                 {
                                     // The first successful response creates the group, and later
                                     // ones are added to it. Error records and non-success
@@ -156,7 +156,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     if (mccGroup == null) return
                         FENROBEXResultStatusPair<IEnumerable<IClientConfigurationParameterAndValue>>.
                         GetErrorResult(PQZStatus.DataRetrievingFailed);
-                    return             new FENROBEXResultStatusPair<IEnumerable<IClientConfigurationParameterAndValue>>(mccGroup.GetConfigurations(), PQZStatus.Success);
+                    return             new FENROBEXResultStatusPair<IEnumerable<IClientConfigurationParameterAndValue>>(mccGroup.GetConfigurations(), PQZStatus.OK);
                 }
             }
             catch (Exception Ex)
@@ -201,7 +201,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 }
 
             }
-            return new FENROBEXResultStatusPair<IEnumerable<IClientConfigurationParameterAndValue>>(res, PQZStatus.Success);
+            return new FENROBEXResultStatusPair<IEnumerable<IClientConfigurationParameterAndValue>>(res, PQZStatus.OK);
         }
 
         /// <summary>
@@ -344,7 +344,7 @@ namespace FENROBEX.Client.CoreModule.Services
             var result =
            await _communicationService.RequestAsync(Prequest, d.RootServer.URL);
 
-            if (result.ResponseStatus == PQZStatus.Success)
+            if (result.ResponseStatus == PQZStatus.OK)
             {
                 HashSet<string> res = new HashSet<string>();
                 foreach (var component in result.Response.GetRecords())
@@ -354,7 +354,7 @@ namespace FENROBEX.Client.CoreModule.Services
                         if (component is OperationResponseRecord)
                         {
                             var r = component as OperationResponseRecord;
-                            if (r.Status == PQZStatus.Success)
+                            if (r.Status == PQZStatus.OK)
                             {
                                 if (r.OperationConfigurationResult.ContainsParameter(StandardConfigurationEnum.GroupCode))
                                 {
@@ -369,7 +369,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     }
                 }
                 return
-                    new FENROBEXResultStatusPair<IEnumerable<string>>(res, PQZStatus.Success);
+                    new FENROBEXResultStatusPair<IEnumerable<string>>(res, PQZStatus.OK);
             }
             // Passes on the transport status, so the caller can tell a communication failure from
             // a missing server.
@@ -425,7 +425,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 // not to the serverCompositeKey and componentID given above.
                 var instconfres = await SetInstantConfigurations(dataSource.ServerKey, dataSource.Components.First(),
                     dataSource.TimeConfigurations);
-                if (instconfres.ResponseStatus == PQZStatus.Success)
+                if (instconfres.ResponseStatus == PQZStatus.OK)
                 {
 
                     foreach (var configurationParameterAndValue in instconfres.Response
@@ -433,7 +433,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     {
                         // Only parameters the server rejected are returned, each with its own
                         // status. If the whole time-settings call fails, nothing is added here.
-                        if (configurationParameterAndValue.Status != PQZStatus.Success)
+                        if (configurationParameterAndValue.Status != PQZStatus.OK)
                         {
                             listOfWrongConfigurations.Add(new Tuple<ConfigurationParameterBase, PQZStatus>(
                                 configurationParameterAndValue.ConfigurationParameter,

@@ -8,14 +8,11 @@ using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Logging;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Data.Configurations.DataSourceConfiguation;
-using FENROBEX.Client.Infrastructers.Data.Configurations.Dialog;
 using FENROBEX.Client.Infrastructers.Events.OverviewEvents;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.Utils;
 using FENROBEX.Client.Infrastructers.ViewModels.Overview;
-using FENROBEX.Client.Infrastructers.ViewModels.Unit;
 using FENROBEX.CommonUI.Data;
-using FENROBEX.CommonUI.Resources;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Compression;
 using FENROBEX.Data;
@@ -28,7 +25,6 @@ using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.ParameterOfUnit;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.Services;
 using TelroLor;
 
 
@@ -218,7 +214,7 @@ namespace FENROBEX.Client.CoreModule.Services
             }
             // Any state other than Connected is converted to a status and returned before a
             // request is built.
-            if (server.ConnectionState != Infrastructers.Enums.ConnectionState.Connected)
+            if (server.ConnectionState != Infrastructers.Enums.ConnectionState.LoggedIn)
             {
                 var status = IfrastructuresUtils.ConvertConnectionStateToPQZStatus(server.ConnectionState);
                 return new FENROBEXResultStatusPair<IEnumerable<Tuple<Guid, PQZStatus>>>(null, status);
@@ -265,7 +261,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 // The session comes from this server, but the URL comes from its root server,
                 // because requests are routed through the root.
                 var response = await _communicationService.RequestAsync(request, server.RootServer.URL, null, null, true, "Unit configuration Recalc params");
-                if (response.ResponseStatus != PQZStatus.Success)
+                if (response.ResponseStatus != PQZStatus.OK)
                 {
                     return new FENROBEXResultStatusPair<IEnumerable<Tuple<Guid, PQZStatus>>>(null, response.ResponseStatus);
                 }
@@ -288,7 +284,7 @@ namespace FENROBEX.Client.CoreModule.Services
             {
                 return new FENROBEXResultStatusPair<IEnumerable<Tuple<Guid, PQZStatus>>>(null, PQZStatus.ServerNotFoundClientSide);
             }
-            if (server.ConnectionState != Infrastructers.Enums.ConnectionState.Connected)
+            if (server.ConnectionState != Infrastructers.Enums.ConnectionState.LoggedIn)
             {
                 var status = IfrastructuresUtils.ConvertConnectionStateToPQZStatus(server.ConnectionState);
                 return new FENROBEXResultStatusPair<IEnumerable<Tuple<Guid, PQZStatus>>>(null, status);
@@ -305,7 +301,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 var request = await BuildRecalculateRequest(dataSource, server);
 
                 var response = await _communicationService.RequestAsync(request, server.RootServer.URL, null, null, true, "PQ_Recalc");
-                if (response.ResponseStatus != PQZStatus.Success)
+                if (response.ResponseStatus != PQZStatus.OK)
                 {
                     return new FENROBEXResultStatusPair<IEnumerable<Tuple<Guid, PQZStatus>>>(null, response.ResponseStatus);
                 }
@@ -497,7 +493,7 @@ namespace FENROBEX.Client.CoreModule.Services
         public async Task<FENROBEXResultStatusPair<Dictionary<Guid, PQZStatus>>> ClearOldRecalcRecords(Server server, IEnumerable<Guid> components)
         {
             var result = new Dictionary<Guid, PQZStatus>();
-            var overallStatus = PQZStatus.Success;
+            var overallStatus = PQZStatus.OK;
             try
             {
                 var request = new FENROBEXRequest(Guid.NewGuid(), server.SessionID);
@@ -509,7 +505,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 var responseResult = await _communicationService.RequestAsync(request, server.RootServer.URL, null, null, true, "PQ_Recalc_ClearOldValues");
                 // A failed transport status returns an empty map with that status instead of
                 // per-component statuses.
-                if (responseResult.ResponseStatus != PQZStatus.Success)
+                if (responseResult.ResponseStatus != PQZStatus.OK)
                 {
                     overallStatus = responseResult.ResponseStatus;
                     return new FENROBEXResultStatusPair<Dictionary<Guid, PQZStatus>>(result, overallStatus);

@@ -109,7 +109,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     callback(double.NaN, PQZStatus.CancelationRequested);
                     return;
                 }
-                if (status != PQZStatus.Success)
+                if (status != PQZStatus.OK)
                 {
                     callback(double.NaN, status);
                     return;
@@ -155,7 +155,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                 var i = 0;
 
-                foreach (var val in dataContainer)
+                foreach (byte val in dataContainer)
                 {
                     buff[i] = val;
                     i++;
@@ -164,7 +164,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 fileStream.Write(buff, 0, dataContainer.Count);
                 // Progress is reported after the write, so a reported percentage always matches
                 // bytes already in the stream.
-                callback.Invoke(percent, PQZStatus.Success);
+                callback.Invoke(percent, PQZStatus.OK);
 
                 if (ct.IsCancellationRequested)
                 {
@@ -214,7 +214,7 @@ namespace FENROBEX.Client.CoreModule.Services
             var sizeCmd = new FENROBEX.Data.RecordsContainer.Records.OperationRequestRecord(downloadFileFromEventSettings.CompID, FENROBEX.Data.RecordsContainer.OperationType.Op_Get_Event_Attachment_Size, sizeCfg);
             sizeRequest.AddRecord(sizeCmd);
             var fileResponse = await _communicationService.RequestAsync(sizeRequest, downloadFileFromEventSettings.ServerUrl, downloadFileFromEventSettings.CancellationTokenSource.Token);
-            if (fileResponse.ResponseStatus != PQZStatus.Success)
+            if (fileResponse.ResponseStatus != PQZStatus.OK)
             {
                 downloadFileFromEventSettings.Callback(DownloadFileFromEventState.Error, PQZStatus.RecordNotFound, double.NaN);
                 _logger.Log($"DownloadService.DownloadFileFromEvent: failed to get file size from the server", Category.Debug, Priority.Medium);
@@ -259,7 +259,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 } while (fileOffset < fileSize);
                 // Completed is sent after the loop even when an error or cancellation was reported
                 // for the last chunk, so callers may get an Error callback followed by Completed.
-                downloadFileFromEventSettings.Callback(DownloadFileFromEventState.Completed, PQZStatus.Success, 100f);
+                downloadFileFromEventSettings.Callback(DownloadFileFromEventState.Completed, PQZStatus.OK, 100f);
             }
             catch (Exception ex)
             {
@@ -281,7 +281,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 return;
             }
 
-            if (fileResponse.ResponseStatus != PQZStatus.Success)
+            if (fileResponse.ResponseStatus != PQZStatus.OK)
             {
                 downloadFileFromEventSettings.Callback(DownloadFileFromEventState.Error, fileResponse.ResponseStatus, double.NaN);
                 return;
@@ -323,14 +323,14 @@ namespace FENROBEX.Client.CoreModule.Services
 
             var i = 0;
 
-            foreach (var val in dataContainer)
+            foreach (byte val in dataContainer)
             {
                 buff[i] = val;
                 i++;
             }
 
             downloadFileFromEventSettings.Stream.Write(buff, 0, dataContainer.Count);
-            downloadFileFromEventSettings.Callback(DownloadFileFromEventState.Progress, PQZStatus.Success, percent);
+            downloadFileFromEventSettings.Callback(DownloadFileFromEventState.Progress, PQZStatus.OK, percent);
 
             // Reports cancellation that arrived during the write but does not stop the caller's
             // loop; the loop stops on its own check before the next request.
@@ -357,7 +357,7 @@ namespace FENROBEX.Client.CoreModule.Services
             }
             var fileOffset = 0L;
 
-            PQZStatus status = PQZStatus.Success;
+            PQZStatus status = PQZStatus.OK;
             // The loop runs until fileOffset equals fileSize exactly; a final chunk that
             // overshoots or a server that returns an empty chunk keeps it requesting. Once the
             // token is cancelled the condition stays true, but the cancellation checks inside
@@ -373,10 +373,10 @@ namespace FENROBEX.Client.CoreModule.Services
                     progressCallback(double.NaN, PQZStatus.CancelationRequested);
                     // On cancellation the tuple carries a null stream with PQZStatus.Success, so
                     // callers must test the stream and not only the status.
-                    return new Tuple<Stream, PQZStatus>(null, PQZStatus.Success);
+                    return new Tuple<Stream, PQZStatus>(null, PQZStatus.OK);
                 }
 
-                if (fileResponse.ResponseStatus != PQZStatus.Success)
+                if (fileResponse.ResponseStatus != PQZStatus.OK)
                 {
                     progressCallback(double.NaN, fileResponse.ResponseStatus);
                     return new Tuple<Stream, PQZStatus>(null, fileResponse.ResponseStatus);
@@ -411,7 +411,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                 var i = 0;
 
-                foreach (var val in dataContainer)
+                foreach (byte val in dataContainer)
                 {
                     buff[i] = val;
                     i++;
@@ -427,7 +427,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     percent = 100;
                 }
 
-                progressCallback(percent, PQZStatus.Success);
+                progressCallback(percent, PQZStatus.OK);
 
                 // Completion needs an exact match: with fileSize 2,500,000 the chunks add
                 // 1,048,576 + 1,048,576 + 402,848 and stop here. A size that does not match the
@@ -440,13 +440,13 @@ namespace FENROBEX.Client.CoreModule.Services
                 if (ct.IsCancellationRequested)
                 {
                     progressCallback(double.NaN, PQZStatus.CancelationRequested);
-                    return new Tuple<Stream, PQZStatus>(null, PQZStatus.Success);
+                    return new Tuple<Stream, PQZStatus>(null, PQZStatus.OK);
                 }
             }
 
             // status is set to Success above and never changed in the loop, so this path returns
             // the filled stream whenever the loop ends normally.
-            if (status != PQZStatus.Success)
+            if (status != PQZStatus.OK)
             {
                 stream.Dispose();
                 stream = null;

@@ -10,7 +10,6 @@ using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Events;
 using FENROBEX.Client.Infrastructers.Globals;
 using FENROBEX.Client.Infrastructers.Services;
-using FENROBEX.Client.Infrastructers.ServicesInterfaces;
 using FENROBEX.Client.Infrastructers.Utils;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Utils;
@@ -25,7 +24,6 @@ using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Security.License;
 
 using FENROBEX.Client.Infrastructers.Enums;
-using FENROBEX.CommonUI.Collections;
 
 namespace FENROBEX.Client.CoreModule.Services
 {
@@ -74,7 +72,7 @@ namespace FENROBEX.Client.CoreModule.Services
                         {
                             try
                             {
-                                if (server.ConnectionState != ConnectionState.Connected)
+                                if (server.ConnectionState != ConnectionState.LoggedIn)
                                     continue;
 
                                 var licenseID = server.LicenseID;
@@ -89,7 +87,7 @@ namespace FENROBEX.Client.CoreModule.Services
                                     var getConfigResp =  await configService.GetInstantConfigurations(server.GetServerCompositeKey(),
                                         new List<ConfigurationParameterBase>() { StandardConfigurationMapping.Instance[StandardConfigurationEnum.ReloadLicenseRequired] });
 
-                                    if (getConfigResp.ResponseStatus != PQZStatus.Ok)
+                                    if (getConfigResp.ResponseStatus != PQZStatus.OK)
                                     {
                                         UILoggerUtils.LogError("Update server license:Failed to get response about update license status from server :" + server.URL + " status: " + getConfigResp.ResponseStatus.ToString(), false);
                                         continue;
@@ -106,26 +104,26 @@ namespace FENROBEX.Client.CoreModule.Services
                                     // rather than cached, so each license request uses the code
                                     // the server reports now.
                                     FENROBEXRequest fenroBexRequest = new FENROBEXRequest();
-                                    OperationRequestRecord operation = new OperationRequestRecord(server.ID, OperationType.Get_Secret_Code, null);
+                                    OperationRequestRecord operation = new OperationRequestRecord(server.ID, OperationType.GetSecretCode, null);
                                     fenroBexRequest.AddRecord(operation);
 
 
                                     var result = await _communicationService.RequestAsync(fenroBexRequest, server.URL);
-                                    if (result.ResponseStatus != PQZStatus.Ok)
+                                    if (result.ResponseStatus != PQZStatus.OK)
                                         continue;
                                     // Only the first record of the response is read; any further
                                     // records are ignored.
                                     var secretCodeRequestResponse = IfrastructuresUtils.ParseOperationResponseRecord(result.Response.GetRecord(0));
-                                    if (secretCodeRequestResponse.ResponseStatus != PQZStatus.Ok)
+                                    if (secretCodeRequestResponse.ResponseStatus != PQZStatus.OK)
                                         continue;
-                                    if ((!secretCodeRequestResponse.Response.TryGetConfigurationValue<string>(StandardConfigurationEnum.SecretCode, out string sectreteCodeStr)))
+                                    if ((!secretCodeRequestResponse.Response.TryGetConfigurationValue<string>(StandardConfigurationEnum.CS, out string sectreteCodeStr)))
                                         continue;
 
 
                                     FENROBEXRequest request = new FENROBEXRequest();
                                     ConfigurationParameterAndValueContainer container = new ConfigurationParameterAndValueContainer();
-                                    container.AddParamWithValue(StandardConfigurationEnum.SecretCode, sectreteCodeStr);
-                                    container.AddParamWithValue(StandardConfigurationEnum.LicenseID, server.LicenseID);
+                                    container.AddParamWithValue(StandardConfigurationEnum.CS, sectreteCodeStr);
+                                    container.AddParamWithValue(StandardConfigurationEnum.STD_LICENSE_ID, server.LicenseID);
                                     // The license file version sent to the licensing server comes
                                     // from LicenseGlobals, so the fetched license matches the
                                     // format this client sends for installation.
@@ -133,7 +131,7 @@ namespace FENROBEX.Client.CoreModule.Services
                                     OperationRequestRecord operationRequest = new OperationRequestRecord(null, OperationType.License_Install_On_Servers_Request, container);
                                     request.AddRecord(operationRequest);
 
-                                    var respForRemoteServer = await _communicationService.RequestToLicenseSerevrAsyncTask(request);
+                                    var respForRemoteServer = await _communicationService.RequestToLicenseSerevrAsyncTask(request, null);
 
                                     // The status of the licensing server call is not checked
                                     // before its first record is read here. A failed call is
@@ -144,7 +142,7 @@ namespace FENROBEX.Client.CoreModule.Services
                                     var responseParams = new ConfigurationParameterAndValueContainer();
                                     switch (res.ResponseStatus)
                                     {
-                                        case PQZStatus.Ok:
+                                        case PQZStatus.OK:
                                             // The license returned by the licensing server is
                                             // passed to the monitored server unchanged, as the
                                             // operation's container.
@@ -159,13 +157,13 @@ namespace FENROBEX.Client.CoreModule.Services
                                                 {
                                                     FENROBEXRequest reqForLicenseServer = new FENROBEXRequest();
                                                     ConfigurationParameterAndValueContainer containerForLicenseServer = new ConfigurationParameterAndValueContainer();
-                                                    containerForLicenseServer.AddParamWithValue(StandardConfigurationEnum.SecretCode, sectreteCodeStr);
-                                                    containerForLicenseServer.AddParamWithValue(StandardConfigurationEnum.LicenseID, server.LicenseID);
+                                                    containerForLicenseServer.AddParamWithValue(StandardConfigurationEnum.CS, sectreteCodeStr);
+                                                    containerForLicenseServer.AddParamWithValue(StandardConfigurationEnum.STD_LICENSE_ID, server.LicenseID);
                                                     OperationRequestRecord operationRecordForLicense = new OperationRequestRecord(null, OperationType.License_Restart_On_Servers_Request, containerForLicenseServer);
                                                     reqForLicenseServer.AddRecord(operationRecordForLicense);
                                                     // The reply to the restart request is discarded, so
                                                     // a failed restart request is not logged.
-                                                    _ = await _communicationService.RequestToLicenseSerevrAsyncTask(reqForLicenseServer);
+                                                    _ = await _communicationService.RequestToLicenseSerevrAsyncTask(reqForLicenseServer, null);
                                                 }
                                             }
                                             break;
@@ -194,7 +192,7 @@ namespace FENROBEX.Client.CoreModule.Services
                                 if (!string.IsNullOrEmpty(FENROBEXClientGlobals.BlackList))
                                 {
                                     var configContainer = new ConfigurationParameterAndValueContainer();
-                                    configContainer.AddParamWithValue(new CustomConfiguration(CustomConfigurationEnum.ClientBlackList, FENROBEXType.String), FENROBEXClientGlobals.BlackList);
+                                    configContainer.AddParamWithValue(new CustomConfiguration(CustomConfigurationEnum.ClientBlackList, FENROBEXType.STRING), FENROBEXClientGlobals.BlackList);
                                     await ServiceLocator.Current.GetInstance<IConfigurationService>().SendOperation(server.GetServerCompositeKey(), OperationType.FENROBEX_KV_SET_TYPE_SPECIFIC_CONFIGURATION_REQEST, configContainer);
                                 }
                             }
@@ -252,12 +250,12 @@ namespace FENROBEX.Client.CoreModule.Services
             }
 
             var request = new FENROBEXRequest();
-            var getInstantSecreteCodeRequest = new OperationRequestRecord(server.ID, OperationType.Get_Secret_Code, null);
+            var getInstantSecreteCodeRequest = new OperationRequestRecord(server.ID, OperationType.GetSecretCode, null);
             request.AddRecord(getInstantSecreteCodeRequest);
 
             var result =  _communicationService.Request(request, serverKey.RootURL);
 
-            if (result.ResponseStatus != PQZStatus.Ok)
+            if (result.ResponseStatus != PQZStatus.OK)
             { 
                 return new FENROBEXResultStatusPair<string>(string.Empty, PQZStatus.FENROBEX_Protocol_Invalid_Format);
             }
@@ -265,14 +263,14 @@ namespace FENROBEX.Client.CoreModule.Services
             if (result.Response.GetRecord(0) is OperationResponseRecord operationResponse)
             {
                 at = operationResponse.OperationConfigurationResult.GetConfigurationValue<string>(
-                    new StandardConfiguration(StandardConfigurationEnum.SecretCode, FENROBEXType.String));
+                    new StandardConfiguration(StandardConfigurationEnum.CS, FENROBEXType.STRING));
             }
             else
             {
                 return new FENROBEXResultStatusPair<string>(string.Empty, PQZStatus.FENROBEX_Protocol_Invalid_Format);
             }
 
-            return new FENROBEXResultStatusPair<string>(at, PQZStatus.Ok);
+            return new FENROBEXResultStatusPair<string>(at, PQZStatus.OK);
         }
         /// <summary>
         /// Installs a license on one server with a one-minute request timeout. A refresh request is
@@ -289,8 +287,8 @@ namespace FENROBEX.Client.CoreModule.Services
 
             var request = new FENROBEXRequest();
             var operationContainer = new ConfigurationParameterAndValueContainer();
-            operationContainer.AddParamWithValue(StandardConfigurationEnum.ServerLicenseCheck, license);
-            OperationRequestRecord operation = new OperationRequestRecord(server.ID, OperationType.License_Install_Custom_Server_Request, operationContainer);
+            operationContainer.AddParamWithValue(StandardConfigurationEnum.FileLicensePath, license);
+            OperationRequestRecord operation = new OperationRequestRecord(server.ID, OperationType.SetG5License, operationContainer);
             request.AddRecord(operation);
 
             var result = IfrastructuresUtils.ParseOperationResponse(_communicationService.Request(request, serverKey.RootURL, TimeSpan.FromMinutes(1)));
@@ -312,13 +310,13 @@ namespace FENROBEX.Client.CoreModule.Services
             try
             {
                 var secretCodeResult = GetSecretCode(serverKey);
-                if (secretCodeResult.ResponseStatus != PQZStatus.Ok)
-                    return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, PQZStatus.FENROBEX_License_Get_Secret_Code_Failed);
+                if (secretCodeResult.ResponseStatus != PQZStatus.OK)
+                    return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, PQZStatus.FAILED_TO_GET_LICENSE_SECRET_CODE);
 
                 var activateLicenseRequest = CreateActivateLicenseRequest(serverLicenseCode, secretCodeResult.Response);
                 var licenceFromLicenceServerResponse = _communicationService.RequestToLicenceServer(activateLicenseRequest, string.Empty);
                 
-                if (licenceFromLicenceServerResponse.ResponseStatus != PQZStatus.Ok)
+                if (licenceFromLicenceServerResponse.ResponseStatus != PQZStatus.OK)
                     return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, licenceFromLicenceServerResponse.ResponseStatus);
 
                 FENROBEXRecordBase record = licenceFromLicenceServerResponse.Response.GetRecord(0);
@@ -343,7 +341,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 }
                 else
                 {
-                    if (licenceResponseRecord.Status != PQZStatus.Ok)
+                    if (licenceResponseRecord.Status != PQZStatus.OK)
                         return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, licenceResponseRecord.Status);
 
                     var productSecretCodeString = licenceResponseRecord.OperationConfigurationResult.GetConfigurationValue<string>(StandardConfigurationEnum.ProductSecretCode);
@@ -406,17 +404,17 @@ namespace FENROBEX.Client.CoreModule.Services
             if (server == null)
                 return PQZStatus.MethodCalledWithNullParams;
 
-            PQZStatus status = PQZStatus.Ok;
+            PQZStatus status = PQZStatus.OK;
             
             var request = new FENROBEXRequest(Guid.NewGuid(), server.SessionID);
             var getConfigurationRecord = new GetInstantConfigurationRecord(server.ID, new List<ConfigurationParameterBase>()
-                        { new StandardConfiguration(StandardConfigurationEnum.LicenseNull, FENROBEXType.Boolean),
+                        { new StandardConfiguration(StandardConfigurationEnum.LicenseNull, FENROBEXType.BOOL),
                           StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.RangeEnd),
-                          StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.LicenseType)});
+                          StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_LICENSE_TYPE)});
             request.AddRecord(getConfigurationRecord);
             var result = _communicationService.Request(request, server.URL);
 
-            if (result.ResponseStatus != PQZStatus.Ok)
+            if (result.ResponseStatus != PQZStatus.OK)
             {
                 status = result.ResponseStatus;
             }
@@ -433,7 +431,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     {
                         if (icr.Configuration.GetConfigurationValue<bool>(StandardConfigurationEnum.LicenseNull))
                         {
-                            status = PQZStatus.FENROBEX_License_Not_Installed;
+                            status = PQZStatus.LICENSE_NOT_INSTALLED;
                             return status;
                         }
 
@@ -445,7 +443,7 @@ namespace FENROBEX.Client.CoreModule.Services
                         {
                             endRange = TelroLor.PQZDateTime.MinValue;
                         }
-                        if (icr.Configuration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.LicenseType, out byte v_LicenseType))
+                        if (icr.Configuration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_LICENSE_TYPE, out byte v_LicenseType))
                         {
                             licenseType = (FENROBEXLicenseType)v_LicenseType;
                         }
@@ -454,7 +452,7 @@ namespace FENROBEX.Client.CoreModule.Services
                         // date, and the trial never counts as expired.
                         if (endRange > TelroLor.PQZDateTime.MinValue && licenseType == FENROBEXLicenseType.Trial && endRange < TelroLor.PQZDateTime.NowTelroLor)
                         {
-                            return PQZStatus.LicenseTrialExpired;
+                            return PQZStatus.LICENSE_EXPIRED;
                         }
                     }
                     else if (records[0] is ErrorRecord errorRecord)
@@ -477,7 +475,7 @@ namespace FENROBEX.Client.CoreModule.Services
         public void ValidateLicenseAsync(Guid licenseCode, Action<PQZStatus> callback)
         {
             var containerWithCode = new ConfigurationParameterAndValueContainer();
-            containerWithCode.AddParamWithValue(StandardConfigurationEnum.LicenseSecretCode, licenseCode);
+            containerWithCode.AddParamWithValue(StandardConfigurationEnum.STD_LICENSE_SECRET_CODE, licenseCode);
 
             var operationRecordToServer = new OperationRequestRecord(Guid.NewGuid(), OperationType.License_Validation_Request, containerWithCode);
             var fenrobexReqToServer = new FENROBEXRequest();
@@ -498,20 +496,20 @@ namespace FENROBEX.Client.CoreModule.Services
             var serverID = Guid.Parse(serverLicenseID);
             // Outside the client application type, the product type stays Unknown.
             var productType = ProductType.Unknown;
-            if (FENROBEXClientGlobals.ApplicationType == FENROBEXApplicationType.FENROBEXClient)
+            if (FENROBEXClientGlobals.ApplicationType == FENROBEXApplicationType.Client)
             {
-                productType = ProductType.PowerQualityServer;
+                productType = ProductType.FENROBEX;
             }
 
             var secretCode = LicenseXMLUtility.XMLToLicenseSecretCode(productSecretCodeXML, productType) as FENROBEXSecretCode;
             var licenseInfoAndSecretCodeToEncrypt = new LicenseInfoAndSecretCode(serverID, productType, secretCode, LicenseGlobals.CurrentLicenseFileVersionFENROBEX);
 
             string encryptedFENROBEXProductLicense = LicenseSecurityUtils.EncryptLicenseData(
-                LicenseXMLUtility.LicenseInfoAndSecertCodeToXML(licenseInfoAndSecretCodeToEncrypt, false), LicenseVersionEnum.FENROBEX_Version2019);
+                LicenseXMLUtility.LicenseInfoAndSecertCodeToXML(licenseInfoAndSecretCodeToEncrypt, false), LicenseVersionEnum.Version3_OpenSSLAES);
             
 
             var container = new ConfigurationParameterAndValueContainer();
-            container.AddParamWithValue(StandardConfigurationEnum.SecretCode, encryptedFENROBEXProductLicense);
+            container.AddParamWithValue(StandardConfigurationEnum.CS, encryptedFENROBEXProductLicense);
 
 
             var operationReq = new OperationRequestRecord(null, OperationType.License_Create_File_Request, container);
@@ -536,9 +534,9 @@ namespace FENROBEX.Client.CoreModule.Services
         public async Task<PQZStatus> SendRequestForTrialVersion(string fullName, string email, string phone, string country)
         {
             var parameters = new ConfigurationParameterAndValueContainer();
-            var operationStatus = PQZStatus.Ok;
+            var operationStatus = PQZStatus.OK;
             parameters.AddParamWithValue(StandardConfigurationEnum.FullName, fullName);
-            parameters.AddParamWithValue(StandardConfigurationEnum.Email, email);
+            parameters.AddParamWithValue(StandardConfigurationEnum.EMail, email);
             parameters.AddParamWithValue(StandardConfigurationEnum.Phone, phone);
             parameters.AddParamWithValue(StandardConfigurationEnum.Country, country);
             OperationRequestRecord operationRecord = new OperationRequestRecord(Guid.NewGuid(), OperationType.TrialRequestToLicenseServer, parameters);
@@ -546,7 +544,7 @@ namespace FENROBEX.Client.CoreModule.Services
            request.AddRecord(operationRecord);
 
             var callServerResp = await _communicationService.RequestToLicenseSerevrAsyncTask(request, TimeSpan.FromSeconds(60));
-            if (callServerResp.ResponseStatus == PQZStatus.Ok)
+            if (callServerResp.ResponseStatus == PQZStatus.OK)
             {
                 var serverResponseRecord = callServerResp.Response.GetRecord(0);
                 if (serverResponseRecord is ErrorRecord)

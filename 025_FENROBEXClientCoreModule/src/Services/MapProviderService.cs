@@ -204,7 +204,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
 				var key = args.ServerKey;
 				// Any other notice leaves the state Disconnected, so nothing is resolved for it.
-				var state = ConnectionState.Disconnected;
+				var state = ConnectionState.DISCONNECTED;
 
 				if (args is ServerAddedEventArgs)
 				{
@@ -216,7 +216,7 @@ namespace FENROBEX.Client.CoreModule.Services
 				}
 
 				//Try to resolveit if it's not resolved,
-				if (state == ConnectionState.Connected && !_isProviderResolved)
+				if (state == ConnectionState.LoggedIn && !_isProviderResolved)
 				{
 					var server = _dataService.GetServer(key);
 					if (server == null)
@@ -380,7 +380,7 @@ namespace FENROBEX.Client.CoreModule.Services
 			// server.
 			oper.AddParamWithValue(StandardConfigurationEnum.MapCode, mapProvider.MapCode);
 
-			var record = new OperationRequestRecord(server.ID, OperationType.GetMapProviderLicense, oper);
+			var record = new OperationRequestRecord(server.ID, OperationType.GET_MAP_PROVIDER_LICENSE, oper);
 
 			var request = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
 			request.AddRecord(record);
@@ -401,7 +401,7 @@ namespace FENROBEX.Client.CoreModule.Services
 					if (operationResponseRecord.OperationConfigurationResult.Count > 0)
 					{
 						var license = operationResponseRecord.OperationConfigurationResult
-							.GetConfigurationValue<string>(StandardConfigurationEnum.MapProviderLicense);
+							.GetConfigurationValue<string>(StandardConfigurationEnum.STD_MAP_PROVIDER_LICENSE);
 
 						mapProvider.License = license;
 					}
@@ -414,15 +414,15 @@ namespace FENROBEX.Client.CoreModule.Services
 		/// </summary>
 		private void InitMapProviders()
 		{
-			_mapProviders[MapProviderType.BingHybridMap] = GMapProviders.BingHybridMap;
-			_mapProviders[MapProviderType.BingMap] = GMapProviders.BingMap;
-			_mapProviders[MapProviderType.BingSatelliteMap] = GMapProviders.BingSatelliteMap;
-			_mapProviders[MapProviderType.GoogleMap] = GMapProviders.GoogleMap;
+			_mapProviders[MapProviderType.BingHybridMapProvider] = GMapProviders.BingHybridMap;
+			_mapProviders[MapProviderType.BingMapProvider] = GMapProviders.BingMap;
+			_mapProviders[MapProviderType.BingSatelliteMapProvider] = GMapProviders.BingSatelliteMap;
+			_mapProviders[MapProviderType.GoogleMapProvider] = GMapProviders.GoogleMap;
 			_mapProviders[MapProviderType.OpenCycleMap] = GMapProviders.OpenCycleMap;
-			_mapProviders[MapProviderType.OviHybridMap] = GMapProviders.OviHybridMap;
-			_mapProviders[MapProviderType.OviMap] = GMapProviders.OviMap;
-			_mapProviders[MapProviderType.OviSatelliteMap] = GMapProviders.OviSatelliteMap;
-			_mapProviders[MapProviderType.OviTerrainMap] = GMapProviders.OviTerrainMap;
+			_mapProviders[MapProviderType.OviHybridMapProvider] = GMapProviders.OviHybridMap;
+			_mapProviders[MapProviderType.OviMapProvider] = GMapProviders.OviMap;
+			_mapProviders[MapProviderType.OviSatelliteMapProvider] = GMapProviders.OviSatelliteMap;
+			_mapProviders[MapProviderType.OviTerrainMapProvider] = GMapProviders.OviTerrainMap;
 			// Empty has its own entry, so looking up the empty code also succeeds.
 			_mapProviders[MapProviderType.Empty] = GMapProviders.EmptyProvider;
 		}

@@ -20,8 +20,6 @@ using FENROBEX.Data.Measurements;
 using FENROBEX.Data.PowerQuality.Enums;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.RecordsContainer.Records.Responses.Objects;
-using FENROBEX.Data.Security;
 using FENROBEX.FTP.Common;
 using FENROBEX.PowerQuality;
 using FENROBEX.PowerQuality.Results;
@@ -211,7 +209,7 @@ namespace FENROBEX.Client.CoreModule.Services
                                 await GetServerRealtimeParameters(server.GetServerCompositeKey(), tuple.Item2);
                             }
                         }
-                        if (server.ConnectionState == FENROBEX.Client.Infrastructers.Enums.ConnectionState.Connected)
+                        if (server.ConnectionState == FENROBEX.Client.Infrastructers.Enums.ConnectionState.LoggedIn)
                         {
                             if (server.GetAllComponentsIDs().Count() > 0)
                             {
@@ -278,7 +276,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
                 Dictionary<Guid, MeasurementParameterAndValueContainer> notExistingComps = new Dictionary<Guid, MeasurementParameterAndValueContainer>();
                 Server server = _dataService.GetServer(electrical.Item1);
-                if (server != null && server.ConnectionState == FENROBEX.Client.Infrastructers.Enums.ConnectionState.Connected)
+                if (server != null && server.ConnectionState == FENROBEX.Client.Infrastructers.Enums.ConnectionState.LoggedIn)
                 {
                     FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
                     request.SessionID = server.RootServer.SessionID;
@@ -308,7 +306,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     if (request.RecordsCount > 0)
                     {
                         FENROBEXResultStatusPair<FENROBEXResponse> response = await _communicationService.RequestAsync(request, server.RootServer.URL);
-                        if (response.ResponseStatus == Data.Common.PQZStatus.Success)
+                        if (response.ResponseStatus == Data.Common.PQZStatus.OK)
                         {
                             Dictionary<Guid, MeasurementParameterAndValueContainer> resultMap = new Dictionary<Guid, MeasurementParameterAndValueContainer>();
                             foreach (var item in response.Response.GetRecords())
@@ -368,7 +366,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 request.AddRecord(objRequest);
                 var res = await _communicationService.RequestAsync(request, srv.URL);
 
-                if (res.ResponseStatus == Data.Common.PQZStatus.Success)
+                if (res.ResponseStatus == Data.Common.PQZStatus.OK)
                 {
                     var resultRecord = res.Response.GetRecord(0);
                     if (resultRecord is ErrorRecord)
@@ -379,7 +377,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     {
                         ObjectsResponseRecord resultRec = resultRecord as ObjectsResponseRecord;
 
-                        if (resultRec != null && resultRec.Status == Data.Common.PQZStatus.Success)
+                        if (resultRec != null && resultRec.Status == Data.Common.PQZStatus.OK)
                         {
                             if (result != null)
                             {
@@ -472,7 +470,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 {
                     return;
                 }
-                if (server.ConnectionState == ConnectionState.Connected)
+                if (server.ConnectionState == ConnectionState.LoggedIn)
                 {
                     await RefreshConnectionStateOfComponentsInServer(server);
                 }
@@ -489,20 +487,20 @@ namespace FENROBEX.Client.CoreModule.Services
             try
             {
                 Tuple<PQZStatus, FENROBEXRequest> toRes = CreateRefreshDeviceConnectionStatusRequest(server);
-                if (toRes.Item1 != PQZStatus.Success)
+                if (toRes.Item1 != PQZStatus.OK)
                 {
                     return;
                 }
 
                 var response = await _communicationService.RequestAsync(toRes.Item2, server.RootServer.URL);
-                if (response.ResponseStatus == Data.Common.PQZStatus.Success)
+                if (response.ResponseStatus == Data.Common.PQZStatus.OK)
                 {
                     // Only the first record is parsed. A second record, if present, is read but
                     // not used.
                     var resultRecord = response.Response.GetRecord(0) as ObjectsResponseRecord;
                     if (resultRecord == null)
                         return;
-                    if (resultRecord.Status != PQZStatus.Success)
+                    if (resultRecord.Status != PQZStatus.OK)
                         return;
                     int records = response.Response.RecordsCount;
                     if (records == 2)
@@ -563,7 +561,7 @@ namespace FENROBEX.Client.CoreModule.Services
             var req = new ObjectsRequestRecord(null, ObjectType.ComponentStatus, ObjectFilterType.NoFilter, parameters, confList);
             res.AddRecord(req);
 
-            return new Tuple<PQZStatus, FENROBEXRequest>(PQZStatus.Success, res);
+            return new Tuple<PQZStatus, FENROBEXRequest>(PQZStatus.OK, res);
         }
 
         /// <summary>
@@ -575,7 +573,7 @@ namespace FENROBEX.Client.CoreModule.Services
             try
             {
                 Server server = _dataService.GetRootServerByURL(rtServerData.URL);
-                if (server != null && server.ConnectionState == FENROBEX.Client.Infrastructers.Enums.ConnectionState.Connected)
+                if (server != null && server.ConnectionState == FENROBEX.Client.Infrastructers.Enums.ConnectionState.LoggedIn)
                 {
                     FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
                     request.SessionID = server.RootServer.SessionID;
@@ -605,7 +603,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     if (recordCount > 0)
                     {
                         FENROBEXResultStatusPair<FENROBEXResponse> response = await _communicationService.RequestAsync(request, server.RootServer.URL);
-                        if (response.ResponseStatus == Data.Common.PQZStatus.Success)
+                        if (response.ResponseStatus == Data.Common.PQZStatus.OK)
                         {
 
                             int nonZeroRes = 0;
@@ -741,7 +739,7 @@ namespace FENROBEX.Client.CoreModule.Services
                                                                       ServerCompositeKey serverKey,
                                                                       List<Guid> components)
         {
-            PQZStatus res = PQZStatus.Success;
+            PQZStatus res = PQZStatus.OK;
             Server server = _dataService.GetServer(serverKey);
             {
                 if (server == null)
@@ -847,7 +845,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 // raised before that point. The inner try handles the rest.
                 Parallel.ForEach(serverList, async (Server server) =>
                 {
-                    if (server.ConnectionState == ConnectionState.Connected)
+                    if (server.ConnectionState == ConnectionState.LoggedIn)
                     {
                         try
                         {
@@ -920,7 +918,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 FENROBEXRequest request = CreatePQRequest(server);
                 var response = await _communicationService.RequestAsync(request, server.RootServer.URL);
 
-                if (response.ResponseStatus != Data.Common.PQZStatus.Success)
+                if (response.ResponseStatus != Data.Common.PQZStatus.OK)
                 {
                     lock (_faultsLock)
                     {
@@ -1227,7 +1225,7 @@ namespace FENROBEX.Client.CoreModule.Services
                         }
                     }
 
-                    if (server.ConnectionState == ConnectionState.Connected)
+                    if (server.ConnectionState == ConnectionState.LoggedIn)
                     {
                         // The flag is checked again here because a manual refresh may have started
                         // after the check under the lock. The marker is released before leaving so
@@ -1313,7 +1311,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     statusesMap = new HashSet<FaultStatus>();
                     _faultsMap[server.GetServerCompositeKey()] = statusesMap;
                 }
-                if (response.ResponseStatus != Data.Common.PQZStatus.Success)
+                if (response.ResponseStatus != Data.Common.PQZStatus.OK)
                 {
                     lock (_faultsLock)
                     {
@@ -1438,13 +1436,13 @@ namespace FENROBEX.Client.CoreModule.Services
         {
             switch (_faultSettings.TimePeriod)
             {
-                case FaultLocationTimePeriod.Hours:
+                case FaultLocationTimePeriod.LastHour:
                     return 10;
-                case FaultLocationTimePeriod.Hours24:
+                case FaultLocationTimePeriod.LastDay:
                     return 25;
-                case FaultLocationTimePeriod.Hours24x6:
+                case FaultLocationTimePeriod.LastWeek:
                     return 50;
-                case FaultLocationTimePeriod.Month:
+                case FaultLocationTimePeriod.LastMonth:
                     return 100;
                 default:
                     throw new NotSupportedException(_faultSettings.TimePeriod.ToString());
@@ -1459,13 +1457,13 @@ namespace FENROBEX.Client.CoreModule.Services
         {
             switch (_faultSettings.TimePeriod)
             {
-                case FaultLocationTimePeriod.Hours:
+                case FaultLocationTimePeriod.LastHour:
                     return endTime - PQZTimeSpan.FromHours(1);
-                case FaultLocationTimePeriod.Hours24:
+                case FaultLocationTimePeriod.LastDay:
                     return endTime - PQZTimeSpan.FromHours(24);
-                case FaultLocationTimePeriod.Hours24x6:
+                case FaultLocationTimePeriod.LastWeek:
                     return endTime - PQZTimeSpan.FromHours(24 * 6);
-                case FaultLocationTimePeriod.Month:
+                case FaultLocationTimePeriod.LastMonth:
                     return endTime - PQZTimeSpan.FromDays(30);
                 default:
                     throw new NotSupportedException(_faultSettings.TimePeriod.ToString());
@@ -1544,7 +1542,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     }
 
 
-                    if (server.ConnectionState == ConnectionState.Connected)
+                    if (server.ConnectionState == ConnectionState.LoggedIn)
                     {
                         await RefreshsSystemFaultsStatuseOfComponents(server);
                     }
@@ -1593,7 +1591,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     statusesMap = new HashSet<SystemFaultStatus>();
                     _currentStatuses[server.GetServerCompositeKey()] = statusesMap;
                 }
-                if (response.ResponseStatus != Data.Common.PQZStatus.Success)
+                if (response.ResponseStatus != Data.Common.PQZStatus.OK)
                 {
                     lock (_systemEventsLock)
                     {
@@ -1653,7 +1651,7 @@ namespace FENROBEX.Client.CoreModule.Services
                                     GetInstantConfigurationRecord getrec = new GetInstantConfigurationRecord(rec.ObjectID, new List<ConfigurationParameterBase> { StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.INVID_LAST_FTP_STATUS) });
                                     tempreq.AddRecord(getrec);
                                     var res = _communicationService.Request(tempreq, server.RootServer.URL);
-                                    if (res.ResponseStatus == Data.Common.PQZStatus.Success)
+                                    if (res.ResponseStatus == Data.Common.PQZStatus.OK)
                                     {
                                         InstantConfigurationRecord ftpStat = res.Response.GetRecord(0) as InstantConfigurationRecord;
                                         if (ftpStat != null)
@@ -1718,7 +1716,7 @@ namespace FENROBEX.Client.CoreModule.Services
             {
                 case FTPErrorEnum.None:
                     return SystemFaultStatusType.D30IncompleteDatRecord;
-                case FTPErrorEnum.InvalidPath:
+                case FTPErrorEnum.INVALID_PATH:
                     return SystemFaultStatusType.DiskFull;
                 case FTPErrorEnum.InvalidDeviceType:
                     return SystemFaultStatusType.LowVnominal;

@@ -5,13 +5,11 @@ using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.Prism.Events;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.Data;
-using FENROBEX.Data.Server.Active.ActiveUserStreaming;
 using FENROBEX.Data.Permissions.Enums;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Client.Infrastructers.Data.ServerConfigurationChange;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Data.License;
 using TelroLor;
@@ -61,7 +59,7 @@ namespace FENROBEX.Client.CoreModule.Services
              {
                  if (server.GetLicensePermissions() != null && server.GetLicensePermissions().ShowComponentsOnMap)
                  {
-                     return SecurityState.Authorized;
+                     return SecurityState.Valid;
                  }
              }
              return SecurityState.Denied;
@@ -73,7 +71,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 {
                     if (server.GetLicensePermissions() != null && server.GetLicensePermissions().EnableElectricalModule)
                     {
-                        return SecurityState.Authorized;
+                        return SecurityState.Valid;
                     }
                 }
                 return SecurityState.Denied;
@@ -89,8 +87,8 @@ namespace FENROBEX.Client.CoreModule.Services
                         // If that licence has expired the result is Expired, even when a later
                         // server would be valid.
                         if (IsLicenseExpired(server))
-                            return SecurityState.Expired;
-                        return SecurityState.Authorized;
+                            return SecurityState.LicenseExpired;
+                        return SecurityState.Valid;
                     }
                 }
                 return SecurityState.Denied;
@@ -114,11 +112,11 @@ namespace FENROBEX.Client.CoreModule.Services
                   // licence reads as Expired even when the module is off.
                   var license = server.GetLicensePermissions();
                   if (license == null)
-                      return SecurityState.Undefined;
+                      return SecurityState.Uknown;
                   if (IsLicenseExpired(server))
-                      return SecurityState.Expired;
+                      return SecurityState.LicenseExpired;
                   if (license.EnableEnergyModule)
-                      return SecurityState.Authorized;
+                      return SecurityState.Valid;
                   return SecurityState.Denied;
 
               };
@@ -129,28 +127,28 @@ namespace FENROBEX.Client.CoreModule.Services
             {
                 var license = server.RootServer.GetLicensePermissions();
                 if (license == null)
-                    return SecurityState.Undefined;
+                    return SecurityState.Uknown;
                 if (IsLicenseExpired(server))
-                    return SecurityState.Expired;
+                    return SecurityState.LicenseExpired;
                 if (license.LicenseType == FENROBEXLicenseType.Phasor || license.LicenseType == FENROBEXLicenseType.Express)
                     return SecurityState.Denied;
                 if (server.GetVersion() < new Version(1, 0, 5, 4))
-                    return SecurityState.NotAuthorized;
+                    return SecurityState.NoUserPermissions;
                 // An admin skips the per-permission lookup. Other users need
                 // P_USER_MANAGEMENT_VIEW_SETTINGS present and true.
                 if (server.RootServer.IsAdmin())
-                    return SecurityState.Authorized;
+                    return SecurityState.Valid;
                 var permissions = server.RootServer.GetUserAuthorizedOperations();
                 // A missing or empty permission set means nothing was granted.
                 if (permissions == null || permissions.Count == 0)
-                    return SecurityState.NotAuthorized;
+                    return SecurityState.NoUserPermissions;
 
                 bool bVal = false;
                 if (!permissions.TryGetConfigurationValue(StandardConfigurationEnum.P_USER_MANAGEMENT_VIEW_SETTINGS, out bVal))
-                    return SecurityState.NotAuthorized;
+                    return SecurityState.NoUserPermissions;
                 else if (!bVal)
-                    return SecurityState.NotAuthorized;
-                return SecurityState.Authorized;
+                    return SecurityState.NoUserPermissions;
+                return SecurityState.Valid;
             };
 
         }
@@ -166,26 +164,26 @@ namespace FENROBEX.Client.CoreModule.Services
         {
             var license = s.RootServer.GetLicensePermissions();
             if (license == null)
-                return SecurityState.Undefined;
+                return SecurityState.Uknown;
             if (IsLicenseExpired(s))
-                return SecurityState.Expired;
+                return SecurityState.LicenseExpired;
 
             // Express licences never allow adding components, even for admins.
             if (license.LicenseType == FENROBEXLicenseType.Express)
                 return SecurityState.Denied;
 
             if (s.RootServer.IsAdmin())
-                return SecurityState.Authorized;
+                return SecurityState.Valid;
             var permissions = s.RootServer.GetUserAuthorizedOperations();
             if (permissions == null || permissions.Count == 0)
-                return SecurityState.NotAuthorized;
+                return SecurityState.NoUserPermissions;
 
             bool bVal = false;
             if (!permissions.TryGetConfigurationValue(StandardConfigurationEnum.P_CONFIG_TRANSACTIONS_CAN_ADD_COMPONENT, out bVal))
-                return SecurityState.NotAuthorized;
+                return SecurityState.NoUserPermissions;
             else if (!bVal)
-                return SecurityState.NotAuthorized;
-            return SecurityState.Authorized;
+                return SecurityState.NoUserPermissions;
+            return SecurityState.Valid;
         }
 
         /// <summary>
@@ -210,27 +208,27 @@ namespace FENROBEX.Client.CoreModule.Services
         {
             var permissions = s.GetUserAuthorizedOperations();
             if (permissions == null || permissions.Count == 0)
-                return SecurityState.NotAuthorized;
+                return SecurityState.NoUserPermissions;
 
             bool bVal = false;
             if (!permissions.TryGetConfigurationValue(StandardConfigurationEnum.P_CONFIG_TRANSACTIONS_CAN_ADD_TAG, out bVal))
-                return SecurityState.NotAuthorized;
+                return SecurityState.NoUserPermissions;
             else if (!bVal)
-                return SecurityState.NotAuthorized;
-            return SecurityState.Authorized;
+                return SecurityState.NoUserPermissions;
+            return SecurityState.Valid;
         }
 
         private SecurityState ValidateRealTimeSupport(Server s)
         {
             var license = s.GetLicensePermissions();
             if (license == null)
-                return SecurityState.Undefined;
+                return SecurityState.Uknown;
             if (IsLicenseExpired(s))
-                return SecurityState.Expired;
+                return SecurityState.LicenseExpired;
 
             if (!license.ShowRealTimeDataOnMap)
                 return SecurityState.Denied;
-            return SecurityState.Authorized;
+            return SecurityState.Valid;
         }
 
         /// <summary>
@@ -240,30 +238,30 @@ namespace FENROBEX.Client.CoreModule.Services
         private SecurityState ValidateUserManagement(Server s)
         {
             if (s == null)
-                return SecurityState.Undefined;
+                return SecurityState.Uknown;
             var license = s.GetLicensePermissions();
             if (license == null)
-                return SecurityState.Undefined;
+                return SecurityState.Uknown;
             if (license.LicenseType == FENROBEXLicenseType.Phasor || license.LicenseType == FENROBEXLicenseType.Express)
                 return SecurityState.Denied;
 
             if (license.NumberOfUsers == 0)
                 return SecurityState.Denied;
             if (s.IsAdmin())
-                return SecurityState.Authorized;
-            return SecurityState.NotAuthorized;
+                return SecurityState.Valid;
+            return SecurityState.NoUserPermissions;
         }
 
         private SecurityState ValidateScheduleTaskSupport(Server s)
         {
             var license = s.GetLicensePermissions();
             if (license == null)
-                return SecurityState.Undefined;
+                return SecurityState.Uknown;
 
             if (license.LicenseType == FENROBEXLicenseType.Phasor || license.LicenseType == FENROBEXLicenseType.Express)
                 return SecurityState.Denied;
 
-            return SecurityState.Authorized;
+            return SecurityState.Valid;
         }
         private SecurityState DoesSupportAddingTasks(Server s)
         {
@@ -278,8 +276,8 @@ namespace FENROBEX.Client.CoreModule.Services
                 || permissions.TryGetConfigurationValue(StandardConfigurationEnum.P_TASKS_CAN_ADD_TASK_CALC_RECORDS, out bValNewTaskMeasMethod)
                 || permissions.TryGetConfigurationValue(StandardConfigurationEnum.P_TASKS_CAN_ADD_TASK_MEAS_METHOD, out bValNewTaskCalcRecords))
                 && (bValNewTaskCalcCounts || bValNewTaskMeasMethod || bValNewTaskCalcRecords))
-                return SecurityState.Authorized;
-            return SecurityState.NotAuthorized;
+                return SecurityState.Valid;
+            return SecurityState.NoUserPermissions;
         }
 
         /// <summary>
@@ -384,7 +382,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 var server = _dataService.GetServer(serverKey);
                 if (server == null)
                     return false;
-                bRes = ValidateAddingComponents(server) == SecurityState.Authorized;
+                bRes = ValidateAddingComponents(server) == SecurityState.Valid;
             }
             catch (Exception ex)
             {
@@ -453,14 +451,14 @@ namespace FENROBEX.Client.CoreModule.Services
             switch (action)
             {
                 case SecurityActions.UnknownError:
-                    return SecurityState.Undefined;
+                    return SecurityState.Uknown;
                 // Always authorized, with no server or licence check.
                 case SecurityActions.AuthenticateLocalUserAsAdminUser:
-                    return SecurityState.Authorized;
+                    return SecurityState.Valid;
                 default:
                     if (_oveallActions.ContainsKey(action))
                         return _oveallActions[action]();
-                    return SecurityState.Undefined;
+                    return SecurityState.Uknown;
             }
         }
 
@@ -480,13 +478,13 @@ namespace FENROBEX.Client.CoreModule.Services
                     bFoundUpPlayer = true;
                     var isAdmin = IsAdmin(server.GetServerCompositeKey());
                     if (isAdmin != null && isAdmin.Value)
-                        return SecurityState.Authorized;
+                        return SecurityState.Valid;
                 }
             }
             if (!bFoundUpPlayer)
                 return SecurityState.Denied;
 
-            return SecurityState.NotAuthorized;
+            return SecurityState.NoUserPermissions;
         }
 
         private SecurityState SupportCompensationSystemsInOverview()
@@ -494,9 +492,9 @@ namespace FENROBEX.Client.CoreModule.Services
             foreach (var server in _dataService.GetAllRootServers())
             {
                 if (server.GetLicensePermissions() != null && server.GetLicensePermissions().ShowCompensationSystemInOverview)
-                    return SecurityState.Authorized;
+                    return SecurityState.Valid;
             }
-            return SecurityState.NotAuthorized;
+            return SecurityState.NoUserPermissions;
         }
 
         /// <summary>
@@ -510,10 +508,10 @@ namespace FENROBEX.Client.CoreModule.Services
                 if (s != null && s.Equals(server))
                 {
                     if (server.GetLicensePermissions() != null && server.GetLicensePermissions().ShowCompensationSystemInOverview)
-                        return SecurityState.Authorized;
+                        return SecurityState.Valid;
                 }
             }
-            return SecurityState.NotAuthorized;
+            return SecurityState.NoUserPermissions;
         }
 
         /// <summary>
@@ -527,7 +525,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 if (server.GetLicensePermissions() != null && server.GetLicensePermissions().ShowComponentsOnMap &&
                     server.GetLicensePermissions().LicenseType != FENROBEXLicenseType.Express && !IsLicenseExpired(server))
                 {
-                    return SecurityState.Authorized;
+                    return SecurityState.Valid;
                 }
             }
             return SecurityState.Denied;
@@ -543,15 +541,15 @@ namespace FENROBEX.Client.CoreModule.Services
             var server = _dataService.GetServer(key);
             if (server == null)
             {
-                return SecurityState.Undefined;
+                return SecurityState.Uknown;
             }
             else if (server.ConnectionState == ConnectionState.IncompatibleServerAndClient)
             {
-                return SecurityState.Expired;
+                return SecurityState.LicenseExpired;
             }
             else if (server.ConnectionState == ConnectionState.ServerLicenseExpiration)
             {
-                return SecurityState.Expired;
+                return SecurityState.LicenseExpired;
             }
             return Validate(action, server);
         }
@@ -566,11 +564,11 @@ namespace FENROBEX.Client.CoreModule.Services
             {
                 if (_serverActions == null)
                 {
-                    return SecurityState.Undefined;
+                    return SecurityState.Uknown;
                 }
                 else if (server.ConnectionState == ConnectionState.ServerLicenseExpiration)
                 {
-                    return SecurityState.Expired;
+                    return SecurityState.LicenseExpired;
                 }
                 else if (_serverActions.ContainsKey(action))
                     return _serverActions[action](server);
@@ -579,7 +577,7 @@ namespace FENROBEX.Client.CoreModule.Services
             {
                 UILoggerUtils.LogException(ex, false);
             }
-            return SecurityState.Undefined;
+            return SecurityState.Uknown;
         }
 
         public event EventHandler SecurityChanged;

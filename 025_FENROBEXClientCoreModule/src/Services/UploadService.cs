@@ -285,7 +285,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 }
             }
 
-            PQZStatus status = valid ? PQZStatus.Ok : PQZStatus.PQSERVICE_BAD_FILE_FORMAT;
+            PQZStatus status = valid ? PQZStatus.OK : PQZStatus.PQSERVICE_BAD_FILE_FORMAT;
             return new UploadFilesObject(filesMap, status, new List<string>(filesAndFoldersToLoad), uploadMethod);
         }
 
@@ -326,7 +326,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 {
                     // A valid Comtrade-only selection is returned with FolderMonitoring as the
                     // method, whatever method was requested.
-                    result = new UploadFilesObject(filesGroupMap, PQZStatus.Ok, new List<string>(filesAndFoldersToLoad), UploadMethodType.FolderMonitoring);
+                    result = new UploadFilesObject(filesGroupMap, PQZStatus.OK, new List<string>(filesAndFoldersToLoad), UploadMethodType.FolderMonitoring);
                 }
                 else
                 {
@@ -336,7 +336,7 @@ namespace FENROBEX.Client.CoreModule.Services
             }
             else
             {
-                result = new UploadFilesObject(filesGroupMap, PQZStatus.Ok, new List<string>(filesAndFoldersToLoad), uploadMethod);
+                result = new UploadFilesObject(filesGroupMap, PQZStatus.OK, new List<string>(filesAndFoldersToLoad), uploadMethod);
             }
             return result;
         }
@@ -416,7 +416,7 @@ namespace FENROBEX.Client.CoreModule.Services
             FENROBEXResultStatusPair<List<string>> group;
             if (!filesGroupMap.TryGetValue(fileFormatType, out group))
             {
-                group = new FENROBEXResultStatusPair<List<string>>(new List<string>(), PQZStatus.Ok);
+                group = new FENROBEXResultStatusPair<List<string>>(new List<string>(), PQZStatus.OK);
                 filesGroupMap[fileFormatType] = group;
             }
             group.Response.Add(file);
@@ -664,7 +664,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     if (request.RecordsCount > 0)
                     {
                         var result = await _communicationService.RequestAsync(request, server.RootServer.URL);
-                        if (result.ResponseStatus == PQZStatus.Ok)
+                        if (result.ResponseStatus == PQZStatus.OK)
                         {
                             foreach (var record in result.Response.GetRecords())
                             {
@@ -751,7 +751,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     componentsMap[component.ComponentID] = component;
                     var record = new GetInstantConfigurationRecord(component.ComponentID, new List<ConfigurationParameterBase>()
                     {
-                        new StandardConfiguration(StandardConfigurationEnum.PROCESS_PROGRESS, FENROBEXType.FLOAT),
+                        new StandardConfiguration(StandardConfigurationEnum.PROCESS_PROGRESS, FENROBEXType.REAL4),
                         StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PROCESS_RUNNING),
                         StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PROCESS_IS_NEEDED),
                         StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PROCESS_WAS_CANCELED),
@@ -790,7 +790,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     }
 
                     var result = await _communicationService.RequestAsync(request, server.RootServer.URL);
-                    if (result.ResponseStatus != PQZStatus.Ok)
+                    if (result.ResponseStatus != PQZStatus.OK)
                     {
                         return;
                     }
@@ -846,7 +846,7 @@ namespace FENROBEX.Client.CoreModule.Services
             bool ommitStateChange = false;
             if (filesMap.TryGetValue(response.ObjectID.Value, out map))
             {
-                if (response.Status == PQZStatus.Ok)
+                if (response.Status == PQZStatus.OK)
                 {
                     //* the response has the not finished status of the files all files are statused somehow
                     var processParam = response.OperationConfigurationResult.GetConfigurationValue<string>(StandardConfigurationEnum.UPLOAD_FILES_PROCESSING_INFO);
@@ -1011,7 +1011,7 @@ namespace FENROBEX.Client.CoreModule.Services
         {
             // Only an Ok validation result is uploaded. Any other status returns without
             // publishing anything.
-            if (files.Status != PQZStatus.Ok)
+            if (files.Status != PQZStatus.OK)
             {
                 return;
             }
@@ -1422,13 +1422,13 @@ namespace FENROBEX.Client.CoreModule.Services
                         lastPiece = true;
                     }
                 }
-                ListValuesContainer<byte> list = new ListValuesContainer<byte>(Compressor.CompressBytesToBytes(buffer, CompressionAlgorithm.GZIP));
+                ListValuesContainer<byte> list = new ListValuesContainer<byte>(Compressor.CompressBytesToBytes(buffer, CompressionAlgorithm.GZip));
 
 
                 var operationConfig = new ConfigurationParameterAndValueContainer();
                 operationConfig.Add(StandardConfigurationEnum.UPLOAD_FILE_NAME, new FENROBEXValue<string>(fileToDownload.FileName, FENROBEXType.STRING));
-                operationConfig.Add(StandardConfigurationEnum.UPLOAD_FILE_OFFSET, new FENROBEXValue<long>(position, FENROBEXType.LONG));
-                operationConfig.Add(StandardConfigurationEnum.UPLOAD_FILE_SIZE, new FENROBEXValue<long>(fileToDownload.Size, FENROBEXType.LONG));
+                operationConfig.Add(StandardConfigurationEnum.UPLOAD_FILE_OFFSET, new FENROBEXValue<long>(position, FENROBEXType.INT8));
+                operationConfig.Add(StandardConfigurationEnum.UPLOAD_FILE_SIZE, new FENROBEXValue<long>(fileToDownload.Size, FENROBEXType.INT8));
                 operationConfig.Add(StandardConfigurationEnum.UPLOAD_FILE_MD5_SUM, new FENROBEXValue<string>(hash, FENROBEXType.STRING));
                 operationConfig.AddParamWithValue(StandardConfigurationEnum.CHUNK_BUFFER, list);
 
@@ -1512,13 +1512,13 @@ namespace FENROBEX.Client.CoreModule.Services
                             lastPiece = true;
                         }
                     }
-                    ListValuesContainer<byte> list = new ListValuesContainer<byte>(Compressor.CompressBytesToBytes(buffer, CompressionAlgorithm.GZIP));
+                    ListValuesContainer<byte> list = new ListValuesContainer<byte>(Compressor.CompressBytesToBytes(buffer, CompressionAlgorithm.GZip));
 
 
                     var operationConfig = new ConfigurationParameterAndValueContainer();
                     operationConfig.Add(StandardConfigurationEnum.UPLOAD_FILE_NAME, new FENROBEXValue<string>(fileToDownload.FileName, FENROBEXType.STRING));
-                    operationConfig.Add(StandardConfigurationEnum.UPLOAD_FILE_OFFSET, new FENROBEXValue<long>(position, FENROBEXType.LONG));
-                    operationConfig.Add(StandardConfigurationEnum.UPLOAD_FILE_SIZE, new FENROBEXValue<long>(fileToDownload.Size, FENROBEXType.LONG));
+                    operationConfig.Add(StandardConfigurationEnum.UPLOAD_FILE_OFFSET, new FENROBEXValue<long>(position, FENROBEXType.INT8));
+                    operationConfig.Add(StandardConfigurationEnum.UPLOAD_FILE_SIZE, new FENROBEXValue<long>(fileToDownload.Size, FENROBEXType.INT8));
                     operationConfig.Add(StandardConfigurationEnum.UPLOAD_FILE_MD5_SUM, new FENROBEXValue<string>(hash, FENROBEXType.STRING));
                     operationConfig.AddParamWithValue(StandardConfigurationEnum.CHUNK_BUFFER, list);
 
@@ -1536,7 +1536,7 @@ namespace FENROBEX.Client.CoreModule.Services
                         CancelCurrentUploadAndContinueToNext(fs, queue, fileToDownload, server);
                         return;
                     }
-                    if (result.ParseOperationResponse().ResponseStatus == PQZStatus.Ok)
+                    if (IfrastructuresUtils.ParseOperationResponse(result).ResponseStatus == PQZStatus.OK)
                     {
                         if (lastPiece)
                         {
@@ -1660,7 +1660,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     return;
                 }
                 FENROBEXResultStatusPair<FENROBEXResponse> result = new FENROBEXResultStatusPair<FENROBEXResponse>(response, status);
-                if (result.ParseOperationResponse().ResponseStatus == PQZStatus.Ok)
+                if (IfrastructuresUtils.ParseOperationResponse(result).ResponseStatus == PQZStatus.OK)
                 {
                     if (lastPiece)
                     {
@@ -1774,7 +1774,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 var result = _communicationService.Request(request, server.RootServer.URL);
                 try
                 {
-                    bool isDone = result.ParseOperationResponse().ResponseStatus == PQZStatus.Ok;
+                    bool isDone = IfrastructuresUtils.ParseOperationResponse(result).ResponseStatus == PQZStatus.OK;
                     foreach (var file in filesToDownload)
                     {
                         file.Status = isDone ? FileStatus.Uploaded : FileStatus.Error;
@@ -1834,7 +1834,7 @@ namespace FENROBEX.Client.CoreModule.Services
             FENROBEXResultStatusPair<FENROBEXResponse> result = new FENROBEXResultStatusPair<FENROBEXResponse>(response, status);
             try
             {
-                isDone = result.ParseOperationResponse().ResponseStatus == PQZStatus.Ok;
+                isDone = IfrastructuresUtils.ParseOperationResponse(result).ResponseStatus == PQZStatus.OK;
                 foreach (var file in files)
                 {
                     file.Status = isDone ? FileStatus.Uploaded : FileStatus.Error;
@@ -1961,7 +1961,7 @@ namespace FENROBEX.Client.CoreModule.Services
             GetInstantConfigurationRecord record = new GetInstantConfigurationRecord(componentID, new List<ConfigurationParameterBase>() { new StandardConfiguration(path, FENROBEXType.STRING) });
             request.AddRecord(record);
             var result = _communicationService.Request(request, localServer.URL);
-            if (result.ResponseStatus != PQZStatus.Ok)
+            if (result.ResponseStatus != PQZStatus.OK)
             {
                 return String.Empty;
             }

@@ -2,17 +2,12 @@ using System.ComponentModel.Composition;
 using System.Windows;
 using FENROBEX.Client.Infrastructers;
 using FENROBEX.Client.Infrastructers.Data;
-using FENROBEX.Client.Infrastructers.Entities;
 using FENROBEX.Client.Infrastructers.Enums;
-using FENROBEX.Client.Infrastructers.Events.ResourceTreeVisibleSettingEvents;
-using FENROBEX.Client.Infrastructers.Events.TransformDataLifecycleEvents;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Service;
-using FENROBEX.Service.DataContracts;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Logging;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.Client.Infrastructers.Events.DialogControllerExpanderEvents;
 using FENROBEX.Client.Infrastructers.Events;
 
 namespace FENROBEX.Client.CoreModule.Services

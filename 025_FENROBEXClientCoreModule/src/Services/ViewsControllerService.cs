@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using FENROBEX.Client.Infrastructers;
 using FENROBEX.Client.Infrastructers.Data;
-using FENROBEX.Client.Infrastructers.Events.DialogControllerExpanderEvents;
 using FENROBEX.Client.Infrastructers.ViewModels;
 using FENROBEX.Client.Infrastructers.Services;
 using Microsoft.Practices.Prism.Commands;

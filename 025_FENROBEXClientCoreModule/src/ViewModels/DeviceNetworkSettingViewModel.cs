@@ -1,6 +1,5 @@
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
-using FENROBEX.Client.CoreModule.DialogService;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.ViewModels;
@@ -13,7 +12,6 @@ using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Exceptions;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.RecordsContainer.Records.PQDIF;
 using FENROBEX.Security;
 using FENROBEX.Translator;
 using System;
@@ -25,7 +23,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.Client.Infrastructers.Data.Types;
 using Microsoft.Practices.ServiceLocation;
 
 namespace FENROBEX.Client.CoreModule.ViewModels
@@ -100,7 +97,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
         SaveCommand.RaiseCanExecuteChanged();
         ConfigurationParameterAndValueContainer cpvContainer = new ConfigurationParameterAndValueContainer();
         uint dhcpSetting = (uint)(IsAuto ? 1 : 0);
-        cpvContainer.AddParamWithValue(StandardConfigurationEnum.DeviceIP, _deviceIP);
+        cpvContainer.AddParamWithValue(StandardConfigurationEnum.STD_DEVICE_IP, _deviceIP);
         if (_deviceIP != _ipAddress)
           cpvContainer.AddParamWithValue(StandardConfigurationEnum.IPAddressSetting, _ipAddress);
 
@@ -120,7 +117,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
         cpvContainer.AddParamWithValue(StandardConfigurationEnum.Lan1Gateway, this.Lan1Gateway);
         cpvContainer.AddParamWithValue(StandardConfigurationEnum.Subnet, this.Subnet);
         var ssc = await this._cService.SendOperation(this._server, OperationType.SetSysConfigs, cpvContainer);
-        if (ssc.Item1 != PQZStatus.Success)
+        if (ssc.Item1 != PQZStatus.OK)
         {
           Result = ssc.Item1;
           this.SetStatusThreadSafe(ssc.Item1);
@@ -150,7 +147,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
             }
 
             cpvContainer = new ConfigurationParameterAndValueContainer();
-            cpvContainer.AddParamWithValue(StandardConfigurationEnum.DeviceIP, _deviceIP);
+            cpvContainer.AddParamWithValue(StandardConfigurationEnum.STD_DEVICE_IP, _deviceIP);
             cpvContainer.AddParamWithValue(StandardConfigurationEnum.DHCPSetting, dhcpSetting);
             cpvContainer.AddParamWithValue(StandardConfigurationEnum.IPAddressSetting, _ipAddress);
             cpvContainer.AddParamWithValue(StandardConfigurationEnum.RecalcSupported, Password);
@@ -158,7 +155,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
 
             ssc = await this._cService.SendOperation(this._server, OperationType.SetSysConfigs, cpvContainer);
           }
-          if (ssc.Item1 != PQZStatus.Success)
+          if (ssc.Item1 != PQZStatus.OK)
           {
             this.Result = ssc.Item1;
             this.SetStatusThreadSafe(ssc.Item1);
@@ -168,8 +165,8 @@ namespace FENROBEX.Client.CoreModule.ViewModels
             this._isCurrentDHCPIsOn = IsAuto;
             this._isSaved = true;
             SaveCommand.RaiseCanExecuteChanged();
-            this.Result = PQZStatus.Success;
-            this.SetStatusThreadSafe(PQZStatus.Success, TranslationManager.Instance.TranslateOrSetDefault("Core_Msg_ConfigurationsWereSentToDevice", "Configurations were sent to device"));
+            this.Result = PQZStatus.OK;
+            this.SetStatusThreadSafe(PQZStatus.OK, TranslationManager.Instance.TranslateOrSetDefault("Core_Msg_ConfigurationsWereSentToDevice", "Configurations were sent to device"));
             this.CancelCaption = TranslationManager.Instance.TranslateOrSetDefault("Common_CloseButtonCaption", "Close");
             RaisePropertyChanged("CancelCaption");
           }
@@ -195,7 +192,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
       var record = response.Response.GetRecord(0) as OperationResponseRecord;
       if (record != null)
       {
-        if (record.Status == PQZStatus.Success)
+        if (record.Status == PQZStatus.OK)
         {
           status = record.OperationConfigurationResult.TryGetConfigurationValue(StandardConfigurationEnum.IPAddressSetting, out newIP);
         }
@@ -214,7 +211,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
           return;
         var configs = await GetConfigurations(s);
 
-        if (configs.ResponseStatus == PQZStatus.Success)
+        if (configs.ResponseStatus == PQZStatus.OK)
         {
           var record = configs.Response.GetRecord(0);
           ErrorRecord er = record as ErrorRecord;
@@ -231,7 +228,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
             SetStatusThreadSafe(PQZStatus.Err_4012_OperationFailed);
             return;
           }
-          if (opRecord.Status != PQZStatus.Success)
+          if (opRecord.Status != PQZStatus.OK)
           {
             TryToConnect = true;
             SetStatusThreadSafe(opRecord.Status);
@@ -255,7 +252,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
             RaisePropertyChanged("Lan1Gateway");
             RaisePropertyChanged("IsAuto");
           }
-          SetStatusThreadSafe(PQZStatus.Success);
+          SetStatusThreadSafe(PQZStatus.OK);
           this.TryToConnect = false;
         }
         else
@@ -280,7 +277,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
     {
       var request = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
       var configurationCpvContainer = new ConfigurationParameterAndValueContainer();
-      configurationCpvContainer.AddParamWithValue(StandardConfigurationEnum.DeviceIP, _deviceIP);
+      configurationCpvContainer.AddParamWithValue(StandardConfigurationEnum.STD_DEVICE_IP, _deviceIP);
       configurationCpvContainer.AddParamWithValue(StandardConfigurationEnum.DeviceType, _deviceType);
       configurationCpvContainer.AddParamWithValue(StandardConfigurationEnum.UpdateSupported, UserName);
       configurationCpvContainer.AddParamWithValue(StandardConfigurationEnum.RecalcSupported, Password);
@@ -305,7 +302,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
     {
       try
       {
-        if (status == PQZStatus.Success)
+        if (status == PQZStatus.OK)
         {
           _dispatcher.Invoke(new Action(() =>
           {
@@ -335,7 +332,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
     {
       try
       {
-        if (status == PQZStatus.Success)
+        if (status == PQZStatus.OK)
         {
           _dispatcher.Invoke(new Action(() =>
           {

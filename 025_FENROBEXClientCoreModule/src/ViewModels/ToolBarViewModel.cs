@@ -37,12 +37,10 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.PrivateLabel;
-using FENROBEX.Client.Infrastructers.Events.SaveConnectionSettings;
 using FENROBEX.Translator;
 using Microsoft.VisualBasic.FileIO;
 using System.Diagnostics;
 using FENROBEX.CommonUI.Security;
-using FENROBEX.Client.Infrastructers.Data.Progresses;
 
 namespace FENROBEX.Client.CoreModule.ViewModels
 {
@@ -127,7 +125,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
             {
                 if (null != value)
                 {
-                    if (value.State == FENROBEX.Data.Permissions.Enums.SecurityState.Permitted || value.ViewCode == "InvestigationModule")
+                    if (value.State == FENROBEX.Data.Permissions.Enums.SecurityState.Valid || value.ViewCode == "InvestigationModule")
                     {
                         if (_onAdd == true && value.ViewCode == "EnergyModule")
                             return;
@@ -197,7 +195,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
                 if (null == value)
                     return;
 
-                if (value.State == FENROBEX.Data.Permissions.Enums.SecurityState.Permitted)
+                if (value.State == FENROBEX.Data.Permissions.Enums.SecurityState.Valid)
                 {
                     if (SaveModuleDataContainer.Instance.HasUnsavedData())
                     {
@@ -271,7 +269,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
             SwichViewCommand = _viewsControllerService.SwitchViewCommand;
             SwichSubmoduleCommand = new DelegateCommand<ViewTokenViewModel>(SwitchSubmodel);
             _dataService = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IDataService>();
-            _eventAggregator.GetEvent<ViewTokenEvents.ViewTokenAddedEvent>().Subscribe(ViewTokenAdded);
+            _eventAggregator.GetEvent<Infrastructers.Events.ViewTokenEvents.ViewTokenAddedEvent>().Subscribe(ViewTokenAdded);
             LeftBarItems = new ObservableCollection<ViewTokenViewModel>();
             RightBarItems = new ObservableCollection<ViewTokenViewModel>();
             _manager = manager;
@@ -313,9 +311,9 @@ namespace FENROBEX.Client.CoreModule.ViewModels
 
                         _releaseNotes = instant.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.RELEASE_NOTES);
 
-                        _newVersionDownloadPathSapphire = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("DOWNLOAD_PATH", FENROBEXType.String));
+                        _newVersionDownloadPathSapphire = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("DOWNLOAD_PATH", FENROBEXType.STRING));
 
-                        if (!instant.Configuration.TryGetConfigurationValue<string>(StandardConfigurationEnum.RELEASE_NOTES_URI, out _releaseNotesURI))
+                        if (!instant.Configuration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_RELEASE_NOTES_URI, out _releaseNotesURI))
                         {
                             _releaseNotesURI = string.Empty;
                         }
@@ -328,7 +326,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
 
                             string version2Check;
                             Version version1Check;
-                            if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("PUSH_SERVER_VERSION", FENROBEXType.String), out version2Check) && Version.TryParse(version2Check, out version1Check))
+                            if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("PUSH_SERVER_VERSION", FENROBEXType.STRING), out version2Check) && Version.TryParse(version2Check, out version1Check))
                             {
                                 appVersion = version1Check;
                             }
@@ -352,56 +350,56 @@ namespace FENROBEX.Client.CoreModule.ViewModels
                                     if (FENROBEXClientGlobals.ApplicationType == FENROBEXApplicationType.GMax && new Version(versionCheck) == Assembly.GetEntryAssembly().GetName().Version)
                                     {
                                         _lastUpdateVersionSapphire = new Version(versionCheck);
-                                        _lastUpdateNumberSapphire = instant.Configuration.GetConfigurationValue<int>(new CustomConfiguration("UPDATE_NUMBER", FENROBEXType.Int));
+                                        _lastUpdateNumberSapphire = instant.Configuration.GetConfigurationValue<int>(new CustomConfiguration("UPDATE_NUMBER", FENROBEXType.INT4));
                                         int tempResult;
-                                        if (instant.Configuration.TryGetConfigurationValue<int>(new CustomConfiguration("UPDATE_BUILD_NUMBER", FENROBEXType.Int), out tempResult))
+                                        if (instant.Configuration.TryGetConfigurationValue<int>(new CustomConfiguration("UPDATE_BUILD_NUMBER", FENROBEXType.INT4), out tempResult))
                                         {
                                             _lastUpdateBuildNumberSapphire = tempResult;
                                         }
 
-                                        _newUpdateDownloadPathSapphire = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("DOWNLOAD_PATH", FENROBEXType.String));
+                                        _newUpdateDownloadPathSapphire = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("DOWNLOAD_PATH", FENROBEXType.STRING));
                                         _releaseNotesUpdateSapphire = instant.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.RELEASE_NOTES);
                                     }
                                 }
-                                else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("PUSH_SERVER_VERSION", FENROBEXType.String), out versionCheck))
+                                else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("PUSH_SERVER_VERSION", FENROBEXType.STRING), out versionCheck))
                                 {
                                     if (new Version(versionCheck) == Assembly.GetEntryAssembly().GetName().Version)
                                     {
                                         _lastUpdateVersionSapphire = new Version(versionCheck);
-                                        _lastUpdateNumberSapphire = instant.Configuration.GetConfigurationValue<int>(new CustomConfiguration("UPDATE_NUMBER", FENROBEXType.Int));
+                                        _lastUpdateNumberSapphire = instant.Configuration.GetConfigurationValue<int>(new CustomConfiguration("UPDATE_NUMBER", FENROBEXType.INT4));
                                         int tempResult;
-                                        if (instant.Configuration.TryGetConfigurationValue<int>(new CustomConfiguration("UPDATE_BUILD_NUMBER", FENROBEXType.Int), out tempResult))
+                                        if (instant.Configuration.TryGetConfigurationValue<int>(new CustomConfiguration("UPDATE_BUILD_NUMBER", FENROBEXType.INT4), out tempResult))
                                         {
                                             _lastUpdateBuildNumberSapphire = tempResult;
                                         }
 
-                                        _newUpdateDownloadPathSapphire = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("DOWNLOAD_PATH", FENROBEXType.String));
+                                        _newUpdateDownloadPathSapphire = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("DOWNLOAD_PATH", FENROBEXType.STRING));
                                         _releaseNotesUpdateSapphire = instant.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.RELEASE_NOTES);
                                     }
                                 }
-                                else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("G5_VERSION", FENROBEXType.String), out Version2Check))
+                                else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("G5_VERSION", FENROBEXType.STRING), out Version2Check))
                                 {
-                                    string Download = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("G5_DOWNLOAD_PATH", FENROBEXType.String));
+                                    string Download = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("G5_DOWNLOAD_PATH", FENROBEXType.STRING));
                                     FENROBEXClientGlobals.LastVersionG5 = new Version(Version2Check);
                                     FENROBEXClientGlobals.DownloadURLG5 = Download;
                                 }
-                                else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("PURE_VERSION", FENROBEXType.String), out pureVersion))
+                                else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("PURE_VERSION", FENROBEXType.STRING), out pureVersion))
                                 {
-                                    string Download = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("PURE_DOWNLOAD_PATH", FENROBEXType.String));
+                                    string Download = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("PURE_DOWNLOAD_PATH", FENROBEXType.STRING));
                                     FENROBEXClientGlobals.LastVersionPure = new Version(pureVersion);
                                     FENROBEXClientGlobals.DownloadURLPure = Download;
                                 }
-                                else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("G4_VERSION", FENROBEXType.String), out g4Version))
+                                else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("G4_VERSION", FENROBEXType.STRING), out g4Version))
                                 {
-                                    string Download = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("G4_DOWNLOAD_PATH", FENROBEXType.String));
+                                    string Download = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("G4_DOWNLOAD_PATH", FENROBEXType.STRING));
                                     FENROBEXClientGlobals.LastVersionG4 = new Version(g4Version);
                                     FENROBEXClientGlobals.DownloadURLG4 = Download;
                                 }
-                                else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("BLACK_LIST", FENROBEXType.String), out blackList))
+                                else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("BLACK_LIST", FENROBEXType.STRING), out blackList))
                                 {
                                     FENROBEXClientGlobals.BlackList = blackList;
                                 }
-                                else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("SERVER_ADD_ONES_VERSION", FENROBEXType.String), out versionCheck))
+                                else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("SERVER_ADD_ONES_VERSION", FENROBEXType.STRING), out versionCheck))
                                 {
                                     var serverVersion = new Version(versionCheck);
                                     if (FENROBEXClientGlobals.SapphireToAddOnesVersion == null)
@@ -416,7 +414,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
                                     }
 
                                     ListValuesContainer<string> simpleValuesList;
-                                    if (instant.Configuration.TryGetConfigurationValue<ListValuesContainer<string>>(new CustomConfiguration("ADD_ONES_VERSIONS", FENROBEXType.ListValues), out simpleValuesList))
+                                    if (instant.Configuration.TryGetConfigurationValue<ListValuesContainer<string>>(new CustomConfiguration("ADD_ONES_VERSIONS", FENROBEXType.VSTRING), out simpleValuesList))
                                     {
                                         for (int j = 0; j < simpleValuesList.Count; j += 3)
                                         {
@@ -427,7 +425,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
                                             pureToSimple[addOneKey] = new Tuple<Version, string, string>(am_version, am_url, "");
                                         }
                                     }
-                                    else if (instant.Configuration.TryGetConfigurationValue<ListValuesContainer<string>>(new CustomConfiguration("ADD_ONES_VERSIONS_DETAILED", FENROBEXType.ListValues), out simpleValuesList))
+                                    else if (instant.Configuration.TryGetConfigurationValue<ListValuesContainer<string>>(new CustomConfiguration("ADD_ONES_VERSIONS_DETAILED", FENROBEXType.VSTRING), out simpleValuesList))
                                     {
                                         for (int j = 0; j < simpleValuesList.Count; j += 4)
                                         {
@@ -497,7 +495,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
                                     FENROBEX.Data.Permissions.Enums.SecurityActions.NoSecurityRequired), false);
 
                             _downloadNewVersionVM.IsDownloadNewVersion = true;
-                            _downloadNewVersionVM.State = FENROBEX.Data.Permissions.Enums.SecurityState.Permitted;
+                            _downloadNewVersionVM.State = FENROBEX.Data.Permissions.Enums.SecurityState.Valid;
                             _downloadNewVersionVM.IsUpdate = false;
                             _downloadNewVersionVM.IsEnabled = true;
                             _downloadNewVersionVM.Parent = vm;
@@ -553,7 +551,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
                                         FENROBEX.Data.Permissions.Enums.SecurityActions.NoSecurityRequired), false);
 
                                     _downloadNewVersionVM.IsDownloadNewVersion = true;
-                                    _downloadNewVersionVM.State = FENROBEX.Data.Permissions.Enums.SecurityState.Permitted;
+                                    _downloadNewVersionVM.State = FENROBEX.Data.Permissions.Enums.SecurityState.Valid;
                                     _downloadNewVersionVM.IsUpdate = true;
                                     _downloadNewVersionVM.IsEnabled = true;
                                     _downloadNewVersionVM.Parent = vm;
@@ -603,9 +601,9 @@ namespace FENROBEX.Client.CoreModule.ViewModels
                     _latestVersionReleaseDate = new PQZDateTime(int.Parse(values[2]), int.Parse(values[1]), int.Parse(values[0]));
                     _releaseNotes = instant.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.RELEASE_NOTES);
 
-                    _newVersionDownloadPathSapphire = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("DOWNLOAD_PATH", FENROBEXType.String));
+                    _newVersionDownloadPathSapphire = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("DOWNLOAD_PATH", FENROBEXType.STRING));
 
-                    if (!instant.Configuration.TryGetConfigurationValue<string>(StandardConfigurationEnum.RELEASE_NOTES_URI, out _releaseNotesURI))
+                    if (!instant.Configuration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_RELEASE_NOTES_URI, out _releaseNotesURI))
                     {
                         _releaseNotesURI = string.Empty;
                     }
@@ -628,40 +626,40 @@ namespace FENROBEX.Client.CoreModule.ViewModels
                                 if (new Version(versionCheck) == Assembly.GetEntryAssembly().GetName().Version)
                                 {
                                     _lastUpdateVersionSapphire = new Version(versionCheck);
-                                    _lastUpdateNumberSapphire = instant.Configuration.GetConfigurationValue<int>(new CustomConfiguration("UPDATE_NUMBER", FENROBEXType.Int));
+                                    _lastUpdateNumberSapphire = instant.Configuration.GetConfigurationValue<int>(new CustomConfiguration("UPDATE_NUMBER", FENROBEXType.INT4));
                                     int tempResult;
-                                    if (instant.Configuration.TryGetConfigurationValue<int>(new CustomConfiguration("UPDATE_BUILD_NUMBER", FENROBEXType.Int), out tempResult))
+                                    if (instant.Configuration.TryGetConfigurationValue<int>(new CustomConfiguration("UPDATE_BUILD_NUMBER", FENROBEXType.INT4), out tempResult))
                                     {
                                         _lastUpdateBuildNumberSapphire = tempResult;
                                     }
 
-                                    _newUpdateDownloadPathSapphire = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("DOWNLOAD_PATH", FENROBEXType.String));
+                                    _newUpdateDownloadPathSapphire = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("DOWNLOAD_PATH", FENROBEXType.STRING));
                                     _releaseNotesUpdateSapphire = instant.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.RELEASE_NOTES);
                                 }
                             }
-                            else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("G5_VERSION", FENROBEXType.String), out Version2Check))
+                            else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("G5_VERSION", FENROBEXType.STRING), out Version2Check))
                             {
-                                string Download = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("G5_DOWNLOAD_PATH", FENROBEXType.String));
+                                string Download = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("G5_DOWNLOAD_PATH", FENROBEXType.STRING));
                                 FENROBEXClientGlobals.LastVersionG5 = new Version(Version2Check);
                                 FENROBEXClientGlobals.DownloadURLG5 = Download;
                             }
-                            else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("PURE_VERSION", FENROBEXType.String), out pureVersion))
+                            else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("PURE_VERSION", FENROBEXType.STRING), out pureVersion))
                             {
-                                string Download = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("PURE_DOWNLOAD_PATH", FENROBEXType.String));
+                                string Download = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("PURE_DOWNLOAD_PATH", FENROBEXType.STRING));
                                 FENROBEXClientGlobals.LastVersionPure = new Version(pureVersion);
                                 FENROBEXClientGlobals.DownloadURLPure = Download;
                             }
-                            else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("G4_VERSION", FENROBEXType.String), out g4Version))
+                            else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("G4_VERSION", FENROBEXType.STRING), out g4Version))
                             {
-                                string Download = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("G4_DOWNLOAD_PATH", FENROBEXType.String));
+                                string Download = instant.Configuration.GetConfigurationValue<string>(new CustomConfiguration("G4_DOWNLOAD_PATH", FENROBEXType.STRING));
                                 FENROBEXClientGlobals.LastVersionG4 = new Version(g4Version);
                                 FENROBEXClientGlobals.DownloadURLG4 = Download;
                             }
-                            else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("BLACK_LIST", FENROBEXType.String), out blacklist))
+                            else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("BLACK_LIST", FENROBEXType.STRING), out blacklist))
                             {
                                 FENROBEXClientGlobals.BlackList = blacklist;
                             }
-                            else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("SERVER_ADD_ONES_VERSION", FENROBEXType.String), out versionCheck))
+                            else if (instant.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("SERVER_ADD_ONES_VERSION", FENROBEXType.STRING), out versionCheck))
                             {
                                 var serverVersion = new Version(versionCheck);
                                 if (FENROBEXClientGlobals.SapphireToAddOnesVersion == null)
@@ -676,7 +674,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
                                 }
 
                                 ListValuesContainer<string> simpleValuesList;
-                                if (instant.Configuration.TryGetConfigurationValue<ListValuesContainer<string>>(new CustomConfiguration("ADD_ONES_VERSIONS", FENROBEXType.ListValues), out simpleValuesList))
+                                if (instant.Configuration.TryGetConfigurationValue<ListValuesContainer<string>>(new CustomConfiguration("ADD_ONES_VERSIONS", FENROBEXType.VSTRING), out simpleValuesList))
                                 {
                                     for (int j = 0; j < simpleValuesList.Count; j += 3)
                                     {
@@ -687,7 +685,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
                                         pureToSimple[addOneKey] = new Tuple<Version, string, string>(am_version, am_url, "");
                                     }
                                 }
-                                else if (instant.Configuration.TryGetConfigurationValue<ListValuesContainer<string>>(new CustomConfiguration("ADD_ONES_VERSIONS_DETAILED", FENROBEXType.ListValues), out simpleValuesList))
+                                else if (instant.Configuration.TryGetConfigurationValue<ListValuesContainer<string>>(new CustomConfiguration("ADD_ONES_VERSIONS_DETAILED", FENROBEXType.VSTRING), out simpleValuesList))
                                 {
                                     for (int j = 0; j < simpleValuesList.Count; j += 4)
                                     {
@@ -795,7 +793,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
         /// <param name="vm"></param>
         private void SwitchSubmodel(ViewTokenViewModel vm)
         {
-            if (vm.State == FENROBEX.Data.Permissions.Enums.SecurityState.Permitted)
+            if (vm.State == FENROBEX.Data.Permissions.Enums.SecurityState.Valid)
             {
                 #region Selecting own tab - no switching event required
 
@@ -1082,7 +1080,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
                                 ""),
                                 FENROBEX.Data.Permissions.Enums.SecurityActions.NoSecurityRequired), false);
 
-                            updateLicense.State = FENROBEX.Data.Permissions.Enums.SecurityState.Permitted;
+                            updateLicense.State = FENROBEX.Data.Permissions.Enums.SecurityState.Valid;
                             _upgradeLicenseVM = updateLicense;
                             updateLicense.IsEnabled = SetAvalabilityForInstallLicense();
                             updateLicense.Parent = item;
@@ -1097,7 +1095,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
                                 ""),
                                 FENROBEX.Data.Permissions.Enums.SecurityActions.NoSecurityRequired), false);
 
-                            about.State = FENROBEX.Data.Permissions.Enums.SecurityState.Permitted;
+                            about.State = FENROBEX.Data.Permissions.Enums.SecurityState.Valid;
                             about.IsEnabled = true;
                             about.Parent = item;
                             item.Submodules.Add(about);

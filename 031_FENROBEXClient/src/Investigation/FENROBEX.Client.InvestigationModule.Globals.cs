@@ -1,6 +1,5 @@
 using System;
 using FENROBEX.Client.Infrastructers.Globals;
-using FENROBEX.CommonUI.Constants;
 using FENROBEX.Client.Infrastructers.Data;
 using System.IO;
 using System.Windows;

@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using DevExpress.Utils;
 using DevExpress.XtraPrinting;
-using DevExpress.XtraPrinting.BarCode.Native;
 using DevExpress.XtraPrinting.Drawing;
 using DevExpress.XtraReports.UI;
-using FENROBEX.CommonTask.Utility.DebugTool;
 
 namespace FENROBEX.Tasks.UnitMaintenanceTask.Data
 {

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using DevExpress.XtraReports.UI;
 using DevExpress.XtraPrinting;
-using FENROBEX.CommonTask.Utility.DebugTool;
 namespace FENROBEX.Tasks.UnitMaintenanceTask.Data
 {
     /// <summary>

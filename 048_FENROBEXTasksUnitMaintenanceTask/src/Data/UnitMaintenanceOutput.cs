@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using FENROBEX.AddOn.Views.Tasks;
-using FENROBEX.CommonTask.Utility.DebugTool;
 namespace FENROBEX.Tasks.UnitMaintenanceTask.Data
 {
     public class UnitMaintenanceOutput : IOutput

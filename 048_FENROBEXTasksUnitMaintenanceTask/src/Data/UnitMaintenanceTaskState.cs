@@ -2,8 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using FENROBEX.AddOn.Views.Tasks;
-using FENROBEX.CommonTask.BinaryParameters;
-using FENROBEX.CommonTask.Utility.DebugTool;
 using FENROBEX.Data;
 using FENROBEX.Translator;
 

@@ -1,3 +1,4 @@
+using DevExpress.XtraPrinting;
 using DevExpress.XtraReports.UI;
 using FENROBEX.CommonTask;
 using FENROBEX.Translator;

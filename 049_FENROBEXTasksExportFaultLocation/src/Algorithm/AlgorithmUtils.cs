@@ -65,7 +65,7 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Algorithm
             // two leading zeros are passed as given.
             var ret = new NetworkFeederMeasurementParameter(0, 0, feeder, phase, Group.SamplesValue,
                                                             new SyncInterval(IntervalSynchronized.IntervalPositionInSecond),
-                                                            cbase, QuantityEnum.ByPhase);
+                                                            cbase, QuantityEnum.ByPhase, AvgCalculationType.None);
 
             return ret;
         }

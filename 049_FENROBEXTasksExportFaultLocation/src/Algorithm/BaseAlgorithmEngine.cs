@@ -37,13 +37,13 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Algorithm
         protected NetworkFeederMeasurementParameter CreateWaveform(PhaseMeasurementEnum phase, uint feeder)
         {
             return new NetworkFeederMeasurementParameter(0, 0, feeder, phase, Group.Instantaneous,
-                new SyncInterval(IntervalSynchronized.AsMeasured), CalculationBase.Variable, QuantityEnum.Value);
+                new SyncInterval(IntervalSynchronized.AsMeasured), CalculationBase.Variable, QuantityEnum.Value, AvgCalculationType.None);
         }
 
         protected NetworkFeederMeasurementParameter CreateWaveform(PhaseMeasurementEnum phase, uint feeder, CalculationBase cbase)
         {
             return new NetworkFeederMeasurementParameter(0, 0, feeder, phase, Group.Instantaneous,
-                new SyncInterval(IntervalSynchronized.AsMeasured), cbase , QuantityEnum.Value);
+                new SyncInterval(IntervalSynchronized.AsMeasured), cbase , QuantityEnum.Value, AvgCalculationType.None);
         }
 
         #endregion

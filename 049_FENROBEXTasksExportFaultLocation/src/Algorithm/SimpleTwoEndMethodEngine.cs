@@ -5,12 +5,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.CommonTask.Task.Streaming.Data;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Tasks.ExportFaultLocationCommon.ReportGeneration;
-using FENROBEX.Tasks.ExportFaultLocationCommon.ExportData.Resources;
 using FENROBEX.Data.Configurations.Enums;
 using TelroLor;
 
@@ -271,9 +268,9 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Algorithm
             #region getting data record
             MeasurementParameterAndValues VAsParameter, VBsParameter, VCsParameter;
             MeasurementParameterAndValues IAsParameter, IBsParameter, ICsParameter;
-            var sVA = CreateWaveform(PhaseMeasurementEnum.phA, DataContainer.SourceMeasurementPoint.Feeder);
-            var sVB = CreateWaveform(PhaseMeasurementEnum.phB, DataContainer.SourceMeasurementPoint.Feeder);
-            var sVC = CreateWaveform(PhaseMeasurementEnum.phC, DataContainer.SourceMeasurementPoint.Feeder);
+            var sVA = CreateWaveform(PhaseMeasurementEnum.UV1N, DataContainer.SourceMeasurementPoint.Feeder);
+            var sVB = CreateWaveform(PhaseMeasurementEnum.UV2N, DataContainer.SourceMeasurementPoint.Feeder);
+            var sVC = CreateWaveform(PhaseMeasurementEnum.UV3N, DataContainer.SourceMeasurementPoint.Feeder);
             var sIA = CreateWaveform(PhaseMeasurementEnum.I1, DataContainer.SourceMeasurementPoint.Feeder);
             var sIB = CreateWaveform(PhaseMeasurementEnum.I2, DataContainer.SourceMeasurementPoint.Feeder);
             var sIC = CreateWaveform(PhaseMeasurementEnum.I3, DataContainer.SourceMeasurementPoint.Feeder);
@@ -299,9 +296,9 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Algorithm
                 return;
             MeasurementParameterAndValues VArParameter, VBrParameter, VCrParameter;
             MeasurementParameterAndValues IArParameter, IBrParameter, ICrParameter;
-            var rVA = CreateWaveform(PhaseMeasurementEnum.phA, DataContainer.RMeasurementPoint.Feeder);
-            var rVB = CreateWaveform(PhaseMeasurementEnum.phB, DataContainer.RMeasurementPoint.Feeder);
-            var rVC = CreateWaveform(PhaseMeasurementEnum.phC, DataContainer.RMeasurementPoint.Feeder);
+            var rVA = CreateWaveform(PhaseMeasurementEnum.UV1N, DataContainer.RMeasurementPoint.Feeder);
+            var rVB = CreateWaveform(PhaseMeasurementEnum.UV2N, DataContainer.RMeasurementPoint.Feeder);
+            var rVC = CreateWaveform(PhaseMeasurementEnum.UV3N, DataContainer.RMeasurementPoint.Feeder);
             var rIA = CreateWaveform(PhaseMeasurementEnum.I1, DataContainer.RMeasurementPoint.Feeder);
             var rIB = CreateWaveform(PhaseMeasurementEnum.I2, DataContainer.RMeasurementPoint.Feeder);
             var rIC = CreateWaveform(PhaseMeasurementEnum.I3, DataContainer.RMeasurementPoint.Feeder);

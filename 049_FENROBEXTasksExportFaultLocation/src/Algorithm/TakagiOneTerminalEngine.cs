@@ -1,15 +1,12 @@
 using System;
 using System.Linq;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.CommonTask.Task.Streaming.Data;
 using System.Numerics;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Tasks.ExportFaultLocationCommon.Data;
 using FENROBEX.Data.Common;
-using FENROBEX.Tasks.ExportFaultLocationCommon.ReportGeneration;
-using FENROBEX.Tasks.ExportFaultLocationCommon.ExportData.Resources;
 using FENROBEX.Data.Configurations.Enums;
 using TelroLor;
 

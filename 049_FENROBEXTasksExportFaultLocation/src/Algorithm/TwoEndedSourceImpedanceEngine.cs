@@ -1,9 +1,7 @@
-using FENROBEX.Data.Configurations.Entities;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Records.Records;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Tasks.ExportFaultLocationCommon.Data;
@@ -181,12 +179,12 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Algorithm
             try
             {
 
-                var parameterItemIU1 = CreateWaveform(PhaseMeasurementEnum.PositiveSequenceCurrent, DataContainer.SourceMeasurementPoint.Feeder, CalculationBase.PCCValues);
-                var parameterItemIU2 = CreateWaveform(PhaseMeasurementEnum.NegativeSequenceCurrent, DataContainer.SourceMeasurementPoint.Feeder, CalculationBase.PCCValues);
+                var parameterItemIU1 = CreateWaveform(PhaseMeasurementEnum.PosDir_Current, DataContainer.SourceMeasurementPoint.Feeder, CalculationBase.PCCValues);
+                var parameterItemIU2 = CreateWaveform(PhaseMeasurementEnum.NegDir_Current, DataContainer.SourceMeasurementPoint.Feeder, CalculationBase.PCCValues);
                 var parameterItemIU0 = CreateWaveform(PhaseMeasurementEnum.ZeroSequenceCurrent, DataContainer.SourceMeasurementPoint.Feeder, CalculationBase.PCCValues);
-                var parameterItemUsrU1 = CreateWaveform(PhaseMeasurementEnum.PhaseACurrent, DataContainer.SourceMeasurementPoint.Feeder, CalculationBase.PCCValues);
-                var parameterItemUsrU2 = CreateWaveform(PhaseMeasurementEnum.PhaseBCurrent, DataContainer.SourceMeasurementPoint.Feeder, CalculationBase.PCCValues);
-                var parameterItemUsrU0 = CreateWaveform(PhaseMeasurementEnum.PhaseCCurrent, DataContainer.SourceMeasurementPoint.Feeder, CalculationBase.PCCValues);
+                var parameterItemUsrU1 = CreateWaveform(PhaseMeasurementEnum.UI1, DataContainer.SourceMeasurementPoint.Feeder, CalculationBase.PCCValues);
+                var parameterItemUsrU2 = CreateWaveform(PhaseMeasurementEnum.UI2, DataContainer.SourceMeasurementPoint.Feeder, CalculationBase.PCCValues);
+                var parameterItemUsrU0 = CreateWaveform(PhaseMeasurementEnum.UI3, DataContainer.SourceMeasurementPoint.Feeder, CalculationBase.PCCValues);
 
                 List<MeasurementParameterBase> parameters = new List<MeasurementParameterBase>
                     {
@@ -220,12 +218,12 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Algorithm
 
                 MeasurementParameterAndValues yUbU1, yUbU2, yUbU0, yIbU1, yIbU2, yIbU0;
 
-                var parameterItemUbU1 = CreateWaveform(PhaseMeasurementEnum.PositiveSequenceCurrent, DataContainer.RMeasurementPoint.Feeder, CalculationBase.PCCValues);
-                var parameterItemUbU2 = CreateWaveform(PhaseMeasurementEnum.NegativeSequenceCurrent, DataContainer.RMeasurementPoint.Feeder, CalculationBase.PCCValues);
+                var parameterItemUbU1 = CreateWaveform(PhaseMeasurementEnum.PosDir_Current, DataContainer.RMeasurementPoint.Feeder, CalculationBase.PCCValues);
+                var parameterItemUbU2 = CreateWaveform(PhaseMeasurementEnum.NegDir_Current, DataContainer.RMeasurementPoint.Feeder, CalculationBase.PCCValues);
                 var parameterItemUbU0 = CreateWaveform(PhaseMeasurementEnum.ZeroSequenceCurrent, DataContainer.RMeasurementPoint.Feeder, CalculationBase.PCCValues);
-                var parameterItemIbU1 = CreateWaveform(PhaseMeasurementEnum.PhaseACurrent, DataContainer.RMeasurementPoint.Feeder);
-                var parameterItemIbU2 = CreateWaveform(PhaseMeasurementEnum.PhaseBCurrent, DataContainer.RMeasurementPoint.Feeder);
-                var parameterItemIbU0 = CreateWaveform(PhaseMeasurementEnum.PhaseCCurrent, DataContainer.RMeasurementPoint.Feeder);
+                var parameterItemIbU1 = CreateWaveform(PhaseMeasurementEnum.UI1, DataContainer.RMeasurementPoint.Feeder);
+                var parameterItemIbU2 = CreateWaveform(PhaseMeasurementEnum.UI2, DataContainer.RMeasurementPoint.Feeder);
+                var parameterItemIbU0 = CreateWaveform(PhaseMeasurementEnum.UI3, DataContainer.RMeasurementPoint.Feeder);
 
                 parameters = new List<MeasurementParameterBase>
                     {

@@ -42,7 +42,7 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Data
             SourceMeasurementPoint = new MeasurementPointBaseInfo();
             RMeasurementPoint = new MeasurementPointBaseInfo();
 
-            TriggerType = TaskTriggerType.One_Time;
+            TriggerType = TaskTriggerType.Immediate;
             TriggeredEventName = string.Empty;
         }
 

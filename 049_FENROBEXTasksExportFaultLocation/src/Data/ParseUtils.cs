@@ -19,7 +19,7 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Data
             Guid componentS1;
             string sComp;
             if (!taskConfiguration.TryGetConfigurationValue<string>(new CustomConfiguration("FAULT_LOCATION_S1_COMPONENT_ID",
-                                                 FENROBEXType.PQTComponent), out sComp))
+                                                 FENROBEXType.STRING), out sComp))
             {
                 errorMessage = "Input parsing:Failed to find components";
                 retVal = false;
@@ -34,7 +34,7 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Data
                 uint feederS1;
                 // The setting keys must match the configuration exactly, spelling included.
                 if (!taskConfiguration.TryGetConfigurationValue<uint>(new CustomConfiguration("FAULT_LOCATION_S1_COMPONEN_FEEDER_ID",
-                                                     FENROBEXType.PQZPredefinedIP), out feederS1))
+                                                     FENROBEXType.UINT4), out feederS1))
                 {
                     errorMessage = "Input parsing:Failed to find feeder";
                     retVal = false;
@@ -49,7 +49,7 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Data
                     Guid componentS2;
                     string sCompX;
                     if (!taskConfiguration.TryGetConfigurationValue<string>(new CustomConfiguration("FAULT_LOCATION_S2_COMPONENT_ID",
-                                                         FENROBEXType.PQTComponent), out sCompX))
+                                                         FENROBEXType.STRING), out sCompX))
                     {
                         errorMessage = "Input parsing:Failed to find components";
                         retVal = false;
@@ -63,7 +63,7 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Data
                     {
                         uint feederS2;
                         if (!taskConfiguration.TryGetConfigurationValue<uint>(new CustomConfiguration("FAULT_LOCATION_S2_COMPONEN_FEEDER_ID",
-                                                             FENROBEXType.PQZPredefinedIP), out feederS2))
+                                                             FENROBEXType.UINT4), out feederS2))
                         {
                             errorMessage = "Input parsing:Failed to find feeder";
                             retVal = false;
@@ -88,26 +88,26 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Data
         {
             double r1;
             if (!taskConfiguration.TryGetConfigurationValue<double>(
-                new CustomConfiguration(codes.R1_CODE, FENROBEXType.Float), out r1))
+                new CustomConfiguration(codes.R1_CODE, FENROBEXType.REAL4), out r1))
                 return false;
             double r0;
             if (!taskConfiguration.TryGetConfigurationValue<double>(
-                new CustomConfiguration(codes.R0_CODE, FENROBEXType.Float), out r0))
+                new CustomConfiguration(codes.R0_CODE, FENROBEXType.REAL4), out r0))
                 return false;
             double x1;
             if (!taskConfiguration.TryGetConfigurationValue<double>(
-                new CustomConfiguration(codes.X1_CODE, FENROBEXType.Float), out x1))
+                new CustomConfiguration(codes.X1_CODE, FENROBEXType.REAL4), out x1))
                 return false;
             double x0;
             if (!taskConfiguration.TryGetConfigurationValue<double>(
-                new CustomConfiguration(codes.X0_CODE, FENROBEXType.Float), out x0))
+                new CustomConfiguration(codes.X0_CODE, FENROBEXType.REAL4), out x0))
                 return false;
             // The impedance is set up before the input mode is read, so a missing mode still
             // leaves the impedance values changed while returning false.
             impedance.InitImpedance(r0, x0, r1, x1);
 
             byte inputModeByte;
-            if (!taskConfiguration.TryGetConfigurationValue<byte>(new CustomConfiguration(codes.INPUT_MODE, FENROBEXType.Enum), out inputModeByte))
+            if (!taskConfiguration.TryGetConfigurationValue<byte>(new CustomConfiguration(codes.INPUT_MODE, FENROBEXType.ENUM), out inputModeByte))
                 return false;
             // The byte is cast without a range check, so a value with no named member is kept as
             // is.

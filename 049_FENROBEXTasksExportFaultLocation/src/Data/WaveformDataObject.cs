@@ -99,7 +99,7 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Data
             }
             else
             {
-                nominal = SystemPhaseNominals.Where(n => { return n.Key == PhaseMeasurementEnum.VA || n.Key == PhaseMeasurementEnum.VB || n.Key == PhaseMeasurementEnum.VC; })
+                nominal = SystemPhaseNominals.Where(n => { return n.Key == PhaseMeasurementEnum.UV1N || n.Key == PhaseMeasurementEnum.UV2N || n.Key == PhaseMeasurementEnum.UV3N; })
                         .Select(n => { return n.Value; }).Average();
             }
             // The percentage is applied as a fraction here: 0.1 with a nominal of 230 gives 253.

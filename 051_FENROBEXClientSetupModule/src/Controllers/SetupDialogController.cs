@@ -3,8 +3,6 @@ using Microsoft.Practices.Prism.Logging;
 using Microsoft.Win32;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.Client.Infrastructers.Components;
-using FENROBEX.Client.Infrastructers.Comparers;
 using FENROBEX.Client.Infrastructers.CustomControls;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Enums;
@@ -13,9 +11,7 @@ using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.Utils;
 using FENROBEX.Client.Infrastructers.View.Dialogs;
 using FENROBEX.Client.Infrastructers.ViewModels;
-using FENROBEX.Client.Infrastructers.ViewModels.ControlViewModels;
 using FENROBEX.Client.Infrastructers.ViewModels.Dialogs;
-using FENROBEX.Client.Infrastructers.Views.Dialogs;
 using FENROBEX.Client.SetupModule.Services;
 using System;
 using System.CodeDom;
@@ -34,7 +30,6 @@ using FENROBEX.Client.SetupModule.ViewModels.Components;
 using FENROBEX.Client.SetupModule.Views.Users;
 using FENROBEX.Client.SetupModule.Views.Components.Dialogs;
 using FENROBEX.Client.SetupModule.Views.Components;
-using FENROBEX.Client.SetupModule.ViewModels.Components.Dialogs;
 using FENROBEX.Translator;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
@@ -42,10 +37,8 @@ using FENROBEX.Data.Common;
 using System.Windows;
 using System.Windows.Controls;
 using FENROBEX.Data.Map;
-using Organization = FENROBEX.Client.SetupModule.Views.Organization;
 using AddGroupWizardViewModel = FENROBEX.Client.SetupModule.ViewModels.Users.AddGroupWizardViewModel;
 using AddUserWizardViewModel = FENROBEX.Client.SetupModule.ViewModels.Users.AddUserWizardViewModel;
-using ComponentsWizardViewModel = FENROBEX.Client.SetupModule.ViewModels.ComponentsWizardViewModel;
 
 namespace FENROBEX.Client.SetupModule.Controllers
 {
@@ -154,7 +147,7 @@ namespace FENROBEX.Client.SetupModule.Controllers
                 return;
             }
             Server server = _dataService.GetServer(serverKey);
-            String title = TranslationManager.Instance.TranslateOrSetDefault("SetupModule_DeleteComponentsDialogCaption");
+            String title = TranslationManager.Instance.TranslateOrSetDefault("SetupModule_DeleteComponentsDialogCaption", "Delete components");
             if (server != null)
             {
 
@@ -309,7 +302,7 @@ namespace FENROBEX.Client.SetupModule.Controllers
         {
             // The save delegate and its data are handed to the window, which runs the delegate
             // only if the user answers Yes.
-            MessageWindow window = new MessageWindow(TranslationManager.Instance.TranslateOrSetDefault("Setup_SaveComponentConfigurationProposeMessageTitle","Configuration changed!"), message, MessageWindowButtonType.Yes_No, saveDelegate, data);
+            MessageWindow window = new MessageWindow(TranslationManager.Instance.TranslateOrSetDefault("Setup_SaveComponentConfigurationProposeMessageTitle","Configuration changed!"), message, MessageWindowButtonType.YesNo, saveDelegate, data);
             window.ShowDialog();
         }
 
@@ -347,7 +340,7 @@ namespace FENROBEX.Client.SetupModule.Controllers
                     return;
                 }
                 Server server = _dataService.GetServer(serverKey);
-                String title = TranslationManager.Instance.TranslateOrSetDefault("SetupModule_DeleteComponentsDialogCaption");
+                String title = TranslationManager.Instance.TranslateOrSetDefault("SetupModule_DeleteComponentsDialogCaption", "Delete components");
                 if (server != null)
                 {
 
@@ -373,7 +366,8 @@ namespace FENROBEX.Client.SetupModule.Controllers
                     object[] parameters = new object[] { serverKey, components };
                     // The checkbox is enabled and starts unchecked, so by default no data rollback
                     // is requested for a component unless the user ticks it.
-                    var viewModel = new ProcessItemsViewModel(dialogTitle, message, deletingItemsMessage, itemName, items, DeleteComponents, parameters, isSheckCheckBoxEnable: true, checkBoxState: false);
+                    var viewModel = new ProcessItemsViewModel(dialogTitle, message, deletingItemsMessage, itemName, items, DeleteComponents, parameters, showDBOption: true);
+                    foreach (var item in viewModel.Items) item.DeleteDataBase = false;
                     ProcessItemsDialog.DataContext = viewModel;
                     ProcessItemsDialog.ShowDialog();
                 }
@@ -445,7 +439,7 @@ namespace FENROBEX.Client.SetupModule.Controllers
             // The server's virtual name fills the {0} placeholder of the confirmation template.
             string message = string.Format(template, server.GetVirtualName());
 
-            MessageWindow window = new MessageWindow(title, message, MessageWindowButtonType.Yes_No, DeleteServer, new object[] { serverKey });
+            MessageWindow window = new MessageWindow(title, message, MessageWindowButtonType.YesNo, DeleteServer, new object[] { serverKey });
             window.ShowDialog();
         }
 
@@ -500,7 +494,7 @@ namespace FENROBEX.Client.SetupModule.Controllers
             else
             {
                 message = "Are you sure you want to delete the user?";
-                buttonType = MessageWindowButtonType.OK_Cancel;
+                buttonType = MessageWindowButtonType.OKCancel;
 
                 // The id is boxed from Guid? to Guid; the handler unboxes it as Guid, which works
                 // because null was ruled out by the branch above.
@@ -550,7 +544,7 @@ namespace FENROBEX.Client.SetupModule.Controllers
             if (isUserLeavePageWithoutSavingChanges)
             {
                 message = "Configurations of the user were changed. Do you want to save changes?";
-                buttonType = MessageWindowButtonType.OK_Cancel;
+                buttonType = MessageWindowButtonType.OKCancel;
             }
             else
             {
@@ -617,7 +611,7 @@ namespace FENROBEX.Client.SetupModule.Controllers
             if (isServerLeavePageWithoutSavingChanges)
             {
                 message = "Configurations of the server were changed. Do you want to save changes?";
-                buttonType = MessageWindowButtonType.OK_Cancel;
+                buttonType = MessageWindowButtonType.OKCancel;
             }
             else
             {
@@ -681,7 +675,7 @@ namespace FENROBEX.Client.SetupModule.Controllers
             if (isUserLeavePageWithoutSavingChanges)
             {
                 message = "Configurations of the group were changed. Do you want to save changes?";
-                buttonType = MessageWindowButtonType.OK_Cancel;
+                buttonType = MessageWindowButtonType.OKCancel;
             }
             else
             {
@@ -754,7 +748,7 @@ namespace FENROBEX.Client.SetupModule.Controllers
             else
             {
                 message = "Are you sure you want to delete the group?";
-                buttonType = MessageWindowButtonType.OK_Cancel;
+                buttonType = MessageWindowButtonType.OKCancel;
 
                 // Boxed from Guid? to Guid for the handler, which is valid because the null case
                 // is handled above.
@@ -822,7 +816,7 @@ namespace FENROBEX.Client.SetupModule.Controllers
 
             if (!string.IsNullOrEmpty(file))
             {
-                var buttonType = MessageWindowButtonType.OK_Cancel;
+                var buttonType = MessageWindowButtonType.OKCancel;
                 var title = TranslationManager.Instance.TranslateOrSetDefault("Setup_LoadNewEventConfigurationsFromFile", "Load new event configuration from file");
                 var message = TranslationManager.Instance.TranslateOrSetDefault("Setup_LoadNewEventConfigurationsFromFile", "Load new event configuration from file");
                 var window = new MessageWindow(title, message, buttonType, UpdateEventConfiguration, new object[] { key, file });
@@ -896,7 +890,7 @@ namespace FENROBEX.Client.SetupModule.Controllers
 
         private PQZStatus AddRemoteServer(ServerCompositeKey parentKey, string username, string password, string url)
         {
-            MessageWindowButtonType buttonType = MessageWindowButtonType.OK_Cancel;
+            MessageWindowButtonType buttonType = MessageWindowButtonType.OKCancel;
             var title = TranslationManager.Instance.TranslateOrSetDefault("Inf_AddRemoteServer_Title_AddSecondaryServer", "Add secondary server");
             var message = TranslationManager.Instance.TranslateOrSetDefault("Inf_AddRemoteServer_ApprovalMsg", "Are you sure you want to add secondary server?");
             var window = new MessageWindow(title, message, buttonType, AddSecondaryServer, new object[] { parentKey, username, password, url });
@@ -917,7 +911,7 @@ namespace FENROBEX.Client.SetupModule.Controllers
 
             // The new server starts with no id and in the Disconnected state; its parent is the
             // key of the server it is linked under.
-            ServerSettings settings = new ServerSettings(null, url, new Credentials(username, password), key, ConnectionState.Disconnected);
+            ServerSettings settings = new ServerSettings(null, url, new Credentials(username, password), key, ConnectionState.DISCONNECTED);
 
             // The task result is waited on synchronously here; this runs inside the message
             // window's operation delegate.
@@ -937,7 +931,7 @@ namespace FENROBEX.Client.SetupModule.Controllers
         public void DeleteServerCommand(ServerCompositeKey ServerKey)
         {
             string message = TranslationManager.Instance.TranslateOrSetDefault("Setup_Msg_UnlinkServerQuestion", "Do you want to unlink server?");
-            MessageWindow window = new MessageWindow(string.Empty, message, MessageWindowButtonType.OK_Cancel,
+            MessageWindow window = new MessageWindow(string.Empty, message, MessageWindowButtonType.OKCancel,
                 new Func<object, CancellationToken, Action<string, double>, Tuple<PQZStatus, string>>(
                                             (o, c, clb) =>
                                             {
@@ -980,7 +974,7 @@ namespace FENROBEX.Client.SetupModule.Controllers
         public void SaveAsDefaultCommand(ServerCompositeKey serverKey, Guid componentId, Action save)
         {
             string message = TranslationManager.Instance.TranslateOrSetDefault("Setup_Msg_SaveComponentAsDefault", "Are you sure you want save component configurations as default ones?");
-            MessageWindow window = new MessageWindow(string.Empty, message, MessageWindowButtonType.OK_Cancel,
+            MessageWindow window = new MessageWindow(string.Empty, message, MessageWindowButtonType.OKCancel,
                 new Func<object, CancellationToken, Action<string, double>, Tuple<PQZStatus, string>>(
                                             (o, c, clb) =>
                                             {

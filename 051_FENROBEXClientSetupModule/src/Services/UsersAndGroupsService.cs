@@ -54,9 +54,9 @@ namespace FENROBEX.Client.SetupModule.Services
             // A missing server and a disconnected server both report Invalid, each with its own
             // translated message, and no request is sent.
             if (server == null)
-                callback(null, FENROBEX.CommonUI.Enums.WorkspaceState.Invalid, TranslationManager.Instance.TranslateOrSetDefault("Inf_Workspace_ServerDoesntExist", "Server doesn't exist"));
-            else if (server.ConnectionState == ConnectionState.Disconnected)
-                callback(null, FENROBEX.CommonUI.Enums.WorkspaceState.Invalid, TranslationManager.Instance.TranslateOrSetDefault("Inf_ConnectionState_FailedToConnect", "Failed to connect"));
+                callback(null, FENROBEX.CommonUI.Enums.WorkspaceState.FailedToLoad, TranslationManager.Instance.TranslateOrSetDefault("Inf_Workspace_ServerDoesntExist", "Server doesn't exist"));
+            else if (server.ConnectionState == ConnectionState.DISCONNECTED)
+                callback(null, FENROBEX.CommonUI.Enums.WorkspaceState.FailedToLoad, TranslationManager.Instance.TranslateOrSetDefault("Inf_ConnectionState_FailedToConnect", "Failed to connect"));
             else
             {
                 // The request ID is new for each call, and the session ID comes from the root
@@ -102,7 +102,7 @@ namespace FENROBEX.Client.SetupModule.Services
             Guid userID = (Guid)params_state[1];
             var cbFun = params_state[2] as Action<ConfigurationParameterAndValueContainer, FENROBEX.CommonUI.Enums.WorkspaceState, string>;
 
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 ConfigurationParameterAndValueContainer outConfigurations = null;
                 // Only the first record is read because the request carries exactly one
@@ -111,10 +111,10 @@ namespace FENROBEX.Client.SetupModule.Services
                 ObjectsResponseRecord objectsResponseRcord = response.GetRecord(0) as ObjectsResponseRecord;
                 if (objectsResponseRcord != null)
                     objectsResponseRcord.ObjectsAndConfigurations.TryGetValue(userID, out outConfigurations);
-                cbFun(outConfigurations, FENROBEX.CommonUI.Enums.WorkspaceState.Success, string.Empty);
+                cbFun(outConfigurations, FENROBEX.CommonUI.Enums.WorkspaceState.Loaded, string.Empty);
             }
             else
-                cbFun(null, FENROBEX.CommonUI.Enums.WorkspaceState.Invalid, TranslationManager.Instance.TranslateOrSetDefault("Inf_Workspace_ResponseFailure", "The response is empty"));
+                cbFun(null, FENROBEX.CommonUI.Enums.WorkspaceState.FailedToLoad, TranslationManager.Instance.TranslateOrSetDefault("Inf_Workspace_ResponseFailure", "The response is empty"));
         }
 
         /// <summary>
@@ -124,9 +124,9 @@ namespace FENROBEX.Client.SetupModule.Services
         {
             Server server = _dataService.GetServer(serverKey);
             if (server == null)
-                callback(null, FENROBEX.CommonUI.Enums.WorkspaceState.Invalid, TranslationManager.Instance.TranslateOrSetDefault("Inf_Workspace_ServerDoesntExist", "Server doesn't exist"));
-            else if (server.ConnectionState == ConnectionState.Disconnected)
-                callback(null, FENROBEX.CommonUI.Enums.WorkspaceState.Invalid, TranslationManager.Instance.TranslateOrSetDefault("Inf_ConnectionState_FailedToConnect", "Failed to connect"));
+                callback(null, FENROBEX.CommonUI.Enums.WorkspaceState.FailedToLoad, TranslationManager.Instance.TranslateOrSetDefault("Inf_Workspace_ServerDoesntExist", "Server doesn't exist"));
+            else if (server.ConnectionState == ConnectionState.DISCONNECTED)
+                callback(null, FENROBEX.CommonUI.Enums.WorkspaceState.FailedToLoad, TranslationManager.Instance.TranslateOrSetDefault("Inf_ConnectionState_FailedToConnect", "Failed to connect"));
             else
             {
                 FENROBEXRequest fenrobexRequest = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
@@ -157,16 +157,16 @@ namespace FENROBEX.Client.SetupModule.Services
             Guid groupID = (Guid)params_state[1];
             var cbFun = params_state[2] as Action<ConfigurationParameterAndValueContainer, FENROBEX.CommonUI.Enums.WorkspaceState, string>;
 
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 ConfigurationParameterAndValueContainer outConfigurations = null;
                 ObjectsResponseRecord objectsResponseRcord = response.GetRecord(0) as ObjectsResponseRecord;
                 if (objectsResponseRcord != null)
                     objectsResponseRcord.ObjectsAndConfigurations.TryGetValue(groupID, out outConfigurations);
-                cbFun(outConfigurations, FENROBEX.CommonUI.Enums.WorkspaceState.Success, string.Empty);
+                cbFun(outConfigurations, FENROBEX.CommonUI.Enums.WorkspaceState.Loaded, string.Empty);
             }
             else
-                cbFun(null, FENROBEX.CommonUI.Enums.WorkspaceState.Invalid, TranslationManager.Instance.TranslateOrSetDefault("Inf_Workspace_ResponseFailure", "The response is empty"));
+                cbFun(null, FENROBEX.CommonUI.Enums.WorkspaceState.FailedToLoad, TranslationManager.Instance.TranslateOrSetDefault("Inf_Workspace_ResponseFailure", "The response is empty"));
         }
 
         /// <summary>
@@ -304,12 +304,12 @@ namespace FENROBEX.Client.SetupModule.Services
         {
             var paramsState = state as object[];
             var cb = paramsState[0] as Action<FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>>;
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 // A configuration record counts only when it holds at least one value; an empty
                 // one is not reported as success and falls through to the Failure branch below.
                 if (response.GetRecord(0) is InstantConfigurationRecord hRecord && hRecord.Configuration != null && hRecord.Configuration.Count > 0)
-                    cb(new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(hRecord.Configuration, PQZStatus.Success));
+                    cb(new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(hRecord.Configuration, PQZStatus.OK));
                 else if (response.GetRecord(0) is ErrorRecord errorRecord)
                 {
                     cb(new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, errorRecord.Status));
@@ -411,12 +411,12 @@ namespace FENROBEX.Client.SetupModule.Services
         {
             var paramsState = state as object[];
             var cb = paramsState[0] as Action<FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>>;
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 // Same rules as the user lookup: an empty configuration is reported as Failure,
                 // and an error record's status is passed through unchanged.
                 if (response.GetRecord(0) is InstantConfigurationRecord hRecord && hRecord.Configuration != null && hRecord.Configuration.Count > 0)
-                    cb(new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(hRecord.Configuration, PQZStatus.Success));
+                    cb(new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(hRecord.Configuration, PQZStatus.OK));
                 else if (response.GetRecord(0) is ErrorRecord errorRecord)
                 {
                     cb(new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, errorRecord.Status));
@@ -548,7 +548,7 @@ namespace FENROBEX.Client.SetupModule.Services
             Server server = _dataService.GetServer(serverKey);
             if (server == null)
                 return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, PQZStatus.Server_Not_Available);
-            if (server.ConnectionState == ConnectionState.Disconnected)
+            if (server.ConnectionState == ConnectionState.DISCONNECTED)
                 return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, PQZStatus.Connecting_Waiting_For_Session_Connecting);
             FENROBEXRequest fenrobexRequest = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
             List<ConfigurationParameterBase> configurationParameterBases = new List<ConfigurationParameterBase>();
@@ -565,12 +565,12 @@ namespace FENROBEX.Client.SetupModule.Services
             fenrobexRequest.AddRecord(getInstantConfigurationRecord);
             FENROBEXResultStatusPair<FENROBEXResponse> response = await _communicationService.RequestAsync(fenrobexRequest, server.RootServer.URL);
             // A transport failure keeps its own status instead of being turned into Failure.
-            if(response.ResponseStatus != PQZStatus.Success)
+            if(response.ResponseStatus != PQZStatus.OK)
                 return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, response.ResponseStatus);
             // Unlike the directory lookups, an empty configuration record still counts as Success
             // here.
             if (response.Response.GetRecord(0) is InstantConfigurationRecord hRecord)
-                return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(hRecord.Configuration, PQZStatus.Success);
+                return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(hRecord.Configuration, PQZStatus.OK);
             return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, PQZStatus.Failure);
         }
 

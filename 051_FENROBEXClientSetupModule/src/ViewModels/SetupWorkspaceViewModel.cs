@@ -6,8 +6,6 @@ using Microsoft.Practices.ServiceLocation;
 using Microsoft.Practices.Prism.Logging;
 using FENROBEX.Client.Infrastructers;
 using FENROBEX.Client.Infrastructers.Events;
-using FENROBEX.Client.Infrastructers.Services.Security;
-using FENROBEX.Client.Infrastructers.ViewModels.Security;
 using FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.CommonUI.ViewModels;
@@ -17,8 +15,6 @@ using System.Windows.Input;
 using FENROBEX.CommonUI.Commands;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.Client.Infrastructers.ViewModels.ExpertMode;
-using FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree.ServerConfiguration;
 using FENROBEX.Client.Infrastructers.ViewModels.Configuration;
 
 namespace FENROBEX.Client.SetupModule.ViewModels

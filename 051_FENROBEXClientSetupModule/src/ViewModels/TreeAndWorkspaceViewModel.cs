@@ -12,7 +12,6 @@ using FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.CommonUI.ViewModels;
 using System.Windows.Input;
-using FENROBEX.Client.Infrastructers.Services.Configuration;
 using FENROBEX.Client.Infrastructers.Events.ComponentTreeEvents;
 using FENROBEX.Client.Infrastructers.ViewModels.Tags;
 

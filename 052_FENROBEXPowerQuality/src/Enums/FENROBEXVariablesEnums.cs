@@ -68,7 +68,64 @@ namespace FENROBEX.PowerQuality.Enums
         Events,
         EventsWithConsecutives,
         ThresholdTableMultipleChart,
-        LineChart
+        LineChart,
+        ComplianceStatisticChart,
+        MeasurementParameters,
+        Harmonic,
+        Event,
+        SlidingWindow,
+        ScatterPlotMagnitude,
+        ScatterPlotSeverity,
+        ScatterPlotDuration,
+        ScatterPlotDurationOverMagnitude,
+        ScatterPlotDurationOverSeverity,
+        ScatterPlotSeverityOverDuration,
+        ScatterPlotSeveritySquareOverDuration,
+        EventSummary,
+        Measurements,
+        SEMI_F47_0706,
+        NRS048,
+        CBEMA,
+        ITIC,
+        IEEE1668A,
+        IEEE1668B,
+        IEEE1668C,
+        VoltageStaticVA,
+        VoltageStaticVP,
+        TotalStaticVH,
+        EvStVA,
+        VoltageEvgVAC,
+        VoltageEvgVRC,
+        VoltageEvmVAC,
+        VoltageEvmVRC,
+        CurrentEvgIAC,
+        CurrentEvgIRC,
+        CurrentEvmIAC,
+        CurrentEvmIRC,
+        EvTAC,
+        StatisticsGrid,
+        EventsGrid,
+        SupplyVoltageVariationsGrid,
+        TemporaryOvervoltagesGrid,
+        TransientOvervoltagesGrid,
+        RapidVoltageChangesGrid,
+        RapidVoltageChangesMagnitudeGrid,
+        VoltageDropPercentagesGrid,
+        Histogram,
+        CumulativeHistogram,
+        Line,
+        ProfileHistogram,
+        ProfileBoxHistogram,
+        Matrix,
+        NormalizedHistogram,
+        NotchingList,
+        EventsSingleTable,
+        TimeSlidingWindowEventsTable,
+        EventCategory,
+        Voltage_Change,
+        RVC_Wheel,
+        InterruptionsPieChart,
+        DistributionByDurationPieChart
     }
 
     /// <summary>
@@ -240,7 +297,9 @@ namespace FENROBEX.PowerQuality.Enums
         Min,
         Short,
         Long,
-        Everything
+        Everything,
+        BoundariesForMinMax,
+        AllDataPoints
     }
 
     public enum IEEEReportConfEnum
@@ -259,12 +318,10 @@ namespace FENROBEX.PowerQuality.Enums
          MeasuredMinMax = 1,
          ProbMinMax,
          // Names the server and other parts use.
-         Maximum,
          Upper,
-         Max,
-         Total,
          SelectedForNominalVoltages,
-         Value
+         Value,
+         ValidData
     }
 
 
@@ -348,7 +405,11 @@ namespace FENROBEX.PowerQuality.Enums
         Default,
         Absolute,
         Percent,
-        AbsoluteValue
+        AbsoluteValue,
+        booldt,
+        value,
+        RMS,
+        MeasurementParameter
     }    
     public enum ShowingResultSummaryConditionEnum
     {
@@ -409,7 +470,14 @@ namespace FENROBEX.PowerQuality.Enums
         CategoryAnalysis,
         Percentile,
         MagnetFieldIntensity,
-        Category
+        Category,
+        Rule62,
+        NoIntervalStep1,
+        NoIntervalStep2,
+        IntervalByAbsoluteValue,
+        MaxValue,
+        MinValue,
+        AVG15OutOfrange
     }
     /// <summary>
     /// Both the values and the localization keys are used for display, so renaming a member changes

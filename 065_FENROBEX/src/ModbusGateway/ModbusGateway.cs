@@ -675,8 +675,8 @@ namespace FENROBEX.ModbusGateway
                                     {
                                         ConfigurationParameterAndValueContainer returnConfigContainer = new ConfigurationParameterAndValueContainer();
                                         if (!isModbus) {
-                                            returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.IP, "");
-                                            returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.Port, (uint)502);
+                                            returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.STD_DEVICE_IP, "");
+                                            returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.STD_MODBUS_GATEWAY_PORT, (uint)502);
                                             }
                                         else {
                                             returnConfigContainer.AddParamWithValue(StandardConfigurationEnum.STD_GATEWAY_SERIAL_PORT, "COM1");
@@ -756,9 +756,9 @@ namespace FENROBEX.ModbusGateway
                                             default:
                                                 temp = new ModbusTCP
                                                 {
-                                                    IP = custRecord.OperationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.IP),
+                                                    IP = custRecord.OperationConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_DEVICE_IP),
                                                     SlaveId = custRecord.OperationConfiguration.GetConfigurationValue<int>(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID),
-                                                    Port = (int)custRecord.OperationConfiguration.GetConfigurationValue<uint>(StandardConfigurationEnum.Port)
+                                                    Port = (int)custRecord.OperationConfiguration.GetConfigurationValue<uint>(StandardConfigurationEnum.STD_MODBUS_GATEWAY_PORT)
                                                 };
                                                 break;
                                         }
@@ -783,7 +783,7 @@ namespace FENROBEX.ModbusGateway
                                         ConfigurationParameterAndValueContainer instantContainer = new ConfigurationParameterAndValueContainer();
                                         instantContainer.Add(_modbusMappingConfig, _modbusMappingConfig.Details.Values.First());
                                         if (!isModbus)
-                                            instantContainer.AddParamWithValue(StandardConfigurationEnum.Port, (uint)502);
+                                            instantContainer.AddParamWithValue(StandardConfigurationEnum.STD_MODBUS_GATEWAY_PORT, (uint)502);
                                         else {
                                             instantContainer.AddParamWithValue(StandardConfigurationEnum.STD_GATEWAY_SERIAL_PORT, "COM1");
                                             instantContainer.AddParamWithValue(StandardConfigurationEnum.STD_GATEWAY_SERIAL_PORT_BOUDRATE, 19200);
@@ -1095,8 +1095,8 @@ namespace FENROBEX.ModbusGateway
                     // Every InstantConfigurationRecord in the reply reads its values from the
                     // first record only, so only one record per reply is ever used.
                     InstantConfigurationRecord res = responseB.GetRecord(0) as InstantConfigurationRecord;
-                    ip = res.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.IP);
-                    port = (int)(res.Configuration.GetConfigurationValue<uint>(StandardConfigurationEnum.Port));
+                    ip = res.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_DEVICE_IP);
+                    port = (int)(res.Configuration.GetConfigurationValue<uint>(StandardConfigurationEnum.STD_MODBUS_GATEWAY_PORT));
                     slaveID = res.Configuration.GetConfigurationValue<Int32>(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID);
                     modbusMap = res.Configuration.GetConfigurationValue<string>(new CustomConfiguration(CustomConfigurationEnum.MODBUS_GATEWAY_MAPPING_CODES, FENROBEXType.STRING));
                     if(!res.Configuration.TryGetConfigurationValue<int>(new CustomConfiguration((CustomConfigurationEnum)CustomConfigurationEnum.MODBUS_NUM_BIT_FC4, FENROBEXType.INT4), out numBitsFC4))
@@ -1152,8 +1152,8 @@ namespace FENROBEX.ModbusGateway
         private static string BuildDeviceConfigurationRequest(Guid componentID)
         {
             GetInstantConfigurationRecord req = new GetInstantConfigurationRecord(componentID);
-            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.IP, FENROBEXType.STRING));
-            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.Port, FENROBEXType.UINT4));
+            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_DEVICE_IP, FENROBEXType.STRING));
+            req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_MODBUS_GATEWAY_PORT, FENROBEXType.UINT4));
             req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID, FENROBEXType.INT4));
             req.RequestedParameters.Add(new CustomConfiguration("MODBUS_GATEWAY_MAPPING_CODES", FENROBEXType.STRING));
             req.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_IS_DEVICE_ANGLE_UNITS_DEGREES, FENROBEXType.BOOL));

@@ -12,6 +12,8 @@ namespace FENROBEX.CommonUI.Enums
         [LocalizedDescription("Investigation_CalculationBaseMode_Manual", "Manual")]
         Manual,
         UndefinedBase,
-        Calculate
+        Calculate,
+        // Names the server and other parts use.
+        WaveformOrLastPeriodRMS
     }
 }

@@ -15,6 +15,10 @@ namespace FENROBEX.CommonUI.Enums
         [LocalizedDescription("Investigation_ChartAreaLayerType_ITIC", "ITIC")]
         ITIC,
         [LocalizedDescription("Investigation_ChartAreaLayerType_Transparent", "Transparent")]
-        Transparent
+        Transparent,
+        // Names the server and other parts use.
+        CBEM,
+        NIS048,
+        IEEE1668
     }
 }

@@ -10,6 +10,8 @@ namespace FENROBEX.CommonUI.Enums
         [LocalizedDescription("Investigation_ChartCurveMode_Enable", "Enable")]
         Enable,
         [LocalizedDescription("Investigation_ChartCurveMode_Disable", "Disable")]
-        Disable
+        Disable,
+        // Names the server and other parts use.
+        Curve
     }
 }

@@ -12,6 +12,8 @@ namespace FENROBEX.CommonUI.Enums
         [LocalizedDescription("Investigation_ChartDisplayMode_Regular", "Regular")]
         Regular,
         Parameter,
-        FENROBEX
+        FENROBEX,
+        // Names the server and other parts use.
+        Percentage
     }
 }

@@ -67,6 +67,26 @@ namespace FENROBEX.CommonUI.Enums
         SagSwellComtrade,
         TransientComtrade,
         All,
-        StandardParameter16ResultsSimpleTable
+        StandardParameter16ResultsSimpleTable,
+        // Names the server and other parts use.
+        Events,
+        UnipedeScatter,
+        UNMScatter,
+        Custom,
+        Scatter,
+        Histogram,
+        Cyclic,
+        ScatterEvents,
+        ScatterParameters,
+        Operation,
+        EnergyBarChart,
+        EnergyOverlaidLines,
+        EnergyPerProfileBarChart,
+        EnergyPerProfileOverlaidLines,
+        UniformUnipedeEvents,
+        ScatterPlotTypeEvent,
+        Parameters,
+        HarmonicsSummary,
+        DisturbanceEvents
     }
 }

@@ -7,6 +7,10 @@ namespace FENROBEX.CommonUI.Enums
     {
         None,
         ParameterTree,
-        Chart
+        Chart,
+        // Names the server and other parts use.
+        AutomaticDefinition,
+        OtherSender,
+        ResultsDataWindow
     }
 }

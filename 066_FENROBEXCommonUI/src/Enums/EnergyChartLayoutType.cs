@@ -16,6 +16,11 @@ namespace FENROBEX.CommonUI.Enums
         Trend,
         [LocalizedDescription("Investigation_EnergyChartLayout_Pie", "Pie")]
         Pie,
-        Combined
+        Combined,
+        // Names the server and other parts use.
+        Hourly,
+        Daily,
+        Monthly,
+        Yearly
     }
 }

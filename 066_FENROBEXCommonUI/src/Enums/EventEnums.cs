@@ -150,6 +150,27 @@ namespace FENROBEX.CommonUI.Enums
         /// </summary>
         [LocalizedDescription("Investigation_EventColumnType_EventsCount_500_5000_ms", "500 < u ≤ 5000")]
         EventsCount_500_5000_ms,
+        // Names the server and other parts use.
+        CreationInfo_DateTime,
+        CreationInfo_TimeFrame,
+        CreationInfo_PlacementInfo,
+        CreationInfo_Class,
+        CreationInfo_Type,
+        Phases_Duration,
+        Phases_Depth,
+        Phases_Factor,
+        Magnitude_Average,
+        Magnitude_Min,
+        Magnitude_Max,
+        Magnitude_RMS,
+        StatusEventsTable_FromIndex,
+        StatusEventsTable_ToIndex,
+        StatusEventsTable_10_ms_200_ms,
+        StatusEventsTable_200_ms_1000_ms,
+        StatusEventsTable_1000_ms_5000_ms,
+        StatusEventsTable_5000_ms_60000_ms,
+        StatusEventsTable_10_ms_500_ms,
+        StatusEventsTable_500_ms_5000_ms,
 
     }
 

@@ -13,7 +13,12 @@ namespace FENROBEX.CommonUI.Enums
         EventChartHideMaskedEvent,
         EventChartSortedEvents,
         UnipedeData,
-        TriggerEvents
+        TriggerEvents,
+        // Names the server and other parts use.
+        PowerFactorMode,
+        EventsChartContent,
+        TrendChartsSummery,
+        UnipedeChartData
     }
 
     /// <summary>

@@ -34,6 +34,9 @@ namespace FENROBEX.CommonUI.Enums
         Unspecified,
         Upstream,
         Phases,
-        Custom
+        Custom,
+        // Names the server and other parts use.
+        FeederNetwork,
+        Channel
     }
 }

@@ -46,5 +46,10 @@ namespace FENROBEX.CommonUI.Enums
         /// </summary>
         [LocalizedDescriptionAttribute("Investigation_ZeroOriginEnum_TwelveOclock", "12 o'clock")]
         TwelveOclock = 3,
+        // Names the server and other parts use.
+        North = 4,
+        East = 5,
+        South = 6,
+        West = 7,
     }
 }

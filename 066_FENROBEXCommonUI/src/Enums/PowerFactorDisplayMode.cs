@@ -22,7 +22,13 @@ namespace FENROBEX.CommonUI.Enums
         Numerical,
         // Names the server and other parts use.
         kActualDisplay,
-        CapInd
+        CapInd,
+        Angle,
+        Value,
+        CAPACITIVE_POSITIVE_INDUCTIVE_NEGATIVE,
+        Cap,
+        Ind,
+        Old
     }
 
     /// <summary>

@@ -80,7 +80,17 @@ namespace FENROBEX.CommonUI.Enums
         CUSTOM,
         IEEE1159,
         SemiF47CbemaViolations,
-        SemiF47CurveViolations
+        SemiF47CurveViolations,
+        // Names the server and other parts use.
+        CBEM,
+        AS61000_3100_B1,
+        AS61000_3100_B2_B3,
+        AS61000_3100_B4,
+        AS61000_3107_B1,
+        AS61000_330_B2,
+        F47_0706,
+        SEMI_F47,
+        NRS048
     }
 
     /// <summary>

@@ -31,6 +31,9 @@ namespace FENROBEX.CommonUI.Enums
         Clear,
         IsSelected,
         IsNotSelected,
-        Replace
+        Replace,
+        // Names the server and other parts use.
+        None,
+        Append
     }
 }

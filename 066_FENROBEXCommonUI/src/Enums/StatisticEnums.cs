@@ -18,6 +18,9 @@ namespace FENROBEX.CommonUI.Enums
         /// </summary>
         [LocalizedDescriptionAttribute("Investigation_StatisticsChartStateEnum_Global", "Global")]
         Global = 1,
+        // Names the server and other parts use.
+        Cumulative = 2,
+        Relative = 3,
     }
 
     /// <summary>
@@ -84,6 +87,17 @@ namespace FENROBEX.CommonUI.Enums
         /// </summary>
         [LocalizedDescription("Investigation_StatisticsDataGridColumnType_PercentageHighValue", "Percentage High")]
         PercentageHighValue,
+        // Names the server and other parts use.
+        Parameter,
+        Units,
+        Phase,
+        LowRange,
+        HighRange,
+        NumberOfRanges,
+        Nominal,
+        TotalItems,
+        PercentageLow,
+        PercentageHigh,
     }
 
     /// <summary>

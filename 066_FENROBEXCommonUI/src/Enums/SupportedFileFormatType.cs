@@ -53,6 +53,17 @@ namespace FENROBEX.CommonUI.Enums
         Comtrade_99,
         PQZFile,
         ZIPFile,
-        IEC61850
+        IEC61850,
+        // Names the server and other parts use.
+        Other,
+        ComtradeFileFormat,
+        EncryptedPQZipFileFormat,
+        PQZipFileFormat,
+        PQNZ_FileFormat,
+        PQDsFileFormat,
+        PQZFileFormat,
+        InvestigationFileFormat,
+        CsvFileFormat,
+        TibutakFileFormat
     }
 }

@@ -21,6 +21,10 @@ namespace FENROBEX.CommonUI.Enums
         /// For graph with area type gallery.
         /// </summary>
         Area = 2,
+        // Names the server and other parts use.
+        Bars = 3,
+        SteppedLine = 4,
+        SteppedArea = 5,
     }
 
     /// <summary>

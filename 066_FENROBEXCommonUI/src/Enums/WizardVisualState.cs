@@ -47,6 +47,24 @@ namespace FENROBEX.CommonUI.Enums
         Running,
         FinishedWithErrors,
         FinishedSuccessfully,
-        Closed
+        Closed,
+        // Names the server and other parts use.
+        Working,
+        EnterData,
+        FailedToDoTask,
+        LoadingWheel,
+        Completed,
+        Valid,
+        Hide,
+        Succeeded,
+        Addition,
+        Waiting,
+        NoVisualState,
+        PageWorkflow,
+        BusyIndicator,
+        Info,
+        Hidden,
+        NoneError,
+        Warning
     }
 }

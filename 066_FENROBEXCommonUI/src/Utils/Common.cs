@@ -18,6 +18,12 @@ namespace FENROBEX.CommonUI.Utils
     public static class Common
     {
         /// <summary>
+        /// Whether the password forms apply the strength rules (ValidateUtils.ValidatePassword) before a request is sent;
+        /// on by default, as the server applies the same rules to every new password.
+        /// </summary>
+        public static bool UsePasswordConstains { get; set; } = true;
+
+        /// <summary>
         /// The display name of a configuration parameter: the translated description of a standard
         /// configuration, or the name a custom configuration was given.
         /// </summary>

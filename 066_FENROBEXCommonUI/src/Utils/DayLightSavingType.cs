@@ -6,6 +6,8 @@ namespace FENROBEX.CommonUI.Utils
     public enum DayLightSavingType
     {
         Start,
-        End
+        End,
+        // Names the server and other parts use.
+        IncreasingOffset
     }
 }

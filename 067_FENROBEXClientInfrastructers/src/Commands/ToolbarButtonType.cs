@@ -32,6 +32,8 @@ namespace FENROBEX.Client.Infrastructers.Commands
         Download,
         Open,
         Save,
+        // Names the server and other parts use.
+        Remove,
     }
 
 

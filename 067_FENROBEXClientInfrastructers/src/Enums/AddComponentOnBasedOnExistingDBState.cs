@@ -13,6 +13,12 @@ namespace FENROBEX.Client.Infrastructers.Enums
         /// <summary>
         /// Steps when created new component base on existing
         /// </summary>
-        CreateComponent
+        CreateComponent,
+        // Names the server and other parts use.
+        UploadingComponentFile,
+        CreatingComponent,
+        FileUploaded,
+        FileUploading,
+        Processed
     }
 }

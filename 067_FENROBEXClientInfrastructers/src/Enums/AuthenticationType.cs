@@ -14,6 +14,9 @@ namespace FENROBEX.Client.Infrastructers.Enums
         WindowsUser = 0,
         [LocalizedDescription("Inf_AuthenticationType_PqscadaUser", "Pqscada user")]
         PqscadaUser = 1,
-        DOMAIN
+        DOMAIN,
+        // Names the server and other parts use.
+        Fenrobex,
+        Windows
     }
 }

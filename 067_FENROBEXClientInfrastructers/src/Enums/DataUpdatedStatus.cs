@@ -7,6 +7,11 @@ namespace FENROBEX.Client.Infrastructers.Enums
         /// </summary>
         Added,
         Removed,
-        Updated
+        Updated,
+        // Names the server and other parts use.
+        Accepted,
+        RemovedConfigurationValue,
+        NewConfigurationValue,
+        UpdatedConfigurationValue
     }
 }

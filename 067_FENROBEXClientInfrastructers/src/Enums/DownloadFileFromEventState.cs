@@ -8,6 +8,10 @@ namespace FENROBEX.Client.Infrastructers.Enums
         Downloading,
         FailedToDownload,
         FinishToDownload,
-        CanceledByUser
+        CanceledByUser,
+        // Names the server and other parts use.
+        Error,
+        Completed,
+        Progress
     }
 }

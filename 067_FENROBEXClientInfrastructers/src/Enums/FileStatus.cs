@@ -59,6 +59,19 @@ namespace FENROBEX.Client.Infrastructers.Enums
         /// </summary>
         [LocalizedDescription("Inf_FileStatus_ProcessedAlready", "Already proccesed")]
         ProcessedAlready,
-        ComponentRemovedFromServer
+        ComponentRemovedFromServer,
+        // Names the server and other parts use.
+        Unsupported,
+        WaitingToProcessing,
+        Processing,
+        Finished,
+        AlreadyExist,
+        DataCalculation,
+        MalFormed,
+        RunningWithMalformedInformation,
+        BadEncrypted,
+        New,
+        InUpload,
+        Uploaded
     }
 }

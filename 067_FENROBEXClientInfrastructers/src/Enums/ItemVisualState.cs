@@ -8,6 +8,14 @@ namespace FENROBEX.Client.Infrastructers.Enums
         Deleted,
         Added,
         Changed,
-        None
+        None,
+        // Names the server and other parts use.
+        NewItem,
+        Removed,
+        Updated,
+        Normal,
+        NotChanged,
+        DataModified,
+        Unpermitted
     }
 }

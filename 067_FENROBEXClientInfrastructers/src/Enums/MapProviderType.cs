@@ -86,5 +86,10 @@ namespace FENROBEX.Client.Infrastructers.Enums
         /// </summary>
         [LocalizedDescription("Inf_MapPRoviderType_YahooSatelliteMapProvider", "Yahoo satellite map")]
         YahooSatelliteMapProvider,
+        // Names the server and other parts use.
+        Empty,
+        OpenCycleMap,
+        Bing,
+        Google,
     }
 }

@@ -11,5 +11,9 @@ namespace FENROBEX.Client.Infrastructers.Enums
         OK,
         OKCancel,
         YesNo,
+        // Names the server and other parts use.
+        Accept_Cancel,
+        OK_AND_CANCEL,
+        YES_AND_NO,
     }
 }

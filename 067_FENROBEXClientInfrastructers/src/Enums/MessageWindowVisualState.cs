@@ -12,6 +12,25 @@ namespace FENROBEX.Client.Infrastructers.Enums
         LoadingData,
         Success,
         Fail,
-        SuccessfulFinish
+        SuccessfulFinish,
+        // Names the server and other parts use.
+        MessageView,
+        GridView,
+        MessageHidden,
+        ShowWaitIndicator,
+        HideMessage,
+        ShowMessage,
+        Content,
+        Message,
+        DisplayStartup,
+        ProgressIndetermitate,
+        Error,
+        PQZCompleteState,
+        PQZSendLoadingState,
+        PQZDefaultState,
+        PQZErrorState,
+        Main,
+        NotificationMessage,
+        InLoading
     }
 }

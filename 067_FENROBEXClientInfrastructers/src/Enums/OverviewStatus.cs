@@ -12,5 +12,9 @@ namespace FENROBEX.Client.Infrastructers.Enums
         Invalid,
         NotDefined,
         ValidAndRecording,
+        // Names the server and other parts use.
+        Ok,
+        Error,
+        Warning,
     }
 }

@@ -9,6 +9,9 @@ namespace FENROBEX.Client.Infrastructers.Enums
         AutoDetect,
         SystemProxy,
         AutomaticConfiguration,
-        ManualConfiguration
+        ManualConfiguration,
+        // Names the server and other parts use.
+        NonConfigured,
+        AutoDetectSettings
     }
 }

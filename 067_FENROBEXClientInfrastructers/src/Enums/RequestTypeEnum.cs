@@ -24,6 +24,13 @@ namespace FENROBEX.Client.Infrastructers.Enums
         /// <summary>
         /// Request to get all feeder mappings configuration
         /// </summary>
-        FeederMapping
+        FeederMapping,
+        // Names the server and other parts use.
+        GetServerConfiguration,
+        ObjectConfigurationRequest,
+        MonitorsRequest,
+        Regular,
+        Configurations,
+        Objects
     }
 }

@@ -44,6 +44,26 @@ namespace FENROBEX.Client.Infrastructers.Enums
         [LocalizedDescription("System_UserCredentials", "User credentials")]
         UserCredentials,
         [LocalizedDescription("System_SolutionConfigurations", "Solutions")]
-        Solutions
+        Solutions,
+        // Names the server and other parts use.
+        Channel,
+        Communication,
+        Storage,
+        Exception,
+        RetentionPolicy,
+        Security,
+        DataManipulationTask,
+        Reports,
+        InterruptionsGathering,
+        InterruptionsAnalysis,
+        Alarms,
+        MailServerSettings,
+        ServerMapProviders,
+        ServerCommunication,
+        ServiceShared,
+        Sound,
+        GridAlert,
+        MonitorAlert,
+        RemoteLog
     }
 }

@@ -10,6 +10,9 @@ namespace FENROBEX.Client.Infrastructers.Enums
         [LocalizedDescription("Inf_ServerTreeViewItemVisualState_TagHierarchy", "Tag hierarchy")]
         TagHierarchy,
         [LocalizedDescription("Inf_ServerTreeViewItemVisualState_SimpleComponentHierarchy", "Alphabetic order [A-Z]")]
-        SimpleComponentHierarchy
+        SimpleComponentHierarchy,
+        // Names the server and other parts use.
+        Simple,
+        Tag
     }
 }

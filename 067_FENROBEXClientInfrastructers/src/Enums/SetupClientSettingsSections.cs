@@ -16,6 +16,9 @@ namespace FENROBEX.Client.Infrastructers.Enums
         /// <summary>
         /// Local settings section in setup client settings.
         /// </summary>
-        LocalSettings
+        LocalSettings,
+        // Names the server and other parts use.
+        ProxySettings,
+        Localization
     }
 }

@@ -7,6 +7,13 @@ namespace FENROBEX.Client.Infrastructers.Enums
     {
         FileFetch,
         DataFetch,
-        Upgrade
+        Upgrade,
+        // Names the server and other parts use.
+        FetchConfiguration,
+        SerialNumber,
+        Gateway,
+        UserPermission,
+        LicenseCheck,
+        ServerConnection
     }
 }

@@ -8,6 +8,14 @@ namespace FENROBEX.Client.Infrastructers.Enums
         None,
         Left,
         Center,
-        Right
+        Right,
+        // Names the server and other parts use.
+        OverTree,
+        Bottom,
+        Navigation,
+        LeftAligned,
+        Submodule_of_MultiSubmoduleSelector,
+        LeftBar,
+        RightBar
     }
 }

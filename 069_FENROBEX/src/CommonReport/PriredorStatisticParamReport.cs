@@ -2470,7 +2470,7 @@ namespace FENROBEX.CommonReport
                     // The measured max is the presented maximum. When it is NaN and the status is
                     // DBFailure, the cell says the report period was too long instead of being
                     // blank.
-                    float largestLowFarmContribution = msrPrmAndSummaryList[idx].CompliancePrmSummary.GetMaxValForPresentation(out ruleLimitType, MinMaxTypeEnum.Max); 
+                    float largestLowFarmContribution = msrPrmAndSummaryList[idx].CompliancePrmSummary.GetMaxValForPresentation(out ruleLimitType, MinMaxTypeEnum.MeasuredMinMax); 
                     if (float.IsNaN(largestLowFarmContribution))
                     {
                         if(msrPrmAndSummaryList[idx].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.DBFailure)
@@ -2489,7 +2489,7 @@ namespace FENROBEX.CommonReport
 
                     tempCell = new XRTableCell();
                     tempRow.Cells.Add(tempCell);
-                    largestLowFarmContribution = msrPrmAndSummaryList[idx + 1].CompliancePrmSummary.GetMaxValForPresentation(out ruleLimitType, MinMaxTypeEnum.Max);
+                    largestLowFarmContribution = msrPrmAndSummaryList[idx + 1].CompliancePrmSummary.GetMaxValForPresentation(out ruleLimitType, MinMaxTypeEnum.MeasuredMinMax);
                     if (float.IsNaN(largestLowFarmContribution))
                     {
                         if(msrPrmAndSummaryList[idx+1].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.DBFailure)
@@ -2508,7 +2508,7 @@ namespace FENROBEX.CommonReport
 
                     tempCell = new XRTableCell();
                     tempRow.Cells.Add(tempCell);
-                    largestLowFarmContribution = msrPrmAndSummaryList[idx + 2].CompliancePrmSummary.GetMaxValForPresentation(out ruleLimitType, MinMaxTypeEnum.Max);
+                    largestLowFarmContribution = msrPrmAndSummaryList[idx + 2].CompliancePrmSummary.GetMaxValForPresentation(out ruleLimitType, MinMaxTypeEnum.MeasuredMinMax);
                     if (float.IsNaN(largestLowFarmContribution))
                     {
                         if(msrPrmAndSummaryList[idx+2].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.DBFailure)
@@ -2625,7 +2625,7 @@ namespace FENROBEX.CommonReport
                     tempRow.Cells.Add(tempCell);
 
                     tempCell = new XRTableCell();
-                    float largestLowFarmContribution = msrPrmAndSummaryList[idx1].CompliancePrmSummary.GetMaxValForPresentation(out ruleLimitType, MinMaxTypeEnum.Max);
+                    float largestLowFarmContribution = msrPrmAndSummaryList[idx1].CompliancePrmSummary.GetMaxValForPresentation(out ruleLimitType, MinMaxTypeEnum.MeasuredMinMax);
                     if (Single.IsNaN(largestLowFarmContribution))
                     {
                         if(msrPrmAndSummaryList[idx1].CompliancePrmSummary.ProbLowHighStatus == ComplianceResultEnum.DBFailure)

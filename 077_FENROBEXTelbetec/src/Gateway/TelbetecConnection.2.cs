@@ -20,17 +20,13 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Configurations.Enums;
 using System.Data;
 using System.Threading.Tasks.Dataflow;
-using static FENROBEX.Data.Device.G3.G3ProductModels;
 using Polly;
-using FENROBEX.Data.PQQueries.InstantOutput.Components__Products.CTs;
-using FENROBEX.Data.PQQueries.InstantOutput.Mapping;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Events;
 using Polly.Registry;
 using FENROBEX.Data.Common.Extensions;
 using FENROBEX.Data.Measurements.StandardParameter;
 using Volatile = System.Threading.Volatile;
-using FENROBEX.Data.Configurations.MaintenanceEvents;
 using FENROBEX.Data.Measurements.Utils;
 
 namespace FENROBEX.Telbetec.Gateway
@@ -88,7 +84,7 @@ namespace FENROBEX.Telbetec.Gateway
         private static void CheckForControlOperationModeSet(ConfigurationParameterAndValueContainer configurations)
         {
             var g3_control_operation = new CustomConfiguration("G3_CONTROL_OPERATION_MODE_SET",
-                FENROBEXType.FENROBEX_UINT16);
+                FENROBEXType.UINT2);
             if (configurations.Contains(g3_control_operation))
             {
                 FENROBEXValue<ushort> control_operation_mode_set = null;
@@ -108,24 +104,24 @@ namespace FENROBEX.Telbetec.Gateway
                     switch (control_operation_mode_set.Value)
                     {
                         case 0:
-                            compensation_mode = new FENROBEXValue<ushort>(0, FENROBEXType.FENROBEX_UINT16);
-                            voltage_control_enable = new FENROBEXValue<ushort>(0, FENROBEXType.FENROBEX_UINT16);
+                            compensation_mode = new FENROBEXValue<ushort>(0, FENROBEXType.UINT2);
+                            voltage_control_enable = new FENROBEXValue<ushort>(0, FENROBEXType.UINT2);
                             break;
                         case 1:
-                            compensation_mode = new FENROBEXValue<ushort>(1, FENROBEXType.FENROBEX_UINT16);
-                            voltage_control_enable = new FENROBEXValue<ushort>(0, FENROBEXType.FENROBEX_UINT16);
+                            compensation_mode = new FENROBEXValue<ushort>(1, FENROBEXType.UINT2);
+                            voltage_control_enable = new FENROBEXValue<ushort>(0, FENROBEXType.UINT2);
                             break;
                         case 2:
-                            compensation_mode = new FENROBEXValue<ushort>(2, FENROBEXType.FENROBEX_UINT16);
-                            voltage_control_enable = new FENROBEXValue<ushort>(1, FENROBEXType.FENROBEX_UINT16);
+                            compensation_mode = new FENROBEXValue<ushort>(2, FENROBEXType.UINT2);
+                            voltage_control_enable = new FENROBEXValue<ushort>(1, FENROBEXType.UINT2);
                             break;
                         case 3:
-                            compensation_mode = new FENROBEXValue<ushort>(0, FENROBEXType.FENROBEX_UINT16);
-                            voltage_control_enable = new FENROBEXValue<ushort>(1, FENROBEXType.FENROBEX_UINT16);
+                            compensation_mode = new FENROBEXValue<ushort>(0, FENROBEXType.UINT2);
+                            voltage_control_enable = new FENROBEXValue<ushort>(1, FENROBEXType.UINT2);
                             break;
                         case 4:
-                            compensation_mode = new FENROBEXValue<ushort>(1, FENROBEXType.FENROBEX_UINT16);
-                            voltage_control_enable = new FENROBEXValue<ushort>(1, FENROBEXType.FENROBEX_UINT16);
+                            compensation_mode = new FENROBEXValue<ushort>(1, FENROBEXType.UINT2);
+                            voltage_control_enable = new FENROBEXValue<ushort>(1, FENROBEXType.UINT2);
                             break;
                         default:
                             break;
@@ -134,10 +130,10 @@ namespace FENROBEX.Telbetec.Gateway
                     if (compensation_mode != null && voltage_control_enable != null)
                     {
                         var compensationModeParameter = new ConfigurationParameterAndValue(new CustomConfiguration("G3_CompensationMode",
-                 FENROBEXType.FENROBEX_UINT16, new ConfigurationParameterDetails()), compensation_mode);
+                 FENROBEXType.UINT2, new ConfigurationParameterDetails()), compensation_mode);
 
                         var voltageControlEnableParameter = new ConfigurationParameterAndValue(new CustomConfiguration("G3_VOLTAGE_CONTROL_ENABLE",
-                 FENROBEXType.FENROBEX_UINT16, new ConfigurationParameterDetails()), voltage_control_enable);
+                 FENROBEXType.UINT2, new ConfigurationParameterDetails()), voltage_control_enable);
 
                         configurations.Add(compensationModeParameter);
                         configurations.Add(voltageControlEnableParameter);
@@ -763,7 +759,7 @@ namespace FENROBEX.Telbetec.Gateway
                 changedPF = true;
                 // The target power factor goes to the device as a ushort, so the value is swapped
                 // in only for building the write request.
-                configAndVal.ConfigurationValue = new FENROBEXValue<UInt16>(convertPF, FENROBEXType.FENROBEX_UINT16);
+                configAndVal.ConfigurationValue = new FENROBEXValue<UInt16>(convertPF, FENROBEXType.UINT2);
             }
 
             switch (deviceConfigTelbetec.ParameterValueType)

@@ -5,10 +5,8 @@ using FENROBEX.Data.Common.Enums;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Contracts.MeasurementsData;
 using FENROBEX.Data.Device;
 using FENROBEX.Data.Device.G3;
-using FENROBEX.Data.Diagnostics;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.Utils;
@@ -588,7 +586,7 @@ namespace FENROBEX.Telbetec.Gateway
                 for (int indexGenParams = 0; indexGenParams < generalParameters.Count; indexGenParams++)
                 {
                     var param = generalParameters[indexGenParams].Clone() as MeasurementParameterBase;
-                    param.SyncInterval = param.CalcultionBase.GetSync();
+                    param.SyncInterval = GetEqualSyncAndCalcBase.GetSync(param.CalcultionBase);
 
                     paramToRequestRealTimeCycleAnd1Sec.Add(param);
 
@@ -624,7 +622,7 @@ namespace FENROBEX.Telbetec.Gateway
                 for (int indexGenParams = 0; indexGenParams < parameters1Sec.Count; indexGenParams++)
                 {
                     var param = generalParameters[indexGenParams].Clone() as MeasurementParameterBase;
-                    param.SyncInterval = param.CalcultionBase.GetSync();
+                    param.SyncInterval = GetEqualSyncAndCalcBase.GetSync(param.CalcultionBase);
 
                     paramToRequestRealTime1Sec.Add(param);
                 }
@@ -641,7 +639,7 @@ namespace FENROBEX.Telbetec.Gateway
                 for (int indexGenParams = 0; indexGenParams < generalParameters.Count; indexGenParams++)
                 {
                     var param = generalParameters[indexGenParams].Clone() as MeasurementParameterBase;
-                    param.SyncInterval = param.CalcultionBase.GetSync();
+                    param.SyncInterval = GetEqualSyncAndCalcBase.GetSync(param.CalcultionBase);
 
                     paramToRequestRealTimeCycle.Add(param);
                 }

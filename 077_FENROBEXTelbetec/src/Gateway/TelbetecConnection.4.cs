@@ -4,7 +4,6 @@ using System.Collections.Concurrent;
 using System.Linq;
 
 using FENROBEX.Data;
-using FENROBEX.Data.Alarms;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Extensions;
 using FENROBEX.Data.Common.Values;
@@ -19,10 +18,7 @@ using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using TelroLor;
 using FENROBEX.PQZBinary;
-using FENROBEX.Telbetec.Gateway.Configurations;
 using FENROBEX.Telbetec.Gateway.Enums;
-using FENROBEX.Telbetec.Gateway.Enums.Extensions;
-using FENROBEX.Telbetec.Gateway.Extensions;
 using FENROBEX.Telbetec.Gateway.Models;
 
 namespace FENROBEX.Telbetec.Gateway
@@ -136,7 +132,7 @@ namespace FENROBEX.Telbetec.Gateway
        List<Dictionary<MeasurementParameterBase, BaseValue>> paramToValueList,
        List<Tuple<long, long>> startEndTimeList)
         {
-            FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid());
+            FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
 
             byte[] buffer;
             // With zero or one closed interval, every value goes into a single record. An empty
@@ -152,7 +148,7 @@ namespace FENROBEX.Telbetec.Gateway
                     foreach (var param in paramToValueList[i])
                     {
                         var values = new List<BaseValue>() { param.Value };
-                        measurementParameterValues.Add(param.Key, values, PQZStatus.Success);
+                        measurementParameterValues.Add(param.Key, values, PQZStatus.OK);
                     }
                 }
                 foreach (var compId in ComponentsList)
@@ -194,7 +190,7 @@ namespace FENROBEX.Telbetec.Gateway
                     MeasurementParameterAndValuesContainer measurementParameterValues = new MeasurementParameterAndValuesContainer();
                     foreach (var param in tup.Item2)
                     {
-                        measurementParameterValues.Add(param.Key, param.Value, PQZStatus.Success);
+                        measurementParameterValues.Add(param.Key, param.Value, PQZStatus.OK);
                     }
                     // Every component receives the same record contents. Only the component id
                     // differs.
@@ -216,7 +212,7 @@ namespace FENROBEX.Telbetec.Gateway
         private PQZStatus TryGetRequestEvents(TelbetecBox boxCodeAndSerialProduct, long startTime, long endTime, Guid compID,
             uint maxLimitOfEvents, EventsRange eventsRange)
         {
-            long utcOffset = GetComponentUTCOffset(compID);
+            long utcOffset = GetComponentUTCOffset(compID, null);
             bool firstWithRetry = true;
 
             // The first request for a component creates its paging state from the first event
@@ -244,7 +240,7 @@ namespace FENROBEX.Telbetec.Gateway
                 {
                     eventsRange.NumberOfEventsFilteredOut = 0;
                     eventsRange.EventsInRange = new List<EventBase>();
-                    return PQZStatus.Success;
+                    return PQZStatus.OK;
                 }
             }
 
@@ -491,7 +487,7 @@ namespace FENROBEX.Telbetec.Gateway
                 lastEventInfo.TimeStamp = lastTimeStampOfReadedEvent;
             }
 
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
         /// <summary>
         /// When the configuration lacks the measured-frequency value, DEFAULT_FREQ_NOM is used for

@@ -4,7 +4,6 @@ using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Device.Driver.Contracts;
 using FENROBEX.Telbetec.Geteway.Utilities;
 using FENROBEX.Telbetec.Gateway.Enums;
 using FENROBEX.Telbetec.Gateway.Models;
@@ -246,7 +245,7 @@ namespace FENROBEX.Telbetec.Gateway
 
                         break;
                     case EventIDTypeEnum.SystemShutDownALARMSignalON:
-                        eventClass = FENROBEX.Data.Events.Enums.EventClass.SYSTEM_SHUTDOWN__ALARM_signal_ON;
+                        eventClass = FENROBEX.Data.Events.Enums.EventClass.SYSTEM_SHUT_DOWN_ALARM_SIGNAL_ON;
 
                         break;
                     case EventIDTypeEnum.ParallelResonanceHasBeenDetected:
@@ -283,7 +282,7 @@ namespace FENROBEX.Telbetec.Gateway
 
                         break;
                     case EventIDTypeEnum.ReactiveEnergyControlActivated:
-                        eventClass = FENROBEX.Data.Events.Enums.EventClass.Reactive_Energy_Control_Activated;
+                        eventClass = FENROBEX.Data.Events.Enums.EventClass.REACTIVE_ENERGY_CONTROL_ACTIVATED;
 
                         break;
                     case EventIDTypeEnum.TargetPFSetPointChanged:
@@ -341,7 +340,7 @@ namespace FENROBEX.Telbetec.Gateway
                         eventClass = FENROBEX.Data.Events.Enums.EventClass.Deep_Voltage_Drop_Deactivated;
                         break;
                     case EventIDTypeEnum.FirmwareVersionWasUpgraded:
-                        eventClass = FENROBEX.Data.Events.Enums.EventClass.Firmware_Version_Was_Upgraded;
+                        eventClass = FENROBEX.Data.Events.Enums.EventClass.FIRMWARE_VERSION_WAS_UPGRADED;
                         break;
                     case EventIDTypeEnum.TargetVoltageControlSetPointWasChanged:
                         eventClass = FENROBEX.Data.Events.Enums.EventClass.Target_Voltage_Control_Set_Point_Was_Changed;
@@ -550,7 +549,7 @@ namespace FENROBEX.Telbetec.Gateway
             numOfExpectedBytes *= 2; // From 16 bits to Bytes.
             numOfExpectedBytes += 6; // BunchSize(1), code(1) , timestamp(4)
 
-            byte[] response = SendAndWaitResponse(boxCodeAndSerialProduct.Serial, paramsAsReadRequest, requestInRreplySizeShouldBeSameAsResponse: true, expectedSize: numOfExpectedBytes);
+            byte[] response = SendAndWaitResponse(boxCodeAndSerialProduct.Serial, paramsAsReadRequest, true, numOfExpectedBytes);
 
             // A CRC mismatch throws. The wrapper catches it and returns false, so a bad frame does
             // not mark the connection lost.
@@ -597,7 +596,7 @@ namespace FENROBEX.Telbetec.Gateway
             numOfExpectedBytes *= 2; // From 16 bits to Bytes.
             numOfExpectedBytes += 6; // BunchSize(1), code(1) , timestamp(4)
 
-            byte[] response = SendAndWaitResponse(boxCodeAndSerialProduct.Serial, paramsAsReadRequest, requestInRreplySizeShouldBeSameAsResponse: true, expectedSize: numOfExpectedBytes);
+            byte[] response = SendAndWaitResponse(boxCodeAndSerialProduct.Serial, paramsAsReadRequest, true, numOfExpectedBytes);
 
             bool isValidResponse = ValidateCRC(response);
             if (!isValidResponse)

@@ -1,6 +1,4 @@
-using FENROBEX.Data.Channels;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.Commands;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
@@ -132,23 +130,23 @@ namespace FENROBEX.Telbetec.Gateway
                                     switch (valByteFault.Value)
                                     {
                                         case 8://fuse
-                                            val1 = new FENROBEXValue<ushort>(3, FENROBEXType.FENROBEXDataTypeEnumUshort);
+                                            val1 = new FENROBEXValue<ushort>(3, FENROBEXType.UINT2);
                                             break;
                                         case 32://Phase Fault
-                                            val1 = new FENROBEXValue<ushort>(5, FENROBEXType.FENROBEXDataTypeEnumUshort);
+                                            val1 = new FENROBEXValue<ushort>(5, FENROBEXType.UINT2);
                                             break;
                                         case 64://switch fault
-                                            val1 = new FENROBEXValue<ushort>(6, FENROBEXType.FENROBEXDataTypeEnumUshort);
+                                            val1 = new FENROBEXValue<ushort>(6, FENROBEXType.UINT2);
                                             break;
                                         case 128://Overvoltage
-                                            val1 = new FENROBEXValue<ushort>(7, FENROBEXType.FENROBEXDataTypeEnumUshort);
+                                            val1 = new FENROBEXValue<ushort>(7, FENROBEXType.UINT2);
                                             break;
                                         case 1024://other
-                                            val1 = new FENROBEXValue<ushort>(10, FENROBEXType.FENROBEXDataTypeEnumUshort);
+                                            val1 = new FENROBEXValue<ushort>(10, FENROBEXType.UINT2);
                                             break;
                                         case 0://no fault
                                         default:
-                                            val1 = new FENROBEXValue<ushort>(0, FENROBEXType.FENROBEXDataTypeEnumUshort);
+                                            val1 = new FENROBEXValue<ushort>(0, FENROBEXType.UINT2);
                                             break;
                                     }
                                     paramsWithValues.Add(currentConfig, val1);
@@ -158,8 +156,8 @@ namespace FENROBEX.Telbetec.Gateway
                                     // The word holds hundredths, so a raw value of 85 becomes
                                     // 0.85; the parameter type is switched to float so it matches
                                     // the value stored.
-                                    FENROBEXValue<float> val2 = new FENROBEXValue<float>((float)(valKcBf.Value / 100f), FENROBEXType.FENROBEXDataTypeEnumFloat);
-                                    currentConfig.ParameterType = FENROBEXType.FENROBEXDataTypeEnumFloat;
+                                    FENROBEXValue<float> val2 = new FENROBEXValue<float>((float)(valKcBf.Value / 100f), FENROBEXType.REAL4);
+                                    currentConfig.ParameterType = FENROBEXType.REAL4;
                                     paramsWithValues.Add(currentConfig, val2);
                                     break;
                                 case "G3_TargetUpdateFaultAction":
@@ -175,27 +173,27 @@ namespace FENROBEX.Telbetec.Gateway
                                     {
                                         val4 = 1;
                                     }
-                                    FENROBEXValue<ushort> val3 = new FENROBEXValue<ushort>(val4, FENROBEXType.FENROBEXDataTypeEnumUshort);
+                                    FENROBEXValue<ushort> val3 = new FENROBEXValue<ushort>(val4, FENROBEXType.UINT2);
                                     paramsWithValues.Add(currentConfig, val3);
                                     break;
                                 case "G3_SYSTEM_STATUS":
                                     // Only bit 2 is kept, and it is not shifted, so the stored
                                     // value is 0 or 4, never 1.
                                     var systemStatus = (valByte as FENROBEXValue<ushort>).Value & 0b00000100;
-                                    paramsWithValues.Add(currentConfig, new FENROBEXValue<ushort>((ushort)systemStatus, FENROBEXType.FENROBEXDataTypeEnumUshort));
+                                    paramsWithValues.Add(currentConfig, new FENROBEXValue<ushort>((ushort)systemStatus, FENROBEXType.UINT2));
                                     break;
                                 case "G3_Error6_status":
                                     var bStatus = valByte as FENROBEXValue<ushort>;
                                     // The flag is 1 only when the word is exactly 64; any other
                                     // bit combination gives 0.
-                                    var val5 = new FENROBEXValue<ushort>((bStatus.Value == 64 ? (ushort)1 : (ushort)0), FENROBEXType.FENROBEXDataTypeEnumUshort);
+                                    var val5 = new FENROBEXValue<ushort>((bStatus.Value == 64 ? (ushort)1 : (ushort)0), FENROBEXType.UINT2);
                                     paramsWithValues.Add(currentConfig, val5);
                                     break;
                                 case "G3_NetworkNominalVoltage":
                                     // The word holds tenths of a volt, so a raw value of 2300
                                     // becomes 230.0.
                                     double rmsVolt = (valByte as FENROBEXValue<ushort>).Value / 10.0;
-                                    paramsWithValues.Add(currentConfig, new FENROBEXValue<float>((float)rmsVolt, FENROBEXType.FENROBEXDataTypeEnumFloat));
+                                    paramsWithValues.Add(currentConfig, new FENROBEXValue<float>((float)rmsVolt, FENROBEXType.REAL4));
                                     break;
                                 case "G3_TARGET_POWER_FACTOR":
                                 case "G3_TARGET_POWER_FACTOR_DEVICE_CONFIGURATIONS":
@@ -211,13 +209,13 @@ namespace FENROBEX.Telbetec.Gateway
                             currentByteToRead += 2;
                             break;
                         case TelbetecParameterTypeEnum.G3_ALARM:
-                            var valAlarm = new FENROBEXValue<ushort>(Converters.ConvertByteArrToUShort(response.SubArray(currentByteToRead, 2)), FENROBEXType.FENROBEXDataTypeEnumUshort);
+                            var valAlarm = new FENROBEXValue<ushort>(Converters.ConvertByteArrToUShort(response.SubArray(currentByteToRead, 2)), FENROBEXType.UINT2);
                             paramsWithValues.Add(currentConfig, valAlarm);
                             currentByteToRead += 2;
                             break;
                         case TelbetecParameterTypeEnum.G3_SERIAL:
                             //the serial code is read from the device in little endian format, the device uses a different serial format
-                            var valSerial = new FENROBEXValue<string>(Converters.ConvertSerialNumber(Converters.ConvertByteArrToUInt(response.SubArray(currentByteToRead, 4))), FENROBEXType.FENROBEXDataTypeEnumString);
+                            var valSerial = new FENROBEXValue<string>(Converters.ConvertSerialNumber(Converters.ConvertByteArrToUInt(response.SubArray(currentByteToRead, 4))), FENROBEXType.STRING);
                             paramsWithValues.Add(currentConfig, valSerial);
                             // The serial value is decoded from only the first 4 bytes, but its
                             // slot in the reply is 8 bytes wide, so the offset moves by 8 to stay
@@ -225,13 +223,13 @@ namespace FENROBEX.Telbetec.Gateway
                             currentByteToRead += 8;
                             break;
                         case TelbetecParameterTypeEnum.G3_VERSION:
-                            var valVersion = new FENROBEXValue<string>(Converters.ConvertFwVersion(response.SubArray(currentByteToRead, 4)), FENROBEXType.FENROBEXDataTypeEnumString);
+                            var valVersion = new FENROBEXValue<string>(Converters.ConvertFwVersion(response.SubArray(currentByteToRead, 4)), FENROBEXType.STRING);
                             paramsWithValues.Add(currentConfig, valVersion);
                             currentByteToRead += 4;
                             break;
                         case TelbetecParameterTypeEnum.G3_MODEL:
                             //the model code is read from the device in little endian format, the device uses a different format
-                            var valModelCode = new FENROBEXValue<string>(Converters.ConvertModelCode(Converters.ConvertByteArrToUInt(response.SubArray(currentByteToRead, 4))), FENROBEXType.FENROBEXDataTypeEnumString);
+                            var valModelCode = new FENROBEXValue<string>(Converters.ConvertModelCode(Converters.ConvertByteArrToUInt(response.SubArray(currentByteToRead, 4))), FENROBEXType.STRING);
                             paramsWithValues.Add(currentConfig, valModelCode);
                             currentByteToRead += 4;
                             break;
@@ -285,7 +283,7 @@ namespace FENROBEX.Telbetec.Gateway
                 // extract the control mode from the bitmap
                 //   0b00000000=per-phase, 0b00000010=synchronized
 
-                paramsWithValues.Add(config, new FENROBEXValue<ushort>((ushort)((rawVal & 0b00000010) >> 1).Value, FENROBEXType.FENROBEXDataTypeEnumUshort));
+                paramsWithValues.Add(config, new FENROBEXValue<ushort>((ushort)((rawVal & 0b00000010) >> 1).Value, FENROBEXType.UINT2));
                 validatedConfigurations.Remove(config);
 
 
@@ -349,7 +347,7 @@ namespace FENROBEX.Telbetec.Gateway
                 // change to OPERATION_CONTROL_MODE
                 validatedConfigurations.Remove(g3_VoltageControlEnable);
 
-                paramsWithValues.Add(config, new FENROBEXValue<ushort>(valOut, FENROBEXType.FENROBEXDataTypeEnumUshort));
+                paramsWithValues.Add(config, new FENROBEXValue<ushort>(valOut, FENROBEXType.UINT2));
                 validatedConfigurations.Remove(config);
             }
             return currentByteToRead;
@@ -390,7 +388,7 @@ namespace FENROBEX.Telbetec.Gateway
                 validatedConfigurations.Remove(g3_Channel_Shift_Im);
                 validatedConfigurations.Remove(g3_Channel_Shift_Ic);
 
-                paramsWithValues.Add(config, new FENROBEXValue<ushort>(samplingConfiguration, FENROBEXType.FENROBEXDataTypeEnumUshort));
+                paramsWithValues.Add(config, new FENROBEXValue<ushort>(samplingConfiguration, FENROBEXType.UINT2));
                 validatedConfigurations.Remove(config);
             }
             return currentByteToRead;
@@ -447,7 +445,7 @@ namespace FENROBEX.Telbetec.Gateway
                 validatedConfigurations.Remove(g3_Main_Feeder_type);
                 validatedConfigurations.Remove(g3_GroupSizeMode);
 
-                paramsWithValues.Add(config, new FENROBEXValue<ushort>(res, FENROBEXType.FENROBEXDataTypeEnumUshort));
+                paramsWithValues.Add(config, new FENROBEXValue<ushort>(res, FENROBEXType.UINT2));
                 validatedConfigurations.Remove(config);
             }
             return currentByteToRead;

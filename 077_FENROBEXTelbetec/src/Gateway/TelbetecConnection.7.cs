@@ -42,7 +42,7 @@ namespace FENROBEX.Telbetec.Gateway
                 // Main feeder zero returns the bank feeder code unchanged; any other main feeder
                 // shifts it by 7, so the two ranges do not overlap, e.g. bank feeder 2 gives 2 or
                 // 9.
-                paramsWithValues.Add(config, new FENROBEXValue<ushort>((ushort)(mainFeeder == 0 ? bankFeeder : bankFeeder + 7), FENROBEXType.UINT16));
+                paramsWithValues.Add(config, new FENROBEXValue<ushort>((ushort)(mainFeeder == 0 ? bankFeeder : bankFeeder + 7), FENROBEXType.UINT2));
                 validatedConfigurations.Remove(config);
             }
 
@@ -81,7 +81,7 @@ namespace FENROBEX.Telbetec.Gateway
                 {
                     sharingActivationValue = 2;
                 }
-                paramsWithValues.Add(config, new FENROBEXValue<ushort>(sharingActivationValue, FENROBEXType.UINT16));
+                paramsWithValues.Add(config, new FENROBEXValue<ushort>(sharingActivationValue, FENROBEXType.UINT2));
                 validatedConfigurations.Remove(config);
             }
 
@@ -104,7 +104,7 @@ namespace FENROBEX.Telbetec.Gateway
                 // dictionary, carrying the details of the requested parameter.
                 var conf = DeviceConfigurations.Instance.ConfigsDictionary[configName];
                 conf.Details = config.Details;
-                paramsWithValues.Add(conf, new FENROBEXValue<ushort>((ushort)((lpReverse & bitOffset) >> pNum - 1), FENROBEXType.UINT16));
+                paramsWithValues.Add(conf, new FENROBEXValue<ushort>((ushort)((lpReverse & bitOffset) >> pNum - 1), FENROBEXType.UINT2));
                 currentByteToRead += 2;
             }
             // The configs sequence is enumerated again here, so it must give the same items as in
@@ -131,7 +131,7 @@ namespace FENROBEX.Telbetec.Gateway
                 validatedConfigurations.Remove(configsToRemove1);
                 validatedConfigurations.Remove(configsToRemove2);
 
-                paramsWithValues.Add(config, new FENROBEXValue<float>(numSteps.Value * stepSize.Value, FENROBEXType.FLOAT));
+                paramsWithValues.Add(config, new FENROBEXValue<float>(numSteps.Value * stepSize.Value, FENROBEXType.REAL4));
                 validatedConfigurations.Remove(config);
             }
 
@@ -169,7 +169,7 @@ namespace FENROBEX.Telbetec.Gateway
                 // chosen in this branch.
                 ushort valueToReturn = opMode == 0 ? (ushort)totalConnectedCaps : manualConnectedSteps;
 
-                paramsWithValues.Add(config, new FENROBEXValue<ushort>(valueToReturn, FENROBEXType.UINT16));
+                paramsWithValues.Add(config, new FENROBEXValue<ushort>(valueToReturn, FENROBEXType.UINT2));
                 validatedConfigurations.Remove(configToRemove2);
                 validatedConfigurations.Remove(configToRemove1);
                 validatedConfigurations.Remove(config);
@@ -193,7 +193,7 @@ namespace FENROBEX.Telbetec.Gateway
                 validatedConfigurations.Remove(configsToRemove1);
                 validatedConfigurations.Remove(configsToRemove2);
 
-                paramsWithValues.Add(config, new FENROBEXValue<float>(stepSize.Value * currentConnectedSteps.Value, FENROBEXType.FLOAT));
+                paramsWithValues.Add(config, new FENROBEXValue<float>(stepSize.Value * currentConnectedSteps.Value, FENROBEXType.REAL4));
                 validatedConfigurations.Remove(config);
             }
 
@@ -218,7 +218,7 @@ namespace FENROBEX.Telbetec.Gateway
                 // Model M reports the step size in tenths, e.g. 125 becomes 12.5, times 4
                 // connected steps gives 50.
                 var singleStepSizeVar = (float)(stepSize.Value / 10.0);
-                paramsWithValues.Add(config, new FENROBEXValue<float>(singleStepSizeVar * currentConnectedSteps.Value, FENROBEXType.FLOAT));
+                paramsWithValues.Add(config, new FENROBEXValue<float>(singleStepSizeVar * currentConnectedSteps.Value, FENROBEXType.REAL4));
                 validatedConfigurations.Remove(config);
             }
 
@@ -245,7 +245,7 @@ namespace FENROBEX.Telbetec.Gateway
                     }
                 }
                 validatedConfigurations.RemoveAll(c => reports.Contains(c));
-                paramsWithValues.Add(config, new FENROBEXValue<ushort>((ushort)(status ? 1 : 0), FENROBEXType.UINT16));
+                paramsWithValues.Add(config, new FENROBEXValue<ushort>((ushort)(status ? 1 : 0), FENROBEXType.UINT2));
                 validatedConfigurations.Remove(config);
 
             }
@@ -254,7 +254,7 @@ namespace FENROBEX.Telbetec.Gateway
         }
         private BaseValue ParseByteTypeConfigValue(byte[] response, int currentByteToRead)
         {
-            return new FENROBEXValue<ushort>(Converters.ConvertByteArrToUShort(response.SubArray(currentByteToRead, 2)), FENROBEXType.UINT16);
+            return new FENROBEXValue<ushort>(Converters.ConvertByteArrToUShort(response.SubArray(currentByteToRead, 2)), FENROBEXType.UINT2);
         }
         private ushort ParseSingleByteTypeToUshort(byte[] response)
         {
@@ -343,7 +343,7 @@ namespace FENROBEX.Telbetec.Gateway
             var offSetFromUTC = GetComponentUTCOffset(compID, dateTime.TicksTelroLor);
             dateTime = dateTime.AddPQZDateTimeTicks(-offSetFromUTC);
 
-            return new FENROBEXValue<PQZDateTime>(dateTime, FENROBEXType.DATETIME);
+            return new FENROBEXValue<PQZDateTime>(dateTime, FENROBEXType.PQZTIME);
         }
         private BaseValue CalculateDSPFloatValue(ConfigurationParameterBase conf, byte[] paramValueByte, byte[] exponentInByte)
         {
@@ -363,28 +363,28 @@ namespace FENROBEX.Telbetec.Gateway
                     return new FENROBEXValue<byte>((byte)dspValue, FENROBEXType.UINT8);
                 case FENROBEXType.CHAR:
                     return new FENROBEXValue<char>((char)dspValue, FENROBEXType.CHAR);
-                case FENROBEXType.INT16:
-                    return new FENROBEXValue<short>((short)dspValue, FENROBEXType.INT16);
-                case FENROBEXType.UINT16:
-                    return new FENROBEXValue<ushort>((ushort)dspValue, FENROBEXType.UINT16);
-                case FENROBEXType.INT32:
-                    return new FENROBEXValue<int>((int)dspValue, FENROBEXType.INT32);
-                case FENROBEXType.UINT32:
-                    return new FENROBEXValue<uint>((uint)dspValue, FENROBEXType.UINT32);
-                case FENROBEXType.INT64:
-                    return new FENROBEXValue<long>((long)dspValue, FENROBEXType.INT64);
+                case FENROBEXType.INT2:
+                    return new FENROBEXValue<short>((short)dspValue, FENROBEXType.INT2);
+                case FENROBEXType.UINT2:
+                    return new FENROBEXValue<ushort>((ushort)dspValue, FENROBEXType.UINT2);
+                case FENROBEXType.INT4:
+                    return new FENROBEXValue<int>((int)dspValue, FENROBEXType.INT4);
+                case FENROBEXType.UINT4:
+                    return new FENROBEXValue<uint>((uint)dspValue, FENROBEXType.UINT4);
+                case FENROBEXType.INT8:
+                    return new FENROBEXValue<long>((long)dspValue, FENROBEXType.INT8);
                 case FENROBEXType.UINT64:
                     return new FENROBEXValue<ulong>((ulong)dspValue, FENROBEXType.UINT64);
-                case FENROBEXType.FLOAT:
-                    return new FENROBEXValue<float>(dspValue, FENROBEXType.FLOAT);
-                case FENROBEXType.DOUBLE:
-                    return new FENROBEXValue<double>(dspValue, FENROBEXType.DOUBLE);
+                case FENROBEXType.REAL4:
+                    return new FENROBEXValue<float>(dspValue, FENROBEXType.REAL4);
+                case FENROBEXType.REAL8:
+                    return new FENROBEXValue<double>(dspValue, FENROBEXType.REAL8);
                 case FENROBEXType.STRING:
                     return new FENROBEXValue<string>($"{dspValue}", FENROBEXType.STRING);
-                case FENROBEXType.DATETIME:
+                case FENROBEXType.PQZTIME:
                     // A DATETIME parameter does not use the device value; the current time is
                     // returned instead.
-                    return new FENROBEXValue<PQZDateTime>(PQZDateTime.NowTelroLor, FENROBEXType.DATETIME);
+                    return new FENROBEXValue<PQZDateTime>(PQZDateTime.NowTelroLor, FENROBEXType.PQZTIME);
                 case FENROBEXType.UNKNOWN:
                 default:
                     throw new NotSupportedException("Not supported");

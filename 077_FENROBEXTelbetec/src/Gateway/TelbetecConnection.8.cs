@@ -90,7 +90,7 @@ namespace FENROBEX.Telbetec.Gateway
 
             switch (confValueType)
             {
-                case FENROBEXType.Byte:
+                case FENROBEXType.UINT1:
                     castVal = configAndVal.ConfigurationValue as FENROBEXValue<byte>;
                     confValueAsFloat = castVal.Value;
                     break;
@@ -102,31 +102,31 @@ namespace FENROBEX.Telbetec.Gateway
                     castShort = configAndVal.ConfigurationValue as FENROBEXValue<short>;
                     confValueAsFloat = castShort.Value;
                     break;
-                case FENROBEXType.UInt16:
+                case FENROBEXType.UINT2:
                     castUShort = configAndVal.ConfigurationValue as FENROBEXValue<ushort>;
                     confValueAsFloat = castUShort.Value;
                     break;
-                case FENROBEXType.Int32:
+                case FENROBEXType.INT4:
                     castInt = configAndVal.ConfigurationValue as FENROBEXValue<int>;
                     confValueAsFloat = castInt.Value;
                     break;
-                case FENROBEXType.UInt32:
+                case FENROBEXType.UINT4:
                     castUInt = configAndVal.ConfigurationValue as FENROBEXValue<uint>;
                     confValueAsFloat = castUInt.Value;
                     break;
-                case FENROBEXType.Int64:
+                case FENROBEXType.INT8:
                     castLong = configAndVal.ConfigurationValue as FENROBEXValue<long>;
                     confValueAsFloat = castLong.Value;
                     break;
-                case FENROBEXType.UInt64:
+                case FENROBEXType.UINT8:
                     castULong = configAndVal.ConfigurationValue as FENROBEXValue<ulong>;
                     confValueAsFloat = castULong.Value;
                     break;
-                case FENROBEXType.Float:
+                case FENROBEXType.REAL4:
                     castFloat = configAndVal.ConfigurationValue as FENROBEXValue<float>;
                     confValueAsFloat = castFloat.Value;
                     break;
-                case FENROBEXType.Double:
+                case FENROBEXType.REAL8:
                     castDouble = configAndVal.ConfigurationValue as FENROBEXValue<double>;
                     confValueAsFloat = (float)castDouble.Value;
                     break;
@@ -280,7 +280,7 @@ namespace FENROBEX.Telbetec.Gateway
             // A harmonic parameter is looked up by the code of its clone, so the mapping holds one
             // entry per harmonic group rather than per harmonic order.
             if (firstParam is StandardMeasurementParameter param && param.IsHarmonicParameter)
-                code = (firstParam.CloneWithDiffrentHarmonic() as MeasurementParameterBase).BuidCodeFromParameter();
+                code = (firstParam.CloneWithDiffrentHarmonic(-1) as MeasurementParameterBase).BuidCodeFromParameter();
             else
                 code = firstParam.BuidCodeFromParameter();
             if (_deviceMapping.TryGetValue(code, out TelbetecParameter telbetecParam))
@@ -334,7 +334,7 @@ namespace FENROBEX.Telbetec.Gateway
             {
                 string code;
                 if (reqParam is StandardMeasurementParameter param && param.IsHarmonicParameter)
-                    code = (reqParam.CloneWithDiffrentHarmonic() as MeasurementParameterBase).BuidCodeFromParameter();
+                    code = (reqParam.CloneWithDiffrentHarmonic(-1) as MeasurementParameterBase).BuidCodeFromParameter();
                 else
                     code = reqParam.BuidCodeFromParameter();
 
@@ -447,7 +447,7 @@ namespace FENROBEX.Telbetec.Gateway
             {
                 string code;
                 if (reqParam is StandardMeasurementParameter param && param.IsHarmonicParameter)
-                    code = (reqParam.CloneWithDiffrentHarmonic() as MeasurementParameterBase).BuidCodeFromParameter();
+                    code = (reqParam.CloneWithDiffrentHarmonic(-1) as MeasurementParameterBase).BuidCodeFromParameter();
                 else
                     code = reqParam.BuidCodeFromParameter();
 
@@ -500,7 +500,7 @@ namespace FENROBEX.Telbetec.Gateway
             {
                 string paramCode;
                 if (param is StandardMeasurementParameter && (param as StandardMeasurementParameter).IsHarmonicParameter)
-                    paramCode = (param.CloneWithDiffrentHarmonic() as MeasurementParameterBase).BuidCodeFromParameter();
+                    paramCode = (param.CloneWithDiffrentHarmonic(-1) as MeasurementParameterBase).BuidCodeFromParameter();
                 else
                     paramCode = param.BuidCodeFromParameter();
 
@@ -547,7 +547,7 @@ namespace FENROBEX.Telbetec.Gateway
             {
                 string paramCode;
                 if (param is StandardMeasurementParameter && (param as StandardMeasurementParameter).IsHarmonicParameter)
-                    paramCode = (param.CloneWithDiffrentHarmonic() as MeasurementParameterBase).BuidCodeFromParameter();
+                    paramCode = (param.CloneWithDiffrentHarmonic(-1) as MeasurementParameterBase).BuidCodeFromParameter();
                 else
                     paramCode = param.BuidCodeFromParameter();
 
@@ -623,7 +623,7 @@ namespace FENROBEX.Telbetec.Gateway
         {
             var paramValue = GetValueDSPFloat(paramValueByte, exponentInByte);
 
-            return new FENROBEXValue<float>((float)paramValue, FENROBEXType.Float);
+            return new FENROBEXValue<float>((float)paramValue, FENROBEXType.REAL4);
         }
 
         private float CalculateDSPFloatValueParametersForRealTimeData(byte[] paramValueByte, byte[] exponentInByte)
@@ -704,7 +704,7 @@ namespace FENROBEX.Telbetec.Gateway
             string xmlRequest = BuildUTCOffsetRequest(componentID, time);
             FENROBEXRecordsContainer record = (FENROBEXResponse)PQZxmlReader.ReadMessage(this._hostXmlRequest(xmlRequest), null, false);
 
-            return ((record as FENROBEXResponse).GetRecord(0) as OperationResponseRecord).OperationConfigurationResult.GetConfigurationValue<long>(StandardConfigurationEnum.UTCOffset);
+            return ((record as FENROBEXResponse).GetRecord(0) as OperationResponseRecord).OperationConfigurationResult.GetConfigurationValue<long>(StandardConfigurationEnum.STD_UTC_OFFSET);
         }
 
         private static string BuildUTCOffsetRequest(Guid componentID ,long? time)

@@ -1,15 +1,12 @@
-using FENROBEX.PQZ_XML;
 using System;
 using System.Collections.Generic;
 using System.IO.Ports;
 using System.Linq;
 using System.Threading;
-using FENROBEX.Data.DataObject;
 using FENROBEX.AddOn.Views;
 using Polly;
 using Polly.Retry;
 using FENROBEX.Data;
-using FENROBEX.Common.Functions;
 
 namespace FENROBEX.Telbetec.Gateway
 {
@@ -26,7 +23,7 @@ namespace FENROBEX.Telbetec.Gateway
             // the same port.
             lock (LockerRequestResponse)
             {
-                OpenConnection(serialProduct);
+                OpenConnection(serialProduct, false);
 
                 _serialPort.Write(bufferRequest, 0, bufferRequest.Length);
 
@@ -66,7 +63,7 @@ namespace FENROBEX.Telbetec.Gateway
             {
                 try
                 {
-                    OpenConnection(serialProduct, checkIsSync);
+                    OpenConnection(serialProduct, false);
 
                     // Stale bytes from an earlier exchange are dropped so the reply is read from
                     // its first byte.

@@ -156,7 +156,7 @@ namespace FENROBEX.Telbetec.Gateway
             _groupTestLock = new object();
             _frequencyConfig = new HashSet<ConfigurationParameterBase>
             {
-                new StandardConfiguration(StandardConfigurationEnum.G3_FREQ, FENROBEXType.Float)
+                new StandardConfiguration(StandardConfigurationEnum.G3_FREQ, FENROBEXType.REAL4)
             };
 
             _paramToRequestRealTimeCycleAnd1Sec = new List<MeasurementParameterBase>();
@@ -219,7 +219,7 @@ namespace FENROBEX.Telbetec.Gateway
             foreach (ConfigurationParameterBase configuration in DeviceConfigurations.Instance.ConfigsDictionary.Values)
             {
                 ConfigurationParameterAndValue configurationResult = new ConfigurationParameterAndValue
-                    (configuration, new NoValue(FENROBEXType.UShort), PQZStatus.OK);
+                    (configuration, new NoValue(FENROBEXType.UINT2), PQZStatus.OK);
                 result.Add(configurationResult);
             }
 
@@ -344,7 +344,7 @@ namespace FENROBEX.Telbetec.Gateway
                         // status.
                         if (SerialToG3InfoDevices.TryGetValue(boxCodeAndSerialProduct.Serial, out info))
                         {
-                            BaseValue val = new FENROBEXValue<int>((int)info.Product, FENROBEXType.Int);
+                            BaseValue val = new FENROBEXValue<int>((int)info.Product, FENROBEXType.INT4);
                             configuraitonsValues.Add(config, val);
                         }
                     }
@@ -353,7 +353,7 @@ namespace FENROBEX.Telbetec.Gateway
                         G3DeviceInfo info;
                         if (SerialToG3InfoDevices.TryGetValue(boxCodeAndSerialProduct.Serial, out info))
                         {
-                            BaseValue val = new FENROBEXValue<string>(info.Version, FENROBEXType.String);
+                            BaseValue val = new FENROBEXValue<string>(info.Version, FENROBEXType.STRING);
                             configuraitonsValues.Add(config, val);
                         }
                     }
@@ -362,7 +362,7 @@ namespace FENROBEX.Telbetec.Gateway
                         G3DeviceInfo info;
                         if (SerialToG3InfoDevices.TryGetValue(boxCodeAndSerialProduct.Serial, out info))
                         {
-                            BaseValue val = new FENROBEXValue<string>(info.SerialNumber, FENROBEXType.String);
+                            BaseValue val = new FENROBEXValue<string>(info.SerialNumber, FENROBEXType.STRING);
                             configuraitonsValues.Add(config, val);
                         }
                     }
@@ -371,7 +371,7 @@ namespace FENROBEX.Telbetec.Gateway
                         G3DeviceInfo info;
                         if (SerialToG3InfoDevices.TryGetValue(boxCodeAndSerialProduct.Serial, out info))
                         {
-                            FENROBEXValue<string> val = new FENROBEXValue<string>(info.ModelCode, FENROBEXType.String);
+                            FENROBEXValue<string> val = new FENROBEXValue<string>(info.ModelCode, FENROBEXType.STRING);
                             configuraitonsValues.Add(config, val);
                         }
                     }
@@ -396,14 +396,14 @@ namespace FENROBEX.Telbetec.Gateway
                             {
                                 secGroup = modelCodeInfo[2].Value;
                             }
-                            FENROBEXValue<string> val = new FENROBEXValue<string>(string.Empty, FENROBEXType.String);
+                            FENROBEXValue<string> val = new FENROBEXValue<string>(string.Empty, FENROBEXType.STRING);
                             if (config.ParameterCode.EndsWith("1"))
                             {
-                                val = new FENROBEXValue<string>(firstGroup, FENROBEXType.String);
+                                val = new FENROBEXValue<string>(firstGroup, FENROBEXType.STRING);
                             }
                             else
                             {
-                                val = new FENROBEXValue<string>(secGroup, FENROBEXType.String);
+                                val = new FENROBEXValue<string>(secGroup, FENROBEXType.STRING);
                             }
 
                             configuraitonsValues.Add(config, val);
@@ -414,7 +414,7 @@ namespace FENROBEX.Telbetec.Gateway
                         G3DeviceInfo info;
                         if (SerialToG3InfoDevices.TryGetValue(boxCodeAndSerialProduct.Serial, out info))
                         {
-                            FENROBEXValue<string> val = new FENROBEXValue<string>(info.HwVersion, FENROBEXType.String);
+                            FENROBEXValue<string> val = new FENROBEXValue<string>(info.HwVersion, FENROBEXType.STRING);
                             configuraitonsValues.Add(config, val);
                         }
                     }
@@ -466,7 +466,7 @@ namespace FENROBEX.Telbetec.Gateway
                         }
                         else
                         {
-                            configuraitonsValues.Add(config, new FENROBEXValue<ushort>(0, FENROBEXType.UShort));
+                            configuraitonsValues.Add(config, new FENROBEXValue<ushort>(0, FENROBEXType.UINT2));
                         }
                     }
                     else if (config.ParameterCode.StartsWith("G3_Sampling_Configuration"))
@@ -510,12 +510,12 @@ namespace FENROBEX.Telbetec.Gateway
                     if (config.ParameterCode.StartsWith("G3_Im"))
                     {
                         specialConfigs.Value.Add(new CustomConfiguration(string.Format("G3_Inverse_IMain{0}", config.ParameterCode.Last())
-                            , FENROBEXType.UShort, config.Details));
+                            , FENROBEXType.UINT2, config.Details));
                     }
                     else if (config.ParameterCode.StartsWith("G3_Ic"))
                     {
                         specialConfigs.Value.Add(new CustomConfiguration(string.Format("G3_Inverse_ISecond{0}", config.ParameterCode.Last())
-                            , FENROBEXType.UShort, config.Details));
+                            , FENROBEXType.UINT2, config.Details));
                     }
                     else if (config.ParameterCode.StartsWith("G3_ACTIVE_PHASES"))
                     {

@@ -136,7 +136,7 @@ namespace FENROBEX.Telbetec.Gateway
             }
             catch (Exception ex)
             {
-                return new OperationStatus(StatusCode.Fail, ex.Message);
+                return new OperationStatus(StatusCode.Failure, ex.Message);
             }
         }
         #endregion
@@ -187,7 +187,7 @@ namespace FENROBEX.Telbetec.Gateway
             }
             catch (Exception ex)
             {
-                return new OperationStatus(StatusCode.Fail, ex.Message);
+                return new OperationStatus(StatusCode.Failure, ex.Message);
             }
         }
 
@@ -240,7 +240,7 @@ namespace FENROBEX.Telbetec.Gateway
             }
             catch (Exception ex)
             {
-                return new OperationStatus(StatusCode.Fail, ex.Message);
+                return new OperationStatus(StatusCode.Failure, ex.Message);
             }
         }
         #endregion
@@ -295,7 +295,7 @@ namespace FENROBEX.Telbetec.Gateway
             {
                 FENROBEXRequest req = PQZBinaryReader.ReadMessage(request, null) as FENROBEXRequest;
                 // The XML output of this call is discarded.
-                PQZxmlWriter.WriteMessage(req);
+                PQZxmlWriter.WriteMessage(req, true);
 
                 if (_connectionsToPort.TryGetValue(ConnectionID, out string port) &&
                     _connectionToBoxCodeAndSerial.TryGetValue(ConnectionID, out TelbetecBox boxCodeAndSerial) &&
@@ -307,11 +307,11 @@ namespace FENROBEX.Telbetec.Gateway
                     return new OperationStatus(StatusCode.Success, "");
                 }
 
-                return new OperationStatus(StatusCode.Fail, "fail to get connection");
+                return new OperationStatus(StatusCode.Failure, "fail to get connection");
             }
             catch (Exception ex)
             {
-                return new OperationStatus(StatusCode.Fail, ex.Message);
+                return new OperationStatus(StatusCode.Failure, ex.Message);
             }
         }
 
@@ -332,11 +332,11 @@ namespace FENROBEX.Telbetec.Gateway
                     return new OperationStatus(StatusCode.Success, "");
                 }
 
-                return new OperationStatus(StatusCode.Fail, "fail to get connection");
+                return new OperationStatus(StatusCode.Failure, "fail to get connection");
             }
             catch (Exception ex)
             {
-                return new OperationStatus(StatusCode.Fail, ex.Message);
+                return new OperationStatus(StatusCode.Failure, ex.Message);
             }
         }
         #endregion
@@ -420,7 +420,7 @@ namespace FENROBEX.Telbetec.Gateway
                         case RecordType.GetEvents:
                             if (conn == null || conn.IsUnitSilent(boxCodeAndSerialProduct))
                             {
-                                response.AddRecord(new ErrorRecord(record.ObjectID, PQZStatus.Timeout));
+                                response.AddRecord(new ErrorRecord(record.ObjectID, PQZStatus.TIME_OUT));
                             }
 
                             Guid compId;
@@ -443,7 +443,7 @@ namespace FENROBEX.Telbetec.Gateway
                         case RecordType.SetInstantConfiguration:
                             if (conn == null || conn.IsUnitSilent(boxCodeAndSerialProduct))
                             {
-                                response.AddRecord(new ErrorRecord(record.ObjectID, PQZStatus.Timeout));
+                                response.AddRecord(new ErrorRecord(record.ObjectID, PQZStatus.TIME_OUT));
                             }
 
                             Guid compIdSet;
@@ -468,7 +468,7 @@ namespace FENROBEX.Telbetec.Gateway
                         case RecordType.GetInstantConfiguration:
                             if (conn == null || conn.IsUnitSilent(boxCodeAndSerialProduct))
                             {
-                                response.AddRecord(new ErrorRecord(record.ObjectID, PQZStatus.Timeout));
+                                response.AddRecord(new ErrorRecord(record.ObjectID, PQZStatus.TIME_OUT));
                             }
 
                             Guid compIdGet;
@@ -530,7 +530,7 @@ namespace FENROBEX.Telbetec.Gateway
 
                                     foreach (var param in paramsToCheck)
                                     {
-                                        var parameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(param, FENROBEXType.FLOAT, null);
+                                        var parameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(param, FENROBEXType.REAL4, null);
 
                                         bool isSupported;
                                         bool didReplace = false;
@@ -539,7 +539,7 @@ namespace FENROBEX.Telbetec.Gateway
                                         if (parameter.Quantity != QuantityEnum.Support)
                                         {
                                             didReplace = true;
-                                            if (parameter.Quantity == QuantityEnum.All)
+                                            if (parameter.Quantity == QuantityEnum.ALL)
                                             {
                                                 // Automatic calc base
                                                 calcBase = GetBestCalcBaseInAutoCase.GetBestCalcBaseForRealTimeParameter(parameter.SyncInterval, calcBaseAutoArray, parameter.Quantity);
@@ -611,7 +611,7 @@ namespace FENROBEX.Telbetec.Gateway
 
                                     if (conn == null || conn.IsUnitSilent(boxCodeAndSerialProduct))
                                     {
-                                        response.AddRecord(new ErrorRecord(operationRequestRecord.ObjectID, PQZStatus.Timeout));
+                                        response.AddRecord(new ErrorRecord(operationRequestRecord.ObjectID, PQZStatus.TIME_OUT));
                                     }
 
                                     byte keybordCommand = operationRequestRecord.OperationConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.KeybordCommand);
@@ -639,7 +639,7 @@ namespace FENROBEX.Telbetec.Gateway
 
                                     if (conn == null || conn.IsUnitSilent(boxCodeAndSerialProduct))
                                     {
-                                        response.AddRecord(new ErrorRecord(operationRequestRecord.ObjectID, PQZStatus.Timeout));
+                                        response.AddRecord(new ErrorRecord(operationRequestRecord.ObjectID, PQZStatus.TIME_OUT));
                                     }
 
                                     HashSet<MeasurementParameterBase> paramsContCycle = new HashSet<MeasurementParameterBase>();
@@ -659,7 +659,7 @@ namespace FENROBEX.Telbetec.Gateway
                                             var paramsArrayString = (t.ConfigurationValue as FENROBEXValue<ListValuesContainer<string>>).Value.ToList();
                                             foreach (var p in paramsArrayString)
                                             {
-                                                var parameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(p, FENROBEXType.FLOAT, null);
+                                                var parameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(p, FENROBEXType.REAL4, null);
 
                                                 // Parameters whose calc base is neither Cycle nor
                                                 // MS200 are dropped without notice.
@@ -703,7 +703,7 @@ namespace FENROBEX.Telbetec.Gateway
 
                                     if (conn == null || conn.IsUnitSilent(boxCodeAndSerialProduct))
                                     {
-                                        response.AddRecord(new ErrorRecord(operationRequestRecord.ObjectID, PQZStatus.Timeout));
+                                        response.AddRecord(new ErrorRecord(operationRequestRecord.ObjectID, PQZStatus.TIME_OUT));
                                     }
 
                                     foreach (var t in operationRequestRecord.OperationConfiguration.GetAllConfigurationsParameterAndValues())
@@ -742,7 +742,7 @@ namespace FENROBEX.Telbetec.Gateway
                                     FENROBEXRecordBase runSystemTestResult;
                                     if (conn == null || conn.IsUnitSilent(boxCodeAndSerialProduct))
                                     {
-                                        runSystemTestResult = new ErrorRecord(operationRequestRecord.ObjectID, PQZStatus.Timeout);
+                                        runSystemTestResult = new ErrorRecord(operationRequestRecord.ObjectID, PQZStatus.TIME_OUT);
                                     }
                                     else
                                     {
@@ -849,7 +849,7 @@ namespace FENROBEX.Telbetec.Gateway
             }
             catch (Exception e)
             {
-                var status = new FENROBEX.Telbetec.Gateway.Models.OperationStatus(StatusCode.Fail, "Response failed");
+                var status = new FENROBEX.Telbetec.Gateway.Models.OperationStatus(StatusCode.Failure, "Response failed");
                 conn.BinaryCallback(connectionID, requestID, response, status, e);
             }
         }
@@ -868,7 +868,7 @@ namespace FENROBEX.Telbetec.Gateway
             }
             catch (Exception e)
             {
-                var status = new FENROBEX.Telbetec.Gateway.Models.OperationStatus(StatusCode.Fail, "Response failed");
+                var status = new FENROBEX.Telbetec.Gateway.Models.OperationStatus(StatusCode.Failure, "Response failed");
                 conn.XmlCallback(connectionID, requestID, response, status, e);
             }
         }
@@ -985,12 +985,12 @@ namespace FENROBEX.Telbetec.Gateway
                     return null;
                 }
 
-                result.AddParamWithValue(new CustomConfiguration("MAIN_NO_GROUP", FENROBEXType.FLOAT, new ConfigurationParameterDetails()), qMainPre);
-                result.AddParamWithValue(new CustomConfiguration("CAPS_NO_GROUP", FENROBEXType.FLOAT, new ConfigurationParameterDetails()), qCapsPre);
-                result.AddParamWithValue(new CustomConfiguration("LOAD_NO_GROUP", FENROBEXType.FLOAT, new ConfigurationParameterDetails()), qLoadPre);
-                result.AddParamWithValue(new CustomConfiguration("MAIN_WITH_GROUP", FENROBEXType.FLOAT, new ConfigurationParameterDetails()), qMainPost);
-                result.AddParamWithValue(new CustomConfiguration("CAPS_WITH_GROUP", FENROBEXType.FLOAT, new ConfigurationParameterDetails()), qCapsPost);
-                result.AddParamWithValue(new CustomConfiguration("LOAD_WITH_GROUP", FENROBEXType.FLOAT, new ConfigurationParameterDetails()), qLoadPost);
+                result.AddParamWithValue(new CustomConfiguration("MAIN_NO_GROUP", FENROBEXType.REAL4, new ConfigurationParameterDetails()), qMainPre);
+                result.AddParamWithValue(new CustomConfiguration("CAPS_NO_GROUP", FENROBEXType.REAL4, new ConfigurationParameterDetails()), qCapsPre);
+                result.AddParamWithValue(new CustomConfiguration("LOAD_NO_GROUP", FENROBEXType.REAL4, new ConfigurationParameterDetails()), qLoadPre);
+                result.AddParamWithValue(new CustomConfiguration("MAIN_WITH_GROUP", FENROBEXType.REAL4, new ConfigurationParameterDetails()), qMainPost);
+                result.AddParamWithValue(new CustomConfiguration("CAPS_WITH_GROUP", FENROBEXType.REAL4, new ConfigurationParameterDetails()), qCapsPost);
+                result.AddParamWithValue(new CustomConfiguration("LOAD_WITH_GROUP", FENROBEXType.REAL4, new ConfigurationParameterDetails()), qLoadPost);
 
                 // For example, qMainPre = 5200 and qLoadPre = 4700 give a difference of 500, which
                 // is below 1000, so the pre-test main and load count as equal.
@@ -1026,7 +1026,7 @@ namespace FENROBEX.Telbetec.Gateway
             }
             catch
             {
-                status = PQZStatus.Timeout;
+                status = PQZStatus.TIME_OUT;
                 return null;
             }
 
@@ -1279,13 +1279,13 @@ namespace FENROBEX.Telbetec.Gateway
             var confsrecord = new FENROBEX.Data.RecordsContainer.Records.GetInstantConfigurationRecord(componentID);
             confsrecord.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.PortName, FENROBEXType.STRING));
             confsrecord.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.DeviceSerialNumber, FENROBEXType.STRING));
-            confsrecord.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.PortBaudrate, FENROBEXType.INT32));
-            confsrecord.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.SerialNumber, FENROBEXType.UINT16));
+            confsrecord.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.PortBaudrate, FENROBEXType.INT4));
+            confsrecord.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.SerialNumber, FENROBEXType.UINT2));
 
             var request = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
             request.AddRecord(confsrecord);
 
-            return PQZxmlWriter.WriteMessage(request);
+            return PQZxmlWriter.WriteMessage(request, true);
         }
         #endregion
 

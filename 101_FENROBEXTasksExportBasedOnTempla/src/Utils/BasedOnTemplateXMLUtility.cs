@@ -449,7 +449,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateCommon.Utils
                     var eventTemplate = ParametersTemplatesXMLUtility.ReadParametersTemplate(templateData.TemplateXml, templateData.Name,
                                                                                              out bParameterError);
                     //Event template is allowed only to be simple value type.
-                    if (eventTemplate != null && eventTemplate.TemplateType == ParametersTemplateType.SimpleValue)
+                    if (eventTemplate != null && eventTemplate.TemplateType == ParametersTemplateType.Event)
                     {
                         templateData.TemplateObject = eventTemplate;
                     }

@@ -51,7 +51,7 @@ namespace FENROBEX.PDC.Concentrators
         private const Int32 PhasorTypeIndex = 2;
 
         // Variables
-        private static readonly SyncInterval _sync = new SyncInterval(IntervalSynchronized.Second);
+        private static readonly SyncInterval _sync = new SyncInterval(IntervalSynchronized.IS1SEC);
 
         private readonly Dictionary<MeasurementKey, MeasurementParameterBase> _measurementParameterMapping;
         private readonly Dictionary<MeasurementParameterBase, MeasurementParameterAndValues> _paramAndValuesMapping;
@@ -232,7 +232,7 @@ namespace FENROBEX.PDC.Concentrators
                             var p = mp.Value;
                             _paramAndValuesMapping[p]
                                 .MeasurementValues.Add(
-                                    new BaseDataValue<Single>((Single)value.Value, FENROBEXType.Float, DataValueStatus.Good)
+                                    new BaseDataValue<Single>((Single)value.Value, FENROBEXType.REAL4, DataValueStatus.Good)
                                 );
                         }
                     }
@@ -292,7 +292,7 @@ namespace FENROBEX.PDC.Concentrators
                     {
                         case ParamTypeEnum.Phasor:
                             units = separatedTag[PhasorTypeIndex].Equals(PhasorType.Voltage.ToString())
-                                ? new StandartUnits(UnitsEnum.Volt)
+                                ? new StandartUnits(UnitsEnum.STD_VOLT)
                                 : separatedTag[PhasorTypeIndex].Equals(PhasorType.Current.ToString())
                                     ? new StandartUnits(UnitsEnum.Ampere)
                                     : null;
@@ -327,7 +327,7 @@ namespace FENROBEX.PDC.Concentrators
                             param = GetMeasurementParameter($"{separatedTag[StationNameIndex]}{'.'}{separatedTag[LabelIndex]}", AvgCalculationType.Mean);
                             break;
                         case ParamTypeEnum.Frequency:
-                            units = new StandartUnits(UnitsEnum.Hertz);
+                            units = new StandartUnits(UnitsEnum.STD_HERTZ);
                             param = GetMeasurementParameter(key.Source, AvgCalculationType.Unkwown, units: units);
                             break;
                         case ParamTypeEnum.ROCOF:
@@ -349,7 +349,7 @@ namespace FENROBEX.PDC.Concentrators
                         {
                             _measurementParameterMapping.Add(key, param);
                             _paramAndValuesMapping.Add(param,
-                                new MeasurementParameterAndValues(param, PQZStatus.Success)
+                                new MeasurementParameterAndValues(param, PQZStatus.OK)
                                 {
                                     MeasurementValues = new List<BaseValue>()
                                 });
@@ -365,7 +365,7 @@ namespace FENROBEX.PDC.Concentrators
         /// </summary>
         private MeasurementParameterBase GetMeasurementParameter(string name,
             AvgCalculationType avgCalculationType,
-            FENROBEXType paramType = FENROBEXType.Float,
+            FENROBEXType paramType = FENROBEXType.REAL4,
             UnitBase units = null,
             string details = "")
         {

@@ -44,7 +44,7 @@ namespace FENROBEX.PDC.Concentrators
             // source.
             concentrator.Reset();
             concentrator.Start();
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         public PQZStatus StartRealtimeConcentrator(Func<byte[], byte[]> requestHandler, int framesPerSecond)
@@ -57,7 +57,7 @@ namespace FENROBEX.PDC.Concentrators
             concentrator.Reset();
             concentrator.Start();
 
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         public PQZStatus SetRealTimeSyncInterval(SyncInterval syncInterval)
@@ -66,7 +66,7 @@ namespace FENROBEX.PDC.Concentrators
                 return PQZStatus.Failed;
 
             concentrator.SyncInterval = syncInterval;
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace FENROBEX.PDC.Concentrators
                 return PQZStatus.Failed;
 
             concentrator.Stop();
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         public void SetComponentId(Guid id)

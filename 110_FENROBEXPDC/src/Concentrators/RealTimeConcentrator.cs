@@ -20,7 +20,6 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks.Dataflow;
 using GSF.TimeSeries;
-using GSF.TimeSeries.Transport;
 using GSF.Units;
 using System;
 using System.Linq;
@@ -47,7 +46,7 @@ namespace FENROBEX.PDC.Concentrators
         /// <summary>
         /// Unused here; the instance SyncInterval property is what gets stamped on the parameters.
         /// </summary>
-        private static readonly SyncInterval _sync = new SyncInterval(IntervalSynchronized.Second);
+        private static readonly SyncInterval _sync = new SyncInterval(IntervalSynchronized.IS1SEC);
 
         /// <summary>
         /// Positions of the fields in a measurement key source split on NAME_SEPARATOR; a phasor
@@ -218,9 +217,9 @@ namespace FENROBEX.PDC.Concentrators
                         {
                             // Units stay null for any phasor type other than voltage or current.
                             units = values[2].Equals(PhasorType.Voltage.ToString())
-                            ? new StandartUnits(UnitsEnum.Volt)
+                            ? new StandartUnits(UnitsEnum.STD_VOLT)
                             : values[2].Equals(PhasorType.Current.ToString())
-                            ? new StandartUnits(UnitsEnum.Amper)
+                            ? new StandartUnits(UnitsEnum.STD_AMP)
                             : null;
                             // Parse throws when the fifth field isn't a PhasorValueType name, and
                             // that aborts the whole build.
@@ -251,7 +250,7 @@ namespace FENROBEX.PDC.Concentrators
                         break;
                     case ParamTypeEnum.Frequency:
                         {
-                            units = new StandartUnits(UnitsEnum.Hertz);
+                            units = new StandartUnits(UnitsEnum.STD_HERTZ);
                             // Frequency and ROCOF keep the full key source as their name and are
                             // never averaged.
                             param = GetMeasurementParameter(key.Source, AvgCalculationType.None, units: units);
@@ -282,7 +281,7 @@ namespace FENROBEX.PDC.Concentrators
         private MeasurementParameterBase GetMeasurementParameter(
             string name,
             AvgCalculationType avgCalculationType,
-            FENROBEXType paramType = FENROBEXType.Instantainous,
+            FENROBEXType paramType = FENROBEXType.REAL4,
             UnitBase units = null,
             string details = "")
         {
@@ -302,7 +301,7 @@ namespace FENROBEX.PDC.Concentrators
 
 
             // Without given units the parameter falls back to hertz per second.
-            param = new CustomMeasurementParameter(name, paramType, SyncInterval, avgUnit: avgCalculationType, customDetails: new MeasurmentsParameterDetails(units ?? new StandartUnits(UnitsEnum.HertzPerSecond), details));
+            param = new CustomMeasurementParameter(name, paramType, SyncInterval, CalculationBase.OriginalMeasurementValues, QuantityEnum.NotDefined, avgCalculationType, details: new MeasurmentsParameterDetails(units ?? new StandartUnits(UnitsEnum.HertzPerSecond), details));
 
             return param;
         }
@@ -323,7 +322,7 @@ namespace FENROBEX.PDC.Concentrators
                         {
                             var param = measurementMapping.Value;
 
-                            _paramAndValuesMapping[param].MeasurementValues.Add(new BaseDataValue<float>((float)measurement.Value, FENROBEXType.Instantainous, FENROBEX.Data.Common.Values.DataValueStatus.Good));
+                            _paramAndValuesMapping[param].MeasurementValues.Add(new BaseDataValue<float>((float)measurement.Value, FENROBEXType.REAL4, FENROBEX.Data.Common.Values.DataValueStatus.Good));
                         }
                     }
 

@@ -32,7 +32,7 @@ namespace FENROBEX.PDC.Extensions
             device.NominalFrequency = configCell.NominalFrequency.ToFenrobexBaseFrequency();
             
             device.Frequency = new ChannelDefinition() { Name = "Frequency", ChannelType = SupportChannelTypeEnum.Frequency };
-            device.ROCOF = new ChannelDefinition() { Name = "ROCOF", ChannelType = SupportChannelTypeEnum.UNKNOWN };
+            device.ROCOF = new ChannelDefinition() { Name = "ROCOF", ChannelType = SupportChannelTypeEnum.None };
 
             var chDefs = new List<ChannelDefinition>();
 
@@ -51,11 +51,11 @@ namespace FENROBEX.PDC.Extensions
             // Analog and digital names are cleaned labels with no type prefix, and all of them
             // have an unknown channel type.
             device.AnalogDefinitions = configCell.AnalogDefinitions
-                                            .Select(a => new ChannelDefinition() { Name = a.Label.CleanName(), ChannelType = SupportChannelTypeEnum.UNKNOWN })
+                                            .Select(a => new ChannelDefinition() { Name = a.Label.CleanName(), ChannelType = SupportChannelTypeEnum.None })
                                             .ToList();
 
             device.DigitalDefinitions = configCell.DigitalDefinitions
-                                            .Select(d => new ChannelDefinition() { Name = d.Label.CleanName(), ChannelType = SupportChannelTypeEnum.UNKNOWN })
+                                            .Select(d => new ChannelDefinition() { Name = d.Label.CleanName(), ChannelType = SupportChannelTypeEnum.None })
                                             .ToList();
         }
 

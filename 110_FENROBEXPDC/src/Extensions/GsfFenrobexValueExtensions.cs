@@ -13,8 +13,8 @@ namespace FENROBEX.PDC.Extensions
         /// Any frequency other than 60 Hz maps to 50 Hz.
         /// </summary>
         public static BaseFrequencyEnum ToFenrobexBaseFrequency(this LineFrequency lineFrequency) => lineFrequency switch {  
-            LineFrequency.Hz60 => BaseFrequencyEnum.F60Hz,
-            _ => BaseFrequencyEnum.F50Hz
+            LineFrequency.Hz60 => BaseFrequencyEnum.Base60Freq,
+            _ => BaseFrequencyEnum.Base50Freq
         };
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace FENROBEX.PDC.Extensions
         {
             PhasorType.Voltage => SupportChannelTypeEnum.Voltage,
             PhasorType.Current => SupportChannelTypeEnum.Current,
-            _ => SupportChannelTypeEnum.UNKNOWN,
+            _ => SupportChannelTypeEnum.None,
         };
 
         /// <summary>
@@ -42,10 +42,10 @@ namespace FENROBEX.PDC.Extensions
         /// </summary>
         public static CommunicationProtocol ToFenrobexCommunicationProtocol(this TransportProtocol protocol) => protocol switch
         {
-            TransportProtocol.Tcp => CommunicationProtocol.TCP,
-            TransportProtocol.Serial => CommunicationProtocol.SERIAL,
-            TransportProtocol.File => CommunicationProtocol.FILE,
-            TransportProtocol.Udp => CommunicationProtocol.UDP,
+            TransportProtocol.Tcp => CommunicationProtocol.Tcp,
+            TransportProtocol.Serial => CommunicationProtocol.Serial,
+            TransportProtocol.File => CommunicationProtocol.File,
+            TransportProtocol.Udp => CommunicationProtocol.Udp,
             _ => throw new NotSupportedException($"TransportProtocol value {protocol} is not supported"),
         };
 
@@ -54,10 +54,10 @@ namespace FENROBEX.PDC.Extensions
         /// </summary>
         public static TransportProtocol ToGsfTransportProtocol(this CommunicationProtocol protocol) => protocol switch
         {
-            CommunicationProtocol.TCP => TransportProtocol.Tcp,
-            CommunicationProtocol.SERIAL => TransportProtocol.Serial,
-            CommunicationProtocol.FILE => TransportProtocol.File,
-            CommunicationProtocol.UDP => TransportProtocol.Udp,
+            CommunicationProtocol.Tcp => TransportProtocol.Tcp,
+            CommunicationProtocol.Serial => TransportProtocol.Serial,
+            CommunicationProtocol.File => TransportProtocol.File,
+            CommunicationProtocol.Udp => TransportProtocol.Udp,
             _ => throw new NotSupportedException($"TransportProtocol value {protocol} is not supported"),
         };
     }

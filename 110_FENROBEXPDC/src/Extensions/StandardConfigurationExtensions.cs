@@ -15,11 +15,11 @@ namespace FENROBEX.PDC.Extensions
         {
             switch (config)
             {
-                case StandardConfigurationEnum.IpAddress:
+                case StandardConfigurationEnum.STD_DEVICE_IP:
                     return "server";
                 case StandardConfigurationEnum.DeviceId:
                     return "accessID";
-                case StandardConfigurationEnum.Port:
+                case StandardConfigurationEnum.ConnectionPort:
                     return "localport";
                 case StandardConfigurationEnum.FramesPerSecond:
                     return "definedFrameRate";

@@ -1,8 +1,5 @@
 using GSF;
-using GSF.Collections;
 using GSF.PhasorProtocols;
-using GSF.Security;
-using GSF.Threading;
 using GSF.TimeSeries;
 using GSF.Units;
 using GSF.Units.EE;

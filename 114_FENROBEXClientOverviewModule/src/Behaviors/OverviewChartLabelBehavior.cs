@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Interactivity;
 using DevExpress.Xpf.Charts;
 using System.Windows.Threading;
-using FENROBEX.Client.Translator;
 
 namespace FENROBEX.Client.OverviewModule.Behaviors
 {

@@ -1,13 +1,11 @@
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
-using FENROBEX.Client.Infrastructers.Controllers;
 using FENROBEX.Client.Infrastructers.Events;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.OverviewModule.Controllers;
 using FENROBEX.Client.OverviewModule.Events;
 using FENROBEX.Client.OverviewModule.ViewModels.Overview;
 using FENROBEX.Client.OverviewModule.Views.Overview;
-using FENROBEX.CommonUI.Models;
 using FENROBEX.CommonUI.Utils;
 using System;
 using System.ComponentModel.Composition;

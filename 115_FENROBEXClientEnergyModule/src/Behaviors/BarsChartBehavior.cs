@@ -11,13 +11,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
-using DevExpress.Data.Utils;
 using System.Windows.Controls;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
 using TelroLor;
 using FENROBEX.Client.EnergyModule.Utils;
-using DevExpress.Xpf.Utils;
 using FENROBEX.Translator;
 
 namespace FENROBEX.Client.EnergyModule.Behaviors

@@ -11,8 +11,6 @@ using FENROBEX.Client.EnergyModule.Utils;
 using FENROBEX.Data.EnergyModule;
 using FENROBEX.Client.EnergyModule.ViewModel;
 using FENROBEX.CommonUI.Enums;
-using FENROBEX.CommonUI.Utils.Converters;
-using FENROBEX.Client.EnergyModule.Utils.Const;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Client.EnergyModule.Data.Widgets;
 using FENROBEX.Client.Infrastructers;

@@ -9,7 +9,6 @@ using FENROBEX.Data.Common;
 using System.Windows.Interactivity;
 using FENROBEX.Client.EnergyModule.Data;
 using FENROBEX.Client.EnergyModule.Data.Enums;
-using FENROBEX.Client.EnergyModule.Utils.Const;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Translator;
 using System.Windows.Controls;

@@ -1,5 +1,4 @@
 using DevExpress.Xpf.Charts;
-using DevExpress.Xpf.Charts.Model;
 using FENROBEX.Client.EnergyModule.Behaviors;
 using FENROBEX.Client.EnergyModule.Data;
 using FENROBEX.Client.EnergyModule.Data.Widgets;
@@ -9,7 +8,6 @@ using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Data.Energy.DataSource;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.Data.Common.Helpers;
 using FENROBEX.Data.Common.Units;
 using FENROBEX.Data.EnergyModule;
 using FENROBEX.Data.LocalizationSettings;

@@ -1,5 +1,4 @@
 using FENROBEX.Data.EnergyModule;
-using FENROBEX.Data.Tou;
 using FENROBEX.Translator;
 using System;
 using System.Windows.Data;

@@ -1,5 +1,4 @@
 using FENROBEX.Client.EnergyModule.Data.Enums;
-using FENROBEX.Data.Common.Units.Values;
 using FENROBEX.Data.EnergyModule;
 using System;
 using System.Collections.Generic;

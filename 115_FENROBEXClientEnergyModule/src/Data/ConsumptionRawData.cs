@@ -5,7 +5,6 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Units;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.LocalizationSettings;
-using FENROBEX.Data.LocalizationSettings.Managers;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.TOU;
 using FENROBEX.Data.TOU.Enums;

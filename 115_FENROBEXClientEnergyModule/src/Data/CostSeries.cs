@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using FENROBEX.Client.EnergyModule.Data.Interface;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.EnergyModule.Utils;
 

@@ -5,7 +5,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using TelroLor;
 using DevExpress.Xpf.Grid;
-using DevExpress.Mvvm.Native;
 using DevExpress.Data;
 using FENROBEX.Client.EnergyModule.ViewModel;
 using FENROBEX.Client.Infrastructure.Behaviors;

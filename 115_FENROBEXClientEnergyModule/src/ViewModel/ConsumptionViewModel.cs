@@ -17,7 +17,6 @@ using FENROBEX.Client.Infrastructers.Events;
 using FENROBEX.Client.Infrastructers.Events.SwitchViewEvents;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.ViewModels;
-using FENROBEX.Client.Infrastructers.ViewModels.IViewModle;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Utils;
@@ -27,7 +26,6 @@ using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.EnergyModule;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.PredefinedID;
 using FENROBEX.Translator;
 
 namespace FENROBEX.Client.EnergyModule.ViewModel

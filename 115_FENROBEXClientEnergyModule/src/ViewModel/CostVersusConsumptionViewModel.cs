@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using FENROBEX.Client.EnergyModule.Data;
 using FENROBEX.Client.EnergyModule.Utils;
-using FENROBEX.Client.Infrastructers.Communicator;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Utils;

@@ -4,7 +4,6 @@ using FENROBEX.Client.EnergyModule.Data;
 using FENROBEX.Client.EnergyModule.Data.Enums;
 using FENROBEX.Client.EnergyModule.Data.Widgets;
 using FENROBEX.CommonUI;
-using FENROBEX.CommonUI.Collections;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Data.Energy.DataSource;
 using FENROBEX.CommonUI.Enums;

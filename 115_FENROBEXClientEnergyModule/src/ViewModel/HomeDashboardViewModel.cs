@@ -12,7 +12,6 @@ using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
-using FENROBEX.Data.Organization;
 using FENROBEX.Translator;
 using TelroLor;
 using System;

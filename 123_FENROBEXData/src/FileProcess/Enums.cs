@@ -82,7 +82,17 @@ namespace FENROBEX.Data.FileProcess
 		ProcessedDone = 28,
 		ProcessedAlreadyDone = 29,
 		ProcessedWithWarning = 30,
-		ProcessedAlredy = 31
+		ProcessedAlredy = 31,
+		ParsingRunning = 32,
+		RunningWithErrors = 33,
+		Running = 34,
+		AlreadyExists = 35,
+		Error = 36,
+		DataCalculation = 37,
+		Malformed = 38,
+		RunningWithMalformedInformation = 39,
+		BadEncryptedFormat = 40,
+		Missing = 41
 	}
 
 	#endregion // FileProcessStatus
@@ -143,7 +153,10 @@ namespace FENROBEX.Data.FileProcess
 		NotSupporting = 38,
 		NotFound = 39,
 		Succeeded = 40,
-		NoData = 41
+		NoData = 41,
+		Idle = 42,
+		Processing = 43,
+		FTP_Connection_Error = 44
 	}
 
 	#endregion // FileFetcherStatusEnum

@@ -30,6 +30,12 @@ namespace FENROBEX.Data.License
         LocalMachinePro,
         None,
         HistoricalAndDataLogger,
-        UserServer
+        UserServer,
+        Server,
+        Invalid,
+        Trial,
+        Phasor,
+        UpPlayer,
+        ServerInstallation
     }
 }

@@ -30,5 +30,15 @@ namespace FENROBEX.Data.Permissions
         MasterAdmin = 6,
         ActiveDirectoryProvider = 7,
         LocalMachineProvider = 8,
+        InternalDB = 9,
+        Kerberos = 10,
+        NotDefined = 11,
+        ActiveDirectoryLDP = 12,
+        NoValid = 13,
+        PQSCADASecurityManager = 14,
+        Unknow = 15,
+        ADLocalMachine = 16,
+        FENROBEX = 17,
+        WindowsUser = 18,
     }
 }

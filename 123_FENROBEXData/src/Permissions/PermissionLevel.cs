@@ -27,6 +27,8 @@ namespace FENROBEX.Data.Permissions
         Write = 13,
         None = 14,
         Monitoring = 15,
-        Control = 16
+        Control = 16,
+        ControlPermission = 17,
+        Allow = 18
     };
 }

@@ -29,6 +29,16 @@ namespace FENROBEX.Data.Permissions
         Basic,
         Master,
         Advance,
+        Striped,
+        FullVisibility,
+        Customized,
+        FenrobexUser,
+        SuperAdministrator,
+        Administrator,
+        FenrobexAdmin,
+        NormalUser,
+        Unknow,
+        SuperAdmin,
     }
 
 }

@@ -25,6 +25,11 @@ namespace FENROBEX.Data.RecordsContainer
         ALL,
         SingleRequestEvents,
         Query,
-        ClientRequest
+        ClientRequest,
+        NotFromCache,
+        Range,
+        RequestByFilteredEventsCount,
+        OnlyEvents,
+        ClassesOnly
     }
 }

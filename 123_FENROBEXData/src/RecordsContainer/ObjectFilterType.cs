@@ -14,6 +14,11 @@ namespace FENROBEX.Data.RecordsContainer
         HasConfigurationParamWithValue,
         ByConfigurationAndValue,
         ObjectsWithConfiguration,
-        ListOfAllObjectConfigurations
+        ListOfAllObjectConfigurations,
+        KeyAsKeys,
+        TypeIDs,
+        Components,
+        All,
+        FilterByOwnerType
     }
 }

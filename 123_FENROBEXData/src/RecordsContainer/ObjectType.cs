@@ -44,6 +44,11 @@ namespace FENROBEX.Data.RecordsContainer
         Task,
         SingleComponent,
         Site,
-        MeasurementPoint
+        MeasurementPoint,
+        Monitor,
+        ComponentAndChildren,
+        Object,
+        System,
+        ComponentStatus
     }
 }

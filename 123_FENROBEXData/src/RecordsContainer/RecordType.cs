@@ -48,7 +48,8 @@ namespace FENROBEX.Data.RecordsContainer
         ERROR = 134,
         STD_RAW_DATA_RECORD = 135,
         GetPQZFile = 136,
-        GET_NOISE_ANALYSIS = 137
+        GET_NOISE_ANALYSIS = 137,
+        ErrorMessage = 138
     }
 
     /// <summary>

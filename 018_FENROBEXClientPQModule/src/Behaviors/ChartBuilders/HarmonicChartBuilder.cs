@@ -7,7 +7,6 @@ using DevExpress.Xpf.Charts;
 using FENROBEX.Client.PQModule.Data;
 using FENROBEX.Client.PQModule.Utils;
 using FENROBEX.CommonUI.Data;
-using FENROBEX.Data.Entities;
 using FENROBEX.PowerQuality.Enums;
 using FENROBEX.Translator;
 using System;

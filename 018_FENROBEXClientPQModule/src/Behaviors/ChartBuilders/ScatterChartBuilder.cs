@@ -6,14 +6,9 @@ using FENROBEX.CommonUI.Data.Investigation.DataSource.Chart.Events;
 using FENROBEX.CommonUI.Data.Investigation.Utils;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.CommonUI.Utils.Charts;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.DataPoint;
 using FENROBEX.Data.Common.Units;
 using FENROBEX.Data.LocalizationSettings;
-using FENROBEX.Data.LocalizationSettings.Data;
-using FENROBEX.Data.Results;
-using FENROBEX.PowerQuality.DataTypes;
 using FENROBEX.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.Translator;
@@ -194,7 +189,7 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
             float startWithStep = CommonChartUtils.FindFirstRoundedPoint(max, step);
 
             //We want to have at least 2 points in y axis, so hard coded bandiut
-            if ((unitsEnum == UnitsEnum.Percent) && ((min == 0 && max == 0) || (min == 0 && max == 1) || (min == 1 && max == 1)))
+            if ((unitsEnum == UnitsEnum.STD_PERCENT) && ((min == 0 && max == 0) || (min == 0 && max == 1) || (min == 1 && max == 1)))
             {
                 CustomAxisLabel labelPoint = new CustomAxisLabel(0, "0");
                 labels.Add(labelPoint);
@@ -290,7 +285,7 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
                     break;
                 // In the custom case the curve comes from CustomScatterEventAreaType. IEEE1668 and
                 // any other value draw no tolerance area.
-                case ScatterEventChartTypeEnum.Custom:
+                case ScatterEventChartTypeEnum.CUSTOM:
                     ChartAreaLayerType layerType = echDS.ScatterEventsChartSettings.CustomScatterEventAreaType.Value;
                     switch (layerType)
                     {
@@ -461,7 +456,7 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
             // are skipped without error.
             foreach (var tagConfType in item.TagConfigTypeSet)
             {
-                if (PhaseConvertersUtility.TryConvertFromTagToEventPhase(tagConfType, ref phase, ref isNominal))
+                if (PhaseConvertersUtility.TryConvertFromTagToEventPhase(tagConfType, out phase, out isNominal))
                 {
                     eventPhases.NamePhases.Add(phase);
                 }

@@ -98,7 +98,7 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
                     {
                         areaSeries.Brush = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.Red);
                     }
-                    else if (cellInfoList[n].CellResult == ComplianceResultEnum.Valid)
+                    else if (cellInfoList[n].CellResult == ComplianceResultEnum.VALID)
                     {
                         areaSeries.Brush = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.Green);
                     }

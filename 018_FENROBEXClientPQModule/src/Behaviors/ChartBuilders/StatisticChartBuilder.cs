@@ -1,7 +1,6 @@
 using DevExpress.Xpf.Charts;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.PQModule.Data;
-using FENROBEX.CommonTask.Data;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Utils;
@@ -310,7 +309,7 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
             string legendName = string.Empty;
             // The name is the parameter's short legend name plus a Relative or Cumulative suffix.
             // A custom legend name set on the data source replaces it.
-            legendName = paramDS.GetLegendName(completedName: false);
+            legendName = paramDS.GetLegendName();
             if (isRelativeSeries)
             {
                 legendName += " " + RELATIVE_STATISTICS_CAPTION;
@@ -329,7 +328,7 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
             {
                 rangeBarSeries.Brush = new System.Windows.Media.SolidColorBrush(parameterDataSource.Color.Value);
             }
-            string legendName = parameterDataSource.GetLegendName(completedName: false);
+            string legendName = parameterDataSource.GetLegendName();
             rangeBarSeries.DisplayName = legendName + " " + RELATIVE_STATISTICS_CAPTION;
             rangeBarSeries.CrosshairLabelPattern = "";
             // Points are added with the index i as their argument, so the X axis is indexed by
@@ -670,7 +669,7 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
             }
             // `units` is only meaningful when TryParse succeeded. On failure it is the enum
             // default, and the decimal-place choice falls back to that.
-            ushort number = units == FENROBEX.Data.Common.Units.UnitsEnum.Percent?  FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces:FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces;
+            ushort number = units == FENROBEX.Data.Common.Units.UnitsEnum.STD_PERCENT?  FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces:FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces;
             double smallValue;
             string labelText;
             List<CustomAxisLabel> labels = new List<CustomAxisLabel>();
@@ -808,8 +807,7 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
             // Every parameter, visible or not, gets a grid row. Visibility is handled by the row
             // filter.
             var item = new StatisticsDataItemViewModel(parameterDataSource,
-                _info.StatisticsMode,
-                isMinVisible: false, isMaxVisible: true);
+                _info.StatisticsMode);
             var collection = _statisticsDataGrid.ItemsSource as System.Collections.ObjectModel.ObservableCollection<StatisticsDataItemViewModel>;
             if (collection == null)
             {
@@ -873,7 +871,7 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
                                 CommonChartUtils.NormalizeToCapIndIfNeeded(ref unitsHigh, ref pointHigh, mode);
                                 string value = string.Empty;
                                 double percentage = 0;
-                                string legendName = paramDS.GetLegendName(completedName: false);
+                                string legendName = paramDS.GetLegendName();
                                 if (elem.Series is RangeBarOverlappedSeries2D)
                                 {
                                     string smallValue = FENROBEX.Data.Common.NumericFormatUtils.Format(pointLow, unitsLow, FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), digits);

@@ -1,10 +1,8 @@
-using FENROBEX.Client.PQModule.Interface;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Units;
-using FENROBEX.Data.Entities.PQ;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.Measurements.Statistics;
 using FENROBEX.PowerQuality.Enums;
@@ -127,11 +125,11 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
                 var percentageLow = statistics.PercentageLowValue / parameterData.Nominal * 100;
                 var percentageHigh = statistics.PercentageHighValue / parameterData.Nominal * 100;
                 var formatString = LocalizationSettings.Instance.NumberFormatSettings.PercentagePercigionFormat;
-                AvgValue = string.Format(formatString, avg) + UnitsEnum.Percent.Description();
-                MinValue = string.Format(formatString, min) + UnitsEnum.Percent.Description();
-                MaxValue = string.Format(formatString, max) + UnitsEnum.Percent.Description();
-                PercentageLowValue = string.Format(formatString, percentageLow) + UnitsEnum.Percent.Description();
-                PercentageHighValue = string.Format(formatString, percentageHigh) + UnitsEnum.Percent.Description();
+                AvgValue = string.Format(formatString, avg) + UnitsEnum.STD_PERCENT.Description();
+                MinValue = string.Format(formatString, min) + UnitsEnum.STD_PERCENT.Description();
+                MaxValue = string.Format(formatString, max) + UnitsEnum.STD_PERCENT.Description();
+                PercentageLowValue = string.Format(formatString, percentageLow) + UnitsEnum.STD_PERCENT.Description();
+                PercentageHighValue = string.Format(formatString, percentageHigh) + UnitsEnum.STD_PERCENT.Description();
                 // Standard deviation has no percent form here, so it is shown blank in normalized
                 // mode.
                 StdDeviation = string.Empty;
@@ -157,7 +155,7 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
                 // Each value gets its own unit variable because NormalizeToCapIndIfNeeded may
                 // change the unit per value, for example by sign, under the power-factor display
                 // mode.
-                if (ParameterDataSource.Units == UnitsEnum.CapInd.Description().ToString())
+                if (ParameterDataSource.Units == UnitsEnum.STD_CAP_IND.Description().ToString())
                 {
                     var powerFactorDisplayMode = FENROBEX.Client.Infrastructers.Data.FENROBEXClientWorkspace.Instance.InvestigationSettings.PowerFactorDisplayMode;
                     CommonChartUtils.NormalizeToCapIndIfNeeded(

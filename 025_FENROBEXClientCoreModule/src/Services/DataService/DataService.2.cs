@@ -3,29 +3,22 @@ using FENROBEX.Client.Infrastructers;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Events.DataUpdatedEvent;
 using FENROBEX.Client.Infrastructers.Globals;
-using FENROBEX.Client.Infrastructers.MVPAL.V;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.Utils;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.Compression;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.DataSets;
-using FENROBEX.Data.Enums;
 using FENROBEX.Data.License;
 using FENROBEX.Data.Network;
 using FENROBEX.Data.PowerQuality;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.FTP;
-using FENROBEX.PQZ_XML.Data.DigitalEvent;
 using FENROBEX.Service;
 using FENROBEX.Translator;
-using FENROBEX.Utils;
-using PQZXML.RealTime;
 using TelroLor;
 using System;
 using System.Collections.Generic;
@@ -258,7 +251,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
 
                     if (res != null && res.Status == PQZStatus.OK)
                     {
-                        Guid.TryParse(res.OperationConfigurationResult.GetConfigurationValue<string>(StandardConfigurationEnum.SessionID), out sessionID);
+                        Guid.TryParse(res.OperationConfigurationResult.GetConfigurationValue<string>(StandardConfigurationEnum.STD_SESSION_ID), out sessionID);
                     }
 
                     else
@@ -281,7 +274,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             {
                 return PQZStatus.OK;
             }
-            if (serverToCloseSession.ConnectionState != Infrastructers.Enums.ConnectionState.Connected)
+            if (serverToCloseSession.ConnectionState != Infrastructers.Enums.ConnectionState.LoggedIn)
             {
                 return PQZStatus.ERROR_EXCEPTION;
             }
@@ -289,7 +282,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             var opRecord = new ConfigurationParameterAndValueContainer();
             // Sessions belong to the root server, so a child server is closed through its root's
             // session ID.
-            opRecord.AddParamWithValue(StandardConfigurationEnum.SessionID, serverToCloseSession.RootServer.SessionID.ToString());
+            opRecord.AddParamWithValue(StandardConfigurationEnum.STD_SESSION_ID, serverToCloseSession.RootServer.SessionID.ToString());
             var op = new OperationRequestRecord(null, OperationType.Close_Session_Request, opRecord);
 
 
@@ -298,7 +291,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
 
             // The 10-second limit keeps server deletion from waiting on an unreachable server.
             var result = _communicationService.Request(request, serverKey.RootURL, TimeSpan.FromSeconds(10));
-            var resStatus = result.ParseOperationResponseToPQZStatus();
+            var resStatus = IfrastructuresUtils.ParseOperationResponseToPQZStatus(result);
             // The connection state is changed and announced only when the server confirms the
             // close. On failure the server keeps its current state.
             if (resStatus == PQZStatus.OK)
@@ -640,7 +633,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             {
                 // For example, a core version of 4.0 is rejected while 4.1 and 5.0 are accepted. A
                 // missing version value is also rejected.
-                if (coreConfigurationVersion.ParseUpdateVersion() >= new Version(4, 1))
+                if (FENROBEX.Data.Common.Utils.ParseUpdateVersion(coreConfigurationVersion) >= new Version(4, 1))
                 {
                     return PQZStatus.OK;
                 }

@@ -15,10 +15,8 @@ using FENROBEX.Service;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Client.Infrastructers.Globals;
-using FENROBEX.Data.Util;
 using System.Diagnostics;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Client.Infrastructers.Data.Comparars;
 
 namespace FENROBEX.Client.CoreModule.Services.DataService
 {
@@ -45,7 +43,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             parameters.AddParamWithValue(StandardConfigurationEnum.ItemsID, componentsId.ToString());
             parameters.AddParamWithValue(StandardConfigurationEnum.IsDeleteComponentDB, deleteDB);
 
-            OperationRequestRecord deleteComponentRequest = new OperationRequestRecord(server.ID, OperationType.DeleteComponent, parameters);
+            OperationRequestRecord deleteComponentRequest = new OperationRequestRecord(server.ID, OperationType.DELETE_COMPONENT, parameters);
             FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
             request.AddRecord(deleteComponentRequest);
             FENROBEXResultStatusPair<FENROBEXResponse> responseAndStatus = _communicationService.Request(request, server.URL);
@@ -64,7 +62,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             }
             #endregion
 
-            OperationRequestRecord deleteServerDataBaseRequest = new OperationRequestRecord(server.ID, OperationType.DeleteServerDataBase, null);
+            OperationRequestRecord deleteServerDataBaseRequest = new OperationRequestRecord(server.ID, OperationType.DELETE_SERVER_DATA_BASE, null);
             FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
             request.AddRecord(deleteServerDataBaseRequest);
             FENROBEXResultStatusPair<FENROBEXResponse> responseAndStatus = _communicationService.Request(request, server.URL);
@@ -77,7 +75,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             try
             {
                 if (String.IsNullOrEmpty(componentsId.ToString()))
-                    return PQZStatus.Success;
+                    return PQZStatus.OK;
 
                 Server server = _serversContainer.FindServer(serverKey);
                 if (server == null)
@@ -113,7 +111,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
 
         public async Task<PQZStatus> Login(ServerCompositeKey serverKey, string userName, string password, bool stayLoggedIn)
         {
-            PQZStatus operationStatus = PQZStatus.Success;
+            PQZStatus operationStatus = PQZStatus.OK;
             Server server = null;
             try
             {
@@ -139,7 +137,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
 
                 server.ConnectionState = serverSettings.ConnectionState;
                 //Login succeed
-                if (OpenSessionResult.Item1 == PQZStatus.Success)
+                if (OpenSessionResult.Item1 == PQZStatus.OK)
                 {
                     server.SessionID = serverSettings.SessionID;
 
@@ -185,14 +183,14 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
 
             try//remove  Session Token From file
             {
-                if (operationStatus == PQZStatus.Success)
+                if (operationStatus == PQZStatus.OK)
                 {
                     List<ServerSettings> serversData = IfrastructuresUtils.LoadServersDataFromFile(FENROBEXClientGlobals.FENROBEXClientConfigFilePath, _logger);
 
                     for (int i = 0; i < serversData.Count; i++)
                         if (serversData[i].URL == serverKey.RootURL)
                         {
-                            serversData[i] = new ServerSettings(serversData[i].ID, serversData[i].URL, Credentials.Empty, null, ConnectionState.NotConnected, false, null);
+                            serversData[i] = new ServerSettings(serversData[i].ID, serversData[i].URL, Credentials.Empty, null, ConnectionState.DISCONNECTED, false, null);
 
                             IfrastructuresUtils.AddServerToFile(serversData[i], FENROBEXClientGlobals.FENROBEXClientConfigFilePath, _logger, false);
 
@@ -389,7 +387,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             userConfigs.AddParamWithValue(StandardConfigurationEnum.ItemsID, userID.ToString());
             #endregion
 
-            OperationRequestRecord UpdateUserRequest = new OperationRequestRecord(server.ID, OperationType.UpdateUser, userConfigs);
+            OperationRequestRecord UpdateUserRequest = new OperationRequestRecord(server.ID, OperationType.UPDATE_USER, userConfigs);
             FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
             request.AddRecord(UpdateUserRequest);
             FENROBEXResultStatusPair<FENROBEXResponse> responseAndStatus = _communicationService.Request(request, server.URL);

@@ -34,8 +34,8 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                     Category.Debug, Priority.Medium);
                 return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, PQZStatus.InvalidInput);
             }
-            userConfigs.AddParamWithValue(StandardConfigurationEnum.GroupId, groupID.ToString());
-            var operationRecord = new OperationRequestRecord(chosenServer.ID, OperationType.UpdateGroup, userConfigs);
+            userConfigs.AddParamWithValue(StandardConfigurationEnum.GroupID, groupID.ToString());
+            var operationRecord = new OperationRequestRecord(chosenServer.ID, OperationType.UPDATE_GROUP, userConfigs);
             var request = new FENROBEXRequest(Guid.NewGuid(), chosenServer.RootServer.SessionID);
             request.AddRecord(operationRecord);
             return IfrastructuresUtils.ParseOperationResponse(_communicationService.Request(request, chosenServer.URL));
@@ -53,7 +53,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 request.SessionID = server.SessionID;
                 request.AddRecord(operationRecord);
                 var resultPair = await _communicationService.RequestAsync(request, server.URL);
-                if (resultPair.ResponseStatus == PQZStatus.Success &&
+                if (resultPair.ResponseStatus == PQZStatus.OK &&
                     resultPair.Response.RecordsCount > 0)
                 {
                     var fenrobexRecordBase = resultPair.Response.GetRecord(0);
@@ -62,7 +62,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                         operationResult.OperationConfigurationResult.TryGetConfigurationValue(
                             StandardConfigurationEnum.IsAdminUser, out bool signedInUserIsAdmin);
                         server.IsAdminPermissionsRequiredForLicense = !signedInUserIsAdmin;
-                        result = new FENROBEXResultStatusPair<bool>(signedInUserIsAdmin, PQZStatus.Success);
+                        result = new FENROBEXResultStatusPair<bool>(signedInUserIsAdmin, PQZStatus.OK);
                     }
                 }
             }
@@ -91,14 +91,14 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 parameters.AddParamWithValue(StandardConfigurationEnum.DataBasePassword, encryptedPswd);
             }
             var operationRecord = new OperationRequestRecord(chosenServer.ID,
-                OperationType.CreateServerDataBase, parameters);
+                OperationType.CREATE_SERVER_DATA_BASE, parameters);
             request.AddRecord(operationRecord);
             request.SessionID = chosenServer.RootServer.SessionID;
             var strURL = chosenServer.RootServer.URL;
             _communicationService.RequestAsync(request, strURL, async (p, id, o, status) =>
             {
                 var clbk = o as Action<PQZStatus>;
-                if (status != PQZStatus.Success)
+                if (status != PQZStatus.OK)
                 {
                     clbk?.Invoke(status);
                     return;
@@ -111,11 +111,11 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 }
                 if (rec is OperationResponseRecord or)
                 {
-                    if (or.Status == PQZStatus.Success)
+                    if (or.Status == PQZStatus.OK)
                     {
                         var newSettings = new ServerSettings(chosenServer.ID, chosenServer.URL,
                             chosenServer.Credentials,
-                            connectionState: chosenServer.ConnectionState, isProxyServer: false, sessionID: chosenServer.RootServer.SessionID);
+                            connectionState: chosenServer.ConnectionState, sessionID: chosenServer.RootServer.SessionID);
                         await InitServerConfigurations(chosenServer, newSettings, false, true, true, true);
                     }
                     clbk?.Invoke(or.Status);
@@ -133,7 +133,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             var request = CreateDBServersRequest(dbEngine, chosenServer);
             var taskResult =
                 await _communicationService.RequestAsync(request, chosenServer.RootServer.URL);
-            if (taskResult.ResponseStatus != PQZStatus.Success)
+            if (taskResult.ResponseStatus != PQZStatus.OK)
             {
                 return FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>.GetErrorResult(taskResult
                     .ResponseStatus);
@@ -167,7 +167,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                     {
                         var clbk = o as Action<PQZStatus, ConfigurationParameterAndValueContainer>;
                         UILoggerUtils.Log("DB services Response is returned", LogLevel.Debug);
-                        if (status != PQZStatus.Success)
+                        if (status != PQZStatus.OK)
                         {
                             UILoggerUtils.LogError("DB services Invalid status: " + status);
                             clbk?.Invoke(status, null);
@@ -218,7 +218,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
 
         public PQZStatus UpgradeServer(ServerCompositeKey serverKey)
         {
-            var status = PQZStatus.Success;
+            var status = PQZStatus.OK;
             try
             {
                 var chosenServer = GetServer(serverKey);
@@ -228,12 +228,12 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 request.AddRecord(operationRecord);
                 request.SessionID = chosenServer.RootServer.SessionID;
                 var resultPair = _communicationService.Request(request, chosenServer.RootServer.URL);
-                if (resultPair.ResponseStatus != PQZStatus.Success)
+                if (resultPair.ResponseStatus != PQZStatus.OK)
                     return resultPair.ResponseStatus;
                 status = IfrastructuresUtils.ParseOperationResponseToPQZStatus(resultPair);
-                if (status == PQZStatus.Success)
+                if (status == PQZStatus.OK)
                 {
-                    var serverSettings = new ServerSettings(chosenServer.ID, chosenServer.URL, chosenServer.Credentials, connectionState: ConnectionState.Connected, isProxyServer: false, sessionID: chosenServer.SessionID);
+                    var serverSettings = new ServerSettings(chosenServer.ID, chosenServer.URL, chosenServer.Credentials, connectionState: ConnectionState.LoggedIn, sessionID: chosenServer.SessionID);
                     InitServerConfigurations(chosenServer, serverSettings, false, true, true, true);
                 }
             }
@@ -256,14 +256,14 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
         }
         public async Task<PQZStatus> UpdateServerURL(Server server, string newURL, Credentials cd, Guid session)
         {
-            var resultStatus = PQZStatus.Success;
+            var resultStatus = PQZStatus.OK;
             try
             {
                 resultStatus = await Task.Run(async () =>
                 {
                     DeleteServer(server.GetServerCompositeKey(), false);
                     await AddOldRootServer(true, newURL, cd, session, server.ID);
-                    return PQZStatus.Success;
+                    return PQZStatus.OK;
 
                 });
             }
@@ -311,7 +311,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 var rootServerKey = server.GetServerCompositeKey();
                 while (!ct.IsCancellationRequested)
                 {
-                    if (server.ConnectionState == ConnectionState.Connected )
+                    if (server.ConnectionState == ConnectionState.LoggedIn )
                     {
                         await Task.Delay(30000);
                         if (ct.IsCancellationRequested)
@@ -338,7 +338,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 {
                     switch (server.ConnectionState)
                     {
-                        case ConnectionState.Connected:
+                        case ConnectionState.LoggedIn:
                         case ConnectionState.ServerNotExists:
                         case ConnectionState.InitializationInProgreess:
                             {
@@ -366,7 +366,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                                 await TryToConnectToRootServer(server, false);
                             }
                             break;
-                        case ConnectionState.Disconnected:
+                        case ConnectionState.DISCONNECTED:
                         case ConnectionState.Initializing:
                             {
                                 if (ct.IsCancellationRequested)
@@ -415,7 +415,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
 
                 switch (_result.ResponseStatus)
                 {
-                    case PQZStatus.Success:
+                    case PQZStatus.OK:
                         try
                         {
                             var oldState = server.ConnectionState;
@@ -449,7 +449,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                                     {
                                         if (cToken.IsCancellationRequested)
                                             return;
-                                        var serverSettings = new ServerSettings(server.ID, server.URL, server.Credentials, connectionState: server.ConnectionState, isProxyServer: false, sessionID: server.SessionID);
+                                        var serverSettings = new ServerSettings(server.ID, server.URL, server.Credentials, connectionState: server.ConnectionState, sessionID: server.SessionID);
                                         await InitServerConfigurations(server, serverSettings, false, true,
                                             true, true);
                                     }
@@ -484,7 +484,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                         UILoggerUtils.LogError(
                             $"DataService.Refresh.OnRefreshArrivedCallback server connection state: FailToConnect, server URL = {server.RootServer.URL}");
                         break;
-                    case PQZStatus.ServerNotExists:
+                    case PQZStatus.SERVER_NOT_EXISTS:
                         if (cToken.IsCancellationRequested)
                             return;
                         server.ConnectionState = ConnectionState.ServerNotExists;

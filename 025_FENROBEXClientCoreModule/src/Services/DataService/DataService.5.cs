@@ -18,38 +18,26 @@ using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.Infrastructers.Events.DataUpdatedEvent;
 using FENROBEX.Client.Infrastructers.Events.LicenseChangedEvent;
 using FENROBEX.Client.Infrastructers.Events.LicenseUpdateEvent;
-using FENROBEX.Client.Infrastructers.Events.ModulesLoaded;
 using FENROBEX.Client.Infrastructers.Events.UserAuthorizedOperationsUpdatedEvent;
 using FENROBEX.Client.Infrastructers.Globals;
-using FENROBEX.Client.Infrastructers.PowerQualityManifestations;
 using FENROBEX.Client.Infrastructers.Services;
-using FENROBEX.Client.Infrastructers.SqliteDatabaseCommunication;
 using FENROBEX.Client.Infrastructers.Utils;
-using FENROBEX.Client.Infrastructers.WCFCommunication.Enum;
 using FENROBEX.Client.CoreModule.Views;
 using FENROBEX.CommonUI.Data;
-using FENROBEX.CommonUI.Data.Utils;
-using FENROBEX.CommonUI.UIEventsHandle;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Log;
 using FENROBEX.Data.Common.Mapping;
-using FENROBEX.Data.Common.PowerQualityEvents;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.License;
-using FENROBEX.Data.Modbus;
-using FENROBEX.Data.PowerQualityEvents;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.FTP;
 using FENROBEX.PQZxml;
 using FENROBEX.Service;
 using TelroLor;
-using FENROBEX.Client.Infrastructers.Data.TreeViewProperty;
-using FENROBEX.Client.CoreModule.Globals;
-using FENROBEX.CommonUI.ControlParameters.EquipmentStatus;
 using GMap.NET;
 using FENROBEX.CommonUI.Views;
 using System.Xml.XPath;
@@ -91,7 +79,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
 
                 var result = _communicationService.Request(request, server.RootServer.URL);
 
-                if (result.ResponseStatus == PQZStatus.Success && result.Response.RecordsCount > 0)
+                if (result.ResponseStatus == PQZStatus.OK && result.Response.RecordsCount > 0)
                 {
                     UpdateServerComponentsBasicData(server, result.Response.GetRecord(0));
                 }
@@ -110,7 +98,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
         /// </summary>
         private async Task<PQZStatus> TryToConnectToRootServer(Server server, bool launchRefresh = true)
         {
-            var resultStatus = PQZStatus.Success;
+            var resultStatus = PQZStatus.OK;
 
             try
             {
@@ -118,13 +106,13 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 var identifyResponseObject = await _communicationService.IdentifyRequestAsync(identifyRequest, server.URL);
                 var identifyResponse = identifyResponseObject.Response;
 
-                if (identifyResponseObject.ResponseStatus != PQZStatus.Success)
+                if (identifyResponseObject.ResponseStatus != PQZStatus.OK)
                 {
-                    if (identifyResponseObject.ResponseStatus == PQZStatus.ServerIsBusy)
+                    if (identifyResponseObject.ResponseStatus == PQZStatus.SERVER_IS_BUSY)
                     {
                         server.ConnectionState = ConnectionState.WaitingForInitConfigurations;
                         FireConnectionStateUpdated(server.GetServerCompositeKey(), server.ConnectionState);
-                        return PQZStatus.ServerIsBusy;
+                        return PQZStatus.SERVER_IS_BUSY;
                     }
                     server.ConnectionState = ConnectionState.FailToConnect;
                     FireConnectionStateUpdated(server.GetServerCompositeKey(), server.ConnectionState);
@@ -146,18 +134,18 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 server.ID = identifyResponse.Response.ServerGuid;
                 // The session ID comes from the root server. UpdateServerSettings then replaces it
                 // with the one returned by OpenSession.
-                var serverSettings = new ServerSettings(server.ID, server.URL, server.Credentials, connectionState: server.ConnectionState, isRoot: false, sessionID: server.RootServer.SessionID);
+                var serverSettings = new ServerSettings(server.ID, server.URL, server.Credentials, connectionState: server.ConnectionState, sessionID: server.RootServer.SessionID);
                 if (serverConfigurationNeedToPersist)
                 {
                     IfrastructuresUtils.AddServerToFile(serverSettings, FENROBEXClientGlobals.FENROBEXClientConfigFilePath, _logger);
                 }
 
-                UILoggerUtils.Log("Start open session " + server.GetVirtualName());
+                UILoggerUtils.Log("Start open session " + server.GetVirtualName(), LogLevel.Debug);
                 var openSessionResult = await OpenSession(serverSettings);
-                UILoggerUtils.Log("End open session " + server.GetVirtualName() + " result :" + openSessionResult.Item1 + ".  Session ID:" + openSessionResult.Item2);
+                UILoggerUtils.Log("End open session " + server.GetVirtualName() + " result :" + openSessionResult.Item1 + ".  Session ID:" + openSessionResult.Item2, LogLevel.Debug);
 
                 UpdateServerSettings(ref serverSettings, openSessionResult);
-                if (serverSettings.ConnectionState != ConnectionState.Connected)
+                if (serverSettings.ConnectionState != ConnectionState.LoggedIn)
                 {
                     server.ConnectionState = serverSettings.ConnectionState;
                     FireConnectionStateUpdated(server.GetServerCompositeKey(), serverSettings.ConnectionState);
@@ -197,7 +185,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             {
                 server.SessionID = serverSettings.SessionID;
                 GetServerInitialConfigurationAndConnectionState(ref serverSettings, ref configuration);
-                if (serverSettings.ConnectionState != ConnectionState.Connected)
+                if (serverSettings.ConnectionState != ConnectionState.LoggedIn)
                 {
                     server.ConnectionState = serverSettings.ConnectionState;
                     if (fireNotifications)
@@ -243,7 +231,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 // Because of this, listeners never see Connected while the server's data is only
                 // partly filled.
                 server.ConnectionState = serverSettings.ConnectionState;
-                if (addComponents && server.ConnectionState == ConnectionState.Connected)
+                if (addComponents && server.ConnectionState == ConnectionState.LoggedIn)
                 {
                     GetComponetsOfServer(server);
                 }
@@ -292,7 +280,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             var server = refreshState.Server;
             switch (responseStatus)
             {
-                case PQZStatus.Success:
+                case PQZStatus.OK:
                     var initialServerConnectionState = server.ConnectionState;
                     PQZStatus? errorStatus = null;
                     // errorStatus is filled from the last ErrorRecord in the response and is
@@ -344,7 +332,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                         }
                     }
                     break;
-                case PQZStatus.ServerIsBusy:
+                case PQZStatus.SERVER_IS_BUSY:
                     // When the server reports busy, the server is shown as waiting for its initial
                     // configurations rather than as failed. ClearData(false) drops data that is no
                     // longer current.
@@ -361,7 +349,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                     break;
                 // Unlike the busy and fail cases, the data is kept here. Only the state changes,
                 // so the tree can still show the last known contents.
-                case PQZStatus.ServerNotExists:
+                case PQZStatus.SERVER_NOT_EXISTS:
                     server.ConnectionState = ConnectionState.ServerNotExists;
                     FireConnectionStateUpdated(server.GetServerCompositeKey(), ConnectionState.ServerNotExists);
                     _logger.Log("DataService.Refresh.OnRefreshArrivedCallback server connection ServerNotExists, server URL = " + server.RootServer.URL, Category.Debug, Priority.None);
@@ -406,7 +394,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
         /// </summary>
         private ConnectionState GetConnectionStateFromResponse(ConnectionState initialConnectionState, FENROBEXResponse response, ref PQZStatus? errorStatus)
         {
-            var badResultStatus = PQZStatus.Success;
+            var badResultStatus = PQZStatus.OK;
             // Reset so a stale value from the caller never survives a reply that has no error
             // records.
             errorStatus = null;
@@ -452,7 +440,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                                     }
                                     break;
                                 }
-                            case PQZStatus.ServerNotExists:
+                            case PQZStatus.SERVER_NOT_EXISTS:
                             {
                                 if (resultConnectionState != ConnectionState.UnAuthorized && resultConnectionState != ConnectionState.ServerIsBusy)
                                 {
@@ -498,7 +486,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                             // A ServerNotExists error stops processing immediately and leaves that
                             // state in place; the method returns before the final Connected
                             // assignment.
-                            if ((record as ErrorRecord).Status == PQZStatus.ServerNotExists)
+                            if ((record as ErrorRecord).Status == PQZStatus.SERVER_NOT_EXISTS)
                             {
                                 server.ConnectionState = ConnectionState.ServerNotExists;
                                 return;
@@ -521,7 +509,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                             try
                             {
                                 var setAdminPermissionsOption = await IsServerCanUpdateLicense();
-                                if (setAdminPermissionsOption.ResponseStatus == PQZStatus.Success)
+                                if (setAdminPermissionsOption.ResponseStatus == PQZStatus.OK)
                                 {
                                     // Admin permissions are required exactly when the server
                                     // reports that it cannot update the license itself.
@@ -550,7 +538,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                         }
                     }
                 }
-                server.ConnectionState = ConnectionState.Connected;
+                server.ConnectionState = ConnectionState.LoggedIn;
             }
             catch (Exception e)
             {
@@ -574,7 +562,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                     {
                         if (record is ErrorRecord)
                         {
-                            if ((record as ErrorRecord).Status == PQZStatus.ServerNotExists)
+                            if ((record as ErrorRecord).Status == PQZStatus.SERVER_NOT_EXISTS)
                             {
                                 server.ConnectionState = ConnectionState.ServerNotExists;
                                 return;
@@ -599,7 +587,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                         }
                     }
                 }
-                server.ConnectionState = ConnectionState.Connected;
+                server.ConnectionState = ConnectionState.LoggedIn;
             }
             catch (Exception e)
             {

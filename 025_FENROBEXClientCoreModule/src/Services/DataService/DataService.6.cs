@@ -1,5 +1,4 @@
 using Microsoft.Practices.Prism.Events;
-using FENROBEX.Client.Infrastructers.Context;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.Infrastructers.Events.DataUpdatedEvent;
@@ -143,7 +142,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
         {
             var serverConfiguration = objectRes.ObjectsAndConfigurations[serverID];
             var connectionState = DataServiceUtils.DefineConnectionState(serverConfiguration);
-            var url = serverConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.SERVER_URL);
+            var url = serverConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.ServerURL);
             // A new remote server starts with empty credentials and shares the parent's root
             // server, so its requests go through the root server's URL and session.
             var addServer = new Server(serverID, url, Credentials.Empty, parentServer.RootServer, connectionState, serverConfiguration);
@@ -167,7 +166,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 // The server name from the record is translated, and that translated name is
                 // written back into the record's configuration. The event payload therefore
                 // carries the translated name, not the raw one.
-                var serverNameParameter = new StandardConfiguration(StandardConfigurationEnum.SERVER_NAME, FENROBEXType.STRING);
+                var serverNameParameter = new StandardConfiguration(StandardConfigurationEnum.ServerName, FENROBEXType.STRING);
                 var stationName = instantRecord.Configuration.GetConfigurationValue<string>(serverNameParameter);
                 var translatedName = TranslationManager.Instance.TranslateOrSetDefault(stationName, stationName);
                 var hasChanges = false;
@@ -178,7 +177,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                     server.SetConfiguration(configVal);
                     hasChanges = true;
                 }
-                instantRecord.Configuration.AddParamWithValue(StandardConfigurationEnum.SERVER_NAME, translatedName);
+                instantRecord.Configuration.AddParamWithValue(StandardConfigurationEnum.ServerName, translatedName);
 
                 var logLevelParameter = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SERVER_LOG_LEVEL);
                 var serverLogLevelConfiguration = instantRecord.Configuration.GetConfigurationValue(logLevelParameter);
@@ -200,13 +199,13 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
 
                 // A license type seen for the first time counts as a change, unlike the log level.
                 // It always triggers an event.
-                if (instantRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.LICENSE_TYPE,out byte licensTypeByte))
+                if (instantRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_LICENSE_TYPE,out byte licensTypeByte))
                 {
-                    var existsConfiguration = server.GetConfigurationValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.LICENSE_TYPE));
+                    var existsConfiguration = server.GetConfigurationValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_LICENSE_TYPE));
                     if (existsConfiguration == null)
                     {
-                        var baseValue = new FENROBEXValue<byte>(licensTypeByte, FENROBEXType.BYTE);
-                        serverLogLevelConfiguration = new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.LICENSE_TYPE), baseValue);
+                        var baseValue = new FENROBEXValue<byte>(licensTypeByte, FENROBEXType.UINT1);
+                        serverLogLevelConfiguration = new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_LICENSE_TYPE), baseValue);
                         server.SetConfiguration(serverLogLevelConfiguration);
                         hasChanges = true;
                     }
@@ -214,7 +213,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                     {
                         // The new value is wrapped with the existing parameter, so the comparison
                         // is value against value only.
-                        serverLogLevelConfiguration = new ConfigurationParameterAndValue(existsConfiguration.ConfigurationParameter, new FENROBEXValue<byte>(licensTypeByte, FENROBEXType.BYTE));
+                        serverLogLevelConfiguration = new ConfigurationParameterAndValue(existsConfiguration.ConfigurationParameter, new FENROBEXValue<byte>(licensTypeByte, FENROBEXType.UINT1));
                         if (!existsConfiguration.ConfigurationValue.Equals(serverLogLevelConfiguration.ConfigurationValue))
                         {
                             server.SetConfiguration(serverLogLevelConfiguration);
@@ -262,7 +261,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                     if (server.ConnectionState != connectionState)
                     {
                         server.ConnectionState = connectionState;
-                        ClearServerAndNotifyOnErrorState(server);
+                        ClearServerAndNotifyOnErrorState(server, null);
                     }
                     break;
                 default:
@@ -286,7 +285,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
 
             // A response with a non-GOOD status is logged and dropped, leaving the components as
             // they were.
-            if (objectRes.Status != PQZStatus.GOOD)
+            if (objectRes.Status != PQZStatus.Good)
             {
                 UILoggerUtils.LogError("DataService.UpdateServerComponentsBasicData: error status " + objectRes.Status.ToString());
                 return;
@@ -328,7 +327,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             // In the CLIENT application type, a non-root server stops here. Its deletes and adds
             // have already been applied to the tree, but no event is published for them and
             // existing components are not updated.
-            if (FENROBEXClientGlobals.ApplicationType == FENROBEXApplicationType.CLIENT)
+            if (FENROBEXClientGlobals.ApplicationType == FENROBEXApplicationType.Client)
             {
                 if (!server.IsRoot)
                 {
@@ -370,7 +369,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                     var request = DataServiceUtils.BuildRefreshServerRequest(server, out requestDictionary);
                     var state = new ServerRefreshAsyncState(server, requestDictionary);
                     var response = _communicationService.Request(request, server.RootServer.URL);
-                    if (response.ResponseStatus == PQZStatus.GOOD)
+                    if (response.ResponseStatus == PQZStatus.Good)
                     {
                         OnRefreshArrivedCallback(response.Response, request.ID, state, response.ResponseStatus);
                     }
@@ -403,7 +402,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                         // Requests always go to the root server's URL, even when the target is a
                         // remote server.
                         var response = await _communicationService.RequestAsync(request, server.RootServer.URL);
-                        if (response.ResponseStatus == PQZStatus.GOOD)
+                        if (response.ResponseStatus == PQZStatus.Good)
                         {
                             OnRefreshArrivedCallback(response.Response, request.ID, state, response.ResponseStatus);
                         }

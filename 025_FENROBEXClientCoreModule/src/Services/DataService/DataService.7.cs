@@ -1,6 +1,5 @@
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Logging;
-using FENROBEX.Client.CoreModule.Infrastructure;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.Infrastructers.Events.DataUpdatedEvent;
@@ -43,7 +42,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 UILoggerUtils.LogError("CoreModule.DataService.RefreshLicense.OnRefreshLicenseArrivedCallback:ServerAsyncState of response (request id " + response.ID.ToString() + ") is null");
                 return;
             }
-            if (responseStatus != PQZStatus.Success)
+            if (responseStatus != PQZStatus.OK)
             {
                 UILoggerUtils.LogError("CoreModule.DataService.RefreshLicense.OnRefreshLicenseArrivedCallback:Request failed with status ");
                 return;
@@ -174,11 +173,11 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                     // If the parsed file is not a FENROBEXLicenseFile, the "as" cast yields null and
                     // reading ServerLicense throws. The catch below then discards every value read
                     // so far, including the expiry date.
-                    license = ((licenseXML.XMLToLicenseFile(Data.License.Enums.ProductType.FENROBEX) as FENROBEXLicenseFile).ServerLicense);
+                    license = ((Data.License.LicenseXMLUtility.XMLToLicenseFile(licenseXML, Data.License.Enums.ProductType.FENROBEX) as FENROBEXLicenseFile).ServerLicense);
                 }
 
                 if (confRecord.Configuration.TryGetConfigurationValue<byte>(
-                    StandardConfigurationEnum.LICENSE_TYPE, out byte configurationLicenseType))
+                    StandardConfigurationEnum.STD_LICENSE_TYPE, out byte configurationLicenseType))
                 {
                     // The raw byte is cast without a range check, so a value with no matching
                     // FENROBEXLicenseType member passes through unchanged.
@@ -187,7 +186,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
 
 
                 if (confRecord.Configuration.TryGetConfigurationValue<PQZDateTime>(
-                    StandardConfigurationEnum.LICENSE_EXPIRED_DATE, out PQZDateTime configurationMaintenanceExpiredDate))
+                    StandardConfigurationEnum.STD_LICENSE_EXPIRED_DATE, out PQZDateTime configurationMaintenanceExpiredDate))
                 {
                     maintenanceExpiredDate = configurationMaintenanceExpiredDate;
                 }
@@ -196,7 +195,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                     StandardConfigurationEnum.LICENSE_ISSUE_TO, out issueTo);
 
                 confRecord.Configuration.TryGetConfigurationValue<string>(
-                    StandardConfigurationEnum.LICENSE_ID, out licenseID);
+                    StandardConfigurationEnum.STD_LICENSE_ID, out licenseID);
 
                 return new Tuple<FENROBEXServerLicense, PQZDateTime?, FENROBEXLicenseType, PQZDateTime?, String, String>
                     (license, expiredDate, licenseType, maintenanceExpiredDate, issueTo, licenseID);
@@ -270,7 +269,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 {
                     var key = server.GetServerCompositeKey();
                     //Check if the connection is accessible (not in time-limit mode and other error mode)
-                    if (server.ConnectionState == ConnectionState.Connected)
+                    if (server.ConnectionState == ConnectionState.LoggedIn)
                     {
                         lock (_tagsLock)
                         {
@@ -330,7 +329,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
         private static FENROBEXRequest BuildRefreshTagRequest(Server server)
         {
             var list = new List<ConfigurationParameterBase>();
-            list.Add(new StandardConfiguration(StandardConfigurationEnum.SERVER_TAGMAP, FENROBEXType.String));
+            list.Add(new StandardConfiguration(StandardConfigurationEnum.SERVER_TAGMAP, FENROBEXType.STRING));
 
             // Record order matters: index 0 asks for the tag map and index 1 for the writable-tag
             // operation info. ParseTagResponse reads them by those positions.
@@ -365,7 +364,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                     Category.Debug, Priority.None);
                 return;
             }
-            if (responseStatus != PQZStatus.Success)
+            if (responseStatus != PQZStatus.OK)
             {
                 return;
             }
@@ -402,7 +401,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 if (record is InstantConfigurationRecord)
                 {
                     var configRecord = record as InstantConfigurationRecord;
-                    var tagParameter = new StandardConfiguration(StandardConfigurationEnum.SERVER_TAGMAP, FENROBEXType.String);
+                    var tagParameter = new StandardConfiguration(StandardConfigurationEnum.SERVER_TAGMAP, FENROBEXType.STRING);
                     var tagValueString = configRecord.Configuration.GetConfigurationValue<String>(tagParameter);
                     bool tagChanged = false;
                     TagMapDiffData tagDiffData = null;
@@ -419,7 +418,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                         if (tagDiffData != null && !tagDiffData.IsEmpty())
                         {
                             tagChanged = true;
-                            UILoggerUtils.Log("DataService.RefreshTagMap.OnRefreshTagsMapArrivedCallback: Tags changed", Data.Common.Log.LogLevel.Information);
+                            UILoggerUtils.Log("DataService.RefreshTagMap.OnRefreshTagsMapArrivedCallback: Tags changed", Data.Common.Log.LogLevel.Info);
                         }
                     }
 
@@ -430,7 +429,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                     if (record != null)
                     {
                         var operationInfoRecord = record as OperationResponseRecord;
-                        if (operationInfoRecord != null && operationInfoRecord.Status == PQZStatus.Success)
+                        if (operationInfoRecord != null && operationInfoRecord.Status == PQZStatus.OK)
                         {
                             String tagValueWritableString;
                             if (operationInfoRecord.OperationConfigurationResult.TryGetConfigurationValue<String>
@@ -474,7 +473,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             {
                 var req = BuildRefreshTagRequest(server);
                 var result = _communicationService.Request(req, server.RootServer.URL);
-                if (result.ResponseStatus == PQZStatus.Success)
+                if (result.ResponseStatus == PQZStatus.OK)
                 {
                     ParseTagResponse(result.Response, server);
                 }
@@ -495,11 +494,11 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             {
                 var request = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
                 var list = new List<ConfigurationParameterBase>();
-                list.Add(new StandardConfiguration(StandardConfigurationEnum.SERVER_TAGMAP, FENROBEXType.String));
+                list.Add(new StandardConfiguration(StandardConfigurationEnum.SERVER_TAGMAP, FENROBEXType.STRING));
                 var record = new GetInstantConfigurationRecord(server.ID, list);
                 request.AddRecord(record);
                 var result = await _communicationService.RequestAsync(request, server.RootServer.URL);
-                if (result.ResponseStatus == PQZStatus.Success)
+                if (result.ResponseStatus == PQZStatus.OK)
                 {
                     ParseTagResponse(result.Response, server);
                 }
@@ -522,7 +521,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 {
                     var key = server.GetServerCompositeKey();
                     //Check if the connection is accessible (not in time-limit mode and other error mode)
-                    if (server.ConnectionState == ConnectionState.Connected)
+                    if (server.ConnectionState == ConnectionState.LoggedIn)
                     {
                         lock (_userRefreshLock)
                         {
@@ -577,7 +576,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             {
                 return;
             }
-            if (responseStatus != PQZStatus.Success)
+            if (responseStatus != PQZStatus.OK)
             {
                 return;
             }

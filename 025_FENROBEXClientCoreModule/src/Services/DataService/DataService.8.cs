@@ -29,7 +29,6 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
     using FENROBEX.Data.Configurations.Utilities;
     using FENROBEX.Data.Configurations.Enums;    
 
-    using FENROBEX.CommonUI.Services;
 
     /// <summary>
     /// Handles the users and user groups data changes from all servers, calculate the updated data, 
@@ -71,7 +70,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 try
                 {
                     ServerCompositeKey sk = server.GetServerCompositeKey();
-                    if (server.ConnectionState == ConnectionState.Connected && server.IsAdmin())
+                    if (server.ConnectionState == ConnectionState.LoggedIn && server.IsAdmin())
                     {
                         // Only reached for a connected admin server, so the local server is never
                         // refreshed here even when it qualifies.
@@ -89,11 +88,11 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                         }
 
 
-                        UILoggerUtils.Log("Core module " + server.RootServer.URL + ": Start to user user groups " + DateTime.Now.ToString());
+                        UILoggerUtils.Log("Core module " + server.RootServer.URL + ": Start to user user groups " + DateTime.Now.ToString(), FENROBEX.Data.Common.Log.LogLevel.Debug);
 
                         await SendRefreshUsersAndGroupsRequestAsync(server);
 
-                        UILoggerUtils.Log("Core module " + server.RootServer.URL + ": End to user user groups " + DateTime.Now.ToString());
+                        UILoggerUtils.Log("Core module " + server.RootServer.URL + ": End to user user groups " + DateTime.Now.ToString(), FENROBEX.Data.Common.Log.LogLevel.Debug);
 
                         // The key is removed only after a normal finish. If an exception reaches
                         // the outer catch between Add and here, the key stays and every later
@@ -143,7 +142,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 UILoggerUtils.LogError("DataService.UpdateServerUsersData: Invalid record ");
                 return;
             }
-            if (rec.Status != PQZStatus.Success)
+            if (rec.Status != PQZStatus.OK)
             {
                 UILoggerUtils.LogError("DataService.UpdateServerUsersData: Error status " + rec.Status.ToString());
                 return;
@@ -198,7 +197,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             ObjectsResponseRecord rec = record as ObjectsResponseRecord;
             if (rec == null)
                 return;
-            if (rec.Status != PQZStatus.Success)
+            if (rec.Status != PQZStatus.OK)
             {
                 UILoggerUtils.LogError("Users refresh : Error status " + rec.Status.ToString());
                 return;
@@ -260,7 +259,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
         }
         public void ParseUsersAndGroupsResponse(Server server, FENROBEXResponse response, Guid requestID, PQZStatus responseStatus)
         {
-            if (responseStatus != PQZStatus.Success)
+            if (responseStatus != PQZStatus.OK)
             {
                 UILoggerUtils.LogError("CoreModule.DataService.RefreshUsersAndGroups.OnRefreshUsersAndGroupsArrivedCallback:Request failed with status " + responseStatus.ToString());
                 return;
@@ -396,12 +395,12 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 {
                     return;
                 }
-                if (sysResult.ResponseStatus == PQZStatus.Success)
+                if (sysResult.ResponseStatus == PQZStatus.OK)
                 {
                     // Assumes the response is a FENROBEXRecordsContainer with the systems in record 0;
                     // a different type throws and is logged below.
                     ObjectsResponseRecord record = ((FENROBEXRecordsContainer)sysResult.Response).GetRecord(0) as ObjectsResponseRecord;
-                    if (record != null && record.Status == PQZStatus.Success)
+                    if (record != null && record.Status == PQZStatus.OK)
                     {
                         foreach (var sysPair in record.ObjectsAndConfigurations)
                         {

@@ -2,16 +2,12 @@ using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Events.FirmwareUpgrade;
 using FENROBEX.Client.Infrastructers.Globals;
 using FENROBEX.Client.Infrastructers.Services;
-using FENROBEX.Client.Infrastructers.Utils.Cancellation;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Component.Enum;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Data.RecordsContainer.FENROBEXReport;
-using FENROBEX.Data.RecordsContainer.FENROBEXReportSection;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.PowerQuality.ChartData.DataContainers.Charts.DataContainers;
 using FENROBEX.Service;
 using System;
 using System.Collections.Generic;
@@ -88,7 +84,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                                     request,
                                     server.RootServer.URL);
 
-                            if (resultTask1.ResponseStatus == PQZStatus.Success && resultTask1.Response != null)
+                            if (resultTask1.ResponseStatus == PQZStatus.OK && resultTask1.Response != null)
                             {
                                 foreach (FENROBEXRecordBase pqsrec in resultTask1.Response.GetRecords())
                                 {
@@ -100,7 +96,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                                         var version = new Version();
                                         var emptyVersion = new Version();
 
-                                        if (operationResponseRecord.OperationConfigurationResult.TryGetConfigurationValue<string>(Data.Configurations.Enums.StandardConfigurationEnum.FirmwareVersion, out string versionText))
+                                        if (operationResponseRecord.OperationConfigurationResult.TryGetConfigurationValue<string>(Data.Configurations.Enums.StandardConfigurationEnum.FIRMWARE_VERSION, out string versionText))
                                         {
                                             // new Version throws on text it cannot parse, such as
                                             // "5" with no dot. The catch for this meter handles

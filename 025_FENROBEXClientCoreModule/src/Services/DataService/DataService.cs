@@ -1,5 +1,4 @@
 #region usings
-using FENROBEX.Client.Infrastructers.Interfaces.Data;
 using FENROBEX.Client.Infrastructers.Services;
 using System;
 using Microsoft.Practices.ServiceLocation;
@@ -8,7 +7,6 @@ using Microsoft.Practices.Prism.Logging;
 using FENROBEX.Client.Infrastructers.Data;
 using System.Linq;
 using System.ComponentModel.Composition;
-using FENROBEX.Carvicm.Communication;
 using Microsoft.Practices.Prism.Modularity;
 using FENROBEX.Client.Infrastructers.Events;
 using System.Windows.Threading;
@@ -17,14 +15,10 @@ using System.Collections.Generic;
 using FENROBEX.Client.CoreModule.Views;
 using FENROBEX.CommonUI.Data;
 using System.Threading.Tasks;
-using FENROBEX.Data.Security;
-using static FENROBEX.CommonUI.Params.FENROBEXApplicationConstParams;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Client.Infrastructers.Globals;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.Client.Infrastructers.Data.Caching;
 using FENROBEX.Data.License;
-using FENROBEX.Client.CoreModule.Services.PermissionService;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Client.CoreModule.ViewModels;
@@ -32,16 +26,11 @@ using System.Threading;
 using System.Collections.Concurrent;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Client.Infrastructers.Services.Translator;
 using TelroLor;
 using FENROBEX.Client.Infrastructers.Utils;
 using FENROBEX.Data.Common;
-using FENROBEX.User;
-using FENROBEX.Data.Topology;
 using FENROBEX.Data.Common.Values;
 using System.Net;
-using FENROBEX.Data.Annotations;
-using FENROBEX.CommonUI.Data.Favorites;
 #endregion
 
 namespace FENROBEX.Client.CoreModule.Services.DataService
@@ -164,7 +153,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             ConfigurationParameterAndValueContainer newServerConfigurations = null;
             var hostNameResult = await ResolveHostNameAsync(newServerSettings.URL);
             FENROBEXResultStatusPair<IdentifyResponseObject> response = await _communicationService.IdentifyRequestAsync(identifyReq, newServerSettings.URL, null, false);
-            if (response.ResponseStatus != PQZStatus.SUCCESS)
+            if (response.ResponseStatus != PQZStatus.OK)
             {
                 if (response.ResponseStatus == PQZStatus.HOST_REFUSED)
                     newServerSettings.ConnectionState = ConnectionState.DirectAccessBlocked;
@@ -181,7 +170,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             // No session is opened here and the state is never set to Connected, so license,
             // configuration and component loading are all skipped. The server is still added,
             // saved to file and refreshed.
-            if (newServerSettings.ConnectionState == ConnectionState.Connected)
+            if (newServerSettings.ConnectionState == ConnectionState.LoggedIn)
             {
                 licenseInfo = await GetLicenseFromServer(newServerSettings.ID.Value, newServerSettings.URL, newServerSettings.SessionID);
             }
@@ -196,16 +185,16 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             }
 
             ConfigurationParameterAndValueContainer resultData = new ConfigurationParameterAndValueContainer();
-            resultData.AddParamWithValue(StandardConfigurationEnum.ServerGuid, newServerSettings.ID.ToString());
+            resultData.AddParamWithValue(StandardConfigurationEnum.STD_SERVER_GUID, newServerSettings.ID.ToString());
 
-            if (newServer.ConnectionState == ConnectionState.Connected)
+            if (newServer.ConnectionState == ConnectionState.LoggedIn)
             {
                 await InitServerConfigurations(newServer, newServerSettings, true, false, false, true);
             }
 
             PublishEventOnRootServerAdded(newServer);
 
-            if (newServer.ConnectionState == ConnectionState.Connected)
+            if (newServer.ConnectionState == ConnectionState.LoggedIn)
             {
                 GetComponetsOfServer(newServer);
             }
@@ -221,7 +210,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
         public async Task<FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>> AddRootServer(ServerSettings newServerSettings, CancellationToken token,
             bool fromFile = false, bool saveCredentials = true)
         {
-            PQZStatus resultStatus = PQZStatus.SUCCESS;
+            PQZStatus resultStatus = PQZStatus.OK;
             IdentifyRequest identifyReq = new IdentifyRequest(Guid.NewGuid());
 
             ConfigurationParameterAndValueContainer newServerConfigurations = null;
@@ -257,7 +246,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             // A server added by hand is rejected on any identify failure. A server loaded from
             // file is still added, marked blocked or not found, so it stays in the list and the
             // periodic refresh can reconnect it later.
-            if (identifyResp.ResponseStatus != PQZStatus.SUCCESS)
+            if (identifyResp.ResponseStatus != PQZStatus.OK)
             {
                 if (!fromFile)
                     return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, identifyResp.ResponseStatus);
@@ -290,14 +279,14 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                     // push-server check runs; any other status rejects a server added by hand.
                     switch (openSessionResult.Item1)
                     {
-                        case PQZStatus.SUCCESS:
+                        case PQZStatus.OK:
                         case PQZStatus.USER_AUTHENTICATION_FAILED_USER_LOCKED:
                         case PQZStatus.PASSWORD_MUST_CHANGED:
                         case PQZStatus.NO_READ_ONLY_USERS_ALLOWED:
                             // The push-server check applies only to the client application type;
                             // other application types always connect. When the check fails or the
                             // answer is missing, the server is treated as not a push server.
-                            bool isAutoConnectToPushServer = FENROBEXClientGlobals.ApplicationType != FENROBEXApplicationType.ClientApp || await IsPushServer(openSessionResult, newServerSettings);
+                            bool isAutoConnectToPushServer = FENROBEXClientGlobals.ApplicationType != FENROBEXApplicationType.Client || await IsPushServer(openSessionResult, newServerSettings);
                             if (!isAutoConnectToPushServer)
                             {
                                 return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, PQZStatus.ENABLE_CONNECT_DIRECT_TO_PUSH_SERVER);
@@ -316,7 +305,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             Tuple<FENROBEXServerLicense, PQZDateTime?, FENROBEXLicenseType, PQZDateTime?, string, string> licenseInfo = null;
             // Only a connected server is asked for its license; otherwise the container receives a
             // null license.
-            if (newServerSettings.ConnectionState == ConnectionState.Connected)
+            if (newServerSettings.ConnectionState == ConnectionState.LoggedIn)
             {
                 licenseInfo = await GetLicenseFromServer(newServerSettings.ID.Value, newServerSettings.URL, newServerSettings.SessionID);
             }
@@ -337,12 +326,12 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
 
 
             ConfigurationParameterAndValueContainer resultData =new ConfigurationParameterAndValueContainer();
-            resultData.AddParamWithValue(StandardConfigurationEnum.ServerGuid, newServerSettings.ID.ToString());
+            resultData.AddParamWithValue(StandardConfigurationEnum.STD_SERVER_GUID, newServerSettings.ID.ToString());
             // This reads the identify response even when identification failed for a server loaded
             // from file.
-            resultData.AddParamWithValue(StandardConfigurationEnum.ProductVersion, identifyResp.Response.Response.ProductVersion.ToString());
+            resultData.AddParamWithValue(StandardConfigurationEnum.STD_PRODUCT_VERSION, identifyResp.Response.Response.ProductVersion.ToString());
 
-            if (newServer.ConnectionState == ConnectionState.Connected)
+            if (newServer.ConnectionState == ConnectionState.LoggedIn)
             {
                 await InitServerConfigurations(newServer, newServerSettings, false, false, false, true);
             }
@@ -351,7 +340,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             // parameter container, and before components are requested.
             PublishEventOnRootServerAdded(newServer);
 
-            if (newServer.ConnectionState == ConnectionState.Connected)
+            if (newServer.ConnectionState == ConnectionState.LoggedIn)
             {
                 GetComponetsOfServer(newServer);
             }
@@ -359,7 +348,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             StartRefreshServer(newServer); // Base server refresh data on current server status
             // Device versions are fetched right away only for a fully successful add; other
             // servers wait for the periodic refresh.
-            if (resultStatus == PQZStatus.SUCCESS)
+            if (resultStatus == PQZStatus.OK)
             {
                 Task.Run(async () =>
                 {
@@ -372,7 +361,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
 
         private async Task<bool> IsPushServer(Tuple<PQZStatus, Guid> openSessionResult, ServerSettings newServerSettings)
         {
-            const StandardConfigurationEnum confEnum = StandardConfigurationEnum.IsPushServer;
+            const StandardConfigurationEnum confEnum = StandardConfigurationEnum.STD_IS_PUSH_SERVER;
 
             GetInstantConfigurationRecord confRecord = new GetInstantConfigurationRecord(null, new List<ConfigurationParameterBase>() { StandardConfigurationMapping.Instance.GetParameterBase(confEnum) });
             FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), openSessionResult.Item2);
@@ -380,7 +369,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
 
             var response = await _communicationService.RequestAsync(req, newServerSettings.URL, null, null, false, null);
 
-            if (response.ResponseStatus == PQZStatus.SUCCESS)
+            if (response.ResponseStatus == PQZStatus.OK)
             {
                 // The answer counts only if the first record is an instant configuration record
                 // holding a boolean value.
@@ -465,9 +454,9 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
         {
             // Only a successful session stores the session ID; every failed status leaves the
             // previous ID and sets a state that is not Connected.
-            if (openSessionResult.Item1 == PQZStatus.SUCCESS)
+            if (openSessionResult.Item1 == PQZStatus.OK)
             {
-                newServerSettings.ConnectionState = ConnectionState.Connected;
+                newServerSettings.ConnectionState = ConnectionState.LoggedIn;
                 newServerSettings.SessionID = openSessionResult.Item2;
                 return;
             }
@@ -499,9 +488,9 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
         {
             // The server's own connection state is sent along, so listeners get the failed states
             // too.
-            var args = new DataUpdatedEvent.ServerAddedEventArgs(server.GetServerCompositeKey(), server.ConnectionState, server.GetParameterAndValueContainer(), null);
+            var args = new Infrastructers.Events.DataUpdatedEvent.ServerAddedEventArgs(server.GetServerCompositeKey(), server.ConnectionState, server.GetParameterAndValueContainer(), null);
 
-            _eventAggregator.GetEvent<DataUpdatedEvent.ServerDataUpdatedEvent>().Publish(args); // Publish event to all listeners for the event
+            _eventAggregator.GetEvent<Infrastructers.Events.DataUpdatedEvent.ServerDataUpdatedEvent>().Publish(args); // Publish event to all listeners for the event
         }
 
         #endregion
@@ -521,7 +510,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
 
 
                 FENROBEXResultStatusPair<FENROBEXResponse> response = await _communicationService.RequestAsync(req, newServer.URL, null, null, false, null);
-                if (response.ResponseStatus != PQZStatus.SUCCESS)
+                if (response.ResponseStatus != PQZStatus.OK)
                 {
                     return;
                 }
@@ -568,7 +557,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 {
                     ConfigurationParameterAndValueContainer cont = new ConfigurationParameterAndValueContainer();
                     OperationRequestRecord unitTypeRecord = new OperationRequestRecord(newServer.ID, OperationType.GetUnitTypeIconData, cont);
-                    cont.AddParamWithValue(StandardConfigurationEnum.UnitType, unitType);
+                    cont.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_TYPE, unitType);
                     recordIDUnitTypeMap[recordID] = unitType;
                     recordID++;
 
@@ -579,7 +568,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 {
                     ConfigurationParameterAndValueContainer cont = new ConfigurationParameterAndValueContainer();
                     OperationRequestRecord unitTypeRecord = new OperationRequestRecord(newServer.ID, OperationType.GetUnitTypeGeoIconData, cont);
-                    cont.AddParamWithValue(StandardConfigurationEnum.UnitType, unitType);
+                    cont.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_TYPE, unitType);
                     recordGeoIDUnitTypeMap[recordID] = unitType;
                     recordID++;
 
@@ -587,7 +576,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 }
 
                 response = await _communicationService.RequestAsync(req, newServer.URL, null, null, false, null);
-                if (response.ResponseStatus != PQZStatus.SUCCESS)
+                if (response.ResponseStatus != PQZStatus.OK)
                 {
                     return;
                 }

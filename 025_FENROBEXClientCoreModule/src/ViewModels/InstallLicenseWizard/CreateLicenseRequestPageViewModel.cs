@@ -63,7 +63,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels.InstallLicenseWizard
                     _logger.Log("Failed to create license request file: " + ex.Message, Category.Exception, Priority.Low);
                     MessageWindow messageWindow = new MessageWindow(TranslationManager.Instance.TranslateOrSetDefault("Core_License_LicenseWizard_Error", "Error"),
                                                                     TranslationManager.Instance.TranslateOrSetDefault("Core_License_LicenseWizard_FailedToExportFile", "Failed to export file."),
-                                                                    MessageWindowButtonType.Ok);
+                                                                    MessageWindowButtonType.OK);
                     messageWindow.ShowDialog();
                 }
             }
@@ -93,7 +93,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels.InstallLicenseWizard
 
                 MessageWindow messageWindow = new MessageWindow(TranslationManager.Instance.TranslateOrSetDefault("Core_License_LicenseWizard_Error", "Error"),
                                                                 TranslationManager.Instance.TranslateOrSetDefault("Core_License_LicenseWizard_FailedOpenDefaultEmail", "Failed to open default email client."),
-                                                                MessageWindowButtonType.Ok);
+                                                                MessageWindowButtonType.OK);
                 messageWindow.ShowDialog();
             }
             finally

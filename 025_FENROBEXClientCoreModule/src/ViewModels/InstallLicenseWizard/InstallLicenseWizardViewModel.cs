@@ -223,7 +223,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels.InstallLicenseWizard
             _response = await _licenseService.SendRequestForTrialVersion(_VM.FullName,_VM.Email,_VM.Phone,_VM.Country);
             // On success the state moves to TrialLicenseSucceeded and the sent flag is set, so
             // InitFirstPage will not offer the trial again for an expired license.
-            if (_response == PQZStatus.Success)
+            if (_response == PQZStatus.OK)
             {
                 NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Core_License_LicenseWizard_TrialLicenseSummaryText", "Requesting for trial license key...");
                 var nextPage = new TrialLicenceRequestSuccessfullPage();
@@ -325,7 +325,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels.InstallLicenseWizard
             {
                 selectLicenseActivationModeVM.ShowGetTrialLicenseOption = true;
             }
-            else if (_licenseService.CheckIfServerHasInstalledLicense(_server) == PQZStatus.LicenceExiperied && !_isTrialLicenseRequestSent)
+            else if (_licenseService.CheckIfServerHasInstalledLicense(_server) == PQZStatus.LICENSE_EXPIRED && !_isTrialLicenseRequestSent)
             {
                 selectLicenseActivationModeVM.ShowGetTrialLicenseOption = true;
             }
@@ -455,7 +455,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels.InstallLicenseWizard
             VisualState = WizardVisualState.Error;
             NotificationMessage = EnumHelper.Description(result.ResponseStatus);
 
-            if (result.ResponseStatus != PQZStatus.Success)
+            if (result.ResponseStatus != PQZStatus.OK)
             {
                 return;
             }
@@ -463,7 +463,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels.InstallLicenseWizard
             // The license type is read as a byte and parsed back through its string form into
             // FENROBEXLicenseType, so a byte value with no matching member stops here with a parse
             // error.
-            var licenseType = result.Response.GetConfigurationValue<byte>(StandardConfigurationEnum.LicenseType);
+            var licenseType = result.Response.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_LICENSE_TYPE);
             FENROBEXLicenseType fenrobexLicenseType;
             if (!Enum.TryParse(licenseType.ToString(), out fenrobexLicenseType))
             {
@@ -491,7 +491,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels.InstallLicenseWizard
                 // An installed local service reloads the new license here; if that fails the
                 // license stays installed and the wizard ends on a warning instead of an error.
                 var initFromNewLicenseResult = await _licenseService.UpdateServerLicenceInService();
-                if (initFromNewLicenseResult == PQZStatus.Success)
+                if (initFromNewLicenseResult == PQZStatus.OK)
                 {
                     UpdatePagesLicenseInstalledSuccessfully();
                 }
@@ -627,7 +627,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels.InstallLicenseWizard
 
             // Any failure to fetch the secret code is reported as NotConnected, whatever status
             // the service returned.
-            if (getSecretCodeResult.ResponseStatus != PQZStatus.Success)
+            if (getSecretCodeResult.ResponseStatus != PQZStatus.OK)
             {
                 e.Result = new FENROBEXResultStatusPair<string>(null, PQZStatus.NotConnected);
                 return;
@@ -637,7 +637,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels.InstallLicenseWizard
             {
                 string secretCodeInXML = LicenseSecurityUtils.DecryptLicenseData(getSecretCodeResult.Response);
 
-                var productType = ProductType.FENROBEXServer;
+                var productType = ProductType.FENROBEX;
 
                 // The local analysis application requests a LocalAnalysis product license; every
                 // other application type requests FENROBEXServer.
@@ -653,9 +653,9 @@ namespace FENROBEX.Client.CoreModule.ViewModels.InstallLicenseWizard
                     LicenseGlobals.CurrentLicenseFileVersionFENROBEX), false);
                 
 
-                string encryptedInfo = LicenseSecurityUtils.EncryptLicenseData(licenseAndSecretCode, LicenseVersionEnum.FENROBEX);
+                string encryptedInfo = LicenseSecurityUtils.EncryptLicenseData(licenseAndSecretCode, LicenseVersionEnum.Version3_OpenSSLAES);
 
-                e.Result = new FENROBEXResultStatusPair<string>(encryptedInfo, PQZStatus.Success);
+                e.Result = new FENROBEXResultStatusPair<string>(encryptedInfo, PQZStatus.OK);
             }
             catch (Exception ex)
             {
@@ -673,7 +673,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels.InstallLicenseWizard
 
             switch (result.ResponseStatus)
             {
-                case PQZStatus.Success:
+                case PQZStatus.OK:
                     VisualState = WizardVisualState.NoneError;
                     NotificationMessage = string.Empty;
                     break;
@@ -687,7 +687,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels.InstallLicenseWizard
                     break;
             }
 
-            if (result.ResponseStatus != PQZStatus.Success)
+            if (result.ResponseStatus != PQZStatus.OK)
             {
                 return;
             }

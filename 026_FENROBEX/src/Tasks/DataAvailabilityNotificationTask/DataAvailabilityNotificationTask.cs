@@ -114,7 +114,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 			postMargin = 0;
 
 			string compIDToFlagSummaryDataStringStd;
-			if (taskConfiguration.TryGetConfigurationValue<string>(Configurations.Enums.StandardConfigurationEnum.STD_COMPONENTS_EVENTS_TO_EVENTLOG, out compIDToFlagSummaryDataStringStd))
+			if (taskConfiguration.TryGetConfigurationValue<string>(Configurations.Enums.StandardConfigurationEnum.XMLTaskEventLogParameters, out compIDToFlagSummaryDataStringStd))
 			{
 				ConfigurationParameterAndValueContainer compIDToFlagSummaryDataContainer = PQZxmlReader.ReadConfigurationAndValueContainer(compIDToFlagSummaryDataStringStd);
 				return GetEventsLogFromContainer(compIDToFlagSummaryDataContainer, out eventsList, out customEvents, out preMargin, out postMargin);
@@ -125,7 +125,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 
 		protected override void HandleException(string exceptionMessage)
 		{
-			_taskState.StateCode = TaskStateCode.Aborted;
+			_taskState.StateCode = TaskStateCode.Error;
 			_taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_FailToRunTask", "Fail to run task : ") + exceptionMessage;
 			TaskStateChanged(this, _taskStateChangeEventArgs);
 		}
@@ -255,7 +255,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 
 				// pass all data from configuration
 				string localeLanguageSTD;
-				if (taskConfiguration.TryGetConfigurationValue<string>(Configurations.Enums.StandardConfigurationEnum.STD_LOCALE_LANGUAGE, out localeLanguageSTD))
+				if (taskConfiguration.TryGetConfigurationValue<string>(Configurations.Enums.StandardConfigurationEnum.STD_TASK_LANGUAGE, out localeLanguageSTD))
 				{
 					try
 					{
@@ -293,13 +293,13 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 					}
 					
 					//task parameters
-					long durationToCheckInSec = taskConfiguration.GetConfigurationValue<long>(Configurations.Enums.StandardConfigurationEnum.STD_DA_DURATION_TO_CHECK_IN_SEC);
+					long durationToCheckInSec = taskConfiguration.GetConfigurationValue<long>(Configurations.Enums.StandardConfigurationEnum.AVAILABLE_TIME_IN_Second);
 					float threshold = taskConfiguration.GetConfigurationValue<float>(Configurations.Enums.StandardConfigurationEnum.STD_DA_THRESHOLD);
 					int delayInSec = taskConfiguration.GetConfigurationValue<int>(Configurations.Enums.StandardConfigurationEnum.STD_DA_DELAY_BETWEEN_CHECKS_IN_SEC);
 					long delayInMilisec = delayInSec * 1000;
 					WriteLog($"1.0.2.durationToCheckInSec {durationToCheckInSec} threshold {threshold} delayInSec {delayInSec}", System.Diagnostics.EventLogEntryType.Information);
 					
-					string componentsAndTagsXML = taskConfiguration.GetConfigurationValue<string>(Configurations.Enums.StandardConfigurationEnum.STD_TASK_COMPONENT_AND_TAG_SELECTIONS);
+					string componentsAndTagsXML = taskConfiguration.GetConfigurationValue<string>(Configurations.Enums.StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS);
 					WriteLog("1.0.3.componentsAndTagsXML " + componentsAndTagsXML, System.Diagnostics.EventLogEntryType.Information);
 					TaskSelectedComponentsAndTags componentsAndTags = TaskXMLUtility.ReadTaskComponentsAndTags(componentsAndTagsXML);
 					// First throws when no component is selected explicitly, even if tags would
@@ -342,7 +342,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 									InstantConfigurationRecord instantConfigurationRecord = res as InstantConfigurationRecord;
 									if (instantConfigurationRecord != null)
 									{
-										string compName = instantConfigurationRecord.Configuration.GetConfigurationValue<string>(Configurations.Enums.StandardConfigurationEnum.COMP_NAME);
+										string compName = instantConfigurationRecord.Configuration.GetConfigurationValue<string>(Configurations.Enums.StandardConfigurationEnum.STD_VIRTUAL_NAME);
 										bool compFlag = instantConfigurationRecord.Configuration.GetConfigurationValue<bool>(Configurations.Enums.StandardConfigurationEnum.COMP_USE_SUMMARY_FLAG);
 										// The map only holds components whose configuration came
 										// back. Components that return an error record are logged
@@ -378,25 +378,25 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 
 
 					// comm settings
-					byte flowControl = configContainer.GetConfigurationValue<byte>(Configurations.Enums.StandardConfigurationEnum.STD_SER_FLOW_CONTROL);
-					int parity = configContainer.GetConfigurationValue<int>(Configurations.Enums.StandardConfigurationEnum.STD_SER_PARITY);
-					string port = configContainer.GetConfigurationValue<string>(Configurations.Enums.StandardConfigurationEnum.STD_SER_PORT);
-					Notifications.BaudRate baudRate = (Notifications.BaudRate)configContainer.GetConfigurationValue<int>(Configurations.Enums.StandardConfigurationEnum.STD_SER_BAUD_RATE);
-					Notifications.DataBits dataBits = (Notifications.DataBits)configContainer.GetConfigurationValue<int>(Configurations.Enums.StandardConfigurationEnum.STD_SER_DATA_BITS);
+					byte flowControl = configContainer.GetConfigurationValue<byte>(Configurations.Enums.StandardConfigurationEnum.STD_SMS_FLOW_CONTROL);
+					int parity = configContainer.GetConfigurationValue<int>(Configurations.Enums.StandardConfigurationEnum.STD_SMS_PARITY);
+					string port = configContainer.GetConfigurationValue<string>(Configurations.Enums.StandardConfigurationEnum.STD_SMS_COM_PORT);
+					Notifications.BaudRate baudRate = (Notifications.BaudRate)configContainer.GetConfigurationValue<int>(Configurations.Enums.StandardConfigurationEnum.STD_SMS_BAUDRATE);
+					Notifications.DataBits dataBits = (Notifications.DataBits)configContainer.GetConfigurationValue<int>(Configurations.Enums.StandardConfigurationEnum.STD_SMS_DATABITS);
 					FENROBEX.Data.Configurations.Notifications.FlowControl flowControlEnum = (FENROBEX.Data.Configurations.Notifications.FlowControl)flowControl;
 					System.IO.Ports.Parity parityEnm = (System.IO.Ports.Parity)parity;
-					StopBits stopBits = (StopBits)configContainer.GetConfigurationValue<double>(Configurations.Enums.StandardConfigurationEnum.STD_SER_STOP_BITS);
+					StopBits stopBits = (StopBits)configContainer.GetConfigurationValue<double>(Configurations.Enums.StandardConfigurationEnum.STD_SMS_STOP_BITS);
 					int totalByteToRead = configContainer.GetConfigurationValue<int>(Configurations.Enums.StandardConfigurationEnum.STD_SER_BYTES_TO_READ);
 
 					// email settings
 					EmailProperties emailConfigs = new EmailProperties();
 					emailConfigs.EmailAllowAttachments = configContainer.GetConfigurationValue<bool>(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_ALLOW_ATTACHMENTS);
-					emailConfigs.EmailDefaultServerFromEmail = configContainer.GetConfigurationValue<string>(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_DEFAULT_SERVER_FROM_EMAIL);
-					emailConfigs.EmailSTMPGateway = configContainer.GetConfigurationValue<string>(Configurations.Enums.StandardConfigurationEnum.STD_ESMTP_GATEWAY);
-					emailConfigs.EmailSTMPPort = configContainer.GetConfigurationValue<int>(Configurations.Enums.StandardConfigurationEnum.STD_ESMTP_PORT);
-					emailConfigs.EmailEnableSSL = configContainer.GetConfigurationValue<bool>(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_S_S_L_ENABLE);
-					emailConfigs.EmailUserName = configContainer.GetConfigurationValue<string>(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_USER_NAME);
-					emailConfigs.EmailPassword = configContainer.GetConfigurationValue<string>(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_USER_PASSWORD);
+					emailConfigs.EmailDefaultServerFromEmail = configContainer.GetConfigurationValue<string>(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_FROM);
+					emailConfigs.EmailSTMPGateway = configContainer.GetConfigurationValue<string>(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_SMTP_GATEWAY);
+					emailConfigs.EmailSTMPPort = configContainer.GetConfigurationValue<int>(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_SMTP_PORT);
+					emailConfigs.EmailEnableSSL = configContainer.GetConfigurationValue<bool>(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_ENABLE_SSL);
+					emailConfigs.EmailUserName = configContainer.GetConfigurationValue<string>(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_USERNAME);
+					emailConfigs.EmailPassword = configContainer.GetConfigurationValue<string>(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_PASSWORD);
 
 					// get phone numobers
 					GetPhoneNumbersForSMSAndMailAdress(configCommSetting, out List<string> phoneNumbersStrings, out List<string> emailsStrings);
@@ -437,7 +437,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 					}
 					else
 					{
-						_taskState.StateCode = TaskStateCode.Completed;
+						_taskState.StateCode = TaskStateCode.FinishedSuccessfully;
 						_taskState.Progress = 100;
 					}
 					TaskStateChanged(this, _taskStateChangeEventArgs);
@@ -449,7 +449,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 					// state is then changed to Failed and is published by the final
 					// TaskStateChanged below.
 					HandleException(e.ToString());
-					_taskState.StateCode = TaskStateCode.Failed;
+					_taskState.StateCode = TaskStateCode.FinishedWithErrors;
 					_taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedWithErrors", "Task finished with errors");
 				}
 			}
@@ -459,7 +459,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 
 				WriteLog($"Failed to run the tak {e} ", System.Diagnostics.EventLogEntryType.Error);
 				WriteLog("Configuration " + xmlConfiguration + " ", System.Diagnostics.EventLogEntryType.Information);
-				_taskState.StateCode = TaskStateCode.Failed;
+				_taskState.StateCode = TaskStateCode.FinishedWithErrors;
 			}
 			TaskStateChanged(this, _taskStateChangeEventArgs);
 		}
@@ -503,7 +503,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 						OperationResponseRecord percentageRecord = percentBase as OperationResponseRecord;
 						if (percentageRecord != null)
 						{
-							double resPercentage = percentageRecord.OperationConfigurationResult.GetConfigurationValue<double>(Configurations.Enums.StandardConfigurationEnum.STD_DA_DATA_AVALIBLE_PERCENTAGE);
+							double resPercentage = percentageRecord.OperationConfigurationResult.GetConfigurationValue<double>(Configurations.Enums.StandardConfigurationEnum.DATA_AVALABILITY);
 							// Rounds to two decimals before comparing, so a value such as 79.996
 							// counts as 80.00 against a threshold of 80.
 							resPercentage = Math.Round(resPercentage, 2);
@@ -516,11 +516,11 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 							// the same endTimeOfData.
 							if (isUseSummaryData)
 							{
-								endTimeOfData = percentageRecord.OperationConfigurationResult.GetConfigurationValue<PQZDateTime>(Configurations.Enums.StandardConfigurationEnum.STD_DA_DATA_ARIVED_END_TIME);
+								endTimeOfData = percentageRecord.OperationConfigurationResult.GetConfigurationValue<PQZDateTime>(Configurations.Enums.StandardConfigurationEnum.END_TIME);
 							}
 							else
 							{
-								endTimeOfData = percentageRecord.OperationConfigurationResult.GetConfigurationValue<PQZDateTime>(Configurations.Enums.StandardConfigurationEnum.STD_DA_LATEST_AVAILABLE_DATA_IN_7);
+								endTimeOfData = percentageRecord.OperationConfigurationResult.GetConfigurationValue<PQZDateTime>(Configurations.Enums.StandardConfigurationEnum.END_TIME);
 							}
 
 							// A MinValue end time means no data has arrived at all. The
@@ -529,7 +529,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 							if (resPercentage < threshold && endTimeOfData > PQZDateTime.MinValue)
 							{
 								// we have to calculte all the duration in the availabality not just this call duration
-								PQZDateTime startTimeToCheckData = percentageRecord.OperationConfigurationResult.GetConfigurationValue<PQZDateTime>(Configurations.Enums.StandardConfigurationEnum.STD_DA_START_TIME_TO_CHECK);
+								PQZDateTime startTimeToCheckData = percentageRecord.OperationConfigurationResult.GetConfigurationValue<PQZDateTime>(Configurations.Enums.StandardConfigurationEnum.START_TIME);
 								WriteLog($"Data availability .Getting Events:  {compID} Start {startTimeToCheckData} End {endTimeOfData}", System.Diagnostics.EventLogEntryType.Information);
 								EventsRecord recEventsFromScada;
 								EventsRecord recEventsFromDevice;
@@ -596,7 +596,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 							// Either status stops polling this component for good. Return skips
 							// the sleep and the loop, and the method ends with only the cancelled
 							// check below.
-							if (errrorRecord != null && (errrorRecord.Status == FENROBEX.Data.Common.PQZStatus.ComponentWrongID || (int)errrorRecord.Status == 261))
+							if (errrorRecord != null && (errrorRecord.Status == FENROBEX.Data.Common.PQZStatus.ERROR_OBJECT_ID_INVALID || (int)errrorRecord.Status == 261))
 							{
 								WriteLog($"Data availability {errrorRecord.Status}:  {compID} ", System.Diagnostics.EventLogEntryType.Error);
 								return;
@@ -616,7 +616,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 						OperationResponseRecord lastDataRecord = responseLastData.GetRecord(0) as OperationResponseRecord;
 						if (lastDataRecord != null)
 						{
-							PQZDateTime endTimeData = lastDataRecord.OperationConfigurationResult.GetConfigurationValue<PQZDateTime>(Configurations.Enums.StandardConfigurationEnum.STD_DA_LATEST_BINARY_DATA_TIME);
+							PQZDateTime endTimeData = lastDataRecord.OperationConfigurationResult.GetConfigurationValue<PQZDateTime>(Configurations.Enums.StandardConfigurationEnum.END_TIME);
 
 							// if is the same execution and the flag of fire notification self is not update - fire notification
 							if (endTimeData.TicksTelroLor == lastEndTimeTask2 && !isAlreadyNotifiedTask2 && endTimeData > PQZDateTime.MinValue)
@@ -719,7 +719,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 				// negative - get the tag maps
 				FENROBEXRequest request = new FENROBEXRequest();
 				List<FENROBEX.Data.Configurations.ConfigurationParameterBase> configs = new List<FENROBEX.Data.Configurations.ConfigurationParameterBase>();
-				FENROBEX.Data.Configurations.ConfigurationParameterBase tagMapParameter = new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_TASK_TAG_MAPS, FENROBEX.Data.Configurations.Enums.FENROBEXType.String);
+				FENROBEX.Data.Configurations.ConfigurationParameterBase tagMapParameter = new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_TAGS_MAP, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING);
 				configs.Add(tagMapParameter);
 				GetInstantConfigurationRecord configRecord = new GetInstantConfigurationRecord(null, configs);
 				request.AddRecord(configRecord);
@@ -736,7 +736,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 				InstantConfigurationRecord configResponse = response.GetRecord(0) as InstantConfigurationRecord;
 
 				FENROBEX.Data.Configurations.ConfigurationParameterAndValue parameterAndValue;
-				if (configResponse != null && configResponse.Configuration != null && configResponse.Configuration.TryGetValue(Configurations.StandardConfigurationMapping.Instance.GetParameterBase(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_TASK_TAG_MAPS), out parameterAndValue))
+				if (configResponse != null && configResponse.Configuration != null && configResponse.Configuration.TryGetValue(Configurations.StandardConfigurationMapping.Instance.GetParameterBase(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_TAGS_MAP), out parameterAndValue))
 				{
 					FENROBEX.Data.Common.Values.FENROBEXValue<string> strValue = parameterAndValue.ConfigurationValue as FENROBEX.Data.Common.Values.FENROBEXValue<string>;
 					if (strValue != null)
@@ -829,7 +829,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 			filterContainer.AddFilterGroup(group1);
 
 			GetEventsRecord getEventsRecord = new GetEventsRecord(compID, startTimeToCheck.TicksTelroLor, endTimeToCheck.TicksTelroLor,
-				EventRequestTypeEnum.NotFromCache, 10000, LimitTypeEnum.FixLimitInconclusive, SegmentationTypeEnum.OneSegment, filterContainer);
+				EventRequestTypeEnum.NotFromCache, 10000, LimitTypeEnum.FixLimitInconclusive, SegmentationTypeEnum.None, filterContainer);
 
 			FENROBEXRequest request = new FENROBEXRequest();
 			request.AddRecord(getEventsRecord);
@@ -878,7 +878,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 			filterContainer.AddFilterGroup(group1);
 
 			GetEventsRecord getEventsRecord = new GetEventsRecord(compID, startTimeToCheck.TicksTelroLor, endTimeToCheck.TicksTelroLor,
-				EventRequestTypeEnum.NotFromCache, 10000, LimitTypeEnum.FixLimitInconclusive, SegmentationTypeEnum.OneSegment, filterContainer);
+				EventRequestTypeEnum.NotFromCache, 10000, LimitTypeEnum.FixLimitInconclusive, SegmentationTypeEnum.None, filterContainer);
 
 			FENROBEXRequest request = new FENROBEXRequest();
 			request.AddRecord(getEventsRecord);
@@ -890,34 +890,34 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 			FENROBEXRequest request = new FENROBEXRequest();
 			List<FENROBEX.Data.Measurements.MeasurementParameterBase> parameters = new List<FENROBEX.Data.Measurements.MeasurementParameterBase>();
 			GetInstantConfigurationRecord basicInfoRecords = new GetInstantConfigurationRecord(null);
-			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_SER_FLOW_CONTROL, FENROBEX.Data.Configurations.Enums.FENROBEXType.UInt8));
-			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_SER_PARITY, FENROBEX.Data.Configurations.Enums.FENROBEXType.Int32));
-			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_SER_PORT, FENROBEX.Data.Configurations.Enums.FENROBEXType.String));
-			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_SER_BAUD_RATE, FENROBEX.Data.Configurations.Enums.FENROBEXType.Int32));
-			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_SER_DATA_BITS, FENROBEX.Data.Configurations.Enums.FENROBEXType.Int32));
-			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_SER_STOP_BITS, FENROBEX.Data.Configurations.Enums.FENROBEXType.Double));
-			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_SER_BYTES_TO_READ, FENROBEX.Data.Configurations.Enums.FENROBEXType.Int32));
+			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_SMS_FLOW_CONTROL, FENROBEX.Data.Configurations.Enums.FENROBEXType.UINT1));
+			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_SMS_PARITY, FENROBEX.Data.Configurations.Enums.FENROBEXType.INT4));
+			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_SMS_COM_PORT, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING));
+			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_SMS_BAUDRATE, FENROBEX.Data.Configurations.Enums.FENROBEXType.INT4));
+			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_SMS_DATABITS, FENROBEX.Data.Configurations.Enums.FENROBEXType.INT4));
+			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_SMS_STOP_BITS, FENROBEX.Data.Configurations.Enums.FENROBEXType.REAL8));
+			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_SER_BYTES_TO_READ, FENROBEX.Data.Configurations.Enums.FENROBEXType.INT4));
 			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_ALLOW_ATTACHMENTS, FENROBEX.Data.Configurations.Enums.FENROBEXType.BOOL));
-			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_DEFAULT_SERVER_FROM_EMAIL, FENROBEX.Data.Configurations.Enums.FENROBEXType.String));
-			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_ESMTP_GATEWAY, FENROBEX.Data.Configurations.Enums.FENROBEXType.String));
-			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_ESMTP_PORT, FENROBEX.Data.Configurations.Enums.FENROBEXType.Int32));
-			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_S_S_L_ENABLE, FENROBEX.Data.Configurations.Enums.FENROBEXType.BOOL));
-			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_USER_NAME, FENROBEX.Data.Configurations.Enums.FENROBEXType.String));
-			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_USER_PASSWORD, FENROBEX.Data.Configurations.Enums.FENROBEXType.String));
+			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_FROM, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING));
+			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_SMTP_GATEWAY, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING));
+			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_SMTP_PORT, FENROBEX.Data.Configurations.Enums.FENROBEXType.INT4));
+			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_ENABLE_SSL, FENROBEX.Data.Configurations.Enums.FENROBEXType.BOOL));
+			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_USERNAME, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING));
+			basicInfoRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_EMAIL_PASSWORD, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING));
 			request.AddRecord(basicInfoRecords);
 
 			ConfigurationParameterAndValueContainer get = new ConfigurationParameterAndValueContainer();
 			// The task ID lets the server return this task's own handler settings, which include
 			// the required notifications read by GetPhoneNumbersForSMSAndMailAdress.
-			get.Add(new StandardConfiguration(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_TASK_ID, FENROBEXType.String), new FENROBEX.Data.Common.Values.FENROBEXValue<string>(_taskId.ToString(), FENROBEXType.String));
-			OperationRequestRecord op = new OperationRequestRecord(null, FENROBEX.Data.RecordsContainer.OperationType.ReadCustomTaskHandler, get);
+			get.Add(new StandardConfiguration(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_TASK_ID, FENROBEXType.STRING), new FENROBEX.Data.Common.Values.FENROBEXValue<string>(_taskId.ToString(), FENROBEXType.STRING));
+			OperationRequestRecord op = new OperationRequestRecord(null, FENROBEX.Data.RecordsContainer.OperationType.GetReportRequiredNotifications, get);
 			request.AddRecord(op);
 			// One configuration request is added per component, for its name and summary flag. The
 			// replies carry the component ID as ObjectID.
 			foreach (Guid compID in componentsID)
 			{
 				GetInstantConfigurationRecord basicConfigRecords = new GetInstantConfigurationRecord(compID);
-				basicConfigRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.COMP_NAME, FENROBEX.Data.Configurations.Enums.FENROBEXType.String));
+				basicConfigRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING));
 				basicConfigRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.COMP_USE_SUMMARY_FLAG, FENROBEX.Data.Configurations.Enums.FENROBEXType.BOOL));
 				request.AddRecord(basicConfigRecords);
 			}
@@ -958,9 +958,9 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 
 			ConfigurationParameterAndValueContainer argsContainer = new ConfigurationParameterAndValueContainer();
 			// The duration is sent typed as UInt64, so it must not be negative.
-			argsContainer.Add(StandardConfigurationEnum.STD_DA_DURATION_TO_CHECK_IN_SEC, new FENROBEX.Data.Common.Values.FENROBEXValue<long>(durationInsec, FENROBEX.Data.Configurations.Enums.FENROBEXType.UInt64));
+			argsContainer.Add(StandardConfigurationEnum.AVAILABLE_TIME_IN_Second, new FENROBEX.Data.Common.Values.FENROBEXValue<long>(durationInsec, FENROBEX.Data.Configurations.Enums.FENROBEXType.UINT8));
 
-			OperationRequestRecord opReq = new OperationRequestRecord(compID, FENROBEX.Data.RecordsContainer.OperationType.GetDataAvailabilityPercentage, argsContainer);
+			OperationRequestRecord opReq = new OperationRequestRecord(compID, FENROBEX.Data.RecordsContainer.OperationType.GET_DATA_AVAILABILITY_ACCORDING_TO_TIME_IN_DB, argsContainer);
 			percentageRequest.AddRecord(opReq);
 
 			return percentageRequest;
@@ -970,7 +970,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 		{
 			FENROBEXRequest lastRequest = new FENROBEXRequest();
 
-			OperationRequestRecord opllReq = new OperationRequestRecord(compID, FENROBEX.Data.RecordsContainer.OperationType.GetDataAvailabilityLastData, new ConfigurationParameterAndValueContainer());
+			OperationRequestRecord opllReq = new OperationRequestRecord(compID, FENROBEX.Data.RecordsContainer.OperationType.GetLastSavedDataForDataAvailability, new ConfigurationParameterAndValueContainer());
 			lastRequest.AddRecord(opllReq);
 
 			return lastRequest;
@@ -1299,7 +1299,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 			// have to wait out a full delay.
 			_cSource.Cancel();
 
-			return new OperationStatus("", OperationCode.Ok);
+			return new OperationStatus("", OperationCode.Successfull);
 		}
 
 		protected void HandleCancelled()
@@ -1339,15 +1339,15 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 				string rc = ValidateCommonConfigurations(taskConfiguration);
 				if (!string.IsNullOrEmpty(rc))
 				{
-					return new OperationStatus(TranslationManager.Instance.TranslateOrSetDefault("Common_Task_Missing", "Missing : ") + rc, OperationCode.Error);
+					return new OperationStatus(TranslationManager.Instance.TranslateOrSetDefault("Common_Task_Missing", "Missing : ") + rc, OperationCode.Failed);
 				}
 
 				WriteLog("DA task : End validate:" , System.Diagnostics.EventLogEntryType.Information);
-				return new OperationStatus("", OperationCode.Ok);
+				return new OperationStatus("", OperationCode.Successfull);
 			}
 			catch (Exception e)
 			{
-				return new OperationStatus(e.ToString(), OperationCode.Error);
+				return new OperationStatus(e.ToString(), OperationCode.Failed);
 			}
 		}
 

@@ -1,6 +1,5 @@
 namespace FENROBEX.Client.Investigation.Behaviors
 {
-    using DevExpress.Mvvm.UI;
     using DevExpress.Xpf.Charts;
     using DevExpress.Xpf.Core;
     using DevExpress.Xpf.Editors.Settings;
@@ -9,12 +8,10 @@ namespace FENROBEX.Client.Investigation.Behaviors
     using FENROBEX.Client.Investigation.Utils;
     using FENROBEX.Client.Investigation.ViewModels;
     using FENROBEX.Client.Infrastructers.Events.InvestigationEvents;
-    using FENROBEX.CommonUI.Behaviors;
     using FENROBEX.CommonUI.Data;
     using FENROBEX.CommonUI.Data.Investigation;
     using FENROBEX.CommonUI.Enums;
     using FENROBEX.CommonUI.ViewModels;
-    using FENROBEX.Data.Analytics;
     using FENROBEX.Data.Common;
     using FENROBEX.Data.Common.Values;
     using FENROBEX.Data.Measurements.Utils;
@@ -38,18 +35,13 @@ namespace FENROBEX.Client.Investigation.Behaviors
     using DevExpress.Data.Extensions;
     using DevExpress.Xpf.Editors;
     using Microsoft.Practices.Prism.MefExtensions.Modularity;
-    using FENROBEX.Client.Controls;
     using FENROBEX.Client.Infrastructers.Data;
     using FENROBEX.Client.Infrastructers.Events;
     using FENROBEX.Client.Investigation.Data;
-	using FENROBEX.Client.Investigation.DialogViewModels;
     using FENROBEX.Data;
     using FENROBEX.Data.LocalizationSettings.Enums;
     using FENROBEX.Data.Measurements;
     using FENROBEX.Data.Measurements.Enums;
-    using FENROBEX.Data.Measurements.Status;
-    using FENROBEX.Data.Parsers;
-    using FENROBEX.Data.Style;
 
     public class GridChartBehavior : Behavior<Grid>, INotifyPropertyChanged, IChartLayoutProvider, IImageProvider, IWidgetCommonLayoutProvider
     {

@@ -8,20 +8,17 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Interactivity;
 using System.Windows.Threading;
-using FENROBEX.Client.Investigation.Entities.Charts;
 using FENROBEX.Client.Investigation.ViewModels;
 using FENROBEX.Data;
 using DevExpress.Data;
 using DevExpress.Xpf.Grid;
 using Microsoft.Practices.Prism.Events;
-using FENROBEX.CommonUI.Managers;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.ViewModels;
 using FENROBEX.Client.Infrastructers.Events.InvestigationEvents;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.Client.Investigation.Data;
-using FENROBEX.CommonUI.Entities;
 using FENROBEX.Client.Infrastructers.Data;
 using System.Threading.Tasks;
 using DevExpress.Xpf.Editors.Settings;
@@ -33,7 +30,6 @@ using DevExpress.Xpf.Charts;
 using FENROBEX.Translator;
 using System.Security.Permissions;
 using Microsoft.Win32;
-using FENROBEX.Client.Infrastructers.Managers;
 
 namespace FENROBEX.Client.Investigation.Behaviors
 {

@@ -11,7 +11,6 @@ using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Filters;
-using FENROBEX.Data.Events.Filters.FilterConditions.Condition;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;

@@ -4,33 +4,25 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using FENROBEX.CommonUI.Collections;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Data.Investigation.DataSource.Chart.Events;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Components;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Data.harmonics;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Investigation.Data;
 using FENROBEX.Data.Events.Filters;
 using FENROBEX.Data.RecordsContainer;
 using  FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.Categories.Enums;
 using TelroLor;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Client.Infrastructers.Helpers;
-using DevExpress.Internal;
-using TelroLor.RP1159;
 using FENROBEX.CommonUI;
-using FENROBEX.Client.Investigation.Helpers;
 
 namespace FENROBEX.Client.Investigation.Services
 {

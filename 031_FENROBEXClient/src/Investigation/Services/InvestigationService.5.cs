@@ -11,7 +11,6 @@ using FENROBEX.Client.Investigation.Data;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.CommonUI.ViewData;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.Enums;

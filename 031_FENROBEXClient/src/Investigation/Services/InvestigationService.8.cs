@@ -1,5 +1,4 @@
 using FENROBEX.Client.Infrastructers.Data;
-using PQZ_XML_Utility;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.Utils;
 using FENROBEX.CommonUI.Data;
@@ -13,7 +12,6 @@ using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Utils;
-using FENROBEX.Data.Measurements.Values;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using System;

@@ -4,9 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
-using FENROBEX.CommonUI.Services;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Filters;
 using FENROBEX.Client.Investigation.ViewModels;
 using TelroLor;
 using FENROBEX.Client.Infrastructers.Services;

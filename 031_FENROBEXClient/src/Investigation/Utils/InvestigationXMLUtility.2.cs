@@ -7,25 +7,17 @@ using System.Xml;
 using System.Collections;
 using System.Globalization;
 using FENROBEX.Translator;
-using FENROBEX.Client.InvestigationModule.Interfaces;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.Common.Data;
 using FENROBEX.Data.Common;
-using FENROBEX.Business.Events;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.CommonUI.Mapping;
 using FENROBEX.CommonUI.Enums;
-using FENROBEX.CommonUI.Consts;
-using FENROBEX.Administration.XML.Xml;
 using FENROBEX.CommonUI.Data.Investigation;
 using FENROBEX.CommonUI.Data.Investigation.DataSource.Items;
-using FENROBEX.Client.Investigation.UserControls.DevExpressInvestigationControls;
-using FENROBEX.Client.Investigation.Common.Mapping;
 using FENROBEX.Client.Infrastructers.Services;
 using Microsoft.Practices.ServiceLocation;
 using System.Windows;
 using FENROBEX.Client.Infrastructers.Data;
-using FENROBEX.CommonUI.Data.Investigation.List;
 
 namespace FENROBEX.Client.Investigation.Utils
 {

@@ -6,22 +6,16 @@ using System.Text;
 using System.Windows;
 using System.Xml;
 using FENROBEX.CommonUI.Data;
-using FENROBEX.CommonUI.DataServices;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Enums.Investigation;
-using FENROBEX.CommonUI.Helpers;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Client.Investigation.ViewModels;
-using FENROBEX.Client.Investigation.Windows;
-using FENROBEX.Client.Infrastructers.Utility;
 using FENROBEX.Client.Infrastructers.Events.InvestigationEvents.TimeRangeMeasure;
 using FENROBEX.Client.Infrastructers;
 using System.Windows.Interactivity;
-using Microsoft.WindowsAPICodePack.Shell;
 using DevExpress.Utils;
-using FENROBEX.CommonTask.Helpers;
 using FENROBEX.Client.InvestigationModule.Behaviors;
 
 namespace FENROBEX.Client.Investigation.Utils

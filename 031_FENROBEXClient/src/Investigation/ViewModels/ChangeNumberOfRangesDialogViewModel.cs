@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.Prism.ViewModel;
-using FENROBEX.CommonUI.Dialog;
 using FENROBEX.CommonUI.ViewModels;
 using Microsoft.Practices.Prism.Regions;
 using FENROBEX.CommonUI.Events;

@@ -31,7 +31,6 @@ using Microsoft.Practices.ServiceLocation;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.CommonUI;
 using FENROBEX.Data.LocalizationSettings.Enums;
-using FENROBEX.CommonUI.ExportChart;
 using FENROBEX.Client.Infrastructers.CustomControls;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Client.Infrastructers.Enums;

@@ -2,8 +2,6 @@ using FENROBEX.Client.Infrastructers.Services;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
 using Microsoft.Practices.Prism.Logging;
-using FENROBEX.Data.CommonDb.Models;
-using FENROBEX.Client.Data;
 using FENROBEX.CommonUI.Data;
 
 using FENROBEX.CommonUI.Enums;

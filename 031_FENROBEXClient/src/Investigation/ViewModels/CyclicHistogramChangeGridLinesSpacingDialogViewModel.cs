@@ -1,6 +1,5 @@
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
-using FENROBEX.CommonUI.Constants;
 using FENROBEX.CommonUI.Views;
 using FENROBEX.Translator;
 using System;

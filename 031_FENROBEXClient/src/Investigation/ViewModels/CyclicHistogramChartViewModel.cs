@@ -10,7 +10,6 @@ using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.ViewModels;
 using FENROBEX.Data.Common.Units;
 using FENROBEX.Data.LocalizationSettings;
-using FENROBEX.Data.LocalizationSettings.LocalizationSettings;
 using FENROBEX.Data.Measurements.Statistics;
 using FENROBEX.Translator;
 using System;

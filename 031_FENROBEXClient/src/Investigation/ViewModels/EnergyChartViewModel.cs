@@ -5,19 +5,15 @@ using FENROBEX.Client.Investigation.Services;
 using FENROBEX.Client.Investigation.Utils;
 using FENROBEX.Client.Investigation.ViewModels.Wizard;
 using FENROBEX.Client.Infrastructers.Data;
-using FENROBEX.Client.Infrastructers.Data.Utils;
 using FENROBEX.Client.Infrastructers.Events;
 using FENROBEX.Client.Infrastructers.Events.InvestigationEvents;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.InvestigationModule.Behaviors;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Enums;
-using FENROBEX.CommonUI.Events.InvestigationEvents;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.CommonUI.ViewModels;
-using FENROBEX.CommonUI.WPFFactory;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Interfaces.Services;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using TelroLor;
@@ -34,7 +30,6 @@ using System.Windows.Documents;
 using System.Windows.Interactivity;
 using DXColLib = DevExpress.Xpf.Charts;
 using System.Xml.Serialization;
-using FENROBEX.Client.Infrastructers.Managers;
 using FENROBEX.CommonTask;
 
 namespace FENROBEX.Client.Investigation.ViewModels

@@ -6,7 +6,6 @@ using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.Infrastructers.Events.DataUpdatedEvent;
 using FENROBEX.Client.Infrastructers.Events.InvestigationEvents;
 using FENROBEX.Client.InvestigationModule.Behaviors;
-using FENROBEX.Client.InvestigationModule.Views;
 using FENROBEX.Client.Investigation.Controllers;
 using FENROBEX.Client.Investigation.Services;
 using FENROBEX.CommonUI.Data;

@@ -1,7 +1,6 @@
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.ServiceLocation;
-using Mindscape.WpfElements;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Investigation.Enums;
 using FENROBEX.Client.Investigation.Services;

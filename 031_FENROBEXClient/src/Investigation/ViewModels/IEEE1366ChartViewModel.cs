@@ -16,7 +16,6 @@ using FENROBEX.Client.Investigation.Services;
 using FENROBEX.Client.Investigation.ViewModels.IvestigationViewChart.EventsChart;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.Infrastructers.Events;
-using FENROBEX.CommonUI.Windowing;
 using FENROBEX.Data.Events;
 using FENROBEX.Translator;
 using TelroLor;

@@ -10,7 +10,6 @@ using FENROBEX.Client.Investigation.ViewModels.Wizard;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.CommonUI.ViewModels;
-using FENROBEX.CommonUI.ViewModels.TopPanelMenuItems;
 using FENROBEX.Translator;
 using System;
 using System.Collections.Generic;

@@ -24,7 +24,6 @@ using FENROBEX.Client.Infrastructers.Events.InvestigationEvents;
 using FENROBEX.CommonUI.ViewModels;
 using FENROBEX.Client.Investigation.Services;
 using FENROBEX.Client.Investigation.Enums;
-using FENROBEX.Client.Investigation.ViewModels.Bases;
 using FENROBEX.Client.Investigation.ViewModels.Wizard;
 using FENROBEX.Client.Investigation.Data;
 using FENROBEX.Client.Investigation.Controllers;

@@ -9,7 +9,6 @@ using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Logging;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Enums;
-using FENROBEX.Client.Infrastructers.Events.Investigation;
 using FENROBEX.Client.Investigation.Controllers;
 using FENROBEX.Client.Investigation.Data;
 using FENROBEX.Client.Investigation.Enums;

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using TelroLor;
 using FENROBEX.Client.Investigation.Behaviors.Chart;
 using System.Windows.Interactivity;
-using FENROBEX.Client.Investigation.Controllers.Enums;
 using System;
 using System.Windows.Threading;
 using System.Windows;

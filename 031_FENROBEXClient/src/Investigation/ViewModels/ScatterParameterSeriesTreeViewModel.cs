@@ -1,9 +1,6 @@
 using FENROBEX.Client.Infrastructers.Enums;
 using System;
 using System.ComponentModel;
-using FENROBEX.Client.Investigation.ComponentTree;
-using FENROBEX.Data.Server;
-using FENROBEX.Client.Infrastructers.Managers;
 using FENROBEX.Data.Common;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.ViewModels;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FENROBEX.CommonUI.Utils;
+using FENROBEX.Client.Investigation.ViewModels.Wizard;
 
 namespace FENROBEX.Client.Investigation.ViewModels
 {

@@ -8,7 +8,6 @@ using FENROBEX.Client.Investigation.Services;
 using FENROBEX.Client.InvestigationModule.Behaviors;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Enums;
-using FENROBEX.CommonUI.EventObjects;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;

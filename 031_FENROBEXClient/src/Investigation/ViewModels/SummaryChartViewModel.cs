@@ -9,7 +9,6 @@ using FENROBEX.Client.Investigation.Services;
 using FENROBEX.Client.Investigation.Views;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Events;
-using FENROBEX.CommonUI.Investigation.Views;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Units;

@@ -1,4 +1,3 @@
-using DevExpress.Utils.Extensions;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.ServiceLocation;
 using FENROBEX.Client.Infrastructers.Services;

@@ -11,17 +11,13 @@ using FENROBEX.Client.Infrastructers.Utils;
 using FENROBEX.Client.InvestigationModule.Behaviors;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Enums;
-using FENROBEX.CommonUI.Events.InvestigationEvents;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.CommonUI.ViewModels;
-using FENROBEX.CommonUI.WPFFactory;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Interfaces.Services;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.Utils;
-using FENROBEX.Data.Server;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,21 +25,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Interactivity;
-using FENROBEX.Client.Infrastructers.Data.Utils;
 
 
 namespace FENROBEX.Client.Investigation.ViewModels
 {
-    public class ShowHideAxisXArgs :System.EventArgs
-    {
-        public bool IsShow { get; set; }
-
-        public ShowHideAxisXArgs(bool isShow)
-        {
-            IsShow = isShow;
-        }
-    }
-
     /// <summary>
     /// TrendChartViewModel class.
     /// </summary>

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using FENROBEX.CommonUI.CustomControls;
-using FENROBEX.CommonUI.ApplicationSharedService;
 using System.ComponentModel.Composition;
 
 namespace FENROBEX.Client.Investigation.Views

@@ -31,7 +31,6 @@ using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
 using FENROBEX.Client.Infrastructers.Data;
 using System.Timers;
-using FENROBEX.CommonUI.Resources;
 using FENROBEX.Client.Investigation.ViewModels;
 using FENROBEX.Client.Investigation.Utils;
 using Microsoft.Practices.Prism.Events;

@@ -23,7 +23,6 @@ using FENROBEX.Client.Investigation.Data;
 using FENROBEX.Client.Investigation.ViewModels;
 using FENROBEX.Client.Investigation.Enums;
 using FENROBEX.Client.Investigation.Interfaces;
-using ChartAView = DevExpress.Xpf.Charts.Chart;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Client.Infrastructers.Events;
 using FENROBEX.Client.Infrastructers.Events.InvestigationEvents;

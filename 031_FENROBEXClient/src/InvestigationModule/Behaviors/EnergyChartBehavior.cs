@@ -1,6 +1,5 @@
 using FENROBEX.Client.Investigation;
 using FENROBEX.Client.Investigation.Behaviors;
-using FENROBEX.Client.Investigation.Charts;
 using FENROBEX.Client.Investigation.Data;
 using FENROBEX.Client.Investigation.Enums;
 using FENROBEX.Client.Investigation.Interfaces;
@@ -8,7 +7,6 @@ using FENROBEX.Client.Investigation.Utils;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Events.InvestigationEvents;
 using FENROBEX.Client.Infrastructers.CustomControls;
-using FENROBEX.CommonUI.Controls;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Utils;

@@ -8,8 +8,6 @@ using DevExpress.Xpf.Grid;
 using System.Windows.Controls.Primitives;
 using FENROBEX.Client.Investigation.ViewModels;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.Client.Investigation.Controls;
-using FENROBEX.Client.Investigation.Models;
 using FENROBEX.Client.Investigation.Utils;
 
 namespace FENROBEX.Client.InvestigationModule.Behaviors

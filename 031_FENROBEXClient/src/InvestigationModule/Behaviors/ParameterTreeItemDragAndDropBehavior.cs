@@ -1,6 +1,5 @@
 using DevExpress.Xpf.Grid;
 using FENROBEX.Client.Investigation.ViewModels;
-using FENROBEX.Client.InvestigationModule.ViewModels;
 using System;
 using System.Windows;
 using System.Windows.Controls;

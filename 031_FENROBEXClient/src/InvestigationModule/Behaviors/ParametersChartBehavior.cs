@@ -8,7 +8,6 @@ using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.CommonUI.ViewModels;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.Measurements;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Common.Units;
 using FENROBEX.Data.Configurations;

@@ -13,7 +13,6 @@ using FENROBEX.CommonUI.Utils;
 using FENROBEX.CommonUI.ViewModels;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Investigation.Utils;
 using FENROBEX.Translator;
 using FENROBEX.Client.Investigation.ViewModels;
 using FENROBEX.Client.Infrastructers.Events.InvestigationEvents;

@@ -25,12 +25,8 @@ using FENROBEX.Client.Infrastructers.CustomControls;
 using System.Text;
 using FENROBEX.Data.Measurements.StandardParameter;
 using System.Windows.Media.Effects;
-using FENROBEX.CommonUI.Utils.Investigation;
 using FENROBEX.CommonUI.Data.Investigation;
-using FENROBEX.CommonUI.Data.Investigation.DataSource.Chart.MeasurementsCommonChart;
 
-using FENROBEX.CommonUI.Data.Storage;
-using FENROBEX.CommonUI.Data.Interfaces;
 
 namespace FENROBEX.Client.InvestigationModule.Behaviors
 {
@@ -122,6 +118,19 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
         #endregion
 
         #region Private Methods
+
+        /// <summary>
+        /// The automatic range of an axis is the one AddSeries set from the events' durations and depths.
+        /// </summary>
+        public override AxisSettings GetAxisAutoSettings(string unitsCode, bool isAxisY = true)
+        {
+            XYDiagram2D diagram = _chart.Diagram as XYDiagram2D;
+            Range range = isAxisY ? diagram.AxisY.WholeRange : diagram.AxisX.WholeRange;
+            float minRange = Convert.ToSingle(range.MinValue);
+            float maxRange = Convert.ToSingle(range.MaxValue);
+            var step = CommonChartUtils.CalculateStep(minRange, maxRange, 8);
+            return new AxisSettings() { Min = minRange, Max = maxRange, Step = step, IsAutoSettings = true };
+        }
 
         protected override void SubscibeToEvents()
         {

@@ -23,7 +23,6 @@ using System.Windows.Media;
 using FENROBEX.Data.Common;
 using FENROBEX.Client.Infrastructers.Events.InvestigationEvents;
 using FENROBEX.Client.Investigation.Utils;
-using DevExpress.Xpf.Charts.Native;
 using FENROBEX.Client.Investigation;
 using FENROBEX.Client.Investigation.Data;
 using FENROBEX.Client.Investigation.Enums;

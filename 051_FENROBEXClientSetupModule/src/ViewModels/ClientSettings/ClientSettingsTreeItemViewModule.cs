@@ -1,6 +1,5 @@
 using Microsoft.Practices.Prism.ViewModel;
 using FENROBEX.CommonUI.ViewModels;
-using FENROBEX.Data.Archive.Configuration;
 using FENROBEX.Translator;
 using System.Collections.ObjectModel;
 

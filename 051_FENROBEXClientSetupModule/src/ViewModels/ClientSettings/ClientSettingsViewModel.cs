@@ -64,7 +64,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.ClientSettings
 
             string name = TranslationManager.Instance.TranslateOrSetDefault("Setup_ClientSettings_ModuleDisplayName", "Client");
             ToolbarSettings toolbarSettings = new ToolbarSettings(name, string.Empty, ToolBarLocation.Navigation, Globals.ClientSettingsViewIndex);
-            ViewToken = new ViewToken("SetupClientSettings", "SetupMainRegion", toolbarSettings, Data.Permissions.Enums.SecurityActions.Read);
+            ViewToken = new ViewToken("SetupClientSettings", "SetupMainRegion", toolbarSettings, Data.Permissions.Enums.SecurityActions.DisplayView);
 
             _logger = logger;
             _dataService = dataService;
@@ -234,7 +234,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.ClientSettings
                 MessageWindowButtonType.Accept_Cancel);
             window.ShowDialog();
 
-            if (window.Result == PQZStatus.Success && !window.IsCancelled)
+            if (window.Result == PQZStatus.OK && !window.IsCancelled)
             {
                 if (CurrentWorkspace != null)
                 {

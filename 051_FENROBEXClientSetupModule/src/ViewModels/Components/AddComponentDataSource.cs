@@ -1,3 +1,4 @@
+using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.Infrastructers.Data.Workspace;
 using FENROBEX.Client.SetupModule.ViewModels.Components.Configurations.Component_configuration.AddComponent_wizard.Pages;
@@ -59,11 +60,11 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
         {
             var configurations = GetUpdatedConfigurationProperties();
 
-            ConfigurationParameterBase compliance = new StandardConfiguration(StandardConfigurationEnum.ComponentConnectionString, FENROBEXType.String);
+            ConfigurationParameterBase compliance = new StandardConfiguration(StandardConfigurationEnum.ComponentConnectionString, FENROBEXType.STRING);
 
             string connectionStr;
 
-            if(!configurations.TryGetConfigurationValue(new StandardConfiguration(StandardConfigurationEnum.ComponentConnectionString, FENROBEXType.String), out connectionStr))
+            if(!configurations.TryGetConfigurationValue(new StandardConfiguration(StandardConfigurationEnum.ComponentConnectionString, FENROBEXType.STRING), out connectionStr))
             {
                 ConfigurationParameterAndValue existing = null;
 
@@ -94,7 +95,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
             {
                 if (TagMap.Contains(parametr))
                 {
-                    if (value.Equals(new NoValue(parametr.ParameterType)) || value.Equals(new FENROBEXValue<string>("NoValue", FENROBEXType.String)))
+                    if (value.Equals(new NoValue(parametr.ParameterType)) || value.Equals(new FENROBEXValue<string>("NoValue", FENROBEXType.STRING)))
                     {
                         _updatedValues.Remove(parametr); //User removed tag values from configuration, we shodul remove the item from the list
                         return;
@@ -146,7 +147,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 
             BaseValue dbBaseValue;
 
-            var sconfigTypeDB = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DatabaseType);
+            var sconfigTypeDB = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DataBaseType);
 
             if (_updatedValues.TryGetValue(sconfigTypeDB, out dbBaseValue) || GetCurrentDefaultDBType(out dbBaseValue))
             {
@@ -156,7 +157,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                 #region Retrive ServerURL, UserName and password
                 
                 BaseValue value;
-                var configUserName = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.UserName);
+                var configUserName = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_USER_NAME);
 
                 if (_updatedValues.TryGetValue(configUserName, out value))
                 {
@@ -166,7 +167,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                         settings.UserName = dBValue.Value;
                 }
 
-                var configPassword = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.Password);
+                var configPassword = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_PASSWORD);
 
                 if (_updatedValues.TryGetValue(configPassword, out value))
                 {
@@ -215,7 +216,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                 foreach(var prm in dbConfigurations)
                 {
                     var stConfig = prm.ConfigurationParameter as StandardConfiguration;
-                    if(stConfig != null &&  stConfig.ParameterEnum == StandardConfigurationEnum.DatabaseType)
+                    if(stConfig != null &&  stConfig.ParameterEnum == StandardConfigurationEnum.DataBaseType)
                     {
                         dbTypeValue = prm.ConfigurationValue;
                         found = true;

@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.Prism.Mvvm;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.Infrastructers.Data.Workspace;
@@ -28,7 +27,6 @@ using FENROBEX.CommonUI.ViewModels;
 using FENROBEX.CommonUI.ViewModels.Configuration;
 using FENROBEX.CommonUI.ViewModels.Wizard;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Common.Collections;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Component.Enum;
 using FENROBEX.Data.Configurations;
@@ -199,7 +197,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 						LoadDeviceTypes();
 						break;
 					case ComponentType.Virtual:
-						ClearOldWizardPages();
+						ClearOldWizardPages(CHOOSE_COMPONENT_PAGE_INDEX);
 						this._unitType = null;
 						LoadVirtualTypes();
 						break;
@@ -234,7 +232,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 		{
 			try
 			{
-				if (status == PQZStatus.Succeeded)
+				if (status == PQZStatus.OK)
 				{
 					_dispatcher.Invoke(new Action<IEnumerable<string>>(LoadUnitTypesCallback), types);
 				}
@@ -358,7 +356,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 		/// </summary>
 		private void LoadNewDeviceConfiguration(string type)
 		{
-			ClearOldWizardPages();
+			ClearOldWizardPages(CHOOSE_UNIT_PAGE_INDEX);
 			this._unitType = type;
 
 			VisualState = WizardVisualState.Working;
@@ -371,7 +369,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 
 		private void LoadDeviceConfigurationCallbackThreadSafe(Dictionary<string, ConfigurationParameterAndValueContainer> configurations, PQZStatus status)
 		{
-			if (status == PQZStatus.Succeeded)
+			if (status == PQZStatus.OK)
 			{
 				_dispatcher.Invoke(new Action<Dictionary<string, ConfigurationParameterAndValueContainer>>(CreateDeviceConfigurationsPages), configurations);
 			}
@@ -477,9 +475,9 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 
 				// Component type and unit type are written into the new configuration under an
 				// empty group name.
-				_dataSource.UpdateConfigurationProperty(String.Empty, new FENROBEXValue<byte>((byte)_componentType, FENROBEXType.BYTE), new StandardConfiguration(StandardConfigurationEnum.ComponentType, FENROBEXType.BYTE));
+				_dataSource.UpdateConfigurationProperty(String.Empty, new FENROBEXValue<byte>((byte)_componentType, FENROBEXType.UINT1), new StandardConfiguration(StandardConfigurationEnum.STD_COMPONENT_TYPE, FENROBEXType.UINT1));
 				_dataSource.SetDeviceType(_unitType);
-				_dataSource.UpdateConfigurationProperty(String.Empty, new FENROBEXValue<string>(_unitType, FENROBEXType.STRING), new StandardConfiguration(StandardConfigurationEnum.UnitType, FENROBEXType.STRING));
+				_dataSource.UpdateConfigurationProperty(String.Empty, new FENROBEXValue<string>(_unitType, FENROBEXType.STRING), new StandardConfiguration(StandardConfigurationEnum.STD_UNIT_TYPE, FENROBEXType.STRING));
 
 				foreach (var pageName in _dataSource.SortedConfigurationGroups)
 				{
@@ -501,16 +499,16 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 								{
 									case "Schneider PM1120H":
 										gateway = new ClientConfigurationParameterAndValue(new CustomConfiguration(CustomConfigurationEnum.DeviceType, FENROBEXType.STRING),
-											new FENROBEXValue<string>("Modbus", FENROBEXType.STRING), PQZStatus.Succeeded);
+											new FENROBEXValue<string>("Modbus", FENROBEXType.STRING), PQZStatus.OK);
 										break;
 									case DEFAULT_UNIT_TYPE:
 									case "Pure_3_Phase":
 										gateway = new ClientConfigurationParameterAndValue(new CustomConfiguration(CustomConfigurationEnum.DeviceType, FENROBEXType.STRING),
-											new FENROBEXValue<string>("PQZ", FENROBEXType.STRING), PQZStatus.Succeeded);
+											new FENROBEXValue<string>("PQZ", FENROBEXType.STRING), PQZStatus.OK);
 										break;
 									case "FastModbus":
 										gateway = new ClientConfigurationParameterAndValue(new CustomConfiguration(CustomConfigurationEnum.DeviceType, FENROBEXType.STRING),
-											new FENROBEXValue<string>("FastModbusGateway", FENROBEXType.STRING), PQZStatus.Succeeded);
+											new FENROBEXValue<string>("FastModbusGateway", FENROBEXType.STRING), PQZStatus.OK);
 										break;
 								}
 							}
@@ -518,12 +516,12 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 							if (gateway != null)
 							{
 								var response = await _configurationService.GetConfigurationOfGateway(_serverKey, null,
-									new ClientConfigurationParameterAndValue(gateway.ConfigurationParameter, gateway.ConfigurationValue, PQZStatus.Succeeded),
+									new ClientConfigurationParameterAndValue(gateway.ConfigurationParameter, gateway.ConfigurationValue, PQZStatus.OK),
 									this._unitType);
 
 								// A failed gateway request is ignored, and the page is built with
 								// null gateway responses.
-								if (response.ResponseStatus == PQZStatus.Succeeded)
+								if (response.ResponseStatus == PQZStatus.OK)
 									gatewaysResponses = response.Response;
 							}
 
@@ -541,7 +539,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 
 							if (pageName == "DataAcquisitionAndProcessing" && !noTestFetchDeviceSet.Contains(this._unitType))
 							{
-								var defaultTestFetchVM = new TestFetchViewModel(new ConfigurationParameterAndValue(StandardConfigurationEnum.UnitType, new FENROBEXValue<string>(this._unitType, FENROBEXType.STRING), null), _serverKey, _dataSource, TestConnectionType.FetchConfiguration);
+								var defaultTestFetchVM = new TestFetchViewModel(new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_UNIT_TYPE, new FENROBEXValue<string>(this._unitType, FENROBEXType.STRING), null), _serverKey, _dataSource, TestConnectionType.FetchConfiguration);
 
 								// The test/fetch control is added only when the page already has
 								// parameters.
@@ -599,7 +597,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 				// In the client application, when the target server is its own root, a
 				// push-to-remote page is added. General is then moved to the end so that it
 				// follows the push page.
-				if (FENROBEXClientGlobals.ApplicationType == FENROBEXApplicationType.CLIENT && rootServer.InnerID == _serverKey.InnerID)
+				if (FENROBEXClientGlobals.ApplicationType == FENROBEXApplicationType.Client && rootServer.InnerID == _serverKey.InnerID)
 				{
 					var pushToPage = new RemoteComponentPushToPageViewModel(_configurationService, _serverKey, _unitType, _dataSource)
 					{
@@ -704,7 +702,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 		private bool NeedToAddComplianceSelectionPage()
 		{
 			bool res = true;
-			if (FENROBEXClientGlobals.ApplicationType == FENROBEXApplicationType.CLIENT)
+			if (FENROBEXClientGlobals.ApplicationType == FENROBEXApplicationType.Client)
 				return false;
 
 			if (_unitType == "EvbelorMainControl")
@@ -721,7 +719,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 		/// </summary>
 		private void Davm_DeviceSelected(object sender, string name)
 		{
-			_general.SetParameter(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.Name), new FENROBEXValue<string>(name) { ValueType = FENROBEXType.STRING });
+			_general.SetParameter(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_NAME), new FENROBEXValue<string>(name, FENROBEXType.STRING));
 		}
 
 		/// <summary>
@@ -813,10 +811,10 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 
 										VisualState = WizardVisualState.Working;
 
-										var tagDescription = StandardConfigurationMapping.Instance[StandardConfigurationEnum.Name];
+										var tagDescription = StandardConfigurationMapping.Instance[StandardConfigurationEnum.STD_NAME];
 										NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_Sending_Request_To_Server", "Sending request to server...");
-										var result = await _configurationService.SendOperation(_serverKey, operationType, CreateGetUnitNameConfiguration(daa.GetValue(StandardConfigurationMapping.Instance[StandardConfigurationEnum.DeviceIP])));
-										if (result.Item1 == PQZStatus.Succeeded && result.Item2.TryGetValue(tagDescription, out ConfigurationParameterAndValue cpav))
+										var result = await _configurationService.SendOperation(_serverKey, operationType, CreateGetUnitNameConfiguration(daa.GetValue(StandardConfigurationMapping.Instance[StandardConfigurationEnum.STD_DEVICE_IP])));
+										if (result.Item1 == PQZStatus.OK && result.Item2.TryGetValue(tagDescription, out ConfigurationParameterAndValue cpav))
 										{
 											_general.SetParameter(cpav.ConfigurationParameter, cpav.ConfigurationValue);
 										}
@@ -860,7 +858,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 
 			if (v is FENROBEXValue<string> theValue)
 			{
-				cpav.AddParamWithValue(StandardConfigurationEnum.DeviceIP, theValue.Value);
+				cpav.AddParamWithValue(StandardConfigurationEnum.STD_DEVICE_IP, theValue.Value);
 			}
 
 			return cpav;
@@ -891,7 +889,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 						// Always added, as an empty string unless a G3 model was found.
 						var unitExt = new FENROBEXValue<string>(this._unitTypeExtensions, FENROBEXType.STRING);
 						var unitExtDesc = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.UnitTypeExtensions);
-						var unitExtAndvalue = new ConfigurationParameterAndValue(unitExtDesc, unitExt, PQZStatus.Succeeded);
+						var unitExtAndvalue = new ConfigurationParameterAndValue(unitExtDesc, unitExt, PQZStatus.OK);
 						confContainer.Add(unitExtAndvalue);
 					}
 					catch (Exception e)
@@ -905,7 +903,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 					// is present, and a serial number test is run if a serial number is present.
 					// These merge the acquisition group with the new settings. Their results are
 					// awaited but not checked, and ip is reused only as a dummy out variable.
-					if (confContainer.TryGetConfigurationValue(StandardConfigurationEnum.DeviceIP, out string ip))
+					if (confContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_DEVICE_IP, out string ip))
 					{
 						var totCpav = new ConfigurationParameterAndValueContainer();
 						var genTab = _dataSource.GetConfigurationPropertiesByGroup("DataAcquisitionAndProcessing");
@@ -918,13 +916,13 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 							await _configurationService.TestFetchConfiguration(_serverKey, totCpav, TestConnectionType.SerialNumber);
 					}
 					var listvalue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(_dataSource.RunningCompliances), FENROBEXType.GENERAL_ARRAY);
-					var conf = new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.RunningStandard), listvalue, PQZStatus.Succeeded);
+					var conf = new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.RunningStandard), listvalue, PQZStatus.OK);
 					confContainer.Add(conf);
 
 					// The PushTo value is "remoteServerID$componentID". It names either an
 					// existing remote component or one created on the remote server first. When
 					// that creation fails, the local component is not added.
-					if (FENROBEXClientGlobals.ApplicationType == FENROBEXApplicationType.CLIENT && FENROBEXClientGlobals.ApplicationType == FENROBEXApplicationType.CLIENT)
+					if (FENROBEXClientGlobals.ApplicationType == FENROBEXApplicationType.Client && FENROBEXClientGlobals.ApplicationType == FENROBEXApplicationType.Client)
 					{
 						var transferToInfo = _dataSource.RemoteServerToPushID.ToString();
 
@@ -938,7 +936,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 							var result = await _configurationService.AddComponentAsync(_dataSource.RemoteServerPushKey, confsToRemoteServer);
 							string remoteCompID = String.Empty;
 
-							if (result.ResponseStatus == PQZStatus.Succeeded &&
+							if (result.ResponseStatus == PQZStatus.OK &&
 								TryGetComponentID(result.Response, out remoteCompID))
 							{
 								transferToInfo += ("$" + remoteCompID);
@@ -952,7 +950,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 						}
 
 						var pushTo = new FENROBEXValue<string>(transferToInfo, FENROBEXType.STRING);
-						var val = new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PushTo), pushTo, PQZStatus.Succeeded);
+						var val = new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PushTo), pushTo, PQZStatus.OK);
 						confContainer.Add(val);
 					}
 					var result2 = await _configurationService.AddComponentAsync(_serverKey, confContainer);
@@ -976,7 +974,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 			//The configuration that need to send to the remote server and remove from the pushing device.
 			ConfigurationParameterAndValueContainer confToSend = new ConfigurationParameterAndValueContainer(confContainer);
 
-			if (confToSend.TryGetConfigurationValue(StandardConfigurationEnum.DatabaseType, out byte value))
+			if (confToSend.TryGetConfigurationValue(StandardConfigurationEnum.DataBaseType, out byte value))
 			{
 				var dbType = (DataBaseType)value;
 
@@ -1046,7 +1044,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 			NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Setup_AddNewComponent_TryToConnectToDBServer", "Trying to connect to db server...");
 			PQZStatus response = await _configurationService.TestDBSettings(_dataSource.ServerKey, dbSettings);
 
-			if (response == PQZStatus.Succeeded)
+			if (response == PQZStatus.OK)
 			{
 				VisualState = WizardVisualState.Succeeded;
 				NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_OperationSucceeded", "Operation succeeded.");
@@ -1069,13 +1067,13 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 			{
 				switch (result.ResponseStatus)
 				{
-					case PQZStatus.Succeeded:
+					case PQZStatus.OK:
 					case PQZStatus.Licence_Exceed:
 						{
 							Guid id;
 							// ComponentID keeps its previous value when InnerID is missing or is
 							// not a GUID. The selection event is then published with that value.
-							if (Guid.TryParse(result.Response.GetConfigurationValue(StandardConfigurationEnum.InnerID), out id))
+							if (Guid.TryParse(result.Response.GetConfigurationValue<string>(StandardConfigurationEnum.InnerID), out id))
 							{
 								_dataSource.ComponentID = id;
 							}

@@ -7,7 +7,6 @@ using FENROBEX.Data.Component;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Translator;
-using FENROBEX.Translator.ViewModels;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.ViewModels;
 using FENROBEX.Client.Infrastructers.Data;
@@ -112,7 +111,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
             // preselected. Server, port, name and the flags are then never offered.
             if (_securityServer.OnlySQLLITEAllowed(_serverKey))
             {
-                FENROBEXValue<string> sqliteValue = new FENROBEXValue<string>(DataBaseType.SQLite.ToString(), FENROBEXType.String);
+                FENROBEXValue<string> sqliteValue = new FENROBEXValue<string>(DataBaseType.SQLite.ToString(), FENROBEXType.STRING);
                 dbTypeParameter.Details.Values = new List<BaseValue>() { sqliteValue };
                 container.AddParamWithValue(dbTypeParameter, sqliteValue);
             }
@@ -124,9 +123,9 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                 container.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DataBaseServer)));
                 container.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DataBasePort)));
                 container.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DataBaseName)));
-                container.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DataBaseUseWindowsAuthentication), new FENROBEXValue<bool>(false, FENROBEXType.Boolean)));
-                container.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DataBaseUseSSL), new FENROBEXValue<bool>(false, FENROBEXType.Boolean)));
-                container.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DataBaseSaveAsDefault), new FENROBEXValue<bool>(false, FENROBEXType.Boolean)));
+                container.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DataBaseUseWindowsAuthentication), new FENROBEXValue<bool>(false, FENROBEXType.BOOL)));
+                container.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DataBaseUseSSL), new FENROBEXValue<bool>(false, FENROBEXType.BOOL)));
+                container.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DataBaseSaveAsDefault), new FENROBEXValue<bool>(false, FENROBEXType.BOOL)));
             }
 
             Dictionary<string, ConfigurationParameterAndValueContainer> configurations = new Dictionary<string, ConfigurationParameterAndValueContainer>();
@@ -249,7 +248,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                                 BaseValue value;
                                 // The target data directory is passed only when a non-empty string
                                 // value was set; otherwise null goes to the service.
-                                if (_source.GetUpdatedValue(new StandardConfiguration(StandardConfigurationEnum.DyIpTARGETDBDATA, FENROBEXType.String), out value))
+                                if (_source.GetUpdatedValue(new StandardConfiguration(StandardConfigurationEnum.DyIpTARGETDBDATA, FENROBEXType.STRING), out value))
                                 {
                                     FENROBEXValue<string> val = value as FENROBEXValue<string>;
                                     if (val != null && string.IsNullOrEmpty(val.Value) == false)
@@ -301,7 +300,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                 FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer> result = await _configurationService.AddComponentsWithExistingDataBases(_serverKey, comonents, config,
                     _cancelationTokenSource.Token, AddComponentBasedOnFileCallback);
                 // A license-limited success still counts as added; only the message differs.
-                if (result.ResponseStatus == PQZStatus.Success || result.ResponseStatus == PQZStatus.Success_LicenseLimiationApplied)
+                if (result.ResponseStatus == PQZStatus.OK || result.ResponseStatus == PQZStatus.Success_LicenseLimiationApplied)
                 {
                     // The server refresh runs on a worker thread and its failures are only logged,
                     // so a refresh error cannot turn a completed add into an error.
@@ -348,7 +347,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                     container.AddParamWithValue(StandardConfigurationEnum.DyIpTARGETDBDATA, _source.CustomDirectory);
                 }
                 var result = await _configurationService.GetDetachedDatabasesFromServer(_serverKey, container);
-                if (result.ResponseStatus != PQZStatus.Success)
+                if (result.ResponseStatus != PQZStatus.OK)
                 {
                     VisualState = WizardVisualState.Error;
                     NotificationMessage = IfrastructuresUtils.ParseAndTranslatePQZStatus(result.ResponseStatus);
@@ -413,7 +412,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
             _cancelationTokenSource = new CancellationTokenSource();
             var response = await _configurationService.CreateComponentBasedOnExistingDB(_serverKey, _source.FilePath, _cancelationTokenSource.Token, 
                 AddComponentBasedOnFileCallback, destinationPath);
-            if (response.ResponseStatus == PQZStatus.Success || response.ResponseStatus == PQZStatus.Success_LicenseLimiationApplied)
+            if (response.ResponseStatus == PQZStatus.OK || response.ResponseStatus == PQZStatus.Success_LicenseLimiationApplied)
             {
                 string idStr;
                 // The new component is selected only when the response carries a parseable
@@ -482,7 +481,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                     }
                 });
             }
-            else if (status == PQZStatus.Success)
+            else if (status == PQZStatus.OK)
             {
                 // Upload and creation progress are only shown while the status is Success; other
                 // statuses leave the current message untouched.
@@ -539,7 +538,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
             VisualState = WizardVisualState.Loading;
             NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Setup_AddNewComponent_TryToConnectToDBServer", "Trying to connect to db server...");
             var response = await _configurationService.TestDBSettings(_serverKey, _source.GetDBSettings());
-            if (response == PQZStatus.Success)
+            if (response == PQZStatus.OK)
             {
                 VisualState = WizardVisualState.Valid;
                 NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_OperationSucceeded", "Operation succeeded.");

@@ -4,7 +4,6 @@ using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.Configurations;
 using FENROBEX.Translator;
 using System;
 using System.Collections.Generic;

@@ -58,17 +58,17 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 
                 // Getting the already Running Compliances from the CONFIGURATION PARAMETERS
                 ConfigurationParameterAndValueContainer parametersCont = new ConfigurationParameterAndValueContainer();
-                parametersCont.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.COMPONENT_UNIT, new FENROBEXValue<string>(unit, FENROBEXType.String), null));
+                parametersCont.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.COMPONENT_UNIT, new FENROBEXValue<string>(unit, FENROBEXType.STRING), null));
                 // Asks the server for the running compliances of this unit only; the requested
                 // parameter name goes as a string list.
                 parametersCont.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.COMPONENT_REQUESTED_PARAMETERS,
-                new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string> { StandardConfigurationEnum.COMPONENT_RUNNING_COMPILANCES.ToString() }, FENROBEXType.StringList), null));
+                new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string> { StandardConfigurationEnum.COMPONENT_RUNNING_COMPILANCES.ToString() }, FENROBEXType.VSTRING), null));
                 Tuple<PQZStatus, ConfigurationParameterAndValueContainer> serverRes = await _configurationService.SendOperation(serverKey, OperationType.Download, parametersCont);
                 ListValuesContainer<string> runningCompliances;
 
                 // A failed call or a missing value both fall back to the automatic compliance, so
                 // the page always has something to preselect.
-                if (serverRes.Item1 == PQZStatus.Success && serverRes.Item2.TryGetConfigurationValue(StandardConfigurationEnum.COMPONENT_RUNNING_COMPILANCES, out ListValuesContainer<string> complianceCodes))
+                if (serverRes.Item1 == PQZStatus.OK && serverRes.Item2.TryGetConfigurationValue(StandardConfigurationEnum.COMPONENT_RUNNING_COMPILANCES, out ListValuesContainer<string> complianceCodes))
                 {
                     runningCompliances = complianceCodes;
                 }
@@ -80,7 +80,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                 var res = await _configurationService.GetInstantConfigurations(serverKey, new List<ConfigurationParameterBase> { StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.COMPONENT_COMPILANCES) });
 
                 // 2. Filling the GUI with the Supported Compliances
-                if (res.ResponseStatus == PQZStatus.Success && res.Response != null && res.Response.Count > 0)
+                if (res.ResponseStatus == PQZStatus.OK && res.Response != null && res.Response.Count > 0)
                 {
                     _dispatcher.Invoke(() =>
                     {
@@ -114,7 +114,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                                     }
                                     else
                                     {
-                                        Compliances.Add(new ComplianceSelectableItem(item.ToString()));
+                                        Compliances.Add(new ComplianceSelectableItem(item.ToString(), false));
                                     }
                                     // Subscribed after the initial selection, so preselected items
                                     // do not fire a change while loading.

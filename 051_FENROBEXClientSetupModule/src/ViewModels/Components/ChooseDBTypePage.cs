@@ -70,7 +70,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
             });
 
             //DBURL
-            var itinDBURL = new ClientConfigurationParameterAndValue(new StandardConfiguration(StandardConfigurationEnum.DB_URI_PATH, FENROBEXType.String), PQZStatus.Success);
+            var itinDBURL = new ClientConfigurationParameterAndValue(new StandardConfiguration(StandardConfigurationEnum.DB_URI_PATH, FENROBEXType.STRING), PQZStatus.OK);
             // The URI parameter is built here rather than taken from Parameters, and does not
             // allow null values. Invalidate sets its initial invalid state, which IsDBPathIsValid
             // reads.
@@ -248,7 +248,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
             foreach (var config in dbType)
             {
                 var statCfg = config.ConfigurationParameter as StandardConfiguration;
-                if (statCfg != null && statCfg.ParameterEnum == StandardConfigurationEnum.DB_TYPE)
+                if (statCfg != null && statCfg.ParameterEnum == StandardConfigurationEnum.STD_DB_TYPE)
                 {
                     var pval = config.ConfigurationValue as FENROBEXValue<string>;
                     if (pval == null || string.IsNullOrEmpty(pval.Value))

@@ -164,7 +164,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
         {
             try
             {
-                if (pqzSt == PQZStatus.Success)
+                if (pqzSt == PQZStatus.OK)
                 {
                     List<string> dbServices = new List<string>();
 

@@ -1,6 +1,5 @@
 using Microsoft.Practices.Prism.Events;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
-using FENROBEX.Client.Infrastructers.EventArgs;
 using FENROBEX.Client.Infrastructers.ViewModels.Configuration;
 using FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationGroup.Configurations;
 using FENROBEX.CommonUI.Utils;
@@ -76,7 +75,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
             ConfigurationParameterViewModel cpvm;
             if (_configurationMap.TryGetValue(cp, out cpvm))
             {
-                cpvm.SetValue(value);
+                cpvm.SetValue(value, true);
             }
         }
 

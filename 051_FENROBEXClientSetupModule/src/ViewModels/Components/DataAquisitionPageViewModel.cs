@@ -8,7 +8,6 @@ using FENROBEX.Client.Infrastructers.ViewModels.Configuration;
 using FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationGroup.Configurations;
 using FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationGroup.DataAcquisition;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.CommonUI.Validation;
 using FENROBEX.CommonUI.ViewModels;
 using FENROBEX.CommonUI.ViewModels.Wizard;
 using FENROBEX.Data.Common.Fetching;
@@ -153,7 +152,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                 Parameters.Add(vm);
             }
 
-            var bsIp = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DeviceIP);
+            var bsIp = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_DEVICE_IP);
             if (configurationMap.ContainsKey(bsIp))
             {
                 var vm = AddSimpleConfiguration(datasource, configurationMap, bsIp);
@@ -177,7 +176,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                 var fetchMethodVM = AddPureG5FileFetchMethod(configurationMap);
 
                 // define the value instead of bringing it from config, because this is a pure/g5 only configuration
-                var vltbn = new ConfigurationParameterAndValue(StandardConfigurationEnum.UnitType, new FENROBEXValue<string>(_unitType, FENROBEXType.FENROBEXString), null);
+                var vltbn = new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_UNIT_TYPE, new FENROBEXValue<string>(_unitType, FENROBEXType.STRING), null);
 
                 if (fetchMethodVM != null)
                 {
@@ -200,14 +199,14 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                     Parameters.Add(_ftpPort);
                 }
 
-                fileSourceParam = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.Username);
+                fileSourceParam = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_USER_NAME);
                 if (configurationMap.ContainsKey(fileSourceParam))
                 {
                     _ftpUsername = AddSimpleConfiguration(datasource, configurationMap, fileSourceParam);
                     Parameters.Add(_ftpUsername);
                 }
 
-                fileSourceParam = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.Password);
+                fileSourceParam = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_PASSWORD);
                 if (configurationMap.ContainsKey(fileSourceParam))
                 {
                     _ftpPassword = AddSimpleConfiguration(datasource, configurationMap, fileSourceParam);
@@ -216,7 +215,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 
                 // Matched by name and type. The key only hits if the data source uses the same
                 // custom name.
-                fileSourceParam = new CustomConfiguration("DELELTE_FILES_AFTER_DOWNLOADING", FENROBEXType.FENROBEXBoolean);
+                fileSourceParam = new CustomConfiguration("DELELTE_FILES_AFTER_DOWNLOADING", FENROBEXType.BOOL);
                 if (configurationMap.ContainsKey(fileSourceParam))
                 {
                     _evbelorDeleteAfterDownload = AddSimpleConfiguration(datasource, configurationMap, fileSourceParam);
@@ -226,7 +225,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                 // The custom Username key is dropped here, so the final loop does not add it. If a
                 // gateway configuration brings it in again, it is created later and marks
                 // _gatewayLocation.
-                CustomConfiguration userConfiguration = new CustomConfiguration(CustomConfigurationEnum.Username, FENROBEXType.FENROBEXString);
+                CustomConfiguration userConfiguration = new CustomConfiguration(CustomConfigurationEnum.Username, FENROBEXType.STRING);
 
                 if (configurationMap.ContainsKey(userConfiguration))
                 {
@@ -236,8 +235,8 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                 // Real-time gateway settings are only set up for PQube units, never for Evbelor.
                 if (gatewayConfigurations != null && !_isEvbelor)
                 {
-                    List<BaseValue> values = new List<BaseValue>(); values.Add(new FENROBEXValue<string>(FetchTypeEnum.RTFetch.ToString(), FENROBEXType.FENROBEXString));
-                    values.Add(new FENROBEXValue<string>(FetchTypeEnum.RTEthernet.ToString(), FENROBEXType.FENROBEXString));
+                    List<BaseValue> values = new List<BaseValue>(); values.Add(new FENROBEXValue<string>(FetchTypeEnum.RTFetch.ToString(), FENROBEXType.STRING));
+                    values.Add(new FENROBEXValue<string>(FetchTypeEnum.RTEthernet.ToString(), FENROBEXType.STRING));
 
                     var rtFetchMethodVM = AddFetchMethodConfiguration(configurationMap, StandardConfigurationEnum.RTFetchMethodPureG5, values);
                     if (rtFetchMethodVM != null)
@@ -306,7 +305,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 
                         if (_rtFetchMethodVM != null)
                         {
-                            _rtFetchMethodVM.SetValue(new FENROBEXValue<string>(_dataFetchType.ToString(), FENROBEXType.FENROBEXString));
+                            _rtFetchMethodVM.SetValue(new FENROBEXValue<string>(_dataFetchType.ToString(), FENROBEXType.STRING), true);
                             _rtFetchMethodVM.IsEditable = false;
                         }
 
@@ -319,7 +318,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
             }
             else if (_isPmu)
             {
-                var ccp = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PMUCommandType);
+                var ccp = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_PMU_COMMAND_TYPE);
                 if (configurationMap.ContainsKey(ccp))
                 {
                     var vm = AddSimpleConfiguration(datasource, configurationMap, ccp);
@@ -329,7 +328,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                 var cmdPmtp = AddPmuCommandMethod(configurationMap);
 
                 // define the value instead of bringing it from config, because this is a pmu only configuration
-                var vltbx = new ConfigurationParameterAndValue(StandardConfigurationEnum.UnitType, new FENROBEXValue<string>(_unitType, FENROBEXType.FENROBEXString), null);
+                var vltbx = new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_UNIT_TYPE, new FENROBEXValue<string>(_unitType, FENROBEXType.STRING), null);
 
                 if (cmdPmtp != null)
                 {
@@ -346,21 +345,21 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                     Parameters.Add(vm);
                 }
 
-                comPortParam = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.Username);
+                comPortParam = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_USER_NAME);
                 if (configurationMap.ContainsKey(comPortParam))
                 {
                     var vm = AddSimpleConfiguration(datasource, configurationMap, comPortParam);
                     Parameters.Add(vm);
                 }
 
-                comPortParam = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.Password);
+                comPortParam = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_PASSWORD);
                 if (configurationMap.ContainsKey(comPortParam))
                 {
                     var vm = AddSimpleConfiguration(datasource, configurationMap, comPortParam);
                     Parameters.Add(vm);
                 }
 
-                var udpConfig = new CustomConfiguration(CustomConfigurationEnum.BackupConfiguration, FENROBEXType.FENROBEXString);
+                var udpConfig = new CustomConfiguration(CustomConfigurationEnum.BackupConfiguration, FENROBEXType.STRING);
                 // A backup configuration takes its Details from the gateway's copy, but only when
                 // both the gateway list and the group contain it.
                 if (gatewayConfigurationMap.ContainsKey(udpConfig) && configurationMap.TryGetValue(udpConfig, out IClientConfigurationParameterAndValue item))
@@ -404,7 +403,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 
         private bool IsPmu(string unitType)
         {
-            return unitType == ComponentUnitTypeEnum.Pmu.ToString();
+            return unitType == ComponentUnitTypeEnum.PMU.ToString();
         }
 
         /// <summary>
@@ -418,7 +417,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
             var commandTypes = GetEnumNames(typeof(PMUCommandTypeEnum));
 
             // Add all available PMU commands from the PMU command Dropdown list.
-            var sfvm = AddPmuCommandMethodConfiguration(configMap, StandardConfigurationEnum.PMUCommandType, commandTypes);
+            var sfvm = AddPmuCommandMethodConfiguration(configMap, StandardConfigurationEnum.STD_PMU_COMMAND_TYPE, commandTypes);
             if (sfvm != null)
             {
                 _pmuCmdMethodVM = sfvm;
@@ -441,7 +440,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
             var names = Enum.GetNames(enumType);
             foreach (var name in names)
             {
-                values.Add(new FENROBEXValue<string>(name, FENROBEXType.FENROBEXString));
+                values.Add(new FENROBEXValue<string>(name, FENROBEXType.STRING));
             }
 
             return values;
@@ -499,19 +498,19 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
         private G5PureFetchDataMethodViewModel AddPureG5FileFetchMethod(Dictionary<ConfigurationParameterBase, IClientConfigurationParameterAndValue> configurationMap)
         {
             List<BaseValue> values = new List<BaseValue>();
-            values.Add(new FENROBEXValue<string>(FetchTypeEnum.FtpFetch.ToString(), FENROBEXType.FENROBEXString));
+            values.Add(new FENROBEXValue<string>(FetchTypeEnum.FtpFetch.ToString(), FENROBEXType.STRING));
             if (!_isEvbelor)
             {
-                values.Add(new FENROBEXValue<string>(FetchTypeEnum.BrowseFetch.ToString(), FENROBEXType.FENROBEXString));
+                values.Add(new FENROBEXValue<string>(FetchTypeEnum.BrowseFetch.ToString(), FENROBEXType.STRING));
             }
 
-            values.Add(new FENROBEXValue<string>(FetchTypeEnum.SftpFetch.ToString(), FENROBEXType.FENROBEXString));
-            values.Add(new FENROBEXValue<string>(FetchTypeEnum.RTFetch.ToString(), FENROBEXType.FENROBEXString));
-            values.Add(new FENROBEXValue<string>(FetchTypeEnum.RTEthernet.ToString(), FENROBEXType.FENROBEXString));
+            values.Add(new FENROBEXValue<string>(FetchTypeEnum.SftpFetch.ToString(), FENROBEXType.STRING));
+            values.Add(new FENROBEXValue<string>(FetchTypeEnum.RTFetch.ToString(), FENROBEXType.STRING));
+            values.Add(new FENROBEXValue<string>(FetchTypeEnum.RTEthernet.ToString(), FENROBEXType.STRING));
 
             if (_isEvbelor)
             {
-                values.Add(new FENROBEXValue<string>(FetchTypeEnum.NoDefined.ToString(), FENROBEXType.FENROBEXString));
+                values.Add(new FENROBEXValue<string>(FetchTypeEnum.NoDefined.ToString(), FENROBEXType.STRING));
             }
 
             var vm = AddFetchMethodConfiguration(configurationMap, StandardConfigurationEnum.FetchDataMethodPureG5, values);
@@ -607,7 +606,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                     {
                         // When the main fetch is real-time, the gateway RT method is forced to the
                         // same value and locked. FTP, Browse and SFTP unlock it again.
-                        _rtFetchMethodVM.SetValue(new FENROBEXValue<string>(_dataFetchType.ToString(), FENROBEXType.FENROBEXString));
+                        _rtFetchMethodVM.SetValue(new FENROBEXValue<string>(_dataFetchType.ToString(), FENROBEXType.STRING), true);
                         _rtFetchMethodVM.IsEditable = false;
                     }
 
@@ -649,12 +648,12 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 
                         if (pathChange)
                         {
-                            _fileSource.SetValue(new FENROBEXValue<string>(defaultPath, FENROBEXType.FENROBEXString));
+                            _fileSource.SetValue(new FENROBEXValue<string>(defaultPath, FENROBEXType.STRING), true);
                         }
                     }
                     else
                     {
-                        _fileSource.SetValue(new FENROBEXValue<string>(defaultPath, FENROBEXType.FENROBEXString));
+                        _fileSource.SetValue(new FENROBEXValue<string>(defaultPath, FENROBEXType.STRING), true);
                     }
                 }
             }
@@ -758,7 +757,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                 vm.UpdateValueEvent += OnUpdateConfigurationValue;
                 configurationMap.Remove(configuration);
 
-                if (vm.Parameter.Equals(new CustomConfiguration(CustomConfigurationEnum.Username, FENROBEXType.FENROBEXString)))
+                if (vm.Parameter.Equals(new CustomConfiguration(CustomConfigurationEnum.Username, FENROBEXType.STRING)))
                 {
                     // The gateway anchor index is the slot this view model will take, as long as
                     // the caller adds it next.
@@ -802,7 +801,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
         private bool IsIP(ConfigurationParameterBase configuration)
         {
             var sconf = configuration as StandardConfiguration;
-            if (sconf != null && sconf.ParameterEnum == StandardConfigurationEnum.DeviceIP)
+            if (sconf != null && sconf.ParameterEnum == StandardConfigurationEnum.STD_DEVICE_IP)
             {
                 return true;
             }
@@ -1144,8 +1143,8 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
             }
 
             // Both NoValue and an empty string count as no address.
-            if (_ip.Value.Equals(new NoValue(FENROBEXType.FENROBEXString)) ||
-            _ip.Value.Equals(new FENROBEXValue<string>(string.Empty, FENROBEXType.FENROBEXString)))
+            if (_ip.Value.Equals(new NoValue(FENROBEXType.STRING)) ||
+            _ip.Value.Equals(new FENROBEXValue<string>(string.Empty, FENROBEXType.STRING)))
             {
                 return false;
             }

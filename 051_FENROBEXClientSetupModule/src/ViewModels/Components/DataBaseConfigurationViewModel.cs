@@ -1,4 +1,5 @@
 using FENROBEX.Client.Infrastructers.Data;
+using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.Infrastructers.Data.Workspace;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.ViewModels.Configuration;

@@ -5,7 +5,6 @@ using FENROBEX.Client.Infrastructers.ViewModels.Configuration;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Client.SetupModule.Services.Setup;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Security;
@@ -51,7 +50,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                             this._service.GetServer(this._configurationsDataSource.ServerKey).GetVersion() < new Version(1, 0, 5, 0)
                           )
                         {
-                            FENROBEXValue<string> oracleDBType = new FENROBEXValue<string>(DataBaseType.Oracle.ToString(), FENROBEXType.String);
+                            FENROBEXValue<string> oracleDBType = new FENROBEXValue<string>(DataBaseType.Oracle.ToString(), FENROBEXType.STRING);
                             if (configVM.OptionalValues != null && configVM.OptionalValues.Contains(oracleDBType))
                             {
                                 configVM.OptionalValues.Remove(oracleDBType);
@@ -87,7 +86,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
         {
             try
             {
-                if (vm.Parameter.Equals(new CustomConfiguration(CustomConfigurationEnum.GatewayLocation, FENROBEXType.String)))
+                if (vm.Parameter.Equals(new CustomConfiguration(CustomConfigurationEnum.GatewayLocation, FENROBEXType.STRING)))
                 {
                     this._gatewayLocation = this.Parameters.Count;
                 }
@@ -103,28 +102,28 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                         CustomConfiguration keyToOverwrite = null;
                         if (vm.Parameter.ParameterCode == DB_TYPE.ParameterCode)
                         {
-                            keyToOverwrite = new CustomConfiguration("EVBELOR_DB_TYPE", FENROBEXType.String);
+                            keyToOverwrite = new CustomConfiguration("EVBELOR_DB_TYPE", FENROBEXType.STRING);
                             this.DBSettings.DBType = (vm.Value as FENROBEXValue<string>).Value;
                         }
                         else if (vm.Parameter.ParameterCode == DB_USER_NAME.ParameterCode)
                         {
-                            keyToOverwrite = new CustomConfiguration("EVBELOR_DB_USER_NAME", FENROBEXType.String);
+                            keyToOverwrite = new CustomConfiguration("EVBELOR_DB_USER_NAME", FENROBEXType.STRING);
                             this.DBSettings.UserName = (vm.Value as FENROBEXValue<string>).Value;
                         }
                         else if (vm.Parameter.ParameterCode == DB_PASSWORD.ParameterCode)
                         {
-                            keyToOverwrite = new CustomConfiguration("EVBELOR_DB_PASSWORD", FENROBEXType.String);
+                            keyToOverwrite = new CustomConfiguration("EVBELOR_DB_PASSWORD", FENROBEXType.STRING);
                             this.DBSettings.Password = (vm.Value as FENROBEXValue<string>).Value;
                         }
                         else if (vm.Parameter.ParameterCode == DB_URL.ParameterCode)
                         {
-                            keyToOverwrite = new CustomConfiguration("EVBELOR_DB_URL", FENROBEXType.String);
+                            keyToOverwrite = new CustomConfiguration("EVBELOR_DB_URL", FENROBEXType.STRING);
                             this.DBSettings.ServerDBURL = (vm.Value as FENROBEXValue<string>).Value;
                         }
                         BaseValue value = vm.Value;
                         if (vm.Parameter.ParameterCode == DB_PASSWORD.ParameterCode)
                         {
-                            value = new FENROBEXValue<string>(Encryption.EncryptWithTripleDES(this.DBSettings.Password), FENROBEXType.String);
+                            value = new FENROBEXValue<string>(Encryption.EncryptWithTripleDES(this.DBSettings.Password), FENROBEXType.STRING);
                         }
                         this._configurationsDataSource.UpdateConfigurationProperty("DataAcquisitionAndProcessing", value, keyToOverwrite);
                         
@@ -158,32 +157,32 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                     CustomConfiguration keyToOverwrite = null;
                     if (configVM.Parameter.ParameterCode == DB_TYPE.ParameterCode)
                     {
-                        keyToOverwrite = new CustomConfiguration("EVBELOR_DB_TYPE", FENROBEXType.String);
+                        keyToOverwrite = new CustomConfiguration("EVBELOR_DB_TYPE", FENROBEXType.STRING);
                         this.DBSettings.DBType = (e.Value as FENROBEXValue<string>).Value;
                     }
                     else if (configVM.Parameter.ParameterCode == DB_USER_NAME.ParameterCode)
                     {
-                        keyToOverwrite = new CustomConfiguration("EVBELOR_DB_USER_NAME", FENROBEXType.String);
+                        keyToOverwrite = new CustomConfiguration("EVBELOR_DB_USER_NAME", FENROBEXType.STRING);
                         this.DBSettings.UserName = (e.Value as FENROBEXValue<string>).Value;
                     }
                     else if (configVM.Parameter.ParameterCode == DB_PASSWORD.ParameterCode)
                     {
-                        keyToOverwrite = new CustomConfiguration("EVBELOR_DB_PASSWORD", FENROBEXType.String);
+                        keyToOverwrite = new CustomConfiguration("EVBELOR_DB_PASSWORD", FENROBEXType.STRING);
                         this.DBSettings.Password = (e.Value as FENROBEXValue<string>).Value;
                     }
                     else if (configVM.Parameter.ParameterCode == DB_URL.ParameterCode)
                     {
-                        keyToOverwrite = new CustomConfiguration("EVBELOR_DB_URL", FENROBEXType.String);
+                        keyToOverwrite = new CustomConfiguration("EVBELOR_DB_URL", FENROBEXType.STRING);
                         this.DBSettings.ServerDBURL = (e.Value as FENROBEXValue<string>).Value;
                     }
                     else if (e.Parameter.ParameterCode == SQLLITE_DB_URL.ParameterCode)
                     {
-                        keyToOverwrite = new CustomConfiguration("EVBELOR_DB_DIRECTORY_PATH", FENROBEXType.String);
+                        keyToOverwrite = new CustomConfiguration("EVBELOR_DB_DIRECTORY_PATH", FENROBEXType.STRING);
                     }
                     BaseValue value = e.Value;
                     if (configVM.Parameter.ParameterCode == DB_PASSWORD.ParameterCode)
                     {
-                        value = new FENROBEXValue<string>(Encryption.EncryptWithTripleDES(this.DBSettings.Password), FENROBEXType.String);
+                        value = new FENROBEXValue<string>(Encryption.EncryptWithTripleDES(this.DBSettings.Password), FENROBEXType.STRING);
                     }
                     this._configurationsDataSource.UpdateConfigurationProperty(_group, value, keyToOverwrite);
                 }

@@ -71,7 +71,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                     ClearOldDeviceConfigurations();
                     FENROBEXResultStatusPair<System.Collections.Generic.IEnumerable<string>> result = await this._service
                         .GetDBNamesOfServer(_serverKey, DBType, SelectedDBURL, UserName, Password, this._datasource.GetDeviceType());
-                    if (result.ResponseStatus == PQZStatus.NoError)
+                    if (result.ResponseStatus == PQZStatus.OK)
                     {
                         foreach (string name in result.Response)
                         {
@@ -200,11 +200,11 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
             NotifyWizard?.Invoke(WizardVisualState.Waiting, TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_Sending_Request_To_Server", "Sending request to server..."));
             FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer> getResult = await this._service
              .GetDeviceAndFeederMapFromExternalDB(_serverKey, DBType, SelectedDBURL, UserName, Password, this._datasource.GetDeviceType(), DBName);
-            if (getResult.ResponseStatus == PQZStatus.NoError)
+            if (getResult.ResponseStatus == PQZStatus.OK)
             {
                 if (getResult.Response.TryGetConfigurationValue(StandardConfigurationEnum.ExternalDatabaseDeviceFeederMap, out string map))
                 {
-                    BelnorelDeviceMap deviceMap = BelnorelDeviceMapUtility.ParseBelnorelDeviceMapString(map);
+                    BelnorelDevicesAndFeeders deviceMap = BelnorelDeviceMapUtility.ParseBelnorelDeviceMapString(map);
                     foreach (KeyValuePair<BelnorelDevice, List<BelnorelFeeder>> deviceFeederMap in deviceMap.BelnorelDeviceToFeedersMap)
                     {
                         ExternalDevice device = new ExternalDevice(deviceFeederMap.Key.DeviceID, deviceFeederMap.Key.DeviceName);
@@ -326,22 +326,22 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
         public void SaveData()
         {
             this._datasource.UpdateConfigurationProperty("ExternalDataBase",
-                                                                new FENROBEXValue<string>(this._selectedDBType.ToString(), FENROBEXType.String),
+                                                                new FENROBEXValue<string>(this._selectedDBType.ToString(), FENROBEXType.STRING),
                                                                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ExternalDatabaseType));
             this._datasource.UpdateConfigurationProperty("ExternalDataBase",
-                                                                new FENROBEXValue<string>(this.SelectedDBURL, FENROBEXType.String),
+                                                                new FENROBEXValue<string>(this.SelectedDBURL, FENROBEXType.STRING),
                                                                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ExternalDatabaseServerUrl));
             this._datasource.UpdateConfigurationProperty("ExternalDataBase",
-                                                                new FENROBEXValue<string>(this.UserName, FENROBEXType.String),
+                                                                new FENROBEXValue<string>(this.UserName, FENROBEXType.STRING),
                                                                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ExternalDatabaseUserName));
             this._datasource.UpdateConfigurationProperty("ExternalDataBase",
-                                                                new FENROBEXValue<string>(this.Password, FENROBEXType.String),
+                                                                new FENROBEXValue<string>(this.Password, FENROBEXType.STRING),
                                                                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ExternalDatabasePassword));
             this._datasource.UpdateConfigurationProperty("ExternalDataBase",
-                                                                new FENROBEXValue<string>(this.DBName, FENROBEXType.String),
+                                                                new FENROBEXValue<string>(this.DBName, FENROBEXType.STRING),
                                                                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ExternalDatabaseName));
             this._datasource.UpdateConfigurationProperty("ExternalDataBase",
-                                                                new FENROBEXValue<int>(this.SelectedDevice.DeviceID, FENROBEXType.Int),
+                                                                new FENROBEXValue<int>(this.SelectedDevice.DeviceID, FENROBEXType.INT4),
                                                                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ExternalDatabaseDeviceID));
             this._datasource.UpdateConfigurationProperty("ExternalDataBase",
                                                                 new FENROBEXValue<ulong>((ulong)this.SelectedFeeder.ID, FENROBEXType.ULInt),

@@ -41,25 +41,25 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 
                         if (vm.Parameter.ParameterCode == DB_TYPE.ParameterCode)
                         {
-                            configPatameter = new CustomConfiguration("REMOTE_DB_TYPE", FENROBEXType.String);
+                            configPatameter = new CustomConfiguration("REMOTE_DB_TYPE", FENROBEXType.STRING);
                             DBSettings.DBType = (vm.Value as FENROBEXValue<string>).Value;
                         }
 
                         if (vm.Parameter.ParameterCode == DB_USER_NAME.ParameterCode)
                         {
-                            configPatameter = new CustomConfiguration("REMOTE_DB_USER_NAME", FENROBEXType.String);
+                            configPatameter = new CustomConfiguration("REMOTE_DB_USER_NAME", FENROBEXType.STRING);
                             DBSettings.UserName = (vm.Value as FENROBEXValue<string>).Value;
                         }
 
                         if (vm.Parameter.ParameterCode == DB_PASSWORD.ParameterCode)
                         {
-                            configPatameter = new CustomConfiguration("REMOTE_DB_PASSWORD", FENROBEXType.String);
+                            configPatameter = new CustomConfiguration("REMOTE_DB_PASSWORD", FENROBEXType.STRING);
                             DBSettings.Password = (vm.Value as FENROBEXValue<string>).Value;
                         }
 
                         if (vm.Parameter.ParameterCode == DB_URL.ParameterCode)
                         {
-                            configPatameter = new CustomConfiguration("REMOTE_DB_URL", FENROBEXType.String);
+                            configPatameter = new CustomConfiguration("REMOTE_DB_URL", FENROBEXType.STRING);
                             DBSettings.ServerDBURL = (vm.Value as FENROBEXValue<string>).Value;
                         }
 
@@ -67,7 +67,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 
                         if (vm.Parameter.ParameterCode == DB_PASSWORD.ParameterCode)
                         {
-                            valToSet = new FENROBEXValue<string>(Encryption.EncryptWithTripleDES(DBSettings.Password), FENROBEXType.String);
+                            valToSet = new FENROBEXValue<string>(Encryption.EncryptWithTripleDES(DBSettings.Password), FENROBEXType.STRING);
                         }
 
                         _configurationsDataSource.UpdateConfigurationProperty("DataBase", valToSet, configPatameter);
@@ -103,38 +103,38 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 
                     if (vm.Parameter.ParameterCode == DB_TYPE.ParameterCode)
                     {
-                        configPatameter = new CustomConfiguration("REMOTE_DB_TYPE", FENROBEXType.String);
+                        configPatameter = new CustomConfiguration("REMOTE_DB_TYPE", FENROBEXType.STRING);
                         DBSettings.DBType = (e.Value as FENROBEXValue<string>).Value;
                     }
 
                     if (vm.Parameter.ParameterCode == DB_USER_NAME.ParameterCode)
                     {
-                        configPatameter = new CustomConfiguration("REMOTE_DB_USER_NAME", FENROBEXType.String);
+                        configPatameter = new CustomConfiguration("REMOTE_DB_USER_NAME", FENROBEXType.STRING);
                         DBSettings.UserName = (e.Value as FENROBEXValue<string>).Value;
                     }
 
                     if (vm.Parameter.ParameterCode == DB_PASSWORD.ParameterCode)
                     {
-                        configPatameter = new CustomConfiguration("REMOTE_DB_PASSWORD", FENROBEXType.String);
+                        configPatameter = new CustomConfiguration("REMOTE_DB_PASSWORD", FENROBEXType.STRING);
                         DBSettings.Password = (e.Value as FENROBEXValue<string>).Value;
                     }
 
                     if (vm.Parameter.ParameterCode == DB_URL.ParameterCode)
                     {
-                        configPatameter = new CustomConfiguration("REMOTE_DB_URL", FENROBEXType.String);
+                        configPatameter = new CustomConfiguration("REMOTE_DB_URL", FENROBEXType.STRING);
                         DBSettings.ServerDBURL = (e.Value as FENROBEXValue<string>).Value;
                     }
 
                     if (e.Parameter.ParameterCode == SQLLITE_DB_URL.ParameterCode)
                     {
-                        configPatameter = new CustomConfiguration("REMOTE_DB_DIRECTORY_PATH", FENROBEXType.String);
+                        configPatameter = new CustomConfiguration("REMOTE_DB_DIRECTORY_PATH", FENROBEXType.STRING);
                     }
 
                     var valToSet = e.Value;
 
                     if (vm.Parameter.ParameterCode == DB_PASSWORD.ParameterCode)
                     {
-                        valToSet = new FENROBEXValue<string>(Encryption.EncryptWithTripleDES(DBSettings.Password), FENROBEXType.String);
+                        valToSet = new FENROBEXValue<string>(Encryption.EncryptWithTripleDES(DBSettings.Password), FENROBEXType.STRING);
                     }
 
                     _configurationsDataSource.UpdateConfigurationProperty(_group, valToSet, configPatameter);

@@ -35,7 +35,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
 
 
         readonly IUsersAndGroupsService _usersAndGroupsService = null;
-        readonly ServerCompositeKey _serverKey = null;
+        readonly ServerCompositeKey _serverKey = default;
         AddGroupWizardState _wizardState = AddGroupWizardState.SelectAuthenticationProvider;
         AddGroupWizardDataSource _addGroupWizardDataSource = null;
         BackgroundWorker _worker = new BackgroundWorker();
@@ -417,7 +417,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                 if (groupsArray != null)
                 {
                     var sortedGroups = new List<string>();
-                    foreach (var item in groupsArray)
+                    foreach (string item in groupsArray)
                     {
                         sortedGroups.Add(item);
                     }

@@ -474,12 +474,12 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
             {
                 switch (result.ResponseStatus)
                 {
-                    case PQZStatus.PQZ_OPERATION_FAILED:
+                    case PQZStatus.OperationFailed:
                         VisualState = WizardVisualState.Error;
                         NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_Sending_OperationFailed", "Operation failed.");
                         break;
 
-                    case PQZStatus.PQZ_SECURITY_USER_ALREDY_EXISTS:
+                    case PQZStatus.CantSaveduplicateKey:
                         VisualState = WizardVisualState.Error;
                         NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_User_With_Same_Name_Alredy_exists", "Operation failed.");
                         break;
@@ -490,7 +490,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                         // handler then publishes no update event.
                         if (result.Response != null)
                         {
-                            string temp = result.Response.GetConfigurationValue<string>(StandardConfigurationEnum.UserId);
+                            string temp = result.Response.GetConfigurationValue<string>(StandardConfigurationEnum.RequestID);
                             if (temp != null)
                             {
                                 // Guid.Parse throws on a malformed id. The catch below logs it,

@@ -119,9 +119,9 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
         /// </summary>
         public void DataRefreshedSetGroupName(string groupName)
         {
-            ConfigurationParameterBase groupNamePBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.GroupName);
+            ConfigurationParameterBase groupNamePBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_GROUP_NAME);
             _configurationParameterAndValueContainer.Remove(groupNamePBase);
-            _configurationParameterAndValueContainer.AddParamWithValue(StandardConfigurationEnum.GroupName, groupName);
+            _configurationParameterAndValueContainer.AddParamWithValue(StandardConfigurationEnum.STD_GROUP_NAME, groupName);
             _groupName = groupName;
         }
 
@@ -175,7 +175,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
             }
 
             _configurationParameterAndValueContainer = configurations;
-            _groupName = _configurationParameterAndValueContainer.GetConfigurationValue<string>(StandardConfigurationEnum.GroupName);
+            _groupName = _configurationParameterAndValueContainer.GetConfigurationValue<string>(StandardConfigurationEnum.STD_GROUP_NAME);
 
             int priority;
             if (_configurationParameterAndValueContainer.TryGetConfigurationValue<int>(StandardConfigurationEnum.Priority, out priority))
@@ -193,11 +193,11 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
             ConfigurationParameterAndValueContainer configsToUpdate = new ConfigurationParameterAndValueContainer();
             if (_isGeneralConfigChanged)
             {
-                string groupNameInCont = _configurationParameterAndValueContainer.GetConfigurationValue<string>(StandardConfigurationEnum.GroupName);
+                string groupNameInCont = _configurationParameterAndValueContainer.GetConfigurationValue<string>(StandardConfigurationEnum.STD_GROUP_NAME);
                 if (groupNameInCont != _groupName)
                 {
-                    _configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.GroupName, _groupName);
-                    configsToUpdate.AddParamWithValue<string>(StandardConfigurationEnum.GroupName, _groupName);
+                    _configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.STD_GROUP_NAME, _groupName);
+                    configsToUpdate.AddParamWithValue<string>(StandardConfigurationEnum.STD_GROUP_NAME, _groupName);
                 }
 
                 int priorityInCont;
@@ -254,9 +254,9 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                 // The whole rule set is rebuilt from the current items, so removed rules disappear
                 // from the saved permission XML.
                 _permissions.SetRulesContainer(groupRules);
-                _configurationParameterAndValueContainer.Add(StandardConfigurationEnum.PermissionTypeHandler, new FENROBEXValue<string>("Dana", FENROBEXType.String));
-                _configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.Permission, _permissions.GetXMLString());
-                configsToUpdate.AddParamWithValue<string>(StandardConfigurationEnum.Permission, _permissions.GetXMLString());
+                _configurationParameterAndValueContainer.Add(StandardConfigurationEnum.PermissionTypeHandler, new FENROBEXValue<string>("Dana", FENROBEXType.STRING));
+                _configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.NewUserPermission, _permissions.GetXMLString());
+                configsToUpdate.AddParamWithValue<string>(StandardConfigurationEnum.NewUserPermission, _permissions.GetXMLString());
             }
             return configsToUpdate;
         }

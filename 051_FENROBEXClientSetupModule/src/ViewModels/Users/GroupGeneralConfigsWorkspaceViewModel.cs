@@ -106,7 +106,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
         {
             get
             {
-                return _groupDataSource.AuthenticationProvider == AuthenticationProviderType.Pqscada;
+                return _groupDataSource.AuthenticationProvider == AuthenticationProviderType.PQSCADA;
             }
         }
 
@@ -203,7 +203,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
         {
             try
             {
-                if (workspaceState == WorkspaceState.Normal)
+                if (workspaceState == WorkspaceState.Loaded)
                 {
                     SelectableItem item = Utils.GetSelectableUserItem(configurations, _isSessionUser, _groupDataSource.IsAdmin);
                     if (item != null)
@@ -212,7 +212,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                     }
 
                     int userPriority;
-                    configurations.TryGetConfigurationValue<int>(StandardConfigurationEnum.UserPriority, out userPriority);
+                    configurations.TryGetConfigurationValue<int>(StandardConfigurationEnum.STD_USER_PRIORITY, out userPriority);
                 }
             }
             catch (Exception ex)

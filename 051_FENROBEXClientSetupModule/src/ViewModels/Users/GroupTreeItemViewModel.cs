@@ -59,7 +59,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
     {
       // Only an accepted GroupName change renames the node; rejected or other parameters are
       // skipped.
-      var cfg = new StandardConfiguration(StandardConfigurationEnum.GroupName, FENROBEXType.LocalizedString);
+      var cfg = new StandardConfiguration(StandardConfigurationEnum.STD_GROUP_NAME, FENROBEXType.LocalizedString);
       foreach (var data in configurations)
       {
         // If several accepted name changes arrive in one batch, the last one wins.
@@ -79,7 +79,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
 
     private void InitData(IEnumerable<ConfigurationParameterAndValue> configurations)
     {
-      var nameParm = new StandardConfiguration(StandardConfigurationEnum.GroupName, FENROBEXType.LocalizedString);
+      var nameParm = new StandardConfiguration(StandardConfigurationEnum.STD_GROUP_NAME, FENROBEXType.LocalizedString);
       // Matching requires both the GroupName parameter and the LocalizedString type; without a
       // match DisplayName keeps its default.
       var nameConfig = configurations.FirstOrDefault(p => p.ConfigurationParameter.Equals(nameParm));
@@ -92,7 +92,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
         }
       }
 
-      var isAdminParm = new StandardConfiguration(StandardConfigurationEnum.IsAdmin, FENROBEXType.Boolean);
+      var isAdminParm = new StandardConfiguration(StandardConfigurationEnum.IsAdmin, FENROBEXType.BOOL);
       // IsAdmin stays false unless a Boolean IsAdmin value is present.
       var isAdminConfig = configurations.FirstOrDefault(p => p.ConfigurationParameter.Equals(isAdminParm));
       if (isAdminConfig != null)
@@ -128,7 +128,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
           // connected states.
           switch (server.ConnectionState)
           {
-            case Client.Infrastructers.Enums.ConnectionState.Connected:
+            case Client.Infrastructers.Enums.ConnectionState.LoggedIn:
             case Client.Infrastructers.Enums.ConnectionState.Refreshing:
             case Client.Infrastructers.Enums.ConnectionState.Refreshed:
             case Client.Infrastructers.Enums.ConnectionState.Locked:

@@ -102,7 +102,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                         {
                             if (_grouprID.Equals(groupArgs.UpdatedGroups[i].Item1))
                             {
-                                ConfigurationParameterBase groupNameConfigurationParameter = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.GroupName);
+                                ConfigurationParameterBase groupNameConfigurationParameter = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_GROUP_NAME);
                                 foreach (var tup in groupArgs.UpdatedGroups[i].Item2)
                                 {
                                     if (tup.Item1.ConfigurationParameter.Equals(groupNameConfigurationParameter))
@@ -139,7 +139,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
             try
             {
                 _groupDataSource = new GroupDataSource(_serverKey, _grouprID);
-                WorkspaceState = WorkspaceState.PartlyLoaded;
+                WorkspaceState = WorkspaceState.Loading;
                 _usersAndGroupsService.GetGroupConfigurationsAsync(this._serverKey, _grouprID, GetGroupConfigurationsCallback);
             }
             catch (Exception exc)
@@ -160,7 +160,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                     Dispatcher.Invoke((Action)(() =>
                     {
                         ErrorMessage = errorMsg;
-                        WorkspaceState = WorkspaceState.Failed;
+                        WorkspaceState = WorkspaceState.FailedToLoad;
                     })
                     );
                 }
@@ -183,7 +183,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
             catch (Exception exc)
             {
                 ErrorMessage = exc.Message;
-                WorkspaceState = WorkspaceState.Failed;
+                WorkspaceState = WorkspaceState.FailedToLoad;
                 UILoggerUtils.LogException(exc);
             }
         }
@@ -218,7 +218,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
             var configurations = _groupDataSource.GetConfigurationsToUpdate();
             _setupDialogController.UpdateGroupCommand.Invoke(_groupDataSource.ServerKey, _groupDataSource.GroupID, configurations, false);
             StartInitViewModel();
-            return new Tuple<FENROBEX.Data.Common.PQZStatus, string>(FENROBEX.Data.Common.PQZStatus.Success, "");
+            return new Tuple<FENROBEX.Data.Common.PQZStatus, string>(FENROBEX.Data.Common.PQZStatus.OK, "");
         }
         protected override object[] CreateDataForSavingWorkspace(bool reload)
         {

@@ -48,7 +48,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
     public void AddGroup(GroupTreeItemViewModel groupVM)
     {
       // Children stays ordered by name; Dictionary.Add throws if the same group ID is added twice.
-      Children.AddSorted(groupVM, new TreeItemViewModelComparerByName());
+      Common.AddSorted(Children, groupVM, new TreeItemViewModelComparerByName());
       _groupsMap.Add(groupVM.GroupID, groupVM);
     }
 
@@ -121,7 +121,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
           // states.
           switch (server.ConnectionState)
           {
-            case Client.Infrastructers.Enums.ConnectionState.Connected:
+            case Client.Infrastructers.Enums.ConnectionState.LoggedIn:
             case Client.Infrastructers.Enums.ConnectionState.Refreshing:
             case Client.Infrastructers.Enums.ConnectionState.Refreshed:
             case Client.Infrastructers.Enums.ConnectionState.Locked:

@@ -1,4 +1,3 @@
-using FENROBEX.Analytics;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.SetupModule.Services;
 using FENROBEX.CommonUI.Utils;

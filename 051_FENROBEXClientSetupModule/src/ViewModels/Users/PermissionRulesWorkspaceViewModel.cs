@@ -8,7 +8,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using FENROBEX.Translator;
-using FENROBEX.Analytics;
 using FENROBEX.Data.Configurations;
 
 namespace FENROBEX.Client.SetupModule.ViewModels.Users

@@ -121,24 +121,24 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                 // old change flags.
                 _serverDataSource = new ServerDataSource(_serverKey);
 
-                WorkspaceState = WorkspaceState.IsLoading;
+                WorkspaceState = WorkspaceState.Loading;
 
                 var getConfigurationsResult = await _usersAndGroupsService.GetServerConfigurationsAsync(_serverKey);
-                if (getConfigurationsResult.ResponseStatus == PQZStatus.Success)
+                if (getConfigurationsResult.ResponseStatus == PQZStatus.OK)
                 {
                     LoadConfigurations(getConfigurationsResult.Response);
                 }
                 else
                 {
                 	ErrorMessage = getConfigurationsResult.ResponseStatus.Description();
-                    WorkspaceState = WorkspaceState.IsFailed;
+                    WorkspaceState = WorkspaceState.FailedToLoad;
                 }
             }
             catch (Exception e)
             {
                 UILoggerUtils.LogException(e, false);
 				ErrorMessage = PQZStatus.OperationFailed.Description();
-                WorkspaceState = WorkspaceState.IsFailed;
+                WorkspaceState = WorkspaceState.FailedToLoad;
             }
         }
 
@@ -150,12 +150,12 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
 			    // The sections need the assigned data, because the section constructor reads user
 			    // and domain from it.
 			    InitiateSections();
-                WorkspaceState = WorkspaceState.IsLoaded;
+                WorkspaceState = WorkspaceState.Loaded;
             }
             catch (Exception e)
             {
 				ErrorMessage = e.Message;
-				WorkspaceState = WorkspaceState.IsFailed;
+				WorkspaceState = WorkspaceState.FailedToLoad;
 				UILoggerUtils.LogException(e, false);
             }
 		}
@@ -202,7 +202,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
 			// Fire-and-forget reload: Success is returned before the new configuration has loaded.
 			InitViewModel(); // force a reload of the page after save
 
-            return new Tuple<PQZStatus, string>(PQZStatus.Success, "");
+            return new Tuple<PQZStatus, string>(PQZStatus.OK, "");
         }
 
         protected override object[] CreateDataForSavingWorkspace(bool reload)

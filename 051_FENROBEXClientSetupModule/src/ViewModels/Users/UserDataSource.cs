@@ -143,7 +143,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
             if (_configurationParameterAndValueContainer == null)
                 return result;
 
-            ListValuesContainer<string> groups = _configurationParameterAndValueContainer.GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.UserExternalPQSCADAGroups);
+            ListValuesContainer<string> groups = _configurationParameterAndValueContainer.GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.STD_USER_EXTERNAL_PQSCADA_GROUPS);
             if (groups != null)
                 foreach (string id in groups)
                     result.Add(id);
@@ -151,9 +151,9 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
         }
         public void DataRefreshedSetUserName(string userName)
         {
-            ConfigurationParameterBase configParm = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.UserName);
+            ConfigurationParameterBase configParm = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_USER_NAME);
             _configurationParameterAndValueContainer.Remove(configParm);
-            _configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.UserName, userName);
+            _configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.STD_USER_NAME, userName);
             this._userName = userName;
         }
         #region UserGroups
@@ -197,13 +197,13 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                 return;
 
             this._configurationParameterAndValueContainer = configurations;
-            _userName = _configurationParameterAndValueContainer.GetConfigurationValue<string>(StandardConfigurationEnum.UserName);
+            _userName = _configurationParameterAndValueContainer.GetConfigurationValue<string>(StandardConfigurationEnum.STD_USER_NAME);
             string mail;
-            if (_configurationParameterAndValueContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.UserMail, out mail))
+            if (_configurationParameterAndValueContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_USER_MAIL, out mail))
                 _email = mail;
 
             int priority = 0;
-            if (_configurationParameterAndValueContainer.TryGetConfigurationValue<int>(StandardConfigurationEnum.UserPriority, out priority))
+            if (_configurationParameterAndValueContainer.TryGetConfigurationValue<int>(StandardConfigurationEnum.STD_USER_PRIORITY, out priority))
                 _priority = priority;
         }
         public override ConfigurationParameterAndValueContainer GetConfigurationsToUpdate()
@@ -211,38 +211,38 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
             ConfigurationParameterAndValueContainer result = new ConfigurationParameterAndValueContainer();
             if (_isGeneralConfigChanged)
             {
-                if (_configurationParameterAndValueContainer.GetConfigurationValue<string>(StandardConfigurationEnum.UserName) != _userName)
+                if (_configurationParameterAndValueContainer.GetConfigurationValue<string>(StandardConfigurationEnum.STD_USER_NAME) != _userName)
                 {
-                    _configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.UserName, _userName);
-                    result.AddParamWithValue<string>(StandardConfigurationEnum.UserName, _userName);
+                    _configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.STD_USER_NAME, _userName);
+                    result.AddParamWithValue<string>(StandardConfigurationEnum.STD_USER_NAME, _userName);
                 }
                 string email = string.Empty;
-                _configurationParameterAndValueContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.UserMail, out email);
+                _configurationParameterAndValueContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_USER_MAIL, out email);
                 if (email != _email)
                 {
-                    _configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.UserMail, _email);
-                    result.AddParamWithValue<string>(StandardConfigurationEnum.UserMail, _email);
+                    _configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.STD_USER_MAIL, _email);
+                    result.AddParamWithValue<string>(StandardConfigurationEnum.STD_USER_MAIL, _email);
                 }
 
                 if (!string.IsNullOrEmpty(_newPassword) && IsNewPasswordValid)
                 {
                     string password = Encryption.EncryptWithTripleDES(_newPassword);
-                    _configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.UserPassword, password);
-                    result.AddParamWithValue<string>(StandardConfigurationEnum.UserPassword, password);
+                    _configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.NewUserPassword, password);
+                    result.AddParamWithValue<string>(StandardConfigurationEnum.NewUserPassword, password);
                 }
                 if (SetOldPassword && !string.IsNullOrEmpty(OldPassword))
                 {
                     string password = Encryption.EncryptWithTripleDES(OldPassword);
-                    result.AddParamWithValue<string>(StandardConfigurationEnum.OldPassword, password);
+                    result.AddParamWithValue<string>(StandardConfigurationEnum.STD_OLD_PASSWORD, password);
                 }
                 int oldPriority;
-                if (_configurationParameterAndValueContainer.TryGetConfigurationValue<int>(StandardConfigurationEnum.UserPriority, out oldPriority))
+                if (_configurationParameterAndValueContainer.TryGetConfigurationValue<int>(StandardConfigurationEnum.STD_USER_PRIORITY, out oldPriority))
                 {
                     if (oldPriority != _priority)
-                        result.AddParamWithValue<int>(StandardConfigurationEnum.UserPriority, _priority);
+                        result.AddParamWithValue<int>(StandardConfigurationEnum.STD_USER_PRIORITY, _priority);
                 }
                 else
-                    result.AddParamWithValue<int>(StandardConfigurationEnum.UserPriority, _priority);
+                    result.AddParamWithValue<int>(StandardConfigurationEnum.STD_USER_PRIORITY, _priority);
 
             }
             if (_userGroupsIDs != null)
@@ -261,7 +261,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                     if (item != null && item.Count > 0)
                     {
                         List<ConfigurationParameterAndValue> paramAndValues = new List<ConfigurationParameterAndValue>();
-                        foreach (var parm in item)
+                        foreach (ConfigurationParameterAndValue parm in item)
                         {
                             if (parm != null
                                 && parm.ConfigurationValue != null
@@ -277,8 +277,8 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                 }
 
                 _permissions.SetRulesContainer(container);
-                _configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.UserExplicitPermissions, _permissions.GetXMLString());
-                result.AddParamWithValue<string>(StandardConfigurationEnum.UserExplicitPermissions, _permissions.GetXMLString());
+                _configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.NewUserPermission, _permissions.GetXMLString());
+                result.AddParamWithValue<string>(StandardConfigurationEnum.NewUserPermission, _permissions.GetXMLString());
 
             }
             return result;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using FENROBEX.Client.Infrastructers.Data;
-using FENROBEX.Client.Infrastructers.Tags;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.Enums;
@@ -82,7 +81,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
 				{
 					_permissionRules = new Dictionary<int, PermissionRuleItem>();
 					int rulecount = 0;
-					foreach (var rule in Permissions.Rules)
+					foreach (PermissionRule rule in Permissions.Rules)
 					{
 						_permissionRules.Add(rulecount, new PermissionRuleItem(rule.Permission, rule.GetRuleParts()));
 						rulecount++;
@@ -125,7 +124,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
 					{
 						var normilizedRulePartsList = new List<ConfigurationParameterAndValue>();
 
-						foreach (var param in ruleItem)
+						foreach (ConfigurationParameterAndValue param in ruleItem)
 						{
 							if (param != null && param.ConfigurationValue != null 
 								&& param.ConfigurationValue.ToString() != NoValue.NoValueString)

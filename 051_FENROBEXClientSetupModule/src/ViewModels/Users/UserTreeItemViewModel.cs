@@ -80,10 +80,10 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
         /// </summary>
         public void UpdateConfigurations(IEnumerable<Tuple<ConfigurationParameterAndValue, Infrastructers.Enums.DataUpdatedStatus>> configurations)
         {
-            StandardConfiguration nameParm = new StandardConfiguration(StandardConfigurationEnum.USERNAME, FENROBEXType.String);
+            StandardConfiguration nameParm = new StandardConfiguration(StandardConfigurationEnum.STD_USER_NAME, FENROBEXType.STRING);
             foreach (var c in configurations)
             {
-                if (c.Item1.ConfigurationParameter.Equals(nameParm) && c.Item2 == Infrastructers.Enums.DataUpdatedStatus.Changed)
+                if (c.Item1.ConfigurationParameter.Equals(nameParm) && c.Item2 == Infrastructers.Enums.DataUpdatedStatus.Updated)
                 {
                     FENROBEXValue<string> nameVal = c.Item1.ConfigurationValue as FENROBEXValue<string>;
                     if (nameVal != null)
@@ -97,7 +97,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
 
         private void InitData(IEnumerable<ConfigurationParameterAndValue> configurations)
         {
-            StandardConfiguration nameParm = new StandardConfiguration(StandardConfigurationEnum.USERNAME, FENROBEXType.String);
+            StandardConfiguration nameParm = new StandardConfiguration(StandardConfigurationEnum.STD_USER_NAME, FENROBEXType.STRING);
             // First() throws if USERNAME is absent, so the configs must contain it. The null check
             // after it never catches a missing entry.
             var nameConfig = configurations.First(p => p.ConfigurationParameter.Equals(nameParm));
@@ -110,7 +110,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                 }
             }
 
-            StandardConfiguration isAdminParm = new StandardConfiguration(StandardConfigurationEnum.AdminUser, FENROBEXType.Boolean);
+            StandardConfiguration isAdminParm = new StandardConfiguration(StandardConfigurationEnum.AdminUser, FENROBEXType.BOOL);
             // AdminUser must be present, or construction throws.
             var isAdminConfig = configurations.First(p => p.ConfigurationParameter.Equals(isAdminParm));
 
@@ -124,7 +124,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                     RaisePropertyChanged(() => IsAdmin);
                 }
 
-                StandardConfiguration isDeviceParm = new StandardConfiguration(StandardConfigurationEnum.DeviceUser, FENROBEXType.Boolean);
+                StandardConfiguration isDeviceParm = new StandardConfiguration(StandardConfigurationEnum.DeviceUser, FENROBEXType.BOOL);
                 // DeviceUser is required as well. It is read only inside the admin-config branch.
                 var isDeviceConfig = configurations.First(p => p.ConfigurationParameter.Equals(isDeviceParm));
                 if (isDeviceConfig != null)
@@ -182,14 +182,14 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                     // it enabled.
                     switch (server.ConnectionState)
                     {
-                        case Infrastructers.Enums.ConnectionState.Disconnected:
-                        case Infrastructers.Enums.ConnectionState.Connecting:
+                        case Infrastructers.Enums.ConnectionState.DISCONNECTED:
+                        case Infrastructers.Enums.ConnectionState.Initializing:
                         case Infrastructers.Enums.ConnectionState.Authenticating:
                         case Infrastructers.Enums.ConnectionState.AuthenticatingProvision:
                         case Infrastructers.Enums.ConnectionState.Disconnecting:
                             deleteMenuItem.IsEnabled = false;
                             break;
-                        case Infrastructers.Enums.ConnectionState.Connected:
+                        case Infrastructers.Enums.ConnectionState.LoggedIn:
                             // Administrators cannot delete the user they are logged in as.
                             if (server.IsSessionUser(DisplayName))
                             {

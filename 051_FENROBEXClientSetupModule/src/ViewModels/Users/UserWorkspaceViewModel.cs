@@ -7,17 +7,14 @@ using Microsoft.Practices.Prism.Logging;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.SetupModule.Services;
 using FENROBEX.Client.Infrastructers.Services;
-using FENROBEX.Client.SetupModule.ViewModels.Users.Permissions;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.CommonUI.ViewModels.Workspaces;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Client.Infrastructers.Events.DataUpdatedEvent;
 using FENROBEX.Client.Infrastructers.Enums;
-using FENROBEX.Data.Configurations.Exceptions;
 using FENROBEX.Data.Permissions;
 
 namespace FENROBEX.Client.SetupModule.ViewModels.Users
@@ -137,7 +134,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                         {
                             if (_userID.Equals(evArgs.UpdatedUsers[i].Item1))                            
                             {
-                                ConfigurationParameterBase confBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.UserName);
+                                ConfigurationParameterBase confBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_USER_NAME);
 
                                 foreach (Tuple<ConfigurationParameterAndValue, DataUpdatedStatus> iConfigurationAndStatus in evArgs.UpdatedUsers[i].Item2)
                                 {
@@ -181,7 +178,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
             try
             {
                 _userDataSource = new UserDataSource(_serverKey, _userID);
-                WorkspaceState = WorkspaceState.Fetching;
+                WorkspaceState = WorkspaceState.Loading;
                 _usersAndGroupsService.GetUserConfigurationsAsync(_serverKey, _userID, GetUserConfigurationsCallback);
             }
             catch (Exception ex)
@@ -198,7 +195,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
         {
             try
             {
-                if (workspaceState == WorkspaceState.Idle)
+                if (workspaceState == WorkspaceState.Loaded)
                 {
                     Dispatcher.Invoke(new Action<ConfigurationParameterAndValueContainer>(LoadConfigurations), configurations);
                 }
@@ -207,7 +204,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                     Dispatcher.Invoke(() =>
                     {
                         ErrorMessage = errorMsg;
-                        WorkspaceState = WorkspaceState.Error;
+                        WorkspaceState = WorkspaceState.FailedToLoad;
                     });
                 }
             }
@@ -224,12 +221,12 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                 _userDataSource.AssignData(configurations);
                 DisplayName = _userDataSource.UserName;
                 InitiateSections();
-                WorkspaceState = WorkspaceState.Idle;
+                WorkspaceState = WorkspaceState.Loaded;
             }
             catch (Exception ex)
             {
                 ErrorMessage = ex.Message;
-                WorkspaceState = WorkspaceState.Error;
+                WorkspaceState = WorkspaceState.FailedToLoad;
                 UILoggerUtils.LogException(ex, false);
             }
         }

@@ -166,10 +166,10 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                     switch (ConnectionState)
                     {
                         case ConnectionState.None:
-                        case ConnectionState.Connecting:
+                        case ConnectionState.Initializing:
                         case ConnectionState.Reconnecting:
                         case ConnectionState.Disconnecting:
-                        case ConnectionState.Disconnected:
+                        case ConnectionState.DISCONNECTED:
                             t1.IsEnabled = false;
                             t2.IsEnabled = false;
                             t3.IsEnabled = false;
@@ -211,10 +211,10 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                     switch (ConnectionState)
                     {
                         case ConnectionState.None:
-                        case ConnectionState.Connecting:
+                        case ConnectionState.Initializing:
                         case ConnectionState.Reconnecting:
                         case ConnectionState.Disconnecting:
-                        case ConnectionState.Disconnected:
+                        case ConnectionState.DISCONNECTED:
                             t1.IsEnabled = false;
                             t2.IsEnabled = false;
                             break;
@@ -353,8 +353,8 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
             ConnectionState = args.ServerConnectionState;
 
             if (oldConnectionState != ConnectionState && (
-                ConnectionState == ConnectionState.Connecting || ConnectionState == ConnectionState.Disconnecting ||
-                ConnectionState == ConnectionState.Reconnecting || ConnectionState == ConnectionState.Disconnected))
+                ConnectionState == ConnectionState.Initializing || ConnectionState == ConnectionState.Disconnecting ||
+                ConnectionState == ConnectionState.Reconnecting || ConnectionState == ConnectionState.DISCONNECTED))
             {
                 ClearCachedItems();
 
@@ -391,7 +391,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
             string result = string.Empty;
             if (configurationParameterAndValueContainer != null)
             {
-                result = configurationParameterAndValueContainer.GetConfigurationValue<string>(new StandardConfiguration(StandardConfigurationEnum.VirtualNameConfigurationName, FENROBEXType.String));
+                result = configurationParameterAndValueContainer.GetConfigurationValue<string>(new StandardConfiguration(StandardConfigurationEnum.VirtualNameConfigurationName, FENROBEXType.STRING));
             }
 
             if (string.IsNullOrEmpty(result))

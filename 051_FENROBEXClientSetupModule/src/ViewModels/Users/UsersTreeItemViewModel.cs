@@ -116,10 +116,10 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                     switch (server.ConnectionState)
                     {
                         case ConnectionState.None:
-                        case ConnectionState.Connecting:
+                        case ConnectionState.Initializing:
                         case ConnectionState.Reconnecting:
                         case ConnectionState.Disconnecting:
-                        case ConnectionState.Disconnected:
+                        case ConnectionState.DISCONNECTED:
                             t1.IsEnabled = false;
                             break;
                     }

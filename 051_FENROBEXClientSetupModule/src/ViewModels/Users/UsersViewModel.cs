@@ -7,11 +7,9 @@ using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.Infrastructers.Events.DataUpdatedEvent;
 using FENROBEX.Client.Infrastructers.Events.UserAuthorizedOperationsUpdatedEvent;
-using FENROBEX.Client.Infrastructers.Interfaces;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree;
 using FENROBEX.Client.SetupModule.Services;
-using FENROBEX.CommonUI.Contracts.Security;
 using FENROBEX.CommonUI.Security;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.CommonUI.ViewModels;
@@ -284,7 +282,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                     {
                         // Users and groups are refreshed only on the change into Connected, not on
                         // every update made while connected.
-                        if (state == ConnectionState.Connected)
+                        if (state == ConnectionState.LoggedIn)
                         {
                             _usersAndGroupsService.BeginInvokeUsersAndGroupsRefresh(data.ServerKey);
                         }
@@ -359,7 +357,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                     }
                   
 
-                    if (args.ServerConnectionState == ConnectionState.Connected)
+                    if (args.ServerConnectionState == ConnectionState.LoggedIn)
                     {
                         _usersAndGroupsService.BeginInvokeUsersAndGroupsRefresh(args.ServerKey);
                     }

@@ -57,9 +57,9 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
 			
 			enableConfig = configurations.GetConfigurationValue<bool>(StandardConfigurationEnum.ConfigureUserAndGroup);
 			isReadOnly = configurations.GetConfigurationValue<bool>(StandardConfigurationEnum.IsReadOnly);
-			userName = configurations.GetConfigurationValue<string>(StandardConfigurationEnum.UserName);
+			userName = configurations.GetConfigurationValue<string>(StandardConfigurationEnum.STD_USER_NAME);
 			// A missing IsUserAdmin value is treated as non-admin rather than an error.
-			if (!configurations.TryGetConfigurationValue<bool>(StandardConfigurationEnum.IsUserAdmin, out isUserAdmin))
+			if (!configurations.TryGetConfigurationValue<bool>(StandardConfigurationEnum.STD_IS_USER_ADMIN, out isUserAdmin))
 			{
 				isUserAdmin = false;
 				//no info mean is not an admin

@@ -86,9 +86,9 @@ namespace FENROBEX.PDC.Gateway
             _compIDToConnectionStatusMap = new Dictionary<Guid, FetchingDataStatusEnum>();
             _requestHandlers = new Dictionary<RecordType, Func<FENROBEXRecordBase, PdcConnection, FENROBEXRecordBase>>
             {
-                { RecordType.GetInstantDataRequest, GetInstantData },
-                { RecordType.SetInstantConfigurationRequest, SetInstantConfiguration },
-                { RecordType.GetInstantConfigurationRequest, GetInstantConfiguration },
+                { RecordType.GetInstantData, GetInstantData },
+                { RecordType.SetInstantConfiguration, SetInstantConfiguration },
+                { RecordType.GetInstantConfiguration, GetInstantConfiguration },
                 { RecordType.OperationRequest, SendOperationRequest }
             };
 
@@ -134,7 +134,7 @@ namespace FENROBEX.PDC.Gateway
                 PdcConnection connection;
                 if (!_connectionIdMap.TryRemove(connectionID, out connection))
                 {
-                    return new OperationStatus(StatusCode.OPERATIONFAIL, $"Connection not found.");
+                    return new OperationStatus(StatusCode.Failure, $"Connection not found.");
                 }
                 Guid componentId;
                 _connectionToComponentMap.TryRemove(connectionID, out componentId);
@@ -149,7 +149,7 @@ namespace FENROBEX.PDC.Gateway
             catch (Exception e)
             {
                 _logger.LogInfo($"Failed to stop and remove connection with Id {connectionID}.\n{e.Message}");
-                return new OperationStatus(StatusCode.OPERATIONFAIL, $"Failed to stop and remove connection with Id {connectionID}.");
+                return new OperationStatus(StatusCode.Failure, $"Failed to stop and remove connection with Id {connectionID}.");
             }
         }
 
@@ -195,7 +195,7 @@ namespace FENROBEX.PDC.Gateway
             {
                 if (!IsInitialized)
                 {
-                    return new OperationStatus(StatusCode.OPERATIONFAIL, "Gateway not initialized.");
+                    return new OperationStatus(StatusCode.Failure, "Gateway not initialized.");
                 }
                 _logger.LogInfo($"Successfully opened PDC gateway.");
                 return OperationStatus.SuccessfullStatus;
@@ -203,7 +203,7 @@ namespace FENROBEX.PDC.Gateway
             catch (Exception e)
             {
                 _logger?.LogError("Failed to open PDC gateway with the following error: " + e.Message);
-                return new OperationStatus(StatusCode.OPERATIONFAIL, e.Message);
+                return new OperationStatus(StatusCode.Failure, e.Message);
             }
         }
 
@@ -220,7 +220,7 @@ namespace FENROBEX.PDC.Gateway
             {
                 if (!IsInitialized)
                 {
-                    return new OperationStatus(StatusCode.OPERATIONFAIL, "Gateway is not initialized.");
+                    return new OperationStatus(StatusCode.Failure, "Gateway is not initialized.");
                 }
                 PdcConnection connection;
 
@@ -234,19 +234,19 @@ namespace FENROBEX.PDC.Gateway
                     status = TryGetConfiguration(componentID, cpvContainer);
                 }
 
-                if (status != PQZStatus.Success)
+                if (status != PQZStatus.OK)
                 {
                     _logger.LogError($"Failed to get configurations for component {componentID}.");
-                    return new OperationStatus(StatusCode.OPERATIONFAIL, EnumHelper.Description(status));
+                    return new OperationStatus(StatusCode.Failure, EnumHelper.Description(status));
                 }
 
                 bool connectionExists;
                 status = TryCreateConnection(componentID, cpvContainer, out connection, out connectionExists);
-                if (status != PQZStatus.Success)
+                if (status != PQZStatus.OK)
                 {
                     SetConnectionStatus(componentID, connectionID, FetchingDataStatusEnum.DataFetchingDenied, FileFetcherStatusEnum.Idle);
                     _logger.LogError($"Failed to open connection for component {componentID}.");
-                    return new OperationStatus(StatusCode.OPERATIONFAIL, EnumHelper.Description(status));
+                    return new OperationStatus(StatusCode.Failure, EnumHelper.Description(status));
                 }
                 SetConnectionStatus(componentID, connectionID, FetchingDataStatusEnum.Receiving, FileFetcherStatusEnum.Processing);
 
@@ -268,19 +268,19 @@ namespace FENROBEX.PDC.Gateway
                 connection.TryStartDatabaseConcentrator(componentID);
 
                 _logger.LogInfo($"Successfully opened connection for component {componentID}.");
-                return new OperationStatus(StatusCode.SUCCESS, "Connection opened successfully.");
+                return new OperationStatus(StatusCode.Success, "Connection opened successfully.");
             }
             catch (Exception e)
             {
                 _logger.LogError($"Failed to create connection with Id {connectionID} with the following error:\n{e.Message}");
-                return new OperationStatus(StatusCode.OPERATIONFAIL, $"Failed to create connection with Id {connectionID}.");
+                return new OperationStatus(StatusCode.Failure, $"Failed to create connection with Id {connectionID}.");
             }
         }
 
         public string Request(string request)
         {
             FENROBEXRequest fenrobexRequest = PQZxmlReader.ReadMessage(request) as FENROBEXRequest;
-            return PQZxmlWriter.WriteMessage(HandleRequestResponse(fenrobexRequest, null));
+            return PQZxmlWriter.WriteMessage(HandleRequestResponse(fenrobexRequest, null), false);
         }
 
         public byte[] Request(byte[] request)
@@ -298,7 +298,7 @@ namespace FENROBEX.PDC.Gateway
                 if (!_connectionIdMap.TryGetValue(connectionID, out connection))
                 {
                     _logger.LogError($"Failed to get connection with ID {connectionID}.");
-                    return new OperationStatus(StatusCode.OPERATIONFAIL, $"Failed to get connection with ID {connectionID}.");
+                    return new OperationStatus(StatusCode.Failure, $"Failed to get connection with ID {connectionID}.");
                 }
 
                 FENROBEXRequest pqzRequest = PQZBinaryReader.ReadMessage(request) as FENROBEXRequest;
@@ -311,7 +311,7 @@ namespace FENROBEX.PDC.Gateway
             catch (Exception e)
             {
                 _logger.LogError($"Failed to retrieve connection with ID {connectionID} with the following error:\n{e.Message}.");
-                return new OperationStatus(StatusCode.OPERATIONFAIL, e.Message);
+                return new OperationStatus(StatusCode.Failure, e.Message);
             }
         }
 
@@ -324,12 +324,12 @@ namespace FENROBEX.PDC.Gateway
                 if (!_connectionIdMap.TryGetValue(ConnectionID, out connection))
                 {
                     _logger.LogError($"Failed to get connection with ID {ConnectionID}.");
-                    return new OperationStatus(StatusCode.OPERATIONFAIL, $"Failed to get connection with ID {ConnectionID}.");
+                    return new OperationStatus(StatusCode.Failure, $"Failed to get connection with ID {ConnectionID}.");
                 }
 
                 FENROBEXRequest pqzRequest = PQZxmlReader.ReadMessage(request) as FENROBEXRequest;
                 FENROBEXResponse pqzResponse = HandleRequestResponse(pqzRequest, connection);
-                response = PQZxmlWriter.WriteMessage(pqzResponse);
+                response = PQZxmlWriter.WriteMessage(pqzResponse, false);
 
                 _logger.LogInfo($"Successfully returned connection object with ID {ConnectionID}.");
                 return OperationStatus.SuccessfullStatus;
@@ -337,7 +337,7 @@ namespace FENROBEX.PDC.Gateway
             catch (Exception e)
             {
                 _logger.LogError($"Failed to retrieve connection with ID {ConnectionID} with the following error:\n{e.Message}.");
-                return new OperationStatus(StatusCode.OPERATIONFAIL, e.Message);
+                return new OperationStatus(StatusCode.Failure, e.Message);
             }
         }
 
@@ -378,7 +378,7 @@ namespace FENROBEX.PDC.Gateway
             catch (Exception e)
             {
                 _logger.LogError("Failed to resume all gateway connections.\n" + e.Message);
-                return new OperationStatus(StatusCode.OPERATIONFAIL, "Failed to resume all gateway connections.");
+                return new OperationStatus(StatusCode.Failure, "Failed to resume all gateway connections.");
             }
         }
 
@@ -397,7 +397,7 @@ namespace FENROBEX.PDC.Gateway
             catch (Exception e)
             {
                 _logger.LogError("Failed to suspend all gateway connections.\n" + e.Message);
-                return new OperationStatus(StatusCode.OPERATIONFAIL, "Failed to suspend all gateway connections.");
+                return new OperationStatus(StatusCode.Failure, "Failed to suspend all gateway connections.");
             }
         }
 
@@ -446,7 +446,7 @@ namespace FENROBEX.PDC.Gateway
 
                     Tuple<PQZStatus, Dictionary<MeasurementParameterBase, PQZValues.BaseValue>> valuesTuple = connection.GetParametersValues(iDRecord.Parameters);
 
-                    if (valuesTuple.Item1 != PQZStatus.Success)
+                    if (valuesTuple.Item1 != PQZStatus.OK)
                     {
                         return new ErrorRecord(record.ObjectID, valuesTuple.Item1);
                     }
@@ -457,7 +457,7 @@ namespace FENROBEX.PDC.Gateway
                     {
                         foreach (var pAndV in valuesTuple.Item2)
                         {
-                            parameterValueContainer.Add(pAndV.Key, pAndV.Value, PQZStatus.Success, null, null);
+                            parameterValueContainer.Add(pAndV.Key, pAndV.Value, PQZStatus.OK, null, null);
                         }
                     }
 
@@ -526,9 +526,9 @@ namespace FENROBEX.PDC.Gateway
                 case OperationType.GetCustomMappingTemplate:
                     ConfigurationParameterAndValueContainer templateContainer = new ConfigurationParameterAndValueContainer();
                     templateContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.DeviceAddresses, new PQZValues.FENROBEXValue<string>(string.Empty, FENROBEXType.VARCHAR)));
-                    templateContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.DevicePMUDataFormat, new PQZValues.FENROBEXValue<byte>(1, FENROBEXType.BYTE)));
-                    templateContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.DevicePMUCoordinateFormat, new PQZValues.FENROBEXValue<byte>(2, FENROBEXType.BYTE)));
-                    templateContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.DevicePMUDataRateForPublishedOutputData, new PQZValues.FENROBEXValue<ushort>(1, FENROBEXType.UINT16)));
+                    templateContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.DevicePMUDataFormat, new PQZValues.FENROBEXValue<byte>(1, FENROBEXType.UINT1)));
+                    templateContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.DevicePMUCoordinateFormat, new PQZValues.FENROBEXValue<byte>(2, FENROBEXType.UINT1)));
+                    templateContainer.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.DevicePMUDataRateForPublishedOutputData, new PQZValues.FENROBEXValue<ushort>(1, FENROBEXType.UINT2)));
                     cpvContainer = templateContainer;
                     return new OperationResponseRecord(operationRecord.ObjectID, operationRecord.OperationType, cpvContainer);
 
@@ -538,7 +538,7 @@ namespace FENROBEX.PDC.Gateway
                     {
                         PdcConnection testConnection;
                         operationStatus = TryCreateConnection(Guid.Empty, operationRecord.OperationConfiguration, out testConnection, out connectionExists);
-                        if (operationStatus != PQZStatus.Success)
+                        if (operationStatus != PQZStatus.OK)
                         {
                             return GetMissingConfigErrorRecord();
                         }
@@ -562,7 +562,7 @@ namespace FENROBEX.PDC.Gateway
                             new StandardConfiguration(StandardConfigurationEnum.DevicePartnerUnitLabel, FENROBEXType.WORD),
                             new StandardConfiguration(StandardConfigurationEnum.DevicePartnerUnitIDCode, FENROBEXType.WORD)});
 
-                        return new OperationResponseRecord(Guid.Empty, operationRecord.OperationType, PQZStatus.Success, cpvContainer);
+                        return new OperationResponseRecord(Guid.Empty, operationRecord.OperationType, PQZStatus.OK, cpvContainer);
                     }
                     return new ErrorRecord(Guid.Empty, PQZStatus.FileOrInternalParameterNotFound);
 
@@ -664,7 +664,7 @@ namespace FENROBEX.PDC.Gateway
 
                     if (connection != null && connection.IsConnected && !operationRecord.IsNullOrEmpty)
                     {
-                        operationStatus = PQZStatus.Success;
+                        operationStatus = PQZStatus.OK;
                         string customMappings;
                         if (operationRecord.OperationConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.ClientCustomMappings, out customMappings))
                         {
@@ -692,11 +692,11 @@ namespace FENROBEX.PDC.Gateway
                         PQZValues.ListValuesContainer<string> customMeasurementParameter;
                         if (operationRecord.OperationConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.GatewaySetAdvancedParameters, out setAdvancedParameters) && setAdvancedParameters && operationRecord.OperationConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.RealTimeParameters, out customMeasurementParameter))
                         {
-                            SyncInterval syncInterval = customMeasurementParameter.ToList().Select(p => MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(p, FENROBEXType.DOUBLE)).First()?.SyncInterval;
+                            SyncInterval syncInterval = customMeasurementParameter.ToList().Select(p => MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(p, FENROBEXType.REAL8)).First()?.SyncInterval;
                             connection.SetRealTimeSyncInterval(syncInterval);
                         }
                         cpvContainer.AddParamWithValue(StandardConfigurationEnum.RealTimeParameterList, measurementParameters);
-                        return new OperationResponseRecord(operationRecord.ObjectID, operationRecord.OperationType, PQZStatus.Success, cpvContainer);
+                        return new OperationResponseRecord(operationRecord.ObjectID, operationRecord.OperationType, PQZStatus.OK, cpvContainer);
                     }
                     return GetMissingConfigErrorRecord();
 
@@ -714,7 +714,7 @@ namespace FENROBEX.PDC.Gateway
                                 List<string> parametersString = (cpv.ConfigurationValue as PQZValues.FENROBEXValue<PQZValues.ListValuesContainer<string>>).Value.ToList();
                                 foreach (string parameterString in parametersString)
                                 {
-                                    MeasurementParameterBase parameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(parameterString, FENROBEXType.DOUBLE);
+                                    MeasurementParameterBase parameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(parameterString, FENROBEXType.REAL8);
                                     parameters.Add(parameter);
                                 }
                             }
@@ -761,7 +761,7 @@ namespace FENROBEX.PDC.Gateway
                         PdcConnection conn;
                         PQZStatus status = TryCreateConnection(operationRecord.ObjectID ?? Guid.Empty, operationRecord.OperationConfiguration, out conn, out connectionExists);
 
-                        if (status == PQZStatus.Success)
+                        if (status == PQZStatus.OK)
                         {
                             conn.Disconnect();
                             return new OperationResponseRecord(operationRecord.ObjectID, operationRecord.OperationType, status, null);
@@ -769,7 +769,7 @@ namespace FENROBEX.PDC.Gateway
 
                         return GetMissingConfigErrorRecord();
                     }
-                case OperationType.SendPMUCommand:
+                case OperationType.SEND_PMU_COMMAND:
 
                     if (!operationRecord.IsNullOrEmpty && connection != null)
                     {
@@ -780,7 +780,7 @@ namespace FENROBEX.PDC.Gateway
                     }
                     return GetMissingConfigErrorRecord();
 
-                case OperationType.Nop:
+                case OperationType.NOP:
 
                     ConfigurationParameterAndValueContainer cnt = new ConfigurationParameterAndValueContainer();
                     cnt.Add(StandardConfigurationEnum.DeviceCpuCapacity, new PQZValues.FENROBEXValue<bool>(true, FENROBEXType.BOOL));
@@ -818,7 +818,7 @@ namespace FENROBEX.PDC.Gateway
             if (_connectionsMap.TryGetValue(componentID, out connection))
             {
                 connectionExists = true;
-                return PQZStatus.Success;
+                return PQZStatus.OK;
             }
 
             connection = new PdcConnection(
@@ -841,7 +841,7 @@ namespace FENROBEX.PDC.Gateway
                     string pmuGatewayPath = Path.GetDirectoryName(new Uri(System.Reflection.Assembly.GetAssembly(typeof(PdcGateway)).CodeBase).LocalPath);
 
                     string customMappingFilename;
-                    if (status == PQZStatus.Success && cpvContainer.TryGetConfigurationValue(StandardConfigurationEnum.ServerCustomMappings, out customMappingFilename) && File.Exists(pmuGatewayPath + @"\Configurations\Mappings\" + customMappingFilename + ".xml"))
+                    if (status == PQZStatus.OK && cpvContainer.TryGetConfigurationValue(StandardConfigurationEnum.ServerCustomMappings, out customMappingFilename) && File.Exists(pmuGatewayPath + @"\Configurations\Mappings\" + customMappingFilename + ".xml"))
                     {
                         using (StreamReader streamReader = new StreamReader(pmuGatewayPath + @"\Configurations\Mappings\" + customMappingFilename + ".xml"))
                         {
@@ -870,7 +870,7 @@ namespace FENROBEX.PDC.Gateway
             InstantConfigurationRecord cfg = requestResponse.GetRecord(0) as InstantConfigurationRecord;
             cnt.AddRange(cfg.Configuration);
 
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         private byte[] RequestConfigurationFromServer(Guid componentID)
@@ -899,8 +899,8 @@ namespace FENROBEX.PDC.Gateway
         {
             FENROBEXRequest pqzRequest = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
             ConfigurationParameterAndValueContainer cnt = new ConfigurationParameterAndValueContainer();
-            cnt.Add(StandardConfigurationEnum.GatewayDataFetchingStatus, new PQZValues.FENROBEXValue<byte>((byte)connectionStatus, FENROBEXType.BYTE));
-            cnt.Add(StandardConfigurationEnum.GatewayFileFetcherStatus, new PQZValues.FENROBEXValue<byte>((byte)dataFetchingStatus, FENROBEXType.BYTE));
+            cnt.Add(StandardConfigurationEnum.GatewayDataFetchingStatus, new PQZValues.FENROBEXValue<byte>((byte)connectionStatus, FENROBEXType.UINT1));
+            cnt.Add(StandardConfigurationEnum.GatewayFileFetcherStatus, new PQZValues.FENROBEXValue<byte>((byte)dataFetchingStatus, FENROBEXType.UINT1));
 
             if (connectionStatus == FetchingDataStatusEnum.Error)
             {

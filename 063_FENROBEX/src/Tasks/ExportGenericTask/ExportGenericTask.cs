@@ -4,7 +4,7 @@ using System.AddIn.Pipeline;
 using System.Collections.Generic;
 using FENROBEX.AddOn.Views.Tasks;
 using FENROBEX.CommonReport;
-using FENROBEX.CommonReport.CustomStyles;
+using static FENROBEX.CommonReport.CustomStyles;
 using FENROBEX.PowerQuality;
 using FENROBEX.PowerQuality.Results;
 using TelroLor;

@@ -3,16 +3,14 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using FENROBEX.CommonReport;
-using FENROBEX.Data.Consts;
 using FENROBEX.PowerQuality;
-using FENROBEX.PowerQuality.Consts;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.PowerQuality.Rules;
 using DevExpress.Utils;
 using DevExpress.XtraCharts;
 using TelroLor;
 using DevExpress.XtraReports.UI;
-using FENROBEX.CommonReport.CustomStyles;
+using static FENROBEX.CommonReport.CustomStyles;
 
 namespace FENROBEX.Tasks.ExportGenericTask
 {

@@ -4,7 +4,7 @@ using FENROBEX.CommonReport;
 using FENROBEX.PowerQuality;
 using TelroLor;
 using DevExpress.XtraCharts;
-using FENROBEX.CommonReport.CustomStyles;
+using static FENROBEX.CommonReport.CustomStyles;
 using FENROBEX.PowerQuality.Results;
 using DevExpress.XtraReports.UI;
 

@@ -16,5 +16,7 @@ namespace FENROBEX.CommonUI.Enums.Investigation
         /// For realtime display.
         /// </summary>
         RealTime,
+        // Names the server and other parts use.
+        ContinuesData,
     }
 }

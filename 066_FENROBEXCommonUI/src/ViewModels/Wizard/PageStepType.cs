@@ -23,6 +23,25 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard
         /// <summary>
         /// Used for a page with no set position among First, Middle and Last.
         /// </summary>
-        None
+        None,
+        // Names the server and other parts use.
+        Mandatory,
+        Optional,
+        Desicion,
+        Left,
+        Right,
+        Single,
+        SecondaryPage,
+        DynamicStatusConfiguration,
+        FunctionalPage,
+        SelectionPage,
+        Step_1_3,
+        Step_3_3,
+        Step_2_3,
+        End,
+        Start,
+        Prerequisaite,
+        Step,
+        Message
     }
 }

@@ -18,6 +18,17 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard
         /// <summary>
         /// After the current Page
         /// </summary>
-        AfterCurrent
+        AfterCurrent,
+        // Names the server and other parts use.
+        First,
+        Removed,
+        Previous,
+        Right,
+        Middle,
+        Left,
+        BottomEnd,
+        Last,
+        Next,
+        Center
     }
 }

@@ -5,6 +5,10 @@ namespace FENROBEX.Client.Infrastructers.Enums.Download
     /// </summary>
     public enum DownloadStatus
     {
-        Downloading,Completed,Error,None
+        Downloading,Completed,Error,None,
+        // Names the server and other parts use.
+        Done,
+        Downloaded,
+        Canceled
     }
 }

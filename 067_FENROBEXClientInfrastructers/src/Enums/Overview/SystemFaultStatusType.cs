@@ -50,6 +50,22 @@ namespace FENROBEX.Client.Infrastructers.Enums.Overview
         /// used by the others.
         /// </summary>
         [LocalizedDescription("Common_EVENT_CLASSIFICATION_CUSTOM_SERVER_INFO_EVENT_COUNT_ABOVE_THREASHOLD", "Number of events exceeded the maximum")]
-        EventCountAboveThreshold
+        EventCountAboveThreshold,
+        // Names the server and other parts use.
+        FTPStatusUnknown,
+        WrogineMasterMakerIP,
+        FrameLoss,
+        D30IncompleteDatRecord,
+        DiskFull,
+        LowVnominal,
+        FTPconnectionError,
+        FirmwareNotValid,
+        OldMCUSoftwareVersion,
+        OldFPGASoftwareVersion,
+        ScriptNotValid,
+        SPECFileError,
+        NoTimeSynchronization,
+        D30InvalidObservationStart,
+        FileSystemError
     }
 }

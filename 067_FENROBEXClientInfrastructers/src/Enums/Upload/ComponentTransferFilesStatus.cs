@@ -41,6 +41,11 @@ namespace FENROBEX.Client.Infrastructers.Enums.Upload
         /// </summary>
         [LocalizedDescription("Inf_ComponentFileProcess_AlreadyProccesed", "Files are already proccesed")]
         AlreadyProccesed,
-        AllfilesProcessed
+        AllfilesProcessed,
+        // Names the server and other parts use.
+        Missing,
+        NotStarted,
+        DataProcessing,
+        Uploading
     }
 }

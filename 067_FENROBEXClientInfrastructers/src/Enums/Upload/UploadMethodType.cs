@@ -6,6 +6,9 @@ namespace FENROBEX.Client.Infrastructers.Enums.Upload
     public enum UploadMethodType
     {
         FTP,
-        Local
+        Local,
+        // Names the server and other parts use.
+        FolderMonitoring,
+        FTPGet
     }
 }

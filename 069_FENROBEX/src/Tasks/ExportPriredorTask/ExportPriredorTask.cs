@@ -95,16 +95,16 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                 // Reads the trigger type after GetTaskTriggerFromConfigurations and passes it to
                 // the notification text.
                 currTaskTriggerType = (TaskTriggerType)configurationRequest.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE);
-                var customConfiguration = new CustomConfiguration(CustomConfigurationEnum.COMPLIANCE_EVENT_START_TIME, FENROBEXType.datetime);
+                var customConfiguration = new CustomConfiguration(CustomConfigurationEnum.COMPLIANCE_EVENT_START_TIME, FENROBEXType.PQZTIME);
                 eventStartTime = configurationRequest.GetConfigurationValue<PQZDateTime>(customConfiguration);
 
-                customConfiguration = new CustomConfiguration(CustomConfigurationEnum.COMPLIANCE_EVENT_END_TIME, FENROBEXType.datetime);
+                customConfiguration = new CustomConfiguration(CustomConfigurationEnum.COMPLIANCE_EVENT_END_TIME, FENROBEXType.PQZTIME);
                 eventEndTime = configurationRequest.GetConfigurationValue<PQZDateTime>(customConfiguration);
 
-                customConfiguration = new CustomConfiguration(CustomConfigurationEnum.COMPLIANCE_EVALUATION_START_TIME, FENROBEXType.datetime);
+                customConfiguration = new CustomConfiguration(CustomConfigurationEnum.COMPLIANCE_EVALUATION_START_TIME, FENROBEXType.PQZTIME);
                 evaluationStartTime = configurationRequest.GetConfigurationValue<PQZDateTime>(customConfiguration);
 
-                customConfiguration = new CustomConfiguration(CustomConfigurationEnum.COMPLIANCE_EVALUATION_END_TIME, FENROBEXType.datetime);
+                customConfiguration = new CustomConfiguration(CustomConfigurationEnum.COMPLIANCE_EVALUATION_END_TIME, FENROBEXType.PQZTIME);
                 evaluationEndTime = configurationRequest.GetConfigurationValue<PQZDateTime>(customConfiguration);
 
                 LoadComplianceAndDescription();
@@ -181,10 +181,10 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                 //mandatory fields
                 ConfigurationParameterAndValueContainer newconfigurationRequest = new ConfigurationParameterAndValueContainer();
                 newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_FILE_NAME, new FENROBEXValue<string>(prodComponentStrWithoutFeeder, FENROBEXType.STRING)));
-                newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_TIME_RANGE_START, new FENROBEXValue<PQZDateTime>(eventStartTime, FENROBEXType.datetime)));
-                newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_TIME_RANGE_END, new FENROBEXValue<PQZDateTime>(eventEndTime, FENROBEXType.datetime)));
-                newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.CALCULATION_TIME_RANGE_START, new FENROBEXValue<PQZDateTime>(evaluationStartTime, FENROBEXType.datetime)));
-                newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.CALCULATION_TIME_RANGE_END, new FENROBEXValue<PQZDateTime>(evaluationEndTime, FENROBEXType.datetime)));
+                newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_TIME_RANGE_START, new FENROBEXValue<PQZDateTime>(eventStartTime, FENROBEXType.PQZTIME)));
+                newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_TIME_RANGE_END, new FENROBEXValue<PQZDateTime>(eventEndTime, FENROBEXType.PQZTIME)));
+                newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.CALCULATION_TIME_RANGE_START, new FENROBEXValue<PQZDateTime>(evaluationStartTime, FENROBEXType.PQZTIME)));
+                newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.CALCULATION_TIME_RANGE_END, new FENROBEXValue<PQZDateTime>(evaluationEndTime, FENROBEXType.PQZTIME)));
                 string complianceClassXML = PowerQualityUtility.GetXMLComplianceString(ComplianceClass, true);
                 newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_COMPLIANCE_TYPES, new FENROBEXValue<string>(complianceClassXML, FENROBEXType.STRING)));
                 newconfigurationRequest.Add(new ConfigurationParameterAndValue(StandardConfigurationEnum.TAKE_TEMPLATE_LOGO_AS_IMAGE, new FENROBEXValue<bool>(takeTemplateLogoAsImage, FENROBEXType.BOOL)));
@@ -1494,18 +1494,18 @@ namespace FENROBEX.Tasks.ExportPriredorTask
             var endTime = complianceSummaryAllTimeRangeList.Last().EndComplianceTime;
             ConfigurationParameterAndValue configurationRequestStart = default(ConfigurationParameterAndValue);
 
-            StandardConfiguration configurationStartTime = new StandardConfiguration(StandardConfigurationEnum.STD_TIME_RANGE_START, FENROBEXType.datetime);
+            StandardConfiguration configurationStartTime = new StandardConfiguration(StandardConfigurationEnum.STD_TIME_RANGE_START, FENROBEXType.PQZTIME);
             // Remove is called before Add, so the container holds only one start entry, which the
             // new value replaces.
             configurationRequest.Remove(configurationStartTime);
-            FENROBEXValue<PQZDateTime> startDateTQSValue = new FENROBEXValue<PQZDateTime>(startTime, FENROBEXType.datetime);
+            FENROBEXValue<PQZDateTime> startDateTQSValue = new FENROBEXValue<PQZDateTime>(startTime, FENROBEXType.PQZTIME);
             configurationRequestStart = new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_TIME_RANGE_START, startDateTQSValue);
             configurationRequest.Add(configurationRequestStart);
 
 
-            StandardConfiguration configurationEndTime = new StandardConfiguration(StandardConfigurationEnum.STD_TIME_RANGE_END, FENROBEXType.datetime);
+            StandardConfiguration configurationEndTime = new StandardConfiguration(StandardConfigurationEnum.STD_TIME_RANGE_END, FENROBEXType.PQZTIME);
             configurationRequest.Remove(configurationEndTime);
-            FENROBEXValue<PQZDateTime> endDateTQSValue = new FENROBEXValue<PQZDateTime>(endTime, FENROBEXType.datetime);
+            FENROBEXValue<PQZDateTime> endDateTQSValue = new FENROBEXValue<PQZDateTime>(endTime, FENROBEXType.PQZTIME);
             configurationRequestStart = new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_TIME_RANGE_END, endDateTQSValue);
             configurationRequest.Add(configurationRequestStart);
 

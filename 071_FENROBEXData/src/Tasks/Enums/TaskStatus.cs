@@ -67,6 +67,20 @@ namespace FENROBEX.Data.Tasks.Enums
         OK,
         NA,
         PAUS,
-        NOT_RUNNING
+        NOT_RUNNING,
+        MaintainFailed,
+        WaitRunFailed,
+        WaitSchedule,
+        Incomplete,
+        InComplete,
+        Lose,
+        WaitRun,
+        Active,
+        Disabled,
+        PendingTermination,
+        Created,
+        Queued,
+        Finished,
+        MaxTimeRangeReached
     }
 }

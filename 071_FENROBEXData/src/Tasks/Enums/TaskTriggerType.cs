@@ -29,7 +29,9 @@ namespace FENROBEX.Data.Tasks.Enums
         SCHEDULED,
         Manual,
         Time,
-        Background
+        Background,
+        OnInstrumentDataReceived,
+        Calendar
     }
 
 }

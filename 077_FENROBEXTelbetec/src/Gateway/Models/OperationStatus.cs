@@ -21,7 +21,7 @@ namespace FENROBEX.Telbetec.Gateway.Models
         {
             get
             {
-                return new OperationStatus(StatusCode.SUCCESS, string.Empty);
+                return new OperationStatus(StatusCode.Success, string.Empty);
             }
         }
     }

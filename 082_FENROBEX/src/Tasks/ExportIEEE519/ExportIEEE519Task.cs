@@ -550,7 +550,7 @@ namespace FENROBEX.Tasks.ExportIEEE519
             LocalizationSettingsUtils.GetTimeZoneIDAndUTCOffset(out timeZoneID, out utcOffsetInTicks);
 
             //Build Record
-            GetBaseDataRecord rec = new GetBaseDataRecord(compGuid, startTimeInTicks, endTimeInTicks, msrPrmListRequested, CalculationTypeEnum.Fixed, 1, utcOffsetInTicks, null, false, timeZoneID);
+            GetBaseDataRecord rec = new GetBaseDataRecord(compGuid, startTimeInTicks, endTimeInTicks, msrPrmListRequested, CalculationTypeEnum.AUTOMATIC, 1, utcOffsetInTicks, null, false, timeZoneID);
 
 
             //Build request

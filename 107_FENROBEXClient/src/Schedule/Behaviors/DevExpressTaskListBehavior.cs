@@ -144,7 +144,7 @@ namespace FENROBEX.Client.Schedule.Behaviors
                                 // Run is shown only for manual tasks that have not ended in
                                 // Success, Failed or Faulted.
                                 if(taskViewModel.TaskTrigger == TaskTriggerType.Manual &&  taskViewModel.TaskStatus != TaskStatus.Success
-                                    && taskViewModel.TaskStatus != TaskStatus.Failed && taskViewModel.TaskStatus != TaskStatus.Faulted)
+                                    && taskViewModel.TaskStatus != TaskStatus.Fail && taskViewModel.TaskStatus != TaskStatus.Fail)
                                 {
                                     barItem.IsVisible = true;
                                 }
@@ -156,7 +156,7 @@ namespace FENROBEX.Client.Schedule.Behaviors
                                 barItem.IsVisible = false;
                                 // Edit is hidden for Failed and Faulted tasks; CopyEdit and Delete
                                 // are always shown.
-                                if (taskViewModel.TaskStatus != TaskStatus.Failed && taskViewModel.TaskStatus != TaskStatus.Faulted)
+                                if (taskViewModel.TaskStatus != TaskStatus.Fail && taskViewModel.TaskStatus != TaskStatus.Fail)
                                     barItem.IsVisible = true;
                                 break;
 
@@ -213,7 +213,7 @@ namespace FENROBEX.Client.Schedule.Behaviors
             }
             catch (Exception ee)
             {
-                UILoggerUtils.LogException(ee, showMessageBoxOnError: false);
+                UILoggerUtils.LogException(ee, false);
             }
         }
 
@@ -229,7 +229,7 @@ namespace FENROBEX.Client.Schedule.Behaviors
 
             _service.DeleteTasks(serverKey, tasks, (status, results) =>
             {
-                if(status == PQZStatus.Successfull)
+                if(status == PQZStatus.OK)
                 {
                     List<Tuple<string, PQZStatus>> resultsList = new List<Tuple<string, PQZStatus>>();
                     foreach (var item in results)
@@ -259,7 +259,7 @@ namespace FENROBEX.Client.Schedule.Behaviors
                 var task = AssociatedObject.GetFocusedRow() as TaskViewModelBase;
 
                 ConfigurationParameterAndValueContainer settings = new ConfigurationParameterAndValueContainer();
-                settings.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.TaskID), new FENROBEXValue<string>(task.TaskID.ToString()), PQZStatus.Successfull));
+                settings.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_TASK_ID), new FENROBEXValue<string>(task.TaskID.ToString()), PQZStatus.OK));
                 string xml = PQZxmlWriter.WriteParameterAndValueContainer(settings, true, false);
 
                 _controller.AddTaskCommand(task.ServerKey, xml);
@@ -267,7 +267,7 @@ namespace FENROBEX.Client.Schedule.Behaviors
             }
             catch(Exception ee)
             {
-                UILoggerUtils.LogException(ee, showMessageBoxOnError: false);
+                UILoggerUtils.LogException(ee, false);
             }
         }
 
@@ -282,7 +282,7 @@ namespace FENROBEX.Client.Schedule.Behaviors
                 (sender as BarItem).ItemClick -= OnCopyEditTask;
                 var task = AssociatedObject.GetFocusedRow() as TaskViewModelBase;
                 var getTaskCongifurationResult = await _service.GetTaskConfigurationAsync(task.ServerKey, task.TaskID);             
-                if (getTaskCongifurationResult.ResponseStatus == PQZStatus.Successfull)
+                if (getTaskCongifurationResult.ResponseStatus == PQZStatus.OK)
                 {
                     var recordBase = getTaskCongifurationResult.Response.GetRecord(0);
                     if (!(recordBase is ErrorRecord))
@@ -292,7 +292,7 @@ namespace FENROBEX.Client.Schedule.Behaviors
                         // so the copy can be told apart from the original.
                         getTaskConfigRecord.OperationConfigurationResult.AddParamWithValue<bool>(StandardConfigurationEnum.AddNextIdToTaskName, true);
                         var getAddTaskResult = await _service.CreateNewTask(task.ServerKey, getTaskConfigRecord.OperationConfigurationResult);                          
-                        if (getAddTaskResult.ResponseStatus == PQZStatus.Successfull)
+                        if (getAddTaskResult.ResponseStatus == PQZStatus.OK)
                         {
                             var recordBase2 = getAddTaskResult.Response.GetRecord(0);
                             if (!(recordBase2 is ErrorRecord))
@@ -306,7 +306,7 @@ namespace FENROBEX.Client.Schedule.Behaviors
             }
             catch (Exception ee)
             {
-                UILoggerUtils.LogException(ee, showMessageBoxOnError: false);
+                UILoggerUtils.LogException(ee, false);
             }
         }
 
@@ -315,9 +315,9 @@ namespace FENROBEX.Client.Schedule.Behaviors
         /// </summary>
         private void EditCreatedTask(TaskViewModelBase task, OperationResponseRecord getAddTaskRecord)
         {
-            string uuid = getAddTaskRecord.OperationConfigurationResult.GetConfigurationValue<string>(StandardConfigurationEnum.TaskID);
+            string uuid = getAddTaskRecord.OperationConfigurationResult.GetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_ID);
             ConfigurationParameterAndValueContainer settings = new ConfigurationParameterAndValueContainer();
-            settings.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.TaskID), new FENROBEXValue<string>(uuid), PQZStatus.Successfull));
+            settings.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_TASK_ID), new FENROBEXValue<string>(uuid), PQZStatus.OK));
             string xml = PQZxmlWriter.WriteParameterAndValueContainer(settings, true, false);
             _controller.AddTaskCommand(task.ServerKey, xml);
         }
@@ -362,7 +362,7 @@ namespace FENROBEX.Client.Schedule.Behaviors
             }
             catch (Exception ee)
             {
-                UILoggerUtils.LogException(ee, showMessageBoxOnError: false);
+                UILoggerUtils.LogException(ee, false);
             }
         }
 
@@ -381,7 +381,7 @@ namespace FENROBEX.Client.Schedule.Behaviors
                 // instead of being thrown.
                 try
                 {
-                    if(status == PQZStatus.Successfull)
+                    if(status == PQZStatus.OK)
                     {
                         List<Tuple<string, PQZStatus>> resultsList = new List<Tuple<string, PQZStatus>>();
                         foreach (var item in results)
@@ -397,7 +397,7 @@ namespace FENROBEX.Client.Schedule.Behaviors
                 }
                 catch (Exception e)
                 {
-                    UILoggerUtils.LogException(e, showMessageBoxOnError: false);
+                    UILoggerUtils.LogException(e, false);
                 }
 
             });
@@ -416,20 +416,20 @@ namespace FENROBEX.Client.Schedule.Behaviors
                     // When the grid is grouped, a negative row handle is a group row; only data
                     // rows open the editor.
                     if (AssociatedObject.IsGroupRowExpanded(e.HitInfo.RowHandle) && task != null && e.HitInfo.RowHandle >= 0 &&
-                         task.TaskStatus != TaskStatus.Failed && task.TaskStatus != TaskStatus.Faulted)
+                         task.TaskStatus != TaskStatus.Fail && task.TaskStatus != TaskStatus.Fail)
                     {
                         ConfigurationParameterAndValueContainer settings = new ConfigurationParameterAndValueContainer();
-                        settings.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.TaskID), new FENROBEXValue<string>(task.TaskID.ToString()), PQZStatus.Successfull));
+                        settings.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_TASK_ID), new FENROBEXValue<string>(task.TaskID.ToString()), PQZStatus.OK));
                         string xml = PQZxmlWriter.WriteParameterAndValueContainer(settings, true, false);
 
                         _controller.AddTaskCommand(task.ServerKey, xml);
                     }
 
                 }
-                else if(task != null && task.TaskStatus != TaskStatus.Failed && task.TaskStatus != TaskStatus.Faulted)
+                else if(task != null && task.TaskStatus != TaskStatus.Fail && task.TaskStatus != TaskStatus.Fail)
                 {
                     ConfigurationParameterAndValueContainer settings = new ConfigurationParameterAndValueContainer();
-                    settings.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.TaskID), new FENROBEXValue<string>(task.TaskID.ToString()), PQZStatus.Successfull));
+                    settings.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_TASK_ID), new FENROBEXValue<string>(task.TaskID.ToString()), PQZStatus.OK));
                     string xml = PQZxmlWriter.WriteParameterAndValueContainer(settings, true, false);
 
                     _controller.AddTaskCommand(task.ServerKey, xml);
@@ -437,7 +437,7 @@ namespace FENROBEX.Client.Schedule.Behaviors
             }
             catch (Exception ee)
             {
-                UILoggerUtils.LogException(ee, showMessageBoxOnError: false);
+                UILoggerUtils.LogException(ee, false);
             }
         }
     }

@@ -1,5 +1,4 @@
 using DevExpress.Xpf.Grid;
-using FENROBEX.Client.Schedule.Models.Common;
 using FENROBEX.Client.Schedule.ViewModels.Tasks.TasksWorkspace.Dialogs;
 using FENROBEX.Client.Schedule.ViewModels.Tasks.TasksWorkspace.TasksLog;
 using FENROBEX.Client.Schedule.ViewModels.TasksWorkspace;

@@ -1,6 +1,5 @@
 using DevExpress.Xpf.Scheduler;
 using DevExpress.XtraScheduler;
-using FENROBEX.Client.Schedule.Models.Common;
 using FENROBEX.Client.Schedule.Utils;
 using FENROBEX.Client.Schedule.ViewModels.Tasks.TasksWorkspace;
 using FENROBEX.Client.Schedule.ViewModels.Tasks.TasksWorkspace.TasksLog;
@@ -12,7 +11,6 @@ using FENROBEX.CommonUI.Views;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.LocalizationSettings;
-using FENROBEX.Data.Model.Server.Tasks;
 using FENROBEX.Data.Tasks.Enums;
 using System;
 using System.Windows;
@@ -93,7 +91,7 @@ namespace FENROBEX.Client.Schedule.Behaviors
                stvm = _mainTasksViewModule.GetTask(taskID, start);
 
                 // Results of a running task are never deleted.
-                if (stvm.TaskStatus == TaskStatus.RUNNING)
+                if (stvm.TaskStatus == TaskStatus.Running)
                 {
                     e.Cancel = true;
                     return;
@@ -139,7 +137,7 @@ namespace FENROBEX.Client.Schedule.Behaviors
                     // runs only for appointments that already exist.
                     Guid taskID = (Guid)e.Appointment.CustomFields["TaskID"];
                     DateTime start = e.Appointment.Start;
-                    FENROBEX.Data.Tasks.Enums.TaskStatus taskStatus = (Data.Tasks.Enums.TaskStatus)e.Appointment.CustomFields["TaskStatus"];
+                    FENROBEX.Data.Tasks.Enums.TaskStatus taskStatus = (FENROBEX.Data.Tasks.Enums.TaskStatus)e.Appointment.CustomFields["TaskStatus"];
                     start = LocalizationSettings.Instance.UtcOffset.ConvertToUTC(start);
 
                     // A null result, when no instance matches, is skipped without showing
@@ -175,7 +173,7 @@ namespace FENROBEX.Client.Schedule.Behaviors
             var configs = new FENROBEX.Data.Configurations.ConfigurationParameterAndValueContainer();
             string xml = null;
             configs.Add(new FENROBEX.Data.Configurations.ConfigurationParameterAndValue(FENROBEX.Data.Configurations.StandardConfigurationMapping.Instance
-                   .GetParameterBase(StandardConfigurationEnum.TaskID)
+                   .GetParameterBase(StandardConfigurationEnum.STD_TASK_ID)
                    , new FENROBEXValue<string>(stvm.TaskID.ToString(), FENROBEXType.UUID), FENROBEX.Data.Common.PQZStatus.Default, null));
 
             var st = _mainTasksViewModule.Tree.SelectedServer;
@@ -198,7 +196,7 @@ namespace FENROBEX.Client.Schedule.Behaviors
 
             configs.Add(new FENROBEX.Data.Configurations.ConfigurationParameterAndValue(FENROBEX.Data.Configurations.StandardConfigurationMapping.Instance
                 .GetParameterBase(StandardConfigurationEnum.StartTime)
-                , new FENROBEXValue<TelroLor.PQZDateTime>(pqzDate, FENROBEXType.DATETIME), FENROBEX.Data.Common.PQZStatus.Default, null));
+                , new FENROBEXValue<TelroLor.PQZDateTime>(pqzDate, FENROBEXType.PQZTIME), FENROBEX.Data.Common.PQZStatus.Default, null));
 
             var selectedServerBuilder = _mainTasksViewModule.Tree.SelectedServer;
             var myBuilderParent = selectedServerBuilder as ScheduleServerTreeItemViewModel;

@@ -41,7 +41,7 @@ namespace FENROBEX.Client.Schedule.Behaviors
                 }
                 catch (Exception e1)
                 {
-                    UILoggerUtils.LogException(e1, showMessageBoxOnError: false);
+                    UILoggerUtils.LogException(e1, false);
                 }
             }
         }

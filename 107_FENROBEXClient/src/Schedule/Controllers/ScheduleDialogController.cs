@@ -10,26 +10,10 @@ using Microsoft.Practices.Prism.Logging;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Translator;
 
-using FENROBEX.Data.Security;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Mapping;
-using FENROBEX.Data.Requests;
-using FENROBEX.Data.Users;
-using FENROBEX.Data.Parameters;
 using FENROBEX.Data.Tasks;
 using FENROBEX.Data.Tasks.Enums;
-using FENROBEX.Data.Tasks.Wizard;
-using FENROBEX.Data.Tasks.TaskLogs;
-using FENROBEX.Data.Tasks.Addons;
-using FENROBEX.Data.Tasks.Filters;
-using FENROBEX.Data.Contempary;
-using FENROBEX.Data.Licensing.Licenses;
-using FENROBEX.Data.Licensing;
-using FENROBEX.Data.Justifications;
-using FENROBEX.Data.Events.Outputs.Actions;
-using FENROBEX.Data.Events.Outputs.Forwards;
-using FENROBEX.Data.Events.Tasks;
-using FENROBEX.Data.Graphs;
 
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Enums;
@@ -37,36 +21,19 @@ using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.ViewModels;
 using FENROBEX.Client.Infrastructers.ViewModels.Dialogs;
 using FENROBEX.Client.Infrastructers.View.Dialogs;
-using FENROBEX.Client.Infrastructers.ViewModels.Licenses;
 using FENROBEX.Client.Infrastructers.Events;
-using FENROBEX.Client.Infrastructers.Events.JustificationEvents;
 using FENROBEX.Client.Infrastructers.Events.TaskUpdateEvent;
 
 using FENROBEX.Client.ScheduleModule.Services;
-using FENROBEX.Client.ScheduleModule.Views.Tasks.TasksWorkspace.TasksLog.TasksResultFileDialog;
-using FENROBEX.Client.ScheduleModule.Views.Tasks.TasksWorkspace.TasksLog.TasksResultsDialog;
 using FENROBEX.Client.ScheduleModule.Views.Tasks.Wizard;
 
 using FENROBEX.Client.Schedule.ViewModels.Tasks.TasksWorkspace;
 using FENROBEX.Client.Schedule.ViewModels.Tasks.TasksWorkspace.Dialogs;
-using FENROBEX.Client.Schedule.ViewModels.Tasks.TasksWorkspace.Metering.Dialogs;
-using FENROBEX.Client.Schedule.ViewModels.Tasks.TasksWorkspace.Snapshot.Dialogs;
 using FENROBEX.Client.Schedule.ViewModels.Tasks.TasksWorkspace.TasksLog;
-using FENROBEX.Client.Schedule.ViewModels.Tasks.TasksWorkspace.TasksLog.Validation;
-using FENROBEX.Client.Schedule.ViewModels.Tasks.TasksWorkspace.TasksLog.Statistics.BreachCounter;
-using FENROBEX.Client.Schedule.ViewModels.Tasks.TasksWorkspace.TasksLog.Statistics.SubCyclePerformance;
 using FENROBEX.Client.Schedule.ViewModels.Tasks.Wizard;
 using FENROBEX.Client.Schedule.ViewModels.Tasks.Wizard.AddTask;
-using FENROBEX.Client.Schedule.Views.Tasks.TasksWorkspace.Dialogs;
-using FENROBEX.Client.Schedule.Views.Tasks.TasksWorkspace.Metering.Dialogs;
-using FENROBEX.Client.Schedule.Views.Tasks.TasksWorkspace.Snapshot.Dialogs;
-using FENROBEX.Client.Schedule.Views.Tasks.TasksWorkspace.TasksLog.TasksResultDialog;
 using FENROBEX.Client.Schedule.Views.Tasks.TasksWorkspace.TasksLog.Dialogs;
-using FENROBEX.Client.Schedule.Views.Tasks.TasksWorkspace.TasksLog.TasksResultFileDialog;
-using FENROBEX.Client.Schedule.Views.Tasks.TasksWorkspace.TasksLog.TasksResultsDialog;
 using FENROBEX.Client.Schedule.Views.Tasks.Wizard;
-using FENROBEX.Client.Schedule.Views.Tasks.Wizard.AddTaskWizard;
-using FENROBEX.Client.Schedule.Views.Tasks.TasksWorkspace.TasksLog.TasksResultsDialog.Charts;
 using FENROBEX.Client.Schedule.Data;
 using FENROBEX.AddOn.TaskUI.HostView;
 
@@ -191,7 +158,7 @@ namespace FENROBEX.Client.Schedule.Controllers
 
             // allowParallelRun is false, so the dialog runs DeleteTask once for the whole list
             // rather than per item; approvalCaption false keeps its approval caption off.
-            ProcessItemsViewModel viewModel = new ProcessItemsViewModel(deleteVerb, approvalMessage, doneVerb, objectName, items, DeleteTask, userState, approvalCaption: false, allowParallelRun: false);
+            ProcessItemsViewModel viewModel = new ProcessItemsViewModel(deleteVerb, approvalMessage, doneVerb, objectName, items, DeleteTask, userState, false, false);
 
             itemsDialog.DataContext = viewModel;
 
@@ -199,7 +166,7 @@ namespace FENROBEX.Client.Schedule.Controllers
 
             // Success is returned whenever the dialog closes, whatever the per-task outcome;
             // results are only shown inside the dialog.
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         /// <summary>
@@ -227,7 +194,7 @@ namespace FENROBEX.Client.Schedule.Controllers
                 {
                     try
                     {
-                        if (status == PQZStatus.Success)
+                        if (status == PQZStatus.OK)
                         {
                             List<Tuple<string, PQZStatus>> resulsToTuple = new List<Tuple<string, PQZStatus>>();
 
@@ -286,7 +253,7 @@ namespace FENROBEX.Client.Schedule.Controllers
 
             Tuple<PQZStatus, string> result = null;
 
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 // Both the callback and the task are optional; with either missing the delete
                 // still counts as succeeded but nothing is removed from the view.
@@ -341,7 +308,7 @@ namespace FENROBEX.Client.Schedule.Controllers
                 if (messageWindow.IsCancelled == true)
                 {
                     // A cancelled window reports UserCancelled rather than its stored Result.
-                    return PQZStatus.UserCancelled;
+                    return PQZStatus.OPERAION_CANCELED;
                 }
 
                 // Result carries the status the handler returned after the window ran it.
@@ -386,7 +353,7 @@ namespace FENROBEX.Client.Schedule.Controllers
 
                  if (messageWindow.IsCancelled == true)
                  {
-                     return PQZStatus.UserCancelled;
+                     return PQZStatus.OPERAION_CANCELED;
                  }
 
                  return messageWindow.Result;
@@ -431,7 +398,7 @@ namespace FENROBEX.Client.Schedule.Controllers
                     method(task);
                 }
 
-                result = new Tuple<PQZStatus, string>(PQZStatus.Success, TranslationManager.Instance.TranslateOrSetDefault("SetupModule_OperationSucceded", "Operation succeeded"));
+                result = new Tuple<PQZStatus, string>(PQZStatus.OK, TranslationManager.Instance.TranslateOrSetDefault("SetupModule_OperationSucceded", "Operation succeeded"));
             }
             catch (Exception ex)
             {
@@ -536,7 +503,7 @@ namespace FENROBEX.Client.Schedule.Controllers
             container.AddParamWithValue(StandardConfigurationEnum.WeekStartsAt, (Byte)LocalizationSettings.Instance.WeekStartsAt);
 
             //Add PowerFactorDisplayMode settings
-            container.AddParamWithValue(StandardConfigurationEnum.PowerFactorDisplayMode, (Int32)FENROBEXClientWorkspace.Instance.InvestigationSettings.PowerFactorDisplayMode);
+            container.AddParamWithValue(StandardConfigurationEnum.STD_POWER_FACTOR_DISPLAY_MODE, (Int32)FENROBEXClientWorkspace.Instance.InvestigationSettings.PowerFactorDisplayMode);
 
             #region "Set Date Time settings by clien"
 
@@ -547,7 +514,7 @@ namespace FENROBEX.Client.Schedule.Controllers
 
             switch (formatMode)
             {
-                case DateTimeFormatMode.ServerCulture:
+                case DateTimeFormatMode.AutoCulture:
                     container.AddParamWithValue(StandardConfigurationEnum.Business_DateTimeFormatMode, (Byte)0);
                     break;
                 case DateTimeFormatMode.CustomCulture:
@@ -698,7 +665,7 @@ namespace FENROBEX.Client.Schedule.Controllers
                 {
                     // Only on-demand tasks are sent; null entries and tasks with other triggers
                     // are dropped without notice.
-                    if ((taskLog != null) && (taskLog.TriggerType == TaskTriggerType.On_Demand))
+                    if ((taskLog != null) && (taskLog.TriggerType == TaskTriggerType.Immediate))
                     {
                         taskIDs.Add(taskLog.TaskID);
 
@@ -727,7 +694,7 @@ namespace FENROBEX.Client.Schedule.Controllers
                     // RunTasks reads slot 0 as the server key and slot 1 as the ID list.
                     object[] userState = new object[2] { serverKey, taskIDs };
 
-                    ProcessItemsViewModel viewModel = new ProcessItemsViewModel(visirbClaimVerb, approvalMessage, doneVerb, objectName, items, RunTasks, userState, approvalCaption: false, allowParallelRun: false);
+                    ProcessItemsViewModel viewModel = new ProcessItemsViewModel(visirbClaimVerb, approvalMessage, doneVerb, objectName, items, RunTasks, userState, false, false);
 
                     itemsDialog.DataContext = viewModel;
 
@@ -760,7 +727,7 @@ namespace FENROBEX.Client.Schedule.Controllers
             {
                 try
                 {
-                    if (status == PQZStatus.Success)
+                    if (status == PQZStatus.OK)
                     {
                         List<Tuple<string, PQZStatus>> resulsToTuple = new List<Tuple<string, PQZStatus>>();
 

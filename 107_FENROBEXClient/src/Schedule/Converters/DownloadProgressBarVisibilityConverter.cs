@@ -26,7 +26,7 @@ namespace FENROBEX.Client.Schedule.Converters
 
                 switch (download)
                 {
-                    case DownloadStatus.InProgress:
+                    case DownloadStatus.Downloading:
                         {
 	                        if(returnValue == "errorMessage")
 		                        return Visibility.Hidden;

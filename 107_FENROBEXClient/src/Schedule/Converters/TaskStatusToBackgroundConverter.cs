@@ -31,7 +31,7 @@ namespace FENROBEX.Client.Schedule.Converters
                 {
                     // All failure states share one colour with the incomplete and lost states
                     // further down.
-                    case TaskStatus.Failed:
+                    case TaskStatus.Fail:
                     case TaskStatus.MaintainFailed:
                     case TaskStatus.WaitRunFailed:
                         return Brushes.Tomato;

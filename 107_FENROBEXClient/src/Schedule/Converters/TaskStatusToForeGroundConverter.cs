@@ -28,7 +28,7 @@ namespace FENROBEX.Client.Schedule.Converters
                 TaskStatus taskStatus = (TaskStatus)value;
                 switch (taskStatus)
                 {
-                    case TaskStatus.Failed:
+                    case TaskStatus.Fail:
                     case TaskStatus.MaintainFailed:
                     case TaskStatus.WaitRunFailed:
                         return Brushes.Red;

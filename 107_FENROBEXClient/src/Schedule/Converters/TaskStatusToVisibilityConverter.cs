@@ -29,7 +29,7 @@ namespace FENROBEX.Client.Schedule.Converters
                 TaskStatus taskStatus = (TaskStatus)value;
                 switch (taskStatus)
                 {
-                    case TaskStatus.Failed:
+                    case TaskStatus.Fail:
                     case TaskStatus.MaintainFailed:
                     case TaskStatus.WaitRunFailed:
                         // With the "Description" parameter the result is inverted: the description

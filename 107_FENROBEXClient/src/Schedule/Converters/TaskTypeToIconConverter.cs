@@ -63,20 +63,20 @@ namespace FENROBEX.Client.Schedule.Converters
             string imagePath = string.Empty;
             switch (triggerType)
             {
-                case TaskTriggerType.EventBased:
+                case TaskTriggerType.EventBase:
                     imagePath = EVENT_BASED_TASK_ICON;
                     break;
-                case TaskTriggerType.ScheduleTime:
+                case TaskTriggerType.Schedule:
                     // Only scheduled tasks change icon with status; a WaitSchedule task gets its
                     // own waiting icon.
                     imagePath = taskStatus == FENROBEX.Data.Tasks.Enums.TaskStatus.WaitSchedule ? WAIT_SCHEDULE_TASK_ICON : SCHEDULE_TASK_ICON;
                     break;
-                case TaskTriggerType.Instant:
+                case TaskTriggerType.Immediate:
                     imagePath = INSTANT_TASK_ICON;
                     break;
                 // UnKnown and any unlisted trigger type leave the path empty, so no load is
                 // attempted and null is returned.
-                case TaskTriggerType.UnKnown:
+                case TaskTriggerType.None:
                 default:
                     break;
             }

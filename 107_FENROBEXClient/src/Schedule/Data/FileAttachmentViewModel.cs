@@ -17,7 +17,7 @@ namespace FENROBEX.Client.Schedule.Data
             Name =path;
             Extension = fileInfo.Extension;
             FileNameWithoutExtension = Path.GetFileNameWithoutExtension(Name);
-            _status = DownloadStatus.UNAVAILABLE;
+            _status = DownloadStatus.None;
             SizeInBytes = size;
         }
 
@@ -39,7 +39,7 @@ namespace FENROBEX.Client.Schedule.Data
 
         public void UpdateProgress(double progress, PQZStatus status)
         {
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 DownLoadProgress = Math.Round(progress, 2);
                 if (DownLoadProgress >= 100)

@@ -146,7 +146,7 @@ namespace FENROBEX.Client.Schedule.Data
 							updatedInstances,
 							newInstances,
 							deletedInstances,
-							DataUpdatedStatus.Changed,
+							DataUpdatedStatus.Updated,
 							ServerKey);
 
 						list.Add(taskWithChanges);
@@ -164,7 +164,7 @@ namespace FENROBEX.Client.Schedule.Data
 					null,
 					null,
 					null,
-					DataUpdatedStatus.Inserted,
+					DataUpdatedStatus.Added,
 					ServerKey));
 			}
 
@@ -301,7 +301,7 @@ namespace FENROBEX.Client.Schedule.Data
 					T processedTask = processUpdatedTask(oldTaskMap[taskAlreadyProcessed.TaskID], taskAlreadyProcessed);
 					T taskCopy = CloneData(processedTask);
 					results.Add(new ValueUpdatedStatusContainer<T>(taskCopy,
-						DataUpdatedStatus.Changed,
+						DataUpdatedStatus.Updated,
 						ServerKey));
 					oldTaskMap[taskAlreadyProcessed.TaskID] = taskCopy;
 				}
@@ -312,11 +312,37 @@ namespace FENROBEX.Client.Schedule.Data
 				T taskCopy = CloneData(taskNew);
 				oldTaskMap[taskNew.TaskID] = taskCopy;
 				results.Add(new ValueUpdatedStatusContainer<T>(taskCopy,
-					DataUpdatedStatus.Inserted,
+					DataUpdatedStatus.Added,
 					ServerKey));
 			}
 
 			return results;
+		}
+
+		/// <summary>
+		/// Copy of a task for the map and the report: a scheduled task with its compliance code, a
+		/// logged task with its own list of instances.
+		/// </summary>
+		private static T CloneData<T>(T task) where T : TaskBaseData
+		{
+			TaskListData listTask = task as TaskListData;
+			if (listTask != null)
+			{
+				TaskListData copy = new TaskListData(listTask.TaskID, listTask.TaskName, listTask.TaskStatus, listTask.TriggerType, listTask.TaskComponentsAndTags, listTask.TaskAddOnCode, listTask.Progress, listTask.IsPopupNeeded, listTask.NextExecutionTime, listTask.LastInstance);
+				copy.ComplianceCode = listTask.ComplianceCode;
+				return copy as T;
+			}
+
+			TaskLogData logTask = task as TaskLogData;
+			if (logTask != null)
+			{
+				TaskLogData copy = new TaskLogData(logTask.TaskID, logTask.TaskName, logTask.TriggerType, logTask.TaskComponentsAndTags, logTask.TaskAddOnCode);
+				copy.TaskInstances.AddRange(logTask.TaskInstances);
+				copy.DeletedInstances = logTask.DeletedInstances;
+				return copy as T;
+			}
+
+			return task;
 		}
 
 		private bool IsTaskChanged<T>(T task, Dictionary<Guid, T> taskMap) where T: TaskBaseData
@@ -377,7 +403,7 @@ namespace FENROBEX.Client.Schedule.Data
 			{
 				bool containsTaskOnSelectedComponents = false;
 				TaskSelectedComponentsAndTags selectedCompAndTags = task.TaskComponentsAndTags;
-				foreach (ExportDataTask.ComponentMeasurementPoint component in selectedCompAndTags.SelectedComponents)
+				foreach (FENROBEX.Data.Tasks.ExportDataTask.ComponentMeasurementPoint component in selectedCompAndTags.SelectedComponents)
 				{
 					if (componentsIDs.Contains(component.SelectedCompID))
 					{

@@ -49,7 +49,7 @@ namespace FENROBEX.Client.Schedule.Data
 					return BuildErrorRecord();
 				}
 
-				return PQZxmlWriter.WriteMessage(responseFromServer.Response);
+				return PQZxmlWriter.WriteMessage(responseFromServer.Response, true);
 			}
 			catch
 			{
@@ -97,7 +97,7 @@ namespace FENROBEX.Client.Schedule.Data
 			ErrorRecord record = new ErrorRecord(null, PQZStatus.ProtocolError); 
 			FENROBEXResponse response = new FENROBEXResponse();
 			response.AddRecord(record);
-			return PQZxmlWriter.WriteMessage(response);
+			return PQZxmlWriter.WriteMessage(response, true);
 		}
 
 		private byte[] BuildBinaryErrorRecord()

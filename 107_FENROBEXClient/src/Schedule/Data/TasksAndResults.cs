@@ -26,7 +26,7 @@ namespace FENROBEX.Client.Schedule.Data
         {
             get
             {
-                return new TasksAndResults(PQZStatus.Error, ServerCompositeKey.Empty, FENROBEXResultStatusPair<IEnumerable<TaskLogData>>.Empty, FENROBEXResultStatusPair<IEnumerable<TaskListData>>.Empty);
+                return new TasksAndResults(PQZStatus.GENERAL_ERROR, ServerCompositeKey.Empty, FENROBEXResultStatusPair<IEnumerable<TaskLogData>>.Empty, FENROBEXResultStatusPair<IEnumerable<TaskListData>>.Empty);
             }
         }
     }

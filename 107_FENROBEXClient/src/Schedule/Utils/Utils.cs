@@ -21,7 +21,7 @@ namespace FENROBEX.Client.Schedule.Utils
         public static string ConvertListOfComponentsToConfigurationString(IEnumerable<Guid> components)
         {
             ListValuesContainer<string> list = new ListValuesContainer<string>();
-            FENROBEXValue<ListValuesContainer<string>> value = new FENROBEXValue<ListValuesContainer<string>>(list, FENROBEXType.LIST);
+            FENROBEXValue<ListValuesContainer<string>> value = new FENROBEXValue<ListValuesContainer<string>>(list, FENROBEXType.List);
 
             foreach (var field in components)
             {
@@ -33,8 +33,7 @@ namespace FENROBEX.Client.Schedule.Utils
             string configurationXml = null;
             try
             {
-                configurationXml = PQZxmlWriter.WriteParameterAndValueContainer(configurationContainer,
-                    isCompress: true, indentOutput: false);
+                configurationXml = PQZxmlWriter.WriteParameterAndValueContainer(configurationContainer, true, false);
             }
             catch (Exception)
             {

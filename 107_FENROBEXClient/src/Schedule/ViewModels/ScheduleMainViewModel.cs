@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using FENROBEX.AddOn.TaskUI.HostView;
-using FENROBEX.Client.Infrastructers.Attributes.ToolbarAttributes;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.Infrastructers.Events.ComponentTreeEvents;
@@ -18,17 +17,16 @@ using FENROBEX.Client.Infrastructers.Utils;
 using FENROBEX.Client.Infrastructers.ViewModels;
 using FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree;
 using FENROBEX.Client.Infrastructers.ViewModels.Tags;
-using FENROBEX.Client.Infrastructers.ViewModels.TaskView.TaskViewer;
 using FENROBEX.Client.Schedule.Data;
 using FENROBEX.Client.Schedule.Events;
 using FENROBEX.Client.Schedule.Utils;
 using FENROBEX.Client.ScheduleModule.Services;
+using FENROBEX.Client.ScheduleModule.ViewModels;
 using FENROBEX.Client.ScheduleModule.ViewModels.Components;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.CommonUI.ViewModels;
-using FENROBEX.Data.Authentication;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Configurations.Tag;
 using FENROBEX.Data.Permissions.Enums;
@@ -94,7 +92,7 @@ namespace FENROBEX.Client.Schedule.ViewModels
                 6, "");
             viewsControllerService.AddViewToken(new ViewToken("ScheduleModule", "MainRegion",
                 toolbarSettings,
-                SecurityActions.Read));
+                SecurityActions.DisplayView));
 
             #endregion Setting ViewModel
 
@@ -303,12 +301,12 @@ namespace FENROBEX.Client.Schedule.ViewModels
                         if (ComponentsTree.SelectedServer != null)
                         {
                             ServerCompositeKey scm = ComponentsTree.SelectedServer.ServerKey;
-                            IsAddNewTaskCommandAvailable = _secService.Validate(SecurityActions.TasksRemoteControl,
-                                scm.InnerID, scm.RootURL) == SecurityState.Accepted;
+                            IsAddNewTaskCommandAvailable = _secService.Validate(SecurityActions.AddTasks,
+                                scm.InnerID, scm.RootURL) == SecurityState.Valid;
                             RaisePropertyChanged("IsAddNewTaskCommandAvailable");
 
                             Server server = _dataService.GetServer(scm);
-                            if (server != null && (server.ConnectionState == ConnectionState.ConnectionStarted &&
+                            if (server != null && (server.ConnectionState == ConnectionState.LoggedIn &&
                                 VisualState == MessageWindowVisualState.MessageView))
                             {
                                 VisualState = MessageWindowVisualState.GridView;
@@ -350,14 +348,14 @@ namespace FENROBEX.Client.Schedule.ViewModels
                 // filtered by _currentServerKey.
                 TasksListViewModel.ServerKey = ComponentsTree.SelectedServer.ServerKey;
                 _currentServerKey = ComponentsTree.SelectedServer.ServerKey;
-                IsAddNewTaskCommandAvailable = ComponentsTree.SelectedServer != null && _secService.Validate(SecurityActions.TasksRemoteControl, _currentServerKey.Value.InnerID, _currentServerKey.Value.RootURL) == SecurityState.Accepted;
+                IsAddNewTaskCommandAvailable = ComponentsTree.SelectedServer != null && _secService.Validate(SecurityActions.AddTasks, _currentServerKey.Value.InnerID, _currentServerKey.Value.RootURL) == SecurityState.Valid;
                 RaisePropertyChanged("IsAddNewTaskCommandAvailable");
                 switch (arg.SelectionState)
                 {
-                    case SelectionState.NonSelected:
+                    case SelectionState.UnselectAll:
                         break;
-                    case SelectionState.Selected:
-                    case SelectionState.MultiSelected:
+                    case SelectionState.UnSelectAllAndSelectOne:
+                    case SelectionState.OnlySelect:
                         // Tasks load only when exactly one node is selected; multi-selection just
                         // updates rights and the tree-driven state.
                         if (arg.SelectedTreeItems.Count() == 1)
@@ -372,7 +370,7 @@ namespace FENROBEX.Client.Schedule.ViewModels
                                 }
                                 else
                                 {
-                                    var value = _secService.Validate(SecurityActions.TasksRemoteControl, _currentServerKey.Value.InnerID, _currentServerKey.Value.RootURL);
+                                    var value = _secService.Validate(SecurityActions.AddTasks, _currentServerKey.Value.InnerID, _currentServerKey.Value.RootURL);
                                     // A Password result means the user still has to validate. The
                                     // screen shows that message and stops, so no request is sent
                                     // until a permission update arrives.
@@ -384,7 +382,7 @@ namespace FENROBEX.Client.Schedule.ViewModels
                                     }
                                     else
                                     {
-                                        IsAddNewTaskCommandAvailable = value == SecurityState.Accepted;
+                                        IsAddNewTaskCommandAvailable = value == SecurityState.Valid;
                                     }
                                 }
 
@@ -420,7 +418,7 @@ namespace FENROBEX.Client.Schedule.ViewModels
 
                                 // A pending status leaves InLoadingState true and keeps the
                                 // current UI; the result from a later request updates it instead.
-                                if (tasksAndResults.Status == PQZStatus.PQZ_PENDING)
+                                if (tasksAndResults.Status == PQZStatus.Pending)
                                 {
                                     // Cancel this operation. 
                                     return;
@@ -447,7 +445,7 @@ namespace FENROBEX.Client.Schedule.ViewModels
 
                                 InLoadingState = true;
                                 FENROBEX.Client.Schedule.Data.TasksAndResults tasksAndResults = await _tasksService.GetTasksByTag(ComponentsTree.SelectedServer.ServerKey, TasksLogViewModel.StartTime, TasksLogViewModel.EndTime, tags);
-                                if (tasksAndResults.Status == PQZStatus.PQZ_PENDING)
+                                if (tasksAndResults.Status == PQZStatus.Pending)
                                 {
                                     // Cancel this operation. 
                                     return;
@@ -462,7 +460,7 @@ namespace FENROBEX.Client.Schedule.ViewModels
                         }
 
                         break;
-                    case SelectionState.Deselected:
+                    case SelectionState.OnlyUnselect:
                         break;
                 }
             }
@@ -494,7 +492,7 @@ namespace FENROBEX.Client.Schedule.ViewModels
         /// </summary>
         private void UpdateUI(FENROBEX.Client.Schedule.Data.TasksAndResults res)
         {
-            if (res.Status != PQZStatus.PQZ_OP_SUCCEDED)
+            if (res.Status != PQZStatus.OK)
             {
                 _dispatcher.Invoke(
                     (Action<PQZStatus>)
@@ -506,7 +504,7 @@ namespace FENROBEX.Client.Schedule.ViewModels
                             // already reset by the caller.
                             RaisePropertyChanged("InLoadingState");
                             VisualState = MessageWindowVisualState.MessageView;
-                            NotificationMessage = s.ParseAndTranslatePQZStatus();
+                            NotificationMessage = IfrastructuresUtils.ParseAndTranslatePQZStatus(s);
                         }
                         catch (Exception ex)
                         {
@@ -527,7 +525,7 @@ namespace FENROBEX.Client.Schedule.ViewModels
                                 TasksLogViewModel.SetLogedTasks(res.LoggedTasks.Response,
                                     res.LoggedTasks.ResponseStatus, res.ServerKey);
                                 TasksListViewModel.SetTasks(res.Tasks.Response, res.Tasks.ResponseStatus, res.ServerKey);
-                                UILoggerUtils.Log("Select arrived", FENROBEX.Data.Common.Log.LogLevel.DEBUG);
+                                UILoggerUtils.Log("Select arrived", FENROBEX.Data.Common.Log.LogLevel.Debug);
                             }
                             catch (Exception ex)
                             {
@@ -547,15 +545,15 @@ namespace FENROBEX.Client.Schedule.ViewModels
         {
             if (task.Response != null)
             {
-                UILoggerUtils.Log("Task loading taks arrived: " + task.Response.Count().ToString(), FENROBEX.Data.Common.Log.LogLevel.DEBUG);
+                UILoggerUtils.Log("Task loading taks arrived: " + task.Response.Count().ToString(), FENROBEX.Data.Common.Log.LogLevel.Debug);
             }
             else
             {
-                UILoggerUtils.Log("No tasks loading taks arrived ", FENROBEX.Data.Common.Log.LogLevel.DEBUG);
+                UILoggerUtils.Log("No tasks loading taks arrived ", FENROBEX.Data.Common.Log.LogLevel.Debug);
             }
 
             InLoadingState = false;
-            if (status != PQZStatus.PQZ_OP_SUCCEDED)
+            if (status != PQZStatus.OK)
             {
                 _dispatcher.BeginInvoke(
                     (Action<PQZStatus>)
@@ -565,7 +563,7 @@ namespace FENROBEX.Client.Schedule.ViewModels
                         {
                             RaisePropertyChanged("InLoadingState");
                             VisualState = MessageWindowVisualState.MessageView;
-                            NotificationMessage = s.ParseAndTranslatePQZStatus();
+                            NotificationMessage = IfrastructuresUtils.ParseAndTranslatePQZStatus(s);
                         }
                         catch (Exception ex)
                         {
@@ -683,7 +681,7 @@ namespace FENROBEX.Client.Schedule.ViewModels
         {
             switch (FENROBEXClientWorkspace.Instance.LocalizationSettings.WeekStartsAt.Day)
             {
-                case FENROBEX.Data.LocalizationSettings.Enums.WeekStartsAtEnum.CultureSettings:
+                case FENROBEX.Data.LocalizationSettings.Enums.WeekStartsAtEnum.Auto:
                     {
                         var dayOfWeek = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek;
                         switch (dayOfWeek)

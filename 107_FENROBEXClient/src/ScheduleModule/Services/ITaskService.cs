@@ -10,7 +10,6 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Exceptions;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Data.RecordsContainer.Delegates;
 using FENROBEX.Data.Tasks;
 
 namespace FENROBEX.Client.ScheduleModule.Services

@@ -110,7 +110,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
                             if (ds.ServerKey.Equals(_currentServer.Value))
                             {
                                 Server server = _dataService.GetServer(ds.ServerKey);
-                                if (server == null || server.ConnectionState != ConnectionState.Connected || ds.IsEmpty() || !_canProvideRefresh) { continue; }
+                                if (server == null || server.ConnectionState != ConnectionState.LoggedIn || ds.IsEmpty() || !_canProvideRefresh) { continue; }
                                 try
                                 {
                                     FENROBEXRequest req = CreateGetTasksRequest(server, ds);
@@ -122,7 +122,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
 
                                     if (!_canProvideRefresh) { continue; }
 
-                                    if (result.ResponseStatus != PQZStatus.Success)
+                                    if (result.ResponseStatus != PQZStatus.OK)
                                     {
                                         UILoggerUtils.LogError("Task refresh failed with status " + result.ResponseStatus + " Server " + ds.ServerKey, false);
                                         continue;
@@ -137,7 +137,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
 
                                     if (!_canProvideRefresh) { continue; }
 
-                                    if (logged_tasks_res.ResponseStatus == PQZStatus.Success && tasks_res.ResponseStatus == PQZStatus.Success)
+                                    if (logged_tasks_res.ResponseStatus == PQZStatus.OK && tasks_res.ResponseStatus == PQZStatus.OK)
                                     {
                                         TasksDiffResult? res = ds.SetData(logged_tasks_res.Response, tasks_res.Response);
 
@@ -159,7 +159,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
                                                 }
                                             }
 
-                                            UILoggerUtils.Log("Refresh task . New refresh arrived", LogLevel.Warn, false);
+                                            UILoggerUtils.Log("Refresh task . New refresh arrived", LogLevel.Warning, false);
 
                                             _eventAggregator.GetEvent<TasksUpdatesEvent>().Publish(new TasksUpdateEventArgs(res.Value, server.GetServerCompositeKey()));
                                         }
@@ -206,7 +206,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
                     return CreateErrorResponse(serverKey, PQZStatus.UnknownSession);
                 }
 
-                if (server.ConnectionState != ConnectionState.Connected)
+                if (server.ConnectionState != ConnectionState.LoggedIn)
                 {
                     PQZStatus ConnectionStateStatus = IfrastructuresUtils.ConvertConnectionStateToPQZStatus(server.ConnectionState);
                     return CreateErrorResponse(serverKey, ConnectionStateStatus);
@@ -221,7 +221,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
 
                 FENROBEXResultStatusPair<FENROBEXResponse> result = await _communicationService.RequestAsync(req, server.RootServer.URL);
 
-                if (result.ResponseStatus != PQZStatus.Success)
+                if (result.ResponseStatus != PQZStatus.OK)
                 {
                     UILoggerUtils.LogError("Get current tasks failed with status " + result.ResponseStatus + " Server " + dt.ServerKey, false);
                     return CreateErrorResponse(serverKey, result.ResponseStatus);
@@ -233,7 +233,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
 
                 var loggedTasks = ParseLoggedTasksLoadRecord(result.Response.GetRecord(0));
                 var tasks = ParseTasksLoadRecord(result.Response.GetRecord(1));
-                if (tasks.ResponseStatus == PQZStatus.Success)
+                if (tasks.ResponseStatus == PQZStatus.OK)
                 {
                     var report_generic_tasks = tasks.Response.Where(t => t.TaskAddOnCode == "ReportGeneric");
 
@@ -273,7 +273,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
         private async Task<Dictionary<Guid, string>> GetTasksCompliances(ServerCompositeKey serverKey, IEnumerable<Guid> genericTasksIDs, Server server)
         {
             Dictionary<Guid, string> res = new Dictionary<Guid, string>();
-            if (server.ConnectionState != ConnectionState.Connected)
+            if (server.ConnectionState != ConnectionState.LoggedIn)
             {
                 return res;
             }
@@ -289,12 +289,12 @@ namespace FENROBEX.Client.ScheduleModule.Services
 
             ConfigurationParameterAndValueContainer configuration = new ConfigurationParameterAndValueContainer();
             configuration.AddParamWithValue(StandardConfigurationEnum.OperationTasksIDs, Ids);
-            OperationRequestRecord orr = new OperationRequestRecord(null, OperationType.GetTasksCompliance, configuration);
+            OperationRequestRecord orr = new OperationRequestRecord(null, OperationType.GET_TASK_COMPLIANCE_BY_TASK_ID, configuration);
             req.AddRecord(orr);
 
 
             FENROBEXResultStatusPair<FENROBEXResponse> result = await _communicationService.RequestAsync(req, server.RootServer.URL);
-            if (result.ResponseStatus != PQZStatus.Success)
+            if (result.ResponseStatus != PQZStatus.OK)
             {
                 return res;
             }
@@ -306,7 +306,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
 
             OperationResponseRecord operationRes = result.Response.GetRecord(0) as OperationResponseRecord;
 
-            if (operationRes.Status != PQZStatus.Success)
+            if (operationRes.Status != PQZStatus.OK)
             {
                 return res;
             }
@@ -363,7 +363,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
                 }
 
 
-                if (server.ConnectionState != ConnectionState.Connected)
+                if (server.ConnectionState != ConnectionState.LoggedIn)
                 {
                     PQZStatus ConnectionStateStatus = IfrastructuresUtils.ConvertConnectionStateToPQZStatus(server.ConnectionState);
                     callback(ConnectionStateStatus, serverKey, new FENROBEXResultStatusPair<IEnumerable<TaskLogData>>(null, ConnectionStateStatus), new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(null, ConnectionStateStatus));
@@ -388,7 +388,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
 
             if (haveToReloadTasks)
             {
-                UILoggerUtils.Log("Clear datasource" + server.ID, LogLevel.Warn, true);
+                UILoggerUtils.Log("Clear datasource" + server.ID, LogLevel.Warning, true);
                 dt.ClearAll();
             }
 
@@ -419,8 +419,8 @@ namespace FENROBEX.Client.ScheduleModule.Services
             var configurationParameterAndValueContainer = new ConfigurationParameterAndValueContainer();
             configurationParameterAndValueContainer.AddParamWithValue(StandardConfigurationEnum.HistoryUTCStartTime, new TelroLor.PQZDateTime(dt.Start.Value));
             configurationParameterAndValueContainer.AddParamWithValue(StandardConfigurationEnum.HistoryUTCEndTime, new TelroLor.PQZDateTime(dt.End.Value));
-            OperationRequestRecord opeRequestLoggedTasks = new OperationRequestRecord(server.ID, OperationType.GetTasksHistory, configurationParameterAndValueContainer);
-            OperationRequestRecord opeRequestTasks = new OperationRequestRecord(server.ID, OperationType.GetTasks, null);
+            OperationRequestRecord opeRequestLoggedTasks = new OperationRequestRecord(server.ID, OperationType.GET_ALL_TASKS_LOG_DATA, configurationParameterAndValueContainer);
+            OperationRequestRecord opeRequestTasks = new OperationRequestRecord(server.ID, OperationType.GET_TASKS_LIST, null);
             req.AddRecord(opeRequestLoggedTasks);
             req.AddRecord(opeRequestTasks);
             return req;
@@ -431,7 +431,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
             object[] arr = data as object[];
             ServerCompositeKey serverKey = (ServerCompositeKey)arr[1];
             var callback = arr[0] as GetTasksCallbakForServer;
-            if (status != PQZStatus.Success)
+            if (status != PQZStatus.OK)
             {
                 callback(status, serverKey, new FENROBEXResultStatusPair<IEnumerable<TaskLogData>>(null, status), new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(null, status));
                 return;
@@ -450,7 +450,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
                 }
                 else
                 {
-                    tr = new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(null, PQZStatus.Success);
+                    tr = new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(null, PQZStatus.OK);
                 }
 
 
@@ -466,11 +466,11 @@ namespace FENROBEX.Client.ScheduleModule.Services
                     }
                 }
 
-                callback(status, serverKey, lr, new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(dt_tasks, PQZStatus.Success));
+                callback(status, serverKey, lr, new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(dt_tasks, PQZStatus.OK));
             }
             else
             {
-                callback(status, serverKey, new FENROBEXResultStatusPair<IEnumerable<TaskLogData>>(null, PQZStatus.Success), new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(null, PQZStatus.Success));
+                callback(status, serverKey, new FENROBEXResultStatusPair<IEnumerable<TaskLogData>>(null, PQZStatus.OK), new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(null, PQZStatus.OK));
             }
         }
 
@@ -479,10 +479,10 @@ namespace FENROBEX.Client.ScheduleModule.Services
             FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer> configurationResult;
             FENROBEXResultStatusPair<IEnumerable<TaskLogData>> res;
             configurationResult = IfrastructuresUtils.ParseOperationResponseRecord(rec);
-            if (configurationResult.ResponseStatus == PQZStatus.Success)
+            if (configurationResult.ResponseStatus == PQZStatus.OK)
             {
                 IEnumerable<TaskLogData> loadedTasks = ExtractLoggedTasks(configurationResult.Response);
-                res = new FENROBEXResultStatusPair<IEnumerable<TaskLogData>>(loadedTasks, PQZStatus.Success);
+                res = new FENROBEXResultStatusPair<IEnumerable<TaskLogData>>(loadedTasks, PQZStatus.OK);
             }
             else
             {
@@ -496,10 +496,10 @@ namespace FENROBEX.Client.ScheduleModule.Services
             FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer> configurationResult;
             FENROBEXResultStatusPair<IEnumerable<TaskListData>> res;
             configurationResult = IfrastructuresUtils.ParseOperationResponseRecord(rec);
-            if (configurationResult.ResponseStatus == PQZStatus.Success)
+            if (configurationResult.ResponseStatus == PQZStatus.OK)
             {
                 IEnumerable<TaskListData> loadedTasks = ExtractTasks(configurationResult.Response);
-                res = new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(loadedTasks, PQZStatus.Success);
+                res = new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(loadedTasks, PQZStatus.OK);
             }
             else
             {
@@ -560,7 +560,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
 
             IEnumerable<Guid> validComps;
             PQZStatus vstatus = ValidateComponents(componentsIDs, serverKey, out validComps);
-            if (vstatus != PQZStatus.Success)
+            if (vstatus != PQZStatus.OK)
             {
                 return new TasksAndResults(vstatus, serverKey, FENROBEXResultStatusPair<IEnumerable<TaskLogData>>.Empty, FENROBEXResultStatusPair<IEnumerable<TaskListData>>.Empty);
             }
@@ -588,7 +588,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
                     {
                         IEnumerable<TaskLogData> loggedTasks = dt.GetLoggedTasks(validComps, server.Tags);
                         IEnumerable<TaskListData> tasks = dt.GetTasks(validComps, server.Tags);
-                        result = new TasksAndResults(PQZStatus.Success, serverKey, new FENROBEXResultStatusPair<IEnumerable<TaskLogData>>(loggedTasks, PQZStatus.Success), new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(tasks, PQZStatus.Success));
+                        result = new TasksAndResults(PQZStatus.OK, serverKey, new FENROBEXResultStatusPair<IEnumerable<TaskLogData>>(loggedTasks, PQZStatus.OK), new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(tasks, PQZStatus.OK));
                     }
                     else
                     {
@@ -622,7 +622,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
 
             FENROBEXResultStatusPair<FENROBEXResponse> result = await _communicationService.RequestAsync(req, server.RootServer.URL);
 
-            if (result.ResponseStatus != PQZStatus.Success)
+            if (result.ResponseStatus != PQZStatus.OK)
             {
                 UILoggerUtils.LogError("Get current tasks failed with status " + result.ResponseStatus + " Server " + dt.ServerKey, false);
                 return CreateErrorResponse(serverKey, result.ResponseStatus);
@@ -641,7 +641,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
             IEnumerable<TaskLogData> tempLoggedTasks = dt.GetLoggedTasks(validComps, server.Tags);
             IEnumerable<TaskListData> tempTasks = dt.GetTasks(validComps, server.Tags);
 
-            return new TasksAndResults(PQZStatus.Success, serverKey, new FENROBEXResultStatusPair<IEnumerable<TaskLogData>>(tempLoggedTasks, PQZStatus.Success), new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(tempTasks, PQZStatus.Success));
+            return new TasksAndResults(PQZStatus.OK, serverKey, new FENROBEXResultStatusPair<IEnumerable<TaskLogData>>(tempLoggedTasks, PQZStatus.OK), new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(tempTasks, PQZStatus.OK));
         }
 
         public async Task<TasksAndResults> GetTasksByTag(ServerCompositeKey serverKey, DateTime utcStartTime, DateTime utcEndTime, IEnumerable<ConfigurationParameterAndValue> tags)
@@ -650,7 +650,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
 
             if (server == null) { return CreateErrorResponse(serverKey, PQZStatus.UnknownSession); }
 
-            if (server.ConnectionState != ConnectionState.Connected) { return CreateErrorResponse(serverKey, PQZStatus.NetworkError); }
+            if (server.ConnectionState != ConnectionState.LoggedIn) { return CreateErrorResponse(serverKey, PQZStatus.NetworkError); }
 
             IEnumerable<Guid> componentsIDs = GetComponentsUnderSelectedTags(tags, server);
             return await this.GetTasksOfComponents(serverKey, componentsIDs, utcStartTime, utcEndTime);
@@ -674,7 +674,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
 
                 IEnumerable<Guid> validComps;
                 PQZStatus vstatus = ValidateComponents(componentsIDs, serverKey, out validComps);
-                if (vstatus != PQZStatus.Success)
+                if (vstatus != PQZStatus.OK)
                 {
                     return new Tuple<PQZStatus, ServerCompositeKey, FENROBEXResultStatusPair<IEnumerable<TaskLogData>>, FENROBEXResultStatusPair<IEnumerable<TaskListData>>>(vstatus, serverKey, new FENROBEXResultStatusPair<IEnumerable<TaskLogData>>(null, vstatus), new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(null, vstatus));
                 }
@@ -690,12 +690,12 @@ namespace FENROBEX.Client.ScheduleModule.Services
                     IEnumerable<TaskListData> validTasks = dt.GetTasks(componentsIDs, server.Tags);
                     IEnumerable<TaskListData> tasks = allTasks.Union(validTasks);   // this will handle common tasks for all the users
 
-                    return new Tuple<PQZStatus, ServerCompositeKey, FENROBEXResultStatusPair<IEnumerable<TaskLogData>>, FENROBEXResultStatusPair<IEnumerable<TaskListData>>>(PQZStatus.Success, serverKey, new FENROBEXResultStatusPair<IEnumerable<TaskLogData>>(loggedTasks, PQZStatus.Success), new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(tasks, PQZStatus.Success));
+                    return new Tuple<PQZStatus, ServerCompositeKey, FENROBEXResultStatusPair<IEnumerable<TaskLogData>>, FENROBEXResultStatusPair<IEnumerable<TaskListData>>>(PQZStatus.OK, serverKey, new FENROBEXResultStatusPair<IEnumerable<TaskLogData>>(loggedTasks, PQZStatus.OK), new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(tasks, PQZStatus.OK));
                 }
                 else
                 {
                     TasksAndResults res = await this.GetTasksOfCurrentServer(serverKey, utcStartTime, utcEndTime); // sends a new request for the new range
-                    if (res.Status == PQZStatus.Success)
+                    if (res.Status == PQZStatus.OK)
                     {
                         IEnumerable<TaskLogData> allLoggedTasks = dt.GetLoggedTasks(tags);
                         IEnumerable<TaskLogData> validLoggedTasks = dt.GetLoggedTasks(componentsIDs, server.Tags);
@@ -704,7 +704,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
                         IEnumerable<TaskListData> allTasks = dt.GetTasks(tags);
                         IEnumerable<TaskListData> validTasks = dt.GetTasks(componentsIDs, server.Tags);
                         IEnumerable<TaskListData> tasks = allTasks.Union(validTasks);   // this will handle common tasks for all the users
-                        return new Tuple<PQZStatus, ServerCompositeKey, FENROBEXResultStatusPair<IEnumerable<TaskLogData>>, FENROBEXResultStatusPair<IEnumerable<TaskListData>>>(PQZStatus.Success, serverKey, new FENROBEXResultStatusPair<IEnumerable<TaskLogData>>(loggedTasks, PQZStatus.Success), new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(tasks, PQZStatus.Success));
+                        return new Tuple<PQZStatus, ServerCompositeKey, FENROBEXResultStatusPair<IEnumerable<TaskLogData>>, FENROBEXResultStatusPair<IEnumerable<TaskListData>>>(PQZStatus.OK, serverKey, new FENROBEXResultStatusPair<IEnumerable<TaskLogData>>(loggedTasks, PQZStatus.OK), new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(tasks, PQZStatus.OK));
                     }
                     else
                     {
@@ -734,7 +734,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
 
                     IEnumerable<Guid> validComps;
                     PQZStatus vstatus = ValidateComponents(componentsIDs, serverKey, out validComps);
-                    if (vstatus != PQZStatus.Success)
+                    if (vstatus != PQZStatus.OK)
                     {
                         callback(vstatus, serverKey, new FENROBEXResultStatusPair<IEnumerable<TaskLogData>>(null, vstatus), new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(null, vstatus));
                         return;
@@ -748,7 +748,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
                     {
                         this.GetTasksOfCurrentServer(serverKey, utcStartTime, utcEndTime, (PQZStatus status, ServerCompositeKey serverkey, FENROBEXResultStatusPair<IEnumerable<TaskLogData>> logtasks, FENROBEXResultStatusPair<IEnumerable<TaskListData>> ttasks) =>
                         {
-                            if (status == PQZStatus.Success)
+                            if (status == PQZStatus.OK)
                             {
                                 ProceesTasksRequest(serverKey, tags, callback, dt, componentsIDs, server.Tags);
                             }
@@ -773,7 +773,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
             IEnumerable<TaskListData> validTasks = dt.GetTasks(componentsIDs, serverTags);
             IEnumerable<TaskListData> tasks = allTasks.Union(validTasks);   // this will handle common tasks for all the users
 
-            callback(PQZStatus.Success, serverKey, new FENROBEXResultStatusPair<IEnumerable<TaskLogData>>(loggedTasks, PQZStatus.Success), new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(tasks, PQZStatus.Success));
+            callback(PQZStatus.OK, serverKey, new FENROBEXResultStatusPair<IEnumerable<TaskLogData>>(loggedTasks, PQZStatus.OK), new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(tasks, PQZStatus.OK));
         }
 
         IEnumerable<Guid> GetComponentsUnderSelectedTags(IEnumerable<ConfigurationParameterAndValue> tags, Server server)
@@ -820,20 +820,20 @@ namespace FENROBEX.Client.ScheduleModule.Services
                 if (dt.WithinTheSameRange(start, end))
                 {
                     var comps = dt.GetLoggedTasks(components, server.Tags);
-                    callback(comps, PQZStatus.Success, serverKey);
+                    callback(comps, PQZStatus.OK, serverKey);
                 }
                 else
                 {
                     IEnumerable<Guid> validComponents;
                     PQZStatus vstatus = ValidateComponents(components, serverKey, out validComponents);
-                    if (vstatus != PQZStatus.Success)
+                    if (vstatus != PQZStatus.OK)
                     {
                         callback(null, vstatus, serverKey);
                         return;
                     }
                     this.GetTasksOfCurrentServer(serverKey, start, end, (PQZStatus status, ServerCompositeKey serverkey, FENROBEXResultStatusPair<IEnumerable<TaskLogData>> logtasks, FENROBEXResultStatusPair<IEnumerable<TaskListData>> ttasks) =>
                         {
-                            if (status == PQZStatus.Success)
+                            if (status == PQZStatus.OK)
                             {
                                 var all = dt.GetLoggedTasks(validComponents, server.Tags);
                                 var rest = dt.GetTasks(validComponents, server.Tags);
@@ -853,13 +853,13 @@ namespace FENROBEX.Client.ScheduleModule.Services
 
             IEnumerable<Guid> validComponents;
             PQZStatus vstatus = ValidateComponents(components, serverKey, out validComponents);
-            if (vstatus != PQZStatus.Success)
+            if (vstatus != PQZStatus.OK)
             {
                 return new Tuple<PQZStatus, IEnumerable<TaskLogData>, ServerCompositeKey>(vstatus, null, serverKey);
             }
 
             TasksAndResults res = await this.GetTasksOfServer(serverKey, validComponents, dt);
-            if (res.Status != PQZStatus.Success)
+            if (res.Status != PQZStatus.OK)
             {
                 return new Tuple<PQZStatus, IEnumerable<TaskLogData>, ServerCompositeKey>(res.Status, null, serverKey);
             }
@@ -879,7 +879,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
 
             if (server == null) { return PQZStatus.UnknownSession; }
 
-            if (components == null) { return PQZStatus.Success; }
+            if (components == null) { return PQZStatus.OK; }
 
             Boolean hasActive = false;
             Boolean pendingForInsert = false;
@@ -931,7 +931,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
                 }
             }
 
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         void RequestLoggedTasksCallback(FENROBEXResponse response, Guid id, object data, PQZStatus status)
@@ -939,7 +939,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
             object[] arr = data as object[];
             ServerCompositeKey serverKey = (ServerCompositeKey)arr[1];
             Action<IEnumerable<TaskLogData>, PQZStatus, ServerCompositeKey> callback = arr[0] as Action<IEnumerable<TaskLogData>, PQZStatus, ServerCompositeKey>;
-            if (status != PQZStatus.Success)
+            if (status != PQZStatus.OK)
             {
                 callback(null, status, serverKey);
                 return;
@@ -959,7 +959,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
                 }
                 else
                 {
-                    tr = new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(null, PQZStatus.Success);
+                    tr = new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(null, PQZStatus.OK);
                 }
 
                 dt.SetData(lr.Response, tr.Response);
@@ -999,13 +999,13 @@ namespace FENROBEX.Client.ScheduleModule.Services
             var configurationParameterAndValueContainer = new ConfigurationParameterAndValueContainer();
             configurationParameterAndValueContainer.AddParamWithValue(StandardConfigurationEnum.HistoryUTCStartTime, new TelroLor.PQZDateTime(startTime));
             configurationParameterAndValueContainer.AddParamWithValue(StandardConfigurationEnum.HistoryUTCEndTime, new TelroLor.PQZDateTime(endTime));
-            OperationRequestRecord opeRequestLoggedTasks = new OperationRequestRecord(server.ID, OperationType.GetTasksHistory, configurationParameterAndValueContainer);
+            OperationRequestRecord opeRequestLoggedTasks = new OperationRequestRecord(server.ID, OperationType.GET_ALL_TASKS_LOG_DATA, configurationParameterAndValueContainer);
             req.AddRecord(opeRequestLoggedTasks);
             if (removeItems)
             {
                 dt.ClearAll();
 
-                OperationRequestRecord opeRequestTasks = new OperationRequestRecord(server.ID, OperationType.GetTasks, null);
+                OperationRequestRecord opeRequestTasks = new OperationRequestRecord(server.ID, OperationType.GET_TASKS_LIST, null);
                 req.AddRecord(opeRequestTasks);
             }
             else
@@ -1015,7 +1015,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
 
             FENROBEXResultStatusPair<FENROBEXResponse> result = await _communicationService.RequestAsync(req, server.RootServer.URL);
 
-            if (result.ResponseStatus != PQZStatus.Success)
+            if (result.ResponseStatus != PQZStatus.OK)
             {
                 return new Tuple<PQZStatus, IEnumerable<TaskLogData>, ServerCompositeKey>(PQZStatus.UnknownSession, null, serverKey);
             }
@@ -1035,12 +1035,12 @@ namespace FENROBEX.Client.ScheduleModule.Services
                     }
                     else
                     {
-                        tr = new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(null, PQZStatus.Success);
+                        tr = new FENROBEXResultStatusPair<IEnumerable<TaskListData>>(null, PQZStatus.OK);
                     }
 
                     dt.SetData(lr.Response, tr.Response);
 
-                    return new Tuple<PQZStatus, IEnumerable<TaskLogData>, ServerCompositeKey>(PQZStatus.Success, dt.GetLoggedTasks(), serverKey);
+                    return new Tuple<PQZStatus, IEnumerable<TaskLogData>, ServerCompositeKey>(PQZStatus.OK, dt.GetLoggedTasks(), serverKey);
                 }
             }
 
@@ -1078,12 +1078,12 @@ namespace FENROBEX.Client.ScheduleModule.Services
             var configurationParameterAndValueContainer = new ConfigurationParameterAndValueContainer();
             configurationParameterAndValueContainer.AddParamWithValue(StandardConfigurationEnum.HistoryUTCStartTime, new TelroLor.PQZDateTime(startTime));
             configurationParameterAndValueContainer.AddParamWithValue(StandardConfigurationEnum.HistoryUTCEndTime, new TelroLor.PQZDateTime(endTime));
-            OperationRequestRecord opeRequestLoggedTasks = new OperationRequestRecord(server.ID, OperationType.GetTasksHistory, configurationParameterAndValueContainer);
+            OperationRequestRecord opeRequestLoggedTasks = new OperationRequestRecord(server.ID, OperationType.GET_ALL_TASKS_LOG_DATA, configurationParameterAndValueContainer);
             req.AddRecord(opeRequestLoggedTasks);
             if (removeItems)
             {
                 dt.ClearAll();
-                OperationRequestRecord opeRequestTasks = new OperationRequestRecord(server.ID, OperationType.GetTasks, null);
+                OperationRequestRecord opeRequestTasks = new OperationRequestRecord(server.ID, OperationType.GET_TASKS_LIST, null);
                 req.AddRecord(opeRequestTasks);
             }
             else
@@ -1101,7 +1101,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
         public void DeleteTasks(ServerCompositeKey serverKey, IEnumerable<Guid> tasks, Action<PQZStatus, IEnumerable<Tuple<Guid, PQZStatus>>> mainCallback)
         {
             Server server = _dataService.GetServer(serverKey);
-            if (server != null && server.ConnectionState == ConnectionState.Connected)
+            if (server != null && server.ConnectionState == ConnectionState.LoggedIn)
             {
                 try
                 {
@@ -1109,7 +1109,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
                     FENROBEXRequest req = BuildDeleteTaskRequest(server, tasks, _taskMap);
 
                     FENROBEXResultStatusPair<FENROBEXResponse> result = _communicationService.Request(req, serverKey.RootURL);
-                    if (result.ResponseStatus == PQZStatus.Success)
+                    if (result.ResponseStatus == PQZStatus.OK)
                     {
                         List<Tuple<Guid, PQZStatus>> results = ParseOperationTasksResults(_taskMap, result);
 
@@ -1146,8 +1146,8 @@ namespace FENROBEX.Client.ScheduleModule.Services
             foreach (var taskID in tasks)
             {
                 ConfigurationParameterAndValueContainer pv = new ConfigurationParameterAndValueContainer();
-                pv.AddParamWithValue(StandardConfigurationEnum.TaskID, taskID.ToString());
-                OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.DeleteOperation, pv);
+                pv.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, taskID.ToString());
+                OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.DELETE_TASK, pv);
                 req.AddRecord(deleteRecord);
                 _taskMap[i] = taskID;
                 i++;
@@ -1188,8 +1188,8 @@ namespace FENROBEX.Client.ScheduleModule.Services
             {
                 FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
                 ConfigurationParameterAndValueContainer pv = new ConfigurationParameterAndValueContainer();
-                pv.AddParamWithValue(StandardConfigurationEnum.TaskID, taskID.ToString());
-                OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.RunTask, pv);
+                pv.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, taskID.ToString());
+                OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.RUN_TASK, pv);
                 req.AddRecord(deleteRecord);
                 _communicationService.Request(req, serverKey.RootURL);
             }
@@ -1201,7 +1201,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
             if (server != null)
             {
                 FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
-                OperationRequestRecord deleteRecord = new OperationRequestRecord(null, OperationType.AddOperation, taskConfiguration);
+                OperationRequestRecord deleteRecord = new OperationRequestRecord(null, OperationType.ADD_NEW_TASK, taskConfiguration);
                 req.AddRecord(deleteRecord);
                 return await _communicationService.RequestAsync(req, serverKey.RootURL);
             }
@@ -1222,8 +1222,8 @@ namespace FENROBEX.Client.ScheduleModule.Services
             object[] states = new object[] { configurationsCallback, serverKey, clientConfigurations };
             FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
             ConfigurationParameterAndValueContainer pv = new ConfigurationParameterAndValueContainer();
-            pv.AddParamWithValue(StandardConfigurationEnum.TaskID, task.ToString());
-            OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.DownloadConfigurations, pv);
+            pv.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, task.ToString());
+            OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.GET_TASK_CONFIGURATIONS, pv);
             req.AddRecord(deleteRecord);
             _communicationService.RequestAsync(req, server.RootServer.URL, RequestTaskConfigurationsCallback, states);
         }
@@ -1235,8 +1235,8 @@ namespace FENROBEX.Client.ScheduleModule.Services
             {
                 FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
                 ConfigurationParameterAndValueContainer pv = new ConfigurationParameterAndValueContainer();
-                pv.AddParamWithValue(StandardConfigurationEnum.TaskID, task.ToString());
-                OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.DownloadConfigurations, pv);
+                pv.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, task.ToString());
+                OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.GET_TASK_CONFIGURATIONS, pv);
                 req.AddRecord(deleteRecord);
                 return await _communicationService.RequestAsync(req, server.RootServer.URL);
             }
@@ -1252,7 +1252,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
             Action<PQZStatus, String> configurationChanged = arr[0] as Action<PQZStatus, String>;
             ConfigurationParameterAndValueContainer clientConfigurations = arr[2] as ConfigurationParameterAndValueContainer;
 
-            if (status != PQZStatus.Success)
+            if (status != PQZStatus.OK)
             {
                 configurationChanged(status, String.Empty);
                 return;
@@ -1268,7 +1268,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
             // now that we know the configurations of task , we need to get all of it's dependent configurations which are not task configs
             clientConfigurations.AddRange(opres.OperationConfigurationResult);
             String rawData = PQZxmlWriter.WriteParameterAndValueContainer(clientConfigurations, false, false, null);
-            configurationChanged(PQZStatus.Success, rawData);
+            configurationChanged(PQZStatus.OK, rawData);
         }
 
         public PQZStatus DeleteTask(ServerCompositeKey serverKey, Guid task)
@@ -1278,9 +1278,9 @@ namespace FENROBEX.Client.ScheduleModule.Services
             {
                 FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
                 ConfigurationParameterAndValueContainer pv = new ConfigurationParameterAndValueContainer();
-                pv.AddParamWithValue(StandardConfigurationEnum.TaskID, task.ToString());
+                pv.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, task.ToString());
                 pv.AddParamWithValue(StandardConfigurationEnum.DeleteMode, false);
-                OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.DeleteOperation, pv);
+                OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.DELETE_TASK, pv);
                 req.AddRecord(deleteRecord);
                 return _communicationService.Request(req, serverKey.RootURL).ResponseStatus;
             }
@@ -1295,8 +1295,8 @@ namespace FENROBEX.Client.ScheduleModule.Services
             {
                 FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
                 ConfigurationParameterAndValueContainer pv = new ConfigurationParameterAndValueContainer();
-                pv.AddParamWithValue(StandardConfigurationEnum.TaskID, task.ToString());
-                OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.StopTask, pv);
+                pv.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, task.ToString());
+                OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.STOP_TASK, pv);
                 req.AddRecord(deleteRecord);
                 return _communicationService.Request(req, serverKey.RootURL).ResponseStatus;
             }
@@ -1307,7 +1307,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
         public void RunTasks(ServerCompositeKey serverKey, IEnumerable<Guid> tasks, Action<PQZStatus, IEnumerable<Tuple<Guid, PQZStatus>>> taskRunningCallback)
         {
             Server server = _dataService.GetServer(serverKey);
-            if (server != null && server.ConnectionState == ConnectionState.Connected)
+            if (server != null && server.ConnectionState == ConnectionState.LoggedIn)
             {
                 FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
                 Dictionary<int, Guid> _taskMap = new Dictionary<int, Guid>();
@@ -1315,15 +1315,15 @@ namespace FENROBEX.Client.ScheduleModule.Services
                 foreach (var taskID in tasks)
                 {
                     ConfigurationParameterAndValueContainer pv = new ConfigurationParameterAndValueContainer();
-                    pv.AddParamWithValue(StandardConfigurationEnum.TaskID, taskID.ToString());
-                    OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.RunTask, pv);
+                    pv.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, taskID.ToString());
+                    OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.RUN_TASK, pv);
                     req.AddRecord(deleteRecord);
                     _taskMap[i] = taskID;
                     i++;
                 }
 
                 FENROBEXResultStatusPair<FENROBEXResponse> rsp = _communicationService.Request(req, serverKey.RootURL);
-                if (rsp.ResponseStatus == PQZStatus.Success)
+                if (rsp.ResponseStatus == PQZStatus.OK)
                 {
 
                     List<Tuple<Guid, PQZStatus>> results = new List<Tuple<Guid, PQZStatus>>();
@@ -1372,15 +1372,15 @@ namespace FENROBEX.Client.ScheduleModule.Services
         public PQZStatus DeleteTaskResult(ServerCompositeKey serverKey, long taskResultID)
         {
             Server server = _dataService.GetServer(serverKey);
-            if (server == null || server.ConnectionState != ConnectionState.Connected) { return PQZStatus.NetworkError; }
+            if (server == null || server.ConnectionState != ConnectionState.LoggedIn) { return PQZStatus.NetworkError; }
 
             FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
             ConfigurationParameterAndValueContainer pv = new ConfigurationParameterAndValueContainer();
-            pv.AddParamWithValue(StandardConfigurationEnum.TaskResultID, taskResultID);
-            OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.DeleteTaskResult, pv);
+            pv.AddParamWithValue(StandardConfigurationEnum.STD_TASK_RESULT_ID, taskResultID);
+            OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.DELETE_RESULT_TASK, pv);
             req.AddRecord(deleteRecord);
             FENROBEXResultStatusPair<FENROBEXResponse> result = _communicationService.Request(req, serverKey.RootURL);
-            if (result.ResponseStatus != PQZStatus.Success) { return result.ResponseStatus; }
+            if (result.ResponseStatus != PQZStatus.OK) { return result.ResponseStatus; }
 
             FENROBEXRecordBase rec = result.Response.GetRecord(0);
 
@@ -1391,9 +1391,9 @@ namespace FENROBEX.Client.ScheduleModule.Services
             OperationResponseRecord operationResponse = rec as OperationResponseRecord;
             if (operationResponse == null) { return PQZStatus.NetworkError; }
 
-            if (operationResponse.Status != PQZStatus.Success) { return operationResponse.Status; }
+            if (operationResponse.Status != PQZStatus.OK) { return operationResponse.Status; }
 
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         private void TaskRefreshCallback(FENROBEXResponse response, Guid id, object data, PQZStatus status)
@@ -1403,7 +1403,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
             DateTime startTime = (DateTime)arr[1];
             DateTime endTime = (DateTime)arr[2];
 
-            if (status != PQZStatus.Success) { return; }
+            if (status != PQZStatus.OK) { return; }
 
             TaskDataSource dt = _currentDS;
             if (dt != null && _currentDS.Equals(server.GetServerCompositeKey()))
@@ -1415,15 +1415,15 @@ namespace FENROBEX.Client.ScheduleModule.Services
                 var logged_tasks_res = ParseLoggedTasksLoadRecord(response.GetRecord(0));
                 var tasks_res = ParseTasksLoadRecord(response.GetRecord(1));
 
-                if (logged_tasks_res.ResponseStatus == PQZStatus.Success && tasks_res.ResponseStatus == PQZStatus.Success)
+                if (logged_tasks_res.ResponseStatus == PQZStatus.OK && tasks_res.ResponseStatus == PQZStatus.OK)
                 {
-                    UILoggerUtils.Log("Refresh task . " + tasks_res.Response.Count() + " tasks arrived", LogLevel.Warn, false);
+                    UILoggerUtils.Log("Refresh task . " + tasks_res.Response.Count() + " tasks arrived", LogLevel.Warning, false);
                     TasksDiffResult? res = dt.SetData(logged_tasks_res.Response, tasks_res.Response);
 
                     if (res.HasValue)
                     {
 
-                        UILoggerUtils.Log("Refresh task . New refresh arrived", LogLevel.Warn, false);
+                        UILoggerUtils.Log("Refresh task . New refresh arrived", LogLevel.Warning, false);
 
                         _eventAggregator.GetEvent<TasksUpdatesEvent>().Publish(new TasksUpdateEventArgs(res.Value, server.GetServerCompositeKey()));
                     }
@@ -1461,7 +1461,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
 
                         foreach (String s in AddInStore.Update(localClientPipeline))
                         {
-                            UILoggerUtils.Log(s, LogLevel.Warn, false);
+                            UILoggerUtils.Log(s, LogLevel.Warning, false);
                         }
                     }
                 }
@@ -1500,7 +1500,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
 
                 if (TryGetHostUI(taskUIKey, out hostUI))
                 {
-                    return new Tuple<PQZStatus, TaskUIFactory_HostView>(PQZStatus.Success, hostUI);
+                    return new Tuple<PQZStatus, TaskUIFactory_HostView>(PQZStatus.OK, hostUI);
                 }
 
                 if (_isInTasksInitialization)
@@ -1515,7 +1515,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
                     hostUI = token.Activate<TaskUIFactory_HostView>(AddInSecurityLevel.FullTrust, taskUIKey.ToString());
                     hostUI.Init(null, null);
                     _taskUIConfigurationMap[taskUIKey] = hostUI;
-                    return new Tuple<PQZStatus, TaskUIFactory_HostView>(PQZStatus.Success, hostUI);
+                    return new Tuple<PQZStatus, TaskUIFactory_HostView>(PQZStatus.OK, hostUI);
                 }
                 Server server = _dataService.GetServer(serverKey);
 
@@ -1531,14 +1531,14 @@ namespace FENROBEX.Client.ScheduleModule.Services
                 }
 
                 UILoggerUtils.Log("Finished download UI addons", LogLevel.Info, false);
-                if (taskUIRecordExtractionStatus != PQZStatus.Success)
+                if (taskUIRecordExtractionStatus != PQZStatus.OK)
                 {
                     return new Tuple<PQZStatus, TaskUIFactory_HostView>(taskUIRecordExtractionStatus, null);
                 }
 
                 uploadCallback(TranslationManager.Instance.TranslateOrSetDefault("Schedule_DeploynigTaskUIServerMsg", "Deploying task wizard..."));
                 UILoggerUtils.Log("Start scan  UI addons", LogLevel.Info, false);
-                if (InitAddonsAfterDownload(taskTypeCode, taskVersion).Item1 != PQZStatus.Success)
+                if (InitAddonsAfterDownload(taskTypeCode, taskVersion).Item1 != PQZStatus.OK)
                 {
                     UILoggerUtils.Log("Init addon pipleline failed , unable to deploy wizard", LogLevel.Info, false);
                     return new Tuple<PQZStatus, TaskUIFactory_HostView>(PQZStatus.NetworkError, null);
@@ -1548,7 +1548,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
                 {
                     UILoggerUtils.Log("UI resolved ,starting up wizard", LogLevel.Info, false);
                     uploadCallback(TranslationManager.Instance.TranslateOrSetDefault("Schedule_LoadingTaskUIServerMsg", "Staring up task wizard..."));
-                    return new Tuple<PQZStatus, TaskUIFactory_HostView>(PQZStatus.Success, hostUI);
+                    return new Tuple<PQZStatus, TaskUIFactory_HostView>(PQZStatus.OK, hostUI);
                 }
 
                 UILoggerUtils.Log("Scanning failed , unable to deploy wizard", LogLevel.Info, false);
@@ -1576,14 +1576,14 @@ namespace FENROBEX.Client.ScheduleModule.Services
                 configurationParameterAndValue.AddParamWithValue(StandardConfigurationEnum.DataLength, UI_INSTALLATION_DOWNLOAD_CHANK_SIZE);
 
                 offset += UI_INSTALLATION_DOWNLOAD_CHANK_SIZE;
-                OperationRequestRecord opRecordRecord = new OperationRequestRecord(null, OperationType.DownloadTaskUI, configurationParameterAndValue);
+                OperationRequestRecord opRecordRecord = new OperationRequestRecord(null, OperationType.GET_TASK_UI, configurationParameterAndValue);
                 FENROBEXRequest reqd = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
                 reqd.AddRecord(opRecordRecord);
 
 
                 FENROBEXResultStatusPair<FENROBEXResponse> result = await _communicationService.RequestAsync(reqd, server.URL);
 
-                if (result.ResponseStatus != PQZStatus.Success)
+                if (result.ResponseStatus != PQZStatus.OK)
                 {
                     return result.ResponseStatus;
                 }
@@ -1652,7 +1652,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
                     return PQZStatus.NetworkError;
                 }
 
-                return PQZStatus.Success;
+                return PQZStatus.OK;
             }
 
             UILoggerUtils.Log("Failed to dowload files", LogLevel.Error, false);
@@ -1681,7 +1681,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
             }
             return (await Task.Run(() =>
                 {
-                    PQZStatus status = PQZStatus.Success;
+                    PQZStatus status = PQZStatus.OK;
                     try
                     {
                         this.CopyDirectory(taskSourceFolder, taskTargetFolder);
@@ -1717,7 +1717,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
             String[] add_in_removals = AddInStore.UpdateAddIns(addOnFolder);
             foreach (String t in add_in_removals)
             {
-                UILoggerUtils.Log("Loading task pipeline: " + t, LogLevel.Warn, false);
+                UILoggerUtils.Log("Loading task pipeline: " + t, LogLevel.Warning, false);
             }
 
             ICollection<AddInToken> tokens = AddInStore.FindAddIns(typeof(TaskUIFactory_HostView), pipeLine, addOnFolder);
@@ -1750,7 +1750,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
                 }
             }
 
-            return new Tuple<PQZStatus, string>(PQZStatus.Success, "Add-on pipelie folder doesn't exist");
+            return new Tuple<PQZStatus, string>(PQZStatus.OK, "Add-on pipelie folder doesn't exist");
         }
 
         public void GetTaskGroupsSupported(ServerCompositeKey serverKey, Action<PQZStatus, List<String>> callback)
@@ -1775,7 +1775,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
         void GetTaskGroupsCallback(FENROBEXResponse response, Guid requestID, object state, PQZStatus status)
         {
             Action<PQZStatus, List<String>> callback = (state as object[])[1] as Action<PQZStatus, List<String>>;
-            if (status != PQZStatus.Success)
+            if (status != PQZStatus.OK)
             {
                 callback(PQZStatus.NetworkError, null);
             }
@@ -1794,7 +1794,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
                 if (icr != null && icr.Configuration != null && icr.Configuration.Count > 0)
                 {
                     List<string> configurationStrings = ConvertConfigurationsToStrings(icr.Configuration);
-                    callback(PQZStatus.Success, configurationStrings);
+                    callback(PQZStatus.OK, configurationStrings);
                 }
                 else
                 {
@@ -1813,8 +1813,8 @@ namespace FENROBEX.Client.ScheduleModule.Services
 
             ConfigurationParameterAndValueContainer confs = new ConfigurationParameterAndValueContainer();
 
-            StandardConfiguration sc = new StandardConfiguration(StandardConfigurationEnum.ClientTaskProtocolGroup, FENROBEXType.String);
-            FENROBEXValue<string> value = new FENROBEXValue<string>(taskGroup, FENROBEXType.String);
+            StandardConfiguration sc = new StandardConfiguration(StandardConfigurationEnum.ClientTaskProtocolGroup, FENROBEXType.STRING);
+            FENROBEXValue<string> value = new FENROBEXValue<string>(taskGroup, FENROBEXType.STRING);
             confs.Add(sc, value);
 
             OperationRequestRecord getConfigurationRequest = new OperationRequestRecord(null, OperationType.GetSupportedClientTasks, confs);
@@ -1828,7 +1828,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
         void GetTaskTypesCallback(FENROBEXResponse response, Guid requestID, object state, PQZStatus status)
         {
             Action<PQZStatus, List<String>> callback = (state as object[])[1] as Action<PQZStatus, List<String>>;
-            if (status != PQZStatus.Success)
+            if (status != PQZStatus.OK)
             {
                 callback(PQZStatus.NetworkError, null);
             }
@@ -1847,7 +1847,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
                 if (opResponseRecord != null && opResponseRecord.OperationConfigurationResult != null && opResponseRecord.OperationConfigurationResult.Count > 0)
                 {
                     List<string> configurationStrings = ConvertConfigurationsToStrings(opResponseRecord.OperationConfigurationResult);
-                    callback(PQZStatus.Success, configurationStrings);
+                    callback(PQZStatus.OK, configurationStrings);
                 }
                 else
                 {
@@ -1858,7 +1858,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
 
         void GetTaskUICallback(FENROBEXResponse response, Guid requestID, object state, PQZStatus status)
         {
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 object[] arr = state as object[];
                 String taskCode = (String)arr[0];
@@ -1888,7 +1888,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
                         TaskUIFactory_HostView hostUI = null;
                         if (TryGetHostUI(key, out hostUI))
                         {
-                            callback(PQZStatus.Success, desc, hostUI);
+                            callback(PQZStatus.OK, desc, hostUI);
                             return;
                         }
                         else
@@ -1940,7 +1940,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
                         _isInTasksInitialization = true;
                         foreach (String t in add_in_removals)
                         {
-                            UILoggerUtils.Log("Loading task pipeline: " + t, LogLevel.Warn, false);
+                            UILoggerUtils.Log("Loading task pipeline: " + t, LogLevel.Warning, false);
                         }
 
                         ICollection<AddInToken> tokens = AddInStore.FindAddIns(typeof(TaskUIFactory_HostView), serverPipeLine, addOnFolder);

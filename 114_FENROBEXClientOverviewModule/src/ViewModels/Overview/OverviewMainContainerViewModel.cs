@@ -27,14 +27,11 @@ using FENROBEX.Client.OverviewModule.Events;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Client.Infrastructers.Data.RTData;
 using FENROBEX.Data.LineDiagram.Utils;
-using FENROBEX.Data.Measurements.PowerQuality;
 using FENROBEX.Client.Infrastructers.Enums.Overview;
-using FENROBEX.Data.PowerQuality.Status;
 using FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps;
 using FENROBEX.Client.Infrastructers.ViewModels.Overview;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.PowerQuality.Enums;
-using FENROBEX.Client.Infrastructers.Events.NaviagtionEvents;
 using FENROBEX.Data.Device;
 
 namespace FENROBEX.Client.OverviewModule.ViewModels.Overview

@@ -1,5 +1,4 @@
 using DevExpress.Xpf.Core;
-using FENROBEX.Client.OverviewModule.ViewModels.Map;
 using System.Windows;
 using System.Windows.Controls;
 

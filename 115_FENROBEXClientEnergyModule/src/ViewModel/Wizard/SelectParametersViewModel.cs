@@ -1,4 +1,3 @@
-using DevExpress.Mvvm.POCO;
 using Microsoft.Practices.Prism.Commands;
 using FENROBEX.Client.EnergyModule.Data;
 using FENROBEX.Client.EnergyModule.Data.Enums;

@@ -15,7 +15,6 @@ using FENROBEX.CommonUI.Enums;
 using FENROBEX.Translator;
 using FENROBEX.Client.EnergyModule.Data;
 using FENROBEX.Client.EnergyModule.Data.Enums;
-using FENROBEX.Common.ConstData.TOU;
 
 namespace FENROBEX.Client.EnergyModule.ViewModel.Wizard
 {

@@ -136,10 +136,10 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
             preMargin = 0;
             postMargin = 0;
             string requestedEventsContainerStr;
-            if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.EventsDetailsContainer, out requestedEventsContainerStr))
+            if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.XMLTaskEventLogParameters, out requestedEventsContainerStr))
             {
                 ConfigurationParameterAndValueContainer requestedEventsRecords = PQZxmlReader.ReadConfigurationAndValueContainer(requestedEventsContainerStr);
-                return GetEventsLogFromContainer(requestedEventsRecords, ref eventsList, ref customEvents, ref preMargin, ref postMargin);
+                return GetEventsLogFromContainer(requestedEventsRecords, out eventsList, out customEvents, out preMargin, out postMargin);
             }
             return false;
         }
@@ -227,7 +227,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
             try
             {
                 byte[] data = PQZBinaryWriter.WriteMessage(request);
-                FENROBEXResponse response = PQZBinaryReader.ReadMessage(_binaryRequest.Invoke(data), false) as FENROBEXResponse;
+                FENROBEXResponse response = PQZBinaryReader.ReadMessage(_binaryRequest.Invoke(data), null, false) as FENROBEXResponse;
                 return response;
             }
             catch
@@ -263,12 +263,12 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
             Guid.TryParse(debuggerProfilerID, out selectedCompId);
             bool isRawDataRequired = true;
             // Raw data defaults to required when the custom flag is absent.
-            if (!taskConfiguration.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.IsRawDataRequired.ToString(), FENROBEXType.Bool),
+            if (!taskConfiguration.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.IsRawDataRequired.ToString(), FENROBEXType.BOOL),
                                                                                 out isRawDataRequired))
             {
                 isRawDataRequired = true;
             }
-            GetCommonConfigurations(taskConfiguration, out startTimeTicks, out endTimeTicks, out PQZOffset, out waitForDatainHours, out electricalSystemMappingPerComp, out componentMeasurementPointsToMeasurements, isRawDataRequired: isRawDataRequired, selectedComponentId: selectedCompId);
+            GetCommonConfigurations(taskConfiguration, out startTimeTicks, out endTimeTicks, out PQZOffset, out waitForDatainHours, out electricalSystemMappingPerComp, out componentMeasurementPointsToMeasurements, isOnlyOnTriggeredComponent: isRawDataRequired, eventSourceID: selectedCompId);
             taskSelectedTimeZone = GetTaskSelectedTimeZone(taskConfiguration);
 
             // An empty result from here makes Run throw "Error while creating files", so the task
@@ -635,7 +635,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
                 // Notification text is built from the current description. On the success path the
                 // description is only set afterwards, so the message carries the earlier or
                 // failure text.
-                GetEmailSMSNotificationMessage(componentsNames, _taskName, "1.0.0.49", triggerType, _taskState.Description, TASK_GROUP, TASK_TYPE, ref emailNotificationMessage, ref smsNotificationMessage, eventBase, requestedEEC, offset);
+                GetEmailSMSNotificationMessage(componentsNames, _taskName, "1.0.0.49", triggerType, _taskState.Description, TASK_GROUP, TASK_TYPE, out emailNotificationMessage, out smsNotificationMessage, eventBase, requestedEEC, offset);
 
 
                 _taskState.EmailNotificationMessage = emailNotificationMessage;
@@ -783,7 +783,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
             string taskSelectedTimeZone;
             Dictionary<Guid, SystemElectricalMappingByTime> electricalSystemMappingPerComp;
             Dictionary<ComponentMeasurementPoint, string> componentMeasurementPointsToMeasurements;
-            GetCommonConfigurations(taskConfiguration, out startTimeTicks, out endTimeTicks, out PQZOffset, out waitForDatainHours, out electricalSystemMappingPerComp, out componentMeasurementPointsToMeasurements, isRawDataRequired: false);
+            GetCommonConfigurations(taskConfiguration, out startTimeTicks, out endTimeTicks, out PQZOffset, out waitForDatainHours, out electricalSystemMappingPerComp, out componentMeasurementPointsToMeasurements, isOnlyOnTriggeredComponent: false);
             taskSelectedTimeZone = GetTaskSelectedTimeZone(taskConfiguration);
 
             if (componentMeasurementPointsToMeasurements == null || componentMeasurementPointsToMeasurements.Keys.Count == 0)

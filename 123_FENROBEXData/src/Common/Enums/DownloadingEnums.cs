@@ -53,5 +53,9 @@ namespace FENROBEX.Data.Common.Enums
         /// not defined
         /// </summary>
         NotDefined,
+        // Names the server and other parts use.
+        NODENetwork,
+        Channel,
+        PQSystem,
     }
 }

@@ -50,6 +50,13 @@ namespace FENROBEX.Data.Common.Fetching
         NetworkShare,
         ModbusTcp,
         Insite,
-        PartialInstantConfigurationFetch
+        PartialInstantConfigurationFetch,
+        eTiger,
+        RTFetch,
+        RTEthernet,
+        NoDefined,
+        FtpFetch,
+        BrowseFetch,
+        SftpFetch
     }
 }

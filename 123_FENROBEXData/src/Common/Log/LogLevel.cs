@@ -22,6 +22,9 @@ namespace FENROBEX.Data.Common.Log
         TraceVerbose,
         // Names the server and other parts use.
         System,
-        Unknown
+        Unknown,
+        Fine,
+        LOG_LEVEL_DEBUG,
+        LOG_LEVEL_INFORMATION
     }
 }

@@ -37,7 +37,19 @@ namespace FENROBEX.Data.Common.Statuses
         ConnectionIssuesHaveBeenDetected,
         Ok,
         Fatal,
-        Corrupted
+        Corrupted,
+        Load,
+        Close,
+        Off,
+        Open,
+        Overloaded,
+        Operational,
+        NotConfigured,
+        Uninitialized,
+        ZeroFeeders,
+        SeriousWarning,
+        Incompatible,
+        Empty
     }
 
     /// <summary>
@@ -65,6 +77,9 @@ namespace FENROBEX.Data.Common.Statuses
         Fetching,
         Disconnected,
         ComponentIsNotFetchingData,
+        DataFetchingDenied,
+        Receiving,
+        Error,
     }
 
     /// <summary>

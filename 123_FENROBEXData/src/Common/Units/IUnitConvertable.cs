@@ -223,6 +223,20 @@ namespace FENROBEX.Data.Common.Units
         Hz = 53,
         Boolean = 54,
         Dgree = 55,
-        Degree = 56
+        Degree = 56,
+        HertzPerSecond = 57,
+        Fraction = 58,
+        UNITS_ANGLE = 59,
+        Angle = 60,
+        CapacitiveInductive = 61,
+        Percentage = 62,
+        PRCNT = 63,
+        PF = 64,
+        DEG = 65,
+        IndCapPF = 66,
+        Count = 67,
+        Ratio = 68,
+        Percentage_of_Samples = 69,
+        PowerFactor = 70
     }
 }

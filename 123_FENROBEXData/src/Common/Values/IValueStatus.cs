@@ -80,7 +80,9 @@ namespace FENROBEX.Data.Common.Values
         NotFlagged,
         NotExist,
         Normal,
-        NOT_VALID_DATA
+        NOT_VALID_DATA,
+        otherError,
+        UNINITIALIZED
     }
 
     /// <summary>

@@ -526,6 +526,23 @@ namespace FENROBEX.Data.Component.Enum
         IQ4K,
         IQ400Lite,
         PQZ,
-        LNConnectPlus
+        LNConnectPlus,
+        DEFAULT,
+        NCU,
+        DECU,
+        EDECU,
+        ESNIFFER,
+        EFlorence92,
+        EFlorence92LV,
+        EvbelorRecorder,
+        SpecialFieldPQ,
+        FieldPQ,
+        ELICERecorder,
+        PQube2,
+        PQube3,
+        NonPowerQualityMeter,
+        PQubeG5,
+        PQubePure,
+        PQubeMini
     }
 }

@@ -30,10 +30,9 @@ namespace FENROBEX.Data.Configurations.Enums
         EnergyStudy,
         Normal,
         Calculate,
-        Harmonic,
-        NoAggregation,
-        Total,
-        AverageCalculationWithoutEmbeddedData,
-        Fixed
+        WaveForm,
+        PQPCC,
+        FFT,
+        MaximumPQ
     }
 }

@@ -135,6 +135,10 @@ namespace FENROBEX.Data.Configurations.Enums
         ChannelType_ReceivedSinglePhase,
         ChannelType_Neutral,
         ChannelType_Ground,
-        MillAmpTransformer
+        MillAmpTransformer,
+        Electric,
+        Temperatur,
+        Vibration,
+        OpticalPower
     }
 }

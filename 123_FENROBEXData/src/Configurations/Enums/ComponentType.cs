@@ -35,6 +35,7 @@ namespace FENROBEX.Data.Configurations.Enums
         Collector900,
         Collector1800,
         DemoCollector900,
-        PQTV
+        PQTV,
+        Device
     }
 }

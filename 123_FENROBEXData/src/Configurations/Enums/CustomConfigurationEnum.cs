@@ -211,6 +211,22 @@ namespace FENROBEX.Data.Configurations.Enums
         MAPPING_MODBUS_LIST,
         PCC,
         HV,
-        MV
+        MV,
+        CertificateData,
+        CAData,
+        CertificateFilePath,
+        CertificatePassword,
+        CAFilePath,
+        DeviceType,
+        StationToUtilityTagGateWay,
+        Username,
+        BackupConfiguration,
+        GatewayLocation,
+        Export_Basedon_Template_IsRunOnlyOnTriggeredComponent,
+        ExportBasedOnTemplate_BasedOnTemplates,
+        ExportBasedOnTemplate_AngleMode,
+        ExportBasedOnTemplate_FlaggingApproach,
+        ConfigurationFileCode,
+        ClientBlackList
     }
 }

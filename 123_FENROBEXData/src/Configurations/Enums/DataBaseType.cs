@@ -31,6 +31,16 @@ namespace FENROBEX.Data.Configurations.Enums
         SqlServer,
         FILE_SERVER,
         Site,
-        Local
+        Local,
+        INTERNAL,
+        EXTERNAL,
+        InTouch,
+        OSIsoft,
+        OpenHistorian,
+        FENROBEXOnline,
+        EMBEDDED,
+        SQLEXPRESS,
+        TimeScaleDB,
+        SQLServerExpress
     }
 }

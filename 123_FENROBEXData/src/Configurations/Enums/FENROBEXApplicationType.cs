@@ -24,6 +24,14 @@ namespace FENROBEX.Data.Configurations.Enums
         Collector,
         PushServer,
         QscadaServer,
-        REMOTE_SERVER
+        REMOTE_SERVER,
+        Professional,
+        SETUP,
+        AnalyticsModule,
+        Tracking,
+        QualityAnalyzer,
+        LocalAnalysis,
+        G5,
+        GMax
     }
 }

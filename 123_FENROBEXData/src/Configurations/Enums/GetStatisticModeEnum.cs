@@ -8,6 +8,8 @@ namespace FENROBEX.Data.Configurations.Enums
        LINEAR, // we will reuse that same enum anf later if we will get more request for other str. we will change it here
        DenormBestFit,
        // Names the server and other parts use.
-       Statistics
+       Statistics,
+       FixAbsoluteNominal,
+       FlagBased
     }
 }

@@ -23,6 +23,11 @@ namespace FENROBEX.Data.Configurations.Enums
         OK,
         LoginFailed,
         closed,
-        Down
+        Down,
+        NotInitalized,
+        Inalizing,
+        Initalized,
+        RunningWithErrors,
+        RunningWithAlarms
     }
 }

@@ -154,6 +154,15 @@ namespace FENROBEX.Data.Configurations.Enums
 		Scada_ThreePhaseToGround_SinglePhasePMs,
 		Scada_ThreePhaseToGround_ThreePhasePMs,
 		Scada_SinglePhaseToGround_SinglePhasePMs,
-		EmphasysReport_Delta_ThreePhasePMs
+		EmphasysReport_Delta_ThreePhasePMs,
+		SinglePhaseLineToLine,
+		MultiPhase,
+		LineToLine,
+		SinglePhaseToNeutral,
+		SinglePhaseToGround,
+		TwoPhaseVerticalPhaseAngel,
+		TwoPhaseHorizontalPhaseAngel,
+		Equilibrium,
+		ProtectionFactor
 	}
 }

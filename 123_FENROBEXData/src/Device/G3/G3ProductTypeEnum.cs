@@ -11,5 +11,8 @@ namespace FENROBEX.Data.Device.G3
 		ACR = 2,
 		EQC = 3,
       PQA312_2 = 0x3535,
+      // Names the server and other parts use.
+      Unknown = 13622,
+      None = 13623,
     }
 }

@@ -7,6 +7,8 @@ namespace FENROBEX.Data.Events.Enums
 	{
 		NotAggregated = 0,
 
-		Aggregated = 1
+		Aggregated = 1,
+		// Names the server and other parts use.
+		PerCurve = 2
 	}
 }

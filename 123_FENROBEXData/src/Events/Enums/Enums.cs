@@ -416,7 +416,9 @@ namespace FENROBEX.Data.Events.Enums
 		Device = 24,
 		BinningConditionFilter = 25,
 		User = 26,
-		Software = 27
+		Software = 27,
+		UTE = 28,
+		ControlSignaling = 29
 	}
 
 	#endregion // GenerateByEnum
@@ -495,7 +497,9 @@ namespace FENROBEX.Data.Events.Enums
 		Done = 23,
 		NoExceptionFound = 24,
 		NoStatus = 25,
-		NA = 26
+		NA = 26,
+		DisturbanceInitiated = 27,
+		InsideInterest = 28
 	}
 
 	#endregion // EventStatusEnum
@@ -584,7 +588,10 @@ namespace FENROBEX.Data.Events.Enums
 		NoLimitation,
 		EntireEvents,
 		TILL,
-		EventsStartCanExceedEndTime
+		EventsStartCanExceedEndTime,
+		FixLimitInconclusive,
+		PerClass,
+		NumberOfRecords
 	}
 
 	#endregion // LimitEnum
@@ -907,7 +914,9 @@ namespace FENROBEX.Data.Events.Enums
 		UnSegmented,
 		Compress,
 		AllEvents,
-		COUNT
+		COUNT,
+		Event,
+		Latest
 	}
 
 	#endregion // SegmentationTypeEnum

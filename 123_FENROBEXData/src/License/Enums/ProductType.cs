@@ -17,6 +17,8 @@ namespace FENROBEX.Data.License.Enums
         PushServer,
         // Names the server and other parts use.
         ForQscadaServer,
-        ForPushServer
+        ForPushServer,
+        Unknown,
+        LocalAnalysis
     }
 }

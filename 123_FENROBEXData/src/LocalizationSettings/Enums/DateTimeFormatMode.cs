@@ -19,6 +19,12 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         DateTimeFormat = 3,
         // Names the server and other parts use.
         CULTURE_INVARIANT = 4,
-        CULTURE_SPECIFIC = 5
+        CULTURE_SPECIFIC = 5,
+        FromCustomCulture = 6,
+        FromCurrentCulture = 7,
+        UseCustomCulture = 8,
+        CreateFormat = 9,
+        ManualFormat = 10,
+        SystemDefault = 11
     }
 }

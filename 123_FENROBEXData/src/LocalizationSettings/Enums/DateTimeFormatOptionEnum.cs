@@ -57,6 +57,15 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         FullDateMilisec,
         DateDivSlashCustomTimeNoSecFullYear,
         ShortWithTime,
-        DateFormat
+        DateFormat,
+        Task,
+        Mdhms,
+        LongDateTime,
+        LongSimpleTime,
+        ShortDefaultTime,
+        DateTimeFormat_SlashNetherX1,
+        DateTimeFormat_NetherX1,
+        DayMonthYearHoursMinSecMiliSec,
+        MMM_dd_yyyy_hh_mm_ss
     }
 }

@@ -10,6 +10,7 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         AutoCultureLocale,
         // Names the server and other parts use.
         InvariantCulture,
-        Locale
+        Locale,
+        CustomCulture
     }
 }

@@ -17,6 +17,11 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         CustomTimeZone,
         [LocalizedDescription("Common_UTCOffsetType_Manual", "Manual")]
         Manual,
-        Specific
+        Specific,
+        // Names the server and other parts use.
+        FromTimeZone,
+        FromCurrentTimeZone,
+        CustomUTCOffset,
+        ClientDefaultTimeZone
     }
 }

@@ -72,6 +72,15 @@ namespace FENROBEX.Data.Measurements.Enums
         CalculationByRMS = 38,
         AvgOfAvg = 39,
         Default = 40,
-        Mean = 41
+        Mean = 41,
+        RootMeanSquare = 42,
+        AngleDegree = 43,
+        Unkwown = 44,
+        SimpleNumber = 45,
+        AngularAverange = 46,
+        Magnitude = 47,
+        Real = 48,
+        Inst = 49,
+        NoCalc = 50
     }
 }

@@ -349,5 +349,14 @@ public enum CalculationBase : ushort
     UPDATE,
     FIFO,
     PRECISE,
-    NONE_NEED_FOR_CALCULATION
+    NONE_NEED_FOR_CALCULATION,
+    BySecond,
+    MS200,
+    Variable,
+    PCCValues,
+    OriginalMeasurementValues,
+    Both,
+    OneWeek,
+    CycBase,
+    NrmBase
 }

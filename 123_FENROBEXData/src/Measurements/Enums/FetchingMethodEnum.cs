@@ -106,6 +106,10 @@ namespace FENROBEX.Data.Measurements.Enums
         OnLine,
         DisplayInLVS,
         Binary,
-        InstantWithReport
+        InstantWithReport,
+        ApplyingAvgCalculationType,
+        ROWSDevice,
+        Custom,
+        ROWSDatabase
     }
 }

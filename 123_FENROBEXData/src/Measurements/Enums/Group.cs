@@ -1386,6 +1386,8 @@ namespace FENROBEX.Data.Measurements.Enums
         KBLCpd,
         KBLRaw,
         EnergyImportActive,
-        EnergyImportReactive
+        EnergyImportReactive,
+        SamplesValue,
+        Instantaneous
     }
 }

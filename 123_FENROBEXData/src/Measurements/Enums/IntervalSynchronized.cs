@@ -226,6 +226,15 @@ namespace FENROBEX.Data.Measurements.Enums
         Instant,
         Sync10Sec,
         Active,
-        INTERVAL_19
+        INTERVAL_19,
+        IntervalPositionInSecond,
+        AsMeasured,
+        INTER_RealTime,
+        Sec2,
+        Sec200,
+        Sec3,
+        Sec6,
+        ActivationWhole,
+        MaxSynch
     }
 }

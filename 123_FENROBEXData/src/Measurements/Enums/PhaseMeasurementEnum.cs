@@ -670,7 +670,11 @@ namespace FENROBEX.Data.Measurements.Enums
         ResidualN,
         NeutralN,
         Blank,
-        NonStandard
+        NonStandard,
+        ZeroSequenceCurrent,
+        Velocity,
+        Damping,
+        DampingRatio
 
     }
 }

@@ -13,6 +13,8 @@ namespace FENROBEX.Data.Measurements.Enums
         Power, 
         Line,
         Freq,
-        Unknown
+        Unknown,
+        // Names the server and other parts use.
+        Single
     }
 }

@@ -143,6 +143,13 @@ namespace FENROBEX.Data.Measurements.Enums
         FirstOrder,
         Instantinous,
         Inst,
-        EnergyActive
+        EnergyActive,
+        Support,
+        ByPhase,
+        NotDefined,
+        Instantaneous,
+        Fundamental,
+        TimeDomain,
+        Cnt
     }
 }

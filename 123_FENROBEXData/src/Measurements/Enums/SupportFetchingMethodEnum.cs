@@ -41,6 +41,7 @@ namespace FENROBEX.Data.Measurements.Enums
         FetchVersionDependedUnitC3,
         Fetch,
         Support,
-        IfOtherMethodNotSupported
+        IfOtherMethodNotSupported,
+        FetchingOnlyWithAvgCalculationType
     }
 }

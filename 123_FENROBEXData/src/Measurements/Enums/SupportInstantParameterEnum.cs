@@ -59,5 +59,6 @@ namespace FENROBEX.Data.Measurements.Enums
         InstantWithSynch,
         InstantWithEnergySynch,
         Always,
+        CannotSupportInstantParameter,
     }
 }

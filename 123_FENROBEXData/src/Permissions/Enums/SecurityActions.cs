@@ -32,6 +32,21 @@ namespace FENROBEX.Data.Permissions.Enums
         // Names the server and other parts use.
         AddUser,
         AutoFetch,
-        AddComp
+        AddComp,
+        SelectAction,
+        TypeDefinition,
+        View,
+        AreRealTimeParmaetersSupported,
+        SupportCompensationSystemsInOverview,
+        CanShowComonentOnMap,
+        IsElectricalModuleSupported,
+        IsEnergyModuleSupported,
+        AddComponents,
+        ScheduleTask,
+        IsAdmin,
+        UnknownError,
+        AuthenticateLocalUserAsAdminUser,
+        NoSecurityRequired,
+        FmModule
     };
 }

@@ -22,6 +22,10 @@ namespace FENROBEX.Data.Permissions.Enums
         FeatureUnavailable,
         None,
         Readable,
-        Writeable
+        Writeable,
+        // Names the server and other parts use.
+        Password,
+        Allowed,
+        Denied
     }
 }

@@ -14,6 +14,7 @@ namespace FENROBEX.Data.Permissions.Enums
         [LocalizedDescriptionAttribute("Change password")]
         ResetPassword = 2,
         // Names the server and other parts use.
-        ChangePassword = 3
+        ChangePassword = 3,
+        CreateComponent = 4
     }
 }

@@ -326,6 +326,16 @@ namespace FENROBEX.Data.PowerQuality.Enums
         SagSwell,
         Harmonic,
         Transient,
-        TransientRMSChange
+        TransientRMSChange,
+        Failed,
+        Passed,
+        FailByTargetComplianceNoAnalysis,
+        PassByAssessedTimeNoAnalysis,
+        INSUFFICIENT,
+        COMPLIANT,
+        NotPresented,
+        OutOfRange,
+        DataMissing,
+        InProgress
     }
 }

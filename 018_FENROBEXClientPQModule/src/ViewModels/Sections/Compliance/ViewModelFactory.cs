@@ -29,15 +29,15 @@ namespace FENROBEX.Client.PQModule.ViewModels.Sections.Compliance
                     {
                         switch (summary.ComplianceTopology)
                         {
-                            case Data.Configurations.Enums.TopologyEnum.SinglePhaseNeutral:
-                            case  Data.Configurations.Enums.TopologyEnum.SplitPhase:
+                            case FENROBEX.Data.Configurations.Enums.TopologyEnum.SinglePhaseNeutral:
+                            case  FENROBEX.Data.Configurations.Enums.TopologyEnum.SplitPhase:
                                 // Single-phase-neutral and split phase share the single-phase
                                 // harmonic table.
                                 return new SinglePhaseMultiHarmonicTableViewModel(paramSummary, summary, paramSummary.StatisticRulesSummaryList, false, true);
-                            case Data.Configurations.Enums.TopologyEnum.ThreePhaseDelta:
-                            case Data.Configurations.Enums.TopologyEnum.ThreePhaseWye:
+                            case FENROBEX.Data.Configurations.Enums.TopologyEnum.ThreePhaseDelta:
+                            case FENROBEX.Data.Configurations.Enums.TopologyEnum.ThreePhaseWye:
                                 return new MultiHarmonicsTableViewModel(paramSummary, summary, paramSummary.StatisticRulesSummaryList, false, true);
-                            case Data.Configurations.Enums.TopologyEnum.SinglePhase:
+                            case FENROBEX.Data.Configurations.Enums.TopologyEnum.SinglePhase:
                             default:
                                 return null;
                         }

@@ -14,7 +14,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask.Data
         {
             TaskID = taskID;
             Name = taskName;
-            StateCode = TaskStateCode.NotStarted;
+            StateCode = TaskStateCode.Starting;
             // Falls back to the English text when the translation key has no entry.
             Description = TranslationManager.Instance.TranslateOrSetDefault(
                 "ExportNotificationTask_DataAvailabilityNotificationTaskState_CreatingNotificationFiles", "Creating Data Availability Notification files");

@@ -31,7 +31,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask.Data
         /// </summary>
         public static OperationStatus SuccessfullStatus
         {
-            get { return new OperationStatus("", OperationCode.NO_ERROR); }
+            get { return new OperationStatus("", OperationCode.Successfull); }
         }
     }
 }

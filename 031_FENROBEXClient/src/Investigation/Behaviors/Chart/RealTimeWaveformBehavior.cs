@@ -1,7 +1,5 @@
 using DevExpress.Xpf.Charts;
 using Microsoft.Practices.Prism.Commands;
-using FENROBEX.Client.Infrastructers.RTS;
-using FENROBEX.Client.Investigation.Behaviors.Chart.Tools;
 using FENROBEX.Client.Investigation.Data;
 using FENROBEX.Client.Investigation.Utils;
 using FENROBEX.Client.Investigation.ViewModels;
@@ -11,7 +9,6 @@ using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.CommonUI.ViewModels;
-using FENROBEX.CommonUI.Views.CommonControls;
 using FENROBEX.Translator;
 using System;
 using System.Collections.Generic;

@@ -18,9 +18,7 @@ namespace FENROBEX.Client.Investigation.CustomControls.Filter
 
     using FENROBEX.Client.Investigation.ViewModels.Wizard;
     using Microsoft.Practices.Prism.Commands;
-    using PQZTranslation;
     using FENROBEX.Client.Investigation.Data;
-    using FENROBEX.Client.Infrastructers.Models;
 
     /// <summary>
     /// The view model class for adding filter.

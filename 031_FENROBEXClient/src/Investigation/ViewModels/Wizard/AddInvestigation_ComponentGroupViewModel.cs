@@ -7,7 +7,6 @@ using FENROBEX.Client.Investigation.Controllers;
 using FENROBEX.Client.Investigation.Services;
 using FENROBEX.CommonUI;
 using FENROBEX.CommonUI.ViewModels;
-using FENROBEX.Data.WebApi.Facade.Services;
 using FENROBEX.Translator;
 using System;
 using System.Collections.Generic;

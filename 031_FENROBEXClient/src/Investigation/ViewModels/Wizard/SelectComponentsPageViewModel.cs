@@ -2,11 +2,8 @@ using FENROBEX.Client.Investigation.Controllers;
 using FENROBEX.Client.Investigation.Services;
 using FENROBEX.Client.Infrastructers.Events.ComponentTreeEvents;
 using FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree;
-using FENROBEX.Client.Infrastructers.Views.Behaviors;
-using FENROBEX.CommonUI.DragDrop;
 using FENROBEX.CommonUI.ViewModels;
 using FENROBEX.CommonUI.ViewModels.Wizard;
-using FENROBEX.CommonUI.Views.Wizard;
 using FENROBEX.Data.Configurations.Tag;
 using FENROBEX.Translator;
 using System;
@@ -18,7 +15,6 @@ using Microsoft.Practices.ServiceLocation;
 using FENROBEX.Client.Infrastructers;
 using System.Linq;
 using System.Collections.Generic;
-using FENROBEX.CommonUI.Localization;
 
 
 namespace FENROBEX.Client.Investigation.ViewModels.Wizard

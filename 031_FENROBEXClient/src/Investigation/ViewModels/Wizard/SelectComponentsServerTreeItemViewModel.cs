@@ -14,7 +14,6 @@ using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
 using FENROBEX.Client.Investigation.Enums;
 using System.Windows.Controls;
-using FENROBEX.CommonUI.Localization;
 
 
 namespace FENROBEX.Client.Investigation.ViewModels.Wizard

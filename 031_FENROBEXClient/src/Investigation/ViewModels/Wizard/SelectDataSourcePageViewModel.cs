@@ -11,7 +11,6 @@ using Microsoft.Practices.Prism.Logging;
 using FENROBEX.Client.Investigation.Controllers;
 using System.ComponentModel;
 using FENROBEX.Translator;
-using FENROBEX.CommonUI.Localization;
 
 namespace FENROBEX.Client.Investigation.ViewModels.Wizard
 {

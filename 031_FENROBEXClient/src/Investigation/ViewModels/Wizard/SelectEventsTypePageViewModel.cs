@@ -1,5 +1,4 @@
 using FENROBEX.CommonUI;
-using FENROBEX.CommonUI.Data.Investigation.DataSource.Events;
 using FENROBEX.CommonUI.ViewModels.Wizard;
 using FENROBEX.Translator;
 

@@ -8,7 +8,6 @@ using FENROBEX.Client.Infrastructers.ViewModels.Configuration;
 using FENROBEX.Client.Investigation.Controllers;
 using FENROBEX.Client.Investigation.Data;
 using FENROBEX.Client.Investigation.Services;
-using FENROBEX.CommonUI.Constants;
 using FENROBEX.CommonUI.CustomControls;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Utils;

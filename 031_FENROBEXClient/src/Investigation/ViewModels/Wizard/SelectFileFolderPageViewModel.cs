@@ -4,7 +4,6 @@ using Microsoft.Practices.Prism.Logging;
 using FENROBEX.Client.Investigation.Controllers;
 using FENROBEX.Client.Investigation.Data;
 using FENROBEX.Client.Investigation.Services;
-using FENROBEX.CommonUI.Constants;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.CommonUI.ViewModels;

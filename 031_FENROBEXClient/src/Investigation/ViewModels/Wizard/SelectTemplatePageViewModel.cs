@@ -3,7 +3,6 @@ using Microsoft.Practices.Prism.Logging;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree;
 using FENROBEX.Client.Investigation.Controllers;
-using FENROBEX.Client.Investigation.Events;
 using FENROBEX.Client.Investigation.Services;
 using FENROBEX.CommonUI.ViewModels.Wizard;
 using FENROBEX.Translator;

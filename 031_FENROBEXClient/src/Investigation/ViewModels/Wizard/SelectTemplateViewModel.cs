@@ -6,8 +6,6 @@ using FENROBEX.Client.Investigation.Controllers;
 using FENROBEX.Client.Investigation.Data;
 using FENROBEX.Client.Investigation.Services;
 using FENROBEX.CommonUI.Template;
-using FENROBEX.CommonUI.UIContracts;
-using FENROBEX.CommonUI.UIContracts.Interfaces;
 using FENROBEX.CommonUI.ViewModels;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree;
-using FENROBEX.Client.Investigation.ViewModels.Tabs;
 using FENROBEX.Data.Configurations;
 
 

@@ -1,6 +1,4 @@
 using DevExpress.Xpf.Grid;
-using DevExpress.Xpf.Grid.Native;
-using FENROBEX.CommonUI.Common.CommonDialogs;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,5 +1,3 @@
-using FENROBEX.CommonUI.Common;
-using FENROBEX.CommonUI.Common.CustomComboBoxColumn;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -522,12 +522,12 @@ namespace FENROBEX.Client.SetupModule.ViewModels.ClientSettings.Workspace
 
             MessageWindow exitWindow = new MessageWindow(TranslationManager.Instance.TranslateOrSetDefault("Setup_ClientSettingsTreeItemType_LocalizationSettings", "Localization Settings"),
                                                             TranslationManager.Instance.TranslateOrSetDefault("Setup_ClientSettings_RestartMessage", "You need to restart the application so that the changed settings will take effect."),
-                                                            Client.Infrastructers.Enums.MessageWindowButtonType.OK_CANCEL);
+                                                            Client.Infrastructers.Enums.MessageWindowButtonType.OKCancel);
 
             // The dialog's result is not read, so OK and Cancel behave the same.
             exitWindow.ShowDialog();
 
-            return new Tuple<PQZStatus, String>(PQZStatus.Success, "");
+            return new Tuple<PQZStatus, String>(PQZStatus.OK, "");
         }
 
         protected override object[] CreateDataForSavingWorkspace(bool reload)

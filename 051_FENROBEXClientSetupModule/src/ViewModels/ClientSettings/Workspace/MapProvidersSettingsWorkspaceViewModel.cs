@@ -42,7 +42,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.ClientSettings.Workspace
             _dataService = dataService;
             AvailableProviders = new ObservableCollection<MapProviderViewModel>();
 
-            WorkspaceState = WorkspaceState.InProcess;
+            WorkspaceState = WorkspaceState.Loading;
             try
             {
                 // Every root server is asked, so the list can offer providers enabled on any of
@@ -54,7 +54,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.ClientSettings.Workspace
             }
             catch (Exception e)
             {
-                WorkspaceState = WorkspaceState.Error;
+                WorkspaceState = WorkspaceState.FailedToLoad;
                 ErrorMessage = e.Message;
             }
             

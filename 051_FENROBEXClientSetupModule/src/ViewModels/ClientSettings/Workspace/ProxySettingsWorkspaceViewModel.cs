@@ -422,7 +422,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.ClientSettings.Workspace
             // The form is cleared after every save attempt, whether or not the try block finished.
             Clear();
 
-            return new Tuple<PQZStatus, string>(PQZStatus.Success, "");
+            return new Tuple<PQZStatus, string>(PQZStatus.OK, "");
         }
 
         /// <summary>

@@ -98,7 +98,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.ClientSettings.Workspace
             FENROBEXClientWorkspace.Instance.Save();
             this.Clear();
 
-            return new Tuple<PQZStatus, string>(PQZStatus.Success, "");
+            return new Tuple<PQZStatus, string>(PQZStatus.OK, "");
         }
 
         public DelegateCommand ClearWhiteListCommand { get; set; }

@@ -149,7 +149,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.ClientSettings.Workspace
                                                                     CancellationToken cancelToken, 
                                                                     Action<string, double> updateCallback)
         {
-            PQZStatus resultStatus = PQZStatus.Success;
+            PQZStatus resultStatus = PQZStatus.OK;
             string strErr = string.Empty;
             try
             {

@@ -36,8 +36,8 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users.Wizard
             ConfigurationParameterAndValueContainer result = new ConfigurationParameterAndValueContainer();
 
             StandardConfiguration configParamGroupName =
-                new StandardConfiguration(StandardConfigurationEnum.GroupName, FENROBEXType.String);
-            FENROBEXValue<string> valGroupName = new FENROBEXValue<string>(GroupName, FENROBEXType.String);
+                new StandardConfiguration(StandardConfigurationEnum.STD_GROUP_NAME, FENROBEXType.STRING);
+            FENROBEXValue<string> valGroupName = new FENROBEXValue<string>(GroupName, FENROBEXType.STRING);
             result.Add(configParamGroupName, valGroupName);
 
             List<Guid> groupMembers = new List<Guid>();
@@ -54,7 +54,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users.Wizard
                 new FENROBEXValue<ListValuesContainer<string>>(
                     new ListValuesContainer<string>(
                         (from userId in groupMembers select userId.ToString()).ToList<string>())
-                    , FENROBEXType.ListString);
+                    , FENROBEXType.VSTRING);
 
             ConfigurationParameterAndValue groupMembersIDsConfiguration = new ConfigurationParameterAndValue(configParamGroupMembers, valGroupMembers, PQZStatus.OK);
             result.Add(groupMembersIDsConfiguration);
@@ -71,11 +71,11 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users.Wizard
                 permission.IsDevice = true;
             }
             StandardConfiguration configParamPermissions =
-                new StandardConfiguration(StandardConfigurationEnum.Permissions, FENROBEXType.String);
-            FENROBEXValue<string> valPermissions = new FENROBEXValue<string>(permission.GetXMLString(), FENROBEXType.String);
+                new StandardConfiguration(StandardConfigurationEnum.STD_PERMISSIONS, FENROBEXType.STRING);
+            FENROBEXValue<string> valPermissions = new FENROBEXValue<string>(permission.GetXMLString(), FENROBEXType.STRING);
             result.Add(configParamPermissions, valPermissions);
 
-            result.AddParamWithValue(StandardConfigurationEnum.UserPriority, Priority);
+            result.AddParamWithValue(StandardConfigurationEnum.STD_USER_PRIORITY, Priority);
            
             return result;
         }

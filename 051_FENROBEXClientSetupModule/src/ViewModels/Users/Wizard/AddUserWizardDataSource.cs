@@ -34,13 +34,13 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users.Wizard
         override public ConfigurationParameterAndValueContainer GetConfigurations()
         {
             ConfigurationParameterAndValueContainer container = new ConfigurationParameterAndValueContainer();
-            container.Add(StandardConfigurationEnum.UserName.GetConfiguration(), new FENROBEXValue<string>(UserName));
+            container.Add(StandardConfigurationEnum.STD_USER_NAME.GetConfiguration(), new FENROBEXValue<string>(UserName));
 
             if (!String.IsNullOrEmpty(Password))
             {
                 var encryptedString = Encryption.EncryptWithTripleDES(Password);
 
-                container.Add(StandardConfigurationEnum.UserPassword.GetConfiguration(), new FENROBEXValue<string>(encryptedString));
+                container.Add(StandardConfigurationEnum.NewUserPassword.GetConfiguration(), new FENROBEXValue<string>(encryptedString));
             }
 
             var groupsIds = new List<Guid>();
@@ -51,7 +51,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users.Wizard
                 groupsIds.Add(groupId);
             }
 
-            var group = FENROBEX.Data.Configurations.StandardConfigurationMapping.Instance.GetParameterBase(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.MemberOf);
+            var group = FENROBEX.Data.Configurations.StandardConfigurationMapping.Instance.GetParameterBase(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.NewUserGroupsIDs);
 
             var paramValueNew = new FENROBEX.Data.Common.Values.FENROBEXValue<FENROBEX.Data.Common.Values.ListValuesContainer<string>>(new FENROBEX.Data.Common.Values.ListValuesContainer<string>(groupsIds.Select(g => g.ToString()).ToList()));
 
@@ -71,11 +71,11 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users.Wizard
                 permission.IsDevice = true;
             }
 
-            container.Add(StandardConfigurationEnum.Permission.GetConfiguration(), new FENROBEXValue<string>(permission.GetXMLString()));
+            container.Add(StandardConfigurationEnum.NewUserPermission.GetConfiguration(), new FENROBEXValue<string>(permission.GetXMLString()));
 
             if (!String.IsNullOrEmpty(Mail))
             {
-                container.AddParamWithValue(StandardConfigurationEnum.Mail, this.Mail);
+                container.AddParamWithValue(StandardConfigurationEnum.NewUserMail, this.Mail);
             }
 
             container.AddParamWithValue(StandardConfigurationEnum.Priority, this.Priority);

@@ -115,7 +115,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users.Wizard
         {
             try
             {
-                if (workspaceState == WorkspaceState.Idle)
+                if (workspaceState == WorkspaceState.Loaded)
                 {
                     // Runs on the service callback thread and adds straight to the collection,
                     // unlike the error branch, which uses the dispatcher.
@@ -130,7 +130,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users.Wizard
                     Dispatcher.Invoke(() =>
                     {
                         ErrorMessage = errorMsg;
-                        WorkspaceState = WorkspaceState.Error;
+                        WorkspaceState = WorkspaceState.FailedToLoad;
                     });
                 }
             }

@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using FENROBEX.Client.Framework;
-using FENROBEX.Client.SetupModule.Helpers;
 using FENROBEX.Client.SetupModule.ViewModels.ClientSettings;
 
 namespace FENROBEX.Client.SetupModule.Views.ClientSettings.Workspace;

@@ -3,8 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using DevExpress.Xpf.Editors;
-using FENROBEX.Client.Framework;
-using FENROBEX.Client.SetupModule.Helpers;
 using FENROBEX.Client.SetupModule.ViewModels.ClientSettings;
 using Color = System.Windows.Media.Color;
 

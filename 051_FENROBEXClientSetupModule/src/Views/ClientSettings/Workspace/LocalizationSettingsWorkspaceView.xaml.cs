@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using DevExpress.Xpf.Grid;
-using FENROBEX.Client.SetupModule.Commands;
 using FENROBEX.Client.SetupModule.ViewModels.ClientSettings;
 
 namespace FENROBEX.Client.SetupModule.Views.ClientSettings.Workspace;

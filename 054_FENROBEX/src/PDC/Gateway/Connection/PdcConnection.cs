@@ -5,19 +5,16 @@ using FENROBEX.Data.Common.Units;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Factory;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.ParameterOfUnit;
 using FENROBEX.Data.RecordsContainer;
-using FENROBEX.Data.RecordsContainer.Enums;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.PDC.Concentrators;
 using FENROBEX.PDC.Extensions;
 using FENROBEX.PDC.Gateway.Contracts;
 using FENROBEX.PDC.Models;
 using FENROBEX.PDC.Utilities;
-using FENROBEX.PQZ_XML;
 using FENROBEX.PQZBinary;
 using FENROBEX.PQZxml;
 using System;
@@ -43,6 +40,8 @@ namespace FENROBEX.PDC.Gateway.Connection
         private readonly ManualResetEvent _configRequestHandle;
         private readonly ManualResetEvent _headerRequestHandle;
         private IHeaderFrame _headerFrame;
+        // The last value of each PMU channel, by its parameter's name ("station.VA.Magnitude", "station.label", "station.Frequency").
+        private readonly ConcurrentDictionary<string, GSF.TimeSeries.IMeasurement> _lastMeasurements = new ConcurrentDictionary<string, GSF.TimeSeries.IMeasurement>();
 
         #endregion [ Fields ]
 
@@ -122,7 +121,7 @@ namespace FENROBEX.PDC.Gateway.Connection
 
             // Ip and DeviceId are both mandatory. Missing either one returns false before any
             // parser is initialized.
-            if (configs.TryGetConfigurationValue(StandardConfigurationEnum.Ip, out string ipAdd) &&
+            if (configs.TryGetConfigurationValue(StandardConfigurationEnum.STD_DEVICE_IP, out string ipAdd) &&
                 configs.TryGetConfigurationValue(StandardConfigurationEnum.DeviceId, out ushort deviceId))
             {
                 IpAddress = ipAdd;
@@ -132,14 +131,14 @@ namespace FENROBEX.PDC.Gateway.Connection
 
                 if (configs.TryGetConfigurationValue(StandardConfigurationEnum.ServerPort, out ushort portN))
                 {
-                    configConnStr.Append($"{StandardConfigurationEnum.Ip.ToGsfConnectionString()}={ipAdd}:{portN}; ");
+                    configConnStr.Append($"{StandardConfigurationEnum.STD_DEVICE_IP.ToGsfConnectionString()}={ipAdd}:{portN}; ");
                 }
                 else
                 {
                     // With no ServerPort configured, 4712 is used for the command channel.
                     // ConnectionPort falls back to 4712 separately below.
                     portN = 4712;
-                    configConnStr.Append($"{StandardConfigurationEnum.Ip.ToGsfConnectionString()}={ipAdd}:{portN}; ");
+                    configConnStr.Append($"{StandardConfigurationEnum.STD_DEVICE_IP.ToGsfConnectionString()}={ipAdd}:{portN}; ");
                 }
 
                 if (!configs.TryGetConfigurationValue(StandardConfigurationEnum.ConnectionPort, out ushort connPort))
@@ -162,11 +161,11 @@ namespace FENROBEX.PDC.Gateway.Connection
                 {
                     if (dataProtocol == 1 && commandProtocol == 1)
                     {
-                        dataConnStr.Append($"{StandardConfigurationEnum.Ip.ToGsfConnectionString()}={ipAdd}:{portN}; ");
+                        dataConnStr.Append($"{StandardConfigurationEnum.STD_DEVICE_IP.ToGsfConnectionString()}={ipAdd}:{portN}; ");
                     }
                     else
                     {
-                        dataConnStr.Append($"{StandardConfigurationEnum.Ip.ToGsfConnectionString()}={ipAdd}:{connPort}; ");
+                        dataConnStr.Append($"{StandardConfigurationEnum.STD_DEVICE_IP.ToGsfConnectionString()}={ipAdd}:{connPort}; ");
                     }
 
                     dataConnStr.Append(ProtocolKeyValuePair((CommunicationProtocol)dataProtocol, connPort));
@@ -182,18 +181,18 @@ namespace FENROBEX.PDC.Gateway.Connection
             }
 
             // frame rate
-            if (configs.TryGetConfigurationValue(StandardConfigurationEnum.FrameRate, out ushort frameRate))
+            if (configs.TryGetConfigurationValue(StandardConfigurationEnum.FramesPerSecond, out ushort frameRate))
             {
                 // Unlike the other fragments, this one has no trailing space. The next fragment
                 // still starts with a key, so the separator ';' is enough.
-                frameConnStr = $"{StandardConfigurationEnum.FrameRate.ToGsfConnectionString()}={frameRate};";
+                frameConnStr = $"{StandardConfigurationEnum.FramesPerSecond.ToGsfConnectionString()}={frameRate};";
                 FrameRate = frameRate;
             }
             else
             {
                 // FrameRate defaults to 50. It is later overwritten by the rate in each received
                 // configuration frame.
-                frameConnStr = $"{StandardConfigurationEnum.FrameRate.ToGsfConnectionString()}=50; ";
+                frameConnStr = $"{StandardConfigurationEnum.FramesPerSecond.ToGsfConnectionString()}=50; ";
                 FrameRate = 50;
             }
 
@@ -240,7 +239,7 @@ namespace FENROBEX.PDC.Gateway.Connection
 
                 _logger.LogInfo("Successfully connected to a PMU device.");
 
-                return GlobalCommon.PQZStatus.Successfull;
+                return GlobalCommon.PQZStatus.OK;
             }
             else
             {
@@ -251,7 +250,7 @@ namespace FENROBEX.PDC.Gateway.Connection
 
                 _logger.LogError("Failed to connect to PMU device.");
 
-                return GlobalCommon.PQZStatus.FailedToConnect;
+                return GlobalCommon.PQZStatus.FAILED_TO_CONNECT;
             }
         }
 
@@ -294,7 +293,7 @@ namespace FENROBEX.PDC.Gateway.Connection
 
             _logger.LogInfo("Successfully started frame parsers.");
 
-            return GlobalCommon.PQZStatus.Successfull;
+            return GlobalCommon.PQZStatus.OK;
         }
 
         public GlobalCommon.PQZStatus Stop()
@@ -304,13 +303,13 @@ namespace FENROBEX.PDC.Gateway.Connection
 
             // Short-circuit evaluation means a failed real-time stop skips stopping the database
             // concentrator.
-            if (TryStopRealTimeConcentrator() != GlobalCommon.PQZStatus.Successfull ||
-                TryStopDatabaseConcentrator() != GlobalCommon.PQZStatus.Successfull)
+            if (TryStopRealTimeConcentrator() != GlobalCommon.PQZStatus.OK ||
+                TryStopDatabaseConcentrator() != GlobalCommon.PQZStatus.OK)
             {
                 return GlobalCommon.PQZStatus.GatewayCommandsFailed;
             }
 
-            return GlobalCommon.PQZStatus.Successfull; 
+            return GlobalCommon.PQZStatus.OK; 
         }
 
         public ConfigurationParameterAndValueContainer GetConfigurationsValues(IEnumerable<ConfigurationParameterBase> configurations)
@@ -321,7 +320,7 @@ namespace FENROBEX.PDC.Gateway.Connection
             // ConfigurationParameterBase throws InvalidCastException.
             foreach (StandardConfiguration param in configurations)
             {
-                if (param.ParameterEnum == StandardConfigurationEnum.Ip)
+                if (param.ParameterEnum == StandardConfigurationEnum.STD_DEVICE_IP)
                 {
                     retVal.AddParamWithValue(param, IpAddress);
                 }
@@ -361,7 +360,7 @@ namespace FENROBEX.PDC.Gateway.Connection
                             case StandardConfigurationEnum.DeviceId:
                                 retVal.AddParamWithValue(param, pdcDevice.IdCode);
                                 break;
-                            case StandardConfigurationEnum.PmuIdLabel:
+                            case StandardConfigurationEnum.STD_PMU_ID_LABEL:
                                 retVal.AddParamWithValue(param, pdcDevice.IdLabel);
                                 break;
                             case StandardConfigurationEnum.BaseFrequency:
@@ -395,11 +394,11 @@ namespace FENROBEX.PDC.Gateway.Connection
             bool configRunning = _configFrameParser.IsConnected;
             bool dataRunning = _dataFrameParser.IsConnected;
 
-            foreach (StandardConfiguration param in configurations)
+            foreach (StandardConfiguration param in configurations.GetAllConfigurationsParameter())
             {
                 switch (param.ParameterEnum)
                 {
-                    case StandardConfigurationEnum.Ip:
+                    case StandardConfigurationEnum.STD_DEVICE_IP:
                         string ip = configurations.GetConfigurationValue<string>(param);
 
                         _configFrameParser.UpdateIp(ip);
@@ -456,7 +455,7 @@ namespace FENROBEX.PDC.Gateway.Connection
                         break;
                     case StandardConfigurationEnum.StationName:
                         break;
-                    case StandardConfigurationEnum.PmuIdLabel:
+                    case StandardConfigurationEnum.STD_PMU_ID_LABEL:
                         break;
                     case StandardConfigurationEnum.GatewayConnectState:
                         break;
@@ -483,7 +482,7 @@ namespace FENROBEX.PDC.Gateway.Connection
 
             switch (command)
             {
-                case PMUCommandTypeEnum.SendRealTimeData:
+                case PMUCommandTypeEnum.EnableRealTimeData:
                     // SendRealTimeData sends DisableRealTimeData and StopRealTimeData sends
                     // EnableRealTimeData. Both require an initialized and connected config parser,
                     // otherwise they return GatewayErrorHandlingWithChannelsAndPmu without
@@ -491,7 +490,7 @@ namespace FENROBEX.PDC.Gateway.Connection
                     if (_configFrameParser.IsInitialized && _configFrameParser.IsConnected)
                     {
                         _configFrameParser.SendDeviceCommand(DeviceCommand.DisableRealTimeData);
-                        status = GlobalCommon.PQZStatus.Successfull;
+                        status = GlobalCommon.PQZStatus.OK;
                     }
                     else
                     {
@@ -499,11 +498,11 @@ namespace FENROBEX.PDC.Gateway.Connection
                     }
 
                     break;
-                case PMUCommandTypeEnum.StopRealTimeData:
+                case PMUCommandTypeEnum.DisableRealTimeData:
                     if (_configFrameParser.IsInitialized && _configFrameParser.IsConnected)
                     {
                         _configFrameParser.SendDeviceCommand(DeviceCommand.EnableRealTimeData);
-                        status = GlobalCommon.PQZStatus.Successfull;
+                        status = GlobalCommon.PQZStatus.OK;
                     }
                     else
                     {
@@ -511,7 +510,7 @@ namespace FENROBEX.PDC.Gateway.Connection
                     }
 
                     break;
-                case PMUCommandTypeEnum.RequestHeaderFrame:
+                case PMUCommandTypeEnum.SendHeaderFrame:
                     // Unlike the real-time commands, this sends without checking the parser state.
                     // An unconnected device simply times out after 60000 ms.
                     _configFrameParser.SendDeviceCommand(DeviceCommand.SendHeaderFrame);
@@ -521,7 +520,7 @@ namespace FENROBEX.PDC.Gateway.Connection
                         // _headerFrame is written by ConfigFrameParser_ReceivedHeaderFrame just
                         // before the handle is set, so it holds the frame that released this wait.
                         retVal.AddParamWithValue(StandardConfigurationEnum.SetupInformation, _headerFrame.HeaderData);
-                        status = GlobalCommon.PQZStatus.Successfull;
+                        status = GlobalCommon.PQZStatus.OK;
                     }
                     else
                     {
@@ -534,7 +533,7 @@ namespace FENROBEX.PDC.Gateway.Connection
                     // waits for its own frame.
                     _headerRequestHandle.Reset();
                     break;
-                case PMUCommandTypeEnum.RequestConfigFrame1:
+                case PMUCommandTypeEnum.SendConfigurationFrame1:
                     _configFrameParser.SendDeviceCommand(DeviceCommand.SendConfigurationFrame1);
 
                     // Frames 1 and 2 share _configRequestHandle with GetConfigurationsValues. Any
@@ -543,7 +542,7 @@ namespace FENROBEX.PDC.Gateway.Connection
                     if (_configRequestHandle.WaitOne(WAIT_HANDLE_TIMEOUT))
                     {
                         retVal.AddParamWithValue(StandardConfigurationEnum.SetupInformation, "Successfully received configuration frame 1.");
-                        status = GlobalCommon.PQZStatus.Successfull;
+                        status = GlobalCommon.PQZStatus.OK;
                     }
                     else
                     {
@@ -553,14 +552,14 @@ namespace FENROBEX.PDC.Gateway.Connection
                     }
                     _configRequestHandle.Reset();
                     break;
-                case PMUCommandTypeEnum.RequestConfigFrame2:
+                case PMUCommandTypeEnum.SendConfigurationFrame2:
                     _configFrameParser.SendDeviceCommand(DeviceCommand.SendConfigurationFrame2);
 
                     if (_configRequestHandle.WaitOne(WAIT_HANDLE_TIMEOUT))
                     {
                         retVal.AddParamWithValue(StandardConfigurationEnum.SetupInformation, "Successfully received configuration frame 2.");
 
-                        status = GlobalCommon.PQZStatus.Successfull;
+                        status = GlobalCommon.PQZStatus.OK;
                     }
                     else
                     {
@@ -668,7 +667,7 @@ namespace FENROBEX.PDC.Gateway.Connection
                 // The processor receives the same set instance this connection holds.
                 MeasurementProcessor.SetCustomMappings(CustomMappings.Value);
 
-                return GlobalCommon.PQZStatus.Successfull;
+                return GlobalCommon.PQZStatus.OK;
             }
             catch
             {
@@ -713,9 +712,9 @@ namespace FENROBEX.PDC.Gateway.Connection
                 // Both statuses start as GatewayUnknownError and nothing in the try block assigns
                 // them. As written, any path that does not throw returns
                 // GatewayErrorHandlingWithChannelsAndPmu.
-                if (configFrameStatus == dataFrameStatus && dataFrameStatus == GlobalCommon.PQZStatus.Successfull)
+                if (configFrameStatus == dataFrameStatus && dataFrameStatus == GlobalCommon.PQZStatus.OK)
                 {
-                    return GlobalCommon.PQZStatus.Successfull;
+                    return GlobalCommon.PQZStatus.OK;
                 }
                 else
                 {
@@ -847,7 +846,46 @@ namespace FENROBEX.PDC.Gateway.Connection
 
         private void DataFrameParser_NewMeasurements(object sender, GSF.EventArgs<IEnumerable<GSF.TimeSeries.IMeasurement>> e)
         {
+            foreach (GSF.TimeSeries.IMeasurement measurement in e.Argument)
+            {
+                _lastMeasurements[ChannelParameterName(measurement.Key.Source)] = measurement;
+            }
             MeasurementProcessor.SortMeasurements(e.Argument);
+        }
+
+        /// <summary>
+        /// The parameter name of a measurement's source, as the concentrators name them: a phasor
+        /// "station.Phasor.type.label.value" is "station.label.value", an analog or digital "station.type.label" is
+        /// "station.label", frequency and ROCOF keep their source.
+        /// </summary>
+        private static string ChannelParameterName(string source)
+        {
+            string[] values = source.Split(Constants.NAME_SEPARATOR);
+            if (values.Length == 5 && values[1] == FENROBEX.PDC.Enums.ParamTypeEnum.Phasor.ToString())
+            {
+                return $"{values[0]}{Constants.NAME_SEPARATOR}{values[3]}{Constants.NAME_SEPARATOR}{values[4]}";
+            }
+            if (values.Length == 3 && (values[1] == FENROBEX.PDC.Enums.ParamTypeEnum.Analog.ToString() || values[1] == FENROBEX.PDC.Enums.ParamTypeEnum.Digital.ToString()))
+            {
+                return $"{values[0]}{Constants.NAME_SEPARATOR}{values[2]}";
+            }
+            return source;
+        }
+
+        /// <summary>
+        /// The last value the device sent for each requested parameter; parameters it has not sent are left out.
+        /// </summary>
+        public Tuple<GlobalCommon.PQZStatus, Dictionary<MeasurementParameterBase, BaseValue>> GetParametersValues(IEnumerable<MeasurementParameterBase> parameters)
+        {
+            Dictionary<MeasurementParameterBase, BaseValue> values = new Dictionary<MeasurementParameterBase, BaseValue>();
+            foreach (MeasurementParameterBase parameter in parameters)
+            {
+                if (_lastMeasurements.TryGetValue(parameter.GroupCode, out GSF.TimeSeries.IMeasurement measurement))
+                {
+                    values[parameter] = new BaseDataValue<float>((float)measurement.Value, FENROBEXType.REAL4, DataValueStatus.Good);
+                }
+            }
+            return Tuple.Create(IsConnected ? GlobalCommon.PQZStatus.OK : GlobalCommon.PQZStatus.FAILED_TO_CONNECT, values);
         }
 
         private void FrameParser_ConnectionTerminated(object sender, EventArgs e)
@@ -980,7 +1018,7 @@ namespace FENROBEX.PDC.Gateway.Connection
             if ((info = CheckCustomMapping(paramStr)) != null)
             {
                 return MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(info.StandardName, paramType,
-                    details: null, isUserDef: true);
+                    null, true);
             }
             else
             {
@@ -991,7 +1029,7 @@ namespace FENROBEX.PDC.Gateway.Connection
         private MeasurementParameterBase GenerateCustomParameter(string paramName, AvgCalculationType avgCalculationType, FENROBEXType paramType = FENROBEXType.Event)
         {
             return new Data.Measurements.CustomParameter.CustomMeasurementParameter(paramName,
-                paramType, new SyncInterval(IntervalSynchronized.None), CalculationBase.None,
+                paramType, new SyncInterval(IntervalSynchronized.none), CalculationBase.None,
                 QuantityEnum.TimeDomain, avgCalculationType, details: new MeasurmentsParameterDetails(new StandartUnits((UnitsEnum)41), ""));
         }
 
@@ -1005,7 +1043,7 @@ namespace FENROBEX.PDC.Gateway.Connection
                 // The factory result is cast with 'as'. If it is not a
                 // StandardMeasurementParameter, param is null and the next line throws.
                 param = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(info.StandardName, paramType,
-                    details: null, isUserDef: true) as Data.Measurements.StandardParameter.StandardMeasurementParameter;
+                    null, true) as Data.Measurements.StandardParameter.StandardMeasurementParameter;
 
                 param.IsHarmonicParameter = false;
                 // Units and description come from the mapping, replacing the null details passed
@@ -1018,7 +1056,7 @@ namespace FENROBEX.PDC.Gateway.Connection
             }
 
             return new ParameterOfUnit(param.ToString(), (byte)PositioningTypeEnum.Local,
-                IntervalSynchronized.None.ToString(), SupportInstantParameterEnum.CannotSupportInstantParameter,
+                IntervalSynchronized.none.ToString(), SupportInstantParameterEnum.CannotSupportInstantParameter,
                 SupportFetchingMethodEnum.FetchingOnlyWithAvgCalculationType, FetchingMethodEnum.ApplyingAvgCalculationType,
                 0, true, true, channelDefinition.ChannelType, paramType, PQZxmlWriter.WriteMeasurementsParameterDetails(param.Details, true));
         }

@@ -916,7 +916,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                                 {
                                     try
                                     {
-                                        statusOut = connection.DownloadFile(deviceFilePath, password);
+                                        statusOut = connection.DownloadFile(fullPath, deviceFilePath);
 
                                         if (statusOut.StatusCode == StatusCode.Success)
                                         {

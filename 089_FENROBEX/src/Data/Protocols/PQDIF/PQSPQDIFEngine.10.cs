@@ -136,7 +136,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                 PQDIFOneSeriesInstance OneSeriesInst1 = new PQDIFOneSeriesInstance();
                                 OneSeriesInst1.SeriesValues = new List<BaseValue>()
                                 {
-                                  (BaseValue) new FENROBEXValue<double>((double) eventBase1.Value, FENROBEXType.Double)
+                                  (BaseValue) new FENROBEXValue<double>((double) pqEvent.Value, FENROBEXType.Double)
                                 };
                                 OneSeriesInst1.SeriesValuesType = PhysicalDataType.ID_PHYS_TYPE_REAL8;
                                 OneSeriesInst1.SeriesBaseQuantity = double.NaN;

@@ -1068,7 +1068,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                             // 1.
                                             try
                                             {
-                                                sevirity = PQEvent.CalculateSevirity(PQZTimeSpan.FromSeconds(duration), RMSMagnitude);
+                                                sevirity = PQEvent.CalculateSevirity(PQZTimeSpan.FromSeconds(duration), RMSMagnitude, null);
                                             }
                                             catch (Exception)
                                             {
@@ -1155,7 +1155,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                                 List<uint> voltageId = new List<uint>() { 0 };
                                                 List<uint> currnetId = new List<uint>() { 1 };
                                                 EventPhases phase = new EventPhases(new HashSet<EventsPhasesEnum>() { CurrentPhase });
-                                                pqev = new PQEvent(startTime, endTime, durationPQZTime, pqdiffventType, sevirityEvent, (byte)currentNum, voltageNum, rmsCurrentMagnitude, rmsVoltageMagnitude, feederId, voltageId, currnetId, phase);
+                                                pqev = new PQEvent(startTime, endTime, durationPQZTime, pqdiffventType, sevirityEvent, (byte)currentNum, voltageNum, rmsCurrentMagnitude, rmsVoltageMagnitude, feederId, voltageId, currnetId, phase, string.Empty);
                                                 // Percent events with no nominal voltage are rebuilt
                                                 // with a NaN current magnitude, because the raw
                                                 // value is a percent, not an amplitude. All other
@@ -1180,7 +1180,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                                     List<uint> voltageId2 = new List<uint>() { 0 };
                                                     List<uint> currnetId2 = new List<uint>() { 1 };
                                                     EventPhases phase2 = new EventPhases(new HashSet<EventsPhasesEnum>() { CurrentPhase });
-                                                    pqev = new PQEvent(startTime2, endTime2, durationPQZTime2, pqdiffventType2, sevirityEvent2, (byte)currentNum2, voltageNum2, rmsCurrentMagnitude2, rmsVoltageMagnitude2, feederId2, voltageId2, currnetId2, phase2);
+                                                    pqev = new PQEvent(startTime2, endTime2, durationPQZTime2, pqdiffventType2, sevirityEvent2, (byte)currentNum2, voltageNum2, rmsCurrentMagnitude2, rmsVoltageMagnitude2, feederId2, voltageId2, currnetId2, phase2, string.Empty);
                                                 }
                                             }
                                             if (pqev != null)

@@ -10,6 +10,8 @@ using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements.Enums;
 using System.Text.RegularExpressions;
+using FENROBEX.Data.Common;
+using Group = FENROBEX.Data.Measurements.Enums.Group;
 
 namespace FENROBEX.Data.Protocols.PQDIF
 {

@@ -98,7 +98,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
         {
             // Custom parameters are always typed as 4-byte float here, whatever physical type the
             // series declares.
-            FENROBEXType FENROBEXType = FENROBEXType.FMAT_TYPE_FLOAT4; // default             
+            FENROBEXType FENROBEXType = FENROBEXType.REAL4; // default             
             UnitBase unit = null;
             UnitsEnum unitEnum;
             // Units with no standard equivalent keep the raw enum name as a custom unit. If the

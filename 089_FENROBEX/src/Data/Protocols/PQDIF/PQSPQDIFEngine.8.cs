@@ -252,7 +252,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 return ThrowExceptionWithLog("Cannot create observation for events", out log);
             }
 
-            PQDIFRecord returnRecord = new PQDIFRecord(pqdifContainerRecord, pqdifDataSourceRecord, pqdifMonitorRecord, pqdifObservationRecords);
+            PQDIFRecord returnRecord = new PQDIFRecord(pqdifContainerRecord, pqdifDataSourceRecord, pqdifMonitorRecord, pqdifObservationRecords, true);
             log = pqdifLog;
 
             return returnRecord;
@@ -441,7 +441,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
             // Iterate through all data records
             InsertDataIntoDatasourceAndObservations(compID, recordTitle, offset, baseDataRecords, ConfigurationRecord, eventBase, ref pqdifDataSourceRecord, ref pqdifObservationRecords);
 
-            PQDIFRecord returnRecord = new PQDIFRecord(pqdifContainerRecord, pqdifDataSourceRecord, pqdifMonitorRecord, pqdifObservationRecords);
+            PQDIFRecord returnRecord = new PQDIFRecord(pqdifContainerRecord, pqdifDataSourceRecord, pqdifMonitorRecord, pqdifObservationRecords, true);
             log = pqdifLog;
 
             return returnRecord;

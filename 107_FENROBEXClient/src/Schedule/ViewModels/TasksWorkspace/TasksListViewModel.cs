@@ -17,7 +17,6 @@ using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
-using FENROBEX.Data.SiteSettings;
 using FENROBEX.Data.Tasks;
 using FENROBEX.Data.Tasks.Enums;
 using FENROBEX.Translator;
@@ -39,7 +38,7 @@ namespace FENROBEX.Client.Schedule.ViewModels.TasksWorkspace
 
             // Only on-demand tasks count as runnable; tasks with any other trigger type get false
             // here.
-            IsRunnable = task.TriggerType == TaskTriggerType.OnDemand;
+            IsRunnable = task.TriggerType == TaskTriggerType.Immediate;
             // With no compliance code, TaskTypeDescription keeps whatever the base constructor
             // gave it.
             if (!string.IsNullOrEmpty(task.ComplianceCode))
@@ -74,14 +73,14 @@ namespace FENROBEX.Client.Schedule.ViewModels.TasksWorkspace
                 // empty default text.
                 switch (TaskTrigger)
                 {
-                    case TaskTriggerType.OnSystemAction:
+                    case TaskTriggerType.EventBase:
                         dtout = TranslationManager.Instance.TranslateOrSetDefault("Schedule_TaskListData_NextExecuteTime_WaitForNextEvent", @"Wait for next event");
                         break;
                     case TaskTriggerType.OnInstrumentDataReceived:
-                    case TaskTriggerType.OnDemand:
+                    case TaskTriggerType.Immediate:
                         dtout = TranslationManager.Instance.TranslateOrSetDefault("Schedule_TaskListData_NextExecuteTime_WillNoRun", @"Won't run");
                         break;
-                    case TaskTriggerType.OnTime:
+                    case TaskTriggerType.Schedule:
                     default:
                         dtout = TranslationManager.Instance.TranslateOrSetDefault("Schedule_TaskListData_NextExecuteTime_NoTime", @"");
                         break;
@@ -106,7 +105,7 @@ namespace FENROBEX.Client.Schedule.ViewModels.TasksWorkspace
         {
             get
             {
-                return TaksObject.LastInstance == null ? TaskStatus.Unknown : TaksObject.LastInstance.Status;
+                return TaksObject.LastInstance == null ? TaskStatus.None : TaksObject.LastInstance.Status;
             }
         }
 
@@ -258,11 +257,11 @@ namespace FENROBEX.Client.Schedule.ViewModels.TasksWorkspace
             {
                 // An end time equal to the PQZ minimum marks a run that has not finished, and it
                 // maps to DateTime.MinValue.
-                var timeModel = new TaskTImeViewModel(new TelroLor.PQZDateTime(lastInstance.StartTime).DateTime,
-                    lastInstance.EndTime == TelroLor.PQZDateTime.MinValue.TicksTelroLor ? DateTime.MinValue : new TelroLor.PQZDateTime(lastInstance.EndTime).DateTime);
+                DateTime startTime = new TelroLor.PQZDateTime(lastInstance.StartTime).DateTime;
+                DateTime endTime = lastInstance.EndTime == TelroLor.PQZDateTime.MinValue.TicksTelroLor ? DateTime.MinValue : new TelroLor.PQZDateTime(lastInstance.EndTime).DateTime;
                
                 var taskView = new ScheduleTaskViewModel(task.TaskID, task.Name, task.TaskType,
-                    task.TaskTrigger,lastInstance.Status, lastInstance.Progress,timeModel, task.ServerKey,lastInstance.StatusMessage,lastInstance.StartTime,lastInstance.ResultID);
+                    task.TaskTrigger,lastInstance.Status, lastInstance.Progress, startTime, endTime, task.ServerKey,lastInstance.StatusMessage,lastInstance.StartTime,lastInstance.ResultID);
                 // The attachments are copied into a new dictionary that the dialog owns. If a name
                 // appears twice, the later size replaces the earlier one.
                 var attachments = new Dictionary<string, long>();
@@ -314,7 +313,7 @@ namespace FENROBEX.Client.Schedule.ViewModels.TasksWorkspace
                 TaskListViewModel tmpTask=null;
                 switch (taskContainer.Status)
                 {
-                    case DataUpdatedStatus.Add:
+                    case DataUpdatedStatus.Added:
                         tmpTask = new TaskListViewModel(taskContainer.Value,taskContainer.ServerKey);
                         tmpTask.Tag = taskContainer.Value;
 
@@ -328,7 +327,7 @@ namespace FENROBEX.Client.Schedule.ViewModels.TasksWorkspace
                         _tasksMap[taskContainer.Value.TaskID] = tmpTask;
                         Tasks.Add(tmpTask);
                         break;
-                    case DataUpdatedStatus.Remove:
+                    case DataUpdatedStatus.Removed:
                         // A remove or update for an ID that is not in the map is skipped silently.
                         if (_tasksMap.TryGetValue(taskContainer.Value.TaskID, out tmpTask))
                         {
@@ -336,7 +335,7 @@ namespace FENROBEX.Client.Schedule.ViewModels.TasksWorkspace
                             _tasksMap.Remove(tmpTask.TaskID);
                         }
                         break;
-                    case DataUpdatedStatus.Update:
+                    case DataUpdatedStatus.Updated:
                         if (_tasksMap.TryGetValue(taskContainer.Value.TaskID, out tmpTask))
                         {
                             if (taskContainer.Value is ClientTaskListData)

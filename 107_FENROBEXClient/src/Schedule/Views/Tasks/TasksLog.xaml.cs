@@ -7,8 +7,6 @@ using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Scheduler;
 using DevExpress.Xpf.Scheduler.Drawing;
-using DevExpress.Xpf.Scheduler.Menu;
-using DevExpress.Xpf.Scheduler.UI;
 using DevExpress.XtraScheduler;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Schedule.ViewModels.TasksWorkspace;
@@ -179,7 +177,7 @@ namespace FENROBEX.Client.Schedule.Views.Tasks
                             utcstart = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.UtcOffset.ConvertToUTC(utcstart);
                             Client.Schedule.ViewModels.Tasks.TasksWorkspace.TasksLog.ScheduleTaskViewModel
                                 currenttask = taskViewModel.GetTask(taskId, utcstart);
-                            if (currenttask.TaskStatus == TaskStatus.Disabled || currenttask.TaskStatus == TaskStatus.BeingTerminated || currenttask.TaskStatus == TaskStatus.PendingTermination)
+                            if (currenttask.TaskStatus == TaskStatus.Disabled || currenttask.TaskStatus == TaskStatus.Stopping || currenttask.TaskStatus == TaskStatus.PendingTermination)
                             {
                                 deleted = false;
                             }

@@ -408,7 +408,7 @@ namespace FENROBEX.Client.Schedule.Views.Tasks
             int firstDayOfWeek = 0;
             switch (LocalizationSettings.Instance.WeekStartsAt)
             {
-                case WeekStartsAtEnum.Country:
+                case WeekStartsAtEnum.Auto:
                     if (CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek == DayOfWeek.Monday)
                         firstDayOfWeek = 1;
                     break;
@@ -461,7 +461,7 @@ namespace FENROBEX.Client.Schedule.Views.Tasks
             int firstDayOfWeekOffset = 1;
             switch (LocalizationSettings.Instance.WeekStartsAt)
             {
-                case WeekStartsAtEnum.Country:
+                case WeekStartsAtEnum.Auto:
                     firstDayOfWeekOffset = (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek;
                     break;
                 case WeekStartsAtEnum.Sunday:
@@ -488,7 +488,7 @@ namespace FENROBEX.Client.Schedule.Views.Tasks
 
             // Day and week texts use the configured short date format; month text uses the
             // translated month name and year in the configured order.
-            var shortDateFormat = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.dateShort, true);
+            var shortDateFormat = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.DateOnly, true);
             string stDt = StartTime.ToString(shortDateFormat);
             string enDt = EndTime.ToString(shortDateFormat);
 
@@ -503,7 +503,7 @@ namespace FENROBEX.Client.Schedule.Views.Tasks
                     break;
 
                 case DateTimeResolution.Month:
-                    if (LocalizationSettings.Instance.TimeFormatProvider.GetDayMonthYearOrder() == DateOrderEnum.YearMonthDay)
+                    if (LocalizationSettings.Instance.TimeFormatProvider.GetDayMonthYearOrder() == DateOrderEnum.YearFirst)
                         textToShow = StartTime.Year.ToString() + ",  " + GetMonthNameTranslated(StartTime);
                     else
                         textToShow = GetMonthNameTranslated(StartTime) + ", " + StartTime.Year.ToString();

@@ -95,10 +95,10 @@ namespace FENROBEX.Client.ScheduleModule.ViewModels.Components
 
                 switch (ConnectionState)
                 {
-                    case ConnectionState.Connected:
+                    case ConnectionState.LoggedIn:
                         // Add Task only when connected and the task permission is allowed for this
                         // server.
-                        if (securityService.Validate(SecurityActions.Task, ServerKey.InnerID, ServerKey.RootURL) == SecurityState.Allow)
+                        if (securityService.Validate(SecurityActions.AddTasks, ServerKey.InnerID, ServerKey.RootURL) == SecurityState.Valid)
                         {
                             BaseMenuItemViewModel addTaskMenuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Schedule_AddTask", "Add Task"), new DelegateCommand(() =>
                             {
@@ -132,7 +132,7 @@ namespace FENROBEX.Client.ScheduleModule.ViewModels.Components
                         }
 
                         break;
-                    case ConnectionState.NotConnected:
+                    case ConnectionState.DISCONNECTED:
                         // Login is offered only on a top-level, non-inner server that is its own
                         // root.
                         if (!IsInnerServer && Parent == null)
@@ -151,9 +151,9 @@ namespace FENROBEX.Client.ScheduleModule.ViewModels.Components
                         break;
                     // Transitional and failed states offer no state-specific items, only the
                     // disconnect item below.
-                    case ConnectionState.Connecting:
+                    case ConnectionState.Initializing:
                         break;
-                    case ConnectionState.FailedConnect:
+                    case ConnectionState.FailToConnect:
                         break;
                     case ConnectionState.CheckConnection:
                         break;
@@ -204,13 +204,13 @@ namespace FENROBEX.Client.ScheduleModule.ViewModels.Components
         {
             List<BaseMenuItemViewModel> topPanelMenuItems = new List<BaseMenuItemViewModel>();
 
-            BaseMenuItemViewModel actionsMenuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Schedule_Actions", "Actions"));
+            BaseMenuItemViewModel actionsMenuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Schedule_Actions", "Actions"), null);
 
             var serviceLocator = ServiceLocator.Current;
-            if (ConnectionState == ConnectionState.Connected)
+            if (ConnectionState == ConnectionState.LoggedIn)
             {
                 ISecurityService securityService = serviceLocator.GetInstance<ISecurityService>();
-                if (securityService.Validate(SecurityActions.Task, ServerKey.InnerID, ServerKey.RootURL) == SecurityState.Allow)
+                if (securityService.Validate(SecurityActions.AddTasks, ServerKey.InnerID, ServerKey.RootURL) == SecurityState.Valid)
                 {
                     BaseMenuItemViewModel addTaskMenuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Schedule_AddTask", "Add Task"), new DelegateCommand(() =>
                     {

@@ -12,7 +12,6 @@ using FENROBEX.Client.Infrastructers.Data.Parameters;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.Infrastructers.Enums.MeasurementParameters;
 using FENROBEX.Client.Infrastructers.Events.ComponentTreeEvents;
-using FENROBEX.Client.Infrastructers.Popups.Messages;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree;
 using FENROBEX.Client.Infrastructers.ViewModels.MeasurementsParameters;
@@ -20,7 +19,6 @@ using FENROBEX.Client.Infrastructers.ViewModels.Tags;
 using FENROBEX.CommonUI.Commands;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Enums;
-using FENROBEX.CommonUI.Support.Localization;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.CommonUI.ViewModels;
 using FENROBEX.CommonUI.ViewModels.Wizard;
@@ -39,7 +37,6 @@ using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.ServiceLocation;
 using FENROBEX.Translator;
-using FENROBEX.CommonUI.Data.Tags;
 
 namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
 {

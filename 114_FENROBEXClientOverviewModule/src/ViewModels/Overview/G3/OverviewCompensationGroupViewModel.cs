@@ -13,7 +13,6 @@ using FENROBEX.Client.Infrastructers.Events.SwitchViewEvents;
 using FENROBEX.Client.OverviewModule.Events;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.Main;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Solution;
 

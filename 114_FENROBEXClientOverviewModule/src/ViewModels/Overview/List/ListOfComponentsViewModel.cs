@@ -9,21 +9,16 @@ using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.ServiceLocation;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Enums;
-using FENROBEX.Client.Infrastructers.Events.ComponentEvents;
 using FENROBEX.Client.Infrastructers.Events.ComponentTreeEvents;
-using FENROBEX.Client.Infrastructers.Events.DownloadEvents;
 using FENROBEX.Client.Infrastructers.Events.OverviewEvents;
 using FENROBEX.Client.Infrastructers.Events.SwitchViewEvents;
-using FENROBEX.Client.Infrastructers.Events.UpdateComponentProgramEvents;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.Utils;
 using FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree;
 using FENROBEX.Client.Infrastructers.ViewModels.Tags;
 using FENROBEX.CommonUI;
-using FENROBEX.CommonUI.Dialogs;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.CommonUI.ViewModels;
-using FENROBEX.DevDept.S3DandEyeshot.SharedData.CoordinateEndReference;
 using FENROBEX.Data.Configurations.Enums;
 
 namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.List

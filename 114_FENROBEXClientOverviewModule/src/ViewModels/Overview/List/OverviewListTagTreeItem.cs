@@ -9,7 +9,6 @@ using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.Infrastructers.ViewModels;
 using FENROBEX.Client.Infrastructers.Utils;
-using FENROBEX.Client.Infrastructers.Utils.MeasurementsCalculators;
 using FENROBEX.Data.Common.Values;
 
 namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.List

@@ -10,7 +10,6 @@ using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.Utils;
 using FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree;
 using FENROBEX.Client.Infrastructers.ViewModels.Overview;
-using FENROBEX.Client.Infrastructers.ViewModels.Overview.Maps;
 using FENROBEX.Client.OverviewModule.Data;
 using FENROBEX.Client.OverviewModule.Enums;
 using FENROBEX.Client.OverviewModule.Events;

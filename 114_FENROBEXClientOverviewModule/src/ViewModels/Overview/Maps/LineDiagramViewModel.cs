@@ -17,7 +17,6 @@ using FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps.LineDiagram;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.CommonUI.ViewModels;
-using FENROBEX.CommonUI.ViewModels.Dialog;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Diagram;
 using FENROBEX.Data.ElectricalDiagram;
@@ -32,10 +31,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using FENROBEX.Client.OverviewModule.Model;
-using FENROBEX.Client.Infrastructers.ViewModels.Overview.ImageMap;
 using FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree;
-using FENROBEX.Client.Infrastructers.Utils.ConfigFile;
 namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
 {
     /// <summary>

@@ -12,15 +12,9 @@ using FENROBEX.Client.Infrastructers.ViewModels.Overview;
 using FENROBEX.Client.OverviewModule.Data;
 using FENROBEX.Client.OverviewModule.Defaults;
 using FENROBEX.Client.OverviewModule.Events;
-using FENROBEX.Client.OverviewModule.Utils;
-using FENROBEX.Data.ElectricalDiagrams.MeasurementFilters;
-using FENROBEX.DevDept;
-using FENROBEX.DevDept.Data;
-using FENROBEX.Translator.ElectricalDiagram;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Client.Infrastructers.Data;
-using FENROBEX.Client.Infrastructers.DynamicConfigurations;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.Infrastructers.Events.OverviewEvents;
 using FENROBEX.Client.Infrastructers.Events.RealtimeEvents;
@@ -37,15 +31,11 @@ using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.ElectricalMapping;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Utilities;
-using FENROBEX.Data.DevEntities;
-using FENROBEX.Data.Devices.UserComponents.Base;
 using FENROBEX.Data.ElectricalDiagram;
 using FENROBEX.Data.File;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Measurements.UI;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
-using FENROBEX.Data.Utilities;
 
 namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
 {

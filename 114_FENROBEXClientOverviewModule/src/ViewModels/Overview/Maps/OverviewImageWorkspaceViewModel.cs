@@ -2,7 +2,6 @@ using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Events.OverviewEvents;
-using FENROBEX.Client.Infrastructers.Extensions;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree;
 using FENROBEX.Client.Infrastructers.ViewModels.Overview;
@@ -11,13 +10,11 @@ using FENROBEX.Client.OverviewModule.Events;
 using FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps.LineDiagram;
 using FENROBEX.Data;
 using FENROBEX.Data.ImageMap;
-using FENROBEX.Data.Overview.Layout;
 using FENROBEX.CommonUI.Utils;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using FENROBEX.Client.Infrastructers.ViewModels.Overview.Extensions;
 
 namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
 {

@@ -8,7 +8,6 @@ using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Utility;
 using FENROBEX.Data.LocalizationSettings;
-using FENROBEX.Data.Meter;
 using FENROBEX.Translator;
 using System;
 using System.Collections.Generic;

@@ -21,7 +21,6 @@ using TelroLor;
 using FENROBEX.Client.Infrastructers.Events.SelectionEvents;
 using FENROBEX.Client.Infrastructers.Events.SwitchViewEvents;
 using FENROBEX.Client.OverviewModule.Events;
-using FENROBEX.Client.OverviewModule.ViewModels.PQ.Modules.Compliance;
 
 namespace FENROBEX.Client.OverviewModule.ViewModels.PQ.Modules
 {

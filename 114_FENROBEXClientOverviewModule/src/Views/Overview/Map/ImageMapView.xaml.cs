@@ -3,7 +3,6 @@ using FENROBEX.Client.Infrastructers;
 using FENROBEX.Client.Infrastructers.Behaviors;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Events.OverviewEvents;
-using FENROBEX.Client.Infrastructers.Interfaces;
 using FENROBEX.Client.Infrastructers.ViewModels;
 using FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree;
 using FENROBEX.Client.Infrastructers.ViewModels.Overview;

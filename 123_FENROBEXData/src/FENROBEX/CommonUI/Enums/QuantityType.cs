@@ -26,6 +26,13 @@ namespace FENROBEX.CommonUI.Enums
         Energy,
         PowerFactor,
         VoltageAndCurrent,
-        values
+        values,
+        // Names the server and other parts use.
+        TM95,
+        ValueMinMaxAverage,
+        Minimum,
+        Maximum,
+        Min,
+        Magnitude
     }
 }

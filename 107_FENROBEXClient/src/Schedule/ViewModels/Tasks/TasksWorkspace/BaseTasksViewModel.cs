@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using FENROBEX.CommonUI.ViewModels;
 using System.Windows.Threading;
 using FENROBEX.Client.Infrastructers.Data;
-using FENROBEX.Client.Infrastructers.Models;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.Schedule.Data;
 using FENROBEX.CommonUI.Data;

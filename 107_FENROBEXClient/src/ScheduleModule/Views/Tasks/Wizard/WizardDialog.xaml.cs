@@ -79,14 +79,14 @@ namespace FENROBEX.Client.ScheduleModule.Views.Tasks.Wizard
         }
 
         /// <summary>
-        /// Complete publishes the new task and closes; Canceled only closes. Any other state
+        /// Finished publishes the new task and closes; Cancel only closes. Any other state
         /// throws, and the exception surfaces on whichever thread the add-on raised the event.
         /// </summary>
         private void OnWizardStateChangedEvent(object sender, WizardStateChangedEventArgs e)
         {
             switch (e.WizardState)
             {
-                case WizardState.Complete:
+                case WizardState.Finished:
 
                     TaskTriggerType taskTriggerType = ConvertAddOnTriggerTypeToCommonTriggerType(e.TaskTriggerType);
                     NewTaskSuccessfullyAddedEventArgs newTaskSuccessfullyAddedEventArgs = new NewTaskSuccessfullyAddedEventArgs(e.TaskID, taskTriggerType);
@@ -97,7 +97,7 @@ namespace FENROBEX.Client.ScheduleModule.Views.Tasks.Wizard
                     // window's own thread.
                     Dispatcher.Invoke(() => { this.Close(); });
                     break;
-                case WizardState.Canceled:
+                case WizardState.Cancel:
                     Dispatcher.Invoke(() => { this.Close(); });
                     break;
                 default:
@@ -113,12 +113,12 @@ namespace FENROBEX.Client.ScheduleModule.Views.Tasks.Wizard
         {
             switch (taskTriggerType)
             {
-                case FENROBEX.AddOn.TaskUI.HostView.Enums.TaskTriggerType.Event:
-                    return TaskTriggerType.Event;
-                case FENROBEX.AddOn.TaskUI.HostView.Enums.TaskTriggerType.Time:
-                    return TaskTriggerType.Time;
-                case FENROBEX.AddOn.TaskUI.HostView.Enums.TaskTriggerType.Missed:
-                    return TaskTriggerType.Missed;
+                case FENROBEX.AddOn.TaskUI.HostView.Enums.TaskTriggerType.EventBase:
+                    return TaskTriggerType.EventBase;
+                case FENROBEX.AddOn.TaskUI.HostView.Enums.TaskTriggerType.Schedule:
+                    return TaskTriggerType.Schedule;
+                case FENROBEX.AddOn.TaskUI.HostView.Enums.TaskTriggerType.Instance:
+                    return TaskTriggerType.Immediate;
                 default:
                     throw new NotSupportedException("Trigger type not supported");
             }

@@ -50,7 +50,7 @@ namespace FENROBEX.Client.Schedule.ViewModels.Tasks.TasksWorkspace.Dialogs
                 attachments.Add(new FileAttachmentViewModel(field.Value, field.Key));
             }
             Attachments =attachments;
-            OpenSaveCommands = new List<ICommand> { new ToolbarCommand(SaveFiles, IsDownloadEnabled, Infrastructers.Commands.ToolbarButtonType.SaveFile), new ToolbarCommand(OpenFiles, IsOpenEnabled, Infrastructers.Commands.ToolbarButtonType.OpenFile) };
+            OpenSaveCommands = new List<ICommand> { new ToolbarCommand(SaveFiles, IsDownloadEnabled, Infrastructers.Commands.ToolbarButtonType.Save), new ToolbarCommand(OpenFiles, IsOpenEnabled, Infrastructers.Commands.ToolbarButtonType.Open) };
         }
 
 

@@ -8,9 +8,9 @@ using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Client.Schedule.Data;
 using FENROBEX.Client.Schedule.Exceptions;
+using InvalidXmlFormatException = FENROBEX.Client.Schedule.Exceptions.InvalidXmlFormatException;
 using FENROBEX.Client.Schedule.ViewModels.Tasks.Emuns;
 using FENROBEX.Client.Schedule.ViewModels.Tasks.Wizard.AddTask.Pages;
-using FENROBEX.Client.Schedule.Views.Settings;
 using FENROBEX.Client.ScheduleModule.Services;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Utils;
@@ -19,10 +19,6 @@ using FENROBEX.Client.Infrastructers.Events.TaskGetUIEvents;
 using FENROBEX.Client.Infrastructers.Events.TaskUpdateEvent;
 
 using Microsoft.Practices.Prism.Events;
-using FENROBEX.Client.Infrastructers.Events.DataUpdatedEvent.SettingsEventArgs;
-using FENROBEX.Client.Infrastructers.Models;
-using FENROBEX.Data.Configurations.CompositeConfigurations;
-using FENROBEX.Data.CompositeBaseDataTypes;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Log;
 using System.Xml;
@@ -36,7 +32,6 @@ using FENROBEX.AddOn.TaskUI;
 using FENROBEX.AddOn.TaskUI.HostView;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Translator;
-using FENROBEX.AddOn.TaskUI.TaskUIType;
 
 using Microsoft.VisualBasic.FileIO;
 
@@ -169,7 +164,7 @@ namespace FENROBEX.Client.Schedule.ViewModels.Tasks.Wizard.AddTask
                 // state or the type state, never on the running task screen state.
                 if (CurrentPageIndex > 0)
                 {
-                    CurrentPage.PageLocation = WizardPageLocation.Ahead;
+                    CurrentPage.PageLocation = WizardPageLocation.AfterCurrent;
                     CurrentPage = Pages[CurrentPageIndex - 1];
                     CurrentPage.PageLocation = WizardPageLocation.Current;
                     if(CurrentPageIndex==0)
@@ -215,7 +210,7 @@ namespace FENROBEX.Client.Schedule.ViewModels.Tasks.Wizard.AddTask
             {
 
                 UILoggerUtils.Log("Get taks groups status "+EnumHelper.Description(status), LogLevel.Info, false);
-                if (status == PQZStatus.Success)
+                if (status == PQZStatus.OK)
                 {
                     // A successful but null reply is treated as no groups, giving an empty page
                     // instead of a null reference.
@@ -269,7 +264,7 @@ namespace FENROBEX.Client.Schedule.ViewModels.Tasks.Wizard.AddTask
             }
             else
             {
-                CurrentPage.PageLocation = WizardPageLocation.Behind;
+                CurrentPage.PageLocation = WizardPageLocation.BeforeCurrent;
                 CurrentPage = Pages[INDEX_OF_TASK_GROUP_PAGE + 1];
                 CurrentPage.PageLocation = WizardPageLocation.Current;
                 _wizardState = AddTaskWizardState.SelectTaskType;
@@ -291,7 +286,7 @@ namespace FENROBEX.Client.Schedule.ViewModels.Tasks.Wizard.AddTask
         /// </summary>
         private async void GetTaskConfigurationsCallback(PQZStatus status, string taskConfigurationXML)
         {
-            if (status != PQZStatus.Success)
+            if (status != PQZStatus.OK)
             {
                 base.VisualState = WizardVisualState.FailedToDoTask;
                 NotificationMessage = IfrastructuresUtils.ParseAndTranslatePQZStatus(status);
@@ -325,7 +320,7 @@ namespace FENROBEX.Client.Schedule.ViewModels.Tasks.Wizard.AddTask
         /// </summary>
         private void SetUIResult(string taskConfigurationXML, Tuple<PQZStatus, TaskUIFactory_HostView> res, string taskCode, string taskVersion, string customTitle = "")
         {
-            if (res.Item1 == PQZStatus.Success)
+            if (res.Item1 == PQZStatus.OK)
             {
                 string taskTitle = TranslationManager.Instance.TranslateOrSetDefault("Schedule_TaksTitlePattern", "[Version: {0}]");
                 base.TaskTitle = TranslationManager.Instance.TranslateOrSetDefault(taskCode, taskCode) + " " + string.Format(taskTitle, taskVersion);
@@ -369,7 +364,7 @@ namespace FENROBEX.Client.Schedule.ViewModels.Tasks.Wizard.AddTask
         {
             try
             {
-                if (status == PQZStatus.Success)
+                if (status == PQZStatus.OK)
                 {
                     _wizardDataSource.SupportedTasksProperties = ConvertTaskTypeXmlToProperties(taskTypes);
                     var ttPage = new TaskTypeSelectionPageViewModel(_wizardDataSource);
@@ -380,11 +375,11 @@ namespace FENROBEX.Client.Schedule.ViewModels.Tasks.Wizard.AddTask
                     // left only the group page. The next line relies on that.
                     ttPage.IsCurrentPage = true;
 
-                    CurrentPage.PageLocation = WizardPageLocation.Behind;
+                    CurrentPage.PageLocation = WizardPageLocation.BeforeCurrent;
                     CurrentPage = Pages[INDEX_OF_TASK_GROUP_PAGE + 1];
                     CurrentPage.PageLocation = WizardPageLocation.Current;
 
-                    Pages[0].PageLocation = WizardPageLocation.Behind;
+                    Pages[0].PageLocation = WizardPageLocation.BeforeCurrent;
 
                     base.VisualState = WizardVisualState.EnterData;
                 }
@@ -513,7 +508,7 @@ namespace FENROBEX.Client.Schedule.ViewModels.Tasks.Wizard.AddTask
         private void TaskUILoad_Callback(PQZStatus status,
             string configuration, TaskUIFactory_HostView uiFactory)
         {
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 if (_wizardDataSource.TaskGroup.Equals("Export"))
                 {

@@ -16,7 +16,7 @@ namespace FENROBEX.Client.Schedule.Views.Tasks.TasksWorkspace.TasksLog
         /// Undefined is the value used when no status has been assigned.
         /// </summary>
         public static readonly DependencyProperty TaskStatusProperty =
-            DependencyProperty.Register("TaskStatus", typeof(TaskStatus), typeof(CustomAppointmantData), new UIPropertyMetadata(TaskStatus.Undefined));
+            DependencyProperty.Register("TaskStatus", typeof(TaskStatus), typeof(CustomAppointmantData), new UIPropertyMetadata(TaskStatus.None));
 
         public TaskStatus TaskStatus
         {

@@ -9,5 +9,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components.Configurations.Compo
         Browse,
         SelectFromExistDetachedDataBasesInDefaultFolder,
         SelectFromExistDetachedDataBasesInCustomFolder,
+        // Names the server and other parts use.
+        CustomDirectory,
     }
 }

@@ -1,5 +1,4 @@
 using FENROBEX.Client.Infrastructers.Data;
-using FENROBEX.Data.Archive.Configuration;
 using System;
 
 namespace FENROBEX.Client.SetupModule.ViewModels.Components.Configurations.Component_configuration.AddComponent_wizard.Pages

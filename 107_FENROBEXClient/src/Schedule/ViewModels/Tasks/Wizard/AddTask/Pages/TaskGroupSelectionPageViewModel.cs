@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 
 using FENROBEX.CommonUI.ViewModels.Wizard;
 using FENROBEX.Client.Schedule.Data;
-using FENROBEX.Client.Infrastructers.Models;
 
 
 using FENROBEX.Translator;

@@ -1,0 +1,10 @@
+namespace FENROBEX.Data.Common.PositioningType
+{
+    /// <summary>
+    /// Where a unit's parameter is measured; the PMU gateway (054) gives its channels' parameters of unit Local.
+    /// </summary>
+    public enum PositioningTypeEnum : byte
+    {
+        Local,
+    }
+}

@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using System.Linq;
+using FENROBEX.Data.Common.Values;
+using FENROBEX.Data.Configurations;
+using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Data.Measurements;
+using FENROBEX.Data.RecordsContainer.Records;
+using Xunit;
+
+namespace FENROBEX.Gateways.Tests
+{
+    /// <summary>
+    /// The Modbus gateways (065 Modbus, 045 FastModbusGateway) against a Modbus TCP device: the component's map (a
+    /// file of the add-in's Configurations/Mappings) tells which registers hold a reading and a setting.
+    /// </summary>
+    public class ModbusGatewayTests
+    {
+        // The device's RMS voltage (float at 100) and its nominal voltage setting (float at 200), both function 3.
+        private static readonly MeasurementParameterBase Voltage = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_RMS_IS1SEC_QAVG_CH_1");
+        private static readonly StandardConfiguration Nominal = new StandardConfiguration(StandardConfigurationEnum.NominalVoltage, FENROBEXType.REAL4);
+
+        private static KeyValuePair<string, string> Map(string name)
+        {
+            string item = "<Item><ParamName>{0}</ParamName><ValueSize>4</ValueSize><ValueType>REAL4</ValueType><FC>3</FC><ReadAdress>{1}</ReadAdress><ValueTypeInScada>REAL4</ValueTypeInScada></Item>";
+            return new KeyValuePair<string, string>("Configurations/Mappings/" + name + ".xml",
+                "<ModbusMap><Parameters>" + string.Format(item, Voltage.BuidCodeFromParameter(), 100) + string.Format(item, Nominal, 200) + "</Parameters></ModbusMap>");
+        }
+
+        private static ModbusDevice Meter()
+        {
+            ModbusDevice device = new ModbusDevice();
+            device.SetFloat(100, 231.5f);
+            device.SetFloat(200, 230f);
+            return device;
+        }
+
+        private static void ReadsTheSettingAndTheReading(GatewayHost host)
+        {
+            Assert.Equal(AddOn.HostView.StatusCode.Success, host.OpenConnection().StatusCode);
+
+            InstantConfigurationRecord settings = Assert.IsType<InstantConfigurationRecord>(host.Request(new GetInstantConfigurationRecord(host.ComponentID, new[] { Nominal })));
+            Assert.Equal(230.0, settings.Configuration.GetConfigurationValue<float>(Nominal));
+
+            InstantDataRecord data = Assert.IsType<InstantDataRecord>(host.Request(new GetInstantDataRecord(host.ComponentID, new[] { Voltage })));
+            Assert.Equal(231.5f, ((FENROBEXValue<float>)data.MeasurementContainer.GetAllMeasurementsParameterAndValues().Single().MeasurementValue).Value);
+        }
+
+        [Fact]
+        public void ModbusGatewayReadsTheDevicesRegisters()
+        {
+            using (ModbusDevice device = Meter())
+            using (GatewayHost host = new GatewayHost("Modbus", Map("TestMeter")))
+            {
+                host.Set(StandardConfigurationEnum.STD_DEVICE_IP, FENROBEXType.STRING, "127.0.0.1");
+                host.Set(StandardConfigurationEnum.STD_MODBUS_GATEWAY_PORT, FENROBEXType.UINT4, (uint)device.Port);
+                host.Set(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID, FENROBEXType.INT4, 1);
+                host.Set(CustomConfigurationEnum.MODBUS_GATEWAY_MAPPING_CODES, FENROBEXType.STRING, "TestMeter");
+                host.Set(CustomConfigurationEnum.MODBUS_NUM_BIT_FC3, FENROBEXType.INT4, 16);
+                host.Set(StandardConfigurationEnum.TimeZoneId, FENROBEXType.STRING, "");
+                host.Set(StandardConfigurationEnum.STD_MAX_NUM_REGISTERS_UNION_IN_REQUEST, FENROBEXType.INT4, 100);
+                host.Set(StandardConfigurationEnum.STD_MODBUS_GATEWAY_TIME_PARSE, FENROBEXType.STRING, "None");
+
+                ReadsTheSettingAndTheReading(host);
+            }
+        }
+    }
+}

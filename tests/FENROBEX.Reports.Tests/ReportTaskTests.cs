@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using FENROBEX.AddOn.HostView.Tasks;
+using FENROBEX.Data.Configurations;
+using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Data.Configurations.Tag;
+using FENROBEX.Data.Measurements.Enums;
+using FENROBEX.Data.Measurements.StandardParameter;
+using FENROBEX.Data.RecordsContainer.Records;
+using FENROBEX.Data.Tasks;
+using FENROBEX.Data.Tasks.Enums;
+using FENROBEX.Data.Tasks.ExportDataTask;
+using FENROBEX.Data.Tasks.ExportDataTask.Enums;
+using FENROBEX.Data.Triggers;
+using FENROBEX.Data.Triggers.Immediate;
+using Xunit;
+
+namespace FENROBEX.Reports.Tests
+{
+    /// <summary>
+    /// Each report add-in run through the pipeline over a week of a component's 10-minute voltages, four inside the
+    /// 207..253 V limits and one (260 V) above: the task takes the compliance the server computed and the measurements for
+    /// its charts, and its PDF shows the figures.
+    /// </summary>
+    public class ReportTaskTests
+    {
+        [Theory]
+        [InlineData("ReportNRS", "NRS")]
+        [InlineData("ReportEN50160", "EN50160")]
+        [InlineData("ReportIEEE519", "IEEE519")]
+        [InlineData("ReportGOST", "GOST")]
+        [InlineData("ReportBelarusGOST", "BelarusGOST")]
+        public void ReportShowsTheComplianceOfTheMeasurementsAndIsWritten(string addIn, string reportFormat)
+        {
+            var server = new ComplianceServer { Measurements = new[] { 230f, 231f, 229f, 232f, 260f } };
+            var host = new ReportTaskHost { Answer = server.Answer };
+
+            string report = host.Run(host.Activate(addIn), Configuration(server, reportFormat)).Single();
+
+            Assert.Equal(TaskStateCode.FinishedSuccessfully, host.FinalState.StateCode);
+            Assert.StartsWith("%PDF", File.ReadAllText(report));
+            // Its limit, the highest value measured and the share of the week inside the limits.
+            Assert.Equal(new[] { "253", "260", "Fail (80%)" }, ReportTaskHost.PdfTexts(report).SkipWhile(t => t != "253").Take(3));
+            // The voltage of the component's feeder over the week, asked for the report's chart.
+            GetBaseDataRecord data = host.Requests.OfType<GetBaseDataRecord>().Single();
+            Assert.Equal(server.Component, data.ObjectID);
+            Assert.Equal(new[] { ComplianceServer.Start.TicksTelroLor, ComplianceServer.End.TicksTelroLor }, new[] { data.StartTime, data.EndTime });
+            Assert.All(data.Parameters, p => Assert.Equal(PhaseMeasurementEnum.UV1N, ((NetworkFeederMeasurementParameter)p).Phase));
+        }
+
+        [Fact]
+        public void PeriodWithoutDataGivesTheNoDataReport()
+        {
+            var server = new ComplianceServer { Measurements = new float[0] };
+            var host = new ReportTaskHost { Answer = server.Answer };
+
+            string report = host.Run(host.Activate("ReportNRS"), Configuration(server, "NRS")).Single();
+
+            Assert.Equal(TaskStateCode.FinishedSuccessfully, host.FinalState.StateCode);
+            List<string> texts = ReportTaskHost.PdfTexts(report);
+            Assert.Equal("0%", texts[texts.IndexOf("Availability:") + 1]);
+            Assert.Contains("Warning! There is no data at all in requested report time range.", texts);
+            Assert.Empty(host.Requests.OfType<GetBaseDataRecord>());
+        }
+
+        private static ConfigurationParameterAndValueContainer Configuration(ComplianceServer server, string reportFormat)
+        {
+            var configuration = new ConfigurationParameterAndValueContainer();
+            configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, (byte)TaskTriggerType.Immediate);
+            configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_CONFIGURATIONS, FENROBEXTriggerUtility.GetXMLString(
+                new FENROBEXImmediateTrigger(true, ComplianceServer.Start.TicksTelroLor, ComplianceServer.Start.TicksTelroLor, ComplianceServer.End.TicksTelroLor)));
+            configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS, TaskXMLUtility.WriteTaskComponentsAndTags(
+                new TaskSelectedComponentsAndTags(new List<ConfigurationParametersAndValuesContainer>(), new[] { new ComponentMeasurementPoint(server.Component, 1) }, (SortedTagMap)null), true));
+            configuration.AddParamWithValue(StandardConfigurationEnum.TaskInDataRecordsType, (byte)ExportDataRecordsType.PeriodOnly);
+            configuration.AddParamWithValue(StandardConfigurationEnum.TASK_CUSTOM_PATH_600, Path.Combine(Path.GetTempPath(), "reports-" + Guid.NewGuid().ToString("N")));
+            configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_LANGUAGE, "en-US");
+            configuration.AddParamWithValue(StandardConfigurationEnum.STR_DEFINITIONS_CONTAINER_XML, reportFormat);
+            return configuration;
+        }
+    }
+}
